@@ -5711,5 +5711,9 @@ namespace AppFrameWork
         , ProductCACertificate = 4160
         , PPSPP_CHALLENGE = 5251
         , Pout = 5894
+        , ShortSM_NoAck = 9001
+        , Short_TPRcoilCurrent = 9002
+        , TPR_Measured_PeakCurrent = 9003
+        , FixtureShortCntrlChipValue = 9004
     }
 }

@@ -1032,6 +1032,22 @@ namespace AppFrameWork
         , OP_Coil_Active_Power = 633
         , Button_Voltage = 467
         , CIN = 437
+        , Configure_Vrect = Rectified_Voltage
+        , Vrect_TPR = Rectified_Voltage
+        , LOGDATA_VRECT = Rectified_Voltage
+        , Rx_Voltage = Rectified_Voltage
+        , CH_VR = Rectified_Voltage
+        , eFWVRect = Rectified_Voltage
+        , Rectifier_OutputVoltage = Rectified_Voltage
+        , Actual_Rectifier_Voltage = Rectified_Voltage
+        , RTPingVRect = Rectified_Voltage
+        , Ir = Rectified_Current
+        , Irect_TPR = Rectified_Current
+        , LOGDATA_IRECT = Rectified_Current
+        , Rx_Current = Rectified_Current
+        , Actual_Output_Current = Rectified_Current
+        , Configure_Load_Current = Iload
+        , QI_COIL_VOLTAGE = Coil_Voltage
     }
 
     /// <summary>

@@ -769,7 +769,7 @@ namespace AppFrameWork
         , Aborted = 24
         , Criticle_Error = 66
         , PowerDetach = 87
-        , TestEnded = 124
+        , TestEnded = Test_End
         , FOD_REMOVED = 132
         , DoThisTest = 122
         , test_stop_fail = 54

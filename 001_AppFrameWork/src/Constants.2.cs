@@ -68,18 +68,18 @@ namespace AppFrameWork
         ERROR
         , NotRunning = 10
         , InProgress = 14
-        , IDLE_READY = 7
+        , IDLE_READY = READY
         , TestCaseRunning = 28
-        , Standby = STANDBY
+        , Standby = READY
         , TRANSFERPOWER = 22
         , IsIdle = 20
-        , STANDBY = 16
+        , STANDBY = READY
         , Busy = BUSY
-        , Idle = 3
+        , Idle = READY
         , Ready = READY
         , HOME = 24
         , RUNSTATE = 5
-        , FREE = 19
+        , FREE = READY
         , TEST_EXECUTING = 6
         , TESTEXEC = 17
         , TestExecInProg = 27

@@ -440,7 +440,8 @@ namespace AppFrameWork
     {
         [Description("Power Chart")]
         PowerChart,
-        PowerData = 1,
+        [Description("Power Chart")]
+        PowerData = PowerChart,
     }
     public enum WebSocketSecondaryKeys
     {

@@ -1694,6 +1694,7 @@ namespace AppFrameWork
         SectionIDMPP = 61,
         SECTION_9_3 = 241,
         QiCompliance_v_2_0 = 510,
+        ProximityPowerClass9 = 553,
     }
 
     /// <summary>
@@ -2231,6 +2232,7 @@ namespace AppFrameWork
         Failure = 1,
 
         NONE
+        , None = NONE
         , START = 3
         , STOP = 4
     };

@@ -300,7 +300,7 @@ namespace AppFrameWork
         , Only_ThermomuxDevMode = 284
         , RetainValues = 269
         , TotalFramSlot = 237
-        , LastUserSelectedQIAppMode = 285
+        , LastUserSelectedQIAppMode = TC_MOI_Certification
         , CleanfoodPower = 286
         , SelectedThermoChannels = 287
         , QI_APP_MODE = 288
@@ -339,7 +339,7 @@ namespace AppFrameWork
         , tpt_sent_digital_ping = 321
         , StoreReferenceData = 322
         , IsCsvReq = 323
-        , DUTVersion = 430
+        , DUTVersion = CS_FirmwareVersion
         , RPP_CALIBRATION_TIMEOUT = 232
         , isCsvReq = IsCsvReq
         , ApproachToValidatePacketData = 324
@@ -442,7 +442,7 @@ namespace AppFrameWork
         , TPTReportOpenStatus = 427
         , UseHW_C3_forMPP = 301
         , IsInformationMode = 451
-        , CertificationFilter = 428
+        , CertificationFilter = TC_MOI_Certification
         , EnableMCEditMode = 429
         , Create_Reference_Data_File = 431
         , IsV2 = 432

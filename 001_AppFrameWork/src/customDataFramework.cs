@@ -1204,10 +1204,14 @@ namespace AppFrameWork
         CHS = 0x06,
         [PacketShortForm("GET/kest")]
         KEST = 0x07,
+        [PacketShortForm("GET/kest")]
+        ESTIMATED_K = KEST,
         [PacketShortForm("GET/err")]
         ERR = 0x09,
         [PacketShortForm("GET/modecap")]
         MODECAP = 0x0A,
+        [PacketShortForm("GET/modecap")]
+        POWER_CAP = MODECAP,
         [PacketShortForm("GET/modexcap")]
         MODEXCAP = 0x0B,
         [PacketShortForm("GET/matedq_res")]

@@ -100,7 +100,7 @@ namespace QiDataModelTPR
                 {
                     // FindLast picks the latest Power Modes Capabilities request in the whole
                     // capture, not only in the negotiation phase.
-                    QIMsg GetRequestPwrModeCap = QiPktData.qIMsgs.FindLast(s => s.msgType == MsgType.PRP && s.iMsgElements.GetMsgElement(MsgDecodedEnum.REQ_PKT_SUBCODE).ParamValue == (double)MsgSUBCode.POWER_CAP);
+                    QIMsg GetRequestPwrModeCap = QiPktData.qIMsgs.FindLast(s => s.msgType == MsgType.PRP && s.iMsgElements.GetMsgElement(MsgDecodedEnum.REQ_PKT_SUBCODE).ParamValue == (double)GetRequestParam.POWER_CAP);
                     if (GetRequestPwrModeCap == null)
                     {
                             itest.UpdateTestResult(TestResult.Troubleshoot);
@@ -145,7 +145,7 @@ namespace QiDataModelTPR
             {
                 // Find returns the first Estimated K request in the list, or null if there is
                 // none.
-                GetrequestEsimatedK = neg128_qIMsgs.Find(s => s.msgType == MsgType.PRP && s.iMsgElements.GetMsgElement(MsgDecodedEnum.REQ_PKT_SUBCODE).ParamValue == (double)MsgSUBCode.ESTIMATED_K);
+                GetrequestEsimatedK = neg128_qIMsgs.Find(s => s.msgType == MsgType.PRP && s.iMsgElements.GetMsgElement(MsgDecodedEnum.REQ_PKT_SUBCODE).ParamValue == (double)GetRequestParam.ESTIMATED_K);
                 return GetrequestEsimatedK;
             }
 
@@ -153,7 +153,7 @@ namespace QiDataModelTPR
             {
                 // Looks for a later Estimated K request, searching from the first request's
                 // message index.
-                _2ndGetEstimatedK = this.ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(neg128_qIMsgs, MsgType.PRP, MsgDecodedEnum.REQ_PKT_SUBCODE, (double)MsgSUBCode.ESTIMATED_K, GetrequestEsimatedK.iMsgInd);
+                _2ndGetEstimatedK = this.ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(neg128_qIMsgs, MsgType.PRP, MsgDecodedEnum.REQ_PKT_SUBCODE, (double)GetRequestParam.ESTIMATED_K, GetrequestEsimatedK.iMsgInd);
                 return _2ndGetEstimatedK;
             }
 

@@ -474,7 +474,7 @@ namespace QiDataModelTPR
         /// response and passes within 3 to 10 ms inclusive. If there is no response, the result is
         /// INFO rather than FAIL.
         /// </summary>
-        public QIMsg Verify_tResponse(List<QIMsg> qIMsgs, QITestResult testobj, QIMsg msg, AppFrameWork.MsgDecodedEnum enElement, bool isDataPacket, List<Measurement> m_MeasurementObj = null)
+        public QIMsg Verify_tResponse(List<QIMsg> qIMsgs, QITestResult testobj, QIMsg msg, AppFrameWork.MsgDecodedEnum enElement, bool isDataPacket = false, List<Measurement> m_MeasurementObj = null)
         {
             var response = GetQImessageResponse(qIMsgs, msg, enElement);
 

@@ -419,7 +419,7 @@ namespace QiDataModelTPR
         /// first flag alone is set, and message_1 only when the second flag alone is set. When both
         /// flags are equal, neither extra type is added.
         /// </summary>
-        public List<QIMsg> filterQimsgWithSADT(List<QIMsg> qimgs, MsgType message_1, MsgType message_2, bool isFirstDatatransportMessage, bool isSecondDatatransportMessage)
+        public List<QIMsg> filterQimsgWithSADT(List<QIMsg> qimgs, MsgType message_1, MsgType message_2, bool isFirstDatatransportMessage = false, bool isSecondDatatransportMessage = false)
         {
             List<QIMsg> result = new List<QIMsg>();
 

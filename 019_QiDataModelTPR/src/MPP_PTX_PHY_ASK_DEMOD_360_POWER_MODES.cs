@@ -36,7 +36,7 @@ namespace QiDataModelTPR
                 {
                     // XCE_NoVRectMax assertions are counted together with XCE_Idle, so either kind
                     // of assertion fills the first and second slots.
-                    List<AssersionMsg> temp = QiPktData.FWassersionMsgs.Where(x => x.msgType == AssersionType.XCE_Idle || x.msgType == AssersionType.XCE_NoVRectMax).ToList();
+                    List<AssersionMsg> temp = QiPktData.FWassersionMsgs.Where(x => x.msgType == MsgType.XCE_Idle || x.msgType == MsgType.XCE_NoVRectMax).ToList();
                     if (temp.Count > 0)
                         _1stXCEIdeal = temp[0];
                     if (temp.Count > 1)
@@ -223,7 +223,7 @@ namespace QiDataModelTPR
             {
                 // Only an XCE_Idle assertion gives targets; an XCE_NoVRectMax assertion is
                 // reported as unstable power control.
-                if (_1stXCEIdeal.msgType == AssersionType.XCE_Idle)
+                if (_1stXCEIdeal.msgType == MsgType.XCE_Idle)
                     DataConsiderationforVrectandPrectTarget(QiPktData, this.ObjComm, this.TestCaseEnum, PT360, itest1, ref VrectTagret1, ref PrectTarget1,isSecondTargetData);
                 else
                 {

@@ -2809,6 +2809,7 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.IP_ADDRESS_NAME, typeof(string), testerHost, testerHost));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastIps, typeof(List<string>), new List<string>(), new List<string>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.BMCSerial, typeof(bool), true, true));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.PowerConfigString, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.MAC_Address, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Unpopulated_Slot_Number, typeof(List<string>), new List<string>(), new List<string>()));
@@ -2833,6 +2834,7 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.currentQIAppmode, typeof(QIAppMode), QIAppMode.EPP_PPP_1_3_4_0, QIAppMode.EPP_1_3_1));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Only_ThermomuxDevMode, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastUserSelectedQIAppMode, typeof(QIAppMode), QIAppMode.V_1_2_4, QIAppMode.V_1_2_4));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.AssertionMsgEnableFopXCycleCount, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ThermistorSettings, typeof(Dictionary<ThermoMuxChannel, int>), new Dictionary<ThermoMuxChannel, int>(), new Dictionary<ThermoMuxChannel, int>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ADC_TRACE_STATUS, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.HALLIs_AlignPad, typeof(bool), false, false));

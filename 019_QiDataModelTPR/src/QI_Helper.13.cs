@@ -461,7 +461,7 @@ namespace QiDataModelTPR
                                 QIMsgElement ActionType = GetQIdecodedElement(ADT_getDigest.iMsgElements, MsgDecodedEnum.ADT_DIGEST_ACTION_TYPE);
                                 if (ActionType != null)
                                 {
-                                    if (ActionType.ParamValue == (int)ADT_ActionType.DIGEST_QUERY)
+                                    if (ActionType.ParamValue == (int)AuthenticationMsgType.DIGEST_QUERY)
                                     {
                                         qITest.UpdateTestDesc("Get_Digest sequence found in protocol.");
                                         qITest.UpdateTestResult(TestResult.PASS);
@@ -474,7 +474,7 @@ namespace QiDataModelTPR
                                     // The response type is matched as RSP_ADT shifted into the
                                     // upper 16 bits, combined with the DIGEST_QUERY action in the
                                     // lower bits.
-                                    QIMsg ADT_ResponseForgetDigest = qIPhase.qIMsgs.Find(x => (int)x.msgType == (int)ADT.RSP_ADT << 16 | (int)ADT_ActionType.DIGEST_QUERY);
+                                    QIMsg ADT_ResponseForgetDigest = qIPhase.qIMsgs.Find(x => (int)x.msgType == ((int)MsgType.RSP_ADT << 16 | (int)AuthenticationMsgType.DIGEST_QUERY));
                                     if (ADT_ResponseForgetDigest != null)
                                     {
                                         End_of_Seqeunce = ADT_ResponseForgetDigest.GlobalPktIndex;
@@ -545,7 +545,7 @@ namespace QiDataModelTPR
                             query_digest = true;
 
                             QIMsgElement ActionType = GetQIdecodedElement(ADT_getCert.iMsgElements, MsgDecodedEnum.ADT_ACTION_TYPE);
-                            if (ActionType != null && ActionType.ParamValue == (int)ADT_ActionType.CERT_CHAIN_REQ)
+                            if (ActionType != null && ActionType.ParamValue == (int)AuthenticationMsgType.CERT_CHAIN_REQ)
                             {
                                 qITest.UpdateTestDesc("Get_Certificate sequence was found in protocol");
                                 qITest.UpdateTestResult(TestResult.PASS);

@@ -129,7 +129,7 @@ namespace QiDataModelTPR
                 return result;
             }
 
-            public List<byte> UpdatePayload(byte header)
+            public List<byte> UpdatePayload(int header)
             {
                 //update the payload required for each header
                 List<byte> data = new List<byte>();

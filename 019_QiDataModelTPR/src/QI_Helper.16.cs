@@ -20,7 +20,7 @@ namespace QiDataModelTPR
         /// it marks testObj failed and returns an empty list. dmonitortime is not read here.
         /// </summary>
         public List<iMsg> GetAppropiatePhasepackets(QITestResult testObj, QIvalidationhelper QiPktData
-            , double Endload, double dmonitortime)
+            , double Endload, double dmonitortime = 120)
         {
             List<iMsg> appropietphasepackets = new List<iMsg>();
             int startindex = 0;

@@ -359,7 +359,7 @@ namespace QiDataModelTPR
         /// <param name="qIMsgs">List QiMsg to search from</param>
         /// <param name="thresholdStartTime">after this time </param>
         /// <returns>GSXXXX qimsg</returns>
-        public QIMsg GetValidNextPing(List<QIMsg> qIMsgs, double thresholdStartTime, MeasurementChannels channel, double difftime = 0.005, double expectedVolt = 0, bool Is19mscheck = true)
+        public QIMsg GetValidNextPing(List<QIMsg> qIMsgs, double thresholdStartTime, MeasurementChannels channel = MeasurementChannels.MEASUREMENT_CHANNEL_VRECT, double difftime = 0.005, double expectedVolt = 0, bool Is19mscheck = true)
         {
             QIMsg gSXXXX = null;
             try
@@ -437,7 +437,7 @@ namespace QiDataModelTPR
         /// Same as GetValidNextPing, but the 19 ms check is off by default. When it is on, any
         /// immediate following packet is accepted, not only signal strength. No detail is logged.
         /// </summary>
-        public QIMsg GetValidNextPingWithQImsg(List<QIMsg> qIMsgs, double thresholdStartTime, MeasurementChannels channel, double difftime = 0.005, double expectedVolt = 0, bool Is19mscheck = false)
+        public QIMsg GetValidNextPingWithQImsg(List<QIMsg> qIMsgs, double thresholdStartTime, MeasurementChannels channel = MeasurementChannels.MEASUREMENT_CHANNEL_VRECT, double difftime = 0.005, double expectedVolt = 0, bool Is19mscheck = false)
         {
             QIMsg gSXXXX = null;
             try

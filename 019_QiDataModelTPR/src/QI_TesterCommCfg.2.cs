@@ -91,7 +91,7 @@ namespace QiDataModelTPR
             }
 
         }
-        public void StartTestCase(int itestId, int iSubtestId, AppFrameWork.CoilType coilType, bool SetPotentialPowerVal = false, bool ClearTestBeforeStart = true, bool enableCoilSelection = true)
+        public void StartTestCase(int itestId, int iSubtestId = 1, AppFrameWork.CoilType coilType = AppFrameWork.CoilType.ExitingCoil, bool SetPotentialPowerVal = false, bool ClearTestBeforeStart = true, bool enableCoilSelection = true)
         {
             if (CommonHelper.ForceStoptestCase)
                 return;
@@ -116,7 +116,7 @@ namespace QiDataModelTPR
             objTester.ObjTesterAPI.StartTestCase(itestId, iSubtestId, coilType, SetPotentialPowerVal, ClearTestBeforeStart, enableCoilSelection);
         }
 
-        public bool StartTestCase_V_1_3(int itestId, AppFrameWork.CoilType coilType, AppFrameWork.SectionID ID = default, bool SetPotentialPowerVal = false, bool ClearTestBeforeStart = true
+        public bool StartTestCase_V_1_3(int itestId = 0, AppFrameWork.CoilType coilType = default, AppFrameWork.SectionID ID = default, bool SetPotentialPowerVal = false, bool ClearTestBeforeStart = true
             , List<Byte> AdditionalBytes = null, bool ISconfigmorethan1packet = false, int packetcount = -1, bool enableCoilSelection = true, int testStopTimer = 0, bool enableRandomDataPayload = false, bool FastFSK = false, int subTestID = -1, QISpecVersion SpecVer = QISpecVersion.V_1_3)
         {
             if (CommonHelper.ForceStoptestCase)
@@ -218,30 +218,30 @@ namespace QiDataModelTPR
                 itestId, coilType, ID, SetPotentialPowerVal, ClearTestBeforeStart, enableCoilSelection, AdditionalTestBytes, Configmorethan1packet, PacketCount);
         }
 
-        public void startTestCase_MPP(int itestId, AppFrameWork.CoilType coilType, AppFrameWork.MPP_TestCase_Phase enPhase, bool ClearTestBeforeStart = true,
+        public bool startTestCase_MPP(int itestId, AppFrameWork.CoilType coilType, AppFrameWork.MPP_TestCase_Phase enPhase = AppFrameWork.MPP_TestCase_Phase.PlugFest_Tests, bool ClearTestBeforeStart = true,
                                         bool enableCoilSelection = true, List<byte> AdditionalTestBytes = null, int SubTestID = 0, int testStopTimer = 0,
                                         bool enableRandomData = false, bool enableRetry = true, int pingTimeout = -1)
         {
             if (CommonHelper.ForceStoptestCase)
-                return;
+                return false;
             bool isSSVMAX_Enable;
             double SSV_optimal_Value;
             int SSV_percent;
             PrerequisitesForStartTestCase(out isSSVMAX_Enable, out SSV_optimal_Value, out SSV_percent);
-            objTester.ObjTesterAPI.startTestCaseMPP(itestId, coilType, enPhase, ClearTestBeforeStart, enableCoilSelection, AdditionalTestBytes,
+            return objTester.ObjTesterAPI.startTestCaseMPP(itestId, coilType, enPhase, ClearTestBeforeStart, enableCoilSelection, AdditionalTestBytes,
                 SubTestID, testStopTimer, enableRandomData, enableRetry, pingTimeout, isSSVMAX_Enable, SSV_optimal_Value, SSV_percent);
         }
-        public void startTestCase_MPP_25W(int itestId, AppFrameWork.CoilType coilType, AppFrameWork.MPP_TestCase_Phase_25W enPhase, bool ClearTestBeforeStart = true,
+        public bool startTestCase_MPP_25W(int itestId, AppFrameWork.CoilType coilType, AppFrameWork.MPP_TestCase_Phase_25W enPhase, bool ClearTestBeforeStart = true,
                                         bool enableCoilSelection = true, List<byte> AdditionalTestBytes = null, int SubTestID = 0, int testStopTimer = 0,
                                         bool enableRandomData = false, bool enableRetry = true, int pingTimeout = -1, bool isConfigBReq = false)
         {
             if (CommonHelper.ForceStoptestCase)
-                return;
+                return false;
             bool isSSVMAX_Enable;
             double SSV_optimal_Value;
             int SSV_percent;
             PrerequisitesForStartTestCase(out isSSVMAX_Enable, out SSV_optimal_Value, out SSV_percent);
-            objTester.ObjTesterAPI.startTestCaseMPP_25W(itestId, coilType, enPhase, ClearTestBeforeStart, enableCoilSelection, AdditionalTestBytes,
+            return objTester.ObjTesterAPI.startTestCaseMPP_25W(itestId, coilType, enPhase, ClearTestBeforeStart, enableCoilSelection, AdditionalTestBytes,
                 SubTestID, testStopTimer, enableRandomData, enableRetry, pingTimeout, isSSVMAX_Enable,SSV_optimal_Value, SSV_percent,isConfigBReq);
             
         }
@@ -425,7 +425,7 @@ namespace QiDataModelTPR
         }
 
         /// <summary>
-        /// TPR_TX and BASIC are the only modes that fill the list; any other mode returns it empty.
+        /// MPP_TPR and C3_TPR are the only modes that fill the list; any other mode returns it empty.
         /// </summary>
         public List<AppFrameWork.iMsg> Getupdatedmsgs()// only new msg between start testcase end testcase
         {
@@ -438,11 +438,11 @@ namespace QiDataModelTPR
                 {
                     return tmpMsgList;
                 }
-                if (FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.TPR_TX) //mpptesting
+                if (FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.MPP_TPR) //mpptesting
                 {
                     tmpMsgList = mppTPR_FilterQimsgs();
                 }
-                else if (FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.BASIC)
+                else if (FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.C3_TPR)
                 {
                     if (AppFrameWork.AppController.projectConfiguration.TesterConfigurationModel.isOptimumCoilEnable)
                         tmpMsgList = UpdatedMessagesWhenActiveReferenceEnabled(tmpMsgList);

@@ -308,7 +308,7 @@ namespace QiDataModelTPR
         /// assertions for expectedmsgs. The return value is always the result of the user action,
         /// whether or not the message arrived.
         /// </summary>
-        public bool Pol_UserInteractions(AppFrameWork.TestAction expectedmsgs, AppFrameWork.CoilType coiltype = AppFrameWork.CoilType.ExitingCoil, bool IsPopReq = true, bool EnableTrigger = true, bool skipPopUp = false) {
+        public bool Pol_UserInteractions(AppFrameWork.TestAction expectedmsgs = AppFrameWork.TestAction.Null, AppFrameWork.CoilType coiltype = AppFrameWork.CoilType.ExitingCoil, bool IsPopReq = true, bool EnableTrigger = true, bool skipPopUp = false) {
             bool isConnected = false;
             try {
                 // A forced stop skips all interaction and returns false.

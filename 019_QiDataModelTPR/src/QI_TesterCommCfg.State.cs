@@ -211,6 +211,44 @@ namespace QiDataModelTPR
             return waitforvalidMsgsUntil(iInitTimeoutSecs, Math.Min(iEstTimeSecs, dFODTimeSecs), iPrevIndex, statusmsgdatalst, () => IsMaxTempReached(MaxTemp));
         }
 
+        /// <summary>
+        /// Thermal wait of the PPDE 2.0 tests: as waitforvalidMsgs; it also ends, setting
+        /// isFailedDuetoChipSign, once the key response of the authentication sequence carries a
+        /// chip signature that does not verify.
+        /// </summary>
+        public bool waitforvalidMsgsThermalTest_2_0(int iInitTimeoutSecs, double iEstTimeSecs, ref bool isFailedDuetoChipSign, int iPrevIndex = 0, StatusMessage statusmsgdatalst = null)
+        {
+            bool? chipSignValid = null;
+            bool ended = waitforvalidMsgsUntil(iInitTimeoutSecs, iEstTimeSecs, iPrevIndex, statusmsgdatalst, () => (chipSignValid = chipSignValid ?? IsChipSignatureValid()) == false);
+            isFailedDuetoChipSign = chipSignValid == false;
+            return ended;
+        }
+
+        /// <summary>Null while no key response has arrived; else whether its chip signature verifies.</summary>
+        private bool? IsChipSignatureValid()
+        {
+            AuthMsg chip = objhelper.ValidateAuthExpectedMsgs(new QITestResult(), m_StrmSrv.AuthMsgList, AuthenticationMsgType.Key_Resp_Quavilor_PPDE_2_0, 0, false);
+            if (chip == null)
+                return null;
+            return chip.msgElements.Count > 0 && new CertificateEngine().VerifyQuavilorChipSignature(chip.msgElements.GetMsgElement(MsgDecodedEnum.QuavilorPPDE2_0_ChipPubKey_x).PayloadBytes,
+                chip.msgElements.GetMsgElement(MsgDecodedEnum.QuavilorPPDE2_0_ChipPubKey_y).PayloadBytes, chip.msgElements.GetMsgElement(MsgDecodedEnum.QuavilorPPDE2_0_ChipKey_Signature).PayloadBytes);
+        }
+
+        /// <summary>
+        /// PPDE 2.0 error-mode wait: as waitforvalidMsgs; once the tester has sent
+        /// End_Power_Transfer/if, the operator is asked whether the PTx LED shows the error, and
+        /// the answer comes back in resAfterEPT (None when no EPT was sent).
+        /// </summary>
+        public bool waitforvalidMsgs_PPDE_2_0_TC5_10(int iInitTimeoutSecs, double iEstTimeSecs, out DialogResult resAfterEPT, int iPrevIndex = 0, StatusMessage statusmsgdatalst = null)
+        {
+            bool ended = waitforvalidMsgsUntil(iInitTimeoutSecs, iEstTimeSecs, iPrevIndex, statusmsgdatalst,
+                () => objhelper.GetExpectedQIMessage(GetupdatedQImsgs(QImsgCount), MsgType.Power_Transfer_Control_ID, MsgDecodedEnum.EPT_if, 2) != null);
+            resAfterEPT = DialogResult.None;
+            if (objhelper.GetExpectedQIMessage(GetupdatedQImsgs(QImsgCount), MsgType.Power_Transfer_Control_ID, MsgDecodedEnum.EPT_if, 2) != null)
+                resAfterEPT = FWAppObj.FWHost.ShowMessage("Does the PTx LED indicate the error mode?", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+            return ended;
+        }
+
         private bool IsTestEnded(int iPrevIndex)
         {
             return GetupdatedAssertionmsgs(iPrevIndex).Exists(x => x.testStatus == TestStatus.TestEnded);

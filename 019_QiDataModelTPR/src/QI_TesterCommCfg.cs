@@ -56,7 +56,7 @@ namespace QiDataModelTPR
                 var isInDmaList = QIHelper.brivatraTestDev_TPR._TestReqDma3.Contains(testName);
                 // Because && binds tighter than ||, the configuration flag alone turns on DMA3,
                 // even for tests that are not in the DMA3 list.
-                if (isInDmaList && ModuleHelperTPR.IgnoreTestReqDMA3(testName) || FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.eIgnoreNonComplianceToDma3, false))
+                if (isInDmaList && ModuleHelperTPR.IgnoreTestReqDMA3(testName) || FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.Enable_Debug_DMA, false))
                 {
                     DataStreamService.m_EnableDMA3 = true;
                     AppController.DMA3Filename = testName;

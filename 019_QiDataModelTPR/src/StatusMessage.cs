@@ -44,7 +44,7 @@ namespace QiDataModelTPR
         /// </summary>
         /// <param name="msg">Initialize the message</param>
 
-        public StatusMessageElement(MsgType msg, bool isFWmsg = false, int stepid = 0, MsgDecodedEnum msgDecodedEnum = MsgDecodedEnum.noDecodingNeeded, int? decoded_param = null)
+        public StatusMessageElement(MsgType msg, bool isFWmsg = false, int stepid = 0, MsgDecodedEnum msgDecodedEnum = MsgDecodedEnum.noDecodingNeeded, int? reqValue = null)
         {
             expectedmsg = msg;
             strReceivedExpData = "";
@@ -55,7 +55,7 @@ namespace QiDataModelTPR
             StepID = stepid;
 
             decode_element = msgDecodedEnum;
-            decoded_Value = decoded_param;
+            decoded_Value = reqValue;
         }
         #endregion
     }

@@ -328,7 +328,7 @@ namespace WelvoTra
 					{
 						// A .bin file outside TPT mode is accepted and reported as loaded without
 						// being read.
-						if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+						if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
 						{
 							FWAppObj.FWHost.RTDataManager.ResetMPPTPTDMA3Data();
 							List<byte> allbytes = File.ReadAllBytes(path ?? "").ToList();
@@ -503,7 +503,7 @@ namespace WelvoTra
 			try
 			{
 				// Outside TPT mode, or if copying throws, null is returned.
-				if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+				if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
 				{
 					// Returns a new model built from the host's current chart fields so the caller
 					// gets its own object, not the live one.

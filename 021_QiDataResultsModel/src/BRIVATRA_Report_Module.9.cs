@@ -314,7 +314,7 @@ namespace QiDataResultsModel
             var resultnotalnumbers = new List<ValmedexNumber>();
             try
             {
-                int test_id = GetDBInfoFromEnum(testEnum, TestCaseAttributes.SequenceNumber);
+                int test_id = DBHelper.GetDBInfoFromEnum(testEnum, TestCaseAttributes.SequenceNumber);
                 var valmedexMapping = ((TableInfoModel)AppController.DatabaseQueriedData).GetValmedexMappingDB();
                 var notalinfo = ((TableInfoModel)AppController.DatabaseQueriedData).GetValmedexViewInfoDB();
 

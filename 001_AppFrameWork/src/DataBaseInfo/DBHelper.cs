@@ -20,7 +20,7 @@ namespace AppFrameWork.DataBaseInfo
         /// <param name="value">The enum value</param>
         /// <param name="requiredAttribute">The specific test case attribute to retrieve</param>
         /// <returns>The value of the requested attribute from the database</returns>
-        public static dynamic GetDBInfoFromEnum(Enum value, TestCaseAttributes requiredAttribute)
+        public static dynamic GetDBInfoFromEnum(this Enum value, TestCaseAttributes requiredAttribute)
         {
             // Declared dynamic because the attribute value may be an int, a string, an enum, a
             // string array or an RfoDataModelC3. Callers receive it as dynamic, and it converts at

@@ -134,8 +134,8 @@ namespace QiDataModelTPR.QITestCases
                                 // reports 2.1 w.
                                 double ptime = flgmsg.dStopTime + 5;
                                 double current = 0, voltage = 0;
-                                current = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)eParameter.Rx_Current, ptime, (float)1.0);
-                                voltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)eParameter.Rx_Voltage, ptime, (float)1.0);
+                                current = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rx_Current, ptime, (float)1.0);
+                                voltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rx_Voltage, ptime, (float)1.0);
                                 // Both branches pass; current only decides whether the measured
                                 // power is written into the description.
                                 if (current > 0.20)

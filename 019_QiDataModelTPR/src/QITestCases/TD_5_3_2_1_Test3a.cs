@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             // Averages the CH_VR channel over a 0.0001 s window starting at the
                             // sample's start time.
-                            double dval_vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QiDataModel.RealTimeDataManager.ChannelType.CH_VR, tempList[i].dStartTime, 0.0001);
+                            double dval_vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.CH_VR, tempList[i].dStartTime, 0.0001);
                             vrtimeList.Add(new Tuple<double, double, AssersionMsg>(dval_vr, tempList[i].dStartTime, tempList[i]));
                         }
                     }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCases
                     // instead.
                     if (tp_mVR == null && amsg_Frequency != null)
                     {
-                        double dval_vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QiDataModel.RealTimeDataManager.ChannelType.CH_VR, amsg_Frequency.dStartTime, 0.0001);
+                        double dval_vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.CH_VR, amsg_Frequency.dStartTime, 0.0001);
                         tp_mVR = new Tuple<double, double, AssersionMsg>(dval_vr, amsg_Frequency.dStartTime, amsg_Frequency);
                     }
                     // Without a frequency message only the NA frequency result is added; the Vr
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCases
                             double dTimeDiff = qIMsgs[i + 1].dStopTime - qIMsgs[i].dStartTime;
                             if (dTimeDiff >= 0.042)
                             {
-                                result = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QiDataModel.RealTimeDataManager.ChannelType.CH_VR, qIMsgs[i].dStopTime + 0.04, 0.001);
+                                result = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.CH_VR, qIMsgs[i].dStopTime + 0.04, 0.001);
                                 dmeasuredTime = (qIMsgs[i].dStopTime + 0.04);
                                 break;
                             }

@@ -232,7 +232,7 @@ namespace QiDataModelTPR.QITestCases
                         double dRectifiedvoltage = -1;
                         // Averages the rectified voltage channel at the frequency entry's time,
                         // with a 0.002 window.
-                        dRectifiedvoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)TEKSCOPESIGNALTYPE.Rectified_Voltage, fFrequency, 0.002);
+                        dRectifiedvoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, fFrequency, 0.002);
                         // Vr passes from 3 V to 9 V inclusive; 2.99 V or 9.01 V fails.
                         if ((dRectifiedvoltage < 3) || (dRectifiedvoltage > 9))
                         {

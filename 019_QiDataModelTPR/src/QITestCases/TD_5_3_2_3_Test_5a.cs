@@ -220,7 +220,7 @@ namespace QiDataModelTPR.QITestCases
                             double dRectifiedvoltage = -1;
                             // Averages the rectified voltage at the frequency entry's time with a
                             // 0.002 window; 3 V to 9 V inclusive passes.
-                            dRectifiedvoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)TEKSCOPESIGNALTYPE.Rectified_Voltage, fFrequency, 0.002);
+                            dRectifiedvoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, fFrequency, 0.002);
                             if ((dRectifiedvoltage < 3) || (dRectifiedvoltage > 9))
                             {
                                 test5.UpdateTestResult(TestResult.FAIL);

@@ -200,8 +200,8 @@ namespace QiDataModelTPR.QITestCases
                             // Vrec2 is the VRECT average taken 5 ms after the Signal Strength stop
                             // bit. Vrec1 is the average taken 30 ms after the configuration stop
                             // bit. The last argument, 0.005, is passed as the averaging window.
-                            double avgVrect = 0; double Vrec2 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Measurement_Types.VRECT, StrengthPhaseMessage.dStopTime + 0.005, 0.005);
-                            double Vrec1 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Measurement_Types.VRECT, UUT_Confmsg.dStopTime + 0.03, 0.005);
+                            double avgVrect = 0; double Vrec2 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.VRECT, StrengthPhaseMessage.dStopTime + 0.005, 0.005);
+                            double Vrec1 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.VRECT, UUT_Confmsg.dStopTime + 0.03, 0.005);
                             // The Vr1 and Vr2 parameters are overwritten here; the values passed
                             // in are never used.
                             avgVrect = Vrec2 - Vrec1;

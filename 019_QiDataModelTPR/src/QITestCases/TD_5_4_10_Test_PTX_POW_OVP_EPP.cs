@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCases
                         ModuleHelperTPR.Map_TestResult_Timing(Crossed_15V, time, time);
                         // This records the last sampled Vr and time, or zeros if no packet was in
                         // the window.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", time.ToString(), Vr_chk.ToString(), Measurement_Unit.mV, TestLimitEnum.None.ToString()));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", time.ToString(), Vr_chk.ToString(), Measurement_Unit.mV, "None"));
                         testobj.AddTest(Crossed_15V, true);
 
                     }

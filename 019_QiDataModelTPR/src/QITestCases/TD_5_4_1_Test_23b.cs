@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCases
                                 // Averages the rectifier output channel over a 0.02 window
                                 // starting 0.1 after the packet ends, e.g. a packet stopping at
                                 // 121.40 is sampled from 121.50.
-                                RectifiedV_Value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)ChannelNum.Rectifier_OutputVoltage, iMsgs[i].dStopTime+0.1, 0.02, "");
+                                RectifiedV_Value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectifier_OutputVoltage, iMsgs[i].dStopTime+0.1, 0.02, "");
                                 // The 7 V limits are plus or minus 2 percent: 7 × 0.98 = 6.86 and
                                 // 7 × 1.02 = 7.14. The first in-range reading wins; otherwise the
                                 // last reading taken is kept for the failure message.

@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCases
 
                                 // Rectifier output is averaged over 0.02 starting 0.1 after the
                                 // packet stops.
-                                RectifiedV_Value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)ChannelNum.Rectifier_OutputVoltage, iMsgs[i].dStopTime + 0.1, 0.02, "");
+                                RectifiedV_Value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectifier_OutputVoltage, iMsgs[i].dStopTime + 0.1, 0.02, "");
                                 // The 4.2 V limits are plus or minus about 1.9 percent: 4.2 - 0.08
                                 // = 4.12 and 4.2 + 0.08 = 4.28. The first in-range packet wins.
                                 if (RectifiedV_Value >= 4.12 && RectifiedV_Value <= 4.28)

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 // The constant 5 is what the shown code compares against potentialPower, while the
                 // NA text below refers to 12 W.
-                if (CommonHelper.potentialPower >= 5)
+                if ((int)CommonHelper.potentialPower >= 5)
                 {
                     m_ObjComm.Start_Service(testObj.TestId);
 
@@ -192,8 +192,8 @@ namespace QiDataModelTPR.QITestCases
                             // the same window and their product is reported as the measured power.
                             // The same pattern repeats for each load below.
                             double exp240vrmeastime = tpr240.dStartTime + 1;
-                            double exp240vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp240vrmeastime, QIConstants.Const_500milei);
-                            double exp240vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp240vrmeastime, QIConstants.Const_500milei);
+                            double exp240vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp240vrmeastime, QIConstants.Const_500milei);
+                            double exp240vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp240vrmeastime, QIConstants.Const_500milei);
                             s2.UpdateTestResult(TestResult.PASS);
                             s2.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 240ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp240vrmeasvalue * exp240vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp240vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s2, tpr240.GlobalPktIndex, tpr240.dStartTime, tpr240.dStopTime);
@@ -267,8 +267,8 @@ namespace QiDataModelTPR.QITestCases
                         if (tpr120 != null)
                         {
                             double exp120vrmeastime = tpr120.dStartTime + 1;
-                            double exp120vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp120vrmeastime, QIConstants.Const_500milei);
-                            double exp120vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp120vrmeastime, QIConstants.Const_500milei);
+                            double exp120vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp120vrmeastime, QIConstants.Const_500milei);
+                            double exp120vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp120vrmeastime, QIConstants.Const_500milei);
                             s3.UpdateTestResult(TestResult.PASS);
                             s3.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 120ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp120vrmeasvalue * exp120vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp120vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s3, tpr120.GlobalPktIndex, tpr120.dStartTime, tpr120.dStopTime);
@@ -310,8 +310,8 @@ namespace QiDataModelTPR.QITestCases
                         if (tpr82 != null)
                         {
                             double exp82vrmeastime = tpr82.dStartTime + 1;
-                            double exp82vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp82vrmeastime, QIConstants.Const_500milei);
-                            double exp82vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp82vrmeastime, QIConstants.Const_500milei);
+                            double exp82vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp82vrmeastime, QIConstants.Const_500milei);
+                            double exp82vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp82vrmeastime, QIConstants.Const_500milei);
                             s4.UpdateTestResult(TestResult.PASS);
                             s4.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 82ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp82vrmeasvalue * exp82vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp82vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s4, tpr82.GlobalPktIndex, tpr82.dStartTime, tpr82.dStopTime);
@@ -348,8 +348,8 @@ namespace QiDataModelTPR.QITestCases
                         if (tpr42 != null)
                         {
                             double exp42vrmeastime = tpr42.dStartTime + 1;
-                            double exp42vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp42vrmeastime, QIConstants.Const_500milei);
-                            double exp42vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp42vrmeastime, QIConstants.Const_500milei);
+                            double exp42vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp42vrmeastime, QIConstants.Const_500milei);
+                            double exp42vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp42vrmeastime, QIConstants.Const_500milei);
                             s5.UpdateTestResult(TestResult.PASS);
                             s5.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 42ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp42vrmeasvalue * exp42vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp42vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s5, tpr42.GlobalPktIndex, tpr42.dStartTime, tpr42.dStopTime);
@@ -386,8 +386,8 @@ namespace QiDataModelTPR.QITestCases
                         if (tpr27 != null)
                         {
                             double exp27vrmeastime = tpr27.dStartTime + 1;
-                            double exp27vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp27vrmeastime, QIConstants.Const_500milei);
-                            double exp27vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp27vrmeastime, QIConstants.Const_500milei);
+                            double exp27vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp27vrmeastime, QIConstants.Const_500milei);
+                            double exp27vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp27vrmeastime, QIConstants.Const_500milei);
 
                             s6.UpdateTestResult(TestResult.PASS);
                             s6.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 27ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp27vrmeasvalue * exp27vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp27vrmeastime, Units.milli)), CollectionEnum.neg1);
@@ -426,8 +426,8 @@ namespace QiDataModelTPR.QITestCases
                         if (tpr20 != null)
                         {
                             double exp20vrmeastime = tpr20.dStartTime + 1;
-                            double exp20vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp20vrmeastime, QIConstants.Const_500milei);
-                            double exp20vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp20vrmeastime, QIConstants.Const_500milei);
+                            double exp20vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp20vrmeastime, QIConstants.Const_500milei);
+                            double exp20vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp20vrmeastime, QIConstants.Const_500milei);
                             s7.UpdateTestResult(TestResult.PASS);
                             s7.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 20ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp20vrmeasvalue * exp20vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp20vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s7, tpr20.GlobalPktIndex, tpr20.dStartTime, tpr20.dStopTime);
@@ -464,8 +464,8 @@ namespace QiDataModelTPR.QITestCases
                         if (tpr16 != null)
                         {
                             double exp16vrmeastime = tpr16.dStartTime + 1;
-                            double exp16vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp16vrmeastime, QIConstants.Const_500milei);
-                            double exp16vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp16vrmeastime, QIConstants.Const_500milei);
+                            double exp16vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp16vrmeastime, QIConstants.Const_500milei);
+                            double exp16vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp16vrmeastime, QIConstants.Const_500milei);
                             s8.UpdateTestResult(TestResult.PASS);
                             s8.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 16ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp16vrmeasvalue * exp16vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp16vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s8, tpr16.GlobalPktIndex, tpr16.dStartTime, tpr16.dStopTime);
@@ -502,8 +502,8 @@ namespace QiDataModelTPR.QITestCases
                         if (tpr144 != null)
                         {
                             double exp144vrmeastime = tpr144.dStartTime + 1;
-                            double exp144vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp144vrmeastime, QIConstants.Const_500milei);
-                            double exp144vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp144vrmeastime, QIConstants.Const_500milei);
+                            double exp144vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp144vrmeastime, QIConstants.Const_500milei);
+                            double exp144vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp144vrmeastime, QIConstants.Const_500milei);
                             s9.UpdateTestResult(TestResult.PASS);
                             s9.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 14.4ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp144vrmeasvalue * exp144vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp144vrmeastime, Units.milli)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s9, tpr144.GlobalPktIndex, tpr144.dStartTime, tpr144.dStopTime);
@@ -540,8 +540,8 @@ namespace QiDataModelTPR.QITestCases
                         if (tpr12ohms != null)
                         {
                             double exp12vrmeastime = tpr12ohms.dStartTime + 1;
-                            double exp12vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, exp12vrmeastime, QIConstants.Const_500milei);
-                            double exp12vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Ir, exp12vrmeastime, QIConstants.Const_500milei);
+                            double exp12vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp12vrmeastime, QIConstants.Const_500milei);
+                            double exp12vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp12vrmeastime, QIConstants.Const_500milei);
 
                             s10.UpdateTestResult(TestResult.PASS);
                             s10.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 12ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp12vrmeasvalue * exp12vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp12vrmeastime, Units.milli)), CollectionEnum.neg1);
@@ -630,7 +630,7 @@ namespace QiDataModelTPR.QITestCases
                                                 // accepted run ends, averaged over a 10 ms window.
                                                 // It must lie within 12 V ±5%, that is 11.4 V to
                                                 // 12.6 V.
-                                                rippleVal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)PilotSignal.Vr, lastcontroldmsgAfterAcceptingUserPkts.dStopTime + 0.050, 0.01);
+                                                rippleVal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, lastcontroldmsgAfterAcceptingUserPkts.dStopTime + 0.050, 0.01);
 
                                                 double timeofmeasurement = lastcontroldmsgAfterAcceptingUserPkts.dStopTime + 0.050;
 

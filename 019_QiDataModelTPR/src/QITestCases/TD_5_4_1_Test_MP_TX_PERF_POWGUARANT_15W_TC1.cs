@@ -198,8 +198,8 @@ namespace QiDataModelTPR.QITestCases
                             // Irect and Vrect are each averaged for 0.5 s, starting 1 s after the
                             // load assertion. This lets the rectifier settle, and their product is
                             // the reported power.
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assstartMsg192ohms.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assstartMsg192ohms.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assstartMsg192ohms.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assstartMsg192ohms.dStartTime + 1, 0.5);
                             ttestrload192.UpdateTestResult(TestResult.PASS);
                             ttestrload192.UpdateTestDesc("TPR_MP1B Switched its load to 192ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime((assstartMsg192ohms.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload192, assstartMsg192ohms.GlobalPktIndex, assstartMsg192ohms.dStartTime, assstartMsg192ohms.dStopTime);
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCases
                         double endLoad = 9.6;
                         // This takes the first Control Error packet in the capture. Its decoded
                         // received-power element drives the fallback load calculation below.
-                        QIMsg controlError = QiPktData.qIMsgs.Find(x => (int)x.msgType == (int)MsgType_QiPara.QI_Control_Error);
+                        QIMsg controlError = QiPktData.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.QI_Control_Error);
                         if (controlError != null)
                         {
                             double RectifedPower = m_ObjComm.objhelper.GetQIdecodedElement(controlError.iMsgElements, MsgDecodedEnum.ReceivedPower).DecodedVal;
@@ -260,8 +260,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload96 = m_ObjComm.objhelper.GetloadMessage(lsip, 96, EloadMode.Resistor, 192);
                         if (assload96 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload96.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload96.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload96.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload96.dStartTime + 1, 0.5);
                             ttestrload96.UpdateTestResult(TestResult.PASS);
                             ttestrload96.UpdateTestDesc("TPR_MP1B Switched its load to 96ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload96.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload96, assload96.GlobalPktIndex, assload96.dStartTime, assload96.dStopTime);
@@ -300,8 +300,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload82 = m_ObjComm.objhelper.GetloadMessage(lsip, 82, EloadMode.Resistor, 96);
                         if (assload82 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload82.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload82.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload82.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload82.dStartTime + 1, 0.5);
                             ttestrload82.UpdateTestResult(TestResult.PASS);
                             ttestrload82.UpdateTestDesc("TPR_MP1B Switched its load to 82ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload82.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload82, assload82.GlobalPktIndex, assload82.dStartTime, assload82.dStopTime);
@@ -336,8 +336,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload42 = m_ObjComm.objhelper.GetloadMessage(lsip, 42, EloadMode.Resistor, 82);
                         if (assload42 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload42.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload42.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload42.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload42.dStartTime + 1, 0.5);
                             ttestrload42.UpdateTestResult(TestResult.PASS);
                             ttestrload42.UpdateTestDesc("TPR_MP1B Switched its load to 42ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload42.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload42, assload42.GlobalPktIndex, assload42.dStartTime, assload42.dStopTime);
@@ -373,8 +373,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload27 = m_ObjComm.objhelper.GetloadMessage(lsip, 27, EloadMode.Resistor, 42);
                         if (assload27 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload27.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload27.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload27.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload27.dStartTime + 1, 0.5);
                             ttestrload27.UpdateTestResult(TestResult.PASS);
                             ttestrload27.UpdateTestDesc("TPR_MP1B Switched its load to 27ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload27.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload27, assload27.GlobalPktIndex, assload27.dStartTime, assload27.dStopTime);
@@ -409,8 +409,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload20 = m_ObjComm.objhelper.GetloadMessage(lsip, 20, EloadMode.Resistor, 27);
                         if (assload20 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload20.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload20.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload20.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload20.dStartTime + 1, 0.5);
                             ttestrload20.UpdateTestResult(TestResult.PASS);
                             ttestrload20.UpdateTestDesc("TPR_MP1B Switched its load to 20ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload20.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload20, assload20.GlobalPktIndex, assload20.dStartTime, assload20.dStopTime);
@@ -444,8 +444,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload16 = m_ObjComm.objhelper.GetloadMessage(lsip, 16, EloadMode.Resistor, 20);
                         if (assload16 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload16.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload16.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload16.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload16.dStartTime + 1, 0.5);
                             ttestrload16.UpdateTestResult(TestResult.PASS);
                             ttestrload16.UpdateTestDesc("TPR_MP1B Switched its load to 16ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload16.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload16, assload16.GlobalPktIndex, assload16.dStartTime, assload16.dStopTime);
@@ -480,8 +480,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload13 = m_ObjComm.objhelper.GetloadMessage(lsip, 13, EloadMode.Resistor, 16);
                         if (assload13 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload13.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload13.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload13.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload13.dStartTime + 1, 0.5);
                             ttestrload13.UpdateTestResult(TestResult.PASS);
                             ttestrload13.UpdateTestDesc("TPR_MP1B Switched its load to 13ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload13.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload13, assload13.GlobalPktIndex, assload13.dStartTime, assload13.dStopTime);
@@ -516,8 +516,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload11 = m_ObjComm.objhelper.GetloadMessage(lsip, 11, EloadMode.Resistor, 13);
                         if (assload11 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, assload11.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, assload11.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload11.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload11.dStartTime + 1, 0.5);
                             ttestrload11.UpdateTestResult(TestResult.PASS);
                             // Unlike the other steps, the 11-ohm step is given no index/timing
                             // mapping and no load-resistance measurement.
@@ -551,8 +551,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg asr906ohms = m_ObjComm.objhelper.GetloadMessage(lsip, 9.6, EloadMode.Resistor, 11);
                         if (asr906ohms != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Irect_TPR, asr906ohms.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, asr906ohms.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, asr906ohms.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, asr906ohms.dStartTime + 1, 0.5);
                             ttestrload96ohms.UpdateTestResult(TestResult.PASS);
                             ttestrload96ohms.UpdateTestDesc("TPR_MP1B Switched its load to 9.6ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((asr906ohms.dStartTime + 1), Units.Milli), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload96ohms, asr906ohms.GlobalPktIndex, asr906ohms.dStartTime, asr906ohms.dStopTime);
@@ -622,7 +622,7 @@ namespace QiDataModelTPR.QITestCases
                                                 // s after the first packet of the matched run ends.
                                                 // Sampling there measures the regulated voltage, not
                                                 // the transient after the load change.
-                                                dAvgVrectFinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)OutputParameters.Vrect_TPR, msg.dStopTime + 0.05, 0.01);
+                                                dAvgVrectFinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, msg.dStopTime + 0.05, 0.01);
                                                 // The acceptance band is 12 V ± 5%: 11.4 to 12.6 V
                                                 // inclusive. A value outside it is reported as
                                                 // Error, not Fail.

@@ -218,8 +218,8 @@ namespace QiDataModelTPR.QITestCases
                             // Current and voltage are averaged over 0.5 s, starting 1 s after the
                             // load assertion begins, so the reading is taken after the load change
                             // has settled. Their product is reported as the measured power.
-                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Load_Current, loadmsg960ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Vrect, loadmsg960ohms.dStartTime + 1, 0.5);
+                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg960ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg960ohms.dStartTime + 1, 0.5);
                             subTestResult2.UpdateTestResult(TestResult.APPROVED);
                             subTestResult2.UpdateTestDesc("TPR_MP3 Switched its load to 192ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg960ohms.dStartTime + 1, Units.Milli));
 
@@ -273,8 +273,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg loadmsg96ohms = m_ObjComm.objhelper.GetloadMessage(fullLoadAssersphackets, 96, EloadMode.ABOVE, 192);
                         if (loadmsg96ohms != null)
                         {
-                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Load_Current, loadmsg96ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Vrect, loadmsg96ohms.dStartTime + 1, 0.5);
+                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg96ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg96ohms.dStartTime + 1, 0.5);
                             subTestResult3.UpdateTestResult(TestResult.APPROVED);
                             subTestResult3.UpdateTestDesc("TPR_MP3 Switched its load to 96ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg96ohms.dStartTime + 1, Units.Milli));
 
@@ -310,8 +310,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg loadmsg82ohms = m_ObjComm.objhelper.GetloadMessage(fullLoadAssersphackets, 82, EloadMode.ABOVE, 96);
                         if (loadmsg82ohms != null)
                         {
-                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Load_Current, loadmsg82ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Vrect, loadmsg82ohms.dStartTime + 1, 0.5);
+                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg82ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg82ohms.dStartTime + 1, 0.5);
                             subTestResult4.UpdateTestResult(TestResult.APPROVED);
                             subTestResult4.UpdateTestDesc("TPR_MP3 Switched its load to 82ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg82ohms.dStartTime + 1, Units.Milli));
 
@@ -344,8 +344,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg loadmsg42ohms = m_ObjComm.objhelper.GetloadMessage(fullLoadAssersphackets, 42, EloadMode.ABOVE, 82);
                         if (loadmsg42ohms != null)
                         {
-                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Load_Current, loadmsg42ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Vrect, loadmsg42ohms.dStartTime + 1, 0.5);
+                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg42ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg42ohms.dStartTime + 1, 0.5);
                             subTestResult5.UpdateTestResult(TestResult.APPROVED);
                             subTestResult5.UpdateTestDesc("TPR_MP3 Switched its load to 42ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg42ohms.dStartTime + 1, Units.Milli));
 
@@ -379,8 +379,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg loadmsg27ohms = m_ObjComm.objhelper.GetloadMessage(fullLoadAssersphackets, 27, EloadMode.ABOVE, 42);
                         if (loadmsg27ohms != null)
                         {
-                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Load_Current, loadmsg27ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Vrect, loadmsg27ohms.dStartTime + 1, 0.5);
+                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg27ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg27ohms.dStartTime + 1, 0.5);
                             subTestResult6.UpdateTestResult(TestResult.APPROVED);
                             subTestResult6.UpdateTestDesc("TPR_MP3 Switched its load to 27ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg27ohms.dStartTime + 1, Units.Milli));
 
@@ -415,8 +415,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg loadmsg20ohms = m_ObjComm.objhelper.GetloadMessage(fullLoadAssersphackets, 20, EloadMode.ABOVE, 27);
                         if (loadmsg20ohms != null)
                         {
-                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Load_Current, loadmsg20ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Vrect, loadmsg20ohms.dStartTime + 1, 0.5);
+                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg20ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg20ohms.dStartTime + 1, 0.5);
                             subTestResult7.UpdateTestResult(TestResult.APPROVED);
                             subTestResult7.UpdateTestDesc("TPR_MP3 Switched its load to 20ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg20ohms.dStartTime + 1, Units.Milli));
 
@@ -450,8 +450,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg loadmsg16ohms = m_ObjComm.objhelper.GetloadMessage(fullLoadAssersphackets, 16, EloadMode.ABOVE, 20);
                         if (loadmsg16ohms != null)
                         {
-                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Load_Current, loadmsg16ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Vrect, loadmsg16ohms.dStartTime + 1, 0.5);
+                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg16ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg16ohms.dStartTime + 1, 0.5);
                             subTestResult8.UpdateTestResult(TestResult.APPROVED);
                             subTestResult8.UpdateTestDesc("TPR_MP3 Switched its load to 16ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg16ohms.dStartTime + 1, Units.Milli));
 
@@ -486,8 +486,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg loadmsg13ohms = m_ObjComm.objhelper.GetloadMessage(fullLoadAssersphackets, 13, EloadMode.ABOVE, 16);
                         if (loadmsg13ohms != null)
                         {
-                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Load_Current, loadmsg13ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Vrect, loadmsg13ohms.dStartTime + 1, 0.5);
+                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg13ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg13ohms.dStartTime + 1, 0.5);
                             subTestResult9.UpdateTestResult(TestResult.APPROVED);
                             subTestResult9.UpdateTestDesc("TPR_MP3 Switched its load to 13ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg13ohms.dStartTime + 1, Units.Milli));
 
@@ -521,8 +521,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg loadmsg11ohms = m_ObjComm.objhelper.GetloadMessage(fullLoadAssersphackets, 11, EloadMode.ABOVE, 13);
                         if (loadmsg11ohms != null)
                         {
-                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Load_Current, loadmsg11ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Vrect, loadmsg11ohms.dStartTime + 1, 0.5);
+                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg11ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg11ohms.dStartTime + 1, 0.5);
                             subTestResult10.UpdateTestResult(TestResult.APPROVED);
                             subTestResult10.UpdateTestDesc("TPR_MP3 Switched its load to 11ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg11ohms.dStartTime + 1, Units.Milli));
 
@@ -559,8 +559,8 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg loadmsg9pt6ohms = m_ObjComm.objhelper.GetloadMessage(fullLoadAssersphackets, 9.6, EloadMode.ABOVE, 11);
                         if (loadmsg9pt6ohms != null)
                         {
-                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Load_Current, loadmsg9pt6ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Vrect, loadmsg9pt6ohms.dStartTime + 1, 0.5);
+                            double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg9pt6ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg9pt6ohms.dStartTime + 1, 0.5);
                             subTestResult11.UpdateTestResult(TestResult.APPROVED);
                             subTestResult11.UpdateTestDesc("TPR_MP3 Switched its load to 9.6ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg9pt6ohms.dStartTime + 1, Units.Milli));
 
@@ -632,7 +632,7 @@ namespace QiDataModelTPR.QITestCases
                                             // s after the first packet of the settled run ends.
                                             // Moving this offset changes which sample is judged
                                             // against the 11.4 V to 12.6 V limits.
-                                            vrectvolt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QITestDataType.Configure_Vrect, CELstAfterLoadChangemsg.dStopTime + 0.05, 0.01);
+                                            vrectvolt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, CELstAfterLoadChangemsg.dStopTime + 0.05, 0.01);
                                             // The limits are 12 V plus or minus 5 percent (12 x
                                             // 0.95 = 11.4, 12 x 1.05 = 12.6). A value exactly on a
                                             // limit counts as approved.

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCases
             // temperature.
             FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = false;
 
-            if ((bool)FWAppObj.FWHost.PropertyBag.GetPropertyValue((int)PropertyItem.AutomationMode))
+            if ((bool)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.AutomationMode))
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ControlFODtestCaseLoad();
 
             return bRetVal;

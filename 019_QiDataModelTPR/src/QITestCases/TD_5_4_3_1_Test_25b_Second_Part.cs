@@ -328,7 +328,7 @@ namespace QiDataModelTPR.QITestCases
 
           for (int iN1 = msg.iMsgInd - 1; iN1 > 0; iN1--)
           {
-            if (ObjComm.m_StrmSrv.FWAserMsgList[iN1].msgType == MsgDecodedEnum.QI_MSG_LOAD_STEP)
+            if (ObjComm.m_StrmSrv.FWAserMsgList[iN1].msgType == MsgType.QI_MSG_LOAD_STEP)
             {
               detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[iN1].EloadValue;
               break;
@@ -346,7 +346,7 @@ namespace QiDataModelTPR.QITestCases
             bool bDebugMode = false;
             for (int i2 = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i2 > 0; i2--)
             {
-              if (ObjComm.m_StrmSrv.FWAserMsgList[i2].msgType == MsgDecodedEnum.QI_MSG_LOAD_STEP)
+              if (ObjComm.m_StrmSrv.FWAserMsgList[i2].msgType == MsgType.QI_MSG_LOAD_STEP)
               {
                 detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i2].EloadValue;
                 if (ObjComm.m_StrmSrv.FWAserMsgList[i2].eloadMode == EloadMode.DEBUG_MODE)

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Sends the illegal packet in section seven at the given packet rate on the base
                 // coil. The two flags are passed to the tester as shown.
-                ObjComm.StartTestCase_V_1_3(PKT_RATE.COILAG_160PPS_120BITS_LZ__1_PKT_RTX, CoilType.BASE, SectionID.SECTION_SEVEN, false, true, Illegal_Pkt);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.BASE, SectionID.SECTION_SEVEN, false, true, Illegal_Pkt);
 
                 // Wake-up is requested before the device is reported present in the zone, which is
                 // the order in which the base station sees a receiver arrive.
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // kept even if a later step throws.
                         qITest.AddTest(qitest1);
                         //Tterminate
-                        AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                         if (PD_ON != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // searches the decoded message capture for a PD_ON event that also
                             // starts after the illegal packet, and times T_terminate from that
                             // event instead of from coil voltage.
-                            QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                             if (PD_ON_FALLING_EDGE != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> Illegal_Pkt = new List<byte>() { (byte)MsgType.ADT_7_EVEN };
                 Illegal_Pkt.AddRange(payload);
 
-                ObjComm.StartTestCase_V_1_3(PKT_RATE.COILAG_160PPS_120BITS_LZ__1_PKT_RTX, CoilType.BASE, SectionID.SECTION_SEVEN, false, true, Illegal_Pkt);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.BASE, SectionID.SECTION_SEVEN, false, true, Illegal_Pkt);
 
                 ObjComm.Pol_UserInteractions(TestAction.WAKEUP_REQUEST, CoilType.BASE);
                 ObjComm.Pol_UserInteractions(TestAction.PRESENT_IN_ZONE, CoilType.BASE);
@@ -299,7 +299,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qitest1.UpdateTestDesc("Tester sent ADT/7e packet at " + Illegal_pkt.dStartTime.FormatTime(Units.SECONDS));
                         qITest.AddTest(qitest1);
                         //Tterminate
-                        AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                         if (PD_ON != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -308,7 +308,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // This fallback runs only when there is no firmware assertion, using
                             // the decoded PD_ON event after the packet.
-                            QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                             if (PD_ON_FALLING_EDGE != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -408,7 +408,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> Illegal_Pkt = new List<byte>() { (byte)MsgType.ADT_6_ODD };
                 Illegal_Pkt.AddRange(payload);
 
-                ObjComm.StartTestCase_V_1_3(PKT_RATE.COILAG_160PPS_120BITS_LZ__1_PKT_RTX, CoilType.BASE, SectionID.SECTION_SEVEN, false, true, Illegal_Pkt);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.BASE, SectionID.SECTION_SEVEN, false, true, Illegal_Pkt);
 
                 ObjComm.Pol_UserInteractions(TestAction.WAKEUP_REQUEST, CoilType.BASE);
                 ObjComm.Pol_UserInteractions(TestAction.PRESENT_IN_ZONE, CoilType.BASE);
@@ -459,7 +459,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qitest1.UpdateTestDesc("Tester sent ADT/6o packet at " + Illegal_pkt.dStartTime.FormatTime(Units.SECONDS));
                         qITest.AddTest(qitest1);
                         //Tterminate
-                        AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                         if (PD_ON != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -468,7 +468,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // This fallback uses the decoded PD_ON event after the packet when the
                             // firmware reported none.
-                            QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                             if (PD_ON_FALLING_EDGE != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -568,7 +568,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> Illegal_Pkt = new List<byte>() { (byte)MsgType.PROP_6 };
                 Illegal_Pkt.AddRange(payload);
 
-                ObjComm.StartTestCase_V_1_3(PKT_RATE.COILAG_160PPS_120BITS_LZ__1_PKT_RTX, CoilType.BASE, SectionID.SECTION_SEVEN, false, true, Illegal_Pkt);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.BASE, SectionID.SECTION_SEVEN, false, true, Illegal_Pkt);
 
                 // Wake-up comes before presence, in the same order as the ADT cases.
                 ObjComm.Pol_UserInteractions(TestAction.WAKEUP_REQUEST,CoilType.BASE);
@@ -624,7 +624,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qitest1.UpdateTestDesc("Tester sent Prop/6 packet at " + Illegal_pkt.dStartTime.FormatTime(Units.SECONDS));
                         qITest.AddTest(qitest1);
                         //Tterminate
-                        AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg PD_ON = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_TPR_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                         if (PD_ON != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qitest2, PD_ON, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -633,7 +633,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // This fallback uses the decoded PD_ON event when there is no firmware
                             // assertion, timing from that event instead.
-                            QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)Msg_Type_Decoding.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg PD_ON_FALLING_EDGE = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_PD_ON && x.dStartTime > Illegal_pkt.dStartTime);
                             if (PD_ON_FALLING_EDGE != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(qitest2, PD_ON_FALLING_EDGE, Illegal_pkt, ObjComm.m_MeasurementObj);

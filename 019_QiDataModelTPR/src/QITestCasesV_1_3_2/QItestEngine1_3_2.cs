@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // marked ERR for the mismatch.
                                             QIHelper.stopTestCase_CoilDetectionMismatch = false;
                                         }
-                                        else if (ObjCommunication.objhelper.CheckPingInTrace(testObj.TestResultObject, ObjTestCase.qIvalidationhelpers))
+                                        else if (ObjCommunication.objhelper.CheckPingInTrace(testObj, ObjTestCase.qIvalidationhelpers))
                                         {
                                             // A failure here is only logged. Sub-test results
                                             // already added still roll up below.

@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // the illegal packet. Both searches accept only entries that start
                         // strictly after the illegal packet, so earlier power events from the same
                         // capture are ignored.
-                        var FW_assertionmsgs_1 = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)LordeLix.QIHelper_v1_3_2.FWtoApp_CoilVoltage_Start
+                        var FW_assertionmsgs_1 = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.FWtoApp_CoilVoltage_Start
                             && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FW_assertionmsgs_1 != null)
                         {
@@ -395,7 +395,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // T_terminate is measured even when the optional field was wrong. The
                         // packet still went out, so the BSUT's reaction to it is still judged.
-                        var FW_assertionmsgs_1 = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)LordeLix.QIHelper_v1_3_2.FWtoApp_CoilVoltage_Start
+                        var FW_assertionmsgs_1 = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.FWtoApp_CoilVoltage_Start
                             && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FW_assertionmsgs_1 != null)
                         {
@@ -609,7 +609,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // As in the other cases, firmware timing is preferred and the coil-voltage
                         // stop message is the fallback.
-                        var FW_assertionmsgs_1 = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)LordeLix.QIHelper_v1_3_2.FWtoApp_CoilVoltage_Start
+                        var FW_assertionmsgs_1 = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.FWtoApp_CoilVoltage_Start
                             && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FW_assertionmsgs_1 != null)
                         {
@@ -828,7 +828,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Termination timing is taken from the first power event after the illegal
                         // GRQ starts.
-                        var FW_assertionmsgs_1 = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)LordeLix.QIHelper_v1_3_2.FWtoApp_CoilVoltage_Start
+                        var FW_assertionmsgs_1 = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.FWtoApp_CoilVoltage_Start
                             && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FW_assertionmsgs_1 != null)
                         {

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 arrAddTestCmd = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.EPT_Control_oc, -1);
 
                 //Run the test case
-                ObjComm.StartTestCase_V_1_3((Byte)PowerProfile.Profile_50, CoilType.SecondaryTestCoil, SectionID.SEC_5_3_6, false, true, arrAddTestCmd);
+                ObjComm.StartTestCase_V_1_3(3, CoilType.SecondaryTestCoil, SectionID.SEC_5_3_6, false, true, arrAddTestCmd);
 
                 //Perform action
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.PrimaryBSUTCoil, true, true, false);
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(qiTest_subTest3);
                         // A DEVTP_VALIDATE assertion after the last EPT packet is preferred. With
                         // it, T-terminate is derived from the coil voltage.
-                        AssersionMsg t_terminatemsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionType.DEVTP_VALIDATE && x.dStartTime > (Illegal_pkt.dStartTime));
+                        AssersionMsg t_terminatemsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.DEVTP_VALIDATE && x.dStartTime > (Illegal_pkt.dStartTime));
                         if (t_terminatemsg != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTest_subTest2, t_terminatemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 arrAddTestCmd = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.EPT_Control_bf, -1);
 
                 //Run the test case
-                ObjComm.StartTestCase_V_1_3((Byte)PowerProfile.Profile_50, CoilType.SecondaryTestCoil, SectionID.SEC_5_3_6, false, true, arrAddTestCmd);
+                ObjComm.StartTestCase_V_1_3(3, CoilType.SecondaryTestCoil, SectionID.SEC_5_3_6, false, true, arrAddTestCmd);
 
                 //Perform action
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.PrimaryBSUTCoil, true, true, false);
@@ -466,7 +466,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(qiTest_subTest3);
                         // The coil-voltage assertion is tried first, and the TERM message is used
                         // only if no assertion is found.
-                        AssersionMsg t_terminatemsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionType.DEVTP_VALIDATE && x.dStartTime > (Illegal_pkt.dStartTime));
+                        AssersionMsg t_terminatemsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.DEVTP_VALIDATE && x.dStartTime > (Illegal_pkt.dStartTime));
                         if (t_terminatemsg != null)
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTest_subTest2, t_terminatemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
@@ -608,7 +608,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 arrAddTestCmd = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.EPT_Control_nr, -1);
 
                 //Run the test case
-                ObjComm.StartTestCase_V_1_3((Byte)PowerProfile.Profile_50, CoilType.SecondaryTestCoil, SectionID.SEC_5_3_6, false, true, arrAddTestCmd);
+                ObjComm.StartTestCase_V_1_3(3, CoilType.SecondaryTestCoil, SectionID.SEC_5_3_6, false, true, arrAddTestCmd);
 
                 //Perform action
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.PrimaryBSUTCoil, true, true, false);
@@ -696,7 +696,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(qiTest_subTest3);
                         // The coil-voltage assertion is preferred. The TERM message is the
                         // fallback.
-                        AssersionMsg t_terminatemsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionType.DEVTP_VALIDATE && x.dStartTime > (Illegal_pkt.dStartTime));
+                        AssersionMsg t_terminatemsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.DEVTP_VALIDATE && x.dStartTime > (Illegal_pkt.dStartTime));
                         if (t_terminatemsg != null)
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qiTest_subTest2, t_terminatemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else

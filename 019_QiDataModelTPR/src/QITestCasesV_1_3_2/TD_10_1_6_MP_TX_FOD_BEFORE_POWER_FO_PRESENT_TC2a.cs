@@ -40,7 +40,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The test runs only when the potential power is at least 7 and the profile is
                 // MP1. Any other product is marked passed with a not-applicable description, and
                 // nothing is captured.
-                if (CommonHelper.potentialPower >= 7 && QIHelper._dutProfile == DutProfile.MP1)
+                if ((int)CommonHelper.potentialPower >= 7 && QIHelper._dutProfile == DutProfile.MP1)
                 {
                     // The service is started before the coil, resonance and reference-Q setup.
                     // Stop_Service is called on every path through this branch, even when the

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             bool returnvalue = false;
             // The test runs only for MP1B profiles with at least 5 potential power. Any other
             // profile is recorded as Pass with a not-applicable description rather than Skipped.
-            if (CommonHelper.potentialPower >= 5 && QIHelper._dutProfile== DutProfile.MP1B)
+            if ((int)CommonHelper.potentialPower >= 5 && QIHelper._dutProfile== DutProfile.MP1B)
             {
                 iFWmsgCount = 0;
                 FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = true;
@@ -386,7 +386,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double updated_q_value = ObjComm.objhelper.updateCoilQFactor(CoilType.User_1);
                 double updated_r_value = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.User_1);
                 // The FOD status packets are taken from the Negotiation phase only.
-                QIPhaseControl selectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0, 0.0);
+                QIPhaseControl selectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0, 0);
                 if (selectedPhase != null)
                 {
                     List<QIMsg> allreqmesgs = new List<QIMsg>();

@@ -335,7 +335,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // detach and its load current; index 0 is never examined.
                     for (int i = spowerTransferMsg.iMsgInd - 1; i > 0; i--)
                     {
-                        if ((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == (int)MsgDecodedEnum.ModeSetDetachMsg)
+                        if ((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == (int)MsgType.ModeSetDetachMsg)
                         {
                             detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
                             break;
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         bool breduceCurrent = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
-                            if ((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == (int)MsgDecodedEnum.ModeSetDetachMsg)
+                            if ((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == (int)MsgType.ModeSetDetachMsg)
                             {
                                 detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
                                 if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.Reduced)

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.SetPotentialPower((byte)QIHelper.PotentialPowerValue);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQMP(true, (int)(byte)QIHelper.PotentialPowerValue);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQGP(true, (int)(byte)QIHelper.PotentialPowerValue);
-                ObjComm.StartTestCase_V_1_3((byte)QI_TestCases.MP_DC_EN, CoilType.TestFixt_FOD_TPRt2_5W,
+                ObjComm.StartTestCase_V_1_3(4, CoilType.TestFixt_FOD_TPRt2_5W,
                                                     SectionID.Extended_Power_Profile_DC_Driver_Test, startQiPwrSrc: true);
                 // Receiver power offsets for three ranges: 0 at 335 and -0.3 at 500 and 750.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.rPMultiRangeOffset(true, new List<int>() { 335, 500, 750 }, new List<double>() { 0, -0.3, -0.3 });

@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.SetPotentialPower((byte)QIHelper.PotentialPowerValue);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQMP(true, (int)(byte)QIHelper.PotentialPowerValue);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQGP(true, (int)(byte)QIHelper.PotentialPowerValue);
-                ObjComm.StartTestCase_V_1_3((int)TestExecutionParameters.StartValidation, CoilType.QC1, SectionID.Base, true);
+                ObjComm.StartTestCase_V_1_3(4, CoilType.QC1, SectionID.Base, true);
                 // Each entry in the first list pairs with the offset at the same index in the
                 // second list, so both lists must stay the same length.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.rPMultiRangeOffset(true, new List<int>() { 335, 500, 750 }, new List<double>() { 0.0, -0.3, -0.3 });

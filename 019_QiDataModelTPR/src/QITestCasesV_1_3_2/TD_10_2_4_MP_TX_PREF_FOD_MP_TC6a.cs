@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     NegoFODR = QIHelper.PktStrRByte.Split('-').Select(tr => byte.Parse(tr, System.Globalization.NumberStyles.AllowHexSpecifier)).ToArray();
                     ObjComm.objTester.ObjTesterAPI.ObjPCTxAPILib.ConfigPCTXFODNegoPkts(NegoFODQ, NegoFODR);
                 }
-                ObjComm.StartTestCase_V_1_3(testCase.RevMinor, coil, SectionID.TD_10_2_4_MP_TX_PREF_FOD_MP_TC6a, true);
+                ObjComm.StartTestCase_V_1_3(4, coil, SectionID.TD_10_2_4_MP_TX_PREF_FOD_MP_TC6a, true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.rPMultiRangeOffset(true, new List<int> { 335, 500, 750 }, new List<double> { 0, -0.3, -0.3 });
                 // The resistance is derived from the current MaxLoad, so every 50 subtracted after
                 // a cool-down raises it. Example: 1250 gives 9600 and 1200 gives 10000. MaxLoad

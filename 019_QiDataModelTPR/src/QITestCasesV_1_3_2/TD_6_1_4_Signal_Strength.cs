@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using AppFrameWork;
 using TelroTra;
 using TelroTraTPR;
+using LordeLix;
 using QiDataResultsModel;
 
 namespace QiDataModelTPR.QITestCasesV_1_3_2
@@ -51,7 +52,7 @@ public class TD_6_1_4_Signal_Strength:iTestCase
             // 8 W; any other profile is marked Skip with the same description.
             if (QIHelper._dutProfile == DutProfile.EPP10 || QIHelper._dutProfile == DutProfile.EPP5_EPP10)
             {
-                if (CommonHelper.potentialPower >= potential.w8)
+                if (CommonHelper.potentialPower >= PotentialPower.w8)
                 {
                     ObjComm.Start_Service(testCase.TestId.ToString());
                     // Start_Service and Stop_Service run even when the case is not selected; only

@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Vr is averaged over a 0.02 s window that starts 0.1 s after each
                                 // packet ends. For example, a packet ending at 12.40 s is sampled
                                 // from 12.50 s. The first sample inside the band ends the search.
-                                vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTDataType.RTPingVRect, regualtedrectifiedmsg[i].dStopTime + 0.1, 0.02, "");
+                                vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.RTPingVRect, regualtedrectifiedmsg[i].dStopTime + 0.1, 0.02, "");
                                 // This is the 7.5 V target with ±2 %, so the band is 7.35 V to
                                 // 7.65 V inclusive.
                                 if (vrect >= 7.35 && vrect <= 7.65)
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             "Measured regulated Voltage is " + StaticHelpers.FormatVolt(vrect) + " Limits [7.35V ~ 7.65V]");
 
                                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", regualtedrectifiedmsg.Last().dStartTime.ToString(),
-                                               vrect.ToString(), Measurement_Unit.VRect, MeasurmentScope.None.ToString()));
+                                               vrect.ToString(), Measurement_Unit.VRect, "None"));
                                     }
                                     else
                                     {
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subtestobj2, matchedmsg.GlobalPktIndex, matchedmsg.dStartTime, matchedmsg.dStopTime);
 
                                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", matchedmsg.dStartTime.ToString(),
-                                     vrect.ToString(), Measurement_Unit.VRect, MeasurmentScope.None.ToString()));
+                                     vrect.ToString(), Measurement_Unit.VRect, "None"));
                                 }
                             }
                             testobj.AddTest(subtestobj2);

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // profile is marked not applicable without starting the service.
             if (QIHelper._dutProfile == DutProfile.ExtendedProfile_15W)
             {
-                if (CommonHelper.potentialPower >= Potential_Power._8W)
+                if (CommonHelper.potentialPower >= PotentialPower._8W)
                 {
                     // Stop_Service runs whether or not the test case is selected, as long as the
                     // service was started.
@@ -176,8 +176,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // These averages cover 0.5 s starting 1 s after the step. Despite their
                         // names, dBTVR5 reads Ir and dBTIR5 reads Vr, and neither value is
                         // recorded.
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr84ohms.dStartTime + 1.00, 0.50);
-                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr84ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr84ohms.dStartTime + 1.00, 0.50);
+                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr84ohms.dStartTime + 1.00, 0.50);
                         testresult_Set84.UpdateTestResult(TestResult.PASS);
                         testresult_Set84.UpdateTestDesc("TPR_MP1A Switched its load to 84ohms at: " + StaticHelpers.FormatTime(asr84ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set84, asr84ohms.GlobalPktIndex, asr84ohms.dStartTime, asr84ohms.dStopTime);
@@ -244,8 +244,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr42ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 42, EloadMode.Steptocheck, 84);
                     if ( asr42ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr42ohms.dStartTime + 1.00, 0.50);
-                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr42ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr42ohms.dStartTime + 1.00, 0.50);
+                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr42ohms.dStartTime + 1.00, 0.50);
                         testresult_Set42.UpdateTestResult(TestResult.PASS);
                         testresult_Set42.UpdateTestDesc("TPR_MP1A Switched its load to 42ohms at:" + StaticHelpers.FormatTime(asr42ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set42, asr42ohms.GlobalPktIndex, asr42ohms.dStartTime, asr42ohms.dStopTime);
@@ -283,8 +283,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr24ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 24, EloadMode.Steptocheck, 42);
                     if ( asr24ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr24ohms.dStartTime + 1.00, 0.50);
-                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr24ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr24ohms.dStartTime + 1.00, 0.50);
+                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr24ohms.dStartTime + 1.00, 0.50);
                         testresult_Set24.UpdateTestResult(TestResult.PASS);
                         testresult_Set24.UpdateTestDesc("TPR_MP1A Switched its load to 24ohms at:" + StaticHelpers.FormatTime(asr24ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set24, asr24ohms.GlobalPktIndex, asr24ohms.dStartTime, asr24ohms.dStopTime);
@@ -322,8 +322,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr11ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 11, EloadMode.Steptocheck, 24);
                     if (asr11ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr11ohms.dStartTime + 1.00, 0.50);
-                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr11ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr11ohms.dStartTime + 1.00, 0.50);
+                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr11ohms.dStartTime + 1.00, 0.50);
                         testresult_Set11.UpdateTestResult(TestResult.PASS);
                         testresult_Set11.UpdateTestDesc("TPR_MP1A Switched its load to 11ohms at:" + StaticHelpers.FormatTime(asr11ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set11, asr11ohms.GlobalPktIndex, asr11ohms.dStartTime, asr11ohms.dStopTime);
@@ -361,8 +361,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr6_8ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 6.8d, EloadMode.Steptocheck, 11);
                     if ( asr6_8ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr6_8ohms.dStartTime + 1.00, 0.50);
-                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr6_8ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr6_8ohms.dStartTime + 1.00, 0.50);
+                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr6_8ohms.dStartTime + 1.00, 0.50);
                         testresult_Set6_8.UpdateTestResult(TestResult.PASS);
                         testresult_Set6_8.UpdateTestDesc("TPR_MP1A Switched its load to 6.8ohms at:" + StaticHelpers.FormatTime(asr6_8ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set6_8, asr6_8ohms.GlobalPktIndex, asr6_8ohms.dStartTime, asr6_8ohms.dStopTime);
@@ -400,8 +400,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr5_1ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 5.1d, EloadMode.Steptocheck, 6.8);
                     if ( asr5_1ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr5_1ohms.dStartTime + 1.00, 0.50);
-                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr5_1ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr5_1ohms.dStartTime + 1.00, 0.50);
+                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr5_1ohms.dStartTime + 1.00, 0.50);
                         testresult_Set5_1.UpdateTestResult(TestResult.PASS);
                         testresult_Set5_1.UpdateTestDesc("TPR_MP1A Switched its load to 5.1ohms at:" + StaticHelpers.FormatTime(asr5_1ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set5_1, asr5_1ohms.GlobalPktIndex, asr5_1ohms.dStartTime, asr5_1ohms.dStopTime);
@@ -439,8 +439,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr4_2ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 4.2d, EloadMode.Steptocheck, 5.1);
                     if (asr4_2ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Ir, asr4_2ohms.dStartTime + 1.00, 0.50);
-                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, asr4_2ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr4_2ohms.dStartTime + 1.00, 0.50);
+                        double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr4_2ohms.dStartTime + 1.00, 0.50);
                         testresult_Set4_2.UpdateTestResult(TestResult.PASS);
                         testresult_Set4_2.UpdateTestDesc("TPR_MP1A Switched its load to 4.2ohms at:" + StaticHelpers.FormatTime(asr4_2ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set4_2, asr4_2ohms.GlobalPktIndex, asr4_2ohms.dStartTime, asr4_2ohms.dStopTime);
@@ -524,7 +524,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 // the last packet of the sequence. This reads the
                                                 // voltage after the sequence has settled but before
                                                 // that packet can move the operating point.
-                                                dBVrectifierFinalLoad = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTValues.Vr, operatinglastmsg.dStartTime - 0.04, 0.01);
+                                                dBVrectifierFinalLoad = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, operatinglastmsg.dStartTime - 0.04, 0.01);
 
                                                 // The pass band is 5.51 to 6.09 V inclusive, which
                                                 // is 5.8 V plus or minus 5%. For example, 5.8 × 0.95

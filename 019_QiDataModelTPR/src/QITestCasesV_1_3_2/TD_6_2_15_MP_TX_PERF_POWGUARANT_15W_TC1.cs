@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // are marked Not_Applicable, and ValidateTest then leaves them as they are.
             if (QIHelper._dutProfile == DutProfile.EXTENEDED_POWER_PROFILE)
             {
-                if (CommonHelper.potentialPower >= 7)
+                if ((int)CommonHelper.potentialPower >= 7)
                 {
                     // Start_Service and Stop_Service bracket the run even when the test case is
                     // not selected, so the service is always stopped.

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // is already SKIP.
                     if (testCase.TestResultObject.m_IsSelected)
                     {
-                        ObjComm.StartTestCase_V_1_3(TesterCommCfg.MessageControlFlags.QI_1_2_TEST, cType, SectionID.Primary, true, true, null, false, -1, true, 0, false, false, -1);
+                        ObjComm.StartTestCase_V_1_3(16, cType, SectionID.Primary, true, true, null, false, -1, true, 0, false, false, -1);
                         // The coil is moved with type A1, while the session and the load step use
                         // A11. The validation helper is tagged with cType (A11).
                         ObjComm.Pol_UserInteractions(TestAction.MOVE_COIL, CoilType.WPC_Certification_A1, true, true);
@@ -199,8 +199,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The voltage and current averages taken 1 s after each switch, over 0.5
                         // s, are computed but never recorded. Only the load value goes into
                         // m_MeasurementObj.
-                        double dVoltage_240ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_VRECT, m_240ohms.dStartTime + 1, 0.5);
-                        double dCurrent_240ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_IRECT, m_240ohms.dStartTime + 1, 0.5);
+                        double dVoltage_240ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_240ohms.dStartTime + 1, 0.5);
+                        double dCurrent_240ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_240ohms.dStartTime + 1, 0.5);
                         SetTPRLoad240ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad240ohms.UpdateTestDesc("TPR_MP1C Switched its load to 240ohms at: " + StaticHelpers.FormatTime(m_240ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad240ohms, m_240ohms.GlobalPktIndex, m_240ohms.dStartTime, m_240ohms.dStopTime);
@@ -262,8 +262,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_100ohms != null)
                     {
-                        double dVoltage_120ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_VRECT, m_100ohms.dStartTime + 1, 0.5);
-                        double dCurrent_120ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_IRECT, m_100ohms.dStartTime + 1, 0.5);
+                        double dVoltage_120ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_100ohms.dStartTime + 1, 0.5);
+                        double dCurrent_120ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_100ohms.dStartTime + 1, 0.5);
 
                         SetTPRLoad120ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad120ohms.UpdateTestDesc("TPR_MP1C Switched its load to 120ohms at: " + StaticHelpers.FormatTime(m_100ohms.dStartTime));
@@ -303,8 +303,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_80ohms != null)
                     {
-                        double dVoltage_82ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_VRECT, m_80ohms.dStartTime + 1, 0.5);
-                        double dCurrent_82ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_IRECT, m_80ohms.dStartTime + 1, 0.5);
+                        double dVoltage_82ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_80ohms.dStartTime + 1, 0.5);
+                        double dCurrent_82ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_80ohms.dStartTime + 1, 0.5);
                         SetTPRLoad82ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad82ohms.UpdateTestDesc("TPR_MP1C Switched its load to 82ohms at: " + StaticHelpers.FormatTime(m_80ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad82ohms, m_80ohms.GlobalPktIndex, m_80ohms.dStartTime, m_80ohms.dStopTime);
@@ -340,8 +340,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_40ohms != null)
                     {
-                        double dVoltage_42ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_VRECT, m_40ohms.dStartTime + 1, 0.5);
-                        double dCurrent_42ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_IRECT, m_40ohms.dStartTime + 1, 0.5);
+                        double dVoltage_42ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_40ohms.dStartTime + 1, 0.5);
+                        double dCurrent_42ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_40ohms.dStartTime + 1, 0.5);
 
                         SetTPRLoad42ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad42ohms.UpdateTestDesc("TPR_MP1C Switched its load to 42ohms at: " + StaticHelpers.FormatTime(m_40ohms.dStartTime));
@@ -380,8 +380,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_Load27 != null)
                     {
-                        double dVoltage_27ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_VRECT, m_Load27.dStartTime + 1, 0.5);
-                        double dCurrent_27ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_IRECT, m_Load27.dStartTime + 1, 0.5);
+                        double dVoltage_27ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_Load27.dStartTime + 1, 0.5);
+                        double dCurrent_27ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_Load27.dStartTime + 1, 0.5);
 
                         SetTPRLoad27ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad27ohms.UpdateTestDesc("TPR_MP1C Switched its load to 27ohms at: " + StaticHelpers.FormatTime(m_Load27.dStartTime));
@@ -420,8 +420,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (m_Load20 != null)
                     {
 
-                        double dVoltage_20ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_VRECT, m_Load20.dStartTime + 1, 0.5);
-                        double dCurrent_20ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_IRECT, m_Load20.dStartTime + 1, 0.5);
+                        double dVoltage_20ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_Load20.dStartTime + 1, 0.5);
+                        double dCurrent_20ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_Load20.dStartTime + 1, 0.5);
                         SetTPRLoad20ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad20ohms.UpdateTestDesc("TPR_MP1C Switched its load to 20ohms at: " + StaticHelpers.FormatTime(m_Load20.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad20ohms, m_Load20.GlobalPktIndex, m_Load20.dStartTime, m_Load20.dStopTime);
@@ -459,8 +459,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_Load16 != null)
                     {
-                        double dVoltage_16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_VRECT, m_Load16.dStartTime + 1, 0.5);
-                        double dCurrent_16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_IRECT, m_Load16.dStartTime + 1, 0.5);
+                        double dVoltage_16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_Load16.dStartTime + 1, 0.5);
+                        double dCurrent_16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_Load16.dStartTime + 1, 0.5);
                         SetTPRLoad16ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad16ohms.UpdateTestDesc("TPR_MP1C Switched its load to 16ohms at: " + StaticHelpers.FormatTime(m_Load16.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad16ohms, m_Load16.GlobalPktIndex, m_Load16.dStartTime, m_Load16.dStopTime);
@@ -496,8 +496,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_Load14dot4 != null)
                     {
-                        double dVoltage_14p4 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_VRECT, m_Load14dot4.dStartTime + 1, 0.5);
-                        double dCurrent_14p4 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_IRECT, m_Load14dot4.dStartTime + 1, 0.5);
+                        double dVoltage_14p4 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_Load14dot4.dStartTime + 1, 0.5);
+                        double dCurrent_14p4 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_Load14dot4.dStartTime + 1, 0.5);
                         SetTPRLoad14dot4ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad14dot4ohms.UpdateTestDesc("TPR_MP1C Switched its load to 14.4ohms at: " + StaticHelpers.FormatTime(m_Load14dot4.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad14dot4ohms, m_Load14dot4.GlobalPktIndex, m_Load14dot4.dStartTime, m_Load14dot4.dStopTime);
@@ -533,8 +533,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_load12 != null)
                     {
-                        double dVoltage_12 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_VRECT, m_load12.dStartTime + 1, 0.5);
-                        double dCurrent_12 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_IRECT, m_load12.dStartTime + 1, 0.5);
+                        double dVoltage_12 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_load12.dStartTime + 1, 0.5);
+                        double dCurrent_12 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_load12.dStartTime + 1, 0.5);
 
                         SetTPRLoad12ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad12ohms.UpdateTestDesc("TPR_MP1C Switched its load to 12ohms at: " + StaticHelpers.FormatTime(m_load12.dStartTime));
@@ -617,7 +617,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // packet, and this reads the LOGDATA_IRECT channel.
                                             // The 11.4 to 12.6 window is 12 V ± 5%, for example 12
                                             // × 0.95 = 11.4.
-                                            dvrecq = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)BRIVATRALib_Interop.AA_LogInstruments.LOGDATA_IRECT, CEmess.dStartTime - 0.04, 0.01);
+                                            dvrecq = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, CEmess.dStartTime - 0.04, 0.01);
 
                                             // Out-of-range values are marked ERROR and not FAIL.
                                             // The recorded time is the packet start, while the

@@ -144,8 +144,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Rectifier voltage and output current are each averaged over a 1 ms
                             // window at that point; power is their product, for example 5.0 V
                             // times 0.3 A is reported as "1.5w".
-                            double v_r = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTDataParseIds.Actual_Rectifier_Voltage, pauseQImsg.dStopTime + 5, 1);
-                            double i_out = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTDataParseIds.Actual_Output_Current, pauseQImsg.dStopTime + 5, 1);
+                            double v_r = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Actual_Rectifier_Voltage, pauseQImsg.dStopTime + 5, 1);
+                            double i_out = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Actual_Output_Current, pauseQImsg.dStopTime + 5, 1);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, pauseQImsg.GlobalPktIndex, pauseQImsg.dStopTime + 5, pauseQImsg.dStopTime + 5);
                             m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load_Resistance", contrltest1.dStartTime.ToString(), "16", Measurement_Unit.ohms));

@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         testobj.AddTest(qiTestcaseLoad2400);
                         // Vrect is averaged over a window from 1 s before to 1 s after the switch
                         // to 2400 ohms; 20 V or more counts as regulated.
-                        FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Waveform_Type.Vrect, asr2400.dStartTime - 1, asr2400.dStartTime + 1, out double mindv, out double avedv);
+                        FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, asr2400.dStartTime - 1, asr2400.dStartTime + 1, out double mindv, out double avedv);
                         if (avedv >= 20)
                         {
                             qiTestcaseRect1.UpdateTestResult(TestResult.PASS);
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     // Vrect is sampled 30 ms after each packet start; the first
                                     // sample above 16 V passes and ends the scan.
-                                    avedv = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Waveform_Type.Vrect, item.dStartTime + 0.03, 0.1);
+                                    avedv = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, item.dStartTime + 0.03, 0.1);
                                     if (avedv > 16)
                                     {
                                         qiTestcaseRect2.UpdateTestDesc($"Load voltage exceeded 16V measured Vr is {avedv.FormatVolt(Units.V, 3)} at {(item.dStartTime + 0.01).FormatTime(Units.ms)}");

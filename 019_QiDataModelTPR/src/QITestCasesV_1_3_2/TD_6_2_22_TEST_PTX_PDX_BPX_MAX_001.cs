@@ -112,8 +112,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (ObjComm.objhelper.GetloadMessage(qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > qIPhase.qIMsgs.First().dStartTime), 8.7, EloadMode.CR, -1) is AssersionMsg loadMsg)
                     {
                         // These 1 ms averages are computed but not reported.
-                        double load87 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Waveform_Type.Vinv, loadMsg.dStartTime, 0.001);
-                        double load87volt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Waveform_Type.Vrect, loadMsg.dStartTime, 0.001);
+                        double load87 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vinv, loadMsg.dStartTime, 0.001);
+                        double load87volt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, loadMsg.dStartTime, 0.001);
                         qiTestcase2024.UpdateTestResult(TestResult.PASS);
                         qiTestcase2024.UpdateTestDesc($"TPR_1B Switched its load to 8.7ohms at {loadMsg.dStartTime.FormatTime(Units.ms)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcase2024, loadMsg.GlobalPktIndex, loadMsg.dStartTime, loadMsg.dStopTime);
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         // Vrect is averaged 100 ms after each signal strength
                                         // packet ends; the first value above 7.5 V passes.
-                                        avevrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Waveform_Type.Vrect, item.dStopTime + 0.1, 0.01);
+                                        avevrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, item.dStopTime + 0.1, 0.01);
                                         if (avevrect > 7.5)
                                         {
                                             measureVR.UpdateTestDesc($"BSUT exceeded 7.5V measured Vr is {avevrect.ToString("0.0000")}V at {(item.dStopTime + .1).FormatTime(Units.ms)}");

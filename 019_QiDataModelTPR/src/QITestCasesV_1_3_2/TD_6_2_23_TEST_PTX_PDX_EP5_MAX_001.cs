@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (loadmsgobj != null)
                         {
                             double dsign = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Isense, loadmsgobj.dStartTime, 0.001, "");
-                            double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Vrect, loadmsgobj.dStartTime, 0.001, "");
+                            double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, loadmsgobj.dStartTime, 0.001, "");
                             TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.PASS);
                             TD6_2_Step_to_Target_LoadPower.UpdateTestDesc("TPR_1F Switched its load to 8.7ohms at " + StaticHelpers.FormatTime(loadmsgobj.dStartTime, Units.MS));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD6_2_Step_to_Target_LoadPower, loadmsgobj.GlobalPktIndex, loadmsgobj.dStartTime, loadmsgobj.dStopTime);
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 List<QIMsg> qIMsgs = qIPhase.qIMsgs.FindAll(o => o.msgType == MsgType.Identification && o.dStartTime > CeInRange.dStartTime);
                                 foreach (QIMsg obj in qIMsgs)
                                 {
-                                    dVlmid = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Vrect, obj.dStopTime + 0.1, 0.01, "");
+                                    dVlmid = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, obj.dStopTime + 0.1, 0.01, "");
                                     // The first sample above 7.5 V fails the check and stops the
                                     // scan, so only that sample is recorded.
                                     if (dVlmid > 7.5)

@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (loadmsgobj != null)
                         {
                             double dsign = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Isense, loadmsgobj.dStartTime, 0.001, "");
-                            double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Vrect, loadmsgobj.dStartTime, 0.001, "");
+                            double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, loadmsgobj.dStartTime, 0.001, "");
                             TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.PASS);
                             // The load is printed to two decimals at most, so 9.6 ohms appears as
                             // "9.6ohms".
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 List<QIMsg> qIMsgs = qIPhase.qIMsgs.FindAll(o => o.msgType == MsgType.Identification && o.dStartTime > CeInRange.dStartTime);
                                 foreach (QIMsg obj in qIMsgs)
                                 {
-                                    dVlmid = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Vrect, obj.dStopTime + 0.1, 0.01, "");
+                                    dVlmid = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, obj.dStopTime + 0.1, 0.01, "");
                                     // The limit here is 13.7 V, compared with 7.5 V in 6_2_23. The
                                     // first sample above it fails the check and ends the scan.
                                     if (dVlmid > 13.7)

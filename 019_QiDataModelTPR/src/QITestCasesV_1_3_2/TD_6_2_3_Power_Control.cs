@@ -25,7 +25,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             // Gets the shared tester communication object, which is used both for capture and for
             // collecting measurements.
-            m_ObjComm = global::QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
         }
 

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> tmpList = new List<byte>()
       { 0x28 };
                 tmpList.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3((int)GlobalConstants.TC_Instance.Instance_2, CoilType.Right, SectionID.TRANSMITT_ONLY, false, true, tmpList, false, -1, true, 0,false,false, -1);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Right, SectionID.TRANSMITT_ONLY, false, true, tmpList, false, -1, true, 0,false,false, -1);
                 ObjComm.Pol_UserInteractions(TestAction.START_TEST, CoilType.Right, true, true, false);
 
                 ObjComm.Pol_UserInteractions(TestAction.STOP_TEST, CoilType.Right, true, true, false);

@@ -44,7 +44,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The extra payload bytes are appended after the decoded bytes, so the order of
                 // these two steps sets the packet layout.
                 payload.AddRange(ObjComm.objhelper.UpdatePayload((int)AdditionalTestcasesEnum_V_1_3.Proprietary20));
-                ObjComm.StartTestCase_V_1_3((int)GlobalConstants.TC_Instance.Instance_2, CoilType.Right, SectionID.TRANSMITT_ONLY, false, true, payload, false, -1, true, 0,false,false, -1);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Right, SectionID.TRANSMITT_ONLY, false, true, payload, false, -1, true, 0,false,false, -1);
                 ObjComm.Pol_UserInteractions(TestAction.START_TEST, CoilType.Right, true, true, false);
 
                 // STOP_TEST is sent right after START_TEST, and the wait below collects what the

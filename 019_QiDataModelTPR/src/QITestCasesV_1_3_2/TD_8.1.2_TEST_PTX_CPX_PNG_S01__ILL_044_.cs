@@ -47,7 +47,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // UpdatePayload builds for that type.
                 payload.Add((byte)randomPacket.First());
                 payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)randomPacket.First()));
-                ObjComm.StartTestCase_V_1_3((int)GlobalConstants.TC_Instance.Instance_2, CoilType.Right, SectionID.TRANSMITT_ONLY, false, true, payload, false, -1, true, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Right, SectionID.TRANSMITT_ONLY, false, true, payload, false, -1, true, 0, false, false, -1);
                 ObjComm.Pol_UserInteractions(TestAction.START_TEST, CoilType.Right, true, true, false);
 
                 ObjComm.Pol_UserInteractions(TestAction.STOP_TEST, CoilType.Right, true, true, false);

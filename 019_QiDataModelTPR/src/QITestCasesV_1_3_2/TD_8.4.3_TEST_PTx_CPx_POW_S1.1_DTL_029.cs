@@ -48,7 +48,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 CoilType tCoil = CoilType.DC_64_76;
                 // The test starts in the power transfer phase on the DC_64_76 coil, section S11.
                 // The packet list decoded above is handed to the tester here.
-                ObjComm.StartTestCase_V_1_3((int)PhaseEnum.PowerTransferPhase, tCoil, SectionID.S11, true, true, bPackets);
+                ObjComm.StartTestCase_V_1_3(3, tCoil, SectionID.S11, true, true, bPackets);
 
                 //Generate Alert,Detach and Attach.
                 ObjComm.Pol_UserInteractions(TestAction.Detach, CoilType.DC_62, true, true);

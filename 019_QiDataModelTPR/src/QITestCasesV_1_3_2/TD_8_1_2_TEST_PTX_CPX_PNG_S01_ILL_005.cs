@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The packet bytes come from the test-case enum, so changing which packet is sent
                 // means changing this enum value.
                 ldata = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Verify_General_Request_GRQ_Added_rev_1_6);
-                ObjComm.StartTestCase_V_1_3(UIAction.Start, CoilType.PTx_restingCoil, SectionID.Section_7, false, true, ldata);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.PTx_restingCoil, SectionID.Section_7, false, true, ldata);
                 // The receiver must be placed before it is lifted. The messages exchanged in
                 // between are what the wait below collects.
                 ObjComm.Pol_UserInteractions(TestAction.Place_RX_On_TX_Below_Corner, CoilType.PTx_restingCoil, true, true, false);

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // header followed by the random data.
                 ldata.Add((byte)MsgHeader.Auxiliary_Data_Transport_1_Even);
                 ldata.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3(UIAction.Start, CoilType.PTx_restingCoil, SectionID.Section_7, false, true, ldata);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.PTx_restingCoil, SectionID.Section_7, false, true, ldata);
                 // The receiver must be placed before it is lifted. The messages exchanged in
                 // between are what the wait below collects.
                 ObjComm.Pol_UserInteractions(TestAction.Place_RX_On_TX_Below_Corner, CoilType.PTx_restingCoil, true, true, false);

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             else
             {
-                testCase.TestResultObject.UpdateTestResult((TestResult)CommonTestErrCodes.Fail_TEST_CASE_EXE);
+                testCase.TestResultObject.UpdateTestResult(TestResult.FAIL);
                 testCase.TestResultObject.UpdateTestDesc("Could not capture complete messages, Verify the setup and rerun");
             }
             return bReturn;
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Accepted window is 63.8 ms to 64.0 ms inclusive after rounding;
                             // anything outside is recorded as an execution failure, not a plain
                             // Fail.
-                            if (diff >= 0.0638 && diff <= 0.064) wake_power.UpdateTestResult(TestResult.PASS); else wake_power.UpdateTestResult((TestResult)CommonTestErrCodes.Fail_TEST_CASE_EXE);
+                            if (diff >= 0.0638 && diff <= 0.064) wake_power.UpdateTestResult(TestResult.PASS); else wake_power.UpdateTestResult(TestResult.FAIL);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(wake_power, thetime.GlobalPktIndex, thetime.dStartTime, idpacket.dStartheaderTime);
                             wake_power.UpdateTestDesc("Tester set Twake as " + StaticHelpers.FormatTime(diff, Units.msec));
                             qITest.AddTest(wake_power);
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // With no Ping phase before the power phase, the wake check is reported as
                         // not having seen the SS packet.
-                        wake_power.UpdateTestResult((TestResult)CommonTestErrCodes.Fail_TEST_CASE_EXE);
+                        wake_power.UpdateTestResult(TestResult.FAIL);
                         wake_power.UpdateTestDesc("Tester unable to send SS packet, Verify the setup and rerun");
                         qITest.AddTest(wake_power);
                     }

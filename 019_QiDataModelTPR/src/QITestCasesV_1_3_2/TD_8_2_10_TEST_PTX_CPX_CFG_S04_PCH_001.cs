@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(childtestResult_QIpkt, true);
 
                         // Verify T_Terminate
-                        AssersionMsg power_Off_Illegal_State = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)CoilState.Power_off && x.dStartTime > expqi_Transpkt_Illegal_Pkt.dStartTime);
+                        AssersionMsg power_Off_Illegal_State = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Power_off && x.dStartTime > expqi_Transpkt_Illegal_Pkt.dStartTime);
                         if (power_Off_Illegal_State != null)
                         {
                             // Times are in seconds. For example, Power_off at 2.025 and PCH stop
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             parameters_measured = power_Off_Illegal_State.dStartTime - expqi_Transpkt_Illegal_Pkt.dStopTime;
                             // Recorded before the limit check, so a failing direct measurement is
                             // stored too, unlike in TD_8_2_11.
-                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(ParameterName.T_terminate.ToString(), power_Off_Illegal_State.dStartTime.ToString(), parameters_measured.ToString(), Measurement_Unit._ms, Bench.None.ToString()));
+                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(ParameterName.T_terminate.ToString(), power_Off_Illegal_State.dStartTime.ToString(), parameters_measured.ToString(), Measurement_Unit._ms, "None"));
                             // 0.028 s is the 28 ms limit, and the limit itself passes.
                             if (parameters_measured <= 0.028)
                             {
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // throws into the catch below, and the timing child is never
                                 // added.
                                 parameters_measured = expqi_PingpktFirst.dStartTime - expqi_Transpkt_Illegal_Pkt.dStopTime;
-                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(ParameterName.T_terminate.ToString(), expqi_PingpktFirst.dStartTime.ToString(), parameters_measured.ToString(), Measurement_Unit._ms, Bench.None.ToString()));
+                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(ParameterName.T_terminate.ToString(), expqi_PingpktFirst.dStartTime.ToString(), parameters_measured.ToString(), Measurement_Unit._ms, "None"));
                                 if (parameters_measured <= 0.028)
                                 {
                                     childtestResult_Timing.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(parameters_measured,Units.mSec) + " Limit is <=28 mS", -1);

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(childtestResult_QIpkt, true);
 
                         // Verify T_Terminate
-                        AssersionMsg power_Off_Illegal_State = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)CoilState.Power_off && x.dStartTime > expqi_Transpkt_Illegal_Pkt.dStartTime);
+                        AssersionMsg power_Off_Illegal_State = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Power_off && x.dStartTime > expqi_Transpkt_Illegal_Pkt.dStartTime);
                         if (power_Off_Illegal_State != null)
                         {
                             // Times are in seconds. For example, Power_off at 1.020 and PCH stop

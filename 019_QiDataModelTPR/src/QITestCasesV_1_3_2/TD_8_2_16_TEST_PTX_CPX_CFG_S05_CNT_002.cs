@@ -196,13 +196,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // If the timing limit is exceeded, the result falls back to the
                                 // rectified-voltage trace. The average VRect just after CFG ends
                                 // shows whether the coil was still powered.
-                                var val = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)GraphViewControllerTypes.VRect,
+                                var val = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.VRect,
                                     CFG.dStopTime, 1e-05);
 
                                 // This is the time after CFG stop at which VRect crosses 0.2 V
                                 // peak to peak. It is used as the actual power-off instant when no
                                 // timely packet is seen.
-                                double coilvoltagedrop = FWAppObj.FWHost.RTDataManager.GetpeaktoPeakCrossoverTime((int)GraphViewControllerTypes.VRect, CFG.dStopTime,
+                                double coilvoltagedrop = FWAppObj.FWHost.RTDataManager.GetpeaktoPeakCrossoverTime((int)MeasurementChannels.VRect, CFG.dStopTime,
                                     0.2, 1);
                                 // A zero or negative average means the coil was already unpowered
                                 // when CFG ended. In that case no termination time can be measured
@@ -274,10 +274,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         // This is the same VRect fallback as the assertion branch,
                                         // applied when the ERR packet came later than 28 ms.
-                                        var val = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)GraphViewControllerTypes.VRect,
+                                        var val = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.VRect,
                                        CFG.dStopTime, 1e-05);
 
-                                        double coilvoltagedrop = FWAppObj.FWHost.RTDataManager.GetpeaktoPeakCrossoverTime((int)GraphViewControllerTypes.VRect, CFG.dStopTime,
+                                        double coilvoltagedrop = FWAppObj.FWHost.RTDataManager.GetpeaktoPeakCrossoverTime((int)MeasurementChannels.VRect, CFG.dStopTime,
                                             0.2, 1);
                                         if (val > 0)
                                         {

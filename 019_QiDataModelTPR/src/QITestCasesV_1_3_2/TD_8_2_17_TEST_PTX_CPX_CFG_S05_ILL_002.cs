@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> EnumData = new List<byte>();
                 // need to pass Enum Value
                 EnumData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Unsolicited_Srr_Rpr);
-                ObjComm.StartTestCase_V_1_3((int)DataMessageEnum.CFG, CoilType.Power_Tx, SectionID.SEC_8_2, false, true, EnumData, false, -1, true, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(17, CoilType.Power_Tx, SectionID.SEC_8_2, false, true, EnumData, false, -1, true, 0, false, false, -1);
                 ObjComm.Pol_UserInteractions(TestAction.Communication, CoilType.Power_Tx, true);
                 ObjComm.Pol_UserInteractions(TestAction.Action, CoilType.Power_Tx, true);
                 // The wait lists CFG as item 1 and SRR as item 2, with a total count of 2.

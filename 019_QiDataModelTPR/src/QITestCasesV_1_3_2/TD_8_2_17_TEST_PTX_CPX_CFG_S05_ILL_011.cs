@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 EnumData.Add(0x12);//Req Parameter
                 // The message id is CFG, so the tester sends its request relative to the
                 // configuration packet.
-                ObjComm.StartTestCase_V_1_3((int)DataMessageEnum.CFG, CoilType.Power_Tx, SectionID.SEC_8_2, false, true, EnumData, false, -1, true, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(17, CoilType.Power_Tx, SectionID.SEC_8_2, false, true, EnumData, false, -1, true, 0, false, false, -1);
                 ObjComm.Pol_UserInteractions(TestAction.Communication, CoilType.Power_Tx, true);
                 ObjComm.Pol_UserInteractions(TestAction.Action, CoilType.Power_Tx, true);
                 // Waits for the status messages built in AddStatusMsgs, CFG first and then RP4,

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // 0x10.
                 EnumData.Add(0x10);//Req Parameter
                 EnumData.Add(0x10);//Req Parameter
-                ObjComm.StartTestCase_V_1_3((int)DataMessageEnum.CFG, CoilType.Power_Tx, SectionID.SEC_8_2, false, true, EnumData, false, -1, true, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(17, CoilType.Power_Tx, SectionID.SEC_8_2, false, true, EnumData, false, -1, true, 0, false, false, -1);
                 ObjComm.Pol_UserInteractions(TestAction.Communication, CoilType.Power_Tx, true);
                 ObjComm.Pol_UserInteractions(TestAction.Action, CoilType.Power_Tx, true);
                 // CFG must be seen first, then ADCAuth, before the wait ends or the one-minute

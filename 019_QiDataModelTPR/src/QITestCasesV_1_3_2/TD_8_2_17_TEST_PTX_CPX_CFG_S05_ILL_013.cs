@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 AssersionMsg Termination1 = qIvalidationhelper.FWassersionMsgs.Find(delegate (AssersionMsg x)
                                 {
-                                    return x.msgType == AssersionMsgs.DIGITALPING_ILLEGALCONFIG &&
+                                    return x.msgType == MsgType.DIGITALPING_ILLEGALCONFIG &&
                                     x.dStartTime > Illegal_pkt.dStartTime;
                                 });
                                 // validate Illegal Packet Termination

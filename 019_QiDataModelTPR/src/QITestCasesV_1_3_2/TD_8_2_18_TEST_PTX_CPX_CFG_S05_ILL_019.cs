@@ -145,14 +145,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 // Timing prefers the rectified-voltage assertion and falls back to
                                 // OFF_AC.
-                                AssersionMsg coilassemsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)AppFrameWork.MsgDecodedEnum.Rectified_Voltage && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg coilassemsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Rectified_Voltage && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (coilassemsg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(tterminate, coilassemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    QIMsg qimsg1 = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)AppFrameWork.MsgDecodedEnum.OFF_AC && x.dStartTime > Illegal_pkt.dStartTime);
+                                    QIMsg qimsg1 = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.OFF_AC && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (qimsg1 != null)
                                     {
                                         ObjComm.objhelper.GetT_terminate(tterminate, qimsg1, Illegal_pkt, ObjComm.m_MeasurementObj);

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The FOD method is passed both as the first argument and as the last payload
                 // byte.
-                ObjComm.StartTestCase_V_1_3((int)FODDetectionMethod.Illegal_pkt, CoilType.Reference_Coil, SectionID.FODSection, false, true, StratTest);
+                ObjComm.StartTestCase_V_1_3(18, CoilType.Reference_Coil, SectionID.FODSection, false, true, StratTest);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveTX, CoilType.Reference_Coil);
                 ObjComm.Pol_UserInteractions(TestAction.TryStartTest, CoilType.Reference_Coil);
                 // The capture is stored even if the wait ends by timeout, and ValidateTest then
@@ -159,14 +159,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 }
                                 //Measure the T_terminate
-                                AssersionMsg objPeaksMSg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)SupplementalMsgType.BsutCoilPeaks && x.dStartTime > objIllegalpkt.dStartTime);
+                                AssersionMsg objPeaksMSg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.BsutCoilPeaks && x.dStartTime > objIllegalpkt.dStartTime);
                                 if (objPeaksMSg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestRes2, objPeaksMSg, objIllegalpkt,ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    QIMsg objPTAmsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)ResponseMsgs.PTAPacket && x.dStartTime > objIllegalpkt.dStartTime);
+                                    QIMsg objPTAmsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PTAPacket && x.dStartTime > objIllegalpkt.dStartTime);
                                     if (objPTAmsg != null)
                                     {
                                         ObjComm.objhelper.GetT_terminate(qITestRes2, objPTAmsg, objIllegalpkt,ObjComm.m_MeasurementObj);

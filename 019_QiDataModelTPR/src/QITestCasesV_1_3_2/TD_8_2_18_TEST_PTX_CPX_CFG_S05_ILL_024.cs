@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 StratTest.Add((Byte)FODDetectionMethod.Illegal_pkt);
 
                 // The first argument and the last payload byte both carry Illegal_pkt.
-                ObjComm.StartTestCase_V_1_3((int)FODDetectionMethod.Illegal_pkt, CoilType.Reference_Coil, SectionID.FODSection, false, true, StratTest);
+                ObjComm.StartTestCase_V_1_3(18, CoilType.Reference_Coil, SectionID.FODSection, false, true, StratTest);
                 // The operator is asked to remove the transmitter and then start again, so the
                 // capture begins with a fresh ping.
                 ObjComm.Pol_UserInteractions(TestAction.RemoveTX, CoilType.Reference_Coil);
@@ -169,14 +169,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 }
                                 //Measure the T_terminate
-                                AssersionMsg objPeaksMSg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)SupplementalMsgType.BsutCoilPeaks && x.dStartTime > objIllegalpkt.dStartTime);
+                                AssersionMsg objPeaksMSg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.BsutCoilPeaks && x.dStartTime > objIllegalpkt.dStartTime);
                                 if (objPeaksMSg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestRes2, objPeaksMSg, objIllegalpkt,ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    QIMsg objPTAmsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)ResponseMsgs.PTAPacket && x.dStartTime > objIllegalpkt.dStartTime);
+                                    QIMsg objPTAmsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PTAPacket && x.dStartTime > objIllegalpkt.dStartTime);
                                     if (objPTAmsg != null)
                                     {
                                         ObjComm.objhelper.GetT_terminate(qITestRes2, objPTAmsg, objIllegalpkt,ObjComm.m_MeasurementObj);

@@ -124,14 +124,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
 
                                 //verifying the T_terminate is less than 28ms
-                                AssersionMsg coilVol = (qIvalidationhelper.FWassersionMsgs).Find(x => (int)x.msgType == (int)AVR_PktMsgType.AVR_COIL_VOLTAGE && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg coilVol = (qIvalidationhelper.FWassersionMsgs).Find(x => (int)x.msgType == (int)MsgType.AVR_COIL_VOLTAGE && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (coilVol != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(terresult, coilVol, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 else
                                 {
-                                    QIMsg Avr_detached = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)AVR_PktMsgType.AVR_DETACHED && x.dStartTime > Illegal_pkt.dStartTime);
+                                    QIMsg Avr_detached = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.AVR_DETACHED && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (Avr_detached != null)
                                     {
                                         ObjComm.objhelper.GetT_terminate(terresult, Avr_detached, Illegal_pkt, ObjComm.m_MeasurementObj);

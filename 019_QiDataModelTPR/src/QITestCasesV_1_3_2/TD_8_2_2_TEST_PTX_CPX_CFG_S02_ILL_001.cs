@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             // Fallback timing source when no disconnect event was logged after the
                             // packet.
-                            var qimsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)QIMsgType.InductiveCoilVoltageTestPoint1MeasurementThreshold && x.dStartTime > Illegal_pkt.dStartTime);
+                            var qimsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.InductiveCoilVoltageTestPoint1MeasurementThreshold && x.dStartTime > Illegal_pkt.dStartTime);
 
                             if (qimsg != null)
                             {

@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             // Without a disconnect event, the first coil-voltage threshold message
                             // after the illegal packet is used to time termination instead.
-                            var qimsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)QIMsgType.InductiveCoilVoltageTestPoint1MeasurementThreshold && x.dStartTime > Illegal_pkt.dStartTime);
+                            var qimsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.InductiveCoilVoltageTestPoint1MeasurementThreshold && x.dStartTime > Illegal_pkt.dStartTime);
 
                             if (qimsg != null)
                             {

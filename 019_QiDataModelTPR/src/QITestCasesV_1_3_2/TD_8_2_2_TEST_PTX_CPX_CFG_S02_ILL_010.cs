@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // The first voltage-low assertion strictly after the packet is used as the
                         // termination point.
-                        AssersionMsg assmsg_Vt_idLow = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWAssertionMsgType.COIL_VOLTAGE_LOW && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assmsg_Vt_idLow = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COIL_VOLTAGE_LOW && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assmsg_Vt_idLow != null)
                         {
 

@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Only assertions that start strictly after the illegal packet count, so
                         // earlier voltage drops are ignored.
-                        AssersionMsg assmsg_Vt_idLow = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWAssertionMsgType.COIL_VOLTAGE_LOW && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assmsg_Vt_idLow = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COIL_VOLTAGE_LOW && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assmsg_Vt_idLow != null)
                         {
 

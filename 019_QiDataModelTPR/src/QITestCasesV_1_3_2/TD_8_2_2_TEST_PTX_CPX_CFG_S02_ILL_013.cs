@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // The earliest coil-voltage-low assertion that starts strictly after the
                         // packet marks the point where power was removed.
-                        AssersionMsg assmsg_Vt_idLow = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWAssertionMsgType.COIL_VOLTAGE_LOW && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assmsg_Vt_idLow = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COIL_VOLTAGE_LOW && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assmsg_Vt_idLow != null)
                         {
 

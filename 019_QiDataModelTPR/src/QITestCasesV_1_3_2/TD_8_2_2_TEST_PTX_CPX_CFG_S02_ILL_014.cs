@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         // The first firmware out-of-regulation assertion after the packet start is
                         // preferred, because T_terminate is then measured from coil voltage.
-                        AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.OutOfRegulationPhase && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.OutOfRegulationPhase && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assersionpkt != null)
                         {
                             this.ObjComm.objhelper.GetT_terminatefromCoilVtg(res, assersionpkt, Illegal_pkt, this.ObjComm.m_MeasurementObj);

@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         // Assertion timing is tried first; only assertions that start after the
                         // FOD packet start count.
-                        AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.OutOfRegulationPhase && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.OutOfRegulationPhase && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assersionpkt != null)
                         {
                             this.ObjComm.objhelper.GetT_terminatefromCoilVtg(res, assersionpkt, Illegal_pkt, this.ObjComm.m_MeasurementObj);

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(tR, true);
                         // The earliest out-of-regulation assertion starting after the packet is
                         // used for coil-voltage timing.
-                        AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.OutOfRegulationPhase && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assersionpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.OutOfRegulationPhase && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assersionpkt != null)
                         {
                             this.ObjComm.objhelper.GetT_terminatefromCoilVtg(res, assersionpkt, Illegal_pkt, this.ObjComm.m_MeasurementObj);

@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // A coil-voltage-low assertion after the illegal packet is the preferred
                         // marker that power stopped. Only events that start strictly later than
                         // the packet are considered.
-                        AssersionMsg assmsg_Vt_idLow = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWAssertionMsgType.COIL_VOLTAGE_LOW && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assmsg_Vt_idLow = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COIL_VOLTAGE_LOW && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assmsg_Vt_idLow != null)
                         {
 

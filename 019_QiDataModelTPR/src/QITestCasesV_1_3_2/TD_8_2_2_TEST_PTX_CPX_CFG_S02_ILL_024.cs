@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 bMsg.AddRange(payload);
 
                 //start the algorithm with first packet being illegal
-                ObjComm.StartTestCase_V_1_3(QiAlgorithems_V_1_3_2.Fail_Safe_With_Known_Good_Retune, CoilType.BigAssTyre, SectionID.A_Coil, false, true,
+                ObjComm.StartTestCase_V_1_3(2, CoilType.BigAssTyre, SectionID.A_Coil, false, true,
                     bMsg, false, -1, true, 0, false, false, -1);
 
                 //do not respond with a pol, let the timeout happen

@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         //get Tterminate for the any responce from BSUT
                         //coil vtg is priority
-                        AssersionMsg CoilVtgRsp = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWMessageTypes.InhibitCoil && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg CoilVtgRsp = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.InhibitCoil && x.dStartTime > Illegal_pkt.dStartTime);
                         if (CoilVtgRsp != null)
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(tTerminatecalc, CoilVtgRsp, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.Set_Power_Profile);
                 List<byte> Payload = new List<byte>() { (byte)MsgType.Set_Power_Profile };
                 Payload.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3((byte)Maxphases.Two, CoilType.Mobile,SectionID.PTCx_CPCx, false, true, Payload);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Mobile,SectionID.PTCx_CPCx, false, true, Payload);
                 ObjComm.Pol_UserInteractions(TestAction.WaitStart, CoilType.Mobile, true, true);
                 // ReadyStart has to follow WaitStart. The capture only begins after the operator
                 // has placed the coil.
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Termination is timed from the first coil-change-complete event after the
                         // illegal packet. Earlier events are excluded.
-                        AssersionMsg CChMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == QI_AssertionMsgs.COIL_CHANGE_QI_COMPLETE && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg CChMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COIL_CHANGE_QI_COMPLETE && x.dStartTime > Illegal_pkt.dStartTime);
                         if (CChMsg != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(t_terminate, CChMsg, Illegal_pkt, ObjComm.m_MeasurementObj);

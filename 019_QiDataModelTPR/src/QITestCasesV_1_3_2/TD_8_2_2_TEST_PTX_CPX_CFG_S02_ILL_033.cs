@@ -39,7 +39,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.QI_REQUEST_PROP);
                 List<byte> Payload = new List<byte>() { (byte)MsgType.QI_REQUEST_PROP };
                 Payload.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3((byte)Maxphases.Two, CoilType.Mobile,SectionID.PTCx_CPCx, false, true, Payload);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Mobile,SectionID.PTCx_CPCx, false, true, Payload);
                 ObjComm.Pol_UserInteractions(TestAction.WaitStart, CoilType.Mobile, true, true);
                 // WaitStart has to come before ReadyStart. The capture below only begins after the
                 // operator has placed the coil.
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Termination is measured from the first coil-change-complete event after
                         // the illegal packet. Events that happened earlier are excluded by the
                         // start-time check.
-                        AssersionMsg CChMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == QI_AssertionMsgs.COIL_CHANGE_QI_COMPLETE && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg CChMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COIL_CHANGE_QI_COMPLETE && x.dStartTime > Illegal_pkt.dStartTime);
                         if (CChMsg != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(t_terminate, CChMsg, Illegal_pkt, ObjComm.m_MeasurementObj);

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 data.AddRange(ObjComm.objhelper.UpdatePayload((byte)randomPacket.First()));
                 // Power transfer is forced so the tester injects the reserved packet in place of
                 // the normal exchange.
-                ObjComm.StartTestCase_V_1_3(PowerControl.Force_PowerTransfer, CoilType.Primary, SectionID.C, false, true, data, false);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Primary, SectionID.C, false, true, data, false);
                 ObjComm.Pol_UserInteractions(TestAction.CoilOut, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.CoilIn, CoilType.Primary, true, true, false);
                 // Waits up to one minute for the reserved packet to be seen on the bus.
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // A coil-open assertion after the reserved packet is preferred, giving
                         // T_terminate from coil voltage.
-                        AssersionMsg Detach = qIvalidationhelper.FWassersionMsgs.Find(f => f.msgType == assMsgType.Adi_Open_Coil_Detected && f.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg Detach = qIvalidationhelper.FWassersionMsgs.Find(f => f.msgType == MsgType.Adi_Open_Coil_Detected && f.dStartTime > Illegal_pkt.dStartTime);
                         if (Detach != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(TD_8_2_2_pkt, Detach, Illegal_pkt, ObjComm.m_MeasurementObj);

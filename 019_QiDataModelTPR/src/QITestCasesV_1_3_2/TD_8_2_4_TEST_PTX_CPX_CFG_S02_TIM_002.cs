@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Only a coil-open assertion after the identification packet counts as the
                         // end of power transfer.
-                        AssersionMsg Detach = qIvalidationhelper.FWassersionMsgs.Find(f => f.msgType == assMsgType.Adi_Open_Coil_Detected && f.dStartTime > Id_pkt.dStartTime);
+                        AssersionMsg Detach = qIvalidationhelper.FWassersionMsgs.Find(f => f.msgType == MsgType.Adi_Open_Coil_Detected && f.dStartTime > Id_pkt.dStartTime);
                         if (Detach != null)
                         {
                             // Times are in seconds; measured from the end of the identification

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // StartTestCase_V_1_3 and define what the tester sends.
                 CompilerData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_005);
 
-                ObjComm.StartTestCase_V_1_3((uint)QiSectionsEnum_V_1_3.BRIVATRADefinedQiPwrCtrlCfg_CPX, CoilType.PrimaryCoil, SectionID.Section_8, false, true, CompilerData, false, -1, true);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PrimaryCoil, SectionID.Section_8, false, true, CompilerData, false, -1, true);
 
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_COIL, CoilType.PrimaryCoil);
 

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 CompilerData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TD_8_2_6_TEST_PTX_CPX_CFG_S03_ILL_006);
 
                 // Same arguments as the other cases; only CompilerData differs between them.
-                ObjComm.StartTestCase_V_1_3((uint)QiSectionsEnum_V_1_3.BRIVATRADefinedQiPwrCtrlCfg_CPX, CoilType.PrimaryCoil, SectionID.Section_8, false, true, CompilerData, false, -1, true);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PrimaryCoil, SectionID.Section_8, false, true, CompilerData, false, -1, true);
 
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_COIL, CoilType.PrimaryCoil);
 

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             // Only FOD assertions after the ADT/4e start count; when one is found,
                             // the coil voltage sets T_terminate.
-                            AssersionMsg FOD_Assesion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == enumMsgType.FODetectionFailure && x.dStartTime > ADP_4E_exp.dStartTime);
+                            AssersionMsg FOD_Assesion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FODetectionFailure && x.dStartTime > ADP_4E_exp.dStartTime);
                             if (FOD_Assesion != null)
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest3, FOD_Assesion, ADP_4E_exp, ObjComm.m_MeasurementObj);
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 //Detach Time is T_terminate                         
-                                QIMsg ADT4M_1_exp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == enumMsgType.ADT_4M_1
+                                QIMsg ADT4M_1_exp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.ADT_4M_1
                                   && x.dStartTime > ADP_4E_exp.dStartTime);
                                 if (ADT4M_1_exp != null)
                                 {

@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                             // detach 
-                            AssersionMsg FOD_Assesion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == enumMsgType.FODetectionFailure && x.dStartTime > ADP_4o_exp.dStartTime);
+                            AssersionMsg FOD_Assesion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FODetectionFailure && x.dStartTime > ADP_4o_exp.dStartTime);
                             if (FOD_Assesion != null)
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest3, FOD_Assesion, ADP_4o_exp, ObjComm.m_MeasurementObj);
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 //Detach Time is T_terminate                                
-                                QIMsg ADT4M_1_exp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == enumMsgType.ADT_4M_1
+                                QIMsg ADT4M_1_exp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.ADT_4M_1
                                   && x.dStartTime > ADP_4o_exp.dStartTime);
                                 if (ADT4M_1_exp != null)
                                 {

@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // A foreign object detection failure after the illegal packet takes
                         // precedence, and T_terminate is then measured from the coil voltage
                         // instead of from the detach packet.
-                        AssersionMsg FOD_Assesion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == enumMsgType.FODetectionFailure && x.dStartTime > ICN_pkt_exp.dStartTime);
+                        AssersionMsg FOD_Assesion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FODetectionFailure && x.dStartTime > ICN_pkt_exp.dStartTime);
                         if (FOD_Assesion != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest3, FOD_Assesion, ICN_pkt_exp, ObjComm.m_MeasurementObj);
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             //Detach Time is T_terminate                       
-                            QIMsg ADT4M_1_exp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == enumMsgType.ADT_4M_1 && x.dStartTime > ICN_pkt_exp.dStartTime);
+                            QIMsg ADT4M_1_exp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.ADT_4M_1 && x.dStartTime > ICN_pkt_exp.dStartTime);
                             if (ADT4M_1_exp != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(qItest3, ADT4M_1_exp, ICN_pkt_exp, ObjComm.m_MeasurementObj);

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(qItest2, true);
 
                         // detach 
-                        AssersionMsg FOD_Assesion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == enumMsgType.FODetectionFailure && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg FOD_Assesion = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FODetectionFailure && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FOD_Assesion != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest3, FOD_Assesion, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             //Detach Time is T_terminate                      
-                            QIMsg ADT4M_1_exp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == enumMsgType.ADT_4M_1
+                            QIMsg ADT4M_1_exp = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.ADT_4M_1
                               && x.dStartTime > Illegal_pkt.dStartTime);
                             if (ADT4M_1_exp != null)
                             {

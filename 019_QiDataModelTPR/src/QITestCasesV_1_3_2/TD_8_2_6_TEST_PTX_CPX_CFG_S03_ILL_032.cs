@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload = ObjComm.objhelper.UpdatePayload(87);
                 List<byte> data = new List<byte> { 87 };
                 data.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3((int)ProximityFunctions.CommandandConfigurationmodeRequest, CoilType.PTX, SectionID.PTXQi, false, true, data);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTX, SectionID.PTXQi, false, true, data);
                 // The tag is detached before alignment so that a new session begins with the
                 // injection active.
                 ObjComm.Pol_UserInteractions(TestAction.DetachTag, CoilType.PTX);

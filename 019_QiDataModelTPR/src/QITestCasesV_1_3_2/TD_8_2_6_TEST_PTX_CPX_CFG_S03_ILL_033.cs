@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload = ObjComm.objhelper.UpdatePayload(88);
                 List<byte> data = new List<byte> { 88 };
                 data.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3((int)ProximityFunctions.CommandandConfigurationmodeRequest, CoilType.PTX, SectionID.PTXQi, false, true, data);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTX, SectionID.PTXQi, false, true, data);
                 // Detaching and then realigning the tag forces a new session for the injection.
                 ObjComm.Pol_UserInteractions(TestAction.DetachTag, CoilType.PTX);
                 ObjComm.Pol_UserInteractions(TestAction.Tag_Alignment, CoilType.PTX);

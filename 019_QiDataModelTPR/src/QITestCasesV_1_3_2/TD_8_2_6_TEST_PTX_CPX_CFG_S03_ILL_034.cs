@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 payload = ObjComm.objhelper.UpdatePayload(102);
                 List<byte> data = new List<byte> { 102 };
                 data.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3((int)ProximityFunctions.CommandandConfigurationmodeRequest, CoilType.PTX, SectionID.PTXQi, false, true, data);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTX, SectionID.PTXQi, false, true, data);
                 // The tag is detached and then realigned so the transmitter starts a fresh session
                 // that the injected packet can fall into.
                 ObjComm.Pol_UserInteractions(TestAction.DetachTag, CoilType.PTX);

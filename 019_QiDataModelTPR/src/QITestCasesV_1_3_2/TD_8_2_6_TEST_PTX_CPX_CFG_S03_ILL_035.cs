@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qITest.AddTest(qITestIDPktExtfield);
 
                             // Measuring Tterminate 
-                            AssersionMsg msgcoilPhasedetach = qIvalidationhelper.FWassersionMsgs.Find(item => item.msgType == FWmsgs.FWcoilPowerState && item.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg msgcoilPhasedetach = qIvalidationhelper.FWassersionMsgs.Find(item => item.msgType == MsgType.FWcoilPowerState && item.dStartTime > Illegal_pkt.dStartTime);
                             if (msgcoilPhasedetach != null)
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestTterminate, msgcoilPhasedetach, Illegal_pkt, ObjComm.m_MeasurementObj);

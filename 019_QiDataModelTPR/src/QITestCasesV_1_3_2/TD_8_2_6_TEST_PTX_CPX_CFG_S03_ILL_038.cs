@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> lst = new List<byte> { (byte)MsgType.ADT_7e };
                 lst.AddRange(payload);
 
-                ObjComm.StartTestCase_V_1_3((int)PTx_CPx_Mode_Control_Command.Start_Qi_PTx_CPx_Testcase, CoilType.PTx_Bsut_CPx, SectionID.Section1_TD_8_2_1, false, true, lst, false, -1, true);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx_Bsut_CPx, SectionID.Section1_TD_8_2_1, false, true, lst, false, -1, true);
                 ObjComm.Pol_UserInteractions(TestAction.AdjustPRUToCPx, CoilType.PTx_Bsut_CPx, true);
                 ObjComm.Pol_UserInteractions(TestAction.AdjustCPxToPrU, CoilType.PTx_Bsut_CPx, true);
                 // Waits up to one minute for the tester to confirm that ADT/7e was sent; until

@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(testResult, true);
 
                         //Get the assertion high message occurred after illegal packet received
-                        AssersionMsg FWassrt = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)AssertionPayload.ASSSERS_HIGH && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg FWassrt = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.ASSSERS_HIGH && x.dStartTime > Illegal_pkt.dStartTime);
 
                         // If a firmware assertion-high follows the packet, T_terminate is measured
                         // from coil voltage. Otherwise a later VCELL2_501 message is used.
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                         {
                             //TD_8_2_8:2.8.4 a) get the data for violating granularity specified in 4.3.16
-                            QIMsg vcell2501 = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)QITestMessages.VCELL2_501 && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg vcell2501 = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.VCELL2_501 && x.dStartTime > Illegal_pkt.dStartTime);
                             if (vcell2501 != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(testResult2, vcell2501, Illegal_pkt, ObjComm.m_MeasurementObj);

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // The service is always started and stopped, but the capture runs only when the case
             // is selected. An unselected case adds no helper, so ValidateTest reports it as
             // Inconclusive.
-            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, ComplianceProcedureEnum.CallSessionEstablishment);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> lstApplicationdata = new List<byte>();

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             bool bRetVal = false;
             
-            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, ComplianceProcedureEnum.CallSessionEstablishment);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // The packet type byte goes first, and the payload from UpdatePayload follows it

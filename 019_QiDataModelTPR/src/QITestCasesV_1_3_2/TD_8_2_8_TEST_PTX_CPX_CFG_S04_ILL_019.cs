@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(qITestResult);
 
                         //To validate Illegal packet disconnetion check for based on 28ms Tterminate
-                        AssersionMsg Vcoil_up = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == (int)ChargingDataType.V_Coil_Up && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg Vcoil_up = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.V_Coil_Up && x.dStartTime > Illegal_pkt.dStartTime);
                         // Only a coil voltage event after the packet start is used.
                         if (Vcoil_up != null)
                         {

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(qITestResult);
 
                         //To validate Illegal packet disconnetion check for based on 28ms Tterminate
-                        AssersionMsg Vcoil_up = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == (int)ChargingDataType.V_Coil_Up && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg Vcoil_up = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.V_Coil_Up && x.dStartTime > Illegal_pkt.dStartTime);
                         // The coil voltage event must start after the packet; events before it
                         // belong to normal operation.
                         if (Vcoil_up != null)

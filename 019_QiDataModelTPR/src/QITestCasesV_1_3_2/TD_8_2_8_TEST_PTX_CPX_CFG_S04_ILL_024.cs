@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(p2_5Result);
                         // The coil-voltage assertion is tried first. Only events that start after
                         // the illegal packet count toward T_terminate.
-                        AssersionMsg DetachVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == QiCoilVoltages.VS_5___Pulse_Magnet_Test_W1 && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg DetachVtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.VS_5___Pulse_Magnet_Test_W1 && x.dStartTime > Illegal_pkt.dStartTime);
                         if (DetachVtg != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(TtermResult, DetachVtg, Illegal_pkt, ObjComm.m_MeasurementObj);

@@ -85,11 +85,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // Unlike TD_8_2_6, the random packets are picked even when the test is not selected,
             // so validation and status text can still read them.
-            if (testCase.TestResultObject.IsSelectedTest)
+            if (testCase.TestResultObject.m_IsSelected)
             {
                 // Differs from TD_8_2_6 in the first argument and the two trailing arguments; this
                 // test waits 180 instead of the one-minute constant.
-                ObjComm.StartTestCase_V_1_3(9, CoilType.GRID_COIL, 8, false, true, Payload, true, 4);
+                ObjComm.StartTestCase_V_1_3(9, CoilType.GRID_COIL, (SectionID)8, false, true, Payload, true, 4);
                 ObjComm.Pol_UserInteractions(TestAction.Attach, CoilType.GRID_COIL, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Detach, CoilType.GRID_COIL, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Adjust, CoilType.Primary_CPX, true, true);
                 // A shorter 20 s timer than the other cases, because only the first CE packet has
                 // to appear.
-                ObjComm.waitforvalidMsgs(AppFrameWork.Timer.timer_10s, AppFrameWork.Timer.timer_20s, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 20, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.CPX, CoilType.Primary_CPX));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Adjust, CoilType.Primary_CPX, true, true);
                 // Uses the 180 s timer because the detach and re-negotiation after CFG can take a
                 // long time.
-                ObjComm.waitforvalidMsgs(AppFrameWork.Timer.timer_10s, AppFrameWork.Timer.timer_180s, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.CPX, CoilType.Primary_CPX));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());

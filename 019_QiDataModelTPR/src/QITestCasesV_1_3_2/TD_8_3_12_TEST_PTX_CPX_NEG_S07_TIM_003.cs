@@ -64,7 +64,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Adjust, CoilType.Primary_CPX, true, true);
                 // Waits up to the 180 s timer for the two status elements from AddStatusMsgs; the
                 // capture is taken afterwards whether or not they arrived.
-                ObjComm.waitforvalidMsgs(AppFrameWork.Timer.timer_10s, AppFrameWork.Timer.timer_180s, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run; ValidateTest reads index 0, so a second run
                 // without clearing the list would validate the old capture.
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.CPX, CoilType.Primary_CPX));

@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         vrfyproprietaryPkt.UpdateTestDesc("Proprietary data packet is sent next immediate to SRQ/rpr packet");
                     else
                         vrfyproprietaryPkt.UpdateTestDesc("Proprietary data packet is not sent next immediate to SRQ/rpr packet");
-                    ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyproprietaryPkt, (uint)previousmssg.GlobalPktIndex, previousmssg.dStartTime, previousmssg.dStopTime);
+                    ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyproprietaryPkt, previousmssg.GlobalPktIndex, previousmssg.dStartTime, previousmssg.dStopTime);
                     qITest.AddTest(vrfyproprietaryPkt, true);
                     if (previousmssg != null)
                     {
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 vrfyResponseToProp.UpdateTestResult(TestResult.NotTested);
                             vrfyResponseToProp.UpdateTestDesc("Response for Proprietary packet is " + resp.msgType.ToString());
-                            ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyResponseToProp, (uint)resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyResponseToProp, resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
                         }
                         else
                         {

@@ -230,7 +230,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else if ((resp.msgType == MsgType.NAK) || (resp.msgType == MsgType.rpr) || (resp.msgType == MsgType.BST))
                                         vrfyResponses.UpdateTestResult(TestResult.FAIL);
                                     vrfyResponses.UpdateTestDesc("Response for SRQ_2 packet is " + resp.msgType.ToString());
-                                    ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyResponses, (uint)resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
+                                    ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyResponses, resp.GlobalPktIndex, resp.dStartTime, resp.dStopTime);
                                 }
                                 else
                                 {
@@ -319,8 +319,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 {
                                                     vrfyInsertedPackets.UpdateTestResult(TestResult.PASS);
                                                     vrfyPktsequence.UpdateTestResult(TestResult.PASS);
-                                                    ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyPktsequence, (uint)msgsrq6.GlobalPktIndex, msgsrq6.dStartTime, msgsrq6.dStopTime);
-                                                    ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyInsertedPackets, (uint)msgsrq6.GlobalPktIndex, msgsrq6.dStartTime, msgsrq6.dStopTime);
+                                                    ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyPktsequence, msgsrq6.GlobalPktIndex, msgsrq6.dStartTime, msgsrq6.dStopTime);
+                                                    ModuleHelperTPR.Map_TestResult_Index_Timing(vrfyInsertedPackets, msgsrq6.GlobalPktIndex, msgsrq6.dStartTime, msgsrq6.dStopTime);
                                                 }
                                                 else
                                                     vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);

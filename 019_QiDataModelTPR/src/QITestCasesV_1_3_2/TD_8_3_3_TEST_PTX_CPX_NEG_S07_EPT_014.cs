@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The first coil-voltage assertion after the last EPT is preferred as the
                         // power-off point. A Detach message is used only when no such assertion
                         // exists.
-                        coilVoltage = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWAsserMsgType.ACTUAL_COIL_VOLTAGE_V && x.dStartTime > Illegal_pkt.dStartTime);
+                        coilVoltage = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.ACTUAL_COIL_VOLTAGE_V && x.dStartTime > Illegal_pkt.dStartTime);
                         if (coilVoltage != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestT_term, coilVoltage, Illegal_pkt,ObjComm.m_MeasurementObj);

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //delete previous selected list
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 //Start the new selected testcase
-                ObjComm.StartTestCase_V_1_3(PacketID.PwrCtrlMsg, CoilType.PTx, SectionID.NegPhase_Sec09, false, false, sendenum, false, -1);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.PTx, SectionID.NegPhase_Sec09, false, false, sendenum, false, -1);
 
                 // The gap is 78 minus the SS packet length, which keeps the repeat period the same
                 // as in the CHS case.

@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //delete previous selected list
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 //Start the new selected testcase
-                ObjComm.StartTestCase_V_1_3(PacketID.PwrCtrlMsg, CoilType.PTx, SectionID.NegPhase_Sec09, false, false, sendenum, false,-1);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.PTx, SectionID.NegPhase_Sec09, false, false, sendenum, false,-1);
 
                 // Packet-to-packet gap is set to 78 minus the CHS packet length, so a longer
                 // packet leaves a shorter gap and packets still repeat at the same period.

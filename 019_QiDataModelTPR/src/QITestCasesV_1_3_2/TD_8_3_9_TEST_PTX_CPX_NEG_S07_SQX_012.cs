@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // run.
                 lstSRQPropData.Add(ObjComm.objhelper.getrandomData(1)[0]);
 
-                ObjComm.StartTestCase_V_1_3(QILengthTypes.VARIABLE_63_BYTES, CoilType.PTx, SectionID.BP_Closed, isSRQPROPreq: true, lstsrqprop: lstSRQPropData);
+                ObjComm.StartTestCase_V_1_3(9, CoilType.PTx, SectionID.BP_Closed, isSRQPROPreq: true, lstsrqprop: lstSRQPropData);
 
                 // The user is asked to adjust the CPx coil first and then place the PTx coil,
                 // matching the PTx session started just above.

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // One random payload byte, so the data changes from run to run.
                 lstSRQPropData.Add(ObjComm.objhelper.getrandomData(1)[0]);
 
-                ObjComm.StartTestCase_V_1_3(QILengthTypes.VARIABLE_63_BYTES, CoilType.PTx, SectionID.BP_Closed, isSRQPROPreq: true, lstsrqprop: lstSRQPropData);
+                ObjComm.StartTestCase_V_1_3(9, CoilType.PTx, SectionID.BP_Closed, isSRQPROPreq: true, lstsrqprop: lstSRQPropData);
 
                 ObjComm.Pol_UserInteractions(TestAction.AdjustCoil, CoilType.CPx);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.PTx);

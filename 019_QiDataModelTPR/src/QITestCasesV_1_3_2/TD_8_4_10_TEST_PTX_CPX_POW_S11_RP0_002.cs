@@ -38,7 +38,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 ObjComm.StartTestCase_V_1_3(10, CoilType.LowPower,
-                                    TestConfigData.SectionID.ProximityPowerClass9,wp_5v_load:true);
+                                    SectionID.ProximityPowerClass9,wp_5v_load:true);
                 ObjComm.Pol_UserInteractions(TestAction.Placecoil);
                 ObjComm.Pol_UserInteractions(TestAction.SetLoad, CoilType.LowPower);
                 // Waits 180 seconds, given directly as a number rather than through the

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 ObjComm.StartTestCase_V_1_3(11, CoilType.LowPower,
-                                    TestConfigData.SectionID.ProximityPowerClass9,
+                                    SectionID.ProximityPowerClass9,
                                     ThresholdExceptions:true);
                 ObjComm.Pol_UserInteractions(TestAction.Placecoil);
                 ObjComm.Pol_UserInteractions(TestAction.SetLoad, CoilType.LowPower);

@@ -55,7 +55,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Test number 12 selects the tester script. It runs the low-power coil in the
                 // proximity power class 9 section with the 5 V load enabled.
                 ObjComm.StartTestCase_V_1_3(12, CoilType.LowPower,
-                                    TestConfigData.SectionID.ProximityPowerClass9,wp_5v_load:true);
+                                    SectionID.ProximityPowerClass9,wp_5v_load:true);
                 ObjComm.Pol_UserInteractions(TestAction.Placecoil);
                 ObjComm.Pol_UserInteractions(TestAction.SetLoad, CoilType.LowPower);
                 // Waits up to two minutes for 10 valid messages. AddStatusMsgs supplies the

@@ -279,8 +279,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // checked as well: the time after the RP8 when it first
                                         // crosses 0.200 V becomes T_terminate instead.
                                         // MM_PostAvgValue is computed but not used.
-                                        double MM_PostAvgValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QIWaveForm.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 10.0 / 1e6);
-                                        double MM_Cross = FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)QIWaveForm.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 0.200, 1,false);
+                                        double MM_PostAvgValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 10.0 / 1e6);
+                                        double MM_Cross = FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)MeasurementChannels.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 0.200, 1,false);
 
                                         if (Last_RP8.dStopTime < MM_Cross)
                                         {
@@ -352,8 +352,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         }
                                         else
                                         {
-                                            double MM_PostAvgValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QIWaveForm.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 10.0 / 1e6);
-                                            double MM_Cross = FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)QIWaveForm.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 0.200, 1,false);
+                                            double MM_PostAvgValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 10.0 / 1e6);
+                                            double MM_Cross = FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)MeasurementChannels.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 0.200, 1,false);
 
                                             if (Last_RP8.dStopTime < MM_Cross)
                                             {

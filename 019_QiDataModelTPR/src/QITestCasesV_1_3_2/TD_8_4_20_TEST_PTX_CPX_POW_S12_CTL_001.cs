@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     var PO_Initial_RegulationEnd = powerTransferPhase.qIMsgs;
                     if (PO_Initial_RegulationBegin != null)
                     {
-                        var PO_VoltageRegulation = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AppFrameWork.ErrorCode.AST_MSG_TYPE.ASTID_VOLTAGE_ADJUSTMENT_BEGIN && x.dStartTime > PO_Initial_RegulationBegin.dStartTime);
+                        var PO_VoltageRegulation = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.ASTID_VOLTAGE_ADJUSTMENT_BEGIN && x.dStartTime > PO_Initial_RegulationBegin.dStartTime);
 
                         if (PO_VoltageRegulation != null)
                         {

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     List<QIMsg> qIMsgs = qIPhaseControl.qIMsgs;
                     if (VoltageRegulationStart35R != null)
                     {
-                        AssersionMsg VoltageRegulationAfter35R = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssertionMessageType.StartVRectReg && x.dStartTime > VoltageRegulationStart35R.dStartTime);
+                        AssersionMsg VoltageRegulationAfter35R = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.StartVRectReg && x.dStartTime > VoltageRegulationStart35R.dStartTime);
                         if (VoltageRegulationAfter35R != null)
                         {
                             qIMsgs = qIPhaseControl.qIMsgs.FindAll(x => x.dStartTime > VoltageRegulationAfter35R.dStartTime);
@@ -168,8 +168,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Uro is averaged 10 ms before the CE packet starts and Vro
                                     // 99.5 ms after it stops, both over a 0.1 ms window. For a
                                     // packet at 2.000 to 2.020 that is 1.990 and 2.1195.
-                                    double Uro = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)eRTDataFields.eFWVRect, qIMsgs[i].dStartTime - 0.01, 0.0001);
-                                    double Vro = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)eRTDataFields.eFWVRect, qIMsgs[i].dStopTime + 0.0995, 0.0001);
+                                    double Uro = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.eFWVRect, qIMsgs[i].dStartTime - 0.01, 0.0001);
+                                    double Vro = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.eFWVRect, qIMsgs[i].dStopTime + 0.0995, 0.0001);
 
                                     qITest_gainURo = new QITestResult(string.Format("TD_8_4_22 : Measure Voltage Uro{0}", count), (int)RequirementEnum.REQ3);
                                     qITest_calcDelta = new QITestResult(string.Format("TD_8_4_22 : Verify the Voltage difference Uro{0} - Vro{1}", count, count), (int)RequirementEnum.REQ4);

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> dataBytes = new List<byte>() { (byte)MsgType.ADT_2E_MSG };
                 dataBytes.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT_2E_MSG));
                 CoilType coiltype = CoilType.RPP_MID_CPP_MID;
-                ObjComm.StartTestCase_V_1_3((int)QIPhase.PowerTransfer, coiltype, SectionID.PTx_Tests, true, true, dataBytes);
+                ObjComm.StartTestCase_V_1_3(3, coiltype, SectionID.PTx_Tests, true, true, dataBytes);
                 // The coil is changed before the fixture is adjusted. Both prompts go to the user
                 // before capture starts, so the messages are collected with the final coil setup.
                 ObjComm.Pol_UserInteractions(TestAction.CHANGE_COIL, CoilType.RPP_MID, true, true);

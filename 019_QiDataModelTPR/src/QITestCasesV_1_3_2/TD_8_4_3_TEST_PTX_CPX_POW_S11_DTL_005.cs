@@ -58,7 +58,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // When every property is supported there is nothing to inject, the test passes
                 // outright and no capture is stored.
-                unSupportedADCProp=ObjComm.objhelper.getUnsupportedADCPropPacketList(QIHelper.supportedADCProps);
+                unSupportedADCProp=ObjComm.objhelper.getUnsupportedADCPropPacketLists(QIHelper.supportedADCProps);
                 if (unSupportedADCProp.Count > 0)
                 {
                     List<byte> additionalData = new List<byte> { 0x25 };

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The test only proceeds when at least one ADC/prop ID is unsupported; the first
                 // ID in this list is the one sent, and validation compares against that same
                 // First() value.
-                unSupportedADCProp = ObjComm.objhelper.getUnsupportedADCPropPacketList(QIHelper.supportedADCProps);
+                unSupportedADCProp = ObjComm.objhelper.getUnsupportedADCPropPacketLists(QIHelper.supportedADCProps);
                 if (unSupportedADCProp.Count > 0)
                 {
                     //adc/prop request
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     CoilType coilType = CoilType.PTX_RX_R12_COIL;
                     // The test starts in the power transfer phase on the R12 coil, because the
                     // ADC/prop packet is only inserted once power transfer is running.
-                    ObjComm.StartTestCase_V_1_3((int)ReqFwlId.FWID5, coilType, SectionID.PowerTransmissionPhaseSection, true, true, paramsList);
+                    ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.PowerTransmissionPhaseSection, true, true, paramsList);
                     ObjComm.Pol_UserInteractions(TestAction.EnableMsgLogging, CoilType.TESTER, true, true);
                     ObjComm.Pol_UserInteractions(TestAction.AdjustPositionAndCoil, coilType, true, true);
                     // Waits for the CE and ADC/prop status messages defined in AddStatusMsgs, so

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 CoilType coilType = CoilType.PTX_RX_R12_COIL;
                 // Execution always captures when the case is selected, so ValidateTest only sees
                 // an empty list when the case is not selected.
-                ObjComm.StartTestCase_V_1_3((int)ReqFwlId.FWID5, coilType, SectionID.PowerTransmissionPhaseSection, true, true, paramsList);
+                ObjComm.StartTestCase_V_1_3(3, coilType, SectionID.PowerTransmissionPhaseSection, true, true, paramsList);
                 ObjComm.Pol_UserInteractions(TestAction.EnableMsgLogging, CoilType.TESTER, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.AdjustPositionAndCoil, coilType, true, true);
                 ObjComm.waitforvalidMsgs((int)CmdTimeouts.ForegroundCmdTimeOut_10_Sec, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

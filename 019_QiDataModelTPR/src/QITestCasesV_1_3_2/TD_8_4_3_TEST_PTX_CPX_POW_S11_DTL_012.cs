@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 msgtoOpen.Add((byte)MsgType.ADT_2o);
                 msgtoOpen.AddRange(payload);
                 CoilType testingCoil = AppFrameWork.CoilType.Power_Class1;
-                ObjComm.StartTestCase_V_1_3(Module_List.MODULE_DATA_MODEL, testingCoil, SectionID.On_Ch_Stats, true, true,
+                ObjComm.StartTestCase_V_1_3(3, testingCoil, SectionID.On_Ch_Stats, true, true,
                     msgtoOpen, false, -1, true, 0, false, false);
                 // The charger has to see the open-circuit coil first, and only then is it asked to
                 // detect placement on the tester.

@@ -44,8 +44,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The message ID byte goes first and the generated payload follows it, so msg2
                 // holds the ID byte plus the payload.
-                payload = ObjComm.objhelper.UpdatePayload((byte)ADT_MessageIDs.ADT_6E);
-                var msg2 = new List<byte> { (byte)ADT_MessageIDs.ADT_6E };
+                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT_6E);
+                var msg2 = new List<byte> { (byte)MsgType.ADT_6E };
                 msg2.AddRange(payload);
                 var testCoil = CoilType._V3_COIL;
                 ObjComm.StartTestCase_V_1_3(3, testCoil, SectionID.SEC_10, true, true, msg2, true, -1);

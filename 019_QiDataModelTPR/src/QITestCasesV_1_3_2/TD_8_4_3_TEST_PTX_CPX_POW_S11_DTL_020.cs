@@ -42,8 +42,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // msg2 is the ADT/6o ID byte followed by the payload generated for that ID.
-                payload = ObjComm.objhelper.UpdatePayload((byte)ADT_MessageIDs.ADT_6O);
-                var msg2 = new List<byte> { (byte)ADT_MessageIDs.ADT_6O };
+                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT_6O);
+                var msg2 = new List<byte> { (byte)MsgType.ADT_6O };
                 msg2.AddRange(payload);
                 var testCoil = CoilType._V3_COIL;
                 ObjComm.StartTestCase_V_1_3(3, testCoil, SectionID.SEC_10, true, true, msg2, true, -1);

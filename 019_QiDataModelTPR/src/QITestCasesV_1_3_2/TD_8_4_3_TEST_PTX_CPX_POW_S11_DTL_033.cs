@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Starts the compliance session with the command payload built above, so the
                 // payload must be complete before this call.
-                ObjComm.StartTestCase_V_1_3((int)QiVersionType.V1_3_2,coil, SectionID.Compliance_POR, true, true, Addidatapacket);
+                ObjComm.StartTestCase_V_1_3(3,coil, SectionID.Compliance_POR, true, true, Addidatapacket);
 
                 // Operator prompts run in this order: ping first, then remove the coil. Capture is
                 // only checked after both.

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ct = CoilType.Coil_9_0;
                 // The capture has to be running before the coil is removed and placed again, or
                 // the start of communication and the first inserted sequence would be missed.
-                m_ObjComm.StartTestCase_V_1_3((int)AppFrameWork.Stress_TestCase_Sequence_V_1_3.All_Pass, ct, SectionID.FOD_PPL, true, true, arguments, false, -1, true, (uint)0, false, false, -1);
+                m_ObjComm.StartTestCase_V_1_3(3, ct, SectionID.FOD_PPL, true, true, arguments, false, -1, true, 0, false, false, -1);
 
                 // Removing and then placing the coil makes the transmitter start a new
                 // power-transfer session while the tester is already configured to insert the

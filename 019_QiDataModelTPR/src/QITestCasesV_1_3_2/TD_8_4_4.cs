@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // power-removed events cannot be matched.
                                 var PTPkt = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == MsgType.PowerRemoved) && (x.dStartTime > Illegal_pkt.dStartTime));
 
-                                var CoilvtgMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == AlgoMsgTypes.MSG_CoilVoltage) && (x.dStartTime > Illegal_pkt.dStartTime));
+                                var CoilvtgMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == MsgType.MSG_CoilVoltage) && (x.dStartTime > Illegal_pkt.dStartTime));
                                 // A coil-voltage firmware message after the last EPT packet is
                                 // preferred for T-terminate. The power-removed packet is used only
                                 // when no such message exists.

@@ -50,7 +50,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public bool ExecuteTestcase()
         {
             bool blnpass = false ;
-            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, (int)QI_TestTechnology.WIRELESS);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<byte> AdditionalOps = new List<byte>();

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl getEndConditionPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_ENDCOND, QIphase.index, 0, MsgType.MSG_NONE);
                         if (getEndConditionPhase != null)
                         {
-                            QIMsg CFGmessage = getEndConditionPhase.qIMsgs.Find(x => (int)x.msgType == (int)QIMessages.QIMessageTypes.eFWMsg_TriggerCapturedPkt);
+                            QIMsg CFGmessage = getEndConditionPhase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.eFWMsg_TriggerCapturedPkt);
                             // Looks backwards from the captured trigger message for the last
                             // tester power control packet.
                             QIMsg PrevPowCtrlMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.GENERAL_PC, MsgCategory.TESTER, 0, CFGmessage.iMsgInd);

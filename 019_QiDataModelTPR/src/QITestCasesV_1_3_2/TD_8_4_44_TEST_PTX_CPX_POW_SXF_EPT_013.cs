@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl getEndConditionPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_ENDCOND, QIphase.index, 0, MsgType.MSG_NONE);
                         if (getEndConditionPhase != null)
                         {
-                            QIMsg CFGmessage = getEndConditionPhase.qIMsgs.Find(x => (int)x.msgType == (int)QIMessages.QIMessageTypes.eFWMsg_TriggerCapturedPkt);
+                            QIMsg CFGmessage = getEndConditionPhase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.eFWMsg_TriggerCapturedPkt);
                             QIMsg PrevPowCtrlMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.GENERAL_PC, MsgCategory.TESTER, 0, CFGmessage.iMsgInd);
                             double CFGdTimestamp = CFGmessage.dStartTime;
                             double? PrevPowCtrdTimestamp = PrevPowCtrlMsg?.dStartTime;

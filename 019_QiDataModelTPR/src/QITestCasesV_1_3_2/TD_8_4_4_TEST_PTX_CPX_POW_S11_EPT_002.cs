@@ -12,7 +12,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
     /// Same procedure as the reason-0x02 case, but the tester sends reason code 0x01 and checks for
     /// RXT_source 1.
     /// </summary>
-    class TD_8_4_4_TEST_PTX_CPX_POW_S11_EPT_002 : QiDataTestCases_V_1_3_2.iTestCase
+    class TD_8_4_4_TEST_PTX_CPX_POW_S11_EPT_002 : iTestCase
     {
         public QiDataResultsModel.TestCaseDetails testCase { get { return testObj; } set { testObj = value;} }
         public QI_TesterCommCfg ObjComm { get { return m_ObjComm; } set { m_ObjComm = value; } }
@@ -147,8 +147,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     // Only power and assertion messages after the last repeat are
                                     // considered, so earlier power activity is not counted.
-                                    QIMsg AppsPwrMsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)FWMsgType.APPSPWR && x.dStartTime > Illegal_pkt.dStartTime);
-                                    AssersionMsg FWassertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)FWMsgType.ASSERTDETECTED && x.dStartTime > Illegal_pkt.dStartTime);
+                                    QIMsg AppsPwrMsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.APPSPWR && x.dStartTime > Illegal_pkt.dStartTime);
+                                    AssersionMsg FWassertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.ASSERTDETECTED && x.dStartTime > Illegal_pkt.dStartTime);
                                     // When firmware reports an assertion, T-terminate is derived
                                     // from coil voltage; otherwise it comes from the power
                                     // message.

@@ -12,7 +12,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
     /// Test case that has the tester send an end-power-transfer packet with reason 0x02 and checks
     /// the packet, its repeat timing and how soon the charger under test removes power.
     /// </summary>
-    class TD_8_4_4_TEST_PTX_CPX_POW_S11_EPT_003 : QiDataTestCases_V_1_3_2.iTestCase
+    class TD_8_4_4_TEST_PTX_CPX_POW_S11_EPT_003 : iTestCase
     {
         public QiDataResultsModel.TestCaseDetails testCase { get { return testObj; } set { testObj = value;} }
         public QI_TesterCommCfg ObjComm { get { return m_ObjComm; } set { m_ObjComm = value; } }
@@ -146,8 +146,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Both searches only accept messages that start after the last
                                     // data packet, so power events from before the packet are
                                     // ignored.
-                                    QIMsg AppsPwrMsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)FWMsgType.APPSPWR && x.dStartTime > Illegal_pkt.dStartTime);
-                                    AssersionMsg FWassertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)FWMsgType.ASSERTDETECTED && x.dStartTime > Illegal_pkt.dStartTime);
+                                    QIMsg AppsPwrMsg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.APPSPWR && x.dStartTime > Illegal_pkt.dStartTime);
+                                    AssersionMsg FWassertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.ASSERTDETECTED && x.dStartTime > Illegal_pkt.dStartTime);
                                     // A firmware assertion takes precedence; T-terminate is then
                                     // measured from coil voltage rather than from the power
                                     // message.

@@ -162,8 +162,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.RemovePowerSignal, Qi.index, 1, MsgType.Undefined);
                             if(qIPhaseControl!=null)
                             {
-                                QIMsg renegotiation = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)ParsedMsgType.PHY_L_POWER_DETECTED && x.dStartTime > qi.dStartTime);
-                                 AssersionMsg vtgvalue=qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)ParsedMsgType.PHY_L_COIL1_VTG && x.dStartTime > qi.dStartTime);
+                                QIMsg renegotiation = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PHY_L_POWER_DETECTED && x.dStartTime > qi.dStartTime);
+                                 AssersionMsg vtgvalue=qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.PHY_L_COIL1_VTG && x.dStartTime > qi.dStartTime);
                                  // The coil voltage assertion is preferred as the stop point; the
                                  // power-detected message is used only when no voltage assertion
                                  // follows the last EPT.

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.NO_REPEAT, lpkts);
                 // Must follow LoopPacketwithTimer so the packet is queued before power-up.
-                ObjComm.StartTestCase_V_1_3((int)eCommnds.PTU_ON, CoilType.CPX, SectionID.POL_SEC_PMC, false, false, null, false, -1, true, 0, false, false);
+                ObjComm.StartTestCase_V_1_3(4, CoilType.CPX, SectionID.POL_SEC_PMC, false, false, null, false, -1, true, 0, false, false);
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_CPX_COIL_PMC, CoilType.CPX, true, true, false);//cpx coil colcating
                 ObjComm.Pol_UserInteractions(TestAction.RESET_CPX_COIL_PMC, CoilType.CPX, true, true, false);//cpx coil colcating
                 // Up to one minute is allowed to see both entries from AddStatusMsgs.
@@ -145,8 +145,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Both searches below depend on Illegal_pkt, which is non-null
                                 // because at least one RX packet was found earlier.
-                                QIMsg cfg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MessageValidationMap.MSG_RX_CFG && x.dStartTime > Illegal_pkt.dStartTime);
-                                AssersionMsg tempassesionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MessageValidationMap.ASSR_UNPOWERED_TO_DETACH && x.dStartTime > Illegal_pkt.dStartTime);
+                                QIMsg cfg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_RX_CFG && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg tempassesionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.ASSR_UNPOWERED_TO_DETACH && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (tempassesionMsg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestSecondary, tempassesionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);

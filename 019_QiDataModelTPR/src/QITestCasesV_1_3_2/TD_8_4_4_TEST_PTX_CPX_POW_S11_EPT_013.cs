@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // NO_REPEAT queues the packet once; any repeats seen later in the capture come
                 // from the device side of the exchange and are what the timing check measures.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.NO_REPEAT, lpkts);
-                ObjComm.StartTestCase_V_1_3((int)eCommnds.PTU_ON, CoilType.CPX, SectionID.POL_SEC_PMC, false, false, null, false, -1, true, 0, false, false);
+                ObjComm.StartTestCase_V_1_3(4, CoilType.CPX, SectionID.POL_SEC_PMC, false, false, null, false, -1, true, 0, false, false);
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_CPX_COIL_PMC, CoilType.CPX, true, true, false);//cpx coil colcating
                 ObjComm.Pol_UserInteractions(TestAction.RESET_CPX_COIL_PMC, CoilType.CPX, true, true, false);//cpx coil colcating
                 // Waits for both status messages from AddStatusMsgs, up to one minute.
@@ -165,10 +165,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIPhaseControl PTxpoweroffpeakenable = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QI_POST_POWER_TRANSFER, PowerSignal.index, 1, MsgType.NONE);                             
                             if (PTxpoweroffpeakenable != null)
                             {
-                                QIMsg cfg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MessageValidationMap.MSG_RX_CFG && x.dStartTime > Illegal_pkt.dStartTime);
+                                QIMsg cfg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_RX_CFG && x.dStartTime > Illegal_pkt.dStartTime);
                                 // A detach assertion is preferred; the configuration packet is
                                 // used only when no assertion is present.
-                                AssersionMsg tempassesionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MessageValidationMap.ASSR_UNPOWERED_TO_DETACH && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg tempassesionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.ASSR_UNPOWERED_TO_DETACH && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (tempassesionMsg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(qITestSecondary, tempassesionMsg, Illegal_pkt, ObjComm.m_MeasurementObj);

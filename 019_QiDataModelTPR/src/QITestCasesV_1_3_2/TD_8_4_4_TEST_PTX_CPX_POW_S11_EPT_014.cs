@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // A MSG_SENT assertion after the last EPT packet, if present, is
                                 // preferred; T-terminate is then derived from coil voltage instead
                                 // of the deactivation packet.
-                                AppFrameWork.AssersionMsg objAssMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssertionMsg.MSG_SENT && x.dStartTime > Illegal_pkt.dStartTime);
+                                AppFrameWork.AssersionMsg objAssMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.MSG_SENT && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (objAssMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(TestD_8_4_4a, objAssMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 else ObjComm.objhelper.GetT_terminate(TestD_8_4_4a, PktTterminate, Illegal_pkt, ObjComm.m_MeasurementObj);
 

@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                     // Illegal packet did not remove the Power signal
                                     QIMsg EPT_Msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.EPT && x.dStartTime > Illegal_pkt.dStartTime);
-                                    AssersionMsg coilVtgAssertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWassertionMsgTypes.COIL_VTG_STATUS_UPDATE && x.dStartTime > Illegal_pkt.dStartTime);
+                                    AssersionMsg coilVtgAssertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COIL_VTG_STATUS_UPDATE && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (EPT_Msg != null)
                                     {
                                         if (coilVtgAssertMsg != null)

@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 // The firmware power-signal-missing assertion is preferred over
                                 // the termination packet for timing power removal.
-                                var assersion = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)FWmsmtIDS.powersignalmissing && x.dStartTime > Illegal_pkt.dStartTime);
+                                var assersion = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.powersignalmissing && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (pkt != null)
                                 {
                                     if (assersion != null)

@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // A power-signal-missing assertion from the firmware is preferred
                                 // over the termination packet, because it times power removal from
                                 // the coil voltage.
-                                var assersion = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)FWmsmtIDS.powersignalmissing && x.dStartTime > Illegal_pkt.dStartTime);
+                                var assersion = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.powersignalmissing && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (pkt != null)
                                 {
                                     if (assersion != null)

@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg sigTerminate = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Sig_SignalStrength && x.dStartTime > Illegal_pkt.dStartTime);
                             // A firmware coil-voltage stabilisation mark after the last illegal
                             // packet is preferred over the signal-strength packet for T-terminate.
-                            AssersionMsg fwSigterminate = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)FWMsgType.SigStrengthStabalizedVtg && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg fwSigterminate = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.SigStrengthStabalizedVtg && x.dStartTime > Illegal_pkt.dStartTime);
 
                             if (sigTerminate != null)
                             {

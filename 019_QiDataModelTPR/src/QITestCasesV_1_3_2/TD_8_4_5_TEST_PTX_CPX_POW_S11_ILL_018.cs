@@ -169,8 +169,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qITest.AddTest(QITest_Illegal_Packet, true);
                             // Only a Termination after the last RP counts, so earlier terminations
                             // are ignored.
-                            var Expected_End_pkt = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)EpPnMsgTypesDecoded.Termination && x.dStartTime > Illegal_pkt.dStartTime);
-                            var assersionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)EpPnMsgTypesDecoded.CoilTerminationDetctMsg && x.dStartTime > Illegal_pkt.dStartTime);
+                            var Expected_End_pkt = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Termination && x.dStartTime > Illegal_pkt.dStartTime);
+                            var assersionMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.CoilTerminationDetctMsg && x.dStartTime > Illegal_pkt.dStartTime);
                             if (Expected_End_pkt != null)
                             {
                                 // When a coil-termination assertion exists it takes precedence,
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 Phase_Type.ce_Termination, ce_phase.index,1);
                             if (QIPhase != null)
                             {
-                              var  Illegal_pkt_HOST = ObjComm.objhelper.GetExpectedPacketfromPhase(QIPhase, (MsgType)EpPnMsgTypesDecoded.Termination, 1);
+                              var  Illegal_pkt_HOST = ObjComm.objhelper.GetExpectedPacketfromPhase(QIPhase, (MsgType)MsgType.Termination, 1);
                               ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tracker_T_terminate, last_ce_phase_pkt, Illegal_pkt_HOST,
                                   EnumHelper.GetMsgLengthfromEnum(MsgType.msgRp_127D));
                             }

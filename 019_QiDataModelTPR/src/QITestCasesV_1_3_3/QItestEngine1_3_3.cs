@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                             // affects only this test.
                                             QIHelper.stopTestCase_CoilDetectionMismatch = false;
                                         }
-                                       else if (ObjCommunication.objhelper.CheckPingInTrace(testObj.TestResultObject, ObjTestCase.qIvalidationhelpers))
+                                       else if (ObjCommunication.objhelper.CheckPingInTrace(testObj, ObjTestCase.qIvalidationhelpers))
                                         {
                                               // A validation exception is logged and swallowed, so
                                               // the sub-test results already gathered are still

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             {
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    ObjComm.StartTestCase_V_1_3(TestAction.User_Action, CoilType._FOD,
+                    ObjComm.StartTestCase_V_1_3((int)TestAction.User_Action, CoilType._FOD,
                                                 SectionID.Section_9_3, true, true, null, false);
 
                     ObjComm.Pol_UserInteractions(TestAction.Power_TX, CoilType.e_Coil, true, true, false);

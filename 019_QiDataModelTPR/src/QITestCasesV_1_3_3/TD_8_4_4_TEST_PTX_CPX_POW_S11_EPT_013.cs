@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                 
                 // At most one helper is added per run, and ValidateTest reads only index 0; an
                 // unselected case leaves the list empty and is failed there.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ALL, AppFrameWork.CoilType.PRMTX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.ALL, AppFrameWork.CoilType.PRMTX));
             }
             ObjComm.Stop_Service(testCase.TestId, null);
             return bRetval;

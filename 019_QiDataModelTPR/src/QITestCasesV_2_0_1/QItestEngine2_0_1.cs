@@ -488,7 +488,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             QIHelper.stopTestCase_CoilDetectionMismatch = false; ;
 
                                         }
-                                        else if (ObjCommunication.objhelper.CheckPingInTrace(testObj.TestResultObject, _iTestObj.qIvalidationhelpers))  // validate trace only if ping triggered 
+                                        else if (ObjCommunication.objhelper.CheckPingInTrace(testObj, _iTestObj.qIvalidationhelpers))  // validate trace only if ping triggered 
                                         {
                                             // A failure during validation is logged and does not
                                             // stop the run, so the following cases still execute.

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
             // Only EPP transmitters with potential power of at least 7 are run; all others are
             // marked NotApplicable and the run does nothing.
-            if (LordeLix.QIHelper._dutProfile == DutProfile.EPP_TX && CommonHelper.potentialPower >= 7)
+            if (LordeLix.QIHelper._dutProfile == DutProfile.EPP_TX && (int)CommonHelper.potentialPower >= 7)
             {
                 if (testCase.TestResultObject.m_IsSelected)
                 {
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             // Only an 0xAB07 reply counts as acceptance; any other
                                             // reply fails this subtest and skips the modulation
                                             // measurements.
-                                            if (Response.msgType == MsgType_Str._0xAB07)
+                                            if (Response.msgType == MsgType._0xAB07)
                                             {
                                                 nerrocount = true;
                                                 Result4.UpdateTestResult(TestResult.PASS);

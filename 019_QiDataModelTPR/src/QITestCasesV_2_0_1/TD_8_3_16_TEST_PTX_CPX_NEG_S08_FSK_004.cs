@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 TestSpecificPktbytes.Add(0x19);//SRQ/H
 
                 //Enter to Negotiation
-                this.ObjComm.StartTestCase_V_1_3((int)QiModuleHandler.SPECIFIC_REQUESTS.SPECIFIC_REQ_S08, CoilType.COIL2NTX, SectionID.SECTION_3, false, true, TestSpecificPktbytes, false, -1, true, 0, false, false, -1);
+                this.ObjComm.StartTestCase_V_1_3(16, CoilType.COIL2NTX, SectionID.SECTION_3, false, true, TestSpecificPktbytes, false, -1, true, 0, false, false, -1);
                 // Restore all coils before asking for the single-coil adjustment.
                 this.ObjComm.Pol_UserInteractions(TestAction.Restore, CoilType.ALLCOILTYPES);
                 this.ObjComm.Pol_UserInteractions(TestAction.Adjust, CoilType.COIL2NTX);

@@ -17,7 +17,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         /// The earlier-version test that does the work. One instance is made per wrapper and reused
         /// on every run.
         /// </summary>
-        TD_8_4_35_TEST_PTX_CPX_POW_S14_TIM_001 reflectionTestObj;
+        QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S14_TIM_001 reflectionTestObj;
         #endregion
 
         #region [Private Variables Declaration]
@@ -55,7 +55,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         #region [Constructor]
         public TD_8_4_36_TEST_PTX_CPX_POW_S14_TIM_001()
         {
-            reflectionTestObj = new TD_8_4_35_TEST_PTX_CPX_POW_S14_TIM_001();
+            reflectionTestObj = new QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S14_TIM_001();
             this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             this._qivalidation = new List<QIvalidationhelper>();
         }

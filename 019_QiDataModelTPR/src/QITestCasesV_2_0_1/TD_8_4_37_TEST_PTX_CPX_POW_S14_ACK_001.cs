@@ -16,7 +16,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         /// The earlier-version test that does the work. One instance is made per wrapper and reused
         /// on every run.
         /// </summary>
-        TD_8_4_36_TEST_PTX_CPX_POW_S14_ACK_001 reflectionTestObj;
+        QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S14_ACK_001 reflectionTestObj;
         #endregion
 
         #region [Private Variables Declaration]
@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         #region [Constructor]
         public TD_8_4_37_TEST_PTX_CPX_POW_S14_ACK_001()
         {
-            reflectionTestObj = new TD_8_4_36_TEST_PTX_CPX_POW_S14_ACK_001();
+            reflectionTestObj = new QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_Tests.TEST_PTX_CPX_POW_S14_ACK_001();
             this.m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             this._qivalidation = new List<QIvalidationhelper>();
         }

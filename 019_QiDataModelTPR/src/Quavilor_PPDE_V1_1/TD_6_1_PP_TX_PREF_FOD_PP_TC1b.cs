@@ -334,7 +334,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             // loop stops at index 1, so entry 0 is never examined.
                             for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                             {
-                                if ((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == (int)BrivatraBoardMsgType.Monitor_Vin_Vout_Current)
+                                if ((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == (int)MsgType.Monitor_Vin_Vout_Current)
                                 {
                                     detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
                                     if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.FixedQI)
@@ -447,7 +447,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                     if (VINRegRequest.TestResult == TestResult.PASS)
                     {
-                        int index = qIvalidationhelper.FWassersionMsgs.FindIndex(x => (int)x.msgType == (int)BrivatraBoardMsgType.Start_Power_Transfer);
+                        int index = qIvalidationhelper.FWassersionMsgs.FindIndex(x => (int)x.msgType == (int)MsgType.Start_Power_Transfer);
                         // The 100 mA step is searched for after Start_Power_Transfer. An exact
                         // constant-current 100 mA message is preferred, with 98–102 mA accepted as
                         // a fallback.

@@ -488,4 +488,28 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
     {
         public const int None = 0;
     }
+
+    /// <summary>Capture sub-sample setting passed to Start_Service: MainParameters is the default of 223 the PPDE tests use.</summary>
+    public enum SectionID_PPE
+    {
+        MainParameters = 223
+    }
+
+    /// <summary>Tester test ID of startTestCaseQuavilorPpdeV110: the PPDE tests start test 1.</summary>
+    public enum TestPhase
+    {
+        PPE_Test = 1
+    }
+
+    /// <summary>Offset in ns from the operating period that splits modulated from unmodulated cycles, as in the MP_TX_COM_MOD_TC1 tests.</summary>
+    public enum PwrThreshold
+    {
+        mW = -15
+    }
+
+    /// <summary>Indent level of a result row that reports a failed measurement, as the other tests give it.</summary>
+    public enum FailureTypeEnum
+    {
+        FAIL_UNDEFINED = 0
+    }
 }

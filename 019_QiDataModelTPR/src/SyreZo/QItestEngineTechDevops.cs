@@ -132,7 +132,7 @@ namespace QiDataModelTPR.SyreZo
                                             testObj.TestResultObject.UpdateTestResult(TestResult.Aborted);
                                             QIHelper.stopTestCase_CoilDetectionMismatch = false; //setting it back to false
                                         }
-                                        else if (ObjCommunication.objhelper.CheckPingInTrace(testObj.TestResultObject, testCase.qIvalidationhelpers))
+                                        else if (ObjCommunication.objhelper.CheckPingInTrace(testObj, testCase.qIvalidationhelpers))
                                         {
                                             // An exception thrown during validation is logged and
                                             // swallowed, so the remaining cases still run. The

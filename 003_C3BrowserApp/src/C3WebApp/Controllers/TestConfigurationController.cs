@@ -149,9 +149,9 @@ namespace C3WebApp.Controllers
         {
             try
             {
-                // In TPT mode the optimum coil value goes to the test configuration model. Every
+                // In the C3 modes the optimum coil value goes to the test configuration model. Every
                 // other mode sends it to the engine's coil position routine.
-                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                     ControllerHelper.C3Engine._TestConfigurationModel.PutOptimum(coilOptimum);
                 else
                     ControllerHelper.C3Engine.PutOptimumCoilPosition(coilOptimum);
@@ -206,7 +206,7 @@ namespace C3WebApp.Controllers
             {
                 // Stopping follows the same mode split as PutOptimum, so a stop reaches the same
                 // component that started the run.
-                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                     ControllerHelper.C3Engine._TestConfigurationModel.StopOptimumCoilPositionExecution();
                 else
                     ControllerHelper.C3Engine.StopOptimumCoilPosition();

@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             // The same arguments are used for the extended ID after the switch. In
                             // both calls, -1 appears in the positions that are not checked.
-                            ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(td_1_11_13_2, EIDinID, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+                            ObjComm.objhelper.Verify_MPP_ExtendedIdentificationPacket(td_1_11_13_2, EIDinID, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                             testobj.AddTest(td_1_11_13_2);
 
                             ///Getting the power negotation
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                             var EIDinIDinpowerPhase = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PING_ID_PktInPow_Ph.qIMsgs, MsgType.MSG_EX_IDENTIFICATION, MsgDecodedEnum.DEC_EID, -1);
                                                                             if (EIDinIDinpowerPhase != null)
                                                                             {
-                                                                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(td_1_11_13_7, EIDinIDinpowerPhase, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+                                                                                ObjComm.objhelper.Verify_MPP_ExtendedIdentificationPacket(td_1_11_13_7, EIDinIDinpowerPhase, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                                                                                 testobj.AddTest(td_1_11_13_7);
 
                                                                                 /// Getting the 360khz negotiation phase

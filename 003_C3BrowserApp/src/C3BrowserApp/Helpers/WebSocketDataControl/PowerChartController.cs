@@ -19,7 +19,7 @@ namespace C3BrowserApp.Helpers.WebSocketDataControl
             {
                 if (subtype == EnumHelper.GetEnumDescription(WebSocketSecondaryKeys.PowerChartObj, true))
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.QI_TPT)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                     {
                         PowerChart = PlotControlTPT.GetLiveModePowerChartData();
                     }

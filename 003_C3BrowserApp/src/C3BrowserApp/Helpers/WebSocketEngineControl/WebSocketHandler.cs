@@ -135,7 +135,7 @@ namespace C3BrowserApp.Helpers.WebSocketEngineControl
                 // power chart data is requested
                 if (type == EnumHelper.GetEnumDescription(WebSocketPrimaryKeys.PowerData, true))
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.QI_TPT)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                     {
                         // to get power chart obj
                         var powerChartObj = PowerChartController.GetPowerchartObject(subtype);

@@ -137,7 +137,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                     {
                         // The second value 1 is the restricted field expected set; -1 values are
                         // passed for the fields not checked here.
-                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(gqiChild2, msg_XID, 254,
+                        ObjComm.objhelper.Verify_MPP_ExtendedIdentificationPacket(gqiChild2, msg_XID, 254,
                             1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                         testobj.AddTest(gqiChild2);
 

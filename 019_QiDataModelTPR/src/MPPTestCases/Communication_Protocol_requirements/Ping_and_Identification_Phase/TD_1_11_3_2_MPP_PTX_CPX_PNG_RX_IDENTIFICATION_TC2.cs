@@ -108,7 +108,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         MsgType.QI_Extended_Identification, MsgDecodedEnum.MPP_Extended_Identification);
                     // msgXID is passed without a null check; a missing message is left to the
                     // helper or to the catch below.
-                    ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(gqiChild1, msgXID, 254, 1, -1, -1, -1, -1, -1
+                    ObjComm.objhelper.Verify_MPP_ExtendedIdentificationPacket(gqiChild1, msgXID, 254, 1, -1, -1, -1, -1, -1
                         , -1, -1, -1, -1, -1, -1);
                     // Everything after this depends on the first XID having passed; otherwise
                     // child 1 is reported as Error with no further children.
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                             QIMsg msghostxid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(next128kSeq.qIMsgs,
                                 MsgType.QI_Extended_Identification, MsgDecodedEnum.MPP_Extended_Identification);
                             if (msghostxid != null)
-                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(gqiChild2, msghostxid, 254,
+                                ObjComm.objhelper.Verify_MPP_ExtendedIdentificationPacket(gqiChild2, msghostxid, 254,
                                     1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                             else
                             {

@@ -117,7 +117,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         MsgType.QI_Extended_Identification, MsgDecodedEnum.QI_Extended_Identification);
 
                     if (msg_XID != null)
-                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(gqiChild2, msg_XID, 254,
+                        ObjComm.objhelper.Verify_MPP_ExtendedIdentificationPacket(gqiChild2, msg_XID, 254,
                             0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                     else
                     {

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         MsgType.QI_Extended_Identification, MsgDecodedEnum.MPP_Extended_Identification);
                     // Restricted value 0 is expected, as in the third case.
                     if(msgXID != null)
-                        ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(gqiChild2, msgXID, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+                        ObjComm.objhelper.Verify_MPP_ExtendedIdentificationPacket(gqiChild2, msgXID, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                     else
                     {
                         gqiChild2.UpdateTestResult(TestResult.Error);

@@ -107,11 +107,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             {
                 string strLimit = ", Limit[t_ramp ≤ 12ms]";
                 double avgVrect, minLimit, vrectHigh, maxTime;
-                avgVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Measurement.vRect, pingPacket.dStartTime, ssPacket.dStartTime - pingPacket.dStartTime, out minLimit, out vrectHigh, out _, out maxTime);
+                avgVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, pingPacket.dStartTime, ssPacket.dStartTime - pingPacket.dStartTime, out minLimit, out vrectHigh, out _, out maxTime);
                 /* Take the FIRST crossing over point, because we need to consider the first instance
                  * where it crosses the vrect_peak x 0.95 and not when it's staying at that level for
                  * t_ramp measurement. */
-                var Vrect_avgStartTime = FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)Measurement.vRect, pingPacket.dStartTime, vrectHigh * 0.95, 0, true);
+                var Vrect_avgStartTime = FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)MeasurementChannels.Rectified_Voltage, pingPacket.dStartTime, vrectHigh * 0.95, 0, true);
                 // Seconds to milliseconds: a crossing 0.0085 s after the packet start gives 8.5
                 // ms.
                 double t_rampresult = (Vrect_avgStartTime - pingPacket.dStartTime) * 1000;
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
             // Averages Vrect over 2 ms starting 0.1 ms into the window; for a packet at 1.000 s
             // that is 0.9891 s to 1.0111 s... over 0.9891 to 0.9911 s.
-            double avgVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)Measurement.vRect, startTime + 0.0001, AvgRange); //2ms
+            double avgVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, startTime + 0.0001, AvgRange); //2ms
 
             // Strict bounds: exactly 4 V or 19 V is a Fail.
             if (avgVrect > 4 && avgVrect < 19)

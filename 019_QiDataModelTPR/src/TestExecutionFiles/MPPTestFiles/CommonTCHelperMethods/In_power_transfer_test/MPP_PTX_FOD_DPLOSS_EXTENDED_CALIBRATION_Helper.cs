@@ -345,7 +345,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
         {
             // The last Stabilization_Ideal assertion is used, and the first PLA_2 that starts
             // after it supplies PRECT.
-            var StabilizationMsgIdeal = QiPktData.FWassersionMsgs.FindLast(x =>x.msgType==AssertionMsgType.Stabilization_Ideal);
+            var StabilizationMsgIdeal = QiPktData.FWassersionMsgs.FindLast(x =>x.msgType==MsgType.Stabilization_Ideal);
             var MPPpowertransferPhase= ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, StartPowerLevel: 0, EndPowerLevel: 0, MsgType.PLA_1, AltPowerProtocol: AltPowerProtocol.MPP);
             QIMsg PLA_2 = null;
             if (MPPpowertransferPhase != null)

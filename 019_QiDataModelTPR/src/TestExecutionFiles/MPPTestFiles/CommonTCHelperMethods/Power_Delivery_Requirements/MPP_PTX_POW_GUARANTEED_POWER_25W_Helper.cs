@@ -436,7 +436,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.P
             // If FWassersionMsgs is null, XceIdealMsgs is null and the Count check below throws;
             // this runs before the try block in ValidateSubTest, so the exception reaches its
             // caller and no sub-results are written.
-            var XceIdealMsgs = Qipktdata.FWassersionMsgs?.Where(x => x.msgType == AssertionMsgType.QUIETL_PLA_XCE_IDEAL || x.msgType == AssertionMsgType.QUIETM_PLA_XCE_IDEAL).ToList();
+            var XceIdealMsgs = Qipktdata.FWassersionMsgs?.Where(x => x.msgType == MsgType.QUIETL_PLA_XCE_IDEAL || x.msgType == MsgType.QUIETM_PLA_XCE_IDEAL).ToList();
 
             List<AssersionMsg> afterPhaseStable = XceIdealMsgs;
 

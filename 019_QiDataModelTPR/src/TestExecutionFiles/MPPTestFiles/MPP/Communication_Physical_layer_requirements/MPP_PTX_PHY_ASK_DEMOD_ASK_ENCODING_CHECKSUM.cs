@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                                     // This is logged at Error level, but it only records
                                                     // diagnostic context for the timeout check.
                                                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"Message before corrupting XCE: {pwrSgnlRmveMsg.msgType},packet start time{pwrSgnlRmveMsg.dStartTime}");
-                                                    ObjComm.obj_MPPhelper.verify_tTimeout_ParyBits_testcase(testPTxTTimeout, pwrSgnlRmveMsg, xce_2, false, ObjComm);
+                                                    ObjComm.obj_MPPhelper.verify_tTimeout_ParyBits_testcase(testPTxTTimeout, pwrSgnlRmveMsg, xce_2, false, testCase.m_MeasurementObj);
                                                 }
                                                 else
                                                 {

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     if (Irect_Assertion != null)
                     {
                         //get Load ramp to 1071mA
-                        AssersionMsg asMsg = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > Irect_Assertion.iMsgInd && x.msgType == AssertionMessageType.ASSERTION_SOURCE_TO_RX_POWER_FULL));
+                        AssersionMsg asMsg = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > Irect_Assertion.iMsgInd && x.msgType == MsgType.ASSERTION_SOURCE_TO_RX_POWER_FULL));
                         if (asMsg != null)
                         {
                             #region Ramp to 15W
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             #region Check for stable power transfer
                             // Closed loop is taken as reached at the first VREGBOOST_IDEAL
                             // assertion after the full power assertion.
-                            AssersionMsg loadRamp_Assertionmsg = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > asMsg.iMsgInd && x.msgType == AssertionMessageType.ASSERTION_CE2RXPOWER_VREGBOOST_IDEAL));
+                            AssersionMsg loadRamp_Assertionmsg = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > asMsg.iMsgInd && x.msgType == MsgType.ASSERTION_CE2RXPOWER_VREGBOOST_IDEAL));
 
 
                             if (loadRamp_Assertionmsg != null)
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                  * Step :	
 									Send XCE with extension header extension parity bits modified
                                 */
-                                AssersionMsg Assertion_parity_Invert = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > pMsgXCE.iMsgInd && x.msgType == AssertionMessageType.ASSERTION_PARITY_INVERT));
+                                AssersionMsg Assertion_parity_Invert = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > pMsgXCE.iMsgInd && x.msgType == MsgType.ASSERTION_PARITY_INVERT));
                                 if (Assertion_parity_Invert != null)
                                 {
                                     /*

@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     AssersionMsg laodRampEnd = null;
                     if (Irect != null)
                     {
-                        laodRampEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == assertionMsgTypes.Rx_IloadasInstructed && x.iMsgInd > Irect.iMsgInd);
+                        laodRampEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Rx_IloadasInstructed && x.iMsgInd > Irect.iMsgInd);
                         if (laodRampEnd != null)
                         {
                             TestResult15WSetup.UpdateTestResult(TestResult.PASS);
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     {
                         // Only the first ExportCarrierFrequency assertion is checked. Later
                         // reconfigurations are ignored.
-                        AssersionMsg match = allassersionMsgs.Find(x => x.msgType == assertionMsgTypes.ExportCarrierFrequency);
+                        AssersionMsg match = allassersionMsgs.Find(x => x.msgType == MsgType.ExportCarrierFrequency);
                         if (match != null)
                         {
                             // Any code other than 2 counts as Incomplete rather than Fail.
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         {
                             // The XCEV assertion must follow the ramp completion, so that the
                             // measurement reflects the configured load.
-                            var xcev = QIPktData.FWassersionMsgs.Find(x => x.msgType == assertionMsgTypes.XCEV_SentReceived && x.iMsgInd > laodRampEnd.iMsgInd);
+                            var xcev = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XCEV_SentReceived && x.iMsgInd > laodRampEnd.iMsgInd);
                             if (xcev != null)
                             {
                                 var qiPkt = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(PtPhase_QiPhase.qIMsgs, xcev);

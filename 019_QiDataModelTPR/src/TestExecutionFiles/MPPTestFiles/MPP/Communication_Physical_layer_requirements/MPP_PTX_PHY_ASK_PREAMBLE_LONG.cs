@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     {
                         // The match on iMsgInd must be strictly greater, so that an instruction
                         // logged before the ramp message is not taken as its completion.
-                        var Irect_after_laodRampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadramp.iMsgInd && x.msgType == assertionMsgTypes.Rx_IloadasInstructed);
+                        var Irect_after_laodRampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadramp.iMsgInd && x.msgType == MsgType.Rx_IloadasInstructed);
                         if (Irect_after_laodRampEnd != null)
                         {
                             TestResult15WSetup.UpdateTestResult(TestResult.PASS);
@@ -242,12 +242,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             #region Configured Load vs RecVtge / Recieved Power
                             // This lookup takes the first Rx_IloadasInstructed in the whole
                             // capture, not the one after the 15000 ramp found above.
-                            var loadRamp = QIPktData.FWassersionMsgs.Find(x => x.msgType == assertionMsgTypes.Rx_IloadasInstructed);
+                            var loadRamp = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Rx_IloadasInstructed);
                             if (loadRamp != null)
                             {
                                 // The XCE exchange must come after the load instruction so that
                                 // the measurement reflects the configured load.
-                                var xcev = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRamp.iMsgInd && x.msgType == assertionMsgTypes.XCEV_SentReceived);
+                                var xcev = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRamp.iMsgInd && x.msgType == MsgType.XCEV_SentReceived);
                                 if (xcev != null)
                                 {
                                     // The stable operating point is the XCE packet in the PT phase

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     if (Irect_assertion != null)
                     {
                         //get Load ramp to 1071mA
-                        AssersionMsg asMsg = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > Irect_assertion.iMsgInd && x.msgType == AssertionMessageType.ASSERTION_SOURCE_TO_RX_POWER_FULL));
+                        AssersionMsg asMsg = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > Irect_assertion.iMsgInd && x.msgType == MsgType.ASSERTION_SOURCE_TO_RX_POWER_FULL));
                         if (asMsg != null)
                         {
                             testresForLoadRampTo15W.UpdateTestResult(TestResult.PASS);
@@ -201,10 +201,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                             //find First xCE after 1071mA in powertransfer phase
 
-                            AssersionMsg asMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == AssertionMessageType.ASSERTION_SOURCE_TO_RX_POWER_FULL);
+                            AssersionMsg asMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.ASSERTION_SOURCE_TO_RX_POWER_FULL);
                             if (asMsg != null)
                             {
-                                AssersionMsg closingLooPResponse = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > asMsg.iMsgInd && x.msgType == AssertionMessageType.ASSERTION_CE2RXPOWER_VREGBOOST_IDEAL);
+                                AssersionMsg closingLooPResponse = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > asMsg.iMsgInd && x.msgType == MsgType.ASSERTION_CE2RXPOWER_VREGBOOST_IDEAL);
                                 if (closingLooPResponse != null)
                                 {
                                     // Searches the outer XCE power transfer phase, which uses the

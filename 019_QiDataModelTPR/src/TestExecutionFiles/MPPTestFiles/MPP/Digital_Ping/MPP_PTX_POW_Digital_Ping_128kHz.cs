@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                         {
                             // Uses the last assessment message logged before the first data
                             // packet, which is the frequency the ping ran at.
-                            Fop = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == AR.MSG_CALC_ASSESMENT_DATA && x.iMsgInd < SignalStrength_1.iMsgInd);
+                            Fop = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == MsgType.MSG_CALC_ASSESMENT_DATA && x.iMsgInd < SignalStrength_1.iMsgInd);
                             if (Fop != null)
                             {
                                 // Rounding to 0.1kHz happens before the strict comparison. For
@@ -137,12 +137,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                                 // The first assessment message after Fop above 150kHz marks the
                                 // switch to 360kHz operation. Fop_2 is then narrowed to messages
                                 // before that switch.
-                                AssersionMsg Fop_360 = QiPktData.FWassersionMsgs.Find(x => x.msgType == AR.MSG_CALC_ASSESMENT_DATA && x.iMsgInd > Fop.iMsgInd && x.F_operatingFreq_kHz > 150);
+                                AssersionMsg Fop_360 = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MSG_CALC_ASSESMENT_DATA && x.iMsgInd > Fop.iMsgInd && x.F_operatingFreq_kHz > 150);
                                 // Without a 360kHz switch, Fop_2 falls back to the last assessment
                                 // message in the capture.
-                                AssersionMsg Fop_2 = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == AR.MSG_CALC_ASSESMENT_DATA);
+                                AssersionMsg Fop_2 = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == MsgType.MSG_CALC_ASSESMENT_DATA);
                                 if (Fop_360 != null)
-                                    Fop_2 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > Fop.iMsgInd && x.msgType == AR.MSG_CALC_ASSESMENT_DATA && x.iMsgInd < Fop_360.iMsgInd);
+                                    Fop_2 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > Fop.iMsgInd && x.msgType == MsgType.MSG_CALC_ASSESMENT_DATA && x.iMsgInd < Fop_360.iMsgInd);
 
                                 QIPhaseControl next_ping_phase = null;
                                 if (Fop_2 != null)

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
 
                             // The last assessment message before the data packet gives the 360kHz
                             // ping frequency.
-                            AssersionMsg Fop = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == AR.MSG_CALC_ASSESMENT_DATA && x.iMsgInd < msgSS.iMsgInd);
+                            AssersionMsg Fop = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == MsgType.MSG_CALC_ASSESMENT_DATA && x.iMsgInd < msgSS.iMsgInd);
                             if (Fop != null)
                             {
                                 // Rounding to 0.01kHz happens before the strict comparison. The

@@ -96,10 +96,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, Negotiation.index, 0, MsgType.NCAE);
                             if (MPP_PT_Phase != null)
                             {
-                                AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == FWAssersion.LoadRampEnd);
+                                AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRampEnd);
                                 if (loadrampEnd != null)
                                 {
-                                    AssersionMsg xlost = QIPktData.FWassersionMsgs.Find(x => x.msgType == FWAssersion.xlost && x.iMsgInd > loadrampEnd.iMsgInd);
+                                    AssersionMsg xlost = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.xlost && x.iMsgInd > loadrampEnd.iMsgInd);
                                     if (xlost != null)
                                     {
                                         QIMsg XCE = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(MPP_PT_Phase.qIMsgs, xlost);

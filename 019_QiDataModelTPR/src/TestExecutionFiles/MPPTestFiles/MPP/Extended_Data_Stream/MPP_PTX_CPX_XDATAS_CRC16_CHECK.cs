@@ -103,10 +103,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             {
                                 // First() throws on an empty phase message list, which lands in
                                 // the catch block.
-                                var loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == AssersionMsg.LoadRampEnd);
+                                var loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRampEnd);
                                 if(loadrampEnd != null)
                                 {
-                                    var NDP = QIPktData.FWassersionMsgs.Find(x => (x.msgType == AssersionMsg.XCEValidationings) && (x.iMsgInd > loadrampEnd.iMsgInd));
+                                    var NDP = QIPktData.FWassersionMsgs.Find(x => (x.msgType == MsgType.XCEValidationings) && (x.iMsgInd > loadrampEnd.iMsgInd));
                                     if (NDP != null)
                                     {
                                         var XCE = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(MPP_PT_Phase.qIMsgs, NDP);

@@ -122,12 +122,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                 // far remain.
                                 AssersionMsg? loadrampEnd = QIPktData.FWassersionMsgs.Find(x =>
                                                             x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd
-                                                            && (int)x.msgType == (int)AssertionMsgTypeEnum.LOAD_RAMP_END);
+                                                            && (int)x.msgType == (int)MsgType.LOAD_RAMP_END);
                                 if (loadrampEnd is not null)
                                 {
                                     // Find returns the earliest ideal operating point after the
                                     // ramp end. Later points are not considered.
-                                    AssersionMsg? Ideal_assertion = QIPktData.FWassersionMsgs.Find(x => (int)x.msgType == (int)AssertionMsgTypeEnum.IDEAL_OP && x.iMsgInd > loadrampEnd.iMsgInd);
+                                    AssersionMsg? Ideal_assertion = QIPktData.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.IDEAL_OP && x.iMsgInd > loadrampEnd.iMsgInd);
                                     if (Ideal_assertion is not null)
                                     {
                                         var xcemsg3 = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(MPP_PT_Phase.qIMsgs, Ideal_assertion);
@@ -439,10 +439,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             {
                                 AssersionMsg? loadrampEnd = QIPktData.FWassersionMsgs.Find(x =>
                                                             x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd
-                                                            && (int)x.msgType == (int)AssertionMsgTypeEnum.LOAD_RAMP_END);
+                                                            && (int)x.msgType == (int)MsgType.LOAD_RAMP_END);
                                 if (loadrampEnd is not null)
                                 {
-                                    AssersionMsg? Ideal_assertion = QIPktData.FWassersionMsgs.Find(x => (int)x.msgType == (int)AssertionMsgTypeEnum.IDEAL_OP && x.iMsgInd > loadrampEnd.iMsgInd);
+                                    AssersionMsg? Ideal_assertion = QIPktData.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.IDEAL_OP && x.iMsgInd > loadrampEnd.iMsgInd);
                                     if (Ideal_assertion is not null)
                                     {
                                         var xcemsg3 = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(MPP_PT_Phase.qIMsgs, Ideal_assertion);

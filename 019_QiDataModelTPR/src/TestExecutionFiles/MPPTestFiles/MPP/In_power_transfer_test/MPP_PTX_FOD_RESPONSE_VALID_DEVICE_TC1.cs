@@ -164,14 +164,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 testobj.AddTest(tVerifypowersignalToRemain);
 
                                 //verify Control stabilization after Load end
-                                AssersionMsg LOadEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == AssertionType.Iout_Zero_877);
+                                AssersionMsg LOadEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Iout_Zero_877);
                                 if (LOadEnd != null)
                                 {
                                     QIMsg XCEXpert360_behaves_before_load = null;
                                     // Control counts as stabilized only by an XCE ideal assertion
                                     // that starts after the output current reached zero at the end
                                     // of the load ramp.
-                                    AssersionMsg behaves_after_Load_end = QIPktData.FWassersionMsgs.Find(x => ((x.dStartTime > LOadEnd.dStartTime) && x.msgType == AssertionType.XCE_Ideal));
+                                    AssersionMsg behaves_after_Load_end = QIPktData.FWassersionMsgs.Find(x => ((x.dStartTime > LOadEnd.dStartTime) && x.msgType == MsgType.XCE_Ideal));
 
                                     if (behaves_after_Load_end == null)
                                     {
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         // The foreign-object offset must be applied after control
                                         // stabilized; if it was not, the PLA response cannot be
                                         // judged and validation stops.
-                                        AssersionMsg MPP_FOD = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > XCEXpert360_behaves_before_load.dStartTime && x.msgType == AssertionType.Power_Offset);
+                                        AssersionMsg MPP_FOD = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > XCEXpert360_behaves_before_load.dStartTime && x.msgType == MsgType.Power_Offset);
 
                                         if (MPP_FOD == null)
                                         {
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                 // after the loop it holds the offsets from the last
                                                 // iteration that ran this branch; the offset check
                                                 // further down reads MppFod[0] from that list.
-                                                MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < msgPLAPackets[i].dStartTime && x.msgType == AssertionType.Power_Offset);
+                                                MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < msgPLAPackets[i].dStartTime && x.msgType == MsgType.Power_Offset);
                                                 if (MppFod.Count == 0)
                                                 {
                                                     tVerifyPrect_received.UpdateTestResult(TestResult.Error);

@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             // The frequency must come from after the XID, so it belongs to the 128
                             // kHz operation before the switch. Depth entries are excluded because
                             // they are not frequency readings.
-                            var Operatingfreq = QIPktData.FWassersionMsgs.Find(x => x.msgType == AssersionType.V2_S5_FOP && !x.MsgDesc.Contains("Depth") && x.iMsgInd > Msg_XID.iMsgInd);
+                            var Operatingfreq = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.V2_S5_FOP && !x.MsgDesc.Contains("Depth") && x.iMsgInd > Msg_XID.iMsgInd);
                             if (Operatingfreq != null)
                             {
                                 // Rounding to 3 decimals only affects the logged value; 128.4996
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                 // The FOP2 reading is the first frequency after the
                                                                 // EPT packet, so it reflects operation after the
                                                                 // switch.
-                                                                var Msg_FOP = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > EPT_Rep.iMsgInd) && (x.msgType == AssersionType.V2_S5_FOP) && !x.MsgDesc.Contains("Depth"));
+                                                                var Msg_FOP = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > EPT_Rep.iMsgInd) && (x.msgType == MsgType.V2_S5_FOP) && !x.MsgDesc.Contains("Depth"));
                                                                 if (Msg_FOP != null)
                                                                 {
                                                                     // Pass needs the reading strictly inside 359.4 to

@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                                         // Find gives null when the element is missing, and the
                                         // ParamValue read below then throws into the catch,
                                         // leaving t4 and t5 unreported.
-                                        AssertionMsgElement AsnMsgEngStatus = msgShrtCntrl.assertionMsgElements.Find(x => x.msgDecoded == AssertionCenter.ShortSM_NoAck);
+                                        AssertionMsgElement AsnMsgEngStatus = msgShrtCntrl.assertionMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.ShortSM_NoAck);
                                         // ParamValue 2 means the rectifier load is shorted; any
                                         // other value fails t4, but t5 is still measured.
                                         if (AsnMsgEngStatus.ParamValue == 2) // TPR Rectifier load shorted
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                                         AssersionMsg AsnMsgEngLast_TPRCoilCurrent = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.FODandShortCircuitAssertionInformation && x.iMsgInd > msgShrtCntrl.iMsgInd);
                                         if (AsnMsgEngLast_TPRCoilCurrent != null)
                                         {
-                                            AssertionMsgElement AsnMsgEng_TPRCoilCurrent = AsnMsgEngLast_TPRCoilCurrent.assertionMsgElements.Find(x => x.msgDecoded == AssertionCenter.Short_TPRcoilCurrent);
+                                            AssertionMsgElement AsnMsgEng_TPRCoilCurrent = AsnMsgEngLast_TPRCoilCurrent.assertionMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Short_TPRcoilCurrent);
                                             if (AsnMsgEng_TPRCoilCurrent != null)
                                             {
                                                 double dTPRCoilCurrentValue = AsnMsgEng_TPRCoilCurrent.DecodedVal;

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                     if (qIPhase_PTX != null)
                     {
                         // verify pwr Stability...
-                        AssersionMsg XCE_Ideal_assertion = QiPktData.FWassersionMsgs.Find((x => ((x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd) && (x.msgType == QI_MESSAGE_TYPE.QI_ASSERTION_IDEAL_POWER_TRANSFER))));
+                        AssersionMsg XCE_Ideal_assertion = QiPktData.FWassersionMsgs.Find((x => ((x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd) && (x.msgType == MsgType.QI_ASSERTION_IDEAL_POWER_TRANSFER))));
                         if (XCE_Ideal_assertion != null)
                         {
                             control_Stability_Verification.UpdateTestResult(TestResult.PASS);
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                             // Dither-info assertions whose description contains "Depth" are
                             // skipped, and the first one after stabilisation with period data is
                             // taken.
-                            AssersionMsg msgFrequencyValues = QiPktData.FWassersionMsgs.Find((x => (x.msgType == QI_MESSAGE_TYPE.QI_ASSERTION_DITHER_INFO && x.iMsgInd > XCE_Ideal_assertion.iMsgInd && !x.MsgDesc.Contains("Depth") && x.Fop_Tperiod.Count > 0)));                            
+                            AssersionMsg msgFrequencyValues = QiPktData.FWassersionMsgs.Find((x => (x.msgType == MsgType.QI_ASSERTION_DITHER_INFO && x.iMsgInd > XCE_Ideal_assertion.iMsgInd && !x.MsgDesc.Contains("Depth") && x.Fop_Tperiod.Count > 0)));                            
                             // At least 16 periods are needed because the glitch filter and its
                             // fallback both work on 16-sample windows.
                             if (msgFrequencyValues != null && msgFrequencyValues.Fop_Tperiod.Count >= 16)

@@ -93,13 +93,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                         // This last ideal-power assertion is used only to locate the
                         // power-transfer phase. It is replaced below by the first one after the
                         // load ramp.
-                        AssersionMsg XCE_Ideal_assertion = QiPktData.FWassersionMsgs.FindLast((x => x.msgType == QI_MESSAGE_TYPE.QI_ASSERTION_IDEAL_POWER_TRANSFER));
+                        AssersionMsg XCE_Ideal_assertion = QiPktData.FWassersionMsgs.FindLast((x => x.msgType == MsgType.QI_ASSERTION_IDEAL_POWER_TRANSFER));
 
 
 
 
 
-                        AssersionMsg msgLoadStep = QiPktData.FWassersionMsgs.Find((x => (x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd) && (x.msgType == QI_MESSAGE_TYPE.QI_ASSERTION_PWR_CONSISTENCY_CHECK)));
+                        AssersionMsg msgLoadStep = QiPktData.FWassersionMsgs.Find((x => (x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd) && (x.msgType == MsgType.QI_ASSERTION_PWR_CONSISTENCY_CHECK)));
                         QIPhaseControl qIPhase_PT = null;
                         if (XCE_Ideal_assertion != null)
                             qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, XCE_Ideal_assertion, Phase_Type.PHASE_POWER_TRANSFER);
@@ -111,12 +111,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
 
                         if (qIPhase_PT != null)
                         {
-                            AssersionMsg msgLoadRampEnd = QiPktData.FWassersionMsgs.Find((x => ((x.msgType == QI_MESSAGE_TYPE.QI_ASSERTION_PWR_CONSISTENCY_CHECK) && (x.iMsgInd > qIPhase_PT.qIMsgs.First().iMsgInd))));
+                            AssersionMsg msgLoadRampEnd = QiPktData.FWassersionMsgs.Find((x => ((x.msgType == MsgType.QI_ASSERTION_PWR_CONSISTENCY_CHECK) && (x.iMsgInd > qIPhase_PT.qIMsgs.First().iMsgInd))));
                             if (msgLoadRampEnd != null)
                             {
                                 // Stability is judged only after the load ramp has ended, so an
                                 // assertion from before the ramp cannot pass this step.
-                                XCE_Ideal_assertion = QiPktData.FWassersionMsgs.Find((x => ((x.msgType == QI_MESSAGE_TYPE.QI_ASSERTION_IDEAL_POWER_TRANSFER) && (x.iMsgInd > msgLoadRampEnd.iMsgInd))));
+                                XCE_Ideal_assertion = QiPktData.FWassersionMsgs.Find((x => ((x.msgType == MsgType.QI_ASSERTION_IDEAL_POWER_TRANSFER) && (x.iMsgInd > msgLoadRampEnd.iMsgInd))));
                                 if (XCE_Ideal_assertion != null)
                                 {
                                     // The last forward-active packet before the stable assertion

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 string timeformat = "##.##0";
 
                 // check negotiation phase 
-                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase, 0, 0, new MsgType?(MsgType.ASSERTION_PP_STATE), 0);
+                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase, 0, 0, MsgType.ASSERTION_PP_STATE, 0);
                 if (qIPhase_Neg != null)
                 {
                     // Both assertions are searched only after the negotiation phase starts, so

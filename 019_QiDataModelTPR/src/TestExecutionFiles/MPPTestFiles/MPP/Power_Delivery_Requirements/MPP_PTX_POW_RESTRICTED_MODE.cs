@@ -306,7 +306,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         testobj.AddTest(res_status, true);
 
                                         //TC start from load ramp
-                                        IEnumerable<QIMsg> lst_CE_2mins = PT_Phase_1.qIMsgs.FindAll(x => x.iMsgInd > loadRamp.iMsgInd
+                                        List<QIMsg> lst_CE_2mins = PT_Phase_1.qIMsgs.FindAll(x => x.iMsgInd > loadRamp.iMsgInd
                                                                                                     && x.msgType == MsgType.CE
                                                                                                     && x.iMsgInd < msg_xce_ideal_last.iMsgInd);
                                         if (lst_CE_2mins.Count() >= 40)

@@ -90,10 +90,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 QIPhaseControl PT_QIPhase_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.XCE, 0);
                 if (PT_QIPhase_360 != null)
                 {
-                    var LoadRamp = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > PT_QIPhase_360.qIMsgs.First().iMsgInd && x.msgType == AssersionMessage.GE_t_LOAD_RAMP_END);
+                    var LoadRamp = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > PT_QIPhase_360.qIMsgs.First().iMsgInd && x.msgType == MsgType.GE_t_LOAD_RAMP_END);
                     if (LoadRamp != null)
                     {
-                        var PtxModeXceIdeal = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == AssersionMessage.XCE_IDEAL);
+                        var PtxModeXceIdeal = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.XCE_IDEAL);
                         if (PtxModeXceIdeal != null)
                         {
                             double vrectmin = 0, vrectmax = 0, _Temp_measured_vrect_min = 0, _Temp_measured_vrect_max = 0;
@@ -118,12 +118,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 List<AssersionMsg> MppFod = new List<AssersionMsg>();
                                 // Repeats the same XCE_IDEAL search done above with the same
                                 // condition, so in practice this is always non-null here.
-                                var xceivalLast = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == AssersionMessage.XCE_IDEAL);
+                                var xceivalLast = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.XCE_IDEAL);
                                 if (xceivalLast != null)
                                 {
                                     // FOD packet-received assertions are selected by start time
                                     // after XCE_IDEAL, not by message index.
-                                    MppFod = QiPktData.FWassersionMsgs.FindAll(x => x.dStartTime > xceivalLast.dStartTime && x.msgType == AssersionMessage.MPP_FOD_PacketReceived);
+                                    MppFod = QiPktData.FWassersionMsgs.FindAll(x => x.dStartTime > xceivalLast.dStartTime && x.msgType == MsgType.MPP_FOD_PacketReceived);
                                     List<QIMsg> PLApackets = new List<QIMsg>();
                                     if (MppFod.Count > 0)
                                         PLApackets = PT_QIPhase_360.qIMsgs.FindAll(x => x.dStartTime > MppFod.First().dStartTime && x.msgType == MsgType.PowerBasedAlignmentData);
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                             // Takes the latest RMS voltage report that ends no
                                             // later than this PLA packet starts.
-                                            var recRms = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd > lastindex && x.msgType == AssersionMessage.MPP_FOD_VoltageData && x.dStopTime <= PLApackets[i].dStartTime);
+                                            var recRms = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd > lastindex && x.msgType == MsgType.MPP_FOD_VoltageData && x.dStopTime <= PLApackets[i].dStartTime);
                                             if (recRms != null)
                                             {
                                                 receivedRmsVoltage = recRms.rmsVoltage;

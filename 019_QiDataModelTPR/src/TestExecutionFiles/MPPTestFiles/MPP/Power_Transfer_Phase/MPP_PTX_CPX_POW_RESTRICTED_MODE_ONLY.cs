@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             // FindLast takes the last load step end strictly between the first and
                             // last message of the power transfer phase, so stability is judged
                             // after the final load change, not the first.
-                            AssersionMsg loadRampEnd = (((QiPktData.FWassersionMsgs).FindLast((AssersionMsg x) => x.iMsgInd > PT_Phase_1.qIMsgs.First().iMsgInd && x.msgType == FWAssertionEnum.LoadStepEnd && x.iMsgInd < PT_Phase_1.qIMsgs.Last().iMsgInd)));
+                            AssersionMsg loadRampEnd = (((QiPktData.FWassersionMsgs).FindLast((AssersionMsg x) => x.iMsgInd > PT_Phase_1.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadStepEnd && x.iMsgInd < PT_Phase_1.qIMsgs.Last().iMsgInd)));
                             //
                             // power transfer phase stability
                             //
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // Stability is taken as the first receiver message end after the
                                 // load step; the stabilized time reported is that assertion's
                                 // start time.
-                                AssersionMsg ce_ideal = (((QiPktData.FWassersionMsgs).Find((AssersionMsg x) => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == FWAssertionEnum.PrxMsgReceivedEnd)));
+                                AssersionMsg ce_ideal = (((QiPktData.FWassersionMsgs).Find((AssersionMsg x) => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == MsgType.PrxMsgReceivedEnd)));
                                 if (ce_ideal != null)
                                 {
                                     _PowerStateObt_Pkt_obj.UpdateTestResult(TestResult.PASS);
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     //
                                     // FOP range
                                     //
-                                    AssersionMsg fopPkt = (((QiPktData.FWassersionMsgs).Find((AssersionMsg x) => x.iMsgInd > ce_ideal.iMsgInd && x.msgType == FWAssertionEnum.MPPFSKMsgReceived)));
+                                    AssersionMsg fopPkt = (((QiPktData.FWassersionMsgs).Find((AssersionMsg x) => x.iMsgInd > ce_ideal.iMsgInd && x.msgType == MsgType.MPPFSKMsgReceived)));
                                     if (fopPkt != null)
                                     {
                                         double operatingFreq = Math.Round(fopPkt.F_operatingFreq_kHz, 2);

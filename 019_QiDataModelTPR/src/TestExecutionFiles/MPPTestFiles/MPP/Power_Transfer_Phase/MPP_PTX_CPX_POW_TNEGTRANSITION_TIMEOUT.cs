@@ -235,13 +235,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         // The load ramp end is searched for strictly inside the power phase's
                         // message range, and the last such assertion is used. An earlier ramp in
                         // the same phase is ignored.
-                        AssersionMsg loadRampEnd = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd > PT_Phase_1.qIMsgs.First().iMsgInd && x.msgType == AssersionMsgType.LoadRampFinished && x.iMsgInd < PT_Phase_1.qIMsgs.Last().iMsgInd);
+                        AssersionMsg loadRampEnd = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd > PT_Phase_1.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRampFinished && x.iMsgInd < PT_Phase_1.qIMsgs.Last().iMsgInd);
 
                         if (loadRampEnd != null)
                         {
                             // The power transfer assertion must come after the load ramp end. Its
                             // timestamp is what the report gives as the moment power stabilized.
-                            AssersionMsg powerXferMsg = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == AssersionMsgType.PowerXferPhase);
+                            AssersionMsg powerXferMsg = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == MsgType.PowerXferPhase);
 
                             if (powerXferMsg != null)
                             {

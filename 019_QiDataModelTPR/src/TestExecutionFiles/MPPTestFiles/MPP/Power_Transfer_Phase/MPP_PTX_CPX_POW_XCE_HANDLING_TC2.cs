@@ -106,12 +106,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     // The load ramp has to come after the first packet of the power transfer
                     // phase. If none is found, only the target-load result is reported as a tester
                     // error.
-                    AssersionMsg LoadRamp = QiPktData.FWassersionMsgs.Find(x =>x.iMsgInd> pt_phase.qIMsgs.First().iMsgInd && x.msgType == (int)FwAssertionEnum.LoadRamping);//Find load ramp assertion
+                    AssersionMsg LoadRamp = QiPktData.FWassersionMsgs.Find(x =>x.iMsgInd> pt_phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRamping);//Find load ramp assertion
                     if (LoadRamp != null)
                     {
                         // The XCE_Ideal assertion is compared as a double here, while LoadRamping
                         // above is compared as an int. Both comparisons match by enum value.
-                        AssersionMsg xce_ideal= QiPktData.FWassersionMsgs.Find(x => x.msgType == (double)FwAssertionEnum.XCE_Ideal && x.iMsgInd >LoadRamp.iMsgInd);//Find xceideal assertion after load ramp
+                        AssersionMsg xce_ideal= QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XCE_Ideal && x.iMsgInd >LoadRamp.iMsgInd);//Find xceideal assertion after load ramp
                         if (xce_ideal != null)
                         {
                             QIMsg xce = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(pt_phase.qIMsgs, xce_ideal);// fetch xcev packet

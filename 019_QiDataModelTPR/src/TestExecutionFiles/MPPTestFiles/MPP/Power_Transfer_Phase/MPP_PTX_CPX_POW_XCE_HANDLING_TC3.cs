@@ -99,10 +99,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     }
                     // If no load ramp follows the start of the power transfer phase, only a
                     // target-load tester error is reported.
-                    AssersionMsg LoadRamp = QiPktData.FWassersionMsgs.Find(x =>x.iMsgInd> pt_phase.qIMsgs.First().iMsgInd && x.msgType == (int)FwAssertionEnum.LoadRamping);//Find load ramp assertion
+                    AssersionMsg LoadRamp = QiPktData.FWassersionMsgs.Find(x =>x.iMsgInd> pt_phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRamping);//Find load ramp assertion
                     if (LoadRamp != null)
                     {
-                        AssersionMsg xce_ideal = QiPktData.FWassersionMsgs.Find(x => x.msgType == (double)FwAssertionEnum.XCE_Ideal && x.iMsgInd > LoadRamp.iMsgInd);//Find xceideal assertion after load ramp
+                        AssersionMsg xce_ideal = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XCE_Ideal && x.iMsgInd > LoadRamp.iMsgInd);//Find xceideal assertion after load ramp
                         if (xce_ideal != null)
                         {
                             QIMsg xce = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(pt_phase.qIMsgs, xce_ideal);// fetch xcev packet

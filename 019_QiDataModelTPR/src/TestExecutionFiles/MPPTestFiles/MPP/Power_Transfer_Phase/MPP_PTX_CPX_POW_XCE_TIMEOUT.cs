@@ -104,10 +104,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 {
                     // The load-ramp-end assertion must come after the first message of that phase,
                     // compared by message index and not by time.
-                    var loadRampEndAssertion = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_360_PT.qIMsgs.First().iMsgInd && x.msgType == AssersionMessage.GE_t_LOAD_RAMP_END);
+                    var loadRampEndAssertion = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_360_PT.qIMsgs.First().iMsgInd && x.msgType == MsgType.GE_t_LOAD_RAMP_END);
                     if (loadRampEndAssertion != null)
                     {
-                        var xceIdealAssertion = QiPktData.FWassersionMsgs.Find(X => X.iMsgInd > loadRampEndAssertion.iMsgInd && X.msgType == AssersionMessage.XCE_IDEAL);
+                        var xceIdealAssertion = QiPktData.FWassersionMsgs.Find(X => X.iMsgInd > loadRampEndAssertion.iMsgInd && X.msgType == MsgType.XCE_IDEAL);
                         if (xceIdealAssertion != null)
                         {
                             // The XCE packet just before the XCE_IDEAL assertion is the reference

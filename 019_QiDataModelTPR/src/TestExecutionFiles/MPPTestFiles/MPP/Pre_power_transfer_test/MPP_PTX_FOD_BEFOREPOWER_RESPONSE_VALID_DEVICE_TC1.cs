@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                     test2.UpdateTestResult(TestResult.Pass1);
                                     test2.UpdateTestDesc("PTx does not remove the power signal");
                                     testobj.AddTest(test2, TestAddOptions.UseTestResultVal);
-                                    AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == QiControllerMsgType.MPP_LOAD_END);                                    
+                                    AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MPP_LOAD_END);                                    
 
                                     if (msgLOadEnd != null)
                                     {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                         // Stabilization counts only if the RxVoltageStable
                                         // assertion comes after the load ramp ended. An earlier
                                         // one would not reflect the configured load.
-                                        AssersionMsg msg_Stabilize = QIPktData.FWassersionMsgs.Find(x => x.dStartTime>msgLOadEnd.dStartTime &&  (x.msgType == QiControllerMsgType.Protocol_RxVoltageStable) );
+                                        AssersionMsg msg_Stabilize = QIPktData.FWassersionMsgs.Find(x => x.dStartTime>msgLOadEnd.dStartTime &&  (x.msgType == MsgType.Protocol_RxVoltageStable) );
                                         if(msg_Stabilize==null)
                                         {
                                             test1.UpdateTestResult(TestResult.Fail1);
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                             // Only an offset applied after stabilization counts.
                                             // Without one there is nothing for the PLA checks to
                                             // measure against, so validation ends here.
-                                            AssersionMsg msg_ExpectedOffset = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > QIMsg_Stabilize.dStartTime && x.msgType == QiControllerMsgType.MPP_MODULATION_SET_K_OFFSET);
+                                            AssersionMsg msg_ExpectedOffset = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > QIMsg_Stabilize.dStartTime && x.msgType == MsgType.MPP_MODULATION_SET_K_OFFSET);
                                             if (msg_ExpectedOffset == null)
                                             {
                                                 test5.UpdateTestResult(TestResult.Fail1);
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                                 //Finding the last K offset before PLA packet here 
                                                 if (test5.TestResult == TestResult.NA)
                                                 {
-                                                    _recentOffsetAssersionMsgs = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < _PLA_QIMsgs[i].dStartTime && x.msgType == QiControllerMsgType.MPP_MODULATION_SET_K_OFFSET);
+                                                    _recentOffsetAssersionMsgs = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < _PLA_QIMsgs[i].dStartTime && x.msgType == MsgType.MPP_MODULATION_SET_K_OFFSET);
                                                     if (_recentOffsetAssersionMsgs.Count == 0)
                                                     {
                                                         test5.UpdateTestResult(TestResult.Fail1);

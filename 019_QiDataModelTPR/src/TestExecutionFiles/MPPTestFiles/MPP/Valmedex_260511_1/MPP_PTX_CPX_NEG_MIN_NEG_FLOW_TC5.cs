@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_260511_1
                                                                     Test5.UpdateTestResult(TestResult.PASS);
                                                                     testobj.AddTest(Test5, true);
                                                                     // newCfgPhase is computed but never read.
-                                                                    var newCfgPhase = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > EPTRep.iMsgInd && x.msgType == AssersionMsgType.Phase_CFG && !x.MsgDesc.Contains("Depth") );
+                                                                    var newCfgPhase = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > EPTRep.iMsgInd && x.msgType == MsgType.Phase_CFG && !x.MsgDesc.Contains("Depth") );
                                                                     // The 360kHz identification phase must follow the
                                                                     // power transfer phase that held the EPT.
                                                                     var NegotiationPhase_1_15 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDandCfg, PTP.index, 0);

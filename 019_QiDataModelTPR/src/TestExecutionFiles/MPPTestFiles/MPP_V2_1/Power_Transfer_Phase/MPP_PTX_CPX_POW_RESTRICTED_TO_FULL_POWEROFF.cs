@@ -252,12 +252,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         // Only RampEndLoad assertions strictly between the first and last messages
                         // of the power transfer phase count. The last one is taken, so the final
                         // load ramp is judged.
-                        var loadRampEnd = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd > ptTransferPhase.qIMsgs.First().iMsgInd && x.msgType == AssersionMsgEnum.RampEndLoad && x.iMsgInd < ptTransferPhase.qIMsgs.Last().iMsgInd);
+                        var loadRampEnd = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd > ptTransferPhase.qIMsgs.First().iMsgInd && x.msgType == MsgType.RampEndLoad && x.iMsgInd < ptTransferPhase.qIMsgs.Last().iMsgInd);
                         if (loadRampEnd != null)
                         {
                             // This takes the first PTX_POWERIDEAL assertion after the ramp end, so
                             // stability is measured from the end of the last ramp.
-                            var idealPhase = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == AssersionMsgEnum.PTX_POWERIDEAL);
+                            var idealPhase = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRampEnd.iMsgInd && x.msgType == MsgType.PTX_POWERIDEAL);
 
                             if (idealPhase != null)
                             {

@@ -293,7 +293,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         // transfer phase, using message indexes and not times.
                         var loadRampEnd = QiPktData.FWassersionMsgs.FindLast(x =>
                                                (x.iMsgInd > PT_Phase_1.qIMsgs.First().iMsgInd)
-                                                && (x.msgType == FWAssertionEnum.eMPP_LoadRampEnd)
+                                                && (x.msgType == MsgType.eMPP_LoadRampEnd)
                                                 && (x.iMsgInd < PT_Phase_1.qIMsgs.Last().iMsgInd));
 
                         if (loadRampEnd != null)
@@ -302,7 +302,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             // transfer is treated as stabilized.
                             var ce_ideal = QiPktData.FWassersionMsgs.Find(x =>
                                 x.iMsgInd > loadRampEnd.iMsgInd
-                                && x.msgType == FWAssertionEnum.eMPP_CEIdealAssertion);
+                                && x.msgType == MsgType.eMPP_CEIdealAssertion);
 
                             if (ce_ideal != null)
                             {
@@ -346,7 +346,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 testobj.AddTest(db_7, true);
 
                                 //validating 5.1
-                                var FopPacket = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > ce_ideal.iMsgInd && x.msgType == FWAssertionEnum.eMPP_FOPackets);
+                                var FopPacket = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > ce_ideal.iMsgInd && x.msgType == MsgType.eMPP_FOPackets);
                                 // Frequency is taken from the first FOP assertion after
                                 // stabilization, so it reflects steady state.
                                 if (FopPacket != null)

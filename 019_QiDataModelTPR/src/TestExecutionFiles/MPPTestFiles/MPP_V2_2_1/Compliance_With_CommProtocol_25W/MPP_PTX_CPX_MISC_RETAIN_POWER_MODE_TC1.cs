@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 // Picks the first FSK response after the first message of the 360kHz
                 // power-transfer phase. First() throws if that phase has no messages, and the
                 // caller's catch logs it.
-                AssereentMsgs = QiPktData.FWassersionMsgs.FirstOrDefault<AssersionMsg>(x => (x.dStartTime > PTphase360.qIMsgs.First().dStartTime && x.msgType == AssersionMsg.AssersionMsgType.FSK_Response));
+                AssereentMsgs = QiPktData.FWassersionMsgs.FirstOrDefault<AssersionMsg>(x => (x.dStartTime > PTphase360.qIMsgs.First().dStartTime && x.msgType == MsgType.FSK_Response));
             }
             return AssereentMsgs;
         }

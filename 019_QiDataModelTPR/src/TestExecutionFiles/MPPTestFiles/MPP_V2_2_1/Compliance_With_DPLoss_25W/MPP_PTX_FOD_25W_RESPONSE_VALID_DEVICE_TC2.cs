@@ -304,7 +304,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
         {
             // Takes the first stabilisation assertion that is strictly later than the start of the
             // phase. Assertions from before the phase are ignored.
-            AssersionMsg controlStab = QiPktData.FWassersionMsgs.Find(x => x.dStartTime > PTphase360.qIMsgs.First().dStartTime && x.msgType == AssersionMsgType.TEST_CTRL_STABILIZED);
+            AssersionMsg controlStab = QiPktData.FWassersionMsgs.Find(x => x.dStartTime > PTphase360.qIMsgs.First().dStartTime && x.msgType == MsgType.TEST_CTRL_STABILIZED);
 
             return controlStab;
         }
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
         {
             // Stores the assertion into the ref parameter and also returns it, so the caller can
             // both test for null and keep the timing anchor.
-            MPP_FOD = QiPktData.FWassersionMsgs.Find(x => x.dStartTime > PTphase360.qIMsgs.First().dStartTime && x.msgType == AssersionMsgType.TEST_SET_PRTC);
+            MPP_FOD = QiPktData.FWassersionMsgs.Find(x => x.dStartTime > PTphase360.qIMsgs.First().dStartTime && x.msgType == MsgType.TEST_SET_PRTC);
             return MPP_FOD;
         }
 

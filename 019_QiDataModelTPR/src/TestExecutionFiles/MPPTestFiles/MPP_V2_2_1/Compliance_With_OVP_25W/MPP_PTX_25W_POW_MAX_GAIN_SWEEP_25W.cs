@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                     {
                         // Averages Vrect over 2ms starting 11ms before each request; -1 means no
                         // data there.
-                        vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTDataDefector.Vrect, PingRespMsgByIter[index].dStartTime - 0.011, 0.002);
+                        vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, PingRespMsgByIter[index].dStartTime - 0.011, 0.002);
                         if (vrect != -1)
                         {
                             loopCnt++;

@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             AssersionMsg PeakCurVal = null;
 
             //Locate xce ideal before peak current measure 
-            AssersionMsg xceIdeal = FWassersionMsgs.Find(x => x.msgType == AssertionMsgType.MPP_NegoPhase_EOLXCE && x.dStartTime > PTPhase.qIMsgs.FirstOrDefault().dStartTime);
+            AssersionMsg xceIdeal = FWassersionMsgs.Find(x => x.msgType == MsgType.MPP_NegoPhase_EOLXCE && x.dStartTime > PTPhase.qIMsgs.FirstOrDefault().dStartTime);
 
             if (xceIdeal != null)
             {
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
 
                 if (msgShrtCntrl != null)
                 {
-                    var shortChipCntrl = msgShrtCntrl.assertionMsgElements.Find(x => x.msgDecoded == AssertionMsgElementEnum.FixtureShortCntrlChipValue)?.ParamValue;
+                    var shortChipCntrl = msgShrtCntrl.assertionMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.FixtureShortCntrlChipValue)?.ParamValue;
                     // Any value other than 2, including a missing element (null), means the short
                     // was not applied, so the result is NA.
                     if (shortChipCntrl != 2)
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                         return;
                     }
                     //locate the packet with Peak Current measured on FWAPP
-                    PeakCurVal = FWassersionMsgs.Find(x => x.msgType == AssertionMsgType.TPR_PeakCurrentMeasured && x.iMsgInd > msgShrtCntrl.iMsgInd);
+                    PeakCurVal = FWassersionMsgs.Find(x => x.msgType == MsgType.TPR_PeakCurrentMeasured && x.iMsgInd > msgShrtCntrl.iMsgInd);
                 }
 
             }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             }
             else
             {
-                AssertionMsgElement assersionElement = PeakCurVal.assertionMsgElements.Find(x => x.msgDecoded == AssertionMsgElementEnum.TPR_Measured_PeakCurrent);
+                AssertionMsgElement assersionElement = PeakCurVal.assertionMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.TPR_Measured_PeakCurrent);
                 if (assersionElement != null)
                 {
                     double PeakCurrent = assersionElement.DecodedVal;

@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                                             QiPktData.FWassersionMsgs, _400mA, EloadMode.Regulation,
                                                    -1, 0);
 
-                    var xceStablizeList = QiPktData.FWassersionMsgs.FindAll(x => x.msgType == AssertionMsgType.MPP_NegoPhase_EOLXCE);
+                    var xceStablizeList = QiPktData.FWassersionMsgs.FindAll(x => x.msgType == MsgType.MPP_NegoPhase_EOLXCE);
 
 
                     // With a null list the comparison is false and the flow goes on to the 400 mA

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using QiDataResultsModel;
 using AppFrameWork;
-using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper;
+using PowerModeHelper = QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.PowerModeHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_With_Power_Mode_25W
 {

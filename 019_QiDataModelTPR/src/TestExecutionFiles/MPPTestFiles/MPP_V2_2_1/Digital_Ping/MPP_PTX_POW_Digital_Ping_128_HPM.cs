@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 double RtDataStartTime = signalStrength.dStartTime - 11e-3;
                 double measurement_time = 2e-3;
                 var limit = VrectLimit(EnumHelper.GetCoilPositionFromEnum(testCase.TestCaseEnum));
-                double avgVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue(DataSeriesType.Vrect, RtDataStartTime + 0.1e-3, measurement_time, "");
+                double avgVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, RtDataStartTime + 0.1e-3, measurement_time, "");
 
                 // Both limits are exclusive. An unknown coil position gives (0, 0), which always
                 // fails.

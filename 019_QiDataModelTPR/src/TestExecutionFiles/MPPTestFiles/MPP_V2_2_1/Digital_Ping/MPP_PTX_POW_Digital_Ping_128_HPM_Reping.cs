@@ -397,7 +397,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             // the last one are counted. An empty message list would throw here, but callers only
             // reach this method when the list is non-empty.
             fopcycles = assersionMsgs.FindAll(
-                assersionMsg => assersionMsg.msgType == AssersionMsgType.FOP_CYCLE && 
+                assersionMsg => assersionMsg.msgType == MsgType.FOP_CYCLE && 
                 assersionMsg.dStartTime >= mssgs.FirstOrDefault().dStartTime && assersionMsg.dStartTime < mssgs.LastOrDefault().dStartTime);
 
             if (fopcycles.Count == 0)
@@ -414,7 +414,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             pings.Zip(pings.Skip(1), (ping1, ping2) => {
                 // The bounds are applied to the frequency rounded to 0.1 kHz. Example: 127.46
                 // rounds to 127.5 and passes, while 127.44 rounds to 127.4 and fails.
-                var fopcyclesBwPings = assersionMsgs.Where(assersionMsg => assersionMsg.msgType == AssersionMsgType.FOP_CYCLE
+                var fopcyclesBwPings = assersionMsgs.Where(assersionMsg => assersionMsg.msgType == MsgType.FOP_CYCLE
                  && assersionMsg.dStartTime >= ping1.dStartTime && assersionMsg.dStartTime < ping2.dStartTime
                  && (Math.Round(assersionMsg.F_operatingFreq_kHz, 1) < 127.5 || Math.Round(assersionMsg.F_operatingFreq_kHz, 1) > 128.5));
 

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 // shutdown message, for example ping at 1.200 s and shutdown at 1.250 s gives a
                 // 0.050 s window.
                 double avgVrectpk 
-                    =FWAppObj.FWHost.RTDataManager.GetAverageValue(DataSeriesType.Vrect, pingPacket.dStartTime, shutDown.dStartTime - pingPacket.dStartTime, out _, out double maxVrectpk, out _, out _);
+                    =FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, pingPacket.dStartTime, shutDown.dStartTime - pingPacket.dStartTime, out _, out double maxVrectpk, out _, out _);
 
                string Measured_Pk= StaticHelpers.FormatVolt(maxVrectpk);
                 // The limit is inclusive, so exactly 22 V passes.

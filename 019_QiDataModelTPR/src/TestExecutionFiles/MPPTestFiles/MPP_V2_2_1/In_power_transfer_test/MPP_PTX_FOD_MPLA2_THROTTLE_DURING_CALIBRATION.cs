@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             try
             {
                 List<QIMsg> allMP = new List<QIMsg>();
-                List<ThrottleData> throttledata = null ;
+                List<MPP_Helper.ThrottleData> throttledata = null ;
                 // The collection starts at the offset assertion's message index, so NAK responses
                 // sent before the offset was applied are not judged.
                 allMP = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(qIPhase_PT_360.qIMsgs, MsgType.MP_NAK, MsgType.OTHER_TPREFPACKET, startIndex);

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
                 // next holds the negotiation exchange rather than a partial one.
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
-                StatusMessage stabilityMessage = ObjComm.Getupdatedmsgs();
+                var stabilityMessage = ObjComm.Getupdatedmsgs();
                 // Only one helper is ever added, and ValidateTest reads index 0; an unselected
                 // case leaves the list empty and the result becomes a fail.
                 qIvalidationhelpers.Add(new QIvalidationhelper(stabilityMessage, ComplianceSubtestEnum.Default, coilType));

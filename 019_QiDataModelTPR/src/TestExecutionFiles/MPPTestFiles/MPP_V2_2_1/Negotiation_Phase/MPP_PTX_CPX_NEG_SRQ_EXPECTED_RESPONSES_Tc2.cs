@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
                 ObjComm._25wCTSPlaceCoilPTX_Popup(coilType);
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
-                StatusMessage stabilityMessage = ObjComm.Getupdatedmsgs();
+                var stabilityMessage = ObjComm.Getupdatedmsgs();
                 qIvalidationhelpers.Add(new QIvalidationhelper(stabilityMessage, ComplianceSubtestEnum.Default, coilType));
 
             }

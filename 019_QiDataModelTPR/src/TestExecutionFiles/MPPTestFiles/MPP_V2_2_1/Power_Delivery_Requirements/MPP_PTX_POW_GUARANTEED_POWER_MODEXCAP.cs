@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
         public override Boolean ExecuteTestcase()
         {
             Boolean retVal = false;
-            ObjComm.Start_Service((UInt16)testCase.TestId, null, false, 223);
+            ObjComm.Start_Service(testCase.TestId, null, false, 223);
 
             if (testCase.TestResultObject.m_IsSelected)
             {
@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NotApplicable, coilType));
 
             }
-            ObjComm.Stop_Service((UInt16)testCase.TestId);
+            ObjComm.Stop_Service(testCase.TestId);
 
             return retVal;
         }

@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
 
                     // Runs sequence 9 on the 100 W test coil and passes the sub-test ID taken from
                     // the test enum, so one class serves the EPP, NPP and HPP variants.
-                    ObjComm.startTestCase_MPP_25W(9, coil, (int)MPP_TestCase_Phase_25W.PhaseAfterPowerPacket, SubTestID: EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                    ObjComm.startTestCase_MPP_25W(9, coil, MPP_TestCase_Phase_25W.PhaseAfterPowerPacket, SubTestID: EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
 
                     ObjComm._25wCTSPowerOnPTX_Popup();
                     ObjComm._25wCTSPlaceCoilPTX_Popup(coil);

@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 ObjComm.Pol_UserInteractions(TestAction.SetPlatformFODCoil, CoilType.CPPlatformGood, true, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.RestPlatform_Mate_DUT, coilType, true, true, true);
                 ObjComm.waitforvalidMsgs(2, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                StatusMessage stabilityMessage = ObjComm.Getupdatedmsgs();
+                var stabilityMessage = ObjComm.Getupdatedmsgs();
                 qIvalidationhelpers.Add(new QIvalidationhelper(stabilityMessage, ComplianceSubtestEnum.Default, coilType));
 
             }

@@ -22,7 +22,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Thermal_requ
 
             // The service starts before the selection check, so it also starts for an unselected
             // case. Stop_Service at the end always runs to balance it.
-            ObjComm.Start_Service(Convert.ToInt32(testCase.TestId), null, false, 223);
+            ObjComm.Start_Service(testCase.TestId, null, false, 223);
 
             if (testCase.TestResultObject.m_IsSelected)
             {
@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Thermal_requ
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Revision, coilinfo));
             }
 
-            ObjComm.Stop_Service(Convert.ToInt32(testCase.TestId));
+            ObjComm.Stop_Service(testCase.TestId);
 
             return isexecutiondone;
         }//Execute test

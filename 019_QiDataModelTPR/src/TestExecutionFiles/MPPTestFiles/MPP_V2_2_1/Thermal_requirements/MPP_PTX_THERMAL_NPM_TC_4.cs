@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using QiDataResultsModel;
 using AppFrameWork;
 using QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper;
+using TestCaseModelHelper = QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelper.TestCaseModelHelper;
 
 namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Thermal_requirements
 {

@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
 
                 // Each Request assertion marks the start of one stabilised power step. The first
                 // two bound the windows used below.
-                List<AssersionMsg> requestAssertionTimes = QiPktData.FWassersionMsgs.FindAll(x => x.msgType == AssertionsEnum.Request);
+                List<AssersionMsg> requestAssertionTimes = QiPktData.FWassersionMsgs.FindAll(x => x.msgType == MsgType.Request);
 
                 // Fewer than two steps means there is no pair of windows to compare, which is
                 // reported as "Power transfer not stabilized".
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                     QIMsg getKEstimated =
                         QiPktData.qIMsgs.FindLast(x =>
                             x.iMsgInd < requestAssertionTimes[0].iMsgInd
-                            && x.msgType == MsgTypeEnum.GET
+                            && x.msgType == MsgType.GET
                             && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID) != null
                             && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID).DecodedVal == 0x07);
 
@@ -135,14 +135,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                             // retrieve GET[Inverter] packet after the first assertion
                             QIMsg QiPllPacket1 = QiPktData.qIMsgs.Find(x =>
                                 x.iMsgInd > requestAssertionTimes[0].iMsgInd
-                                && x.msgType == MsgTypeEnum.GET
+                                && x.msgType == MsgType.GET
                                 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID) != null
                                     && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID).DecodedVal == 2
                                 && x.iMsgInd < requestAssertionTimes[1].iMsgInd);
 
                             QIMsg QiPllPacket2 = QiPktData.qIMsgs.Find(x =>
                                 x.iMsgInd > requestAssertionTimes[1].iMsgInd
-                                && x.msgType == MsgTypeEnum.GET
+                                && x.msgType == MsgType.GET
                                 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID) != null
                                     && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID).DecodedVal == 2);
 
@@ -166,9 +166,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                                     // The VRECT packets are matched by start time, not by message
                                     // index as the GET packets are. The first FOD_0 inside each
                                     // window is used.
-                                    QIMsg GetResponsetoVrect1 = QiPktData.qIMsgs.Find(x => x.dStartTime > requestAssertionTimes[0].dStartTime && x.msgType == MsgTypeEnum.FOD_0 &&
+                                    QIMsg GetResponsetoVrect1 = QiPktData.qIMsgs.Find(x => x.dStartTime > requestAssertionTimes[0].dStartTime && x.msgType == MsgType.FOD_0 &&
                                                                     x.dStartTime < requestAssertionTimes[1].dStartTime);
-                                    QIMsg GetResponsetoVrect2 = QiPktData.qIMsgs.Find(x => x.dStartTime > requestAssertionTimes[1].dStartTime && x.msgType == MsgTypeEnum.FOD_0);
+                                    QIMsg GetResponsetoVrect2 = QiPktData.qIMsgs.Find(x => x.dStartTime > requestAssertionTimes[1].dStartTime && x.msgType == MsgType.FOD_0);
 
                                     if (GetResponsetoVrect1 != null && GetResponsetoVrect2 != null)
                                     {

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                 QiDataResultsModel.QITestResult QiKestTest = new QiDataResultsModel.QITestResult($" : Caluclated GNPM= [GNPM_CO * GNPM_C1 * G2]", 3);
                 QiDataResultsModel.QITestResult QiPrMaxTest = new QiDataResultsModel.QITestResult($" : Caluclated PrMax= [GNPM ≤ 0.92: PrMax = 5, GNPM ≥ 0.98: PrMax = 20,Otherwise: PrMax = 166.67 * GNPM - 148.33] ", 3);
 
-                List<AssersionMsg> requestAssertionTimes = QiPktData.FWassersionMsgs.FindAll(x => x.msgType == AssertionsEnum.Request);
+                List<AssersionMsg> requestAssertionTimes = QiPktData.FWassersionMsgs.FindAll(x => x.msgType == MsgType.Request);
 
            
                 // At least two Request assertions are needed to form the two measurement windows.
@@ -105,14 +105,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                     // retrieve GET[Inverter] packet after the first assertion
                     QIMsg QiPllPacket1 = QiPktData.qIMsgs.Find(x =>
                                  x.iMsgInd > requestAssertionTimes[0].iMsgInd
-                                    && x.msgType == MsgTypeEnum.GET
+                                    && x.msgType == MsgType.GET
                                     && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID) != null
                                         && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID).DecodedVal == 2
                                     && x.iMsgInd < requestAssertionTimes[1].iMsgInd);
 
                     QIMsg QiPllPacket2 = QiPktData.qIMsgs.Find(x =>
                                 x.iMsgInd > requestAssertionTimes[1].iMsgInd
-                                    && x.msgType == MsgTypeEnum.GET
+                                    && x.msgType == MsgType.GET
                                     && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID) != null
                                         && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID).DecodedVal == 2);
 
@@ -135,10 +135,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                             // VRECT is matched by start time inside each window. The first FOD_0
                             // is taken.
                             QIMsg GetResponsetoVrect1 = QiPktData.qIMsgs.Find(x => x.dStartTime > requestAssertionTimes[0].dStartTime 
-                                                            && x.msgType == MsgTypeEnum.FOD_0 &&
+                                                            && x.msgType == MsgType.FOD_0 &&
                                                             x.dStartTime < requestAssertionTimes[1].dStartTime);
                             QIMsg GetResponsetoVrect2 = QiPktData.qIMsgs.Find(x => x.dStartTime > requestAssertionTimes[1].dStartTime 
-                                                        && x.msgType == MsgTypeEnum.FOD_0);
+                                                        && x.msgType == MsgType.FOD_0);
 
                             if (GetResponsetoVrect1 != null && GetResponsetoVrect2 != null)
                             {

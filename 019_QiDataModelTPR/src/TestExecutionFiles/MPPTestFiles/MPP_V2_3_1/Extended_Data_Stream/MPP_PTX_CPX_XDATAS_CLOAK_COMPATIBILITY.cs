@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
                         // The searches are chained by message index: cloak entry after the s1
                         // open, then exit after entry. A cloak cycle that happened before s1 is
                         // therefore ignored.
-                        localCloakEnter = QIPktData.FWassersionMsgs.Find(x => x.msgType == AssertionMsgType.CLOAKTRANSITIONSTART && x.iMsgInd > localSadcOpenS1.iMsgInd);
+                        localCloakEnter = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.CLOAKTRANSITIONSTART && x.iMsgInd > localSadcOpenS1.iMsgInd);
                         if (localCloakEnter == null)
                         {
                             failReason = "PRx failed to enter cloak mode";
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
                         }
                         else
                         {
-                            localCloakExit = QIPktData.FWassersionMsgs.Find(x => x.msgType == AssertionMsgType.UNCLOAK && x.iMsgInd > localCloakEnter.iMsgInd);
+                            localCloakExit = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.UNCLOAK && x.iMsgInd > localCloakEnter.iMsgInd);
                             if (localCloakExit == null)
                             {
                                 failReason = "PRx failed to exit cloak mode";

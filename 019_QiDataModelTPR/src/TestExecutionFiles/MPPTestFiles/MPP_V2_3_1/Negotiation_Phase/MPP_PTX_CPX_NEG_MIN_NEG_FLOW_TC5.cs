@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 
 				// 1.2.1 Check Tester XID and finish reason
 				QIPhaseControl identificationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationNConfigPhase, 0, 0,
-					MsgType.MPP_ExtendedIdentificationPacketMsgType, default(uint));
+					MsgType.MPP_ExtendedIdentificationPacketMsgType, default(int));
 				// Without an identification phase no sub-test is added at all, and the whole
 				// result fails directly.
 				if (identificationphase != null)

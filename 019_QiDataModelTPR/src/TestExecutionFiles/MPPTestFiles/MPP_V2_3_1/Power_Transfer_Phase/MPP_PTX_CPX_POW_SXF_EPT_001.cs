@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
             AssersionMsg asserMsg;
             // FindLast takes the latest qualifying voltage assertion between the EPT end and the
             // next ping start.
-            if ((asserMsg = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == EnumMsgtype.AssertVoltageReg && x.dStartTime > Ept_Pkt.dStopTime
+            if ((asserMsg = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == MsgType.AssertVoltageReg && x.dStartTime > Ept_Pkt.dStopTime
                 && x.voltRegulationVal_mV >= coilVoltagedrop && x.dStartTime <= nextPingDetected.dStartTime)) == null)
             {
                 itest1.UpdateTestResult(TestResult.Warning);

@@ -294,7 +294,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // When the firmware flagged an unknown packet from the transmitter after
                         // the Control Error packet, T_terminate is measured from the coil voltage.
                         // Otherwise it is measured from the next end-of-power-transfer slot.
-                        var IDconfigpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.Unknown_Packet_From_PTx && x.dStartTime > reqmsgwithcorrectsequence.dStartTime);
+                        var IDconfigpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Unknown_Packet_From_PTx && x.dStartTime > reqmsgwithcorrectsequence.dStartTime);
                         if (IDconfigpkt != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(_endtime, IDconfigpkt, reqmsgwithcorrectsequence, testCase.m_MeasurementObj);// get coil voltage
@@ -488,7 +488,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             // The T_terminate source is chosen the same way as in the Control
                             // Error case: coil voltage when an unknown-packet assertion follows,
                             // otherwise the next end slot.
-                            var IDconfigpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.Unknown_Packet_From_PTx && x.dStartTime > reqmsgwithcorrectsequence.dStartTime);
+                            var IDconfigpkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Unknown_Packet_From_PTx && x.dStartTime > reqmsgwithcorrectsequence.dStartTime);
                             if (IDconfigpkt != null)
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(_endtime, IDconfigpkt, reqmsgwithcorrectsequence, testCase.m_MeasurementObj);// get coil voltage

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QI_TT, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest.AddTest(QI_TT, true);
                         //Marking the time of Illegal packet and find the time PowerExchange relays start
-                        AssersionMsg FWasserMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FwAssertionMessage.coilTVMeasurement1 && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg FWasserMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.coilTVMeasurement1 && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FWasserMsg != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(QI_TT_Measure,FWasserMsg, Illegal_pkt, testCase.m_MeasurementObj);

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // Termination is measured from the first coil voltage measurement after
                         // the packet, falling back to power transmit sync, as in the control error
                         // case.
-                        AssersionMsg FWasserMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FwAssertionMessage.coilTVMeasurement1 && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg FWasserMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.coilTVMeasurement1 && x.dStartTime > Illegal_pkt.dStartTime);
                         if (FWasserMsg != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(QI_TT_Measure,FWasserMsg, Illegal_pkt, testCase.m_MeasurementObj);

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // For EPT the Configuration phase is looked up with 0, 1. The three other tests
                 // pass 0, 0 at this call.
                 QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase,
-                    0, 1, (int)MsgType.Unk);
+                    0, 1, MsgType.Unk);
                 if (iPhaseControlm != null)
                 {
                     QIMsg Illegal_pkt= ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType.EPT, 0);

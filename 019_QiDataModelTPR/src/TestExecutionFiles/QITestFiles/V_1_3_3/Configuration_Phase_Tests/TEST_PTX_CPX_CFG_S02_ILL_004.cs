@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // The Configuration phase is looked up with 0, 0. The EPT test (ILL_003) passes 0,
                 // 1 at this call.
                 QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase,
-                    0, 0, (int)MsgType.Unk);
+                    0, 0, MsgType.Unk);
                 if (iPhaseControlm != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType.RP_8, 0);

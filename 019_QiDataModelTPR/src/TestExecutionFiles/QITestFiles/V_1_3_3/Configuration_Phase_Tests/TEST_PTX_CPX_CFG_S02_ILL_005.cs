@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // Looks up the Configuration phase with 0, 0, the same values ILL_004 uses.
                 QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase,
-                    0, 0, (int)MsgType.Unk);
+                    0, 0, MsgType.Unk);
                 if (iPhaseControlm != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType.CHS, 0);

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // Unlike the other three tests, this one looks for PCH in the Identification
                 // phase, with 0, 0.
                 QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_Phase,
-                    0, 0, (int)MsgType.Unk);
+                    0, 0, MsgType.Unk);
                 if (iPhaseControlm != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType.PCH, 0);

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         testResultObj.AddTest(Res1, true);
 
                         //Measure T_terminate
-                        var asserobj2 = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == Enum_Assersion_MsgType.TurnOfCoilVtgForXms_1001 && x.dStartTime > Illegal_pkt.dStartTime);
+                        var asserobj2 = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.TurnOfCoilVtgForXms_1001 && x.dStartTime > Illegal_pkt.dStartTime);
                         if (asserobj2 != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(Res2, asserobj2, Illegal_pkt, testCase.m_MeasurementObj);

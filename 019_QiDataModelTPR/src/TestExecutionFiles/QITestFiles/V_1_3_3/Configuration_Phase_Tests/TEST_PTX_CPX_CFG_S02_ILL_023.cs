@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // Coil voltage timing is preferred, so it is the first source checked.
                         // Only events that start after the illegal packet are considered, so
                         // earlier events cannot give a negative time.
-                        var lastassertionmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FW_Message.Assertion_BSC_Change_Zero && x.dStartTime > Illegal_pkt.dStartTime);
+                        var lastassertionmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Assertion_BSC_Change_Zero && x.dStartTime > Illegal_pkt.dStartTime);
                         if (lastassertionmsg != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate_Check, lastassertionmsg, Illegal_pkt, testCase.m_MeasurementObj);
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         {
                             // If no assertion message is found, the next source tried is an
                             // ApplSoftLimitReached message that comes after the packet.
-                            var FWmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == FW_Message.ApplSoftLimitReached && x.dStartTime > Illegal_pkt.dStartTime);
+                            var FWmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.ApplSoftLimitReached && x.dStartTime > Illegal_pkt.dStartTime);
                             if (FWmsg != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(T_Terminate_Check, FWmsg, Illegal_pkt, testCase.m_MeasurementObj);

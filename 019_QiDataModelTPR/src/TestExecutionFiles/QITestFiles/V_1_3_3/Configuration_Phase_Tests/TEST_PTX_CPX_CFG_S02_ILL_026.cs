@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         // Events before the packet are ignored. An assertion message leads to coil
                         // voltage timing.
-                        var lastassertionmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FW_Message.Assertion_BSC_Change_Zero && x.dStartTime > Illegal_pkt.dStartTime);
+                        var lastassertionmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Assertion_BSC_Change_Zero && x.dStartTime > Illegal_pkt.dStartTime);
                         if (lastassertionmsg != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate_Check, lastassertionmsg, Illegal_pkt, testCase.m_MeasurementObj);
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         {
                             // The fallback timing source is the first ApplSoftLimitReached message
                             // after the packet.
-                            var FWmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == FW_Message.ApplSoftLimitReached && x.dStartTime > Illegal_pkt.dStartTime);
+                            var FWmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.ApplSoftLimitReached && x.dStartTime > Illegal_pkt.dStartTime);
                             if (FWmsg != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(T_Terminate_Check, FWmsg, Illegal_pkt, testCase.m_MeasurementObj);

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         qITest.AddTest(dResult2);
                         // The coil-current assertion is tried first; the transmitter-status packet
                         // is used only when no assertion follows the EPT.
-                        var tempvrmsmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWAssertionType.CoilCurrRMS_AssertHigh && x.dStartTime > _eptqimsg.dStartTime);
+                        var tempvrmsmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilCurrRMS_AssertHigh && x.dStartTime > _eptqimsg.dStartTime);
                         if (!(tempvrmsmsg == null))
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(dResult3, tempvrmsmsg, _eptqimsg, testCase.m_MeasurementObj);

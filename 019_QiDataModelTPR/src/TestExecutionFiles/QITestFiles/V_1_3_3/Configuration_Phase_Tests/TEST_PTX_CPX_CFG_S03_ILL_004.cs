@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         qITest.AddTest(dResult2);
                         // A coil-current assertion after the RP8 packet is the first choice for
                         // measuring termination time.
-                        var tempvrmsmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWAssertionType.CoilCurrRMS_AssertHigh && x.dStartTime > _rpqimsg.dStartTime);
+                        var tempvrmsmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilCurrRMS_AssertHigh && x.dStartTime > _rpqimsg.dStartTime);
                         if (!(tempvrmsmsg == null))
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(dResult3, tempvrmsmsg, _rpqimsg, testCase.m_MeasurementObj);

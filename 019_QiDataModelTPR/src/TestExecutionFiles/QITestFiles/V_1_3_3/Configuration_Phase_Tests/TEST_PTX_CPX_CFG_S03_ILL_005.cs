@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         // A coil-current assertion after the CHS packet is preferred for the
                         // termination time.
-                        var tempvrmsmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWAssertionType.CoilCurrRMS_AssertHigh && x.dStartTime > _chsqimsg.dStartTime);
+                        var tempvrmsmsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilCurrRMS_AssertHigh && x.dStartTime > _chsqimsg.dStartTime);
                         if (!(tempvrmsmsg == null))
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(dResult3, tempvrmsmsg, _chsqimsg, testCase.m_MeasurementObj);

@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // Power-off is timed from the firmware's coil-voltage assertion when there
                         // is one; otherwise the first PTCtrl message after the injection is used
                         // as the detach point.
-                        AssersionMsg assersionMsgVoltage = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWmessages.PowerdetachTarget && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assersionMsgVoltage = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.PowerdetachTarget && x.dStartTime > Illegal_pkt.dStartTime);
 
                         if (assersionMsgVoltage != null)
                         {

@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         // Coil-voltage assertion is preferred for timing; the first later PTCtrl
                         // message is the fallback detach point.
-                        AssersionMsg assersionMsgVoltage = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWmessages.PowerdetachTarget && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assersionMsgVoltage = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.PowerdetachTarget && x.dStartTime > Illegal_pkt.dStartTime);
 
                         if (assersionMsgVoltage != null)
                         {

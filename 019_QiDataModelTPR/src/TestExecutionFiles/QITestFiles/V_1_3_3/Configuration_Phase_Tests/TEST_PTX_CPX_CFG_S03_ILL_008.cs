@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         // Timing comes from the coil-voltage assertion first, then from the first
                         // PTCtrl message after the injection.
-                        AssersionMsg assersionMsgVoltage = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWmessages.PowerdetachTarget && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assersionMsgVoltage = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.PowerdetachTarget && x.dStartTime > Illegal_pkt.dStartTime);
 
                         if (assersionMsgVoltage != null)
                         {

@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // T_Terminate Calculator
                         #region Calc.T_terminate
 
-                        AssersionMsg coilvtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == LordeLix.FWSpecificMsgCodes.CoilVtgUpdatefmFWVal2 && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg coilvtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilVtgUpdatefmFWVal2 && x.dStartTime > Illegal_pkt.dStartTime);
                         // A firmware coil-voltage update after the illegal packet is used first to
                         // time power removal. A later Reset packet is used only when no such
                         // update exists.

@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // T_Terminate Calculator
                         #region Calc.T_terminate
 
-                        AssersionMsg coilvtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == LordeLix.FWSpecificMsgCodes.CoilVtgUpdatefmFWVal2 && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg coilvtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilVtgUpdatefmFWVal2 && x.dStartTime > Illegal_pkt.dStartTime);
                         // Power removal is timed from the first firmware coil-voltage update after
                         // the illegal packet. Failing that, the first Reset packet after it is
                         // used.

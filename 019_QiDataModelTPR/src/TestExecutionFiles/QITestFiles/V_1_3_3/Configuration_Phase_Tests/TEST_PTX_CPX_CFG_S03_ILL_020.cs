@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // T_Terminate Calculator
                         #region Calc.T_terminate
 
-                        AssersionMsg coilvtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == LordeLix.FWSpecificMsgCodes.CoilVtgUpdatefmFWVal2 && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg coilvtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilVtgUpdatefmFWVal2 && x.dStartTime > Illegal_pkt.dStartTime);
                         // The coil-voltage update after the illegal packet is preferred for
                         // timing. A later Reset packet is the fallback.
                         if (coilvtg != null)

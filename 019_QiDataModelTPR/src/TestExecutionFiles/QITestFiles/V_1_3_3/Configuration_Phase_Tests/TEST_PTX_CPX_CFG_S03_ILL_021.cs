@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // A coil-voltage removal event from the firmware after the injection is
                         // preferred as the termination point. The End Power Transfer packet is
                         // used only when no such event exists.
-                        AssersionMsg NextStatePkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWMsgType.FWRemovalVoltageCoilCurrent && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg NextStatePkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FWRemovalVoltageCoilCurrent && x.dStartTime > Illegal_pkt.dStartTime);
 
                         if (NextStatePkt != null)
                         {

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         // Termination is measured from the coil-voltage removal event if there is
                         // one, otherwise from an End Power Transfer packet after the injection.
-                        AssersionMsg NextStatePkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == FWMsgType.FWRemovalVoltageCoilCurrent && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg NextStatePkt = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FWRemovalVoltageCoilCurrent && x.dStartTime > Illegal_pkt.dStartTime);
 
                         if (NextStatePkt != null)
                         {

@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         // A coil power removal seen by the firmware after the illegal packet is
                         // the preferred evidence for measuring T_terminate.
-                        AssersionMsg assert = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.BSUTcoilpowerremoved && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assert = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.BSUTcoilpowerremoved && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assert != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(T_term_Bit_Field, assert, Illegal_pkt, testCase.m_MeasurementObj);

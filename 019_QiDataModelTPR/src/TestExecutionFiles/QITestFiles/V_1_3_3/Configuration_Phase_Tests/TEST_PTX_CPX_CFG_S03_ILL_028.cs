@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         // If the firmware saw coil power removed after the packet, T_terminate is
                         // measured from the coil voltage.
-                        AssersionMsg assert = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.BSUTcoilpowerremoved && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assert = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.BSUTcoilpowerremoved && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assert != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(T_term_Bit_Field, assert, Illegal_pkt, testCase.m_MeasurementObj);

@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         // Coil power removal after the WPID/hi packet is preferred for measuring
                         // T_terminate, with a break reason packet as the fallback.
-                        AssersionMsg assert = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.BSUTcoilpowerremoved && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assert = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.BSUTcoilpowerremoved && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assert != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(T_term_Bit_Field, assert, Illegal_pkt, testCase.m_MeasurementObj);

@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // T_terminate is taken from the coil voltage. A decoded End Power Transfer
                         // packet is used only when that assertion is missing. Both must start
                         // after the injected packet.
-                        AssersionMsg assersionMsgx = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == DisplayTestMsgs.END_OF_POWER_TRANSFER && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assersionMsgx = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.END_OF_POWER_TRANSFER && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assersionMsgx != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest2, assersionMsgx, Illegal_pkt, testCase.m_MeasurementObj);

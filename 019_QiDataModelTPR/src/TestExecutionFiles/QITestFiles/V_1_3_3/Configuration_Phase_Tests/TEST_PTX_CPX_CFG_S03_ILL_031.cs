@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // The firmware end-of-power assertion is preferred, with the decoded End
                         // Power Transfer packet as the fallback; FAIL results only when neither
                         // follows the injected packet.
-                        AssersionMsg assersionMsgx = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == DisplayTestMsgs.END_OF_POWER_TRANSFER && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assersionMsgx = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.END_OF_POWER_TRANSFER && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assersionMsgx != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest2, assersionMsgx, Illegal_pkt, testCase.m_MeasurementObj);

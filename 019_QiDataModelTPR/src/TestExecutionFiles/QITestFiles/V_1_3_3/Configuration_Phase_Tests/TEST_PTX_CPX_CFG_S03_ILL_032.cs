@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         qITest.AddTest(qItest1);
                         // The coil-voltage measurement from the firmware assertion takes priority
                         // over the decoded End Power Transfer packet.
-                        AssersionMsg assersionMsgx = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == DisplayTestMsgs.END_OF_POWER_TRANSFER && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assersionMsgx = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.END_OF_POWER_TRANSFER && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assersionMsgx != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest2, assersionMsgx, Illegal_pkt, testCase.m_MeasurementObj);

@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // The firmware coil-voltage-off assertion is preferred for T_terminate;
                         // only the first one starting after the reserved packet counts, since an
                         // earlier one is unrelated to this packet.
-                        AssersionMsg FW_CoilVtg_Off = qIvalidationhelper.FWassersionMsgs.Find(x => ((int)x.msgType == (int)FWMessage.I_DCP_COIL_VOLTAGE_OFF)
+                        AssersionMsg FW_CoilVtg_Off = qIvalidationhelper.FWassersionMsgs.Find(x => ((int)x.msgType == (int)MsgType.I_DCP_COIL_VOLTAGE_OFF)
                                                                && (x.dStartTime > Illegal_pkt.dStartTime));
                         if (FW_CoilVtg_Off != null)
                         {
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             // Fallback when no coil-voltage-off assertion exists: the first
                             // remove-power message after the reserved packet is used instead; this
                             // one is searched in qIMsgs, not in FWassersionMsgs.
-                            QIMsg removeVoltagemsg = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)FWMessage.I_EPP_REMOVE_POWER)
+                            QIMsg removeVoltagemsg = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)MsgType.I_EPP_REMOVE_POWER)
                                                          && (x.dStartTime > Illegal_pkt.dStartTime));
                             if (removeVoltagemsg != null)
                             {

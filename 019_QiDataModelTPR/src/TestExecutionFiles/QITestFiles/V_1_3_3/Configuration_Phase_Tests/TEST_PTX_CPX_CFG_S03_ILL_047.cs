@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // Coil-voltage-off from firmware assertions is checked first; only an
                         // assertion after the reserved packet's start is taken as the reaction to
                         // it.
-                        AssersionMsg FW_CoilVtg_Off = qIvalidationhelper.FWassersionMsgs.Find(x => ((int)x.msgType == (int)FWMessage.I_DCP_COIL_VOLTAGE_OFF)
+                        AssersionMsg FW_CoilVtg_Off = qIvalidationhelper.FWassersionMsgs.Find(x => ((int)x.msgType == (int)MsgType.I_DCP_COIL_VOLTAGE_OFF)
                                                                && (x.dStartTime > Illegal_pkt.dStartTime));
                         if (FW_CoilVtg_Off != null)
                         {
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         {
                             // Fallback: the first remove-power message after the reserved packet,
                             // looked up in the captured Qi messages.
-                            QIMsg removeVoltagemsg = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)FWMessage.I_EPP_REMOVE_POWER)
+                            QIMsg removeVoltagemsg = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)MsgType.I_EPP_REMOVE_POWER)
                                                          && (x.dStartTime > Illegal_pkt.dStartTime));
                             if (removeVoltagemsg != null)
                             {

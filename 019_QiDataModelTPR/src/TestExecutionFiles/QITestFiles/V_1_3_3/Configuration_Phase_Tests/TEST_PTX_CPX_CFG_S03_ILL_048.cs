@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         qITest.AddTest(IDPacketsent);
                         // Coil-voltage-off firmware assertions take precedence for T_terminate and
                         // must start after the reserved packet.
-                        AssersionMsg FW_CoilVtg_Off = qIvalidationhelper.FWassersionMsgs.Find(x => ((int)x.msgType == (int)FWMessage.I_DCP_COIL_VOLTAGE_OFF)
+                        AssersionMsg FW_CoilVtg_Off = qIvalidationhelper.FWassersionMsgs.Find(x => ((int)x.msgType == (int)MsgType.I_DCP_COIL_VOLTAGE_OFF)
                                                                && (x.dStartTime > Illegal_pkt.dStartTime));
                         if (FW_CoilVtg_Off != null)
                         {
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         {
                             // Fallback marker: the first remove-power message after the reserved
                             // packet in the Qi message list.
-                            QIMsg removeVoltagemsg = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)FWMessage.I_EPP_REMOVE_POWER)
+                            QIMsg removeVoltagemsg = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)MsgType.I_EPP_REMOVE_POWER)
                                                          && (x.dStartTime > Illegal_pkt.dStartTime));
                             if (removeVoltagemsg != null)
                             {

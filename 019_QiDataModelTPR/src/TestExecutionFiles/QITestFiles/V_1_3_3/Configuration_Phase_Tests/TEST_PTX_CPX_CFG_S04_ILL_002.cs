@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                             // As in the other illegal-packet tests, a coil-voltage assertion after
                             // the packet is tried first, then a later DD_CE.
-                            AssersionMsg assertionmsgs = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssertionMsgType.Unprompted_CoilVtg_HIGH && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg assertionmsgs = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Unprompted_CoilVtg_HIGH && x.dStartTime > Illegal_pkt.dStartTime);
                             if (assertionmsgs != null)
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(test_report_2, assertionmsgs, Illegal_pkt, testCase.m_MeasurementObj);

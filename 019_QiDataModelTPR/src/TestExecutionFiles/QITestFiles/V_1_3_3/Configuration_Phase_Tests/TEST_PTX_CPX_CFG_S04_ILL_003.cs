@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                        
                         qITest.AddTest(test_report_1, true);
 
-                        AssersionMsg assertionmsgs = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssertionMsgType.Unprompted_CoilVtg_HIGH && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assertionmsgs = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Unprompted_CoilVtg_HIGH && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assertionmsgs != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(test_report_2, assertionmsgs, Illegal_pkt, testCase.m_MeasurementObj);

@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // The first coil voltage capture after the illegal packet takes priority.
                         // The EPT packet is used only when there is no such capture.
                         var _nextCoilvtg = qIvalidationhelper.FWassersionMsgs
-                            .Find(x => x.msgType == AssersionMsgEnum.CoilVoltageCaptureStart && x.dStartTime > Illegal_pkt.dStartTime);
+                            .Find(x => x.msgType == MsgType.CoilVoltageCaptureStart && x.dStartTime > Illegal_pkt.dStartTime);
 
                         if (_nextCoilvtg != null)
                         {

@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // Coil voltage capture is checked first and EPT is only the fallback,
                         // matching the other cases so T_terminate is measured the same way.
                         var _nextCoilvtg = qIvalidationhelper.FWassersionMsgs
-                            .Find(x => x.msgType == AssersionMsgEnum.CoilVoltageCaptureStart && x.dStartTime > Illegal_pkt.dStartTime);
+                            .Find(x => x.msgType == MsgType.CoilVoltageCaptureStart && x.dStartTime > Illegal_pkt.dStartTime);
 
                         if (_nextCoilvtg != null)
                         {

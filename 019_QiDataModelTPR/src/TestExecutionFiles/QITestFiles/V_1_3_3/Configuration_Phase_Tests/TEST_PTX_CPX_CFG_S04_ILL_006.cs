@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         // The first capture after the packet is preferred over EPT for timing.
                         var _nextCoilvtg = qIvalidationhelper.FWassersionMsgs
-                            .Find(x => x.msgType == AssersionMsgEnum.CoilVoltageCaptureStart && x.dStartTime > Illegal_pkt.dStartTime);
+                            .Find(x => x.msgType == MsgType.CoilVoltageCaptureStart && x.dStartTime > Illegal_pkt.dStartTime);
 
                         if (_nextCoilvtg != null)
                         {

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // The coil voltage capture after the NEGO is preferred, with EPT as the
                         // fallback.
                         var _nextCoilvtg = qIvalidationhelper.FWassersionMsgs
-                            .Find(x => x.msgType == AssersionMsgEnum.CoilVoltageCaptureStart && x.dStartTime > Illegal_pkt.dStartTime);
+                            .Find(x => x.msgType == MsgType.CoilVoltageCaptureStart && x.dStartTime > Illegal_pkt.dStartTime);
 
                         if (_nextCoilvtg != null)
                         {

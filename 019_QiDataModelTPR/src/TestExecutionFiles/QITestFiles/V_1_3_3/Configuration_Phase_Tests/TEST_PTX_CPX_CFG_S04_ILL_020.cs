@@ -103,7 +103,7 @@ using System.Collections.Generic;
                             // The firmware shutdown assertion is preferred. Only assertions
                             // stamped strictly after the packet start count, so earlier shutdowns
                             // are ignored.
-                            AssersionMsg assersionMsgFWT = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == ((int)QIDefinition.FAShutdown_Msg) && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg assersionMsgFWT = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == ((int)MsgType.FAShutdown_Msg) && x.dStartTime > Illegal_pkt.dStartTime);
 
                             if (assersionMsgFWT != null)
                             {
@@ -113,7 +113,7 @@ using System.Collections.Generic;
                             {
                                 // If there is no shutdown assertion, a later PowerRemoved message
                                 // is used to measure T_terminate instead.
-                                QIMsg message = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == ((int)QIDefinition.PowerRemoved_Msg) && x.dStartTime > Illegal_pkt.dStartTime);
+                                QIMsg message = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == ((int)MsgType.PowerRemoved_Msg) && x.dStartTime > Illegal_pkt.dStartTime);
 
                                 if (message != null)
                                 {

@@ -112,7 +112,7 @@ using System.Collections.Generic;
 
                             // Only a shutdown assertion stamped strictly after the packet start is
                             // accepted. PowerRemoved is the fallback.
-                            AssersionMsg assersionMsgFWT = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == ((int)QIDefinition.FAShutdown_Msg) && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg assersionMsgFWT = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == ((int)MsgType.FAShutdown_Msg) && x.dStartTime > Illegal_pkt.dStartTime);
 
                             if (assersionMsgFWT != null)
                             {
@@ -120,7 +120,7 @@ using System.Collections.Generic;
                             }
                             else
                             {
-                                QIMsg message = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == ((int)QIDefinition.PowerRemoved_Msg) && x.dStartTime > Illegal_pkt.dStartTime);
+                                QIMsg message = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == ((int)MsgType.PowerRemoved_Msg) && x.dStartTime > Illegal_pkt.dStartTime);
 
                                 if (message != null)
                                 {

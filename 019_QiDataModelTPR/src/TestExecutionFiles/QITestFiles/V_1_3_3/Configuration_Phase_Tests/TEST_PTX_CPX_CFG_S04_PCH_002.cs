@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         qITest.AddTest(PCHtest, false);
                         // Only a coil-voltage-collapse assertion that starts after the hold-off
                         // packet counts as the BSUT's reaction.
-                        var BSutresponsepacket = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == PTXclasses.CoilVoltageCollapsed && x.dStartTime > Illegal_pkt.dStartTime);
+                        var BSutresponsepacket = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.CoilVoltageCollapsed && x.dStartTime > Illegal_pkt.dStartTime);
                         if (BSutresponsepacket != null)
                         {
                             // T_terminate runs from the end of the hold-off packet to the

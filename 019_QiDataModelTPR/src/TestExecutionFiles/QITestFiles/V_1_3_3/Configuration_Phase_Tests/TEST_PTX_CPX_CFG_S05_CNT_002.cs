@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         QIPhaseControl Phase_PingResponse = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Conn_Check_Transaction, 1, 3);
                         // The first pin-request assertion after the CFG start marks when the
                         // transmitter stopped power.
-                        AssersionMsg assertion_msg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)AppUIStateMessages.APP_TX2_GEN_PIN_REQUEST_START && x.dStartTime > CFG.dStartTime);
+                        AssersionMsg assertion_msg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.APP_TX2_GEN_PIN_REQUEST_START && x.dStartTime > CFG.dStartTime);
                         if (assertion_msg != null)
                         {
                             // Times are in seconds, so 0.028 is the 28 ms limit; a gap of 0.021 s

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Termination is timed from the start of the illegal packet,
                                 // preferably to the first later pin-request assertion and
                                 // otherwise to the first later NG packet.
-                                AssersionMsg assertion_msg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)AppUIStateMessages.APP_TX2_GEN_PIN_REQUEST_START && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg assertion_msg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.APP_TX2_GEN_PIN_REQUEST_START && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (assertion_msg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(III_StaticPrimAck, assertion_msg, Illegal_pkt, testCase.m_MeasurementObj);

@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Idle status from the controller is preferred because it lets
                                 // T_terminate be measured from the coil voltage; a Disc message is
                                 // the fallback.
-                                AssersionMsg Idle_Msg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.SystemStatus_Idle_ST15 && x.dStartTime > expPkt_illegalpkt.dStartTime);
+                                AssersionMsg Idle_Msg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.SystemStatus_Idle_ST15 && x.dStartTime > expPkt_illegalpkt.dStartTime);
 
                                 if (Idle_Msg != null)
                                 {

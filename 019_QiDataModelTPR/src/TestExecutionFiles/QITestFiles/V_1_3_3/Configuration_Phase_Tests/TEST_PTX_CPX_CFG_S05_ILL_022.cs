@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 #region T_Terminate
                                 // Coil-voltage timing through idle status is preferred; the first
                                 // Disc after the RP packet is the fallback.
-                                AssersionMsg Idle_Msg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsgType.SystemStatus_Idle_ST15 && x.dStartTime > expPkt_illegalpkt.dStartTime);
+                                AssersionMsg Idle_Msg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.SystemStatus_Idle_ST15 && x.dStartTime > expPkt_illegalpkt.dStartTime);
 
                                 if (Idle_Msg != null)
                                 {

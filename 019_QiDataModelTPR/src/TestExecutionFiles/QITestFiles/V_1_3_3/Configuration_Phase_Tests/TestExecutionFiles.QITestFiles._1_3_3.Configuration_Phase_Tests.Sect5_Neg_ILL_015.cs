@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 // Only events after the NEGO start count; a protocol-absence
                                 // assertion measures T_terminate from coil voltage, otherwise the
                                 // LPP exit timestamp is used.
-                                AssersionMsg am = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsg.FWMsgType.FWProtocolAbsence && x.dStartTime > neg_pkt.dStartTime);
+                                AssersionMsg am = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FWProtocolAbsence && x.dStartTime > neg_pkt.dStartTime);
                                 if (am != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(measuResult, am, neg_pkt, testCase.m_MeasurementObj);

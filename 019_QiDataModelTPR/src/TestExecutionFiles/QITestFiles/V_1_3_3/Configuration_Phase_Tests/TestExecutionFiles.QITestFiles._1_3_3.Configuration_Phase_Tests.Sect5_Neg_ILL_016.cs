@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                                 // Only events after the SRQ start count; the coil-voltage path
                                 // takes priority over the LPP exit path.
-                                AssersionMsg am = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsg.FWMsgType.FWProtocolAbsence && x.dStartTime > srq_pkt.dStartTime);
+                                AssersionMsg am = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FWProtocolAbsence && x.dStartTime > srq_pkt.dStartTime);
                                 if (am != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(measuResult, am, srq_pkt, testCase.m_MeasurementObj);

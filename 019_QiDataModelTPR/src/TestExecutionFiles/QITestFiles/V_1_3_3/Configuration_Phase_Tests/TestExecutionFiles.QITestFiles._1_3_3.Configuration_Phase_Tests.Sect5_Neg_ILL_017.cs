@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                                 // The search is limited to events after the GRQ start;
                                 // coil-voltage timing is preferred over the LPP exit.
-                                AssersionMsg am = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMsg.FWMsgType.FWProtocolAbsence && x.dStartTime > grq_pkt.dStartTime);
+                                AssersionMsg am = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FWProtocolAbsence && x.dStartTime > grq_pkt.dStartTime);
                                 if (am != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(measuResult, am, grq_pkt, testCase.m_MeasurementObj);

@@ -253,7 +253,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         // 0.1 after each packet ends. This keeps the reading off
                                         // the packet itself, so for a packet ending at 12.40 the
                                         // sample starts at 12.50.
-                                        dravgvrvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue(RTSeriesEnum.VRectified, sampletimeafterload[csm].dStopTime + 0.1, 0.02, "");
+                                        dravgvrvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, sampletimeafterload[csm].dStopTime + 0.1, 0.02, "");
                                         // The window 4.12..4.28 is 4.2 V ± 0.08 V. The first
                                         // packet whose sample falls inside it ends the search, so
                                         // later readings are never used.

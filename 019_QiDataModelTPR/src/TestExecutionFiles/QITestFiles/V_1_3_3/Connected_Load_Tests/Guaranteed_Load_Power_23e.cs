@@ -292,7 +292,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     // each packet ends. The delay gives the rectifier time to
                                     // settle after the control-error correction. For example, a
                                     // packet ending at 12.400 s is measured around 12.500 s.
-                                    Rectvoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTMeasParam.VRectin, (garenteedpowerCEpkts5ohms[i].dStopTime + 0.100), 0.020);
+                                    Rectvoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, (garenteedpowerCEpkts5ohms[i].dStopTime + 0.100), 0.020);
 
                                     // The first packet whose Vr falls inside 4.9 V to 5.1 V
                                     // inclusive is taken as the regulated point, and the search

@@ -249,7 +249,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         // ends, averaged over 0.02 s. Example: a packet ending at
                                         // 12.400 s is measured at 12.500 s. The first sample
                                         // within 4.9 to 5.1 V is the one kept.
-                                        dvrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)enumQiParameter.qiRectifiedVoltage, cqinfos[i].dStopTime + 0.100, 0.02, "");
+                                        dvrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, cqinfos[i].dStopTime + 0.100, 0.02, "");
                                         // The bounds are inclusive, so 4.9 and 5.1 pass. If no
                                         // sample passes, dvrect keeps the value from the last
                                         // packet tried, and that value is what is reported below.

@@ -180,13 +180,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // V1, V2 and V3 are 2 ms averages at 44, 74 and 104 ms after the CE -60
                         // ends. For example, with a stop time of 1.000 s they are read at 1.044,
                         // 1.074 and 1.104 s.
-                        double vr1 = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RT_Channels.RECTIFIED_V, ce60msg.dStopTime + 0.044, 0.002, "");
-                        double vr2 = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RT_Channels.RECTIFIED_V, ce60msg.dStopTime + 0.074, 0.002, "");
-                        double vr3 = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RT_Channels.RECTIFIED_V, ce60msg.dStopTime + 0.104, 0.002, "");
+                        double vr1 = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, ce60msg.dStopTime + 0.044, 0.002, "");
+                        double vr2 = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, ce60msg.dStopTime + 0.074, 0.002, "");
+                        double vr3 = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, ce60msg.dStopTime + 0.104, 0.002, "");
                         // One call over the 32 ms from 44 ms on returns the minimum and average in
                         // oMin and oAvg, and the times of the min and max in oMax and oOMax; those
                         // times replace the initial stop-time values.
-                        AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RT_Channels.RECTIFIED_V, ce60msg.dStopTime + 0.044, 0.032, out oMin, out oAvg, out oMax, out oOMax, 10);
+                        AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, ce60msg.dStopTime + 0.044, 0.032, out oMin, out oAvg, out oMax, out oOMax, 10);
                         vr1 = Math.Round(vr1, 2, MidpointRounding.AwayFromZero);
                         vr2 = Math.Round(vr2, 2, MidpointRounding.AwayFromZero);
                         vr3 = Math.Round(vr3, 2, MidpointRounding.AwayFromZero);

@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // Crossing time of 7.2 V on the rectified channel, searched from the end
                         // of the CE +60; a result of zero or less means no crossing and is treated
                         // as Tstab = 0.
-                        double vstab = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)RT_Channels.RECTIFIED_V, ceMsg.dStopTime, 7.2, 0, true);
+                        double vstab = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)MeasurementChannels.Rectified_Voltage, ceMsg.dStopTime, 7.2, 0, true);
                         double Tstab = Math.Abs(ceMsg.dStopTime - vstab);
                         if (vstab <= 0)
                             Tstab = 0;

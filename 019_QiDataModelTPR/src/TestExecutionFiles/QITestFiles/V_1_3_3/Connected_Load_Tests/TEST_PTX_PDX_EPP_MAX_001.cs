@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     QIMsg srqmsg = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.Specific, MsgDecodedEnum.Potential_load_power);
                     if (srqmsg != null)
                     {
-                        QIMsgDecodedVal potentialloaddecoded = ObjComm.objhelper.GetQIdecodedElement(srqmsg.iMsgElements, MsgDecodedEnum.Potential_load_power);
+                        QIMsgElement potentialloaddecoded = ObjComm.objhelper.GetQIdecodedElement(srqmsg.iMsgElements, MsgDecodedEnum.Potential_load_power);
                         // This is an exact floating-point equality between the decoded value and
                         // the configured potential power. Any rounding in decoding will produce
                         // Failed.

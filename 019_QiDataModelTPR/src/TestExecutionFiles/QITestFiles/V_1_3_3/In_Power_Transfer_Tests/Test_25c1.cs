@@ -364,7 +364,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // earlier EmptyLoad exists.
                     for (int ij = removedmsg.iMsgInd - 1; ij > 0; ij--)
                     {
-                        if (ObjComm.m_StrmSrv.FWAserMsgList[ij].msgType == FWAssertMsgID.EmptyLoad)
+                        if (ObjComm.m_StrmSrv.FWAserMsgList[ij].msgType == MsgType.EmptyLoad)
                         {
                             detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[ij].EloadValue;
                             break;
@@ -387,7 +387,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         bool isout_of_data_range = false;
                         for (int ij = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; ij > 0; ij--)
                         {
-                            if (ObjComm.m_StrmSrv.FWAserMsgList[ij].msgType == FWAssertMsgID.EmptyLoad)
+                            if (ObjComm.m_StrmSrv.FWAserMsgList[ij].msgType == MsgType.EmptyLoad)
                             {
                                 detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[ij].EloadValue;
                                 if (ObjComm.m_StrmSrv.FWAserMsgList[ij].eloadMode == EloadMode.DataOutsideAllowedRange)

@@ -277,7 +277,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 // before the peak is read.
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
                 QIHelper.IsFODTestEnabled = true;
-                C3APILib_TPR.mConfigFODtesttimeDuration_mS = 600;
+                TelroTraTPR.C3APILib_TPR.mConfigFODtesttimeDuration_mS = 600;
                 ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.",
                     FWAppObj.FWHost.AppDisplayName,
                     MessageBoxButtons.OK, false);

@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // Illegal_pkt now refers to the last BSUT packet in the phase, so
                         // T-terminate is measured from the final packet sent and not from the
                         // first one checked above.
-                        AssersionMsg A_msg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)AssersionMsgs.AMSG_COIL_VTG && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg A_msg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.AMSG_COIL_VTG && x.dStartTime > Illegal_pkt.dStartTime);
                         // A coil voltage assertion after the last packet is the preferred marker
                         // for the end of power. The known test signal is only used when no such
                         // assertion exists.
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // This searches the whole capture, not just the phase, because the
                             // signal may come after the phase has ended.
-                            QIMsg q_msg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)KnownTestingPackets.T_SIGNAL_0884E && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg q_msg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.T_SIGNAL_0884E && x.dStartTime > Illegal_pkt.dStartTime);
                             if (q_msg != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(t_terminate, q_msg, Illegal_pkt, testCase.m_MeasurementObj);
@@ -463,7 +463,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_012 : TCExecutionAbstract
 
                     qITest.AddTest(Consecutive_packets);
 
-                    AssersionMsg A_msg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)AssersionMsgs.AMSG_COIL_VTG && x.dStartTime > Illegal_pkt.dStartTime);
+                    AssersionMsg A_msg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.AMSG_COIL_VTG && x.dStartTime > Illegal_pkt.dStartTime);
                     if (A_msg != null)
                     {
                         //capture the time at which the BSUT tries to communicate back.
@@ -471,7 +471,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_012 : TCExecutionAbstract
                     }
                     else
                     {
-                        QIMsg q_msg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)KnownTestingPackets.T_SIGNAL_0884E && x.dStartTime > Illegal_pkt.dStartTime);
+                        QIMsg q_msg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.T_SIGNAL_0884E && x.dStartTime > Illegal_pkt.dStartTime);
                         if (q_msg != null)
                         {
                             ObjComm.objhelper.GetT_terminate(t_terminate, q_msg, Illegal_pkt, testCase.m_MeasurementObj);
@@ -713,7 +713,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_014 : TCExecutionAbstract
 
                     qITest.AddTest(Consecutive_packets);
 
-                    AssersionMsg A_msg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)AssersionMsgs.AMSG_COIL_VTG && x.dStartTime > Illegal_pkt.dStartTime);
+                    AssersionMsg A_msg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.AMSG_COIL_VTG && x.dStartTime > Illegal_pkt.dStartTime);
                     if (A_msg != null)
                     {
                         //capture the time at which the BSUT tries to communicate back.
@@ -721,7 +721,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_014 : TCExecutionAbstract
                     }
                     else
                     {
-                        QIMsg q_msg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)KnownTestingPackets.T_SIGNAL_0884E && x.dStartTime > Illegal_pkt.dStartTime);
+                        QIMsg q_msg = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.T_SIGNAL_0884E && x.dStartTime > Illegal_pkt.dStartTime);
                         if (q_msg != null)
                         {
                             ObjComm.objhelper.GetT_terminate(t_terminate, q_msg, Illegal_pkt, testCase.m_MeasurementObj);

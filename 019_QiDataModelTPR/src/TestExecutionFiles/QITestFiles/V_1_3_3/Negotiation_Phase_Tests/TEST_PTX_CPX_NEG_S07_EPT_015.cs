@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                         //Calculate T_Terminate
                         AssersionMsg asserMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType ==
-                        ControlMsgEnum.NomPwrExit_assertion && x.dStartTime > Illegal_pkt.dStartTime);
+                        MsgType.NomPwrExit_assertion && x.dStartTime > Illegal_pkt.dStartTime);
                         // An end-of-power assertion from the firmware takes priority, and
                         // T-terminate is then taken from the coil voltage. The End Power Transfer
                         // message is used only when there is no assertion.
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == AppFrameWork.ControlMsgEnum.End_power_transfer && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.End_power_transfer && x.dStartTime > Illegal_pkt.dStartTime);
                             if (qIMsg != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(TTerminate, qIMsg, Illegal_pkt, testCase.m_MeasurementObj);

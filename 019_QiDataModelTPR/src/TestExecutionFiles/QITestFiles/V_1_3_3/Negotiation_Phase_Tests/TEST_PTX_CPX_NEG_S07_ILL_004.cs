@@ -114,8 +114,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (extcoilpresent != null)
                         {
                             // Both searches consider only events after the last illegal packet.
-                            QIMsg Powertransfer = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgTypeDecodedEnum.PTX && x.dStartTime > Illegal_pkt.dStartTime);
-                            AssersionMsg Voltagerequest = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgTypeDecodedEnum.Voltage_Request && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg Powertransfer = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PTX && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg Voltagerequest = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Voltage_Request && x.dStartTime > Illegal_pkt.dStartTime);
                             // If there is a voltage request assertion, T_terminate is taken from
                             // the coil voltage; otherwise it is taken from the power transfer
                             // packet.

@@ -104,8 +104,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // Only events after the last DSR are considered. The coil-voltage path
                             // is used when a voltage request exists.
-                            QIMsg Powertransfer = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgTypeDecodedEnum.PTX && x.dStartTime > Illegal_pkt.dStartTime);
-                            AssersionMsg Voltagerequest = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgTypeDecodedEnum.Voltage_Request && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg Powertransfer = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PTX && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg Voltagerequest = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Voltage_Request && x.dStartTime > Illegal_pkt.dStartTime);
                             if (Voltagerequest != null)
                             {
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(T_Terminate, Voltagerequest, Illegal_pkt, testCase.m_MeasurementObj);

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIValidationADTIllegal32, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
                         qITest.AddTest(qIValidationADTIllegal32, true);
 
-                        List<QIMsg> qIMsgs = phase.qIMsgs.FindAll(p => p.msgType == McMsgType.PACKET_ADT_ILLEGAL_MSG);
+                        List<QIMsg> qIMsgs = phase.qIMsgs.FindAll(p => p.msgType == MsgType.PACKET_ADT_ILLEGAL_MSG);
 
                         if (qIMsgs.Count > 0)
                         {
@@ -122,11 +122,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         QIPhaseControl Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.phCoil_Detach, phase.index, 1);
                         if (Phase != null)
                         {
-                            QIMsg Cfgpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == McMsgType.PACKET_CFG && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg Cfgpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.PACKET_CFG && x.dStartTime > Illegal_pkt.dStartTime);
                             // A WAIT assertion after the illegal packet lets T_terminate be taken
                             // from the coil voltage; otherwise it falls back to the first CFG
                             // packet after the illegal packet.
-                            AssersionMsg LocateY1 = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == McMsgType.WAIT && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg LocateY1 = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.WAIT && x.dStartTime > Illegal_pkt.dStartTime);
                             if (LocateY1 != null)
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(qIValidationTterminate, LocateY1, Illegal_pkt, testCase.m_MeasurementObj);
                             else

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // The first NEG after the last ADT is used; if none exists, qOTP is
                             // null and the 1-minute check below throws into the catch.
                             QIMsg qOTP = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.NEG && x.dStartTime > Illegal_pkt.dStartTime);
-                            var QCFG_timings = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)assert_msgID.QCFG_Start && x.dStartTime > Illegal_pkt.dStartTime);
+                            var QCFG_timings = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.QCFG_Start && x.dStartTime > Illegal_pkt.dStartTime);
                             // A QCFG_Start assertion from the firmware lets T_terminate be
                             // measured from the coil voltage; otherwise it is measured from the
                             // NEG packet timing.

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             QIMsg FopSwitchMSg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Ntag_A1_Fop_Switch && x.dStartTime > Illegal_pkt.dStartTime);
 
                             //Modified as after 1.2 freq need to fetch AI 6D assertion message (for accurate end time capturefor coil back) ad it changes toff ontime variation.
-                            AssersionMsg A_6DMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AsserMsgType.A_6DVtgRespAssertion && x.dStartTime > Illegal_pkt.dStartTime);
+                            AssersionMsg A_6DMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.A_6DVtgRespAssertion && x.dStartTime > Illegal_pkt.dStartTime);
 
                             
                             // If a coil voltage assertion exists, T_terminate is taken from it

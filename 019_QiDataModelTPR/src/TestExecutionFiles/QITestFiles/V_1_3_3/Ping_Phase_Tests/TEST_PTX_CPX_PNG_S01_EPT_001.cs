@@ -32,7 +32,7 @@ internal class TEST_PTX_CPX_PNG_S01_EPT_001 : TCExecutionAbstract
             // The enum member selects the bytes sent to the tester for this case and must match
             // the code checked in ValidateSubTest.
             list = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.AdditionalTestcasesEnum_V_1_3_TEST_PTX_CPX_PNG_S01_EPT_001, -1);
-            ObjComm.StartTestCase_V_1_3(1u, CoilType.Coil_L1, SectionID.SectionID_7, false, bConnect: true, list);
+            ObjComm.StartTestCase_V_1_3(1, CoilType.Coil_L1, SectionID.SectionID_7, false, ClearTestBeforeStart: true, list);
             ObjComm.Pol_UserInteractions(TestAction.Test_Placement, CoilType.Coil_L1);
             // Removal follows placement with no pause, unlike case 013.
             ObjComm.Pol_UserInteractions(TestAction.Test_Removal, CoilType.Coil_L1);

@@ -29,7 +29,7 @@ internal class TEST_PTX_CPX_PNG_S01_EPT_006 : TCExecutionAbstract
             List<byte> list = new List<byte>();
             // The bytes from this enum entry configure the tester for the code 5 check.
             list = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.AdditionalTestcasesEnum_V_1_3_TEST_PTX_CPX_PNG_S01_EPT_006, -1);
-            ObjComm.StartTestCase_V_1_3(1u, CoilType.Coil_L1, SectionID.SectionID_7, false, bConnect: true, list);
+            ObjComm.StartTestCase_V_1_3(1, CoilType.Coil_L1, SectionID.SectionID_7, false, ClearTestBeforeStart: true, list);
             ObjComm.Pol_UserInteractions(TestAction.Test_Placement, CoilType.Coil_L1);
             ObjComm.Pol_UserInteractions(TestAction.Test_Removal, CoilType.Coil_L1);
             ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

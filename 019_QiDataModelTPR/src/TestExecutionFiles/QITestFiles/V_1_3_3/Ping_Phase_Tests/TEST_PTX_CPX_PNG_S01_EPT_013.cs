@@ -34,7 +34,7 @@ public class TEST_PTX_CPX_PNG_S01_EPT_013 : TCExecutionAbstract
             // The byte list built from this case's enum entry is what StartTestCase_V_1_3
             // receives, so each case's enum member must match its class.
             list = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.AdditionalTestcasesEnum_V_1_3_TEST_PTX_CPX_PNG_S01_EPT_013, -1);
-            ObjComm.StartTestCase_V_1_3(1u, CoilType.Coil_L1, SectionID.SectionID_7, false, bConnect: true, list);
+            ObjComm.StartTestCase_V_1_3(1, CoilType.Coil_L1, SectionID.SectionID_7, false, ClearTestBeforeStart: true, list);
             ObjComm.Pol_UserInteractions(TestAction.Test_Placement, CoilType.Coil_L1);
             // The 500 ms pause between placement and removal is found only in this case; the other
             // cases remove the receiver right after placing it.

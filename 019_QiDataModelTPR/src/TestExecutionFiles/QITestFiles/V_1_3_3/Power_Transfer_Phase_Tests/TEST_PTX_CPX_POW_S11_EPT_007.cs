@@ -113,8 +113,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // Only a CFG or assertion that starts after the last EPT can serve
                                 // as the T-terminate reference.
-                                QIMsg Legacy_CFG_FWImgInst = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)AppFrameWork.QIMsgType.CFG_FWImageInstall && x.dStartTime > Illegal_pkt.dStartTime);
-                                AssersionMsg qIAsserionMsgs = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)AppFrameWork.AssersionMsgType.AstMSG_CoilVoltageCheckPeriod && x.dStartTime > Illegal_pkt.dStartTime);
+                                QIMsg Legacy_CFG_FWImgInst = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.CFG_FWImageInstall && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg qIAsserionMsgs = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.AstMSG_CoilVoltageCheckPeriod && x.dStartTime > Illegal_pkt.dStartTime);
                                 // The coil-voltage assertion, when captured, replaces the CFG
                                 // packet as the power-cut reference.
                                 if (qIAsserionMsgs != null)

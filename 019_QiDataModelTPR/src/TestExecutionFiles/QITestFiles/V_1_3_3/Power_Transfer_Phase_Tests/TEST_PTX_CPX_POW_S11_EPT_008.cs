@@ -113,8 +113,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // Restricts the CFG and assertion searches to messages after the
                                 // last EPT.
-                                QIMsg Legacy_CFG_FWImgInst = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)AppFrameWork.QIMsgType.CFG_FWImageInstall && x.dStartTime > Illegal_pkt.dStartTime);
-                                AssersionMsg qIAsserionMsgs = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)AppFrameWork.AssersionMsgType.AstMSG_CoilVoltageCheckPeriod && x.dStartTime > Illegal_pkt.dStartTime);
+                                QIMsg Legacy_CFG_FWImgInst = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.CFG_FWImageInstall && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg qIAsserionMsgs = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.AstMSG_CoilVoltageCheckPeriod && x.dStartTime > Illegal_pkt.dStartTime);
                                 // If present, the coil-voltage assertion is preferred over CFG for
                                 // measuring T-terminate.
                                 if (qIAsserionMsgs != null)

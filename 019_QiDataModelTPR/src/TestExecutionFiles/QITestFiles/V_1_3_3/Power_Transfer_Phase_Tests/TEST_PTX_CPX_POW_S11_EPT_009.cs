@@ -146,8 +146,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // This takes the first power control message and the first power
                                 // status assertion that start after the last code packet. The
                                 // assertion is preferred when it is present.
-                                QIMsg TerminatinPkt = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)DecodedMsgType.PowerControl && x.dStartTime > Illegal_pkt.dStartTime);
-                                AssersionMsg FW_assersionTerminatin = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)DecodedMsgType.BSUTPowerStatus && x.dStartTime > Illegal_pkt.dStartTime);
+                                QIMsg TerminatinPkt = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PowerControl && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg FW_assersionTerminatin = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.BSUTPowerStatus && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (FW_assersionTerminatin != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(test2, FW_assersionTerminatin, Illegal_pkt, testCase.m_MeasurementObj);

@@ -138,8 +138,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // Considers only messages that start after the final repeat. The
                                 // power status assertion is used when found.
-                                QIMsg TerminatinPkt = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)DecodedMsgType.PowerControl && x.dStartTime > Illegal_pkt.dStartTime);
-                                AssersionMsg FW_assersionTerminatin = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)DecodedMsgType.BSUTPowerStatus && x.dStartTime > Illegal_pkt.dStartTime);
+                                QIMsg TerminatinPkt = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PowerControl && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg FW_assersionTerminatin = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.BSUTPowerStatus && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (FW_assersionTerminatin != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(test2, FW_assersionTerminatin, Illegal_pkt, testCase.m_MeasurementObj);

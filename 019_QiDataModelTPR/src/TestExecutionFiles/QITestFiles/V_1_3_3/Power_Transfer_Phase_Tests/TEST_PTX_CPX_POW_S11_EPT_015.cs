@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Need to verify whether it has removed the signal immediately after the EPT packet
                                 QIMsg qIMsg_PCH_pkt = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PropChange && x.dStartTime > qIMsg_EPT_pkt.dStartTime);
 
-                                AssersionMsg qIMsg_Volt_chng = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)StatusMessages.Vrect_Change && x.dStartTime > qIMsg_EPT_pkt.dStartTime);
+                                AssersionMsg qIMsg_Volt_chng = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Vrect_Change && x.dStartTime > qIMsg_EPT_pkt.dStartTime);
 
                                 // lets check whether there is any change in Vrect before PCH packet
                                 if (qIMsg_Volt_chng != null)

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Find returns the first matching packet that starts after the last
                             // ADT/2e, despite the name lastFCpktSent.
                             QIMsg? lastFCpktSent = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.FCPwrtxrepkt && x.dStartTime > Illegal_pkt2e.dStartTime);
-                            AssersionMsg AsserCoil_CoilOFF = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)FWValidationMsgType.MSG_REQ_VTGCOIL_DEBUG && x.dStartTime > Illegal_pkt2e.dStartTime);
+                            AssersionMsg AsserCoil_CoilOFF = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_REQ_VTGCOIL_DEBUG && x.dStartTime > Illegal_pkt2e.dStartTime);
                             
                             if (lastFCpktSent != null)
                             {

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // The first matching packet after the last ADT/2o is taken, despite
                             // the name lastFCpktSent.
                             QIMsg? lastFCpktSent = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.FCPwrtxrepkt && x.dStartTime > Illegal_pkt2o.dStartTime);
-                            AssersionMsg AsserCoil_CoilOFF = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)FWValidationMsgType.MSG_REQ_VTGCOIL_DEBUG && x.dStartTime > Illegal_pkt2o.dStartTime);
+                            AssersionMsg AsserCoil_CoilOFF = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.MSG_REQ_VTGCOIL_DEBUG && x.dStartTime > Illegal_pkt2o.dStartTime);
                             
                             if (lastFCpktSent != null)
                             {

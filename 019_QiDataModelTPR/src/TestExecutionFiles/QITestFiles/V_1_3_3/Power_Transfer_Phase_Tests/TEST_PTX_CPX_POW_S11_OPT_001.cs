@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.Pol_UserInteractions(TestAction.UnPol, CoilType.StdPower, true, true);
                 // This waits a literal 180, while the illegal-packet test uses the named
                 // three-minute delay.
-                ObjComm.waitforvalidMsgs(180,uiiterations:ObjComm.iFWmsupdateCount, statusMessage:AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(180,iPrevIndex:ObjComm.iFWmsupdateCount, statusmsgdatalst:AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 
                     ComplianceSubtestEnum.V12_OPT, 
                     CoilType.StdPower));

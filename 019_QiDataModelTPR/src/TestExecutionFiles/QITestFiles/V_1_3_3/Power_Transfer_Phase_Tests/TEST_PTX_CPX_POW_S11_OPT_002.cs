@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             QISpecVersion.V1_3_3_ALL);
                 ObjComm.Pol_UserInteractions(TestAction.Pol, CoilType.StdPower, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.UnPol, CoilType.StdPower, true, true);
-                ObjComm.waitforvalidMsgs(180,uiiterations:ObjComm.iFWmsupdateCount, statusMessage:AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(180,iPrevIndex:ObjComm.iFWmsupdateCount, statusmsgdatalst:AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 
                     ComplianceSubtestEnum.V12_OPT, 
                     CoilType.StdPower));

@@ -105,8 +105,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             _qIRepLastMsg = ObjComm.objhelper.GetExpectedLastQIMessage(_qINegotiationPhase.qIMsgs, MsgType.SRQ_iD, MsgDecodedEnum.RequestParameters, 5);
                             if (_qIRepLastMsg != null)
                             {
-                                QiMsgElement _qIReqMsgElement = ObjComm.objhelper.GetQIdecodedElement(_qIRepLastMsg.iMsgElements, MsgDecodedEnum.RequestParameters);
-                                QiMsgElement _qIRePingElement = ObjComm.objhelper.GetQIdecodedElement(_qIRepLastMsg.iMsgElements, MsgDecodedEnum.Resend);
+                                QIMsgElement _qIReqMsgElement = ObjComm.objhelper.GetQIdecodedElement(_qIRepLastMsg.iMsgElements, MsgDecodedEnum.RequestParameters);
+                                QIMsgElement _qIRePingElement = ObjComm.objhelper.GetQIdecodedElement(_qIRepLastMsg.iMsgElements, MsgDecodedEnum.Resend);
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(_qIRepTest, _qIRepLastMsg.GlobalPktIndex, _qIRepLastMsg.dStartTime, _qIRepLastMsg.dStartTime);
 
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         QIMsg EPP = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIEPPPhase, MsgType.EPR, 1);
                         if (EPP != null)
                         {
-                            QiMsgElement _qiEPP_rep = ObjComm.objhelper.GetQIdecodedElement(EPP.iMsgElements, MsgDecodedEnum.EndofChargeRequest);
+                            QIMsgElement _qiEPP_rep = ObjComm.objhelper.GetQIdecodedElement(EPP.iMsgElements, MsgDecodedEnum.EndofChargeRequest);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(_qITESTSRQepresponse, EPP.GlobalPktIndex, EPP.dStartTime, EPP.dStartTime);
 
                             // The first result set here is overwritten by the timing check below,

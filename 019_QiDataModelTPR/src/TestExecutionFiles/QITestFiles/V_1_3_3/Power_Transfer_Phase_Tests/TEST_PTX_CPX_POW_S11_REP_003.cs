@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 {
                                     // A non-ACK response is recorded as NA rather than Fail,
                                     // because the transmitter is allowed to decline the request.
-                                    if ((int)msgSRQ_RP.msgType == (int)MsgTypeEnum.ACK)
+                                    if ((int)msgSRQ_RP.msgType == (int)MsgType.ACK)
                                         rTest2.UpdateTestResult(TestResult.PASS);
                                     else
                                         rTest2.UpdateTestResult(TestResult.NA);
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // The window for repeated EPTs ends at the first SS packet after
                             // calibration starts; if there is none, it ends at the last captured
                             // message.
-                            var stopMsg = qIvalidationhelper.qIMsgs.Find(x => x.dStartTime > qIPhaseCal.qIMsgs.First().dStartTime && (int)x.msgType == (int)MsgTypeEnum.SS);
+                            var stopMsg = qIvalidationhelper.qIMsgs.Find(x => x.dStartTime > qIPhaseCal.qIMsgs.First().dStartTime && (int)x.msgType == (int)MsgType.SS);
                             if (stopMsg == null)
                             {
                                 stopMsg = qIvalidationhelper.qIMsgs.Last();
@@ -278,7 +278,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             QIMsg psPkt = ObjComm.objhelper.GetValidNextPingWithQImsg(qIvalidationhelper.qIMsgs, EPT.dStopTime, MeasurementChannels.PingFrequenciesHz_Interface, 0.07, 4);
                             if (psPkt != null)
                             {
-                                var lastData = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgTypeEnum.SS && x.dStartTime > EPT.dStartTime);
+                                var lastData = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.SS && x.dStartTime > EPT.dStartTime);
                                 // T_nextping runs from the end of the first SS packet after the
                                 // EPT to the start of the ping. For example, an SS ending at 12.0
                                 // s and a ping at 17.1 s gives 5.1 s.
@@ -355,7 +355,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // A NAK or other non-ACK refusal explains the missing EPT, so it is
                         // reported as NA; an ACK without a following EPT is a fail.
-                        if ((int)msg.msgType != (int)MsgTypeEnum.ACK)
+                        if ((int)msg.msgType != (int)MsgType.ACK)
                         {
                             rTest.UpdateTestDesc("Transmitter sent " + msg.msgType + " response for SRQ/rep data packet.");
                             rTest.UpdateTestResult(TestResult.NA);

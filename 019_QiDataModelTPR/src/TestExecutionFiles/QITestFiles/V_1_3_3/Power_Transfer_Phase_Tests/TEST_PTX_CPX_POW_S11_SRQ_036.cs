@@ -58,13 +58,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The calibration phase must contain an RP_2 packet; RXREP is cast to MsgType for
                 // the lookup.
                 QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, 0, 0,
-                    (MsgType)RXREP.RP_2);
+                    MsgType.RP_2);
                 if (qIPhase != null)
                 {
                     qITestRP.UpdateTestResult(TestResult.PASS);
                     // Find is safe here because the phase was chosen for containing this packet
                     // type.
-                    qITestRP.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(qIPhase.qIMsgs.Find(x => (int)x.msgType == (int)RXREP.RP_2).dStartTime));
+                    qITestRP.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(qIPhase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.RP_2).dStartTime));
                     qITest.AddTest(qITestRP, true);
 
                     //Get previous Phase

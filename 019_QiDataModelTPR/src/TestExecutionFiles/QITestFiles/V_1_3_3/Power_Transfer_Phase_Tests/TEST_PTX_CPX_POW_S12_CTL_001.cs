@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     List<QIMsg> powerTransferqiMsgs = PTqIPhaseControl.qIMsgs;
                     if (asr35R != null)
                     {
-                        AssersionMsg VoltageRegulationAfter35R = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)TPRAssersionMsgsTypes.AverageFilteredVRECT && x.dStartTime > asr35R.dStartTime);
+                        AssersionMsg VoltageRegulationAfter35R = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.AverageFilteredVRECT && x.dStartTime > asr35R.dStartTime);
                         if (VoltageRegulationAfter35R != null)
                         {
                             // Only messages that start strictly after that VRECT assertion are

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Any RC message in the group is accepted as proof of power
                                 // transfer. A match is allowed either on the enum value or on the
                                 // raw message type number.
-                                QIMsg ctrl_error = attachtoshutdown[iShutDowncount].Find(x => x.msgType == MsgType.RC || (int)x.msgType == (int)QIMessage.MessageTypes.RC);
+                                QIMsg ctrl_error = attachtoshutdown[iShutDowncount].Find(x => x.msgType == MsgType.RC || (int)x.msgType == (int)MsgType.RC);
                                 if (ctrl_error != null)
                                     itest1.UpdateTestResult(TestResult.PASS);
                                 else

@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             {
                                 // The first identification packet in the capture supplies the
                                 // expected PTMC for certificate 1.
-                                _3rdPTxID = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MessagesTypes.PwrTxIdentification);
+                                _3rdPTxID = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.PwrTxIdentification);
                                 if (_3rdPTxID != null)
                                 {
                                     _1stPTxID = _3rdPTxID;
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 // the first one, so each product's own PTMC is compared. If no
                                 // first packet was found, the comparison with null is false and
                                 // configuration is used instead.
-                                _3rdPTxID = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MessagesTypes.PwrTxIdentification && x.dStartTime > _1stPTxID?.dStartTime);
+                                _3rdPTxID = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.PwrTxIdentification && x.dStartTime > _1stPTxID?.dStartTime);
                                 if (_3rdPTxID != null)
                                 {
                                     byte[] PTx3_ptmc = new byte[] { _3rdPTxID.PktByteList[2], _3rdPTxID.PktByteList[3] };

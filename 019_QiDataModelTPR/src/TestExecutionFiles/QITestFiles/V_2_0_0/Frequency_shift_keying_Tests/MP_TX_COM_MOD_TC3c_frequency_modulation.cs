@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     ObjComm.Pol_UserInteractions(TestAction.StopTesting, coiltype, true, false, false);
                     // Waits for up to 10 valid messages within the five-minute limit, showing the
                     // status list from AddStatusMsgs while waiting.
-                    ObjComm.waitforvalidMsgs(10, QIHandlerLib.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // ValidateTest reads only index 0 of qIvalidationhelpers, so this entry must
                     // be the first one added.
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.BSUT_Send_Valid_Configuration_Message, coiltype));
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.StartTestCase_V_1_3(1, coiltype, SectionID.FrequencyDetune_0x06, true, true, pExTestCase, false, -1, true, 0, false, false, -1, QISpecVersion.v2_0_0);
                         ObjComm.Pol_UserInteractions(TestAction.StartTesting, CoilType.Coil_0, true, true, false);
                         ObjComm.Pol_UserInteractions(TestAction.StopTesting, coiltype, true, false, false);
-                        ObjComm.waitforvalidMsgs(10, QIHandlerLib.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.BSUT_Send_Valid_Configuration_Message, coiltype));
                         FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK");
 

@@ -242,7 +242,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> sList = new List<StatusMessageElement>();
-            StatusMessageElement sMsgElem = new StatusMessageElement(MsgType.QI_WPT_CPX_NEGOTIATIONS, statusNode: 1);
+            StatusMessageElement sMsgElem = new StatusMessageElement(MsgType.QI_WPT_CPX_NEGOTIATIONS, stepid: 1);
             sMsgElem.strReceivedExpData = "Tester sent sequence of SRQ data packets.";
             sMsgElem.strNotreceivedExpData = "Tester yet to send sequence of SRQ packets, please adjust the coil!";
             sList.Add(sMsgElem);

@@ -26,7 +26,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<Byte> listofTestcases = new List<byte>();
-                listofTestcases = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Sec_13p4_TXPowerSrcCap_NoAdditionalOption, choosecoil: -1);
+                listofTestcases = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Sec_13p4_TXPowerSrcCap_NoAdditionalOption, expectedbytes: -1);
                 // The two extra entries are appended after the decoded list, so their position
                 // depends on how many entries EnumDecodeV_1_3 returns.
                 listofTestcases.Add(3);

@@ -265,7 +265,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                                 // The first leaf uses the earliest identification packet. Bytes 2
                                 // and 3 of that packet become four hex digits, for example 0x12,
                                 // 0x34 gives "1234".
-                                _1stPTxID = qIvalidationhelper.qIMsgs.Find(x => x.msgType == PTxMsgTypeEnum.Power_Tx_Identification);
+                                _1stPTxID = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Power_Tx_Identification);
 
                                 if (_1stPTxID != null)
                                 {
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                                 // On the first leaf, when no packet was found, _1stPTxID is null.
                                 // The lifted comparison with null is then false, so the second
                                 // leaf also falls back to configuration.
-                                _1stPTxID = qIvalidationhelper.qIMsgs.Find(x => x.msgType == PTxMsgTypeEnum.Power_Tx_Identification && x.dStartTime > _1stPTxID?.dStartTime);
+                                _1stPTxID = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Power_Tx_Identification && x.dStartTime > _1stPTxID?.dStartTime);
 
                                 if (_1stPTxID != null)
                                 {

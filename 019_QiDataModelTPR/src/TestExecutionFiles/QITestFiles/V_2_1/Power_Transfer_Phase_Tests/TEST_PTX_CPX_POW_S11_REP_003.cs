@@ -158,8 +158,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                 //Verify Communication
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_2, SRQ.GlobalPktIndex, SRQ.dStartTime, SRQ.dStartTime);
 
-                                QIdecodedElement alrttype = ObjComm.objhelper.GetQIdecodedElement(SRQ.iMsgElements, MsgDecodedEnum.Alert_reping); //get request message value
-                                QIdecodedElement repettoust = ObjComm.objhelper.GetQIdecodedElement(SRQ.iMsgElements, MsgDecodedEnum.No_response_transmitter); //get request message value
+                                QIMsgElement alrttype = ObjComm.objhelper.GetQIdecodedElement(SRQ.iMsgElements, MsgDecodedEnum.Alert_reping); //get request message value
+                                QIMsgElement repettoust = ObjComm.objhelper.GetQIdecodedElement(SRQ.iMsgElements, MsgDecodedEnum.No_response_transmitter); //get request message value
 
                                 // Alert type 5 marks the re-ping request. Any other value leaves
                                 // sub-test 2 incomplete instead of failed.

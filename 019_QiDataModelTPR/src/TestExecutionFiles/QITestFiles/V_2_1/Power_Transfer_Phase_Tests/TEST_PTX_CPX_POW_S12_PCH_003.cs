@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                         _basketqiMsgs = qIvalidationhelper.qIMsgs;
                         if (TPRableToRegulate != null)
                         {
-                            var VoltageRegulationAfter87R = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMSGType.VoltageRegulationMode && x.dStartTime > TPRableToRegulate.dStartTime);
+                            var VoltageRegulationAfter87R = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.VoltageRegulationMode && x.dStartTime > TPRableToRegulate.dStartTime);
                             if (VoltageRegulationAfter87R != null)
                             {
                                 // Only packets after regulation began are measured, so control
@@ -158,8 +158,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                         // Uro is averaged from 10 ms before the packet starts,
                                         // over a 0.1 ms window; Vro is taken 99.5 ms after the
                                         // packet ends.
-                                        var avgValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QI_CH_Enum.CH_VRect, _basketqiMsgs[i].dStartTime - 0.01, 0.0001);
-                                        var avgValueToomnter = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)QI_CH_Enum.CH_VRect, _basketqiMsgs[i].dStopTime + 0.0995, 0.0001);
+                                        var avgValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, _basketqiMsgs[i].dStartTime - 0.01, 0.0001);
+                                        var avgValueToomnter = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, _basketqiMsgs[i].dStopTime + 0.0995, 0.0001);
                                         #region Test Details
                                         QITestResult ControlError = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Measure Voltage Uro{loopint}", 3);
                                         QITestResult ControlErrorRange = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify the Voltage difference Uro{loopint} - Vro{loopint}", 4);

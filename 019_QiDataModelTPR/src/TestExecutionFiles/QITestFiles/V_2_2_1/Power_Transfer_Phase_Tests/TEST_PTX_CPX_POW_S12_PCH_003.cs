@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 						List<QIMsg> QIMsgToAnalyse = qIvalidationhelper.qIMsgs;
 						if (getEloadMessage != null)
 						{
-							AssersionMsg VoltageRegulationAfter19_6R = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == AssersionMessageType.VoltageRegulation && x.dStartTime > getEloadMessage.dStartTime);
+							AssersionMsg VoltageRegulationAfter19_6R = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.VoltageRegulation && x.dStartTime > getEloadMessage.dStartTime);
 							if (VoltageRegulationAfter19_6R != null)
 							{
 								QIMsgToAnalyse = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime > VoltageRegulationAfter19_6R.dStartTime);

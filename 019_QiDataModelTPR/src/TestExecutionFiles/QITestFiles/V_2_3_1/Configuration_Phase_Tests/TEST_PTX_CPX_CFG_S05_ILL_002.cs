@@ -104,16 +104,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
 
                 QITestResult itest5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.Signal_Strength_Packet_Timing, true), 5);
 
-                AssersionMsg assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgAssertionType_C3.TestExecutionStart && x.testStatus == TestStatus.ExecutionStarted);
+                AssersionMsg assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.TestExecutionStart && x.testStatus == TestStatus.ExecutionStarted);
                 // Falls back to the last captured message when no stop assertion exists, so the
                 // search window still has an upper bound.
-                iMsg assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgAssertionType_C3.TestExecutionStart && x.testStatus == TestStatus.ExecutionStopped);
+                iMsg assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.TestExecutionStart && x.testStatus == TestStatus.ExecutionStopped);
                 if (assert_testStop == null)
                     assert_testStop = qIvalidationhelper.allmgs.Last();
 
                 // If a test-assertion marker sits directly before the start assertion, the window
                 // begins at that marker so its messages are included.
-                QIMsg CheckPresent_ExeStart = (QIMsg)qIvalidationhelper.allmgs.Find(x => (int)x.msgType == (int)MessageType.TestAssertionIncluded && x.iMsgInd == assert_ExeStart.iMsgInd - 1);
+                QIMsg CheckPresent_ExeStart = (QIMsg)qIvalidationhelper.allmgs.Find(x => (int)x.msgType == (int)MsgType.TestAssertionIncluded && x.iMsgInd == assert_ExeStart.iMsgInd - 1);
                 // Throws when the start assertion is missing; the catch below logs it and the
                 // method returns false with no sub-results added.
                 int startInd = assert_ExeStart.iMsgInd;
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                             {
                                 // A stack packet after CFG is accepted when the exact illegal type
                                 // is not decoded as such.
-                                Illegal_pkt = kv.Find(x => (int)x.msgType == (int)ExtendedDataMessageType.StackPacket && x.dStartTime > CFG.dStartTime);
+                                Illegal_pkt = kv.Find(x => (int)x.msgType == (int)MsgType.StackPacket && x.dStartTime > CFG.dStartTime);
                             }
                             if (Illegal_pkt != null)
                             {
@@ -280,8 +280,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
 
                         qITest.AddTest(itest1, true);
                         // coil vtg
-                        AssersionMsg CoilVtgpkpk = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgAssertionType_C3.CoilVoltageValidation && x.dStartTime > Illegal_pkt.dStartTime);
-                        QIMsg Shutdownafterillegal = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType_TPR.ShutdownEnd && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg CoilVtgpkpk = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.CoilVoltageValidation && x.dStartTime > Illegal_pkt.dStartTime);
+                        QIMsg Shutdownafterillegal = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.ShutdownEnd && x.dStartTime > Illegal_pkt.dStartTime);
                         if (CoilVtgpkpk != null)
                         {
                             // The first signal strength packet after power removal is the one

@@ -18,7 +18,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.In_Power_Transfe
     {
         #region Local Instance
 
-        Test_25a testInstance = new Test_25a();
+        V_1_3_3.In_Power_Transfer_Tests.Test_25a testInstance = new V_1_3_3.In_Power_Transfer_Tests.Test_25a();
 
         #endregion
 

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 // Takes the first XCE_STABLE after the start of the 360kHz power-transfer phase.
                 // This assumes that phase has at least one message, because First() throws when
                 // the list is empty.
-                XCEStable = QiPktData.FWassersionMsgs.FirstOrDefault(x => x.dStartTime > PTphase360.qIMsgs.First().dStartTime && x.msgType == FW.XCE_STABLE);
+                XCEStable = QiPktData.FWassersionMsgs.FirstOrDefault(x => x.dStartTime > PTphase360.qIMsgs.First().dStartTime && x.msgType == MsgType.XCE_STABLE);
             }
             return XCEStable;
         }
