@@ -736,7 +736,7 @@ namespace AppFrameWork
         , Idle = 166
         , NegotiationPhase = Negotiation
         , PRUMsg = PRU
-        , FWAssertionMessage = 153
+        , FWAssertionMessage = FW_Assertion
         , _240OHMSLOAD = 189
         , Request = 21
         , RWM = 117
@@ -877,7 +877,7 @@ namespace AppFrameWork
         , INITIATORMsg = 210
         , MSG = 116
         , PHM_SIG_MESSAGE = 232
-        , Fw_Debug_Assertion_Message = 12
+        , Fw_Debug_Assertion_Message = FW_Assertion
         , MC_RECVD = 37
         , Detach = 253
         , Digital = 103
@@ -5715,5 +5715,12 @@ namespace AppFrameWork
         , Short_TPRcoilCurrent = 9002
         , TPR_Measured_PeakCurrent = 9003
         , FixtureShortCntrlChipValue = 9004
+        , ParameterA = Cal_Response_Parameter_A
+        , ParameterB = Cal_Response_Parameter_B
+        , CAL_Status = MPP_CAL_STATUS
+        , Cal_Resume = 9005
+        , CAL_Comand_Response = 9006
+        , CAL_Capture_Status = 9007
+        , Response_Status = 9008
     }
 }

@@ -330,7 +330,7 @@ namespace AppFrameWork
         , CoilVoltage2 = 163
         , Rail_33 = 109
         , Undefined = 113
-        , VRECT = 114
+        , VRECT = Rectified_Voltage
         , Vrect = VRECT
         , IBLR = 610
         , Channel2_FOD_Probe = 399
@@ -344,10 +344,10 @@ namespace AppFrameWork
         , thermoMux_Ch2 = 314
         , SwitchingFreq = 280
         , ChannelB_1 = 299
-        , Rect_I = 333
+        , Rect_I = Rectified_Current
         , Load_Voltage = LoadVoltage
         , V_rect = V_Rect
-        , ch_Vrect = 164
+        , ch_Vrect = Rectified_Voltage
         , Receiver_Voltage = 124
         , MU_Coil_to_coil_Efficiency = 582
         , Output_Voltage = 143
@@ -359,7 +359,7 @@ namespace AppFrameWork
         , Temp4 = 132
         , RX_COIL_TEMP = 134
         , LoadPower = 304
-        , V_Rect = 123
+        , V_Rect = Rectified_Voltage
         , time = 210
         , EXTERNAL_2 = 309
         , V_Rectifier_mV = 246
@@ -386,7 +386,7 @@ namespace AppFrameWork
         , BSUT_I = 547
         , MPP_FO_CHNL_USBPORT1 = 149
         , TEMPERATURE_AMBIENT = 168
-        , I_rect = 122
+        , I_rect = Rectified_Current
         , ch_Current = 175
         , Thermomux2 = 158
         , Ay = 312
@@ -436,7 +436,7 @@ namespace AppFrameWork
         , MCHANNEL_EPTREASON_VALUE = 243
         , CH1 = 238
         , TempA = 179
-        , Rectifier_Voltage = 125
+        , Rectifier_Voltage = Rectified_Voltage
         , RX_Lmt_Min_mA = 196
         , InputPower = 142
         , N04Iin_B = 183
@@ -452,7 +452,7 @@ namespace AppFrameWork
         , MMBV_V = 139
         , I_OUT = I_out
         , Thermistor2 = 336
-        , Channel_I_Rect = 327
+        , Channel_I_Rect = Rectified_Current
         , Ambient_TEMP = Ambient_Temperature
         , PING_FREQUENCY = 187
         , V = 218
@@ -491,7 +491,7 @@ namespace AppFrameWork
         , ExternalTempChan2 = 587
         , RectifiedCurrent = Rectified_Current
         , ChannelA_2 = 300
-        , MEAS_CH_V_RECT = 272
+        , MEAS_CH_V_RECT = Rectified_Voltage
         , TX_IOUT = 112
         , ReceivedDCCurrent = 229
         , CHANNEL_12 = Channel12
@@ -622,7 +622,7 @@ namespace AppFrameWork
         , AmbientTemp = Ambient_Temperature
         , RECTIFIED_VOLTAGE = Rectified_Voltage
         , Temperaturechannel1 = Temperature_Channel1
-        , Channel_V_Rect = 328
+        , Channel_V_Rect = Rectified_Voltage
         , Orig_Ping = 331
         , FODTemp = FOD_Temperature
         , RECTIFIED_CURRENT = Rectified_Current
@@ -651,7 +651,7 @@ namespace AppFrameWork
         , BPP2_FOTemp = 503
         , Temp_CH1 = 248
         , N03Iin_A = 182
-        , IRECT = 145
+        , IRECT = Rectified_Current
         , BatteryVoltage = 347
         , IPros = 351
         , FO1_T = 553
@@ -733,11 +733,11 @@ namespace AppFrameWork
         , E_13_FOD_REFERENCE_FACTOR = 576
         , Iinput = 385
         , Surface2_Temperature = 418
-        , V_RECT_MEASURE = 572
+        , V_RECT_MEASURE = Rectified_Voltage
         , Mina = 509
         , ChannelThree = 619
         , NA = 691
-        , VRECT_CH = 566
+        , VRECT_CH = Rectified_Voltage
         , PreRectVoltPlusCh = 708
         , VoltageChannel = 624
         , ThermomuxThermistorCold = 494
@@ -761,9 +761,9 @@ namespace AppFrameWork
         , PIN = 383
         , Channel_RTemp2 = 233
         , Vrp = 716
-        , Rect_V = 334
+        , Rect_V = Rectified_Voltage
         , VRECT_SENS_1050 = 462
-        , I_RECT_MEASURE = 571
+        , I_RECT_MEASURE = Rectified_Current
         , Tx_OutPower = 597
         , AMBIENT_T = 551
         , TempB = 178
@@ -814,7 +814,7 @@ namespace AppFrameWork
         , CLAMPEDVOUT_BSUT_MAX = 673
         , External_Ch1_Temperature = 544
         , Channel1_SecondLoadBox = 396
-        , MEASUREMENT_CHANNEL_VRECT = 457
+        , MEASUREMENT_CHANNEL_VRECT = Rectified_Voltage
         , ThermoMuxChannel2 = 585
         , VBRIDGE = 442
         , I_Avg = 659
@@ -892,7 +892,7 @@ namespace AppFrameWork
         , Acoustic = 354
         , C1_Ambient = 428
         , AmbientTempDet2 = 680
-        , voltageRect = 701
+        , voltageRect = Rectified_Voltage
         , MPP_TPT_MAGNITUDE = 693
         , TH_Chnnl1 = 479
         , E_4_DM_END_REASON = 578

@@ -732,6 +732,8 @@ namespace AppFrameWork
         , Fulleloadrange = 28
         , LoadImplementationIssue = 35
         , FOD_MAX_TEMPERATERE = 92
+        , ReachedMaxTemp = FOD_MAX_TEMPERATERE
+        , InterruptedHighTemp = FOD_MAX_TEMPERATERE
         , ACTUAL_VOLT_ACCEPTED = 115
         , blue_ObservationalStep = 64
         , API_EPT_EvntSet = 56
@@ -842,6 +844,7 @@ namespace AppFrameWork
         , Test_case_completed_with_error = 148
         , TEST_MEASUREMENT_STOPPED = 183
         , TEST_CASE_END = 93
+        , StateChange = TEST_CASE_END
         , eFailEPTDetected = 90
         , ObjectDetectedbutNegotiationPhasenotReceived = 150
         , TestResult_PASS = 21

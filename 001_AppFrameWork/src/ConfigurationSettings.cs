@@ -85,13 +85,14 @@ namespace AppFrameWork
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.IsTestJigSetup.ToString(), false, "C3-TPR : Enable this field to run test case in Test Jig"));
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.SSValueOfflineValidate.ToString(), false, "MPP-TPR/TPT : Enable this field to validated SS values Offline using json File"));
                 
-                // These entries exist only in files created while AppMode is AOP_C3_TPR or
+                // These entries exist only in files created while AppMode is C3_TPR or
                 // MPP_TPR; in other modes the keys are absent and LoadCfgProperty returns null for
                 // them.
-                if (FWAppObj.FWHost.AppMode == AppModule.AOP_C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.AttachVolt_in_mV.ToString(), 4000, "C3-TPR: Threshold for Ping Detection Raising edge [INPUT: int]"));
                     Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.DetachVolt_in_mV.ToString(), 200, "C3-TPR: Threshold for Shutdown Detection Falling edge [INPUT: int]"));
+                    Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.EnableQI_1_3_Mode.ToString(), false, "C3-TPR: Also list the QI 1.3 modes in the app mode list [INPUT: boolean]"));
 
                     Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.AttachVolt_in_mV_MPP.ToString(), 7000, "MPP-TPR: Threshold for Ping Detection Raising edge [INPUT: int]"));
                     Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.DetachVolt_in_mV_MPP.ToString(), 200, "MPP-TPR: Threshold for Shutdown Detection Falling edge [INPUT: int]"));
@@ -123,6 +124,9 @@ namespace AppFrameWork
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.DisplayBPP_TTVAssertions.ToString(), false, "All :Enable/Disable BPP-TTV [INPUT: bool]"));
 
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.Display124_QuavilorMOI.ToString(), false, "Enable to display V124 and Quavilor MOI's"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.eShowCoilADCDMA2SampleInLog.ToString(), false, "C3-TPR : Show the coil ADC (DMA1) task state in the streamer log [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.IsEnableCoilVoltageCalculation.ToString(), false, "C3-TPR : Decode the coil raw data (DMA1) of a reloaded trace [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.EnableAPPNegowithLatestFGSupport.ToString(), false, "MPP-TPR : APP negotiation with the latest FG support in the exerciser [INPUT: boolean]"));
 
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.OpenLoopRPPDecode.ToString(), false, "RPP decode or openloop"));
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.Enable_CalibLibrary_DebugLog.ToString(), false, "Enable this field to log the calibration library debug log into DebugLogger_Sysdata.log "));

@@ -94,7 +94,7 @@ namespace AppFrameWork
         , Error = ERROR
         , IsBusy = 21
         , Available = 13
-        , ReadyToConf = 26
+        , ReadyToConf = READY
         , Completed = 15
         , RUN = 23
     }

@@ -618,6 +618,10 @@ namespace AppFrameWork
         [System.ComponentModel.Description("PROP/1o")]
         [MessageLength(21.75)]
         PROP_1O = Proprietary_0x19,
+        [PacketShortForm("PROP/1o")]
+        [System.ComponentModel.Description("PROP/1o")]
+        [MessageLength(21.75)]
+        Prop_1O = Proprietary_0x19,
         //0x20
         [PacketShortForm("SRQ")]
         [System.ComponentModel.Description("Specific Request")]
@@ -9364,7 +9368,7 @@ namespace AppFrameWork
         , SRQ_FreqSelection = 0xf000c37
         , MPP_INIT = 0xf0013ae
         , REG_0x37 = 0xf000f52
-        , ENd_EPT = 0xf001015
+        , [PacketShortForm("EPT")] [System.ComponentModel.Description("End Power Transfer")] [MessageLength(21.75)] ENd_EPT = End_Power_Transfer
         , PTU_STATIC_RX_CAP = 0xf0013b0
         , MSG_PTXNFC = 0xf0009d1
         , PROP_DSR_POLL_Q_18_0 = 0xf0013b1
@@ -9730,6 +9734,8 @@ namespace AppFrameWork
         , [System.ComponentModel.Description("Dither")] [MessageLength(0)] QI_ASSERTION_DITHER_INFO = Dither
         , [System.ComponentModel.Description("MPP XCE Stabilized")] [MessageLength(0)] Stabilization_Ideal = MPP_XCE_Stabilized
         , [System.ComponentModel.Description("MPP XCE Stabilized")] [MessageLength(0)] XCE_STABLE = MPP_XCE_Stabilized
+        , CALIBRATION_COMAND = 0xf00f100
+        , RpTData = 0xf00f101
         , MPP_NegoPhase_EOLXCE = 0xf003001
         , QUIETL_PLA_XCE_IDEAL = 0xf003002
         , QUIETM_PLA_XCE_IDEAL = 0xf003003
@@ -9871,7 +9877,7 @@ namespace AppFrameWork
         , CoilVtgUpdatefmFWVal2 = 0xf003a03
         , FWProtocolAbsence = 0xf003a04
         , [PacketShortForm("EPT")] [System.ComponentModel.Description("End Power Transfer")] [MessageLength(21.75)] End_power_transfer = End_Power_Transfer
-        , AstMSG_CoilVoltageCheckPeriod = 0xf003a01
+        , AstMSG_CoilVoltageCheckPeriod = 0xf003b01
         , CFG_FWImageInstall = 0xf003a02
     };
 }

@@ -224,7 +224,7 @@ namespace AppFrameWork
         , FODLoadControlEnabled = 198
         , IS_THERMOMUX_ENABLED = 199
         , TemperatureStreamEnable = 200
-        , HwEloadFwVersion = 201
+        , HwEloadFwVersion = ELoadandPPSVersion
         , BOARD_FWMODE = 205
         , MAC_Address = 207
         , MACAddress = MAC_Address

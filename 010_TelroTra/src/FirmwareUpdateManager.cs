@@ -23,7 +23,7 @@ namespace TelroTra
 
         private static bool IsTPT
         {
-            get { return FWAppObj.FWHost.AppMode == AppModule.TPT || FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT; }
+            get { return FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT; }
         }
 
         /// <summary>Writes the controller firmware image to the controller's SD card.</summary>

@@ -251,7 +251,7 @@ namespace TelroTra
                                         }
                                         // The timestamp offset is only applied in QITPR mode; this
                                         // path has no such step.
-                                        if (FWAppObj.FWHost.AppMode == AppModule.QITPR)
+                                        if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR))
                                             Updatestarttime(decodeQiMessageStSpCwInd);
                                         // The message number is shared by all instances because
                                         // imsgCount is static; it resets only in

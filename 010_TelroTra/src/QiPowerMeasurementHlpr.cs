@@ -63,7 +63,7 @@ namespace TelroTra
             string csvHeader = "";
             try
             {
-                if (FWAppObj.FWHost.AppMode==AppModule.TPT)
+                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                 {
                     csvHeader = ("Timestamp," + "Phase[deg],Itxrms[A],Iinv[A],Vinv[V],Pinv[W]" + ",ctx");
                 }
@@ -87,7 +87,7 @@ namespace TelroTra
             {
                 // Writes the Q and F log in TPT only for MB1833 coils in BPP or EPP 25 W mode, or
                 // for MB2131 coils in EPP 25 W mode.
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT && (!(!StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) && !StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE)) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.NONE)))
+                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && (!(!StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) && !StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE)) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.NONE)))
                 {
                     testname = AssignFileName(testname, "QandF");
                     msgDecodeObj.CreateLogData(out string outputCSV_filepath, IsOfflineMode, testname, "");
@@ -106,7 +106,7 @@ namespace TelroTra
 
             try
             {
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT && !FWAppObj.FWHost.isQiSpecificationMode)
+                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && !FWAppObj.FWHost.isQiSpecificationMode)
                 {
                     testname = AssignFileName(testname, "Fs_Measurement");
                     msgDecodeObj.CreateLogData(out string outputCSV_filepath, IsOfflineMode, testname, "");
@@ -124,7 +124,7 @@ namespace TelroTra
         {
             try
             {
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT && !FWAppObj.FWHost.isQiSpecificationMode)
+                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && !FWAppObj.FWHost.isQiSpecificationMode)
                 {
                     testname = AssignFileName(testname, "Fs_Measurement_DigitalPing");
                     msgDecodeObj.CreateLogData(out string outputCSV_filepath, IsOfflineMode, testname, "");
@@ -144,7 +144,7 @@ namespace TelroTra
             {
 
                 // One CSV is written per Zin entry, named with the entry key as a suffix.
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT && !FWAppObj.FWHost.isQiSpecificationMode && FWAppObj.FWHost.ImpedanceDataModel.ZinMeasurement != null)
+                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && !FWAppObj.FWHost.isQiSpecificationMode && FWAppObj.FWHost.ImpedanceDataModel.ZinMeasurement != null)
                 {
                     testname = AssignFileName(testname, "ZinMeasurement");
                     string outputCSV_filepath = "";
@@ -184,7 +184,7 @@ namespace TelroTra
             {
                 testname = AssignFileName(testname, "MPLA");
 
-                if (FWAppObj.FWHost.AppMode == AppModule.TPR)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                 {
                     testname = AssignFileName(testname, "RP");
                     // The TPR current load is reset to 0 before each decode run; RP is appended
@@ -195,7 +195,7 @@ namespace TelroTra
                 isCalibrationDecodeEnabled = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.IsQITMcalibrationDecodeEnabled);
                 MsgType msgType = MsgType.None;
 
-                if (FWAppObj.FWHost.AppMode == AppModule.TPR)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                     msgType = MsgType.MPLAPacket;
                     
                 else
@@ -217,7 +217,7 @@ namespace TelroTra
                 // The power-measurement decode runs for TPR, or for any mode other than TPT,
                 // TPRMPP or XCE, or for TPT when the MPP check passes; TPRMPP and XCE never take
                 // this branch.
-                if ((!(((FWAppObj.FWHost.AppMode != AppModule.TPT) || StaticHelpers.VerifyMPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, CoilType.MB1030003881, CoilType.MB1030003881, MagneticCoverType.NONE)) && ((FWAppObj.FWHost.AppMode != AppModule.TPRMPP) && (FWAppObj.FWHost.AppMode != AppModule.XCE)))) || FWAppObj.FWHost.AppMode == AppModule.TPR)
+                if ((!(((FWAppObj.FWHost.AppMode != AppModule.C3_TPT && FWAppObj.FWHost.AppMode != AppModule.MPP_TPT) || StaticHelpers.VerifyMPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, CoilType.MB1030003881, CoilType.MB1030003881, MagneticCoverType.NONE)) && ((FWAppObj.FWHost.AppMode != AppModule.MPP_TPR) && (FWAppObj.FWHost.AppMode != AppModule.XCE)))) || FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                 {
                     #region PowerMeasurement
 
@@ -258,7 +258,7 @@ namespace TelroTra
                                 }
 
                                 #region Calibration Assertion Decoding
-                                if (isCalibrationDecodeEnabled && FWAppObj.FWHost.AppMode == AppModule.TPR)
+                                if (isCalibrationDecodeEnabled && FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                                 {
                                     try
                                     {
@@ -301,7 +301,7 @@ namespace TelroTra
                                 }
                                 #endregion
                                 #region Calibration Assertion Decoding
-                                if (isCalibrationDecodeEnabled && (FWAppObj.FWHost.AppMode == AppModule.XCE || FWAppObj.FWHost.AppMode == AppModule.TPT))
+                                if (isCalibrationDecodeEnabled && (FWAppObj.FWHost.AppMode == AppModule.XCE || (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)))
                                 {
                                     try
                                     {
@@ -330,7 +330,7 @@ namespace TelroTra
                                 Dictionary<Object, string> outDecodedData = new Dictionary<Object, string>();
 
                                 dynamic dlogMsg;
-                                if (FWAppObj.FWHost.AppMode == AppModule.TPR)
+                                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                                 {
                                     // In TPR mode with calibration decoding off, an empty
                                     // dictionary takes the place of a decode, so no row is added
@@ -413,7 +413,7 @@ namespace TelroTra
                     // tuningValueTPT is reset to an empty list on each pass through this branch.
                     QIHelper.tuningValueTPT = new List<AssersionMsg>();
 
-                    if (FWAppObj.FWHost.AppMode == AppModule.TPT && (!(!StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) && !StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE)) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.NONE)))
+                    if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && (!(!StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) && !StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE)) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.NONE)))
                     {
                         // The name is derived from the MPLA name given above, so the DPloss file
                         // sits next to the MPLA file under the same test prefix.
@@ -429,7 +429,7 @@ namespace TelroTra
                                     new ChartPowerDataModel("scatter", PowerFieldTPT.Timestamp, EnumHelper.GetEnumDescription(PowerFieldTPT.Timestamp), PowerFieldTPT.IoutPower, EnumHelper.GetEnumDescription(PowerFieldTPT.IoutPower))
                                 };
                     }
-                    if (FWAppObj.FWHost.AppMode == AppModule.TPT && (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.NONE)) && (FWAppObj.FWHost.PowerDataModel.MplaExcelData25W?.Count > 0))
+                    if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.NONE)) && (FWAppObj.FWHost.PowerDataModel.MplaExcelData25W?.Count > 0))
                     {
                         FWAppObj.FWHost.PowerDataModel.MPLAExcelChartPowerDataModels25W = new List<ChartPowerDataModel>() {
                                     new ChartPowerDataModel("scatter", PowerFieldTPT25W.PowerConsumed, EnumHelper.GetEnumDescription(PowerFieldTPT25W.PowerConsumed), PowerFieldTPT25W.PActivePMU, EnumHelper.GetEnumDescription(PowerFieldTPT25W.PActivePMU))                                   
@@ -441,7 +441,7 @@ namespace TelroTra
                 #region MPLA2
                 // This block runs after either branch, whenever TPRMPP decoded a 25 W mode, and
                 // writes the 25 W data to the MPLA file path opened above.
-                if (FWAppObj.FWHost.AppMode == AppModule.TPRMPP && (DecodeHelper.DecodedAppmode == QIAppMode.EPP25Watts || DecodeHelper.DecodedAppmode == QIAppMode.BPP25Watts))
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR && (DecodeHelper.DecodedAppmode == QIAppMode.EPP25Watts || DecodeHelper.DecodedAppmode == QIAppMode.BPP25Watts))
                 {
                     PowerDataModelHelperMtds.WritePowerDataToCSV(FWAppObj.FWHost.PowerDataModel.MplaExcelData25W, outputCSV_filepath);
                 }
@@ -515,12 +515,12 @@ namespace TelroTra
             {                
                 if (StaticHelpers.VerifyMPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, CoilType.MB1030003881, CoilType.MB1030003881, MagneticCoverType.NONE))
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+                    if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                     {
                         msgType.Add(MsgType.PowerMeasurement);
                         enumType = typeof(PowerFieldTPT);
                     }
-                    else if (FWAppObj.FWHost.AppMode == AppModule.TPRMPP)
+                    else if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         if (DecodeHelper.DecodedAppmode == QIAppMode.EPP25Watts || DecodeHelper.DecodedAppmode == QIAppMode.BPP25Watts)
                         {
@@ -563,7 +563,7 @@ namespace TelroTra
         {
             try
             {
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                 {
                     testname = AssignFileName(testname, "XCE");
                     msgDecodeObj.CreateLogData(out string outputCSV_filepath, IsOfflineMode, testname, "");
@@ -593,7 +593,7 @@ namespace TelroTra
             {
                 // An empty test name drops the leading separator only in TPT mode; in other modes
                 // the name keeps a leading underscore, e.g. "_MPLA".
-                if (string.IsNullOrEmpty(testname) && FWAppObj.FWHost.AppMode == AppModule.TPT)
+                if (string.IsNullOrEmpty(testname) && (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                 {
                     DisplayFilename = additionalInfo;
                 }
@@ -645,7 +645,7 @@ namespace TelroTra
                             msgDecodeObj.CreateLogData(out string outputCSV_filepath, IsOfflineMode, testname, csvheader);                            
                             for (int i = 0; i < FWAppObj.FWHost.PacketDataManager.MsgList.Count; i++)
                             {
-                                if (FWAppObj.FWHost.AppMode == AppModule.TPRMPP)
+                                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                                 {
                                     // In TPRMPP, VRectRipple and OpenLoopMeasurement packets are
                                     // decoded alone; an MPLA2Packet starts a group that runs to

@@ -3611,7 +3611,7 @@ namespace LordeLix
             {
                 foreach (AssertionMsgElement element in msg.assertionMsgElements)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+                    if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                         AppFrameWork.PacketStreaming.PowerData.PowerDataModelHelperMtds.UpdatePowerDataToPintList<PowerFieldTPT25W>(element.ElementDes, element.DecodedVal.ToString(), typeof(PowerFieldTPT25W));
                     else
                         AppFrameWork.PacketStreaming.PowerData.PowerDataModelHelperMtds.UpdatePowerDataToListMPPTPR<PowerFieldTPR25W>(element.ElementDes, element.DecodedVal.ToString(), typeof(PowerFieldTPR25W));

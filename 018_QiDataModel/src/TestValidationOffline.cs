@@ -171,7 +171,7 @@ namespace QiDataModel
                 // Only one helper is created, depending on the app mode (the TPT modes as in QI_Engine,
                 // every other mode the TPR one). The other stays null, and the branches below use the
                 // helper of their own kind.
-                if (FWAppObj.FWHost.AppMode == AppModule.UTFT || FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                     helperTPT = ControllerHelperTPT.GetControllerHelper(FWAppObj.FWHost.AppMode.ToString());
                 else
                     helperTPR = ControllerHelperTPR.GetControllerHelper(FWAppObj.FWHost.AppMode.ToString());
@@ -368,10 +368,10 @@ namespace QiDataModel
                     else if ((int)TestLst[i].TestNameEnum >= startCount && (int)TestLst[i].TestNameEnum <= endCount)
                     {
                         bool refreshErrorCountersTPT = false;
-                        // Only the DMB16 profile in UTFT mode passes the waveform-load result on
+                        // Only the DMB16 profile in a TPT mode passes the waveform-load result on
                         // as the refresh flag. Everywhere else the waveform is still loaded, but
                         // the flag stays false.
-                        if (QIHelper._dutProfileTPT == DutProfile.DMB16 && FWAppObj.FWHost.AppMode == AppModule.UTFT)
+                        if (QIHelper._dutProfileTPT == DutProfile.DMB16 && (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                         {
                             refreshErrorCountersTPT = UpdatedTestCaseDetInWaveForm();
                         }
@@ -407,9 +407,9 @@ namespace QiDataModel
 
         private void CaptureEyeDataExerciserMode(bool ClearPreviousData, ControllerHelperTPT helperTPT, string strCurrentOfflineReportPath, int i)
         {
-            // Eye capture runs only in UTFT custom mode outside specification mode, and only when
+            // Eye capture runs only in MPP_TPT custom mode outside specification mode, and only when
             // MPP DMA3 chunks are present. Otherwise this method does nothing.
-            if (QIHelper.EnabledCustomModeTPT && FWAppObj.FWHost.RTDataManager.RTDataChunk_MPP_TPT_DMA3?.Count > 0 && FWAppObj.FWHost.AppMode == AppModule.UTFT && !FWAppObj.FWHost.isQiSpecificationMode)
+            if (QIHelper.EnabledCustomModeTPT && FWAppObj.FWHost.RTDataManager.RTDataChunk_MPP_TPT_DMA3?.Count > 0 && FWAppObj.FWHost.AppMode == AppModule.MPP_TPT && !FWAppObj.FWHost.isQiSpecificationMode)
             {
                 // Old signal files and empty folders are cleared first, so the copy at the end
                 // holds only this trace's output.

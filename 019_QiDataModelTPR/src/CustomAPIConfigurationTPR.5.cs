@@ -507,7 +507,7 @@ namespace QiDataModelTPR
         {
             // The offset is only stored and sent in MPP app mode. In other modes the call does
             // nothing, and Get returns the last stored value.
-            if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+            if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
             {
                 QIHelper.PrectOffset_MppTpr = pRectOff.prectOffsetValue;
                 testerAPI.ObjTesterAPI.PRECT_Offset(QIHelper.PrectOffset_MppTpr);

@@ -52,7 +52,7 @@ namespace QiDataModelTPR
             return phases;
         }
 
-        public (int, ModulationType) GetTestParameters(ComplianceTestEnum testCaseEnum)
+        public (int Position, ModulationType modType) GetTestParameters(ComplianceTestEnum testCaseEnum)
         {
 
             int priType = 0;

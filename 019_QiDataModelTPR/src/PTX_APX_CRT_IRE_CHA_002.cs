@@ -64,7 +64,7 @@ namespace QiDataModelTPR
 							}
 							pad_slot_index = ObjComm.objhelper.SelectUnpopulatedSlot();
 							ObjComm.Start_Service(testCase.TestId, null, false, 223);
-							if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+							if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
 							{
 								CoilType mppCoilType = CoilType.MPP_POWER_CLASS_2AND3_COILB;
 								ObjComm.startTestCase_MPP(15, mppCoilType, MPP_TestCase_Phase.CommunicationAndControl, true, true, null, 0, 0, false, true, -1);

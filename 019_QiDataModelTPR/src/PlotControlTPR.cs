@@ -134,7 +134,7 @@ namespace QiDataModelTPR
             // name.
             string filename = "BRIVATRA_Signal_File_" + DateTime.Now.ToString("yyyyMMddHHmmss");
             string currentSignalFile = FWAppObj.FWHost.AppDataFolder + "SignalFiles\\Temp";
-            string fileToSave = System.IO.Path.Combine(FWAppObj.FWHost.SavedTracePath, filename);
+            string fileToSave = FWAppObj.FWHost.SavedTracePath + "\\" + filename;
             
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.SaveCaptureFile(FWAppObj.FWHost.SavedTracePath, filename, currentSignalFile);
             return fileToSave;

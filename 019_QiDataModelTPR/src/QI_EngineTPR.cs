@@ -111,7 +111,7 @@ namespace QiDataModelTPR
                 else
                 {
                     BetaList = new TestControl();
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         int First = 2715 + 1, End = 3640;
                         for (int i = First + 1; i < End; i++)
@@ -152,7 +152,7 @@ namespace QiDataModelTPR
 
                 objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.SetPingThreshold(Convert.ToInt32(FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.PingThreshold)));
             }
-            else if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+            else if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
             {
                 objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilFRAMConfiguration(false);/*MPP does not support FRAM detection, because FRAM1 coil is not supported in MPP */
                 objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.Calibration_Assertions(true);//MPP Simple mode & compliance calibration assertion suppress
@@ -538,7 +538,7 @@ namespace QiDataModelTPR
                 UpdatePropertyElement("Board Calibration", calibrationStatus);
                 UpdatePropertyElement("Serial Number", (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.SerialNumber));
 
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     UpdatePropertyElement("Selected Power Profile", QIHelper._dutProfile.ToString());
                     UpdatePropertyElement("BSUT Profile", EnumHelper.GetEnumDescription(LordeLix.QIHelper.QIAppmode, true));
@@ -620,7 +620,7 @@ namespace QiDataModelTPR
                 double HwEloadFwVersion = (double)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.HwEloadFwVersion);
                 UpdatePropertyElement("GRL-C3 HW ELoad Version", HwEloadFwVersion.ToString("#.0"));
                 UpdatePropertyElement("BSUT Name", CommonHelper.strDUTname);
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     var GRLShortFwBoardversn = FWAppObj.FWHost.ReadShortcircuitBoardFWVersion;
                     if (GRLShortFwBoardversn > 0)
@@ -640,7 +640,7 @@ namespace QiDataModelTPR
                 UpdatePropertyElement("Board Calibration", calibrationStatus);
                 UpdatePropertyElement("Serial Number", (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.SerialNumber));
 
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     UpdatePropertyElement("Selected Power Profile", QIHelper._dutProfile.ToString());
                     UpdatePropertyElement("BSUT Profile", EnumHelper.GetEnumDescription(QIHelper.QIAppmode, true));
@@ -960,7 +960,7 @@ namespace QiDataModelTPR
                     reportModule.m_SelectProperty = true; // property table
                     reportModule.m_TableScreen = ""; //PropTable Item has no table screen
                     reportModule.m_ReportLocation = folderlocation;
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                         CommonHelper.RenameFilesInFolder(folderlocation);
 
                     string csvDateString = StaticHelpers.GetCurrentDateAndTimewithcoln();
@@ -1123,7 +1123,7 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.HostState = HostState.TESTEXEC;
                 bool isvalidate = true;
 
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     if (CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP) ||
                         CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_1) ||
@@ -1358,7 +1358,7 @@ namespace QiDataModelTPR
                 CreatePropertyTable();
                 if (FWAppObj.FWHost.AppMode == AppModule.BSU)
                     UpdatePropertyTable();
-                else if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                else if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     UpdatePropertyTable_MPP();
                 CreatePktListTable(false, "", 0);
                 DecodeHelper.DecodedSpecmode = QISpecVersion.EPP;
@@ -1640,9 +1640,9 @@ namespace QiDataModelTPR
                 var testChangeData = testCaseEnum.GetTestIDfromSpecVersionfromEnum();
                 TestObj.m_TestDetailsfromSpecVersion = testChangeData;
 
-                // When the enum carries no spec mapping, or maps only to E, the mapping passed in
-                // from JSON is used instead.
-                if (testChangeData == null || testChangeData.SelectedSpecVersion == QIAppMode.E)
+                // When the enum carries no spec mapping (the helper then gives an empty entry with
+                // no version), or maps only to E, the mapping passed in from JSON is used instead.
+                if (testChangeData == null || testChangeData.SelectedSpecVersion == QIAppMode.E || testChangeData.SelectedSpecVersion == QIAppMode.NONE)
                     TestObj.m_TestDetailsfromSpecVersion = testChangeData_From_Json;
 
                 var testcaseType = GetExpectedCompleteClassNamewithnamespace(TestObj, mpp_groupName);
@@ -2003,7 +2003,7 @@ namespace QiDataModelTPR
                                 }
                             }
                         }
-                        else if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                        else if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                         {
 
                             for (int i = (int)ComplianceTestEnum.M_CRT_0_6; i <= (int)ComplianceTestEnum.M_CRT_8_10; i++)
@@ -2027,7 +2027,7 @@ namespace QiDataModelTPR
                         }
                     }
                 }
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     // Channels 0 and 1 are always removed in MPP mode, whatever list was chosen
                     // above.
@@ -2810,6 +2810,10 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastIps, typeof(List<string>), new List<string>(), new List<string>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.BMCSerial, typeof(bool), true, true));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_Plot_CSV_Log, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ShowDMXControl, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.isAuthentication, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.EnablePlotLogs, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.PowerConfigString, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.MAC_Address, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Unpopulated_Slot_Number, typeof(List<string>), new List<string>(), new List<string>()));
@@ -2835,6 +2839,7 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Only_ThermomuxDevMode, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastUserSelectedQIAppMode, typeof(QIAppMode), QIAppMode.V_1_2_4, QIAppMode.V_1_2_4));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.AssertionMsgEnableFopXCycleCount, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.AppMode, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ThermistorSettings, typeof(Dictionary<ThermoMuxChannel, int>), new Dictionary<ThermoMuxChannel, int>(), new Dictionary<ThermoMuxChannel, int>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ADC_TRACE_STATUS, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.HALLIs_AlignPad, typeof(bool), false, false));
@@ -3025,7 +3030,7 @@ namespace QiDataModelTPR
         private bool CheckOCPTestcases(List<TestCaseDetails> selectedTests)
         {
             bool isValid = true;
-            if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+            if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
             {
                 if (FWAppObj.FWHost.IsShortFixtureConnected)
                 {

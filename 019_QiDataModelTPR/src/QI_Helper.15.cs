@@ -335,7 +335,7 @@ namespace QiDataModelTPR
             /// </summary>
             /// <param name="numofElementsTobeinList"></param>
             /// <returns></returns>
-            public List<MsgType> getRandomPropPacket(int numofElementsTobeinList)
+            public List<MsgType> getRandomPropPacket(int numofElementsTobeinList = 2)
             {
                 List<MsgType> QIProWord = new List<MsgType>() { MsgType.PRC, MsgType.PWC, MsgType.PNC, MsgType.PTC, MsgType.PFC, MsgType.RAD, MsgType.PJC, MsgType.PTI, MsgType.SBZ, MsgType.AFT, MsgType.UEA, MsgType.XID, MsgType.ExtendedHeader };
                 List<MsgType> result = new List<MsgType>();

@@ -62,7 +62,7 @@ namespace QiDataModelTPR
                         testObj.BRIVATRAPlotTraceLoc = FWAppObj.FWHost.DirSignalPath + testName + ".grltrace";
                 }
 
-                if (FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(AppFrameWork.ConfigurationItem.LogPacket) == true)
+                if (FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(AppFrameWork.ConfigurationItem.Enable_PacketLog) == true)
                     ModuleHelperTPR.LogpacketData(m_StrmSrv.AllQImsgs, testName);
                 fWApiResets();
                 var curstreamsrv = "STARTED";

@@ -433,7 +433,7 @@ namespace QiDataModelTPR
                 }
 
                 // Packet data is written only when packet logging is enabled in the configuration.
-                if (FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.ePaktLogging))
+                if (FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.Enable_PacketLog))
                     ModuleHelperTPR.LogpacketData(m_StrmSrv.AllQImsgs, testName);
 
                 // API state is reset after all saving, so the saves above still see this run's

@@ -35,7 +35,7 @@ namespace QiDataModelTPR
         public List<string> GetAppModeList()
         {           
             List<string> mylist = new List<string>();
-            if(FWAppObj.FWHost.AppMode == AppModule.QI)
+            if(FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
             { 
                 // Indexes 1 to 31 are cast straight to QIAppMode, so the lists below depend on the
                 // numeric values of the enum members; renumbering the enum changes which modes are
@@ -70,7 +70,7 @@ namespace QiDataModelTPR
             }
             else
             {
-                // Outside QI mode the list is fixed to the same four modes that
+                // Outside C3_TPR mode the list is fixed to the same four modes that
                 // GetCertificationFilter accepts in FOD mode.
                 mylist.Add(EnumHelper.GetEnumDescription(QIAppMode.FOD_2_0_PA, true));
                 mylist.Add(EnumHelper.GetEnumDescription(QIAppMode.FOD_2_0_CA, true));

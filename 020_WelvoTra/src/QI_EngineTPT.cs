@@ -2024,6 +2024,9 @@ namespace WelvoTra
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.AttachReferenceDataforPlot, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.AttachPowerCapturePlot, typeof(bool), true, true));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.MPP_ServerLicense, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.EnableMCEditMode, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CertificationFilter, typeof(QIAppMode), DecodeHelper.DecodedAppmode, DecodeHelper.DecodedAppmode));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.ReadControllerAppmode, typeof(QIAppMode), DecodeHelper.DecodedAppmode, DecodeHelper.DecodedAppmode));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.PlotTextSizeKey, typeof(int), 0, 0));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.IsPE_DualEPP, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.ExpectedTimeForPowerStablization, typeof(int), Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC, Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC));

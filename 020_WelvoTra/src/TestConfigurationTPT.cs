@@ -105,7 +105,7 @@ namespace WelvoTra
                         foreach (KeyValuePair<QIAppMode, List<TestCaseDetails>> pair in TestListV133)
                             CommonHelper.TotalTestCaseCountV133 += pair.Value.Count;
                         break;
-                    case QIAppMode.V_20:
+                    case QIAppMode.V_2_0_1:
                         TestListV20 = ModuleHelperTPT.GetAllTestList(true, certFilter);
                         CommonHelper.TotalTestCaseCountV20 = 0;
                         CommonHelper.TotalMOITestCaseCountWithoutCoil = 0;
@@ -155,7 +155,7 @@ namespace WelvoTra
                         c3TestListMPP.Add(item.Key, item.Value);
                     if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_1_3_3))
                         TestListV133.Add(item.Key, item.Value);
-                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_20))
+                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_2_0_1))
                         TestListV20.Add(item.Key, item.Value);
                     if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_2_1))
                         TestListV21.Add(item.Key, item.Value);
@@ -208,7 +208,7 @@ namespace WelvoTra
                         }
                     }
                     break;
-                case QIAppMode.V_20:
+                case QIAppMode.V_2_0_1:
                     if (TestListV20 != null)
                     {
                         lock (TestListV20)
@@ -337,7 +337,7 @@ namespace WelvoTra
 
             // In C3Qi mode, the family of the stored certification filter decides whether the
             // MPP-family or the BPP/EPP version list is offered.
-            if (FWAppObj.FWHost.AppMode == AppModule.C3Qi)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 var compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
                 if (StaticHelpers.VerifyMPPCertification(_certFilter: compliancefilter))
@@ -350,7 +350,7 @@ namespace WelvoTra
                 else
                 {
                     appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_1_3_3));
-                    appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_20));
+                    appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_2_0_1));
                     appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_2_1));
                     appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_2_2));
                     appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.V_2_3_0));
@@ -359,19 +359,19 @@ namespace WelvoTra
             else
             {
 
-                // The loop walks every enum value from V_20 to EPP_V20, but both branches add only
-                // V_20. So outside C3Qi the list always holds a single entry.
-                for (int cityid = (int)QIAppMode.V_20; cityid <= (int)QIAppMode.EPP_V20; cityid++)
+                // The loop walks every enum value from V_2_0_1 to EPP_V_2_0_1, but both branches add only
+                // V_2_0_1. So outside C3_TPT the list always holds a single entry.
+                for (int cityid = (int)QIAppMode.V_2_0_1; cityid <= (int)QIAppMode.EPP_V_2_0_1; cityid++)
                 {
                     if (FWAppObj.FWHost?.PropertyBag.GetPropertyValue(PropertyItem.EnableMCEditMode))
                     {
-                        if (cityid == (int)QIAppMode.V_20)
+                        if (cityid == (int)QIAppMode.V_2_0_1)
                         {
                             appModeList.Add(EnumHelper.GetEnumDescription((QIAppMode)cityid));
                         }
                     }
                     else
-                        if (cityid == (int)QIAppMode.V_20)
+                        if (cityid == (int)QIAppMode.V_2_0_1)
                     {
                         appModeList.Add(EnumHelper.GetEnumDescription((QIAppMode)cityid));
                     }
@@ -476,7 +476,7 @@ namespace WelvoTra
                     splitVersion = focPower.Split('.');
                     if (splitVersion.Length > 0)
                     {
-                        if (FWAppObj.FWHost.AppMode == AppModule.C3Qi)
+                        if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
                         {
                             // The MPP certification families require a major firmware version of
                             // 5, and the BPP/EPP families require 6. On a mismatch the host state
@@ -526,7 +526,7 @@ namespace WelvoTra
                     CommonHelper.GRLplot.ResetPlot(new List<MeasurementChannels> { MeasurementChannels.VRECT, MeasurementChannels.IRECT });
                     FWAppObj.FWHost.PropertyBag.SavePropertyFile();
                     var retTestList = new Dictionary<QIAppMode, List<TestCaseDetails>>();
-                    List<QIAppMode> automationPropert = new List<QIAppMode> { QIAppMode.C3BppPlus, QIAppMode.C3EppPlus, QIAppMode.C3EppPlus5, QIAppMode.C3Mpp, QIAppMode.V_1_3_3, QIAppMode.V_20, QIAppMode.V_2_1, QIAppMode.V_2_2,QIAppMode.V_2_3_0 };
+                    List<QIAppMode> automationPropert = new List<QIAppMode> { QIAppMode.C3BppPlus, QIAppMode.C3EppPlus, QIAppMode.C3EppPlus5, QIAppMode.C3Mpp, QIAppMode.V_1_3_3, QIAppMode.V_2_0_1, QIAppMode.V_2_1, QIAppMode.V_2_2,QIAppMode.V_2_3_0 };
                     if (automationPropert.Contains(QIAppmodeTPT))
                     {
                         Dictionary<QIAppMode, List<TestCaseDetails>> allAvailableTestList = ModuleHelperTPT.GetAllTestList(true, QIAppmodeTPT);
@@ -575,9 +575,11 @@ namespace WelvoTra
         {
             
                 // The title text is mapped to a QIAppMode through its Title attribute. The result
-                // becomes both the decoded mode and the stored certification filter.
+                // becomes the decoded mode, the TPT app mode the run reads and the stored
+                // certification filter.
                 QIAppMode selCertification = EnumHelper.GetEnumBasedOnAttribute<QIAppMode>(Certification, TestCaseAttributes.Title);
                 DecodeHelper.DecodedAppmode = selCertification;
+                QIAppmodeTPT = selCertification;
 
                 FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CertificationFilter, selCertification);
             
@@ -627,7 +629,7 @@ namespace WelvoTra
         {
             // V_NTT is returned only when the app is in neither C3Qi nor evaluation-board mode.
             var compliancefilter = QIAppMode.V_NTT;
-            if (FWAppObj.FWHost.AppMode == AppModule.C3Qi)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
             }
@@ -648,7 +650,7 @@ namespace WelvoTra
         public String GetCertificationFilterToggle()
         {
             var compliancefilter = QIAppMode.V_NTT;
-            if (FWAppObj.FWHost.AppMode == AppModule.C3Qi)
+            if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
 
@@ -863,12 +865,12 @@ namespace WelvoTra
                     // For the BPP/EPP family, an MOI not accepted generically is still accepted
                     // when the DUT profile and the version-specific BPP or EPP mode match one of
                     // these pairs. An EPP profile also accepts the BPP modes.
-                    if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.BPP, QIAppMode.BPP_V20) ||
+                    if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.BPP, QIAppMode.BPP_V_2_0_1) ||
                         StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.BPP, QIAppMode.BPP_V1_3_3))
                         return true;
-                    else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.EPP_V20) ||
+                    else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.EPP_V_2_0_1) ||
                         StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.EPP_V1_3_3) ||
-                        StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.BPP_V20))
+                        StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.BPP_V_2_0_1))
                         return true;
                     else if(StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, moiName, DutProfile.EPP, QIAppMode.BPP_V1_3_3))
                         return true;
@@ -886,10 +888,11 @@ namespace WelvoTra
         {
             obj.MapEsdfElements();
             // The decoded mode and the DUT profile are read straight from the mapped ESDF. The
-            // decoded mode is then stored as the certification filter.
+            // decoded mode is then stored as the certification filter and the TPT app mode.
             AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.DigitalPing_Cert, out DecodeHelper.DecodedAppmode);
             AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.PowerProfile, out QIHelper._dutProfileTPT);
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CertificationFilter, DecodeHelper.DecodedAppmode);
+            QIAppmodeTPT = DecodeHelper.DecodedAppmode;
 
         }
         public EsdfDataResponse PutVerifyEsdfData(ESDFModel eSDFdata)

@@ -84,7 +84,7 @@ namespace QiDataResultsModel
                 // filtered one.
                 if (isParentHtmlReport)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.TPT && StaticHelpers.VerifyMPPCertification(ElteNor.QIHelper._dutProfileTPT, ElteNor.QIHelper.QIAppmodeTPT, DutProfile.BrivatraDut_PDU, QIAppMode.TPT_KPI, CoilType.None, CoilType.None, MagneticCoverType.None))
+                    if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && StaticHelpers.VerifyMPPCertification(ElteNor.QIHelper._dutProfileTPT, ElteNor.QIHelper.QIAppmodeTPT, DutProfile.BrivatraDut_PDU, QIAppMode.TPT_KPI, CoilType.None, CoilType.None, MagneticCoverType.None))
                         testCaseCount = CommonHelper.TotalTestCaseCountMPPWithoutFilter;
                 }
             }
@@ -96,7 +96,7 @@ namespace QiDataResultsModel
             {
                 testCaseCount = CommonHelper.TotalTestCaseCountV21;
             }
-            else if (FWAppObj.FWHost.AppMode == AppModule.TPR && QIHelper.isMPPTPRQIAPPMode())
+            else if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR) && QIHelper.isMPPTPRQIAPPMode())
             {
                 testCaseCount = CommonHelper.TotalTestCaseCountMPP;
             }

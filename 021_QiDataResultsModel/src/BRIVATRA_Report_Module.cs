@@ -122,7 +122,7 @@ namespace QiDataResultsModel
                 {
                     reportDoc.Add_ParameterValuePairNOk9("Test Tool PRMC Pool Identifier", openSSLLibrary.CreateMCListHash(AppController.projectConfiguration.TesterConfigurationModel.prmcCode), Colors.Black);
                 }
-                else if (CommonHelper.PTMCcode?.Count > 0 && (FWAppObj.FWHost.AppMode == AppModule.TPT || FWAppObj.FWHost.AppMode == AppModule.TPR))
+                else if (CommonHelper.PTMCcode?.Count > 0 && (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT || FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR))
                 {
                     // Each PTMC code prints as uppercase hex padded to four digits: 26 becomes
                     // "0x001A". A value wider than four hex digits is not truncated.
@@ -221,7 +221,7 @@ namespace QiDataResultsModel
 
                     reportDoc.AddEmptyLine();
                 }
-                else if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+                else if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                 {
                     reportDoc.Add_SubTitle("Specifications/standards tested");
                     
@@ -453,7 +453,7 @@ namespace QiDataResultsModel
                     reportDoc.Add_ParameterValuePairNOk9("Negotiable Load Power", ((int)CommonHelper.NegotiablePowerValue) + "W", Colors.Black);
                     reportDoc.Add_ParameterValuePairNOk9("Potential Load Power", ((int)CommonHelper.PotentialPowerValue) + "W", Colors.Black);
                 }
-                else if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+                else if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                 {
                     // TPT mode delegates the whole self declaration block to a separate routine.
                     // TPR mode prints only the four common rows above.

@@ -45,7 +45,7 @@ namespace QiDataResultsModel
             bkpDutProfile = retValue.testBkpProjectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<DutProfile>(ESDFElement.CoilDeviceType);
             // Only the library matching the running host mode gets the DUT profile. The other
             // library's profile stays as it was.
-            if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+            if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
             {
                 ElteNor.QIHelper._dutProfileTPT = bkpDutProfile;
             }
@@ -110,7 +110,7 @@ namespace QiDataResultsModel
             MOIConfiguration.ProjectConfiguration projectConfigurationModel;
             projectConfigurationModel = retValue.testBkpProjectConfiguration.ProjectConfigurationModel;
             projectConfigurationModel.projectAppMode = retValue.appModule.ToString();
-            if (FWAppObj.FWHost.AppMode == AppModule.TPT && FWAppObj.FWHost.isQiSpecificationMode)
+            if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && FWAppObj.FWHost.isQiSpecificationMode)
             {
                 projectConfigurationModel.projectAppMode = AppModule.EPP.ToString();
             }
@@ -124,7 +124,7 @@ namespace QiDataResultsModel
                 // On a TPT host the saved PerturbationValmedex entry becomes TPTPerturbation. Its
                 // value is kept and the old key is removed from both the dictionary and the
                 // element list, so only one entry remains.
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                 {
                     MOIConfiguration.ESDFModel eSDFModel = retValue.testBkpProjectConfiguration.EsdfConfigurationModel;
                     if (eSDFModel.AllESDFFields.ContainsKey(ESDFElement.PerturbationValmedex))
@@ -517,7 +517,7 @@ namespace QiDataResultsModel
             // ParentReprtFolder is cleared first, so the check further down always builds a new
             // timestamped folder path.
             FWAppObj.FWHost.ParentReprtFolder = "";
-            if (FWAppObj.FWHost.AppMode == AppModule.TPR)
+            if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR))
                 LordeLix.QIHelper.UnpopulatedSlotUsed = -1;
 
             string projectName = projFolder.projectName;
@@ -699,7 +699,7 @@ namespace QiDataResultsModel
             {
                 // Any successful load on a TPR host resets UnpopulatedSlotUsed to -1, the same
                 // value PutProjectFolder sets.
-                if (IsProjFileloaded && FWAppObj.FWHost.AppMode == AppModule.TPR)
+                if (IsProjFileloaded && (FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR))
                     LordeLix.QIHelper.UnpopulatedSlotUsed = -1;
             }
             resultAndDescription.description = resultdescription;

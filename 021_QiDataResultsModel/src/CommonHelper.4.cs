@@ -105,7 +105,7 @@ namespace QiDataResultsModel
                     strgProjTxt = sr.ReadToEnd();
                     executedata = (TestExecutedDataBackup)JSONMapperEngine.JSONSerializer.DeserializeUsingJSONConvert(strgProjTxt, typeof(TestExecutedDataBackup));
 
-                    if (executedata != null && FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (executedata != null && FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                     {
                         // The null-conditional covers only testBkpProjectConfiguration. A present
                         // configuration with a null ProjectConfigurationModel still throws here,
@@ -169,7 +169,7 @@ namespace QiDataResultsModel
                     {
                         valid = false;
                     }
-                    else if (executedata.gproj_version <= 1.0 && (FWAppObj.FWHost.AppMode == AppModule.EPP || FWAppObj.FWHost.AppMode == AppModule.MPP))
+                    else if (executedata.gproj_version <= 1.0 && (FWAppObj.FWHost.AppMode == AppModule.EPP || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                     {
                         if (AppProjectConfigurationModelAppMode == QIAppMode.Inspection_Inband_BPP_A11WP_v1_3_WorkingSystem ||
                             AppProjectConfigurationModelAppMode == QIAppMode.BPP_v2_0_SPEC_Testing_Sample)
@@ -184,7 +184,7 @@ namespace QiDataResultsModel
                             valid = false;
                         }
                     }
-                    else if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    else if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                     {
                         bool isMPPCertified = StaticHelpers.VerifyMPPCertification(AppProjectConfigurationModelDutProfile, QIAppMode.Inspection_CTS_MPP_v1_1_3_WorkingSystem, DutProfile.MPP_WPC_v1_0_Predefined_xwlbw601, QIAppMode.Inspection_CTS_MPP_v1_1_3_WorkingSystem, CoilType.SPP_T41_Custom, CoilType.SPP_T41_Custom, MagneticCoverType.None);
                         bool isBPPCertifiedtForLoadedAppMode = StaticHelpers.VerifyBPPEPPCertification(loadedDutProfile, QIAppMode.Inspection_CTS_MPP_v1_1_3_WorkingSystem, DutProfile.MPP_WPC_v1_0_Predefined_xwlbw601, QIAppMode.Inspection_CTS_MPP_v1_1_3_WorkingSystem, MagneticCoverType.None);
@@ -202,7 +202,7 @@ namespace QiDataResultsModel
                             valid = false;
                         }
                     }
-                    else if (AppProjectConfigurationModelAppMode != loadedESDFAppMode && FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    else if (AppProjectConfigurationModelAppMode != loadedESDFAppMode && FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                     {
                         return valid;
                     }
@@ -327,7 +327,7 @@ namespace QiDataResultsModel
             string fwVersion = FWAppObj.FWHost.FWversion;
             // In MPP mode with Qi specification mode on, the BPP firmware version is reported
             // instead of the main one.
-            if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+            if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
             {
                 if (FWAppObj.FWHost.isQiSpecificationMode)
                     fwVersion = FWAppObj.FWHost.BppFWversion;
@@ -563,7 +563,7 @@ namespace QiDataResultsModel
         }
 
         private static bool IsMppTptPreComplianceV231 => AppController.projectConfiguration.ProjectConfigurationModel.projectModePreCompliance
-            && FWAppObj.FWHost.AppMode == AppModule.MPP && QIHelper.QIAppmodeTPT == QIAppMode.Inspection_CTS_MPP_v1_1_1_PreComplianceTesting_Method_2;
+            && FWAppObj.FWHost.AppMode == AppModule.MPP_TPT && QIHelper.QIAppmodeTPT == QIAppMode.Inspection_CTS_MPP_v1_1_1_PreComplianceTesting_Method_2;
         /// <summary>
         /// Builds the selection tree. Non-PRX chapter groups go under one MOI heading, and PRX
         /// groups go under a separate node. That separate node is added only for MPP pre-compliance

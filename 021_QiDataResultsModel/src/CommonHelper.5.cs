@@ -26,7 +26,7 @@ namespace QiDataResultsModel
             List<CoilType> uniquecoils = allTestcases.Select(x => x.TestResultObject.TestCoilType).Distinct().ToList();
             // Coils are ordered by their numeric enum value, not alphabetically by name.
             CoilFilter = uniquecoils.OrderBy(coil => (int)coil).Select(coil => coil.ToString()).ToList();
-            var DUT = FWAppObj.FWHost.AppMode == AppModule.TPT ? ElteNor.QIHelper._dutProfileTPT : LordeLix.QIHelper._dutProfile;
+            var DUT = (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) ? ElteNor.QIHelper._dutProfileTPT : LordeLix.QIHelper._dutProfile;
             List<string> fileSourcePositions = new List<string>();
             MagneticCoverType MVaseType = MagneticCoverHelper.Current;
             // The magnetic cover type takes precedence over the DUT profile. Only when neither
@@ -79,7 +79,7 @@ namespace QiDataResultsModel
             string mode = AppController.projectConfiguration.ProjectConfigurationModel.projectModePreCompliance ? "Pre-Compliance" : "Compliance";
 
             string substantiallySImilarStatus = AppController.projectConfiguration.ProjectConfigurationModel.isSubstantiallySimilar ? " - Limited Testcases" : "";
-            if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+            if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
             {
                 // The MPP check comes first. The BPP/EPP check is only reached when the MPP one
                 // fails, and if both fail the heading stays empty.
@@ -275,7 +275,7 @@ namespace QiDataResultsModel
             
             // The not-required list only applies to TPT outside information mode. Otherwise the
             // set is empty, but the flag is still set so later calls do nothing.
-            var testNotRequired = FWAppObj.FWHost.AppMode == AppModule.TPT && !FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.IsInformationMode) ? new HashSet<string>(ElteNor.QIHelper.brivatraTestDev_TPT._TestNotRequiredtoSaveOverallreport) : new HashSet<string>();
+            var testNotRequired = (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && !FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.IsInformationMode) ? new HashSet<string>(ElteNor.QIHelper.brivatraTestDev_TPT._TestNotRequiredtoSaveOverallreport) : new HashSet<string>();
 
             // Only test cases actually present in the list are counted, so entries in the
             // not-required list that are absent here do not reduce the total.
@@ -294,7 +294,7 @@ namespace QiDataResultsModel
                 // Power transfer values are reset in every app mode. The chart data model is only
                 // reset for TPT.
                 FWAppObj.FWHost.PowerTransferInfo?.ResetValues();
-                if (FWAppObj.FWHost.AppMode == AppModule.TPT)
+                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                 {
                     FWAppObj.FWHost.PowerChartDataModel?.ResetValues();
                 }

@@ -95,14 +95,14 @@ namespace QiDataResultsModel
 
 		#region Compatibility Test related
 		/// <summary>
-		/// Returns the short name from the enum. In GENERAL_TPT mode a non-empty ReplaceTestName
+		/// Returns the short name from the enum. In a TPT mode a non-empty ReplaceTestName
 		/// overrides it.
 		/// </summary>
 		public static string GetTestcaseShortName(ComplianceTestEnum complianceTestEnum)
 		{
 			string testShortName = "";
 			testShortName = EnumHelper.GetTestCaseShortNameFromEnum(complianceTestEnum);
-			if (!string.IsNullOrEmpty(ReplaceTestName) && (FWAppObj.FWHost.AppMode == AppModule.GENERAL_TPT))
+			if (!string.IsNullOrEmpty(ReplaceTestName) && ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)))
 				testShortName = ReplaceTestName;
 
 
@@ -135,7 +135,7 @@ namespace QiDataResultsModel
 				else
 				{
 
-					if (FWAppObj.FWHost.AppMode == AppModule.GENERAL_TPT)
+					if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
 					{
 						if (!string.IsNullOrEmpty(ElteNor.QIHelper.CurrentShortTestCaseName))
 						{
@@ -202,7 +202,7 @@ namespace QiDataResultsModel
         #region Function to add Qi packet in logger
         /// <summary>
         /// Builds one result-log row from a protocol packet. Column order is start time, stop time,
-        /// packet ID, phase, header text, an extra blank column only in GENERAL_TPT mode,
+        /// packet ID, phase, header text, an extra blank column only in a TPT mode,
         /// modulation, then the preamble with its bytes. Log readers depend on this order.
         /// </summary>
         public static ArrayList AddQIMsg(iMsg imsg)
@@ -471,7 +471,7 @@ namespace QiDataResultsModel
 			A.Add(QIPacketID);
 			A.Add(ptype);
 			A.Add(strSM.ToString().Replace("_", " "));
-			if (FWAppObj.FWHost.AppMode == AppModule.GENERAL_TPT)
+			if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
 			{
 				A.Add("");
 			}
@@ -513,7 +513,7 @@ namespace QiDataResultsModel
 
 		/// <summary>
 		/// Builds a result-log row from an assertion event. The row has start and stop time,
-		/// "Assertion", a blank phase column, the header, an extra blank column only in GENERAL_TPT
+		/// "Assertion", a blank phase column, the header, an extra blank column only in a TPT
 		/// mode, the raw type, the detail text and the bytes. The row is one column longer than a
 		/// packet row.
 		/// </summary>
@@ -609,7 +609,7 @@ namespace QiDataResultsModel
 			A.Add("Assertion");
 			A.Add("");
 			A.Add(strSM.ToString().Replace("_", " "));
-			if (FWAppObj.FWHost.AppMode == AppModule.GENERAL_TPT)
+			if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
 			{
 				A.Add("");
 			}
@@ -753,7 +753,7 @@ namespace QiDataResultsModel
             try
             {
                 testPosition = EnumHelper.GetCoilPositionFromEnum(complianceTestEnum);
-                if (FWAppObj.FWHost.AppMode == AppModule.GENERAL_TPT)
+                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                 {
                     switch (MagneticCoverHelper.Current)
                     {                       

@@ -1,14 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using AppFrameWork;
 using AppFrameWork.DataBaseInfo;
-using LordeLix;
 using Microsoft.AspNetCore.Hosting;
 using Newtonsoft.Json;
 using QiDataModelTPR;
@@ -21,11 +22,13 @@ using Xunit;
 namespace Tests.WebApp
 {
     /// <summary>
-    /// Runs TPR compliance tests through the TPR engine of the web back end (C3:TPR) against the
-    /// tester stand-in: QI_EngineTPR.ExecuteTestCases with the selected test in the MOI list, as
-    /// the test-list route leaves it, picks the engine by the MOI key. The stand-in grants no
-    /// licence and plays no Qi packets; the test plays the firmware's test-ended assertion when
-    /// the tester is told to start a test, and answers the operator pop-ups through the UI route.
+    /// Runs TPR compliance tests through the engines of the web back end against the tester
+    /// stand-in. A run starts as the test-list route starts it: QI_EngineTPR.ExecuteTestCases with
+    /// the selected test in CommonHelper.AllMoiTestList, whose key picks the engine. The stand-in
+    /// grants no licence and plays no Qi packets; when the tester is told to start a test, the test
+    /// plays the firmware's test-ended assertion (so the code's own waits end), and it answers the
+    /// operator pop-ups through the UI's reply route. The MP:TPR back end runs in an application
+    /// domain of its own (the engine and the framework are process-wide singletons).
     /// </summary>
     public partial class WebHostTests
     {
@@ -33,15 +36,176 @@ namespace Tests.WebApp
         public void OlderFrameworkTestRunsThroughQiTestEngineToItsRecordedResult()
         {
             TestCaseDetails test = null;
-            RunThroughTprEngine(() =>
+            ResultsKeeperInfo kept = null;
+            RunThroughTprEngine("C3:TPR", QIAppMode.V_1_2_4, () => test = CatalogueTest("TD_5_3_2_2_Test4", "V_1_2_4", QIAppMode.V_1_2_4),
+                () => kept = CommonHelper.resultsKeeper.Find(r => r.updatedTestCaseDetails == test));
+
+            // The capture holds no digital ping: the test's own validation records a critical fail.
+            Assert.Equal(TestResult.FAIL_CRITICAL, test.TestResultObject.TestResult);
+            Assert.Equal("Could not find digital ping, verify setup and re-run", test.TestResultObject.TestDesc);
+            Assert.NotNull(kept);
+        }
+
+        [Fact]
+        public void NewerFrameworkQiTestRunsThroughQiTestExecutionEngineToItsRecordedResult()
+        {
+            TestCaseDetails test = null;
+            ResultsKeeperInfo kept = null;
+            RunThroughTprEngine("C3:TPR", QIAppMode.V_1_3_3, () => test = CatalogueTest("TEST_PTX_CPX_PNG_S01_EPT_003", "V_1_3_3", QIAppMode.V_1_3_3),
+                () => kept = CommonHelper.resultsKeeper.Find(r => r.updatedTestCaseDetails == test));
+
+            // No DUT profile is configured, so the engine's support check blocks the test.
+            Assert.Equal(TestResult.Blocked, test.TestResultObject.TestResult);
+            Assert.Equal("Test case is not supported for :UNKNOWN Power Profile", test.TestResultObject.TestDesc);
+            Assert.NotNull(kept);
+        }
+
+        [Fact]
+        public void MppTestRunsThroughMppTestExecutionEngineToItsRecordedResult()
+        {
+            string[] recorded = InMpTprDomain(run => run.RunMppTest());
+
+            Assert.Equal(AppModule.MPP_TPR.ToString(), recorded[0]);
+            Assert.Equal(TestResult.SKIPPED.ToString(), recorded[1]);
+            Assert.Equal("Test case is not supported for :UNKNOWN Power Profile", recorded[2]);
+        }
+
+        [Fact]
+        public void OlderFrameworkValidateTestJudgesTheSuppliedPackets()
+        {
+            TestResult[] results = null;
+            string[] descs = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
             {
-                test = CatalogueTest("TD_5_3_2_2_Test4", "V_1_2_4", QIAppMode.V_1_2_4);
-                return new Dictionary<QIAppMode, List<TestCaseDetails>> { { QIAppMode.V_1_2_4, new List<TestCaseDetails> { test } } };
-            }, () =>
-            {
-                Console.WriteLine("RESULT " + test.TestResultObject.TestResult + " / " + test.TestResultObject.TestDesc);
-                foreach (var r in CommonHelper.resultsKeeper) Console.WriteLine("KEEPER " + r.updatedTestCaseDetails.m_TestId + " " + r.updatedTestCaseDetails.TestResultObject.TestResult);
+                // An EPT packet with the code the test expects, then the next digital ping 20 ms
+                // after its end; and the same EPT packet with no ping after it.
+                int code = (int)global::AppFrameWork.AdditionalTestcasesEnum_V_1_3.IF_FEATURE - (int)global::AppFrameWork.AdditionalTestcasesEnum_V_1_3.EPT_PWR_SUBCODE_00;
+                List<iMsg> withPing = new List<iMsg> { Packet(MsgType.EPT, 1.000, 1.010, MsgDecodedEnum.EPT_CANCEL, code), Packet(MsgType.DPING, 1.030, 1.100) };
+                List<iMsg> withoutPing = new List<iMsg> { Packet(MsgType.EPT, 1.000, 1.010, MsgDecodedEnum.EPT_CANCEL, code) };
+                TestCaseDetails passed = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_1_1_TEST_PTX_CPX_PNG_S01_EPT_003", withPing);
+                TestCaseDetails failed = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_1_1_TEST_PTX_CPX_PNG_S01_EPT_003", withoutPing);
+                results = new[] { passed.TestResultObject.TestResult, failed.TestResultObject.TestResult };
+                descs = new[] { passed.TestResultObject.TestDesc, failed.TestResultObject.TestDesc };
             });
+
+            Assert.Equal(TestResult.PASS, results[0]);
+            Assert.Contains("[Limit ≤ 28ms]", descs[0]);
+            Assert.Equal(TestResult.FAIL, results[1]);
+            Assert.Equal("Power Transmitter did not remove the power signal after the illegal packet", descs[1]);
+        }
+
+        [Fact]
+        public void NewerFrameworkSavedTraceIsRevalidatedOffline()
+        {
+            string[] recorded = InMpTprDomain(run => run.RevalidateSavedTrace());
+
+            // The saved capture holds the two firmware test-status messages the test played and
+            // no Qi packets: the test's validation finds no identification phase.
+            Assert.Equal("True", recorded[0]);
+            Assert.Equal("2", recorded[1]);
+            Assert.Equal(TestResult.INCOMPLETE.ToString(), recorded[2]);
+            Assert.Equal("Identification phase protocol sequence was not found. Verify setup and rerun.", recorded[3]);
+        }
+
+        /// <summary>Runs in the MP:TPR application domain.</summary>
+        public sealed class MpTprRun : MarshalByRefObject
+        {
+            public string[] RunMppTest()
+            {
+                TestCaseDetails test = null;
+                string[] recorded = null;
+                RunThroughTprEngine("MP:TPR", QIAppMode.MPP, () =>
+                {
+                    test = CatalogueTest("MPP_PTX_POW_Digital_Ping_128kHz", "MPP", QIAppMode.MPP);
+                    // The MPP engine runs the selected tests position by position, in the order of
+                    // the project's position selection; the catalogue lists no coil positions, so
+                    // the selection holds the (empty) position of this test.
+                    CommonHelper.PositionFilter = new List<string> { CommonHelper.GetPositionInfo_MPP(test.TestCaseEnum) };
+                    return test;
+                }, () => recorded = new[] { FWAppObj.FWHost.AppMode.ToString(), test.TestResultObject.TestResult.ToString(), test.TestResultObject.TestDesc });
+                return recorded;
+            }
+
+            /// <summary>
+            /// Captures a test's stream (start and stop of the service, which saves the trace),
+            /// then loads the saved trace and validates it offline as TestValidationOffline does for
+            /// an MPP test of the TPR side.
+            /// </summary>
+            public string[] RevalidateSavedTrace()
+            {
+                string[] recorded = null;
+                WithTprBackEnd("MP:TPR", (url, client, server) =>
+                {
+                    SelectCertification(url, client, QIAppMode.MPP);
+                    recorded = CaptureAndRevalidate(server);
+                });
+                return recorded;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            private static string[] CaptureAndRevalidate(TesterStandInServer server)
+            {
+                const string name = "MPP_PTX_POW_Digital_Ping_128kHz";
+                TestCaseDetails test = CatalogueTest(name, "MPP", QIAppMode.MPP);
+                QI_TesterCommCfg comm = QI_TesterCommCfg.GetTesterCommCfgObject();
+                comm.Start_Service(name);
+                server.QueueDmaData(DMAList.DMA0_QiPacketStream, TestStatusRecord(TestStatus.Test_Started, 1000));
+                server.QueueDmaData(DMAList.DMA0_QiPacketStream, TestStatusRecord(TestStatus.Test_End, 2000));
+                for (int wait = 0; wait < 100 && comm.m_StrmSrv.FWAserMsgList.Count < 2; wait++)
+                    Thread.Sleep(50);
+                int captured = comm.m_StrmSrv.FWAserMsgList.Count;
+                comm.Stop_Service(name);
+                // The trace as the data store writes it: folder, a separator, the name.
+                string trace = FWAppObj.FWHost.DirSignalPath + "\\" + name + ".grltrace";
+                bool saved = File.Exists(trace);
+
+                CommonHelper.GRLplot.reloadSavedTrace(trace, false, false);
+                CommonHelper.GRLplot.m_objSniffer.UpdatedPacketHeader();
+                string reportPath = Path.Combine(Path.GetTempPath(), "offline-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(reportPath);
+                TestCaseDetails result = ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.OfflineTestcaseValidationEngine(test.TestCaseEnum, true, out bool executed, reportPath, true, name, test.m_TestDetailsfromSpecVersion);
+                try { Directory.Delete(reportPath, true); } catch (IOException) { }
+                try { File.Copy(FWAppObj.FWHost.AppDataFolder + "LogFiles\\DebugLogger.log", "/tmp/tpr_run.log", true); } catch (Exception) { }
+                return new[] { saved.ToString(), captured.ToString(), result.TestResultObject.TestResult.ToString(),
+                    string.Join(" / ", result.TestResultObject.TestList.Select(t => t.TestDesc)) };
+            }
+        }
+
+        /// <summary>
+        /// The MP:TPR back end reads its mode from the appconfiguration.bin next to the program:
+        /// the run gets an application domain whose base folder holds the test's assemblies and the
+        /// MP:TPR mode file.
+        /// </summary>
+        private static string[] InMpTprDomain(Func<MpTprRun, string[]> call)
+        {
+            string binDir = AppDomain.CurrentDomain.BaseDirectory;
+            string baseDir = Path.Combine(Path.GetTempPath(), "mp-tpr-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(baseDir);
+            try
+            {
+                foreach (string file in Directory.GetFiles(binDir))
+                {
+                    string name = Path.GetFileName(file);
+                    if (name.IndexOf('\\') < 0 && name != "appconfiguration.bin")
+                        File.Copy(file, Path.Combine(baseDir, name));
+                }
+                File.Copy(Path.Combine(binDir, "..", "..", "..", "003_C3BrowserApp", "appconfiguration", "MPP_TPR", "appconfiguration.bin"),
+                    Path.Combine(baseDir, "appconfiguration.bin"));
+                AppDomainSetup setup = new AppDomainSetup { ApplicationBase = baseDir, ConfigurationFile = Path.Combine(baseDir, "Tests.dll.config") };
+                AppDomain domain = AppDomain.CreateDomain("MP:TPR", null, setup);
+                try
+                {
+                    return call((MpTprRun)domain.CreateInstanceAndUnwrap(typeof(MpTprRun).Assembly.FullName, typeof(MpTprRun).FullName));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+            finally
+            {
+                try { Directory.Delete(baseDir, true); } catch (IOException) { }
+            }
         }
 
         /// <summary>
@@ -72,6 +236,31 @@ namespace Tests.WebApp
             return test;
         }
 
+        /// <summary>A decoded Qi packet as the decoder hands it on, with one decoded field.</summary>
+        private static QIMsg Packet(MsgType type, double start, double stop, MsgDecodedEnum field = MsgDecodedEnum.NONE, int value = 0)
+        {
+            QIMsg packet = new QIMsg { msgType = type, msgCategory = MsgCategory.RPP, dStartTime = start, dStopTime = stop, iMsgElements = new List<QIMsgElement>() };
+            if (field != MsgDecodedEnum.NONE)
+                packet.iMsgElements.Add(new QIMsgElement(field, value, value));
+            return packet;
+        }
+
+        /// <summary>
+        /// Validates the packets through an older-framework test's ValidateTest, the test set up as
+        /// QiTestEngine sets it up and its capture holding the given packets.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static TestCaseDetails ValidateOlderTest(string className, List<iMsg> packets)
+        {
+            iTestCase testcase = (iTestCase)Activator.CreateInstance(typeof(QI_TesterCommCfg).Assembly.GetType(className));
+            TestCaseDetails test = CatalogueTest(testcase.GetType().Name, "V_1_3_3", QIAppMode.V_1_3_3);
+            testcase.ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
+            testcase.testCase = test;
+            testcase.qIvalidationhelpers.Add(new QIvalidationhelper(packets, default(ComplianceSubtestEnum), CoilType.Primary_Cell_PTx));
+            testcase.ValidateTest();
+            return test;
+        }
+
         /// <summary>
         /// A firmware debug-assertion record of the DMA0 stream: selector 00 00 00 01, an 8-byte
         /// time stamp, the low word and the high word (payload type 1 = test status in bits 7-4),
@@ -91,31 +280,11 @@ namespace Tests.WebApp
         }
 
         /// <summary>
-        /// Gives the engine the MOI list and starts the run as the test-list route does; waits for
-        /// the run to end (the engine sets the host state back to STANDBY). Kept apart from the
-        /// host start-up: Mono runs the type initializers a method uses when it compiles it.
+        /// Starts the stand-in and the back end in the given mode, connects through the connection
+        /// route and runs the body; plays the test-ended assertion whenever the tester is told to
+        /// start a test and answers pop-ups with OK meanwhile.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void RunSelected(Func<Dictionary<QIAppMode, List<TestCaseDetails>>> moiList)
-        {
-            DateTime start = DateTime.Now;
-            CommonHelper.AllMoiTestList = moiList();
-            FWAppObj.FWHost.HostState = HostState.FREE;
-            ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.ExecuteTestCases(0);
-            Thread.Sleep(200);
-            while (FWAppObj.FWHost.HostState != HostState.STANDBY && DateTime.Now - start < TimeSpan.FromSeconds(40))
-                Thread.Sleep(100);
-            Console.WriteLine("RUN " + (DateTime.Now - start).TotalSeconds + " s, state " + FWAppObj.FWHost.HostState);
-            try { System.IO.File.Copy(@"\BRIVATRA\BRIVATRA-WP-TPR-C3\LogFiles\DebugLogger.log", "/tmp/tpr_run.log", true); } catch (Exception e) { Console.WriteLine(e.Message); }
-        }
-
-        /// <summary>
-        /// Starts the stand-in and the back end, connects through the connection route, gives the
-        /// engine the MOI list and starts the run as the test-list route does; plays the test-ended
-        /// assertion whenever the tester is told to start a test and answers pop-ups with OK, and
-        /// waits for the run to end.
-        /// </summary>
-        private static void RunThroughTprEngine(Func<Dictionary<QIAppMode, List<TestCaseDetails>>> moiList, Action afterRun)
+        private static void WithTprBackEnd(string seed, Action<string, HttpClient, TesterStandInServer> body)
         {
             Environment.SetEnvironmentVariable("HOMEDRIVE", "./");
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -125,7 +294,7 @@ namespace Tests.WebApp
             string url = "http://127.0.0.1:" + port;
 
             using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
-            using (IWebHost host = C3WebApp.Program.CreateWebHostBuilder(new[] { "seed=C3:TPR", "IsElectron=false" }, url).Build())
+            using (IWebHost host = C3WebApp.Program.CreateWebHostBuilder(new[] { "seed=" + seed, "IsElectron=false" }, url).Build())
             using (HttpClient client = new HttpClient())
             {
                 server.Start();
@@ -137,31 +306,9 @@ namespace Tests.WebApp
                 {
                     host.Start();
                     client.GetStringAsync(url + "/api/ConnectionSetup/127.0.0.1").Wait();
-
-                    helper = new Thread(() =>
-                    {
-                        byte lastStatus = 0;
-                        ulong ticks = 1000;
-                        while (running)
-                        {
-                            byte status = server.TestStatus;
-                            if (status == 1 && lastStatus != 1)
-                                server.QueueDmaData(DMAList.DMA0_QiPacketStream, TestStatusRecord(TestStatus.Test_End, ticks += 1000));
-                            lastStatus = status;
-                            WebUIMessage message = FWAppObj.FWHost.UIMessage;
-                            if (message != null && message.IsValid && FWAppObj.FWHost.UIMessageResponse != null && !FWAppObj.FWHost.UIMessageResponse.HasResponse)
-                            {
-                                Console.WriteLine("POPUP " + message.Message);
-                                string reply = JsonConvert.SerializeObject(new WebUIMessageReply { ResponseButton = ResponseButton.OK });
-                                client.PutAsync(url + "/api/App/PutMessageBoxResponse", new StringContent(reply, Encoding.UTF8, "application/json")).Wait();
-                            }
-                            Thread.Sleep(20);
-                        }
-                    }) { IsBackground = true };
+                    helper = new Thread(() => PlayAndAnswer(url, client, server, ref running)) { IsBackground = true };
                     helper.Start();
-
-                    RunSelected(moiList);
-                    afterRun();
+                    body(url, client, server);
                 }
                 finally
                 {
@@ -172,6 +319,61 @@ namespace Tests.WebApp
                     host.StopAsync().Wait();
                 }
             }
+        }
+
+        private static void PlayAndAnswer(string url, HttpClient client, TesterStandInServer server, ref bool running)
+        {
+            byte lastStatus = 0;
+            ulong ticks = 1000;
+            while (Volatile.Read(ref running))
+            {
+                byte status = server.TestStatus;
+                if (status == 1 && lastStatus != 1)
+                    server.QueueDmaData(DMAList.DMA0_QiPacketStream, TestStatusRecord(TestStatus.Test_End, ticks += 1000));
+                lastStatus = status;
+                WebUIMessage message = FWAppObj.FWHost.UIMessage;
+                if (message != null && message.IsValid && FWAppObj.FWHost.UIMessageResponse != null && !FWAppObj.FWHost.UIMessageResponse.HasResponse)
+                {
+                    string reply = JsonConvert.SerializeObject(new WebUIMessageReply { ResponseButton = ResponseButton.OK });
+                    client.PutAsync(url + "/api/App/PutMessageBoxResponse", new StringContent(reply, Encoding.UTF8, "application/json")).Wait();
+                }
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// Selects the certification through the route, gives the engine the selected test as the
+        /// test-list route leaves it and starts the run; waits for the run to end (the engine sets
+        /// the host state back to STANDBY), then reads what it recorded.
+        /// </summary>
+        private static void RunThroughTprEngine(string seed, QIAppMode certification, Func<TestCaseDetails> selectedTest, Action afterRun)
+        {
+            WithTprBackEnd(seed, (url, client, server) =>
+            {
+                SelectCertification(url, client, certification);
+                RunSelected(certification, selectedTest);
+                afterRun();
+            });
+        }
+
+        /// <summary>Selects the certification through the route, by the text the UI sends (its description).</summary>
+        private static void SelectCertification(string url, HttpClient client, QIAppMode certification)
+        {
+            string text = ((System.ComponentModel.DescriptionAttribute)Attribute.GetCustomAttribute(typeof(QIAppMode).GetField(certification.ToString()), typeof(System.ComponentModel.DescriptionAttribute))).Description;
+            client.PutAsync(url + "/api/TestConfiguration/PutCertificationFilter/" + Uri.EscapeDataString(text), new StringContent("")).Wait();
+        }
+
+        /// <summary>Kept apart from the start-up: Mono runs the type initializers a method uses when it compiles it.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void RunSelected(QIAppMode moi, Func<TestCaseDetails> selectedTest)
+        {
+            DateTime start = DateTime.Now;
+            CommonHelper.AllMoiTestList = new Dictionary<QIAppMode, List<TestCaseDetails>> { { moi, new List<TestCaseDetails> { selectedTest() } } };
+            FWAppObj.FWHost.HostState = HostState.FREE;
+            ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.ExecuteTestCases(0);
+            Thread.Sleep(200);
+            while (FWAppObj.FWHost.HostState != HostState.STANDBY && DateTime.Now - start < TimeSpan.FromSeconds(60))
+                Thread.Sleep(100);
         }
     }
 }

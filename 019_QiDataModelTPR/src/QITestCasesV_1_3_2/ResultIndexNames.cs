@@ -31,6 +31,12 @@ namespace QiDataModelTPR
     /// <summary>Result group passed to new QITestResult: GroupN is N.</summary>
     public enum GroupID { Group1 = 1, Group2 = 2, Group3 = 3 }
 
+    /// <summary>Measured result passed to new QITestResult: ResultIDN is N.</summary>
+    public enum MeasureResultID { ResultID1 = 1, ResultID2 = 2, ResultID3 = 3, ResultID4 = 4 }
+
+    /// <summary>Test step passed to new QITestResult and new StatusMessage: StepN is N.</summary>
+    public enum QiTestStep { Step1 = 1, Step2 = 2, Step3 = 3, Step4 = 4 }
+
     /// <summary>First and last result passed to new QITestResult.</summary>
     public enum TestSeqNumber { First = 1, Last = 2 }
 

@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qiTestcaseLoad1.UpdateTestResult(TestResult.PASS);
                     qiTestcaseLoad1.UpdateTestDesc($"TPR_MP1A Switched its load to {load} ohms. observed at {asrload.dStartTime.FormatTime(Units.ms)}");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcaseLoad1, asrload.GlobalPktIndex, asrload.dStartTime, asrload.dStopTime);
-                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, asrload.dStartTime.ToString(), load.ToString(), Measurement_Unit.ohm, DataSource.None));
+                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, asrload.dStartTime.ToString(), load.ToString(), Measurement_Unit.ohm, "None"));
                     testobj.AddTest(qiTestcaseLoad1);
 
                     // set load on 2400
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         qiTestcaseLoad2400.UpdateTestDesc($"TPR_MP1A Switched its load to 2.4Kohms. Observed at {asr2400.dStartTime.FormatTime(Units.ms)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcaseLoad2400, asr2400.GlobalPktIndex, asr2400.dStartTime, asr2400.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, asr2400.dStartTime.ToString(), "2400", Measurement_Unit.ohm, DataSource.None));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, asr2400.dStartTime.ToString(), "2400", Measurement_Unit.ohm, "None"));
                         testobj.AddTest(qiTestcaseLoad2400);
                         // Vrect is averaged over a window from 1 s before to 1 s after the switch
                         // to 2400 ohms; 20 V or more counts as regulated.
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qiTestcaseRect1.UpdateTestResult(TestResult.FAIL);
                             qiTestcaseRect1.UpdateTestDesc($"TPR Could not regulate Rectified voltage Vr to [20V], Measured regulated Voltage is {avedv.FormatVolt(Units.V, 3)}");
                         }
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, (asr2400.dStartTime - 1).ToString(), avedv.ToString(), Measurement_Unit.Volt, DataSource.None));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, (asr2400.dStartTime - 1).ToString(), avedv.ToString(), Measurement_Unit.Volt, "None"));
                         testobj.AddTest(qiTestcaseRect1);
 
                         // Verify CE
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         qiTestcaseRect2.UpdateTestDesc($"Load voltage exceeded 16V measured Vr is {avedv.FormatVolt(Units.V, 3)} at {(item.dStartTime + 0.01).FormatTime(Units.ms)}");
                                         qiTestcaseRect2.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcaseRect2, item.GlobalPktIndex, item.dStartTime, item.dStartTime);
-                                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, item.dStartTime.ToString(), avedv.ToString(), Measurement_Unit.Volt, DataSource.None));
+                                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, item.dStartTime.ToString(), avedv.ToString(), Measurement_Unit.Volt, "None"));
                                         break;
                                     }
 

@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qiTestcase2024.UpdateTestResult(TestResult.PASS);
                         qiTestcase2024.UpdateTestDesc($"TPR_1B Switched its load to 8.7ohms at {loadMsg.dStartTime.FormatTime(Units.ms)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcase2024, loadMsg.GlobalPktIndex, loadMsg.dStartTime, loadMsg.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, loadMsg.dStartTime.ToString(), "8.7", Measurement_Unit.ohm, DataSource.None));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, loadMsg.dStartTime.ToString(), "8.7", Measurement_Unit.ohm, "None"));
                         qITest.AddTest(qiTestcase2024);
                         // Asks for 40 CE packets with values -1, 0 or 1 from the load switch
                         // onward; a returned list holding fewer than 40 is an equipment error.
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             measureVR.UpdateTestDesc($"BSUT exceeded 7.5V measured Vr is {avevrect.ToString("0.0000")}V at {(item.dStopTime + .1).FormatTime(Units.ms)}");
                                             measureVR.UpdateTestResult(TestResult.PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(measureVR, item.GlobalPktIndex, item.dStartTime, item.dStopTime);
-                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, item.dStopTime.ToString(), avevrect.ToString(), Measurement_Unit.Volt, DataSource.None));
+                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, item.dStopTime.ToString(), avevrect.ToString(), Measurement_Unit.Volt, "None"));
                                             break;
                                         }
                                     }
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         measureVR.UpdateTestDesc($"BSUT does not exceeded 7.5V in Step5.");
                                         // On a fail, the last sampled value is recorded; this
                                         // throws when recMsgs is empty.
-                                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, (recMsgs.Last().dStopTime + 0.1).ToString(), avevrect.ToString(), Measurement_Unit.Volt, DataSource.None));
+                                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, (recMsgs.Last().dStopTime + 0.1).ToString(), avevrect.ToString(), Measurement_Unit.Volt, "None"));
                                     }
                                 }
 

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> ldata = new List<byte>();
                 // The header byte must come first and the payload after it, so the packet is the
                 // header followed by the random data.
-                ldata.Add((byte)MsgHeader.Auxiliary_Data_Transport_1_Even);
+                ldata.Add((byte)MsgType.Auxiliary_Data_Transport_1_Even);
                 ldata.AddRange(payload);
                 ObjComm.StartTestCase_V_1_3(2, CoilType.PTx_restingCoil, SectionID.Section_7, false, true, ldata);
                 // The receiver must be placed before it is lifted. The messages exchanged in

@@ -44,7 +44,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       bool flag = false;
       // Start_Service runs even when the case is not selected, so the Stop_Service call below
       // always has a matching start.
-      this.ObjComm.Start_Service(this.testCase.TestId.ToString(), (string) null, false, 223);
+      this.ObjComm.Start_Service(this.testCase.TestId.ToString(), null, false, 223);
       if (this.testCase.TestResultObject.m_IsSelected)
       {
         // The bytes pick this case's injection script. They must come from the enum value that
@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         // Adds one capture per run. ValidateTest reads only index 0.
         this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._None));
       }
-      this.ObjComm.Stop_Service(this.testCase.TestId.ToString(), (string) null, false);
+      this.ObjComm.Stop_Service(this.testCase.TestId.ToString(), null, false);
       return flag;
     }
 

@@ -45,7 +45,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       bool flag = false;
       // Start_Service runs even when the case is not selected, so the Stop_Service call below
       // always has a matching start.
-      this.ObjComm.Start_Service(this.testCase.TestId.ToString(), (string) null, false, 223);
+      this.ObjComm.Start_Service(this.testCase.TestId.ToString(), null, false, 223);
       if (this.testCase.TestResultObject.m_IsSelected)
       {
         // The bytes pick this case's injection script. They must come from the enum value that
@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         // cleared, a repeat run is still graded on the first capture.
         this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._None));
       }
-      this.ObjComm.Stop_Service(this.testCase.TestId.ToString(), (string) null, false);
+      this.ObjComm.Stop_Service(this.testCase.TestId.ToString(), null, false);
       return flag;
     }
 

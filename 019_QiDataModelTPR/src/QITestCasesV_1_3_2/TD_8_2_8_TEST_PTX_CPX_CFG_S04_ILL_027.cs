@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3((int)SectionID.Sec_8, CoilType.PTx, SectionID.Sec_8, false, true, _payload, false, -1, true, 0, false, false, -1);
                 ObjComm.Pol_UserInteractions(TestAction.Insert, CoilType.PTx);
                 ObjComm.Pol_UserInteractions(TestAction.Present, CoilType.PTx);
-                ObjComm.waitforvalidMsgs((int)Sleep_Time.Sleep_Small, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.FirstPassSuccessfulCommunications, CoilType.PTx));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());

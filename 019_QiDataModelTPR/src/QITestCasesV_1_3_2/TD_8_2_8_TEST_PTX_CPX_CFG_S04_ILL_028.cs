@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Present, CoilType.PTx);
                 // Waits for the ADT/7e status element, with the one minute delay as the upper
                 // limit.
-                ObjComm.waitforvalidMsgs((int)Sleep_Time.Sleep_Small, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.FirstPassSuccessfulCommunications, CoilType.PTx));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Insert, CoilType.PTx);
                 ObjComm.Pol_UserInteractions(TestAction.Present, CoilType.PTx);
                 // The wait ends when an ADT/7o packet is reported or the one minute limit passes.
-                ObjComm.waitforvalidMsgs((int)Sleep_Time.Sleep_Small, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.FirstPassSuccessfulCommunications, CoilType.PTx));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());

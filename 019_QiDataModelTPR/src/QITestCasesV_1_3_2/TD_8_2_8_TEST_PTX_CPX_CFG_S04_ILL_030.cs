@@ -64,7 +64,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Present, CoilType.PTx);
                 // Blocks until the status messages from AddStatusMsgs are seen or the one minute
                 // limit passes; the capture that follows is taken either way.
-                ObjComm.waitforvalidMsgs((int)Sleep_Time.Sleep_Small, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added per run, and ValidateTest reads only the first
                 // one.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.FirstPassSuccessfulCommunications, CoilType.PTx));

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.PlaceBSUT_ON_PTU, testingCoil, true, true);
                 // Blocks for up to two minutes, or until the ACK and ADT/2o status messages from
                 // AddStatusMsgs have been seen, before the captured messages are collected.
-                ObjComm.waitforvalidMsgs(PC_AntennaType.PowerTransfer_Coil, ObjComm.QITimingParameters._2_MinutesDelay,
+                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay,
                     ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
                     ComplianceSubtestEnum.subTest_Undefined, testingCoil));

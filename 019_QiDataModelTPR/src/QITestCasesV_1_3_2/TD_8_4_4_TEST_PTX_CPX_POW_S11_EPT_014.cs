@@ -161,12 +161,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qIMsgElementpl.ParamValue == eptRandom)
                             {
                                 TestD_8_4_4.UpdateTestResult(TestResult.INCONCLUSIVE);
-                                TestD_8_4_4.UpdateTestDesc($"Tester sent EPT/resreved data packet at {Host.FormatTime(Illegal_pkt.dStartTime, Units.ms)}");
+                                TestD_8_4_4.UpdateTestDesc($"Tester sent EPT/resreved data packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms)}");
                             }
                             else
                             {
                                 TestD_8_4_4.UpdateTestResult(TestResult.FAILEDDUETOINSUFFICIENTMESSAGES);
-                                TestD_8_4_4.UpdateTestDesc($"Tester unable to send EPT/resreved data packet at {Host.FormatTime(Illegal_pkt.dStartTime, Units.ms)}");
+                                TestD_8_4_4.UpdateTestDesc($"Tester unable to send EPT/resreved data packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms)}");
                             }
                             qITest.AddTest(TestD_8_4_4, true);
 

@@ -49,8 +49,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 List<byte> tempBytes = new List<byte>();
                 // The payload is the packet code followed by its payload bytes, in that order. The
                 // helper builds the payload bytes for that code.
-                tempBytes.Add((byte)ProprietaryPackets.Prop_1E);
-                tempBytes.AddRange(ObjComm.objhelper.UpdatePayload((int)ProprietaryPackets.Prop_1E));
+                tempBytes.Add((byte)MsgType.Prop_1E);
+                tempBytes.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.Prop_1E));
                 // Clears the previous test case on the tester, so packets from an earlier run are
                 // not mixed into this capture.
                 this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();

@@ -48,8 +48,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             {
                 List<byte> tempBytes = new List<byte>();
                 // The packet code comes first and its payload bytes follow, in that order.
-                tempBytes.Add((byte)ProprietaryPackets.Prop_1O);
-                tempBytes.AddRange(ObjComm.objhelper.UpdatePayload((int)ProprietaryPackets.Prop_1O));
+                tempBytes.Add((byte)MsgType.Prop_1O);
+                tempBytes.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.Prop_1O));
                 // Clears the previous test case on the tester, so packets from an earlier run are
                 // not mixed into this capture.
                 this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();

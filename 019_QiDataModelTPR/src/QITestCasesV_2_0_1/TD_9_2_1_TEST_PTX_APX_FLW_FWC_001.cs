@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             
                 if (testCase.TestResultObject.m_IsSelected == true)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.QIMPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType CoilID = CoilType.MPP;
                         ObjComm.startTestCase_MPP(1, CoilID, MPP_TestCase_Phase.HandshakingPhase,true);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             try
             {
                 Phase_Type phase = Phase_Type.PT;
-                if (FWAppObj.FWHost.AppMode == AppModule.QIMPP) phase = Phase_Type.MPP_Power_Transfer;
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR) phase = Phase_Type.MPP_Power_Transfer;
                 QIPhaseControl PtPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase);
                 if (PtPhase != null)
                 {

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 if (testCase.TestResultObject.m_IsSelected)
                 {
 
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         // MPP mode always uses the low power coil and expects the NDS phase. Other
                         // modes use the high power coil.
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // MPP runs are checked against the NDS phase and other modes against ART. If no
                 // such phase is found, only the Power Transfer Error is reported.
-                Phase_Type expphasetype = (FWAppObj.FWHost.AppMode == AppModule.MPP) ? Phase_Type.NDS : Phase_Type.ART;
+                Phase_Type expphasetype = (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR) ? Phase_Type.NDS : Phase_Type.ART;
 
                 var expphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, expphasetype, 0);
                 if (expphase != null)

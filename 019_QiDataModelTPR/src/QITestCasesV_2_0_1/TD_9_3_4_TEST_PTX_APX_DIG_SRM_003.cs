@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // ValidateTest reports Inconclusive.
                     if (QIHelper.IsSlotMaskUpdated)
                     {
-                        if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                        if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                         {
                             CoilType coilType = CoilType.Q2;
                             // MPP mode uses its own start routine and a fixed 300 second wait
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // To validate the flow pertaining to Power Transfer phase in case of PTx
                 Phase_Type phase = Phase_Type.PowerTransfer;
                 // In MPP mode the flow is checked in the MPP data phase instead of power transfer.
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     phase = Phase_Type.MPP_Data;
                 }

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         var coil = CoilType.LowPower;
                         // isRemainInNDS keeps the MPP run in the NDS phase. Caching and slot mask

@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 m_ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
                 if (testCase.TestResultObject.m_IsSelected == true)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType coilType = CoilType.Q2;
                         m_ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.TD939a, true, true, null, 0, 0, false, true);
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 // To validate the flow pertaining to Power Transfer phase in case of PTx
                 Phase_Type phase = Phase_Type.PowerTransfer;
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     phase = Phase_Type.MPP_Data;
                 }

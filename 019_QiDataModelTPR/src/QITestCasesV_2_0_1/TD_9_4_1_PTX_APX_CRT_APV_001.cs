@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         var coil = CoilType.LowPower;
                         // Unlike the other tests, this one never toggles caching or the slot mask

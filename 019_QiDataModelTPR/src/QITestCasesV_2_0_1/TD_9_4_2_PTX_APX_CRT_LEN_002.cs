@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType coil_type = CoilType._2408;
                         ObjComm.startTestCase_MPP(3, coil_type, MPP_TestCase_Phase.PTX_Auth_Phase1, true, true); // Start TestCase

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // is captured in that case, so ValidateTest reports Not_Executed.
                 if (testCase.TestResultObject.m_IsSelected == true)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.QIMPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType CoilID = CoilType.MPP;
                         ObjComm.startTestCase_MPP(3, CoilID, MPP_TestCase_Phase.HandshakingPhase, true);

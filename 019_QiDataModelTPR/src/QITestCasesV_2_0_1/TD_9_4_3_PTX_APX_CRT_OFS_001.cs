@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 ObjComm.Start_Service(testCase.TestId.ToString(), null, false, 223);
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType coil_type = CoilType._2408;
                         // The first argument here is 3, while the invalid-request test passes 5.

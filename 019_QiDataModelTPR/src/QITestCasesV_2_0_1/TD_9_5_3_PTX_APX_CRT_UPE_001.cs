@@ -58,7 +58,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 ObjComm.Start_Service(testCase.TestId.ToString());
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (AppFrameWork.FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (AppFrameWork.FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {//MPP
                         #region MPP
                         var coreTx = CoilType.COIL_LOWPOWER_24_MPP;

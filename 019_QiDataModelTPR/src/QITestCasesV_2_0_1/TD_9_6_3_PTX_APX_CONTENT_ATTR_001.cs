@@ -90,7 +90,7 @@ using ManufacturerCACert = ElteNor.ManufacturerCACert;
                 // selected, so the start and stop calls always stay paired.
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType coil = CoilType.M1;
                         ObjComm.startTestCase_MPP(7, coil, MPP_TestCase_Phase.PTU);

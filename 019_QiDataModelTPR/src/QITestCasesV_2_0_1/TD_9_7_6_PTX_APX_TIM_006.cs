@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // In MPP mode the case runs MPP test 21 on the adaptive coil, with a fixed
                     // wait of 30 messages over 300 and an empty status list. Otherwise it runs
                     // test 17 in the Authentication section.
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType df = CoilType.CUSTOM_TPR_ADAPTIVE;
                         ObjComm.startTestCase_MPP(21, df, MPP_TestCase_Phase.MPP_Invalid, true, true);
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // end of its response.
                         msgs = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= CHALLENGE.dStartTime && x.dStopTime <= CHALLENGE_AUTH.dStopTime);
                         MsgType Msgtype = MsgType.PKT_TYPE_AUTHENTICATION;
-                        if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                        if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                             Msgtype = MsgType.MPP_ADC_END;
 
 

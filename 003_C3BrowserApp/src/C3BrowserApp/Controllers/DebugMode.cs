@@ -53,7 +53,7 @@ namespace C3BrowserApp.Controllers
             try
             {
                 CommonHelper.OfflineValidationStatus = "Loaded Capture Path";
-                if (FWAppObj.FWHost.AppMode == AppModule.tuning)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                 {
                     QiDataModelTPR.EyeDataCheck OffSoftware_Exec_ObjStatus = new QiDataModelTPR.EyeDataCheck();
                     if (System.IO.File.Exists(portStatus.eyeDiagramPath))
@@ -440,7 +440,7 @@ namespace C3BrowserApp.Controllers
                 {
                     ElteNor.QIHelper.IsMPLA2OutputCSVEnabled_TPT = isMPLAEnabled.isMPLAShow;
                 }
-                else if (FWAppObj.FWHost.AppMode == AppModule.tuning)
+                else if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                 {
                     LordeLix.QIHelper.IsMPLA2OutputCSVEnabled_TPR = isMPLAEnabled.isMPLAShow;
                 }

@@ -60,19 +60,19 @@ namespace C3WebApp.Controllers
             {
                 WebUIMessageReply resorce = null;
 
-                if (FWAppObj.FWHost.AppMode == AppModule.GRLC3Rx)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                 {
                     resorce = FWAppObj.FWHost.ShowMessage("Make sure the " + FWAppObj.FWHost.AppDisplayName + " is connected to the PC running the application server using the Ethernet cable provided. Please refer to the above image for details.", "EloadFWUpdate.png", "Update Eload Firmware", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                 }
-                else if (FWAppObj.FWHost.AppMode == AppModule.BRIVATRAQiV2)
+                else if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     resorce = FWAppObj.FWHost.ShowMessage("Make sure the " + FWAppObj.FWHost.AppDisplayName + " is connected to the PC running the application server using the Ethernet cable provided. Please refer to the above image for details.", "EloadFWUpdate.png", "Update Eload Firmware", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                 }
-                else if (FWAppObj.FWHost.AppMode == AppModule.GRLC3QiV2)
+                else if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                 {
                     resorce = FWAppObj.FWHost.ShowMessage("Make sure the " + FWAppObj.FWHost.AppDisplayName + " is connected to the PC running the application server using the Ethernet cable provided. Please refer to the above image for details.", "EloadFWUpdate.png", "Update Eload Firmware", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                 }
-                else if (FWAppObj.FWHost.AppMode == AppModule.GRLC3Tx)
+                else if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
                 {
                     resorce = FWAppObj.FWHost.ShowMessage("Make sure the " + FWAppObj.FWHost.AppDisplayName + " is connected to the PC running the application server using the Ethernet cable provided. Please refer to the above image for details.", "EloadFWUpdate.png", "Update Eload Firmware", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                 }
@@ -131,7 +131,7 @@ namespace C3WebApp.Controllers
                     string imgPath = "C3FWUpdate.png";
                     // The Qi v2 modes show their own wiring image. Every other mode keeps
                     // C3FWUpdate.png.
-                    if (FWAppObj.FWHost.AppMode == AppModule.BRIVATRAQiV2 || FWAppObj.FWHost.AppMode== AppModule.GRLC3QiV2)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR || FWAppObj.FWHost.AppMode== AppModule.MPP_TPT)
                         imgPath = "MPPTPRFWUpdate.png";
                     string imgUsbPath = "removeexternalUSBdrive.png";
 
@@ -164,12 +164,12 @@ namespace C3WebApp.Controllers
                         //get fw version from tester
                         bool isEloadFwUpdated = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.MessageBoxResponse) == FWAppObj.FWHost.ELoadandPPSVersion;
 
-                        if (FWAppObj.FWHost.AppMode == AppModule.BRIVATRAQiV2 || FWAppObj.FWHost.AppMode == AppModule.GRLC3QiV2)
+                        if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                         {
-                            // In GRLC3QiV2 the secondary firmware is called PPS, and in
-                            // BRIVATRAQiV2 it is called Eload. The name only feeds the status and
+                            // In MPP_TPT the secondary firmware is called PPS, and in
+                            // MPP_TPR it is called Eload. The name only feeds the status and
                             // dialog texts.
-                            fpCom = FWAppObj.FWHost.AppMode == AppModule.GRLC3QiV2 ? "PPS" : "Eload";
+                            fpCom = FWAppObj.FWHost.AppMode == AppModule.MPP_TPT ? "PPS" : "Eload";
 
                             // In the Qi modes the decision uses "tester version lower than
                             // shipped" rather than equality. When the tester is equal or newer,
@@ -255,13 +255,13 @@ namespace C3WebApp.Controllers
                     }
                     else
                     {
-                        // Cancelled path. The bar returns to idle, and in GRLC3QiV2 the first
+                        // Cancelled path. The bar returns to idle, and in MPP_TPT the first
                         // matching certification is reported. The checks run in order, so an
                         // earlier revision wins when several would match.
                         CommonHelper.fWProgBar.FWUpdateStatus = FWUpdateStatus.None;
                         fwUpdateSkipped = true;
 
-                        if (FWAppObj.FWHost.AppMode == AppModule.GRLC3QiV2)
+                        if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                         {
                             if (StaticHelpers.VerifyMPPCertification(DutProfile.MPP, QIAppmodeTPT, DutProfile.MPP, QIAppMode.V_2_0_1, CoilType.MPP1, CoilType.MPP1))
                                 FWPowerCardRevision = "MPP V2.0.1";
@@ -295,15 +295,15 @@ namespace C3WebApp.Controllers
                 string FWPowerCardRevision = "";
                 bool shortFixtureFwUpdate = false;
                 // The bar is replaced on every call, even when another update holds
-                // FirmwareDataUpdating or the mode is not BRIVATRAQiV2.
+                // FirmwareDataUpdating or the mode is not MPP_TPR.
                 CommonHelper.fWProgBar = new FirmwareProgressBar();
                    
-                if (FWAppObj.FWHost.AppMode == AppModule.BRIVATRAQiV2)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     if (CommonHelper.FirmwareDataUpdating == false)
                     {
                         CommonHelper.FirmwareDataUpdating = true;
-                        if (FWAppObj.FWHost.AppMode == AppModule.BRIVATRAQiV2 && FWAppObj.FWHost.IsShortFixtureConnected)
+                        if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR && FWAppObj.FWHost.IsShortFixtureConnected)
                         {
                             string fpCom = "Short-fixture";
                             bool shortFwUpdateStatus = false;
@@ -431,7 +431,7 @@ namespace C3WebApp.Controllers
                 // The 25W beta name is appended only in the Qi v2 modes. The other branch ignores
                 // it.
                 var swversionwith25WBeta = FWAppObj.FWHost.Is25WSupported ? " - " + FWAppObj.FWHost._25WBetaName : "";
-                if (FWAppObj.FWHost.AppMode == AppModule.BRIVATRAQiV2 || FWAppObj.FWHost.AppMode== AppModule.GRLC3QiV2)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR || FWAppObj.FWHost.AppMode== AppModule.MPP_TPT)
                     i = FWAppObj.FWHost.SWVersion + FWAppObj.FWHost.DebugVersion + swversionwith25WBeta;
                 else
                 {
@@ -568,12 +568,12 @@ namespace C3WebApp.Controllers
         {
             try
             {
-                // Rx and BRIVATRAQiV2 run the TPR engine, and Tx and GRLC3QiV2 run the TPT engine.
+                // C3_TPR and MPP_TPR run the TPR engine, and C3_TPT and MPP_TPT run the TPT engine.
                 // Any other mode runs nothing.
-                if (FWAppObj.FWHost.AppMode == AppModule.GRLC3Rx || FWAppObj.FWHost.AppMode == AppModule.BRIVATRAQiV2)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     QiDataModelTPR.ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.RunUnitTestCases();
 
-                if (FWAppObj.FWHost.AppMode == AppModule.GRLC3Tx || FWAppObj.FWHost.AppMode== AppModule.GRLC3QiV2)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode== AppModule.MPP_TPT)
                     WelvoTra.ModuleHelperTPT.m_controllerHelper.m_c3EngineTPT.RunUnitTestCases();
             }
             catch (Exception ex)
@@ -595,18 +595,18 @@ namespace C3WebApp.Controllers
         }
 
         /// <summary>
-        /// Adds the Eload wiring hint to the firmware prompt. Only GRLC3Rx and GRLC3Tx get one, and
+        /// Adds the Eload wiring hint to the firmware prompt. Only C3_TPR and C3_TPT get one, and
         /// every other mode gets an empty string.
         /// </summary>
         private string updateEloadDescriptionBasedOnAppMode(AppModule appMode)
         {
          
             string resDesc = "";
-            if (appMode == AppModule.GRLC3Rx)
+            if (appMode == AppModule.C3_TPR)
             {
                 resDesc = "\n Eload update: Connect USB A - Mini B from PC to C3-TPR."; // Hardware connection to update Eload/PPS only
             }
-            else if (appMode == AppModule.GRLC3Tx)
+            else if (appMode == AppModule.C3_TPT)
             {
                 resDesc = "\n Eload update: Connect USB A - Mini B from PC to C3-TPT.";
             }

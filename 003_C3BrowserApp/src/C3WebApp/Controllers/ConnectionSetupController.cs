@@ -82,7 +82,7 @@ namespace C3WebApp.Controllers
                                 {
                                     cs.TesterStatus = "Connected";
                                     cs.FirmwareVersion = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Firmware);
-                                    if (FWAppObj.FWHost.AppMode == AppModule.Exerciser)
+                                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                                     {
                                         string[] firmwareversion_split = cs.FirmwareVersion.Split('.');
                                         if (firmwareversion_split.Length > 0)
@@ -167,7 +167,7 @@ namespace C3WebApp.Controllers
         {
             try
             {
-                if (FWAppObj.FWHost.AppMode == AppModule.Exerciser)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                 {
                     bool success = false;
                     // Qi specification mode switches to the BPT5W/BPP profile; otherwise it uses
@@ -192,7 +192,7 @@ namespace C3WebApp.Controllers
         {
             try
             {
-                if (FWAppObj.FWHost.AppMode == AppModule.Exerciser && FWAppObj.FWHost.isQiSpecificationMode == false)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT && FWAppObj.FWHost.isQiSpecificationMode == false)
                 {
                     // The text before the first '/' holds the BPP firmware version. Its third
                     // dot-separated field picks the power mode. For example, "5.1.0/2.3" gives
@@ -267,7 +267,7 @@ namespace C3WebApp.Controllers
                                     }
                                     if (conn == C3HWConnStatus.Connected)
                                     {
-                                        if (FWAppObj.FWHost.AppMode == AppModule.Exerciser)
+                                        if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                                         {
                                             cs.FirmwareVersion = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Firmware);
                                             string[] firmwareversion_split = cs.FirmwareVersion.Split('.');
@@ -544,9 +544,9 @@ namespace C3WebApp.Controllers
             try
             {
                 string shortfixVersion = string.Empty;
-                // The expected short fixture version is reported only in ShortFixture mode; other
+                // The expected short fixture version is reported only in MPP_TPR mode; other
                 // modes get an empty string.
-                if (FWAppObj.FWHost.AppMode == AppModule.ShortFixture)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     shortfixVersion = FWAppObj.FWHost.ExpectedShortFixtureFWVersion.ToString(new CultureInfo("en-US"));
                 return shortfixVersion;
             }
@@ -648,7 +648,7 @@ namespace C3WebApp.Controllers
                 // either lookup.
                 if (NetworkInterface.GetIsNetworkAvailable())
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.Exerciser || FWAppObj.FWHost.AppMode == AppModule.ShortFixture)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
 
                         EdgeOptions edgeOptions = new EdgeOptions();
@@ -664,7 +664,7 @@ namespace C3WebApp.Controllers
                             IWebElement categoryLink;
                             IWebElement sibling;
                             string urlLink;
-                            if (FWAppObj.FWHost.AppMode == AppModule.ShortFixture)
+                            if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                             {
                                 categoryLink = driver.FindElement(By.XPath("//p[text()='BRIVATRA WPC Qi2 Wireless Charging Power Transmitter[Ptx] Tester(BRIVATRA-C3-MP-TPR)']"));
                                 Thread.Sleep(2000);
@@ -735,7 +735,7 @@ namespace C3WebApp.Controllers
                     }
                     else
                     {
-                        // Modes other than Exerciser and ShortFixture fetch the raw page instead
+                        // Modes other than MPP_TPT and MPP_TPR fetch the raw page instead
                         // and return its whole body, with all line breaks removed, as the version
                         // text.
                         WebClient webClient = new WebClient();

@@ -339,7 +339,7 @@ namespace C3WebApp.Controllers
                         }
                     }
 
-                    path = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", zipFile + ".rar");
+                    path = zipFile + ".rar";
 
                     using (ZipArchive zArchive = ZipFile.Open(path, ZipArchiveMode.Create))
                     {
@@ -357,7 +357,7 @@ namespace C3WebApp.Controllers
                 }
                 else if (extension.Contains("grltrace"))
                 {
-                    path = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", zipFile + ".grltrace");
+                    path = zipFile + ".grltrace";
 
                 }
                 MemoryStream memStream = new MemoryStream();
@@ -381,7 +381,7 @@ namespace C3WebApp.Controllers
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, MethodBase.GetCurrentMethod().Name + " - Start");
                 string signalFiles = ControllerHelper.C3Engine._PlotControllerModel.GetPacketlogFile();
-                string path = Path.Combine(Directory.GetCurrentDirectory(), "wwwroot", FWAppObj.FWHost.SavedTracePath + "\\" + signalFiles + ".log");
+                string path = FWAppObj.FWHost.SavedTracePath + "\\" + signalFiles + ".log";
 
                 MemoryStream memStream = new MemoryStream();
 

@@ -282,7 +282,7 @@ namespace C3WebApp.Controllers
                 }
 
                 // 200 OK with file
-                var result = new PhysicalFileResult(zipFilePath,
+                var result = new PhysicalFileResult(Path.GetFullPath(zipFilePath),
                     new MediaTypeHeaderValue("application/zip"))
                 {
                     FileDownloadName = "Report.zip"

@@ -126,6 +126,8 @@ namespace C3WebApp.Helpers
         }
         public static TestReport SignJSONFile(TestReport unsignedFile)
         {
+            // The signature covers the report without any signature info; verifying does the same.
+            unsignedFile.DigitalSignatureInfo = new DigitalSignature();
             string serializedfile = JSONSerializer.Serialize(unsignedFile);
             JSONAuthentication jsonauth = new JSONAuthentication();
             unsignedFile.DigitalSignatureInfo.EncryptedHash256Bits = jsonauth.SignJSONFile(serializedfile);
@@ -135,8 +137,10 @@ namespace C3WebApp.Helpers
         public static bool ValidateJSONSignature(TestReport signedFile)
         {
             JSONAuthentication jsonauth = new JSONAuthentication();
+            DigitalSignature signature = signedFile.DigitalSignatureInfo;
+            signedFile.DigitalSignatureInfo = new DigitalSignature();
             string serializedfile = JSONSerializer.Serialize(signedFile);
-            return jsonauth.VerifyJSONFile_With_PublicKey(serializedfile, signedFile.DigitalSignatureInfo.EncryptedHash256Bits, signedFile.DigitalSignatureInfo.TestToolPublicKey);
+            return jsonauth.VerifyJSONFile_With_PublicKey(serializedfile, signature.EncryptedHash256Bits, signature.TestToolPublicKey);
         }
     }
 }

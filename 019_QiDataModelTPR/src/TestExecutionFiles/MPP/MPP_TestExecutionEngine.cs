@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                     {
                      
 
-                        CoilType selectedCoilTypeintestCase = DBHelper.GetDBInfoFromEnum(tc.TestCaseEnum, TestCaseAttributes.ExecutionPosition);
+                        CoilType selectedCoilTypeintestCase = DBHelper.GetDBInfoFromEnum(tc.TestCaseEnum, TestCaseAttributes.COIL_TYPE);
 
                         // Shared flags and the status window are cleared before each test, so a
                         // skip or decoder flag set by the previous test cannot carry over.

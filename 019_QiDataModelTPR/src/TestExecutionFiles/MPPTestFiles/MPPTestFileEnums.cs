@@ -50,3 +50,16 @@ namespace QiDataResultsModel
         NinthRow = 9
     }
 }
+
+namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles
+{
+    /// <summary>
+    /// Sub-result rows of the ASK demodulation power-mode cases; each value is the indent level
+    /// the cases hand to QITestResult as it is.
+    /// </summary>
+    public static class SubTestResultEnum
+    {
+        public const int Test_1 = 1;
+        public const int Test_2 = 2;
+    }
+}

@@ -136,7 +136,7 @@ namespace C3BrowserApp.Models.ReportDetailsInfo
 
                   // MPP and TPR share one helper for the application mode, and every other mode
                   // falls back to the TPT helper.
-                  if (FWAppObj.FWHost.AppMode == AppModule.QI_MPP || FWAppObj.FWHost.AppMode == AppModule.QI_TPR)
+                  if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR || FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                   {
                       ApplicationMode = QIHelper.QIAppmode;
                   }

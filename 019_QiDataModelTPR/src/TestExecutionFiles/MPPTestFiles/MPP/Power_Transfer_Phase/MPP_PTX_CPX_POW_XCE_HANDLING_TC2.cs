@@ -109,8 +109,6 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     AssersionMsg LoadRamp = QiPktData.FWassersionMsgs.Find(x =>x.iMsgInd> pt_phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRamping);//Find load ramp assertion
                     if (LoadRamp != null)
                     {
-                        // The XCE_Ideal assertion is compared as a double here, while LoadRamping
-                        // above is compared as an int. Both comparisons match by enum value.
                         AssersionMsg xce_ideal= QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XCE_Ideal && x.iMsgInd >LoadRamp.iMsgInd);//Find xceideal assertion after load ramp
                         if (xce_ideal != null)
                         {

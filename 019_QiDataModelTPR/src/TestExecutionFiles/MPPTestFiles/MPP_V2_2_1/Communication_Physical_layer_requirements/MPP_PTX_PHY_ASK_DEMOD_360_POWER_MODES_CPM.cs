@@ -90,13 +90,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communicatio
             try
             {
                 // Fills the phase control and both idle packets that the two checks below consume.
-                objMPPCommPhy.GettheXCEIdlePkts(testobj, out objPhaseControl, out idlePkt1, out idlePkt2);
+                objMPPCommPhy.GettheXCEIdlePkts(testobj, ref objPhaseControl, ref idlePkt1, ref idlePkt2);
 
                 //VRECT1 & PRECT1 Calculation 
-                objMPPCommPhy.TR2_3_ValidateVRECTandPRECT(idlePkt2, ref objPhaseControl, testRes, out doubresCriteria2OUT, out doubresCriteria2IN, strCriteriaOUT, strCriteriaIN, false, doubtolerance, testCase);
+                objMPPCommPhy.TR2_3_ValidateVRECTandPRECT(idlePkt2, ref objPhaseControl, testRes, ref doubresCriteria2OUT, ref doubresCriteria2IN, strCriteriaOUT, strCriteriaIN, false, doubtolerance, testCase);
 
                 //VRECT2 & PRECT2 Calculation 
-                objMPPCommPhy.TR2_3_ValidateVRECTandPRECT(idlePkt1, ref objPhaseControl, testRes2, out doubresOUT2, out doubresIN2, strCriteriaOUT2, strCriteriaIN2, true, doubtolerance2, testCase);
+                objMPPCommPhy.TR2_3_ValidateVRECTandPRECT(idlePkt1, ref objPhaseControl, testRes2, ref doubresOUT2, ref doubresIN2, strCriteriaOUT2, strCriteriaIN2, true, doubtolerance2, testCase);
 
             }
             catch (Exception ex)

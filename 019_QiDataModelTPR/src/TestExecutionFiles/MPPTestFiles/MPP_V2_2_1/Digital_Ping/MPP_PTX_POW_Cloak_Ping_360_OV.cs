@@ -1,4 +1,5 @@
 using AppFrameWork;
+using AppFrameWork.DataBaseInfo;
 using QiDataResultsModel;
 using System;
 using System.Collections.Generic;

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr127ohms != null)
                     {
                         test2.UpdateTestResult(TestResult.PASS);
-                        test2.UpdateTestDesc("TPR_1D Switched its load to 127ohms at: " + Utilities.FormatTime(asr127ohms.dStartTime, Units.s));
+                        test2.UpdateTestDesc("TPR_1D Switched its load to 127ohms at: " + StaticHelpers.FormatTime(asr127ohms.dStartTime, Units.s));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test2, asr127ohms.GlobalPktIndex, asr127ohms.dStartTime, asr127ohms.dStopTime);
                     }
                     else
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr75ohms != null)
                     {
                         test3.UpdateTestResult(TestResult.PASS);
-                        test3.UpdateTestDesc("TPR_1D Switched its load to 75ohms at:" + Utilities.FormatTime(asr75ohms.dStartTime, Units.s));
+                        test3.UpdateTestDesc("TPR_1D Switched its load to 75ohms at:" + StaticHelpers.FormatTime(asr75ohms.dStartTime, Units.s));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test3, asr75ohms.GlobalPktIndex, asr75ohms.dStartTime, asr75ohms.dStopTime);
                     }
                     else
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         // at 12.40 s is sampled from 12.50 s. The last sampled
                                         // value stays in mVr when no packet passes, and the Fail
                                         // text reports it.
-                                        mVr = FWAppObj.FWHost.RTDataManager.GetAverageValue(MeasurmentQuantity.Voltage, qigarenteedpowermsgsdata[index].dStopTime+0.1, 0.02);
+                                        mVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, qigarenteedpowermsgsdata[index].dStopTime+0.1, 0.02);
 
                                         // The accepted band is 7.5 V ± 2 %, which is 7.35 V to
                                         // 7.65 V inclusive. The first packet whose sample falls
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             {
                                                 test4.UpdateTestResult(TestResult.FAIL);
                                                 test4.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 7.5V, Measured regulated Voltage is "
-                                                + Utilities.FormatVolt(mVr, Units._V, 3) + " Limits [7.35V ~ 7.65V]");
+                                                + StaticHelpers.FormatVolt(mVr, Units._V, 3) + " Limits [7.35V ~ 7.65V]");
 
                                                 // Stamps the failed measurement with the start time
                                                 // of the last candidate packet, since no packet met
@@ -301,8 +301,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         {
                                             test4.UpdateTestResult(TestResult.PASS);
                                             test4.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7.5V, Measured regulated Voltage is "
-                                            + Utilities.FormatVolt(mVr, Units._V, 3) + " Limits [7.35V ~ 7.65V]"
-                                            + ", Measured time is: " + Utilities.FormatTime(issueelm.dStopTime + 0.1));
+                                            + StaticHelpers.FormatVolt(mVr, Units._V, 3) + " Limits [7.35V ~ 7.65V]"
+                                            + ", Measured time is: " + StaticHelpers.FormatTime(issueelm.dStopTime + 0.1));
 
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(test4, issueelm.GlobalPktIndex, issueelm.dStartTime, issueelm.dStopTime);
                                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr, issueelm?.dStartTime.ToString(), mVr, Measurement_Unit.Volts, Measurement_Unit_Prefix.PlainText));

@@ -99,8 +99,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (SetLoadModMessage != null)
                     {
                         // The current and voltage averages are not used in any result.
-                        double value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataType.Current, SetLoadModMessage.dStartTime, 0.001);
-                        double voltageAvg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataType.Voltage, SetLoadModMessage.dStartTime, 0.001);
+                        double value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, SetLoadModMessage.dStartTime, 0.001);
+                        double voltageAvg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, SetLoadModMessage.dStartTime, 0.001);
                         pTx_Task1.UpdateTestResult(TestResult.PASS);
                         pTx_Task1.UpdateTestDesc($"TPR_1B Switched its load to 8.7ohms at {SetLoadModMessage.dStartTime.FormatTime(Units.New_Sample)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(pTx_Task1, SetLoadModMessage.GlobalPktIndex, SetLoadModMessage.dStartTime, SetLoadModMessage.dStopTime);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             {
                                 // Voltage is averaged 0.1 after each Qi message ends; for a
                                 // message ending at 5.0 the sample is at 5.1.
-                                startVolt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataType.Voltage, item.dStopTime + 0.1, 0.01);
+                                startVolt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, item.dStopTime + 0.1, 0.01);
                                 // The first sample above 7.5 fails the task and stops the loop, so
                                 // only one exceed measurement is recorded.
                                 if (startVolt > 7.5)

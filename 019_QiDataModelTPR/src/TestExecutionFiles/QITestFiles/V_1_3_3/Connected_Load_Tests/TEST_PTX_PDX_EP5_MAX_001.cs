@@ -89,8 +89,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     AssersionMsg? SetLoadModMessage = ObjComm.objhelper.GetloadMessage(assersionMsgs, 8.7, EloadMode.Step1TO1ohms, -1);
                     if (SetLoadModMessage != null)
                     {
-                        double value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataType.Current, SetLoadModMessage.dStartTime, 0.001);
-                        double voltageAvg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataType.Voltage, SetLoadModMessage.dStartTime, 0.001);
+                        double value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, SetLoadModMessage.dStartTime, 0.001);
+                        double voltageAvg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, SetLoadModMessage.dStartTime, 0.001);
                         pTx_Task1.UpdateTestResult(TestResult.PASS);
                         pTx_Task1.UpdateTestDesc($"TPR_1F Switched its load to 8.7ohms at {SetLoadModMessage.dStartTime.FormatTime(Units.New_Sample)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(pTx_Task1, SetLoadModMessage.GlobalPktIndex, SetLoadModMessage.dStartTime, SetLoadModMessage.dStopTime);
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             {
                                 // Each Qi message is sampled 0.1 after its stop time, averaged
                                 // over 0.01.
-                                startVolt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataType.Voltage, item.dStopTime + 0.1, 0.01);
+                                startVolt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, item.dStopTime + 0.1, 0.01);
                                 if (startVolt > 7.5)
                                 {
                                     pTx_Task3.UpdateTestDesc($"BSUT exceeded 7.5V measured Vr is {startVolt.ToString("0.0000")}V at {(item.dStopTime + 0.1).FormatTime(Units.New_Sample)}");

@@ -23,7 +23,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // The payload is built before the test starts so the same bytes can be handed to
                 // StartTestCase_V_1_3 as part of the expected message list.
-                payload = ObjComm.objhelper.UpdatePayload(MsgType.ADT_4e);
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_4e);
 
                 // The message type byte goes first, followed by the payload bytes, so the list
                 // matches a whole packet as it would be sent.

@@ -22,7 +22,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // The payload is built for ADT/4o and then prefixed with its type byte, so the
                 // expected list matches a whole packet.
-                payload = ObjComm.objhelper.UpdatePayload(MsgType.ADT_4o);
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_4o);
 
                 List<byte> lstMessages2validate = new List<byte>() { (byte)MsgType.ADT_4o };
                 lstMessages2validate.AddRange(payload);

@@ -18,7 +18,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (testCase.TestResultObject.m_IsSelected)
             {
                 System.Collections.Generic.List<QiPacket> Pkts = new System.Collections.Generic.List<QiPacket>();
-                QiPacket tmpPKT = new QiPacket(5, 0x00, (byte)MsgID.ENd_EPT, 0x0, false, false);
+                QiPacket tmpPKT = new QiPacket(5, 0x00, (byte)MsgType.ENd_EPT, 0x0, false, false);
                 // The payload byte is 1. ValidateSubTest expects the decoded END_EPT value to be
                 // 1.
                 tmpPKT.payload = new System.Collections.Generic.List<byte> { 0x01 };

@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 List<QiPacket> cfgpkts = new List<QiPacket>();
                 // Hold-off packet with payload 0x0A; the value check in ValidateSubTest compares
                 // against the same 0x0A, so the two must change together.
-                QiPacket CFGpkt = new QiPacket(5, 0, (byte)CtrlErr.PCH, 0);
+                QiPacket CFGpkt = new QiPacket(5, 0, (byte)MsgType.PCH, 0);
                 CFGpkt.payload = new List<byte>()
                 {
                     0x0A,

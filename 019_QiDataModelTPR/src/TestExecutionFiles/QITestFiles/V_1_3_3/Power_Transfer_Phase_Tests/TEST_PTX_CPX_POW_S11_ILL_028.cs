@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.Pol_UserInteractions(TestAction.UnPol, CoilType.StdPower, true, true);
                 // Waits up to the three-minute delay or until both status elements in
                 // AddStatusMsgs are seen.
-                ObjComm.waitforvalidMsgs(ObjComm.QITimingParameters._3_MinutesDelay, uiiterations: ObjComm.iFWmsupdateCount, statusMessage: AddStatusMsgs());
+                ObjComm.waitforvalidMsgs(ObjComm.QITimingParameters._3_MinutesDelay, iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.V12_OPT,CoilType.StdPower));
 
             }

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         Daa.UpdateTestResult(TestResult.PASS);
                         Daa.UpdateTestDesc("SRQ/en packet is observed at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.msec));
-                        CTTCommLib.ModuleHelperTPR.Map_TestResult_Index_Timing(Daa, qIMsg_SRQ.GlobalPktIndex, qIMsg_SRQ.dStartTime, qIMsg_SRQ.dStopTime);
+                        ModuleHelperTPR.Map_TestResult_Index_Timing(Daa, qIMsg_SRQ.GlobalPktIndex, qIMsg_SRQ.dStartTime, qIMsg_SRQ.dStopTime);
                         // Response time is end of request to start of reply, in seconds; for
                         // example 0.0051 - 0.0025 gives 0.0026.
                         double dT_response = 0;
@@ -107,10 +107,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 Dbb.UpdateTestResult(TestResult.FAIL);
                             Dbb.UpdateTestDesc("Measured T_response for SRQ/en packet is " + StaticHelpers.FormatTime(dT_response, Units.msec));
                             Dbb.UpdateTestDesc("Response observed for SRQ/en packet at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.msec) + " is " + qIMsg_Res.msgType);
-                            CTTCommLib.ModuleHelperTPR.Map_TestResult_Index_Timing(Dbb, qIMsg_Res.GlobalPktIndex, qIMsg_Res.dStartTime, qIMsg_Res.dStopTime);
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(Dbb, qIMsg_Res.GlobalPktIndex, qIMsg_Res.dStartTime, qIMsg_Res.dStopTime);
                             // Stored in milliseconds, so the second value is multiplied by 1000
                             // (0.0026 becomes 2.6 ms).
-                            testCase.m_MeasurementObj.Add(CTTCommLib.ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Response, qIMsg_SRQ?.dStopTime.ToString(), dT_response * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));                           
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Response, qIMsg_SRQ?.dStopTime.ToString(), dT_response * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));                           
                         }
                         else
                         {

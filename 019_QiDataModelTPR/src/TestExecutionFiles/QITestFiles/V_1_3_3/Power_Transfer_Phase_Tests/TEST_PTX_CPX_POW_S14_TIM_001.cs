@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                                 Daa.UpdateTestResult(TestResult.Error);
                             Daa.UpdateTestDesc("NEGO packet is observed at " + StaticHelpers.FormatTime(qIMsg_Nego.dStartTime, Units.msec) + " Limits[ " + StaticHelpers.FormatTime(qIMsg_PropAdvertiseSettings.dStartTime + 1, Units.msec) + "~" + StaticHelpers.FormatTime(qIMsg_PropAdvertiseSettings.dStartTime + 5, Units.msec) + " ]");
-                            CTTCommLib.ModuleHelperTPR.Map_TestResult_Index_Timing(Daa, qIMsg_Nego.GlobalPktIndex, qIMsg_Nego.dStartTime, qIMsg_Nego.dStopTime);
+                            ModuleHelperTPR.Map_TestResult_Index_Timing(Daa, qIMsg_Nego.GlobalPktIndex, qIMsg_Nego.dStartTime, qIMsg_Nego.dStopTime);
                         }
                     }
                     else
@@ -142,10 +142,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                     QITestResultnormal.UpdateTestResult(TestResult.FAIL);
                                 QITestResultnormal.UpdateTestDesc("Measured T_response for NEGO packet is " + StaticHelpers.FormatTime(dT_response, Units.msec) + " at " + StaticHelpers.FormatTime(qIMsg_Res.dStartTime, Units.msec));
-                                CTTCommLib.ModuleHelperTPR.Map_TestResult_Index_Timing(QITestResultnormal, qIMsg_Res.GlobalPktIndex, qIMsg_Res.dStartTime, qIMsg_Res.dStopTime);
+                                ModuleHelperTPR.Map_TestResult_Index_Timing(QITestResultnormal, qIMsg_Res.GlobalPktIndex, qIMsg_Res.dStartTime, qIMsg_Res.dStopTime);
                                 // Each measurement is keyed by the request's stop time and stored
                                 // in milliseconds.
-                                testCase.m_MeasurementObj.Add(CTTCommLib.ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Response, qIMsgs_packetListN[j]?.dStopTime.ToString(), dT_response * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Response, qIMsgs_packetListN[j]?.dStopTime.ToString(), dT_response * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
                             }
                             else
                             {

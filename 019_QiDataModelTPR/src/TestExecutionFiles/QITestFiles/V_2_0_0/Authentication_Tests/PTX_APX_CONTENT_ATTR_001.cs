@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 {
                     // MPP mode captures on coil G with the MPP error-response phase. Other modes
                     // capture on coil F through the FSK communications section.
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType coilType = CoilType.COIL_G;
                         ObjComm.startTestCase_MPP((int)MPP_System_Mode.MPP_mode_GPP_WPTTR, coilType, MPP_TestCase_Phase.MPPFSK_PTxErrorResponse, true);

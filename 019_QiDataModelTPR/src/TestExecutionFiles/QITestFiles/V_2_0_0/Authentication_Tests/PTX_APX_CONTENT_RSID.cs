@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // capture steps depend on selection.
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType mppCoil = CoilType.MPPCoil;
                         ObjComm.startTestCase_MPP(7, mppCoil, MPP_TestCase_Phase.Authentication, true, true, null, 0, 0, false, true, -1);

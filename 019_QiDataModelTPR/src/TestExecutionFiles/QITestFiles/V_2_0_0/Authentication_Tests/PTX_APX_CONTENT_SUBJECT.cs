@@ -59,7 +59,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // reports Blocked, because no helper is added.
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType coil = CoilType.DUT_MPP_GF;
                         ObjComm.startTestCase_MPP(7, coil, MPP_TestCase_Phase.New_Testcases_without_connect, true, true, null);

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType coil = CoilType.DUT_MPP_GF;
                         ObjComm.startTestCase_MPP(14, coil, MPP_TestCase_Phase.New_Testcases_without_connect, true, true, null);

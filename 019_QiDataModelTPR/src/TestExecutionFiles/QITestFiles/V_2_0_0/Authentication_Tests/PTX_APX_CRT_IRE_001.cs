@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 ObjComm.Start_Service(testCase.TestId.ToString(), null, false, (int)ServiceModules.Authentication);
                 if (testCase.TestResultObject.m_IsSelected)
                 {/* EXECUTE TEST CASE IF SELECTED*/
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         /*MPP Operation*/
                         CoilType coiltype = CoilType.Coil24;

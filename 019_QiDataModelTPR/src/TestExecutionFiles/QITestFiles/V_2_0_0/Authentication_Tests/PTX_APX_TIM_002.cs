@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 // messages are only captured for a selected test.
                 if (testCase.TestResultObject.m_IsSelected == true)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.mpp)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType coilType = CoilType.MPP_MFG;
                         // MPP mode uses its own start call, test number 17, and a five-minute wait

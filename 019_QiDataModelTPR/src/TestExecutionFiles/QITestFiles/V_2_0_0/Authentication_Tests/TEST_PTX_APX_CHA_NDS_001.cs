@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 ObjComm.Start_Service(testCase.TestId.ToString());
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType _coilType = CoilType.Coil_1;
                         // MPP mode uses coil 1 and the MPP start sequence; the non-MPP branch
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             {
                 #region Step 9.2.2.1
                 Phase_Type phase_Type = Phase_Type.Power_Transfer;
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     phase_Type = Phase_Type.MPP_Power_Transfer;
                 QIPhaseControl onPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase_Type);
                 if (onPhase != null)

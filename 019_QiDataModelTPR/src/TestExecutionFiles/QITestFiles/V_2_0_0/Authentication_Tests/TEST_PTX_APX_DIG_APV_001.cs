@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 ObjComm.Start_Service(testCase.TestId.ToString());
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         CoilType _coilType = CoilType.Coil_1;
                         ObjComm.startTestCase_MPP(1, _coilType, MPP_TestCase_Phase.PTx_APWR_TR_1);
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 AuthenticationHelper objAuthHelper = new AuthenticationHelper();
                 #region Step 9.3.1
                 Phase_Type phase_Type = Phase_Type.Power_Transfer;
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     phase_Type = Phase_Type.MPP_Power_Transfer;
                 QIPhaseControl onPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase_Type);
                 if (onPhase != null)

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     ObjComm.Pol_UserInteractions(TestAction.Place_Device, Coil, true, false, false);
                     // This waits up to five minutes until the tester reports that it sent the
                     // configuration message listed in AddStatusMsgs.
-                    ObjComm.waitforvalidMsgs(10, QiDataModelTPR.ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Validation always reads qIvalidationhelpers[0], so this must be the first
                     // helper added during the run.
                     this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTU_NEG_Phase, Coil));
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.StartTestCase_V_1_3(1, Coil, SectionID.Additional_beyond_WPC_v_1_3_Requirements, true, true, AdditionalTestFuctions);
                         ObjComm.Pol_UserInteractions(TestAction.Remove_Device, CoilType.Profile_1, true, true, false);
                         ObjComm.Pol_UserInteractions(TestAction.Place_Device, Coil, true, false, false);
-                        ObjComm.waitforvalidMsgs(10, QiDataModelTPR.ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.PTU_NEG_Phase, Coil));
 
                         FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK", null, MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -30,31 +30,31 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                 {
                     CoilType cType = CoilType.OPA;
                     // Activate the BSUT Coil
-                    objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(cType, true, true);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(cType, true, true);
                     // Start the service and register the start time
-                    Start_Service(testCase.TestId, null, false, 223);
+                    ObjComm.Start_Service(testCase.TestId, null, false, 223);
                     // Set scope to trigger on control message
-                    objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.ControlMsg, false, GeneralRequest._FSK_Request, SpecificRequest._Service_FSK_TimingCharacterstics, 0, 0x00);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.ControlMsg, false, GeneralRequest._FSK_Request, SpecificRequest._Service_FSK_TimingCharacterstics, 0, 0x00);
                     // The decoded test-case bytes come first and the two extra bytes are appended
                     // after them. This order is the payload that StartTestCase_V_1_3 sends.
                     List<byte> dataArray = new List<byte>();
-                    dataArray = EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.FSK_Timing_Characteristics);
+                    dataArray = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.FSK_Timing_Characteristics);
                     dataArray.Add(0x03);
                     dataArray.Add(0x1F);
                     // Initiate the TC4c testcase
-                    StartTestCase_V_1_3(1, cType, SectionID.Specification_2_0, true, true, dataArray);
+                    ObjComm.StartTestCase_V_1_3(1, cType, SectionID.Specification_2_0, true, true, dataArray);
                     // Change the CoilType to send response on PICC Coil
-                    Pol_UserInteractions(TestAction.CoilObjectRestyle, CoilType.PICC, true, true, false);
+                    ObjComm.Pol_UserInteractions(TestAction.CoilObjectRestyle, CoilType.PICC, true, true, false);
 
                     // Update user input to stop the Communication
-                    Pol_UserInteractions(TestAction.waitForValidMessage, cType, true, false, false);
+                    ObjComm.Pol_UserInteractions(TestAction.waitForValidMessage, cType, true, false, false);
                     // This blocks until the configuration message in AddStatusMsgs is seen or the
                     // five-minute delay expires. The messages collected are then stored for
                     // ValidateTest.
-                    waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, iFWmsupdateCount, AddStatusMsgs());
+                    ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // ValidateTest reads only index 0 of qIvalidationhelpers, so this must be the
                     // first helper added for the run.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(Getupdatedmsgs(), default(ComplianceSubtestEnum), cType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), cType));
                     // In online mode the data is streamed to a DMA3 log file. Offline, the
                     // operator must copy the waveform by hand to the exact path given in the
                     // prompt.
@@ -66,9 +66,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                     }
                     //Stop Scope trigger
-                    objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.AllMsg, false, GeneralRequest._FSK_Request, SpecificRequest._Service_FSK_TimingCharacterstics, 0, 0x00);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.AllMsg, false, GeneralRequest._FSK_Request, SpecificRequest._Service_FSK_TimingCharacterstics, 0, 0x00);
                     // Stop the service and register the stop time
-                    Stop_Service(testCase.TestId, null, false);
+                    ObjComm.Stop_Service(testCase.TestId, null, false);
                 }
                 else
                 {
@@ -76,36 +76,36 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     {
                         CoilType cType = CoilType.OPA;
                         // Activate the BSUT Coil
-                        objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(cType, true, true);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(cType, true, true);
                         // Start the service and register the start time
-                        Start_Service(testCase.TestId, null, false, 223);
+                        ObjComm.Start_Service(testCase.TestId, null, false, 223);
                         // Set scope to trigger on control message
-                        ScopeObj.RunSingle();
+                        ObjComm.ScopeObj.RunSingle();
                         // The scope is armed for a single acquisition and allowed to settle before
                         // the packet trigger is set, so the capture covers the FSK exchange.
-                        ScopeObj.Wait();
+                        ObjComm.ScopeObj.Wait();
 
-                        objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.ControlMsg, false, GeneralRequest._FSK_Request, SpecificRequest._Service_FSK_TimingCharacterstics, 0, 0x00);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.ControlMsg, false, GeneralRequest._FSK_Request, SpecificRequest._Service_FSK_TimingCharacterstics, 0, 0x00);
                         List<byte> dataArray = new List<byte>();
-                        dataArray = EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.FSK_Timing_Characteristics);
+                        dataArray = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.FSK_Timing_Characteristics);
                         dataArray.Add(0x03);
                         dataArray.Add(0x1F);
                         // Initiate the TC4c testcase
-                        StartTestCase_V_1_3(1, cType, SectionID.Specification_2_0, true, true, dataArray);
+                        ObjComm.StartTestCase_V_1_3(1, cType, SectionID.Specification_2_0, true, true, dataArray);
                         // Change the CoilType to send response on PICC Coil
-                        Pol_UserInteractions(TestAction.CoilObjectRestyle, CoilType.PICC, true, true, false);
+                        ObjComm.Pol_UserInteractions(TestAction.CoilObjectRestyle, CoilType.PICC, true, true, false);
 
                         // Update user input to stop the Communication
-                        Pol_UserInteractions(TestAction.waitForValidMessage, cType, true, false, false);
-                        waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(Getupdatedmsgs(), default(ComplianceSubtestEnum), cType));
+                        ObjComm.Pol_UserInteractions(TestAction.waitForValidMessage, cType, true, false, false);
+                        ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), cType));
 
                         // The operator must confirm the acquisition before SaveSignal runs. Saving
                         // an empty acquisition would leave nothing for ValidateTest to read.
                         FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK");
                         // This saves channel "1" under the short test ID. If saving fails, the
                         // path falls back to the manually copied file in DirSignalPath.
-                        bool isSaved = ScopeObj.SaveSignal("1", shortTestID, out outloaction);
+                        bool isSaved = ObjComm.ScopeObj.SaveSignal("1", shortTestID, out outloaction);
                         if (!isSaved)
                         {
                             FWAppObj.FWHost.ShowMessage("Unable to Copy scope waveform automatically,\n Save CV+ connected channel waveform and copy file manually from scope Location to PC location \n" + FWAppObj.FWHost.DirSignalPath + " as " + shortTestID + ".wfm \n once copied click Ok");
@@ -114,10 +114,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                         // Capture is stopped only after the waveform has been saved. The trigger
                         // is switched back to all messages before the service stops.
-                        ScopeObj.Wait();
-                        objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.AllMsg, false, GeneralRequest._FSK_Request, SpecificRequest._Service_FSK_TimingCharacterstics, 0, 0x00);
+                        ObjComm.ScopeObj.Wait();
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.AllMsg, false, GeneralRequest._FSK_Request, SpecificRequest._Service_FSK_TimingCharacterstics, 0, 0x00);
                         // Stop the service and register the stop time
-                        Stop_Service(testCase.TestId, null, false);
+                        ObjComm.Stop_Service(testCase.TestId, null, false);
                     }
                     else
                     {
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     bool isValidSRQ = false; // Valid Phase control for given test case = _4_TX_COM_MOD_TC4C being retrieved from 6th index -> which returns expected results only
                     // This phase must exist before any packet lookup. If it is missing, the run is
                     // reported as not reaching calibration.
-                    QIPhaseControl expectedPhaseControl = objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type._4_TX_COM_MOD_TC4C, MsgType.ControlMsg,-1, MsgDecodedEnum._Control_Msg);
+                    QIPhaseControl expectedPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type._4_TX_COM_MOD_TC4C, MsgType.ControlMsg,-1, MsgDecodedEnum._Control_Msg);
                     if (expectedPhaseControl != null)
                     {
                         // outloaction is set only by ExecuteTestcase. If that method did not run,
@@ -165,21 +165,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             // This looks for the request-power phase that comes before the
                             // expected control phase. The SRQ/rpr and SRQ/fsk packets are read
                             // from that earlier phase, not from the control phase.
-                            QIPhaseControl prevphasecontrol = objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type._3_2_REQUEST_POWER, expectedPhaseControl.index);
+                            QIPhaseControl prevphasecontrol = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type._3_2_REQUEST_POWER, expectedPhaseControl.index);
                             if (prevphasecontrol != null)
                             {
                                 // The ordinal 2 selects the SRQ/rpr request and the ordinal 3
                                 // selects SRQ/fsk, matching the NotDone messages on the else
                                 // branches.
-                                QIMsg Qiobjfsk1 = objhelper.GetExpectedQIMessage(prevphasecontrol.qIMsgs, MsgType.RequestMsg, MsgDecodedEnum._Specific_Request_1, 2);
+                                QIMsg Qiobjfsk1 = ObjComm.objhelper.GetExpectedQIMessage(prevphasecontrol.qIMsgs, MsgType.RequestMsg, MsgDecodedEnum._Specific_Request_1, 2);
                                 if (Qiobjfsk1 != null)
                                 {
-                                    QIMsg Qiobjfsk_srqfsk = objhelper.GetExpectedQIMessage(prevphasecontrol.qIMsgs, MsgType.RequestMsg, MsgDecodedEnum._Specific_Request_1, 3);
+                                    QIMsg Qiobjfsk_srqfsk = ObjComm.objhelper.GetExpectedQIMessage(prevphasecontrol.qIMsgs, MsgType.RequestMsg, MsgDecodedEnum._Specific_Request_1, 3);
                                     if (Qiobjfsk_srqfsk != null)
                                     {
                                         // Verify the fields inside SRQ/fsk packet
-                                        objhelper.VerifySpecificRequest_V2_0(test4srqfsk, Qiobjfsk_srqfsk, 3, -1, 3, 1, 3);
-                                        QIMsg Qiobjfsk_srqfska = objhelper.GetQImessageResponse(prevphasecontrol.qIMsgs, Qiobjfsk_srqfsk, MsgDecodedEnum._Service_FSK_TimingCharacterstics);
+                                        ObjComm.objhelper.VerifySpecificRequest_V2_0(test4srqfsk, Qiobjfsk_srqfsk, 3, -1, 3, 1, 3);
+                                        QIMsg Qiobjfsk_srqfska = ObjComm.objhelper.GetQImessageResponse(prevphasecontrol.qIMsgs, Qiobjfsk_srqfsk, MsgDecodedEnum._Service_FSK_TimingCharacterstics);
                                         if (Qiobjfsk_srqfska != null)
                                         {
                                             // SRQ/fsk is accepted only when its reply is a
@@ -212,12 +212,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         if (isValidSRQ)
                                         {
 
-                                            QIMsg Qiobjmessage = objhelper.GetExpectedQIMessage(expectedPhaseControl.qIMsgs, MsgType.ControlMsg, MsgDecodedEnum._Control_Msg, 1);
+                                            QIMsg Qiobjmessage = ObjComm.objhelper.GetExpectedQIMessage(expectedPhaseControl.qIMsgs, MsgType.ControlMsg, MsgDecodedEnum._Control_Msg, 1);
                                             QIMsg startpacket = null;
                                             // The start packet arrives through the out parameter.
                                             // FSKstop can be null even when startpacket is found,
                                             // and the online branch handles that case separately.
-                                            QIMsg FSKstop = objhelper.GetReceivedPowerPacket1_WithResponse(expectedPhaseControl.qIMsgs, out startpacket);
+                                            QIMsg FSKstop = ObjComm.objhelper.GetReceivedPowerPacket1_WithResponse(expectedPhaseControl.qIMsgs, out startpacket);
                                             if (startpacket != null)
                                             {
                                                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, $" STart time Considered for DMA3 data is {startpacket.dStopTime}");
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                         // added here. Execution falls through to return
                                                         // false, so the outcome depends on what
                                                         // CheckForErrorResponse recorded on testCase.
-                                                        if (!objhelper.CheckForErrorResponse(FSKstop, testCase))
+                                                        if (!ObjComm.objhelper.CheckForErrorResponse(FSKstop, testCase))
                                                         {
                                                             DataStreamService dtsdobj = DataStreamService.getDatastreamerServiceObj();
                                                             // The capture window starts when the packet returned

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                 if (testCase.TestResultObject.m_IsSelected)
                 {
 
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         //FC.03  X+ * MPP
                         //FC.03  XA * MPP

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
 
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                    if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                     {
                         var certLeafRSIDCoil = CoilType.MPP;
                         // In MPP mode the MPP coil is used for start-up and the second poll. The

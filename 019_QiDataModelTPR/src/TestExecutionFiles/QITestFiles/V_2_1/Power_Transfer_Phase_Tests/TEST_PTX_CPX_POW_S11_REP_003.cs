@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
         {
             bool status = false;
             //Enable the service
-            ObjComm.Start_Service(testCase.TestId, (Object)null, false, 223);
+            ObjComm.Start_Service(testCase.TestId, null, false, 223);
 
             //Execute if Required
             if (testCase.TestResultObject.m_IsSelected)
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
             }
 
             //Disable the service
-            ObjComm.Stop_Service(testCase.TestId, (Object)null);
+            ObjComm.Stop_Service(testCase.TestId, null);
             // This is always false; the verdict is decided in ValidateTest.
             return status;
         }

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
                 QITestResult T2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID data packet", 2);
 
                 //Validate 8.2.21 VMC_EPP Testcase
-                ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, T1, T2, 3, Phase_Type.type6, MsgType._0xFC31);
+                ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, T1, T2, 3, mancode, Phase_Type.type6, MsgType._0xFC31);
 
             }
             catch (Exception ex)

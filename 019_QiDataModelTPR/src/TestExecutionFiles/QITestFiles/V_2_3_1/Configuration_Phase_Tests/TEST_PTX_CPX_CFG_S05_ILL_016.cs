@@ -427,7 +427,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         expectedDecodedEnum = MsgDecodedEnum.CAPABILITY;
                         paramValue1 = 1;
                         return packet;
-                    case 23: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
+                    case 24: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
                         packet.Add(0x02);//RPP Mode 2 Request at 5W
                         packet.Add(0x3A);
                         packet.Add(0x12);
@@ -438,7 +438,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         expectedDecodedEnum = MsgDecodedEnum.CAPABILITY;
                         paramValue1 = 2;
                         return packet;
-                    case 23: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
+                    case 25: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);
                         packet.Add(0x04);//RPP Mode 4 Request at 5W
                         packet.Add(0x3A);
                         packet.Add(0x12);

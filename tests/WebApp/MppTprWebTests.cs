@@ -1,0 +1,92 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using AppFrameWork;
+using C3WebApp.Models;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using QiDataResultsModel.Models;
+using TesterStandIn;
+using WelriNo;
+using Xunit;
+
+namespace Tests.WebApp
+{
+    /// <summary>
+    /// The MP:TPR mode in a child process, as start.sh MPP_TPR runs it (port 2002, set by Main): the
+    /// back end runs from a temp copy of 003's bin/Debug with the MPP_TPR appconfiguration.bin,
+    /// connects to the stand-in through the connection route, and its MPP-TPR exerciser routes
+    /// reach the stand-in.
+    /// </summary>
+    [Collection("Client ports")]
+    public class MppTprWebTests
+    {
+        [Fact]
+        public void MppTprExerciserStartsAndStopsOnTheTester()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "003_C3BrowserApp"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+            string app = Path.Combine(root, "003_C3BrowserApp");
+            string exeDir = Path.Combine(Path.GetTempPath(), "mpptpr-" + Guid.NewGuid().ToString("N"));
+            Process.Start("cp", "-r \"" + Path.Combine(app, "bin", "Debug") + "\" \"" + exeDir + "\"").WaitForExit();
+            File.Copy(Path.Combine(app, "appconfiguration", "MPP_TPR", "appconfiguration.bin"), Path.Combine(exeDir, "appconfiguration.bin"), true);
+
+            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
+            using (HttpClient client = new HttpClient())
+            {
+                server.Start();
+                ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(exeDir, "C3BrowserApp.exe") + "\"")
+                {
+                    WorkingDirectory = exeDir,
+                    UseShellExecute = false,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                };
+                start.EnvironmentVariables["HOMEDRIVE"] = "./";
+                start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(app, "monoregistry");
+                start.EnvironmentVariables[BrivatraEthernetLink.AddressSetting] = "127.0.0.1:" + server.Port;
+                Process web = Process.Start(start);
+                web.OutputDataReceived += (s, e) => { };
+                web.ErrorDataReceived += (s, e) => { };
+                web.BeginOutputReadLine();
+                web.BeginErrorReadLine();
+                string api = "http://127.0.0.1:2002/api/";
+                try
+                {
+                    // Until the back end answers; the route pings with a 1 ms timeout first, so a
+                    // user may have to connect again.
+                    ConnectionSetupInfo info = null;
+                    for (int i = 0; i < 60 && (info == null || info.TesterStatus != "Connected") && !web.HasExited; i++)
+                    {
+                        try { info = JsonConvert.DeserializeObject<ConnectionSetupInfo>(client.GetStringAsync(api + "ConnectionSetup/127.0.0.1").Result); }
+                        catch (AggregateException) { Thread.Sleep(1000); }
+                    }
+                    Assert.Equal("Connected", info.TesterStatus);
+
+                    int framesBefore = server.Received.Count;
+                    HttpResponseMessage started = client.PutAsync(api + "CustomAPIConfiguration_MPPTPR/PutStartExerciser?listOfMeasurementChannel=0", new StringContent("", Encoding.UTF8, "application/json")).Result;
+                    Assert.True(started.IsSuccessStatusCode);
+                    Assert.Equal(HostState.Running, AppState(client, api));
+                    Assert.True(server.Received.Count > framesBefore);
+
+                    client.GetAsync(api + "CustomAPIConfiguration_MPPTPR/GetStopExerciser").Result.EnsureSuccessStatusCode();
+                    Assert.Equal(HostState.Stopped, AppState(client, api));
+                }
+                finally
+                {
+                    if (!web.HasExited) web.Kill();
+                    web.WaitForExit(10000);
+                    Directory.Delete(exeDir, true);
+                }
+            }
+        }
+
+        private static HostState AppState(HttpClient client, string api)
+        {
+            return JsonConvert.DeserializeObject<StatusModel>(client.GetStringAsync(api + "App/GetAppState").Result, new StringEnumConverter()).AppState;
+        }
+    }
+}
