@@ -1123,7 +1123,7 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.HostState = HostState.TESTEXEC;
                 bool isvalidate = true;
 
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
                 {
                     if (CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP) ||
                         CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_1) ||

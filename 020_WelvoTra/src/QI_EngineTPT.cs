@@ -2046,6 +2046,7 @@ namespace WelvoTra
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.EnablePingRetryCounter, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.PrxOffsetConfig, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.DEBUG_LOG, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.BMCSerial, typeof(bool), true, true));
             }
             catch (Exception)
             {

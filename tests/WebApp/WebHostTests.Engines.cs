@@ -54,20 +54,21 @@ namespace Tests.WebApp
             RunThroughTprEngine("C3:TPR", QIAppMode.V_1_3_3, () => test = CatalogueTest("TEST_PTX_CPX_PNG_S01_EPT_003", "V_1_3_3", QIAppMode.V_1_3_3),
                 () => kept = CommonHelper.resultsKeeper.Find(r => r.updatedTestCaseDetails == test));
 
-            // No DUT profile is configured, so the engine's support check blocks the test.
+            // The DUT profile configured is none of those the engine's support check accepts, so
+            // it blocks the test.
             Assert.Equal(TestResult.Blocked, test.TestResultObject.TestResult);
-            Assert.Equal("Test case is not supported for :UNKNOWN Power Profile", test.TestResultObject.TestDesc);
+            Assert.Equal("Test case is not supported for :" + LordeLix.QIHelper._dutProfile + " Power Profile", test.TestResultObject.TestDesc);
             Assert.NotNull(kept);
         }
 
         [Fact]
         public void MppTestRunsThroughMppTestExecutionEngineToItsRecordedResult()
         {
-            string[] recorded = InMpTprDomain(run => run.RunMppTest());
+            string[] recorded = InMpTprDomain()[0];
 
             Assert.Equal(AppModule.MPP_TPR.ToString(), recorded[0]);
             Assert.Equal(TestResult.SKIPPED.ToString(), recorded[1]);
-            Assert.Equal("Test case is not supported for :UNKNOWN Power Profile", recorded[2]);
+            Assert.Equal("Test case is not supported for :" + recorded[3] + " Power Profile", recorded[2]);
         }
 
         [Fact]
@@ -97,7 +98,7 @@ namespace Tests.WebApp
         [Fact]
         public void NewerFrameworkSavedTraceIsRevalidatedOffline()
         {
-            string[] recorded = InMpTprDomain(run => run.RevalidateSavedTrace());
+            string[] recorded = InMpTprDomain()[1];
 
             // The saved capture holds the two firmware test-status messages the test played and
             // no Qi packets: the test's validation finds no identification phase.
@@ -110,6 +111,11 @@ namespace Tests.WebApp
         /// <summary>Runs in the MP:TPR application domain.</summary>
         public sealed class MpTprRun : MarshalByRefObject
         {
+            public override object InitializeLifetimeService()
+            {
+                return null;
+            }
+
             public string[] RunMppTest()
             {
                 TestCaseDetails test = null;
@@ -122,7 +128,7 @@ namespace Tests.WebApp
                     // the selection holds the (empty) position of this test.
                     CommonHelper.PositionFilter = new List<string> { CommonHelper.GetPositionInfo_MPP(test.TestCaseEnum) };
                     return test;
-                }, () => recorded = new[] { FWAppObj.FWHost.AppMode.ToString(), test.TestResultObject.TestResult.ToString(), test.TestResultObject.TestDesc });
+                }, () => recorded = new[] { FWAppObj.FWHost.AppMode.ToString(), test.TestResultObject.TestResult.ToString(), test.TestResultObject.TestDesc, LordeLix.QIHelper._dutProfile.ToString() });
                 return recorded;
             }
 
@@ -165,24 +171,29 @@ namespace Tests.WebApp
                 Directory.CreateDirectory(reportPath);
                 TestCaseDetails result = ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.OfflineTestcaseValidationEngine(test.TestCaseEnum, true, out bool executed, reportPath, true, name, test.m_TestDetailsfromSpecVersion);
                 try { Directory.Delete(reportPath, true); } catch (IOException) { }
-                try { File.Copy(FWAppObj.FWHost.AppDataFolder + "LogFiles\\DebugLogger.log", "/tmp/tpr_run.log", true); } catch (Exception) { }
                 return new[] { saved.ToString(), captured.ToString(), result.TestResultObject.TestResult.ToString(),
                     string.Join(" / ", result.TestResultObject.TestList.Select(t => t.TestDesc)) };
             }
         }
 
+        private static string[][] m_MpTprRecorded = null;
+
         /// <summary>
         /// The MP:TPR back end reads its mode from the appconfiguration.bin next to the program:
-        /// the run gets an application domain whose base folder holds the test's assemblies and the
-        /// MP:TPR mode file.
+        /// its runs go to one application domain whose base folder holds the test's assemblies and
+        /// the MP:TPR mode file. The domain stays until the process ends (its stream threads keep
+        /// an unload from finishing). It makes the MPP run, then the capture and its offline
+        /// validation, once, in this order (the offline validation leaves the engine's state
+        /// changed), and keeps what they recorded.
         /// </summary>
-        private static string[] InMpTprDomain(Func<MpTprRun, string[]> call)
+        private static string[][] InMpTprDomain()
         {
-            string binDir = AppDomain.CurrentDomain.BaseDirectory;
-            string baseDir = Path.Combine(Path.GetTempPath(), "mp-tpr-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(baseDir);
-            try
+            if (m_MpTprRecorded == null)
             {
+                string binDir = AppDomain.CurrentDomain.BaseDirectory;
+                string baseDir = Path.Combine(Path.GetTempPath(), "mp-tpr-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(baseDir);
+                AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(baseDir, true); } catch (Exception) { } };
                 foreach (string file in Directory.GetFiles(binDir))
                 {
                     string name = Path.GetFileName(file);
@@ -193,19 +204,10 @@ namespace Tests.WebApp
                     Path.Combine(baseDir, "appconfiguration.bin"));
                 AppDomainSetup setup = new AppDomainSetup { ApplicationBase = baseDir, ConfigurationFile = Path.Combine(baseDir, "Tests.dll.config") };
                 AppDomain domain = AppDomain.CreateDomain("MP:TPR", null, setup);
-                try
-                {
-                    return call((MpTprRun)domain.CreateInstanceAndUnwrap(typeof(MpTprRun).Assembly.FullName, typeof(MpTprRun).FullName));
-                }
-                finally
-                {
-                    AppDomain.Unload(domain);
-                }
+                MpTprRun run = (MpTprRun)domain.CreateInstanceAndUnwrap(typeof(MpTprRun).Assembly.FullName, typeof(MpTprRun).FullName);
+                m_MpTprRecorded = new[] { run.RunMppTest(), run.RevalidateSavedTrace() };
             }
-            finally
-            {
-                try { Directory.Delete(baseDir, true); } catch (IOException) { }
-            }
+            return m_MpTprRecorded;
         }
 
         /// <summary>

@@ -292,6 +292,9 @@ namespace Tests.WebApp
         /// </summary>
         private static void WithConnectedTprHost(Action<HttpClient, string, TesterStandInServer> job)
         {
+            // The back end's folders are relative (HOMEDRIVE=./): they go to the test output folder,
+            // as start.sh puts them in its run folder, and not among the test sources.
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             Environment.SetEnvironmentVariable("HOMEDRIVE", "./");
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
