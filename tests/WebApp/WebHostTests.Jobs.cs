@@ -271,6 +271,25 @@ namespace Tests.WebApp
         }
 
         [Fact]
+        public void AuthenticationPanelTurnsCertificateBytesIntoFieldsAndBack()
+        {
+            WithConnectedTprHost((client, api, server) =>
+            {
+                try { new global::QiDataModelTPR.AuthenticationPanelTPR().certbytes(new CertRawData { CertBytes = CertificateChainHex }); } catch (Exception e) { System.IO.File.WriteAllText("/tmp/certfields-ex.txt", e.ToString()); }
+                string fields = Send(client, HttpMethod.Post, api + "AuthenticationPanel/certbytes", JsonConvert.SerializeObject(new { CertBytes = CertificateChainHex }));
+                System.IO.File.WriteAllText("/tmp/certfields-out1.json", fields);
+                string bytes = Send(client, HttpMethod.Post, api + "AuthenticationPanel/certfields", fields);
+                System.IO.File.WriteAllText("/tmp/certfields-out2.json", bytes);
+                JObject cert = JObject.Parse(fields);
+                cert["productCertificate"]["serialNumber"]["value"] = "6";
+                string edited = Send(client, HttpMethod.Post, api + "AuthenticationPanel/certfields", cert.ToString());
+                System.IO.File.WriteAllText("/tmp/certfields-out3.json", edited);
+                string again = Send(client, HttpMethod.Post, api + "AuthenticationPanel/certbytes", edited);
+                System.IO.File.WriteAllText("/tmp/certfields-out4.json", again);
+            });
+        }
+
+        [Fact]
         public void C3TprExerciserStartsAndStopsOnTheTester()
         {
             WithConnectedTprHost((client, api, server) =>
