@@ -66,21 +66,69 @@ def tpt(n):
     return f=={'020_WelvoTra'}
 def natkey(s):
     return [(0,int(t),'') if t.isdigit() else (1,0,t) for t in re.findall(r'\d+|\D+', s)]
-sentinels=['MPP_TD_5_1_1_PRx_BC_001','MPP_Total_TPT','TotalTestCount']
-rest=[n for n in names if n not in sentinels]
+# The code picks tests by numeric ranges of ComplianceTestEnum, so members get fixed values:
+#  018 TestValidationOffline.ExecuteOffineValidation: 1289-1562 MPP TPT (TPT engine, MPP group),
+#      2543-2715 other TPT (TPT engine), 2717-3638 MPP TPR (TPR engine); any other value is "not executed".
+#  019 QI_EngineTPR: 2717-3639 MPP TPR beta list; A_RPP_PING..D_1_4_4_1_19_10 MPP TPR short-name scan.
+#  020 QI_EngineTPT: MPP_TD_5_1_1_PRx_BC_001..MPP_Total_TPT MPP TPT beta list.
+#  020 QiTestEngine_133_TPT.positionUpdate: 1724-1727 / 1729-1732 are the 5 mm positions N, E, S, W,
+#      named _1_7_6_5_INTERFACE_POSITIONING_MPLPFW_INT8_BV_1-4 / _6-9 in QITestEngine2_0_1_TPT.
+# Inside each block the test classes of TestExecutionFiles (what the offline engines run) come first.
+homes={}
+for n,b,ns,p in classes:
+    if n in test: homes.setdefault(n,set()).add(p)
+for n,us in uses.items():
+    if n not in homes: homes[n]=set(u[0] for u in us)
+def mppdir(n): return any('MPP' in seg.upper() for p in homes.get(n,()) for seg in p.split('/')[1:-1])
+def tef(n, sub): return any('/src/TestExecutionFiles/'+sub+'/' in '/'+p for p in homes.get(n,()))
+sentinels=['MPP_TD_5_1_1_PRx_BC_001','MPP_Total_TPT','TotalTestCount','A_RPP_PING','D_1_4_4_1_19_10']
+BV='_1_7_6_5_INTERFACE_POSITIONING_MPLPFW_INT8_BV_'
+bv={BV+str(k):1723+k for k in (1,2,3,4,6,7,8,9) if BV+str(k) in names}
+rest=[n for n in names if n not in sentinels and n not in bv]
 tpr=sorted([n for n in rest if not tpt(n)], key=natkey)
 tptn=sorted([n for n in rest if tpt(n)], key=natkey)
-mpp_tpt=[n for n in tptn if 'MPP' in n.upper()]
-other_tpt=[n for n in tptn if 'MPP' not in n.upper()]
-order=['NONE']+tpr+['MPP_TD_5_1_1_PRx_BC_001']+mpp_tpt+['MPP_Total_TPT']+other_tpt+['TotalTestCount']
+first=lambda l,f: [n for n in l if f(n)]+[n for n in l if not f(n)]
+mpp_tpr=first([n for n in tpr if 'MPP' in n.upper() or mppdir(n)], lambda n: n in test)
+mpp_tpt=first([n for n in tptn if 'MPP' in n.upper() or mppdir(n)], lambda n: tef(n,'MPPTestFiles'))
+qi_tpt=[n for n in tptn if n not in mpp_tpt and tef(n,'QITestFiles')]
+others=[n for n in tpr if n not in mpp_tpr]+[n for n in tptn if n not in mpp_tpt and n not in qi_tpt]
+ranges=[(1289,1562),(2543,2715),(2717,3639)]
+value={'NONE':0}
+used=set([0])|set(bv.values())|set([1728])
+def put(n,v):
+    assert v not in used, (n,v); value[n]=v; used.add(v)
+def fill(lst,start,stop):   # from start up to stop (exclusive), skipping taken values; returns the unplaced
+    v=start
+    for k,n in enumerate(lst):
+        while v in used and v<stop: v+=1
+        if v>=stop: return lst[k:]
+        put(n,v)
+    return []
+for n,v in bv.items(): value[n]=v
+put('MPP_TD_5_1_1_PRx_BC_001',1289)
+left=fill(mpp_tpt,1290,2543); assert not left
+put('MPP_Total_TPT',max(value[n] for n in mpp_tpt)+1)
+left=fill(qi_tpt,2543,2716)
+put('A_RPP_PING',2717); put('D_1_4_4_1_19_10',3638); used.add(3639)
+left_tpr=fill(mpp_tpr,2718,3638)
+free=lambda v: v not in used and not any(lo<=v<=hi for lo,hi in ranges) and not 1724<=v<=1732
+v=1
+for n in left+others+left_tpr:
+    while not free(v): v+=1
+    put(n,v)
+put('TotalTestCount',max(value.values())+1)
+order=sorted(value,key=value.get)
 assert len(order)==len(set(order))==len(names)+1
+print('MPP TPT %d (%d-%d), other TPT %d in 2543-2715 (%d left out), MPP TPR %d (%d left out), rest %d'%(len(mpp_tpt),value[mpp_tpt[0]],value['MPP_Total_TPT'],len(qi_tpt)-len(left),len(left),len(mpp_tpr)-len(left_tpr),len(left_tpr),len(others)))
 out=['namespace AppFrameWork','{','    /// <summary>',
 '    /// One member per test name the code uses: the test classes of the TPR and TPT parts and the',
 '    /// sub-tests they run. A member\'s name is its test class name and the TEST_NAME of its rows in',
-'    /// TestDataFile.db. Values run from 0 in declaration order; NONE (0) means no test. The TPT',
-'    /// MPP tests lie between MPP_TD_5_1_1_PRx_BC_001 and MPP_Total_TPT; TotalTestCount is last.',
+'    /// TestDataFile.db. NONE (0) means no test. The values follow the ranges the code routes by:',
+'    /// 1289-1562 MPP TPT (MPP_TD_5_1_1_PRx_BC_001 up to MPP_Total_TPT), 2543-2715 other TPT,',
+'    /// 2717-3638 MPP TPR (A_RPP_PING up to D_1_4_4_1_19_10), 1724-1732 the 5 mm positioning tests;',
+'    /// every other test lies outside them. TotalTestCount is last.',
 '    /// </summary>','    public enum ComplianceTestEnum','    {']
-out+=['        %s,'%n for n in order]
+out+=['        %s = %d,'%(n,value[n]) for n in order]
 out[-1]=out[-1].rstrip(',')
 out+=['    }','}','']
 open(os.path.join(root,'001_AppFrameWork/src/ComplianceTestEnum.cs'),'w',newline='\n').write('\n'.join(out))

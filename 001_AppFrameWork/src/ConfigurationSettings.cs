@@ -125,6 +125,8 @@ namespace AppFrameWork
 
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.Display124_QuavilorMOI.ToString(), false, "Enable to display V124 and Quavilor MOI's"));
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.eShowCoilADCDMA2SampleInLog.ToString(), false, "C3-TPR : Show the coil ADC (DMA1) task state in the streamer log [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.eTestTimeoutValOnCC_strt30s.ToString(), false, "C3-TPR : Use the subsample below for every test instead of the test's own [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.eTestSubSampleOnCC30s.ToString(), 0xDF, "C3-TPR : Subsample used when the item above is enabled [INPUT: int]"));
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.IsEnableCoilVoltageCalculation.ToString(), false, "C3-TPR : Decode the coil raw data (DMA1) of a reloaded trace [INPUT: boolean]"));
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.EnableAPPNegowithLatestFGSupport.ToString(), false, "MPP-TPR : APP negotiation with the latest FG support in the exerciser [INPUT: boolean]"));
 

@@ -70,49 +70,79 @@ namespace AppFrameWork
         PROP_NOISEFLOOR_VALUE,
         ETHERNET_BUFFER_SIZE,
         DEBUG_LOG_READ_COMMAND,
+        SYS_PROP_DEBUG_EN_RECV_I2C = DEBUG_LOG_READ_COMMAND,
         DEBUG_LOG_WRITE_COMMAND,
+        SYS_PROP_DEBUG_EN_SEND_I2C = DEBUG_LOG_WRITE_COMMAND,
         DEBUG_LOG_RAW_LSADC_DATA,
+        SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_RAW = DEBUG_LOG_RAW_LSADC_DATA,
         DEBUG_LOG_READ_COMMAND_QIPACKETS,
+        SYS_PROP_DEBUG_EN_RCV_BMC_PKTS = DEBUG_LOG_READ_COMMAND_QIPACKETS,
         COIL_Subsample,
+        SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_COIL_SUBSAMPLE = COIL_Subsample,
         RECTIFIED_Subsample,
+        SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_RECT_SUBSAMPLE = RECTIFIED_Subsample,
         DEBUG_LOG_RTDM_DATA_COIL,
+        SYS_PROP_DEBUG_COIL_FEM_LOG_FLAG = DEBUG_LOG_RTDM_DATA_COIL,
         DEBUG_LOG_RTDM_DATA_RECT,
+        SYS_PROP_DEBUG_RECT_FEM_LOG_FLAG = DEBUG_LOG_RTDM_DATA_RECT,
         IsValidCalibrationData,
         DEBUG_RTDM_SELFDIAGNOSIS,
+        SYS_PROP_DEBUG_DSP_LOG_FLAG = DEBUG_RTDM_SELFDIAGNOSIS,
         DEBUG_LOG_RTDM_DATA,
+        SYS_PROP_DEBUG_LOG_FLAG = DEBUG_LOG_RTDM_DATA,
         DEBUG_LOG_CC_LINE_DATA,
+        SYS_PROP_DEBUG_PACKET_DECODER_LOG_FLAG = DEBUG_LOG_CC_LINE_DATA,
         WRITE_TIME_DELAY,
+        SYS_PROP_DEBUG_I2C_WRITE_TIME_DELAY_mS = WRITE_TIME_DELAY,
         READ_TIME_DELAY,
+        SYS_PROP_DEBUG_I2C_READ_TIME_DELAY_mS = READ_TIME_DELAY,
         STREAM_BUFFER_SIZE,
         DUT_SerialNumber,
         CUSTOM_MODE_ENABLE,
         ELoadandPPSVersion,
         DEBUG_PLOT_DATA_TO_BROWSER,
+        PLOTCONTROL_ENABLEDEBUG = DEBUG_PLOT_DATA_TO_BROWSER,
         DEBUG_SIGNALSTRENGTH_VALUE,
+        GUI_Debug_Value = DEBUG_SIGNALSTRENGTH_VALUE,
         ENABLE_POPUP,
+        LogRPTable_popUp = ENABLE_POPUP,
         BPP_124,
         Enable_Load_CC_Mode,
         ShortFixtureFWVersion,
         FOD_RPP_Disable,
+        RPPBitDisable = FOD_RPP_Disable,
         FOD_RPP_Start,
+        RPPStartMin_mW = FOD_RPP_Start,
         FOD_RPP_Start_Positive_Negative,
+        RPPStartMin_Positive_Negative = FOD_RPP_Start_Positive_Negative,
         FOD_RPP_Stop,
+        RPPStoptMax_mW = FOD_RPP_Stop,
         FOD_RPP_Stop_Positive_Negative,
+        RPPStopMin_Positive_Negative = FOD_RPP_Stop_Positive_Negative,
         Enable_CustomMode_Retry,
+        ConfigureRetryControl = Enable_CustomMode_Retry,
         Enable_Masked_Packets,
+        Enable_Masking_packets = Enable_Masked_Packets,
         Enable_Delta_P,
         Enable_LoadinPTphase,
+        Custom_Load_Change_During_PT_Phase = Enable_LoadinPTphase,
         Skip_Validation,
+        Skip_negotiation = Skip_Validation,
         InvalidTimeStampLogCompleteData,
         Enable_LossTable,
         Enable_Maximum_Power,
+        Enable_MaxpowerProp = Enable_Maximum_Power,
         Enable_Guaranteed_Power,
         Enable_AuthenticationMsg_Log,
+        Enable_AuthMsgLog = Enable_AuthenticationMsg_Log,
         Enable_Calibration_Assertions,
         Enable_UnitTest_Data,
+        Enable_UnitTestCaseData = Enable_UnitTest_Data,
         Disable_CalibrationPhase_Timeout,
         Enable_AutoCoilDetect,
+        Enable_Auto_Coil_Detection = Enable_AutoCoilDetect,
         Enable_256CyclesFopAssertion,
+        EnableFOP256Cycles = Enable_256CyclesFopAssertion,
         Disable_DebugSWdispaly,
         Eye_DataCapture_Size_InMB,
         UnknownPacketToBeDisplayed,
@@ -154,11 +184,9 @@ namespace AppFrameWork
         , ShortFWversion = 117
         , BMCSerial = 118
         , ShowDMXControl = 119
-        , SYS_PROP_DEBUG_RECT_FEM_LOG_FLAG = 155
         , TGUDisplayReceivedPowerStatus = 257
         , AWGFrequencyChange_DitherMode = 415
         , Enable_Plot_CSV_Log = 129
-        , SYS_PROP_DEBUG_DSP_LOG_FLAG = 147
         , LatestRunPath = 130
         , DUTmanufacturer = 131
         , DUTmodel = 132
@@ -173,20 +201,10 @@ namespace AppFrameWork
         , IsQITMcalibrationDecodeEnabled = 142
         , DebugFwDebug = 143
         , AppMode = 144
-        , SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_RAW = 145
-        , SYS_PROP_DEBUG_LOG_FLAG = 146
         , GRL_MPP_FW_VER = 214
-        , SYS_PROP_DEBUG_PACKET_DECODER_LOG_FLAG = 148
         , TemperatureByThermomul = 192
-        , SYS_PROP_DEBUG_EN_SEND_I2C = 150
-        , SYS_PROP_DEBUG_EN_RCV_BMC_PKTS = 151
-        , SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_COIL_SUBSAMPLE = 152
         , DEBUG_LOG = 158
-        , SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_RECT_SUBSAMPLE = 153
-        , SYS_PROP_DEBUG_COIL_FEM_LOG_FLAG = 154
         , DisableCQbit = 393
-        , SYS_PROP_DEBUG_I2C_WRITE_TIME_DELAY_mS = 156
-        , SYS_PROP_DEBUG_I2C_READ_TIME_DELAY_mS = 157
         , DUTRemarks = 133
         , EXERCISER_CFG_WRITE_CONFIRM = 159
         , Calibration_Date = CalibrationDate
@@ -304,11 +322,9 @@ namespace AppFrameWork
         , CleanfoodPower = 286
         , SelectedThermoChannels = 287
         , QI_APP_MODE = 288
-        , RPPBitDisable = 305
         , QIAppMode = QI_APP_MODE
         , DEMO_TEST = 289
         , CUSTOM_MODE_VER = 290
-        , PLOTCONTROL_ENABLEDEBUG = 291
         , OPERATION_MODE = 292
         , ASK_SignalAnalyzer_EnableTuningMode = 294
         , SaveCSVLogData = 296
@@ -318,23 +334,9 @@ namespace AppFrameWork
         , IsCaptureTrace = 299
         , KeepTheGrlEyeInfoTraceFileAfterTest = 300
         , Boarnum = 302
-        , GUI_Debug_Value = 303
         , CoilCalibrationDate = 336
-        , ConfigureRetryControl = 304
-        , RPPStartMin_mW = 306
-        , RPPStartMin_Positive_Negative = 307
-        , RPPStoptMax_mW = 308
-        , RPPStopMin_Positive_Negative = 309
         , SaveUnitTestCaseFiles = 265
-        , Enable_Masking_packets = 310
-        , LogRPTable_popUp = 311
         , RP_Offset = 312
-        , Custom_Load_Change_During_PT_Phase = 313
-        , Enable_MaxpowerProp = 315
-        , Enable_AuthMsgLog = 316
-        , Enable_UnitTestCaseData = 317
-        , Enable_Auto_Coil_Detection = 318
-        , EnableFOP256Cycles = 319
         , FWHost_SaveToFile = 320
         , tpt_sent_digital_ping = 321
         , StoreReferenceData = 322
@@ -354,7 +356,6 @@ namespace AppFrameWork
         , dOscillationswing = 177
         , EnableOCPp = 334
         , PTM_PPS_Version = 335
-        , Skip_negotiation = 314
         , CurrentTestCase = 339
         , HWPPSVersion = 341
         , BootOSVersion = 343
@@ -422,7 +423,6 @@ namespace AppFrameWork
         , TGUBslSwitchStatus = 258
         , PlotTextSizeKey = 407
         , IsPE_DualEPP = 408
-        , SYS_PROP_DEBUG_EN_RECV_I2C = 149
         , ForcedPDGFrequencyAfterNTP = 391
         , PingFrequencyNFCOffset = 410
         , RestartTester = 411

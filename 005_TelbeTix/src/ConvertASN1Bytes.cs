@@ -34,6 +34,7 @@ namespace TelbeTix
                     return EncodeOctetString(value);
                 case CertificateAsn1Type.OBJECTIDENTIFIER:
                     return EncodeObjectIdentifier(value);
+                case CertificateAsn1Type.PrintableString:
                 case CertificateAsn1Type.UTF8String:
                     return EncodeUTF8String(value);
                 case CertificateAsn1Type.UTCtime:

@@ -1123,7 +1123,7 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.HostState = HostState.TESTEXEC;
                 bool isvalidate = true;
 
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP)
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     if (CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP) ||
                         CommonHelper.AllMoiTestList.ContainsKey(QIAppMode.MPP_V2_1) ||
@@ -2812,6 +2812,68 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.BMCSerial, typeof(bool), true, true));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_Plot_CSV_Log, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ShowDMXControl, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_SIGNALSTRENGTH_VALUE, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_CustomMode_Retry, typeof(bool), true, true));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.FOD_RPP_Disable, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_Masked_Packets, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ENABLE_POPUP, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.RP_Offset, typeof(int), 0, 0));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Skip_Validation, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_AuthenticationMsg_Log, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_UnitTest_Data, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_256CyclesFopAssertion, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CaptureSignalCaptureFile, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CleanfoodPower, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEMO_TEST, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.FOD_RPP_Start, typeof(int), 0, 0));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.FOD_RPP_Start_Positive_Negative, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.FOD_RPP_Stop, typeof(int), 0, 0));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.FOD_RPP_Stop_Positive_Negative, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_LoadinPTphase, typeof(bool), true, true));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_LossTable, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_Maximum_Power, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_Guaranteed_Power, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Disable_CalibrationPhase_Timeout, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_AutoCoilDetect, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG_READ_COMMAND, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG_WRITE_COMMAND, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG_RAW_LSADC_DATA, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG_READ_COMMAND_QIPACKETS, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.COIL_Subsample, typeof(int), 100, 100));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.RECTIFIED_Subsample, typeof(int), 100, 100));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG_RTDM_DATA_COIL, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG_RTDM_DATA_RECT, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_RTDM_SELFDIAGNOSIS, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG_RTDM_DATA, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG_CC_LINE_DATA, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.WRITE_TIME_DELAY, typeof(int), 5, 5));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.READ_TIME_DELAY, typeof(int), 10, 10));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.InvalidTimeStampLogCompleteData, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.WriteDMACSVData, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_Calibration_Assertions, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.EnableEyeDataDebugLog, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DebugFwDebug, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.IsQITMcalibrationDecodeEnabled, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CSVToolMode, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.MPPTPTFileTest, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.HiddePacketinHTML, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.UploadHistory, typeof(List<string>), new List<string>(), new List<string>()));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.AnalogPingDetailsLogging, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.BSUTinRetentionMode, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CMD_DEVELOPER_MODE, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Connection_Sharing_ForQIBTTester, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.EnableDmaxMode, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.EnableFODEloadControl, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.EnableFODLoadControl, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.EnableSelfLearning, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.FODStepLoadControl, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.FODTestLoadControl, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.SKIP_CURRENT_TEST, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.TemperatureStreamEnable, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.TestCaseDescSkip, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.TestCase_ReRun, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.TurnOffTPRpowerAfterTestcase, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.UncoupledCoilsEnabled, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.isAuthentication, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.EnablePlotLogs, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.PowerConfigString, typeof(string), "", ""));

@@ -21,9 +21,9 @@ namespace QiDataModelTPR
                 // This is set first so that the flag reads as stopped even if a later step throws.
                 IsStreamerStopped = true;
 
-                if (FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.BASIC)
+                if (FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.C3_TPR)
                 {
-                    // The 2 s wait applies only in BASIC mode outside simple mode.
+                    // The 2 s wait applies only in C3_TPR mode outside simple mode.
                     if (!FWAppObj.FWHost.isSimpleMode)
                         System.Threading.Thread.Sleep(2000);
                 }
@@ -37,9 +37,9 @@ namespace QiDataModelTPR
                 // tester and given 2 s before the streamer is stopped.
                 if (m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == AppFrameWork.TestStatus.END) == null)
                 {
-                    // The 25W clear is used only in TPR_TX mode with the authentication or MPP 25W
+                    // The 25W clear is used only in MPP_TPR mode with the authentication or MPP 25W
                     // decoded mode; every other case uses the 15W clear.
-                    if (FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.TPR_TX && (DecodeHelper.DecodedAppmode == AppFrameWork.QIAppMode.AUTHENTICATION_25W || DecodeHelper.DecodedAppmode == AppFrameWork.QIAppMode.MPP_25W))
+                    if (FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.MPP_TPR && (DecodeHelper.DecodedAppmode == AppFrameWork.QIAppMode.AUTHENTICATION_25W || DecodeHelper.DecodedAppmode == AppFrameWork.QIAppMode.MPP_25W))
                         objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(true);
                     else
                         objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase_15W();

@@ -318,12 +318,12 @@ namespace QiDataModelTPR
                 int counter = 50;
                 int dly_ms = 0;
 
-                if (AppFrameWork.FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.CriteriaTest)
+                if (AppFrameWork.FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.C3_TPR)
                 {
                     objTester.ObjTesterAPI.ObjCommonAPILib.ReadConnectedCoilType();
                     isConnected = Pol_UserActions(coiltype, IsPopReq, EnableTrigger);
                 }
-                else if (AppFrameWork.FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.MultiPurposePlatform)
+                else if (AppFrameWork.FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.MPP_TPR)
                 {
                     isConnected = Pol_UserActions_MPP(coiltype, IsPopReq, EnableTrigger, skipPopUp);
                 }
@@ -553,7 +553,7 @@ namespace QiDataModelTPR
 
         /// <summary>
         /// For Profile5W2, ExtPhone and PC, every power profile is allowed except the three listed
-        /// for each. For the other listed DUT profiles, CriteriaTest mode checks the licensed
+        /// for each. For the other listed DUT profiles, C3_TPR mode checks the licensed
         /// profile list, and other modes use the fixed list in ProfileSelectionforMPPTestEngine.
         /// Any other DUT profile returns false.
         /// </summary>
@@ -588,13 +588,13 @@ namespace QiDataModelTPR
                     IsStatus = true;
                 }
             }
-            else if (AppFrameWork.FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.CriteriaTest &&
+            else if (AppFrameWork.FWAppObj.FWHost.AppMode == AppFrameWork.AppModule.C3_TPR &&
                 (LordeLix.QIHelper._dutProfile == AppFrameWork.DutProfile.TV || LordeLix.QIHelper._dutProfile == AppFrameWork.DutProfile.Profile5W || LordeLix.QIHelper._dutProfile == AppFrameWork.DutProfile.Profile15W || LordeLix.QIHelper._dutProfile == AppFrameWork.DutProfile.Profile30W || LordeLix.QIHelper._dutProfile == AppFrameWork.DutProfile.Profile2W5W ||
                 LordeLix.QIHelper._dutProfile == AppFrameWork.DutProfile.Profile50W))
             {
                 var ProfileList = ModuleHelperTPR.GetSupportedProfileAndLicense_TPR().Item1; //Get supported profile list
                 IsStatus = ProfileList.Contains(powerProfile);
-                // Set on every CriteriaTest check, so a later supported profile clears an earlier
+                // Set on every C3_TPR check, so a later supported profile clears an earlier
                 // invalid flag.
                 QIHelper.License_Invalid = !IsStatus;
             }

@@ -96,7 +96,7 @@ namespace QiDataModelTPR
                 }
                 
 
-                if (FWAppObj.FWHost.AppMode == AppModule.TestAssist)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                 {
                     int dTestOptimizationtimeout = -1;
                     int data = 1;
@@ -144,10 +144,10 @@ namespace QiDataModelTPR
                     m_StrmSrv.m_objTester.m_CommonAPIcontroller.ConfigDmaSubsampleTimeDiff(subSample_Coil_Per, subSample, subSample_Coil, subSample_Rect, false);
                     startStreamerTimeStart = DateTime.Now;
                 }
-                else if (FWAppObj.FWHost.AppMode == AppModule.CoilRipple)
+                else if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     int SS = isubsample;
-                    // In coil ripple mode the coil stream is subsampled ten times more than the
+                    // In MPP_TPR mode the coil stream is subsampled ten times more than the
                     // rectified stream. For example, 223 gives 2230.
                     int SS_coil = 10 * SS;
 
@@ -334,7 +334,7 @@ namespace QiDataModelTPR
                 IsStreamerStopped = true;
 
                 //pso the test should be finished before body removed.
-                if (FWAppObj.FWHost.AppMode == AppModule.TestAssist)//5.9.0.6
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)//5.9.0.6
                 {
                     try
                     {
@@ -387,9 +387,9 @@ namespace QiDataModelTPR
                     if (!QIHelper.EnabledCustomMode) // Enabled in custom mode to do it from custom configurations(dsTestIdle etc)
                     {
                         //remove charger after a test only if a test case performed
-                        if (FWAppObj.FWHost.AppMode == AppModule.CoilRipple && (DecodeHelper.DecodedAppmode == QIAppMode.eModeWER || DecodeHelper.DecodedAppmode == QIAppMode.eModeEER))
+                        if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR && (DecodeHelper.DecodedAppmode == QIAppMode.eModeWER || DecodeHelper.DecodedAppmode == QIAppMode.eModeEER))
                         {
-                            // In coil ripple WER/EER mode a skipped test clears the previous test
+                            // In MPP_TPR WER/EER mode a skipped test clears the previous test
                             // case with different flags than a performed one.
                             if (CommonHelper.IsCfgSkipTest)
                                 objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, true);

@@ -283,6 +283,7 @@ namespace QiDataModelTPR
             else
                 QIHelper.changeOfAppMode = true;
             DecodeHelper.DecodedAppmode = appMode;
+            QIHelper.QIAppmode = appMode;
             // Saving the choice lets GetCertificationFilter return it on the next read.
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.LastUserSelectedQIAppMode, appMode);
         }

@@ -78,7 +78,7 @@ namespace QiDataModelTPR
             // The app mode and DUT profile are taken from the project ESDF model after mapping;
             // the app mode is then published as the custom mode version property.
             AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<QIAppMode>(ESDFElement.APP_MODE, out DecodeHelper.DecodedAppmode);
-            AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<DutProfile>(ESDFElement.DUT_PROFILE, out LordeLix.QIHelper._dutProfile);
+            AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<DutProfile>(ESDFElement.PowerProfile, out LordeLix.QIHelper._dutProfile);
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CUSTOM_MODE_VER, DecodeHelper.DecodedAppmode);
         }
 

@@ -97,8 +97,8 @@ namespace QiDataResultsModel
                             bool isEsdfCheckForAppMode = esdfcheckprojectConfig.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.ApplicationMode, out QIAppMode esdfAppModeloaded_projexe);
                             bool isEsdfTestCheckForAppMode = TestbackupConfig.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.ApplicationMode, out QIAppMode esdfAppModeloaded_gproj);
 
-                            bool isEsdfCheckForDutProfile = esdfcheckprojectConfig.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.DutProfile, out DutProfile esdfDutProfileloaded_projexe);
-                            bool isEsdfTestCheckForDutProfile = TestbackupConfig.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.DutProfile, out DutProfile esdfDutProfileloaded_gproj);
+                            bool isEsdfCheckForDutProfile = esdfcheckprojectConfig.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.PowerProfile, out DutProfile esdfDutProfileloaded_projexe);
+                            bool isEsdfTestCheckForDutProfile = TestbackupConfig.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.PowerProfile, out DutProfile esdfDutProfileloaded_gproj);
 
 
                             // An MPP project opened in TPRLite returns the deserialized object

@@ -151,8 +151,8 @@ namespace QiDataResultsModel
                 bool loadedAppModeExists = loadedEsdfInfo.TryExtractEsdfValue<QIAppMode>(ESDFElement.QIAppMode, out QIAppMode loadedESDFAppMode);
 
                 bool dutProfileExists = appProjectConfiguration.EsdfConfigurationModel
-                                    .TryExtractEsdfValue<DutProfile>(ESDFElement.DutProfile, out DutProfile AppProjectConfigurationModelDutProfile);
-                bool loadedDutProfileExists = loadedEsdfInfo.TryExtractEsdfValue<DutProfile>(ESDFElement.DutProfile, out DutProfile loadedDutProfile);
+                                    .TryExtractEsdfValue<DutProfile>(ESDFElement.PowerProfile, out DutProfile AppProjectConfigurationModelDutProfile);
+                bool loadedDutProfileExists = loadedEsdfInfo.TryExtractEsdfValue<DutProfile>(ESDFElement.PowerProfile, out DutProfile loadedDutProfile);
 
                 // The mode and profile comparisons run only when all four ESDF values can be
                 // extracted. If any is missing, the result is whatever the ESDF fetch left in

@@ -58,7 +58,7 @@ namespace TesterStandIn
         public string SerialNumber = "1001.1";
         public string EloadVersion = "2.1";
         public string SSBLVersion = "E_4_0";
-        public double ShortFixtureVersion = 1.0;
+        public double ShortFixtureVersion = 0;
         public byte FirmwareMode = 0x00;
         public double SignalStrength = 0;
         public int ReceivedPower = 0;

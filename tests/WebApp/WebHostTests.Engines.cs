@@ -288,6 +288,8 @@ namespace Tests.WebApp
         /// </summary>
         private static void WithTprBackEnd(string seed, Action<string, HttpClient, TesterStandInServer> body)
         {
+            // The back end's relative folders go to the test output folder, not among the test sources.
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             Environment.SetEnvironmentVariable("HOMEDRIVE", "./");
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -295,6 +297,7 @@ namespace Tests.WebApp
             probe.Stop();
             string url = "http://127.0.0.1:" + port;
 
+            // No short-circuit board on the bench: with one, the MP:TPR engine runs only the OCP tests.
             using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
             using (IWebHost host = C3WebApp.Program.CreateWebHostBuilder(new[] { "seed=" + seed, "IsElectron=false" }, url).Build())
             using (HttpClient client = new HttpClient())

@@ -270,22 +270,44 @@ namespace Tests.WebApp
             });
         }
 
+        /// <summary>
+        /// A made-up chain in the form the certificate decoders read field by field: manufacturer names
+        /// as UTF8String, product names as PrintableString, only the Qi extensions.
+        /// </summary>
+        private const string QiCertificateChainHex =
+            "029596B5A68C26C30F5485B17704CF7106366814370025B9F480D4B57B1DFB7EBAF53082013B3081E2A00302010202021234" +
+            "300A06082A8648CE3D0403023011310F300D06035504030C06575043434131301E170D3234303130313030303030305A170D" +
+            "3439313233313233353935395A3011310F300D06035504030C06434143412D313059301306072A8648CE3D020106082A8648" +
+            "CE3D030107034200045F78E13C964737C15A52983626B41177BAA81E97945BD1BB82EF384BC3D2998CC0D7E1235CA46DFC29" +
+            "8335C973041C055707C1FAB822E49BF6125AC45512D9C7A32A302830120603551D130101FF040830060101FF020100301206" +
+            "0567811401010101FF0406040400000001300A06082A8648CE3D040302034800304502210092690A19F1375E5105FFAFE1A4" +
+            "A03DCAC5166302D140B8315A0FF147C13EB71602202974F7EEF6D5CF951CB13C69DFA283516B49307450C2DE914EAB7DC2BD" +
+            "DDC893308201303081D7A003020102020105300A06082A8648CE3D0403023011310F300D06035504031306434143412D3130" +
+            "1E170D3234303130313030303030305A170D3439313233313233353935395A3016311430120603550403130B303031323334" +
+            "2D506164313059301306072A8648CE3D020106082A8648CE3D03010703420004F2A438980E1904B3AF76FF6DCF8BC4DC42BC" +
+            "5D0074D4441DF2339E22D048CF8E1DB95D452142D81E15C689D19B6AC5EC46070276A9379F7142C6E061CF94D8AEA31B3019" +
+            "3017060567811401020101FF040B0409000000000000000001300A06082A8648CE3D0403020348003045022069DC8F37F903" +
+            "AB775208B1D278C532D4CD6AB113266972EFEEA29CD1412CFE0F02210091CA1110CD7888ACDA9F06DFA81D554290F84BD3BA" +
+            "63B34D3D2A40A6CB29DDB8";
+
         [Fact]
-        public void AuthenticationPanelTurnsCertificateBytesIntoFieldsAndBack()
+        public void AuthenticationPanelTurnsCertificateFieldsIntoBytesAndBack()
         {
             WithConnectedTprHost((client, api, server) =>
             {
-                try { new global::QiDataModelTPR.AuthenticationPanelTPR().certbytes(new CertRawData { CertBytes = CertificateChainHex }); } catch (Exception e) { System.IO.File.WriteAllText("/tmp/certfields-ex.txt", e.ToString()); }
-                string fields = Send(client, HttpMethod.Post, api + "AuthenticationPanel/certbytes", JsonConvert.SerializeObject(new { CertBytes = CertificateChainHex }));
-                System.IO.File.WriteAllText("/tmp/certfields-out1.json", fields);
-                string bytes = Send(client, HttpMethod.Post, api + "AuthenticationPanel/certfields", fields);
-                System.IO.File.WriteAllText("/tmp/certfields-out2.json", bytes);
-                JObject cert = JObject.Parse(fields);
-                cert["productCertificate"]["serialNumber"]["value"] = "6";
-                string edited = Send(client, HttpMethod.Post, api + "AuthenticationPanel/certfields", cert.ToString());
-                System.IO.File.WriteAllText("/tmp/certfields-out3.json", edited);
-                string again = Send(client, HttpMethod.Post, api + "AuthenticationPanel/certbytes", edited);
-                System.IO.File.WriteAllText("/tmp/certfields-out4.json", again);
+                string chain = JsonConvert.SerializeObject(new { CertBytes = QiCertificateChainHex });
+                JObject fields = JObject.Parse(Send(client, HttpMethod.Post, api + "AuthenticationPanel/certbytes", chain));
+                Assert.Equal("WPCCA1", (string)fields["manufacturerCertificate"]["issuer"]["value"]);
+                Assert.Equal("001234-Pad1", (string)fields["productCertificate"]["subjectAttribute1"]["value"]);
+
+                // The fields as read give the same bytes back; an edited field is written into them.
+                JObject same = JObject.Parse(Send(client, HttpMethod.Post, api + "AuthenticationPanel/certfields", fields.ToString()));
+                Assert.Equal(QiCertificateChainHex, ((string)same["certBytes"]).Replace(" ", ""));
+                fields["productCertificate"]["serialNumber"]["value"] = "6";
+                string edited = (string)JObject.Parse(Send(client, HttpMethod.Post, api + "AuthenticationPanel/certfields", fields.ToString()))["certBytes"];
+                JObject back = JObject.Parse(Send(client, HttpMethod.Post, api + "AuthenticationPanel/certbytes", JsonConvert.SerializeObject(new { CertBytes = edited })));
+                Assert.Equal("6", (string)back["productCertificate"]["serialNumber"]["value"]);
+                Assert.Equal("001234-Pad1", (string)back["productCertificate"]["subjectAttribute1"]["value"]);
             });
         }
 

@@ -50,10 +50,12 @@ namespace Tests.WebAppTpt
             m_web.BeginErrorReadLine();
 
             string body = null;
-            for (int i = 0; i < 60 && body == null && !m_web.HasExited; i++)
+            // The link's reachability check can miss under load: connect again until the tester is connected.
+            for (int i = 0; i < 60 && (body == null || !body.Contains("\"Connected\"")) && !m_web.HasExited; i++)
             {
                 try { body = Client.GetStringAsync(BaseUrl + "/api/ConnectionSetup/127.0.0.1").Result; }
-                catch (AggregateException) { Thread.Sleep(1000); }
+                catch (AggregateException) { }
+                if (body == null || !body.Contains("\"Connected\"")) Thread.Sleep(1000);
             }
         }
 

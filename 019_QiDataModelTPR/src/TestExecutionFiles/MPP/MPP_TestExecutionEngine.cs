@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
                             // the current configuration rather than what was set when the run
                             // started.
                             QIAppMode qiAppMode = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<QIAppMode>(ESDFElement.SelectQICompatibilityMode);
-                            DutProfile profile = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<DutProfile>(ESDFElement.SelectDUTProfile);
+                            DutProfile profile = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<DutProfile>(ESDFElement.PowerProfile);
                             // Profile 7 under an ICC/WPP or MPP mode, or any WPP 5W/15W mode,
                             // always checks the potential load power. CAL_OP_RSP is checked only
                             // for the profile 7 case, and only when the group is not on the

@@ -91,7 +91,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles
                                 if (testCase.testCase.TestGroup == TestGroup.CommonMultiCondition)
                                     multiCondTest = ModuleHelperTPT.UpdateSubTestIdIfMultiCondition(testObj, mppGrp, coilPosition);
 
-                                Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC = (int)FWAppObj.FWHost.PropertyBag.GetPropertyValue((PropertyItem)99);
+                                Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC = (int)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.ExpectedTimeForPowerStablization);
                                 testCase.PreExecutionCheck();
                                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ModuleDebugMode, string.Format("{0} Test Execution Started", DateTime.Now));
                                 testCase.ExecuteTestcase();
