@@ -85,7 +85,7 @@ namespace Tests.TPT
                 }
                 finally
                 {
-                    try { AppDomain.Unload(domain); } catch (CannotUnloadAppDomainException) { }
+                    // The domain stays loaded: Mono's unload waits for the engine's threads, which never end.
                     try { Directory.Delete(dir, true); } catch (IOException) { }
                 }
             }
