@@ -222,7 +222,7 @@ namespace PelvoTec
                 }
                 if (Directory.Exists(folderName))
                 {
-                    string fileName = folderName + "\\" + toBeSavedFileName;
+                    string fileName = folderName.TrimEnd('\\') + "\\" + toBeSavedFileName;
                     if (Path.GetExtension(fileName) != ".grltrace")
                     {
                         fileName += ".grltrace";

@@ -161,8 +161,8 @@ namespace Tests.WebApp
                     Thread.Sleep(50);
                 int captured = comm.m_StrmSrv.FWAserMsgList.Count;
                 comm.Stop_Service(name);
-                // The trace as the data store writes it: folder, a separator, the name.
-                string trace = FWAppObj.FWHost.DirSignalPath + "\\" + name + ".grltrace";
+                // The trace as the data store writes it and the results keeper records it: folder, the name.
+                string trace = FWAppObj.FWHost.DirSignalPath + name + ".grltrace";
                 bool saved = File.Exists(trace);
 
                 CommonHelper.GRLplot.reloadSavedTrace(trace, false, false);
