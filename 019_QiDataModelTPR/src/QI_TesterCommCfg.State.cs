@@ -130,35 +130,6 @@ namespace QiDataModelTPR
         }
 
         /// <summary>
-        /// Load modulation wait: as waitforvalidMsgs, but the test counts as ended only once the
-        /// tester has reported iRunCount TestEnded assertions after iPrevIndex (one per run).
-        /// Returns true when it has.
-        /// </summary>
-        public bool waitforvalidMsgsforLoadModualtion(int iInitTimeoutSecs, double iEstTimeSecs, int iRunCount, int iPrevIndex = 0, StatusMessage statusmsgdatalst = null)
-        {
-            bool bStatus = false;
-            try
-            {
-                DateTime waitStart = DateTime.Now;
-                WaitForLoadmodualtiontest(iInitTimeoutSecs * 1000, iRunCount, GetupdatedAssertionmsgs(iPrevIndex), true, iPrevIndex, statusmsgdatalst, true);
-                bStatus = GetupdatedAssertionmsgs(iPrevIndex).FindAll(x => x.testStatus == TestStatus.TestEnded).Count == iRunCount;
-                if (!bStatus && !CommonHelper.ForceStoptestCase && !CommonHelper.IsSkip_testCase)
-                {
-                    int remaining = (int)(iEstTimeSecs * 1000 - (DateTime.Now - waitStart).TotalMilliseconds);
-                    if (remaining > 0)
-                        WaitForLoadmodualtiontest(remaining, iRunCount, GetupdatedAssertionmsgs(iPrevIndex), true, iPrevIndex, statusmsgdatalst, true);
-                    bStatus = GetupdatedAssertionmsgs(iPrevIndex).FindAll(x => x.testStatus == TestStatus.TestEnded).Count == iRunCount;
-                }
-            }
-            catch (Exception ex)
-            {
-                bStatus = false;
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "QI_TesterCommCfg -> waitforvalidMsgsforLoadModualtion()" + ex);
-            }
-            return bStatus;
-        }
-
-        /// <summary>
         /// As waitforvalidMsgs, polling in slices of a second, and ending early once stopCondition
         /// holds. Returns true when the test ended on the tester.
         /// </summary>
