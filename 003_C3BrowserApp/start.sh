@@ -3,6 +3,7 @@
 # Usage: 003_C3BrowserApp/start.sh C3_TPR|C3_TPT|MPP_TPR|MPP_TPT
 #   C3_TPR: C3:TPR on port 3003   C3_TPT: C3:TPT on 3004   MPP_TPR: MP:TPR on 2002   MPP_TPT: MP:TPT on 2004
 # Build first: dotnet build 003_C3BrowserApp/C3BrowserApp.csproj and stubs/TesterStandIn/TesterStandIn.csproj.
+# Needs gcc for the path stand-in (stubs/BackslashPaths).
 # Settings (environment): RUN_DIR (data root, default 003_C3BrowserApp/bin/run/<MODE>),
 #   BRIVATRA_TESTER_ADDRESS (where the stand-in listens and the link connects, default 127.0.0.1:5002).
 set -e
@@ -19,8 +20,10 @@ EXE_DIR="$HERE/bin/Debug"
 cp "$HERE/appconfiguration/$MODE/appconfiguration.bin" "$EXE_DIR/appconfiguration.bin"
 
 # The Host builds its folders from %HOMEDRIVE%\BRIVATRA\ (HOMEDRIVE must be 2 characters); "./" puts them in
-# the run folder. This Mono (6.8) does not map backslashes to folders (MONO_IOMAP is gone), so each backslash
-# path is one file or folder name there; the program reads them back under the same names.
+# the run folder. Mono 6.8 maps backslashes in Path's functions (MONO_IOMAP) but not in folder calls: the
+# preloaded stand-in stubs/BackslashPaths maps them there, so the program's paths are nested folders.
+SHIM="$ROOT/stubs/BackslashPaths/libbackslashpaths.so"
+[ "$SHIM" -nt "$ROOT/stubs/BackslashPaths/backslashpaths.c" ] || gcc -shared -fPIC -O2 -o "$SHIM" "$ROOT/stubs/BackslashPaths/backslashpaths.c" -ldl
 RUN_DIR="${RUN_DIR:-$HERE/bin/run/$MODE}"
 mkdir -p "$RUN_DIR"
 cd "$RUN_DIR"
@@ -33,4 +36,4 @@ mono "$ROOT/stubs/TesterStandIn/bin/Debug/TesterStandIn.exe" "$BRIVATRA_TESTER_A
 STANDIN_PID=$!
 trap 'kill $STANDIN_PID 2>/dev/null' EXIT
 
-mono "$EXE_DIR/C3BrowserApp.exe"
+MONO_IOMAP=all LD_PRELOAD="$SHIM" mono "$EXE_DIR/C3BrowserApp.exe"

@@ -492,7 +492,7 @@ namespace QiDataResultsModel
             fileNamejson = "";
             try
             {
-                if (FWAppObj.FWHost.AppMode == AppModule.Source || FWAppObj.FWHost.AppMode == AppModule.Automation)
+                if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR || FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
 
                     // The parent report uses a fixed final-report name. Child reports get a

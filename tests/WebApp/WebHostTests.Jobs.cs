@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -207,8 +208,15 @@ namespace Tests.WebApp
                 byte[] bytes = zip.Content.ReadAsByteArrayAsync().Result;
                 Assert.Equal("PK", Encoding.ASCII.GetString(bytes, 0, 2));
 
-                Assert.Contains("Report Pad", client.GetStringAsync(api + "ReportsGeneration/GetReportFileName").Result);
+                Assert.EndsWith("_BRIVATRA_C3_FinalReport.html", client.GetStringAsync(api + "ReportsGeneration/GetReportFileName").Result);
                 Assert.Contains("<html", client.GetStringAsync(api + "ReportsGeneration/GetReportFile").Result);
+                Assert.Contains("Report Pad_", client.GetStringAsync(api + "ReportsGeneration/GetTestRunInfo").Result);
+
+                // The report viewer lists the run's final JSON report and reads it back.
+                JObject tree = JObject.Parse(client.GetStringAsync(api + "ReportViewer/GetJsonFilesTree").Result);
+                JToken run = tree["parentNode"].First(node => ((string)node["reportRootFolderName"]).Contains("Report Pad_"));
+                string json = Send(client, HttpMethod.Post, api + "ReportViewer/PostJsonFilePath", new JArray(run["parentNodeReportsPath"][0]).ToString());
+                Assert.Equal("Report Pad", (string)JObject.Parse((string)JArray.Parse(json)[0])["TestExecutionDetails"]["ProjectId"]);
             });
         }
 

@@ -48,7 +48,7 @@ namespace C3WebApp.Helpers
                     var b = Directory.GetDirectories(mainPath).OrderByDescending(d => new FileInfo(d).CreationTime).ToArray();
                     if (b.Count() > 0)
                     {
-                        var jsonfiles = Directory.GetFiles(mainPath, "*.json").Where(x => x.Contains("GRL_C3_FinalReport.json")).OrderByDescending(d => new FileInfo(d).CreationTime).ToArray();
+                        var jsonfiles = Directory.GetFiles(mainPath, "*.json").Where(x => x.Contains("_BRIVATRA_C3_FinalReport.json")).OrderByDescending(d => new FileInfo(d).CreationTime).ToArray();
                         jsonViewModelObj.parentNodeReportsPath.AddRange(jsonfiles);
                         foreach (var js in jsonfiles)
                         {
@@ -68,7 +68,7 @@ namespace C3WebApp.Helpers
                     }
                     else
                     {
-                        var jsonfiles = Directory.GetFiles(mainPath, "*.json").Where(x => x.Contains("GRL_C3_FinalReport.json")).OrderByDescending(d => new FileInfo(d).CreationTime).ToArray();
+                        var jsonfiles = Directory.GetFiles(mainPath, "*.json").Where(x => x.Contains("_BRIVATRA_C3_FinalReport.json")).OrderByDescending(d => new FileInfo(d).CreationTime).ToArray();
                         if (jsonfiles.Length > 0)
                         {
                             jsonViewModelObj.parentNodeReportsPath.AddRange(jsonfiles);
