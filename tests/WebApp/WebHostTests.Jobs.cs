@@ -212,9 +212,12 @@ namespace Tests.WebApp
                 Assert.Contains("<html", client.GetStringAsync(api + "ReportsGeneration/GetReportFile").Result);
                 Assert.Contains("Report Pad_", client.GetStringAsync(api + "ReportsGeneration/GetTestRunInfo").Result);
 
-                // The report viewer lists the run's final JSON report and reads it back.
-                JObject tree = JObject.Parse(client.GetStringAsync(api + "ReportViewer/GetJsonFilesTree").Result);
-                JToken run = tree["parentNode"].First(node => ((string)node["reportRootFolderName"]).Contains("Report Pad_"));
+                // The report viewer lists the run's final JSON report (written as the run ends) and reads it back.
+                JToken run = null;
+                for (int i = 0; i < 100 && run == null; i++, Thread.Sleep(200))
+                    run = JObject.Parse(client.GetStringAsync(api + "ReportViewer/GetJsonFilesTree").Result)["parentNode"]
+                        .FirstOrDefault(node => ((string)node["reportRootFolderName"]).Contains("Report Pad_"));
+                Assert.NotNull(run);
                 string json = Send(client, HttpMethod.Post, api + "ReportViewer/PostJsonFilePath", new JArray(run["parentNodeReportsPath"][0]).ToString());
                 Assert.Equal("Report Pad", (string)JObject.Parse((string)JArray.Parse(json)[0])["TestExecutionDetails"]["ProjectId"]);
             });
