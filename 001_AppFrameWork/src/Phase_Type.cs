@@ -479,7 +479,7 @@ namespace AppFrameWork
         [TestIDShortForm("Cloak")]
         Cloak = Cloak_Phase,
         [Description("Unknown")] [TestIDShortForm("Unknown")] Unknown = 11
-        , Convs = 12
+        , [Description("ID and Config phase")] [TestIDShortForm("ID&CFG")] Convs = Identification_And_Configuration_Phase
         , [Description("ID and Config phase")] [TestIDShortForm("ID&CFG")] Configuration_Phase = Identification_And_Configuration_Phase
         , NonFODDeviceid = 13
         , MPP_Neg_PT = 14

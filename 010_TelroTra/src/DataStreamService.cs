@@ -121,7 +121,7 @@ namespace TelroTra
 
         /// <summary>
         /// Stops the DMA tasks after the given delay (so the last chunks still arrive), then
-        /// decodes what is left in the packet stream.
+        /// decodes what is left in the packet stream and writes the packets still pending to the packet files.
         /// </summary>
         public void StopStreamer(int delay_mS, bool isDetachHandled, bool singleDmaStop, string testCasename)
         {
@@ -143,6 +143,7 @@ namespace TelroTra
             m_StopSource = null;
             if (m_objStreamerData.m_bEnDecode)
                 m_objStreamerData.DecodeQIData();
+            m_objStreamerData.WriteRawBytesToFile();
         }
 
         /// <summary>Reads the DMA3 control data once: temperatures and, when asked, the eye data.</summary>

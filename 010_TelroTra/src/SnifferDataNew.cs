@@ -323,6 +323,10 @@ namespace TelroTra
                 FWAppObj.FWHost.RTDataManager.RTCCLinePktStore.Clear();
                 FWAppObj.FWHost.RTDataManager.m_lastQImsgIndex = 0;
                 CClinepacketread.ReadFile(iMsgInd, strFolderLoc);
+                _engine.ResetMsgList();
+                _engine.IsOffline = true;
+                _engine.DecodeCClineInfo(CClinepacketread.DecodedPacketMsgs);
+                _engine.IsOffline = false;
             }
             catch (Exception e)
             {

@@ -1805,7 +1805,7 @@ namespace QiDataModelTPR
 
                 // Messages are re-merged for MPP over the whole list. The helper is then replaced
                 // with a P1_P2 one, so validation sees merged coil data.
-                var mergedmsgs_MPP = new QIvalidationhelper(objtest.ObjComm.obj_MPPhelper.Getupdatedmsgs_MPP_TPR(objtest.qIvalidationhelpers[0].allmgs,objtest.qIvalidationhelpers[0].allmgs.Count), ComplianceSubtestEnum.NONE, CoilType.P1_P2);
+                var mergedmsgs_MPP = new QIvalidationhelper(objtest.ObjComm.obj_MPPhelper.Getupdatedmsgs_MPP_TPR(objtest.qIvalidationhelpers[0].allmgs, 0), ComplianceSubtestEnum.NONE, CoilType.P1_P2);
                 objtest.qIvalidationhelpers[0] = mergedmsgs_MPP;
 
 

@@ -100,12 +100,17 @@ namespace Tests.WebApp
         {
             string[] recorded = InMpTprDomain()[1];
 
-            // The saved capture holds the two firmware test-status messages the test played and
-            // no Qi packets: the test's validation finds no identification phase.
+            // The trace was saved with the two Qi packets captured; the live capture was cleared
+            // before the reload, and the reload gives both packets back from the saved trace.
             Assert.Equal("True", recorded[0]);
             Assert.Equal("2", recorded[1]);
-            Assert.Equal(TestResult.INCOMPLETE.ToString(), recorded[2]);
-            Assert.Equal("Identification phase protocol sequence was not found. Verify setup and rerun.", recorded[3]);
+            Assert.Equal("0", recorded[2]);
+            Assert.Equal("2", recorded[3]);
+            // Validated offline, the reloaded packets give the identification phase and the ping
+            // phase before it; the check stops at the ping phase's data packet, which the capture
+            // does not hold.
+            Assert.Equal(TestResult.INCOMPLETE.ToString(), recorded[4]);
+            Assert.Equal("Data packet was not found. Verify setup and rerun.", recorded[5]);
         }
 
         /// <summary>Runs in the MP:TPR application domain.</summary>
@@ -133,9 +138,9 @@ namespace Tests.WebApp
             }
 
             /// <summary>
-            /// Captures a test's stream (start and stop of the service, which saves the trace),
-            /// then loads the saved trace and validates it offline as TestValidationOffline does for
-            /// an MPP test of the TPR side.
+            /// Captures a test's stream with two Qi packets (start and stop of the service, which
+            /// saves the trace), clears the live capture, then loads the saved trace and validates
+            /// it offline as TestValidationOffline does for an MPP test of the TPR side.
             /// </summary>
             public string[] RevalidateSavedTrace()
             {
@@ -156,22 +161,29 @@ namespace Tests.WebApp
                 QI_TesterCommCfg comm = QI_TesterCommCfg.GetTesterCommCfgObject();
                 comm.Start_Service(name);
                 server.QueueDmaData(DMAList.DMA0_QiPacketStream, TestStatusRecord(TestStatus.Test_Started, 1000));
+                // The digital ping answered with a Signal Strength packet, then the Identification packet.
+                server.QueueDmaData(DMAList.DMA0_QiPacketStream, QiPacketRecord(100000, 110000, 0x01, 0x80));
+                server.QueueDmaData(DMAList.DMA0_QiPacketStream, QiPacketRecord(200000, 220000, 0x71, 0x13, 0x00, 0x2A, 0x00, 0x00, 0x00, 0x01));
                 server.QueueDmaData(DMAList.DMA0_QiPacketStream, TestStatusRecord(TestStatus.Test_End, 2000));
-                for (int wait = 0; wait < 100 && comm.m_StrmSrv.FWAserMsgList.Count < 2; wait++)
+                for (int wait = 0; wait < 100 && (comm.m_StrmSrv.FWAserMsgList.Count < 2 || comm.m_StrmSrv.QiMsgList.Count < 2); wait++)
                     Thread.Sleep(50);
-                int captured = comm.m_StrmSrv.FWAserMsgList.Count;
+                int captured = comm.m_StrmSrv.QiMsgList.Count;
                 comm.Stop_Service(name);
                 // The trace as the data store writes it and the results keeper records it: folder, the name.
                 string trace = FWAppObj.FWHost.DirSignalPath + name + ".grltrace";
                 bool saved = File.Exists(trace);
 
+                // The live capture is cleared: only the saved trace can give the packets back.
+                comm.m_StrmSrv.m_objStreamerData.objProtocolDecode.ResetMsgList();
+                int cleared = comm.m_StrmSrv.AllQImsgs.Count;
                 CommonHelper.GRLplot.reloadSavedTrace(trace, false, false);
                 CommonHelper.GRLplot.m_objSniffer.UpdatedPacketHeader();
+                int reloaded = comm.m_StrmSrv.QiMsgList.Count;
                 string reportPath = Path.Combine(Path.GetTempPath(), "offline-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(reportPath);
                 TestCaseDetails result = ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.OfflineTestcaseValidationEngine(test.TestCaseEnum, true, out bool executed, reportPath, true, name, test.m_TestDetailsfromSpecVersion);
                 try { Directory.Delete(reportPath, true); } catch (IOException) { }
-                return new[] { saved.ToString(), captured.ToString(), result.TestResultObject.TestResult.ToString(),
+                return new[] { saved.ToString(), captured.ToString(), cleared.ToString(), reloaded.ToString(), result.TestResultObject.TestResult.ToString(),
                     string.Join(" / ", result.TestResultObject.TestList.Select(t => t.TestDesc)) };
             }
         }
@@ -276,6 +288,36 @@ namespace Tests.WebApp
             record.AddRange(BitConverter.GetBytes((((int)status & 0x0F) << 4) | 0x01));
             int words = record.Count / 4;
             record.AddRange(new[] { (byte)words, (byte)(words >> 8), (byte)(words >> 16), (byte)0 });
+            record.AddRange(Enumerable.Repeat((byte)0xFF, 12));
+            record.AddRange(new byte[4]);
+            return record.ToArray();
+        }
+
+        /// <summary>
+        /// A Qi packet the receiver sent (ASK, as QImessageDecodeEngine decodes it) as a record of
+        /// the DMA0 stream: selector 00 00 01 00, the start time stamp (8 bytes: high word, then low
+        /// word, each low byte first), the packet (header, message, checksum = XOR of the others)
+        /// padded with zeros to whole words, a status word (byte 2 the preamble bit count, byte 3 not
+        /// 1, which marks an error record), the end time stamp; then the word count (3 bytes) and
+        /// the end-of-packet byte, which holds the number of pad zeros, and the twelve 0xFF code
+        /// word and four bytes more, as for TestStatusRecord.
+        /// </summary>
+        private static byte[] QiPacketRecord(ulong startTicks, ulong endTicks, byte header, params byte[] message)
+        {
+            List<byte> packet = new List<byte> { header };
+            packet.AddRange(message);
+            packet.Add(packet.Aggregate((byte)0, (x, b) => (byte)(x ^ b)));
+            int pad = (4 - packet.Count % 4) % 4;
+            List<byte> record = new List<byte> { 0, 0, 1, 0 };
+            record.AddRange(BitConverter.GetBytes((uint)(startTicks >> 32)));
+            record.AddRange(BitConverter.GetBytes((uint)startTicks));
+            record.AddRange(packet);
+            record.AddRange(new byte[pad]);
+            record.AddRange(new byte[] { 0, 0, 11, 0 });
+            record.AddRange(BitConverter.GetBytes((uint)(endTicks >> 32)));
+            record.AddRange(BitConverter.GetBytes((uint)endTicks));
+            int words = record.Count / 4;
+            record.AddRange(new[] { (byte)words, (byte)(words >> 8), (byte)(words >> 16), (byte)pad });
             record.AddRange(Enumerable.Repeat((byte)0xFF, 12));
             record.AddRange(new byte[4]);
             return record.ToArray();

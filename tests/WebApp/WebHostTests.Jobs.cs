@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -169,18 +170,39 @@ namespace Tests.WebApp
         {
             WithConnectedTprHost((client, api, server) =>
             {
+                // The packet files' folder is process-wide, set by the newest packet writer: one made
+                // now puts it in this back end's folder (an earlier test may have made the stream
+                // service before the back ends' folders moved under HOMEDRIVE=./).
+                new WritePacketDatatoFile();
+                // A capture of a Signal Strength and an Identification packet; its stop saves the
+                // trace, which the plot then shows.
+                Send(client, HttpMethod.Put, api + "CustomAPIConfiguration_C3TPR/PuttStartCapture", "[]");
+                int before = FWAppObj.FWHost.PacketDataManager.QImsgList.Count;
+                server.QueueDmaData(DMAList.DMA0_QiPacketStream, QiPacketRecord(100000, 110000, 0x01, 0x80));
+                server.QueueDmaData(DMAList.DMA0_QiPacketStream, QiPacketRecord(200000, 220000, 0x71, 0x13, 0x00, 0x2A, 0x00, 0x00, 0x00, 0x01));
+                for (int i = 0; i < 100 && FWAppObj.FWHost.PacketDataManager.QImsgList.Count < before + 2; i++)
+                    Thread.Sleep(50);
+                client.GetStringAsync(api + "CustomAPIConfiguration_C3TPR/GetStopExerciser").Wait();
+                Send(client, HttpMethod.Put, api + "Plot/PutLoadWaveformFile", JsonConvert.SerializeObject(new WaveformFile { FilePath = FWAppObj.FWHost.DirSignalPath + "QiSignalCapture.grltrace" }));
+
+                // Saving gives the shown trace with its packet file, and empties the packet list.
                 HttpResponseMessage saved = client.GetAsync(api + "Plot/GetSaveTraceFile/grltrace").Result;
                 Assert.Equal(HttpStatusCode.OK, saved.StatusCode);
                 Assert.EndsWith(".grltrace", saved.Content.Headers.ContentDisposition.FileName.Trim('"'));
                 byte[] trace = saved.Content.ReadAsByteArrayAsync().Result;
-                Assert.Equal((byte)'P', trace[0]);
-                Assert.Equal((byte)'K', trace[1]);
+                using (ZipArchive zip = new ZipArchive(new MemoryStream(trace)))
+                    Assert.True(zip.GetEntry("pktdata.gpkt")?.Length > 0);
+                string packets = api + "Plot/GetCCLinePackets?stopTime=0&lastPacketIndex=0";
+                Send(client, HttpMethod.Put, api + "Plot/PutClearCapture", "");
+                Assert.Empty(JArray.Parse(client.GetStringAsync(packets).Result));
 
+                // Uploaded back, the trace's packets are listed again.
                 using (MultipartFormDataContent form = new MultipartFormDataContent())
                 {
                     form.Add(new ByteArrayContent(trace), "WaveformFile", "mine.grltrace");
                     Assert.Equal(HttpStatusCode.OK, client.PutAsync(api + "Plot/PutWaveformFile", form).Result.StatusCode);
                 }
+                Assert.Equal(2, JArray.Parse(client.GetStringAsync(packets).Result).Count);
             });
         }
 
