@@ -177,11 +177,11 @@ namespace QiDataModelTPR
                                 try
                                 {
                                     File.Delete(zipPath);
-                                    // The JSON goes into the unpacked folder, named by the raw
-                                    // TestId (dots kept), so that it is packed with the other
-                                    // trace files.
+                                    // The JSON goes into the unpacked folder, named as the trace
+                                    // is (the offline validation looks it up by the trace's name),
+                                    // so that it is packed with the other trace files.
                                     File.WriteAllText(FWAppObj.FWHost.DirSignalPath +
-                                        m_testID + "\\" + testobj.TestId + ".json", jsonData);
+                                        m_testID + "\\" + m_testID + ".json", jsonData);
                                 }
                                 catch (Exception e)
                                 {

@@ -113,6 +113,27 @@ namespace Tests.WebApp
             Assert.Equal("Data packet was not found. Verify setup and rerun.", recorded[5]);
         }
 
+        [Fact]
+        public void RunTraceIsValidatedOfflineThroughTheDebugModeRoute()
+        {
+            string[] recorded = InMpTprDomain()[2];
+
+            // For a DUT profile that supports it, the test ran (the capture holds no ping) ...
+            Assert.Equal(TestResult.FAIL.ToString(), recorded[0]);
+            Assert.Equal("Power Transmitter does not initiate a Digital Ping", recorded[1]);
+            // ... and its end saved the trace with the test's JSON packed in under the trace's name.
+            Assert.Contains(recorded[9] + ".json", recorded[2].Split('|'));
+            // The route found the trace in the folder, read the test from its JSON, validated it
+            // with the MPP engine and wrote the offline report beside the capture: a folder per
+            // test, holding the error-status list of the reloaded trace's messages (the stand-in's
+            // test-ended assertion).
+            Assert.Equal("200", recorded[3]);
+            Assert.Equal("Offline Validation completed for all 1 traces", recorded[4]);
+            Assert.StartsWith("OfflineReport_", recorded[5]);
+            Assert.Equal(Path.Combine(recorded[5], recorded[8], recorded[9] + "_ErrorStatus.csv"), recorded[6]);
+            Assert.Contains("Fw_Debug_Assertion_Message", recorded[7]);
+        }
+
         /// <summary>Runs in the MP:TPR application domain.</summary>
         public sealed class MpTprRun : MarshalByRefObject
         {
@@ -151,6 +172,64 @@ namespace Tests.WebApp
                     recorded = CaptureAndRevalidate(server);
                 });
                 return recorded;
+            }
+
+            /// <summary>
+            /// Runs the MPP test for a DUT profile that supports it (set through the route the UI
+            /// uses), so that the run's end saves its trace with the test's JSON packed in; then
+            /// validates the folder holding that trace offline through the debug-mode route.
+            /// </summary>
+            public string[] ValidateRunTraceThroughRoute()
+            {
+                string[] recorded = null;
+                WithTprBackEnd("MP:TPR", (url, client, server) =>
+                {
+                    SelectCertification(url, client, QIAppMode.MPP);
+                    string profile = JsonConvert.SerializeObject(new { qiSpecMode = "2.2", powerProfile = "PC" });
+                    client.PutAsync(url + "/api/CustomAPIConfiguration_MPPTPR/PutSelectedQiSpecMode_MPP", new StringContent(profile, Encoding.UTF8, "application/json")).Wait();
+                    // A new report folder for this run: in the first run's folder the run would resume that project.
+                    client.PutAsync(url + "/api/TestConfiguration/Putuploadedtestsequence", new StringContent("")).Wait();
+                    recorded = RunAndValidateOffline(url, client);
+                });
+                return recorded;
+            }
+
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            private static string[] RunAndValidateOffline(string url, HttpClient client)
+            {
+                TestCaseDetails test = null;
+                RunSelected(QIAppMode.MPP, () =>
+                {
+                    test = CatalogueTest("MPP_PTX_POW_Digital_Ping_128kHz", "MPP", QIAppMode.MPP);
+                    CommonHelper.PositionFilter = new List<string> { CommonHelper.GetPositionInfo_MPP(test.TestCaseEnum) };
+                    return test;
+                });
+                // The run's end saves the capture as the signal folder's trace, named by the test's short name.
+                string trace = FWAppObj.FWHost.DirSignalPath + test.TestCaseEnum.GetTestCaseShortNameFromEnum() + ".grltrace";
+                string captures = Path.Combine(Path.GetTempPath(), "captures-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(captures);
+                try
+                {
+                    string[] packed = new string[0];
+                    if (File.Exists(trace))
+                    {
+                        using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead(trace))
+                            packed = zip.Entries.Select(e => e.Name).ToArray();
+                        File.Copy(trace, Path.Combine(captures, Path.GetFileName(trace)));
+                    }
+                    string body = JsonConvert.SerializeObject(new { capturefilePath = captures, clearOldReport = true });
+                    HttpResponseMessage response = client.PutAsync(url + "/api/DebugMode/PutLoadCaptureFileAdminMode", new StringContent(body, Encoding.UTF8, "application/json")).Result;
+                    string[] reports = Directory.GetDirectories(captures);
+                    string[] csvs = Directory.GetFiles(captures, "*.csv", SearchOption.AllDirectories);
+                    return new[] { test.TestResultObject.TestResult.ToString(), test.TestResultObject.TestDesc, string.Join("|", packed),
+                        ((int)response.StatusCode).ToString(), CommonHelper.OfflineValidationStatus, string.Join("|", reports.Select(Path.GetFileName)),
+                        string.Join("|", csvs.Select(f => f.Substring(captures.Length + 1))), string.Join("|", csvs.Select(f => File.ReadAllLines(f).Last())),
+                        test.TestCaseEnum.ToString(), test.TestCaseEnum.GetTestCaseShortNameFromEnum() };
+                }
+                finally
+                {
+                    try { Directory.Delete(captures, true); } catch (IOException) { }
+                }
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -195,8 +274,9 @@ namespace Tests.WebApp
         /// its runs go to one application domain whose base folder holds the test's assemblies and
         /// the MP:TPR mode file. The domain stays until the process ends (its stream threads keep
         /// an unload from finishing). It makes the MPP run, then the capture and its offline
-        /// validation, once, in this order (the offline validation leaves the engine's state
-        /// changed), and keeps what they recorded.
+        /// validation, then a supported run whose trace the debug-mode route validates, once, in
+        /// this order (the offline validation leaves the engine's state changed), and keeps what
+        /// they recorded.
         /// </summary>
         private static string[][] InMpTprDomain()
         {
@@ -217,7 +297,7 @@ namespace Tests.WebApp
                 AppDomainSetup setup = new AppDomainSetup { ApplicationBase = baseDir, ConfigurationFile = Path.Combine(baseDir, "Tests.dll.config") };
                 AppDomain domain = AppDomain.CreateDomain("MP:TPR", null, setup);
                 MpTprRun run = (MpTprRun)domain.CreateInstanceAndUnwrap(typeof(MpTprRun).Assembly.FullName, typeof(MpTprRun).FullName);
-                m_MpTprRecorded = new[] { run.RunMppTest(), run.RevalidateSavedTrace() };
+                m_MpTprRecorded = new[] { run.RunMppTest(), run.RevalidateSavedTrace(), run.ValidateRunTraceThroughRoute() };
             }
             return m_MpTprRecorded;
         }
