@@ -238,7 +238,7 @@ namespace Tests.WebApp
                 JToken run = null;
                 for (int i = 0; i < 100 && run == null; i++, Thread.Sleep(200))
                     run = JObject.Parse(client.GetStringAsync(api + "ReportViewer/GetJsonFilesTree").Result)["parentNode"]
-                        .FirstOrDefault(node => ((string)node["reportRootFolderName"]).Contains("Report Pad_"));
+                        .FirstOrDefault(node => ((string)node["reportRootFolderName"]).StartsWith("Report Pad_"));
                 Assert.NotNull(run);
                 string json = Send(client, HttpMethod.Post, api + "ReportViewer/PostJsonFilePath", new JArray(run["parentNodeReportsPath"][0]).ToString());
                 Assert.Equal("Report Pad", (string)JObject.Parse((string)JArray.Parse(json)[0])["TestExecutionDetails"]["ProjectId"]);

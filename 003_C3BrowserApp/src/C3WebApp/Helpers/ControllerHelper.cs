@@ -40,7 +40,7 @@ namespace C3WebApp.Helpers
             level += 1;
             try
             {
-                jsonViewModelObj.reportRootFolderName = mainPath.Split('\\').Last();
+                jsonViewModelObj.reportRootFolderName = Path.GetFileName(mainPath);
                 jsonViewModelObj.reportRootFolderPath = mainPath;
                 List<string> temp = new List<string>();
                 if (Directory.Exists(mainPath))
@@ -52,7 +52,7 @@ namespace C3WebApp.Helpers
                         jsonViewModelObj.parentNodeReportsPath.AddRange(jsonfiles);
                         foreach (var js in jsonfiles)
                         {
-                            jsonViewModelObj.parentNodeReportsNames.Add(js.Split('\\').Last(), StaticHelpers.GetFileSize(js));
+                            jsonViewModelObj.parentNodeReportsNames.Add(Path.GetFileName(js), StaticHelpers.GetFileSize(js));
                         }
                         foreach (var subdir in b)
                         {
@@ -75,7 +75,7 @@ namespace C3WebApp.Helpers
                             foreach (var js in jsonfiles)
                             {
 
-                                jsonViewModelObj.parentNodeReportsNames.Add(js.Split('\\').Last(), StaticHelpers.GetFileSize(js));
+                                jsonViewModelObj.parentNodeReportsNames.Add(Path.GetFileName(js), StaticHelpers.GetFileSize(js));
                             }
                         }
                     }
