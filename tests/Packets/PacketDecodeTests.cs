@@ -12,7 +12,11 @@ namespace Tests.Packets
         {
             // The decoders' shared test state (QIHelper) is made for the running host's mode.
             if (FWAppObj.FWHost == null)
+            {
+                // As the engine makes it: the settings file first, which AppController reads when it first loads.
                 FWAppObj.FWHost = new Host("C3:TPR");
+                FWAppObj.FWHost.ConfigurationFile.CreateCFGFile();
+            }
         }
 
         private static QIMsg Packet(MsgType type, params byte[] bytes)

@@ -17,7 +17,11 @@ namespace Tests.TesterLink
         public StandInFixture()
         {
             if (FWAppObj.FWHost == null)
+            {
+                // As the engine makes it: the settings file first, which AppController reads when it first loads.
                 FWAppObj.FWHost = new Host("C3:TPR");
+                FWAppObj.FWHost.ConfigurationFile.CreateCFGFile();
+            }
             Server = new TesterStandInServer("127.0.0.1", 0);
             Server.Start();
             Environment.SetEnvironmentVariable(BrivatraEthernetLink.AddressSetting, "127.0.0.1:" + Server.Port);
