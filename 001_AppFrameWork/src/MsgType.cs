@@ -6944,7 +6944,7 @@ namespace AppFrameWork
         , Power_Signal = POWER_SIGNAL
         , GET_UUID = 0xf000c47
         , IMPROVED_POWER_TRANSFER = 0xf000d27
-        , POW_TRANSFER__EXTPOWER_PROFILE_CHANGE = 0xf0014d6
+        , [PacketShortForm("DSR")] [System.ComponentModel.Description("DSR")] [MessageLength(21.75)] POW_TRANSFER__EXTPOWER_PROFILE_CHANGE = Data_Stream_Response
         , CHALLENGE_AUTH_Request = 0xf000a4c
         , PING__REQUEST = 0xf000a38
         , ERROR_Response = 0xf000a50
@@ -8381,7 +8381,7 @@ namespace AppFrameWork
         , iCall_Sign_Response = 0xf000fed
         , iProceed_Connection_Err_Response = 0xf000fee
         , iACK = 0xf000fef
-        , iADT_6o = 0xf000ff0
+        , [PacketShortForm("ADT/6o")] [System.ComponentModel.Description("ADT/6o")] [MessageLength(49.25)] iADT_6o = Auxiliary_Data_Transport_6_Odd
         , eXID_2p = 0xf000cea
         , ADT_71 = 0xf000ff1
         , APP_CE_OP2 = 0xf000ff5
@@ -8567,7 +8567,7 @@ namespace AppFrameWork
         , EAPResponse_DIGESTS = 0xf0010a3
         , EAPResponse_PACKET_ERROR = 0xf0010a4
         , NegoPing = 0xf000951
-        , iADT_6e = 0xf000fe9
+        , [PacketShortForm("ADT/6e")] [System.ComponentModel.Description("ADT/6e")] [MessageLength(49.25)] iADT_6e = Auxiliary_Data_Transport_6_Even
         , EAPResponse_PRIVATE_KEY_OPERATION = 0xf0010a5
         , EAPResponse_SECRET = 0xf0010a6
         , DCT_11 = 0xf000abd

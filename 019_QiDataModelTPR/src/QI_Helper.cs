@@ -216,9 +216,9 @@ namespace QiDataModelTPR
 
         /// <summary>
         /// istartind is an iMsgInd, and 0 means the start of the list. The first icount matches are
-        /// skipped, so icount 2 returns the third match.
+        /// skipped, so icount 2 returns the third match. Without a category, any category matches.
         /// </summary>
-        public QIMsg GetQImessage(List<QIMsg> msgList, bool Istestermsg, MsgType msgType, MsgCategory msgCategory, int icount = 0, int istartind = 0)
+        public QIMsg GetQImessage(List<QIMsg> msgList, bool Istestermsg, MsgType msgType, MsgCategory? msgCategory = null, int icount = 0, int istartind = 0)
         {
             QIMsg returnMsg = null;
 
@@ -227,7 +227,7 @@ namespace QiDataModelTPR
                 istartind = msgList.FindIndex(x => x.iMsgInd == istartind);
             for (int i = istartind; i < msgList.Count; i++)
             {
-                if (msgList[i].msgCategory == msgCategory)
+                if (msgCategory == null || msgList[i].msgCategory == msgCategory)
                 {
                     if (msgList[i].msgType == msgType)
                     {
@@ -754,6 +754,9 @@ namespace QiDataModelTPR
             }
             return returnMsg;
         }
+
+        /// <summary>As the search above, with the nearest earlier match (icount 0).</summary>
+        public QIMsg GetPrevQImessage(List<QIMsg> msgList, bool Istestermsg, MsgType msgType, MsgCategory msgCategory, int istartind) => GetPrevQImessage(msgList, Istestermsg, msgType, msgCategory, 0, istartind);
 
         /// <summary>
         /// Compares by reference. If qIMsg occurs more than once, the entry before its last

@@ -133,8 +133,8 @@ namespace QiDataResultsModel
         }
 
 
-        //Update The test result proper
-        public void UpdateTestResult(TestResult res)
+        //Update The test result proper; reqInd, as UpdateTestDesc's, is not read
+        public void UpdateTestResult(TestResult res, int reqInd = -1)
         {
             // FAIL is sticky and PASS can only become FAIL. From SKIP, INVALID or any other state
             // the new verdict is taken as it is, so a PASS can come after a SKIP or INVALID.
