@@ -2,10 +2,22 @@
 """Writes 001_AppFrameWork/src/ComplianceTestEnum.cs and 001_AppFrameWork/Data/TestDataFile.sql from the sources.
 
 Test names: every ComplianceTestEnum.X (and Generated_TestCaseIdEnums.X) that the parts use, and every test
-class of 019 and 020 (iTestCase / TCExecutionAbstract and the classes built on them). Run: python3 make_catalogue.py
+class of 019 and 020 (iTestCase / TCExecutionAbstract and the classes built on them). Only the files that the
+parts' csprojs compile are read. Run: python3 make_catalogue.py
 """
-import re, os, json
+import re, os, json, glob
 root=os.path.normpath(os.path.join(os.path.dirname(os.path.abspath(__file__)),'..','..'))
+def compiled():   # every .cs of a csproj's folder and its Compile Include, less its Compile Remove (bin/obj aside)
+    files=set()
+    for cp in glob.glob(os.path.join(root,'0[0-9][0-9]_*','*.csproj')):
+        d=os.path.dirname(cp); x=open(cp).read()
+        pat=lambda kind: [os.path.join(d,p.replace('\\','/')) for p in re.findall(r'<Compile '+kind+r'="([^"]+)"',x)]
+        fs=set(glob.glob(os.path.join(d,'**','*.cs'),recursive=True))
+        for p in pat('Include'): fs|=set(glob.glob(p,recursive=True))
+        for p in pat('Remove'): fs-=set(glob.glob(p,recursive=True))
+        files|={os.path.relpath(os.path.normpath(f),root) for f in fs if not {'bin','obj'}&set(os.path.relpath(f,d).split('/')[:-1])}
+    return files
+built=compiled()
 cls_re=re.compile(r'^\s*(?:\[[^\]]*\]\s*)*(?:(?:public|internal|private|protected|sealed|abstract|partial|static)\s+)*class\s+([A-Za-z_]\w*)(?:\s*<[^>]*>)?\s*(?::\s*([^{\n]+))?', re.M)
 ns_re=re.compile(r'^\s*namespace\s+([\w.]+)', re.M)
 use_re=re.compile(r'\bComplianceTestEnum\.([A-Za-z_]\w*)')
@@ -23,6 +35,7 @@ for d in sorted(os.listdir(root)):
         for f in sorted(fn):
             if not f.endswith('.cs'): continue
             p=os.path.join(dp,f); rel=os.path.relpath(p,root)
+            if rel not in built: continue
             s=strip_comments(open(p,encoding='utf-8',errors='replace').read())
             nss=[(m.start(),m.group(1)) for m in ns_re.finditer(s)]
             cl=[(m.start(),m.group(1),(m.group(2) or '')) for m in cls_re.finditer(s)]
@@ -116,7 +129,7 @@ v=1
 for n in left+others+left_tpr:
     while not free(v): v+=1
     put(n,v)
-put('TotalTestCount',max(value.values())+1)
+put('TotalTestCount',max(used)+1)
 order=sorted(value,key=value.get)
 assert len(order)==len(set(order))==len(names)+1
 print('MPP TPT %d (%d-%d), other TPT %d in 2543-2715 (%d left out), MPP TPR %d (%d left out), rest %d'%(len(mpp_tpt),value[mpp_tpt[0]],value['MPP_Total_TPT'],len(qi_tpt)-len(left),len(left),len(mpp_tpr)-len(left_tpr),len(left_tpr),len(others)))

@@ -24,11 +24,11 @@ namespace Tests.AppFrameWork
         [Fact]
         public void EnumHelperFindsDescriptionAndShortNameInTheTestDatabase()
         {
-            var test = ComplianceTestEnum.TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT_002;
+            var test = ComplianceTestEnum.TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT_003;
 
-            Assert.Equal("TD 8 4 7 TEST PTX CPX POW S11 OPT 002", test.GetEnumDescription());
-            Assert.Equal("8.4.7 TEST_PTX_CPX_POW_S11_OPT_002", test.GetTestCaseShortNameFromEnum());
-            Assert.Equal(test, EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>("8.4.7 TEST_PTX_CPX_POW_S11_OPT_002", TestCaseAttributes.TC_SHORT_NAME));
+            Assert.Equal("TD 8 4 7 TEST PTX CPX POW S11 OPT 003", test.GetEnumDescription());
+            Assert.Equal("8.4.7 TEST_PTX_CPX_POW_S11_OPT_003", test.GetTestCaseShortNameFromEnum());
+            Assert.Equal(test, EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>("8.4.7 TEST_PTX_CPX_POW_S11_OPT_003", TestCaseAttributes.TC_SHORT_NAME));
         }
 
         [Fact]

@@ -53,7 +53,7 @@ namespace Tests.Results
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static GRL_Report_Module NewReportOfOnePassedTest()
         {
-            TestCaseDetails test = new TestCaseDetails(ComplianceTestEnum.TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT_002, "8.4.7 TEST_PTX_CPX_POW_S11_OPT_002", default(TestGroup), "8.4.7");
+            TestCaseDetails test = new TestCaseDetails(ComplianceTestEnum.TD_8_4_7_TEST_PTX_CPX_POW_S11_OPT_003, "8.4.7 TEST_PTX_CPX_POW_S11_OPT_003", default(TestGroup), "8.4.7");
             test.IsSelected = true;
             test.TestResultObject.UpdateTestResult(TestResult.PASS);
             // As the engine leaves a finished test: its details, the JSON test record and the selection.
@@ -101,7 +101,7 @@ namespace Tests.Results
             Assert.Contains("Test Lab: ,Loopback Lab", lines);
             Assert.Contains("Firmware Version,3.0.7", lines);
             Assert.Contains("Tester Serial,C3-0042", lines);
-            Assert.Contains("1,8.4.7,8.4.7 TEST_PTX_CPX_POW_S11_OPT_002,PASS", lines);
+            Assert.Contains("1,8.4.7,8.4.7 TEST_PTX_CPX_POW_S11_OPT_003,PASS", lines);
         }
 
         [Fact]

@@ -47,6 +47,38 @@ namespace Tests.WebApp
         }
 
         [Fact]
+        public void BroughtInNewerFrameworkTestRunsThroughQiTestExecutionEngineToItsRecordedResult()
+        {
+            TestCaseDetails test = null;
+            int started = 0;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                global::AppFrameWork.MOIConfiguration.ESDFModel esdf = AppController.projectConfiguration.EsdfConfigurationModel;
+                DutProfile profile = LordeLix.QIHelper._dutProfile;
+                try
+                {
+                    SelectCertification(url, client, QIAppMode.V_1_3_3);
+                    // A DUT profile the engine's support check accepts, set as the UI sets it (ESDF).
+                    string form = JsonConvert.SerializeObject(new { Esdf_Elements = new[] { new { Field = "PowerProfile", Value = "PC" } } });
+                    Send(client, HttpMethod.Put, url + "/api/TestConfiguration/PutEsdfData", form);
+                    RunSelected(QIAppMode.V_1_3_3, () => test = CatalogueTest("TEST_PTX_CPX_POW_S13_ADT_001", "V_1_3_3", QIAppMode.V_1_3_3));
+                    started = server.TestCaseNo;
+                }
+                finally
+                {
+                    AppController.projectConfiguration.SetEsdfConfig(esdf);
+                    LordeLix.QIHelper._dutProfile = profile;
+                }
+            });
+
+            // The engine found the test's class by its catalogue row, and the class started its tester
+            // test (24); the capture holds no digital ping, which the engine records before validation.
+            Assert.Equal(24, started);
+            Assert.Equal(TestResult.FAIL, test.TestResultObject.TestResult);
+            Assert.Equal("Power Transmitter does not initiate a Digital Ping", test.TestResultObject.TestDesc);
+        }
+
+        [Fact]
         public void NewerFrameworkQiTestRunsThroughQiTestExecutionEngineToItsRecordedResult()
         {
             TestCaseDetails test = null;
