@@ -118,8 +118,7 @@ namespace QiDataResultsModel
 
 
 
-                    // The Serial Number row shows StrModalNoTxt.
-                    columnObj = string.IsNullOrEmpty(StrModalNoTxt) == false ? new HtmlColumn(StrModalNoTxt, 500, 0, false, HorizontalAlign.Left, Color.Empty) : new HtmlColumn("", 500, 0, false, HorizontalAlign.Left, Color.Empty);
+                    columnObj = string.IsNullOrEmpty(StrSerialNoTxt) == false ? new HtmlColumn(StrSerialNoTxt, 500, 0, false, HorizontalAlign.Left, Color.Empty) : new HtmlColumn("", 500, 0, false, HorizontalAlign.Left, Color.Empty);
                     rows.Add(columnObj);
 
                     objTbl.AddTableRow(rows, false, -1, "null", -1, "null", -1, false);

@@ -87,8 +87,8 @@ namespace QiDataResultsModel
                     T1Columns1 = new List<HtmlColumn>();
                     T1Col1 = new HtmlColumn("Serial Number");
                     T1Columns1.Add(T1Col1);
-                    if (!string.IsNullOrEmpty(StrModalNoTxt))
-                        T1Col1 = new HtmlColumn(StrModalNoTxt, 500,0);
+                    if (!string.IsNullOrEmpty(StrSerialNoTxt))
+                        T1Col1 = new HtmlColumn(StrSerialNoTxt, 500,0);
                     else
                         T1Col1 = new HtmlColumn("", 500, 0);
                     T1Columns1.Add(T1Col1);
