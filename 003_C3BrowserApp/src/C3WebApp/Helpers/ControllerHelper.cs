@@ -126,9 +126,7 @@ namespace C3WebApp.Helpers
         }
         public static TestReport SignJSONFile(TestReport unsignedFile)
         {
-            // The signature covers the report without any signature info; verifying does the same.
-            unsignedFile.DigitalSignatureInfo = new DigitalSignature();
-            string serializedfile = JSONSerializer.Serialize(unsignedFile);
+            string serializedfile = SignedText(unsignedFile);
             JSONAuthentication jsonauth = new JSONAuthentication();
             unsignedFile.DigitalSignatureInfo.EncryptedHash256Bits = jsonauth.SignJSONFile(serializedfile);
             unsignedFile.DigitalSignatureInfo.TestToolPublicKey = JSONAuthentication._TesterPublicKey;
@@ -138,9 +136,24 @@ namespace C3WebApp.Helpers
         {
             JSONAuthentication jsonauth = new JSONAuthentication();
             DigitalSignature signature = signedFile.DigitalSignatureInfo;
-            signedFile.DigitalSignatureInfo = new DigitalSignature();
-            string serializedfile = JSONSerializer.Serialize(signedFile);
+            string serializedfile = SignedText(signedFile);
             return jsonauth.VerifyJSONFile_With_PublicKey(serializedfile, signature.EncryptedHash256Bits, signature.TestToolPublicKey);
+        }
+
+        /// <summary>
+        /// The text a report's signature covers, as the report module signs its JSON report: the
+        /// report indented, with an empty signature section, no declaration signature and no vendor
+        /// section (the module fills that after signing). The report keeps its vendor section.
+        /// </summary>
+        private static string SignedText(TestReport report)
+        {
+            string vendor = report.VendorSpecificInformation;
+            report.DigitalSignatureInfo = new DigitalSignature();
+            report.DigitalSignatureInfoESDF = null;
+            report.VendorSpecificInformation = null;
+            string text = Newtonsoft.Json.JsonConvert.SerializeObject(report, Newtonsoft.Json.Formatting.Indented);
+            report.VendorSpecificInformation = vendor;
+            return text;
         }
     }
 }
