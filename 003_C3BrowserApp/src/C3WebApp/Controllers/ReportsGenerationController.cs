@@ -218,7 +218,7 @@ namespace C3WebApp.Controllers
             {
                 return new ReportInputs()
                 {
-                    SavePath = _propertyBag.GetPropertyValue(PropertyItem.LatestRunPath)
+                    SavePath = FWAppObj.FWHost.DirTempreport
                 };
             }
             catch (Exception Ex)
