@@ -550,6 +550,8 @@ namespace QiDataModelTPR
             // Capture is stopped before the state changes and the data is saved, so no samples
             // arrive while the results are written.
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Stop_Service("QiSignalCapture");
+            // The plot shows the capture that the stop saved, so a trace save writes it.
+            ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.LoadSignalCaptureFile(FWAppObj.FWHost.DirSignalPath + "QiSignalCapture.grltrace");
             if (QIHelper.Custom_load_PTphase)
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomLoadinPTphaseEventAfterdetachAttach(false, 0);
             FWAppObj.FWHost.HostState = HostState.Stopped;
@@ -613,6 +615,8 @@ namespace QiDataModelTPR
         public string GetStopExerciserMPP()
         {
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Stop_Service("QiSignalCapture");
+            // The plot shows the capture that the stop saved, so a trace save writes it.
+            ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.LoadSignalCaptureFile(FWAppObj.FWHost.DirSignalPath + "QiSignalCapture.grltrace");
             FWAppObj.FWHost.HostState = HostState.Stopped;
             ResetExerciserConfigurations_MPP();
             ResetMPPTPRFlags();

@@ -185,6 +185,8 @@ namespace WelvoTra
         public string GetStopExerciserMPP()
         {
             QI_TesterCommCfg.GetTesterCommCfgObject().Stop_Service("QiSignalCapture");
+            // The plot shows the capture that the stop saved, so a trace save writes it.
+            ModuleHelperTPT.m_controllerHelper.m_c3EngineTPT.LoadSignalCaptureFile(FWAppObj.FWHost.DirSignalPath + "QiSignalCapture.grltrace");
             FWAppObj.FWHost.HostState = HostState.Stopped;
             if (FWAppObj.FWHost.EthernetConnectionStatus != EthernetConnectionState.Connected)
                 return "Tester communication was not established";

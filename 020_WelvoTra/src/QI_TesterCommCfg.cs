@@ -130,6 +130,9 @@ namespace WelvoTra
                 IsStreamerStopped = true;
                 FWAppObj.FWHost.StatusMessage = "";
                 m_StrmSrv.StopStreamer(m_StopServiceDelay, IOPDeatchHandle, false, testName);
+                // The capture is saved as the test's trace, as the TPR side does.
+                if (!CommonHelper.IsTestcasesavin)
+                    CommonHelper.GRLplot?.SaveTrace(FWAppObj.FWHost.DirSignalPath, testName);
                 if (isMainTest && !QIHelper.EnabledCustomModeTPT)
                     objTester?.ClearPrevTestCase();
                 fWApiResets();

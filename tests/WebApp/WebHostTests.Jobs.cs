@@ -175,7 +175,10 @@ namespace Tests.WebApp
                 // service before the back ends' folders moved under HOMEDRIVE=./).
                 new WritePacketDatatoFile();
                 // A capture of a Signal Strength and an Identification packet; its stop saves the
-                // trace, which the plot then shows.
+                // trace, which the plot then shows. No trace was loaded before, as after start.
+                string shown = FWAppObj.FWHost.AppDataFolder + "SignalFiles\\Temp";
+                if (Directory.Exists(shown))
+                    Directory.Delete(shown, true);
                 Send(client, HttpMethod.Put, api + "CustomAPIConfiguration_C3TPR/PuttStartCapture", "[]");
                 int before = FWAppObj.FWHost.PacketDataManager.QImsgList.Count;
                 server.QueueDmaData(DMAList.DMA0_QiPacketStream, QiPacketRecord(100000, 110000, 0x01, 0x80));
@@ -183,7 +186,6 @@ namespace Tests.WebApp
                 for (int i = 0; i < 100 && FWAppObj.FWHost.PacketDataManager.QImsgList.Count < before + 2; i++)
                     Thread.Sleep(50);
                 client.GetStringAsync(api + "CustomAPIConfiguration_C3TPR/GetStopExerciser").Wait();
-                Send(client, HttpMethod.Put, api + "Plot/PutLoadWaveformFile", JsonConvert.SerializeObject(new WaveformFile { FilePath = FWAppObj.FWHost.DirSignalPath + "QiSignalCapture.grltrace" }));
 
                 // Saving gives the shown trace with its packet file, and empties the packet list.
                 HttpResponseMessage saved = client.GetAsync(api + "Plot/GetSaveTraceFile/grltrace").Result;
@@ -242,6 +244,9 @@ namespace Tests.WebApp
                 Assert.NotNull(run);
                 string json = Send(client, HttpMethod.Post, api + "ReportViewer/PostJsonFilePath", new JArray(run["parentNodeReportsPath"][0]).ToString());
                 Assert.Equal("Report Pad", (string)JObject.Parse((string)JArray.Parse(json)[0])["TestExecutionDetails"]["ProjectId"]);
+                // The report's signature verifies, and the report inputs give the run's folder.
+                Assert.Equal("true", Send(client, HttpMethod.Post, api + "ReportViewer/PostVerifyJsonSign", (string)JArray.Parse(json)[0]));
+                Assert.Matches(@"Report Pad_.*Run\d", (string)JObject.Parse(client.GetStringAsync(api + "ReportsGeneration").Result)["savePath"]);
             });
         }
 
