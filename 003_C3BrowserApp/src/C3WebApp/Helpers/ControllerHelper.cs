@@ -143,16 +143,19 @@ namespace C3WebApp.Helpers
         /// <summary>
         /// The text a report's signature covers, as the report module signs its JSON report: the
         /// report indented, with an empty signature section, no declaration signature and no vendor
-        /// section (the module fills that after signing). The report keeps its vendor section.
+        /// section (the module fills that after signing). The report keeps its vendor section and
+        /// declaration signature.
         /// </summary>
         private static string SignedText(TestReport report)
         {
             string vendor = report.VendorSpecificInformation;
+            var esdf = report.DigitalSignatureInfoESDF;
             report.DigitalSignatureInfo = new DigitalSignature();
             report.DigitalSignatureInfoESDF = null;
             report.VendorSpecificInformation = null;
             string text = Newtonsoft.Json.JsonConvert.SerializeObject(report, Newtonsoft.Json.Formatting.Indented);
             report.VendorSpecificInformation = vendor;
+            report.DigitalSignatureInfoESDF = esdf;
             return text;
         }
     }
