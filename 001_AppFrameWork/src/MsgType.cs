@@ -4163,7 +4163,10 @@ namespace AppFrameWork
         , PTx_Report = 0xf0000ab
         , ExtendedPowerTransmitter_ExtendedCaps = 0xf0000ac
         , PowerLossAccounting_Params = 0xf0000ad
-        , EightBitReceivedPower = 0xf0000ae
+        , [PacketShortForm("RP8")]
+        [System.ComponentModel.Description("8 bit Received Power")]
+        [MessageLength(21.75)]
+        EightBitReceivedPower = _8_bit_Received_Power
         , EightbitRectifiedPower = 0xf0000af
         , ProprietaryOneByte = 0xf0000b0
         , ProprietaryByte = 0xf0000b1

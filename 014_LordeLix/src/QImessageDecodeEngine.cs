@@ -416,6 +416,7 @@ namespace LordeLix
                                     FWAppObj.FWHost.PacketDataManager.AddMessage(m);
                                 }
                                 SnifferDataRead(m, pdMsgStSpCwInd[i].iMsgInd);
+                                UpdatePowerChart(m);
                             }
                             else
                             {
@@ -3637,6 +3638,19 @@ namespace LordeLix
                 }
             }
             m_LogFiles.Clear();
+        }
+
+        /// <summary>
+        /// MP:TPT live power chart: the received power a receiver's packet reports, with the
+        /// packet's time stamp, under the power fields' descriptions.
+        /// </summary>
+        private void UpdatePowerChart(QIMsg msg)
+        {
+            QIMsgElement receivedPower = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Received_Power_Value);
+            if (FWAppObj.FWHost.AppMode != AppModule.MPP_TPT || receivedPower == null)
+                return;
+            AppFrameWork.PacketStreaming.PowerData.PowerDataModelHelperMtds.UpdatePowerChartDataPointsIntoList(EnumHelper.GetEnumDescription(PowerFieldTPT.Timestamp, true), msg.dStartTime.ToString());
+            AppFrameWork.PacketStreaming.PowerData.PowerDataModelHelperMtds.UpdatePowerChartDataPointsIntoList(EnumHelper.GetEnumDescription(PowerFieldTPT.ReceivedPower, true), receivedPower.DecodedVal.ToString());
         }
 
         private Dictionary<object, string> GetPowerFields(List<iMsg> MsgList, ref double previousDCCurrent)

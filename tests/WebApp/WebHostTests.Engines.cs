@@ -382,7 +382,7 @@ namespace Tests.WebApp
         /// the end-of-packet byte, which holds the number of pad zeros, and the twelve 0xFF code
         /// word and four bytes more, as for TestStatusRecord.
         /// </summary>
-        private static byte[] QiPacketRecord(ulong startTicks, ulong endTicks, byte header, params byte[] message)
+        internal static byte[] QiPacketRecord(ulong startTicks, ulong endTicks, byte header, params byte[] message)
         {
             List<byte> packet = new List<byte> { header };
             packet.AddRange(message);
