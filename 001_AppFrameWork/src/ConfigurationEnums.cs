@@ -12,7 +12,7 @@ namespace AppFrameWork
         Access_SD_Card = 0,
         Disable_SD_Card = 1,
         FW_FPGA_FullReset = 2
-        , Custom_2 = 3
+        , Custom_2 = FW_FPGA_FullReset
     }
 
     public enum FrameworkStyle

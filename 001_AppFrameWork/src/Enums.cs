@@ -352,9 +352,13 @@ namespace AppFrameWork
         Tx_WPCV1_3_NFC = 290,
         Tx_WPCV1_5_MFI = 293,
         Tx_WPCV1_5_NFC = 292,
+        [Description("FOD 2.0 PA")]
         FOD_2_0_PA = 294,
+        [Description("FOD 2.0 CA")]
         FOD_2_0_CA = 295,
+        [Description("FOD 1.3")]
         FOD_1_3 = 296,
+        [Description("Thermomux Stand Alone")]
         ThermomuxStandAlone = 297,
         MOI_ORIGINAL = 298,
         MOI_V_1_3 = 299,

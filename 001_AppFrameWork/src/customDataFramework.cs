@@ -183,8 +183,8 @@ namespace AppFrameWork
         /// </summary>
         None
         , NONE = None
-        , User = 3
-        , Reset_Tester = 4
+        , [Description("Power Cycle Controller")] User = PowerCycleC3
+        , [Description("Reset Controller")] Reset_Tester = ResetFirmware
     }
 
     /// <summary>
@@ -959,24 +959,34 @@ namespace AppFrameWork
         V_2_2_15W_25W_BPPPS = 19,
         V_2_1_App = 20,
         V_2_2_15W_BPPPS = 21,
-        V_2_1_EPP = 22,
+        [Description("V_2.1")]
+        V_2_1_EPP = V_2_1,
         Customrev1x = 23,
         Custom_156 = 24,
         Custom_19 = 25,
         Custom_219 = 26,
         Custom_172 = 27,
         Custom_227 = 28,
-        Ver1_2_4 = 29,
-        Ver1_3_3_LongQual = 30,
-        Ver1_3 = 31,
-        MPP_PTx = 32,
+        [Description("V_1.2.4")]
+        Ver1_2_4 = V_1_2_4,
+        [Description("V_1.3.3")]
+        Ver1_3_3_LongQual = V_1_3_3,
+        [Description("V_1.3")]
+        Ver1_3 = V_1_3,
+        [Description("MPP")]
+        MPP_PTx = MPP,
         MPP_PRx = 33,
         MPE_PRx = 34,
-        Ver2_0_0 = 35,
-        Ver2_0_1 = 36,
-        Ver2_1 = 37,
-        MPE_PTx = 38,
-        Ver2_3_1 = 39,
+        [Description("V_2.0.0")]
+        Ver2_0_0 = V_2_0_0,
+        [Description("V_2.0.1")]
+        Ver2_0_1 = V_2_0_1,
+        [Description("V_2.1")]
+        Ver2_1 = V_2_1,
+        [Description("Technology Development")]
+        MPE_PTx = Technology_Development,
+        [Description("V_2.3.1")]
+        Ver2_3_1 = V_2_3_1,
         V_1_2_1 = 40,
         V_1_2_2 = 41,
         V_1_3_0_Ver = 42,

@@ -337,7 +337,7 @@ namespace QiDataModelTPR
         {
             ControllerSettings controllerSetting = EnumHelper.GetEnumBasedOnAttribute<ControllerSettings>(SelectedControllerSetting, TestCaseAttributes.fullname);
             QIAPIEngine m_controllerAPI = QIAPIEngine.GetQIAPIEngine(false);
-            // A setting string that matches neither option does nothing.
+            // A setting string that matches neither option reads as the zero member, User.
             if (controllerSetting == ControllerSettings.User)
                 m_controllerAPI.m_CommonAPIcontroller.SetControllerConfiguration(ControllerConfigEnum.Custom_2);
             if (controllerSetting == ControllerSettings.Reset_Tester)

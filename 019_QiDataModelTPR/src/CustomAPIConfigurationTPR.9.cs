@@ -475,15 +475,15 @@ namespace QiDataModelTPR
         {
             // An unrecognised SpecMode leaves CustomVer and DecodedAppmode unchanged, yet still
             // reaches the version push below. Only 2.3.1 also sends Spec_Version straight away.
-            if (SpecMode == "1.3") { QIHelper.CustomVer = CustomModeVersion.Ver1_3; DecodeHelper.DecodedAppmode = QIAppMode.TPPR1_3; }  //QCRD-174457-3.1.1
-            else if (SpecMode == "1.2.4") { QIHelper.CustomVer = CustomModeVersion.Ver1_2_4; DecodeHelper.DecodedAppmode = QIAppMode.TPP1_2_4; }
-            else if (SpecMode == "1.3.3") { QIHelper.CustomVer = CustomModeVersion.Ver1_3_3_LongQual; DecodeHelper.DecodedAppmode = QIAppMode.TPPR1_3_3; }
-            else if (SpecMode == "2.0.0") { QIHelper.CustomVer = CustomModeVersion.Ver2_0_0; DecodeHelper.DecodedAppmode = QIAppMode.TPTR2_0_0; }
-            else if (SpecMode == "2.0.1") { QIHelper.CustomVer = CustomModeVersion.Ver2_0_1; DecodeHelper.DecodedAppmode = QIAppMode.TPTR2_0_1; }
-            else if (SpecMode == "2.1") { QIHelper.CustomVer = CustomModeVersion.Ver2_1; DecodeHelper.DecodedAppmode = QIAppMode.TPTR2_1; }
-            else if (SpecMode == "MPP") { QIHelper.CustomVer = CustomModeVersion.MPP_PTx; DecodeHelper.DecodedAppmode = QIAppMode.TPT; }
-            else if (SpecMode == "Technology Development") { QIHelper.CustomVer = CustomModeVersion.MPE_PTx; DecodeHelper.DecodedAppmode = QIAppMode.TD; }
-            else if (SpecMode == "2.3.1") { QIHelper.CustomVer = CustomModeVersion.Ver2_3_1; DecodeHelper.DecodedAppmode = QIAppMode.TPT_2_3_1; testerAPI.ObjTesterAPI.ObjCommonAPILib.Spec_Version(QIAppMode.TPT_2_3_1,false); }
+            if (SpecMode == "1.3") { QIHelper.CustomVer = CustomModeVersion.Ver1_3; DecodeHelper.DecodedAppmode = QIAppMode.V_1_3; }  //QCRD-174457-3.1.1
+            else if (SpecMode == "1.2.4") { QIHelper.CustomVer = CustomModeVersion.Ver1_2_4; DecodeHelper.DecodedAppmode = QIAppMode.V_1_2_4; }
+            else if (SpecMode == "1.3.3") { QIHelper.CustomVer = CustomModeVersion.Ver1_3_3_LongQual; DecodeHelper.DecodedAppmode = QIAppMode.V_1_3_3; }
+            else if (SpecMode == "2.0.0") { QIHelper.CustomVer = CustomModeVersion.Ver2_0_0; DecodeHelper.DecodedAppmode = QIAppMode.V_2_0_0; }
+            else if (SpecMode == "2.0.1") { QIHelper.CustomVer = CustomModeVersion.Ver2_0_1; DecodeHelper.DecodedAppmode = QIAppMode.V_2_0_1; }
+            else if (SpecMode == "2.1") { QIHelper.CustomVer = CustomModeVersion.Ver2_1; DecodeHelper.DecodedAppmode = QIAppMode.V_2_1; }
+            else if (SpecMode == "MPP") { QIHelper.CustomVer = CustomModeVersion.MPP_PTx; DecodeHelper.DecodedAppmode = QIAppMode.MPP; }
+            else if (SpecMode == "Technology Development") { QIHelper.CustomVer = CustomModeVersion.MPE_PTx; DecodeHelper.DecodedAppmode = QIAppMode.Technology_Development; }
+            else if (SpecMode == "2.3.1") { QIHelper.CustomVer = CustomModeVersion.Ver2_3_1; DecodeHelper.DecodedAppmode = QIAppMode.V_2_3_1; testerAPI.ObjTesterAPI.ObjCommonAPILib.Spec_Version(QIAppMode.V_2_3_1,false); }
             // The version is pushed only when there is no Ethernet connection, and never for the
             // MPP/MPE PRx or MPP_PTx versions.
             if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.NoConnection)

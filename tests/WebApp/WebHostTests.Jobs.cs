@@ -359,6 +359,38 @@ namespace Tests.WebApp
             });
         }
 
+        [Fact]
+        public void SpecModeReadsBackAsPut()
+        {
+            WithConnectedTprHost((client, api, server) =>
+            {
+                QIAppMode mode = DecodeHelper.DecodedAppmode;
+                CustomModeVersion version = LordeLix.QIHelper.CustomVer;
+                try
+                {
+                    Send(client, HttpMethod.Put, api + "CustomAPIConfiguration_C3TPR/PutSelectedQiSpecMode/2.0.1", "");
+                    Assert.Equal("2.0.1", client.GetStringAsync(api + "CustomAPIConfiguration_C3TPR/GetSelectedQiSpecMode").Result);
+                }
+                finally
+                {
+                    DecodeHelper.DecodedAppmode = mode;
+                    LordeLix.QIHelper.CustomVer = version;
+                }
+            });
+        }
+
+        [Fact]
+        public void ControllerSettingsArePutByTheNamesListed()
+        {
+            WithConnectedTprHost((client, api, server) =>
+            {
+                string[] settings = JsonConvert.DeserializeObject<string[]>(client.GetStringAsync(api + "CustomAPIConfiguration_C3TPR/GetControllerSettings").Result);
+                Assert.Equal(new[] { "Power Cycle Controller", "Reset Controller" }, settings);
+                Send(client, HttpMethod.Put, api + "CustomAPIConfiguration_C3TPR/PutControllerSettings?SelectedControllerSetting=" + Uri.EscapeDataString(settings[0]), "");
+                Assert.True(server.Registers.ContainsKey(TesterCommand.SetControllerConfiguration));
+            });
+        }
+
         /// <summary>
         /// Starts the tester stand-in and the back end (C3:TPR) on loopback, connects to the stand-in
         /// through the connection route and runs the job against the API root. The host state is the
