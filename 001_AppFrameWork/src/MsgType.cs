@@ -65,6 +65,10 @@ namespace AppFrameWork
         [PacketShortForm("SIG")]
         [System.ComponentModel.Description("Signal strength")]
         [MessageLength(21.75)]
+        SIG_STRENGTH = Signal_Strength,
+        [PacketShortForm("SIG")]
+        [System.ComponentModel.Description("Signal strength")]
+        [MessageLength(21.75)]
         SignalStrengthPacket = Signal_Strength,
         [PacketShortForm("SIG")]
         [System.ComponentModel.Description("Signal strength")]
@@ -324,10 +328,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Control Error")]
         [MessageLength(21.75)]
         msgTypeCE = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        SIG_STRENGTH = Control_Error,
         [PacketShortForm("CE")]
         [System.ComponentModel.Description("Control Error")]
         [MessageLength(21.75)]

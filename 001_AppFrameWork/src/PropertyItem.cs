@@ -180,7 +180,7 @@ namespace AppFrameWork
         , LCDDisplayPSUnSignPSSStatus = 256
         , DUTserialNumber = DUT_SerialNumber
         , EnableLossTable = Enable_LossTable
-        , MessageBoxResponse = 116
+        , MessageBoxResponse = C3_BB_FW_VERSION
         , ShortFWversion = 117
         , BMCSerial = 118
         , ShowDMXControl = 119

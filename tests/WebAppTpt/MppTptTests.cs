@@ -1,7 +1,11 @@
 using System;
+using System.Net;
+using System.Net.Http;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
+using AppFrameWork;
 using Newtonsoft.Json.Linq;
 using WelriNo;
 using Xunit;
@@ -21,7 +25,8 @@ namespace Tests.WebAppTpt
         [Fact]
         public void PacketSequenceOfBothFrequenciesGoesToTheTesterAndReadsBack()
         {
-            string phases = "{\"PingPhase\":[{\"msgType\":\"Signal_Strength\",\"PayLoad\":\"0x80\",\"packetCount\":1}],"
+            // The packet's type is the model's default, signal strength.
+            string phases = "{\"PingPhase\":[{\"PayLoad\":\"0x80\",\"packetCount\":1}],"
                 + "\"ConfigPhase\":[],\"NegotiationPhase\":[],\"CalibrationPhase\":[],\"PowerTxPhase\":[],\"RunTime\":[]}";
             m_app.Put("/api/CustomAPIConfiguration_MPPTPT/PutPacketInformationMppTptModel",
                 "{\"freqModels\":[{\"freqName\":\"128\",\"PhaseModels\":" + phases + "},{\"freqName\":\"360\",\"PhaseModels\":" + phases + "}]}");
@@ -29,9 +34,28 @@ namespace Tests.WebAppTpt
 
             JObject packets = JObject.Parse(m_app.Get("/api/CustomAPIConfiguration_MPPTPT/GetDefaultMPPTPTPackets"));
             Assert.Equal("0x80", (string)packets["360"][0]["payLoad"]);
+            Assert.Equal(MsgType.Signal_Strength, (MsgType)Enum.Parse(typeof(MsgType), (string)packets["128"][0]["msgType"]));
             Assert.True(m_app.Tester.Registers.ContainsKey(TesterCommand.PacketConfiguration));
             Assert.Equal("true", count);
             Assert.Equal(2.5, BitConverter.ToDouble(m_app.Tester.Registers[TesterCommand.C3EPPTPTCountConfiguration], 0));
+        }
+
+        [Fact]
+        public void FirmwareUpdateAsksWithTheTestersPpsVersion()
+        {
+            Task<HttpResponseMessage> update = m_app.Client.GetAsync(m_app.BaseUrl + "/api/App/GetUpdateFirmware");
+            string versionPrompt = null;
+            for (int i = 0; i < 300 && !update.IsCompleted; i++, Thread.Sleep(200))
+            {
+                JObject box = JObject.Parse(m_app.Get("/api/App/GetMessageBox"));
+                if (!(bool)box["isValid"]) continue;
+                if (((string)box["message"]).Contains("Tester available")) versionPrompt = (string)box["message"];
+                m_app.Put("/api/App/PutMessageBoxResponse", "{\"ResponseButton\":\"OK\"}");
+            }
+
+            Assert.True(update.Wait(30000));
+            Assert.Equal(HttpStatusCode.OK, update.Result.StatusCode);
+            Assert.Contains("Tester available PPS Firmware version is " + m_app.Tester.EloadVersion, versionPrompt);
         }
 
         [Fact]
