@@ -119,6 +119,9 @@ namespace MelreVan
         READY = 0,
         BUSY = 1,
         ERROR = 2,
+        // The back end sends its state by name, under these other names of the same states.
+        IDLE_READY = READY, Standby = READY, Idle = READY, FREE = READY, ReadyToConf = READY, IsIdle = READY, Stopped = READY,
+        Running = BUSY, Executing = BUSY, In_Test = BUSY, IsBusy = BUSY, TESTEXEC = BUSY, TEST_EXECUTING = BUSY, TestCaseRunning = BUSY, TestExecInProg = BUSY,
     }
     public enum EloadMode
     {
