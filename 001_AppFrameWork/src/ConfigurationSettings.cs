@@ -134,6 +134,20 @@ namespace AppFrameWork
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.Enable_CalibLibrary_DebugLog.ToString(), false, "Enable this field to log the calibration library debug log into DebugLogger_Sysdata.log "));
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.IsCrossingThresholdMethodRequired.ToString(), true, "Is Crossing Threshold Method Required for Eye test case"));
                 Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.Enable_Impedance_Chart.ToString(), true, "To enable/disable the Impedance Chart"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.Always_Save_Charts_in_Reports.ToString(), true, "All : Answer the impedance chart with its data for the reports [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.Demodulation.ToString(), false, "All : Decode the FSK packets of a loaded scope wfm file [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.QI_BPP_MODIFIED.ToString(), false, "All : Decode received power against 5 W [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.CloakVoltageAsPerVrectRecommendation.ToString(), false, "MPP-TPR : Cloak voltage threshold as per the Vrect recommendation [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.EnableShowPotentialPower.ToString(), false, "MPP-TPR : Skip the potential load power validation [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.VelocityTweakComplianceMPP.ToString(), false, "MPP-TPR : Velocity tweak in the load step and load dump tests [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.FSKPlotCaptureDebugMode.ToString(), false, "MPP-TPR : Save the FSK capture of each packet in TD_1_9_5 [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.StoreSignalCapturedFromOscope.ToString(), false, "MPP-TPR : Store the signal captured from the oscilloscope [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.UseSignalCaptureFile.ToString(), false, "MPP-TPR : Use a saved signal capture file in the FSK tests [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.Domino_DebugModeOn.ToString(), false, "MPP-TPR : Debug mode of the valmedex FSK test [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.ASK_EyeYthMethod.ToString(), false, "MPP-TPT : Curve method Y threshold for the ASK eye of a capture file [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.CurveMethodYthPermanentlyEnable.ToString(), false, "MPP-TPT : Curve method Y threshold for every ASK eye [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.CLOCK_RECOVERY_REF.ToString(), false, "MPP-TPT : Clock recovery reference for the eye horizontal measurements [INPUT: boolean]"));
+                Theconfigurations.Add(new AppConfigurationItem(ConfigurationItem.IsMicroprobesSetup.ToString(), false, "MPP-TPT : ASK eye captured with microprobes [INPUT: boolean]"));
                 // Serialises the whole list as a JSON array of objects with
                 // Configuration_Parameter, Value and Comments fields, which is the shape
                 // LoadCfgProperty reads back.

@@ -329,7 +329,7 @@ namespace AppFrameWork
         , ASK_SignalAnalyzer_EnableTuningMode = 294
         , SaveCSVLogData = 296
         , isCommonChkReq = 297
-        , PRx_Accuracy = 298
+        , PRx_Accuracy = PRxLoadLimitTolInPercentage
         , TMeasured_To_Excel = 332
         , IsCaptureTrace = 299
         , KeepTheGrlEyeInfoTraceFileAfterTest = 300

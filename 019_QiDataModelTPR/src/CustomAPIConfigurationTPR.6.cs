@@ -360,11 +360,11 @@ namespace QiDataModelTPR
                 }
 
                 // The configuration file overrides the modulation values only on board revision 1
-                // with the MppPowerTxCoilModulation option set.
-                if (FWAppObj.FWHost.RTDataManager.mppTprBoardRev == 1 && FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.MppPowerTxCoilModulation, false))
+                // with the REV1 modulation option (Enable_MPPTPR_FE_REV1_ModulationConfig) set.
+                if (FWAppObj.FWHost.RTDataManager.mppTprBoardRev == 1 && FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.Enable_MPPTPR_FE_REV1_ModulationConfig, false))
                 {
-                    int custom128CoilModVal = (int)FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.Custom128CoilModVal, false);
-                    int custom360CoilModVal = (int)FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.Custom360CoilModVal, false);
+                    int custom128CoilModVal = (int)FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.CoilModulation_128kHz, false);
+                    int custom360CoilModVal = (int)FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.CoilModulation_360kHz, false);
                     testerAPI.ObjTesterAPI.configureMPP_Modulation(true, (MPP_Coil_Modulation)custom128CoilModVal, (MPP_Coil_Modulation)custom360CoilModVal);
                 }
                 else

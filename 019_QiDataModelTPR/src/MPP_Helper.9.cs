@@ -374,14 +374,14 @@ namespace QiDataModelTPR
         }
 
         /// <summary>
-        /// Runs only when LogCoilChannelData is enabled in the configuration; rows are appended to
+        /// Runs only when EnableCoilVoltLogIntoCSV is enabled in the configuration; rows are appended to
         /// LogCoilChnlData.csv, never overwritten.
         /// </summary>
         public void LogCoilChnlData(double starttime, double stoptime, string measurementCnt = "")
         {
             try
             {
-                if ((dynamic)FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.LogCoilChannelData, false))
+                if ((dynamic)FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.EnableCoilVoltLogIntoCSV, false))
                 {
                     double chunkTime = 0;
                     // Widens the window by one time unit on each side so chunks at the edges are

@@ -158,7 +158,7 @@ namespace QiDataModelTPR
                 objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.Calibration_Assertions(true);//MPP Simple mode & compliance calibration assertion suppress
                 objtesterComm.objTester.ObjTesterAPI.AttachDetachMethodSelection(AttachDetachSelection.UseXconManual);
                 objtesterComm.objTester.ObjTesterAPI.AttachDetachThresholdConfig(AttachDetachSelection.UseXconManual, Convert.ToInt32(FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.S20XPosnMin)), Convert.ToInt32(FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.S20XPosnMax)));
-                objtesterComm.objTester.ObjTesterAPI.Configure_Forced_PCH(FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.MppPCHEnabled));
+                objtesterComm.objTester.ObjTesterAPI.Configure_Forced_PCH(FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.EnableForcedPCH));
             }
 
 
@@ -2899,6 +2899,10 @@ namespace QiDataModelTPR
                 // EPP_1_3_1. These two differ.
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.currentQIAppmode, typeof(QIAppMode), QIAppMode.EPP_PPP_1_3_4_0, QIAppMode.EPP_1_3_1));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Only_ThermomuxDevMode, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.AutomationMode, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CommunicationMode, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ETs_QiConfigFile, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ReadGUIDropdownItem, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastUserSelectedQIAppMode, typeof(QIAppMode), QIAppMode.V_1_2_4, QIAppMode.V_1_2_4));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.AssertionMsgEnableFopXCycleCount, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.AppMode, typeof(bool), false, false));

@@ -2122,6 +2122,14 @@ namespace WelvoTra
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.ReportQiSpecAssertions, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.LoadModulationUsingFPGATPT, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.load_modlock, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.IsV2, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.Is_LS_MPP, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.TErrOFFVal1, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.en_intopt_phase, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.isCommonChkReq, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.tpt_sent_digital_ping, typeof(bool), false, false));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.ASK_SignalAnalyzer_Dialog_MovingAverage, typeof(int), 0, 0));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.PRxLoadLimitTolInPercentage, typeof(int), 5, 5));
             }
             catch (Exception)
             {

@@ -54,10 +54,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                     if (this.testCase.TestResultObject.m_IsSelected == true)
                     {
                         CoilType voltagecoil = CoilType.TPR1;
-                        // The packet logging time from the configuration is passed to the RPCB
-                        // before the session starts, so capture timing follows the configured
-                        // value.
-                        int packetlog = (int)FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.RTD_QIPKTTime);
+                        // The RPCB value from the configuration is passed to the tester before
+                        // the session starts.
+                        int packetlog = (int)FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.RPCB);
                         ObjComm.objTester.ObjTesterAPI.configureRPCB(packetlog);
                         ObjComm.startTestCase_MPP(9, voltagecoil, MPP_TestCase_Phase.PowerTransfer, true, true);
 
