@@ -180,7 +180,7 @@ namespace AppFrameWork
         , LCDDisplayPSUnSignPSSStatus = 256
         , DUTserialNumber = DUT_SerialNumber
         , EnableLossTable = Enable_LossTable
-        , MessageBoxResponse = 116
+        , MessageBoxResponse = C3_BB_FW_VERSION
         , ShortFWversion = 117
         , BMCSerial = 118
         , ShowDMXControl = 119
@@ -329,7 +329,7 @@ namespace AppFrameWork
         , ASK_SignalAnalyzer_EnableTuningMode = 294
         , SaveCSVLogData = 296
         , isCommonChkReq = 297
-        , PRx_Accuracy = 298
+        , PRx_Accuracy = PRxLoadLimitTolInPercentage
         , TMeasured_To_Excel = 332
         , IsCaptureTrace = 299
         , KeepTheGrlEyeInfoTraceFileAfterTest = 300
