@@ -51,6 +51,13 @@ namespace WelvoTra
             return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double value) ? value : 0;
         }
 
+        /// <summary>A choice from one of the screen's option lists ("512 kHz", "Phase") as its position in that list; any other text as ToByte reads it.</summary>
+        private static byte ToByte(string selection, List<string> options)
+        {
+            int index = options == null ? -1 : options.IndexOf(selection);
+            return index >= 0 ? (byte)index : ToByte(selection);
+        }
+
         /// <summary>Sends the packets of every phase of one frequency to the tester, in phase order.</summary>
         private void ConfigurePacketSequence(string freq, QiTptControllerInfoModel phases)
         {
@@ -482,11 +489,14 @@ namespace WelvoTra
         public void PutTPTCoilConfiguration(QiDataResultsModel.UIModels.TptCoilConfiguration tptCoilConfig)
         {
             QIHelper.IsAutoCoilDetectionEnabled = tptCoilConfig.EnableCoilDetection;
-            CoilType coilType = EnumHelper.GetEnumBasedOnAttribute<CoilType>(tptCoilConfig.configcoilType ?? "");
+            // The defaults route offers the coil's name ("TPT_MPP1"), the spec-mode lists its description ("TPT#MPP4").
+            CoilType coilType;
+            if (!Enum.TryParse(tptCoilConfig.configcoilType, out coilType))
+                coilType = EnumHelper.GetEnumBasedOnAttribute<CoilType>(tptCoilConfig.configcoilType ?? "");
             testerAPI.CoilSelection(coilType, true);
             testerAPI.ObjTesterAPI.ObjCommonAPILib.SendCommand(TesterCommand.CoilModulationSelection, tptCoilConfig.HalfBridgeVoltage, tptCoilConfig.FullBridgeVoltage,
-                ToByte(tptCoilConfig.configFskDepth), ToByte(tptCoilConfig.configFskCycles), tptCoilConfig.FskCyclesOffset, tptCoilConfig.FskCyclesSum,
-                ToByte(tptCoilConfig.configcoilDemodConfig), tptCoilConfig.openLoopFrequency, tptCoilConfig.openLoopDutyCycle);
+                ToByte(tptCoilConfig.configFskDepth), ToByte(tptCoilConfig.configFskCycles, tptCoilConfig.FskCycles), tptCoilConfig.FskCyclesOffset, tptCoilConfig.FskCyclesSum,
+                ToByte(tptCoilConfig.configcoilDemodConfig, tptCoilConfig.coilDemodConfig), tptCoilConfig.openLoopFrequency, tptCoilConfig.openLoopDutyCycle);
         }
 
         public void PutInverterConfiguration(QiDataResultsModel.UIModels.InverterConfiguration invConfig)
@@ -623,7 +633,11 @@ namespace WelvoTra
 
         public void Put_CloakEntryReasonConfig(string cloakRsn)
         {
-            testerAPI.ObjTesterAPI.PutCloakEntryReason_TPT(EnumHelper.GetEnumBasedOnAttribute<CloakReason>(cloakRsn ?? ""));
+            // The route's path gives the reason's number ("2"), as the TPR route does; a description also serves.
+            if (int.TryParse(cloakRsn, out int reason))
+                Put_CloakEntryReasonConfig(reason);
+            else
+                testerAPI.ObjTesterAPI.PutCloakEntryReason_TPT(EnumHelper.GetEnumBasedOnAttribute<CloakReason>(cloakRsn ?? ""));
         }
 
         public void Put_CloakExitTypeConfig()

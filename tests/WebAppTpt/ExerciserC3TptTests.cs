@@ -25,6 +25,7 @@ namespace Tests.WebAppTpt
             byte[] coil = m_app.Tester.Registers[TesterCommand.CoilModulationSelection];
             Assert.Equal(12, System.BitConverter.ToInt32(coil, 0));
             Assert.Equal(19, System.BitConverter.ToInt32(coil, 4));
+            Assert.Equal((int)global::AppFrameWork.CoilType.TPT_2, System.BitConverter.ToInt32(m_app.Tester.Registers[TesterCommand.CoilSelection], 0));
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
+using AppFrameWork;
 using Newtonsoft.Json.Linq;
 using WelriNo;
 using Xunit;
@@ -32,6 +33,21 @@ namespace Tests.WebAppTpt
             Assert.True(m_app.Tester.Registers.ContainsKey(TesterCommand.PacketConfiguration));
             Assert.Equal("true", count);
             Assert.Equal(2.5, BitConverter.ToDouble(m_app.Tester.Registers[TesterCommand.C3EPPTPTCountConfiguration], 0));
+        }
+
+        [Fact]
+        public void CoilAndCloakChoicesTheRoutesOfferGoToTheTester()
+        {
+            // The coil by the name the defaults route offers, FSK cycles and demodulation by their option text.
+            m_app.Put("/api/CustomAPIConfiguration_MPPTPT/PutTPTCoilConfiguration/true",
+                "{\"configcoilType\":\"TPT_MPP1\",\"configFskCycles\":\"512 kHz\",\"configcoilDemodConfig\":\"Phase\"}");
+            m_app.Put("/api/CustomAPIConfiguration_MPPTPT/Put_CloakEntryReasonConfig/2");
+
+            Assert.Equal((int)CoilType.TPT_MPP1, BitConverter.ToInt32(m_app.Tester.Registers[TesterCommand.CoilSelection], 0));
+            byte[] modulation = m_app.Tester.Registers[TesterCommand.CoilModulationSelection];
+            Assert.Equal(3, modulation[9]);
+            Assert.Equal(2, modulation[26]);
+            Assert.Equal((int)CloakReason.Thermally_Constrained, BitConverter.ToInt32(m_app.Tester.Registers[TesterCommand.PutCloakEntryReason_TPT], 0));
         }
 
         [Fact]
