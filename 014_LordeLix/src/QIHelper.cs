@@ -91,10 +91,11 @@ namespace LordeLix
             return value != 0 ? value : defaultValue;
         }
 
-        /// <summary>True when the custom mode is one of the MPP power profiles.</summary>
+        /// <summary>True when the custom mode is one of the MPP power profiles: the MP:TPR exerciser, whose
+        /// spec-mode route sets only MPP custom modes, or one of the MPP profiles by name.</summary>
         public static bool IsMPPCustomMode()
         {
-            return CustomVer == CustomModeVersion.MPP || CustomVer == CustomModeVersion.MPP15 || CustomVer == CustomModeVersion.MPP25
+            return FWAppObj.FWHost.AppMode == AppModule.MPP_TPR || CustomVer == CustomModeVersion.MPP || CustomVer == CustomModeVersion.MPP15 || CustomVer == CustomModeVersion.MPP25
                 || CustomVer == CustomModeVersion.APP || CustomVer == CustomModeVersion.APP15 || CustomVer == CustomModeVersion.APP25
                 || CustomVer == CustomModeVersion.MPCPE || CustomVer == CustomModeVersion.MPCPM;
         }

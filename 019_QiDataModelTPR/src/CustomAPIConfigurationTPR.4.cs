@@ -21,7 +21,7 @@ namespace QiDataModelTPR
                 testerAPI.ObjTesterAPI.AutoUpdate_SRQ_egpl(false);
             // Force mode is switched on again whenever the configuration file enables it, so the
             // reset leaves it in that state.
-            if (FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.ForceModeEnable, false))
+            if (FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.EnableForcedMode, false))
                 testerAPI.ObjTesterAPI.ConfigureMPP_ForceMode(true);
             if (LordeLix.QIHelper.isVoltageLoopEnable)
             {
@@ -246,7 +246,7 @@ namespace QiDataModelTPR
 
         public ExerciserRetainValueModel ReturnRetailedExerciserProps()
         {
-            object value = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.ExerciserRetainValue);
+            object value = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.RetainValues);
             return (ExerciserRetainValueModel)value;
 
 

@@ -66,13 +66,22 @@ namespace Tests.WebApp
                     }
                     Assert.Equal("Connected", info.TesterStatus);
 
+                    // The modulator values the Get route answers are taken back and reach the tester with the 360 kHz sequence.
+                    string modulator = client.GetStringAsync(api + "CustomAPIConfiguration_MPPTPR/GetModulatorValues/128").Result;
+                    client.PutAsync(api + "CustomAPIConfiguration_MPPTPR/PutModulatorValues/128", new StringContent(modulator, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+                    client.PutAsync(api + "CustomAPIConfiguration_MPPTPR/PutPacketInformationMppTprModel", new StringContent("{\"freqModels\":[{\"freqName\":\"128\"},{\"freqName\":\"360\"}]}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+                    byte[] modulation = server.Registers[TesterCommand.configureMPP_Modulation];
+                    Assert.Equal((int)MPP_Coil_Modulation._33nF, BitConverter.ToInt32(modulation, 1));
+                    Assert.Equal((int)MPP_Coil_Modulation.ASK_DC_Mod, BitConverter.ToInt32(modulation, 5));
+
                     int framesBefore = server.Received.Count;
                     HttpResponseMessage started = client.PutAsync(api + "CustomAPIConfiguration_MPPTPR/PutStartExerciser?listOfMeasurementChannel=0", new StringContent("", Encoding.UTF8, "application/json")).Result;
                     Assert.True(started.IsSuccessStatusCode);
                     Assert.Equal(HostState.Running, AppState(client, api));
                     Assert.True(server.Received.Count > framesBefore);
 
-                    client.GetAsync(api + "CustomAPIConfiguration_MPPTPR/GetStopExerciser").Result.EnsureSuccessStatusCode();
+                    // The stop answers the saved capture's folder.
+                    Assert.Contains("EM_SignalCapture", client.GetStringAsync(api + "CustomAPIConfiguration_MPPTPR/GetStopExerciser").Result);
                     Assert.Equal(HostState.Stopped, AppState(client, api));
                 }
                 finally

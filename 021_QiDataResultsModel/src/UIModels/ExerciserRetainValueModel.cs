@@ -30,7 +30,7 @@ namespace QiDataResultsModel.UIModels
                     if (GetvalueIfAval != value)
                     {
                         ExerciserRetainValues[key] = value;
-                        FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.ExerciserRetainedVar, this);//push to frame work
+                        FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.RetainValues, this);//push to frame work
                     }
 
                 }
@@ -38,7 +38,7 @@ namespace QiDataResultsModel.UIModels
                 {
                     // A new key is added and pushed straight away.
                     ExerciserRetainValues.Add(key, value);
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.ExerciserRetainedVar, this);//push to frame work
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.RetainValues, this);//push to frame work
                 }
 
             }
