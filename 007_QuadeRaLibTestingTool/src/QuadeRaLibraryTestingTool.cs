@@ -763,8 +763,8 @@ namespace QuadeRaLibTestingTool
         {
             
             lblUnitsupdate.Text = "mA";
-            // Divides the coil voltage by the coil's default load in ohms.
-            double load = dCoilVoltage / GetSetLoadValues(coil);
+            // The coil voltage over the coil's default load in ohms, in mA (7 V and 32 ohms give 218.75).
+            double load = dCoilVoltage / GetSetLoadValues(coil) * 1000;
             textboxloadupdate.Text = load.ToString();
         }
 
