@@ -66,37 +66,37 @@ namespace AppFrameWork
         READY,
         BUSY,
         ERROR
-        , NotRunning = 10
+        , NotRunning = READY
         , InProgress = 14
         , IDLE_READY = READY
-        , TestCaseRunning = 28
+        , TestCaseRunning = BUSY
         , Standby = READY
         , TRANSFERPOWER = 22
-        , IsIdle = 20
+        , IsIdle = READY
         , STANDBY = READY
         , Busy = BUSY
         , Idle = READY
         , Ready = READY
-        , HOME = 24
+        , HOME = READY
         , RUNSTATE = 5
         , FREE = READY
-        , TEST_EXECUTING = 6
-        , TESTEXEC = 17
-        , TestExecInProg = 27
-        , Stopped = 11
-        , Executing = 8
+        , TEST_EXECUTING = BUSY
+        , TESTEXEC = BUSY
+        , TestExecInProg = BUSY
+        , Stopped = READY
+        , Executing = BUSY
         , Tx = 18
-        , Running = 9
+        , Running = BUSY
         , CONFIGSTATE = 4
         , RUNNING = Running
-        , In_Test = 12
+        , In_Test = BUSY
         , Waiting = 25
         , Error = ERROR
-        , IsBusy = 21
+        , IsBusy = BUSY
         , Available = 13
         , ReadyToConf = READY
         , Completed = 15
-        , RUN = 23
+        , RUN = BUSY
     }
     /// <summary>
     /// Not_Set is the last member (2), not the default; a zero value means Default.

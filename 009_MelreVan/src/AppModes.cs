@@ -120,8 +120,9 @@ namespace MelreVan
         BUSY = 1,
         ERROR = 2,
         // The back end sends its state by name, under these other names of the same states.
-        IDLE_READY = READY, Standby = READY, Idle = READY, FREE = READY, ReadyToConf = READY, IsIdle = READY, Stopped = READY,
-        Running = BUSY, Executing = BUSY, In_Test = BUSY, IsBusy = BUSY, TESTEXEC = BUSY, TEST_EXECUTING = BUSY, TestCaseRunning = BUSY, TestExecInProg = BUSY,
+        IDLE_READY = READY, Standby = READY, STANDBY = READY, Idle = READY, Ready = READY, FREE = READY, ReadyToConf = READY, IsIdle = READY, Stopped = READY, NotRunning = READY, HOME = READY,
+        Busy = BUSY, Running = BUSY, RUNNING = BUSY, RUN = BUSY, Executing = BUSY, In_Test = BUSY, IsBusy = BUSY, TESTEXEC = BUSY, TEST_EXECUTING = BUSY, TestCaseRunning = BUSY, TestExecInProg = BUSY,
+        Error = ERROR,
     }
     public enum EloadMode
     {
