@@ -5,6 +5,7 @@ using System.Net;
 using MelreVan;
 using SelmeLin;
 using TesterStandIn;
+using Tests.WebApp;
 using Xunit;
 
 namespace Tests.Clients
@@ -45,10 +46,7 @@ namespace Tests.Clients
                         for (int i = 0; i < 120 && !Answers("http://localhost:2002/api/App/GetAppState"); i++)
                             Assert.False(backEnd.WaitForExit(500), "the back end stopped");
 
-                        // The back end's first connect right after start can miss under load: connect again, as a user would.
-                        ConnectionSetupInfo info = new SelmeLinrary().InitializeController("127.0.0.1");
-                        for (int i = 0; i < 3 && info.TesterStatus != "Connected"; i++)
-                            info = new SelmeLinrary().InitializeController("127.0.0.1");
+                        ConnectionSetupInfo info = ConnectRoute.Connect(() => new SelmeLinrary().InitializeController("127.0.0.1"), i => i.TesterStatus);
 
                         Assert.Equal("Connected", info.TesterStatus);
                         Assert.StartsWith(server.FirmwareVersion + " / ", info.FirmwareVersion);

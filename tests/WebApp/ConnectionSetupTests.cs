@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Net.Sockets;
 using C3WebApp.Models;
 using Microsoft.AspNetCore.Hosting;
-using Newtonsoft.Json;
 using TesterStandIn;
 using WelriNo;
 using Xunit;
@@ -39,8 +38,7 @@ namespace Tests.WebApp
                 try
                 {
                     host.Start();
-                    string body = client.GetStringAsync(url + "/api/ConnectionSetup/127.0.0.1").Result;
-                    ConnectionSetupInfo info = JsonConvert.DeserializeObject<ConnectionSetupInfo>(body);
+                    ConnectionSetupInfo info = ConnectRoute.Connect(client, url);
 
                     Assert.Equal("Connected", info.TesterStatus);
                     Assert.StartsWith(server.FirmwareVersion + " / ", info.FirmwareVersion);

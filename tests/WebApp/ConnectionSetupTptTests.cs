@@ -2,9 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
-using System.Threading;
 using C3WebApp.Models;
-using Newtonsoft.Json;
 using TesterStandIn;
 using WelriNo;
 using Xunit;
@@ -49,13 +47,7 @@ namespace Tests.WebApp
                 web.BeginErrorReadLine();
                 try
                 {
-                    string body = null;
-                    for (int i = 0; i < 60 && body == null && !web.HasExited; i++)
-                    {
-                        try { body = client.GetStringAsync("http://127.0.0.1:3004/api/ConnectionSetup/127.0.0.1").Result; }
-                        catch (AggregateException) { Thread.Sleep(1000); }
-                    }
-                    ConnectionSetupInfo info = JsonConvert.DeserializeObject<ConnectionSetupInfo>(body);
+                    ConnectionSetupInfo info = ConnectRoute.Connect(client, "http://127.0.0.1:3004", web);
 
                     Assert.Equal("Connected", info.TesterStatus);
                     Assert.StartsWith(server.FirmwareVersion + " / ", info.FirmwareVersion);

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using AppFrameWork;
 using C3WebApp.Models;
 using Newtonsoft.Json;
@@ -56,14 +55,7 @@ namespace Tests.WebApp
                 string api = "http://127.0.0.1:2002/api/";
                 try
                 {
-                    // Until the back end answers; the route pings with a 1 ms timeout first, so a
-                    // user may have to connect again.
-                    ConnectionSetupInfo info = null;
-                    for (int i = 0; i < 60 && (info == null || info.TesterStatus != "Connected") && !web.HasExited; i++)
-                    {
-                        try { info = JsonConvert.DeserializeObject<ConnectionSetupInfo>(client.GetStringAsync(api + "ConnectionSetup/127.0.0.1").Result); }
-                        catch (AggregateException) { Thread.Sleep(1000); }
-                    }
+                    ConnectionSetupInfo info = ConnectRoute.Connect(client, "http://127.0.0.1:2002", web);
                     Assert.Equal("Connected", info.TesterStatus);
 
                     int framesBefore = server.Received.Count;

@@ -432,7 +432,7 @@ namespace Tests.WebApp
                 try
                 {
                     host.Start();
-                    client.GetStringAsync(url + "/api/ConnectionSetup/127.0.0.1").Wait();
+                    Assert.Equal("Connected", ConnectRoute.Connect(client, url).TesterStatus);
                     helper = new Thread(() => PlayAndAnswer(url, client, server, ref running)) { IsBackground = true };
                     helper.Start();
                     body(url, client, server);

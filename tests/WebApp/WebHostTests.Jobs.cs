@@ -387,11 +387,7 @@ namespace Tests.WebApp
                 {
                     host.Start();
                     FWAppObj.FWHost.HostState = HostState.READY;
-                    // The route pings with a 1 ms timeout first; on a busy machine a user may have to connect again.
-                    ConnectionSetupInfo info = null;
-                    for (int i = 0; i < 5 && (info == null || info.TesterStatus != "Connected"); i++)
-                        info = JsonConvert.DeserializeObject<ConnectionSetupInfo>(client.GetStringAsync(url + "/api/ConnectionSetup/127.0.0.1").Result);
-                    Assert.Equal("Connected", info.TesterStatus);
+                    Assert.Equal("Connected", ConnectRoute.Connect(client, url).TesterStatus);
                     job(client, url + "/api/", server);
                 }
                 finally

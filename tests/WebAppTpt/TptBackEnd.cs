@@ -3,8 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using TesterStandIn;
+using Tests.WebApp;
 using WelriNo;
 
 namespace Tests.WebAppTpt
@@ -49,14 +49,7 @@ namespace Tests.WebAppTpt
             m_web.BeginOutputReadLine();
             m_web.BeginErrorReadLine();
 
-            string body = null;
-            // The link's reachability check can miss under load: connect again until the tester is connected.
-            for (int i = 0; i < 60 && (body == null || !body.Contains("\"Connected\"")) && !m_web.HasExited; i++)
-            {
-                try { body = Client.GetStringAsync(BaseUrl + "/api/ConnectionSetup/127.0.0.1").Result; }
-                catch (AggregateException) { }
-                if (body == null || !body.Contains("\"Connected\"")) Thread.Sleep(1000);
-            }
+            ConnectRoute.Connect(Client, BaseUrl, m_web);
         }
 
         public string Put(string route, string json = "")
