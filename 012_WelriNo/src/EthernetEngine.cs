@@ -75,6 +75,15 @@ namespace WelriNo
                 port = envPort;
         }
 
+        /// <summary>The host of the address setting where it is set, else the given address.</summary>
+        public static string SettingHostOr(string address)
+        {
+            if (string.IsNullOrWhiteSpace(Environment.GetEnvironmentVariable(AddressSetting)))
+                return address;
+            GetTargetAddress(out string host, out int port);
+            return host;
+        }
+
         /// <summary>Opens the connection to the tester; true when connected.</summary>
         public bool InitilizePort()
         {

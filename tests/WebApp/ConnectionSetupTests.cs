@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using C3WebApp.Models;
 using Microsoft.AspNetCore.Hosting;
+using Newtonsoft.Json.Linq;
 using TesterStandIn;
 using WelriNo;
 using Xunit;
@@ -51,6 +52,30 @@ namespace Tests.WebApp
                     host.StopAsync().Wait();
                 }
             }
+        }
+
+        [Fact]
+        public void DiscoveryPingsTheSettingsAddressAndListsTheAnnouncedTester()
+        {
+            WithConnectedTprHost((client, api, server) =>
+            {
+                // Where the link's address setting is set, discovery's default address is the setting's, not the one the code names.
+                Environment.SetEnvironmentVariable(BrivatraEthernetLink.AddressSetting, server.Address + ":" + server.Port);
+                try
+                {
+                    using (new DiscoveryAnnouncer(server.Address))
+                    {
+                        JArray found = JArray.Parse(client.GetStringAsync(api + "ConnectionSetup/DiscoverIPAddress").Result);
+                        Assert.Equal(server.Address, (string)found[0]["ipAddress"]);
+                        Assert.True((bool)found[0]["isActive"]);
+                        Assert.DoesNotContain(found, address => (string)address["ipAddress"] == "192.168.255.1");
+                    }
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable(BrivatraEthernetLink.AddressSetting, null);
+                }
+            });
         }
     }
 }

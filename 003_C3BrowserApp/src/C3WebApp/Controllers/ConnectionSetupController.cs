@@ -34,6 +34,9 @@ namespace C3WebApp.Controllers
     [ApiController]
     public class ConnectionSetupController : ControllerBase
     {
+        // The tester's default address; the link's address setting where it is set.
+        private static string DefaultIpAddress { get { return BrivatraEthernetLink.SettingHostOr("192.168.255.1"); } }
+
         [HttpGet("{IpAddress}")]
         public ActionResult<ConnectionSetupInfo> ConnectionStatusGet(string IpAddress)
         {
@@ -258,7 +261,7 @@ namespace C3WebApp.Controllers
                                         // address. Any other stored address stays disconnected
                                         // until the client calls the connect endpoint with it
                                         // explicitly.
-                                        if (testerIpAddress == "192.168.255.1")
+                                        if (testerIpAddress == DefaultIpAddress)
                                         {
                                             Task.Run(() => ControllerHelper.C3Engine.InitializeC3HWComm(testerIpAddress, true)).Wait();
                                             cs.isShortFixture = FWAppObj.FWHost.IsShortFixtureConnected;
@@ -372,7 +375,7 @@ namespace C3WebApp.Controllers
                 // With no history at all, the default address is offered so the list is never
                 // empty on success.
                 if (c3AddressModels.Count == 0)
-                    c3AddressModels.Add(new C3AddressModel("192.168.255.1", false));
+                    c3AddressModels.Add(new C3AddressModel(DefaultIpAddress, false));
 
 
                 return c3AddressModels;
@@ -393,7 +396,7 @@ namespace C3WebApp.Controllers
                 Dictionary<string, C3AddressModel> c3AddressModel = new Dictionary<string, C3AddressModel>();
                 //default
 
-                var c3DefaultIpAddress = "192.168.255.1";
+                var c3DefaultIpAddress = DefaultIpAddress;
                 // DebugMode is reloaded from the configuration file on each discovery call.
                 FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.DebugMode, false);
                 bool isActive = false;
