@@ -1,11 +1,13 @@
 #!/usr/bin/env bash
 # Starts the web back end (C3WebApp.Program.Main) in one mode, with the tester stand-in on loopback.
-# Usage: 003_C3BrowserApp/start.sh C3_TPR|C3_TPT|MPP_TPR|MPP_TPT
+# Usage: 003_C3BrowserApp/start.sh C3_TPR|C3_TPT|MPP_TPR|MPP_TPT [PACKET_FILE]
 #   C3_TPR: C3:TPR on port 3003   C3_TPT: C3:TPT on 3004   MPP_TPR: MP:TPR on 2002   MPP_TPT: MP:TPT on 2004
 # Build first: dotnet build 003_C3BrowserApp/C3BrowserApp.csproj and stubs/TesterStandIn/TesterStandIn.csproj.
 # Needs gcc for the path stand-in (stubs/BackslashPaths).
 # Settings (environment): RUN_DIR (data root, default 003_C3BrowserApp/bin/run/<MODE>),
-#   BRIVATRA_TESTER_ADDRESS (where the stand-in listens and the link connects, default 127.0.0.1:5002).
+#   BRIVATRA_TESTER_ADDRESS (where the stand-in listens and the link connects, default 127.0.0.1:5002),
+#   BRIVATRA_TESTER_PACKETS or PACKET_FILE (Qi packets the stand-in plays when a capture starts, e.g.
+#   stubs/TesterStandIn/packets.txt; format in stubs/TesterStandIn/README.md).
 set -e
 MODE="$1"
 case "$MODE" in
@@ -14,6 +16,8 @@ case "$MODE" in
 esac
 HERE="$(cd "$(dirname "$0")" && pwd)"
 ROOT="$(dirname "$HERE")"
+PACKETS="${2:-$BRIVATRA_TESTER_PACKETS}"
+[ -z "$PACKETS" ] || PACKETS="$(realpath "$PACKETS")"
 EXE_DIR="$HERE/bin/Debug"
 
 # The program reads its mode from appconfiguration.bin next to the exe.
@@ -32,7 +36,7 @@ export HOMEDRIVE="./"
 export MONO_REGISTRY_PATH="$HERE/monoregistry"
 export BRIVATRA_TESTER_ADDRESS="${BRIVATRA_TESTER_ADDRESS:-127.0.0.1:5002}"
 
-mono "$ROOT/stubs/TesterStandIn/bin/Debug/TesterStandIn.exe" "$BRIVATRA_TESTER_ADDRESS" &
+mono "$ROOT/stubs/TesterStandIn/bin/Debug/TesterStandIn.exe" "$BRIVATRA_TESTER_ADDRESS" ${PACKETS:+--packets "$PACKETS"} &
 STANDIN_PID=$!
 trap 'kill $STANDIN_PID 2>/dev/null' EXIT
 

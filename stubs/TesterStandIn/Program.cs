@@ -1,5 +1,6 @@
 // Stand-in for the tester controller; not product code. Starts TesterStandInServer on loopback.
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using WelriNo;
 
@@ -8,23 +9,36 @@ namespace TesterStandIn
     public static class Program
     {
         /// <summary>
-        /// TesterStandIn.exe [address[:port]] [port]; without arguments the setting
-        /// BRIVATRA_TESTER_ADDRESS / BRIVATRA_TESTER_PORT is used, else 127.0.0.1:5002.
+        /// TesterStandIn.exe [address[:port]] [port] [--packets FILE]; without an address the setting
+        /// BRIVATRA_TESTER_ADDRESS / BRIVATRA_TESTER_PORT is used, else 127.0.0.1:5002. FILE: Qi packets
+        /// played into the packet stream each time the program starts its capture (see PacketFile).
         /// </summary>
         public static int Main(string[] args)
         {
             string host;
             int port;
-            if (args.Length > 0)
-                Environment.SetEnvironmentVariable(BrivatraEthernetLink.AddressSetting, args[0]);
-            if (args.Length > 1)
-                Environment.SetEnvironmentVariable(BrivatraEthernetLink.PortSetting, args[1]);
+            List<string> positional = new List<string>(args);
+            int packetsAt = positional.IndexOf("--packets");
+            string packetFile = packetsAt >= 0 && packetsAt + 1 < positional.Count ? positional[packetsAt + 1] : null;
+            if (packetsAt >= 0)
+                positional.RemoveRange(packetsAt, Math.Min(2, positional.Count - packetsAt));
+            if (positional.Count > 0)
+                Environment.SetEnvironmentVariable(BrivatraEthernetLink.AddressSetting, positional[0]);
+            if (positional.Count > 1)
+                Environment.SetEnvironmentVariable(BrivatraEthernetLink.PortSetting, positional[1]);
             BrivatraEthernetLink.GetTargetAddress(out host, out port);
 
             using (TesterStandInServer server = new TesterStandInServer(host, port))
+            using (new DiscoveryAnnouncer(host))
             {
+                if (packetFile != null)
+                {
+                    PacketFile packets = new PacketFile(packetFile);
+                    packets.PlayOnCapture(server);
+                    Console.WriteLine("Tester stand-in: " + packets.Packets.Count + " packets from " + packetFile + " play when a capture starts");
+                }
                 server.Start();
-                Console.WriteLine("Tester stand-in listening on " + server.Address + ":" + server.Port + " (Ctrl+C to stop)");
+                Console.WriteLine("Tester stand-in listening on " + server.Address + ":" + server.Port + ", announcing BRIVATRA-USB-Qi:" + host + " to " + host + ":" + DiscoveryAnnouncer.Port + " every " + DiscoveryAnnouncer.Interval.TotalSeconds + " s (Ctrl+C to stop)");
                 ManualResetEvent stop = new ManualResetEvent(false);
                 Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
                 stop.WaitOne();

@@ -53,6 +53,8 @@ namespace TesterStandIn
         public readonly ConcurrentQueue<byte[]> Received = new ConcurrentQueue<byte[]>();
         /// <summary>Low-speed ADC readings by channel number (answered by ReadLSADCregisters).</summary>
         public readonly ConcurrentDictionary<int, double> LsAdcValues = new ConcurrentDictionary<int, double>();
+        /// <summary>Raised with the channel number before a DMA chunk read is answered.</summary>
+        public event Action<int> DmaChunkRead;
 
         public string FirmwareVersion = "5.2.1";
         public string SerialNumber = "1001.1";
@@ -282,6 +284,7 @@ namespace TesterStandIn
             {
                 int size = p.Length >= 6 ? (p[3] | (p[4] << 8) | (p[5] << 16)) : 1024;
                 if (size < 12) size = 12;
+                DmaChunkRead?.Invoke(p[2]);
                 return BuildDmaChunk(p[2], size);
             }
             // CD 0A and any other read: the pending read-back buffer
