@@ -32,7 +32,8 @@ export HOMEDRIVE="./"
 export MONO_REGISTRY_PATH="$HERE/monoregistry"
 export BRIVATRA_TESTER_ADDRESS="${BRIVATRA_TESTER_ADDRESS:-127.0.0.1:5002}"
 
-mono "$ROOT/stubs/TesterStandIn/bin/Debug/TesterStandIn.exe" "$BRIVATRA_TESTER_ADDRESS" &
+# The stand-in plays the tester of the mode: its system data in the layout the mode reads.
+mono "$ROOT/stubs/TesterStandIn/bin/Debug/TesterStandIn.exe" "$BRIVATRA_TESTER_ADDRESS" "$MODE" &
 STANDIN_PID=$!
 trap 'kill $STANDIN_PID 2>/dev/null' EXIT
 

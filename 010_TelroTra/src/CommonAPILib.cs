@@ -75,7 +75,13 @@ namespace TelroTra
                 if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                     calibrationRead = BoardCaliData.LoadSysDataFromFRAM();
                 else if (BoardCaliData_Mpp != null)
-                    calibrationRead = BoardCaliData_Mpp.LoadSysDataFromFRAM();
+                {
+                    // Its answer is the last block's, false at the image's end: the image is valid
+                    // when its header and length are.
+                    BoardCaliData_Mpp.LoadSysDataFromFRAM();
+                    calibrationRead = BoardCaliData_Mpp.IsDataProper;
+                }
+                UpdateLicenseInfo();
             }
             catch (Exception ex)
             {
@@ -83,6 +89,41 @@ namespace TelroTra
             }
             FWAppObj.FWHost.RTDataManager.IsValidCalibrationDataRead = calibrationRead;
             return true;
+        }
+
+        /// <summary>
+        /// The mode's licence modules are registered anew (InitLicense, as the settings now say)
+        /// and each takes its state from the licence words read from the tester FRAM: its bit in the licence word (bits 0-15; bit 15 turns the temporary licence
+        /// on) or in LICENSE_2 (bits 16-31) makes it ACTIVE, its bit in TEMP_LICENSE /
+        /// TEMP_LICENSE_2 under a temporary licence DEMO until the licence end date. On the MP
+        /// boards C3LicenseManager first checks the temporary licence against its dates.
+        /// </summary>
+        private static void UpdateLicenseInfo()
+        {
+            dynamic sysInfo = BoardCaliData.Systemdata;
+            dynamic licenseBlock2 = BoardCaliData.LicenseBlock2;
+            if (FWAppObj.FWHost.AppMode != AppModule.C3_TPR)
+            {
+                SystemData_Mpp sysData = BoardCaliData_Mpp;
+                C3LicenseManager licenseManager = new C3LicenseManager(sysData);
+                licenseManager.LicenseValid();
+                licenseManager.UpdateLatestLicData(ref sysData);
+                sysInfo = sysData.Systemdata;
+                licenseBlock2 = sysData.mPP_LicenseUpdate;
+            }
+            int license = sysInfo.License | licenseBlock2.LICENSE_2 << 16;
+            int tempLicense = (license & 0x8000) == 0 ? 0 : sysInfo.TEMP_LICENSE | licenseBlock2.TEMP_LICENSE_2 << 16;
+            C3LicenseInfo licenseInfo = AppController.LicenseInfo;
+            licenseInfo.LicenseList.Clear();
+            licenseInfo.InitLicense();
+            licenseInfo.UpdateStopDate(sysInfo.License_End_Date, sysInfo.License_End_Month, sysInfo.License_End_Year);
+            foreach (C3_hardwareLicense module in new List<C3_hardwareLicense>(licenseInfo.LicenseList.Keys))
+            {
+                long bit = (long)module & 0xFFFFFFFF;
+                licenseInfo.UpdateLicenseMod(module, (license & bit) != 0 ? LicenseType.ACTIVE : (tempLicense & bit) != 0 ? LicenseType.DEMO : LicenseType.NOT_AVAILABLE);
+            }
+            licenseInfo.UpdateDemoLicense();
+            licenseInfo.UpdateLicenseList();
         }
 
         /// <summary>Controller serial number, "NNNN.x"; empty when there is no answer.</summary>

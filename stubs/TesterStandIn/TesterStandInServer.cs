@@ -29,8 +29,8 @@ namespace TesterStandIn
     {
         public const byte Ack = 0x01;
         public const int FramSize = 32 * 1024;
-        /// <summary>Offset of the licence word in the default base-board image.</summary>
-        public const int LicenceOffset = 72;
+        /// <summary>Offset of the licence word in the base-board image.</summary>
+        public readonly int LicenceOffset;
 
         private readonly string m_host;
         private int m_port;
@@ -69,13 +69,20 @@ namespace TesterStandIn
         public int TestCaseNo = 0;
         public int SubTestCaseNo = 0;
 
-        public TesterStandInServer(string host = "127.0.0.1", int port = 0)
+        /// <summary>
+        /// mode: the program's mode (C3_TPR, C3_TPT, MPP_TPR, MPP_TPT). The base board holds the
+        /// system data in the layout that mode reads: C3_TPR the C3-TPR tester's, the others the
+        /// MP boards'.
+        /// </summary>
+        public TesterStandInServer(string host = "127.0.0.1", int port = 0, string mode = "C3_TPR")
         {
             m_host = host;
             m_port = port;
             foreach (FramBank bank in Enum.GetValues(typeof(FramBank)))
                 m_fram[bank] = new byte[FramSize];
-            byte[] image = BuildDefaultSystemImage(DateTime.Now);
+            bool c3Tpr = mode == "C3_TPR";
+            LicenceOffset = c3Tpr ? 72 : 80;
+            byte[] image = c3Tpr ? BuildDefaultSystemImage(DateTime.Now) : BuildMppSystemImage(DateTime.Now);
             Buffer.BlockCopy(image, 0, m_fram[FramBank.BaseBoard], 0, image.Length);
         }
 
@@ -151,6 +158,59 @@ namespace TesterStandIn
             image[2] = total[0];
             image[3] = total[1];
             return image.ToArray();
+        }
+
+        /// <summary>
+        /// The system-data image of the MP boards' base-board FRAM (layout of CalibLibrary
+        /// SystemData_Mpp, FRAM revision 7): header 0A 0A + total length, then blocks opened by
+        /// 0A 0A + block id + length and closed by ';': SYSTEM_DETAILS (licence word 0),
+        /// MANUFACTURING_DETAILS, CALIBRATION_DETAILS, TEMPORARY_LICENSE (none, no dates) and
+        /// MPP_LicenseBlock_2 (all words 0), and ';' x4 at the end.
+        /// </summary>
+        public static byte[] BuildMppSystemImage(DateTime now)
+        {
+            List<byte> image = new List<byte> { 0x0A, 0x0A, 0, 0 };
+            // SYSTEM_DETAILS (0): FRAM revision, serial, IDN, six board serial/revision pairs, licence, usage
+            List<byte> block = new List<byte> { 7 };
+            block.AddRange(BitConverter.GetBytes((ushort)1001));
+            byte[] idn = new byte[50];
+            Encoding.UTF8.GetBytes("TESTER STAND-IN").CopyTo(idn, 0);
+            block.AddRange(idn);
+            for (byte board = 1; board <= 6; board++)
+                block.AddRange(new byte[] { board, 0x00, 1 });
+            block.AddRange(new byte[4]);                           // licence: none granted (LicenceOffset), usage
+            AddMppBlock(image, 0, block);
+            // MANUFACTURING_DETAILS (1): month, year, location
+            block = new List<byte> { (byte)now.Month };
+            block.AddRange(BitConverter.GetBytes((ushort)now.Year));
+            block.Add(0);
+            AddMppBlock(image, 1, block);
+            // CALIBRATION_DETAILS (2): calibration date, due date (day, month, year), name
+            DateTime due = now.AddYears(1);
+            block = new List<byte> { (byte)now.Day, (byte)now.Month };
+            block.AddRange(BitConverter.GetBytes((ushort)now.Year));
+            block.AddRange(new byte[] { (byte)due.Day, (byte)due.Month });
+            block.AddRange(BitConverter.GetBytes((ushort)due.Year));
+            byte[] name = new byte[20];
+            Encoding.UTF8.GetBytes("STAND-IN").CopyTo(name, 0);
+            block.AddRange(name);
+            AddMppBlock(image, 2, block);
+            // TEMPORARY_LICENSE (5): points, licence, start, end and last-run dates
+            AddMppBlock(image, 5, new List<byte>(new byte[15]));
+            // MPP_LicenseBlock_2 (21): LICENSE_2..11, TEMP_LICENSE_2..11, valid, last-run time, 33 reserved
+            AddMppBlock(image, 21, new List<byte>(new byte[47 + 33]));
+            image.AddRange(new byte[] { 0x3B, 0x3B, 0x3B });
+            byte[] total = BitConverter.GetBytes((ushort)image.Count);
+            image[2] = total[0];
+            image[3] = total[1];
+            return image.ToArray();
+        }
+
+        private static void AddMppBlock(List<byte> image, byte id, List<byte> data)
+        {
+            image.AddRange(new byte[] { 0x0A, 0x0A, id, (byte)(data.Count + 1), (byte)((data.Count + 1) >> 8) });
+            image.AddRange(data);
+            image.Add(0x3B);
         }
 
         /// <summary>Writes bytes into a FRAM bank (a test's own call).</summary>

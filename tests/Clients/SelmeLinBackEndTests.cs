@@ -30,7 +30,7 @@ namespace Tests.Clients
                 File.Copy(file, Path.Combine(run, Path.GetFileName(file)));
             File.Copy(Path.Combine(web, "appconfiguration", "MPP_TPR", "appconfiguration.bin"), Path.Combine(run, "appconfiguration.bin"), true);
 
-            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
+            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0, "MPP_TPR"))
             {
                 server.Start();
                 var start = new ProcessStartInfo("mono", "C3BrowserApp.exe") { WorkingDirectory = run, UseShellExecute = false, RedirectStandardOutput = true };
@@ -52,7 +52,7 @@ namespace Tests.Clients
 
                         Assert.Equal("Connected", info.TesterStatus);
                         Assert.StartsWith(server.FirmwareVersion + " / ", info.FirmwareVersion);
-                        Assert.Empty(info.LicenseInfo);
+                        Assert.All(info.LicenseInfo, l => Assert.Equal("Not Activated - Contact BRIVATRA Support", l.ModuleStatus));
                     }
                     finally
                     {

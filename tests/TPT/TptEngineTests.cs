@@ -68,7 +68,7 @@ namespace Tests.TPT
             }
             File.Copy(Path.Combine(root, "003_C3BrowserApp", "appconfiguration", "MPP_TPT", "appconfiguration.bin"), Path.Combine(dir, "appconfiguration.bin"), true);
 
-            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
+            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0, "MPP_TPT"))
             {
                 server.Start();
                 AppDomain domain = AppDomain.CreateDomain("tpt-" + testName, null, new AppDomainSetup

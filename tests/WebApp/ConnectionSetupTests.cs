@@ -44,7 +44,10 @@ namespace Tests.WebApp
 
                     Assert.Equal("Connected", info.TesterStatus);
                     Assert.StartsWith(server.FirmwareVersion + " / ", info.FirmwareVersion);
-                    Assert.Empty(info.LicenseInfo);
+                    Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), info.CalibrationStartDate);
+                    // No licence in the tester: the mode's modules are listed, none activated.
+                    Assert.Contains(info.LicenseInfo, l => l.ModuleName == "1.3 BPP");
+                    Assert.All(info.LicenseInfo, l => Assert.Equal("Not Activated - Contact BRIVATRA Support", l.ModuleStatus));
                 }
                 finally
                 {

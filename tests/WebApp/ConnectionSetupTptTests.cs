@@ -28,7 +28,7 @@ namespace Tests.WebApp
             Process.Start("cp", "-r \"" + Path.Combine(app, "bin", "Debug") + "\" \"" + exeDir + "\"").WaitForExit();
             File.Copy(Path.Combine(app, "appconfiguration", "C3_TPT", "appconfiguration.bin"), Path.Combine(exeDir, "appconfiguration.bin"), true);
 
-            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
+            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0, "C3_TPT"))
             using (HttpClient client = new HttpClient())
             {
                 server.Start();
@@ -59,6 +59,10 @@ namespace Tests.WebApp
 
                     Assert.Equal("Connected", info.TesterStatus);
                     Assert.StartsWith(server.FirmwareVersion + " / ", info.FirmwareVersion);
+                    // The system data in the MP boards' layout, which this mode reads.
+                    Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), info.CalibrationStartDate);
+                    Assert.EndsWith("1001", info.SerialNumber);
+                    Assert.All(info.LicenseInfo, l => Assert.Equal("Not Activated - Contact BRIVATRA Support", l.ModuleStatus));
                 }
                 finally
                 {

@@ -34,7 +34,7 @@ namespace Tests.WebApp
             Process.Start("cp", "-r \"" + Path.Combine(app, "bin", "Debug") + "\" \"" + exeDir + "\"").WaitForExit();
             File.Copy(Path.Combine(app, "appconfiguration", "MPP_TPR", "appconfiguration.bin"), Path.Combine(exeDir, "appconfiguration.bin"), true);
 
-            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
+            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0, "MPP_TPR"))
             using (HttpClient client = new HttpClient())
             {
                 server.Start();
@@ -65,6 +65,8 @@ namespace Tests.WebApp
                         catch (AggregateException) { Thread.Sleep(1000); }
                     }
                     Assert.Equal("Connected", info.TesterStatus);
+                    // The MP boards' system data, read from the board the MP code reads.
+                    Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), info.CalibrationStartDate);
 
                     int framesBefore = server.Received.Count;
                     HttpResponseMessage started = client.PutAsync(api + "CustomAPIConfiguration_MPPTPR/PutStartExerciser?listOfMeasurementChannel=0", new StringContent("", Encoding.UTF8, "application/json")).Result;

@@ -10,6 +10,7 @@ using System.Text;
 using System.Threading;
 using AppFrameWork;
 using AppFrameWork.DataBaseInfo;
+using C3WebApp.Models;
 using Microsoft.AspNetCore.Hosting;
 using Newtonsoft.Json;
 using QiDataModelTPR;
@@ -59,6 +60,44 @@ namespace Tests.WebApp
             Assert.Equal(TestResult.Blocked, test.TestResultObject.TestResult);
             Assert.Equal("Test case is not supported for :" + LordeLix.QIHelper._dutProfile + " Power Profile", test.TestResultObject.TestDesc);
             Assert.NotNull(kept);
+        }
+
+        [Fact]
+        public void LicensedTestRunsFromTheRunRouteToItsRecordedResult()
+        {
+            ConnectionSetupInfo info = null;
+            int listed = 0;
+            ResultsKeeperInfo kept = null;
+            WithTprBackEnd("C3:TPR", (url, client, server) =>
+            {
+                // The V1.2.4 modules are shown with their setting on in the settings file; the 1.2 BPP
+                // module's bit in the tester's licence word (this test's own call); then the user
+                // connects again.
+                string settings = File.ReadAllText(FWAppObj.FWHost.ConfigurationFile.ConfigFileLoc);
+                WriteSettings(settings.Replace("\"Display124_QuavilorMOI\",\"Value\":false", "\"Display124_QuavilorMOI\",\"Value\":true"));
+                try
+                {
+                    server.PutLicenceBits((ushort)C3_hardwareLicense.QI_V1_2_4_BPP);
+                    for (int i = 0; i < 5 && info?.TesterStatus != "Connected"; i++)
+                        info = JsonConvert.DeserializeObject<ConnectionSetupInfo>(client.GetStringAsync(url + "/api/ConnectionSetup/127.0.0.1").Result);
+                }
+                finally
+                {
+                    WriteSettings(settings);
+                }
+                SelectCertification(url, client, QIAppMode.V_1_2_4);
+                FWAppObj.FWHost.HostState = HostState.FREE;
+                client.PostAsync(url + "/api/TestConfiguration/PostTestListToExecute/0/false", new StringContent("[\"TD 5 3 2 2 Test4\"]", Encoding.UTF8, "application/json")).Wait();
+                for (int i = 0; i < 600 && FWAppObj.FWHost.HostState != HostState.STANDBY; i++)
+                    Thread.Sleep(100);
+                listed = CommonHelper.AllAvailableTestList.Values.Sum(list => list.Count);
+                kept = CommonHelper.resultsKeeper.Find(r => r.updatedTestCaseDetails.TestCaseEnum == ComplianceTestEnum.TD_5_3_2_2_Test4);
+            });
+
+            Assert.Equal("Permanent License Activated", info.LicenseInfo.Single(l => l.ModuleName == "1.2 BPP").ModuleStatus);
+            // The run route built the certification's licensed list, ran the selected test and recorded its result.
+            Assert.True(listed > 0);
+            Assert.Equal(TestResult.FAIL_CRITICAL, kept.updatedTestCaseDetails.TestResultObject.TestResult);
         }
 
         [Fact]
@@ -330,6 +369,21 @@ namespace Tests.WebApp
             return test;
         }
 
+        /// <summary>
+        /// Writes the settings file as a user edits it and has the program read it again (its own
+        /// reload on the change may hold the file a moment: the write is made again then).
+        /// </summary>
+        private static void WriteSettings(string settings)
+        {
+            for (int i = 0; i < 50; i++, Thread.Sleep(100))
+            {
+                try { File.WriteAllText(FWAppObj.FWHost.ConfigurationFile.ConfigFileLoc, settings); break; }
+                catch (IOException) { }
+            }
+            Thread.Sleep(500);
+            FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.Display124_QuavilorMOI, true);
+        }
+
         /// <summary>A decoded Qi packet as the decoder hands it on, with one decoded field.</summary>
         private static QIMsg Packet(MsgType type, double start, double stop, MsgDecodedEnum field = MsgDecodedEnum.NONE, int value = 0)
         {
@@ -420,7 +474,7 @@ namespace Tests.WebApp
             string url = "http://127.0.0.1:" + port;
 
             // No short-circuit board on the bench: with one, the MP:TPR engine runs only the OCP tests.
-            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
+            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0, seed == "MP:TPR" ? "MPP_TPR" : "C3_TPR"))
             using (IWebHost host = C3WebApp.Program.CreateWebHostBuilder(new[] { "seed=" + seed, "IsElectron=false" }, url).Build())
             using (HttpClient client = new HttpClient())
             {

@@ -16,7 +16,7 @@ namespace Tests.WebAppTpt
     /// </summary>
     public abstract class TptBackEnd : IDisposable
     {
-        public readonly TesterStandInServer Tester = new TesterStandInServer("127.0.0.1", 0);
+        public readonly TesterStandInServer Tester;
         public readonly HttpClient Client = new HttpClient();
         public readonly string BaseUrl;
         private readonly Process m_web;
@@ -25,6 +25,7 @@ namespace Tests.WebAppTpt
         protected TptBackEnd(string mode, int port)
         {
             BaseUrl = "http://127.0.0.1:" + port;
+            Tester = new TesterStandInServer("127.0.0.1", 0, mode);
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "003_C3BrowserApp"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
             string app = Path.Combine(root, "003_C3BrowserApp");
