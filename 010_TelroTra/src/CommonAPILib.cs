@@ -93,10 +93,11 @@ namespace TelroTra
 
         /// <summary>
         /// The mode's licence modules are registered anew (InitLicense, as the settings now say)
-        /// and each takes its state from the licence words read from the tester FRAM: its bit in the licence word (bits 0-15; bit 15 turns the temporary licence
-        /// on) or in LICENSE_2 (bits 16-31) makes it ACTIVE, its bit in TEMP_LICENSE /
-        /// TEMP_LICENSE_2 under a temporary licence DEMO until the licence end date. On the MP
-        /// boards C3LicenseManager first checks the temporary licence against its dates.
+        /// and each takes its state from the licence words read from the tester FRAM: its bit in
+        /// the licence word (bits 0-15; bit 15 turns the temporary licence on) or in LICENSE_2
+        /// (bits 16-31) makes it ACTIVE, its bit in TEMP_LICENSE / TEMP_LICENSE_2 under a
+        /// temporary licence DEMO until the licence end date. On the MP boards C3LicenseManager
+        /// first checks the temporary licence against its dates.
         /// </summary>
         private static void UpdateLicenseInfo()
         {
@@ -117,7 +118,7 @@ namespace TelroTra
             licenseInfo.LicenseList.Clear();
             licenseInfo.InitLicense();
             licenseInfo.UpdateStopDate(sysInfo.License_End_Date, sysInfo.License_End_Month, sysInfo.License_End_Year);
-            foreach (C3_hardwareLicense module in new List<C3_hardwareLicense>(licenseInfo.LicenseList.Keys))
+            foreach (C3_hardwareLicense module in licenseInfo.LicenseList.Keys)
             {
                 long bit = (long)module & 0xFFFFFFFF;
                 licenseInfo.UpdateLicenseMod(module, (license & bit) != 0 ? LicenseType.ACTIVE : (tempLicense & bit) != 0 ? LicenseType.DEMO : LicenseType.NOT_AVAILABLE);

@@ -50,7 +50,8 @@ namespace Tests.WebApp
                 try
                 {
                     string body = null;
-                    for (int i = 0; i < 60 && body == null && !web.HasExited; i++)
+                    // Until the back end answers and the route's reachability check lets the connect through.
+                    for (int i = 0; i < 60 && (body == null || !body.Contains("\"Connected\"")) && !web.HasExited; i++)
                     {
                         try { body = client.GetStringAsync("http://127.0.0.1:3004/api/ConnectionSetup/127.0.0.1").Result; }
                         catch (AggregateException) { Thread.Sleep(1000); }
