@@ -9,9 +9,10 @@ namespace TesterStandIn
     public static class Program
     {
         /// <summary>
-        /// TesterStandIn.exe [address[:port]] [port] [--packets FILE]; without an address the setting
-        /// BRIVATRA_TESTER_ADDRESS / BRIVATRA_TESTER_PORT is used, else 127.0.0.1:5002. FILE: Qi packets
-        /// played into the packet stream each time the program starts its capture (see PacketFile).
+        /// TesterStandIn.exe [address[:port]] [port] [mode] [--packets FILE]; without an address the setting
+        /// BRIVATRA_TESTER_ADDRESS / BRIVATRA_TESTER_PORT is used, else 127.0.0.1:5002. The mode
+        /// (C3_TPR, C3_TPT, MPP_TPR, MPP_TPT; default C3_TPR) picks the system-data layout it reads. FILE: Qi
+        /// packets played into the packet stream each time the program starts its capture (see PacketFile).
         /// </summary>
         public static int Main(string[] args)
         {
@@ -22,13 +23,15 @@ namespace TesterStandIn
             string packetFile = packetsAt >= 0 && packetsAt + 1 < positional.Count ? positional[packetsAt + 1] : null;
             if (packetsAt >= 0)
                 positional.RemoveRange(packetsAt, Math.Min(2, positional.Count - packetsAt));
+            string mode = positional.Find(a => a.EndsWith("_TPR") || a.EndsWith("_TPT")) ?? "C3_TPR";
+            positional.Remove(mode);
             if (positional.Count > 0)
                 Environment.SetEnvironmentVariable(BrivatraEthernetLink.AddressSetting, positional[0]);
             if (positional.Count > 1)
                 Environment.SetEnvironmentVariable(BrivatraEthernetLink.PortSetting, positional[1]);
             BrivatraEthernetLink.GetTargetAddress(out host, out port);
 
-            using (TesterStandInServer server = new TesterStandInServer(host, port))
+            using (TesterStandInServer server = new TesterStandInServer(host, port, mode))
             using (new DiscoveryAnnouncer(host))
             {
                 if (packetFile != null)

@@ -33,7 +33,7 @@ namespace Tests.WebApp
             Process.Start("cp", "-r \"" + Path.Combine(app, "bin", "Debug") + "\" \"" + exeDir + "\"").WaitForExit();
             File.Copy(Path.Combine(app, "appconfiguration", "MPP_TPR", "appconfiguration.bin"), Path.Combine(exeDir, "appconfiguration.bin"), true);
 
-            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
+            using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0, "MPP_TPR"))
             using (HttpClient client = new HttpClient())
             {
                 server.Start();
@@ -57,6 +57,8 @@ namespace Tests.WebApp
                 {
                     ConnectionSetupInfo info = ConnectRoute.Connect(client, "http://127.0.0.1:2002", web);
                     Assert.Equal("Connected", info.TesterStatus);
+                    // The MP boards' system data, read from the board the MP code reads.
+                    Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), info.CalibrationStartDate);
 
                     // The modulator values the Get route answers are taken back and reach the tester with the 360 kHz sequence.
                     string modulator = client.GetStringAsync(api + "CustomAPIConfiguration_MPPTPR/GetModulatorValues/128").Result;
