@@ -1918,7 +1918,7 @@ namespace AppFrameWork
         , Root_Cert_Hash = 2304
         , SRQParameterValue = 2352
         , Proprietary_Data = 2348
-        , ReceivedPower = 2349
+        , ReceivedPower = Received_Power_Value
         , ReceivedPowerPacket = ReceivedPower
         , SRQInformationField = 2351
         , NewReferencePower = 2353

@@ -4088,7 +4088,7 @@ namespace AppFrameWork
         , QscopeTrigger_StatusPAcket = 0xf000068
         , packestCountValueResp = 0xf000069
         , PP_CHARGE_STOP = 0xf00006a
-        , ReceivedPower0_7 = 0xf00006b
+        , [PacketShortForm("RP8")] [System.ComponentModel.Description("8 bit Received Power")] [MessageLength(21.75)] ReceivedPower0_7 = _8_bit_Received_Power
         , Proprietary0 = 0xf00006c
         , ProprietaryPacket0 = Proprietary0
         , ProprietaryPacket1 = Proprietary1
@@ -4187,7 +4187,7 @@ namespace AppFrameWork
         , WPID73 = 0xf0000b9
         , [PacketShortForm("ADT/1e")] [System.ComponentModel.Description("ADT/1e")] [MessageLength(21.75)] ADT_1E = Auxiliary_Data_Transport_1_Even
         , WPID72 = 0xf0000ba
-        , EPPSecondaryPacket = 0xf0000bb
+        , [PacketShortForm("RP")] [System.ComponentModel.Description("24 bit Received Power")] [MessageLength(32.75)] EPPSecondaryPacket = _24_bit_Received_Power
         , PT_Capability_Packet = 0xf0000bc
         , PTCapability = PT_Capability_Packet
         , PTCapabilityMsg = PT_Capability_Packet

@@ -129,23 +129,25 @@ namespace Tests.WebAppTpt
             m_app.Put("/api/CustomAPIConfiguration_MPPTPT/PutStartExerciser", "[]");
             try
             {
-                // A configuration packet (maximum power 5 W), then received power 0x40 and 0x42 (of 128).
+                // A configuration packet (maximum power 5 W), then received power 0x40 and 0x42 (of 128), and the 24-bit
+                // received power packet 0x4400 (of 32768).
                 m_app.Tester.QueueDmaData(DMAList.DMA0_QiPacketStream, WebHostTests.QiPacketRecord(100000, 110000, 0x51, 0x0A, 0x00, 0x00, 0x42, 0x00));
                 m_app.Tester.QueueDmaData(DMAList.DMA0_QiPacketStream, WebHostTests.QiPacketRecord(200000, 210000, 0x04, 0x40));
                 m_app.Tester.QueueDmaData(DMAList.DMA0_QiPacketStream, WebHostTests.QiPacketRecord(300000, 310000, 0x04, 0x42));
+                m_app.Tester.QueueDmaData(DMAList.DMA0_QiPacketStream, WebHostTests.QiPacketRecord(400000, 410000, 0x31, 0x00, 0x44, 0x00));
                 using (ClientWebSocket socket = new ClientWebSocket())
                 {
                     socket.ConnectAsync(new Uri(m_app.BaseUrl.Replace("http:", "ws:") + "/ws?Type=Power%20Chart&SubType="), CancellationToken.None).Wait(10000);
                     byte[] buffer = new byte[64 * 1024];
                     JObject points = null;
-                    for (int i = 0; i < 20 && (points?["Received Power [W]"] as JArray)?.Count != 2; i++)
+                    for (int i = 0; i < 20 && (points?["Received Power [W]"] as JArray)?.Count != 3; i++)
                     {
                         WebSocketReceiveResult result = socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
                         points = (JObject)JObject.Parse(Encoding.UTF8.GetString(buffer, 0, result.Count))["powerDataPoint"];
                     }
 
-                    Assert.Equal(new[] { "2.5", "2.578" }, points["Received Power [W]"].Select(v => (string)v));
-                    Assert.Equal(new[] { "0.002", "0.003" }, points["Timestamp [Sec]"].Select(v => (string)v));
+                    Assert.Equal(new[] { "2.5", "2.578", "2.656" }, points["Received Power [W]"].Select(v => (string)v));
+                    Assert.Equal(new[] { "0.002", "0.003", "0.004" }, points["Timestamp [Sec]"].Select(v => (string)v));
                 }
             }
             finally
