@@ -100,10 +100,11 @@ namespace LordeLix
                 || CustomVer == CustomModeVersion.MPCPE || CustomVer == CustomModeVersion.MPCPM;
         }
 
-        /// <summary>True when the custom (exerciser) mode is an APP power profile.</summary>
+        /// <summary>True when the custom (exerciser) mode is an APP power profile: MP:TPR's spec-mode route sets
+        /// APP as V_2_1_App, or one of the APP profiles by name.</summary>
         public static bool IsExerciserAPPPowerProfile()
         {
-            return CustomVer == CustomModeVersion.APP || CustomVer == CustomModeVersion.APP15 || CustomVer == CustomModeVersion.APP25;
+            return CustomVer == CustomModeVersion.V_2_1_App || CustomVer == CustomModeVersion.APP || CustomVer == CustomModeVersion.APP15 || CustomVer == CustomModeVersion.APP25;
         }
 
         /// <summary>True when the DUT profile is an APP power profile.</summary>

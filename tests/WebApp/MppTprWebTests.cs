@@ -68,11 +68,14 @@ namespace Tests.WebApp
                     Assert.Equal((int)MPP_Coil_Modulation._33nF, BitConverter.ToInt32(modulation, 1));
                     Assert.Equal((int)MPP_Coil_Modulation.ASK_DC_Mod, BitConverter.ToInt32(modulation, 5));
 
+                    // The APP power profile, chosen as the spec-mode route offers it, turns on the CRx switching the full-power profile needs.
+                    client.PutAsync(api + "CustomAPIConfiguration_MPPTPR/PutSelectedQiSpecMode_MPP", new StringContent("{\"qiSpecMode\":\"2.1\",\"powerProfile\":\"APP\"}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
                     int framesBefore = server.Received.Count;
                     HttpResponseMessage started = client.PutAsync(api + "CustomAPIConfiguration_MPPTPR/PutStartExerciser?listOfMeasurementChannel=0", new StringContent("", Encoding.UTF8, "application/json")).Result;
                     Assert.True(started.IsSuccessStatusCode);
                     Assert.Equal(HostState.Running, AppState(client, api));
                     Assert.True(server.Received.Count > framesBefore);
+                    Assert.Equal(1, server.Registers[TesterCommand.Enable_CRx_Switching_During_Cloak][0]);
 
                     // The stop answers the saved capture's folder.
                     Assert.Contains("EM_SignalCapture", client.GetStringAsync(api + "CustomAPIConfiguration_MPPTPR/GetStopExerciser").Result);
