@@ -144,7 +144,7 @@ namespace QiDataModel
         {
 
             if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
-                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.EXERCISER_CFG_WRITE_CONFIRM, new ExerciserRetainValueModel());
+                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.RetainValues, new ExerciserRetainValueModel());
 
         }
 
