@@ -96,15 +96,15 @@ namespace QiDataModelTPR
                 // have an object to read.
                 if (CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle == null)
                     CommonHelper.GRLplot.m_objSniffer.Initialize();
-                // Completed as soon as either packets or signal have finished loading; InProgress
-                // if either is still loading; otherwise Ready. With no plot at all the status is
-                // Ready.
-                if (CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate == HostState.Completed || CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate == HostState.Completed)
+                // Ready (loaded, the data store's Idle) as soon as either packets or signal have finished
+                // loading; Busy if either is still loading; otherwise Ready. With no plot at all the
+                // status is Ready.
+                if (CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate == HostState.READY || CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate == HostState.READY)
                 {
-                    fileStatus = HostState.Completed;
+                    fileStatus = HostState.READY;
                 }
-                else if (CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate == HostState.InProgress || CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate == HostState.InProgress)
-                    fileStatus = HostState.InProgress;
+                else if (CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate == HostState.BUSY || CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate == HostState.BUSY)
+                    fileStatus = HostState.BUSY;
                 else
                     fileStatus = HostState.Ready;
             }
