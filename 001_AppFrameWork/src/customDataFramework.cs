@@ -832,19 +832,16 @@ namespace AppFrameWork
         , BASE_DUT_PROFILE = Base
         , Power5W = 182
         , BasePowerProfile = Base_Power_Profile
-        , WAO = 145
         , [Description("MPP")] MPPProfile = MPP
         , ALLPOWERPROFILE = 186
         , Base_Profile = Base
         , BPPBSUT = 36
         , Relative = 123
         , MP1 = 61
-        , WAR = 143
         , Profile5W = 120
         , EPP_MATRIX_L = 176
         , MP2 = 50
         , MP_NonEPP = 99
-        , WAG = 146
         , Base_Power_Profile = 68
         , Base_Power_Profile_BPP = 44
         , WAV = 149
@@ -903,7 +900,6 @@ namespace AppFrameWork
         , BPP_EPP_BASE_TX = 60
         , Profile_BPP_PTx_5W_BC = 166
         , Medium = 73
-        , WAU = 144
         , ThreeWConsumerProducer = 56
         , eDutProfileEpp1 = 129
         , EPP_TX = 98

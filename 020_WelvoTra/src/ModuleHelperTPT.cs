@@ -187,7 +187,7 @@ namespace WelvoTra
 
             if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT,
                      QIHelper.QIAppmodeTPT,
-                     DutProfile.WAR, QIAppMode.QI_HW130_MPP_Supporting_BPP,
+                     DutProfile.NONE, QIAppMode.QI_HW130_MPP_Supporting_BPP,
                      CoilType.DLC, CoilType.DLC))
             {
                 // To make 9.1.2.8.1 TTV available for MPP-BPP
@@ -196,7 +196,7 @@ namespace WelvoTra
                 AppFrameWork.FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.UseHW_C3_forMPP) &&
                 StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT,
                      QIAppMode.QI_HW130_MPP_Supporting_BPP,
-                     DutProfile.WAR, QIAppMode.QI_HW130_MPP_Supporting_BPP,
+                     DutProfile.NONE, QIAppMode.QI_HW130_MPP_Supporting_BPP,
                      CoilType.DLC, CoilType.DLC)
                     );
             }
@@ -229,27 +229,27 @@ namespace WelvoTra
 
             switch (qIAppMode)
             {
-                case QIAppMode.QI_HW130_New:
+                case QIAppMode.V_1_3_3:
                     {
                         testGrp = TestGroup.EPP_Category;
                         break;
                     }
-                case QIAppMode.QI_HW130_New_EPP_1_8:
+                case QIAppMode.V_2_0_1:
                     {
                         testGrp = TestGroup.WPC_3_Four_Coil_EPP;
                         break;
                     }
-                case QIAppMode.QI_HW130_New_EPP_1_9:
+                case QIAppMode.V_2_1:
                     {
                         testGrp = TestGroup.EPP_LLC_Category;
                         break;
                     }
-                case QIAppMode.QI_HW130_New_EPP_1_9_msc_25W_Under:
+                case QIAppMode.V_2_2:
                     {
                         testGrp = TestGroup.EPP_MSC_Category;
                         break;
                     }
-                case QIAppMode.QI_HW130_AirFuel_Supporting_EPP_1_9_v1_14:
+                case QIAppMode.V_2_3_0:
                     {
                         testGrp = TestGroup.OtherCompliance;
                         break;
@@ -1997,7 +1997,7 @@ namespace WelvoTra
                 storeSRRIndexes = askList.FindAll(x => x.msgType == MsgType.PowerControlHoldOff);
 
                 // Only these certification modes treat a Specific Request as a source of tdelay.
-                if (QIHelper.QIAppmodeTPT == QIAppMode.QI_HW130_New_EPP_1_9 || QIHelper.QIAppmodeTPT == QIAppMode.QI_HW130_New_EPP_1_9_msc_25W_Under || QIHelper.QIAppmodeTPT == QIAppMode.QI_HW130_AirFuel_Supporting_EPP_1_9_v1_14)
+                if (QIHelper.QIAppmodeTPT == QIAppMode.V_2_1 || QIHelper.QIAppmodeTPT == QIAppMode.V_2_2 || QIHelper.QIAppmodeTPT == QIAppMode.V_2_3_0)
                 {
                     var checkSrrIndexes = askList.FindAll(x => x.msgType == MsgType.SpecificRequest);
 
@@ -2068,7 +2068,7 @@ namespace WelvoTra
                 int tempSubId = 0, _count = 0;
                 List<TestCaseDetails> tempHelper = CommonHelper.sortedTestcasesWrtCoil.FindAll(x => x.TestCaseEnum.ToString().Contains(testGrp));
 
-                if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_MPP_Supporting_BPP, CoilType.DLC, CoilType.DLC))
+                if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.QI_HW130_MPP_Supporting_BPP, CoilType.DLC, CoilType.DLC))
                 {
                     tempHelper = CommonHelper.sortedTestcasesWrtCoil.FindAll(x => x.TestCaseEnum.GetTestGroupEnum().Equals(testGrp));
                 }
@@ -2076,7 +2076,7 @@ namespace WelvoTra
                 foreach (TestCaseDetails tempTestObj in tempHelper)
                 {
                     //Case for Cat-9 MPP
-                    if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_MPP_Supporting_BPP, CoilType.DLC, CoilType.DLC))
+                    if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.QI_HW130_MPP_Supporting_BPP, CoilType.DLC, CoilType.DLC))
                     {
                         string strPosition = CommonHelper.GetPositionInfo_MPP(tempTestObj.TestCaseEnum);
                         if (coilPosition != strPosition)
@@ -2169,7 +2169,7 @@ namespace WelvoTra
 
                             // For MPP-supporting-BPP certification, the capture is further
                             // narrowed to the last ping.
-                            if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIAppMode.QI_HW130_MPP_Supporting_BPP, DutProfile.WAR, QIAppMode.QI_HW130_MPP_Supporting_BPP))
+                            if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIAppMode.QI_HW130_MPP_Supporting_BPP, DutProfile.NONE, QIAppMode.QI_HW130_MPP_Supporting_BPP))
                             {
                                 UpdateLastPingMessages(qIvalidationhelpers);
                             }
@@ -2256,7 +2256,7 @@ namespace WelvoTra
             C3_hardwareLicense license = C3_hardwareLicense.All;
 
             if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT,
-                    QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_MPP_Supporting_BPP,
+                    QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.QI_HW130_MPP_Supporting_BPP,
                     CoilType.DLC, CoilType.DLC))
             {
                 isLicenseEnabled = SupportedProfileAndLicenseMPP(powerprofile, isLicenseEnabled, out license);
@@ -2276,16 +2276,16 @@ namespace WelvoTra
         {
             license = C3_hardwareLicense.All;
 
-            if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_New))
+            if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.V_1_3_3))
             {
                 switch (QIHelper._dutProfileTPT)
                 {
-                    case DutProfile.WAU:
+                    case DutProfile.BPP:
                         license = C3_hardwareLicense.WirelessAccessory;
                         supportedProfiles.Add(SupportedPowerProfile.WAU);
                         supportedProfiles.Add(SupportedPowerProfile.BPP_5W);
                         break;
-                    case DutProfile.WAO:
+                    case DutProfile.EPP:
                         license = C3_hardwareLicense.WirelessAccessory1;
                         supportedProfiles.Add(SupportedPowerProfile.WAO);
                         supportedProfiles.Add(SupportedPowerProfile.BPP_5W);
@@ -2295,23 +2295,23 @@ namespace WelvoTra
                 isLicenseEnabled = AppController.IsLicenseValid(license);
             }
 
-            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_New_EPP_1_8))
+            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.V_2_0_1))
             {
                 switch (QIHelper._dutProfileTPT)
                 {
-                    case DutProfile.WAU:
+                    case DutProfile.BPP:
                         license = C3_hardwareLicense.WirelessAccessoryEPP;
                         supportedProfiles.Add(SupportedPowerProfile.WAU);
                         supportedProfiles.Add(SupportedPowerProfile.BPP_5W);
                         supportedProfiles.Add(SupportedPowerProfile.EPP_15W);
                         break;
-                    case DutProfile.WAO:
+                    case DutProfile.EPP:
                         license = C3_hardwareLicense.WirelessAccessoryEPP1;
                         supportedProfiles.Add(SupportedPowerProfile.BPP_5W);
                         supportedProfiles.Add(SupportedPowerProfile.EPP_30W);
                         supportedProfiles.Add(SupportedPowerProfile.EPP_15W);
                         break;
-                    case DutProfile.WAG:
+                    case DutProfile.MPP:
                         // For WAG, the higher licence is tried first. If neither is valid, the
                         // profile list stays empty.
                         if (AppController.IsLicenseValid(C3_hardwareLicense.WirelessAccessoryEPP1))
@@ -2334,18 +2334,18 @@ namespace WelvoTra
                 isLicenseEnabled = AppController.IsLicenseValid(license);
             }
 
-            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_New_EPP_1_9))
+            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.V_2_1))
             {
                 switch (QIHelper._dutProfileTPT)
                 {
-                    case DutProfile.WAU:
+                    case DutProfile.BPP:
                         license = C3_hardwareLicense.WirelessAccessoryEPP;
                         supportedProfiles.Add(SupportedPowerProfile.WAU);
                         supportedProfiles.Add(SupportedPowerProfile.BPP_5W);
                         supportedProfiles.Add(SupportedPowerProfile.EPP_7_5W);
                         supportedProfiles.Add(SupportedPowerProfile.EPP_15W_1_9);
                         break;
-                    case DutProfile.WAO:
+                    case DutProfile.EPP:
                         license = C3_hardwareLicense.WirelessAccessoryEPP1_9_B;
                         supportedProfiles.Add(SupportedPowerProfile.WAO);
                         supportedProfiles.Add(SupportedPowerProfile.BPP_5W);
@@ -2355,7 +2355,7 @@ namespace WelvoTra
                         supportedProfiles.Add(SupportedPowerProfile.EPP_15W_1_9);
                         supportedProfiles.Add(SupportedPowerProfile.EPP_60W);
                         break;
-                    case DutProfile.WAG:
+                    case DutProfile.MPP:
                         if (AppController.IsLicenseValid(C3_hardwareLicense.WirelessAccessoryEPP1_9_B))
                         {
                             isLicenseEnabled = true;
@@ -2410,14 +2410,14 @@ namespace WelvoTra
                 }
                 isLicenseEnabled = AppController.IsLicenseValid(license);
             }
-            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_New_EPP_1_9_msc_25W_Under))
+            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.V_2_2))
             {
                 var IsEpp_18_Licensed = AppController.IsLicenseValid(C3_hardwareLicense.WirelessAccessoryEPP1_msc_15W_Under);
                 var IsEpp_19_Licensed = AppController.IsLicenseValid(C3_hardwareLicense.WirelessAccessoryEPP1_msc_25W_Under);
 
                 switch (QIHelper._dutProfileTPT)
                 {
-                    case DutProfile.WAU:
+                    case DutProfile.BPP:
                         isLicenseEnabled = IsEpp_18_Licensed;
                         license = C3_hardwareLicense.WirelessAccessoryEPP1_msc_15W_Under;
                         supportedProfiles.Add(SupportedPowerProfile.WAU);
@@ -2425,7 +2425,7 @@ namespace WelvoTra
                         supportedProfiles.Add(SupportedPowerProfile.EPP_7_5W_MSC);
                         supportedProfiles.Add(SupportedPowerProfile.EPP_15W_MSC);
                         break;
-                    case DutProfile.WAO:
+                    case DutProfile.EPP:
                         isLicenseEnabled = IsEpp_19_Licensed;
                         license = C3_hardwareLicense.WirelessAccessoryEPP1_msc_25W_Under;
                         supportedProfiles.Add(SupportedPowerProfile.WAO);
@@ -2436,7 +2436,7 @@ namespace WelvoTra
                         supportedProfiles.Add(SupportedPowerProfile.EPP_15W_MSC);
                         supportedProfiles.Add(SupportedPowerProfile.EPP_60W_MSC);
                         break;
-                    case DutProfile.WAG:
+                    case DutProfile.MPP:
                     case DutProfile.WAV:
                     case DutProfile.WAW:
                         // These profiles always get the 7.5 W and 15 W entries. The higher-power
@@ -2479,13 +2479,13 @@ namespace WelvoTra
 
                 isLicenseEnabled = AppController.IsLicenseValid(license);
             }
-            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_AirFuel_Supporting_EPP_1_9_v1_14))
+            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.V_2_3_0))
             {
                 var IsAirfuel_18_Licensed = AppController.IsLicenseValid(C3_hardwareLicense.WireeAccessoryAirfuelAccessoryEPP1);
                 var IsAirfuel_19_Licensed = AppController.IsLicenseValid(C3_hardwareLicense.WirelessAccessoryAirfuelAccessoryEPP1_9_A);
                 switch (QIHelper._dutProfileTPT)
                 {
-                    case DutProfile.WAU:
+                    case DutProfile.BPP:
                         isLicenseEnabled = IsAirfuel_18_Licensed;
                         license = C3_hardwareLicense.WireeAccessoryAirfuelAccessoryEPP1;
                         supportedProfiles.Add(SupportedPowerProfile.WAU);
@@ -2493,7 +2493,7 @@ namespace WelvoTra
                         supportedProfiles.Add(SupportedPowerProfile.EPP_7_5W_AirFuel);
                         supportedProfiles.Add(SupportedPowerProfile.EPP_15W_AirFuel);
                         break;
-                    case DutProfile.WAO:
+                    case DutProfile.EPP:
                         isLicenseEnabled = IsAirfuel_19_Licensed;
                         license = C3_hardwareLicense.WirelessAccessoryAirfuelAccessoryEPP1_9_A;
                         supportedProfiles.Add(SupportedPowerProfile.WAO);
@@ -2557,7 +2557,7 @@ namespace WelvoTra
             license = C3_hardwareLicense.All;
 
             if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT,
-                QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_Primary_MPP_15W,
+                QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.QI_HW130_Primary_MPP_15W,
                 CoilType.DLC, CoilType.DLC))
             {
                 license = C3_hardwareLicense.WirelessAccessoryMPP_Primary_15W;
@@ -2568,14 +2568,14 @@ namespace WelvoTra
 
             }
             else if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT,
-                 QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_Primary_MPP_25W,
+                 QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.QI_HW130_Primary_MPP_25W,
                   CoilType.DLC, CoilType.DLC))
             {
 
 
                 switch (QIHelper._dutProfileTPT)
                 {
-                    case DutProfile.WAG:
+                    case DutProfile.MPP:
                         license = C3_hardwareLicense.WirelessAccessoryMPP_Primary_25W_EPP;
                         supportedProfiles.Add(SupportedPowerProfile.MPP_15W);
                         supportedProfiles.Add(SupportedPowerProfile.MPP_25W);
@@ -2596,12 +2596,12 @@ namespace WelvoTra
                 isLicenseEnabled = AppController.IsLicenseValid(license);
             }
             else if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT,
-                QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_Secondary_MPP_15W,
+                QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.QI_HW130_Secondary_MPP_15W,
                 CoilType.DLC, CoilType.DLC))
             {
                 switch (QIHelper._dutProfileTPT)
                 {
-                    case DutProfile.WAG:
+                    case DutProfile.MPP:
                         license = C3_hardwareLicense.WirelessAccessoryMPP_EPP;
                         supportedProfiles.Add(SupportedPowerProfile.MPP_8_3EC0_0);
                         supportedProfiles.Add(SupportedPowerProfile.MPP_8_3EC1_300);
@@ -2649,7 +2649,7 @@ namespace WelvoTra
 
             }
             else if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT,
-                 QIHelper.QIAppmodeTPT, DutProfile.WAR, QIAppMode.QI_HW130_Secondary_MPP_25W,
+                 QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.QI_HW130_Secondary_MPP_25W,
                   CoilType.DLC, CoilType.DLC))
             {
                 switch (QIHelper._dutProfileTPT)

@@ -482,7 +482,7 @@ namespace WelvoTra
                             // 5, and the BPP/EPP families require 6. On a mismatch the host state
                             // goes to running for three seconds and back to standby before the
                             // message, and the run is not started.
-                            if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIAppmodeTPT, DutProfile.None, QIAppMode.V_NTT))
+                            if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIAppmodeTPT, DutProfile.None, QIAppMode.NONE))
                             {
                                 if (splitVersion[0] != "5")
                                 {
@@ -496,7 +496,7 @@ namespace WelvoTra
                                     return;
                                 }
                             }
-                            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIAppmodeTPT, DutProfile.None, QIAppMode.V_NTT))
+                            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIAppmodeTPT, DutProfile.None, QIAppMode.NONE))
                             {
                                 if (splitVersion[0] != "6")
                                 {
@@ -627,8 +627,8 @@ namespace WelvoTra
         }
         public String GetCertificationFilter()
         {
-            // V_NTT is returned only when the app is in neither C3Qi nor evaluation-board mode.
-            var compliancefilter = QIAppMode.V_NTT;
+            // NONE is returned only when the app is in neither C3Qi nor evaluation-board mode.
+            var compliancefilter = QIAppMode.NONE;
             if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
@@ -649,14 +649,14 @@ namespace WelvoTra
        
         public String GetCertificationFilterToggle()
         {
-            var compliancefilter = QIAppMode.V_NTT;
+            var compliancefilter = QIAppMode.NONE;
             if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
                 compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
 
                 // In C3Qi, a non-MPP filter is shown as V_21, and edit mode overrides either
                 // choice with C3BppPlus. The edit-mode check runs last, so it wins.
-                if (!StaticHelpers.VerifyMPPCertification(DutProfile.None, compliancefilter, DutProfile.None, QIAppMode.V_NTT)) compliancefilter = QIAppMode.V_2_1;
+                if (!StaticHelpers.VerifyMPPCertification(DutProfile.None, compliancefilter, DutProfile.None, QIAppMode.NONE)) compliancefilter = QIAppMode.V_2_1;
                 if (FWAppObj.FWHost?.PropertyBag.GetPropertyValue(PropertyItem.EnableMCEditMode)) compliancefilter = QIAppMode.C3BppPlus;
             }
             else if (FWAppObj.FWHost.AppMode == AppModule.EvaluationBoard)
@@ -853,12 +853,12 @@ namespace WelvoTra
             }
             if (StaticHelpers.VerifyMPPCertification(_certFilter: appMode))
             {
-                if (StaticHelpers.VerifyMPPCertification(DutProfile.None, moiName, DutProfile.None, QIAppMode.V_NTT))
+                if (StaticHelpers.VerifyMPPCertification(DutProfile.None, moiName, DutProfile.None, QIAppMode.NONE))
                     return true;
             }
             else if (StaticHelpers.VerifyBPPEPPCertification(_certFilter: appMode))
             {
-                if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, moiName, DutProfile.None, QIAppMode.V_NTT))
+                if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, moiName, DutProfile.None, QIAppMode.NONE))
                     return true;
                 else
                 {

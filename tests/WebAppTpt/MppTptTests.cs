@@ -44,18 +44,6 @@ namespace Tests.WebAppTpt
         }
 
         [Fact]
-        public void LicenceBitsInTheTesterActivateTheirModuleOnConnect()
-        {
-            // The 1.3 BPP receiver module's bit in the tester's licence word (this test's own call), then connect again.
-            m_app.Tester.PutLicenceBits((ushort)((long)C3_hardwareLicense.Qi_PRx_Compliance_V133BPP & 0xFFFF));
-            JObject info = Connect();
-
-            Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), (string)info["calibrationStartDate"]);
-            JToken[] active = info["licenseInfo"].Where(l => (string)l["moduleStatus"] == "Permanent License Activated").ToArray();
-            Assert.Equal("1.3 BPP", (string)Assert.Single(active)["moduleName"]);
-        }
-
-        [Fact]
         public void TemporaryLicenceIsADemoUntilItsEndDate()
         {
             // A temporary licence (bit 15 of the licence word) for the 1.3 EPP receiver module, ending in ten days: the
@@ -152,6 +140,46 @@ namespace Tests.WebAppTpt
             {
                 m_app.Get("/api/CustomAPIConfiguration_MPPTPT/GetStopExerciser");
             }
+        }
+    }
+
+    /// <summary>
+    /// A licensed MP:TPT test list and its run, in a back end of its own: the run resets the live chart's
+    /// channels, which the power chart test of MppTptTests reads.
+    /// </summary>
+    public class MppTptLicensedListTests : IClassFixture<MppTptBackEnd>
+    {
+        private readonly MppTptBackEnd m_app;
+
+        public MppTptLicensedListTests(MppTptBackEnd app)
+        {
+            m_app = app;
+        }
+
+        [Fact]
+        public void LicenceBitsInTheTesterActivateTheirModuleAndItsTestList()
+        {
+            // The 1.3 BPP receiver module's bit in the tester's licence word (this test's own call), then connect again.
+            m_app.Tester.PutLicenceBits((ushort)((long)C3_hardwareLicense.Qi_PRx_Compliance_V133BPP & 0xFFFF));
+            JObject info = ConnectRoute.Connect(() => JObject.Parse(m_app.Get("/api/ConnectionSetup/127.0.0.1")), c => (string)c["testerStatus"]);
+
+            Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), (string)info["calibrationStartDate"]);
+            JToken[] active = info["licenseInfo"].Where(l => (string)l["moduleStatus"] == "Permanent License Activated").ToArray();
+            Assert.Equal("1.3 BPP", (string)Assert.Single(active)["moduleName"]);
+
+            // As the UI: Qi specification certifications, V1.3.3 and a BPP receiver; the module's tests are listed.
+            m_app.Put("/api/TestConfiguration/PutCertificationFilterToggle/true");
+            m_app.Put("/api/TestConfiguration/PutCertificationFilter/V_1.3.3");
+            m_app.Get("/api/TestConfiguration/PutPowerProfile/BPP");
+            JArray list = JArray.Parse(m_app.Get("/api/TestConfiguration/GetTestCaseList"));
+            string test = (string)list.Descendants().OfType<JObject>().First(n => !n["children"].Any())["key"];
+
+            // The run route hands the selected test of the licensed list to the engine, which ends the run.
+            m_app.Client.PostAsync(m_app.BaseUrl + "/api/TestConfiguration/PostTestListToExecute/0/true", new StringContent("[\"" + test + "\"]", Encoding.UTF8, "application/json")).Wait();
+            for (int i = 0; i < 300 && (HostState)Enum.Parse(typeof(HostState), m_app.Get("/api/TestConfiguration/GetTestExecutionState")) != HostState.READY; i++)
+                Thread.Sleep(200);
+            JToken run = JObject.Parse(m_app.Get("/api/TestConfiguration/GetPolingBucketData"))["TestResults"]["testResults"].Single(m => (string)m["id"] == "V_1_3_3");
+            Assert.Equal(test, (string)Assert.Single(run["children"])["displayString"]);
         }
     }
 }
