@@ -326,13 +326,6 @@ namespace AppFrameWork
         /// above the largest uint, 0xFFFFFFFF.
         /// </summary>
         NONE = 0xEE02000001
-        , v1_3_110V = 0xff00010001
-        , v1_3 = 0xff00010002
-        , V13_2 = 0xff00010003
-        , V13_1 = 0xff00010004
-        , v13 = 0xff00010005
-        , V201_1 = 0xff00010006
-        , V201_2 = 0xff00010007
         , All = 0xff00010008
         , WirelessAccessory = 0xff00010009
         , WirelessAccessory1 = 0xff0001000a

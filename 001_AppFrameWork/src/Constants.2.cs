@@ -85,7 +85,6 @@ namespace AppFrameWork
         , TestExecInProg = BUSY
         , Stopped = READY
         , Executing = BUSY
-        , Tx = 18
         , Running = BUSY
         , CONFIGSTATE = 4
         , RUNNING = Running

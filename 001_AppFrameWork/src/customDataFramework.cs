@@ -728,7 +728,6 @@ namespace AppFrameWork
         , EPP5_EPP10 = 76
         , [Description("None")] None = NONE
         , PRx_V1_3 = 152
-        , B4 = 131
         , ProFile_MPP_EPT25W__EPP = 12
         , ePP_PTx_MP = 103
         , EXTENEDED_POWER_PROFILE = 79
@@ -779,7 +778,6 @@ namespace AppFrameWork
         , QI_RESPONDER = 104
         , DUTPROFILE_PPDE = 125
         , Basic1_4 = 134
-        , B3_A6 = 130
         , Baseline_BSUT = 38
         , WPCMultiCoilTx = 57
         , PROPRIETARY_PROFILE = 80
@@ -863,7 +861,6 @@ namespace AppFrameWork
         , _25W_ = 113
         , UNKNOWN = Unknown
         , BPPU = 71
-        , B4_N5 = 132
         , Standard = 127
         , EPP_2_0_0 = 52
         , MPP_UNENC_KDET_EXLD = 110

@@ -31,7 +31,7 @@ namespace QiDataModelTPR
             // string changes nothing and leaves the list empty.
             if (powerProfile == "BPP")
             {
-                QIHelper._dutProfile = DutProfile.B3_A6;
+                QIHelper._dutProfile = DutProfile.BPP;
                 supportedPowerProfiles.Add(SupportedPowerProfile.BPP);
                 supportedPowerProfiles.Add(SupportedPowerProfile.BPP_A11_eSIM);
                 supportedPowerProfiles.Add(SupportedPowerProfile.BPP_A11_LP);
@@ -40,7 +40,7 @@ namespace QiDataModelTPR
 
             else if (powerProfile == "EPP")
             {
-                QIHelper._dutProfile = DutProfile.B4;
+                QIHelper._dutProfile = DutProfile.EPP;
                 supportedPowerProfiles.Add(SupportedPowerProfile.EPP);
                 supportedPowerProfiles.Add(SupportedPowerProfile.BPP_A11_eSIM);
                 supportedPowerProfiles.Add(SupportedPowerProfile.EPP_A11_PL);
@@ -48,7 +48,7 @@ namespace QiDataModelTPR
             }
             else if (powerProfile == "EPP5")
             {
-                QIHelper._dutProfile = DutProfile.B4_N5;
+                QIHelper._dutProfile = DutProfile.EPP5;
                 supportedPowerProfiles.Add(SupportedPowerProfile.EPP_5W);
                 supportedPowerProfiles.Add(SupportedPowerProfile.BPP_A11_LP);
                 supportedPowerProfiles.Add(SupportedPowerProfile.EPP_A11_PL);
@@ -72,20 +72,20 @@ namespace QiDataModelTPR
             Dictionary<QIAppMode, List<TestCaseDetails>> v22andV23andV24TestList = new Dictionary<QIAppMode, List<TestCaseDetails>>();
             Dictionary<QIAppMode, List<TestCaseDetails>> mppTestList = new Dictionary<QIAppMode, List<TestCaseDetails>>();
 
-            // In transmitter mode the decoded app mode alone picks which family is loaded, so only
+            // At rest (READY) the decoded app mode alone picks which family is loaded, so only
             // one of the bucket dictionaries below gets filled in that path.
             QIAppMode DecodedAppMode = DecodeHelper.DecodedAppmode;
-            if (FWAppObj.FWHost.HostState == HostState.Tx)
+            if (FWAppObj.FWHost.HostState == HostState.READY)
             {
 
                 switch (DecodedAppMode)
                 {
-                    case QIAppMode.Tx:
+                    case QIAppMode.V_1_2_4:
 
                         // The V1.2.4 tests load only when one of the two v1_3 hardware licences is
                         // valid. Without either licence the dictionary stays empty, the count
                         // below ends up as zero, and no V1.2.4 node is produced.
-                        if (AppController.IsLicenseValid(C3_hardwareLicense.v1_3) || AppController.IsLicenseValid(C3_hardwareLicense.v1_3_110V))
+                        if (AppController.IsLicenseValid(C3_hardwareLicense.QI_V1_2_4_BPP) || AppController.IsLicenseValid(C3_hardwareLicense.QI_V1_2_4_EPP))
                         {
                             c3v1_2_4_TestList = ModuleHelperTPR.Get_All_C3Tests(true);
 
@@ -104,9 +104,9 @@ namespace QiDataModelTPR
                             CommonHelper.TotalTestCaseCount += item.Value.Count;
                         }
                         break;
-                    case QIAppMode.Tx_WPCV1_3_DataModel:
+                    case QIAppMode.V_1_3:
 
-                        if (AppController.IsLicenseValid(C3_hardwareLicense.v13) || AppController.IsLicenseValid(C3_hardwareLicense.V13_1) || AppController.IsLicenseValid(C3_hardwareLicense.V13_2)) v1_3TestList = ModuleHelperTPR.Get_All_C3Tests_V1_3(true);
+                        if (AppController.IsLicenseValid(C3_hardwareLicense.QI_V1_3_BPP) || AppController.IsLicenseValid(C3_hardwareLicense.QI_V1_3_EPP5) || AppController.IsLicenseValid(C3_hardwareLicense.QI_V1_3_EPP)) v1_3TestList = ModuleHelperTPR.Get_All_C3Tests_V1_3(true);
 
                         CommonHelper.TotalTestCaseCountV13 = 0;
                         CommonHelper.TotalMOITestCaseCountWithoutCoil = 0;
@@ -116,8 +116,8 @@ namespace QiDataModelTPR
                             CommonHelper.TotalTestCaseCountV13 += item.Value.Count;
                         }
                         break;
-                    case QIAppMode.Tx_WPCV1_5:
-                        // The V1.5 and later families are loaded with QIHelper.QIAppmode rather
+                    case QIAppMode.V_1_3_3:
+                        // The V1.3.3 and later families are loaded with QIHelper.QIAppmode rather
                         // than with DecodedAppMode from the switch. The two must agree, or the
                         // list loaded will not match this case.
                         v13TestList = ModuleHelperTPR.GetAllTestList(true, QIHelper.QIAppmode);
@@ -130,9 +130,9 @@ namespace QiDataModelTPR
                             CommonHelper.TotalTestCaseCountV133 += item.Value.Count;
                         }
                         break;
-                    case QIAppMode.Tx_PpdeWPC1_1:
+                    case QIAppMode.Quavilor_PPDE:
 
-                        if (AppController.IsLicenseValid(C3_hardwareLicense.V201_1)) ppdeTestList = ModuleHelperTPR.Get_All_PpdeTests(true);
+                        if (AppController.IsLicenseValid(C3_hardwareLicense.Quavilor_V1_1_PPDE)) ppdeTestList = ModuleHelperTPR.Get_All_PpdeTests(true);
 
                         CommonHelper.TotalTestCaseCountPpdeV11 = 0;
                         CommonHelper.TotalMOITestCaseCountWithoutCoil = 0;
@@ -143,9 +143,9 @@ namespace QiDataModelTPR
                         }
                         break;
 
-                    case QIAppMode.Tx_PpdeWPC2_0:
+                    case QIAppMode.Quavilor_PPDE_2_0:
 
-                        if (AppController.IsLicenseValid(C3_hardwareLicense.V201_2)) ppde2_0TestList = ModuleHelperTPR.Get_All_Ppde_2_0Tests(true);
+                        if (AppController.IsLicenseValid(C3_hardwareLicense.Quavilor_PPDE_V2_0)) ppde2_0TestList = ModuleHelperTPR.Get_All_Ppde_2_0Tests(true);
 
                         CommonHelper.TotalTestCaseCountPpdeV2_0 = 0;
                         CommonHelper.TotalMOITestCaseCountWithoutCoil = 0;
@@ -157,7 +157,7 @@ namespace QiDataModelTPR
                         break;
 
 
-                    case QIAppMode.UserDefinedPower:
+                    case QIAppMode.Technology_Development:
 
                         techDevopsTestsList = ModuleHelperTPR.GetAllTechDevelopmentTests(true);
 
@@ -179,7 +179,7 @@ namespace QiDataModelTPR
                             CommonHelper.TotalTestCaseCountV200 += item.Value.Count;
                         }
                         break;
-                    case QIAppMode.Tx_WPCV2_1:
+                    case QIAppMode.V_2_1:
                         v21TestList = ModuleHelperTPR.GetAllTestList(true, QIHelper.QIAppmode);
                         // The counter names lag one version behind the case: V2.1 fills
                         // TotalTestCaseCountV20, and V2.2 fills TotalTestCaseCountV21. Any code
@@ -192,7 +192,7 @@ namespace QiDataModelTPR
                             CommonHelper.TotalTestCaseCountV20 += item.Value.Count;
                         }
                         break;
-                    case QIAppMode.Tx_WPCV2_2:
+                    case QIAppMode.V_2_2:
                         v22andV23TestList = ModuleHelperTPR.GetAllTestList(true, QIHelper.QIAppmode);
                         CommonHelper.TotalTestCaseCountV21 = 0;
                         CommonHelper.TotalMOITestCaseCountWithoutCoil = 0;
@@ -230,11 +230,11 @@ namespace QiDataModelTPR
                             CommonHelper.TotalTestCaseCountMPP += item.Value.Count;
                         }
                         break;
-                    // Any other decoded mode is treated like plain Tx and falls back to the
+                    // Any other decoded mode is treated like V1.2.4 and falls back to the
                     // licence-gated V1.2.4 set.
                     default:
 
-                        if (AppController.IsLicenseValid(C3_hardwareLicense.v1_3) || AppController.IsLicenseValid(C3_hardwareLicense.v1_3_110V))
+                        if (AppController.IsLicenseValid(C3_hardwareLicense.QI_V1_2_4_BPP) || AppController.IsLicenseValid(C3_hardwareLicense.QI_V1_2_4_EPP))
                         {
                             c3v1_2_4_TestList = ModuleHelperTPR.Get_All_C3Tests(true);
 
@@ -257,27 +257,27 @@ namespace QiDataModelTPR
             {
                 foreach (KeyValuePair<QIAppMode, List<TestCaseDetails>> item in CommonHelper.AllMoiTestList)
                 {
-                    if (item.Key == QIAppMode.Tx_WPCV1_2_4 || item.Key == QIAppMode.Tx_WPCV1_0 || item.Key == QIAppMode.Tx_WPCV1_1 || item.Key == QIAppMode.Tx)
+                    if (item.Key == QIAppMode.Tx_WPCV1_2_4 || item.Key == QIAppMode.Tx_WPCV1_0 || item.Key == QIAppMode.Tx_WPCV1_1 || item.Key == QIAppMode.V_1_2_4)
                     {
                         c3v1_2_4_TestList.Add(item.Key, item.Value);
                     }
-                    else if (item.Key == QIAppMode.Tx_PpdeWPC1_1)
+                    else if (item.Key == QIAppMode.Quavilor_PPDE)
                     {
                         ppdeTestList.Add(item.Key, item.Value);
                     }
-                    else if (item.Key == QIAppMode.Tx_PpdeWPC2_0)
+                    else if (item.Key == QIAppMode.Quavilor_PPDE_2_0)
                     {
                         ppde2_0TestList.Add(item.Key, item.Value);
                     }
-                    else if (item.Key == QIAppMode.Tx_WPCV1_3_DataModel || (item.Key >= QIAppMode.Tx_WPCV1_3_NFC && item.Key <= QIAppMode.Tx_WPCV1_3_MFI))
+                    else if (item.Key == QIAppMode.V_1_3 || (item.Key >= QIAppMode.BPP_V1_3 && item.Key <= QIAppMode.BPP_EPP_EPP5_V1_3))
                     {
                         v1_3TestList.Add(item.Key, item.Value);
                     }
-                    else if (item.Key == QIAppMode.Tx_WPCV1_5 || (item.Key >= QIAppMode.Tx_WPCV1_5_NFC && item.Key <= QIAppMode.Tx_WPCV1_5_MFI))
+                    else if (item.Key == QIAppMode.V_1_3_3 || (item.Key >= QIAppMode.BPP_V1_3_3 && item.Key <= QIAppMode.BPP_EPP_EPP5_V1_3_3))
                     {
                         v13TestList.Add(item.Key, item.Value);
                     }
-                    else if (item.Key == QIAppMode.UserDefinedPower)
+                    else if (item.Key == QIAppMode.Technology_Development)
                     {
                         techDevopsTestsList.Add(item.Key, item.Value);
                     }
@@ -317,7 +317,7 @@ namespace QiDataModelTPR
                             {
                                 string certified = "";
                                 // Within V1.2.4, only the WPC V1.2.4 and V1.0 groups carry the
-                                // Certified tag. Other groups, such as V1.1 and Tx, are shown with
+                                // Certified tag. Other groups, such as V1.1 and V_1_2_4, are shown with
                                 // an empty tag.
                                 if (item == QIAppMode.Tx_WPCV1_2_4 || item == QIAppMode.Tx_WPCV1_0)
                                     certified = "Certified";

@@ -206,28 +206,28 @@ namespace QiDataModelTPR
                 Dictionary<QIAppMode, List<TestCaseDetails>> AllTestList = null;
                 switch (QIHelper.QIAppmode)
                 {
-                    case QIAppMode.MOI_ORIGINAL:
+                    case QIAppMode.V_1_2_4:
                         AllTestList = ModuleHelperTPR.Get_All_C3Tests(true);
                         break;
-                    case QIAppMode.MOI_V_1_3:
+                    case QIAppMode.V_1_3:
                         AllTestList = ModuleHelperTPR.Get_All_C3Tests_V1_3(true);
                         break;
-                    case QIAppMode.MOI_V_1_4_EXT_TN:
+                    case QIAppMode.V_1_3_3:
                     case QIAppMode.FOD_1_3:
                     case QIAppMode.FOD_2_0_PA:
                     case QIAppMode.FOD_2_0_CA:
-                    case QIAppMode.MOI_V_2_0_PA:
-                    case QIAppMode.MOI_V_2_0_CA:
-                    case QIAppMode.MOI_V_2_1:
+                    case QIAppMode.V_2_0_1:
+                    case QIAppMode.V_2_0_0:
+                    case QIAppMode.V_2_1:
                     case QIAppMode.ThermomuxStandAlone:
                     case QIAppMode.ThermomuxLab:
                     case QIAppMode.ThermomuxStandAloneZ4:
                         AllTestList = ModuleHelperTPR.GetAllTestList(true, QIHelper.QIAppmode);
                         break;
-                    case QIAppMode.PPDE_V_1_0:
+                    case QIAppMode.Quavilor_PPDE:
                         AllTestList = ModuleHelperTPR.Get_All_PpdeTests(true);
                         break;
-                    case QIAppMode.PPDE_V_2_0:
+                    case QIAppMode.Quavilor_PPDE_2_0:
                         AllTestList = ModuleHelperTPR.Get_All_Ppde_2_0Tests(true);
                         break;
                     // Modes not listed above fall back to the original C3 test list.
@@ -395,10 +395,10 @@ namespace QiDataModelTPR
             else
             {
                 QIAppmode = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.LastUserSelectedQIAppMode);
-                // Thermomux-only development mode always forces MOI_ORIGINAL, whatever mode was
+                // Thermomux-only development mode always forces V_1_2_4, whatever mode was
                 // saved last.
                 if (FWAppObj.FWHost?.PropertyBag.GetPropertyValue(PropertyItem.Only_ThermomuxDevMode))
-                    QIAppmode = QIAppMode.MOI_ORIGINAL;
+                    QIAppmode = QIAppMode.V_1_2_4;
 
             }
             

@@ -15,6 +15,7 @@ using Microsoft.AspNetCore.Hosting;
 using Newtonsoft.Json;
 using QiDataModelTPR;
 using QiDataResultsModel;
+using QiDataResultsModel.Models;
 using SQLiteORM.C3Models;
 using TesterStandIn;
 using WelriNo;
@@ -98,37 +99,31 @@ namespace Tests.WebApp
         public void LicensedTestRunsFromTheRunRouteToItsRecordedResult()
         {
             ConnectionSetupInfo info = null;
-            int listed = 0;
+            List<string> listed = null;
             ResultsKeeperInfo kept = null;
             WithTprBackEnd("C3:TPR", (url, client, server) =>
             {
-                // The V1.2.4 modules are shown with their setting on in the settings file; the 1.2 BPP
-                // module's bit in the tester's licence word (this test's own call); then the user
-                // connects again.
-                string settings = File.ReadAllText(FWAppObj.FWHost.ConfigurationFile.ConfigFileLoc);
-                WriteSettings(settings.Replace("\"Display124_QuavilorMOI\",\"Value\":false", "\"Display124_QuavilorMOI\",\"Value\":true"));
-                try
-                {
-                    server.PutLicenceBits((ushort)C3_hardwareLicense.QI_V1_2_4_BPP);
-                    info = ConnectRoute.Connect(client, url);
-                }
-                finally
-                {
-                    WriteSettings(settings);
-                }
-                SelectCertification(url, client, QIAppMode.V_1_2_4);
-                FWAppObj.FWHost.HostState = HostState.FREE;
-                client.PostAsync(url + "/api/TestConfiguration/PostTestListToExecute/0/false", new StringContent("[\"TD 5 3 2 2 Test4\"]", Encoding.UTF8, "application/json")).Wait();
-                for (int i = 0; i < 600 && FWAppObj.FWHost.HostState != HostState.STANDBY; i++)
+                // The 1.3 BPP module's bit in the tester's licence word (this test's own call); then
+                // the user connects again, picks the V1.3.3 certification, gets its BPP test list
+                // and runs one test of it.
+                server.PutLicenceBits((ushort)C3_hardwareLicense.QI_V1_3_BPP);
+                info = ConnectRoute.Connect(client, url);
+                SelectCertification(url, client, QIAppMode.V_1_3_3);
+                listed = JsonConvert.DeserializeObject<List<TestSelectionNode>>(client.GetStringAsync(url + "/api/TestConfiguration/GetTestCaseList/BPP").Result)
+                    .SelectMany(family => family.Children).SelectMany(chapter => chapter.Children).Select(test => test.Key).ToList();
+                string selected = listed.Single(key => key == "TEST PTX CPX POW S13 ADT 001");
+                client.PostAsync(url + "/api/TestConfiguration/PostTestListToExecute/0/false", new StringContent(JsonConvert.SerializeObject(new[] { selected }), Encoding.UTF8, "application/json")).Wait();
+                for (int i = 0; i < 600 && FWAppObj.FWHost.TestExecutionState != HostState.STANDBY; i++)
                     Thread.Sleep(100);
-                listed = CommonHelper.AllAvailableTestList.Values.Sum(list => list.Count);
-                kept = CommonHelper.resultsKeeper.Find(r => r.updatedTestCaseDetails.TestCaseEnum == ComplianceTestEnum.TD_5_3_2_2_Test4);
+                kept = CommonHelper.resultsKeeper.Find(r => r.updatedTestCaseDetails.TestCaseEnum == ComplianceTestEnum.TEST_PTX_CPX_POW_S13_ADT_001);
             });
 
-            Assert.Equal("Permanent License Activated", info.LicenseInfo.Single(l => l.ModuleName == "1.2 BPP").ModuleStatus);
-            // The run route built the certification's licensed list, ran the selected test and recorded its result.
-            Assert.True(listed > 0);
-            Assert.Equal(TestResult.FAIL_CRITICAL, kept.updatedTestCaseDetails.TestResultObject.TestResult);
+            Assert.Equal("Permanent License Activated", info.LicenseInfo.Single(l => l.ModuleName == "1.3 BPP").ModuleStatus);
+            Assert.True(listed.Count > 1);
+            // The run route ran the selected test in the newer framework's engine, whose profile
+            // check records its result for the BPP profile the list was asked for.
+            Assert.Equal(TestResult.Blocked, kept.updatedTestCaseDetails.TestResultObject.TestResult);
+            Assert.Equal("Test case is not supported for :BPP Power Profile", kept.updatedTestCaseDetails.TestResultObject.TestDesc);
         }
 
         [Fact]
@@ -398,21 +393,6 @@ namespace Tests.WebApp
             test.TestResultObject.m_IsSelected = true;
             test.IsSelected = true;
             return test;
-        }
-
-        /// <summary>
-        /// Writes the settings file as a user edits it and has the program read it again (its own
-        /// reload on the change may hold the file a moment: the write is made again then).
-        /// </summary>
-        private static void WriteSettings(string settings)
-        {
-            for (int i = 0; i < 50; i++, Thread.Sleep(100))
-            {
-                try { File.WriteAllText(FWAppObj.FWHost.ConfigurationFile.ConfigFileLoc, settings); break; }
-                catch (IOException) { }
-            }
-            Thread.Sleep(500);
-            FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.Display124_QuavilorMOI, true);
         }
 
         /// <summary>A decoded Qi packet as the decoder hands it on, with one decoded field.</summary>
