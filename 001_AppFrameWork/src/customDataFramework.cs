@@ -851,7 +851,6 @@ namespace AppFrameWork
         , Profile2W5W = 118
         , CertificationReference = 137
         , QI_EPP = QiEPP
-        , RX = 153
         , Extender = 66
         , QiPowerTransmitterPrimaryProfile = 67
         , NON_EPP = 126

@@ -834,7 +834,7 @@ namespace WelvoTra
             string[] LastChar = firmwareVersion.Split('.');
             if (LastChar.Length != 0)
             {
-                if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT,DutProfile.RX, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds, CoilType.FOD_CALIBRATION, CoilType.FOD_CALIBRATION))
+                if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT))
                 {
                     if (LastChar[0] != "5")
                     {
@@ -847,7 +847,7 @@ namespace WelvoTra
                         return;
                     }
                 }
-                else if(StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT,DutProfile.RX,QIAppMode.MPP_V2_0_bpp_epp_embedded_pds))
+                else if(StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT))
                 {
                     if (LastChar[0] != "6")
                     {
@@ -873,7 +873,7 @@ namespace WelvoTra
             FWAppObj.FWHost.PropertyBag.SavePropertyFile();
 
             var filteredmoittestlist = new Dictionary<QIAppMode, List<TestCaseDetails>>();
-            if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT,DutProfile.RX, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds, CoilType.FOD_CALIBRATION, CoilType.FOD_CALIBRATION))
+            if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT))
             {
                 Dictionary<QIAppMode, List<TestCaseDetails>> allmststcaselst = ModuleHelperTPT.GetAllTestList(true, QIHelper.QIAppmodeTPT);
                 foreach (var currmodedata in allmststcaselst.Keys)
@@ -913,7 +913,7 @@ namespace WelvoTra
                 CommonHelper.ForceStoptestCase = false;
                 FWAppObj.FWHost.isTekScopeFile = false;
                 FWAppObj.FWHost.isADCTextFile = false;
-                if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.RX, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds, CoilType.FOD_CALIBRATION, CoilType.FOD_CALIBRATION))
+                if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT))
                 {
                     // The OCP setting is pushed to the tester before each MPP run, so a change in
                     // the property bag takes effect on the next run.
@@ -1393,7 +1393,7 @@ namespace WelvoTra
                         // The MPP branch sends the dither, ping retry and PTMC setup to the tester
                         // before its engine runs. The BPP/EPP branch instead applies the overhead
                         // offsets and the PTMC setup.
-                        if (StaticHelpers.VerifyMPPCertification(DutProfile.RX, currentmoi, DutProfile.RX, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds, CoilType.FOD_CALIBRATION, CoilType.FOD_CALIBRATION))
+                        if (StaticHelpers.VerifyMPPCertification(DutProfile.NONE, currentmoi))
                         {
                             CommonHelper.sortExecutingTestCasesBasedOnPosition();
                             MPP_TestExecutionEngine objmpp = new MPP_TestExecutionEngine();
@@ -1408,16 +1408,7 @@ namespace WelvoTra
                             objmpp.ExecuteQiMultiConditionTestCase();
 
                         }
-                        else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, currentmoi, DutProfile.RX, QIAppMode.PD20_facedtoface) ||
-                                StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, currentmoi, DutProfile.RX, QIAppMode.PD20_facedtoface_AS) ||
-                                StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, currentmoi, DutProfile.RX, QIAppMode.PD20_facedtoface_customweak) ||
-                                StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, currentmoi, DutProfile.RX, QIAppMode.PD20_colinear) ||
-                                StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, currentmoi, DutProfile.RX, QIAppMode.PD20_colinear_AS) ||
-                                StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, currentmoi, DutProfile.RX, QIAppMode.PD20_colinear_customweak) ||
-                                StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, currentmoi, DutProfile.RX, QIAppMode.PD20_colinear_uncoupled) ||
-                                StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, currentmoi, DutProfile.RX, QIAppMode.PD20_overlapping)
-                            || StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, currentmoi, DutProfile.RX, QIAppMode.PD20_power_reduction)
-                            )
+                        else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, currentmoi))
                         {
                             QI_TestExecutionEngine objbppepp = new QI_TestExecutionEngine();
                             int rectpwr_target_percent_Offset = 0;  //RPTPO in percentage
@@ -1778,7 +1769,7 @@ namespace WelvoTra
                     objGrl_Report.m_TableScreen = "";
                     objGrl_Report.m_ReportLocation = folderlocation;
                     // For MPP, files in the parent folder are renamed before the PDF is generated.
-                    if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.RX, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds, CoilType.FOD_CALIBRATION, CoilType.FOD_CALIBRATION))
+                    if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT))
                         CommonHelper.RenameFilesInFolder(folderlocation);
                     string currentDateandTime = StaticHelpers.GetCurrentDateAndTimewithcoln();
                     objGrl_Report.UpdateInputProperties();
@@ -2320,7 +2311,7 @@ namespace WelvoTra
                     else
                     {
                         string testDisplayName = ModuleHelperTPT.GetTestCaseDisplayName(testCaseEnum);
-                        TestData = new TestCaseDetails(testCaseEnum, testDisplayName, testgrp, ModuleHelperTPT.GettestID(testCaseEnum.ToString()), false, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds);
+                        TestData = new TestCaseDetails(testCaseEnum, testDisplayName, testgrp, ModuleHelperTPT.GettestID(testCaseEnum.ToString()), false, QIAppMode.NONE);
                     }
                     test = OfflineAssignAndValidateGrpCase(TestData, out objtest);
                     GenerateOfflineReport(objtest, TestData.TestCaseEnum, PresentTestCaseReportPath);
@@ -2543,7 +2534,7 @@ namespace WelvoTra
                                 List<QIvalidationhelper> QIvalidationhelpers = new List<QIvalidationhelper>();
                                 QIvalidationhelpers.Add(new QIvalidationhelper(objtesterComm.Getupdatedmsgs(), ComplianceSubtestEnum.NotGrouping));
                                 finalObjTest.qIvalidationhelpers = QIvalidationhelpers;
-                                finalObjTest.testCase = new TestCaseDetails(TestGroupsEnum, $"{TestGroupsEnum}", TestGroup.BasicContinuedFunctionality, "", false, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds);
+                                finalObjTest.testCase = new TestCaseDetails(TestGroupsEnum, $"{TestGroupsEnum}", TestGroup.BasicContinuedFunctionality, "", false, QIAppMode.NONE);
                                 var qIvalidationhelper = finalObjTest.qIvalidationhelpers[0];
                                 bool isUpdateHelperval = false;
                                 if (finalObjTest.qIvalidationhelpers?.Count > 0)
@@ -2648,7 +2639,7 @@ namespace WelvoTra
         private static TCExecutionAbstract GetTC_abstractObj(TestCaseDetails testObj, string testName)
         {
             TCExecutionAbstract objtest = null;
-            if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.RX, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds, CoilType.FOD_CALIBRATION, CoilType.FOD_CALIBRATION))
+            if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT))
             {
                 var objMPP_TestExecutionEngine = new MPP_TestExecutionEngine();
                 Type type = objMPP_TestExecutionEngine.GetExpectedCompleteClassNamewithnamespace(testObj, testName);
@@ -2658,7 +2649,7 @@ namespace WelvoTra
                     objtest = (TCExecutionAbstract)Activator.CreateInstance(type);
                 }
             }
-            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.RX, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds))
+            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT))
             {
                 var objMPP_TestExecutionEngine = new QI_TestExecutionEngine();
                 Type type = objMPP_TestExecutionEngine.GetExpectedCompleteClassNamewithnamespace(testObj, testName);
@@ -2697,7 +2688,7 @@ namespace WelvoTra
             {
                 if (MPP_TestExecutionEngine.TestHaltCheck(testObj, objtest))
                 {
-                    if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds, DutProfile.RX, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds, CoilType.FOD_CALIBRATION, CoilType.FOD_CALIBRATION))
+                    if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT))
                     {
                         objtest.PreValidationCheck();// can be used as common preValidateFunction for all package specific testCase
 
@@ -2705,9 +2696,9 @@ namespace WelvoTra
                         // Short-PA and RCV post-cert tests with the short-non-recharging or
                         // resonance-locking-loss coil type use the 2.2 helper for the common
                         // checks.
-                        if (StaticHelpers.VerifyMPPCertification(DutProfile.RX, QIHelper.QIAppmodeTPT, DutProfile.RX, QIAppMode.MPP_Post_Cert_Short_PA, testCoilType, CoilType.ShortNonRecharging) ||
-                            StaticHelpers.VerifyMPPCertification(DutProfile.RX, QIHelper.QIAppmodeTPT, DutProfile.RX, QIAppMode.MPP_Post_Cert_Test_RCV, testCoilType, CoilType.ShortNonRecharging) ||
-                            StaticHelpers.VerifyMPPCertification(DutProfile.RX, QIHelper.QIAppmodeTPT, DutProfile.RX, QIAppMode.MPP_Post_Cert_Test_RCV, testCoilType, CoilType.ResonanceLockingLoss))
+                        if (StaticHelpers.VerifyMPPCertification(DutProfile.NONE, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.MPP_Post_Cert_Short_PA, testCoilType, CoilType.ShortNonRecharging) ||
+                            StaticHelpers.VerifyMPPCertification(DutProfile.NONE, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.MPP_Post_Cert_Test_RCV, testCoilType, CoilType.ShortNonRecharging) ||
+                            StaticHelpers.VerifyMPPCertification(DutProfile.NONE, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.MPP_Post_Cert_Test_RCV, testCoilType, CoilType.ResonanceLockingLoss))
                         {
                             objtest.ObjComm.obj_MPPhelper_2_2.ValidateCommonCheck(testObj, objtest);
                         }
@@ -2765,7 +2756,7 @@ namespace WelvoTra
                         f.Name.Contains("_EYE.bin") ||
                         f.Name.Contains("FilteredData") ||
                         f.Name.Contains(".GrlEyeInfo") ||
-                        !StaticHelpers.VerifyMPPCertification(DutProfile.RX, FWAppObj.FWHost.appModeState, DutProfile.RX, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds, CoilType.FOD_CALIBRATION, CoilType.FOD_CALIBRATION) && f.Name.Contains(".csv"))
+                        !StaticHelpers.VerifyMPPCertification(DutProfile.NONE, FWAppObj.FWHost.appModeState) && f.Name.Contains(".csv"))
                     {
                         string destFileName = Path.Combine(testCaseReportDir, f.Name);
                         f.MoveTo(destFileName);
@@ -2844,7 +2835,7 @@ namespace WelvoTra
             {
                 TesterConfigTable = FWAppObj.FWHost.ResultsKeeper.GetTable(m_TesterConfigProperty_ListTable);
 
-                if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.RX, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds, CoilType.FOD_CALIBRATION, CoilType.FOD_CALIBRATION))
+                if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT))
                 {
                     UpdateTesterConfigElement("Battery Charge (%)", AppController.projectConfiguration.TesterConfigurationModel.batteryCharge);
                     UpdateTesterConfigElement("Maximum Power",

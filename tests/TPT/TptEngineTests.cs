@@ -28,7 +28,7 @@ namespace Tests.TPT
         [Fact]
         public void BppEppTestStopsAtTheLicenceCheck()
         {
-            string[] outcome = RunInTptDomain(true, QIAppMode.PD20_facedtoface, QIAppMode.V_1_3_3, "PRX_CPX_POW_S14_RNG_002", out List<TesterCommand> sent);
+            string[] outcome = RunInTptDomain(true, QIAppMode.V_1_3_3, QIAppMode.V_1_3_3, "PRX_CPX_POW_S14_RNG_002", out List<TesterCommand> sent);
 
             // The BPP/EPP branch set the overhead offsets and its runner reset the PRx parameters before the test.
             Assert.Contains(TesterCommand.PrxOffsetConfig, sent);
@@ -42,7 +42,7 @@ namespace Tests.TPT
         [Fact]
         public void MppTestStopsAtTheLicenceCheck()
         {
-            string[] outcome = RunInTptDomain(false, QIAppMode.MPP_V2_0_bpp_epp_embedded_pds, QIAppMode.MPP, "MPP_PRX_FOD_LOAD_REG_NAK", out List<TesterCommand> sent);
+            string[] outcome = RunInTptDomain(false, QIAppMode.MPP, QIAppMode.MPP, "MPP_PRX_FOD_LOAD_REG_NAK", out List<TesterCommand> sent);
 
             // The MPP branch configured the cloak ping retries, not the BPP/EPP offsets.
             Assert.Contains(TesterCommand.ConfigCloakDetPingRetryCnt, sent);
@@ -123,11 +123,10 @@ namespace Tests.TPT
         // need the Host that Run creates first.
         static string[] RunTest(QIAppMode moi, QIAppMode certification, string testName)
         {
-            // RunSelectedTestCases runs a mode's list with the MPP engine when its key is MPP_V2_0_bpp_epp_embedded_pds
-            // and with the BPP/EPP engine when it is a PD20_* mode for the DUT profile RX (the profile its MPP
-            // check passes). TestConfigurationTPT.PostTestListToExecute keys the list by QIHelper.QIAppmodeTPT,
-            // which nothing sets, so the list is handed to the engine here.
-            QIHelper._dutProfileTPT = DutProfile.RX;
+            // RunSelectedTestCases runs a mode's list with the MPP engine when its key is an MPP certification and
+            // with the BPP/EPP engine when it is a Qi specification one; the list is handed to the engine here.
+            // The power profile route (TestConfigurationTPT.PutPowerProfile): an MPP or a BPP receiver.
+            QIHelper._dutProfileTPT = moi == QIAppMode.MPP ? DutProfile.MPP : DutProfile.BPP;
             // The certification filter route (TestConfigurationTPT.PutCertificationFilter).
             DecodeHelper.DecodedAppmode = certification;
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CertificationFilter, certification);

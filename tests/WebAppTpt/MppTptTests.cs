@@ -176,12 +176,20 @@ namespace Tests.WebAppTpt
             JArray list = JArray.Parse(m_app.Get("/api/TestConfiguration/GetTestCaseList"));
             string test = (string)list.Descendants().OfType<JObject>().First(n => !n["children"].Any())["key"];
 
-            // The run route hands the selected test of the licensed list to the engine, which ends the run.
+            // The run route hands the selected test of the licensed list to the engine, which hands the Qi specification
+            // list to the BPP/EPP runner: the overhead offsets, then the PRx parameter reset before the test.
             m_app.Client.PostAsync(m_app.BaseUrl + "/api/TestConfiguration/PostTestListToExecute/0/true", new StringContent("[\"" + test + "\"]", Encoding.UTF8, "application/json")).Wait();
             for (int i = 0; i < 300 && (HostState)Enum.Parse(typeof(HostState), m_app.Get("/api/TestConfiguration/GetTestExecutionState")) != HostState.READY; i++)
                 Thread.Sleep(200);
+            Assert.True(m_app.Tester.Registers.ContainsKey(TesterCommand.PrxOffsetConfig));
+            Assert.True(m_app.Tester.Registers.ContainsKey(TesterCommand.PrxParametersConfig));
+            Assert.False(m_app.Tester.Registers.ContainsKey(TesterCommand.ConfigCloakDetPingRetryCnt));
+
+            // The runner finds no test class for the row (its chapter is NONE) and passes the test over: it stays Invalid.
             JToken run = JObject.Parse(m_app.Get("/api/TestConfiguration/GetPolingBucketData"))["TestResults"]["testResults"].Single(m => (string)m["id"] == "V_1_3_3");
-            Assert.Equal(test, (string)Assert.Single(run["children"])["displayString"]);
+            JToken recorded = Assert.Single(run["children"]);
+            Assert.Equal(test, (string)recorded["displayString"]);
+            Assert.Equal("Invalid", (string)recorded["result"]);
         }
     }
 }

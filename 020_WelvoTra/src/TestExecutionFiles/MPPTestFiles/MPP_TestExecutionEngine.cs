@@ -260,9 +260,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles
                 testCase.PreValidationCheck();
                 CoilType testCoilType = AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testObj.m_TestCaseEnum, TestCaseAttributes.StresscheckType);
                 // Short-PA and RCV post-cert tests on these coil types use the 2.2 helper.
-                if (StaticHelpers.VerifyMPPCertification(DutProfile.RX, QIHelper.QIAppmodeTPT, DutProfile.RX, QIAppMode.MPP_Post_Cert_Short_PA, testCoilType, CoilType.ShortNonRecharging) ||
-                    StaticHelpers.VerifyMPPCertification(DutProfile.RX, QIHelper.QIAppmodeTPT, DutProfile.RX, QIAppMode.MPP_Post_Cert_Test_RCV, testCoilType, CoilType.ShortNonRecharging) ||
-                    StaticHelpers.VerifyMPPCertification(DutProfile.RX, QIHelper.QIAppmodeTPT, DutProfile.RX, QIAppMode.MPP_Post_Cert_Test_RCV, testCoilType, CoilType.ResonanceLockingLoss))
+                if (StaticHelpers.VerifyMPPCertification(DutProfile.NONE, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.MPP_Post_Cert_Short_PA, testCoilType, CoilType.ShortNonRecharging) ||
+                    StaticHelpers.VerifyMPPCertification(DutProfile.NONE, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.MPP_Post_Cert_Test_RCV, testCoilType, CoilType.ShortNonRecharging) ||
+                    StaticHelpers.VerifyMPPCertification(DutProfile.NONE, QIHelper.QIAppmodeTPT, DutProfile.NONE, QIAppMode.MPP_Post_Cert_Test_RCV, testCoilType, CoilType.ResonanceLockingLoss))
                     testCase.ObjComm.obj_MPPhelper_2_2.ValidateCommonCheck(testObj, testCase);
                 else
                     testCase.ObjComm.obj_MPPhelper.ValidateCommonCheck(testObj, testCase);
