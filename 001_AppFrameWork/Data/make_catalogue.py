@@ -189,7 +189,9 @@ def info(folder, ns, name=''):
     elif segs[-1] in chapters: ch=segs[-1]
     else: ch='NONE'
     mpp='MPP' in ns or 'MPP' in name
-    hw={'019_QiDataModelTPR':('MPP_TPR' if mpp else 'C3_TPR'),'020_WelvoTra':('MPP_TPT' if mpp else 'C3_TPT')}.get(folder,'C3_TPR')
+    # The TPT test list (ModuleHelperTPT.GetDefaultTestCaseFilterInfo) asks for the TPT hardware, MPP_TPT, in
+    # both TPT modes; C3_TPT only for an MPP-supporting-BPP TTV test, which no class here is.
+    hw={'019_QiDataModelTPR':('MPP_TPR' if mpp else 'C3_TPR'),'020_WelvoTra':'MPP_TPT'}.get(folder,'C3_TPR')
     return hw,v,ch
 coilcache={}
 def coil_of(path):
@@ -218,7 +220,9 @@ for name in order[1:]:
     for p,ns,parent in homes:
         hw,v,ch=info(p.split('/')[0],ns,name if (name not in classinfo and parent is None) else '')
         txt=(name+'.'+ns).upper()
-        pp='MPP' if 'MPP' in txt else 'EPP' if 'EPP' in txt else 'BPP'
+        # The TPT runner runs a test only for the profiles ModuleHelperTPT.GetSupportedProfileAndLicense_TPT
+        # names; BPP_5W is the one every BPP and EPP receiver of its certifications has.
+        pp='MPP' if 'MPP' in txt else 'EPP' if 'EPP' in txt else 'BPP_5W' if p.startswith('020_') else 'BPP'
         rows.append(dict(TEST_NAME=name,HW_TYPE=hw,CTS_VERSION=v,CHAPTER_NAME=ch,PARENT_TESTCASE=parent,POWER_PROFILE=pp,COIL_TYPE=coil_of(p)))
 for i,r in enumerate(rows,1):
     r['ID']=i
