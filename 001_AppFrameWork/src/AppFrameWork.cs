@@ -715,7 +715,6 @@ namespace AppFrameWork
         , ExplicitPkts = 349
         , FUNCTIONAL = 202
         , ADC7_IDT_PROT = 99
-        , Assert_Message = 302
         , Invalid = 234
         , DIGITAL_PING_START = 251
         , CE = 207
@@ -1112,7 +1111,6 @@ namespace AppFrameWork
         , DIGITALPING = 87
         , DATA = Data
         , QiPing = 204
-        , FWMSG = 373
         , Push = 177
         , ErrChk = 121
         , Rx_Message = 303

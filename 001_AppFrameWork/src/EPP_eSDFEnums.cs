@@ -312,7 +312,6 @@ namespace AppFrameWork
         ExtendedWirelessPowerClass = 192,
         PRMC_Code = 193,
         Extended_protocol_supported = 194,
-        QiApplicationMode = 195,
         PTC_PRMC = 196,
         FWTypeIDStr = 197,
         FWSerialNumberStr = 198,

@@ -591,7 +591,7 @@ namespace WelvoTra
                 {
                     if (msglist[i].msgCategory != MsgCategory.Tx_Message)
                     {
-                        if (msglist[i].msgCategory == MsgCategory.Assert_Message)
+                        if (msglist[i].msgCategory == MsgCategory.FW_Assertion)
                         {
                             // Assersion 
                             AssersionMsg AssertRP = (AssersionMsg)msglist[i];
@@ -1002,7 +1002,7 @@ namespace WelvoTra
                     // Assertion messages are stored both in assertMsgs and in the combined IMsgs
                     // list. Packet messages are stored in qIMsgs and IMsgs. Consumers rely on
                     // IMsgs keeping the original order.
-                    if (allMsgs[i].msgCategory == MsgCategory.Assert_Message)
+                    if (allMsgs[i].msgCategory == MsgCategory.FW_Assertion)
                     {
                         AssersionMsg qiMsg = (AssersionMsg)allMsgs[i];
                         if (qiMsgObj.PhaseType == qiMsg.phaseType && qiMsg.msgType != MsgType.PCH && qiMsg.msgType != MsgType.AbortRequest)

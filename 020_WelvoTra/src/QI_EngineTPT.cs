@@ -938,7 +938,7 @@ namespace WelvoTra
 
                 // The decoded app mode and identification-packet version come from the ESDF, so
                 // both must be loaded before a run.
-                DecodeHelper.DecodedAppmode = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<QIAppMode>(ESDFElement.QiApplicationMode);
+                DecodeHelper.DecodedAppmode = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<QIAppMode>(ESDFElement.SpecificationSupported);
                 FWAppObj.FWHost.IdentificatioPacketVersion = DecodeHelper.DecodedAppmode.GetDefaultValueDoubleENUM();
 
                 CommonHelper.PTMCcode = ModuleHelperTPT.GetPTMCfromdata(AppController.projectConfiguration.TesterConfigurationModel.ptmcCode);

@@ -77,14 +77,14 @@ namespace WelvoTra
                     // Global index over the sorted list, so iMsgInd gives the position in allmgs.
                     // With 5 sorted packets the values are 0 to 4.
                     allmgs.ForEach(x => x.iMsgInd = allmsgindex++);
-                    // Protocol list is every message that is neither FWMSG nor NONULL, cast to
+                    // Protocol list is every message that is neither a firmware assertion nor NONULL, cast to
                     // QIMsg. Any other category whose object is not a QIMsg throws here.
-                    qIMsgs = allmgs.FindAll(x => x.msgCategory != MsgCategory.FWMSG && x.msgCategory != MsgCategory.NONULL).Cast<QIMsg>().ToList();
+                    qIMsgs = allmgs.FindAll(x => x.msgCategory != MsgCategory.FW_Assertion && x.msgCategory != MsgCategory.NONULL).Cast<QIMsg>().ToList();
                     if (qIMsgs.Count > 0)
                         qIMsgs.ForEach(x => x.iSubtestmsgind = Qimsgindex++);
-                    // The NONULL check is redundant once the category equals FWMSG. Only FWMSG
+                    // The NONULL check is redundant once the category is a firmware assertion. Only these
                     // entries are cast to AssersionMsg.
-                    FWassersionMsgs = allmgs.FindAll(x => x.msgCategory == MsgCategory.FWMSG && x.msgCategory != MsgCategory.NONULL).Cast<AssersionMsg>().ToList();
+                    FWassersionMsgs = allmgs.FindAll(x => x.msgCategory == MsgCategory.FW_Assertion && x.msgCategory != MsgCategory.NONULL).Cast<AssersionMsg>().ToList();
                     if (FWassersionMsgs.Count > 0)
                         FWassersionMsgs.ForEach(x => x.iSubtestmsgind = FWmsgindex++);
 

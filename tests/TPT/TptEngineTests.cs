@@ -130,8 +130,8 @@ namespace Tests.TPT
             // The certification filter route (TestConfigurationTPT.PutCertificationFilter).
             DecodeHelper.DecodedAppmode = certification;
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CertificationFilter, certification);
-            // The DUT's ESDF names the same certification; the run reads its app mode from there.
-            AppController.projectConfiguration.EsdfConfigurationModel.AllESDFFields[ESDFElement.QiApplicationMode] = certification;
+            // The DUT's ESDF names the same certification (as its file does: 1.3.3 for V_1.3.3); the run reads its app mode from there.
+            AppController.projectConfiguration.EsdfConfigurationModel.AllESDFFields[ESDFElement.SpecificationSupported] = certification.GetEnumDescription().Replace("V_", "");
             CTS_Version ctsVersion = AppController.DatabaseQueriedData.GetCTS_Version(certification);
 
             // The catalogue row, read into a test as ModuleHelperTPT.GetAllTestList does (which lists nothing
