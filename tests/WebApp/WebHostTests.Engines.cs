@@ -425,7 +425,7 @@ namespace Tests.WebApp
         /// time stamp, the low word and the high word (payload type 1 = test status in bits 7-4),
         /// then the word count, the end-of-packet byte and the twelve 0xFF code word.
         /// </summary>
-        private static byte[] TestStatusRecord(TestStatus status, ulong ticks)
+        internal static byte[] TestStatusRecord(TestStatus status, ulong ticks)
         {
             List<byte> record = new List<byte> { 0, 0, 0, 1 };
             record.AddRange(BitConverter.GetBytes(ticks));

@@ -169,27 +169,38 @@ namespace Tests.WebAppTpt
             JToken[] active = info["licenseInfo"].Where(l => (string)l["moduleStatus"] == "Permanent License Activated").ToArray();
             Assert.Equal("1.3 BPP", (string)Assert.Single(active)["moduleName"]);
 
-            // As the UI: Qi specification certifications, V1.3.3 and a BPP receiver; the module's tests are listed.
+            // As the UI: the DUT's ESDF (a V1.3.3 receiver), Qi specification certifications, V1.3.3 and a BPP receiver;
+            // the module's tests are listed under the chapters of the BPP/EPP runner's classes.
+            m_app.Put("/api/TestConfiguration/PutEsdfData", "{\"Esdf_Elements\":[{\"Field\":\"SpecificationSupported\",\"Value\":\"1.3.3\"}]}");
             m_app.Put("/api/TestConfiguration/PutCertificationFilterToggle/true");
             m_app.Put("/api/TestConfiguration/PutCertificationFilter/V_1.3.3");
             m_app.Get("/api/TestConfiguration/PutPowerProfile/BPP");
             JArray list = JArray.Parse(m_app.Get("/api/TestConfiguration/GetTestCaseList"));
-            string test = (string)list.Descendants().OfType<JObject>().First(n => !n["children"].Any())["key"];
+            string test = (string)list.Descendants().OfType<JObject>().Single(n => (string)n["key"] == "Disconnected Load Tests")["children"].Single()["key"];
 
-            // The run route hands the selected test of the licensed list to the engine, which hands the Qi specification
-            // list to the BPP/EPP runner: the overhead offsets, then the PRx parameter reset before the test.
+            // The run route hands the selected test to the engine, whose BPP/EPP runner finds the test's class by its row
+            // (V_1_3_3.Disconnected_Load_Tests.Signal_Strength) and starts its tester test; the tester's test-ended message
+            // is played, and the operator's prompts are answered with OK.
             m_app.Client.PostAsync(m_app.BaseUrl + "/api/TestConfiguration/PostTestListToExecute/0/true", new StringContent("[\"" + test + "\"]", Encoding.UTF8, "application/json")).Wait();
-            for (int i = 0; i < 300 && (HostState)Enum.Parse(typeof(HostState), m_app.Get("/api/TestConfiguration/GetTestExecutionState")) != HostState.READY; i++)
-                Thread.Sleep(200);
-            Assert.True(m_app.Tester.Registers.ContainsKey(TesterCommand.PrxOffsetConfig));
-            Assert.True(m_app.Tester.Registers.ContainsKey(TesterCommand.PrxParametersConfig));
-            Assert.False(m_app.Tester.Registers.ContainsKey(TesterCommand.ConfigCloakDetPingRetryCnt));
+            for (int i = 0; i < 600 && (HostState)Enum.Parse(typeof(HostState), m_app.Get("/api/TestConfiguration/GetTestExecutionState")) != HostState.READY; i++, Thread.Sleep(200))
+            {
+                if (m_app.Tester.TestStatus == 1)
+                {
+                    m_app.Tester.QueueDmaData(DMAList.DMA0_QiPacketStream, WebHostTests.TestStatusRecord(TestStatus.Test_End, 1000));
+                    m_app.Tester.EndTest();
+                }
+                if ((bool)JObject.Parse(m_app.Get("/api/App/GetMessageBox"))["isValid"])
+                    m_app.Put("/api/App/PutMessageBoxResponse", "{\"ResponseButton\":\"OK\"}");
+            }
+            Assert.Equal(new[] { 1, 1 }, new[] { m_app.Tester.TestCaseNo, m_app.Tester.SubTestCaseNo });
+            Assert.Equal((int)CoilType.Standard_Coil_12_5W_Eisenberg_Gen_B1, BitConverter.ToInt32(m_app.Tester.Registers[TesterCommand.CoilSelection], 0));
 
-            // The runner finds no test class for the row (its chapter is NONE) and passes the test over: it stays Invalid.
+            // The capture holds the test-ended message alone: the test's own check records that its start was not captured.
             JToken run = JObject.Parse(m_app.Get("/api/TestConfiguration/GetPolingBucketData"))["TestResults"]["testResults"].Single(m => (string)m["id"] == "V_1_3_3");
             JToken recorded = Assert.Single(run["children"]);
             Assert.Equal(test, (string)recorded["displayString"]);
-            Assert.Equal("Invalid", (string)recorded["result"]);
+            Assert.Equal("INCONCLUSIVE", (string)recorded["result"]);
+            Assert.Equal("Couldn't capture test start assertion message with test condition -1", (string)Assert.Single(recorded["children"])["displayString"]);
         }
     }
 }
