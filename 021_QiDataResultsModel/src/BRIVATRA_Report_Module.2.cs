@@ -96,10 +96,9 @@ namespace QiDataResultsModel
         }
 
         /// <summary>
-        /// Takes the DUT, lab and contact details that the report inputs stored in the property bag
-        /// (the lab and the engineer from the project's report section, as the JSON report), the
-        /// product name and Qi-ID of the ESDF, the transmitter design and the optimum coil position
-        /// data into the fields that the reports print.
+        /// Takes the DUT, lab and contact details that the report inputs stored in the property bag,
+        /// the product name and Qi-ID of the ESDF, the transmitter design and the optimum coil
+        /// position data into the fields that the reports print.
         /// </summary>
         public void UpdateInputProperties()
         {
@@ -110,8 +109,8 @@ namespace QiDataResultsModel
                 StrModalNoTxt = bag.GetPropertyValue(PropertyItem.DUTmodel);
                 StrSerialNoTxt = bag.GetPropertyValue(PropertyItem.DUTserialNumber);
                 StrRemarksTxt = bag.GetPropertyValue(PropertyItem.DUTRemarks);
-                StrTestEngTxt = AppController.projectConfiguration.ReportConfigurationModel.testEngineer;
-                StrTestLabTxt = AppController.projectConfiguration.ReportConfigurationModel.testLab;
+                StrTestEngTxt = bag.GetPropertyValue(PropertyItem.TesterName);
+                StrTestLabTxt = bag.GetPropertyValue(PropertyItem.TestLabName);
                 StrTestLabManager = bag.GetPropertyValue(PropertyItem.TesterManager);
                 StrEmail = bag.GetPropertyValue(PropertyItem.TesterEmail);
                 StrphoneNumber = bag.GetPropertyValue(PropertyItem.TesterPhoneNumber);

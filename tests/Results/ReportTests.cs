@@ -67,11 +67,12 @@ namespace Tests.Results
             report.m_SelectHTML = true;
             report.m_SelectCSV = true;
             report.m_SelectTestResults = true;
-            // As the engine takes them before a report: the DUT as the report inputs route stores
-            // it, the lab from the project's report section.
+            // As the engine takes them before a report: the DUT, lab and engineer as the report
+            // inputs route stores them.
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.DUTmodel, "Pad-1");
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.DUTserialNumber, "SN-0007");
-            AppController.projectConfiguration.ReportConfigurationModel.testLab = "Loopback Lab";
+            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.TestLabName, "Loopback Lab");
+            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.TesterName, "E. Loop");
             report.UpdateInputProperties();
             return report;
         }
@@ -92,6 +93,7 @@ namespace Tests.Results
             Assert.Contains(">Firmware Version</td>", html);
             Assert.Contains(">3.0.7</td>", html);
             Assert.Contains(">Loopback Lab</td>", html);
+            Assert.Contains(">E. Loop</td>", html);
             Assert.Contains(">SN-0007</td>", html);
             Assert.Contains("Compliance Test Summary", html);
             Assert.Contains("href=#PKT8.4.7", html);
