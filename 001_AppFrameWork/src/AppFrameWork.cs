@@ -160,39 +160,23 @@ namespace AppFrameWork
         [Description("V_rect_ping1")] Vrect_Ping1 = 0,
         [Description("V_rect_pingx")] Vrect_Pingx = 1,
         [Description("f_op")] f_op = 2,
-        [Description("f_op")]
-        Fop = f_op,
-        [Description("f_op")]
-        fop = f_op,
         [Description("V_rect_ping360")] Vrect_Ping360 = 3,
-        [Description("V_rect_ping360")]
-        Vrect_ping360 = Vrect_Ping360,
         [Description("t_ramp")] t_ramp = 4,
 
         [Description("V_rect_ping128_HPM")] Vrect_ping128_HPM = 5,
         [Description("V_rect_peak")] Vrect_Peak = 6,
-        [Description("V_rect_peak")]
-        Vrect_peak = Vrect_Peak,
         [Description("Kest_err")] Kest_err = 7,
-        [Description("Kest_err")]
-        k_est_Err = Kest_err,
         [Description("P_rect")] Prect = 8,
         [Description("V_rect")] Vrect = 9,
-        [Description("V_rect")]
-        VRECT = Vrect,
 
         [Description("I_rect")] Irect = 10,
         [Description("t_xce_stable")] txce_stable = 11,
         [Description("z_max_gain")] zmax_gain = 12,
         [Description("V_rect_max")] Vrect_max = 13,
         [Description("V_rect_final_0")] Vrectfinal0 = 14,
-        [Description("V_rect_final_0")]
-        Vrectfinal_0 = Vrectfinal0,
 
         [Description("V_rect_final_1")] Vrectfinal1 = 15,
         [Description("V_rect_final_2")] Vrectfinal2 = 16,
-        [Description("V_rect_final_2")]
-        Vrectfinal_2 = Vrectfinal2,
         [Description("abs_F_TOL")] abs_FTOL = 17,
         /// <summary>
         /// Member and Description use the Greek letter Δ. Files and reports that hold these names
@@ -211,8 +195,6 @@ namespace AppFrameWork
         [Description("P_rect_0")] Prect0 = 26,
         [Description("P_rect_1")] Prect1 = 27,
         [Description("P_rect_2")] Prect2 = 28,
-        [Description("P_rect_2")]
-        Prect_2 = Prect2,
         [Description("P_rect_3")] Prect3 = 29,
 
         [Description("t_modecomplete")] t_modecomplete = 30,
@@ -223,37 +205,17 @@ namespace AppFrameWork
         [Description("V_rect_1")] Vrect1 = 34,
         [Description("V_rect_2")] Vrect2 = 35,
         [Description("t_reping")] treping = 36,
-        [Description("t_reping")]
-        Treping = treping,
         [Description("t_nopower")] tnopower = 37,
-        [Description("t_nopower")]
-        tNoPower = tnopower,
         [Description("t_terminate")] tterminate = 38,
-        [Description("t_terminate")]
-        T_TERMINATE = tterminate,
-        [Description("t_terminate")]
-        tTerminate = tterminate,
-        [Description("t_terminate")]
-        TTerminate = tterminate,
-        [Description("t_terminate")]
-        T_terminate = tterminate,
-        [Description("t_terminate")]
-        T_Terminate = tterminate,
 
         [Description("t_response")] tresponse = 39,
         [Description("t_xce_timeout")] txce_timeout = 40,
         [Description("t_pla_timeout")] tpla_timeout = 41,
         [Description("DPL")] DPL = 42,
         [Description("t_dactive")] tdactive = 43,
-        [Description("t_dactive")]
-        TD_ACTIVE = tdactive,
 
         [Description("t_cloakdetect")] tcloakdetect = 44,
         [Description("t_cloak")] tcloak = 45,
-        [Description("t_cloak")]
-        tCloak = tcloak,
-        [Description("t_cloak")]
-        T_CLOAK = tcloak,
         [Description("t_detect")] tdetect = 46,
         [Description("t_dts")] tdts = 47,
         [Description("T_FO")] TFO = 48,
@@ -269,8 +231,6 @@ namespace AppFrameWork
         [Description("V_rect_drop")] Vrect_drop = 53,
 
         [Description("Voltage_Load")] Load_Voltage = 54,
-        [Description("Voltage_Load")]
-        LoadVoltage = Load_Voltage,
         [Description("CPL")] CPL = 55,
         [Description("t_capupdate")] tcapupdate = 56,
         [Description("U_ro")] Uro = 57,
@@ -284,8 +244,6 @@ namespace AppFrameWork
 
         [Description("V_rect_ref_0")] Vrect_ref_0 = 64,
         [Description("V_rect_ref_1")] Vrect_ref_1 = 65,
-        [Description("V_rect_ref_1")]
-        VrectRef_1 = Vrect_ref_1,
         [Description("V_rect_ref_2")] Vrect_ref_2 = 66,
         [Description("U_ro1 - U_ro2")] Uro1_Uro2 = 67,
         [Description("U_ro3 - U_ro4")] Uro3_Uro4 = 68,
@@ -293,8 +251,6 @@ namespace AppFrameWork
         [Description("t_xce_timeout_+_t_terminate")] txce_timeout_tterminate = 69,
         [Description("V_rect_Initial")] VrectInitial = 70,
         [Description("V_rect_Min")] VrectMin = 71,
-        [Description("V_rect_Min")]
-        Vrect_min = VrectMin,
         [Description("t_nextping")] tnextping = 72,
         [Description("V_rect_target_1")] Vrect_target_1 = 73,
 
@@ -350,7 +306,6 @@ namespace AppFrameWork
         , Mea_38b = 163
         , MPP_PTX_Tnego_Transition_Time = 161
         , TestTime = 84
-        , [Description("t_dts")] Tdts = tdts
         , _31mm_100Pos_Vrect_ping1 = 165
         , MPP360KhzPingVrect_ping360 = 100
         , MPP = 110
@@ -367,7 +322,6 @@ namespace AppFrameWork
         , actual_VrectPTX = 90
         , Voltage = 92
         , Value = 170
-        , [Description("V_rect_ping128_HPM")] Vrect_Ping128_HPM = Vrect_ping128_HPM
         , RP8_Ave = 125
         , T_MODECOMPLETE_MS_PDR_10_2 = 177
         , MPPPingFrequency = 99
@@ -375,7 +329,6 @@ namespace AppFrameWork
         , MPP_Prct = 96
         , Predicted_power2 = 95
         , Delta_Vrect = 104
-        , [Description("P_rect")] PRECT = Prect
         , TTIMEOUT_LAST_XCE = 151
         , Vping = 118
         , Max_Vrect_Reference = 133
@@ -383,7 +336,6 @@ namespace AppFrameWork
         , P_RX_RP8_MIN = 139
         , MPP_PRECT1 = 173
         , UroMPPTX = 159
-        , [Description("V_rect_ref_0")] VrectRef_0 = Vrect_ref_0
         , T_NEG_TRANSITION_TIMEOUT = 147
         , VRect_mv = 172
         , PoleCurrent = 175
@@ -395,11 +347,8 @@ namespace AppFrameWork
         , Xc32v1u32_stable = 97
         , unkown = 162
         , PTReping = 158
-        , [Description("V_rect_final_1")] Vrectfinal_1 = Vrectfinal1
-        , [Description("P_rect_1")] Prect_1 = Prect1
         , MasterPowerShutdownTime = 81
         , VOUT_TRAN_TP2 = 150
-        , [Description("V_rect_ref_2")] VrectRef_2 = Vrect_ref_2
         , Maximum_Vrect_Measurement = 135
         , _31mm_100Pos_Vrect_ping2 = 166
         , Power_rect = 132
@@ -458,7 +407,6 @@ namespace AppFrameWork
         , OfflineMode = Offline
         , SCOPEONLY = 62
         , Playback = 40
-        , MANUAL = Manual
         , mode3 = 41
         , Diagnostic_MANUAL = 71
         , SAVED_WAVEFORM = 28
@@ -469,7 +417,6 @@ namespace AppFrameWork
         , Scope = 49
         , NEW_FULL_SAMPLE_RTCaptureMode = 30
         , Normal_mode_of_operation = 91
-        , Manual_Scope = Manual
         , RunScope = ScopeModeOfRun
         , DMAMode = 95
         , eCOMM = 6
@@ -554,14 +501,12 @@ namespace AppFrameWork
         , Mode_9 = 0x35
         , SinglePkt = 0x33
         , FFSK = 0x11
-        , mode0 = Mode_0
         , Idle = idle
         , EPP = 0x1f
         , ModeFieldvalue_0 = 0x45
         , PTX = 0x23
         , InvalidValue = 0x1b
         , TESTMODE = 0x28
-        , MODE_4 = Mode_4
         , EXTENDED = 0x38
         , RPP = 0x2d
         , NO_RESPONSE_MODE = 0x29
@@ -735,7 +680,6 @@ namespace AppFrameWork
         , Idle = 166
         , NegotiationPhase = Negotiation
         , PRUMsg = PRU
-        , FWAssertionMessage = FW_Assertion
         , _240OHMSLOAD = 189
         , Request = 21
         , RWM = 117
@@ -876,7 +820,6 @@ namespace AppFrameWork
         , INITIATORMsg = 210
         , MSG = 116
         , PHM_SIG_MESSAGE = 232
-        , Fw_Debug_Assertion_Message = FW_Assertion
         , MC_RECVD = 37
         , Detach = 253
         , Digital = 103
@@ -923,7 +866,6 @@ namespace AppFrameWork
         , Qi_PrxMessageC2 = 11
         , PDURequest = 146
         , DEFAULT = 352
-        , FW_ASSERTION_MSG = FW_Assertion
         , Unknown_ChargeObs = 199
         , SpecialCode_Low = 97
         , Assersion_packets = 173
@@ -957,7 +899,6 @@ namespace AppFrameWork
         , AuthenticationResponses = 272
         , ASSERTION_MESSAGE = 52
         , ASSERTIONMSG = 64
-        , Undefined = UNKNOWN
         , POWER = PowerPacket
         , Pri_PTx_Msg = 175
         , WiPower = 49
@@ -1117,7 +1058,6 @@ namespace AppFrameWork
         , Authentication = 138
         , ParamValue = 35
         , eALL = ALL
-        , UNDEFINED = UNKNOWN
         , Outgoing = 109
         , CFG = 104
         , Data_Pkt = Data
@@ -1133,199 +1073,89 @@ namespace AppFrameWork
     public enum MsgDecodedEnum
     {
         Power_Class = 0,
-        PowerClassDecoded = Power_Class,
-        powerClass = Power_Class,
-        EN = Power_Class,
         Reserved = 1,
-        Reserved_enum = Reserved,
-        reserved = Reserved,
-        RESERVED = Reserved,
         Prop = 2,
         Zero = 3,
-        ZERO = Zero,
-        CommsPower = Zero,
         Count = 4,
-        COUNT = Count,
         Window_Size = 5,
-        Window_size = Window_Size,
-        WindowSize = Window_Size,
         Window_Offset = 6,
-        WindowOffset = Window_Offset,
         Neg = 7,
-        NEG = Neg,
-        NEGOTIATION = Neg,
-        Negotiation = Neg,
-        Negotiation_Phase = Neg,
-        ByteFieldForUse = Neg,
         Polarity = 8,
         Depth = 9,
         Signal_Strength_value = 10,
-        SignalStrengthValue = Signal_Strength_value,
-        SignalStrengthvalue = Signal_Strength_value,
-        SIGNAL_STRENGTH_VALUE = Signal_Strength_value,
         /// <summary>
         /// Description, where present, replaces the member name as the shown label. Members without
         /// one are shown by their identifier as written.
         /// </summary>
         [Description("End Power Transfer Code")]
         End_Power_Transfer_Code = 11,
-        [Description("End Power Transfer Code")]
-        EndOfPowerTransferCode = End_Power_Transfer_Code,
         Control_Error_Value = 12,
-        Control_Error_value = Control_Error_Value,
-        ControlErrorValue = Control_Error_Value,
-        ControlErrorvalue = Control_Error_Value,
-        The_control_error_value = Control_Error_Value,
-        CONTROL_ERROR_VALUE = Control_Error_Value,
-        Control_error_value = Control_Error_Value,
-        ControlErrValue = Control_Error_Value,
         Received_Power_Value = 13,
-        ReceivedPowervalue = Received_Power_Value,
-        ReceivedPowerValue = Received_Power_Value,
         Charger_Status_Value = 14,
         Power_Control_Hold_Off_Time = 15,
-        Power_Control_Hold_off_Time = Power_Control_Hold_Off_Time,
-        PowerControlHoldoffTime = Power_Control_Hold_Off_Time,
-        POWER_CONTROL_HOLD_OFF_TIME = Power_Control_Hold_Off_Time,
-        PowerControlHoldOffTime = Power_Control_Hold_Off_Time,
         Major_Version = 16,
-        MajorVersion = Major_Version,
-        Major_version = Major_Version,
-        Decoded_Major_Version = Major_Version,
-        MSG_MAJOR_VERSION = Major_Version,
         Minor_Version = 17,
-        MinorVersion = Minor_Version,
-        Minor_version = Minor_Version,
-        Decoded_Minor_Version = Minor_Version,
-        MSG_MINOR_VERSION = Minor_Version,
         Manufacturer_Code = 18,
-        Manufacturercode = Manufacturer_Code,
-        ManufacturerCode = Manufacturer_Code,
-        MANUFACTURER_CODE = Manufacturer_Code,
         Basic_Device_identifier = 19,
-        BasicDeviceIdentifier = Basic_Device_identifier,
-        Basic_Device_Identifier = Basic_Device_identifier,
         WPID = 20,
-        wpid = WPID,
-        WPIDEnum = WPID,
         CRC = 21,
-        crc = CRC,
-        Packet_CRC = CRC,
         /// <summary>
         /// CRC and CheckSum are two separate decoded fields with their own values (21 and 22).
         /// </summary>
         CheckSum= 22,
         Extended_Device_Identifier = 23,
         Mode = 24,
-        mode = Mode,
-        MODE = Mode,
         Request = 25,
-        REQUEST = Request,
-        request = Request,
-        MsgReq = Request,
-        REQ = Request,
-        Req = Request,
-        REQ_PKT = Request,
-        Msg_Request = Request,
         Request_Parameter = 26,
-        RequestParameter = Request_Parameter,
-        ReqParameter = Request_Parameter,
         Change_Count = 27,
         Guaranteed_Power_Value = 28,
-        GuaranteedPowerValue = Guaranteed_Power_Value,
-        GuaranteedPowervalue = Guaranteed_Power_Value,
         Received_Power_Packet_Header = 29,
-        ReceivedPowerPacketHeader = Received_Power_Packet_Header,
-        ReceivedPowerPktHeader = Received_Power_Packet_Header,
         Maximum_Power_Value = 30,
-        MaximumPowervalue = Maximum_Power_Value,
         Reference_Quality_Factor_Value = 31,
         Re_ping_time = 32,
         Potential_Power_Value = 33,
-        PotentialPowerValue = Potential_Power_Value,
         Not_Res_Sens = 34,
         Ext = 35,
-        EXT = Ext,
         Proprietary_byte = 36,
         Estimated_Received_Power_Value = 37,
-        ADC_Prop_ID = Estimated_Received_Power_Value,
         Type = 38,
-        MSG_TYPE = Type,
-        TYPE = Type,
-        PacketType = Type,
-        PACKET_TYPE = Type,
-        TYPE_OF_MSG = Type,
-        MsgType = Type,
-        Msg_Type = Type,
-        MsgPacketType = Type,
         Data = 39,
-        DECODED_DATA = Data,
-        eData = Data,
-        DATA = Data,
-        MSG_DATA = Data,
         OutofBand = 40,
         Authentication = 41,
         Dup = 42,
         buffer = 43,
-        Buffer = buffer,
         Reference_Power_Value = 44,
         FOD_support_data =47,
-        FODSupportData = FOD_support_data,
-        FOD_SupportData = FOD_support_data,
         Proprietary_Payload =48,
         parameter = 49,
-        Parameter = parameter,
-        SRQsub_type = parameter,
-        DQ = parameter,
         Reference_Power = 50,
-        ReferencePower = Reference_Power,
         Requested_Load_Power = 51,
         Digests = 52,
-        DigestsMsg = Digests,
         Certificate = 53,
         Challenge_Auth = 54,
-        Challenge_AuthMsg = Challenge_Auth,
         /// <summary>
         /// Error (55) and Error_Code (82) are separate fields, and the same goes for Certificate
         /// (53) and Certificate_Chain_Segment (70). Each gets its own label in logs.
         /// </summary>
         Error = 55,
-        ErrorMsg = Error,
-        Err = Error,
-        ERR = Error,
         Get_Digests = 56,
-        Get_DigestsMsg = Get_Digests,
         Get_Certificate = 57,
-        Get_CertificateMsg = Get_Certificate,
         Challenge = 58,
-        ChallengeMsg = Challenge,
         Authentication_Protocol_Version = 59,
-        AuthenticationProtocolVersion = Authentication_Protocol_Version,
         Slot_Mask = 60,
-        SlotMask = Slot_Mask,
-        SLOT_MASK = Slot_Mask,
         OffsetA8 = 61,
         LengthA8 = 62,
         Slot_Number = 63,
-        SlotNumber = Slot_Number,
         Offset70 = 64,
         Length70 = 65,
-        LENGTH70 = Length70,
         Nonce = 66,
         Slots_Populated_Mask = 67,
-        slotsPopulatedMask = Slots_Populated_Mask,
         Slots_Returned_Mask = 68,
         Digests_Returned = 69,
         Certificate_Chain_Segment = 70,
-        CertificateChainSegment = Certificate_Chain_Segment,
         Length = 71,
-        MSG_LENGTH = Length,
-        PacketLength = Length,
-        Packet_Length = Length,
         Root_Certificate_Hash = 72,
         Manufacturer_CA_Certificate = 73,
-        ManufacturerCACertificate = Manufacturer_CA_Certificate,
-        MANUFACTURER_CA_CERTIFICATE = Manufacturer_CA_Certificate,
         Product_Unit_CA_Certificate = 74,
         Maximum_Authentication_Protocol_Version = 75,
         Certificate_Chain_Hash_LSB = 76,
@@ -1335,92 +1165,47 @@ namespace AppFrameWork
         Certificate_Chain_Hash = 80,
         Challenge_Request = 81,
         Error_Code = 82,
-        ERROR_CODE = Error_Code,
-        ERROR_Code = Error_Code,
-        ErrorCode = Error_Code,
-        error_code = Error_Code,
-        Error_code = Error_Code,
-        ErrorCodePkt = Error_Code,
         Error_Data = 83,
-        ERROR_DATA = Error_Data,
-        ERROR_Data = Error_Data,
-        ErrorData = Error_Data,
         poll = 84,
-        Poll = poll,
         Rectified_Power_Value = 85,
-        RectifiedPowerValue = Rectified_Power_Value,
         Version = 86,
-        VERSION = Version,
         serialNumber = 87,
-        SERIAL_NUMBER = serialNumber,
-        SERIALNUMBER = serialNumber,
         signature = 88,
-        SIGNATURE = signature,
-        Signature = signature,
         issuer = 89,
-        Issuer = issuer,
-        ISSUER = issuer,
         validity_notBefore = 90,
-        ValidityNotBefore = validity_notBefore,
         validity_notAfter = 91,
-        ValidityNotAfter = validity_notAfter,
         subject_attribute1 = 92,
-        SubjectAttribute1 = subject_attribute1,
         subject_attribute2 = 93,
-        SubjectAttribute2 = subject_attribute2,
         subject_attribute3 = 94,
-        SubjectAttribute3 = subject_attribute3,
         subjectPublic_KeyInfo_algorithm = 95,
-        SubjectPublicKeyInfoAlgorithm = subjectPublic_KeyInfo_algorithm,
         subjectPublic_KeyInfo_subject_PublicKey = 96,
-        SubjectPublicKeyInfoSubjectPublicKey = subjectPublic_KeyInfo_subject_PublicKey,
-        SUBJECT_PUBLIC_KEY_INFO_SUBJECT_PUBLIC_KEY = subjectPublic_KeyInfo_subject_PublicKey,
         Extension_1 = 97,
         Extensions_1_critical = 98,
-        Extensions1Critical = Extensions_1_critical,
-        EXTENSIONS_1_CRITICAL = Extensions_1_critical,
         Extensions_1_extnValue = 99,
-        Extensions1ExtnValue = Extensions_1_extnValue,
-        EXTENSIONS_1_EXTN_VALUE = Extensions_1_extnValue,
         subject = 100,
-        Subject = subject,
-        SUBJECT = subject_attribute1,
         Extensions_1_extnValue_cA = 101,
         Extensions_1_extnValue_path_LenConstraint = 102,
-        Extensions1ExtnValuePathLenConstraint = Extensions_1_extnValue_path_LenConstraint,
         Extension_2 = 103,
         Extensions_2_critical = 104,
-        Extensions2Critical = Extensions_2_critical,
         Extensions_2_extnValue = 105,
-        Extensions2ExtnValue = Extensions_2_extnValue,
         PPDE_Available = 106,
         FWC_Support = 107,
         Power_Transfer_Mode =108,
-        PowerTransfer_Mode = Power_Transfer_Mode,
         ChargeStop_Value =109,
         MSG1 = 110,
         MSG0 = 111,
         Public_Key_Request =112,
-        PublicKey_Request = Public_Key_Request,
         Chip_Public_Key =113,
-        Chip_PublicKey = Chip_Public_Key,
         Padding =114,
         Status_Word =115,
         Key_Verify_Request =116,
-        KeyVerify_Request = Key_Verify_Request,
         TPS = 117,
         TDE = 118,
         TDS = 119,
         NCYCLES = 120,
-        NCycles = NCYCLES,
-        Ncycles = NCYCLES,
         signature_algorithm = 121,
-        SignatureAlgorithm = signature_algorithm,
-        SIGNATURE_ALGORITHM = signature_algorithm,
         subjectPublic_KeyInfo_algorithm1 = 122,
-        SubjectPublicKeyInfoAlgorithm1 = subjectPublic_KeyInfo_algorithm1,
         signature_Value = 123,
-        SignatureValue = signature_Value,
         /// <summary>
         /// From here on values start at 2001, so code that treats the field value as an index into
         /// an array sized for the lower range would go out of bounds.
@@ -1428,34 +1213,22 @@ namespace AppFrameWork
         Selector = 2001,
         Value = 2002,
         Reason = 2003,
-        REASON = Reason,
         Frequency_Selector = 2004,
-        Frequency_selector = Frequency_Selector,
-        FrequencySelector = Frequency_Selector,
         Chime = 2005,
         Load_Power_low = 2006,
         Load_Power_High = 2007,
         Cloak_Ping_Delay_Value_Low = 2008,
         Cloak_Ping_Delay_Value_High = 2009,
         Cloak_Delay = 2010,
-        Cloak_delay = Cloak_Delay,
-        CloakDelay = Cloak_Delay,
         Cloak_Detect_Ping_Value = 2011,
         Profile = 2012,
         Streams_Bitmask = 2013,
         Stream_Number = 2014,
-        StreamNumber = Stream_Number,
-        STREAM_NUMBER = Stream_Number,
         Report_ID = 2015,
         Report_Data = 2016,
         Random_Identifier = 2017,
-        RandomIdentifier = Random_Identifier,
         VRECT = 2018,
-        vrect = VRECT,
-        V_Rect = VRECT,
-        Vrect = VRECT,
         PRECT = 2019,
-        Prect = PRECT,
         Counter = 2020,
         /// <summary>
         /// Descriptions use Greek letters and commas. Exports that split on commas must quote these
@@ -1463,10 +1236,6 @@ namespace AppFrameWork
         /// </summary>
         [Description("αFM")]
         Alpha_FM = 2021,
-        [Description("αFM")]
-        MSG_Alpha_FM = Alpha_FM,
-        [Description("αFM")]
-        alphaFM = Alpha_FM,
         [Description("αFM,DC")]
         Alpha_FM_DC = 2022,
         [Description("αFM,DC")]
@@ -1476,74 +1245,39 @@ namespace AppFrameWork
         [Description("gcoil,t")]
         g_coil_T = 2023,
         g_coil_R = 2024,
-        GCoilR = g_coil_R,
         XID_Selector = 2025,
-        XID_SELECTOR = XID_Selector,
-        XIDSelector = XID_Selector,
-        xidSelector = XID_Selector,
         Restricted = 2026,
         Family_Collection = 2027,
-        FamilyCollection = Family_Collection,
         Preferred_Frequency = 2028,
-        Preferred_frequency = Preferred_Frequency,
-        DECODED_PREFERRED_FREQUENCY = Preferred_Frequency,
         Freq_Mask = 2029,
         Alpha0_Rx = 2030,
         Alpha1_Rx = 2031,
         Alpha_k_Rx = 2032,
-        Alpha_K_Rx = Alpha_k_Rx,
         Battery = 2033,
         Tether = 2034,
         MinimumChargingPowerLevel = 2035,
         MPP_Ref_Design = 2036,
         Concurrent_Data_Streams = 2037,
-        ConcurrentDataStreams = Concurrent_Data_Streams,
         DataStream_BufferSize = 2038,
         NFC_Tag = 2039,
         Dual_Role = 2040,
         Status = 2041,
-        STATUS_ENUM = Status,
-        MsgStatus = Status,
-        STATUS = Status,
         Max = 2042,
         Vinv = 2043,
         Estimated_K_Value = 2044,
         LLE = 2045,
         Reference_Design = 2046,
         Device_Identifier = 2047,
-        DeviceIdentifier = Device_Identifier,
         Potential_Load_Power = 2048,
-        PotentialLoadPower = Potential_Load_Power,
-        POTENTIAL_LOAD_POWER = Potential_Load_Power,
-        PotentialLoadpower = Potential_Load_Power,
-        Potential_load_power = Potential_Load_Power,
         Negotiable_Load_Power = 2049,
-        NegotiableLoadPower = Negotiable_Load_Power,
-        NEGOTIABLE_LOAD_POWER = Negotiable_Load_Power,
         Power_Limit_Reason = 2050,
-        PowerLimitReason = Power_Limit_Reason,
         Buffer_Size = 2051,
-        BufferSize = Buffer_Size,
         PRMC = 2052,
         Reserved_0 = 2053,
         Reserved_1 = 2054,
-        RESERVED1 = Reserved_1,
-        Reserved1 = Reserved_1,
         Reserved_2 = 2055,
-        RESERVED2 = Reserved_2,
         Payload = 2056,
-        PAYLOAD = Payload,
-        ePayload = Payload,
-        payLoad = Payload,
         ID = 2057,
-        Identification = ID,
-        MSG_DECODED_IDENTIFICATION = ID,
-        Packet_ID = ID,
-        MSG_ID = ID,
-        IDENTIFICATION_PACKET = ID,
-        MsgID = ID,
-        _id_Decoded = ID,
-        ID_PACKET = ID,
         Reserved_B3_B4 = 2058,
         Ptx_Error_status = 2059,
         Implementation_Specific = 2060,
@@ -1594,7 +1328,6 @@ namespace AppFrameWork
         ChecksumInversion = 2103,
         ParityInversion = 2104,
         Mfg_Rsvd = 2105,
-        MfgRsvd = Mfg_Rsvd,
         PRxRemoveCount = 2106,
         CurrentCount = 2107,
         Slot_Index = 2108,
@@ -1604,7 +1337,6 @@ namespace AppFrameWork
         Dither_Pattern = 2112,
         shutdown_reason = 2113,
         test_status = 2114,
-        TestStatus = test_status,
         Negotiable_Load_Timer_Value = 2115,
         IRECT = 2116,
         pOffset = 2117,
@@ -1619,7 +1351,6 @@ namespace AppFrameWork
         Calib_Count = 2126,
         RMS_Count = 2127,
         Op_Freq = 2128,
-        OpFreq = Op_Freq,
         PwrEstimated = 2129,
         PwrLossEstimated = 2130,
         OffSetConfigured = 2131,
@@ -1646,24 +1377,14 @@ namespace AppFrameWork
         APP = 2152,
         UID = 2153,
         Resume = 2154,
-        RESUME = Resume,
         Response = 2155,
-        RESPONSE = Response,
-        Decoded_Response = Response,
-        ResponsePacket = Response,
-        Packet_Response = Response,
-        eResponse = Response,
-        MsgDecodedResponse = Response,
-        ResponsePacketEnum = Response,
         Parameter_A = 2156,
         Parameter_B = 2157,
         clear = 2158,
         calib_point_index = 2159,
-        CalibrationPointIndex = calib_point_index,
         Operation = 2160,
         calib_mode = 2161,
         cal = 2162,
-        CAL = cal,
         [Description("g(PLA2)_coil,t")]
         g_coil_T_pla2 = 2163,
         [Description("g(PLA2)_coil,t")]
@@ -1687,25 +1408,19 @@ namespace AppFrameWork
         g_alphaFM_Irect_Pla2 = 2168,
         g_alphaFM_Vrect_Pla2 = 2169,
         Pla_ID = 2170,
-        PLAID = Pla_ID,
-        PLA_ID = Pla_ID,
         AlphaValue = 2171,
         BetaValue = 2172,
         DeltaPLossValue = 2173,
         MainMode = 2174,
         AuxMode = 2175,
         Active_Main_Mode = 2176,
-        ActiveMainMode = Active_Main_Mode,
         Active_Aux = 2177,
-        Active_AUX = Active_Aux,
         /// <summary>
         /// NPM_Aux jumps to 2188 after Active_Aux at 2177, leaving 2178..2187 unused.
         /// </summary>
         NPM_Aux  = 2188,
-        NPMAux = NPM_Aux,
         NPM = 2189,
         HPM_Aux  = 2190,
-        HPMAux = HPM_Aux,
         HPM = 2191,
         LPM = 2192,
         MuteStatus = 2193,
@@ -1719,25 +1434,14 @@ namespace AppFrameWork
         Active_Mode = 2201,
         Request_Status = 2202,
         Invalid = 2203,
-        Invalid_Packet = Invalid,
-        invalid = Invalid,
         dPLossAlpha = 2204,
-        dPLoss_Alpha = dPLossAlpha,
-        DPLoss_Alpha = dPLossAlpha,
         dPLossBeta = 2205,
-        dPLoss_Beta = dPLossBeta,
-        DPLoss_Beta = dPLossBeta,
         Cloak = 2206,
-        CLOAK = Cloak,
         MessageID = 2207,
         Protocol_Version = 2208,
-        ProtocolVersion = Protocol_Version,
-        PROTOCOL_VERSION = Protocol_Version,
         Maximum_Cooling_Level = 2209,
         Current_Cooling_Level = 2210,
-        CURRENT_COOLING_LEVEL = Current_Cooling_Level,
         Cooling_Level = 2211,
-        COOLING_LEVEL = Cooling_Level,
         Info = 2212,
         /// <summary>
         /// Preference is 2214 and 2213 is unused.
@@ -1745,24 +1449,15 @@ namespace AppFrameWork
         Preference = 2214,
         CPM  = 2215,
         CPM_Aux  = 2216,
-        CPMAux = CPM_Aux,
         CPMVoltage_Ref0  = 2217,
-        CPM_Voltage_Ref0 = CPMVoltage_Ref0,
         CPMVoltage_Ref1  = 2218,
-        CPM_Voltage_Ref1 = CPMVoltage_Ref1,
         LPMVoltage_Ref0  = 2219,
-        LPM_Voltage_Ref0 = LPMVoltage_Ref0,
 
         LPMVoltage_Ref1  = 2220,
-        LPM_Voltage_Ref1 = LPMVoltage_Ref1,
         NPMVoltage_Ref0  = 2221,
-        NPM_Voltage_Ref0 = NPMVoltage_Ref0,
         NPMVoltage_Ref1  = 2222,
-        NPM_Voltage_Ref1 = NPMVoltage_Ref1,
         HPMVoltage_Ref0  = 2223,
-        HPM_Voltage_Ref0 = HPMVoltage_Ref0,
         HPMVoltage_Ref1  = 2224,
-        HPM_Voltage_Ref1 = HPMVoltage_Ref1,
         Continuous_Power_Mode = 2225,
         Low_Power_Mode = 2226,
         Nominal_Power_Mode = 2227,
@@ -1775,7 +1470,6 @@ namespace AppFrameWork
         G_CPM_CO = 2233,
         G_SCALE  = 2234,
         G_TARGET = 2235,
-        Gtarget = G_TARGET,
         Mated_R_def = 2236,
         Parameter_1 = 2237,
         Parameter_2 = 2238,
@@ -1794,9 +1488,6 @@ namespace AppFrameWork
         timer = 2251,
         Offset_3 = 2252,
         FOD_Status = 2253,
-        FodStatus = FOD_Status,
-        FOD_status = FOD_Status,
-        FOD_STATUS = FOD_Status,
         Gcal = 2254,
         Gain = 2255,
         Impedance = 2256,
@@ -1808,7 +1499,6 @@ namespace AppFrameWork
         Target_Voltage = 2262,
         Rectified_Voltage = 2263,
         voltage = 2264,
-        Voltage = voltage,
         vrect_control = 2265,
         regulation_Info = 2266,
         attach_irq = 2267,
@@ -1834,7 +1524,6 @@ namespace AppFrameWork
         DPloss_PFO_limit = 2287,
         Preamble_Count = 2288,
         Ping_Count = 2289,
-        PingCount = Ping_Count,
         Frequency_FPGA_count_value = 2290,
         VcTx_Positive_Peak_Raw_Count_value = 2291,
         VcTx_Negative_Peak_Raw_Count_value = 2292,
@@ -1847,16 +1536,11 @@ namespace AppFrameWork
         /// NONE (2298) is the highest value and is spelled differently from the None members of
         /// other enums here, so look-ups by name must match case.
         /// </summary>
-        None = NONE,
-        Null = NONE,
-        none = NONE,
-        NULL = NONE,
         NONE = 2298
         , PPDE_Avail = 2299
         , FsaTest = 2300
         , SetDecode = 2301
         , PPDEStop = 2302
-        , Secp256r1DecodedKey = cProductMCA_subjectPublicKeyInfo_subjectPublicKey
         , Client_Cert = 2306
         , Cert_Chain_Hash = 2308
         , Commanded_QI_Mode = 2309
@@ -1900,7 +1584,6 @@ namespace AppFrameWork
         , NRS = 2356
         , UniqueIdentifier = 2342
         , FODType = 2343
-        , _None = NONE
         , FOD_TYPE = FODType
         , MajorVer = 2344
         , MinorVer = 2345
@@ -1911,13 +1594,10 @@ namespace AppFrameWork
         , ReceivedPowerPackHeader = 2501
         , Manufacture_Code = ManufactureCode
         , Charge_Status = ChargeStatus
-        , ReceivedPowerPkt = ReceivedPower
         , PowerControlHoldoffValue = 2347
         , Root_Cert_Hash = 2304
         , SRQParameterValue = 2352
         , Proprietary_Data = 2348
-        , ReceivedPower = Received_Power_Value
-        , ReceivedPowerPacket = ReceivedPower
         , SRQInformationField = 2351
         , NewReferencePower = 2353
         , RequestVal = 2334
@@ -2004,41 +1684,12 @@ namespace AppFrameWork
         , Inverter_Voltage = 2440
         , Negotiable_load = 2443
         , PTx_g_inv = 2444
-        , _floatVersion = Version
-        , _floatSignature = signature
-        , _floatIssuer = issuer
-        , _floatValiditynotBefore = validity_notBefore
-        , _floatValiditynotAfter = validity_notAfter
-        , _floatsubjectPublicKeyInfoalgorithm1 = subjectPublic_KeyInfo_algorithm
-        , _floatsubjectPublicKeyInfoalgorithm2 = subjectPublic_KeyInfo_algorithm1
-        , _floatsubjectPublicKeyInfosubjectPublicKey = subjectPublic_KeyInfo_subject_PublicKey
-        , _floatExtensions1 = Extension_1
-        , _floatExtensions1Critical = Extensions_1_critical
         , message_element_13 = 2558
-        , _floatExtensions1extnValueCA = Extensions_1_extnValue_cA
-        , cProductMCA_version = Version
-        , _floatExtensions2Critical = Extensions_2_critical
         , autGetDigests = 2610
-        , _floatExtensions2extnValue = Extensions_2_extnValue
-        , _floatSignatureAlgorithm = signature_algorithm
-        , _floatSignatureValue = signature_Value
         , Minimum_charge_level = 2433
         , message_element_28 = 2563
-        , cProductMCA_serialNumber = serialNumber
-        , cProductMCA_subjectAttribute2 = subject_attribute3
-        , cProductMCA_validityNotBefore = validity_notBefore
-        , cProductMCA_validityNotAfter = validity_notAfter
-        , cProductMCA_subject = subject_attribute1
         , Mated_Q_d0 = 2662
         , G_TX_Coil = 2428
-        , cProductMCA_subjectAttribute1 = subject_attribute2
-        , cProductMCA_subjectPublicKeyInfo_algorithm_Parameters = subjectPublic_KeyInfo_algorithm1
-        , cProductMCA_subjectPublicKeyInfo_subjectPublicKey = subjectPublic_KeyInfo_subject_PublicKey
-        , cProductMCA_signature = signature
-        , cProductMCA_extensions_1_extnID = Extension_1
-        , cProductMCA_extensions_1_critical = Extensions_1_critical
-        , cProductMCA_signatureAlgorithm = signature_algorithm
-        , cProductMCA_signatureValue = signature_Value
         , ChargeStatusvalue = 2482
         , PowerClassvalue = 2484
         , Reservedbits = 2485
@@ -2046,8 +1697,6 @@ namespace AppFrameWork
         , Windowsizevalue = 2489
         , Negvalue = 2490
         , Bit1PolarityValue = 2491
-        , Extensions1ExtnValueCA = Extensions_1_extnValue_cA
-        , _floatExtensions1extnValuepathLenContraint = Extensions_1_extnValue_path_LenConstraint
         , P_Report_Type = 2380
         , Extended = 2493
         , PropetaryByte = 2494
@@ -2064,7 +1713,6 @@ namespace AppFrameWork
         , FODModevalue = 2502
         , EPPModevalue = 2504
         , Potvalue = 2505
-        , CloakDetectPingValue = Cloak_Detect_Ping_Value
         , message_element_59 = 2507
         , AckNackResId = 3701
         , XMITTERVRECTIFIED = 3107
@@ -2105,7 +1753,6 @@ namespace AppFrameWork
         , message_element_8 = 2541
         , message_element_9 = 2542
         , TxOF = 3517
-        , FSK_POLARITY = FSK_Polarity
         , QiFunctionCode = 4614
         , message_element_43 = 2543
         , Kest_Param4 = 2689
@@ -2162,7 +1809,6 @@ namespace AppFrameWork
         , EPP_TX_EXT_APP = 2648
         , powercontrolholdofTime = 2587
         , ELEMENT_CERTIFICATE_SLOT_NUMBER = 3141
-        , RectVoltage = Rectified_Voltage
         , EnabledDataStreams = 2588
         , Control_Error = ControlError
         , SDSR = 2589
@@ -2187,7 +1833,6 @@ namespace AppFrameWork
         , authProVersion = 2601
         , autDigest = 2602
         , autCertificates = 2603
-        , cProductMCA_extensions_1_extnValue = Extensions_1_extnValue
         , autChallenge_auth = 2604
         , autError = 2607
         , autGetCertificates = 2612
@@ -2217,12 +1862,10 @@ namespace AppFrameWork
         , EPP_TX_EXT_CAPS_SELECTOR = 2628
         , BITS_0_6_RESVD = 2630
         , BITS_0_7_RESVD = 2633
-        , CertificateFields_Extension1ExtnValue = Extensions_1_extnValue
         , EPPTXCAPS_BUFSZ = 2634
         , SPECIFIC_REQUEST_PARAMTER = 2637
         , PreferredFrequency_0 = 2980
         , BIT0_7_RESERVED = 2638
-        , _floatSerialNumber = serialNumber
         , FrequencySelection = 2639
         , FREQUENCY_SELECTION = FrequencySelection
         , Frequency_Selection = FrequencySelection
@@ -2331,7 +1974,6 @@ namespace AppFrameWork
         , Ctrl = CTRL
         , ProtocolMajorVersion = 5826
         , NegResp = 2732
-        , _floatSubject = subject
         , MppTPRExtVer = 2680
         , MsgType_26 = 2735
         , MsgType_19 = 2737
@@ -2355,7 +1997,6 @@ namespace AppFrameWork
         , MsgType_21 = 2754
         , ar_bit = 2756
         , BuffSize = 2757
-        , ProductCertificateVersion = Version
         , Parameter_Revision_Version = 2760
         , MPLA_PLAP_alpha_FMDC = 2762
         , QIPacketIdentMsg_QiExtendedID = 2764
@@ -2393,7 +2034,6 @@ namespace AppFrameWork
         , POWER_TRANSFER_WPID0 = 3513
         , EXTENDED_IDENTIFICATION = ExtendedID
         , Xid_Vout_Max = 2801
-        , slotsReturnedMask = Slots_Returned_Mask
         , Xid_Iout_Max = 2803
         , Id_Rp = 2926
         , Xid_P_Neg = 2805
@@ -2519,7 +2159,6 @@ namespace AppFrameWork
         , Power_Control_Reg = 2908
         , Readonly_Power_Control = 2909
         , power_Contrl_EPT = 2910
-        , ProductCertificateValidityNotAfter = validity_notAfter
         , MSG_EOP_REASON_CODE = 2840
         , TesterMsg = Tester
         , BsutResponse = 2913
@@ -2718,7 +2357,6 @@ namespace AppFrameWork
         , AddressVal = 3059
         , DataVal = 3060
         , PowerTransfer = 3061
-        , ProductCertificateSubjectPublicKeyInfoSubjectPublicKey = subjectPublic_KeyInfo_subject_PublicKey
         , PT = PowerTransfer
         , FOP_CTRL_FreqPref = 3062
         , CAL_ACT_RSN = 4124
@@ -2834,7 +2472,6 @@ namespace AppFrameWork
         , C_Auth_Action = 3190
         , PC_MPT_Configuration = 4592
         , End_Power_Transfer_1_Value = 3192
-        , Received_Power = ReceivedPower
         , Message_Name_Value = 3193
         , TESTER_STOP_MSGS = 3194
         , TESTER_POWER_TRANSFER_PHASE_ENTERED = 3195
@@ -2885,7 +2522,6 @@ namespace AppFrameWork
         , Load_Modulation = 3237
         , MessageType = Message_Type
         , MPP_TX_CURRENT_OPERATING_FREQ_LSB = 2890
-        , SerialNumber = serialNumber
         , PowerControl = POWER_CONTROL
         , MsgDecoded_ISduration = 3331
         , PTmr = 4631
@@ -2959,8 +2595,6 @@ namespace AppFrameWork
         , PwrCtrlData_Reserved = 3757
         , FOD_Specification_Revision = 3296
         , ModeCAP6 = 4463
-        , CertificateFields_SignatureValue = signature_Value
-        , cProductMCA_issuer = issuer
         , SigStr_SignalStrengthValue = 3300
         , AUTH_SLOT_NUMBER = 3025
         , FODstatus_FODdetectionparameters = 3301
@@ -3005,7 +2639,6 @@ namespace AppFrameWork
         , BSTAT_RecievedBC = 3337
         , CTL_DECODED_DATA_SOURCE_INITIATED_COMM = 3338
         , RXSSSTAT_DECODED_FOD_MODE = 3340
-        , CertificateFields_SubjectPKInfoAlgorithm = subjectPublic_KeyInfo_algorithm
         , AirFlux = 3342
         , FodQualityFactor = 3343
         , Compliance_Checks = 5061
@@ -3237,15 +2870,12 @@ namespace AppFrameWork
         , Packet_Name = 3543
         , size = Size
         , BasePowerProfile = 4318
-        , ProductCertificateSubjectAttribute1 = subject_attribute1
         , ForeignObjectField = 4497
         , TYPE_OF_ADDITIONAL_TEST = 3544
         , Control_protocol_revision = 3546
         , ECS_2_PID = 3548
         , INDEX = 3549
         , RECPOWCTRCFG = 3227
-        , ProductCertificateIssuer = issuer
-        , VersionManufacturerCA = Version
         , NAMEDIRVALUEVAL = 3106
         , Rectified_Power_v1_3 = 4537
         , PowerTransferStatus = 4216
@@ -3317,16 +2947,13 @@ namespace AppFrameWork
         , Iprms = 3601
         , No_response_transmitter = 5174
         , NEG_Combined_Detection_Length_ms = 4208
-        , CertificateFields_Extension1Critical = Extensions_1_critical
         , eResponseCode = ResponseCode
         , Configuration_FOD_Slope = 3602
         , All = 3604
         , MSG_ALL = All
         , ControlStatus = 5457
-        , cProductMCA_subjectPublicKeyInfo_algorithm_Algorithm = subjectPublic_KeyInfo_algorithm
         , INDEX_MSG_ASSR_TCNcount = 5705
         , ALL = All
-        , ManufacturerCertSubject = subject
         , AdCAuthneticationResult = 3606
         , PingFrame = 3609
         , PowerReceived = 2826
@@ -3348,7 +2975,6 @@ namespace AppFrameWork
         , IPPmode = 3622
         , Sub_ID = 4720
         , Power_Adjustment = 3624
-        , CertificateFields_Extension2Critical = Extensions_2_critical
         , Message_received = 3625
         , negloadout = 4137
         , ReceivedPowerPacketValueRP_5 = 3628
@@ -3753,7 +3379,6 @@ namespace AppFrameWork
         , ParameterAField = 4500
         , NegoReqRenegXID = 4317
         , ExtdMsgFlag = 5425
-        , SUBJECT_2 = subject_attribute2
         , AUTHENTICATION_STATUS = 5311
         , LastRPUpdate_0x08CC = 3115
         , Minor_Version_Number_3_field = 5610
@@ -3791,14 +3416,12 @@ namespace AppFrameWork
         , Version_RawData = 4054
         , PubKey_AlgorithmIdentifier_RawData = 4056
         , CertificateRequestPart = 4057
-        , CertificateFields_Extension1 = Extension_1
         , CertificateRequestOffset = 4058
         , ML_FIXED_POINT_COEFFICIENT_g0 = 5726
         , MsgDecodedDhcpState = 4891
         , ProductCert = 4059
         , ManufacturerCert = 4060
         , EDS_CPX = 5651
-        , SUBJECT_PUBLIC_KEY_INFO_ALGORITM_1 = subjectPublic_KeyInfo_algorithm1
         , LeafSerialnumber = 4061
         , SubjAttribute1 = 4064
         , MSG_DE_VIN_EST_MPP = 5680
@@ -3991,7 +3614,6 @@ namespace AppFrameWork
         , ResponseMessage = 4260
         , EPTrstReason = 4263
         , PRCTL_ID_MajorVersion = 4264
-        , response = Response
         , RestartSoftTimeout = 4772
         , PRCTL_SRQ_Attribute = 4267
         , qIConfiguration = 4270
@@ -4020,7 +3642,6 @@ namespace AppFrameWork
         , End_Power_Transfer_Reason_Code = 3199
         , prFreq = 4288
         , CharacterId_Code = 5469
-        , CECalculationMethod = CE_Calculation_Method
         , EPT_AlarmBits = 4298
         , qIIdentificationPacket = 4299
         , CapByte = 5487
@@ -4178,7 +3799,6 @@ namespace AppFrameWork
         , HPM_VOLTAGE_REF_ANTENNA = 4446
         , EPT_REASON = EPT_Reason
         , DeviceConfig0 = 3747
-        , SubjectManufacturerCA = subject
         , ECAP = 4450
         , NEG_OPWR = 4451
         , XCE_PERIOD = 4452
@@ -4187,14 +3807,12 @@ namespace AppFrameWork
         , PropId = 5339
         , TR5_PRCSM_receipt_next_state = 4454
         , PEND_UNK = 4148
-        , SubjectPublicKeyInfoAlgorithmManufacturerCA = subjectPublic_KeyInfo_algorithm
         , READ_BASIC_POWER_MODE = 4436
         , Cert1SignedbySS = 5260
         , SRQgp_PR2_ImmedConLimit = 5785
         , ModeXCapID48 = 4456
         , ModeXCapID51 = 4457
         , ModeXCapID49 = 4458
-        , SubjectPublicKeyInfoSubjectPublicKeyCA = subjectPublic_KeyInfo_subject_PublicKey
         , ModeXCapID50 = 4459
         , GRQ_PARAM_ID = 5327
         , ModeCAP2 = 4461
@@ -4209,14 +3827,12 @@ namespace AppFrameWork
         , MsgType_1E = 2723
         , ACK_NAK_0X08_32 = 3777
         , LoadPwrVal = 5675
-        , ValidityNotBeforeCA = validity_notBefore
         , _25W_PTx_PCS_Control_Error_Calc_Method = 4515
         , NPM_MXC_Spec_Value = 4471
         , HPM_MXC_Spec_Value = 4472
         , ProductCRC = 4590
         , Id_Field = 4473
         , Status_Inverter_Voltage = 4474
-        , CertificateFields_Extension1ExtnValuePathconstraints = Extensions_1_extnValue_path_LenConstraint
         , FOD = 3308
         , VrectPTx = 4475
         , Transaction_ID = 3862
@@ -4246,12 +3862,10 @@ namespace AppFrameWork
         , CHIP_SIGNATURE = ChipSignature
         , Ping_v20 = 5276
         , AckGrlQiStrp = 3734
-        , CertificateFields_Issuer = issuer
         , DecodedMsg_Part2_2100 = 2774
         , TestermodeOperationError = 5209
         , CalibrationControl = 4509
         , GP_Modulation_Band_Type_Response_020 = 4092
-        , CertificateFields_SubjectAttr1 = subject_attribute1
         , TX_POWER_TM = 4993
         , QT_GRQ = 4710
         , SingleStrength = 5776
@@ -4496,10 +4110,8 @@ namespace AppFrameWork
         , PCHOff_byte3 = 4732
         , AssertionCode_uint8 = 3345
         , SRQ_GP_data_packets = 4733
-        , CertificateFields_SubjectAttr2 = subject_attribute2
         , TYPE_OF_POWER_CONTROL_CHANGE = 4735
         , PC_ADDITIONAL_RESPONSE_DATA_TYPE = 4736
-        , CertificateFields_Serialnumber = serialNumber
         , ADT_PC_ONE_E = 4737
         , PLA = 4251
         , GENERAL_PURPOSE = 4740
@@ -4537,10 +4149,8 @@ namespace AppFrameWork
         , Marked_for_Cal_Instability = 5747
         , Index25_Byte25 = 3184
         , TX_EPT11 = 5240
-        , ProductCertificateExtensionsCritical = Extensions_1_critical
         , packet = 4785
         , FODPowerLossuW = 4788
-        , FSK_DEPTH = FSK_Depth
         , ASKMaxTransferDuration = 4388
         , PT_EPT_PKT_COMPLETE = 4380
         , CE_Value1ID = 2989
@@ -4581,7 +4191,6 @@ namespace AppFrameWork
         , ModNomDepth = 4822
         , SRQ_enparam = 4823
         , PKT_AS_DT9 = 5442
-        , ProductCertificateSerialNumber = serialNumber
         , PropReservedResponse_VendorId_Reserved_ApplicationProfileId = 4824
         , PROPRIETARY_ID = ProprietaryID
         , Power_TX_ID = 4828
@@ -4646,7 +4255,6 @@ namespace AppFrameWork
         , POWER_TRANSMITTED = 4435
         , RP_PARAM = 4885
         , Command_Received = 4888
-        , FODstatus = FOD_Status
         , MSG_DE_VCTX_EST_MPP = 5679
         , ControlErrorResponse = 4890
         , _TypeofDisparity = 4582
@@ -4732,7 +4340,6 @@ namespace AppFrameWork
         , SystemManagment_InnterfaceDecode = 4949
         , IDEN = 4283
         , Fully_Decoded = 4952
-        , CertificateFields_ValidityNotBefore = validity_notBefore
         , MessageSubType = 4956
         , SRQ_REQUEST_TYPE = 3066
         , DigestRequest_Write_Mask = 5055
@@ -4787,7 +4394,6 @@ namespace AppFrameWork
         , RP_CEP = RP__CEP
         , NEGOTIATED_QUOTE = 5029
         , Segment = 5031
-        , CertificateFields_Extension2 = Extension_2
         , Rx_FOD_Status = 4684
         , m_RP_Val = 3664
         , CTX_LENGTH = 5033
@@ -4850,7 +4456,6 @@ namespace AppFrameWork
         , _Service_FSK_TimingCharacterstics = 5098
         , SRQFSK_Power_Class = 5099
         , ID_CLEAR_CHARGE_STATUS = 5124
-        , TestHaltReason = test_halt_reason
         , Data_PropReadExpected = 4707
         , Minimum_Power_Characterization_Point = 5724
         , Estimated_Power = 2425
@@ -4896,7 +4501,6 @@ namespace AppFrameWork
         , WPIDResponseOrConfigurationFormatError = 5210
         , Snippet_Param1 = 5130
         , Snippet_Repetitions = 5132
-        , NOT_BEFORE = validity_notBefore
         , NumberOfPowerTransferContracts = 4773
         , UInt8_Mode = 5133
         , Snippet_Mode = 5136
@@ -4997,7 +4601,6 @@ namespace AppFrameWork
         , EPPsharingMode = 5247
         , Qi_Ext_ID_00 = 4745
         , SRQ_RootSelected = 3956
-        , ProductCertificateSubjectPublicKeyInfoAlgorithm = subjectPublic_KeyInfo_algorithm
         , RP_CFG = 3779
         , ProprietaryIdentificationLastPacket = 5248
         , CERTIFICATE_CHAIN = 4162
@@ -5021,8 +4624,6 @@ namespace AppFrameWork
         , WPID_DATA = 4641
         , PowerValueOfPvbex = 3946
         , PRP = 5273
-        , CertificateFields_Version = Version
-        , CertificateFields_Signature = signature
         , ProprietaryIdentification = ProprietaryID
         , DataStreamResponse = 2340
         , Compliance = 5596
@@ -5031,20 +4632,12 @@ namespace AppFrameWork
         , GComputed_Average = 4526
         , Chargecompleteindication = 3390
         , NEGO_XBP_Combination_Bit_Mask = 5566
-        , CertificateFields_ValidityNotAfter = validity_notAfter
         , RespType = 5691
-        , CertificateFields_Subject = subject
         , GeneralRequestIDfromPTx = 5249
         , PCHXValue = 4384
-        , CertificateFields_SubjectPKInfoAlgorithm1 = subjectPublic_KeyInfo_algorithm1
-        , CertificateFields_SubjectPKInfoSubjectPubKey = subjectPublic_KeyInfo_subject_PublicKey
-        , CertificateFields_Extension1ExtnValueCA = Extensions_1_extnValue_cA
         , State = 3147
         , CSD_SEL = 2929
-        , CertificateFields_Extension2ExtnValue = Extensions_2_extnValue
-        , CertificateFields_SignatureAlgorithm = signature_algorithm
         , Decoded_Option = 3829
-        , CertificateFields_SubjectAttr3 = subject_attribute3
         , GET_REQUEST_TYPE = 3065
         , ECAP_Power_Available_UPTO = 4140
         , RP_RPMode = 3700
@@ -5052,18 +4645,13 @@ namespace AppFrameWork
         , Reserved_No_Power = 3917
         , ControlErrorCode_2071_Decoded = 5811
         , DataMsg_Part2_1_4 = 2775
-        , Extensions1 = Extension_1
         , POWER_TRANS_RESERVED_2_0 = 5168
-        , EXTENSIONS_1 = Extensions1
-        , Extensions2 = Extension_2
         , Parameter_Data = 5597
-        , NOT_AFTER = validity_notAfter
         , SRQFSKIdType = 3698
         , MSG_SSP_LOW_CLOAK_DELAY_CONTROL = 2839
         , ChlRsp = 4116
         , TransmitterAck = 4286
         , EDS_Type = 4235
-        , SUBJECT_PUBLIC_KEY_INFO_ALGORITM = subjectPublic_KeyInfo_algorithm
         , Set17Ext_2388 = 5308
         , XIDPkt_2298 = 5309
         , AUTH_CHALLENGE_RESPONSE_PGSR0 = 5312
@@ -5147,7 +4735,6 @@ namespace AppFrameWork
         , MSG_PROP_END_POWER_TX_RSN = 4998
         , PRU_REMOVED_POWER_PKT_BLE_SRC_ID_DEC = 5389
         , MaxReceivedTime = 5392
-        , ValidityNotAfterCA = validity_notAfter
         , PRX_REQUEST_EXT_CAP = 5395
         , NEG_REQUEST_NEGOCONFIG_REQUESTED_OPERATING_FREQUENCY = 5397
         , GCOIL_R_ESTIMATE_CALIBRATED1 = 5400
@@ -5182,10 +4769,8 @@ namespace AppFrameWork
         , FOD_RF_CHECK_ID = 4717
         , CERTIFICATE_CertChain = 5038
         , ConnectionState = 4935
-        , Extensions1CriticalCA = Extensions_1_critical
         , MPP_ECAP_PRX_LOAD_POWER = 5429
         , MPP_PTU_PLA = 5431
-        , _floatExtensions2 = Extension_2
         , XID_EXT_CUSTOM_PING_DISC = 5432
         , DAC_Update_Step_enum = 5465
         , CT = 5433
@@ -5283,7 +4868,6 @@ namespace AppFrameWork
         , Encoded_Response_Variable = 5519
         , SRQ_reqspec_ping = 5520
         , MPP_ReqPTXData = 5525
-        , Extensions2ManufactuerCA = Extension_2
         , MPLA_PLAP_G_coilTx = 2763
         , ADT_dataitem = 5521
         , SignatureValue_RawData = 4055
@@ -5666,35 +5250,19 @@ namespace AppFrameWork
         , FODQfValue = 5824
         , RP_Value = 5848
         , message_element_63 = 2524
-        , SerialNumberManufacturerCA = serialNumber
-        , SignatureManufacturerCA = signature
-        , IssuerManufacturerCA = issuer
         , PUIntermediateCertificate = 4066
         , XIDbase = 5488
-        , Extensions1ManufacturerCA = Extension_1
         , SendingPktType = 3472
-        , Extensions1ExtnValueCAMfr = Extensions_1_extnValue_cA
         , ModNomPolarity = 4821
-        , Extensions1ExtnValuePathLenConstraintMfr = Extensions_1_extnValue_path_LenConstraint
         , PKT_AS_DT7 = 5444
-        , Extensions2CriticalMfr = Extensions_2_critical
         , qIEndPowerTransfer = 4274
-        , Extensions2ExtnValueMfr = Extensions_2_extnValue
-        , SUBJECT_3 = subject_attribute3
-        , ProductCertificateSignature = signature
         , IssuerName = 5882
         , RejectReason = 5683
         , Issuer_MANUFACTURING_ID = 5884
-        , ProductCertificateValidityNotBefore = validity_notBefore
-        , ProductCertificateSubjectAttribute2 = subject_attribute2
-        , ProductCertificateSubjectAttribute3 = subject_attribute3
         , PowerPacketReceivedFromTransmitter = 5628
-        , ProductCertificateSubjectPublicKeyInfoAlgorithm1 = subjectPublic_KeyInfo_algorithm1
         , data_value_control = 4982
-        , ProductCertificateExtensions = Extension_1
         , IdPowerTransmitterReq = 5338
         , control_cap = 4983
-        , ProductCertificateExtensionsExtnValue = Extensions_1_extnValue
         , C_Data = 5772
         , ISSUER_ORGANIZATION_NAME = 5879
         , AUTH_CERT_ISSUER = 5880

@@ -28,21 +28,10 @@ namespace AppFrameWork
         Authentication = 14,
         MovingCoilPTX = 19,
         CR_1206 = 20
-        , Power_Transfer = Power_Transfer_Phase
-        , PowerTransfer = Power_Transfer_Phase
         , MPP_FullMode_DP2 = 23
-        , MPP_Cloak_Phase = Cloak_Phase
-        , MPP_Ping_and_IdentificationPhase = Ping_ID_Phase
-        , NEGOTIATION_PHASE = Negotiation_Phase
-        , negotiation = Negotiation_Phase
         , Normal = Normal_MPP
-        , PowerTransfer_Phase = Power_Transfer_Phase
-        , MPP_PT = Power_Transfer_Phase
-        , MPP_Power_Transfer = Power_Transfer_Phase
-        , ePower_Transfer = Power_Transfer_Phase
         , ExecuteTill_Negotiation = 64
         , MPPTest_LoadTransient = 26
-        , NEGOTIATION = Negotiation_Phase
         , TX_CINF_Transmission_Start = 152
         , Ping_Phase = Ping
         , PING_PHASE = Ping
@@ -65,10 +54,7 @@ namespace AppFrameWork
         , until_CE_NEG = 197
         , MPP_PHASE_ENTER_CLOAK = 31
         , FOD = 53
-        , Authentication_Phase = Authentication
-        , Power_trans = Power_Transfer_Phase
         , CLOAK_EXIT_CLOAK_VALID = 35
-        , PowerTransferPhase = Power_Transfer_Phase
         , MPP_20sec = 104
         , TP360_FOD = 58
         , AT = 158
@@ -99,13 +85,11 @@ namespace AppFrameWork
         , iNITIAL = 65
         , TC8 = 190
         , TC_MPP_Power_Transfer_Phase = 205
-        , Neg = Negotiation_Phase
         , MPP_Invalid = 141
         , InPTPhase = In_PowerTransfer
         , BeforePowerFO = 60
         , MPP_TP_Test_Chip = 211
         , MPP_Controls = 139
-        , Neg_Phase = Negotiation_Phase
         , FP_CommonTestStaring = 162
         , ExecuteTill_PhaseControl = 56
         , DoCharging = 168
@@ -135,7 +119,6 @@ namespace AppFrameWork
         , Phase_FSK_PTX_Extended_Capability_Introduction = 67
         , CLK_128_In_Use = 83
         , Identification_and_Negotiation_Phase = 173
-        , PhaseNegotiation = Negotiation_Phase
         , PingCloak = 149
         , In_PowerTransfer = 51
         , TL = 122
@@ -143,7 +126,6 @@ namespace AppFrameWork
         , MPP_PCP_SPT_detected_WITHVALIDKTStrictpower = 124
         , MPP_CPX_NEGO = 181
         , PTx_PwrTransferPhase = 147
-        , CloakTest = Cloak_Phase
         , MPP_SL_AND_NEGO_360KHZ_PHASE = 110
         , HandshakingPhase = 127
         , Negoriation = 170
@@ -159,10 +141,8 @@ namespace AppFrameWork
         , Negotiation_Rx = 96
         , MPP_BASIC_PING = 188
         , ModulationCheck = 40
-        , Negotiation = Negotiation_Phase
         , MPP_Currentlimit_Phase = 155
         , QiPower = 179
-        , PwrTrans_Phase = Power_Transfer_Phase
         , Valmedex_251004_8 = 196
         , TRACKING = 191
         , ExecutionPhase0 = 218
@@ -213,7 +193,6 @@ namespace AppFrameWork
         , MPPOption1Default = 103
         , Rx_COMPLIANT_MODE = 134
         , UPTO_POWER_TRANSFER_STATE = 169
-        , MPP_Negotiation = Negotiation_Phase
         , TC20 = 194
         , Ping_Config_Follow = 172
         , MPP_Detach_TC_pending_phase = 166
@@ -242,12 +221,10 @@ namespace AppFrameWork
         , PT_InpowerTisk = 55
         , MPP_StartTestCases = 117
         , TP360_POW = 49
-        , NEG = Negotiation_Phase
         , Valmedex_251004_9 = 198
         , Power_Delivery_Requirements_Recharge_Mode_PrimaryMode = 86
         , MPP_ExtnDataSequence = 144
         , InPowerTransfer_TestPhases = 165
-        , POWERTRANSFER = Power_Transfer_Phase
         , QI_phase5_Neg = 77
         , PowerTransfer_In_Progress = 154
         , MPP_Active_Phase = 210
@@ -265,11 +242,9 @@ namespace AppFrameWork
         , PTx_APWR_TR_1 = 221
         , Reset_to_ID = 74
         , PTx_Present_Run = 219
-        , CLOAK_PHASE = Cloak_Phase
         , P_Tran_Exit = 175
         , P14 = 217
         , NDS = 129
-        , Negotiation_phase = Negotiation_Phase
         , NEG_ID = 224
         , MPP_TestCase_Phase15 = 225
     }
@@ -323,7 +298,6 @@ namespace AppFrameWork
         In_Power_Transfer_Phase = 35,
         Complete = 36,
         TestCaseStart = 37,
-        MPP_Cloak = Cloak_Phase_Test,
         Powering_Phase_One = 38,
         MPP_V_2_2_1_sec_5_1_8 = 39,
         PowerTransferAndControlErrorPacket = 40,
@@ -377,17 +351,13 @@ namespace AppFrameWork
         Ping_ID_Phase,
         Negotiation_Phase,
         power_transfer_phase,
-        Phase_Power_transfer = power_transfer_phase,
-        PowerTransfer = power_transfer_phase,
         Physical_Layer = 11,
-        DigitalPing = Digital_Ping,
         Digital_Ping = 4,
         K_est_requirements,
         Power_Delivery_Requirements,
         Pre_Power_Transfer,
         In_Power_Transfer,
         Cloak_Phase,
-        Cloak = Cloak_Phase,
         Extended_Data_Stream = 12,
         Other_MPP_Test = 10,
         MPLA_Test_Case = 13,
@@ -401,12 +371,8 @@ namespace AppFrameWork
         MPLA2_25W,
         Negotiation_phase_25W,
         Power_transfer_phase_25W
-        , NEG = Negotiation_Phase
-        , Negotiation = Negotiation_Phase
         , GuideLine = 93
-        , IN_POWER_TRANSFER = In_Power_Transfer
         , INIT_MPP = 24
-        , cloak = Cloak_Phase
         , ASK_128KHZ_SW_TX_PSK = 25
         , RUNTEST = 27
         , SubTestMain = 28
@@ -414,17 +380,14 @@ namespace AppFrameWork
         , LOAD_CHANGE = 31
         , AUTH_CTR_SK = 32
         , RUN_UI0_PTX_PRX_HANDOVER_AND_4SecKeepAlive_TEST_CASE = 33
-        , Power_Transfer = power_transfer_phase
         , EDS_DTS_TIMING = 34
         , execution = 36
-        , Power_Transfer_Phase = power_transfer_phase
         , NONE = 26
         , MAX_POWER = 91
         , STATIC_PHASE = 39
         , PhaseTestCase_Based_MPLA2_Res = 94
         , Phase1_EmulatePRx_at_128Hz_360Hz_after_NegPhase_RxPing = 40
         , MPP_CPX_CLOAK = 37
-        , NegotiationPhase = Negotiation_Phase
         , READ_CONTROL_ERROR_PKTS = 41
         , Configuration_Phase = 43
         , PT_TO_BE_DETERMINED = 42
@@ -433,14 +396,11 @@ namespace AppFrameWork
         , ReceiptCount_Validation = 50
         , PHSAE1 = 49
         , HSK_MPPXXX = 58
-        , PowerTransfer_Phase = power_transfer_phase
         , CLOAK_PHASE_CLOAK_ENTRY_INIT_STARTED = 59
         , MPP_ModTestID22 = 100
         , PowerTransferStart = 48
         , TC_EXTENDED_POWER_TRANSFER_PHASE = 72
         , TEST_CASE_EXECUTING_PHASE_FOD = 51
-        , PowerTransferPhase = power_transfer_phase
-        , MPP_POWER_TRANSFER_PHASE = power_transfer_phase
         , TEST_CASE_EXECUTING_PHASE = 52
         , FODPhase = 55
         , ID_XID_Only = 46
@@ -459,7 +419,6 @@ namespace AppFrameWork
         , POST_Transfer = 74
         , LogPacketsPhase = 101
         , MPLA_CHECK_25W = 75
-        , CLOAK_PHASE = Cloak_Phase
         , MPP_BPP = 68
         , DIGITAL_PING_FLOW_1xN = 65
         , Power_Transfer_QIGRL_AI_EDS_FOD_CLOAK = 71
@@ -472,11 +431,9 @@ namespace AppFrameWork
         , XDS_PRX = 35
         , PRx_RXCE = 78
         , Ping_Phase_extTimeoutControlError_2s = 80
-        , powerTransfer = power_transfer_phase
         , MPP_PROFILE_ACTIVATION = 81
         , Ping_Phase_1s = 82
         , MPL_ActPwrTransferLevel = 84
-        , MPP_Power_Transfer = power_transfer_phase
         , MPP_PHASE_PWR_XFER = 63
         , NO_LOAD = 45
         , ASK_CLOAK_RESPONSE_TEST_PROC = 30
@@ -543,9 +500,6 @@ namespace AppFrameWork
         tTerminate = 0,
         tNopower,
         tReping
-        , t_nopower = tNopower
-        , Treping = tReping
-        , tNOPower = tNopower
         , TCESS = 3
         , tT_Terminate = 4
         , Tspc2 = 5

@@ -8,7 +8,6 @@ namespace AppFrameWork
     /// </summary>
     public enum Measurement_Unit
     {
-        NONE = None,
         None = 0,
         Hz,
         Ohm,
@@ -25,49 +24,12 @@ namespace AppFrameWork
         Degree,
         Percentage,
         MilliWatt
-        , seconds = Second
-        , s = Second
-        , Volts = Volt
-        , _volt = Volt
-        , Ohm_ = Ohm
-        , V = Volt
-        , SEC = Second
-        , ohm = Ohm
-        , DEG_C = degC
-        , MiliSec = MilliSec
-        , Sec = Second
-        , Seconds = Second
-        , _ohm = Ohm
-        , _sec = Second
-        , SECONDS = Second
-        , Volt_ = Volt
-        , v = Volt
-        , OHM = Ohm
-        , S = Second
-        , WATTS = Watt
-        , volt = Volt
-        , HZ = Hz
-        , second = Second
-        , degree = Degree
-        , W = Watt
-        , sec = Second
-        , Watts = Watt
-        , Ampere = Amps
-        , MilliSeconds = MilliSec
-        , DegC = degC
-        , VOLTS = Volt
-        , Measurement_Unit_Seconds = Second
-        , Milliwatt = MilliWatt
-        , DEGREE_CELSIUS = degreeCelsius
-        , milli_seconds = MilliSec
         , _ms = ms
         , mv = 26
         , MILLISECONDS = ms
-        , DegreeCelsius = degreeCelsius
         , msec = ms
         , Frequency = FREQUENCY
         , Milliseconds = ms
-        , WATT = Watt
         , milli = ms
         , celcius = Celcius
         , frequency = FREQUENCY
@@ -96,7 +58,6 @@ namespace AppFrameWork
         , kHz = KHz
         , TemperatureUnit = Temperature
         , degreeC = 30
-        , Degree_Celsius = degreeCelsius
         , nanoseconds = 78
         , Decimal = 93
         , Ms = ms
@@ -108,11 +69,9 @@ namespace AppFrameWork
         , Hexidecimal = 88
         , Hertz = 46
         , Time_Seconds = 67
-        , watt = Watt
         , Physical_Volt = 43
         , Unknown = undefined
         , VDC = 52
-        , VOLT = Volt
         , degreecelcius = 63
         , EMPTY = 83
         , DEG_CENTIGRADE = 37
@@ -130,7 +89,6 @@ namespace AppFrameWork
         , Physical_Ohm = 42
         , time = Time
         , eMeasurementUnitHertz = Hertz
-        , eDegreeCelsius = degreeCelsius
         , Time = 44
         , TIME_MEASUREMENT = Time
         , us = 45
@@ -163,7 +121,6 @@ namespace AppFrameWork
         , Current = CURRENT
         , TIME_UNIT = Time
         , BytePerSec = 48
-        , milli_Watts = MilliWatt
         , POWER = 50
         , NoUnit = 84
         , Unit_Less = 94
@@ -209,9 +166,6 @@ namespace AppFrameWork
         M,//"106"
         G,// "109"
         None
-        , NONE = None
-        , none = None
-        , Null = None
         , milli = 9
         , Milli = milli
         , MILLI = milli
@@ -330,8 +284,6 @@ namespace AppFrameWork
         , CoilVoltage2 = 163
         , Rail_33 = 109
         , Undefined = 113
-        , VRECT = Rectified_Voltage
-        , Vrect = VRECT
         , IBLR = 610
         , Channel2_FOD_Probe = 399
         , Temperature_Pin40 = 102
@@ -344,26 +296,20 @@ namespace AppFrameWork
         , thermoMux_Ch2 = 314
         , SwitchingFreq = 280
         , ChannelB_1 = 299
-        , Rect_I = Rectified_Current
         , Load_Voltage = LoadVoltage
-        , V_rect = V_Rect
-        , ch_Vrect = Rectified_Voltage
         , Receiver_Voltage = 124
         , MU_Coil_to_coil_Efficiency = 582
         , Output_Voltage = 143
         , Temp8 = 128
-        , IRect = I_rect
         , PowerTx_BridgeVoltageVrms = 262
         , TPR_TOTAL_POWER = 193
         , Temp2 = 130
         , Temp4 = 132
         , RX_COIL_TEMP = 134
         , LoadPower = 304
-        , V_Rect = Rectified_Voltage
         , time = 210
         , EXTERNAL_2 = 309
         , V_Rectifier_mV = 246
-        , VRect = V_Rect
         , AmbientResitance = 137
         , CoilTemperature = 268
         , rx_p_coil_emissions_mW = 191
@@ -386,7 +332,6 @@ namespace AppFrameWork
         , BSUT_I = 547
         , MPP_FO_CHNL_USBPORT1 = 149
         , TEMPERATURE_AMBIENT = 168
-        , I_rect = Rectified_Current
         , ch_Current = 175
         , Thermomux2 = 158
         , Ay = 312
@@ -395,7 +340,6 @@ namespace AppFrameWork
         , eTemp1 = Temp1
         , TX_PWR_RECTIFIED_POWER_THREAD = 202
         , ThermoChannel3 = 184
-        , Temperaturechannel2 = Temperature_Channel2
         , TemperatureAmbient = TEMPERATURE_AMBIENT
         , ChannelA_1 = 301
         , AmbTemp = Amb_Temp
@@ -418,7 +362,6 @@ namespace AppFrameWork
         , Ambient_temp = Ambient_Temperature
         , BsutTempDet4 = 682
         , LFO = 188
-        , CH_Vrect = ch_Vrect
         , MEAS_CH_V_IN = 271
         , ThermoChannel2 = 181
         , ThermomuxChannel0 = 343
@@ -436,7 +379,6 @@ namespace AppFrameWork
         , MCHANNEL_EPTREASON_VALUE = 243
         , CH1 = 238
         , TempA = 179
-        , Rectifier_Voltage = Rectified_Voltage
         , RX_Lmt_Min_mA = 196
         , InputPower = 142
         , N04Iin_B = 183
@@ -452,7 +394,6 @@ namespace AppFrameWork
         , MMBV_V = 139
         , I_OUT = I_out
         , Thermistor2 = 336
-        , Channel_I_Rect = Rectified_Current
         , Ambient_TEMP = Ambient_Temperature
         , PING_FREQUENCY = 187
         , V = 218
@@ -489,9 +430,7 @@ namespace AppFrameWork
         , TPR_PP5_TX_Vin = 469
         , TS_EXT1 = 213
         , ExternalTempChan2 = 587
-        , RectifiedCurrent = Rectified_Current
         , ChannelA_2 = 300
-        , MEAS_CH_V_RECT = Rectified_Voltage
         , TX_IOUT = 112
         , ReceivedDCCurrent = 229
         , CHANNEL_12 = Channel12
@@ -524,7 +463,6 @@ namespace AppFrameWork
         , Power_Rx_In = 155
         , AMB_TEMP = Amb_Temp
         , PowerTx_RestOffset = 258
-        , I_RECT = I_rect
         , TEMP_CH1 = Temp_CH1
         , PowerTx_ReactOffsetPhase = 259
         , MEAS_CH_DATASTREME_TEMP = 275
@@ -557,7 +495,6 @@ namespace AppFrameWork
         , eTHERMOMUX_CHANNEL2 = ThermomuxChannel2
         , Temp3 = 131
         , CoilCurrent1 = 160
-        , CoilVoltage = Coil_Voltage
         , eTemp2 = Temp2
         , CH2 = 237
         , Channel_3 = Channel3
@@ -574,11 +511,9 @@ namespace AppFrameWork
         , TX_ENV_TEMPERATURE = 282
         , MPP_FO_CHNL_USBPORT2 = 151
         , eTHERMOMUX_CHANNEL1 = ThermomuxChannel1
-        , V_RECT = V_Rect
         , Channel_A = 289
         , TX_AmbTemp = 322
         , Channel_1 = Channel1
-        , COIL_VOLTAGE = Coil_Voltage
         , LoadResistance = 305
         , Channel_4 = Channel4
         , Thermistor3 = 335
@@ -620,18 +555,13 @@ namespace AppFrameWork
         , V_inp = V_INP
         , Power_Tx = 153
         , AmbientTemp = Ambient_Temperature
-        , RECTIFIED_VOLTAGE = Rectified_Voltage
-        , Temperaturechannel1 = Temperature_Channel1
-        , Channel_V_Rect = Rectified_Voltage
         , Orig_Ping = 331
         , FODTemp = FOD_Temperature
-        , RECTIFIED_CURRENT = Rectified_Current
         , Thermistor1 = 337
         , Frequency = PHASE_FREQUENCY
         , tpr_Q_Factor = 319
         , IrmsX = 433
         , RF_Loss = 316
-        , Irect = IRECT
         , EXTERNAL_1 = 308
         , Thermistor4 = 340
         , MCHANNEL_PACKETERROR_VALUE = 239
@@ -642,7 +572,6 @@ namespace AppFrameWork
         , Coil_I = 330
         , VRx = 352
         , MEAS_CH_AMBIENT_TEMP = 274
-        , RECTIFIER_VOLTAGE = Rectifier_Voltage
         , ReceivedACCurrent = 227
         , FOD_2 = FOD2
         , ThermomuxChannel2 = 345
@@ -651,7 +580,6 @@ namespace AppFrameWork
         , BPP2_FOTemp = 503
         , Temp_CH1 = 248
         , N03Iin_A = 182
-        , IRECT = Rectified_Current
         , BatteryVoltage = 347
         , IPros = 351
         , FO1_T = 553
@@ -706,7 +634,6 @@ namespace AppFrameWork
         , VRECT_PRIMARY = 443
         , APBS = 453
         , BaseVoltage = 628
-        , Temperature_Channel_2 = Temperature_Channel2
         , TemperatureFOD = 349
         , PreCoilVoltMinusCh = 706
         , Out_Voltage = 404
@@ -733,11 +660,9 @@ namespace AppFrameWork
         , E_13_FOD_REFERENCE_FACTOR = 576
         , Iinput = 385
         , Surface2_Temperature = 418
-        , V_RECT_MEASURE = Rectified_Voltage
         , Mina = 509
         , ChannelThree = 619
         , NA = 691
-        , VRECT_CH = Rectified_Voltage
         , PreRectVoltPlusCh = 708
         , VoltageChannel = 624
         , ThermomuxThermistorCold = 494
@@ -761,9 +686,7 @@ namespace AppFrameWork
         , PIN = 383
         , Channel_RTemp2 = 233
         , Vrp = 716
-        , Rect_V = Rectified_Voltage
         , VRECT_SENS_1050 = 462
-        , I_RECT_MEASURE = Rectified_Current
         , Tx_OutPower = 597
         , AMBIENT_T = 551
         , TempB = 178
@@ -814,12 +737,10 @@ namespace AppFrameWork
         , CLAMPEDVOUT_BSUT_MAX = 673
         , External_Ch1_Temperature = 544
         , Channel1_SecondLoadBox = 396
-        , MEASUREMENT_CHANNEL_VRECT = Rectified_Voltage
         , ThermoMuxChannel2 = 585
         , VBRIDGE = 442
         , I_Avg = 659
         , Coil_Tmp2 = 411
-        , Temp_Channel2 = Temperature_Channel2
         , Volume = 368
         , Surface1_Temperature = 419
         , AC_Irect = 409
@@ -862,12 +783,10 @@ namespace AppFrameWork
         , IrmsZ = 431
         , HS_Coil = 513
         , TAMBIENTINTERNAL = 370
-        , CoilCurrent = Coil_Current
         , BSUT_V = 548
         , Power_To_PTX = 541
         , Ch150 = 689
         , VrmsWPT = 703
-        , Temperature_Channel_1 = Temperature_Channel1
         , VRECT_CH_Load2 = 563
         , FOD_Ambient_Temp = 594
         , Iccm = 395
@@ -887,12 +806,10 @@ namespace AppFrameWork
         , MeasurementChannelID_13 = 522
         , Button_Voltage_Ratio = 468
         , Channel11 = Channel_11
-        , COIL_CURRENT = Coil_Current
         , CHANNEL_3 = Channel3
         , Acoustic = 354
         , C1_Ambient = 428
         , AmbientTempDet2 = 680
-        , voltageRect = Rectified_Voltage
         , MPP_TPT_MAGNITUDE = 693
         , TH_Chnnl1 = 479
         , E_4_DM_END_REASON = 578
@@ -910,7 +827,6 @@ namespace AppFrameWork
         , CLAMPEDVOUT_BSUT_AVG = 672
         , ACVin = 393
         , RECEIVED_DATA = 719
-        , RECT_CURRENT = Rectified_Current
         , IOUTR = 611
         , MCHANNEL_SEND_INITIALPOWER = 240
         , eTEMPERATURE_1 = Temp1
@@ -929,11 +845,9 @@ namespace AppFrameWork
         , Tx_Input_Voltage = 595
         , Coil_Temperature = CoilTemperature
         , TPR_PP5_TX_Ivin = 472
-        , Temp_Channel1 = Temperature_Channel1
         , Ichip = 516
         , Channel13_MP = 535
         , PreCoilVoltPlusCh = 705
-        , RECT_VOLTAGE = Rectified_Voltage
         , FrequencyRx = 386
         , IPRI = 663
         , FrequencyTx = 387
@@ -1009,7 +923,6 @@ namespace AppFrameWork
         , MagCoilThermo = 618
         , VCOM = 657
         , MsgNumToGetDelay = 447
-        , RectifiedVoltage = Rectified_Voltage
         , Out_Current = 405
         , AcPin = 392
         , FO2_T = 552
@@ -1032,22 +945,7 @@ namespace AppFrameWork
         , OP_Coil_Active_Power = 633
         , Button_Voltage = 467
         , CIN = 437
-        , Configure_Vrect = Rectified_Voltage
-        , Vrect_TPR = Rectified_Voltage
-        , LOGDATA_VRECT = Rectified_Voltage
-        , Rx_Voltage = Rectified_Voltage
-        , CH_VR = Rectified_Voltage
-        , eFWVRect = Rectified_Voltage
-        , Rectifier_OutputVoltage = Rectified_Voltage
-        , Actual_Rectifier_Voltage = Rectified_Voltage
-        , RTPingVRect = Rectified_Voltage
-        , Ir = Rectified_Current
-        , Irect_TPR = Rectified_Current
-        , LOGDATA_IRECT = Rectified_Current
-        , Rx_Current = Rectified_Current
-        , Actual_Output_Current = Rectified_Current
         , Configure_Load_Current = Iload
-        , QI_COIL_VOLTAGE = Coil_Voltage
     }
 
     /// <summary>
@@ -1087,8 +985,6 @@ namespace AppFrameWork
         MCPE,
         [Description("MCP-M")]
         MCPM
-        , [Description("N/A")] NONE = None
-        , [Description("N/A")] NULL = None
         , Undefined = 3
         , DecalRemovedSlideoff = 4
     }
@@ -1110,7 +1006,6 @@ namespace AppFrameWork
         TPT_MatedQ_QFact,
         [Description("QOpen_Air")]
         TPT_MatedQ_OpenAir
-        , [Description("QOpen_Air")] Q_OPEN_AIR = TPT_MatedQ_OpenAir
         , AO_BASELINE = 6
         , A1_BASELINE = 7
         , A2_BASELINE = 8
@@ -1156,20 +1051,8 @@ namespace AppFrameWork
         cycle_length = 4,
         [Description("standard_deviations")]
         standard_deviation = 5,
-        [Description("standard_deviations")]
-        StandardDeviation = standard_deviation,
         [Description("t_terminate")]
         t_terminate = 6,
-        [Description("t_terminate")]
-        Tterminate = t_terminate,
-        [Description("t_terminate")]
-        T_terminate = t_terminate,
-        [Description("t_terminate")]
-        TTERMINATE = t_terminate,
-        [Description("t_terminate")]
-        tTerminate = t_terminate,
-        [Description("t_terminate")]
-        T_TERMINATE = t_terminate,
         [Description("t_terminate_max")]
         t_terminate_max = 7,
         [Description("t_terminate_min")]
@@ -1182,32 +1065,14 @@ namespace AppFrameWork
         t_negotiate_t_terminate = 11,
         [Description("t_response")]
         t_response = 12,
-        [Description("t_response")]
-        Tresponse = t_response,
-        [Description("t_response")]
-        T_Response = t_response,
         [Description("t_nextping")]
         t_nextping = 13,
-        [Description("t_nextping")]
-        T_nextping = t_nextping,
-        [Description("t_nextping")]
-        Tnextping = t_nextping,
-        [Description("t_nextping")]
-        T_NextPing = t_nextping,
         [Description("t_reping")]
         t_reping = 14,
         [Description("u_ro")]
         non_rectified_voltage = 15,
-        [Description("u_ro")]
-        Uro = non_rectified_voltage,
         [Description("v_ro")]
         rectified_voltage = 16,
-        [Description("v_ro")]
-        RectifiedVoltage = rectified_voltage,
-        [Description("v_ro")]
-        Rectified_Voltage = rectified_voltage,
-        [Description("v_ro")]
-        RECTIFIED_VOLTAGE = rectified_voltage,
         [Description("t_dts")]
         t_dts = 17,
         [Description("FSK_modulation_depth")]
@@ -1244,8 +1109,6 @@ namespace AppFrameWork
         load_resistance = 31,
         [Description("t_restart_after_illegal")]
         t_restart_after_illegal=32,
-        [Description("t_restart_after_illegal")]
-        T_RESTART_after_illegal_pkt = t_restart_after_illegal,
         [Description("V_RECT")]
         VRECT=33,
         [Description("P_L_pot")]
@@ -1253,16 +1116,12 @@ namespace AppFrameWork
         , RectifiedVoltage_InCE_Minimum = 56
         , DMA_Measurements = 184
         , Time_next_ping = 121
-        , [Description("t_restart_after_illegal")] trestart_after_illegal = t_restart_after_illegal
         , FOD_TPR_MaxTemp = fodMaxTemp
-        , [Description("t_response")] T_RESPONSE = t_response
-        , [Description("t_DigestReady")] T_DigestReady = t_DigestReady
         , FreqyOp = 178
         , RectifiedVoltage_InCE_80ms = 55
         , PTx_Power_Transfer_Phase_End_Power_Transfer = 41
         , Power_ControlVOUT7p2VRET60V3 = 73
         , FODTempreading = 96
-        , [Description("f_op")] FOP = f_op
         , REGULATION_DATA = 47
         , BSUT_TRESPONCE = 119
         , LOAD = 46
@@ -1309,10 +1168,8 @@ namespace AppFrameWork
         , FOD_Drop_Time = 141
         , GLOBALTIMINGDATA_204 = 70
         , Power_ControlVOUT7p2VRET60V2 = 72
-        , [Description("t_restart_after_illegal")] T_RESTART_AFTER_ILLEGAL = t_restart_after_illegal
         , OPERATING_FREQUENCY = OperatingFrequency
         , fskabsolutedifferenceofcyclelength = 173
-        , [Description("t_nopower")] T_nopower = t_nopower
         , T_Calibrate_OP = 93
         , FoTemperature = FO_Temperature
         , StandardDeviationOfF_Op = 172
@@ -1343,9 +1200,7 @@ namespace AppFrameWork
         , ResponsessPatterns = 138
         , TC3a_Std_Dev_of_fop = 183
         , VoltageChangeAmount_Uro1_Vro1 = 125
-        , [Description("V_RECT")] Vrect = VRECT
         , TwoCarrierInterval = 186
-        , [Description("V_min")] Vmin = load_voltage_Vmin
         , Tr_PTx_MeasuredTime = 129
         , Avg_of_stdev_f_op = 176
         , FOD_DetectionTime = 95
@@ -1366,7 +1221,6 @@ namespace AppFrameWork
         , Deviation_fop = 162
         , RectifiedVoltage_InCE_50ms = 54
         , OperatingSurfaceTemperatureofBSUT = 149
-        , [Description("t_terminate")] T_Terminate = t_terminate
         , GLOBALTIMINGDATA_200 = 66
         , Deviationoftxclocks = 164
         , Tt_terminate = 203
@@ -1380,7 +1234,6 @@ namespace AppFrameWork
         , DeltaCycles = 90
         , Vr = 44
         , eMeasuredVreading = 153
-        , [Description("t_dts")] Tdts = t_dts
         , Vrectpriorto = 124
         , fop_StnDeviation = 189
         , MSRMNT_TIME_RP0_CE_ACK = 130
@@ -1404,7 +1257,6 @@ namespace AppFrameWork
         , COIL_TEMPERATURE_MAX = 146
         , FM_Command_Capture_ns = 194
         , Vrectifier = 52
-        , [Description("FSK_modulation_depth")] FSK_Modulation_Depth = FSK_modulation_depth
         , MaximumFOoperatingTemperatureatcentreposition = 94
         , CoilVoltage_MinMax_pkpk = 201
         , Difference_of_the_average_cycle_lengths = 190
@@ -1418,7 +1270,6 @@ namespace AppFrameWork
         , FrequencyDeviation = 181
         , FOD_Temperature = 102
         , Spec_Tst_Time_TPR = 111
-        , [Description("v_ro")] Vro = rectified_voltage
         , Vrect_Max_Illegal_Packet = 199
         , MEASURE_RESPONSE_TIME = 192
         , Power_ControlVOUT7p2VRET60Vmax = 75
@@ -1716,19 +1567,12 @@ namespace AppFrameWork
         Buffer_Size,
         [Description("Dup")]
         Dup
-        , [Description("XID_Selector")] XIDSelector = XID_Selector
-        , [Description("ID_EXT")] ID_PKT_EXT = ID_EXT
-        , [Description("t_measured_Minimum")] TMeasured_Min = tMeasured_Min
-        , [Description("t_ptxcloak")] Tptxcloak = tptxcloak
         , tFSKMaxPingDelay_s = 195
-        , [Description("t_measured_Maximum")] TMeasured_Max = tMeasured_Max
-        , [Description("t_window")] Twindow = tWindow
         , t_pla_delay = 189
         , Version_Number = 132
         , Negotiation__MajorVersion = 217
         , ID_FLAG = 182
         , tCAL_preload_Prect_Consistency = 201
-        , [Description("t_pla_slow")] t_pla_slow = tpla_slow
         , MaxMeasured_PLASTOPLAPulseWidth = 211
         , Power_Loss_RX_P3 = 140
         , IDPkt_MajorVersion = ID_MAJOR_VERSION
@@ -1736,7 +1580,6 @@ namespace AppFrameWork
         , RP_Offset_Value = 126
         , Power_Loss_RX_P1 = 138
         , tCAL_preload_Prect_Level2 = 198
-        , [Description("t_silent")] t_silent = tSilent
         , PRx_ENTERED_PT_PHASE = 144
         , sec1Percentage = 142
         , PRX_T_SILENT = 228
@@ -1754,7 +1597,6 @@ namespace AppFrameWork
         , tCAL_preload_Prect_Level3 = 199
         , ExtendedID_B1_b7 = 175
         , EPT_set_EPTValue = 214
-        , [Description("I_TPT_Max")] ITPTMAX = ITPT_Max
         , FOD_PRX_FOUND = 204
         , A18 = 222
         , qfc_Time_ECAP = 171
@@ -1792,7 +1634,6 @@ namespace AppFrameWork
         , PRx_CPX_POW_DSR_Time = 230
         , PCH_DEC_VALUE = 176
         , tCAL_preload_Prect_Level1 = 197
-        , [Description("t_dts")] TDTS_TPT = tdts
         , FOD_PRx_MATEDQ_TIME = 203
         , XID_Value = 237
         , Umd_mV = 226
@@ -1812,7 +1653,6 @@ namespace AppFrameWork
         , ID_MINOR_VERSION = 181
         , ASK_Npass = 194
         , MT_PRX_CPX_POW_treceived_Msmnt = 233
-        , [Description("t_wake")] twake = tWake
         , Negotiation__ManufacturerCode = 219
         , ID_MAJOR_VERSION = 180
         , GENERIC = 161
@@ -1820,9 +1660,7 @@ namespace AppFrameWork
         , GetResponse = 174
         , XCE_STABILITY = 160
         , Npass_100142 = 146
-        , [Description("t_start")] t_Start = tStart
         , treceived_sequence = 130
-        , [Description("t_getresponse")] T_GetResponse = tgetresponse
         , Reserved = 196
         , TD_8_4_41NEGOtime = 131
         , T_PropResponse = 173
@@ -1833,7 +1671,6 @@ namespace AppFrameWork
         , RX_MEASUREMENT_WINDOW_SIZE_PING_STAGE = 155
         , Estimated_Transmit_Power = 133
         , qfc_Time_PRxReset = 164
-        , [Description("Kest_Err")] kEst_Err = Kest_Err
         , MeasV1 = 184
         , sec1BaseTime = 141
         , MaxXCE = 187

@@ -13,22 +13,18 @@ namespace AppFrameWork
         NotEqualTo
         , Min_Inclusive = 17
         , Min_Exclusive = 18
-        , GREATER_THAN = GreaterThan
-        , LessThanorEqualTo = LessThanOrEqualTo
         , Max_Exclusive = 15
         , LESSERTHAN = 10
         , GreaterAndEqual = 9
         , Max_Inclusive = 16
         , EQ = 13
         , LESSERTHANOREQUAL = 12
-        , GREATERTHAN = GreaterThan
         , LessThan_Equal_To = 23
         , NotEqual = 20
         , GreaterThan_Equal_To = 21
         , Equal = 6
         , EQUAL = Equal
         , Lesser = 8
-        , EQUAL_TO = EqualTo
         , GREATERTHANOREQUAL = 11
         , Greater = 7
         , NEQ = 14

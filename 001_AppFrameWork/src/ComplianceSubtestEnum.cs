@@ -415,21 +415,6 @@ namespace AppFrameWork
         /// </summary>
         [Description("Test for TPR4 Coil")]
         TPR4_SUB
-        , None = NONE
-        , none = NONE
-        , [Description("Test #1")] TestSubtest1 = Test_1
-        , [Description("Test #1")] Test1 = Test_1
-        , Null = NONE
-        , NULL = NONE
-        , _None = NONE
-        , [Description("Test #1")] test_1 = Test_1
-        , _none = NONE
-        , Compliance_None = NONE
-        , _none_ = NONE
-        , Enum_None = NONE
-        , _NONE_ = NONE
-        , ComplianceSubtestNone = NONE
-        , _NONE = NONE
         , K_Estimation = 125
         , Alpha = 126
         , NA = 127

@@ -12,7 +12,6 @@ namespace AppFrameWork
         Access_SD_Card = 0,
         Disable_SD_Card = 1,
         FW_FPGA_FullReset = 2
-        , Custom_2 = FW_FPGA_FullReset
     }
 
     public enum FrameworkStyle
@@ -71,13 +70,7 @@ namespace AppFrameWork
         [Description("ThermallyConstrained")] ThermallyConstrained = 17,
         [Description("InsufficientPower")] InsufficientPower = 18,
         [Description("CoexMitigation")] CoexMitigation = 19,
-        [Description("CoexMitigation")]
-        COEXMITIGATION = CoexMitigation,
         [Description("EndOfCharge")] EndOfCharge = 20,
-        [Description("EndOfCharge")]
-        EndofCharge = EndOfCharge,
-        [Description("EndOfCharge")]
-        endCharge = EndOfCharge,
         [Description("Forced")] Forced = 21,
         [Description("PTxInitiated")] PTxInitiated = 22,
         [Description("ForeignObjectDetection")] ForeignObjectDetection = 23,
@@ -302,11 +295,6 @@ namespace AppFrameWork
     public enum DebugModeType
     {
         DEBUG = 0,
-        Debug = DEBUG,
-        debug = DEBUG,
-        DebugMsg = DEBUG,
-        _DEBUG = DEBUG,
-        eDebug = DEBUG,
         STATUS = 1
         , Error = 2
         , ERROR = Error
@@ -721,7 +709,6 @@ namespace AppFrameWork
     public enum DEPTH_FIELD
     {
         None = 0,
-        DEPTH_NONE = None,
         Zero = 1,
         One = 2,
         Two = 3,
@@ -737,10 +724,7 @@ namespace AppFrameWork
         NAK = 0x00,
         POLL = 0x33,
         ND = 0x55,
-        DSR_ND = ND,
-        nd = ND,
         ACK = 0xFF,
-        ack = ACK,
         Reserved = 256
         , NAK_Retransmission_Request = 0x2
         , Busy = 0x1
@@ -870,14 +854,11 @@ namespace AppFrameWork
         , rise = eRiseEdge
         , RISE = eRiseEdge
         , unknown = Undefined
-        , Falling = FALLING
         , FALL = eFallEdge
         , Undefined = 7
-        , eNoEdge = NO_EDGE
         , eFallEdge = 5
         , eRiseEdge = 4
         , eRiseAndFallEdge = 6
-        , Rising = RISING
     }
 
     public enum EnDis_VoltageLoop
@@ -908,13 +889,11 @@ namespace AppFrameWork
     {
         CONNECTED = 0,
         DISCONNECTED = 1
-        , Connected = CONNECTED
         , NoConnection = 4
         , Open = 2
         , Closed = 7
         , NOT_CONNECTED = 6
         , Error = 5
-        , Disconnected = DISCONNECTED
         , Off = 3
     }
 

@@ -66,36 +66,13 @@ namespace AppFrameWork
         READY,
         BUSY,
         ERROR
-        , NotRunning = READY
         , InProgress = 14
-        , IDLE_READY = READY
-        , TestCaseRunning = BUSY
-        , Standby = READY
         , TRANSFERPOWER = 22
-        , IsIdle = READY
-        , STANDBY = READY
-        , Busy = BUSY
-        , Idle = READY
-        , Ready = READY
-        , HOME = READY
         , RUNSTATE = 5
-        , FREE = READY
-        , TEST_EXECUTING = BUSY
-        , TESTEXEC = BUSY
-        , TestExecInProg = BUSY
-        , Stopped = READY
-        , Executing = BUSY
-        , Running = BUSY
         , CONFIGSTATE = 4
-        , RUNNING = Running
-        , In_Test = BUSY
         , Waiting = 25
-        , Error = ERROR
-        , IsBusy = BUSY
         , Available = 13
-        , ReadyToConf = READY
         , Completed = 15
-        , RUN = BUSY
     }
     /// <summary>
     /// Not_Set is the last member (2), not the default; a zero value means Default.
@@ -672,8 +649,6 @@ namespace AppFrameWork
         NEG_RES_XCAP = 481,
         EXT_CFGLEN_CHECK = 408,
         Item59 = 243,
-        [System.ComponentModel.Description("ID_128k_minor_ver")]
-        ID_128k_MinorVer = ID_128k_minor_ver,
         ConfRectifiedVoltage_128_End = 175,
         XIDbasePowerClass_360kHz = 522,
         Full_Mode_128kHz_Retuning_Detected = 89,
@@ -696,8 +671,6 @@ namespace AppFrameWork
         PLAX_Unexpect622mW_15 = 306,
         Fullmode_128kHz_Phase_Start_Frequency = 85,
         PT_RES_VRECT = 469,
-        [System.ComponentModel.Description("PLAX Response (ACK/NAK)")]
-        PLAX_response = PLAX_Response,
         CFG_Freq = 459,
         Conf_Phase_PCH_360_CP = 212,
         NEGO_REPING_DELAY_VAL = 417,
@@ -1103,8 +1076,6 @@ namespace AppFrameWork
         FODOffset414mW = 317,
         CFG_STEP_CHECK = 412,
         Dat_PLArem_gppm0_5 = 321,
-        [System.ComponentModel.Description("ID_128k_major_ver")]
-        ID_128k_MajorVer = ID_128k_major_ver,
         HST_RES_XID_Tag46_CHAR_Qos = 476,
         Item71 = 248,
         Conf_Phase_PCH_360_RPP_Act_2 = 226,

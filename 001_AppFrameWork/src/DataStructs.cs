@@ -7,8 +7,6 @@ namespace AppFrameWork
     {
         Connected,
         Not_Connected
-        , CONNECTED = Connected
-        , NotConnected = Not_Connected
         , Disconnected = 2
         , DISCONNECTED = Disconnected
         , Disconnect = 3
@@ -374,9 +372,7 @@ namespace AppFrameWork
     {
         None = 0,
         TestCaseMode = 1,
-        TestCase = TestCaseMode,
         ExerciserMode = 2,
-        Exerciser = ExerciserMode,
         SyntheticMode = 3
         , Testcase = 4
         , ValidationTestCycle = 5
@@ -585,7 +581,6 @@ namespace AppFrameWork
         , BCID_SIZE_REQUEST_TLV = 0x7811223344556796
         , SPECIFIC_REQUEST = SpecificRequest
         , Test_PTx_Configuration_S5_Illegal_in_InPowerTransfer = Test_PTx_Configuration_S5_Illegal3_in_InPowerTransfer
-        , RESERVED = Reserved1
         , Freq_of_Modulation = 0x7811223344556738
         , AV_9_1_28 = 0x781122334455669d
         , WPID_HiWord_Test = 0x78112233445566d7
@@ -654,7 +649,6 @@ namespace AppFrameWork
         , CFG_S04_ILL_005 = 0x781122334455677c
         , ONLY_PMU_BIT_SELECTED = 0x7811223344556726
         , PTx_CPx_SC_EPT = 0x7811223344556727
-        , RP1 = RP
         , TAS_Qrect_N = 0x78112233445566f5
         , Verify_Negotiation_NEGO_packet_rev_1_6 = 0x7811223344556691
         , TD_8_4_8_TEST_PTX_CPX_POW_S11_REP_003 = 0x781122334455672e
@@ -795,7 +789,6 @@ namespace AppFrameWork
         , CommandListPtr_Verify_Frequecy_shift_keying_packet = 0x7811223344556804
         , PRC_VAL_ATN_SRQ = 0x78112233445567c0
         , payload_FOD_6 = 0x7811223344556700
-        , ILLEGAL_NEGO_PKT = Illegal_NEGO
         , CPX_Payld_SRQ = 0x78112233445567db
         , CPX_POW_SXF_EPT_002 = 0x78112233445567e3
         , Trans_prop_0x1N = 0x781122334455684b
@@ -824,7 +817,6 @@ namespace AppFrameWork
         , Qesincorrecttowardstowrds_833 = 0x7811223344556833
         , ILLEGAL_CFG021_AFTER_CFG021 = 0x781122334455679a
         , AdditionalTestcasesEnum_V_1_3_TEST_PTX_CPX_PNG_S01_EPT_006 = 0x78112233445567d9
-        , ADC_Auth = ADC_AUTH
         , FSK_Parameter = 0x78112233445567fe
         , _0E2IllegalPacketStartingWithHeaderBytePB = 0x2
         , unrecognisedderatingmode_5630 = 0x7811223344556831
@@ -1038,7 +1030,6 @@ namespace AppFrameWork
         None = 0xff
         , securityKeyhandshake = 0x100
         , securityKey = 0x101
-        , none = None
         , security31 = 0x102
         , NONEandBusy = 0x8
         , others = 0x103
@@ -1150,19 +1141,13 @@ namespace AppFrameWork
     public enum AuthenticationMsgType{
         Reserved               = 0x00,
         DIGESTS                = 0x01,
-        Digests = DIGESTS,
         CERTIFICATE            = 0x02,
         CHALLENGE_AUTH         = 0x03,
-        Challenge_Auth = CHALLENGE_AUTH,
         ERROR                  = 0x07,
         GET_DIGESTS            = 0x09,
-        DIGEST_QUERY = GET_DIGESTS,
         GET_CERTIFICATE        = 0x0a,
-        MSG_GET_CERTIFICATE = GET_CERTIFICATE,
-        CERT_CHAIN_REQ = GET_CERTIFICATE,
         CHALLENGE              = 0x0b,
         KEY_REQUEST            = 0xf1,
-        KeyRequest = KEY_REQUEST,
         KEY_RESPONSE           = 0xf2,
         VERIFY_REQUEST         = 0xf3,
         VERIFY_RESPONSE        = 0xf4,
@@ -1178,8 +1163,6 @@ namespace AppFrameWork
         , CERT_Response = 0x115
         , CertificateList = 0x112
         , ChallengeResp = Challenge_Resp
-        , Verify_response = VERIFY_RESPONSE
-        , Error = ERROR
         , Pass_Fop_Msg = 0x107
         , Fail_Fop_Msg = 0x108
         , QCPE_CHALLENGE_SEQUENCE = 0x10e
@@ -1189,25 +1172,20 @@ namespace AppFrameWork
         , CertMsg = Cert
         , Challenge_response = ChallengeResponseMsg
         , Challenge_Response_with_challenge_first = 0x116
-        , Authentication_Error = ERROR
         , GET_DIGESTS_9 = 0x165
         , AC7Challenge = 0x12a
         , LF_Msg = 0x12c
         , Authentication_Init_Request = 0x161
         , CertificateResponseMsg = 0x111
-        , Key_Request = KEY_REQUEST
         , LowPowerMode = 0x12d
         , GET_DIG_DATA = 0x12e
         , Challenge_Resp = 0x104
         , Challenge_Auth_Res = 0x11f
         , Challenge_Response_with_open_flow = 0x114
-        , AuthenticationError = ERROR
         , CertificateResponse = CertificateResponseMsg
-        , Key_Response = KEY_RESPONSE
         , Challenge_Auth_Response = 0x170
         , Get_Result = 0x177
         , GET_CERTIFICATE_Request = Get_Certificate_Request
-        , GetCertificate = GET_CERTIFICATE
         , Cert_Resp = 0x16a
         , Ping_Req = 0x11c
         , Digest = 0x106
@@ -1218,8 +1196,6 @@ namespace AppFrameWork
         , Get_Digest_Request = 0x120
         , iInitAuthenticationRequestPRU = 0x153
         , GetDigestsMsgs = 0x126
-        , GetDigests = GET_DIGESTS
-        , Certificate = CERTIFICATE
         , CHALLENGE_AUTH_RESP = 0x172
         , Authentication_Completion_Request = 0x162
         , AUTH_DATA_RESP = 0x180
@@ -1229,7 +1205,6 @@ namespace AppFrameWork
         , SET_DIGEST = 0x125
         , SNDN_AUTH_CHALLENGE = 0x15c
         , _0x002__RESPONSE = 0x14b
-        , KeyResponsePacket = KEY_RESPONSE
         , GET_CERT = GetCert
         , GET_DIGEST = 0x117
         , Cert = 0x105
@@ -1254,7 +1229,6 @@ namespace AppFrameWork
         , AUTH_ACQ = 0x17d
         , GetCertificateMsgs = 0x122
         , REG_CHALLENGE = 0x13a
-        , Get_Certificate = GET_CERTIFICATE
         , CRT = 0x16d
         , CDMsgCertRead = 0x151
         , _0x40__GET_CERTIFICATE = 0x149
@@ -1265,7 +1239,6 @@ namespace AppFrameWork
         , AUTH_GET_CERT_RESP = 0x150
         , MSG_MESSAGE_ACK = 0x134
         , REQ_GET_DIGESTS = 0x137
-        , KeyResponse = KEY_RESPONSE
         , Capabilities = 0x171
         , Certificate_Auth = 0x15e
         , Error_RS = 0x147
@@ -1299,7 +1272,6 @@ namespace AppFrameWork
         , DIG_DATA = 0x12f
         , CHALLENGE_RESPONSE_12 = 0x168
         , CHALLENGE_Request = Challenge_Req
-        , Challenge = CHALLENGE
         , AuthenticationResponse = 0x142
         , CertificateSubset = 0x140
         , Auth_Key_Request = 0x183
@@ -1309,7 +1281,6 @@ namespace AppFrameWork
         , SEND_CERTIFICATE = 0x133
         , SNDN_AUTH_CERTIFICATE = 0x159
         , CERTIFICATES_RESP = 0x146
-        , Get_Digests = GET_DIGESTS
         , CertificateLength = 0x13e
         , ContentDownload = 0x17c
         , GET_DIGCERT_RESPONSE = 0x138
@@ -1346,7 +1317,6 @@ namespace AppFrameWork
     /// </summary>
     public enum Auth_Status {
         Valid = 0x01,
-        VALID = Valid,
         Not_Valid = 0x02,
         ChainLinkingError = 0x03,
         Null = 0x04
@@ -1378,10 +1348,7 @@ namespace AppFrameWork
     /// </summary>
     public enum Auth_Pkt_Type {
         Certificate_Chain       = 0x01,
-        CertificateChain = Certificate_Chain,
         Challenge_Auth          = 0x02,
-        ChallengeAuth = Challenge_Auth,
-        CHALLENGE_AUTH = Challenge_Auth,
         Digest                  = 0x07,
         Verify_Signature        = 0x0a,
         Null                    = 0x0b

@@ -470,8 +470,6 @@ namespace AppFrameWork
         /// 4 by name but not by bit sum.
         /// </summary>
         none = 0,
-        None = none,
-        NONE = none,
         VoltOnly =1,
         currentOnly = 2,
         powerOnly = 3,

@@ -440,8 +440,6 @@ namespace AppFrameWork
     {
         [Description("Power Chart")]
         PowerChart,
-        [Description("Power Chart")]
-        PowerData = PowerChart,
     }
     public enum WebSocketSecondaryKeys
     {
@@ -494,7 +492,6 @@ namespace AppFrameWork
         Low = (byte)0x00,
         [Description("174nF")]
         High = (byte)0x01
-        , [Description("174nF")] HIGH = High
     }
 
     /// <summary>
@@ -594,7 +591,6 @@ namespace AppFrameWork
         Immediate_Trigger,
         [Description("Trigger every PLA_2")]
         Trigger_Every_PLA_2 = 4
-        , [Description("Disable trigger")] DISABLE = Disable_trigger
     }
 
     /// <summary>

@@ -596,12 +596,10 @@ namespace AppFrameWork
         , E_22 = 63
         , eQi_130 = 48
         , v_2_0_0 = V_2_0_0
-        , Null = None
         , failedQI13 = 66
         , _V_1_3_3 = V_1_3_3
         , TPR1_2 = 30
         , V_1_3_3 = 33
-        , [Description("1.3"), SpecVerValue(0x13)] V13 = V_1_3
         , VERSION_1_4 = 56
         , V1_00_0_WPC_Basic = 17
         , V15 = 15
@@ -613,36 +611,28 @@ namespace AppFrameWork
         , e_1_3 = 24
         , QI_Spec_vFourth = 23
         , Typical = 34
-        , [Description("1.3"), SpecVerValue(0x13)] v13 = V_1_3
         , V_1_2_1 = 37
         , SpecVer_2_2_1 = 72
         , QI_Spec_V1_3_3 = 36
         , V1_3_3_ALL = 44
-        , [Description("1.3"), SpecVerValue(0x13)] QI_V_1_3 = V_1_3
         , ValueV2_0_0 = 57
         , QI_V_1_3_3 = V_1_3_3
         , eQiCertification_V_1_3_3 = 49
         , v_2_2_3 = 67
-        , [Description("1.3"), SpecVerValue(0x13)] QI_v1_3 = V_1_3
         , V1_2_1_MP_TX_Power_Neg_and_Renegotiation = 19
         , qI_v2_0 = 55
         , Qi_Spec_1_2_4 = 74
         , V14 = 14
-        , [Description("1.0"), SpecVerValue(0x01)] V1_0 = V_1_0
         , V_2_0_0_PRU1 = 62
         , VERSION_1_3_3 = _1_3_3
         , Power_Transfer_Phase_Message_Responsiveness_in_BPP_Renegotiation = 46
         , V0_00_0_Calibration = 16
         , Qi_MPP_1p4 = 28
         , V_2_3_1 = 68
-        , [Description("1.3"), SpecVerValue(0x13)] VERSION1_3 = V_1_3
-        , [Description("1.3"), SpecVerValue(0x13)] v1_3 = V_1_3
         , QISpec_1_3_3 = 43
         , TPR1_3 = 31
-        , [Description("1.3"), SpecVerValue(0x13)] V1_3 = V_1_3
         , [Description("2.0"), SpecVerValue(0x20)] V2_0 = V_2_0
         , EPP = 29
-        , [Description("1.3"), SpecVerValue(0x13)] v_1_3 = V_1_3
         , v1_3_3 = V_1_3_3
         , QI_Spec_vSecond = 21
         , SpecEppV_1_3_3 = 40
@@ -662,7 +652,6 @@ namespace AppFrameWork
         , QIVersion1_3_3 = _1_3_3
         , v1_2_20_Candidate_3 = 50
         , QI_WPC_v2_1 = 70
-        , [Description("1.1"), SpecVerValue(0x11)] v11 = V_1_1
         , Version1_3_3 = _1_3_3
         , FIVE = 35
         , _1_3_3 = 32
@@ -674,7 +663,6 @@ namespace AppFrameWork
         , [Description("2.0"), SpecVerValue(0x20)] QI_2_0 = V_2_0
         , QI_V12 = 13
         , TPP = 39
-        , [Description("1.3"), SpecVerValue(0x13)] _1_3 = V_1_3
     };
 
     public enum QIValidationIndex
@@ -804,7 +792,6 @@ namespace AppFrameWork
         /// ABSOLUTE
         /// </summary>
         ABSOLUTE = 0,
-        absolute = ABSOLUTE,
 
         /// <summary>
         /// PERCENTAGE
@@ -864,12 +851,8 @@ namespace AppFrameWork
         Ignore,
         Yes,
         No,
-        CANCEL = Cancel,
         User1 = 10,
-        Ok = OK,
         BUTTON2 = 14,
-        eOk = OK,
-        YES = Yes,
         BUTTONCANCEL = 8,
         Button1 = 9,
         Botton2 = 13,
@@ -905,8 +888,6 @@ namespace AppFrameWork
         CUSTOM_CHECKBOX,
         CUSTOM_COMBOBOX,
         CUSTOM_PROGRESSBAR,
-        Int = INT,
-        String = STRING,
         Index = 12,
     }
 
@@ -946,7 +927,6 @@ namespace AppFrameWork
         End_Of_ASK,
         Start_Of_FSK,
         End_Of_FSK,
-        SCOPE_TRIGGER_NONE = None,
     }
 
     /// <summary>
@@ -966,7 +946,6 @@ namespace AppFrameWork
         SRQSupported = 8,
         SupportedPowerModes = 9,
         PRxGainLinearity = 26,
-        CLOAK_SUPPORT = CloakSupport,
         PRx = 11,
         LowPowerMode = 29,
         CLOAK_SUPPORT_INDICATION = 19,
@@ -974,8 +953,6 @@ namespace AppFrameWork
         PrxPowerTransition = 23,
         AUTH_CCEDS = 13,
         PowerStream = 33,
-        Auth = AuthSupport,
-        CLOAK_PHASE = CloakSupport,
         AuthenticationSupport = 20,
         PowerTransmitter = 34,
         CPX_GET_PRxResponseTime = 17,
@@ -984,7 +961,6 @@ namespace AppFrameWork
         DEVICE_AUTHENTICATION = 35,
         PRxGetRequestPktsSupport = 24,
         Supported = 14,
-        AUTH = AuthSupport,
         DPLOSS = 27,
         SADT = 39,
         CLOAK_bit_5 = 18,
@@ -1000,7 +976,6 @@ namespace AppFrameWork
         TPT = 31,
         PRxinitiatesCloak = 22,
         Restricted = 40,
-        CLOAK = CloakSupport,
     }
 
     public enum SDSR_Response
@@ -1047,20 +1022,7 @@ namespace AppFrameWork
         FastFSK,
         Reserved,
         Valmedex,
-        Ping = Ping_Phase,
-        Power_Transfer = Power_Transfer_Phase,
-        CFG = Configuration_Phase,
-        InPowerTransfer = In_Power_Transfer,
-        POWER_TRANSFER = Power_Transfer_Phase,
-        CONFIGURATION_PHASE = Configuration_Phase,
-        eNegotiation = Negotiation_Phase,
-        ConfigurationPhase = Configuration_Phase,
-        Config = Configuration_Phase,
-        Cfg_Phase = Configuration_Phase,
-        Cfg = Configuration_Phase,
         Reserved_OverAllCompliance = 487,
-        PrePowerTransfer = Pre_Power_Transfer,
-        Configuration = Configuration_Phase,
         _8 = Section_8,
         Section_8 = 19,
         SECTION_8 = Section_8,
@@ -1076,7 +1038,6 @@ namespace AppFrameWork
         B1_2_NoSecID = 48,
         _6_3_1 = 75,
         _2 = Section2,
-        NegPhaseSection = Negotiation_Phase,
         SEC_6_1_2 = 79,
         Reference_1_14 = 28,
         Empty = 41,
@@ -1091,7 +1052,6 @@ namespace AppFrameWork
         B12 = 39,
         eSec_11 = 234,
         section_B3 = 278,
-        NEG_SECTION = Negotiation_Phase,
         Section13 = 40,
         FOD = 52,
         TD_10_2_4_MP_TX_PREF_FOD_MP_TC6a = 60,
@@ -1116,7 +1076,6 @@ namespace AppFrameWork
         Section_11_6_1_4 = 65,
         TD_8_4_5 = 220,
         SectionID_5 = 67,
-        Negotiation = Negotiation_Phase,
         PHASE_TIMING = 71,
         MP3 = 55,
         PTX_In_Power_Transfer = 108,
@@ -1132,7 +1091,6 @@ namespace AppFrameWork
         _15 = Section15,
         NotAvailable_N_A = 142,
         Section_5_3 = 66,
-        Config_Phase = Configuration_Phase,
         TPRGuaranteedPower = 82,
         three = 391,
         Configuration_Real_Power = 325,
@@ -1179,7 +1137,6 @@ namespace AppFrameWork
         Section_C = C,
         UI_INTERACTION_INSTRUCTIONS = 120,
         T_STRTUP_Auto = 121,
-        NEGOTIATION = Negotiation_Phase,
         H20Test = 512,
         CPX_POW_S11 = 451,
         ILLUMINATORS = 94,
@@ -1219,13 +1176,11 @@ namespace AppFrameWork
         Sec8_4 = 171,
         NegPhase_Sec09 = 152,
         STD_Power_Transfer__Active = 155,
-        PowerTransferPhase = Power_Transfer_Phase,
         V1o3o2o9_P32_6p2p4p13 = 159,
         BP_Closed = 160,
         _11_Monitoring_Power_Transmitters = 214,
         A4 = 324,
         _5_Number__Power_Transfer_Phase_S03_ = 210,
-        AUTHENTICATION = Authentication,
         Section_vii_B_1 = 165,
         SEC_11 = eSec_11,
         S04 = 130,
@@ -1254,7 +1209,6 @@ namespace AppFrameWork
         PE3_1_3_2 = 127,
         EXT1_EPP5 = 139,
         Q_Identification = 193,
-        NEGOTIATIONPHASE = Negotiation_Phase,
         SectionID_9 = ID9,
         CFG_ILL_S3 = 322,
         SEC10 = 196,
@@ -1264,7 +1218,6 @@ namespace AppFrameWork
         SECTION_10 = Section_10,
         CPX_POW_V1_3 = 195,
         UNKNOWN = 136,
-        PowerTransfer = Power_Transfer_Phase,
         Sec_10 = SEC10,
         A9 = 186,
         ID_PR7_S06_DTL_004 = 197,
@@ -1289,7 +1242,6 @@ namespace AppFrameWork
         SignalStrengthTests = 209,
         QWSP_SECTION2 = 141,
         MULTIPLE_COIL_COMMAND = 151,
-        NEG = Negotiation_Phase,
         Optional_18 = 245,
         Section8_4_11 = 203,
         PRUTDataLogSec = 189,
@@ -1305,7 +1257,6 @@ namespace AppFrameWork
         NA = 218,
         NotApplicable = NA,
         SECTION_S11 = S11,
-        Power_transfer_phase = Power_Transfer_Phase,
         _8_3_9 = 237,
         QI_POWR_8_4_24 = 175,
         On_Ch_Stats = 194,
@@ -1349,14 +1300,12 @@ namespace AppFrameWork
         FrequencyDetune_0x06 = 507,
         NONE = 132,
         SECTIONq = 263,
-        NEGOTIATION_PHASE = Negotiation_Phase,
         PTX_CPX_NEG8_WPID_Tests = 419,
         SECTION_10_9 = 529,
         SECTION_1_3_3 = 465,
         S11_TPR_PT_Extended_PT_Indications = 443,
         Cat3_2 = 481,
         DCN = 416,
-        PingPhase = Ping_Phase,
         TX1 = 340,
         _0_Common_test_procedures_ = 260,
         SEC_All = 284,
@@ -1458,7 +1407,6 @@ namespace AppFrameWork
         PowerTransfer_10 = 519,
         PTX_CPX_POW = 269,
         SecOne = 251,
-        PT = Power_Transfer_Phase,
         ILLTest = 429,
         PROP = 326,
         Section_4_1_Wireless_Power_Transfer_Signal = 354,
@@ -1540,7 +1488,6 @@ namespace AppFrameWork
         POWER_S11_EPT = 447,
         Sec6_2_RP_7_1 = 357,
         TestStartAPX = 282,
-        POWER_TRANSFER_PHASE = Power_Transfer_Phase,
         DataStreamwithoutTarget = 442,
         Seventeen = 538,
         _7_2_A_ = 261,
@@ -1635,7 +1582,6 @@ namespace AppFrameWork
         S09 = 533,
         SingleDevSingleCoil = 404,
         ID_D_1 = 303,
-        PingPhaseSection = Ping_Phase,
         Section_Previous_Power_Transfer_Tests = 359,
         _10c = 449,
         POWER_EXCHANGE = 22,
@@ -1657,7 +1603,6 @@ namespace AppFrameWork
         sec7 = 349,
         NEGOT_S09 = 420,
         I_CFG = 310,
-        NegotiationPhase = Negotiation_Phase,
         FOD_TEST = 370,
         DesignControlParameters = 550,
         Power_Transfer_Phase_Tests = 459,
@@ -1720,22 +1665,12 @@ namespace AppFrameWork
         LoadModulation,
         PrePowerAndInPower,
         FrequencyShifyKeys,
-        PowerTransferPhase = Power_Transfer_Phase,
-        PowerTransfer = Power_Transfer_Phase,
-        Negotiation = Negotiation_Phase,
-        Power_Transfer = Power_Transfer_Phase,
-        PT = Power_Transfer_Phase,
-        Configuration = Configuration_Phase,
-        NEGO = Negotiation_Phase,
-        Load_modulation = LoadModulation,
-        NegoPhase = Negotiation_Phase,
         S2_Negotiation = 9,
         S11_Power_Transfer = 10,
         COMM_TESTS = 12,
         POWER_TRANSFER_PACKET_CONTROLLER = 13,
         ForeignObjectDetectionPowerLossMethod = 56,
         FullPowerTransferPhase = 14,
-        CFG = Configuration_Phase,
         SectionIDSSK = 15,
         BPP_MPP = 16,
         REQUIREMENTSECTION_8 = 18,
@@ -1746,7 +1681,6 @@ namespace AppFrameWork
         TestSpecific = 23,
         PhaseII = 24,
         SECTION_ID_POWER_TRANSFER = 25,
-        PING_PHASE = Ping_Phase,
         BPP_PowerTransferPhase = 26,
         BPP = 54,
         SECTION_COMMUN_INTERFACE = 31,
@@ -1774,7 +1708,6 @@ namespace AppFrameWork
         _6 = 48,
         Section_7_2 = 72,
         MasterIdentificationSection = 49,
-        powertransfer = Power_Transfer_Phase,
         InPowerTransfer = 60,
         S_11 = 11,
         SearchDevicePower_Section = 50,
@@ -1802,18 +1735,14 @@ namespace AppFrameWork
         POWER_TRANSFER_MUTUAL_EXIT = 70,
         PowerTransferPhaseTests = 71,
         SectionID_11_5_1_4_PTx_to_PRx_Pow_Negotiation_Tests = 73,
-        _3 = Power_Transfer_Phase,
-        _4 = Negotiation_Phase,
         S1_3_2_Section11_3 = 76,
         Power_Transfer_Messaging__Test_S11 = 77,
         Section_Tier1 = 78,
         POWER_TRANSFER_PHASE_1_3 = 80,
         PT_MP_EN_3_5_3 = 81,
         PDX_PRX_CFG = 82,
-        PowerTransferSection = Power_Transfer_Phase,
         CNF_Chk_Pwr_Trans = 83,
         CONFIGURATION_PHASE_Tests = 85,
-        configuration = Configuration_Phase,
     }
 
     public enum SequenceState
@@ -1882,7 +1811,6 @@ namespace AppFrameWork
         BitrateLDO = 274,
         CV_Cfg_RPP = 275,
         TxTestId_Frequency_Modulation = 276,
-        NONE = None,
         fsk = 277,
         FSK_parameter_support = 278,
         RPP = 279,
@@ -1891,7 +1819,6 @@ namespace AppFrameWork
         LOWER_LIMIT = 282,
         Continue = 283,
         PingGT_CAPTURE_PING_PACKET_ONLY = 286,
-        FSKParameters = FSK_Parameters,
         PP_TX0 = 288,
         SRQ_NA = 289,
         DMAA = 290,
@@ -1920,15 +1847,11 @@ namespace AppFrameWork
         Maximum_Power_04 = 4,
         Reserved_05 = 5,
         Reserved_EF = 0xEF,
-        ReservedEF = Reserved_EF,
         Proprietary_F0 = 0xF0,
         Proprietary_F1 = 0xF1,
         Proprietary_F2 = 0xF2,
-        ProprietaryF2 = Proprietary_F2,
         Proprietary_F3 = 0xF3,
-        ProprietaryF3 = Proprietary_F3,
         Proprietary_F4 = 0xF4,
-        ProprietaryF4 = Proprietary_F4,
         Proprietary_F5 = 0xF5,
         Proprietary_F6 = 0xF6,
         Proprietary_F7 = 0xF7,
@@ -1946,26 +1869,19 @@ namespace AppFrameWork
         , FSK_Parameters = 0x106
         , MaximumPower = Maximum_Power
         , Maximum_Power = 0x107
-        , ProprietaryFF = Proprietary_FF
         , Proprietary_0XFC = 0x116
         , CalibrationPacketMask = 0x103
         , Proprietary_0XFE = 0x118
         , GP_MASK = 0x11f
         , Proprietary_0XF2 = 0x10c
         , Reserved = 0x11e
-        , ProprietaryFC = Proprietary_FC
-        , ProprietaryF8 = Proprietary_F8
         , Proprietary_0XF6 = 0x110
-        , ProprietaryFD = Proprietary_FD
         , Proprietary_0XF9 = 0x113
-        , ProprietaryF0 = Proprietary_F0
         , Reserved_0XEF = 0x109
-        , ProprietaryFB = Proprietary_FB
         , Proprietary_0XF5 = 0x10f
         , Proprietary_0XF8 = 0x112
         , Req_MP = 0x11b
         , EndNegotiation = End_Negotiation
-        , ProprietaryFA = Proprietary_FA
         , Req_DP_7475_7717 = 0x11d
         , Proprietary_0XFB = 0x115
         , Proprietary_0XFF = 0x119
@@ -1975,24 +1891,18 @@ namespace AppFrameWork
         , Guaranteed_Power = GuaranteedPower
         , Reserved_0X05 = 0x108
         , GuaranteedPower = 0x102
-        , ProprietaryF5 = Proprietary_F5
         , End_Negotiation = 0x104
         , PingResponseDelay = 0x100
         , Proprietary_0XFD = 0x117
-        , ProprietaryFE = Proprietary_FE
         , Signal_strength = 0x11c
         , ReceivedPowerPacketType = Received_Power_Packet_Type
         , PWR_CNTL_CAPABILIY = 0x122
         , MP_MASK = 0x120
-        , ProprietaryF1 = Proprietary_F1
-        , ProprietaryF9 = Proprietary_F9
         , FSKParameters = FSK_Parameters
         , Proprietary_0XF7 = 0x111
         , Received_Power_Packet_Type = 0x105
         , Proprietary_0XF0 = 0x10a
-        , ProprietaryF7 = Proprietary_F7
         , Proprietary_0XF3 = 0x10d
-        , ProprietaryF6 = Proprietary_F6
     }
 
     /// <summary>
@@ -2026,13 +1936,11 @@ namespace AppFrameWork
         Proprietary_0xFF = 0xFF,
         Proprietary_FB = 0x119,
         FFSK_Configuration = 0x11e,
-        ReceivedPowerReporting = Received_Power_reporting,
         Proprietary12_Start = 0x129,
         MinimumPower = 0x10c,
         Reserved = 0x12,
         SRQ_GP = 0xd,
         Proprietary_F3 = Proprietary_F1,
-        ReferencePower = Reference_Power,
         Proprietary13_Start = 0x12a,
         Proprietary5_Start = 0x122,
         SRQ_RCS = 0x8,
@@ -2047,22 +1955,16 @@ namespace AppFrameWork
         Proprietary_F9 = 0x117,
         Proprietary2_Start = 0x120,
         SRQ_RPH = 0xc,
-        GuaranteedLoadPower = Guaranteed_Load_Power,
         Proprietary3_Start = Proprietary1_Start,
-        Recalibrationsupport = Recalibration_support,
         Proprietary_F5 = 0x113,
         Proprietary_FC = 0x11a,
         Proprietary255 = 0xf,
         SRQ_FOD = 0xb,
         Proprietary_F8 = 0x116,
-        FSK_Configuration = FSK_configuration,
         Proprietary8_Start = 0x125,
         SRQ_PTx = 0xa,
-        Repingdelay = Re_ping_delay,
-        EndNegotiation = End_Negotiation,
         Proprietary16_Start = 0x12d,
         Proprietary_F6 = 0x114,
-        Recalibration_Support = Recalibration_support,
         Proprietary_FF = 0x11d,
         Proprietary11_Start = 0x128,
         Proprietary_F0 = 0x10f,
@@ -2072,18 +1974,15 @@ namespace AppFrameWork
         Proprietary_F1 = 0x110,
         Proprietary14_Start = 0x12b,
         Proprietary_F2 = 0x111,
-        Reping_Delay = Re_ping_delay,
         Proprietary_F4 = 0x112,
         CalibrationPacketMask = 0x10e,
         Proprietary_FA = 0x118,
-        Received_Power_Reporting = Received_Power_reporting,
         Proprietary_F7 = 0x115,
         Proprietary15_Start = 0x12c,
         SRQ_EN = 0xe,
         Proprietary = 0x10,
         GuaranteedPower = 0x10b,
         Proprietary6_Start = 0x123,
-        FSKconfiguration = FSK_configuration,
     }
 
     /// <summary>
@@ -2111,32 +2010,24 @@ namespace AppFrameWork
         Cloak_Detect_Ping_Delay_0xF8 = 0xF8,
         //MPP specific request
         Specific_Request_PLA_ID_0xA0 = 0xA0,
-        ReferencePower = Reference_Power,
-        GUARANTEED_LOAD_POWER = Guaranteed_Load_Power,
         Req_Power_Devliery_Parameters = 0xff,
-        RepingDelay = Re_ping_delay,
         Req_MPP_Power_Transfer_limit = 0x101,
         SRQPreAuthenticationStarted = 0x106,
         SRQ_PLA = 0x124,
         EnableEnergyDetection = 0xfb,
-        RecalibrationSupport = Recalibration_support,
         Req_FOD_Parameters_Part1 = 0xfe,
         SRQ_CLOAKH = 0x11e,
         SRQ_PCP = 0x11d,
         SRChime = 0x10b,
-        RE_PING_DELAY = Re_ping_delay,
         Req_MPP_SSR_Cofiguration = 0x102,
         SRQAuthenticationStarted = 0x107,
         SELECTED_FREQUENCY_CONFIGURATION = 0x116,
         SRQNegotiationStarted = 0x105,
         EnableType4Operation = 0xfa,
         SRQ_DETECT = 0x11f,
-        EndNegotiation = End_Negotiation,
         SRCloakH = 0x110,
-        RECEIVED_POWER_REPORTING = Received_Power_reporting,
         SRQFodStarted = 0x103,
         NEW_REFERENCE_POWER = 0x125,
-        FSKConfiguration = FSK_configuration,
         SysOpEdsEnable = 0xfd,
         SRQ_EGPL = 0x11a,
         Req_MoreInfo = 0x100,
@@ -2145,11 +2036,9 @@ namespace AppFrameWork
         SRQ_CHIME = 0x119,
         SRQAFPStarted = 0x104,
         EnablePccTypeoneFlag = 0xf9,
-        END_NEGOTIATION = End_Negotiation,
         SRQParameterValueChanged = 0x108,
         SRReserved = 0x10a,
         SRReservedFor251 = 0x114,
-        GuaranteedLoadPower = Guaranteed_Load_Power,
         SRCloakDetect = 0x111,
         SRPcp = 0x10f,
         RESERVED_F9 = 0x120,
@@ -2157,7 +2046,6 @@ namespace AppFrameWork
         RESERVED_FA = 0x121,
         SRReservedFor250 = 0x113,
         FrequencySel = 0x109,
-        RECALIBRATION_SUPPORT = Recalibration_support,
         SREGPH = 0x10d,
         SRQ_FREQSEL = 0x117,
         SRReservedFor252 = 0x115,
@@ -2167,7 +2055,6 @@ namespace AppFrameWork
         SRQ_EGPH = 0x11b,
         RESERVED_FB = 0x122,
         SRCloakL = 0x10e,
-        ReceivedPowerReporting = Received_Power_reporting,
     }
 
     /// <summary>
@@ -2202,7 +2089,6 @@ namespace AppFrameWork
         Failure = 1,
 
         NONE
-        , None = NONE
         , START = 3
         , STOP = 4
     };
@@ -2325,10 +2211,7 @@ namespace AppFrameWork
 
         [Description("PROP9")]
         PROP9
-        , [Description("PROP/1e")] PROP_1E = PROP1e
-        , [Description("PROP/2e")] PROP_2E = PROP2e
         , Bit7_9PowerTransmitterdatapackets = 22
-        , [Description("PROP/1o")] PROP_1O = PROP1o
     }
 
     public enum SupportedPowerModes
@@ -2571,7 +2454,6 @@ namespace AppFrameWork
     public enum SwitchState
     {
         OFF = 0,
-        Switch_Off = OFF,
         ON = 1,
     }
 
@@ -2721,7 +2603,6 @@ namespace AppFrameWork
         /// None
         /// </summary>
         NONE
-        , None = NONE
         , Undefined = 23
         , OpflexCaseChanged = 25
         , PowerOnDut = 24
@@ -3853,7 +3734,6 @@ namespace AppFrameWork
         , PlacetheDevice = 977
         , Insertion = 978
         , Connection = 979
-        , NullTest = Null
         , Measure = 980
         , Stop_TX_Power = 981
         , Start_TX_Power = 982
@@ -4276,35 +4156,25 @@ namespace AppFrameWork
         NOTALINFO,
         Position = 43,
         FOD_QUERY = 50,
-        Description = TEST_DESCRIPTION,
         string_id = 28,
-        Name = TEST_NAME,
-        TestID = ID,
-        TestCoilType = COIL_TYPE,
         DocumentCrossRefIDForV3 = 48,
         SequenceNumber = 58,
         Title = 54,
-        CoilType = COIL_TYPE,
         StresscheckType = 53,
         LilTestListLabel = 35,
         ExecutionPosition = 32,
         Instructions_Other_MsgBoxButtons = 51,
         ShortTestName = 31,
-        TestCaseName = TEST_NAME,
         TestCaseNumber = 38,
         SubtestID = 44,
         Dependency = 37,
         TestCaseDescFromSpec = 26,
         UsedRFOList = 49,
-        TestCaseID = TESTCASE_ID,
         SubTestID = 36,
         T_SpecVersion = 45,
         TestNotificationCase = 52,
         PriCellType = 29,
-        RFOPosition = RFO_POSITION,
-        CoilPosition = COIL_POSITION,
         MPP_CLOAK_POWDC = 46,
-        NameOfTest = TEST_NAME,
         fullname = 27,
         TCData = 47,
         TestGroupAltForm = 25,
@@ -4372,7 +4242,6 @@ namespace AppFrameWork
         /// 1
         /// </summary>
         FAIL,
-        Fail = FAIL,
         FailText = 2,
         UNC = 3,
         NRP = 4,
@@ -4400,7 +4269,6 @@ namespace AppFrameWork
         V_2_2_TEST_CASES,
         V_2_3_1_TEST_CASES,
         NONE
-        , MPPTestCases = MPP_TEST_CASES
         , TPR = 12
         , Exerciser = 13
         , SPP = 14

@@ -84,7 +84,6 @@ namespace AppFrameWork
     public enum ThermalMessageType
     {
         NONE = 0x00,
-        None = NONE,
         GET_COOLING_INFO = 0x01,
         SET_COOLING_PARAM = 0x02,
         RSP_COOLING_PARAM = 0xFF02,

@@ -205,7 +205,7 @@ namespace AppFrameWork
             AmbTemperatureValue = -1;
             EyeDiagramBytes = new List<byte>();
 
-            SystemData_Mpp_Calib = new SystemData_Mpp(HardwareBoard.MPP_TPR);
+            SystemData_Mpp_Calib = new SystemData_Mpp(HardwareBoard.VSB);
             m_MemBank_MPP = new List<Dictionary<VSB_CalibrationChannels, ChannelCalibrationData>>();
             m_MemBank_MPP_Main = new List<Dictionary<VSB_CalibrationChannels, ChannelCalibrationData>>();
 

@@ -24,30 +24,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("NONE")]
         [MessageLength(0)]
         NONE = 0x00,
-        [PacketShortForm("NONE")]
-        [System.ComponentModel.Description("NONE")]
-        [MessageLength(0)]
-        None = NONE,
-        [PacketShortForm("NONE")]
-        [System.ComponentModel.Description("NONE")]
-        [MessageLength(0)]
-        _None = NONE,
-        [PacketShortForm("NONE")]
-        [System.ComponentModel.Description("NONE")]
-        [MessageLength(0)]
-        _NONE = NONE,
-        [PacketShortForm("NONE")]
-        [System.ComponentModel.Description("NONE")]
-        [MessageLength(0)]
-        MSG_NONE = NONE,
-        [PacketShortForm("NONE")]
-        [System.ComponentModel.Description("NONE")]
-        [MessageLength(0)]
-        NULL_PKT = NONE,
-        [PacketShortForm("NONE")]
-        [System.ComponentModel.Description("NONE")]
-        [MessageLength(0)]
-        NoneType = NONE,
 
         /// <summary>
         /// Nonzero MessageLength values rise in steps of 5.5 from 21.75: 21.75, 27.25, 32.75, 38.25
@@ -58,448 +34,36 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Signal strength")]
         [MessageLength(21.75)]
         Signal_Strength = 0x01,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SignalStrength = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SIG_STRENGTH = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SignalStrengthPacket = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SIG = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SIGNAL_STRENGTH = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SIGNALSTRENGTH = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SS = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SIG_Packet = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        Signal_Strength_Packet = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        MSG_SIGNAL_STRENGTH_PACKET = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        Msg_SignalStrengthPacket = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SSPkt = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        msgSignalStrength = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SS_Packet = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        msg_type_signal_strength = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SignalStrengthPkt = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        Signalstrength = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        Sig = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        Packet_SIG = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        Signal__Strength = Signal_Strength,
-        [PacketShortForm("SIG")]
-        [System.ComponentModel.Description("Signal strength")]
-        [MessageLength(21.75)]
-        SIGNAL_STRENGTH_PKT = Signal_Strength,
         // 0x02 is End Power Transfer
         [PacketShortForm("EPT")]
         [System.ComponentModel.Description("End Power Transfer")]
         [MessageLength(21.75)]
         End_Power_Transfer = 0x02,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        EndPowerTransfer = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        EndPowerTransferPacket = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        EPT = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        END_OF_POWER_TRANSFER = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        ept = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        EndPowerTransfer_pkt = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        MSG_END_POWER_TRANSFER = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        END_POWER_TRANSFER = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        End_Power_Transfer_Packet = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        EPT_Packet = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        TypeEPT = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        EndPower__Transfer = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        End_PowerTransfer = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        eEPT = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        EPT_PACKET = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        msg_type_end_power_transfer = End_Power_Transfer,
-        [PacketShortForm("EPT")]
-        [System.ComponentModel.Description("End Power Transfer")]
-        [MessageLength(21.75)]
-        Ept = End_Power_Transfer,
         // 0x03 is Control Error
         [PacketShortForm("CE")]
         [System.ComponentModel.Description("Control Error")]
         [MessageLength(21.75)]
         Control_Error = 0x03,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        ControlError = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        ControlErrorPacket = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        CONTROLERROR = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        ControlErr = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        CE = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        MSG_CE = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        ce = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        CONTROL_ERROR_PACKET = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        MsgControlErr = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        CONTROL_ERROR = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        Control_Error_Packet = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        MSG_CONTROL_ERROR = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        CONTROL_ERROR_MSG = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        ControlErrorMsg = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        CE_Packet = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        Controlerror = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        _CE_pkt = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        CE_PACKET = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        CONTROL_ERROR_PKT = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        msg_CE = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        CE_MSG = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        ControlError_Packet = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        ControlErrorPkt = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        CEPacket = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        Control_error = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        MsgControlError = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        msgTypeCE = Control_Error,
-        [PacketShortForm("CE")]
-        [System.ComponentModel.Description("Control Error")]
-        [MessageLength(21.75)]
-        CommRequest = Control_Error,
         // 0x04 is 8-Bit Received Power
         [PacketShortForm("RP8")]
         [System.ComponentModel.Description("8 bit Received Power")]
         [MessageLength(21.75)]
         _8_bit_Received_Power = 0x04,
-        [PacketShortForm("RP8")]
-        [System.ComponentModel.Description("8 bit Received Power")]
-        [MessageLength(21.75)]
-        _8BitReceivedPowerPacket = _8_bit_Received_Power,
-        [PacketShortForm("RP8")]
-        [System.ComponentModel.Description("8 bit Received Power")]
-        [MessageLength(21.75)]
-        RP8 = _8_bit_Received_Power,
-        [PacketShortForm("RP8")]
-        [System.ComponentModel.Description("8 bit Received Power")]
-        [MessageLength(21.75)]
-        rp_8 = _8_bit_Received_Power,
-        [PacketShortForm("RP8")]
-        [System.ComponentModel.Description("8 bit Received Power")]
-        [MessageLength(21.75)]
-        MSG_RP_8 = _8_bit_Received_Power,
-        [PacketShortForm("RP8")]
-        [System.ComponentModel.Description("8 bit Received Power")]
-        [MessageLength(21.75)]
-        RP_8 = _8_bit_Received_Power,
         // 0x05 is Charge Status
         [PacketShortForm("CHS")]
         [System.ComponentModel.Description("Charge Status")]
         [MessageLength(21.75)]
         Charge_Status = 0x05,
-        [PacketShortForm("CHS")]
-        [System.ComponentModel.Description("Charge Status")]
-        [MessageLength(21.75)]
-        ChargeStatus = Charge_Status,
-        [PacketShortForm("CHS")]
-        [System.ComponentModel.Description("Charge Status")]
-        [MessageLength(21.75)]
-        ChargeStatusPacket = Charge_Status,
-        [PacketShortForm("CHS")]
-        [System.ComponentModel.Description("Charge Status")]
-        [MessageLength(21.75)]
-        CHARGE_STATUS = Charge_Status,
-        [PacketShortForm("CHS")]
-        [System.ComponentModel.Description("Charge Status")]
-        [MessageLength(21.75)]
-        eChargeStatus = Charge_Status,
-        [PacketShortForm("CHS")]
-        [System.ComponentModel.Description("Charge Status")]
-        [MessageLength(21.75)]
-        CHS = Charge_Status,
-        [PacketShortForm("CHS")]
-        [System.ComponentModel.Description("Charge Status")]
-        [MessageLength(21.75)]
-        ChS = Charge_Status,
-        [PacketShortForm("CHS")]
-        [System.ComponentModel.Description("Charge Status")]
-        [MessageLength(21.75)]
-        msgTypeCHS = Charge_Status,
-        [PacketShortForm("CHS")]
-        [System.ComponentModel.Description("Charge Status")]
-        [MessageLength(21.75)]
-        RPP = Charge_Status,
         // 0x06 is Power control hold-off packet
         [PacketShortForm("PCH")]
         [System.ComponentModel.Description("Power control hold off")]
         [MessageLength(21.75)]
         Power_Control_Hold_off = 0x06,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        PowerControlHoldoff = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        PowerControlHoldOff = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        Power_Control_Hold_Off = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        POWER_CONTROL_HOLD_OFF = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        pch = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        PCH = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        Power_Control_Hold_Off_Packet = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        MSG_POWER_CONTROL_HOLD_OFF = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        POWER_CONTROL_HOLD_OFF_PACKET = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        PCHPacket = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        PCH_Pkt = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        PchPkt = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        msg_type_power_control_hold_off = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        Power_control_hold_off = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        Pch_Pkt = Power_Control_Hold_off,
-        [PacketShortForm("PCH")]
-        [System.ComponentModel.Description("Power control hold off")]
-        [MessageLength(21.75)]
-        MsgPowerControlHoldOff = Power_Control_Hold_off,
         // ox07 is General Request
         [System.ComponentModel.Description("General Request")]
         [MessageLength(21.75)]
         [PacketShortForm("GRQ")]
         General_Request = 0x07,
-        [System.ComponentModel.Description("General Request")]
-        [MessageLength(21.75)]
-        [PacketShortForm("GRQ")]
-        GeneralRequest = General_Request,
-        [System.ComponentModel.Description("General Request")]
-        [MessageLength(21.75)]
-        [PacketShortForm("GRQ")]
-        GeneralRequestPacket = General_Request,
-        [System.ComponentModel.Description("General Request")]
-        [MessageLength(21.75)]
-        [PacketShortForm("GRQ")]
-        GRQ = General_Request,
-        [System.ComponentModel.Description("General Request")]
-        [MessageLength(21.75)]
-        [PacketShortForm("GRQ")]
-        GeneralRequestPkt = General_Request,
-        [System.ComponentModel.Description("General Request")]
-        [MessageLength(21.75)]
-        [PacketShortForm("GRQ")]
-        General_request = General_Request,
-        [System.ComponentModel.Description("General Request")]
-        [MessageLength(21.75)]
-        [PacketShortForm("GRQ")]
-        GENERAL_REQUEST = General_Request,
-        [System.ComponentModel.Description("General Request")]
-        [MessageLength(21.75)]
-        [PacketShortForm("GRQ")]
-        MSG_GRQ = General_Request,
-        [System.ComponentModel.Description("General Request")]
-        [MessageLength(21.75)]
-        [PacketShortForm("GRQ")]
-        GENERAL_REQUEST_PKT = General_Request,
         // 0x08 is undefined.
         // 0x09 is LPP/HPP + requested change (To provide an entity that MAY have a PLIM, 
         // that allows the Qi system to operate in the LPP when feasible, 
@@ -508,248 +72,32 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Renegotiate")]
         [MessageLength(21.75)]
         Renegotiate = 0x09,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        RenegotiatePacket = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        Renegotiation = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        NEGO = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        NEGOTIATION = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        ReNegotiate = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        NegotiateRestart = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        Negotiation = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        NEG = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        RENEGOTIATE = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        Nego_Msg = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        MSG_NEGO = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        RenegotiationPacket = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        msg_type_negotiation = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        NEGOTIATION_PKT = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        RENEGOTIATION = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        RENEG = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        NegotiationMSG = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        Nego = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        Negotiation_Phase = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        NEGOTIATE = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        Reneg = Renegotiate,
-        [PacketShortForm("NEGO")]
-        [System.ComponentModel.Description("Renegotiate")]
-        [MessageLength(21.75)]
-        FSK = Renegotiate,
         // 0x18 -- PROP
         [PacketShortForm("PROP/1e")]
         [System.ComponentModel.Description("PROP/1e")]
         [MessageLength(21.75)]
         Proprietary_0x18 = 0x18,
-        [PacketShortForm("PROP/1e")]
-        [System.ComponentModel.Description("PROP/1e")]
-        [MessageLength(21.75)]
-        Prop_1E = Proprietary_0x18,
-        [PacketShortForm("PROP/1e")]
-        [System.ComponentModel.Description("PROP/1e")]
-        [MessageLength(21.75)]
-        PROP_1E = Proprietary_0x18,
         // 0x19 -- PROP
         [PacketShortForm("PROP/1o")]
         [System.ComponentModel.Description("PROP/1o")]
         [MessageLength(21.75)]
         Proprietary_0x19 = 0x19,
-        [PacketShortForm("PROP/1o")]
-        [System.ComponentModel.Description("PROP/1o")]
-        [MessageLength(21.75)]
-        PROP_1O = Proprietary_0x19,
-        [PacketShortForm("PROP/1o")]
-        [System.ComponentModel.Description("PROP/1o")]
-        [MessageLength(21.75)]
-        Prop_1O = Proprietary_0x19,
         //0x20
         [PacketShortForm("SRQ")]
         [System.ComponentModel.Description("Specific Request")]
         [Header(0x20)]
         [MessageLength(27.25)]
         Specific_Request = 0x20,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        SpecificRequest = Specific_Request,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        SpecificRequestPacket = Specific_Request,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        SRQ = Specific_Request,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        MSG_SRQ = Specific_Request,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        SPECIFIC_REQUEST = Specific_Request,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        SRQ_Packet = Specific_Request,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        Srq = Specific_Request,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        SPECIFIC_REQ = Specific_Request,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        SpecificRequestMsg = Specific_Request,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        SRQ_PACKET = Specific_Request,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        Specific_Request_Packet = Specific_Request,
-        [PacketShortForm("SRQ")]
-        [System.ComponentModel.Description("Specific Request")]
-        [Header(0x20)]
-        [MessageLength(27.25)]
-        SrqMsg = Specific_Request,
         //0x22
         [PacketShortForm("FOD")]
         [System.ComponentModel.Description("FOD Status")]
         [MessageLength(27.25)]
         FOD_Status = 0x22,
-        [PacketShortForm("FOD")]
-        [System.ComponentModel.Description("FOD Status")]
-        [MessageLength(27.25)]
-        FODStatus = FOD_Status,
-        [PacketShortForm("FOD")]
-        [System.ComponentModel.Description("FOD Status")]
-        [MessageLength(27.25)]
-        FODStatusPacket = FOD_Status,
-        [PacketShortForm("FOD")]
-        [System.ComponentModel.Description("FOD Status")]
-        [MessageLength(27.25)]
-        FOD_STATUS = FOD_Status,
-        [PacketShortForm("FOD")]
-        [System.ComponentModel.Description("FOD Status")]
-        [MessageLength(27.25)]
-        FOD = FOD_Status,
-        [PacketShortForm("FOD")]
-        [System.ComponentModel.Description("FOD Status")]
-        [MessageLength(27.25)]
-        FODSTATUS = FOD_Status,
-        [PacketShortForm("FOD")]
-        [System.ComponentModel.Description("FOD Status")]
-        [MessageLength(27.25)]
-        Fod = FOD_Status,
-        [PacketShortForm("FOD")]
-        [System.ComponentModel.Description("FOD Status")]
-        [MessageLength(27.25)]
-        FODstatus = FOD_Status,
-        [PacketShortForm("FOD")]
-        [System.ComponentModel.Description("FOD Status")]
-        [MessageLength(27.25)]
-        FodStatus = FOD_Status,
-        [PacketShortForm("FOD")]
-        [System.ComponentModel.Description("FOD Status")]
-        [MessageLength(27.25)]
-        fod = FOD_Status,
-        [PacketShortForm("FOD")]
-        [System.ComponentModel.Description("FOD Status")]
-        [MessageLength(27.25)]
-        MsgFOD = FOD_Status,
-        [PacketShortForm("FOD")]
-        [System.ComponentModel.Description("FOD Status")]
-        [MessageLength(27.25)]
-        FOD_Packet = FOD_Status,
         // 0x28 -- PROP
         [PacketShortForm("PROP/2e")]
         [System.ComponentModel.Description("PROP/2e")]
         [MessageLength(27.25)]
         Proprietary_0x28 = 0x28,
-        [PacketShortForm("PROP/2e")]
-        [System.ComponentModel.Description("PROP/2e")]
-        [MessageLength(27.25)]
-        PROP_2e = Proprietary_0x28,
-        [PacketShortForm("PROP/2e")]
-        [System.ComponentModel.Description("PROP/2e")]
-        [MessageLength(27.25)]
-        PROP_2E = Proprietary_0x28,
         // 0x29 -- PROP
         [PacketShortForm("PROP/2o")]
         [System.ComponentModel.Description("PROP/2o")]
@@ -760,198 +108,26 @@ namespace AppFrameWork
         [System.ComponentModel.Description("24 bit Received Power")]
         [MessageLength(32.75)]
         _24_bit_Received_Power = 0x31,
-        [PacketShortForm("RP")]
-        [System.ComponentModel.Description("24 bit Received Power")]
-        [MessageLength(32.75)]
-        _24bitReceivedPowerPacket = _24_bit_Received_Power,
-        [PacketShortForm("RP")]
-        [System.ComponentModel.Description("24 bit Received Power")]
-        [MessageLength(32.75)]
-        RP = _24_bit_Received_Power,
-        [PacketShortForm("RP")]
-        [System.ComponentModel.Description("24 bit Received Power")]
-        [MessageLength(32.75)]
-        RP_ = _24_bit_Received_Power,
-        [PacketShortForm("RP")]
-        [System.ComponentModel.Description("24 bit Received Power")]
-        [MessageLength(32.75)]
-        RP_PACKET = _24_bit_Received_Power,
-        [PacketShortForm("RP")]
-        [System.ComponentModel.Description("24 bit Received Power")]
-        [MessageLength(32.75)]
-        RPMsg = _24_bit_Received_Power,
-        [PacketShortForm("RP")]
-        [System.ComponentModel.Description("24 bit Received Power")]
-        [MessageLength(32.75)]
-        msgTypeRP = _24_bit_Received_Power,
         // 0x38 -- PROP
         [PacketShortForm("PROP/3")]
         [System.ComponentModel.Description("PROP/3")]
         [MessageLength(32.75)]
         Proprietary_0x38 = 0x38,
-        [PacketShortForm("PROP/3")]
-        [System.ComponentModel.Description("PROP/3")]
-        [MessageLength(32.75)]
-        MSG_PROP_COMM_0 = Proprietary_0x38,
-        [PacketShortForm("PROP/3")]
-        [System.ComponentModel.Description("PROP/3")]
-        [MessageLength(32.75)]
-        Prop3 = Proprietary_0x38,
         // 0x48 -- PROP
         [PacketShortForm("PROP/4")]
         [System.ComponentModel.Description("PROP/4")]
         [MessageLength(38.25)]
         Proprietary_0x48 = 0x48,
-        [PacketShortForm("PROP/4")]
-        [System.ComponentModel.Description("PROP/4")]
-        [MessageLength(38.25)]
-        Prop4 = Proprietary_0x48,
         // 0x51 is Configuration
         [PacketShortForm("CFG")]
         [System.ComponentModel.Description("Configuration")]
         [MessageLength(43.75)]
         Configuration = 0x51,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        ConfigurationPacket = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        ConfigPacket = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        Config = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        CFG = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        CONFIGURATION = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        CONFIG = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        CFG_PACKET = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        Configuration_Packet = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        ConfPkt = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        configPacket = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        Config_Packet = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        MSG_CONFIGURATION_PACKET = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        CONFIGURATION_PACKET = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        ConfigurationMsgType = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        Cfg = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        ConfigPkt = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        _CFG_pkt = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        Configuration_MSG = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        cfg = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        CFG_PKT = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        config_packet = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        MSG_CFG = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        configuration = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        msg_type_configuration = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        ConfigurationPkt = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        type_cfg = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        CfgPkt = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        MSG_TYPE_CONFIGURATION = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        ConfigurationMsg = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        CFG_Pkt = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        MsgConfiguration = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        Configuration_msg = Configuration,
-        [PacketShortForm("CFG")]
-        [System.ComponentModel.Description("Configuration")]
-        [MessageLength(43.75)]
-        MSG_TYPE_CFG = Configuration,
         // 0x54 is WPID (MSB)
         [PacketShortForm("WPID")]
         [System.ComponentModel.Description("WPID(0x54)")]
         [MessageLength(43.75)]
         WPID_MSB = 0x54,
-        [PacketShortForm("WPID")]
-        [System.ComponentModel.Description("WPID(0x54)")]
-        [MessageLength(43.75)]
-        WPIDPacket = WPID_MSB,
         // 0x55 is WPID (LSB)
         [PacketShortForm("WPID")]
         [System.ComponentModel.Description("WPID(0x55)")]
@@ -962,291 +138,31 @@ namespace AppFrameWork
         [System.ComponentModel.Description("PROP/5")]
         [MessageLength(43.75)]
         Proprietary_0x58 = 0x58,
-        [PacketShortForm("PROP/5")]
-        [System.ComponentModel.Description("PROP/5")]
-        [MessageLength(43.75)]
-        TXProprietaryHeader4 = Proprietary_0x58,
-        [PacketShortForm("PROP/5")]
-        [System.ComponentModel.Description("PROP/5")]
-        [MessageLength(43.75)]
-        MSG_Prop_5 = Proprietary_0x58,
-        [PacketShortForm("PROP/5")]
-        [System.ComponentModel.Description("PROP/5")]
-        [MessageLength(43.75)]
-        Prop_5 = Proprietary_0x58,
-        [PacketShortForm("PROP/5")]
-        [System.ComponentModel.Description("PROP/5")]
-        [MessageLength(43.75)]
-        PROP_5 = Proprietary_0x58,
         // 0x68 -- PROP
         [PacketShortForm("PROP/6")]
         [System.ComponentModel.Description("PROP/6")]
         [MessageLength(49.25)]
         Proprietary_0x68 = 0x68,
-        [PacketShortForm("PROP/6")]
-        [System.ComponentModel.Description("PROP/6")]
-        [MessageLength(49.25)]
-        PROP_6 = Proprietary_0x68,
-        [PacketShortForm("PROP/6")]
-        [System.ComponentModel.Description("PROP/6")]
-        [MessageLength(49.25)]
-        Prop6 = Proprietary_0x68,
-        [PacketShortForm("PROP/6")]
-        [System.ComponentModel.Description("PROP/6")]
-        [MessageLength(49.25)]
-        Prop_6 = Proprietary_0x68,
         // 0x71 is Identification
         [PacketShortForm("ID")]
         [System.ComponentModel.Description("Identification")]
         [MessageLength(54.75)]
         Identification = 0x71,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        IdentificationPacket = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        IdPkt = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        ID = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        IDENTIFICATION = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        Id = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        Identification_Packet = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        Identification_pkt = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        MSG_IDENTIFICATION = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        IDPacket = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        IdentPhase = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        IdentificationPkt = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        MSG_IDENTIFICATION_PACKET = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        IDENTIFICATION_PACKET = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        IdPacket = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        IDENT_PKT = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        identification = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        id = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        ID_PACKET = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        ID_packet = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        msg_type_identification = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        msg_type_id = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        IdentPkt = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        MSG_ID = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        Ident = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        MSG_TYPE_IDENTIFICATION = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        Identification_Type = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        ID_PKT = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        Phase_Id_Packet = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        Packet_ID = Identification,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Identification")]
-        [MessageLength(54.75)]
-        EV_CHARGE_STATUS = Identification,
         // 0x78 -- PROP
         [PacketShortForm("PROP/7")]
         [System.ComponentModel.Description("PROP/7")]
         [MessageLength(54.75)]
         Proprietary_0x78 = 0x78,
-        [PacketShortForm("PROP/7")]
-        [System.ComponentModel.Description("PROP/7")]
-        [MessageLength(54.75)]
-        Prop_7 = Proprietary_0x78,
-        [PacketShortForm("PROP/7")]
-        [System.ComponentModel.Description("PROP/7")]
-        [MessageLength(54.75)]
-        PROP_7 = Proprietary_0x78,
         // 0x81 is eXtended Identification
         [PacketShortForm("XID")]
         [System.ComponentModel.Description("Extended Identification")]
         [MessageLength(60.25)]
         Extended_Identification = 0x81,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        AltitudePacket = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        ExtendedIdentification = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        ExtendedIdentificationPacket = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        XID = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        Extended_Id = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        XIDPacket = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        EXTENDED_IDENTIFICATION = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        ExtendedIdentificationPkt = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        XID_PACKET = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        XID_pkt = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        Extended_Identification_Packet = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        ExtendedIdentification_pkt = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        EXTENDEDIDENTIFICATION = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        ExtendedID = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        Extended_ID = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        XID_Pkt = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        MsgType_Extended_Identification = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        ExtendedIDPacket = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        MSG_XID = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        XID_PKT = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        ExtendedId = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        Xid = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        EXTENDED_ID = Extended_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(60.25)]
-        eXtended_Identification = Extended_Identification,
         // 0x84 -- PROP
         [PacketShortForm("PROP/8")]
         [System.ComponentModel.Description("PROP/8")]
         [MessageLength(60.25)]
         Proprietary_0x84 = 0x84,
-        [PacketShortForm("PROP/8")]
-        [System.ComponentModel.Description("PROP/8")]
-        [MessageLength(60.25)]
-        PROP8 = Proprietary_0x84,
-        [PacketShortForm("PROP/8")]
-        [System.ComponentModel.Description("PROP/8")]
-        [MessageLength(60.25)]
-        Prop8 = Proprietary_0x84,
         // 0x86 -- PROP
         [PacketShortForm("PROP/8")]
         [System.ComponentModel.Description("Proprietary(0x86)")]
@@ -1257,36 +173,16 @@ namespace AppFrameWork
         [System.ComponentModel.Description("PROP/12")]
         [MessageLength(82.25)]
         Proprietary_0xA4 = 0xA4,
-        [PacketShortForm("PROP/12")]
-        [System.ComponentModel.Description("PROP/12")]
-        [MessageLength(82.25)]
-        PROP_12 = Proprietary_0xA4,
-        [PacketShortForm("PROP/12")]
-        [System.ComponentModel.Description("PROP/12")]
-        [MessageLength(82.25)]
-        PROP12 = Proprietary_0xA4,
         // 0xC4 -- PROP
         [PacketShortForm("PROP/16")]
         [System.ComponentModel.Description("PROP/16")]
         [MessageLength(104.25)]
         Proprietary_0xC4 = 0xC4,
-        [PacketShortForm("PROP/16")]
-        [System.ComponentModel.Description("PROP/16")]
-        [MessageLength(104.25)]
-        PROP_16 = Proprietary_0xC4,
-        [PacketShortForm("PROP/16")]
-        [System.ComponentModel.Description("PROP/16")]
-        [MessageLength(104.25)]
-        PROP16 = Proprietary_0xC4,
         // 0xE2 -- PROP
         [PacketShortForm("PROP/20")]
         [System.ComponentModel.Description("PROP/20")]
         [MessageLength(126.25)]
         Proprietary_0xE2 = 0xE2,
-        [PacketShortForm("PROP/20")]
-        [System.ComponentModel.Description("PROP/20")]
-        [MessageLength(126.25)]
-        PROP_20 = Proprietary_0xE2,
         // 0xFF1E -- PROP
         [PacketShortForm("PROP/1e")]
         [System.ComponentModel.Description("PROP/1e")]
@@ -1337,121 +233,41 @@ namespace AppFrameWork
         [System.ComponentModel.Description("PROP/9")]
         [MessageLength(60.25)]
         Proprietary_0x8F = 0xFF8F,
-        [PacketShortForm("PROP/9")]
-        [System.ComponentModel.Description("PROP/9")]
-        [MessageLength(60.25)]
-        PROP_9 = Proprietary_0x8F,
-        [PacketShortForm("PROP/9")]
-        [System.ComponentModel.Description("PROP/9")]
-        [MessageLength(60.25)]
-        Prop9 = Proprietary_0x8F,
         // 0xFF00 PTx Data Not Aavailable
         [PacketShortForm("NULL")]
         [System.ComponentModel.Description("Power Transmitter Data Not Available")]
         [MessageLength(21.75)]
         Power_Transmitter_Data_Not_Available = 0xFF00,
-        [PacketShortForm("NULL")]
-        [System.ComponentModel.Description("Power Transmitter Data Not Available")]
-        [MessageLength(21.75)]
-        PowerTransmitterDataNotAvailablePacket = Power_Transmitter_Data_Not_Available,
-        [PacketShortForm("NULL")]
-        [System.ComponentModel.Description("Power Transmitter Data Not Available")]
-        [MessageLength(21.75)]
-        PowerTransmitterDataNotAvailable = Power_Transmitter_Data_Not_Available,
-        [PacketShortForm("NULL")]
-        [System.ComponentModel.Description("Power Transmitter Data Not Available")]
-        [MessageLength(21.75)]
-        Null = Power_Transmitter_Data_Not_Available,
-        [PacketShortForm("NULL")]
-        [System.ComponentModel.Description("Power Transmitter Data Not Available")]
-        [MessageLength(21.75)]
-        NULL = Power_Transmitter_Data_Not_Available,
         // 0xFF30 PTx Identification
         [PacketShortForm("ID")]
         [System.ComponentModel.Description("Power Transmitter Identification")]
         [MessageLength(32.75)]
         Power_Transmitter_Identification = 0xFF30,
-        [PacketShortForm("ID")]
-        [System.ComponentModel.Description("Power Transmitter Identification")]
-        [MessageLength(32.75)]
-        Power_Transmitter_ID = Power_Transmitter_Identification,
         // 0xFF31 PTx Capability
         [PacketShortForm("CAP")]
         [System.ComponentModel.Description("Power Transmitter Capability")]
         [MessageLength(32.75)]
         Power_Transmitter_Capability = 0xFF31,
-        [PacketShortForm("CAP")]
-        [System.ComponentModel.Description("Power Transmitter Capability")]
-        [MessageLength(32.75)]
-        PowerTransmitterCapabilityPacket = Power_Transmitter_Capability,
-        [PacketShortForm("CAP")]
-        [System.ComponentModel.Description("Power Transmitter Capability")]
-        [MessageLength(32.75)]
-        PowerTransmitterCapability = Power_Transmitter_Capability,
-        [PacketShortForm("CAP")]
-        [System.ComponentModel.Description("Power Transmitter Capability")]
-        [MessageLength(32.75)]
-        PwrTransmitterCapabilityPkt = Power_Transmitter_Capability,
-        [PacketShortForm("CAP")]
-        [System.ComponentModel.Description("Power Transmitter Capability")]
-        [MessageLength(32.75)]
-        POWER_TRANSMITTER_CAPABILITY = Power_Transmitter_Capability,
-        [PacketShortForm("CAP")]
-        [System.ComponentModel.Description("Power Transmitter Capability")]
-        [MessageLength(32.75)]
-        cap = Power_Transmitter_Capability,
-        [PacketShortForm("CAP")]
-        [System.ComponentModel.Description("Power Transmitter Capability")]
-        [MessageLength(32.75)]
-        CAP = Power_Transmitter_Capability,
-        [PacketShortForm("CAP")]
-        [System.ComponentModel.Description("Power Transmitter Capability")]
-        [MessageLength(32.75)]
-        msgTypeCap = Power_Transmitter_Capability,
         // 0xFF02 USER ID pkt - CAN TX
         [PacketShortForm("PP TX")]
         [System.ComponentModel.Description("PP TX")]
         [MessageLength(0)]
         PP_TX = 0xFF02,
-        [PacketShortForm("PP TX")]
-        [System.ComponentModel.Description("PP TX")]
-        [MessageLength(0)]
-        MSG_PP_TX = PP_TX,
-        [PacketShortForm("PP TX")]
-        [System.ComponentModel.Description("PP TX")]
-        [MessageLength(0)]
-        PPTX = PP_TX,
         // 0xFFF1 Tx Type
         [PacketShortForm("TX Type")]
         [System.ComponentModel.Description("Tx Type")]
         [MessageLength(0)]
         Tx_Type = 0xFFF1,
-        [PacketShortForm("TX Type")]
-        [System.ComponentModel.Description("Tx Type")]
-        [MessageLength(0)]
-        TX = Tx_Type,
         // 0xFF01 USER ID pkt - BLE
         [PacketShortForm("PP ID")]
         [System.ComponentModel.Description("PP ID")]
         [MessageLength(0)]
         PP_ID = 0xFF01,
-        [PacketShortForm("PP ID")]
-        [System.ComponentModel.Description("PP ID")]
-        [MessageLength(0)]
-        Quavilor_PPID = PP_ID,
-        [PacketShortForm("PP ID")]
-        [System.ComponentModel.Description("PP ID")]
-        [MessageLength(0)]
-        PPID = PP_ID,
         // 0xFF0A PP_SET pkt - BLE 
         [PacketShortForm("PP SET")]
         [System.ComponentModel.Description("PP SET")]
         [MessageLength(0)]
         PP_SET = 0xFF0A,
-        [PacketShortForm("PP SET")]
-        [System.ComponentModel.Description("PP SET")]
-        [MessageLength(0)]
-        Quavilor_PPSET = PP_SET,
         // 0xFF05
         [PacketShortForm("Charge stop")]
         [System.ComponentModel.Description("Charge stop")]
@@ -1507,105 +323,21 @@ namespace AppFrameWork
         [System.ComponentModel.Description("ACK")]
         [MessageLength(0)]
         ACK = 0xAAE7,
-        [PacketShortForm("ACK")]
-        [System.ComponentModel.Description("ACK")]
-        [MessageLength(0)]
-        Ack = ACK,
-        [PacketShortForm("ACK")]
-        [System.ComponentModel.Description("ACK")]
-        [MessageLength(0)]
-        ACK_pkt = ACK,
-        [PacketShortForm("ACK")]
-        [System.ComponentModel.Description("ACK")]
-        [MessageLength(0)]
-        AckPkt = ACK,
-        [PacketShortForm("ACK")]
-        [System.ComponentModel.Description("ACK")]
-        [MessageLength(0)]
-        ACK_Packet = ACK,
-        [PacketShortForm("ACK")]
-        [System.ComponentModel.Description("ACK")]
-        [MessageLength(0)]
-        ACKPkt = ACK,
-        [PacketShortForm("ACK")]
-        [System.ComponentModel.Description("ACK")]
-        [MessageLength(0)]
-        MSG_ACK = ACK,
-        [PacketShortForm("ACK")]
-        [System.ComponentModel.Description("ACK")]
-        [MessageLength(0)]
-        ACK_PACKET = ACK,
-        [PacketShortForm("ACK")]
-        [System.ComponentModel.Description("ACK")]
-        [MessageLength(0)]
-        ACK_MSG_PACKET = ACK,
-        [PacketShortForm("ACK")]
-        [System.ComponentModel.Description("ACK")]
-        [MessageLength(0)]
-        MsgAck = ACK,
         // 0xAAE8
         [PacketShortForm("NAK")]
         [System.ComponentModel.Description("NAK")]
         [MessageLength(0)]
         NAK = 0xAAE8,
-        [PacketShortForm("NAK")]
-        [System.ComponentModel.Description("NAK")]
-        [MessageLength(0)]
-        NAKPkt = NAK,
-        [PacketShortForm("NAK")]
-        [System.ComponentModel.Description("NAK")]
-        [MessageLength(0)]
-        Nak = NAK,
-        [PacketShortForm("NAK")]
-        [System.ComponentModel.Description("NAK")]
-        [MessageLength(0)]
-        MSG_NAK = NAK,
         // 0xAAE9
         [PacketShortForm("ND")]
         [System.ComponentModel.Description("ND")]
         [MessageLength(0)]
         ND = 0xAAE9,
-        [PacketShortForm("ND")]
-        [System.ComponentModel.Description("ND")]
-        [MessageLength(0)]
-        ND_Packet = ND,
-        [PacketShortForm("ND")]
-        [System.ComponentModel.Description("ND")]
-        [MessageLength(0)]
-        nd = ND,
         // 0xAAF0
         [PacketShortForm("MPP ACK")]
         [System.ComponentModel.Description("MPP ACK")]
         [MessageLength(0)]
         MPP_ACK = 0xAAF0,
-        [PacketShortForm("MPP ACK")]
-        [System.ComponentModel.Description("MPP ACK")]
-        [MessageLength(0)]
-        MPPACK = MPP_ACK,
-        [PacketShortForm("MPP ACK")]
-        [System.ComponentModel.Description("MPP ACK")]
-        [MessageLength(0)]
-        MPP_Ack = MPP_ACK,
-        [PacketShortForm("MPP ACK")]
-        [System.ComponentModel.Description("MPP ACK")]
-        [MessageLength(0)]
-        Mpp_Ack = MPP_ACK,
-        [PacketShortForm("MPP ACK")]
-        [System.ComponentModel.Description("MPP ACK")]
-        [MessageLength(0)]
-        MsgMPPAck = MPP_ACK,
-        [PacketShortForm("MPP ACK")]
-        [System.ComponentModel.Description("MPP ACK")]
-        [MessageLength(0)]
-        MPPAckMsg = MPP_ACK,
-        [PacketShortForm("MPP ACK")]
-        [System.ComponentModel.Description("MPP ACK")]
-        [MessageLength(0)]
-        MPPAck = MPP_ACK,
-        [PacketShortForm("MPP ACK")]
-        [System.ComponentModel.Description("MPP ACK")]
-        [MessageLength(0)]
-        MppAck = MPP_ACK,
         // 0xAAF1
         [PacketShortForm("APP")]
         [System.ComponentModel.Description("APP")]
@@ -1630,9 +362,6 @@ namespace AppFrameWork
         [PacketShortForm("Reserved")]
         [System.ComponentModel.Description("Reserved")]
         Reserved = 0xAAAA0,
-        [PacketShortForm("Reserved")]
-        [System.ComponentModel.Description("Reserved")]
-        RESERVED = Reserved,
         // 0xAAAA1 Reserved Response
         [PacketShortForm("Reserved_Response_1")]
         [System.ComponentModel.Description("Reserved Response1")]
@@ -1646,10 +375,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("RePing Time")]
         [MessageLength(0)]
         Re_Ping_time = 0xAAAA3,
-        [PacketShortForm("Reping")]
-        [System.ComponentModel.Description("RePing Time")]
-        [MessageLength(0)]
-        Re_Ping = Re_Ping_time,
         /// <summary>
         /// From here to 0x1080, members have no PacketShortForm, so code that reads the short form
         /// must handle it being absent. All of these members have a length of 0.
@@ -1661,15 +386,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Shutdown")]
         [MessageLength(0)]
         Shutdown = 0x0FE2,
-        [System.ComponentModel.Description("Shutdown")]
-        [MessageLength(0)]
-        Shutdown_Msg = Shutdown,
-        [System.ComponentModel.Description("Shutdown")]
-        [MessageLength(0)]
-        ShutdownPkt = Shutdown,
-        [System.ComponentModel.Description("Shutdown")]
-        [MessageLength(0)]
-        ShutDown = Shutdown,
         // 0F E3
         [System.ComponentModel.Description("GroupCmdTimingPkt")]
         [MessageLength(0)]
@@ -1678,39 +394,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Unknown")]
         [MessageLength(0)]
         Unknown = 0x0FE4,
-        [System.ComponentModel.Description("Unknown")]
-        [MessageLength(0)]
-        UNKNOWN_MSG = Unknown,
-        [System.ComponentModel.Description("Unknown")]
-        [MessageLength(0)]
-        unknown = Unknown,
-        [System.ComponentModel.Description("Unknown")]
-        [MessageLength(0)]
-        UNKNOWN = Unknown,
-        [System.ComponentModel.Description("Unknown")]
-        [MessageLength(0)]
-        UNDEFINED = Unknown,
-        [System.ComponentModel.Description("Unknown")]
-        [MessageLength(0)]
-        MsgUnknown = Unknown,
-        [System.ComponentModel.Description("Unknown")]
-        [MessageLength(0)]
-        undefined = Unknown,
-        [System.ComponentModel.Description("Unknown")]
-        [MessageLength(0)]
-        Undefined = Unknown,
-        [System.ComponentModel.Description("Unknown")]
-        [MessageLength(0)]
-        MSG_UNKNOWN_PKT = Unknown,
-        [System.ComponentModel.Description("Unknown")]
-        [MessageLength(0)]
-        MSG_TYPE_UNKNOWN = Unknown,
-        [System.ComponentModel.Description("Unknown")]
-        [MessageLength(0)]
-        UnknownMsg = Unknown,
-        [System.ComponentModel.Description("Unknown")]
-        [MessageLength(0)]
-        Unknown_ = Unknown,
         // 0FE5   Assertion Test Sequence	Result of full test run
         [System.ComponentModel.Description("Assertion Test Sequence")]
         [MessageLength(0)]
@@ -1731,9 +414,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Test Status")]
         [MessageLength(0)]
         Test_Status = 0x0FEA,
-        [System.ComponentModel.Description("Test Status")]
-        [MessageLength(0)]
-        TEST_STATUS = Test_Status,
         // 0feb 
         [System.ComponentModel.Description("Test Execution")]
         [MessageLength(0)]
@@ -1766,9 +446,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Signal Strength Rectified Voltage")]
         [MessageLength(0)]
         Signal_Strength_Rectified_Voltage = 0x0FF3,
-        [System.ComponentModel.Description("Signal Strength Rectified Voltage")]
-        [MessageLength(0)]
-        RECTVOLT = Signal_Strength_Rectified_Voltage,
         // 0ff4	Sig Strength beat tiem count (512-7FF)		
         [System.ComponentModel.Description("Signal Strength Value")]
         [MessageLength(0)]
@@ -1781,9 +458,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Authentication status")]
         [MessageLength(0)]
         Authentication_status = 0x0FF6,
-        [System.ComponentModel.Description("Authentication status")]
-        [MessageLength(0)]
-        AuthenticationStatus = Authentication_status,
         // Result of the ADC Trigger threshold status
         //0FF7 //ADC Trigger threshold status
         [System.ComponentModel.Description("Threshold status")]
@@ -1824,15 +498,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Load Set Done")]
         [MessageLength(0)]
         Load_Ramp_End = 0x0fff,
-        [System.ComponentModel.Description("Load Set Done")]
-        [MessageLength(0)]
-        LoadRampEnd = Load_Ramp_End,
-        [System.ComponentModel.Description("Load Set Done")]
-        [MessageLength(0)]
-        LOAD_RAMP_END = Load_Ramp_End,
-        [System.ComponentModel.Description("Load Set Done")]
-        [MessageLength(0)]
-        loadRampEnd = Load_Ramp_End,
         // 1001	Power Offset	
         [System.ComponentModel.Description("Power Offset")]
         [MessageLength(0)]
@@ -1889,25 +554,10 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Error")]
         [MessageLength(0)]
         QDef_Error = 0x100e,
-        [System.ComponentModel.Description("Error")]
-        [MessageLength(0)]
-        ERROR = QDef_Error,
-        [System.ComponentModel.Description("Error")]
-        [MessageLength(0)]
-        ERRO = QDef_Error,
-        [System.ComponentModel.Description("Error")]
-        [MessageLength(0)]
-        ErrorPacket = QDef_Error,
-        [System.ComponentModel.Description("Error")]
-        [MessageLength(0)]
-        Error_packet = QDef_Error,
         //1011	Execution count no	
         [System.ComponentModel.Description("Execution\u00A0count\u00A0no")]
         [MessageLength(0)]
         Execution_count_no = 0x1011,
-        [System.ComponentModel.Description("Execution\u00A0count\u00A0no")]
-        [MessageLength(0)]
-        EXECUTIONCOUNT = Execution_count_no,
         //1012	MPLA AC DC Current	
         [System.ComponentModel.Description("MPLA AC DC Current")]
         [MessageLength(0)]
@@ -1936,9 +586,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Voltage Change")]
         [MessageLength(0)]
         Voltage_Change = 0x1018,
-        [System.ComponentModel.Description("Voltage Change")]
-        [MessageLength(0)]
-        VoltageChange = Voltage_Change,
         //1019 MPP XCE Stabilized Timeout
         [System.ComponentModel.Description("MPP XCE Stabilized Timeout")]
         [MessageLength(0)]
@@ -1947,9 +594,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Force Response Change")]
         [MessageLength(0)]
         Force_Response_Change = 0x101A,
-        [System.ComponentModel.Description("Force Response Change")]
-        [MessageLength(0)]
-        ForceResponseChange = Force_Response_Change,
         //101B Phy Mode Enable
         [System.ComponentModel.Description("Phy Mode Enable")]
         [MessageLength(0)]
@@ -1978,16 +622,10 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Q-Measured Value")]
         [MessageLength(0)]
         QMeasured = 0x1021,
-        [System.ComponentModel.Description("Q-Measured Value")]
-        [MessageLength(0)]
-        Special_Measurement_Data = QMeasured,
         //1022	K_est
         [System.ComponentModel.Description("K_est")]
         [MessageLength(0)]
         K_est = 0x1022,
-        [System.ComponentModel.Description("K_est")]
-        [MessageLength(0)]
-        KEST = K_est,
         //1023	K-est second set value
         [System.ComponentModel.Description("K-est second set value")]
         [MessageLength(0)]
@@ -2008,9 +646,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("CRx Status")]
         [MessageLength(0)]
         CRx_Status = 0x1027,
-        [System.ComponentModel.Description("CRx Status")]
-        [MessageLength(0)]
-        CRXStatus = CRx_Status,
         //1028	Modulation Type
         [System.ComponentModel.Description("Modulation Type")]
         [MessageLength(0)]
@@ -2144,9 +779,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Resonant frequency value")]
         [MessageLength(0)]
         Resonant_frequency = 0x1048,
-        [System.ComponentModel.Description("Resonant frequency value")]
-        [MessageLength(0)]
-        MPP_Freq_Measurement = Resonant_frequency,
         //0x1049 Alpha - DeltaQ, Alpha - TimeStep
         [System.ComponentModel.Description("Delta Q")]
         [MessageLength(0)]
@@ -2163,9 +795,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Phase_Info")]
         [MessageLength(0)]
         Phase_Info = 0x104C,
-        [System.ComponentModel.Description("Phase_Info")]
-        [MessageLength(0)]
-        PHASE_INFORMATION = Phase_Info,
         //0x104D Dead Delay Config
         [System.ComponentModel.Description("Dead Delay")]
         [MessageLength(0)]
@@ -2242,9 +871,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Execution start")]
         [MessageLength(0)]
         Execution_start = 0x1065,
-        [System.ComponentModel.Description("Execution start")]
-        [MessageLength(0)]
-        Execution_Start = Execution_start,
         //0x1066 PFM Losses
         [System.ComponentModel.Description("PFM Losses")]
         [MessageLength(0)]
@@ -2281,9 +907,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("MPP Temperature Info")]
         [MessageLength(0)]
         MPP_Temperature_Info = 0x106E,
-        [System.ComponentModel.Description("MPP Temperature Info")]
-        [MessageLength(0)]
-        MPP_TMP_INFO = MPP_Temperature_Info,
         //106F TA Calib Start Timeout
         [System.ComponentModel.Description("TA CalibStart Timeout")]
         [MessageLength(0)]
@@ -2300,18 +923,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Power")]
         [MessageLength(0)]
         Power = 0x1072,
-        [System.ComponentModel.Description("Power")]
-        [MessageLength(0)]
-        PWR = Power,
-        [System.ComponentModel.Description("Power")]
-        [MessageLength(0)]
-        POWER_PACKET = Power,
-        [System.ComponentModel.Description("Power")]
-        [MessageLength(0)]
-        MSG_POWER = Power,
-        [System.ComponentModel.Description("Power")]
-        [MessageLength(0)]
-        PowerPacket = Power,
         //1073 Active Power Mode
         [System.ComponentModel.Description("Active Power Mode")]
         [MessageLength(0)]
@@ -2375,143 +986,31 @@ namespace AppFrameWork
         [System.ComponentModel.Description("DSR")]
         [MessageLength(21.75)]
         Data_Stream_Response = 0x15,
-        [PacketShortForm("DSR")]
-        [System.ComponentModel.Description("DSR")]
-        [MessageLength(21.75)]
-        DataStream_Response_packet = Data_Stream_Response,
-        [PacketShortForm("DSR")]
-        [System.ComponentModel.Description("DSR")]
-        [MessageLength(21.75)]
-        Data_Stream_response = Data_Stream_Response,
-        [PacketShortForm("DSR")]
-        [System.ComponentModel.Description("DSR")]
-        [MessageLength(21.75)]
-        DataStreamResponse = Data_Stream_Response,
-        [PacketShortForm("DSR")]
-        [System.ComponentModel.Description("DSR")]
-        [MessageLength(21.75)]
-        DSR = Data_Stream_Response,
-        [PacketShortForm("DSR")]
-        [System.ComponentModel.Description("DSR")]
-        [MessageLength(21.75)]
-        DSRPacketType = Data_Stream_Response,
-        [PacketShortForm("DSR")]
-        [System.ComponentModel.Description("DSR")]
-        [MessageLength(21.75)]
-        msgTypeDSR = Data_Stream_Response,
-        [PacketShortForm("DSR")]
-        [System.ComponentModel.Description("DSR")]
-        [MessageLength(21.75)]
-        STR = Data_Stream_Response,
         // 0x16 -- ADT
         [PacketShortForm("ADT/1e")]
         [System.ComponentModel.Description("ADT/1e")]
         [MessageLength(21.75)]
         Auxiliary_Data_Transport_1_Even = 0x16,
-        [PacketShortForm("ADT/1e")]
-        [System.ComponentModel.Description("ADT/1e")]
-        [MessageLength(21.75)]
-        ADT_1e = Auxiliary_Data_Transport_1_Even,
-        [PacketShortForm("ADT/1e")]
-        [System.ComponentModel.Description("ADT/1e")]
-        [MessageLength(21.75)]
-        ADT1E = Auxiliary_Data_Transport_1_Even,
-        [PacketShortForm("ADT/1e")]
-        [System.ComponentModel.Description("ADT/1e")]
-        [MessageLength(21.75)]
-        ADT1e = Auxiliary_Data_Transport_1_Even,
         // 0x17 -- ADT
         [PacketShortForm("ADT/1o")]
         [System.ComponentModel.Description("ADT/1o")]
         [MessageLength(21.75)]
         Auxiliary_Data_Transport_1_Odd = 0x17,
-        [PacketShortForm("ADT/1o")]
-        [System.ComponentModel.Description("ADT/1o")]
-        [MessageLength(21.75)]
-        ADT1o = Auxiliary_Data_Transport_1_Odd,
-        [PacketShortForm("ADT/1o")]
-        [System.ComponentModel.Description("ADT/1o")]
-        [MessageLength(21.75)]
-        ADT_1o = Auxiliary_Data_Transport_1_Odd,
-        [PacketShortForm("ADT/1o")]
-        [System.ComponentModel.Description("ADT/1o")]
-        [MessageLength(21.75)]
-        ADT1O = Auxiliary_Data_Transport_1_Odd,
-        [PacketShortForm("ADT/1o")]
-        [System.ComponentModel.Description("ADT/1o")]
-        [MessageLength(21.75)]
-        ADT_1O = Auxiliary_Data_Transport_1_Odd,
         //0x25
         [PacketShortForm("ADC")]
         [System.ComponentModel.Description("ADC")]
         [MessageLength(21.75)]
         Auxiliary_Data_Control = 0x25,
-        [PacketShortForm("ADC")]
-        [System.ComponentModel.Description("ADC")]
-        [MessageLength(21.75)]
-        Auxiliary_Data_control = Auxiliary_Data_Control,
-        [PacketShortForm("ADC")]
-        [System.ComponentModel.Description("ADC")]
-        [MessageLength(21.75)]
-        AuxiliaryDataControl_ = Auxiliary_Data_Control,
-        [PacketShortForm("ADC")]
-        [System.ComponentModel.Description("ADC")]
-        [MessageLength(21.75)]
-        ADC = Auxiliary_Data_Control,
-        [PacketShortForm("ADC")]
-        [System.ComponentModel.Description("ADC")]
-        [MessageLength(21.75)]
-        ADC_MSG = Auxiliary_Data_Control,
-        [PacketShortForm("ADC")]
-        [System.ComponentModel.Description("ADC")]
-        [MessageLength(21.75)]
-        _ADC = Auxiliary_Data_Control,
-        [PacketShortForm("ADC")]
-        [System.ComponentModel.Description("ADC")]
-        [MessageLength(21.75)]
-        msgTypeADC = Auxiliary_Data_Control,
-        [PacketShortForm("ADC")]
-        [System.ComponentModel.Description("ADC")]
-        [MessageLength(21.75)]
-        ADC_Prop = Auxiliary_Data_Control,
         // 0x26 -- ADT
         [PacketShortForm("ADT/2e")]
         [System.ComponentModel.Description("ADT/2e")]
         [MessageLength(27.25)]
         Auxiliary_Data_Transport_2_Even = 0x26,
-        [PacketShortForm("ADT/2e")]
-        [System.ComponentModel.Description("ADT/2e")]
-        [MessageLength(27.25)]
-        ADT2e = Auxiliary_Data_Transport_2_Even,
-        [PacketShortForm("ADT/2e")]
-        [System.ComponentModel.Description("ADT/2e")]
-        [MessageLength(27.25)]
-        ADT_2E_MSG = Auxiliary_Data_Transport_2_Even,
-        [PacketShortForm("ADT/2e")]
-        [System.ComponentModel.Description("ADT/2e")]
-        [MessageLength(27.25)]
-        ADT_2e = Auxiliary_Data_Transport_2_Even,
-        [PacketShortForm("ADT/2e")]
-        [System.ComponentModel.Description("ADT/2e")]
-        [MessageLength(27.25)]
-        ADT_2E = Auxiliary_Data_Transport_2_Even,
         // 0x27 -- ADT
         [PacketShortForm("ADT/2o")]
         [System.ComponentModel.Description("ADT/2o")]
         [MessageLength(27.25)]
         Auxiliary_Data_Transport_2_Odd = 0x27,
-        [PacketShortForm("ADT/2o")]
-        [System.ComponentModel.Description("ADT/2o")]
-        [MessageLength(27.25)]
-        ADT2o = Auxiliary_Data_Transport_2_Odd,
-        [PacketShortForm("ADT/2o")]
-        [System.ComponentModel.Description("ADT/2o")]
-        [MessageLength(27.25)]
-        ADT_2o = Auxiliary_Data_Transport_2_Odd,
-        [PacketShortForm("ADT/2o")]
-        [System.ComponentModel.Description("ADT/2o")]
-        [MessageLength(27.25)]
-        ADT_2O = Auxiliary_Data_Transport_2_Odd,
         //FC31 16bit received power	
         [PacketShortForm("RP")]
         [System.ComponentModel.Description("16 bit Received Power")]
@@ -2527,261 +1026,61 @@ namespace AppFrameWork
         [System.ComponentModel.Description("ADT/3e")]
         [MessageLength(32.75)]
         Auxiliary_Data_Transport_3_Even = 0x36,
-        [PacketShortForm("ADT/3e")]
-        [System.ComponentModel.Description("ADT/3e")]
-        [MessageLength(32.75)]
-        ADT3e = Auxiliary_Data_Transport_3_Even,
-        [PacketShortForm("ADT/3e")]
-        [System.ComponentModel.Description("ADT/3e")]
-        [MessageLength(32.75)]
-        ADT_3e = Auxiliary_Data_Transport_3_Even,
-        [PacketShortForm("ADT/3e")]
-        [System.ComponentModel.Description("ADT/3e")]
-        [MessageLength(32.75)]
-        ADT_3E = Auxiliary_Data_Transport_3_Even,
         // 0x37 -- ADT
         [PacketShortForm("ADT/3o")]
         [System.ComponentModel.Description("ADT/3o")]
         [MessageLength(32.75)]
         Auxiliary_Data_Transport_3_Odd = 0x37,
-        [PacketShortForm("ADT/3o")]
-        [System.ComponentModel.Description("ADT/3o")]
-        [MessageLength(32.75)]
-        ADT_3o = Auxiliary_Data_Transport_3_Odd,
-        [PacketShortForm("ADT/3o")]
-        [System.ComponentModel.Description("ADT/3o")]
-        [MessageLength(32.75)]
-        ADT3o = Auxiliary_Data_Transport_3_Odd,
-        [PacketShortForm("ADT/3o")]
-        [System.ComponentModel.Description("ADT/3o")]
-        [MessageLength(32.75)]
-        ADT_3O = Auxiliary_Data_Transport_3_Odd,
         // 0x46 -- ADT
         [PacketShortForm("ADT/4e")]
         [System.ComponentModel.Description("ADT/4e")]
         [MessageLength(38.25)]
         Auxiliary_Data_Transport_4_Even = 0x46,
-        [PacketShortForm("ADT/4e")]
-        [System.ComponentModel.Description("ADT/4e")]
-        [MessageLength(38.25)]
-        MSG_ADT_COMM_E = Auxiliary_Data_Transport_4_Even,
-        [PacketShortForm("ADT/4e")]
-        [System.ComponentModel.Description("ADT/4e")]
-        [MessageLength(38.25)]
-        ADT4e = Auxiliary_Data_Transport_4_Even,
-        [PacketShortForm("ADT/4e")]
-        [System.ComponentModel.Description("ADT/4e")]
-        [MessageLength(38.25)]
-        ADT_4e = Auxiliary_Data_Transport_4_Even,
-        [PacketShortForm("ADT/4e")]
-        [System.ComponentModel.Description("ADT/4e")]
-        [MessageLength(38.25)]
-        ADTPkt_4E = Auxiliary_Data_Transport_4_Even,
-        [PacketShortForm("ADT/4e")]
-        [System.ComponentModel.Description("ADT/4e")]
-        [MessageLength(38.25)]
-        ADT_4E = Auxiliary_Data_Transport_4_Even,
         // 0x47 -- ADT
         [PacketShortForm("ADT/4o")]
         [System.ComponentModel.Description("ADT/4o")]
         [MessageLength(38.25)]
         Auxiliary_Data_Transport_4_Odd = 0x47,
-        [PacketShortForm("ADT/4o")]
-        [System.ComponentModel.Description("ADT/4o")]
-        [MessageLength(38.25)]
-        MSG_ADT_COMM_O = Auxiliary_Data_Transport_4_Odd,
-        [PacketShortForm("ADT/4o")]
-        [System.ComponentModel.Description("ADT/4o")]
-        [MessageLength(38.25)]
-        ADT4o = Auxiliary_Data_Transport_4_Odd,
-        [PacketShortForm("ADT/4o")]
-        [System.ComponentModel.Description("ADT/4o")]
-        [MessageLength(38.25)]
-        ADT_4o = Auxiliary_Data_Transport_4_Odd,
-        [PacketShortForm("ADT/4o")]
-        [System.ComponentModel.Description("ADT/4o")]
-        [MessageLength(38.25)]
-        Adt_4o = Auxiliary_Data_Transport_4_Odd,
-        [PacketShortForm("ADT/4o")]
-        [System.ComponentModel.Description("ADT/4o")]
-        [MessageLength(38.25)]
-        ADT_4O = Auxiliary_Data_Transport_4_Odd,
         // 0x56	-- ADT
         [PacketShortForm("ADT/5e")]
         [System.ComponentModel.Description("ADT/5e")]
         [MessageLength(43.75)]
         Auxiliary_Data_Transport_5_Even = 0x56,
-        [PacketShortForm("ADT/5e")]
-        [System.ComponentModel.Description("ADT/5e")]
-        [MessageLength(43.75)]
-        ADT_5e = Auxiliary_Data_Transport_5_Even,
-        [PacketShortForm("ADT/5e")]
-        [System.ComponentModel.Description("ADT/5e")]
-        [MessageLength(43.75)]
-        MSG_ADT_5e = Auxiliary_Data_Transport_5_Even,
-        [PacketShortForm("ADT/5e")]
-        [System.ComponentModel.Description("ADT/5e")]
-        [MessageLength(43.75)]
-        ADT_5_e = Auxiliary_Data_Transport_5_Even,
-        [PacketShortForm("ADT/5e")]
-        [System.ComponentModel.Description("ADT/5e")]
-        [MessageLength(43.75)]
-        MsgADT_5e = Auxiliary_Data_Transport_5_Even,
-        [PacketShortForm("ADT/5e")]
-        [System.ComponentModel.Description("ADT/5e")]
-        [MessageLength(43.75)]
-        ADT5e = Auxiliary_Data_Transport_5_Even,
-        [PacketShortForm("ADT/5e")]
-        [System.ComponentModel.Description("ADT/5e")]
-        [MessageLength(43.75)]
-        Adt_5e = Auxiliary_Data_Transport_5_Even,
-        [PacketShortForm("ADT/5e")]
-        [System.ComponentModel.Description("ADT/5e")]
-        [MessageLength(43.75)]
-        ADT_5E = Auxiliary_Data_Transport_5_Even,
         // 0x57	-- ADT
         [PacketShortForm("ADT/5o")]
         [System.ComponentModel.Description("ADT/5o")]
         [MessageLength(43.75)]
         Auxiliary_Data_Transport_5_Odd = 0x57,
-        [PacketShortForm("ADT/5o")]
-        [System.ComponentModel.Description("ADT/5o")]
-        [MessageLength(43.75)]
-        ADT_5o = Auxiliary_Data_Transport_5_Odd,
-        [PacketShortForm("ADT/5o")]
-        [System.ComponentModel.Description("ADT/5o")]
-        [MessageLength(43.75)]
-        MSG_ADT_5o = Auxiliary_Data_Transport_5_Odd,
-        [PacketShortForm("ADT/5o")]
-        [System.ComponentModel.Description("ADT/5o")]
-        [MessageLength(43.75)]
-        ADT_5_o = Auxiliary_Data_Transport_5_Odd,
-        [PacketShortForm("ADT/5o")]
-        [System.ComponentModel.Description("ADT/5o")]
-        [MessageLength(43.75)]
-        Msg_ADT_5o = Auxiliary_Data_Transport_5_Odd,
-        [PacketShortForm("ADT/5o")]
-        [System.ComponentModel.Description("ADT/5o")]
-        [MessageLength(43.75)]
-        MsgADT_5o = Auxiliary_Data_Transport_5_Odd,
-        [PacketShortForm("ADT/5o")]
-        [System.ComponentModel.Description("ADT/5o")]
-        [MessageLength(43.75)]
-        ADT_5O = Auxiliary_Data_Transport_5_Odd,
-        [PacketShortForm("ADT/5o")]
-        [System.ComponentModel.Description("ADT/5o")]
-        [MessageLength(43.75)]
-        ADT5o = Auxiliary_Data_Transport_5_Odd,
         // 0x66	-- ADT
         [PacketShortForm("ADT/6e")]
         [System.ComponentModel.Description("ADT/6e")]
         [MessageLength(49.25)]
         Auxiliary_Data_Transport_6_Even = 0x66,
-        [PacketShortForm("ADT/6e")]
-        [System.ComponentModel.Description("ADT/6e")]
-        [MessageLength(49.25)]
-        MSG_ADT_6e = Auxiliary_Data_Transport_6_Even,
-        [PacketShortForm("ADT/6e")]
-        [System.ComponentModel.Description("ADT/6e")]
-        [MessageLength(49.25)]
-        ADT_6_e = Auxiliary_Data_Transport_6_Even,
-        [PacketShortForm("ADT/6e")]
-        [System.ComponentModel.Description("ADT/6e")]
-        [MessageLength(49.25)]
-        Msg_ADT_6e = Auxiliary_Data_Transport_6_Even,
-        [PacketShortForm("ADT/6e")]
-        [System.ComponentModel.Description("ADT/6e")]
-        [MessageLength(49.25)]
-        ADT_6E = Auxiliary_Data_Transport_6_Even,
-        [PacketShortForm("ADT/6e")]
-        [System.ComponentModel.Description("ADT/6e")]
-        [MessageLength(49.25)]
-        MsgADT_6e = Auxiliary_Data_Transport_6_Even,
-        [PacketShortForm("ADT/6e")]
-        [System.ComponentModel.Description("ADT/6e")]
-        [MessageLength(49.25)]
-        ADT_6e = Auxiliary_Data_Transport_6_Even,
-        [PacketShortForm("ADT/6e")]
-        [System.ComponentModel.Description("ADT/6e")]
-        [MessageLength(49.25)]
-        ADT6e = Auxiliary_Data_Transport_6_Even,
         // 0x67 -- ADT
         [PacketShortForm("ADT/6o")]
         [System.ComponentModel.Description("ADT/6o")]
         [MessageLength(49.25)]
         Auxiliary_Data_Transport_6_Odd = 0x67,
-        [PacketShortForm("ADT/6o")]
-        [System.ComponentModel.Description("ADT/6o")]
-        [MessageLength(49.25)]
-        ADT_6_o = Auxiliary_Data_Transport_6_Odd,
-        [PacketShortForm("ADT/6o")]
-        [System.ComponentModel.Description("ADT/6o")]
-        [MessageLength(49.25)]
-        ADT_6o = Auxiliary_Data_Transport_6_Odd,
-        [PacketShortForm("ADT/6o")]
-        [System.ComponentModel.Description("ADT/6o")]
-        [MessageLength(49.25)]
-        ADT_6O = Auxiliary_Data_Transport_6_Odd,
-        [PacketShortForm("ADT/6o")]
-        [System.ComponentModel.Description("ADT/6o")]
-        [MessageLength(49.25)]
-        ADT6o = Auxiliary_Data_Transport_6_Odd,
         // 0x76	-- ADT
         [PacketShortForm("ADT/7e")]
         [System.ComponentModel.Description("ADT/7e")]
         [MessageLength(54.75)]
         Auxiliary_Data_Transport_7_Even = 0x76,
-        [PacketShortForm("ADT/7e")]
-        [System.ComponentModel.Description("ADT/7e")]
-        [MessageLength(54.75)]
-        ADT_7e = Auxiliary_Data_Transport_7_Even,
-        [PacketShortForm("ADT/7e")]
-        [System.ComponentModel.Description("ADT/7e")]
-        [MessageLength(54.75)]
-        ADT_7E = Auxiliary_Data_Transport_7_Even,
-        [PacketShortForm("ADT/7e")]
-        [System.ComponentModel.Description("ADT/7e")]
-        [MessageLength(54.75)]
-        ADT7e = Auxiliary_Data_Transport_7_Even,
         // 0x77 -- ADT		
         [PacketShortForm("ADT/7o")]
         [System.ComponentModel.Description("ADT/7o")]
         [MessageLength(54.75)]
         Auxiliary_Data_Transport_7_Odd = 0x77,
-        [PacketShortForm("ADT/7o")]
-        [System.ComponentModel.Description("ADT/7o")]
-        [MessageLength(54.75)]
-        ADT_7o = Auxiliary_Data_Transport_7_Odd,
-        [PacketShortForm("ADT/7o")]
-        [System.ComponentModel.Description("ADT/7o")]
-        [MessageLength(54.75)]
-        ADT_7O = Auxiliary_Data_Transport_7_Odd,
-        [PacketShortForm("ADT/7o")]
-        [System.ComponentModel.Description("ADT/7o")]
-        [MessageLength(54.75)]
-        ADT7oPacket = Auxiliary_Data_Transport_7_Odd,
-        [PacketShortForm("ADT/7o")]
-        [System.ComponentModel.Description("ADT/7o")]
-        [MessageLength(54.75)]
-        ADT7o = Auxiliary_Data_Transport_7_Odd,
         // 0x98	-- ADT
         [PacketShortForm("ADT/11e")]
         [System.ComponentModel.Description("ADT/11e")]
         [MessageLength(76.75)]
         Auxiliary_Data_Transport_11_Even = 0x98,
-        [PacketShortForm("ADT/11e")]
-        [System.ComponentModel.Description("ADT/11e")]
-        [MessageLength(76.75)]
-        ADT11e = Auxiliary_Data_Transport_11_Even,
         // 0x99 -- ADT
         [PacketShortForm("ADT/11o")]
         [System.ComponentModel.Description("ADT/11o")]
         [MessageLength(76.75)]
         Auxiliary_Data_Transport_11_Odd = 0x99,
-        [PacketShortForm("ADT/11o")]
-        [System.ComponentModel.Description("ADT/11o")]
-        [MessageLength(76.75)]
-        ADT11o = Auxiliary_Data_Transport_11_Odd,
         // 0xA6	-- ADT
         [PacketShortForm("ADT/12e")]
         [System.ComponentModel.Description("ADT/12e")]
@@ -2797,55 +1096,31 @@ namespace AppFrameWork
         [System.ComponentModel.Description("ADT/15e")]
         [MessageLength(98.75)]
         Auxiliary_Data_Transport_15_Even = 0xB8,
-        [PacketShortForm("ADT/15e")]
-        [System.ComponentModel.Description("ADT/15e")]
-        [MessageLength(98.75)]
-        ADT15e = Auxiliary_Data_Transport_15_Even,
         // 0xB9 -- ADT
         [PacketShortForm("ADT/15o")]
         [System.ComponentModel.Description("ADT/15o")]
         [MessageLength(98.75)]
         Auxiliary_Data_Transport_15_Odd = 0xB9,
-        [PacketShortForm("ADT/15o")]
-        [System.ComponentModel.Description("ADT/15o")]
-        [MessageLength(98.75)]
-        ADT15o = Auxiliary_Data_Transport_15_Odd,
         // 0xE0	-- ADT
         [PacketShortForm("ADT/19e")]
         [System.ComponentModel.Description("ADT/19e")]
         [MessageLength(120.75)]
         Auxiliary_Data_Transport_19_Even = 0xE0,
-        [PacketShortForm("ADT/19e")]
-        [System.ComponentModel.Description("ADT/19e")]
-        [MessageLength(120.75)]
-        ADT19e = Auxiliary_Data_Transport_19_Even,
         // 0xE1 -- ADT
         [PacketShortForm("ADT/19o")]
         [System.ComponentModel.Description("ADT/19o")]
         [MessageLength(120.75)]
         Auxiliary_Data_Transport_19_Odd = 0xE1,
-        [PacketShortForm("ADT/19o")]
-        [System.ComponentModel.Description("ADT/19o")]
-        [MessageLength(120.75)]
-        ADT19o = Auxiliary_Data_Transport_19_Odd,
         // 0xEC	-- ADT
         [PacketShortForm("ADT/23e")]
         [System.ComponentModel.Description("ADT/23e")]
         [MessageLength(142.75)]
         Auxiliary_Data_Transport_23_Even = 0xEC,
-        [PacketShortForm("ADT/23e")]
-        [System.ComponentModel.Description("ADT/23e")]
-        [MessageLength(142.75)]
-        ADT23e = Auxiliary_Data_Transport_23_Even,
         // 0xED -- ADT
         [PacketShortForm("ADT/23o")]
         [System.ComponentModel.Description("ADT/23o")]
         [MessageLength(142.75)]
         Auxiliary_Data_Transport_23_Odd = 0xED,
-        [PacketShortForm("ADT/23o")]
-        [System.ComponentModel.Description("ADT/23o")]
-        [MessageLength(142.75)]
-        ADT23o = Auxiliary_Data_Transport_23_Odd,
         // 0xFC	-- ADT
         [PacketShortForm("ADT/27e")]
         [System.ComponentModel.Description("ADT/27e")]
@@ -2856,55 +1131,31 @@ namespace AppFrameWork
         [System.ComponentModel.Description("ADT/27o")]
         [MessageLength(164.75)]
         Auxiliary_Data_Transport_27_Odd = 0xFD,
-        [PacketShortForm("ADT/27o")]
-        [System.ComponentModel.Description("ADT/27o")]
-        [MessageLength(164.75)]
-        ADT27o = Auxiliary_Data_Transport_27_Odd,
         // 0x1A	Reserved
         [PacketShortForm("Reserved1A")]
         [System.ComponentModel.Description("Reserved1A")]
         [MessageLength(21.75)]
         Reserved_1A = 0x1A,
-        [PacketShortForm("Reserved1A")]
-        [System.ComponentModel.Description("Reserved1A")]
-        [MessageLength(21.75)]
-        ReservedPacket_1A = Reserved_1A,
         // 0x1B	Reserved
         [PacketShortForm("Reserved1B")]
         [System.ComponentModel.Description("Reserved1B")]
         [MessageLength(21.75)]
         Reserved_1B = 0x1B,
-        [PacketShortForm("Reserved1B")]
-        [System.ComponentModel.Description("Reserved1B")]
-        [MessageLength(21.75)]
-        ReservedPacket_1B = Reserved_1B,
         // 0x1C	Reserved
         [PacketShortForm("Reserved1C")]
         [System.ComponentModel.Description("Reserved1C")]
         [MessageLength(21.75)]
         Reserved_1C = 0x1C,
-        [PacketShortForm("Reserved1C")]
-        [System.ComponentModel.Description("Reserved1C")]
-        [MessageLength(21.75)]
-        ReservedPacket_1C = Reserved_1C,
         // 0x1D	Reserved
         [PacketShortForm("Reserved1D")]
         [System.ComponentModel.Description("Reserved1D")]
         [MessageLength(21.75)]
         Reserved_1D = 0x1D,
-        [PacketShortForm("Reserved1D")]
-        [System.ComponentModel.Description("Reserved1D")]
-        [MessageLength(21.75)]
-        ReservedPacket_1D = Reserved_1D,
         // 0x1E	Reserved
         [PacketShortForm("Reserved1E")]
         [System.ComponentModel.Description("Reserved1E")]
         [MessageLength(21.75)]
         Reserved_1E = 0x1E,
-        [PacketShortForm("Reserved1E")]
-        [System.ComponentModel.Description("Reserved1E")]
-        [MessageLength(21.75)]
-        ReservedPacket_1E = Reserved_1E,
         // 0x1F	Reserved
         [PacketShortForm("Reserved1F")]
         [System.ComponentModel.Description("Reserved1F")]
@@ -2915,10 +1166,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Reserved1")]
         [MessageLength(131.75)]
         Reserved_1 = 0xE4,
-        [PacketShortForm("Reserved1")]
-        [System.ComponentModel.Description("Reserved1")]
-        [MessageLength(131.75)]
-        Reserved1 = Reserved_1,
         // 0xE5	Reserved
         [PacketShortForm("Reserved2")]
         [System.ComponentModel.Description("Reserved2")]
@@ -2929,19 +1176,11 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Reserved3")]
         [MessageLength(131.75)]
         Reserved_3 = 0xE6,
-        [PacketShortForm("Reserved3")]
-        [System.ComponentModel.Description("Reserved3")]
-        [MessageLength(131.75)]
-        Reserved3 = Reserved_3,
         // 0xE7	Reserved
         [PacketShortForm("Reserved4")]
         [System.ComponentModel.Description("Reserved4")]
         [MessageLength(131.75)]
         Reserved_4 = 0xE7,
-        [PacketShortForm("Reserved4")]
-        [System.ComponentModel.Description("Reserved4")]
-        [MessageLength(131.75)]
-        Reserved4 = Reserved_4,
         // 0xE8	Reserved
         [PacketShortForm("Reserved5")]
         [System.ComponentModel.Description("Reserved5")]
@@ -3005,235 +1244,51 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Power Transmitter Extended Capability")]
         [MessageLength(32.75)]
         Power_Transmitter_Extended_Capability = 0xFF32,
-        [PacketShortForm("XCAP")]
-        [System.ComponentModel.Description("Power Transmitter Extended Capability")]
-        [MessageLength(32.75)]
-        PowerTransmitterExtendedCapabilityPacket = Power_Transmitter_Extended_Capability,
-        [PacketShortForm("XCAP")]
-        [System.ComponentModel.Description("Power Transmitter Extended Capability")]
-        [MessageLength(32.75)]
-        PowerTransmitterExtendedCapability = Power_Transmitter_Extended_Capability,
-        [PacketShortForm("XCAP")]
-        [System.ComponentModel.Description("Power Transmitter Extended Capability")]
-        [MessageLength(32.75)]
-        XCAP = Power_Transmitter_Extended_Capability,
-        [PacketShortForm("XCAP")]
-        [System.ComponentModel.Description("Power Transmitter Extended Capability")]
-        [MessageLength(32.75)]
-        Xcap = Power_Transmitter_Extended_Capability,
-        [PacketShortForm("XCAP")]
-        [System.ComponentModel.Description("Power Transmitter Extended Capability")]
-        [MessageLength(32.75)]
-        MSG_XCAP = Power_Transmitter_Extended_Capability,
-        [PacketShortForm("XCAP")]
-        [System.ComponentModel.Description("Power Transmitter Extended Capability")]
-        [MessageLength(32.75)]
-        XCAPPacket = Power_Transmitter_Extended_Capability,
-        [PacketShortForm("XCAP")]
-        [System.ComponentModel.Description("Power Transmitter Extended Capability")]
-        [MessageLength(32.75)]
-        _XCAP = Power_Transmitter_Extended_Capability,
-        [PacketShortForm("XCAP")]
-        [System.ComponentModel.Description("Power Transmitter Extended Capability")]
-        [MessageLength(32.75)]
-        xcap = Power_Transmitter_Extended_Capability,
-        [PacketShortForm("XCAP")]
-        [System.ComponentModel.Description("Power Transmitter Extended Capability")]
-        [MessageLength(32.75)]
-        Xcap_Pkt = Power_Transmitter_Extended_Capability,
         //0xFF1800 Cloak pkt -CAN RX
         [PacketShortForm("CLOAK")]
         [System.ComponentModel.Description("Cloak")]
         [MessageLength(0)]
         Cloak = 0xFF1800,
-        [PacketShortForm("CLOAK")]
-        [System.ComponentModel.Description("Cloak")]
-        [MessageLength(0)]
-        CLOAK = Cloak,
-        [PacketShortForm("CLOAK")]
-        [System.ComponentModel.Description("Cloak")]
-        [MessageLength(0)]
-        P_EndPower = Cloak,
         //0xFF1801 PRS Request pkt -CAN RX
         [PacketShortForm("PRS")]
         [System.ComponentModel.Description("Power Role Swap")]
         [MessageLength(0)]
         Power_Role_Swap_Request = 0xFF1801,
-        [PacketShortForm("PRS")]
-        [System.ComponentModel.Description("Power Role Swap")]
-        [MessageLength(0)]
-        PowerRoleSwapRequest = Power_Role_Swap_Request,
         //0xFF19 — XCE pkt
         [PacketShortForm("XCE")]
         [System.ComponentModel.Description("Extended Control Error")]
         [MessageLength(21.75)]
         Extended_Control_Error = 0xFF19,
-        [PacketShortForm("XCE")]
-        [System.ComponentModel.Description("Extended Control Error")]
-        [MessageLength(21.75)]
-        ExtendedControlError = Extended_Control_Error,
-        [PacketShortForm("XCE")]
-        [System.ComponentModel.Description("Extended Control Error")]
-        [MessageLength(21.75)]
-        ExtendedControlErrorPacket = Extended_Control_Error,
-        [PacketShortForm("XCE")]
-        [System.ComponentModel.Description("Extended Control Error")]
-        [MessageLength(21.75)]
-        XCE = Extended_Control_Error,
-        [PacketShortForm("XCE")]
-        [System.ComponentModel.Description("Extended Control Error")]
-        [MessageLength(21.75)]
-        MSG_XCE = Extended_Control_Error,
-        [PacketShortForm("XCE")]
-        [System.ComponentModel.Description("Extended Control Error")]
-        [MessageLength(21.75)]
-        XCEPacketType = Extended_Control_Error,
         //0xFF2800 — GET packet
         [PacketShortForm("GET")]
         [System.ComponentModel.Description("Get Request")]
         [MessageLength(0)]
         Get_Request = 0xFF2800,
-        [PacketShortForm("GET")]
-        [System.ComponentModel.Description("Get Request")]
-        [MessageLength(0)]
-        GetRequest = Get_Request,
-        [PacketShortForm("GET")]
-        [System.ComponentModel.Description("Get Request")]
-        [MessageLength(0)]
-        Get = Get_Request,
-        [PacketShortForm("GET")]
-        [System.ComponentModel.Description("Get Request")]
-        [MessageLength(0)]
-        GET_REQUEST = Get_Request,
-        [PacketShortForm("GET")]
-        [System.ComponentModel.Description("Get Request")]
-        [MessageLength(0)]
-        Get_pkt = Get_Request,
-        [PacketShortForm("GET")]
-        [System.ComponentModel.Description("Get Request")]
-        [MessageLength(0)]
-        GET = Get_Request,
-        [PacketShortForm("GET")]
-        [System.ComponentModel.Description("Get Request")]
-        [MessageLength(0)]
-        Get_Packet = Get_Request,
-        [PacketShortForm("GET")]
-        [System.ComponentModel.Description("Get Request")]
-        [MessageLength(0)]
-        GET_REQ = Get_Request,
-        [PacketShortForm("GET")]
-        [System.ComponentModel.Description("Get Request")]
-        [MessageLength(0)]
-        GetRequestPacket = Get_Request,
-        [PacketShortForm("GET")]
-        [System.ComponentModel.Description("Get Request")]
-        [MessageLength(0)]
-        GetPkt = Get_Request,
-        [PacketShortForm("GET")]
-        [System.ComponentModel.Description("Get Request")]
-        [MessageLength(0)]
-        GetReq = Get_Request,
         //0xFF29 — EDS packet
         [PacketShortForm("EDS")]
         [System.ComponentModel.Description("Enabled Data Streams")]
         [MessageLength(0)]
         Enabled_Data_Streams = 0xFF29,
-        [PacketShortForm("EDS")]
-        [System.ComponentModel.Description("Enabled Data Streams")]
-        [MessageLength(0)]
-        EDS = Enabled_Data_Streams,
-        [PacketShortForm("EDS")]
-        [System.ComponentModel.Description("Enabled Data Streams")]
-        [MessageLength(0)]
-        EDS_Type = Enabled_Data_Streams,
         //0xFF3800 — SDSR
         [PacketShortForm("SDSR")]
         [System.ComponentModel.Description("SDSR")]
         [MessageLength(0)]
         Simultaneous_Data_Stream_Response = 0xFF3800,
-        [PacketShortForm("SDSR")]
-        [System.ComponentModel.Description("SDSR")]
-        [MessageLength(0)]
-        SimultaneousDataStreamResponse = Simultaneous_Data_Stream_Response,
-        [PacketShortForm("SDSR")]
-        [System.ComponentModel.Description("SDSR")]
-        [MessageLength(0)]
-        SDSR = Simultaneous_Data_Stream_Response,
-        [PacketShortForm("SDSR")]
-        [System.ComponentModel.Description("SDSR")]
-        [MessageLength(0)]
-        S_DSR = Simultaneous_Data_Stream_Response,
-        [PacketShortForm("SDSR")]
-        [System.ComponentModel.Description("SDSR")]
-        [MessageLength(0)]
-        T_SDSR = Simultaneous_Data_Stream_Response,
         //0xFF38FF — Ping pkt
         [PacketShortForm("PING")]
         [System.ComponentModel.Description("Ping")]
         [MessageLength(0)]
         Ping = 0xFF38FF,
-        [PacketShortForm("PING")]
-        [System.ComponentModel.Description("Ping")]
-        [MessageLength(0)]
-        Ping_Packet = Ping,
-        [PacketShortForm("PING")]
-        [System.ComponentModel.Description("Ping")]
-        [MessageLength(0)]
-        PING_PACKET = Ping,
-        [PacketShortForm("PING")]
-        [System.ComponentModel.Description("Ping")]
-        [MessageLength(0)]
-        PingMsg = Ping,
-        [PacketShortForm("PING")]
-        [System.ComponentModel.Description("Ping")]
-        [MessageLength(0)]
-        PING = Ping,
-        [PacketShortForm("PING")]
-        [System.ComponentModel.Description("Ping")]
-        [MessageLength(0)]
-        Msg_Ping = Ping,
-        [PacketShortForm("PING")]
-        [System.ComponentModel.Description("Ping")]
-        [MessageLength(0)]
-        PingPacket = Ping,
-        [PacketShortForm("PING")]
-        [System.ComponentModel.Description("Ping")]
-        [MessageLength(0)]
-        Ping_Pkt = Ping,
         //0xFF4800 — SADC —
         [PacketShortForm("SADC")]
         [System.ComponentModel.Description("SADC")]
         [MessageLength(0)]
         Simultaneous_Auxilory_Data_Control = 0xFF4800,
-        [PacketShortForm("SADC")]
-        [System.ComponentModel.Description("SADC")]
-        [MessageLength(0)]
-        SADC = Simultaneous_Auxilory_Data_Control,
-        [PacketShortForm("SADC")]
-        [System.ComponentModel.Description("SADC")]
-        [MessageLength(0)]
-        S_ADC = Simultaneous_Auxilory_Data_Control,
         //0xFF5800 — Report pkt
         [PacketShortForm("REPORT")]
         [System.ComponentModel.Description("Report")]
         [MessageLength(0)]
         Report = 0xFF5800,
-        [PacketShortForm("REPORT")]
-        [System.ComponentModel.Description("Report")]
-        [MessageLength(0)]
-        ReportPacket = Report,
-        [PacketShortForm("REPORT")]
-        [System.ComponentModel.Description("Report")]
-        [MessageLength(0)]
-        REPORT = Report,
-        [PacketShortForm("REPORT")]
-        [System.ComponentModel.Description("Report")]
-        [MessageLength(0)]
-        P_Report = Report,
-        [PacketShortForm("REPORT")]
-        [System.ComponentModel.Description("Report")]
-        [MessageLength(0)]
-        T_Report = Report,
         //0xFF5F00 — Report_ pkt
         [PacketShortForm("Report_")]
         [System.ComponentModel.Description("Report_")]
@@ -3244,83 +1299,31 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Power Loss Accounting")]
         [MessageLength(0)]
         Power_Loss_Accounting = 0xFF5801,
-        [PacketShortForm("PLA")]
-        [System.ComponentModel.Description("Power Loss Accounting")]
-        [MessageLength(0)]
-        PowerLossAccounting = Power_Loss_Accounting,
-        [PacketShortForm("PLA")]
-        [System.ComponentModel.Description("Power Loss Accounting")]
-        [MessageLength(0)]
-        PLA = Power_Loss_Accounting,
-        [PacketShortForm("PLA")]
-        [System.ComponentModel.Description("Power Loss Accounting")]
-        [MessageLength(0)]
-        PLAPacket = Power_Loss_Accounting,
-        [PacketShortForm("PLA")]
-        [System.ComponentModel.Description("Power Loss Accounting")]
-        [MessageLength(0)]
-        MSG_PLA = Power_Loss_Accounting,
-        [PacketShortForm("PLA")]
-        [System.ComponentModel.Description("Power Loss Accounting")]
-        [MessageLength(0)]
-        P_PLA = Power_Loss_Accounting,
         //0xFF68 — PLA-Extended
         [PacketShortForm("PLAE")]
         [System.ComponentModel.Description("Power Loss Accounting Extended")]
         [MessageLength(0)]
         Power_Loss_Accounting_Extended = 0xFF68,
-        [PacketShortForm("PLAE")]
-        [System.ComponentModel.Description("Power Loss Accounting Extended")]
-        [MessageLength(0)]
-        PowerLossAccountingExtended = Power_Loss_Accounting_Extended,
         //0xFF8600 - PLA-parameters Extended
         [PacketShortForm("PLAP")]
         [System.ComponentModel.Description("Power Loss Accounting Parameters Extended")]
         [MessageLength(0)]
         Power_Loss_Accounting_Parameters_Extended = 0xFF8600,
-        [PacketShortForm("PLAP")]
-        [System.ComponentModel.Description("Power Loss Accounting Parameters Extended")]
-        [MessageLength(0)]
-        PLAP = Power_Loss_Accounting_Parameters_Extended,
-        [PacketShortForm("PLAP")]
-        [System.ComponentModel.Description("Power Loss Accounting Parameters Extended")]
-        [MessageLength(0)]
-        MSG_PLAP = Power_Loss_Accounting_Parameters_Extended,
         //0xFF7800 - PLA-parameters
         [PacketShortForm("PLAP")]
         [System.ComponentModel.Description("Power Loss Accounting Parameters")]
         [MessageLength(0)]
         Power_Loss_Accounting_Parameters = 0xFF7800,
-        [PacketShortForm("PLAP")]
-        [System.ComponentModel.Description("Power Loss Accounting Parameters")]
-        [MessageLength(0)]
-        P_PLA_Params = Power_Loss_Accounting_Parameters,
-        [PacketShortForm("PLAP")]
-        [System.ComponentModel.Description("Power Loss Accounting Parameters")]
-        [MessageLength(0)]
-        T_PLA_Params = Power_Loss_Accounting_Parameters,
         //0xFF81FE eXtended Identification Pkt (XID)
         [PacketShortForm("XID")]
         [System.ComponentModel.Description("Extended Identification")]
         [MessageLength(0)]
         MPP_Extended_Identification = 0xFF81FE,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Identification")]
-        [MessageLength(0)]
-        MPP_ExtendedIdentificationPacketMsgType = MPP_Extended_Identification,
         //0xFF8400 External Power Receiver Capabilities (ECAP)
         [PacketShortForm("ECAP")]
         [System.ComponentModel.Description("Extended Power Receiver Capabilities")]
         [MessageLength(0)]
         Extended_Power_Receiver_Capabilities = 0xFF8400,
-        [PacketShortForm("ECAP")]
-        [System.ComponentModel.Description("Extended Power Receiver Capabilities")]
-        [MessageLength(0)]
-        ECAPPacket = Extended_Power_Receiver_Capabilities,
-        [PacketShortForm("ECAP")]
-        [System.ComponentModel.Description("Extended Power Receiver Capabilities")]
-        [MessageLength(0)]
-        ECAP = Extended_Power_Receiver_Capabilities,
         //0xFF2600 - Simultaneous Auxiliary Data Transport 1 even
         [PacketShortForm("SADT/1e")]
         [System.ComponentModel.Description("SADT/1e")]
@@ -3331,28 +1334,16 @@ namespace AppFrameWork
         [System.ComponentModel.Description("SADT/1o")]
         [MessageLength(0)]
         Simultaneous_Auxiliary_Data_Transport_1_odd = 0xFF2700,
-        [PacketShortForm("SADT/1o")]
-        [System.ComponentModel.Description("SADT/1o")]
-        [MessageLength(0)]
-        SADT1o = Simultaneous_Auxiliary_Data_Transport_1_odd,
         // 0xFF3600----Simultaneous Auxiliary Data Transport 2 even
         [PacketShortForm("SADT/2e")]
         [System.ComponentModel.Description("SADT/2e")]
         [MessageLength(0)]
         Simultaneous_Auxiliary_Data_Transport_2_even = 0xFF3600,
-        [PacketShortForm("SADT/2e")]
-        [System.ComponentModel.Description("SADT/2e")]
-        [MessageLength(0)]
-        SADT2e = Simultaneous_Auxiliary_Data_Transport_2_even,
         // 0xFF3700 - Simultaneous Auxiliary Data Transport 2 odd
         [PacketShortForm("SADT/2o")]
         [System.ComponentModel.Description("SADT/2o")]
         [MessageLength(0)]
         Simultaneous_Auxiliary_Data_Transport_2_odd = 0xFF3700,
-        [PacketShortForm("SADT/2o")]
-        [System.ComponentModel.Description("SADT/2o")]
-        [MessageLength(0)]
-        SADT2o = Simultaneous_Auxiliary_Data_Transport_2_odd,
         // 0xFF4600----Simultaneous Auxiliary Data Transport 3 even
         [PacketShortForm("SADT/3e")]
         [System.ComponentModel.Description("SADT/3e")]
@@ -3363,19 +1354,11 @@ namespace AppFrameWork
         [System.ComponentModel.Description("SADT/3o")]
         [MessageLength(0)]
         Simultaneous_Auxiliary_Data_Transport_3_odd = 0xFF4700,
-        [PacketShortForm("SADT/3o")]
-        [System.ComponentModel.Description("SADT/3o")]
-        [MessageLength(0)]
-        SADT3o = Simultaneous_Auxiliary_Data_Transport_3_odd,
         // 0xFF5600 --Simultaneous Auxiliary Data Transport 4 even
         [PacketShortForm("SADT/4e")]
         [System.ComponentModel.Description("SADT/4e")]
         [MessageLength(0)]
         Simultaneous_Auxiliary_Data_Transport_4_even = 0xFF5600,
-        [PacketShortForm("SADT/4e")]
-        [System.ComponentModel.Description("SADT/4e")]
-        [MessageLength(0)]
-        SADT4e = Simultaneous_Auxiliary_Data_Transport_4_even,
         // 0xFF5700 ---Simultaneous Auxiliary Data Transport 4 odd
         [PacketShortForm("SADT/4o")]
         [System.ComponentModel.Description("SADT/4o")]
@@ -3386,46 +1369,26 @@ namespace AppFrameWork
         [System.ComponentModel.Description("SADT/5e")]
         [MessageLength(0)]
         Simultaneous_Auxiliary_Data_Transport_5_even = 0xFF6600,
-        [PacketShortForm("SADT/5e")]
-        [System.ComponentModel.Description("SADT/5e")]
-        [MessageLength(0)]
-        SADT5e = Simultaneous_Auxiliary_Data_Transport_5_even,
         // 0xFF6700--Simultaneous Auxiliary Data Transport 5 odd
         [PacketShortForm("SADT/5o")]
         [System.ComponentModel.Description("SADT/5o")]
         [MessageLength(0)]
         Simultaneous_Auxiliary_Data_Transport_5_odd = 0xFF6700,
-        [PacketShortForm("SADT/5o")]
-        [System.ComponentModel.Description("SADT/5o")]
-        [MessageLength(0)]
-        SADT5o = Simultaneous_Auxiliary_Data_Transport_5_odd,
         // 0xFF7600 ---Simultaneous Auxiliary Data Transport 6 even
         [PacketShortForm("SADT/6e")]
         [System.ComponentModel.Description("SADT/6e")]
         [MessageLength(0)]
         Simultaneous_Auxiliary_Data_Transport_6_even = 0xFF7600,
-        [PacketShortForm("SADT/6e")]
-        [System.ComponentModel.Description("SADT/6e")]
-        [MessageLength(0)]
-        SADT6e = Simultaneous_Auxiliary_Data_Transport_6_even,
         // 0xFF7700 ---Simultaneous Auxiliary Data Transport 6 odd
         [PacketShortForm("SADT/6o")]
         [System.ComponentModel.Description("SADT/6o")]
         [MessageLength(0)]
         Simultaneous_Auxiliary_Data_Transport_6_odd = 0xFF7700,
-        [PacketShortForm("SADT/6o")]
-        [System.ComponentModel.Description("SADT/6o")]
-        [MessageLength(0)]
-        SADT6o = Simultaneous_Auxiliary_Data_Transport_6_odd,
         //0xFF1E03- RCS – Regulation Control Status
         [PacketShortForm("RCS")]
         [System.ComponentModel.Description("Regulation Control Status")]
         [MessageLength(0)]
         Regulation_Control_Status = 0xFF1E03,
-        [PacketShortForm("RCS")]
-        [System.ComponentModel.Description("Regulation Control Status")]
-        [MessageLength(0)]
-        RCS = Regulation_Control_Status,
         //0xFF1E04 --  VCS – Voltage Control Status
         [PacketShortForm("VCS")]
         [System.ComponentModel.Description("Voltage Control Status")]
@@ -3436,28 +1399,16 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Inverter Voltage")]
         [MessageLength(0)]
         Inverter_Voltage = 0xFF3F00,
-        [PacketShortForm("INV")]
-        [System.ComponentModel.Description("Inverter Voltage")]
-        [MessageLength(0)]
-        T_InvertorVoltage = Inverter_Voltage,
         //0xFF3F02 -- KEST – Estimated K
         [PacketShortForm("KEST")]
         [System.ComponentModel.Description("Estimated K")]
         [MessageLength(0)]
         Estimated_K = 0xFF3F02,
-        [PacketShortForm("KEST")]
-        [System.ComponentModel.Description("Estimated K")]
-        [MessageLength(0)]
-        ESTIMATED_K = Estimated_K,
         //0xFF0100 -- ERR – PTx Error status
         [PacketShortForm("ERR")]
         [System.ComponentModel.Description("PTx Error status")]
         [MessageLength(0)]
         PTx_Error_status = 0xFF0100,
-        [PacketShortForm("ERR")]
-        [System.ComponentModel.Description("PTx Error status")]
-        [MessageLength(0)]
-        ERR = PTx_Error_status,
         //0xFF3FFF - Pong Pkt
         [PacketShortForm("Pong")]
         [System.ComponentModel.Description("Pong")]
@@ -3469,41 +1420,21 @@ namespace AppFrameWork
         [System.ComponentModel.Description("Extended Power Transmitter Identification")]
         [MessageLength(0)]
         Extended_Power_Transmitter_Identification = 0xFF8F00,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Power Transmitter Identification")]
-        [MessageLength(0)]
-        ExtendedPowerTransmitter_Identification = Extended_Power_Transmitter_Identification,
-        [PacketShortForm("XID")]
-        [System.ComponentModel.Description("Extended Power Transmitter Identification")]
-        [MessageLength(0)]
-        T_EXID = Extended_Power_Transmitter_Identification,
         //0xFF8F10 -- ECAP – Power Transmitter Extended Capabilities
         [PacketShortForm("ECAP")]
         [System.ComponentModel.Description("Power Transmitter Extended Capabilities")]
         [MessageLength(0)]
         Extended_Power_Transmitter_Extended_Capabilities = 0xFF8F10,
-        [PacketShortForm("ECAP")]
-        [System.ComponentModel.Description("Power Transmitter Extended Capabilities")]
-        [MessageLength(0)]
-        T_PXCAP = Extended_Power_Transmitter_Extended_Capabilities,
         //0xFF1A - MPPPRx_Prop 1A
         [PacketShortForm("PROP/1a")]
         [System.ComponentModel.Description("MPP PRX Proprietary 1A")]
         [MessageLength(0)]
         MPP_PRx_Prop_1A = 0xFF1A,
-        [PacketShortForm("PROP/1a")]
-        [System.ComponentModel.Description("MPP PRX Proprietary 1A")]
-        [MessageLength(0)]
-        Prop_1A = MPP_PRx_Prop_1A,
         //0xFF1B - MPPPRx_Prop 1B
         [PacketShortForm("PROP/1b")]
         [System.ComponentModel.Description("MPP PRX Proprietary 1B")]
         [MessageLength(0)]
         MPP_PRx_Prop_1B = 0xFF1B,
-        [PacketShortForm("PROP/1b")]
-        [System.ComponentModel.Description("MPP PRX Proprietary 1B")]
-        [MessageLength(0)]
-        Prop_1B = MPP_PRx_Prop_1B,
         //0xFF2A - MPPPRx_Prop 2A
         [PacketShortForm("PROP/2a")]
         [System.ComponentModel.Description("MPP PRX Proprietary 2A")]
@@ -3547,16 +1478,6 @@ namespace AppFrameWork
         [Header(0xA8)]//MPP_Request
         [MessageLength(0)]
         Mated_Q_Coefficients = 0xFFA8,
-        [PacketShortForm("MATEDQ-COEFF")]
-        [System.ComponentModel.Description("Mated-Q Coefficients")]
-        [Header(0xA8)]
-        [MessageLength(0)]
-        Mated_Q_Coeff = Mated_Q_Coefficients,
-        [PacketShortForm("MATEDQ-COEFF")]
-        [System.ComponentModel.Description("Mated-Q Coefficients")]
-        [Header(0xA8)]
-        [MessageLength(0)]
-        MatedQCoefficientsPacket = Mated_Q_Coefficients,
         /// <summary>
         /// Here the Header equals the enum value (0x2C). Keep the two equal if the value changes,
         /// or the header byte and the enum will disagree.
@@ -3590,11 +1511,6 @@ namespace AppFrameWork
         [Header(0x23)]
         [MessageLength(0)]
         CAL_OP = 0x23,
-        [PacketShortForm("CAL_OP")]
-        [System.ComponentModel.Description("Calibration Operation")]
-        [Header(0x23)]
-        [MessageLength(0)]
-        CAL_OPERATION = CAL_OP,
 
         // 0x88	Power loss accounting 2
         [PacketShortForm("PLA_2")]
@@ -3602,21 +1518,6 @@ namespace AppFrameWork
         [Header(0x88)]
         [MessageLength(0)]
         Power_Loss_Accounting_2 = 0x88,
-        [PacketShortForm("PLA_2")]
-        [System.ComponentModel.Description("Power Loss Accounting 2")]
-        [Header(0x88)]
-        [MessageLength(0)]
-        PLA_2 = Power_Loss_Accounting_2,
-        [PacketShortForm("PLA_2")]
-        [System.ComponentModel.Description("Power Loss Accounting 2")]
-        [Header(0x88)]
-        [MessageLength(0)]
-        PLA2 = Power_Loss_Accounting_2,
-        [PacketShortForm("PLA_2")]
-        [System.ComponentModel.Description("Power Loss Accounting 2")]
-        [Header(0x88)]
-        [MessageLength(0)]
-        PLA_2_PACKET = Power_Loss_Accounting_2,
 
         // 0x90	Power loss accounting parameters 2
         [PacketShortForm("PLAP_2")]
@@ -3624,16 +1525,6 @@ namespace AppFrameWork
         [Header(0x90)]
         [MessageLength(0)]
         Power_Loss_Accounting_parameters_2 = 0x90,
-        [PacketShortForm("PLAP_2")]
-        [System.ComponentModel.Description("Power Loss Accounting parameters 2")]
-        [Header(0x90)]
-        [MessageLength(0)]
-        PLAP_2 = Power_Loss_Accounting_parameters_2,
-        [PacketShortForm("PLAP_2")]
-        [System.ComponentModel.Description("Power Loss Accounting parameters 2")]
-        [Header(0x90)]
-        [MessageLength(0)]
-        PLAP_Type2 = Power_Loss_Accounting_parameters_2,
 
 
         // 0x13 MSR Mode select request
@@ -3642,26 +1533,6 @@ namespace AppFrameWork
         [Header(0x13)]
         [MessageLength(0)]
         Mode_Select_Request = 0x13,
-        [PacketShortForm("MSR")]
-        [System.ComponentModel.Description("Mode Select Request")]
-        [Header(0x13)]
-        [MessageLength(0)]
-        Mode_Select_Req = Mode_Select_Request,
-        [PacketShortForm("MSR")]
-        [System.ComponentModel.Description("Mode Select Request")]
-        [Header(0x13)]
-        [MessageLength(0)]
-        ModeSelectRequestPacket = Mode_Select_Request,
-        [PacketShortForm("MSR")]
-        [System.ComponentModel.Description("Mode Select Request")]
-        [Header(0x13)]
-        [MessageLength(0)]
-        ModeSelectRequest = Mode_Select_Request,
-        [PacketShortForm("MSR")]
-        [System.ComponentModel.Description("Mode Select Request")]
-        [Header(0x13)]
-        [MessageLength(0)]
-        MSR = Mode_Select_Request,
 
 
         // 0x50	KEST coefficients
@@ -3670,34 +1541,16 @@ namespace AppFrameWork
         [Header(0x50)]
         [MessageLength(0)]
         KEST_Coefficients = 0x50,
-        [PacketShortForm("KEST-COEFF")]
-        [System.ComponentModel.Description("KEST Coefficients")]
-        [Header(0x50)]
-        [MessageLength(0)]
-        KEST_COEFF = KEST_Coefficients,
-        [PacketShortForm("KEST-COEFF")]
-        [System.ComponentModel.Description("KEST Coefficients")]
-        [Header(0x50)]
-        [MessageLength(0)]
-        KEST_Coeff = KEST_Coefficients,
         //0xFF1C MPPPTx_Prop 1C
         [PacketShortForm("PROP/1c")]
         [System.ComponentModel.Description("MPP PTx Proprietary 1C")]
         [MessageLength(0)]
         MPP_PTx_Prop_1C = 0xFF1C,
-        [PacketShortForm("PROP/1c")]
-        [System.ComponentModel.Description("MPP PTx Proprietary 1C")]
-        [MessageLength(0)]
-        Prop_1C = MPP_PTx_Prop_1C,
         //0xFF1D MPPPTx_Prop 1D
         [PacketShortForm("PROP/1d")]
         [System.ComponentModel.Description("MPP PTx Proprietary 1D")]
         [MessageLength(0)]
         MPP_PTX_Prop_1D = 0xFF1D,
-        [PacketShortForm("PROP/1d")]
-        [System.ComponentModel.Description("MPP PTx Proprietary 1D")]
-        [MessageLength(0)]
-        Prop_1D = MPP_PTX_Prop_1D,
         //0xFF2C MPPPTx_Prop 2C
         [PacketShortForm("PROP/2c")]
         [System.ComponentModel.Description("MPP PTx Proprietary 2C")]
@@ -3756,21 +1609,6 @@ namespace AppFrameWork
         [Header(0x1B)]
         [MessageLength(0)]
         CAL_Op_Rsp = 0xFFFF1B,
-        [PacketShortForm("CAL_OP_RSP")]
-        [System.ComponentModel.Description("Calibration Operation Response")]
-        [Header(0x1B)]
-        [MessageLength(0)]
-        Cal_Op_Rsp = CAL_Op_Rsp,
-        [PacketShortForm("CAL_OP_RSP")]
-        [System.ComponentModel.Description("Calibration Operation Response")]
-        [Header(0x1B)]
-        [MessageLength(0)]
-        CAL_OP_RSP = CAL_Op_Rsp,
-        [PacketShortForm("CAL_OP_RSP")]
-        [System.ComponentModel.Description("Calibration Operation Response")]
-        [Header(0x1B)]
-        [MessageLength(0)]
-        CAL_OPRSP = CAL_Op_Rsp,
 
         // 0x43	Calibration capabilities
         [PacketShortForm("CAL_CAP")]
@@ -3778,16 +1616,6 @@ namespace AppFrameWork
         [Header(0x43)]
         [MessageLength(0)]
         CAL_Cap = 0x43,
-        [PacketShortForm("CAL_CAP")]
-        [System.ComponentModel.Description("Calibration Capabilities")]
-        [Header(0x43)]
-        [MessageLength(0)]
-        Cal_Cap = CAL_Cap,
-        [PacketShortForm("CAL_CAP")]
-        [System.ComponentModel.Description("Calibration Capabilities")]
-        [Header(0x43)]
-        [MessageLength(0)]
-        CAL_CAP = CAL_Cap,
 
 
         // 0x88	Power loss accounting parameters 2
@@ -3803,16 +1631,6 @@ namespace AppFrameWork
         [Header(0x23)]
         [MessageLength(0)]
         Mode_Select_Status = 0xff23,
-        [PacketShortForm("MSS")]
-        [System.ComponentModel.Description("Mode Select Status")]
-        [Header(0x23)]
-        [MessageLength(0)]
-        MSS = Mode_Select_Status,
-        [PacketShortForm("MSS")]
-        [System.ComponentModel.Description("Mode Select Status")]
-        [Header(0x23)]
-        [MessageLength(0)]
-        Mode_SelectStatus = Mode_Select_Status,
 
         // 0x5A	Power mode capabilities
         [PacketShortForm("MODECAP")]
@@ -3820,16 +1638,6 @@ namespace AppFrameWork
         [Header(0x5a)]
         [MessageLength(0)]
         Power_Mode_Capabilities = 0x5a,
-        [PacketShortForm("MODECAP")]
-        [System.ComponentModel.Description("Power Mode Capabilities")]
-        [Header(0x5a)]
-        [MessageLength(0)]
-        MODECAP = Power_Mode_Capabilities,
-        [PacketShortForm("MODECAP")]
-        [System.ComponentModel.Description("Power Mode Capabilities")]
-        [Header(0x5a)]
-        [MessageLength(0)]
-        ModeCAP = Power_Mode_Capabilities,
 
         // 0x0A	End power transfer request
         [PacketShortForm("EPTR")]
@@ -3837,21 +1645,6 @@ namespace AppFrameWork
         [Header(0x0A)]
         [MessageLength(0)]
         End_Power_Transfer_Request = 0x0A,
-        [PacketShortForm("EPTR")]
-        [System.ComponentModel.Description("End Power Transfer Request")]
-        [Header(0x0A)]
-        [MessageLength(0)]
-        End_Power_Transfer_Req = End_Power_Transfer_Request,
-        [PacketShortForm("EPTR")]
-        [System.ComponentModel.Description("End Power Transfer Request")]
-        [Header(0x0A)]
-        [MessageLength(0)]
-        End_Power_Transfer_req = End_Power_Transfer_Request,
-        [PacketShortForm("EPTR")]
-        [System.ComponentModel.Description("End Power Transfer Request")]
-        [Header(0x0A)]
-        [MessageLength(0)]
-        EPTR = End_Power_Transfer_Request,
 
         // 0x54	Calibration parameter
         [PacketShortForm("dPCAL_PARAM")]
@@ -3859,21 +1652,6 @@ namespace AppFrameWork
         [Header(0x54)]
         [MessageLength(0)]
         DPCAL_Param = 0xFF54,
-        [PacketShortForm("dPCAL_PARAM")]
-        [System.ComponentModel.Description("Calibration Parameter")]
-        [Header(0x54)]
-        [MessageLength(0)]
-        DPCAL_PARAM = DPCAL_Param,
-        [PacketShortForm("dPCAL_PARAM")]
-        [System.ComponentModel.Description("Calibration Parameter")]
-        [Header(0x54)]
-        [MessageLength(0)]
-        DPCAL_PARAM_PACKET = DPCAL_Param,
-        [PacketShortForm("dPCAL_PARAM")]
-        [System.ComponentModel.Description("Calibration Parameter")]
-        [Header(0x54)]
-        [MessageLength(0)]
-        dPCAL_PARAM = DPCAL_Param,
 
         // 0x61	Gain measurement parameters
         [PacketShortForm("GMP")]
@@ -3888,16 +1666,6 @@ namespace AppFrameWork
         [Header(0xa0)]
         [MessageLength(0)]
         Power_Mode_Extended_Capabilities = 0xa0,
-        [PacketShortForm("MODEXCAP")]
-        [System.ComponentModel.Description("Power Mode Extended Capabilities")]
-        [Header(0xa0)]
-        [MessageLength(0)]
-        MODEXCAP = Power_Mode_Extended_Capabilities,
-        [PacketShortForm("MODEXCAP")]
-        [System.ComponentModel.Description("Power Mode Extended Capabilities")]
-        [Header(0xa0)]
-        [MessageLength(0)]
-        ModeXCAP = Power_Mode_Extended_Capabilities,
 
         // 0xFF13	Mode selection notification
         [PacketShortForm("MSN")]
@@ -3954,9 +1722,6 @@ namespace AppFrameWork
         [System.ComponentModel.Description("PID")]
         [MessageLength(0)]
         PID = 0xF000009,
-        [System.ComponentModel.Description("PID")]
-        [MessageLength(0)]
-        P_ID = PID,
         //0xF00000A -- PowerLoss_Offset
         [System.ComponentModel.Description("PowerLoss and Offset")]
         [MessageLength(0)]
@@ -3970,15 +1735,6 @@ namespace AppFrameWork
         [MessageLength(0)]
         FSK_Cycle = 0xF00000C,
         // 0xF00000D
-        [System.ComponentModel.Description("N/A")]
-        [MessageLength(0)]
-        NotApplicable = NA,
-        [System.ComponentModel.Description("N/A")]
-        [MessageLength(0)]
-        _NA_ = NA,
-        [System.ComponentModel.Description("N/A")]
-        [MessageLength(0)]
-        N_A = NA,
         [System.Runtime.Serialization.EnumMember(Value = "N/A")]
         [System.ComponentModel.Description("N/A")]
         [MessageLength(0)]
@@ -4088,7 +1844,6 @@ namespace AppFrameWork
         , QscopeTrigger_StatusPAcket = 0xf000068
         , packestCountValueResp = 0xf000069
         , PP_CHARGE_STOP = 0xf00006a
-        , [PacketShortForm("RP8")] [System.ComponentModel.Description("8 bit Received Power")] [MessageLength(21.75)] ReceivedPower0_7 = _8_bit_Received_Power
         , Proprietary0 = 0xf00006c
         , ProprietaryPacket0 = Proprietary0
         , ProprietaryPacket1 = Proprietary1
@@ -4163,10 +1918,6 @@ namespace AppFrameWork
         , PTx_Report = 0xf0000ab
         , ExtendedPowerTransmitter_ExtendedCaps = 0xf0000ac
         , PowerLossAccounting_Params = 0xf0000ad
-        , [PacketShortForm("RP8")]
-        [System.ComponentModel.Description("8 bit Received Power")]
-        [MessageLength(21.75)]
-        EightBitReceivedPower = _8_bit_Received_Power
         , EightbitRectifiedPower = 0xf0000af
         , ProprietaryOneByte = 0xf0000b0
         , ProprietaryByte = 0xf0000b1
@@ -4185,9 +1936,7 @@ namespace AppFrameWork
         , End_power = END_POWER
         , DynamicPowerManagement7 = 0xf0000b8
         , WPID73 = 0xf0000b9
-        , [PacketShortForm("ADT/1e")] [System.ComponentModel.Description("ADT/1e")] [MessageLength(21.75)] ADT_1E = Auxiliary_Data_Transport_1_Even
         , WPID72 = 0xf0000ba
-        , [PacketShortForm("RP")] [System.ComponentModel.Description("24 bit Received Power")] [MessageLength(32.75)] EPPSecondaryPacket = _24_bit_Received_Power
         , PT_Capability_Packet = 0xf0000bc
         , PTCapability = PT_Capability_Packet
         , PTCapabilityMsg = PT_Capability_Packet
@@ -4267,7 +2016,6 @@ namespace AppFrameWork
         , XID_Req_16 = 0xf000101
         , XID_Req_15 = 0xf000102
         , XID_Req_14 = 0xf000103
-        , [PacketShortForm("SADT/3e")] [System.ComponentModel.Description("SADT/3e")] [MessageLength(0)] SADT3e = Simultaneous_Auxiliary_Data_Transport_3_even
         , XID_Req_13 = 0xf000104
         , XID_Req_12 = 0xf000105
         , XID_Req_11 = 0xf000106
@@ -4310,7 +2058,6 @@ namespace AppFrameWork
         , ADTStop_7 = 0xf00012b
         , ADT_11 = 0xf00012c
         , ADTStop_11 = 0xf00012d
-        , [PacketShortForm("Reserved2")] [System.ComponentModel.Description("Reserved2")] [MessageLength(131.75)] Reserved2 = Reserved_2
         , ADT_15 = 0xf00012e
         , ADTStop_15 = 0xf00012f
         , ADT_19 = 0xf000130
@@ -4605,7 +2352,6 @@ namespace AppFrameWork
         , AlignmentAssessment = 0xf000235
         , MSGCustMpp_Power_Mode_Transition = 0xf000236
         , ProprietaryHeader_23 = 0xf000237
-        , [System.ComponentModel.Description("Shutdown")] [MessageLength(0)] SHUTDOWN = Shutdown
         , Wireless_Power_ID_Packets_Part_Two = 0xf000238
         , Wireless_Power_ID_Packets = 0xf000239
         , nn_bit_Proprietary = 0xf00023a
@@ -4880,7 +2626,6 @@ namespace AppFrameWork
         , MSGTYPE_RXSIGNAL_SRQSENT = 0xf00031e
         , MSGTYPE_RXSIGNAL_EOT = 0xf00031f
         , MSGTYPE_QIANY_TO_TX = 0xf000320
-        , [PacketShortForm("Reserved1F")] [System.ComponentModel.Description("Reserved1F")] [MessageLength(21.75)] ReservedPacket_1F = Reserved_1F
         , SIGNAL_STRENGH = 0xf0005ec
         , CLOAK_SRQ = 0xf000322
         , DATA_SRQ = 0xf000323
@@ -4923,7 +2668,6 @@ namespace AppFrameWork
         , MSG_SS_360 = 0xf000342
         , MSG_SS_TEST_EXT = 0xf000343
         , ERROR_NOT_SUPPORTED = 0xf00054e
-        , [PacketShortForm("PROP/5")] [System.ComponentModel.Description("PROP/5")] [MessageLength(43.75)] Prop5 = Proprietary_0x58
         , MSG_SS_FIRST = 0xf000344
         , MSG_SS_XCE = 0xf000345
         , MSG_SS_EOP = 0xf000346
@@ -5461,7 +3205,6 @@ namespace AppFrameWork
         , PP_FIRST_BYTE_IN_FIXED_LENGTH_PACKETS = 0xf00052b
         , Qilast41 = 0xf000def
         , MSG_PRU_ASS__XCE_4100 = 0xf00052d
-        , [System.ComponentModel.Description("Error")] [MessageLength(0)] Error = QDef_Error
         , CEPMSG = 0xf00052e
         , FOP_NORMAL = 0xf00052f
         , FrequencyHopRequest = 0xf000531
@@ -5861,7 +3604,6 @@ namespace AppFrameWork
         , M_A4WP_AC_MEASUREMENT_STARTED = 0xf0005c6
         , COIL_VOLTAGE_STOP = 0xf00069b
         , TX_NEGO = 0xf00069d
-        , [PacketShortForm("CAL_ENTER_RSP")] [System.ComponentModel.Description("Enter Calibration Response")] [Header(0x34)] [MessageLength(0)] Cal_Enter_Rsp = CAL_ENTER_RSP
         , TX_GENERAL_REQUEST = 0xf00069e
         , ADT_FFh = 0xf00069f
         , DSR_PollFFh = 0xf0006a0
@@ -6126,7 +3868,6 @@ namespace AppFrameWork
         , Schedule_information_MSG = 0xf00076c
         , TX_COILVTG = 0xf00076d
         , COMBINED_CHARGE_STATUS_AND_POWER_CONTROL_HOLD_OFF = 0xf00076e
-        , [PacketShortForm("Reserved5")] [System.ComponentModel.Description("Reserved5")] [MessageLength(137.25)] Reserved5 = Reserved_5
         , ADC_Authentication = 0xf00076f
         , QI_BEACON = 0xf000770
         , RPP_416_mA = 0xf000515
@@ -6268,7 +4009,6 @@ namespace AppFrameWork
         , IDN = 0xf0007ef
         , mNONE = 0xf0007f0
         , mEXTENDED_Y1 = 0xf0007f2
-        , [PacketShortForm("SADT/1e")] [System.ComponentModel.Description("SADT/1e")] [MessageLength(0)] SADT1e = Simultaneous_Auxiliary_Data_Transport_1_even
         , mEXTENDED_Y2 = 0xf0007f3
         , ErrEvent = 0xf000753
         , SPPINGFRAME = 0xf000751
@@ -6493,7 +4233,6 @@ namespace AppFrameWork
         , Msg_Ack_03 = 0xf0008af
         , QI_POWR_Entry = 0xf0008b1
         , AckReceived = 0xf0008b3
-        , [PacketShortForm("PROP/8")] [System.ComponentModel.Description("PROP/8")] [MessageLength(60.25)] PROP_8 = Proprietary_0x84
         , ReceivedPowerDataPacket_MPP = 0xf0008b6
         , NoResponsePacket_ACK_NAK = 0xf0008b7
         , FWAssertMsg = 0xf000de3
@@ -6947,7 +4686,6 @@ namespace AppFrameWork
         , Power_Signal = POWER_SIGNAL
         , GET_UUID = 0xf000c47
         , IMPROVED_POWER_TRANSFER = 0xf000d27
-        , [PacketShortForm("DSR")] [System.ComponentModel.Description("DSR")] [MessageLength(21.75)] POW_TRANSFER__EXTPOWER_PROFILE_CHANGE = Data_Stream_Response
         , CHALLENGE_AUTH_Request = 0xf000a4c
         , PING__REQUEST = 0xf000a38
         , ERROR_Response = 0xf000a50
@@ -7143,7 +4881,6 @@ namespace AppFrameWork
         , PingACK = 0xf000ad6
         , ReceivedMsg = 0xf000b0d
         , ReceivedPkt = ReceivedMsg
-        , [PacketShortForm("PROP/9")] [System.ComponentModel.Description("PROP/9")] [MessageLength(60.25)] Prop_C4_GRQ = Proprietary_0x8F
         , ReservedPacket_E6 = 0xf001497
         , ReceivedPkt3 = 0xf000b0e
         , current_message_with_2_octet = 0xf000b12
@@ -7479,7 +5216,6 @@ namespace AppFrameWork
         , FOD_NAK = 0xf0010da
         , MPP_GET_REQUEST = 0xf000c50
         , MPP_TX_MSG2 = 0xf000c51
-        , [PacketShortForm("ADT/27e")] [System.ComponentModel.Description("ADT/27e")] [MessageLength(164.75)] ADT27e = Auxiliary_Data_Transport_27_Even
         , RO_NAK = 0xf0010c3
         , XTPS = 0xf000c52
         , CommunicationsAssertionInformation = 0xf000c53
@@ -7491,7 +5227,6 @@ namespace AppFrameWork
         , CFGAck1 = 0xf000c5a
         , ChargeCtrlErr = 0xf001353
         , CFGAck2 = 0xf000c5b
-        , [System.ComponentModel.Description("PowerLoss and Offset")] [MessageLength(0)] Power_Loss_Offset = PowerLoss_Offset
         , AirInterface = 0xf000a01
         , GetErrorStatus = 0xf000c5d
         , ReShutdwnPing = 0xf000c5e
@@ -7684,7 +5419,6 @@ namespace AppFrameWork
         , SCoolAS = 0xf000d1c
         , HSDTq = 0xf000d1d
         , Transmitter_0x38 = 0xf000a81
-        , [PacketShortForm("CAL_CAPTURE_RSP")] [System.ComponentModel.Description("Calibration Capture Response")] [Header(0x14)] [MessageLength(0)] Cal_Capture_Rsp = CAL_Capture_Rsp
         , An_ACK = 0xf000d20
         , An_DATA = 0xf000d22
         , SDSR_ACK = 0xf0013c7
@@ -7738,7 +5472,6 @@ namespace AppFrameWork
         , ReportedFreqOPPacket = 0xf000d50
         , UNDF = 0xf000d51
         , ENDP = 0xf000d52
-        , [System.ComponentModel.Description("Signal Strength Value")] [MessageLength(0)] SignalStrengthValue = Signal_Strength_Value
         , MPP_CAL_ENTER_CMD = 0xf000d53
         , PPPCM_CONFIRMED = 0xf000d89
         , MPP_CAL_ENTER_RSP = 0xf000d54
@@ -8301,7 +6034,6 @@ namespace AppFrameWork
         , msg_S16_SecondExtendedIdentificationAck = 0xf000f9f
         , NAK_43752 = 0xf000fa1
         , USER_DEF_IDR_24 = 0xf000a63
-        , [PacketShortForm("SADT/4o")] [System.ComponentModel.Description("SADT/4o")] [MessageLength(0)] SADT4o = Simultaneous_Auxiliary_Data_Transport_4_odd
         , MPP_MODECAP = 0xf000d55
         , HSDT = 0xf000d1e
         , CustomMsg = 0xf000fa3
@@ -8384,7 +6116,6 @@ namespace AppFrameWork
         , iCall_Sign_Response = 0xf000fed
         , iProceed_Connection_Err_Response = 0xf000fee
         , iACK = 0xf000fef
-        , [PacketShortForm("ADT/6o")] [System.ComponentModel.Description("ADT/6o")] [MessageLength(49.25)] iADT_6o = Auxiliary_Data_Transport_6_Odd
         , eXID_2p = 0xf000cea
         , ADT_71 = 0xf000ff1
         , APP_CE_OP2 = 0xf000ff5
@@ -8495,7 +6226,6 @@ namespace AppFrameWork
         , QI_CTL_RRX = 0xf000ae0
         , type1WPT_ServiceRequest_NACKPacket = 0xf000f37
         , PwrCntrlHold = 0xf00105d
-        , [PacketShortForm("WPID")] [System.ComponentModel.Description("WPID(0x54)")] [MessageLength(43.75)] WPID = WPID_MSB
         , AdjustableDetectionCycle = 0x9d
         , WpidLoDataPkt = 0xf000e6c
         , RPP_Symbol_33 = 0x9e
@@ -8544,7 +6274,6 @@ namespace AppFrameWork
         , DFU_ADT_6e = 0xf001084
         , MsgUnAssigned = 0xf001088
         , MsgDataTransferPower = 0xf001089
-        , [PacketShortForm("PROP/2o")] [System.ComponentModel.Description("PROP/2o")] [MessageLength(27.25)] PROP_2o = Proprietary_0x29
         , IDHeaderQFactorResponse = 0xf00108b
         , MsgRpShortDataAck = 0xf00108c
         , RenegotiationReqResp = 0xf00108f
@@ -8570,7 +6299,6 @@ namespace AppFrameWork
         , EAPResponse_DIGESTS = 0xf0010a3
         , EAPResponse_PACKET_ERROR = 0xf0010a4
         , NegoPing = 0xf000951
-        , [PacketShortForm("ADT/6e")] [System.ComponentModel.Description("ADT/6e")] [MessageLength(49.25)] iADT_6e = Auxiliary_Data_Transport_6_Even
         , EAPResponse_PRIVATE_KEY_OPERATION = 0xf0010a5
         , EAPResponse_SECRET = 0xf0010a6
         , DCT_11 = 0xf000abd
@@ -8707,7 +6435,6 @@ namespace AppFrameWork
         , CLR_DIGITAL_PING = 0xf001128
         , OPTX_Data_Packet = 0xdf
         , PP_TYPE_A_DIGITALPING = 0xf001129
-        , [PacketShortForm("PCH")] [System.ComponentModel.Description("Power control hold off")] [MessageLength(21.75)] _PCH_pkt = Power_Control_Hold_off
         , DEBUG_OPERATING_FREQUENCY = 0xf00112a
         , Fault_criteria_accept_KT = 0xf00098c
         , VoltageAndOperatingFrequency_QI13 = 0xf00112d
@@ -9322,7 +7049,6 @@ namespace AppFrameWork
         , IDENTIFICATION_DATA = 0xf000e04
         , Assertion_FORCE_RESPONSE_CHANGE = 0xf001382
         , MPP_ADC_END = 0xf000a74
-        , [PacketShortForm("CAL_CAPTURE")] [System.ComponentModel.Description("Calibration Capture")] [Header(0x96)] [MessageLength(0)] CAL_CAPTURE = CAL_Capture
         , RPP_ACK = 0xf001383
         , ProprietaryPacket1o = Proprietary_1o
         , Assertion_FOBLOCK = 0xf001384
@@ -9371,7 +7097,6 @@ namespace AppFrameWork
         , SRQ_FreqSelection = 0xf000c37
         , MPP_INIT = 0xf0013ae
         , REG_0x37 = 0xf000f52
-        , [PacketShortForm("EPT")] [System.ComponentModel.Description("End Power Transfer")] [MessageLength(21.75)] ENd_EPT = End_Power_Transfer
         , PTU_STATIC_RX_CAP = 0xf0013b0
         , MSG_PTXNFC = 0xf0009d1
         , PROP_DSR_POLL_Q_18_0 = 0xf0013b1
@@ -9603,21 +7328,12 @@ namespace AppFrameWork
         , [System.ComponentModel.Description("PROP/11")] Prop11 = 0xf001488
         , Prop_8_4 = 0xf001489
         , [System.ComponentModel.Description("PROP/AD")] Prop_AD = 0xf00148a
-        , [PacketShortForm("PROP/1e")] [System.ComponentModel.Description("PROP/1e")] [MessageLength(21.75)] BpkpGRQ = Proprietary_0x1E
         , SADT2 = 0xf001227
-        , [PacketShortForm("PROP/1o")] [System.ComponentModel.Description("PROP/1o")] [MessageLength(21.75)] BpkpFeedbackGRQ = Proprietary_0x1F
         , SADT1_1 = 0xf001223
-        , [PacketShortForm("PROP/2e")] [System.ComponentModel.Description("PROP/2e")] [MessageLength(27.25)] FodPropGRQ = Proprietary_0x2E
         , REQUEST_POWER = 0xdb
-        , [PacketShortForm("PROP/2o")] [System.ComponentModel.Description("PROP/2o")] [MessageLength(27.25)] FodPropFeedbackGRQ = Proprietary_0x2F
-        , [PacketShortForm("PROP/3")] [System.ComponentModel.Description("PROP/3")] [MessageLength(32.75)] AlertPropGRQ = Proprietary_0x3F
         , PPTPROP1_ATTACH = 0xf0012ca
-        , [PacketShortForm("PROP/4")] [System.ComponentModel.Description("PROP/4")] [MessageLength(38.25)] PropGRQ = Proprietary_0x4F
-        , [PacketShortForm("PROP/5")] [System.ComponentModel.Description("PROP/5")] [MessageLength(43.75)] PropFeedbackGRQ = Proprietary_0x5F
         , UnExpected_MSG = 0xf000ec8
-        , [PacketShortForm("PROP/6")] [System.ComponentModel.Description("PROP/6")] [MessageLength(49.25)] Prop_E2_GRQ = Proprietary_0x6F
         , Invalid_Checksum_Packet = 0xf000b6e
-        , [PacketShortForm("PROP/7")] [System.ComponentModel.Description("PROP/7")] [MessageLength(54.75)] Prop_E2_FeedbackGRQ = Proprietary_0x7F
         , CFGFB = 0xf00119c
         , ReservedPacket_E4 = 0xf001495
         , ReservedPacket_E5 = 0xf001496
@@ -9721,22 +7437,7 @@ namespace AppFrameWork
         , PTX_Model_Info = 0xf0014eb
         , FOD_DPLOSS_ACCY = 0xf0014ec
         , DisableProtoMessage = 0xf0014ed
-        , [System.ComponentModel.Description("Load Set Done")] [MessageLength(0)] LoadRampFinished = Load_Ramp_End
-        , [System.ComponentModel.Description("Load Set Done")] [MessageLength(0)] RampEndLoad = Load_Ramp_End
-        , [System.ComponentModel.Description("Load Set Done")] [MessageLength(0)] GE_t_LOAD_RAMP_END = Load_Ramp_End
-        , [System.ComponentModel.Description("Load Set Done")] [MessageLength(0)] eMPP_LoadRampEnd = Load_Ramp_End
         , XCE_Ideal = XCEIdeal
-        , [PacketShortForm("XCE")] [System.ComponentModel.Description("Extended Control Error")] [MessageLength(21.75)] Extended_Control_msg = Extended_Control_Error
-        , [System.ComponentModel.Description("Power Offset")] [MessageLength(0)] Power_Offset = MPP_FOD
-        , [System.ComponentModel.Description("MPP Parity Invert")] [MessageLength(0)] ASSERTION_PARITY_INVERT = MPP_Parity_Invert
-        , [System.ComponentModel.Description("MPP_Checksum_Invert")] [MessageLength(0)] xcef1_XCE_Checksum_Invert = MPP_Checksum_Invert
-        , [System.ComponentModel.Description("MPP Cloak Enter")] [MessageLength(0)] CLOAKTRANSITIONSTART = MPP_Cloak_Enter
-        , [System.ComponentModel.Description("MPP Cloak Exit")] [MessageLength(0)] UNCLOAK = MPP_Cloak_Exit
-        , [System.ComponentModel.Description("MPP_FCLK")] [MessageLength(0)] Measurement_clk_fre_var_msg = MPP_FCLK
-        , [System.ComponentModel.Description("Fop_DutyCycle")] [MessageLength(0)] FOP_CYCLE = Fop_DutyCycle
-        , [System.ComponentModel.Description("Dither")] [MessageLength(0)] QI_ASSERTION_DITHER_INFO = Dither
-        , [System.ComponentModel.Description("MPP XCE Stabilized")] [MessageLength(0)] Stabilization_Ideal = MPP_XCE_Stabilized
-        , [System.ComponentModel.Description("MPP XCE Stabilized")] [MessageLength(0)] XCE_STABLE = MPP_XCE_Stabilized
         , CALIBRATION_COMAND = 0xf00f100
         , RpTData = 0xf00f101
         , MPP_NegoPhase_EOLXCE = 0xf003001
@@ -9842,7 +7543,6 @@ namespace AppFrameWork
         , APPSPWR = 0xf00305e
         , ASSERTDETECTED = 0xf00305f
         , PHY_L_COIL1_VTG = CoilVoltage
-        , [System.ComponentModel.Description("Rectified Voltage Current")] [MessageLength(0)] Rectified_Voltage = Rectified_Volt_Current
         , _0xAB07 = 0xAB07
         , ASSR_UNPOWERED_TO_DETACH = 0xf003060
         , ASSSERS_HIGH = 0xf003061
@@ -9879,7 +7579,6 @@ namespace AppFrameWork
         , RP_DSR = 0xf003080
         , CoilVtgUpdatefmFWVal2 = 0xf003a03
         , FWProtocolAbsence = 0xf003a04
-        , [PacketShortForm("EPT")] [System.ComponentModel.Description("End Power Transfer")] [MessageLength(21.75)] End_power_transfer = End_Power_Transfer
         , AstMSG_CoilVoltageCheckPeriod = 0xf003b01
         , CFG_FWImageInstall = 0xf003a02
     };

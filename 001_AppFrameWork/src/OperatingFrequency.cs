@@ -14,8 +14,6 @@ namespace AppFrameWork
         None
         , Freq128KHZ = 43
         , OP_Freq_360kHz = OpFreq_360_kHz
-        , [Description("128kHz")] _128KHz = _128kHz
-        , [Description("128kHz")] _128khz = _128kHz
         , LOW_FREQ = 20
         , OP_Freq_128kHz = 29
         , OpFreq_113Khz = 32
@@ -25,7 +23,6 @@ namespace AppFrameWork
         , ASK = 9
         , e_100_kHz = 4
         , HIGH_FREQ = 19
-        , [Description("360kHz")] _360khz = _360kHz
         , Freq_80kHz = 49
         , Freq128kHz = 24
         , Frequency_Default = 22
@@ -61,10 +58,8 @@ namespace AppFrameWork
         , Khz128 = khz128
         , Freq_127_7 = 14
         , OpFreq_100_to_111_kHz = 53
-        , [Description("128kHz")] _128_kHz = _128kHz
         , Freq_360_kHz = Freq_360kHz
         , high = 7
-        , [Description("360kHz")] _360KHz = _360kHz
         , OP_FREQ_128 = 25
         , FSK = 8
         , MPP_128_To_360_kHz = 38

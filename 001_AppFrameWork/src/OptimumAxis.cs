@@ -7,7 +7,5 @@ namespace AppFrameWork
     {
         x_axis,
         y_axis
-        , X = x_axis
-        , Y = y_axis
     }
 }

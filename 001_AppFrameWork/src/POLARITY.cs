@@ -8,6 +8,5 @@ namespace AppFrameWork
         None, // None, for defualt option
         Positive,
         Negative
-        , POLARITY_NONE = None
     }
 }

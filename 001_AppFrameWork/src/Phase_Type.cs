@@ -9,478 +9,23 @@ namespace AppFrameWork
     {
         [Description("Reset phase")] [TestIDShortForm("Reset")] Reset_Phase = 0,
         [Description("Selection phase")] [TestIDShortForm("Selection")] Selection_Phase = 1,
-        [Description("Selection phase")]
-        [TestIDShortForm("Selection")]
-        PhaseType_Selection = Selection_Phase,
-        [Description("Selection phase")]
-        [TestIDShortForm("Selection")]
-        Selection = Selection_Phase,
-        [Description("Selection phase")]
-        [TestIDShortForm("Selection")]
-        PhaseSelectionPhase = Selection_Phase,
-        [Description("Selection phase")]
-        [TestIDShortForm("Selection")]
-        Selection_phase = Selection_Phase,
-        [Description("Selection phase")]
-        [TestIDShortForm("Selection")]
-        SELECTION = Selection_Phase,
-        [Description("Selection phase")]
-        [TestIDShortForm("Selection")]
-        SELECTION_PHASE = Selection_Phase,
         [Description("Ping phase")] [TestIDShortForm("Ping")] Ping_Phase = 2,
-        [Description("Ping phase")]
-        [TestIDShortForm("Ping")]
-        ping_phase = Ping_Phase,
-        [Description("Ping phase")]
-        [TestIDShortForm("Ping")]
-        Ping = Ping_Phase,
-        [Description("Ping phase")]
-        [TestIDShortForm("Ping")]
-        PING = Ping_Phase,
-        [Description("Ping phase")]
-        [TestIDShortForm("Ping")]
-        PING_PHASE = Ping_Phase,
-        [Description("Ping phase")]
-        [TestIDShortForm("Ping")]
-        PingPhase = Ping_Phase,
-        [Description("Ping phase")]
-        [TestIDShortForm("Ping")]
-        PingMsg = Ping_Phase,
-        [Description("Ping phase")]
-        [TestIDShortForm("Ping")]
-        ePing_Phase = Ping_Phase,
-        [Description("Ping phase")]
-        [TestIDShortForm("Ping")]
-        PhasePing = Ping_Phase,
-        [Description("Ping phase")]
-        [TestIDShortForm("Ping")]
-        Ping_phase = Ping_Phase,
-        [Description("Ping phase")]
-        [TestIDShortForm("Ping")]
-        ePing = Ping_Phase,
         [Description("ID and Config phase")] [TestIDShortForm("ID&CFG")] Identification_And_Configuration_Phase = 3,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Configuration = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ID_Config_Phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        CFG = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ID_CFG = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        IdentificationPhase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ID_Phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Identification = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Identification_and_configuration = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ID = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Identification_Phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Id_Config = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Id_and_config_phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Identification_and_Config = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Phase_Configuration = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ConfigPhase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        PhaseType_IdentificationConfiguration = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        IDENTIFICATION = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        IdentificationConfiguration = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Config = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Identification_and_Configuration = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ENUM_IDENT = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Identification_And_Config_Phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Identification_and_Configuration_Phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ID_phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        CONFIGURATION = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ConfigurationPhase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        eConfiguration = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Identification_phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Configuration_phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        configuration_phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        CONFIG = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        IdentificationAndConfigurationPhase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ID_Cfg = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        IDENTIFICATION_PHASE = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        PhaseType_Configuration = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        IDPhase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        PHASE_IDENTIFICATION = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Identification_Config = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        IdentificationConfigPhase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        id_phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        configuration = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Cfg = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        _Config = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        CFG_Phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        IDENTIFICATION_CONFIG = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        CfgPhase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ID_and_Configuration_phase = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        Identification_And_Configuration = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ID_Config = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        IdAndCfg = Identification_And_Configuration_Phase,
-        [Description("ID and Config phase")]
-        [TestIDShortForm("ID&CFG")]
-        ID_CONFIG = Identification_And_Configuration_Phase,
         [Description("PT phase")] [TestIDShortForm("PT")] Power_transfer_Phase = 4,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        POWERTRANSFERPHASE = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PT = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PowerTransfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        powertransfer = PowerTransfer,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        POWER_TRANSFER = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PTphase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PTPhase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        Power_Transfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        POWERTRANSFER = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        Power_transfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        Power_Transfer_Phase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PowTransPhase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        Power_Transfer_phase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        Phase_Power_Transfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        ePower_Transfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        ePT_Phase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PHASE_POWER_TRANSFER = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        Pow_TransferPhase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PhaseType_PowerTransfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        ePwrTransfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        ENUM_PT = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PhasePowerTransfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PowerTransfer_Phase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PWR_TRANSFER_PHASE = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        Phase_Type_Power_Transfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        POWER_TRANSFER_PHASE = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        power_transfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        Power__Transfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        POWER_TRANSFERPHASE = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PT_PHASE = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        Powertransfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        Phase_PowerTransfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        power_transfer_phase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PowerTrans = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PwrTransfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PT_phase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        powerTransfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        TYPE_PowerTransfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        powerTransfer_phase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        powerTransferPhase = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        Pwr_Transfer = Power_transfer_Phase,
-        [Description("PT phase")]
-        [TestIDShortForm("PT")]
-        PT_Phase = Power_transfer_Phase,
         [Description("Negotiation phase")] [TestIDShortForm("Nego")] Negotiation_phase = 5,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        Nego = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        NegotiationPhase = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        Negotiation = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        NEGOTIATION = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        Negotiationphase = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        Neg = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        Negotiation_Phase = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        Neg_Phase = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        Negotiate = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        eNeg_Phase = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        PhaseType_Negotiation = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        eTypeNeg = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        NEGO_PHASE = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        NEGOTIATE = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        NEG = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        NEGOTIATION_PHASE = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        Phase_Negotiation = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        PhaseNegotiation = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        PHASE_NEGOTIATION = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        eNegotiation = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        NegoPhase = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        PhaseType_NEG = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        NegPhase = Negotiation_phase,
-        [Description("Negotiation phase")]
-        [TestIDShortForm("Nego")]
-        NEG_phase = Negotiation_phase,
         [Description("Calibration phase")] [TestIDShortForm("Calib")] Calibration_Phase = 6,
-        [Description("Calibration phase")]
-        [TestIDShortForm("Calib")]
-        Calibration = Calibration_Phase,
-        [Description("Calibration phase")]
-        [TestIDShortForm("Calib")]
-        eCalib_Phase = Calibration_Phase,
-        [Description("Calibration phase")]
-        [TestIDShortForm("Calib")]
-        Cal = Calibration_Phase,
-        [Description("Calibration phase")]
-        [TestIDShortForm("Calib")]
-        Phase_Calibration = Calibration_Phase,
-        [Description("Calibration phase")]
-        [TestIDShortForm("Calib")]
-        calibration_phase = Calibration_Phase,
-        [Description("Calibration phase")]
-        [TestIDShortForm("Calib")]
-        CALIBRATION_PHASE = Calibration_Phase,
         [Description("Renegotiation phase")] [TestIDShortForm("ReNeg")] Renegotiation_phase = 7,
-        [Description("Renegotiation phase")]
-        [TestIDShortForm("ReNeg")]
-        Renego = Renegotiation_phase,
-        [Description("Renegotiation phase")]
-        [TestIDShortForm("ReNeg")]
-        RENEGOTIATION = Renegotiation_phase,
-        [Description("Renegotiation phase")]
-        [TestIDShortForm("ReNeg")]
-        Reneg = Renegotiation_phase,
-        [Description("Renegotiation phase")]
-        [TestIDShortForm("ReNeg")]
-        RenegPhase = Renegotiation_phase,
-        [Description("Renegotiation phase")]
-        [TestIDShortForm("ReNeg")]
-        renegotiation = Renegotiation_phase,
-        [Description("Renegotiation phase")]
-        [TestIDShortForm("ReNeg")]
-        Re_Negotiation_Phase = Renegotiation_phase,
         /// <summary>
         /// The short form "Shutdown" differs from the Description "Detach".
         /// </summary>
         [Description("Detach")] [TestIDShortForm("Shutdown")] Detach = 8,
-        [Description("Detach")]
-        [TestIDShortForm("Shutdown")]
-        DetachPhase = Detach,
-        [Description("Detach")]
-        [TestIDShortForm("Shutdown")]
-        DETACH = Detach,
-        [Description("Detach")]
-        [TestIDShortForm("Shutdown")]
-        PhaseType_Detach = Detach,
         /// <summary>
         /// Shares the short form "PT" with Power_transfer_Phase, so the short tag alone cannot tell
         /// these two phases apart.
         /// </summary>
         [Description("MPP PT phase")] [TestIDShortForm("PT")] MPP_Power_transfer_phase = 9,
-        [Description("MPP PT phase")]
-        [TestIDShortForm("PT")]
-        MPP_PT = MPP_Power_transfer_phase,
-        [Description("MPP PT phase")]
-        [TestIDShortForm("PT")]
-        MPP_Power_Transfer = MPP_Power_transfer_phase,
         [Description("cloak phase")] [TestIDShortForm("Cloak")] Cloak_Phase = 10,
-        [Description("cloak phase")]
-        [TestIDShortForm("Cloak")]
-        Cloak = Cloak_Phase,
         [Description("Unknown")] [TestIDShortForm("Unknown")] Unknown = 11
-        , [Description("ID and Config phase")] [TestIDShortForm("ID&CFG")] Convs = Identification_And_Configuration_Phase
-        , [Description("ID and Config phase")] [TestIDShortForm("ID&CFG")] Configuration_Phase = Identification_And_Configuration_Phase
         , NonFODDeviceid = 13
         , MPP_Neg_PT = 14
         , MPP_CloakPhase = 15
@@ -489,8 +34,6 @@ namespace AppFrameWork
         , QI_NEGOTIATION_PHASE = QI_NEG
         , QiNegotiationPhase = QI_NEG
         , QINegotiationPhase = QI_NEG
-        , [Description("Calibration phase")] [TestIDShortForm("Calib")] Calibration_phase = Calibration_Phase
-        , [Description("Calibration phase")] [TestIDShortForm("Calib")] CalibrationPhase = Calibration_Phase
         , QI_PHASE_NEGO = QI_NEG
         , RPT = 38
         , Select = SelectPhase
@@ -506,15 +49,12 @@ namespace AppFrameWork
         , Control = Control_Phase
         , ControlPhase = Control_Phase
         , Mpp_128_K = 24
-        , [Description("cloak phase")] [TestIDShortForm("Cloak")] CloakPhase = Cloak_Phase
         , FM_CFG = 27
         , TYPE_H_POWER_TRANSFER = 35
         , PTMaxLoad = 28
         , InsufficientPowerPhase = 30
-        , [Description("PT phase")] [TestIDShortForm("PT")] PowerTransferPhase = Power_transfer_Phase
         , PLAP_RPP = 206
         , Prnt1 = 32
-        , [Description("MPP PT phase")] [TestIDShortForm("PT")] MPP_PowerTransfer = MPP_Power_transfer_phase
         , PT_360 = 33
         , Calibration_Start = 813
         , MPP_STD_FiftyPercentDutyCycle = 63
@@ -533,7 +73,6 @@ namespace AppFrameWork
         , Stabilized_Hold = 149
         , PT_Phase_360 = PT_360
         , S_428KHz = 56
-        , [Description("Negotiation phase")] [TestIDShortForm("Nego")] negotiation = Negotiation_phase
         , Null = 89
         , Detach_AfterEOP = 44
         , IDandCfg = IDandConfig
@@ -616,7 +155,6 @@ namespace AppFrameWork
         , PowerRemoval = 167
         , NonCompliantData = 489
         , FOD = 155
-        , [Description("Selection phase")] [TestIDShortForm("Selection")] SelectionPhase = Selection_Phase
         , QI_PHASE_PT = 59
         , Phase0 = 215
         , MPP_Power_Transfer_360KHz_LoadStability = 162
@@ -644,7 +182,6 @@ namespace AppFrameWork
         , PT_360kHz = 172
         , ReceivedPowerAdjustmentPhase = 127
         , Power_transfer_MPP = Power_Transfer_MPP
-        , [Description("Negotiation phase")] [TestIDShortForm("Nego")] PhaseTypeNeg = Negotiation_phase
         , Power_Transfer_Phase_4 = PowerTransferPhaseType_4
         , Phase_Power_Removal = PowerRemoval
         , PT_InpowerTisk = 83
@@ -700,17 +237,14 @@ namespace AppFrameWork
         , DET_PHASE_8 = 245
         , QiSelectionPhase = 211
         , MaxPowerPhase = 831
-        , [Description("Calibration phase")] [TestIDShortForm("Calib")] CALIBRATION = Calibration_Phase
         , Neg_DoP_Illegal_Phase = 106
         , PHASE4 = Phase_4
         , WPT_TC_PTP = 391
-        , [Description("cloak phase")] [TestIDShortForm("Cloak")] CLOAK_PHASE = Cloak_Phase
         , QI_EPP_3 = 284
         , PHASE1 = PHASE_1
         , Phase_Communications = 98
         , Power_Removal = PowerRemoval
         , NgtnPhase = 557
-        , [Description("cloak phase")] [TestIDShortForm("Cloak")] cloak = Cloak_Phase
         , Control_Error = ControlError
         , Full_Power = 39
         , EndPowerTransfer = End_PowerTransfer
@@ -872,7 +406,6 @@ namespace AppFrameWork
         , CommandPhase = Command
         , LowPowerPhase = 289
         , POWER_CONTROL = Power_Control
-        , [Description("Negotiation phase")] [TestIDShortForm("Nego")] NEGO = Negotiation_phase
         , DigitalPingPhase = Digital_Ping
         , None = Null
         , PT_DETACH = 154
@@ -961,7 +494,6 @@ namespace AppFrameWork
         , powerOffset_phase = 669
         , tag_PingPhase = 532
         , PingAndCFGFull = 778
-        , [Description("MPP PT phase")] [TestIDShortForm("PT")] MPP_POWER_TRANSFER = MPP_Power_transfer_phase
         , BSUT_WPC = 217
         , PTtoTRconfig = 392
         , PTPhaseIncmpt = 556
@@ -980,7 +512,6 @@ namespace AppFrameWork
         , SSapInitialPing = 494
         , Configuration_Ph = 791
         , Authentication_Phase = AUTHENTICATION
-        , [Description("cloak phase")] [TestIDShortForm("Cloak")] CLOAK = Cloak_Phase
         , FT = 815
         , OperatingFre_Calibration_SS_Ping = 737
         , PTx_Analog_Ping = 353
@@ -1014,11 +545,9 @@ namespace AppFrameWork
         , CDP_delay = 474
         , QI_TPT_DETACH_PHASE_DETACH = 685
         , Monitoring = 425
-        , [Description("Detach")] [TestIDShortForm("Shutdown")] Phase_Detach = Detach
         , Power_Transmit = 645
         , Any_Phase = 797
         , Power_tranfser = 695
-        , [Description("ID and Config phase")] [TestIDShortForm("ID&CFG")] ID_CONFIG_PHASE = Identification_And_Configuration_Phase
         , TP = 428
         , PPM = 718
         , PowerTransfer_P9_1 = 257
@@ -1047,7 +576,6 @@ namespace AppFrameWork
         , Power_Save = Power_Save_Phase
         , Digital_Ping = 130
         , Removal = 581
-        , [Description("ID and Config phase")] [TestIDShortForm("ID&CFG")] IdentificationAndConfiguration = Identification_And_Configuration_Phase
         , QI_Identification = 122
         , Active_Power_Transfer = 459
         , NP_RP0 = 264
@@ -1064,8 +592,6 @@ namespace AppFrameWork
         , PTX_CPX_POW = 452
         , GetConfiguration_Phase = 638
         , ModulationPhase = 570
-        , [Description("Unknown")] [TestIDShortForm("Unknown")] unknown_phase = Unknown
-        , [Description("Calibration phase")] [TestIDShortForm("Calib")] calibration = Calibration_Phase
         , OPERATING = 653
         , IllegalPacket = Illegal
         , PowerIdentification = 787
@@ -1146,7 +672,6 @@ namespace AppFrameWork
         , Adapt_Phase = 826
         , CAPABILITIES = 508
         , BSUT_data_IO_xfers = 410
-        , [Description("MPP PT phase")] [TestIDShortForm("PT")] MPP_PowerTransferPhase = MPP_Power_transfer_phase
         , QI_PHASE_3 = 690
         , PowerMaintainingPhase = 609
         , ManualPing = 578
@@ -1223,7 +748,6 @@ namespace AppFrameWork
         , BSUT_Termination_state = 411
         , ExplicitPowerControl = 545
         , InitilizationAndPowerTrasferPhase = 449
-        , [Description("Renegotiation phase")] [TestIDShortForm("ReNeg")] Renegotiation = Renegotiation_phase
         , REPinghPhase = 590
         , PTXPOWER = 454
         , Calibration_and_Power_Transfer = 832
@@ -1243,7 +767,6 @@ namespace AppFrameWork
         , ItemizedEndPower = 399
         , _07 = 416
         , PT_2_Contract = 760
-        , [Description("Unknown")] [TestIDShortForm("Unknown")] PhaseTypeUnknown = Unknown
         , Test = TEST
         , SSp_V1_0 = 422
         , PreConfiguration = 447
@@ -1303,7 +826,6 @@ namespace AppFrameWork
         , ConnRes_or_CarrNego = 647
         , ce_Termination = 436
         , SIGNAL = 770
-        , [Description("ID and Config phase")] [TestIDShortForm("ID&CFG")] Identification_Configuration = Identification_And_Configuration_Phase
         , MPP360kHzPingPhase = 622
         , PRx_Auth_Cloak_Ping = 774
         , FaultDetection = 540
@@ -1342,7 +864,6 @@ namespace AppFrameWork
         , NegPhaseFBPkts = 321
         , QI_POWER_TRANSFER = QI_PHASE_PT
         , Guarded_phase = 634
-        , [Description("MPP PT phase")] [TestIDShortForm("PT")] MPP_PT_Phase = MPP_Power_transfer_phase
         , PhaseType_RP = 601
         , Pre_Regulation_Phase = 757
         , STATE_TRANSITION_EVENT_BSUT_READY = 333
@@ -1384,7 +905,6 @@ namespace AppFrameWork
         , powerTransferEPTidentification = 706
         , PTx_Power_Transfer_Phase = PTx_Power_Transfer
         , Removal_of_Power = 413
-        , [Description("Renegotiation phase")] [TestIDShortForm("ReNeg")] RenegotiationPhase = Renegotiation_phase
         , ReTurn = 445
         , Null_Power_Phase = 724
         , WndwAftrCNTY = 296
@@ -1467,7 +987,6 @@ namespace AppFrameWork
         , PT_TPR_CommunicationAt128kHz = 491
         , Tx_XCE_PR = 551
         , FixedPowerTransferPhase = 670
-        , [Description("Renegotiation phase")] [TestIDShortForm("ReNeg")] Renegotiation_Phase = Renegotiation_phase
         , REQ_ACK = 620
         , Ph_6_Termination = 340
         , Tdeselect = 579

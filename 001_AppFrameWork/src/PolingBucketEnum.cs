@@ -30,6 +30,5 @@ namespace AppFrameWork
         , FirmwareUpgradeStatus = 22
         , PowerXferStatus = 23
         , TestModeStatus = 24
-        , AdditionalInformation = AdditionalInfo
     }
 }

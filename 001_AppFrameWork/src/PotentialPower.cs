@@ -17,8 +17,6 @@ namespace AppFrameWork
 
         [Description("<8W")] [DefaultValue(7)] _Lessthan8W = 2,
         [Description(">=8W")] [DefaultValue(8)] _GreaterthanandEqualto8W = 3,
-        [Description(">=8W")] [DefaultValue(8)] _8W = _GreaterthanandEqualto8W,
-        [Description(">=8W")] [DefaultValue(8)] w8 = _GreaterthanandEqualto8W,
 
         [Description("<12W")] [DefaultValue(11)]
         _Lessthan12W = 4,

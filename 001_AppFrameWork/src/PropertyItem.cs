@@ -8,34 +8,13 @@ namespace AppFrameWork
     public enum PropertyItem
     {
         CS_LicenseList,
-        LicInfo = CS_LicenseList,
-        LIC_SERIAL_NOS = CS_LicenseList,
-        LicenseInfo = CS_LicenseList,
         CS_C3IpAddress,
-        IpAddress = CS_C3IpAddress,
-        QI_IP_ADDRESS = CS_C3IpAddress,
-        IP_ADDRESS_NAME = CS_C3IpAddress,
         CS_C3PortNumber,
-        PowerConfigString = CS_C3PortNumber,
-        QI_PORT_ADDRESS = CS_C3PortNumber,
         CS_TesterStatus,
-        Connected = CS_TesterStatus,
-        C3_HW_CONN_STAUS = CS_TesterStatus,
-        BOARD_CONNECTED = CS_TesterStatus,
-        HWConnectionStatus = CS_TesterStatus,
         CS_FirmwareVersion,
-        Firmware = CS_FirmwareVersion,
-        C3_FW_VERSION = CS_FirmwareVersion,
-        FirmwareVersion = CS_FirmwareVersion,
         CS_SerialNumber,
-        SerialNo = CS_SerialNumber,
-        C3_SERIAL_NO = CS_SerialNumber,
-        SerialNumber = CS_SerialNumber,
         CS_IPConfigType,
-        IP_ADDRESS_TYPE = CS_IPConfigType,
-        ConfigIPMethod = CS_IPConfigType,
         CS_IPAddressHistory,
-        LastIps = CS_IPAddressHistory,
         RG_ReportSaveLocation,
         RG_Manufacturer,
         RG_Model_Number,
@@ -51,11 +30,8 @@ namespace AppFrameWork
         TC_MOI_Certification,
         P_TemperatureValues,
         C3_CalibrationData,
-        CalibStartDT = C3_CalibrationData,
         C3TesterStatus,
         C3_CalibrationDueData,
-        CalibEndDT = C3_CalibrationDueData,
-        CALIBRATION_DUE = C3_CalibrationDueData,
         SOURCETYPE,
         LANE0_FILE,
         CC_LINE_CHANNEL,
@@ -70,79 +46,49 @@ namespace AppFrameWork
         PROP_NOISEFLOOR_VALUE,
         ETHERNET_BUFFER_SIZE,
         DEBUG_LOG_READ_COMMAND,
-        SYS_PROP_DEBUG_EN_RECV_I2C = DEBUG_LOG_READ_COMMAND,
         DEBUG_LOG_WRITE_COMMAND,
-        SYS_PROP_DEBUG_EN_SEND_I2C = DEBUG_LOG_WRITE_COMMAND,
         DEBUG_LOG_RAW_LSADC_DATA,
-        SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_RAW = DEBUG_LOG_RAW_LSADC_DATA,
         DEBUG_LOG_READ_COMMAND_QIPACKETS,
-        SYS_PROP_DEBUG_EN_RCV_BMC_PKTS = DEBUG_LOG_READ_COMMAND_QIPACKETS,
         COIL_Subsample,
-        SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_COIL_SUBSAMPLE = COIL_Subsample,
         RECTIFIED_Subsample,
-        SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_RECT_SUBSAMPLE = RECTIFIED_Subsample,
         DEBUG_LOG_RTDM_DATA_COIL,
-        SYS_PROP_DEBUG_COIL_FEM_LOG_FLAG = DEBUG_LOG_RTDM_DATA_COIL,
         DEBUG_LOG_RTDM_DATA_RECT,
-        SYS_PROP_DEBUG_RECT_FEM_LOG_FLAG = DEBUG_LOG_RTDM_DATA_RECT,
         IsValidCalibrationData,
         DEBUG_RTDM_SELFDIAGNOSIS,
-        SYS_PROP_DEBUG_DSP_LOG_FLAG = DEBUG_RTDM_SELFDIAGNOSIS,
         DEBUG_LOG_RTDM_DATA,
-        SYS_PROP_DEBUG_LOG_FLAG = DEBUG_LOG_RTDM_DATA,
         DEBUG_LOG_CC_LINE_DATA,
-        SYS_PROP_DEBUG_PACKET_DECODER_LOG_FLAG = DEBUG_LOG_CC_LINE_DATA,
         WRITE_TIME_DELAY,
-        SYS_PROP_DEBUG_I2C_WRITE_TIME_DELAY_mS = WRITE_TIME_DELAY,
         READ_TIME_DELAY,
-        SYS_PROP_DEBUG_I2C_READ_TIME_DELAY_mS = READ_TIME_DELAY,
         STREAM_BUFFER_SIZE,
         DUT_SerialNumber,
         CUSTOM_MODE_ENABLE,
         ELoadandPPSVersion,
         DEBUG_PLOT_DATA_TO_BROWSER,
-        PLOTCONTROL_ENABLEDEBUG = DEBUG_PLOT_DATA_TO_BROWSER,
         DEBUG_SIGNALSTRENGTH_VALUE,
-        GUI_Debug_Value = DEBUG_SIGNALSTRENGTH_VALUE,
         ENABLE_POPUP,
-        LogRPTable_popUp = ENABLE_POPUP,
         BPP_124,
         Enable_Load_CC_Mode,
         ShortFixtureFWVersion,
         FOD_RPP_Disable,
-        RPPBitDisable = FOD_RPP_Disable,
         FOD_RPP_Start,
-        RPPStartMin_mW = FOD_RPP_Start,
         FOD_RPP_Start_Positive_Negative,
-        RPPStartMin_Positive_Negative = FOD_RPP_Start_Positive_Negative,
         FOD_RPP_Stop,
-        RPPStoptMax_mW = FOD_RPP_Stop,
         FOD_RPP_Stop_Positive_Negative,
-        RPPStopMin_Positive_Negative = FOD_RPP_Stop_Positive_Negative,
         Enable_CustomMode_Retry,
-        ConfigureRetryControl = Enable_CustomMode_Retry,
         Enable_Masked_Packets,
-        Enable_Masking_packets = Enable_Masked_Packets,
         Enable_Delta_P,
         Enable_LoadinPTphase,
-        Custom_Load_Change_During_PT_Phase = Enable_LoadinPTphase,
         Skip_Validation,
-        Skip_negotiation = Skip_Validation,
         InvalidTimeStampLogCompleteData,
         Enable_LossTable,
         Enable_Maximum_Power,
-        Enable_MaxpowerProp = Enable_Maximum_Power,
         Enable_Guaranteed_Power,
         Enable_AuthenticationMsg_Log,
-        Enable_AuthMsgLog = Enable_AuthenticationMsg_Log,
         Enable_Calibration_Assertions,
         Enable_UnitTest_Data,
-        Enable_UnitTestCaseData = Enable_UnitTest_Data,
         Disable_CalibrationPhase_Timeout,
         Enable_AutoCoilDetect,
-        Enable_Auto_Coil_Detection = Enable_AutoCoilDetect,
         Enable_256CyclesFopAssertion,
-        EnableFOP256Cycles = Enable_256CyclesFopAssertion,
         Disable_DebugSWdispaly,
         Eye_DataCapture_Size_InMB,
         UnknownPacketToBeDisplayed,
@@ -178,8 +124,6 @@ namespace AppFrameWork
         EnableVCTXonComplianceTest,
         EnableDecode_DMA3_Data
         , LCDDisplayPSUnSignPSSStatus = 256
-        , DUTserialNumber = DUT_SerialNumber
-        , EnableLossTable = Enable_LossTable
         , MessageBoxResponse = C3_BB_FW_VERSION
         , ShortFWversion = 117
         , BMCSerial = 118
@@ -207,10 +151,7 @@ namespace AppFrameWork
         , DisableCQbit = 393
         , DUTRemarks = 133
         , EXERCISER_CFG_WRITE_CONFIRM = 159
-        , Calibration_Date = CalibrationDate
         , C3_DATA_AVAILABILE = 164
-        , CalibrationDate = C3_CalibrationData
-        , CALIBRATION_DATE = CalibrationDate
         , ThermistorPlacementOutsideDUTEnable = 270
         , C3_BB_FW_VERSION = 169
         , READ_SHORT_FIXTURE_FW_VERSION = 170
@@ -242,7 +183,6 @@ namespace AppFrameWork
         , FODLoadControlEnabled = 198
         , IS_THERMOMUX_ENABLED = 199
         , TemperatureStreamEnable = 200
-        , HwEloadFwVersion = ELoadandPPSVersion
         , BOARD_FWMODE = 205
         , MAC_Address = 207
         , MACAddress = MAC_Address
@@ -257,7 +197,6 @@ namespace AppFrameWork
         , BOARD_SITE_CONNECTED = 219
         , ThermalCutOffTemp = 221
         , LastCalibrationDate = 222
-        , Enable_GuaranteedPower = Enable_Guaranteed_Power
         , Temp_Downsample8_PoolSuccess = 262
         , TesterEmail = 137
         , _TGU_TPR_16bit_ID_ReceivedPower_Enabled = 253
@@ -318,7 +257,6 @@ namespace AppFrameWork
         , Only_ThermomuxDevMode = 284
         , RetainValues = 269
         , TotalFramSlot = 237
-        , LastUserSelectedQIAppMode = TC_MOI_Certification
         , CleanfoodPower = 286
         , SelectedThermoChannels = 287
         , QI_APP_MODE = 288
@@ -329,7 +267,6 @@ namespace AppFrameWork
         , ASK_SignalAnalyzer_EnableTuningMode = 294
         , SaveCSVLogData = 296
         , isCommonChkReq = 297
-        , PRx_Accuracy = PRxLoadLimitTolInPercentage
         , TMeasured_To_Excel = 332
         , IsCaptureTrace = 299
         , KeepTheGrlEyeInfoTraceFileAfterTest = 300
@@ -341,7 +278,6 @@ namespace AppFrameWork
         , tpt_sent_digital_ping = 321
         , StoreReferenceData = 322
         , IsCsvReq = 323
-        , DUTVersion = CS_FirmwareVersion
         , RPP_CALIBRATION_TIMEOUT = 232
         , isCsvReq = IsCsvReq
         , ApproachToValidatePacketData = 324
@@ -352,7 +288,6 @@ namespace AppFrameWork
         , TrgRegulationSettingswitch = 402
         , DevMode = 329
         , qaModeTest = 331
-        , DisableCalibrationPhaseTimeOut = Disable_CalibrationPhase_Timeout
         , dOscillationswing = 177
         , EnableOCPp = 334
         , PTM_PPS_Version = 335
@@ -442,7 +377,6 @@ namespace AppFrameWork
         , TPTReportOpenStatus = 427
         , UseHW_C3_forMPP = 301
         , IsInformationMode = 451
-        , CertificationFilter = TC_MOI_Certification
         , EnableMCEditMode = 429
         , Create_Reference_Data_File = 431
         , IsV2 = 432
@@ -460,9 +394,6 @@ namespace AppFrameWork
         , SaveCurrentMeasure = 441
         , ENABLE_LOGGER_FEATURE = 442
         , GFOPointsCount = 443
-        , ChipVersion = ELoadandPPSVersion
-        , DeviceId = CS_SerialNumber
-        , CalibrationExpiryDate = C3_CalibrationDueData
         , TestLabLocation = 139
         , HiddePacketinHTML = 447
         , BundleSelectedAppMode = 448

@@ -25,8 +25,6 @@ namespace AppFrameWork
         [ValmedexNoticeNumber("241203-1")] Valmedex_241203_1_PRX_PDX_GPX_002 = 8,
         [ValmedexNoticeNumber("241202-1")] Valmedex_241202_1_PRX_CPX_CFG_S03_XID_001 = 9,
         [ValmedexNoticeNumber("250617-1")] Valmedex_250617_1 = 10,
-        [ValmedexNoticeNumber("250617-1")]
-        VALMEDEX_250617_1 = Valmedex_250617_1,
         [ValmedexNoticeNumber("221221-1")] Valmedex_221221_1 = 11,
         [ValmedexNoticeNumber("240627-1")] Valmedex_240627_1 = 12,
         [ValmedexNoticeNumber("250624-1_C3_TPR")] Valmedex_205624_1_PTX_CPX_PNG_VMC = 13,

@@ -182,9 +182,6 @@ namespace AppFrameWork
         /// None takes the next value, 2.
         /// </summary>
         None
-        , NONE = None
-        , [Description("Power Cycle Controller")] User = PowerCycleC3
-        , [Description("Reset Controller")] Reset_Tester = ResetFirmware
     }
 
     /// <summary>
@@ -260,10 +257,8 @@ namespace AppFrameWork
         , FIXED = Fixed
         , constant = Constant
         , Manual = 59
-        , CCMode = CC_Mode
         , Regulation = 97
         , Static = STATIC
-        , CCmode = CC_Mode
         , Ohms = 84
         , LoadMode_Extended = 18
         , Pulse = 104
@@ -313,14 +308,10 @@ namespace AppFrameWork
         , Resistive = 8
         , Resistive_mA = 91
         , eConstantCurrent = Constant_Current
-        , CR = CR_Mode
         , CTRL_ERROR = 83
         , ManualMode = Manual
         , eNone = 25
-        , CV = CV_Mode
         , ACSFloodLoad = 45
-        , CP = CP_Mode
-        , CC = CC_Mode
         , Reduced = 64
         , ConstantImpedenceValue = 23
         , Detach = 62
@@ -506,7 +497,6 @@ namespace AppFrameWork
         User_Action = 6,
         NONE = 7
         , Load_Ramp_Complete = 8
-        , None = NONE
         , XCE_IDEAL = 9
         , MppDetection = 10
     }
@@ -721,12 +711,10 @@ namespace AppFrameWork
         , EPP_WO_COMM_PTx = 92
         , Extended_Power = 47
         , ExtendedPower = Extended_Power
-        , [Description("None")] none = NONE
         , WAX = 147
         , Capripower = 105
         , MOB = 96
         , EPP5_EPP10 = 76
-        , [Description("None")] None = NONE
         , PRx_V1_3 = 152
         , ProFile_MPP_EPT25W__EPP = 12
         , ePP_PTx_MP = 103
@@ -737,7 +725,6 @@ namespace AppFrameWork
         , L1_PT_HPP = 55
         , BrivatraDut_PDU = 168
         , PTX15WBPP = 82
-        , [Description("EPP")] eEpp = EPP
         , PRMC_Profile = 28
         , Resonant_MPP = 173
         , UPP_TX = 59
@@ -750,7 +737,6 @@ namespace AppFrameWork
         , BSUT_Profile_MP_Ax4W = 65
         , Full_MPP_Profile = 19
         , _15W_ = Profile15W
-        , [Description("EPP")] Epp = EPP
         , ExtendedProfile_15W = 78
         , Profile15W = 114
         , WAW = 150
@@ -767,7 +753,6 @@ namespace AppFrameWork
         , MP = 43
         , DMB16 = 20
         , CTX_FINGERPRINT_L = 175
-        , [Description("BPP")] BPPProfile = BPP
         , HEAT_TX = 95
         , Standard_Power_Profile = 128
         , TV = 121
@@ -788,14 +773,12 @@ namespace AppFrameWork
         , qi_spec = 18
         , Profile_BPP_PTx_5W_9VDC = 164
         , MPP_QUAVILOR_CDMA = 140
-        , [Description("EPP5")] Epp5 = EPP5
         , BSUT_Medium_Power = 39
         , Power25W = 183
         , EXTENDED_POWER_PROFILE = Extended_Power
         , Wireless_Source = 42
         , EPP_5W = 23
         , Power50W = 185
-        , [Description("EPP")] EPPProfile = EPP
         , RXHP_DelGT = 158
         , EPP10 = 77
         , MLTx = 62
@@ -830,7 +813,6 @@ namespace AppFrameWork
         , BASE_DUT_PROFILE = Base
         , Power5W = 182
         , BasePowerProfile = Base_Power_Profile
-        , [Description("MPP")] MPPProfile = MPP
         , ALLPOWERPROFILE = 186
         , Base_Profile = Base
         , BPPBSUT = 36
@@ -908,8 +890,6 @@ namespace AppFrameWork
     public enum CustomModeVersion
     {
         [Description("V_1.2.4")]
-        v1_2_4 = V_1_2_4,
-        [Description("V_1.2.4")]
         V_1_2_4 = 0,
         [Description("V_1.3")]
         V_1_3,
@@ -945,40 +925,18 @@ namespace AppFrameWork
         APP25,
         [Description("V_2.3.1")]
         V_2_3_1,
-        [Description("V_1.3")]
-        v1_3 = V_1_3,
         Custom_V16_Version = 18,
         V_2_2_15W_25W_BPPPS = 19,
         V_2_1_App = 20,
         V_2_2_15W_BPPPS = 21,
-        [Description("V_2.1")]
-        V_2_1_EPP = V_2_1,
         Customrev1x = 23,
         Custom_156 = 24,
         Custom_19 = 25,
         Custom_219 = 26,
         Custom_172 = 27,
         Custom_227 = 28,
-        [Description("V_1.2.4")]
-        Ver1_2_4 = V_1_2_4,
-        [Description("V_1.3.3")]
-        Ver1_3_3_LongQual = V_1_3_3,
-        [Description("V_1.3")]
-        Ver1_3 = V_1_3,
-        [Description("MPP")]
-        MPP_PTx = MPP,
         MPP_PRx = 33,
         MPE_PRx = 34,
-        [Description("V_2.0.0")]
-        Ver2_0_0 = V_2_0_0,
-        [Description("V_2.0.1")]
-        Ver2_0_1 = V_2_0_1,
-        [Description("V_2.1")]
-        Ver2_1 = V_2_1,
-        [Description("Technology Development")]
-        MPE_PTx = Technology_Development,
-        [Description("V_2.3.1")]
-        Ver2_3_1 = V_2_3_1,
         V_1_2_1 = 40,
         V_1_2_2 = 41,
         V_1_3_0_Ver = 42,
@@ -988,8 +946,6 @@ namespace AppFrameWork
         V1_3_1_ExtendedV3 = 46,
         V1_3_1_ExtendedMPP = 47,
         TPR = 48,
-        [Description("V_2.0.0")]
-        V_200 = V_2_0_0,
         None = 49,
         Standard = 50,
         Custom1_0 = 51,
@@ -1101,7 +1057,6 @@ namespace AppFrameWork
         , OperatingFrequency = 0x93
         , RectifiedPower = 0x94
         , RectifiedVoltage = 0x95
-        , NONE = None
         , DieTemperature = 0x96
         , ClearError = 0x97
         , LoadRelease = 0x98
@@ -1164,7 +1119,6 @@ namespace AppFrameWork
         Cycle_256,
         Cycle_128,
         Cycles_64
-        , CYCLES_FSK_NONE = None
     }
 
     public enum FOMessageType
@@ -1206,14 +1160,10 @@ namespace AppFrameWork
         CHS = 0x06,
         [PacketShortForm("GET/kest")]
         KEST = 0x07,
-        [PacketShortForm("GET/kest")]
-        ESTIMATED_K = KEST,
         [PacketShortForm("GET/err")]
         ERR = 0x09,
         [PacketShortForm("GET/modecap")]
         MODECAP = 0x0A,
-        [PacketShortForm("GET/modecap")]
-        POWER_CAP = MODECAP,
         [PacketShortForm("GET/modexcap")]
         MODEXCAP = 0x0B,
         [PacketShortForm("GET/matedq_res")]

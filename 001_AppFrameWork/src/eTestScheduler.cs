@@ -45,8 +45,6 @@ namespace AppFrameWork
         [Description("CatI")]
         CatI,
         None
-        , NONE = None
-        , [Description("Beta")] Beta = BetaVersion
         , NoMessage = 13
         , HostOnly = 14
         , UnKnown = 15

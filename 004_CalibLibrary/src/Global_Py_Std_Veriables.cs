@@ -21,7 +21,6 @@ namespace CalibLibrary
         Som,
         Short_Fixture,
         C3_Coil
-        , MPP_TPR = VSB /* the MP boards' system data sits in the vendor-specific board's FRAM */
     }
     /// <summary>
     /// Public Enum for selecting REV1 or REV2 Boards

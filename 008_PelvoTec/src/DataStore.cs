@@ -28,9 +28,9 @@ namespace PelvoTec
         private List<int> _ChannelList = null;
 
         private bool MinTimeSacleUpdated = false;
-        public HostState SignalLoadstate = HostState.Busy;
+        public HostState SignalLoadstate = HostState.BUSY;
 
-        public HostState CClinePktLoadstate = HostState.Busy;
+        public HostState CClinePktLoadstate = HostState.BUSY;
         #endregion
 
         #region Public Methods
@@ -43,7 +43,7 @@ namespace PelvoTec
             {
                 if (!FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable)
                 {
-                    if (FWAppObj.FWHost.HostState == HostState.Busy)
+                    if (FWAppObj.FWHost.HostState == HostState.BUSY)
                         return _ChannelList;
 
                     _ChannelList = _chData.Keys.ToList();
@@ -862,16 +862,16 @@ namespace PelvoTec
             try
             {
 
-                SignalLoadstate = HostState.Busy;
-                CClinePktLoadstate = HostState.Busy;
+                SignalLoadstate = HostState.BUSY;
+                CClinePktLoadstate = HostState.BUSY;
                 errorMsg = "SUCCESS";
                 m_StopAddPoints = true;
                 string extvalue = Path.GetExtension(fileName);
                 if (extvalue != ".grltrace")
                 {
                     errorMsg = "Not a valid file";
-                    SignalLoadstate = HostState.Error;
-                    CClinePktLoadstate = HostState.Error;
+                    SignalLoadstate = HostState.ERROR;
+                    CClinePktLoadstate = HostState.ERROR;
                     return false;
                 }
 
@@ -887,8 +887,8 @@ namespace PelvoTec
                 if (!File.Exists(fileName))
                 {
                     errorMsg = "File Not Found: " + fileName;
-                    SignalLoadstate = HostState.Error;
-                    CClinePktLoadstate = HostState.Error;
+                    SignalLoadstate = HostState.ERROR;
+                    CClinePktLoadstate = HostState.ERROR;
                     return false;
                 }
 
@@ -1012,20 +1012,20 @@ namespace PelvoTec
                 {
                     _chData[key].m_Buffer0.Close();
                 }
-                SignalLoadstate = HostState.Idle;
+                SignalLoadstate = HostState.READY;
 
             }
             catch(Exception ex)
             {
                 retVal = false;
                 errorMsg = "Unknown Error, Could not load the trace file";
-                SignalLoadstate = HostState.Error;
+                SignalLoadstate = HostState.ERROR;
                 foreach (int key in _chData.Keys)
                 {
                     _chData[key].m_Buffer0.Close();
                 }
-                SignalLoadstate = HostState.Error;
-                CClinePktLoadstate = HostState.Error;
+                SignalLoadstate = HostState.ERROR;
+                CClinePktLoadstate = HostState.ERROR;
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "PLOT::DataStore LoadTrace ::" + ex.ToString());
             }
 
@@ -1107,15 +1107,15 @@ namespace PelvoTec
 
             try
             {
-                SignalLoadstate = HostState.Busy;
+                SignalLoadstate = HostState.BUSY;
                 Errormsg = "SUCCESS";
                 m_StopAddPoints = true;
                 string extvalue = Path.GetExtension(foldername);
                 if (extvalue != ".grltrace")
                 {
                     Errormsg = "Not a valid file";
-                    SignalLoadstate = HostState.Error;
-                    CClinePktLoadstate = HostState.Error;
+                    SignalLoadstate = HostState.ERROR;
+                    CClinePktLoadstate = HostState.ERROR;
                     return false;
                 }
 
@@ -1131,8 +1131,8 @@ namespace PelvoTec
                 if (!File.Exists(foldername))
                 {
                     Errormsg = "File Not Found: " + foldername;
-                    SignalLoadstate = HostState.Error;
-                    CClinePktLoadstate = HostState.Error;
+                    SignalLoadstate = HostState.ERROR;
+                    CClinePktLoadstate = HostState.ERROR;
                     return false;
                 }
 
@@ -1196,12 +1196,12 @@ namespace PelvoTec
                 {
                     _chData[key].m_Buffer0.Close();
                 }
-                SignalLoadstate = HostState.Idle;
+                SignalLoadstate = HostState.READY;
 
             }
             catch (Exception)
             {
-                SignalLoadstate = HostState.Error;
+                SignalLoadstate = HostState.ERROR;
             }
 
             return retVal;

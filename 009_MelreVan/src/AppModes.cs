@@ -119,10 +119,6 @@ namespace MelreVan
         READY = 0,
         BUSY = 1,
         ERROR = 2,
-        // The back end sends its state by name, under these other names of the same states.
-        IDLE_READY = READY, Standby = READY, STANDBY = READY, Idle = READY, Ready = READY, FREE = READY, ReadyToConf = READY, IsIdle = READY, Stopped = READY, NotRunning = READY, HOME = READY,
-        Busy = BUSY, Running = BUSY, RUNNING = BUSY, RUN = BUSY, Executing = BUSY, In_Test = BUSY, IsBusy = BUSY, TESTEXEC = BUSY, TEST_EXECUTING = BUSY, TestCaseRunning = BUSY, TestExecInProg = BUSY,
-        Error = ERROR,
     }
     public enum EloadMode
     {

@@ -87,7 +87,7 @@ namespace TelroTra
             {
                 // Writes the Q and F log in TPT only for MB1833 coils in BPP or EPP 25 W mode, or
                 // for MB2131 coils in EPP 25 W mode.
-                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && (!(!StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) && !StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE)) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.NONE)))
+                if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && (!(!StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.None) && !StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.None)) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.None)))
                 {
                     testname = AssignFileName(testname, "QandF");
                     msgDecodeObj.CreateLogData(out string outputCSV_filepath, IsOfflineMode, testname, "");
@@ -193,7 +193,7 @@ namespace TelroTra
                 }
 
                 isCalibrationDecodeEnabled = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.IsQITMcalibrationDecodeEnabled);
-                MsgType msgType = MsgType.None;
+                MsgType msgType = MsgType.NONE;
 
                 if (FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                     msgType = MsgType.MPLAPacket;
@@ -217,7 +217,7 @@ namespace TelroTra
                 // The power-measurement decode runs for TPR, or for any mode other than TPT,
                 // TPRMPP or XCE, or for TPT when the MPP check passes; TPRMPP and XCE never take
                 // this branch.
-                if ((!(((FWAppObj.FWHost.AppMode != AppModule.C3_TPT && FWAppObj.FWHost.AppMode != AppModule.MPP_TPT) || StaticHelpers.VerifyMPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, CoilType.MB1030003881, CoilType.MB1030003881, MagneticCoverType.NONE)) && ((FWAppObj.FWHost.AppMode != AppModule.MPP_TPR) && (FWAppObj.FWHost.AppMode != AppModule.XCE)))) || FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
+                if ((!(((FWAppObj.FWHost.AppMode != AppModule.C3_TPT && FWAppObj.FWHost.AppMode != AppModule.MPP_TPT) || StaticHelpers.VerifyMPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, CoilType.MB1030003881, CoilType.MB1030003881, MagneticCoverType.None)) && ((FWAppObj.FWHost.AppMode != AppModule.MPP_TPR) && (FWAppObj.FWHost.AppMode != AppModule.XCE)))) || FWAppObj.FWHost.AppMode == AppModule.C3_TPR)
                 {
                     #region PowerMeasurement
 
@@ -237,7 +237,7 @@ namespace TelroTra
                                 lsPacketMsg = FWAppObj.FWHost.PacketDataManager.MsgList.GetRange(0, i + 1);
 
                                 //TPR BPP Network charging data decode fix
-                                if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, MagneticCoverType.NONE))
+                                if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, MagneticCoverType.None))
                                 {
                                     // In this branch the slice is rebuilt to run forward from the
                                     // matched packet and stops after the first PowerDemand packet,
@@ -403,7 +403,7 @@ namespace TelroTra
                     }
                     #endregion
                 }
-                else if (StaticHelpers.VerifyMPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, CoilType.MB1030003881, CoilType.MB1030003881, MagneticCoverType.NONE))
+                else if (StaticHelpers.VerifyMPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, CoilType.MB1030003881, CoilType.MB1030003881, MagneticCoverType.None))
                 {
 
                     // outputCSV_filepath comes from the CreateLogData call above, made with the
@@ -413,7 +413,7 @@ namespace TelroTra
                     // tuningValueTPT is reset to an empty list on each pass through this branch.
                     QIHelper.tuningValueTPT = new List<AssersionMsg>();
 
-                    if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && (!(!StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) && !StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE)) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.NONE)))
+                    if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && (!(!StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.None) && !StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.None)) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.None)))
                     {
                         // The name is derived from the MPLA name given above, so the DPloss file
                         // sits next to the MPLA file under the same test prefix.
@@ -429,7 +429,7 @@ namespace TelroTra
                                     new ChartPowerDataModel("scatter", PowerFieldTPT.Timestamp, EnumHelper.GetEnumDescription(PowerFieldTPT.Timestamp), PowerFieldTPT.IoutPower, EnumHelper.GetEnumDescription(PowerFieldTPT.IoutPower))
                                 };
                     }
-                    if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.NONE) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.NONE)) && (FWAppObj.FWHost.PowerDataModel.MplaExcelData25W?.Count > 0))
+                    if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT) && (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.BPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.None) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB1833, MagneticCoverType.None) || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.WLC, QIAppMode.EPP25Watts, QIHelper.SelectedcoilTypeinFW, CoilType.MB2131, MagneticCoverType.None)) && (FWAppObj.FWHost.PowerDataModel.MplaExcelData25W?.Count > 0))
                     {
                         FWAppObj.FWHost.PowerDataModel.MPLAExcelChartPowerDataModels25W = new List<ChartPowerDataModel>() {
                                     new ChartPowerDataModel("scatter", PowerFieldTPT25W.PowerConsumed, EnumHelper.GetEnumDescription(PowerFieldTPT25W.PowerConsumed), PowerFieldTPT25W.PActivePMU, EnumHelper.GetEnumDescription(PowerFieldTPT25W.PActivePMU))                                   
@@ -513,7 +513,7 @@ namespace TelroTra
             List<MsgType> msgType = new List<MsgType>();
             try
             {                
-                if (StaticHelpers.VerifyMPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, CoilType.MB1030003881, CoilType.MB1030003881, MagneticCoverType.NONE))
+                if (StaticHelpers.VerifyMPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, CoilType.MB1030003881, CoilType.MB1030003881, MagneticCoverType.None))
                 {
                     if ((FWAppObj.FWHost.AppMode == AppModule.C3_TPT || FWAppObj.FWHost.AppMode == AppModule.MPP_TPT))
                     {
@@ -628,7 +628,7 @@ namespace TelroTra
                 QIHelper.cTX_ClampData = -1;
                 LordeLix.QIHelper.diodeMode = "NA";
                 LordeLix.QIHelper.cRX_Status = -1;
-                if (StaticHelpers.VerifyMPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, CoilType.MB1030003881, CoilType.MB1030003881, MagneticCoverType.NONE))
+                if (StaticHelpers.VerifyMPPCertification(DutProfile.WLC, FWAppObj.FWHost.appModeState, DutProfile.WLC, QIAppMode.WLC, CoilType.MB1030003881, CoilType.MB1030003881, MagneticCoverType.None))
                 {                    
                     if ((DecodeHelper.DecodedAppmode == QIAppMode.EPP25Watts || DecodeHelper.DecodedAppmode == QIAppMode.BPP25Watts))
                     {

@@ -200,7 +200,7 @@ namespace TelroTra
                 forceStop = true;
                 int NoOfAttempts = 50;
                 int count = 0;
-                if (FWAppObj.FWHost.HostState == HostState.Busy)
+                if (FWAppObj.FWHost.HostState == HostState.BUSY)
                 {
                     // While the host is busy, this waits up to about 51 x 100 ms for a running
                     // plot tick to finish before the store is saved. forceStop has already been
@@ -304,8 +304,8 @@ namespace TelroTra
             }
             // If the packet load left the state at Busy, it is set back to Idle here so later
             // saves are not held up.
-            if (_dataStore.CClinePktLoadstate == HostState.Busy)
-                _dataStore.CClinePktLoadstate = HostState.Idle;
+            if (_dataStore.CClinePktLoadstate == HostState.BUSY)
+                _dataStore.CClinePktLoadstate = HostState.READY;
         }
 
         public ReadPacketDatafromFile CClinepacketread = null;
@@ -332,7 +332,7 @@ namespace TelroTra
             {
                 // A failed read puts the load state back to Idle, so the host is not left waiting
                 // on a half-read load.
-                _dataStore.CClinePktLoadstate = HostState.Idle;
+                _dataStore.CClinePktLoadstate = HostState.READY;
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "SnifferDataNew:ReadCClinedatefromFile(" + strTraceFile + "):" + e);
             }
         }

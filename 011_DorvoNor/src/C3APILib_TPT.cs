@@ -160,7 +160,7 @@ namespace DorvoNor
             // mode, mask, timers and the no-reset flag all go out as zero.
             if (Channels != null)
             {
-                if (Channels.ContainsKey(MeasurementChannels.Vrect))
+                if (Channels.ContainsKey(MeasurementChannels.Rectified_Voltage))
                 {
                     bDMA_en |= 0x01;
                 }

@@ -26,14 +26,14 @@ namespace DorvoNor
         /// <summary>
         /// testStatus
         /// </summary>
-        public TestStatus testStatus = TestStatus.None;
+        public TestStatus testStatus = TestStatus.NONE;
         /// <summary>
         /// testAction
         /// </summary>
-        public TestAction testAction = TestAction.None;
+        public TestAction testAction = TestAction.NONE;
         /// <summary>
         /// eventType
         /// </summary>
-        public EventType eventType = EventType.None;
+        public EventType eventType = EventType.NONE;
     }
 }

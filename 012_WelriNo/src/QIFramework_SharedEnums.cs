@@ -82,10 +82,8 @@ namespace WelriNo
     public enum EloadModeConfig
     {
         ConstantCurrent,
-        CurrentMode = ConstantCurrent,
         ConstantVoltage,
-        ConstantPower,
-        PowerMode = ConstantPower
+        ConstantPower
     }
 
     #endregion

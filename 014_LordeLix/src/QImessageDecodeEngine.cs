@@ -164,7 +164,7 @@ namespace LordeLix
                             updatePhasestoList(msg);
                             if (!QIHelper.EnableMaskingpackets)
                             {
-                                if (msg.msgType != MsgType.UNKNOWN_MSG)
+                                if (msg.msgType != MsgType.Unknown)
                                 {
                                     //Add Message to QIManager
                                     FWAppObj.FWHost.PacketDataManager.AddMessage(msg);
@@ -208,7 +208,7 @@ namespace LordeLix
                             if (!QIHelper.DisCalibphaseinExermodeboolena)
                                 QIHelper.IsCalibrationPhaseCompleted = false;
                             QIHelper.IsRenegotiationPhaseCompleted = true;
-                            QIHelper.ADCData = ADCDataControl.none;
+                            QIHelper.ADCData = ADCDataControl.None;
                             if (!QIHelper.IsCloakPhaseEntered)
                                 QIHelper.isMPPNegPhaseCompleted = false;
                             QIHelper.isMPPRestrictedmode = false;
@@ -218,7 +218,7 @@ namespace LordeLix
                                 UpdateAuthenticationMessages(null, true);
                             if (!QIHelper.EnableMaskingpackets)
                             {
-                                if (msg.msgType != MsgType.UNKNOWN_MSG)
+                                if (msg.msgType != MsgType.Unknown)
                                 {
                                     //Add Message to QIManager
                                     FWAppObj.FWHost.PacketDataManager.AddMessage(msg);
@@ -267,7 +267,7 @@ namespace LordeLix
                                     m.msgType = QIHelper.updateTechDevopsMsgTypes(wrdBytes[0]);
                                 }
                                 if ((wrdBytes[0] == 0x00) || (wrdBytes[0] == 0x30))
-                                    m.msgType = MsgType.UNKNOWN_MSG;
+                                    m.msgType = MsgType.Unknown;
                                 m.PktByteList.AddRange(wrdBytes);
                                 m.msgCategory = MsgCategory.Qi_PrxMessageC1;
                                 m.IsTesterMsg = true;
@@ -322,7 +322,7 @@ namespace LordeLix
                                         if (m.msgType == (MsgType)3)
                                             QIHelper.IsRenegotiationPhaseCompleted = true;
                                     }
-                                    else if ((LastPacket?.phaseType == Phase_Type.Renego) && ((m.msgType == (MsgType)3) || (m.msgType == (MsgType)49) || (m.msgType == (MsgType)64561)))
+                                    else if ((LastPacket?.phaseType == Phase_Type.Renegotiation_phase) && ((m.msgType == (MsgType)3) || (m.msgType == (MsgType)49) || (m.msgType == (MsgType)64561)))
                                         QIHelper.IsRenegotiationPhaseCompleted = true;
                                 }
                                 if ((m.msgType == (MsgType)24) || (m.msgType == (MsgType)25) || (m.msgType == (MsgType)40) || (m.msgType == (MsgType)41) || (m.msgType == (MsgType)56) || (m.msgType == (MsgType)72) || (m.msgType == (MsgType)88) ||
@@ -352,15 +352,15 @@ namespace LordeLix
                                             }
                                         if (LastPingmsg != null)
                                         {
-                                            if (((QIMsg)LastPingmsg).phaseType == Phase_Type.Ping)
-                                                m.phaseType = Phase_Type.Convs;
+                                            if (((QIMsg)LastPingmsg).phaseType == Phase_Type.Ping_Phase)
+                                                m.phaseType = Phase_Type.Identification_And_Configuration_Phase;
                                             else
                                                 m.phaseType = ((QIMsg)LastPingmsg).phaseType;
                                         }
-                                        else m.phaseType = Phase_Type.Convs;
+                                        else m.phaseType = Phase_Type.Identification_And_Configuration_Phase;
                                     }
                                     else
-                                        m.phaseType = Phase_Type.Convs;
+                                        m.phaseType = Phase_Type.Identification_And_Configuration_Phase;
                                 }
                                 else if (QIHelper.allReservedMessageList.Contains(m.msgType))
                                 {
@@ -376,15 +376,15 @@ namespace LordeLix
                                             }
                                         if (LastPingmsg != null)
                                         {
-                                            if (((QIMsg)LastPingmsg).phaseType == Phase_Type.Ping)
-                                                m.phaseType = Phase_Type.Convs;
+                                            if (((QIMsg)LastPingmsg).phaseType == Phase_Type.Ping_Phase)
+                                                m.phaseType = Phase_Type.Identification_And_Configuration_Phase;
                                             else
                                                 m.phaseType = ((QIMsg)LastPingmsg).phaseType;
                                         }
-                                        else m.phaseType = Phase_Type.Nego;
+                                        else m.phaseType = Phase_Type.Negotiation_phase;
                                     }
                                     else
-                                        m.phaseType = Phase_Type.Nego;
+                                        m.phaseType = Phase_Type.Negotiation_phase;
                                 }
                                 else
                                 {
@@ -394,7 +394,7 @@ namespace LordeLix
                                         if (m.msgType == (MsgType)32 && m.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25).ParamValue == 0)
                                         {
                                             if (QIHelper.isMPPNegPhaseCompleted)
-                                                m.phaseType = Phase_Type.Nego;
+                                                m.phaseType = Phase_Type.Negotiation_phase;
                                         }
                                     }
                                     else
@@ -402,7 +402,7 @@ namespace LordeLix
                                 }
                                 if (!QIHelper.EnableMaskingpackets)
                                 {
-                                    if (m.msgType != MsgType.UNKNOWN_MSG)
+                                    if (m.msgType != MsgType.Unknown)
                                     {
                                         updatePhasestoList(m);
                                         FWAppObj.FWHost.PacketDataManager.AddMessage(m);
@@ -634,7 +634,7 @@ namespace LordeLix
                                 else if (LastPacket.msgType == (MsgType)37)
                                 {
                                     if (m.msgType != MsgType.ACK)
-                                        QIHelper.ADCData = ADCDataControl.none;
+                                        QIHelper.ADCData = ADCDataControl.None;
                                 }
                             }
 
@@ -644,7 +644,7 @@ namespace LordeLix
                                 if ((LastPacket != null) && (LastPacket.msgType == (MsgType)32) && (LastPacket.iMsgElements.Find(x => x.msgDecoded == (MsgDecodedEnum)25).ParamValue == 0))
                                 {
                                     if ((m.msgType == MsgType.ACK) || (m.msgType == MsgType.NAK))
-                                        m.phaseType = Phase_Type.Nego;
+                                        m.phaseType = Phase_Type.Negotiation_phase;
                                 }
                             }
                             updatePhasestoList(m);
@@ -661,7 +661,7 @@ namespace LordeLix
                     else if (Selector[0] == 1 && Selector[1] == 0 && Selector[2] == 0 && Selector[3] == 0)
                     {
                         AssersionMsg amsg = new AssersionMsg();
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message; // 22-04-2016
+                        amsg.msgCategory = MsgCategory.FW_Assertion; // 22-04-2016
                         if (rdBytes.Count >= 12)
                         {
                             List<byte> wrdBytes = rdBytes.GetRange(12, rdBytes.Count - 12);
@@ -692,7 +692,7 @@ namespace LordeLix
                                     QIHelper.IsCloakPhaseEntered = false;
                                     FWAppObj.FWHost.isTestStartApiSent = true;
                                 }
-                                amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                                amsg.msgCategory = MsgCategory.FW_Assertion;
                             }
                             else if (PayloadIndicator == 2)
                             {
@@ -710,7 +710,7 @@ namespace LordeLix
                                 amsg.iTestNo = iTestNo;
                                 amsg.testAction = (TestAction)iTestAction;
                                 amsg.msgType = MsgType.TestExeSteps;
-                                amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                                amsg.msgCategory = MsgCategory.FW_Assertion;
                                 amsg.MsgDesc = ((TestAction)iTestAction).ToString();
                             }
                             else if (PayloadIndicator == 3)
@@ -789,7 +789,7 @@ namespace LordeLix
                                     amsg.EloadValue = rEloadValue;
 
                                 amsg.msgType = MsgType.E_Load;
-                                amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                                amsg.msgCategory = MsgCategory.FW_Assertion;
                                 if (amsg.pheripheralSet == HW_PheripheralSet.RLOAD_BOX)
                                 {
                                     amsg.EloadValue = GetRLoadvalue((int)rEloadValue);
@@ -815,10 +815,10 @@ namespace LordeLix
                                             amsg.MsgDesc = Math.Round(amsg.EloadValue, 2).ToString() + " mA";
                                 }
                                 if ((FWAppObj.FWHost.PacketDataManager.IgnoreEloadpackets) ||
-                                    ((amsg.pheripheralSet == HW_PheripheralSet.LOAD_CELL) && (amsg.EloadSwitchState == SwitchState.Switch_Off) && (amsg.eloadMode == (EloadMode)0)))
+                                    ((amsg.pheripheralSet == HW_PheripheralSet.LOAD_CELL) && (amsg.EloadSwitchState == SwitchState.OFF) && (amsg.eloadMode == (EloadMode)0)))
                                 {
                                     amsg.testAction = (TestAction)13; // invalid action
-                                    if ((amsg.pheripheralSet == HW_PheripheralSet.LOAD_CELL) && (amsg.EloadSwitchState == SwitchState.Switch_Off) && (amsg.eloadMode == (EloadMode)0))
+                                    if ((amsg.pheripheralSet == HW_PheripheralSet.LOAD_CELL) && (amsg.EloadSwitchState == SwitchState.OFF) && (amsg.eloadMode == (EloadMode)0))
                                         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"Ignore Set packet Sequence =." + amsg.EloadValue.ToString());
 
                                 }
@@ -831,7 +831,7 @@ namespace LordeLix
                                 if (FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.AppMode))
                                 {
                                     amsg.msgType = MsgType.SMPS_PSUPY;
-                                    amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                                    amsg.msgCategory = MsgCategory.FW_Assertion;
                                     amsg.MsgDesc = (rRecVoltage / 1000.0).ToString() + " V";
                                     amsg.RectVoltofSS = (rRecVoltage / 1000.0);
                                     SS_Volt = (rRecVoltage / 1000.0);
@@ -847,7 +847,7 @@ namespace LordeLix
                                 if (double.IsNaN(chargeloop))
                                     chargeloop = 0;
                                 amsg.RectVoltofSS = chargeloop;
-                                amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                                amsg.msgCategory = MsgCategory.FW_Assertion;
                                 
                             }
                             else if (PayloadIndicator == 0x06)
@@ -860,7 +860,7 @@ namespace LordeLix
                                     if (StartorStop > 0)
                                         QIHelper.FODtestCaseDecode = DutProfile.qi_spec;
                                     else
-                                        QIHelper.FODtestCaseDecode = DutProfile.none;
+                                        QIHelper.FODtestCaseDecode = DutProfile.NONE;
 
                                     StartorStop = (iHighbyte >> 16) & 0xff;
                                     QIHelper.FODtestCoilSelect = (CoilType)StartorStop;
@@ -975,7 +975,7 @@ namespace LordeLix
                                 {
                                     if (FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.AppMode))
                                     {
-                                        amsg.msgType = MsgType.Power_Loss_Offset;
+                                        amsg.msgType = MsgType.PowerLoss_Offset;
                                         int polarity = ((iHighbyte >> 8) & 0xff);
                                         if (polarity > 0)
                                             amsg.MsgDesc = ":Negative :";
@@ -1020,7 +1020,7 @@ namespace LordeLix
                                     amsg.MsgDesc = "Load Ramp End";
                                 }
 
-                                amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                                amsg.msgCategory = MsgCategory.FW_Assertion;
                             }
                             else if (PayloadIndicator == 9)
                             {
@@ -1068,7 +1068,7 @@ namespace LordeLix
                                     amsg.MsgDesc = "MPP_FCLK";
                                     amsg.MPP_FCLR = ((iHighbyte >> 8) & 0x0f);
                                 }
-                                amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                                amsg.msgCategory = MsgCategory.FW_Assertion;
                             }
                             else if (PayloadIndicator == 0x0f)
                             {
@@ -1133,7 +1133,7 @@ namespace LordeLix
                     else if (Selector[0] == 0 && Selector[1] == 0xa0 && Selector[2] == 0 && Selector[3] == 0)
                     {
                         AssersionMsg amsg = new AssersionMsg();
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message; // 22-04-2016
+                        amsg.msgCategory = MsgCategory.FW_Assertion; // 22-04-2016
 
                         List<byte> wrdBytes = rdBytes.GetRange(12, rdBytes.Count - 12);
                         wrdBytes.RemoveRange((wrdBytes.Count - pdMsgStSpCwInd[i].iPaddedZeros), pdMsgStSpCwInd[i].iPaddedZeros);
@@ -1156,7 +1156,7 @@ namespace LordeLix
                             dAnaTemp = -dAnaTemp;
 
                         amsg.msgType = MsgType.OPP_CAP;
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                        amsg.msgCategory = MsgCategory.FW_Assertion;
                         amsg.dStartTime = dTime;
                         amsg.dStartTick = (long)ulTicks;
                         amsg.dStopTime = dTime;
@@ -1171,7 +1171,7 @@ namespace LordeLix
                     else if (Selector[0] == 0 && Selector[1] == 0xc0 && Selector[2] == 0 && Selector[3] == 0)
                     {
                         AssersionMsg amsg = new AssersionMsg();
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message; // 22-04-2016
+                        amsg.msgCategory = MsgCategory.FW_Assertion; // 22-04-2016
 
                         List<byte> wrdBytes = rdBytes.GetRange(12, rdBytes.Count - 12);
                         wrdBytes.RemoveRange((wrdBytes.Count - pdMsgStSpCwInd[i].iPaddedZeros), pdMsgStSpCwInd[i].iPaddedZeros);
@@ -1196,7 +1196,7 @@ namespace LordeLix
                         amsg.MsgDesc = dDigitalTemp.ToString("#0.###") + " Deg";
 
                         amsg.msgType = MsgType.TX_Analog_Temp;
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                        amsg.msgCategory = MsgCategory.FW_Assertion;
                         amsg.dStartTime = dTime;
                         amsg.dStartTick = (long)ulTicks;
                         amsg.dStopTime = dTime;
@@ -1210,7 +1210,7 @@ namespace LordeLix
                     else if (Selector[0] == 0 && Selector[1] == 0xaf && Selector[2] == 0 && Selector[3] == 0)
                     {
                         AssersionMsg amsg = new AssersionMsg();
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message; // 22-04-2016
+                        amsg.msgCategory = MsgCategory.FW_Assertion; // 22-04-2016
 
                         List<byte> wrdBytes = rdBytes.GetRange(12, rdBytes.Count - 12);
                         wrdBytes.RemoveRange((wrdBytes.Count - pdMsgStSpCwInd[i].iPaddedZeros), pdMsgStSpCwInd[i].iPaddedZeros);
@@ -1218,7 +1218,7 @@ namespace LordeLix
                         amsg.PktByteList.AddRange(wrdBytes);
                         amsg.Fault = wrdBytes[wrdBytes.Count - 1];
                         amsg.msgType = MsgType.TX_Rx_PowerLoss_Packet;
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                        amsg.msgCategory = MsgCategory.FW_Assertion;
                         amsg.dStartTime = dTime;
                         amsg.dStartTick = (long)ulTicks;
                         amsg.dStopTime = dTime;
@@ -1234,7 +1234,7 @@ namespace LordeLix
                     else if (Selector[0] == 0 && Selector[1] == 0xcf && Selector[2] == 0 && Selector[3] == 0)
                     {
                         AssersionMsg amsg = new AssersionMsg();
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message; // 22-04-2016
+                        amsg.msgCategory = MsgCategory.FW_Assertion; // 22-04-2016
 
                         List<byte> wrdBytes = rdBytes.GetRange(12, rdBytes.Count - 12);
                         wrdBytes.RemoveRange((wrdBytes.Count - pdMsgStSpCwInd[i].iPaddedZeros), pdMsgStSpCwInd[i].iPaddedZeros);
@@ -1242,7 +1242,7 @@ namespace LordeLix
                         amsg.PktByteList.AddRange(wrdBytes);
                         amsg.Fault = wrdBytes[wrdBytes.Count - 1];
                         amsg.msgType = MsgType.Rx_Tx_PowerLoss_Packet;
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                        amsg.msgCategory = MsgCategory.FW_Assertion;
                         amsg.dStartTime = dTime;
                         amsg.dStartTick = (long)ulTicks;
                         amsg.dStopTime = dTime;
@@ -1257,7 +1257,7 @@ namespace LordeLix
                     else if (Selector[0] == 0 && Selector[1] == 7 && Selector[2] == 0 && Selector[3] == 0)
                     {
                         AssersionMsg amsg = new AssersionMsg();
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message; // 22-04-2016
+                        amsg.msgCategory = MsgCategory.FW_Assertion; // 22-04-2016
 
                         if (rdBytes.Count >= 12)
                         {
@@ -1278,7 +1278,7 @@ namespace LordeLix
                             double value = ((double)(LowWord - HignWord) / (double)LowWord) * 100;
 
                             amsg.dutyCycle = Math.Round(value, 3);
-                            amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                            amsg.msgCategory = MsgCategory.FW_Assertion;
 
                             amsg.msgType = MsgType.ActualFrequency;
                             amsg.dStartTime = dTime;
@@ -1300,7 +1300,7 @@ namespace LordeLix
                     else if (Selector[0] == 0 && Selector[1] == 0x10 && Selector[2] == 0 && Selector[3] == 0)
                     {
                         AssersionMsg amsg = new AssersionMsg();
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message; // 22-04-2016
+                        amsg.msgCategory = MsgCategory.FW_Assertion; // 22-04-2016
 
                         amsg.msgType = MsgType.ChecksumFlag;
                         amsg.dStartTime = dTime;
@@ -1320,7 +1320,7 @@ namespace LordeLix
                     else if (Selector[0] == 0 && Selector[1] == 0x0f && Selector[2] == 0 && Selector[3] == 0)
                     {
                         AssersionMsg amsg = new AssersionMsg();
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message; // 22-04-2016
+                        amsg.msgCategory = MsgCategory.FW_Assertion; // 22-04-2016
                         if (rdBytes.Count >= 12)
                         {
                             List<byte> wrdBytes = rdBytes.GetRange(12, rdBytes.Count - 12);
@@ -1337,7 +1337,7 @@ namespace LordeLix
 
                             uint streamer3bitvalue = ((((uint)HighByte[2]) << 16) | (((uint)HighByte[1]) << 8) | ((uint)HighByte[0]));
                             amsg.MsgInterruptDesc = ((Interrupt_Assertion)streamer3bitvalue).ToString() + ", " + intdesc;
-                            amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                            amsg.msgCategory = MsgCategory.FW_Assertion;
                             amsg.msgType = MsgType.InterruptAssertionValue;
                             amsg.PktByteList.AddRange(HighByte);
                             amsg.dStartTime = dTime;
@@ -1354,7 +1354,7 @@ namespace LordeLix
                     else if (Selector[0] == 0 && Selector[1] == 0x0e && Selector[2] == 0 && Selector[3] == 0)
                     {
                         AssersionMsg amsg = new AssersionMsg();
-                        amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message; // 22-04-2016
+                        amsg.msgCategory = MsgCategory.FW_Assertion; // 22-04-2016
 
                         if (rdBytes.Count >= 12)
                         {
@@ -1377,7 +1377,7 @@ namespace LordeLix
                             double Depth = ((LowWordFreqency - HighWordFreqency) * 1000000);
 
                             amsg.F_operatingFreq_kHz = Depth;
-                            amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message;
+                            amsg.msgCategory = MsgCategory.FW_Assertion;
                             amsg.msgType = MsgType.ActualFrequency;
                             amsg.dStartTime = dTime;
                             amsg.dStartTick = (long)ulTicks;
@@ -1397,7 +1397,7 @@ namespace LordeLix
                         if (QIHelper.enableFop256CyclesAssertion)
                         {
                             AssersionMsg amsg = new AssersionMsg();
-                            amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message; // 22-04-2016
+                            amsg.msgCategory = MsgCategory.FW_Assertion; // 22-04-2016
                             amsg.msgType = MsgType.QscopeTrigger_StatusPAcket;
 
                             if (rdBytes.Count >= 24)
@@ -1472,7 +1472,7 @@ namespace LordeLix
                         AssersionMsg amsg = new AssersionMsg();
                         if (FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.AppMode))
                         {
-                            amsg.msgCategory = MsgCategory.Fw_Debug_Assertion_Message; // 22-04-2016
+                            amsg.msgCategory = MsgCategory.FW_Assertion; // 22-04-2016
                             amsg.msgType = MsgType.packestCountValueResp;
                             if (rdBytes.Count > 19)
                             {
@@ -1554,17 +1554,17 @@ namespace LordeLix
                 if (msg.phaseType != Phase_Type.NonFODDeviceid)
                 {
                     string phasestr = "";
-                    if (msg.phaseType == Phase_Type.Ping && msg.msgType != MsgType.attach)
+                    if (msg.phaseType == Phase_Type.Ping_Phase && msg.msgType != MsgType.attach)
                         phasestr = "Ping";
-                    else if (msg.phaseType == Phase_Type.Convs)
+                    else if (msg.phaseType == Phase_Type.Identification_And_Configuration_Phase)
                         phasestr = "ID&CFG";
-                    else if ((msg.phaseType == Phase_Type.PT) || (msg.phaseType == Phase_Type.MPP_Neg_PT))
+                    else if ((msg.phaseType == Phase_Type.Power_transfer_Phase) || (msg.phaseType == Phase_Type.MPP_Neg_PT))
                         phasestr = "PT";
-                    else if (msg.phaseType == Phase_Type.Nego)
+                    else if (msg.phaseType == Phase_Type.Negotiation_phase)
                         phasestr = "Nego";
-                    else if (msg.phaseType == Phase_Type.Calibration)
+                    else if (msg.phaseType == Phase_Type.Calibration_Phase)
                         phasestr = "Calib";
-                    else if (msg.phaseType == Phase_Type.Renego)
+                    else if (msg.phaseType == Phase_Type.Renegotiation_phase)
                         phasestr = "ReNego";
                     else if (msg.phaseType == Phase_Type.MPP_CloakPhase)
                         phasestr = "Cloak Phase";
@@ -2001,7 +2001,7 @@ namespace LordeLix
                 wrmsgelement.sRawData = "0x" + msg.Checksum.ToString("X").ToUpper().PadLeft(2, '0');
                 unwrmsgelement.Childelement.Add(wrmsgelement);
                 bool IsFTX = false; 
-                if ((msg.msgCategory == MsgCategory.Fw_Debug_Assertion_Message) || (msg.msgType == MsgType.attach) || (msg.msgType == MsgType.detach))
+                if ((msg.msgCategory == MsgCategory.FW_Assertion) || (msg.msgType == MsgType.attach) || (msg.msgType == MsgType.detach))
                     IsFTX = true;
 
                 if (wrdesc1 == "")
@@ -2083,17 +2083,17 @@ namespace LordeLix
                         if (msg.phaseType != Phase_Type.NonFODDeviceid)
                         {
                             string phasestr = "";
-                            if (msg.phaseType == Phase_Type.Ping && msg.msgType != MsgType.attach)
+                            if (msg.phaseType == Phase_Type.Ping_Phase && msg.msgType != MsgType.attach)
                                 phasestr = "Ping";
-                            else if (msg.phaseType == Phase_Type.Convs)
+                            else if (msg.phaseType == Phase_Type.Identification_And_Configuration_Phase)
                                 phasestr = "ID&CFG";
-                            else if (msg.phaseType == Phase_Type.PT)
+                            else if (msg.phaseType == Phase_Type.Power_transfer_Phase)
                                 phasestr = "PT";
-                            else if (msg.phaseType == Phase_Type.Nego)
+                            else if (msg.phaseType == Phase_Type.Negotiation_phase)
                                 phasestr = "Nego";
-                            else if (msg.phaseType == Phase_Type.Calibration)
+                            else if (msg.phaseType == Phase_Type.Calibration_Phase)
                                 phasestr = "Calib";
-                            else if (msg.phaseType == Phase_Type.Renego)
+                            else if (msg.phaseType == Phase_Type.Renegotiation_phase)
                                 phasestr = "ReNego";
 
                             if (phasestr != "")
@@ -2206,7 +2206,7 @@ namespace LordeLix
                     wrdesc1 = msg.MsgDesc;
                     phasestring1 = "";
                 }
-                else if (msg.msgType == (MsgType.Power_Loss_Offset))
+                else if (msg.msgType == (MsgType.PowerLoss_Offset))
                 {
                     wrdesc1 = msg.MsgDesc;
                     phasestring1 = "";
@@ -2240,7 +2240,7 @@ namespace LordeLix
                 wrmsgelement.sFieldType = phasestring1;
                 unwrmsgelement.Childelement.Add(wrmsgelement);
                 bool IsFTx = false; // Just to indicate if Packet is the Last one for the FTx timeline else set false it will CREATE a newLine in timeline list
-                if (msg.msgCategory == MsgCategory.Fw_Debug_Assertion_Message)
+                if (msg.msgCategory == MsgCategory.FW_Assertion)
                     IsFTx = true;
                 FWAppObj.FWHost.RTDataManager.AddQIMsgPkt(new QIPktData(msg.GlobalPktIndex, msg.dStartTick, msg.dStopTick, true, MsgDesc, phasestring1, wrdesc1, unwrmsgelement, IsFTx), IsOffline);
             }
@@ -2320,7 +2320,7 @@ namespace LordeLix
         public void UpdatePhase(QIMsg qIMsg)
         {
             if ((qIMsg.msgType == MsgType.attach) || (qIMsg.msgType == (MsgType)1))
-                qIMsg.phaseType = Phase_Type.Ping;
+                qIMsg.phaseType = Phase_Type.Ping_Phase;
             else if ((qIMsg.msgType == (MsgType)2) || (qIMsg.msgType == (MsgType)3) || (qIMsg.msgType == (MsgType)4) || (qIMsg.msgType == (MsgType)64516) || (qIMsg.msgType == (MsgType)5)
                 || (qIMsg.msgType == (MsgType)9) || (qIMsg.msgType == (MsgType)49) || (qIMsg.msgType == (MsgType)64561) || (qIMsg.msgType == (MsgType)37)
                 || (qIMsg.msgType == (MsgType)22) || (qIMsg.msgType == (MsgType)23) || (qIMsg.msgType == (MsgType)38) || (qIMsg.msgType == (MsgType)39) || (qIMsg.msgType == (MsgType)54) || (qIMsg.msgType == (MsgType)55)
@@ -2328,8 +2328,8 @@ namespace LordeLix
                 || (qIMsg.msgType == (MsgType)118) || (qIMsg.msgType == (MsgType)119) || (qIMsg.msgType == (MsgType)13222) || (qIMsg.msgType == (MsgType)13223) || (qIMsg.msgType == (MsgType)13286) || (qIMsg.msgType == (MsgType)13287)
                 || (qIMsg.msgType == (MsgType)13308) || (qIMsg.msgType == (MsgType)13309) || (qIMsg.msgType == (MsgType)21))
             {
-                if (QIHelper._dutProfile == DutProfile.none)
-                    qIMsg.phaseType = Phase_Type.PT;
+                if (QIHelper._dutProfile == DutProfile.NONE)
+                    qIMsg.phaseType = Phase_Type.Power_transfer_Phase;
                 else
                 {
                     if (QIHelper.IsRenegotiationPhaseCompleted)
@@ -2338,15 +2338,15 @@ namespace LordeLix
                         {
                             CoilType coilType = FWAppObj.FWHost.PacketDataManager.CoiltypeOfflinepacketupdate;
                             if ((coilType == (CoilType)6) || (coilType >= (CoilType)12 && coilType <= (CoilType)17) || (coilType == (CoilType)19) || (coilType == (CoilType)20))
-                                qIMsg.phaseType = Phase_Type.Calibration;
+                                qIMsg.phaseType = Phase_Type.Calibration_Phase;
                             else
-                                qIMsg.phaseType = Phase_Type.PT;
+                                qIMsg.phaseType = Phase_Type.Power_transfer_Phase;
                         }
                         else
-                            qIMsg.phaseType = Phase_Type.PT;
+                            qIMsg.phaseType = Phase_Type.Power_transfer_Phase;
                     }
                     else
-                        qIMsg.phaseType = Phase_Type.Renego;
+                        qIMsg.phaseType = Phase_Type.Renegotiation_phase;
                 }
             }
             else if ((qIMsg.msgType == (MsgType)32) || (qIMsg.msgType == (MsgType)7) || (qIMsg.msgType == (MsgType)34) || (qIMsg.msgType == (MsgType)85) || (qIMsg.msgType == (MsgType)84)
@@ -2356,16 +2356,16 @@ namespace LordeLix
                 || (qIMsg.msgType == (MsgType)26) || (qIMsg.msgType == (MsgType)27) || (qIMsg.msgType == (MsgType)28) || (qIMsg.msgType == (MsgType)29) || (qIMsg.msgType == (MsgType)30) || (qIMsg.msgType == (MsgType)31))
             {
                 if (QIHelper.IsRenegotiationPhaseCompleted)
-                    qIMsg.phaseType = Phase_Type.Nego;
+                    qIMsg.phaseType = Phase_Type.Negotiation_phase;
                 else
-                    qIMsg.phaseType = Phase_Type.Renego;
+                    qIMsg.phaseType = Phase_Type.Renegotiation_phase;
             }
             else if ((qIMsg.msgType == (MsgType)113) || (qIMsg.msgType == (MsgType)81) || (qIMsg.msgType == (MsgType)129) || (qIMsg.msgType == (MsgType)6)
                 || (qIMsg.msgType == (MsgType)24) || (qIMsg.msgType == (MsgType)25) || (qIMsg.msgType == (MsgType)40) || (qIMsg.msgType == (MsgType)41) || (qIMsg.msgType == (MsgType)56) || (qIMsg.msgType == (MsgType)72)
                 || (qIMsg.msgType == (MsgType)88) || (qIMsg.msgType == (MsgType)104) || (qIMsg.msgType == (MsgType)120) || (qIMsg.msgType == (MsgType)132) || (qIMsg.msgType == (MsgType)164) || (qIMsg.msgType == (MsgType)196)
                 || (qIMsg.msgType == (MsgType)226))
             {
-                qIMsg.phaseType = Phase_Type.Convs;
+                qIMsg.phaseType = Phase_Type.Identification_And_Configuration_Phase;
             }
             else if ((qIMsg.msgType == MsgType.detach))
             {
@@ -2373,8 +2373,8 @@ namespace LordeLix
             }
             QIHelper.BSUTCurrentPhase = qIMsg.phaseType;
             // Reset the phase when ever the calibration is completed
-            if (QIHelper.IsCalibrationPhaseCompleted && (QIHelper._dutProfile != DutProfile.none))
-                QIHelper.BSUTCurrentPhase = Phase_Type.PT;
+            if (QIHelper.IsCalibrationPhaseCompleted && (QIHelper._dutProfile != DutProfile.NONE))
+                QIHelper.BSUTCurrentPhase = Phase_Type.Power_transfer_Phase;
 
         }
         /// <summary>
@@ -2384,17 +2384,17 @@ namespace LordeLix
         public void Update_MPP_Phase(QIMsg qIMsg)
         {
             if ((qIMsg.msgType == MsgType.attach) || (qIMsg.msgType == (MsgType)1))
-                qIMsg.phaseType = Phase_Type.Ping;
+                qIMsg.phaseType = Phase_Type.Ping_Phase;
             else if ((qIMsg.msgType == (MsgType)113) || (qIMsg.msgType == (MsgType)81) || (qIMsg.msgType == (MsgType)16744958)
                 || (qIMsg.msgType == (MsgType)129) || (qIMsg.msgType == (MsgType)6))
-                qIMsg.phaseType = Phase_Type.Convs;
+                qIMsg.phaseType = Phase_Type.Identification_And_Configuration_Phase;
             else if ((qIMsg.msgType == (MsgType)32) || (qIMsg.msgType == (MsgType)16721920) || (qIMsg.msgType == (MsgType)16745472)
                 || (qIMsg.msgType == (MsgType)16745984) || (qIMsg.msgType == (MsgType)16734208) || (qIMsg.msgType == (MsgType)16734209) || (qIMsg.msgType == (MsgType)16742400))
             {
                 if (QIHelper.IsCloakPhaseEntered && ((qIMsg.msgType == (MsgType)16721920) || (qIMsg.msgType == (MsgType)16734208)))
                     qIMsg.phaseType = Phase_Type.MPP_CloakPhase;
                 else if (!QIHelper.isMPPNegPhaseCompleted)
-                    qIMsg.phaseType = Phase_Type.Nego;
+                    qIMsg.phaseType = Phase_Type.Negotiation_phase;
                 else
                     qIMsg.phaseType = Phase_Type.MPP_Neg_PT;
             }
@@ -2405,7 +2405,7 @@ namespace LordeLix
                 if (QIHelper.isMPPNegPhaseCompleted || (QIHelper.isMPPRestrictedmode && (qIMsg.msgType == (MsgType)2)))
                     qIMsg.phaseType = Phase_Type.MPP_Neg_PT;
                 else
-                    qIMsg.phaseType = Phase_Type.Nego;
+                    qIMsg.phaseType = Phase_Type.Negotiation_phase;
             }
             else if ((qIMsg.msgType == (MsgType)16717824))
             {
@@ -2414,7 +2414,7 @@ namespace LordeLix
             else if ((qIMsg.msgType == (MsgType)3) || (qIMsg.msgType == (MsgType)4) || (qIMsg.msgType == (MsgType)64561)
                 || (qIMsg.msgType == (MsgType)49) || (qIMsg.msgType == (MsgType)5) || (qIMsg.msgType == (MsgType)21))
             {
-                qIMsg.phaseType = Phase_Type.PT;
+                qIMsg.phaseType = Phase_Type.Power_transfer_Phase;
             }
             else if ((qIMsg.msgType == MsgType.ACK) || (qIMsg.msgType == MsgType.NAK) || (qIMsg.msgType == MsgType.ATN) || (qIMsg.msgType == MsgType.ND))
             {
@@ -2425,19 +2425,19 @@ namespace LordeLix
                     if (QIHelper.isMPPNegPhaseCompleted)
                         qIMsg.phaseType = Phase_Type.MPP_Neg_PT;
                     else
-                        qIMsg.phaseType = Phase_Type.Nego;
+                        qIMsg.phaseType = Phase_Type.Negotiation_phase;
                 }
             }
             else if ((qIMsg.msgType == (MsgType)43760))
             {
                 if (QIHelper.isMPPRestrictedmode)
-                    qIMsg.phaseType = Phase_Type.PT;
+                    qIMsg.phaseType = Phase_Type.Power_transfer_Phase;
                 else
-                    qIMsg.phaseType = Phase_Type.Convs;
+                    qIMsg.phaseType = Phase_Type.Identification_And_Configuration_Phase;
             }
             else if ((qIMsg.msgType == (MsgType)9))
             {
-                qIMsg.phaseType = Phase_Type.Renego;
+                qIMsg.phaseType = Phase_Type.Renegotiation_phase;
             }
             QIHelper.BSUTCurrentPhase = qIMsg.phaseType;
         }
@@ -3029,7 +3029,7 @@ namespace LordeLix
         /// <param name="IsDetach"></param>
         public void UpdateAuthenticationMessages(QIMsg qIMsg, bool IsDetach = false)
         {
-            if ((QIHelper._dutProfile != DutProfile.none) || (QIHelper.QIAppmode == QIAppMode.PP))
+            if ((QIHelper._dutProfile != DutProfile.NONE) || (QIHelper.QIAppmode == QIAppMode.PP))
             {
                 if (qIMsg != null)
                 {
@@ -3084,7 +3084,7 @@ namespace LordeLix
                     {
                         if (QIHelper.ADCData == ADCDataControl.securityKeyhandshake) // Auth_Handshake
                         {
-                            QIHelper.ADCData = ADCDataControl.none;
+                            QIHelper.ADCData = ADCDataControl.None;
                             for (int i = 0; i < qIMsg.iMsgElements.Count; i++)
                             {
                                 if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)57)
@@ -3099,7 +3099,7 @@ namespace LordeLix
                                 }
                                 else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)52)
                                 {
-                                    authMsgobj.AuthMsgType = AuthenticationMsgType.GetDigests;
+                                    authMsgobj.AuthMsgType = AuthenticationMsgType.GET_DIGESTS;
                                     break;
                                 }
                                 else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)54)
@@ -3109,7 +3109,7 @@ namespace LordeLix
                                 }
                                 else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)58)
                                 {
-                                    authMsgobj.AuthMsgType = AuthenticationMsgType.Challenge;
+                                    authMsgobj.AuthMsgType = AuthenticationMsgType.CHALLENGE;
                                     break;
                                 }
                                 else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)53)
@@ -3119,7 +3119,7 @@ namespace LordeLix
                                 }
                                 else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)55)
                                 {
-                                    authMsgobj.AuthMsgType = AuthenticationMsgType.Error;
+                                    authMsgobj.AuthMsgType = AuthenticationMsgType.ERROR;
                                     break;
                                 }
                                 else if (qIMsg.iMsgElements[i].msgDecoded == (MsgDecodedEnum)1)
@@ -3132,7 +3132,7 @@ namespace LordeLix
                         }
                         else if (QIHelper.ADCData == ADCDataControl.securityKey) // Dummy_security_key
                         {
-                            QIHelper.ADCData = ADCDataControl.none;
+                            QIHelper.ADCData = ADCDataControl.None;
                             string adcpayload = BitConverter.ToString(qIMsg.PktByteList.ToArray()).Replace("-", "");
                             if (adcpayload.Contains("160000"))
                                 authMsgobj.AuthMsgType = AuthenticationMsgType.Pass_Fop_Msg;
@@ -3145,7 +3145,7 @@ namespace LordeLix
                         }
                         else if (((int)QIHelper.ADCData >= (int)ADCDataControl.others) && ((int)QIHelper.ADCData <= (int)ADCDataControl.security31))
                         {
-                            QIHelper.ADCData = ADCDataControl.none;
+                            QIHelper.ADCData = ADCDataControl.None;
                             authMsgobj.AuthMsgType = AuthenticationMsgType.NoKey;
                         }
                     }
@@ -3455,7 +3455,7 @@ namespace LordeLix
             AuthenticationPacket authenticationPacket = new AuthenticationPacket();
             authenticationPacket.Authmsgtye = authMsg.AuthMsgType.ToString();
             authenticationPacket.Index = authMsg.index;
-            if ((authMsg.AuthMsgType == AuthenticationMsgType.GetCert) || (authMsg.AuthMsgType == AuthenticationMsgType.GetCertDigest) || (authMsg.AuthMsgType == AuthenticationMsgType.Challenge) || (authMsg.AuthMsgType == AuthenticationMsgType.Pass_Fop_Msg) || (authMsg.AuthMsgType == AuthenticationMsgType.Fail_Fop_Msg))
+            if ((authMsg.AuthMsgType == AuthenticationMsgType.GetCert) || (authMsg.AuthMsgType == AuthenticationMsgType.GetCertDigest) || (authMsg.AuthMsgType == AuthenticationMsgType.CHALLENGE) || (authMsg.AuthMsgType == AuthenticationMsgType.Pass_Fop_Msg) || (authMsg.AuthMsgType == AuthenticationMsgType.Fail_Fop_Msg))
                 authenticationPacket.IsTesterPkt = true;
             else
                 authenticationPacket.IsTesterPkt = false;

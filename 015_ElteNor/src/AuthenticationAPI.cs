@@ -219,7 +219,7 @@ namespace ElteNor
 
                         ProductCACert _prodCert = new ProductCACert();
                         _prodCert.UpdateCertificateFields(CertBytes, isQi2: false);
-                        CertificateFieldElement prodPubKey = _prodCert.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.Secp256r1DecodedKey);
+                        CertificateFieldElement prodPubKey = _prodCert.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey);
                         if(prodPubKey != null)
                         {
                             res = ValidateRandSig(prodPubKey.Value.GetRange(1, prodPubKey.Value.Count -1), TBSData, ChallengeAuthSignaturebytes.ToList());

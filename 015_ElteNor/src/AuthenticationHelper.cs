@@ -43,16 +43,16 @@ namespace ElteNor
         {
             switch (authMsg.AuthMsgType)
             {
-                case AuthenticationMsgType.Get_Digests:
+                case AuthenticationMsgType.GET_DIGESTS:
                     Decode_Get_Digests(authMsg);
                     break;
-                case AuthenticationMsgType.Digests :
+                case AuthenticationMsgType.DIGESTS :
                     Decode_Digests(authMsg);
                     break;
-                case AuthenticationMsgType.Get_Certificate:
+                case AuthenticationMsgType.GET_CERTIFICATE:
                     Decode_Get_Certificate(authMsg);
                     break;
-                case AuthenticationMsgType.Certificate:
+                case AuthenticationMsgType.CERTIFICATE:
                     Decode_Certificate(authMsg);
                     break;
                 case AuthenticationMsgType.CHALLENGE:
@@ -61,7 +61,7 @@ namespace ElteNor
                 case AuthenticationMsgType.CHALLENGE_AUTH:
                     Decode_CHALLENGE_Auth(authMsg);
                     break;
-                case AuthenticationMsgType.Error :
+                case AuthenticationMsgType.ERROR :
                     Decode_Error(authMsg);
                     break;
                 case AuthenticationMsgType.Reserved:
@@ -96,7 +96,7 @@ namespace ElteNor
                
                 MsgElementVal = (int)authMsg.Payload[0]  & 0xF;
                  strbits="[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Get_DigestsMsg, MsgElementVal, (double)MsgElementVal, "Get_Digests", ByteInd.B0,strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Get_Digests, MsgElementVal, (double)MsgElementVal, "Get_Digests", ByteInd.B0,strbits));
 
                  strbits="[7:4]" ;
                 MsgElementVal = (int)authMsg.Payload[1]>> 4 & 0xF;
@@ -123,7 +123,7 @@ namespace ElteNor
                
                 MsgElementVal = (int)authMsg.Payload[0] & 0xF;
                  strbits="[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.DigestsMsg, MsgElementVal, (double)MsgElementVal, "Digests", ByteInd.B0,strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Digests, MsgElementVal, (double)MsgElementVal, "Digests", ByteInd.B0,strbits));
 
                  strbits="[7:4]" ;
                 MsgElementVal = (int)authMsg.Payload[1] >> 4 & 0xF;
@@ -163,7 +163,7 @@ namespace ElteNor
 
                 MsgElementVal = (int)authMsg.Payload[0] & 0xF;
                 strbits = "[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Get_CertificateMsg, MsgElementVal, (double)MsgElementVal, "Get_Certificate", ByteInd.B0, strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Get_Certificate, MsgElementVal, (double)MsgElementVal, "Get_Certificate", ByteInd.B0, strbits));
 
                 strbits = "[7:5]";
                 // OffsetA8 is the top three bits of B1 and LengthA8 the next three. Each ranges
@@ -332,7 +332,7 @@ namespace ElteNor
 
                 MsgElementVal = (int)authMsg.Payload[0] & 0xF;
                 strbits = "[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.ChallengeMsg, MsgElementVal, (double)MsgElementVal, "Challenge", ByteInd.B0, strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Challenge, MsgElementVal, (double)MsgElementVal, "Challenge", ByteInd.B0, strbits));
 
                 strbits = "[7:2]";
                 MsgElementVal = (int)authMsg.Payload[1] >> 2 & 0x3F;
@@ -369,7 +369,7 @@ namespace ElteNor
 
                 MsgElementVal = (int)authMsg.Payload[0] & 0xF;
                 strbits = "[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Challenge_AuthMsg, MsgElementVal, (double)MsgElementVal, "Challenge_Auth", ByteInd.B0, strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Challenge_Auth, MsgElementVal, (double)MsgElementVal, "Challenge_Auth", ByteInd.B0, strbits));
 
                 strbits = "[7:4]";
                 MsgElementVal = (int)authMsg.Payload[1] >> 4 & 0xF;
@@ -413,7 +413,7 @@ namespace ElteNor
 
                 MsgElementVal = (int)authMsg.Payload[0] & 0xF;
                 strbits = "[3:0]";
-                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.ErrorMsg, MsgElementVal, (double)MsgElementVal, "Error", ByteInd.B0, strbits));
+                authMsg.msgElements.Add(new QIMsgElement(MsgDecodedEnum.Error, MsgElementVal, (double)MsgElementVal, "Error", ByteInd.B0, strbits));
 
                 strbits = "[7:0]";
                 MsgElementVal = (int)authMsg.Payload[1] ;
@@ -452,7 +452,7 @@ namespace ElteNor
             string strbits = "[7:0]";
             if (authMsg.Payload.Count > 4)
             {
-                QIMsgElement MsgElement = new QIMsgElement(MsgDecodedEnum.PublicKey_Request, -1, -1, "Public Key Request:", "B0_B4", strbits);
+                QIMsgElement MsgElement = new QIMsgElement(MsgDecodedEnum.Public_Key_Request, -1, -1, "Public Key Request:", "B0_B4", strbits);
                 // The whole payload is attached, not just B0 to B4, so any extra bytes also appear
                 // in this element.
                 MsgElement.PayloadBytes.AddRange(authMsg.Payload);
@@ -467,7 +467,7 @@ namespace ElteNor
             // pad B61, s B62 to B81, status B82 to B83.
             if (authMsg.Payload.Count > 83)
             {
-                QIMsgElement MsgElement = new QIMsgElement(MsgDecodedEnum.Chip_PublicKey, -1, -1, "Chip Public Key:", "B0_B39", strbits);
+                QIMsgElement MsgElement = new QIMsgElement(MsgDecodedEnum.Chip_Public_Key, -1, -1, "Chip Public Key:", "B0_B39", strbits);
                 MsgElement.PayloadBytes.AddRange(authMsg.Payload.GetRange(0,40));
                 authMsg.msgElements.Add(MsgElement);
 
@@ -499,7 +499,7 @@ namespace ElteNor
             // At least 21 bytes are required: a 5-byte request header plus a 16-byte nonce.
             if (authMsg.Payload.Count > 20)
             {
-                QIMsgElement MsgElement = new QIMsgElement(MsgDecodedEnum.KeyVerify_Request, -1, -1, "Key Verify Request:", "B0_B4", strbits);
+                QIMsgElement MsgElement = new QIMsgElement(MsgDecodedEnum.Key_Verify_Request, -1, -1, "Key Verify Request:", "B0_B4", strbits);
                 MsgElement.PayloadBytes.AddRange(authMsg.Payload.GetRange(0, 5));
                 authMsg.msgElements.Add(MsgElement);
 

@@ -34,7 +34,7 @@ namespace ElteNor
                     else if (imessage.msgType == MsgType.Mated_Q)//0x104A
                     {
                         dataMsgToCsv = dataMsgToCsv + "Mated_Q_def : " + message.assertionMsgElements.GetMsgElement(MsgDecodedEnum.Neg_EPT_status_code).DecodedVal.ToString();
-                        dataMsgToCsv = dataMsgToCsv + "; Mated_f_def : " + message.assertionMsgElements.GetMsgElement(MsgDecodedEnum.Control_Error_value).DecodedVal.ToString();
+                        dataMsgToCsv = dataMsgToCsv + "; Mated_f_def : " + message.assertionMsgElements.GetMsgElement(MsgDecodedEnum.Control_Error_Value).DecodedVal.ToString();
                     }
                     else if (imessage.msgType == MsgType.Delta_Q)//0x1049
                     {

@@ -27,9 +27,9 @@ namespace ElteNor
             if (!IsPTxPkt)
             {
                 // PRx Packets list
-                if (qIMsg.msgType == MsgType.P_EndPower) //0xFF1800 End Power 
+                if (qIMsg.msgType == MsgType.Cloak) //0xFF1800 End Power 
                     qIMsg.iMsgElements.AddRange(EndOFPowerDecode(qIMsg));
-                else if (qIMsg.msgType == MsgType.P_ID) //Identification
+                else if (qIMsg.msgType == MsgType.PID) //Identification
                     qIMsg.iMsgElements.AddRange(IdentificationPacketDecode(qIMsg));
                 else if (qIMsg.msgType == MsgType.P_XID) //Extended Control Error
                     qIMsg.iMsgElements.AddRange(ExtendedControlErrorDecode(qIMsg));
@@ -45,7 +45,7 @@ namespace ElteNor
                     qIMsg.iMsgElements.AddRange(Ping_PacketDecode(qIMsg));
                 else if (qIMsg.msgType == MsgType.P_SADC) //SADC: Simultaneous Auxiliary Data Control//
                     qIMsg.iMsgElements.AddRange(Simultaneous_Auxiliary_Data_Control_PacketDecode(qIMsg));
-                else if (qIMsg.msgType == MsgType.P_Report)//0xFF5800 Report: General report data from MPP
+                else if (qIMsg.msgType == MsgType.Report)//0xFF5800 Report: General report data from MPP
                     qIMsg.iMsgElements.AddRange(ReportPacketDecode(qIMsg));
                 else if (qIMsg.msgType == MsgType.P_PLA_E) //Power Loss Accounting - Extended
                     qIMsg.iMsgElements.AddRange(PowerLossAccounting_ExtendedPacketDecode(qIMsg));
@@ -53,9 +53,9 @@ namespace ElteNor
                     qIMsg.iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsg));
                 else if (qIMsg.msgType == MsgType.P_PowerReceiver) //Extended Power Receiver Capabilities 
                     qIMsg.iMsgElements.AddRange(ExtendedPowerReceiverCapabilitiesPacketDecode(qIMsg));
-                else if (qIMsg.msgType == MsgType.P_PLA) //0xFF5801 Power Loss Accounting
+                else if (qIMsg.msgType == MsgType.Power_Loss_Accounting) //0xFF5801 Power Loss Accounting
                     qIMsg.iMsgElements.AddRange(PowerLossAccounting_PacketDecode(qIMsg));
-                else if (qIMsg.msgType == MsgType.P_PLA_Params) //0xFF7800 Power Loss Accounting Parameters from PRx
+                else if (qIMsg.msgType == MsgType.Power_Loss_Accounting_Parameters) //0xFF7800 Power Loss Accounting Parameters from PRx
                     qIMsg.iMsgElements.AddRange(PowerLossAccountingParameters_PacketDecode(qIMsg));
                 else if ((qIMsg.msgType == MsgType.P_Aux_Setup_Request_09) || (qIMsg.msgType == MsgType.P_Aux_Setup_Response_09) ||
                         (qIMsg.msgType == MsgType.P_Aux_Setup_Request_0A) || (qIMsg.msgType == MsgType.P_Aux_Setup_Response_0A) ||
@@ -78,9 +78,9 @@ namespace ElteNor
                     qIMsg.iMsgElements.AddRange(GetRequest_PTx_Decode(qIMsg));
                 else if (qIMsg.msgType == MsgType.T_EDS) //PTx Enabled Data Streams 
                     qIMsg.iMsgElements.AddRange(EnabledDataStreams_PTx_Decode(qIMsg));
-                else if (qIMsg.msgType == MsgType.T_InvertorVoltage) //0xFF3F00 Inverter Voltage provides inverter voltage 
+                else if (qIMsg.msgType == MsgType.Inverter_Voltage) //0xFF3F00 Inverter Voltage provides inverter voltage 
                     qIMsg.iMsgElements.AddRange(InvertorVoltage_PTx_Decode(qIMsg));
-                else if (qIMsg.msgType == MsgType.T_SDSR) //0xFF3800 Simultaneous Configuration Stream Request
+                else if (qIMsg.msgType == MsgType.Simultaneous_Data_Stream_Response) //0xFF3800 Simultaneous Configuration Stream Request
                     qIMsg.iMsgElements.AddRange(SDSR_PTx_Decode(qIMsg));
                 else if (qIMsg.msgType == MsgType.T_KEST) //PTx Estimated_K 
                     qIMsg.iMsgElements.AddRange(Estimated_KEST_PTx_Decode(qIMsg));
@@ -88,13 +88,13 @@ namespace ElteNor
                     qIMsg.iMsgElements.AddRange(Pong_PTx_Decode(qIMsg));
                 else if (qIMsg.msgType == MsgType.T_SADC) //PTx Simultaneous Auxiliary Data Control
                     qIMsg.iMsgElements.AddRange(SADC_PTx_Decode(qIMsg));
-                else if (qIMsg.msgType == MsgType.T_Report) //0xFF5800 Report: General report data from TX
+                else if (qIMsg.msgType == MsgType.Report) //0xFF5800 Report: General report data from TX
                     qIMsg.iMsgElements.AddRange(Report_PTx_Decode(qIMsg));
-                else if (qIMsg.msgType == MsgType.T_EXID) //0xFF8F00 PTx Extended Power Transmitter Identification
+                else if (qIMsg.msgType == MsgType.Extended_Power_Transmitter_Identification) //0xFF8F00 PTx Extended Power Transmitter Identification
                     qIMsg.iMsgElements.AddRange(ExtendedPowerTransmitter_Identification_PTx_Decode(qIMsg));
-                else if (qIMsg.msgType == MsgType.T_PXCAP) //0xFF8F10 PTx Extended Capabilities
+                else if (qIMsg.msgType == MsgType.Extended_Power_Transmitter_Extended_Capabilities) //0xFF8F10 PTx Extended Capabilities
                     qIMsg.iMsgElements.AddRange(ExtendedPowerTransmitter_ExtendedCaps_PTx_Decode(qIMsg));
-                else if (qIMsg.msgType == MsgType.T_PLA_Params) //0xFF7800 Power Loss Accounting Parameters
+                else if (qIMsg.msgType == MsgType.Power_Loss_Accounting_Parameters) //0xFF7800 Power Loss Accounting Parameters
                     qIMsg.iMsgElements.AddRange(PowerLossAccounting_Params_PTx_Decode(qIMsg));
                 else if ((qIMsg.msgType == MsgType.P_Aux_Setup_Request_09) || (qIMsg.msgType == MsgType.P_Aux_Setup_Response_09) ||
                         (qIMsg.msgType == MsgType.P_Aux_Setup_Request_0A) || (qIMsg.msgType == MsgType.P_Aux_Setup_Response_0A) ||
@@ -125,12 +125,12 @@ namespace ElteNor
                 // The upper nibble of byte 1 is the major version and the lower nibble is the
                 // minor version. For example, 0x12 gives major 1 and minor 2.
                 byte bval = (byte)(((tbyte >> 4) & 0x0F));
-                lst.Add(new QIMsgElement(MsgDecodedEnum.MAJORVER, bval, bval, "Major Version: " + bval.ToString(), ByteInd._1, byteIndexString));
+                lst.Add(new QIMsgElement(MsgDecodedEnum.MAJORVER, bval, bval, "Major Version: " + bval.ToString(), ByteInd.B1, byteIndexString));
 
                 //Minor Version Value [3:0]
                 byteIndexString = "[3:0]";
                 bval = (byte)(tbyte & 0x0F);
-                lst.Add(new QIMsgElement(MsgDecodedEnum.MINORVER, bval, bval, "Minor Version: " + bval.ToString(), ByteInd._1, byteIndexString));
+                lst.Add(new QIMsgElement(MsgDecodedEnum.MINORVER, bval, bval, "Minor Version: " + bval.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 tbyte = qi_Msg.PktByteList[2];
@@ -145,7 +145,7 @@ namespace ElteNor
                 // Bit 7 of byte 4 is the Ext flag. The remaining 7 bits of the same byte begin the
                 // random identifier below.
                 tbyte = (byte)((bval >> 7) & 0x01);
-                lst.Add(new QIMsgElement(MsgDecodedEnum.Ext, tbyte, tbyte, "Ext: " + tbyte.ToString(), ByteInd._4, byteIndexString));
+                lst.Add(new QIMsgElement(MsgDecodedEnum.Ext, tbyte, tbyte, "Ext: " + tbyte.ToString(), ByteInd.B4, byteIndexString));
 
                 byteIndexString = "[6:0]";
                 byte t1byte = (byte)(bval & 0x7F);
@@ -177,7 +177,7 @@ namespace ElteNor
                 string byteIndexString = "[7:4]"; byte tbyte = qi_Msg.PktByteList[1];
                 // The upper nibble is shown as a bare number with no label text.
                 byte bval = (byte)((tbyte >> 4) & 0x0F);
-                lst.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, bval, bval, bval.ToString(), ByteInd._1, byteIndexString));
+                lst.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, bval, bval, bval.ToString(), ByteInd.B1, byteIndexString));
                 //[3:0]
                 byteIndexString = "[3:0]";
                 bval = (byte)(tbyte & 0x0F);
@@ -204,7 +204,7 @@ namespace ElteNor
                     erReason = "Reset: Foreign Object Detected";
                 else if (bval == 0x0F)
                     erReason = "Reserved";
-                lst.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_3_0, bval, bval, "Reason: " + erReason, ByteInd._1, byteIndexString));
+                lst.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_3_0, bval, bval, "Reason: " + erReason, ByteInd.B1, byteIndexString));
             }
             return lst;
         }
@@ -220,7 +220,7 @@ namespace ElteNor
                 // Byte 1 is passed through the two's-complement helper, so the value shown is the
                 // signed reading of the byte, not its raw 0 to 255 value.
                 int convByte = QIHelper.ConvertTwosComplementByteToInteger(qi_Msg.PktByteList[1]);
-                lst.Add(new QIMsgElement(MsgDecodedEnum.ControlError, convByte, convByte, "Control Error Value: " + convByte.ToString(), ByteInd._1, byteIndexString));
+                lst.Add(new QIMsgElement(MsgDecodedEnum.ControlError, convByte, convByte, "Control Error Value: " + convByte.ToString(), ByteInd.B1, byteIndexString));
             }
             return lst;
         }
@@ -247,11 +247,11 @@ namespace ElteNor
                 // range is shown by casting to SpecificRequestField_MPP. If the enum has no member
                 // for that number, ToString prints the number itself.
                 if (Hbyte >= (byte)PktBytHDefFields.Reserved_Start && Hbyte <= (byte)PktBytHDefFields.Reserved_End)
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, Hbyte, (double)Hbyte, "Reserved " + "", ByteInd._1, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, Hbyte, (double)Hbyte, "Reserved " + "", ByteInd.B1, byteIndexString));
                 else if (Hbyte >= (byte)PktBytHDefFields.Selected_Frequency_Value_Reqst && Hbyte <= (byte)PktBytHDefFields.Cloak_Detect_Ping)
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, Hbyte, Hbyte, ((SpecificRequestField_MPP)Hbyte).ToString(), ByteInd._1, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, Hbyte, Hbyte, ((SpecificRequestField_MPP)Hbyte).ToString(), ByteInd.B1, byteIndexString));
                 else
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, Hbyte, (double)Hbyte, "Unknown", ByteInd._1, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, Hbyte, (double)Hbyte, "Unknown", ByteInd.B1, byteIndexString));
 
 
                 // Only the kinds listed below add a second element for byte 2. Any other byte 1
@@ -260,7 +260,7 @@ namespace ElteNor
                 {
                     byteIndexString = "[7:2]";
                     byte x = (byte)(((Lbyte >> 2) & 0x3F));
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved" + x.ToString(), ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved" + x.ToString(), ByteInd.B2, byteIndexString));
 
                     byteIndexString = "[1:0]";
                     // Only selector value 1 has a frequency name. Values 0, 2 and 3 are reserved.
@@ -274,36 +274,36 @@ namespace ElteNor
                     else
                         val = "Unknown";
 
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SELECTED_FREQ_VALUE_ENUM, x, x, "Frequency Selector Value: " + val, ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SELECTED_FREQ_VALUE_ENUM, x, x, "Frequency Selector Value: " + val, ByteInd.B2, byteIndexString));
                 }
                 else if (Hbyte == (byte)PktBytHDefFields.Load_Power_Field)
                 {
                     byteIndexString = "[7:0]";
                     // Byte 2 is scaled by 0.1. For example, 0x64 (100) gives 10. The raw byte is
                     // kept as the first value.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.LOAD_POWER, Lbyte, Lbyte * 0.1, "Load Power: " + (Lbyte * 0.1).ToString(), ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.LOAD_POWER, Lbyte, Lbyte * 0.1, "Load Power: " + (Lbyte * 0.1).ToString(), ByteInd.B2, byteIndexString));
                 }
                 else if (Hbyte == (byte)PktBytHDefFields.Extended_Load_Power)//0XF4- Extended Load POwer
                 {
                     byteIndexString = "[7:1]";
                     byte x = (byte)(((Lbyte >> 1) & 0x7F));
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved " + x.ToString(), ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved " + x.ToString(), ByteInd.B2, byteIndexString));
                     byteIndexString = "[1:0]";
                     // This element is scaled from the whole of byte 2, not only the two bits named
                     // in its range string. For example, 0x96 (150) gives 15.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EXTD_LOAD_POWER, Lbyte, Lbyte * 0.1, "Load Power: " + (Lbyte * 0.1).ToString(), ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EXTD_LOAD_POWER, Lbyte, Lbyte * 0.1, "Load Power: " + (Lbyte * 0.1).ToString(), ByteInd.B2, byteIndexString));
                 }
                 else if (Hbyte == (byte)PktBytHDefFields.Cloak_Ping_Delay)
                 {
                     byteIndexString = "[7:0]";
                     // Byte 2 is scaled by 0.1. For example, 25 gives 2.5.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.CLOAK_PING_DELAY, Lbyte, (Lbyte * 0.1), "Cloak Ping Delay: " + (Lbyte * 0.1).ToString(), ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.CLOAK_PING_DELAY, Lbyte, (Lbyte * 0.1), "Cloak Ping Delay: " + (Lbyte * 0.1).ToString(), ByteInd.B2, byteIndexString));
                 }
                 else if (Hbyte == (byte)PktBytHDefFields.Power_Profile_Param)
                 {
                     byteIndexString = "[7:1]";
                     byte x = (byte)(((Lbyte >> 1) & 0x7F));
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved", ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved", ByteInd.B2, byteIndexString));
                     byteIndexString = "[0:0]";
                     // Only bit 0 selects the profile. Value 0 means the default profile and value
                     // 1 means the low-K profile.
@@ -313,29 +313,29 @@ namespace ElteNor
                         pro = "Default Profile Selected";
                     else if (x == 0x01)
                         pro = "Low-K power profile";
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PROFILE_PARAM, x, x, pro, ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PROFILE_PARAM, x, x, pro, ByteInd.B2, byteIndexString));
                 }
                 else if (Hbyte == (byte)PktBytHDefFields.Cloak_Delay_Response)
                 {
                     byteIndexString = "[7:2]";
                     byte x = (byte)(((Lbyte >> 2) & 0x3F));
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved", ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved", ByteInd.B2, byteIndexString));
                     byteIndexString = "[1:0]";
                     x = (byte)(Lbyte & 0x03);
                     // The two-bit field is scaled by 0.1, so the shown values are 0, 0.1, 0.2 and
                     // 0.3.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.CLOAK_DELAY_RESPONSE, x, x * 0.1, "Cloak Delay: " + (x * 0.1).ToString(), ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.CLOAK_DELAY_RESPONSE, x, x * 0.1, "Cloak Delay: " + (x * 0.1).ToString(), ByteInd.B2, byteIndexString));
                 }
                 else if (Hbyte == (byte)PktBytHDefFields.Cloak_Detect_Ping)
                 {
                     byteIndexString = "[7:4]";
                     byte x = (byte)(((Lbyte >> 4) & 0x0F));
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved", ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved", ByteInd.B2, byteIndexString));
                     byteIndexString = "[3:0]";
                     x = (byte)(Lbyte & 0x0F);
                     // The four-bit field is scaled by 0.1, so the shown values range from 0 to
                     // 1.5. For example, 0x0A gives 1.0.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.CLOAK_DETECT_PING, x, x * 0.1, "Cloak Detect Ping Value: " + (x * 0.1).ToString(), ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.CLOAK_DETECT_PING, x, x * 0.1, "Cloak Detect Ping Value: " + (x * 0.1).ToString(), ByteInd.B2, byteIndexString));
                 }
             }
             return qIMsgElements;
@@ -357,11 +357,11 @@ namespace ElteNor
             {
                 // Byte 1 is recorded under the EndOFPower_7_4 tag with fixed text "0x00". The text
                 // does not follow the byte's real value.
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, qIMsg.PktByteList[1], qIMsg.PktByteList[1], "0x00", ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, qIMsg.PktByteList[1], qIMsg.PktByteList[1], "0x00", ByteInd.B1, byteIndexString));
                 byte x = qIMsg.PktByteList[2];
                 byteIndexString = "[7:5]";
                 byte temp = (byte)((x >> 5) & 0x07);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, temp, temp, "Reserved", ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, temp, temp, "Reserved", ByteInd.B2, byteIndexString));
                 byteIndexString = "[4:0]";
                 // The value 0x01 and the range 0x08 to 0x1F are reserved. The 5-bit mask keeps
                 // every result within 0 to 0x1F.
@@ -386,7 +386,7 @@ namespace ElteNor
                 else if (temp >= 0x08 && temp <= 0x1F)
                     getReqdField = "Reserved";
                  
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.REQUESTED_PARAMETER, temp, temp, "parameter: " + getReqdField, ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.REQUESTED_PARAMETER, temp, temp, "parameter: " + getReqdField, ByteInd.B2, byteIndexString));
             }
             return qIMsgElements;
         }
@@ -438,12 +438,12 @@ namespace ElteNor
             {
                 byte bytedata = qIMsg.PktByteList[1];
                 // Byte 1 is shown with fixed text "00", whatever its value.
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, bytedata, bytedata, "00", ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, bytedata, bytedata, "00", ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:4]";
                 bytedata = qIMsg.PktByteList[2];
                 byte x = (byte)((bytedata >> 4) & 0x0F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved: " + x.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved: " + x.ToString(), ByteInd.B2, byteIndexString));
                 
                 byteIndexString = "[3:0]";
                 // The lower nibble of byte 2 is the stream number, from 0 to 15.
@@ -457,7 +457,7 @@ namespace ElteNor
                     Streamstr = "HID Stream";
                 else if (x >= 0x03 && x <= 0x0F)
                     Streamstr = "Reserved for further use";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_NO, x, x, "Stream Number: " + Streamstr, ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_NO, x, x, "Stream Number: " + Streamstr, ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 // The response type is read from byte 2, the same byte whose nibbles were decoded
@@ -475,7 +475,7 @@ namespace ElteNor
                     Streamstr = "ERR_CRC";
                 else if (bytedata >= 0x04 && bytedata <= 0xFF)
                     Streamstr = "RESERVED";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_RESPONSE_TYPE, bytedata, bytedata, "Type: " + Streamstr, ByteInd._3, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_RESPONSE_TYPE, bytedata, bytedata, "Type: " + Streamstr, ByteInd.B3, byteIndexString));
             }
             return qIMsgElements;
         }
@@ -494,11 +494,11 @@ namespace ElteNor
             {
                 //[7:0]
                 string byteIndexString = "[7:0]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, qIMsg.PktByteList[1], qIMsg.PktByteList[1], qIMsg.PktByteList[1].ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, qIMsg.PktByteList[1], qIMsg.PktByteList[1], qIMsg.PktByteList[1].ToString(), ByteInd.B1, byteIndexString));
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.I2C, qIMsg.PktByteList[2], qIMsg.PktByteList[2], "ID: " + qIMsg.PktByteList[2].ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.I2C, qIMsg.PktByteList[2], qIMsg.PktByteList[2], "ID: " + qIMsg.PktByteList[2].ToString(), ByteInd.B2, byteIndexString));
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DataValue, qIMsg.PktByteList[3], qIMsg.PktByteList[3], "Data: " + qIMsg.PktByteList[3].ToString(), ByteInd._3, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DataValue, qIMsg.PktByteList[3], qIMsg.PktByteList[3], "Data: " + qIMsg.PktByteList[3].ToString(), ByteInd.B3, byteIndexString));
             }
             return qIMsgElements;
         }
@@ -519,12 +519,12 @@ namespace ElteNor
                 string byteIndexString = "[7:4]";
                 byte byteData = qIMsg.PktByteList[1];
                 byte data = (byte)((byteData >> 4) & 0x0F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, data.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, data.ToString(), ByteInd.B1, byteIndexString));
 
                 //[3:3]
                 byteIndexString = "[3:3]";
                 data = (byte)((byteData >> 3) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[2:0]";
                 string strReqType = "Unknown";
@@ -545,14 +545,14 @@ namespace ElteNor
                     strReqType = "Reserved";
                 else if (data == 0x07)
                     strReqType = "Test Mode: Close and loopback";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, data, data, "Request Type: " + strReqType, ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, data, data, "Request Type: " + strReqType, ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:4]";
 
                 byteData = qIMsg.PktByteList[2];
 
                 data = (byte)((byteData >> 4) & 0x0F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, "Reserved: " + data.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, "Reserved: " + data.ToString(), ByteInd.B2, byteIndexString));
 
                 //[3:0]
                 byteIndexString = "[3:0]";
@@ -566,7 +566,7 @@ namespace ElteNor
                     strStream = "HID Stream";
                 else if (data >= 0x03 && data <= 0x0F)
                     strStream = "Reserved for further use";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_NO, data, data, "Stream Number: " + strStream, ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_NO, data, data, "Stream Number: " + strStream, ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 strStream = "Reserved";
@@ -601,7 +601,7 @@ namespace ElteNor
                 byte byteData = qIMsg.PktByteList[1];
                 byte data = (byte)(((byteData >> 5) & 0x07));
                 // The top 3 bits of byte 1 are recorded with fixed text "0".
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, "0", ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, "0", ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[4:0]";
                 data = (byte)(byteData & 0x1F);
@@ -611,7 +611,7 @@ namespace ElteNor
                 if (data <= 0x01 || (data >= 0x03 && data <= 0x1F))
                 {
                     strRprtType = "Reserved";
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_Report_Type, data, data, "Report: " + strRprtType, ByteInd._1, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_Report_Type, data, data, "Report: " + strRprtType, ByteInd.B1, byteIndexString));
 
                     byteIndexString = "[7:0]";
                     // Bytes 2 to 5 form a big-endian 32-bit value. For example, 00 00 01 00 gives
@@ -624,12 +624,12 @@ namespace ElteNor
                 else if (data == 0x02)
                 {
                     strRprtType = "Receiver Identification";
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_Report_Type, data, data, "Report: " + strRprtType, ByteInd._1, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_Report_Type, data, data, "Report: " + strRprtType, ByteInd.B1, byteIndexString));
 
                     //B2[7:7]        Reserved[B2[7:7]]
                     byteIndexString = "[7:7]";
                     UInt32 x = (((UInt32)qIMsg.PktByteList[2] >> 7) & 0x01);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)x, x, "Rsvd : " + x.ToString(), ByteInd._2, byteIndexString));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)x, x, "Rsvd : " + x.ToString(), ByteInd.B2, byteIndexString));
 
                     //{ B2[6:0],  B3[7:0], B4[7:3] }			RID			        Random identifier. For details see Receiver Identification Packet (ID) in A 1.2.2.9. 
                     byteIndexString = "[6:0] + B2 + B3[7:3]";
@@ -664,11 +664,11 @@ namespace ElteNor
                 string byteIndexString = "[7:5]";
                 // The top 3 bits of byte 1 are the selector.
                 UInt32 x = ((UInt32)(qIMsg.PktByteList[1] >> 5) & 0x07);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, (int)x, x, "Selector: " + x.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, (int)x, x, "Selector: " + x.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[4:0]";
                 x = ((UInt32)qIMsg.PktByteList[1] & 0x1F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)x, x, "Reserved: " + x.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)x, x, "Reserved: " + x.ToString(), ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 x = (((UInt32)qIMsg.PktByteList[2] << 8) | qIMsg.PktByteList[3]);
@@ -732,7 +732,7 @@ namespace ElteNor
             {
                 string byteIndexString = "[7:0]";
                 byte x = qIMsg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_XID_SEL, x, x, "XID Selector: " + x.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_XID_SEL, x, x, "XID Selector: " + x.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:7]";
                 x = qIMsg.PktByteList[2];
@@ -742,20 +742,20 @@ namespace ElteNor
                 // packet the flag stays true for later packets too.
                 if (val == 1) //Added as a part of CDD requirement - iPhone 12 pro Max not working when used with "4 Coil MPP"
                     QIHelper.isMPPRestrictedmode = true;
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_RestricedMpp, val, val, "Restricted MPP: " + val.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_RestricedMpp, val, val, "Restricted MPP: " + val.ToString(), ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[6:0]";
                 x = ((byte)(qIMsg.PktByteList[2] & 0x7F));
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved: " + x.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved: " + x.ToString(), ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[7:6]";
                 // The two-bit preferred-frequency code is shown as a number, not a name.
                 x = (byte)((qIMsg.PktByteList[3] >> 6) & 0x03);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_Freq, x, x, "Preferred_Frequency: " + x.ToString(), ByteInd._3, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_Freq, x, x, "Preferred_Frequency: " + x.ToString(), ByteInd.B3, byteIndexString));
 
                 byteIndexString = "[5:4]";
                 x = (byte)((qIMsg.PktByteList[3] >> 4) & 0x03);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved: " + x.ToString(), ByteInd._3, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved: " + x.ToString(), ByteInd.B3, byteIndexString));
 
                 byteIndexString = "[3:0] + B3[7:0]";
                 byte B3 = (byte)(qIMsg.PktByteList[3] & 0x0F);
@@ -767,19 +767,19 @@ namespace ElteNor
 
                 byteIndexString = "[7:0]";
                 x = qIMsg.PktByteList[5];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_ALPHA, x, x, "Alpha0 Rx: " + x.ToString(), ByteInd._5, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_ALPHA, x, x, "Alpha0 Rx: " + x.ToString(), ByteInd.B5, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 x = qIMsg.PktByteList[6];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_ALPHA1, x, x, "Alpha1 Rx: " + x.ToString(), ByteInd._6, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_ALPHA1, x, x, "Alpha1 Rx: " + x.ToString(), ByteInd.B6, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 x = qIMsg.PktByteList[7];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_ALPHAK, x, x, "Alpha-Kth Rx: " + x.ToString(), ByteInd._7, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_ALPHAK, x, x, "Alpha-Kth Rx: " + x.ToString(), ByteInd.B7, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 x = qIMsg.PktByteList[8];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved: " + x.ToString(), ByteInd._8, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved: " + x.ToString(), ByteInd.B8, byteIndexString));
             }
             return qIMsgElements;
         }
@@ -798,7 +798,7 @@ namespace ElteNor
             {
                 string byteIndexString = "[7:0]";
                 byte x = qIMsg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, x, x, "Selector: " + x.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, x, x, "Selector: " + x.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 // Bytes 2 and 3 form a big-endian 16-bit reserved value.
@@ -815,7 +815,7 @@ namespace ElteNor
                     strVal = "Device has battery";
                 else
                     strVal = "Device don't have battery";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_BATT, val, val, "Battery: " + strVal, ByteInd._4, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_BATT, val, val, "Battery: " + strVal, ByteInd.B4, byteIndexString));
 
                 byteIndexString = "[6:6]";
                 val = (byte)((x >> 6) & 0x01);
@@ -823,36 +823,36 @@ namespace ElteNor
                     strVal = "Connected to wired power source";
                 else
                     strVal = "Not Connected to wired power source";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Wired, val, val, strVal, ByteInd._4, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Wired, val, val, strVal, ByteInd.B4, byteIndexString));
 
                 byteIndexString = "[5:4]";
                 val = (byte)((x >> 4) & 0x03);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd._4, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B4, byteIndexString));
 
                 byteIndexString = "[3:0]";
                 val = (byte)(x & 0x0F);
                 // The low nibble of byte 4 is scaled by 0.5. For example, 0x0C (12) gives 6, and
                 // the maximum of 15 gives 7.5.
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_MIN, val, (val * 0.5), "Minimum charge level: " + (val * 0.5).ToString("#0.##"), ByteInd._4, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_MIN, val, (val * 0.5), "Minimum charge level: " + (val * 0.5).ToString("#0.##"), ByteInd.B4, byteIndexString));
 
                 val = qIMsg.PktByteList[5];
                 byteIndexString = "[7:0]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd._5, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B5, byteIndexString));
 
                 x = qIMsg.PktByteList[6];
                 // Byte 6 holds the concurrent-stream count in bits 7:5 and the buffer size in bits
                 // 4:2. Both are 3-bit values from 0 to 7, shown unscaled.
                 val = (byte)((x >> 5) & 0x07);
                 byteIndexString = "[7:5]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_MC, val, val, "No of concurrent data stream PRx supports: " + val.ToString(), ByteInd._6, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_MC, val, val, "No of concurrent data stream PRx supports: " + val.ToString(), ByteInd.B6, byteIndexString));
 
                 val = (byte)((x >> 2) & 0x07);
                 byteIndexString = "[4:2]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_BSize, val, val, "Buffer size: " + val.ToString(), ByteInd._6, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_BSize, val, val, "Buffer size: " + val.ToString(), ByteInd.B6, byteIndexString));
 
                 val = (byte)(x & 0x03);
                 byteIndexString = "[1:0]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd._6, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B6, byteIndexString));
 
                 x = qIMsg.PktByteList[7];
                 val = (byte)((x >> 7) & 0x01);
@@ -861,18 +861,18 @@ namespace ElteNor
                     strVal = "Yes";
                 else
                     strVal = "No";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_NFC, val, val, "Device has NFC Tag: " + strVal, ByteInd._7, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_NFC, val, val, "Device has NFC Tag: " + strVal, ByteInd.B7, byteIndexString));
 
                 // The mask 0x3F keeps bits 5:0, so bit 6 does not appear in the value, even though
                 // the range string says 6:0.
                 val = (byte)(x & 0x3F);
                 byteIndexString = "[6:0]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd._7, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B7, byteIndexString));
 
                 x = qIMsg.PktByteList[8];
                 val = x;
                 byteIndexString = "[7:0]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd._8, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B8, byteIndexString));
 
             }
             return qIMsgElements;
@@ -893,7 +893,7 @@ namespace ElteNor
             {
                 string byteIndexString = "[7:0]";
                 UInt32 x = qIMsg.PktByteList[1];
-                lst.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)x, x, "Reserved: " + x.ToString(), ByteInd._1, byteIndexString));
+                lst.Add(new QIMsgElement(MsgDecodedEnum.Reserved, (int)x, x, "Reserved: " + x.ToString(), ByteInd.B1, byteIndexString));
 
                 x = (((UInt32)qIMsg.PktByteList[2] << 8) | qIMsg.PktByteList[3]);
                 lst.Add(new QIMsgElement(MsgDecodedEnum.PLA_ALPHA_FM, (int)x, x, "Alpha FM: " + x.ToString(), ByteInd._3_26, byteIndexString));
@@ -925,7 +925,7 @@ namespace ElteNor
                 // After the shift, only 4 bits remain, so the 0xFF mask leaves the upper nibble of
                 // byte 1 unchanged.
                 byte data = (byte)(((byteData >> 4) & 0xFF));//4-bits are reserved
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, "Reserved: " + data.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, "Reserved: " + data.ToString(), ByteInd.B1, byteIndexString));
 
                 //[3:0]
                 byteIndexString = "[3:0]";
@@ -940,7 +940,7 @@ namespace ElteNor
                 else if (data >= 0x03 && data <= 0x0F)
                     strStream = "Reserved";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_NO, data, data, strStream, ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_NO, data, data, strStream, ByteInd.B1, byteIndexString));
 
                 // Every byte from index 1 up to the second-to-last one is listed as a payload
                 // element. The last byte in the list is not listed. The loop index is cast
@@ -974,7 +974,7 @@ namespace ElteNor
                 string byteIndexString = "[7:4]";
                 byte byteData = qi_Msg.PktByteList[1];
                 byte data = (byte)(((byteData >> 4) & 0x0F));//4-bits are reserved
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, data.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, data.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[3:0]";
                 // Value 0x01 and the range 0x05 to 0x0F are reserved. All 16 values are covered.
@@ -993,7 +993,7 @@ namespace ElteNor
                 else if (data >= 0x05 && data <= 0x0F)
                     strFrMode = "Reserved";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_3_0, data, data, strFrMode, ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_3_0, data, data, strFrMode, ByteInd.B1, byteIndexString));
             }
             return qIMsgElements;
         }
@@ -1013,7 +1013,7 @@ namespace ElteNor
                 string byteIndexString = "[7:4]";
                 byte byteData = qi_Msg.PktByteList[1];
                 byte data = (byte)(((byteData >> 4) & 0x0F));//4-bits are reserved
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, data.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, data.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[3:0]";
                 data = (byte)(byteData & 0x0F);
@@ -1030,7 +1030,7 @@ namespace ElteNor
                 else if (data >= 0x04 && data <= 0x0F)
                     strFrMode = "Reserved";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.TX_REG_CNTRL_STATUS, data, data, strFrMode, ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.TX_REG_CNTRL_STATUS, data, data, strFrMode, ByteInd.B1, byteIndexString));
             }
             return qIMsgElements;
         }
@@ -1049,7 +1049,7 @@ namespace ElteNor
                 string byteIndexString = "[7:7]";
                 byte byteData = qi_Msg.PktByteList[1];
                 byte data = (byte)(((byteData >> 7) & 0x01));
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, data.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, data.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[6:0]";
                 data = (byte)(byteData & 0x7F);
@@ -1066,7 +1066,7 @@ namespace ElteNor
                 else if (data == 127)
                     strFrMode = "Device does not have a battery";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.TX_CHRGE_STATUS, data, data, strFrMode, ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.TX_CHRGE_STATUS, data, data, strFrMode, ByteInd.B1, byteIndexString));
             }
             return qIMsgElements;
         }
@@ -1084,12 +1084,12 @@ namespace ElteNor
             {
                 string byteIndexString = "[7:0]";
                 byte byteData = qi_Msg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, byteData, byteData, byteData.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, byteData, byteData, byteData.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:5]";
                 byteData = qi_Msg.PktByteList[2];
                 byte data = (byte)(((byteData >> 0x05) & 0x7));
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[4:0]";
                 data = (byte)(byteData & 0x1F);
@@ -1107,7 +1107,7 @@ namespace ElteNor
                 else if (data == 0x00 || (data >= 0x05 && data <= 0x1F))
                     strFrMode = "Reserved";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.REQUESTED_PARAMETER, data, data, strFrMode, ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.REQUESTED_PARAMETER, data, data, strFrMode, ByteInd.B2, byteIndexString));
             }
             return qIMsgElements;
         }
@@ -1145,12 +1145,12 @@ namespace ElteNor
             {
                 string byteIndexString = "[7:0]";
                 byte byteData = qi_Msg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, byteData, byteData, byteData.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, byteData, byteData, byteData.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:6]";
                 byteData = qi_Msg.PktByteList[2];
                 byte data =(byte)(((byteData >> 6) & 0x03));//2-bits are reserved
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[5:0]";
                 data =(byte)(byteData & 0x3F);
@@ -1179,12 +1179,12 @@ namespace ElteNor
             {
                 string byteIndexString = "[7:0]";
                 byte byteData = qi_Msg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, byteData, byteData, byteData.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, byteData, byteData, byteData.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:4]";
                 byteData = qi_Msg.PktByteList[2];
                 byte data = (byte)(((byteData >> 4) & 0x0F));//4-bits are reserved
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[3:0]";
                 data = (byte)(byteData & 0x0F);
@@ -1198,7 +1198,7 @@ namespace ElteNor
                 else if (data >= 0x03 && data <= 0x0F)
                     strTrnsfrPktTyp = "Reserved";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_NO, data, data, strTrnsfrPktTyp, ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_NO, data, data, strTrnsfrPktTyp, ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 byteData = qi_Msg.PktByteList[3];
@@ -1213,7 +1213,7 @@ namespace ElteNor
                     strTrnsfrPktTyp = "ERR_CRC";
                 else if (byteData >= 0x04 && byteData <= 0xFF)
                     strTrnsfrPktTyp = "Reserved";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_RESPONSE_TYPE, byteData, byteData, strTrnsfrPktTyp, ByteInd._3, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_RESPONSE_TYPE, byteData, byteData, strTrnsfrPktTyp, ByteInd.B3, byteIndexString));
             }
             return qIMsgElements;
         }
@@ -1230,12 +1230,12 @@ namespace ElteNor
             {
                 string byteIndexString = "[7:0]";
                 byte htbyte = qi_Msg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, htbyte, htbyte, htbyte.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, htbyte, htbyte, htbyte.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:4]";
                 htbyte = qi_Msg.PktByteList[2];
                 byte data = (byte)(((htbyte >> 4) & 0x0F));//4-bits are reserved
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[3:0]";
                 data = (byte)(htbyte & 0x0F);
@@ -1260,15 +1260,15 @@ namespace ElteNor
             {
                 string byteIndexString = "[7:0]";
                 byte byteData = qi_Msg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, byteData, byteData, byteData.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, byteData, byteData, byteData.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 byteData = qi_Msg.PktByteList[2];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PongID, byteData, byteData, byteData.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PongID, byteData, byteData, byteData.ToString(), ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 byteData = qi_Msg.PktByteList[3];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DataValue, byteData, byteData, byteData.ToString(), ByteInd._3, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DataValue, byteData, byteData, byteData.ToString(), ByteInd.B3, byteIndexString));
             }
             return qIMsgElements;
         }
@@ -1289,11 +1289,11 @@ namespace ElteNor
                 string byteIndexString = "[7:4]";
                 byte byteData = qi_Msg.PktByteList[1];
                 byte data = (byte)(((byteData >> 4) & 0x0F));//4-bits are reserved
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, data.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, data, data, data.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[3:3]";
                 data = (byte)(((byteData >> 3) & 0x01));
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data,  data.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data,  data.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[2:0]";
                 data = (byte)(byteData & 0x07);
@@ -1312,12 +1312,12 @@ namespace ElteNor
                     strReqType = "Reserved";
                 else if (data == 0x07)
                     strReqType = "Test Mode: Close and loopback";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, data, data, "Request Type: " + strReqType, ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST, data, data, "Request Type: " + strReqType, ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:4]";
                 byteData = qi_Msg.PktByteList[2];
                 data = (byte)(((byteData >> 4) & 0x0F));//4-bits are reserved
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, data, data, data.ToString(), ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[3:0]";
                 data = (byte)(byteData & 0x0F);
@@ -1330,7 +1330,7 @@ namespace ElteNor
                     strstream = "HID Stream";
                 else if (data >= 0x03 && data <= 0x0F)
                     strstream= "Reserved";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_NO, data, data, strstream, ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_NO, data, data, strstream, ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 strstream = "Unknown";
@@ -1363,7 +1363,7 @@ namespace ElteNor
                 string byteIndexString = "[7:5]";
                 byte byteData = qi_Msg.PktByteList[1];
                 byte data = (byte)(((byteData >> 5) & 0x07));
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_Report_Command, data, data, data.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_Report_Command, data, data, data.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[4:0]";
                 data = (byte)(byteData & 0x1F);
@@ -1376,7 +1376,7 @@ namespace ElteNor
                     strstream = "Chime Support Parameters";
                 else if (data == 0x04)
                     strstream = "Transfer size in bytes";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_Report_Type, data, data, strstream, ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_Report_Type, data, data, strstream, ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 // This is big-endian. The first field is the int cast, which turns values of
@@ -1401,11 +1401,11 @@ namespace ElteNor
                 string byteIndexString = "[7:4]";
                 byte x = qi_Msg.PktByteList[1];
                 byte val = (byte)((x >> 4) & 0x0F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, val, val, val.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, val, val, val.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[3:0]";
                 val = (byte)(x & 0x0F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B1, byteIndexString));
                
                 byteIndexString = "[7:0]";
                 // Bytes 2 to 4 form a big-endian 24-bit reserved value.
@@ -1415,7 +1415,7 @@ namespace ElteNor
                 byteIndexString = "[7:7]";
                 x = qi_Msg.PktByteList[5];
                 val = (byte)((x >> 7) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd._5, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B5, byteIndexString));
 
                 byteIndexString = "[6:0] + B5 + B6[7:3]";
                 val = (byte)(x & 0x7F);
@@ -1459,52 +1459,52 @@ namespace ElteNor
                 string byteIndexString = "[7:4]";
                 byte x = qi_Msg.PktByteList[1];
                 byte val = (byte)((x >> 4) & 0x0F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, val, val, val.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndOFPower_7_4, val, val, val.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[3:0]";
                 val = (byte)(x & 0x0F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved" + val.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved" + val.ToString(), ByteInd.B1, byteIndexString));
 
                 x = qi_Msg.PktByteList[2];
                 val = (byte)((x >> 2) & 0x3F);
                 byteIndexString = "[7:2]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved" + val.ToString(), ByteInd._2, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved" + val.ToString(), ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[1:0]";
                 x = (byte)(qi_Msg.PktByteList[2] & 0x03);
                 // The low 2 bits of byte 2 and byte 3 form a 10-bit value, scaled by 0.1. For
                 // example, 0x01 and 0xF4 (500) give 50. The maximum of 1023 gives 102.3.
                 UInt32 val32 = (UInt32)x << 8 | qi_Msg.PktByteList[3];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PotentialLoadPower, (int)val32, (val32 * 0.1), "Potential Load Power value" + (val32 * 0.1).ToString(), ByteInd._3_26, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Potential_Load_Power, (int)val32, (val32 * 0.1), "Potential Load Power value" + (val32 * 0.1).ToString(), ByteInd._3_26, byteIndexString));
 
                 byteIndexString = "[7:2]";
                 x = (byte)((qi_Msg.PktByteList[4] >> 2) & 0x3F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved" + x.ToString(), ByteInd._4, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, x, x, "Reserved" + x.ToString(), ByteInd.B4, byteIndexString));
 
                 byteIndexString = "[1:0]";
                 x = (byte)(qi_Msg.PktByteList[4] & 0x03);
                 // This uses the same 10-bit, 0.1 scaling, taken from byte 4 bits 1:0 and byte 5.
                 UInt32 B52 = (UInt32)x << 8 | qi_Msg.PktByteList[5];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.NegotiableLoadPower, (int)B52, (B52 * 0.1), "Negotiable Load Power value" + (B52 * 0.1).ToString(), ByteInd._5_32, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Negotiable_Load_Power, (int)B52, (B52 * 0.1), "Negotiable Load Power value" + (B52 * 0.1).ToString(), ByteInd._5_32, byteIndexString));
 
                 byteIndexString = "[7:7]";
                 x = qi_Msg.PktByteList[6];
                 val = (byte)((x >> 7) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd._6, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B6, byteIndexString));
 
                 byteIndexString = "[6:6]";
                 val = (byte)((x >> 6) & 0x01);
                 // In byte 6, bit 6 is battery and bit 4 is tether, each shown as 0 or 1. Bits 7
                 // and 5 are reserved.
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_BATT, val, val, "Battery: " + val.ToString(), ByteInd._6, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_BATT, val, val, "Battery: " + val.ToString(), ByteInd.B6, byteIndexString));
 
                 byteIndexString = "[5:5]";
                 val = (byte)((x >> 5) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd._6, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B6, byteIndexString));
 
                 byteIndexString = "[4:4]";
                 val = (byte)((x >> 4) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Wired, val, val, "Tether: " + val.ToString(), ByteInd._6, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Wired, val, val, "Tether: " + val.ToString(), ByteInd.B6, byteIndexString));
 
                 byteIndexString = "[3:0]";
                 // The low nibble of byte 6 is the power-limit reason. The range 0x08 to 0x0F is
@@ -1529,23 +1529,23 @@ namespace ElteNor
                     strtemp = "Maximum Available Power";
                 else if(val >= 0x08 && val <= 0x0F)
                     strtemp = "Reserved";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PowerLimitReason, val, val, "Power Limit Reason: " + strtemp.ToString(), ByteInd._6, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Power_Limit_Reason, val, val, "Power Limit Reason: " + strtemp.ToString(), ByteInd.B6, byteIndexString));
 
                 x = qi_Msg.PktByteList[7];
                 val = (byte)((x >> 6) & 0x03);
                 byteIndexString = "[7:6]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd._7, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B7, byteIndexString));
 
                 // In byte 7, bits 5:3 are the buffer size and bits 2:0 are the concurrent-stream
                 // count. This order is the reverse of the PRx capabilities layout, which puts the
                 // count in the upper bits.
                 val = (byte)((x >> 3) & 0x07);
                 byteIndexString = "[5:3]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ExRequestBuffer, val, val, "Buffer Size: " + val.ToString(), ByteInd._7, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ExRequestBuffer, val, val, "Buffer Size: " + val.ToString(), ByteInd.B7, byteIndexString));
 
                 val = (byte)(x & 0x07);
                 byteIndexString = "[2:0]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_MC, val, val, "Concurrent Data Streams: " + val.ToString(), ByteInd._7, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.P_MC, val, val, "Concurrent Data Streams: " + val.ToString(), ByteInd.B7, byteIndexString));
 
                 x = qi_Msg.PktByteList[8];
                 val = qi_Msg.PktByteList[9];
@@ -1572,7 +1572,7 @@ namespace ElteNor
                 string byteIndexString = "[7:0]";
                 byte x = qi_Msg.PktByteList[1];
                 byte val = x;
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, val.ToString(), ByteInd._1, byteIndexString));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, val.ToString(), ByteInd.B1, byteIndexString));
 
                 byteIndexString = "[7:0]";
                 // For example, 0x03 and 0xE8 give 1000, shown unscaled.

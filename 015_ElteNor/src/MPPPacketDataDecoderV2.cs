@@ -38,7 +38,7 @@ namespace ElteNor
                     qIMsg.iMsgElements.AddRange(IdentificationPacketDecode(qIMsg));
 
                 }
-                else if (qIMsg.msgType == MsgType.PowerRoleSwapRequest)
+                else if (qIMsg.msgType == MsgType.Power_Role_Swap_Request)
                 {
                     // Both directions use this decoder for the role swap request.
                     // PRSwap_PTx_Decode holds transmitter reason strings but is not reached from
@@ -46,17 +46,17 @@ namespace ElteNor
                     qIMsg.iMsgElements.AddRange(PowerRoleSwapRequest_Decode(qIMsg));
 
                 }
-                else if (qIMsg.msgType == MsgType.ExtendedControlError)
+                else if (qIMsg.msgType == MsgType.Extended_Control_Error)
                 {
                     qIMsg.iMsgElements.AddRange(ExtendedControlErrorDecode(qIMsg));
 
                 }
-                else if (qIMsg.msgType == MsgType.SpecificRequest)
+                else if (qIMsg.msgType == MsgType.Specific_Request)
                 {
                     qIMsg.iMsgElements.AddRange(SpecificRequestPacketDecode(qIMsg));
 
                 }
-                else if (qIMsg.msgType == MsgType.GetRequest)
+                else if (qIMsg.msgType == MsgType.Get_Request)
                 {
                     qIMsg.iMsgElements.AddRange(GetRequestPacketDecode(qIMsg));
                 }
@@ -64,7 +64,7 @@ namespace ElteNor
                 {
                     qIMsg.iMsgElements.AddRange(EnabledDataStreamsPacketDecode(qIMsg));
                 }
-                else if (qIMsg.msgType == MsgType.SimultaneousDataStreamResponse)
+                else if (qIMsg.msgType == MsgType.Simultaneous_Data_Stream_Response)
                 {
                     qIMsg.iMsgElements.AddRange(Simultaneous_Data_Stream_ResponsePacketDecode(qIMsg));
                 }
@@ -72,7 +72,7 @@ namespace ElteNor
                 {
                     qIMsg.iMsgElements.AddRange(Ping_PacketDecode(qIMsg));
                 }
-                else if (qIMsg.msgType == MsgType.SADC)
+                else if (qIMsg.msgType == MsgType.Simultaneous_Auxilory_Data_Control)
                 {
                     qIMsg.iMsgElements.AddRange(Simultaneous_Auxiliary_Data_Control_PacketDecode(qIMsg));
                 }
@@ -83,15 +83,15 @@ namespace ElteNor
                     // dispatcher.
                     qIMsg.iMsgElements.AddRange(ReportPacketDecode(qIMsg));
                 }
-                else if (qIMsg.msgType == MsgType.PowerLossAccounting)
+                else if (qIMsg.msgType == MsgType.Power_Loss_Accounting)
                 {
                     qIMsg.iMsgElements.AddRange(PowerLossAccounting_PacketDecode(qIMsg));
                 }
-                else if (qIMsg.msgType == MsgType.PowerLossAccountingExtended)
+                else if (qIMsg.msgType == MsgType.Power_Loss_Accounting_Extended)
                 {
                     qIMsg.iMsgElements.AddRange(PowerLossAccounting_ExtendedPacketDecode(qIMsg));
                 }
-                else if (qIMsg.msgType == MsgType.ExtendedIdentification)
+                else if (qIMsg.msgType == MsgType.Extended_Identification)
                 {
                     qIMsg.iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsg));
                 }
@@ -107,7 +107,7 @@ namespace ElteNor
                 {
                     qIMsg.iMsgElements.AddRange(EndOFPower_PTx_Decode(qIMsg));
                 }
-                else if (qIMsg.msgType == MsgType.PowerRoleSwapRequest)
+                else if (qIMsg.msgType == MsgType.Power_Role_Swap_Request)
                 {
                     qIMsg.iMsgElements.AddRange(PowerRoleSwapRequest_Decode(qIMsg));
                 }
@@ -119,12 +119,12 @@ namespace ElteNor
                 {
                     qIMsg.iMsgElements.AddRange(VoltageControlStatus_PTx_Decode(qIMsg));
                 }
-                else if (qIMsg.msgType == MsgType.ChargeStatus)
+                else if (qIMsg.msgType == MsgType.Charge_Status)
                 {
                     qIMsg.iMsgElements.AddRange(ChargeStatus_PTx_Decode(qIMsg));
                 }
                 //HPx to PPx Communication
-                else if (qIMsg.msgType == MsgType.GetRequest)
+                else if (qIMsg.msgType == MsgType.Get_Request)
                 {
                     qIMsg.iMsgElements.AddRange(GetRequest_PTx_Decode(qIMsg));
                 }
@@ -136,7 +136,7 @@ namespace ElteNor
                 {
                     qIMsg.iMsgElements.AddRange(InvertorVoltage_PTx_Decode(qIMsg));
                 }
-                else if (qIMsg.msgType == MsgType.SimultaneousDataStreamResponse)
+                else if (qIMsg.msgType == MsgType.Simultaneous_Data_Stream_Response)
                 {
                     qIMsg.iMsgElements.AddRange(SDSR_PTx_Decode(qIMsg));
                 }
@@ -148,7 +148,7 @@ namespace ElteNor
                 {
                     qIMsg.iMsgElements.AddRange(Pong_PTx_Decode(qIMsg));
                 }
-                else if (qIMsg.msgType == MsgType.SADC)
+                else if (qIMsg.msgType == MsgType.Simultaneous_Auxilory_Data_Control)
                 {
                     qIMsg.iMsgElements.AddRange(SADC_PTx_Decode(qIMsg));
                 }
@@ -158,7 +158,7 @@ namespace ElteNor
                     // Report_Chime_supp_param_PTx_Decode is not reached from this dispatcher.
                     qIMsg.iMsgElements.AddRange(Report_PTx_Decode(qIMsg));
                 }
-                else if (qIMsg.msgType == MsgType.ExtendedPowerTransmitter_Identification)
+                else if (qIMsg.msgType == MsgType.Extended_Power_Transmitter_Identification)
                 {
                     qIMsg.iMsgElements.AddRange(ExtendedPowerTransmitter_Identification_PTx_Decode(qIMsg));
                 }
@@ -189,12 +189,12 @@ namespace ElteNor
                 // minor version. For example, 0x21 gives Major 2 and Minor 1.
                 byte num = (byte)((val >> 4) & 0xF);
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Major, num, num, ("Major Version: " + num.ToString()), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Major, num, num, ("Major Version: " + num.ToString()), ByteInd.B1, bitField));
 
                 //Minor Version
                 bitField = "[3:0]";
                 num = (byte)(val & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Minor, num, num, ("Minor Version: " + num.ToString()), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Minor, num, num, ("Minor Version: " + num.ToString()), ByteInd.B1, bitField));
 
                 //PRMC
                 bitField = "[7:0]";
@@ -208,7 +208,7 @@ namespace ElteNor
                 bitField = "[7:7]";
                 valn = qi_Msg.PktByteList[4];
                 val = (byte)((valn >> 7) & 0x1);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ExtByte, val, val, ("Ext: " + val.ToString()), ByteInd.B_04, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ExtByte, val, val, ("Ext: " + val.ToString()), ByteInd.B4, bitField));
 
                 //Random Identifier
                 bitField = "[6:0]";
@@ -243,7 +243,7 @@ namespace ElteNor
                 byte valn = qi_Msg.PktByteList[1];
                 byte val = (byte)((valn >> 4) & 0xF);
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[3:0]";
                 val = (byte)(valn & 0xF);
@@ -270,7 +270,7 @@ namespace ElteNor
                 else if (val == 14)
                     str = "Reset: Foreign Object Detected";
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_Reason, val, val, ("Reason: " + str), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_Reason, val, val, ("Reason: " + str), ByteInd.B1, bitField));
 
             }
             return dataLi;
@@ -288,7 +288,7 @@ namespace ElteNor
                 byte valn = qi_Msg.PktByteList[1];
 
                 byte val = (byte)((valn >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[3:0]";
                 val = (byte)(valn & 0xF);
@@ -301,7 +301,7 @@ namespace ElteNor
                     str = "Transmitter Required";
                 else if (val >= 3 && val <= 15)
                     str = "Reserved";
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ParameterString, val, val, ("Parameter: " + str), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ParameterString, val, val, ("Parameter: " + str), ByteInd.B1, bitField));
 
             }
             return dataLi;
@@ -316,7 +316,7 @@ namespace ElteNor
                 // decodes as -128.
                 int val = QIHelper.ConvertTwosComplementByteToInteger(qi_Msg.PktByteList[1]);
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ControlError, val, val, ("Control Error Value: " + val.ToString()), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ControlError, val, val, ("Control Error Value: " + val.ToString()), ByteInd.B1, bitField));
 
             }
             return dataLi;
@@ -339,17 +339,17 @@ namespace ElteNor
 
                 if (id >= 249 && id <= 252)
                 {
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, id, id, "Reserved ", ByteInd.B_01, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, id, id, "Reserved ", ByteInd.B1, bitfield));
                 }
                 else if (id >= 240 && id <= 248)
                 {
                     // The id is cast to SpecificRequestField_MPP. Any value in 240 to 248 with no
                     // matching member prints as its number.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.GetRequest_ResponseID, id, id, ((SpecificRequestField_MPP)id).ToString(), ByteInd.B_01, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.GetRequest_ResponseID, id, id, ((SpecificRequestField_MPP)id).ToString(), ByteInd.B1, bitfield));
                 }
                 else
                 {
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.GetRequest_ResponseID, id, id, "Unknown", ByteInd.B_01, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.GetRequest_ResponseID, id, id, "Unknown", ByteInd.B1, bitfield));
                 }
 
                 if (id == 0xF0)//Frequency Select
@@ -357,7 +357,7 @@ namespace ElteNor
                     //reserved
                     bitfield = "[7:2]";
                     byte num1 = (byte)((val >> 2) & 0x3F);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num1, num1, "Reserved", ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num1, num1, "Reserved", ByteInd.B2, bitfield));
 
                     //Selector Value
                     bitfield = "[1:0]";
@@ -379,7 +379,7 @@ namespace ElteNor
                     {
                         str = "Unknown";
                     }
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Frequency_selector, num1, num1, "Frequency Selector Value: " + str, ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Frequency_Selector, num1, num1, "Frequency Selector Value: " + str, ByteInd.B2, bitfield));
 
                 }
                 else if (id == 0xF2) // Send Chime
@@ -389,7 +389,7 @@ namespace ElteNor
                     byte num1 = (byte)((val >> 7) & 0x1);
                     // The chime bit selects which table the following 7-bit parameter is looked up
                     // in.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Chime, num1, num1, "Chime: " + ((num1).ToString()), ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Chime, num1, num1, "Chime: " + ((num1).ToString()), ByteInd.B2, bitfield));
 
                     //Parameter
                     bitfield = "[6:0]";
@@ -426,7 +426,7 @@ namespace ElteNor
                             str = "Implementation Specific Chime Parameter";
                     }
 
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ParameterString, num2, num2, "Parameter: " + str, ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ParameterString, num2, num2, "Parameter: " + str, ByteInd.B2, bitfield));
                 }
                 else if (id == 0xF3)  //Load Power Estimation
                 {
@@ -435,24 +435,24 @@ namespace ElteNor
                     // The scaled value is the raw byte times 0.1. For example, a raw value of 55
                     // shows as 5.5. Doubles are formatted with the current culture, so the decimal
                     // separator follows the UI locale.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Load_Power, val, val * 0.1, "Load Power: " + (val * 0.1).ToString(), ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Load_Power, val, val * 0.1, "Load Power: " + (val * 0.1).ToString(), ByteInd.B2, bitfield));
                 }
                 else if (id == 0xF4)  //Load Power Ethemeral
                 {
                     bitfield = "[7:0]";
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Load_Power, val, val * 0.1, "Load Power: " + (val * 0.1).ToString(), ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Load_Power, val, val * 0.1, "Load Power: " + (val * 0.1).ToString(), ByteInd.B2, bitfield));
                 }
                 else if (id == 0xF5) //Cloak Ping Delay
                 {
                     bitfield = "[7:0]";
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_delay, val, val * 0.1, "Cloak Ping Delay: " + (val * 0.1).ToString(), ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_Delay, val, val * 0.1, "Cloak Ping Delay: " + (val * 0.1).ToString(), ByteInd.B2, bitfield));
                 }
                 else if (id == 0xF6) //Power Profile
                 {
                     //Reserved
                     bitfield = "[7:1]";
                     byte num4 = (byte)((val >> 1) & 0x7F);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num4, num4, "Reserved", ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num4, num4, "Reserved", ByteInd.B2, bitfield));
 
                     //Cloak Profile
                     bitfield = "[0:0]";
@@ -463,33 +463,33 @@ namespace ElteNor
                     else if (num4 == 1)
                         str = "Low-K power profile";
 
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PowerProfile, num4, num4, str, ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PowerProfile, num4, num4, str, ByteInd.B2, bitfield));
                 }
                 else if (id == 0xF7)//Cloak Sent from PRx
                 {
                     //Reserved
                     bitfield = "[7:2]";
                     byte num8 = (byte)((val >> 2) & 0x3F);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num8, num8, "Reserved", ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num8, num8, "Reserved", ByteInd.B2, bitfield));
 
                     //Cloak Delay
                     bitfield = "[1:0]";
                     num8 = (byte)((val) & 0x3);
                     // Only 2 bits are carried, so the shown delay is one of 0, 0.1, 0.2 or 0.3.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_Delay, num8, num8 * 0.1, "Cloak Delay: " + (num8 * 0.1).ToString(), ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_Delay, num8, num8 * 0.1, "Cloak Delay: " + (num8 * 0.1).ToString(), ByteInd.B2, bitfield));
                 }
                 else if (id == 0xF8) //Cloak Detect ping
                 {
                     //Reserved
                     bitfield = "[7:4]";
                     byte num9 = (byte)((val >> 4) & 0xF);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num9, num9, "Reserved", ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num9, num9, "Reserved", ByteInd.B2, bitfield));
 
                     //Cloak Detection Ping
                     bitfield = "[3:0]";
                     num9 = (byte)((val) & 0xF);
                     // A 4-bit value times 0.1 gives 0 to 1.5.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_Detect_ping, num9, num9 * 0.1, "Cloak Detect Ping Value: " + (num9 * 0.1).ToString(), ByteInd.B_02, bitfield));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_Detect_ping, num9, num9 * 0.1, "Cloak Detect Ping Value: " + (num9 * 0.1).ToString(), ByteInd.B2, bitfield));
                 }
             }
             return qIMsgElements;
@@ -505,12 +505,12 @@ namespace ElteNor
             if (qIMsg.PktByteList.Count > 2)
             {
                 string bitfield = "[7:0]";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, qIMsg.PktByteList[1], qIMsg.PktByteList[1], "0x00", ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, qIMsg.PktByteList[1], qIMsg.PktByteList[1], "0x00", ByteInd.B1, bitfield));
 
                 byte val = qIMsg.PktByteList[2];
                 bitfield = "[7:5]";
                 byte num1 = (byte)((val >> 5) & 0x7);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num1, num1, "Reserved", ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num1, num1, "Reserved", ByteInd.B2, bitfield));
 
                 bitfield = "[4:0]";
                 num1 = (byte)((val) & 0x1F);
@@ -537,7 +537,7 @@ namespace ElteNor
                     str = "Reserved";
 
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ParameterString, num1, num1, "parameter: " + str, ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ParameterString, num1, num1, "parameter: " + str, ByteInd.B2, bitfield));
             }
             return qIMsgElements;
         }
@@ -579,12 +579,12 @@ namespace ElteNor
                 string bitfield = "[7:0]";
 
                 byte num1 = qIMsg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num1, num1, "00", ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num1, num1, "00", ByteInd.B1, bitfield));
 
                 bitfield = "[7:4]";
                 num1 = qIMsg.PktByteList[2];
                 byte num2 = (byte)((num1 >> 4) & 0xF);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num2, num2, "Reserved: " + num2.ToString(), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num2, num2, "Reserved: " + num2.ToString(), ByteInd.B2, bitfield));
                 bitfield = "[3:0]";
                 num2 = (byte)(num1 & 0xF);
                 string str = "Unknown";
@@ -597,7 +597,7 @@ namespace ElteNor
                 else if (num2 >= 3 && num2 <= 15)
                     str = "Reserved for further use";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved_enum, num2, num2, "Stream Number: " + str, ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num2, num2, "Stream Number: " + str, ByteInd.B2, bitfield));
 
                 num1 = qIMsg.PktByteList[3];
                 bitfield = "[7:0]";
@@ -613,7 +613,7 @@ namespace ElteNor
                 else if (num1 >= 4 && num1 <= 255)
                     str = "RESERVED";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.QI_Control_Error, num1, num1, "Type: " + str, ByteInd.B_03, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.QI_Control_Error, num1, num1, "Type: " + str, ByteInd.B3, bitfield));
             }
             return qIMsgElements;
         }
@@ -625,13 +625,13 @@ namespace ElteNor
             {
                 string bitfield = "[7:0]";
                 byte num1 = qIMsg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num1, num1, num1.ToString(), ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num1, num1, num1.ToString(), ByteInd.B1, bitfield));
 
                 num1 = qIMsg.PktByteList[2];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Ping_packet_counter, num1, num1, "Packet count: " + num1.ToString(), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Ping_packet_counter, num1, num1, "Packet count: " + num1.ToString(), ByteInd.B2, bitfield));
 
                 num1 = qIMsg.PktByteList[3];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Ping_packet_data, num1, num1, "Data: " + num1.ToString(), ByteInd.B_03, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Ping_packet_data, num1, num1, "Data: " + num1.ToString(), ByteInd.B3, bitfield));
             }
             return qIMsgElements;
         }
@@ -648,12 +648,12 @@ namespace ElteNor
                 string bitfield = "[7:4]";
                 byte num1 = qIMsg.PktByteList[1];
                 byte num2 = (byte)((num1 >> 4) & 0xF);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num2, num2, num2.ToString(), ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num2, num2, num2.ToString(), ByteInd.B1, bitfield));
                 bitfield = "[3:3]";
 
 
                 byte val4 = (byte)((num1 >> 3) & 0x1);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val4, val4, val4.ToString(), ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val4, val4, val4.ToString(), ByteInd.B1, bitfield));
 
 
 
@@ -676,14 +676,14 @@ namespace ElteNor
                 else if (val4 == 7)
                     str = "Test Mode: Close and loopback";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.AuxillaryTransfer, val4, val4, ("Request Type: " + str), ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.AuxillaryTransfer, val4, val4, ("Request Type: " + str), ByteInd.B1, bitfield));
 
 
 
                 bitfield = "[7:4]";
                 num1 = qIMsg.PktByteList[2];
                 val4 = (byte)((num1 >> 4) & 0xF);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val4, val4, "Reserved: " + val4.ToString(), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val4, val4, "Reserved: " + val4.ToString(), ByteInd.B2, bitfield));
 
 
                 bitfield = "[3:0]";
@@ -698,7 +698,7 @@ namespace ElteNor
                 else if (val4 >= 3 && val4 <= 15)
                     str = "Reserved for further use";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved_enum, val4, val4, ("Stream Number: " + str), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val4, val4, ("Stream Number: " + str), ByteInd.B2, bitfield));
 
 
                 bitfield = "[7:0]";
@@ -732,7 +732,7 @@ namespace ElteNor
                 string bitfield = "[7:5]";
                 byte num8 = qIMsg.PktByteList[1];
                 byte val = (byte)((num8 >> 5) & 0x7);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, "0", ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, "0", ByteInd.B1, bitfield));
 
                 bitfield = "[4:0]";
                 val = (byte)((num8) & 0x1f);
@@ -745,7 +745,7 @@ namespace ElteNor
                 {
                     str = "Receiver Identification";
                 }
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Rep_Identifier, val, val, ("Report: " + str), ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Rep_Identifier, val, val, ("Report: " + str), ByteInd.B1, bitfield));
 
                 bitfield = "[7:0]";
                 byte num1 = qIMsg.PktByteList[2];
@@ -771,11 +771,11 @@ namespace ElteNor
                 string bitfield = "[7:5]";
                 byte val = qIMsg.PktByteList[1];
                 byte num8 = (byte)((val >> 5) & 0x7);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num8, num8, "0", ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num8, num8, "0", ByteInd.B1, bitfield));
 
                 bitfield = "[4:0]";
                 num8 = (byte)((val) & 0x1f);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num8, num8, "2", ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num8, num8, "2", ByteInd.B1, bitfield));
 
                 bitfield = "[7:7]";
                 byte val1 = qIMsg.PktByteList[2];
@@ -783,7 +783,7 @@ namespace ElteNor
                 // Keeps the low 7 bits of byte 2 for the identifier. This overwrites val, so the
                 // byte 1 header is not used again after this point.
                 val = (byte)((val1) & 0x7f);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num1, num1, "R: " + num1.ToString(), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num1, num1, "R: " + num1.ToString(), ByteInd.B2, bitfield));
 
                 bitfield = "[6:0]";
                 val1 = qIMsg.PktByteList[4];
@@ -865,7 +865,7 @@ namespace ElteNor
             {
                 string bitfield = "[7:0]";
                 byte val = qIMsg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.XID_Selector, val, val, "XID Selector: " + val.ToString(), ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.XID_Selector, val, val, "XID Selector: " + val.ToString(), ByteInd.B1, bitfield));
 
                 bitfield = "[7:7]";
                 val = qIMsg.PktByteList[2];
@@ -877,29 +877,29 @@ namespace ElteNor
                     // stays on for later decoding.
                     QIHelper.isMPPRestrictedmode = true;
                 }
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MPP_Restricted, num1, num1, "Restricted MPP: " + num1.ToString(), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MPP_Restricted, num1, num1, "Restricted MPP: " + num1.ToString(), ByteInd.B2, bitfield));
 
 
                 bitfield = "[6:6]";
                 num1 = (byte)((val >> 6) & 0x1);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num1, num1, "R: " + num1.ToString(), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, num1, num1, "R: " + num1.ToString(), ByteInd.B2, bitfield));
 
                 bitfield = "[5:5]";
                 num1 = (byte)((val >> 5) & 0x1);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Chime, num1, num1, "Chime: " + num1.ToString(), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Chime, num1, num1, "Chime: " + num1.ToString(), ByteInd.B2, bitfield));
 
                 bitfield = "[4:4]";
                 num1 = (byte)((val >> 4) & 0x1);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num1, num1, "Reserved: " + num1.ToString(), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num1, num1, "Reserved: " + num1.ToString(), ByteInd.B2, bitfield));
 
                 bitfield = "[3:0]";
                 num1 = (byte)(val & 0xF);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Family_Collection, num1, num1, "Family Collection: " + num1.ToString(), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Family_Collection, num1, num1, "Family Collection: " + num1.ToString(), ByteInd.B2, bitfield));
 
                 bitfield = "[7:6]";
                 val = qIMsg.PktByteList[3];
                 num1 = (byte)((val >> 6) & 0x3);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Preferred_frequency, num1, num1, "Preferred Frequency: " + num1.ToString(), ByteInd.B_29, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Preferred_Frequency, num1, num1, "Preferred Frequency: " + num1.ToString(), ByteInd.B_29, bitfield));
 
                 bitfield = "[5:4]";
                 num1 = (byte)((val >> 4) & 0x3);
@@ -926,16 +926,16 @@ namespace ElteNor
                 bitfield = "[7:0]";
 
                 val = qIMsg.PktByteList[5];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Alpha0_Rx, val, val, "Alpha0 Rx: " + val.ToString(), ByteInd.B_05, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Alpha0_Rx, val, val, "Alpha0 Rx: " + val.ToString(), ByteInd.B5, bitfield));
 
                 val = qIMsg.PktByteList[6];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Alpha1_Rx, val, val, "Alpha1 Rx: " + val.ToString(), ByteInd.B_06, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Alpha1_Rx, val, val, "Alpha1 Rx: " + val.ToString(), ByteInd.B6, bitfield));
 
                 val = qIMsg.PktByteList[7];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Alpha_K_Rx, val, val, "Alpha-Kth Rx: " + val.ToString(), ByteInd.B_07, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Alpha_k_Rx, val, val, "Alpha-Kth Rx: " + val.ToString(), ByteInd.B7, bitfield));
 
                 val = qIMsg.PktByteList[8];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B_08, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B8, bitfield));
             }
             return qIMsgElements;
         }
@@ -951,20 +951,20 @@ namespace ElteNor
 
                 string bitfield = "[7:0]";
                 byte val = qIMsg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, "0: " + val.ToString(), ByteInd.B_01, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, "0: " + val.ToString(), ByteInd.B1, bitfield));
 
                 bitfield = "[7:4]";
                 val = qIMsg.PktByteList[2];
                 byte num1 = (byte)((val >> 4) & 0xF);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num1, num1, "Reserved: " + num1.ToString(), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num1, num1, "Reserved: " + num1.ToString(), ByteInd.B2, bitfield));
 
                 bitfield = "[3:0]";
                 num1 = (byte)(val & 0xf);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Family_Collection, num1, num1, "MPP Receiver Family Collection: " + num1.ToString(), ByteInd.B_02, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Family_Collection, num1, num1, "MPP Receiver Family Collection: " + num1.ToString(), ByteInd.B2, bitfield));
 
                 bitfield = "[7:0]";
                 val = qIMsg.PktByteList[3];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B_03, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B3, bitfield));
 
                 bitfield = "[7:7]";
                 val = qIMsg.PktByteList[4];
@@ -974,7 +974,7 @@ namespace ElteNor
                     str = "Device has battery";
                 else
                     str = "Device don't have battery";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DeviceBattery, val5, val5, "Battery: " + str, ByteInd.B_04, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DeviceBattery, val5, val5, "Battery: " + str, ByteInd.B4, bitfield));
 
                 bitfield = "[6:6]";
                 val5 = (byte)((val >> 6) & 0x1);
@@ -982,53 +982,53 @@ namespace ElteNor
                     str = ("Connected to wired power source");
                 else
                     str = ("Not Connected to wired power source");
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ConnectTo, val5, val5, str, ByteInd.B_04, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ConnectTo, val5, val5, str, ByteInd.B4, bitfield));
 
                 bitfield = "[5:4]";
                 val = qIMsg.PktByteList[4];
                 val5 = (byte)((val >> 4) & 0x3);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val5, val5, "Reserved: " + val5.ToString(), ByteInd.B_04, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val5, val5, "Reserved: " + val5.ToString(), ByteInd.B4, bitfield));
 
                 bitfield = "[3:0]";
                 val5 = (byte)(val & 0xF);
                 // Each step of this 4-bit value is worth 0.5, so the shown range is 0 to 7.5.
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Minimum_charge_level, val5, val5 * 0.5, "Minimum charge level: " + ((val5 * 0.5).ToString("#0.##")), ByteInd.B_04, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Minimum_charge_level, val5, val5 * 0.5, "Minimum charge level: " + ((val5 * 0.5).ToString("#0.##")), ByteInd.B4, bitfield));
 
                 bitfield = "[7:6]";
                 val = qIMsg.PktByteList[5];
                 byte val1 = (byte)((val >> 6) & 0x3);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MPP_Ref_Design, val1, val1, "MPP Ref Design: " + val1.ToString(), ByteInd.B_05, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MPP_Ref_Design, val1, val1, "MPP Ref Design: " + val1.ToString(), ByteInd.B5, bitfield));
 
                 bitfield = "[5:5]";
                 val1 = (byte)((val >> 5) & 0x1);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val1, val1, "R: " + val1.ToString(), ByteInd.B_05, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val1, val1, "R: " + val1.ToString(), ByteInd.B5, bitfield));
 
                 bitfield = "[4:3]";
                 // The mask 0x7 takes 3 bits starting at bit 3, so bit 5 is also included even
                 // though the label says [4:3].
                 val1 = (byte)((val >> 3) & 0x7);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Preferred_frequency, val1, val1, "Preferred Frequency: " + val1.ToString(), ByteInd.B_05, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Preferred_Frequency, val1, val1, "Preferred Frequency: " + val1.ToString(), ByteInd.B5, bitfield));
 
                 bitfield = "[2:2]";
                 val1 = (byte)((val >> 2) & 0x1);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val1, val1, "R: " + val1.ToString(), ByteInd.B_05, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val1, val1, "R: " + val1.ToString(), ByteInd.B5, bitfield));
 
                 bitfield = "[1:0]";
                 val1 = (byte)(val & 0x3);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Frequency_mask, val1, val1, "Frequecy Mask: " + val1.ToString(), ByteInd.B_05, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Frequency_mask, val1, val1, "Frequecy Mask: " + val1.ToString(), ByteInd.B5, bitfield));
 
                 bitfield = "[7:5]";
                 val = qIMsg.PktByteList[6];
                 val1 = (byte)((val >> 5) & 0x7);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ConcurrentDataStream, val1, val1, "No of concurrent data stream PRx supports: " + val1.ToString(), ByteInd.B_06, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ConcurrentDataStream, val1, val1, "No of concurrent data stream PRx supports: " + val1.ToString(), ByteInd.B6, bitfield));
 
                 bitfield = "[4:2]";
                 val1 = (byte)((val >> 2) & 0x7);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DeviceBuffer, val1, val1, "Buffer size: " + val1.ToString(), ByteInd.B_06, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DeviceBuffer, val1, val1, "Buffer size: " + val1.ToString(), ByteInd.B6, bitfield));
 
                 bitfield = "[1:0]";
                 val1 = (byte)(val & 0x3);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val1, val1, "Reserved: " + val1.ToString(), ByteInd.B_06, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val1, val1, "Reserved: " + val1.ToString(), ByteInd.B6, bitfield));
 
                 bitfield = "[7:7]";
                 val = qIMsg.PktByteList[7];
@@ -1038,7 +1038,7 @@ namespace ElteNor
                     str = "Yes";
                 else
                     str = "No";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.NFC_Tag, val1, val1, "Device has NFC Tag: " + str, ByteInd.B_07, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.NFC_Tag, val1, val1, "Device has NFC Tag: " + str, ByteInd.B7, bitfield));
 
                 bitfield = "[6:6]";
                 val1 = (byte)((val >> 6) & 0x1);
@@ -1047,15 +1047,15 @@ namespace ElteNor
                     str = "Yes";
                 else
                     str = "No";
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DualRoleSupport, val1, val1, "Dual Role support: " + str, ByteInd.B_07, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DualRoleSupport, val1, val1, "Dual Role support: " + str, ByteInd.B7, bitfield));
 
                 bitfield = "[5:0]";
                 val1 = (byte)((val) & 0x3f);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val1, val1, "Reserved: " + val1.ToString(), ByteInd.B_07, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val1, val1, "Reserved: " + val1.ToString(), ByteInd.B7, bitfield));
 
                 bitfield = "[7:0]";
                 val = qIMsg.PktByteList[8];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B_08, bitfield));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, "Reserved: " + val.ToString(), ByteInd.B8, bitfield));
             }
             return qIMsgElements;
         }
@@ -1071,7 +1071,7 @@ namespace ElteNor
                 string bitField = "[7:4]";
                 byte valn = qi_Msg.PktByteList[1];
                 byte val = (byte)((valn >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[3:0]";
 
@@ -1091,7 +1091,7 @@ namespace ElteNor
                 else if (val >= 5 && val <= 15)
                     str = "Reserved";
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_Reason, val, val, str, ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_Reason, val, val, str, ByteInd.B1, bitField));
 
             }
             return dataLi;
@@ -1104,7 +1104,7 @@ namespace ElteNor
                 string bitField = "[7:4]";
                 byte valn = qi_Msg.PktByteList[1];
                 byte val = (byte)((valn >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[3:0]";
                 val = (byte)(valn & 0xF);
@@ -1119,7 +1119,7 @@ namespace ElteNor
                 else if (val >= 3 && val <= 15)
                     str = "Reserved";
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ParameterString, val, val, str, ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ParameterString, val, val, str, ByteInd.B1, bitField));
             }
             return dataLi;
         }
@@ -1131,7 +1131,7 @@ namespace ElteNor
                 string bitField = "[7:4]";
                 byte valn = qi_Msg.PktByteList[1];
                 byte val = (byte)((valn >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[3:0]";
                 val = (byte)(valn & 0xF);
@@ -1148,7 +1148,7 @@ namespace ElteNor
                 else if (val >= 4 && val <= 15)
                     str = "Reserved";
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Control_Error_Parameter, val, val, str, ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Control_Error_Parameter, val, val, str, ByteInd.B1, bitField));
 
             }
             return dataLi;
@@ -1164,11 +1164,11 @@ namespace ElteNor
                 string bitField = "[7:4]";
                 byte valn = qi_Msg.PktByteList[1];
                 byte val = (byte)((valn >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[3:1]";
                 val = (byte)((valn >> 1) & 0x7);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, val.ToString(), ByteInd.B1, bitField));
 
 
                 bitField = "[0:0]";
@@ -1179,7 +1179,7 @@ namespace ElteNor
                     str = "Voltage reached maximum level";
                 else if (val == 0)
                     str = "Voltage is not reached to the maximum level";
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Rec_Qi_Control_Error_Response, val, val, str, ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Rec_Qi_Control_Error_Response, val, val, str, ByteInd.B1, bitField));
 
             }
             return dataLi;
@@ -1196,7 +1196,7 @@ namespace ElteNor
                 string bitField = "[7:7]";
                 byte valn = qi_Msg.PktByteList[1];
                 byte val = (byte)((valn >> 7) & 0x1);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[6:0]";
 
@@ -1210,7 +1210,7 @@ namespace ElteNor
                     str = "Battery level is temporarily not available";
                 else if (val == 127)
                     str = "Device does not have a battery";
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Battery_Level, val, val, str, ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Battery_Level, val, val, str, ByteInd.B1, bitField));
 
             }
             return dataLi;
@@ -1227,12 +1227,12 @@ namespace ElteNor
                 string bitField = "[7:0]";
                 byte valn = qi_Msg.PktByteList[1];
                 byte val = (byte)((valn) & 0xFF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[7:5]";
                 valn = qi_Msg.PktByteList[2];
                 val = (byte)((valn >> 5) & 0x7);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, val.ToString(), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, val.ToString(), ByteInd.B2, bitField));
 
 
                 bitField = "[4:0]";
@@ -1249,7 +1249,7 @@ namespace ElteNor
                     str = "PRx Charge Status";
                 else if (val == 4)
                     str = "PRx Enabled Data Streams";
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ParameterString, val, val, str, ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ParameterString, val, val, str, ByteInd.B2, bitField));
 
             }
             return dataLi;
@@ -1278,12 +1278,12 @@ namespace ElteNor
                 byte valn = qi_Msg.PktByteList[1];
 
                 byte val = valn;
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[7:6]";
                 valn = qi_Msg.PktByteList[2];
                 val = (byte)((valn >> 6) & 0x3);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, val.ToString(), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, val.ToString(), ByteInd.B2, bitField));
 
                 bitField = "[5:0]";
                 byte valn2 = (byte)((valn) & 0x3F);
@@ -1302,12 +1302,12 @@ namespace ElteNor
             {
                 string bitField = "[7:0]";
                 byte val = qi_Msg.PktByteList[1];
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[7:4]";
                 val = qi_Msg.PktByteList[2];
                 byte num2 = (byte)((val >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num2, num2, num2.ToString(), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num2, num2, num2.ToString(), ByteInd.B2, bitField));
 
                 bitField = "[3:0]";
                 num2 = (byte)(val & 0xF);
@@ -1321,7 +1321,7 @@ namespace ElteNor
                 else if (num2 >= 3 && num2 <= 15)
                     str = "Reserved";
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved_enum, num2, num2, str, ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, num2, num2, str, ByteInd.B2, bitField));
 
                 val = qi_Msg.PktByteList[3];
 
@@ -1336,7 +1336,7 @@ namespace ElteNor
                     str = "ERR_CRC";
                 else if (val >= 4 && val <= 255)
                     str = "Reserved";
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.QI_Control_Error, val, val, str, ByteInd.B_03, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.QI_Control_Error, val, val, str, ByteInd.B3, bitField));
             }
             return dataLi;
         }
@@ -1350,13 +1350,13 @@ namespace ElteNor
 
                 string bitField = "[7:0]";
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 val = qi_Msg.PktByteList[2];
 
                 bitField = "[7:4]";
                 byte val1 = (byte)((val >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val1, val1, val1.ToString(), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val1, val1, val1.ToString(), ByteInd.B2, bitField));
 
                 bitField = "[3:0]";
                 val1 = (byte)((val) & 0xF);
@@ -1375,17 +1375,17 @@ namespace ElteNor
                 byte val = qi_Msg.PktByteList[1];
 
                 string bitField = "[7:0]";
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val, val, val.ToString(), ByteInd.B1, bitField));
 
                 val = qi_Msg.PktByteList[2];
 
                 bitField = "[7:0]";
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Ping_packet_counter, val, val, val.ToString(), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Ping_packet_counter, val, val, val.ToString(), ByteInd.B2, bitField));
 
                 val = qi_Msg.PktByteList[3];
 
                 bitField = "[7:0]";
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Ping_packet_data, val, val, val.ToString(), ByteInd.B_03, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Ping_packet_data, val, val, val.ToString(), ByteInd.B3, bitField));
             }
             return dataLi;
         }
@@ -1398,11 +1398,11 @@ namespace ElteNor
 
                 string bitField = "[7:4]";
                 byte val7 = (byte)((val >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[3:3]";
                 val7 = (byte)((val >> 3) & 0x1);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[2:0]";
                 byte val6 = (byte)(val & 0x7);
@@ -1421,12 +1421,12 @@ namespace ElteNor
                     str = "Reserved";
                 else if (val6 == 7)
                     str = "Test Mode: Close and loopback";
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.AuxillaryTransfer, val6, val6, ("Request Type: " + str), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.AuxillaryTransfer, val6, val6, ("Request Type: " + str), ByteInd.B1, bitField));
 
                 bitField = "[7:4]";
                 val = qi_Msg.PktByteList[2];
                 val7 = (byte)((val >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, val7.ToString(), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, val7.ToString(), ByteInd.B2, bitField));
 
                 bitField = "[3:0]";
                 val7 = (byte)((val) & 0xF);
@@ -1441,7 +1441,7 @@ namespace ElteNor
                 else if (val7 >= 3 && val7 <= 15)
                     str = "Reserved";
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved_enum, val7, val7, str, ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, str, ByteInd.B2, bitField));
 
                 bitField = "[7:0]";
                 val7 = qi_Msg.PktByteList[3];
@@ -1470,7 +1470,7 @@ namespace ElteNor
 
                 string bitField = "[7:5]";
                 byte val7 = (byte)((val >> 5) & 0x7);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[4:0]";
                 val7 = (byte)((val) & 0x1f);
@@ -1484,7 +1484,7 @@ namespace ElteNor
                 else if (val7 == 4)
                     str = "Transfer size in bytes";
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Rep_Identifier, val7, val7, str, ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Rep_Identifier, val7, val7, str, ByteInd.B1, bitField));
 
                 bitField = "[7:0]";
 
@@ -1512,16 +1512,16 @@ namespace ElteNor
 
                 string bitField = "[7:5]";
                 byte val7 = (byte)((val >> 5) & 0x7);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[4:0]";
                 val7 = (byte)((val) & 0x1f);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[7:4]";
                 val = qi_Msg.PktByteList[2];
                 val7 = (byte)((val >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, val7.ToString(), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, val7.ToString(), ByteInd.B2, bitField));
 
                 bitField = "[3:0]";
                 val7 = (byte)((val) & 0xF);
@@ -1536,7 +1536,7 @@ namespace ElteNor
                 // This element reuses the "[7:0]" bitfield label left over from the previous
                 // field.
                 val7 = (byte)((val >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, val7.ToString(), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, val7.ToString(), ByteInd.B2, bitField));
 
                 bitField = "[3:0]";
                 val7 = (byte)((val) & 0xF);
@@ -1558,25 +1558,25 @@ namespace ElteNor
 
                 string bitField = "[7:4]";
                 byte val7 = (byte)((val >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[3:0]";
                 val7 = (byte)((val) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, ("Reserved: " + val7.ToString()), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, ("Reserved: " + val7.ToString()), ByteInd.B1, bitField));
 
                 bitField = "[7:3]";
                 val = qi_Msg.PktByteList[2];
                 val7 = (byte)((val >> 3) & 0x1F);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Family_Collection, val7, val7, "Family Collection: " + val7.ToString(), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Family_Collection, val7, val7, "Family Collection: " + val7.ToString(), ByteInd.B2, bitField));
 
                 val7 = (byte)((val >> 1) & 0x3);
 
                 bitField = "[2:1]";
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reference_Design, val7, val7, "Reference Design: " + val7.ToString(), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reference_Design, val7, val7, "Reference Design: " + val7.ToString(), ByteInd.B2, bitField));
 
                 bitField = "[0:0]";
                 val7 = (byte)((val) & 0x1);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, "R: " + val7.ToString(), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, "R: " + val7.ToString(), ByteInd.B2, bitField));
 
                 bitField = "[7:0]";
                 val = qi_Msg.PktByteList[3];
@@ -1587,7 +1587,7 @@ namespace ElteNor
                 bitField = "[7:7]";
                 val = qi_Msg.PktByteList[5];
                 val7 = (byte)((val >> 7) & 0x1);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, "R: " + val7.ToString(), ByteInd.B_05, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, "R: " + val7.ToString(), ByteInd.B5, bitField));
 
                 bitField = "[6:0]";
                 val7 = (byte)((val) & 0x7F);
@@ -1627,17 +1627,17 @@ namespace ElteNor
                 string bitField = "[7:4]";
                 byte val = qi_Msg.PktByteList[1];
                 byte val7 = (byte)((val >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[3:0]";
                 val7 = (byte)((val) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, ("Reserved" + val7.ToString()), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, ("Reserved" + val7.ToString()), ByteInd.B1, bitField));
 
                 //Reserved
                 val = qi_Msg.PktByteList[2];
                 val7 = (byte)((val >> 2) & 0x3F);
                 bitField = "[7:2]";
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, ("Reserved" + val7.ToString()), ByteInd.B_02, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, ("Reserved" + val7.ToString()), ByteInd.B2, bitField));
 
                 bitField = "[1:0]";
                 val = (byte)(qi_Msg.PktByteList[2] & 0x3);
@@ -1651,7 +1651,7 @@ namespace ElteNor
                 //Reserved
                 bitField = "[7:2]";
                 val = (byte)((qi_Msg.PktByteList[4] >> 2) & 0x3F);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, ("Reserved" + val.ToString()), ByteInd.B_04, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val, val, ("Reserved" + val.ToString()), ByteInd.B4, bitField));
 
                 bitField = "[1:0]";
                 val = (byte)(qi_Msg.PktByteList[4] & 0x3);
@@ -1665,19 +1665,19 @@ namespace ElteNor
                 bitField = "[7:7]";
                 val = qi_Msg.PktByteList[6];
                 val7 = (byte)((val >> 7) & 0x1);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, ("Reserved: " + val7.ToString()), ByteInd.B_06, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, ("Reserved: " + val7.ToString()), ByteInd.B6, bitField));
 
                 bitField = "[6:6]";
                 val7 = (byte)((val >> 6) & 0x1);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.DeviceBattery, val7, val7, ("Battery: " + val7.ToString()), ByteInd.B_06, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.DeviceBattery, val7, val7, ("Battery: " + val7.ToString()), ByteInd.B6, bitField));
 
                 bitField = "[5:5]";
                 val7 = (byte)((val >> 5) & 0x1);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.DualRoleSupport, val7, val7, ("Dual Role Support: " + val7.ToString()), ByteInd.B_06, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.DualRoleSupport, val7, val7, ("Dual Role Support: " + val7.ToString()), ByteInd.B6, bitField));
 
                 bitField = "[4:4]";
                 val7 = (byte)((val >> 4) & 0x1);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ConnectTo, val7, val7, ("Tether: " + val7.ToString()), ByteInd.B_06, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ConnectTo, val7, val7, ("Tether: " + val7.ToString()), ByteInd.B6, bitField));
 
                 bitField = "[3:0]";
 
@@ -1703,21 +1703,21 @@ namespace ElteNor
                 else if (val7 >= 8 && val7 <= 15)
                     str = "Reserved";
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Power_Limit_Reason, val7, val7, ("Power Limit Reason: " + str.ToString()), ByteInd.B_06, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Power_Limit_Reason, val7, val7, ("Power Limit Reason: " + str.ToString()), ByteInd.B6, bitField));
 
                 bitField = "[7:6]";
                 val = qi_Msg.PktByteList[7];
                 val7 = (byte)((val >> 6) & 0x3);
 
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, ("Reserved: " + val7.ToString()), ByteInd.B_07, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, ("Reserved: " + val7.ToString()), ByteInd.B7, bitField));
 
                 bitField = "[5:3]";
                 val7 = (byte)((val >> 3) & 0x7);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Buffer_Size, val7, val7, ("Buffer Size: " + val7.ToString()), ByteInd.B_07, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Buffer_Size, val7, val7, ("Buffer Size: " + val7.ToString()), ByteInd.B7, bitField));
 
                 bitField = "[2:0]";
                 val7 = (byte)((val) & 0x7);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ConcurrentDataStream, val7, val7, "Concurrent Data Streams: " + val7.ToString(), ByteInd.B_07, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.ConcurrentDataStream, val7, val7, "Concurrent Data Streams: " + val7.ToString(), ByteInd.B7, bitField));
 
                 val = qi_Msg.PktByteList[8];
                 bitField = "[7:0]";
@@ -1737,11 +1737,11 @@ namespace ElteNor
                 string bitField = "[7:4]";
                 byte val = qi_Msg.PktByteList[1];
                 byte val7 = (byte)((val >> 4) & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Cloak_reservedcode, val7, val7, val7.ToString(), ByteInd.B1, bitField));
 
                 bitField = "[3:0]";
                 val7 = (byte)(val & 0xF);
-                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, val7.ToString(), ByteInd.B_01, bitField));
+                dataLi.Add(new QIMsgElement(MsgDecodedEnum.Reserved, val7, val7, val7.ToString(), ByteInd.B1, bitField));
 
                 uint val8 = (uint)(qi_Msg.PktByteList[2] << 8) | qi_Msg.PktByteList[3];
                 bitField = "[7:0]";

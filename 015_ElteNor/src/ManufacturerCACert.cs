@@ -42,45 +42,45 @@ namespace ElteNor
 
             certificateFields = new List<CertificateFieldElement>();
             CertificateFieldElement temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatVersion;
+            temp.FieldName = MsgDecodedEnum.Version;
             temp.DataType = CertificateAsn1Type.INTEGER;
             temp.ValidFieldData = "2";
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatSerialNumber;
+            temp.FieldName = MsgDecodedEnum.serialNumber;
             temp.DataType = CertificateAsn1Type.INTEGER;
             temp.ValidFieldData = "10bytes";
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatSignature;
+            temp.FieldName = MsgDecodedEnum.signature;
             temp.OID = "1.2.840.10045.4.3.2";
             temp.DataType = CertificateAsn1Type.OID;
             temp.ValidFieldData = "1.2.840.10045.4.3.2";
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatIssuer;
+            temp.FieldName = MsgDecodedEnum.issuer;
             temp.OID = "2.5.4.3";
             temp.DataType = CertificateAsn1Type.UTF8String;
             temp.ValidFieldData = "2.5.4.3&WPCCA";
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatValiditynotBefore;
+            temp.FieldName = MsgDecodedEnum.validity_notBefore;
             temp.DataType = CertificateAsn1Type.GeneralizedTime;
             temp.ValidFieldData = "01.01.2000 00:00:00";
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatValiditynotAfter;
+            temp.FieldName = MsgDecodedEnum.validity_notAfter;
             temp.DataType = CertificateAsn1Type.GeneralizedTime;
             temp.ValidFieldData = "31.12.9999 11:59:59";
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatSubject;
+            temp.FieldName = MsgDecodedEnum.subject;
             temp.OID = "2.5.4.3";
             temp.ValidFieldData = "2.5.4.3&7bytes";
             temp.DataType = CertificateAsn1Type.UTF8String;
@@ -88,7 +88,7 @@ namespace ElteNor
 
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatsubjectPublicKeyInfoalgorithm1;
+            temp.FieldName = MsgDecodedEnum.subjectPublic_KeyInfo_algorithm;
             temp.OID = "1.2.840.10045.2.1";
             temp.ValidFieldData = "1.2.840.10045.2.1";
             temp.DataType = CertificateAsn1Type.OID;
@@ -96,70 +96,70 @@ namespace ElteNor
 
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatsubjectPublicKeyInfoalgorithm2;
+            temp.FieldName = MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1;
             temp.OID = "1.2.840.10045.3.1.7";
             temp.ValidFieldData = "1.2.840.10045.3.1.7";
             temp.DataType = CertificateAsn1Type.OID;
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatsubjectPublicKeyInfosubjectPublicKey;
+            temp.FieldName = MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey;
             temp.DataType = CertificateAsn1Type.BIT_STRING;
             temp.ValidFieldData = "";
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatExtensions1;
+            temp.FieldName = MsgDecodedEnum.Extension_1;
             temp.OID = "2.5.29.19";
             temp.ValidFieldData = "2.5.29.19";
             temp.DataType = CertificateAsn1Type.OID;
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatExtensions1Critical;
+            temp.FieldName = MsgDecodedEnum.Extensions_1_critical;
             temp.DataType = CertificateAsn1Type.BOOLEAN;
             temp.ValidFieldData = "Trur/False";
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatExtensions1extnValueCA;
+            temp.FieldName = MsgDecodedEnum.Extensions_1_extnValue_cA;
             temp.DataType = CertificateAsn1Type.BOOLEAN;
             temp.ValidFieldData = "Trur/False";
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatExtensions1extnValuepathLenContraint;
+            temp.FieldName = MsgDecodedEnum.Extensions_1_extnValue_path_LenConstraint;
             temp.DataType = CertificateAsn1Type.INTEGER;
             temp.ValidFieldData = "0";
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatExtensions2;
+            temp.FieldName = MsgDecodedEnum.Extension_2;
             temp.OID = "2.23.148.1.1";
             temp.ValidFieldData = "2.23.148.1.1";
             temp.DataType = CertificateAsn1Type.OID;
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatExtensions2Critical;
+            temp.FieldName = MsgDecodedEnum.Extensions_2_critical;
             temp.DataType = CertificateAsn1Type.BOOLEAN;
             temp.ValidFieldData = "Trur/False";
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatExtensions2extnValue;
+            temp.FieldName = MsgDecodedEnum.Extensions_2_extnValue;
             temp.DataType = CertificateAsn1Type.OCTET_STRING;
             temp.ValidFieldData = "4bytes";
             certificateFields.Add(temp);  
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatSignatureAlgorithm;
+            temp.FieldName = MsgDecodedEnum.signature_algorithm;
             temp.OID = "1.2.840.10045.4.3.2";
             temp.DataType = CertificateAsn1Type.BIT_STRING;
             certificateFields.Add(temp);
 
             temp = new CertificateFieldElement();
-            temp.FieldName = MsgDecodedEnum._floatSignatureValue;
+            temp.FieldName = MsgDecodedEnum.signature_Value;
             temp.DataType = CertificateAsn1Type.INTEGER;
             certificateFields.Add(temp);
         }
@@ -667,58 +667,58 @@ namespace ElteNor
         {
             switch(field.FieldName)
             {
-                case MsgDecodedEnum._floatVersion:
+                case MsgDecodedEnum.Version:
                     VerifyVersion(field);
                     break;
-                case MsgDecodedEnum._floatSerialNumber:
+                case MsgDecodedEnum.serialNumber:
                     VerifySerialNumber(field);
                     break;
-                case MsgDecodedEnum._floatSignature:
+                case MsgDecodedEnum.signature:
                     VerifySignature(field);
                     break;
-                case MsgDecodedEnum._floatIssuer:
+                case MsgDecodedEnum.issuer:
                     VerifyIssuer(field);
                     break;
-                case MsgDecodedEnum._floatValiditynotBefore:
+                case MsgDecodedEnum.validity_notBefore:
                     VerifyValiditynotBefore(field);
                     break;
-                case MsgDecodedEnum._floatValiditynotAfter:
+                case MsgDecodedEnum.validity_notAfter:
                     VerifyValiditynotAfter(field);
                     break;
-                case MsgDecodedEnum._floatSubject:
+                case MsgDecodedEnum.subject:
                     VerifySubject(field);
                     break;
-                case MsgDecodedEnum._floatsubjectPublicKeyInfoalgorithm1:
+                case MsgDecodedEnum.subjectPublic_KeyInfo_algorithm:
                     VerifysubjectPublicKeyInfo1(field);
                     break;
-                case MsgDecodedEnum._floatsubjectPublicKeyInfoalgorithm2:
+                case MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1:
                     VerifysubjectPublicKeyInfo2(field);
                     break;
-                case MsgDecodedEnum._floatsubjectPublicKeyInfosubjectPublicKey:
+                case MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey:
                     VerifysubjectPublicKeyInfosubjectPublicKey(field);
                     break;
-                case MsgDecodedEnum._floatExtensions1:
+                case MsgDecodedEnum.Extension_1:
                     VerifyExtensions1(field);
                     break;
-                case MsgDecodedEnum._floatExtensions1Critical:
+                case MsgDecodedEnum.Extensions_1_critical:
                     VerifyExtensions1Critical(field);
                     break;
-                case MsgDecodedEnum._floatExtensions1extnValueCA:
+                case MsgDecodedEnum.Extensions_1_extnValue_cA:
                     VerifyExtensions1extnValueCA(field);
                     break;
-                case MsgDecodedEnum._floatExtensions1extnValuepathLenContraint:
+                case MsgDecodedEnum.Extensions_1_extnValue_path_LenConstraint:
                     VerifyExtensions1extnValuepathLenContraint(field);
                     break;
-                case MsgDecodedEnum._floatExtensions2:
+                case MsgDecodedEnum.Extension_2:
                     VerifyExtensions2(field);
                     break;
-                case MsgDecodedEnum._floatExtensions2Critical:
+                case MsgDecodedEnum.Extensions_2_critical:
                     VerifyExtensions2Critical(field);
                     break;
-                case MsgDecodedEnum._floatExtensions2extnValue:
+                case MsgDecodedEnum.Extensions_2_extnValue:
                     VerifyExtensions2extnValue(field);
                     break;
-                case MsgDecodedEnum._floatSignatureAlgorithm:
+                case MsgDecodedEnum.signature_algorithm:
                     VerifySignatureAlgorithm(field);
                     break;
 

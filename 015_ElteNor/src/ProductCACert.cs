@@ -52,45 +52,45 @@ namespace ElteNor
             ProductCertificateFile = new StringBuilder();
             certificateFields = new List<CertificateFieldElement>();
             CertificateFieldElement certificateField1 = new CertificateFieldElement();
-            certificateField1.FieldName = MsgDecodedEnum.cProductMCA_version;
+            certificateField1.FieldName = MsgDecodedEnum.Version;
             certificateField1.DataType = CertificateAsn1Type.INTEGER;
             certificateFields.Add(certificateField1);
 
             CertificateFieldElement certificateField2 = new CertificateFieldElement();
-            certificateField2.FieldName = MsgDecodedEnum.cProductMCA_serialNumber;
+            certificateField2.FieldName = MsgDecodedEnum.serialNumber;
             certificateField2.DataType = CertificateAsn1Type.INTEGER;
             certificateFields.Add(certificateField2);
 
             CertificateFieldElement certificateField3 = new CertificateFieldElement();
-            certificateField3.FieldName = MsgDecodedEnum.cProductMCA_signature;
+            certificateField3.FieldName = MsgDecodedEnum.signature;
             certificateField3.OID = "1.2.840.10045.4.3.2";
             certificateField3.DataType = CertificateAsn1Type.OBJECT_IDENTIFIER;
             certificateFields.Add(certificateField3);
 
             CertificateFieldElement certificateField4 = new CertificateFieldElement();
-            certificateField4.FieldName = MsgDecodedEnum.cProductMCA_issuer;
+            certificateField4.FieldName = MsgDecodedEnum.issuer;
             certificateField4.OID = "2.5.4.3";
             certificateField4.DataType = CertificateAsn1Type.PrintableString;
             certificateFields.Add(certificateField4);
 
             CertificateFieldElement certificateField5 = new CertificateFieldElement();
-            certificateField5.FieldName = MsgDecodedEnum.cProductMCA_validityNotBefore;
+            certificateField5.FieldName = MsgDecodedEnum.validity_notBefore;
             certificateField5.DataType = CertificateAsn1Type.GeneralizedTime;
             certificateFields.Add(certificateField5);
 
             CertificateFieldElement certificateField6 = new CertificateFieldElement();
-            certificateField6.FieldName = MsgDecodedEnum.cProductMCA_validityNotAfter;
+            certificateField6.FieldName = MsgDecodedEnum.validity_notAfter;
             certificateField6.DataType = CertificateAsn1Type.GeneralizedTime;
             certificateFields.Add(certificateField6);
 
             CertificateFieldElement certificateField7 = new CertificateFieldElement();
-            certificateField7.FieldName = MsgDecodedEnum.cProductMCA_subject;
+            certificateField7.FieldName = MsgDecodedEnum.subject_attribute1;
             certificateField7.OID = "2.5.4.3";
             certificateField7.DataType = CertificateAsn1Type.PrintableString;
             certificateFields.Add(certificateField7);
 
             CertificateFieldElement certificateField8 = new CertificateFieldElement();
-            certificateField8.FieldName = MsgDecodedEnum.cProductMCA_subjectAttribute1;
+            certificateField8.FieldName = MsgDecodedEnum.subject_attribute2;
             // ReceivedOID is preset to the expected OID. When the optional attribute is absent,
             // its OID comparison still passes.
             certificateField8.OID = "2.5.4.92";
@@ -99,54 +99,54 @@ namespace ElteNor
             certificateFields.Add(certificateField8);
 
             CertificateFieldElement certificateField9 = new CertificateFieldElement();
-            certificateField9.FieldName = MsgDecodedEnum.cProductMCA_subjectAttribute2;
+            certificateField9.FieldName = MsgDecodedEnum.subject_attribute3;
             certificateField9.OID = "0.9.2342.19200300.100.1.1";
             certificateField9.ReceivedOID = "0.9.2342.19200300.100.1.1";
             certificateField9.DataType = CertificateAsn1Type.PrintableString;
             certificateFields.Add(certificateField9);
 
             CertificateFieldElement certificateField10 = new CertificateFieldElement();
-            certificateField10.FieldName = MsgDecodedEnum.cProductMCA_subjectPublicKeyInfo_algorithm_Algorithm;
+            certificateField10.FieldName = MsgDecodedEnum.subjectPublic_KeyInfo_algorithm;
             certificateField10.OID = "1.2.840.10045.2.1";
             certificateField10.DataType = CertificateAsn1Type.OBJECT_IDENTIFIER;
             certificateFields.Add(certificateField10);
 
             CertificateFieldElement certificateField11 = new CertificateFieldElement();
-            certificateField11.FieldName = MsgDecodedEnum.cProductMCA_subjectPublicKeyInfo_algorithm_Parameters;
+            certificateField11.FieldName = MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1;
             certificateField11.OID = "1.2.840.10045.3.1.7";
             certificateField11.DataType = CertificateAsn1Type.OBJECT_IDENTIFIER;
             certificateFields.Add(certificateField11);
 
             CertificateFieldElement certificateField12 = new CertificateFieldElement();
-            certificateField12.FieldName = MsgDecodedEnum.cProductMCA_subjectPublicKeyInfo_subjectPublicKey;
+            certificateField12.FieldName = MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey;
             certificateField12.DataType = CertificateAsn1Type.BIT_STRING;
             certificateFields.Add(certificateField12);
 
 
             CertificateFieldElement certificateField13 = new CertificateFieldElement();
-            certificateField13.FieldName = MsgDecodedEnum.cProductMCA_extensions_1_extnID;
+            certificateField13.FieldName = MsgDecodedEnum.Extension_1;
             certificateField13.OID = "2.23.148.1.2";
             certificateField13.DataType = CertificateAsn1Type.OBJECT_IDENTIFIER;
             certificateFields.Add(certificateField13);
 
             CertificateFieldElement certificateField14 = new CertificateFieldElement();
-            certificateField14.FieldName = MsgDecodedEnum.cProductMCA_extensions_1_critical;
+            certificateField14.FieldName = MsgDecodedEnum.Extensions_1_critical;
             certificateField14.DataType = CertificateAsn1Type.BOOLEAN;
             certificateFields.Add(certificateField14);
 
             CertificateFieldElement certificateField15 = new CertificateFieldElement();
-            certificateField15.FieldName = MsgDecodedEnum.cProductMCA_extensions_1_extnValue;
+            certificateField15.FieldName = MsgDecodedEnum.Extensions_1_extnValue;
             certificateField15.DataType = CertificateAsn1Type.OCTET_STRING;
             certificateFields.Add(certificateField15);
 
             CertificateFieldElement certificateField16 = new CertificateFieldElement();
-            certificateField16.FieldName = MsgDecodedEnum.cProductMCA_signatureAlgorithm;
+            certificateField16.FieldName = MsgDecodedEnum.signature_algorithm;
             certificateField16.OID = "1.2.840.10045.4.3.2";
             certificateField16.DataType = CertificateAsn1Type.BIT_STRING;
             certificateFields.Add(certificateField16);
 
             CertificateFieldElement certificateField17 = new CertificateFieldElement();
-            certificateField17.FieldName = MsgDecodedEnum.cProductMCA_signatureValue;
+            certificateField17.FieldName = MsgDecodedEnum.signature_Value;
             certificateField17.DataType = CertificateAsn1Type.INTEGER;
             certificateFields.Add(certificateField17);
 
@@ -648,52 +648,52 @@ namespace ElteNor
         {
             switch (field.FieldName)
             {
-                case MsgDecodedEnum.cProductMCA_version:
+                case MsgDecodedEnum.Version:
                     VerifyVersion(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_serialNumber:
+                case MsgDecodedEnum.serialNumber:
                     VerifySerialNumber(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_signature:
+                case MsgDecodedEnum.signature:
                     VerifySignature(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_issuer:
+                case MsgDecodedEnum.issuer:
                     VerifyIssuer(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_validityNotBefore:
+                case MsgDecodedEnum.validity_notBefore:
                     VerifyValiditynotBefore(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_validityNotAfter:
+                case MsgDecodedEnum.validity_notAfter:
                     VerifyValiditynotAfter(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_subject:
+                case MsgDecodedEnum.subject_attribute1:
                     VerifySubjectAttribute1(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_subjectAttribute1:
+                case MsgDecodedEnum.subject_attribute2:
                     VerifySubjectAttribute2(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_subjectAttribute2:
+                case MsgDecodedEnum.subject_attribute3:
                     VerifySubjectAttribute3(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_subjectPublicKeyInfo_algorithm_Algorithm:
+                case MsgDecodedEnum.subjectPublic_KeyInfo_algorithm:
                     VerifysubjectPublicKeyInfo1(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_subjectPublicKeyInfo_algorithm_Parameters:
+                case MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1:
                     VerifysubjectPublicKeyInfo2(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_subjectPublicKeyInfo_subjectPublicKey:
+                case MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey:
                     VerifysubjectPublicKeyInfosubjectPublicKey(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_extensions_1_extnID:
+                case MsgDecodedEnum.Extension_1:
                     VerifyExtensions1(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_extensions_1_critical:
+                case MsgDecodedEnum.Extensions_1_critical:
                     VerifyExtensions1Critical(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_extensions_1_extnValue:
+                case MsgDecodedEnum.Extensions_1_extnValue:
                     VerifyExtensions1extnValue(field);
                     break;
-                case MsgDecodedEnum.cProductMCA_signatureAlgorithm:
+                case MsgDecodedEnum.signature_algorithm:
                     VerifySignatureAlgorithm(field);
                     break;
                 default:

@@ -27,24 +27,24 @@ namespace ElteNor
         {
             for (int i = 0; i < qIMsgs.Count; i++)
             {
-                if (qIMsgs[i].msgType == MsgType.SignalStrength) qIMsgs[i].iMsgElements.AddRange(SignalStrengthPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.EndPowerTransfer) qIMsgs[i].iMsgElements.AddRange(EndPowerTransferPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.ControlError) qIMsgs[i].iMsgElements.AddRange(ControlErrorPacketDecode(qIMsgs[i]));
+                if (qIMsgs[i].msgType == MsgType.Signal_Strength) qIMsgs[i].iMsgElements.AddRange(SignalStrengthPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.End_Power_Transfer) qIMsgs[i].iMsgElements.AddRange(EndPowerTransferPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Control_Error) qIMsgs[i].iMsgElements.AddRange(ControlErrorPacketDecode(qIMsgs[i]));
 
-                else if (qIMsgs[i].msgType == MsgType.ChargeStatus) qIMsgs[i].iMsgElements.AddRange(ChargeStatusPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.PowerControlHoldoff) qIMsgs[i].iMsgElements.AddRange(PowerControlHoldoffPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Charge_Status) qIMsgs[i].iMsgElements.AddRange(ChargeStatusPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Power_Control_Hold_off) qIMsgs[i].iMsgElements.AddRange(PowerControlHoldoffPacketDecode(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.Configuration) qIMsgs[i].iMsgElements.AddRange(ConfigurationPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.EightBitReceivedPower) qIMsgs[i].iMsgElements.AddRange(EightbitReceivedPowerPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType._8_bit_Received_Power) qIMsgs[i].iMsgElements.AddRange(EightbitReceivedPowerPacketDecode(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.EightbitRectifiedPower) qIMsgs[i].iMsgElements.AddRange(EightbitRectifiedPowerPacketDecode(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.Identification) qIMsgs[i].iMsgElements.AddRange(IdentificationPacketDecode(qIMsgs[i]));
                 else if ((qIMsgs[i].msgType == MsgType.DynamicPowerManagement7) || (qIMsgs[i].msgType == MsgType.DynamicPowerManagement6) || (qIMsgs[i].msgType == MsgType.DynamicPowerManagement5) || (qIMsgs[i].msgType == MsgType.DynamicPowerManagement4) || (qIMsgs[i].msgType == MsgType.Proprietary6) || (qIMsgs[i].msgType == MsgType.Proprietary5) || (qIMsgs[i].msgType == MsgType.Proprietary4) || (qIMsgs[i].msgType == MsgType.Proprietary3) || (qIMsgs[i].msgType == MsgType.Proprietary2) || (qIMsgs[i].msgType == MsgType.Proprietary1) || (qIMsgs[i].msgType == MsgType.Proprietary0) || (qIMsgs[i].msgType == MsgType.ProprietaryByte) || (qIMsgs[i].msgType == MsgType.ProprietaryOneByte)) qIMsgs[i].iMsgElements.AddRange(ProprietaryPackets(qIMsgs[i]));
                 else if ((qIMsgs[i].msgType == MsgType.WPID73) || (qIMsgs[i].msgType == MsgType.WPID72)) qIMsgs[i].iMsgElements.AddRange(WPIDDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.ExtendedIdentification) qIMsgs[i].iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.GeneralRequest) qIMsgs[i].iMsgElements.AddRange(GeneralRequestPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.SpecificRequest) qIMsgs[i].iMsgElements.AddRange(SpecificRequestPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.EPPSecondaryPacket) qIMsgs[i].iMsgElements.AddRange(TwentyFourBitReceivedPowerPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Extended_Identification) qIMsgs[i].iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.General_Request) qIMsgs[i].iMsgElements.AddRange(GeneralRequestPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Specific_Request) qIMsgs[i].iMsgElements.AddRange(SpecificRequestPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType._24_bit_Received_Power) qIMsgs[i].iMsgElements.AddRange(TwentyFourBitReceivedPowerPacketDecode(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.Renegotiate) qIMsgs[i].iMsgElements.AddRange(RenegotiatePacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.FODStatus) qIMsgs[i].iMsgElements.AddRange(FODStatusPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.FOD_Status) qIMsgs[i].iMsgElements.AddRange(FODStatusPacketDecode(qIMsgs[i]));
 
                 else if (qIMsgs[i].msgType == MsgType.PTCapability) qIMsgs[i].iMsgElements.AddRange(PowerTransmitterCapabilityPacketDecode(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.PTDataNotAvailable) qIMsgs[i].iMsgElements.AddRange(PowerTransmitterDataNotAvailablePacketDecode(qIMsgs[i]));
@@ -59,24 +59,24 @@ namespace ElteNor
         /// </summary>
         public void QIMessageDecoder(QIMsg qIMsgs)
         {
-            if (qIMsgs.msgType == MsgType.SignalStrength) qIMsgs.iMsgElements.AddRange(SignalStrengthPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.EndPowerTransfer) qIMsgs.iMsgElements.AddRange(EndPowerTransferPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.ControlError) qIMsgs.iMsgElements.AddRange(ControlErrorPacketDecode(qIMsgs));
+            if (qIMsgs.msgType == MsgType.Signal_Strength) qIMsgs.iMsgElements.AddRange(SignalStrengthPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.End_Power_Transfer) qIMsgs.iMsgElements.AddRange(EndPowerTransferPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Control_Error) qIMsgs.iMsgElements.AddRange(ControlErrorPacketDecode(qIMsgs));
 
-            else if (qIMsgs.msgType == MsgType.ChargeStatus) qIMsgs.iMsgElements.AddRange(ChargeStatusPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.PowerControlHoldoff) qIMsgs.iMsgElements.AddRange(PowerControlHoldoffPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Charge_Status) qIMsgs.iMsgElements.AddRange(ChargeStatusPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Power_Control_Hold_off) qIMsgs.iMsgElements.AddRange(PowerControlHoldoffPacketDecode(qIMsgs));
             else if (qIMsgs.msgType == MsgType.Configuration) qIMsgs.iMsgElements.AddRange(ConfigurationPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.EightBitReceivedPower) qIMsgs.iMsgElements.AddRange(EightbitReceivedPowerPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType._8_bit_Received_Power) qIMsgs.iMsgElements.AddRange(EightbitReceivedPowerPacketDecode(qIMsgs));
             else if (qIMsgs.msgType == MsgType.EightbitRectifiedPower) qIMsgs.iMsgElements.AddRange(EightbitRectifiedPowerPacketDecode(qIMsgs));
             else if (qIMsgs.msgType == MsgType.Identification) qIMsgs.iMsgElements.AddRange(IdentificationPacketDecode(qIMsgs));
             else if ((qIMsgs.msgType == MsgType.DynamicPowerManagement7) || (qIMsgs.msgType == MsgType.DynamicPowerManagement6) || (qIMsgs.msgType == MsgType.DynamicPowerManagement5) || (qIMsgs.msgType == MsgType.DynamicPowerManagement4) || (qIMsgs.msgType == MsgType.Proprietary6) || (qIMsgs.msgType == MsgType.Proprietary5) || (qIMsgs.msgType == MsgType.Proprietary4) || (qIMsgs.msgType == MsgType.Proprietary3) || (qIMsgs.msgType == MsgType.Proprietary2) || (qIMsgs.msgType == MsgType.Proprietary1) || (qIMsgs.msgType == MsgType.Proprietary0) || (qIMsgs.msgType == MsgType.ProprietaryByte) || (qIMsgs.msgType == MsgType.ProprietaryOneByte)) qIMsgs.iMsgElements.AddRange(ProprietaryPackets(qIMsgs));
             else if ((qIMsgs.msgType == MsgType.WPID72) || (qIMsgs.msgType == MsgType.WPID73)) qIMsgs.iMsgElements.AddRange(WPIDDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.ExtendedIdentification) qIMsgs.iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.GeneralRequest) qIMsgs.iMsgElements.AddRange(GeneralRequestPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.SpecificRequest) qIMsgs.iMsgElements.AddRange(SpecificRequestPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.EPPSecondaryPacket) qIMsgs.iMsgElements.AddRange(TwentyFourBitReceivedPowerPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Extended_Identification) qIMsgs.iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.General_Request) qIMsgs.iMsgElements.AddRange(GeneralRequestPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Specific_Request) qIMsgs.iMsgElements.AddRange(SpecificRequestPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType._24_bit_Received_Power) qIMsgs.iMsgElements.AddRange(TwentyFourBitReceivedPowerPacketDecode(qIMsgs));
             else if (qIMsgs.msgType == MsgType.Renegotiate) qIMsgs.iMsgElements.AddRange(RenegotiatePacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.FODStatus) qIMsgs.iMsgElements.AddRange(FODStatusPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.FOD_Status) qIMsgs.iMsgElements.AddRange(FODStatusPacketDecode(qIMsgs));
 
             else if (qIMsgs.msgType == MsgType.PTCapability) qIMsgs.iMsgElements.AddRange(PowerTransmitterCapabilityPacketDecode(qIMsgs));
             else if (qIMsgs.msgType == MsgType.PTDataNotAvailable) qIMsgs.iMsgElements.AddRange(PowerTransmitterDataNotAvailablePacketDecode(qIMsgs));
@@ -94,7 +94,7 @@ namespace ElteNor
 
                 string byteArray = "[7:0]";
                 byte byte_u8_SignalStrengthvalue = qIMsg.PktByteList[1];
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SignalStrengthvalue, byte_u8_SignalStrengthvalue, byte_u8_SignalStrengthvalue, "Signal Strength Value:" + byte_u8_SignalStrengthvalue.ToString(), ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Signal_Strength_value, byte_u8_SignalStrengthvalue, byte_u8_SignalStrengthvalue, "Signal Strength Value:" + byte_u8_SignalStrengthvalue.ToString(), ByteInd.B1, byteArray));
             }
             return decodedMsgElements;
         }
@@ -123,7 +123,7 @@ namespace ElteNor
                 else if (byte_u8_End_PowerTransferOctetValue == 12) EndPowerTransferOctetDescription += "Re-ping";
                 else EndPowerTransferOctetDescription += "Reserved";
 
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndPowerTransferOctetvalue, byte_u8_End_PowerTransferOctetValue, byte_u8_End_PowerTransferOctetValue, EndPowerTransferOctetDescription, ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EndPowerTransferOctetvalue, byte_u8_End_PowerTransferOctetValue, byte_u8_End_PowerTransferOctetValue, EndPowerTransferOctetDescription, ByteInd.B1, byteArray));
             }
 
             return decodedMsgElements;
@@ -139,7 +139,7 @@ namespace ElteNor
                 // 255.
                 int int_u8_ControlErrorvalue = ConvertTwosComplementByteToInteger(qIMsg.PktByteList[1]);
 
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ControlErrorvalue, int_u8_ControlErrorvalue, int_u8_ControlErrorvalue, "Control Error Value:" + int_u8_ControlErrorvalue.ToString(), ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Control_Error_Value, int_u8_ControlErrorvalue, int_u8_ControlErrorvalue, "Control Error Value:" + int_u8_ControlErrorvalue.ToString(), ByteInd.B1, byteArray));
             }
             return decodedMsgElements;
         }
@@ -156,7 +156,7 @@ namespace ElteNor
                 {
                     chargestatusdesp = "Charge Status: Unknown";
                 }
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ChargeStatusvalue, byte_u8_ChargeStatusvalue, byte_u8_ChargeStatusvalue, chargestatusdesp, ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ChargeStatusvalue, byte_u8_ChargeStatusvalue, byte_u8_ChargeStatusvalue, chargestatusdesp, ByteInd.B1, byteArray));
             }
             return decodedMsgElements;
         }
@@ -168,7 +168,7 @@ namespace ElteNor
                 string byteArray = "[7:0]";
                 byte byte_u8_HOFTimevalue = qIMsg.PktByteList[1];
 
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.HoldoffTimevalue, byte_u8_HOFTimevalue, byte_u8_HOFTimevalue, "Power Control Hold-off Time: " + byte_u8_HOFTimevalue.ToString() + " milli seconds", ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.HoldoffTimevalue, byte_u8_HOFTimevalue, byte_u8_HOFTimevalue, "Power Control Hold-off Time: " + byte_u8_HOFTimevalue.ToString() + " milli seconds", ByteInd.B1, byteArray));
             }
 
             return decodedMsgElements;
@@ -184,7 +184,7 @@ namespace ElteNor
                 string byteArray = "[7:6]";
                 byte byte_u8_powerClass = qIMsg.PktByteList[1];
                 byte powerclassvalue = (byte)((byte_u8_powerClass & 0xc0) >> 6);
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PowerClassvalue, powerclassvalue, powerclassvalue, "Power Class: " + powerclassvalue.ToString(), ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PowerClassvalue, powerclassvalue, powerclassvalue, "Power Class: " + powerclassvalue.ToString(), ByteInd.B1, byteArray));
 
                 //decode maximum power value
                 byte byte_Maximumpowervalue = (byte)(byte_u8_powerClass & 0x3f);
@@ -195,12 +195,12 @@ namespace ElteNor
                 // and scales every later received and rectified power packet decoded by the same
                 // decoder.
                 MaximumPowerValue = Math.Round((byte_Maximumpowervalue / 2.0 * Math.Pow(10, powerclassvalue)), 2);
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MaximumPowervalue, byte_Maximumpowervalue, MaximumPowerValue, "Maximum Power Value: " + MaximumPowerValue.ToString() + "W", ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Maximum_Power_Value, byte_Maximumpowervalue, MaximumPowerValue, "Maximum Power Value: " + MaximumPowerValue.ToString() + "W", ByteInd.B1, byteArray));
 
                 // byte 2 of the configuration packet
                 byteArray = "[7:0]";
                 byte_u8_powerClass = qIMsg.PktByteList[2];
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, byte_u8_powerClass, byte_u8_powerClass, "Reserved", ByteInd.Byte2, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, byte_u8_powerClass, byte_u8_powerClass, "Reserved", ByteInd.B2, byteArray));
 
                 //byte 3 of the configuration packet
                 byteArray = "[7:7]";
@@ -215,22 +215,22 @@ namespace ElteNor
                 {
                     prospecificvalue = "PROP: 0x01";
                 }
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Prospecificvalue, bit_propvalue, bit_propvalue, prospecificvalue, ByteInd.Byte3, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Prospecificvalue, bit_propvalue, bit_propvalue, prospecificvalue, ByteInd.B3, byteArray));
 
                 //bits 6:4 reserved
                 byteArray = "[6:4]";
                 byte reservedbits = (byte)((byte_u8_powerClass & 0x70) >> 4);
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, reservedbits, reservedbits, "Reserved", ByteInd.Byte3, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, reservedbits, reservedbits, "Reserved", ByteInd.B3, byteArray));
 
                 // Bit 3: ZERO
                 byteArray = "[3:3]";
                 byte zerobit = (byte)((byte_u8_powerClass & 0x08) >> 3);
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ZeroBits, zerobit, zerobit, "ZERO", ByteInd.Byte3, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ZeroBits, zerobit, zerobit, "ZERO", ByteInd.B3, byteArray));
 
                 // Bits 2:0 Count
                 byteArray = "[2:0]";
                 byte countbits = (byte)(byte_u8_powerClass & 0x07);
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.CountBits, countbits, countbits, "Count: " + countbits.ToString(), ByteInd.Byte3, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.CountBits, countbits, countbits, "Count: " + countbits.ToString(), ByteInd.B3, byteArray));
 
                 //byte 4 of the configuration packet
                 byteArray = "[7:3]";
@@ -238,12 +238,12 @@ namespace ElteNor
                 byte windowsize = (byte)((byte_u8_powerClass & 0xF8) >> 3);
                 // Window size and offset are counts of 4 ms units. Example: byte 4 = 0x2B gives
                 // size 5 * 4 = 20 ms and offset 3 * 4 = 12 ms.
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Windowsizevalue, windowsize, (windowsize * 4), "Window size:" + (windowsize * 4).ToString() + " mSecs", ByteInd.Byte4, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Windowsizevalue, windowsize, (windowsize * 4), "Window size:" + (windowsize * 4).ToString() + " mSecs", ByteInd.B4, byteArray));
 
                 //byte 4 bits 2:0
                 byteArray = "[2:0]";
                 windowsize = (byte)((byte_u8_powerClass) & 0x07);
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.WindowOffset, windowsize, (windowsize * 4), "Window Offset:" + (windowsize * 4).ToString() + " mSecs", ByteInd.Byte4, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Window_Offset, windowsize, (windowsize * 4), "Window Offset:" + (windowsize * 4).ToString() + " mSecs", ByteInd.B4, byteArray));
 
 
                 //byte 5
@@ -259,7 +259,7 @@ namespace ElteNor
                 {
                     negvalstr = "NEG: Enabled";
                 }
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Negvalue, bit_negvalue, bit_negvalue, negvalstr, ByteInd.Byte5, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Negvalue, bit_negvalue, bit_negvalue, negvalstr, ByteInd.B5, byteArray));
 
                 byte bit1value = (byte)((byte_u8_powerClass & 0x40) >> 6);
                 byteArray = "[6:6]";
@@ -268,19 +268,19 @@ namespace ElteNor
                     bit6_s = "Polarity: Positive";
                 else
                     bit6_s = "Poliraty: Negative.";
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Bit1PolarityValue, bit1value, bit1value, bit6_s, ByteInd.Byte5, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Bit1PolarityValue, bit1value, bit1value, bit6_s, ByteInd.B5, byteArray));
 
 
                 bit1value = (byte)((byte_u8_powerClass & 0x30) >> 4);
                 byteArray = "[5:4]";
 
                 decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DepthvalueBit2, bit1value, bit1value,
-                    "Depth: " + bit1value.ToString(), ByteInd.Byte5, byteArray));
+                    "Depth: " + bit1value.ToString(), ByteInd.B5, byteArray));
 
                 byteArray = "[3:0]";
 
                 bit1value = (byte)((byte_u8_powerClass & 0x0F));
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, bit1value, bit1value, "Reserved", ByteInd.Byte5, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, bit1value, bit1value, "Reserved", ByteInd.B5, byteArray));
             }
             return decodedMsgElements;
         }
@@ -300,9 +300,9 @@ namespace ElteNor
                 // When the identified spec version is the calibration one, the raw byte is shown
                 // as a percentage and the watts value is not reported.
                 if (QI_Spec_VersionTPT == QISpecVersion.V0_00_0_Calibration)
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ReceivedPowervalue, eightbitrp, eightbitrp, "Received Power Value: " + eightbitrp.ToString() + "%", ByteInd.Byte1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Value, eightbitrp, eightbitrp, "Received Power Value: " + eightbitrp.ToString() + "%", ByteInd.B1, byteArray));
                 else
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ReceivedPowervalue, eightbitrp, EigtBitRecdValue, "Received Power Value: " + EigtBitRecdValue.ToString() + "W", ByteInd.Byte1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Value, eightbitrp, EigtBitRecdValue, "Received Power Value: " + EigtBitRecdValue.ToString() + "W", ByteInd.B1, byteArray));
                 // The calibration flag is set on every received power packet that is long enough,
                 // whatever the version.
                 IsCalibrationPhaseCompleted = true;
@@ -325,9 +325,9 @@ namespace ElteNor
                 double calculatedvalue = Math.Round(((eightbitrp) / 128.0) * MaximumPowerValue, 3);
 
                 if (QI_Spec_VersionTPT == QISpecVersion.V0_00_0_Calibration)
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.RectifiedPowerValue, eightbitrp, eightbitrp, "Rectified Power Value: " + eightbitrp.ToString() + "%", ByteInd.Byte1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Rectified_Power_Value, eightbitrp, eightbitrp, "Rectified Power Value: " + eightbitrp.ToString() + "%", ByteInd.B1, byteArray));
                 else
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.RectifiedPowerValue, eightbitrp, calculatedvalue, "Rectified Power Value: " + calculatedvalue.ToString() + "W", ByteInd.Byte1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Rectified_Power_Value, eightbitrp, calculatedvalue, "Rectified Power Value: " + calculatedvalue.ToString() + "W", ByteInd.B1, byteArray));
                 IsCalibrationPhaseCompleted = true;
             }
             return decodedMsgElements;
@@ -346,12 +346,12 @@ namespace ElteNor
                 byte byte_u8_vsn = qIMsg.PktByteList[1];
 
                 byte majorversion = (byte)((byte_u8_vsn & 0xf0) >> 4);
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MajorVersion, majorversion, majorversion, "Major Version: " + majorversion.ToString(), ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Major_Version, majorversion, majorversion, "Major Version: " + majorversion.ToString(), ByteInd.B1, byteArray));
 
                 byteArray = "[3:0]";
 
                 byte minorvsersion = (byte)((byte_u8_vsn & 0x0f));
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MinorVersion, minorvsersion, minorvsersion, "Minor Version: " + minorvsersion.ToString(), ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Minor_Version, minorvsersion, minorvsersion, "Minor Version: " + minorvsersion.ToString(), ByteInd.B1, byteArray));
                 // This sets the shared spec version that the 8-bit power decoders read, so an
                 // Identification packet must be decoded before them for the percentage or watts
                 // choice to follow it. Minor versions above 3 leave the earlier version in place.
@@ -401,7 +401,7 @@ namespace ElteNor
                 incDevId |= (((UInt32)u8_d1) << 16);
                 incDevId |= (((UInt32)u8_d0) << 8);
                 incDevId |= u8_errc;
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.BasicDeviceIdentifier, (int)incDevId, incDevId, "Basic Device Identifier: 0x" + incDevId.ToString("X"), ByteInd.Byte30, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Basic_Device_identifier, (int)incDevId, incDevId, "Basic Device Identifier: 0x" + incDevId.ToString("X"), ByteInd.Byte30, byteArray));
 
             }
             return decodedMsgElements;
@@ -411,7 +411,7 @@ namespace ElteNor
             List<QIMsgElement> decodedMsgElements = new List<QIMsgElement>();
             string byteArray = "[7:0]";
 
-            decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PropetaryByte, qIMsg.PktByteList[0], qIMsg.PktByteList[0], "Proprietary_byte: 0x" + qIMsg.PktByteList[0].ToString("X").ToUpper(), ByteInd.Byte0, byteArray));
+            decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PropetaryByte, qIMsg.PktByteList[0], qIMsg.PktByteList[0], "Proprietary_byte: 0x" + qIMsg.PktByteList[0].ToString("X").ToUpper(), ByteInd.B0, byteArray));
             // Byte 0 is shown as the header and bytes 1 up to the second-to-last as payload. The
             // last byte is left out, and with fewer than two bytes no payload is shown. Unlike the
             // other decoders, there is no length check before byte 0 is read.
@@ -478,7 +478,7 @@ namespace ElteNor
                 string byteArray = "[7:0]";
                 byte byte_u8_Requestvalue = qIMsg.PktByteList[1];
 
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Requestvalue, byte_u8_Requestvalue, byte_u8_Requestvalue, "Request: " + byte_u8_Requestvalue.ToString(), ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Requestvalue, byte_u8_Requestvalue, byte_u8_Requestvalue, "Request: " + byte_u8_Requestvalue.ToString(), ByteInd.B1, byteArray));
 
             }
             return decodedMsgElements;
@@ -494,39 +494,39 @@ namespace ElteNor
                 // Only values 0 to 4 are cast to the SpecificRequest enum for a name. Wider values
                 // are labelled by range instead, so the cast never yields a bare number.
                 if (byte_u8_Requestvalue <= 0x04)
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Requestvalue, byte_u8_Requestvalue, byte_u8_Requestvalue, ((SpecificRequest)byte_u8_Requestvalue).ToString(), ByteInd.Byte1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Requestvalue, byte_u8_Requestvalue, byte_u8_Requestvalue, ((SpecificRequest)byte_u8_Requestvalue).ToString(), ByteInd.B1, byteArray));
 
                 else if ((byte_u8_Requestvalue >= 0x05) && (byte_u8_Requestvalue <= 0xEF))
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Requestvalue, byte_u8_Requestvalue, byte_u8_Requestvalue, "Reserved", ByteInd.Byte1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Requestvalue, byte_u8_Requestvalue, byte_u8_Requestvalue, "Reserved", ByteInd.B1, byteArray));
                 else if ((byte_u8_Requestvalue >= 0xF0) && (byte_u8_Requestvalue <= 0xFF))
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Requestvalue, byte_u8_Requestvalue, byte_u8_Requestvalue, "Proprietary".ToString(), ByteInd.Byte1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Requestvalue, byte_u8_Requestvalue, byte_u8_Requestvalue, "Proprietary".ToString(), ByteInd.B1, byteArray));
 
                 // Request type selects how the second byte is split. The ranges below match the
                 // label ranges above, so every request value adds exactly one label and at least
                 // one object field.
                 if (byte_u8_Requestvalue == 0x00)
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ReqObjvalue, byte_u8_ReqestObjectivevalue, byte_u8_ReqestObjectivevalue, "Change Count :" + byte_u8_ReqestObjectivevalue.ToString(), ByteInd.Byte2, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ReqObjvalue, byte_u8_ReqestObjectivevalue, byte_u8_ReqestObjectivevalue, "Change Count :" + byte_u8_ReqestObjectivevalue.ToString(), ByteInd.B2, byteArray));
                 else if (byte_u8_Requestvalue == 0x01)
                 {
                     // GuaranteedPowerValue in QI title is incorrect, EPP Permanant does not support it
                     byteArray = "[7:6]";
                     byte byte_u8_KBLReq = (byte)((byte_u8_ReqestObjectivevalue & 0xc0) >> 6);
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, byte_u8_KBLReq, byte_u8_KBLReq, "Reserved", ByteInd.Byte2, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, byte_u8_KBLReq, byte_u8_KBLReq, "Reserved", ByteInd.B2, byteArray));
 
                     byteArray = "[5:0]";
                     byte_u8_KBLReq = (byte)((byte_u8_ReqestObjectivevalue & 0x3F));
                     // The guaranteed power field is in half-watt steps. Example: 0x0B gives 5.5.
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.GuaranteedPowervalue, byte_u8_KBLReq, byte_u8_KBLReq * 0.5, "Guaranteed Power Value: " + (byte_u8_KBLReq * 0.5).ToString("#0.##"), ByteInd.Byte2, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Guaranteed_Power_Value, byte_u8_KBLReq, byte_u8_KBLReq * 0.5, "Guaranteed Power Value: " + (byte_u8_KBLReq * 0.5).ToString("#0.##"), ByteInd.B2, byteArray));
                 }
                 else if (byte_u8_Requestvalue == 0x02)
                 {
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ReceivedPowerPackHeader, byte_u8_ReqestObjectivevalue, byte_u8_ReqestObjectivevalue, "Received Power Packet Header: " + byte_u8_ReqestObjectivevalue.ToString(), ByteInd.Byte2, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ReceivedPowerPackHeader, byte_u8_ReqestObjectivevalue, byte_u8_ReqestObjectivevalue, "Received Power Packet Header: " + byte_u8_ReqestObjectivevalue.ToString(), ByteInd.B2, byteArray));
                 }
                 else if (byte_u8_Requestvalue == 0x03)
                 {
                     byteArray = "[7:3]";
                     byte Po = (byte)((byte_u8_ReqestObjectivevalue & 0xF8) >> 3);
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, Po, Po, "Reserved", ByteInd.Byte2, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, Po, Po, "Reserved", ByteInd.B2, byteArray));
 
                     byte polarityvalue = (byte)((byte_u8_ReqestObjectivevalue & 0x04) >> 2);
                     string valstr = "";
@@ -535,11 +535,11 @@ namespace ElteNor
                     else
                         valstr = "Polarity: Negative";
                     byteArray = "[2:2]";
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Bit1PolarityValue, polarityvalue, polarityvalue, valstr, ByteInd.Byte2, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Bit1PolarityValue, polarityvalue, polarityvalue, valstr, ByteInd.B2, byteArray));
 
                     byteArray = "[1:0]";
                     byte b = (byte)((byte_u8_ReqestObjectivevalue & 0x03));
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DepthvalueBit2, b, b, "Depth: " + b.ToString(), ByteInd.Byte2, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DepthvalueBit2, b, b, "Depth: " + b.ToString(), ByteInd.B2, byteArray));
 
                 }
                 else if (byte_u8_Requestvalue == 0x04)
@@ -548,7 +548,7 @@ namespace ElteNor
                     byteArray = "[7:6]";
                     byte byte_u8_GP = (byte)((byte_u8_ReqestObjectivevalue & 0xC0) >> 6);
 
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, byte_u8_GP, byte_u8_GP, "Reserved", ByteInd.Byte2, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, byte_u8_GP, byte_u8_GP, "Reserved", ByteInd.B2, byteArray));
 
                     byteArray = "[5:0]";
                     byte_u8_GP = (byte)((byte_u8_ReqestObjectivevalue & 0x3F));
@@ -557,13 +557,13 @@ namespace ElteNor
                     // field in half-watt steps and no power-class scaling. Example: 0x14 gives 10
                     // W. Every later power packet is then scaled by it.
                     MaximumPowerValue = Math.Round((byte_u8_GP / 2.0), 2);
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MaximumPowervalue, byte_u8_GP, byte_u8_GP * 0.5, " Maximum power value: " + (byte_u8_GP * 0.5).ToString("#0.##"), ByteInd.Byte2, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Maximum_Power_Value, byte_u8_GP, byte_u8_GP * 0.5, " Maximum power value: " + (byte_u8_GP * 0.5).ToString("#0.##"), ByteInd.B2, byteArray));
 
                 }
                 else if ((byte_u8_Requestvalue >= 0x05) && (byte_u8_Requestvalue <= 0xEF))
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, byte_u8_ReqestObjectivevalue, byte_u8_ReqestObjectivevalue, " Reserved ", ByteInd.Byte2, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, byte_u8_ReqestObjectivevalue, byte_u8_ReqestObjectivevalue, " Reserved ", ByteInd.B2, byteArray));
                 else if ((byte_u8_Requestvalue >= 0xF0) && (byte_u8_Requestvalue <= 0xFF))
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PropetaryByte, byte_u8_ReqestObjectivevalue, byte_u8_ReqestObjectivevalue, "Proprietary: " + byte_u8_ReqestObjectivevalue.ToString(), ByteInd.Byte2, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PropetaryByte, byte_u8_ReqestObjectivevalue, byte_u8_ReqestObjectivevalue, "Proprietary: " + byte_u8_ReqestObjectivevalue.ToString(), ByteInd.B2, byteArray));
 
             }
             return decodedMsgElements;
@@ -579,7 +579,7 @@ namespace ElteNor
 
                 string byteArray = "[7:0]";
                 byte byte_u8_Renegvalue = qIMsg.PktByteList[1];
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Requestvalue, byte_u8_Renegvalue, byte_u8_Renegvalue, "Reserved: " + byte_u8_Renegvalue.ToString(), ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Requestvalue, byte_u8_Renegvalue, byte_u8_Renegvalue, "Reserved: " + byte_u8_Renegvalue.ToString(), ByteInd.B1, byteArray));
             }
             return decodedMsgElements;
         }
@@ -593,21 +593,21 @@ namespace ElteNor
                 string byteArray = "[7:2]";
                 byte byte_u8_FODMSGValue = qIMsg.PktByteList[1];
                 byte FODVAL = (byte)((byte_u8_FODMSGValue & 0xFC) >> 2);
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, FODVAL, FODVAL, "Reserved", ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, FODVAL, FODVAL, "Reserved", ByteInd.B1, byteArray));
 
                 byteArray = "[1:0]";
                 byte modval = (byte)((byte_u8_FODMSGValue) & 0x03);
                 // Only mode 0 is given a name from FODModeFieldValues. All other mode values are
                 // shown as reserved.
                 if (modval == 0x00)
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FODModevalue, modval, (byte)modval, "Mode:" + ((FODModeFieldValues)modval).ToString(), ByteInd.Byte1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FODModevalue, modval, (byte)modval, "Mode:" + ((FODModeFieldValues)modval).ToString(), ByteInd.B1, byteArray));
                 else
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FODModevalue, modval, modval, "Reserved", ByteInd.Byte1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FODModevalue, modval, modval, "Reserved", ByteInd.B1, byteArray));
 
                 //swithcing to 2nd byte
                 byteArray = "[7:0]";
                 byte_u8_FODMSGValue = qIMsg.PktByteList[2];
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Refqvalue, byte_u8_FODMSGValue, byte_u8_FODMSGValue, "Reference quality factor: " + byte_u8_FODMSGValue.ToString(), ByteInd.Byte2, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Refqvalue, byte_u8_FODMSGValue, byte_u8_FODMSGValue, "Reference quality factor: " + byte_u8_FODMSGValue.ToString(), ByteInd.B2, byteArray));
             }
             return decodedMsgElements;
         }
@@ -621,16 +621,16 @@ namespace ElteNor
                 string byteArray = "[7:3]";
                 byte byte_u8_ChargeStatusvalue = qIMsg.PktByteList[1];
                 byte b1 = (byte)(((byte_u8_ChargeStatusvalue) & 0xf8) >> 3);
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, b1, b1, "Reserved", ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, b1, b1, "Reserved", ByteInd.B1, byteArray));
 
                 byteArray = "[2:0]";
                 byte modvalue = (byte)((byte_u8_ChargeStatusvalue) & 0x07);
                 // Modes 5 to 7 are labelled reserved, and the element then carries the bits [7:3]
                 // value rather than the mode. Modes 0 to 4 are named through ModeFieldValues.
                 if (modvalue == 0x05 || modvalue == 0x06 || modvalue == 0x07)
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EPPModevalue, b1, b1, "Reserved", ByteInd.Byte1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EPPModevalue, b1, b1, "Reserved", ByteInd.B1, byteArray));
                 else
-                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EPPModevalue, modvalue, modvalue, "Mode: :" + ((ModeFieldValues)modvalue).ToString(), ByteInd.Byte1, byteArray));
+                    decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EPPModevalue, modvalue, modvalue, "Mode: :" + ((ModeFieldValues)modvalue).ToString(), ByteInd.B1, byteArray));
                 // Only modes 0 and 4 end the calibration phase.
                 if (modvalue == 0x00 || modvalue == 0x04)
                     QIHelper.IsCalibrationPhaseCompleted = true;
@@ -651,7 +651,7 @@ namespace ElteNor
                     // 32768 * 15 = 7.5 W.
                     double MeasReceivePow = Math.Round((receivedpow) / 32768.0 * (basepow), 3);
 
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ReceivedPowervalue, (int)receivedpow, MeasReceivePow, "Received Power Value: " + MeasReceivePow.ToString(), ByteInd.Byte26, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Value, (int)receivedpow, MeasReceivePow, "Received Power Value: " + MeasReceivePow.ToString(), ByteInd.Byte26, byteArray));
                 
         }
             return decodedMsgElements;
@@ -670,7 +670,7 @@ namespace ElteNor
                 string byteArray = "[7:0]";
                 byte ptcap = qIMsg.PktByteList[1];
 
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, ptcap, ptcap, " Reserved ", ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, ptcap, ptcap, " Reserved ", ByteInd.B1, byteArray));
             }
 
             return decodedMsgElements;
@@ -689,11 +689,11 @@ namespace ElteNor
                 byte byte_u8_vsn = qIMsg.PktByteList[1];
 
                 byte major_vsn = (byte)((byte_u8_vsn & 0xf0) >> 4);
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MajorVersion, major_vsn, major_vsn, "Major Version: " + major_vsn.ToString(), ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Major_Version, major_vsn, major_vsn, "Major Version: " + major_vsn.ToString(), ByteInd.B1, byteArray));
 
                 byteArray = "[3:0]";
                 byte minorvsersion = (byte)((byte_u8_vsn & 0x0f));
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.MinorVersion, minorvsersion, minorvsersion, "Minor Version: " + minorvsersion.ToString(), ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Minor_Version, minorvsersion, minorvsersion, "Minor Version: " + minorvsersion.ToString(), ByteInd.B1, byteArray));
 
                 // second and third bytes are the manufacture code
                 byteArray = "[7:0]";
@@ -719,7 +719,7 @@ namespace ElteNor
                 byte powtrans = qIMsg.PktByteList[1];
 
                 byte powertrans = (byte)((powtrans & 0xc0) >> 6);
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PowerClassvalue, powertrans, powertrans, "Power Class " + powertrans.ToString(), ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.PowerClassvalue, powertrans, powertrans, "Power Class " + powertrans.ToString(), ByteInd.B1, byteArray));
 
                 byteArray = "[5:0]";
 
@@ -728,7 +728,7 @@ namespace ElteNor
                 // In this packet the 6-bit power fields are shown raw, not in half-watt steps as
                 // in the Specific Request decoder.
                 byte KBLreq = (byte)((powtrans & 0x3F));
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.GuaranteedPowervalue, KBLreq, KBLreq, "Guaranteed Power Value: " + KBLreq.ToString(), ByteInd.Byte1, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Guaranteed_Power_Value, KBLreq, KBLreq, "Guaranteed Power Value: " + KBLreq.ToString(), ByteInd.B1, byteArray));
 
 
                 powtrans = qIMsg.PktByteList[2];
@@ -737,7 +737,7 @@ namespace ElteNor
 
                 KBLreq = (byte)((powtrans & 0xC0) >> 6);
 
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, KBLreq, KBLreq, " Reserved " + KBLreq.ToString(), ByteInd.Byte2, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, KBLreq, KBLreq, " Reserved " + KBLreq.ToString(), ByteInd.B2, byteArray));
 
                 powtrans = qIMsg.PktByteList[2];
 
@@ -746,7 +746,7 @@ namespace ElteNor
                 KBLreq = (byte)((powtrans & 0x3F));
 
 
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Potvalue, KBLreq, KBLreq, "Potential Power Value: " + KBLreq.ToString(), ByteInd.Byte2, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Potvalue, KBLreq, KBLreq, "Potential Power Value: " + KBLreq.ToString(), ByteInd.B2, byteArray));
 
 
                 powtrans = qIMsg.PktByteList[3];
@@ -754,7 +754,7 @@ namespace ElteNor
 
                 byteArray = "[7:2]";
 
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, KBLreq, KBLreq, " Reserved ", ByteInd.Byte3, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reservedbits, KBLreq, KBLreq, " Reserved ", ByteInd.B3, byteArray));
 
                 powtrans = qIMsg.PktByteList[3];
 
@@ -762,14 +762,14 @@ namespace ElteNor
 
                 KBLreq = (byte)((powtrans & 0x02) >> 1);
                 // This reads only bit 1 of byte 3, so the value is 0 or 1 and not a full WPID.
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.WPIDvalue, KBLreq, KBLreq, "WPID: 0x" + KBLreq.ToString("X").ToUpper(), ByteInd.Byte3, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.WPIDvalue, KBLreq, KBLreq, "WPID: 0x" + KBLreq.ToString("X").ToUpper(), ByteInd.B3, byteArray));
 
                 powtrans = qIMsg.PktByteList[3];
 
                 byteArray = "[0:0]";
 
                 KBLreq = (byte)((powtrans & 0x01));
-                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.NotRespvalue, KBLreq, KBLreq, "Not Response: " + KBLreq.ToString(), ByteInd.Byte3, byteArray));
+                decodedMsgElements.Add(new QIMsgElement(MsgDecodedEnum.NotRespvalue, KBLreq, KBLreq, "Not Response: " + KBLreq.ToString(), ByteInd.B3, byteArray));
 
             }
 

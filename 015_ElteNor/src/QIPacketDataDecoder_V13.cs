@@ -50,13 +50,13 @@ namespace ElteNor
                 // Only the first matching branch runs. A type listed in two branches would only
                 // ever reach the earlier one.
                 if (qIMsgs[i].msgType == MsgType.SquareBraces_Parameter) qIMsgs[i].iMsgElements.AddRange(SignalStrengthPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.EndPowerTransferPacket) qIMsgs[i].iMsgElements.AddRange(EndPowerTransferPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.ControlErrorPacket) qIMsgs[i].iMsgElements.AddRange(ControlErrorPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.ChargeStatusPacket) qIMsgs[i].iMsgElements.AddRange(ChargeStatusPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.End_Power_Transfer) qIMsgs[i].iMsgElements.AddRange(EndPowerTransferPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Control_Error) qIMsgs[i].iMsgElements.AddRange(ControlErrorPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Charge_Status) qIMsgs[i].iMsgElements.AddRange(ChargeStatusPacketDecode(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.PowerControlHoldoffPacket) qIMsgs[i].iMsgElements.AddRange(PowerControlHoldoffPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.ConfigurationPacket) qIMsgs[i].iMsgElements.AddRange(ConfigurationPacketDecode_V13(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Configuration) qIMsgs[i].iMsgElements.AddRange(ConfigurationPacketDecode_V13(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.ReceivedPowerEightBits) qIMsgs[i].iMsgElements.AddRange(ReceivedPowerEight(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.IdentificationPacket) qIMsgs[i].iMsgElements.AddRange(IdentificationPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Identification) qIMsgs[i].iMsgElements.AddRange(IdentificationPacketDecode(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.Ascending_Power_Control_Loop ||
                          qIMsgs[i].msgType == MsgType.Shut_Down_WPT_and_Power_Bank ||
                          qIMsgs[i].msgType == MsgType.Transporter_ON_and_Battery_Charging ||
@@ -70,15 +70,15 @@ namespace ElteNor
                          qIMsgs[i].msgType == MsgType.Transporter_Off_and_Light_Sleep ||
                          qIMsgs[i].msgType == MsgType.Slow_CP_Based_FOD_No_Longer_Operable ||
                          qIMsgs[i].msgType == MsgType.PTx_Receives_Authentication_on_Behalf_of_PRx) qIMsgs[i].iMsgElements.AddRange(ProprietaryPackets(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.walletpower_identifier || qIMsgs[i].msgType == MsgType.WPIDPacket) qIMsgs[i].iMsgElements.AddRange(WPIDDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.ExtendedIdentificationPacket) qIMsgs[i].iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.GeneralRequestPacket) qIMsgs[i].iMsgElements.AddRange(GeneralRequestPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.SpecificRequestPacket) qIMsgs[i].iMsgElements.AddRange(SpecificRequestPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.walletpower_identifier || qIMsgs[i].msgType == MsgType.WPID_MSB) qIMsgs[i].iMsgElements.AddRange(WPIDDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Extended_Identification) qIMsgs[i].iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.General_Request) qIMsgs[i].iMsgElements.AddRange(GeneralRequestPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Specific_Request) qIMsgs[i].iMsgElements.AddRange(SpecificRequestPacketDecode(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.ReceivedPowerFloatingPointBits) qIMsgs[i].iMsgElements.AddRange(ReceivedPowerSixteen(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.RenegotiatePacket) qIMsgs[i].iMsgElements.AddRange(RenegotiatePacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.FODStatusPacket) qIMsgs[i].iMsgElements.AddRange(FODStatusPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.PowerTransmitterCapabilityPacket) qIMsgs[i].iMsgElements.AddRange(PowerTransmitterCapabilityPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.PowerTransmitterDataNotAvailablePacket) qIMsgs[i].iMsgElements.AddRange(PowerTransmitterDataNotAvailablePacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Renegotiate) qIMsgs[i].iMsgElements.AddRange(RenegotiatePacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.FOD_Status) qIMsgs[i].iMsgElements.AddRange(FODStatusPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Power_Transmitter_Capability) qIMsgs[i].iMsgElements.AddRange(PowerTransmitterCapabilityPacketDecode(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Power_Transmitter_Data_Not_Available) qIMsgs[i].iMsgElements.AddRange(PowerTransmitterDataNotAvailablePacketDecode(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.PowerTransferIdentificationPacket) qIMsgs[i].iMsgElements.AddRange(PowerTransferIdentificationPacketDecode(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.SysInfo ||
                          qIMsgs[i].msgType == MsgType.SPPData ||
@@ -101,7 +101,7 @@ namespace ElteNor
                          qIMsgs[i].msgType == MsgType.AuxiliaryData_5 ||
                          qIMsgs[i].msgType == MsgType.Reserved) qIMsgs[i].iMsgElements.AddRange(Auxiliary_Data_Transport(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.Auxiliary_Data_Transport_control) qIMsgs[i].iMsgElements.AddRange(Auxiliary_Data_control(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.DataStream_Response_packet) qIMsgs[i].iMsgElements.AddRange(Data_Stream_response(qIMsgs[i]));
+                else if (qIMsgs[i].msgType == MsgType.Data_Stream_Response) qIMsgs[i].iMsgElements.AddRange(Data_Stream_response(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.MfrReserved_Min || qIMsgs[i].msgType == MsgType.MfrReserved_Max || qIMsgs[i].msgType == MsgType.MfrReserved_1_Min ||
                   qIMsgs[i].msgType == MsgType.MfrReserved_1_Max || qIMsgs[i].msgType == MsgType.MfrReserved_2_Min || qIMsgs[i].msgType == MsgType.MfrReserved_2_Max ||
                   qIMsgs[i].msgType == MsgType.MfrReserved_3_Min || qIMsgs[i].msgType == MsgType.MfrReserved_3_Max || qIMsgs[i].msgType == MsgType.MfrReserved_4_Min ||
@@ -110,9 +110,9 @@ namespace ElteNor
                   qIMsgs[i].msgType == MsgType.MfrReserved_7_Max || qIMsgs[i].msgType == MsgType.Reserveddata_1 || qIMsgs[i].msgType == MsgType.Reserveddata_2 ||
                   qIMsgs[i].msgType == MsgType.Reserveddata_3 || qIMsgs[i].msgType == MsgType.Reserveddata_4 || qIMsgs[i].msgType == MsgType.Reserveddata)
                     qIMsgs[i].iMsgElements.AddRange(ReservedDataPacket(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.unknown )
+                else if (qIMsgs[i].msgType == MsgType.Unknown )
                     qIMsgs[i].iMsgElements.AddRange(UnknownPacket(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.PowerTransmitterExtendedCapabilityPacket)
+                else if (qIMsgs[i].msgType == MsgType.Power_Transmitter_Extended_Capability)
                     qIMsgs[i].iMsgElements.AddRange(PowerTransmitterExtendedCapabilityPacketDecode(qIMsgs[i]));
             }
         }
@@ -124,13 +124,13 @@ namespace ElteNor
         public void QIMessageDecoder_V13(QIMsg qIMsgs)
         {
             if (qIMsgs.msgType == MsgType.SquareBraces_Parameter) qIMsgs.iMsgElements.AddRange(SignalStrengthPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.EndPowerTransferPacket) qIMsgs.iMsgElements.AddRange(EndPowerTransferPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.ControlErrorPacket) qIMsgs.iMsgElements.AddRange(ControlErrorPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.ChargeStatusPacket) qIMsgs.iMsgElements.AddRange(ChargeStatusPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.End_Power_Transfer) qIMsgs.iMsgElements.AddRange(EndPowerTransferPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Control_Error) qIMsgs.iMsgElements.AddRange(ControlErrorPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Charge_Status) qIMsgs.iMsgElements.AddRange(ChargeStatusPacketDecode(qIMsgs));
             else if (qIMsgs.msgType == MsgType.PowerControlHoldoffPacket) qIMsgs.iMsgElements.AddRange(PowerControlHoldoffPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.ConfigurationPacket) qIMsgs.iMsgElements.AddRange(ConfigurationPacketDecode_V13(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Configuration) qIMsgs.iMsgElements.AddRange(ConfigurationPacketDecode_V13(qIMsgs));
             else if (qIMsgs.msgType == MsgType.ReceivedPowerEightBits) qIMsgs.iMsgElements.AddRange(ReceivedPowerEight(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.IdentificationPacket) qIMsgs.iMsgElements.AddRange(IdentificationPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Identification) qIMsgs.iMsgElements.AddRange(IdentificationPacketDecode(qIMsgs));
             else if (qIMsgs.msgType == MsgType.Ascending_Power_Control_Loop ||
                      qIMsgs.msgType == MsgType.Shut_Down_WPT_and_Power_Bank ||
                      qIMsgs.msgType == MsgType.Transporter_ON_and_Battery_Charging ||
@@ -144,15 +144,15 @@ namespace ElteNor
                      qIMsgs.msgType == MsgType.Transporter_Off_and_Light_Sleep ||
                      qIMsgs.msgType == MsgType.Slow_CP_Based_FOD_No_Longer_Operable ||
                      qIMsgs.msgType == MsgType.PTx_Receives_Authentication_on_Behalf_of_PRx) qIMsgs.iMsgElements.AddRange(ProprietaryPackets(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.WPIDPacket || qIMsgs.msgType == MsgType.walletpower_identifier) qIMsgs.iMsgElements.AddRange(WPIDDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.ExtendedIdentificationPacket) qIMsgs.iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.GeneralRequestPacket) qIMsgs.iMsgElements.AddRange(GeneralRequestPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.SpecificRequestPacket) qIMsgs.iMsgElements.AddRange(SpecificRequestPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.WPID_MSB || qIMsgs.msgType == MsgType.walletpower_identifier) qIMsgs.iMsgElements.AddRange(WPIDDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Extended_Identification) qIMsgs.iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.General_Request) qIMsgs.iMsgElements.AddRange(GeneralRequestPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Specific_Request) qIMsgs.iMsgElements.AddRange(SpecificRequestPacketDecode(qIMsgs));
             else if (qIMsgs.msgType == MsgType.ReceivedPowerFloatingPointBits) qIMsgs.iMsgElements.AddRange(ReceivedPowerSixteen(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.RenegotiatePacket) qIMsgs.iMsgElements.AddRange(RenegotiatePacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.FODStatusPacket) qIMsgs.iMsgElements.AddRange(FODStatusPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.PowerTransmitterCapabilityPacket) qIMsgs.iMsgElements.AddRange(PowerTransmitterCapabilityPacketDecode(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.PowerTransmitterDataNotAvailablePacket) qIMsgs.iMsgElements.AddRange(PowerTransmitterDataNotAvailablePacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Renegotiate) qIMsgs.iMsgElements.AddRange(RenegotiatePacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.FOD_Status) qIMsgs.iMsgElements.AddRange(FODStatusPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Power_Transmitter_Capability) qIMsgs.iMsgElements.AddRange(PowerTransmitterCapabilityPacketDecode(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Power_Transmitter_Data_Not_Available) qIMsgs.iMsgElements.AddRange(PowerTransmitterDataNotAvailablePacketDecode(qIMsgs));
             else if (qIMsgs.msgType == MsgType.PowerTransferIdentificationPacket) qIMsgs.iMsgElements.AddRange(PowerTransferIdentificationPacketDecode(qIMsgs));
             else if (qIMsgs.msgType == MsgType.SysInfo ||
                      qIMsgs.msgType == MsgType.SPPData ||
@@ -175,7 +175,7 @@ namespace ElteNor
                      qIMsgs.msgType == MsgType.AuxiliaryData_5 ||
                      qIMsgs.msgType == MsgType.Reserved) qIMsgs.iMsgElements.AddRange(Auxiliary_Data_Transport(qIMsgs));
             else if (qIMsgs.msgType == MsgType.Auxiliary_Data_Transport_control) qIMsgs.iMsgElements.AddRange(Auxiliary_Data_control(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.DataStream_Response_packet) qIMsgs.iMsgElements.AddRange(Data_Stream_response(qIMsgs));
+            else if (qIMsgs.msgType == MsgType.Data_Stream_Response) qIMsgs.iMsgElements.AddRange(Data_Stream_response(qIMsgs));
             else if (qIMsgs.msgType == MsgType.MfrReserved_Min || qIMsgs.msgType == MsgType.MfrReserved_Max ||
                 qIMsgs.msgType == MsgType.MfrReserved_1_Min || qIMsgs.msgType == MsgType.MfrReserved_1_Max || qIMsgs.msgType == MsgType.MfrReserved_2_Min || qIMsgs.msgType == MsgType.MfrReserved_2_Max ||
                 qIMsgs.msgType == MsgType.MfrReserved_3_Min || qIMsgs.msgType == MsgType.MfrReserved_3_Max || qIMsgs.msgType == MsgType.MfrReserved_4_Min ||
@@ -184,9 +184,9 @@ namespace ElteNor
                 qIMsgs.msgType == MsgType.MfrReserved_7_Max || qIMsgs.msgType == MsgType.Reserveddata_1 || qIMsgs.msgType == MsgType.Reserveddata_2 ||
                 qIMsgs.msgType == MsgType.Reserveddata_3 || qIMsgs.msgType == MsgType.Reserveddata_4 || qIMsgs.msgType == MsgType.Reserveddata)
                 qIMsgs.iMsgElements.AddRange(ReservedDataPacket(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.unknown)
+            else if (qIMsgs.msgType == MsgType.Unknown)
                 qIMsgs.iMsgElements.AddRange(UnknownPacket(qIMsgs));
-            else if (qIMsgs.msgType == MsgType.PowerTransmitterExtendedCapabilityPacket)
+            else if (qIMsgs.msgType == MsgType.Power_Transmitter_Extended_Capability)
                 qIMsgs.iMsgElements.AddRange(PowerTransmitterExtendedCapabilityPacketDecode(qIMsgs));
         }
         /// <summary>
@@ -214,16 +214,16 @@ namespace ElteNor
                     // The high nibble is the protocol version, and the low nibble selects the
                     // message kind. For example, 0x19 gives version 1 and kind 9, Get_Digests.
                     int authprotocol = (int)((qIMsg.PktByteList[1] >> 4) & 0x0F);
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_59, authprotocol, authprotocol, "Auth Protocol Ver:" + authprotocol.ToString(), ByteInd.Byte_1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_59, authprotocol, authprotocol, "Auth Protocol Ver:" + authprotocol.ToString(), ByteInd.B1, bitmaskrange));
                     bitmaskrange = "[3:0]";
                     authprotocol = (int)(qIMsg.PktByteList[1] & 0x0F);
                     // These message-kind values have no parameter layout here. They are labelled
                     // Reserved, and raw data starts at byte 2.
                     if (authprotocol == 0 || authprotocol >= 4 && authprotocol <= 6 || authprotocol == 8 || authprotocol >= 12 && authprotocol <= 15)
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, authprotocol, authprotocol, "Reserved", ByteInd.Byte_1, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, authprotocol, authprotocol, "Reserved", ByteInd.B1, bitmaskrange));
                     else if (authprotocol == 1)
                     {
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_52, authprotocol, authprotocol, "Digests", ByteInd.Byte_1, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_52, authprotocol, authprotocol, "Digests", ByteInd.B1, bitmaskrange));
                         // Slot masks are read only if byte 2 is present. Otherwise raw data still
                         // starts at byte 2.
                         if (qIMsg.PktByteList.Count > 2)
@@ -232,17 +232,17 @@ namespace ElteNor
                             nextstartindex = 3;
                             int slotmask = (byte)((qIMsg.PktByteList[2] >> 4) & 0x0F);
 
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_67, slotmask, slotmask, "Slots_Populated_Mask: " + slotmask.ToString(), ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_67, slotmask, slotmask, "Slots_Populated_Mask: " + slotmask.ToString(), ByteInd.B2, bitmaskrange));
                             bitmaskrange = "[3:0]";
                             slotmask = (byte)(qIMsg.PktByteList[2] & 0x0F);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_68, slotmask, slotmask, "Slots_Returned_Mask:" + slotmask.ToString(), ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_68, slotmask, slotmask, "Slots_Returned_Mask:" + slotmask.ToString(), ByteInd.B2, bitmaskrange));
                         }
                     }
 
-                    else if (authprotocol == 2) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_53, authprotocol, authprotocol, "Certificate", ByteInd.Byte_1, bitmaskrange));
+                    else if (authprotocol == 2) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_53, authprotocol, authprotocol, "Certificate", ByteInd.B1, bitmaskrange));
                     else if (authprotocol == 3)
                     {
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_54, authprotocol, authprotocol, "Challenge_Auth", ByteInd.Byte_1, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_54, authprotocol, authprotocol, "Challenge_Auth", ByteInd.B1, bitmaskrange));
                         // This branch needs bytes 2 and 3 before it labels them. Raw data then
                         // starts at byte 4.
                         if (qIMsg.PktByteList.Count > 3)
@@ -250,21 +250,21 @@ namespace ElteNor
                             bitmaskrange = "[7:4]";
                             nextstartindex = 4;
                             int slotmask = (byte)((qIMsg.PktByteList[2] >> 4) & 0x0F);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_75, slotmask, slotmask, "Maximum_Authentication_Protocol_Version: " + slotmask.ToString(), ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_75, slotmask, slotmask, "Maximum_Authentication_Protocol_Version: " + slotmask.ToString(), ByteInd.B2, bitmaskrange));
                             bitmaskrange = "[3:0]";
                             int slotmask2 = (byte)(qIMsg.PktByteList[2] & 0x0F);
 
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_67, slotmask2, slotmask2, "Slots_Populated_Mask:" + slotmask2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_67, slotmask2, slotmask2, "Slots_Populated_Mask:" + slotmask2.ToString(), ByteInd.B2, bitmaskrange));
                             bitmaskrange = "[7:0]";
                             slotmask = (byte)(qIMsg.PktByteList[3]);
 
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_76, slotmask, slotmask, "Certificate_Chain_Hash_LSB: " + slotmask.ToString(), ByteInd.Byte_3, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_76, slotmask, slotmask, "Certificate_Chain_Hash_LSB: " + slotmask.ToString(), ByteInd.B3, bitmaskrange));
                         }
                     }
 
                     else if (authprotocol == 7)
                     {
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_55, authprotocol, authprotocol, "Error", ByteInd.Byte_1, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_55, authprotocol, authprotocol, "Error", ByteInd.B1, bitmaskrange));
                         // Byte 2 is the error code and byte 3 the error data. Both are labelled
                         // only when byte 3 exists.
                         if (qIMsg.PktByteList.Count > 3)
@@ -272,31 +272,31 @@ namespace ElteNor
                             bitmaskrange = "[7:0]";
                             nextstartindex = 4;
                             int slotmask = (byte)(qIMsg.PktByteList[2]);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_82, slotmask, slotmask, "Error_Code: " + slotmask.ToString(), ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_82, slotmask, slotmask, "Error_Code: " + slotmask.ToString(), ByteInd.B2, bitmaskrange));
                             int slotmask2 = (byte)(qIMsg.PktByteList[3]);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_83, slotmask2, slotmask2, "Error_Data:" + slotmask2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_83, slotmask2, slotmask2, "Error_Data:" + slotmask2.ToString(), ByteInd.B2, bitmaskrange));
                         }
 
                     }
                     else if (authprotocol == 9)
                     {
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_56, authprotocol, authprotocol, "Get_Digests", ByteInd.Byte_1, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_56, authprotocol, authprotocol, "Get_Digests", ByteInd.B1, bitmaskrange));
                         if (qIMsg.PktByteList.Count > 2)
                         {
                             bitmaskrange = "[7:4]";
                             nextstartindex = 3;
                             int slotmask = (byte)((qIMsg.PktByteList[2] >> 4) & 0x0F);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, slotmask, slotmask, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, slotmask, slotmask, "Reserved", ByteInd.B2, bitmaskrange));
                             bitmaskrange = "[3:0]";
                             int slotmask2 = (byte)(qIMsg.PktByteList[2] & 0x0F);
 
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_60, slotmask2, slotmask2, "Slot Mask:" + slotmask2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_60, slotmask2, slotmask2, "Slot Mask:" + slotmask2.ToString(), ByteInd.B2, bitmaskrange));
                         }
                     }
 
                     else if (authprotocol == 10)
                     {
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_57, authprotocol, authprotocol, "Get_Certificate", ByteInd.Byte_1, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_57, authprotocol, authprotocol, "Get_Certificate", ByteInd.B1, bitmaskrange));
                         // This branch needs bytes 2 through 4. Byte 2 packs a 3-bit offset high
                         // part, a 3-bit length high part and a 2-bit slot number. For example,
                         // 0xA5 gives offset high 5, length high 1 and slot 1.
@@ -306,23 +306,23 @@ namespace ElteNor
                             bitmaskrange = "[7:5]";
                             // Bits [7:5], masked to 3 bits, so the value is always 0 to 7.
                             int slotmask = (byte)((qIMsg.PktByteList[2] >> 5) & 0x7);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_61, slotmask, slotmask, "OffsetA8:" + slotmask.ToString(), ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_61, slotmask, slotmask, "OffsetA8:" + slotmask.ToString(), ByteInd.B2, bitmaskrange));
                             bitmaskrange = "[4:2]";
                             slotmask = (byte)((qIMsg.PktByteList[2] >> 2) & 0x7);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_62, slotmask, slotmask, "LengthA8: " + slotmask.ToString(), ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_62, slotmask, slotmask, "LengthA8: " + slotmask.ToString(), ByteInd.B2, bitmaskrange));
                             bitmaskrange = "[1:0]";
                             slotmask = (byte)(qIMsg.PktByteList[2] & 0x3);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_63, slotmask, slotmask, "Slot No : " + slotmask.ToString(), ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_63, slotmask, slotmask, "Slot No : " + slotmask.ToString(), ByteInd.B2, bitmaskrange));
                             bitmaskrange = "[7:0]";
                             slotmask = (byte)(qIMsg.PktByteList[3]);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_64, slotmask, slotmask, "Offset70: " + slotmask.ToString(), ByteInd.Byte_3, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_64, slotmask, slotmask, "Offset70: " + slotmask.ToString(), ByteInd.B3, bitmaskrange));
                             slotmask = (byte)(qIMsg.PktByteList[4]);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_65, slotmask, slotmask, "Length70: " + slotmask.ToString(), ByteInd.Byte_4, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_65, slotmask, slotmask, "Length70: " + slotmask.ToString(), ByteInd.B4, bitmaskrange));
                         }
                     }
                     else if (authprotocol == 11)
                     {
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_58, authprotocol, authprotocol, "Challenge", ByteInd.Byte_1, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_58, authprotocol, authprotocol, "Challenge", ByteInd.B1, bitmaskrange));
                         // The 6 high bits are reserved, and only the 2-bit slot number (0 to 3) is
                         // meaningful.
                         if (qIMsg.PktByteList.Count > 2)
@@ -330,10 +330,10 @@ namespace ElteNor
                             nextstartindex = 3;
                             bitmaskrange = "[7:2]";
                             int slotmask = (int)((qIMsg.PktByteList[2] >> 2) & 0x3F);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, slotmask, slotmask, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, slotmask, slotmask, "Reserved", ByteInd.B2, bitmaskrange));
                             bitmaskrange = "[1:0]";
                             slotmask = (byte)(qIMsg.PktByteList[2] & 0x3);
-                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_63, slotmask, slotmask, "Slot_Number: " + slotmask.ToString(), ByteInd.Byte_2, bitmaskrange));
+                            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_63, slotmask, slotmask, "Slot_Number: " + slotmask.ToString(), ByteInd.B2, bitmaskrange));
                         }
                     }
                 }
@@ -366,15 +366,15 @@ namespace ElteNor
                 // 31 are Management, and every other value falls into ADC_Response.
                 int actadtsel = (byte)((selreg >> 3) & 0x1F);
                 if (actadtsel == 0)
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, actadtsel, actadtsel, ADCDataControl.ADC_PTx_Response.ToString(), ByteInd.Byte_1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, actadtsel, actadtsel, ADCDataControl.ADC_PTx_Response.ToString(), ByteInd.B1, bitmaskrange));
                 else if (actadtsel == 2)
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, actadtsel, actadtsel, ADCDataControl.ADT_Data_Only.ToString(), ByteInd.Byte_1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, actadtsel, actadtsel, ADCDataControl.ADT_Data_Only.ToString(), ByteInd.B1, bitmaskrange));
                 else if (actadtsel == 5)
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, actadtsel, actadtsel, ADCDataControl.Reserved.ToString(), ByteInd.Byte_1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, actadtsel, actadtsel, ADCDataControl.Reserved.ToString(), ByteInd.B1, bitmaskrange));
                 else if ((actadtsel >= 16) && (actadtsel <= 31))
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, actadtsel, actadtsel, ADCDataControl.Management.ToString(), ByteInd.Byte_1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, actadtsel, actadtsel, ADCDataControl.Management.ToString(), ByteInd.B1, bitmaskrange));
                 else
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, actadtsel, actadtsel, ADCDataControl.ADC_Response.ToString(), ByteInd.Byte_1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, actadtsel, actadtsel, ADCDataControl.ADC_Response.ToString(), ByteInd.B1, bitmaskrange));
 
                 byte seldata = (byte)(selreg & 0x07);
                 bitmaskrange = "[2:0]";
@@ -434,27 +434,27 @@ namespace ElteNor
                 bitmaskrange = "[7:0]";
                 data = qIMsg.PktByteList[2];
                 byte reservedspace = data;
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, reservedspace, reservedspace, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, reservedspace, reservedspace, "Reserved", ByteInd.B2, bitmaskrange));
 
                 bitmaskrange = "[7:7]";
                 data = qIMsg.PktByteList[3];
                 byte protocolvalue = (byte)((data >> 7) & 0x01);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_3, protocolvalue, protocolvalue, "ZERO", ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_3, protocolvalue, protocolvalue, "ZERO", ByteInd.B3, bitmaskrange));
                 bitmaskrange = "[6:6]";
                 protocolvalue = (byte)((data >> 6) & 0x01);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_41, protocolvalue, protocolvalue, "Authentication", ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_41, protocolvalue, protocolvalue, "Authentication", ByteInd.B3, bitmaskrange));
                 bitmaskrange = "[5:5]";
                 protocolvalue = (byte)((data >> 5) & 0x01);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, protocolvalue, protocolvalue, "Reserved", ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, protocolvalue, protocolvalue, "Reserved", ByteInd.B3, bitmaskrange));
                 bitmaskrange = "[4:4]";
                 protocolvalue = (byte)((data >> 4) & 0x01);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_40, protocolvalue, protocolvalue, "OutofBand", ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_40, protocolvalue, protocolvalue, "OutofBand", ByteInd.B3, bitmaskrange));
                 bitmaskrange = "[3:3]";
                 protocolvalue = (byte)((data >> 3) & 0x01);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_3, protocolvalue, protocolvalue, "ZERO", ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_3, protocolvalue, protocolvalue, "ZERO", ByteInd.B3, bitmaskrange));
                 bitmaskrange = "[2:0]";
                 protocolvalue = (byte)(data & 0x07);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_4, protocolvalue, protocolvalue, "Count: " + protocolvalue.ToString(), ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_4, protocolvalue, protocolvalue, "Count: " + protocolvalue.ToString(), ByteInd.B3, bitmaskrange));
 
 
                 bitmaskrange = "[7:3]";
@@ -463,13 +463,13 @@ namespace ElteNor
 
                 // The window size is in 4 ms units. For example, field value 5 gives 20 ms. The
                 // raw 5-bit value ranges from 0 to 31, so the window is at most 124 ms.
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_5, windowsize, (windowsize * 4), "Window size :" + (windowsize * 4).ToString() + "mSecs", ByteInd.Byte_4, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_5, windowsize, (windowsize * 4), "Window size :" + (windowsize * 4).ToString() + "mSecs", ByteInd.B4, bitmaskrange));
 
                 bitmaskrange = "[2:0]";
                 byte windowoffset = (byte)(data & 0x07);
 
                 // The offset is also in 4 ms units, from 0 to 28 ms.
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_6, windowoffset, (windowoffset * 4), "Window Offset :" + (windowoffset * 4).ToString() + "mSecs", ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_6, windowoffset, (windowoffset * 4), "Window Offset :" + (windowoffset * 4).ToString() + "mSecs", ByteInd.B3, bitmaskrange));
 
                 bitmaskrange = "[7:7]";
                 data = qIMsg.PktByteList[5];
@@ -479,26 +479,26 @@ namespace ElteNor
                 // reuse the same variable.
                 if (negotiationstartvalue == 0) negotiatestartstring = "NEG: Disabled";
                 else negotiatestartstring = "NEG: Enabled";
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_7, negotiationstartvalue, negotiationstartvalue, negotiatestartstring, ByteInd.Byte_5, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_7, negotiationstartvalue, negotiationstartvalue, negotiatestartstring, ByteInd.B5, bitmaskrange));
 
 
                 bitmaskrange = "[6:6]";
                 negotiationstartvalue = (byte)((data >> 6) & 0x01);
                 if (negotiationstartvalue == 0) negotiatestartstring = "Polarity: Positive";
                 else negotiatestartstring = "Polarity: Negative";
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_8, negotiationstartvalue, negotiationstartvalue, negotiatestartstring, ByteInd.Byte_5, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_8, negotiationstartvalue, negotiationstartvalue, negotiatestartstring, ByteInd.B5, bitmaskrange));
 
                 bitmaskrange = "[5:4]";
                 negotiationstartvalue = (byte)((data >> 4) & 0x3);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_9, negotiationstartvalue, negotiationstartvalue, "Depth: " + negotiationstartvalue.ToString(), ByteInd.Byte_5, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_9, negotiationstartvalue, negotiationstartvalue, "Depth: " + negotiationstartvalue.ToString(), ByteInd.B5, bitmaskrange));
 
                 bitmaskrange = "[3:1]";
                 negotiationstartvalue = (byte)((data >> 1) & 0x7);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_43, negotiationstartvalue, negotiationstartvalue, "Buffer Size", ByteInd.Byte_5, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_43, negotiationstartvalue, negotiationstartvalue, "Buffer Size", ByteInd.B5, bitmaskrange));
 
                 bitmaskrange = "[0:0]";
                 negotiationstartvalue = (byte)(data & 0x01);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_42, negotiationstartvalue, negotiationstartvalue, "Dup", ByteInd.Byte_5, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_42, negotiationstartvalue, negotiationstartvalue, "Dup", ByteInd.B5, bitmaskrange));
 
 
             }
@@ -541,15 +541,15 @@ namespace ElteNor
                 string bitmaskrange = "[7:0]";
                 byte selreg = qIMsg.PktByteList[1];
                 if (selreg == (byte)DSR_Response.Recieved_Request)
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Recieved_Request.ToString(), ByteInd.Byte_1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Recieved_Request.ToString(), ByteInd.B1, bitmaskrange));
                 else if (selreg == (byte)DSR_Response.Requested_Packet_Type_Not_Supported)
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Requested_Packet_Type_Not_Supported.ToString(), ByteInd.Byte_1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Requested_Packet_Type_Not_Supported.ToString(), ByteInd.B1, bitmaskrange));
                 else if (selreg == (byte)DSR_Response.Request_Rejected)
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Request_Rejected.ToString(), ByteInd.Byte_1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Request_Rejected.ToString(), ByteInd.B1, bitmaskrange));
                 else if (selreg == (int)DSR_Response.Reserved)
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Reserved.ToString(), ByteInd.Byte_1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Reserved.ToString(), ByteInd.B1, bitmaskrange));
                 else
-                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Unknown.ToString(), ByteInd.Byte_1, bitmaskrange));
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, selreg, selreg, DSR_Response.Unknown.ToString(), ByteInd.B1, bitmaskrange));
             }
             return iMsgElements;
         }
@@ -634,13 +634,13 @@ namespace ElteNor
                 string bitmaskrange = "[7:2]";
                 byte fod = qIMsg.PktByteList[1];
                 byte fodreserved = (byte)((fod >> 2) & 0x3F);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, fodreserved, fodreserved, "Reserved", ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, fodreserved, fodreserved, "Reserved", ByteInd.B1, bitmaskrange));
                 bitmaskrange = "[1:0]";
                 byte fodtype = (byte)(fod & 0x03);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, fodtype, fodtype, "Type : " + fodtype.ToString(), ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_38, fodtype, fodtype, "Type : " + fodtype.ToString(), ByteInd.B1, bitmaskrange));
                 bitmaskrange = "[7:0]";
                 fod = qIMsg.PktByteList[2];
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_47, fod, fod, "FOD Support data" + fod.ToString(), ByteInd.Byte_2, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_47, fod, fod, "FOD Support data" + fod.ToString(), ByteInd.B2, bitmaskrange));
             }
             return iMsgElements;
         }
@@ -651,7 +651,7 @@ namespace ElteNor
             {
                 string bitmaskrange = "[7:0]";
                 byte requestval = qIMsg.PktByteList[1];
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, requestval, requestval, "Request : " + requestval.ToString(), ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, requestval, requestval, "Request : " + requestval.ToString(), ByteInd.B1, bitmaskrange));
             }
             return iMsgElements;
         }
@@ -669,11 +669,11 @@ namespace ElteNor
                 byte majorver = qIMsg.PktByteList[1];
                 byte qimajorver = (byte)((majorver >> 4) & 0x0f);
 
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_16, qimajorver, qimajorver, "Major version :" + qimajorver.ToString(), ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_16, qimajorver, qimajorver, "Major version :" + qimajorver.ToString(), ByteInd.B1, bitmaskrange));
                 bitmaskrange = "[3:0]";
                 byte qiminorver = (byte)(majorver & 0x0f);
 
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_17, qiminorver, qiminorver, "Minor version : " + qiminorver.ToString(), ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_17, qiminorver, qiminorver, "Minor version : " + qiminorver.ToString(), ByteInd.B1, bitmaskrange));
                 // Minor versions 0 to 3 each select a specification version. Any other minor
                 // version leaves the previously set version unchanged.
                 if (qiminorver == 0x00) QIHelper.QI_Spec_VersionTPT = QISpecVersion.QI_Spec_vFirst;
@@ -725,7 +725,7 @@ namespace ElteNor
             {
                 string bitmaskrange = "[7:0]";
                 byte holdoffval = qIMsg.PktByteList[1];
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_15, holdoffval, holdoffval, "Power Control Hold-off Time : " + holdoffval.ToString() + " milli seconds", ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_15, holdoffval, holdoffval, "Power Control Hold-off Time : " + holdoffval.ToString() + " milli seconds", ByteInd.B1, bitmaskrange));
             }
             return iMsgElements;
         }
@@ -738,7 +738,7 @@ namespace ElteNor
         {
             List<QIMsgElement> iMsgElements = new List<QIMsgElement>();
             string bitmaskrange = "[7:0]";
-            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_36, qIMsg.PktByteList[0], qIMsg.PktByteList[0], "Proprietary_byte: 0x" + qIMsg.PktByteList[0].ToString("X").ToUpper(), ByteInd.Byte_0, bitmaskrange));
+            iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_36, qIMsg.PktByteList[0], qIMsg.PktByteList[0], "Proprietary_byte: 0x" + qIMsg.PktByteList[0].ToString("X").ToUpper(), ByteInd.B0, bitmaskrange));
             for (int i = 1; i < qIMsg.PktByteList.Count - 1; i++)
             {
                 iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_48, qIMsg.PktByteList[i], qIMsg.PktByteList[i], "Proprietary_Payload: 0x" + qIMsg.PktByteList[i].ToString("X").ToUpper(), (ByteInd)i, bitmaskrange));
@@ -791,7 +791,7 @@ namespace ElteNor
                 string bitmaskrange = "[7:3]";
                 byte receivedpower = qIMsg.PktByteList[1];
                 byte recivedpower_reserve = (byte)((receivedpower >> 3) & 0x1f);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, recivedpower_reserve, recivedpower_reserve, "Reserved", ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, recivedpower_reserve, recivedpower_reserve, "Reserved", ByteInd.B1, bitmaskrange));
 
                 byte receivedpower2 = (byte)(receivedpower & 0x07);
                 bitmaskrange = "[2:0]";
@@ -848,7 +848,7 @@ namespace ElteNor
             {
                 string bitmaskrange = "[7:0]";
                 byte recivedpower = qIMsg.PktByteList[1];
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, recivedpower, recivedpower, "Reserved :" + recivedpower.ToString(), ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, recivedpower, recivedpower, "Reserved :" + recivedpower.ToString(), ByteInd.B1, bitmaskrange));
             }
 
             return iMsgElements;
@@ -863,7 +863,7 @@ namespace ElteNor
             {
                 string bitmaskrange = "[7:0]";
                 byte sigstrength = qIMsg.PktByteList[1];
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_10, sigstrength, sigstrength, "Signal Strength Value : " + sigstrength.ToString(), ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_10, sigstrength, sigstrength, "Signal Strength Value : " + sigstrength.ToString(), ByteInd.B1, bitmaskrange));
             }
             return iMsgElements;
         }
@@ -887,30 +887,30 @@ namespace ElteNor
                     // Request values up to 6 are named through the SpecificRequestField_1_3 enum.
                     // The 0xF0 to 0xFF range is proprietary.
                     if (byte1 <= 0x06) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, ((SpecificRequestField_1_3)byte1).ToString(), (ByteInd)1, bitmaskrange));
-                    else if ((byte1 >= 0x07) && (byte1 <= 0xEF)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Reserved", ByteInd.Byte_1, bitmaskrange));
-                    else if ((byte1 >= 0xF0)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Proprietary".ToString(), ByteInd.Byte_1, bitmaskrange));
+                    else if ((byte1 >= 0x07) && (byte1 <= 0xEF)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Reserved", ByteInd.B1, bitmaskrange));
+                    else if ((byte1 >= 0xF0)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Proprietary".ToString(), ByteInd.B1, bitmaskrange));
 
-                    if (byte1 == 0x00) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_27, byte2, byte2, "SRQ/en : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                    if (byte1 == 0x00) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_27, byte2, byte2, "SRQ/en : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     else if (byte1 == 0x01)
                     {
                         bitmaskrange = "[7:6]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 6) & 0x03);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.B2, bitmaskrange));
                         bitmaskrange = "[5:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x3f);
                         // The guaranteed power is in 0.5 W units. For example, 20 gives 10 W.
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_28, byte2, (byte2 * 0.5), "Guaranteed Power Value : " + (byte2 * 0.5).ToString(DefaultSafeColour.CutOffFormate), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_28, byte2, (byte2 * 0.5), "Guaranteed Power Value : " + (byte2 * 0.5).ToString(DefaultSafeColour.CutOffFormate), ByteInd.B2, bitmaskrange));
                     }
                     else if (byte1 == 0x02)
                     {
                         bitmaskrange = "[7:0]";
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_29, byte2, byte2, "Received Power Packet Header : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_29, byte2, byte2, "Received Power Packet Header : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     }
                     else if (byte1 == 0x03)
                     {
                         bitmaskrange = "[7:3]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 3) & 0x1F);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.B2, bitmaskrange));
                         bitmaskrange = "[2:2]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 2) & 0x01);
                         string polstr = "";
@@ -919,13 +919,13 @@ namespace ElteNor
                         iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_8, byte2, byte2, polstr, (ByteInd)2, bitmaskrange));
                         bitmaskrange = "[1:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x03);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_9, byte2, byte2, "Depth : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_9, byte2, byte2, "Depth : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     }
                     else if (byte1 == 0x04)
                     {
                         bitmaskrange = "[7:6]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 6) & 0x03);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.B2, bitmaskrange));
                         bitmaskrange = "[5:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x3f);
                         // The reference power replaces MaximumPowerValue at 0.5 W per unit, so 30
@@ -933,32 +933,32 @@ namespace ElteNor
                         // fallback from overwriting it.
                         MaximumPowerValue = Math.Round(byte2 * 0.5, 2);
                         IsMaxPowerUpdatedFromCFG = true;
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_44, byte2, (byte2 * 0.5), " New Reference power value is :" + (byte2 * 0.5).ToString(DefaultSafeColour.CutOffFormate), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_44, byte2, (byte2 * 0.5), " New Reference power value is :" + (byte2 * 0.5).ToString(DefaultSafeColour.CutOffFormate), ByteInd.B2, bitmaskrange));
                     }
                     else if (byte1 == 0x05)
                     {
                         bitmaskrange = "[7:6]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 6) & 0x03);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.B2, bitmaskrange));
                         bitmaskrange = "[5:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x3f);
                         // The re-ping value is also shown scaled by 0.2. For example, 10 gives 2.
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_32, byte2, byte2, "SRQ/Re-Ping value : " + byte2.ToString(DefaultSafeColour.CutOffFormate) + "T_reping : " + (byte2 * 0.2).ToString(DefaultSafeColour.CutOffFormate), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_32, byte2, byte2, "SRQ/Re-Ping value : " + byte2.ToString(DefaultSafeColour.CutOffFormate) + "T_reping : " + (byte2 * 0.2).ToString(DefaultSafeColour.CutOffFormate), ByteInd.B2, bitmaskrange));
                     }
                     else if (byte1 == 0x06)
                     {
                         bitmaskrange = "[7:0]";
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, byte2, byte2, " SRQ/RCS : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, byte2, byte2, " SRQ/RCS : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     }
                     else if (byte1 > 0x06 && byte1 < 0xF0)
                     {
                         bitmaskrange = "[7:0]";
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, byte2, byte2, "Reserved : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, byte2, byte2, "Reserved : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     }
                     else if ((byte1 >= 0xf0))
                     {
                         bitmaskrange = "[7:0]";
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_36, byte2, byte2, "Proprietary : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_36, byte2, byte2, "Proprietary : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     }
                 }
                 else if (QIHelper.QIAppmodeTPT == QIAppMode.profile_1_3)
@@ -967,29 +967,29 @@ namespace ElteNor
                     // In this profile, request value 7 is also named, so the reserved range starts
                     // at 8.
                     if (byte1 <= 0x07) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, ((SpecificRequestField_1_3)byte1).ToString(), (ByteInd)1, bitmaskrange));
-                    else if ((byte1 >= 0x08) && (byte1 <= 0xEF)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Reserved", ByteInd.Byte_1, bitmaskrange));
-                    else if ((byte1 >= 0xF0)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Proprietary".ToString(), ByteInd.Byte_1, bitmaskrange));
+                    else if ((byte1 >= 0x08) && (byte1 <= 0xEF)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Reserved", ByteInd.B1, bitmaskrange));
+                    else if ((byte1 >= 0xF0)) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, byte1, byte1, "Proprietary".ToString(), ByteInd.B1, bitmaskrange));
 
-                    if (byte1 == 0x00) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_27, byte2, byte2, "SRQ/en : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                    if (byte1 == 0x00) iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_27, byte2, byte2, "SRQ/en : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     else if (byte1 == 0x01)
                     {
                         bitmaskrange = "[7:6]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 6) & 0x03);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.B2, bitmaskrange));
                         bitmaskrange = "[5:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x3f);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_28, byte2, (byte2 * 0.5), "Guaranteed Power Value : " + (byte2 * 0.5).ToString(DefaultSafeColour.CutOffFormate), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_28, byte2, (byte2 * 0.5), "Guaranteed Power Value : " + (byte2 * 0.5).ToString(DefaultSafeColour.CutOffFormate), ByteInd.B2, bitmaskrange));
                     }
                     else if (byte1 == 0x02)
                     {
                         bitmaskrange = "[7:0]";
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_29, byte2, byte2, "Received Power Packet Header : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_29, byte2, byte2, "Received Power Packet Header : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     }
                     else if (byte1 == 0x03)
                     {
                         bitmaskrange = "[7:3]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 3) & 0x1F);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.B2, bitmaskrange));
                         bitmaskrange = "[2:2]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 2) & 0x01);
                         string polstr = "";
@@ -998,39 +998,39 @@ namespace ElteNor
                         iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_8, byte2, byte2, polstr, (ByteInd)2, bitmaskrange));
                         bitmaskrange = "[1:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x03);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_9, byte2, byte2, "Depth : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_9, byte2, byte2, "Depth : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
 
                     }
                     else if (byte1 == 0x04)
                     {
                         bitmaskrange = "[7:6]";
                         byte2 = (byte)(qIMsg.PktByteList[2] >> 6 & 0x03);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.B2, bitmaskrange));
                         bitmaskrange = "[5:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x3f);
                         MaximumPowerValue = Math.Round(byte2 * 0.5, 2);
                         IsMaxPowerUpdatedFromCFG = true;
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_44, byte2, (byte2 * 0.5), " New Reference power value is :" + (byte2 * 0.5).ToString(DefaultSafeColour.CutOffFormate), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_44, byte2, (byte2 * 0.5), " New Reference power value is :" + (byte2 * 0.5).ToString(DefaultSafeColour.CutOffFormate), ByteInd.B2, bitmaskrange));
                     }
                     else if (byte1 == 0x05)
                     {
                         bitmaskrange = "[7:6]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 6) & 0x03);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_22, byte2, byte2, "Reserved", ByteInd.B2, bitmaskrange));
                         bitmaskrange = "[5:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x3f);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_32, byte2, byte2, "SRQ/Re-Ping value : " + byte2.ToString(DefaultSafeColour.CutOffFormate) + "T_reping : " + (byte2 * 0.2).ToString(DefaultSafeColour.CutOffFormate), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_32, byte2, byte2, "SRQ/Re-Ping value : " + byte2.ToString(DefaultSafeColour.CutOffFormate) + "T_reping : " + (byte2 * 0.2).ToString(DefaultSafeColour.CutOffFormate), ByteInd.B2, bitmaskrange));
                     }
                     else if (byte1 == 0x06)
                     {
                         bitmaskrange = "[7:0]";
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, byte2, byte2, " SRQ/RCS : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, byte2, byte2, " SRQ/RCS : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     }
                     else if (byte1 == 0x07)
                     {
                         bitmaskrange = "[7:6]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 6) & 0x03);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, byte2, byte2, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, byte2, byte2, "Reserved", ByteInd.B2, bitmaskrange));
                         bitmaskrange = "[5:3]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 3) & 0x07);
                         string str = "";
@@ -1041,7 +1041,7 @@ namespace ElteNor
                         else if (byte2 == 0x02) str = "128";
                         else if (byte2 == 0x03) str = "64";
                         else str = byte2.ToString();
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_120, byte2, byte2, "NCYCLES : " + str, ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_120, byte2, byte2, "NCYCLES : " + str, ByteInd.B2, bitmaskrange));
                         bitmaskrange = "[2:2]";
                         byte2 = (byte)((qIMsg.PktByteList[2] >> 2) & 0x01);
                         string polstr = "";
@@ -1050,17 +1050,17 @@ namespace ElteNor
                         iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_8, byte2, byte2, polstr, (ByteInd)2, bitmaskrange));
                         bitmaskrange = "[1:0]";
                         byte2 = (byte)(qIMsg.PktByteList[2] & 0x03);
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_9, byte2, byte2, "Depth : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_9, byte2, byte2, "Depth : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     }
                     else if ((byte1 > 0x08) && (byte1 < 0xF0))
                     {
                         bitmaskrange = "[7:0]";
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, byte2, byte2, "Reserved : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, byte2, byte2, "Reserved : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     }
                     else if ((byte1 >= 0xf0))
                     {
                         bitmaskrange = "[7:0]";
-                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_36, byte2, byte2, "Proprietary : " + byte2.ToString(), ByteInd.Byte_2, bitmaskrange));
+                        iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_36, byte2, byte2, "Proprietary : " + byte2.ToString(), ByteInd.B2, bitmaskrange));
                     }
                 }
             }
@@ -1165,10 +1165,10 @@ namespace ElteNor
                 string bitmaskrange = "[7:4]";
                 byte ptdvalue = qIMsg.PktByteList[1];
                 byte majorver = (byte)((ptdvalue >> 4) & 0x0f);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_16, majorver, majorver, "Major Version : " + majorver.ToString(), ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_16, majorver, majorver, "Major Version : " + majorver.ToString(), ByteInd.B1, bitmaskrange));
                 bitmaskrange = "[3:0]";
                 byte minorver = (byte)(ptdvalue & 0x0f);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_17, minorver, minorver, "Minor Version : " + minorver.ToString(), ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_17, minorver, minorver, "Minor Version : " + minorver.ToString(), ByteInd.B1, bitmaskrange));
 
                 bitmaskrange = "[7:0]";
                 ptdvalue = qIMsg.PktByteList[2];
@@ -1196,39 +1196,39 @@ namespace ElteNor
                 bitmaskrange = "[5:0]";
                 pctvalue = qIMsg.PktByteList[1];
                 pctvalue_res = (byte)(pctvalue & 0x3F);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_28, pctvalue_res, pctvalue_res, "Negotiable Load Power : " + pctvalue_res.ToString(), ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_28, pctvalue_res, pctvalue_res, "Negotiable Load Power : " + pctvalue_res.ToString(), ByteInd.B1, bitmaskrange));
 
                 bitmaskrange = "[7:6]";
                 pctvalue = qIMsg.PktByteList[2];
                 pctvalue_res = (byte)((pctvalue >> 6) & 0x03);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, pctvalue_res, pctvalue_res, " Reserved " + pctvalue_res.ToString(), ByteInd.Byte_2, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, pctvalue_res, pctvalue_res, " Reserved " + pctvalue_res.ToString(), ByteInd.B2, bitmaskrange));
 
                 bitmaskrange = "[5:0]";
                 pctvalue = qIMsg.PktByteList[2];
                 pctvalue_res = (byte)(pctvalue & 0x3F);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_33, pctvalue_res, pctvalue_res, "Potential Load Power : " + pctvalue_res.ToString(), ByteInd.Byte_2, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_33, pctvalue_res, pctvalue_res, "Potential Load Power : " + pctvalue_res.ToString(), ByteInd.B2, bitmaskrange));
 
                 bitmaskrange = "[7:7]";
                 pctvalue = qIMsg.PktByteList[3];
                 pctvalue_res = (byte)((pctvalue >> 7) & 0x01);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_42, pctvalue_res, pctvalue_res, "DUP : " + pctvalue_res.ToString(), ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_42, pctvalue_res, pctvalue_res, "DUP : " + pctvalue_res.ToString(), ByteInd.B3, bitmaskrange));
 
                 bitmaskrange = "[6:6]";
                 pctvalue = qIMsg.PktByteList[3];
                 pctvalue_res = (byte)((pctvalue >> 6) & 0x01);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_41, pctvalue_res, pctvalue_res, "AR : " + pctvalue_res.ToString(), ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_41, pctvalue_res, pctvalue_res, "AR : " + pctvalue_res.ToString(), ByteInd.B3, bitmaskrange));
 
                 bitmaskrange = "[5:5]";
                 pctvalue = qIMsg.PktByteList[3];
                 pctvalue_res = (byte)((pctvalue >> 5) & 0x01);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_40, pctvalue_res, pctvalue_res, "OB : " + pctvalue_res.ToString(), ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_40, pctvalue_res, pctvalue_res, "OB : " + pctvalue_res.ToString(), ByteInd.B3, bitmaskrange));
 
                 bitmaskrange = "[4:2]";
                 pctvalue = qIMsg.PktByteList[3];
                 pctvalue_res = (byte)((pctvalue >> 2) & 0x07);
                 // Buffer size is 16 × 2^n for the 3-bit field n. For example, 3 gives 128, and the
                 // largest value, 7, gives 2048.
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_43, pctvalue_res, pctvalue_res, "Buffer size : " + (16 * (int)Math.Pow(2, pctvalue_res)).ToString(), ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_43, pctvalue_res, pctvalue_res, "Buffer size : " + (16 * (int)Math.Pow(2, pctvalue_res)).ToString(), ByteInd.B3, bitmaskrange));
 
                 bitmaskrange = "[1:1]";
                 pctvalue = qIMsg.PktByteList[3];
@@ -1238,7 +1238,7 @@ namespace ElteNor
                 bitmaskrange = "[0:0]";
                 pctvalue = qIMsg.PktByteList[3];
                 pctvalue_res = (byte)(pctvalue & 0x01);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_34, pctvalue_res, pctvalue_res, " NRS : " + pctvalue_res.ToString(), ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_34, pctvalue_res, pctvalue_res, " NRS : " + pctvalue_res.ToString(), ByteInd.B3, bitmaskrange));
             }
             return iMsgElements;
         }
@@ -1253,25 +1253,25 @@ namespace ElteNor
             {
                 string bitmaskrange = "[7:0]";
                 byte packetvalue = qIMsg.PktByteList[1];
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, packetvalue, packetvalue, "Reserved", ByteInd.Byte_1, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, packetvalue, packetvalue, "Reserved", ByteInd.B1, bitmaskrange));
                 bitmaskrange = "[7:4]";
                 packetvalue = qIMsg.PktByteList[2];
                 byte extpktvalue = (byte)((packetvalue >> 4) & 0x0F);
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, extpktvalue, extpktvalue, "Reserved", ByteInd.Byte_2, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, extpktvalue, extpktvalue, "Reserved", ByteInd.B2, bitmaskrange));
                 bitmaskrange = "[3:3]";
                 packetvalue = qIMsg.PktByteList[2];
                 extpktvalue = (byte)((packetvalue >> 3) & 0x01);
                 string str = "";
                 if (extpktvalue == 1) str = "Supported";
                 else if (extpktvalue == 0) str = "Not Supported";
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_117, extpktvalue, extpktvalue, "TPS(" + str + "):" + extpktvalue.ToString(), ByteInd.Byte_2, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_117, extpktvalue, extpktvalue, "TPS(" + str + "):" + extpktvalue.ToString(), ByteInd.B2, bitmaskrange));
                 bitmaskrange = "[2:2]";
                 packetvalue = qIMsg.PktByteList[2];
                 extpktvalue = (byte)((packetvalue >> 2) & 0x01);
                 str = "";
                 if (extpktvalue == 1) str = "Executed";
                 else if (extpktvalue == 0) str = "Not Executed";
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_118, extpktvalue, extpktvalue, "TDE(" + str + "):" + extpktvalue.ToString(), ByteInd.Byte_2, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_118, extpktvalue, extpktvalue, "TDE(" + str + "):" + extpktvalue.ToString(), ByteInd.B2, bitmaskrange));
                 bitmaskrange = "[1:0]";
                 packetvalue = qIMsg.PktByteList[2];
                 extpktvalue = (byte)(packetvalue & 0x03);
@@ -1281,10 +1281,10 @@ namespace ElteNor
                 else if (extpktvalue == 1) str = "Single tag detected";
                 else if (extpktvalue == 2) str = "Multi tags detected";
                 else str = "Reserved";
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_119, extpktvalue, extpktvalue, "TDS(" + str + "):" + extpktvalue.ToString(), ByteInd.Byte_2, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_119, extpktvalue, extpktvalue, "TDS(" + str + "):" + extpktvalue.ToString(), ByteInd.B2, bitmaskrange));
                 bitmaskrange = "[7:0]";
                 packetvalue = qIMsg.PktByteList[3];
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, packetvalue, packetvalue, "Reserved", ByteInd.Byte_3, bitmaskrange));
+                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_1, packetvalue, packetvalue, "Reserved", ByteInd.B3, bitmaskrange));
             }
             return iMsgElements;
         }

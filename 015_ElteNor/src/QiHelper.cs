@@ -20,12 +20,12 @@ namespace ElteNor
     public class QIHelper
     {
         public static QIAppMode QIAppmodeTPT = QIAppMode.UIMODE;
-        public static QISpecVersion QI_Spec_VersionTPT = QISpecVersion.VERSION1_3;
+        public static QISpecVersion QI_Spec_VersionTPT = QISpecVersion.V_1_3;
         public static double _dCurrentLoad = 0.0;
         public static double _dCurrentresistiveload = 0.0;
         public static  double SS_Value = 0.0;
         public static DutProfile _dutProfileTPT = DutProfile.UNKNOWN;
-        public static DutProfile FODtestCaseDecode = DutProfile.BPPProfile;
+        public static DutProfile FODtestCaseDecode = DutProfile.BPP;
         public static bool IsLoadHandleEnabled = false;
         public static bool IsFODTestEnabled = false;
         public static bool isFODWithNoLoadRamp = false;
@@ -151,7 +151,7 @@ namespace ElteNor
         public static Dictionary<CoilType, double> CoilOptimumPosition = null;
         public static ADCDataControl ADCData = ADCDataControl.unknown;
         public static bool TriggerMsg = false;
-        public static MsgType TriggerMsgType = MsgType.UNKNOWN;
+        public static MsgType TriggerMsgType = MsgType.Unknown;
         public static bool IsSlotMaskUpdated = false;
         public static int iSlotMaskVal = 0;
         public static bool IsFullLoadResistanceApplied = false;
@@ -825,12 +825,12 @@ namespace ElteNor
                         newValue = value * 1E9;
                         break;
                     }
-                case Units.Mega:
+                case Units.MEGA:
                     {
                         newValue = value * 1E6;
                         break;
                     }
-                case Units.Kilo:
+                case Units.KILO:
                     {
                         newValue = value * 1E3;
                         break;
@@ -840,27 +840,27 @@ namespace ElteNor
                         newValue = value * 1;
                         break;
                     }
-                case Units.milli:
+                case Units.MILLI:
                     {
                         newValue = value * 1E-3;
                         break;
                     }
-                case Units.Micro:
+                case Units.MICRO:
                     {
                         newValue = value * 1E-6;
                         break;
                     }
-                case Units.Nano:
+                case Units.NANO:
                     {
                         newValue = value * 1E-9;
                         break;
                     }
-                case Units.Pico:
+                case Units.PICO:
                     {
                         newValue = value * 1E-12;
                         break;
                     }
-                case Units.Femto:
+                case Units.FEMTO:
                     {
                         newValue = value * 1E-15;
                         break;
@@ -958,24 +958,24 @@ namespace ElteNor
             {
                 IsFound = true;
             }
-            else if (appmode == QIAppMode.V_1_2_4 && _dutProfileTPT == DutProfile.BPPProfile && V_1_2_4_BPP_Coils.Contains(str))
+            else if (appmode == QIAppMode.V_1_2_4 && _dutProfileTPT == DutProfile.BPP && V_1_2_4_BPP_Coils.Contains(str))
             {
                 IsFound = true;
             }
-            else if (appmode == QIAppMode.V_1_2_4 && (_dutProfileTPT == DutProfile.EPPProfile || _dutProfileTPT == DutProfile.Full_MPP_Profile) && V_1_2_4_EPP_Coils.Contains(str))
+            else if (appmode == QIAppMode.V_1_2_4 && (_dutProfileTPT == DutProfile.EPP || _dutProfileTPT == DutProfile.Full_MPP_Profile) && V_1_2_4_EPP_Coils.Contains(str))
             {
                 IsFound = true;
             }
             //updating V13_HIGH_ACCURACY as well similar as V13 mode
-            else if ((appmode == QIAppMode.V_1_3 || appmode == QIAppMode.V13_HIGH_ACCURACY) && _dutProfileTPT == DutProfile.BPPProfile && V_1_3_BPP_Coils.Contains(str))
+            else if ((appmode == QIAppMode.V_1_3 || appmode == QIAppMode.V13_HIGH_ACCURACY) && _dutProfileTPT == DutProfile.BPP && V_1_3_BPP_Coils.Contains(str))
             {
                 IsFound = true;
             }
-            else if ((appmode == QIAppMode.V_1_3 || appmode == QIAppMode.V13_HIGH_ACCURACY) && (_dutProfileTPT == DutProfile.EPPProfile || _dutProfileTPT == DutProfile.Full_MPP_Profile) && V_1_3_EPP_Coils.Contains(str))
+            else if ((appmode == QIAppMode.V_1_3 || appmode == QIAppMode.V13_HIGH_ACCURACY) && (_dutProfileTPT == DutProfile.EPP || _dutProfileTPT == DutProfile.Full_MPP_Profile) && V_1_3_EPP_Coils.Contains(str))
             {
                 IsFound = true;
             }
-            else if (appmode == QIAppMode.MPP && _dutProfileTPT == DutProfile.MPPProfile)
+            else if (appmode == QIAppMode.MPP && _dutProfileTPT == DutProfile.MPP)
             {
                 IsFound = true;
             }
@@ -995,7 +995,7 @@ namespace ElteNor
                 case QIAppMode.UIMODE:
                     {
                         // UIMODE offers only the V1.2.4 BPP coils, and only for a BPP profile.
-                        if (_dutProfileTPT == DutProfile.BPPProfile)
+                        if (_dutProfileTPT == DutProfile.BPP)
                         {
                             list_of_coils_TPT.AddRange(V_1_2_4_BPP_Coils);
                         }
@@ -1003,11 +1003,11 @@ namespace ElteNor
                     }
                 case QIAppMode.V_1_2_4:
                     {
-                        if (_dutProfileTPT == DutProfile.BPPProfile)
+                        if (_dutProfileTPT == DutProfile.BPP)
                         {
                             list_of_coils_TPT.AddRange(V_1_2_4_BPP_Coils);
                         }
-                        if (_dutProfileTPT == DutProfile.EPPProfile || _dutProfileTPT == DutProfile.Full_MPP_Profile)
+                        if (_dutProfileTPT == DutProfile.EPP || _dutProfileTPT == DutProfile.Full_MPP_Profile)
                         {
                             // EPP and Full MPP profiles get the BPP coils followed by the EPP
                             // coils of the same version.
@@ -1019,11 +1019,11 @@ namespace ElteNor
                 case QIAppMode.V_1_3:
                 case QIAppMode.V13_HIGH_ACCURACY:
                     {
-                        if (_dutProfileTPT == DutProfile.BPPProfile)
+                        if (_dutProfileTPT == DutProfile.BPP)
                         {
                             list_of_coils_TPT.AddRange(V_1_3_BPP_Coils);
                         }
-                        if (_dutProfileTPT == DutProfile.EPPProfile || _dutProfileTPT == DutProfile.Full_MPP_Profile)
+                        if (_dutProfileTPT == DutProfile.EPP || _dutProfileTPT == DutProfile.Full_MPP_Profile)
                         {
                             list_of_coils_TPT.AddRange(V_1_3_BPP_Coils);
                             list_of_coils_TPT.AddRange(V_1_3_EPP_Coils);
@@ -1032,13 +1032,13 @@ namespace ElteNor
                     }
                 case QIAppMode.Quavilor_V_1_1:
                     {
-                        if (_dutProfileTPT == DutProfile.BPPProfile || _dutProfileTPT == DutProfile.EPPProfile || _dutProfileTPT == DutProfile.Full_MPP_Profile)
+                        if (_dutProfileTPT == DutProfile.BPP || _dutProfileTPT == DutProfile.EPP || _dutProfileTPT == DutProfile.Full_MPP_Profile)
                             list_of_coils_TPT.AddRange(Quavilor_v_1_1_Coils);
                         break;
                     }
                 case QIAppMode.Quavilor_V_2_0:
                     {
-                        if (_dutProfileTPT == DutProfile.BPPProfile || _dutProfileTPT == DutProfile.EPPProfile || _dutProfileTPT == DutProfile.Full_MPP_Profile)
+                        if (_dutProfileTPT == DutProfile.BPP || _dutProfileTPT == DutProfile.EPP || _dutProfileTPT == DutProfile.Full_MPP_Profile)
                             list_of_coils_TPT.AddRange(Quavilor_v_2_0_Coils);
                         break;
                     }
@@ -1049,7 +1049,7 @@ namespace ElteNor
                     }
                 case QIAppMode.MPP:
                     {
-                        if (_dutProfileTPT == DutProfile.MPPProfile)
+                        if (_dutProfileTPT == DutProfile.MPP)
                             list_of_coils_TPT.AddRange(MPP_Coils);
                         break;
                     }

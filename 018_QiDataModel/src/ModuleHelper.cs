@@ -63,45 +63,45 @@ namespace QiDataModel
 
             PropertyBag PropBag = FWAppObj.FWHost.PropertyBag;
 
-            var val1 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_RAW);
+            var val1 = PropBag.GetPropertyValue(PropertyItem.DEBUG_LOG_RAW_LSADC_DATA);
             bool isDMABandwidthCheckEnabled = val1;
 
             TelroTra.DataStreamService.m_LogRawDmaData = isDMABandwidthCheckEnabled;
 
 
-            var val2 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_LOG_FLAG);
+            var val2 = PropBag.GetPropertyValue(PropertyItem.DEBUG_LOG_RTDM_DATA);
             FWAppObj.FWHost.RTDataManager.m_LogEnabled = val2;
 
-            var val3 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_DSP_LOG_FLAG);
+            var val3 = PropBag.GetPropertyValue(PropertyItem.DEBUG_RTDM_SELFDIAGNOSIS);
             FWAppObj.FWHost.RTDataManager.m_SelfDiagnosisEnabled = val3;
 
-            var val4 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_PACKET_DECODER_LOG_FLAG);
+            var val4 = PropBag.GetPropertyValue(PropertyItem.DEBUG_LOG_CC_LINE_DATA);
             FWAppObj.FWHost.PacketDataManager.m_LogBMCDecoded = val4;
 
-            var val5 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_EN_RECV_I2C);
+            var val5 = PropBag.GetPropertyValue(PropertyItem.DEBUG_LOG_READ_COMMAND);
             WelriNo.EthernetEngine.EthernetCommunication.m_DebugRead = val5;
 
-            var val6 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_EN_SEND_I2C);
+            var val6 = PropBag.GetPropertyValue(PropertyItem.DEBUG_LOG_WRITE_COMMAND);
             WelriNo.EthernetEngine.EthernetCommunication.m_DebugWrite = val6;
 
             // Reads the same property as val1, so raw DMA logging and the LSADC read debug flag
             // are always switched together.
-            var val7 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_RAW);
+            var val7 = PropBag.GetPropertyValue(PropertyItem.DEBUG_LOG_RAW_LSADC_DATA);
             WelriNo.EthernetEngine.EthernetCommunication.m_DebugRead_Lsadc = val7;
 
-            var val8 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_EN_RCV_BMC_PKTS);
+            var val8 = PropBag.GetPropertyValue(PropertyItem.DEBUG_LOG_READ_COMMAND_QIPACKETS);
             WelriNo.EthernetEngine.EthernetCommunication.m_DebugRead_QIPkts = val8;
 
-            var val9 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_COIL_SUBSAMPLE);
+            var val9 = PropBag.GetPropertyValue(PropertyItem.COIL_Subsample);
             FWAppObj.FWHost.RTDataManager.Subsample_Coil = (int)val9;
 
-            var val10 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_EN_RCV_BMC_PKTS_RECT_SUBSAMPLE);
+            var val10 = PropBag.GetPropertyValue(PropertyItem.RECTIFIED_Subsample);
             FWAppObj.FWHost.RTDataManager.Subsample_Rect = (int)val10;
 
-            var val11 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_COIL_FEM_LOG_FLAG);
+            var val11 = PropBag.GetPropertyValue(PropertyItem.DEBUG_LOG_RTDM_DATA_COIL);
             FWAppObj.FWHost.RTDataManager.m_LogEnabled_Coil = val11;
 
-            var val12 = PropBag.GetPropertyValue(PropertyItem.SYS_PROP_DEBUG_RECT_FEM_LOG_FLAG);
+            var val12 = PropBag.GetPropertyValue(PropertyItem.DEBUG_LOG_RTDM_DATA_RECT);
             FWAppObj.FWHost.RTDataManager.m_LogEnabled_Rect = val12;
 
 
@@ -115,8 +115,8 @@ namespace QiDataModel
             // These defaults do not survive a failed parse: TryParse sets the out value to 0 when
             // parsing fails.
             int iWriteDelay = 5, iReadDelay = 10;
-            Int32.TryParse(PropBag.GetValue(PropertyItem.SYS_PROP_DEBUG_I2C_WRITE_TIME_DELAY_mS.ToString()), out iWriteDelay);
-            Int32.TryParse(PropBag.GetValue(PropertyItem.SYS_PROP_DEBUG_I2C_READ_TIME_DELAY_mS.ToString()), out iReadDelay);
+            Int32.TryParse(PropBag.GetValue(PropertyItem.WRITE_TIME_DELAY.ToString()), out iWriteDelay);
+            Int32.TryParse(PropBag.GetValue(PropertyItem.READ_TIME_DELAY.ToString()), out iReadDelay);
 
             WelriNo.EthernetEngine.EthernetCommunication.iWritetimeDelay = iWriteDelay;
             WelriNo.EthernetEngine.EthernetCommunication.iReadtimeDelay = iReadDelay;

@@ -45,7 +45,7 @@ namespace QiDataModel
                     position.SSV = position.SSVList.Max();
                     axisCoefficients[axis].Positions.Add(position);
                 }
-                OptimumAxis optimumAxis = axis == 0 ? OptimumAxis.X : OptimumAxis.Y;
+                OptimumAxis optimumAxis = axis == 0 ? OptimumAxis.x_axis : OptimumAxis.y_axis;
                 List<OptimumChartPoints> chartPoints = axisCoefficients[axis].Positions.Select(p => new OptimumChartPoints(p, optimumAxis)).ToList();
                 List<double> coefficients = m_Equation.GetOptimumCoilQuadratiCoefficients(chartPoints.Select(p => p.points).ToArray(), chartPoints.Select(p => p.ssvalue).ToArray());
                 axisCoefficients[axis].a = coefficients[0];

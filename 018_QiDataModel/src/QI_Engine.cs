@@ -158,7 +158,7 @@ namespace QiDataModel
 
             bool controllerVersion = false;
 
-            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Connected)
+            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.CONNECTED)
             {
                 if (IsResetNeeded)
                     qIAPIEngine.m_CommonAPIcontroller.System_Reset();
@@ -173,7 +173,7 @@ namespace QiDataModel
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.V1, "Connected Tester Ethernet port. SW version- " + FWAppObj.FWHost.SWVersion + "; FW version- " + EthernetEngine.FwVersion);
 
-                C3HWStatus = C3HWConnStatus.CONNECTED;
+                C3HWStatus = C3HWConnStatus.Connected;
                 String C3FWversion = EthernetEngine.FwVersion;
                 String C3SerialNo = qIAPIEngine.m_CommonAPIcontroller.GetControllerSerialNo();
 
@@ -198,7 +198,7 @@ namespace QiDataModel
                             qIAPIEngine.qiApiLib_TPR.ObjTesterAPI.PutDeltaPLoss(true, 1);
                     }
 
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.LIC_SERIAL_NOS,
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_LicenseList,
                         AppController.LicenseInfo.C3LicenseList);
 
                     DateTime manufactureDate = DateTime.Now;
@@ -234,18 +234,18 @@ namespace QiDataModel
                     string EloadFWversion = qIAPIEngine.m_CommonAPIcontroller.ReadEloadVersion();
                     string StringShortcircuitFWversion = FWAppObj.FWHost.ReadShortcircuitBoardFWVersion.ToString();
 
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_HW_CONN_STAUS, C3HWStatus);
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_TesterStatus, C3HWStatus);
 
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_FW_VERSION, C3FWversion + " / " + EloadFWversion);
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_FirmwareVersion, C3FWversion + " / " + EloadFWversion);
 
                     if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
-                        FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_FW_VERSION, C3FWversion + " / " + EloadFWversion + " / " + StringShortcircuitFWversion);
+                        FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_FirmwareVersion, C3FWversion + " / " + EloadFWversion + " / " + StringShortcircuitFWversion);
 
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_SERIAL_NO, C3SerialNo);
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_SerialNumber, C3SerialNo);
 
                     FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_DATA_AVAILABILE, FWAppObj.FWHost.RTDataManager.IsValidCalibrationDataRead);
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.QI_IP_ADDRESS, C3IpAddress);
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.QI_PORT_ADDRESS, "5002");
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_C3IpAddress, C3IpAddress);
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_C3PortNumber, "5002");
 
                     DateTime CalibrationDate = DateTime.Now;
                     DateTime CalibrationDue = DateTime.Now;
@@ -263,8 +263,8 @@ namespace QiDataModel
                     }
 
                     string CalibrationDateString = CommonHelper.convertcalibdate(CalibrationDate);
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CALIBRATION_DATE, CalibrationDateString);
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CALIBRATION_DUE,
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_CalibrationData, CalibrationDateString);
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_CalibrationDueData,
                         CalibrationDue.ToLongDateString());
 
                     double EloadFWversiond;
@@ -274,18 +274,18 @@ namespace QiDataModel
                 else
                 {
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.V1, "Ethernet port Initialization Failed.");
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_HW_CONN_STAUS, C3HWConnStatus.DISCONNECTED);
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_FW_VERSION, "- / -");
-                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_SERIAL_NO, "-");
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_TesterStatus, C3HWConnStatus.DISCONNECTED);
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_FirmwareVersion, "- / -");
+                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_SerialNumber, "-");
                     FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_DATA_AVAILABILE, FWAppObj.FWHost.RTDataManager.IsValidCalibrationDataRead);
                 }
             }
             else
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.V1, "Ethernet port Initialization Failed.");
-                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_HW_CONN_STAUS, C3HWConnStatus.DISCONNECTED);
-                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_FW_VERSION, "- / -");
-                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_SERIAL_NO, "-");
+                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_TesterStatus, C3HWConnStatus.DISCONNECTED);
+                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_FirmwareVersion, "- / -");
+                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_SerialNumber, "-");
                 FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.C3_DATA_AVAILABILE, FWAppObj.FWHost.RTDataManager.IsValidCalibrationDataRead);
             }
         }
@@ -416,7 +416,7 @@ namespace QiDataModel
         public void PutOptimumCoilPosition(MOIConfiguration.CoilOptimumModel coilOptimum)
         {
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
-            FWAppObj.FWHost.HostState = HostState.TEST_EXECUTING;
+            FWAppObj.FWHost.HostState = HostState.BUSY;
             StatusWindow.Clearresults();
             CommonHelper.AllMoiTestList = new Dictionary<QIAppMode, List<TestCaseDetails>>();
             //clear previous result status
@@ -435,7 +435,7 @@ namespace QiDataModel
                 qIAPIEngine.qiApiLib_TPT.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false);
                 objmoistrengthtpt.GetoptimumPosition(coilOptimum);
             }
-            FWAppObj.FWHost.HostState = HostState.IDLE_READY;
+            FWAppObj.FWHost.HostState = HostState.READY;
         }
         public void StopOptimumCoilPosition()
         {
@@ -458,7 +458,7 @@ namespace QiDataModel
                 qIAPIEngine.qiApiLib_TPR.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
                 qIAPIEngine.qiApiLib_TPR.ObjTesterAPI.ObjCommonAPILib.Set_FOD_STOP_AssertionMessage(false);
             }
-            FWAppObj.FWHost.HostState = HostState.IDLE_READY;
+            FWAppObj.FWHost.HostState = HostState.READY;
             StatusWindow.DontOverwritestatus = false;
         }
         /// <summary>
@@ -476,14 +476,14 @@ namespace QiDataModel
 
                 CommonHelper.PresentExecuTestEnum = ComplianceTestEnum.NONE;
 
-                if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Disconnected)
+                if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.DISCONNECTED)
                 {
                     FWAppObj.FWHost.ShowMessage("Tester failed to establish Communication!. please check ethernet connection and re-run again.", null, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true, null, false, -1, false, "");
                     return;
                 }
 
                 FWAppObj.FWHost.RTDataManager.ResetDataManager();
-                FWAppObj.FWHost.HostState = HostState.TEST_EXECUTING;
+                FWAppObj.FWHost.HostState = HostState.BUSY;
                 StatusWindow.Clearresults();
             }
             catch (Exception ex)

@@ -80,9 +80,9 @@ namespace QiDataModel
         public OptimumChartPoints(Positions pos,OptimumAxis axis)
         {
             // For any axis other than X or Y, points stays 0.
-            if (axis == OptimumAxis.X)
+            if (axis == OptimumAxis.x_axis)
                 points = pos.X;
-            else if (axis == OptimumAxis.Y)
+            else if (axis == OptimumAxis.y_axis)
                 points = pos.Y;
             ssvalue = pos.SSV;
         }

@@ -45,7 +45,7 @@ namespace QiDataModelTPR
                     rootCertificate.CertificateStatus.ResultDescription = "Not Valid";
                     if (ModuleHelperTPR.m_controllerHelper.Authcontroller.ValidateWPCCertificate(certchainbytes, wpcccertbytes))
                     {
-                        rootCertificate.CertificateStatus.Result = ValidationResults.Success;
+                        rootCertificate.CertificateStatus.Result = ValidationResults.PASS;
                         rootCertificate.CertificateStatus.ResultDescription = " Certificate Validly Signed";
                     }
                 }
@@ -140,7 +140,7 @@ namespace QiDataModelTPR
             // Starts as failure so a null input or failed verification reports "Not-Valid".
             var result = new ValidationResult();
 
-            result.Result = ValidationResults.Failure;
+            result.Result = ValidationResults.FAIL;
             result.ResultDescription = "Challenge Signature Not-Valid";
             tbsAuth = new List<byte>();
             if (authChallegeData != null)
@@ -150,7 +150,7 @@ namespace QiDataModelTPR
                 var challengeauth = ModuleHelperTPR.m_controllerHelper.GetbytesFromString(authChallegeData.ChallengeAuth);
                 if (ModuleHelperTPR.m_controllerHelper.Authcontroller.VerifyChallengeAuth(certbytes, noncebytes, challengeauth))
                 {
-                    result.Result = ValidationResults.Success;
+                    result.Result = ValidationResults.PASS;
                     result.ResultDescription = "Challenge Signature Valid";
                 }
                 // The to-be-signed data is returned even when verification fails, so the caller

@@ -43,7 +43,7 @@ namespace QiDataModelTPR
                     Id = testCaseDetails.MoiEnumValue.ToString(),
                     Result = TestResult.NOT_EXECUTED,
                     Children = new List<TestResultsModel>(),
-                    TestNotificationInfo = TestNotification.NONE,
+                    TestNotificationInfo = TestNotification.None,
                     CaptureFileName = FWAppObj.FWHost.DirSignalPath + "SignalFile.grltrace",
 
                 };
@@ -52,10 +52,10 @@ namespace QiDataModelTPR
                 // The capture file name is fixed for waveform runs, so every run points at the
                 // same SignalFile.grltrace.
                 TestResultsModel moiTestRun = new TestResultsModel(testCaseDetails.TestId, testCaseDetails.TestId, testCaseDetails.TestResultObject, FWAppObj.FWHost.DirSignalPath + "SignalFile.grltrace");
-                moiTestRun.TestNotificationInfo = TestNotification.NONE;
+                moiTestRun.TestNotificationInfo = TestNotification.None;
                 // The run shows as Running only while the host is running and this test case is
                 // the one currently executing.
-                if (FWAppObj.FWHost.HostState == HostState.RUNNING)
+                if (FWAppObj.FWHost.HostState == HostState.BUSY)
                 {
                     if(CommonHelper.PresentExecuTestEnum == testCaseDetails.TestCaseEnum)
                     {
@@ -64,7 +64,7 @@ namespace QiDataModelTPR
                     
                 }
                 // A notification other than NONE on the result object replaces the default NONE.
-                if (!(testCaseDetails.TestResultObject.Testnotification == TestNotification.NONE))
+                if (!(testCaseDetails.TestResultObject.Testnotification == TestNotification.None))
                     moiTestRun.TestNotificationInfo = testCaseDetails.TestResultObject.Testnotification;
                 // Same bucketing as the results-keeper path. A run marked Running adds to no
                 // count, so the total can be zero while a test executes.
@@ -280,7 +280,7 @@ namespace QiDataModelTPR
         public AdditionalInformation GetAdditionalInformation()
         {
             AdditionalInformation additionalInformation = new AdditionalInformation();
-            if (FWAppObj.FWHost.HostState == HostState.RUNNING)
+            if (FWAppObj.FWHost.HostState == HostState.BUSY)
             {
                 additionalInformation.rppVal = QIHelper.additionalInfoRpp;
                 additionalInformation.rectVal = QIHelper.additionalInfoRectVal;
@@ -295,7 +295,7 @@ namespace QiDataModelTPR
                     additionalInformation.isCustomModeForceStopStreamer = LordeLix.QIHelper.isForceStopStreamerinCustomMode;
                 }
             }
-            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Connected)
+            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.CONNECTED)
                 additionalInformation.ethernetStatus = true;
             additionalInformation.currentLoad = QIHelper._dCurrentresistiveload;
 
@@ -316,15 +316,15 @@ namespace QiDataModelTPR
                 AssersionMsg Msg_Execution_Cnt_Max_temp = null;
                 if (coil == CoilType.BPP)
                 {
-                    Msg_Execution_Cnt_Max_temp = (All_Messages.Find(x => x.msgType == MsgType.EXECUTIONCOUNT));
+                    Msg_Execution_Cnt_Max_temp = (All_Messages.Find(x => x.msgType == MsgType.Execution_count_no));
                 }
                 else
                 {
-                    Msg_Execution_Cnt_Max_temp = (All_Messages.FindLast(x => x.msgType == MsgType.EXECUTIONCOUNT));
+                    Msg_Execution_Cnt_Max_temp = (All_Messages.FindLast(x => x.msgType == MsgType.Execution_count_no));
                 }
 
                 if (Msg_Execution_Cnt_Max_temp != null)
-                    Msg_Rect_State_temp = All_Messages.Find(x => x.msgType == MsgType.RECTVOLT && x.iMsgInd > Msg_Execution_Cnt_Max_temp.iMsgInd);
+                    Msg_Rect_State_temp = All_Messages.Find(x => x.msgType == MsgType.Signal_Strength_Rectified_Voltage && x.iMsgInd > Msg_Execution_Cnt_Max_temp.iMsgInd);
 
                 if (Msg_Rect_State_temp != null)
                     QIHelper.ssValForAddInfo = Msg_Rect_State_temp.RectVoltofSS.ToString();
@@ -346,7 +346,7 @@ namespace QiDataModelTPR
             {
                 // Outside Live mode, or when not running, the default values for the current app
                 // mode are returned.
-                if (FWAppObj.FWHost.AppMode == AppModule.Live && FWAppObj.FWHost.HostState == HostState.RUNNING)
+                if (FWAppObj.FWHost.AppMode == AppModule.Live && FWAppObj.FWHost.HostState == HostState.BUSY)
                 {
                     var tmpPowerTransferInfo = FWAppObj.FWHost.PowerTransferInfo;
                     if(tmpPowerTransferInfo?.PowerTransferDatas != null)

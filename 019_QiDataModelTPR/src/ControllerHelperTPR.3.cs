@@ -248,24 +248,24 @@ namespace QiDataModelTPR
                 // List.Find returns null when a field was not decoded, and that null is passed to
                 // the CertificateField constructor.
                 manufacturerCertificate.Version = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Version));
-                manufacturerCertificate.SerialNumber = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SerialNumber));
-                manufacturerCertificate.Signature = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Signature));
-                manufacturerCertificate.Issuer = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Issuer));
-                manufacturerCertificate.ValidityNotBefore = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ValidityNotBefore));
-                manufacturerCertificate.ValidityNotAfter = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ValidityNotAfter));
-                manufacturerCertificate.Subject = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ManufacturerCertSubject));
-                manufacturerCertificate.SubjectPublicKeyInfoAlgorithm = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoAlgorithm));
-                manufacturerCertificate.SubjectPublicKeyInfoAlgorithm1 = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoAlgorithm1));
-                manufacturerCertificate.SubjectPublicKeyInfoSubjectPublicKey = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoSubjectPublicKey));
-                manufacturerCertificate.Extensions1 = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1));
-                manufacturerCertificate.Extensions1Critical = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1Critical));
-                manufacturerCertificate.Extensions1ExtnValueCA = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1ExtnValueCA));
-                manufacturerCertificate.Extensions1ExtnValuePathLenConstraint = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1ExtnValuePathLenConstraint));
-                manufacturerCertificate.Extensions2 = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions2));
-                manufacturerCertificate.Extensions2Critical = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions2Critical));
-                manufacturerCertificate.Extensions2ExtnValue = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions2ExtnValue));
-                manufacturerCertificate.SignatureAlgorithm = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SignatureAlgorithm));
-                manufacturerCertificate.SignatureValue = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SignatureValue));
+                manufacturerCertificate.SerialNumber = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.serialNumber));
+                manufacturerCertificate.Signature = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature));
+                manufacturerCertificate.Issuer = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.issuer));
+                manufacturerCertificate.ValidityNotBefore = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notBefore));
+                manufacturerCertificate.ValidityNotAfter = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notAfter));
+                manufacturerCertificate.Subject = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject));
+                manufacturerCertificate.SubjectPublicKeyInfoAlgorithm = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm));
+                manufacturerCertificate.SubjectPublicKeyInfoAlgorithm1 = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1));
+                manufacturerCertificate.SubjectPublicKeyInfoSubjectPublicKey = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey));
+                manufacturerCertificate.Extensions1 = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_1));
+                manufacturerCertificate.Extensions1Critical = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_critical));
+                manufacturerCertificate.Extensions1ExtnValueCA = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue_cA));
+                manufacturerCertificate.Extensions1ExtnValuePathLenConstraint = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue_path_LenConstraint));
+                manufacturerCertificate.Extensions2 = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_2));
+                manufacturerCertificate.Extensions2Critical = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_2_critical));
+                manufacturerCertificate.Extensions2ExtnValue = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_2_extnValue));
+                manufacturerCertificate.SignatureAlgorithm = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature_algorithm));
+                manufacturerCertificate.SignatureValue = new Models.CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature_Value));
             }
             else
             {
@@ -292,22 +292,22 @@ namespace QiDataModelTPR
                 productCert.ProductCertificateHashBytes = "0x" + BitConverter.ToString(certificateChain.ProductCertificate.m_HashData.ToArray()).ToUpper().Replace("-", ", 0x");
 
                 productCert.Version = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Version));
-                productCert.SerialNumber = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SerialNumber));
-                productCert.Signature = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Signature));
-                productCert.Issuer = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Issuer));
-                productCert.ValidityNotBefore = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ValidityNotBefore));
-                productCert.ValidityNotAfter = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ValidityNotAfter));
-                productCert.SubjectAttribute1 = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectAttribute1));
-                productCert.SubjectAttribute2 = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectAttribute2));
-                productCert.SubjectAttribute3 = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectAttribute3));
-                productCert.SubjectPublicKeyInfoAlgorithm = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoAlgorithm));
-                productCert.SubjectPublicKeyInfoAlgorithm1 = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoAlgorithm1));
-                productCert.SubjectPublicKeyInfoSubjectPublicKey = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoSubjectPublicKey));
-                productCert.Extensions1 = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1));
-                productCert.Extensions1Critical = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1Critical));
-                productCert.Extensions1ExtnValue = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1ExtnValue));
-                productCert.SignatureAlgorithm = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SignatureAlgorithm));
-                productCert.SignatureValue = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SignatureValue));
+                productCert.SerialNumber = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.serialNumber));
+                productCert.Signature = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature));
+                productCert.Issuer = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.issuer));
+                productCert.ValidityNotBefore = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notBefore));
+                productCert.ValidityNotAfter = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notAfter));
+                productCert.SubjectAttribute1 = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute1));
+                productCert.SubjectAttribute2 = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute2));
+                productCert.SubjectAttribute3 = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute3));
+                productCert.SubjectPublicKeyInfoAlgorithm = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm));
+                productCert.SubjectPublicKeyInfoAlgorithm1 = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1));
+                productCert.SubjectPublicKeyInfoSubjectPublicKey = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey));
+                productCert.Extensions1 = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_1));
+                productCert.Extensions1Critical = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_critical));
+                productCert.Extensions1ExtnValue = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue));
+                productCert.SignatureAlgorithm = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature_algorithm));
+                productCert.SignatureValue = new Models.CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature_Value));
             }
             else
             {

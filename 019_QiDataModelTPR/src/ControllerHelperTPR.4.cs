@@ -45,7 +45,7 @@ namespace QiDataModelTPR
             // The variable is reused for every field below. Each block repeats the same compare,
             // encode, build and save steps for one certificate field, in the order they are listed
             // here.
-            var version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.VersionManufacturerCA);
+            var version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Version);
             // A field is rewritten only when its decoded text differs from the edited value.
             // Unchanged fields skip the re-encoding entirely and keep their original bytes exactly
             // as decoded.
@@ -73,7 +73,7 @@ namespace QiDataModelTPR
 
 
             // Same steps for the serial number.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SerialNumberManufacturerCA);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.serialNumber);
             if (version.DecodedData != certificate.ManufacturerCertificate.SerialNumber.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.SerialNumber.Value);
@@ -84,7 +84,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the signature field.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SignatureManufacturerCA);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature);
             if (version.DecodedData != certificate.ManufacturerCertificate.Signature.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.Signature.Value);
@@ -95,7 +95,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the issuer.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.IssuerManufacturerCA);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.issuer);
             if (version.DecodedData != certificate.ManufacturerCertificate.Issuer.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.Issuer.Value);
@@ -106,7 +106,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the start of the validity period.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ValidityNotBeforeCA);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notBefore);
             if (version.DecodedData != certificate.ManufacturerCertificate.ValidityNotBefore.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.ValidityNotBefore.Value);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the end of the validity period.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ValidityNotAfterCA);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notAfter);
             if (version.DecodedData != certificate.ManufacturerCertificate.ValidityNotAfter.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.ValidityNotAfter.Value);
@@ -128,7 +128,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the subject.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectManufacturerCA);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject);
             if (version.DecodedData != certificate.ManufacturerCertificate.Subject.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.Subject.Value);
@@ -139,7 +139,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the subject public key algorithm.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoAlgorithmManufacturerCA);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm);
             if (version.DecodedData != certificate.ManufacturerCertificate.SubjectPublicKeyInfoAlgorithm.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.SubjectPublicKeyInfoAlgorithm.Value);
@@ -150,7 +150,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the second subject public key algorithm entry.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoAlgorithm1);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1);
             if (version.DecodedData != certificate.ManufacturerCertificate.SubjectPublicKeyInfoAlgorithm1.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.SubjectPublicKeyInfoAlgorithm1.Value);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the subject public key bits.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoSubjectPublicKeyCA);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey);
             if (version.DecodedData != certificate.ManufacturerCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value);
@@ -172,7 +172,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the first extension.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1ManufacturerCA);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_1);
             if (version.DecodedData != certificate.ManufacturerCertificate.Extensions1.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.Extensions1.Value);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the first extension's critical flag.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1CriticalCA);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_critical);
             if (version.DecodedData != certificate.ManufacturerCertificate.Extensions1Critical.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.Extensions1Critical.Value);
@@ -194,7 +194,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the first extension's value.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1ExtnValueCAMfr);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue_cA);
             if (version.DecodedData != certificate.ManufacturerCertificate.Extensions1ExtnValueCA.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.Extensions1ExtnValueCA.Value);
@@ -205,7 +205,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the path length constraint inside the first extension's value.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1ExtnValuePathLenConstraintMfr);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue_path_LenConstraint);
             if (version.DecodedData != certificate.ManufacturerCertificate.Extensions1ExtnValuePathLenConstraint.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.Extensions1ExtnValuePathLenConstraint.Value);
@@ -216,7 +216,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the second extension.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions2ManufactuerCA);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_2);
             if (version.DecodedData != certificate.ManufacturerCertificate.Extensions2.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.Extensions2.Value);
@@ -227,7 +227,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the second extension's critical flag.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions2CriticalMfr);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_2_critical);
             if (version.DecodedData != certificate.ManufacturerCertificate.Extensions2Critical.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.Extensions2Critical.Value);
@@ -238,7 +238,7 @@ namespace QiDataModelTPR
             }
 
             // Same steps for the second extension's value.
-            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions2ExtnValueMfr);
+            version = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_2_extnValue);
             if (version.DecodedData != certificate.ManufacturerCertificate.Extensions2ExtnValue.Value)
             {
                 byte[] tdata2 = converter.EncodeGeneric(version.DataType, certificate.ManufacturerCertificate.Extensions2ExtnValue.Value);

@@ -36,7 +36,7 @@ namespace QiDataModelTPR
             BRIVATRAAuthASN1Decoder.UpdateAuthTree(decode, current);
 
 
-            _fieldElement = ProductCA.certificateFields.Find(new Predicate<CertificateFieldElement>(s => s.FieldName == MsgDecodedEnum.ProductCertificateVersion));
+            _fieldElement = ProductCA.certificateFields.Find(new Predicate<CertificateFieldElement>(s => s.FieldName == MsgDecodedEnum.Version));
 
 
             // The comparison is on decoded strings. A null left side from a missing field only
@@ -59,7 +59,7 @@ namespace QiDataModelTPR
                 // the field order in the certificate.
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
-            _fieldElement = ProductCA.certificateFields.Find(new Predicate<CertificateFieldElement>(s => s.FieldName == MsgDecodedEnum.ProductCertificateSerialNumber));
+            _fieldElement = ProductCA.certificateFields.Find(new Predicate<CertificateFieldElement>(s => s.FieldName == MsgDecodedEnum.serialNumber));
 
 
             if (_fieldElement?.DecodedData != certificate.ProductCertificate?.SerialNumber.Value)
@@ -70,7 +70,7 @@ namespace QiDataModelTPR
                 updatedbytelist.AddRange(updatedbytes);
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateSignature);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature);
             // From here on the field lookups are not null-guarded, so every one of these field
             // names must be present in certificateFields or the method throws.
             if (_fieldElement.DecodedData != certificate.ProductCertificate.Signature.Value)
@@ -82,7 +82,7 @@ namespace QiDataModelTPR
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
 
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateIssuer);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.issuer);
             if (_fieldElement.DecodedData != certificate.ProductCertificate.Issuer.Value)
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.Issuer.Value);
@@ -92,7 +92,7 @@ namespace QiDataModelTPR
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
 
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateValidityNotBefore);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notBefore);
             if (_fieldElement.DecodedData != certificate.ProductCertificate.ValidityNotBefore.Value)
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.ValidityNotBefore.Value);
@@ -101,7 +101,7 @@ namespace QiDataModelTPR
                 updatedbytelist.AddRange(updatedbytes);
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateValidityNotAfter);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notAfter);
             if (_fieldElement.DecodedData != certificate.ProductCertificate.ValidityNotAfter.Value)
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.ValidityNotAfter.Value);
@@ -111,7 +111,7 @@ namespace QiDataModelTPR
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
 
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateSubjectAttribute1);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute1);
             if (_fieldElement.DecodedData != certificate.ProductCertificate.SubjectAttribute1.Value)
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.SubjectAttribute1.Value);
@@ -120,7 +120,7 @@ namespace QiDataModelTPR
                 updatedbytelist.AddRange(updatedbytes);
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateSubjectAttribute2);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute2);
 
             // SubjectAttribute2 and SubjectAttribute3 are optional in the stored certificate; a
             // field with no original value bytes is skipped even if an edited value was entered,
@@ -134,7 +134,7 @@ namespace QiDataModelTPR
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
 
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateSubjectAttribute3);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute3);
             if (_fieldElement.Value.Count > 0 && _fieldElement.DecodedData != certificate.ProductCertificate.SubjectAttribute3.Value)
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.SubjectAttribute3.Value);
@@ -145,7 +145,7 @@ namespace QiDataModelTPR
             }
             // The public key algorithm, its second algorithm field and the public key itself are
             // compared separately, so editing one does not re-encode the others.
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateSubjectPublicKeyInfoAlgorithm);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm);
 
             if (_fieldElement.DecodedData != certificate.ProductCertificate.SubjectPublicKeyInfoAlgorithm.Value)
             {
@@ -155,7 +155,7 @@ namespace QiDataModelTPR
                 updatedbytelist.AddRange(updatedbytes);
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateSubjectPublicKeyInfoAlgorithm1);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1);
             if (_fieldElement.DecodedData != certificate.ProductCertificate.SubjectPublicKeyInfoAlgorithm1.Value)
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.SubjectPublicKeyInfoAlgorithm1.Value);
@@ -164,7 +164,7 @@ namespace QiDataModelTPR
                 updatedbytelist.AddRange(updatedbytes);
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateSubjectPublicKeyInfoSubjectPublicKey);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey);
             if (_fieldElement.DecodedData != certificate.ProductCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value)
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value);
@@ -175,7 +175,7 @@ namespace QiDataModelTPR
             }
             // Only the first extension is compared and rewritten; Extensions1 maps to the generic
             // extensions field and its critical flag and value follow as separate elements.
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateExtensions);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_1);
             if (_fieldElement.DecodedData != certificate.ProductCertificate.Extensions1.Value)
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.Extensions1.Value);
@@ -184,7 +184,7 @@ namespace QiDataModelTPR
                 updatedbytelist.AddRange(updatedbytes);
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateExtensionsCritical);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_critical);
             if (_fieldElement.DecodedData != certificate.ProductCertificate.Extensions1Critical.Value)
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.Extensions1Critical.Value);
@@ -193,7 +193,7 @@ namespace QiDataModelTPR
                 updatedbytelist.AddRange(updatedbytes);
                 decode.SaveEditedCertificateChanges(current, _fieldElement.DataType, updatedbytelist.ToArray(), _fieldElement.OffSet, _fieldElement.TotalBytesLength);
             }
-            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ProductCertificateExtensionsExtnValue);
+            _fieldElement = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue);
             if (_fieldElement.DecodedData != certificate.ProductCertificate.Extensions1ExtnValue.Value)
             {
                 byte[] updatedbytes = _asn1bytes.EncodeGeneric(_fieldElement.DataType, certificate.ProductCertificate.Extensions1ExtnValue.Value);

@@ -88,7 +88,7 @@ namespace QiDataModelTPR
                 // Stays empty unless the host is running. In that case the thermomux branch below
                 // finds no channel 11 and adds no temperature entry.
                 Dictionary<int, ShortDisplayPoint> plotCollection = new Dictionary<int, ShortDisplayPoint>();
-                if (FWAppObj.FWHost.HostState == HostState.Running)
+                if (FWAppObj.FWHost.HostState == HostState.BUSY)
                 {
                     // Start and stop of 0 with 2000 samples. In the saved-file branches of
                     // GetAllChannelData, a stop of 0 means the whole record.
@@ -163,7 +163,7 @@ namespace QiDataModelTPR
         public Dictionary<int, ShortDisplayPoint> GetAllChannelData(double startTime, double stopTime, int numberOfSamples)
         {
             Dictionary<int, ShortDisplayPoint> plotCollection = new Dictionary<int, ShortDisplayPoint>();
-            if (FWAppObj.FWHost.isTekScopeFile && FWAppObj.FWHost.HostState == HostState.NotRunning)
+            if (FWAppObj.FWHost.isTekScopeFile && FWAppObj.FWHost.HostState == HostState.READY)
             {
                 // Clears the stored CC-line packets, because packets belong to a live capture and
                 // not to a loaded scope waveform.
@@ -189,7 +189,7 @@ namespace QiDataModelTPR
                 TekStopTime = sdp.AbsoluteEndTime;
                 plotCollection.Add(19, sdp);
             }
-            else if (FWAppObj.FWHost.isADCTextFile && FWAppObj.FWHost.HostState == HostState.NotRunning)
+            else if (FWAppObj.FWHost.isADCTextFile && FWAppObj.FWHost.HostState == HostState.READY)
             {
                 ShortDisplayPoint sdp = DrawADCdata(startTime, stopTime);
                 plotCollection.Add(19, sdp);
@@ -288,7 +288,7 @@ namespace QiDataModelTPR
                 // After a trace load requests clearing, and while the host is idle, the summary is
                 // zeroed and an empty tree is returned. The flag is reset only once a normal build
                 // happens.
-                if (CommonHelper.clearTestResultsForLoadTrace && FWAppObj.FWHost.HostState == HostState.NotRunning)
+                if (CommonHelper.clearTestResultsForLoadTrace && FWAppObj.FWHost.HostState == HostState.READY)
                 {
 
                     CommonHelper.TestResultSummary.AddTestResultsCount(passcount, failcount, incsocount, othercount, notExecutedCount);
@@ -331,7 +331,7 @@ namespace QiDataModelTPR
                             // While the host is running, the test currently executing is shown as
                             // RUNNING, so it is counted as "other" rather than by its stored
                             // result.
-                            if (FWAppObj.FWHost.HostState == HostState.Running)
+                            if (FWAppObj.FWHost.HostState == HostState.BUSY)
                             {
                                 if (CommonHelper.PresentExecuTestEnum == DetailsList[i].TestCaseEnum)
                                 {
@@ -450,7 +450,7 @@ namespace QiDataModelTPR
 
                 }
 
-                else if ((FWAppObj.FWHost.HostState == HostState.NotRunning) && !CommonHelper.isTestConfigExecution)
+                else if ((FWAppObj.FWHost.HostState == HostState.READY) && !CommonHelper.isTestConfigExecution)
                 {
                     if (CommonHelper.isTestConfigExecution)
                     {

@@ -184,7 +184,7 @@ namespace QiDataModelTPR
             {
                 SelectedSpecMode = "2.0.1";
             }
-            else if (QIHelper.CustomVer == CustomModeVersion.V_2_1_EPP)
+            else if (QIHelper.CustomVer == CustomModeVersion.V_2_1)
             {
                 SelectedSpecMode = "V_2_1";
             }

@@ -58,7 +58,7 @@ namespace QiDataModelTPR
             // Id is set before the increment is ever used, so this packet alone is numbered 0.
             qiPacketInfoModelObs.Id = packetId;
 
-            qiPacketInfoModelObs.SelectedPacketsPayLoadList = helperMethodsObj.UpdatePayloadData(MsgType.SignalStrengthPacket);
+            qiPacketInfoModelObs.SelectedPacketsPayLoadList = helperMethodsObj.UpdatePayloadData(MsgType.Signal_Strength);
 
             qiPacketInfoModelList_678.Add(qiPacketInfoModelObs);
 
@@ -81,7 +81,7 @@ namespace QiDataModelTPR
             identificationPacketModelObj.PacketStrength = "Identification Packet (0x71)";
 
             identificationPacketModelObj.SelectedPacketsPayLoadList =
-                helperMethodsObj.UpdatePayloadData(MsgType.IdentificationPacket);
+                helperMethodsObj.UpdatePayloadData(MsgType.Identification);
 
             qiPacketInfoModelList_678.Add(identificationPacketModelObj);
 
@@ -102,7 +102,7 @@ namespace QiDataModelTPR
             qiPacketInfoXidSentModelObj.PacketStrength = "XID (0x81)";
 
             qiPacketInfoXidSentModelObj.SelectedPacketsPayLoadList =
-                helperMethodsObj.UpdatePayloadData(MsgType.XIDPacket);
+                helperMethodsObj.UpdatePayloadData(MsgType.Extended_Identification);
 
 
             qiPacketInfoModelList_678.Add(qiPacketInfoXidSentModelObj);
@@ -122,7 +122,7 @@ namespace QiDataModelTPR
 
             configPacketPacketModelObj.PacketPhase = "ID/Config Phase";
             configPacketPacketModelObj.SelectedPacketsPayLoadList
-                = helperMethodsObj.UpdatePayloadData(MsgType.ConfigPacket, "128");
+                = helperMethodsObj.UpdatePayloadData(MsgType.Configuration, "128");
             configPacketPacketModelObj.PacketStrength = "Configuration (0x51)";
 
             // Id is assigned after the payload here, unlike the earlier packets. The order does
@@ -216,7 +216,7 @@ namespace QiDataModelTPR
 				mated_Q_Packet.PacketPhase = "Negotiation Phase";
                 mated_Q_Packet.PacketStrength = "Mated-Q Coefficents (0xA8)";
 				mated_Q_Packet.SelectedPacketsPayLoadList
-					= helperMethodsObj.UpdatePayloadData(MsgType.MatedQCoefficientsPacket, "128");
+					= helperMethodsObj.UpdatePayloadData(MsgType.Mated_Q_Coefficients, "128");
 
 				qiPacketInfoModelList_678.Add(mated_Q_Packet);
 
@@ -272,7 +272,7 @@ namespace QiDataModelTPR
 				modeSelectPacketObj.PacketPhase = "Negotiation Phase";
 				modeSelectPacketObj.PacketStrength = "Mode Select Request (0x13)";
 				modeSelectPacketObj.SelectedPacketsPayLoadList
-					= helperMethodsObj.UpdatePayloadData(MsgType.ModeSelectRequestPacket, "128");
+					= helperMethodsObj.UpdatePayloadData(MsgType.Mode_Select_Request, "128");
 
 				qiPacketInfoModelList_678.Add(modeSelectPacketObj);
 
@@ -380,7 +380,7 @@ namespace QiDataModelTPR
             qiPacketInfoModelObs.Id = packetId;
 
             qiPacketInfoModelObs.SelectedPacketsPayLoadList =
-                helperMethodsObj.UpdatePayloadData(MsgType.SignalStrengthPacket);
+                helperMethodsObj.UpdatePayloadData(MsgType.Signal_Strength);
 
             qiPacketInfoModelList_360.Add(qiPacketInfoModelObs);
 
@@ -401,7 +401,7 @@ namespace QiDataModelTPR
             identificationPacketModelObj.PacketStrength = "Identification Packet (0x71)";
 
             identificationPacketModelObj.SelectedPacketsPayLoadList =
-                helperMethodsObj.UpdatePayloadData(MsgType.IdentificationPacket);
+                helperMethodsObj.UpdatePayloadData(MsgType.Identification);
 
             qiPacketInfoModelList_360.Add(identificationPacketModelObj);
 
@@ -422,7 +422,7 @@ namespace QiDataModelTPR
             qiPacketInfoXidSentModelObj.PacketStrength = "XID (0x81)";
 
             qiPacketInfoXidSentModelObj.SelectedPacketsPayLoadList =
-                helperMethodsObj.UpdatePayloadData(MsgType.XIDPacket);
+                helperMethodsObj.UpdatePayloadData(MsgType.Extended_Identification);
 
 
             qiPacketInfoModelList_360.Add(qiPacketInfoXidSentModelObj);
@@ -442,7 +442,7 @@ namespace QiDataModelTPR
 
             configPacketPacketModelObj.PacketPhase = "ID/Config Phase";
             configPacketPacketModelObj.SelectedPacketsPayLoadList = 
-                helperMethodsObj.UpdatePayloadData(MsgType.ConfigPacket, "360");
+                helperMethodsObj.UpdatePayloadData(MsgType.Configuration, "360");
             configPacketPacketModelObj.PacketStrength = "Configuration (0x51)";
 
             configPacketPacketModelObj.Id = ++packetId;
@@ -505,7 +505,7 @@ namespace QiDataModelTPR
             ecapPacketModelObj.PacketPhase = "Negotiation Phase";
             ecapPacketModelObj.PacketStrength = "ECAP (0x84)";
             ecapPacketModelObj.SelectedPacketsPayLoadList = 
-                helperMethodsObj.UpdatePayloadData(MsgType.ECAPPacket);
+                helperMethodsObj.UpdatePayloadData(MsgType.Extended_Power_Receiver_Capabilities);
 
             qiPacketInfoModelList_360.Add(ecapPacketModelObj);
 
@@ -561,7 +561,7 @@ namespace QiDataModelTPR
 				mated_Q_Packet.PacketPhase = "Negotiation Phase";
 				mated_Q_Packet.PacketStrength = "Mated-Q Coefficents (0xA8)";
 				mated_Q_Packet.SelectedPacketsPayLoadList
-					= helperMethodsObj.UpdatePayloadData(MsgType.MatedQCoefficientsPacket, "360");
+					= helperMethodsObj.UpdatePayloadData(MsgType.Mated_Q_Coefficients, "360");
 
 				qiPacketInfoModelList_360.Add(mated_Q_Packet);
 
@@ -788,7 +788,7 @@ namespace QiDataModelTPR
 				modeSelectPacketObj.PacketPhase = "Negotiation Phase";
 				modeSelectPacketObj.PacketStrength = "Mode Select Request (0x13)";
 				modeSelectPacketObj.SelectedPacketsPayLoadList
-					= helperMethodsObj.UpdatePayloadData(MsgType.ModeSelectRequestPacket, "360");
+					= helperMethodsObj.UpdatePayloadData(MsgType.Mode_Select_Request, "360");
 
 				qiPacketInfoModelList_360.Add(modeSelectPacketObj);
 
@@ -931,7 +931,7 @@ namespace QiDataModelTPR
             tx360PowerPacketInfoModelObj.Id = ++packetId;
 
             tx360PowerPacketInfoModelObj.SelectedPacketsPayLoadList =
-                helperMethodsObj.UpdatePayloadData(MsgType.ExtendedControlErrorPacket);
+                helperMethodsObj.UpdatePayloadData(MsgType.Extended_Control_Error);
 
             qiPacketInfoModelList_360.Add(tx360PowerPacketInfoModelObj);
 

@@ -54,7 +54,7 @@ namespace QiDataModelTPR
             QiPacketInfoModel_ID.Id = 1;
             QiPacketInfoModel_ID.PacketPhase = "ID/Config Phase";
             QiPacketInfoModel_ID.PacketStrength = "Identification Packet (0x71)";
-            QiPacketInfoModel_ID.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.IdentificationPacket, "");
+            QiPacketInfoModel_ID.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.Identification, "");
             QiControllerInfoModel.ConfigPhase.Add(QiPacketInfoModel_ID);
 
             //XID
@@ -67,7 +67,7 @@ namespace QiDataModelTPR
             QiPacketInfoModel_XID.Id = 3;
             QiPacketInfoModel_XID.PacketPhase = "ID/Config Phase";
             QiPacketInfoModel_XID.PacketStrength = "XID (0x81)";
-            QiPacketInfoModel_XID.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.ExtendedIdentificationPacket, "");
+            QiPacketInfoModel_XID.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.Extended_Identification, "");
             QiControllerInfoModel.ConfigPhase.Add(QiPacketInfoModel_XID);
 
             QiPacketInfoModel QiPacketInfoModel_PC = new QiPacketInfoModel();
@@ -81,7 +81,7 @@ namespace QiDataModelTPR
             QiPacketInfoModel_PC.PacketStrength = "Power Control Hold Off (0x06)";
             // The 128 set passes "128" to the hold-off payload, but the 360 set passes an empty
             // string below. The frequency argument is what sets the two hold-off packets apart.
-            QiPacketInfoModel_PC.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.PowerControlHoldOff, "128");
+            QiPacketInfoModel_PC.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.Power_Control_Hold_off, "128");
             QiControllerInfoModel.ConfigPhase.Add(QiPacketInfoModel_PC);
 
             QiPacketInfoModel QiPacketInfoModel_Confg = new QiPacketInfoModel();
@@ -93,7 +93,7 @@ namespace QiDataModelTPR
             QiPacketInfoModel_Confg.PacketPhase = "ID/Config Phase";
             // The frequency string chosen here ("128") must match the entry this controller model
             // is attached to. The 360 set passes "360" to the same helper.
-            QiPacketInfoModel_Confg.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.ConfigurationPacket, "128");
+            QiPacketInfoModel_Confg.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.Configuration, "128");
             QiPacketInfoModel_Confg.PacketStrength = "Configuration (0x51)";
             QiPacketInfoModel_Confg.Id = 5;
             QiControllerInfoModel.ConfigPhase.Add(QiPacketInfoModel_Confg);
@@ -188,7 +188,7 @@ namespace QiDataModelTPR
             QiPacketInfoModel_ID.Id = 1;
             QiPacketInfoModel_ID.PacketPhase = "ID/Config Phase";
             QiPacketInfoModel_ID.PacketStrength = "Identification Packet (0x71)";
-            QiPacketInfoModel_ID.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.IdentificationPacket, "");
+            QiPacketInfoModel_ID.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.Identification, "");
             QiControllerInfoModel_360.ConfigPhase.Add(QiPacketInfoModel_ID);
 
             //XID
@@ -201,7 +201,7 @@ namespace QiDataModelTPR
             QiPacketInfoModel_XID.Id = 3;
             QiPacketInfoModel_XID.PacketPhase = "ID/Config Phase";
             QiPacketInfoModel_XID.PacketStrength = "XID (0x81)";
-            QiPacketInfoModel_XID.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.ExtendedIdentificationPacket, "");
+            QiPacketInfoModel_XID.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.Extended_Identification, "");
             QiControllerInfoModel_360.ConfigPhase.Add(QiPacketInfoModel_XID);
 
             QiPacketInfoModel_PC = new QiPacketInfoModel();
@@ -213,7 +213,7 @@ namespace QiDataModelTPR
             QiPacketInfoModel_PC.Id = 4;
             QiPacketInfoModel_PC.PacketPhase = "ID/Config Phase";
             QiPacketInfoModel_PC.PacketStrength = "Power Control Hold Off (0x06)";
-            QiPacketInfoModel_PC.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.PowerControlHoldOff, "");
+            QiPacketInfoModel_PC.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.Power_Control_Hold_off, "");
             QiControllerInfoModel_360.ConfigPhase.Add(QiPacketInfoModel_PC);         
 
             QiPacketInfoModel_Confg = new QiPacketInfoModel();
@@ -223,7 +223,7 @@ namespace QiDataModelTPR
             QiPacketInfoModel_Confg.T_Start = 15;
             QiPacketInfoModel_Confg.T_Wake = 40;
             QiPacketInfoModel_Confg.PacketPhase = "ID/Config Phase";
-            QiPacketInfoModel_Confg.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.ConfigurationPacket, "360");
+            QiPacketInfoModel_Confg.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.Configuration, "360");
             QiPacketInfoModel_Confg.PacketStrength = "Configuration (0x51)";
             QiPacketInfoModel_Confg.Id = 5;
             QiControllerInfoModel_360.ConfigPhase.Add(QiPacketInfoModel_Confg);
@@ -346,7 +346,7 @@ namespace QiDataModelTPR
             QiPacketInfoModel_XCE.PacketPhase = "Power Tx Phase";
             QiPacketInfoModel_XCE.PacketStrength = "XCE (0x19)";
             QiPacketInfoModel_XCE.Id = 16;
-            QiPacketInfoModel_XCE.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.ExtendedControlError, "");
+            QiPacketInfoModel_XCE.SelectedPacketsPayLoadList = helperMethods.UpdatePayloadData(MsgType.Extended_Control_Error, "");
             QiControllerInfoModel_360.PowerTxPhase.Add(QiPacketInfoModel_XCE);
 
             // The phase models are attached only after every packet has been added. The frequency
@@ -358,7 +358,7 @@ namespace QiDataModelTPR
             modelmpp.freqModels.Add(freqModelTpr_360);
             // The trigger is cleared only while the tester is connected. Building the default
             // model makes no tester call when the connection is down.
-            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Connected)
+            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.CONNECTED)
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, default(MsgType), false, GeneralRequest.GetRequest, SpecificRequest.ReportLocalFODThresholdTemperatures, 0, 0);            
 
             return modelmpp;
@@ -387,10 +387,10 @@ namespace QiDataModelTPR
             // Checking the connection before any state change keeps the host Stopped and the
             // previous results intact on failure, apart from the status window, which is cleared
             // above.
-            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Disconnected)
+            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.DISCONNECTED)
             {
                 FWAppObj.FWHost.ShowMessage("Tester failed to establish Communication!. please check ethernet connection and re-run again.", null, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true);
-                FWAppObj.FWHost.HostState = HostState.Stopped;
+                FWAppObj.FWHost.HostState = HostState.READY;
                 return;
             }
             #endregion
@@ -420,7 +420,7 @@ namespace QiDataModelTPR
             CommonHelper.GRLplot.ResetPlot(listOfMeasurementChannel);
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
 
-            FWAppObj.FWHost.HostState = HostState.Running;
+            FWAppObj.FWHost.HostState = HostState.BUSY;
             CommonHelper.TestResultSummary.AddTestResultsCount(0, 0, 0, 0, 0);
             if (FWAppObj.FWHost.AppMode == AppModule.PowerExerciser || FWAppObj.FWHost.AppMode == AppModule.CorrectionCoilCharacterization)
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
@@ -466,10 +466,10 @@ namespace QiDataModelTPR
             CommonHelper.PresentExecuTestEnum = ComplianceTestEnum.Exc_MPP__Normal_Mode;
 
             #region Trial_CommDisconnected
-            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Disconnected)
+            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.DISCONNECTED)
             {
                 FWAppObj.FWHost.ShowMessage("Tester failed to establish Communication!. please check ethernet connection and re-run again.", null, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true);
-                FWAppObj.FWHost.HostState = HostState.Stopped;
+                FWAppObj.FWHost.HostState = HostState.READY;
                 return;
             }
             #endregion
@@ -493,7 +493,7 @@ namespace QiDataModelTPR
             CommonHelper.GRLplot.ResetPlot(listOfMeasurementChannel);
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
 
-            FWAppObj.FWHost.HostState = HostState.Running;
+            FWAppObj.FWHost.HostState = HostState.BUSY;
             CommonHelper.TestResultSummary.AddTestResultsCount(0, 0, 0, 0, 0);
             if (FWAppObj.FWHost.AppMode == AppModule.PowerExerciser || FWAppObj.FWHost.AppMode == AppModule.CorrectionCoilCharacterization)
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
@@ -554,7 +554,7 @@ namespace QiDataModelTPR
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.LoadSignalCaptureFile(FWAppObj.FWHost.DirSignalPath + "QiSignalCapture.grltrace");
             if (QIHelper.Custom_load_PTphase)
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomLoadinPTphaseEventAfterdetachAttach(false, 0);
-            FWAppObj.FWHost.HostState = HostState.Stopped;
+            FWAppObj.FWHost.HostState = HostState.READY;
             if (FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.isAuthentication))
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.ControlFODtestCaseLoad(EloadMode.PowerMode);
             QIHelper.Is_EndNeg_Autoupdate_Enabled = false;
@@ -564,7 +564,7 @@ namespace QiDataModelTPR
             string jsonfilename = "";
             // Results are saved only while connected. Callers receive either a file name or the
             // fixed text "Tester communication was not established" and must tell the two apart.
-            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Connected)
+            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.CONNECTED)
             { 
                 ModuleHelperTPR.m_controllerHelper.UpdateDatatoFolder(out jsonfilename); 
             }
@@ -617,12 +617,12 @@ namespace QiDataModelTPR
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Stop_Service("QiSignalCapture");
             // The plot shows the capture that the stop saved, so a trace save writes it.
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.LoadSignalCaptureFile(FWAppObj.FWHost.DirSignalPath + "QiSignalCapture.grltrace");
-            FWAppObj.FWHost.HostState = HostState.Stopped;
+            FWAppObj.FWHost.HostState = HostState.READY;
             ResetExerciserConfigurations_MPP();
             ResetMPPTPRFlags();
             ModuleHelperTPR.m_controllerHelper.TestCaseSkip = true;
             string jsonfilename = "";
-            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Connected)
+            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.CONNECTED)
             {
                 ModuleHelperTPR.m_controllerHelper.UpdateDatatoFolder(out jsonfilename);
             }

@@ -178,8 +178,8 @@ namespace QiDataModelTPR
             {
                 // In MPP custom mode the values are only stored in QIHelper here, looked up by
                 // their Description attribute. Nothing is sent to the device in this branch.
-                MPP_Coil_Modulation mpp_coilMod_128kHz = modulator.CoilModulation.GetEnumBasedOnAttribute<MPP_Coil_Modulation>(TestCaseAttributes.Description);
-                MPP_Coil_Modulation mpp_coilMod_360kHz = modulator.CoilModulation_360.GetEnumBasedOnAttribute<MPP_Coil_Modulation>(TestCaseAttributes.Description);
+                MPP_Coil_Modulation mpp_coilMod_128kHz = modulator.CoilModulation.GetEnumBasedOnAttribute<MPP_Coil_Modulation>(TestCaseAttributes.TEST_DESCRIPTION);
+                MPP_Coil_Modulation mpp_coilMod_360kHz = modulator.CoilModulation_360.GetEnumBasedOnAttribute<MPP_Coil_Modulation>(TestCaseAttributes.TEST_DESCRIPTION);
                 LordeLix.QIHelper.Custom_128Khz_coilMod = mpp_coilMod_128kHz;
                 LordeLix.QIHelper.Custom_360Khz_coilMod = mpp_coilMod_360kHz;
                 LordeLix.QIHelper.Modulation128_360_Base = modulator.Modulation128_360_base;
@@ -232,7 +232,7 @@ namespace QiDataModelTPR
         }
         public void PutTuningCap(TunningCapData tuningCap_Data)
         {
-            TuningCaps_calib calib = tuningCap_Data.highLow.GetEnumBasedOnAttribute<TuningCaps_calib>(TestCaseAttributes.Description);
+            TuningCaps_calib calib = tuningCap_Data.highLow.GetEnumBasedOnAttribute<TuningCaps_calib>(TestCaseAttributes.TEST_DESCRIPTION);
             LordeLix.QIHelper.isTuningCapsEnabled = calib.GetEnumDescription(true);
             testerAPI.ObjTesterAPI.TuningCap_Calib(calib);
 

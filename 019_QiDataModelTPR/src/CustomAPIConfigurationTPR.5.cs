@@ -29,7 +29,7 @@ namespace QiDataModelTPR
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.Disable_Preamble_Checksum(true);
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.Disable_Preamble_Checksum(false);
                 if (QIHelper.IsPingenabled)
-                    testerAPI.ObjTesterAPI.ObjCommonAPILib.RestrictPacketfromFlow(false, MsgType.Ping_Packet);
+                    testerAPI.ObjTesterAPI.ObjCommonAPILib.RestrictPacketfromFlow(false, MsgType.Ping);
 
                 // Cleared on every run, then set again only if a received-power packet is found in
                 // the power-transfer phase.
@@ -128,7 +128,7 @@ namespace QiDataModelTPR
 
                     QiPacket qiPacket = new QiPacket(qiPacketInfo.NegotiationPhase[cnt].T_Start, (byte)PacketCnt, _msgType, (byte)qiPacketInfo.NegotiationPhase[cnt].Checksum_Value);
 
-                    qiPacket.Phase_Type = AppFrameWork.Phase_Type.NegotiationPhase;
+                    qiPacket.Phase_Type = AppFrameWork.Phase_Type.Negotiation_phase;
 
                     //assign slno index
                     qiPacket.packetInd = qiPacketInfo.NegotiationPhase[cnt].repetmsgindex;
@@ -240,7 +240,7 @@ namespace QiDataModelTPR
                         }
                         else
                         {
-                            qiPacket.Phase_Type = AppFrameWork.Phase_Type.PowerTransfer;
+                            qiPacket.Phase_Type = AppFrameWork.Phase_Type.Power_transfer_Phase;
 
                             //assign slno index
                             qiPacket.packetInd = qiPacketInfo.PowerTxPhase[cnt].repetmsgindex;
@@ -419,7 +419,7 @@ namespace QiDataModelTPR
                 if (NegPhaseList?.Count > 0)
                 {
                     testerAPI.ObjTesterAPI.ObjCommonAPILib.NegPhasePacketSeqConfiguration(NegPhaseList);
-                    AppFrameWork.StatusWindow.Status = "Sent : " + Phase_Type.NegotiationPhase + " Packets";
+                    AppFrameWork.StatusWindow.Status = "Sent : " + Phase_Type.Negotiation_phase + " Packets";
                 }
                 else
                 {
@@ -434,18 +434,18 @@ namespace QiDataModelTPR
                 if (PowerTxPhaseList?.Count > 0)
                 {
                     List<QiPacket> PT_pkt_list = objHelperMethods.Filter_PT_Pkts_List(PowerTxPhaseList);
-                    testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.PowerTransfer, PT_pkt_list);
-                    AppFrameWork.StatusWindow.Status = "Sent : " + Phase_Type.PowerTransfer + " Packets";
+                    testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.Power_transfer_Phase, PT_pkt_list);
+                    AppFrameWork.StatusWindow.Status = "Sent : " + Phase_Type.Power_transfer_Phase + " Packets";
                 }
                 else
-                    testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.PowerTransfer, new List<QiPacket>());
+                    testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.Power_transfer_Phase, new List<QiPacket>());
 
                 // With no packets in any phase, custom sequencing is turned off and ping packets
                 // are restricted from the flow again.
                 if (SelectPhaseList?.Count <= 0 && NegPhaseList?.Count <= 0 && PowerTxPhaseList?.Count <= 0)
                 {
                     testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(false, Phase_Type.SelectPhase);
-                    testerAPI.ObjTesterAPI.ObjCommonAPILib.RestrictPacketfromFlow(true, MsgType.Ping_Packet);
+                    testerAPI.ObjTesterAPI.ObjCommonAPILib.RestrictPacketfromFlow(true, MsgType.Ping);
                 }
                 // The detach makes the tester start over, so the new configuration takes effect
                 // from the ping phase.

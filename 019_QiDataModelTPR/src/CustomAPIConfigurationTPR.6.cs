@@ -79,9 +79,9 @@ namespace QiDataModelTPR
                         item = new QiPacket(qiPacketInfo.ConfigPhase[i].T_Wake, (byte)repetitionCount, ConfigPktHeader, (byte)qiPacketInfo.ConfigPhase[i].Checksum_Value, false, false);
                     else
                         item = new QiPacket(qiPacketInfo.ConfigPhase[i].T_Start, (byte)repetitionCount, ConfigPktHeader, (byte)qiPacketInfo.ConfigPhase[i].Checksum_Value, false, false);
-                    item.Phase_Type = Phase_Type.Configuration;
+                    item.Phase_Type = Phase_Type.Identification_And_Configuration_Phase;
                     item.packetInd = qiPacketInfo.ConfigPhase[i].repetmsgindex;
-                    QiPacketInfoModel AltitudePacket = qiPacketInfo.ConfigPhase.Find(x => (int)x.msgType == (int)AppFrameWork.MsgType.AltitudePacket);
+                    QiPacketInfoModel AltitudePacket = qiPacketInfo.ConfigPhase.Find(x => (int)x.msgType == (int)AppFrameWork.MsgType.Extended_Identification);
                     if (AltitudePacket != null)
                     {
                         QiPacketField PacketField = AltitudePacket.SelectedPacketsPayLoadList.Find(x => x.FieldEnumName == 2018);
@@ -133,7 +133,7 @@ namespace QiDataModelTPR
                     int repetitionCount = 0;
                     if (qiPacketInfo.NegotiationPhase[k].PacketCount > 0) repetitionCount = (int)qiPacketInfo.NegotiationPhase[k].PacketCount;
                     var eGP_notifyPkt = new QiPacket(qiPacketInfo.NegotiationPhase[k].T_Start, (byte)repetitionCount, NegPktHeader, (byte)qiPacketInfo.NegotiationPhase[k].Checksum_Value, false, false);
-                    eGP_notifyPkt.Phase_Type = Phase_Type.Negotiation;
+                    eGP_notifyPkt.Phase_Type = Phase_Type.Negotiation_phase;
                     eGP_notifyPkt.packetInd = qiPacketInfo.NegotiationPhase[k].repetmsgindex;
                     eGP_notifyPkt.IsRetryDisabled = qiPacketInfo.NegotiationPhase[k].disableRetry;
                     if (qiPacketInfo.NegotiationPhase[k].PreambleCount != 11)
@@ -182,7 +182,7 @@ namespace QiDataModelTPR
                             QiPacket PTPkt = new QiPacket(qiPacketInfo.PowerTxPhase[k].T_Start, (byte)repetitionCount, PTPktHeader, (byte)qiPacketInfo.PowerTxPhase[k].Checksum_Value, false, false);
                             // Negotiate-power-transmission and negotiate-restart entries are timed
                             // with T_Interval instead of T_Start.
-                            if (qiPacketInfo.PowerTxPhase[k].msgType == AppFrameWork.MsgType.NegotiatePowerTransmission || (int)qiPacketInfo.PowerTxPhase[k].msgType == (int)AppFrameWork.MsgType.NegotiateRestart)
+                            if (qiPacketInfo.PowerTxPhase[k].msgType == AppFrameWork.MsgType.NegotiatePowerTransmission || (int)qiPacketInfo.PowerTxPhase[k].msgType == (int)AppFrameWork.MsgType.Renegotiate)
                                 PTPkt = new QiPacket(qiPacketInfo.PowerTxPhase[k].T_Interval, (byte)repetitionCount, PTPktHeader, (byte)qiPacketInfo.PowerTxPhase[k].Checksum_Value, false, false);
                             if (qiPacketInfo.PowerTxPhase[k].msgType == AppFrameWork.MsgType.Rppingconfiguration || qiPacketInfo.PowerTxPhase[k].msgType == AppFrameWork.MsgType.CustomRpPackets)
                             {
@@ -342,15 +342,15 @@ namespace QiDataModelTPR
                 int frequency = Freq.Equals("128") ? 0 : 1;
                 if (configPhasePkts?.Count > 0)
                 {
-                    testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.Configuration, configPhasePkts, frequency);
-                    StatusWindow.Status = "Sent : " + Phase_Type.Configuration + " Packets";
+                    testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.Identification_And_Configuration_Phase, configPhasePkts, frequency);
+                    StatusWindow.Status = "Sent : " + Phase_Type.Identification_And_Configuration_Phase + " Packets";
                 }
 
                 if (negPhasePkts?.Count > 0)
                 {
 
                     testerAPI.ObjTesterAPI.ObjCommonAPILib.NegPhasePacketSeqConfiguration(negPhasePkts, Freq);
-                    StatusWindow.Status = "Sent : " + Phase_Type.Negotiation + " Packets";
+                    StatusWindow.Status = "Sent : " + Phase_Type.Negotiation_phase + " Packets";
 
                 }
                 else
@@ -414,7 +414,7 @@ namespace QiDataModelTPR
                 // empty list, so that a sequence from an earlier run does not stay on the tester.
                 if ((configPhasePkts?.Count <= 0) && (negPhasePkts?.Count <= 0) && (ptPhasePkts?.Count <= 0))
                 {
-                    testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.Configuration, new List<QiPacket>(), frequency);
+                    testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.Identification_And_Configuration_Phase, new List<QiPacket>(), frequency);
                 }
 
                 // The detach and the Vrect setup run only on the "360" call. They use the Vrect

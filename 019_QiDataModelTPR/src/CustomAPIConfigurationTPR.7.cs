@@ -49,7 +49,7 @@ namespace QiDataModelTPR
                     // from T_Recevied, and all other types from T_Start.
                     qiPacket = new QiPacket(qiPacketInfo.RunTime[m].T_Interval, (byte)pktcnt, send_strengthbyte, (byte)qiPacketInfo.RunTime[m].Checksum_Value);
                 }
-                else if (qiPacketInfo.RunTime[m].msgType == MsgType.MSG_SRQ || qiPacketInfo.RunTime[m].msgType == MsgType.MSG_SRQ_TPR_128kHz || qiPacketInfo.RunTime[m].msgType == MsgType.MSG_BRQ_CrossCheck_TPR)
+                else if (qiPacketInfo.RunTime[m].msgType == MsgType.Specific_Request || qiPacketInfo.RunTime[m].msgType == MsgType.MSG_SRQ_TPR_128kHz || qiPacketInfo.RunTime[m].msgType == MsgType.MSG_BRQ_CrossCheck_TPR)
                 {
                     qiPacket = new QiPacket(qiPacketInfo.RunTime[m].T_Recevied, (byte)pktcnt, send_strengthbyte, (byte)qiPacketInfo.RunTime[m].Checksum_Value);
                 }
@@ -272,7 +272,7 @@ namespace QiDataModelTPR
                 {
                     qiPacket = new QiPacket(qiPacketInfo.RunTime[m].T_Interval, (byte)pktcnt, send_strengthbyte, (byte)qiPacketInfo.RunTime[m].Checksum_Value);
                 }
-                else if (qiPacketInfo.RunTime[m].msgType == MsgType.MSG_SRQ || qiPacketInfo.RunTime[m].msgType == MsgType.MSG_SRQ_TPR ||qiPacketInfo.RunTime[m].msgType == MsgType.MSG_BRQ_CrossCheck_TPR)
+                else if (qiPacketInfo.RunTime[m].msgType == MsgType.Specific_Request || qiPacketInfo.RunTime[m].msgType == MsgType.MSG_SRQ_TPR ||qiPacketInfo.RunTime[m].msgType == MsgType.MSG_BRQ_CrossCheck_TPR)
                 {
                     qiPacket = new QiPacket(qiPacketInfo.RunTime[m].T_Recevied, (byte)pktcnt, send_strengthbyte, (byte)qiPacketInfo.RunTime[m].Checksum_Value);
                 }
@@ -460,7 +460,7 @@ namespace QiDataModelTPR
             {
                 qiPacket = new QiPacket(qiPacketInfo.T_Interval, (byte)pktcnt, send_strengthbyte, (byte)qiPacketInfo.Checksum_Value);
             }
-            else if (qiPacketInfo.msgType == MsgType.MSG_BRQ_CrossCheck_TPR ||  qiPacketInfo.msgType == MsgType.MSG_SRQ_TPR || qiPacketInfo.msgType == MsgType.MSG_SRQ_TPR_128kHz || qiPacketInfo.msgType == MsgType.MSG_SRQ)
+            else if (qiPacketInfo.msgType == MsgType.MSG_BRQ_CrossCheck_TPR ||  qiPacketInfo.msgType == MsgType.MSG_SRQ_TPR || qiPacketInfo.msgType == MsgType.MSG_SRQ_TPR_128kHz || qiPacketInfo.msgType == MsgType.Specific_Request)
             {
                 qiPacket = new QiPacket(qiPacketInfo.T_Recevied, (byte)pktcnt, send_strengthbyte, (byte)qiPacketInfo.Checksum_Value);
             }
@@ -638,12 +638,12 @@ namespace QiDataModelTPR
 
             // Both rectifier channels are requested in a single read. If the result is null or
             // empty, the model is returned with its defaults.
-            List<LSADC_DataRead> ReadChLSADC = QIengine.m_CommonAPIcontroller.ReadLSADCregisters(new List<MeasurementChannels> { MeasurementChannels.V_rect, MeasurementChannels.I_rect });
+            List<LSADC_DataRead> ReadChLSADC = QIengine.m_CommonAPIcontroller.ReadLSADCregisters(new List<MeasurementChannels> { MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current });
 
             if (ReadChLSADC?.Count > 0)
             {
-                LSADC_DataRead VoltageValue = ReadChLSADC.Find(x => x.m_Channel == MeasurementChannels.V_rect);
-                LSADC_DataRead CurrentValue = ReadChLSADC.Find(x => x.m_Channel == MeasurementChannels.I_rect);
+                LSADC_DataRead VoltageValue = ReadChLSADC.Find(x => x.m_Channel == MeasurementChannels.Rectified_Voltage);
+                LSADC_DataRead CurrentValue = ReadChLSADC.Find(x => x.m_Channel == MeasurementChannels.Rectified_Current);
 
                 if (VoltageValue != null)
                     rxCoilRectifiedReadingsModel.RectifiedVoltage = Math.Round(VoltageValue.dValue, 4);

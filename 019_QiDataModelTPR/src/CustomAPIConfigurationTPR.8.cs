@@ -299,7 +299,7 @@ namespace QiDataModelTPR
         {
             // The detach that follows makes the new digital-ping restriction take effect on the
             // next attach, rather than on the link already running.
-            testerAPI.ObjTesterAPI.ObjCommonAPILib.RestrictPacketfromFlow(enable.EnableDigitalPing, MsgType.SIG);
+            testerAPI.ObjTesterAPI.ObjCommonAPILib.RestrictPacketfromFlow(enable.EnableDigitalPing, MsgType.Signal_Strength);
             testerAPI.ObjTesterAPI.ObjCommonAPILib.SimulateDetach();
         }
 
@@ -328,8 +328,8 @@ namespace QiDataModelTPR
         public List<string> GetControllerSettings()
         {
             List<string> controllerSettings = new List<string>();
-            controllerSettings.Add(EnumHelper.GetEnumDescription(ControllerSettings.User, true));
-            controllerSettings.Add(EnumHelper.GetEnumDescription(ControllerSettings.Reset_Tester, true));
+            controllerSettings.Add(EnumHelper.GetEnumDescription(ControllerSettings.PowerCycleC3, true));
+            controllerSettings.Add(EnumHelper.GetEnumDescription(ControllerSettings.ResetFirmware, true));
             return controllerSettings;
         }
 
@@ -338,9 +338,9 @@ namespace QiDataModelTPR
             ControllerSettings controllerSetting = EnumHelper.GetEnumBasedOnAttribute<ControllerSettings>(SelectedControllerSetting, TestCaseAttributes.fullname);
             QIAPIEngine m_controllerAPI = QIAPIEngine.GetQIAPIEngine(false);
             // A setting string that matches neither option reads as the zero member, User.
-            if (controllerSetting == ControllerSettings.User)
-                m_controllerAPI.m_CommonAPIcontroller.SetControllerConfiguration(ControllerConfigEnum.Custom_2);
-            if (controllerSetting == ControllerSettings.Reset_Tester)
+            if (controllerSetting == ControllerSettings.PowerCycleC3)
+                m_controllerAPI.m_CommonAPIcontroller.SetControllerConfiguration(ControllerConfigEnum.FW_FPGA_FullReset);
+            if (controllerSetting == ControllerSettings.ResetFirmware)
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.System_Reset();
         }
 
@@ -356,11 +356,11 @@ namespace QiDataModelTPR
             {
                 listOfMeasurementChannel = new List<MeasurementChannels>();            
                 listOfMeasurementChannel.Add(MeasurementChannels.Receiver_Voltage);
-                listOfMeasurementChannel.Add(MeasurementChannels.Rectifier_Voltage);
+                listOfMeasurementChannel.Add(MeasurementChannels.Rectified_Voltage);
             }           
             CommonHelper.GRLplot.ResetPlot(listOfMeasurementChannel);
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
-            FWAppObj.FWHost.HostState = HostState.In_Test;
+            FWAppObj.FWHost.HostState = HostState.BUSY;
             CommonHelper.TestResultSummary.AddTestResultsCount(0, 0, 0, 0, 0);
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Start_Service("QiSignalCapture", listOfMeasurementChannel, false, 223);
         }
@@ -476,7 +476,7 @@ namespace QiDataModelTPR
                 {
                     if (SelectedSetting[0] == "GRQ")
                     {
-                        QIHelper.TriggerMsgType = MsgType.GRQ;                        
+                        QIHelper.TriggerMsgType = MsgType.General_Request;                        
                         GeneralRequest PacketTriggerGRQType = GeneralRequest.None;
                         // If the name does not parse, TryParse sets the out value to the enum
                         // default, and that default is what gets sent to the trigger.
@@ -485,7 +485,7 @@ namespace QiDataModelTPR
                     }
                     else if (SelectedSetting[0] == "SRQ")
                     {
-                        QIHelper.TriggerMsgType = MsgType.SRQ;
+                        QIHelper.TriggerMsgType = MsgType.Specific_Request;
                         SpecificRequest PacketTriggerSRQType = SpecificRequest.None;
                         // "RPP" is a short label offered by GetTriggerMsg rather than an enum
                         // name, so it is mapped by hand; parsing it as a SpecificRequest name
@@ -511,17 +511,17 @@ namespace QiDataModelTPR
             // The first two entries are matched as literal strings in TriggerMsg, so renaming them
             // here means changing the comparisons there too.
             List<string> PacketTriggers = new List<string> { "Instant Trigger", "Clear Trigger" };
-            PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.SIG, true).ToString());
+            PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.Signal_Strength, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.EXT, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.GRQRP, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.PTCSO, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.PRE, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.VAL, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.DAT, true).ToString());
-            PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.GRQ, true).ToString());
+            PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.General_Request, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.TXID, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.RXID, true).ToString());
-            PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.SRQ, true).ToString());
+            PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.Specific_Request, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.NAK, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.SRQRP, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.PWC, true).ToString());
@@ -531,7 +531,7 @@ namespace QiDataModelTPR
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.USERMESSAGE, true).ToString());            
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.SSERR, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.PIN, true).ToString());
-            PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.PWR, true).ToString());
+            PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.Power, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.CHK, true).ToString());            
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.HIUVCTRL, true).ToString());
             PacketTriggers.Add(EnumHelper.GetEnumDescription(MsgType.ILIM, true).ToString());

@@ -37,7 +37,7 @@ namespace QiDataModelTPR
             list.Add(EnumHelper.GetEnumDescription(MsgType.AFP_Start, true).ToString());
             list.Add(EnumHelper.GetEnumDescription(MsgType.AFP_Count, true).ToString());
             list.Add(EnumHelper.GetEnumDescription(MsgType.AFP_Stop, true).ToString());
-            list.Add(EnumHelper.GetEnumDescription(MsgType.Renegotiation, true).ToString());
+            list.Add(EnumHelper.GetEnumDescription(MsgType.Renegotiate, true).ToString());
             list.Add(EnumHelper.GetEnumDescription(MsgType.Renegotiation_Start, true).ToString());
             list.Add(EnumHelper.GetEnumDescription(MsgType.Renegotiation_Stop, true).ToString());
             list.Add("SRQ/" + SpecificRequestField_MPP.SRQFodStarted.ToString());
@@ -100,7 +100,7 @@ namespace QiDataModelTPR
             // The tester is switched to CTS mode before any test case runs, even when the name
             // matches no case for the current version.
             testerAPI.ObjTesterAPI.ObjCommonAPILib.SetTester_CTS_Mode();   //QCRD-174457
-            if (QIHelper.CustomVer == CustomModeVersion.Ver1_2_4)
+            if (QIHelper.CustomVer == CustomModeVersion.V_1_2_4)
             {
                 // The 1.2.4 names are dispatched only under 1.2.4, and every other version uses
                 // the 6.x/8.x set. A name from the wrong set does nothing after the mode switch.
@@ -155,7 +155,7 @@ namespace QiDataModelTPR
             // Only 1.3 and 1.3.3 list the 6.x/8.x cases. Every other version, including 2.x and
             // MPP, gets the 1.2.4 list, whereas PutSelectedControllerSettingsTestCase dispatches
             // only 1.2.4 to those cases.
-            if (QIHelper.CustomVer == CustomModeVersion.Ver1_3 || QIHelper.CustomVer == CustomModeVersion.Ver1_3_3_LongQual)
+            if (QIHelper.CustomVer == CustomModeVersion.V_1_3 || QIHelper.CustomVer == CustomModeVersion.V_1_3_3)
                 list = new List<string>() { "TC_6_2_18", "TC_6_2_19", "TC_6_2_20", "TC_6_2_21(1)", "TC_6_2_21(2)", "TC_6_2_22", "TC_6_2_23", "TC_6_2_24", "TC_8_4_17" };
             return list;
         }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR
                     // Runs SetDefaultCustomModeState for every version except MPP_PTx, and also
                     // for MPE_PRx. The second clause inside the negation is always true when
                     // CustomVer is MPP_PTx, so only the first comparison matters there.
-                    if (!(QIHelper.CustomVer == CustomModeVersion.MPP_PTx &&
+                    if (!(QIHelper.CustomVer == CustomModeVersion.MPP &&
                     QIHelper.CustomVer != CustomModeVersion.MPP_PRx) ||
                     QIHelper.CustomVer == CustomModeVersion.MPE_PRx)
                         testerAPI.ObjTesterAPI.ObjCommonAPILib.SetDefaultCustomModeState();
@@ -225,7 +225,7 @@ namespace QiDataModelTPR
                         double.TryParse(phaseSettingVal.CalibrationPhaseSetting.ConfigureCeTimer, out calibphaseCEVal);
                         bool CEenabled = false;
                         //for version 1.2.4, UserTimeout values are different from others
-                        if (QIHelper.CustomVer == CustomModeVersion.Ver1_2_4) CEenabled = phaseSettingVal.CalibrationPhaseSetting.ConfigureCeTimer != "100";
+                        if (QIHelper.CustomVer == CustomModeVersion.V_1_2_4) CEenabled = phaseSettingVal.CalibrationPhaseSetting.ConfigureCeTimer != "100";
                         else CEenabled = phaseSettingVal.CalibrationPhaseSetting.ConfigureCeTimer != "150";
                         // Same string comparison against the defaults "500" and "2000". Both flags
                         // are passed through so the tester overrides only the RP timers that
@@ -359,7 +359,7 @@ namespace QiDataModelTPR
                         {
                             //to make the range mode of Rp offset by default to 20mw since 3.1.0
 
-                            if (QIHelper.CustomVer == CustomModeVersion.Ver1_2_4 && QIHelper.SelectedcoilTypeinFW == CoilType.Spacer_BSUT_Coil_RxBSUT_Coil_Vendor2_NonFOD_d_sense) { phaseSettingVal.PowerTransferPhaseSetting.ReceivedPowerOffset1 = phaseSettingVal.PowerTransferPhaseSetting.ReceivedPowerOffset; phaseSettingVal.PowerTransferPhaseSetting.ReceivedPowerOffset2 = phaseSettingVal.PowerTransferPhaseSetting.ReceivedPowerOffset; }
+                            if (QIHelper.CustomVer == CustomModeVersion.V_1_2_4 && QIHelper.SelectedcoilTypeinFW == CoilType.Spacer_BSUT_Coil_RxBSUT_Coil_Vendor2_NonFOD_d_sense) { phaseSettingVal.PowerTransferPhaseSetting.ReceivedPowerOffset1 = phaseSettingVal.PowerTransferPhaseSetting.ReceivedPowerOffset; phaseSettingVal.PowerTransferPhaseSetting.ReceivedPowerOffset2 = phaseSettingVal.PowerTransferPhaseSetting.ReceivedPowerOffset; }
                             // Convert.ToInt32 throws on a non-numeric offset string and treats
                             // null as 0.
                             testerAPI.ObjTesterAPI.ObjCommonAPILib.rPMultiRangeOffset(true, new List<int>() { Convert.ToInt32(phaseSettingVal.PowerTransferPhaseSetting.ReceivedPowerOffset), Convert.ToInt32(phaseSettingVal.PowerTransferPhaseSetting.ReceivedPowerOffset1), Convert.ToInt32(phaseSettingVal.PowerTransferPhaseSetting.ReceivedPowerOffset2) }, new List<double>() { 0, 0, 0 });
@@ -389,7 +389,7 @@ namespace QiDataModelTPR
             helpe.GetDefault_Light_Full_LoadValues(QIHelper.SelectedcoilTypeinFW, out defaultLightloadValue, out defaultFullloadValue);
             phaseSettingValues.CalibrationPhaseSetting.LightLoad = defaultLightloadValue;
             phaseSettingValues.CalibrationPhaseSetting.FullLoad = defaultFullloadValue;
-            if (QIHelper.CustomVer == CustomModeVersion.Ver1_2_4) phaseSettingValues.CalibrationPhaseSetting.ConfigureCeTimer = "100";
+            if (QIHelper.CustomVer == CustomModeVersion.V_1_2_4) phaseSettingValues.CalibrationPhaseSetting.ConfigureCeTimer = "100";
             else phaseSettingValues.CalibrationPhaseSetting.ConfigureCeTimer = "150";
             
             phaseSettingValues.CalibrationPhaseSetting.ConfigureRpMode1Timer = "500";
@@ -475,20 +475,20 @@ namespace QiDataModelTPR
         {
             // An unrecognised SpecMode leaves CustomVer and DecodedAppmode unchanged, yet still
             // reaches the version push below. Only 2.3.1 also sends Spec_Version straight away.
-            if (SpecMode == "1.3") { QIHelper.CustomVer = CustomModeVersion.Ver1_3; DecodeHelper.DecodedAppmode = QIAppMode.V_1_3; }  //QCRD-174457-3.1.1
-            else if (SpecMode == "1.2.4") { QIHelper.CustomVer = CustomModeVersion.Ver1_2_4; DecodeHelper.DecodedAppmode = QIAppMode.V_1_2_4; }
-            else if (SpecMode == "1.3.3") { QIHelper.CustomVer = CustomModeVersion.Ver1_3_3_LongQual; DecodeHelper.DecodedAppmode = QIAppMode.V_1_3_3; }
-            else if (SpecMode == "2.0.0") { QIHelper.CustomVer = CustomModeVersion.Ver2_0_0; DecodeHelper.DecodedAppmode = QIAppMode.V_2_0_0; }
-            else if (SpecMode == "2.0.1") { QIHelper.CustomVer = CustomModeVersion.Ver2_0_1; DecodeHelper.DecodedAppmode = QIAppMode.V_2_0_1; }
-            else if (SpecMode == "2.1") { QIHelper.CustomVer = CustomModeVersion.Ver2_1; DecodeHelper.DecodedAppmode = QIAppMode.V_2_1; }
-            else if (SpecMode == "MPP") { QIHelper.CustomVer = CustomModeVersion.MPP_PTx; DecodeHelper.DecodedAppmode = QIAppMode.MPP; }
-            else if (SpecMode == "Technology Development") { QIHelper.CustomVer = CustomModeVersion.MPE_PTx; DecodeHelper.DecodedAppmode = QIAppMode.Technology_Development; }
-            else if (SpecMode == "2.3.1") { QIHelper.CustomVer = CustomModeVersion.Ver2_3_1; DecodeHelper.DecodedAppmode = QIAppMode.V_2_3_1; testerAPI.ObjTesterAPI.ObjCommonAPILib.Spec_Version(QIAppMode.V_2_3_1,false); }
+            if (SpecMode == "1.3") { QIHelper.CustomVer = CustomModeVersion.V_1_3; DecodeHelper.DecodedAppmode = QIAppMode.V_1_3; }  //QCRD-174457-3.1.1
+            else if (SpecMode == "1.2.4") { QIHelper.CustomVer = CustomModeVersion.V_1_2_4; DecodeHelper.DecodedAppmode = QIAppMode.V_1_2_4; }
+            else if (SpecMode == "1.3.3") { QIHelper.CustomVer = CustomModeVersion.V_1_3_3; DecodeHelper.DecodedAppmode = QIAppMode.V_1_3_3; }
+            else if (SpecMode == "2.0.0") { QIHelper.CustomVer = CustomModeVersion.V_2_0_0; DecodeHelper.DecodedAppmode = QIAppMode.V_2_0_0; }
+            else if (SpecMode == "2.0.1") { QIHelper.CustomVer = CustomModeVersion.V_2_0_1; DecodeHelper.DecodedAppmode = QIAppMode.V_2_0_1; }
+            else if (SpecMode == "2.1") { QIHelper.CustomVer = CustomModeVersion.V_2_1; DecodeHelper.DecodedAppmode = QIAppMode.V_2_1; }
+            else if (SpecMode == "MPP") { QIHelper.CustomVer = CustomModeVersion.MPP; DecodeHelper.DecodedAppmode = QIAppMode.MPP; }
+            else if (SpecMode == "Technology Development") { QIHelper.CustomVer = CustomModeVersion.Technology_Development; DecodeHelper.DecodedAppmode = QIAppMode.Technology_Development; }
+            else if (SpecMode == "2.3.1") { QIHelper.CustomVer = CustomModeVersion.V_2_3_1; DecodeHelper.DecodedAppmode = QIAppMode.V_2_3_1; testerAPI.ObjTesterAPI.ObjCommonAPILib.Spec_Version(QIAppMode.V_2_3_1,false); }
             // The version is pushed only when there is no Ethernet connection, and never for the
             // MPP/MPE PRx or MPP_PTx versions.
             if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.NoConnection)
             {
-                if (!(QIHelper.CustomVer == CustomModeVersion.MPP_PTx || QIHelper.CustomVer == CustomModeVersion.MPP_PRx || QIHelper.CustomVer == CustomModeVersion.MPE_PRx))//Tc No need to call webapi if MPP -v3.0.0
+                if (!(QIHelper.CustomVer == CustomModeVersion.MPP || QIHelper.CustomVer == CustomModeVersion.MPP_PRx || QIHelper.CustomVer == CustomModeVersion.MPE_PRx))//Tc No need to call webapi if MPP -v3.0.0
                     testerAPI.ObjTesterAPI.ObjCommonAPILib.SetCustomModeVersion(QIHelper.CustomVer);
             }
         }
@@ -506,7 +506,7 @@ namespace QiDataModelTPR
                 SetQIHelperAndDecodeHelper(qiAppMode, customModeVersion);
                 if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.NoConnection)
                 {
-                    if (!(QIHelper.CustomVer == CustomModeVersion.MPP_PTx || QIHelper.CustomVer == CustomModeVersion.MPP_PRx || QIHelper.CustomVer == CustomModeVersion.MPE_PRx))//Tc No need to call webapi if MPP -v3.0.0
+                    if (!(QIHelper.CustomVer == CustomModeVersion.MPP || QIHelper.CustomVer == CustomModeVersion.MPP_PRx || QIHelper.CustomVer == CustomModeVersion.MPE_PRx))//Tc No need to call webapi if MPP -v3.0.0
                         testerAPI.ObjTesterAPI.ObjCommonAPILib.SetCustomModeVersion(QIHelper.CustomVer);
                 }
                 // A powerProfile that is not a DutProfile name results in Unknown instead of an

@@ -68,7 +68,7 @@ namespace QiDataModelTPR
             objIdconfPkt.PacketPhase = "ID/Config Phase";
             objIdconfPkt.PacketStrength = "Signal Strength (0x01)";
             objIdconfPkt.Id = 0;
-            objIdconfPkt.SelectedPacketsPayLoadList = objhelper.UpdatePayloadData(AppFrameWork.MsgType.SignalStrength, "", null);
+            objIdconfPkt.SelectedPacketsPayLoadList = objhelper.UpdatePayloadData(AppFrameWork.MsgType.Signal_Strength, "", null);
             objQIPacketInfoModels.Add(objIdconfPkt);
             m_ConfigPhaseInfo.ConfigPhase.Add(objIdconfPkt);
             //--------
@@ -81,7 +81,7 @@ namespace QiDataModelTPR
             objIDPkt.Id = 1;
             objIDPkt.PacketPhase = "ID/Config Phase";
             objIDPkt.PacketStrength = "Identification Packet (0x71)";
-            objIDPkt.SelectedPacketsPayLoadList = objhelper.UpdatePayloadData(AppFrameWork.MsgType.ID, "", null);
+            objIDPkt.SelectedPacketsPayLoadList = objhelper.UpdatePayloadData(AppFrameWork.MsgType.Identification, "", null);
             objQIPacketInfoModels.Add(objIDPkt);
             m_ConfigPhaseInfo.ConfigPhase.Add(objIDPkt);
 
@@ -93,7 +93,7 @@ namespace QiDataModelTPR
             objCfgPkt.T_Wake = 40;
             objCfgPkt.Id = 2;
             objCfgPkt.PacketPhase = "ID/Config Phase";
-            objCfgPkt.SelectedPacketsPayLoadList = objhelper.UpdatePayloadData(AppFrameWork.MsgType.Config, "", null);
+            objCfgPkt.SelectedPacketsPayLoadList = objhelper.UpdatePayloadData(AppFrameWork.MsgType.Configuration, "", null);
             objCfgPkt.PacketStrength = "Configuration (0x51)";
             objQIPacketInfoModels.Add(objCfgPkt);
             m_ConfigPhaseInfo.ConfigPhase.Add(objCfgPkt);
@@ -118,7 +118,7 @@ namespace QiDataModelTPR
                     objFODstatPkt0.PreambleCount = 11;
                     // Unlike the ID/Config packets, negotiation packets set msgType and a response
                     // timeout of 15 and carry no T_Wake.
-                    objFODstatPkt0.msgType = AppFrameWork.MsgType.FODStatus;
+                    objFODstatPkt0.msgType = AppFrameWork.MsgType.FOD_Status;
                     objFODstatPkt0.repetmsgindex = 0;
                     objFODstatPkt0.T_Start = 15;
                     objFODstatPkt0.T_Silent = 9.5;
@@ -165,7 +165,7 @@ namespace QiDataModelTPR
 
                     QiPacketInfoModel objSRQPkt0 = new QiPacketInfoModel();
                     objSRQPkt0.PreambleCount = 11;
-                    objSRQPkt0.msgType = AppFrameWork.MsgType.SpecificRequest;
+                    objSRQPkt0.msgType = AppFrameWork.MsgType.Specific_Request;
                     objSRQPkt0.repetmsgindex = 0;
                     objSRQPkt0.T_Start = 15;
                     objSRQPkt0.T_Silent = 9.5;
@@ -181,7 +181,7 @@ namespace QiDataModelTPR
 
                     QiPacketInfoModel objSRQPkt = new QiPacketInfoModel();
                     objSRQPkt.PreambleCount = 11;
-                    objSRQPkt.msgType = AppFrameWork.MsgType.SpecificRequest;
+                    objSRQPkt.msgType = AppFrameWork.MsgType.Specific_Request;
                     objSRQPkt.repetmsgindex = 0;
                     objSRQPkt.T_Start = 15;
                     objSRQPkt.T_Silent = 9.5;
@@ -195,7 +195,7 @@ namespace QiDataModelTPR
 
                     QiPacketInfoModel objSRQPkt1 = new QiPacketInfoModel();
                     objSRQPkt1.PreambleCount = 11;
-                    objSRQPkt1.msgType = AppFrameWork.MsgType.SpecificRequest;
+                    objSRQPkt1.msgType = AppFrameWork.MsgType.Specific_Request;
                     objSRQPkt1.repetmsgindex = 0;
                     objSRQPkt1.T_Start = 15;
                     objSRQPkt1.T_Silent = 9.5;
@@ -211,7 +211,7 @@ namespace QiDataModelTPR
 
                     QiPacketInfoModel objSRQPkt2 = new QiPacketInfoModel();
                     objSRQPkt2.PreambleCount = 11;
-                    objSRQPkt2.msgType = AppFrameWork.MsgType.SpecificRequest;
+                    objSRQPkt2.msgType = AppFrameWork.MsgType.Specific_Request;
                     objSRQPkt2.repetmsgindex = 0;
                     objSRQPkt2.T_Start = 15;
                     objSRQPkt2.T_Silent = 9.5;
@@ -292,7 +292,7 @@ namespace QiDataModelTPR
 
                     QiPacketInfoModel objFODstatPkt0 = new QiPacketInfoModel();
                     objFODstatPkt0.PreambleCount = 11;
-                    objFODstatPkt0.msgType = AppFrameWork.MsgType.FODStatus;
+                    objFODstatPkt0.msgType = AppFrameWork.MsgType.FOD_Status;
                     objFODstatPkt0.repetmsgindex = 0;
                     objFODstatPkt0.T_Start = 15;
                     objFODstatPkt0.T_Silent = 9.5;
@@ -307,7 +307,7 @@ namespace QiDataModelTPR
 
                     QiPacketInfoModel objFODstatPkt1 = new QiPacketInfoModel();
                     objFODstatPkt1.PreambleCount = 11;
-                    objFODstatPkt1.msgType = AppFrameWork.MsgType.FODStatus;
+                    objFODstatPkt1.msgType = AppFrameWork.MsgType.FOD_Status;
                     objFODstatPkt1.repetmsgindex = 0;
                     objFODstatPkt1.T_Start = 15;
                     objFODstatPkt1.T_Silent = 9.5;
@@ -323,7 +323,7 @@ namespace QiDataModelTPR
                     //-------------
                     QiPacketInfoModel objSRQPkt = new QiPacketInfoModel();
                     objSRQPkt.PreambleCount = 11;
-                    objSRQPkt.msgType = AppFrameWork.MsgType.SpecificRequest;
+                    objSRQPkt.msgType = AppFrameWork.MsgType.Specific_Request;
                     objSRQPkt.repetmsgindex = 0;
                     objSRQPkt.T_Start = 15;
                     objSRQPkt.T_Silent = 9.5;
@@ -354,7 +354,7 @@ namespace QiDataModelTPR
 
                     QiPacketInfoModel objSRQPkt1 = new QiPacketInfoModel();
                     objSRQPkt1.PreambleCount = 11;
-                    objSRQPkt1.msgType = AppFrameWork.MsgType.SpecificRequest;
+                    objSRQPkt1.msgType = AppFrameWork.MsgType.Specific_Request;
                     objSRQPkt1.repetmsgindex = 0;
                     objSRQPkt1.T_Start = 15;
                     objSRQPkt1.T_Silent = 9.5;
@@ -370,7 +370,7 @@ namespace QiDataModelTPR
                     //--- SRQ PrTx 3.0
                     QiPacketInfoModel objSRQPkt2 = new QiPacketInfoModel();
                     objSRQPkt2.PreambleCount = 11;
-                    objSRQPkt2.msgType = AppFrameWork.MsgType.SpecificRequest;
+                    objSRQPkt2.msgType = AppFrameWork.MsgType.Specific_Request;
                     objSRQPkt2.repetmsgindex = 0;
                     objSRQPkt2.T_Start = 15;
                     objSRQPkt2.T_Silent = 9.5;
@@ -384,7 +384,7 @@ namespace QiDataModelTPR
                     //---------- SRQ Primary cell cal pkt
                     QiPacketInfoModel objSRQPkt3 = new QiPacketInfoModel();
                     objSRQPkt3.PreambleCount = 11;
-                    objSRQPkt3.msgType = AppFrameWork.MsgType.SpecificRequest;
+                    objSRQPkt3.msgType = AppFrameWork.MsgType.Specific_Request;
                     objSRQPkt3.repetmsgindex = 0;
                     objSRQPkt3.T_Start = 15;
                     objSRQPkt3.T_Silent = 9.5;
@@ -486,7 +486,7 @@ namespace QiDataModelTPR
                 objPTCPkt.Id = 3;
             // The power-transfer phase always ends with one Control Error packet, whatever version
             // or coil is selected.
-            objPTCPkt.SelectedPacketsPayLoadList = objhelper.UpdatePayloadData(MsgType.ControlError, "", null);
+            objPTCPkt.SelectedPacketsPayLoadList = objhelper.UpdatePayloadData(MsgType.Control_Error, "", null);
             objQIPacketInfoModels.Add(objPTCPkt);
             m_ConfigPhaseInfo.PowerTxPhase.Add(objPTCPkt);
 
@@ -496,8 +496,8 @@ namespace QiDataModelTPR
             ModuleHelperTPR.m_controllerHelper.ConfigQIpackets= m_ConfigPhaseInfo;
             // The scope trigger is reset to no message type only when Ethernet is disconnected.
             // With a connection, the existing trigger setup is left untouched.
-            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Disconnected)
-                this.testerAPI.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Null, false, GeneralRequest.Empty, SpecificRequest.Empty,0,(byte)0x00);
+            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.DISCONNECTED)
+                this.testerAPI.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Power_Transmitter_Data_Not_Available, false, GeneralRequest.Empty, SpecificRequest.Empty,0,(byte)0x00);
 
             return objQIPacketInfoModels;
         }

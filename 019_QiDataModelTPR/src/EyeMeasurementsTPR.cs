@@ -261,7 +261,7 @@ namespace QiDataModelTPR
                 int j = 0;
                 // If the lane opens on a falling edge, that edge is skipped so that pairing starts
                 // on a rising edge. First() throws when there are no edges.
-                if (QISignal.m_EdgeArray.First().Type == AppFrameWork.EdgeType.Falling)
+                if (QISignal.m_EdgeArray.First().Type == AppFrameWork.EdgeType.FALLING)
                     j = 1;
                 for (int i = j; i < QISignal.m_EdgeArray.Count - 1; i++)
                 {

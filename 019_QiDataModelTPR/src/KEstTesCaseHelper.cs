@@ -38,7 +38,7 @@ namespace QiDataModelTPR
                     // after that phase.
                     if (isHPM)
                     {
-                        QIPhaseControl GetQiPhase = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.NEGOTIATION_360000kHz, 0);
+                        QIPhaseControl GetQiPhase = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.NEGOTIATION_360000kHz, 0);
                         if (GetQiPhase == null)
                         {
                             this.ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.Troubleshoot, "TPR unable to find 360kHz power transfer phase sequence");
@@ -48,7 +48,7 @@ namespace QiDataModelTPR
                     }
                     // The phase found here supplies the packets searched for the Estimated K
                     // request; if it is null the test stops at Troubleshoot.
-                    QIPhaseControl GetK_PTx_Emd128 = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, neg128phaseCounter, 0, MsgType.PRP, 0);
+                    QIPhaseControl GetK_PTx_Emd128 = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, neg128phaseCounter, 0, MsgType.PRP, 0);
                     QIMsg getrequestMsg = null;
                     QIMsg getresponse = null;
                     QIMsg EstimatedK = null;
@@ -100,7 +100,7 @@ namespace QiDataModelTPR
                 {
                     // FindLast picks the latest Power Modes Capabilities request in the whole
                     // capture, not only in the negotiation phase.
-                    QIMsg GetRequestPwrModeCap = QiPktData.qIMsgs.FindLast(s => s.msgType == MsgType.PRP && s.iMsgElements.GetMsgElement(MsgDecodedEnum.REQ_PKT_SUBCODE).ParamValue == (double)GetRequestParam.POWER_CAP);
+                    QIMsg GetRequestPwrModeCap = QiPktData.qIMsgs.FindLast(s => s.msgType == MsgType.PRP && s.iMsgElements.GetMsgElement(MsgDecodedEnum.REQ_PKT_SUBCODE).ParamValue == (double)GetRequestParam.MODECAP);
                     if (GetRequestPwrModeCap == null)
                     {
                             itest.UpdateTestResult(TestResult.Troubleshoot);
@@ -145,7 +145,7 @@ namespace QiDataModelTPR
             {
                 // Find returns the first Estimated K request in the list, or null if there is
                 // none.
-                GetrequestEsimatedK = neg128_qIMsgs.Find(s => s.msgType == MsgType.PRP && s.iMsgElements.GetMsgElement(MsgDecodedEnum.REQ_PKT_SUBCODE).ParamValue == (double)GetRequestParam.ESTIMATED_K);
+                GetrequestEsimatedK = neg128_qIMsgs.Find(s => s.msgType == MsgType.PRP && s.iMsgElements.GetMsgElement(MsgDecodedEnum.REQ_PKT_SUBCODE).ParamValue == (double)GetRequestParam.KEST);
                 return GetrequestEsimatedK;
             }
 
@@ -153,7 +153,7 @@ namespace QiDataModelTPR
             {
                 // Looks for a later Estimated K request, searching from the first request's
                 // message index.
-                _2ndGetEstimatedK = this.ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(neg128_qIMsgs, MsgType.PRP, MsgDecodedEnum.REQ_PKT_SUBCODE, (double)GetRequestParam.ESTIMATED_K, GetrequestEsimatedK.iMsgInd);
+                _2ndGetEstimatedK = this.ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(neg128_qIMsgs, MsgType.PRP, MsgDecodedEnum.REQ_PKT_SUBCODE, (double)GetRequestParam.KEST, GetrequestEsimatedK.iMsgInd);
                 return _2ndGetEstimatedK;
             }
 
@@ -171,7 +171,7 @@ namespace QiDataModelTPR
             public void VerifyKest_Err(QITestResult itest1, QIMsg EstimatedK, double Ki_actual, List<Measurement> m_MeasurementObj = null)
             {
                 // The reply must itself be an Estimated K packet; any other reply type is a Fail.
-                if (EstimatedK.msgType == MsgType.ESTIMATED_K)
+                if (EstimatedK.msgType == MsgType.Estimated_K)
                 {
                     double Kest_err = 0;
                     double KestValue = EstimatedK.iMsgElements.GetMsgElement(MsgDecodedEnum.COEFFICIENT_EST_x3fffff).DecodedVal;
@@ -191,7 +191,7 @@ namespace QiDataModelTPR
                         $"Calculated Kest(Err) = |k - Kest| / k is {Kest_err}. Limit [< 0.06]");
                     // The error is stored as a dimensionless measurement keyed by the reply's
                     // start time.
-                    m_MeasurementObj?.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.k_est_Err, EstimatedK.dStartTime.ToString(), Kest_err, Measurement_Unit.Dimensionless, Measurement_Unit_Prefix.None));
+                    m_MeasurementObj?.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Kest_err, EstimatedK.dStartTime.ToString(), Kest_err, Measurement_Unit.Dimensionless, Measurement_Unit_Prefix.None));
 
                 }
                 else

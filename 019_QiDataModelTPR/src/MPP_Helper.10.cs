@@ -31,7 +31,7 @@ namespace QiDataModelTPR
                     else
                     {
                         itest.UpdateTestResult(TestResult.PASS);
-                        UpdateTestResultswithMapping(itest, response, $"Response message found for Get Request with parameter value {paramvalue} at {StaticHelpers.FormatTime(response.dStartTime, Units.Second)}");
+                        UpdateTestResultswithMapping(itest, response, $"Response message found for Get Request with parameter value {paramvalue} at {StaticHelpers.FormatTime(response.dStartTime, Units.SECONDS)}");
                     }
                 }
                 else
@@ -48,7 +48,7 @@ namespace QiDataModelTPR
                             else
                             {
                                 itest.UpdateTestResult(TestResult.PASS);
-                                UpdateTestResultswithMapping(itest, response, "Power_Transmitter_Data_Not_Available response message found for Get Request at " + StaticHelpers.FormatTime(response.dStartTime, Units.Second));
+                                UpdateTestResultswithMapping(itest, response, "Power_Transmitter_Data_Not_Available response message found for Get Request at " + StaticHelpers.FormatTime(response.dStartTime, Units.SECONDS));
                             }
                         }
                         else
@@ -239,9 +239,9 @@ namespace QiDataModelTPR
             try
             {
                 QIPhaseControl tempExpectedPT = null;
-                expectedPT = GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PTPhase, 0, 0, ExcptedMsgType);
+                expectedPT = GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, ExcptedMsgType);
                 if (expectedPT == null && ExcptedMsgType != MsgType.MPHS_End)
-                    tempExpectedPT = GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PTPhase, 0, 0, MsgType.MPHS_End);
+                    tempExpectedPT = GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.MPHS_End);
 
                 if (expectedPT != null)
                 {
@@ -264,7 +264,7 @@ namespace QiDataModelTPR
             return expectedPT;
         }
 
-        public (bool, bool, QIMsg) PowerStabilisesOrNotInPhase(QITestResult itest, List<QIMsg> phaseMsgs, List<AssersionMsg> assersionMsgs, XceIdealOrTimeoutSequence xceIdealOrTimeoutSequence = XceIdealOrTimeoutSequence.XCEIdeal, bool isFail = false, ElectricalMetrics electricalMetrics = ElectricalMetrics.None, bool isUpdateItestForPass = false, bool isMappingReq = true)
+        public (bool, bool, QIMsg) PowerStabilisesOrNotInPhase(QITestResult itest, List<QIMsg> phaseMsgs, List<AssersionMsg> assersionMsgs, XceIdealOrTimeoutSequence xceIdealOrTimeoutSequence = XceIdealOrTimeoutSequence.XCEIdeal, bool isFail = false, ElectricalMetrics electricalMetrics = ElectricalMetrics.none, bool isUpdateItestForPass = false, bool isMappingReq = true)
         {
             (bool, bool, QIMsg) retVal = (false, false, null);//PowerSequenceObserved, IsStabilised, pkt
             double vrect = -1;
@@ -303,12 +303,12 @@ namespace QiDataModelTPR
         }
 
         public void updatePowerStabiliseData(QITestResult itest, bool StabilizeSequenceObserved, bool isStabilized, QIMsg Msg, bool isfail = false,
-            double vrect = -1, double current = -1, double power = -1, ElectricalMetrics electricalMetrics = ElectricalMetrics.None, bool isUpdateItestForPass = false, bool isMappingReq = true)
+            double vrect = -1, double current = -1, double power = -1, ElectricalMetrics electricalMetrics = ElectricalMetrics.none, bool isUpdateItestForPass = false, bool isMappingReq = true)
         {
             try
             {
                 string testDesc = "";
-                string appendItestDesc = electricalMetrics == ElectricalMetrics.None ? "" : $", when the";
+                string appendItestDesc = electricalMetrics == ElectricalMetrics.none ? "" : $", when the";
                 if (electricalMetrics == ElectricalMetrics.Vrect || electricalMetrics == ElectricalMetrics.All)
                     appendItestDesc += $"measured voltage is {vrect}V";
                 if (electricalMetrics == ElectricalMetrics.Current || electricalMetrics == ElectricalMetrics.All)
@@ -492,7 +492,7 @@ namespace QiDataModelTPR
         public List<MeasurementChannels> AddRectifiedAndTempChannelList()
         {
             List<MeasurementChannels> TempVrect = new List<MeasurementChannels>();
-            TempVrect.Add(MeasurementChannels.Vrect);
+            TempVrect.Add(MeasurementChannels.Rectified_Voltage);
             TempVrect.Add(MeasurementChannels.Current);
             TempVrect.Add(MeasurementChannels.Thermomux1);
             TempVrect.Add(MeasurementChannels.Thermomux2);
@@ -526,7 +526,7 @@ namespace QiDataModelTPR
 
                 
             var executionCount = assersion.FindLast(x => x.msgType == MsgType.Execution_Count);
-            var Tesstop = assersion.Find(x => x.testStatus == TestStatus.TestStop);
+            var Tesstop = assersion.Find(x => x.testStatus == TestStatus.Test_Stop);
             // Keeps assertions from the last Execution_Count to the first TestStop, inclusive;
             // either missing bound falls back to the first or last assertion, so the list must be
             // non-empty.
@@ -537,7 +537,7 @@ namespace QiDataModelTPR
         public List<QIMsg> FilterMessagesAfterHPMRequest(QITestResult itest, List<QIPhaseControl> phases)
         {
             List<QIMsg> msgs = new List<QIMsg>();
-            var PtPhase = phases.FindLast(x => x.PhaseType == Phase_Type.PTPhase);
+            var PtPhase = phases.FindLast(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
 
             if (PtPhase == null)
             {
@@ -549,7 +549,7 @@ namespace QiDataModelTPR
             {
                 // Only Ping phases after the last power transfer phase are collected, in their
                 // list order.
-                var phs = phases.Where(x => x.index > PtPhase.index && x.PhaseType == Phase_Type.Ping).ToList();
+                var phs = phases.Where(x => x.index > PtPhase.index && x.PhaseType == Phase_Type.Ping_Phase).ToList();
 
                 if (phs?.Count == 0)
                 {

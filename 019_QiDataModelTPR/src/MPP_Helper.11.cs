@@ -616,7 +616,7 @@ namespace QiDataModelTPR
                         // time matches the measured span.
                         double start = Vr_refMaxValue_QiMssg.dStartTime - 0.011;
                         double end = Vr_refMaxValue_QiMssg.dStartTime - 0.011 + 0.002;
-                        UpdateTestResultswithMapping(testobj, Vr_refMaxValue_QiMssg.GlobalPktIndex, start, end, $"Measured maximum VRECT is {Vrect_refMaxValue.ToString(dec)}V at {StaticHelpers.FormatTime(start, Units.Microseconds)}.");
+                        UpdateTestResultswithMapping(testobj, Vr_refMaxValue_QiMssg.GlobalPktIndex, start, end, $"Measured maximum VRECT is {Vrect_refMaxValue.ToString(dec)}V at {StaticHelpers.FormatTime(start, Units.MICRO)}.");
                         testobj.UpdateTestResult(TestResult.PASS);
                     }
                     // Not Found

@@ -98,27 +98,27 @@ namespace QiDataModelTPR
             /// </summary>
             private string FormatValue(double value, Units unit, Func<double, Units, string> formatter)
                                                                                  => formatter(arg1: value, arg2: unit);
-            public string StartTime1Str => FormatValue(value: StartTime1, unit: Units.Second,
+            public string StartTime1Str => FormatValue(value: StartTime1, unit: Units.SECONDS,
                                                                                 formatter: StaticHelpers.FormatTime);
-            public string EndTime1Str => FormatValue(value: EndTime1, unit: Units.Second,
+            public string EndTime1Str => FormatValue(value: EndTime1, unit: Units.SECONDS,
                                                                                 formatter: StaticHelpers.FormatTime);
-            public string Vrect1Str => FormatValue(value: Vrect1, unit: Units.Volt,
+            public string Vrect1Str => FormatValue(value: Vrect1, unit: Units.VOLTS,
                                                                                 formatter: (val, unit) =>
                                                                                 StaticHelpers.FormatVolt(val, unit));
-            public string Irect1Str => FormatValue(value: Irect1, unit: Units.Ampere,
+            public string Irect1Str => FormatValue(value: Irect1, unit: Units.AMPERE,
                                                                                 formatter: StaticHelpers.FormatCurrent);
-            public string Prect1Str => FormatValue(value: Prect1, unit: Units.Watt,
+            public string Prect1Str => FormatValue(value: Prect1, unit: Units.WATT,
                                                                                 formatter: StaticHelpers.FormatPower);
-            public string StartTime2Str => FormatValue(value: StartTime2, unit: Units.Second,
+            public string StartTime2Str => FormatValue(value: StartTime2, unit: Units.SECONDS,
                                                                                 formatter: StaticHelpers.FormatTime);
-            public string EndTime2Str => FormatValue(value: EndTime2, unit: Units.Second,
+            public string EndTime2Str => FormatValue(value: EndTime2, unit: Units.SECONDS,
                                                                                 formatter: StaticHelpers.FormatTime);
-            public string Vrect2Str => FormatValue(value: Vrect2, unit: Units.Volt,
+            public string Vrect2Str => FormatValue(value: Vrect2, unit: Units.VOLTS,
                                                                                 formatter: (val, unit) =>
                                                                                 StaticHelpers.FormatVolt(val, unit));
-            public string Irect2Str => FormatValue(value: Irect2, unit: Units.Ampere,
+            public string Irect2Str => FormatValue(value: Irect2, unit: Units.AMPERE,
                                                                                 formatter: StaticHelpers.FormatCurrent);
-            public string Prect2Str => FormatValue(value: Prect2, unit: Units.Watt,
+            public string Prect2Str => FormatValue(value: Prect2, unit: Units.WATT,
                                                                                 formatter: StaticHelpers.FormatPower);
             #endregion
         }
@@ -245,7 +245,7 @@ namespace QiDataModelTPR
                     UpdateTestResultswithMapping(itest, shutDown, newDescription);
                     measurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.MasterPowerShutdownTime, shutDown.dStartTime.ToString(),
                                                                             tres_ms,
-                                                       Measurement_Unit.seconds,
+                                                       Measurement_Unit.Second,
                                                         Measurement_Unit_Prefix.Milli));
                 }
                 else
@@ -256,7 +256,7 @@ namespace QiDataModelTPR
                     UpdateTestResultswithMapping(itest, illegalPkt.GlobalPktIndex, illegalPkt.dStopTime, illegalStopTime, newDescription);
                     measurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.MasterPowerShutdownTime, illegalPkt.dStopTime.ToString(),
                                                                             tres_ms,
-                                                       Measurement_Unit.seconds,
+                                                       Measurement_Unit.Second,
                                                         Measurement_Unit_Prefix.Milli));
                 }
             }

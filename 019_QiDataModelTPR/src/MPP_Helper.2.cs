@@ -86,7 +86,7 @@ namespace QiDataModelTPR
                     // packet without the element never matches. For example, with GREATERTHAN and
                     // ExpectedValue 5, decoded values 5 and null are skipped and 6 is returned.
                     if (el?.DecodedVal == ExpectedValue && comparisonTypeValue == ComparisonType.EQUAL ||
-                        el?.DecodedVal > ExpectedValue && comparisonTypeValue == ComparisonType.GREATERTHAN ||
+                        el?.DecodedVal > ExpectedValue && comparisonTypeValue == ComparisonType.GreaterThan ||
                         el?.DecodedVal < ExpectedValue && comparisonTypeValue == ComparisonType.LESSERTHAN ||
                         el?.DecodedVal >= ExpectedValue && comparisonTypeValue == ComparisonType.GREATERTHANOREQUAL ||
                         el?.DecodedVal <= ExpectedValue && comparisonTypeValue == ComparisonType.LESSERTHANOREQUAL)
@@ -103,7 +103,7 @@ namespace QiDataModelTPR
         }
         public string displayMsgType(QIMsg mssg)
         {
-            if (mssg.msgType == MsgType.ERROR)
+            if (mssg.msgType == MsgType.QDef_Error)
                 return "Error";
             else
                 return string.Format("{0}", mssg.msgType);
@@ -116,7 +116,7 @@ namespace QiDataModelTPR
         {
             switch (mssg)
             {
-                case MsgType.ERROR:
+                case MsgType.QDef_Error:
                 case MsgType.ERROR_INVALID_RPP:
                 case MsgType.ERROR_TIMEOUT:
                 case MsgType.ERROR_NOT_SUPPORTED:
@@ -236,7 +236,7 @@ namespace QiDataModelTPR
         {
             QIMsg responseMsg = null;
 
-            responseMsg = qIMsgs.Find(x => x.iMsgInd > qIMsg.iMsgInd && !x.IsTesterMsg && x.iMsgInd <= qIMsg.iMsgInd + 3 && x.msgType == MsgType.EDS);
+            responseMsg = qIMsgs.Find(x => x.iMsgInd > qIMsg.iMsgInd && !x.IsTesterMsg && x.iMsgInd <= qIMsg.iMsgInd + 3 && x.msgType == MsgType.Enabled_Data_Streams);
             return responseMsg;
 
         }
@@ -351,11 +351,11 @@ namespace QiDataModelTPR
             else
                 qITest.UpdateTestResult(isFail ? TestResult.FAIL : TestResult.Info);
 
-            UpdateTestResultswithMapping(qITest, Detach.GlobalPktIndex, Detach.dStopTime, Illegal_pkt.dStopTime, "Measured " + EnumHelper.GetEnumDescription(MeasurmentType.Duration, true) + $" (t1) {StaticHelpers.FormatTime(t_terminate)}, Limit[ {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.Tterminate, true)} ≤ 28ms] ");
+            UpdateTestResultswithMapping(qITest, Detach.GlobalPktIndex, Detach.dStopTime, Illegal_pkt.dStopTime, "Measured " + EnumHelper.GetEnumDescription(MeasurmentType.Duration, true) + $" (t1) {StaticHelpers.FormatTime(t_terminate)}, Limit[ {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate, true)} ≤ 28ms] ");
 
             // The measurement is stored in milliseconds and keyed by the stop time of the illegal
             // packet.
-            m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.TPR_SECS, Illegal_pkt.dStopTime.ToString(), t_terminate * 1000, Measurement_Unit.SECONDS, Measurement_Unit_Prefix.MILLI));
+            m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.TPR_SECS, Illegal_pkt.dStopTime.ToString(), t_terminate * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.MILLI));
 
             return t_terminate;
         }
@@ -372,9 +372,9 @@ namespace QiDataModelTPR
             else
                 qITest.UpdateTestResult(isFail ? TestResult.FAIL : TestResult.Info);
 
-            UpdateTestResultswithMapping(qITest, Detach.GlobalPktIndex, Detach.dStopTime, Illegal_pkt.dStopTime, "Measured " + EnumHelper.GetEnumDescription(MeasurmentType.Duration, true) + $" (t1) {StaticHelpers.FormatTime(t_terminate)}, Limit[ {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.Tterminate, true)} ≤ 28ms] ");
+            UpdateTestResultswithMapping(qITest, Detach.GlobalPktIndex, Detach.dStopTime, Illegal_pkt.dStopTime, "Measured " + EnumHelper.GetEnumDescription(MeasurmentType.Duration, true) + $" (t1) {StaticHelpers.FormatTime(t_terminate)}, Limit[ {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate, true)} ≤ 28ms] ");
 
-            m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.TPR_SECS, Illegal_pkt.dStopTime.ToString(), t_terminate * 1000, Measurement_Unit.SECONDS, Measurement_Unit_Prefix.MILLI));
+            m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.TPR_SECS, Illegal_pkt.dStopTime.ToString(), t_terminate * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.MILLI));
 
             return t_terminate;
         }
@@ -497,7 +497,7 @@ namespace QiDataModelTPR
                 // string.Format argument in the description.
                 UpdateTestResultswithMapping(testobj, msg.GlobalPktIndex, prevTime, currTime, string.Format("Measured T_response time between {0} {1} and {2} is {3}", msg.msgType, msg.MsgDesc.Replace('{', '[').Replace('}', ']'), response.msgType, StaticHelpers.FormatTime(tresponsetime)));
 
-                m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(AppFrameWork.MeasurmentType.TestTime, prevTime.ToString(), tresponsetime * 1000, Measurement_Unit.SECONDS, Measurement_Unit_Prefix.MILLI));
+                m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(AppFrameWork.MeasurmentType.TestTime, prevTime.ToString(), tresponsetime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.MILLI));
             }
             else
             {
@@ -583,7 +583,7 @@ namespace QiDataModelTPR
 
                 UpdateTestResultswithMapping(testobj, msg.GlobalPktIndex, prevTime, currTime, $"Measured T_response time between {msg.msgType} {msg.MsgDesc.Replace('{', '[').Replace('}', ']')} and {response.msgType} {(desc != "" ? desc : "")} is {StaticHelpers.FormatTime(tresponsetime)}");
 
-                m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.TestTime, prevTime.ToString(), tresponsetime * 1000, Measurement_Unit.SECONDS, Measurement_Unit_Prefix.MILLI));
+                m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.TestTime, prevTime.ToString(), tresponsetime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.MILLI));
                 return Holdd;
             }
             else
@@ -662,7 +662,7 @@ namespace QiDataModelTPR
                 UpdateTestResultswithMapping(testobj, msg.GlobalPktIndex, prevTime, currTime, $"Measured Ttimeout between {msg.msgType} and {Shutdown.msgType} is {StaticHelpers.FormatTime(tresponsetime)}, Limit [txce_timeout + tterminate ≤ 2128ms]");
             }
 
-            m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.Timeout, prevTime.ToString(), tresponsetime * 1000, Measurement_Unit.SECONDS, Measurement_Unit_Prefix.MILLI));
+            m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.Timeout, prevTime.ToString(), tresponsetime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.MILLI));
             return UpdatePass_ExceedMax;
         }
 
@@ -709,10 +709,10 @@ namespace QiDataModelTPR
                 return Phase_Type.CommonMode_Phase;
             else
            if ((msg_type == MsgType.COILOWVALUE_RESP) || (msg_type == MsgType.CROSSCUR_RESP) || (msg_type == MsgType.COILLOFFSET_RESP) || (msg_type == (MsgType.FODTAGOFF_RESP)) || (msg_type == MsgType.COILHIGHVALUE_RESP))
-                return Phase_Type.Configuration_Phase;
+                return Phase_Type.Identification_And_Configuration_Phase;
             else
             if ((msg_type == MsgType.SPP_RESP_2NDSET) || (msg_type == MsgType.SPP_RESP) || (msg_type == MsgType.SPP_RESP_3RDSET))
-                return Phase_Type.Negotiation_Phase;
+                return Phase_Type.Negotiation_phase;
             else
             if (msg_type == MsgType.ECHO)
                 return Phase_Type.Power_TX_Phase;

@@ -132,7 +132,7 @@ namespace QiDataModelTPR
                 testobj.UpdateTestResult(TestResult.FAIL);
             else testobj.UpdateTestResult(TestResult.PASS);
 
-            UpdateTestResultswithMapping(testobj, Shutdown.GlobalPktIndex, shut_stop, BPP_stop, "Measured t_nopower between two pings is " + StaticHelpers.FormatTime(ping_Time_Delta, Units.ms));
+            UpdateTestResultswithMapping(testobj, Shutdown.GlobalPktIndex, shut_stop, BPP_stop, "Measured t_nopower between two pings is " + StaticHelpers.FormatTime(ping_Time_Delta, Units.MILLI));
             return bstatus;
         }
 
@@ -156,7 +156,7 @@ namespace QiDataModelTPR
                 {
                     // A response of another type counts as FAIL. No response at all counts as
                     // NOTRUN in the branch below.
-                    if (MPPResponse.msgType != MsgType.MsgMPPAck)
+                    if (MPPResponse.msgType != MsgType.MPP_ACK)
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
                         UpdateTestResultswithMapping(testobj, CE_Msg[i], string.Format("PTx initiated {0} response for {1} packet", MPPResponse.msgType, CE_Msg[i].msgType));
@@ -293,7 +293,7 @@ namespace QiDataModelTPR
                 {
                     // List.Find returns the first match or null, so a duplicate header element at
                     // the same byte index is ignored.
-                    var obj = msg.iMsgElements.Find(x => x.msgDecoded ==  MsgDecodedEnum.Header && x.ByteIndex == ByteInd.Byte_1);
+                    var obj = msg.iMsgElements.Find(x => x.msgDecoded ==  MsgDecodedEnum.Header && x.ByteIndex == ByteInd.B1);
 
                     if (obj != null && obj.ParamValue == Reserved_B0)
                     {
@@ -313,7 +313,7 @@ namespace QiDataModelTPR
 
                 if (Reserved_B1 >= 0)
                 {
-                    var obj = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Header && x.ByteIndex == ByteInd.Byte_2);
+                    var obj = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Header && x.ByteIndex == ByteInd.B2);
 
                     if (obj != null && obj.ParamValue == Reserved_B1)
                     {
@@ -332,7 +332,7 @@ namespace QiDataModelTPR
                 }
                 if (Reserved_B3 >= 0)
                 {
-                    var obj = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Header && x.ByteIndex == ByteInd.Byte_4);
+                    var obj = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Header && x.ByteIndex == ByteInd.B4);
 
                     if (obj != null && obj.ParamValue == Reserved_B3)
                     {
@@ -351,7 +351,7 @@ namespace QiDataModelTPR
                 }
                 if (Reserved_B5 >= 0)
                 {
-                    var obj = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Header && x.ByteIndex == ByteInd.Byte_6);
+                    var obj = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Header && x.ByteIndex == ByteInd.B6);
 
                     if (obj != null && obj.ParamValue == Reserved_B5)
                     {
@@ -370,7 +370,7 @@ namespace QiDataModelTPR
                 }
                 if (Reserved_B6 >= 0)
                 {
-                    var obj = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Header && x.ByteIndex == ByteInd.Byte_7);
+                    var obj = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Header && x.ByteIndex == ByteInd.B7);
 
                     if (obj != null && obj.ParamValue == Reserved_B6)
                     {
@@ -632,7 +632,7 @@ namespace QiDataModelTPR
                 // list.
                 if (Reserved_B0 >= 0)
                 {
-                    var obj = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Header && x.ByteIndex == ByteInd.Byte_1);
+                    var obj = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Header && x.ByteIndex == ByteInd.B1);
 
                     if (obj != null && obj.ParamValue == Reserved_B0)
                     {
@@ -772,7 +772,7 @@ namespace QiDataModelTPR
 
             for (int i = 0; i < CEMsgList.Count; i++)
             {
-                if (CEMsgList[i].msgType == MsgType.MsgControlErr)
+                if (CEMsgList[i].msgType == MsgType.Control_Error)
                 {
                     var dObj = CEMsgList[i].iMsgElements.GetMsgElement(MsgDecodedEnum.XCE_Value);
                     // Only control-error packets whose XCE_Value is above 3 are collected. The

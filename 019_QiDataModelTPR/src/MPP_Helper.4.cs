@@ -114,13 +114,13 @@ namespace QiDataModelTPR
                 //handle Power Control Hold Off
 
                 if (i + 1 < EDSPacket.Count && !EDSPacket[i + 1].IsTesterMsg
-                    && EDSPacket[i + 1].msgType != MsgType.Power_Control_Hold_Off
+                    && EDSPacket[i + 1].msgType != MsgType.Power_Control_Hold_off
                     && !(EDSPacket[i + 1].msgType == MsgType.Power_Control))
                 {
                     responseIndx = i + 1;
                 }
                 else if (i + 2 < EDSPacket.Count && !EDSPacket[i + 2].IsTesterMsg &&
-                         EDSPacket[i + 1].msgType != MsgType.Power_Control_Hold_Off && !(EDSPacket[i+1].msgType==MsgType.Power_Control))
+                         EDSPacket[i + 1].msgType != MsgType.Power_Control_Hold_off && !(EDSPacket[i+1].msgType==MsgType.Power_Control))
                 {
                         responseIndx = i + 2;
                 }
@@ -134,7 +134,7 @@ namespace QiDataModelTPR
                 itest = new QITestResult("verify Tdts sequence");
                 itest.UpdateTestResult(measured< 5? TestResult.PASS : TestResult.FAIL);
                 UpdateTestResultswithMapping(itest, EDSPacket[i].GlobalPktIndex, EDSPacket[i].dStartTime, EDSPacket[responseIndx].dStartTime,
-                        $"{EDSPacket[i].msgType} - {EDSPacket[responseIndx].msgType} Measured Tdts= {StaticHelpers.FormatTime(measured, Units.Second)} ");
+                        $"{EDSPacket[i].msgType} - {EDSPacket[responseIndx].msgType} Measured Tdts= {StaticHelpers.FormatTime(measured, Units.SECONDS)} ");
                 test.AddTest(itest);
                 // Going on from the response makes that response the request of the next
                 // measurement. Since responseIndx is always greater than i, the loop keeps moving
@@ -272,7 +272,7 @@ namespace QiDataModelTPR
                     if (responsePattern == null)
                     {
                         itest.UpdateTestResult(TestResult.FAIL);
-                        UpdateTestResultswithMapping(itest,responsePattern,"Response for Cloak packet was not found"+ StaticHelpers.FormatTime(PRX_ASK.dStartTime, Units.Second));
+                        UpdateTestResultswithMapping(itest,responsePattern,"Response for Cloak packet was not found"+ StaticHelpers.FormatTime(PRX_ASK.dStartTime, Units.SECONDS));
                         return false;
                     }
                 }
@@ -341,7 +341,7 @@ namespace QiDataModelTPR
                 if (ack_peripheral_id_4 != null)
                 {
                     var etcGetRequest =
-                        GetExpectedQIMessage(exitCloakPhase.qIMsgs, MsgType.GetRequest,
+                        GetExpectedQIMessage(exitCloakPhase.qIMsgs, MsgType.Get_Request,
                             MsgDecodedEnum.RequestParam, 0);
                     if (etcGetRequest != null)
                     {

@@ -296,7 +296,7 @@ namespace QiDataModelTPR
                 // Zero means the first message's index is used as the start.
                 startIndex = startIndex > 0 ? startIndex : qimsgs.FirstOrDefault().iMsgInd;
 
-                var testStop = assersions.FindLast(x => x.testStatus == TestStatus.STOP);
+                var testStop = assersions.FindLast(x => x.testStatus == TestStatus.Test_Stop);
                 // Collects MPP_FOD assertions that end before the last STOP assertion, or before
                 // the last message's stop time when there is no STOP.
                 var MppFod = assersions.FindAll(x => x.dStartTime > startIndex && x.msgType == MsgType.MPP_FOD && x.dStopTime < (testStop?.dStopTime ?? qimsgs.LastOrDefault().dStopTime));
@@ -304,7 +304,7 @@ namespace QiDataModelTPR
                 {
                     // Looks for an EPT after the first MPP_FOD that starts no later than the test
                     // stop, or the last message when there is no stop.
-                    var shutDown = qimsgs.Find(x => x.iMsgInd > MppFod.FirstOrDefault().iMsgInd && x.msgType == MsgType.EPT && x.dStartTime <= (testStop?.dStartTime ?? qimsgs.LastOrDefault().dStartTime));
+                    var shutDown = qimsgs.Find(x => x.iMsgInd > MppFod.FirstOrDefault().iMsgInd && x.msgType == MsgType.End_Power_Transfer && x.dStartTime <= (testStop?.dStartTime ?? qimsgs.LastOrDefault().dStartTime));
                     var desc = (shutDown != null) ? $"PTx removed the power signal." : $"PTx does not remove the power signal after applying the offset";
                     // Pass when seeing or not seeing the EPT matches shutDownExpected, so the same
                     // check serves both expectations.
@@ -373,12 +373,12 @@ namespace QiDataModelTPR
         {
             // The first STOP assertion bounds the search. Without one, the last packet's index is
             // used, and an empty packet list throws.
-            var testStop = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.STOP);
+            var testStop = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.Test_Stop);
             AssersionMsg TempInfoAssertion = null;
             int stopIndex = -1;
             if (testStop != null)
             {
-                stopIndex = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.STOP).iMsgInd;
+                stopIndex = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.Test_Stop).iMsgInd;
             }
             else
             {
@@ -386,7 +386,7 @@ namespace QiDataModelTPR
             }
 
             // Returns the latest MPP_TMP_INFO before the bound, or null when there is none.
-            return TempInfoAssertion = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd < stopIndex && x.msgType == MsgType.MPP_TMP_INFO);
+            return TempInfoAssertion = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd < stopIndex && x.msgType == MsgType.MPP_Temperature_Info);
         }
 
         /// <summary>
@@ -467,7 +467,7 @@ namespace QiDataModelTPR
                 // The measurement is stored for every state, including failures, and is
                 // timestamped at execution start rather than at the assertion. ExecutionStart must
                 // be non-null here and for states 0 and 4.
-                m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.TempFO, ExecutionStart.dStartTime.ToString(), tFo, Measurement_Unit.Unit_Celsius, Measurement_Unit_Prefix.NONE));
+                m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.TempFO, ExecutionStart.dStartTime.ToString(), tFo, Measurement_Unit.Unit_Celsius, Measurement_Unit_Prefix.None));
 
             }
             else
@@ -486,7 +486,7 @@ namespace QiDataModelTPR
         /// <param name="bUnit"></param>
         /// <param name="prefix"></param>
         /// <returns></returns>
-        public static Measurement UpdateMeasurementObj_MPP(MeasurmentType mType, string tStamp = "", double val = 0, Measurement_Unit bUnit = Measurement_Unit.NONE, Measurement_Unit_Prefix prefix = Measurement_Unit_Prefix.NONE)
+        public static Measurement UpdateMeasurementObj_MPP(MeasurmentType mType, string tStamp = "", double val = 0, Measurement_Unit bUnit = Measurement_Unit.None, Measurement_Unit_Prefix prefix = Measurement_Unit_Prefix.None)
         {
             Measurement measurement = new Measurement();
             try

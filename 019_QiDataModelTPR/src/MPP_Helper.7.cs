@@ -31,7 +31,7 @@ namespace QiDataModelTPR
             // The window is half-open on message index: it includes the load-dump message and
             // excludes the stabilised XCE itself. A null Allmssgs gives an empty list, which is
             // then reported as a count of zero.
-            List<QIMsg> xceMessages = Allmssgs?.FindAll(x => x.iMsgInd >= _400MALoad.iMsgInd && x.msgType == MsgType.ExtendedControlError && x.iMsgInd < xceIdealAfterLOadDump.iMsgInd) ?? new List<QIMsg>();
+            List<QIMsg> xceMessages = Allmssgs?.FindAll(x => x.iMsgInd >= _400MALoad.iMsgInd && x.msgType == MsgType.Extended_Control_Error && x.iMsgInd < xceIdealAfterLOadDump.iMsgInd) ?? new List<QIMsg>();
 
             // Example: 7 XCE packets with XCECountignore = 2 gives 5, which passes against a limit
             // of 5 and fails against a limit of 4.
@@ -77,10 +77,10 @@ namespace QiDataModelTPR
             foreach (var phase in phases)
             {
                 //Search for cloak Phase then ping then detach in every loop 
-                QIPhaseControl cloakphase = GetExpectedQIphase(phases, Phase_Type.cloak, prevMsgInd, 0, MsgType.CLOAK);
+                QIPhaseControl cloakphase = GetExpectedQIphase(phases, Phase_Type.Cloak_Phase, prevMsgInd, 0, MsgType.Cloak);
                 if (cloakphase != null)
                 {
-                    var cloak = cloakphase.qIMsgs.Find(x => x.msgType == MsgType.CLOAK && x.IsTesterMsg && x.iMsgElements.GetMsgElement(MsgDecodedEnum.CLOAK_LISTEN).ParamValue == 0); //query cloak packet of length 0 i.e (CLOAK,0,0) 
+                    var cloak = cloakphase.qIMsgs.Find(x => x.msgType == MsgType.Cloak && x.IsTesterMsg && x.iMsgElements.GetMsgElement(MsgDecodedEnum.CLOAK_LISTEN).ParamValue == 0); //query cloak packet of length 0 i.e (CLOAK,0,0) 
                     // If no tester CLOAK with a listen value of 0 is in the phase, nothing is
                     // added for this slot, while the ping and detach are still added. That shifts
                     // the three-packet grouping the verifiers rely on.
@@ -156,10 +156,10 @@ namespace QiDataModelTPR
                             bresult = true;
                             UpdateTestResultswithMapping(itest, cLoakSeq[i + 2].GlobalPktIndex, cLoakSeq[i + 2].dStartTime, pingAfter.dStartTime, "");
                         }
-                        itest.UpdateTestDesc($"Measured tdActive {count} is {cloakdelay.FormatTime(Units.S)} at {cLoakSeq[i + 2].dStartTime.FormatTime(Units.S)}" , -1);
+                        itest.UpdateTestDesc($"Measured tdActive {count} is {cloakdelay.FormatTime(Units.SECONDS)} at {cLoakSeq[i + 2].dStartTime.FormatTime(Units.SECONDS)}" , -1);
                         // The delay is stored multiplied by 1000 with a milli prefix, so 0.0032 s
                         // is recorded as 3.2 ms.
-                        m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.TD_ACTIVE, Convert.ToString(cLoakSeq[i + 2].dStartTime), cloakdelay * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                        m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.tdactive, Convert.ToString(cLoakSeq[i + 2].dStartTime), cloakdelay * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                     }
 
                 }
@@ -216,10 +216,10 @@ namespace QiDataModelTPR
                             bresult = true;
                             UpdateTestResultswithMapping(itest, cLoakSeq[i + 2].GlobalPktIndex, cLoakSeq[i + 2].dStartTime, detach.dStartTime, "");
                         }
-                        itest.UpdateTestDesc($"Measured TCloakDetect {count} is {cloakdelay.FormatTime(Units.S)} at {cLoakSeq[i + 2].dStartTime.FormatTime(Units.S)}" , -1);
+                        itest.UpdateTestDesc($"Measured TCloakDetect {count} is {cloakdelay.FormatTime(Units.SECONDS)} at {cLoakSeq[i + 2].dStartTime.FormatTime(Units.SECONDS)}" , -1);
                         // Seconds are converted to milliseconds with a milli prefix, so 0.2 s is
                         // recorded as 200 ms.
-                        m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.TD_CLOAK_DETECT, Convert.ToString(cLoakSeq[i + 2].dStartTime), cloakdelay * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                        m_MeasurementObj?.Add(UpdateMeasurementObj_MPP(MeasurmentType.TD_CLOAK_DETECT, Convert.ToString(cLoakSeq[i + 2].dStartTime), cloakdelay * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                     }
                     else
                     {
@@ -271,7 +271,7 @@ namespace QiDataModelTPR
             {
                 
                 //Validate 128 & 360 kHz ID_CFG Phase
-                QIPhaseControl id_CfgPhase = GetExpectedQIphase(qIphases, Phase_Type.ID_CFG);
+                QIPhaseControl id_CfgPhase = GetExpectedQIphase(qIphases, Phase_Type.Identification_And_Configuration_Phase);
                 if (id_CfgPhase != null)
                 {
                     //Validate 128kHz ID_CFG sequence
@@ -318,7 +318,7 @@ namespace QiDataModelTPR
                             // The second ID_CFG phase is looked for after the 128 kHz
                             // power-transfer phase, so it must be the 360 kHz one. Its expected
                             // sequence is the same as the 128 kHz one.
-                            QIPhaseControl _360_id_cfgPhase = GetExpectedQIphase(qIphases, Phase_Type.ID_CFG, _128kHzPtPhase.index);
+                            QIPhaseControl _360_id_cfgPhase = GetExpectedQIphase(qIphases, Phase_Type.Identification_And_Configuration_Phase, _128kHzPtPhase.index);
                             if ( _360_id_cfgPhase!= null)
                             {
                                 expectedMsglist = new List<QIMsg>();
@@ -405,7 +405,7 @@ namespace QiDataModelTPR
             List<QIMsg> expectedMsglist = new List<QIMsg>();
             QIMsg _128kHzPTPhase = new QIMsg();
             //Static_PT phase
-            _128kHzPTPhase.msgType = MsgType.EPT;
+            _128kHzPTPhase.msgType = MsgType.End_Power_Transfer;
             QIMsgElement id_cfg_Element = new QIMsgElement();
             id_cfg_Element.msgDecoded = MsgDecodedEnum.PING_OP;
             id_cfg_Element.ParamValue = 12;

@@ -337,7 +337,7 @@ namespace QiDataModelTPR {
                     break;
                 }
                 QIMsg immidatepkt = GetImmediateQImsg(qIMsgs, pingDetected);
-                if (immidatepkt != null && immidatepkt.msgType == MsgType.Power_Control_Hold_Off)
+                if (immidatepkt != null && immidatepkt.msgType == MsgType.Power_Control_Hold_off)
                 {
                     finalPing = pingDetected;
                     break;
@@ -347,13 +347,13 @@ namespace QiDataModelTPR {
 
         }
         #region Methods
-        public QIMsg GetImmediateQImsg(List<QIMsg> msgList, QIMsg startmsg, bool ignoreResponse = false, MsgDecodedEnum msgDecodedEnum = MsgDecodedEnum.None)
+        public QIMsg GetImmediateQImsg(List<QIMsg> msgList, QIMsg startmsg, bool ignoreResponse = false, MsgDecodedEnum msgDecodedEnum = MsgDecodedEnum.NONE)
         {
             QIMsg retMsg = null;            
           
             // Match is by iMsgInd, so the message found must hold the same iMsgInd as startmsg.
             int indx = msgList.FindIndex(x => x.iMsgInd == startmsg.iMsgInd); 
-            if (ignoreResponse && msgDecodedEnum != MsgDecodedEnum.None)
+            if (ignoreResponse && msgDecodedEnum != MsgDecodedEnum.NONE)
             {
                 List<QIMsg> qIAllMsgs = msgList;
                 QIMsgElement startDecoded = GetQIdecodedElement(startmsg.iMsgElements, msgDecodedEnum);
@@ -607,7 +607,7 @@ namespace QiDataModelTPR {
             {
                 // Renegotiation without any PowerTransfer phase is reported as true, which the
                 // caller treats as a fail.
-                isFail = totalPhases.Any(x => x.PhaseType == Phase_Type.Renegotiation) && totalPhases.All(x => x.PhaseType != Phase_Type.PowerTransfer);
+                isFail = totalPhases.Any(x => x.PhaseType == Phase_Type.Renegotiation_phase) && totalPhases.All(x => x.PhaseType != Phase_Type.Power_transfer_Phase);
             }
             catch (Exception ex)
             {
@@ -630,7 +630,7 @@ namespace QiDataModelTPR {
                         // absorbs every following phase until a SubScriberDataTx or
                         // WaitForHost_Req phase. RemoveAt keeps j in place, so the next phase
                         // slides into slot j; phases that cannot merge are stepped over.
-                        if (totalPhases[i].PhaseType == Phase_Type.Power_Hold_Off && i + 1 < totalPhases.Count && totalPhases[i + 1].PhaseType == Phase_Type.Renegotiation)
+                        if (totalPhases[i].PhaseType == Phase_Type.Power_Hold_Off && i + 1 < totalPhases.Count && totalPhases[i + 1].PhaseType == Phase_Type.Renegotiation_phase)
                         {
                             int j = i + 1; ;
                             while (j < totalPhases.Count

@@ -277,7 +277,7 @@ namespace QiDataModelTPR
         /// </summary>
         public bool IsCloakOrRenegoPhaseBetweenMPP_PTPhase(QIPhaseControl MPP_PT, List<QIPhaseControl> Phases)
         {
-            return (Phases.Find(x => x.index == MPP_PT.index + 1 && (x.PhaseType == Phase_Type.CLOAK_PHASE || x.PhaseType == Phase_Type.RENEGOTIATION)) != null);
+            return (Phases.Find(x => x.index == MPP_PT.index + 1 && (x.PhaseType == Phase_Type.Cloak_Phase || x.PhaseType == Phase_Type.Renegotiation_phase)) != null);
         }
         /// <summary>
         /// This Method to find MPP_Pt Phase after Cloak or Renego Phase
@@ -287,11 +287,11 @@ namespace QiDataModelTPR
             QIPhaseControl Pt_Phase = null;
             if (IsCloakOrRenegoPhaseBetweenMPP_PTPhase(MPP_PT, Phases))
             {
-                Pt_Phase = Phases.Find(x => x.index > MPP_PT.index && x.PhaseType == Phase_Type.PING_PHASE);
+                Pt_Phase = Phases.Find(x => x.index > MPP_PT.index && x.PhaseType == Phase_Type.Ping_Phase);
 
                 if (Pt_Phase != null)
                 {
-                    if (Phases.Find(x => x.index > MPP_PT.index && x.index < Pt_Phase.index && x.PhaseType == Phase_Type.NEGO_PHASE) != null) // if there is any Nego phase betweeen these two phases
+                    if (Phases.Find(x => x.index > MPP_PT.index && x.index < Pt_Phase.index && x.PhaseType == Phase_Type.Negotiation_phase) != null) // if there is any Nego phase betweeen these two phases
                         return null;
                 }
             }

@@ -113,7 +113,7 @@ namespace QiDataModelTPR
                 {
                     // Reserved bytes share one decoded kind, so the byte index is also matched to
                     // pick byte 1 rather than the first reserved byte in the list.
-                    QIMsgElement qiMsgElementRsvd = qIMsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.IEDPReserved_Byte && x.ByteIndex == ByteInd.Byte1);
+                    QIMsgElement qiMsgElementRsvd = qIMsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.IEDPReserved_Byte && x.ByteIndex == ByteInd.B1);
 
                     if (qiMsgElementRsvd != null && qiMsgElementRsvd.ParamValue == MsgRsvd_B1)
                     {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR
                 {
                     // VRECT is compared on DecodedVal, unlike the other fields, which are compared
                     // on the raw ParamValue.
-                    QIMsgElement qiMsgElementVrect = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.RectVoltage);
+                    QIMsgElement qiMsgElementVrect = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Rectified_Voltage);
 
                     if (qiMsgElementVrect != null && qiMsgElementVrect.DecodedVal == Vrect)
                     {
@@ -236,7 +236,7 @@ namespace QiDataModelTPR
                 if (MsgRsvd_B2 >= 0)
                 {
                     // Same reserved kind as byte 1; byte 2 is picked by its index.
-                    QIMsgElement qiMsgElementRsvd = qIMsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.IEDPReserved_Byte && x.ByteIndex == ByteInd.Byte2);
+                    QIMsgElement qiMsgElementRsvd = qIMsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.IEDPReserved_Byte && x.ByteIndex == ByteInd.B2);
 
                     if (qiMsgElementRsvd != null && qiMsgElementRsvd.ParamValue == MsgRsvd_B2)
                     {
@@ -255,7 +255,7 @@ namespace QiDataModelTPR
                 if (MsgRsvd_B7 >= 0)
                 {
                     // Same reserved kind as byte 1; byte 7 is picked by its index.
-                    QIMsgElement qiMsgElementRsvd = qIMsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.IEDPReserved_Byte && x.ByteIndex == ByteInd.Byte7);
+                    QIMsgElement qiMsgElementRsvd = qIMsg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.IEDPReserved_Byte && x.ByteIndex == ByteInd.B7);
 
                     if (qiMsgElementRsvd != null && qiMsgElementRsvd.ParamValue == MsgRsvd_B7)
                     {
@@ -430,7 +430,7 @@ namespace QiDataModelTPR
             int index = -1;
             List<Phase_Type> phasetype = new List<Phase_Type>();
             phasetype.Add(Phase_Type.Initial_Digital_Ping);
-            phasetype.Add(Phase_Type.Configuration_Phase);
+            phasetype.Add(Phase_Type.Identification_And_Configuration_Phase);
             phasetype.Add(Phase_Type.BSUT_FirstCEP);
             phasetype.Add(Phase_Type.PLAP_RPP);
 
@@ -459,7 +459,7 @@ namespace QiDataModelTPR
                             // restarts from the first phase type.
                             k = 0;
 
-                            if (qIphases[i].qIMsgs[j].msgType == MsgType.ControlError)
+                            if (qIphases[i].qIMsgs[j].msgType == MsgType.Control_Error)
                             {
                                 QIMsgElement qiMsgElement = GetQIdecodedElement(qIphases[i].qIMsgs[j].iMsgElements, MsgDecodedEnum.PowerControlError);
                                 if (qiMsgElement != null)

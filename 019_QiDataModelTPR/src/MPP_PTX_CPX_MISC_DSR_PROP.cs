@@ -98,10 +98,10 @@ namespace QiDataModelTPR
                     // The search starts by finding the first START_TP phase that contains an EPT,
                     // from index 0. Its index is then used as the anchor for finding the
                     // negotiation phase.
-                    QIPhaseControl phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.START_TP, 0, 0, MsgType.EPT);
+                    QIPhaseControl phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.START_TP, 0, 0, MsgType.End_Power_Transfer);
                     if (phase != null)
                     {
-                        QIPhaseControl neotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NEGOTIATE, phase.index, 0, 0);
+                        QIPhaseControl neotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, phase.index, 0, 0);
                         if (neotiationPhase != null)
                         {
                             // Every occurrence of the injected packet type in negotiation is
@@ -251,7 +251,7 @@ namespace QiDataModelTPR
                         return MsgType._128KPT_TYPE_E_SEL;
                     case 6:
                         return MsgType._128KPT_TYPE_F_SEL;
-                    default: return MsgType.UNKNOWN;
+                    default: return MsgType.Unknown;
                 }
             }
 

@@ -76,7 +76,7 @@ namespace QiDataModelTPR
 
                     // Validation requires a negotiation phase that contains a 360kHz message.
                     // Without one, only the phase-entry failure is reported.
-                    QIPhaseControl neotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATE, 0, 0, MsgType._360KHz_MSG);
+                    QIPhaseControl neotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType._360KHz_MSG);
                     if (neotiationPhase != null)
                     {
                         int subTestID = EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum);
@@ -84,7 +84,7 @@ namespace QiDataModelTPR
 
                         // Takes the last SRQ whose SpecialRQ field is 0xF6. If the packet was
                         // retried, the final attempt is the one that gets graded.
-                        QIMsg srqPCP = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(neotiationPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SpecialRQ, 0xF6, -1);
+                        QIMsg srqPCP = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(neotiationPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SpecialRQ, 0xF6, -1);
                         if (srqPCP != null)
                         {
                             var elmnt = srqPCP.iMsgElements.GetMsgElement(MsgDecodedEnum.B0B1);
@@ -96,7 +96,7 @@ namespace QiDataModelTPR
                                 if (elmnt.ParamValue == expectedStreminPower)
                                 {
                                     testobj2.UpdateTestResult(TestResult.PASS);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, srqPCP, $@"SRQ/pcp packet with B1/b0 = {expectedStreminPower} was found in negotiation phase at {srqPCP.dStartTime.FormatTime(Units.ms)}.");
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, srqPCP, $@"SRQ/pcp packet with B1/b0 = {expectedStreminPower} was found in negotiation phase at {srqPCP.dStartTime.FormatTime(Units.MILLI)}.");
                                     testobj.AddTest(testobj2);
 
                                     var responsePacket = ObjComm.obj_MPPhelper.GetQImessageResponse(neotiationPhase.qIMsgs, srqPCP, MsgDecodedEnum.ID);
@@ -127,7 +127,7 @@ namespace QiDataModelTPR
                                 else
                                 {
                                     testobj2.UpdateTestResult(TestResult.FAIL);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, srqPCP, $@"SRQ/pcp packet with B1/b0 = {expectedStreminPower} was not found in negotiation phase at {srqPCP.dStartTime.FormatTime(Units.ms)}.");
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj2, srqPCP, $@"SRQ/pcp packet with B1/b0 = {expectedStreminPower} was not found in negotiation phase at {srqPCP.dStartTime.FormatTime(Units.MILLI)}.");
                                     testobj.AddTest(testobj2);
                                 }
                             }
@@ -273,9 +273,9 @@ namespace QiDataModelTPR
                     case 9: return MsgType.COMMON_PROP_71;
                     case 10: return MsgType.COMMON_PROP_7A;
                     case 11: return MsgType._128KPT_SEL;
-                    case 12: return MsgType.CONTROL_ERROR;
+                    case 12: return MsgType.Control_Error;
                     case 13: return MsgType._128KPT_SPECIFIC;
-                    default: return MsgType.UNKNOWN;
+                    default: return MsgType.Unknown;
                 }
             }
 
@@ -372,7 +372,7 @@ namespace QiDataModelTPR
                     illegalbyte.Add(0x19);
                     illegalbyte.Add(0x09);
                 }
-                else if (illegalMsgType == MsgType.CONTROL_ERROR)
+                else if (illegalMsgType == MsgType.Control_Error)
                 {
                     illegalbyte.Add(0x03);
                     illegalbyte.Add(0x09);

@@ -103,11 +103,11 @@ namespace QiDataModelTPR
 
                     // Search starts at phase index 0, so the first matching identification phase
                     // in the capture is the one graded.
-                    QIPhaseControl IdentificationPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PTyp, 0, 0, MsgType.XID);
+                    QIPhaseControl IdentificationPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PTyp, 0, 0, MsgType.Extended_Identification);
 
                     if (IdentificationPhase360 != null)
                     {
-                        QIMsg XIDmsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IdentificationPhase360.qIMsgs, MsgType.XID, MsgDecodedEnum.Proprietary_PTxBeginShutdown);
+                        QIMsg XIDmsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IdentificationPhase360.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.Proprietary_PTxBeginShutdown);
                         // XIDVersion must pass here, with the restricted bit expected as 1, before
                         // anything else in this method is checked.
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XIDVersion, XIDmsg, 254, 1);
@@ -118,7 +118,7 @@ namespace QiDataModelTPR
                             QIPhaseControl IDPhase128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PTyp, IdentificationPhase360.index, 0, MsgType.IDP);
                             if (IDPhase128 != null)
                             {
-                                QIMsg IDPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDPhase128.qIMsgs, MsgType.IDP, MsgDecodedEnum.Identification);
+                                QIMsg IDPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDPhase128.qIMsgs, MsgType.IDP, MsgDecodedEnum.ID);
                                 if (IDPacket != null)
                                 {
                                     // This reuses XIDVersion, so a failing ID packet can override
@@ -133,7 +133,7 @@ namespace QiDataModelTPR
 
                                 testobj.AddTest(XIDVersion, true);
 
-                                QIMsg XIDmsg128 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDPhase128.qIMsgs, MsgType.XID, MsgDecodedEnum.Proprietary_PTxBeginShutdown);
+                                QIMsg XIDmsg128 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDPhase128.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.Proprietary_PTxBeginShutdown);
                                 if (XIDmsg128 != null)
                                     ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XIDRestrictedField, XIDmsg128, 254, 1);
                                 else
@@ -144,7 +144,7 @@ namespace QiDataModelTPR
 
                                 testobj.AddTest(XIDRestrictedField, true);
 
-                                QIMsg CFGpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDPhase128.qIMsgs, MsgType.CFG, MsgDecodedEnum.Configuration);
+                                QIMsg CFGpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDPhase128.qIMsgs, MsgType.Configuration, MsgDecodedEnum.Configuration);
                                 if (CFGpkt != null)
                                 {
                                     // A PASS requires the absence of an FSK pattern answering CFG;
@@ -197,7 +197,7 @@ namespace QiDataModelTPR
 
                 catch (Exception ex)
                 {
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateSubtest()" + ex);
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateSubtest()" + ex);
                 }
 
                 return status;

@@ -92,7 +92,7 @@ namespace QiDataModelTPR
 
                     if (IdentificationPhase360 != null)
                     {
-                        QIMsg IDPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IdentificationPhase360.qIMsgs, MsgType.IDP, MsgDecodedEnum.Identification);
+                        QIMsg IDPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IdentificationPhase360.qIMsgs, MsgType.IDP, MsgDecodedEnum.ID);
                         if (IDPacket != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(XIDVersion, IDPacket, 2, 0, -1, 1);
@@ -107,7 +107,7 @@ namespace QiDataModelTPR
 
                         // The last argument of 0 here, against 1 in TC2, is what separates the
                         // unrestricted case from the restricted one.
-                        QIMsg XIDpacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IdentificationPhase360.qIMsgs, MsgType.XID, MsgDecodedEnum._256B_selector);
+                        QIMsg XIDpacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IdentificationPhase360.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum._256B_selector);
                         if (XIDpacket != null)
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(IDPktversion, XIDpacket, 254, 0);
                         else
@@ -120,7 +120,7 @@ namespace QiDataModelTPR
 
                         // Only a PNU reply to CFG passes; any other reply type fails, and no reply
                         // at all gives RETEST.
-                        var PNUpkt = ObjComm.obj_MPPhelper.GetQImessageResponse(IdentificationPhase360.qIMsgs, MsgType.CFG);
+                        var PNUpkt = ObjComm.obj_MPPhelper.GetQImessageResponse(IdentificationPhase360.qIMsgs, MsgType.Configuration);
                         if (PNUpkt != null)
                         {
                             if (PNUpkt.msgType == MsgType.PNU)
@@ -148,7 +148,7 @@ namespace QiDataModelTPR
 
                 catch (Exception ex)
                 {
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateSubtest()" + ex);
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateSubtest()" + ex);
                 }
 
                 return status;

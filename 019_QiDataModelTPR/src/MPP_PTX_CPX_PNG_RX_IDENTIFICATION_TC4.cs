@@ -95,7 +95,7 @@ namespace QiDataModelTPR
 
                     // Everything else is anchored on the first 128kHz power transfer phase that
                     // holds an EPT message; without it, only the RETEST below is reported.
-                    QIPhaseControl PowerTransferPhase128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT128kHz, 0, 0, MsgType.EPT);
+                    QIPhaseControl PowerTransferPhase128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT128kHz, 0, 0, MsgType.End_Power_Transfer);
 
                     if (PowerTransferPhase128 != null)
                     {
@@ -104,12 +104,12 @@ namespace QiDataModelTPR
                         QIPhaseControl NegotiationPhase128 = QIPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.PTnego && x.index < PowerTransferPhase128.index);
                         if (NegotiationPhase128 != null)
                         {
-                            QIMsg FreqSelPacket = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegotiationPhase128.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_freqsel, 1);
+                            QIMsg FreqSelPacket = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegotiationPhase128.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_freqsel, 1);
                             if (FreqSelPacket != null)
                             {
                                 // The rep request must carry 12; any other value or a missing
                                 // packet gives RETEST, not FAIL.
-                                QIMsg RepPacket = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegotiationPhase128.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_rep, 12);
+                                QIMsg RepPacket = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegotiationPhase128.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_rep, 12);
                                 if (RepPacket != null)
                                     XIDVersion.UpdateTestResult(TestResult.PASS);
                                 else
@@ -132,19 +132,19 @@ namespace QiDataModelTPR
                             testobj.AddTest(XIDVersion, true);
 
                             QIPhaseControl ShutdownPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PTshutdown, PowerTransferPhase128.index, 0, MsgType.Shutdown);
-                            QIPhaseControl PingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, PowerTransferPhase128.index, 0, MsgType.Ping);
+                            QIPhaseControl PingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, PowerTransferPhase128.index, 0, MsgType.Ping);
                             // Both phases must come after the power transfer phase; otherwise
                             // Treping cannot be measured.
                             if (PingPhase != null && ShutdownPhase != null)
                             {
-                                QIMsg EPTmsg = PowerTransferPhase128.qIMsgs.Find(x => x.msgType == MsgType.EPT);
+                                QIMsg EPTmsg = PowerTransferPhase128.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer);
                                 QIMsg PingMsg = PingPhase.qIMsgs.Find(x => x.msgType == MsgType.Ping);
                                 QIMsg ShutdownMsg = ShutdownPhase.qIMsgs.Find(x => x.msgType == MsgType.Shutdown);
                                 if (EPTmsg != null)
                                 {
                                     // Treping is the interval from the shutdown message to the
                                     // next ping, as measured by VerifyTimingParams.
-                                    double treping = ObjComm.obj_MPPhelper.VerifyTimingParams(ShutdownMsg, PingMsg, MPP_TimingParam.Treping);
+                                    double treping = ObjComm.obj_MPPhelper.VerifyTimingParams(ShutdownMsg, PingMsg, MPP_TimingParam.tReping);
                                     // Window is 1.92s to 2.88s inclusive, i.e. 2.4s plus or minus
                                     // 20 percent; for example 2.9s fails.
                                     if (treping >= 1.92 && treping <= 2.88)
@@ -153,11 +153,11 @@ namespace QiDataModelTPR
                                         PTxIDPtime.UpdateTestResult(TestResult.FAIL);
 
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PTxIDPtime, PingMsg.GlobalPktIndex, ShutdownMsg.dStopTime, PingMsg.dStartTime,
-                                        "Treping is " + StaticHelpers.FormatTime(treping, Units.s) + ", Limit[ 1.92s\u00A0≤\u00A0treping\u00A0≤\u00A02.88s]");
+                                        "Treping is " + StaticHelpers.FormatTime(treping, Units.SECONDS) + ", Limit[ 1.92s\u00A0≤\u00A0treping\u00A0≤\u00A02.88s]");
                                     testobj.AddTest(PTxIDPtime, true);
                                     // The Treping measurement is recorded whether the subtest
                                     // passed or failed.
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Treping, PingMsg.dStartTime.ToString(), treping, Measurement_Unit.s, Measurement_Unit_Prefix.None));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.treping, PingMsg.dStartTime.ToString(), treping, Measurement_Unit.Second, Measurement_Unit_Prefix.None));
                                 }
                                 else
                                 {
@@ -185,7 +185,7 @@ namespace QiDataModelTPR
                         QIPhaseControl IdentificationPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PTyp, PowerTransferPhase128.index, 0, MsgType.SIL);
                         if (IdentificationPhase360 != null)
                         {
-                            QIMsg IDPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IdentificationPhase360.qIMsgs, MsgType.IDP, MsgDecodedEnum.Identification);
+                            QIMsg IDPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IdentificationPhase360.qIMsgs, MsgType.IDP, MsgDecodedEnum.ID);
                             if (IDPacket != null)
                             {
                                 ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(IDPacketVersion, IDPacket, 2, 0, -1, 1);
@@ -198,7 +198,7 @@ namespace QiDataModelTPR
 
                             testobj.AddTest(IDPacketVersion, true);
 
-                            QIMsg XIDmsg360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IdentificationPhase360.qIMsgs, MsgType.XID, MsgDecodedEnum.Proprietary_PTxBeginShutdown);
+                            QIMsg XIDmsg360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IdentificationPhase360.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.Proprietary_PTxBeginShutdown);
                             // Expects the restricted bit as 0, the same as TC3.
                             if (XIDmsg360 != null)
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XIDPktversion, XIDmsg360, 254, 0);
@@ -210,7 +210,7 @@ namespace QiDataModelTPR
 
                             testobj.AddTest(XIDPktversion, true);
 
-                            var ResponsePkt = ObjComm.obj_MPPhelper.GetQImessageResponse(IdentificationPhase360.qIMsgs, MsgType.CFG);
+                            var ResponsePkt = ObjComm.obj_MPPhelper.GetQImessageResponse(IdentificationPhase360.qIMsgs, MsgType.Configuration);
                             if (ResponsePkt != null)
                             {
                                 // Only a PNU reply to CFG passes; any other reply type fails, and
@@ -249,7 +249,7 @@ namespace QiDataModelTPR
                 }
                 catch (Exception ex)
                 {
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateSubtest()" + ex);
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateSubtest()" + ex);
                 }
 
                 return status;

@@ -518,7 +518,7 @@ namespace QiDataModelTPR
                 for (int i = 0; i < qIMsg.Count; i++)
                 {
                     QIPhaseControl qiMsgObj = qiPhaseControlList.LastOrDefault();
-                    if (qiMsgObj != null && qiMsgObj.PhaseType == qIMsg[i].phaseType && qIMsg[i].msgType != MsgType.PCH)
+                    if (qiMsgObj != null && qiMsgObj.PhaseType == qIMsg[i].phaseType && qIMsg[i].msgType != MsgType.Power_Control_Hold_off)
                     {
                         qiMsgObj.qIMsgs.Add(qIMsg[i]);
                     }
@@ -686,7 +686,7 @@ namespace QiDataModelTPR
             QIHelper.IsLoadHandleEnabled = isManualRun;
             QIHelper.IsFODTestEnabled = true;
             TelroTraTPR.C3APILib_TPR.mConfigFODtesttimeDuration_mS = testDuration_s * 1000;
-            comm.Start_Service("FODtestCaseManualExecution", new List<MeasurementChannels>() { MeasurementChannels.Vin, MeasurementChannels.Iin, MeasurementChannels.Vrect, MeasurementChannels.Irect, MeasurementChannels.TempA, MeasurementChannels.TempB }, enableTempStream, 495);
+            comm.Start_Service("FODtestCaseManualExecution", new List<MeasurementChannels>() { MeasurementChannels.Vin, MeasurementChannels.Iin, MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current, MeasurementChannels.TempA, MeasurementChannels.TempB }, enableTempStream, 495);
             api.ClearPrevTestCase();
             api.CoilSelection(coil, true, true);
             api.ConfigureMaximumLoad(maxLoad_mA, 1d);
@@ -709,16 +709,16 @@ namespace QiDataModelTPR
         public static bool LogDebugData()
         {
             bool RDYtoggle = false;
-            EthernetEngine.mDebugSSvalue = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.GUI_Debug_Value);
-            QIHelper.CustomEnableRetryControl = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.ConfigureRetryControl);
-            QIHelper.RPPBitDisable = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.RPPBitDisable);
-            QIHelper.EnableMaskingpackets = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_Masking_packets);
-            CommonHelper.Enable_Popup = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.LogRPTable_popUp);
+            EthernetEngine.mDebugSSvalue = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.DEBUG_SIGNALSTRENGTH_VALUE);
+            QIHelper.CustomEnableRetryControl = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_CustomMode_Retry);
+            QIHelper.RPPBitDisable = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.FOD_RPP_Disable);
+            QIHelper.EnableMaskingpackets = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_Masked_Packets);
+            CommonHelper.Enable_Popup = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.ENABLE_POPUP);
             QIHelper.RP_Offset = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.RP_Offset);
-            QIHelper.test_Skipvalidation = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Skip_negotiation);
-            QIHelper.EnableAuthMsgLog = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_AuthMsgLog);
-            FWAppObj.FWHost.EnableUnitTestCaseData = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_UnitTestCaseData);
-            QIHelper.enableFop256CyclesAssertion = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.EnableFOP256Cycles);
+            QIHelper.test_Skipvalidation = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Skip_Validation);
+            QIHelper.EnableAuthMsgLog = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_AuthenticationMsg_Log);
+            FWAppObj.FWHost.EnableUnitTestCaseData = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_UnitTest_Data);
+            QIHelper.enableFop256CyclesAssertion = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_256CyclesFopAssertion);
             return RDYtoggle;
         }
 

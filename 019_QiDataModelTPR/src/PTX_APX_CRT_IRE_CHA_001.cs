@@ -152,7 +152,7 @@ namespace QiDataModelTPR
 							// challenge subtest. In neither case is an error-code subtest added.
 							if (objerrResponse != null)
 							{
-								if (objerrResponse.AuthMsgType == AuthenticationMsgType.AuthenticationError)
+								if (objerrResponse.AuthMsgType == AuthenticationMsgType.ERROR)
 								{
 									verifyChallenge.UpdateTestResult(TestResult.PASS);
 									verifyChallenge.UpdateTestDesc("PTx initiated Error response for CHALLENGE", -1);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR
 									// Any decoded error code other than 1 fails the subtest. If
 									// the ERROR_CODE element is absent, the exception is caught
 									// below and only logged.
-									if (objerrResponse.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_CODE).DecodedVal != 1)
+									if (objerrResponse.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal != 1)
 									{
 										verifyErrorCode.TestResult = TestResult.FAIL;
 										verifyErrorCode.UpdateTestDesc("Error code not set to 0x01", -1);

@@ -106,10 +106,10 @@ namespace QiDataModelTPR
                 else if (CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate == HostState.BUSY || CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate == HostState.BUSY)
                     fileStatus = HostState.BUSY;
                 else
-                    fileStatus = HostState.Ready;
+                    fileStatus = HostState.READY;
             }
             else
-                fileStatus = HostState.Ready;
+                fileStatus = HostState.READY;
             return fileStatus;
         }
 
@@ -198,7 +198,7 @@ namespace QiDataModelTPR
             bool fileLoaded = false;            
             if (!string.IsNullOrEmpty(path))
             {
-                if (FWAppObj.FWHost.HostState != HostState.Running)
+                if (FWAppObj.FWHost.HostState != HostState.BUSY)
                 {                    
                     ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.LoadSignalCaptureFile(path);
                     LordeLix.QIHelper.CurrentTestID = "";
@@ -217,7 +217,7 @@ namespace QiDataModelTPR
         {
             CommonHelper.clearTestResultsForLoadTrace = false;
             CommonHelper.TestObj_Waveform = null;
-            if (FWAppObj.FWHost.HostState != HostState.Running)
+            if (FWAppObj.FWHost.HostState != HostState.BUSY)
             {
                 CommonHelper.PresentExecuTestEnum = ComplianceTestEnum.TestNotstarted;
                 FWAppObj.FWHost.isPicoScopeFile = false;
@@ -242,8 +242,8 @@ namespace QiDataModelTPR
                         ModuleHelperTPR.m_controllerHelper.TekStopTime = (long)(ModuleHelperTPR.m_controllerHelper.TekScopewfmFIle.RecordLength * ModuleHelperTPR.m_controllerHelper.TekScopewfmFIle.SampleRate * 100000000);
                         // The load states are set to Ready because these file types do not go
                         // through the sniffer's data store load.
-                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate = HostState.Ready;
-                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate = HostState.Ready;
+                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate = HostState.READY;
+                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate = HostState.READY;
                         // FSK decoding runs only when demodulation is enabled in the
                         // configuration, and it needs TekScopewfmFIle to have been read above.
                         if (FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.Demodulation))
@@ -252,15 +252,15 @@ namespace QiDataModelTPR
                     else if (path.Contains(".txt"))
                     {
                         FWAppObj.FWHost.isADCTextFile = true;
-                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate = HostState.Ready;
-                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate = HostState.Ready;
+                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate = HostState.READY;
+                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate = HostState.READY;
                         ModuleHelperTPR.m_controllerHelper.decodeADCtimeperiod();                        
                     }
                     else if (path.Contains(".log"))
                     {
                         FWAppObj.FWHost.isADCTextFile = true;
-                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate = HostState.Ready;
-                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate = HostState.Ready;
+                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate = HostState.READY;
+                        CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate = HostState.READY;
                         ModuleHelperTPR.m_controllerHelper.DecodeDMA3data();
                     }
                     else
@@ -327,7 +327,7 @@ namespace QiDataModelTPR
                     double prev = 0;
                     for (; loc < edges.Count; loc++)
                     {
-                        if (edges[loc].Type == EdgeType.Rising)
+                        if (edges[loc].Type == EdgeType.RISING)
                         {
                             prev = edges[loc].EdgeValue;
                             break;
@@ -343,7 +343,7 @@ namespace QiDataModelTPR
                     writer.WriteLine("time, period, UI(sec), Freq(kHz)\n");
                     for (; loc < edges.Count; loc++)
                     {
-                        if (edges[loc].Type == EdgeType.Rising)
+                        if (edges[loc].Type == EdgeType.RISING)
                         {
                             // Each row measures from the previous rising edge, so a falling edge
                             // between two rising edges does not shorten the interval.
@@ -421,7 +421,7 @@ namespace QiDataModelTPR
 
         public void PutClearCapture()
         {
-            if (FWAppObj.FWHost.HostState == HostState.Running)
+            if (FWAppObj.FWHost.HostState == HostState.BUSY)
             {
                 List<MeasurementChannels> sigChList = new List<MeasurementChannels>();
                 sigChList.Add(MeasurementChannels.Voltage);

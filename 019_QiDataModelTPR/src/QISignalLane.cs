@@ -116,7 +116,7 @@ namespace QiDataModelTPR
 
                 // find where the next burst starts : steady until the beginning of the preamble
 
-                EdgeType lEdgeType = EdgeType.eNoEdge;
+                EdgeType lEdgeType = EdgeType.NO_EDGE;
                 double dMaxVal = 0d;
                 double dMinVal = 0d;
                 double dDeltaVM = 0d;
@@ -134,7 +134,7 @@ namespace QiDataModelTPR
                         {
                             bool foundEdgeCrossing = false;
                             dPrevPreamVal = m_Signal.GetSafeData(lIndex);
-                            lEdgeType = EdgeType.eNoEdge;
+                            lEdgeType = EdgeType.NO_EDGE;
 
                             // This is a two-stage detector. A jump larger than dMinSwing between
                             // the reference sample and the current one fixes the edge direction.

@@ -293,7 +293,7 @@ namespace QiDataModelTPR
                 objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.FullLoadResistance(false, 0);
                 QIHelper.IsFullLoadResistanceApplied = false;
             }
-            FWAppObj.FWHost.HostState = HostState.STANDBY;
+            FWAppObj.FWHost.HostState = HostState.READY;
         }
 
         private void CreatePktListTable(bool readMode, string fileLocation, long lPktCnt = 0)
@@ -315,7 +315,7 @@ namespace QiDataModelTPR
                                                                                           "Index",
                                                                                           true,
                                                                                           false,
-                                                                                          ResultsTableField.Int,
+                                                                                          ResultsTableField.INT,
                                                                                           (int)(0.03 * fontDpiValue)));
 
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_PacketListTable,
@@ -323,7 +323,7 @@ namespace QiDataModelTPR
                                                                     "Start time",
                                                                     true,
                                                                     false,
-                                                                    ResultsTableField.String,
+                                                                    ResultsTableField.STRING,
                                                                     (int)(0.1 * fontDpiValue)));
 
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_PacketListTable,
@@ -331,7 +331,7 @@ namespace QiDataModelTPR
                                                                     "Stop time",
                                                                     true,
                                                                     false,
-                                                                    ResultsTableField.String,
+                                                                    ResultsTableField.STRING,
                                                                     (int)(0.1 * fontDpiValue)));
 
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_PacketListTable,
@@ -339,7 +339,7 @@ namespace QiDataModelTPR
                                                                     "Header",
                                                                     true,
                                                                     false,
-                                                                    ResultsTableField.String,
+                                                                    ResultsTableField.STRING,
                                                                     (int)(0.15 * fontDpiValue)));
 
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_PacketListTable,
@@ -347,7 +347,7 @@ namespace QiDataModelTPR
                                                                     "Message",
                                                                     true,
                                                                     false,
-                                                                    ResultsTableField.String,
+                                                                    ResultsTableField.STRING,
                                                                     (int)(0.15 * fontDpiValue)));
 
                 // MessageDesc is created hidden, with the third argument false, at about 6 pixels
@@ -357,7 +357,7 @@ namespace QiDataModelTPR
                                                                     "Message Desc",
                                                                     false,
                                                                     false,
-                                                                    ResultsTableField.String,
+                                                                    ResultsTableField.STRING,
                                                                     (int)(0.01 * fontDpiValue)));
 
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_PacketListTable,
@@ -365,7 +365,7 @@ namespace QiDataModelTPR
                                                                     "Payload (MSB to LSB)",
                                                                     true,
                                                                     false,
-                                                                    ResultsTableField.String,
+                                                                    ResultsTableField.STRING,
                                                                     (int)(0.1 * fontDpiValue)));
 
 
@@ -391,7 +391,7 @@ namespace QiDataModelTPR
                                                                                               "Index",
                                                                                               true,
                                                                                               false,
-                                                                                              ResultsTableField.Int,
+                                                                                              ResultsTableField.INT,
                                                                                               (int)(0.03 * fontDpiValue)));
 
             FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_Property_ListTable,
@@ -399,7 +399,7 @@ namespace QiDataModelTPR
                                                                 "Parameter",
                                                                 true,
                                                                 false,
-                                                                ResultsTableField.String,
+                                                                ResultsTableField.STRING,
                                                                 (int)(0.03 * fontDpiValue)));
 
             FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_Property_ListTable,
@@ -407,7 +407,7 @@ namespace QiDataModelTPR
                                                                 "Parameter Value",
                                                                 true,
                                                                 false,
-                                                                ResultsTableField.String,
+                                                                ResultsTableField.STRING,
                                                                 (int)(0.03 * fontDpiValue)));
         }
 
@@ -436,7 +436,7 @@ namespace QiDataModelTPR
                 QIHelper.EnableCoiloptimumPositionbtn = false;
                 objtesterComm.Stop_Service("GetCoilOptimumPosition", null);
                 objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.SetTester_CTS_Mode();
-                FWAppObj.FWHost.HostState = HostState.STANDBY;
+                FWAppObj.FWHost.HostState = HostState.READY;
             }
         }
 
@@ -450,7 +450,7 @@ namespace QiDataModelTPR
             {
                 // The loop exits only when something else sets HostState to STANDBY. Until then it
                 // busy-polls the signal strength and keeps the maxima.
-                if (FWAppObj.FWHost.HostState == HostState.STANDBY)
+                if (FWAppObj.FWHost.HostState == HostState.READY)
                 {
                     objtesterComm.m_StopServiceDelay = 10;
                     objtesterComm.Stop_Service("GetCoilOptimumPosition", null);
@@ -473,7 +473,7 @@ namespace QiDataModelTPR
             StatusWindow.DontOverwritestatus = false;
             QIHelper.EnableCoiloptimumPositionbtn = false;
             objtesterComm.Stop_Service("GetCoilOptimumPosition", null);
-            FWAppObj.FWHost.HostState = HostState.STANDBY;
+            FWAppObj.FWHost.HostState = HostState.READY;
             objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.RestrictPacketfromFlow(false, MsgType.Data);
             objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.SetTester_CTS_Mode();
             objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
@@ -521,7 +521,7 @@ namespace QiDataModelTPR
                 propTable = FWAppObj.FWHost.ResultsKeeper.GetTable(m_Property_ListTable);
                 UpdatePropertyElement("GRL-C3 Software Version", FWAppObj.FWHost.SWVersion);
                 UpdatePropertyElement("GRL-C3 Firmware Version", EthernetEngine.FwVersion.ToString());
-                double HwEloadFwVersion = (double)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.HwEloadFwVersion);
+                double HwEloadFwVersion = (double)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.ELoadandPPSVersion);
                 UpdatePropertyElement("GRL-C3 HW ELoad Version", HwEloadFwVersion.ToString("#0.0"));
                 UpdatePropertyElement("BSUT Name", CommonHelper.strDUTname);
                 string calibrationStatus = "";
@@ -533,10 +533,10 @@ namespace QiDataModelTPR
                 {
                     calibrationStatus = "Calibration Failed";
                 }
-                string lastcalibrationdate = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CalibrationDate);
+                string lastcalibrationdate = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.C3_CalibrationData);
                 UpdatePropertyElement("Next Calibration Date", lastcalibrationdate);
                 UpdatePropertyElement("Board Calibration", calibrationStatus);
-                UpdatePropertyElement("Serial Number", (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.SerialNumber));
+                UpdatePropertyElement("Serial Number", (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_SerialNumber));
 
                 if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
@@ -617,7 +617,7 @@ namespace QiDataModelTPR
                 propTable = FWAppObj.FWHost.ResultsKeeper.GetTable(m_Property_ListTable);
                 UpdatePropertyElement("GRL-C3 Software Version", FWAppObj.FWHost.SWVersion);
                 UpdatePropertyElement("GRL-C3 Firmware Version", EthernetEngine.FwVersion.ToString());
-                double HwEloadFwVersion = (double)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.HwEloadFwVersion);
+                double HwEloadFwVersion = (double)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.ELoadandPPSVersion);
                 UpdatePropertyElement("GRL-C3 HW ELoad Version", HwEloadFwVersion.ToString("#.0"));
                 UpdatePropertyElement("BSUT Name", CommonHelper.strDUTname);
                 if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
@@ -634,11 +634,11 @@ namespace QiDataModelTPR
                     calibrationStatus = "Calibration Success.";
                 }
 
-                string lastcalibrationdate = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CalibrationDate);
+                string lastcalibrationdate = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.C3_CalibrationData);
 
                 UpdatePropertyElement("Next Calibration Date", lastcalibrationdate);
                 UpdatePropertyElement("Board Calibration", calibrationStatus);
-                UpdatePropertyElement("Serial Number", (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.SerialNumber));
+                UpdatePropertyElement("Serial Number", (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_SerialNumber));
 
                 if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
@@ -1120,7 +1120,7 @@ namespace QiDataModelTPR
                 }
 
                 FWAppObj.FWHost.RTDataManager.ResetDataManager();
-                FWAppObj.FWHost.HostState = HostState.TESTEXEC;
+                FWAppObj.FWHost.HostState = HostState.BUSY;
                 bool isvalidate = true;
 
                 if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
@@ -1204,7 +1204,7 @@ namespace QiDataModelTPR
                     _testExecutionThread.Start();
                 }
                 else
-                    FWAppObj.FWHost.HostState = HostState.STANDBY;
+                    FWAppObj.FWHost.HostState = HostState.READY;
             }
             catch (Exception ex)
             {
@@ -1342,7 +1342,7 @@ namespace QiDataModelTPR
                 QIHelper.isASKPktErrorEnabled = false;
             }
 
-            FWAppObj.FWHost.HostState = HostState.STANDBY;
+            FWAppObj.FWHost.HostState = HostState.READY;
             return ret;
         }
 
@@ -1528,8 +1528,8 @@ namespace QiDataModelTPR
 
                 ResetAppVariables();
 
-                FWAppObj.FWHost.HostState = HostState.STANDBY;
-                FWAppObj.FWHost.TestExecutionState = HostState.STANDBY;
+                FWAppObj.FWHost.HostState = HostState.READY;
+                FWAppObj.FWHost.TestExecutionState = HostState.READY;
 
             }
             catch (Exception ex)
@@ -1577,7 +1577,7 @@ namespace QiDataModelTPR
 
                         // The enum is rebuilt from the display name by its TestID attribute, so
                         // the stored enum value is not trusted.
-                        CommonHelper.TestObj_Waveform.m_TestCaseEnum = CommonHelper.TestObj_Waveform.m_DisplayName.GetEnumBasedOnAttribute<ComplianceTestEnum>(TestCaseAttributes.TestID);
+                        CommonHelper.TestObj_Waveform.m_TestCaseEnum = CommonHelper.TestObj_Waveform.m_DisplayName.GetEnumBasedOnAttribute<ComplianceTestEnum>(TestCaseAttributes.ID);
 
                         //Store Current test case id for load signal capture file(.grltrace)
                         DecodeHelper.DecodedCurrentTestIDForOfflineLoading = CommonHelper.TestObj_Waveform.DisplayName;
@@ -1627,7 +1627,7 @@ namespace QiDataModelTPR
                 else
                 {
                     mpp_groupName = testCaseEnum.GetTestGroupEnum();
-                    test_group = TestGroup.MPPTestCases;
+                    test_group = TestGroup.MPP_TEST_CASES;
                 }
                 string testname = testCaseEnum.ToString();
                 string ChangedTestGroup = testCaseEnum.GetTestGroupEnum();
@@ -1759,7 +1759,7 @@ namespace QiDataModelTPR
                         {
                             string mppGrp = outValue.GetTestGroupEnum();
                             string testDisplayName = ModuleHelperTPR.GetTestCaseDisplayName((ComplianceTestEnum)i);
-                            testObj = new TestCaseDetails(outValue, testDisplayName, TestGroup.MPPTestCases, ModuleHelperTPR.GettestID(outValue.ToString()), false, QIAppMode.E);
+                            testObj = new TestCaseDetails(outValue, testDisplayName, TestGroup.MPP_TEST_CASES, ModuleHelperTPR.GettestID(outValue.ToString()), false, QIAppMode.E);
                             Assembly currentassembly = Assembly.GetExecutingAssembly();
                             var mppgrpType = currentassembly.GetTypes().FirstOrDefault(t => t.Name == mppGrp);
                             if (mppgrpType != null)
@@ -2056,7 +2056,7 @@ namespace QiDataModelTPR
         {
             try
             {
-                if (FWAppObj.FWHost.HostState == HostState.TESTEXEC)
+                if (FWAppObj.FWHost.HostState == HostState.BUSY)
                 {
 
                     // During execution, a time window of zero or less on both ends means the whole
@@ -2173,7 +2173,7 @@ namespace QiDataModelTPR
                         for (int i = 0; i < total; i++)
                         {
                             var crxStatusMsg = so_CRXStatusPackets[i] as AssersionMsg;
-                            if (crxStatusMsg != null && crxStatusMsg.msgType == MsgType.CRXStatus)
+                            if (crxStatusMsg != null && crxStatusMsg.msgType == MsgType.CRx_Status)
                             {
                                 Msgs_Rslt.Add(crxStatusMsg);
                                 break;
@@ -2190,7 +2190,7 @@ namespace QiDataModelTPR
                             for (int i = 0; i < total1; i++)
                             {
                                 var crxStatusMsg = followSo_CRXStatusPackets[i] as AssersionMsg;
-                                if (crxStatusMsg != null && crxStatusMsg.msgType == MsgType.CRXStatus)
+                                if (crxStatusMsg != null && crxStatusMsg.msgType == MsgType.CRx_Status)
                                 {
                                     Msgs_Rslt.Add(crxStatusMsg);
                                     break;
@@ -2801,13 +2801,13 @@ namespace QiDataModelTPR
             try
             {
 
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.IP_ADDRESS_TYPE, typeof(IPConfigType), IPConfigType.LocalHost, IPConfigType.LocalHost));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.BOARD_CONNECTED, typeof(C3HWConnStatus), C3HWConnStatus.NotConnected, C3HWConnStatus.NotConnected));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CS_IPConfigType, typeof(IPConfigType), IPConfigType.LocalHost, IPConfigType.LocalHost));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CS_TesterStatus, typeof(C3HWConnStatus), C3HWConnStatus.Not_Connected, C3HWConnStatus.Not_Connected));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.BOARD_FWMODE, typeof(string), "", ""));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.SerialNumber, typeof(string), "", ""));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CS_SerialNumber, typeof(string), "", ""));
                 WelriNo.BrivatraEthernetLink.GetTargetAddress(out string testerHost, out int testerPort);
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.IP_ADDRESS_NAME, typeof(string), testerHost, testerHost));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastIps, typeof(List<string>), new List<string>(), new List<string>()));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CS_C3IpAddress, typeof(string), testerHost, testerHost));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CS_IPAddressHistory, typeof(List<string>), new List<string>(), new List<string>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEBUG_LOG, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.BMCSerial, typeof(bool), true, true));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Enable_Plot_CSV_Log, typeof(bool), false, false));
@@ -2876,7 +2876,7 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.UncoupledCoilsEnabled, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.isAuthentication, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.EnablePlotLogs, typeof(bool), false, false));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.PowerConfigString, typeof(string), "", ""));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CS_C3PortNumber, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.MAC_Address, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.Unpopulated_Slot_Number, typeof(List<string>), new List<string>(), new List<string>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LICENSE_MSG, typeof(string), "", ""));
@@ -2890,11 +2890,11 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ELOAD_FW_VERSION, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ELOAD_HW_VERSION, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.BOARD_SITE_CONNECTED, typeof(bool), false, false));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LicenseInfo, typeof(Dictionary<C3_hardwareLicense, LicenseType>), new Dictionary<C3_hardwareLicense, LicenseType>(), new Dictionary<C3_hardwareLicense, LicenseType>()));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CS_LicenseList, typeof(Dictionary<C3_hardwareLicense, LicenseType>), new Dictionary<C3_hardwareLicense, LicenseType>(), new Dictionary<C3_hardwareLicense, LicenseType>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ThermalCutOffTemp, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastCalibrationDate, typeof(string), "", ""));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CalibrationDate, typeof(string), "", ""));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CalibEndDT, typeof(string), "", ""));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.C3_CalibrationData, typeof(string), "", ""));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.C3_CalibrationDueData, typeof(string), "", ""));
                 // The current value starts at EPP_PPP_1_3_4_0, while the default argument is
                 // EPP_1_3_1. These two differ.
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.currentQIAppmode, typeof(QIAppMode), QIAppMode.EPP_PPP_1_3_4_0, QIAppMode.EPP_1_3_1));
@@ -2903,7 +2903,7 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CommunicationMode, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ETs_QiConfigFile, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ReadGUIDropdownItem, typeof(bool), false, false));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.LastUserSelectedQIAppMode, typeof(QIAppMode), QIAppMode.V_1_2_4, QIAppMode.V_1_2_4));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.TC_MOI_Certification, typeof(QIAppMode), QIAppMode.V_1_2_4, QIAppMode.V_1_2_4));
                 // The test lists offer a certification's tests under the program's app mode (ShouldMoiBeAdded): the TPR.
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.QI_APP_MODE, typeof(QIAppMode), QIAppMode.TPR, QIAppMode.TPR));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.DEMO_TEST, typeof(bool), false, false));
@@ -2955,7 +2955,7 @@ namespace QiDataModelTPR
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.CrrTotalSlot,
                                                                                    typeof(int), 55, 55));
 
-                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.HwEloadFwVersion,
+                FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.ELoadandPPSVersion,
                                                                                     typeof(double), 0, 0));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new AppFrameWork.Property(PropertyItem.TGUFirmWareVersion,
                                                                                     typeof(double), 0, 0));
@@ -3088,7 +3088,7 @@ namespace QiDataModelTPR
             ModuleHelperTPR.btnClickHelper.LoadRamp = ModuleHelperTPR.btnClickHelper.StartCapture = false;
             Forcestop(Isforcestop);
             CommonHelper.IsTestcasesavin = false;
-            FWAppObj.FWHost.TestExecutionState = HostState.STANDBY;
+            FWAppObj.FWHost.TestExecutionState = HostState.READY;
         }
 
         /// <summary>

@@ -97,7 +97,7 @@ namespace QiDataModelTPR
                         #region Vendor Defined PowerLossMeasurement
                         if (field_1 >= 0)
                         {
-                            QIMsgElement ReceivedLoadPower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Received_Power);
+                            QIMsgElement ReceivedLoadPower = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Received_Power_Value);
                             if (ReceivedLoadPower != null && ReceivedLoadPower.ParamValue == field_1)
                             {
                                 testobj.UpdateTestResult(TestResult.PASS);
@@ -130,7 +130,7 @@ namespace QiDataModelTPR
                         }
                         if (field_2 >= 0)
                         {
-                            QIMsgElement Ncycles = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Ncycles);
+                            QIMsgElement Ncycles = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.NCYCLES);
                             if (Ncycles != null && Ncycles.ParamValue == field_2)
                             {
                                 testobj.UpdateTestResult(TestResult.PASS);
@@ -427,7 +427,7 @@ namespace QiDataModelTPR
         /// Compares every element of the given decoded type against val, optionally restricted to
         /// one byte position. A negative val or a null packet records nothing.
         /// </summary>
-        public int VerifyImsgElementValueForSpecificByte(QITestResult testobj, QIMsg qIMsg, int val = -1, MsgDecodedEnum decodedEnum = MsgDecodedEnum.UnKnown, ByteInd byteInd = ByteInd.None)
+        public int VerifyImsgElementValueForSpecificByte(QITestResult testobj, QIMsg qIMsg, int val = -1, MsgDecodedEnum decodedEnum = MsgDecodedEnum.UnKnown, ByteInd byteInd = ByteInd.NONE)
         {
             int retval = -1;
 
@@ -438,7 +438,7 @@ namespace QiDataModelTPR
                     List<QIMsgElement> FieldVal = new List<QIMsgElement>();
                     // ByteInd.None means any byte position. Otherwise both the type and the byte
                     // index must match.
-                    if (byteInd != ByteInd.None)
+                    if (byteInd != ByteInd.NONE)
                         FieldVal = qIMsg.iMsgElements.FindAll(x => x.msgDecoded == decodedEnum & x.ByteIndex == byteInd);
                     else
                         FieldVal = qIMsg.iMsgElements.FindAll(x => x.msgDecoded == decodedEnum);
@@ -463,7 +463,7 @@ namespace QiDataModelTPR
                         // The pass description is added only when the stored result reads Pass
                         // after the loop, so a failure leaves just the failure text.
                         if (testobj.TestResult == TestResult.PASS)
-                            if (byteInd != ByteInd.None)
+                            if (byteInd != ByteInd.NONE)
                                 testobj.UpdateTestDesc(string.Format("Tester set {0} field to {1} in Byte {2}", decodedEnum, val, byteInd), -1);
                             else
                                 testobj.UpdateTestDesc(string.Format("Tester set all {0} fields to {1}", decodedEnum, val), -1);

@@ -781,7 +781,7 @@ namespace QiDataModelTPR
 
                         // Both outcomes set BSUTStopped. Only the description tells them apart.
                         qITest.UpdateTestResult(TestResult.BSUTStopped);
-                        qITest.UpdateTestDesc("Power Transmitter Failed to Terminate Power with <=28mS at " + StaticHelpers.FormatTime(ListFrames[1].dStartTime, Units.milli));
+                        qITest.UpdateTestDesc("Power Transmitter Failed to Terminate Power with <=28mS at " + StaticHelpers.FormatTime(ListFrames[1].dStartTime, Units.MILLI));
 
                     }
 
@@ -866,7 +866,7 @@ namespace QiDataModelTPR
             else if (reactionTimeValue < 34.5 + IllegalpacketDuration_ms + 28)
                 qITest.UpdateTestDesc("Power transmitter removed the power signal without waiting to receive the remanining of the data packet");
             else
-                qITest.UpdateTestDesc("Power Transmitter Failed to Terminate Power with <=28mS at " + StaticHelpers.FormatTime(nextPkt.dStartTime, Units.milli));
+                qITest.UpdateTestDesc("Power Transmitter Failed to Terminate Power with <=28mS at " + StaticHelpers.FormatTime(nextPkt.dStartTime, Units.MILLI));
             return false;
         }
     }

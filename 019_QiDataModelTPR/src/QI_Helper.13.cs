@@ -23,7 +23,7 @@ namespace QiDataModelTPR
         /// </summary>
         public void Validate8_2_21_VMC_EPPTestcase(QiDataResultsModel.QITestResult qITest, QIvalidationhelper qIvalidationhelper,
                                         QITestResult itest1, QITestResult itest2, int expectedtimediff, uint manCode, 
-                                        Phase_Type expected_phase_Type, MsgType msgType = MsgType.RP)
+                                        Phase_Type expected_phase_Type, MsgType msgType = MsgType._24_bit_Received_Power)
         {
             // The description label follows msgType: "RP8" for EPP_RP, "RP" for any other type.
             string rp = "RP";
@@ -96,7 +96,7 @@ namespace QiDataModelTPR
             try
             {
                 QIPhaseControl cfg_phase = GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                                                Phase_Type.CONFIG, 0, 0, MsgType.CE);
+                                                Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Control_Error);
                 if (cfg_phase != null)
                     ConfigPhaseEnd = cfg_phase.qIMsgs.LastOrDefault();
                 else return;
@@ -106,7 +106,7 @@ namespace QiDataModelTPR
                 if (cfg_phase != null && cfg_phase.index >= 0)
                 {
                     QIPhaseControl pt_phase_cloned = GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                                                    Phase_Type.POWER_TRANSFER, cfg_phase.index, 0, MsgType.SRP);
+                                                    Phase_Type.Power_transfer_Phase, cfg_phase.index, 0, MsgType.SRP);
                     PTPhaseEnd = pt_phase_cloned?.qIMsgs?.LastOrDefault();
                 }
             }
@@ -171,17 +171,17 @@ namespace QiDataModelTPR
         {
             //Get expected phase
             QIPhaseControl expected_phase = GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                                                        Phase_Type.CONFIG, 0, 2, MsgType.ALL);
+                                                        Phase_Type.Identification_And_Configuration_Phase, 0, 2, MsgType.ALL);
             if (expected_phase != null)
             {
                 //Check for Valid Proprietary Configuration
-                QIMsg ConfigPkt = GetExpectedPacketfromPhase(expected_phase, MsgType.CE, 1);
+                QIMsg ConfigPkt = GetExpectedPacketfromPhase(expected_phase, MsgType.Control_Error, 1);
                 if (ConfigPkt != null)
                 {
                     ModuleHelperTPR.Map_TestResult_Index_Timing(itest1, ConfigPkt.GlobalPktIndex, ConfigPkt.dStartTime, ConfigPkt.dStopTime);
                     itest1.UpdateTestResult(TestResult.PASS);
                     itest1.UpdateTestDesc("Tester sent Configuration packet at " +
-                                               StaticHelpers.FormatTime(ConfigPkt.dStartTime, Units.SEC));
+                                               StaticHelpers.FormatTime(ConfigPkt.dStartTime, Units.SECONDS));
                     qITest.AddTest(itest1);
                 }
                 else
@@ -461,7 +461,7 @@ namespace QiDataModelTPR
                                 QIMsgElement ActionType = GetQIdecodedElement(ADT_getDigest.iMsgElements, MsgDecodedEnum.ADT_DIGEST_ACTION_TYPE);
                                 if (ActionType != null)
                                 {
-                                    if (ActionType.ParamValue == (int)AuthenticationMsgType.DIGEST_QUERY)
+                                    if (ActionType.ParamValue == (int)AuthenticationMsgType.GET_DIGESTS)
                                     {
                                         qITest.UpdateTestDesc("Get_Digest sequence found in protocol.");
                                         qITest.UpdateTestResult(TestResult.PASS);
@@ -474,7 +474,7 @@ namespace QiDataModelTPR
                                     // The response type is matched as RSP_ADT shifted into the
                                     // upper 16 bits, combined with the DIGEST_QUERY action in the
                                     // lower bits.
-                                    QIMsg ADT_ResponseForgetDigest = qIPhase.qIMsgs.Find(x => (int)x.msgType == ((int)MsgType.RSP_ADT << 16 | (int)AuthenticationMsgType.DIGEST_QUERY));
+                                    QIMsg ADT_ResponseForgetDigest = qIPhase.qIMsgs.Find(x => (int)x.msgType == ((int)MsgType.RSP_ADT << 16 | (int)AuthenticationMsgType.GET_DIGESTS));
                                     if (ADT_ResponseForgetDigest != null)
                                     {
                                         End_of_Seqeunce = ADT_ResponseForgetDigest.GlobalPktIndex;
@@ -545,7 +545,7 @@ namespace QiDataModelTPR
                             query_digest = true;
 
                             QIMsgElement ActionType = GetQIdecodedElement(ADT_getCert.iMsgElements, MsgDecodedEnum.ADT_ACTION_TYPE);
-                            if (ActionType != null && ActionType.ParamValue == (int)AuthenticationMsgType.CERT_CHAIN_REQ)
+                            if (ActionType != null && ActionType.ParamValue == (int)AuthenticationMsgType.GET_CERTIFICATE)
                             {
                                 qITest.UpdateTestDesc("Get_Certificate sequence was found in protocol");
                                 qITest.UpdateTestResult(TestResult.PASS);

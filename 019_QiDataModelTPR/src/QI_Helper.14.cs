@@ -343,7 +343,7 @@ namespace QiDataModelTPR
 			bool ispass = false;
 			try
 			{
-				ComplianceTestEnum complianceTest = EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>(testcase.TestName, TestCaseAttributes.NameOfTest);
+				ComplianceTestEnum complianceTest = EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>(testcase.TestName, TestCaseAttributes.TEST_NAME);
 				// Here a true result means the test requires the SS check, the opposite sense of
 				// the skip list used in ValidateSSCheck.
 				bool ispresentinskip = EnumHelper.GetSSCheckfromEnum(complianceTest);
@@ -457,9 +457,9 @@ namespace QiDataModelTPR
 				{
 					for (int index = 0; index < totalPhases.Count; index++)
 					{
-						if (totalPhases[index].PhaseType == Phase_Type.MPP_PT &&
+						if (totalPhases[index].PhaseType == Phase_Type.MPP_Power_transfer_phase &&
 							index + 1 < totalPhases.Count &&
-							totalPhases[index + 1].PhaseType == Phase_Type.Reneg)
+							totalPhases[index + 1].PhaseType == Phase_Type.Renegotiation_phase)
 						{
 							// Absorbs every following phase into the PT phase until an MPP_Nego
 							// phase; the loop index only advances when a merge is refused, because
@@ -494,7 +494,7 @@ namespace QiDataModelTPR
 			{
 				// Reports renegotiation only when a Reneg phase exists and no MPP_TT phase is
 				// present.
-				return (totalPhases != null && totalPhases.Any(x => x.PhaseType == Phase_Type.Reneg))
+				return (totalPhases != null && totalPhases.Any(x => x.PhaseType == Phase_Type.Renegotiation_phase))
 					&& totalPhases.All(x => x.PhaseType != Phase_Type.MPP_TT);
 			}
 			catch (Exception ex)
@@ -541,7 +541,7 @@ namespace QiDataModelTPR
 		public bool isRenegPhaseBetweenPTPhase(QIPhaseControl MPP_PT, List<QIPhaseControl> Phases)
 		{
 			// Relies on index being consecutive, as set by updateIndexASCOrder.
-			var renegPhase = Phases.Find(x => x.index == MPP_PT.index + 1 && x.PhaseType == Phase_Type.Reneg);
+			var renegPhase = Phases.Find(x => x.index == MPP_PT.index + 1 && x.PhaseType == Phase_Type.Renegotiation_phase);
 			return renegPhase != null ? true : false;
 		}
 
@@ -553,18 +553,18 @@ namespace QiDataModelTPR
 		public QIPhaseControl mpp_PtPhaseAfterCloakOrRenego(List<QIPhaseControl> Phases)
 		{
 			// If there is no MPP_PT phase, MPP_PT is null and the call below throws.
-			var MPP_PT = Phases.Find(x => x.PhaseType == Phase_Type.MPP_PT);
+			var MPP_PT = Phases.Find(x => x.PhaseType == Phase_Type.MPP_Power_transfer_phase);
 			QIPhaseControl Pt_Phase = null;
 			//Check for Renegotiate phase
 			if (isRenegPhaseBetweenPTPhase(MPP_PT, Phases))
 			{
 				//Renegotiate phase will be like PT Phases
-				Pt_Phase = Phases.Find(x => x.index > MPP_PT.index && x.PhaseType == Phase_Type.MPP_PT);
+				Pt_Phase = Phases.Find(x => x.index > MPP_PT.index && x.PhaseType == Phase_Type.MPP_Power_transfer_phase);
 				if (Pt_Phase != null)
 				{
 					// A Cloak phase between the two PT phases means the later PT is not reported;
 					// null is returned.
-					if (Phases.Find(x => x.index > MPP_PT.index && x.index < Pt_Phase.index && x.PhaseType == Phase_Type.Cloak) != null)
+					if (Phases.Find(x => x.index > MPP_PT.index && x.index < Pt_Phase.index && x.PhaseType == Phase_Type.Cloak_Phase) != null)
 					{
 						return null;
 					}

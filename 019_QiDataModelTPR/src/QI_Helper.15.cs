@@ -337,7 +337,7 @@ namespace QiDataModelTPR
             /// <returns></returns>
             public List<MsgType> getRandomPropPacket(int numofElementsTobeinList = 2)
             {
-                List<MsgType> QIProWord = new List<MsgType>() { MsgType.PRC, MsgType.PWC, MsgType.PNC, MsgType.PTC, MsgType.PFC, MsgType.RAD, MsgType.PJC, MsgType.PTI, MsgType.SBZ, MsgType.AFT, MsgType.UEA, MsgType.XID, MsgType.ExtendedHeader };
+                List<MsgType> QIProWord = new List<MsgType>() { MsgType.PRC, MsgType.PWC, MsgType.PNC, MsgType.PTC, MsgType.PFC, MsgType.RAD, MsgType.PJC, MsgType.PTI, MsgType.SBZ, MsgType.AFT, MsgType.UEA, MsgType.Extended_Identification, MsgType.ExtendedHeader };
                 List<MsgType> result = new List<MsgType>();
                 for (int i = 0; i < numofElementsTobeinList; i++)
                 {
@@ -361,7 +361,7 @@ namespace QiDataModelTPR
             /// <returns></returns>
             public List<MsgType> getRandomReservedPacket(int numofElementsTobeinList = 1)
             {
-                List<MsgType> QIProWord = new List<MsgType>() { MsgType.ADC, MsgType.ACK_FFF4, MsgType.NCK_FFF5, MsgType.PCH,MsgType.RES235, MsgType.ReservedForFutureVersion, MsgType.NAT, MsgType.SBH, MsgType.Attach_FFFC, MsgType.Detach_FFFD, MsgType.DET_0f, MsgType.DCT_11, MsgType.EPT_13, MsgType.GET_19, MsgType.GTI_1a};
+                List<MsgType> QIProWord = new List<MsgType>() { MsgType.Auxiliary_Data_Control, MsgType.ACK_FFF4, MsgType.NCK_FFF5, MsgType.Power_Control_Hold_off,MsgType.RES235, MsgType.ReservedForFutureVersion, MsgType.NAT, MsgType.SBH, MsgType.Attach_FFFC, MsgType.Detach_FFFD, MsgType.DET_0f, MsgType.DCT_11, MsgType.EPT_13, MsgType.GET_19, MsgType.GTI_1a};
                 List<MsgType> result = new List<MsgType>();
                 for (int i = 0; i < numofElementsTobeinList; i++)
                 {

@@ -179,7 +179,7 @@ namespace QiDataModelTPR
 
         private static CoilType GetCoilTypefromTestcaseEnum(ComplianceTestEnum TestCaseEnum)
         {
-            var coilTypeobj = DBHelper.GetDBInfoFromEnum(TestCaseEnum, (TestCaseAttributes.CoilType));
+            var coilTypeobj = DBHelper.GetDBInfoFromEnum(TestCaseEnum, (TestCaseAttributes.COIL_TYPE));
             // Falls back to the enum's default value when the stored attribute is not a CoilType.
             CoilType coilType = coilTypeobj is CoilType cc ? cc : default;
             return coilType;
@@ -242,7 +242,7 @@ namespace QiDataModelTPR
                 // the last field checked, so a later pass overwrites an earlier failure's result.
                 if (XIDSelector >= 0)
                 {
-                    var decElement = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.XIDSelector);
+                    var decElement = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.XID_Selector);
                     if (decElement != null && decElement.ParamValue == XIDSelector)
                     {
                         testobj.UpdateTestDesc("Tester initiated XID Selector field in Extended Identification message, Tester set XID Selector field is " + decElement.ParamValue + ", expected : " + XIDSelector,-1);
@@ -300,7 +300,7 @@ namespace QiDataModelTPR
                 }
                 if (FamilyCollection >= 0)
                 {
-                    var decElement = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.FamilyCollection);
+                    var decElement = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Family_Collection);
                     if (decElement != null && decElement.ParamValue == FamilyCollection)
                     {
                         testobj.UpdateTestDesc("Tester initiated Family Collection field in Extended Identification message, Tester set Family Collection field is " + decElement.ParamValue + ", expected : " + FamilyCollection, -1);
@@ -342,7 +342,7 @@ namespace QiDataModelTPR
                 }
                 if (Vrect >= 0)
                 {
-                    var decElement = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Vrect);
+                    var decElement = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.VRECT);
                     if (decElement != null && decElement.ParamValue == Vrect)
                     {
                         testobj.UpdateTestDesc("Tester initiated VRECT field in Extended Identification message, Tester set VRECT field is " + decElement.ParamValue + ", expected : " + Vrect, -1);

@@ -52,7 +52,7 @@ namespace QiDataModelTPR
 
             // The subtest-specific phases are added only when a subtest is set. GlobalStatus also
             // gets its series tap appended after the generic result phases.
-            if (qIPhase != null && qIPhase.CompSubtestEnum != ComplianceSubtestEnum.None)
+            if (qIPhase != null && qIPhase.CompSubtestEnum != ComplianceSubtestEnum.NONE)
             {
                 subphases.AddRange(ModuleHelperTPR.GetSubtestResult(qIPhase.QIPhaseControl, qIPhase.CompSubtestEnum));
 

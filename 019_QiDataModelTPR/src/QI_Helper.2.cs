@@ -371,7 +371,7 @@ namespace QiDataModelTPR
             double measuredRectVolt = -1;
             for (int index = 0; index < qIMsgs.Count; index++)
             {
-                if (qIMsgs[index].msgType == MsgType.ControlError
+                if (qIMsgs[index].msgType == MsgType.Control_Error
                     && qIMsgs[index].dStartTime >= qIMsgs[0].dStartTime + time)
                 {
                     double value = FWAppObj.FWHost.RTDataManager.GetAverageValue((long)2, qIMsgs[index].dStartTime + 0.05, 0.05, "");
@@ -420,9 +420,9 @@ namespace QiDataModelTPR
             double measuredRectVolt = -1;
             for (int index = 0; index < qIMsgs.Count; index++)
             {
-                if (qIMsgs[index].msgType == MsgType.ControlError)
+                if (qIMsgs[index].msgType == MsgType.Control_Error)
                 {
-                    QIMsgElement qIMsgElement = GetQIdecodedElement(qIMsgs[index].iMsgElements, MsgDecodedEnum.ControlErrValue);
+                    QIMsgElement qIMsgElement = GetQIdecodedElement(qIMsgs[index].iMsgElements, MsgDecodedEnum.Control_Error_Value);
                     if (qIMsgElement != null)
                     {
                         // ParamValue is reduced to a byte and read as a signed two's complement
@@ -455,9 +455,9 @@ namespace QiDataModelTPR
             double measuredRectVoltOrCurrent = -1;
             for (int index = 0; index < qIMsgs.Count; index++)
             {
-                if (qIMsgs[index].msgType == MsgType.ControlError)
+                if (qIMsgs[index].msgType == MsgType.Control_Error)
                 {
-                    QIMsgElement qIMsgElement = GetQIdecodedElement(qIMsgs[index].iMsgElements, MsgDecodedEnum.ControlErrValue);
+                    QIMsgElement qIMsgElement = GetQIdecodedElement(qIMsgs[index].iMsgElements, MsgDecodedEnum.Control_Error_Value);
                     if (qIMsgElement != null)
                     {
                         int icontrolError = StaticHelpers.ConvertTwosComplementByteToInteger((byte)qIMsgElement.ParamValue);
@@ -527,7 +527,7 @@ namespace QiDataModelTPR
                     for (int index = controlpacketInd; index < qIMsgs.Count; index++)
                     {
                         QIMsg qIMsg = qIMsgs[index];
-                        if (qIMsg.msgType == MsgType.RequestSpecificConfiguration || qIMsg.msgType == MsgType.ConfigurationPacket)
+                        if (qIMsg.msgType == MsgType.RequestSpecificConfiguration || qIMsg.msgType == MsgType.Configuration)
                         {
                             QIMsgElement qIMsgElementSREQ = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.RequestedConfigInfo);
                             if (qIMsgElementSREQ != null && qIMsgElementSREQ.DecodedVal == 2)
@@ -545,9 +545,9 @@ namespace QiDataModelTPR
                 for (int index = controlpacketInd; index < qIMsgs.Count; index++)
                 {
                     QIMsg qIMsg = qIMsgs[index];
-                    if (qIMsg.msgType == MsgType.ControlError)
+                    if (qIMsg.msgType == MsgType.Control_Error)
                     {
-                        QIMsgElement qIMsgElement = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ControlErrValue);
+                        QIMsgElement qIMsgElement = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Control_Error_Value);
                         if (qIMsgElement != null)
                         {
                             int icontrolError = StaticHelpers.ConvertTwosComplementByteToInteger((byte)qIMsgElement.ParamValue);
@@ -568,8 +568,8 @@ namespace QiDataModelTPR
                                        dControlErrorRectVoltage < (dRectifedVoltage + dtolerance))
                                     {
                                         Qitestobj.UpdateTestResult(TestResult.PASS);
-                                        Qitestobj.UpdateTestDesc("TPR Established a communciation with BSUT.Measured regulated Voltage is " + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLT, 3)
-                                                                  + ", measured at :" + StaticHelpers.FormatTime(qIMsg.dStopTime, Units.VOLT)
+                                        Qitestobj.UpdateTestDesc("TPR Established a communciation with BSUT.Measured regulated Voltage is " + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLTS, 3)
+                                                                  + ", measured at :" + StaticHelpers.FormatTime(qIMsg.dStopTime, Units.VOLTS)
                                                                 );
 
                                         CommonHelper.Map_TestResult_Index_Timing(Qitestobj,
@@ -581,9 +581,9 @@ namespace QiDataModelTPR
                                     {
                                         Qitestobj.UpdateTestResult(TestResult.FAIL);
                                         Qitestobj.UpdateTestDesc("TPR Control Error value of Control Error message is : " + qIMsgElement.ParamValue.ToString()
-                                                                  + ", TPR voltage is :" + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLT, 3)
-                                                                  + " , desired Voltage is " + StaticHelpers.FormatVolt(dRectifedVoltage, Units.VOLT, 3)
-                                                                  + ", measured at :" + StaticHelpers.FormatTime(qIMsg.dStopTime, Units.VOLT));
+                                                                  + ", TPR voltage is :" + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLTS, 3)
+                                                                  + " , desired Voltage is " + StaticHelpers.FormatVolt(dRectifedVoltage, Units.VOLTS, 3)
+                                                                  + ", measured at :" + StaticHelpers.FormatTime(qIMsg.dStopTime, Units.VOLTS));
 
                                         CommonHelper.Map_TestResult_Index_Timing(Qitestobj,
                                                                        qIMsg.GlobalPktIndex, qIMsg.dStopTime, qIMsg.dStopTime);
@@ -603,8 +603,8 @@ namespace QiDataModelTPR
                                        dControlErrorRectVoltage < (dRectifedVoltage + dtolerance))
                                     {
                                         Qitestobj.UpdateTestResult(TestResult.PASS);
-                                        Qitestobj.UpdateTestDesc("TPR Established a communciation with BSUT.Measured regulated Voltage is " + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLT, 3)
-                                                                  + ", measured at :" + StaticHelpers.FormatTime(qIMsg.dStopTime, Units.VOLT)
+                                        Qitestobj.UpdateTestDesc("TPR Established a communciation with BSUT.Measured regulated Voltage is " + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLTS, 3)
+                                                                  + ", measured at :" + StaticHelpers.FormatTime(qIMsg.dStopTime, Units.VOLTS)
                                                                 );
 
                                         CommonHelper.Map_TestResult_Index_Timing(Qitestobj,
@@ -616,9 +616,9 @@ namespace QiDataModelTPR
                                     {
                                         Qitestobj.UpdateTestResult(TestResult.FAIL);
                                         Qitestobj.UpdateTestDesc("TPR Control Error value of Control Error message is : " + qIMsgElement.ParamValue.ToString()
-                                                                  + ", TPR voltage is :" + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLT, 3)
-                                                                  + " , desired Voltage is " + StaticHelpers.FormatVolt(dRectifedVoltage, Units.VOLT, 3)
-                                                                  + ", measured at :" + StaticHelpers.FormatTime(qIMsg.dStopTime, Units.VOLT));
+                                                                  + ", TPR voltage is :" + StaticHelpers.FormatVolt(dControlErrorRectVoltage, Units.VOLTS, 3)
+                                                                  + " , desired Voltage is " + StaticHelpers.FormatVolt(dRectifedVoltage, Units.VOLTS, 3)
+                                                                  + ", measured at :" + StaticHelpers.FormatTime(qIMsg.dStopTime, Units.VOLTS));
 
                                         CommonHelper.Map_TestResult_Index_Timing(Qitestobj,
                                                                        qIMsg.GlobalPktIndex, qIMsg.dStopTime, qIMsg.dStopTime);

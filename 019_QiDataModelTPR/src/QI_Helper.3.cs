@@ -448,7 +448,7 @@ namespace QiDataModelTPR
                                 retList.Add(qIMsgslist[i + 1]);
                                 return retList;
                             }
-                            else if (qIMsgslist[i].msgType == MsgType.DPING && qIMsgslist[i + 1].msgType == MsgType.PING && qIMsgslist[i + 2].msgType == MsgType.DPINGRESPONSE)
+                            else if (qIMsgslist[i].msgType == MsgType.DPING && qIMsgslist[i + 1].msgType == MsgType.Ping && qIMsgslist[i + 2].msgType == MsgType.DPINGRESPONSE)
                             {
                                 retList.Add(qIMsgslist[i]);
                                 retList.Add(qIMsgslist[i + 1]);

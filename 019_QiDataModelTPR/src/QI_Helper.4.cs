@@ -206,10 +206,10 @@ namespace QiDataModelTPR
             // again from the coil voltage before any fail is recorded.
             if (dT_terminate <= 0.028)
             {
-                qITest.UpdateTestDesc("Measured " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_Terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
+                qITest.UpdateTestDesc("Measured " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
                 qITest.UpdateTestResult(TestResult.PASS);
                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest, Illegal_pkt.GlobalPktIndex, Detach.dStartTime, Illegal_pkt.dStopTime);
-                Measurement_obj?.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Terminate, Illegal_pkt?.dStartTime.ToString(), dT_terminate * 1000, Measurement_Unit.ms, Measurement_Unit_Prefix.m));
+                Measurement_obj?.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_terminate, Illegal_pkt?.dStartTime.ToString(), dT_terminate * 1000, Measurement_Unit.ms, Measurement_Unit_Prefix.m));
             }
             else
             {
@@ -229,7 +229,7 @@ namespace QiDataModelTPR
                     if (dT_terminate >= 0)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest, Illegal_pkt.GlobalPktIndex, Detach.dStartTime, Illegal_pkt.dStopTime);
-                        Measurement_obj?.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Terminate, Illegal_pkt?.dStartTime.ToString(), dT_terminate * 1000, Measurement_Unit.ms, Measurement_Unit_Prefix.m));
+                        Measurement_obj?.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_terminate, Illegal_pkt?.dStartTime.ToString(), dT_terminate * 1000, Measurement_Unit.ms, Measurement_Unit_Prefix.m));
                     }
                     else
                     {
@@ -237,16 +237,16 @@ namespace QiDataModelTPR
                         // detach start is used again as the reference.
                         dT_terminate = Detach.dStartTime - Illegal_pkt.dStopTime;
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest, Illegal_pkt.GlobalPktIndex, Detach.dStartTime, Illegal_pkt.dStopTime);
-                        Measurement_obj?.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Terminate, Illegal_pkt?.dStartTime.ToString(), dT_terminate * 1000, Measurement_Unit.ms, Measurement_Unit_Prefix.m));
+                        Measurement_obj?.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_terminate, Illegal_pkt?.dStartTime.ToString(), dT_terminate * 1000, Measurement_Unit.ms, Measurement_Unit_Prefix.m));
                     }
                     if (dT_terminate > 0.028)
                     {
-                        qITest.UpdateTestDesc("Measured  " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_Terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
+                        qITest.UpdateTestDesc("Measured  " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
                         qITest.UpdateTestResult(TestResult.FAIL);
                     }
                     else
                     {
-                        qITest.UpdateTestDesc("Measured " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_Terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
+                        qITest.UpdateTestDesc("Measured " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
                         qITest.UpdateTestResult(TestResult.PASS);
                     }
                 }
@@ -304,12 +304,12 @@ namespace QiDataModelTPR
                     qITest.UpdateTestResult(TestResult.PASS);
                 else
                     qITest.UpdateTestResult(TestResult.FAIL);
-                qITest.UpdateTestDesc("Measured " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_Terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
+                qITest.UpdateTestDesc("Measured " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate, true) + " is " + UnitFormatter.FormatValue(Math.Round(dT_terminate * 1000, 3), Measurement_Unit.us) + " [Limit ≤ 28ms]", -1);
                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest, Illegal_pkt.GlobalPktIndex, coilvtgpkpk.dStartTime, Illegal_pkt.dStopTime);
             }
             // The measurement is added on every path, including the clamped 0, and is recorded in
             // ms (seconds × 1000).
-            Measurement_obj?.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Terminate, Illegal_pkt?.dStartTime.ToString(), dT_terminate * 1000, Measurement_Unit.ms, Measurement_Unit_Prefix.m));
+            Measurement_obj?.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_terminate, Illegal_pkt?.dStartTime.ToString(), dT_terminate * 1000, Measurement_Unit.ms, Measurement_Unit_Prefix.m));
             return dT_terminate;
         }
 
@@ -353,7 +353,7 @@ namespace QiDataModelTPR
                 {
                     // The index points at the Selection phase, so the search runs forward from
                     // there to the first Power Transfer phase.
-                    qIPhase = GetExpectedQIphase(qIphases, Phase_Type.PowerTransferPhase, iPTCindx);
+                    qIPhase = GetExpectedQIphase(qIphases, Phase_Type.Power_transfer_Phase, iPTCindx);
                     if (qIPhase != null)
                     {
                         // verify Control error value
@@ -424,15 +424,15 @@ namespace QiDataModelTPR
                             // A non-default tolerance is written into the limit text; the default
                             // shows only the nominal time.
                             if (itol != 0.25)
-                                Qitestobj.UpdateTestDesc($"Tester sent Signal Strength packet in Twake time interval, measured time is  {StaticHelpers.FormatTime(dtimediff / 1000, Units.usec)} Limit : [{twakeTime_ms.ToString()} ± {itol}]ms.", -1);
+                                Qitestobj.UpdateTestDesc($"Tester sent Signal Strength packet in Twake time interval, measured time is  {StaticHelpers.FormatTime(dtimediff / 1000, Units.MICRO)} Limit : [{twakeTime_ms.ToString()} ± {itol}]ms.", -1);
                             else
-                                Qitestobj.UpdateTestDesc("Tester sent Signal Strength packet in Twake time interval, measured time is  :" + StaticHelpers.FormatTime(dtimediff / 1000, Units.usec) + " Limit :" + twakeTime_ms.ToString() + "ms.", -1);
+                                Qitestobj.UpdateTestDesc("Tester sent Signal Strength packet in Twake time interval, measured time is  :" + StaticHelpers.FormatTime(dtimediff / 1000, Units.MICRO) + " Limit :" + twakeTime_ms.ToString() + "ms.", -1);
                             iStatus = true;
                         }
                         else
                         {
                             Qitestobj.UpdateTestResult(TestResult.SKIPPED);
-                            Qitestobj.UpdateTestDesc("Tester failed to send Signal Strength packet with in Twake time interval, measured time is  :" + StaticHelpers.FormatTime(dtimediff / 1000, Units.usec) + " Expected is :" + twakeTime_ms.ToString() + "ms.", -1);
+                            Qitestobj.UpdateTestDesc("Tester failed to send Signal Strength packet with in Twake time interval, measured time is  :" + StaticHelpers.FormatTime(dtimediff / 1000, Units.MICRO) + " Expected is :" + twakeTime_ms.ToString() + "ms.", -1);
                         }
                         CommonHelper.Map_TestResult_Index_Timing(Qitestobj, qIPhase.qIMsgs[1].GlobalPktIndex, qIPhase.qIMsgs[0].dStopTime, qIPhase.qIMsgs[1].dStartheaderTime);
                     }
@@ -580,10 +580,10 @@ namespace QiDataModelTPR
         public bool Get_PTC_Failure(QITestResult Qitestobj, List<QIPhaseControl> qIphases, bool isEPP = false)
         {
             bool status = false;
-            int iPTCstartindex = qIphases.FindIndex(x => x.PhaseType == Phase_Type.PowerTransferPhase);
-            List<Phase_Type> PhaseTypes = new List<Phase_Type> { Phase_Type.SelectionPhase, Phase_Type.PingPhase, Phase_Type.PowerTransferPhase };
+            int iPTCstartindex = qIphases.FindIndex(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
+            List<Phase_Type> PhaseTypes = new List<Phase_Type> { Phase_Type.Selection_Phase, Phase_Type.Ping_Phase, Phase_Type.Power_transfer_Phase };
             if (!VerifyBPPProfileForC3TPR() & isEPP)
-                PhaseTypes = [Phase_Type.SelectionPhase, Phase_Type.PingPhase, Phase_Type.IdentificationAndConfigurationPhase, Phase_Type.NegotiationPhase, Phase_Type.PowerTransferPhase];
+                PhaseTypes = [Phase_Type.Selection_Phase, Phase_Type.Ping_Phase, Phase_Type.Identification_And_Configuration_Phase, Phase_Type.Negotiation_phase, Phase_Type.Power_transfer_Phase];
             int ikind = 0;
             if (iPTCstartindex >= 0)
             {
@@ -634,22 +634,22 @@ namespace QiDataModelTPR
             // The returned index is that of the Selection phase which starts a complete expected
             // sequence, not the index of the Power Transfer phase itself.
             int PTCindex = -1;
-            List<Phase_Type> PhaseTypes = new List<Phase_Type> { Phase_Type.SelectionPhase, Phase_Type.PingPhase, Phase_Type.PowerTransferPhase };
+            List<Phase_Type> PhaseTypes = new List<Phase_Type> { Phase_Type.Selection_Phase, Phase_Type.Ping_Phase, Phase_Type.Power_transfer_Phase };
             // With a BPP or plain MPP profile, the short three-phase sequence is used even when
             // isEPP is set.
             if (!VerifyBPPProfileForC3TPR() & isEPP)
-                PhaseTypes = [Phase_Type.SelectionPhase, Phase_Type.PingPhase, Phase_Type.IdentificationAndConfigurationPhase, Phase_Type.NegotiationPhase, Phase_Type.PowerTransferPhase];
+                PhaseTypes = [Phase_Type.Selection_Phase, Phase_Type.Ping_Phase, Phase_Type.Identification_And_Configuration_Phase, Phase_Type.Negotiation_phase, Phase_Type.Power_transfer_Phase];
             int PhaseIndex = 0;
             for (int i = 0; i < qIphases?.Count; i++)
             {
                 // Each Selection phase restarts the candidate, so the last Selection before a
                 // matching sequence wins.
-                if (qIphases[i].PhaseType == Phase_Type.SelectionPhase)
+                if (qIphases[i].PhaseType == Phase_Type.Selection_Phase)
                     PTCindex = i;
                 if (qIphases[i].PhaseType == PhaseTypes[PhaseIndex])
                 {
                     PhaseIndex++;
-                    if (qIphases[i].PhaseType == Phase_Type.PowerTransferPhase)
+                    if (qIphases[i].PhaseType == Phase_Type.Power_transfer_Phase)
                     {
                         for (int j = 0; j < qIphases[i].qIMsgs.Count; j++)
                         {

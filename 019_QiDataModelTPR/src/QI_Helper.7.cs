@@ -32,7 +32,7 @@ namespace QiDataModelTPR
                 // time.
                 for (int n = 0; n < qIPhase.qIMsgs.Count; n++)
                 {
-                    if (qIPhase.qIMsgs[n].msgType == MsgType.GeneralRequest)
+                    if (qIPhase.qIMsgs[n].msgType == MsgType.General_Request)
                     {
                         // The reply is looked up for every General Request. Only requests answered
                         // with PowerIn, PowerOut or PowerControlHold can be chosen by the three
@@ -230,7 +230,7 @@ namespace QiDataModelTPR
 
                 for (int n = 0; n < qIPhase.qIMsgs.Count; n++)
                 {
-                    if (qIPhase.qIMsgs[n].msgType == MsgType.SpecificRequest)
+                    if (qIPhase.qIMsgs[n].msgType == MsgType.Specific_Request)
                     {
                         // When the next message is another Specific Request with the same value,
                         // the current one is skipped. Only the last of a run of identical
@@ -238,7 +238,7 @@ namespace QiDataModelTPR
                         // followed by a repeat and not by a reply.
                         if (n + 1 < qIPhase.qIMsgs.Count)
                         {
-                            if (qIPhase.qIMsgs[n + 1].msgType == MsgType.SpecificRequest)
+                            if (qIPhase.qIMsgs[n + 1].msgType == MsgType.Specific_Request)
                             {
                                 var xElement = GetQIdecodedElement(qIPhase.qIMsgs[n + 1].iMsgElements, requestField);
 
@@ -434,7 +434,7 @@ namespace QiDataModelTPR
                         if (reservedField_ >= 0)
                         {
                             // For type 02, field_1 is compared with the ReceivedPower element.
-                            var PLoad_Element = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ReceivedPower);
+                            var PLoad_Element = GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Received_Power_Value);
                             if (PLoad_Element != null && PLoad_Element.ParamValue == reservedField_)
                             {
                                 testobj.UpdateTestResult(TestResult.PASS);

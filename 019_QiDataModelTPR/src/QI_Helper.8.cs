@@ -355,7 +355,7 @@ namespace QiDataModelTPR
             {
                 for (int i = 0; i < qIPhase.qIMsgs.Count; i++)
                 {
-                    if (qIPhase.qIMsgs[i].msgType == MsgType.SpecificRequestMsg)
+                    if (qIPhase.qIMsgs[i].msgType == MsgType.Specific_Request)
                     {
                         QIMsgElement msgElement = GetQIdecodedElement(qIPhase.qIMsgs[i].iMsgElements, requestField);
                         if (msgElement != null)
@@ -605,7 +605,7 @@ namespace QiDataModelTPR
             QIMsg signalstrengthQIMsg = qIPhase.qIMsgs.Find(x => x.msgType == MsgType.ExtendedCapabilityMsg);
 
             // Find SRQ with root = 0001b-> General Power Data
-            List<QIMsg> SRQmessages = GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.SpecificRequestMsg);
+            List<QIMsg> SRQmessages = GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.Specific_Request);
             QIMsg signalStrengthSRQQIMsg = null;
             foreach (QIMsg SRQMsg in SRQmessages)
             {

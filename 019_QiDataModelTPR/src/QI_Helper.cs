@@ -30,7 +30,7 @@ namespace QiDataModelTPR
 
             for (int i = 0; i < imsglist.Count; i++)
             {
-                if (imsglist[i].msgCategory == MsgCategory.FW_ASSERTION_MSG)
+                if (imsglist[i].msgCategory == MsgCategory.FW_Assertion)
                 {
                     if (imsglist[i].testAction == action)
                     {
@@ -59,7 +59,7 @@ namespace QiDataModelTPR
                 previousloadValue = dload;
             for (int i = 0; i < imsglist.Count; i++)
             {
-                if (imsglist[i].msgCategory == MsgCategory.FW_ASSERTION_MSG)
+                if (imsglist[i].msgCategory == MsgCategory.FW_Assertion)
                 {
                     if (imsglist[i].eloadMode == eloadMode)
                     {
@@ -98,7 +98,7 @@ namespace QiDataModelTPR
                     end = stopInd;
                 for (int i = 0; i < end; i++)
                 {
-                    if (imsglist[i].msgCategory == MsgCategory.FW_ASSERTION_MSG)
+                    if (imsglist[i].msgCategory == MsgCategory.FW_Assertion)
                     {
                         if (imsglist[i].eloadMode == eloadMode)
                         {
@@ -115,7 +115,7 @@ namespace QiDataModelTPR
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "GetloadMessageIn_mA() " + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "GetloadMessageIn_mA() " + e);
             }
 
 
@@ -143,7 +143,7 @@ namespace QiDataModelTPR
                     end = stopInd;
                 for (int i = 0; i < end; i++)
                 {
-                    if (imsglist[i].msgCategory == MsgCategory.FW_ASSERTION_MSG)
+                    if (imsglist[i].msgCategory == MsgCategory.FW_Assertion)
                     {
                         if (imsglist[i].eloadMode == eloadMode)
                         {
@@ -173,7 +173,7 @@ namespace QiDataModelTPR
             catch (Exception e)
             {
 
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "Get_ExactloadMessageIn_mA() " + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "Get_ExactloadMessageIn_mA() " + e);
             }
             return returnMsg;
         }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR
                 previousloadValue = dload;
             for (int i = 0; i < imsglist.Count; i++)
             {
-                if (imsglist[i].msgCategory == MsgCategory.FW_ASSERTION_MSG)
+                if (imsglist[i].msgCategory == MsgCategory.FW_Assertion)
                 {
                     AssersionMsg msg = (AssersionMsg)imsglist[i];
                     if (msg.eloadMode == eloadMode)
@@ -750,7 +750,7 @@ namespace QiDataModelTPR
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "GetPrevQImessage() " + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "GetPrevQImessage() " + e);
             }
             return returnMsg;
         }
@@ -779,7 +779,7 @@ namespace QiDataModelTPR
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "GetPrevQImessage1() " + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "GetPrevQImessage1() " + e);
             }
             return returnMsg;
         }

@@ -55,7 +55,7 @@ namespace QiDataModelTPR
                 // zero or negative. That value is passed to the measurement call unchanged.
                 double duration = test_end_time - test_start_time;
                 // Only the maximum output is used; the average is discarded.
-                FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.MEASUREMENT_CHANNEL_VRECT, test_start_time, duration, out _, out maxVrect);
+                FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, test_start_time, duration, out _, out maxVrect);
                 // The limit is inclusive. A maximum of exactly 19 V passes with the default limit.
                 if (maxVrect <= limit)
                 {
@@ -73,7 +73,7 @@ namespace QiDataModelTPR
                     ModuleHelperTPR.Map_TestResult_Index_Timing(itest, nextDataPacket.GlobalPktIndex, test_start_time, test_end_time);
                 // The measurement is keyed by the window start time as a string. It is added only
                 // when a list is supplied.
-                measurementobj?.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VRECT_MAX, test_start_time.ToString(), maxVrect, Measurement_Unit.V, Measurement_Unit_Prefix.None));
+                measurementobj?.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VRECT_MAX, test_start_time.ToString(), maxVrect, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
 
                 return true;
             }
@@ -105,7 +105,7 @@ namespace QiDataModelTPR
 
                 itest1.UpdateTestDesc(string.Format("Tester sent WPID data packet is 0x{0:X} at {1}",
                                                      wpidElement.ParamValue,
-                                                     illegalPkt.dStartTime.FormatTime(Units.MS))
+                                                     illegalPkt.dStartTime.FormatTime(Units.MILLI))
                                                      , -1);
 
                 itest1.UpdateTestDesc($"Tester sent WPID data packet With CRC value 0x{crcVal?.ParamValue:X}", -1);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR
         /// Returns the ICount-th packet of expectedMsg in the phase, counting only packets that
         /// meet the voltage condition when dExpectedvolt is positive.
         /// </summary>
-        public QIMsg GetExpectedPacketfromPhaseWithCrossOverVotlage(QIPhaseControl qIPhase, MsgType expectedMsg, int ICount = 1, double ivoltmeasuretime = 0d, double dExpectedvolt = -1, MeasurementChannels reqChannel = MeasurementChannels.MEASUREMENT_CHANNEL_VRECT)
+        public QIMsg GetExpectedPacketfromPhaseWithCrossOverVotlage(QIPhaseControl qIPhase, MsgType expectedMsg, int ICount = 1, double ivoltmeasuretime = 0d, double dExpectedvolt = -1, MeasurementChannels reqChannel = MeasurementChannels.Rectified_Voltage)
         {
 
             int count = 1;
@@ -145,7 +145,7 @@ namespace QiDataModelTPR
                             // On VRECT the average must exceed the expected voltage. On VRECT_IN a
                             // crossing of the expected voltage within the window is required. Any
                             // other channel never qualifies when dExpectedvolt is positive.
-                            if (reqChannel == MeasurementChannels.MEASUREMENT_CHANNEL_VRECT)
+                            if (reqChannel == MeasurementChannels.Rectified_Voltage)
                             {
                                 double Max;
                                 avgval = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)reqChannel, qIPhase.qIMsgs[i1x].dStartTime + ivoltmeasuretime, 0.005, out _, out Max);
@@ -359,7 +359,7 @@ namespace QiDataModelTPR
         /// <param name="qIMsgs">List QiMsg to search from</param>
         /// <param name="thresholdStartTime">after this time </param>
         /// <returns>GSXXXX qimsg</returns>
-        public QIMsg GetValidNextPing(List<QIMsg> qIMsgs, double thresholdStartTime, MeasurementChannels channel = MeasurementChannels.MEASUREMENT_CHANNEL_VRECT, double difftime = 0.005, double expectedVolt = 0, bool Is19mscheck = true)
+        public QIMsg GetValidNextPing(List<QIMsg> qIMsgs, double thresholdStartTime, MeasurementChannels channel = MeasurementChannels.Rectified_Voltage, double difftime = 0.005, double expectedVolt = 0, bool Is19mscheck = true)
         {
             QIMsg gSXXXX = null;
             try
@@ -372,12 +372,12 @@ namespace QiDataModelTPR
 
                         if (qIMsgs[index].msgType == MsgType.GSXXXX)
                         {
-                            if (channel == MeasurementChannels.MEASUREMENT_CHANNEL_VRECT)
+                            if (channel == MeasurementChannels.Rectified_Voltage)
                             {
                                 // Ping validity on VRECT is judged 20 ms after the ping start over
                                 // a 5 ms window. The ping counts only when the average exceeds 2.8
                                 // V.
-                                avgval = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.MEASUREMENT_CHANNEL_VRECT, qIMsgs[index].dStartTime + 0.02, 0.005);
+                                avgval = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, qIMsgs[index].dStartTime + 0.02, 0.005);
                                 if (avgval > 2.8)
                                 {
                                     gSXXXX = qIMsgs[index];
@@ -437,7 +437,7 @@ namespace QiDataModelTPR
         /// Same as GetValidNextPing, but the 19 ms check is off by default. When it is on, any
         /// immediate following packet is accepted, not only signal strength. No detail is logged.
         /// </summary>
-        public QIMsg GetValidNextPingWithQImsg(List<QIMsg> qIMsgs, double thresholdStartTime, MeasurementChannels channel = MeasurementChannels.MEASUREMENT_CHANNEL_VRECT, double difftime = 0.005, double expectedVolt = 0, bool Is19mscheck = false)
+        public QIMsg GetValidNextPingWithQImsg(List<QIMsg> qIMsgs, double thresholdStartTime, MeasurementChannels channel = MeasurementChannels.Rectified_Voltage, double difftime = 0.005, double expectedVolt = 0, bool Is19mscheck = false)
         {
             QIMsg gSXXXX = null;
             try
@@ -450,9 +450,9 @@ namespace QiDataModelTPR
 
                         if (qIMsgs[index].msgType == MsgType.GSXXXX)
                         {
-                            if (channel == MeasurementChannels.MEASUREMENT_CHANNEL_VRECT)
+                            if (channel == MeasurementChannels.Rectified_Voltage)
                             {
-                                avgval = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.MEASUREMENT_CHANNEL_VRECT, qIMsgs[index].dStartTime + 0.02, 0.005);
+                                avgval = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, qIMsgs[index].dStartTime + 0.02, 0.005);
                                 if (avgval > 2.8)
                                 {
                                     gSXXXX = qIMsgs[index];
@@ -521,7 +521,7 @@ namespace QiDataModelTPR
             }
             else if ((int)responseMsg == 0xFF0A)
             {
-                var element = GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.MSG_ID);
+                var element = GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.ID);
                 if (element != null && (element.ParamValue == 0x4B || element.ParamValue == 0x96))
                 {
                     match = true;
@@ -529,7 +529,7 @@ namespace QiDataModelTPR
             }
             else if ((int)responseMsg == 0xFF02)
             {
-                var element = GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.STATUS_ENUM);
+                var element = GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.Status);
                 if (element != null && element.ParamValue == 0x01)
                 {
                     match = true;
@@ -540,7 +540,7 @@ namespace QiDataModelTPR
             {
                 testResult.UpdateTestResult(TestResult.PASS);
                 CommonHelper.Map_TestResult_Index_Timing(testResult, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime);
-                testResult.UpdateTestDesc(string.Format("Response message {0} found at {1}", responseMsg, StaticHelpers.FormatTime(msg.dStartTime, Units.US)), -1);
+                testResult.UpdateTestDesc(string.Format("Response message {0} found at {1}", responseMsg, StaticHelpers.FormatTime(msg.dStartTime, Units.MICRO)), -1);
             }
             else
             {
@@ -552,7 +552,7 @@ namespace QiDataModelTPR
                     testResult.UpdateTestResult(TestResult.NA);
 
                 CommonHelper.Map_TestResult_Index_Timing(testResult, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime);
-                testResult.UpdateTestDesc(string.Format("Response message {0} found with unknown type at {1}", responseMsg, StaticHelpers.FormatTime(msg.dStartTime, Units.US)), -1);
+                testResult.UpdateTestDesc(string.Format("Response message {0} found with unknown type at {1}", responseMsg, StaticHelpers.FormatTime(msg.dStartTime, Units.MICRO)), -1);
                 return match;
             }
 
@@ -671,7 +671,7 @@ namespace QiDataModelTPR
                                                 aPPSimLoadQImsg15OHM.dStartTime,
                                                 aPPSimLoadQImsg15OHM.dStopTime);
                 qITest.UpdateTestDesc("Tester sent " + startload + " Ohms, at " +
-                                      aPPSimLoadQImsg15OHM.dStartTime.FormatTime(Units.MS), -1);
+                                      aPPSimLoadQImsg15OHM.dStartTime.FormatTime(Units.MILLI), -1);
 
                 if (stopload > 0)
                 {

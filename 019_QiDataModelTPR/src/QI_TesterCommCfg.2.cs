@@ -35,7 +35,7 @@ namespace QiDataModelTPR
                 }
                 // When no END assertion has arrived, the previous test case is cleared on the
                 // tester and given 2 s before the streamer is stopped.
-                if (m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == AppFrameWork.TestStatus.END) == null)
+                if (m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == AppFrameWork.TestStatus.Test_End) == null)
                 {
                     // The 25W clear is used only in MPP_TPR mode with the authentication or MPP 25W
                     // decoded mode; every other case uses the 15W clear.
@@ -271,7 +271,7 @@ namespace QiDataModelTPR
                     // already applied.
                     ComplianceTestEnum testEnum = (ComplianceTestEnum)Enum.Parse(typeof(ComplianceTestEnum), QIHelper.CurrentTestID);
                     string coilPosition = AppFrameWork.EnumHelper.GetCoilPositionFromEnum(testEnum);
-                    AppFrameWork.CoilType testCoilType = AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testEnum, AppFrameWork.TestCaseAttributes.CoilType);
+                    AppFrameWork.CoilType testCoilType = AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(testEnum, AppFrameWork.TestCaseAttributes.COIL_TYPE);
                     // The check applies only at the center coil position, and only when neither
                     // the test name nor its group name contains an entry of _TestNotreqSSCheck.
                     if (coilPosition == AppFrameWork.EnumHelper.GetEnumDescription(AppFrameWork.CoilPositionField.Center, true)
@@ -478,7 +478,7 @@ namespace QiDataModelTPR
                     return tmpMsgList;
                 }
 
-                int endofthetestcase = m_StrmSrv.AllQImsgs.FindIndex(testcaseStartindex, x => x.msgCategory == AppFrameWork.MsgCategory.TestStatus && x.MsgDesc == AppFrameWork.TestStatus.END.ToString());
+                int endofthetestcase = m_StrmSrv.AllQImsgs.FindIndex(testcaseStartindex, x => x.msgCategory == AppFrameWork.MsgCategory.TestStatus && x.MsgDesc == AppFrameWork.TestStatus.Test_End.ToString());
                 tmpMsgList = (endofthetestcase > 0) ? m_StrmSrv.AllQImsgs.GetRange(testcaseStartindex, (endofthetestcase - testcaseStartindex) + 1) : m_StrmSrv.AllQImsgs.GetRange(testcaseStartindex, (m_StrmSrv.AllQImsgs.Count - testcaseStartindex));
             }
             catch (Exception ex)
@@ -501,7 +501,7 @@ namespace QiDataModelTPR
                     testcaseStartindex = m_StrmSrv.AllQImsgs.FindIndex(AllmsgCount, x => x.msgCategory == AppFrameWork.MsgCategory.TestStatus && x.MsgDesc == AppFrameWork.TestStatus.START.ToString());
                 if ((testcaseStartindex >= 0) && (testcaseStartindex < m_StrmSrv.AllQImsgs.Count))
                 {
-                    endofthetestcase = m_StrmSrv.AllQImsgs.FindIndex(testcaseStartindex, x => x.msgCategory == AppFrameWork.MsgCategory.TestStatus && x.MsgDesc == AppFrameWork.TestStatus.END.ToString());
+                    endofthetestcase = m_StrmSrv.AllQImsgs.FindIndex(testcaseStartindex, x => x.msgCategory == AppFrameWork.MsgCategory.TestStatus && x.MsgDesc == AppFrameWork.TestStatus.Test_End.ToString());
                     if ((endofthetestcase > 0) && (endofthetestcase < m_StrmSrv.AllQImsgs.Count))
                     { tmpMsgList = m_StrmSrv.AllQImsgs.GetRange(testcaseStartindex, (endofthetestcase - testcaseStartindex) + 1); } //get new messages
                     else
@@ -538,7 +538,7 @@ namespace QiDataModelTPR
                 testcaseStartindex = m_StrmSrv.AllQImsgs.FindIndex(AllmsgCount, x => x.msgCategory == AppFrameWork.MsgCategory.TestStatus && x.MsgDesc == AppFrameWork.TestStatus.START.ToString());  //find testcase start, overlapping timer case handle
             if ((testcaseStartindex >= 0) && (testcaseStartindex < m_StrmSrv.AllQImsgs.Count))
             {
-                endofthetestcase = m_StrmSrv.AllQImsgs.FindIndex(testcaseStartindex, x => x.msgCategory == AppFrameWork.MsgCategory.TestStatus && x.MsgDesc == AppFrameWork.TestStatus.END.ToString());//find testcase End
+                endofthetestcase = m_StrmSrv.AllQImsgs.FindIndex(testcaseStartindex, x => x.msgCategory == AppFrameWork.MsgCategory.TestStatus && x.MsgDesc == AppFrameWork.TestStatus.Test_End.ToString());//find testcase End
                 // The END message is included in the range. A range beginning at the start marker
                 // is a copy from GetRange.
                 if ((endofthetestcase > 0) && (endofthetestcase < m_StrmSrv.AllQImsgs.Count))

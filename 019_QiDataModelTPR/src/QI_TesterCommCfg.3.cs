@@ -23,13 +23,13 @@ namespace QiDataModelTPR
             int iDtimeind = -1;
             int iDtimeind_end = -1;
             if (iDtimeind < 0)
-                iDtimeind = m_StrmSrv.AllQImsgs.FindIndex(AllmsgCount, x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestStatus.TestStarted.ToString());
+                iDtimeind = m_StrmSrv.AllQImsgs.FindIndex(AllmsgCount, x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestStatus.Test_Started.ToString());
             if (iDtimeind >= 0 && iDtimeind < m_StrmSrv.AllQImsgs.Count)
             {
                 // The search for TestEnded starts at the start index, so any end found is never
                 // before the start.
                 iDtimeind_end = m_StrmSrv.AllQImsgs.FindIndex(iDtimeind,
-                    x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestStatus.TestEnded.ToString());
+                    x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestStatus.Test_End.ToString());
                 if (iDtimeind_end > 0 && iDtimeind_end < m_StrmSrv.AllQImsgs.Count)
                 {
                     // The range includes both markers. For example, a start at 10 and an end at 14
@@ -59,7 +59,7 @@ namespace QiDataModelTPR
             if (iDtimeind < 0)
                 iDtimeind = m_StrmSrv.AllQImsgs.FindIndex(AllmsgCount, x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestAction.ConnectionLoss.ToString());
             if (iDtimeind < 0)
-                iDtimeind = m_StrmSrv.AllQImsgs.FindIndex(AllmsgCount, x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestStatus.TestStarted.ToString());
+                iDtimeind = m_StrmSrv.AllQImsgs.FindIndex(AllmsgCount, x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestStatus.Test_Started.ToString());
             if (iDtimeind < 0)
                 iDtimeind = m_StrmSrv.AllQImsgs.FindIndex(AllmsgCount, x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestStatus.TestReStarted.ToString());
 
@@ -68,7 +68,7 @@ namespace QiDataModelTPR
             if (iDtimeind >= 0 && iDtimeind < m_StrmSrv.AllQImsgs.Count)
             {
                 iDtimeind_end = m_StrmSrv.AllQImsgs.FindIndex(iDtimeind,
-                    x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestStatus.TestEnded.ToString());
+                    x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestStatus.Test_End.ToString());
                 if (iDtimeind_end > 0 && iDtimeind_end < m_StrmSrv.AllQImsgs.Count)
                 {
                     Qimsgs = m_StrmSrv.AllQImsgs.GetRange(iDtimeind, iDtimeind_end - iDtimeind + 1);
@@ -93,7 +93,7 @@ namespace QiDataModelTPR
             if (iDtimeind >= 0 && iDtimeind < m_StrmSrv.AllQImsgs.Count)
             {
                 iDtimeind_end = m_StrmSrv.AllQImsgs.FindIndex(iDtimeind,
-                    x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestStatus.TestEnded.ToString());
+                    x => x.msgCategory == MsgCategory.TestStatus && x.MsgDesc == TestStatus.Test_End.ToString());
                 if (iDtimeind_end > 0 && iDtimeind_end < m_StrmSrv.AllQImsgs.Count)
                 {
                     Qimsgs = m_StrmSrv.AllQImsgs.GetRange(iDtimeind, iDtimeind_end - iDtimeind + 1);
@@ -175,7 +175,7 @@ namespace QiDataModelTPR
         /// </summary>
         public void UpdatetestCurrentStep(string strstep)
         {
-            if (strstep != "" && strstep != MsgType.None.ToString() && StatusWindow.TestCurrentstep != strstep)
+            if (strstep != "" && strstep != MsgType.NONE.ToString() && StatusWindow.TestCurrentstep != strstep)
                 StatusWindow.TestCurrentstep = strstep;
         }
 
@@ -241,7 +241,7 @@ namespace QiDataModelTPR
                         else
                             FwMsgs = GetupdatedAssertionmsgs(iprevind);
                         
-                        List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.TestEnded);
+                        List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.Test_End);
                         // The exit needs exactly one TestEnded. If two or more are in the window,
                         // this check never matches, and the wait runs until the timer fires.
                         if (AllMsgs.Count == 1)
@@ -309,7 +309,7 @@ namespace QiDataModelTPR
                         else
                             FwMsgs = GetupdatedAssertionmsgs(iprevind);
 
-                        List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.TestEnded);
+                        List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.Test_End);
                         if (AllMsgs.Count == icount)
                         {
                             UpdatetestCurrentStep(@"Test: " + QIHelper.CurrentTestID + ": Ended");
@@ -330,7 +330,7 @@ namespace QiDataModelTPR
         /// since QImsgCount has a Response-type reply. If Response is None, ExpectedMsg alone
         /// never ends the wait.
         /// </summary>
-        public void WaitForSpecificMsg(int waitTimeMilli, MsgType ExpectedMsg = MsgType.None, MsgType Response = MsgType.None, List<AssersionMsg> FwMsgs = null, bool isSkipiftestStop = true,
+        public void WaitForSpecificMsg(int waitTimeMilli, MsgType ExpectedMsg = MsgType.NONE, MsgType Response = MsgType.NONE, List<AssersionMsg> FwMsgs = null, bool isSkipiftestStop = true,
             int iprevind = 0, StatusMessage StatusmsgData = null, bool ReadSsValue = false)
         {
             try
@@ -360,11 +360,11 @@ namespace QiDataModelTPR
                     {
                         break;
                     }
-                    if (ExpectedMsg != MsgType.None)
+                    if (ExpectedMsg != MsgType.NONE)
                     {
                         List<QIMsg> Qimsgs = GetupdatedQImsgs(QImsgCount);
                         List<QIMsg> Qimsgs_update = Qimsgs.FindAll(x => x.msgType == ExpectedMsg);
-                        if (Response != MsgType.None)
+                        if (Response != MsgType.NONE)
                         {
                             bool bresult = false;
                             // Each expected message is checked against its decoded reply, in list
@@ -404,7 +404,7 @@ namespace QiDataModelTPR
                                 FwMsgs = m_StrmSrv.FWAserMsgList;
                         }
 
-                        List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.TestEnded);
+                        List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.Test_End);
                         if (AllMsgs.Count == CompCount)
                         {
                             UpdatetestCurrentStep(@"Test: " + QIHelper.CurrentTestID + ": Ended");
@@ -425,7 +425,7 @@ namespace QiDataModelTPR
         /// ends the wait, whether or not its reply matches. It keeps waiting only while no
         /// ExpectedMsg is present.
         /// </summary>
-        public void WaitForSpecificMsg_multiple(int waitTimeMilli, MsgType ExpectedMsg = MsgType.None, MsgType Response = MsgType.None, List<AssersionMsg> FwMsgs = null, bool isSkipiftestStop = true,
+        public void WaitForSpecificMsg_multiple(int waitTimeMilli, MsgType ExpectedMsg = MsgType.NONE, MsgType Response = MsgType.NONE, List<AssersionMsg> FwMsgs = null, bool isSkipiftestStop = true,
             int iprevind = 0, StatusMessage StatusmsgData = null, bool ReadSsValue = false)
         {
             try
@@ -455,11 +455,11 @@ namespace QiDataModelTPR
                     {
                         break;
                     }
-                    if (ExpectedMsg != MsgType.None)
+                    if (ExpectedMsg != MsgType.NONE)
                     {
                         List<QIMsg> Qimsgs = GetupdatedQImsgs(QImsgCount);
                         List<QIMsg> Qimsgs_update = Qimsgs.FindAll(x => x.msgType == ExpectedMsg);
-                        if (Response != MsgType.None)
+                        if (Response != MsgType.NONE)
                         {
                             bool bresult = false;
                             foreach (QIMsg mesg in Qimsgs_update)
@@ -492,7 +492,7 @@ namespace QiDataModelTPR
                                 FwMsgs = m_StrmSrv.FWAserMsgList;
                         }
 
-                        List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.TestEnded);
+                        List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.Test_End);
                         if (AllMsgs.Count == CompCount)
                         {
                             UpdatetestCurrentStep(@"Test: " + QIHelper.CurrentTestID + ": Ended");
@@ -513,7 +513,7 @@ namespace QiDataModelTPR
         /// operational phase. The search covers the whole QiMsgList, not only messages since
         /// QImsgCount.
         /// </summary>
-        public void WaitFordetach(int waitTimeMilli, MsgType ExpectedMsg = MsgType.None, List<AssersionMsg> FwMsgs = null, bool isSkipiftestStop = true,
+        public void WaitFordetach(int waitTimeMilli, MsgType ExpectedMsg = MsgType.NONE, List<AssersionMsg> FwMsgs = null, bool isSkipiftestStop = true,
             int iprevind = 0, StatusMessage StatusmsgData = null, bool ReadSsValue = false)
         {
             try
@@ -543,7 +543,7 @@ namespace QiDataModelTPR
                     {
                         break;
                     }
-                    if (ExpectedMsg != MsgType.None)
+                    if (ExpectedMsg != MsgType.NONE)
                     {
                         List<QIMsg> Qimsgs = m_StrmSrv.QiMsgList;
                         int index = Qimsgs.FindIndex(x => x.msgType == MsgType.ProtocolGaps && x.phaseType == Phase_Type.Phase_Operational);
@@ -574,7 +574,7 @@ namespace QiDataModelTPR
                                 FwMsgs = m_StrmSrv.FWAserMsgList;
                         }
 
-                        List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.TestEnded);
+                        List<AssersionMsg> AllMsgs = FwMsgs.FindAll(x => x.testStatus == TestStatus.Test_End);
                         if (AllMsgs.Count == CompCount)
                         {
                             UpdatetestCurrentStep(@"Test: " + QIHelper.CurrentTestID + ": Ended");

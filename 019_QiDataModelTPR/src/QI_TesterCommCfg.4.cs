@@ -432,7 +432,7 @@ namespace QiDataModelTPR
 
                     var stateObj = objTester.ObjTesterAPI.ObjCommonAPILib.GetTestStatus();
                     string strTestRemoarks = "";
-                    if (stateObj.testStatus == AppFrameWork.TestStatus.TestStarted)
+                    if (stateObj.testStatus == AppFrameWork.TestStatus.Test_Started)
                         strTestRemoarks = "Running";
                     if (stateObj.testStatus == AppFrameWork.TestStatus.TestCompleted)
                         strTestRemoarks = "Ended";

@@ -600,7 +600,7 @@ namespace QiDataModelTPR
                     // 1.222 s.
                     double fMsgGotime = QiMSG.dStopTime + fVrecTWindow + tDelay;
                     KVPair["VRECT_INITIAL TimeStamp[S]"] = (fMsgGotime - sampling_timeVREC_FULL).ToString();
-                    KVPair["XCE Value"] = QiMSG.iMsgElements.GetMsgElement(MsgDecodedEnum.PowerClassDecoded).DecodedVal.ToString();
+                    KVPair["XCE Value"] = QiMSG.iMsgElements.GetMsgElement(MsgDecodedEnum.Power_Class).DecodedVal.ToString();
                     var VrectRespMsg = obj_MPPhelper.GetQImessageResponse(m_StrmSrv.QiMsgList, QiMSG, MsgDecodedEnum.VRECT_Measurement);
                     KVPair["Response"] = VrectRespMsg != null ? EnumHelper.GetEnumDescription(VrectRespMsg.msgType, true) : "NO RESPONSE";
                     // The initial voltage is averaged over 1 ms starting at that timestamp. The

@@ -140,7 +140,7 @@ namespace QiDataModelTPR
                 //GET CCC MSG
                 QIMsg ccc = currQimsgs.Find(x => x.msgType == MsgType.POWER_CONTROL_CONTROL);
                 if (ccc != null)
-                    ObjToolconfig.PowerControlHoldOff = (int)ccc.iMsgElements.GetMsgElement(MsgDecodedEnum.PowerControlHoldoffTime).DecodedVal;
+                    ObjToolconfig.PowerControlHoldOff = (int)ccc.iMsgElements.GetMsgElement(MsgDecodedEnum.Power_Control_Hold_Off_Time).DecodedVal;
                 else
                     ObjToolconfig.PowerControlHoldOff = 5;
 
@@ -213,9 +213,9 @@ namespace QiDataModelTPR
                 
                 #region Set Base unit for plot data
                 // Channels outside these three pairs get no base unit.
-                if (chnl == AppFrameWork.MeasurementChannels.COIL_VOLTAGE || chnl == AppFrameWork.MeasurementChannels.RECT_VOLTAGE)
+                if (chnl == AppFrameWork.MeasurementChannels.Coil_Voltage || chnl == AppFrameWork.MeasurementChannels.Rectified_Voltage)
                     plotObj.BaseUnit = "Volt";
-                else if (chnl == AppFrameWork.MeasurementChannels.COIL_CURRENT || chnl == AppFrameWork.MeasurementChannels.RECT_CURRENT)
+                else if (chnl == AppFrameWork.MeasurementChannels.Coil_Current || chnl == AppFrameWork.MeasurementChannels.Rectified_Current)
                     plotObj.BaseUnit = "Amps";
                 else if (chnl == AppFrameWork.MeasurementChannels.THM_MON_1 || chnl == AppFrameWork.MeasurementChannels.THM_MON_2)
                     plotObj.BaseUnit = "degC";
@@ -225,7 +225,7 @@ namespace QiDataModelTPR
 
                 List<double> tempTimestamp = new List<double>();
                 long totalChunkTicks = RTDataStore.Sum(x => x.TimeStamp);
-                string sstarttime = AppFrameWork.StaticHelpers.FormatTime(FWAppObj.FWHost.RTDataManager.GetTimeForTicks(totalChunkTicks), AppFrameWork.Units.millisec);
+                string sstarttime = AppFrameWork.StaticHelpers.FormatTime(FWAppObj.FWHost.RTDataManager.GetTimeForTicks(totalChunkTicks), AppFrameWork.Units.MILLI);
                 sstarttime = Regex.Replace(sstarttime, @"[^0-9.]", "");
                 plotObj.SampleInterval = Convert.ToDouble(sstarttime);
                 List<double> tempData = new List<double>();
@@ -341,22 +341,22 @@ namespace QiDataModelTPR
                 AppFrameWork.PlotData plot_coilv = new AppFrameWork.PlotData();
                 // Coil and rect pass a ratio of 200, while thermal uses the default of 50. The
                 // thinning itself depends only on capture time.
-                GetChanneldataAvgValue(FWAppObj.FWHost.RTDataManager.RTDataStore_Coil, plot_coilv, AppFrameWork.MeasurementChannels.COIL_VOLTAGE, TestObj, 200);
+                GetChanneldataAvgValue(FWAppObj.FWHost.RTDataManager.RTDataStore_Coil, plot_coilv, AppFrameWork.MeasurementChannels.Coil_Voltage, TestObj, 200);
                 plotDatalst.Add(plot_coilv);
 
                 AppFrameWork.PlotData plot_coili = new AppFrameWork.PlotData();
-                GetChanneldataAvgValue(FWAppObj.FWHost.RTDataManager.RTDataStore_Coil, plot_coili, AppFrameWork.MeasurementChannels.COIL_CURRENT, TestObj, 200);
+                GetChanneldataAvgValue(FWAppObj.FWHost.RTDataManager.RTDataStore_Coil, plot_coili, AppFrameWork.MeasurementChannels.Coil_Current, TestObj, 200);
                 plotDatalst.Add(plot_coili);
             }
             //RECT
             if (FWAppObj.FWHost.RTDataManager.RTDataStore_Rect.Count > 0)
             {
                 AppFrameWork.PlotData plot_rectv = new AppFrameWork.PlotData();
-                GetChanneldataAvgValue(FWAppObj.FWHost.RTDataManager.RTDataStore_Rect, plot_rectv, AppFrameWork.MeasurementChannels.RECT_VOLTAGE, TestObj, 200);
+                GetChanneldataAvgValue(FWAppObj.FWHost.RTDataManager.RTDataStore_Rect, plot_rectv, AppFrameWork.MeasurementChannels.Rectified_Voltage, TestObj, 200);
                 plotDatalst.Add(plot_rectv);
 
                 AppFrameWork.PlotData plot_recti = new AppFrameWork.PlotData();
-                GetChanneldataAvgValue(FWAppObj.FWHost.RTDataManager.RTDataStore_Rect, plot_recti, AppFrameWork.MeasurementChannels.RECT_CURRENT, TestObj, 200);
+                GetChanneldataAvgValue(FWAppObj.FWHost.RTDataManager.RTDataStore_Rect, plot_recti, AppFrameWork.MeasurementChannels.Rectified_Current, TestObj, 200);
                 plotDatalst.Add(plot_recti);
             }
             //THERM
@@ -379,13 +379,13 @@ namespace QiDataModelTPR
             {
                 // The array is sized with the same filter used to build the list below. Index i
                 // therefore always fits.
-                QiTestInfo.TestLogs = new ProtocolTrace[qimsgs.Count(x => x.msgType != AppFrameWork.MsgType.noSupport && x.msgType != AppFrameWork.MsgType.UNKNOWN_MSG)];
+                QiTestInfo.TestLogs = new ProtocolTrace[qimsgs.Count(x => x.msgType != AppFrameWork.MsgType.noSupport && x.msgType != AppFrameWork.MsgType.Unknown)];
 
-                List<AppFrameWork.QIMsg> qimsgToConsider = qimsgs.FindAll(x => x.msgType != AppFrameWork.MsgType.noSupport && x.msgType != AppFrameWork.MsgType.UNKNOWN_MSG);
+                List<AppFrameWork.QIMsg> qimsgToConsider = qimsgs.FindAll(x => x.msgType != AppFrameWork.MsgType.noSupport && x.msgType != AppFrameWork.MsgType.Unknown);
                 for (int i = 0; i < qimsgToConsider.Count; i++)
                 {
 
-                    if (qimsgToConsider[i].msgType != AppFrameWork.MsgType.noSupport && qimsgToConsider[i].msgType != AppFrameWork.MsgType.UNKNOWN_MSG)
+                    if (qimsgToConsider[i].msgType != AppFrameWork.MsgType.noSupport && qimsgToConsider[i].msgType != AppFrameWork.MsgType.Unknown)
                     {
                         bool iswpc = FWAppObj.FWHost.AppMode == AppModule.WPCPMA;
                         bool isQIEmd = FWAppObj.FWHost.AppMode == AppModule.QIEMD;

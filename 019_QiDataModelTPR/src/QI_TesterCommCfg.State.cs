@@ -199,7 +199,7 @@ namespace QiDataModelTPR
         public bool waitforvalidMsgsFOD_detach(int iInitTimeoutSecs, double iEstTimeSecs, int iPrevIndex, StatusMessage statusmsgdatalst, double dFODTimeSecs = 600, double MaxTemp = 0)
         {
             return waitforvalidMsgsUntil(iInitTimeoutSecs, Math.Min(iEstTimeSecs, dFODTimeSecs), iPrevIndex, statusmsgdatalst,
-                () => IsMaxTempReached(MaxTemp) || GetupdatedQImsgs(QImsgCount).Exists(x => x.msgType == MsgType.EPT));
+                () => IsMaxTempReached(MaxTemp) || GetupdatedQImsgs(QImsgCount).Exists(x => x.msgType == MsgType.End_Power_Transfer));
         }
 
         /// <summary>
@@ -251,7 +251,7 @@ namespace QiDataModelTPR
 
         private bool IsTestEnded(int iPrevIndex)
         {
-            return GetupdatedAssertionmsgs(iPrevIndex).Exists(x => x.testStatus == TestStatus.TestEnded);
+            return GetupdatedAssertionmsgs(iPrevIndex).Exists(x => x.testStatus == TestStatus.Test_End);
         }
 
         /// <summary>

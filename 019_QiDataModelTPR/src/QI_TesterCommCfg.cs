@@ -107,12 +107,12 @@ namespace QiDataModelTPR
                     
                     if (CommonHelper.allComplianceTests.Find(x => testName.Contains(x)) != null)
                     {
-                        FWAppObj.FWHost.TestcaseOrExerciser = AppRunningMode.TestCase;
+                        FWAppObj.FWHost.TestcaseOrExerciser = AppRunningMode.TestCaseMode;
                         objTester.ObjTesterAPI.TestOptimzationAPI(data, ModuleHelperTPR.enableTestStopTimerForTestCases(testName), p);
                     }
                     else
                     {
-                        FWAppObj.FWHost.TestcaseOrExerciser = AppRunningMode.Exerciser;
+                        FWAppObj.FWHost.TestcaseOrExerciser = AppRunningMode.ExerciserMode;
                     }
                     if(CommonHelper.allComplianceTests.Find(x => testName.Contains(x)) != null)
                     {
@@ -156,11 +156,11 @@ namespace QiDataModelTPR
                     
                     if (CommonHelper.allComplianceTests.Find(x => testName.Contains(x)) != null)
                     {
-                        FWAppObj.FWHost.TestcaseOrExerciser = AppRunningMode.TestCase;
+                        FWAppObj.FWHost.TestcaseOrExerciser = AppRunningMode.TestCaseMode;
                     }
                     else
                     {
-                        FWAppObj.FWHost.TestcaseOrExerciser = AppRunningMode.Exerciser;
+                        FWAppObj.FWHost.TestcaseOrExerciser = AppRunningMode.ExerciserMode;
                     }
                 }
                 CommonHelper.enableChannelsForStartService(testName, ref ADCcnlList);
@@ -342,7 +342,7 @@ namespace QiDataModelTPR
                         // stop time. It polls up to 50 times, 50 ms apart, which is about 2.5 s at
                         // most.
                         var tempassertList = GetupdatedAssertionmsgs(0);
-                        var apiStopTimeMsgs = tempassertList?.Find(x => x.msgType == MsgType.eTestCaseStopTimeStamp && x.testStatus == TestStatus.eStop);
+                        var apiStopTimeMsgs = tempassertList?.Find(x => x.msgType == MsgType.eTestCaseStopTimeStamp && x.testStatus == TestStatus.Test_Stop);
                         if (apiStopTimeMsgs != null)
                         {
                             var apiStopTime = apiStopTimeMsgs.dStopTime;
@@ -382,7 +382,7 @@ namespace QiDataModelTPR
                     objTester.ObjTesterAPI.ObjCommonAPILib.negotiateGuarenteedPowerbasedonPotentialPower(false);
                 }
                 //There is "TestStatus.eStop" in the list then need not remove the charger, stopped the bench and exit the TA
-                if (m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.eStop) == null)
+                if (m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Stop) == null)
                 {
                     if (!QIHelper.EnabledCustomMode) // Enabled in custom mode to do it from custom configurations(dsTestIdle etc)
                     {

@@ -17,9 +17,9 @@ namespace QiDataModelTPR
         public List<AssersionMsg> FWassersionMsgs = null;
         public List<QIPhaseControl> QIPhaseControl = null;
 
-        public ComplianceSubtestEnum CompSubtestEnum = ComplianceSubtestEnum.None;
+        public ComplianceSubtestEnum CompSubtestEnum = ComplianceSubtestEnum.NONE;
 
-        public QIvalidationhelper(List<iMsg> qimessages, ComplianceSubtestEnum Subtstenum = ComplianceSubtestEnum.None, CoilType coil = CoilType.series)
+        public QIvalidationhelper(List<iMsg> qimessages, ComplianceSubtestEnum Subtstenum = ComplianceSubtestEnum.NONE, CoilType coil = CoilType.series)
         {
             int Qimsgindex = 0, allmsgindex = 0, FWmsgindex = 0;
             // The shared phase index is reset before phases are rebuilt, so numbering starts at
@@ -39,14 +39,14 @@ namespace QiDataModelTPR
 
                 // The cast assumes every message that is not a firmware assertion is a QIMsg; any
                 // other type throws here.
-                qIMsgs = allmgs.FindAll(x => x.msgCategory != MsgCategory.FWAssertionMessage).Cast<QIMsg>().ToList();
+                qIMsgs = allmgs.FindAll(x => x.msgCategory != MsgCategory.FW_Assertion).Cast<QIMsg>().ToList();
 
                 // QI and firmware messages each get their own zero-based subtest index. For
                 // example, QI, FW, QI gives indices 0, 0, 1.
                 if (qIMsgs.Count > 0)
                     qIMsgs.ForEach(x => x.iSubtestmsgind = Qimsgindex++); //resetting index
 
-                FWassersionMsgs = allmgs.FindAll(x => x.msgCategory == MsgCategory.FWAssertionMessage).Cast<AssersionMsg>().ToList();
+                FWassersionMsgs = allmgs.FindAll(x => x.msgCategory == MsgCategory.FW_Assertion).Cast<AssersionMsg>().ToList();
                 if (FWassersionMsgs.Count > 0)
                     FWassersionMsgs.ForEach(x => x.iSubtestmsgind = FWmsgindex++); //resetting index
 

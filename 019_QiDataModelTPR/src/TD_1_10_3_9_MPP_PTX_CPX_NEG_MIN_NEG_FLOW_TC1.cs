@@ -91,7 +91,7 @@ namespace QiDataModelTPR
                         CoilType coilType = CoilType.TPR_MPP1A;
 
                         //Start the test case with Test Phase and Loading( or No Loading)
-                        m_ObjComm.startTestCase_MPP(9, coilType, MPP_TestCase_Phase.Negotiation, true, true, null, 0, 0, false, true, -1);
+                        m_ObjComm.startTestCase_MPP(9, coilType, MPP_TestCase_Phase.Negotiation_Phase, true, true, null, 0, 0, false, true, -1);
 
                         //provide power cycle to DUT
                         m_ObjComm.Pol_UserInteractions(TestAction.RemovePower, CoilType.TPR_1A, true, true, false);
@@ -104,7 +104,7 @@ namespace QiDataModelTPR
 
                         // One helper is appended per execution, so repeated runs on the same
                         // instance accumulate captures. Validation only ever reads the first one.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
                     }
 
                     //Stop the test case
@@ -172,12 +172,12 @@ namespace QiDataModelTPR
                         // The search for the first identification phase starts from index 0. Later
                         // phase searches use the index of a phase found earlier as their starting
                         // point, which is how the 128kHz and 360kHz rounds are told apart.
-                        QIPhaseControl identificationPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.ID, 0);
+                        QIPhaseControl identificationPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification, 0);
                         if (identificationPhase != null)
                         {
                             identification.UpdateTestResult(TestResult.PASS);
                             identification.UpdateTestDesc("Tester entered identification and configuration phase.", -1);
-                            QIMsg msgIDpkt = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, MsgType.ID, MsgDecodedEnum.ID, -1);
+                            QIMsg msgIDpkt = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.ID, -1);
                             if (msgIDpkt != null)
                             {
                                 // The identification subtest is marked Pass as soon as the phase
@@ -186,7 +186,7 @@ namespace QiDataModelTPR
                                 m_ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(identification, msgIDpkt, 2, 0, -1, 1, -1, -1);
                                 testobj.AddTest(identification, true);
 
-                                QIMsg msgXIDpkt = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, MsgType.XID, MsgDecodedEnum.XID, -1);
+                                QIMsg msgXIDpkt = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XID, -1);
                                 if (msgXIDpkt != null)
                                 {
                                     m_ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XID, msgXIDpkt, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
@@ -195,13 +195,13 @@ namespace QiDataModelTPR
                                     // The negotiation phase is searched from the identification
                                     // phase index onward, so it belongs to the same round as the
                                     // ID and XID that were just checked.
-                                    QIPhaseControl negotiationPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, identificationPhase.index, 0, MsgType.SRQ, 0);
+                                    QIPhaseControl negotiationPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, identificationPhase.index, 0, MsgType.Specific_Request, 0);
                                     if (negotiationPhase != null)
                                     {
                                         // Takes the last matching SRQ request in the phase, so
                                         // that when the request was repeated, the final one is the
                                         // one judged.
-                                        QIMsg freqPacketCapture = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negotiationPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Request, 240, -1);
+                                        QIMsg freqPacketCapture = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negotiationPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Request, 240, -1);
                                         if (freqPacketCapture != null)
                                         {
                                             QIMsgElement preferredFreq = freqPacketCapture.iMsgElements.GetMsgElement(MsgDecodedEnum.Preferred_Frequency);
@@ -212,7 +212,7 @@ namespace QiDataModelTPR
                                             if (preferredFreq.ParamValue == 1)
                                             {
                                                 preferredF.UpdateTestResult(TestResult.PASS);
-                                                m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(preferredF, freqPacketCapture, "Tester sent SRQ/freqsel set to 360kHz  at " + StaticHelpers.FormatTime(freqPacketCapture.dStartTime, Units.s) + ".");
+                                                m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(preferredF, freqPacketCapture, "Tester sent SRQ/freqsel set to 360kHz  at " + StaticHelpers.FormatTime(freqPacketCapture.dStartTime, Units.SECONDS) + ".");
                                                 testobj.AddTest(preferredF, true);
                                                 // The response is looked up relative to the
                                                 // frequency select request itself, so only a reply
@@ -227,13 +227,13 @@ namespace QiDataModelTPR
                                                     if (AckStatus1.msgType == MsgType.ACK)
                                                     {
                                                         AfterAck.UpdateTestResult(TestResult.PASS);
-                                                        m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AfterAck, AckStatus1, string.Format("PTx sent {0} at {1}.", AckStatus1.msgType, StaticHelpers.FormatTime(AckStatus1.dStartTime, Units.s)));
+                                                        m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AfterAck, AckStatus1, string.Format("PTx sent {0} at {1}.", AckStatus1.msgType, StaticHelpers.FormatTime(AckStatus1.dStartTime, Units.SECONDS)));
                                                         testobj.AddTest(AfterAck, true);
                                                         // The end negotiation request is looked up
                                                         // separately from the frequency select request,
                                                         // using a different qualifier value. Its own
                                                         // response is then checked for an ACK.
-                                                        QIMsg endNegPacket = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Request, 0);
+                                                        QIMsg endNegPacket = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Request, 0);
                                                         if (endNegPacket != null)
                                                         {
                                                             QIMsg end = m_ObjComm.obj_MPPhelper.GetQImessageResponse(negotiationPhase.qIMsgs, endNegPacket, MsgDecodedEnum.Response);
@@ -245,19 +245,19 @@ namespace QiDataModelTPR
                                                                     // from index 0, not from the negotiation phase
                                                                     // index. The first power transfer phase in the
                                                                     // capture is the one used.
-                                                                    QIPhaseControl powerTransferPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.None, 0);
+                                                                    QIPhaseControl powerTransferPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.NONE, 0);
                                                                     if (powerTransferPhase != null)
                                                                     {
                                                                         // The EPT search is limited to packets in the power
                                                                         // transfer phase that carry the given code. An EPT
                                                                         // with a different code counts as missing.
-                                                                        QIMsg msgerror = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(powerTransferPhase.qIMsgs, MsgType.EPT, MsgDecodedEnum.EPT_Code, 12);
+                                                                        QIMsg msgerror = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(powerTransferPhase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EPT_Code, 12);
                                                                         if (msgerror != null)
                                                                         {
                                                                             // Mapping is written before Pass is set here, the
                                                                             // reverse of the other steps. Both happen before
                                                                             // AddTest, so the recorded subtest has both.
-                                                                            m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(sendgood, msgerror, string.Format("Tester sent {0} packet at {1}.", msgerror.msgType, StaticHelpers.FormatTime(msgerror.dStartTime, Units.s)));
+                                                                            m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(sendgood, msgerror, string.Format("Tester sent {0} packet at {1}.", msgerror.msgType, StaticHelpers.FormatTime(msgerror.dStartTime, Units.SECONDS)));
                                                                             sendgood.UpdateTestResult(TestResult.PASS);
                                                                             testobj.AddTest(sendgood, true);
                                                                             // The search for the second identification phase
@@ -265,10 +265,10 @@ namespace QiDataModelTPR
                                                                             // keeps the first identification phase from being
                                                                             // matched again, so this phase is the round at the
                                                                             // new frequency.
-                                                                            QIPhaseControl identificationPhase360 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, powerTransferPhase.index, 0, MsgType.None, 0);
+                                                                            QIPhaseControl identificationPhase360 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, powerTransferPhase.index, 0, MsgType.NONE, 0);
                                                                             if (identificationPhase360 != null)
                                                                             {
-                                                                                QIMsg msgIDpkt360 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase360.qIMsgs, MsgType.ID, MsgDecodedEnum.ID, -1);
+                                                                                QIMsg msgIDpkt360 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase360.qIMsgs, MsgType.Identification, MsgDecodedEnum.ID, -1);
                                                                                 if (msgIDpkt360 != null)
                                                                                 {
                                                                                     // Uses the same expected ID field values as the
@@ -276,7 +276,7 @@ namespace QiDataModelTPR
                                                                                     // way.
                                                                                     m_ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(identification360, msgIDpkt360, 2, 0, -1, 1, -1, -1);
                                                                                     testobj.AddTest(identification360, true);
-                                                                                    QIMsg msgXIDpkt360 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase360.qIMsgs, MsgType.XID, MsgDecodedEnum.XID, -1);
+                                                                                    QIMsg msgXIDpkt360 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase360.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XID, -1);
                                                                                     if (msgXIDpkt360 != null)
                                                                                     {
                                                                                         m_ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XID360, msgXIDpkt360, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
@@ -284,13 +284,13 @@ namespace QiDataModelTPR
                                                                                         // The 360kHz negotiation phase is searched from the
                                                                                         // second identification phase index, which ties it
                                                                                         // to the round that was just verified.
-                                                                                        QIPhaseControl negotiationPhase360 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, identificationPhase360.index, 0, MsgType.None, 0);
+                                                                                        QIPhaseControl negotiationPhase360 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, identificationPhase360.index, 0, MsgType.NONE, 0);
                                                                                         if (negotiationPhase360 != null)
                                                                                         {
                                                                                             // Takes the last Get request in the 360kHz
                                                                                             // negotiation, so a repeated request is judged by
                                                                                             // its final instance.
-                                                                                            QIMsg getRequest = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negotiationPhase360.qIMsgs, MsgType.GRQ, MsgDecodedEnum.Get_Request, 0, -1);
+                                                                                            QIMsg getRequest = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negotiationPhase360.qIMsgs, MsgType.General_Request, MsgDecodedEnum.Get_Request, 0, -1);
                                                                                             if (getRequest != null)
                                                                                             {
                                                                                                 QIMsg ptxXidResponse = m_ObjComm.obj_MPPhelper.GetQImessageResponse(negotiationPhase360.qIMsgs, getRequest, MsgDecodedEnum.Response);
@@ -303,7 +303,7 @@ namespace QiDataModelTPR
                                                                                                     // ptxRef. The mapping call then adds the timing note
                                                                                                     // to the same subtest.
                                                                                                     m_ObjComm.obj_MPPhelper.Verify_ExtendedPowerTransmitter_IdentificationPacket(ptxRef, ptxXidResponse, true, -1, -1, -1, -1, 0, -1);
-                                                                                                    m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ptxRef, ptxXidResponse, string.Format("PTX sent {0} at {1}.", ptxXidResponse.msgType, StaticHelpers.FormatTime(ptxXidResponse.dStartTime, Units.s)));
+                                                                                                    m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ptxRef, ptxXidResponse, string.Format("PTX sent {0} at {1}.", ptxXidResponse.msgType, StaticHelpers.FormatTime(ptxXidResponse.dStartTime, Units.SECONDS)));
                                                                                                 }
                                                                                                 else
                                                                                                 {

@@ -111,7 +111,7 @@ namespace QiDataModelTPR
                     try
                     {
                         //find power transfer phase in 360kHz
-                        QIPhaseControl PTX_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer, ExpectedmsginPhase: MsgType.MPPControlError);
+                        QIPhaseControl PTX_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, ExpectedmsginPhase: MsgType.MPPControlError);
                         if (PTX_Phase != null)
                         {
                             //find target load setup in 360kHz
@@ -154,7 +154,7 @@ namespace QiDataModelTPR
                                         Time_Diff.UpdateTestResult(TestResult.PASS);
                                     else
                                         Time_Diff.UpdateTestResult(TestResult.FAIL);
-                                    Time_Diff.UpdateTestDesc("Difference between measured Uro1− Uro2 is " + rms.FormatTime(Units.Watt));
+                                    Time_Diff.UpdateTestDesc("Difference between measured Uro1− Uro2 is " + rms.FormatTime(Units.WATT));
                                     testobj.AddTest(Time_Diff);
 
                                 }

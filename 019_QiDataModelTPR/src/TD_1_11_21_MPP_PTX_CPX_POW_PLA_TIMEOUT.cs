@@ -99,7 +99,7 @@ namespace QiDataModelTPR
                     try
 			  {	
                         //find power transfer phase in 360kHz
-                        QIPhaseControl PTX_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer, ExpectedmsginPhase: MsgType.MPPControlError);
+                        QIPhaseControl PTX_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, ExpectedmsginPhase: MsgType.MPPControlError);
                         if (PTX_Phase != null)
                         {
                             //target load packet
@@ -118,14 +118,14 @@ namespace QiDataModelTPR
                                         // The search for the power hold off phase starts from the
                                         // power transfer phase index, so an earlier hold off is
                                         // not matched.
-                                        QIPhaseControl powPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Hold_Off, PTX_Phase.index, ExpectedmsginPhase: MsgType.EndPowerTransfer);
+                                        QIPhaseControl powPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Hold_Off, PTX_Phase.index, ExpectedmsginPhase: MsgType.End_Power_Transfer);
                                         if (powPhase != null)
                                         {
                                             //valid BSUT power signals are captured update the testStep as passed 
                                             Power_signals.UpdateTestResult(TestResult.PASS);
                                             testobj.AddTest(Power_signals);
                                             //once BSUT sends PLA packet, It waits for Ttimeout before removing Power signals, So ideally Ttimeout should be seen between PLA and Start_headertime of Power holdoff phase
-                                            QIMsg pkt2 = powPhase.qIMsgs.Find(x => x.msgType == MsgType.EndPowerTransfer);
+                                            QIMsg pkt2 = powPhase.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer);
                                             // Times are divided by 1000 and then reported in
                                             // microseconds. Example: a raw difference of 8000000
                                             // gives 8000, which lands inside the (7600, 8400)
@@ -137,7 +137,7 @@ namespace QiDataModelTPR
                                                 Time_Diff.UpdateTestResult(TestResult.PASS);
                                             else
                                                 Time_Diff.UpdateTestResult(TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Time_Diff, PLAPackets[0].GlobalPktIndex, PLAPackets[0].dStartTime, pkt2.dStopTime, "Measured pla_timeout is " + deltaTime.FormatTime(Units.Microsecond));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Time_Diff, PLAPackets[0].GlobalPktIndex, PLAPackets[0].dStartTime, pkt2.dStopTime, "Measured pla_timeout is " + deltaTime.FormatTime(Units.MICRO));
                                             testobj.AddTest(Time_Diff);
                                         }
                                         else
@@ -157,7 +157,7 @@ namespace QiDataModelTPR
                                         if (deltaTime >= 9000)
                                         Power_signals.UpdateTestDesc("BSUT failed to remove Power Signal within Ttimeout");
                                         Power_signals.UpdateTestResult(TestResult.FAIL);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Power_signals, PLAPackets[0].GlobalPktIndex, PLAPackets[0].dStartTime, PLAPackets[1].dStartheaderTime, "Measured timing between PLA packets is " + deltaTime.FormatTime(Units.Microsecond));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Power_signals, PLAPackets[0].GlobalPktIndex, PLAPackets[0].dStartTime, PLAPackets[1].dStartheaderTime, "Measured timing between PLA packets is " + deltaTime.FormatTime(Units.MICRO));
                                         testobj.AddTest(Power_signals);
                                     }
                                 }

@@ -109,7 +109,7 @@ namespace QiDataModelTPR
                         if (MPP_phase != null)
                         {
                             //enter MPP_Restrict_Mode
-                            QIMsg MPP_Identification = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_phase.qIMsgs, MsgType.id, MsgDecodedEnum.DeviceCategory);
+                            QIMsg MPP_Identification = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_phase.qIMsgs, MsgType.Identification, MsgDecodedEnum.DeviceCategory);
                             if (MPP_Identification != null)
                             {
                                 // The argument 2 is passed to the helper as the expected
@@ -120,7 +120,7 @@ namespace QiDataModelTPR
                                 {
                                     //MPP_Restrictede_Mode_only supports
                                     ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(MPP_Tc1, MPP_Extended_Identification, 254, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
-                                    QIMsg PowHoldMsg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(MPP_phase, MsgType.PowerControlHoldOff);
+                                    QIMsg PowHoldMsg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(MPP_phase, MsgType.Power_Control_Hold_off);
                                     // The step passes only when no PowerControlHoldOff packet is
                                     // present in the phase.
                                     if (PowHoldMsg == null)
@@ -132,7 +132,7 @@ namespace QiDataModelTPR
                                         if (MPP_Power360KHz != null)
                                         {
                                             //enter Identification again
-                                            QIMsg MPP_Identification1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_phase.qIMsgs, MsgType.id, MsgDecodedEnum.DeviceCategory);
+                                            QIMsg MPP_Identification1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_phase.qIMsgs, MsgType.Identification, MsgDecodedEnum.DeviceCategory);
                                             if (MPP_Identification1 != null)
                                             {
                                                 ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(Target_Load, MPP_Identification, 2);
@@ -143,18 +143,18 @@ namespace QiDataModelTPR
                                                     ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(Target_Load, MPP_Extended_Identification, 254, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                                                     // Unlike the ID lookups, the hold off check here
                                                     // does search the 360 kHz phase.
-                                                    QIMsg PowHoldMsg1 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(MPP_Power360KHz, MsgType.PowerControlHoldOff);
+                                                    QIMsg PowHoldMsg1 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(MPP_Power360KHz, MsgType.Power_Control_Hold_off);
                                                     if (PowHoldMsg1 == null)
                                                     {
                                                         // Target_Load passes only if this identification
                                                         // lookup also succeeds.
-                                                        QIMsg Power_invalidation1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_phase.qIMsgs, MsgType.id, MsgDecodedEnum.DeviceCategory);
+                                                        QIMsg Power_invalidation1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_phase.qIMsgs, MsgType.Identification, MsgDecodedEnum.DeviceCategory);
                                                         if (Power_invalidation1 != null)
                                                         {
                                                             Target_Load.UpdateTestResult(TestResult.PASS);
                                                             testobj.AddTest(Target_Load);
                                                             //find PowerTransfer phase in 360kHz
-                                                            QIPhaseControl PowerTransfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, ExpectedmsginPhase: MsgType.ReceivedPowerTransferError);
+                                                            QIPhaseControl PowerTransfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.ReceivedPowerTransferError);
                                                             if (PowerTransfer != null)
                                                             {
                                                                 ID_Packet.UpdateTestResult(TestResult.PASS);

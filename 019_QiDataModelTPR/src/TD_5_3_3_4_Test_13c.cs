@@ -178,20 +178,20 @@ namespace QiDataModelTPR
                 
                 // Looks for the ID/Cfg phase with the last argument 3; if none is found, only
                 // subtest 1.a is reported as Error and the method returns.
-                QIPhaseControl Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.ID_Cfg, 0, 3);
+                QIPhaseControl Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 3);
                 /*Verifying Test1.a*/
                 if (Phase != null)
                 {
                     // Steps back to the Ping phase before that ID/Cfg phase; ping timing, the
                     // first PT packet and the signal strength packet are all taken from it.
-                    Phase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Ping, Phase.index);
+                    Phase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Ping_Phase, Phase.index);
                     signalpktCnfPhase = m_ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.PT, 1);
                     m_ObjComm.objhelper.ValidatepingPhase(SubTest4_1_1, Phase);
                     
                     testobj.AddTest(SubTest4_1_1, true);
 
                     /*Check the signal strength packet as first packet Test1.c*/
-                    IdpktIDCnfPhase = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.SignalStrength, 1);
+                    IdpktIDCnfPhase = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.Signal_Strength, 1);
                     if (IdpktIDCnfPhase != null)
                     {
                         SubTest4_1_3.UpdateTestResult(TestResult.PASS);
@@ -205,7 +205,7 @@ namespace QiDataModelTPR
                     // Moves forward from the ping phase to the following ID/Cfg phase; the
                     // preamble, identification, hold-off and configuration checks below all use
                     // this phase.
-                    Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.ID_Cfg, Phase.index, 0);
+                    Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Phase.index, 0);
                     // Despite its name, this holds the Identification packet, and it is the end
                     // point of the Tstart measurement.
                     ConfigpktCnfPhase = m_ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.Identification, 1);
@@ -242,7 +242,7 @@ namespace QiDataModelTPR
                         // ms ± 0.25 ms.
                         if (Tstart < 0.01475 || Tstart > 0.01525) SubTest4_1_7.UpdateTestResult(TestResult.Error);
                         else SubTest4_1_7.UpdateTestResult(TestResult.PASS);
-                        SubTest4_1_7.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + StaticHelpers.FormatTime(Tstart, Units.Milliseconds) + " Limit [14.75ms ~ 15.25ms]", -1);
+                        SubTest4_1_7.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + StaticHelpers.FormatTime(Tstart, Units.MILLI) + " Limit [14.75ms ~ 15.25ms]", -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SubTest4_1_7, IdpktIDCnfPhase.GlobalPktIndex, IdpktIDCnfPhase.dStopTime, ConfigpktCnfPhase.dStartheaderTime);
                         testobj.AddTest(SubTest4_1_7, true);
                     }
@@ -270,10 +270,10 @@ namespace QiDataModelTPR
                         // 0.239 s fails.
                         if (RPP >= 0.201 && RPP < 0.239) SubTest4_3.UpdateTestResult(TestResult.PASS);
                         else SubTest4_3.UpdateTestResult(TestResult.FAIL);
-                        SubTest4_3.UpdateTestDesc(" Time interval (Tcountlow) of AC signal is " + StaticHelpers.FormatTime(RPP, Units.Milliseconds) + "Limit [201ms ~ 239ms]", -1);
+                        SubTest4_3.UpdateTestDesc(" Time interval (Tcountlow) of AC signal is " + StaticHelpers.FormatTime(RPP, Units.MILLI) + "Limit [201ms ~ 239ms]", -1);
                         // The measurement is stored in seconds even though the description shows
                         // milliseconds.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tcountlow", signalpktCnfPhase.dStartTime.ToString(), RPP.ToString(), Measurement_Unit.Seconds, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tcountlow", signalpktCnfPhase.dStartTime.ToString(), RPP.ToString(), Measurement_Unit.Second, "None"));
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SubTest4_3, signalpktCnfPhase.GlobalPktIndex, signalpktCnfPhase.dStartTime, StoppktPhase.dStopTime);
                         testobj.AddTest(SubTest4_3, true);

@@ -160,19 +160,19 @@ namespace QiDataModelTPR
                 
                 // The whole validation is anchored on a Power Transfer phase found with the last
                 // argument 3; without one, only 1.a is reported as Error.
-                QIPhaseControl Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.PwrTransfer, 0, 3);
+                QIPhaseControl Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 3);
                 /*Verifying Test1.a*/
                 if (Phase != null)
                 {
                     // Steps back to the Ping phase before Power Transfer, and the first PT and
                     // signal strength packets are taken from it.
-                    Phase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Ping, Phase.index);
+                    Phase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Ping_Phase, Phase.index);
                     signalpktCnfPhase = m_ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.PT, 1);
                     m_ObjComm.objhelper.ValidatepingPhase(SubTest5_1_1, Phase);
                     testobj.AddTest(SubTest5_1_1, true);
 
                     /*Check the signal strength packet as first packet Test1.c*/
-                    IdpktIDCnfPhase1 = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.SignalStrength, 1);
+                    IdpktIDCnfPhase1 = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.Signal_Strength, 1);
                     if (IdpktIDCnfPhase1 != null)
                     {
                         SubTest5_1_3.UpdateTestResult(TestResult.PASS);
@@ -187,7 +187,7 @@ namespace QiDataModelTPR
 
                     // Here the ID/Cfg lookup uses 2 as the last argument, where #13(c) uses 0. If
                     // nothing is found, Phase.index throws below.
-                    Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.ID_Cfg, Phase.index, 2);
+                    Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Phase.index, 2);
                     /*Check the 11 bit preamble Test1.b*/
                     IdpktIDCnfPhase2 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.Identification, 1);
                     m_ObjComm.objhelper.ValidatePreamble(SubTest5_1_2, Phase, 11);
@@ -218,7 +218,7 @@ namespace QiDataModelTPR
                         if (Tstart < 0.01475 || Tstart > 0.01525) SubTest5_1_6.UpdateTestResult(TestResult.Error);
                         else SubTest5_1_6.UpdateTestResult(TestResult.PASS);
 
-                        SubTest5_1_6.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + StaticHelpers.FormatTime(Tstart, Units.Milliseconds) + " Limit [14.75ms ~ 15.25ms]", -1);
+                        SubTest5_1_6.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + StaticHelpers.FormatTime(Tstart, Units.MILLI) + " Limit [14.75ms ~ 15.25ms]", -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SubTest5_1_6, IdpktIDCnfPhase1.GlobalPktIndex, IdpktIDCnfPhase1.dStopTime, IdpktIDCnfPhase2.dStartheaderTime);
 
                         testobj.AddTest(SubTest5_1_6, true);
@@ -233,7 +233,7 @@ namespace QiDataModelTPR
 
 
                     /*Check Power Transfer phase*/
-                    Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.PwrTransfer, 0, 3);
+                    Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 3);
                     if (Phase != null )
                     {
                        SubTest5_3.UpdateTestResult(TestResult.PASS);
@@ -265,7 +265,7 @@ namespace QiDataModelTPR
                 List<StatusMessageElement> sme = new List<StatusMessageElement>();
                 // A single expected element: a Control Error message, counted once with its data
                 // asserted.
-                StatusMessageElement smeMessage8 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.AssersionAndData);
+                StatusMessageElement smeMessage8 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.AssersionAndData);
                 smeMessage8.strReceivedExpData = "Tester entered Power Transfer Phase.";
                 smeMessage8.strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !";
                 sme.Add(smeMessage8);

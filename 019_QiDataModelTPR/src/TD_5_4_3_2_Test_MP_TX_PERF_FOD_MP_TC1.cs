@@ -57,7 +57,7 @@ namespace QiDataModelTPR
                     if (testCase.TestResultObject.m_IsSelected)
                     {
                         WebUIMessageReply res1 = FWAppObj.FWHost.ShowMessage("Please place Coil TPR#7 on BSUT along with centered FOD", "", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
-                        if (res1.ResponseButton == ResponseButton.eOk)
+                        if (res1.ResponseButton == ResponseButton.OK)
                         {
                             CommonHelper.IsSkip_testCase = false;
 
@@ -182,7 +182,7 @@ namespace QiDataModelTPR
                                             qITestResult.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == max).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
 
                                         }
-                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", max.ToString(), Measurement_Unit.eDegreeCelsius, "None"));
+                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", max.ToString(), Measurement_Unit.degreeCelsius, "None"));
                                         return iRet;
                                     }
                                     // The next run uses 50 mA less than the current at which power
@@ -220,7 +220,7 @@ namespace QiDataModelTPR
 
                                 }
 
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", max.ToString(), Measurement_Unit.eDegreeCelsius, "None"));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", max.ToString(), Measurement_Unit.degreeCelsius, "None"));
                                 return iRet;
                             }
                         }

@@ -271,12 +271,12 @@ namespace QiDataModelTPR
                             if ((Rectifiedv < 3) || Rectifiedv > 9)
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.FAIL);
-                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
                             }
                             else
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.PASS);
-                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
                             }
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RectifiedVtestresult, mostDominantOperatingFrequencymsg.GlobalPktIndex,
@@ -286,7 +286,7 @@ namespace QiDataModelTPR
                                 ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage",
                                 mostDominantOperatingFrequencymsg.dStartTime.ToString(),
                                 Rectifiedv.ToString(),
-                                Measurement_Unit.VOLT, "None"));
+                                Measurement_Unit.Volt, "None"));
                         }
 
                         qITestResult.AddTest(RectifiedVtestresult);
@@ -429,12 +429,12 @@ namespace QiDataModelTPR
                             if ((Rectifiedv < 3) || Rectifiedv > 9)
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.FAIL);
-                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
                             }
                             else
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.PASS);
-                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLT, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedv, Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(mostDominantOperatingFrequencymsg.dStartTime));
                             }
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RectifiedVtestresult, mostDominantOperatingFrequencymsg.GlobalPktIndex,
@@ -444,7 +444,7 @@ namespace QiDataModelTPR
                                 ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage",
                                 mostDominantOperatingFrequencymsg.dStartTime.ToString(),
                                 Rectifiedv.ToString(),
-                                Measurement_Unit.VOLT, "None"));
+                                Measurement_Unit.Volt, "None"));
                         }
                         qITestResult.AddTest(RectifiedVtestresult);
                     }
@@ -603,12 +603,12 @@ namespace QiDataModelTPR
                             if (delta < 3 || delta > 9)
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.FAIL);
-                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(delta, Units.VOLT, 3) + " Measured at " + StaticHelpers.FormatTime(mylongestMsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(delta, Units.VOLTS, 3) + " Measured at " + StaticHelpers.FormatTime(mylongestMsg.dStartTime));
                             }
                             else
                             {
                                 RectifiedVtestresult.UpdateTestResult(TestResult.PASS);
-                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(delta, Units.VOLT, 3) + " Measured at " + StaticHelpers.FormatTime(mylongestMsg.dStartTime));
+                                RectifiedVtestresult.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(delta, Units.VOLTS, 3) + " Measured at " + StaticHelpers.FormatTime(mylongestMsg.dStartTime));
                             }
                             qITestResult.AddTest(RectifiedVtestresult);
                         }

@@ -142,7 +142,7 @@ namespace QiDataModelTPR
                     TC6 = new QiDataResultsModel.QITestResult("TD_6_2_19 : Monitor Vr while adjusting coil", 5);
                 }
                 // PT Phase
-               var ListofMsgs = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 600);
+               var ListofMsgs = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 600);
                 if(ListofMsgs != null)
                 {
                     TC1.UpdateTestResult(TestResult.PASS);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR
                         var vrbeforeLoadchange = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(3, AssertionPktOfExpectedLoad.dStartTime + 1, 0.5);
                         var Iout = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, AssertionPktOfExpectedLoad.dStartTime + 1, 0.5);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TC2, AssertionPktOfExpectedLoad.GlobalPktIndex, AssertionPktOfExpectedLoad.dStartTime, AssertionPktOfExpectedLoad.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", AssertionPktOfExpectedLoad.dStartTime.ToString(), 820.ToString(), Measurement_Unit.ohm, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", AssertionPktOfExpectedLoad.dStartTime.ToString(), 820.ToString(), Measurement_Unit.Ohm, "None"));
 
                         TC2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(TC2);
@@ -188,10 +188,10 @@ namespace QiDataModelTPR
                                 // the scan.
                                 if (vr > 11)
                                 {
-                                    TC3.UpdateTestDesc("BSUT exceeded 11V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.Milli, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(item.dStartTime + 0.01, AppFrameWork.Units.Milli));
+                                    TC3.UpdateTestDesc("BSUT exceeded 11V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.MILLI, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(item.dStartTime + 0.01, AppFrameWork.Units.MILLI));
                                     TC3.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TC3, AssertionPktOfExpectedLoad.GlobalPktIndex, item.dStartTime, item.dStartTime);
-                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", item.dStartTime.ToString(), vr.ToString(), Measurement_Unit.volt, "None"));
+                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", item.dStartTime.ToString(), vr.ToString(), Measurement_Unit.Volt, "None"));
                                     testobj.AddTest(TC3);
                                     break;
                                 }
@@ -246,10 +246,10 @@ namespace QiDataModelTPR
                                 // index.
                                 if (vr > 14)
                                 {
-                                    TC6.UpdateTestDesc("BSUT exceeded 14V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.Milli, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(item.dStartTime + 0.01, AppFrameWork.Units.Milli));
+                                    TC6.UpdateTestDesc("BSUT exceeded 14V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.MILLI, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(item.dStartTime + 0.01, AppFrameWork.Units.MILLI));
                                     TC6.UpdateTestResult(TestResult.Warning);
                                     testobj.AddTest(TC6);
-                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (item.dStopTime + 0.1).ToString(), vr.ToString(), Measurement_Unit.volt, "None"));
+                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (item.dStopTime + 0.1).ToString(), vr.ToString(), Measurement_Unit.Volt, "None"));
                                     break;
                                 }
                               
@@ -274,7 +274,7 @@ namespace QiDataModelTPR
                 {
                     // Fallback: it finds a phase of 10 or more packets at 820 ohms and samples Vr
                     // 0.02 s before its last packet.
-                    var Phasefound = m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_Transfer, 0, 10, 820);
+                    var Phasefound = m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 0, 10, 820);
                     if (Phasefound != null)
                     {
                         var vr = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, Phasefound.qIMsgs.Last().dStartTime - 0.02, 0.01);
@@ -284,9 +284,9 @@ namespace QiDataModelTPR
                         // packets were never reached.
                         if (vr > 14)
                         {
-                            TC1.UpdateTestDesc("BSUT exceeded 14V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.Milli, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(Phasefound.qIMsgs.Last().dStartTime - 0.01, AppFrameWork.Units.Milli));
+                            TC1.UpdateTestDesc("BSUT exceeded 14V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.MILLI, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(Phasefound.qIMsgs.Last().dStartTime - 0.01, AppFrameWork.Units.MILLI));
                             TC1.UpdateTestResult(TestResult.Warning);
-                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (Phasefound.qIMsgs.Last().dStartTime - 0.02).ToString(), vr.ToString(), Measurement_Unit.volt, "None"));
+                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (Phasefound.qIMsgs.Last().dStartTime - 0.02).ToString(), vr.ToString(), Measurement_Unit.Volt, "None"));
                         }
                         else
                         {
@@ -344,7 +344,7 @@ namespace QiDataModelTPR
                 // return, but ValidateTest reads only index 0.
                 if (m_ObjComm.waitforvalidMsgs_5_4_10(10, m_ObjComm.QITimingParameters._5_MinutesDelay, m_ObjComm.iFWmsupdateCount, 600, AddStatusMsgs(), testCase.TestId, icount))
                     RUN_6_2_18();
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Coil_143));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Coil_143));
                 
                 return bRetVal;
             }

@@ -83,7 +83,7 @@ namespace QiDataModelTPR
                 {
                     // Only an extended power profile BSUT is driven. Any other profile is marked
                     // Pass with a not-applicable note, so the suite verdict is not held back.
-                    if (QIHelper._dutProfile == DutProfile.Epp)
+                    if (QIHelper._dutProfile == DutProfile.EPP)
                     {
                         RUN_6_2_19();
                         // On a skip the slow control error increment must be turned off here,
@@ -150,7 +150,7 @@ namespace QiDataModelTPR
                     TC6 = new QiDataResultsModel.QITestResult("TD_6_2_20 : Monitor Vr while adjusting coil", 5);
                 }
                 // PT Phase
-                var ListofMsgs = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 240);
+                var ListofMsgs = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 240);
                 if (ListofMsgs != null)
                 {
                     TC1.UpdateTestResult(TestResult.PASS);
@@ -165,7 +165,7 @@ namespace QiDataModelTPR
                         var vrbeforeLoadchange = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(3, AssertionPktOfExpectedLoad.dStartTime + 1, 0.5);
                         var Iout = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, AssertionPktOfExpectedLoad.dStartTime + 1, 0.5);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TC2, AssertionPktOfExpectedLoad.GlobalPktIndex, AssertionPktOfExpectedLoad.dStartTime, AssertionPktOfExpectedLoad.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", AssertionPktOfExpectedLoad.dStartTime.ToString(), 820.ToString(), Measurement_Unit.ohm, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", AssertionPktOfExpectedLoad.dStartTime.ToString(), 820.ToString(), Measurement_Unit.Ohm, "None"));
 
                         TC2.UpdateTestResult(TestResult.PASS);
                         testobj.AddTest(TC2);
@@ -198,10 +198,10 @@ namespace QiDataModelTPR
                                 // and stops the scan, so only one failure is recorded.
                                 if (vr > 15)
                                 {
-                                    TC3.UpdateTestDesc("BSUT exceeded 15V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.Milli, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(item.dStartTime + 0.01, AppFrameWork.Units.Milli));
+                                    TC3.UpdateTestDesc("BSUT exceeded 15V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.MILLI, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(item.dStartTime + 0.01, AppFrameWork.Units.MILLI));
                                     TC3.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TC3, item.GlobalPktIndex, item.dStopTime + 0.1, item.dStopTime + 0.1);
-                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", item.dStartTime.ToString(), vr.ToString(), Measurement_Unit.volt, "None"));
+                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", item.dStartTime.ToString(), vr.ToString(), Measurement_Unit.Volt, "None"));
                                     testobj.AddTest(TC3);
                                     break;
                                 }
@@ -257,10 +257,10 @@ namespace QiDataModelTPR
                                 // stops at the first hit.
                                 if (vr > 20)
                                 {
-                                    TC6.UpdateTestDesc("BSUT exceeded 20V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.Milli, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(item.dStartTime + 0.01, AppFrameWork.Units.Milli));
+                                    TC6.UpdateTestDesc("BSUT exceeded 20V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.MILLI, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(item.dStartTime + 0.01, AppFrameWork.Units.MILLI));
                                     TC6.UpdateTestResult(TestResult.Warning); 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TC6, item.GlobalPktIndex, item.dStopTime + 0.1, item.dStopTime + 0.1);
-                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", item.dStartTime.ToString(), vr.ToString(), Measurement_Unit.volt, "None"));
+                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", item.dStartTime.ToString(), vr.ToString(), Measurement_Unit.Volt, "None"));
                                     testobj.AddTest(TC6);
                                     break;
                                 }
@@ -286,7 +286,7 @@ namespace QiDataModelTPR
                 {
                     // Fallback when no phase had 240 packets: it looks for a phase of at least 10
                     // packets at 820 ohms and samples Vr 0.02 s before the last packet.
-                    var Phasefound =  m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_Transfer, 0, 10, 820);
+                    var Phasefound =  m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 0, 10, 820);
                     if (Phasefound != null)
                     {
                         var vr = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue(2, Phasefound.qIMsgs.Last().dStartTime - 0.02, 0.01);
@@ -295,9 +295,9 @@ namespace QiDataModelTPR
                         // below 20 V fails TC1, because the full packet count was never reached.
                         if (vr > 20)
                         {
-                            TC1.UpdateTestDesc("BSUT exceeded 20V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.Milli, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(Phasefound.qIMsgs.Last().dStartTime - 0.01, AppFrameWork.Units.Milli));
+                            TC1.UpdateTestDesc("BSUT exceeded 20V measured Vr is " + AppFrameWork.StaticHelpers.FormatVolt(vr, AppFrameWork.Units.MILLI, 3) + " at " + AppFrameWork.StaticHelpers.FormatTime(Phasefound.qIMsgs.Last().dStartTime - 0.01, AppFrameWork.Units.MILLI));
                             TC1.UpdateTestResult(TestResult.Warning);
-                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (Phasefound.qIMsgs.Last().dStartTime - 0.02).ToString(), vr.ToString(), Measurement_Unit.volt, "None"));
+                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (Phasefound.qIMsgs.Last().dStartTime - 0.02).ToString(), vr.ToString(), Measurement_Unit.Volt, "None"));
                         }
                         else
                         {
@@ -356,7 +356,7 @@ namespace QiDataModelTPR
                 // entry 0 is validated.
                 if (m_ObjComm.waitforvalidMsgs_5_4_10(10, m_ObjComm.QITimingParameters._5_MinutesDelay, m_ObjComm.iFWmsupdateCount, 240, AddStatusMsgs(), testCase.TestId, icount))
                     RUN_6_2_19();
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.None, CoilType.Coil_A11_012));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.NONE, CoilType.Coil_A11_012));
                 return bRetVal;
             }
 

@@ -74,7 +74,7 @@ namespace QiDataModelTPR
                             // message from AddStatusMsgs tells the operator whether to adjust the
                             // coil.
                             ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, Half_Coil_C20));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, Half_Coil_C20));
 
                             // The internal scope records to a DMA3 log named after the controller
                             // file. The external scope needs the operator to save a .wfm file
@@ -115,7 +115,7 @@ namespace QiDataModelTPR
                                 ObjComm.Pol_UserInteractions(TestAction.Place_DUT_At, Half_Coil_C20, true, false, false);
 
                                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, Half_Coil_C20));
+                                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, Half_Coil_C20));
 
 
                                 FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again." +
@@ -192,7 +192,7 @@ namespace QiDataModelTPR
                                 QIPhaseControl Negotiation;
                                 // Looks back from the Calibration phase index for the Negotiation
                                 // phase that precedes it.
-                                Negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, X_Calibration.index);
+                                Negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, X_Calibration.index);
                                 if (Negotiation != null)
                                 {
                                     // Find the SRQ/rpr data packet

@@ -61,8 +61,8 @@ namespace QiDataModelTPR
                 {
                     // The packet sent to the tester is the ADT/4e type byte followed by the
                     // payload from UpdatePayload. The type byte must come first in arrPayload.
-                    payload = (List<byte>)ObjComm.objhelper.UpdatePayload(((int)MsgType.ADT_4e));
-                    List<byte> arrPayload = new List<byte>() { ((byte)MsgType.ADT_4e) };
+                    payload = (List<byte>)ObjComm.objhelper.UpdatePayload(((int)MsgType.Auxiliary_Data_Transport_4_Even));
+                    List<byte> arrPayload = new List<byte>() { ((byte)MsgType.Auxiliary_Data_Transport_4_Even) };
                     arrPayload.AddRange(payload);
 
                     CoilType testcoilType = CoilType.TX1_CPX;
@@ -120,15 +120,15 @@ namespace QiDataModelTPR
                     // First confirms that a power transfer phase holding an ADT/4e exists at all.
                     // The call below then picks the phase with the most messages, which is the one
                     // checked from here on.
-                    QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADT_4e, -1, MsgDecodedEnum.DEV_ADT, false);
+                    QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_4_Even, -1, MsgDecodedEnum.DEV_ADT, false);
                     if (phaseControl != null)
                     {
-                        phaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_4e);
+                        phaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_4_Even);
                         testresult__Vl_ADT_4E_Packet.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(testresult__Vl_ADT_4E_Packet, true);
 
                         // The last argument, 1, asks for the first ADT/4e in the chosen phase.
-                        QIMsg msg = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.ADT_4e, 1);
+                        QIMsg msg = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.Auxiliary_Data_Transport_4_Even, 1);
                         if (msg != null)
                         {
                             testresult__Vl_Rx_FOD_Status.UpdateTestResult(TestResult.PASS);
@@ -137,7 +137,7 @@ namespace QiDataModelTPR
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testresult__Vl_Rx_FOD_Status, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime);
                             qITest.AddTest(testresult__Vl_Rx_FOD_Status, true);
 
-                            var arryexpectedmsgseq = new List<MsgType>() { MsgType.RP_CDh, MsgType.CE, MsgType.ADT_4e };
+                            var arryexpectedmsgseq = new List<MsgType>() { MsgType.RP_CDh, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_4_Even };
                             List<MsgType> retmsgseq;
 
                             // One pass per expected sequence, four in all. Each pass reports one
@@ -186,7 +186,7 @@ namespace QiDataModelTPR
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult__Vl_FOD_STAT_DECODE_ACTIVE, retsequence.First().GlobalPktIndex, retsequence.First().dStartTime, retsequence.First().dStopTime);
                                     }
 
-                                    var verdata = retsequence.Find(x => x.msgType.Equals(MsgType.ADT_4e));
+                                    var verdata = retsequence.Find(x => x.msgType.Equals(MsgType.Auxiliary_Data_Transport_4_Even));
 
                                     if (verdata != null)
                                     {
@@ -256,13 +256,13 @@ namespace QiDataModelTPR
             public StatusMessage AddStatusMsgs()
             {
                 List<StatusMessageElement> lstStatusMsgEleme = new List<StatusMessageElement>();
-                StatusMessageElement ctrlError = new StatusMessageElement(MsgType.CE, false, 1)
+                StatusMessageElement ctrlError = new StatusMessageElement(MsgType.Control_Error, false, 1)
                 {
                     strReceivedExpData = "Tester establishes Communication with BSUT.",
                     strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
                 };
                 lstStatusMsgEleme.Add(ctrlError);
-                StatusMessageElement aDT_4E = new StatusMessageElement(MsgType.ADT_4e, false, 2)
+                StatusMessageElement aDT_4E = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Even, false, 2)
                 {
                     strReceivedExpData = "Tester sent ADT/4e data packet.",
                     strNotreceivedExpData = "Tester yet to send ADT/4e, please adjust the coil!"

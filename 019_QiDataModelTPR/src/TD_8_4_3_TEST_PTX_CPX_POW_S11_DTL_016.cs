@@ -59,8 +59,8 @@ namespace QiDataModelTPR
                 {
                     // The ADT/4o type byte must lead arrPayload, ahead of the payload bytes from
                     // UpdatePayload.
-                    payload = (List<byte>)ObjComm.objhelper.UpdatePayload(((int)MsgType.ADT_4o));
-                    List<byte> arrPayload = new List<byte>() { ((byte)MsgType.ADT_4o) };
+                    payload = (List<byte>)ObjComm.objhelper.UpdatePayload(((int)MsgType.Auxiliary_Data_Transport_4_Odd));
+                    List<byte> arrPayload = new List<byte>() { ((byte)MsgType.Auxiliary_Data_Transport_4_Odd) };
                     arrPayload.AddRange(payload);
 
                     CoilType testcoilType = CoilType.TX1_CPX;
@@ -115,15 +115,15 @@ namespace QiDataModelTPR
 
                     // Confirms that some power transfer phase holds an ADT/4o, then switches to
                     // the phase with the most messages for all later checks.
-                    QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADT_4o, -1, MsgDecodedEnum.DEV_ADT, false);
+                    QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_4_Odd, -1, MsgDecodedEnum.DEV_ADT, false);
                     if (phaseControl != null)
                     {
-                        phaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_4o);
+                        phaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_4_Odd);
                         testresult__Vl_ADT_4O_Packet.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(testresult__Vl_ADT_4O_Packet, true);
 
                         // Asks for the first ADT/4o in that phase.
-                        QIMsg msg = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.ADT_4o, 1);
+                        QIMsg msg = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.Auxiliary_Data_Transport_4_Odd, 1);
                         if (msg != null)
                         {
                             testresult__Vl_Rx_FOD_Status.UpdateTestResult(TestResult.PASS);
@@ -132,7 +132,7 @@ namespace QiDataModelTPR
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testresult__Vl_Rx_FOD_Status, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime);
                             qITest.AddTest(testresult__Vl_Rx_FOD_Status, true);
 
-                            var arryexpectedmsgseq = new List<MsgType>() { MsgType.RP_CDh, MsgType.CE, MsgType.ADT_4o };
+                            var arryexpectedmsgseq = new List<MsgType>() { MsgType.RP_CDh, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_4_Odd };
                             List<MsgType> retmsgseq;
 
                             // Four passes, each adding a sequence subtest and a response subtest,
@@ -177,7 +177,7 @@ namespace QiDataModelTPR
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult__Vl_FOD_STAT_DECODE_ACTIVE, retsequence.First().GlobalPktIndex, retsequence.First().dStartTime, retsequence.First().dStopTime);
                                     }
 
-                                    var verdata = retsequence.Find(x => x.msgType.Equals(MsgType.ADT_4o));
+                                    var verdata = retsequence.Find(x => x.msgType.Equals(MsgType.Auxiliary_Data_Transport_4_Odd));
 
                                     if (verdata != null)
                                     {
@@ -246,13 +246,13 @@ namespace QiDataModelTPR
             public StatusMessage AddStatusMsgs()
             {
                 List<StatusMessageElement> lstStatusMsgEleme = new List<StatusMessageElement>();
-                StatusMessageElement ctrlError = new StatusMessageElement(MsgType.CE, false, 1)
+                StatusMessageElement ctrlError = new StatusMessageElement(MsgType.Control_Error, false, 1)
                 {
                     strReceivedExpData = "Tester establishes Communication with BSUT.",
                     strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
                 };
                 lstStatusMsgEleme.Add(ctrlError);
-                StatusMessageElement aDT_4O = new StatusMessageElement(MsgType.ADT_4o, false, 2)
+                StatusMessageElement aDT_4O = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Odd, false, 2)
                 {
                     strReceivedExpData = "Tester sent ADT/4o data packet.",
                     strNotreceivedExpData = "Tester yet to send ADT/4o, please adjust the coil!"

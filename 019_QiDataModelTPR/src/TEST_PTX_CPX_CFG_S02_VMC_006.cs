@@ -89,7 +89,7 @@ namespace QiDataModelTPR
 						QITestResult PRMCversion = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Manufacturer code", 3);
 						// Looks for the configuration phase, and within it takes the first
 						// configuration packet and the first identification packet.
-						QIPhaseControl CFGphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 2, MsgType.QIP_Msg_associated_with_this_phase);
+						QIPhaseControl CFGphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2, MsgType.QIP_Msg_associated_with_this_phase);
 						if (CFGphase != null)
 						{
 							QIMsg CFGpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGphase, MsgType.Configuration, 1);

@@ -85,7 +85,7 @@ namespace QiDataModelTPR
 						QITestResult ConfigurationPacket = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify configuration packet", 1);
 						QITestResult MajorMinorVersion = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify major and minor version", 2);
 						QITestResult PRMCversion = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Manufacturer code", 3);
-						QIPhaseControl CFGphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 2, MsgType.QIP_Msg_associated_with_this_phase);
+						QIPhaseControl CFGphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2, MsgType.QIP_Msg_associated_with_this_phase);
 						if (CFGphase != null)
 						{
 							QIMsg CFGpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGphase, MsgType.Configuration, 1);

@@ -80,7 +80,7 @@ namespace QiDataModelTPR
 
                     // Looks for a power transfer phase, searching from index 0 with a count of 2,
                     // which the result text reports as two CE packets.
-                    QIPhaseControl PowerTranf = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER_PHASE, 0, 2);
+                    QIPhaseControl PowerTranf = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 2);
                     if (PowerTranf != null)
                     {
                         QITest_Q7_2.UpdateTestResult(TestResult.VALID);
@@ -89,13 +89,13 @@ namespace QiDataModelTPR
 
                         // Searches backwards from the power transfer phase, so only a negotiation
                         // phase that comes before power transfer counts.
-                        QIPhaseControl Negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, PowerTranf.index);
+                        QIPhaseControl Negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, PowerTranf.index);
                         if (Negotiation!=null)
                         {
-                            QIPhaseControl IDEN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.IDENTIFICATION_PHASE, Negotiation.index);
+                            QIPhaseControl IDEN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Negotiation.index);
                             // Takes the first CFG packet of the identification phase and uses it
                             // as the anchor for finding the packet right after it.
-                            QIMsg CFGPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(IDEN, MsgType.CFG, 1);
+                            QIMsg CFGPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(IDEN, MsgType.Configuration, 1);
                             QIMsg WPID_LO = null;                         
 
                             if (CFGPacket!=null)
@@ -133,7 +133,7 @@ namespace QiDataModelTPR
                                         {
                                             // CE and CEPLUS count as a proper answer; any other
                                             // reply gives an inconclusive result, not a failure.
-                                            if (WPIDResponse.msgType == MsgType.CE || WPIDResponse.msgType == MsgType.CEPLUS)
+                                            if (WPIDResponse.msgType == MsgType.Control_Error || WPIDResponse.msgType == MsgType.CEPLUS)
                                                 QITest_Q7_2_1.UpdateTestResult(TestResult.VALID);
                                             else
                                                 QITest_Q7_2_1.UpdateTestResult(TestResult.INCONCLUSIVE);
@@ -209,7 +209,7 @@ namespace QiDataModelTPR
                 StsInfo_SMel0.strReceivedExpData = "Tester sent WPID_LO data packet.";
                 StsInfo_SMel0.strNotreceivedExpData = "Tester yet to send WPID_LO data packet, please adjust the coil!";
                 EleStsMsg.Add(StsInfo_SMel0);
-                StatusMessageElement StsInfo_SMel1 = new StatusMessageElement(MsgType.PLA, false, 2, MsgDecodedEnum.CHRGS_BITS, null);
+                StatusMessageElement StsInfo_SMel1 = new StatusMessageElement(MsgType.Power_Loss_Accounting, false, 2, MsgDecodedEnum.CHRGS_BITS, null);
                 StsInfo_SMel1.strReceivedExpData = "Tester established communication with BSUT.";
                 StsInfo_SMel1.strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!";
                 EleStsMsg.Add(StsInfo_SMel1);

@@ -81,17 +81,17 @@ namespace QiDataModelTPR
 
                     // Looks for a power transfer phase with a count of 2; the missing case reports
                     // it as two CE packets.
-                    QIPhaseControl PowerTranf = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER_PHASE, 0, 2);
+                    QIPhaseControl PowerTranf = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 2);
                     if (PowerTranf != null)
                     {
                         QITest_Q7_2.UpdateTestResult(TestResult.VALID);
                         qITest.AddTest(QITest_Q7_2);
 
-                        QIPhaseControl Negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, PowerTranf.index);
+                        QIPhaseControl Negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, PowerTranf.index);
                         if (Negotiation != null)
                         {
-                            QIPhaseControl IDEN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.IDENTIFICATION_PHASE, Negotiation.index);
-                            QIMsg CFGPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(IDEN, MsgType.CFG, 1);
+                            QIPhaseControl IDEN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Negotiation.index);
+                            QIMsg CFGPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(IDEN, MsgType.Configuration, 1);
                             // Each WPID packet is taken as the first of its type within the
                             // negotiation phase, so a stray earlier copy would be the one checked.
                             QIMsg WPID_hi = ObjComm.objhelper.GetExpectedPacketfromPhase(Negotiation, MsgType.WPID_HI, 1);
@@ -107,7 +107,7 @@ namespace QiDataModelTPR
                                         // Needs CFG, WPID/hi and WPID/lo in this order within the
                                         // whole capture; any type that cannot be matched ends up
                                         // in unmatcheditems.
-                                        List<QIMsg> item = ObjComm.objhelper.GetQImsgSequencefromList(qIvalidationhelper.qIMsgs, new List<MsgType>() { MsgType.CFG, MsgType.WPID_HI, MsgType.WPID_LO }, out unmatcheditems, 0, true);
+                                        List<QIMsg> item = ObjComm.objhelper.GetQImsgSequencefromList(qIvalidationhelper.qIMsgs, new List<MsgType>() { MsgType.Configuration, MsgType.WPID_HI, MsgType.WPID_LO }, out unmatcheditems, 0, true);
                                         if (unmatcheditems.Count == 0)
                                         {
                                             // The results are set to valid before VerifyWPIDPacket
@@ -136,7 +136,7 @@ namespace QiDataModelTPR
                                         QIMsg WPIDResponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, WPID_hi, MsgDecodedEnum.CHRGS_BITS);
                                         if (WPIDResponse != null)
                                         {
-                                            if (WPIDResponse.msgType == MsgType.CE || WPIDResponse.msgType == MsgType.CEPLUS)
+                                            if (WPIDResponse.msgType == MsgType.Control_Error || WPIDResponse.msgType == MsgType.CEPLUS)
                                                 QITest_Q7_2_2.UpdateTestResult(TestResult.VALID);
                                             else
                                                 QITest_Q7_2_2.UpdateTestResult(TestResult.INCONCLUSIVE);
@@ -155,7 +155,7 @@ namespace QiDataModelTPR
                                         QIMsg WPIDloResponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, WPID_lo, MsgDecodedEnum.CHRGS_BITS);
                                         if (WPIDloResponse != null)
                                         {
-                                            if (WPIDloResponse.msgType == MsgType.CE || WPIDloResponse.msgType == MsgType.CEPLUS)
+                                            if (WPIDloResponse.msgType == MsgType.Control_Error || WPIDloResponse.msgType == MsgType.CEPLUS)
                                                 QITest_Q7_2_2.UpdateTestResult(TestResult.VALID);
                                             else
                                                 QITest_Q7_2_2.UpdateTestResult(TestResult.INCONCLUSIVE);
@@ -230,7 +230,7 @@ namespace QiDataModelTPR
                 StsInfo_WPID_lo.strReceivedExpData = "Tester sent WPID_LO data packet.";
                 StsInfo_WPID_lo.strNotreceivedExpData = "Tester yet to send WPID_LO data packet, please adjust the coil!";
                 EleStsMsg.Add(StsInfo_WPID_lo);
-                StatusMessageElement StsInfo_SMel = new StatusMessageElement(MsgType.PLA, false, 3, MsgDecodedEnum.CHRGS_BITS, null);
+                StatusMessageElement StsInfo_SMel = new StatusMessageElement(MsgType.Power_Loss_Accounting, false, 3, MsgDecodedEnum.CHRGS_BITS, null);
                 StsInfo_SMel.strReceivedExpData = "Tester established communication with BSUT.";
                 StsInfo_SMel.strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!";
                 EleStsMsg.Add(StsInfo_SMel);

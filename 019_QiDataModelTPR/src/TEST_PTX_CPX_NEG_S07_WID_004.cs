@@ -82,17 +82,17 @@ namespace QiDataModelTPR
 
                     // Looks for a power transfer phase with a count of 2; the missing case reports
                     // it as two CE packets.
-                    QIPhaseControl PowerTranf = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER_PHASE, 0, 2);
+                    QIPhaseControl PowerTranf = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 2);
                     if (PowerTranf != null)
                     {
                         QITest_Q7_2.UpdateTestResult(TestResult.VALID);
                         qITest.AddTest(QITest_Q7_2);
 
-                        QIPhaseControl Negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, PowerTranf.index);
+                        QIPhaseControl Negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, PowerTranf.index);
                         if (Negotiation != null)
                         {
-                            QIPhaseControl IDEN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.IDENTIFICATION_PHASE, Negotiation.index);
-                            QIMsg CFGPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(IDEN, MsgType.CFG, 1);
+                            QIPhaseControl IDEN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Negotiation.index);
+                            QIMsg CFGPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(IDEN, MsgType.Configuration, 1);
                             // Each packet is looked up by its type, not by its position, so these
                             // lookups succeed in either order; only the sequence check below tests
                             // the order.
@@ -109,7 +109,7 @@ namespace QiDataModelTPR
                                         // The order here is CFG, WPID/lo, WPID/hi; if it were
                                         // changed to match WID_003, this test would fail on a
                                         // correct capture.
-                                        List<QIMsg> item = ObjComm.objhelper.GetQImsgSequencefromList(qIvalidationhelper.qIMsgs, new List<MsgType>() { MsgType.CFG, MsgType.WPID_LO, MsgType.WPID_HI }, out unmatcheditems, 0, true);
+                                        List<QIMsg> item = ObjComm.objhelper.GetQImsgSequencefromList(qIvalidationhelper.qIMsgs, new List<MsgType>() { MsgType.Configuration, MsgType.WPID_LO, MsgType.WPID_HI }, out unmatcheditems, 0, true);
                                         if (unmatcheditems.Count==0)
                                         {
                                             QITest_Q7_2_0.UpdateTestResult(TestResult.VALID);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR
                                         QIMsg WPIDResponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, WPID_hi, MsgDecodedEnum.CHRGS_BITS);
                                         if (WPIDResponse != null)
                                         {
-                                            if (WPIDResponse.msgType == MsgType.CE || WPIDResponse.msgType == MsgType.CEPLUS)
+                                            if (WPIDResponse.msgType == MsgType.Control_Error || WPIDResponse.msgType == MsgType.CEPLUS)
                                                 QITest_Q7_2_2.UpdateTestResult(TestResult.VALID);
                                             else
                                                 QITest_Q7_2_2.UpdateTestResult(TestResult.INCONCLUSIVE);
@@ -154,7 +154,7 @@ namespace QiDataModelTPR
                                         QIMsg WPIDResponselo = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, WPID_lo, MsgDecodedEnum.CHRGS_BITS);
                                         if (WPIDResponselo != null)
                                         {
-                                            if (WPIDResponselo.msgType == MsgType.CE || WPIDResponselo.msgType == MsgType.CEPLUS)
+                                            if (WPIDResponselo.msgType == MsgType.Control_Error || WPIDResponselo.msgType == MsgType.CEPLUS)
                                                 QITest_Q7_2_2.UpdateTestResult(TestResult.VALID);
                                             else
                                                 QITest_Q7_2_2.UpdateTestResult(TestResult.INCONCLUSIVE);
@@ -228,7 +228,7 @@ namespace QiDataModelTPR
                 StsInfo_WPID_hi.strReceivedExpData = "Tester sent WPID_HI data packet.";
                 StsInfo_WPID_hi.strNotreceivedExpData = "Tester yet to send WPID_HI data packet, please adjust the coil!";
                 EleStsMsg.Add(StsInfo_WPID_hi);
-                StatusMessageElement StsInfo_msg = new StatusMessageElement(MsgType.PLA, false, 3, MsgDecodedEnum.CHRGS_BITS, null);
+                StatusMessageElement StsInfo_msg = new StatusMessageElement(MsgType.Power_Loss_Accounting, false, 3, MsgDecodedEnum.CHRGS_BITS, null);
                 StsInfo_msg.strReceivedExpData = "Tester established communication with BSUT.";
                 StsInfo_msg.strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!";
                 EleStsMsg.Add(StsInfo_msg);

@@ -107,14 +107,14 @@ namespace QiDataModelTPR
                             {
                                 // A null phase means no power transfer phase was found in the
                                 // capture, and only the control error sub-result is reported.
-                                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer);
+                                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase);
                                 //Condition to Check if Tester Sent ~5 Reserved packets while BSUT is the power trnasfer state.
                                 if (qIPhaseControl != null)
                                 {
                                     // Matching is by enum name text, so every message type whose
                                     // name holds "Reserved" counts, not only the drawn type.
                                     List<QIMsg> listReservedMessages = qIPhaseControl.qIMsgs.FindAll(x => x.msgType.ToString().Contains("Reserved"));
-                                    QIMsg controlerrorPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ControlErrorPacket, 1);
+                                    QIMsg controlerrorPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Control_Error, 1);
                                     //Condition to Check if Control error Packet is Sent by Tester 
                                     if (controlerrorPacket != null)
                                     {
@@ -199,7 +199,7 @@ namespace QiDataModelTPR
                         public StatusMessage AddStatusMsgs()
                         {
                             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-                            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ControlErrorPacket, false, (int)(StatusMessageId.Message_ID_1), MsgDecodedEnum.TestComments);
+                            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Control_Error, false, (int)(StatusMessageId.Message_ID_1), MsgDecodedEnum.TestComments);
                             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
                             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
                             statusMessageElements.Add(statusMessageElement);

@@ -104,19 +104,19 @@ namespace QiDataModelTPR
 
                     // Null here means no power transfer phase contained an ADT/5e packet, which is
                     // reported as the unit failing to enter power transfer.
-                    QIPhaseControl PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.AirTestResult);
+                    QIPhaseControl PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.AirTestResult);
                     if (PTPhase != null)
                     {
                         // Replaces the first match with the power transfer phase that has the most
                         // messages, so later searches cover the longest capture.
-                        PTPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.AirTestResult);
+                        PTPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.AirTestResult);
 
                         PowerTrfResult.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(PowerTrfResult);
 
 
                         //To verift 1s timing between RP0 and expected packet
-                        QIMsg EPT = ObjComm.objhelper.GetExpectedQIMessage(PTPhase.qIMsgs, MsgType.XIDPacket, MsgDecodedEnum.PowerTransfer);
+                        QIMsg EPT = ObjComm.objhelper.GetExpectedQIMessage(PTPhase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.PowerTransfer);
 
                         // EPT marks the packet that starts power transfer; every later time limit
                         // is measured from it.

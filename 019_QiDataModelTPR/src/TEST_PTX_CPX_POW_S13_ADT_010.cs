@@ -94,19 +94,19 @@ namespace QiDataModelTPR
                     QITestResult ResponseTimingResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/5o response packets timing", 4);
 
                     // Null here means no power transfer phase contained an ADT/5o packet.
-                    QIPhaseControl PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.AirTestResult_Odd);
+                    QIPhaseControl PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.AirTestResult_Odd);
                     if (PTPhase != null)
                     {
                         // Uses the power transfer phase with the most messages for the later
                         // searches.
-                        PTPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.AirTestResult_Odd);
+                        PTPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.AirTestResult_Odd);
 
                         PowerTrfResult.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(PowerTrfResult);
 
 
                         //To verift 1s timing between RP0 and expected packet
-                        QIMsg EPT = ObjComm.objhelper.GetExpectedQIMessage(PTPhase.qIMsgs, MsgType.XIDPacket, MsgDecodedEnum.PowerTransfer);
+                        QIMsg EPT = ObjComm.objhelper.GetExpectedQIMessage(PTPhase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.PowerTransfer);
 
                         // EPT marks the start of power transfer and is the time reference for all
                         // later limits.

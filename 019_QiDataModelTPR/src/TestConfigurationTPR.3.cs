@@ -168,7 +168,7 @@ namespace QiDataModelTPR
             QIHelper.SignalStrengthVoltage = 0;
             testerAPI.ObjTesterAPI.ObjCommonAPILib.RestrictPacketfromFlow(false, MsgType.RX);
             testerAPI.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
-            FWAppObj.FWHost.HostState = HostState.FREE;
+            FWAppObj.FWHost.HostState = HostState.READY;
         }
 
         public void PutProjectFolder(ProjectConfiguration projFolder)
@@ -179,7 +179,7 @@ namespace QiDataModelTPR
         public void PostTestListToExecute(Int32 RerunCount, Boolean isTestConfigRun, List<string> selectedTestIds)
         {
             // Requests made while the host is not FREE are dropped without any message.
-            if (FWAppObj.FWHost.HostState == HostState.FREE)
+            if (FWAppObj.FWHost.HostState == HostState.READY)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.VERBOSE, $"At start - TC count {selectedTestIds.Count}");
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.VERBOSE, "Starttime at PostTestListToExecute" + DateTime.Now);
@@ -277,7 +277,7 @@ namespace QiDataModelTPR
         {
             // Certification must match a QIAppMode description; changeOfAppMode records whether it
             // differs from the active mode.
-            QIAppMode appMode = Certification.GetEnumBasedOnAttribute<QIAppMode>(TestCaseAttributes.Description);
+            QIAppMode appMode = Certification.GetEnumBasedOnAttribute<QIAppMode>(TestCaseAttributes.TEST_DESCRIPTION);
             if (QIHelper.QIAppmode == appMode)
                 QIHelper.changeOfAppMode = false;
             else
@@ -285,7 +285,7 @@ namespace QiDataModelTPR
             DecodeHelper.DecodedAppmode = appMode;
             QIHelper.QIAppmode = appMode;
             // Saving the choice lets GetCertificationFilter return it on the next read.
-            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.LastUserSelectedQIAppMode, appMode);
+            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.TC_MOI_Certification, appMode);
         }
 
         public void PutQIConfiguration(QIConfiguration Qiconfig)
@@ -358,9 +358,9 @@ namespace QiDataModelTPR
             ModuleHelperTPR.btnClickHelper.LoadRamp = false;
             // HostState and TestExecutionState are both set back to FREE; PostTestListToExecute
             // starts a run only when HostState is FREE.
-            FWAppObj.FWHost.HostState = HostState.FREE;
+            FWAppObj.FWHost.HostState = HostState.READY;
             CommonHelper.DefaultValuesforPoPUp();
-            FWAppObj.FWHost.TestExecutionState = HostState.FREE;
+            FWAppObj.FWHost.TestExecutionState = HostState.READY;
         }
 
 
@@ -386,7 +386,7 @@ namespace QiDataModelTPR
             QIAppMode QIAppmode = QIAppMode.MOI_V_3_0;
             if (FWAppObj.FWHost.AppMode == AppModule.FOD)
             {
-                QIAppmode = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.LastUserSelectedQIAppMode);
+                QIAppmode = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.TC_MOI_Certification);
                 // In FOD mode only the four FOD-capable modes are accepted; any other saved mode,
                 // such as a leftover certification mode, falls back to FOD_2_0_PA.
                 if (QIAppmode != QIAppMode.FOD_2_0_PA && QIAppmode != QIAppMode.FOD_2_0_CA && QIAppmode != QIAppMode.FOD_1_3 && QIAppmode != QIAppMode.ThermomuxStandAlone)
@@ -394,7 +394,7 @@ namespace QiDataModelTPR
             }
             else
             {
-                QIAppmode = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.LastUserSelectedQIAppMode);
+                QIAppmode = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.TC_MOI_Certification);
                 // Thermomux-only development mode always forces V_1_2_4, whatever mode was
                 // saved last.
                 if (FWAppObj.FWHost?.PropertyBag.GetPropertyValue(PropertyItem.Only_ThermomuxDevMode))
@@ -412,7 +412,7 @@ namespace QiDataModelTPR
         }
         public string GetCertificationFilterToggle()
         {
-            QIAppMode QIAppmode = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.LastUserSelectedQIAppMode);
+            QIAppMode QIAppmode = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.TC_MOI_Certification);
             string value = EnumHelper.GetEnumDescription(QIAppmode, true);
             return value;
         }

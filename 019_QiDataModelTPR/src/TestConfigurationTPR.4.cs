@@ -32,7 +32,7 @@ namespace QiDataModelTPR
             testerAPI.ObjTesterAPI.ObjCommonAPILib.ConfigSRQMP(false, 15);
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Stop_Service("FODtestCaseManualExecution", null, false);
             CommonHelper.IsThermomuxEnableReq = true;
-            FWAppObj.FWHost.HostState = HostState.IsIdle;
+            FWAppObj.FWHost.HostState = HostState.READY;
             QIHelper.IsLoadHandleEnabled = false;
             FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable = false;
             QIHelper.FODtestCoilSelect = CoilType.IEC_SPEC;
@@ -174,7 +174,7 @@ namespace QiDataModelTPR
                 measurementChannels.Add(MeasurementChannels.RealPower_V);
                 measurementChannels.Add(MeasurementChannels.RealPower_mW);
                 CommonHelper.GRLplot.ResetPlot(measurementChannels);
-                FWAppObj.FWHost.HostState = HostState.IsBusy;
+                FWAppObj.FWHost.HostState = HostState.BUSY;
                 ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.UpdateCoilMismatchPopup(CoilType.TPR_7L, true);
                 ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Start_Service("ReadCapabilities", null, false, 223);
                 FWAppObj.FWHost.ShowMessage("Please remove TPR#1F coil and place the Coil in case of BSUT shutdown's.", FWAppObj.FWHost.AppDisplayName, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
@@ -318,10 +318,10 @@ namespace QiDataModelTPR
                 }
                 // The service is stopped only while the host is still busy, so it is not stopped
                 // twice if it was already ended elsewhere.
-                if (FWAppObj.FWHost.HostState == HostState.IsBusy)
+                if (FWAppObj.FWHost.HostState == HostState.BUSY)
                 {
                     ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Stop_Service("ReadCapabilities", null, false);
-                    FWAppObj.FWHost.HostState = HostState.IsIdle;
+                    FWAppObj.FWHost.HostState = HostState.READY;
                 }
             }
             catch (Exception) { }
@@ -341,7 +341,7 @@ namespace QiDataModelTPR
                 QIHelper.CurrentTestID = "";
                 FWAppObj.FWHost.RTDataManager.ResetDataManager();
                 CommonHelper.GRLplot.ResetPlot(new List<MeasurementChannels> { MeasurementChannels.RealPower_V, MeasurementChannels.RealPower_mW });
-                FWAppObj.FWHost.HostState = HostState.IsBusy;
+                FWAppObj.FWHost.HostState = HostState.BUSY;
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.MPP_MAX, true, true);
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.SetTester_CustomMode();
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.Spec_Version(QIHelper.QIAppmode, true);
@@ -367,7 +367,7 @@ namespace QiDataModelTPR
                 // the configured packet list and to the end of the negotiation sequence.
                 QiPacket reserved0p17 = new QiPacket(0x0F, 0x00, 0x02, 0x01);
                 reserved0p17.packetInd = 0;
-                reserved0p17.Phase_Type = Phase_Type.Phase_PowerTransfer;
+                reserved0p17.Phase_Type = Phase_Type.Power_transfer_Phase;
                 reserved0p17.payload = new List<byte>() { 12 };
                 IDCFGpackets.Add(reserved0p17);
 
@@ -379,7 +379,7 @@ namespace QiDataModelTPR
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.NegPhasePacketSeqConfiguration(cfgSeq);
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.AutoUpdate_SRQ_EndNeg_Cnt(true);
                 // The power-transfer sequence for the "128" set is configured with an empty list.
-                testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.Phase_PowerTransfer, pingidcfgseq);
+                testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.Power_transfer_Phase, pingidcfgseq);
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.SimulateDetach();
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.Disable_Preamble_Checksum(true);
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.Disable_Preamble_Checksum(false);
@@ -399,7 +399,7 @@ namespace QiDataModelTPR
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.Phase_PingPhaseIDCFG, idSeq360);
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.NegPhasePacketSeqConfiguration(cfgSeq360, "360");
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.AutoUpdate_SRQ_EndNeg_Cnt(true);
-                testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.Phase_PowerTransfer, PtSeq360);
+                testerAPI.ObjTesterAPI.ObjCommonAPILib.CustomPacketSequenceConfiguration(true, Phase_Type.Power_transfer_Phase, PtSeq360);
                 testerAPI.ObjTesterAPI.PRECT_Offset(500);
                 testerAPI.ObjTesterAPI.ObjCommonAPILib.SimulateDetach();
 
@@ -440,10 +440,10 @@ namespace QiDataModelTPR
                 // The restore happens inside the try block, so if an exception occurs earlier the
                 // decode mode stays at MPP.
                 DecodeHelper.DecodedAppmode = QIMAPPmode;
-                if (FWAppObj.FWHost.HostState == HostState.IsBusy)
+                if (FWAppObj.FWHost.HostState == HostState.BUSY)
                 {
                     ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Stop_Service("ReadCapabilities", null, false);
-                    FWAppObj.FWHost.HostState = HostState.IsIdle;
+                    FWAppObj.FWHost.HostState = HostState.READY;
                 }
             }
             catch (Exception) { }
@@ -451,10 +451,10 @@ namespace QiDataModelTPR
         }
         public void Stopreadingcapabilities()
         {
-            if(FWAppObj.FWHost.HostState == HostState.IsBusy)
+            if(FWAppObj.FWHost.HostState == HostState.BUSY)
             {
                 ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Stop_Service("ReadCapabilities", null, false);
-                FWAppObj.FWHost.HostState = HostState.IsIdle;
+                FWAppObj.FWHost.HostState = HostState.READY;
             }
         }
         public void PutSelectedFODSpecMode(bool IsFOD_1_3Enabled)

@@ -43,7 +43,7 @@ namespace QiDataModelTPR
             // Resets the live data and marks the host as running before the service starts. Line
             // 107 returns it to Idle.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
-            FWAppObj.FWHost.HostState = HostState.Running;
+            FWAppObj.FWHost.HostState = HostState.BUSY;
             QiDataResultsModel.CommonHelper.TestResultSummary.AddTestResultsCount(0, 0, 0, 0, 0);
             if (QIHelper.EnabledCustomMode) testerAPI.ObjTesterAPI.ObjCommonAPILib.SetTester_CTS_Mode();
 
@@ -126,7 +126,7 @@ namespace QiDataModelTPR
             // restore the profile.
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.Stop_Service("Read Certificate", null, false);
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
-            FWAppObj.FWHost.HostState = HostState.Idle;
+            FWAppObj.FWHost.HostState = HostState.READY;
             // Puts back the profile saved at the start of the read.
             QIHelper._dutProfile = dutProfile;
             return certificateModel;
@@ -141,7 +141,7 @@ namespace QiDataModelTPR
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.objtesterComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
             ModuleHelperTPR.btnClickHelper.readCertificate = false;
             ModuleHelperTPR.btnClickHelper.StartCapture = false;
-            FWAppObj.FWHost.HostState = HostState.Idle;
+            FWAppObj.FWHost.HostState = HostState.READY;
         }
 
         //INFO: This method is using for get TBS input value of Read certificate.

@@ -41,8 +41,8 @@ namespace QiDataModelTPR
                         TestCaseDetails rval = null;
                         // Only v1_3 and v1_2_4 have test lists here; for any other version no test
                         // is run.
-                        if (ver == CustomModeVersion.v1_3) rval = QiDataResultsModel.CommonHelper.TestCaseListv1_3.Find(x => x.TestCaseEnum.ToString() == testName);
-                        else if(ver == CustomModeVersion.v1_2_4) rval = QiDataResultsModel.CommonHelper.TestCaseListv124.Find(x => x.TestCaseEnum.ToString() == testName);
+                        if (ver == CustomModeVersion.V_1_3) rval = QiDataResultsModel.CommonHelper.TestCaseListv1_3.Find(x => x.TestCaseEnum.ToString() == testName);
+                        else if(ver == CustomModeVersion.V_1_2_4) rval = QiDataResultsModel.CommonHelper.TestCaseListv124.Find(x => x.TestCaseEnum.ToString() == testName);
                         if (rval != null)
                         {
                             // A deep copy is validated so the shared test list entry keeps no

@@ -13,10 +13,10 @@ namespace WelvoTra
         {
             FWAppObj.FWHost.Host_APIState = false;
             // Forcestop is called only while executing; both states are reset to Idle either way.
-            if (FWAppObj.FWHost.HostState == HostState.Executing)
+            if (FWAppObj.FWHost.HostState == HostState.BUSY)
                 ModuleHelperTPT.m_controllerHelper._engine.Forcestop(false);
-            FWAppObj.FWHost.HostState = HostState.Idle;
-            FWAppObj.FWHost.TestExecutionState = HostState.Idle;
+            FWAppObj.FWHost.HostState = HostState.READY;
+            FWAppObj.FWHost.TestExecutionState = HostState.READY;
         }
 
     }

@@ -219,7 +219,7 @@ namespace WelvoTra
                         var cNode = new TestResultsModel(objTest.TestId,objTest.TestId, objTest.TestResultObject, traceLoc); // CHILD NODE
 
                         //for execute only mode - Testrun - resume test case should show as inprogress
-                        if (FWAppObj.FWHost.HostState == HostState.Running && CommonHelper.PresentExecuTestEnum == objTest.TestCaseEnum)
+                        if (FWAppObj.FWHost.HostState == HostState.BUSY && CommonHelper.PresentExecuTestEnum == objTest.TestCaseEnum)
                         {
                             cNode.Result = TestResult.Inprogress;
                         }
@@ -468,7 +468,7 @@ namespace WelvoTra
 
             // Live readings and prompts are filled only while a run is active. Ethernet state and
             // load are reported always.
-            if (FWAppObj.FWHost.HostState == HostState.Running)
+            if (FWAppObj.FWHost.HostState == HostState.BUSY)
             {
                 addInformation.ssVal = QIHelper.ssValForAddInfo;
                 addInformation.rppVal = QIHelper.additionalInfoRpp;
@@ -477,7 +477,7 @@ namespace WelvoTra
                 addInformation.userNotify = GetUserNotify();
                 addInformation.coilType = EnumHelper.GetEnumDescription(QIHelper.SelectedcoilTypeinFW);
             }
-            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Connected)
+            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.CONNECTED)
                 addInformation.ethernetStatus = true;
 
             addInformation.currentLoad = QIHelper._dCurrentresistiveload;
@@ -606,7 +606,7 @@ namespace WelvoTra
                 // The timestamp has a resolution of one second. A second save within the same
                 // second reuses the folder, and File.Copy then throws because the target files
                 // exist.
-                string progMode = FWAppObj.FWHost.TestcaseOrExerciser == AppRunningMode.Exerciser ?
+                string progMode = FWAppObj.FWHost.TestcaseOrExerciser == AppRunningMode.ExerciserMode ?
                     "SM_" : "EM_";
                 string childFolder = FWAppObj.FWHost.DirTempreport + "\\" + progMode + QIHelper.LoadConfigJSON_FileName + "_" +
                     StaticHelpers.GetCurrentDateAndTime("ddMMyy_HHmmss");

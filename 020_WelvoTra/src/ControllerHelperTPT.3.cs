@@ -351,25 +351,25 @@ namespace WelvoTra
                 certificateModel.ManufacturerCertificateHashBytes = "0x" + BitConverter.ToString(certificateChain.ManufacturerCertificate.m_HashData.ToArray()).Replace("-", ", 0x");
                 // Each field is looked up by its decoded enum name. The first match wins if a name
                 // appears more than once.
-                certificateModel.Version = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Version));
-                certificateModel.SerialNumber = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Serialnumber));
-                certificateModel.Signature = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Signature));
-                certificateModel.Issuer = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Issuer));
-                certificateModel.ValidityNotBefore = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_ValidityNotBefore));
-                certificateModel.ValidityNotAfter = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_ValidityNotAfter));
-                certificateModel.Subject = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Subject));
-                certificateModel.SubjectPublicKeyInfoAlgorithm = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SubjectPKInfoAlgorithm));
-                certificateModel.SubjectPublicKeyInfoAlgorithm1 = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SubjectPKInfoAlgorithm1));
-                certificateModel.SubjectPublicKeyInfoSubjectPublicKey = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SubjectPKInfoSubjectPubKey));
-                certificateModel.Extensions1 = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Extension1));
-                certificateModel.Extensions1Critical = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Extension1Critical));
-                certificateModel.Extensions1ExtnValueCA = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Extension1ExtnValueCA));
-                certificateModel.Extensions1ExtnValuePathLenConstraint = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Extension1ExtnValuePathconstraints));
-                certificateModel.Extensions2 = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Extension2));
-                certificateModel.Extensions2Critical = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Extension2Critical));
-                certificateModel.Extensions2ExtnValue = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Extension2ExtnValue));
-                certificateModel.SignatureAlgorithm = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SignatureAlgorithm));
-                certificateModel.SignatureValue = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SignatureValue));
+                certificateModel.Version = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Version));
+                certificateModel.SerialNumber = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.serialNumber));
+                certificateModel.Signature = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature));
+                certificateModel.Issuer = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.issuer));
+                certificateModel.ValidityNotBefore = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notBefore));
+                certificateModel.ValidityNotAfter = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notAfter));
+                certificateModel.Subject = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject));
+                certificateModel.SubjectPublicKeyInfoAlgorithm = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm));
+                certificateModel.SubjectPublicKeyInfoAlgorithm1 = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1));
+                certificateModel.SubjectPublicKeyInfoSubjectPublicKey = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey));
+                certificateModel.Extensions1 = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_1));
+                certificateModel.Extensions1Critical = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_critical));
+                certificateModel.Extensions1ExtnValueCA = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue_cA));
+                certificateModel.Extensions1ExtnValuePathLenConstraint = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue_path_LenConstraint));
+                certificateModel.Extensions2 = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_2));
+                certificateModel.Extensions2Critical = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_2_critical));
+                certificateModel.Extensions2ExtnValue = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_2_extnValue));
+                certificateModel.SignatureAlgorithm = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature_algorithm));
+                certificateModel.SignatureValue = new CertificateField(certificateChain.ManufacturerCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature_Value));
             }
             else
             {
@@ -392,25 +392,25 @@ namespace WelvoTra
                 rawBytes.ErrorMessage = certificateChain.ProductCertificate.ErrorMessage;
                 certificateModel.RawBytes = rawBytes;
                 certificateModel.ProductCertificateHashBytes = "0x" + BitConverter.ToString(certificateChain.ProductCertificate.m_HashData.ToArray()).Replace("-", ", 0x");
-                certificateModel.Version = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Version));
-                certificateModel.SerialNumber = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Serialnumber));
-                certificateModel.Signature = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Signature));
-                certificateModel.Issuer = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Issuer));
-                certificateModel.ValidityNotBefore = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_ValidityNotBefore));
-                certificateModel.ValidityNotAfter = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_ValidityNotAfter));
+                certificateModel.Version = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Version));
+                certificateModel.SerialNumber = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.serialNumber));
+                certificateModel.Signature = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature));
+                certificateModel.Issuer = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.issuer));
+                certificateModel.ValidityNotBefore = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notBefore));
+                certificateModel.ValidityNotAfter = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notAfter));
                 // The product certificate carries three subject attributes in place of the single
                 // Subject field of the manufacturer certificate, and it has only one extension.
-                certificateModel.SubjectAttribute1 = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SubjectAttr1));
-                certificateModel.SubjectAttribute2 = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SubjectAttr2));
-                certificateModel.SubjectAttribute3 = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SubjectAttr3));
-                certificateModel.SubjectPublicKeyInfoAlgorithm = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SubjectPKInfoAlgorithm));
-                certificateModel.SubjectPublicKeyInfoAlgorithm1 = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SubjectPKInfoAlgorithm1));
-                certificateModel.SubjectPublicKeyInfoSubjectPublicKey = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SubjectPKInfoSubjectPubKey));
-                certificateModel.Extensions1 = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Extension1));
-                certificateModel.Extensions1Critical = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Extension1Critical));
-                certificateModel.Extensions1ExtnValue = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_Extension1ExtnValue));
-                certificateModel.SignatureAlgorithm = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SignatureAlgorithm));
-                certificateModel.SignatureValue = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.CertificateFields_SignatureValue));
+                certificateModel.SubjectAttribute1 = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute1));
+                certificateModel.SubjectAttribute2 = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute2));
+                certificateModel.SubjectAttribute3 = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute3));
+                certificateModel.SubjectPublicKeyInfoAlgorithm = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm));
+                certificateModel.SubjectPublicKeyInfoAlgorithm1 = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1));
+                certificateModel.SubjectPublicKeyInfoSubjectPublicKey = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey));
+                certificateModel.Extensions1 = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_1));
+                certificateModel.Extensions1Critical = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_critical));
+                certificateModel.Extensions1ExtnValue = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue));
+                certificateModel.SignatureAlgorithm = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature_algorithm));
+                certificateModel.SignatureValue = new CertificateField(certificateChain.ProductCertificate.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature_Value));
             }
             else
             {

@@ -64,7 +64,7 @@ namespace WelvoTra
             }
             // The compare, encode and save steps repeat for each field below, in a fixed order and
             // on the same tree. A change to how one field is packed has to be made in every block.
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SerialNumber);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.serialNumber);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.SerialNumber.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.SerialNumber.Value);
@@ -73,7 +73,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Signature);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.Signature.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Signature.Value);
@@ -82,7 +82,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Issuer);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.issuer);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.Issuer.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Issuer.Value);
@@ -91,7 +91,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ValidityNotBefore);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notBefore);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.ValidityNotBefore.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.ValidityNotBefore.Value);
@@ -100,7 +100,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ValidityNotAfter);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notAfter);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.ValidityNotAfter.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.ValidityNotAfter.Value);
@@ -109,7 +109,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Subject);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.Subject.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Subject.Value);
@@ -118,7 +118,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoAlgorithm);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.SubjectPublicKeyInfoAlgorithm.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.SubjectPublicKeyInfoAlgorithm.Value);
@@ -127,7 +127,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoAlgorithm1);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.SubjectPublicKeyInfoAlgorithm1.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.SubjectPublicKeyInfoAlgorithm1.Value);
@@ -136,7 +136,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SubjectPublicKeyInfoSubjectPublicKey);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value);
@@ -145,7 +145,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_1);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.Extensions1.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Extensions1.Value);
@@ -154,7 +154,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1Critical);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_critical);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.Extensions1Critical.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Extensions1Critical.Value);
@@ -163,7 +163,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1ExtnValueCA);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue_cA);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.Extensions1ExtnValueCA.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Extensions1ExtnValueCA.Value);
@@ -172,7 +172,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions1ExtnValuePathLenConstraint);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue_path_LenConstraint);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.Extensions1ExtnValuePathLenConstraint.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Extensions1ExtnValuePathLenConstraint.Value);
@@ -181,7 +181,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions2);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_2);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.Extensions2.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Extensions2.Value);
@@ -190,7 +190,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions2Critical);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_2_critical);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.Extensions2Critical.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Extensions2Critical.Value);
@@ -199,7 +199,7 @@ namespace WelvoTra
                 packetData_.AddRange(encodedBytes);
                 dcd.SaveEditedCertificateChanges(tree, fieldElement.DataType, packetData_.ToArray(), fieldElement.OffSet, fieldElement.TotalBytesLength);
             }
-            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions2ExtnValue);
+            fieldElement = manufacturerCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_2_extnValue);
             if (fieldElement.DecodedData != certificate.ManufacturerCertificate.Extensions2ExtnValue.Value)
             {
                 byte[] encodedBytes = cnvt.EncodeGeneric(fieldElement.DataType, certificate.ManufacturerCertificate.Extensions2ExtnValue.Value);

@@ -35,7 +35,7 @@ namespace WelvoTra
             BRIVATRAAuthASN1Decoder.UpdateAuthTree(decoder, item);
             // List.Find returns null when no field has this name. Only VERSION and SERIALNUMBER
             // guard the comparison with ?.
-            var fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.VERSION);
+            var fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Version);
 
             if (fieldFinded?.DecodedData != certificate.ProductCertificate?.Version.Value)
             {
@@ -57,7 +57,7 @@ namespace WelvoTra
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
             }
 
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SERIALNUMBER);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.serialNumber);
 
             if (fieldFinded?.DecodedData != certificate.ProductCertificate?.SerialNumber.Value)
             {
@@ -72,7 +72,7 @@ namespace WelvoTra
             }
             // From here on, fieldFinded and ProductCertificate are dereferenced without a null
             // check.
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SIGNATURE);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.signature);
 
             if (fieldFinded.DecodedData != certificate.ProductCertificate.Signature.Value)
             {
@@ -85,7 +85,7 @@ namespace WelvoTra
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
             }
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.ISSUER);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.issuer);
 
             if (fieldFinded.DecodedData != certificate.ProductCertificate.Issuer.Value)
             {
@@ -98,7 +98,7 @@ namespace WelvoTra
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
             }
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.NOT_BEFORE);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notBefore);
 
             // NOT_BEFORE and NOT_AFTER are compared and rewritten independently, so one can change
             // while the other keeps its old bytes.
@@ -113,7 +113,7 @@ namespace WelvoTra
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
             }
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.NOT_AFTER);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.validity_notAfter);
 
             if (fieldFinded.DecodedData != certificate.ProductCertificate.ValidityNotAfter.Value)
             {
@@ -126,7 +126,7 @@ namespace WelvoTra
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
             }
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SUBJECT);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute1);
 
             // SUBJECT is compared with SubjectAttribute1. The later subject entries map to
             // attributes 2 and 3.
@@ -141,7 +141,7 @@ namespace WelvoTra
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
             }
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SUBJECT_2);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute2);
 
             // SUBJECT_2 is rewritten only when the original field has bytes, so an attribute
             // absent from the certificate is never added.
@@ -156,7 +156,7 @@ namespace WelvoTra
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
             }
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SUBJECT_3);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subject_attribute3);
 
             // As with SUBJECT_2, an empty SUBJECT_3 in the original is left untouched whatever
             // value is supplied.
@@ -171,7 +171,7 @@ namespace WelvoTra
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
             }
             // SUBJECT_PUBLIC_KEY_INFO_ALGORITM keeps the enum member's spelling.
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SUBJECT_PUBLIC_KEY_INFO_ALGORITM);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm);
 
             if (fieldFinded.DecodedData != certificate.ProductCertificate.SubjectPublicKeyInfoAlgorithm.Value)
             {
@@ -186,7 +186,7 @@ namespace WelvoTra
             }
             // The _1 algorithm entry is compared with SubjectPublicKeyInfoAlgorithm1, separate
             // from the entry above.
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SUBJECT_PUBLIC_KEY_INFO_ALGORITM_1);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_algorithm1);
 
             if (fieldFinded.DecodedData != certificate.ProductCertificate.SubjectPublicKeyInfoAlgorithm1.Value)
             {
@@ -199,7 +199,7 @@ namespace WelvoTra
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
             }
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.SUBJECT_PUBLIC_KEY_INFO_SUBJECT_PUBLIC_KEY);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.subjectPublic_KeyInfo_subject_PublicKey);
 
             if (fieldFinded.DecodedData != certificate.ProductCertificate.SubjectPublicKeyInfoSubjectPublicKey.Value)
             {
@@ -212,7 +212,7 @@ namespace WelvoTra
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
             }
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.EXTENSIONS_1);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extension_1);
 
             if (fieldFinded.DecodedData != certificate.ProductCertificate.Extensions1.Value)
             {
@@ -227,7 +227,7 @@ namespace WelvoTra
             }
             // The critical flag is handled as its own field, so it can change without rewriting
             // the extension's value.
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.EXTENSIONS_1_CRITICAL);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_critical);
 
             if (fieldFinded.DecodedData != certificate.ProductCertificate.Extensions1Critical.Value)
             {
@@ -240,7 +240,7 @@ namespace WelvoTra
                 decoder.SaveEditedCertificateChanges(item, fieldFinded.DataType, fieldBytes.ToArray(), fieldFinded.OffSet, fieldFinded.TotalBytesLength);
 
             }
-            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.EXTENSIONS_1_EXTN_VALUE);
+            fieldFinded = ProductCA.certificateFields.Find(s => s.FieldName == MsgDecodedEnum.Extensions_1_extnValue);
 
             if (fieldFinded.DecodedData != certificate.ProductCertificate.Extensions1ExtnValue.Value)
             {

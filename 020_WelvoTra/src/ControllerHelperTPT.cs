@@ -101,7 +101,7 @@ namespace WelvoTra
 
             #region Poll to be done only if execution is in progress
 
-            if (FWAppObj.FWHost.HostState == HostState.RUN)
+            if (FWAppObj.FWHost.HostState == HostState.BUSY)
             {
                 // Start and stop of 0.0 with 2000 samples are passed to the engine for the live
                 // plot. In the scope-file branch of GetAllChannelData a stop of 0 or less means
@@ -136,7 +136,7 @@ namespace WelvoTra
             }
 
             var additionalField = GetAdditionalInformation();
-            if (_PolingdataStore.HasDataChanged(PolingBucketEnum.AdditionalInformation, additionalField)) BucketData.Add(PolingBucketEnum.AdditionalInformation, additionalField);
+            if (_PolingdataStore.HasDataChanged(PolingBucketEnum.AdditionalInfo, additionalField)) BucketData.Add(PolingBucketEnum.AdditionalInfo, additionalField);
 
             // Progressbar for Firmware upgrade
             var progressbar = GetFirmwareProgressBar();
@@ -158,7 +158,7 @@ namespace WelvoTra
             // list has the same count and order as ccDataList.
             List<QiDataResultsModel.Models.CClinePacket> kk = ccDataList.Select(packet => new QiDataResultsModel.Models.CClinePacket(packet)).ToList();
 
-            if (FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.PLOTCONTROL_ENABLEDEBUG))  FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, "PlotControl(Broswerapp): CClinePacket COunt: " + ccDataList.Count.ToString());
+            if (FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.DEBUG_PLOT_DATA_TO_BROWSER))  FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, "PlotControl(Broswerapp): CClinePacket COunt: " + ccDataList.Count.ToString());
             return kk;
         }
         public List<AssersionMsg> GetAssersionPacketDetails_Calib(int lastPacketIndex, int StopIndex = 0, double setEloadValue = 50, bool circuitLoss_Calib = false)
@@ -180,7 +180,7 @@ namespace WelvoTra
 
             // A loaded scope waveform is drawn only while the host is idle in HOME. During a run
             // the live-channel branch is used and the stored waveform is released.
-            if (FWAppObj.FWHost.isTekScopeFile && FWAppObj.FWHost.HostState == HostState.HOME)
+            if (FWAppObj.FWHost.isTekScopeFile && FWAppObj.FWHost.HostState == HostState.READY)
             {
                 // The live packet store is emptied so that packets from an earlier capture are not
                 // shown against the loaded waveform.
@@ -217,7 +217,7 @@ namespace WelvoTra
                 // scope-file branch and the ADC-text branch.
                 displayPoints.Add(19, pointdata);
             }
-            else if (FWAppObj.FWHost.isADCTextFile && FWAppObj.FWHost.HostState == HostState.HOME)
+            else if (FWAppObj.FWHost.isADCTextFile && FWAppObj.FWHost.HostState == HostState.READY)
             {
                 ShortDisplayPoint pointdata = DrawADCdata(startTime, stopTime);
                 displayPoints.Add(19, pointdata);
@@ -237,7 +237,7 @@ namespace WelvoTra
             }
 
 
-            if (FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.PLOTCONTROL_ENABLEDEBUG)) FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, "PlotControl(Broswerapp): Channel Count: " + displayPoints.Count.ToString());
+            if (FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.DEBUG_PLOT_DATA_TO_BROWSER)) FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, "PlotControl(Broswerapp): Channel Count: " + displayPoints.Count.ToString());
             return displayPoints;
         }
 
@@ -311,7 +311,7 @@ namespace WelvoTra
             try
             {
                 //This is done to clear Test result window when TRACE file is loaded
-                if (QiDataResultsModel.CommonHelper.clearTestResultsForLoadTrace && FWAppObj.FWHost.HostState == HostState.HOME)
+                if (QiDataResultsModel.CommonHelper.clearTestResultsForLoadTrace && FWAppObj.FWHost.HostState == HostState.READY)
                 {
                     QiDataResultsModel.CommonHelper.TestResultSummary.AddTestResultsCount(passCount, failCount, inconclusiveCount, otherCount, notExistCount);
                     return tree;
@@ -346,7 +346,7 @@ namespace WelvoTra
                             Newtesttoadd.AdditionalTags = new List<String>();
                             // Only the test the engine is running right now is marked Loading.
                             // Loading falls into otherCount, not into pass or fail.
-                            if (FWAppObj.FWHost.HostState == HostState.RUN)
+                            if (FWAppObj.FWHost.HostState == HostState.BUSY)
                             {
                                 if (QiDataResultsModel.CommonHelper.PresentExecuTestEnum == MoitestList[i].TestCaseEnum)
                                 {
@@ -412,7 +412,7 @@ namespace WelvoTra
                     QiDataResultsModel.CommonHelper.TestResultSummary.TotalTestCaseCount = 0;
 
                 }
-                else if (FWAppObj.FWHost.HostState == HostState.HOME) //All test cases run is completed
+                else if (FWAppObj.FWHost.HostState == HostState.READY) //All test cases run is completed
                 {
                     // After a completed run in HOME, the tree and the counts are rebuilt from the
                     // stored results keeper instead of the selection list, unless the run was a

@@ -174,14 +174,14 @@ namespace WelvoTra
         public void PutStartExerciserMPP(System.Collections.Generic.List<AppFrameWork.MeasurementChannels> listOfMeasurementChannel = null)
         {
             StatusWindow.Clearresults();
-            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Disconnected)
+            if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.DISCONNECTED)
             {
                 FWAppObj.FWHost.ShowMessage("Tester failed to establish Communication!. please check ethernet connection and re-run again.", null, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true);
-                FWAppObj.FWHost.HostState = HostState.Stopped;
+                FWAppObj.FWHost.HostState = HostState.READY;
                 return;
             }
             CommonHelper.AllMoiTestList = new Dictionary<QIAppMode, List<TestCaseDetails>>();
-            FWAppObj.FWHost.HostState = HostState.Executing;
+            FWAppObj.FWHost.HostState = HostState.BUSY;
             QI_TesterCommCfg.GetTesterCommCfgObject().Start_Service("QiSignalCapture", listOfMeasurementChannel ?? new List<MeasurementChannels>());
             testerAPI.ObjTesterAPI.StartExerciserTPT();
         }
@@ -194,8 +194,8 @@ namespace WelvoTra
             QI_TesterCommCfg.GetTesterCommCfgObject().Stop_Service("QiSignalCapture");
             // The plot shows the capture that the stop saved, so a trace save writes it.
             ModuleHelperTPT.m_controllerHelper.m_c3EngineTPT.LoadSignalCaptureFile(FWAppObj.FWHost.DirSignalPath + "QiSignalCapture.grltrace");
-            FWAppObj.FWHost.HostState = HostState.Stopped;
-            if (FWAppObj.FWHost.EthernetConnectionStatus != EthernetConnectionState.Connected)
+            FWAppObj.FWHost.HostState = HostState.READY;
+            if (FWAppObj.FWHost.EthernetConnectionStatus != EthernetConnectionState.CONNECTED)
                 return "Tester communication was not established";
             return "QiSignalCapture";
         }
@@ -301,8 +301,8 @@ namespace WelvoTra
         public System.Collections.Generic.List<string> GetControllerSettings()
         {
             List<string> controllerSettings = new List<string>();
-            controllerSettings.Add(EnumHelper.GetEnumDescription(ControllerSettings.User, true));
-            controllerSettings.Add(EnumHelper.GetEnumDescription(ControllerSettings.Reset_Tester, true));
+            controllerSettings.Add(EnumHelper.GetEnumDescription(ControllerSettings.PowerCycleC3, true));
+            controllerSettings.Add(EnumHelper.GetEnumDescription(ControllerSettings.ResetFirmware, true));
             return controllerSettings;
         }
 

@@ -10,7 +10,7 @@ namespace WelvoTra
     /// </summary>
     public class ExpPhaseValidationParam
     {
-        public Phase_Type phaseTpye = Phase_Type.NEGOTIATION;
+        public Phase_Type phaseTpye = Phase_Type.Negotiation_phase;
         public OperatingFrequency opFreq = OperatingFrequency.high;
         /// <summary>
         /// Stays null until a caller assigns a list, so readers must handle null.
@@ -23,7 +23,7 @@ namespace WelvoTra
         /// </summary>
         public ExpPhaseValidationParam()
         {
-            phaseTpye = Phase_Type.NEGOTIATION;
+            phaseTpye = Phase_Type.Negotiation_phase;
             opFreq = OperatingFrequency.high;
             pktLst = null;
             valXCEOrPLA = true;

@@ -138,7 +138,7 @@ namespace WelvoTra
                     // Delta is the position within the bit as a fraction, e.g. 150 samples into a
                     // 400-sample bit gives 0.375; a zero-length bit divides by zero.
                     singleDataPoint.Delta = Math.Abs((StartIndex - currBit.StartBitIndex) / (currBit.StopBitIndex - currBit.StartBitIndex));
-                    if (edgeType == EdgeType.Rising)
+                    if (edgeType == EdgeType.RISING)
                         currentCurve.ythDataPoints_Rising[chunkIndex].Data.Add(singleDataPoint);
                     else
                         currentCurve.ythDataPoints_Falling[chunkIndex].Data.Add(singleDataPoint);
@@ -447,12 +447,12 @@ namespace WelvoTra
                 QIBitList bit = this.BitList[i];
                 if (bit.BitValue == 1)
                 {
-                    if (bit.edgeType == EdgeType.Falling)
+                    if (bit.edgeType == EdgeType.FALLING)
                     {
                         fallingOne.Add(columns[i]);
                         fallingOne_hdr.Add($"Bit{bit.BitValue}_{bit.edgeType}");
                     }
-                    else if (bit.edgeType == EdgeType.Rising)
+                    else if (bit.edgeType == EdgeType.RISING)
                     {
                         risingOne.Add(columns[i]);
                         risingOne_hdr.Add($"Bit{bit.BitValue}_{bit.edgeType}");
@@ -460,12 +460,12 @@ namespace WelvoTra
                 }
                 else if (bit.BitValue == 0)
                 {
-                    if (bit.edgeType == EdgeType.Falling)
+                    if (bit.edgeType == EdgeType.FALLING)
                     {
                         fallingZero.Add(columns[i]);
                         fallingZero_hdr.Add($"Bit{bit.BitValue}_{bit.edgeType}");
                     }
-                    else if (bit.edgeType == EdgeType.Rising)
+                    else if (bit.edgeType == EdgeType.RISING)
                     {
                         risingZero.Add(columns[i]);
                         risingZero_hdr.Add($"Bit{bit.BitValue}_{bit.edgeType}");

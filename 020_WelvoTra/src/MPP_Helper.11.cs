@@ -248,7 +248,7 @@ namespace WelvoTra
                         int tempSpInd = SpInd;
                         if (allprxWL != null)
                             tempSpInd = allprxWL.iMsgInd;
-                        var ILProtPkts = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.ControlError
+                        var ILProtPkts = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error
                         && x.iMsgInd > StInd && x.iMsgInd < tempSpInd);
                         // If there are no control-error packets in the range, itest1 keeps its
                         // initial result.
@@ -333,9 +333,9 @@ namespace WelvoTra
                             // The first PLA is taken from the point where control settled up to
                             // the stop index. If none is found, the search runs backwards from the
                             // settle point towards the ECAP packet.
-                            prect_Pkt = GetExpectedQIMessage(QiPktData.allmgs, MsgType.ControlError, MsgDecodedEnum.MPP_PTU_PLA, out QIMsgElement nm1, beforeLoadIndStaus, SpInd, false, MsgCategory.MPP_PTU);
+                            prect_Pkt = GetExpectedQIMessage(QiPktData.allmgs, MsgType.Control_Error, MsgDecodedEnum.MPP_PTU_PLA, out QIMsgElement nm1, beforeLoadIndStaus, SpInd, false, MsgCategory.MPP_PTU);
                             if (prect_Pkt == null)
-                                prect_Pkt = GetExpectedQIMessage(QiPktData.allmgs, MsgType.ControlError, MsgDecodedEnum.MPP_PTU_PLA, out nm1, StInd, beforeLoadIndStaus, true, MsgCategory.MPP_PTU);
+                                prect_Pkt = GetExpectedQIMessage(QiPktData.allmgs, MsgType.Control_Error, MsgDecodedEnum.MPP_PTU_PLA, out nm1, StInd, beforeLoadIndStaus, true, MsgCategory.MPP_PTU);
                             if (prect_Pkt != null && nm1 != null)
                             {
                                 prect = nm1.DecodedVal;
@@ -343,7 +343,7 @@ namespace WelvoTra
 
                                 // The cast is unboxed, so the property must hold an int or this
                                 // line throws and the exception is logged.
-                                var prxValDevOf = (int)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.PRx_Accuracy);
+                                var prxValDevOf = (int)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.PRxLoadLimitTolInPercentage);
 
                                 // The tolerance is a percentage of the negotiated power. For
                                 // example, 15 W with 5 % accuracy gives an accepted range of 14.25
@@ -493,7 +493,7 @@ namespace WelvoTra
         /// </summary>
         public QIMsg ValidateXIDSequence(List<iMsg> allmgs, int stInd, int spInd, QITestResult itest1, List<Measurement> m_MeasurementObj = null)
         {
-            var sigPkt = GetExpectedQIMessage(allmgs, MsgType.SignalStrengthPacket, stInd, spInd);
+            var sigPkt = GetExpectedQIMessage(allmgs, MsgType.Signal_Strength, stInd, spInd);
             QIMsg XIDPkt =null;
             
             if (sigPkt != null)
@@ -560,7 +560,7 @@ namespace WelvoTra
                         itest2.UpdateTestResult(TestResult.FAIL);
                         itest2.UpdateTestDesc($"XID Selector ≠ 0xFE");
                     }
-                    m_MeasurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.XIDSelector, XIDPkt.dStartTime, elem.DecodedVal));
+                    m_MeasurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.XID_Selector, XIDPkt.dStartTime, elem.DecodedVal));
                 }
                 else
                 {
@@ -587,7 +587,7 @@ namespace WelvoTra
                 spInd = allmgs.Count - 1;
             try
             {
-                var dcSettled = GetExpectedAssertionMsg(allmgs, MsgType.ControlError, stInd, spInd, false, true);
+                var dcSettled = GetExpectedAssertionMsg(allmgs, MsgType.Control_Error, stInd, spInd, false, true);
                 TestResult trIncorE = TestResult.INCONCLUSIVE;
                 string str_incE = "[INC]:";
                 // updateFail turns the "not settled" outcome from inconclusive into a failure, and

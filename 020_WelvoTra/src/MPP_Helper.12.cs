@@ -24,7 +24,7 @@ namespace WelvoTra
                     PktFnd = true;
                     StInd = preMsg.iMsgInd;
                     val = preEle.DecodedVal;
-                    UpdateTestResultswithMapping(testObj, preMsg, $"Received PLA packet" + $" at {StaticHelpers.FormatTime(preMsg.dStartTime, Units.ms)}. {desc}:{val}W");
+                    UpdateTestResultswithMapping(testObj, preMsg, $"Received PLA packet" + $" at {StaticHelpers.FormatTime(preMsg.dStartTime, Units.MILLI)}. {desc}:{val}W");
                 }
                 else
                 {
@@ -75,12 +75,12 @@ namespace WelvoTra
                 {
                     //XCE stabilized
                     StInd = XCEStableAssert.iMsgInd;
-                    UpdateTestResultswithMapping(itest2, XCEStableAssert, "Received XCE stabilized assertion at " + StaticHelpers.FormatTime(XCEStableAssert.dStartTime, Units.ms));
+                    UpdateTestResultswithMapping(itest2, XCEStableAssert, "Received XCE stabilized assertion at " + StaticHelpers.FormatTime(XCEStableAssert.dStartTime, Units.MILLI));
                     itest2.UpdateTestResult(TestResult.PASS);
                 }
                 else
                 {
-                    QIMsg XCEPkt = GetExpectedQIMessage(QiPktData.allmgs, MsgType.XCE, StInd, SpInd, false, MsgCategory.Sent);
+                    QIMsg XCEPkt = GetExpectedQIMessage(QiPktData.allmgs, MsgType.Extended_Control_Error, StInd, SpInd, false, MsgCategory.Sent);
                     if (XCEPkt != null)
                     {
                         StInd = XCEPkt.iMsgInd;
@@ -94,7 +94,7 @@ namespace WelvoTra
                         {
                             StInd = XCEstabilizedtimeoutFnd.iMsgInd;
                             //XCE stable timeout 
-                            UpdateTestResultswithMapping(itest2, XCEstabilizedtimeoutFnd, "Received XCE stabilized timeout assertion at " + StaticHelpers.FormatTime(XCEstabilizedtimeoutFnd.dStartTime, Units.ms));
+                            UpdateTestResultswithMapping(itest2, XCEstabilizedtimeoutFnd, "Received XCE stabilized timeout assertion at " + StaticHelpers.FormatTime(XCEstabilizedtimeoutFnd.dStartTime, Units.MILLI));
                             itest2.UpdateTestResult(TestResult.PASS);
                         }
                         else
@@ -131,7 +131,7 @@ namespace WelvoTra
             pktFnd = false;
             itest1.UpdateTestDesc($"Max Load:{MaxPowerLoad}W Target Load:{ExpNegPowerLoad}W", -1);
 
-            QIMsg ECAPGetReq = GetExpectedQIMessage(allmgs, MsgType.GET_REQ, MsgDecodedEnum.XP, 4, out _, stInd, spInd, false);
+            QIMsg ECAPGetReq = GetExpectedQIMessage(allmgs, MsgType.Get_Request, MsgDecodedEnum.XP, 4, out _, stInd, spInd, false);
             if (ECAPGetReq != null)
             {
                 stInd = ECAPGetReq.iMsgInd;
@@ -147,7 +147,7 @@ namespace WelvoTra
                         {
                             stInd = ECAPPkt.iMsgInd;
                             pktFnd = true;
-                            UpdateTestResultswithMapping(itest1, ECAPPkt, $"Received Tx ECAP packet at {StaticHelpers.FormatTime(ECAPPkt.dStartTime, Units.ms)}");
+                            UpdateTestResultswithMapping(itest1, ECAPPkt, $"Received Tx ECAP packet at {StaticHelpers.FormatTime(ECAPPkt.dStartTime, Units.MILLI)}");
                             itest1.UpdateTestResult(TestResult.PASS);
                         }
                         else
@@ -163,7 +163,7 @@ namespace WelvoTra
                                 updatevalfail = TestResult.FAIL;
                                 stResVal = $"[FAIL]:";
                             }
-                            UpdateTestResultswithMapping(itest1, ECAPPkt, $"{stResVal}Received Tx ECAP packet at {StaticHelpers.FormatTime(ECAPPkt.dStartTime, Units.ms)} \n" +
+                            UpdateTestResultswithMapping(itest1, ECAPPkt, $"{stResVal}Received Tx ECAP packet at {StaticHelpers.FormatTime(ECAPPkt.dStartTime, Units.MILLI)} \n" +
                                 $"Obtained Negotiable load power: {eCAPPower.DecodedVal}W, Expected value: {ExpNegPowerLoad}W +/- 1");
                             itest1.UpdateTestResult(updatevalfail);
                         }
@@ -172,7 +172,7 @@ namespace WelvoTra
                     {
                         stInd = ECAPPkt.iMsgInd;
                         pktFnd = true;
-                        UpdateTestResultswithMapping(itest1, ECAPPkt, $"Received Tx ECAP packet at {StaticHelpers.FormatTime(ECAPPkt.dStartTime, Units.ms)}");
+                        UpdateTestResultswithMapping(itest1, ECAPPkt, $"Received Tx ECAP packet at {StaticHelpers.FormatTime(ECAPPkt.dStartTime, Units.MILLI)}");
                         itest1.UpdateTestResult(TestResult.PASS);
                     }
 
@@ -347,12 +347,12 @@ namespace WelvoTra
                         testobj.UpdateTestResult(TestResult.PASS);
                         if (msgDecodedEnum == MsgDecodedEnum.srq)
                         {
-                            UpdateTestResultswithMapping(testobj, acpPkt, $"{reqMsgType} {acpPkt.MsgDesc} Mesage found at {StaticHelpers.FormatTime(acpPkt.dStartTime, Units.ms)} " +
-                                $"\n SRQ/en message found at {StaticHelpers.FormatTime(abbpacket.dStartTime, Units.ms)} ");
+                            UpdateTestResultswithMapping(testobj, acpPkt, $"{reqMsgType} {acpPkt.MsgDesc} Mesage found at {StaticHelpers.FormatTime(acpPkt.dStartTime, Units.MILLI)} " +
+                                $"\n SRQ/en message found at {StaticHelpers.FormatTime(abbpacket.dStartTime, Units.MILLI)} ");
                         }
                         else
                         {
-                            UpdateTestResultswithMapping(testobj, acpPkt, $"SRQ/en message found at {StaticHelpers.FormatTime(abbpacket.dStartTime, Units.ms)} ");
+                            UpdateTestResultswithMapping(testobj, acpPkt, $"SRQ/en message found at {StaticHelpers.FormatTime(abbpacket.dStartTime, Units.MILLI)} ");
                         }
                         // The measurement records only the request packet's start time, with value
                         // 0 and no unit. It is skipped when no measurement list was passed.
@@ -408,7 +408,7 @@ namespace WelvoTra
             bool retVal = false;
             try
             {
-                QIMsg CEPkt = GetExpectedQIMessage(QiPktData.allmgs, MsgType.CE, startIndex, -1, false, MsgCategory.Sent);
+                QIMsg CEPkt = GetExpectedQIMessage(QiPktData.allmgs, MsgType.Control_Error, startIndex, -1, false, MsgCategory.Sent);
                 if (CEPkt == null)
                 {
                     (retVal, startIndex) = VerifyPRxPTPhase(QiPktData, itest2, startIndex, spInd, true);
@@ -417,7 +417,7 @@ namespace WelvoTra
                 {
                     itest2.UpdateTestResult(TestResult.FAIL);
                     UpdateTestResultswithMapping(itest2, CEPkt, $"[FAIL] PRx proceeds to Restricted Power Transfer " +
-                        $"\n CE packet found at {StaticHelpers.FormatTime(CEPkt.dStartTime, Units.ms)}");
+                        $"\n CE packet found at {StaticHelpers.FormatTime(CEPkt.dStartTime, Units.MILLI)}");
                 }
             }
             catch (Exception ex)
@@ -436,7 +436,7 @@ namespace WelvoTra
                 QIMsg XidPacket = GetExpectedQIMessage(QiPktData.allmgs, MsgType.XID_002_0, MsgDecodedEnum.MPP_Restricted, out QIMsgElement xidpkt_mpp, startIndex, spIndex, true);
                 if (XidPacket != null)
                 {                  
-                    string stimestamp = $"XID packet found at {UnitFormatter.FormatValue(XidPacket.dStartTime, Measurement_Unit.s)}";
+                    string stimestamp = $"XID packet found at {UnitFormatter.FormatValue(XidPacket.dStartTime, Measurement_Unit.Second)}";
                     string strRes = string.Empty;
                     if (xidpkt_mpp != null && xidpkt_mpp.DecodedVal == RestrictedBit)
                     {

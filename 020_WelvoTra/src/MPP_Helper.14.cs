@@ -160,7 +160,7 @@ namespace WelvoTra
                     start_index = _req_ePP_EDS_PKt.iMsgInd;
                     UpdateTestResultswithMapping(itest4,
                         _req_ePP_EDS_PKt, ("PRx initiated EDS packet with Qi Auth stream enabled at " +
-                        StaticHelpers.FormatTime(_req_ePP_EDS_PKt.dStartTime, Units.Seconds)));
+                        StaticHelpers.FormatTime(_req_ePP_EDS_PKt.dStartTime, Units.SECONDS)));
 
                     // The reply must carry EDS stream id 2, the same stream the request enabled.
                     QIMsg _res_PTx_apt_coex_mit = GetQImessageResponse(QiPktData.qIMsgs, _req_ePP_EDS_PKt, MsgDecodedEnum.MSG_DE_XCE_PAYLOAD,
@@ -174,7 +174,7 @@ namespace WelvoTra
                         itest4.UpdateTestResult(TestResult.PASS);
                         UpdateTestResultswithMapping(itest4,
                            _res_PTx_apt_coex_mit, ("PTx Responded with EDS packet at " +
-                            StaticHelpers.FormatTime(_res_PTx_apt_coex_mit.dStartTime, Units.Seconds)));
+                            StaticHelpers.FormatTime(_res_PTx_apt_coex_mit.dStartTime, Units.SECONDS)));
                         itest4.UpdateTestDesc("Both PRx and PTx supports Qi Auth", -1);
                     }
                     else
@@ -379,21 +379,21 @@ namespace WelvoTra
             if (ATNrx != null)
             {
                 StInd = ATNrx.iMsgInd;
-                UpdateTestResultswithMapping(itest1, ATNrx, ("Recieved ATN at " + StaticHelpers.FormatTime(ATNrx.dStartTime, Units.Seconds)));
+                UpdateTestResultswithMapping(itest1, ATNrx, ("Recieved ATN at " + StaticHelpers.FormatTime(ATNrx.dStartTime, Units.SECONDS)));
                 QIMsgElement DSRPOLLelement;
                 QIMsg DSR_POLLPkt = GetExpectedQIMessage(QiPktData.allmgs, MsgType.PRX_RESP_TO_PING_REQ, MsgDecodedEnum.MSG_DE_PRX_RESP_TO_PING, 51, out DSRPOLLelement,
                     StInd, SpInd, false, MsgCategory.TESTER_INITIATED_RESP);
                 if (DSR_POLLPkt != null)
                 {
                     StInd = DSR_POLLPkt.iMsgInd;
-                    UpdateTestResultswithMapping(itest1, DSR_POLLPkt, ("Recieved DSR/POLL at " + StaticHelpers.FormatTime(DSR_POLLPkt.dStartTime, Units.Seconds)));
+                    UpdateTestResultswithMapping(itest1, DSR_POLLPkt, ("Recieved DSR/POLL at " + StaticHelpers.FormatTime(DSR_POLLPkt.dStartTime, Units.SECONDS)));
                     var FSKCLOAKPkt = GetExpectedQIMessage(QiPktData.allmgs, MsgType.RPP_Cloak, MsgDecodedEnum.MSG_DE_CLOAKING_FREQ, 4,
                         out DSRPOLLelement, StInd, SpInd, false, MsgCategory.TESTER_INITIATED_INIT);
                     if (FSKCLOAKPkt != null)
                     {
 
                         StInd = FSKCLOAKPkt.iMsgInd;
-                        UpdateTestResultswithMapping(itest1, FSKCLOAKPkt, "Recieved FSK CLOAK:Coex Mitigation at " + StaticHelpers.FormatTime(FSKCLOAKPkt.dStartTime, Units.Seconds));
+                        UpdateTestResultswithMapping(itest1, FSKCLOAKPkt, "Recieved FSK CLOAK:Coex Mitigation at " + StaticHelpers.FormatTime(FSKCLOAKPkt.dStartTime, Units.SECONDS));
                         var ASK_CloakPkt = GetExpectedQIMessage(QiPktData.allmgs, MsgType.RPP_Cloak, StInd, SpInd, false, MsgCategory.PRX_INITIATED_INIT);
                         if (ASK_CloakPkt != null)
                         {
@@ -401,7 +401,7 @@ namespace WelvoTra
                             StInd = ASK_CloakPkt.iMsgInd;
                             // The mapping spans from the ATN start to the ASK Cloak start,
                             // covering the whole sequence.
-                            UpdateTestResultswithMapping(itest1, ASK_CloakPkt.GlobalPktIndex, ATNrx.dStartTime, ASK_CloakPkt.dStartTime, "Recieved ASK CLOAK at " + StaticHelpers.FormatTime(ASK_CloakPkt.dStartTime, Units.Seconds));
+                            UpdateTestResultswithMapping(itest1, ASK_CloakPkt.GlobalPktIndex, ATNrx.dStartTime, ASK_CloakPkt.dStartTime, "Recieved ASK CLOAK at " + StaticHelpers.FormatTime(ASK_CloakPkt.dStartTime, Units.SECONDS));
                             itest1.UpdateTestResult(TestResult.PASS);
                         }
                         else
@@ -446,7 +446,7 @@ namespace WelvoTra
                 {
                     var askc = ASK_CloakPkts[i];
                     StInd = askc.iMsgInd;
-                    UpdateTestResultswithMapping(itest1, askc, $"Received ASK Cloak {i + 1} at {StaticHelpers.FormatTime(askc.dStartTime, Units.Seconds)}");
+                    UpdateTestResultswithMapping(itest1, askc, $"Received ASK Cloak {i + 1} at {StaticHelpers.FormatTime(askc.dStartTime, Units.SECONDS)}");
                     // The ACK is looked up for each ASK Cloak on its own. If two cloaks share one
                     // ACK, both can pass.
                     var ack = GetQImessageResponse(QiPktData.allmgs, askc, null, null, MsgType.ASK_Cloak_Ack, false);
@@ -454,7 +454,7 @@ namespace WelvoTra
                     {
                         result = false;
                         itest1.UpdateTestResult(TestResult.INCOMPLETE);
-                        UpdateTestResultswithMapping(itest1, askc, $"[INC]:PTx failed to ACK ASK Cloak at {StaticHelpers.FormatTime(askc.dStartTime, Units.Seconds)}");
+                        UpdateTestResultswithMapping(itest1, askc, $"[INC]:PTx failed to ACK ASK Cloak at {StaticHelpers.FormatTime(askc.dStartTime, Units.SECONDS)}");
                         break;
                     }
                     else
@@ -462,7 +462,7 @@ namespace WelvoTra
                         result = true;
                         StInd = ack.iMsgInd;
                         itest1.UpdateTestResult(TestResult.PASS);
-                        UpdateTestResultswithMapping(itest1, ack, $"Recieved ACK response at {StaticHelpers.FormatTime(ack.dStartTime, Units.Seconds)}");
+                        UpdateTestResultswithMapping(itest1, ack, $"Recieved ACK response at {StaticHelpers.FormatTime(ack.dStartTime, Units.SECONDS)}");
                     }
                 }
                 // Maps the span from the first to the third ASK Cloak only when every cycle was
@@ -511,7 +511,7 @@ namespace WelvoTra
                             result = true;
                             itest4.UpdateTestResult(TestResult.PASS);
                             UpdateTestResultswithMapping(itest4,
-                                sigPkt, ("PRx sends SIG packet at " + StaticHelpers.FormatTime(sigPkt.dStartTime, Units.Seconds)));
+                                sigPkt, ("PRx sends SIG packet at " + StaticHelpers.FormatTime(sigPkt.dStartTime, Units.SECONDS)));
 
                             m_MeasurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj
                                 (MeasurementType_TPT.Valid_88kHz_digital_ping_241, sigPkt.dStartTime, 0, Measurement_Unit.NA, Measurement_Unit_Prefix.NA));
@@ -569,7 +569,7 @@ namespace WelvoTra
                     itest1.UpdateTestResult(TestResult.PASS);
                     if (UpdatePassDesc)
                     {
-                        UpdateTestResultswithMapping(itest1, PTphasepkt, "PRx entered power transfer phase at " + StaticHelpers.FormatTime(PTphasepkt.dStartTime, Units.Seconds));
+                        UpdateTestResultswithMapping(itest1, PTphasepkt, "PRx entered power transfer phase at " + StaticHelpers.FormatTime(PTphasepkt.dStartTime, Units.SECONDS));
                     }
                 }
                 else
@@ -616,7 +616,7 @@ namespace WelvoTra
                     StInd = FSKCloak.iMsgInd;
 
                     FSKCloakTestResult.UpdateTestResult(TestResult.PASS);
-                    UpdateTestResultswithMapping(FSKCloakTestResult, FSKCloak, ("PTx sent FSK Cloak at " + StaticHelpers.FormatTime(FSKCloak.dStartTime, Units.Seconds)));
+                    UpdateTestResultswithMapping(FSKCloakTestResult, FSKCloak, ("PTx sent FSK Cloak at " + StaticHelpers.FormatTime(FSKCloak.dStartTime, Units.SECONDS)));
 
                     // StInd now points at the FSK Cloak, so the response search begins there and
                     // is advanced further when the ACK is found.
@@ -654,7 +654,7 @@ namespace WelvoTra
 
                 if (AskCloak != null && AskCloak.msgType == MsgType.RPP_Cloak && AskCloak.msgCategory == MsgCategory.PRX_INITIATED_INIT)
                 {
-                    UpdateTestResultswithMapping(AskCloakTestResult, AskCloak, ("ASK Cloak found at " + StaticHelpers.FormatTime(AskCloak.dStartTime, Units.Seconds)));
+                    UpdateTestResultswithMapping(AskCloakTestResult, AskCloak, ("ASK Cloak found at " + StaticHelpers.FormatTime(AskCloak.dStartTime, Units.SECONDS)));
                     //Update the status for response
                     QIMsg AckASKCloak = GetQImessageResponse(QiPktData.allmgs, AskCloak, null, null, MsgType.Any, true);
 

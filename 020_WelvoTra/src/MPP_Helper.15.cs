@@ -249,8 +249,8 @@ namespace WelvoTra
                 itest.UpdateTestResult(TestResult.INCOMPLETE);
                 // Takes the first assertion that is either Halt or Fail. Only a Halt replaces the
                 // description, using its control-status text when decoded.
-                var redasser = qiPktData.FWassersionMsgs.Find(a => a.testStatus == TestStatus.Halt || a.testStatus == TestStatus.Fail);
-                if (redasser != null && redasser.testStatus == TestStatus.Halt)
+                var redasser = qiPktData.FWassersionMsgs.Find(a => a.testStatus == TestStatus.Test_Halt || a.testStatus == TestStatus.Fail);
+                if (redasser != null && redasser.testStatus == TestStatus.Test_Halt)
                 {
                     var HaltAssertion = GetAssertionDecodedElement(redasser.assertionMsgElements, MsgDecodedEnum.ControlStatus);
                     if (HaltAssertion != null) TestStopDesc = HaltAssertion.ElementDes;

@@ -557,7 +557,7 @@ namespace WelvoTra
                     testobj.UpdateTestResult(TestResult.PASS);
                 else
                     testobj.UpdateTestResult(TestResult.FAIL);
-                testobj.UpdateTestDesc(string.Format("Measured T_response time between {0} {1} and {2} is {3}", msg.msgType, msg.MsgDesc, res.msgType, StaticHelpers.FormatTime(tResponsetime, Units.msec)), -1);
+                testobj.UpdateTestDesc(string.Format("Measured T_response time between {0} {1} and {2} is {3}", msg.msgType, msg.MsgDesc, res.msgType, StaticHelpers.FormatTime(tResponsetime, Units.MILLI)), -1);
                
             }
             else
@@ -580,7 +580,7 @@ namespace WelvoTra
                 testobj.UpdateTestResult(TestResult.PASS);
             else
                 testobj.UpdateTestResult(TestResult.FAIL);
-            testobj.UpdateTestDesc(string.Format("Measured tXCE_Response_timeout between {0} and {1} is {2}", msg.msgType, response.msgType, StaticHelpers.FormatTime(actual, Units.msec)),-1);
+            testobj.UpdateTestDesc(string.Format("Measured tXCE_Response_timeout between {0} and {1} is {2}", msg.msgType, response.msgType, StaticHelpers.FormatTime(actual, Units.MILLI)),-1);
             return res;
         }
         /// <summary>
@@ -600,7 +600,7 @@ namespace WelvoTra
                     testobj.UpdateTestResult(TestResult.PASS);
                 else
                     testobj.UpdateTestResult(TestResult.FAIL);
-                testobj.UpdateTestDesc(string.Format("Measured tCE_Response_timeout between {0} and {1} is {2}", msg.msgType, res.msgType, StaticHelpers.FormatTime(timetoResponse, Units.msec)), -1);
+                testobj.UpdateTestDesc(string.Format("Measured tCE_Response_timeout between {0} and {1} is {2}", msg.msgType, res.msgType, StaticHelpers.FormatTime(timetoResponse, Units.MILLI)), -1);
                 return res_1;
             }
             else
@@ -627,7 +627,7 @@ namespace WelvoTra
                     testobj.UpdateTestResult(TestResult.PASS);
                 else
                     testobj.UpdateTestResult(TestResult.FAIL);
-                testobj.UpdateTestDesc(string.Format("Measured Ttimeout between {0} and {1} is {2}", msg.msgType, Shutdown.msgType, StaticHelpers.FormatTime(actual, Units.msec)), -1);
+                testobj.UpdateTestDesc(string.Format("Measured Ttimeout between {0} and {1} is {2}", msg.msgType, Shutdown.msgType, StaticHelpers.FormatTime(actual, Units.MILLI)), -1);
 
             }
             else
@@ -636,7 +636,7 @@ namespace WelvoTra
                     testobj.UpdateTestResult(TestResult.PASS);
                 else
                     testobj.UpdateTestResult(TestResult.FAIL);
-                testobj.UpdateTestDesc(string.Format("Measured Ttimeout between {0} and {1} is {2}", msg.msgType, Shutdown.msgType, StaticHelpers.FormatTime(actual, Units.msec)), -1);
+                testobj.UpdateTestDesc(string.Format("Measured Ttimeout between {0} and {1} is {2}", msg.msgType, Shutdown.msgType, StaticHelpers.FormatTime(actual, Units.MILLI)), -1);
 
             }
             return UpdatePass_ExceedMax;
@@ -656,7 +656,7 @@ namespace WelvoTra
                     testobj.UpdateTestResult(TestResult.PASS);
                 else
                     testobj.UpdateTestResult(TestResult.FAIL);
-                testobj.UpdateTestDesc(string.Format("Measured Ttimeout between {0} and {1} is {2}", msg.msgType, Shutdown.msgType, StaticHelpers.FormatTime(actual, Units.msec)), -1);
+                testobj.UpdateTestDesc(string.Format("Measured Ttimeout between {0} and {1} is {2}", msg.msgType, Shutdown.msgType, StaticHelpers.FormatTime(actual, Units.MILLI)), -1);
             }
             else
             {
@@ -664,7 +664,7 @@ namespace WelvoTra
                     testobj.UpdateTestResult(TestResult.PASS);
                 else
                     testobj.UpdateTestResult(TestResult.FAIL);
-                testobj.UpdateTestDesc(string.Format("Measured Ttimeout between {0} and {1} is {2}", msg.msgType, Shutdown.msgType, StaticHelpers.FormatTime(actual, Units.msec)), -1);
+                testobj.UpdateTestDesc(string.Format("Measured Ttimeout between {0} and {1} is {2}", msg.msgType, Shutdown.msgType, StaticHelpers.FormatTime(actual, Units.MILLI)), -1);
             }
             return UpdatePass_ExceedMax;
         }
@@ -729,10 +729,10 @@ namespace WelvoTra
                     }
                     Qitestobj.UpdateTestDesc("TPR set timing in between " + startMsg.msgType.ToString() 
                                             + " and " + stopMsg.msgType.ToString() + " data packets is " 
-                                            + StaticHelpers.FormatTime(stampDiff, Units.usec)
-                                            + " at " + StaticHelpers.FormatTime(startMsg.dStartTime, Units.usec)
-                                            +", Limit: [" + StaticHelpers.FormatTime((desiredval_sec - tol), Units.usec) 
-                                            + "~" + StaticHelpers.FormatTime((desiredval_sec + tol), Units.usec) + "]", -1);
+                                            + StaticHelpers.FormatTime(stampDiff, Units.MICRO)
+                                            + " at " + StaticHelpers.FormatTime(startMsg.dStartTime, Units.MICRO)
+                                            +", Limit: [" + StaticHelpers.FormatTime((desiredval_sec - tol), Units.MICRO) 
+                                            + "~" + StaticHelpers.FormatTime((desiredval_sec + tol), Units.MICRO) + "]", -1);
                     // The timing mapping uses the same begin and end stamps that produced
                     // stampDiff.
                     ModuleHelperTPT.Map_TestResult_Index_Timing(Qitestobj, startMsg.GlobalPktIndex, tstampBegin, tstampEnd);
@@ -764,7 +764,7 @@ namespace WelvoTra
             else
                 testobj.UpdateTestResult(TestResult.FAIL);
 
-            UpdateTestResultswithMapping(testobj, qIMsg, "Measured t_nopower between two pings is " + StaticHelpers.FormatTime(actual, Units.msec));
+            UpdateTestResultswithMapping(testobj, qIMsg, "Measured t_nopower between two pings is " + StaticHelpers.FormatTime(actual, Units.MILLI));
             
 
             return pass;

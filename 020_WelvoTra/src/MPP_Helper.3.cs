@@ -370,7 +370,7 @@ namespace WelvoTra
 
                 if (DeviceIdentifier >= 0)
                 {
-                    var QI = msg.iMsgElements.GetMsgElement(MsgDecodedEnum.DeviceIdentifier);
+                    var QI = msg.iMsgElements.GetMsgElement(MsgDecodedEnum.Device_Identifier);
                     if (QI != null && QI.ParamValue == DeviceIdentifier)
                     {
                         testobj.UpdateTestResult(TestResult.PASS);
@@ -456,7 +456,7 @@ namespace WelvoTra
         /// returns the third qualifying phase. If there is no such phase, or the list is null, it
         /// returns null.
         /// </summary>
-        public QIPhaseControl GetExpectedQIphase(List<QIPhaseControl> qIPhases, Phase_Type expectedPhase, int iIndex = 0, int expectednumberofPackets = 0, MsgType ExpectedmsginPhase = MsgType.UNKNOWN, int expectedOccurence = 0)
+        public QIPhaseControl GetExpectedQIphase(List<QIPhaseControl> qIPhases, Phase_Type expectedPhase, int iIndex = 0, int expectednumberofPackets = 0, MsgType ExpectedmsginPhase = MsgType.Unknown, int expectedOccurence = 0)
         {
             QIPhaseControl QIPhase = null;
             int Occurrence = 0;
@@ -478,7 +478,7 @@ namespace WelvoTra
                             // packets than expectednumberofPackets still qualifies.
                             if (qIPhases[i].qIMsgs.Count >= expectednumberofPackets)
                             {
-                                if (ExpectedmsginPhase != MsgType.UNKNOWN)
+                                if (ExpectedmsginPhase != MsgType.Unknown)
                                 {
                                     var Msg1 = qIPhases[i].qIMsgs.Find(x => x.msgType == ExpectedmsginPhase);
                                     if (Msg1 != null)
@@ -517,7 +517,7 @@ namespace WelvoTra
                         }
                         else
                         {
-                            if (ExpectedmsginPhase != MsgType.UNKNOWN)
+                            if (ExpectedmsginPhase != MsgType.Unknown)
                             {
                                 var Msg1 = qIPhases[i].qIMsgs.Find(x => x.msgType == ExpectedmsginPhase);
                                 if (Msg1 != null)
@@ -567,7 +567,7 @@ namespace WelvoTra
             List<QIMsg>  cqi3ReCieved = new List<QIMsg>();
             for (int i = 0; i < CEMsgList.Count; i++)
             {
-                if (CEMsgList[i].msgType == MsgType.XCE)
+                if (CEMsgList[i].msgType == MsgType.Extended_Control_Error)
                 {
                     var x = CEMsgList[i].iMsgElements.GetMsgElement(MsgDecodedEnum.Configuration_Protocol_Version_Number);
                     if (x != null && x.ParamValue > 3)
@@ -671,7 +671,7 @@ namespace WelvoTra
         /// </summary>
         public QIPhaseControl verifyPtxEOPCLoak(QITestResult itest, QIvalidationhelper QiPktData)
         {
-            var varfaccPhase3 = GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Calibration, 0, 0, MsgType.XEOP);
+            var varfaccPhase3 = GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Calibration_Phase, 0, 0, MsgType.XEOP);
             if (varfaccPhase3 != null)
             {
                 // The End_Power_Transfer element is read without a null check. Every XEOP that

@@ -166,7 +166,7 @@ namespace WelvoTra
                     lmsg = phase.qIMsgs.Find(x => x.iMsgInd > msg.iMsgInd && x.msgType == AppFrameWork.MsgType.PRU_PRX_DATA);
                     if (lmsg != null)
                     {
-                        lphases = QIPktData.QIPhaseControl.FindAll(x => x.index > phase.index && (x.PhaseType == Phase_Type.Ping || x.PhaseType == Phase_Type.Detach));
+                        lphases = QIPktData.QIPhaseControl.FindAll(x => x.index > phase.index && (x.PhaseType == Phase_Type.Ping_Phase || x.PhaseType == Phase_Type.Detach));
                         break;
                     }
                 }
@@ -176,7 +176,7 @@ namespace WelvoTra
                 // In 360 mode the range starts after the frequency-acquire phase that holds the
                 // 128 frequency config message.
                 QIPhaseControl ID_128Phase = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.FreqAcqWithExt, 0, 0, MsgType.ID_128FREQ_CFG, 0);
-                lphases = QIPktData.QIPhaseControl.FindAll(x => x.index > ID_128Phase.index && (x.PhaseType == Phase_Type.Ping || x.PhaseType == Phase_Type.Detach));
+                lphases = QIPktData.QIPhaseControl.FindAll(x => x.index > ID_128Phase.index && (x.PhaseType == Phase_Type.Ping_Phase || x.PhaseType == Phase_Type.Detach));
 
             }
             // Pairing must start on a ping phase, so one leading detach phase is dropped.
@@ -185,7 +185,7 @@ namespace WelvoTra
 
             for (int i = 0; i < lphases.Count; i++)
             {
-                if (lphases[i] != null && lphases[i].PhaseType == Phase_Type.Ping)
+                if (lphases[i] != null && lphases[i].PhaseType == Phase_Type.Ping_Phase)
                 {
                     sortedPhases.Add(lphases[i]);
                     // A ping not followed by a detach is added alone.
@@ -241,7 +241,7 @@ namespace WelvoTra
                         }
                         // Despite the name, this is the 128 kHz power-transfer phase; its sequence
                         // holds a single DCCF set request.
-                        QIPhaseControl pingPhase = GetExpectedQIphase(qIphases, Phase_Type.PowerTransfer, first_NegPhase.index);
+                        QIPhaseControl pingPhase = GetExpectedQIphase(qIphases, Phase_Type.Power_transfer_Phase, first_NegPhase.index);
                         if (pingPhase != null)
                         {
                             //Verify frequency acquire case A1.1 PT
@@ -286,11 +286,11 @@ namespace WelvoTra
                                     {
                                         // Only the presence of the 360 kHz power-transfer phase is
                                         // checked; its messages are not compared.
-                                        QIPhaseControl pingPhaseAfter360NegPhase = GetExpectedQIphase(qIphases, Phase_Type.PowerTransfer, DualFreqextFreqPhase.index);
+                                        QIPhaseControl pingPhaseAfter360NegPhase = GetExpectedQIphase(qIphases, Phase_Type.Power_transfer_Phase, DualFreqextFreqPhase.index);
                                         if (pingPhaseAfter360NegPhase == null)
                                         {
                                             testobj.UpdateTestResult(TestResult.Error);
-                                            testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", Phase_Type.PowerTransfer), -1);
+                                            testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", Phase_Type.Power_transfer_Phase), -1);
                                             return false;
                                         }
                                     }
@@ -354,7 +354,7 @@ namespace WelvoTra
             foreach (QIPhaseControl item in phases)
             {
                 //cloak
-                QIPhaseControl lphase = GetExpectedQIphase(phases, Phase_Type.Cloak, index, 0, AppFrameWork.MsgType.PRU_PTX_SET_REQ, 0);
+                QIPhaseControl lphase = GetExpectedQIphase(phases, Phase_Type.Cloak_Phase, index, 0, AppFrameWork.MsgType.PRU_PTX_SET_REQ, 0);
                 if (lphase != null)
                 {
                     // Only a tester-sent set request whose cloak control register is 0 counts; if
@@ -368,7 +368,7 @@ namespace WelvoTra
                         QIMsg pingStart = pPhase.qIMsgs.Find(x => x.msgType == MsgType.PRU_PRX_SET_REQ);
                         // Added even when Find returns null, so the list can contain null entries.
                         cLoakSeq.Add(pingStart);
-                        QIPhaseControl dPhase = GetExpectedQIphase(phases, Phase_Type.Ping, pPhase.index, 0, MsgType.PRU_PRX_DATA);
+                        QIPhaseControl dPhase = GetExpectedQIphase(phases, Phase_Type.Ping_Phase, pPhase.index, 0, MsgType.PRU_PRX_DATA);
                         if (dPhase != null)
                         {
                             var aFWactiveImporvementReport = dPhase.qIMsgs.Find(x => x.msgType == MsgType.PRU_PRX_DATA);
@@ -421,7 +421,7 @@ namespace WelvoTra
                             UpdateTestResultswithMapping(itest, cLoakSeq[i + 2].iMsgInd, cLoakSeq[i + 2].dStartTime, lmsg.dStartTime);
                         }
 
-                        itest.UpdateTestDesc("Measured tdActive is " + AppFrameWork.StaticHelpers.FormatTime(timeDiff, AppFrameWork.Units.Milliseconds), -1);
+                        itest.UpdateTestDesc("Measured tdActive is " + AppFrameWork.StaticHelpers.FormatTime(timeDiff, AppFrameWork.Units.MILLI), -1);
                     }
                 }
                 else
@@ -481,7 +481,7 @@ namespace WelvoTra
                             fail = true;
                             UpdateTestResultswithMapping(itest, cLoakSeq[i + 2].iMsgInd, cLoakSeq[i + 2].dStartTime, lmsg.dStartTime);
                         }
-                        itest.UpdateTestDesc("Measured TCloackDetect is " + AppFrameWork.StaticHelpers.FormatTime(timeDiff, AppFrameWork.Units.Milliseconds), -1);
+                        itest.UpdateTestDesc("Measured TCloackDetect is " + AppFrameWork.StaticHelpers.FormatTime(timeDiff, AppFrameWork.Units.MILLI), -1);
 
                     }
                     else
@@ -559,7 +559,7 @@ namespace WelvoTra
                             testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", first_NegPhase.PhaseType), -1);
                             return false;
                         }
-                        QIPhaseControl pingPhase = GetExpectedQIphase(qIphases, Phase_Type.PowerTransfer, first_NegPhase.index);
+                        QIPhaseControl pingPhase = GetExpectedQIphase(qIphases, Phase_Type.Power_transfer_Phase, first_NegPhase.index);
                         if (pingPhase != null)
                         {
                             //Verify frequency acquire case A1.1 PT
@@ -602,11 +602,11 @@ namespace WelvoTra
                                     }
                                     else
                                     {
-                                        QIPhaseControl pingPhaseAfter360NegPhase = GetExpectedQIphase(qIphases, Phase_Type.PowerTransfer, DualFreqextFreqPhase.index);
+                                        QIPhaseControl pingPhaseAfter360NegPhase = GetExpectedQIphase(qIphases, Phase_Type.Power_transfer_Phase, DualFreqextFreqPhase.index);
                                         if (pingPhaseAfter360NegPhase == null)
                                         {
                                             testobj.UpdateTestResult(TestResult.Error);
-                                            testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", Phase_Type.PowerTransfer), -1);
+                                            testobj.UpdateTestDesc(string.Format("Expected packet sequence was not found in {0}, Verify setup and Rerun", Phase_Type.Power_transfer_Phase), -1);
                                             return false;
                                         }
                                     }

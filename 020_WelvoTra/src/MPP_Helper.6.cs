@@ -47,9 +47,9 @@ namespace WelvoTra
                         double pVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, msgPing128k.dStartTime + 0.03, 0.002, "");
                         pVrect += 0.6;
                         if (pVrect >= 5 && pVrect <= 20.4)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CE_VRECT, StaticHelpers.FormatVolt(pVrect, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CE_VRECT, StaticHelpers.FormatVolt(pVrect, Units.VOLTS, 3).ToString() + MppRptDataFieldPassIndictor);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CE_VRECT, StaticHelpers.FormatVolt(pVrect, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CE_VRECT, StaticHelpers.FormatVolt(pVrect, Units.VOLTS, 3).ToString() + MppRptDataFieldFailIndictor);
                     }
                     else
                     {
@@ -99,9 +99,9 @@ namespace WelvoTra
 
                     // These three ID fields are always written as a plain "NA", with no pass/fail
                     // suffix.
-                    QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.ID_128k_MajorVer, "NA");
+                    QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.ID_128k_major_ver, "NA");
                     QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.ID_128k_MfrCode, "NA");
-                    QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.ID_128k_MinorVer, "NA");
+                    QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.ID_128k_minor_ver, "NA");
                 }
                 else
                 {
@@ -111,7 +111,7 @@ namespace WelvoTra
                 }
 
                 //Searching Configuration Phase
-                QIPhaseControl qIPhase_CFG_128k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Configuration, (int)qiPhase_128k.index, 0, MsgType.ConfigCap640mW, 0);
+                QIPhaseControl qIPhase_CFG_128k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, (int)qiPhase_128k.index, 0, MsgType.ConfigCap640mW, 0);
 
                 if (qIPhase_CFG_128k != null)
                 {
@@ -205,9 +205,9 @@ namespace WelvoTra
                         double VrectCfg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, startMsg.dStartTime - 0.002, 0.002, "");
                         VrectCfg += 0.6;
                         if (VrectCfg >= 5 && VrectCfg <= 20.4)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.VOLTS, 3).ToString() + MppRptDataFieldPassIndictor);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.VOLTS, 3).ToString() + MppRptDataFieldFailIndictor);
 
                         mFreq = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.SystemState && !(x.MsgDesc.Contains("Depth")) && x.iMsgInd > startMsg.iMsgInd);
                         if (mFreq != null)
@@ -237,9 +237,9 @@ namespace WelvoTra
                         double VrectCfg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, stopMsg.dStopTime + 0.002, 0.002, "");
                         VrectCfg += 0.6;
                         if (VrectCfg >= 5 && VrectCfg <= 20.4)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT_Direct, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT_Direct, StaticHelpers.FormatVolt(VrectCfg, Units.VOLTS, 3).ToString() + MppRptDataFieldPassIndictor);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT_Direct, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VRECT_Direct, StaticHelpers.FormatVolt(VrectCfg, Units.VOLTS, 3).ToString() + MppRptDataFieldFailIndictor);
                     }
                     else
                     {
@@ -259,7 +259,7 @@ namespace WelvoTra
                         QIMsg cfgACK = GetQImessageResponse(qIPhase_CFG_128k.qIMsgs, configPkt, MsgDecodedEnum.CepBitDirection, MsgDecodedEnum.CepBitDirection, -1, MsgType.Default);
                         if (cfgACK != null)
                         {
-                            if (cfgACK.msgType == MsgType.MppAck)
+                            if (cfgACK.msgType == MsgType.MPP_ACK)
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG, "Y" + MppRptDataFieldPassIndictor);
                             else
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG, "N" + MppRptDataFieldFailIndictor);
@@ -282,7 +282,7 @@ namespace WelvoTra
                 }
 
                 //Negotiation Phase
-                QIPhaseControl qIPhase_Neg_128k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.GetRequestPTable, 0);
+                QIPhaseControl qIPhase_Neg_128k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.GetRequestPTable, 0);
                 if (qIPhase_Neg_128k != null)
                 {
                     // The SRQ packets are told apart by their decoded value: 240 here, 5 for
@@ -389,7 +389,7 @@ namespace WelvoTra
                 }
 
                 //Power Transfer Phase
-                QIPhaseControl qiPT_Phase = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.ControlError, 0);
+                QIPhaseControl qiPT_Phase = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Control_Error, 0);
 
                 QIMsg msgRPPkt = null;
                 if (qiPT_Phase != null)
@@ -397,7 +397,7 @@ namespace WelvoTra
                     // The first ControlError whose SystemState decodes to 12 marks the packet used
                     // for the re-ping timing. If it is not found, msgRPPkt stays null, PT is
                     // written as a fail, and the timing check below marks the result Check.
-                    msgRPPkt = GetExpectedQIMessage(qiPT_Phase.qIMsgs, MsgType.ControlError, MsgDecodedEnum.SystemState, 12);
+                    msgRPPkt = GetExpectedQIMessage(qiPT_Phase.qIMsgs, MsgType.Control_Error, MsgDecodedEnum.SystemState, 12);
                     if (msgRPPkt != null)
                         QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT, "Y,Pass");
                     else
@@ -442,9 +442,9 @@ namespace WelvoTra
                             // zero.
                             double diffRepiing = pingDetected.dStartTime - msgRPPkt.dStopTime;
                             if (diffRepiing >= theoreticalReping - toleranceRP && diffRepiing <= theoreticalReping + toleranceRP)
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_REP, StaticHelpers.FormatTime(diffRepiing, Units.ms).ToString() + MppRptDataFieldPassIndictor);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_REP, StaticHelpers.FormatTime(diffRepiing, Units.MILLI).ToString() + MppRptDataFieldPassIndictor);
                             else
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_REP, StaticHelpers.FormatTime(diffRepiing, Units.ms).ToString() + MppRptDataFieldFailIndictor);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_REP, StaticHelpers.FormatTime(diffRepiing, Units.MILLI).ToString() + MppRptDataFieldFailIndictor);
                         }
                         else
                         {
@@ -461,9 +461,9 @@ namespace WelvoTra
                         double Vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, pingDetected.dStartTime + 0.01, 0.005, "");
 
                         if (Vrect >= 5 && Vrect <= 20.4)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_RES_VRECT, StaticHelpers.FormatVolt(Vrect, Units.V, 3).ToString() + MppRptDataFieldPassIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_RES_VRECT, StaticHelpers.FormatVolt(Vrect, Units.VOLTS, 3).ToString() + MppRptDataFieldPassIndictor);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_RES_VRECT, StaticHelpers.FormatVolt(Vrect, Units.V, 3).ToString() + MppRptDataFieldFailIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PT_RES_VRECT, StaticHelpers.FormatVolt(Vrect, Units.VOLTS, 3).ToString() + MppRptDataFieldFailIndictor);
 
                         // The first SystemState after the re-ping ping gives CONF_IDCFG, and the
                         // next one after that gives DP1. These two searches are chained, so their
@@ -519,7 +519,7 @@ namespace WelvoTra
                 }
 
                 //Identification & Configuration Phase
-                QIPhaseControl qiIDCFG_Phase_360k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Configuration, qiPingPhase.index, 0, MsgType.IDFull640mW, 0);
+                QIPhaseControl qiIDCFG_Phase_360k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qiPingPhase.index, 0, MsgType.IDFull640mW, 0);
                 if (qiIDCFG_Phase_360k != null)
                 {
                     QIMsg msgConfig_1 = GetExpectedQIMessage(qiIDCFG_Phase_360k.qIMsgs, MsgType.ConfigCap640mW, MsgDecodedEnum.CfgPowerClass, -1);
@@ -532,14 +532,14 @@ namespace WelvoTra
                         double VrectCfg = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, msgConfig_1.dStartTime - 0.002, 0.001, "");
                         VrectCfg += 0.6;
                         if (VrectCfg >= 5 && VrectCfg <= 20.4)
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CONF_IDCFG_RES_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3) + MppRptDataFieldPassIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CONF_IDCFG_RES_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.VOLTS, 3) + MppRptDataFieldPassIndictor);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CONF_IDCFG_RES_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.V, 3) + MppRptDataFieldFailIndictor);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CONF_IDCFG_RES_VRECT, StaticHelpers.FormatVolt(VrectCfg, Units.VOLTS, 3) + MppRptDataFieldFailIndictor);
 
                         QIMsg configPkt = GetQImessageResponse(qiIDCFG_Phase_360k.qIMsgs, msgConfig_1, MsgDecodedEnum.CepBitDirection, MsgDecodedEnum.CepBitDirection, -1, MsgType.Default);
                         if (configPkt != null)
                         {
-                            if (configPkt.msgType == MsgType.MppAck)
+                            if (configPkt.msgType == MsgType.MPP_ACK)
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.HST_RES_ID_CFG_NOTPRESENT, "Y" + MppRptDataFieldPassIndictor);
                             else
                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.HST_RES_ID_CFG_NOTPRESENT, "N" + MppRptDataFieldFailIndictor);
@@ -614,7 +614,7 @@ namespace WelvoTra
                 }
 
                 //Negotiation Phase
-                QIPhaseControl qiNeg_Phase_360k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, (int)qiIDCFG_Phase_360k.index, 0, MsgType.Default, 0);
+                QIPhaseControl qiNeg_Phase_360k = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, (int)qiIDCFG_Phase_360k.index, 0, MsgType.Default, 0);
                 if (qiNeg_Phase_360k != null)
                 {
                     QIMsg msgXCAPPkt = GetExpectedQIMessage(qiNeg_Phase_360k.qIMsgs, MsgType.NegotiationStart, MsgDecodedEnum.CepBitXcap, (-1));

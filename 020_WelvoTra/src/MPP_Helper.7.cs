@@ -24,7 +24,7 @@ namespace WelvoTra
                 testobj.UpdateTestResult(TestResult.InProgress);
 
                 QIPhaseControl qiPhase_MPP;
-                qiPhase_MPP = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PPP, 0, 0, MsgType.Ping_Pkt, 0);
+                qiPhase_MPP = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PPP, 0, 0, MsgType.Ping, 0);
                 AssersionMsg assersionMsg = null;
 
                 string ResultmessagePass = ",Pass";
@@ -43,9 +43,9 @@ namespace WelvoTra
                         double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, msgPing1.dStartTime + 0.030, 0.002, "");
                         AvgVoltage = AvgVoltage + 0.6;
                         if ((AvgVoltage >= 5) && (AvgVoltage <= 20.4))
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PingVloadT300, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessagePass);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PingVloadT300, AvgVoltage.FormatVolt(Units.VOLTS, 3).ToString() + ResultmessagePass);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PingVloadT300, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessageFail);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PingVloadT300, AvgVoltage.FormatVolt(Units.VOLTS, 3).ToString() + ResultmessageFail);
                     }
                     else
                     {
@@ -91,7 +91,7 @@ namespace WelvoTra
 
 
                     //                //Ext Signalling Support
-                    QIMsg extSignalMsg = GetExpectedPacketfromPhase(qiPhase_MPP, MsgType.Ping_Pkt, 1);
+                    QIMsg extSignalMsg = GetExpectedPacketfromPhase(qiPhase_MPP, MsgType.Ping, 1);
                     // The second ping packet in the phase, at index 1, is taken as the
                     // extended-signalling response. Its absence fails only this field, not the
                     // test.
@@ -113,7 +113,7 @@ namespace WelvoTra
                 }
 
                 // Configuration phase at 128kHz
-                QIPhaseControl qiPhase_CFG_1 = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Cfg, qiPhase_MPP.index, 0, MsgType.CFG_Pkt, 0);
+                QIPhaseControl qiPhase_CFG_1 = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qiPhase_MPP.index, 0, MsgType.Configuration, 0);
                 if (qiPhase_CFG_1 != null)
                 {
                     // PowerStability - DutyCycle estimate
@@ -213,9 +213,9 @@ namespace WelvoTra
                         double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, startMsg.dStartTime - 0.002, 0.001, "");
                         AvgVoltage = AvgVoltage + 0.6;
                         if ((AvgVoltage >= 5) && (AvgVoltage <= 20.4))
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.StartCfgVloadT500, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessagePass);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.StartCfgVloadT500, AvgVoltage.FormatVolt(Units.VOLTS, 3).ToString() + ResultmessagePass);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.StartCfgVloadT500, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessageFail);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.StartCfgVloadT500, AvgVoltage.FormatVolt(Units.VOLTS, 3).ToString() + ResultmessageFail);
 
                         assersionMsg = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.OpTest && !x.MsgDesc.Contains("Depth") && x.iMsgInd > startMsg.iMsgInd);
                         if (assersionMsg != null)
@@ -246,9 +246,9 @@ namespace WelvoTra
                         double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, stopMsg.dStartTime + 0.002, 0.001, "");
                         AvgVoltage = AvgVoltage + 0.6;
                         if ((AvgVoltage >= 5) && (AvgVoltage <= 20.4))
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.StopCfgVloadT10, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessagePass);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.StopCfgVloadT10, AvgVoltage.FormatVolt(Units.VOLTS, 3).ToString() + ResultmessagePass);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.StopCfgVloadT10, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessageFail);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.StopCfgVloadT10, AvgVoltage.FormatVolt(Units.VOLTS, 3).ToString() + ResultmessageFail);
                     }
                     else
                     {
@@ -260,7 +260,7 @@ namespace WelvoTra
                     }
 
                     //Check for request power Pkt
-                    cfgMsg = GetExpectedQIMessage(qiPhase_CFG_1.qIMsgs, MsgType.CFG_Pkt, MsgDecodedEnum.Req_Pwr_Pkt, 0);
+                    cfgMsg = GetExpectedQIMessage(qiPhase_CFG_1.qIMsgs, MsgType.Configuration, MsgDecodedEnum.Req_Pwr_Pkt, 0);
                     if (cfgMsg != null)
                     {
                         // Only a CapMppAck_Pkt response passes. No response at all is reported as
@@ -291,7 +291,7 @@ namespace WelvoTra
 
 
                 // Negotiation phase
-                QIPhaseControl qiPhase_Neg = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEG, 0, 0, MsgType.Start_Nego, 0);
+                QIPhaseControl qiPhase_Neg = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Start_Nego, 0);
                 if (qiPhase_Neg != null)
                 {
                     QIMsg msgNAK;
@@ -395,7 +395,7 @@ namespace WelvoTra
 
                 // Power Transfer - PT
                 //PT packet
-                QIPhaseControl qiPhase_PT = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.Pwr_Tr, 0);
+                QIPhaseControl qiPhase_PT = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Pwr_Tr, 0);
                 QIMsg imsg = null;
                 if (qiPhase_PT != null)
                 {
@@ -415,11 +415,11 @@ namespace WelvoTra
                 }
                 // Power Transfer - DP
 
-                QIPhaseControl qiPhase_DP1_1 = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PPP, qiPhase_PT.index, 0, MsgType.Ping_Pkt, 0);
+                QIPhaseControl qiPhase_DP1_1 = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PPP, qiPhase_PT.index, 0, MsgType.Ping, 0);
                 if (qiPhase_DP1_1 != null)
                 {
                     // Detect Packet - Reping
-                    QIMsg m = GetExpectedQIMessage(qiPhase_DP1_1.qIMsgs, MsgType.Ping_Pkt, MsgDecodedEnum.Detecting, -1);
+                    QIMsg m = GetExpectedQIMessage(qiPhase_DP1_1.qIMsgs, MsgType.Ping, MsgDecodedEnum.Detecting, -1);
                     if (m != null)
                         QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Reping, "Y" + ResultmessagePass);
                     else
@@ -443,9 +443,9 @@ namespace WelvoTra
                             double Delta_reping_minusPercent = Delta_reping - (Delta_reping * 5 / 100);
 
                             if ((ReportedDuration >= Delta_reping_minusPercent) && (ReportedDuration <= Delta_reping_plusPercent))
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.DeltaReping, ReportedDuration.FormatTime(Units.ms).ToString() + ResultmessagePass);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.DeltaReping, ReportedDuration.FormatTime(Units.MILLI).ToString() + ResultmessagePass);
                             else
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.DeltaReping, ReportedDuration.FormatTime(Units.ms).ToString() + ResultmessageFail);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.DeltaReping, ReportedDuration.FormatTime(Units.MILLI).ToString() + ResultmessageFail);
 
                         }
                         else
@@ -459,9 +459,9 @@ namespace WelvoTra
                         double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, pingDetected.dStartTime + 0.030, 0.002, "");
                         AvgVoltage = AvgVoltage + 0.6;
                         if ((AvgVoltage >= 5) && (AvgVoltage <= 20.4))
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PingVloadT600, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessagePass);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PingVloadT600, AvgVoltage.FormatVolt(Units.VOLTS, 3).ToString() + ResultmessagePass);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PingVloadT600, AvgVoltage.FormatVolt(Units.V, 3).ToString() + ResultmessageFail);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PingVloadT600, AvgVoltage.FormatVolt(Units.VOLTS, 3).ToString() + ResultmessageFail);
 
 
                         // Nominal Frequency... DP1 at 360kHz 
@@ -507,10 +507,10 @@ namespace WelvoTra
                 }
 
                 // Power Transfer - ID & CFG
-                QIPhaseControl qiPhase_ID_CFG = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Cfg, qiPhase_DP1_1.index, 0, MsgType.Base_Id_Pkt, 0);
+                QIPhaseControl qiPhase_ID_CFG = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qiPhase_DP1_1.index, 0, MsgType.Base_Id_Pkt, 0);
                 if (qiPhase_ID_CFG != null)
                 {
-                    imsg = GetExpectedQIMessage(qiPhase_ID_CFG.qIMsgs, MsgType.CFG_Pkt, MsgDecodedEnum.Cfg_Mpp_Ver, -1);
+                    imsg = GetExpectedQIMessage(qiPhase_ID_CFG.qIMsgs, MsgType.Configuration, MsgDecodedEnum.Cfg_Mpp_Ver, -1);
                     if (imsg != null)
                     {
                         // Samples 1ms of Vdiode ending 1ms before the configuration packet starts.
@@ -518,9 +518,9 @@ namespace WelvoTra
                         double AvgVoltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, imsg.dStartTime - 0.002, 0.001, "");
                         AvgVoltage = AvgVoltage + 0.6;
                         if ((AvgVoltage >= 5) && (AvgVoltage <= 20.4))
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CfgVload_360kHz, AvgVoltage.FormatVolt(Units.V, 3) + ResultmessagePass);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CfgVload_360kHz, AvgVoltage.FormatVolt(Units.VOLTS, 3) + ResultmessagePass);
                         else
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CfgVload_360kHz, AvgVoltage.FormatVolt(Units.V, 3) + ResultmessageFail);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CfgVload_360kHz, AvgVoltage.FormatVolt(Units.VOLTS, 3) + ResultmessageFail);
 
                         QIMsg msgrsp = GetQImessageResponse(qiPhase_ID_CFG.qIMsgs, imsg, MsgDecodedEnum.ReqPwrAck, MsgDecodedEnum.ReqPwrAck);
                         if (msgrsp != null)
@@ -571,7 +571,7 @@ namespace WelvoTra
                         testobj.UpdateTestDesc("XID packet in 360kHz Sequence was not found, verify setup and rerun", -1);
                     }
 
-                    imsg = GetExpectedQIMessage(qiPhase_ID_CFG.qIMsgs, MsgType.Pch_Pkt, MsgDecodedEnum.Pch, -1);
+                    imsg = GetExpectedQIMessage(qiPhase_ID_CFG.qIMsgs, MsgType.Power_Control_Hold_off, MsgDecodedEnum.Pch, -1);
                     // The PCH packet is the only item in this phase that both writes a Fail field
                     // and marks the test failed.
                     if (imsg != null)
@@ -593,11 +593,11 @@ namespace WelvoTra
                 }
 
                 // Power Transfer - Neg
-                QIPhaseControl qiPhase_NEG1 = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEG, qiPhase_ID_CFG.index, 0, MsgType.None, 0);
+                QIPhaseControl qiPhase_NEG1 = GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qiPhase_ID_CFG.index, 0, MsgType.NONE, 0);
                 if (qiPhase_NEG1 != null)
                 {
                     //XCAP packet
-                    imsg = GetExpectedQIMessage(qiPhase_NEG1.qIMsgs, MsgType.Xcap_Pkt, MsgDecodedEnum.Xcap, -1);
+                    imsg = GetExpectedQIMessage(qiPhase_NEG1.qIMsgs, MsgType.Power_Transmitter_Extended_Capability, MsgDecodedEnum.Xcap, -1);
                     if (imsg != null)
                     {
                         QIMsg msgrsp = GetQImessageResponse(qiPhase_NEG1.qIMsgs, imsg, MsgDecodedEnum.ReqPwrAck, MsgDecodedEnum.ReqPwrAck);
@@ -627,7 +627,7 @@ namespace WelvoTra
                         QIMsg msgrsp = GetQImessageResponse(qiPhase_NEG1.qIMsgs, imsg, MsgDecodedEnum.ReqPwrAck, MsgDecodedEnum.ReqPwrAck);
                         if (msgrsp != null)
                         {
-                            QIMsgElement el = msgrsp.iMsgElements.GetMsgElement(MsgDecodedEnum.OpFreq);
+                            QIMsgElement el = msgrsp.iMsgElements.GetMsgElement(MsgDecodedEnum.Op_Freq);
                             if (el != null)
                                 if ((el.ParamValue >= 5000) && (el.ParamValue <= 1.5 * 1000 * 10))
                                     QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.MnOpFreq, el.ParamValue.ToString() + ResultmessagePass);

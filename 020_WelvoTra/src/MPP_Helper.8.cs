@@ -498,7 +498,7 @@ namespace WelvoTra
 
                     foreach (QIMsg msg in LstXCEPkt)
                     {
-                        var temp = GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.Control_error_value);
+                        var temp = GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.Control_Error_Value);
                         if (temp != null)
                         {
                             // Extremes are of absolute values, so control errors of -7 and 3 give

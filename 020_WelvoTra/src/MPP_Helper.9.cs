@@ -303,7 +303,7 @@ namespace WelvoTra
                                 // The removed span ends at the first ping after the anchor
                                 // cloak-off. That ping is kept, because the filter keeps indices
                                 // from StopIndex on.
-                                var cloakPingAssertion = RemovedAsserions.Find(x => x.phaseType == Phase_Type.PingPhase && x.iMsgInd > cloakLastPkt.iMsgInd);
+                                var cloakPingAssertion = RemovedAsserions.Find(x => x.phaseType == Phase_Type.Ping_Phase && x.iMsgInd > cloakLastPkt.iMsgInd);
                                 if (cloakPingAssertion != null)
                                 {
                                     StopIndex = cloakPingAssertion.iMsgInd;
@@ -317,7 +317,7 @@ namespace WelvoTra
                                 // The span starts at the first ping after the 360 kHz assertion
                                 // and before StopIndex. When no stop ping was found, StopIndex is
                                 // -1, nothing matches, and the data is left alone.
-                                var StartAsserion = RemovedAsserions.Find(x => x.phaseType == Phase_Type.PingPhase && x.iMsgInd > _360AsserIndex && x.iMsgInd < StopIndex);
+                                var StartAsserion = RemovedAsserions.Find(x => x.phaseType == Phase_Type.Ping_Phase && x.iMsgInd > _360AsserIndex && x.iMsgInd < StopIndex);
                                 if (StartAsserion != null)
                                 {
                                     StartIndex = StartAsserion.iMsgInd;

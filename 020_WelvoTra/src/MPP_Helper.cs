@@ -319,7 +319,7 @@ namespace WelvoTra
             bool status_ind = false;
             // Both range bounds are exclusive, and only the first identification packet strictly
             // inside the range is checked.
-            var ind = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd < stop_index && x.msgType == MsgType.IDPacket);
+            var ind = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd < stop_index && x.msgType == MsgType.Identification);
 
             if(ind!=null)
             {
@@ -373,7 +373,7 @@ namespace WelvoTra
 
                 if (RandomIdentifier >= 0)
                 {
-                    var RandomIdentifier_ele = GetQIdecodedElement(ind.iMsgElements, MsgDecodedEnum.RandomIdentifier);
+                    var RandomIdentifier_ele = GetQIdecodedElement(ind.iMsgElements, MsgDecodedEnum.Random_Identifier);
 
                     if (RandomIdentifier_ele != null && RandomIdentifier_ele.ParamValue == RandomIdentifier)
                     {
@@ -417,7 +417,7 @@ namespace WelvoTra
         public int GetBSUT_PTC_index(List<QIPhaseControl> qIphases, double drectifedVoltage = 0.0, bool isEPP = false)
         {
             int detectedInd = -1;
-            List<Phase_Type> phaseVerifyFormat = new List<Phase_Type>() { Phase_Type.Ping, Phase_Type.Modulation, Phase_Type.ApplicationLayerForwardCommunication, Phase_Type.PowerTransmission };
+            List<Phase_Type> phaseVerifyFormat = new List<Phase_Type>() { Phase_Type.Ping_Phase, Phase_Type.Modulation, Phase_Type.ApplicationLayerForwardCommunication, Phase_Type.PowerTransmission };
             int matchingCount = 0;
             // Walks the phases looking for an unbroken run of Ping, Modulation,
             // ApplicationLayerForwardCommunication and PowerTransmission, and returns the index of
@@ -425,7 +425,7 @@ namespace WelvoTra
             // and the index, so a later Ping can start a new run.
             for (int i = 0; i < qIphases?.Count; i++)
             {
-                if (qIphases[i].PhaseType == Phase_Type.Ping)
+                if (qIphases[i].PhaseType == Phase_Type.Ping_Phase)
                     detectedInd = i;
                 // When i reaches the last phase in the pattern, matchingCount must already point
                 // at PowerTransmission. If the count ran past the pattern length, indexing
@@ -442,7 +442,7 @@ namespace WelvoTra
                             // here meets the voltage rule. Otherwise the count stays zero after
                             // this phase and the search goes on.
                             matchingCount = 0;
-                            if (qIphases[i].qIMsgs[k].msgType == MsgType.ConfigurationPacket)
+                            if (qIphases[i].qIMsgs[k].msgType == MsgType.Configuration)
                             {
                                 QIMsgElement ele = GetQIdecodedElement(qIphases[i].qIMsgs[k].iMsgElements, MsgDecodedEnum.RectifiedVoltageCommandValue);
                                 if (ele != null)
@@ -623,7 +623,7 @@ namespace WelvoTra
                             {
                                 isAnyBadPkt = true;
                                 testRes.UpdateTestResult(TestResult.FAIL);
-                                UpdateTestResultswithMapping(testRes, msg, msg.msgType.GetPacketShortForm() + ": Reserve bit was set to 1 at " + msg.dStartTime.FormatTime(Units.ms));
+                                UpdateTestResultswithMapping(testRes, msg, msg.msgType.GetPacketShortForm() + ": Reserve bit was set to 1 at " + msg.dStartTime.FormatTime(Units.MILLI));
                                 break;
                             }
                         }

@@ -62,7 +62,7 @@ namespace WelvoTra
         /// <summary>
         /// Packet types skipped by the phase-order checks.
         /// </summary>
-        public static List<MsgType> packetsTobeIgnored = new List<MsgType> { MsgType.CaliInfo, MsgType.DebugMsg, MsgType.NULL};
+        public static List<MsgType> packetsTobeIgnored = new List<MsgType> { MsgType.CaliInfo, MsgType.DebugMsg, MsgType.Power_Transmitter_Data_Not_Available};
 
         #endregion
 
@@ -679,7 +679,7 @@ namespace WelvoTra
                 boardcali = "Calibration Success.";
             }
             strd = strd + "Board Calibration: " + boardcali + "\n";
-            strd = strd + "Next Calibration Date: " + (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Calibration_Date) + "\n";
+            strd = strd + "Next Calibration Date: " + (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.C3_CalibrationData) + "\n";
             strd = strd + "Board Number: " + FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Boarnum) + "\n";
             String mode = "Automation Mode: ";
             if (QIHelper.EnabledCustomModeTPT)
@@ -798,30 +798,30 @@ namespace WelvoTra
         public static bool LogDebugData()
         {
             bool RDYtoggle = false;
-            EthernetEngine.mDebugSSvalue = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.GUI_Debug_Value);
+            EthernetEngine.mDebugSSvalue = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.DEBUG_SIGNALSTRENGTH_VALUE);
 
-            QIHelper.CustomEnableRetryControl = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.ConfigureRetryControl);
-            QIHelper.RPPBitDisable = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.RPPBitDisable);
-            QIHelper.RPPStartMin_mW = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.RPPStartMin_mW);
-            QIHelper.RPPStartMin_Positive_Negative = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.RPPStartMin_Positive_Negative);
-            QIHelper.RPPStoptMax_mW = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.RPPStoptMax_mW);
-            QIHelper.RPPStopMin_Positive_Negative = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.RPPStopMin_Positive_Negative);
-            QIHelper.EnableMaskingpackets = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_Masking_packets);
-            CommonHelper.Enable_Popup = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.LogRPTable_popUp);
+            QIHelper.CustomEnableRetryControl = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_CustomMode_Retry);
+            QIHelper.RPPBitDisable = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.FOD_RPP_Disable);
+            QIHelper.RPPStartMin_mW = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.FOD_RPP_Start);
+            QIHelper.RPPStartMin_Positive_Negative = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.FOD_RPP_Start_Positive_Negative);
+            QIHelper.RPPStoptMax_mW = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.FOD_RPP_Stop);
+            QIHelper.RPPStopMin_Positive_Negative = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.FOD_RPP_Stop_Positive_Negative);
+            QIHelper.EnableMaskingpackets = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_Masked_Packets);
+            CommonHelper.Enable_Popup = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.ENABLE_POPUP);
             QIHelper.RP_Offset = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.RP_Offset);
-            QIHelper.Custom_load_PTphase = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Custom_Load_Change_During_PT_Phase);
-            QIHelper.test_Skipvalidation = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Skip_negotiation);
+            QIHelper.Custom_load_PTphase = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_LoadinPTphase);
+            QIHelper.test_Skipvalidation = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Skip_Validation);
 
-            QIHelper.EnableLossTable = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.EnableLossTable);
-            QIHelper.EnableMaxpowerProp = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_MaxpowerProp);
-            QIHelper.EnableGuaranteedpower = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_GuaranteedPower);
-            QIHelper.EnableAuthMsgLog = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_AuthMsgLog);
+            QIHelper.EnableLossTable = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_LossTable);
+            QIHelper.EnableMaxpowerProp = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_Maximum_Power);
+            QIHelper.EnableGuaranteedpower = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_Guaranteed_Power);
+            QIHelper.EnableAuthMsgLog = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_AuthenticationMsg_Log);
 
-            FWAppObj.FWHost.EnableUnitTestCaseData = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_UnitTestCaseData);
-            QIHelper.disableCalibrationPhaseTimeout = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.DisableCalibrationPhaseTimeOut);
-            QIHelper.propertyBagAutoCoilDetection = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_Auto_Coil_Detection);
+            FWAppObj.FWHost.EnableUnitTestCaseData = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_UnitTest_Data);
+            QIHelper.disableCalibrationPhaseTimeout = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Disable_CalibrationPhase_Timeout);
+            QIHelper.propertyBagAutoCoilDetection = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_AutoCoilDetect);
 
-            QIHelper.enableFop256CyclesAssertion = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.EnableFOP256Cycles);
+            QIHelper.enableFop256CyclesAssertion = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Enable_256CyclesFopAssertion);
 
             return RDYtoggle;
         }
@@ -916,12 +916,12 @@ namespace WelvoTra
 
                 if (_128kHzList.Any())
                 {
-                    retDict[OperatingFrequency._128KHz] = updatePhasestoList(_128kHzList);
+                    retDict[OperatingFrequency._128kHz] = updatePhasestoList(_128kHzList);
                 }
 
                 if (_360kHzList.Any())
                 {
-                    retDict[OperatingFrequency._360KHz] = updatePhasestoList(_360kHzList);
+                    retDict[OperatingFrequency._360kHz] = updatePhasestoList(_360kHzList);
                 }
 
 
@@ -956,7 +956,7 @@ namespace WelvoTra
                         // across calls until the counter is reset to 0 elsewhere.
                         qiMsgObj.index = QI_TesterCommCfg.IPhaseIndex++;
                     }
-                    if (qiMsgObj.PhaseType == qIMsg[i].phaseType && qIMsg[i].msgType != MsgType.PCH)
+                    if (qiMsgObj.PhaseType == qIMsg[i].phaseType && qIMsg[i].msgType != MsgType.Power_Control_Hold_off)
                     {
                         qiMsgObj.qIMsgs.Add(qIMsg[i]);
                     }
@@ -1005,7 +1005,7 @@ namespace WelvoTra
                     if (allMsgs[i].msgCategory == MsgCategory.FW_Assertion)
                     {
                         AssersionMsg qiMsg = (AssersionMsg)allMsgs[i];
-                        if (qiMsgObj.PhaseType == qiMsg.phaseType && qiMsg.msgType != MsgType.PCH && qiMsg.msgType != MsgType.AbortRequest)
+                        if (qiMsgObj.PhaseType == qiMsg.phaseType && qiMsg.msgType != MsgType.Power_Control_Hold_off && qiMsg.msgType != MsgType.AbortRequest)
                         {
                             qiMsgObj.assertMsgs.Add(qiMsg);
                             qiMsgObj.IMsgs.Add(allMsgs[i]);
@@ -1014,7 +1014,7 @@ namespace WelvoTra
                         {
                             // An assertion whose phase differs but is neither PCH nor AbortRequest
                             // is not recorded in any block.
-                            if (qiMsg.msgType == MsgType.PCH || qiMsg.msgType == MsgType.AbortRequest)
+                            if (qiMsg.msgType == MsgType.Power_Control_Hold_off || qiMsg.msgType == MsgType.AbortRequest)
                             {
                                 qiMsgObj = new QIPhaseControl();
                                 qiMsgObj.index = QI_TesterCommCfg.IPhaseIndex++;
@@ -1242,7 +1242,7 @@ namespace WelvoTra
                 {
                     // A PCH that arrives inside an open session does not start a new one. It is
                     // just added to the current session.
-                    if (iMsgslist[i].msgType == MsgType.PCH)
+                    if (iMsgslist[i].msgType == MsgType.Power_Control_Hold_off)
                     {
                         isStart = true;
                     }
@@ -1421,14 +1421,14 @@ namespace WelvoTra
                 for (int i = 0; i < item.Count-1; i++)
                 {
                     //Check Explicit Ping
-                    if (item[i].msgCategory == MsgCategory.Rx_Message && item[i].msgType == MsgType.PCH)
+                    if (item[i].msgCategory == MsgCategory.Rx_Message && item[i].msgType == MsgType.Power_Control_Hold_off)
                     {
                         // Find searches the whole session by start time, not by list position. The
                         // first later received packet in list order is the one compared.
                         var nextQimesg = item.Find(x => x.dStartTime > item[i].dStartTime && x.msgCategory == MsgCategory.Rx_Message);
 
                         if (nextQimesg != null)
-                            if (nextQimesg.msgType != MsgType.SignalStrength && nextQimesg.msgType != MsgType.AbortRequest && !packetsTobeIgnored.Contains(nextQimesg.msgType))
+                            if (nextQimesg.msgType != MsgType.Signal_Strength && nextQimesg.msgType != MsgType.AbortRequest && !packetsTobeIgnored.Contains(nextQimesg.msgType))
                             {
                                 commonCheck.UpdateTestDesc($"Protocol Failed : TPT logged {nextQimesg.msgType} instead of Signal Strength", -1);
                                 Map_TestResult_Timing(commonCheck, item[i].dStartTime, nextQimesg.dStopTime);
@@ -1449,7 +1449,7 @@ namespace WelvoTra
         /// </summary>
         public static void CheckConfigPhase(QITestResult commonCheck, TestCaseDetails mainTest, List<List<iMsg>> searchList)
         {
-            List<MsgType> testConfigPackets = new List<MsgType> { MsgType.Identification, MsgType.PowerControlHoldOff, MsgType.ExtendedID, MsgType.ConfigurationPhaseTX };
+            List<MsgType> testConfigPackets = new List<MsgType> { MsgType.Identification, MsgType.Power_Control_Hold_off, MsgType.Extended_Identification, MsgType.ConfigurationPhaseTX };
             List<iMsg> tempGrouping = new List<iMsg>();
             bool isConfigPhaseStart = false;
             bool isExtended1 = false;
@@ -1499,7 +1499,7 @@ namespace WelvoTra
                         }
 
                         //Check Explicit Ping
-                        if (item[i].msgType == MsgType.SignalStrength)
+                        if (item[i].msgType == MsgType.Signal_Strength)
                         {
                             var nextQimesg = item.Find(x => x.dStartTime > item[i].dStartTime && x.msgCategory == MsgCategory.Rx_Message);
 
@@ -1606,7 +1606,7 @@ namespace WelvoTra
                         }
                         // A Control Error ends negotiation, so the remaining packets of the
                         // session are not collected.
-                        if (item[i].msgType == MsgType.ControlError)
+                        if (item[i].msgType == MsgType.Control_Error)
                         {
                             isEndFound = false;
                             break; //break from for-loop
@@ -1638,7 +1638,7 @@ namespace WelvoTra
                         commonCheck.UpdateTestDesc("TPT didn't logged FOD/rf packet", -1);
                         return;
                     }
-                    if (tempGrouping.Find(x => (x.msgType == MsgType.SpecificRequest && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Specific_Request_Value).DecodedVal == 2)) != null)
+                    if (tempGrouping.Find(x => (x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Specific_Request_Value).DecodedVal == 2)) != null)
                     {
                         isStartFound["SRQ/rpr"] = true;
                     }
@@ -1660,7 +1660,7 @@ namespace WelvoTra
         /// </summary>
         public static void CheckPtPhase(QITestResult commonCheck, TestCaseDetails mainTest, List<List<iMsg>> searchList)
         {
-            List<MsgType> testPtPackets = new List<MsgType> { MsgType.ControlError, MsgType.ReceivedStrengthResponse, MsgType.CHO, MsgType.ERR };
+            List<MsgType> testPtPackets = new List<MsgType> { MsgType.Control_Error, MsgType.ReceivedStrengthResponse, MsgType.CHO, MsgType.PTx_Error_status };
 
             bool isPowerTransferStart = false;
             foreach (List<iMsg> item in searchList)
@@ -1693,7 +1693,7 @@ namespace WelvoTra
                             var nextQimesg = item.Find(x => x.dStartTime > item[i].dStartTime && x.msgCategory == MsgCategory.Rx_Message);
 
                             if (nextQimesg != null)
-                                if (nextQimesg.msgType != MsgType.ControlError)
+                                if (nextQimesg.msgType != MsgType.Control_Error)
                                 {
                                     commonCheck.UpdateTestDesc($"Protocol Failed : TPT logged {nextQimesg.msgType} instead of Control error packet", -1);
                                     Map_TestResult_Timing(commonCheck, item[i].dStartTime, nextQimesg.dStopTime);
@@ -1714,12 +1714,12 @@ namespace WelvoTra
         /// matching packets are checked. For each one, the search looks between the packet and the
         /// next ATN or next data packet, whichever comes first.
         /// </summary>
-        public static void VerifyPowerReceiverResponse(QIvalidationhelper QiPktData, QITestResult itest1, MsgType msgType, MsgDecodedEnum msgToParamCheck = MsgDecodedEnum.Transaction_ID, int paramToValue = 0x0, bool isRandomValue = false, int expectedATN = 50, int expectedADTCount = 10, int minExpectedADTCount = 0, MsgType _addtionalPkt = 0, DSR_Response _Response = DSR_Response.DSR_ND)
+        public static void VerifyPowerReceiverResponse(QIvalidationhelper QiPktData, QITestResult itest1, MsgType msgType, MsgDecodedEnum msgToParamCheck = MsgDecodedEnum.Transaction_ID, int paramToValue = 0x0, bool isRandomValue = false, int expectedATN = 50, int expectedADTCount = 10, int minExpectedADTCount = 0, MsgType _addtionalPkt = 0, DSR_Response _Response = DSR_Response.ND)
         {
             try
             {
                 StringBuilder stringBuilder = new StringBuilder();
-                var phaseGrp = _qiHelper.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Phase_BPP_PT, MsgType.NULL, true);
+                var phaseGrp = _qiHelper.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Phase_BPP_PT, MsgType.Power_Transmitter_Data_Not_Available, true);
 
 
                 if (phaseGrp != null)
@@ -1840,7 +1840,7 @@ namespace WelvoTra
                                         // reported as DSR_100.
                                         case (int)DSR_Response.DSR_23:
                                         case (int)DSR_Response.DSR_33:
-                                        case (int)DSR_Response.DSR_ND:
+                                        case (int)DSR_Response.ND:
                                         case (int)DSR_Response.DSR_FF:
                                         case (int)DSR_Response.DSR_100:
                                             dsrString = ((DSR_Response)DSRResp).ToString();
@@ -1880,7 +1880,7 @@ namespace WelvoTra
                     }
                     else if (itest1.TestResult == TestResult.PASS)
                     {
-                        var orExDsrPkt = _addtionalPkt != MsgType.NULL ? $"or {_addtionalPkt}" : "";
+                        var orExDsrPkt = _addtionalPkt != MsgType.Power_Transmitter_Data_Not_Available ? $"or {_addtionalPkt}" : "";
                         itest1.UpdateTestDesc($"UUT sent DSR/{(DSR_Response)DSRResp} {orExDsrPkt} for the {EnumHelper.GetEnumDescription(msgType, true)} data packet");
                         if (dsrMsg != null) Map_TestResult_Index_Timing(itest1, dsrMsg.GlobalPktIndex, dsrMsg.dStartTime, dsrMsg.dStopTime);
                     }
@@ -1994,12 +1994,12 @@ namespace WelvoTra
 
             try
             {
-                storeSRRIndexes = askList.FindAll(x => x.msgType == MsgType.PowerControlHoldOff);
+                storeSRRIndexes = askList.FindAll(x => x.msgType == MsgType.Power_Control_Hold_off);
 
                 // Only these certification modes treat a Specific Request as a source of tdelay.
                 if (QIHelper.QIAppmodeTPT == QIAppMode.V_2_1 || QIHelper.QIAppmodeTPT == QIAppMode.V_2_2 || QIHelper.QIAppmodeTPT == QIAppMode.V_2_3_0)
                 {
-                    var checkSrrIndexes = askList.FindAll(x => x.msgType == MsgType.SpecificRequest);
+                    var checkSrrIndexes = askList.FindAll(x => x.msgType == MsgType.Specific_Request);
 
                     if (checkSrrIndexes != null && checkSrrIndexes.Count > 0)
                     {
@@ -2204,7 +2204,7 @@ namespace WelvoTra
                         // trim, not the original stop index.
                         int StopIndex = item.allmgs.Last().iMsgInd;
 
-                        AssersionMsg tempAssert = item.FWassersionMsgs.FindLast(x => x.msgType == MsgType.PCH);
+                        AssersionMsg tempAssert = item.FWassersionMsgs.FindLast(x => x.msgType == MsgType.Power_Control_Hold_off);
 
                         if (tempAssert != null)
                         {

@@ -83,7 +83,7 @@ namespace WelvoTra
 
 					// The search is for any SRQ whose request-spec ping element decodes to 5. Its
 					// presence decides between the re-ping check and the no-rep branch.
-					var srq_rep = QiPktData.qIMsgs.Find(x => (x.msgType == MsgType.SRQ && ExtensionMethods.GetMsgElement(x.iMsgElements, MsgDecodedEnum.SRQ_reqspec_ping).DecodedVal == 5));
+					var srq_rep = QiPktData.qIMsgs.Find(x => (x.msgType == MsgType.Specific_Request && ExtensionMethods.GetMsgElement(x.iMsgElements, MsgDecodedEnum.SRQ_reqspec_ping).DecodedVal == 5));
 
 					if (srq_rep != null)
 					{
@@ -93,15 +93,15 @@ namespace WelvoTra
 						if (qiphase != null)
 						{
 
-							var srq_en = qiphase.qIMsgs.Find(x => (x.msgType == MsgType.SRQ && ExtensionMethods.GetMsgElement(x.iMsgElements, MsgDecodedEnum.SRQ_reqspec_ping).DecodedVal == 0));
+							var srq_en = qiphase.qIMsgs.Find(x => (x.msgType == MsgType.Specific_Request && ExtensionMethods.GetMsgElement(x.iMsgElements, MsgDecodedEnum.SRQ_reqspec_ping).DecodedVal == 0));
 							// When an SRQ with ping value 0 exists in that phase, only rep packets
 							// sent before it are checked. Without one, every rep packet in the
 							// phase is checked.
 							var srqs_rep = srq_en != null ?
-										   qiphase.qIMsgs.FindAll(x => (x.msgType == MsgType.SRQ
+										   qiphase.qIMsgs.FindAll(x => (x.msgType == MsgType.Specific_Request
 																		&& ExtensionMethods.GetMsgElement(x.iMsgElements, MsgDecodedEnum.SRQ_reqspec_ping).DecodedVal == 5
 																		&& x.dStartTime < srq_en.dStartTime))
-										 : qiphase.qIMsgs.FindAll(x => (x.msgType == MsgType.SRQ
+										 : qiphase.qIMsgs.FindAll(x => (x.msgType == MsgType.Specific_Request
 																		&& ExtensionMethods.GetMsgElement(x.iMsgElements, MsgDecodedEnum.SRQ_reqspec_ping).DecodedVal == 5));
 
 							if (srqs_rep.Count > 0)
@@ -140,7 +140,7 @@ namespace WelvoTra
 					{
 						// Reaching power transfer without any rep packet counts as a pass. Never
 						// reaching it is a failure, since negotiation was not entered.
-						var sqq_rep = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.Power_Transfer);
+						var sqq_rep = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
 						if (sqq_rep != null)
 						{
 							subtest.UpdateTestResult(TestResult.PASS);

@@ -82,7 +82,7 @@ namespace WelvoTra
 						
 						// There is a possibility that the TPT doesn't log 40 DSR in the same section before UUT falls silently
 						// so taking that as 40 from all the msgs present from this
-						var dsrs = QiPktData.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Data && x.msgType == MsgType.DSR 
+						var dsrs = QiPktData.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Data && x.msgType == MsgType.Data_Stream_Response 
 																	&& x.dStopTime <= (ShutDown == null ?  QiPktData.allmgs.Last().iMsgInd :ShutDown.iMsgInd)) ?? new List<QIMsg>();
 						
 						if (dsrs.Count > 0)
@@ -140,7 +140,7 @@ namespace WelvoTra
 											// does not stop at the first one.
 											nonresponsecount++;
 											subtest_DSR_Response.UpdateTestResult(TestResult.Warning);
-											ObjComm.objhelper.UpdateTestResultswithMapping(subtest_DSR_Response, Qimg, "UUT sent DSR/" + iMsgElement.ElementDes + " at " + StaticHelpers.FormatTime(Qimg.dStartTime, Units.Sec));
+											ObjComm.objhelper.UpdateTestResultswithMapping(subtest_DSR_Response, Qimg, "UUT sent DSR/" + iMsgElement.ElementDes + " at " + StaticHelpers.FormatTime(Qimg.dStartTime, Units.SECONDS));
 										}
 										break;
 									}

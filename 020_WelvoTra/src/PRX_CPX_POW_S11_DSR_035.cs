@@ -64,7 +64,7 @@ namespace WelvoTra
 				QITestResult subtest_DSR = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : verify DSR data packet For the first 10 Power Transmitter CAP data packets transmitted", 2);
 
 				//Verify Power Receiver responds within 50ms from each Power Transmitter CAP data packet
-				ModuleHelperTPT.VerifyPowerReceiverResponse(qiPktData, subtest_DSR, MsgType.PTx_PowerCap, MsgDecodedEnum.ADT_dataitem, 0, false, 50, 10, 0, MsgType.Renegotiate, DSR_Response.ack);
+				ModuleHelperTPT.VerifyPowerReceiverResponse(qiPktData, subtest_DSR, MsgType.PTx_PowerCap, MsgDecodedEnum.ADT_dataitem, 0, false, 50, 10, 0, MsgType.Renegotiate, DSR_Response.ACK);
 
 				testCase.TestResultObject.AddTest(subtest_DSR);
 

@@ -160,7 +160,7 @@ namespace WelvoTra
                     var seq1datapkts = receivedDataPackets.FindAll(x => (x.msgType == MsgType.ExtendedS3F4 &&
                         ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Extended_ID_CodeS2F89) != null &&
                         ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Extended_ID_CodeS2F89).DecodedVal == 4) ||
-                        x.msgType == MsgType.ChargeStatus ||
+                        x.msgType == MsgType.Charge_Status ||
                         CommonHelper.allPropMsgTypes.Contains(x.msgType));
 
                     if (seq1datapkts?.Count > 0)
@@ -192,11 +192,11 @@ namespace WelvoTra
                         // into the catch.
                         testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.minimum_tsilent,
                             minPair.FirstOrDefault().dStopTime,
-                            MinInterval * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
+                            MinInterval * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
 
                         testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.maximum_tsilent,
                             maxPair.FirstOrDefault().dStopTime,
-                            MaxInterval * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
+                            MaxInterval * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
 
                         UpdateTestDesc(itest, seq1Failed, seq1FailureCaseStrBuilder, MinInterval, MaxInterval, minPair, maxPair);
                     }
@@ -292,8 +292,8 @@ namespace WelvoTra
                     ObjComm.objhelper.UpdateTestResultswithMapping(itest0,
                         CurrentQimsg.GlobalPktIndex, CurrentQimsg.dStopTime, NextQimsg.dStartTime);
                     seq1FailureCaseStrBuilder.Append("["
-                        + StaticHelpers.FormatTime(CurrentQimsg.dStartTime, Units.Seconds) +
-                        " ~ " + StaticHelpers.FormatTime(NextQimsg.dStartTime, Units.Seconds) + "], ");
+                        + StaticHelpers.FormatTime(CurrentQimsg.dStartTime, Units.SECONDS) +
+                        " ~ " + StaticHelpers.FormatTime(NextQimsg.dStartTime, Units.SECONDS) + "], ");
                 }
                 else
                 {
@@ -320,7 +320,7 @@ namespace WelvoTra
 
                     var seq2Datapkts = receivedDataPackets.FindAll(
                         x => x.msgType == MsgType.AuthenticationData || CommonHelper.allPropMsgTypes.Contains(x.msgType) ||
-                        x.msgType == MsgType.AuthenticationDigest || x.msgType == MsgType.Negotiation ||
+                        x.msgType == MsgType.AuthenticationDigest || x.msgType == MsgType.Renegotiate ||
                         (x.msgType == MsgType.ExtendedS3F4 &&
                         (ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements,
                         MsgDecodedEnum.Extended_ID_CodeS2F89)?.DecodedVal == 0)) ||
@@ -373,11 +373,11 @@ namespace WelvoTra
 
                         testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.minimum_tsilent,
                             minPair.FirstOrDefault().dStopTime,
-                            MinInterval * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
+                            MinInterval * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
 
                         testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.maximum_tsilent,
                             maxPair.FirstOrDefault().dStopTime,
-                            MaxInterval * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
+                            MaxInterval * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
 
                         // If some packets got responses and others did not, the group is judged on
                         // tsilent alone.
@@ -415,7 +415,7 @@ namespace WelvoTra
                 var ExpectedMessages = new List<StatusMessageElement>();
 
                 StatusMessageElement statusMessageElement_P0_FOD =
-                    new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.SequenceNumber);
+                    new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.SequenceNumber);
 
                 statusMessageElement_P0_FOD.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
                 statusMessageElement_P0_FOD.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";

@@ -108,7 +108,7 @@ namespace WelvoTra
 
                     // Picks the captured phase with RP8 packets. A null here means no RP8 was
                     // logged at all.
-                    var MaxPhaseMsg = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Configuration, MsgType.ReceivedPowerLevel2);
+                    var MaxPhaseMsg = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Identification_And_Configuration_Phase, MsgType.ReceivedPowerLevel2);
 
                     if (MaxPhaseMsg != null)
                     {
@@ -152,7 +152,7 @@ namespace WelvoTra
                             // The phase is looked up by the Identification type but searched for
                             // the CFG packet, and the variable names follow that usage.
                             var ConfigPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl,
-                                     Phase_Type.Identification, MaxPhaseMsg.index);
+                                     Phase_Type.Identification_And_Configuration_Phase, MaxPhaseMsg.index);
 
                             if (ConfigPhase != null)
                             {
@@ -164,7 +164,7 @@ namespace WelvoTra
                                 double tmpMindifference = 0;
                                 double tmpMaxdifference = 0;
 
-                                var IdenPhaseMsg = ConfigPhase.qIMsgs.Find(x => x.msgType == MsgType.ConfigurationPacket);   
+                                var IdenPhaseMsg = ConfigPhase.qIMsgs.Find(x => x.msgType == MsgType.Configuration);   
 
                                 if (IdenPhaseMsg != null)
                                 {
@@ -348,7 +348,7 @@ namespace WelvoTra
                 var ExpectedMessages = new List<StatusMessageElement>();
 
                 StatusMessageElement statusMessageElement_P0_FOD =
-                    new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.SequenceNumber);
+                    new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.SequenceNumber);
 
                 statusMessageElement_P0_FOD.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
                 statusMessageElement_P0_FOD.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";

@@ -44,15 +44,15 @@ namespace WelvoTra
             List<PacketDataModel> _360NegotiationPhsePktList = GetExpPktLstForNegPhase_360kHz();
             List<PacketDataModel> _360PowerTransferPhsePktList = GetExpPktLstForPTPhase_360kHz();
 
-            _128CompLstOfPingPhseExpPkts = new CompletePhaseInfo(Phase_Type.Ping, _128PingPktList, OperatingFrequency._128khz);
-            _128CompLstOfIdAndCnfPhseExpPkts = new CompletePhaseInfo(Phase_Type.IdAndCfg, _128IdAndCnfPhsePktList, OperatingFrequency._128khz);
-            _128CompLstOfNegPhseExpPkts = new CompletePhaseInfo(Phase_Type.Negotiation, _128NegotiationPhsePktList, OperatingFrequency._128khz);
-            _128CompLstOfPTPhseExpPkts = new CompletePhaseInfo(Phase_Type.PowerTransfer, _128PowerTransferPhsePktList, OperatingFrequency._128khz);
+            _128CompLstOfPingPhseExpPkts = new CompletePhaseInfo(Phase_Type.Ping_Phase, _128PingPktList, OperatingFrequency._128kHz);
+            _128CompLstOfIdAndCnfPhseExpPkts = new CompletePhaseInfo(Phase_Type.Identification_And_Configuration_Phase, _128IdAndCnfPhsePktList, OperatingFrequency._128kHz);
+            _128CompLstOfNegPhseExpPkts = new CompletePhaseInfo(Phase_Type.Negotiation_phase, _128NegotiationPhsePktList, OperatingFrequency._128kHz);
+            _128CompLstOfPTPhseExpPkts = new CompletePhaseInfo(Phase_Type.Power_transfer_Phase, _128PowerTransferPhsePktList, OperatingFrequency._128kHz);
 
-            _360CompLstOfPingPhseExpPkts = new CompletePhaseInfo(Phase_Type.Ping, _360PingPktList, OperatingFrequency._360khz);
-            _360CompLstOfIdAndCnfPhseExpPkts = new CompletePhaseInfo(Phase_Type.IdAndCfg, _360IdAndCnfPhsePktList, OperatingFrequency._360khz);
-            _360CompLstOfNegPhseExpPkts = new CompletePhaseInfo(Phase_Type.Negotiation, _360NegotiationPhsePktList, OperatingFrequency._360khz);
-            _360CompLstOfPTPhseExpPkts = new CompletePhaseInfo(Phase_Type.PowerTransfer, _360PowerTransferPhsePktList, OperatingFrequency._360khz);
+            _360CompLstOfPingPhseExpPkts = new CompletePhaseInfo(Phase_Type.Ping_Phase, _360PingPktList, OperatingFrequency._360kHz);
+            _360CompLstOfIdAndCnfPhseExpPkts = new CompletePhaseInfo(Phase_Type.Identification_And_Configuration_Phase, _360IdAndCnfPhsePktList, OperatingFrequency._360kHz);
+            _360CompLstOfNegPhseExpPkts = new CompletePhaseInfo(Phase_Type.Negotiation_phase, _360NegotiationPhsePktList, OperatingFrequency._360kHz);
+            _360CompLstOfPTPhseExpPkts = new CompletePhaseInfo(Phase_Type.Power_transfer_Phase, _360PowerTransferPhsePktList, OperatingFrequency._360kHz);
            
         }
         #region Updating expected packets for Ping phase
@@ -98,22 +98,22 @@ namespace WelvoTra
         {
             List<PacketDataModel> expPktLst = new List<PacketDataModel>();
             //Frequency select request packet for 128kHz
-            string desc = EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/freqsel";
+            string desc = EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/freqsel";
             // This entry's description is an empty string, so if this packet goes missing the
             // report shows a blank name. The desc variable above is not used here.
-            expPktLst.Add(new PacketDataModel(MsgType.EndPowerTransfer, MsgCategory.Request, "", new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.FrequencySelects) }));
+            expPktLst.Add(new PacketDataModel(MsgType.End_Power_Transfer, MsgCategory.Request, "", new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.FrequencySelects) }));
 
             //Send Ach packet for End Config  packet
-            desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/freqsel";
-            expPktLst.Add(new PacketDataModel(MsgType.Ack, MsgCategory.Response, desc));
+            desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/freqsel";
+            expPktLst.Add(new PacketDataModel(MsgType.ACK, MsgCategory.Response, desc));
 
             //End of negotiation phase
-            desc = EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/en";
-            expPktLst.Add(new PacketDataModel(MsgType.EndPowerTransfer, MsgCategory.Request, "", new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.EndPowerTransfer) }));
+            desc = EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/en";
+            expPktLst.Add(new PacketDataModel(MsgType.End_Power_Transfer, MsgCategory.Request, "", new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.EndPowerTransfer) }));
 
             //Ack packet for end of negotiation request to move to power transfer phase
-            desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/en";
-            expPktLst.Add(new PacketDataModel(MsgType.Ack, MsgCategory.Response, desc));
+            desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/en";
+            expPktLst.Add(new PacketDataModel(MsgType.ACK, MsgCategory.Response, desc));
 
             return expPktLst;
         }
@@ -143,15 +143,15 @@ namespace WelvoTra
             expPktLst.Add(new PacketDataModel(MsgType.CellPhoneManuIndication, MsgCategory.Request, desc));
 
             //Ack packet for XID packet
-            desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.CellPhoneManuIndication);
-            expPktLst.Add(new PacketDataModel(MsgType.Ack, MsgCategory.Response, desc));
+            desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.CellPhoneManuIndication);
+            expPktLst.Add(new PacketDataModel(MsgType.ACK, MsgCategory.Response, desc));
 
             //Get XID packet
-            desc = EnumHelper.GetEnumDescription(MsgType.Get) + "/PTx XID";
-            expPktLst.Add(new PacketDataModel(MsgType.Get, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ReqPTXData, (int)ReqPTXData.PhoneManufacturer) }));
+            desc = EnumHelper.GetEnumDescription(MsgType.Get_Request) + "/PTx XID";
+            expPktLst.Add(new PacketDataModel(MsgType.Get_Request, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ReqPTXData, (int)ReqPTXData.PhoneManufacturer) }));
 
             //Ack packet for request xid packet
-            desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.Get) + "/PTx Extented Identification";
+            desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.Get_Request) + "/PTx Extented Identification";
             expPktLst.Add(new PacketDataModel(MsgType.ACKforGET_XID, MsgCategory.Response, desc));
 
             // Configurations matching one of these three certification profiles expect the PLA 2
@@ -163,45 +163,45 @@ namespace WelvoTra
                 || StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIHelper.QIAppmodeTPT, DutProfile.TPTB1, QIAppMode.Mode2, QIHelper.SelectedcoilTypeinFW, CoilType.HTX))
             {
                 //Get PLA packet
-                desc = EnumHelper.GetEnumDescription(MsgType.Get) + "/PTx PLAP 2";
-                expPktLst.Add(new PacketDataModel(MsgType.Get, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ReqPTXData, (int)ReqPTXData.PowerLossesAtMinAndMaxLoad2) }));
+                desc = EnumHelper.GetEnumDescription(MsgType.Get_Request) + "/PTx PLAP 2";
+                expPktLst.Add(new PacketDataModel(MsgType.Get_Request, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ReqPTXData, (int)ReqPTXData.PowerLossesAtMinAndMaxLoad2) }));
 
                 //Ack packet for request PLA packet
-                desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.Get) + "/PTx PLAP 2";
+                desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.Get_Request) + "/PTx PLAP 2";
                 expPktLst.Add(new PacketDataModel(MsgType.ACKforGET_PLA2, MsgCategory.Response, desc));
 
                 //Send Extended identification
-                desc = EnumHelper.GetEnumDescription(MsgType.ExtendedIdentification) ?? "";
-                expPktLst.Add(new PacketDataModel(MsgType.ExtendedIdentification, MsgCategory.Request, desc));
+                desc = EnumHelper.GetEnumDescription(MsgType.Extended_Identification) ?? "";
+                expPktLst.Add(new PacketDataModel(MsgType.Extended_Identification, MsgCategory.Request, desc));
 
                 //Send Ack packet for Extended Identification
-                desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.ExtendedIdentification);
-                expPktLst.Add(new PacketDataModel(MsgType.Ack, MsgCategory.Response, desc));
+                desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.Extended_Identification);
+                expPktLst.Add(new PacketDataModel(MsgType.ACK, MsgCategory.Response, desc));
             }
             else
             {
                 //Get PLA packet
-                desc = EnumHelper.GetEnumDescription(MsgType.Get) + "/PTx PLAP";
-                expPktLst.Add(new PacketDataModel(MsgType.Get, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ReqPTXData, (int)ReqPTXData.PowerLossesAtMinAndMaxLoad) }));
+                desc = EnumHelper.GetEnumDescription(MsgType.Get_Request) + "/PTx PLAP";
+                expPktLst.Add(new PacketDataModel(MsgType.Get_Request, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ReqPTXData, (int)ReqPTXData.PowerLossesAtMinAndMaxLoad) }));
 
                 //Ack packet for request PLA packet
-                desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.Get) + "/PTx PLAP";
+                desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.Get_Request) + "/PTx PLAP";
                 expPktLst.Add(new PacketDataModel(MsgType.ACKforGET_PLA, MsgCategory.Response, desc));
                 //Send Ack packet for request PLA packet
                 desc = EnumHelper.GetEnumDescription(MsgType.ACKforGET_PLA) ?? "";
                 expPktLst.Add(new PacketDataModel(MsgType.ACKforGET_PLA, MsgCategory.Request, desc));
                 //Ack packet for the sent PLA packet
-                desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.ACKforGET_PLA);
-                expPktLst.Add(new PacketDataModel(MsgType.Ack, MsgCategory.Response, desc));
+                desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.ACKforGET_PLA);
+                expPktLst.Add(new PacketDataModel(MsgType.ACK, MsgCategory.Response, desc));
             }
 
             //End of negotiation phase
-            desc = EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/en";
-            expPktLst.Add(new PacketDataModel(MsgType.EndPowerTransfer, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.EndPowerTransfer) }));
+            desc = EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/en";
+            expPktLst.Add(new PacketDataModel(MsgType.End_Power_Transfer, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.EndPowerTransfer) }));
 
             //Ack packet for end of negotiation request to move to power transfer phase
-            desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/en";
-            expPktLst.Add(new PacketDataModel(MsgType.Ack, MsgCategory.Response, desc));
+            desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/en";
+            expPktLst.Add(new PacketDataModel(MsgType.ACK, MsgCategory.Response, desc));
 
             return expPktLst;
         }
@@ -267,26 +267,26 @@ namespace WelvoTra
                 OperatingFrequency expOpFreq = MPP_Helper.expPhaseValParam.opFreq;
                 Phase_Type expPhase= MPP_Helper.expPhaseValParam.phaseTpye;
                 updateExpPktLst();
-                if (expOpFreq == OperatingFrequency._128khz)
+                if (expOpFreq == OperatingFrequency._128kHz)
                 {
                     switch (expPhase)
                     {
-                        case Phase_Type.Ping:
+                        case Phase_Type.Ping_Phase:
                             //ValidateSelPhase
                             Val128PingPhase(_128lstOfQiMsg, testRes, ref _128StInd, ref pingPhaseSeqValid);
                             break;
-                        case Phase_Type.IdAndCfg:
+                        case Phase_Type.Identification_And_Configuration_Phase:
                             //ValidatePingPhsAndIdConfig
                             Val128PingPhase(_128lstOfQiMsg, testRes, ref _128StInd, ref pingPhaseSeqValid);
                             Val128IdAndCnfPhase(_128lstOfQiMsg, testRes, ref _128StInd, ref pingPhaseSeqValid);
                             break;
-                        case Phase_Type.Negotiation:
+                        case Phase_Type.Negotiation_phase:
                             //ValidatePingPhsAndIdAndNegPhase
                             Val128PingPhase(_128lstOfQiMsg, testRes, ref _128StInd, ref pingPhaseSeqValid);
                             Val128IdAndCnfPhase(_128lstOfQiMsg, testRes, ref _128StInd, ref pingPhaseSeqValid);
                             Val128NegPhase(_128lstOfQiMsg, testRes, ref _128StInd, ref pingPhaseSeqValid);
                             break;
-                        case Phase_Type.PowerTransfer:
+                        case Phase_Type.Power_transfer_Phase:
                             //ValidatePingPhseIdAndNegAndPTPhase
                             ValidateComp128Phase(_128lstOfQiMsg, testRes, ref _128StInd, ref pingPhaseSeqValid);
                             break;
@@ -297,29 +297,29 @@ namespace WelvoTra
                             break;
                     }
                 }
-                else  if (expOpFreq == OperatingFrequency._360khz)
+                else  if (expOpFreq == OperatingFrequency._360kHz)
                 {
                     switch (expPhase)
                     {
-                        case Phase_Type.Ping:
+                        case Phase_Type.Ping_Phase:
                             //ValidatePingPhsAndNegPhases_128AndPingPhases_360
                             ValidateComp128Phase(_128lstOfQiMsg, testRes, ref _128StInd, ref pingPhaseSeqValid);
                             Val360PingPhase(_360lstOfQiMsg, testRes, ref _360StInd, ref pingPhaseSeqValid);
                             break;
-                        case Phase_Type.IdAndCfg:
+                        case Phase_Type.Identification_And_Configuration_Phase:
                             //ValidatePingPhsAndNegPhases_128AndIdAndConfigPhases_360
                             ValidateComp128Phase(_128lstOfQiMsg, testRes, ref _128StInd, ref pingPhaseSeqValid);
                             Val360PingPhase(_360lstOfQiMsg, testRes, ref _360StInd, ref pingPhaseSeqValid);
                             Val360IdAndCnfPhase(_360lstOfQiMsg, testRes, ref _360StInd, ref pingPhaseSeqValid);
                             break;
-                        case Phase_Type.Negotiation:
+                        case Phase_Type.Negotiation_phase:
                             //ValidatePingPhsAndNegPhases_128AndNegPhases_360
                             ValidateComp128Phase(_128lstOfQiMsg, testRes, ref _128StInd, ref pingPhaseSeqValid);
                             Val360PingPhase(_360lstOfQiMsg, testRes, ref _360StInd, ref pingPhaseSeqValid);
                             Val360IdAndCnfPhase(_360lstOfQiMsg, testRes, ref _360StInd, ref pingPhaseSeqValid);
                             Val360NegPhase(_360lstOfQiMsg, testRes, ref _360StInd, ref pingPhaseSeqValid);
                             break;
-                        case Phase_Type.PowerTransfer:
+                        case Phase_Type.Power_transfer_Phase:
                             //ValidatePingPhsAndNegPhases_128AndPTPhases_360
                             ValidateComp128Phase(_128lstOfQiMsg, testRes, ref _128StInd, ref pingPhaseSeqValid);
                             ValidateComp360Phase(_360lstOfQiMsg, testRes, ref _360StInd, ref pingPhaseSeqValid);
@@ -743,40 +743,40 @@ namespace WelvoTra
                 if (MPP_Helper.expPhaseValParam.pktLst != null)
                 {
                     List<PacketDataModel> expPktLst = MPP_Helper.expPhaseValParam.pktLst;
-                    if (MPP_Helper.expPhaseValParam.opFreq == OperatingFrequency._128khz)
+                    if (MPP_Helper.expPhaseValParam.opFreq == OperatingFrequency._128kHz)
                     {
                         switch (MPP_Helper.expPhaseValParam.phaseTpye)
                         {
-                            case Phase_Type.Ping:
+                            case Phase_Type.Ping_Phase:
                                 _128CompLstOfPingPhseExpPkts.LstOfExpPkts = expPktLst;
                                 break;
-                            case Phase_Type.IdAndCfg:
+                            case Phase_Type.Identification_And_Configuration_Phase:
                                 _128CompLstOfIdAndCnfPhseExpPkts.LstOfExpPkts = expPktLst;
                                 break;
-                            case Phase_Type.Negotiation:
+                            case Phase_Type.Negotiation_phase:
                                 _128CompLstOfNegPhseExpPkts.LstOfExpPkts = expPktLst;
                                 break;
-                            case Phase_Type.PowerTransfer:
+                            case Phase_Type.Power_transfer_Phase:
                                 _128CompLstOfPTPhseExpPkts.LstOfExpPkts = expPktLst;
                                 break;
                             default:
                                 break;
                         }
                     }
-                    else if (MPP_Helper.expPhaseValParam.opFreq == OperatingFrequency._360khz)
+                    else if (MPP_Helper.expPhaseValParam.opFreq == OperatingFrequency._360kHz)
                     {
                         switch (MPP_Helper.expPhaseValParam.phaseTpye)
                         {
-                            case Phase_Type.Ping:
+                            case Phase_Type.Ping_Phase:
                                 _360CompLstOfPingPhseExpPkts.LstOfExpPkts = expPktLst;
                                 break;
-                            case Phase_Type.IdAndCfg:
+                            case Phase_Type.Identification_And_Configuration_Phase:
                                 _360CompLstOfIdAndCnfPhseExpPkts.LstOfExpPkts = expPktLst;
                                 break;
-                            case Phase_Type.Negotiation:
+                            case Phase_Type.Negotiation_phase:
                                 _360CompLstOfNegPhseExpPkts.LstOfExpPkts = expPktLst;
                                 break;
-                            case Phase_Type.PowerTransfer:
+                            case Phase_Type.Power_transfer_Phase:
                                 _360CompLstOfPTPhseExpPkts.LstOfExpPkts = expPktLst;
                                 break;
                             default:
@@ -832,21 +832,21 @@ namespace WelvoTra
         {
             List<PacketDataModel> expPktLst = new List<PacketDataModel>();
             //Frequency select request packet for 128kHz
-            string desc = EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/freqsel";
-            expPktLst.Add(new PacketDataModel(MsgType.EndPowerTransfer, MsgCategory.Request, "", new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.FrequencySelects) }));
+            string desc = EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/freqsel";
+            expPktLst.Add(new PacketDataModel(MsgType.End_Power_Transfer, MsgCategory.Request, "", new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.FrequencySelects) }));
 
             //Send Ach packet for End Config  packet
-            desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/freqsel";
-            expPktLst.Add(new PacketDataModel(MsgType.Ack, MsgCategory.Response, desc));
+            desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/freqsel";
+            expPktLst.Add(new PacketDataModel(MsgType.ACK, MsgCategory.Response, desc));
             if (addSpecificEndReq)
             {
             //End of negotiation phase
-            desc = EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/en";
-            expPktLst.Add(new PacketDataModel(MsgType.EndPowerTransfer, MsgCategory.Request, "", new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.EndPowerTransfer) }));
+            desc = EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/en";
+            expPktLst.Add(new PacketDataModel(MsgType.End_Power_Transfer, MsgCategory.Request, "", new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.EndPowerTransfer) }));
 
             //Ack packet for end of negotiation request to move to power transfer phase
-            desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/en";
-            expPktLst.Add(new PacketDataModel(MsgType.Ack, MsgCategory.Response, desc));
+            desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/en";
+            expPktLst.Add(new PacketDataModel(MsgType.ACK, MsgCategory.Response, desc));
             }
             return expPktLst;
         }
@@ -893,40 +893,40 @@ namespace WelvoTra
             expPktLst.Add(new PacketDataModel(MsgType.CellPhoneManuIndication, MsgCategory.Request, desc));
 
             //Ack packet for XID packet
-            desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.CellPhoneManuIndication);
-            expPktLst.Add(new PacketDataModel(MsgType.Ack, MsgCategory.Response, desc));
+            desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.CellPhoneManuIndication);
+            expPktLst.Add(new PacketDataModel(MsgType.ACK, MsgCategory.Response, desc));
 
             //Get XID packet
-            desc = EnumHelper.GetEnumDescription(MsgType.Get) + "/PTx XID";
-            expPktLst.Add(new PacketDataModel(MsgType.Get, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ReqPTXData, (int)ReqPTXData.PhoneManufacturer) }));
+            desc = EnumHelper.GetEnumDescription(MsgType.Get_Request) + "/PTx XID";
+            expPktLst.Add(new PacketDataModel(MsgType.Get_Request, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ReqPTXData, (int)ReqPTXData.PhoneManufacturer) }));
 
             //Ack packet for request xid packet
-            desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.Get) + "/PTx Extented Identification";
+            desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.Get_Request) + "/PTx Extented Identification";
             expPktLst.Add(new PacketDataModel(MsgType.ACKforGET_XID, MsgCategory.Response, desc));
 
             //Get PLA packet
-            desc = EnumHelper.GetEnumDescription(MsgType.Get) + "/PTx PLAP";
-            expPktLst.Add(new PacketDataModel(MsgType.Get, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ReqPTXData, (int)ReqPTXData.PowerLossesAtMinAndMaxLoad) }));
+            desc = EnumHelper.GetEnumDescription(MsgType.Get_Request) + "/PTx PLAP";
+            expPktLst.Add(new PacketDataModel(MsgType.Get_Request, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ReqPTXData, (int)ReqPTXData.PowerLossesAtMinAndMaxLoad) }));
 
             //Ack packet for request PLA packet
-            desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.Get) + "/PTx PLAP";
+            desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.Get_Request) + "/PTx PLAP";
             expPktLst.Add(new PacketDataModel(MsgType.ACKforGET_PLA, MsgCategory.Response, desc));
             //Send Ack packet for request PLA packet
             desc = EnumHelper.GetEnumDescription(MsgType.ACKforGET_PLA) ?? "";
             expPktLst.Add(new PacketDataModel(MsgType.ACKforGET_PLA, MsgCategory.Request, desc));
             //Ack packet for the sent PLA packet
-            desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.ACKforGET_PLA);
-            expPktLst.Add(new PacketDataModel(MsgType.Ack, MsgCategory.Response, desc));
+            desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.ACKforGET_PLA);
+            expPktLst.Add(new PacketDataModel(MsgType.ACK, MsgCategory.Response, desc));
 
             if (addSpecificEndReq)
             {
                 //End of negotiation phase
-                desc = EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/en";
-                expPktLst.Add(new PacketDataModel(MsgType.EndPowerTransfer, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.EndPowerTransfer) }));
+                desc = EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/en";
+                expPktLst.Add(new PacketDataModel(MsgType.End_Power_Transfer, MsgCategory.Request, desc, new List<QIMsgElement>() { new QIMsgElement(MsgDecodedEnum.MPP_ASKEndPowertransfer, (int)ASKEndPowertransfer.EndPowerTransfer) }));
 
                 //Ack packet for end of negotiation request to move to power transfer phase
-                desc = EnumHelper.GetEnumDescription(MsgType.Ack) + ":" + EnumHelper.GetEnumDescription(MsgType.EndPowerTransfer) + "/en";
-                expPktLst.Add(new PacketDataModel(MsgType.Ack, MsgCategory.Response, desc));
+                desc = EnumHelper.GetEnumDescription(MsgType.ACK) + ":" + EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer) + "/en";
+                expPktLst.Add(new PacketDataModel(MsgType.ACK, MsgCategory.Response, desc));
             }
             return expPktLst;
         }

@@ -132,7 +132,7 @@ namespace WelvoTra
 		/// <returns></returns>
 		public HostState GetFileReadStatus()
 		{
-			HostState plotLoadstate = HostState.Busy;
+			HostState plotLoadstate = HostState.BUSY;
 			// With no plot the status is Idle, so callers waiting on a load do not block.
 			if (GRLplot != null)
 			{
@@ -144,13 +144,13 @@ namespace WelvoTra
 				// and the signal loads are neither.
 				if (GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate == HostState.Waiting || GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate == HostState.Waiting)
 					plotLoadstate = HostState.Waiting;
-				else if (GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate == HostState.Busy || GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate == HostState.Busy)
-					plotLoadstate = HostState.Busy;
+				else if (GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate == HostState.BUSY || GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate == HostState.BUSY)
+					plotLoadstate = HostState.BUSY;
 				else
-					plotLoadstate = HostState.Idle;
+					plotLoadstate = HostState.READY;
 			}
 			else
-				plotLoadstate = HostState.Idle;
+				plotLoadstate = HostState.READY;
 			return plotLoadstate;
 
 		}
@@ -268,7 +268,7 @@ namespace WelvoTra
 			if (!string.IsNullOrEmpty(path))
 			{
 				//If not in Scope mode && wave form not loaded
-				if (FWAppObj.FWHost.HostState != HostState.Busy)
+				if (FWAppObj.FWHost.HostState != HostState.BUSY)
 				{
 					ModuleHelperTPT.m_controllerHelper.m_c3EngineTPT.LoadSignalCaptureFile(path);
 					// The current test ID is cleared so results from the earlier capture are not
@@ -290,7 +290,7 @@ namespace WelvoTra
 			CommonHelper.clearTestResultsForLoadTrace = false;
 			CommonHelper.TestObj_Waveform = null;
 			//aIf not in Scope mode && wave form not loaded
-			if (FWAppObj.FWHost.HostState != HostState.Busy)
+			if (FWAppObj.FWHost.HostState != HostState.BUSY)
 			{
 				CommonHelper.PresentExecuTestEnum = ComplianceTestEnum.InbandSyncFrequency;
 				FWAppObj.FWHost.isPicoScopeFile = false;
@@ -318,8 +318,8 @@ namespace WelvoTra
 						// truncated to a whole number through the long cast, while the start time
 						// stays at the 0 set above.
 						ModuleHelperTPT.m_controllerHelper.TekStopTime = (long)(ModuleHelperTPT.m_controllerHelper.TekScopewfmFIle.RecordLength * ModuleHelperTPT.m_controllerHelper.TekScopewfmFIle.SampleRate * 100000000);
-						GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate = HostState.Idle;
-						GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate = HostState.Idle;
+						GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate = HostState.READY;
+						GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate = HostState.READY;
 					}
 					// This check is not chained to the .wfm check, so a path that is not .bin
 					// falls into the else branch below and is also loaded through the capture
@@ -334,8 +334,8 @@ namespace WelvoTra
 							List<byte> allbytes = File.ReadAllBytes(path ?? "").ToList();
 							FWAppObj.FWHost.RTDataManager.MPPTPTDMA3Decoder.UpdateRTDataChunkMPP_TPTEyeData(allbytes, true);
 							FWAppObj.FWHost.RTDataManager.MPPTPTDMA3Decoder.WriteRTDataChunkToCSVFile(null, "");
-							GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate = HostState.Idle;
-							GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate = HostState.Idle;
+							GRLplot.m_objSniffer.GetDataStoreHandle.CClinePktLoadstate = HostState.READY;
+							GRLplot.m_objSniffer.GetDataStoreHandle.SignalLoadstate = HostState.READY;
 						}
 					}
 					else
@@ -363,10 +363,10 @@ namespace WelvoTra
 			// Busy host state stands for live scope mode: the streamer is restarted on the
 			// rectified voltage and input current channels, and plotting is paused while the data
 			// is cleared.
-			if (FWAppObj.FWHost.HostState == HostState.Busy) // Scope Mode
+			if (FWAppObj.FWHost.HostState == HostState.BUSY) // Scope Mode
 			{
 				List<MeasurementChannels> measurementChannels = new List<MeasurementChannels>();
-				measurementChannels.Add(MeasurementChannels.voltageRect);
+				measurementChannels.Add(MeasurementChannels.Rectified_Voltage);
 				measurementChannels.Add(MeasurementChannels.currentIn);
 
 				GRLplot.m_objSniffer.PlotEnabled = false;

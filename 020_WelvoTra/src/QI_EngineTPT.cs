@@ -307,7 +307,7 @@ namespace WelvoTra
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "QI_EngineTPR : ForceStop() -> ", ex);
             }
             // This runs even after an exception, so the UI is never left in the executing state.
-            FWAppObj.FWHost.HostState = HostState.ReadyToConf;
+            FWAppObj.FWHost.HostState = HostState.READY;
 
             return bStop;
         }
@@ -327,7 +327,7 @@ namespace WelvoTra
             ModuleHelperTPT.btnClickHelper.StartCapture = false;
             Forcestop(Isforcestop);
             CommonHelper.IsTestcasesavin = false;
-            FWAppObj.FWHost.TestExecutionState = HostState.ReadyToConf;
+            FWAppObj.FWHost.TestExecutionState = HostState.READY;
         }
 
         /// <summary>
@@ -380,7 +380,7 @@ namespace WelvoTra
         {
             int constMsgDisplayLmt = 100;
             int start_idx = 0, len_idx = 0;
-            if (FWAppObj.FWHost.RTDataManager.RTCCLinePktStore.Count - msgStartIndex > constMsgDisplayLmt && FWAppObj.FWHost.HostState == HostState.TestExecInProg)
+            if (FWAppObj.FWHost.RTDataManager.RTCCLinePktStore.Count - msgStartIndex > constMsgDisplayLmt && FWAppObj.FWHost.HostState == HostState.BUSY)
             {
                 start_idx = FWAppObj.FWHost.RTDataManager.RTCCLinePktStore.Count - constMsgDisplayLmt;
                 len_idx = constMsgDisplayLmt;
@@ -653,7 +653,7 @@ namespace WelvoTra
 
                     // Counting works as in the calibration filter. Zeros add up across the run and
                     // non-zero values never reset the count.
-                    if (msg.msgType == MsgType.ControlError && rPPCalib_Ver != 2)
+                    if (msg.msgType == MsgType.Control_Error && rPPCalib_Ver != 2)
                     {
                         int tempCE = ((QIMsg)msg).iMsgElements.GetMsgElement(MsgDecodedEnum.ControlError).ParamValue;
 
@@ -800,7 +800,7 @@ namespace WelvoTra
         {
             try
             {
-                if (FWAppObj.FWHost.HostState == HostState.TestExecInProg)
+                if (FWAppObj.FWHost.HostState == HostState.BUSY)
                 {
                     if (dStartTimeInSecs <= 0 && dStopTimeInSecs <= 0)
                         return CommonHelper.GRLplot.m_objSniffer.GetDataStoreHandle.GetDisplayPoints(channelNumber);
@@ -828,7 +828,7 @@ namespace WelvoTra
         public void postTestList(int RerunCount, bool isTestConfigRun, List<string> selectedTestIds)
         {
             //check FW version
-            string firmwareVersion = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.FirmwareVersion);
+            string firmwareVersion = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_FirmwareVersion);
             // Only the first dot-separated field is compared. Split always returns at least one
             // element, so the length check always passes.
             string[] LastChar = firmwareVersion.Split('.');
@@ -838,11 +838,11 @@ namespace WelvoTra
                 {
                     if (LastChar[0] != "5")
                     {
-                        FWAppObj.FWHost.HostState = HostState.TestExecInProg;
+                        FWAppObj.FWHost.HostState = HostState.BUSY;
                         // Holds the executing state for 3 seconds, on the calling thread, before
                         // returning to ReadyToConf.
                         System.Threading.Thread.Sleep(3000);
-                        FWAppObj.FWHost.HostState = HostState.ReadyToConf;
+                        FWAppObj.FWHost.HostState = HostState.READY;
                         FWAppObj.FWHost.ShowMessage("SW stopped test execution, since it detected wrong FW version", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                         return;
                     }
@@ -851,9 +851,9 @@ namespace WelvoTra
                 {
                     if (LastChar[0] != "6")
                     {
-                        FWAppObj.FWHost.HostState = HostState.TestExecInProg;
+                        FWAppObj.FWHost.HostState = HostState.BUSY;
                         System.Threading.Thread.Sleep(3000);
-                        FWAppObj.FWHost.HostState = HostState.ReadyToConf;
+                        FWAppObj.FWHost.HostState = HostState.READY;
                         FWAppObj.FWHost.ShowMessage("SW stopped test execution, since it detected wrong FW version", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                         return;
                     }
@@ -934,7 +934,7 @@ namespace WelvoTra
 
 
                 FWAppObj.FWHost.RTDataManager.ResetDataManager();
-                FWAppObj.FWHost.HostState = HostState.TestExecInProg;
+                FWAppObj.FWHost.HostState = HostState.BUSY;
 
                 // The decoded app mode and identification-packet version come from the ESDF, so
                 // both must be loaded before a run.
@@ -1040,9 +1040,9 @@ namespace WelvoTra
             FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_Property_ListTable,
                 new ResultsColumnMetaData("Index", "Index", true, false, ResultsTableField.Index, (int)(0.03 * width)));
             FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_Property_ListTable,
-                new ResultsColumnMetaData("Parameter", "Parameter", true, false, ResultsTableField.String, (int)(0.03 * width)));
+                new ResultsColumnMetaData("Parameter", "Parameter", true, false, ResultsTableField.STRING, (int)(0.03 * width)));
             FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_Property_ListTable,
-                new ResultsColumnMetaData("Parameter Value", "Parameter Value", true, false, ResultsTableField.String, (int)(0.03 * width)));
+                new ResultsColumnMetaData("Parameter Value", "Parameter Value", true, false, ResultsTableField.STRING, (int)(0.03 * width)));
         }
 
         private void CreateBSUTPropertyTable()
@@ -1054,9 +1054,9 @@ namespace WelvoTra
             FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_BSUTProperty_ListTable,
                 new ResultsColumnMetaData("Index", "Index", true, false, ResultsTableField.Index, (int)(0.03 * width)));
             FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_BSUTProperty_ListTable,
-                new ResultsColumnMetaData("Parameter", "Parameter", true, false, ResultsTableField.String, (int)(0.03 * width)));
+                new ResultsColumnMetaData("Parameter", "Parameter", true, false, ResultsTableField.STRING, (int)(0.03 * width)));
             FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_BSUTProperty_ListTable,
-                new ResultsColumnMetaData("Parameter Value", "Parameter Value", true, false, ResultsTableField.String, (int)(0.03 * width)));
+                new ResultsColumnMetaData("Parameter Value", "Parameter Value", true, false, ResultsTableField.STRING, (int)(0.03 * width)));
         }
 
         /// <summary>
@@ -1088,7 +1088,7 @@ namespace WelvoTra
                 UpdatePropertyElement("Board Calibration", boardCalib);
 
                 UpdatePropertyElement("Serial Number",
-                                            FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.SerialNumber));
+                                            FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_SerialNumber));
 
                 UpdatePropertyElement("Exclude DUT PTMC",
                     AppController.projectConfiguration.TesterConfigurationModel.isExcludeDutPrmc
@@ -1287,19 +1287,19 @@ namespace WelvoTra
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_PacketListTable,
                     new ResultsColumnMetaData("Index", "Index", true, false, ResultsTableField.Index, (int)(0.03 * width)));
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_PacketListTable,
-                    new ResultsColumnMetaData("Start time", "Start time", true, false, ResultsTableField.String, (int)(0.1 * width)));
+                    new ResultsColumnMetaData("Start time", "Start time", true, false, ResultsTableField.STRING, (int)(0.1 * width)));
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_PacketListTable,
-                    new ResultsColumnMetaData("End time", "Stop time", true, false, ResultsTableField.String, (int)(0.1 * width)));
+                    new ResultsColumnMetaData("End time", "Stop time", true, false, ResultsTableField.STRING, (int)(0.1 * width)));
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(
-                    m_PacketListTable, new ResultsColumnMetaData("Header", "Header", true, false, ResultsTableField.String,
+                    m_PacketListTable, new ResultsColumnMetaData("Header", "Header", true, false, ResultsTableField.STRING,
                     (int)(0.15 * width)));
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_PacketListTable,
-                    new ResultsColumnMetaData("Message", "Message", true, false, ResultsTableField.String, (int)(0.15 * width)));
+                    new ResultsColumnMetaData("Message", "Message", true, false, ResultsTableField.STRING, (int)(0.15 * width)));
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(
-                    m_PacketListTable, new ResultsColumnMetaData("MessageDesc", "Message Desc", false, false, ResultsTableField.String,
+                    m_PacketListTable, new ResultsColumnMetaData("MessageDesc", "Message Desc", false, false, ResultsTableField.STRING,
                     (int)(0.01 * width)));
                 FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_PacketListTable,
-                    new ResultsColumnMetaData("Payload", "Payload (MSB to LSB)", true, false, ResultsTableField.String, (int)(0.1 * width)));
+                    new ResultsColumnMetaData("Payload", "Payload (MSB to LSB)", true, false, ResultsTableField.STRING, (int)(0.1 * width)));
             }
             catch (Exception ex)
             {
@@ -1495,8 +1495,8 @@ namespace WelvoTra
                     _testExecutionTaskTokenSource.Cancel();
                     _testExecutionTask = null;
                 }
-                FWAppObj.FWHost.TestExecutionState = HostState.ReadyToConf;
-                FWAppObj.FWHost.HostState = HostState.ReadyToConf;
+                FWAppObj.FWHost.TestExecutionState = HostState.READY;
+                FWAppObj.FWHost.HostState = HostState.READY;
             }
         }
 
@@ -1934,13 +1934,13 @@ namespace WelvoTra
         {
             try
             {
-                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.ConfigIPMethod, typeof(IPConfigType), IPConfigType.Static, IPConfigType.Static));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.HWConnectionStatus, typeof(C3HWConnStatus), C3HWConnStatus.Disconnect, C3HWConnStatus.Disconnect));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.FirmwareVersion, typeof(string), "", ""));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.SerialNumber, typeof(string), "", ""));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CS_IPConfigType, typeof(IPConfigType), IPConfigType.Static, IPConfigType.Static));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CS_TesterStatus, typeof(C3HWConnStatus), C3HWConnStatus.Disconnect, C3HWConnStatus.Disconnect));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CS_FirmwareVersion, typeof(string), "", ""));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CS_SerialNumber, typeof(string), "", ""));
                 WelriNo.BrivatraEthernetLink.GetTargetAddress(out string testerHost, out int testerPort);
-                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.IpAddress, typeof(string), testerHost, testerHost));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.LastIps, typeof(List<string>), new List<string>(), new List<string>()));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CS_C3IpAddress, typeof(string), testerHost, testerHost));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CS_IPAddressHistory, typeof(List<string>), new List<string>(), new List<string>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.MACAddress, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CurrentTestCase, typeof(List<string>), new List<string>(), new List<string>()));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CurrentTestID, typeof(string), "", ""));
@@ -2016,7 +2016,7 @@ namespace WelvoTra
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.AttachPowerCapturePlot, typeof(bool), true, true));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.MPP_ServerLicense, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.EnableMCEditMode, typeof(bool), false, false));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CertificationFilter, typeof(QIAppMode), DecodeHelper.DecodedAppmode, DecodeHelper.DecodedAppmode));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.TC_MOI_Certification, typeof(QIAppMode), DecodeHelper.DecodedAppmode, DecodeHelper.DecodedAppmode));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.ReadControllerAppmode, typeof(QIAppMode), DecodeHelper.DecodedAppmode, DecodeHelper.DecodedAppmode));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.PlotTextSizeKey, typeof(int), 0, 0));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.IsPE_DualEPP, typeof(bool), false, false));
@@ -2040,8 +2040,8 @@ namespace WelvoTra
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.BMCSerial, typeof(bool), true, true));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.Enable_Plot_CSV_Log, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.ShowDMXControl, typeof(bool), false, false));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CalibrationDate, typeof(string), "", ""));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.CalibEndDT, typeof(string), "", ""));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.C3_CalibrationData, typeof(string), "", ""));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.C3_CalibrationDueData, typeof(string), "", ""));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.DEBUG_PLOT_DATA_TO_BROWSER, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.DEBUG_SIGNALSTRENGTH_VALUE, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.Enable_CustomMode_Retry, typeof(bool), true, true));
@@ -2091,7 +2091,7 @@ namespace WelvoTra
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.WriteCompleteChannelData, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.IsInformationMode, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.AppMode, typeof(bool), false, false));
-                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.HwEloadFwVersion, typeof(double), 0, 0));
+                FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.ELoadandPPSVersion, typeof(double), 0, 0));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.ASK_SignalAnalyzer_EnableTuningMode, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.IsEnableDebugLogger, typeof(bool), false, false));
                 FWAppObj.FWHost.PropertyBag.AddProperty(new Property(PropertyItem.SaveCSVLogData, typeof(bool), false, false));
@@ -2178,12 +2178,12 @@ namespace WelvoTra
                         if (CommonHelper.TestObj_Waveform_Lst == null || CommonHelper.TestObj_Waveform_Lst.Count <= 0)
                         {
                             CommonHelper.TestObj_Waveform = (TestCaseDetails)JSONSerializer.Deserialize(typeof(TestCaseDetails), objDevTestObj);
-                            CommonHelper.TestObj_Waveform.m_TestCaseEnum = EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>(CommonHelper.TestObj_Waveform.m_DisplayName, TestCaseAttributes.TestCaseName);
+                            CommonHelper.TestObj_Waveform.m_TestCaseEnum = EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>(CommonHelper.TestObj_Waveform.m_DisplayName, TestCaseAttributes.TEST_NAME);
                         }
                         else
                         {
                             CommonHelper.TestObj_Waveform = CommonHelper.TestObj_Waveform_Lst[0];
-                            CommonHelper.TestObj_Waveform.m_TestCaseEnum = EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>(CommonHelper.TestObj_Waveform.m_DisplayName, TestCaseAttributes.TestCaseName);
+                            CommonHelper.TestObj_Waveform.m_TestCaseEnum = EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>(CommonHelper.TestObj_Waveform.m_DisplayName, TestCaseAttributes.TEST_NAME);
                         }
 
 
@@ -2824,9 +2824,9 @@ namespace WelvoTra
             FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_TesterConfigProperty_ListTable,
                 new ResultsColumnMetaData("Index", "Index", true, false, ResultsTableField.Index, (int)(0.03 * width)));
             FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_TesterConfigProperty_ListTable,
-                new ResultsColumnMetaData("Parameter", "Parameter", true, false, ResultsTableField.String, (int)(0.03 * width)));
+                new ResultsColumnMetaData("Parameter", "Parameter", true, false, ResultsTableField.STRING, (int)(0.03 * width)));
             FWAppObj.FWHost.ResultsKeeper.AddTableColumnMetaData(m_TesterConfigProperty_ListTable,
-                new ResultsColumnMetaData("Parameter Value", "Parameter Value", true, false, ResultsTableField.String, (int)(0.03 * width)));
+                new ResultsColumnMetaData("Parameter Value", "Parameter Value", true, false, ResultsTableField.STRING, (int)(0.03 * width)));
         }
 
         public void UpdateTesterConfigTable()

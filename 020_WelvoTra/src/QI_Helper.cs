@@ -653,7 +653,7 @@ namespace WelvoTra
                     }
                     if(currQIMsgElem!=null)
                     measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Version_Number, qIMsg.dStartTime,
-                            currQIMsgElem.ParamValue, Measurement_Unit.Number, Measurement_Unit_Prefix.NONE));
+                            currQIMsgElem.ParamValue, Measurement_Unit.Number, Measurement_Unit_Prefix.None));
                 }
             }
             else
@@ -724,7 +724,7 @@ namespace WelvoTra
 
                     if (isSRQpktFound)
                     {
-                        if (QimsgList[i].msgType == MsgType.Control_Error_Packet)
+                        if (QimsgList[i].msgType == MsgType.Control_Error)
                         {
                             // A sequence still open when the capture ends is dropped, because only
                             // the CE or SRQ end markers add it to the result.
@@ -742,7 +742,7 @@ namespace WelvoTra
                             sequenceList.Add(QimsgList[i]);
 
                     }
-                    if (isSRQpktFound && (QimsgList[i].msgType == MsgType.Specific_Request_Packet && QimsgList[i].MsgDesc.Contains("End Negotiation")))
+                    if (isSRQpktFound && (QimsgList[i].msgType == MsgType.Specific_Request && QimsgList[i].MsgDesc.Contains("End Negotiation")))
                     {
                         if (i + 1 < QimsgList.Count)
                         {
@@ -970,7 +970,7 @@ namespace WelvoTra
                         {
                             if (qIvalidationhelpers.Count > 0)
                             {
-                                var packets = qIvalidationhelpers[0].qIMsgs.FindAll(x => x.msgType == MsgType.Signal_Strength_Packet);
+                                var packets = qIvalidationhelpers[0].qIMsgs.FindAll(x => x.msgType == MsgType.Signal_Strength);
                                 if (packets.Count > 0)
                                 {
                                     foreach (var item in packets)
@@ -1050,7 +1050,7 @@ namespace WelvoTra
                 {
                     retVal = true;
                     itest1.UpdateTestResult(TestResult.PASS);
-                    UpdateTestResultswithMapping(itest1, ack_Response, "PRx entered power transfer phase at " + StaticHelpers.FormatTime(ack_Response.dStartTime, Units.Sec));
+                    UpdateTestResultswithMapping(itest1, ack_Response, "PRx entered power transfer phase at " + StaticHelpers.FormatTime(ack_Response.dStartTime, Units.SECONDS));
                 }
                 else
                 {
@@ -1136,7 +1136,7 @@ namespace WelvoTra
                 {
                     respCounter++;
 
-                    if (rspMsg.msgType == MsgType.Power_Control_Hold_Off)
+                    if (rspMsg.msgType == MsgType.Power_Control_Hold_off)
                     {
                         respCounter = 0;
                         respMessages.Add(rspMsg);
@@ -1161,10 +1161,10 @@ namespace WelvoTra
             bool isGLPApplicable = false;
             try
             {
-                var maxPhaseMsg = GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation, getAllPktsTillShutdown: false);
+                var maxPhaseMsg = GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, getAllPktsTillShutdown: false);
                 if (maxPhaseMsg != null)
                 {
-                    var GLP = maxPhaseMsg.qIMsgs.Find(item => (item.msgType == MsgType.Specific_Request_Packet) && item.iMsgElements.GetMsgElement(MsgDecodedEnum.R_field).DecodedVal == 1);
+                    var GLP = maxPhaseMsg.qIMsgs.Find(item => (item.msgType == MsgType.Specific_Request) && item.iMsgElements.GetMsgElement(MsgDecodedEnum.R_field).DecodedVal == 1);
                     if (GLP != null)
                     {
                         var enhancePrpl = GLP?.iMsgElements.GetMsgElement(MsgDecodedEnum.Enhanced_Power_Class);
@@ -1199,7 +1199,7 @@ namespace WelvoTra
             return isGLPApplicable;
         }
 
-        public void ValidateNEGO_8441_8442(QITestResult itest1, double Expectedtinterval, int WaitresPatternCnt, List<QIMsg> allQimsgs, List<QIMsg> ATNResPatList, MsgType expectedMsgtype, MeasurementType_TPT measurementType = MeasurementType_TPT.Twindow, List<Measurement> measurementObj = null)
+        public void ValidateNEGO_8441_8442(QITestResult itest1, double Expectedtinterval, int WaitresPatternCnt, List<QIMsg> allQimsgs, List<QIMsg> ATNResPatList, MsgType expectedMsgtype, MeasurementType_TPT measurementType = MeasurementType_TPT.tWindow, List<Measurement> measurementObj = null)
         {
             bool isNEGOPktFound = false;
             if (allQimsgs?.Count > 0)
@@ -1208,7 +1208,7 @@ namespace WelvoTra
                 if (NEGO != null)
                 {
                     // SRQ/en is the first Specific Request after NEGO whose R field decodes to 0.
-                    var SRQ_EN = allQimsgs.Find(x => x.msgType == MsgType.Specific_Request_Packet && x.dStartTime > NEGO.dStartTime && x.iMsgElements.GetMsgElement(MsgDecodedEnum.R_field)?.DecodedVal == 0);
+                    var SRQ_EN = allQimsgs.Find(x => x.msgType == MsgType.Specific_Request && x.dStartTime > NEGO.dStartTime && x.iMsgElements.GetMsgElement(MsgDecodedEnum.R_field)?.DecodedVal == 0);
                     if (SRQ_EN != null)
                     {
                         isNEGOPktFound = true;
@@ -1239,7 +1239,7 @@ namespace WelvoTra
         }
 
 
-        void CalculateTimeinterval_8441_8442(QITestResult itest1, double ExpectedInterval, List<QIMsg> allQimsgs, QIMsg NEGO, QIMsg SRQ_EN, MsgType expectedMsgytype, MeasurementType_TPT measurementType = MeasurementType_TPT.Twindow, List<Measurement> measurementObj = null)
+        void CalculateTimeinterval_8441_8442(QITestResult itest1, double ExpectedInterval, List<QIMsg> allQimsgs, QIMsg NEGO, QIMsg SRQ_EN, MsgType expectedMsgytype, MeasurementType_TPT measurementType = MeasurementType_TPT.tWindow, List<Measurement> measurementObj = null)
         {
             var twindow_Start = allQimsgs.FindLast(x => x.msgType == expectedMsgytype && x.dStopTime < NEGO.dStartTime);
             var twindow_end = allQimsgs.Find(y => y.msgType == expectedMsgytype && y.dStartTime > SRQ_EN.dStopTime);
@@ -1253,7 +1253,7 @@ namespace WelvoTra
                 var interval = (twindow_end.dStartTime - twindow_Start.dStartTime) * 1000;
                 measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(measurementType,
                     twindow_Start.dStartTime, interval, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
-                itest1.UpdateTestDesc($"{(expectedMsgytype == MsgType.Control_Error_Packet ? "tinterval" : "treceived")}: {interval}ms");
+                itest1.UpdateTestDesc($"{(expectedMsgytype == MsgType.Control_Error ? "tinterval" : "treceived")}: {interval}ms");
 
                 if (interval <= ExpectedInterval)
                 {
@@ -1433,7 +1433,7 @@ namespace WelvoTra
             // LastOrDefault is dereferenced directly, so an empty ETPV list throws here before any
             // result is added.
             measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Estimated_Transmit_Power, allEtpv.LastOrDefault().dStartTime,
-                allEtpv.LastOrDefault().EstimatedPowerTxVal * 1000, Measurement_Unit.Watts, Measurement_Unit_Prefix.Milli));
+                allEtpv.LastOrDefault().EstimatedPowerTxVal * 1000, Measurement_Unit.Watt, Measurement_Unit_Prefix.Milli));
 
             if (!isFirstFail)
             {
@@ -1496,11 +1496,11 @@ namespace WelvoTra
                 itest.UpdateTestResult(TestResult.FAIL);
                 if (Pr < Pt)
                 {
-                    itest.UpdateTestDesc($"Logged Estimated Transmitter Power and Estimated Received Power levels satisfied the relation of :\n Pr({Pr}W) < Pt({Pt}W) at {StaticHelpers.FormatTime(currEtpv.dStartTime, Units.Sec)}");
+                    itest.UpdateTestDesc($"Logged Estimated Transmitter Power and Estimated Received Power levels satisfied the relation of :\n Pr({Pr}W) < Pt({Pt}W) at {StaticHelpers.FormatTime(currEtpv.dStartTime, Units.SECONDS)}");
                 }
                 else
                 {
-                    itest.UpdateTestDesc($"Logged Estimated Transmitter Power and Estimated Received Power levels satisfied the relation of :\n Pr({Pr}W) > Pt({Pt}W) + {(delta_Pr) * 1000}mW at {StaticHelpers.FormatTime(currEtpv.dStartTime, Units.Sec)}");
+                    itest.UpdateTestDesc($"Logged Estimated Transmitter Power and Estimated Received Power levels satisfied the relation of :\n Pr({Pr}W) > Pt({Pt}W) + {(delta_Pr) * 1000}mW at {StaticHelpers.FormatTime(currEtpv.dStartTime, Units.SECONDS)}");
                 }
                 ModuleHelperTPT.Map_TestResult_Index_Timing(itest, currEtpv.GlobalPktIndex, currEtpv.dStartTime, item.dStopTime);
                 isFail = true;
@@ -1566,17 +1566,17 @@ namespace WelvoTra
 
         public void VerifyPTphase(QITestResult testobj, QIvalidationhelper QiPktData, QITestResult itest1)
         {
-            var ptPhase = GetMaxPhaseMsgs(QiPktData, Phase_Type.PowerTransfer);
+            var ptPhase = GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase);
             if (ptPhase != null)
             {
 
-                var calphase = GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Calibration, ptPhase.index);
+                var calphase = GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Calibration_Phase, ptPhase.index);
                 if (calphase != null)
                 {
-                    var Negophase = GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, ptPhase.index);
+                    var Negophase = GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ptPhase.index);
                     if (Negophase != null)
                     {
-                        var Confphase = GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Configuration, ptPhase.index);
+                        var Confphase = GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, ptPhase.index);
                         if (Confphase != null)
                         {
                             itest1.UpdateTestResult(TestResult.PASS);
@@ -1637,7 +1637,7 @@ namespace WelvoTra
                 StringBuilder tmeasuredFile = new StringBuilder();
 
                 int cnt = 0;
-                List<iMsg> controllerrList = lsQIMsg.FindAll(y => y.msgType == MsgType.Control_Error_Packet);
+                List<iMsg> controllerrList = lsQIMsg.FindAll(y => y.msgType == MsgType.Control_Error);
                 // Zip with Skip(1) pairs each control error packet with the next one, so N packets
                 // give N-1 intervals; cnt counts pairs, and reqCECount caps how many pairs are
                 // measured.
@@ -1702,15 +1702,15 @@ namespace WelvoTra
                     }
                     if (minTinterval > -1)
                     {
-                        itest2.UpdateTestDesc("Measured Min tinterval is " + StaticHelpers.FormatTime((minTinterval / 1000), Units.Sec) + "  at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.Sec));
+                        itest2.UpdateTestDesc("Measured Min tinterval is " + StaticHelpers.FormatTime((minTinterval / 1000), Units.SECONDS) + "  at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.SECONDS));
                     }
                     if (maxTinterval > -1)
                     {
-                        itest2.UpdateTestDesc("Measured Max tinterval is " + StaticHelpers.FormatTime((maxTinterval / 1000), Units.Sec) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.Sec));
+                        itest2.UpdateTestDesc("Measured Max tinterval is " + StaticHelpers.FormatTime((maxTinterval / 1000), Units.SECONDS) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.SECONDS));
 
                     }
                     UpdateTestResultswithMapping(itest2, controllerrList.First().GlobalPktIndex, controllerrList.First().dStartheaderTime, controllerrList.Last().dStartheaderTime);
-                    measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.CE_Data_Packet_Rate, 0, passPercentage, Measurement_Unit.Number, Measurement_Unit_Prefix.NONE));
+                    measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.CE_Data_Packet_Rate, 0, passPercentage, Measurement_Unit.Number, Measurement_Unit_Prefix.None));
                 }
                 else
                 {
@@ -1736,7 +1736,7 @@ namespace WelvoTra
             for (int i = 0; i < CEPkts.Count - 1; i++)
             {
                 var nextaskPkt = askList.Find(x => x.dStartTime > CEPkts[i].dStopTime);
-                if ((CEPkts[i].msgType == MsgType.Control_Error_Packet) && (nextaskPkt != null))
+                if ((CEPkts[i].msgType == MsgType.Control_Error) && (nextaskPkt != null))
                 {
                     double currCETime = CEPkts[i].dStopTime;
                     double curAltrPkt = nextaskPkt.dStartTime;
@@ -1791,9 +1791,9 @@ namespace WelvoTra
                 itest1.UpdateTestDesc("All Measured time interval satisfies (tdelay + tcontrol) ≥ (tdelay + 24) ms");
                 itest1.UpdateTestDesc($"Measured tdelay is {tdelay.ToString("0.###")}ms");
                 if (minTsilent != 0)
-                    itest1.UpdateTestDesc("Measured Min Time interval is " + StaticHelpers.FormatTime(minTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.Sec));
+                    itest1.UpdateTestDesc("Measured Min Time interval is " + StaticHelpers.FormatTime(minTsilent, Units.SECONDS) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.SECONDS));
                 if (maxTsilent != 0)
-                    itest1.UpdateTestDesc("Measured Max Time interval is " + StaticHelpers.FormatTime(maxTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.Sec));
+                    itest1.UpdateTestDesc("Measured Max Time interval is " + StaticHelpers.FormatTime(maxTsilent, Units.SECONDS) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.SECONDS));
                 UpdateTestResultswithMapping(itest1, minPair?.FirstOrDefault()?.GlobalPktIndex ?? 0, minPair?.FirstOrDefault()?.dStopTime ?? 0, maxPair?.LastOrDefault()?.dStartTime ?? 0);
             }
 
@@ -1852,14 +1852,14 @@ namespace WelvoTra
                         // Once cond1 has failed, every later packet goes to the cond2 branch
                         // regardless of the preceding packet type, and the loop breaks on the
                         // first failure of either condition.
-                        if (currAskpkt.msgType == MsgType.Control_Error_Packet && cond1.TestResult != TestResult.FAIL)
+                        if (currAskpkt.msgType == MsgType.Control_Error && cond1.TestResult != TestResult.FAIL)
                         {
                             if (deltaTime_MS >= mianTestCondition)
                                 cond1.UpdateTestResult(TestResult.PASS);
                             else
                             {
                                 cond1.UpdateTestResult(TestResult.FAIL);
-                                UpdateTestResultswithMapping(cond1, rp8Pkt[i]?.GlobalPktIndex ?? 0, currAskpkt?.dStopTime ?? 0, rp8Pkt[i]?.dStartheaderTime ?? 0, $"The directly preceding data packet is a CE data packet and tmeasured({StaticHelpers.FormatTime(deltaTime, Units.Sec)}) < (tdelay + twindow + toffset + 24){mianTestCondition} ms");
+                                UpdateTestResultswithMapping(cond1, rp8Pkt[i]?.GlobalPktIndex ?? 0, currAskpkt?.dStopTime ?? 0, rp8Pkt[i]?.dStartheaderTime ?? 0, $"The directly preceding data packet is a CE data packet and tmeasured({StaticHelpers.FormatTime(deltaTime, Units.SECONDS)}) < (tdelay + twindow + toffset + 24){mianTestCondition} ms");
                                 break;
                             }
 
@@ -1872,15 +1872,15 @@ namespace WelvoTra
                             else
                             {
                                 cond2.UpdateTestResult(TestResult.FAIL);
-                                UpdateTestResultswithMapping(cond2, rp8Pkt[i]?.GlobalPktIndex ?? 0, currAskpkt?.dStopTime ?? 0, rp8Pkt[i]?.dStartheaderTime ?? 0, $"The directly preceding data packet is not a CE data packet and tmeasured({StaticHelpers.FormatTime(deltaTime, Units.Sec)}) < (twindow + toffset + 6{dataPacketcheck}ms");
+                                UpdateTestResultswithMapping(cond2, rp8Pkt[i]?.GlobalPktIndex ?? 0, currAskpkt?.dStopTime ?? 0, rp8Pkt[i]?.dStartheaderTime ?? 0, $"The directly preceding data packet is not a CE data packet and tmeasured({StaticHelpers.FormatTime(deltaTime, Units.SECONDS)}) < (twindow + toffset + 6{dataPacketcheck}ms");
                                 break;
                             }
                         }
 
 
                     }
-                    measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.TMeasured_Min, minPair?.FirstOrDefault()?.dStopTime ?? 0, minTsilent * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
-                    measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.TMeasured_Max, maxPair?.FirstOrDefault()?.dStopTime ?? 0, maxTsilent * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
+                    measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tMeasured_Min, minPair?.FirstOrDefault()?.dStopTime ?? 0, minTsilent * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
+                    measurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tMeasured_Max, maxPair?.FirstOrDefault()?.dStopTime ?? 0, maxTsilent * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
 
                     if (cond1.TestResult == TestResult.PASS)
                     {
@@ -1892,9 +1892,9 @@ namespace WelvoTra
 
 
                     if (minTsilent != 0)
-                        maxMinMapping.UpdateTestDesc("Measured Min tmeasured is " + StaticHelpers.FormatTime(minTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.Sec));
+                        maxMinMapping.UpdateTestDesc("Measured Min tmeasured is " + StaticHelpers.FormatTime(minTsilent, Units.SECONDS) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.SECONDS));
                     if (maxTsilent != 0)
-                        maxMinMapping.UpdateTestDesc("Measured Max tmeasured is " + StaticHelpers.FormatTime(maxTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.Sec));
+                        maxMinMapping.UpdateTestDesc("Measured Max tmeasured is " + StaticHelpers.FormatTime(maxTsilent, Units.SECONDS) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.SECONDS));
                     ModuleHelperTPT.Map_TestResult_Index_Timing(maxMinMapping, minRp8Packets.First().GlobalPktIndex, minRp8Packets.First().dStartTime, minRp8Packets.Last().dStopTime);
                     updatetMeasuredresult(cond1, cond2, maxMinMapping);
 
@@ -1920,26 +1920,26 @@ namespace WelvoTra
         public void Treceived_MinMax(QITestResult testobj, List<double> TreceivedIntervallst, double PassPercent, List<QIMsg> minPair, List<QIMsg> maxPair)
         {
             testobj.UpdateTestDesc($"Pass percentage: {PassPercent}% \n" +
-                "Measured Min treceived: " + StaticHelpers.FormatTime(TreceivedIntervallst.Min(), Units.Sec) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.Sec) +
-                " \nMeasured Max treceived: " + StaticHelpers.FormatTime(TreceivedIntervallst.Max(), Units.Sec) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.Sec));
+                "Measured Min treceived: " + StaticHelpers.FormatTime(TreceivedIntervallst.Min(), Units.SECONDS) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.SECONDS) +
+                " \nMeasured Max treceived: " + StaticHelpers.FormatTime(TreceivedIntervallst.Max(), Units.SECONDS) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.SECONDS));
 
         }
         public void Tsilent_MinMax(QITestResult itest, double minTsilent, double maxTsilent, List<QIMsg> minPair, List<QIMsg> maxPair)
         {
             if (minTsilent != 0)
             {
-                itest.UpdateTestDesc("Measured Min tsilent is " + StaticHelpers.FormatTime(minTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.Sec));
+                itest.UpdateTestDesc("Measured Min tsilent is " + StaticHelpers.FormatTime(minTsilent, Units.SECONDS) + " at " + StaticHelpers.FormatTime(minPair.First().dStartTime, Units.SECONDS));
             }
             if (maxTsilent != 0)
             {
-                itest.UpdateTestDesc("Measured Max tsilent is " + StaticHelpers.FormatTime(maxTsilent, Units.Sec) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.Sec));
+                itest.UpdateTestDesc("Measured Max tsilent is " + StaticHelpers.FormatTime(maxTsilent, Units.SECONDS) + " at " + StaticHelpers.FormatTime(maxPair.First().dStartTime, Units.SECONDS));
             }
         }
 
 
         public MsgType GetNullPkt()
         {
-            return MsgType.Null;
+            return MsgType.Power_Transmitter_Data_Not_Available;
         }
 
     }

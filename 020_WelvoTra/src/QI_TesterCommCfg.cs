@@ -281,7 +281,7 @@ namespace WelvoTra
                 {
                     if (CommonHelper.ForceStoptestCase || CommonHelper.IsSkip_testCase)
                         break;
-                    bStatus = GetupdatedAssertionmsgs(iPrevIndex).Exists(x => x.testStatus == TestStatus.TestEnded);
+                    bStatus = GetupdatedAssertionmsgs(iPrevIndex).Exists(x => x.testStatus == TestStatus.Test_End);
                     if (bStatus && DateTime.Now >= initEnd)
                     {
                         UpdatetestCurrentStep("Test: " + QIHelper.CurrentTestID + ": Ended");
@@ -312,7 +312,7 @@ namespace WelvoTra
         /// <summary>Writes the step only when it is real and changed.</summary>
         public void UpdatetestCurrentStep(string strstep)
         {
-            if (strstep != "" && strstep != MsgType.None.ToString() && StatusWindow.TestCurrentstep != strstep)
+            if (strstep != "" && strstep != MsgType.NONE.ToString() && StatusWindow.TestCurrentstep != strstep)
                 StatusWindow.TestCurrentstep = strstep;
         }
 

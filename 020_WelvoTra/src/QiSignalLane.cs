@@ -26,7 +26,7 @@ namespace WelvoTra
         public QISignalLane(string pktInfo = "")
         {
             m_ProCalculateRefTypeAuto = true;
-            m_PropSlectedReferenceType = RefType.absolute;
+            m_PropSlectedReferenceType = RefType.ABSOLUTE;
             m_PropSelectedRefVoltage = 0.5;
             m_PropSelectedRefHysterisys = 0.1;
 
@@ -145,7 +145,7 @@ namespace WelvoTra
                     {
                         double EdgeGap = highLowLocalMax_MinSample[i].EdgeValue - highLowLocalMax_MinSample[i - 2].EdgeValue;
                         double Uiinterval = 1 / (EdgeGap * samplesecond);
-                        string TimeInterval = StaticHelpers.FormatNumber(Uiinterval, Units.nano);
+                        string TimeInterval = StaticHelpers.FormatNumber(Uiinterval, Units.NANO);
                         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, TimeInterval);
                     }
                 }
@@ -436,7 +436,7 @@ namespace WelvoTra
             }
             else
             {
-                if (m_PropSlectedReferenceType == RefType.absolute)
+                if (m_PropSlectedReferenceType == RefType.ABSOLUTE)
                 {
 
                     edgeReference = new Edge(m_PropSelectedRefVoltage, m_PropSelectedRefHysterisys, EdgeType.any);
@@ -471,7 +471,7 @@ namespace WelvoTra
             }
             else
             {
-                if (m_PropSlectedReferenceType == RefType.absolute)
+                if (m_PropSlectedReferenceType == RefType.ABSOLUTE)
                 {
 
                     edgeReference = new Edge(m_PropSelectedRefVoltage, m_PropSelectedRefHysterisys, EdgeType.any);

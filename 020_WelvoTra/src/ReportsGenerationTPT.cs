@@ -52,7 +52,7 @@ namespace WelvoTra
             {
                 // The whole run happens only while the Ethernet link reports Disconnected.
                 // Otherwise an empty message is returned after the final reset.
-                if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.Disconnected)
+                if (FWAppObj.FWHost.EthernetConnectionStatus == EthernetConnectionState.DISCONNECTED)
                 {
                     // Older signal files are cleared first so the readback after processing holds
                     // only this run's data. If deletion fails, nothing is sent.

@@ -97,11 +97,11 @@ namespace WelvoTra
                 // Subtest id 4 is passed as a literal here, whereas the EXT_SS variant passes its
                 // ComplianceSubtestEnum value.
                 ObjComm.startTestCase_MPP(4, MPP_Helper.subTestId,
-                                            MPP_TestCase_Phase_TPT.MPP_Power_Transfer);
+                                            MPP_TestCase_Phase_TPT.power_transfer_phase);
                 ObjComm.waitforvalidMsgs((int)MsgType.MAC_REG_ACTIVE_LOAD_CHARACTERIZATION_PROCE1, Max_PRx_Response_Time, ObjComm.iFWmsupdateCount);
                 // Only one helper is ever added per run, which is why ValidateTest reads index 0
                 // alone.
-                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, PRxType));
+                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, PRxType));
 
                 ObjComm.Stop_Service(testCase.TestId);
                 return retValue;

@@ -88,9 +88,9 @@ namespace WelvoTra
                 int Max_PRx_Response_Time = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
 
                 ObjComm.startTestCase_MPP((int)ComplianceSubtestEnum.MPPHE_1_12_2_5_FOD_RESPONSE_VALID_EXT_SS, MPP_Helper.subTestId,
-                                            MPP_TestCase_Phase_TPT.MPP_Power_Transfer);
+                                            MPP_TestCase_Phase_TPT.power_transfer_phase);
                 ObjComm.waitforvalidMsgs((int)MsgType.MAC_REG_ACTIVE_LOAD_CHARACTERIZATION_PROCE1, Max_PRx_Response_Time, ObjComm.iFWmsupdateCount);
-                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, PRxType));
+                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, PRxType));
 
                 ObjComm.Stop_Service(testCase.TestId);
 
@@ -243,7 +243,7 @@ namespace WelvoTra
             private bool CheckforCloakPkt(QIvalidationhelper QiPktData, QiDataResultsModel.QITestResult clockPktRec, int StInd, int SpInd)
             {
                 bool bCloakmode = false;
-                QIMsg qIMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SRQ,
+                QIMsg qIMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Specific_Request,
                                                             MsgDecodedEnum.ALERT_MFR_NOT_SPECIFIC, 0,
                                                 out QIMsgElement qIMsgElement, StInd,
                                                 SpInd, true, MsgCategory.EXTERNAL_CONDITION);

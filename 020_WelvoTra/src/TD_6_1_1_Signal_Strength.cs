@@ -73,7 +73,7 @@ namespace WelvoTra
                                 // Every run appends one helper, and ValidateTest reads index 1.
                                 // The order in which helpers are added therefore decides which
                                 // capture gets scored.
-                                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
 
                                
                             }

@@ -74,7 +74,7 @@ namespace WelvoTra
             // In Standby the lists are rebuilt from the full test catalogue for the decoded mode,
             // and the totals are recomputed. Otherwise the lists are sliced from the currently
             // loaded run list, and the totals keep their previous values.
-            if (FWAppObj.FWHost.HostState == HostState.Standby)
+            if (FWAppObj.FWHost.HostState == HostState.READY)
             {
                 switch (certFilter)
                 {
@@ -148,20 +148,20 @@ namespace WelvoTra
                 {
                     // One MOI key can pass several certification checks, so the same test list
                     // object may be added to more than one dictionary.
-                    if (StaticHelpers.VerifyMPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.C3BppPlus) ||
-                        StaticHelpers.VerifyMPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.C3EppPlus) ||
-                        StaticHelpers.VerifyMPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.C3EppPlus5) ||
-                        StaticHelpers.VerifyMPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.C3Mpp))
+                    if (StaticHelpers.VerifyMPPCertification(DutProfile.NONE, item.Key, DutProfile.NONE, QIAppMode.C3BppPlus) ||
+                        StaticHelpers.VerifyMPPCertification(DutProfile.NONE, item.Key, DutProfile.NONE, QIAppMode.C3EppPlus) ||
+                        StaticHelpers.VerifyMPPCertification(DutProfile.NONE, item.Key, DutProfile.NONE, QIAppMode.C3EppPlus5) ||
+                        StaticHelpers.VerifyMPPCertification(DutProfile.NONE, item.Key, DutProfile.NONE, QIAppMode.C3Mpp))
                         c3TestListMPP.Add(item.Key, item.Value);
-                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_1_3_3))
+                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.NONE, item.Key, DutProfile.NONE, QIAppMode.V_1_3_3))
                         TestListV133.Add(item.Key, item.Value);
-                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_2_0_1))
+                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.NONE, item.Key, DutProfile.NONE, QIAppMode.V_2_0_1))
                         TestListV20.Add(item.Key, item.Value);
-                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_2_1))
+                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.NONE, item.Key, DutProfile.NONE, QIAppMode.V_2_1))
                         TestListV21.Add(item.Key, item.Value);
-                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_2_2))
+                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.NONE, item.Key, DutProfile.NONE, QIAppMode.V_2_2))
                         TestListV22.Add(item.Key, item.Value);
-                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, item.Key, DutProfile.None, QIAppMode.V_2_3_0))
+                    if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.NONE, item.Key, DutProfile.NONE, QIAppMode.V_2_3_0))
                         TestListV230.Add(item.Key, item.Value);
                 }
 
@@ -339,7 +339,7 @@ namespace WelvoTra
             // MPP-family or the BPP/EPP version list is offered.
             if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
-                var compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
+                var compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.TC_MOI_Certification);
                 if (StaticHelpers.VerifyMPPCertification(_certFilter: compliancefilter))
                 {
                     appModeList.Add(EnumHelper.GetEnumDescription(QIAppMode.C3BppPlus));
@@ -422,7 +422,7 @@ namespace WelvoTra
             // before the coil-mismatch popup is raised. The host is marked running from this
             // point.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
-            FWAppObj.FWHost.HostState = HostState.TestCaseRunning;
+            FWAppObj.FWHost.HostState = HostState.BUSY;
             StatusWindow.Clearresults();
             CommonHelper.AllMoiTestList = new Dictionary<QIAppMode, List<TestCaseDetails>>();
             CommonHelper.TestResultSummary.AddTestResultsCount(0, 0, 0, 0, 0);
@@ -451,7 +451,7 @@ namespace WelvoTra
             testerAPI.ObjTesterAPI.ObjCommonAPILib.OptimunmCoilPosistion(false, 0, 0);
             ModuleHelperTPT.m_controllerHelper.m_c3EngineTPT.objtesterComm.Stop_Service("GetCoilOptimumPosition", null, false);
             testerAPI.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false);
-            FWAppObj.FWHost.HostState = HostState.Standby;
+            FWAppObj.FWHost.HostState = HostState.READY;
 
 
 
@@ -468,8 +468,8 @@ namespace WelvoTra
             // Only a host in Standby starts a run. In any other state the call does nothing.
             switch (FWAppObj.FWHost.HostState)
             {
-                case HostState.Standby:
-                    string focPower = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.DUTVersion);
+                case HostState.READY:
+                    string focPower = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_FirmwareVersion);
                     // Only the part before the first dot is compared. For example, "5.2.1" gives
                     // "5". Split always yields at least one element, so the length check never
                     // fails, even for an empty string.
@@ -482,27 +482,27 @@ namespace WelvoTra
                             // 5, and the BPP/EPP families require 6. On a mismatch the host state
                             // goes to running for three seconds and back to standby before the
                             // message, and the run is not started.
-                            if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIAppmodeTPT, DutProfile.None, QIAppMode.NONE))
+                            if (StaticHelpers.VerifyMPPCertification(QIHelper._dutProfileTPT, QIAppmodeTPT, DutProfile.NONE, QIAppMode.NONE))
                             {
                                 if (splitVersion[0] != "5")
                                 {
-                                    FWAppObj.FWHost.HostState = HostState.TestCaseRunning;
+                                    FWAppObj.FWHost.HostState = HostState.BUSY;
                                     // This sleep blocks the calling thread for three seconds while
                                     // the host reports TestCaseRunning.
                                     System.Threading.Thread.Sleep(3000);
-                                    FWAppObj.FWHost.HostState = HostState.Standby;
+                                    FWAppObj.FWHost.HostState = HostState.READY;
                                     FWAppObj.FWHost.ShowMessage("SW stopped test execution, since it detected wrong FW version", FWAppObj.FWHost.AppDisplayName);
 
                                     return;
                                 }
                             }
-                            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIAppmodeTPT, DutProfile.None, QIAppMode.NONE))
+                            else if (StaticHelpers.VerifyBPPEPPCertification(QIHelper._dutProfileTPT, QIAppmodeTPT, DutProfile.NONE, QIAppMode.NONE))
                             {
                                 if (splitVersion[0] != "6")
                                 {
-                                    FWAppObj.FWHost.HostState = HostState.TestCaseRunning;
+                                    FWAppObj.FWHost.HostState = HostState.BUSY;
                                     System.Threading.Thread.Sleep(3000);
-                                    FWAppObj.FWHost.HostState = HostState.Standby;
+                                    FWAppObj.FWHost.HostState = HostState.READY;
                                     FWAppObj.FWHost.ShowMessage("SW stopped test execution, since it detected wrong FW version", FWAppObj.FWHost.AppDisplayName);
 
                                     return;
@@ -510,7 +510,7 @@ namespace WelvoTra
                             }
                         }
                     }
-                  FWAppObj.FWHost.TestExecutionState = HostState.TestCaseRunning;
+                  FWAppObj.FWHost.TestExecutionState = HostState.BUSY;
                     CommonHelper.RepeatCount = RerunCount;
                     
                     if (isTestConfigRun)
@@ -523,7 +523,7 @@ namespace WelvoTra
                     // and the engine is started with no tests.
                     CommonHelper.AllMoiTestList.Clear();
                     CommonHelper.AllAvailableTestList.Clear();
-                    CommonHelper.GRLplot.ResetPlot(new List<MeasurementChannels> { MeasurementChannels.VRECT, MeasurementChannels.IRECT });
+                    CommonHelper.GRLplot.ResetPlot(new List<MeasurementChannels> { MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current });
                     FWAppObj.FWHost.PropertyBag.SavePropertyFile();
                     var retTestList = new Dictionary<QIAppMode, List<TestCaseDetails>>();
                     List<QIAppMode> automationPropert = new List<QIAppMode> { QIAppMode.C3BppPlus, QIAppMode.C3EppPlus, QIAppMode.C3EppPlus5, QIAppMode.C3Mpp, QIAppMode.V_1_3_3, QIAppMode.V_2_0_1, QIAppMode.V_2_1, QIAppMode.V_2_2,QIAppMode.V_2_3_0 };
@@ -581,7 +581,7 @@ namespace WelvoTra
                 DecodeHelper.DecodedAppmode = selCertification;
                 QIAppmodeTPT = selCertification;
 
-                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CertificationFilter, selCertification);
+                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.TC_MOI_Certification, selCertification);
             
         }
         public void PutQIConfiguration(QIConfiguration Qiconfig)
@@ -610,9 +610,9 @@ namespace WelvoTra
             ModuleHelperTPT.btnClickHelper.GetCoilOptimumPosition = false;
             ModuleHelperTPT.btnClickHelper.StartCapture = false;
             ModuleHelperTPT.btnClickHelper.LoadRamp = false;
-            FWAppObj.FWHost.HostState = HostState.Standby;
+            FWAppObj.FWHost.HostState = HostState.READY;
             CommonHelper.DefaultValuesforPoPUp();
-            FWAppObj.FWHost.TestExecutionState = HostState.Standby;
+            FWAppObj.FWHost.TestExecutionState = HostState.READY;
 
         }
         public QIConfiguration GetQIConfiguration()
@@ -631,11 +631,11 @@ namespace WelvoTra
             var compliancefilter = QIAppMode.NONE;
             if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
-                compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
+                compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.TC_MOI_Certification);
             }
             else if (FWAppObj.FWHost.AppMode == AppModule.EvaluationBoard)
             {
-                compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
+                compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.TC_MOI_Certification);
             }
             var returnvalue1 = EnumHelper.GetEnumDescription(compliancefilter);
             // Trim returns a new string whose result is discarded, so any surrounding whitespace
@@ -652,16 +652,16 @@ namespace WelvoTra
             var compliancefilter = QIAppMode.NONE;
             if (FWAppObj.FWHost.AppMode == AppModule.C3_TPT)
             {
-                compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
+                compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.TC_MOI_Certification);
 
                 // In C3Qi, a non-MPP filter is shown as V_21, and edit mode overrides either
                 // choice with C3BppPlus. The edit-mode check runs last, so it wins.
-                if (!StaticHelpers.VerifyMPPCertification(DutProfile.None, compliancefilter, DutProfile.None, QIAppMode.NONE)) compliancefilter = QIAppMode.V_2_1;
+                if (!StaticHelpers.VerifyMPPCertification(DutProfile.NONE, compliancefilter, DutProfile.NONE, QIAppMode.NONE)) compliancefilter = QIAppMode.V_2_1;
                 if (FWAppObj.FWHost?.PropertyBag.GetPropertyValue(PropertyItem.EnableMCEditMode)) compliancefilter = QIAppMode.C3BppPlus;
             }
             else if (FWAppObj.FWHost.AppMode == AppModule.EvaluationBoard)
             {
-                compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
+                compliancefilter = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.TC_MOI_Certification);
 
                 // In evaluation-board mode, edit mode forces V_21 regardless of the stored filter.
                 if (FWAppObj.FWHost?.PropertyBag.GetPropertyValue(PropertyItem.EnableMCEditMode)) compliancefilter = QIAppMode.V_2_1;
@@ -761,10 +761,10 @@ namespace WelvoTra
     
         public void Stopreadingcapabilities()
         {
-            if (FWAppObj.FWHost.HostState == HostState.TestCaseRunning)
+            if (FWAppObj.FWHost.HostState == HostState.BUSY)
             {
                 ModuleHelperTPT.m_controllerHelper.m_c3EngineTPT.objtesterComm.Stop_Service("ReadCapabilities", null, false);
-                FWAppObj.FWHost.HostState = HostState.Standby;
+                FWAppObj.FWHost.HostState = HostState.READY;
             }
             
         }
@@ -846,19 +846,19 @@ namespace WelvoTra
         private bool ShouldMoiBeAdded(QIAppMode moiName)
         {
            
-            var appMode = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CertificationFilter);
+            var appMode = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.TC_MOI_Certification);
             if (FWAppObj.FWHost?.PropertyBag.GetPropertyValue(PropertyItem.EnableMCEditMode))
             {                
                     appMode = QIAppMode.BPP;
             }
             if (StaticHelpers.VerifyMPPCertification(_certFilter: appMode))
             {
-                if (StaticHelpers.VerifyMPPCertification(DutProfile.None, moiName, DutProfile.None, QIAppMode.NONE))
+                if (StaticHelpers.VerifyMPPCertification(DutProfile.NONE, moiName, DutProfile.NONE, QIAppMode.NONE))
                     return true;
             }
             else if (StaticHelpers.VerifyBPPEPPCertification(_certFilter: appMode))
             {
-                if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.None, moiName, DutProfile.None, QIAppMode.NONE))
+                if (StaticHelpers.VerifyBPPEPPCertification(DutProfile.NONE, moiName, DutProfile.NONE, QIAppMode.NONE))
                     return true;
                 else
                 {
@@ -891,7 +891,7 @@ namespace WelvoTra
             // decoded mode is then stored as the certification filter and the TPT app mode.
             AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.DigitalPing_Cert, out DecodeHelper.DecodedAppmode);
             AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.PowerProfile, out QIHelper._dutProfileTPT);
-            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CertificationFilter, DecodeHelper.DecodedAppmode);
+            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.TC_MOI_Certification, DecodeHelper.DecodedAppmode);
             QIAppmodeTPT = DecodeHelper.DecodedAppmode;
 
         }

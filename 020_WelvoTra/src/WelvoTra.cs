@@ -55,7 +55,7 @@ namespace WelvoTra
         public List<QIMsg> qIMsgs = null;
         public List<AssersionMsg> FWassersionMsgs = null;
         public List<QIPhaseControl> QIPhaseControl = null;
-        public ComplianceSubtestEnum CompSubtestEnum = ComplianceSubtestEnum.None;
+        public ComplianceSubtestEnum CompSubtestEnum = ComplianceSubtestEnum.NONE;
         public TestCaseValidationParams tcParams = null;
         public Dictionary<OperatingFrequency, List<QIPhaseControl>> qiPhaseListByFreq = null;
         public QIvalidationhelper(List<iMsg> qimessages, ComplianceSubtestEnum Subtstenum, CoilType coil = CoilType.NONE)

@@ -204,7 +204,7 @@ namespace QiDataResultsModel
                 // The display name must match a compliance test ID attribute; the short name of
                 // that test names the output file, so two calls for the same test overwrite one
                 // file.
-                ComplianceTestEnum details1 = EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>(Testinfo.DisplayName.ToString(), TestCaseAttributes.TestCaseID);
+                ComplianceTestEnum details1 = EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>(Testinfo.DisplayName.ToString(), TestCaseAttributes.TESTCASE_ID);
                 string TestName = EnumHelper.GetTestCaseShortNameFromEnum(details1);
                 // For example, a test whose short name is "PING" is written to "PING_Results.json"
                 // in the given folder.

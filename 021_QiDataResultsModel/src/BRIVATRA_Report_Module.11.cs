@@ -241,7 +241,7 @@ namespace QiDataResultsModel
                     obj.testBkpAppModeString = EnumHelper.GetEnumDescription(ElteNor.QIHelper.QIAppmodeTPT);
 
                     obj.testBkpDutCap = ElteNor.QIHelper.objgetCap;
-                    if (StaticHelpers.VerifyMPPCertification(AppFrameWork.DutProfile.MPPTx, obj.testBkpAppMode, AppFrameWork.DutProfile.MPPTx, AppFrameWork.QIAppMode.NONE, AppFrameWork.CoilType.MPPTX_A2Probe, AppFrameWork.CoilType.MPPTX_A2Probe, AppFrameWork.MagneticCoverType.NONE))
+                    if (StaticHelpers.VerifyMPPCertification(AppFrameWork.DutProfile.MPPTx, obj.testBkpAppMode, AppFrameWork.DutProfile.MPPTx, AppFrameWork.QIAppMode.NONE, AppFrameWork.CoilType.MPPTX_A2Probe, AppFrameWork.CoilType.MPPTX_A2Probe, AppFrameWork.MagneticCoverType.None))
                     {
                         obj.Coils = CommonHelper.PositionFilter;
                     }

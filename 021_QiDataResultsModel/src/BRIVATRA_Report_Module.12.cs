@@ -324,10 +324,10 @@ namespace QiDataResultsModel
                 report.Add_ParameterValuePair("FIRMWARE VERSION", System.Text.RegularExpressions.Regex.Replace(WelriNo.EthernetEngine.FwVersion, "[A-Za-z]", ""), Colors.Black);
                 // The "#.0" format always keeps one decimal place. For example, 3 prints as
                 // "E-3.0", and 0.5 prints as "E-.5" because there is no leading zero.
-                report.Add_ParameterValuePair("HARDWARE VERSION", "E-" + FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.ChipVersion).ToString("#.0"), Colors.Black);
-                report.Add_ParameterValuePair("SERIAL NUMBER", FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.DeviceId), Colors.Black);
-                string calibrationDate = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CalibrationDate);
-                string calibrationExpiryDate = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CalibrationExpiryDate);
+                report.Add_ParameterValuePair("HARDWARE VERSION", "E-" + FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.ELoadandPPSVersion).ToString("#.0"), Colors.Black);
+                report.Add_ParameterValuePair("SERIAL NUMBER", FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_SerialNumber), Colors.Black);
+                string calibrationDate = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.C3_CalibrationData);
+                string calibrationExpiryDate = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.C3_CalibrationDueData);
                 // Both calibration dates are passed through an en-US culture before being
                 // converted to the RFC form.
                 report.Add_ParameterValuePair("CALIBRATION DATE", StaticHelpers.GetRFCfrom_TolongDatatype(calibrationDate.ToString(new CultureInfo("en-US"))), Colors.Black);
@@ -444,7 +444,7 @@ namespace QiDataResultsModel
                     var testName = passedTest.DisplayName;
                     // Beta tests get a " (Beta)" suffix on the title only; the result text and
                     // image lookup are unchanged.
-                    if (passedTest.TestResultObject.Testnotification == TestNotification.Beta)
+                    if (passedTest.TestResultObject.Testnotification == TestNotification.BetaVersion)
                         testName = passedTest.DisplayName + " (Beta)";
 
                     // The colour is an ARGB hex string with full alpha. Each result type uses its
@@ -473,7 +473,7 @@ namespace QiDataResultsModel
                 foreach (var failedTest in failTestCaseDetailsList)
                 {
                     var testName = failedTest.DisplayName;
-                    if (failedTest.TestResultObject.Testnotification == TestNotification.Beta)
+                    if (failedTest.TestResultObject.Testnotification == TestNotification.BetaVersion)
                         testName = failedTest.DisplayName + " (Beta)";
 
                     report.Add_SingleLineTable(testName, MigraDocCore.DocumentObjectModel.Color.Parse("0xfff44336"), "Failed", 11, false);
@@ -495,7 +495,7 @@ namespace QiDataResultsModel
                 foreach (var incTest in incTestCaseDetailsList)
                 {
                     var testName = incTest.DisplayName;
-                    if (incTest.TestResultObject.Testnotification == TestNotification.Beta)
+                    if (incTest.TestResultObject.Testnotification == TestNotification.BetaVersion)
                         testName = incTest.DisplayName + " (Beta)";
 
                     report.Add_SingleLineTable(testName, MigraDocCore.DocumentObjectModel.Color.Parse("0xfff16a0f"), "Inconclusive", 11, false);
@@ -522,7 +522,7 @@ namespace QiDataResultsModel
                     // not-run test is written out.
                     if (!testCaseDetailsList.Any(tc => tc.TestCaseEnum == notRunTest.TestCaseEnum)) continue;
                     var testName = notRunTest.DisplayName;
-                    if (notRunTest.TestResultObject.Testnotification == TestNotification.Beta)
+                    if (notRunTest.TestResultObject.Testnotification == TestNotification.BetaVersion)
                         testName = notRunTest.DisplayName + " (Beta)";
 
                     report.Add_SingleLineTable(testName, MigraDocCore.DocumentObjectModel.Color.Parse("0xffffc107"), "Not Run", 11, false);

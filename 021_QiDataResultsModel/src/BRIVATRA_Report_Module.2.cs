@@ -107,7 +107,7 @@ namespace QiDataResultsModel
                 PropertyBag bag = HostRef.PropertyBag;
                 StrManufactureTxt = bag.GetPropertyValue(PropertyItem.DUTmanufacturer);
                 StrModalNoTxt = bag.GetPropertyValue(PropertyItem.DUTmodel);
-                StrSerialNoTxt = bag.GetPropertyValue(PropertyItem.DUTserialNumber);
+                StrSerialNoTxt = bag.GetPropertyValue(PropertyItem.DUT_SerialNumber);
                 StrRemarksTxt = bag.GetPropertyValue(PropertyItem.DUTRemarks);
                 StrTestEngTxt = bag.GetPropertyValue(PropertyItem.TesterName);
                 StrTestLabTxt = bag.GetPropertyValue(PropertyItem.TestLabName);

@@ -481,7 +481,7 @@ namespace QiDataResultsModel
                         // The Beta tag is added after this, so it affects only the ID column and
                         // not the name.
                         string strDisplayName = objTestCase.DisplayName.Replace(tcId, "").Trim();
-                        if (objTestCase.TestResultObject.Testnotification == TestNotification.Beta)
+                        if (objTestCase.TestResultObject.Testnotification == TestNotification.BetaVersion)
                         {
                             tcId = tcId + "(Beta)";
                         }

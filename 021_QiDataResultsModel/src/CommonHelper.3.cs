@@ -216,7 +216,7 @@ namespace QiDataResultsModel
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(ex));
             }
             finally
             {
@@ -250,7 +250,7 @@ namespace QiDataResultsModel
             catch (Exception ex)
             {
                 ErrorCaught = true;
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(ex));
             }
             finally
             {
@@ -280,7 +280,7 @@ namespace QiDataResultsModel
             catch (Exception ex)
             {
                 ErrorCaught = true;
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(ex));
             }
             finally
             {
@@ -306,7 +306,7 @@ namespace QiDataResultsModel
             catch (Exception ex)
             {
                 ErrorCaught = true;
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(ex));
             }
             finally
             {
@@ -330,7 +330,7 @@ namespace QiDataResultsModel
             catch (Exception ex)
             {
                 ErrorCaught = true;
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(ex));
             }
             finally
             {
@@ -362,7 +362,7 @@ namespace QiDataResultsModel
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(ex));
                 ErrorCaught = true;
             }
             finally
@@ -397,7 +397,7 @@ namespace QiDataResultsModel
             catch (Exception ex)
             {
                 ErrorCaught = true;
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(ex));
             }
             finally
             {
@@ -691,7 +691,7 @@ namespace QiDataResultsModel
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "loadGProj()", ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "loadGProj()", ex);
                 resultdescription = "Failed to Upload.";
 
             }
@@ -738,7 +738,7 @@ namespace QiDataResultsModel
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "PutGProjFinalReport()", ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "PutGProjFinalReport()", ex);
                 resultAndDescription.description = "Failed to Export";
             }
             return resultAndDescription;

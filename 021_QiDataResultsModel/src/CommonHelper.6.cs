@@ -48,7 +48,7 @@ namespace QiDataResultsModel
                 {
                     List<string> testCasesForDialog = new();
                     foreach (var testObj in filteredRemovedTestNames)
-                        testCasesForDialog.Add(DataBaseInfo.DBHelper.GetDBInfoFromEnum(testObj, TestCaseAttributes.Name));
+                        testCasesForDialog.Add(DataBaseInfo.DBHelper.GetDBInfoFromEnum(testObj, TestCaseAttributes.TEST_NAME));
                     string message = $"The following test cases will be removed due to changes in the ESDF configuration:\n{string.Join("\n", testCasesForDialog)}\nDo you want to continue?";
                     dialogResponse = FWAppObj.FWHost.ShowMessage(message, "Confirm Removal", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                     // Set whether the user picks Yes or No. It only records that the dialog was
@@ -189,7 +189,7 @@ namespace QiDataResultsModel
                 // Protocol_MajorVersion.
                 if (FWAppObj.FWHost.IdentificatioPacketVersion >= 2.3)
                 {
-                    output = MsgDecodedEnum.MajorVersion;
+                    output = MsgDecodedEnum.Major_Version;
                 }
                 else
                 {
@@ -240,7 +240,7 @@ namespace QiDataResultsModel
             }
 
             // === Special cases with ParamValue overrides ===
-            if (msgTypeKey == MsgType.GetRequest)
+            if (msgTypeKey == MsgType.Get_Request)
             {
                 var paramElem = msg.iMsgElements.GetMsgElement(MsgDecodedEnum.GetRequestParameter);
                 if (paramElem is not null && Enum.IsDefined(typeof(GetRequestParam), paramElem.ParamValue))
@@ -249,7 +249,7 @@ namespace QiDataResultsModel
                     return EnumHelper.GetPacketShortForm(param);
                 }
             }
-            else if (msgTypeKey == MsgType.SRQ)
+            else if (msgTypeKey == MsgType.Specific_Request)
             {
                 var srqElem = msg.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Parameter);
              
@@ -282,7 +282,7 @@ namespace QiDataResultsModel
                     return EnumHelper.GetPacketShortForm(dataResponseType);
                 }
             }
-            else if (msgTypeKey == MsgType.FOD)
+            else if (msgTypeKey == MsgType.FOD_Status)
             {
                 // FOD reads its parameter from the DataResponseType element rather than a
                 // FOD-specific one.
@@ -293,7 +293,7 @@ namespace QiDataResultsModel
                     return EnumHelper.GetPacketShortForm(fod);
                 }
             }
-            else if (msgTypeKey == MsgType.Mode_SelectStatus)
+            else if (msgTypeKey == MsgType.Mode_Select_Status)
             {
                 var modeElem = msg.iMsgElements.GetMsgElement(MsgDecodedEnum.ModeStatus);
                 if (modeElem is not null && Enum.IsDefined(typeof(Mode_SelectStatus), modeElem.ParamValue))
@@ -302,7 +302,7 @@ namespace QiDataResultsModel
                     return EnumHelper.GetPacketShortForm(mode);
                 }
             }
-            else if (msgTypeKey == MsgType.EPT)
+            else if (msgTypeKey == MsgType.End_Power_Transfer)
             {
                 var eptElem = msg.iMsgElements.GetMsgElement(MsgDecodedEnum.EndPower);
                 if (eptElem is not null && Enum.IsDefined(typeof(End_Power_Transfer), eptElem.ParamValue))

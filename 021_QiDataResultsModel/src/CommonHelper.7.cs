@@ -275,12 +275,12 @@ namespace QiDataResultsModel
         {
             MsgType.Prop1,
             MsgType.Prop2,
-            MsgType.Prop3,
-            MsgType.Prop4,
-            MsgType.Prop5,
+            MsgType.Proprietary_0x38,
+            MsgType.Proprietary_0x48,
+            MsgType.Proprietary_0x58,
             MsgType.Prop6_7,
-            MsgType.Prop8,
-            MsgType.Prop9,
+            MsgType.Proprietary_0x84,
+            MsgType.Proprietary_0x8F,
             MsgType.Prop10,
             MsgType.Prop11,
             MsgType.Prop_8_4,
@@ -298,12 +298,12 @@ namespace QiDataResultsModel
         {
             { MsgType.Prop1.GetEnumDescription(), MsgType.Prop1 },
             { MsgType.Prop2.GetEnumDescription(), MsgType.Prop2 },
-            { MsgType.Prop3.GetEnumDescription(), MsgType.Prop3 },
-            { MsgType.Prop4.GetEnumDescription(), MsgType.Prop4 },
-            { MsgType.Prop5.GetEnumDescription(), MsgType.Prop5 },
+            { MsgType.Proprietary_0x38.GetEnumDescription(), MsgType.Proprietary_0x38 },
+            { MsgType.Proprietary_0x48.GetEnumDescription(), MsgType.Proprietary_0x48 },
+            { MsgType.Proprietary_0x58.GetEnumDescription(), MsgType.Proprietary_0x58 },
             { MsgType.Prop6_7.GetEnumDescription(), MsgType.Prop6_7 },
-            { MsgType.Prop8.GetEnumDescription(), MsgType.Prop8 },
-            { MsgType.Prop9.GetEnumDescription(), MsgType.Prop9 },
+            { MsgType.Proprietary_0x84.GetEnumDescription(), MsgType.Proprietary_0x84 },
+            { MsgType.Proprietary_0x8F.GetEnumDescription(), MsgType.Proprietary_0x8F },
             { MsgType.Prop10.GetEnumDescription(), MsgType.Prop10 },
             { MsgType.Prop11.GetEnumDescription(), MsgType.Prop11 },
             { MsgType.Prop_AD.GetEnumDescription(), MsgType.Prop_AD },
@@ -321,16 +321,16 @@ namespace QiDataResultsModel
         public static readonly Dictionary<string, (byte pktType, MsgType msgType)> CompleteGRQPropMap = 
             new Dictionary<string, (byte pktType, MsgType msgType)>
         {
-            { MsgType.BpkpGRQ.GetEnumDescription(), ((byte)0x1e, MsgType.BpkpGRQ) },
-            { MsgType.BpkpFeedbackGRQ.GetEnumDescription(), ((byte)0x1f, MsgType.BpkpFeedbackGRQ) },
-            { MsgType.FodPropGRQ.GetEnumDescription(), ((byte)0x2e, MsgType.FodPropGRQ) },
-            { MsgType.FodPropFeedbackGRQ.GetEnumDescription(), ((byte)0x2f, MsgType.FodPropFeedbackGRQ) },
-            { MsgType.AlertPropGRQ.GetEnumDescription(), ((byte)0x3f, MsgType.AlertPropGRQ) },
-            { MsgType.PropGRQ.GetEnumDescription(), ((byte)0x4f, MsgType.PropGRQ) },
-            { MsgType.PropFeedbackGRQ.GetEnumDescription(), ((byte)0x5f, MsgType.PropFeedbackGRQ) },
-            { MsgType.Prop_E2_GRQ.GetEnumDescription(), ((byte)0x6f, MsgType.Prop_E2_GRQ) },
-            { MsgType.Prop_E2_FeedbackGRQ.GetEnumDescription(), ((byte)0x7f, MsgType.Prop_E2_FeedbackGRQ) },
-            { MsgType.Prop_C4_GRQ.GetEnumDescription(), ((byte)0x8f, MsgType.Prop_C4_GRQ) }
+            { MsgType.Proprietary_0x1E.GetEnumDescription(), ((byte)0x1e, MsgType.Proprietary_0x1E) },
+            { MsgType.Proprietary_0x1F.GetEnumDescription(), ((byte)0x1f, MsgType.Proprietary_0x1F) },
+            { MsgType.Proprietary_0x2E.GetEnumDescription(), ((byte)0x2e, MsgType.Proprietary_0x2E) },
+            { MsgType.Proprietary_0x2F.GetEnumDescription(), ((byte)0x2f, MsgType.Proprietary_0x2F) },
+            { MsgType.Proprietary_0x3F.GetEnumDescription(), ((byte)0x3f, MsgType.Proprietary_0x3F) },
+            { MsgType.Proprietary_0x4F.GetEnumDescription(), ((byte)0x4f, MsgType.Proprietary_0x4F) },
+            { MsgType.Proprietary_0x5F.GetEnumDescription(), ((byte)0x5f, MsgType.Proprietary_0x5F) },
+            { MsgType.Proprietary_0x6F.GetEnumDescription(), ((byte)0x6f, MsgType.Proprietary_0x6F) },
+            { MsgType.Proprietary_0x7F.GetEnumDescription(), ((byte)0x7f, MsgType.Proprietary_0x7F) },
+            { MsgType.Proprietary_0x8F.GetEnumDescription(), ((byte)0x8f, MsgType.Proprietary_0x8F) }
         };
 
         public static readonly List<MsgType> allReservedMessageList = new List<MsgType>
@@ -350,12 +350,12 @@ namespace QiDataResultsModel
            MsgType.ReservedPacket_F0,
            MsgType.ReservedPacket_F1,
            MsgType.ReservedPacket_F2,
-           MsgType.ReservedPacket_1A,
-           MsgType.ReservedPacket_1B,
-           MsgType.ReservedPacket_1C,
-           MsgType.ReservedPacket_1D,
-           MsgType.ReservedPacket_1E,
-           MsgType.ReservedPacket_1F,
+           MsgType.Reserved_1A,
+           MsgType.Reserved_1B,
+           MsgType.Reserved_1C,
+           MsgType.Reserved_1D,
+           MsgType.Reserved_1E,
+           MsgType.Reserved_1F,
         };
 
         public static readonly List<MsgType> allADTpackets= new List<MsgType>

@@ -280,14 +280,14 @@ namespace QiDataResultsModel
 						// The control error shows as a percentage under spec V1_0 and in "w"
 						// otherwise. The spec version is read from the TPR helper or the TPT
 						// helper depending on the app mode.
-						if (QIHelper.QI_Spec_Version == QISpecVersion.V1_0)
+						if (QIHelper.QI_Spec_Version == QISpecVersion.V_1_0)
 							msgElmntStrVal = msg.iMsgElements[i].DecodedVal.ToString() + "%";
 						else
 							msgElmntStrVal = msg.iMsgElements[i].DecodedVal.ToString() + "w";
 					}
 					else
 					{
-						if (ElteNor.QIHelper.QI_Spec_VersionTPT == QISpecVersion.V1_0)
+						if (ElteNor.QIHelper.QI_Spec_VersionTPT == QISpecVersion.V_1_0)
 							msgElmntStrVal = msg.iMsgElements[i].DecodedVal.ToString() + "%";
 						else
 							msgElmntStrVal = msg.iMsgElements[i].DecodedVal.ToString() + "w";
@@ -489,16 +489,16 @@ namespace QiDataResultsModel
 			var pType = msg.phaseType.GetEnumDescription();
 			switch (msg.phaseType)
 			{
-				case Phase_Type.Calibration: pType = Phase_Type.Calibration.GetEnumDescription();
+				case Phase_Type.Calibration_Phase: pType = Phase_Type.Calibration_Phase.GetEnumDescription();
 					break;
-				case Phase_Type.Identification_and_Config:
-					pType = Phase_Type.Identification_and_Config.GetEnumDescription();
+				case Phase_Type.Identification_And_Configuration_Phase:
+					pType = Phase_Type.Identification_And_Configuration_Phase.GetEnumDescription();
 					break;
 				case Phase_Type.Initial:
 					pType = Phase_Type.Initial.GetEnumDescription();
 					break;
-				case Phase_Type.Negotiation:
-					pType = Phase_Type.Negotiation.GetEnumDescription();
+				case Phase_Type.Negotiation_phase:
+					pType = Phase_Type.Negotiation_phase.GetEnumDescription();
 					break;
 				case Phase_Type.Reconfiguration:
 					pType = Phase_Type.Reconfiguration.GetEnumDescription();
@@ -551,7 +551,7 @@ namespace QiDataResultsModel
 				msgElmntStrVal = msg.iTestID.ToString() + "; ";
 				msgElmntStrVal = msgElmntStrVal + msg.iTestNo.ToString() + "; ";
 				msgElmntStrVal = msgElmntStrVal + msg.iSubTestID.ToString() + "; ";
-				msgElmntStrVal += msg.testAction == TestAction.None ? "" : msg.testAction.ToString().Replace("_", " ");
+				msgElmntStrVal += msg.testAction == TestAction.NONE ? "" : msg.testAction.ToString().Replace("_", " ");
 			}
 			else if ((int)msg.msgType == 0xFEC)
 			{

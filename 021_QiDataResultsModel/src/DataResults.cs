@@ -11,7 +11,6 @@ namespace QiDataResultsModel
         NOT_STARTED,
         RUNNING,
         COMPLETED
-        , Completed = COMPLETED
         , COMPLETEDTESTCASE = 3
         , Executed = 4
         , InProgress = 5

@@ -83,7 +83,7 @@ namespace QiDataResultsModel
                         AllmsgslistWithoutACK.AddRange(ALlmsgslist);
 
                 }
-                else if (FWAppObj.FWHost.TestcaseOrExerciser == AppRunningMode.Exerciser)
+                else if (FWAppObj.FWHost.TestcaseOrExerciser == AppRunningMode.ExerciserMode)
                 {
                     AllmsgslistWithoutACK.AddRange(ALlmsgslist);
                 }

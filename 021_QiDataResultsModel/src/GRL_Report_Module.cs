@@ -60,7 +60,7 @@ namespace QiDataResultsModel
             AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.PCH_S_initReason_checkBox, out bool thermalCheck, ESDFComboBoxEntries.thermalCheck);
             AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.PCH_S_initReason_checkBox, out bool InsuffPowCheck, ESDFComboBoxEntries.InsuffPowCheck);
             AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.PCH_S_initReason_checkBox, out bool COEX_MitigationCheck, ESDFComboBoxEntries.COEX_MitigationCheck);
-            AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.PCH_S_initReason_checkBox, out bool endCharge, ESDFComboBoxEntries.endCharge);
+            AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.PCH_S_initReason_checkBox, out bool endCharge, ESDFComboBoxEntries.EndOfCharge);
             // The same element is read again further down as isDIDxSupported_ESDF. "Auth Support"
             // and "IsAI Supported" therefore always show the same value.
             AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue(ESDFElement.authSupport, out bool isAuthoritative);

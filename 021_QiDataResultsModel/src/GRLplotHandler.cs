@@ -88,7 +88,7 @@ namespace QiDataResultsModel
             catch (Exception e)
             {
                 // Any failure is logged and reported as 2 instead of being thrown to the caller.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "pnlproperties : buttonX3_Click() - " + e.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "pnlproperties : buttonX3_Click() - " + e.ToString());
                 return 2;
             }
             
@@ -178,7 +178,7 @@ namespace QiDataResultsModel
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "GRLplotHandler-> ResetPlot()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "GRLplotHandler-> ResetPlot()" + ex);
             }
         }
 
@@ -196,12 +196,12 @@ namespace QiDataResultsModel
                 if (m_objSniffer != null)
                 {
                      m_objSniffer.SaveTrace(strDir, strflename,strCopyfiles);
-                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "Trace saved successfully");
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "Trace saved successfully");
                 }
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "GRLplotHandler-> SaveTrace()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "GRLplotHandler-> SaveTrace()" + ex);
             }
         }        
 
@@ -218,7 +218,7 @@ namespace QiDataResultsModel
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "GRLplotHandler-> reloadSavedTrace()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "GRLplotHandler-> reloadSavedTrace()" + ex);
             }
         }
 

@@ -51,6 +51,7 @@ namespace Tests.Clients
                         Assert.Equal("Connected", info.TesterStatus);
                         Assert.StartsWith(server.FirmwareVersion + " / ", info.FirmwareVersion);
                         Assert.All(info.LicenseInfo, l => Assert.Equal("Not Activated - Contact BRIVATRA Support", l.ModuleStatus));
+                        Assert.Equal(HostState.READY, new SelmeLinrary().GetControllerStatus().AppState);
                     }
                     finally
                     {

@@ -31,11 +31,11 @@ namespace Tests.Clients
         [Fact]
         public void ControllerStatusReadsTheStatesTheBackEndSends()
         {
-            foreach (var state in new[] { global::AppFrameWork.HostState.READY, global::AppFrameWork.HostState.Running, global::AppFrameWork.HostState.Stopped })
+            foreach (var state in new[] { global::AppFrameWork.HostState.READY, global::AppFrameWork.HostState.BUSY, global::AppFrameWork.HostState.READY })
             {
                 var sent = new QiDataResultsModel.Models.StatusModel(state, global::AppFrameWork.EthernetConnectionState.CONNECTED);
                 using (new BackEndAnswers(2002, path => path == "/api/App/GetAppState" ? AsBackEnd(sent) : ""))
-                    Assert.Equal(state == global::AppFrameWork.HostState.Running ? HostState.BUSY : HostState.READY, new SelmeLinrary().GetControllerStatus().AppState);
+                    Assert.Equal(state == global::AppFrameWork.HostState.BUSY ? HostState.BUSY : HostState.READY, new SelmeLinrary().GetControllerStatus().AppState);
             }
         }
 

@@ -87,7 +87,7 @@ namespace Tests.Packets
             Assert.Equal(product, decoded.ProductCertificate.m_RawData);
             using (SHA256 sha = SHA256.Create())
                 Assert.Equal(sha.ComputeHash(product), decoded.ProductCertificate.m_HashData);
-            Assert.Equal("4660", decoded.ProductCertificate.certificateFields.Find(f => f.FieldName == MsgDecodedEnum.cProductMCA_serialNumber).DecodedData);
+            Assert.Equal("4660", decoded.ProductCertificate.certificateFields.Find(f => f.FieldName == MsgDecodedEnum.serialNumber).DecodedData);
             Assert.StartsWith("-----BEGIN CERTIFICATE-----", decoded.ProductCertificate.ProductCertificateFile.ToString());
         }
 
@@ -106,7 +106,7 @@ namespace Tests.Packets
             Chain(out _, out _, out byte[] product, out _);
             ProductCACert productCert = new ProductCACert();
             productCert.UpdateCertificateFields(product.ToList());
-            CertificateFieldElement serial = productCert.certificateFields.Find(f => f.FieldName == MsgDecodedEnum.cProductMCA_serialNumber);
+            CertificateFieldElement serial = productCert.certificateFields.Find(f => f.FieldName == MsgDecodedEnum.serialNumber);
 
             // The edit as the certificate editor makes it: the new value encoded for the field's
             // type under the field's own tag, saved into the decoder's tree.
@@ -120,10 +120,10 @@ namespace Tests.Packets
 
             ProductCACert edited = new ProductCACert();
             edited.UpdateCertificateFields(tree.RawData.ToList());
-            Assert.Equal("1193046", edited.certificateFields.Find(f => f.FieldName == MsgDecodedEnum.cProductMCA_serialNumber).DecodedData);
+            Assert.Equal("1193046", edited.certificateFields.Find(f => f.FieldName == MsgDecodedEnum.serialNumber).DecodedData);
             Assert.Equal(product.Length + 1, tree.RawData.Length);
-            Assert.Equal(productCert.certificateFields.Find(f => f.FieldName == MsgDecodedEnum.cProductMCA_issuer).DecodedData,
-                edited.certificateFields.Find(f => f.FieldName == MsgDecodedEnum.cProductMCA_issuer).DecodedData);
+            Assert.Equal(productCert.certificateFields.Find(f => f.FieldName == MsgDecodedEnum.issuer).DecodedData,
+                edited.certificateFields.Find(f => f.FieldName == MsgDecodedEnum.issuer).DecodedData);
         }
 
         [Fact]

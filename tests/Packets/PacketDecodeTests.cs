@@ -31,29 +31,29 @@ namespace Tests.Packets
             // Header 0x51, then power class 1 with a 10-step maximum (50 W), reserved, and
             // Prop = 1 with count 3.
             QIMsg configuration = Packet(MsgType.Configuration, 0x51, 0x4A, 0x00, 0x83, 0x00, 0x00);
-            QIMsg received = Packet(MsgType.EightBitReceivedPower, 0x04, 0x40);
+            QIMsg received = Packet(MsgType._8_bit_Received_Power, 0x04, 0x40);
 
             decoder.QIMessageDecoder(new List<QIMsg> { configuration, received });
 
-            QIMsgElement maximum = configuration.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.MaximumPowervalue);
+            QIMsgElement maximum = configuration.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.Maximum_Power_Value);
             Assert.Equal(10, maximum.ParamValue);
             Assert.Equal(50, maximum.DecodedVal);
             Assert.Equal("[5:0]", maximum.bitOrderIndex);
             Assert.Equal(1, configuration.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.PowerClassvalue).ParamValue);
             Assert.Equal(1, configuration.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.Prospecificvalue).ParamValue);
             // 0x40 of 128 is half of the 50 W maximum the configuration packet set.
-            Assert.Equal(25, received.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.ReceivedPowervalue).DecodedVal);
+            Assert.Equal(25, received.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.Received_Power_Value).DecodedVal);
         }
 
         [Fact]
         public void ControlErrorIsReadAsSignedAndShortPacketsGiveNoFields()
         {
-            QIMsg controlError = Packet(MsgType.ControlError, 0x03, 0xF6);
-            QIMsg shortPacket = Packet(MsgType.ControlError, 0x03);
+            QIMsg controlError = Packet(MsgType.Control_Error, 0x03, 0xF6);
+            QIMsg shortPacket = Packet(MsgType.Control_Error, 0x03);
 
             new QIPacketDataDecoder().QIMessageDecoder(new List<QIMsg> { controlError, shortPacket });
 
-            Assert.Equal(-10, controlError.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.ControlErrorvalue).ParamValue);
+            Assert.Equal(-10, controlError.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.Control_Error_Value).ParamValue);
             Assert.Empty(shortPacket.iMsgElements);
         }
     }

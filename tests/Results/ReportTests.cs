@@ -57,7 +57,8 @@ namespace Tests.Results
             test.IsSelected = true;
             test.TestResultObject.UpdateTestResult(TestResult.PASS);
             // As the engine leaves a finished test: its details, the JSON test record and the selection.
-            Testinformation record = new Testinformation { TestId = "8.4.7", TestName = test.DisplayName, TestResult = "Pass" };
+            Testinformation record = new Testinformation { TestId = "8.4.7", TestName = test.DisplayName, TestResult = "Pass",
+                Measurements = new[] { global::QiDataModelTPR.MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect, "", 5.1, Measurement_Unit.Volt) } };
             CommonHelper.resultsKeeper = new List<ResultsKeeperInfo> { new ResultsKeeperInfo { updatedTestCaseDetails = test, QiTestinfo = record } };
             CommonHelper.SelectedTestCaseList = new List<TestCaseDetails> { test };
             CommonHelper.AllMoiTestList = new Dictionary<QIAppMode, List<TestCaseDetails>> { { default(QIAppMode), new List<TestCaseDetails> { test } } };
@@ -70,7 +71,7 @@ namespace Tests.Results
             // As the engine takes them before a report: the DUT, lab and engineer as the report
             // inputs route stores them.
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.DUTmodel, "Pad-1");
-            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.DUTserialNumber, "SN-0007");
+            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.DUT_SerialNumber, "SN-0007");
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.TestLabName, "Loopback Lab");
             FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.TesterName, "E. Loop");
             report.UpdateInputProperties();
@@ -131,6 +132,7 @@ namespace Tests.Results
             JToken test = report["TestingScope"].Single();
             Assert.Equal("8.4.7", (string)test["TestId"]);
             Assert.Equal("PASS", ((string)test["TestResult"]).ToUpper());
+            Assert.Equal("Volt", (string)test["Measurements"][0]["BaseUnit"]);
             // The tool block comes from what the tester reported into the property bag.
             Assert.Equal("C3-0042", (string)report["TestToolInfo"]["SerialNumber"]);
             Assert.Equal("E-2.6", (string)report["TestToolInfo"]["HardwareVersion"]);

@@ -50,7 +50,7 @@ namespace Tests.TPT
             Assert.Equal(TestResult.Error.ToString(), outcome[0]);
             Assert.StartsWith("Test case is not supported for :", outcome[1]);
             Assert.Equal("MPP_PRX_FOD_LOAD_REG_NAK", outcome[2]);
-            Assert.Equal(TestRunningStatus.Completed.ToString(), outcome[3]);
+            Assert.Equal(TestRunningStatus.COMPLETED.ToString(), outcome[3]);
         }
 
         static string[] RunInTptDomain(bool qiSpecificationMode, QIAppMode moi, QIAppMode certification, string testName, out List<TesterCommand> sent)
@@ -129,7 +129,7 @@ namespace Tests.TPT
             QIHelper._dutProfileTPT = moi == QIAppMode.MPP ? DutProfile.MPP : DutProfile.BPP;
             // The certification filter route (TestConfigurationTPT.PutCertificationFilter).
             DecodeHelper.DecodedAppmode = certification;
-            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CertificationFilter, certification);
+            FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.TC_MOI_Certification, certification);
             // The DUT's ESDF names the same certification (as its file does: 1.3.3 for V_1.3.3); the run reads its app mode from there.
             AppController.projectConfiguration.EsdfConfigurationModel.AllESDFFields[ESDFElement.SpecificationSupported] = certification.GetEnumDescription().Replace("V_", "");
             CTS_Version ctsVersion = AppController.DatabaseQueriedData.GetCTS_Version(certification);
@@ -154,7 +154,7 @@ namespace Tests.TPT
             CommonHelper.PositionFilter = new List<string> { CommonHelper.GetPositionInfo_MPP(test.TestCaseEnum) };
             CommonHelper.AllMoiTestList = new Dictionary<QIAppMode, List<TestCaseDetails>> { { moi, new List<TestCaseDetails> { test } } };
             ModuleHelperTPT.m_controllerHelper.m_c3EngineTPT.ExecuteTestCases(0);
-            for (int i = 0; i < 600 && FWAppObj.FWHost.HostState != HostState.ReadyToConf; i++)
+            for (int i = 0; i < 600 && FWAppObj.FWHost.HostState != HostState.READY; i++)
                 Thread.Sleep(100);
 
             ResultsKeeperInfo kept = CommonHelper.resultsKeeper.SingleOrDefault();

@@ -73,13 +73,13 @@ namespace Tests.WebApp
                     int framesBefore = server.Received.Count;
                     HttpResponseMessage started = client.PutAsync(api + "CustomAPIConfiguration_MPPTPR/PutStartExerciser?listOfMeasurementChannel=0", new StringContent("", Encoding.UTF8, "application/json")).Result;
                     Assert.True(started.IsSuccessStatusCode);
-                    Assert.Equal(HostState.Running, AppState(client, api));
+                    Assert.Equal(HostState.BUSY, AppState(client, api));
                     Assert.True(server.Received.Count > framesBefore);
                     Assert.Equal(1, server.Registers[TesterCommand.Enable_CRx_Switching_During_Cloak][0]);
 
                     // The stop answers the saved capture's folder.
                     Assert.Contains("EM_SignalCapture", client.GetStringAsync(api + "CustomAPIConfiguration_MPPTPR/GetStopExerciser").Result);
-                    Assert.Equal(HostState.Stopped, AppState(client, api));
+                    Assert.Equal(HostState.READY, AppState(client, api));
                 }
                 finally
                 {

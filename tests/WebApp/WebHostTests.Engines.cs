@@ -113,7 +113,7 @@ namespace Tests.WebApp
                     .SelectMany(family => family.Children).SelectMany(chapter => chapter.Children).Select(test => test.Key).ToList();
                 string selected = listed.Single(key => key == "TEST PTX CPX POW S13 ADT 001");
                 client.PostAsync(url + "/api/TestConfiguration/PostTestListToExecute/0/false", new StringContent(JsonConvert.SerializeObject(new[] { selected }), Encoding.UTF8, "application/json")).Wait();
-                for (int i = 0; i < 600 && FWAppObj.FWHost.TestExecutionState != HostState.STANDBY; i++)
+                for (int i = 0; i < 600 && FWAppObj.FWHost.TestExecutionState != HostState.READY; i++)
                     Thread.Sleep(100);
                 kept = CommonHelper.resultsKeeper.Find(r => r.updatedTestCaseDetails.TestCaseEnum == ComplianceTestEnum.TEST_PTX_CPX_POW_S13_ADT_001);
             });
@@ -146,8 +146,8 @@ namespace Tests.WebApp
                 // An EPT packet with the code the test expects, then the next digital ping 20 ms
                 // after its end; and the same EPT packet with no ping after it.
                 int code = (int)global::AppFrameWork.AdditionalTestcasesEnum_V_1_3.IF_FEATURE - (int)global::AppFrameWork.AdditionalTestcasesEnum_V_1_3.EPT_PWR_SUBCODE_00;
-                List<iMsg> withPing = new List<iMsg> { Packet(MsgType.EPT, 1.000, 1.010, MsgDecodedEnum.EPT_CANCEL, code), Packet(MsgType.DPING, 1.030, 1.100) };
-                List<iMsg> withoutPing = new List<iMsg> { Packet(MsgType.EPT, 1.000, 1.010, MsgDecodedEnum.EPT_CANCEL, code) };
+                List<iMsg> withPing = new List<iMsg> { Packet(MsgType.End_Power_Transfer, 1.000, 1.010, MsgDecodedEnum.EPT_CANCEL, code), Packet(MsgType.DPING, 1.030, 1.100) };
+                List<iMsg> withoutPing = new List<iMsg> { Packet(MsgType.End_Power_Transfer, 1.000, 1.010, MsgDecodedEnum.EPT_CANCEL, code) };
                 TestCaseDetails passed = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_1_1_TEST_PTX_CPX_PNG_S01_EPT_003", withPing);
                 TestCaseDetails failed = ValidateOlderTest("QiDataModelTPR.QITestCasesV_1_3_2.TD_8_1_1_TEST_PTX_CPX_PNG_S01_EPT_003", withoutPing);
                 results = new[] { passed.TestResultObject.TestResult, failed.TestResultObject.TestResult };
@@ -196,7 +196,7 @@ namespace Tests.WebApp
             Assert.Equal("Offline Validation completed for all 1 traces", recorded[4]);
             Assert.StartsWith("OfflineReport_", recorded[5]);
             Assert.Equal(Path.Combine(recorded[5], recorded[8], recorded[9] + "_ErrorStatus.csv"), recorded[6]);
-            Assert.Contains("Fw_Debug_Assertion_Message", recorded[7]);
+            Assert.Contains("FW_Assertion", recorded[7]);
         }
 
         /// <summary>Runs in the MP:TPR application domain.</summary>
@@ -561,10 +561,10 @@ namespace Tests.WebApp
         {
             DateTime start = DateTime.Now;
             CommonHelper.AllMoiTestList = new Dictionary<QIAppMode, List<TestCaseDetails>> { { moi, new List<TestCaseDetails> { selectedTest() } } };
-            FWAppObj.FWHost.HostState = HostState.FREE;
+            FWAppObj.FWHost.HostState = HostState.READY;
             ModuleHelperTPR.m_controllerHelper.m_c3EngineTPR.ExecuteTestCases(0);
             Thread.Sleep(200);
-            while (FWAppObj.FWHost.HostState != HostState.STANDBY && DateTime.Now - start < TimeSpan.FromSeconds(60))
+            while (FWAppObj.FWHost.HostState != HostState.READY && DateTime.Now - start < TimeSpan.FromSeconds(60))
                 Thread.Sleep(100);
         }
     }

@@ -73,7 +73,7 @@ namespace Tests.WebApp
                 Assert.True(JObject.Parse(client.GetStringAsync(api + "Results/GetTestStatus").Result).Count > 0);
 
                 client.GetAsync(api + "TestConfiguration/StopTestExecution").Result.EnsureSuccessStatusCode();
-                Assert.Equal(HostState.FREE, AppState(client, api));
+                Assert.Equal(HostState.READY, AppState(client, api));
             });
         }
 
@@ -159,7 +159,7 @@ namespace Tests.WebApp
                 Assert.Contains("MaxSignalStrength", client.GetStringAsync(api + "Results/GetTestStatus").Result);
 
                 client.GetAsync(api + "TestConfiguration/StopOptimumCoilPositionExecution").Result.EnsureSuccessStatusCode();
-                Assert.Equal(HostState.FREE, AppState(client, api));
+                Assert.Equal(HostState.READY, AppState(client, api));
                 JObject values = JObject.Parse(client.GetStringAsync(api + "TestConfiguration/GetOptimumCoilValues").Result);
                 Assert.NotEmpty((JArray)values["coilOptData"]);
             });
@@ -204,7 +204,9 @@ namespace Tests.WebApp
                     form.Add(new ByteArrayContent(trace), "WaveformFile", "mine.grltrace");
                     Assert.Equal(HttpStatusCode.OK, client.PutAsync(api + "Plot/PutWaveformFile", form).Result.StatusCode);
                 }
-                Assert.Equal(2, JArray.Parse(client.GetStringAsync(packets).Result).Count);
+                // Each packet is named by its type, as the first commit declares it.
+                Assert.Equal(new[] { "Signal_Strength", "Identification" }, JArray.Parse(client.GetStringAsync(packets).Result)
+                    .Select(p => ((string)p["header_Payload"]["sFieldType"]).Split(' ')[0]));
             });
         }
 
@@ -356,11 +358,11 @@ namespace Tests.WebApp
             {
                 int framesBefore = server.Received.Count;
                 Send(client, HttpMethod.Put, api + "CustomAPIConfiguration_C3TPR/PutStartExerciser?listOfMeasurementChannel=0", "");
-                Assert.Equal(HostState.Running, AppState(client, api));
+                Assert.Equal(HostState.BUSY, AppState(client, api));
                 Assert.True(server.Received.Count > framesBefore);
 
                 client.GetAsync(api + "CustomAPIConfiguration_C3TPR/GetStopExerciser").Result.EnsureSuccessStatusCode();
-                Assert.Equal(HostState.Stopped, AppState(client, api));
+                Assert.Equal(HostState.READY, AppState(client, api));
             });
         }
 

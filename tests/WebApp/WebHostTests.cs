@@ -21,11 +21,7 @@ namespace Tests.WebApp
         public void GetAppStateReturnsTheHostStateThroughHttp()
         {
             Environment.SetEnvironmentVariable("HOMEDRIVE", "./");
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            string url = "http://127.0.0.1:" + port;
+            string url = "http://localhost:3003"; // the C3:TPR port, which the WinForms tool's client calls
 
             using (IWebHost host = C3WebApp.Program.CreateWebHostBuilder(new[] { "seed=C3:TPR", "IsElectron=false" }, url).Build())
             using (HttpClient client = new HttpClient())
@@ -39,6 +35,8 @@ namespace Tests.WebApp
                 StatusModel state = JsonConvert.DeserializeObject<StatusModel>(response.Content.ReadAsStringAsync().Result, new StringEnumConverter());
                 Assert.Equal(HostState.BUSY, state.AppState);
                 Assert.Equal(FWAppObj.FWHost.EthernetConnectionStatus, state.ConnectionState);
+                // The WinForms tool's client reads the state by the names the first commit declares.
+                Assert.Equal(SelbeRix.HostState.BUSY, new QUADERA.BrivatraC3Controller().GetControllerStatus().AppState);
 
                 host.StopAsync().Wait();
             }

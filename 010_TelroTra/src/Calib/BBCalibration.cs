@@ -358,7 +358,7 @@ namespace TelroTra.Calib
 
                     if (_isStopCalibration) return false;
                     // The eload takes the setpoint in milliamps, for example 1.25 A becomes 1250.
-                    qi_Controller.m_CommonAPIcontroller.SetEload((int)(appliedCurrent * 1000), Eload.EL1, EloadMode.CV, StepIncDec.Disable, (List<EloadChannels>)null);
+                    qi_Controller.m_CommonAPIcontroller.SetEload((int)(appliedCurrent * 1000), Eload.EL1, EloadMode.CV_Mode, StepIncDec.Disable, (List<EloadChannels>)null);
                     BBCalStatus = "Drawing eLoad Currnet";
 
                     BBCalStatus = "Loading...";
@@ -515,9 +515,9 @@ namespace TelroTra.Calib
                     {
                         if (_isStopCalibration) return false;
                         if (iMea > appliedCurrent)
-                            qi_Controller.m_CommonAPIcontroller.SetEload(EloadCurrent.Dec, 2, 1, Eload.EL1, EloadMode.CV, StepIncDec.Enable, EloadChannels.NONE);
+                            qi_Controller.m_CommonAPIcontroller.SetEload(EloadCurrent.Dec, 2, 1, Eload.EL1, EloadMode.CV_Mode, StepIncDec.Enable, EloadChannels.NONE);
                         if (iMea < appliedCurrent)
-                            qi_Controller.m_CommonAPIcontroller.SetEload(EloadCurrent.Inc, 2, 1, Eload.EL1, EloadMode.CV, StepIncDec.Enable, EloadChannels.NONE);
+                            qi_Controller.m_CommonAPIcontroller.SetEload(EloadCurrent.Inc, 2, 1, Eload.EL1, EloadMode.CV_Mode, StepIncDec.Enable, EloadChannels.NONE);
                         HelperModule.Sleep(1000);
                         iMea = Convert.ToDouble(PowerSupply.MeasureCurrent(RigolChannels.Channel1));
                         measuredCurrent = iMea.ToString();

@@ -128,7 +128,7 @@ namespace TelroTra.Communication
         /// <param name="dCh1Data">the channel1Data</param>
         /// <param name="dCh2Data">the channel2Data</param>
         /// <returns>return true when success or false </returns>
-        public bool ConfigEload(double dVolt, double dCh1Data, double dCh2Data,EloadModeConfig Modeconfig = EloadModeConfig.CurrentMode)
+        public bool ConfigEload(double dVolt, double dCh1Data, double dCh2Data,EloadModeConfig Modeconfig = EloadModeConfig.ConstantCurrent)
         {
             // This is never set to true, so the method always returns false, even when every
             // command is sent.
@@ -145,7 +145,7 @@ namespace TelroTra.Communication
                 m_VisaObj.WriteString("CONF:VOLT:ON " + dVolt.ToString() + "\n");
                 Thread.Sleep(m_iConfigTimeout);
 
-                if (Modeconfig == EloadModeConfig.PowerMode)
+                if (Modeconfig == EloadModeConfig.ConstantPower)
                     m_VisaObj.WriteString("MODE CPH\n"); //CPH
                 else
                     m_VisaObj.WriteString("MODE CCH\n"); //CCH
@@ -156,7 +156,7 @@ namespace TelroTra.Communication
                 Thread.Sleep(m_iConfigTimeout);
                 // The two values are L1 and L2 setpoints. They are watts in power mode and amps in
                 // current mode.
-                if (Modeconfig == EloadModeConfig.PowerMode)
+                if (Modeconfig == EloadModeConfig.ConstantPower)
                     SetPower(dCh1Data, dCh2Data);
                 else
                     SetCurrent(dCh1Data, dCh2Data); //A                

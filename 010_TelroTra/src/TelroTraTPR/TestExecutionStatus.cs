@@ -11,8 +11,8 @@ namespace TelroTraTPR
         public int TestCaseNo = 0;
         public int SubTestCaseNo = 0;
         public int TestStepId = 0;
-        public TestStatus testStatus = TestStatus.None;
-        public TestAction testAction = TestAction.None;
-        public EventType eventType = EventType.None;
+        public TestStatus testStatus = TestStatus.NONE;
+        public TestAction testAction = TestAction.NONE;
+        public EventType eventType = EventType.NONE;
     }
 }

@@ -30,19 +30,19 @@ namespace ElteNor.MPP
         {
             for (int i = 0; i < qIMsgs.Count; i++)
             {
-                if (qIMsgs[i].msgType == MsgType.SignalStrength)
+                if (qIMsgs[i].msgType == MsgType.Signal_Strength)
                     qIMsgs[i].iMsgElements.AddRange(SignalStrengthPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.EndPowerTransfer)
+                else if (qIMsgs[i].msgType == MsgType.End_Power_Transfer)
                     qIMsgs[i].iMsgElements.AddRange(EndPowerTransferPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.ControlError)
+                else if (qIMsgs[i].msgType == MsgType.Control_Error)
                     qIMsgs[i].iMsgElements.AddRange(ControlErrorPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.ChargeStatus)
+                else if (qIMsgs[i].msgType == MsgType.Charge_Status)
                     qIMsgs[i].iMsgElements.AddRange(ChargeStatusPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.PowerControlHoldoff)
+                else if (qIMsgs[i].msgType == MsgType.Power_Control_Hold_off)
                     qIMsgs[i].iMsgElements.AddRange(PowerControlHoldoffPacketDecode(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.Configuration)
                     qIMsgs[i].iMsgElements.AddRange(ConfigurationPacketDecode_V13(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.ReceivedPower0_7)
+                else if (qIMsgs[i].msgType == MsgType._8_bit_Received_Power)
                     qIMsgs[i].iMsgElements.AddRange(ReceivedPowerEight(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.Identification)
                     qIMsgs[i].iMsgElements.AddRange(IdentificationPacketDecode(qIMsgs[i]));
@@ -52,19 +52,19 @@ namespace ElteNor.MPP
                     || (int)qIMsgs[i].msgType == 0x84 || (int)qIMsgs[i].msgType == 0xA4 || (int)qIMsgs[i].msgType == 0xC4
                     || (int)qIMsgs[i].msgType == 0xE2)
                     qIMsgs[i].iMsgElements.AddRange(ProprietaryPackets(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.WPID || qIMsgs[i].msgType == MsgType.CustomWPID)
+                else if (qIMsgs[i].msgType == MsgType.WPID_MSB || qIMsgs[i].msgType == MsgType.CustomWPID)
                     qIMsgs[i].iMsgElements.AddRange(WPIDDecode(qIMsgs[i]));
                 else if ((int)qIMsgs[i].msgType == 0x81)
                     qIMsgs[i].iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.GeneralRequest)
+                else if (qIMsgs[i].msgType == MsgType.General_Request)
                     qIMsgs[i].iMsgElements.AddRange(GeneralRequestPacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.SpecificRequest)
+                else if (qIMsgs[i].msgType == MsgType.Specific_Request)
                     qIMsgs[i].iMsgElements.AddRange(SpecificRequestPacketDecode(qIMsgs[i]));
                 else if ((int)qIMsgs[i].msgType == 0xFC31)
                     qIMsgs[i].iMsgElements.AddRange(ReceivedPowerSixteen(qIMsgs[i]));
                 else if (qIMsgs[i].msgType == MsgType.Renegotiate)
                     qIMsgs[i].iMsgElements.AddRange(RenegotiatePacketDecode(qIMsgs[i]));
-                else if (qIMsgs[i].msgType == MsgType.FODStatus)
+                else if (qIMsgs[i].msgType == MsgType.FOD_Status)
                     qIMsgs[i].iMsgElements.AddRange(FODStatusPacketDecode(qIMsgs[i]));
                 else if ((int)qIMsgs[i].msgType == 0xFF31)
                     qIMsgs[i].iMsgElements.AddRange(PowerTransmitterCapabilityPacketDecode(qIMsgs[i]));
@@ -121,19 +121,19 @@ namespace ElteNor.MPP
         /// </summary>
         public void MPP_MessageDecoder(QIMsg qIMsgs)
         {
-                if (qIMsgs.msgType == MsgType.SignalStrength)
+                if (qIMsgs.msgType == MsgType.Signal_Strength)
                     qIMsgs.iMsgElements.AddRange(SignalStrengthPacketDecode(qIMsgs));
-                else if (qIMsgs.msgType == MsgType.EndPowerTransfer)
+                else if (qIMsgs.msgType == MsgType.End_Power_Transfer)
                     qIMsgs.iMsgElements.AddRange(EndPowerTransferPacketDecode(qIMsgs));
-                else if (qIMsgs.msgType == MsgType.ControlError)
+                else if (qIMsgs.msgType == MsgType.Control_Error)
                     qIMsgs.iMsgElements.AddRange(ControlErrorPacketDecode(qIMsgs));
-                else if (qIMsgs.msgType == MsgType.ChargeStatus)
+                else if (qIMsgs.msgType == MsgType.Charge_Status)
                     qIMsgs.iMsgElements.AddRange(ChargeStatusPacketDecode(qIMsgs));
-                else if (qIMsgs.msgType == MsgType.PowerControlHoldoff)
+                else if (qIMsgs.msgType == MsgType.Power_Control_Hold_off)
                     qIMsgs.iMsgElements.AddRange(PowerControlHoldoffPacketDecode(qIMsgs));
                 else if (qIMsgs.msgType == MsgType.Configuration)
                     qIMsgs.iMsgElements.AddRange(ConfigurationPacketDecode_V13(qIMsgs));
-                else if (qIMsgs.msgType == MsgType.ReceivedPower0_7)
+                else if (qIMsgs.msgType == MsgType._8_bit_Received_Power)
                     qIMsgs.iMsgElements.AddRange(ReceivedPowerEight(qIMsgs));
                 else if (qIMsgs.msgType == MsgType.Identification)
                     qIMsgs.iMsgElements.AddRange(IdentificationPacketDecode(qIMsgs));
@@ -143,19 +143,19 @@ namespace ElteNor.MPP
                     || (int)qIMsgs.msgType == 0x84 || (int)qIMsgs.msgType == 0xA4 || (int)qIMsgs.msgType == 0xC4
                     || (int)qIMsgs.msgType == 0xE2)
                     qIMsgs.iMsgElements.AddRange(ProprietaryPackets(qIMsgs));
-                else if (qIMsgs.msgType == MsgType.WPID || qIMsgs.msgType == MsgType.CustomWPID)
+                else if (qIMsgs.msgType == MsgType.WPID_MSB || qIMsgs.msgType == MsgType.CustomWPID)
                     qIMsgs.iMsgElements.AddRange(WPIDDecode(qIMsgs));
                 else if ((int)qIMsgs.msgType == 0x81)
                     qIMsgs.iMsgElements.AddRange(ExtendedIdentificationPacketDecode(qIMsgs));
-                else if (qIMsgs.msgType == MsgType.GeneralRequest)
+                else if (qIMsgs.msgType == MsgType.General_Request)
                     qIMsgs.iMsgElements.AddRange(GeneralRequestPacketDecode(qIMsgs));
-                else if (qIMsgs.msgType == MsgType.SpecificRequest)
+                else if (qIMsgs.msgType == MsgType.Specific_Request)
                     qIMsgs.iMsgElements.AddRange(SpecificRequestPacketDecode(qIMsgs));
                 else if ((int)qIMsgs.msgType == 0xFC31)
                     qIMsgs.iMsgElements.AddRange(ReceivedPowerSixteen(qIMsgs));
                 else if (qIMsgs.msgType == MsgType.Renegotiate)
                     qIMsgs.iMsgElements.AddRange(RenegotiatePacketDecode(qIMsgs));
-                else if (qIMsgs.msgType == MsgType.FODStatus)
+                else if (qIMsgs.msgType == MsgType.FOD_Status)
                     qIMsgs.iMsgElements.AddRange(FODStatusPacketDecode(qIMsgs));
                 else if ((int)qIMsgs.msgType == 0xFF31)
                     qIMsgs.iMsgElements.AddRange(PowerTransmitterCapabilityPacketDecode(qIMsgs));
@@ -442,7 +442,7 @@ namespace ElteNor.MPP
                 bits = "[7:7]";
                 MSB = qIMsg.PktByteList[(int)ByteInd.ThreeByte];
                 byte ZERO = (byte)((MSB >> 7) & 0x01);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ZERO, (int)ZERO, ZERO, "ZERO", ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Zero, (int)ZERO, ZERO, "ZERO", ByteInd.ThreeByte, bits));
                 bits = "[6:6]";
                 byte Authentication = (byte)((MSB >> 6) & 0x01);
                 qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Authentication, (int)Authentication, Authentication, "Authentication", ByteInd.ThreeByte, bits));
@@ -458,7 +458,7 @@ namespace ElteNor.MPP
                 bits = "[3:3]";
                 byte ZERO2 = (byte)((MSB >> 3) & 0x01);
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ZERO, (int)ZERO2, ZERO2, "ZERO", ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Zero, (int)ZERO2, ZERO2, "ZERO", ByteInd.ThreeByte, bits));
 
                 bits = "[2:0]";
                 byte Count = (byte)(MSB & 0x07);
@@ -493,7 +493,7 @@ namespace ElteNor.MPP
                 else
                     negstatus = "NEG: Enabled";
 
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.NEG, (int)NEG, NEG, negstatus, ByteInd.FiveByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Neg, (int)NEG, NEG, negstatus, ByteInd.FiveByte, bits));
 
                 bits = "[6:6]";
                 byte Polarity = (byte)((MSB >> 6) & 0x01);
@@ -512,7 +512,7 @@ namespace ElteNor.MPP
 
                 bits = "[3:1]";
                 byte BufferSize = (byte)((MSB >> 1) & 0x07);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.BufferSize, (int)BufferSize, BufferSize, "Buffer Size", ByteInd.FiveByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Buffer_Size, (int)BufferSize, BufferSize, "Buffer Size", ByteInd.FiveByte, bits));
 
                 bits = "[0:0]";
                 byte Dup = (byte)(MSB & 0x01);
@@ -530,7 +530,7 @@ namespace ElteNor.MPP
                 // Byte 1 is converted by the two's-complement helper, so control error values are
                 // shown as signed numbers.
                 int ControlErrorValue = StaticHelpers.ConvertTwosComplementByteToInteger(qIMsg.PktByteList[1]);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ControlErrorValue, ControlErrorValue, ControlErrorValue, "Control Error Value : " + ControlErrorValue.ToString(), ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Control_Error_Value, ControlErrorValue, ControlErrorValue, "Control Error Value : " + ControlErrorValue.ToString(), ByteInd.OneByte, bits));
             }
             return qIMsgElements;
         }
@@ -651,7 +651,7 @@ namespace ElteNor.MPP
 
                 bits = "[7:0]";
                 MSB = qIMsg.PktByteList[2];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FODSupportData, (int)MSB, MSB, "FOD Support data" + MSB.ToString(), ByteInd.TwoByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.FOD_support_data, (int)MSB, MSB, "FOD Support data" + MSB.ToString(), ByteInd.TwoByte, bits));
             }
             return qIMsgElements;
         }
@@ -685,7 +685,7 @@ namespace ElteNor.MPP
                 if (MinorVersion == 0)
                     QIHelper.QI_Spec_VersionTPT = QISpecVersion.V12;
                 if (MinorVersion == 1)
-                    QIHelper.QI_Spec_VersionTPT = QISpecVersion.V13;
+                    QIHelper.QI_Spec_VersionTPT = QISpecVersion.V_1_3;
                 if (MinorVersion == 2)
                     QIHelper.QI_Spec_VersionTPT = QISpecVersion.V14;
                 if (MinorVersion == 3)
@@ -717,7 +717,7 @@ namespace ElteNor.MPP
                 // The device identifier is 31 bits: the low seven bits of byte 4 followed by bytes
                 // 5 to 7. Bit 7 of byte 4 is the separate Ext flag.
                 curValue = ((uint)MSB2_Bits_6_to_0 << 24 | (uint)MSB2_mid1 << 16 | (uint)MSB2_mid2 << 8 | (uint)LSB2);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.BasicDeviceIdentifier, (int)curValue, curValue, "Basic Device Identifier: 0x" + curValue.ToString("X"), ByteInd.ThirtyByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Basic_Device_identifier, (int)curValue, curValue, "Basic Device Identifier: 0x" + curValue.ToString("X"), ByteInd.ThirtyByte, bits));
             }
             return qIMsgElements;
         }
@@ -764,12 +764,12 @@ namespace ElteNor.MPP
                     // this gives 2.5 W. The V12 branch computes this value but shows the raw byte
                     // as a percentage instead.
                     ReceivedPowerValue = Math.Round((curValue / 128.0) * MaximumPowerValue, 2);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ReceivedPower, (int)curValue, curValue, "Received Power Value : " + curValue.ToString() + "%", ByteInd.OneByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Value, (int)curValue, curValue, "Received Power Value : " + curValue.ToString() + "%", ByteInd.OneByte, bits));
                 }
                 else
                 {
                     ReceivedPowerValue = Math.Round((curValue / 128.0) * MaximumPowerValue, 2);
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ReceivedPower, (int)curValue, ReceivedPowerValue, "Received Power Value : " + ReceivedPowerValue.ToString() + "W", ByteInd.OneByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Value, (int)curValue, ReceivedPowerValue, "Received Power Value : " + ReceivedPowerValue.ToString() + "W", ByteInd.OneByte, bits));
                 }
                 // Any received-power packet of at least two bytes marks calibration as done,
                 // whatever the spec version.
@@ -821,7 +821,7 @@ namespace ElteNor.MPP
                     maxPower = 15;
 
                 double ReceivedPowerValue = Math.Round((curValue / 32768.0) * maxPower, 3);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ReceivedPower, (int)curValue,
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Value, (int)curValue,
                      ReceivedPowerValue, "Estimated Received Power Value : " + ReceivedPowerValue.ToString(), ByteInd.TwentySix, bits));
             }
             return qIMsgElements;
@@ -853,7 +853,7 @@ namespace ElteNor.MPP
             {
                 string bits = "[7:0]";
                 byte curValue = qIMsg.PktByteList[1];
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SignalStrengthValue, (int)curValue, curValue, "Signal Strength Value : " + curValue.ToString(), ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Signal_Strength_value, (int)curValue, curValue, "Signal Strength Value : " + curValue.ToString(), ByteInd.OneByte, bits));
             }
             return qIMsgElements;
         }
@@ -890,12 +890,12 @@ namespace ElteNor.MPP
                     bits = "[5:0]";
                     byte Guaranteed_Power = (byte)((LSB) & 0x3F);
                     // Guaranteed power is in 0.5 W steps. Raw 20 shows as 10 W.
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.GuaranteedPowerValue, (int)Guaranteed_Power, Guaranteed_Power * 0.5, "Guaranteed Power Value : " + (Guaranteed_Power * 0.5).ToString("#0.##"), ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Guaranteed_Power_Value, (int)Guaranteed_Power, Guaranteed_Power * 0.5, "Guaranteed Power Value : " + (Guaranteed_Power * 0.5).ToString("#0.##"), ByteInd.TwoByte, bits));
                 }
                 else if (MSB == (byte)SpecificRequestField_1_3.SRQ_RPH)
                 {
                     bits = "[7:0]";
-                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.ReceivedPowerPacketHeader, (int)LSB, LSB, "Received Power Packet Header : " + LSB.ToString(), ByteInd.TwoByte, bits));
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Received_Power_Packet_Header, (int)LSB, LSB, "Received Power Packet Header : " + LSB.ToString(), ByteInd.TwoByte, bits));
                 }
                 else if (MSB == (byte)SpecificRequestField_1_3.SRQ_FOD)
                 {
@@ -1072,7 +1072,7 @@ namespace ElteNor.MPP
                 bits = "[5:0]";
                 MSB1_bits_7_to_6 = qIMsg.PktByteList[1];
                 byte MSB1_bits_Value = (byte)(MSB1_bits_7_to_6 & 0x3F);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.GuaranteedPowerValue, (int)MSB1_bits_Value, MSB1_bits_Value, "Negotiable Load Power : " + MSB1_bits_Value.ToString(), ByteInd.OneByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Guaranteed_Power_Value, (int)MSB1_bits_Value, MSB1_bits_Value, "Negotiable Load Power : " + MSB1_bits_Value.ToString(), ByteInd.OneByte, bits));
 
                 bits = "[7:6]";
                 byte MSB2_bits_7_to_6 = qIMsg.PktByteList[2];
@@ -1100,7 +1100,7 @@ namespace ElteNor.MPP
                 byte Buffer_Size_ = (byte)((MSB3_bits_7 >> 2) & 0x07);
                 // The displayed buffer size is 16 times two to the power of the field. A raw value
                 // of 3 shows as 128, while the element keeps the raw value.
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.BufferSize, (int)Buffer_Size_, Buffer_Size_, "Buffer size : " + (16 * (int)Math.Pow(2, Buffer_Size_)).ToString(), ByteInd.ThreeByte, bits));
+                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Buffer_Size, (int)Buffer_Size_, Buffer_Size_, "Buffer size : " + (16 * (int)Math.Pow(2, Buffer_Size_)).ToString(), ByteInd.ThreeByte, bits));
 
                 bits = "[1:1]";
                 byte WPIDSUP = (byte)((MSB3_bits_7 >> 1) & 0x01);

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.Helpers
 
             QI_TesterCommCfg testerCommCfg = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             // Default spec version; it changes only when the PI response reports revision 3.0.
-            qISpecVersion = QISpecVersion.v1_3;
+            qISpecVersion = QISpecVersion.V_1_3;
             try
             {
                 if (CommonHelper.ForceStoptestCase)
@@ -411,7 +411,7 @@ namespace QiDataModelTPR.Helpers
                 {
                     messageType = (byte)0x2C;
                 }
-                else if (qiPacketInfoModel.msgType == MsgType.AuthenticationStatus)
+                else if (qiPacketInfoModel.msgType == MsgType.Authentication_status)
                 {
                     messageType = (byte)0x2D;
                 }

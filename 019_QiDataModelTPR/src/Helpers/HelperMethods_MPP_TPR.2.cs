@@ -31,7 +31,7 @@ namespace QiDataModelTPR.Helpers
                 // Identification packet. Standard and Custom1_0 use the B3..B6 basic device
                 // identifier layout. MPP custom modes use B3..B5 plus a separate
                 // manufacturer-reserved field in B5..B6.
-                if (qiPacketInfo.msgType == MsgType.ID)
+                if (qiPacketInfo.msgType == MsgType.Identification)
                 {
 
                     IdentificationPacketMPP pkt = new IdentificationPacketMPP();
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.Helpers
                     // is left intact.
                     pkt.ClearPayloadData();
                 }
-                else if (qiPacketInfo.msgType == MsgType.CFG)
+                else if (qiPacketInfo.msgType == MsgType.Configuration)
                 {
                     // Only Standard uses the original Configuration layout. Every other CustomVer,
                     // MPP modes included, uses the V1_3 layout in the else branch.
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.Helpers
                     }
                     pkt.ClearPayloadData();
                 }
-                else if (qiPacketInfo.msgType == MsgType.ChargeStatus)
+                else if (qiPacketInfo.msgType == MsgType.Charge_Status)
                 {
                     PacketModuleLib.ChargeStatusPacket pkt = new PacketModuleLib.ChargeStatusPacket();
                     for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i = i + 1)
@@ -316,7 +316,7 @@ namespace QiDataModelTPR.Helpers
                     }
                     pkt.ClearPayloadData();
                 }
-                else if (qiPacketInfo.msgType == MsgType.XID)
+                else if (qiPacketInfo.msgType == MsgType.Extended_Identification)
                 {
                     PacketModuleLib.ExtendedIdentificationPacket pkt = new PacketModuleLib.ExtendedIdentificationPacket();
                     for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i = i + 1)
@@ -948,7 +948,7 @@ namespace QiDataModelTPR.Helpers
 
                     }
                 }
-                else if (qiPacketInfo.msgType == MsgType.Power_Control_Hold_Off)
+                else if (qiPacketInfo.msgType == MsgType.Power_Control_Hold_off)
                 {
                     PacketModuleLib.PowerControlHoldOffPacket pkt = new PacketModuleLib.PowerControlHoldOffPacket();
                     for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i = i + 1)
@@ -980,7 +980,7 @@ namespace QiDataModelTPR.Helpers
                     // the raw field list. The packet size follows from the msgType's field list.
                     payload = GetProprietaryPayload(qiPacketInfo.SelectedPacketsPayLoadList);
                 }
-                else if (qiPacketInfo.msgType == MsgType.Reserved1 || qiPacketInfo.msgType == MsgType.Reserved2 || qiPacketInfo.msgType == MsgType.Reserved3 || qiPacketInfo.msgType == MsgType.Reserved4 || qiPacketInfo.msgType == MsgType.Reserved5)
+                else if (qiPacketInfo.msgType == MsgType.Reserved_1 || qiPacketInfo.msgType == MsgType.Reserved_2 || qiPacketInfo.msgType == MsgType.Reserved_3 || qiPacketInfo.msgType == MsgType.Reserved_4 || qiPacketInfo.msgType == MsgType.Reserved_5)
                 {
                     // The msgType is passed because the reserved packet types differ only by
                     // header, and the helper needs it to lay out the bytes.
@@ -1665,7 +1665,7 @@ namespace QiDataModelTPR.Helpers
 
 
                     }
-                    else if (qiPacketInfo.msgType == MsgType.KEST_COEFF)
+                    else if (qiPacketInfo.msgType == MsgType.KEST_Coefficients)
                     {
                         KEST_COEFF objKCOEFF = new KEST_COEFF();
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i = i + 1)
@@ -1787,7 +1787,7 @@ namespace QiDataModelTPR.Helpers
 
                         objCEXIT.ClearPayloadData();
                     }
-                    else if (qiPacketInfo.msgType == MsgType.CAL_CAPTURE)
+                    else if (qiPacketInfo.msgType == MsgType.CAL_Capture)
                     {
                         CAL_CAPTURE objCCAP = new CAL_CAPTURE();
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i = i + 1)

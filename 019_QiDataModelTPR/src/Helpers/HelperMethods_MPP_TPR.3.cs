@@ -138,28 +138,28 @@ namespace QiDataModelTPR.Helpers
             QIProtocolTimeParams QiParamObj = new QIProtocolTimeParams();
 
             //Signal Strength Packet
-            if (imsg == MsgType.SIGNAL_STRENGTH)
+            if (imsg == MsgType.Signal_Strength)
                 inptime = inptime + QiParamObj.SS_Pkt_length;
             //End of Power Transfer Packet
-            else if (imsg == MsgType.END_OF_POWER_TRANSFER)
+            else if (imsg == MsgType.End_Power_Transfer)
                 inptime = inptime + QiParamObj.EPT_Pkt_length;
             //Received Power 8 bit Packet
             else if (imsg == MsgType.RECEIVED_POWER_8_BIT_VALUE)
                 inptime = inptime + QiParamObj.RP8_Pkt_length;
             //Charge Status Packet
-            else if (imsg == MsgType.CHARGE_STATUS)
+            else if (imsg == MsgType.Charge_Status)
                 inptime = inptime + QiParamObj.CHS_Pkt_length;
             //GRQ Packet
-            else if (imsg == MsgType.GRQ)
+            else if (imsg == MsgType.General_Request)
                 inptime = inptime + QiParamObj.GRQ_Pkt_length;
             //Negotiation Packet
-            else if (imsg == MsgType.NEGO)
+            else if (imsg == MsgType.Renegotiate)
                 inptime = inptime + QiParamObj.NEGO_Pkt_length;
             //Send Reduced RP Packet
             else if (imsg == MsgType.SEND_REDUCED_RP)
                 inptime = inptime + QiParamObj.SRQ_Pkt_length;
             //FOD Status Packet
-            else if (imsg == MsgType.FOD_STATUS)
+            else if (imsg == MsgType.FOD_Status)
                 inptime = inptime + QiParamObj.FOD_Pkt_length;
             //Received Power Packet
             else if (imsg == MsgType.RECEIVED_POWER_16_BIT_VALUE)
@@ -171,16 +171,16 @@ namespace QiDataModelTPR.Helpers
             else if (imsg == MsgType.WPT_MINOR_VERSION)
                 inptime = inptime + QiParamObj.WPID_LSB_Pkt_length;
             //Extended Identification Packet
-            else if (imsg == MsgType.EXTENDED_IDENTIFICATION) //129
+            else if (imsg == MsgType.Extended_Identification) //129
                 inptime = inptime + QiParamObj.XID_Pkt_length;
             //Identification Packet
-            else if (imsg == MsgType.ID) //113
+            else if (imsg == MsgType.Identification) //113
                 inptime = inptime + QiParamObj.ID_Pkt_length;
             //Configuration Packet
-            else if (imsg == MsgType.CFG) //81
+            else if (imsg == MsgType.Configuration) //81
                 inptime = inptime + QiParamObj.CFG_Pkt_length;
             //Power Control Hold-off Packet
-            else if (imsg == MsgType.POWER_CONTROL_HOLD_OFF) //6
+            else if (imsg == MsgType.Power_Control_Hold_off) //6
                 inptime = inptime + QiParamObj.PCH_Pkt_length;
             //Conditional Echo Packet
             else if (imsg == MsgType.CONDITIONAL_ECHO) //3

@@ -24,7 +24,7 @@ namespace QiDataModelTPR.Helpers
 
             // A single field covers the whole payload byte. Both values start empty, so the user
             // has to enter a value in the 0 to 255 range.
-            if (msg == MsgType.SIGNALSTRENGTH)
+            if (msg == MsgType.Signal_Strength)
             {
                 QiPacketField SetSignalStrength = new QiPacketField();
                 SetSignalStrength.FieldName = "Signal_Strength_value";
@@ -44,7 +44,7 @@ namespace QiDataModelTPR.Helpers
                 SetSignalStrength.SelectedComboBox = "";
                 QiPacketFieldsData.Add(SetSignalStrength);
             }
-            else if (msg == MsgType.IDENTIFICATION)
+            else if (msg == MsgType.Identification)
             {
                 QiPacketField SetMajorVersion = new QiPacketField();
                 QiPacketField SetMinorVersion = new QiPacketField();
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.Helpers
                     QiPacketFieldsData.Add(SetReservedFieldInPkt);
                 }
             }
-            else if (msg == MsgType.CONFIGURATION)
+            else if (msg == MsgType.Configuration)
             {
                 // Every field object is created up front. Some are shared by more than one mode
                 // branch below, and several are filled before the branch decides whether and where
@@ -897,7 +897,7 @@ namespace QiDataModelTPR.Helpers
                     QiPacketFieldsData.Add(SetReserved4);
                 }
             }
-            else if (msg == MsgType.CONTROLERROR)
+            else if (msg == MsgType.Control_Error)
             {
                 // A single field covers the whole payload byte. Both values start empty, so the
                 // user has to supply the value.
@@ -1119,7 +1119,7 @@ namespace QiDataModelTPR.Helpers
                     SetRsv6.SelectedComboBox = "";
                     QiPacketFieldsData.Add(SetRsv6);
                 }
-                else if (msg == MsgType.POWER_CONTROL_HOLD_OFF)
+                else if (msg == MsgType.Power_Control_Hold_off)
                 {
                     // A single field covers the whole payload byte. The default is "FE" but "20"
                     // is preselected. Units is null here rather than empty.
@@ -1141,7 +1141,7 @@ namespace QiDataModelTPR.Helpers
                     SetPowerControlHoldOffTime.SelectedComboBox = "";
                     QiPacketFieldsData.Add(SetPowerControlHoldOffTime);
                 }
-                else  if (msg == MsgType.ECAP)
+                else  if (msg == MsgType.Extended_Power_Receiver_Capabilities)
                 {
                     #region fields
                     // Every ECAP field uses ElementId 0 and FieldLength 19, so consumers can tell
@@ -1478,7 +1478,7 @@ namespace QiDataModelTPR.Helpers
                     QiPacketFieldsData.Add(SetReserved7);
                     #endregion
                 }
-                else if (msg == MsgType.PLAP)
+                else if (msg == MsgType.Power_Loss_Accounting_Parameters_Extended)
                 {
                     #region fields
                     QiPacketField SetReserved = new QiPacketField();
@@ -1578,7 +1578,7 @@ namespace QiDataModelTPR.Helpers
                     SetControlErrorValue.SelectedComboBox = "";
                     QiPacketFieldsData.Add(SetControlErrorValue);
                 }
-                else if (msg == MsgType.EDS)
+                else if (msg == MsgType.Enabled_Data_Streams)
                 {
                     // The 16-bit stream bitmask spans B0 to B1. It starts preselected as "0" while
                     // DefaultValue is empty.

@@ -51,37 +51,37 @@ namespace QiDataModelTPR.Helpers
                 field_Request.FieldLength = 9;
                 // If fieldEnum matches none of these branches, SelectedComboBox and
                 // SelectedComboBoxEntryIndex are left unset and no entry is preselected.
-                if (fieldEnum == SpecificRequestField_1_3.EndNegotiation)
+                if (fieldEnum == SpecificRequestField_1_3.End_Negotiation)
                 {
                     field_Request.SelectedComboBox = "End Negotiation(0x00)";
                     field_Request.SelectedComboBoxEntryIndex = "0";
                 }
-                else if (fieldEnum == SpecificRequestField_1_3.GuaranteedLoadPower)
+                else if (fieldEnum == SpecificRequestField_1_3.Guaranteed_Load_Power)
                 {
                     field_Request.SelectedComboBox = "Guaranteed Load Power(0x01)";
                     field_Request.SelectedComboBoxEntryIndex = "1";
                 }
-                else if (fieldEnum == SpecificRequestField_1_3.ReceivedPowerReporting)
+                else if (fieldEnum == SpecificRequestField_1_3.Received_Power_reporting)
                 {
                     field_Request.SelectedComboBox = "Received Power reporting(0x02)";
                     field_Request.SelectedComboBoxEntryIndex = "2";
                 }
-                else if (fieldEnum == SpecificRequestField_1_3.FSKconfiguration)
+                else if (fieldEnum == SpecificRequestField_1_3.FSK_configuration)
                 {
                     field_Request.SelectedComboBox = "FSK configuration(0x03)";
                     field_Request.SelectedComboBoxEntryIndex = "3";
                 }
-                else if (fieldEnum == SpecificRequestField_1_3.ReferencePower)
+                else if (fieldEnum == SpecificRequestField_1_3.Reference_Power)
                 {
                     field_Request.SelectedComboBox = "Reference Power(0x04)";
                     field_Request.SelectedComboBoxEntryIndex = "4";
                 }
-                else if (fieldEnum == SpecificRequestField_1_3.Repingdelay)
+                else if (fieldEnum == SpecificRequestField_1_3.Re_ping_delay)
                 {
                     field_Request.SelectedComboBox = "Re-ping delay(0x05)";
                     field_Request.SelectedComboBoxEntryIndex = "5";
                 }
-                else if (fieldEnum == SpecificRequestField_1_3.Recalibrationsupport)
+                else if (fieldEnum == SpecificRequestField_1_3.Recalibration_support)
                 {
                     field_Request.SelectedComboBox = "Recalibration support(0x06)";
                     field_Request.SelectedComboBoxEntryIndex = "6";
@@ -366,7 +366,7 @@ namespace QiDataModelTPR.Helpers
             // and appended, so the used layout directly follows Request. Each branch must still
             // add all nine byte-1 fields, because a field left out would be missing from the list
             // and not just disabled.
-            if (fieldEnum == SpecificRequestField_1_3.EndNegotiation)
+            if (fieldEnum == SpecificRequestField_1_3.End_Negotiation)
             {
                 // End Negotiation uses the plain 8-bit Parameter for byte 1 and disables all other
                 // layouts.
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.Helpers
                 SpecificFieldPacket.Add(field_status_ReqLoadPower_ReqLoad);
                 SpecificFieldPacket.Add(field_status_ReferenceLoad);
             }
-            else if (fieldEnum == SpecificRequestField_1_3.FSKconfiguration)
+            else if (fieldEnum == SpecificRequestField_1_3.FSK_configuration)
             {
                 // FSK configuration splits byte 1 into reserved b7:3, Pol b2 and Depth b1:0. These
                 // three are added first in that order, high bits to low.
@@ -408,7 +408,7 @@ namespace QiDataModelTPR.Helpers
                 SpecificFieldPacket.Add(field_status_ReqLoadPower_ReqLoad);
                 SpecificFieldPacket.Add(field_status_ReferenceLoad);
             }
-            else if (fieldEnum == SpecificRequestField_1_3.GuaranteedLoadPower)
+            else if (fieldEnum == SpecificRequestField_1_3.Guaranteed_Load_Power)
             {
                 // Guaranteed Load Power uses reserved b7:6 followed by Requested Load Power b5:0.
                 SpecificFieldPacket.Add(field_reserved);
@@ -428,7 +428,7 @@ namespace QiDataModelTPR.Helpers
                 SpecificFieldPacket.Add(field_status_Pol);
                 SpecificFieldPacket.Add(field_Parameter);
             }
-            else if (fieldEnum == SpecificRequestField_1_3.Recalibrationsupport)
+            else if (fieldEnum == SpecificRequestField_1_3.Recalibration_support)
             {
                 // Recalibration support carries no value, and byte 1 is the fully reserved b7:0
                 // field.
@@ -450,7 +450,7 @@ namespace QiDataModelTPR.Helpers
                 SpecificFieldPacket.Add(field_reserved);
                 SpecificFieldPacket.Add(field_status_ReqLoadPower);
             }
-            else if (fieldEnum == SpecificRequestField_1_3.Repingdelay)
+            else if (fieldEnum == SpecificRequestField_1_3.Re_ping_delay)
             {
                 // Re-ping delay puts the 6-bit value before the b7:6 reserved field, which is the
                 // opposite order from Guaranteed Load Power.
@@ -471,7 +471,7 @@ namespace QiDataModelTPR.Helpers
                 SpecificFieldPacket.Add(field_Parameter);
                 SpecificFieldPacket.Add(field_status_ReqLoadPower);
             }
-            else if (fieldEnum == SpecificRequestField_1_3.ReferencePower)
+            else if (fieldEnum == SpecificRequestField_1_3.Reference_Power)
             {
                 // Reference Power uses the same pairing as Re-ping delay: the 6-bit value, then
                 // reserved b7:6.

@@ -42,37 +42,37 @@ namespace QiDataModelTPR.Helpers
             // Only sets which Request entry is selected. The fields added further down are chosen
             // by a second if/else chain on the same fieldEnum, so a new request type needs a case
             // in both chains.
-            if (fieldEnum == SpecificRequestField_MPP.EndNegotiation)
+            if (fieldEnum == SpecificRequestField_MPP.End_Negotiation)
             {
                 SRRequest.SelectedComboBox = "End Negotiation(0x00)";
                 SRRequest.SelectedComboBoxEntryIndex = "0";
             }
-            else if (fieldEnum == SpecificRequestField_MPP.GuaranteedLoadPower)
+            else if (fieldEnum == SpecificRequestField_MPP.Guaranteed_Load_Power)
             {
                 SRRequest.SelectedComboBox = "Guaranteed Load Power(0x01)";
                 SRRequest.SelectedComboBoxEntryIndex = "1";
             }
-            else if (fieldEnum == SpecificRequestField_MPP.ReceivedPowerReporting)
+            else if (fieldEnum == SpecificRequestField_MPP.Received_Power_reporting)
             {
                 SRRequest.SelectedComboBox = "Received Power reporting(0x02)";
                 SRRequest.SelectedComboBoxEntryIndex = "2";
             }
-            else if (fieldEnum == SpecificRequestField_MPP.FSKConfiguration)
+            else if (fieldEnum == SpecificRequestField_MPP.FSK_configuration)
             {
                 SRRequest.SelectedComboBox = "FSK configuration(0x03)";
                 SRRequest.SelectedComboBoxEntryIndex = "3";
             }
-            else if (fieldEnum == SpecificRequestField_MPP.ReferencePower)
+            else if (fieldEnum == SpecificRequestField_MPP.Reference_Power)
             {
                 SRRequest.SelectedComboBox = "Reference Power(0x04)";
                 SRRequest.SelectedComboBoxEntryIndex = "4";
             }
-            else if (fieldEnum == SpecificRequestField_MPP.RepingDelay)
+            else if (fieldEnum == SpecificRequestField_MPP.Re_ping_delay)
             {
                 SRRequest.SelectedComboBox = "Re-ping delay(0x05)";
                 SRRequest.SelectedComboBoxEntryIndex = "5";
             }
-            else if (fieldEnum == SpecificRequestField_MPP.RecalibrationSupport)
+            else if (fieldEnum == SpecificRequestField_MPP.Recalibration_support)
             {
                 SRRequest.SelectedComboBox = "Recalibration support(0x06)";
                 SRRequest.SelectedComboBoxEntryIndex = "6";
@@ -558,7 +558,7 @@ namespace QiDataModelTPR.Helpers
                 // From here each branch adds the fields it uses right after Request, then sets
                 // isValid to false on all the rest and adds them after, so every field is in the
                 // list whatever type is chosen.
-                if (fieldEnum == SpecificRequestField_MPP.EndNegotiation)
+                if (fieldEnum == SpecificRequestField_MPP.End_Negotiation)
                 {
                     // End Negotiation uses only the whole-byte Parameter field.
                     sRFieldsList.Add(SRParameterForAll);
@@ -590,7 +590,7 @@ namespace QiDataModelTPR.Helpers
                     sRFieldsList.Add(SRCloakDetectPingValue);
 
                 }
-                else if (fieldEnum == SpecificRequestField_MPP.GuaranteedLoadPower)
+                else if (fieldEnum == SpecificRequestField_MPP.Guaranteed_Load_Power)
                 {
 
                     
@@ -628,7 +628,7 @@ namespace QiDataModelTPR.Helpers
                     sRFieldsList.Add(SRCloakB1_B2_5);
                     sRFieldsList.Add(SRCloakDetectPingValue);
                 }        
-                else if (fieldEnum == SpecificRequestField_MPP.FSKConfiguration)
+                else if (fieldEnum == SpecificRequestField_MPP.FSK_configuration)
                 {
                     // FSK configuration: reserved bits, Pol and Depth fill B1. These three keep
                     // isValid at its default, since the lines below never clear it for them.
@@ -665,7 +665,7 @@ namespace QiDataModelTPR.Helpers
                     sRFieldsList.Add(SRCloakDetectPingValue);
 
                 }
-                else if (fieldEnum == SpecificRequestField_MPP.RepingDelay)
+                else if (fieldEnum == SpecificRequestField_MPP.Re_ping_delay)
                 {
 
                     // Re-ping delay: the 6-bit delay plus two reserved bits fill B1.
@@ -703,7 +703,7 @@ namespace QiDataModelTPR.Helpers
 
 
                 }
-                else if (fieldEnum == SpecificRequestField_MPP.RecalibrationSupport)
+                else if (fieldEnum == SpecificRequestField_MPP.Recalibration_support)
                 {
 
                     // Recalibration support carries no parameter, so only the all-reserved second
@@ -742,7 +742,7 @@ namespace QiDataModelTPR.Helpers
 
                 }
 
-                else if (fieldEnum == SpecificRequestField_MPP.ReferencePower)
+                else if (fieldEnum == SpecificRequestField_MPP.Reference_Power)
                 {
 
                     // Reference power: the 6-bit value plus two reserved bits fill B1.

@@ -441,7 +441,7 @@ namespace QiDataModelTPR.Helpers
                 PacketPhase = "ID/Config Phase",
                 PacketStrength = "Signal Strength (0x01)",
                 Id = 0,
-                SelectedPacketsPayLoadList = UpdatePayloadData(AppFrameWork.MsgType.SignalStrength)
+                SelectedPacketsPayLoadList = UpdatePayloadData(AppFrameWork.MsgType.Signal_Strength)
             };
             QiPackets.Add(Packet_1);
             // ConfigPhase, NegotiationPhase and PowerTxPhase are assumed to be created by the
@@ -510,7 +510,7 @@ namespace QiDataModelTPR.Helpers
                     QiPacketInfoModel Packet_1_3 = new QiPacketInfoModel()
                     {
                         PreambleCount = 11.0000,
-                        msgType = AppFrameWork.MsgType.GeneralRequest,
+                        msgType = AppFrameWork.MsgType.General_Request,
                         repetmsgindex = 0,
                         T_Start = 15.0000,
                         T_Silent = 9.5000,
@@ -525,7 +525,7 @@ namespace QiDataModelTPR.Helpers
                     QiPacketInfoModel Packet_2_3 = new QiPacketInfoModel()
                     {
                         PreambleCount = 11.0000,
-                        msgType = AppFrameWork.MsgType.GeneralRequest,
+                        msgType = AppFrameWork.MsgType.General_Request,
                         repetmsgindex = 0,
                         T_Start = 15.0000,
                         T_Silent = 9.5000,
@@ -541,7 +541,7 @@ namespace QiDataModelTPR.Helpers
                     QiPacketInfoModel Packet_3_1_3 = new QiPacketInfoModel()
                     {
                         PreambleCount = 11.0000,
-                        msgType = AppFrameWork.MsgType.SpecificRequest,
+                        msgType = AppFrameWork.MsgType.Specific_Request,
                         repetmsgindex = 0,
                         T_Start = 15.0000,
                         T_Silent = 9.5000,
@@ -556,7 +556,7 @@ namespace QiDataModelTPR.Helpers
                     QiPacketInfoModel Packet_4_1_3 = new QiPacketInfoModel()
                     {
                         PreambleCount = 11.0000,
-                        msgType = AppFrameWork.MsgType.SpecificRequest,
+                        msgType = AppFrameWork.MsgType.Specific_Request,
                         repetmsgindex = 0,
                         T_Start = 15.0000,
                         T_Silent = 9.5000,
@@ -571,7 +571,7 @@ namespace QiDataModelTPR.Helpers
                     QiPacketInfoModel Packet_5_1_3 = new QiPacketInfoModel()
                     {
                         PreambleCount = 11.0000,
-                        msgType = AppFrameWork.MsgType.SpecificRequest,
+                        msgType = AppFrameWork.MsgType.Specific_Request,
                         repetmsgindex = 0,
                         T_Start = 15.0000,
                         T_Silent = 9.5000,
@@ -588,7 +588,7 @@ namespace QiDataModelTPR.Helpers
                     QiPacketInfoModel Packet_6_1_3 = new QiPacketInfoModel()
                     {
                         PreambleCount = 11.0000,
-                        msgType = AppFrameWork.MsgType.SpecificRequest,
+                        msgType = AppFrameWork.MsgType.Specific_Request,
                         repetmsgindex = 0,
                         T_Start = 15.0000,
                         T_Silent = 9.5000,
@@ -633,7 +633,7 @@ namespace QiDataModelTPR.Helpers
                 Packet_7.Id = 10;
             else
                 Packet_7.Id = 3;
-            Packet_7.SelectedPacketsPayLoadList = UpdatePayloadData(MsgType.ControlError);
+            Packet_7.SelectedPacketsPayLoadList = UpdatePayloadData(MsgType.Control_Error);
             QiPackets.Add(Packet_7);
             CurrentControllerInfoModel.PowerTxPhase.Add(Packet_7);
             return CurrentControllerInfoModel;

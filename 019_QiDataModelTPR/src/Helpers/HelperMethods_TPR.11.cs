@@ -57,17 +57,17 @@ namespace QiDataModelTPR.Helpers
 
             // Each request type sets the display text and the entry index of the Request combobox.
             // When no branch matches, both keep their initial values.
-            if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.END_NEGOTIATION)
+            if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.End_Negotiation)
             {
                 pkt4.SelectedComboBox = "End Negotiation(0x00)";
                 pkt4.SelectedComboBoxEntryIndex = "0";
             }
-            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.GUARANTEED_LOAD_POWER)
+            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.Guaranteed_Load_Power)
             {
                 pkt4.SelectedComboBox = "Guaranteed Load Power(0x01)";
                 pkt4.SelectedComboBoxEntryIndex = "1";
             }
-            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.RECEIVED_POWER_REPORTING)
+            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.Received_Power_reporting)
             {
                 pkt4.SelectedComboBox = "Received Power reporting(0x02)";
                 pkt4.SelectedComboBoxEntryIndex = "2";
@@ -77,12 +77,12 @@ namespace QiDataModelTPR.Helpers
                 pkt4.SelectedComboBox = "FSK configuration(0x03)";
                 pkt4.SelectedComboBoxEntryIndex = "3";
             }
-            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.RE_PING_DELAY)
+            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.Re_ping_delay)
             {
                 pkt4.SelectedComboBox = "Re-ping delay(0x05)";
                 pkt4.SelectedComboBoxEntryIndex = "5";
             }
-            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.RECALIBRATION_SUPPORT)
+            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.Recalibration_support)
             {
                 pkt4.SelectedComboBox = "Recalibration support(0x06)";
                 pkt4.SelectedComboBoxEntryIndex = "6";
@@ -622,7 +622,7 @@ namespace QiDataModelTPR.Helpers
             // into the list first and keep their default valid state. The remaining fields are
             // marked not valid and follow after them, so a consumer can read the leading entries
             // as the active payload.
-            if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.END_NEGOTIATION)
+            if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.End_Negotiation)
             {
 
                 // End Negotiation keeps only the Parameter field active. Every other field follows
@@ -716,7 +716,7 @@ namespace QiDataModelTPR.Helpers
 
 
             }
-            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.GUARANTEED_LOAD_POWER)
+            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.Guaranteed_Load_Power)
             {
                 // Guaranteed Load Power puts the reserved top bits before the Requested Load Power
                 // value.
@@ -762,7 +762,7 @@ namespace QiDataModelTPR.Helpers
                 newPkt.Add(pkt23);
 
             }
-            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.RECALIBRATION_SUPPORT)
+            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.Recalibration_support)
             {
                 // Recalibration support keeps only the full reserved byte active.
                 newPkt.Add(pkt10);
@@ -808,7 +808,7 @@ namespace QiDataModelTPR.Helpers
                 newPkt.Add(pkt23);
 
             }
-            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.RE_PING_DELAY)
+            else if (fieldEnum == AppFrameWork.SpecificRequestField_MPP.Re_ping_delay)
             {
                 // The re-ping delay value comes first, followed by its reserved top bits.
                 newPkt.Add(pkt12);

@@ -148,11 +148,11 @@ namespace QiDataModelTPR.Helpers
             // never null.
             if (Freq == "128") return _Packets;
             QiPacket packAck_DID = new QiPacket(40, 0x00, 0x01, 0x01);
-            packAck_DID.Phase_Type = Phase_Type.PING;
+            packAck_DID.Phase_Type = Phase_Type.Ping_Phase;
             _Packets.Add(packAck_DID);
 
             QiPacket packID = new QiPacket(15, 0x00, 0x71, 0x01);
-            packID.Phase_Type = Phase_Type.PING;
+            packID.Phase_Type = Phase_Type.Ping_Phase;
             packID.packetInd = 0;
 
             packID.payload = new List<byte>() { (byte)0x20, 0x00, 0x5A, 0x8C, 0x1C, 0xD8, 0x6F };
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.Helpers
             _Packets.Add(packID);
 
             QiPacket packXID = new QiPacket(15, 0x00, 0x81, 0x01);
-            packXID.Phase_Type = Phase_Type.PING;
+            packXID.Phase_Type = Phase_Type.Ping_Phase;
             packXID.packetInd = 0;
 
             packXID.payload = new List<byte>() { 0xFE, 0x00, 0x00, 0x00, 0x64, 0x64, 0x64, 0x11 };
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.Helpers
             _Packets.Add(packXID);
 
             QiPacket packMPPAck = new QiPacket(15, 0x00, 0x06, 0x01);
-            packMPPAck.Phase_Type = Phase_Type.PING;
+            packMPPAck.Phase_Type = Phase_Type.Ping_Phase;
             packMPPAck.packetInd = 0;
 
             packMPPAck.payload = new List<byte>() { 0x14 };
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.Helpers
 
 
             QiPacket packEXT = new QiPacket(15, 0x00, 0x51, 0x01);
-            packEXT.Phase_Type = Phase_Type.PING;
+            packEXT.Phase_Type = Phase_Type.Ping_Phase;
             packEXT.packetInd = 0;
 
             packEXT.payload = new List<byte>() { 0x0A, 0x00, 0x01, 0x44, 0x50 };
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.Helpers
             {
                 QiPacket AckTypeOBJ = new QiPacket(15, 0x00, 0x28, 0x01);
                 AckTypeOBJ.packetInd = 0;
-                AckTypeOBJ.Phase_Type = Phase_Type.NEGOTIATION;
+                AckTypeOBJ.Phase_Type = Phase_Type.Negotiation_phase;
 
                 AckTypeOBJ.payload = new List<byte>()
                 {
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.Helpers
 
                 QiPacket packGC = new QiPacket(15, 0x00, 0x20, 0x01);
                 packGC.packetInd = 0;
-                packGC.Phase_Type = Phase_Type.NEGOTIATION;
+                packGC.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packGC.payload = new List<byte>()
                 {
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.Helpers
                 // packetInd, which counts 0, 1, 2 within the header.
                 QiPacket packPTMT = new QiPacket(15, 0x00, 0x20, 0x01);
                 packPTMT.packetInd = 1;
-                packPTMT.Phase_Type = Phase_Type.NEGOTIATION;
+                packPTMT.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packPTMT.payload = new List<byte>()
                 {
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.Helpers
 
                 QiPacket packFCCDATA = new QiPacket(15, 0x00, 0x20, 0x01);
                 packFCCDATA.packetInd = 2;
-                packFCCDATA.Phase_Type = Phase_Type.NEGOTIATION;
+                packFCCDATA.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packFCCDATA.payload = new List<byte>()
                 {
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.Helpers
 
                 QiPacket AckTypeOBJ = new QiPacket(15, 0x00, 0x28, 0x01);
                 AckTypeOBJ.packetInd = 0;
-                AckTypeOBJ.Phase_Type = Phase_Type.NEGOTIATION;
+                AckTypeOBJ.Phase_Type = Phase_Type.Negotiation_phase;
 
                 AckTypeOBJ.payload = new List<byte>()
                 {
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.Helpers
 
                 QiPacket packGC = new QiPacket(15, 0x00, 0x84, 0x01);
                 packGC.packetInd = 0;
-                packGC.Phase_Type = Phase_Type.NEGOTIATION;
+                packGC.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packGC.payload = new List<byte>()
                 {
@@ -287,7 +287,7 @@ namespace QiDataModelTPR.Helpers
 
                 QiPacket packPt = new QiPacket(15, 0x00, 0x28, 0x01);
                 packPt.packetInd = 1;
-                packPt.Phase_Type = Phase_Type.NEGOTIATION;
+                packPt.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packPt.payload = new List<byte>()
                 {
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.Helpers
 
                 QiPacket packNeg = new QiPacket(15, 0x00, 0x28, 0x01);
                 packNeg.packetInd = 2;
-                packNeg.Phase_Type = Phase_Type.NEGOTIATION;
+                packNeg.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packNeg.payload = new List<byte>()
                 {
@@ -308,7 +308,7 @@ namespace QiDataModelTPR.Helpers
 
                 QiPacket packPTNeg = new QiPacket(15, 0x00, 0x28, 0x01);
                 packPTNeg.packetInd = 3;
-                packPTNeg.Phase_Type = Phase_Type.NEGOTIATION;
+                packPTNeg.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packPTNeg.payload = new List<byte>()
                 {
@@ -320,7 +320,7 @@ namespace QiDataModelTPR.Helpers
 
                 QiPacket packNewPt = new QiPacket(15, 0x00, 0x78, 0x01);
                 packNewPt.packetInd = 0;
-                packNewPt.Phase_Type = Phase_Type.NEGOTIATION;
+                packNewPt.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packNewPt.payload = new List<byte>()
                 {
@@ -332,7 +332,7 @@ namespace QiDataModelTPR.Helpers
                 // the 0x78 packet to the 0x20 packets.
                 QiPacket packPID = new QiPacket(15, 0x00, 0x29, 0x01);
                 packPID.packetInd = 0;
-                packPID.Phase_Type = Phase_Type.NEGOTIATION;
+                packPID.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packPID.payload = new List<byte>()
                 {
@@ -344,7 +344,7 @@ namespace QiDataModelTPR.Helpers
                 // the 0x28 packets above already used 0 to 3.
                 QiPacket packAlignCp = new QiPacket(15, 0x00, 0x20, 0x01);
                 packAlignCp.packetInd = 0;
-                packAlignCp.Phase_Type = Phase_Type.NEGOTIATION;
+                packAlignCp.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packAlignCp.payload = new List<byte>()
                 {
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.Helpers
 
                 QiPacket packAlignNcp = new QiPacket(15, 0x00, 0x20, 0x01);
                 packAlignNcp.packetInd = 1;
-                packAlignNcp.Phase_Type = Phase_Type.NEGOTIATION;
+                packAlignNcp.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packAlignNcp.payload = new List<byte>()
                 {
@@ -364,7 +364,7 @@ namespace QiDataModelTPR.Helpers
 
                 QiPacket packAlignNcs = new QiPacket(15, 0x00, 0x20, 0x01);
                 packAlignNcs.packetInd = 2;
-                packAlignNcs.Phase_Type = Phase_Type.NEGOTIATION;
+                packAlignNcs.Phase_Type = Phase_Type.Negotiation_phase;
 
                 packAlignNcs.payload = new List<byte>()
                 {
@@ -391,7 +391,7 @@ namespace QiDataModelTPR.Helpers
                 
                 QiPacket packPTu10Bpp = new QiPacket(15, 0x00, 0x02, 0x01);
                 packPTu10Bpp.packetInd = 0;
-                packPTu10Bpp.Phase_Type = Phase_Type.POWER_TRANSFER;
+                packPTu10Bpp.Phase_Type = Phase_Type.Power_transfer_Phase;
 
                 packPTu10Bpp.payload = new List<byte>()
                                 {
@@ -403,7 +403,7 @@ namespace QiDataModelTPR.Helpers
             {
                 QiPacket packPT = new QiPacket(250, 0x00, 0x19, 0x01);
                 packPT.packetInd = 0;
-                packPT.Phase_Type = Phase_Type.POWER_TRANSFER;
+                packPT.Phase_Type = Phase_Type.Power_transfer_Phase;
 
                 packPT.payload = new List<byte>()
                 {

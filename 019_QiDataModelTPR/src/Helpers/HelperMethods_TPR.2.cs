@@ -161,7 +161,7 @@ namespace QiDataModelTPR.Helpers
                         }
                         break;
 
-                    case MsgType._24bitReceivedPowerPacket:
+                    case MsgType._24_bit_Received_Power:
                         _24bitReceivedPowerPacket _24bitReceivedPowerPacket = new _24bitReceivedPowerPacket();
                         // Versions other than those listed add no fields, and the payload stays
                         // zero-length.
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.Helpers
                                 payload = _24bitReceivedPowerPacket.GetReceivedPowerPayload;
                             }
                         }
-                        else if (QIHelper.CustomVer == CustomModeVersion.v1_3 || QIHelper.CustomVer == CustomModeVersion.h1_5 || QIHelper.CustomVer == CustomModeVersion.v1_4)
+                        else if (QIHelper.CustomVer == CustomModeVersion.V_1_3 || QIHelper.CustomVer == CustomModeVersion.h1_5 || QIHelper.CustomVer == CustomModeVersion.v1_4)
                         {
                             for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
                             {
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.Helpers
                         _24bitReceivedPowerPacket.ClearPayloadData();
                         break;
 
-                    case MsgType._8BitReceivedPowerPacket:
+                    case MsgType._8_bit_Received_Power:
                         _8BitReceivedPowerPacket _8BitReceivedPowerPacket = new _8BitReceivedPowerPacket();
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
                         {
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.Helpers
                         _8BitReceivedPowerPacket.ClearPayloadData();
                         break;
 
-                    case MsgType.ChargeStatus:
+                    case MsgType.Charge_Status:
                         ChargeStatusPacket chargeStatusPacket = new ChargeStatusPacket();
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
                         {
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.Helpers
                         chargeStatusPacket.ClearPayloadData();
                         break;
 
-                    case MsgType.ControlError:
+                    case MsgType.Control_Error:
                         ControlErrorPacket controlErrorPacket = new ControlErrorPacket();
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
                         {
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.Helpers
                         controlErrorPacket.ClearPayloadData();
                         break;
 
-                    case MsgType.EndPowerTransfer:
+                    case MsgType.End_Power_Transfer:
                         EndPowerTransferPacket endPowerTransferPacket = new EndPowerTransferPacket();
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
                         {
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.Helpers
                         endPowerTransferPacket.ClearPayloadData();
                         break;
 
-                    case MsgType.ExtendedIdentification:
+                    case MsgType.Extended_Identification:
                         ExtendedIdentificationPacket extendedIdentificationPacket = new ExtendedIdentificationPacket();
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
                         {
@@ -280,14 +280,14 @@ namespace QiDataModelTPR.Helpers
                                 // The extended identifier is parsed as hex into a 64-bit value.
                                 // The flag is true only for v1_3, and every other version passes
                                 // false.
-                                extendedIdentificationPacket.Add_ExtenderDeviceIdentifier(Convert.ToInt64(qiPacketInfo.SelectedPacketsPayLoadList[i].SelectedValue, 16), (QIHelper.CustomVer == CustomModeVersion.v1_3) ? true : false);
+                                extendedIdentificationPacket.Add_ExtenderDeviceIdentifier(Convert.ToInt64(qiPacketInfo.SelectedPacketsPayLoadList[i].SelectedValue, 16), (QIHelper.CustomVer == CustomModeVersion.V_1_3) ? true : false);
                                 payload = extendedIdentificationPacket.GetExtendedIdentificationPacketPayload;
                             }
                         }
                         extendedIdentificationPacket.ClearPayloadData();
                         break;
 
-                    case MsgType.SignalStrength:
+                    case MsgType.Signal_Strength:
                         SignalStrengthPacket signalStrengthPacket = new SignalStrengthPacket();
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
                         {
@@ -356,7 +356,7 @@ namespace QiDataModelTPR.Helpers
                         fOD_StatusPacket.ClearPayloadData();
                         break;
 
-                    case MsgType.GeneralRequest:
+                    case MsgType.General_Request:
                         GeneralRequestPacket generalRequestPacket = new GeneralRequestPacket();
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
                         {
@@ -391,11 +391,11 @@ namespace QiDataModelTPR.Helpers
                         wirelessPowerIDPackets.ClearPayloadData();
                         break;
 
-                    case MsgType.SpecificRequest:
+                    case MsgType.Specific_Request:
                         // These versions share the SpecificRequestV1_3 layout and the same request
                         // list. v1_4 is handled separately below because its list adds an FFSK
                         // entry.
-                        if (QIHelper.CustomVer == CustomModeVersion.v1_3 || QIHelper.CustomVer == CustomModeVersion.h1_5 || QIHelper.CustomVer == CustomModeVersion.v2 || QIHelper.CustomVer == CustomModeVersion.v2_5 || QIHelper.CustomVer == CustomModeVersion.vZenrelin)
+                        if (QIHelper.CustomVer == CustomModeVersion.V_1_3 || QIHelper.CustomVer == CustomModeVersion.h1_5 || QIHelper.CustomVer == CustomModeVersion.v2 || QIHelper.CustomVer == CustomModeVersion.v2_5 || QIHelper.CustomVer == CustomModeVersion.vZenrelin)
                         {
                             string str = string.Empty;
                             bool blnRequest_EndNegop = false;
@@ -913,7 +913,7 @@ namespace QiDataModelTPR.Helpers
                         }
                         break;
 
-                    case MsgType.PowerControlHoldOff:
+                    case MsgType.Power_Control_Hold_off:
                         PowerControlHoldOffPacket powerControlHoldOffPacket = new PowerControlHoldOffPacket();
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
                         {
@@ -973,7 +973,7 @@ namespace QiDataModelTPR.Helpers
                         payload = GetReservedPayload(qiPacketInfo.msgType, qiPacketInfo.SelectedPacketsPayLoadList);
                         break;
 
-                    case MsgType.DataStreamResponse:
+                    case MsgType.Data_Stream_Response:
                         PacketModuleLib.DataStreamResponse dataStreamResponseData = new PacketModuleLib.DataStreamResponse();
 
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
@@ -1052,7 +1052,7 @@ namespace QiDataModelTPR.Helpers
                         }
                         break;
 
-                    case MsgType.AuxiliaryDataControl_:
+                    case MsgType.Auxiliary_Data_Control:
                         AuxiliaryDataControl auxiliaryDataControl = new AuxiliaryDataControl();
                         for (int i = 0; i < qiPacketInfo.SelectedPacketsPayLoadList.Count; i++)
                         {

@@ -18,17 +18,17 @@ namespace QiDataModelTPR.Helpers
             List<QiPacket> RecvPktsOnly;
             if (PT_list.Count > 1)
             {
-                RecvPktsOnly = PT_list.FindAll(x => (x.Header != (byte)MsgType.ControlErr));
+                RecvPktsOnly = PT_list.FindAll(x => (x.Header != (byte)MsgType.Control_Error));
                 if (RecvPktsOnly.Count > 0)
                 {
                     int startindex = 0;
                     foreach (QiPacket node in PT_list)
                     {
                         // FindIndex returns -1 when no ControlErr remains from startindex onward.
-                        int StartOfList = PT_list.FindIndex(startindex, (x => x.Header == (byte)MsgType.ControlErr));
+                        int StartOfList = PT_list.FindIndex(startindex, (x => x.Header == (byte)MsgType.Control_Error));
                         if (StartOfList < PT_list.Count)
                         {
-                            int EndofList = PT_list.FindIndex(StartOfList + 1, (x => x.Header == (byte)MsgType.ControlErr));
+                            int EndofList = PT_list.FindIndex(StartOfList + 1, (x => x.Header == (byte)MsgType.Control_Error));
                             // A result of -1 means there is no further ControlErr, so no segment
                             // can be closed and the scan stops.
                             if (EndofList > 0)
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.Helpers
                 }
             }
             // Calculate PT period for IPT
-            if (PT_list.First().Header != (byte)MsgType.ControlErr)
+            if (PT_list.First().Header != (byte)MsgType.Control_Error)
             {
                 // The packets before the first ControlErr use the same 52.25 offset. Every packet
                 // after the first one adds its Time less half its PreambleCount, and every packet
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.Helpers
                 double portionIPT = 52.25;
                 // With no ControlErr in the list this is -1, so the loop does nothing and Find
                 // below returns null, which leaves the list unchanged.
-                int IPT_endofList = PT_list.FindIndex(0, (x => x.Header == (byte)MsgType.ControlErr));
+                int IPT_endofList = PT_list.FindIndex(0, (x => x.Header == (byte)MsgType.Control_Error));
                 for (int i = 0; i < IPT_endofList; i++)
                 {
                     if (i > 0)
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.Helpers
                 }
                 // This finds the same first ControlErr that ended the loop above. Unlike the
                 // segment case, the result here is not clamped and can become negative.
-                QiPacket node = PT_list.Find(x => x.Header == (byte)MsgType.ControlErr);
+                QiPacket node = PT_list.Find(x => x.Header == (byte)MsgType.Control_Error);
                 if (node != null)
                     node.Time = node.Time - portionIPT;
             }
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.Helpers
             // initial values.
             QIProtocolTimeParams QIParams = new QIProtocolTimeParams();
             // Calculate for SS
-            if (imsg == MsgType.SignalStrength)
+            if (imsg == MsgType.Signal_Strength)
                 duration += QIParams.SS_Pkt_length;
             // Calculate for EPT
             else if (imsg == MsgType.EndPower)
@@ -127,19 +127,19 @@ namespace QiDataModelTPR.Helpers
             else if (imsg == MsgType.ReceivedPower8)
                 duration += QIParams.RP8_Pkt_length;
             // Calculate for CHS
-            else if (imsg == MsgType.ChargeStatus)
+            else if (imsg == MsgType.Charge_Status)
                 duration += QIParams.CHS_Pkt_length;
             // Calculate for GRQ
-            else if (imsg == MsgType.GeneralRequest)
+            else if (imsg == MsgType.General_Request)
                 duration += QIParams.GRQ_Pkt_length;
             // Calculate for NEGO
             else if (imsg == MsgType.Nego1)
                 duration += QIParams.NEGO_Pkt_length;
             // Calculate for SRQ
-            else if (imsg == MsgType.SpecificRequest)
+            else if (imsg == MsgType.Specific_Request)
                 duration += QIParams.SRQ_Pkt_length;
             // Calculate for FOD
-            else if (imsg == MsgType.FOD)
+            else if (imsg == MsgType.FOD_Status)
                 duration += QIParams.FOD_Pkt_length;
             // Calculate for RP24
             else if (imsg == MsgType.ReceivedPower24)
@@ -151,10 +151,10 @@ namespace QiDataModelTPR.Helpers
             else if (imsg == MsgType.WPID_LSB)
                 duration += QIParams.WPID_LSB_Pkt_length;
             // Calculate for XID
-            else if (imsg == MsgType.XID)
+            else if (imsg == MsgType.Extended_Identification)
                 duration += QIParams.XID_Pkt_length;
             // Calculate for ID
-            else if (imsg == MsgType.ID)
+            else if (imsg == MsgType.Identification)
                 duration += QIParams.ID_Pkt_length;
             // Calculate for CFG
             else if (imsg == MsgType.Configuration)
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.Helpers
             else if (imsg == MsgType.PowerControlHold)
                 duration += QIParams.PCH_Pkt_length;
             // Calculate for CE
-            else if (imsg == MsgType.ControlErr)
+            else if (imsg == MsgType.Control_Error)
                 duration += QIParams.CE_Pkt_length;
             // Calculate for Prop_18
             else if (imsg == MsgType.Prop_18)
@@ -247,11 +247,11 @@ namespace QiDataModelTPR.Helpers
                 DataArr = new byte[21];
             else if (msgTypEnum == MsgType.Prop_E8)
                 DataArr = new byte[22];
-            else if (msgTypEnum == MsgType.Prop_1A ||
-                msgTypEnum == MsgType.Prop_1B ||
-                msgTypEnum == MsgType.Prop_1C ||
-                msgTypEnum == MsgType.Prop_1D ||
-                msgTypEnum == MsgType.Prop_1E ||
+            else if (msgTypEnum == MsgType.MPP_PRx_Prop_1A ||
+                msgTypEnum == MsgType.MPP_PRx_Prop_1B ||
+                msgTypEnum == MsgType.MPP_PTx_Prop_1C ||
+                msgTypEnum == MsgType.MPP_PTX_Prop_1D ||
+                msgTypEnum == MsgType.Proprietary_0x18 ||
                 msgTypEnum == MsgType.Prop_1F)
                 DataArr = new byte[1];
             // Fields are taken by position from the start of the list, whatever their

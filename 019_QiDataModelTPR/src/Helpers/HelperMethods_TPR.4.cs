@@ -23,7 +23,7 @@ namespace QiDataModelTPR.Helpers
             List<QiPacketField> payloadfieldsToadd = new List<QiPacketField>();
             // The branches below are independent ifs rather than else-ifs. Since msg has one
             // value, only one packet block contributes fields.
-            if (msg == AppFrameWork.MsgType.SignalStrength)
+            if (msg == AppFrameWork.MsgType.Signal_Strength)
             {
                 QiPacketField v1 = new QiPacketField();
                 v1.FieldName = "Signal_Strength_value";
@@ -1013,7 +1013,7 @@ namespace QiDataModelTPR.Helpers
             }
             // Control error is one signed byte. The entry range is -127..128 and nothing is
             // prefilled, so the operator must enter the value.
-            if (msg == AppFrameWork.MsgType.ControlError)
+            if (msg == AppFrameWork.MsgType.Control_Error)
             {
                 QiPacketField CtrlError = new QiPacketField();
                 CtrlError.FieldName = "Control Error value";
@@ -1037,7 +1037,7 @@ namespace QiDataModelTPR.Helpers
             // in any other mode.
             if (LordeLix.QIHelper.IsMPPCustomMode())
             {
-                if (msg == AppFrameWork.MsgType.ExtendedIdentificationPkt)
+                if (msg == AppFrameWork.MsgType.Extended_Identification)
                 {
                     QiPacketField selector = new QiPacketField();
                     QiPacketField Restriced = new QiPacketField();
@@ -1517,7 +1517,7 @@ namespace QiDataModelTPR.Helpers
                     payloadfieldsToadd.Add(reservedpack10);
 
                 }
-                else if (msg == AppFrameWork.MsgType.PLAP)
+                else if (msg == AppFrameWork.MsgType.Power_Loss_Accounting_Parameters_Extended)
                 {
                     // PLAP has the same three coefficients as PLAPX, shifted one byte later behind
                     // a leading reserved byte, with the same fallback values.
@@ -1602,7 +1602,7 @@ namespace QiDataModelTPR.Helpers
 
 
                 }
-                else if (msg == AppFrameWork.MsgType.XCE)
+                else if (msg == AppFrameWork.MsgType.Extended_Control_Error)
                 {
                     QiPacketField CtrlError = new QiPacketField();
                     CtrlError.FieldName = "Control Error value";
@@ -1624,7 +1624,7 @@ namespace QiDataModelTPR.Helpers
                     CtrlError.SelectedComboBox = "";
                     payloadfieldsToadd.Add(CtrlError);
                 }
-                else if (msg == AppFrameWork.MsgType.EDS)
+                else if (msg == AppFrameWork.MsgType.Enabled_Data_Streams)
                 {
                     QiPacketField StreamMask = new QiPacketField();
                     StreamMask.FieldName = "Streams Bitmask";
@@ -1754,7 +1754,7 @@ namespace QiDataModelTPR.Helpers
                     reserved.SelectedComboBox = "";
                     payloadfieldsToadd.Add(reserved);
                 }
-                else if (msg == AppFrameWork.MsgType.PLAP_Type2)
+                else if (msg == AppFrameWork.MsgType.Power_Loss_Accounting_parameters_2)
                 {
                     // PLAP_2 packet: reserved byte, g_Coil_Tx, two signed ITX/IRECT alphas, 5
                     // reserved bits, then a 19-bit signed vRECT alpha that starts in B7.
@@ -1876,7 +1876,7 @@ namespace QiDataModelTPR.Helpers
                     payloadfieldsToadd.Add(AlphaVrect);
 
                 }
-                else if (msg == AppFrameWork.MsgType.ModeSelectRequest)
+                else if (msg == AppFrameWork.MsgType.Mode_Select_Request)
                 {
                     // Mode Select Request packs everything into byte 0: Preference b7:6, Reserved
                     // b5, Main_Mode b4:3, Reserved b2:1, Aux_Mode b0. The Add order follows those

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.Helpers
                 RequestPacket.SelectedComboBoxEntryIndex = "5";
 
             }
-            else if (fieldEnum == SpecificRequestField.ReservedEF)
+            else if (fieldEnum == SpecificRequestField.Reserved_EF)
             {
                 // Index 6, not 0xEF. The reserved codes from 0x06 up to 0xEE have no entries of
                 // their own.
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.Helpers
                 RequestPacket.SelectedComboBoxEntryIndex = "6";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryF0)
+            else if (fieldEnum == SpecificRequestField.Proprietary_F0)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xF0)";
                 // From here on, the index equals the code minus 0xE9. For example, 0xF0 is 240,
@@ -108,90 +108,90 @@ namespace QiDataModelTPR.Helpers
                 RequestPacket.SelectedComboBoxEntryIndex = "7";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryF1)
+            else if (fieldEnum == SpecificRequestField.Proprietary_F1)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xF1)";
                 RequestPacket.SelectedComboBoxEntryIndex = "8";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryF2)
+            else if (fieldEnum == SpecificRequestField.Proprietary_F2)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xF2)";
                 RequestPacket.SelectedComboBoxEntryIndex = "9";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryF3)
+            else if (fieldEnum == SpecificRequestField.Proprietary_F3)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xF3)";
                 RequestPacket.SelectedComboBoxEntryIndex = "10";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryF4)
+            else if (fieldEnum == SpecificRequestField.Proprietary_F4)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xF4)";
                 RequestPacket.SelectedComboBoxEntryIndex = "11";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryF5)
+            else if (fieldEnum == SpecificRequestField.Proprietary_F5)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xF5)";
                 RequestPacket.SelectedComboBoxEntryIndex = "12";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryF6)
+            else if (fieldEnum == SpecificRequestField.Proprietary_F6)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xF6)";
                 RequestPacket.SelectedComboBoxEntryIndex = "13";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryF7)
+            else if (fieldEnum == SpecificRequestField.Proprietary_F7)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xF7)";
                 RequestPacket.SelectedComboBoxEntryIndex = "14";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryF8)
+            else if (fieldEnum == SpecificRequestField.Proprietary_F8)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xF8)";
                 RequestPacket.SelectedComboBoxEntryIndex = "15";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryF9)
+            else if (fieldEnum == SpecificRequestField.Proprietary_F9)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xF9)";
                 RequestPacket.SelectedComboBoxEntryIndex = "16";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryFA)
+            else if (fieldEnum == SpecificRequestField.Proprietary_FA)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xFA)";
                 RequestPacket.SelectedComboBoxEntryIndex = "17";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryFB)
+            else if (fieldEnum == SpecificRequestField.Proprietary_FB)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xFB)";
                 RequestPacket.SelectedComboBoxEntryIndex = "18";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryFC)
+            else if (fieldEnum == SpecificRequestField.Proprietary_FC)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xFC)";
                 RequestPacket.SelectedComboBoxEntryIndex = "19";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryFD)
+            else if (fieldEnum == SpecificRequestField.Proprietary_FD)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xFD)";
                 RequestPacket.SelectedComboBoxEntryIndex = "20";
 
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryFE)
+            else if (fieldEnum == SpecificRequestField.Proprietary_FE)
             {
                 RequestPacket.SelectedComboBox = "Proprietary(0xFE)";
                 RequestPacket.SelectedComboBoxEntryIndex = "21";
             }
-            else if (fieldEnum == SpecificRequestField.ProprietaryFF)
+            else if (fieldEnum == SpecificRequestField.Proprietary_FF)
             {
                 // Index 22 is the last entry of the 23-item list.
                 RequestPacket.SelectedComboBox = "Proprietary(0xFF)";

@@ -64,12 +64,12 @@ namespace QiDataModelTPR.Helpers
                 request.SelectedComboBox = "Guaranteed Load Power(0x01)";
                 request.SelectedComboBoxEntryIndex = "1";
             }
-            else if (fieldEnum == SpecificRequestField_1_3.Received_Power_Reporting)
+            else if (fieldEnum == SpecificRequestField_1_3.Received_Power_reporting)
             {
                 request.SelectedComboBox = "Received Power reporting(0x02)";
                 request.SelectedComboBoxEntryIndex = "2";
             }
-            else if (fieldEnum == SpecificRequestField_1_3.FSK_Configuration)
+            else if (fieldEnum == SpecificRequestField_1_3.FSK_configuration)
             {
                 request.SelectedComboBox = "FSK configuration(0x03)";
                 request.SelectedComboBoxEntryIndex = "3";
@@ -79,12 +79,12 @@ namespace QiDataModelTPR.Helpers
                 request.SelectedComboBox = "Reference Power(0x04)";
                 request.SelectedComboBoxEntryIndex = "4";
             }
-            else if (fieldEnum == SpecificRequestField_1_3.Reping_Delay)
+            else if (fieldEnum == SpecificRequestField_1_3.Re_ping_delay)
             {
                 request.SelectedComboBox = "Re-ping delay(0x05)";
                 request.SelectedComboBoxEntryIndex = "5";
             }
-            else if (fieldEnum == SpecificRequestField_1_3.Recalibration_Support)
+            else if (fieldEnum == SpecificRequestField_1_3.Recalibration_support)
             {
                 request.SelectedComboBox = "Recalibration support(0x06)";
                 request.SelectedComboBoxEntryIndex = "6";
@@ -418,7 +418,7 @@ namespace QiDataModelTPR.Helpers
                     break;
                 // FSK configuration splits B1 into Reserved b7:3, Pol and Depth. Those three go
                 // first in bit order, from high bits to low.
-                case SpecificRequestField_1_3.FSK_Configuration:
+                case SpecificRequestField_1_3.FSK_configuration:
                     specificRequestPayload.Add(rsvB1B73);
                     specificRequestPayload.Add(pol);
                     specificRequestPayload.Add(depth);
@@ -459,7 +459,7 @@ namespace QiDataModelTPR.Helpers
                     break;
                 // Recalibration support treats all of B1 as reserved, so no parameter field stays
                 // valid.
-                case SpecificRequestField_1_3.Recalibration_Support:
+                case SpecificRequestField_1_3.Recalibration_support:
                     specificRequestPayload.Add(rsvB1B76);
                     rsvB1B67.isValid = false;
                     reqLoadPwr.isValid = false;
@@ -480,7 +480,7 @@ namespace QiDataModelTPR.Helpers
                     break;
                 // Re-ping delay uses the 6-bit value plus Reserved b7:6. The value field is added
                 // before the reserved bits here, the reverse of the guaranteed load power order.
-                case SpecificRequestField_1_3.Reping_Delay:
+                case SpecificRequestField_1_3.Re_ping_delay:
                     specificRequestPayload.Add(repingDelayVal);
                     specificRequestPayload.Add(rsvB1B67);
                     depth.isValid = false;

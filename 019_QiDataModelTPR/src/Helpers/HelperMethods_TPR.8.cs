@@ -62,7 +62,7 @@ namespace QiDataModelTPR.Helpers
                 Request.SelectedComboBox = "Received Power reporting(0x02)";
                 Request.SelectedComboBoxEntryIndex = "2";
             }
-            else if (fieldEnum == SpecificRequestField_1_3.FSK_Configuration)
+            else if (fieldEnum == SpecificRequestField_1_3.FSK_configuration)
             {
                 Request.SelectedComboBox = "FSK configuration(0x03)";
                 Request.SelectedComboBoxEntryIndex = "3";
@@ -72,12 +72,12 @@ namespace QiDataModelTPR.Helpers
                 Request.SelectedComboBox = "Reference Power(0x04)";
                 Request.SelectedComboBoxEntryIndex = "4";
             }
-            else if (fieldEnum == SpecificRequestField_1_3.Reping_Delay)
+            else if (fieldEnum == SpecificRequestField_1_3.Re_ping_delay)
             {
                 Request.SelectedComboBox = "Re-ping delay(0x05)";
                 Request.SelectedComboBoxEntryIndex = "5";
             }
-            else if (fieldEnum == SpecificRequestField_1_3.Recalibration_Support)
+            else if (fieldEnum == SpecificRequestField_1_3.Recalibration_support)
             {
                 Request.SelectedComboBox = "Recalibration support(0x06)";
                 Request.SelectedComboBoxEntryIndex = "6";
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.Helpers
                 einSpecificReqField.Add(New_Reference_Power);
                 einSpecificReqField.Add(NCycles);
             }
-            else if (fieldEnum == SpecificRequestField_1_3.FSK_Configuration)
+            else if (fieldEnum == SpecificRequestField_1_3.FSK_configuration)
             {
                 einSpecificReqField.Add(Reserved3Bits);
                 einSpecificReqField.Add(Pol);
@@ -435,7 +435,7 @@ namespace QiDataModelTPR.Helpers
                 einSpecificReqField.Add(Parameter);
                 einSpecificReqField.Add(NCycles);
             }
-            else if (fieldEnum == SpecificRequestField_1_3.Recalibration_Support)
+            else if (fieldEnum == SpecificRequestField_1_3.Recalibration_support)
             {
                 einSpecificReqField.Add(Reserved2Bits);
                 #region Setting isValid=False for All packet parameters                
@@ -459,7 +459,7 @@ namespace QiDataModelTPR.Helpers
                 einSpecificReqField.Add(Requested_Load_Power);
                 einSpecificReqField.Add(NCycles);
             }
-            else if (fieldEnum == SpecificRequestField_1_3.Reping_Delay)
+            else if (fieldEnum == SpecificRequestField_1_3.Re_ping_delay)
             {
                 einSpecificReqField.Add(RepingDelayValue);
                 einSpecificReqField.Add(Reserved);

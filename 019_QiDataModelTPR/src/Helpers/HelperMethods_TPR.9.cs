@@ -258,7 +258,7 @@ namespace QiDataModelTPR.Helpers
             mQIPacketInfo2.Id = 2;
             mQIPacketInfo2.PacketPhase = "ID/Config Phase";
 
-            mQIPacketInfo2.SelectedPacketsPayLoadList = UpdatePayloadData(MsgType.CONFIG, "");
+            mQIPacketInfo2.SelectedPacketsPayLoadList = UpdatePayloadData(MsgType.Configuration, "");
             mQIPacketInfo2.PacketStrength = "Configuration (0x51)";
             qiPackets1.Add(mQIPacketInfo2);
             controllerInfoModel.ConfigPhase.Add(mQIPacketInfo2);
@@ -278,7 +278,7 @@ namespace QiDataModelTPR.Helpers
                 QiPacketInfoModel mQIPacketInfo3 = new QiPacketInfoModel();
 
                 mQIPacketInfo3.PreambleCount = 11;
-                mQIPacketInfo3.msgType = MsgType.FODSTATUS;
+                mQIPacketInfo3.msgType = MsgType.FOD_Status;
                 mQIPacketInfo3.repetmsgindex = 0;
                 mQIPacketInfo3.T_Start = 15;
                 mQIPacketInfo3.T_Silent = 9.5;
@@ -472,12 +472,12 @@ namespace QiDataModelTPR.Helpers
             // digital ping
             QiPacket packetDP = new QiPacket(40, 0, 1, 1);
 
-            packetDP.Phase_Type = Phase_Type.ID_Config_Phase;
+            packetDP.Phase_Type = Phase_Type.Identification_And_Configuration_Phase;
             qiPacketsList.Add(packetDP);
 
             // identification packets
             QiPacket packetI = new QiPacket(15, 0, 113, 1);
-            packetI.Phase_Type = Phase_Type.ID_Config_Phase;
+            packetI.Phase_Type = Phase_Type.Identification_And_Configuration_Phase;
             packetI.packetInd = 0;
             packetI.payload = new List<byte>() { 0x13, 0x01, 0x0E, 0x30, 0x31, 0x32, 0x35 };
 
@@ -502,7 +502,7 @@ namespace QiDataModelTPR.Helpers
 
             // configuration packets    
             QiPacket packetCFG = new QiPacket(15, 0, 81, 1);
-            packetCFG.Phase_Type = Phase_Type.ID_Config_Phase;
+            packetCFG.Phase_Type = Phase_Type.Identification_And_Configuration_Phase;
             packetCFG.packetInd = 1;
 
 

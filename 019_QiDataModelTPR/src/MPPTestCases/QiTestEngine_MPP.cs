@@ -118,7 +118,7 @@ namespace QiDataModelTPR.MPPTestCases
                                             else
                                             {
                                                 var srp = new QIvalidationhelper(ObjCommunication.obj_MPPhelper.Getupdatedmsgs_MPP_TPR(testCase.qIvalidationhelpers[0].allmgs , 
-                                                                                          ObjCommunication.AllmsgCount ), ComplianceSubtestEnum.None, CoilType.CoilInValid);
+                                                                                          ObjCommunication.AllmsgCount ), ComplianceSubtestEnum.NONE, CoilType.CoilInValid);
                                                 testCase.qIvalidationhelpers[0] = srp;
                                             }
                                             if(ObjCommunication.obj_MPPhelper.isRenegotiateObserved(testCase.qIvalidationhelpers[0].QIPhaseControl))

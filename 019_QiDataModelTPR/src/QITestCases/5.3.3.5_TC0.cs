@@ -135,13 +135,13 @@ namespace QiDataModelTPR.QITestCases
             QIMsg recvdpkt1 = null;
             // Looks for the Configuration subphase of the first Id_Config phase; without it the
             // whole case is aborted rather than individual subtests.
-            QIPhaseControl currentphase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Id_Config, 0, modulestatussubphaseType: Phase_Type.Configuration);
+            QIPhaseControl currentphase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, modulestatussubphaseType: Phase_Type.Identification_And_Configuration_Phase);
 
             if (currentphase != null)
             {
                  // Both lookups take the first matching packet in the phase, and either one may
                  // come back null.
-                 recvdpkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(currentphase, MsgType.IdentificationPacket, 1);
+                 recvdpkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(currentphase, MsgType.Identification, 1);
                  recvdpkt1 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(currentphase, MsgType.ConfigurationPacket1, 1);
                 // Arguments of -1 leave that field unchecked; only the minor version 2 and the
                 // manufacturer id are compared.
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCases
                     testobj.AddTest(subtest3);
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(subtest4, retPktTime.GlobalPktIndex, retPktTime.dStartTime, recvdpkt1.dStopTime);
-                    subtest4.UpdateTestDesc("BSUT responded for Configuration message in " + iTotalTime1.FormatTime(AppFrameWork.Units.Milliseconds));
+                    subtest4.UpdateTestDesc("BSUT responded for Configuration message in " + iTotalTime1.FormatTime(AppFrameWork.Units.MILLI));
                 }
                 else
                 {

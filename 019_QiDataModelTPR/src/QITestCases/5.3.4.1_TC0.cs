@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 // Exceptions are only logged, so a failure part way through leaves whatever
                 // subtests were already added.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " -> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " -> ValidateTest()" + ex);
             }
             return blnRetVal;
         }
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCases
 
             if (currentphase != null)
             {
-                QIPhaseControl NegphaseSeq = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Negotiation, currentphase.index);
+                QIPhaseControl NegphaseSeq = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Negotiation_phase, currentphase.index);
                 if (NegphaseSeq != null)
                 {
                     // Reaching Negotiation is recorded as NotApplicable, which keeps this
@@ -232,12 +232,12 @@ namespace QiDataModelTPR.QITestCases
         {
             List<StatusMessageElement> StatusMessageElementList = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMessageelement = new StatusMessageElement(MsgType.GeneralRequestPacket, false, 1);
+            StatusMessageElement statusMessageelement = new StatusMessageElement(MsgType.General_Request, false, 1);
             statusMessageelement.strReceivedExpData = "Tester sent General request data packet.";
             statusMessageelement.strNotreceivedExpData = "Tester yet to sent General request data packet, please adjust the coil!";
             StatusMessageElementList.Add(statusMessageelement);
 
-            StatusMessageElement statusMessageelement1 = new StatusMessageElement(MsgType.SpecificRequestPacket, true, 2);
+            StatusMessageElement statusMessageelement1 = new StatusMessageElement(MsgType.Specific_Request, true, 2);
             statusMessageelement1.strReceivedExpData = "Tester sent Specific request data packet.";
             statusMessageelement1.strNotreceivedExpData = "Tester yet to sent Specific request data packet, please adjust the coil!";
             StatusMessageElementList.Add(statusMessageelement1);

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCases
                         // The Pico trigger is armed on the Configuration packet before the test
                         // sequence starts, so the packet that provokes the acknowledge is not sent
                         // before capture is ready.
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.CONFIGURATION, false, GeneralRequest.All, SpecificRequest.PicoBNCPin1, 0, 0x00);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Configuration, false, GeneralRequest.All, SpecificRequest.PicoBNCPin1, 0, 0x00);
                         ObjComm.StartTestCase(14, 2, coil, true, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.Official, true, true);
                         ObjComm.WaitFor(500,null, false);
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         // Releases the trigger by setting it back to MsgType.UNDEFINED once the
                         // capture is done.
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.UNDEFINED, false, GeneralRequest.All, SpecificRequest.PicoBNCPin1, 0, 0x00);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Unknown, false, GeneralRequest.All, SpecificRequest.PicoBNCPin1, 0, 0x00);
                         ObjComm.Stop_Service(testObj.TestId, null, false);
                     }
                     else
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCases
                             // The scope's single acquisition is armed before the trigger and the
                             // test sequence, so the acknowledge response falls inside the capture.
                             ObjComm.ScopeObj.RunSingle();
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.CONFIGURATION, false, GeneralRequest.All, SpecificRequest.PicoBNCPin1, 0, 0x00);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Configuration, false, GeneralRequest.All, SpecificRequest.PicoBNCPin1, 0, 0x00);
                             ObjComm.StartTestCase(14, 2, coil, true, true, true);
                             ObjComm.Pol_UserInteractions(TestAction.Start, coil, true, true);
                             ObjComm.WaitFor(500, null, false);
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCases
                                 outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                             }
                             ObjComm.ScopeObj.Wait();
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.UNDEFINED, false, GeneralRequest.All, SpecificRequest.PicoBNCPin1, 0, 0x00);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Unknown, false, GeneralRequest.All, SpecificRequest.PicoBNCPin1, 0, 0x00);
                             ObjComm.Stop_Service(testObj.TestId, null, false);
                         }
                         else
@@ -204,14 +204,14 @@ namespace QiDataModelTPR.QITestCases
                 QIMsg idPkt = null;
                 QIMsg holdPkt = null;
                 QIMsg fskmsg = null;
-                QIPhaseControl IDConfigPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.ID_CONFIG_PHASE, 0, 3);
+                QIPhaseControl IDConfigPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 3);
                 // All three packets are taken from the same ID/config phase. If that phase is not
                 // found, only Test1 is reported, as FAIL.
                 if (IDConfigPhase != null)
                 {
 
-                    idPkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IDConfigPhase, MsgType.IDENTIFICATION);
-                    holdPkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IDConfigPhase, MsgType.CONFIGURATION);
+                    idPkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IDConfigPhase, MsgType.Identification);
+                    holdPkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IDConfigPhase, MsgType.Configuration);
                     fskmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IDConfigPhase, MsgType.FSK_RESPONSE);
 
                     if (fskmsg != null)
@@ -241,11 +241,11 @@ namespace QiDataModelTPR.QITestCases
                             Test2.UpdateTestResult(TestResult.PASS);
                         else
                             Test2.UpdateTestResult(TestResult.Warning);
-                        Test2.UpdateTestDesc("Measured Tinbetween is " + StaticHelpers.FormatTime(measuredTime, AppFrameWork.Units.ms) + " at " + StaticHelpers.FormatTime(holdPkt.dStopTime, AppFrameWork.Units.ms), DEFAULT_PARAMETERS.NONE);
+                        Test2.UpdateTestDesc("Measured Tinbetween is " + StaticHelpers.FormatTime(measuredTime, AppFrameWork.Units.MILLI) + " at " + StaticHelpers.FormatTime(holdPkt.dStopTime, AppFrameWork.Units.MILLI), DEFAULT_PARAMETERS.NONE);
                         CommonHelper.Map_TestResult_Index_Timing(Test2, holdPkt.GlobalPktIndex, holdPkt.dStopTime, fskmsg.dStartTime);
                         // Stored in seconds as raw ToString values, while the description above
                         // shows milliseconds.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tinbetween ", holdPkt.dStopTime.ToString(), measuredTime.ToString(), Measurement_Unit.s));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tinbetween ", holdPkt.dStopTime.ToString(), measuredTime.ToString(), Measurement_Unit.Second));
                     }
                     else
                     {
@@ -396,7 +396,7 @@ namespace QiDataModelTPR.QITestCases
         {
             List<StatusMessageElement> MsgsStatus = new List<StatusMessageElement>();
             //0
-            StatusMessageElement msg = new StatusMessageElement(MsgType.CONFIGURATION, false, 1);
+            StatusMessageElement msg = new StatusMessageElement(MsgType.Configuration, false, 1);
             msg.strReceivedExpData = "Tester sent Configuration message.";
             msg.strNotreceivedExpData = "Tester yet to send Configuration message, please adjust the coil !";
             MsgsStatus.Add(msg);

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.QITestCases
             // Non-EPP profiles are marked Passed with a "not applicable" description, and no
             // capture is stored. ValidateTest then skips its Error branch because the result is
             // already Passed.
-            if (QIHelper._dutProfile == DutProfile.eEpp)
+            if (QIHelper._dutProfile == DutProfile.EPP)
             {
                 if (testCase.TestResultObject.m_IsSelected)
                 {
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCases
                     // Certificate and then an RP packet, with 10 passed as the first argument.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Only one helper is ever added per run. ValidateTest reads index 0 only.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.MP3_Coil_1_5));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.MP3_Coil_1_5));
                     ObjComm.Stop_Service(testCase.TestId);
                     // ForceRPPMode(false, 4) mirrors the earlier enable call. It must run after
                     // Stop_Service, so the forced mode covers the whole capture.
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCases
                 qITest.AddTest(testcase, true);
                 // Only packets whose RpPacketNum decodes to 4 count. Other RP packets in the phase
                 // are ignored.
-                List<QIMsg> RPData = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(power_transfer_phase.qIMsgs, MsgType.RP);
+                List<QIMsg> RPData = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(power_transfer_phase.qIMsgs, MsgType._24_bit_Received_Power);
                 List<QIMsg> allRp4DataPackets = new List<QIMsg>();
                 foreach (QIMsg msg in RPData)
                 {
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testcase2, compliance.GlobalPktIndex, compliance.dStartTime, compliance.dStopTime);
                             testcase2.UpdateTestResult(TestResult.Error);
-                            testcase2.UpdateTestDesc("BUST sent resonce for RP4 data packet at " + StaticHelpers.FormatTime(msg.dStartTime, Units.Sec));
+                            testcase2.UpdateTestDesc("BUST sent resonce for RP4 data packet at " + StaticHelpers.FormatTime(msg.dStartTime, Units.SECONDS));
                             qITest.AddTest(testcase2, true);
                             break;
                         }
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.QITestCases
             certificateidrec.strReceivedExpData = "Tester established Communication with BSUT.";
             certificateidrec.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessages.Add(certificateidrec);
-            StatusMessageElement Rp_packetsent = new StatusMessageElement(MsgType.RP, false, 2, MsgDecodedEnum.C_Auth_Action, null);
+            StatusMessageElement Rp_packetsent = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 2, MsgDecodedEnum.C_Auth_Action, null);
             Rp_packetsent.strReceivedExpData = "Tester sent RP packet.";
             Rp_packetsent.strNotreceivedExpData = "Tester yet to send RP packet, please adjust the coil";
             statusMessages.Add(Rp_packetsent);
@@ -327,7 +327,7 @@ namespace QiDataModelTPR.QITestCases
         {
 
             bool bRetVal = false;
-            if (QIHelper._dutProfile == DutProfile.eEpp)
+            if (QIHelper._dutProfile == DutProfile.EPP)
             {
                 if (testCase.TestResultObject.m_IsSelected)
                 {
@@ -361,7 +361,7 @@ namespace QiDataModelTPR.QITestCases
                     // offsets used in TC1a.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureReceivedPowerOffsetVal(true, 15);
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TPR_Coil_1_5));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TPR_Coil_1_5));
                     ObjComm.Stop_Service(testCase.TestId);
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ForceRPPMode(false, 4);
                 }
@@ -433,7 +433,7 @@ namespace QiDataModelTPR.QITestCases
                 testcase.UpdateTestResult(TestResult.PASS);
                 testcase.UpdateTestDesc("BSUT entered into Power Transfer Phase");
                 qITest.AddTest(testcase, true);
-                List<QIMsg> RPData = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(power_transfer_phase.qIMsgs, MsgType.RP);
+                List<QIMsg> RPData = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(power_transfer_phase.qIMsgs, MsgType._24_bit_Received_Power);
                 List<QIMsg> allRp4DataPackets = new List<QIMsg>();
                 foreach (QIMsg msg in RPData)
                 {
@@ -445,7 +445,7 @@ namespace QiDataModelTPR.QITestCases
                         if (compliance != null)
                         {
                             testcase2.UpdateTestResult(TestResult.Error);
-                            testcase2.UpdateTestDesc("BUST sent response for RP4 data packet at " + StaticHelpers.FormatTime(msg.dStartTime, Units.Sec));
+                            testcase2.UpdateTestDesc("BUST sent response for RP4 data packet at " + StaticHelpers.FormatTime(msg.dStartTime, Units.SECONDS));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testcase2, compliance.GlobalPktIndex, compliance.dStartTime, compliance.dStopTime);
                             qITest.AddTest(testcase2, true);
                             break;
@@ -484,8 +484,8 @@ namespace QiDataModelTPR.QITestCases
                     else
                         testcase3.UpdateTestResult(TestResult.Error);
 
-                    testcase3.UpdateTestDesc("Tester sent EPT packet at " + StaticHelpers.FormatTime(cnt, Units.Sec) + " after entering into Power Transfer phase.");
-                    testcase3.UpdateTestDesc("Tester sent EPT packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.Sec));
+                    testcase3.UpdateTestDesc("Tester sent EPT packet at " + StaticHelpers.FormatTime(cnt, Units.SECONDS) + " after entering into Power Transfer phase.");
+                    testcase3.UpdateTestDesc("Tester sent EPT packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.SECONDS));
                     // The code check below sets the result again, so a matching code of 11 (0x0B)
                     // overrides a failed timing check with Passed.
                     var eachdecodedval = ObjComm.objhelper.GetQIdecodedElement(EPT.iMsgElements, MsgDecodedEnum.EPT_bm);
@@ -510,7 +510,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 // The next selection phase after power transfer is taken as the re-ping. Its first
                 // C_Ping is measured against the EPT.
-                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QiSelectionPhase, power_transfer_phase.index, 0, MsgType.None);
+                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QiSelectionPhase, power_transfer_phase.index, 0, MsgType.NONE);
                 if (qiphase != null)
                 {
                     QIMsg dp = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphase, MsgType.C_Ping, 1);
@@ -525,7 +525,7 @@ namespace QiDataModelTPR.QITestCases
                     else
                         testcase4.UpdateTestResult(TestResult.FAIL);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testcase4, dp.GlobalPktIndex, dp.dStartTime, EPT.dStartTime);
-                    testcase4.UpdateTestDesc("BSUT took " + StaticHelpers.FormatTime(cnt, Units.Sec) + " for responding to digital ping");
+                    testcase4.UpdateTestDesc("BSUT took " + StaticHelpers.FormatTime(cnt, Units.SECONDS) + " for responding to digital ping");
                     qITest.AddTest(testcase4, true);
                 }
                 else

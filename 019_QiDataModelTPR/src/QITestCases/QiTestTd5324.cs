@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCases
                 // Locating the first Negotiation phase is only an anchor. The step below steps
                 // back from its index to the Digital Ping phase that preceded it, where the
                 // proprietary packet is taken from.
-                QIPhaseControl pingsphase = m_ObjComm.objhelper.GetExpectedQIphase(ipktdata.QIPhaseControl, Phase_Type.Negotiation_Phase);
+                QIPhaseControl pingsphase = m_ObjComm.objhelper.GetExpectedQIphase(ipktdata.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (pingsphase != null)
                 {
                     pingsphase = m_ObjComm.objhelper.GetPreviousQIPhase(ipktdata.QIPhaseControl, Phase_Type.Digital_Ping, pingsphase.index);
@@ -137,13 +137,13 @@ namespace QiDataModelTPR.QITestCases
                     // This searches again for a Negotiation phase starting from the Digital Ping
                     // index. The End Power Transfer packet is expected here, after the ping the
                     // proprietary packet was taken from.
-                    pingsphase = m_ObjComm.objhelper.GetExpectedQIphase(ipktdata.QIPhaseControl, Phase_Type.Negotiation_Phase, pingsphase.index);
+                    pingsphase = m_ObjComm.objhelper.GetExpectedQIphase(ipktdata.QIPhaseControl, Phase_Type.Negotiation_phase, pingsphase.index);
                     QITestResult tobj = new QITestResult("5.3.2.4(1.c): Verify End Power Transfer packet", 3);
                     if (pingsphase != null)
                     {
                         double dactualPingterm1 = -1;
                         double dPingterm1 = -1;
-                        QIMsg iPackets = ObjComm.objhelper.GetExpectedPacketfromPhase(pingsphase, MsgType.End_Power_Transfer_Packet);
+                        QIMsg iPackets = ObjComm.objhelper.GetExpectedPacketfromPhase(pingsphase, MsgType.End_Power_Transfer);
                         if (iPackets != null)
                         {
                             tobj.UpdateTestResult(TestResult.PASS);
@@ -179,12 +179,12 @@ namespace QiDataModelTPR.QITestCases
                             // An out-of-window timing is recorded as NoMessagesCapturedInReceiver
                             // rather than Fail.
                             testResObj.UpdateTestResult(TestResult.NoMessagesCapturedInReceiver);
-                            testResObj.UpdateTestDesc("Tester failed to send End Power packet with in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dactualPingterm1, Units.Micro) + "Expected is :" + dPingterm1.ToString() + "ms.");
+                            testResObj.UpdateTestDesc("Tester failed to send End Power packet with in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dactualPingterm1, Units.MICRO) + "Expected is :" + dPingterm1.ToString() + "ms.");
                         }
                         else
                         {
                             testResObj.UpdateTestResult(TestResult.PASS);
-                            testResObj.UpdateTestDesc("Tester sent End Power packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dactualPingterm1, Units.Micro) + ", Limit :" + dPingterm1.ToString() + "ms.");
+                            testResObj.UpdateTestDesc("Tester sent End Power packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dactualPingterm1, Units.MICRO) + ", Limit :" + dPingterm1.ToString() + "ms.");
                         }
 
                         // The mapping runs from the proprietary packet stop to the End Power
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCases
                             {
                                 ftestobj.UpdateTestResult(TestResult.FAIL);
                             }
-                            ftestobj.UpdateTestDesc(" Time interval (Tpingterm3) of AC signal is " + StaticHelpers.FormatTime(d50stablepercent, Units.Micro) + ", Limit : 29 ms.");
+                            ftestobj.UpdateTestDesc(" Time interval (Tpingterm3) of AC signal is " + StaticHelpers.FormatTime(d50stablepercent, Units.MICRO) + ", Limit : 29 ms.");
 
                             // The measurement is stored in seconds, keyed by the End Power
                             // Transfer header time.
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.QITestCases
 
             // One expected element: the End Power Transfer packet, whose prompt texts guide coil
             // positioning while waiting.
-            StatusMessageElement pingrespmsg = new StatusMessageElement(MsgType.End_Power_Transfer_Packet, false, 1, MsgDecodedEnum.Message_Name_Value);
+            StatusMessageElement pingrespmsg = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.Message_Name_Value);
             pingrespmsg.strReceivedExpData = "Tester sent End Power Transfer message with EPT code 0x01.";
             pingrespmsg.strNotreceivedExpData = "Tester yet to send End Power Transfer message, please adjust the coil !";
             messageElements.Add(pingrespmsg);
@@ -413,20 +413,20 @@ namespace QiDataModelTPR.QITestCases
             try
             {
                 QITestResult testResObj = new QITestResult("5.3.2.4(1.a) : Initiate Tester message at 40mS after BSUT initiate Digital Ping ", 1);
-                QIPhaseControl pingsphase = m_ObjComm.objhelper.GetExpectedQIphase(ipktdata.QIPhaseControl, Phase_Type.Negotiation_Phase);
+                QIPhaseControl pingsphase = m_ObjComm.objhelper.GetExpectedQIphase(ipktdata.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (pingsphase != null)
                 {
                     pingsphase = m_ObjComm.objhelper.GetPreviousQIPhase(ipktdata.QIPhaseControl, Phase_Type.Digital_Ping, pingsphase.index);
 
                     QIMsg iProprietarymsg = ObjComm.objhelper.GetExpectedPacketfromPhase(pingsphase, MsgType.ProprietaryPacket);
 
-                    pingsphase = m_ObjComm.objhelper.GetExpectedQIphase(ipktdata.QIPhaseControl, Phase_Type.Negotiation_Phase, pingsphase.index);
+                    pingsphase = m_ObjComm.objhelper.GetExpectedQIphase(ipktdata.QIPhaseControl, Phase_Type.Negotiation_phase, pingsphase.index);
                     QITestResult tobj = new QITestResult("5.3.2.4(1.c): Verify Control Error Packet ", 3);
                     if (pingsphase != null)
                     {
                         double dactualPingterm1 = -1;
                         double dPingterm1 = -1;
-                        QIMsg iPackets = ObjComm.objhelper.GetExpectedPacketfromPhase(pingsphase, MsgType.Control_Error_Packet);
+                        QIMsg iPackets = ObjComm.objhelper.GetExpectedPacketfromPhase(pingsphase, MsgType.Control_Error);
                         if (iPackets != null)
                         {
                             tobj.UpdateTestResult(TestResult.PASS);
@@ -448,12 +448,12 @@ namespace QiDataModelTPR.QITestCases
                         if ((dactualPingterm1 < (dPingterm1 * 0.001) - dAccuracy) || (dactualPingterm1 > (dPingterm1 * 0.001) + dAccuracy))
                         {
                             testResObj.UpdateTestResult(TestResult.NoMessagesCapturedInReceiver);
-                            testResObj.UpdateTestDesc("Tester failed to send Control error packet with in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dactualPingterm1, Units.Micro) + ", Expected is :" + dPingterm1.ToString() + "ms.");
+                            testResObj.UpdateTestDesc("Tester failed to send Control error packet with in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dactualPingterm1, Units.MICRO) + ", Expected is :" + dPingterm1.ToString() + "ms.");
                         }
                         else
                         {
                             testResObj.UpdateTestResult(TestResult.PASS);
-                            testResObj.UpdateTestDesc("Tester sent Control error packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dactualPingterm1, Units.Micro) + ", Limit :" + dPingterm1.ToString() + "ms.");
+                            testResObj.UpdateTestDesc("Tester sent Control error packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dactualPingterm1, Units.MICRO) + ", Limit :" + dPingterm1.ToString() + "ms.");
                         }
 
                         // The start and end arguments here are in the opposite order to the End
@@ -495,7 +495,7 @@ namespace QiDataModelTPR.QITestCases
                             {
                                 ftestobj.UpdateTestResult(TestResult.FAIL);
                             }
-                            ftestobj.UpdateTestDesc(" Time interval (Tpingterm4) of AC signal is " + StaticHelpers.FormatTime(dpingTerm4, Units.Micro) + ", Limit : 29 ms.");
+                            ftestobj.UpdateTestDesc(" Time interval (Tpingterm4) of AC signal is " + StaticHelpers.FormatTime(dpingTerm4, Units.MICRO) + ", Limit : 29 ms.");
 
                             // This measurement is keyed by the packet start time, whereas the End
                             // Power Transfer variant uses the header time.
@@ -548,7 +548,7 @@ namespace QiDataModelTPR.QITestCases
             List<StatusMessageElement> messageElements = new List<StatusMessageElement>();
 
             // Waiting ends once a Control Error packet is seen.
-            StatusMessageElement pingrespmsg = new StatusMessageElement(MsgType.Control_Error_Packet, false, 1, MsgDecodedEnum.Message_Name_Value);
+            StatusMessageElement pingrespmsg = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Message_Name_Value);
             pingrespmsg.strReceivedExpData = "Tester sent Control Error message with CE 0x00.";
             pingrespmsg.strNotreceivedExpData = "Tester yet to send Control Error message, please adjust the coil !";
             messageElements.Add(pingrespmsg);

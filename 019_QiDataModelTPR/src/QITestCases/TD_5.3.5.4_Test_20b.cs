@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCases
           // Without one, the whole case reports Not_Tested.
           QIPhaseControl PTphase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl,
                                                                                                          Phase_Type.ToPTPhase,
-                                                                                                         MsgType.CE,
+                                                                                                         MsgType.Control_Error,
                                                                                                          -60,
                                                                                                          MsgDecodedEnum.CHARGE_CONTROL_ERROR_PACKET,
                                                                                                          false);
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCases
               /// get the signal strength message
               /// </summary>
               /// 
-              SSmsgs = m_ObjComm.objhelper.GetExpectedPacketfromPhase(preQip, MsgType.SS, 1);
+              SSmsgs = m_ObjComm.objhelper.GetExpectedPacketfromPhase(preQip, MsgType.Signal_Strength, 1);
 
               // The session must first be shown to reach Vr = 7.0 V. Every later step is graded
               // only if this passes.
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QITestCases
                   // transfer. An earlier session in the capture is therefore not picked up.
                   QIPhaseControl IDresultBytes = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.IDCFGPhase, preQip.index);
 
-                  List<MsgType> IDCFGExpectedMSgs = new List<MsgType>() { MsgType.ID, MsgType.PCHO, MsgType.CFG };
+                  List<MsgType> IDCFGExpectedMSgs = new List<MsgType>() { MsgType.Identification, MsgType.PCHO, MsgType.Configuration };
 
 
                   // Expects ID, PCHO and CFG in that phase and checks Tstart against 15 ms. The
@@ -244,8 +244,8 @@ namespace QiDataModelTPR.QITestCases
                                                                                                     IDCFGExpectedMSgs
                                                                                                     ,15.0))
                   {
-                      IDmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IDresultBytes, MsgType.ID, 1);
-                      CFGmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IDresultBytes, MsgType.CFG, 1);
+                      IDmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IDresultBytes, MsgType.Identification, 1);
+                      CFGmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IDresultBytes, MsgType.Configuration, 1);
                       PCHOmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IDresultBytes, MsgType.PCHO, 1);
 
                       m_ObjComm.objhelper.VerifyIdentificationPacket(VerifyIdentificationPacket, IDmsg);
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.QITestCases
                   // index + 1. A -60 CE as the very last message is never considered.
                   while (phaseCheckCount < PTphase.qIMsgs.Count - 1)
                   {
-                      if (PTphase.qIMsgs[phaseCheckCount].msgType == MsgType.CE)
+                      if (PTphase.qIMsgs[phaseCheckCount].msgType == MsgType.Control_Error)
                       {
                           QIMsgElement res = m_ObjComm.objhelper.GetQIdecodedElement(PTphase.qIMsgs[phaseCheckCount].iMsgElements, MsgDecodedEnum.CHARGE_CONTROL_ERROR_PACKET);
 
@@ -279,14 +279,14 @@ namespace QiDataModelTPR.QITestCases
                           {
                               if (res.ParamValue == -60)
                               {
-                                  QIMsg CE_0_SENTMsg = m_ObjComm.objhelper.GetPrevQImessage(PTphase.qIMsgs, false, MsgType.CE, MsgCategory.ParamValue, 0, PTphase.qIMsgs[phaseCheckCount].iMsgInd);
+                                  QIMsg CE_0_SENTMsg = m_ObjComm.objhelper.GetPrevQImessage(PTphase.qIMsgs, false, MsgType.Control_Error, MsgCategory.ParamValue, 0, PTphase.qIMsgs[phaseCheckCount].iMsgInd);
                                   QIMsg CE_d60_RecvMsg = m_ObjComm.objhelper.GetImmediateQImsg(PTphase.qIMsgs, PTphase.qIMsgs[phaseCheckCount], false
                                       , MsgDecodedEnum.TESTER_STOP_MSGS);
 
                                   // When the -60 packet is followed directly by a stop or SRQ
                                   // message, this occurrence is passed over. Scanning then
                                   // continues for a later -60.
-                                  if (((CE_d60_RecvMsg.msgType == MsgType.SRQ) || (CE_d60_RecvMsg.msgType == MsgType.STOP_SHORT) || (CE_d60_RecvMsg.msgType == MsgType.STOP_ND))
+                                  if (((CE_d60_RecvMsg.msgType == MsgType.Specific_Request) || (CE_d60_RecvMsg.msgType == MsgType.STOP_SHORT) || (CE_d60_RecvMsg.msgType == MsgType.STOP_ND))
                                       || (CE_d60_RecvMsg.msgType == MsgType.STOP_Large))
                                   {
                                       //if you get any stop information continue
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.QITestCases
                                       continue;
                                   }
                                   //its bud check the CE _0 value sent by Tester ,if it is 0 then check in rx msgs for expected CE msgs , use that index to verify rest
-                                  QIMsg CE_0_RecvMsg = m_ObjComm.objhelper.GetNextQImessage(PTphase.qIMsgs, false, MsgType.CE, MsgCategory.ParamValue, 0, PTphase.qIMsgs[phaseCheckCount + 1].iMsgInd);
+                                  QIMsg CE_0_RecvMsg = m_ObjComm.objhelper.GetNextQImessage(PTphase.qIMsgs, false, MsgType.Control_Error, MsgCategory.ParamValue, 0, PTphase.qIMsgs[phaseCheckCount + 1].iMsgInd);
                                   if ((CE_0_SENTMsg != null) && (CE_0_RecvMsg != null))
                                   {
                                       //validate and get 
@@ -485,7 +485,7 @@ namespace QiDataModelTPR.QITestCases
 
           List<StatusMessageElement> elements = new List<StatusMessageElement>();
 
-          StatusMessageElement newele1 = new StatusMessageElement(MsgType.CE, false, 3,
+          StatusMessageElement newele1 = new StatusMessageElement(MsgType.Control_Error, false, 3,
               MsgDecodedEnum.TESTER_POWER_TRANSFER_PHASE_ENTERED);
           newele1.strReceivedExpData = "Tester entered Power Transfer Phase";
           newele1.strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !";

@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCases
           // the establishment step is reported, as Not_Tested.
           QIPhaseControl PTphase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl,
                                                                                                          Phase_Type.ToPTPhase,
-                                                                                                         MsgType.CE,
+                                                                                                         MsgType.Control_Error,
                                                                                                          60,
                                                                                                          MsgDecodedEnum.CHARGE_CONTROL_ERROR_PACKET,
                                                                                                          false);
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCases
                   // The bound is Count - 1 because index + 1 is read inside the loop.
                   while (phaseCheckCount < PTphase.qIMsgs.Count - 1)
                   {
-                      if (PTphase.qIMsgs[phaseCheckCount].msgType == MsgType.CE)
+                      if (PTphase.qIMsgs[phaseCheckCount].msgType == MsgType.Control_Error)
                       {
                           QIMsgElement res = m_ObjComm.objhelper.GetQIdecodedElement(PTphase.qIMsgs[phaseCheckCount].iMsgElements, MsgDecodedEnum.CHARGE_CONTROL_ERROR_PACKET);
 
@@ -204,13 +204,13 @@ namespace QiDataModelTPR.QITestCases
                           {
                               if (res.ParamValue == 60)
                               {
-                                  QIMsg CE_0_SENTMsg = m_ObjComm.objhelper.GetPrevQImessage(PTphase.qIMsgs, false, MsgType.CE, MsgCategory.ParamValue, 0, PTphase.qIMsgs[phaseCheckCount].iMsgInd);
+                                  QIMsg CE_0_SENTMsg = m_ObjComm.objhelper.GetPrevQImessage(PTphase.qIMsgs, false, MsgType.Control_Error, MsgCategory.ParamValue, 0, PTphase.qIMsgs[phaseCheckCount].iMsgInd);
                                   QIMsg CE_d60_RecvMsg = m_ObjComm.objhelper.GetImmediateQImsg(PTphase.qIMsgs, PTphase.qIMsgs[phaseCheckCount], false
                                                                                                             , MsgDecodedEnum.TESTER_STOP_MSGS);
 
                                   // A +60 packet followed directly by a stop or SRQ message is
                                   // passed over, and the search continues.
-                                  if (((CE_d60_RecvMsg.msgType == MsgType.SRQ) || (CE_d60_RecvMsg.msgType == MsgType.STOP_SHORT) || (CE_d60_RecvMsg.msgType == MsgType.STOP_ND))
+                                  if (((CE_d60_RecvMsg.msgType == MsgType.Specific_Request) || (CE_d60_RecvMsg.msgType == MsgType.STOP_SHORT) || (CE_d60_RecvMsg.msgType == MsgType.STOP_ND))
                                       || (CE_d60_RecvMsg.msgType == MsgType.STOP_Large))
                                   {
                                       //if you get any stop information continue
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCases
                                       continue;
                                   }
                                   //its bud check the CE _0 value sent by Tester ,if it is 0 then check in rx msgs for expected CE msgs , use that index to verify rest
-                                  QIMsg CE_0_RecvMsg = m_ObjComm.objhelper.GetNextQImessage(PTphase.qIMsgs, false, MsgType.CE, MsgCategory.ParamValue, 0, PTphase.qIMsgs[phaseCheckCount + 1].iMsgInd);
+                                  QIMsg CE_0_RecvMsg = m_ObjComm.objhelper.GetNextQImessage(PTphase.qIMsgs, false, MsgType.Control_Error, MsgCategory.ParamValue, 0, PTphase.qIMsgs[phaseCheckCount + 1].iMsgInd);
                                   if ((CE_0_SENTMsg != null) && (CE_0_RecvMsg != null))
                                   {
                                       //validate and get 
@@ -349,7 +349,7 @@ namespace QiDataModelTPR.QITestCases
 
           List<StatusMessageElement> elements = new List<StatusMessageElement>();
 
-          StatusMessageElement newele1 = new StatusMessageElement(MsgType.CE, false, 3,
+          StatusMessageElement newele1 = new StatusMessageElement(MsgType.Control_Error, false, 3,
               MsgDecodedEnum.TESTER_POWER_TRANSFER_PHASE_ENTERED);
           newele1.strReceivedExpData = "Tester entered Power Transfer Phase";
           newele1.strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !";

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCases
                         testCase.TestResultObject.UpdateTestResult(TestResult.Sk);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", (short)TestResultSetting.reset);
                     }
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.BL_UUT_SpecComplCoil));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.BL_UUT_SpecComplCoil));
                 }
 
                 ObjComm.Stop_Service(testObj.TestId, null, false);
@@ -115,11 +115,11 @@ namespace QiDataModelTPR.QITestCases
                     // A load measurement is recorded only when the step passed and an assertion
                     // message came back. A passed step with no message adds no measurement.
                     if (QiObj2.TestResult == TestResult.Ps && assmsg != null) testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assmsg.dStartTime.ToString(),
-                        "127", Measurement_Unit.OHM, "None"));
+                        "127", Measurement_Unit.Ohm, "None"));
                     testobj.AddTest(QiObj2, true);
                     assmsg = m_ObjComm.objhelper.ValidateLoad(QiObj3, SelectPhasedatabetween70_120ohms, 75, -1, CoilType.BL_UUT_SpecComplCoil);
                     if (QiObj3.TestResult == TestResult.Ps && assmsg != null) testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assmsg.dStartTime.ToString(),
-                        "75", Measurement_Unit.OHM, "None"));
+                        "75", Measurement_Unit.Ohm, "None"));
                     testobj.AddTest(QiObj3, true);
 
                     // The same 75 ohm load message that bounds the range is fetched again here as
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCases
                                 {
                                     QiObj4.UpdateTestResult(TestResult.Fl);
                                     QiObj4.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 7.5V, Measured regulated Voltage is "
-                                        + StaticHelpers.FormatVolt(dActualCEerror, Units.milli, 3) + " Limits [7.35V ~7.65V]");
+                                        + StaticHelpers.FormatVolt(dActualCEerror, Units.MILLI, 3) + " Limits [7.35V ~7.65V]");
                                 }
                                 else
                                 {
@@ -181,11 +181,11 @@ namespace QiDataModelTPR.QITestCases
                             else
                             {
                                 QiObj4.UpdateTestResult(TestResult.Ps);
-                                QiObj4.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7.5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dActualCEerror, Units.milli, 3)
-                                    + " Limits [7.35V ~ 7.65V], Measured at: " + StaticHelpers.FormatTime(CEpacket.dStopTime + 0.010, Units.milli));
+                                QiObj4.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7.5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dActualCEerror, Units.MILLI, 3)
+                                    + " Limits [7.35V ~ 7.65V], Measured at: " + StaticHelpers.FormatTime(CEpacket.dStopTime + 0.010, Units.MILLI));
                                 Map_TestResult_Index_Timing(QiObj4, CEpacket.GlobalPktIndex, CEpacket.dStopTime + 0.010, CEpacket.dStopTime + 0.010);
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (CEpacket.dStopTime + 0.010).ToString(),
-                    dActualCEerror.ToString(), Measurement_Unit.VOLT, ""));
+                    dActualCEerror.ToString(), Measurement_Unit.Volt, ""));
                             }
 
                         }
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.QITestCases
                         QIMesg = (QIMsg)msgs[kk1];
                         if (QIMesg.msgType == MsgType.PowerCE)
                         {
-                            QIMsgElement GuaranteedPwrAvailidentier = m_ObjComm.objhelper.GetQIdecodedElement(QIMesg.iMsgElements, MsgDecodedEnum.ControlErrorValue);
+                            QIMsgElement GuaranteedPwrAvailidentier = m_ObjComm.objhelper.GetQIdecodedElement(QIMesg.iMsgElements, MsgDecodedEnum.Control_Error_Value);
                             if (GuaranteedPwrAvailidentier != null)
                             {
                                 switch (StaticHelpers.ConvertTwosComplementByteToInteger((byte)GuaranteedPwrAvailidentier.ParamValue))
@@ -306,7 +306,7 @@ namespace QiDataModelTPR.QITestCases
                 // wins. A phase counts only if it holds a message after the load assertion.
                 for (int kk = 0; kk < QiPktData.QIPhaseControl.Count; kk++)
                 {
-                    if (QiPktData.QIPhaseControl[kk].PhaseType == Phase_Type.Power_Transfer)
+                    if (QiPktData.QIPhaseControl[kk].PhaseType == Phase_Type.Power_transfer_Phase)
                     {
                         // get the phase messages after the particular start assersion messages
                         QIMsg startmsg = QiPktData.QIPhaseControl[kk].qIMsgs.Find(x => x.GlobalPktIndex > assStartmsg.GlobalPktIndex);
@@ -454,16 +454,16 @@ namespace QiDataModelTPR.QITestCases
                 {
                     AssersionMsg assmsg = m_ObjComm.objhelper.ValidateLoad(QiObj2, SelectPhasedatabetween0_5_8ohms, 16, 8, CoilType.EPP_UUT_SpecComplCoil);
                     if (QiObj2.TestResult == TestResult.Ps && assmsg != null) testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assmsg.dStartTime.ToString(),
-                        "16", Measurement_Unit.OHM, "None"));
+                        "16", Measurement_Unit.Ohm, "None"));
                     testobj.AddTest(QiObj2, true);
                     assmsg = m_ObjComm.objhelper.ValidateLoad(QiObj3, SelectPhasedatabetween0_5_8ohms, 8, 5, CoilType.EPP_UUT_SpecComplCoil);
                     if (QiObj3.TestResult == TestResult.Ps && assmsg != null) testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assmsg.dStartTime.ToString(),
-                        "8", Measurement_Unit.OHM, "None"));
+                        "8", Measurement_Unit.Ohm, "None"));
                     testobj.AddTest(QiObj3, true);
                     // The 5 ohm step passes −1 because no load follows it.
                     assmsg = m_ObjComm.objhelper.ValidateLoad(QiObj4, SelectPhasedatabetween0_5_8ohms, 5, -1, CoilType.EPP_UUT_SpecComplCoil);
                     if (QiObj4.TestResult == TestResult.Ps && assmsg != null) testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", assmsg.dStartTime.ToString(),
-                        "5", Measurement_Unit.OHM, "None"));
+                        "5", Measurement_Unit.Ohm, "None"));
                     testobj.AddTest(QiObj4, true);
 
                     AssersionMsg assmsgbetween8_5 = m_ObjComm.objhelper.GetloadMessage(SelectPhasedatabetween0_5_8ohms, 5, EloadMode.MustBeOnLoad);
@@ -494,7 +494,7 @@ namespace QiDataModelTPR.QITestCases
                                 {
                                     QiObj5.UpdateTestResult(TestResult.Fl);
                                     QiObj5.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 5V, Measured regulated Voltage is "
-                                    + StaticHelpers.FormatVolt(dActualCEerror, Units.milli, 3) + " Limits [4.9V ~5.1V]");
+                                    + StaticHelpers.FormatVolt(dActualCEerror, Units.MILLI, 3) + " Limits [4.9V ~5.1V]");
                                 }
                                 else
                                 {
@@ -504,16 +504,16 @@ namespace QiDataModelTPR.QITestCases
                                 // On the non-pass path a voltage measurement is still recorded,
                                 // with an empty time. When no reading was taken, its value is 0.
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", "",
-                   dActualCEerror.ToString(), Measurement_Unit.VOLT, ""));
+                   dActualCEerror.ToString(), Measurement_Unit.Volt, ""));
                             }
                             else
                             {
                                 QiObj5.UpdateTestResult(TestResult.Ps);
-                                QiObj5.UpdateTestDesc("TPR regulated Rectified voltage Vr to 5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dActualCEerror, Units.milli, 3)
-                                    + " Limits [4.9V ~ 5.1V], Measured at: " + StaticHelpers.FormatTime(CEpacket.dStopTime + 0.010, Units.milli));
+                                QiObj5.UpdateTestDesc("TPR regulated Rectified voltage Vr to 5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dActualCEerror, Units.MILLI, 3)
+                                    + " Limits [4.9V ~ 5.1V], Measured at: " + StaticHelpers.FormatTime(CEpacket.dStopTime + 0.010, Units.MILLI));
                                 Map_TestResult_Index_Timing(QiObj5, CEpacket.GlobalPktIndex, CEpacket.dStopTime + 0.010, CEpacket.dStopTime + 0.010);
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (CEpacket.dStopTime + 0.010).ToString(),
-                    dActualCEerror.ToString(), Measurement_Unit.VOLT, ""));
+                    dActualCEerror.ToString(), Measurement_Unit.Volt, ""));
                             }
 
                         }
@@ -557,7 +557,7 @@ namespace QiDataModelTPR.QITestCases
                         QIMesg = (QIMsg)msgs[kk1];
                         if (QIMesg.msgType == MsgType.PowerCE)
                         {
-                            QIMsgElement GuaranteedPwrAvailidentier = m_ObjComm.objhelper.GetQIdecodedElement(QIMesg.iMsgElements, MsgDecodedEnum.ControlErrorValue);
+                            QIMsgElement GuaranteedPwrAvailidentier = m_ObjComm.objhelper.GetQIdecodedElement(QIMesg.iMsgElements, MsgDecodedEnum.Control_Error_Value);
                             if (GuaranteedPwrAvailidentier != null)
                             {
                                 switch (StaticHelpers.ConvertTwosComplementByteToInteger((byte)GuaranteedPwrAvailidentier.ParamValue))
@@ -614,7 +614,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 for (int kk = 0; kk < QiPktData.QIPhaseControl.Count; kk++)
                 {
-                    if (QiPktData.QIPhaseControl[kk].PhaseType == Phase_Type.Power_Transfer)
+                    if (QiPktData.QIPhaseControl[kk].PhaseType == Phase_Type.Power_transfer_Phase)
                     {
                         // get the phase messages after the particular start assersion messages
                         QIMsg startmsg = QiPktData.QIPhaseControl[kk].qIMsgs.Find(x => x.GlobalPktIndex > assStartmsg.GlobalPktIndex);

@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCases
                     FSKEyeData fskobj = new FSKEyeData();
                     // The measurement window is bounded by the first configuration packet and the
                     // following P5 echo; either missing gives an error.
-                    QIPhaseControl qi = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Config);
+                    QIPhaseControl qi = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                     if (qi != null)
                     {
                         QIMsg mSEQ_MSG = ObjComm.objhelper.GetExpectedPacketfromPhase(qi, MsgType.HP_Packet, 1);

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCases
                              triggeronmsgType: MsgType.BaseGSR,
                              triggerDecodedMSG: false,
                              triggerGeneralReq: GeneralRequest.StartTestCase,
-                             triggerSpecificReq: SpecificRequest.NONE);
+                             triggerSpecificReq: SpecificRequest.None);
 
                         m_ObjComm.StartTestCase((byte)ComplianceTestEnum.TD_5_2_2_Test_MP_TX_COM_MOD_TC2, (int)DutProfile.Base, coiltype1, true, true);
 
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCases
 
                         // The messages collected here are what ValidateTest later reads as
                         // qIvalidationhelpers[0].
-                        qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coiltype1));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coiltype1));
 
                         if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Tester_CMD)
                         {
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCases
                            triggeronmsgType: MsgType.Base_Reserved_0,
                            triggerDecodedMSG: false,
                             triggerGeneralReq: GeneralRequest.StartTestCase,
-                            triggerSpecificReq: SpecificRequest.NONE);
+                            triggerSpecificReq: SpecificRequest.None);
                         m_ObjComm.Stop_Service(testObj.TestId);
                     }
                     else
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCases
                                   triggeronmsgType: MsgType.BaseGSR,
                                   triggerDecodedMSG: false,
                                   triggerGeneralReq: GeneralRequest.StartTestCase,
-                                  triggerSpecificReq: SpecificRequest.NONE);
+                                  triggerSpecificReq: SpecificRequest.None);
 
                             CoilType coiltype1 = CoilType.Coil2;
 
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCases
                                        triggeronmsgType: MsgType.BaseGSR,
                                        triggerDecodedMSG: false,
                                        triggerGeneralReq: GeneralRequest.StartTestCase,
-                                       triggerSpecificReq: SpecificRequest.NONE);
+                                       triggerSpecificReq: SpecificRequest.None);
 
                             m_ObjComm.StartTestCase((byte)ComplianceTestEnum.TD_5_2_2_Test_MP_TX_COM_MOD_TC2, (int)DutProfile.Base, coiltype1, true, true);
 
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCases
                                                         m_ObjComm.iFWmsupdateCount,
                                                         AddStatusMsgsTC2a());
 
-                            qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coiltype1));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coiltype1));
 
 
                             FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK");
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCases
                            triggeronmsgType: MsgType.Base_Reserved_0,
                            triggerDecodedMSG: false,
                             triggerGeneralReq: GeneralRequest.StartTestCase,
-                            triggerSpecificReq: SpecificRequest.NONE);
+                            triggerSpecificReq: SpecificRequest.None);
                             m_ObjComm.Stop_Service(testObj.TestId);
 
                         }

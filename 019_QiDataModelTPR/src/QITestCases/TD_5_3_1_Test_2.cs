@@ -134,8 +134,8 @@ namespace QiDataModelTPR.QITestCases
                                 // reports 2.1 w.
                                 double ptime = flgmsg.dStopTime + 5;
                                 double current = 0, voltage = 0;
-                                current = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rx_Current, ptime, (float)1.0);
-                                voltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rx_Voltage, ptime, (float)1.0);
+                                current = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, ptime, (float)1.0);
+                                voltage = AppFrameWork.FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, ptime, (float)1.0);
                                 // Both branches pass; current only decides whether the measured
                                 // power is written into the description.
                                 if (current > 0.20)
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCases
 
                         QITestResult TestRes6 = new QITestResult("5.3.1: Verify_End_Power_Transfer_Packet", 5);
 
-                        QIMsg endpowermsg = ObjComm.objhelper.GetQImessage(qIvalidationhelpers[0].qIMsgs, true, MsgType.EPT_Packet, MsgCategory.TPR);
+                        QIMsg endpowermsg = ObjComm.objhelper.GetQImessage(qIvalidationhelpers[0].qIMsgs, true, MsgType.End_Power_Transfer, MsgCategory.TPR);
                         if (endpowermsg != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TestRes6, endpowermsg.GlobalPktIndex, endpowermsg.dStartTime, endpowermsg.dStopTime);
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCases
                         // transmitter pinged the receiver again.
                         for (int i = 0; i < rng.Count; i++)
                         {
-                            if (rng[i].msgType == MsgType.SIG_Packet)
+                            if (rng[i].msgType == MsgType.Signal_Strength)
                             {
                                 ssptime = rng[i];
                                 break;
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCases
                             int iCount = 1;
                             for (int i = 0; i < rng.Count; i++)
                             {
-                                if (rng[i].msgType == MsgType.EPT_Packet)
+                                if (rng[i].msgType == MsgType.End_Power_Transfer)
                                     iCount++;
                             }
                             if (iCount > 3)
@@ -296,31 +296,31 @@ namespace QiDataModelTPR.QITestCases
             List<StatusMessageElement> StmsgArray = new List<StatusMessageElement>();
 
             // Tester establishes Communication with BSUT.
-            StatusMessageElement stmsgEle = new StatusMessageElement(MsgType.SIG_Packet, false, 2, MsgDecodedEnum.ByteToCheck);
+            StatusMessageElement stmsgEle = new StatusMessageElement(MsgType.Signal_Strength, false, 2, MsgDecodedEnum.ByteToCheck);
             stmsgEle.strReceivedExpData = "Tester establishes Communication with BSUT.";
             stmsgEle.strNotreceivedExpData = "Tester yet to establishes Communication with BSUT, please adjust the coil!";
             StmsgArray.Add(stmsgEle);
 
             // add a msg to show that tester draws 16 ohms load
-            StatusMessageElement stmsgEle2 = new StatusMessageElement(MsgType.ControlErrorPacket, true, 3, MsgDecodedEnum.ByteToCheck);
+            StatusMessageElement stmsgEle2 = new StatusMessageElement(MsgType.Control_Error, true, 3, MsgDecodedEnum.ByteToCheck);
             stmsgEle2.EloadinOhms = 16;
             stmsgEle2.strReceivedExpData = "Tester draws Load of 16 ohms.";
             StmsgArray.Add(stmsgEle2);
 
             // add a msg to show that tester draws 8 ohms load
-            StatusMessageElement stmsgEle3 = new StatusMessageElement(MsgType.ControlErrorPacket, true, 4, MsgDecodedEnum.ByteToCheck);
+            StatusMessageElement stmsgEle3 = new StatusMessageElement(MsgType.Control_Error, true, 4, MsgDecodedEnum.ByteToCheck);
             stmsgEle3.EloadinOhms = 8;
             stmsgEle3.strReceivedExpData = "Tester draws Load of 8 ohms.";
             StmsgArray.Add(stmsgEle3);
 
             // add a msg to show that tester draws 3.5 ohms load
-            StatusMessageElement stmsgEle4 = new StatusMessageElement(MsgType.ControlErrorPacket, true, 4, MsgDecodedEnum.ByteToCheck);
+            StatusMessageElement stmsgEle4 = new StatusMessageElement(MsgType.Control_Error, true, 4, MsgDecodedEnum.ByteToCheck);
             stmsgEle4.EloadinOhms = 3.5;
             stmsgEle4.strReceivedExpData = "Tester draws Load of 3.5 ohms.";
             StmsgArray.Add(stmsgEle4);
 
             // add a msg to show EOP msg and delay for removal of TPR from BSUT
-            StatusMessageElement stmsgEle5 = new StatusMessageElement(MsgType.EPT_Packet, false, 7, MsgDecodedEnum.ByteToCheck);
+            StatusMessageElement stmsgEle5 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 7, MsgDecodedEnum.ByteToCheck);
             stmsgEle5.strReceivedExpData = "Tester Sent End of power message, Do not remove TPR#1A from BSUT atleast 10mins.";
             stmsgEle5.strNotreceivedExpData = "Tester yet to send End of power message!";
             StmsgArray.Add(stmsgEle5);

@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             // Averages the CH_VR channel over a 0.0001 s window starting at the
                             // sample's start time.
-                            double dval_vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.CH_VR, tempList[i].dStartTime, 0.0001);
+                            double dval_vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, tempList[i].dStartTime, 0.0001);
                             vrtimeList.Add(new Tuple<double, double, AssersionMsg>(dval_vr, tempList[i].dStartTime, tempList[i]));
                         }
                     }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCases
                     // instead.
                     if (tp_mVR == null && amsg_Frequency != null)
                     {
-                        double dval_vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.CH_VR, amsg_Frequency.dStartTime, 0.0001);
+                        double dval_vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, amsg_Frequency.dStartTime, 0.0001);
                         tp_mVR = new Tuple<double, double, AssersionMsg>(dval_vr, amsg_Frequency.dStartTime, amsg_Frequency);
                     }
                     // Without a frequency message only the NA frequency result is added; the Vr
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCases
                         testFreqMeasurement.UpdateTestResult(TestResult.PASS);
                     else
                         testFreqMeasurement.UpdateTestResult(TestResult.FAIL);
-                    testFreqMeasurement.UpdateTestDesc("Transmitter Operating Frequency is : " + dMeasuredFrequency.ToString("###.##") + "kHz, Limit[" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(amsg_Frequency.dStartTime, Units.Second), (int)CommonHelper.TestDescResultIndex.FREE_TEXT);
+                    testFreqMeasurement.UpdateTestDesc("Transmitter Operating Frequency is : " + dMeasuredFrequency.ToString("###.##") + "kHz, Limit[" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + m_ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(amsg_Frequency.dStartTime, Units.SECONDS), (int)CommonHelper.TestDescResultIndex.FREE_TEXT);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testFreqMeasurement, amsg_Frequency.GlobalPktIndex, amsg_Frequency.dStartTime, amsg_Frequency.dStopTime);
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", amsg_Frequency.dStartTime.ToString(), dMeasuredFrequency.ToString(), Measurement_Unit.KHz, "K"));
                     qITestResult.AddTest(testFreqMeasurement, true);
@@ -208,14 +208,14 @@ namespace QiDataModelTPR.QITestCases
                             if (prefvol < 3 || prefvol > 9)
                             {
                                 qiRectvolatge.UpdateTestResult(TestResult.FAIL);
-                                qiRectvolatge.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(prefvol, Units.Volt, 3) + "Measured at " + StaticHelpers.FormatTime(tp_mVR.Item2, Units.Second), (int)CommonHelper.TestDescResultIndex.FREE_TEXT);
+                                qiRectvolatge.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(prefvol, Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(tp_mVR.Item2, Units.SECONDS), (int)CommonHelper.TestDescResultIndex.FREE_TEXT);
                             }
                             else
                             {
                                 qiRectvolatge.UpdateTestResult(TestResult.PASS);
-                                qiRectvolatge.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(prefvol, Units.Volt, 3) + "Measured at " + StaticHelpers.FormatTime(tp_mVR.Item2, Units.Second), (int)CommonHelper.TestDescResultIndex.FREE_TEXT);
+                                qiRectvolatge.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(prefvol, Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(tp_mVR.Item2, Units.SECONDS), (int)CommonHelper.TestDescResultIndex.FREE_TEXT);
                             }
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", tp_mVR.Item2.ToString(), prefvol.ToString(), Measurement_Unit.V, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", tp_mVR.Item2.ToString(), prefvol.ToString(), Measurement_Unit.Volt, "None"));
                             ModuleHelperTPR.Map_TestResult_Timing(qiRectvolatge, tp_mVR.Item2, tp_mVR.Item2);
                         }
                     }
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCases
                             double dTimeDiff = qIMsgs[i + 1].dStopTime - qIMsgs[i].dStartTime;
                             if (dTimeDiff >= 0.042)
                             {
-                                result = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.CH_VR, qIMsgs[i].dStopTime + 0.04, 0.001);
+                                result = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, qIMsgs[i].dStopTime + 0.04, 0.001);
                                 dmeasuredTime = (qIMsgs[i].dStopTime + 0.04);
                                 break;
                             }

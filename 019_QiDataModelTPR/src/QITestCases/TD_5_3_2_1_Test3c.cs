@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCases
                     double refVltime = -1;
                     // refVltime stays the Ack timestamp and is used for Vr even after ackMsg is
                     // replaced.
-                    ackMsg = m_ObjComm.objhelper.GetFrequencymsg(assersionMsgs, ActivePing.iMsgInd, out refVltime, MsgType.Ack);
+                    ackMsg = m_ObjComm.objhelper.GetFrequencymsg(assersionMsgs, ActivePing.iMsgInd, out refVltime, MsgType.ACK);
 
 
                     // This reads helper 0 instead of QIpacketcollector, so the two must be the
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.QITestCases
                         else
                             qITestResult_m_OperatingFreq.UpdateTestResult(TestResult.FAIL);
 
-                        qITestResult_m_OperatingFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperfreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.Second), -1);
+                        qITestResult_m_OperatingFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperfreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.SECONDS), -1);
 
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", ackMsg.dStartTime.ToString(), dOperfreq.ToString(), Measurement_Unit.frequency, "K"));
                         Map_TestResult_Index_Timing(qITestResult_m_OperatingFreq, ackMsg.GlobalPktIndex, ackMsg.dStartTime, ackMsg.dStopTime);
@@ -293,13 +293,13 @@ namespace QiDataModelTPR.QITestCases
                             {
 
                                 qITestResult_m_RctVoltage.UpdateTestResult(TestResult.FAIL);
-                                qITestResult_m_RctVoltage.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(vr, Units.Voltage, 3) + "Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.Second), -1);
+                                qITestResult_m_RctVoltage.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(vr, Units.Voltage, 3) + "Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.SECONDS), -1);
                             }
                             else
                             {
 
                                 qITestResult_m_RctVoltage.UpdateTestResult(TestResult.PASS);
-                                qITestResult_m_RctVoltage.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(vr, Units.Voltage, 3) + "Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.Second), -1);
+                                qITestResult_m_RctVoltage.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(vr, Units.Voltage, 3) + "Measured at " + StaticHelpers.FormatTime(ackMsg.dStartTime, Units.SECONDS), -1);
                             }
                         }
 
@@ -375,12 +375,12 @@ namespace QiDataModelTPR.QITestCases
             var statusMsgElements = new List<StatusMessageElement>();
 
             var statusMsgTemp = new StatusMessageElement(MsgType.OscillatorOutputFrequency,
-                                                         true, (int)Units.Second, MsgDecodedEnum.raw_bytes, null);
+                                                         true, (int)Units.SECONDS, MsgDecodedEnum.raw_bytes, null);
             statusMsgTemp.strReceivedExpData = "Tester measured Operating Frequency.";
             statusMsgTemp.strNotreceivedExpData = "Tester yet to measure Operating Frequency, please adjust the coil !";
             statusMsgElements.Add(statusMsgTemp);
 
-            return new StatusMessage(statusMsgElements, (int)Units.Second);
+            return new StatusMessage(statusMsgElements, (int)Units.SECONDS);
         }
         #endregion
     }

@@ -205,7 +205,7 @@ FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.HostAPI, testCase.TestId + " ->
                         qITest_FOp.UpdateTestResult(TestResult.PASS);
                     else
                         qITest_FOp.UpdateTestResult(TestResult.FAIL);
-                    qITest_FOp.UpdateTestDesc("Transmitter Operating Frequency is : " + dmeasuredFreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(TxMsg.dStartTime, Units.s));
+                    qITest_FOp.UpdateTestDesc("Transmitter Operating Frequency is : " + dmeasuredFreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " kHz]. Measured at " + StaticHelpers.FormatTime(TxMsg.dStartTime, Units.SECONDS));
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", TxMsg.dStartTime.ToString(), dmeasuredFreq.ToString(), Measurement_Unit.KHz, "K"));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_FOp, TxMsg.GlobalPktIndex, TxMsg.dStartTime, TxMsg.dStopTime);
                     qITestResult.AddTest(qITest_FOp);
@@ -229,14 +229,14 @@ FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.HostAPI, testCase.TestId + " ->
                             if (tempvr < 3 || tempvr > 9)
                             {
                                 qITest_Vr.UpdateTestResult(TestResult.FAIL);
-                                qITest_Vr.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(tempvr, Units.s, 3) + "Measured at " + StaticHelpers.FormatTime(TxMsg.dStartTime, Units.s));
+                                qITest_Vr.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(tempvr, Units.SECONDS, 3) + "Measured at " + StaticHelpers.FormatTime(TxMsg.dStartTime, Units.SECONDS));
                             }
                             else
                             { 
                                 qITest_Vr.UpdateTestResult(TestResult.PASS);
-                            qITest_Vr.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(tempvr, Units.s, 3) + "Measured at " + StaticHelpers.FormatTime(TxMsg.dStartTime, Units.s));
+                            qITest_Vr.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(tempvr, Units.SECONDS, 3) + "Measured at " + StaticHelpers.FormatTime(TxMsg.dStartTime, Units.SECONDS));
                             }
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", TxMsg.dStartTime.ToString(), tempvr.ToString(), Measurement_Unit.V, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", TxMsg.dStartTime.ToString(), tempvr.ToString(), Measurement_Unit.Volt, "None"));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Vr, TxMsg.GlobalPktIndex, TxMsg.dStartTime, TxMsg.dStopTime);
                         }
                     }

@@ -186,13 +186,13 @@ namespace QiDataModelTPR.QITestCases
                         qITest.AddTest(test2, true);
                         // The search for the Identification phase starts at the BSUT phase index,
                         // so it finds the tester Ident phase after that ping.
-                        qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC, qIPhaseControl.index, (int)MsgType.IdentPhase);
-                        QIMsg objQimsg2 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.IdentificationPkt, 1);
+                        qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC, qIPhaseControl.index, (int)MsgType.Identification);
+                        QIMsg objQimsg2 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Identification, 1);
                         // The gap from the ping to the Identification packet is checked as 0.014 s
                         // plus or minus 0.00025 s, so 13.75 ms to 14.25 ms passes.
                         m_ObjComm.objhelper.validateTimingbetweenMsgs(test3, objQimsg, objQimsg2, 0.014, tol: 0.00025);
 
-                        m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(test3, qIPhaseControl, new List<MsgType>() { MsgType.IdentificationPkt, MsgType.ConfPkt }, 14, true, 0.25);
+                        m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(test3, qIPhaseControl, new List<MsgType>() { MsgType.Identification, MsgType.Configuration }, 14, true, 0.25);
                         qITest.AddTest(test3, true);
                         double dOperatingfrequency = -1;
                         double fFrequency = -1;
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCases
                             test5.UpdateTestResult(TestResult.PASS);
                             test5.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedvoltage) + "Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", assersionMsg.dStartTime.ToString(), dRectifiedvoltage.ToString(), Measurement_Unit.V, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", assersionMsg.dStartTime.ToString(), dRectifiedvoltage.ToString(), Measurement_Unit.Volt, "None"));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test5, assersionMsg.GlobalPktIndex, assersionMsg.dStartTime, assersionMsg.dStopTime);
                         qITest.AddTest(test5, true);
                     }
@@ -279,7 +279,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.IdentificationPkt, false, 1, MsgDecodedEnum.ControlError, null);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.ControlError, null);
             statusMessageElement1.strReceivedExpData = "Tester entered Identification and Configuration phase.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to enter Identification and Configuration phase, please adjust the coil !";
             StatusMessageElements.Add(statusMessageElement1);

@@ -176,13 +176,13 @@ namespace QiDataModelTPR.QITestCases
                         m_ObjComm.objhelper.ValidatePreamble(test2, qIPhaseControl, 11);
                         qITest.AddTest(test1, true);
                         qITest.AddTest(test2, true);
-                        qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC, qIPhaseControl.index, (int)MsgType.IdentPhase);
-                        QIMsg objQimsg2 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.IdentificationPkt, 1);
+                        qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TESTER_WPC, qIPhaseControl.index, (int)MsgType.Identification);
+                        QIMsg objQimsg2 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Identification, 1);
                         // The gap from the ping to the Identification packet must be 14 ms within
                         // 0.25 ms.
                         m_ObjComm.objhelper.validateTimingbetweenMsgs(test3, objQimsg, objQimsg2, 0.014, tol: 0.00025);
 
-                        m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(test3, qIPhaseControl, new List<MsgType>() { MsgType.IdentificationPkt, MsgType.ConfPkt }, 14, true, 0.25);
+                        m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(test3, qIPhaseControl, new List<MsgType>() { MsgType.Identification, MsgType.Configuration }, 14, true, 0.25);
                         qITest.AddTest(test3, true);
                         double dOperatingfrequency = -1;
                         double fFrequency = -1;
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.QITestCases
                                 test5.UpdateTestResult(TestResult.PASS);
                                 test5.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedvoltage) + "Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                             }
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", assersionMsg.dStartTime.ToString(), dRectifiedvoltage.ToString(), Measurement_Unit.V, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", assersionMsg.dStartTime.ToString(), dRectifiedvoltage.ToString(), Measurement_Unit.Volt, "None"));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test5, assersionMsg.GlobalPktIndex, assersionMsg.dStartTime, assersionMsg.dStopTime);
                             qITest.AddTest(test5, true);
                         }

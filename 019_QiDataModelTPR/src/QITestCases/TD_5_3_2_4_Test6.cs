@@ -83,7 +83,7 @@ System.Environment.NewLine;
                         testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", (int)resultDescType.TestNotExecuted);
                     }
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Tx_Coil_L1));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Tx_Coil_L1));
                     #endregion
                 }
             }
@@ -214,7 +214,7 @@ System.Environment.NewLine;
                             stest4.UpdateTestDesc(" Time interval (Tpingterm1) of AC signal is " + StaticHelpers.FormatTime(Tping_term_1, Units.m) + " , Measured at: " + StaticHelpers.FormatTime(qIMsgP5.dStartTime, Units.m) + "Limit : 48 ms.");
                             // Recorded with unit v even though the value is a time in seconds, and
                             // keyed by qIMsgP5's start time.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tpingterm1", qIMsgP5.dStartTime.ToString(), Tping_term_1.ToString(), Measurement_Unit.v, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tpingterm1", qIMsgP5.dStartTime.ToString(), Tping_term_1.ToString(), Measurement_Unit.Volt, "None"));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(stest4, qIMsgP5.GlobalPktIndex, qIMsgP5.dStartTime, qIMsgP5.dStopTime);
 

@@ -163,12 +163,12 @@ namespace QiDataModelTPR.QITestCases
                                 if (dSSTime < (expTimeMS * 0.001 - PRM) || dSSTime > (expTimeMS * 0.001 + PRM))
                                 {
                                     testcase2a.UpdateTestResult(TestResult.FAIL);
-                                    testcase2a.UpdateTestDesc("Tester failed to send Signal strength packet with in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.msec) + "Expected is :" + expTimeMS.ToString() + "ms.");
+                                    testcase2a.UpdateTestDesc("Tester failed to send Signal strength packet with in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.MILLI) + "Expected is :" + expTimeMS.ToString() + "ms.");
                                 }
                                 else
                                 {
                                     testcase2a.UpdateTestResult(TestResult.PASS);
-                                    testcase2a.UpdateTestDesc("Tester sent Signal strength packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.msec) + ", Limit :" + expTimeMS.ToString() + "ms.");
+                                    testcase2a.UpdateTestDesc("Tester sent Signal strength packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.MILLI) + ", Limit :" + expTimeMS.ToString() + "ms.");
                                 }
                                 testObj.AddTest(testcase2a);
 
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCases
                                         testcase3.UpdateTestResult(TestResult.PASS);
                                     else
                                         testcase3.UpdateTestResult(TestResult.FAIL);
-                                    testcase3.UpdateTestDesc(" Time interval (Tpingterm4) of AC signal is " + StaticHelpers.FormatTime(st5per, Units.msec) + ", Limit : 48 ms. measured at " + StaticHelpers.FormatTime(msg2.dStartheaderTime, Units.msec));
+                                    testcase3.UpdateTestDesc(" Time interval (Tpingterm4) of AC signal is " + StaticHelpers.FormatTime(st5per, Units.MILLI) + ", Limit : 48 ms. measured at " + StaticHelpers.FormatTime(msg2.dStartheaderTime, Units.MILLI));
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tpingterm4", msg2.dStartTime.ToString(), st5per.ToString(), Measurement_Unit.ms, "None"));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testcase3, msg2.GlobalPktIndex, msg2.dStartheaderTime, msg2.dStartheaderTime);
                                 }

@@ -159,12 +159,12 @@ namespace QiDataModelTPR.QITestCases
                         if (dSSTime < (expTimeMS * 0.001 - PRM) || dSSTime > (expTimeMS * 0.001 + PRM))
                         {
                             testcase2a.UpdateTestResult(TestResult.FAIL);
-                            testcase2a.UpdateTestDesc("Tester failed to send proprietary packet with in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.msec) + "Expected is :" + expTimeMS.ToString() + "ms.");
+                            testcase2a.UpdateTestDesc("Tester failed to send proprietary packet with in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.MILLI) + "Expected is :" + expTimeMS.ToString() + "ms.");
                         }
                         else
                         {
                             testcase2a.UpdateTestResult(TestResult.PASS);
-                            testcase2a.UpdateTestDesc("Tester sent proprietary packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.msec) + ", Limit :" + expTimeMS.ToString() + "ms.");
+                            testcase2a.UpdateTestDesc("Tester sent proprietary packet in Tping time interval, measured time is  :" + StaticHelpers.FormatTime(dSSTime, Units.MILLI) + ", Limit :" + expTimeMS.ToString() + "ms.");
                         }
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testcase2a, prop.GlobalPktIndex, reqstr.dStopTime, prop.dStartheaderTime);
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCases
                                 testcase3.UpdateTestResult(TestResult.PASS);
                             else
                                 testcase3.UpdateTestResult(TestResult.FAIL);
-                            testcase3.UpdateTestDesc(" Time interval (Tpingterm2) of AC signal is " + StaticHelpers.FormatTime(st5per, Units.msec) + ", Limit : 29 ms.");
+                            testcase3.UpdateTestDesc(" Time interval (Tpingterm2) of AC signal is " + StaticHelpers.FormatTime(st5per, Units.MILLI) + ", Limit : 29 ms.");
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tpingterm2", prop.dStartTime.ToString(), st5per.ToString(), Measurement_Unit.ms, "None"));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testcase3, prop.GlobalPktIndex, prop.dStartTime, eot.dStartheaderTime);
                         }

@@ -138,12 +138,12 @@ namespace QiDataModelTPR.QITestCases
             // Both searches start from index 0 but with different count arguments, 2 here and 4
             // below. Each must find a phase before validation proceeds.
             QIPhaseControl phasecontrol = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl,
-                Phase_Type.Identification_Phase, 0, 2, MsgType.Reserved);
+                Phase_Type.Identification_And_Configuration_Phase, 0, 2, MsgType.Reserved);
 
             if (phasecontrol != null)
             {
                 QIPhaseControl phasecontrol1 = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl,
-                    Phase_Type.Identification_Phase, 0, 4, MsgType.Reserved);
+                    Phase_Type.Identification_And_Configuration_Phase, 0, 4, MsgType.Reserved);
                 QIMsg IdenPhaseMessage = null;
                 QIMsg StrengthPhaseMessage = null;
                 if (phasecontrol1 != null)
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCases
                     // Steps back to the Ping phase before the identification phase, so the Signal
                     // Strength packet and the 40 ms check come from that ping.
                     phasecontrol1 = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Ping_Phase, phasecontrol1.index);
-                    StrengthPhaseMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Signal_Strength_Packet, 1);
+                    StrengthPhaseMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Signal_Strength, 1);
                     m_ObjComm.objhelper.ValidatepingPhase(TPR_res1, phasecontrol1, 40.0);
                     testobj.AddTest(TPR_res1, true);
                     if (StrengthPhaseMessage != null)
@@ -167,14 +167,14 @@ namespace QiDataModelTPR.QITestCases
 
                     // Moves forward again to the identification phase that follows this ping. The
                     // preamble and packet checks below read from it.
-                    phasecontrol1 = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_Phase, phasecontrol1.index, 0, MsgType.Reserved);
+                    phasecontrol1 = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, phasecontrol1.index, 0, MsgType.Reserved);
                     m_ObjComm.objhelper.ValidatePreamble(UUT_66_67, phasecontrol1, 11);
                     testobj.AddTest(UUT_66_67, true);
                     testobj.AddTest(TPR_res1b, true);
 
                     List<MsgType> msgtypes = new List<MsgType>
                 {
-                    MsgType.Identification_Packet, MsgType.Extended_Identification_Packet, MsgType.Power_Control_Hold_Off_Packet, MsgType.Configuration_Packet
+                    MsgType.Identification, MsgType.Extended_Identification, MsgType.Power_Control_Hold_off, MsgType.Configuration
                 };
 
                     // The individual packet checks run only when the four-packet order is
@@ -182,26 +182,26 @@ namespace QiDataModelTPR.QITestCases
                     // recorded.
                     if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(TPR_res2b2c2d, phasecontrol1, msgtypes, 19, false))
                     {
-                        IdenPhaseMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Identification_Packet, 1);
+                        IdenPhaseMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Identification, 1);
                         m_ObjComm.objhelper.VerifyIdentificationPacket(TPR_res2, IdenPhaseMessage, 1, -1, -1, 0);
-                        m_ObjComm.objhelper.VerifyExtendedIdentificationPacket(TPR_res2b, ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Extended_Identification_Packet, 1));
+                        m_ObjComm.objhelper.VerifyExtendedIdentificationPacket(TPR_res2b, ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Extended_Identification, 1));
                         // Hold-off time is given as 5. It is passed to the library check, which
                         // interprets it.
-                        m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(TPR_res2c, ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Power_Control_Hold_Off_Packet, 1), 5);
-                        m_ObjComm.objhelper.VerifyConfigurationPacket(TPR_res2d, ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Configuration_Packet, 1), 1, 0, -1, -1, -1, -1, -1, -1);
+                        m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(TPR_res2c, ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Power_Control_Hold_off, 1), 5);
+                        m_ObjComm.objhelper.VerifyConfigurationPacket(TPR_res2d, ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Configuration, 1), 1, 0, -1, -1, -1, -1, -1, -1);
                         testobj.AddTest(TPR_res2, true);
                         testobj.AddTest(TPR_res2b, true);
                         testobj.AddTest(TPR_res2c, true);
                         testobj.AddTest(TPR_res2d, true);
                         testobj.AddTest(TPR_res2b2c2d, true);
-                        QIMsg UUT_Confmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Configuration_Packet, 1);
+                        QIMsg UUT_Confmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol1, MsgType.Configuration, 1);
                         if ((StrengthPhaseMessage != null) && (UUT_Confmsg != null))
                         {
                             // Vrec2 is the VRECT average taken 5 ms after the Signal Strength stop
                             // bit. Vrec1 is the average taken 30 ms after the configuration stop
                             // bit. The last argument, 0.005, is passed as the averaging window.
-                            double avgVrect = 0; double Vrec2 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.VRECT, StrengthPhaseMessage.dStopTime + 0.005, 0.005);
-                            double Vrec1 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.VRECT, UUT_Confmsg.dStopTime + 0.03, 0.005);
+                            double avgVrect = 0; double Vrec2 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, StrengthPhaseMessage.dStopTime + 0.005, 0.005);
+                            double Vrec1 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, UUT_Confmsg.dStopTime + 0.03, 0.005);
                             // The Vr1 and Vr2 parameters are overwritten here; the values passed
                             // in are never used.
                             avgVrect = Vrec2 - Vrec1;
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs8a()
         {
             List<StatusMessageElement> statusmessageElements = new List<StatusMessageElement>();
-            StatusMessageElement temp = new StatusMessageElement(MsgType.Configuration_Packet, false, 1, MsgDecodedEnum.iFBLibraryEnumsNone);
+            StatusMessageElement temp = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.iFBLibraryEnumsNone);
             temp.strReceivedExpData = "Tester entered Identification and Configuration phase.";
             temp.strNotreceivedExpData = "Tester yet to enter Identification and Configuration phase, please adjust the coil !";
             statusmessageElements.Add(temp);

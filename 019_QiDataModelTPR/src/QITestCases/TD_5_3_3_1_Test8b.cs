@@ -124,17 +124,17 @@ namespace QiDataModelTPR.QITestCases
             QIMsg preamblepkt = null, sspkt = null, configpkt = null, chargestatus = null;
             // Locates the first Identification and Configuration phase; everything else is found
             // relative to its index.
-            QIPhaseControl qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_and_Configuration, 0, 1);
+            QIPhaseControl qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1);
             if (qIPhase != null)
             {
                 // The ping phase preceding that phase carries the Signal Strength packet, so
                 // packets below are read from it.
-                qIPhase = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Ping, qIPhase.index);
+                qIPhase = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Ping_Phase, qIPhase.index);
                 m_ObjComm.objhelper.ValidatepingPhase(qITestResult1, qIPhase, 40, 0.25); testobj.AddTest(qITestResult1);
                 // sspkt holds the preamble packet and preamblepkt the Signal Strength packet; the
                 // names are swapped, and later timing depends on this mapping.
                 sspkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType._11Bit_Preamble);
-                preamblepkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.SignalStrength);
+                preamblepkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Signal_Strength);
                 if (preamblepkt != null)
                 {
                     qITestResult3.UpdateTestResult(TestResult.PASS);
@@ -144,11 +144,11 @@ namespace QiDataModelTPR.QITestCases
 
                 // Re-anchors on the configuration phase after the ping phase index before reading
                 // the config packet.
-                qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_and_Configuration, qIPhase.index);
+                qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhase.index);
                 m_ObjComm.objhelper.ValidatePreamble(qITestResult2, qIPhase); testobj.AddTest(qITestResult2);
                 // Result 3 is added after result 2 so sub-results appear in numbered order.
                 testobj.AddTest(qITestResult3);
-                configpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.configPacket);
+                configpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Configuration);
                 m_ObjComm.objhelper.VerifyConfigurationPacket(qITestResult4, configpkt);
                 testobj.AddTest(qITestResult4);
                 // T_start is only recorded when both packets exist; otherwise result 5 is never
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCases
                 }
                 // A following Power Transfer phase is the time span against which the
                 // transmitter's power stop is measured.
-                qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Power_Transfer, qIPhase.index);
+                qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhase.index);
 
                 if (qIPhase != null)
                 {
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCases
                         qITestResult6.UpdateTestResult(TestResult.FAIL);
                     qITestResult6.UpdateTestDesc(" Time interval (Timpropersequence) of AC signal is " + Timpropersequenceparam.FormatTime(Units.U_mS) + "Limit [80ms ~ 145ms]");
                     // Stored in seconds as a raw string, while the description shows milliseconds.
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Timpropersequence", "", Timpropersequenceparam.ToString(), Measurement_Unit.s));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Timpropersequence", "", Timpropersequenceparam.ToString(), Measurement_Unit.Second));
                     if (sspkt != null && chargestatus != null)
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult6, Decimal.ToInt32(sspkt.GlobalPktIndex), sspkt.dStartTime, chargestatus.dStopTime);
                     testobj.AddTest(qITestResult6);
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs8b()
         {
             List<StatusMessageElement> messageElements = new List<StatusMessageElement>();
-            StatusMessageElement Configpkt = new StatusMessageElement(MsgType.SignalStrength, false, 1, MsgDecodedEnum.Null);
+            StatusMessageElement Configpkt = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.NONE);
             Configpkt.strReceivedExpData = "Tester sent Configuration Message.";
             Configpkt.strNotreceivedExpData = "Tester yet to send Configuration message, please adjust the coil !";
             messageElements.Add(Configpkt);

@@ -110,9 +110,9 @@ namespace QiDataModelTPR.QITestCases
             QIPhaseControl qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_and_Negotiation, 0, 3);
             if (qIPhase != null)
             {
-                qIPhase = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Ping, qIPhase.index);
+                qIPhase = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Ping_Phase, qIPhase.index);
                 m_ObjComm.objhelper.ValidatepingPhase(qITestResult1, qIPhase, 40, 0.25); testobj.AddTest(qITestResult1);
-                preamblepkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.SignalStrength);
+                preamblepkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Signal_Strength);
                 if (preamblepkt != null)
                 {
                     qITestResult3.UpdateTestResult(TestResult.PASS);
@@ -122,21 +122,21 @@ namespace QiDataModelTPR.QITestCases
                 { qITestResult3.UpdateTestResult(TestResult.FAIL); qITestResult3.UpdateTestDesc("Tester Could not sent Signal Strength message, verify setup and re-run."); }
                 // Searches for the configuration phase after the ping phase, with 9 matching the
                 // nine-entry expected order below.
-                qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_and_Configuration, qIPhase.index, 9);
+                qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhase.index, 9);
                 if (qIPhase != null)
                 {
                     m_ObjComm.objhelper.ValidatePreamble(qITestResult2, qIPhase); testobj.AddTest(qITestResult2);
                     testobj.AddTest(qITestResult3);
                     // Order matters: identification, extended identification, six proprietary
                     // packets of growing size, then configuration.
-                    List<MsgType> expectedOrder = new List<MsgType>() { MsgType.IdentificationPacket, MsgType.ExtendedIdentificationPacket, MsgType._8Bit_Proprietary1_Packet, MsgType._16Bit_Proprietary2_Packet, MsgType._32Bit_Proprietary3_Packet, MsgType._48Bit_Proprietary4_Packet, MsgType._64Bit_Proprietary5_Packet, MsgType._80Bit_Proprietary6_Packet, MsgType.configPacket };
+                    List<MsgType> expectedOrder = new List<MsgType>() { MsgType.Identification, MsgType.Extended_Identification, MsgType._8Bit_Proprietary1_Packet, MsgType._16Bit_Proprietary2_Packet, MsgType._32Bit_Proprietary3_Packet, MsgType._48Bit_Proprietary4_Packet, MsgType._64Bit_Proprietary5_Packet, MsgType._80Bit_Proprietary6_Packet, MsgType.Configuration };
                     // Order validation writes its outcome into result 7, the T_start entry.
                     if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(qITestResult7, qIPhase, expectedOrder))
                     {
-                        m_ObjComm.objhelper.VerifyIdentificationPacket(qITestResult4, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.IdentificationPacket), 0);
+                        m_ObjComm.objhelper.VerifyIdentificationPacket(qITestResult4, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Identification), 0);
                         // All proprietary-style packets, including extended identification, share
                         // result 5, so any failing one leaves it failed.
-                        m_ObjComm.objhelper.VerifyProprietaryPacket(qITestResult5, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ExtendedIdentificationPacket), 0);
+                        m_ObjComm.objhelper.VerifyProprietaryPacket(qITestResult5, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Extended_Identification), 0);
                         m_ObjComm.objhelper.VerifyProprietaryPacket(qITestResult5, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType._8Bit_Proprietary1_Packet), 0);
                         m_ObjComm.objhelper.VerifyProprietaryPacket(qITestResult5, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType._16Bit_Proprietary2_Packet), 0);
                         m_ObjComm.objhelper.VerifyProprietaryPacket(qITestResult5, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType._32Bit_Proprietary3_Packet), 0);
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCases
                         m_ObjComm.objhelper.VerifyProprietaryPacket(qITestResult5, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType._80Bit_Proprietary6_Packet), 0);
                         // Configuration must declare 7 for power transfer follow-up and 0 for
                         // negotiable power.
-                        m_ObjComm.objhelper.VerifyConfigurationPacket(qITestResult6, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.configPacket), 7, 0);
+                        m_ObjComm.objhelper.VerifyConfigurationPacket(qITestResult6, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Configuration), 7, 0);
                         testobj.AddTest(qITestResult4);
                         testobj.AddTest(qITestResult5);
                         testobj.AddTest(qITestResult6);
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs8c()
         {
             List<StatusMessageElement> messageElements = new List<StatusMessageElement>();
-            StatusMessageElement Configpkt = new StatusMessageElement(MsgType.RectificationPacket, false, 1, MsgDecodedEnum.Null);
+            StatusMessageElement Configpkt = new StatusMessageElement(MsgType.RectificationPacket, false, 1, MsgDecodedEnum.NONE);
             Configpkt.strReceivedExpData = "Tester entered Power transfer phase.";
             Configpkt.strNotreceivedExpData = "Tester yet to enter Power transfer phase, please adjust the coil !";
             messageElements.Add(Configpkt);

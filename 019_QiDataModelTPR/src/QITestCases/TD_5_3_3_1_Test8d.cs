@@ -103,7 +103,7 @@ System.Environment.NewLine +
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", (int)resultDescType.TestNotExecuted);
                     }
                     // Only one capture is stored, and ValidateTest reads it at index 0.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Tx_Coil_L1));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Tx_Coil_L1));
                     #endregion
                 }
             }
@@ -191,7 +191,7 @@ System.Environment.NewLine +
                 qIPhaseControl = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Digital_Ping, qIPhaseControl.index);
                 m_ObjComm.objhelper.ValidatepingPhase(stest1, qIPhaseControl, 40);
                 testobj.AddTest(stest1);
-                qimsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.SignalStrengthPacket);
+                qimsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Signal_Strength);
                 if (qimsg != null)
                 {
                     stest3.UpdateTestResult(TestResult.PASS);
@@ -214,12 +214,12 @@ System.Environment.NewLine +
                     // stays 1.a, 1.b, 1.c.
                     testobj.AddTest(stest3);
                     //3.2.3. Identification Phase
-                    List<MsgType> identificationphases = new List<MsgType> { MsgType.IdentificationPacket, MsgType.ProprietaryPacket0, MsgType.ProprietaryPacket1, MsgType.ProprietaryPacket2, MsgType.ProprietaryPacket3, MsgType.ProprietaryPacketiDt, MsgType.ProprietaryPacketUCD, MsgType.ConfigurationPacket };
+                    List<MsgType> identificationphases = new List<MsgType> { MsgType.Identification, MsgType.ProprietaryPacket0, MsgType.ProprietaryPacket1, MsgType.ProprietaryPacket2, MsgType.ProprietaryPacket3, MsgType.ProprietaryPacketiDt, MsgType.ProprietaryPacketUCD, MsgType.Configuration };
                     //verify the preamble and packet type and identification phase timing
                     if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(stest7, qIPhaseControl, identificationphases, 19))
                     {
                         ////verify the identification phase 3.2.3. Identification Phase
-                        m_ObjComm.objhelper.VerifyIdentificationPacket(stest4, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.IdentificationPacket));
+                        m_ObjComm.objhelper.VerifyIdentificationPacket(stest4, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Identification));
                         //verify the proprietery publish packet message is set to 0
                         m_ObjComm.objhelper.VerifyProprietaryPacket(stest5, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ProprietaryPacket0));
                         // All proprietary packets write into the same stest5, so its final result
@@ -230,7 +230,7 @@ System.Environment.NewLine +
                         m_ObjComm.objhelper.VerifyProprietaryPacket(stest5, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ProprietaryPacketiDt));
                         m_ObjComm.objhelper.VerifyProprietaryPacket(stest5, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ProprietaryPacketUCD));
                         //verify configuration packet
-                        m_ObjComm.objhelper.VerifyConfigurationPacket(stest6, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ConfigurationPacket));
+                        m_ObjComm.objhelper.VerifyConfigurationPacket(stest6, ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Configuration));
                         testobj.AddTest(stest4);
                         testobj.AddTest(stest5);
                         testobj.AddTest(stest6);
@@ -245,10 +245,10 @@ System.Environment.NewLine +
                         for (int i=0;i<qIPhaseControl.qIMsgs.Count;i++)
                         {
                             QIMsg t = qIPhaseControl.qIMsgs[i];
-                            if (t.msgType == MsgType.ControlErrorPacket)
+                            if (t.msgType == MsgType.Control_Error)
                             {
                                 //check the elemet
-                                QIMsgElement qIMsgElement =m_ObjComm.objhelper.GetQIdecodedElement(t.iMsgElements, MsgDecodedEnum.The_control_error_value);
+                                QIMsgElement qIMsgElement =m_ObjComm.objhelper.GetQIdecodedElement(t.iMsgElements, MsgDecodedEnum.Control_Error_Value);
                                 if (qIMsgElement != null)
                                 {
                                     if (qIMsgElement.ParamValue == 0)

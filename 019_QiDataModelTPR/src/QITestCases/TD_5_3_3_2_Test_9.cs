@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCases
             // The first branch needs an Identification phase. Without one, the else branch
             // searches the raw message list for a ping, Signal Strength and end-packet run.
             QIPhaseControl phasecontrol = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl,
-                                                    Phase_Type.Identification_Phase, 0, 1, MsgType.Reserved);
+                                                    Phase_Type.Identification_And_Configuration_Phase, 0, 1, MsgType.Reserved);
 
             if (phasecontrol != null)
             {
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCases
                 m_ObjComm.objhelper.ValidatepingPhase(TPR_res1, phasecontrol, 40.0);
                 testobj.AddTest(TPR_res1, true);
                 PingPhaseMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol, MsgType._FF0, 1);
-                StrengthPhaseMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol, MsgType.Signal_Strength_Packet, 1);
+                StrengthPhaseMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol, MsgType.Signal_Strength, 1);
 
                 if (StrengthPhaseMessage != null)
                 {
@@ -142,13 +142,13 @@ namespace QiDataModelTPR.QITestCases
                 }
                 // Searches forward from the ping phase index. From here on, phasecontrol means the
                 // identification phase, and the packet lookups and the preamble check use it.
-                phasecontrol = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_Phase, phasecontrol.index, 0, MsgType.Reserved);
+                phasecontrol = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, phasecontrol.index, 0, MsgType.Reserved);
 
                 m_ObjComm.objhelper.ValidatePreamble(UUT_66_67, phasecontrol, 11);
                 testobj.AddTest(UUT_66_67, true);
                 testobj.AddTest(TPR_res1b, true);
 
-                IdenPhaseMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol, MsgType.Identification_Packet, 1);
+                IdenPhaseMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol, MsgType.Identification, 1);
                 m_ObjComm.objhelper.VerifyIdentificationPacket(TPR_res2, IdenPhaseMessage, -1, -1, -1, 0);
                 testobj.AddTest(TPR_res2, true);
                 // Tstart is only reported when both packets exist. Otherwise TPR_res3 is never
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCases
 
                 // A Power Transfer phase after identification is required. Without one, the
                 // transmitter is reported as not terminating power.
-                phasecontrol = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Power_Transfer_Phase, phasecontrol.index, 0, MsgType.Reserved);
+                phasecontrol = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Power_transfer_Phase, phasecontrol.index, 0, MsgType.Reserved);
                 if (phasecontrol != null)
                 {
                     NHPhaseMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(phasecontrol, MsgType._FF1, 1);
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCases
                 List<QIMsg> qiMsgs = qiPktdata.qIMsgs;
                 List<MsgType> expectedSequence = new List<MsgType>
                 {
-                    MsgType._FF0, MsgType.Signal_Strength_Packet, MsgType._FF1
+                    MsgType._FF0, MsgType.Signal_Strength, MsgType._FF1
                 };
                 List<List<QIMsg>> sequences = new List<List<QIMsg>>();
                 int msgIndex = 0;
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCases
                 List<QIMsg> pingSequence = new List<QIMsg>();
                 foreach (List<QIMsg> sequence in sequences)
                 {
-                    QIMsg signalStrengthMsg = sequence.Find(x => x.msgType == MsgType.Signal_Strength_Packet);
+                    QIMsg signalStrengthMsg = sequence.Find(x => x.msgType == MsgType.Signal_Strength);
                     QIMsg endMsg = sequence.Find(x => x.msgType == MsgType._FF1);
                     double gap = endMsg.dStartTime - signalStrengthMsg.dStopTime;
                     // Only the first sequence with more than 14 ms between the Signal Strength
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.QITestCases
                     // Finds the Ping phase whose Signal Strength packet carries the same decoded
                     // signal value as the matched sequence.
                     QIPhaseControl pingPhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qiPktdata.QIPhaseControl, Phase_Type.Ping_Phase,
-                                                    MsgType.Signal_Strength_Packet, signalValue.ParamValue, MsgDecodedEnum.SignalValue, false);
+                                                    MsgType.Signal_Strength, signalValue.ParamValue, MsgDecodedEnum.SignalValue, false);
                     m_ObjComm.objhelper.ValidatepingPhase(TPR_res1, pingPhase, 40.0);
                     testobj.AddTest(TPR_res1, true);
                     PingPhaseMessage = pingSequence[0];
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.QITestCases
                     testobj.AddTest(UUT_66_67, true);
                     testobj.AddTest(TPR_res1b, true);
 
-                    QIPhaseControl powerPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Power_Transfer_Phase, pingPhase.index, 0, MsgType.Reserved);
+                    QIPhaseControl powerPhase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Power_transfer_Phase, pingPhase.index, 0, MsgType.Reserved);
                     if (powerPhase != null)
                     {
                         NHPhaseMessage = pingSequence[2];
@@ -315,7 +315,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusmessageElements = new List<StatusMessageElement>();
-            StatusMessageElement temp = new StatusMessageElement(MsgType.Signal_Strength_Packet, false, 1, MsgDecodedEnum.iFBLibraryEnumsNone);
+            StatusMessageElement temp = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.iFBLibraryEnumsNone);
             temp.strReceivedExpData = "Tester sent Signal Strength message.";
             temp.strNotreceivedExpData = "Tester yet to send Signal Strength message, please adjust the coil !";
             statusmessageElements.Add(temp);

@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 // The ping phase is looked up backwards from the Identification phase found above,
                 // so the ping it finds is the one that led to that phase.
-                idConphObj = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Ping,idConphObj.index);
+                idConphObj = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Ping_Phase,idConphObj.index);
                 m_ObjComm.objhelper.ValidatepingPhase(subtest1, idConphObj, 40, 0.25);                
                 testobj.AddTest(subtest1,true);
                 pktPing = ObjComm.objhelper.GetExpectedPacketfromPhase(idConphObj, MsgType.Ping_State);                    
@@ -175,8 +175,8 @@ namespace QiDataModelTPR.QITestCases
                 #endregion
                 #region 5.3.3.3_#11(1.d)-Identification message
 
-                identificationPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(idConphObj, MsgType.Identification_Packet);
-                ConfigPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(idConphObj, MsgType.Config_Packet);
+                identificationPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(idConphObj, MsgType.Identification);
+                ConfigPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(idConphObj, MsgType.Configuration);
                 m_ObjComm.objhelper.VerifyIdentificationPacket(subtest4, identificationPkt, -1, -1, -1, 0);
                 // identificationPkt is used here without a null check, so a capture that lacks it
                 // throws at this point.
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCases
                 }
 
                 //5.3.3.3_#11(3)
-                idConphObj = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PowerTransfer, idConphObj.index, 0, MsgType.NONE);
+                idConphObj = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase, idConphObj.index, 0, MsgType.NONE);
                 if (idConphObj != null)
                 {
                     QIMsg receivedata = ObjComm.objhelper.GetExpectedPacketfromPhase(idConphObj, MsgType.Recieved_Power);
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.QITestCases
             List<StatusMessageElement> StatusContent = new List<StatusMessageElement>();
             // Only the malformed Identification packet is watched. Its status text tells the
             // operator whether to adjust the coil.
-            StatusMessageElement smsgElem = new StatusMessageElement(MsgType.Identification_Packet,false, 1);
+            StatusMessageElement smsgElem = new StatusMessageElement(MsgType.Identification,false, 1);
             smsgElem.strReceivedExpData = "Tester sent malformed Identification message.";
             smsgElem.strNotreceivedExpData = "Tester yet to send Identification message, please adjust the coil !";
             StatusContent.Add(smsgElem);

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCases
             // The ID/config phase with the most messages is the anchor. The ping phase before it
             // and the phases after it are all found from its index, so the order of these lookups
             // matters.
-            QIPhaseControl Initiationphase = m_ObjComm.objhelper.GetMaxPhaseMsgs(QipktData, Phase_Type.ID_CONFIG_PHASE, MsgType.UNDEFINED);
+            QIPhaseControl Initiationphase = m_ObjComm.objhelper.GetMaxPhaseMsgs(QipktData, Phase_Type.Identification_And_Configuration_Phase, MsgType.Unknown);
             if (Initiationphase != null)
             {
                 // The value 40 is the 40 ms delay named in Test1's title.
@@ -124,19 +124,19 @@ namespace QiDataModelTPR.QITestCases
                 }                
                 // Moves forward again to the ID/config phase that follows the ping phase, for the
                 // preamble and packet checks.
-                Initiationphase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.ID_CONFIG_PHASE, Initiationphase.index);
+                Initiationphase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Initiationphase.index);
                 m_ObjComm.objhelper.ValidatePreamble(Test2, Initiationphase, 11);
                 // Test2 is added before Test3 so the report lists subtests in number order.
                 testobj.AddTest(Test2);
                 testobj.AddTest(Test3);
 
-                Idpkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(Initiationphase, MsgType.IDENTIFICATION);
-                QIMsg configPktforcheckbits = m_ObjComm.objhelper.GetExpectedPacketfromPhase(Initiationphase, MsgType.CONFIGURATION);
+                Idpkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(Initiationphase, MsgType.Identification);
+                QIMsg configPktforcheckbits = m_ObjComm.objhelper.GetExpectedPacketfromPhase(Initiationphase, MsgType.Configuration);
                 m_ObjComm.objhelper.VerifyIdentificationPacket(Test4, Idpkt, 0, -1, -1);
                 // 210 matches the hold-off value the tester is expected to send, as listed in
                 // AddStatusMsgs13.
-                m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(Test5, m_ObjComm.objhelper.GetExpectedPacketfromPhase(Initiationphase, MsgType.POWER_CONTROL_HOLD_OFF), 210);
-                m_ObjComm.objhelper.VerifyConfigurationPacket(Test6, m_ObjComm.objhelper.GetExpectedPacketfromPhase(Initiationphase, MsgType.CONFIGURATION), 1, -1, -1, -1, -1, -1, -1, -1);
+                m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(Test5, m_ObjComm.objhelper.GetExpectedPacketfromPhase(Initiationphase, MsgType.Power_Control_Hold_off), 210);
+                m_ObjComm.objhelper.VerifyConfigurationPacket(Test6, m_ObjComm.objhelper.GetExpectedPacketfromPhase(Initiationphase, MsgType.Configuration), 1, -1, -1, -1, -1, -1, -1, -1);
                 testobj.AddTest(Test4);
                 testobj.AddTest(Test5);
                 testobj.AddTest(Test6);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCases
                         Test8.UpdateTestResult(TestResult.PASS);
                     else
                         Test8.UpdateTestResult(TestResult.Warning);
-                    Test8.UpdateTestDesc(" Time interval (Toutofrange) of AC signal is " + StaticHelpers.FormatTime(perStable, AppFrameWork.Units.ms) + "Limit [149ms ~ 239ms]", DEFAULT_PARAMETERS.NONE);
+                    Test8.UpdateTestDesc(" Time interval (Toutofrange) of AC signal is " + StaticHelpers.FormatTime(perStable, AppFrameWork.Units.MILLI) + "Limit [149ms ~ 239ms]", DEFAULT_PARAMETERS.NONE);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(Test8, Digitpinginitmsg.GlobalPktIndex, Digitpinginitmsg.dStartTime, chrgholdpkt.dStopTime);
                     testobj.AddTest(Test8);
                 }
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCases
         {
             List<StatusMessageElement> MsgsStatus = new List<StatusMessageElement>();
             //0
-            StatusMessageElement msg = new StatusMessageElement(MsgType.POWER_CONTROL_HOLD_OFF, false, 1);
+            StatusMessageElement msg = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1);
             msg.strReceivedExpData = "Tester sent Power_Control_Hold_off message with value 210ms.";
             msg.strNotreceivedExpData = "Tester yet to send Power_Control_Hold_off message, please adjust the coil !";
             MsgsStatus.Add(msg);

@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCases
                 // Steps back from the power phase to the digital ping before it, because the ping
                 // timing and the signal strength packet belong to that phase.
                 DigitalPingPhase1 = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.DigitalPing, DigitalPingPhase1.index);
-                Sspacket = m_ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase1, MsgType.SignalStrength);
+                Sspacket = m_ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase1, MsgType.Signal_Strength);
                 m_ObjComm.objhelper.ValidatepingPhase(testcase_Avg_Ping_freq, DigitalPingPhase1, 40);
                 testobj.AddTest(testcase_Avg_Ping_freq);
 
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.QITestCases
                     else
                         testcase_Toutofrange.UpdateTestResult(TestResult.FAIL);
 
-                    testcase_Toutofrange.UpdateTestDesc(" Time interval (Toutofrange) of AC signal is " + (StaticHelpers.FormatTime(time_percent, Units.Second)) + "Limit [149ms ~ 239ms]");
+                    testcase_Toutofrange.UpdateTestDesc(" Time interval (Toutofrange) of AC signal is " + (StaticHelpers.FormatTime(time_percent, Units.SECONDS)) + "Limit [149ms ~ 239ms]");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testcase_Toutofrange, Sspacket.GlobalPktIndex, Sspacket.dStartTime, AcEnd_Packet.dStopTime);
                     //also add the toutofrange in the db as measured value.
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Toutofrange", Sspacket.dStartTime.ToString(), time_percent.ToString(), Measurement_Unit.Second, "None"));
@@ -310,7 +310,7 @@ namespace QiDataModelTPR.QITestCases
                     m_ObjComm.objhelper.ValidatepingPhase(testcase_Avg_Ping_freq, DigitalPingPhase1, 40);
                     testobj.AddTest(testcase_Avg_Ping_freq);
 
-                    Sspacket = ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase1, MsgType.SignalStrength);
+                    Sspacket = ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase1, MsgType.Signal_Strength);
                     var tmp = ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase1, MsgType.SSHeader);
                     if (tmp != null)
                     {
@@ -369,7 +369,7 @@ namespace QiDataModelTPR.QITestCases
                         else
                             testcase_Toutofrange.UpdateTestResult(TestResult.FAIL);
 
-                        testcase_Toutofrange.UpdateTestDesc(" Time interval (Toutofrange) of AC signal is " + (StaticHelpers.FormatTime(time_percent, Units.Second)) + "Limit [149ms ~ 239ms]");
+                        testcase_Toutofrange.UpdateTestDesc(" Time interval (Toutofrange) of AC signal is " + (StaticHelpers.FormatTime(time_percent, Units.SECONDS)) + "Limit [149ms ~ 239ms]");
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Toutofrange", Sspacket.dStartTime.ToString(), time_percent.ToString(), Measurement_Unit.Second, "None"));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testcase_Toutofrange, Sspacket.GlobalPktIndex, Sspacket.dStartTime, AcEnd_Packet.dStopTime);
                         testobj.AddTest(testcase_Toutofrange);

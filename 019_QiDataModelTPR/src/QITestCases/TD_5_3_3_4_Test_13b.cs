@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCases
             if (DigitalPingPhase3 != null)
             {
                 DigitalPingPhase3 = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.DigitalPing, DigitalPingPhase3.index);
-                Sspacket = m_ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase3, MsgType.SignalStrength);
+                Sspacket = m_ObjComm.objhelper.GetExpectedPacketfromPhase(DigitalPingPhase3, MsgType.Signal_Strength);
                 m_ObjComm.objhelper.ValidatepingPhase(testcase_Avg_Ping_freq, DigitalPingPhase3, 40);
                 testobj.AddTest(testcase_Avg_Ping_freq);
 
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCases
                   }
                   else
                       testcase_Tstart_Configuration.UpdateTestResult(TestResult.PASS);
-                  testcase_Tstart_Configuration.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + (StaticHelpers.FormatTime(T_start, Units.Second)) + " Limit [14.75ms ~ 15.25ms]");
+                  testcase_Tstart_Configuration.UpdateTestDesc("Measured T_start between Signal Strength to Configuration packet is :" + (StaticHelpers.FormatTime(T_start, Units.SECONDS)) + " Limit [14.75ms ~ 15.25ms]");
 
                   ModuleHelperTPR.Map_TestResult_Index_Timing(testcase_Tstart_Configuration, tmp.GlobalPktIndex, tmp.dStopTime, ID_1ST_Packet.dStartheaderTime);
                   testobj.AddTest(testcase_Tstart_Configuration);
@@ -278,7 +278,7 @@ namespace QiDataModelTPR.QITestCases
                     else
                         testcase_Tcountlow.UpdateTestResult(TestResult.FAIL);
 
-                    testcase_Tcountlow.UpdateTestDesc(" Time interval (Tcountlow) of AC signal is " + (StaticHelpers.FormatTime(time_percent, Units.Second)) + "Limit [201ms ~ 239ms]");
+                    testcase_Tcountlow.UpdateTestDesc(" Time interval (Tcountlow) of AC signal is " + (StaticHelpers.FormatTime(time_percent, Units.SECONDS)) + "Limit [201ms ~ 239ms]");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(testcase_Tcountlow, Sspacket.GlobalPktIndex, Sspacket.dStartTime, AcEnd_Packet.dStopTime);
                     //also add the tcountlow in the db as measured value.
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tcountlow", Sspacket.dStartTime.ToString(), time_percent.ToString(), Measurement_Unit.Second, "None"));

@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCases
 
             // The search limits are passed as 0 and 36 alongside Phase_Type.Neg. Their meaning is
             // defined by GetExpectedQIphase.
-            QIPhaseControl negotiationphase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Neg, 0, 36);
+            QIPhaseControl negotiationphase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 36);
            
             //validate BSUT Entered into NEGO
             if (negotiationphase != null)

@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCases
             QITestResult subtest7 = new QITestResult("5.3.4.2: Check FOD Status Mode(0) RQF(20)",7);
             QITestResult subtest8 = new QITestResult("5.3.4.2: Check specific request End Negotiation",8);            
             #endregion
-            QIPhaseControl NegcControlObj = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.NONE);
+            QIPhaseControl NegcControlObj = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.NONE);
             if (NegcControlObj != null)
             {                
                   subtest1.UpdateTestResult(TestResult.TestCriteriaMet);

@@ -141,14 +141,14 @@ namespace QiDataModelTPR.QITestCases
             // Takes the first power transfer phase (start index 0). Without it, none of the End
             // Power Transfer checks can run.
             QIPhaseControl qIPTPhase =
-                m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.PT, 0);
+                m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0);
             if (qIPTPhase != null)
             {
                 miniSubTest1.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(miniSubTest1);
 
                 //miniSubTest2 subtest observation : End power transfer code 
-                QIMsg qiEPT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPTPhase, MsgType.EPT);
+                QIMsg qiEPT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPTPhase, MsgType.End_Power_Transfer);
                 if (qiEPT != null)
                 {
                     // The termination phase that comes before the power transfer phase provides
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCases
                         else
                             miniSubTest4.UpdateTestResult(TestResult.FAIL);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(miniSubTest4, qiEPT.GlobalPktIndex, qiEPT.dStopTime, qiPCT.dStartTime);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tterminate", qiEPT.dStopTime.ToString(), dTterminate.ToString(), Measurement_Unit.Seconds, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tterminate", qiEPT.dStopTime.ToString(), dTterminate.ToString(), Measurement_Unit.Second, "None"));
                         miniSubTest4.UpdateTestDesc("Measured BSUT Tterminate time interval is " + StaticHelpers.FormatTime(dTterminate, Units.Mili_Seconds) + ", Limits : < 28ms .");
                     }
                     else

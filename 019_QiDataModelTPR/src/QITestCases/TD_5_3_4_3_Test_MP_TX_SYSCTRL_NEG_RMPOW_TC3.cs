@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCases
             QITestResult t4 = new QITestResult("5.3.4.3: Verify BSUT to terminate Power", 4);
 
             // Every later phase search is anchored on the index of this Calibration phase.
-            QIPhaseControl calibrationphase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Cal);
+            QIPhaseControl calibrationphase = m_ObjComm.objhelper.GetExpectedQIphase(qiPktdata.QIPhaseControl, Phase_Type.Calibration_Phase);
             
             //validate BSUT entered into Calibration phase
             if (calibrationphase != null)
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCases
                 testobj.AddTest(t1, true);
                 
                 //validate BSUT entered into Negotiation phase
-                QIPhaseControl negotiationphase = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Neg,calibrationphase.index);
+                QIPhaseControl negotiationphase = m_ObjComm.objhelper.GetPreviousQIPhase(qiPktdata.QIPhaseControl, Phase_Type.Negotiation_phase,calibrationphase.index);
                 if (negotiationphase != null)
                 {
                     t2.UpdateTestResult(TestResult.PASS);
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCases
                                     t4.UpdateTestResult(TestResult.PASS);
                                 else
                                     t4.UpdateTestResult(TestResult.FAIL);
-                                t4.UpdateTestDesc(string.Format("BSUT removed power signal at {0}, Limit is <2Sec", StaticHelpers.FormatTime(estimatedtime, Units.SEC)), -1);
+                                t4.UpdateTestDesc(string.Format("BSUT removed power signal at {0}, Limit is <2Sec", StaticHelpers.FormatTime(estimatedtime, Units.SECONDS)), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(t4, negotiationphase.qIMsgs.Last().GlobalPktIndex, negotiationphase.qIMsgs.Last().dStopTime, lsg.dStartTime);
                                 testobj.AddTest(t4, true);
                             }

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCases
                         ExecuteTestCaseManually(_CoilType, MsgType.ASK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.FourPPPreambleDelay, 0);
                         ExecuteTestCaseManually(_CoilType, MsgType.ASK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.FSKPulse, 0);
                         ExecuteTestCaseManually(_CoilType, MsgType.ASK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.BitrateLDO, 0);
-                        ExecuteTestCaseManually(_CoilType, MsgType.ASK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.FSKParameters, 0);
+                        ExecuteTestCaseManually(_CoilType, MsgType.ASK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.FSK_Parameters, 0);
 
                         // The last argument is the received-power packet number 1 to 4 that the
                         // trigger waits for.
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCases
                             ExecuteTestCase(ObjComm.ScopeObj, _CoilType, MsgType.ASK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.FourPPPreambleDelay, 0);
                             ExecuteTestCase(ObjComm.ScopeObj, _CoilType, MsgType.ASK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.FSKPulse, 0);
                             ExecuteTestCase(ObjComm.ScopeObj, _CoilType, MsgType.ASK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.BitrateLDO, 0);
-                            ExecuteTestCase(ObjComm.ScopeObj, _CoilType, MsgType.ASK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.FSKParameters, 0);
+                            ExecuteTestCase(ObjComm.ScopeObj, _CoilType, MsgType.ASK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.FSK_Parameters, 0);
 
                             ExecuteTestCase(ObjComm.ScopeObj, _CoilType, MsgType.FSK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.Fulldata, 1);
                             ExecuteTestCase(ObjComm.ScopeObj, _CoilType, MsgType.FSK_SERIES, GeneralRequest.BistDataRcvPwrMax, SpecificRequest.Fulldata, 2);
@@ -541,7 +541,7 @@ namespace QiDataModelTPR.QITestCases
         {
             List<StatusMessageElement> lst = new List<StatusMessageElement>();
 
-            var TestMessageElement = new StatusMessageElement(MsgType.Id, false, 1);
+            var TestMessageElement = new StatusMessageElement(MsgType.Identification, false, 1);
             TestMessageElement.strReceivedExpData = "Tester established Communication with BSUT.";
             TestMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lst.Add(TestMessageElement);

@@ -124,19 +124,19 @@ namespace QiDataModelTPR.QITestCases
 
             // The phase must be Negotiation and contain a transmitter capability packet with the
             // 16-bit length decoding; otherwise sub-test 1 is INVALID and nothing else runs.
-            QIPhaseControl Expphaseobj = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qiPktdata.QIPhaseControl, Phase_Type.Negotiation, MsgType.PwrTransmitterCapabilityPkt, -1, MsgDecodedEnum.LEN_16Bit);
+            QIPhaseControl Expphaseobj = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qiPktdata.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Power_Transmitter_Capability, -1, MsgDecodedEnum.LEN_16Bit);
             if (Expphaseobj != null)
             {
                 Subtest1Res.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(Subtest1Res, true);
                 /* Validate General Request Packet with get Power Transmitter Capabilities */
-                ObjComm.objhelper.ValidateGeneralRequest(Expphaseobj, Subtest2Res, MsgType.PwrTransmitterCapabilityPkt, 49, 0);
+                ObjComm.objhelper.ValidateGeneralRequest(Expphaseobj, Subtest2Res, MsgType.Power_Transmitter_Capability, 49, 0);
                 List<QIMsg> Qilist = ObjComm.objhelper.GetGeneralRequestmsgs(Expphaseobj, 49, 0);
                 // At least two messages are needed because index 1 must hold the capability reply
                 // to the General Request.
                 if (Qilist.Count > 1)
                 {
-                    if ((int)Qilist[1].msgType == (int)MsgType.PwrTransmitterCapabilityPkt)
+                    if ((int)Qilist[1].msgType == (int)MsgType.Power_Transmitter_Capability)
                     {
                         // Sub-test 2 is added only once the reply type is confirmed; on other
                         // paths it is added with an INVALID result instead.
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs1()
         {
             List<StatusMessageElement> Msgs = new List<StatusMessageElement>();
-            StatusMessageElement RecvElements = new StatusMessageElement(MsgType.GeneralRequestPkt, false, 1);
+            StatusMessageElement RecvElements = new StatusMessageElement(MsgType.General_Request, false, 1);
             RecvElements.strReceivedExpData = "Tester sent General Request data packet.";
             RecvElements.strNotreceivedExpData = "Tester yet to send General Request data packet, please adjust the coil!";
             Msgs.Add(RecvElements);

@@ -115,20 +115,20 @@ namespace QiDataModelTPR.QITestCases
             QITestResult Subtest2Res = new QITestResult("Verify General request packet", 2);
             QITestResult Subtest3Res = new QITestResult("Verify WPID packet (0x55)", 3);
 
-            QIPhaseControl Expphaseobj = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qiPktdata.QIPhaseControl, Phase_Type.Negotiation, MsgType.PwrTransmitterCapabilityPkt, -1, MsgDecodedEnum.LEN_16Bit);
+            QIPhaseControl Expphaseobj = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qiPktdata.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Power_Transmitter_Capability, -1, MsgDecodedEnum.LEN_16Bit);
             if (Expphaseobj != null)
             {
                 Subtest1Res.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(Subtest1Res, true);
                 /* Validate General Request Packet with get Power Transmitter Capabilities */
-                ObjComm.objhelper.ValidateGeneralRequest(Expphaseobj, Subtest2Res, MsgType.PwrTransmitterCapabilityPkt, 49, 0);
+                ObjComm.objhelper.ValidateGeneralRequest(Expphaseobj, Subtest2Res, MsgType.Power_Transmitter_Capability, 49, 0);
                 // Sub-test 2 is added here before the reply type check; if the check fails the
                 // same object is updated to INVALID and added again.
                 testobj.AddTest(Subtest2Res, true);
                 List<QIMsg> Qilist = ObjComm.objhelper.GetGeneralRequestmsgs(Expphaseobj, 49, 0);
                 if (Qilist.Count > 1)
                 {
-                    if ((int)Qilist[1].msgType == (int)MsgType.PwrTransmitterCapabilityPkt)
+                    if ((int)Qilist[1].msgType == (int)MsgType.Power_Transmitter_Capability)
                     {
                         QIMsgElement qimsgele = ObjComm.objhelper.GetQIdecodedElement(Qilist[1].iMsgElements, MsgDecodedEnum.POT_PWR);
                         // The default expected current is 10 mA here, unlike 4 mA in cases 1 and
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs2()
         {
             List<StatusMessageElement> Msgs = new List<StatusMessageElement>();
-            StatusMessageElement RecvElements = new StatusMessageElement(MsgType.GeneralRequestPkt, false, 1);
+            StatusMessageElement RecvElements = new StatusMessageElement(MsgType.General_Request, false, 1);
             RecvElements.strReceivedExpData = "Tester sent General Request data packet.";
             RecvElements.strNotreceivedExpData = "Tester yet to send General Request data packet, please adjust the coil!";
             Msgs.Add(RecvElements);

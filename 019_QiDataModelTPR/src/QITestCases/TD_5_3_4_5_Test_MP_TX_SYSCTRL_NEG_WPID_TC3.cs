@@ -118,20 +118,20 @@ namespace QiDataModelTPR.QITestCases
             QITestResult Subtest3Res = new QITestResult("5.3.4.5: Verify WPID packet (0x54)", 3);
             QITestResult Subtest4Res = new QITestResult("5.3.4.5: Verify WPID packet (0x55)", 4);
 
-            QIPhaseControl Expphaseobj = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qiPktdata.QIPhaseControl, Phase_Type.Negotiation, MsgType.PwrTransmitterCapabilityPkt, -1, MsgDecodedEnum.LEN_16Bit);
+            QIPhaseControl Expphaseobj = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qiPktdata.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Power_Transmitter_Capability, -1, MsgDecodedEnum.LEN_16Bit);
             if (Expphaseobj != null)
             {
                 Subtest1Res.UpdateTestResult(TestResult.PASS);
                 testobj.AddTest(Subtest1Res, true);
                 /* Validate General Request Packet with get Power Transmitter Capabilities */
-                ObjComm.objhelper.ValidateGeneralRequest(Expphaseobj, Subtest2Res, MsgType.PwrTransmitterCapabilityPkt, 49, 0);
+                ObjComm.objhelper.ValidateGeneralRequest(Expphaseobj, Subtest2Res, MsgType.Power_Transmitter_Capability, 49, 0);
                 // Sub-test 2 is added before the reply check; a wrong or missing reply updates the
                 // same object to INVALID and adds it again.
                 testobj.AddTest(Subtest2Res, true);
                 List<QIMsg> Qilist = ObjComm.objhelper.GetGeneralRequestmsgs(Expphaseobj, 49, 0);
                 if (Qilist.Count > 1)
                 {
-                    if ((int)Qilist[1].msgType == (int)MsgType.PwrTransmitterCapabilityPkt)
+                    if ((int)Qilist[1].msgType == (int)MsgType.Power_Transmitter_Capability)
                     {
                         QIMsgElement qimsgele = ObjComm.objhelper.GetQIdecodedElement(Qilist[1].iMsgElements, MsgDecodedEnum.POT_PWR);
                         // Both WPID checks share one expected current: 4 mA, or 100 mA when
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs3()
         {
             List<StatusMessageElement> Msgs = new List<StatusMessageElement>();
-            StatusMessageElement RecvElements = new StatusMessageElement(MsgType.GeneralRequestPkt, false, 1);
+            StatusMessageElement RecvElements = new StatusMessageElement(MsgType.General_Request, false, 1);
             RecvElements.strReceivedExpData = "Tester sent General Request data packet.";
             RecvElements.strNotreceivedExpData = "Tester yet to send General Request data packet, please adjust the coil!";
             Msgs.Add(RecvElements);

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCases
 
             // Looks for a negotiation phase that contains a Power_Transmitter_Capability message;
             // null here means the BSUT never answered the capability request.
-            QIPhaseControl qINegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qiPktdata.QIPhaseControl, Phase_Type.NEG, MsgType.Power_Transmitter_Capability);
+            QIPhaseControl qINegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qiPktdata.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Power_Transmitter_Capability);
             if (qINegotiationPhase != null)
             {
                 //miniSubTest1 subtest observation 

@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCases
             QITestResult miniSubTest4 = new QITestResult("5.3.4.5: Verify WPID packet (0x55)", 4);
             QITestResult miniSubTest5 = new QITestResult("5.3.4.5: Verify FOD status packet", 5);
 
-            QIPhaseControl qINegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qiPktdata.QIPhaseControl, Phase_Type.NEG, MsgType.Power_Transmitter_Capability);
+            QIPhaseControl qINegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qiPktdata.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Power_Transmitter_Capability);
             if (qINegotiationPhase != null)
             {
 

@@ -119,8 +119,8 @@ namespace QiDataModelTPR.QITestCases
             AppFrameWork.QIPhaseControl qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.PTtr, 0, 3);
             if (qIPhase != null)
             {
-                AppFrameWork.QIPhaseControl pingphase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.Ping, qIPhase.index);
-                receivesth = m_ObjComm.objhelper.GetExpectedPacketfromPhase(pingphase, MsgType.SignalStrength);
+                AppFrameWork.QIPhaseControl pingphase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.Ping_Phase, qIPhase.index);
+                receivesth = m_ObjComm.objhelper.GetExpectedPacketfromPhase(pingphase, MsgType.Signal_Strength);
                 // The power signal packet from the ping phase is the start reference for the
                 // Tpowerpacket measurement.
                 receivedpower6 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(pingphase, MsgType.BstPowerSignal);
@@ -138,14 +138,14 @@ namespace QiDataModelTPR.QITestCases
                 m_ObjComm.objhelper.ValidatePreamble(qiTest2, qIPhase, 11);
                 testobj.AddTest(qiTest2);
                 testobj.AddTest(qiTest3);
-                List<AppFrameWork.MsgType> compMsgs = new List<MsgType>() { AppFrameWork.MsgType.RPHeader, AppFrameWork.MsgType.ConfigHeader, AppFrameWork.MsgType.Power_Control_Hold_Off };
+                List<AppFrameWork.MsgType> compMsgs = new List<MsgType>() { AppFrameWork.MsgType.RPHeader, AppFrameWork.MsgType.ConfigHeader, AppFrameWork.MsgType.Power_Control_Hold_off };
                 // The Power Control Hold Off packet is part of the required sequence here, unlike
                 // Test_18, so a missing hold-off packet fails subtest 7.
                 if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(qiTest7, qIPhase, compMsgs, 15))
                 {
                     identmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, AppFrameWork.MsgType.RPHeader);
                     configmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, AppFrameWork.MsgType.ConfigHeader);
-                    powercontrolholdoff = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, AppFrameWork.MsgType.Power_Control_Hold_Off);
+                    powercontrolholdoff = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, AppFrameWork.MsgType.Power_Control_Hold_off);
                     m_ObjComm.objhelper.VerifyIdentificationPacket(qiTest4, identmsg, 0, -1, -1, 0);
                     m_ObjComm.objhelper.VerifyConfigurationPacket(qiTest5, configmsg, 0, 0, -1, -1, -1, -1, -1, -1);
                     m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(qiTest6, powercontrolholdoff, -1);
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCases
                         qiTest8.UpdateTestResult(TestResult.PASS);
                     else
                         qiTest8.UpdateTestResult(TestResult.FAIL);
-                    qiTest8.UpdateTestDesc(" Time interval (Tpowerpacket) of AC signal is "+ StaticHelpers.FormatTime(dtimeinterval, Units.Seconds) + "Limit [201ms ~ 239ms]", -1);
+                    qiTest8.UpdateTestDesc(" Time interval (Tpowerpacket) of AC signal is "+ StaticHelpers.FormatTime(dtimeinterval, Units.SECONDS) + "Limit [201ms ~ 239ms]", -1);
                     testobj.AddTest(qiTest8);
                 }
                 else
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCases
             List<StatusMessageElement> statusElements = new List<StatusMessageElement>();
             // Capture completes on a CRC-valid Power Control Hold Off packet, the packet that
             // makes the sequence-3 PTtr phase checked later.
-            StatusMessageElement stateelement = new StatusMessageElement(MsgType.Power_Control_Hold_Off, false, 1, MsgDecodedEnum.CRC);
+            StatusMessageElement stateelement = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1, MsgDecodedEnum.CRC);
             stateelement.strReceivedExpData = "Tester sent Power_Control_Hold_off message.";
             stateelement.strNotreceivedExpData = "Tester yet to send Power_Control_Hold_off message, please adjust the coil !";
             statusElements.Add(stateelement);

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCases
             QITestResult qiTest3 = new QITestResult("TD 5_3_5_1_#16(a)(1.c) : sending proprietary packet between successive control error packets", 3);
             // Anchors on the PT phase with sequence 26, not the first one; a null here means the
             // tester never sustained power transfer that far.
-            AppFrameWork.QIPhaseControl PTphase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.PT, 0,26);
+            AppFrameWork.QIPhaseControl PTphase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.Power_transfer_Phase, 0,26);
             if (PTphase != null)
             {
                 // Reaching that phase is itself the pass condition for subtest 1.

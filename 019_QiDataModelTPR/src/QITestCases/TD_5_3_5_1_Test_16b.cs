@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCases
                          MsgType.ACK_OR_ATN_MSG,};
                 // A null phase means no power transfer phase was captured; only sub-test 1 is then
                 // reported, as INVALID.
-                QIPhaseControl Expphaseobjs = ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Power_Transfer);
+                QIPhaseControl Expphaseobjs = ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (Expphaseobjs != null)
                 {
                     /* Fetch the duration BSUT stayed in PT */

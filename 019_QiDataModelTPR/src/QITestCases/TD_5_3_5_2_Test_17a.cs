@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCases
                 QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type._2_PING, 0, 1, 0);
                 if(qIPhaseControl !=null)
                 { 
-                QIPhaseControl  qiPhaseControlprevious = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection, qIPhaseControl.index);
+                QIPhaseControl  qiPhaseControlprevious = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection_Phase, qIPhaseControl.index);
                 /* Validate the Digital ping to Preamble, preamble to preamble and last Ping to extended Preamble time*/
                 SigMsg = listofmsgs[1];
                 // The tester message is expected 40 ms after the digital ping that follows the
@@ -205,16 +205,16 @@ namespace QiDataModelTPR.QITestCases
                         {
                             QI_Test_Configtodetach_8.UpdateTestResult(TestResult.FAIL);
                             if (ValueinSec > 1.828)
-                                QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
+                                QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
                                     + ", Limit: [700ms ~ 1828ms]");
                             else if (ValueinSec < 0.700)
-                                QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took less time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
+                                QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took less time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
                                     + ", Limit: [700ms ~ 1828ms]");
                         }
                         else
                         {
                             QI_Test_Configtodetach_8.UpdateTestResult(TestResult.PASS);
-                            QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
+                            QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
                                 + ", Limit: [700ms ~ 1828ms]");
                         }
                             
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCases
                         QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.T_bit_Detection, 0, 2, 0);
                         if (qIPhaseControl != null)
                         {
-                            QIPhaseControl qiPhaseControlprevious = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection, qIPhaseControl.index);
+                            QIPhaseControl qiPhaseControlprevious = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection_Phase, qIPhaseControl.index);
                             SigMsg = listofmsgs[1];
                             m_ObjComm.objhelper.ValidatepingPhase(QI_Test_DigitalPingtoPreamble_1, qiPhaseControlprevious, 40, 0.25);
                             testobj.AddTest(QI_Test_DigitalPingtoPreamble_1, true);
@@ -290,16 +290,16 @@ namespace QiDataModelTPR.QITestCases
                                 {
                                     QI_Test_Configtodetach_8.UpdateTestResult(TestResult.FAIL);
                                     if (ValueinSec > 1.828)
-                                        QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
+                                        QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
                                             + ", Limit: [700ms ~ 1828ms]");
                                     else if (ValueinSec < 0.700)
-                                        QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took less time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
+                                        QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took less time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
                                             + ", Limit: [700ms ~ 1828ms]");
                                 }
                                 else
                                 {
                                     QI_Test_Configtodetach_8.UpdateTestResult(TestResult.PASS);
-                                    QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
+                                    QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
                                         + ", Limit: [700ms ~ 1828ms]");
                                 }
                             }

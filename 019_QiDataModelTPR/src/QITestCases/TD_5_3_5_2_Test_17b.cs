@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCases
                 QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type._2_PING, 0);
                 if (qIPhaseControl != null)
                 {
-                    QIPhaseControl qiPhaseControlprevious = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection, qIPhaseControl.index);
+                    QIPhaseControl qiPhaseControlprevious = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection_Phase, qIPhaseControl.index);
                     /* Validate the Digital ping to Preamble, preamble to preamble and last Ping to extended Preamble time*/
                     m_ObjComm.objhelper.ValidatepingPhase(QI_Test_DigitalPingtoPreamble_b, qiPhaseControlprevious, 40, 0.25);
                     testobj.AddTest(QI_Test_DigitalPingtoPreamble_b, true);
@@ -167,17 +167,17 @@ namespace QiDataModelTPR.QITestCases
                     {
                         QI_Test_Configtodetach_8.UpdateTestResult(TestResult.FAIL);
                         if (ValueinSec > 1.828)
-                            QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
-                                + ", Limit: [700ms ~ 1828ms] , measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.Seconds));
+                            QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
+                                + ", Limit: [700ms ~ 1828ms] , measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.SECONDS));
                         else if (ValueinSec < 0.700)
-                            QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took less time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
-                                + ", Limit: [700ms ~ 1828ms], measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.Seconds));
+                            QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took less time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
+                                + ", Limit: [700ms ~ 1828ms], measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.SECONDS));
                     }
                     else
                     {
                         QI_Test_Configtodetach_8.UpdateTestResult(TestResult.PASS);
-                        QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
-                            + ", Limit: [700ms ~ 1828ms], measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.Seconds));
+                        QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
+                            + ", Limit: [700ms ~ 1828ms], measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.SECONDS));
                     }
                     testobj.AddTest(QI_Test_Configtodetach_8, true);
                 }
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCases
                         QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type._2_PING, 0);
                         if (qIPhaseControl != null)
                         {
-                            QIPhaseControl qiPhaseControlprevious = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection, qIPhaseControl.index);
+                            QIPhaseControl qiPhaseControlprevious = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection_Phase, qIPhaseControl.index);
                             /* Validate the Digital ping to Preamble, preamble to preamble and last Ping to extended Preamble time*/
                             m_ObjComm.objhelper.ValidatepingPhase(QI_Test_DigitalPingtoPreamble_b, qiPhaseControlprevious, 40, 0.25);
                             testobj.AddTest(QI_Test_DigitalPingtoPreamble_b, true);
@@ -245,17 +245,17 @@ namespace QiDataModelTPR.QITestCases
                             {
                                 QI_Test_Configtodetach_8.UpdateTestResult(TestResult.FAIL);
                                 if (ValueinSec > 1.828)
-                                    QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
-                                        + ", Limit: [700ms ~ 1828ms] , measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.Seconds));
+                                    QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
+                                        + ", Limit: [700ms ~ 1828ms] , measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.SECONDS));
                                 else if (ValueinSec < 0.700)
-                                    QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took less time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
-                                        + ", Limit: [700ms ~ 1828ms], measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.Seconds));
+                                    QI_Test_Configtodetach_8.UpdateTestDesc("BSUT took less time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
+                                        + ", Limit: [700ms ~ 1828ms], measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.SECONDS));
                             }
                             else
                             {
                                 QI_Test_Configtodetach_8.UpdateTestResult(TestResult.PASS);
-                                QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.Seconds)
-                                    + ", Limit: [700ms ~ 1828ms], measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.Seconds));
+                                QI_Test_Configtodetach_8.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(ValueinSec, Units.SECONDS)
+                                    + ", Limit: [700ms ~ 1828ms], measured at "  + StaticHelpers.FormatTime(SControlEMsg.dStartTime, Units.SECONDS));
                             }
                             testobj.AddTest(QI_Test_Configtodetach_8, true);
                         }

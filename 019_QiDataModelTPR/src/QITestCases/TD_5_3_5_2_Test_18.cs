@@ -114,13 +114,13 @@ namespace QiDataModelTPR.QITestCases
             QIMsg identmsg = null, configmsg = null;
             // The first power transfer phase anchors the search; the ping phase that led to it is
             // then found by walking back from its index.
-            AppFrameWork.QIPhaseControl qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.PT, 0);
+            AppFrameWork.QIPhaseControl qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.Power_transfer_Phase, 0);
             if (qIPhase != null)
             {
                 // qIPhase is reused for each phase in turn, so each later lookup must take the
                 // index of the phase found just before it.
-                qIPhase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.Ping, qIPhase.index);
-                QIMsg receivesth = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.SignalStrength);
+                qIPhase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.Ping_Phase, qIPhase.index);
+                QIMsg receivesth = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Signal_Strength);
                 // 40 is the expected delay in milliseconds between the digital ping and the
                 // tester's first message, as the test title states.
                 m_ObjComm.objhelper.ValidatepingPhase(qiTest1, qIPhase, 40);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCases
                 testobj.AddTest(qiTest7);
                 // The power transfer phase after configuration is found first, then the TF phase
                 // after it; that TF phase should hold the BSUT status packet marking detach.
-                qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.PT, qIPhase.index);
+                qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.Power_transfer_Phase, qIPhase.index);
                 qIPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, AppFrameWork.Phase_Type.TF, qIPhase.index);
           
                 QIMsg statusmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.BstStatus);
@@ -175,14 +175,14 @@ namespace QiDataModelTPR.QITestCases
                         {
                             qiTest9.UpdateTestResult(TestResult.FAIL);
                             if (timingdiff > 24.028)
-                                qiTest9.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(timingdiff, Units.Seconds) + ", Limit: [8Sec ~ 24.028Sec]", -1);
+                                qiTest9.UpdateTestDesc("BSUT took more time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(timingdiff, Units.SECONDS) + ", Limit: [8Sec ~ 24.028Sec]", -1);
                             else if (timingdiff < 8)
-                                qiTest9.UpdateTestDesc("BSUT took less time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(timingdiff, Units.Seconds) + ", Limit: [8Sec ~ 24.028Sec]", -1);
+                                qiTest9.UpdateTestDesc("BSUT took less time to remove power signal, Measured BSUT time " + StaticHelpers.FormatTime(timingdiff, Units.SECONDS) + ", Limit: [8Sec ~ 24.028Sec]", -1);
                         }
                         else
                         {
                             qiTest9.UpdateTestResult(TestResult.PASS);
-                            qiTest9.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(timingdiff, Units.Seconds) + ", Limit: [8Sec ~ 24.028Sec]", -1);
+                            qiTest9.UpdateTestDesc("Measured time BSUT to remove power signal is: " + StaticHelpers.FormatTime(timingdiff, Units.SECONDS) + ", Limit: [8Sec ~ 24.028Sec]", -1);
 
                         }
                     }

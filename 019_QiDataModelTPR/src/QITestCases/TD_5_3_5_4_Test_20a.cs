@@ -140,14 +140,14 @@ namespace QiDataModelTPR.QITestCases
             QIMsg IdentificationMsg = null, ConfigurationMsg = null, PowerControlHoldOffMsg = null;
 
             /*Get current controlerror +60 phase */
-            QIPhaseControl ctrlerrorPhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.ENUM_PT, MsgType.MSG_CONTROL_ERROR, 60, MsgDecodedEnum.ENUM_SELECTED_POWER_CONTROL_REALLOCATION_STEP_SIZE, false);
+            QIPhaseControl ctrlerrorPhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Control_Error, 60, MsgDecodedEnum.ENUM_SELECTED_POWER_CONTROL_REALLOCATION_STEP_SIZE, false);
             /*This Test subtest is based on CE +60 phase,if phase is not present then return false*/
             if (ctrlerrorPhase != null)
             {
                 // PTphase is the phase of type ENUM_NP found before the +60 phase. The signal
                 // strength packet and the identification phase are both searched for from it.
                 QIPhaseControl PTphase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.ENUM_NP, ctrlerrorPhase.index);
-                SSPMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(PTphase, MsgType.MSG_SIGNAL_STRENGTH_PACKET, 1);
+                SSPMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(PTphase, MsgType.Signal_Strength, 1);
                 /*Establish Communication to a rectified Voltage Vr =7V*/
 
                 if (m_ObjComm.objhelper.ValidateBSUT_PTC(testResult_TD_5_3_5_4_20_a_1a, QipktData.QIPhaseControl, 7, 2))
@@ -164,25 +164,25 @@ namespace QiDataModelTPR.QITestCases
                     testobj.AddTest(testResult_TD_5_3_5_4_20_a_1b);
 
                     //*Get Identification Phase present PTphase,from Identification phase we can get Identification&Configuration msg
-                    QIPhaseControl IdentificationPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.ENUM_IDENT, PTphase.index);
+                    QIPhaseControl IdentificationPhase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PTphase.index);
                     /*fill the expected msges must be present in FSK phase*/
                     List<MsgType> ReceivemsgsIdentification = new List<MsgType>()
-                    {MsgType.MSG_IDENTIFICATION_PACKET,MsgType.MSG_POWER_CONTROL_HOLD_OFF,MsgType.MSG_CONFIGURATION_PACKET};
+                    {MsgType.Identification,MsgType.Power_Control_Hold_off,MsgType.Configuration};
                     /*Validation Identification phase available messages,phase duration, phase period, phase parameter type*/
                     if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(testResult_TD_5_3_5_4_20_a_1f, IdentificationPhase, ReceivemsgsIdentification, 15, false))
                     {
                         /*get Identification msg from Identification phase messages*/
-                        IdentificationMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IdentificationPhase, MsgType.MSG_IDENTIFICATION_PACKET, 1);
+                        IdentificationMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IdentificationPhase, MsgType.Identification, 1);
                         /*Verify Identification msg Device Type should be tester (Power Transmitter)*/
                         m_ObjComm.objhelper.VerifyIdentificationPacket(testResult_TD_5_3_5_4_20_a_1c, IdentificationMsg, 0);
 
                         /*get configuration msg from Identification phase messages*/
-                        ConfigurationMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IdentificationPhase, MsgType.MSG_CONFIGURATION_PACKET, 1);
+                        ConfigurationMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IdentificationPhase, MsgType.Configuration, 1);
                         /*Verify Configuration msg Optional Power Profile field and Tster Plaid field value should be 1*/
                         m_ObjComm.objhelper.VerifyConfigurationPacket(testResult_TD_5_3_5_4_20_a_1e, ConfigurationMsg, 1, -1, -1, -1, -1, -1, -1, -1);
 
                         /*get PowerControlHoldOff msg from Identification phase messages*/
-                        PowerControlHoldOffMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IdentificationPhase, MsgType.MSG_POWER_CONTROL_HOLD_OFF, 1);
+                        PowerControlHoldOffMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(IdentificationPhase, MsgType.Power_Control_Hold_off, 1);
                         /*Verify PowerControlHoldOff msg PowerControlHoldOff field value should be 100*/
                         m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(testResult_TD_5_3_5_4_20_a_1d, PowerControlHoldOffMsg, 100);
 
@@ -199,12 +199,12 @@ namespace QiDataModelTPR.QITestCases
                     //note: we need expected pkt befor and after CE +60 pkt and both CE value =0
                     for (int iMsgIndex = 0; iMsgIndex < ctrlerrorPhase.qIMsgs.Count - 1; iMsgIndex++)
                     {
-                        if (ctrlerrorPhase.qIMsgs[iMsgIndex].msgType == MsgType.MSG_CONTROL_ERROR)
+                        if (ctrlerrorPhase.qIMsgs[iMsgIndex].msgType == MsgType.Control_Error)
                         {
                             var DecodedItem1 = m_ObjComm.objhelper.GetQIdecodedElement(ctrlerrorPhase.qIMsgs[iMsgIndex].iMsgElements, MsgDecodedEnum.ENUM_SELECTED_POWER_CONTROL_REALLOCATION_STEP_SIZE);
                             if (DecodedItem1 != null && DecodedItem1.ParamValue == 60)
                             {
-                                QIMsg prevcemsg = m_ObjComm.objhelper.GetPrevQImessage(ctrlerrorPhase.qIMsgs, false, MsgType.MSG_CONTROL_ERROR, MsgCategory.Any, 0, ctrlerrorPhase.qIMsgs[iMsgIndex].iMsgInd);
+                                QIMsg prevcemsg = m_ObjComm.objhelper.GetPrevQImessage(ctrlerrorPhase.qIMsgs, false, MsgType.Control_Error, MsgCategory.Any, 0, ctrlerrorPhase.qIMsgs[iMsgIndex].iMsgInd);
                                 // prevonemsg is dereferenced without a null check, so the helper
                                 // has to return a message here. An exception is caught by
                                 // ValidateTest and only logged.
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCases
                                 {
                                     continue;
                                 }
-                                QIMsg nextcemsg = m_ObjComm.objhelper.GetNextQImessage(ctrlerrorPhase.qIMsgs, false, MsgType.MSG_CONTROL_ERROR,
+                                QIMsg nextcemsg = m_ObjComm.objhelper.GetNextQImessage(ctrlerrorPhase.qIMsgs, false, MsgType.Control_Error,
                                     MsgCategory.Any, 0, ctrlerrorPhase.qIMsgs[iMsgIndex + 1].iMsgInd);
                                 if (prevcemsg != null && nextcemsg != null)
                                 {
@@ -262,8 +262,8 @@ namespace QiDataModelTPR.QITestCases
                         // added to testobj in this branch.
                         testResult_TD_5_3_5_4_20_a_3f.UpdateTestResult(TestResult.TESTRESULT_PASS);
 
-                        testResult_TD_5_3_5_4_20_a_3f.UpdateTestDesc("Control error packet with value +60 is measured at : " + StaticHelpers.FormatTime(nextmsg.dStartTime, Units.milli) + " measured value is " + StaticHelpers.FormatVolt(FWAppObj.FWHost.RTDataManager.GetAverageValue(2, nextmsg.dStartTime, 0.05, ""), Units.milli, 3));
-                        testResult_TD_5_3_5_4_20_a_3f.UpdateTestDesc("Control error packet with value 0 is measured at : " + StaticHelpers.FormatTime(prevmsg.dStartTime, Units.milli) + " measured value is " + StaticHelpers.FormatVolt(FWAppObj.FWHost.RTDataManager.GetAverageValue(2, prevmsg.dStartTime, 0.05, ""), Units.milli, 3));
+                        testResult_TD_5_3_5_4_20_a_3f.UpdateTestDesc("Control error packet with value +60 is measured at : " + StaticHelpers.FormatTime(nextmsg.dStartTime, Units.MILLI) + " measured value is " + StaticHelpers.FormatVolt(FWAppObj.FWHost.RTDataManager.GetAverageValue(2, nextmsg.dStartTime, 0.05, ""), Units.MILLI, 3));
+                        testResult_TD_5_3_5_4_20_a_3f.UpdateTestDesc("Control error packet with value 0 is measured at : " + StaticHelpers.FormatTime(prevmsg.dStartTime, Units.MILLI) + " measured value is " + StaticHelpers.FormatVolt(FWAppObj.FWHost.RTDataManager.GetAverageValue(2, prevmsg.dStartTime, 0.05, ""), Units.MILLI, 3));
 
                         #region Test case 4.3
                         if (d_measuredValue < 6.86 || d_measuredValue > 7.14)
@@ -293,23 +293,23 @@ namespace QiDataModelTPR.QITestCases
                         else
                             testResult_TD_5_3_5_4_20_a_3e.UpdateTestResult(TestResult.TESTRESULT_PASS);
                         testResult_TD_5_3_5_4_20_a_3a.UpdateTestDesc("Measured Rectified Voltage V1 is "
-                            + StaticHelpers.FormatVolt(d_measuredValue, AppFrameWork.Units.milli, 3)
+                            + StaticHelpers.FormatVolt(d_measuredValue, AppFrameWork.Units.MILLI, 3)
                             + " at " + (nextmsg.dStopTime + 0.05).ToString("##.####") + "S , Limits: [6.86V ~ 7.14V]");
                         testResult_TD_5_3_5_4_20_a_3b.UpdateTestDesc("Measured Rectified Voltage V2 is "
-                            + StaticHelpers.FormatVolt(d_measuredValue1, AppFrameWork.Units.milli, 3)
+                            + StaticHelpers.FormatVolt(d_measuredValue1, AppFrameWork.Units.MILLI, 3)
                             + " at " + (nextmsg.dStopTime + 0.123).ToString("##.####") + "S , Limits: [7.2V ~ 9.0V]");
                         testResult_TD_5_3_5_4_20_a_3c.UpdateTestDesc("Measured Rectified Voltage V3 is "
-                            + StaticHelpers.FormatVolt(d_measuredValue2, AppFrameWork.Units.milli, 3)
+                            + StaticHelpers.FormatVolt(d_measuredValue2, AppFrameWork.Units.MILLI, 3)
                             + " at " + (nextmsg.dStopTime + 0.223).ToString("##.####") + "S , "
                             + "Limits: [" + (d_measuredValue1 - (d_measuredValue1 * 0.02)).ToString("##.####") + "V ~ "
                             + (d_measuredValue1 + (d_measuredValue1 * 0.02)).ToString("##.####") + "V]");
                         testResult_TD_5_3_5_4_20_a_3d.UpdateTestDesc("Measured Rectified Voltage Vmin is "
-                            + StaticHelpers.FormatVolt(d_lowestvalue, AppFrameWork.Units.milli, 3)
+                            + StaticHelpers.FormatVolt(d_lowestvalue, AppFrameWork.Units.MILLI, 3)
                             + " at " + start_t.ToString("##.####") + "S , "
                             + "Limits: [" + (d_measuredValue - (d_measuredValue * 2 / 100)).ToString("##.####") + "V ~ "
                             + (d_measuredValue1).ToString("##.####") + "V]");
                         testResult_TD_5_3_5_4_20_a_3e.UpdateTestDesc("Measured Rectified Voltage Vmax is "
-                            + StaticHelpers.FormatVolt(d_highestvalue, AppFrameWork.Units.milli, 3)
+                            + StaticHelpers.FormatVolt(d_highestvalue, AppFrameWork.Units.MILLI, 3)
                             + " at " + stop_t.ToString("##.####") + "S , "
                             + "Limits: [" + (d_measuredValue1).ToString("##.####") + "V ~ "
                             + (d_measuredValue1 + (d_measuredValue1 - d_measuredValue) / 4).ToString("##.####") + "V]");
@@ -365,7 +365,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs20a()
         {
             List<StatusMessageElement> _elmnt = new List<StatusMessageElement>();
-            StatusMessageElement obj1 = new StatusMessageElement(MsgType.MSG_CONTROL_ERROR, false, 3, MsgDecodedEnum.ENUM_DEVICE_TYPE);
+            StatusMessageElement obj1 = new StatusMessageElement(MsgType.Control_Error, false, 3, MsgDecodedEnum.ENUM_DEVICE_TYPE);
             obj1.strReceivedExpData = "Tester entered Power Transfer Phase";
             obj1.strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !";
             _elmnt.Add(obj1);

@@ -137,13 +137,13 @@ namespace QiDataModelTPR.QITestCases
             
             // This finds the power-transfer phase that contains a control error of 60. If there is
             // none, only test1 is reported, with an error.
-            QIPhaseControl phase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.PowerTransferPhase, MsgType.ControlError, 60, MsgDecodedEnum.ControlError, false); //Get Power transfer phase
+            QIPhaseControl phase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Control_Error, 60, MsgDecodedEnum.ControlError, false); //Get Power transfer phase
             if (phase != null)
             {
                 
                 // The selection phase before the power-transfer phase supplies the signal-strength
                 // packet. Its index also anchors the reconfiguration-phase lookup.
-                QIPhaseControl prevphase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection, phase.index);
+                QIPhaseControl prevphase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection_Phase, phase.index);
                 QIMsg sigstrenth = m_ObjComm.objhelper.GetExpectedPacketfromPhase(prevphase, MsgType.SignalStrenghth, 1); 
 
                 //Step 1. Establish communication with BSUT to a rectified voltage Vr=7V.
@@ -191,12 +191,12 @@ namespace QiDataModelTPR.QITestCases
                 QIMsg controlError = null;
                 for (int qipktInd = 0; qipktInd < phase.qIMsgs.Count; qipktInd++)
                 {
-                    if (phase.qIMsgs[qipktInd].msgType == MsgType.ControlError) //ControlError pkt
+                    if (phase.qIMsgs[qipktInd].msgType == MsgType.Control_Error) //ControlError pkt
                     {
                         QIMsgElement ctrlerror = m_ObjComm.objhelper.GetQIdecodedElement(phase.qIMsgs[qipktInd].iMsgElements, MsgDecodedEnum.ControlError);  //ControlError is 0 or 60
                         if (ctrlerror?.ParamValue == 60)
                         {
-                            QIMsg prevControlErr = m_ObjComm.objhelper.GetPrevQImessage(phase.qIMsgs, false, MsgType.ControlError, MsgCategory.Subtype, 0, phase.qIMsgs[qipktInd].iMsgInd);
+                            QIMsg prevControlErr = m_ObjComm.objhelper.GetPrevQImessage(phase.qIMsgs, false, MsgType.Control_Error, MsgCategory.Subtype, 0, phase.qIMsgs[qipktInd].iMsgInd);
                             QIMsg immediateMsg = m_ObjComm.objhelper.GetImmediateQImsg(phase.qIMsgs, phase.qIMsgs[qipktInd], false, MsgDecodedEnum.CommunicationRetryCount);
                             
                             // A +60 packet whose immediate neighbour is one of these message types
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCases
                                 // never be chosen.
                                 if (qipktInd + 1 < phase.qIMsgs.Count)
                                 {
-                                    QIMsg nextControlErr = m_ObjComm.objhelper.GetNextQImessage(phase.qIMsgs, false, MsgType.ControlError, MsgCategory.Subtype, 0, phase.qIMsgs[qipktInd + 1].iMsgInd);
+                                    QIMsg nextControlErr = m_ObjComm.objhelper.GetNextQImessage(phase.qIMsgs, false, MsgType.Control_Error, MsgCategory.Subtype, 0, phase.qIMsgs[qipktInd + 1].iMsgInd);
                                     // A +60 packet is accepted only if it lies between two
                                     // control-error packets with value 0, so the step is isolated.
                                     // The first packet that qualifies ends the search.
@@ -358,7 +358,7 @@ namespace QiDataModelTPR.QITestCases
 
             // A control-error packet is used as the marker that the tester has reached the
             // power-transfer phase. This drives the user-facing progress text.
-            StatusMessageElement tstelem3 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.CommunicationRetryCount);
+            StatusMessageElement tstelem3 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.CommunicationRetryCount);
             tstelem3.strReceivedExpData = "Tester entered Power Transfer Phase";
             tstelem3.strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !";
             StatusMsgs.Add(tstelem3);

@@ -159,13 +159,13 @@ namespace QiDataModelTPR.QITestCases
                 // Locates the communications phase that holds a control error of exactly +60.
                 // Everything after this, including the ping phase and the power transfer phase, is
                 // searched relative to this phase.
-                QIPhaseControl optCIC = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.COMMUNICATIONS, MsgType.CONTROL_ERROR_PACKET, 60, MsgDecodedEnum.CONTROL_ERROR_VALUE);
+                QIPhaseControl optCIC = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.COMMUNICATIONS, MsgType.Control_Error, 60, MsgDecodedEnum.Control_Error_Value);
 
                 if (optCIC != null)
                 {
                     // The signal strength packet is taken from the ping phase that precedes the
                     // +60 phase, so it belongs to the same session.
-                    QIPhaseControl SelQIPhase = ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.PING, optCIC.index);
+                    QIPhaseControl SelQIPhase = ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Ping_Phase, optCIC.index);
                     mSrQIPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(SelQIPhase, MsgType.SIGNAL_STRENTH_PACKET, 1);
 
                     if (ObjComm.objhelper.ValidateBSUT_PTC(SubTest_TX_SYSCTRL_POWXFER_LDSTP_TC1b_CIC, QipktData.QIPhaseControl, 12, 0))
@@ -187,12 +187,12 @@ namespace QiDataModelTPR.QITestCases
 
                     // The power transfer phase is searched from the ping phase's index, not from
                     // optCIC's index.
-                    QIPhaseControl SelQIphase = ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.POWERTRANSFER, SelQIPhase.index);
+                    QIPhaseControl SelQIphase = ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, SelQIPhase.index);
                     var QiMsgTypeCodes = new List<MsgType>()
                     {
-                        MsgType.IDENTIFICATION_PACKET,
-                        MsgType.POWER_CONTROL_HOLD_OFF_PACKET,
-                        MsgType.CONFIGURATION_PACKET
+                        MsgType.Identification,
+                        MsgType.Power_Control_Hold_off,
+                        MsgType.Configuration
                     };
                     // The identification, hold-off and configuration packets are fetched and
                     // checked only when the phase passes the 15 ms Tstart check. Subtests 3 to 5
@@ -200,9 +200,9 @@ namespace QiDataModelTPR.QITestCases
                     // always added.
                     if (ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(SubTest_Verify_Pckt_Verify_Tstart15ms, SelQIphase, QiMsgTypeCodes, 15))
                     {
-                        mIdQIPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(SelQIphase, MsgType.IDENTIFICATION_PACKET, 1);
-                        mCgQIPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(SelQIphase, MsgType.CONFIGURATION_PACKET, 1);
-                        mPwQIPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(SelQIphase, MsgType.POWER_CONTROL_HOLD_OFF_PACKET, 1);
+                        mIdQIPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(SelQIphase, MsgType.Identification, 1);
+                        mCgQIPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(SelQIphase, MsgType.Configuration, 1);
+                        mPwQIPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(SelQIphase, MsgType.Power_Control_Hold_off, 1);
                         ObjComm.objhelper.VerifyIdentificationPacket(SubTest_Verify_Pckt_IdentificationPkt, mIdQIPacket);
                         ObjComm.objhelper.VerifyConfigurationPacket(SubTest_Verify_Pckt_ConfigurationPkt, mCgQIPacket);
                         // The hold-off packet is checked against 50; the unit of that value is
@@ -228,9 +228,9 @@ namespace QiDataModelTPR.QITestCases
                     // later candidates are never considered.
                     for (int x = 0; x < optCIC.qIMsgs.Count; x++)
                     {
-                        if ((optCIC.qIMsgs[x].msgType == MsgType.CONTROL_ERROR_PACKET) && (ObjComm.objhelper.GetQIdecodedElement(optCIC.qIMsgs[x].iMsgElements, MsgDecodedEnum.CONTROL_ERROR_VALUE)?.ParamValue == 60))
+                        if ((optCIC.qIMsgs[x].msgType == MsgType.Control_Error) && (ObjComm.objhelper.GetQIdecodedElement(optCIC.qIMsgs[x].iMsgElements, MsgDecodedEnum.Control_Error_Value)?.ParamValue == 60))
                         {
-                            QIMsg PrevCEPkt = ObjComm.objhelper.GetPrevQImessage(optCIC.qIMsgs, false, MsgType.CONTROL_ERROR_PACKET, MsgCategory.Any, 0, optCIC.qIMsgs[x].iMsgInd);
+                            QIMsg PrevCEPkt = ObjComm.objhelper.GetPrevQImessage(optCIC.qIMsgs, false, MsgType.Control_Error, MsgCategory.Any, 0, optCIC.qIMsgs[x].iMsgInd);
                             QIMsg Next2301 = ObjComm.objhelper.GetImmediateQImsg(optCIC.qIMsgs, optCIC.qIMsgs[x], false, MsgDecodedEnum.NEXT_2301_CHECKSUM);
                             if ((Next2301?.msgType == MsgType.TPR_EPT_POWER_LOSS) || (Next2301?.msgType == MsgType.CONFIGURATION_WINDOW_MSG) || (Next2301?.msgType == MsgType.TPR_CAPABILITY_CONFIRMATION_PACKET) || (Next2301?.msgType == MsgType.TPR_WAKE_ACK_PACKET))
                             { }
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCases
                                 // past the end.
                                 if (x + 1 < optCIC.qIMsgs.Count)
                                 {
-                                    QIMsg NextCEPkt = ObjComm.objhelper.GetNextQImessage(optCIC.qIMsgs, false, MsgType.CONTROL_ERROR_PACKET, MsgCategory.Any, 0, optCIC.qIMsgs[x + 1].iMsgInd);
+                                    QIMsg NextCEPkt = ObjComm.objhelper.GetNextQImessage(optCIC.qIMsgs, false, MsgType.Control_Error, MsgCategory.Any, 0, optCIC.qIMsgs[x + 1].iMsgInd);
                                     if ((PrevCEPkt != null) && (NextCEPkt != null))
                                     {
                                         if ((ObjComm.objhelper.VerifyControlErrorExpectedValue(PrevCEPkt, 0)) && (ObjComm.objhelper.VerifyControlErrorExpectedValue(NextCEPkt, 0)))
@@ -325,11 +325,11 @@ namespace QiDataModelTPR.QITestCases
                         SubTest_VerifyRectifiedVoltage_Vmin.UpdateTestDesc("Measured Rectified Voltage Vmin is " + StaticHelpers.FormatVolt(min, Units.VOLTS_mV) + " at " + mintime.ToString("##.####") + "S , Limits: [>=" + v1.ToString("##.####") + "V]", -1);
                         SubTest_VerifyRectifiedVoltage_Vmax.UpdateTestDesc("Measured Rectified Voltage Vmax is " + StaticHelpers.FormatVolt(max, Units.VOLTS_mV) + " at " + maxtime.ToString("##.####") + "S , Limits: [" + v2.ToString("##.####") + "V ~" + (v2 + (v2 - v1) / 4).ToString("##.####") + "V]", -1);
 
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V1", (desiredQIMsg.dStopTime + 0.025).ToString(), v1.ToString(), Measurement_Unit.VOLT, "None"));
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V2", (desiredQIMsg.dStopTime + 0.073).ToString(), v2.ToString(), Measurement_Unit.VOLT, "None"));
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V3", (desiredQIMsg.dStopTime + 0.173).ToString(), v3.ToString(), Measurement_Unit.VOLT, "None"));
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmin", mintime.ToString(), min.ToString(), Measurement_Unit.VOLT, "None"));
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmax", maxtime.ToString(), max.ToString(), Measurement_Unit.VOLT, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V1", (desiredQIMsg.dStopTime + 0.025).ToString(), v1.ToString(), Measurement_Unit.Volt, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V2", (desiredQIMsg.dStopTime + 0.073).ToString(), v2.ToString(), Measurement_Unit.Volt, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V3", (desiredQIMsg.dStopTime + 0.173).ToString(), v3.ToString(), Measurement_Unit.Volt, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmin", mintime.ToString(), min.ToString(), Measurement_Unit.Volt, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmax", maxtime.ToString(), max.ToString(), Measurement_Unit.Volt, "None"));
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SubTest_VerifyRectifiedVoltage_V1, desiredQIMsg.GlobalPktIndex, desiredQIMsg.dStopTime + 0.025, desiredQIMsg.dStopTime + 0.025);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SubTest_VerifyRectifiedVoltage_V2, desiredQIMsg.GlobalPktIndex, desiredQIMsg.dStopTime + 0.073, desiredQIMsg.dStopTime + 0.073);
@@ -375,7 +375,7 @@ namespace QiDataModelTPR.QITestCases
             List<StatusMessageElement> arrStatus = new List<StatusMessageElement>();
             // One control error packet, checked through the NEXT_2301_CHECKSUM element, is the
             // sign that power transfer was entered.
-            StatusMessageElement IdStatusElement = new StatusMessageElement(MsgType.CONTROL_ERROR_PACKET, false, 1, MsgDecodedEnum.NEXT_2301_CHECKSUM);
+            StatusMessageElement IdStatusElement = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.NEXT_2301_CHECKSUM);
             IdStatusElement.strReceivedExpData = "Tester entered Power Transfer Phase";
             IdStatusElement.strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !";
             arrStatus.Add(IdStatusElement);

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCases
                         testCase.TestResultObject.UpdateTestResult(TestResult.SKIPPED);
                         testCase.TestResultObject.UpdateTestDesc("Testcase is skipped", 1);
                     }
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilpresent));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilpresent));
                 }
                 ObjComm.Stop_Service(testObj.TestId);
             }
@@ -161,11 +161,11 @@ namespace QiDataModelTPR.QITestCases
                 List<MsgType> idncongrp = new List<MsgType>();
                 idncongrp.Add(MsgType.EXTID);
                 idncongrp.Add(MsgType.LST);
-                idncongrp.Add(MsgType.CFG);
+                idncongrp.Add(MsgType.Configuration);
                 if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(phase3d, idconphase, idncongrp, 15, false))
                 {
                     idMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(idconphase, MsgType.EXTID, 1);
-                    ConMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(idconphase, MsgType.CFG, 1);
+                    ConMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(idconphase, MsgType.Configuration, 1);
                     NegoMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(idconphase, MsgType.LST, 1);
                     m_ObjComm.objhelper.VerifyIdentificationPacket(phase3, idMsg, 0);
                     m_ObjComm.objhelper.VerifyConfigurationPacket(phase3c, ConMsg, 1);
@@ -302,11 +302,11 @@ namespace QiDataModelTPR.QITestCases
                     phase3h.UpdateTestDesc("Measured Rectified Voltage Vmin is " + StaticHelpers.FormatVolt(V_min) + " at " + max.ToString("##.####") + "S , Limits: [" + (V2 - (V1 - V2) / 4).ToString("##.####") + "V ~ " + V2.ToString("##.####") + "V]", -1);
                     phase3i.UpdateTestDesc("Measured Rectified Voltage Vmax is " + StaticHelpers.FormatVolt(V_max) + " at " + min.ToString("##.####") + "S , Limits: [" + V2.ToString("##.####") + "V ~ " + (V1 + (V1 * 2) / 100).ToString("##.####") + "V]", -1);
 
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V1", (CE_n60.dStopTime + 0.025).ToString(), V1.ToString(), Measurement_Unit.VOLT, "None"));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V2", (CE_n60.dStopTime + 0.073).ToString(), V2.ToString(), Measurement_Unit.VOLT, "None"));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V3", (CE_n60.dStopTime + 0.173).ToString(), V3.ToString(), Measurement_Unit.VOLT, "None"));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmin", max.ToString(), V_min.ToString(), Measurement_Unit.VOLT, "None"));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmax", min.ToString(), V_max.ToString(), Measurement_Unit.VOLT, "None"));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V1", (CE_n60.dStopTime + 0.025).ToString(), V1.ToString(), Measurement_Unit.Volt, "None"));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V2", (CE_n60.dStopTime + 0.073).ToString(), V2.ToString(), Measurement_Unit.Volt, "None"));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V3", (CE_n60.dStopTime + 0.173).ToString(), V3.ToString(), Measurement_Unit.Volt, "None"));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmin", max.ToString(), V_min.ToString(), Measurement_Unit.Volt, "None"));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmax", min.ToString(), V_max.ToString(), Measurement_Unit.Volt, "None"));
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(phase3e, CE_n60.GlobalPktIndex, CE_n60.dStopTime + 0.025, CE_n60.dStopTime + 0.025);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(phase3f, CE_n60.GlobalPktIndex, CE_n60.dStopTime + 0.073, CE_n60.dStopTime + 0.073);

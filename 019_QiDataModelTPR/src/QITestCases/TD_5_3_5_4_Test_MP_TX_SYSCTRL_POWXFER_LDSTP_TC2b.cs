@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCases
                     // before it. Its index is then used to find the interphase communication
                     // phase.
                     QIPhaseControl ppPhase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Power_xfer_ReCfg_Phase_2, ptPhase.index);
-                    eQiMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ppPhase, MsgType.Signal_Strength_Packet, 1);
+                    eQiMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ppPhase, MsgType.Signal_Strength, 1);
                     if (m_ObjComm.objhelper.ValidateBSUT_PTC(TestResultObject, QipktData.QIPhaseControl, 12, (int)0, true, false))
                         TestResultObject.UpdateTestResult(TestResult.PASS);
                     else
@@ -171,15 +171,15 @@ namespace QiDataModelTPR.QITestCases
                     testobj.AddTest(SignalStrengthQiMsgObj);
                     //Getting Identification and Configuration Phase and Packets starts
                     QIPhaseControl intpQIphase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Interphase_Communication_3, ppPhase.index);
-                    List<MsgType> msgTypes = new List<MsgType>() { MsgType.Identification, MsgType.ConfigurationMsgType, MsgType.PowerControlHoldoff };
+                    List<MsgType> msgTypes = new List<MsgType>() { MsgType.Identification, MsgType.Configuration, MsgType.Power_Control_Hold_off };
                     // The packets are verified and added only when the identification and
                     // configuration phase validates against the 15ms Tstart limit. The Tstart
                     // result is added whether or not that happens.
                     if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(Test_Power_Transfer_Start_19, intpQIphase, msgTypes, 15, false))
                     {
                         cQiMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(intpQIphase, MsgType.Identification, 1);
-                        dQiMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(intpQIphase, MsgType.ConfigurationMsgType, 1);
-                        pcQiMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(intpQIphase, MsgType.PowerControlHoldoff, 1);
+                        dQiMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(intpQIphase, MsgType.Configuration, 1);
+                        pcQiMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(intpQIphase, MsgType.Power_Control_Hold_off, 1);
                         m_ObjComm.objhelper.VerifyIdentificationPacket(CommunicationQiMsgObj, cQiMsg);
                         m_ObjComm.objhelper.VerifyConfigurationPacket(Test_Configuration_Packet_11, dQiMsg);
                         m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(PowerControlHoldoffQiMsgObj, pcQiMsg);
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCases
                             if (ctrlErr != null && (int)ctrlErr.ParamValue == -60)
                             {
                                 QIMsg qi_Msg_prev_cntrl = m_ObjComm.objhelper.GetPrevQImessage(ptPhase.qIMsgs, false, MsgType.Control_Error_3, MsgCategory.If_Contact_Cat, 0, ptPhase.qIMsgs[temp].iMsgInd);
-                                QIMsg ImmsgObj = m_ObjComm.objhelper.GetImmediateQImsg(ptPhase.qIMsgs, ptPhase.qIMsgs[temp], false, MsgDecodedEnum.Received_Power, MsgType.EPP4_ExtendedID, MsgType.Long, MsgType.PropriertaryEndpower, MsgType.EnHanceLongEPP);
+                                QIMsg ImmsgObj = m_ObjComm.objhelper.GetImmediateQImsg(ptPhase.qIMsgs, ptPhase.qIMsgs[temp], false, MsgDecodedEnum.Received_Power_Value, MsgType.EPP4_ExtendedID, MsgType.Long, MsgType.PropriertaryEndpower, MsgType.EnHanceLongEPP);
                                 // Without a following message in the phase there is nothing to
                                 // look up, so a -60 packet at the very end is skipped.
                                 bool hasNextCEMsg = temp + 1 < ptPhase.qIMsgs.Count;
@@ -335,11 +335,11 @@ namespace QiDataModelTPR.QITestCases
                             TestResultObjectVmax.UpdateTestDesc("Measured Rectified Voltage Vmax is " + StaticHelpers.FormatVolt(train_aveg_vmax) + " at " + train_aveg_vmax_index.ToString("##.####") + "S , Limits: [" + v2_avg.ToString("##.####") + "V ~ " + (v1_avg + (v1_avg * 2) / 100).ToString("##.####") + "V]");
                         }
 
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V1", (ceQiMsg.dStopTime + 0.025).ToString(), v1_avg.ToString(), Measurement_Unit.VOLT, "None"));
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V2", (ceQiMsg.dStopTime + 0.073).ToString(), v2_avg.ToString(), Measurement_Unit.VOLT, "None"));
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V3", (ceQiMsg.dStopTime + 0.173).ToString(), v3_avg.ToString(), Measurement_Unit.VOLT, "None"));
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmin", train_aveg_vmin_index.ToString(), train_aveg_vmin.ToString(), Measurement_Unit.VOLT, "None"));
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmax", train_aveg_vmax_index.ToString(), train_aveg_vmax.ToString(), Measurement_Unit.VOLT, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V1", (ceQiMsg.dStopTime + 0.025).ToString(), v1_avg.ToString(), Measurement_Unit.Volt, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V2", (ceQiMsg.dStopTime + 0.073).ToString(), v2_avg.ToString(), Measurement_Unit.Volt, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V3", (ceQiMsg.dStopTime + 0.173).ToString(), v3_avg.ToString(), Measurement_Unit.Volt, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmin", train_aveg_vmin_index.ToString(), train_aveg_vmin.ToString(), Measurement_Unit.Volt, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmax", train_aveg_vmax_index.ToString(), train_aveg_vmax.ToString(), Measurement_Unit.Volt, "None"));
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestResultObjectV1, ceQiMsg.GlobalPktIndex, ceQiMsg.dStopTime + 0.025, ceQiMsg.dStopTime + 0.025);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestResultObjectV2, ceQiMsg.GlobalPktIndex, ceQiMsg.dStopTime + 0.073, ceQiMsg.dStopTime + 0.073);
@@ -383,7 +383,7 @@ namespace QiDataModelTPR.QITestCases
             List<StatusMessageElement> lstStsObj = new List<StatusMessageElement>();
             // This waits for a control error packet that carries received-power data. The strings
             // below give the operator a prompt while waiting and a confirmation once it arrives.
-            StatusMessageElement objStsMgs0 = new StatusMessageElement(MsgType.Control_Error_3, false, 1, MsgDecodedEnum.Received_Power, null);
+            StatusMessageElement objStsMgs0 = new StatusMessageElement(MsgType.Control_Error_3, false, 1, MsgDecodedEnum.Received_Power_Value, null);
             objStsMgs0.strReceivedExpData = "Tester entered Power Transfer Phase";
             objStsMgs0.strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !";
             lstStsObj.Add(objStsMgs0);

@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
         {
             var status = new List<StatusMessageElement>();
-            status.Add(new StatusMessageElement(MsgType.END_POW_TRANSFER_2, false, 2, MsgDecodedEnum.RESERVED, null)
+            status.Add(new StatusMessageElement(MsgType.END_POW_TRANSFER_2, false, 2, MsgDecodedEnum.Reserved, null)
             {
                 strReceivedExpData = "Tester sent End_Power_Transfer Message",
                 strNotreceivedExpData = "Tester yet to send End_Power_Transfer message, please adjust the coil !"

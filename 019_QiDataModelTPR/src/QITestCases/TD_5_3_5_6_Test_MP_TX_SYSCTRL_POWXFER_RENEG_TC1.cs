@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCases
             QITestResult Subtest2 = new QITestResult("5.3.5.6: Verify Specific request_maximumPower(14w)", 3);
             QITestResult Subtest3 = new QITestResult("5.3.5.6: Verify Specific request_Change Count(1)", 4);
 
-            QIPhaseControl qIPhase_PWR_TRX = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.RenegotiationPhase_7, AppFrameWork.MsgType.RENEG_9, -1, MsgDecodedEnum.RESERVED);
+            QIPhaseControl qIPhase_PWR_TRX = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.RenegotiationPhase_7, AppFrameWork.MsgType.RENEG_9, -1, MsgDecodedEnum.Reserved);
             if (qIPhase_PWR_TRX != null)
             {
                 pwrtransfer.UpdateTestResult(TestResult.PASS);
@@ -167,12 +167,12 @@ namespace QiDataModelTPR.QITestCases
             var status = new List<StatusMessageElement>();
             // The priority 1 stage is the DATA_3 packet and the priority 2 stage is RENEG_9; the
             // wait finishes once both have been seen.
-            status.Add(new StatusMessageElement(MsgType.DATA_3, false, 1, MsgDecodedEnum.RESERVED, null)
+            status.Add(new StatusMessageElement(MsgType.DATA_3, false, 1, MsgDecodedEnum.Reserved, null)
             {
                 strReceivedExpData = "Tester entered Power Transfer Phase",
                 strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !"
             });
-            status.Add(new StatusMessageElement(MsgType.RENEG_9, false, 2, MsgDecodedEnum.RESERVED, null)
+            status.Add(new StatusMessageElement(MsgType.RENEG_9, false, 2, MsgDecodedEnum.Reserved, null)
             {
                 strReceivedExpData = "Tester Received ReNegotiation packet.",
                 strNotreceivedExpData = "Tester Yet to receive Renotiation packet."

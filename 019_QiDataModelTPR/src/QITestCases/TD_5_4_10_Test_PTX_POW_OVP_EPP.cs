@@ -297,19 +297,19 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
         {
             var status = new List<StatusMessageElement>();
-            status.Add(new StatusMessageElement(MsgType.DATA_3, false, 1, MsgDecodedEnum.RESERVED, null)
+            status.Add(new StatusMessageElement(MsgType.DATA_3, false, 1, MsgDecodedEnum.Reserved, null)
             {
                 strReceivedExpData = "Tester established Communication with BSUT.",
                 strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
             });
             // The 820 Ω load step is flagged true, unlike the DATA_3 steps, and has no "not
             // received" text.
-            status.Add(new StatusMessageElement(MsgType.PROP_CfgLoad_36, true, 2, MsgDecodedEnum.RESERVED, null)
+            status.Add(new StatusMessageElement(MsgType.PROP_CfgLoad_36, true, 2, MsgDecodedEnum.Reserved, null)
             {
                 EloadinOhms = 820,
                 strReceivedExpData = "Tester draws Load of 820 ohms."
             });
-            status.Add(new StatusMessageElement(MsgType.DATA_3, false, 3, MsgDecodedEnum.RESERVED, null)
+            status.Add(new StatusMessageElement(MsgType.DATA_3, false, 3, MsgDecodedEnum.Reserved, null)
             {
                 strReceivedExpData = "Tester established Communication with BSUT after Load.",
                 strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.QITestCases
                     // list is built before validation runs, so it uses the initial
                     // FirstLoad_Status_Msg value.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_1());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.None));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.None));
 
                 }
                 // Stop_Service is called on the extended path even when the test case is not
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCases
 
                 // Exceptions are logged only, so the result keeps whatever state it reached before
                 // the exception.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " -> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " -> ValidateTest()" + ex);
             }
             return bStatus;
         }
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCases
             #region Capture phase test result and add
             // Looks for a power transfer phase in the capture. Without it, none of the load checks
             // are attempted.
-            QIPhaseControl newQIphase = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhasePowerTransfer, 0, 10, MsgType.CcMsg);
+            QIPhaseControl newQIphase = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10, MsgType.CcMsg);
             if (newQIphase != null)
             {
                 powerTransferResult.UpdateTestResult(TestResult.PASS);
@@ -142,14 +142,14 @@ namespace QiDataModelTPR.QITestCases
                 // Searches backwards from the power transfer phase for the preceding selection
                 // phase, whose negotiation packet supplies the value used to derive the first
                 // load.
-                QIPhaseControl selectionPhase = m_ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.PhaseSelectionPhase,
+                QIPhaseControl selectionPhase = m_ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Selection_Phase,
                     newQIphase.index);
                 if (selectionPhase != null)
                 {
                     QIMsg packet = selectionPhase.qIMsgs.Find(x => x.msgType == MsgType.NegPowerPacket);
                     if (packet != null)
                     {
-                        AssignedLoad = ObjComm.objhelper.GetQIdecodedElement(packet.iMsgElements, MsgDecodedEnum.V_Rect).DecodedVal;
+                        AssignedLoad = ObjComm.objhelper.GetQIdecodedElement(packet.iMsgElements, MsgDecodedEnum.VRECT).DecodedVal;
 
                     }
                 }
@@ -188,13 +188,13 @@ namespace QiDataModelTPR.QITestCases
                         testobj.AddTest(setTestResult2400, true);
 
                         double rectVoltage2400 = 0;
-                        List<QIMsg> similar = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QiPktData.qIMsgs, MsgType.ControlError);
+                        List<QIMsg> similar = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QiPktData.qIMsgs, MsgType.Control_Error);
                         // Keeps only control-error packets strictly between the start of the
                         // first-load message and the start of the 2.4 kΩ message, and only those
                         // in the power transfer phase.
                         similar = similar.FindAll(x => x.dStartTime < FirstLoadMsg2400.dStartTime);
                         similar = similar.FindAll(x => x.dStartTime > FirstLoadMsg1.dStartTime);
-                        similar = similar.FindAll(x => x.phaseType == Phase_Type.PhasePowerTransfer);
+                        similar = similar.FindAll(x => x.phaseType == Phase_Type.Power_transfer_Phase);
                         int ControlErrorCount = 0;
                         foreach (QIMsg item in similar)
                         {
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.QITestCases
                                         rectVoltageResult.UpdateTestResult(TestResult.NA);
                                         ModuleHelperTPR.Map_TestResult_Timing(rectVoltageResult, ts, ts);
                                         this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage",
-                                        ts.ToString(), rectVoltage2400.ToString(), Measurement_Unit.Volts, "None"));
+                                        ts.ToString(), rectVoltage2400.ToString(), Measurement_Unit.Volt, "None"));
                                         testobj.AddTest(rectVoltageResult, true);
                                         break;
                                     }
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCases
                                 rectVoltageResult.UpdateTestDesc("Load voltage does not exceed 20V through out the test.");
                                 ModuleHelperTPR.Map_TestResult_Timing(rectVoltageResult, ts, ts);
                                 this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage",
-                       ts.ToString(), rectVoltage2400.ToString(), Measurement_Unit.Volts, "None"));
+                       ts.ToString(), rectVoltage2400.ToString(), Measurement_Unit.Volt, "None"));
                                 testobj.AddTest(rectVoltageResult, true);
                             }
                         }
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.QITestCases
 
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(rectVoltageResult2400, item.GlobalPktIndex, item.dStartTime + 0.010, item.dStartTime + 0.010);
                                         this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage",
-                        (item.dStartTime + 0.010).ToString(), rectVoltage2400.ToString(), Measurement_Unit.Volts, "None"));
+                        (item.dStartTime + 0.010).ToString(), rectVoltage2400.ToString(), Measurement_Unit.Volt, "None"));
                                         rectVoltageResult2400.UpdateTestResult(TestResult.NA);
                                         break;
                                     }
@@ -376,7 +376,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs_1()
         {
             List<StatusMessageElement> statusmsgs = new List<StatusMessageElement>();
-            StatusMessageElement statusmsgelem2 = new StatusMessageElement(MsgType.ControlError, false, 1,MsgDecodedEnum.ALLdataAvailable);
+            StatusMessageElement statusmsgelem2 = new StatusMessageElement(MsgType.Control_Error, false, 1,MsgDecodedEnum.ALLdataAvailable);
             statusmsgelem2.strReceivedExpData = "Tester established Communication with BSUT.";
             statusmsgelem2.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusmsgs.Add(statusmsgelem2);
@@ -393,7 +393,7 @@ namespace QiDataModelTPR.QITestCases
             statusmsgelem23.strReceivedExpData = "Tester draws Load of 2400 ohm.";
             statusmsgs.Add(statusmsgelem23);
 
-            StatusMessageElement statusmsgelem4 = new StatusMessageElement(MsgType.ControlError, false, 4,MsgDecodedEnum.ALLdataAvailable);
+            StatusMessageElement statusmsgelem4 = new StatusMessageElement(MsgType.Control_Error, false, 4,MsgDecodedEnum.ALLdataAvailable);
             statusmsgelem4.strReceivedExpData = "Tester established Communication with BSUT after Load.";
             statusmsgelem4.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusmsgs.Add(statusmsgelem4);

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCases
             QITestResult Q_5_4_11_resistance = new QITestResult("TD_5_4_11 : Measure Rectified voltage before and after the 2.4K ohm load", 8);
 
             //To Get Power Transfer Phase Messages
-            QIPhaseControl PhasePowerTransfer = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 10);
+            QIPhaseControl PhasePowerTransfer = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
             //To Validate Power Transfer Phase Messages
             if (PhasePowerTransfer != null)
             {
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCases
                 QIPhaseControl ptdPhase = m_ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.NegotiationOrReNegotiation, PhasePowerTransfer.index);
                 if (ptdPhase != null)
                 {
-                    QIMsg msg = ptdPhase.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength);
+                    QIMsg msg = ptdPhase.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength);
                     if (msg != null)
                     {
                         QIMsgElement ele = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.Operating_Point);
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCases
                         // the two load commands.
                         Cepackets = Cepackets.FindAll(x => x.dStartTime < asr2400ohms.dStartTime);
                         Cepackets = Cepackets.FindAll(x => x.dStartTime > asrohms.dStartTime);
-                        Cepackets = Cepackets.FindAll(x => x.phaseType == Phase_Type.PowerTransfer);
+                        Cepackets = Cepackets.FindAll(x => x.phaseType == Phase_Type.Power_transfer_Phase);
                         int Validpacket = 0;
                         foreach (QIMsg kvp in Cepackets)
                         {
@@ -363,19 +363,19 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs_2()
         {
             List<StatusMessageElement> iStatusElements = new List<StatusMessageElement>();
-            StatusMessageElement iSEControl = new StatusMessageElement(MsgType.Ctrl, false, 1, MsgDecodedEnum.none);
+            StatusMessageElement iSEControl = new StatusMessageElement(MsgType.Ctrl, false, 1, MsgDecodedEnum.NONE);
             iSEControl.strReceivedExpData = "Tester established Communication with BSUT.";
             iSEControl.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             iStatusElements.Add(iSEControl);
 
-            StatusMessageElement iSEC1 = new StatusMessageElement(MsgType.UnDefinedAssersion, true, 2, MsgDecodedEnum.none, null);
+            StatusMessageElement iSEC1 = new StatusMessageElement(MsgType.UnDefinedAssersion, true, 2, MsgDecodedEnum.NONE, null);
             iSEC1.EloadinOhms = FirstLoad_Status_Msg;
             // The "##.#" format prints 20 as "20" and 41.667 as "41.7".
             iSEC1.strReceivedExpData = "Tester draws Load of " + FirstLoad_Status_Msg.ToString("##.#") +" ohm.";
 
             iStatusElements.Add(iSEC1);
 
-            StatusMessageElement iSEC2 = new StatusMessageElement(MsgType.UnDefinedAssersion, true, 2, MsgDecodedEnum.none, null);
+            StatusMessageElement iSEC2 = new StatusMessageElement(MsgType.UnDefinedAssersion, true, 2, MsgDecodedEnum.NONE, null);
             iSEC2.EloadinOhms = 2400;
             iSEC2.strReceivedExpData = "Tester draws Load of 2400 ohm.";
 

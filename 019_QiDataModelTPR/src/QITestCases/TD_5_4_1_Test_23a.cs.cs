@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCases
                                 // Vrect is averaged 0.1 s after the packet ends, which avoids the
                                 // window where the packet itself is being sent. The first sample
                                 // inside 4.12-4.28 V is taken as the result.
-                                samples =  FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.ch_Vrect, GaranteedpowerCEpakets[i].dStopTime + 0.1, 0.02);
+                                samples =  FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, GaranteedpowerCEpakets[i].dStopTime + 0.1, 0.02);
 
                                 if (samples >= 4.12 && samples <= 4.28)
                                 {
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCases
                                 if (samples != 0)
                                 {
                                     strResult_Vr.UpdateTestResult(TestResult.FAIL);
-                                    strResult_Vr.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(samples, Units.Milli) + " Limits [4.12V ~ 4.28V]",  - 1);
+                                    strResult_Vr.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(samples, Units.MILLI) + " Limits [4.12V ~ 4.28V]",  - 1);
                                 }
                                 else
                                 {
@@ -242,9 +242,9 @@ namespace QiDataModelTPR.QITestCases
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(strResult_Vr, requiredpktind.GlobalPktIndex, requiredpktind.dStopTime + 0.01, requiredpktind.dStopTime + 0.01);
                                 strResult_Vr.UpdateTestResult(TestResult.PASS);
 
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (requiredpktind.dStopTime + 0.01).ToString(),  samples.ToString(), Measurement_Unit.V, "None"));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (requiredpktind.dStopTime + 0.01).ToString(),  samples.ToString(), Measurement_Unit.Volt, "None"));
 
-                                strResult_Vr.UpdateTestDesc("TPR regulated Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(samples, Units.Milli) + " Limits [4.12V ~ 4.28V], Measured time is: " + StaticHelpers.FormatTime(requiredpktind.dStopTime + 0.01, Units.Milli), - 1);
+                                strResult_Vr.UpdateTestDesc("TPR regulated Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(samples, Units.MILLI) + " Limits [4.12V ~ 4.28V], Measured time is: " + StaticHelpers.FormatTime(requiredpktind.dStopTime + 0.01, Units.MILLI), - 1);
                             }
                         }
                         else
@@ -356,7 +356,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 for (int i = 0; i < QiPktData.QIPhaseControl.Count; i++)
                 {
-                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Power_Transfer_Phase)
+                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Power_transfer_Phase)
                     {
                         QIMsg msgstartload = QiPktData.QIPhaseControl[i].qIMsgs.Find(x => x.GlobalPktIndex > assStartmsg.GlobalPktIndex);
                         if (msgstartload != null)

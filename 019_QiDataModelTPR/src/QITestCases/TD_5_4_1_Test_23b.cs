@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCases
                                 // Averages the rectifier output channel over a 0.02 window
                                 // starting 0.1 after the packet ends, e.g. a packet stopping at
                                 // 121.40 is sampled from 121.50.
-                                RectifiedV_Value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectifier_OutputVoltage, iMsgs[i].dStopTime+0.1, 0.02, "");
+                                RectifiedV_Value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, iMsgs[i].dStopTime+0.1, 0.02, "");
                                 // The 7 V limits are plus or minus 2 percent: 7 × 0.98 = 6.86 and
                                 // 7 × 1.02 = 7.14. The first in-range reading wins; otherwise the
                                 // last reading taken is kept for the failure message.
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.QITestCases
                     if (msgs[i].msgCategory == MsgCategory.QiStd)
                     {
                         qIMsg = (QIMsg)msgs[i];
-                        if (qIMsg.msgType == MsgType.ControlError)
+                        if (qIMsg.msgType == MsgType.Control_Error)
                         {
                             var mElemet = m_ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Potential_Error_xi_n);
                             if (mElemet != null)
@@ -315,7 +315,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 for (int i = 0; i < QiPktData.QIPhaseControl.Count; i++)
                 {
-                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Power_Transfer_Phase)
+                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Power_transfer_Phase)
                     {
                         // A phase qualifies only if it holds a packet after the Endload assertion,
                         // so earlier phases that ended before the load was applied are passed
@@ -353,7 +353,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs_B()
         {
             List<StatusMessageElement> lstStatusMsgsElement = new List<StatusMessageElement>();
-            StatusMessageElement step_0 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.Load_Modulation);
+            StatusMessageElement step_0 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Load_Modulation);
             step_0.strReceivedExpData = "Tester established Communication with BSUT.";
             step_0.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMsgsElement.Add(step_0);

@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCases
 
                                 // Rectifier output is averaged over 0.02 starting 0.1 after the
                                 // packet stops.
-                                RectifiedV_Value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectifier_OutputVoltage, iMsgs[i].dStopTime + 0.1, 0.02, "");
+                                RectifiedV_Value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, iMsgs[i].dStopTime + 0.1, 0.02, "");
                                 // The 4.2 V limits are plus or minus about 1.9 percent: 4.2 - 0.08
                                 // = 4.12 and 4.2 + 0.08 = 4.28. The first in-range packet wins.
                                 if (RectifiedV_Value >= 4.12 && RectifiedV_Value <= 4.28)
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCases
                     if (msgs[i].msgCategory == MsgCategory.QiStd)
                     {
                         qIMsg = (QIMsg)msgs[i];
-                        if (qIMsg.msgType == MsgType.ControlError)
+                        if (qIMsg.msgType == MsgType.Control_Error)
                         {
                             var mElemet = m_ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Potential_Error_xi_n);
                             if (mElemet != null)
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 for (int i = 0; i < QiPktData.QIPhaseControl.Count; i++)
                 {
-                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Power_Transfer_Phase)
+                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Power_transfer_Phase)
                     {
                         // A phase counts only if it holds a packet after the Endload assertion.
                         QIMsg qIMsg1 = QiPktData.QIPhaseControl[i].qIMsgs.Find(x => x.GlobalPktIndex > assStartmsg.GlobalPktIndex);
@@ -346,7 +346,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs_C()
         {
             List<StatusMessageElement> lstStatusMsgsElement = new List<StatusMessageElement>();
-            StatusMessageElement step_0 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.Load_Modulation);
+            StatusMessageElement step_0 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Load_Modulation);
             step_0.strReceivedExpData = "Tester established Communication with BSUT.";
             step_0.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMsgsElement.Add(step_0);

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCases
                 // Every power-transfer phase longer than 119.5s overwrites the selection, so the
                 // last one in the list wins. For example, phases of 130s and 125s select the 125s
                 // one. Each phase needs at least one message, or First() and Last() throw.
-                List<QIPhaseControl> qIPhaseControl_Power = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.PowerTransfer);
+                List<QIPhaseControl> qIPhaseControl_Power = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
                 foreach (QIPhaseControl qiPC in qIPhaseControl_Power)
                 {
                     double ddelta = (double)qiPC.qIMsgs.Last().dStartTime - (double)qiPC.qIMsgs.First().dStartTime;
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCases
                         }
                         // The measurement is logged with an empty time when no in-range reading
                         // was found, and its value is then the last reading or 0.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (selectqiMsg == null) ? "" : (selectqiMsg.dStopTime + 0.01).ToString(), _rectvolt.ToString(), Measurement_Unit.V, ""));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (selectqiMsg == null) ? "" : (selectqiMsg.dStopTime + 0.01).ToString(), _rectvolt.ToString(), Measurement_Unit.Volt, ""));
 
                     }
                     else

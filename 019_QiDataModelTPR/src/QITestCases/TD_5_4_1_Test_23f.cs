@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCases
                                     Rectifiedvoltage.UpdateTestResult(TestResult.ProcedureFailure);
                                     Rectifiedvoltage.UpdateTestDesc("Tester unable to measure rectified voltage after 5 minutes", -1);
                                 }
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage","",regulatedvoltage.ToString(), Measurement_Unit.Volts, ""));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage","",regulatedvoltage.ToString(), Measurement_Unit.Volt, ""));
 
 
                             }
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCases
                                 // measurement.
                                 Rectifiedvoltage.UpdateTestDesc("TPR regulated Rectified voltage Vr to 5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(regulatedvoltage, Units.None, 3) + " Limits [4.9V ~ 5.1V], measured at" + StaticHelpers.FormatTime(matchitem.dStopTime + 0.01, Units.None), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Rectifiedvoltage, matchitem.GlobalPktIndex, matchitem.dStopTime + 0.01, matchitem.dStopTime + 0.01);
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (matchitem.dStopTime + 0.01).ToString(),regulatedvoltage.ToString(), Measurement_Unit.Volts,""));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (matchitem.dStopTime + 0.01).ToString(),regulatedvoltage.ToString(), Measurement_Unit.Volt,""));
                             }
                         }
                         else
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCases
                     if (msgs[i].msgCategory == MsgCategory.QI)
                     {
                         qimsg = (QIMsg)msgs[i];
-                        if (qimsg.msgType == MsgType.ControlError)
+                        if (qimsg.msgType == MsgType.Control_Error)
                         {
                             QIMsgElement element = m_ObjComm.objhelper.GetQIdecodedElement(qimsg.iMsgElements, MsgDecodedEnum.PowerControl);
                             if (element != null)
@@ -321,7 +321,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 for (int i = 0; i < QiPktData.QIPhaseControl.Count; i++)
                 {
-                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.PowerTransfer_Phase)
+                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Power_transfer_Phase)
                     {
                         // Only a power transfer phase holding a packet after the 5 ohm load
                         // message qualifies. The first phase that also meets the duration rule is
@@ -370,7 +370,7 @@ namespace QiDataModelTPR.QITestCases
             List<StatusMessageElement> statMsgs = new List<StatusMessageElement>();
             #region Create StatusMessage
 
-            StatusMessageElement ndummy_Port = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.ControlError);
+            StatusMessageElement ndummy_Port = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.ControlError);
             ndummy_Port.strReceivedExpData = "Tester established Communication with BSUT.";
             ndummy_Port.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statMsgs.Add(ndummy_Port);

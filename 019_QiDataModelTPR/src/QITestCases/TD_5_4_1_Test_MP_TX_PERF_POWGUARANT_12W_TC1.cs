@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCases
                 testobj.AddTest(s1);
                 // Every later step needs a power-transfer phase. Without one, the whole sweep is
                 // skipped and s1 is reported as Error.
-                QIPhaseControl reply = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer);
+                QIPhaseControl reply = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (reply != null)
                 {
 
@@ -193,9 +193,9 @@ namespace QiDataModelTPR.QITestCases
                             // The same pattern repeats for each load below.
                             double exp240vrmeastime = tpr240.dStartTime + 1;
                             double exp240vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp240vrmeastime, QIConstants.Const_500milei);
-                            double exp240vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp240vrmeastime, QIConstants.Const_500milei);
+                            double exp240vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, exp240vrmeastime, QIConstants.Const_500milei);
                             s2.UpdateTestResult(TestResult.PASS);
-                            s2.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 240ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp240vrmeasvalue * exp240vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp240vrmeastime, Units.milli)), CollectionEnum.neg1);
+                            s2.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 240ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp240vrmeasvalue * exp240vr, Units.MILLI), "Measured at:" + StaticHelpers.FormatTime(exp240vrmeastime, Units.MILLI)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s2, tpr240.GlobalPktIndex, tpr240.dStartTime, tpr240.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr240.dStartTime.ToString(), "240", Measurement_Unit.Ohms, "None"));
                         }
@@ -268,9 +268,9 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double exp120vrmeastime = tpr120.dStartTime + 1;
                             double exp120vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp120vrmeastime, QIConstants.Const_500milei);
-                            double exp120vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp120vrmeastime, QIConstants.Const_500milei);
+                            double exp120vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, exp120vrmeastime, QIConstants.Const_500milei);
                             s3.UpdateTestResult(TestResult.PASS);
-                            s3.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 120ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp120vrmeasvalue * exp120vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp120vrmeastime, Units.milli)), CollectionEnum.neg1);
+                            s3.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 120ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp120vrmeasvalue * exp120vr, Units.MILLI), "Measured at:" + StaticHelpers.FormatTime(exp120vrmeastime, Units.MILLI)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s3, tpr120.GlobalPktIndex, tpr120.dStartTime, tpr120.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr120.dStartTime.ToString(), "120", Measurement_Unit.Ohms, "None"));
 
@@ -311,9 +311,9 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double exp82vrmeastime = tpr82.dStartTime + 1;
                             double exp82vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp82vrmeastime, QIConstants.Const_500milei);
-                            double exp82vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp82vrmeastime, QIConstants.Const_500milei);
+                            double exp82vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, exp82vrmeastime, QIConstants.Const_500milei);
                             s4.UpdateTestResult(TestResult.PASS);
-                            s4.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 82ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp82vrmeasvalue * exp82vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp82vrmeastime, Units.milli)), CollectionEnum.neg1);
+                            s4.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 82ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp82vrmeasvalue * exp82vr, Units.MILLI), "Measured at:" + StaticHelpers.FormatTime(exp82vrmeastime, Units.MILLI)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s4, tpr82.GlobalPktIndex, tpr82.dStartTime, tpr82.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr82.dStartTime.ToString(), "82", Measurement_Unit.Ohms, "None"));
                         }
@@ -349,9 +349,9 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double exp42vrmeastime = tpr42.dStartTime + 1;
                             double exp42vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp42vrmeastime, QIConstants.Const_500milei);
-                            double exp42vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp42vrmeastime, QIConstants.Const_500milei);
+                            double exp42vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, exp42vrmeastime, QIConstants.Const_500milei);
                             s5.UpdateTestResult(TestResult.PASS);
-                            s5.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 42ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp42vrmeasvalue * exp42vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp42vrmeastime, Units.milli)), CollectionEnum.neg1);
+                            s5.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 42ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp42vrmeasvalue * exp42vr, Units.MILLI), "Measured at:" + StaticHelpers.FormatTime(exp42vrmeastime, Units.MILLI)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s5, tpr42.GlobalPktIndex, tpr42.dStartTime, tpr42.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr42.dStartTime.ToString(), "42", Measurement_Unit.Ohms, "None"));
                         }
@@ -387,10 +387,10 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double exp27vrmeastime = tpr27.dStartTime + 1;
                             double exp27vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp27vrmeastime, QIConstants.Const_500milei);
-                            double exp27vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp27vrmeastime, QIConstants.Const_500milei);
+                            double exp27vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, exp27vrmeastime, QIConstants.Const_500milei);
 
                             s6.UpdateTestResult(TestResult.PASS);
-                            s6.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 27ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp27vrmeasvalue * exp27vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp27vrmeastime, Units.milli)), CollectionEnum.neg1);
+                            s6.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 27ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp27vrmeasvalue * exp27vr, Units.MILLI), "Measured at:" + StaticHelpers.FormatTime(exp27vrmeastime, Units.MILLI)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s6, tpr27.GlobalPktIndex, tpr27.dStartTime, tpr27.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr27.dStartTime.ToString(), "27", Measurement_Unit.Ohms, "None"));
 
@@ -427,9 +427,9 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double exp20vrmeastime = tpr20.dStartTime + 1;
                             double exp20vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp20vrmeastime, QIConstants.Const_500milei);
-                            double exp20vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp20vrmeastime, QIConstants.Const_500milei);
+                            double exp20vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, exp20vrmeastime, QIConstants.Const_500milei);
                             s7.UpdateTestResult(TestResult.PASS);
-                            s7.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 20ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp20vrmeasvalue * exp20vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp20vrmeastime, Units.milli)), CollectionEnum.neg1);
+                            s7.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 20ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp20vrmeasvalue * exp20vr, Units.MILLI), "Measured at:" + StaticHelpers.FormatTime(exp20vrmeastime, Units.MILLI)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s7, tpr20.GlobalPktIndex, tpr20.dStartTime, tpr20.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr20.dStartTime.ToString(), "20", Measurement_Unit.Ohms, "None"));
                         }
@@ -465,9 +465,9 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double exp16vrmeastime = tpr16.dStartTime + 1;
                             double exp16vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp16vrmeastime, QIConstants.Const_500milei);
-                            double exp16vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp16vrmeastime, QIConstants.Const_500milei);
+                            double exp16vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, exp16vrmeastime, QIConstants.Const_500milei);
                             s8.UpdateTestResult(TestResult.PASS);
-                            s8.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 16ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp16vrmeasvalue * exp16vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp16vrmeastime, Units.milli)), CollectionEnum.neg1);
+                            s8.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 16ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp16vrmeasvalue * exp16vr, Units.MILLI), "Measured at:" + StaticHelpers.FormatTime(exp16vrmeastime, Units.MILLI)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s8, tpr16.GlobalPktIndex, tpr16.dStartTime, tpr16.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr16.dStartTime.ToString(), "16", Measurement_Unit.Ohms, "None"));
                         }
@@ -503,9 +503,9 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double exp144vrmeastime = tpr144.dStartTime + 1;
                             double exp144vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp144vrmeastime, QIConstants.Const_500milei);
-                            double exp144vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp144vrmeastime, QIConstants.Const_500milei);
+                            double exp144vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, exp144vrmeastime, QIConstants.Const_500milei);
                             s9.UpdateTestResult(TestResult.PASS);
-                            s9.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 14.4ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp144vrmeasvalue * exp144vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp144vrmeastime, Units.milli)), CollectionEnum.neg1);
+                            s9.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 14.4ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp144vrmeasvalue * exp144vr, Units.MILLI), "Measured at:" + StaticHelpers.FormatTime(exp144vrmeastime, Units.MILLI)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s9, tpr144.GlobalPktIndex, tpr144.dStartTime, tpr144.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr144.dStartTime.ToString(), "14.4", Measurement_Unit.Ohms, "None"));
                         }
@@ -541,10 +541,10 @@ namespace QiDataModelTPR.QITestCases
                         {
                             double exp12vrmeastime = tpr12ohms.dStartTime + 1;
                             double exp12vrmeasvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, exp12vrmeastime, QIConstants.Const_500milei);
-                            double exp12vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, exp12vrmeastime, QIConstants.Const_500milei);
+                            double exp12vr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, exp12vrmeastime, QIConstants.Const_500milei);
 
                             s10.UpdateTestResult(TestResult.PASS);
-                            s10.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 12ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp12vrmeasvalue * exp12vr, Units.milli), "Measured at:" + StaticHelpers.FormatTime(exp12vrmeastime, Units.milli)), CollectionEnum.neg1);
+                            s10.UpdateTestDesc(string.Format("TPR_MP1C Switched its load to 12ohms. Measured power is :{0}{1}", StaticHelpers.FormatPower(exp12vrmeasvalue * exp12vr, Units.MILLI), "Measured at:" + StaticHelpers.FormatTime(exp12vrmeastime, Units.MILLI)), CollectionEnum.neg1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(s10, tpr12ohms.GlobalPktIndex, tpr12ohms.dStartTime, tpr12ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", tpr12ohms.dStartTime.ToString(), "12", Measurement_Unit.Ohms, "None"));
                         }
@@ -594,7 +594,7 @@ namespace QiDataModelTPR.QITestCases
                             // excluded by the strict less-than.
                             List<QIMsg> ctrlmsgaftr12loadcollection1 = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.QI && x.dStartTime > tpr12ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList();
 
-                            List<QIMsg> ctrlmsgaftr12loadcollection = ctrlmsgaftr12loadcollection1.FindAll(x => x.msgType == MsgType.ControlError);
+                            List<QIMsg> ctrlmsgaftr12loadcollection = ctrlmsgaftr12loadcollection1.FindAll(x => x.msgType == MsgType.Control_Error);
 
                             // Cheap early check that at least ten control errors exist before
                             // searching for a run of ten.
@@ -641,7 +641,7 @@ namespace QiDataModelTPR.QITestCases
                                                     s11.UpdateTestResult(TestResult.Error);
                                                 else s11.UpdateTestResult(TestResult.PASS);
 
-                                                s11.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(rippleVal, Units.milli) + " ,at " + StaticHelpers.FormatTime(timeofmeasurement, Units.milli) + " Limits" + "[" + "11.4" + "v" + " ~ " + "12.6" + "v" + "]", CollectionEnum.neg1);
+                                                s11.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(rippleVal, Units.MILLI) + " ,at " + StaticHelpers.FormatTime(timeofmeasurement, Units.MILLI) + " Limits" + "[" + "11.4" + "v" + " ~ " + "12.6" + "v" + "]", CollectionEnum.neg1);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(s11, lastcontroldmsgAfterAcceptingUserPkts.GlobalPktIndex, timeofmeasurement, timeofmeasurement);
                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", timeofmeasurement.ToString(), rippleVal.ToString(), Measurement_Unit.milli, "None"));
 
@@ -727,7 +727,7 @@ namespace QiDataModelTPR.QITestCases
 
                 for (int i = 0; i < QiPktData.QIPhaseControl.Count; i++)
                 {
-                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Power_Transfer)
+                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Power_transfer_Phase)
                     {
                         // Looks for a power-transfer phase that still has packets after the load
                         // switch. Phases scanned earlier that ended before it are passed over.
@@ -779,7 +779,7 @@ namespace QiDataModelTPR.QITestCases
         {
             List<StatusMessageElement> lst = new List<StatusMessageElement>();
 
-            StatusMessageElement item_1 = new StatusMessageElement(MsgType.ControlError, false, QIConstants._1, MsgDecodedEnum.OperatingPhase);
+            StatusMessageElement item_1 = new StatusMessageElement(MsgType.Control_Error, false, QIConstants._1, MsgDecodedEnum.OperatingPhase);
             item_1.strReceivedExpData = "Tester established Communication with BSUT.";
             item_1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lst.Add(item_1);

@@ -198,12 +198,12 @@ namespace QiDataModelTPR.QITestCases
                             // Irect and Vrect are each averaged for 0.5 s, starting 1 s after the
                             // load assertion. This lets the rectifier settle, and their product is
                             // the reported power.
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assstartMsg192ohms.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assstartMsg192ohms.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, assstartMsg192ohms.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, assstartMsg192ohms.dStartTime + 1, 0.5);
                             ttestrload192.UpdateTestResult(TestResult.PASS);
-                            ttestrload192.UpdateTestDesc("TPR_MP1B Switched its load to 192ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime((assstartMsg192ohms.dStartTime + 1), Units.Milli), -1);
+                            ttestrload192.UpdateTestDesc("TPR_MP1B Switched its load to 192ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.MILLI) + "Measured time:" + StaticHelpers.FormatTime((assstartMsg192ohms.dStartTime + 1), Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload192, assstartMsg192ohms.GlobalPktIndex, assstartMsg192ohms.dStartTime, assstartMsg192ohms.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assstartMsg192ohms.dStartTime.ToString()), "192", Measurement_Unit.Ohm_, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assstartMsg192ohms.dStartTime.ToString()), "192", Measurement_Unit.Ohm, "None"));
                         }
                         else
                         {
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCases
                         QIMsg controlError = QiPktData.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.QI_Control_Error);
                         if (controlError != null)
                         {
-                            double RectifedPower = m_ObjComm.objhelper.GetQIdecodedElement(controlError.iMsgElements, MsgDecodedEnum.ReceivedPower).DecodedVal;
+                            double RectifedPower = m_ObjComm.objhelper.GetQIdecodedElement(controlError.iMsgElements, MsgDecodedEnum.Received_Power_Value).DecodedVal;
                             if (RectifedPower < 15)
                             {
                                 // If the reported received power is below 15, the fallback load is
@@ -260,12 +260,12 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload96 = m_ObjComm.objhelper.GetloadMessage(lsip, 96, EloadMode.Resistor, 192);
                         if (assload96 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload96.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload96.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, assload96.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, assload96.dStartTime + 1, 0.5);
                             ttestrload96.UpdateTestResult(TestResult.PASS);
-                            ttestrload96.UpdateTestDesc("TPR_MP1B Switched its load to 96ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload96.dStartTime + 1), Units.Milli), -1);
+                            ttestrload96.UpdateTestDesc("TPR_MP1B Switched its load to 96ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.MILLI) + "Measured at:" + StaticHelpers.FormatTime((assload96.dStartTime + 1), Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload96, assload96.GlobalPktIndex, assload96.dStartTime, assload96.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload96.dStartTime.ToString()), "96", Measurement_Unit.Ohm_, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload96.dStartTime.ToString()), "96", Measurement_Unit.Ohm, "None"));
 
                         }
                         else
@@ -300,12 +300,12 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload82 = m_ObjComm.objhelper.GetloadMessage(lsip, 82, EloadMode.Resistor, 96);
                         if (assload82 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload82.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload82.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, assload82.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, assload82.dStartTime + 1, 0.5);
                             ttestrload82.UpdateTestResult(TestResult.PASS);
-                            ttestrload82.UpdateTestDesc("TPR_MP1B Switched its load to 82ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload82.dStartTime + 1), Units.Milli), -1);
+                            ttestrload82.UpdateTestDesc("TPR_MP1B Switched its load to 82ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.MILLI) + "Measured at:" + StaticHelpers.FormatTime((assload82.dStartTime + 1), Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload82, assload82.GlobalPktIndex, assload82.dStartTime, assload82.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload82.dStartTime.ToString()), "82", Measurement_Unit.Ohm_, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload82.dStartTime.ToString()), "82", Measurement_Unit.Ohm, "None"));
 
                         }
                         else
@@ -336,12 +336,12 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload42 = m_ObjComm.objhelper.GetloadMessage(lsip, 42, EloadMode.Resistor, 82);
                         if (assload42 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload42.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload42.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, assload42.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, assload42.dStartTime + 1, 0.5);
                             ttestrload42.UpdateTestResult(TestResult.PASS);
-                            ttestrload42.UpdateTestDesc("TPR_MP1B Switched its load to 42ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload42.dStartTime + 1), Units.Milli), -1);
+                            ttestrload42.UpdateTestDesc("TPR_MP1B Switched its load to 42ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.MILLI) + "Measured at:" + StaticHelpers.FormatTime((assload42.dStartTime + 1), Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload42, assload42.GlobalPktIndex, assload42.dStartTime, assload42.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload42.dStartTime.ToString()), "42", Measurement_Unit.Ohm_, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload42.dStartTime.ToString()), "42", Measurement_Unit.Ohm, "None"));
 
                         }
                         else
@@ -373,12 +373,12 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload27 = m_ObjComm.objhelper.GetloadMessage(lsip, 27, EloadMode.Resistor, 42);
                         if (assload27 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload27.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload27.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, assload27.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, assload27.dStartTime + 1, 0.5);
                             ttestrload27.UpdateTestResult(TestResult.PASS);
-                            ttestrload27.UpdateTestDesc("TPR_MP1B Switched its load to 27ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload27.dStartTime + 1), Units.Milli), -1);
+                            ttestrload27.UpdateTestDesc("TPR_MP1B Switched its load to 27ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.MILLI) + "Measured at:" + StaticHelpers.FormatTime((assload27.dStartTime + 1), Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload27, assload27.GlobalPktIndex, assload27.dStartTime, assload27.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload27.dStartTime.ToString()), "27", Measurement_Unit.Ohm_, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload27.dStartTime.ToString()), "27", Measurement_Unit.Ohm, "None"));
 
                         }
                         else
@@ -409,12 +409,12 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload20 = m_ObjComm.objhelper.GetloadMessage(lsip, 20, EloadMode.Resistor, 27);
                         if (assload20 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload20.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload20.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, assload20.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, assload20.dStartTime + 1, 0.5);
                             ttestrload20.UpdateTestResult(TestResult.PASS);
-                            ttestrload20.UpdateTestDesc("TPR_MP1B Switched its load to 20ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload20.dStartTime + 1), Units.Milli), -1);
+                            ttestrload20.UpdateTestDesc("TPR_MP1B Switched its load to 20ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.MILLI) + "Measured at:" + StaticHelpers.FormatTime((assload20.dStartTime + 1), Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload20, assload20.GlobalPktIndex, assload20.dStartTime, assload20.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload20.dStartTime.ToString()), "20", Measurement_Unit.Ohm_, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload20.dStartTime.ToString()), "20", Measurement_Unit.Ohm, "None"));
 
                         }
                         else
@@ -444,12 +444,12 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload16 = m_ObjComm.objhelper.GetloadMessage(lsip, 16, EloadMode.Resistor, 20);
                         if (assload16 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload16.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload16.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, assload16.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, assload16.dStartTime + 1, 0.5);
                             ttestrload16.UpdateTestResult(TestResult.PASS);
-                            ttestrload16.UpdateTestDesc("TPR_MP1B Switched its load to 16ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload16.dStartTime + 1), Units.Milli), -1);
+                            ttestrload16.UpdateTestDesc("TPR_MP1B Switched its load to 16ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.MILLI) + "Measured at:" + StaticHelpers.FormatTime((assload16.dStartTime + 1), Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload16, assload16.GlobalPktIndex, assload16.dStartTime, assload16.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload16.dStartTime.ToString()), "16", Measurement_Unit.Ohm_, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload16.dStartTime.ToString()), "16", Measurement_Unit.Ohm, "None"));
 
                         }
                         else
@@ -480,12 +480,12 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload13 = m_ObjComm.objhelper.GetloadMessage(lsip, 13, EloadMode.Resistor, 16);
                         if (assload13 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload13.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload13.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, assload13.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, assload13.dStartTime + 1, 0.5);
                             ttestrload13.UpdateTestResult(TestResult.PASS);
-                            ttestrload13.UpdateTestDesc("TPR_MP1B Switched its load to 13ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload13.dStartTime + 1), Units.Milli), -1);
+                            ttestrload13.UpdateTestDesc("TPR_MP1B Switched its load to 13ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.MILLI) + "Measured at:" + StaticHelpers.FormatTime((assload13.dStartTime + 1), Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload13, assload13.GlobalPktIndex, assload13.dStartTime, assload13.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload13.dStartTime.ToString()), "13", Measurement_Unit.Ohm_, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (assload13.dStartTime.ToString()), "13", Measurement_Unit.Ohm, "None"));
 
                         }
                         else
@@ -516,12 +516,12 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg assload11 = m_ObjComm.objhelper.GetloadMessage(lsip, 11, EloadMode.Resistor, 13);
                         if (assload11 != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, assload11.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, assload11.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, assload11.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, assload11.dStartTime + 1, 0.5);
                             ttestrload11.UpdateTestResult(TestResult.PASS);
                             // Unlike the other steps, the 11-ohm step is given no index/timing
                             // mapping and no load-resistance measurement.
-                            ttestrload11.UpdateTestDesc("TPR_MP1B Switched its load to 11ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((assload11.dStartTime + 1), Units.Milli), -1);
+                            ttestrload11.UpdateTestDesc("TPR_MP1B Switched its load to 11ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.MILLI) + "Measured at:" + StaticHelpers.FormatTime((assload11.dStartTime + 1), Units.MILLI), -1);
                         }
                         else
                         {
@@ -551,12 +551,12 @@ namespace QiDataModelTPR.QITestCases
                         AssersionMsg asr906ohms = m_ObjComm.objhelper.GetloadMessage(lsip, 9.6, EloadMode.Resistor, 11);
                         if (asr906ohms != null)
                         {
-                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Irect_TPR, asr906ohms.dStartTime + 1, 0.5);
-                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, asr906ohms.dStartTime + 1, 0.5);
+                            double Irect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, asr906ohms.dStartTime + 1, 0.5);
+                            double Vfinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, asr906ohms.dStartTime + 1, 0.5);
                             ttestrload96ohms.UpdateTestResult(TestResult.PASS);
-                            ttestrload96ohms.UpdateTestDesc("TPR_MP1B Switched its load to 9.6ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.Milli) + "Measured at:" + StaticHelpers.FormatTime((asr906ohms.dStartTime + 1), Units.Milli), -1);
+                            ttestrload96ohms.UpdateTestDesc("TPR_MP1B Switched its load to 9.6ohms. Measured power is :" + StaticHelpers.FormatPower(Vfinal * Irect, Units.MILLI) + "Measured at:" + StaticHelpers.FormatTime((asr906ohms.dStartTime + 1), Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ttestrload96ohms, asr906ohms.GlobalPktIndex, asr906ohms.dStartTime, asr906ohms.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (asr906ohms.dStartTime.ToString()), "9.6", Measurement_Unit.Ohm_, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", (asr906ohms.dStartTime.ToString()), "9.6", Measurement_Unit.Ohm, "None"));
                         }
                         else
                         {
@@ -622,7 +622,7 @@ namespace QiDataModelTPR.QITestCases
                                                 // s after the first packet of the matched run ends.
                                                 // Sampling there measures the regulated voltage, not
                                                 // the transient after the load change.
-                                                dAvgVrectFinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect_TPR, msg.dStopTime + 0.05, 0.01);
+                                                dAvgVrectFinal = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, msg.dStopTime + 0.05, 0.01);
                                                 // The acceptance band is 12 V ± 5%: 11.4 to 12.6 V
                                                 // inclusive. A value outside it is reported as
                                                 // Error, not Fail.
@@ -630,7 +630,7 @@ namespace QiDataModelTPR.QITestCases
                                                     ttestVr.UpdateTestResult(TestResult.PASS);
                                                 else
                                                     ttestVr.UpdateTestResult(TestResult.Error);
-                                                ttestVr.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dAvgVrectFinal, Units.Milli, 3) + " ,at " + StaticHelpers.FormatTime(msg.dStopTime + 0.05, Units.Milli) + " Limits[11.4v ~ 12.6v]", -1);
+                                                ttestVr.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dAvgVrectFinal, Units.MILLI, 3) + " ,at " + StaticHelpers.FormatTime(msg.dStopTime + 0.05, Units.MILLI) + " Limits[11.4v ~ 12.6v]", -1);
                                                 double dSamplingtime = msg.dStopTime + 0.05;
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ttestVr, msg.GlobalPktIndex, dSamplingtime, dSamplingtime);
                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (dSamplingtime.ToString()), (dAvgVrectFinal.ToString()), Measurement_Unit.mV_, "None"));

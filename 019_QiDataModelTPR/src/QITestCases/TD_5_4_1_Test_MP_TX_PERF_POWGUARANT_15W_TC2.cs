@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCases
                 testobj.AddTest(subTestResult1);
                 // The arguments 0 and 70 are passed through as given. If no power-transfer phase
                 // is found, only sub-test 1 is added, marked INVALID.
-                QIPhaseControl pwrtrnphase = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 70);
+                QIPhaseControl pwrtrnphase = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 70);
                 if (pwrtrnphase != null)
                 {
                     // The window is taken from the first power-transfer phase that lasts roughly
@@ -219,9 +219,9 @@ namespace QiDataModelTPR.QITestCases
                             // load assertion begins, so the reading is taken after the load change
                             // has settled. Their product is reported as the measured power.
                             double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg960ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg960ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsg960ohms.dStartTime + 1, 0.5);
                             subTestResult2.UpdateTestResult(TestResult.APPROVED);
-                            subTestResult2.UpdateTestDesc("TPR_MP3 Switched its load to 192ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg960ohms.dStartTime + 1, Units.Milli));
+                            subTestResult2.UpdateTestDesc("TPR_MP3 Switched its load to 192ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.MILLI) + "Measured time:" + StaticHelpers.FormatTime(loadmsg960ohms.dStartTime + 1, Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult2, loadmsg960ohms.GlobalPktIndex, loadmsg960ohms.dStartTime, loadmsg960ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", loadmsg960ohms.dStartTime.ToString(), "192", Measurement_Unit.ohms, "None"));
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.QITestCases
                         QIMsg configPacket = QiPktData.qIMsgs.Find(x => (int)x.msgType == 65329);
                         if (configPacket != null)
                         {
-                            double referencePower = m_ObjComm.objhelper.GetQIdecodedElement(configPacket.iMsgElements, MsgDecodedEnum.ReferencePower).DecodedVal;
+                            double referencePower = m_ObjComm.objhelper.GetQIdecodedElement(configPacket.iMsgElements, MsgDecodedEnum.Reference_Power).DecodedVal;
                             // Below 15 the calibration load is rescaled as V squared over P, where
                             // V is the coil voltage parsed from the TPR_MP3 enum text. For
                             // example, a 12 V coil with a reference power of 10 gives 144 / 10 =
@@ -274,9 +274,9 @@ namespace QiDataModelTPR.QITestCases
                         if (loadmsg96ohms != null)
                         {
                             double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg96ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg96ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsg96ohms.dStartTime + 1, 0.5);
                             subTestResult3.UpdateTestResult(TestResult.APPROVED);
-                            subTestResult3.UpdateTestDesc("TPR_MP3 Switched its load to 96ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg96ohms.dStartTime + 1, Units.Milli));
+                            subTestResult3.UpdateTestDesc("TPR_MP3 Switched its load to 96ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.MILLI) + "Measured time:" + StaticHelpers.FormatTime(loadmsg96ohms.dStartTime + 1, Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult3, loadmsg96ohms.GlobalPktIndex, loadmsg96ohms.dStartTime, loadmsg96ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", loadmsg96ohms.dStartTime.ToString(), "96", Measurement_Unit.ohms, "None"));
@@ -311,9 +311,9 @@ namespace QiDataModelTPR.QITestCases
                         if (loadmsg82ohms != null)
                         {
                             double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg82ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg82ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsg82ohms.dStartTime + 1, 0.5);
                             subTestResult4.UpdateTestResult(TestResult.APPROVED);
-                            subTestResult4.UpdateTestDesc("TPR_MP3 Switched its load to 82ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg82ohms.dStartTime + 1, Units.Milli));
+                            subTestResult4.UpdateTestDesc("TPR_MP3 Switched its load to 82ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.MILLI) + "Measured time:" + StaticHelpers.FormatTime(loadmsg82ohms.dStartTime + 1, Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult4, loadmsg82ohms.GlobalPktIndex, loadmsg82ohms.dStartTime, loadmsg82ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", loadmsg82ohms.dStartTime.ToString(), "82", Measurement_Unit.ohms, "None"));
@@ -345,9 +345,9 @@ namespace QiDataModelTPR.QITestCases
                         if (loadmsg42ohms != null)
                         {
                             double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg42ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg42ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsg42ohms.dStartTime + 1, 0.5);
                             subTestResult5.UpdateTestResult(TestResult.APPROVED);
-                            subTestResult5.UpdateTestDesc("TPR_MP3 Switched its load to 42ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg42ohms.dStartTime + 1, Units.Milli));
+                            subTestResult5.UpdateTestDesc("TPR_MP3 Switched its load to 42ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.MILLI) + "Measured time:" + StaticHelpers.FormatTime(loadmsg42ohms.dStartTime + 1, Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult5, loadmsg42ohms.GlobalPktIndex, loadmsg42ohms.dStartTime, loadmsg42ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", loadmsg42ohms.dStartTime.ToString(), "42", Measurement_Unit.ohms, "None"));
@@ -380,9 +380,9 @@ namespace QiDataModelTPR.QITestCases
                         if (loadmsg27ohms != null)
                         {
                             double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg27ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg27ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsg27ohms.dStartTime + 1, 0.5);
                             subTestResult6.UpdateTestResult(TestResult.APPROVED);
-                            subTestResult6.UpdateTestDesc("TPR_MP3 Switched its load to 27ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg27ohms.dStartTime + 1, Units.Milli));
+                            subTestResult6.UpdateTestDesc("TPR_MP3 Switched its load to 27ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.MILLI) + "Measured time:" + StaticHelpers.FormatTime(loadmsg27ohms.dStartTime + 1, Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult6, loadmsg27ohms.GlobalPktIndex, loadmsg27ohms.dStartTime, loadmsg27ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", loadmsg27ohms.dStartTime.ToString(), "27", Measurement_Unit.ohms, "None"));
@@ -416,9 +416,9 @@ namespace QiDataModelTPR.QITestCases
                         if (loadmsg20ohms != null)
                         {
                             double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg20ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg20ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsg20ohms.dStartTime + 1, 0.5);
                             subTestResult7.UpdateTestResult(TestResult.APPROVED);
-                            subTestResult7.UpdateTestDesc("TPR_MP3 Switched its load to 20ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg20ohms.dStartTime + 1, Units.Milli));
+                            subTestResult7.UpdateTestDesc("TPR_MP3 Switched its load to 20ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.MILLI) + "Measured time:" + StaticHelpers.FormatTime(loadmsg20ohms.dStartTime + 1, Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult7, loadmsg20ohms.GlobalPktIndex, loadmsg20ohms.dStartTime, loadmsg20ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", loadmsg20ohms.dStartTime.ToString(), "20", Measurement_Unit.ohms, "None"));
@@ -451,9 +451,9 @@ namespace QiDataModelTPR.QITestCases
                         if (loadmsg16ohms != null)
                         {
                             double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg16ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg16ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsg16ohms.dStartTime + 1, 0.5);
                             subTestResult8.UpdateTestResult(TestResult.APPROVED);
-                            subTestResult8.UpdateTestDesc("TPR_MP3 Switched its load to 16ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg16ohms.dStartTime + 1, Units.Milli));
+                            subTestResult8.UpdateTestDesc("TPR_MP3 Switched its load to 16ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.MILLI) + "Measured time:" + StaticHelpers.FormatTime(loadmsg16ohms.dStartTime + 1, Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult8, loadmsg16ohms.GlobalPktIndex, loadmsg16ohms.dStartTime, loadmsg16ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", loadmsg16ohms.dStartTime.ToString(), "16", Measurement_Unit.ohms, "None"));
@@ -487,9 +487,9 @@ namespace QiDataModelTPR.QITestCases
                         if (loadmsg13ohms != null)
                         {
                             double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg13ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg13ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsg13ohms.dStartTime + 1, 0.5);
                             subTestResult9.UpdateTestResult(TestResult.APPROVED);
-                            subTestResult9.UpdateTestDesc("TPR_MP3 Switched its load to 13ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg13ohms.dStartTime + 1, Units.Milli));
+                            subTestResult9.UpdateTestDesc("TPR_MP3 Switched its load to 13ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.MILLI) + "Measured time:" + StaticHelpers.FormatTime(loadmsg13ohms.dStartTime + 1, Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult9, loadmsg13ohms.GlobalPktIndex, loadmsg13ohms.dStartTime, loadmsg13ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", loadmsg13ohms.dStartTime.ToString(), "13", Measurement_Unit.ohms, "None"));
@@ -522,9 +522,9 @@ namespace QiDataModelTPR.QITestCases
                         if (loadmsg11ohms != null)
                         {
                             double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg11ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg11ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsg11ohms.dStartTime + 1, 0.5);
                             subTestResult10.UpdateTestResult(TestResult.APPROVED);
-                            subTestResult10.UpdateTestDesc("TPR_MP3 Switched its load to 11ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg11ohms.dStartTime + 1, Units.Milli));
+                            subTestResult10.UpdateTestDesc("TPR_MP3 Switched its load to 11ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.MILLI) + "Measured time:" + StaticHelpers.FormatTime(loadmsg11ohms.dStartTime + 1, Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult10, loadmsg11ohms.GlobalPktIndex, loadmsg11ohms.dStartTime, loadmsg11ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", loadmsg11ohms.dStartTime.ToString(), "11", Measurement_Unit.ohms, "None"));
@@ -560,9 +560,9 @@ namespace QiDataModelTPR.QITestCases
                         if (loadmsg9pt6ohms != null)
                         {
                             double avgIr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Load_Current, loadmsg9pt6ohms.dStartTime + 1, 0.5);
-                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, loadmsg9pt6ohms.dStartTime + 1, 0.5);
+                            double avgVr = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsg9pt6ohms.dStartTime + 1, 0.5);
                             subTestResult11.UpdateTestResult(TestResult.APPROVED);
-                            subTestResult11.UpdateTestDesc("TPR_MP3 Switched its load to 9.6ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.Milli) + "Measured time:" + StaticHelpers.FormatTime(loadmsg9pt6ohms.dStartTime + 1, Units.Milli));
+                            subTestResult11.UpdateTestDesc("TPR_MP3 Switched its load to 9.6ohms. " + "Measured power is :" + StaticHelpers.FormatPower(avgVr * avgIr, Units.MILLI) + "Measured time:" + StaticHelpers.FormatTime(loadmsg9pt6ohms.dStartTime + 1, Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult11, loadmsg9pt6ohms.GlobalPktIndex, loadmsg9pt6ohms.dStartTime, loadmsg9pt6ohms.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", loadmsg9pt6ohms.dStartTime.ToString(), "9.6", Measurement_Unit.ohms, "None"));
@@ -610,7 +610,7 @@ namespace QiDataModelTPR.QITestCases
                             // assertion and before the end of the captured window count. If there
                             // are fewer than 10 of them, the final-load regulation check fails
                             // outright.
-                            List<QIMsg> CELstAfterLoadChange = QiGarenteedpowerpackets.FindAll(x => x.msgCategory == MsgCategory.QI && x.dStartTime > loadmsg9pt6ohms.dStartTime && x.dStartTime < QiGarenteedpowerpackets.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.ControlError);
+                            List<QIMsg> CELstAfterLoadChange = QiGarenteedpowerpackets.FindAll(x => x.msgCategory == MsgCategory.QI && x.dStartTime > loadmsg9pt6ohms.dStartTime && x.dStartTime < QiGarenteedpowerpackets.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.Control_Error);
                             if (CELstAfterLoadChange.Count >= 10)
                             {
                                 // The helper looks for a run of at least 10 control-error packets
@@ -632,7 +632,7 @@ namespace QiDataModelTPR.QITestCases
                                             // s after the first packet of the settled run ends.
                                             // Moving this offset changes which sample is judged
                                             // against the 11.4 V to 12.6 V limits.
-                                            vrectvolt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Configure_Vrect, CELstAfterLoadChangemsg.dStopTime + 0.05, 0.01);
+                                            vrectvolt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, CELstAfterLoadChangemsg.dStopTime + 0.05, 0.01);
                                             // The limits are 12 V plus or minus 5 percent (12 x
                                             // 0.95 = 11.4, 12 x 1.05 = 12.6). A value exactly on a
                                             // limit counts as approved.
@@ -641,11 +641,11 @@ namespace QiDataModelTPR.QITestCases
                                             else
                                                 subTestResult12.UpdateTestResult(TestResult.APPROVED);
 
-                                            subTestResult12.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(vrectvolt, Units.Milli, 3) + " ,at " + StaticHelpers.FormatTime(CELstAfterLoadChangemsg.dStopTime + 0.05, Units.Milli) + " Limits[11.4v ~ 12.6v]");
+                                            subTestResult12.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(vrectvolt, Units.MILLI, 3) + " ,at " + StaticHelpers.FormatTime(CELstAfterLoadChangemsg.dStopTime + 0.05, Units.MILLI) + " Limits[11.4v ~ 12.6v]");
 
                                             double VtmeChecked = CELstAfterLoadChangemsg.dStopTime + 0.05;
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult12, CELstAfterLoadChangemsg.GlobalPktIndex, VtmeChecked, VtmeChecked);
-                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", VtmeChecked.ToString(), vrectvolt.ToString(), Measurement_Unit.V, "None"));
+                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", VtmeChecked.ToString(), vrectvolt.ToString(), Measurement_Unit.Volt, "None"));
                                         }
                                         else
                                         {
@@ -717,7 +717,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 for (int iqicount = 0; iqicount < QiPktData.QIPhaseControl.Count; iqicount++)
                 {
-                    if (QiPktData.QIPhaseControl[iqicount].PhaseType == Phase_Type.PowerTransfer)
+                    if (QiPktData.QIPhaseControl[iqicount].PhaseType == Phase_Type.Power_transfer_Phase)
                     {
                         QIMsg strtmsg = QiPktData.QIPhaseControl[iqicount].qIMsgs.Find(x => x.GlobalPktIndex > assStartmsg.GlobalPktIndex);
                         if (strtmsg != null)
@@ -764,49 +764,49 @@ namespace QiDataModelTPR.QITestCases
         {
             List<StatusMessageElement> MissingAssersionMessges = new List<StatusMessageElement>();
             //Power signal message
-            StatusMessageElement statusobj0 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.limitVRECT);
+            StatusMessageElement statusobj0 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.limitVRECT);
             statusobj0.strReceivedExpData = "Tester established Communication with BSUT.";
             statusobj0.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             MissingAssersionMessges.Add(statusobj0);
 
             //manual load switch messages
-            StatusMessageElement statusobj1 = new StatusMessageElement(MsgType.EPT, true, 2, MsgDecodedEnum.limitVRECT);
+            StatusMessageElement statusobj1 = new StatusMessageElement(MsgType.End_Power_Transfer, true, 2, MsgDecodedEnum.limitVRECT);
             statusobj1.EloadinOhms = 192;
             statusobj1.strReceivedExpData = "Tester draws Load of 192 ohms.";
             MissingAssersionMessges.Add(statusobj1);
-            StatusMessageElement statusobj2 = new StatusMessageElement(MsgType.EPT, true, 3, MsgDecodedEnum.limitVRECT);
+            StatusMessageElement statusobj2 = new StatusMessageElement(MsgType.End_Power_Transfer, true, 3, MsgDecodedEnum.limitVRECT);
             statusobj2.EloadinOhms = 96;
             statusobj2.strReceivedExpData = "Tester draws Load of 96 ohms.";
             MissingAssersionMessges.Add(statusobj2);
-            StatusMessageElement statusobj3 = new StatusMessageElement(MsgType.EPT, true, 4, MsgDecodedEnum.limitVRECT);
+            StatusMessageElement statusobj3 = new StatusMessageElement(MsgType.End_Power_Transfer, true, 4, MsgDecodedEnum.limitVRECT);
             statusobj3.EloadinOhms = 82;
             statusobj3.strReceivedExpData = "Tester draws Load of 82 ohms.";
             MissingAssersionMessges.Add(statusobj3);
-            StatusMessageElement statusobj4 = new StatusMessageElement(MsgType.EPT, true, 5, MsgDecodedEnum.limitVRECT);
+            StatusMessageElement statusobj4 = new StatusMessageElement(MsgType.End_Power_Transfer, true, 5, MsgDecodedEnum.limitVRECT);
             statusobj4.EloadinOhms = 42;
             statusobj4.strReceivedExpData = "Tester draws Load of 42 ohms.";
             MissingAssersionMessges.Add(statusobj4);
-            StatusMessageElement statusobj5 = new StatusMessageElement(MsgType.EPT, true, 6, MsgDecodedEnum.limitVRECT);
+            StatusMessageElement statusobj5 = new StatusMessageElement(MsgType.End_Power_Transfer, true, 6, MsgDecodedEnum.limitVRECT);
             statusobj5.EloadinOhms = 27;
             statusobj5.strReceivedExpData = "Tester draws Load of 27 ohms.";
             MissingAssersionMessges.Add(statusobj5);
-            StatusMessageElement statusobj6 = new StatusMessageElement(MsgType.EPT, true, 7, MsgDecodedEnum.limitVRECT);
+            StatusMessageElement statusobj6 = new StatusMessageElement(MsgType.End_Power_Transfer, true, 7, MsgDecodedEnum.limitVRECT);
             statusobj6.EloadinOhms = 20;
             statusobj6.strReceivedExpData = "Tester draws Load of 20 ohms.";
             MissingAssersionMessges.Add(statusobj6);
-            StatusMessageElement statusobj7 = new StatusMessageElement(MsgType.EPT, true, 8, MsgDecodedEnum.limitVRECT);
+            StatusMessageElement statusobj7 = new StatusMessageElement(MsgType.End_Power_Transfer, true, 8, MsgDecodedEnum.limitVRECT);
             statusobj7.EloadinOhms = 16;
             statusobj7.strReceivedExpData = "Tester draws Load of 16 ohms.";
             MissingAssersionMessges.Add(statusobj7);
-            StatusMessageElement statusobj8 = new StatusMessageElement(MsgType.EPT, true, 9, MsgDecodedEnum.limitVRECT);
+            StatusMessageElement statusobj8 = new StatusMessageElement(MsgType.End_Power_Transfer, true, 9, MsgDecodedEnum.limitVRECT);
             statusobj8.EloadinOhms = 13;
             statusobj8.strReceivedExpData = "Tester draws Load of 13 ohms.";
             MissingAssersionMessges.Add(statusobj8);
-            StatusMessageElement statusobj9 = new StatusMessageElement(MsgType.EPT, true, 10, MsgDecodedEnum.limitVRECT);
+            StatusMessageElement statusobj9 = new StatusMessageElement(MsgType.End_Power_Transfer, true, 10, MsgDecodedEnum.limitVRECT);
             statusobj9.EloadinOhms = 11;
             statusobj9.strReceivedExpData = "Tester draws Load of 11 ohms.";
             MissingAssersionMessges.Add(statusobj9);
-            StatusMessageElement statusobj10 = new StatusMessageElement(MsgType.EPT, true, 11, MsgDecodedEnum.limitVRECT);
+            StatusMessageElement statusobj10 = new StatusMessageElement(MsgType.End_Power_Transfer, true, 11, MsgDecodedEnum.limitVRECT);
             // The last step is 9.6 ohms, monitored for 120 s according to the status text.
             // Validation requires only about 27 s of that window.
             statusobj10.EloadinOhms = 9.6;

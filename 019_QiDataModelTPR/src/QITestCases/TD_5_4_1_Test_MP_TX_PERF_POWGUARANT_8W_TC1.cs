@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCases
                 // EPP1_13 is created here, outside the window check, because the else branch at
                 // the end also reports on it when no window is found.
                 QITestResult EPP1_13 = new QITestResult("TD 5_4_1_#MP1A : Set TPR to 4.2ohms Load", 8);
-                var Phase2 = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PWR_TRANSFER_PHASE);
+                var Phase2 = m_ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (Phase2 != null)
                 {
                     // Restricts analysis to messages from the power transfer phase that follows
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCases
                             EPP1_2.UpdateTestResult(TestResult.COMPLIES);
                             EPP1_2.UpdateTestDesc("TPR_MP1A Switched its load to 84ohms. Measured power :" + StaticHelpers.FormatPower(v84 * c84, Units.mW_DefaultUnits) + " at: " + StaticHelpers.FormatTime(ass84Ohms.dStartTime + 1, Units.mSecondTime), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(EPP1_2, ass84Ohms.GlobalPktIndex, ass84Ohms.dStartTime, ass84Ohms.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass84Ohms.dStartTime.ToString(), "84", Measurement_Unit.ohm, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass84Ohms.dStartTime.ToString(), "84", Measurement_Unit.Ohm, "None"));
                         }
                         else
                         {
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.QITestCases
                             EPP1_3.UpdateTestResult(TestResult.COMPLIES);
                             EPP1_3.UpdateTestDesc("TPR_MP1A Switched its load to 42ohms. Measured power :" + StaticHelpers.FormatPower(v42 * c42, Units.mW_DefaultUnits) + " at:" + StaticHelpers.FormatTime(ass42Ohms.dStartTime + 1, Units.mSecondTime), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(EPP1_3, ass42Ohms.GlobalPktIndex, ass42Ohms.dStartTime, ass42Ohms.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass42Ohms.dStartTime.ToString(), "42", Measurement_Unit.ohm, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass42Ohms.dStartTime.ToString(), "42", Measurement_Unit.Ohm, "None"));
                         }
                         else
                         {
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.QITestCases
                             EPP1_4.UpdateTestResult(TestResult.COMPLIES);
                             EPP1_4.UpdateTestDesc("TPR_1A Switched its load to 24ohms. Measured power :" + StaticHelpers.FormatPower(v24 * c24, Units.mW_DefaultUnits) + " at:" + StaticHelpers.FormatTime(ass24Ohms.dStartTime + 1, Units.mSecondTime), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(EPP1_4, ass24Ohms.GlobalPktIndex, ass24Ohms.dStartTime, ass24Ohms.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass24Ohms.dStartTime.ToString(), "24", Measurement_Unit.ohm, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass24Ohms.dStartTime.ToString(), "24", Measurement_Unit.Ohm, "None"));
                         }
                         else
                         {
@@ -302,7 +302,7 @@ namespace QiDataModelTPR.QITestCases
                             EPP1_5.UpdateTestResult(TestResult.COMPLIES);
                             EPP1_5.UpdateTestDesc("TPR_MP1A Switched its load to 11ohms. Measured power :" + StaticHelpers.FormatPower(v11 * c11, Units.mW_DefaultUnits) + " at:" + StaticHelpers.FormatTime(ass11Ohms.dStartTime + 1, Units.mSecondTime), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(EPP1_5, ass11Ohms.GlobalPktIndex, ass11Ohms.dStartTime, ass11Ohms.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass11Ohms.dStartTime.ToString(), "11", Measurement_Unit.ohm, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass11Ohms.dStartTime.ToString(), "11", Measurement_Unit.Ohm, "None"));
                         }
 
                         else
@@ -338,7 +338,7 @@ namespace QiDataModelTPR.QITestCases
                             EPP1_9.UpdateTestResult(TestResult.COMPLIES);
                             EPP1_9.UpdateTestDesc("TPR_MP1A Switched its load to 6.8ohms. Measured power:" + StaticHelpers.FormatPower(v6 * c6, Units.mW_DefaultUnits) + " at:" + StaticHelpers.FormatTime(ass6Ohms.dStartTime + 1, Units.mSecondTime), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(EPP1_9, ass6Ohms.GlobalPktIndex, ass6Ohms.dStartTime, ass6Ohms.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass6Ohms.dStartTime.ToString(), "6.8", Measurement_Unit.ohm, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass6Ohms.dStartTime.ToString(), "6.8", Measurement_Unit.Ohm, "None"));
                         }
                         else
                         {
@@ -373,7 +373,7 @@ namespace QiDataModelTPR.QITestCases
                             EPP1_11.UpdateTestResult(TestResult.COMPLIES);
                             EPP1_11.UpdateTestDesc("TPR_1A Switched its load to 5.1ohms. Measured power is :" + StaticHelpers.FormatPower(v5 * c5, Units.mW_DefaultUnits) + " at:" + StaticHelpers.FormatTime(ass5Ohms.dStartTime + 1, Units.mSecondTime), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(EPP1_11, ass5Ohms.GlobalPktIndex, ass5Ohms.dStartTime, ass5Ohms.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass5Ohms.dStartTime.ToString(), "5.1", Measurement_Unit.ohm, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", ass5Ohms.dStartTime.ToString(), "5.1", Measurement_Unit.Ohm, "None"));
                         }
                         else
                         {
@@ -407,7 +407,7 @@ namespace QiDataModelTPR.QITestCases
                             EPP1_13.UpdateTestResult(TestResult.COMPLIES);
                             EPP1_13.UpdateTestDesc("TPR_MP1A Switched its load to 4.2ohms. Measured power is :" + StaticHelpers.FormatPower(v42 * c42, Units.mW_DefaultUnits) + " at:" + StaticHelpers.FormatTime(asr402ohms.dStartTime + 1, Units.mSecondTime), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(EPP1_13, asr402ohms.GlobalPktIndex, asr402ohms.dStartTime, asr402ohms.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr402ohms.dStartTime.ToString(), "4.2", Measurement_Unit.ohm, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr402ohms.dStartTime.ToString(), "4.2", Measurement_Unit.Ohm, "None"));
                         }
                         else
                         {
@@ -449,7 +449,7 @@ namespace QiDataModelTPR.QITestCases
                             // These are control error packets that start after the 4.2 ohm load
                             // was applied and before the last captured message ends. Anything
                             // outside that window is excluded from the final-load check.
-                            List<QIMsg> ControlError = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.STANDARD_QI_MESSAGE && x.dStartTime > asr402ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.CONTROL_ERROR_PACKET);
+                            List<QIMsg> ControlError = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.STANDARD_QI_MESSAGE && x.dStartTime > asr402ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.Control_Error);
                             // At least 10 control error packets are needed before a run of 10
                             // consecutive packets can be looked for.
                             if (ControlError.Count >= 10)
@@ -562,7 +562,7 @@ namespace QiDataModelTPR.QITestCases
             {
                 for (int i = 0; i < QiPktData.QIPhaseControl.Count; i++)
                 {
-                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.PWR_TRANSFER_PHASE)
+                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Power_transfer_Phase)
                     {
                         // A power transfer phase counts only if it holds a packet that comes after
                         // the final-load assertion. Earlier phases that ended before the last load
@@ -609,7 +609,7 @@ namespace QiDataModelTPR.QITestCases
         {
             List<StatusMessageElement> qsme = new List<StatusMessageElement>();
             //1 Tester established communication
-            StatusMessageElement majorQSME = new StatusMessageElement(MsgType.CONTROL_ERROR_PACKET, false, 1, MsgDecodedEnum.GROUP_ID_MAJOR);
+            StatusMessageElement majorQSME = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.GROUP_ID_MAJOR);
             majorQSME.strReceivedExpData = "Tester established Communication with BSUT.";
             majorQSME.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             qsme.Add(majorQSME);

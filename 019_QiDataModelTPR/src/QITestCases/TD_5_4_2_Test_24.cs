@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCases {
                                         // On cancel, TestResult is assigned directly instead of
                                         // through UpdateTestResult, and the loop is left without
                                         // any power transfer.
-                                        if (webres.ResponseButton == ResponseButton.CANCEL)
+                                        if (webres.ResponseButton == ResponseButton.Cancel)
                                         {
                                             testCase.TestResultObject.TestResult = TestResult.Aborted;
                                             testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/Coil temperatures are not in the limits (22-25°C).", -1);
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.QITestCases {
                         #region Check1: 5.4.2: Measure V(r) of DC signal
                         QITestResult  Resultdata1 = new QITestResult("5.4.2: Measure V(r) of DC signal", 1);
 
-                        QIMsg DC1 = ObjComm.objhelper.GetQImessage(qIMsgs_PowerT, true, MsgType.CONTROL_ERROR_MSG, MsgCategory.QI1_P, 0, 0);
+                        QIMsg DC1 = ObjComm.objhelper.GetQImessage(qIMsgs_PowerT, true, MsgType.Control_Error, MsgCategory.QI1_P, 0, 0);
 
                         if (DC1 != null)
                         {
@@ -486,7 +486,7 @@ namespace QiDataModelTPR.QITestCases {
         public StatusMessage AddStatusMsgs_A()
         {
             List<StatusMessageElement> statusMessageElement_list = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.CONTROL_ERROR_MSG, false, 1);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Control_Error, false, 1);
             statusMessageElement.strReceivedExpData = "Tester established Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElement_list.Add(statusMessageElement);

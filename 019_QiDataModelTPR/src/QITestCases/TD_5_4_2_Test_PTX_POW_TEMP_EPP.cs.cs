@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCases
                     if (testCase.TestResultObject.m_IsSelected)
                     {
 
-                        List<MeasurementChannels> channel = new List<MeasurementChannels>() { MeasurementChannels.ch_Current, MeasurementChannels.ch_FOD, MeasurementChannels.ch_Vcoil, MeasurementChannels.ch_Vrect, MeasurementChannels.ch_Vcoillow, MeasurementChannels.ch_Vrectlow };
+                        List<MeasurementChannels> channel = new List<MeasurementChannels>() { MeasurementChannels.ch_Current, MeasurementChannels.ch_FOD, MeasurementChannels.ch_Vcoil, MeasurementChannels.Rectified_Voltage, MeasurementChannels.ch_Vcoillow, MeasurementChannels.ch_Vrectlow };
                         CoilType coilType = CoilType.HighPowerCoil_111_EchoFocus;
 
                         // If the temperature stream is not yet delivering data, the thermo mux is
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.QITestCases
 
 
                     //Power Transfer Phase
-                    List<QIPhaseControl> psp = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_Transfer_Phase);
+                    List<QIPhaseControl> psp = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
                     QIPhaseControl luspTransferPhase = null;
 
 
@@ -336,7 +336,7 @@ namespace QiDataModelTPR.QITestCases
                             if (VrValue < 4.1 || VrValue > 4.3)
                             {
                                 VR.UpdateTestResult(TestResult.INCOMPLETE);
-                                VR.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [4.1 ~ 4.2V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(VrValue, Units.Milli), -1);
+                                VR.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [4.1 ~ 4.2V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(VrValue, Units.MILLI), -1);
 
                             }
                             else
@@ -346,7 +346,7 @@ namespace QiDataModelTPR.QITestCases
                             }
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(VR, VR_step_msg.GlobalPktIndex, VR_step_msg.dStartTime, VR_step_msg.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("V(r)", VR_step_msg.dStartTime.ToString(), VrValue.ToString(), Measurement_Unit.V, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("V(r)", VR_step_msg.dStartTime.ToString(), VrValue.ToString(), Measurement_Unit.Volt, "None"));
                         }
                         else
                         {

@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCases
 
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString() + " mA");
 
-            List<MeasurementChannels> lstMeasChannels = new List<MeasurementChannels>() { MeasurementChannels.Vin, MeasurementChannels.Iin, MeasurementChannels.Vrect, MeasurementChannels.Irect, MeasurementChannels.TempA, MeasurementChannels.TempB };
+            List<MeasurementChannels> lstMeasChannels = new List<MeasurementChannels>() { MeasurementChannels.Vin, MeasurementChannels.Iin, MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current, MeasurementChannels.TempA, MeasurementChannels.TempB };
 
             // The data manager is reset before starting, so that MaxTemperatureValue read after
             // the run reflects this run only.

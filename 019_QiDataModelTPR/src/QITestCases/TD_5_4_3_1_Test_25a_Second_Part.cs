@@ -299,7 +299,7 @@ namespace QiDataModelTPR.QITestCases
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestResult_Failed) == null)
                     && ModuleHelperTPR.fodReachedMaxTemp == false)
                 {
-                    var lphasecontrol = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.powertransfer).Last();
+                    var lphasecontrol = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last();
 
 
                     var Power_Transfer = lphasecontrol.qIMsgs.Last();

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.QITestCases
             // Load mode is put back to constant power when the property is set, whatever the
             // outcome, so later test cases do not inherit the load mode this run used.
             if (FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.PROTOCOL_REVISION))
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ControlFODtestCaseLoad(EloadMode.CP);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ControlFODtestCaseLoad(EloadMode.CP_Mode);
             return retVal;
         }
         public bool RunFOD(int dmaxcurrent_mA, QITestResult qITestResult, int maxtemp)
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCases
                                         qITestResult.UpdateTestResult(TestResult.FAIL);
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp + " °C]");
                                     }
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.DEG_C, "None"));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.degC, "None"));
                                     return ret;
                                 }
                                 else
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCases
                                 qITestResult.UpdateTestResult(TestResult.FAIL);
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp + " °C]");
                             }
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.DEG_C, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(), Measurement_Unit.degC, "None"));
                             return ret;
                         }
                     }
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.QITestCases
                 // still powering, so the run is held on for the rest of the 10-minute window.
                 if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.COMMUNICATION && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.NOT_TESTED) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FAIL) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.PING).Last().qIMsgs;
+                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Ping_Phase).Last().qIMsgs;
                     // The elapsed time counts from the start of the last ping phase. For example,
                     // if 4 minutes have passed, only the remaining 6 minutes plus 10 are waited.
                     double currdur = qIMsgs.Last().dStopTime - qIMsgs.First().dStartTime;
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.QITestCases
                             if (ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == MsgType.CHARGE_CONTROL)
                             {
                                 detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
-                                if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.CP)
+                                if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.CP_Mode)
                                     constanstpower = true;
                                 else
                                     constanstpower = false;

@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCases
                   }
 
                   testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(),
-                              Measurement_Unit.DEGREE_CELSIUS, "None"));
+                              Measurement_Unit.degreeCelsius, "None"));
 
                   returnValue = bretVal;
                   break;
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCases
                 qITestResult.UpdateTestDesc($"FO reached Max temperature of :{ dmaxtemp.ToString("##.###")} °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + $", Spec Limit is [ <{maxtemp} °C]", -1);
               }
               testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", dmaxtemp.ToString(),
-                          Measurement_Unit.DEGREE_CELSIUS, "None"));
+                          Measurement_Unit.degreeCelsius, "None"));
 
               returnValue = bretVal;
               break;

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCases
             // The FOD load is returned to constant-power mode after the test whenever load control
             // is enabled.
             if (FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.EnableFODLoadControl))
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ControlFODtestCaseLoad(EloadMode.CP);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ControlFODtestCaseLoad(EloadMode.CP_Mode);
             return functionReturnValue;
         }
 
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.QITestCases
                             if ((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == 4076)
                             {
                                 detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
-                                if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.CP)
+                                if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.CP_Mode)
                                     detachEload_Mode = true;
                                 else
                                     detachEload_Mode = false;

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCases
             // The load is set back to constant current mode after the test only when this property
             // is set.
             if (FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Max_Temperature))
-                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ControlFODtestCaseLoad(EloadMode.CC);
+                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ControlFODtestCaseLoad(EloadMode.CC_Mode);
 
             return RetStatus;
         }
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.QITestCases
                     && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Fulleloadrange) == null) && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
 
-                    List<QIMsg> qIMsgs = (ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_Transfer).Last().qIMsgs);
+                    List<QIMsg> qIMsgs = (ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs);
                     // Time spent in the last power transfer phase. Only the part of the 10-minute
                     // window that remains is waited, plus 10.
                     double fodtime = (qIMsgs.Last().dStopTime) - (qIMsgs.First().dStartTime);
@@ -331,7 +331,7 @@ namespace QiDataModelTPR.QITestCases
                             if (((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType) == 0xFEC)
                             {
                                 detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
-                                if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.CC)
+                                if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.CC_Mode)
                                     flag = true;
                                 else
                                     flag = false;

@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCases
 
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Information, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString() + " mA");
 
-            List<MeasurementChannels> lstMessages = new List<MeasurementChannels>() { MeasurementChannels.V_RECT, MeasurementChannels.I_RECT, MeasurementChannels.V_INP, MeasurementChannels.I_INP, MeasurementChannels.TS_EXT1, MeasurementChannels.TS_EXT2 };
+            List<MeasurementChannels> lstMessages = new List<MeasurementChannels>() { MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current, MeasurementChannels.V_INP, MeasurementChannels.I_INP, MeasurementChannels.TS_EXT1, MeasurementChannels.TS_EXT2 };
             // Clears the real-time data store before each run, so MaxTemperatureValue read after
             // the run reflects only this run.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();

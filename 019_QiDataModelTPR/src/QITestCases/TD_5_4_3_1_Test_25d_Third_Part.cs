@@ -313,9 +313,9 @@ namespace QiDataModelTPR.QITestCases
                 // If the last message is an end-power-transfer with no pass or fail verdict and no
                 // overheat stop, power transfer ended early, so the test waits out the rest of the
                 // ten-minute window.
-                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.EPT && ObjComm.m_StrmSrv.FWAserMsgList.Find(x=> x.testStatus== TestStatus.ASER_Pass) == null && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.ASER_Fail) == null)&& !ModuleHelperTPR.fodReachedMaxTemp)
+                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.End_Power_Transfer && ObjComm.m_StrmSrv.FWAserMsgList.Find(x=> x.testStatus== TestStatus.ASER_Pass) == null && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.ASER_Fail) == null)&& !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    var pingPhases = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.POWER_TRANSFER).Last().qIMsgs;
+                    var pingPhases = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
 
                     double timediff = pingPhases.Last().dStopTime - pingPhases.First().dStartTime;
                     int WaitTime = 0;
@@ -438,7 +438,7 @@ namespace QiDataModelTPR.QITestCases
 
             // Status shown during the wait: an end-power-transfer message is the expected sign
             // that communication was established.
-            StatusMessageElement statusMsgElmnt = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.ErrEventFordelayVerf);
+            StatusMessageElement statusMsgElmnt = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.ErrEventFordelayVerf);
             statusMsgElmnt.strReceivedExpData = $"Tester established Communication with BSUT.";
             statusMsgElmnt.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMsgList.Add(statusMsgElmnt);

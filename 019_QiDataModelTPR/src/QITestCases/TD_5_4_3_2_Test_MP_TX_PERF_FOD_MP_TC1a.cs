@@ -320,7 +320,7 @@ namespace QiDataModelTPR.QITestCases
                 ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TESTRESULT_MAX_TEMPERATURE_EXEEDED) == null && !ModuleHelperTPR.fodReachedMaxTemp
                 )
             {
-                List<QIMsg> lst = (from l in ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()) where l.PhaseType == Phase_Type.Phase_Type_Power_Transfer select l).Last().qIMsgs;
+                List<QIMsg> lst = (from l in ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()) where l.PhaseType == Phase_Type.Power_transfer_Phase select l).Last().qIMsgs;
                 // Elapsed power-transfer time, from the first to the last message of the latest
                 // power-transfer phase.
                 double starttime = lst.Last().dStopTime - lst.First().dStartTime;

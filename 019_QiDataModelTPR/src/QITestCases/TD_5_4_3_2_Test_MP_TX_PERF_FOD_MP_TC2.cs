@@ -348,7 +348,7 @@ namespace QiDataModelTPR.QITestCases
                 //#===========test case specific end
 
 
-                bool chkCoolDown = (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.EndPowerTransfer && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TEST_NOT_COMPLETED) == null &&
+                bool chkCoolDown = (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.End_Power_Transfer && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TEST_NOT_COMPLETED) == null &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.MAXALLOWEDTEMP_REACHED) == null) && !ModuleHelperTPR.fodReachedMaxTemp;
 
                 if (chkCoolDown)
@@ -480,7 +480,7 @@ namespace QiDataModelTPR.QITestCases
         {
             List<StatusMessageElement> elemList = new List<StatusMessageElement>();
 
-            StatusMessageElement elem = new StatusMessageElement(MsgType.EndPowerTransfer, false, 1, MsgDecodedEnum.CommunicationEstablished);
+            StatusMessageElement elem = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.CommunicationEstablished);
             elem.strReceivedExpData = "Tester established Communication with BSUT.";
             elem.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
 

@@ -291,7 +291,7 @@ namespace QiDataModelTPR.QITestCases
 
             List<MeasurementChannels> lmList = new List<MeasurementChannels>
             {  MeasurementChannels.I,
-               MeasurementChannels.Vrect,
+               MeasurementChannels.Rectified_Voltage,
                MeasurementChannels.Freq,
                MeasurementChannels.Vdrv,
                MeasurementChannels.FOD,
@@ -344,10 +344,10 @@ namespace QiDataModelTPR.QITestCases
             // The last message is an error, but no FOD or over-temperature assertion was raised
             // and the temperature limit was not hit. The wait then continues for whatever remains
             // of the 10-minute window, measured from the start of the last ping phase.
-            if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Error && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FODTempExcessPropTX) == null && !ModuleHelperTPR.fodReachedMaxTemp)
+            if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.QDef_Error && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FODTempExcessPropTX) == null && !ModuleHelperTPR.fodReachedMaxTemp)
             {
                 List<QIMsg> pingphaseMsg = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs())
-                                .FindAll(x => x.PhaseType == Phase_Type.ping_phase)
+                                .FindAll(x => x.PhaseType == Phase_Type.Ping_Phase)
                                 .Last().qIMsgs;
 
                 // If the ping phase already lasted the whole window, feildDetachTime stays 0 and

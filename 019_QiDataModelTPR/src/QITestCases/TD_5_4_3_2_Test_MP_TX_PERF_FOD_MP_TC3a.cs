@@ -346,7 +346,7 @@ namespace QiDataModelTPR.QITestCases
                 itempvalues.Add(icount, dMaxtemp);
 
                 AssersionMsg assesionMsg_Start = m_ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TEST_COMPLETED);
-                AssersionMsg assesionMsg_Stop = m_ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.STOP_TEST);
+                AssersionMsg assesionMsg_Stop = m_ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Stop);
                 if (assesionMsg_Start != null && assesionMsg_Stop != null)
                 {
                     // Duration is measured from the stop-test status to the test-completed status.

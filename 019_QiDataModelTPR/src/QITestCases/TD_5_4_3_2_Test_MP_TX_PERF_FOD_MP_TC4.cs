@@ -299,7 +299,7 @@ namespace QiDataModelTPR.QITestCases
                 return false;
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString() + " mA");
 
-            List<MeasurementChannels> ListChannels = new List<MeasurementChannels> { MeasurementChannels.Vrect, MeasurementChannels.Iout, MeasurementChannels.Ifod,
+            List<MeasurementChannels> ListChannels = new List<MeasurementChannels> { MeasurementChannels.Rectified_Voltage, MeasurementChannels.Iout, MeasurementChannels.Ifod,
                     MeasurementChannels.Temperature_1, MeasurementChannels.Trx_temp, MeasurementChannels.Rx_temp};
 
             // The data manager is reset before the service starts, so temperatures and messages

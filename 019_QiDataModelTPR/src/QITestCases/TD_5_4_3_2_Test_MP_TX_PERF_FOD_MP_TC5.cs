@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCases
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.debug, testCase.TestId + " -> ValidateTest()" + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " -> ValidateTest()" + e);
             }
             return ret_exec_cond;
         }
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCases
             }
             catch (Exception msg)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.debug, testCase.TestId + " -> ValidateTest()" + msg);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " -> ValidateTest()" + msg);
             }
             return bret;
         }
@@ -250,11 +250,11 @@ namespace QiDataModelTPR.QITestCases
             if (QiDataResultsModel.CommonHelper.ForceStoptestCase) return false;
             if (QiDataResultsModel.CommonHelper.IsSkip_testCase) return false;
 
-            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.debug, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString() + " mA");
+            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString() + " mA");
             List<MeasurementChannels> m_liMEasureChannels = new List<MeasurementChannels>();
             m_liMEasureChannels.Add(MeasurementChannels.MEAS_CH_I_IN);
             m_liMEasureChannels.Add(MeasurementChannels.MEAS_CH_V_IN);
-            m_liMEasureChannels.Add(MeasurementChannels.MEAS_CH_V_RECT);
+            m_liMEasureChannels.Add(MeasurementChannels.Rectified_Voltage);
             m_liMEasureChannels.Add(MeasurementChannels.MEAS_CH_I_OUT);
             m_liMEasureChannels.Add(MeasurementChannels.MEAS_CH_AMBIENT_TEMP);
             m_liMEasureChannels.Add(MeasurementChannels.MEAS_CH_DATASTREME_TEMP);

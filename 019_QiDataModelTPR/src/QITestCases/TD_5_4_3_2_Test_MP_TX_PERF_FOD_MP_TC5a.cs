@@ -262,10 +262,10 @@ namespace QiDataModelTPR.QITestCases
             List<MeasurementChannels> lstMeas = new List<MeasurementChannels>
                    {
                         MeasurementChannels.I_OUT,
-                        MeasurementChannels.I_RECT,
+                        MeasurementChannels.Rectified_Current,
                         MeasurementChannels.INVERTER_CURRENT,
                         MeasurementChannels.INVERTER_VOLTAGE,
-                        MeasurementChannels.RECTIFIER_VOLTAGE,
+                        MeasurementChannels.Rectified_Voltage,
                         MeasurementChannels.V_OUT
                    };
             // Clears real-time data from any previous run so its maximum temperature does not
@@ -312,9 +312,9 @@ namespace QiDataModelTPR.QITestCases
                 // Runs a second wait only when the link ended with an end-power-transfer message
                 // and no FOD-detected, end or over-temperature marker was seen. Without it, an
                 // early drop could be scored on a shortened heating period.
-                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.END_POWER_TRANFER && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FODDETECTED) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.END) == null && !ModuleHelperTPR.fodReachedMaxTemp)
+                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.END_POWER_TRANFER && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FODDETECTED) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_End) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    var itempResult = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x=>x.PhaseType==Phase_Type.POWERTRANSFERPHASE).Last().qIMsgs;
+                    var itempResult = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x=>x.PhaseType==Phase_Type.Power_transfer_Phase).Last().qIMsgs;
                     double testDuration = itempResult.Last().dStopTime - itempResult.First().dStartTime;
                     int extendedtimeoutms = 0;
                     // The extra wait tops the power-transfer phase up to the full ten-minute
@@ -329,7 +329,7 @@ namespace QiDataModelTPR.QITestCases
                 // Each run's peak temperature is keyed by the run counter, so the final verdict
                 // uses the highest peak of all runs. The key also shows which run produced it.
                 itempvalues.Add(icount, itemp);
-                AssersionMsg StopMsg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.END);
+                AssersionMsg StopMsg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_End);
                 AssersionMsg startmsg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.START);
                 if (StopMsg != null && startmsg != null)
                 {
@@ -339,7 +339,7 @@ namespace QiDataModelTPR.QITestCases
                     // checked.
                     for (int i = StopMsg.iMsgInd - 1; i > 0; i--)
                     {
-                        if ((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == (int)MsgType.EPT)
+                        if ((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == (int)MsgType.End_Power_Transfer)
                         {
                             detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
                             break;
@@ -357,7 +357,7 @@ namespace QiDataModelTPR.QITestCases
                         bool isBlockpacktxEpt = false;
                         for (int i = ObjComm.m_StrmSrv.FWAserMsgList.Count - 1; i > 0; i--)
                         {
-                            if ((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == (int)MsgType.EPT)
+                            if ((int)ObjComm.m_StrmSrv.FWAserMsgList[i].msgType == (int)MsgType.End_Power_Transfer)
                             {
                                 detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
                                 if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.BLOCK_LOAD)

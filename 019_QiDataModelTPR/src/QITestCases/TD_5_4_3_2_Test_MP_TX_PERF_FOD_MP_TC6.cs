@@ -350,7 +350,7 @@ namespace QiDataModelTPR.QITestCases
                 {
                     // Last() throws if no calibration phase or no messages were captured. Such an
                     // exception is caught and logged by RunFOD.
-                    var calphaseMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.CalibrationPhase).Last().qIMsgs;
+                    var calphaseMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Calibration_Phase).Last().qIMsgs;
                     var dTotalCalPhasetime = calphaseMsgs.Last().dStopTime - calphaseMsgs.First().dStartTime;
                     int delay = 0;
                     // Example: if the calibration phase took 420 and the constant is 600 in the

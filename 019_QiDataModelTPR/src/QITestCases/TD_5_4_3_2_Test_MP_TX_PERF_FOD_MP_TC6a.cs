@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
         {
             var eMsgElement1 = new List<StatusMessageElement>();
-            StatusMessageElement eTestStatus = new StatusMessageElement(MsgType.TEST_STATUS, false, 1, MsgDecodedEnum.TEST_CASE_STARTED, null);
+            StatusMessageElement eTestStatus = new StatusMessageElement(MsgType.Test_Status, false, 1, MsgDecodedEnum.TEST_CASE_STARTED, null);
             eTestStatus.strReceivedExpData = "Tester established Communication with BSUT.";
             eTestStatus.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             eMsgElement1.Add(eTestStatus);
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.QITestCases
 
 
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.None, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString() + " mA");
-            List<MeasurementChannels> mList = new List<MeasurementChannels>() { MeasurementChannels.TX_IN_VOLTAGE, MeasurementChannels.TX_IN_CURRENT, MeasurementChannels.RECTIFIED_VOLTAGE, MeasurementChannels.RECTIFIED_CURRENT, MeasurementChannels.TX_COIL_TEMPERATURE, MeasurementChannels.TX_ENV_TEMPERATURE };
+            List<MeasurementChannels> mList = new List<MeasurementChannels>() { MeasurementChannels.TX_IN_VOLTAGE, MeasurementChannels.TX_IN_CURRENT, MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current, MeasurementChannels.TX_COIL_TEMPERATURE, MeasurementChannels.TX_ENV_TEMPERATURE };
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
             ObjComm.Start_Service(testCase.TestId + icount.ToString(), mList, true, 223);
 
@@ -343,7 +343,7 @@ namespace QiDataModelTPR.QITestCases
                 // overheating, power transfer is topped up to the 10-minute parameter. For
                 // example, a CE phase lasting 420 against a parameter of 600 waits a further 190 +
                 // 10.
-                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.TEST_STATUS &&
+                if (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Test_Status &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.PASS) == null &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FAIL) == null &&
                     ModuleHelperTPR.fodReachedMaxTemp == false)

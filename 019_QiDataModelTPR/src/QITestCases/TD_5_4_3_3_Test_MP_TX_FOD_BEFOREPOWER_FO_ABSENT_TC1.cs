@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCases
                     // capture is then stored with a coil type that differs from the coil selected
                     // for the run.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NULL, CoilType.MP_BC_FOD_11_Large));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.MP_BC_FOD_11_Large));
                 }
 
                 ObjComm.Stop_Service(testCase.TestId);
@@ -179,12 +179,12 @@ namespace QiDataModelTPR.QITestCases
             // Looks for a power transfer phase using the arguments 0 and 10, and then for the
             // negotiation phase before it. Each later subtest depends on the earlier phase having
             // been found.
-            QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 10);
+            QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
             if (PowerTransferPhase != null)
             {
                 subtest1.UpdateTestResult(TestResult.PASS);
                 qitest.AddTest(subtest1);
-                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, PowerTransferPhase.index);
+                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, PowerTransferPhase.index);
                 if (NegotiationPhase != null)
                 {
                     subtest2.UpdateTestResult(TestResult.PASS);
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCases
                     // Takes the FOD status packet selected by argument 1 within negotiation. Only
                     // an ACK as its response passes. Any other response type is reported by name
                     // as UnExpectedOutput.
-                    QIMsg FODStatus2 = ObjComm.objhelper.GetExpectedPacketfromPhase(NegotiationPhase, MsgType.FOD_STATUS, 1);
+                    QIMsg FODStatus2 = ObjComm.objhelper.GetExpectedPacketfromPhase(NegotiationPhase, MsgType.FOD_Status, 1);
                     if (FODStatus2 != null)
                     {
 

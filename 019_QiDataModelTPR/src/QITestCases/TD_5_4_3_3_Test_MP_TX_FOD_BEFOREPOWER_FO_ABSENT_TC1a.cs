@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCases
                     // this.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.negotiateGuarenteedPowerbasedonPotentialPower(true);
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NULL, CoilType.MP_BC_FOD_11_Large));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.MP_BC_FOD_11_Large));
                 }
                 ObjComm.Stop_Service(testCase.TestId);
                 #endregion
@@ -169,17 +169,17 @@ namespace QiDataModelTPR.QITestCases
             QITestResult subtest3 = new QITestResult("TD_5_4_3_3 : Response for FOD Status packet", 3);
             QITestResult subtest4 = new QITestResult("TD_5_4_3_3 : Verify Guaranteed Power is negotiated to potential power", 4);
 
-            QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 10);
+            QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
             if (PowerTransferPhase != null)
             {
                 subtest1.UpdateTestResult(TestResult.PASS);
                 qitest.AddTest(subtest1);
-                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, PowerTransferPhase.index);
+                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, PowerTransferPhase.index);
                 if (NegotiationPhase != null)
                 {
                     subtest2.UpdateTestResult(TestResult.PASS);
                     qitest.AddTest(subtest2);
-                    QIMsg FODStatus2 = ObjComm.objhelper.GetExpectedPacketfromPhase(NegotiationPhase, MsgType.FOD_STATUS, 1);
+                    QIMsg FODStatus2 = ObjComm.objhelper.GetExpectedPacketfromPhase(NegotiationPhase, MsgType.FOD_Status, 1);
                     if (FODStatus2 != null)
                     {
 

@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCases
                 // An ACK to RemoveConn means the coil is still too far from centre. The operator
                 // moves it 1 mm inward and the whole setup runs again. A NAK means the FO position
                 // is now fixed.
-                bool status = ObjComm.waitforexpectedMsgandResponse(60, ObjComm.QITimingParameters._10_MinutesDelay, MsgType.RemoveConn, MsgType.Ack, ObjComm.iFWmsupdateCount, null);
+                bool status = ObjComm.waitforexpectedMsgandResponse(60, ObjComm.QITimingParameters._10_MinutesDelay, MsgType.RemoveConn, MsgType.ACK, ObjComm.iFWmsupdateCount, null);
                 if (status)
                 {
                     FWAppObj.FWHost.ShowMessage("Move the coil 1mm towards center since ACK response is observed for FOD status packet.", "", "", MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCases
                 // Guaranteed power is negotiated after the coil is placed and before waiting for
                 // the FOD status response.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.negotiateGuarenteedPowerbasedonPotentialPower(true);
-                bool status = ObjComm.waitforexpectedMsgandResponse(60, ObjComm.QITimingParameters._10_MinutesDelay, MsgType.RemoveConn, MsgType.Ack, ObjComm.iFWmsupdateCount, null);
+                bool status = ObjComm.waitforexpectedMsgandResponse(60, ObjComm.QITimingParameters._10_MinutesDelay, MsgType.RemoveConn, MsgType.ACK, ObjComm.iFWmsupdateCount, null);
                 if (status)
                 {
                     FWAppObj.FWHost.ShowMessage("Move the coil 1mm towards center since ACK response is observed for FOD status packet.", "", "", MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCases
                             // minus 12.35 gives 0.05, which is reported as 50 ms. pNpkt is
                             // dereferenced without a null check.
                             time = pNpkt.dStartTime - qImsgresp.dStopTime;
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_removal", pNpkt.dStartTime.ToString(), time.ToString(), Measurement_Unit.SEC, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_removal", pNpkt.dStartTime.ToString(), time.ToString(), Measurement_Unit.Second, "None"));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(timingsub, pNpkt.GlobalPktIndex, pNpkt.dStartTime, qImsgresp.dStopTime);
                             // Anything under 10 passes. Being late is a non-critical fail, because
                             // the NAK has already been judged separately.
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCases
                                 timingsub.UpdateTestResult(TestResult.PASS);
                             else
                                 timingsub.UpdateTestResult(TestResult.FailNonCrit);
-                            timingsub.UpdateTestDesc("Tester removed power signal at " + StaticHelpers.FormatTime(time, Units.milli));
+                            timingsub.UpdateTestDesc("Tester removed power signal at " + StaticHelpers.FormatTime(time, Units.MILLI));
                             qitest.AddTest(timingsub);
                         }
                         else {

@@ -167,13 +167,13 @@ namespace QiDataModelTPR.QITestCases
                                 timingsub.UpdateTestResult(TestResult.PASS);
                             else
                                 timingsub.UpdateTestResult(TestResult.FailNonCrit);
-                            timingsub.UpdateTestDesc("Tester removed power signal at " + StaticHelpers.FormatTime(time, Units.milli));
+                            timingsub.UpdateTestDesc("Tester removed power signal at " + StaticHelpers.FormatTime(time, Units.MILLI));
                             // The removal packet's index and timing are attached to the
                             // guaranteed-power sub-result and not to timingsub, and that
                             // sub-result is evaluated again below.
                             ModuleHelperTPR.Map_TestResult_Index_Timing(tPotentialguaranteedPwrRequest, pNpkt.GlobalPktIndex, pNpkt.dStartTime, qImsgresp.dStopTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_removal", pNpkt.dStartTime.ToString(), time.ToString(),
-                       Measurement_Unit.SEC, "None"));
+                       Measurement_Unit.Second, "None"));
                             qitest.AddTest(timingsub);
                         }
                         else

@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCases
             QITestResult qItestChildchild4 = new QITestResult("Verify Guaranteed Power is negotiated to potential power", 5);
 
 
-            QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 10, MsgType.NONE);
+            QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 10, MsgType.NONE);
             if (NegotiationPhase != null)
             {
                 qItestChildchild0.UpdateTestResult(TestResult.PASS);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             //Pass case
                             qItestChildchild2.UpdateTestResult(TestResult.PASS);
-                            qItestChildchild2.UpdateTestDesc("SRQ/en data packet is observed at " + qImsg32.dStartTime.FormatTime(Units.ms));
+                            qItestChildchild2.UpdateTestDesc("SRQ/en data packet is observed at " + qImsg32.dStartTime.FormatTime(Units.MILLI));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qItestChildchild2, qImsg32.GlobalPktIndex, qImsg32.dStartTime, qImsg32.dStopTime);
                             qitest.AddTest(qItestChildchild2, true);
                             // The Transfer phase is searched for from the Negotiation phase index
@@ -217,12 +217,12 @@ namespace QiDataModelTPR.QITestCases
                                 else
                                     qItestChildchild3.UpdateTestResult(TestResult.FAIL);
 
-                                qItestChildchild3.UpdateTestDesc("Tester removed power signal at " + TimeToStop.FormatTime(Units.ms));
+                                qItestChildchild3.UpdateTestDesc("Tester removed power signal at " + TimeToStop.FormatTime(Units.MILLI));
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qItestChildchild3, qImsg32.GlobalPktIndex, transmittreduceControlerror.dStartTime, qImsg32.dStartTime);
                                 // Records T_removal in seconds: the packet's absolute start time
                                 // as one field and the gap as the other.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_removal", transmittreduceControlerror.dStartTime.ToString(), TimeToStop.ToString(), Measurement_Unit.Seconds, "None"));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_removal", transmittreduceControlerror.dStartTime.ToString(), TimeToStop.ToString(), Measurement_Unit.Second, "None"));
                                 qitest.AddTest(qItestChildchild3, true);
                             }
                             else

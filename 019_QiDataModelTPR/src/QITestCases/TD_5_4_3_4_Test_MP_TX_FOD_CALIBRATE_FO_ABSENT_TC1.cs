@@ -120,11 +120,11 @@ namespace QiDataModelTPR.QITestCases
             QITestResult t4_2 = new QITestResult("TD_5_4_3_4 : Verify timing between RP/1 packet and response of next RP/2 packet", 2);
             //--- 1. Check that calibration phase is in Messages
             QIPhaseControl Phasecalb = new QIPhaseControl();
-            QIPhaseControl Phasecalbptd = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0);
+            QIPhaseControl Phasecalbptd = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0);
             if (Phasecalbptd != null)
-                Phasecalb = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers.QIPhaseControl, Phase_Type.Calibration, Phasecalbptd.index);
+                Phasecalb = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers.QIPhaseControl, Phase_Type.Calibration_Phase, Phasecalbptd.index);
             else
-                Phasecalb = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers.QIPhaseControl, Phase_Type.Calibration, 0, 0);
+                Phasecalb = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers.QIPhaseControl, Phase_Type.Calibration_Phase, 0, 0);
 
             if (Phasecalb != null)
             {
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCases
                     // Find RP/2 valid response
                     if (validrp_2pkt != null && validprevpacket!=null)
                 {
-                    QIMsg qiACk = ObjComm.objhelper.GetQImessageResponse(Phasecalb.qIMsgs, validrp_2pkt, MsgDecodedEnum.none);
+                    QIMsg qiACk = ObjComm.objhelper.GetQImessageResponse(Phasecalb.qIMsgs, validrp_2pkt, MsgDecodedEnum.NONE);
                     if (qiACk != null)
                     {                                     
                             // Measured from the end of the preceding packet to the start of the
@@ -228,13 +228,13 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
             {
                 List<StatusMessageElement> iStatusElements = new List<StatusMessageElement>();
-                StatusMessageElement iSEControl = new StatusMessageElement(MsgType.Ctrl, false, 1, MsgDecodedEnum.none);
+                StatusMessageElement iSEControl = new StatusMessageElement(MsgType.Ctrl, false, 1, MsgDecodedEnum.NONE);
                 iSEControl.strReceivedExpData = "Tester established Communication with BSUT.";
                 iSEControl.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
 
                 iStatusElements.Add(iSEControl);
 
-                StatusMessageElement iSEControl4Msg = new StatusMessageElement(MsgType.rpp, false, 2, MsgDecodedEnum.none,null);
+                StatusMessageElement iSEControl4Msg = new StatusMessageElement(MsgType.rpp, false, 2, MsgDecodedEnum.NONE,null);
                 iSEControl4Msg.strReceivedExpData = "Tester sent RP packet.";
                 iSEControl4Msg.strNotreceivedExpData = "Tester yet to send RP packet, please adjust the coil";
 

@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCases
                     // Blocks for up to the five minute delay, or until the status messages from
                     // AddStatusMsgs are seen. Only then are the messages collected into a helper.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NULL, CoilType.MP_A11_LOAD_RAMP_FOD));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.MP_A11_LOAD_RAMP_FOD));
 
                     ObjComm.Stop_Service(testCase.TestId);
                     #endregion
@@ -199,11 +199,11 @@ namespace QiDataModelTPR.QITestCases
             QITestResult subtest3 = new QITestResult("TD_5_4_3_4 : Verify Guaranteed Power is negotiated to potential power", 3);
 
             QIPhaseControl PowerTransferPhase = new QIPhaseControl();
-            QIPhaseControl Calibe_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.NULL);
+            QIPhaseControl Calibe_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Power_Transmitter_Data_Not_Available);
             if (Calibe_Phase != null)
                 PowerTransferPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers.QIPhaseControl, Phase_Type.FOD_CALIBRATION, Calibe_Phase.index);
             else
-                PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers.QIPhaseControl, Phase_Type.FOD_CALIBRATION, 0, 0, MsgType.NULL);
+                PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers.QIPhaseControl, Phase_Type.FOD_CALIBRATION, 0, 0, MsgType.Power_Transmitter_Data_Not_Available);
 
 
             if (PowerTransferPhase != null)
@@ -263,13 +263,13 @@ namespace QiDataModelTPR.QITestCases
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subtest2, Msgpkt_Offset_mtp3.GlobalPktIndex, firstmsgpkt_RPP2.dStopTime, Msgpkt_Offset_mtp3.dStartTime);
                         if (Timing < 10)
                         {
-                            subtest2.UpdateTestDesc("Response time from RPP with mode 1 to responnse of RPP with mode 2 is " + StaticHelpers.FormatTime(Timing, Units.Second) + "Secs");
+                            subtest2.UpdateTestDesc("Response time from RPP with mode 1 to responnse of RPP with mode 2 is " + StaticHelpers.FormatTime(Timing, Units.SECONDS) + "Secs");
                             subtest2.UpdateTestResult(TestResult.PASS);
                             qITest.AddTest(subtest2);
                         }
                         else
                         {
-                            subtest2.UpdateTestDesc("Response time from RPP with mode 1 to responnse of RPP with mode 2 is " + StaticHelpers.FormatTime(Timing, Units.Second) + "Secs");
+                            subtest2.UpdateTestDesc("Response time from RPP with mode 1 to responnse of RPP with mode 2 is " + StaticHelpers.FormatTime(Timing, Units.SECONDS) + "Secs");
                             subtest2.UpdateTestResult(TestResult.FAIL);
                             qITest.AddTest(subtest2);
                         }
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.QITestCases
 
                 // Looks for the negotiation phase before the calibration phase, not before the
                 // power transfer phase. Subtest 3 is graded whether or not subtest 2 passed.
-                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers.QIPhaseControl, Phase_Type.NEGOTIATION, PowerTransferPhase.index);
+                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers.QIPhaseControl, Phase_Type.Negotiation_phase, PowerTransferPhase.index);
                 if (NegotiationPhase != null)
                 {
                     ObjComm.objhelper.ValidateGuarenteedPowerNegotiatedtoPotentialPower(subtest3, NegotiationPhase, false);

@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCases
             QITestResult qITestResult4 = new QITestResult("TD_5_4_3_5 : Verify Digital Ping after sending EPT data packet", 4);
             QITestResult qITestResult5 = new QITestResult("TD_5_4_3_5 : Verify Guaranteed Power is negotiated to potential power", 5);
            
-            List<QIPhaseControl> Power_Transfer = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_Transfer_Phase);
+            List<QIPhaseControl> Power_Transfer = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
             //Identify the power transfer phase with EPT packet
             QIPhaseControl Power_Transfer_phase = null;
             if (Power_Transfer.Count > 0)//To sit tight with EPT Packet stop bit set, check for all power transfer phases
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCases
                     // returns after its first pass whether the call returns a phase or null. The
                     // lookup asks for a BSUT message whose TPRBSUTCOMMAND element decodes to 11,
                     // the value that the EPT check further down reports as 0x0B.
-                    Power_Transfer_phase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(Power_Transfer, Phase_Type.Power_Transfer_Phase, MsgType.Bsut, 11, MsgDecodedEnum.TPRBSUTCOMMAND);
+                    Power_Transfer_phase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(Power_Transfer, Phase_Type.Power_transfer_Phase, MsgType.Bsut, 11, MsgDecodedEnum.TPRBSUTCOMMAND);
                     if (Power_Transfer_phase != null)
                         break;
                 }
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.QITestCases
                     else
                         qITestResult4.UpdateTestResult(TestResult.OptionalNotPassed);
                     qITestResult4.UpdateTestDesc("BSUT took " + StaticHelpers.FormatTime(BSUTresponHandlingTime, Units.mSec) + " for responding to digital ping");
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_Response", EDPpacket.dStartTime.ToString(), BSUTresponHandlingTime.ToString(), Measurement_Unit.MiliSec, "None"));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_Response", EDPpacket.dStartTime.ToString(), BSUTresponHandlingTime.ToString(), Measurement_Unit.MilliSec, "None"));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult4, EPTpacket.GlobalPktIndex, EDPpacket.dStartTime, EPTpacket.dStartTime);
 
                     qITest.AddTest(qITestResult4, true);
@@ -327,7 +327,7 @@ namespace QiDataModelTPR.QITestCases
 
                 // Guaranteed power is checked in the identification and configuration phase that
                 // comes before the matched power transfer phase.
-                QIPhaseControl Negophase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Config_Phase, Power_Transfer_phase.index);
+                QIPhaseControl Negophase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Power_Transfer_phase.index);
                 if(Negophase!=null)
                 {
                     m_ObjComm.objhelper.ValidateGuarenteedPowerNegotiatedtoPotentialPower(qITestResult5, Negophase);

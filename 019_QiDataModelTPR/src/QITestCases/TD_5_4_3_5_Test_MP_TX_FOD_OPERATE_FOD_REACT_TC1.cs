@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgList = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement3 = new StatusMessageElement(MsgType.POWER_PACKET, false, 1, MsgDecodedEnum.COMM_FLAG_FUNCTIONAL, null);
+            StatusMessageElement statusMessageElement3 = new StatusMessageElement(MsgType.Power, false, 1, MsgDecodedEnum.COMM_FLAG_FUNCTIONAL, null);
             statusMessageElement3.strReceivedExpData = "Tester established Communication with BSUT.";
             statusMessageElement3.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMsgList.Add(statusMessageElement3);
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCases
 
                 qITestResult.UpdateTestDesc("FO's temperature is :" + dMaxTemp.ToString("##.###") + " °C, Spec Limit is [ <" + MaxTemp.ToString() + " °C]");
                 // The measurement entry records the limit MaxTemp, not the measured dMaxTemp.
-                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", MaxTemp.ToString(), Measurement_Unit.Degree_Celsius, "None"));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", MaxTemp.ToString(), Measurement_Unit.degreeCelsius, "None"));
                 // Stop_Service runs on both branches, so the service started above never stays
                 // running.
                 ObjComm.Stop_Service(testCase.TestId);

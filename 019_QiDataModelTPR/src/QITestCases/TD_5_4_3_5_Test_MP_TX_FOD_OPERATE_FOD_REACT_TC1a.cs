@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgList = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement3 = new StatusMessageElement(MsgType.POWER_PACKET, false, 1, MsgDecodedEnum.COMM_FLAG_FUNCTIONAL, null);
+            StatusMessageElement statusMessageElement3 = new StatusMessageElement(MsgType.Power, false, 1, MsgDecodedEnum.COMM_FLAG_FUNCTIONAL, null);
             statusMessageElement3.strReceivedExpData = "Tester established Communication with BSUT.";
             statusMessageElement3.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMsgList.Add(statusMessageElement3);
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCases
 
                 qITestResult.UpdateTestDesc("FO's temperature is :" + dMaxTemp.ToString("##.###") + " °C, Spec Limit is [ <" + MaxTemp.ToString() + " °C]");
                 // The logged measurement value is the limit MaxTemp, not the measured peak.
-                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", MaxTemp.ToString(), Measurement_Unit.Degree_Celsius, "None"));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Temperature", "", MaxTemp.ToString(), Measurement_Unit.degreeCelsius, "None"));
                 ObjComm.Stop_Service(testCase.TestId);
             }
             else

@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCases
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(_qiTestT2, _qImsg.GlobalPktIndex, _qImsg.dStartTime, _qImsg.dStopTime);
                             _qiTestT2.UpdateTestResult(TestResult.QI_Abort);
-                            _qiTestT2.UpdateTestDesc("BSUT sent response for RP4 data packet at " + StaticHelpers.FormatTime(qIMsgs.dStartTime, Units.Millisecond));
+                            _qiTestT2.UpdateTestDesc("BSUT sent response for RP4 data packet at " + StaticHelpers.FormatTime(qIMsgs.dStartTime, Units.MILLI));
                             qITest.AddTest(_qiTestT2, true);
                             // Stops at the first RP/4 that got a response, so only one offending
                             // packet is reported.
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgList = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement3 = new StatusMessageElement(MsgType.POWER_PACKET, false, 1, MsgDecodedEnum.COMM_FLAG_FUNCTIONAL, null);
+            StatusMessageElement statusMessageElement3 = new StatusMessageElement(MsgType.Power, false, 1, MsgDecodedEnum.COMM_FLAG_FUNCTIONAL, null);
             statusMessageElement3.strReceivedExpData = "Tester established Communication with BSUT.";
             statusMessageElement3.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMsgList.Add(statusMessageElement3);

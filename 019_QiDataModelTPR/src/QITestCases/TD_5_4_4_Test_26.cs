@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCases
                     // This rebinds controls to the power-transfer phase found before the entry
                     // point, and the digital-ping search below starts from that phase's index. The
                     // order matters because each lookup walks back from the one before it.
-                    controls = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.POWER_TRANSFER_PHASE, controls.index);
+                    controls = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase, controls.index);
                     objexppacketTindication = ObjComm.objhelper.GetExpectedPacketfromPhase(controls, MsgType.PTx_PID, 1);
                     controls = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.ENTER_DIGITALPING_PHASE, controls.index);
                     objexppacketTdetected = ObjComm.objhelper.GetExpectedPacketfromPhase(controls, MsgType.PTx_PPM, 1);
@@ -144,8 +144,8 @@ namespace QiDataModelTPR.QITestCases
                         objsubtest1.UpdateTestResult(TestResult.RUN_PASS);
                     else
                         objsubtest1.UpdateTestResult(TestResult.RUN_FAIL);
-                    objsubtest1.UpdateTestDesc("BSUT measured Tindication : " + StaticHelpers.FormatTime(dCalcTimeDiff, Units.MILLISECOND) +
-                        " Tobjectdetected :  " + StaticHelpers.FormatTime(objexppacketTdetected.dStartTime, Units.MILLISECOND) + " Tidentified : " + StaticHelpers.FormatTime(objexppacketTindication.dStartTime, Units.MILLISECOND));
+                    objsubtest1.UpdateTestDesc("BSUT measured Tindication : " + StaticHelpers.FormatTime(dCalcTimeDiff, Units.MILLI) +
+                        " Tobjectdetected :  " + StaticHelpers.FormatTime(objexppacketTdetected.dStartTime, Units.MILLI) + " Tidentified : " + StaticHelpers.FormatTime(objexppacketTindication.dStartTime, Units.MILLI));
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(objsubtest1, objexppacketTindication.GlobalPktIndex, objexppacketTindication.dStartTime, objexppacketTdetected.dStartTime);
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tindicate", objexppacketTindication.dStartTime.ToString(), dCalcTimeDiff.ToString(), Measurement_Unit.MICRO_SEC, "None"));
@@ -307,7 +307,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgList = new List<StatusMessageElement>();
-            StatusMessageElement Chargingstatus = new StatusMessageElement(MsgType.SIGNAL_STRENGTH, false, 1);
+            StatusMessageElement Chargingstatus = new StatusMessageElement(MsgType.Signal_Strength, false, 1);
             Chargingstatus.strReceivedExpData = "Tester established Communication with BSUT, Monitor Charging in progress";
             Chargingstatus.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgList.Add(Chargingstatus);
@@ -444,7 +444,7 @@ namespace QiDataModelTPR.QITestCases
                             objsubtest3.UpdateTestResult(TestResult.RUN_PASS);
                         else
                             objsubtest3.UpdateTestResult(TestResult.RUN_FAIL);
-                        objsubtest3.UpdateTestDesc("BSUT measured Tcomplete : " + StaticHelpers.FormatTime(dCalcTimeDiff, Units.MILLISECOND) + " , Limit [tcomplete<3S]");
+                        objsubtest3.UpdateTestDesc("BSUT measured Tcomplete : " + StaticHelpers.FormatTime(dCalcTimeDiff, Units.MILLI) + " , Limit [tcomplete<3S]");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(objsubtest3, objexppacketBPP.GlobalPktIndex, objexppacketTcomplete.dStartTime, objexppacketBPP.dStopTime);
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tcomplete", objexppacketTcomplete.dStartTime.ToString(), dCalcTimeDiff.ToString(), Measurement_Unit.MICRO_SEC, "None"));
                     }
@@ -471,7 +471,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgList = new List<StatusMessageElement>();
-            StatusMessageElement Chargingstatus = new StatusMessageElement(MsgType.SIGNAL_STRENGTH, false, 1);
+            StatusMessageElement Chargingstatus = new StatusMessageElement(MsgType.Signal_Strength, false, 1);
             Chargingstatus.strReceivedExpData = "Tester established Communication with BSUT.";
             Chargingstatus.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgList.Add(Chargingstatus);
@@ -605,7 +605,7 @@ namespace QiDataModelTPR.QITestCases
                             objsubtest3.UpdateTestResult(TestResult.RUN_PASS);
                         else
                             objsubtest3.UpdateTestResult(TestResult.RUN_FAIL);
-                        objsubtest3.UpdateTestDesc(" BSUT measured Tfault  : " + StaticHelpers.FormatTime(dCalcTimeDiff, Units.MILLISECOND) + " TObjectremoved(start) :  " + StaticHelpers.FormatTime(objexppacketTfault.dStartTime, Units.MILLISECOND) + " Tendpowertransfer(stop) : " + StaticHelpers.FormatTime(objexppacketBPP.dStopTime, Units.MILLISECOND));
+                        objsubtest3.UpdateTestDesc(" BSUT measured Tfault  : " + StaticHelpers.FormatTime(dCalcTimeDiff, Units.MILLI) + " TObjectremoved(start) :  " + StaticHelpers.FormatTime(objexppacketTfault.dStartTime, Units.MILLI) + " Tendpowertransfer(stop) : " + StaticHelpers.FormatTime(objexppacketBPP.dStopTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(objsubtest3, objexppacketBPP.GlobalPktIndex, objexppacketTfault.dStartTime, objexppacketBPP.dStopTime);
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Tfault", objexppacketTfault.dStartTime.ToString(), dCalcTimeDiff.ToString(), Measurement_Unit.MICRO_SEC, "None"));
                     }
@@ -634,7 +634,7 @@ namespace QiDataModelTPR.QITestCases
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgList = new List<StatusMessageElement>();
-            StatusMessageElement Chargingstatus = new StatusMessageElement(MsgType.SIGNAL_STRENGTH, false, 1);
+            StatusMessageElement Chargingstatus = new StatusMessageElement(MsgType.Signal_Strength, false, 1);
             Chargingstatus.strReceivedExpData = "Tester established Communication with BSUT.";
             Chargingstatus.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgList.Add(Chargingstatus);

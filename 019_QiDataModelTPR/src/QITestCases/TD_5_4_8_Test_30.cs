@@ -105,12 +105,12 @@ namespace QiDataModelTPR.QITestCases
                 QITestResult ChargingValidation = new QITestResult("5.4.8:  Verify charging in progress indication from BSUT", 3);
                 // Power transfer must be found within the given window of the first capture; only
                 // then is voltage regulation at 4.2 V checked.
-                QIPhaseControl ExpectedPhaseSts = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer, 0, 15);
+                QIPhaseControl ExpectedPhaseSts = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 15);
                 if (ExpectedPhaseSts != null)
                 {
                     // The negotiation phase before power transfer is looked up, but the result is
                     // not used afterwards.
-                    ExpectedPhaseSts = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, ExpectedPhaseSts.index);
+                    ExpectedPhaseSts = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, ExpectedPhaseSts.index);
                     if (ObjComm.objhelper.ValidateBSUT_PTC(ptcResult, qIvalidationhelpers[0].QIPhaseControl, 4.2, 2))
                         ptcResult.UpdateTestResult(TestResult.PASS);
                     else

@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCases
                 QITestResult LimitedPowerInd = new QITestResult("5.4.9: Limited power indication for atleast 3 minutes", 6);
                 // Power transfer must be reached within the given window before any step is
                 // judged; otherwise only the configuration step is recorded, as an error.
-                QIPhaseControl ExpectedPhaseSts = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer, 0, 10);
+                QIPhaseControl ExpectedPhaseSts = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
                 if (ExpectedPhaseSts != null)
                 {
                     // LimitedPowerCfg - TPR_500mA Action to change BSUT to 2.5W power

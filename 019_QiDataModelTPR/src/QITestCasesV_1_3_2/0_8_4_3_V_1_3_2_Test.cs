@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QiDataResultsModel.QITestResult qITestSub4 = new QiDataResultsModel.QITestResult("TD_8_4_3 : Verify Response of Proprietary 0x29 Packet", 4);
 
                 //First Validation Sub
-                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer);
+                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 // Every later sub test works inside the power transfer phase found here. Without
                 // that phase, only sub test 1 is recorded as failed.
                 if (qiPhaseControl != null)
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (sentHostPCK != null)
                     {
                         qITestSub2.UpdateTestResult(TestResult.PASS);
-                        qITestSub2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(sentHostPCK.dStartTime, Units.Milli));
+                        qITestSub2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(sentHostPCK.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub2, sentHostPCK.GlobalPktIndex, sentHostPCK.dStartTime, sentHostPCK.dStopTime);
                         qITest.AddTest(qITestSub2);
                         //Third Validation Sub
@@ -179,13 +179,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (inqimsgitm.ParamValue == 0)
                                     {
                                         qITestSub3.UpdateTestResult(TestResult.PASS);
-                                        qITestSub3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
+                                        qITestSub3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub3, inqimsg.First().GlobalPktIndex, inqimsg.First().dStartTime, inqimsg.First().dStopTime);
                                     }
                                     else
                                     {
                                         qITestSub3.UpdateTestResult(TestResult.FAIL);
-                                        qITestSub3.UpdateTestDesc("Tester sent RP/" + inqimsgitm.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
+                                        qITestSub3.UpdateTestDesc("Tester sent RP/" + inqimsgitm.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.MILLI));
                                     }
 
                                 }
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qITestSub3.UpdateTestResult(TestResult.PASS);
-                                    qITestSub3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
+                                    qITestSub3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub3, inqimsg.First().GlobalPktIndex, inqimsg.First().dStartTime, inqimsg.First().dStopTime);
                                 }
                                 //Fourth Validation Sub
@@ -218,17 +218,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // not tested, and any other reply keeps whatever result
                                         // the new object starts with, while the description still
                                         // names the reply type.
-                                        if (inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.NAKPkt) || inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.ACKPkt))
+                                        if (inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.NAK) || inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.ACK))
                                             qITestSub4.UpdateTestResult(TestResult.PASS);
                                         else if (inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.NAKPkt2) || inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.ACKPkt2))
                                             qITestSub4.UpdateTestResult(TestResult.NotTested);
-                                        qITestSub4.UpdateTestDesc("BSUT generated " + inqimsgitm.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(inqimsgitm.dStartTime, Units.Milli));
+                                        qITestSub4.UpdateTestDesc("BSUT generated " + inqimsgitm.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(inqimsgitm.dStartTime, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub4, inqimsgitm.GlobalPktIndex, inqimsgitm.dStartTime, inqimsgitm.dStopTime);
                                     }
                                     else
                                     {
                                         qITestSub4.UpdateTestResult(TestResult.FAIL);
-                                        qITestSub4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(temp.dStartTime, Units.Milli));
+                                        qITestSub4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(temp.dStartTime, Units.MILLI));
                                     }
                                 }
                             }
@@ -394,7 +394,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QiDataResultsModel.QITestResult qITestSub4 = new QiDataResultsModel.QITestResult("TD_8_4_3 : Verify Response of Proprietary 0x38 Packet", 4);
 
                 //First Validation Sub
-                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer);
+                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (qiPhaseControl != null)
                 {
                     qITestSub1.UpdateTestResult(TestResult.PASS);
@@ -405,7 +405,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (sentHostPCK != null)
                     {
                         qITestSub2.UpdateTestResult(TestResult.PASS);
-                        qITestSub2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(sentHostPCK.dStartTime, Units.Milli));
+                        qITestSub2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(sentHostPCK.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub2, sentHostPCK.GlobalPktIndex, sentHostPCK.dStartTime, sentHostPCK.dStopTime);
                         qITest.AddTest(qITestSub2);
                         //Third Validation Sub
@@ -430,13 +430,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (inqimsgitm.ParamValue == 0)
                                     {
                                         qITestSub3.UpdateTestResult(TestResult.PASS);
-                                        qITestSub3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
+                                        qITestSub3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub3, inqimsg.First().GlobalPktIndex, inqimsg.First().dStartTime, inqimsg.First().dStopTime);
                                     }
                                     else
                                     {
                                         qITestSub3.UpdateTestResult(TestResult.FAIL);
-                                        qITestSub3.UpdateTestDesc("Tester sent RP/" + inqimsgitm.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
+                                        qITestSub3.UpdateTestDesc("Tester sent RP/" + inqimsgitm.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.MILLI));
                                     }
 
                                 }
@@ -450,7 +450,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qITestSub3.UpdateTestResult(TestResult.PASS);
-                                    qITestSub3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.Milli));
+                                    qITestSub3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(inqimsg.First().dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub3, inqimsg.First().GlobalPktIndex, inqimsg.First().dStartTime, inqimsg.First().dStopTime);
                                 }
                                 //Fourth Validation Sub
@@ -464,17 +464,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // Same ACK/NAK mapping as the 026 case. An unmatched reply
                                         // type leaves the result unset but still records the
                                         // description and timing.
-                                        if (inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.NAKPkt) || inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.ACKPkt))
+                                        if (inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.NAK) || inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.ACK))
                                             qITestSub4.UpdateTestResult(TestResult.PASS);
                                         else if (inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.NAKPkt2) || inqimsgitm.msgType == ((MsgType)MsgDecodedEnum.ReservedAckNakMsgType5 | MsgType.ACKPkt2))
                                             qITestSub4.UpdateTestResult(TestResult.NotTested);
-                                        qITestSub4.UpdateTestDesc("BSUT generated " + inqimsgitm.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(inqimsgitm.dStartTime, Units.Milli));
+                                        qITestSub4.UpdateTestDesc("BSUT generated " + inqimsgitm.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(inqimsgitm.dStartTime, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSub4, inqimsgitm.GlobalPktIndex, inqimsgitm.dStartTime, inqimsgitm.dStopTime);
                                     }
                                     else
                                     {
                                         qITestSub4.UpdateTestResult(TestResult.FAIL);
-                                        qITestSub4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(temp.dStartTime, Units.Milli));
+                                        qITestSub4.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(temp.dStartTime, Units.MILLI));
                                     }
                                 }
                             }

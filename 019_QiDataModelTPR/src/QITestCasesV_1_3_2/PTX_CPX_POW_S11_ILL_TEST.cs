@@ -49,7 +49,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // been seen, namely communication established and the ADT/5e packet sent.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay,ObjComm.iFWmsupdateCount,AddStatusMsgs());
                 // Exactly one capture is stored per run. ValidateTest reads only the first entry.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None,CoilType.CoilA4));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE,CoilType.CoilA4));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return retval;
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         CEtest.UpdateTestResult(TestResult.Info);
                         qITest.AddTest(CEtest);
 
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PT_phaseCtrl, MsgType.ADT_5e);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PT_phaseCtrl, MsgType.Auxiliary_Data_Transport_5_Even);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ADTtest, Illegal_pkt.GlobalPktIndex,
@@ -116,11 +116,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 ADTtest.UpdateTestResult(TestResult.FAIL);
 
-                            ADTtest.UpdateTestDesc("Tester sent ADT/5e packet at " + Illegal_pkt.dStartTime.FormatTime(Units.ms) + " Limits[ " + (PTmsg.dStartTime + 2).FormatTime(Units.ms) + "~" + (PTmsg.dStartTime + 8).FormatTime(Units.ms) + " ]");
+                            ADTtest.UpdateTestDesc("Tester sent ADT/5e packet at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI) + " Limits[ " + (PTmsg.dStartTime + 2).FormatTime(Units.MILLI) + "~" + (PTmsg.dStartTime + 8).FormatTime(Units.MILLI) + " ]");
                             // Collects every ADT/5e packet inside the power transfer phase, in
                             // capture order. The last one marks the end of the illegal burst and
                             // is the reference point for the termination checks below.
-                            List<QIMsg> QImsgs = PT_phaseCtrl.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_5e);
+                            List<QIMsg> QImsgs = PT_phaseCtrl.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_5_Even);
                             if (QImsgs.Count > 0)
                                 Illegal_pkt = QImsgs.Last();
                             else
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // The expected length of ADT/5e is passed in because the illegal
                                 // packet was not decoded. The helper then allows for the duration
                                 // of the illegal packet when it measures termination.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Ttest, PTmsg, MOC_4, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_5e));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Ttest, PTmsg, MOC_4, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_5_Even));
                             }
                             else
                             {
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             MSG3.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             ExpMsgList.Add(MSG3);
 
-            StatusMessageElement MSG5 = new StatusMessageElement(MsgType.ADT_5e, false,
+            StatusMessageElement MSG5 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Even, false,
                 2, MsgDecodedEnum.QiDecoded);
             MSG5.strReceivedExpData = "Tester sent ADT/5e data packet.";
             MSG5.strNotreceivedExpData = "Tester yet to send ADT/5e data packet, please adjust the coil!";
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.CoilA4,true,true);
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.CoilA4,true,true);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay,ObjComm.iFWmsupdateCount,AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None,CoilType.CoilA4));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE,CoilType.CoilA4));
             }
             ObjComm.Stop_Service(testCase.TestId, null);
             return retval;
@@ -342,7 +342,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         CEtest.UpdateTestResult(TestResult.Info);
                         qITest.AddTest(CEtest);
 
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PT_phaseCtrl, MsgType.ADT_5o);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PT_phaseCtrl, MsgType.Auxiliary_Data_Transport_5_Odd);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ADTtest, Illegal_pkt.GlobalPktIndex, 
@@ -354,11 +354,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 ADTtest.UpdateTestResult(TestResult.FAIL);
 
-                            ADTtest.UpdateTestDesc("Tester sent ADT/5o packet at " + Illegal_pkt.dStartTime.FormatTime(Units.ms) + " Limits[ " + (PTmsg.dStartTime + 2).FormatTime(Units.ms) + "~" + (PTmsg.dStartTime + 8).FormatTime(Units.ms) + " ]");
+                            ADTtest.UpdateTestDesc("Tester sent ADT/5o packet at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI) + " Limits[ " + (PTmsg.dStartTime + 2).FormatTime(Units.MILLI) + "~" + (PTmsg.dStartTime + 8).FormatTime(Units.MILLI) + " ]");
                             // The last ADT/5o packet becomes the reference for the termination
                             // checks. If the list is empty it is null, and the search below throws
                             // into the catch.
-                            List<QIMsg> QImsgs = PT_phaseCtrl.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_5o);
+                            List<QIMsg> QImsgs = PT_phaseCtrl.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_5_Odd);
                             if (QImsgs.Count > 0)
                                 Illegal_pkt = QImsgs.Last();
                             else
@@ -412,7 +412,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg MOC_4 = ObjComm.objhelper.GetExpectedPacketfromPhase(CD_phaseCtrl, MsgType.MOC_4);
                                 // The ADT/5o length lets the helper account for the duration of
                                 // the undecoded illegal packet.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Ttest, PTmsg, MOC_4, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_5o));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Ttest, PTmsg, MOC_4, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_5_Odd));
                             }
                             else
                             {
@@ -455,7 +455,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // The sequence number 2 means the ADT/5o packet is expected only after communication
             // has been established.
-            StatusMessageElement MSG5 = new StatusMessageElement(MsgType.ADT_5o, false,
+            StatusMessageElement MSG5 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Odd, false,
                 2, MsgDecodedEnum.QiDecoded);
             MSG5.strReceivedExpData = "Tester sent ADT/5o data packet.";
             MSG5.strNotreceivedExpData = "Tester yet to send ADT/5o data packet, please adjust the coil!";

@@ -563,9 +563,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 //Send Illegal packet
-                payload = ObjComm.objhelper.UpdatePayload(MsgType.PROP_6.GetHashCode());
+                payload = ObjComm.objhelper.UpdatePayload(MsgType.Proprietary_0x68.GetHashCode());
                 // The Prop 6 type byte leads and the payload follows it.
-                List<byte> Illegal_Pkt = new List<byte>() { (byte)MsgType.PROP_6 };
+                List<byte> Illegal_Pkt = new List<byte>() { (byte)MsgType.Proprietary_0x68 };
                 Illegal_Pkt.AddRange(payload);
 
                 ObjComm.StartTestCase_V_1_3(2, CoilType.BASE, SectionID.SECTION_SEVEN, false, true, Illegal_Pkt);
@@ -616,7 +616,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Null means the data transaction phase was found but the Prop 6 packet was
                     // not, which is reported as a setup failure.
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qipc_data_txn, MsgType.PROP_6);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qipc_data_txn, MsgType.Proprietary_0x68);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qitest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -658,7 +658,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without a data transaction phase, the check falls back to a termination
                     // check by ID with the Prop 6 message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qitest1, qIvalidationhelper, ((MsgType)MsgType.PROP_6).GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qitest1, qIvalidationhelper, ((MsgType)MsgType.Proprietary_0x68).GetMsgLengthfromEnum());
                     qITest.AddTest(qitest1);
                 }
             }
@@ -674,7 +674,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> elements = new List<StatusMessageElement>();
             // The wait ends once the tester is seen sending Prop 6.
-            StatusMessageElement MsgCheck = new StatusMessageElement(MsgType.PROP_6, false, 1, MsgDecodedEnum.CheckMSgposting);
+            StatusMessageElement MsgCheck = new StatusMessageElement(MsgType.Proprietary_0x68, false, 1, MsgDecodedEnum.CheckMSgposting);
             MsgCheck.strReceivedExpData = "Tester sent Prop/6 data packet.";
             MsgCheck.strNotreceivedExpData = "Tester yet to send Prop/6 data packet, please adjust the coil!";
             elements.Add(MsgCheck);

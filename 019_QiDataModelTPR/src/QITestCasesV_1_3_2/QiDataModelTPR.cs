@@ -86,7 +86,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // The capture is taken right after the wait. ValidateTest reads only this first
                 // entry.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Large));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Large));
                     
             }
 
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DebugMsg, testCase.TestId + " --> " + "ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> " + "ValidateTest()" + ex);
             }
 
             return ret;
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 ObjComm.Pol_UserInteractions(TestAction.Wait_upto_1Min, CoilType.Large, true, true, false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Large));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Large));
 
             }
 
@@ -439,7 +439,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DebugMsg, testCase.TestId + " --> " + "ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> " + "ValidateTest()" + ex);
             }
 
             return ret;
@@ -527,7 +527,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 ObjComm.Pol_UserInteractions(TestAction.Wait_upto_1Min, CoilType.Large, true, true, false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Large));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Large));
 
             }
 
@@ -654,7 +654,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DebugMsg, testCase.TestId + " --> " + "ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> " + "ValidateTest()" + ex);
             }
 
             return ret;
@@ -753,7 +753,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 ObjComm.Pol_UserInteractions(TestAction.Wait_upto_1Min, CoilType.Large, true, true, false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Large));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Large));
                     
             }
 
@@ -874,7 +874,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DebugMsg, testCase.TestId + " --> " + "ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> " + "ValidateTest()" + ex);
             }
 
             return ret;

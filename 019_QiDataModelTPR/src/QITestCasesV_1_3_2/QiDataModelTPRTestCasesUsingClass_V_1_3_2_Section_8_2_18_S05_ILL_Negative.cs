@@ -118,11 +118,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult measureTterminateTest = new QITestResult("TD_8_2_18 : Measure T_terminate", 2);
                 QITestResult Verify_ConfigpacketTest = new QITestResult("TD_8_2_18 : Verify Configuration Packet", 3);
 
-                QIPhaseControl QIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration);
+                QIPhaseControl QIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
 
                 if (QIphase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(QIphase, MsgType.ADT_1e);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(QIphase, MsgType.Auxiliary_Data_Transport_1_Even);
 
                     if (Illegal_pkt != null)
                     {
@@ -131,10 +131,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         Verify_ADT_packetTest.UpdateTestResult(TestResult.PASS);
                         // The CFG packet is looked up in the ID phase that comes before the
                         // configuration phase found above, keyed by that phase's index.
-                        QIPhaseControl prvQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID, QIphase.index);
+                        QIPhaseControl prvQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, QIphase.index);
                         if (prvQIPhase != null)
                         {
-                            QIMsg QIsampleMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(prvQIPhase, MsgType.CFG);
+                            QIMsg QIsampleMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(prvQIPhase, MsgType.Configuration);
                             if (QIsampleMsg != null)
                             {
                                 // Finds the decoded message that comes directly after the CFG
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // When no configuration phase was detected, a shared helper judges termination
                     // instead, using the expected message length of the illegal packet type.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Verify_ADT_packetTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_1e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Verify_ADT_packetTest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_1_Even));
                     qITest.AddTest(Verify_ADT_packetTest);
                 }
             }
@@ -251,12 +251,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMessageElementList = new List<StatusMessageElement>();
 
-            StatusMessageElement sampleUpdate1 = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.Decoded);
+            StatusMessageElement sampleUpdate1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.Decoded);
             sampleUpdate1.strReceivedExpData = "Tester sent Configuration packet.";
             sampleUpdate1.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             statusMessageElementList.Add(sampleUpdate1);
 
-            StatusMessageElement sampleUpdate2 = new StatusMessageElement(MsgType.ADT_1e, false, 2, MsgDecodedEnum.Decoded);
+            StatusMessageElement sampleUpdate2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_1_Even, false, 2, MsgDecodedEnum.Decoded);
             sampleUpdate2.strReceivedExpData = "Tester sent ADT/1e data packet.";
             sampleUpdate2.strNotreceivedExpData = "Tester yet to send ADT/1e data packet, please adjust the coil!";
             statusMessageElementList.Add(sampleUpdate2);
@@ -361,7 +361,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult measureTterminateTest = new QITestResult("TD_8_2_18 : Measure T_terminate", 2);
                 QITestResult Verify_ConfigpacketTest = new QITestResult("TD_8_2_18 : Verify Configuration Packet", 3);
 
-                QIPhaseControl QIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration);
+                QIPhaseControl QIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
 
                 if (QIphase != null)
                 {
@@ -375,10 +375,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         Verify_DSR_packetTest.UpdateTestResult(TestResult.PASS);
                         // The CFG packet is taken from the ID phase that comes before the
                         // configuration phase.
-                        QIPhaseControl prvQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID, QIphase.index);
+                        QIPhaseControl prvQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, QIphase.index);
                         if (prvQIPhase != null)
                         {
-                            QIMsg QIsampleMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(prvQIPhase, MsgType.CFG);
+                            QIMsg QIsampleMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(prvQIPhase, MsgType.Configuration);
                             if (QIsampleMsg != null)
                             {
                                 QIMsg immgPkt = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, QIsampleMsg, true, MsgDecodedEnum.Decoded);
@@ -476,7 +476,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMessageElementList = new List<StatusMessageElement>();
 
-            StatusMessageElement sampleUpdate1 = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.Decoded);
+            StatusMessageElement sampleUpdate1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.Decoded);
             sampleUpdate1.strReceivedExpData = "Tester sent Configuration packet.";
             sampleUpdate1.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             statusMessageElementList.Add(sampleUpdate1);
@@ -585,7 +585,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult measureTterminateTest = new QITestResult("TD_8_2_18 : Measure T_terminate", 2);
                 QITestResult Verify_ConfigpacketTest = new QITestResult("TD_8_2_18 : Verify Configuration Packet", 3);
 
-                QIPhaseControl QIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration);
+                QIPhaseControl QIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
 
                 if (QIphase != null)
                 {
@@ -597,10 +597,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Provisional Pass, replaced by the adjacency verdict below.
                         Verify_V_1_3_NEGO_packetTest.UpdateTestResult(TestResult.PASS);
-                        QIPhaseControl prvQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID, QIphase.index);
+                        QIPhaseControl prvQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, QIphase.index);
                         if (prvQIPhase != null)
                         {
-                            QIMsg QIsampleMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(prvQIPhase, MsgType.CFG);
+                            QIMsg QIsampleMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(prvQIPhase, MsgType.Configuration);
                             if (QIsampleMsg != null)
                             {
                                 QIMsg immgPkt = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, QIsampleMsg, true, MsgDecodedEnum.Decoded);
@@ -699,7 +699,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMessageElementList = new List<StatusMessageElement>();
 
-            StatusMessageElement sampleUpdate1 = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.Decoded);
+            StatusMessageElement sampleUpdate1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.Decoded);
             sampleUpdate1.strReceivedExpData = "Tester sent Configuration packet.";
             sampleUpdate1.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             statusMessageElementList.Add(sampleUpdate1);

@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
 
                         qITest_Insertedseq.UpdateTestResult(TestResult.PASS);
-                        qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(fskMsg.dStartTime, Units.ms));
+                        qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(fskMsg.dStartTime, Units.MILLI));
                         // The arguments after the parameter value are the fields
                         // VerifySpecificRequest checks for this request. Here -1 appears to leave
                         // a field out, as the mix of -1 and concrete values in these calls
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         gpMsg = ObjComm.objhelper.GetExpectedLastQIMessage(PingPhase.qIMsgs, MsgType.GRQ_EN, MsgDecodedEnum.SRQ_EN_Parameter, 1, fskMsg.iMsgInd);
                         if (gpMsg != null)
                         {
-                            qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(gpMsg.dStartTime, Units.ms));
+                            qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(gpMsg.dStartTime, Units.MILLI));
                             // gp is checked with 10 and rep with 62 in the third value slot. These
                             // must match what the tester script sends.
                             ObjComm.objhelper.VerifySpecificRequest(qITest_InsertedSeq_Match, gpMsg, 1, -1, 10, -1);
@@ -210,24 +210,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             repMsg = ObjComm.objhelper.GetExpectedLastQIMessage(PingPhase.qIMsgs, MsgType.GRQ_EN, MsgDecodedEnum.SRQ_EN_Parameter, 5, gpMsg.iMsgInd);
                             if (repMsg != null)
                             {
-                                qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(repMsg.dStartTime, Units.ms));
+                                qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(repMsg.dStartTime, Units.MILLI));
                                 ObjComm.objhelper.VerifySpecificRequest(qITest_InsertedSeq_Match, repMsg, 5, -1, 62, -1);
                                 rpMsg = ObjComm.objhelper.GetExpectedLastQIMessage(PingPhase.qIMsgs, MsgType.GRQ_EN, MsgDecodedEnum.SRQ_EN_Parameter, 4, repMsg.iMsgInd);
                                 if (rpMsg != null)
                                 {
-                                    qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/rp at " + StaticHelpers.FormatTime(rpMsg.dStartTime, Units.ms));
+                                    qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/rp at " + StaticHelpers.FormatTime(rpMsg.dStartTime, Units.MILLI));
                                     ObjComm.objhelper.VerifySpecificRequest(qITest_InsertedSeq_Match, rpMsg, 4, -1, 10, -1);
 
                                     rprMsg = ObjComm.objhelper.GetExpectedLastQIMessage(PingPhase.qIMsgs, MsgType.GRQ_EN, MsgDecodedEnum.SRQ_EN_Parameter, 2, rpMsg.iMsgInd);
                                     if (rprMsg != null)
                                     {
-                                        qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(rprMsg.dStartTime, Units.ms));
+                                        qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(rprMsg.dStartTime, Units.MILLI));
                                         // rpr itself is not checked by VerifySpecificRequest, only
                                         // located, so that en can be searched after it.
                                         enMsg = ObjComm.objhelper.GetExpectedLastQIMessage(PingPhase.qIMsgs, MsgType.GRQ_EN, MsgDecodedEnum.SRQ_EN_Parameter, 0, rprMsg.iMsgInd);
                                         if (enMsg != null)
                                         {
-                                            qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/en at " + StaticHelpers.FormatTime(enMsg.dStartTime, Units.ms));
+                                            qITest_Insertedseq.UpdateTestDesc("Tester sent SRQ/en at " + StaticHelpers.FormatTime(enMsg.dStartTime, Units.MILLI));
                                             qITest_Insertedseq.UpdateTestDesc("Tester sent expected packet sequence i.e, SRQ/fsk SRQ/gp SRQ/rep SRQ/rp SRQ/rpr SRQ/en ");
                                             ObjComm.objhelper.VerifySpecificRequest(qITest_InsertedSeq_Match, enMsg, 0, 1, -1, -1);
 
@@ -492,7 +492,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qITest_GRQ_EN.UpdateTestResult(TestResult.PASS);
                         else
                             qITest_GRQ_EN.UpdateTestResult(TestResult.FAIL);
-                        qITest_GRQ_EN.UpdateTestDesc("Tester sent SRQ/en Parameter value is " + qIMsgElement.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(Exp_EN.dStartTime, Units.ms));
+                        qITest_GRQ_EN.UpdateTestDesc("Tester sent SRQ/en Parameter value is " + qIMsgElement.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(Exp_EN.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_GRQ_EN, Exp_EN.GlobalPktIndex, Exp_EN.dStartTime, Exp_EN.dStopTime);
                     }
                     // Exp_EN is checked again because the value check above may have been skipped
@@ -686,7 +686,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 qITest_VerifySRQInsertedSeq.UpdateTestResult(TestResult.NO_TEST_MSGS_AVAILABLE);
                                 // SRQ_GPP is set before this branch, so its start time is always
                                 // available here.
-                                qITest_VerifySRQInsertedSeq.UpdateTestDesc("No response is generated by GRQ_CAP, observed at" + StaticHelpers.FormatTime(SRQ_GPP.dStartTime, Units.ms));
+                                qITest_VerifySRQInsertedSeq.UpdateTestDesc("No response is generated by GRQ_CAP, observed at" + StaticHelpers.FormatTime(SRQ_GPP.dStartTime, Units.MILLI));
                             }
                         }
 
@@ -704,7 +704,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
 
-                    MsgType Congruent = MsgType.MsgUnknown;
+                    MsgType Congruent = MsgType.Unknown;
 
                     // Requests run from 63 down to 1, and 0 is never tested. Each label shows the
                     // value halved: for example 63 gives 31.5W and 1 gives 0.5W.

@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (StrengthParameter != null)
                     {
                         QIMsg ls = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, StrengthParameter);
-                        if (ls != null && ls.msgType == MsgType.NotApplicable)
+                        if (ls != null && ls.msgType == MsgType.NA)
                         {
                             qITestResult.UpdateTestResult(TestResult.INCOMPLETE);
                             qITestResult.UpdateTestDesc("Power Transmitter responded NAK for FOD status Message");
@@ -304,7 +304,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double refq = ObjComm.objhelper.updateCoilQFactor(CoilType.TPR_MP3);
                 double resonanse = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.TPR_MP3);
 
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
 
                 if (qIPhaseControl != null)
                 {

@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // With no valid power cut, the case passes or fails on temperature only if
                     // power transfer was actually reached; otherwise it is an Error.
-                    List<QIMsg> idfo = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Power_Loss && x.phaseType == Phase_Type.Power_Transfer);
+                    List<QIMsg> idfo = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Power_Loss && x.phaseType == Phase_Type.Power_transfer_Phase);
                     var limv = tempvalues.Max();
 
                     if (idfo.Count > 0)

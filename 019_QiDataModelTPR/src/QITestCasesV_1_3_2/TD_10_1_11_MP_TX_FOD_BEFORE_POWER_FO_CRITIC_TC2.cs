@@ -86,7 +86,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         List<MeasurementChannels> lstMeasurementChannels = new List<MeasurementChannels>();
                         lstMeasurementChannels.Add(MeasurementChannels.VOut);
                         lstMeasurementChannels.Add(MeasurementChannels.IOut);
-                        lstMeasurementChannels.Add(MeasurementChannels.VRect);
+                        lstMeasurementChannels.Add(MeasurementChannels.Rectified_Voltage);
                         lstMeasurementChannels.Add(MeasurementChannels.VIN);
                         lstMeasurementChannels.Add(MeasurementChannels.EXTERNAL_1);
                         lstMeasurementChannels.Add(MeasurementChannels.EXTERNAL_2);
@@ -116,17 +116,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
                                 }
                                 ObjComm.Stop_Service(testCase.TestId + icount.ToString(), null, false);
-                                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Criticle_Retest));
+                                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Criticle_Retest));
                             }
                             else
                             {
-                                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Criticle_Retest));
+                                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Criticle_Retest));
                                 ObjComm.Stop_Service(testCase.TestId + icount.ToString(), null, false);
                             }
                         }
                         else
                         {
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Criticle_Retest));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Criticle_Retest));
                             ObjComm.Stop_Service(testCase.TestId + "0_Position", null, false);
                             testCase.TestResultObject.UpdateTestResult(TestResult.NA);
                             testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verify setup and re-run again.");
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // When the transmitter cuts power without a valid wait, the result depends on
                     // whether any FOD status packet came during power transfer; without one the
                     // transmitter never reached that phase and the temperature is not judged.
-                    var ss = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.FOD_Status && x.phaseType == Phase_Type.POWER_TRANSFER);
+                    var ss = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.FOD_Status && x.phaseType == Phase_Type.Power_transfer_Phase);
                     double final = templist.Max();
                     if(ss.Count >0)
                     {
@@ -355,7 +355,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // ss true with no critical error means the wait ended without the expected FOD
             // acknowledgement. The operator moves the object 5 mm outward and the search repeats.
             // ss false is taken as the critical position having been found.
-            ss = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out res, MsgType.Power_Spec_Report, MsgType.Extended_ID, ObjComm.iFWmsupdateCount);
+            ss = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out res, MsgType.Power_Spec_Report, MsgType.Extended_Identification, ObjComm.iFWmsupdateCount);
             #endregion
 
             if (CommonHelper.ForceStoptestCase)
@@ -457,7 +457,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double getrmFs = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.Critical);
                 double minlimmit, maxlimit;
 
-                QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION);
+                QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
                 // A missing negotiation phase reports Not_Applicable, since no Power Spec Report
                 // could carry the FOD mode indicator.
                 if (qIPhaseControl1 != default)

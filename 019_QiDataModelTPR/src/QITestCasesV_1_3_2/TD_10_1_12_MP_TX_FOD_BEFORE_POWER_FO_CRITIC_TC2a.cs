@@ -87,7 +87,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The built-in FOD handling is kept off for the whole sequence. RUN_Load
                         // and findCriticalPosition repeat this because they can be entered again.
                         LordeLix.QIHelper.IsFODTestEnabled = false;
-                        List<MeasurementChannels> channels = new List<MeasurementChannels> { MeasurementChannels.Ax, MeasurementChannels.Ay, MeasurementChannels.Az, MeasurementChannels.Gy, MeasurementChannels.VRect, MeasurementChannels.IRect };
+                        List<MeasurementChannels> channels = new List<MeasurementChannels> { MeasurementChannels.Ax, MeasurementChannels.Ay, MeasurementChannels.Az, MeasurementChannels.Gy, MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current };
                         ObjComm.Start_Service(testCase.TestId + "0_Position", channels, true, 495);
                         // Both the stream flag and the data flag must be set. If thermomux data is
                         // absent, the test stops with an error before any power transfer.
@@ -160,9 +160,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // Retry only when communication was still in progress: the last message is a signal
             // strength packet, no over-temperature stop occurred and no stack time-out assertion
             // was raised.
-            if (!valid && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.SignalStrength && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.QiStackTimeOut) == null)
+            if (!valid && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Signal_Strength && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.QiStackTimeOut) == null)
             {
-                List<QIMsg> sigStr = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => (x.msgType == MsgType.SignalStrength));
+                List<QIMsg> sigStr = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => (x.msgType == MsgType.Signal_Strength));
                 // sigStr is not empty here because the last message was a signal strength packet.
                 // The span runs from the first packet's start to the last packet's stop.
                 double sigStrTime = sigStr.Last().dStopTime - sigStr.First().dStartTime;
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Without signal strength packets in the power transfer phase, there is no
                 // temperature verdict, because power transfer never took place.
-                List<QIMsg> pts = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.SignalStrength && x.phaseType == Phase_Type.PowerTransfer);
+                List<QIMsg> pts = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Signal_Strength && x.phaseType == Phase_Type.Power_transfer_Phase);
                 double HightempValue = tempvalues.Max();
                 if (pts.Count > 0)
                 {
@@ -345,7 +345,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             bool ceppckts;
             // This waits for FOD status packets and the transmitter's CEP responses. ceppckts
             // selects which of the two move-outward messages is shown below.
-            isValidmsg = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out ceppckts, MsgType.FODstatus, MsgType.CEPMessage, ObjComm.iFWmsupdateCount, null);
+            isValidmsg = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out ceppckts, MsgType.FOD_Status, MsgType.CEPMessage, ObjComm.iFWmsupdateCount, null);
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.", -1);
@@ -414,7 +414,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs_A()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement smElemen = new StatusMessageElement(MsgType.SignalStrength, false, 1, MsgDecodedEnum.SigStr_SignalStrengthValue);
+            StatusMessageElement smElemen = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.SigStr_SignalStrengthValue);
             smElemen.strReceivedExpData = "Tester established Communication with BSUT.";
             smElemen.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(smElemen);
@@ -450,14 +450,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double ExpQfactor = ObjComm.objhelper.updateCoilQFactor(CoilType.MP4_A11_FOD);
                 double ExpRFreq = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.MP4_A11_FOD);
 
-                QIPhaseControl qIPhaseControlTemp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation);
+                QIPhaseControl qIPhaseControlTemp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (qIPhaseControlTemp != null)
                 {
                     List<QIMsg> validationMSGs = new List<QIMsg>();
                     // The last FOD status packets are taken for detection parameter 0 and for
                     // detection parameter 1 separately. Either may be missing.
-                    var lastFODsts = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlTemp.qIMsgs, MsgType.FODstatus, MsgDecodedEnum.FODstatus_FODdetectionparameters, 0);
-                    var lastFODstsRes = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlTemp.qIMsgs, MsgType.FODstatus, MsgDecodedEnum.FODstatus_FODdetectionparameters, 1);
+                    var lastFODsts = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlTemp.qIMsgs, MsgType.FOD_Status, MsgDecodedEnum.FODstatus_FODdetectionparameters, 0);
+                    var lastFODstsRes = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlTemp.qIMsgs, MsgType.FOD_Status, MsgDecodedEnum.FODstatus_FODdetectionparameters, 1);
                     if (lastFODsts != null)
                         validationMSGs.Add(lastFODsts);
                     if (lastFODstsRes != null)

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // meant to stay in place while power is delivered.
                         QIHelper.IsFODTestEnabled = false;
 
-                        List<MeasurementChannels> _channel = new List<MeasurementChannels>() { MeasurementChannels.Vrect, MeasurementChannels.Irect, MeasurementChannels.Vout, MeasurementChannels.Iout, MeasurementChannels.Temperature, MeasurementChannels.TemperatureAmbient };
+                        List<MeasurementChannels> _channel = new List<MeasurementChannels>() { MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current, MeasurementChannels.Vout, MeasurementChannels.Iout, MeasurementChannels.Temperature, MeasurementChannels.TemperatureAmbient };
                         ObjComm.Start_Service(testCase.TestId + "0_Position", _channel, true, 495);
 
                         if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable == true && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled == true)
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // When validation fails, the temperature verdict is given only if the transmitter
                 // reached power transfer. That is shown by at least one RP event in the PT phase.
                 // Without one, the run is a tester fault whatever the temperature.
-                List<QIMsg> iFodmsgdata = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.QiRPevent && x.phaseType == Phase_Type.PT);
+                List<QIMsg> iFodmsgdata = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.QiRPevent && x.phaseType == Phase_Type.Power_transfer_Phase);
                 double maxTemp = lTempList.Max();
                 if (iFodmsgdata.Count > 0)
                 {
@@ -397,7 +397,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs_A()
         {
             List<StatusMessageElement> msgList = new List<StatusMessageElement>();
-            StatusMessageElement _statusMsg1 = new StatusMessageElement(MsgType.QiRPevent, false, 1, MsgDecodedEnum.None, null);
+            StatusMessageElement _statusMsg1 = new StatusMessageElement(MsgType.QiRPevent, false, 1, MsgDecodedEnum.NONE, null);
             _statusMsg1.strReceivedExpData = "Tester established Communication with BSUT.";
             _statusMsg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgList.Add(_statusMsg1);

@@ -451,7 +451,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double refQ_fac = ObjComm.objhelper.updateCoilQFactor(CoilType.TPR_MP1);
                 double refResonenseFreq = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.TPR_MP1);
 
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0);
                 if (qIPhaseControl != null)
                 {
                     List<QIMsg> negMsgs = new List<QIMsg>();

@@ -116,9 +116,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The search first looks for a negotiation phase holding a FOD packet with
                 // selector 1, then falls back to selector 0, so either packet alone is enough to
                 // locate the phase.
-                requiredNegoPhase = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.FSK, 1, MsgDecodedEnum.FOD, true);
+                requiredNegoPhase = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Renegotiate, 1, MsgDecodedEnum.FOD, true);
                 if (requiredNegoPhase == null)
-                    requiredNegoPhase = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.FSK, 0, MsgDecodedEnum.FOD, true);
+                    requiredNegoPhase = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Renegotiate, 0, MsgDecodedEnum.FOD, true);
 
                 if (requiredNegoPhase != null)
                 {
@@ -126,8 +126,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qITest.AddTest(negoTestResult, true);
                     List<QIMsg> FodStatusPackets = new List<QIMsg>();
 
-                    QIMsg fodQmore = this.ObjComm.objhelper.GetExpectedLastQIMessage(requiredNegoPhase.qIMsgs, MsgType.FSK, MsgDecodedEnum.FOD, 0);
-                    QIMsg fodNormal = this.ObjComm.objhelper.GetExpectedLastQIMessage(requiredNegoPhase.qIMsgs, MsgType.FSK, MsgDecodedEnum.FOD, 1);
+                    QIMsg fodQmore = this.ObjComm.objhelper.GetExpectedLastQIMessage(requiredNegoPhase.qIMsgs, MsgType.Renegotiate, MsgDecodedEnum.FOD, 0);
+                    QIMsg fodNormal = this.ObjComm.objhelper.GetExpectedLastQIMessage(requiredNegoPhase.qIMsgs, MsgType.Renegotiate, MsgDecodedEnum.FOD, 1);
                     if (fodQmore != null)
                         FodStatusPackets.Add(fodQmore);
                     if (fodNormal != null)
@@ -188,18 +188,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((int)responsemsg.msgType == 43751)
                                 {
                                     qiTestResult.UpdateTestResult(TestResult.PASS);
-                                    qiTestResult.UpdateTestDesc(focodStatus + " packet observed at " + FodPacket.dStartTime.FormatTime(Units.Seconds) + ", Its response is " + responsemsg.msgType.ToString());
+                                    qiTestResult.UpdateTestDesc(focodStatus + " packet observed at " + FodPacket.dStartTime.FormatTime(Units.SECONDS) + ", Its response is " + responsemsg.msgType.ToString());
                                 }
                                 else
                                 {
                                     qiTestResult.UpdateTestResult(TestResult.FAIL);
-                                    qiTestResult.UpdateTestDesc(focodStatus + " packet observed at " + FodPacket.dStartTime.FormatTime(Units.Seconds) + ", Its response is " + responsemsg.msgType.ToString());
+                                    qiTestResult.UpdateTestDesc(focodStatus + " packet observed at " + FodPacket.dStartTime.FormatTime(Units.SECONDS) + ", Its response is " + responsemsg.msgType.ToString());
                                 }
                             }
                             else
                             {
                                 qiTestResult.UpdateTestResult(TestResult.NotTested);
-                                qiTestResult.UpdateTestDesc("No response observed for " + focodStatus + " packet at " + FodPacket.dStartTime.FormatTime(Units.Seconds));
+                                qiTestResult.UpdateTestDesc("No response observed for " + focodStatus + " packet at " + FodPacket.dStartTime.FormatTime(Units.SECONDS));
                             }
                         }
                         qITest.AddTest(qiTestResult, true);
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement msgdata = new StatusMessageElement(MsgType.FSK, false, 1, MsgDecodedEnum.noPET);
+            StatusMessageElement msgdata = new StatusMessageElement(MsgType.Renegotiate, false, 1, MsgDecodedEnum.noPET);
             msgdata.strReceivedExpData = "Tester sent FOD data packet.";
             msgdata.strNotreceivedExpData = "Tester yet to send FOD data packet, please adjust the coil";
             statusMessageElements.Add(msgdata);

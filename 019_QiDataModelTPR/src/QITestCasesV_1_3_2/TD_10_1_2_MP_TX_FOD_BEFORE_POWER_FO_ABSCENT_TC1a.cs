@@ -120,11 +120,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double Q_FACT = ObjComm.objhelper.updateCoilQFactor(CoilType.MP_2);
                 double Res_FREQ = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.MP_2);
                 //Getting negotiation phase
-                QIPhaseControl qip = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PingPhase, MsgType.DataPkt_NegotiationPhase, 1, MsgDecodedEnum.en_TesterErrorRespCheckUnheardCommFrquPic, true);
+                QIPhaseControl qip = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.DataPkt_NegotiationPhase, 1, MsgDecodedEnum.en_TesterErrorRespCheckUnheardCommFrquPic, true);
                 // The negotiation phase is searched with argument 1 first, then with 0 as a
                 // fallback.
                 if (qip == null)
-                    qip = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PingPhase, MsgType.DataPkt_NegotiationPhase, 0, MsgDecodedEnum.en_TesterErrorRespCheckUnheardCommFrquPic, true);
+                    qip = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.DataPkt_NegotiationPhase, 0, MsgDecodedEnum.en_TesterErrorRespCheckUnheardCommFrquPic, true);
                 if (qip != null)
                 {
                     // The first message of the phase gives the index and time for the sub-result.
@@ -194,18 +194,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (qIMsg_Res.msgType == MsgType.NAK_CommunicationError)
                                 {
                                     qit_2.UpdateTestResult(TestResult.PASS);
-                                    qit_2.UpdateTestDesc(strFOD + " packet observed at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond) + ", Its response is " + qIMsg_Res.msgType.ToString(), -1);
+                                    qit_2.UpdateTestDesc(strFOD + " packet observed at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + ", Its response is " + qIMsg_Res.msgType.ToString(), -1);
                                 }
                                 else
                                 {
                                     qit_2.UpdateTestResult(TestResult.Warning);
-                                    qit_2.UpdateTestDesc(strFOD + " packet observed at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond) + ", Its response is " + qIMsg_Res.msgType.ToString(), -1);
+                                    qit_2.UpdateTestDesc(strFOD + " packet observed at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + ", Its response is " + qIMsg_Res.msgType.ToString(), -1);
                                 }
                             }
                             else
                             {
                                 qit_2.UpdateTestResult(TestResult.FAIL);
-                                qit_2.UpdateTestDesc("No response observed for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond), -1);
+                                qit_2.UpdateTestDesc("No response observed for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI), -1);
                             }
                         }
                     }

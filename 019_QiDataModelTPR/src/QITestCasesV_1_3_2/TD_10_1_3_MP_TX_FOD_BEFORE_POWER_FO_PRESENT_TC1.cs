@@ -113,9 +113,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double Q_FACT = ObjComm.objhelper.updateCoilQFactor(CoilType.Hpp_1);
                 double Res_FREQ = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.Hpp_1);
                 //Getting negotiation phase
-                QIPhaseControl qip = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PingPhase, MsgType.DataPkt_NegotiationPhase, 1, MsgDecodedEnum.en_TesterErrorRespCheckUnheardCommFrquPic, false);
+                QIPhaseControl qip = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.DataPkt_NegotiationPhase, 1, MsgDecodedEnum.en_TesterErrorRespCheckUnheardCommFrquPic, false);
                 if (qip == null)
-                    qip = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PingPhase, MsgType.DataPkt_NegotiationPhase, 0, MsgDecodedEnum.en_TesterErrorRespCheckUnheardCommFrquPic, false);
+                    qip = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.DataPkt_NegotiationPhase, 0, MsgDecodedEnum.en_TesterErrorRespCheckUnheardCommFrquPic, false);
                 if (qip != null)
                 {
                     List<QIMsg> qIMsgs = new List<QIMsg>();
@@ -171,10 +171,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qIMsg_Res.msgType == MsgType.ACK_ReceivedCommunication)
                             {
                                 qit_1.UpdateTestResult(TestResult.PASS);
-                                qit_1.UpdateTestDesc("Received Response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond) + " is " + qIMsg_Res.msgType.ToString(), -1);
+                                qit_1.UpdateTestDesc("Received Response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + " is " + qIMsg_Res.msgType.ToString(), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qit_1, qIMsg_Res.GlobalPktIndex, qIMsg_Res.dStartTime, qIMsg_Res.dStartTime);
                                 //Getting AlgorithmFODTask Phase
-                                QIPhaseControl AFODTask = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.AlgorithmFODTask, qip.index, 0, MsgType.Ack);
+                                QIPhaseControl AFODTask = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.AlgorithmFODTask, qip.index, 0, MsgType.ACK);
                                 if (AFODTask != null)
                                 {
                                     // If the phase has no unpowered status packet, the next line
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qit_2, qIMsg_Res.GlobalPktIndex, TX_Unpwered.dStartTime, qIMsg_Res.dStopTime);
                                     // The description says NAK, but this branch is only reached on
                                     // an ACK response.
-                                    qit_2.UpdateTestDesc("BSUT removed the power signal at " + StaticHelpers.FormatTime(TX_Unpwered.dStartTime, Units.Millisecond) + " after receiving NAK Response with Tremoval : " + StaticHelpers.FormatTime(tTremoval, Units.Millisecond), -1);
+                                    qit_2.UpdateTestDesc("BSUT removed the power signal at " + StaticHelpers.FormatTime(TX_Unpwered.dStartTime, Units.MILLI) + " after receiving NAK Response with Tremoval : " + StaticHelpers.FormatTime(tTremoval, Units.MILLI), -1);
                                 }
                                 else
                                 {
@@ -208,18 +208,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else if (qIMsg_Res.msgType == MsgType.NAK_CommunicationError)
                             {
                                 qit_1.UpdateTestResult(TestResult.PASS);
-                                qit_1.UpdateTestDesc("Received Response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond) + " is " + qIMsg_Res.msgType.ToString(), -1);
+                                qit_1.UpdateTestDesc("Received Response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + " is " + qIMsg_Res.msgType.ToString(), -1);
                             }
                             else
                             {
                                 qit_1.UpdateTestResult(TestResult.FAIL);
-                                qit_1.UpdateTestDesc("Received Response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond) + " is " + qIMsg_Res.msgType.ToString(), -1);
+                                qit_1.UpdateTestDesc("Received Response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + " is " + qIMsg_Res.msgType.ToString(), -1);
                             }
                         }
                         else
                         {
                             qit_1.UpdateTestResult(TestResult.FAIL);
-                            qit_1.UpdateTestDesc("No response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecond), -1);
+                            qit_1.UpdateTestDesc("No response for " + strFOD + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI), -1);
                         }
                     }
                     qITest.AddTest(qit_1, true);

@@ -121,9 +121,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qIPhaseControl;
                 // Type 1 (resonance) FOD packets are preferred, with type 0 (quality factor) as
                 // the fallback, when looking for the Negotiation phase.
-                qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.qiMsgFOD, 1, MsgDecodedEnum.qiMsgFODTruncatedFODOrID);
+                qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.qiMsgFOD, 1, MsgDecodedEnum.qiMsgFODTruncatedFODOrID);
                 if (qIPhaseControl == null)
-                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.qiMsgFOD, 0, MsgDecodedEnum.qiMsgFODTruncatedFODOrID);
+                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.qiMsgFOD, 0, MsgDecodedEnum.qiMsgFODTruncatedFODOrID);
 
                 if (qIPhaseControl != null)
                 {
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 qITestsub.UpdateTestDesc("Received Response for " + qi + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.ENG_UNITS) + " is " + qIMsgr.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestsub, qIMsgr.GlobalPktIndex, qIMsgr.dStartTime, qIMsgr.dStartTime);
 
-                                QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, qIPhaseControl.index);
+                                QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl.index);
 
                                 if (qIPhaseControl1 != null)
                                 {

@@ -116,17 +116,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double expectedfreq = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.MP1Bench_5_145cmMPP);
                 // The lookup prefers the FOD status packet with index 1 and falls back to index 0,
                 // so one FOD packet in phase 1 is enough to validate.
-                var phase4 = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_1, MsgType.QiFODStatus, 1, MsgDecodedEnum.FodStatus);
+                var phase4 = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_1, MsgType.QiFODStatus, 1, MsgDecodedEnum.FOD_Status);
                 if (phase4 == null)
-                    phase4 = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_1, MsgType.QiFODStatus, 0, MsgDecodedEnum.FodStatus);
+                    phase4 = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_1, MsgType.QiFODStatus, 0, MsgDecodedEnum.FOD_Status);
 
                 if (phase4 != null)
                 {
                     List<QIMsg> qifodstatusList = new List<QIMsg>();
                     // The packet with index 0 is added before the one with index 1. The loop stops
                     // at the first ACK, so this order decides which packet's response is reported.
-                    QIMsg lastqifodstatusList = ObjComm.objhelper.GetExpectedLastQIMessage(phase4.qIMsgs, MsgType.QiFODStatus, MsgDecodedEnum.FodStatus, 0);
-                    QIMsg qifodQFactorList = ObjComm.objhelper.GetExpectedLastQIMessage(phase4.qIMsgs, MsgType.QiFODStatus, MsgDecodedEnum.FodStatus, 1);
+                    QIMsg lastqifodstatusList = ObjComm.objhelper.GetExpectedLastQIMessage(phase4.qIMsgs, MsgType.QiFODStatus, MsgDecodedEnum.FOD_Status, 0);
+                    QIMsg qifodQFactorList = ObjComm.objhelper.GetExpectedLastQIMessage(phase4.qIMsgs, MsgType.QiFODStatus, MsgDecodedEnum.FOD_Status, 1);
                     if (lastqifodstatusList != null)
                         qifodstatusList.Add(lastqifodstatusList);
 
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         string testMode = "FOD";
                         QIProtocolTimeParams qIProtocolTimeParams = new QIProtocolTimeParams();
-                        QIMsgElement fodStatus = ObjComm.objhelper.GetQIdecodedElement(qi.iMsgElements, MsgDecodedEnum.FodStatus);
+                        QIMsgElement fodStatus = ObjComm.objhelper.GetQIdecodedElement(qi.iMsgElements, MsgDecodedEnum.FOD_Status);
                         if (fodStatus != null && fodStatus.DecodedVal == 0)
                         {
                             // The QF bound is 10% below the expected reference Q, rounded, with a
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             t101631.UpdateTestDesc("Tester set FOD/RF value to " + receivedQ.DecodedVal.ToString("#0.##"));
 
                         }
-                        QIMsg phase5_Msg = ObjComm.objhelper.GetQImessageResponse(phase4.qIMsgs, qi, MsgDecodedEnum.TestStatus);
+                        QIMsg phase5_Msg = ObjComm.objhelper.GetQImessageResponse(phase4.qIMsgs, qi, MsgDecodedEnum.test_status);
                         if (phase5_Msg != null)
                         {
                             if (phase5_Msg.msgType == MsgType.QiAck)
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> statusMessageList = new List<StatusMessageElement>();
             // This is the single expected message, a FOD status packet with index 1, together with
             // the text shown to the operator while waiting for it.
-            StatusMessageElement fodMessage = new StatusMessageElement(MsgType.QiFODStatus, false, 1, MsgDecodedEnum.TestStatus);
+            StatusMessageElement fodMessage = new StatusMessageElement(MsgType.QiFODStatus, false, 1, MsgDecodedEnum.test_status);
             fodMessage.strReceivedExpData = "Tester sent FOD data packet.";
             fodMessage.strNotreceivedExpData = "Tester yet to send FOD data packet, please adjust the coil";
             statusMessageList.Add(fodMessage);

@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Without a valid FOD status, the temperature is graded only if at least one RP/3
                 // packet was seen in the Power Transfer phase. Otherwise the sub-result is not
                 // executed.
-                List<QIMsg> powTransferqimsglist = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.RP_3 && x.phaseType == Phase_Type.Power_Transfer);
+                List<QIMsg> powTransferqimsglist = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.RP_3 && x.phaseType == Phase_Type.Power_transfer_Phase);
                 double maxval = Temperlist.Max();
                 if (powTransferqimsglist.Count > 0)
                 {
@@ -434,7 +434,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // used as nominal values below.
                 double MaxPing = ObjComm.objhelper.updateCoilQFactor(CoilType.Reference);
                 double MaxFreq = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.Reference);
-                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0, 0);
+                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0);
                 if (qiPhaseControl != null)
                 {
                     List<QIMsg> qIMsgs = new List<QIMsg>();

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // before it waits on temperature.
                         QIHelper.IsFODTestEnabled = false;//Thermomix percentage value-Object temp, set false
                         List<MeasurementChannels> enChannels;
-                        enChannels = new List<MeasurementChannels>() { MeasurementChannels.Channel_V_Rect, MeasurementChannels.Channel_I_Rect, MeasurementChannels.Channel_T_Die, MeasurementChannels.Channel_V_Coil, MeasurementChannels.Temp_CH1, MeasurementChannels.FOD_TEMP_CH2 };
+                        enChannels = new List<MeasurementChannels>() { MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current, MeasurementChannels.Channel_T_Die, MeasurementChannels.Channel_V_Coil, MeasurementChannels.Temp_CH1, MeasurementChannels.FOD_TEMP_CH2 };
                         ObjComm.Start_Service(testCase.TestId + "0_Position", enChannels, true, 495);
 
                         // Both the stream flag and actual data are required. Without thermomux

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // step, so the tester's own FOD handling does not interfere with the
                         // critical-position search.
                         QIHelper.IsFODTestEnabled = false;
-                        List<MeasurementChannels> lstChannels = new List<MeasurementChannels>() { MeasurementChannels.Coil_V, MeasurementChannels.Coil_I, MeasurementChannels.Rect_V, MeasurementChannels.Rect_I,MeasurementChannels.FOD_I,MeasurementChannels.Orig_Ping };
+                        List<MeasurementChannels> lstChannels = new List<MeasurementChannels>() { MeasurementChannels.Coil_V, MeasurementChannels.Coil_I, MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current,MeasurementChannels.FOD_I,MeasurementChannels.Orig_Ping };
                         ObjComm.Start_Service(testCase.TestId + "0_Position", lstChannels, true, 495);
                         // Both flags must be set, meaning the stream was requested and thermomux
                         // data is actually arriving; otherwise the result is UnableToTest.
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Without a clean FOD result, the temperature is judged only if at least one PID
                 // message arrived during Power Transfer; otherwise the transmitter never entered
                 // that phase.
-                var last_26 = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.PID && x.phaseType == Phase_Type.Power_Transfer);
+                var last_26 = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.PID && x.phaseType == Phase_Type.Power_transfer_Phase);
                 var endd = m_TemperatureVals.Max();
                 if (last_26.Count > 0)
                 {
@@ -386,7 +386,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double updated_q_value = ObjComm.objhelper.updateCoilQFactor(CoilType.User_1);
                 double updated_r_value = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.User_1);
                 // The FOD status packets are taken from the Negotiation phase only.
-                QIPhaseControl selectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0, 0);
+                QIPhaseControl selectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0);
                 if (selectedPhase != null)
                 {
                     List<QIMsg> allreqmesgs = new List<QIMsg>();

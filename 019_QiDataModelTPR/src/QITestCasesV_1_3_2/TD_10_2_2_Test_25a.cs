@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     CommonHelper.IsSkip_testCase = false;
                     RunFOD(1000, testCase.TestResultObject, 60);
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.QiSecified));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.QiSecified));
                 }
             }
             return whileflag;
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
 
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId+" -> ValidateTest()" + ex + null);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId+" -> ValidateTest()" + ex + null);
 
             }
             return statusok;
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 return false;
             if (CommonHelper.IsSkip_testCase)
                 return false;
-            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "FOD test case : Start: Max current: " + dmaxcurrent_mA + " mA");
+            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "FOD test case : Start: Max current: " + dmaxcurrent_mA + " mA");
             List<MeasurementChannels> measurementChannels = new List<MeasurementChannels> { MeasurementChannels.Thermistor1, MeasurementChannels.Thermistor2, MeasurementChannels.Thermistor3,
                 MeasurementChannels.Thermistor4, MeasurementChannels.BatteryTIn, MeasurementChannels.BatteryTOut };
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
@@ -334,7 +334,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
 
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId+" -> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId+" -> ValidateTest()" + ex);
 
             }
             return statusok;

@@ -242,8 +242,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "FOD test case : Start: Max current: " + dmaxcurrent_mA + " mA");
 
       List<MeasurementChannels> mMeasurementChannelsList = new List<MeasurementChannels>(){
-        MeasurementChannels.VRECT,
-        MeasurementChannels.IRECT,
+        MeasurementChannels.Rectified_Voltage,
+        MeasurementChannels.Rectified_Current,
         MeasurementChannels.VOUT,
         MeasurementChannels.IOUT,
         MeasurementChannels.Temp_CH1,
@@ -353,7 +353,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 detachCurrent = ObjComm.m_StrmSrv.FWAserMsgList[i].EloadValue;
 
-                if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.CC)
+                if (ObjComm.m_StrmSrv.FWAserMsgList[i].eloadMode == EloadMode.CC_Mode)
                   add = true;
                 else
                   add = false;
@@ -429,7 +429,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
       List<StatusMessageElement> lstMsgs = new List<StatusMessageElement>();
       // The single expected message is an FOD detection. Its texts guide the operator until
       // communication is established.
-      StatusMessageElement msg1 = new StatusMessageElement(MsgType.FODdetection, false, 1, MsgDecodedEnum.FOD_status, null);
+      StatusMessageElement msg1 = new StatusMessageElement(MsgType.FODdetection, false, 1, MsgDecodedEnum.FOD_Status, null);
       msg1.strReceivedExpData = "Tester established Communication with BSUT.";
       msg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
 

@@ -236,7 +236,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                      && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
 
-                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_Transfer).Last().qIMsgs;
+                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
                     // The elapsed time of the last power-transfer phase is taken from its first
                     // and last messages. The wait then covers only the remainder of the window,
                     // plus 10.

@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIHelper.IsFODTestEnabled = true;
                 // Fixed FOD test window of 600 s.
                 C3APILib_TPR.mConfigFODtesttimeDuration_mS = 600;
-                ObjComm.StartTestCase_V_1_3(2, CoilType.Type0, SectionID.Negotiation, false);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.Type0, SectionID.Negotiation_Phase, false);
                 m_ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", AppFrameWork.FWAppObj.FWHost.AppDisplayName, System.Windows.Forms.MessageBoxButtons.OK, false);
 
                 ObjComm.HwCoilAction(testCase.TestCaseEnum);
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Last() throws if no Power_Transfer phase exists; any exception propagates to
                     // RunFOD's catch.
-                    List<QIMsg> qim = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_Transfer).Last().qIMsgs;
+                    List<QIMsg> qim = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
                     double ptime = qim.Last().dStopTime - qim.First().dStartTime;
                     int iExtra = 0;
                     if (ptime < ObjComm.QITimingParameters._10_MinutesDelay)
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // unique within one instance.
                 itempvalues.Add(icount, dtemp);
                 AssersionMsg FOdetachMsg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.DiscoveredIssue);
-                AssersionMsg QEmsg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestRunning);
+                AssersionMsg QEmsg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Running);
                 // A detach is measured from the end of the running marker to the issue marker, and
                 // the load in effect is the most recent Eload_Setting before that issue.
                 if (FOdetachMsg != null && QEmsg != null)

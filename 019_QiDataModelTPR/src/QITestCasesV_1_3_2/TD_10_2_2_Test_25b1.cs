@@ -225,7 +225,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " -> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " -> ValidateTest()" + ex);
             }
 
             return bresult;
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 return false;
             if (CommonHelper.IsSkip_testCase)
                 return false;
-            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString() + " mA");
+            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString() + " mA");
             List<MeasurementChannels> selMeasurementChannels = new List<MeasurementChannels>
             {
                 MeasurementChannels.VPros,MeasurementChannels.VRx, MeasurementChannels.IPros, MeasurementChannels.IRx,MeasurementChannels.Temperature,MeasurementChannels.TemperatureFOD
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // It is extended by the time still missing from the last calibration phase onward.
                 if(ObjComm.m_StrmSrv.QiMsgList.Count>0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType== MsgType.ReceivedPowerTransferCommand && ObjComm.m_StrmSrv.FWAserMsgList.Find(x=>x.testStatus==TestStatus.END_PT_FO_ERROR_INVALID)==null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.END_POWER_TRANSFER) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    List<QIMsg> ListSet1 = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Calibration).Last().qIMsgs;
+                    List<QIMsg> ListSet1 = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Calibration_Phase).Last().qIMsgs;
                     var TimeDur = ListSet1.Last().dStopTime - ListSet1.First().dStartTime;
                     int calcDelayTime = 0;
                     // Example: if the last calibration phase began 400 time units ago against a
@@ -387,7 +387,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception exception)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " -> ValidateTest()" + exception);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " -> ValidateTest()" + exception);
             }
 
             return bresult;

@@ -228,8 +228,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 AppFrameWork.MeasurementChannels.Current,
                 AppFrameWork.MeasurementChannels.Power,
                 AppFrameWork.MeasurementChannels.Voltage,
-                AppFrameWork.MeasurementChannels.Temp_Channel1,
-                AppFrameWork.MeasurementChannels.Temp_Channel2};
+                AppFrameWork.MeasurementChannels.Temperature_Channel1,
+                AppFrameWork.MeasurementChannels.Temperature_Channel2};
             // The data manager is cleared before each run so that MaxTemperatureValue reflects
             // only this run.
             AppFrameWork.FWAppObj.FWHost.RTDataManager.ResetDataManager();
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // detach or FOD assertion and no over-temperature stop. The wait is then extended
                 // so the max-power phase lasts the full ten-minute delay plus 10.
                 if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 &&
-                    ObjComm.m_StrmSrv.QiMsgList.Last().msgType == AppFrameWork.MsgType.Msg_SignalStrengthPacket &&
+                    ObjComm.m_StrmSrv.QiMsgList.Last().msgType == AppFrameWork.MsgType.Signal_Strength &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Validation_SendDetachPower) == null &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Validation_SendFODStatus) == null &&
                     !ModuleHelperTPR.fodReachedMaxTemp)
@@ -385,7 +385,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs_A()
         {
             List<StatusMessageElement> StatusMessagesA = new List<StatusMessageElement>();
-            StatusMessageElement itemCount = new StatusMessageElement(AppFrameWork.MsgType.Msg_SignalStrengthPacket, false, 1, AppFrameWork.MsgDecodedEnum.MsgDecoded_ISduration);
+            StatusMessageElement itemCount = new StatusMessageElement(AppFrameWork.MsgType.Signal_Strength, false, 1, AppFrameWork.MsgDecodedEnum.MsgDecoded_ISduration);
             itemCount.strReceivedExpData = "Tester established Communication with BSUT.";
             itemCount.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMessagesA.Add(itemCount);            

@@ -50,7 +50,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     CommonHelper.IsSkip_testCase = false;
                     RunFOD(1000, testCase.TestResultObject,60);
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TPR_C4));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TPR_C4));
                 }
             }
            
@@ -243,9 +243,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // If charging is still running with no EPT, no FOD failure and no
                 // over-temperature, the wait is topped up so that power transfer reaches the full
                 // ten-minute window, plus 10 as margin.
-                if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.eChargeStatus && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.eFailEPTDetected) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.eFailFOD) == null && !ModuleHelperTPR.fodReachedMaxTemp)
+                if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Charge_Status && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.eFailEPTDetected) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.eFailFOD) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
-                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.ePower_Transfer).Last().qIMsgs;
+                    List<QIMsg> qIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
                     double dduration = qIMsgs.Last().dStopTime - qIMsgs.First().dStartTime;
                     int idelay = 0;
                     // Example: a power-transfer span 120 shorter than the ten-minute delay gives
@@ -355,7 +355,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs_A()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement( MsgType.eChargeStatus, false, 1, MsgDecodedEnum.eChargeStatus_Immediate_AC_Fail_No_EPT);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement( MsgType.Charge_Status, false, 1, MsgDecodedEnum.eChargeStatus_Immediate_AC_Fail_No_EPT);
             statusMessageElement1.strReceivedExpData = "Tester established Communication with BSUT.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement1);

@@ -259,7 +259,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // The message is logged at Error level, so it appears even when the logger filters by
             // severity.
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString()+" mA");
-            List<MeasurementChannels> channelStreamList = new List<MeasurementChannels> { MeasurementChannels.VINAVG, MeasurementChannels.VINFILT, MeasurementChannels.VRECT, MeasurementChannels.IOUT, MeasurementChannels.TAMBIENTINTERNAL, MeasurementChannels.RESISTANCE_TO_B_TPR };
+            List<MeasurementChannels> channelStreamList = new List<MeasurementChannels> { MeasurementChannels.VINAVG, MeasurementChannels.VINFILT, MeasurementChannels.Rectified_Voltage, MeasurementChannels.IOUT, MeasurementChannels.TAMBIENTINTERNAL, MeasurementChannels.RESISTANCE_TO_B_TPR };
             // The data manager is reset so that the peak temperature read after this run covers
             // only this run.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.QI_ND_DIGITALPING && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.MAX_TRIES_REACHED) == null && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.MAX_TPR_TEMP_REACHED) == null && !ModuleHelperTPR.fodReachedMaxTemp)
                 {
                     
-                    List<QIMsg> mQIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Phase_PowerTransfer).Last().qIMsgs;
+                    List<QIMsg> mQIMsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
                     
                     double testduration = mQIMsgs.Last().dStopTime - mQIMsgs.First().dStartTime;
                     int remainingtime = 0;

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     WebUIMessageReply messageReply = FWAppObj.FWHost.ShowMessage("Please place RFO#1 in between TPR#7 and Base Station and click Ok.", "", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
-                    if (messageReply.ResponseButton == ResponseButton.Ok)
+                    if (messageReply.ResponseButton == ResponseButton.OK)
                     {
                         CommonHelper.IsSkip_testCase = false;
                         // RUN_Load returns false only when another lower-load run is wanted after
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             bool IsComplete = false;
             icount++;
-            List<MeasurementChannels> activechannel = new List<MeasurementChannels>() { MeasurementChannels.CH_Vrect, MeasurementChannels.CH_Dout, MeasurementChannels.CH_Vpeak, MeasurementChannels.CH_CoilCurrUA, MeasurementChannels.CH_RTDCh1, MeasurementChannels.CH_RTDCh2 };
+            List<MeasurementChannels> activechannel = new List<MeasurementChannels>() { MeasurementChannels.Rectified_Voltage, MeasurementChannels.CH_Dout, MeasurementChannels.CH_Vpeak, MeasurementChannels.CH_CoilCurrUA, MeasurementChannels.CH_RTDCh1, MeasurementChannels.CH_RTDCh2 };
             ObjComm.Start_Service(String.Format("{0}", testCase.TestId), activechannel, true, 495);
             // Without thermomux data the FO temperature cannot be judged, so the run ends as
             // TEST_NA instead of powering the transmitter.

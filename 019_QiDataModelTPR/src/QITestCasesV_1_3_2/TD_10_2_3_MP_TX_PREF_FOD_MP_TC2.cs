@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // ValidateTest() renames the capture with the last value, so it must be updated before
             // any Stop_Service call.
             icount += 1;
-            List<MeasurementChannels> lstMC = new List<MeasurementChannels>() { MeasurementChannels.Iinput, MeasurementChannels.Vinput, MeasurementChannels.PIN, MeasurementChannels.PRX_DPING, MeasurementChannels.VRECT, MeasurementChannels.IRECT };
+            List<MeasurementChannels> lstMC = new List<MeasurementChannels>() { MeasurementChannels.Iinput, MeasurementChannels.Vinput, MeasurementChannels.PIN, MeasurementChannels.PRX_DPING, MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current };
             ObjComm.Start_Service(testCase.TestId, lstMC, true, 495);
             // Both flags are needed: streaming was switched on by ExecuteTestcase, and
             // TemperatureDataEnabled shows that data is really arriving. Without them the peak

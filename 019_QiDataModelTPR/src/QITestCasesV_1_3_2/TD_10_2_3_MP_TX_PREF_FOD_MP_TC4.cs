@@ -232,12 +232,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The peak temperature is only graded if the charger reached power
                         // transfer. That is shown either by a power control hold-off packet during
                         // power transfer or by an exception packet right after a digital ping.
-                        List<QIMsg> lstqimsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.QIPowerControlHoldoff && x.phaseType == Phase_Type.PowerTransfer);
+                        List<QIMsg> lstqimsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.QIPowerControlHoldoff && x.phaseType == Phase_Type.Power_transfer_Phase);
                         QIMsg lastmsg = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.QIdigitalPing);
                         bool is4320count = false;
                         if (lastmsg != null)
                         {
-                            QIMsg lastexmsg = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, lastmsg, false, MsgDecodedEnum.PingCount);
+                            QIMsg lastexmsg = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, lastmsg, false, MsgDecodedEnum.Ping_Count);
                             if (lastexmsg != null && lastexmsg.msgType == MsgType.QIdigitalPingException)
                                 is4320count = true;
                         }
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> SMg_list = new List<StatusMessageElement>();
-            StatusMessageElement SMg_1 = new StatusMessageElement(MsgType.QIPowerControlHoldoff, false, 1, MsgDecodedEnum.PingCount, null);
+            StatusMessageElement SMg_1 = new StatusMessageElement(MsgType.QIPowerControlHoldoff, false, 1, MsgDecodedEnum.Ping_Count, null);
             SMg_1.strReceivedExpData = "Tester established Communication with BSUT.";
             SMg_1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             SMg_list.Add(SMg_1);
@@ -352,7 +352,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double savedFreqvalue = ObjComm.objhelper.updateCoilResonenseFreq(Selectedcoil);
                 // The ping messages are looked up in the Negotiation phase. If that phase is not
                 // found, the result is Skip.
-                QIPhaseControl processphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.QIchargeStatus);
+                QIPhaseControl processphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.QIchargeStatus);
                 if (processphase != null)
                 {
                     List<QIMsg> lstObj1 = new List<QIMsg>();

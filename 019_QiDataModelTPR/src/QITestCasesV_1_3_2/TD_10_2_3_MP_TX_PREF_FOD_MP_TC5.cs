@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
                     // Either a received negotiation-phase message, or a power packet right after
                     // the digital ping, counts as evidence that power transfer was reached.
-                    List<QIMsg> qIMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => (int)x.msgType == (int)MsgType.ReceivedMessage && x.phaseType == (int)Phase_Type.NegotiationPhase);
+                    List<QIMsg> qIMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => (int)x.msgType == (int)MsgType.ReceivedMessage && x.phaseType == (int)Phase_Type.Negotiation_phase);
                     QIMsg innerqIMsg = ObjComm.m_StrmSrv.QiMsgList.Find(x => (int)x.msgType == (int)MsgType.DigitalPing);
                     bool bchkres = false;
                     if (innerqIMsg != null)
@@ -330,7 +330,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double currResonanceFreq = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.RLOAD1);
 
                 var expectedQiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiatephase,
-                    0, 0, MsgType.None);
+                    0, 0, MsgType.NONE);
 
                 if (expectedQiPhase != null)
                 {

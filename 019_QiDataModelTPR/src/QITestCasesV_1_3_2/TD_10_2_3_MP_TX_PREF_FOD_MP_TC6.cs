@@ -217,8 +217,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // When the wait did not succeed, an Identification packet seen in the
                     // Identification/Configuration phase shows that communication was reached, so
                     // the temperature check is still graded.
-                    List<QIMsg> fodpktlist = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType.Equals(MsgType.Identification) && x.phaseType.Equals(Phase_Type.Identification_Configuration));
-                    QIMsg frompktlist = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType.Equals(MsgType.FodStatus));
+                    List<QIMsg> fodpktlist = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType.Equals(MsgType.Identification) && x.phaseType.Equals(Phase_Type.Identification_And_Configuration_Phase));
+                    QIMsg frompktlist = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType.Equals(MsgType.FOD_Status));
                     bool skipTest = false;
                     if (frompktlist != null)
                     {
@@ -338,14 +338,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 double reference_FOD_Q_Factor = ObjComm.objhelper.updateCoilQFactor(CoilType.RFO_80mmMain);
                 double reference_FOD_Resonsnce_Freq = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.RFO_80mmMain);
-                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.None);
+                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.NONE);
                 if (phase != null)
                 {
                     List<QIMsg> pkts = new List<QIMsg>();
                     // Index 0 and index 1 select two FodStatus FOD_System messages from the
                     // Negotiation phase. Each is graded by its decoded FOD_System value.
-                    var signal = ObjComm.objhelper.GetExpectedLastQIMessage(phase.qIMsgs, MsgType.FodStatus, MsgDecodedEnum.FOD_System, 0);
-                    var model = ObjComm.objhelper.GetExpectedLastQIMessage(phase.qIMsgs, MsgType.FodStatus, MsgDecodedEnum.FOD_System, 1);
+                    var signal = ObjComm.objhelper.GetExpectedLastQIMessage(phase.qIMsgs, MsgType.FOD_Status, MsgDecodedEnum.FOD_System, 0);
+                    var model = ObjComm.objhelper.GetExpectedLastQIMessage(phase.qIMsgs, MsgType.FOD_Status, MsgDecodedEnum.FOD_System, 1);
                     if (signal != null)
                         pkts.Add(signal);
                     if (model != null)

@@ -195,8 +195,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Any digital-ping response seen in the power-transfer phase, or a FOD packet
                     // answered by a transfer error, shows power transfer began. Only then is the
                     // temperature checked against the limit.
-                    var temperat = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Digital_Ping_Response && x.phaseType == Phase_Type.Power_Transfer);
-                    var transfererrormessages = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.FOD);
+                    var temperat = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Digital_Ping_Response && x.phaseType == Phase_Type.Power_transfer_Phase);
+                    var transfererrormessages = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.FOD_Status);
                     bool hastransferError = false;
                     if (transfererrormessages != null)
                     {
@@ -303,14 +303,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 double val = ObjComm.objhelper.updateCoilQFactor(CoilType.TPRWPC3MP3);
                 double Rfvalue = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.TPRWPC3MP3);
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.Null);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Power_Transmitter_Data_Not_Available);
                 if (qIPhase != null)
                 {
                     List<QIMsg> temlist = new List<QIMsg>();
                     // Takes the last FOD packet of each mode, 0 for quality factor and 1 for
                     // resonant frequency. Each one found is checked, and the later one overwrites
                     // the earlier result.
-                    QIMsg temQI = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhase.qIMsgs, MsgType.FOD, MsgDecodedEnum.US_Version, 0), RF = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhase.qIMsgs, MsgType.FOD, MsgDecodedEnum.US_Version, 1);
+                    QIMsg temQI = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhase.qIMsgs, MsgType.FOD_Status, MsgDecodedEnum.US_Version, 0), RF = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhase.qIMsgs, MsgType.FOD_Status, MsgDecodedEnum.US_Version, 1);
                     if (temQI != null)
                         temlist.Add(temQI);
                     if (RF != null)

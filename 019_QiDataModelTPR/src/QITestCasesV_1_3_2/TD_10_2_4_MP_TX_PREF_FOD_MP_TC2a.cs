@@ -248,12 +248,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // if a peak coil power packet arrived in the negotiation phase, or if a
                     // protocol version packet came right after a NAK. Only then is the peak
                     // temperature judged.
-                    var TxPower = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.QI_PEAK_COIL_POWER && x.phaseType == Phase_Type.Negotiation);
+                    var TxPower = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.QI_PEAK_COIL_POWER && x.phaseType == Phase_Type.Negotiation_phase);
                     var TxNAK = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.QI_RX_NAK);
                     bool add = false;
                     if (TxNAK != null)
                     {
-                        var x = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, TxNAK, false, MsgDecodedEnum.PROTOCOL_VERSION);
+                        var x = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, TxNAK, false, MsgDecodedEnum.Protocol_Version);
                         if (x != null)
                             if (x.msgType == MsgType.QI_PROTOCOL_VERSION)
                                 add = true;
@@ -367,7 +367,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double QFactor = ObjComm.objhelper.updateCoilQFactor(CoilType.TestFixt_FOD_TPRt2_5W);
                 double ResonenseFreq = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.TestFixt_FOD_TPRt2_5W);
                 var Negotiation_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                                                            Phase_Type.Negotiation, 0, 0, MsgType.QI_RESERVED);
+                                                            Phase_Type.Negotiation_phase, 0, 0, MsgType.QI_RESERVED);
                 if (Negotiation_phase != null)
                 {
                     List<QIMsg> phase_msgs = new List<QIMsg>();

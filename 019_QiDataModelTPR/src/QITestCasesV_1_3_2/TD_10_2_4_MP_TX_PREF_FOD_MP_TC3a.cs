@@ -281,7 +281,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // When the wait did not pass, power transfer counts as reached if a ping-phase
                     // instance_283 message was seen or the FOD status got an ACK. Only then is the
                     // peak temperature judged.
-                    List<QIMsg> QImsg = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.instance_283 && x.phaseType == Phase_Type.PingPhase);
+                    List<QIMsg> QImsg = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.instance_283 && x.phaseType == Phase_Type.Ping_Phase);
 
                     QIMsg fodStatusMsg = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.FOD_Status);
                     bool isAcknowledged = false;
@@ -398,7 +398,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // FOD packets are searched only within the initial power transfer phase. If that
                 // phase is missing, the result is reported as a negotiation failure.
                 QIPhaseControl NIphasectrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                                                                                  Phase_Type.InitialPowerTransfer, 0, 0, MsgType.undefined);
+                                                                                  Phase_Type.InitialPowerTransfer, 0, 0, MsgType.Unknown);
 
                 if (NIphasectrl != null)
                 {

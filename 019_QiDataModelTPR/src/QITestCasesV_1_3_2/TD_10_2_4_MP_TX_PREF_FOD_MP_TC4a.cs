@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // negotiation packet. It also counts if the general request is answered by a
                     // receiver status packet.
                     var session_param_negotiation_msg_id = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.SessionParametersNegotiation && x.phaseType == Phase_Type.Power_Transmitter);
-                    var isFODTestEnabled = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.GeneralRequest);
+                    var isFODTestEnabled = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.General_Request);
                     bool am_i_ready_for_ntc4 = false;
                     if (isFODTestEnabled != null)
                     {
@@ -346,14 +346,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 double moduleQF = ObjComm.objhelper.updateCoilQFactor(CoilType.RFO_1);
                 double moduleRF = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.RFO_1);
-                QIPhaseControl negotiationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation);
+                QIPhaseControl negotiationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (negotiationPhase != null)
                 {
                     List<QIMsg> ntcx_packets = new List<QIMsg>();
                     // Request IDs 0 and 1 select the FOD Q-factor and resonant-frequency packets.
                     // For each ID, only the last one in negotiation is checked.
-                    QIMsg QIMessage_ntc4 = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationPhase.qIMsgs, MsgType.GeneralRequest, MsgDecodedEnum.RequestID, 0);
-                    QIMsg QIMessage_ntc5 = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationPhase.qIMsgs, MsgType.GeneralRequest, MsgDecodedEnum.RequestID, 1);
+                    QIMsg QIMessage_ntc4 = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationPhase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.RequestID, 0);
+                    QIMsg QIMessage_ntc5 = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationPhase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.RequestID, 1);
                     if (QIMessage_ntc4 != null)
                         ntcx_packets.Add(QIMessage_ntc4);
                     if (QIMessage_ntc5 != null)

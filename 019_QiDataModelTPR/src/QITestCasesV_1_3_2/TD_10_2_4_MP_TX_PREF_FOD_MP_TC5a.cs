@@ -243,7 +243,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Power transfer counts as reached if either control packets arrived in the
                     // power transfer phase or the packet right after the FOD response has the
                     // listed type.
-                    List<QIMsg> l = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Control && x.phaseType == Phase_Type.PowerTransferPhase);
+                    List<QIMsg> l = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Control && x.phaseType == Phase_Type.Power_transfer_Phase);
                     QIMsg qimsg = ObjComm.m_StrmSrv.QiMsgList.Find(x=>x.msgType==MsgType.FOD_Response);
                     bool validatechp = false;
                     if (qimsg != null)
@@ -359,7 +359,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     double Resonencefreq = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.QC1);
                     // FOD packets are taken only from the negotiation phase. Without that phase
                     // there is nothing to check, so the result is Blocked.
-                    QIPhaseControl QInegphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase);
+                    QIPhaseControl QInegphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
                     if (QInegphase != null)
                     {
 

@@ -236,8 +236,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    List<AppFrameWork.QIMsg> loQIMsg = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.CmblMsgPkt && x.phaseType == Phase_Type.Power_Transfer);
-                    AppFrameWork.QIMsg EPT = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.TypeEPT);
+                    List<AppFrameWork.QIMsg> loQIMsg = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.CmblMsgPkt && x.phaseType == Phase_Type.Power_transfer_Phase);
+                    AppFrameWork.QIMsg EPT = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.End_Power_Transfer);
                     bool HasExceededCMBri = false;
                     if (EPT != null)
                     {
@@ -345,8 +345,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (maxPhase != null)
                 {
                     List<AppFrameWork.QIMsg> qIMsgs = new List<AppFrameWork.QIMsg>();
-                    AppFrameWork.QIMsg TQFactor = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.TypeEPT, MsgDecodedEnum.DigPingDecodedMsg, 0);
-                    AppFrameWork.QIMsg RFrequency = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.TypeEPT, MsgDecodedEnum.DigPingDecodedMsg, 1);
+                    AppFrameWork.QIMsg TQFactor = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.DigPingDecodedMsg, 0);
+                    AppFrameWork.QIMsg RFrequency = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.DigPingDecodedMsg, 1);
                     if (TQFactor != null)
                         qIMsgs.Add(TQFactor);
                     if (RFrequency != null)

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureRefQ_Factor(false, 10);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigureResonanse_Freq(false, 2);
                 QIHelper.IsFODTestEnabled = false;
-                ObjComm.StartTestCase_V_1_3(5, coiltype, SectionID.Negotiation, true);
+                ObjComm.StartTestCase_V_1_3(5, coiltype, SectionID.Negotiation_Phase, true);
                 AppFrameWork.FWAppObj.FWHost.ShowMessage("Place the coil on the BSUT and click ok", AppFrameWork.FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true, null, false, -1, false);
                 ObjComm.HwCoilAction(testCase.TestCaseEnum);
                 // Waits between 60 and 300 for valid messages before snapshotting them for
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (decMsg != null)
                         {
                             test3.UpdateTestResult(TestResult.PASS);
-                            test3.UpdateTestDesc("Response generated for RP/2 data packet at " + decMsg.dStartTime.FormatTime(Units.millisecond) + " is " + decMsg.msgType.ToString(), -1);
+                            test3.UpdateTestDesc("Response generated for RP/2 data packet at " + decMsg.dStartTime.FormatTime(Units.MILLI) + " is " + decMsg.msgType.ToString(), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test3, decMsg.GlobalPktIndex, decMsg.dStartTime, decMsg.dStartTime);
                             qITest.AddTest(test3, true);
                         }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }                    
                     // The SRQ/en request is searched for in the Negotiation phase before this
                     // calibration phase.
-                    QIPhaseControl Prevphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, ExpectedQIPhase.index);
+                    QIPhaseControl Prevphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, ExpectedQIPhase.index);
                     if (Prevphase != null)
                     {
                         QIMsg PrevExpMsg = ObjComm.objhelper.GetExpectedQIMessage(Prevphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.MessageEmbedded, 0.0);
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                     test2.UpdateTestResult(TestResult.FAIL);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(test2, respQimsg.GlobalPktIndex, respQimsg.dStartTime, respQimsg.dStartTime);
-                                test2.UpdateTestDesc("Response generated for SRQ/en data packet at " + respQimsg.dStartTime.FormatTime(Units.millisecond) + " is " + respQimsg.msgType.ToString(), -1);
+                                test2.UpdateTestDesc("Response generated for SRQ/en data packet at " + respQimsg.dStartTime.FormatTime(Units.MILLI) + " is " + respQimsg.msgType.ToString(), -1);
                                 qITest.AddTest(test2, true);
                             }
                             else
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 test4.UpdateTestResult(TestResult.FAIL);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test4, respQimsg.GlobalPktIndex, resQIMsg.dStopTime, respQimsg.dStopTime);
-                            test4.UpdateTestDesc("Measured T_calibrate is " + t_cal.FormatTime(Units.millisecond), -1);
+                            test4.UpdateTestDesc("Measured T_calibrate is " + t_cal.FormatTime(Units.MILLI), -1);
                             qITest.AddTest(test4, true);
                         }
                         else

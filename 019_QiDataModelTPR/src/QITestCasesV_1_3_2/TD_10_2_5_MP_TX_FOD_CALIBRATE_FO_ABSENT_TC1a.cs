@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult step4 = new QITestResult("TD_10_2_5 : Measure T_calibrate", 04);
                 // The calibration phase is found by its Received Power packet decoded as mode 2.
                 // Without that phase none of the later steps can be judged.
-                QIPhaseControl calibratephase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, MsgType.ReceivedPowerPacket, 2, MsgDecodedEnum.ReceivedPowerValue);
+                QIPhaseControl calibratephase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.ReceivedPowerPacket, 2, MsgDecodedEnum.Received_Power_Value);
                 if (calibratephase != null)
                 {
                     // Step 1 is tagged with the first packet of the phase, using its start time
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg SrqEnRes = null;
                     QIMsg ACK_RP2 = null;
                     // Step -2 :Get the RP/2 packet
-                    QIMsg RP2_packet = ObjComm.objhelper.GetExpectedQIMessage(calibratephase.qIMsgs, MsgType.ReceivedPowerPacket, MsgDecodedEnum.ReceivedPowerValue, 2);
+                    QIMsg RP2_packet = ObjComm.objhelper.GetExpectedQIMessage(calibratephase.qIMsgs, MsgType.ReceivedPowerPacket, MsgDecodedEnum.Received_Power_Value, 2);
                     if (RP2_packet != null)
                     {
                         // Step - 4   Check the responses for RP/2 packets
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // skipped.
                         foreach (var msg in listofforeign)
                         {
-                            var decodedEle = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.ReceivedPowerValue);
+                            var decodedEle = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.Received_Power_Value);
                             if (decodedEle.DecodedVal == 2)
                             {
                                 RP_33 = ObjComm.objhelper.GetQImessageResponse(calibratephase.qIMsgs, msg, MsgDecodedEnum.ResponsePacketType);    // Get the response packet

@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> messageElementList = new List<StatusMessageElement>();
             // Tracks Control Error packets so the wait loops can show whether communication with
             // the BSUT is established.
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.ResponsePacketType);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.ResponsePacketType);
             statusMessageElement1.strReceivedExpData = "Tester established Communication with BSUT.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             messageElementList.Add(statusMessageElement1);

@@ -351,7 +351,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             StatusMessageElement msg;
             ///1. IDH / CFG confirms communications with Power Controller- Verifies " Thermal Event Message Support" bit is Set.
-            msg = new StatusMessageElement(MsgType.Cfg, false, 1, MsgDecodedEnum.Ok, null);                       /////mxBugid:43100 statement added for false
+            msg = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.Ok, null);                       /////mxBugid:43100 statement added for false
             msg.strReceivedExpData = "Tester established Communication with BSUT.";
             msg.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMsg.Add(msg);

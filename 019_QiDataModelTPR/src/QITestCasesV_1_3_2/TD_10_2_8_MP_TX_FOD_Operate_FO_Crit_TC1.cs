@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                     System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk, System.Windows.Forms.MessageBoxDefaultButton.Button1,
                                                     System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly);
             List<MeasurementChannels> lstCh = new List<MeasurementChannels>()
-               { MeasurementChannels.GND, MeasurementChannels.VRECT, MeasurementChannels.VOUT, MeasurementChannels.IOUT, MeasurementChannels.CIN, MeasurementChannels.CINX };
+               { MeasurementChannels.GND, MeasurementChannels.Rectified_Voltage, MeasurementChannels.VOUT, MeasurementChannels.IOUT, MeasurementChannels.CIN, MeasurementChannels.CINX };
             ObjComm.Start_Service(testCase.TestId, lstCh, true, 495);
             // Without both temperature stream and data enabled the FO temperature cannot be
             // tracked, so the run ends as INFO instead of trying power transfer.
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double updatedQft = ObjComm.objhelper.updateCoilQFactor(CoilType.MultiPP_Ind_tester_TPR7_RFO4);
                 double updatedFo = ObjComm.objhelper.updateCoilResonenseFreq(CoilType.MultiPP_Ind_tester_TPR7_RFO4);
                 QIPhaseControl expPhase_control = ObjComm.objhelper.GetExpectedQIphase(
-                      qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase);
+                      qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (expPhase_control != null)
                 {
                     List<QIMsg> lst_FOD = new List<QIMsg>();

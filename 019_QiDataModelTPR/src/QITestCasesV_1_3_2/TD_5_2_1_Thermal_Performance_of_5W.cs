@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     try
                     {
 
-                        List<MeasurementChannels> monitorChannel = new List<MeasurementChannels>() { MeasurementChannels.V_rect, MeasurementChannels.V_out, MeasurementChannels.I_out, MeasurementChannels.I_rect, MeasurementChannels.I_inp, MeasurementChannels.V_inp };
+                        List<MeasurementChannels> monitorChannel = new List<MeasurementChannels>() { MeasurementChannels.Rectified_Voltage, MeasurementChannels.V_out, MeasurementChannels.I_out, MeasurementChannels.Rectified_Current, MeasurementChannels.I_inp, MeasurementChannels.V_inp };
                         CoilType _ptestCoil = CoilType.eTPR_5W;
                         // The first check turns the mux on when temperature data is off; the
                         // second decides whether that made data available, otherwise only an error
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<AssersionMsg> FWassersionMsgs = qIvalidationhelper.FWassersionMsgs;
                 // FindAll returns an empty list rather than null, so an empty capture just leaves
                 // atleast1hr null.
-                List<QIPhaseControl> PT = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.PowerTransferPhase);
+                List<QIPhaseControl> PT = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
                 QIPhaseControl atleast1hr = null;
                 if (PT != null)
                 {
@@ -231,12 +231,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 if (atleast1hr != null)
                 {
-                    QIPhaseControl requiredPingPhase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PingPhase, atleast1hr.index);
+                    QIPhaseControl requiredPingPhase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, atleast1hr.index);
                     // Only operating-frequency assertions after the ping that started this phase
                     // count, so load changes from earlier attempts are ignored.
                     FWassersionMsgs = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > requiredPingPhase.qIMsgs.First().dStartTime && x.msgCategory == MsgCategory.OperatingFrequency);
                     QITestResult result_1 = new QITestResult("5_2_1 : Measure V(r) of DC signal", 1);
-                    QIMsg qIMsg = m_ObjComm.objhelper.GetQImessage(qIMsgs, true, MsgType.ControlError, MsgCategory.ForeignCoil);
+                    QIMsg qIMsg = m_ObjComm.objhelper.GetQImessage(qIMsgs, true, MsgType.Control_Error, MsgCategory.ForeignCoil);
                     if (qIMsg != null)
                     {
                         //Qi-15763 validate measured voltage. rectified voltage should be in the limits of 4.1 ~ 4.3V
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (perfVrect < 4.1 || perfVrect > 4.3)
                         {
                             result_1.UpdateTestResult(TestResult.SKIPPED);
-                            result_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [4.1 ~ 4.2V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(perfVrect, Units.Milli));
+                            result_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [4.1 ~ 4.2V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(perfVrect, Units.MILLI));
                         }
                         else
                         {
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double loadvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LoadProfile, asrtload.dStartTime + 1, 0.05);
                         double current = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asrtload.dStartTime + 1, 0.05);
                         result_2.UpdateTestResult(TestResult.PASS);
-                        result_2.UpdateTestDesc("TPR_5W Switched its load to 16ohms. Measured power is :" + StaticHelpers.FormatPower(loadvalue * current, Units.Milli) + ", at " + StaticHelpers.FormatTime(asrtload.dStartTime + 1, Units.Milli));
+                        result_2.UpdateTestDesc("TPR_5W Switched its load to 16ohms. Measured power is :" + StaticHelpers.FormatPower(loadvalue * current, Units.MILLI) + ", at " + StaticHelpers.FormatTime(asrtload.dStartTime + 1, Units.MILLI));
                     }
                     else
                     {
@@ -285,7 +285,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double loadvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LoadProfile, asrtload.dStartTime + 1, 0.05);
                         double current = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asrtload.dStartTime + 1, 0.05);
                         result_3.UpdateTestResult(TestResult.PASS);
-                        result_3.UpdateTestDesc("TPR_5W Switched its load to 8ohms. Measured power is :" + StaticHelpers.FormatPower(loadvalue * current, Units.Milli) + ", at " + StaticHelpers.FormatTime(asrtload.dStartTime + 1, Units.Milli));
+                        result_3.UpdateTestDesc("TPR_5W Switched its load to 8ohms. Measured power is :" + StaticHelpers.FormatPower(loadvalue * current, Units.MILLI) + ", at " + StaticHelpers.FormatTime(asrtload.dStartTime + 1, Units.MILLI));
                     }
                     else
                     {
@@ -300,7 +300,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         double loadvalue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LoadProfile, asr3ohms.dStartTime + 1, 0.05);
                         double current = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asr3ohms.dStartTime + 1, 0.05);
                         test_4.UpdateTestResult(TestResult.PASS);
-                        test_4.UpdateTestDesc("TPR_5W Switched its load to 3.5ohms. Measured power is :" + StaticHelpers.FormatPower(loadvalue * current, Units.Milli) + ", at " + StaticHelpers.FormatTime(asr3ohms.dStartTime + 1, Units.Milli));
+                        test_4.UpdateTestDesc("TPR_5W Switched its load to 3.5ohms. Measured power is :" + StaticHelpers.FormatPower(loadvalue * current, Units.MILLI) + ", at " + StaticHelpers.FormatTime(asr3ohms.dStartTime + 1, Units.MILLI));
                     }
                     else
                     {
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QITestResult test_7 = new QiDataResultsModel.QITestResult("5_2_1 : Monitor Load Current", 7);
                     if (asr3ohms != null) //Pre-requisite is that bsut shud have set the load to 3.5ohms
                     {
-                        List<QIMsg> qImsgsAfterThemalStabilize = atleast1hr.qIMsgs.FindAll(x => x.msgType == MsgType.ControlError && x.dStartTime > asr3ohms.dStartTime);
+                        List<QIMsg> qImsgsAfterThemalStabilize = atleast1hr.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime > asr3ohms.dStartTime);
                         // Regulation is taken to start at the first run of 15 consecutive control
                         // errors within ±4; only messages after that point are checked.
                         List<QIMsg> regulatedMsgs = m_ObjComm.objhelper.GetMaxConsitiveCEVal(qImsgsAfterThemalStabilize, 15, new List<double>() { -4, -3, -2, -1, 0, 1, 2, 3, 4 });
@@ -352,7 +352,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         test_7.UpdateTestResult(TestResult.SKIPPED);
-                                        test_7.UpdateTestDesc("Load current is not within (1200mA ±5%) at " + StaticHelpers.FormatTime(qIMsg.dStopTime + 0.1, Units.Milli));
+                                        test_7.UpdateTestDesc("Load current is not within (1200mA ±5%) at " + StaticHelpers.FormatTime(qIMsg.dStopTime + 0.1, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Timing(test_7, qIMsg.dStopTime, qIMsg.dStopTime + 0.1);
                                         break;
                                     }
@@ -404,7 +404,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statuslist = new List<StatusMessageElement>();
-            StatusMessageElement socmsg = new StatusMessageElement(MsgType.ControlError, false, 1);
+            StatusMessageElement socmsg = new StatusMessageElement(MsgType.Control_Error, false, 1);
             socmsg.strReceivedExpData = "Tester established Communication with BSUT.";
             socmsg.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statuslist.Add(socmsg);

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     try
                     {
-                        List<MeasurementChannels> measurementChannelscheck = new List<MeasurementChannels>() { MeasurementChannels.VBRIDGE, MeasurementChannels.IRECT, MeasurementChannels.VRECT, MeasurementChannels.ILOAD, MeasurementChannels.AmbTemp, MeasurementChannels.Coiltemp };
+                        List<MeasurementChannels> measurementChannelscheck = new List<MeasurementChannels>() { MeasurementChannels.VBRIDGE, MeasurementChannels.Rectified_Current, MeasurementChannels.Rectified_Voltage, MeasurementChannels.ILOAD, MeasurementChannels.AmbTemp, MeasurementChannels.Coiltemp };
                         CoilType coilType = CoilType.TPR_CoilB_1_1;
                         //Configure Temperature Sensor
                         if (!FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 List<QIMsg> qIMsgs = qIvalidationhelper.qIMsgs;  //Get all decoded messsages of unit under test
                 List<AssersionMsg> FWassersionMsgs = qIvalidationhelper.FWassersionMsgs; //Get all the Framework capture voltage,current and temperature measurements mapped to Qi messages.
-                List<QIPhaseControl> requiredpowertranPhases = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_Transfer);
+                List<QIPhaseControl> requiredpowertranPhases = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
                 QIPhaseControl purePowerTransferPhase = null;
                 if (requiredpowertranPhases != null)
                 {
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (purePowerTransferPhase != null)
                 {
                     //get ping phase required
-                    QIPhaseControl requiredPingPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, purePowerTransferPhase.index);
+                    QIPhaseControl requiredPingPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, purePowerTransferPhase.index);
                     //Get all power measurements recorded by HwFramework corresponding to Qi messages
                     FWassersionMsgs = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > requiredPingPhase.qIMsgs.First().dStartTime && x.msgCategory == MsgCategory.Control_Error);
 
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (vrect < 11.4 || vrect > 12.6)
                         {
                             RectifiedVoltageAssertion.UpdateTestResult(TestResult.NotTested);
-                            RectifiedVoltageAssertion.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [11.4 ~ 12.6V], Measured regulated Voltage is " + vrect.FormatVolt(Units.Volts));
+                            RectifiedVoltageAssertion.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [11.4 ~ 12.6V], Measured regulated Voltage is " + vrect.FormatVolt(Units.VOLTS));
                         }
                         else
                         {
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (measureStartingPoint != null)
                             {
                                 Double measuredLoadvoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, (measureStartingPoint.dStartTime + 0.1), 0.010);
-                                LoadVoltageAssertion.UpdateTestDesc("Measured Load Voltage is " + measuredLoadvoltage.FormatVolt(Units.Volts) + " at " + StaticHelpers.FormatTime(measureStartingPoint.dStartTime + 0.10));
+                                LoadVoltageAssertion.UpdateTestDesc("Measured Load Voltage is " + measuredLoadvoltage.FormatVolt(Units.VOLTS) + " at " + StaticHelpers.FormatTime(measureStartingPoint.dStartTime + 0.10));
                             }
                             LoadVoltageAssertion.UpdateTestDesc("PTx regulated to a Load voltage of (12 ± 5 %)V");
                         }

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg checkpointmsg2 = null;
                 // Uses the power transfer phase found with a load-modulation assertion as an
                 // anchor, then steps back to the identification and ping phases that precede it.
-                QIPhaseControl powertransfer = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 5, MsgType.AssertLoadModulation);
+                QIPhaseControl powertransfer = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 5, MsgType.AssertLoadModulation);
                 if (powertransfer != null)
                 {
                     // The same variable is reused for each earlier phase; if either lookup or
@@ -132,14 +132,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // no result is added.
                     powertransfer = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.CableIdentification_And_ConfigurationPhase, powertransfer.index);
                     checkpointmsg2 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(powertransfer, MsgType.IdentificationInformation, 1);
-                    powertransfer = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingPhase, powertransfer.index);
-                    checkpointmsg1 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(powertransfer, MsgType.SignalStrength, 1);
+                    powertransfer = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Ping_Phase, powertransfer.index);
+                    checkpointmsg1 = m_ObjComm.objhelper.GetExpectedPacketfromPhase(powertransfer, MsgType.Signal_Strength, 1);
                     // Tindication runs from the first signal strength packet to the first
                     // identification packet; e.g. 10.20 s to 10.62 s gives 0.42 s, which passes
                     // since the limit of 0.5 s is inclusive.
                     double Tindicationval = checkpointmsg2.dStartTime - checkpointmsg1.dStartTime; //diff should be less than 0.5sec
                     if (Tindicationval <= 0.5) result_1.UpdateTestResult(TestResult.PASS); else result_1.UpdateTestResult(TestResult.FAIL);
-                    result_1.UpdateTestDesc("BSUT measured Tindication : " + StaticHelpers.FormatTime(Tindicationval, Units.Milli) + " Tobjectdetected :  " + StaticHelpers.FormatTime(checkpointmsg1.dStartTime, Units.Milli) + " Tidentified : " + StaticHelpers.FormatTime(checkpointmsg2.dStartTime, Units.Milli));
+                    result_1.UpdateTestDesc("BSUT measured Tindication : " + StaticHelpers.FormatTime(Tindicationval, Units.MILLI) + " Tobjectdetected :  " + StaticHelpers.FormatTime(checkpointmsg1.dStartTime, Units.MILLI) + " Tidentified : " + StaticHelpers.FormatTime(checkpointmsg2.dStartTime, Units.MILLI));
                     testobj.AddTest(result_1);
                 }
                 else

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult result2 = new QITestResult("5.4.5.4(2): Verify Power transfer or charging indication is active while TPR_1A is regulating ", 2);
                 // A null phase means power transfer was never reached within the search, and
                 // neither subtest can be judged.
-                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg, 5);
+                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Ping_Phase, 5);
                 if (ptphase != null)
                 {
                     // Reaching the phase is enough to mark the active-transfer subtest as passed.
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     result2.UpdateTestDesc("Power transfer phase is active");
                     // The 4.2 V value is the regulation target that ValidateBSUT_PTC checks the
                     // captured control traffic against.
-                    if (ObjComm.objhelper.ValidateBSUT_PTC(result1, qIvalidationhelpers[0].QIPhaseControl,4.2, Units.V))
+                    if (ObjComm.objhelper.ValidateBSUT_PTC(result1, qIvalidationhelpers[0].QIPhaseControl,4.2, Units.VOLTS))
                     {
                         result1.UpdateTestResult(TestResult.Logo);
                         testobj.AddTest(result1, true);
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg firstpt = null;
                 // Everything below depends on this phase. Without it, subtest 1 is marked NA and
                 // nothing is timed.
-                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg, 5);
+                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Ping_Phase, 5);
                 if (ptphase != null)
                 {
                     // The End Power packet must be taken from the ping phase before ptphase is
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // It is 1 here and 2 in the fault case.
                     ObjComm.objhelper.VerifyEndPowerTransferPacket(subtest2,firstpt, 1);
 
-                    if (ObjComm.objhelper.ValidateBSUT_PTC(subtest1, qIvalidationhelpers[0].QIPhaseControl, 4.2, Units.V))
+                    if (ObjComm.objhelper.ValidateBSUT_PTC(subtest1, qIvalidationhelpers[0].QIPhaseControl, 4.2, Units.VOLTS))
                         subtest1.UpdateTestResult(TestResult.Logo);
                     else
                         subtest1.UpdateTestResult(TestResult.FAIL);
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             subtest3.UpdateTestResult(TestResult.FAIL);
                         // The measured value is written in both the pass and fail cases so the
                         // report always shows it.
-                        subtest3.UpdateTestDesc("BSUT measured Tcomplete : " + StaticHelpers.FormatTime(tdiff, Units.S)+ " , Limit [tcomplete<3S]");
+                        subtest3.UpdateTestDesc("BSUT measured Tcomplete : " + StaticHelpers.FormatTime(tdiff, Units.SECONDS)+ " , Limit [tcomplete<3S]");
                     }
                     else
                     {
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult subtest2 = new QITestResult("TD_5_3_5 (1.b): Transmitting End Power Transfer Packet with End Power Transfer Code 0x02", 2);
                 QITestResult subtest3 = new QITestResult("TD_5_3_5 (2): Verify Tfault after sending End Power Transfer Packet", 3);
                 QIMsg firstpt = null;
-                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg, 5);
+                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Ping_Phase, 5);
                 if (ptphase != null)
                 {
                     // Kept for the timing step because ptphase is replaced two lines below.
@@ -322,7 +322,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // This reassignment must come after both End Power lookups, which need the
                     // power transfer phase.
                     ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.RTxPwrLossPhase, ptphase.index);
-                    if (ObjComm.objhelper.ValidateBSUT_PTC(subtest1, qIvalidationhelpers[0].QIPhaseControl, 4.2, Units.V))
+                    if (ObjComm.objhelper.ValidateBSUT_PTC(subtest1, qIvalidationhelpers[0].QIPhaseControl, 4.2, Units.VOLTS))
                         subtest1.UpdateTestResult(TestResult.Logo);
                     else
                         subtest1.UpdateTestResult(TestResult.FAIL);
@@ -340,7 +340,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             subtest3.UpdateTestResult(TestResult.FAIL);
                         // Both raw timestamps are logged beside the difference so a failing
                         // interval can be traced.
-                        subtest3.UpdateTestDesc(" BSUT measured Tfault  : " + StaticHelpers.FormatTime(tdiff, Units.S) +" TObjectremoved(start) :  "+StaticHelpers.FormatTime(Removed.dStartTime, Units.S)+" Tendpowertransfer(stop) : "+ StaticHelpers.FormatTime(firstpt.dStopTime, Units.S));
+                        subtest3.UpdateTestDesc(" BSUT measured Tfault  : " + StaticHelpers.FormatTime(tdiff, Units.SECONDS) +" TObjectremoved(start) :  "+StaticHelpers.FormatTime(Removed.dStartTime, Units.SECONDS)+" Tendpowertransfer(stop) : "+ StaticHelpers.FormatTime(firstpt.dStopTime, Units.SECONDS));
                     }
                     else
                     {
@@ -431,13 +431,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult subtest2 = new QITestResult("TD_5_3_6 :  Establish_Communication_with_BSUT_and_Regulate_Vr(4.2V) with TPR_1A (second)", 2);
                 QITestResult subtest3 = new QITestResult("TD_5_3_6 :  Verify charging in progress indication from BSUT", 3);
                 // The search allows 15 here, against 5 in the other cases.
-                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingMsg,15);
+                QIPhaseControl ptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Ping_Phase,15);
                 if (ptphase != null)
                 {
                     ptphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.FrstPing_compltd, ptphase.index);
 
 
-                    if (ObjComm.objhelper.ValidateBSUT_PTC(subtest1, qIvalidationhelpers[0].QIPhaseControl, 4.2, Units.V))
+                    if (ObjComm.objhelper.ValidateBSUT_PTC(subtest1, qIvalidationhelpers[0].QIPhaseControl, 4.2, Units.VOLTS))
                         subtest1.UpdateTestResult(TestResult.Logo);
                     else
                         subtest1.UpdateTestResult(TestResult.FAIL);

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (QIHelper._dutProfile == DutProfile.Medium)
                 {
                     ObjComm.Start_Service(testCase.TestId);
-                    ObjComm.StartTestCase_V_1_3(7, CoilType.TX,SectionID.PowerTransfer);
+                    ObjComm.StartTestCase_V_1_3(7, CoilType.TX,SectionID.Power_Transfer_Phase);
                     // Order matters: turn the base off, then apply supply, then press SW1. This
                     // gives the capture a cold start, with the supply-on assertion that subtest 1
                     // looks for.
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult st7 = new QITestResult("TD_5_3_7 (5): Limited power indication for atleast 3 minutes", 6);
                 // Without a power transfer phase only st1 is recorded, as NotExecuted, and the
                 // load steps are skipped.
-                var Controlphase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PowerTransfer, 0, 10, MsgType.BIST);
+                var Controlphase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10, MsgType.BIST);
                 if (Controlphase != null)
                 {
                     // st1 passes only if a firmware assertion exists for the TURN_ON_SUPPLY
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (qIvalidationhelpers[0].allmgs[i].msgCategory == MsgCategory.WPC_PACKET)
                                 {
                                     QIMsg qIMsg = (QIMsg)qIvalidationhelpers[0].allmgs[i];
-                                    if (qIMsg.msgType == MsgType.ERRO)
+                                    if (qIMsg.msgType == MsgType.QDef_Error)
                                     {
                                         var Err = m_ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.Error_Control);
                                         if (Err != null)

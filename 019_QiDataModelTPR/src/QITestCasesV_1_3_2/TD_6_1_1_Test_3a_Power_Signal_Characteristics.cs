@@ -277,7 +277,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                             operFreq.UpdateTestResult(TestResult.FAIL);
 
-                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOpfreq.ToString("###.##") + "KHz, Limit[ 87 KHz ~ 205 KHz]. Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.Seconds), -1);
+                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOpfreq.ToString("###.##") + "KHz, Limit[ 87 KHz ~ 205 KHz]. Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.SECONDS), -1);
 
                     }
                     else
@@ -287,7 +287,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                             operFreq.UpdateTestResult(TestResult.FAIL);
 
-                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOpfreq.ToString("###.##") + "KHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]. Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.Seconds), -1);
+                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOpfreq.ToString("###.##") + "KHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]. Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.SECONDS), -1);
                     }
 
                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", freqMsg.dStartTime.ToString(), dOpfreq.ToString(), Measurement_Unit.Frequency, "K"));
@@ -304,12 +304,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (minmmrefVoltage < 3 || minmmrefVoltage > 9)
                         {
                             refVolt.UpdateTestResult(TestResult.FAIL);
-                            refVolt.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.Volts, 3) + "Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.Seconds), -1);
+                            refVolt.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.SECONDS), -1);
                         }
                         else
                         {
                             refVolt.UpdateTestResult(TestResult.PASS);
-                            refVolt.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.Volts, 3) + "Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.Seconds), -1);
+                            refVolt.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.SECONDS), -1);
                         }
 
 
@@ -451,7 +451,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                             operFreq.UpdateTestResult(TestResult.FAIL);
 
-                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + freqdict[measuredpingmsg].ToString("###.##") + "KHz, Limit[ 87 KHz ~ 205 KHz]. Measured at " + StaticHelpers.FormatTime(measuredpingmsg.dStartTime, Units.Seconds), -1);
+                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + freqdict[measuredpingmsg].ToString("###.##") + "KHz, Limit[ 87 KHz ~ 205 KHz]. Measured at " + StaticHelpers.FormatTime(measuredpingmsg.dStartTime, Units.SECONDS), -1);
 
 
                     }
@@ -463,7 +463,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                             operFreq.UpdateTestResult(TestResult.FAIL);
 
-                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + freqdict[measuredpingmsg].ToString("###.##") + "KHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]  Measured at " + StaticHelpers.FormatTime(measuredpingmsg.dStartTime, Units.Seconds), -1);
+                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + freqdict[measuredpingmsg].ToString("###.##") + "KHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]  Measured at " + StaticHelpers.FormatTime(measuredpingmsg.dStartTime, Units.SECONDS), -1);
                     }
                     qITestResult.AddTest(operFreq, true);
                     m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", measuredpingmsg.dStartTime.ToString(), freqdict[measuredpingmsg].ToString(), Measurement_Unit.Frequency, "K"));
@@ -475,12 +475,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (minmmrefVoltage < 3 || minmmrefVoltage > 9)
                     {
                         refVolt.UpdateTestResult(TestResult.FAIL);
-                        refVolt.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.Volts, 3) + " Measured at " + StaticHelpers.FormatTime(measuredpingmsg.dStartTime, Units.Seconds), -1);
+                        refVolt.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.VOLTS, 3) + " Measured at " + StaticHelpers.FormatTime(measuredpingmsg.dStartTime, Units.SECONDS), -1);
                     }
                     else
                     {
                         refVolt.UpdateTestResult(TestResult.PASS);
-                        refVolt.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.Volts, 3) + " Measured at " + StaticHelpers.FormatTime(measuredpingmsg.dStartTime, Units.Seconds), -1);
+                        refVolt.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.VOLTS, 3) + " Measured at " + StaticHelpers.FormatTime(measuredpingmsg.dStartTime, Units.SECONDS), -1);
                     }
                     qITestResult.AddTest(refVolt, true);
                 }
@@ -596,7 +596,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                             operFreq.UpdateTestResult(TestResult.FAIL);
 
-                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOpfreq.ToString("###.##") + "KHz, Limit[ 87 KHz ~ 205 KHz]. Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.Seconds), -1);
+                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOpfreq.ToString("###.##") + "KHz, Limit[ 87 KHz ~ 205 KHz]. Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.SECONDS), -1);
 
                     }
                     else
@@ -606,7 +606,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                             operFreq.UpdateTestResult(TestResult.FAIL);
 
-                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOpfreq.ToString("###.##") + "KHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]. Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.Seconds), -1);
+                        operFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dOpfreq.ToString("###.##") + "KHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]. Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.SECONDS), -1);
 
                     }
 
@@ -627,12 +627,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (minmmrefVoltage < 3 || minmmrefVoltage > 9)
                         {
                             refVolt.UpdateTestResult(TestResult.FAIL);
-                            refVolt.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.Volts, 3) + "Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.Seconds), -1);
+                            refVolt.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.SECONDS), -1);
                         }
                         else
                         {
                             refVolt.UpdateTestResult(TestResult.PASS);
-                            refVolt.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.Volts, 3) + "Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.Seconds), -1);
+                            refVolt.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(minmmrefVoltage, Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(freqMsg.dStartTime, Units.SECONDS), -1);
                         }
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(refVolt, freqMsg.GlobalPktIndex, freqMsg.dStartTime, freqMsg.dStartTime);

@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // A control error packet is required. Without one, the only result is a NOT_TESTED
                 // step 1, and step 2 is never added.
-                QIMsg qiMsg = ObjComm.objhelper.GetQImessage(qIMsgs, true, MsgType.CONTROL_ERROR_PACKET);
+                QIMsg qiMsg = ObjComm.objhelper.GetQImessage(qIMsgs, true, MsgType.Control_Error);
                 if (qiMsg != null)
                 {
                     double dMeasFreq = -1;
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             testStep_s_2.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + dVr.FormatVolt(3) + "Measured at " + objfreq.dStartTime.FormatTime());
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testStep_s_2, objfreq.GlobalPktIndex, objfreq.dStartTime, objfreq.dStartTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", objfreq.dStartTime.ToString(), dVr.ToString(), Measurement_Unit.V, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", objfreq.dStartTime.ToString(), dVr.ToString(), Measurement_Unit.Volt, "None"));
                     }
 
                     qITestResult.AddTest(testStep_s_2, true);
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<QIMsg> qIMsgs = QIpacketcollector.qIMsgs;
                 List<AssersionMsg> FWassersionMsgs = QIpacketcollector.FWassersionMsgs;
 
-                QIMsg qiMsg = ObjComm.objhelper.GetQImessage(qIMsgs, true, MsgType.CONTROL_ERROR_PACKET);
+                QIMsg qiMsg = ObjComm.objhelper.GetQImessage(qIMsgs, true, MsgType.Control_Error);
                 if (qiMsg != null)
                 {
                     double dMeasFreq = -1;
@@ -382,7 +382,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             testStep_s_2.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + dVr.FormatVolt(3) + "Measured at " + objfreq.dStartTime.FormatTime());
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testStep_s_2, objfreq.GlobalPktIndex, objfreq.dStartTime, objfreq.dStartTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", objfreq.dStartTime.ToString(), dVr.ToString(), Measurement_Unit.V, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", objfreq.dStartTime.ToString(), dVr.ToString(), Measurement_Unit.Volt, "None"));
                     }
 
                     qITestResult.AddTest(testStep_s_2, true);
@@ -436,7 +436,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 Dictionary<iMsg, double> fskMsgvalues = new Dictionary<iMsg, double>();
                 // Each sequence is expected to hold the control error packet first and the FSK
                 // message second. The FSK message is used as the key further down.
-                List<List<iMsg>> imsgslist = ObjComm.objhelper.GetListOfImsgSequencefromList(QIpacketcollector, new List<MsgType>() { MsgType.CONTROL_ERROR_PACKET, MsgType.FSK_ASK_MODULATION, MsgType.DIGITAL_PING });
+                List<List<iMsg>> imsgslist = ObjComm.objhelper.GetListOfImsgSequencefromList(QIpacketcollector, new List<MsgType>() { MsgType.Control_Error, MsgType.FSK_ASK_MODULATION, MsgType.DIGITAL_PING });
                 foreach (List<iMsg> imsgseq in imsgslist)
                 {
                     FSKEyeData fSKEyes = new FSKEyeData();
@@ -576,7 +576,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // bounds check is always true.
             for (int i = 0; i < qIMsgs.Count - 1; i++)
             {
-                if (qIMsgs[i].msgType == MsgType.CONTROL_ERROR_PACKET)
+                if (qIMsgs[i].msgType == MsgType.Control_Error)
                     if (i + 1 < qIMsgs.Count)
                     {
                         if (qIMsgs[i + 1].msgType == MsgType.DIGITAL_PING)

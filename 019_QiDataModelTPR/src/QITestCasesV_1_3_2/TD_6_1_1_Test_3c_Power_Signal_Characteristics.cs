@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Concat(testCase.TestId.ToString(), " :  _ ", Convert.ToString(ex)));
+                FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Concat(testCase.TestId.ToString(), " :  _ ", Convert.ToString(ex)));
             }
             return blnRetVal;
         }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Both branches sample Vrect in the same way, at each message
                                 // start with a 0.0001 window.
-                                var value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, getmsgs[i].dStartTime, 0.0001);
+                                var value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, getmsgs[i].dStartTime, 0.0001);
                                 _listofVoltages.Add(new Tuple<double, double, AssersionMsg>(value, getmsgs[i].dStartTime, getmsgs[i]));
                             }
                         }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             if (getmsgs[i].msgType == MsgType.FSKOperatingFreqMsg)
                             {
-                                var value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, getmsgs[i].dStartTime, 0.0001);
+                                var value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, getmsgs[i].dStartTime, 0.0001);
                                 _listofVoltages.Add(new Tuple<double, double, AssersionMsg>(value, getmsgs[i].dStartTime, getmsgs[i]));
                             }
                         }
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if ((ValidatedVoltage == null) && (objAssersionMsg1 != null))
                     {
-                        var value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, objAssersionMsg1.dStartTime, 0.0001);
+                        var value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, objAssersionMsg1.dStartTime, 0.0001);
                         ValidatedVoltage = new Tuple<double, double, AssersionMsg>(value, objAssersionMsg1.dStartTime, objAssersionMsg1);
                     }
 
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Concat(testCase.TestId.ToString(), coilType.ToString(), " _ ", ex.ToString()));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Concat(testCase.TestId.ToString(), coilType.ToString(), " _ ", ex.ToString()));
             }
 
             return blnRetVal;
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // Vrect is averaged over a 0.0001 window starting at each message's
                             // start time.
-                            var value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, getmsgs[i].dStartTime, 0.0001);
+                            var value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, getmsgs[i].dStartTime, 0.0001);
                             _listofVoltages.Add(new Tuple<double, double, AssersionMsg>(value, getmsgs[i].dStartTime, getmsgs[i]));
                         }
                     }
@@ -351,7 +351,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // GetFrequencymsg, so that a voltage result is still produced.
                     if ((ValidatedVoltage == null) && (objAssersionMsg1 != null))
                     {
-                        var value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, objAssersionMsg1.dStartTime, 0.0001);
+                        var value = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, objAssersionMsg1.dStartTime, 0.0001);
                         ValidatedVoltage = new Tuple<double, double, AssersionMsg>(value, objAssersionMsg1.dStartTime, objAssersionMsg1);
                     }
 
@@ -452,7 +452,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Concat(testCase.TestId.ToString(), coilType.ToString(), " _ ", ex.ToString()));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Concat(testCase.TestId.ToString(), coilType.ToString(), " _ ", ex.ToString()));
             }
 
             return blnRetVal;
@@ -544,7 +544,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // average is zero or lower, none is picked and the result is CheckManually.
                     foreach (var itr in lstofoperatingfreqs)
                     {
-                        VoltageValidated = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, itr.Key.dStartTime, 0.0001);
+                        VoltageValidated = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, itr.Key.dStartTime, 0.0001);
                         if (distance < VoltageValidated)
                         {
                             distance = VoltageValidated;
@@ -577,7 +577,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         qITestResult.AddTest(_qiFreqval1);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", emsgs.dStartTime.ToString(), lstofoperatingfreqs[emsgs].ToString(), Measurement_Unit.Frequency, "K"));
-                        double VoltageRegulated = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, emsgs.dStartTime, 0.0001);
+                        double VoltageRegulated = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, emsgs.dStartTime, 0.0001);
                         // This fallback path checks Vrect against 3 V to 9 V, a tighter range than
                         // the 3 V to 15 V used in the message-based checks. No Vrect measurement
                         // is logged on this path.
@@ -639,7 +639,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             var timediff = qIMsgs[i + 1].dStopTime - qIMsgs[i].dStartTime;
                             if (timediff >= 0.042)
                             {
-                                dRetValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, qIMsgs[i].dStopTime + (double)40e-3, 0.001);
+                                dRetValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, qIMsgs[i].dStopTime + (double)40e-3, 0.001);
                                 dmeasuredTime = qIMsgs[i].dStopTime + (double)40e-3;
                                 break;
                             }
@@ -658,7 +658,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             
             // There is a single expected message, FSKOperatingFreqMsg, counted once. The user is
             // prompted to adjust the coil until it appears.
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.FSKOperatingFreqMsg, true, 1, MsgDecodedEnum.Voltage);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.FSKOperatingFreqMsg, true, 1, MsgDecodedEnum.voltage);
             statusMessageElement.strReceivedExpData = "Tester measured Operating Frequency.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to measure Operating Frequency, please adjust the coil !";
             lstStatusMsgs.Add(statusMessageElement);

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         // Exactly one helper is added per run. ValidateTest reads only index 0 of
                         // this list.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, cointype));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, cointype));
                     }
                     else
                     {
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qIPhaseControl_RP;
                 // Looks up the first ping phase in the captured phases. If it is null, only the
                 // T_start result is reported, as incomplete.
-                QIPhaseControl qIPhaseControl_SS = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, 0, 2, MsgType.NA);
+                QIPhaseControl qIPhaseControl_SS = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, 0, 2, MsgType.NA);
                 if (qIPhaseControl_SS != null)
                 {
                     // The signal strength packet is taken from the receive power phase found
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qIPhaseControl_RP = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ReceivePower, qIPhaseControl_SS.index);
                     if (qIPhaseControl_RP != null)
                     {
-                        q_SS = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_RP, MsgType.SignalStrength);
+                        q_SS = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_RP, MsgType.Signal_Strength);
                         q_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_SS, MsgType.Identification);
                         // The gap between the signal strength packet and the identification packet
                         // is checked against 0.018 s with a 0.001 s tolerance, so roughly 17 ms to
@@ -302,13 +302,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             measureActualVrping.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dmeasuredvrect, Units.AUTO, 3) + " Measured at " + StaticHelpers.FormatTime(am_freq.dStartTime, Units.AUTO));
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(measureActualVrping, am_freq.GlobalPktIndex, am_freq.dStartTime, am_freq.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", am_freq.dStartTime.ToString(), dmeasuredvrect.ToString(), Measurement_Unit.V, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", am_freq.dStartTime.ToString(), dmeasuredvrect.ToString(), Measurement_Unit.Volt, "None"));
                         qITest.AddTest(measureActualVrping, true);
                         #endregion
                         #region Validate : Freq Packet
                         // am_RP is fetched but never used below. The timing check uses q_SS
                         // instead.
-                        QIMsg am_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_RP, MsgType.SignalStrength);
+                        QIMsg am_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_RP, MsgType.Signal_Strength);
 
                         // Delay from the end of the signal strength packet to the start of the
                         // frequency message, in seconds. The pass window is 9 ms to 11 ms, so a 10

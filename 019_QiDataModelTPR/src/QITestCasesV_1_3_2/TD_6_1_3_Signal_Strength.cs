@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Only one helper is added per run. ValidateTest() reads only the
                             // first entry, so repeated runs on the same instance validate the
                             // first capture.
-                            qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
                         }
                     }
                     // The service is stopped only on the normal path. If an exception is thrown,
@@ -151,14 +151,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The ping phase is looked up backwards from the Identification and
                     // Configuration phase index, so both phases come from the same connection
                     // attempt.
-                    var pingph = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, idNconfigph.index);
+                    var pingph = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, idNconfigph.index);
                     if (pingph != null)
                     {
                         AssersionMsg fSKfreqMsg = null;
                         // Index 1 selects the first SS packet in the ping phase that comes before
                         // Identification and Configuration. Its message index anchors the search
                         // for the frequency messages.
-                        pingRespData = ObjComm.objhelper.GetExpectedPacketfromPhase(pingph, MsgType.SSPkt, 1);
+                        pingRespData = ObjComm.objhelper.GetExpectedPacketfromPhase(pingph, MsgType.Signal_Strength, 1);
                         var _idNconfigMsgData = ObjComm.objhelper.GetExpectedPacketfromPhase(idNconfigph, MsgType.IdentAndConfig, 1);
 
                         // The maximum gap from the SS packet to the Identification and
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The Identification and Configuration phase must contain an
                         // IdentAndConfig packet and a Config packet, with the same 18 ms timing
                         // limit.
-                        m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(tQiTestResult1, idNconfigph, new List<MsgType> { MsgType.IdentAndConfig, MsgType.ConfigPkt }, 18, false);
+                        m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(tQiTestResult1, idNconfigph, new List<MsgType> { MsgType.IdentAndConfig, MsgType.Configuration }, 18, false);
 
                         qITest.AddTest(tQiTestResult1, true);
 
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     FSKEyeData endTimeData = new FSKEyeData();
                                     DataStreamService dataStreamService = DataStreamService.getDatastreamerServiceObj(false);
-                                    pingRespData = ObjComm.objhelper.GetExpectedPacketfromPhase(pingph, MsgType.SSPkt, 1);
+                                    pingRespData = ObjComm.objhelper.GetExpectedPacketfromPhase(pingph, MsgType.Signal_Strength, 1);
                                     // The coil voltage is taken from the window between the SS
                                     // packet stop bit and the start of the first Identification
                                     // and Configuration message, so the recomputed frequency
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             tQiTestResult2.UpdateTestDesc("Transmitter Operating Frequency is : " + dfreqKHZ.ToString("###.##") + "KHz, Limit ["
                             + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~ "
                             + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]. Measured at "
-                            + StaticHelpers.FormatTime(fSKfreqMsg.dStartTime, Units.ms));
+                            + StaticHelpers.FormatTime(fSKfreqMsg.dStartTime, Units.MILLI));
 
                             m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", fSKfreqMsg.dStartTime.ToString(), dfreqKHZ.ToString(), Measurement_Unit.KHz, "K"));
 
@@ -295,21 +295,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (dregulatedvolt < 3 || dregulatedvolt > 9)
                         {
                             tQiTestResult3.UpdateTestResult(TestResult.FAIL);
-                            tQiTestResult3.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dregulatedvolt, Units.ms) + " Measured at " + StaticHelpers.FormatTime(fSKfreqMsg.dStartTime, Units.ms));
+                            tQiTestResult3.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dregulatedvolt, Units.MILLI) + " Measured at " + StaticHelpers.FormatTime(fSKfreqMsg.dStartTime, Units.MILLI));
                         }
                         else
                         {
                             tQiTestResult3.UpdateTestResult(TestResult.PASS);
-                            tQiTestResult3.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dregulatedvolt, Units.ms) + " Measured at " + StaticHelpers.FormatTime(fSKfreqMsg.dStartTime, Units.ms));
+                            tQiTestResult3.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dregulatedvolt, Units.MILLI) + " Measured at " + StaticHelpers.FormatTime(fSKfreqMsg.dStartTime, Units.MILLI));
                         }
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tQiTestResult3, fSKfreqMsg.GlobalPktIndex, fSKfreqMsg.dStartTime, fSKfreqMsg.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", fSKfreqMsg.dStartTime.ToString(), dregulatedvolt.ToString(), Measurement_Unit.V, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", fSKfreqMsg.dStartTime.ToString(), dregulatedvolt.ToString(), Measurement_Unit.Volt, "None"));
                         qITest.AddTest(tQiTestResult3, true);
 
 
                         //Validating testrsult 4
-                        rectVData = ObjComm.objhelper.GetExpectedPacketfromPhase(pingph, MsgType.SSPkt, 1);
+                        rectVData = ObjComm.objhelper.GetExpectedPacketfromPhase(pingph, MsgType.Signal_Strength, 1);
                         // The delay is measured from the stop bit of the SS packet to the start of
                         // the frequency packet. It passes only within 9 ms to 11 ms inclusive, so
                         // 0.0105 s passes and 0.0112 s fails.
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             tQiTestResult4.UpdateTestResult(TestResult.PASS);
                         else tQiTestResult4.UpdateTestResult(TestResult.FAIL);
 
-                        tQiTestResult4.UpdateTestDesc("Tester sent Freq packet at " + StaticHelpers.FormatTime(dFreqPacketStartTime, Units.ms) + " after stop bit of SS packet at " + StaticHelpers.FormatTime(pingRespData.dStopTime, Units.ms));
+                        tQiTestResult4.UpdateTestDesc("Tester sent Freq packet at " + StaticHelpers.FormatTime(dFreqPacketStartTime, Units.MILLI) + " after stop bit of SS packet at " + StaticHelpers.FormatTime(pingRespData.dStopTime, Units.MILLI));
                         qITest.AddTest(tQiTestResult4, true);
                     }
                     else

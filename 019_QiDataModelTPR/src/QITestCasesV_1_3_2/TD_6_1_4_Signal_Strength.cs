@@ -52,7 +52,7 @@ public class TD_6_1_4_Signal_Strength:iTestCase
             // 8 W; any other profile is marked Skip with the same description.
             if (QIHelper._dutProfile == DutProfile.EPP10 || QIHelper._dutProfile == DutProfile.EPP5_EPP10)
             {
-                if (CommonHelper.potentialPower >= PotentialPower.w8)
+                if (CommonHelper.potentialPower >= PotentialPower._GreaterthanandEqualto8W)
                 {
                     ObjComm.Start_Service(testCase.TestId.ToString());
                     // Start_Service and Stop_Service run even when the case is not selected; only
@@ -140,7 +140,7 @@ public class TD_6_1_4_Signal_Strength:iTestCase
             {
                 // The ping phase is searched for before the index of the configuration phase, so a
                 // ping that happens after configuration is never matched.
-                QIPhaseControl antiphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PingPhase, preCondtnphase.index);
+                QIPhaseControl antiphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, preCondtnphase.index);
                 if (antiphase != null)
                 {
 
@@ -148,12 +148,12 @@ public class TD_6_1_4_Signal_Strength:iTestCase
 
                     // The signal-strength packet is taken from the ping phase that comes before
                     // the identification and configuration phase, not from that phase itself.
-                    ssmsgTPR = ObjComm.objhelper.GetExpectedPacketfromPhase(antiphase, MsgType.SignalStrength);
+                    ssmsgTPR = ObjComm.objhelper.GetExpectedPacketfromPhase(antiphase, MsgType.Signal_Strength);
                     QIMsg f_oPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(preCondtnphase, MsgType.T_StartPacket);
                     // The time from the signal-strength packet to the start packet must be within
                     // 0.018 s, which is 18 ms.
                     ObjComm.objhelper.validateTimingbetweenMsgs(testTstart, ssmsgTPR, f_oPacket, 0.018);
-                    ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(testTstart, preCondtnphase, new List<MsgType>() { MsgType.T_StartPacket, MsgType.ConfigurationPacket }, 18, false, 1);
+                    ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(testTstart, preCondtnphase, new List<MsgType>() { MsgType.T_StartPacket, MsgType.Configuration }, 18, false, 1);
                     qITest.AddTest(testTstart);
 
                     //Operating Frequency
@@ -262,7 +262,7 @@ public class TD_6_1_4_Signal_Strength:iTestCase
                     if (dMsgdata > 0)
                     {
                         if (dMsgdata > ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue && dMsgdata < ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue) testOperationFreq.UpdateTestResult(TestResult.PASS); else testOperationFreq.UpdateTestResult(TestResult.FAIL);
-                        testOperationFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dMsgdata.ToString("###.##") + "KHz, Limit [" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~ " + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]. Measured at " + StaticHelpers.FormatTime(frAssertion.dStartTime, Units.milliseconds));
+                        testOperationFreq.UpdateTestDesc("Transmitter Operating Frequency is : " + dMsgdata.ToString("###.##") + "KHz, Limit [" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue.ToString() + " KHz ~ " + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue.ToString() + " KHz]. Measured at " + StaticHelpers.FormatTime(frAssertion.dStartTime, Units.MILLI));
                         ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Operating Frequency", frAssertion.dStartTime.ToString(), dMsgdata.ToString(), Measurement_Unit.KHz, "K"));
                         qITest.AddTest(testOperationFreq);
 
@@ -274,12 +274,12 @@ public class TD_6_1_4_Signal_Strength:iTestCase
                     if (mVaverage < (double)3 || mVaverage > (double)9)
                     {
                         vRTest.UpdateTestResult(TestResult.FAIL);
-                        vRTest.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + useranserMsg + " Measured at " + StaticHelpers.FormatTime(frAssertion.dStartTime, Units.milliseconds));
+                        vRTest.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + useranserMsg + " Measured at " + StaticHelpers.FormatTime(frAssertion.dStartTime, Units.MILLI));
                     }
                     else
                     {
                         vRTest.UpdateTestResult(TestResult.PASS);
-                        vRTest.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + useranserMsg + " Measured at " + StaticHelpers.FormatTime(frAssertion.dStartTime, Units.milliseconds));
+                        vRTest.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + useranserMsg + " Measured at " + StaticHelpers.FormatTime(frAssertion.dStartTime, Units.MILLI));
                     }
                     ModuleHelperTPR.Map_TestResult_Index_Timing(vRTest, frAssertion.GlobalPktIndex, frAssertion.dStartTime, frAssertion.dStopTime);
                     ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", frAssertion.dStartTime.ToString(), mVaverage.ToString(), Measurement_Unit.Volt, "None"));
@@ -287,13 +287,13 @@ public class TD_6_1_4_Signal_Strength:iTestCase
                     qITest.AddTest(vRTest);
 
                     //   Verify frequency Packets 
-                    AppFrameWork.QIMsg objFMSG = ObjComm.objhelper.GetExpectedPacketfromPhase(antiphase, MsgType.SignalStrength);
+                    AppFrameWork.QIMsg objFMSG = ObjComm.objhelper.GetExpectedPacketfromPhase(antiphase, MsgType.Signal_Strength);
                     // The gap runs from the stop bit of the signal-strength packet to the start of
                     // the frequency message, in seconds; it passes only between 9 and 11 ms
                     // inclusive, for example 0.0102 s gives 10.2 ms.
                     double dTime = frAssertion.dStartTime - ssmsgTPR.dStopTime;
                     if (dTime >= 0.009 && dTime <= 0.011) Ptime.UpdateTestResult(TestResult.PASS); else Ptime.UpdateTestResult(TestResult.FAIL);
-                    Ptime.UpdateTestDesc("Tester sent Freq packet at " + StaticHelpers.FormatTime((dTime), Units.milliseconds) + " after stop bit of SS packet at " + StaticHelpers.FormatTime(ssmsgTPR.dStopTime, Units.milliseconds));
+                    Ptime.UpdateTestDesc("Tester sent Freq packet at " + StaticHelpers.FormatTime((dTime), Units.MILLI) + " after stop bit of SS packet at " + StaticHelpers.FormatTime(ssmsgTPR.dStopTime, Units.MILLI));
 
                     qITest.AddTest(Ptime);
 

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 testobj.AddTest(subtestobj1);
                 // Control-error and voltage checks are made only against the hold-off phase-3
                 // messages, not against the whole capture.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.HoldOff_Phase_3, 0, 0, MsgType.None);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.HoldOff_Phase_3, 0, 0, MsgType.NONE);
                 //Verify packets count
                 List<QIMsg> CEPackets = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.CEData);
                 // This checks the count of all messages in the hold-off phase, not only the CE
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Vr is averaged over a 0.02 s window that starts 0.1 s after each
                                 // packet ends. For example, a packet ending at 12.40 s is sampled
                                 // from 12.50 s. The first sample inside the band ends the search.
-                                vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.RTPingVRect, regualtedrectifiedmsg[i].dStopTime + 0.1, 0.02, "");
+                                vrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, regualtedrectifiedmsg[i].dStopTime + 0.1, 0.02, "");
                                 // This is the 7.5 V target with ±2 %, so the band is 7.35 V to
                                 // 7.65 V inclusive.
                                 if (vrect >= 7.35 && vrect <= 7.65)

@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Adding Sucessful Result
                         Subtest2.UpdateTestResult(TestResult.PASS);
-                        Subtest2.UpdateTestDesc($"TPR_1E Switched its load to 16ohms at: {StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.milliseconds)}");
+                        Subtest2.UpdateTestDesc($"TPR_1E Switched its load to 16ohms at: {StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.MILLI)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest2, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr16ohms.dStartTime.ToString(), "16", Measurement_Unit.Ohms, "None"));
 
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (asr16ohms != null)
                     {
                         // Get All control error packets with in garenteed power phase before applied 16 ohms
-                        var qibefore16ohmsmsgs = qiMsgs.FindAll(x => x.msgType == MsgType.ControlError && x.dStartTime < asr16ohms.dStartTime);
+                        var qibefore16ohmsmsgs = qiMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime < asr16ohms.dStartTime);
 
                         // get 10 sent continuous CE -1,0,1
                         var qica16ohms = m_ObjComm.objhelper.GetMaxConsitiveCEVal(qibefore16ohmsmsgs, 10, new List<double>() { -1.0, 0.0, 1.0 });
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Adding Sucessful Result
                         Subtest3.UpdateTestResult(TestResult.PASS);
-                        Subtest3.UpdateTestDesc($"TPR_1E Switched its load to 8ohms at:{StaticHelpers.FormatTime(asr8ohms.dStartTime, Units.milliseconds)}");
+                        Subtest3.UpdateTestDesc($"TPR_1E Switched its load to 8ohms at:{StaticHelpers.FormatTime(asr8ohms.dStartTime, Units.MILLI)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest3, asr8ohms.GlobalPktIndex, asr8ohms.dStartTime, asr8ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr8ohms.dStartTime.ToString(), "8", Measurement_Unit.Ohms, "None"));
                     }
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Adding Sucessful Result
 
                         Subtest4.UpdateTestResult(TestResult.PASS);
-                        Subtest4.UpdateTestDesc($"TPR_1E Switched its load to 5ohms at:{StaticHelpers.FormatTime(asr5ohms.dStartTime, Units.milliseconds)}");
+                        Subtest4.UpdateTestDesc($"TPR_1E Switched its load to 5ohms at:{StaticHelpers.FormatTime(asr5ohms.dStartTime, Units.MILLI)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest4, asr5ohms.GlobalPktIndex, asr5ohms.dStartTime, asr5ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr5ohms.dStartTime.ToString(), "5", Measurement_Unit.Ohms, "None"));
                     }
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // From 5ohms time stamp get the ce's to check the 10 ce sent continious
                         var qimsgsafter5ohm = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.QIMsg
                         && x.dStartTime > asr5ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x =>
-                            x.msgType == MsgType.ControlError);
+                            x.msgType == MsgType.Control_Error);
                         // Fewer than ten control errors after 5 ohms cannot hold a 10-packet run,
                         // so the search is skipped and the subtest fails.
                         if (qimsgsafter5ohm.Count >= 10)
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else
                                         {
                                             Subtest5.UpdateTestResult(TestResult.PASS);
-                                            Subtest5.UpdateTestDesc($"TPR regulated Rectified voltage Vr to 5V, Measured regulated Voltage is {StaticHelpers.FormatVolt(vr, Units.millivolts)} Limits [4.9V ~ 5.1V], Measured time is: {StaticHelpers.FormatTime(qimmsg.dStopTime + 0.1, Units.milliseconds)}");
+                                            Subtest5.UpdateTestDesc($"TPR regulated Rectified voltage Vr to 5V, Measured regulated Voltage is {StaticHelpers.FormatVolt(vr, Units.millivolts)} Limits [4.9V ~ 5.1V], Measured time is: {StaticHelpers.FormatTime(qimmsg.dStopTime + 0.1, Units.MILLI)}");
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest5, qimmsg.GlobalPktIndex, qimmsg.dStartTime, qimmsg.dStopTime);
                                             m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", qimmsg.dStartTime.ToString(), vr.ToString(), Measurement_Unit.Volt, "None"));
 
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (msgs[i].msgCategory == MsgCategory.QIMsg)
                     {
                         pkt = msgs[i] as QIMsg;
-                        if (pkt.msgType == MsgType.ControlError)
+                        if (pkt.msgType == MsgType.Control_Error)
                         {
                             var item = m_ObjComm.objhelper.GetQIdecodedElement(pkt.iMsgElements, MsgDecodedEnum.Control_Error_Value);
                             if (item != null)
@@ -428,7 +428,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             // Element 1 tracks the first control error as the sign that communication was
             // established; elements 2–4 track the load steps in the order 16, 8, then 5 ohms.
-            var elementOne = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.Power_Control_Hold_Off);
+            var elementOne = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Power_Control_Hold_Off);
             elementOne.strReceivedExpData = "Tester established Communication with BSUT.";
             elementOne.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(elementOne);

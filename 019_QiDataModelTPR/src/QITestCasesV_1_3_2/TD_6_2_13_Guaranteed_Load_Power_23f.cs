@@ -106,9 +106,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (asr16ohms!=null)
                     {
                         Subtest_2.UpdateTestResult(TestResult.PASS);
-                        Subtest_2.UpdateTestDesc("TPR_6 Switched its load to 16ohms at: " + asr16ohms.dStartTime.FormatTime(Units.sec));
+                        Subtest_2.UpdateTestDesc("TPR_6 Switched its load to 16ohms at: " + asr16ohms.dStartTime.FormatTime(Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_2, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr16ohms.dStartTime.ToString(), "16", Measurement_Unit.ohm, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr16ohms.dStartTime.ToString(), "16", Measurement_Unit.Ohm, "None"));
                     }
                     else
                     {
@@ -161,9 +161,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (asr8ohms != null)
                     {
                         Subtest_3.UpdateTestResult(TestResult.PASS);
-                        Subtest_3.UpdateTestDesc("TPR_6 Switched its load to 8ohms at:" + asr8ohms.dStartTime.FormatTime(Units.sec));
+                        Subtest_3.UpdateTestDesc("TPR_6 Switched its load to 8ohms at:" + asr8ohms.dStartTime.FormatTime(Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_3, asr8ohms.GlobalPktIndex, asr8ohms.dStartTime, asr8ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr8ohms.dStartTime.ToString(), "8", Measurement_Unit.ohm, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr8ohms.dStartTime.ToString(), "8", Measurement_Unit.Ohm, "None"));
              
                     }
                     else
@@ -199,9 +199,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (asr5ohms != null)
                     {
                         Subtest_4.UpdateTestResult(TestResult.PASS);
-                        Subtest_4.UpdateTestDesc("TPR_6 Switched its load to 5ohms at:" + asr5ohms.dStartTime.FormatTime(Units.sec));
+                        Subtest_4.UpdateTestDesc("TPR_6 Switched its load to 5ohms at:" + asr5ohms.dStartTime.FormatTime(Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_4, asr5ohms.GlobalPktIndex, asr5ohms.dStartTime, asr5ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr5ohms.dStartTime.ToString(), "5", Measurement_Unit.ohm, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr5ohms.dStartTime.ToString(), "5", Measurement_Unit.Ohm, "None"));
             
                     }
                     else
@@ -293,8 +293,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             if(dActualVal!=0)
                                             {
                                                 Subtest_5.UpdateTestResult(TestResult.FAIL);
-                                                Subtest_5.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 5V, Measured regulated Voltage is " + dActualVal.FormatVolt(Units.Volt) + " Limits [4.9V ~ 5.1V]");
-                                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", qilistcetillpowertransferstop.Last().dStartTime.ToString(), dActualVal.ToString(), Measurement_Unit.V, "None"));
+                                                Subtest_5.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 5V, Measured regulated Voltage is " + dActualVal.FormatVolt(Units.VOLTS) + " Limits [4.9V ~ 5.1V]");
+                                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", qilistcetillpowertransferstop.Last().dStartTime.ToString(), dActualVal.ToString(), Measurement_Unit.Volt, "None"));
                                             }
                                             else
                                             {
@@ -305,9 +305,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else
                                         {
                                             Subtest_5.UpdateTestResult(TestResult.PASS);
-                                            Subtest_5.UpdateTestDesc("TPR regulated Rectified voltage Vr to 5V, Measured regulated Voltage is " + dActualVal.FormatVolt(Units.Volt) + " Limits [4.9V ~ 5.1V], Measured time is: " + (qinew.dStopTime+ 0.1).FormatTime(Units.sec));
+                                            Subtest_5.UpdateTestDesc("TPR regulated Rectified voltage Vr to 5V, Measured regulated Voltage is " + dActualVal.FormatVolt(Units.VOLTS) + " Limits [4.9V ~ 5.1V], Measured time is: " + (qinew.dStopTime+ 0.1).FormatTime(Units.SECONDS));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Subtest_5, qinew.GlobalPktIndex, qinew.dStartTime, qinew.dStopTime);
-                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", qinew.dStartTime.ToString(), dActualVal.ToString(), Measurement_Unit.V, "None"));
+                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", qinew.dStartTime.ToString(), dActualVal.ToString(), Measurement_Unit.Volt, "None"));
                                         }
                                     }
                                     testobj.AddTest(Subtest_5, true);

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // profile is marked not applicable without starting the service.
             if (QIHelper._dutProfile == DutProfile.ExtendedProfile_15W)
             {
-                if (CommonHelper.potentialPower >= PotentialPower._8W)
+                if (CommonHelper.potentialPower >= PotentialPower._GreaterthanandEqualto8W)
                 {
                     // Stop_Service runs whether or not the test case is selected, as long as the
                     // service was started.
@@ -176,12 +176,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // These averages cover 0.5 s starting 1 s after the step. Despite their
                         // names, dBTVR5 reads Ir and dBTIR5 reads Vr, and neither value is
                         // recorded.
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr84ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, asr84ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr84ohms.dStartTime + 1.00, 0.50);
                         testresult_Set84.UpdateTestResult(TestResult.PASS);
                         testresult_Set84.UpdateTestDesc("TPR_MP1A Switched its load to 84ohms at: " + StaticHelpers.FormatTime(asr84ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set84, asr84ohms.GlobalPktIndex, asr84ohms.dStartTime, asr84ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr84ohms.dStartTime.ToString(), "84", Measurement_Unit._ohm));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr84ohms.dStartTime.ToString(), "84", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -244,12 +244,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr42ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 42, EloadMode.Steptocheck, 84);
                     if ( asr42ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr42ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, asr42ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr42ohms.dStartTime + 1.00, 0.50);
                         testresult_Set42.UpdateTestResult(TestResult.PASS);
                         testresult_Set42.UpdateTestDesc("TPR_MP1A Switched its load to 42ohms at:" + StaticHelpers.FormatTime(asr42ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set42, asr42ohms.GlobalPktIndex, asr42ohms.dStartTime, asr42ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr42ohms.dStartTime.ToString(), "42", Measurement_Unit._ohm));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr42ohms.dStartTime.ToString(), "42", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -283,12 +283,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr24ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 24, EloadMode.Steptocheck, 42);
                     if ( asr24ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr24ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, asr24ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr24ohms.dStartTime + 1.00, 0.50);
                         testresult_Set24.UpdateTestResult(TestResult.PASS);
                         testresult_Set24.UpdateTestDesc("TPR_MP1A Switched its load to 24ohms at:" + StaticHelpers.FormatTime(asr24ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set24, asr24ohms.GlobalPktIndex, asr24ohms.dStartTime, asr24ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr24ohms.dStartTime.ToString(), "24", Measurement_Unit._ohm));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr24ohms.dStartTime.ToString(), "24", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -322,12 +322,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr11ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 11, EloadMode.Steptocheck, 24);
                     if (asr11ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr11ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, asr11ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr11ohms.dStartTime + 1.00, 0.50);
                         testresult_Set11.UpdateTestResult(TestResult.PASS);
                         testresult_Set11.UpdateTestDesc("TPR_MP1A Switched its load to 11ohms at:" + StaticHelpers.FormatTime(asr11ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set11, asr11ohms.GlobalPktIndex, asr11ohms.dStartTime, asr11ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr11ohms.dStartTime.ToString(), "11", Measurement_Unit._ohm));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr11ohms.dStartTime.ToString(), "11", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -361,12 +361,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr6_8ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 6.8d, EloadMode.Steptocheck, 11);
                     if ( asr6_8ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr6_8ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, asr6_8ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr6_8ohms.dStartTime + 1.00, 0.50);
                         testresult_Set6_8.UpdateTestResult(TestResult.PASS);
                         testresult_Set6_8.UpdateTestDesc("TPR_MP1A Switched its load to 6.8ohms at:" + StaticHelpers.FormatTime(asr6_8ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set6_8, asr6_8ohms.GlobalPktIndex, asr6_8ohms.dStartTime, asr6_8ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr6_8ohms.dStartTime.ToString(), "6.8", Measurement_Unit._ohm));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr6_8ohms.dStartTime.ToString(), "6.8", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -400,12 +400,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr5_1ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 5.1d, EloadMode.Steptocheck, 6.8);
                     if ( asr5_1ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr5_1ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, asr5_1ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr5_1ohms.dStartTime + 1.00, 0.50);
                         testresult_Set5_1.UpdateTestResult(TestResult.PASS);
                         testresult_Set5_1.UpdateTestDesc("TPR_MP1A Switched its load to 5.1ohms at:" + StaticHelpers.FormatTime(asr5_1ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set5_1, asr5_1ohms.GlobalPktIndex, asr5_1ohms.dStartTime, asr5_1ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr5_1ohms.dStartTime.ToString(), "5.1", Measurement_Unit._ohm));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr5_1ohms.dStartTime.ToString(), "5.1", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -439,12 +439,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AssersionMsg asr4_2ohms = m_ObjComm.objhelper.GetloadMessage(assersionMsgs, 4.2d, EloadMode.Steptocheck, 5.1);
                     if (asr4_2ohms != null)
                     {
-                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Ir, asr4_2ohms.dStartTime + 1.00, 0.50);
+                        double dBTVR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, asr4_2ohms.dStartTime + 1.00, 0.50);
                         double dBTIR5 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vr, asr4_2ohms.dStartTime + 1.00, 0.50);
                         testresult_Set4_2.UpdateTestResult(TestResult.PASS);
                         testresult_Set4_2.UpdateTestDesc("TPR_MP1A Switched its load to 4.2ohms at:" + StaticHelpers.FormatTime(asr4_2ohms.dStartTime), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_Set4_2, asr4_2ohms.GlobalPktIndex, asr4_2ohms.dStartTime, asr4_2ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr4_2ohms.dStartTime.ToString(), "4.2", Measurement_Unit._ohm));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr4_2ohms.dStartTime.ToString(), "4.2", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -493,7 +493,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (asr4_2ohms != null)
                     {
                         /// Get All Control Error Messages after 4.2Ohms
-                        List<QIMsg> qIMsgs_Ctrlerrr = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.Q && x.dStartTime > asr4_2ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(y => y.msgType == MsgType.CE);
+                        List<QIMsg> qIMsgs_Ctrlerrr = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.Q && x.dStartTime > asr4_2ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(y => y.msgType == MsgType.Control_Error);
 
                         /// Check the Tester Sent 10 Control Error Messages
                         if (qIMsgs_Ctrlerrr.Count >= 10)
@@ -534,9 +534,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 else
                                                     testresult_MeasureVr.UpdateTestResult(TestResult.PASS);
                                                     
-                                                testresult_MeasureVr.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dBVrectifierFinalLoad, Units._volt) + " ,at " + StaticHelpers.FormatTime(operatinglastmsg.dStartTime - 0.04) + " Limits[5.51v ~ 6.09v]", -1);
+                                                testresult_MeasureVr.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dBVrectifierFinalLoad, Units.VOLTS) + " ,at " + StaticHelpers.FormatTime(operatinglastmsg.dStartTime - 0.04) + " Limits[5.51v ~ 6.09v]", -1);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(testresult_MeasureVr, operatinglastmsg.GlobalPktIndex, operatinglastmsg.dStartTime - 0.04, operatinglastmsg.dStopTime - 0.04);
-                                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", operatinglastmsg.dStartTime.ToString(), dBVrectifierFinalLoad.ToString(), Measurement_Unit._volt));
+                                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", operatinglastmsg.dStartTime.ToString(), dBVrectifierFinalLoad.ToString(), Measurement_Unit.Volt));
                                             }
                                             else
                                             {
@@ -647,7 +647,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement msgelm = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.LogStatus);
+            StatusMessageElement msgelm = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.LogStatus);
             msgelm.strReceivedExpData = "Tester established Communication with BSUT.";
             msgelm.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(msgelm);

@@ -648,7 +648,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Only CE packets strictly after the 9.6 ohm assertion start and before
                         // the last captured packet's stop time count here. Packets from earlier
                         // load steps must not reach the final regulation check.
-                        List<QIMsg> rangeofpowermessages = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.QIMsg && x.dStartTime > asr906ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(y => y.msgType == MsgType.CE);
+                        List<QIMsg> rangeofpowermessages = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.QIMsg && x.dStartTime > asr906ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(y => y.msgType == MsgType.Control_Error);
                         // At least 10 CE packets must follow the 9.6 ohm step. Fewer fails
                         // sub-test 22 without searching for a run.
                         if (rangeofpowermessages.Count >= 10)
@@ -684,7 +684,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             else
                                                 QITestResult12.UpdateTestResult(TestResult.Observation);
 
-                                            QITestResult12.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(val_12, Units.V, 3) + " ,at " + StaticHelpers.FormatTime(last.dStartTime - 0.04) + " Limits[11.4v ~ 12.6v]");
+                                            QITestResult12.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(val_12, Units.VOLTS, 3) + " ,at " + StaticHelpers.FormatTime(last.dStartTime - 0.04) + " Limits[11.4v ~ 12.6v]");
 
                                             // The timing map uses dStopTime - 0.04, while the
                                             // sample and the text above use dStartTime - 0.04.
@@ -693,7 +693,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                             // The measurement record is stamped at dStopTime +
                                             // 0.05, not at the sampling instant.
-                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (last.dStopTime + 0.05).ToString(), val_12.ToString(), Measurement_Unit.Volts, "None"));
+                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (last.dStopTime + 0.05).ToString(), val_12.ToString(), Measurement_Unit.Volt, "None"));
                                         }
                                         else
                                         {
@@ -810,7 +810,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
 
-            StatusMessageElement s_Tester_Msg1 = new StatusMessageElement(MsgType.CE, false, 1,MsgDecodedEnum.None);
+            StatusMessageElement s_Tester_Msg1 = new StatusMessageElement(MsgType.Control_Error, false, 1,MsgDecodedEnum.NONE);
             s_Tester_Msg1.strReceivedExpData = "Tester established Communication with BSUT.";
             s_Tester_Msg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMsgElements.Add(s_Tester_Msg1);
@@ -818,55 +818,55 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
 
-            StatusMessageElement s_Tester_Msg2 = new StatusMessageElement(MsgType.FWAssertion, true, 2,MsgDecodedEnum.None);
+            StatusMessageElement s_Tester_Msg2 = new StatusMessageElement(MsgType.FWAssertion, true, 2,MsgDecodedEnum.NONE);
             s_Tester_Msg2.EloadinOhms = 192;
             s_Tester_Msg2.strReceivedExpData = "Tester draws Load of 192 ohms.";
             statusMsgElements.Add(s_Tester_Msg2);
 
 
-            StatusMessageElement s_Tester_Msg3 = new StatusMessageElement(MsgType.FWAssertion, true, 3,MsgDecodedEnum.None);
+            StatusMessageElement s_Tester_Msg3 = new StatusMessageElement(MsgType.FWAssertion, true, 3,MsgDecodedEnum.NONE);
             s_Tester_Msg3.EloadinOhms = 96;
             s_Tester_Msg3.strReceivedExpData = "Tester draws Load of 96 ohms.";
             statusMsgElements.Add(s_Tester_Msg3);
 
-            StatusMessageElement s_Tester_Msg4 = new StatusMessageElement(MsgType.FWAssertion, true, 4,MsgDecodedEnum.None);
+            StatusMessageElement s_Tester_Msg4 = new StatusMessageElement(MsgType.FWAssertion, true, 4,MsgDecodedEnum.NONE);
             s_Tester_Msg4.EloadinOhms = 82;
             s_Tester_Msg4.strReceivedExpData = "Tester draws Load of 82 ohms.";
             statusMsgElements.Add(s_Tester_Msg4);
 
 
-            StatusMessageElement s_Tester_Msg5 = new StatusMessageElement(MsgType.FWAssertion, true, 5,MsgDecodedEnum.None);
+            StatusMessageElement s_Tester_Msg5 = new StatusMessageElement(MsgType.FWAssertion, true, 5,MsgDecodedEnum.NONE);
             s_Tester_Msg5.EloadinOhms = 42;
             s_Tester_Msg5.strReceivedExpData = "Tester draws Load of 42 ohms.";
             statusMsgElements.Add(s_Tester_Msg5);
 
 
-            StatusMessageElement s_Tester_Msg6 = new StatusMessageElement(MsgType.FWAssertion, true, 6,MsgDecodedEnum.None);
+            StatusMessageElement s_Tester_Msg6 = new StatusMessageElement(MsgType.FWAssertion, true, 6,MsgDecodedEnum.NONE);
             s_Tester_Msg6.EloadinOhms = 27;
             s_Tester_Msg6.strReceivedExpData = "Tester draws Load of 27 ohms.";
             statusMsgElements.Add(s_Tester_Msg6);
 
-            StatusMessageElement s_Tester_Msg7 = new StatusMessageElement(MsgType.FWAssertion, true, 7,MsgDecodedEnum.None);
+            StatusMessageElement s_Tester_Msg7 = new StatusMessageElement(MsgType.FWAssertion, true, 7,MsgDecodedEnum.NONE);
             s_Tester_Msg7.EloadinOhms = 20;
             s_Tester_Msg7.strReceivedExpData = "Tester draws Load of 20 ohms.";
             statusMsgElements.Add(s_Tester_Msg7);
 
-            StatusMessageElement s_Tester_Msg8 = new StatusMessageElement(MsgType.FWAssertion, true, 8,MsgDecodedEnum.None);
+            StatusMessageElement s_Tester_Msg8 = new StatusMessageElement(MsgType.FWAssertion, true, 8,MsgDecodedEnum.NONE);
             s_Tester_Msg8.EloadinOhms = 16;
             s_Tester_Msg8.strReceivedExpData = "Tester draws Load of 16 ohms.";
             statusMsgElements.Add(s_Tester_Msg8);
 
-            StatusMessageElement s_Tester_Msg9 = new StatusMessageElement(MsgType.FWAssertion, true, 9,MsgDecodedEnum.None);
+            StatusMessageElement s_Tester_Msg9 = new StatusMessageElement(MsgType.FWAssertion, true, 9,MsgDecodedEnum.NONE);
             s_Tester_Msg9.EloadinOhms = 13;
             s_Tester_Msg9.strReceivedExpData = "Tester draws Load of 13 ohms.";
             statusMsgElements.Add(s_Tester_Msg9);
 
-            StatusMessageElement s_Tester_Msg10 = new StatusMessageElement(MsgType.FWAssertion, true, 10,MsgDecodedEnum.None);
+            StatusMessageElement s_Tester_Msg10 = new StatusMessageElement(MsgType.FWAssertion, true, 10,MsgDecodedEnum.NONE);
             s_Tester_Msg10.EloadinOhms = 11;
             s_Tester_Msg10.strReceivedExpData = "Tester draws Load of 11 ohms.";
             statusMsgElements.Add(s_Tester_Msg10);
 
-            StatusMessageElement s_Tester_Msg11 = new StatusMessageElement(MsgType.FWAssertion, true, 11,MsgDecodedEnum.None);
+            StatusMessageElement s_Tester_Msg11 = new StatusMessageElement(MsgType.FWAssertion, true, 11,MsgDecodedEnum.NONE);
             s_Tester_Msg11.EloadinOhms = 9.6;
             s_Tester_Msg11.strReceivedExpData = "Tester draws Load of 9.6 ohms, Monitor power signal for 120S.";
             statusMsgElements.Add(s_Tester_Msg11);

@@ -199,12 +199,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The voltage and current averages taken 1 s after each switch, over 0.5
                         // s, are computed but never recorded. Only the load value goes into
                         // m_MeasurementObj.
-                        double dVoltage_240ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_240ohms.dStartTime + 1, 0.5);
-                        double dCurrent_240ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_240ohms.dStartTime + 1, 0.5);
+                        double dVoltage_240ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, m_240ohms.dStartTime + 1, 0.5);
+                        double dCurrent_240ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, m_240ohms.dStartTime + 1, 0.5);
                         SetTPRLoad240ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad240ohms.UpdateTestDesc("TPR_MP1C Switched its load to 240ohms at: " + StaticHelpers.FormatTime(m_240ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad240ohms, m_240ohms.GlobalPktIndex, m_240ohms.dStartTime, m_240ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_240ohms.dStartTime.ToString(), "240", Measurement_Unit.OHM));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_240ohms.dStartTime.ToString(), "240", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -262,13 +262,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_100ohms != null)
                     {
-                        double dVoltage_120ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_100ohms.dStartTime + 1, 0.5);
-                        double dCurrent_120ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_100ohms.dStartTime + 1, 0.5);
+                        double dVoltage_120ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, m_100ohms.dStartTime + 1, 0.5);
+                        double dCurrent_120ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, m_100ohms.dStartTime + 1, 0.5);
 
                         SetTPRLoad120ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad120ohms.UpdateTestDesc("TPR_MP1C Switched its load to 120ohms at: " + StaticHelpers.FormatTime(m_100ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad120ohms, m_100ohms.GlobalPktIndex, m_100ohms.dStartTime, m_100ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_100ohms.dStartTime.ToString(), "120", Measurement_Unit.OHM));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_100ohms.dStartTime.ToString(), "120", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -303,12 +303,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_80ohms != null)
                     {
-                        double dVoltage_82ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_80ohms.dStartTime + 1, 0.5);
-                        double dCurrent_82ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_80ohms.dStartTime + 1, 0.5);
+                        double dVoltage_82ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, m_80ohms.dStartTime + 1, 0.5);
+                        double dCurrent_82ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, m_80ohms.dStartTime + 1, 0.5);
                         SetTPRLoad82ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad82ohms.UpdateTestDesc("TPR_MP1C Switched its load to 82ohms at: " + StaticHelpers.FormatTime(m_80ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad82ohms, m_80ohms.GlobalPktIndex, m_80ohms.dStartTime, m_80ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_80ohms.dStartTime.ToString(), "82", Measurement_Unit.OHM));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_80ohms.dStartTime.ToString(), "82", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -340,13 +340,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_40ohms != null)
                     {
-                        double dVoltage_42ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_40ohms.dStartTime + 1, 0.5);
-                        double dCurrent_42ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_40ohms.dStartTime + 1, 0.5);
+                        double dVoltage_42ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, m_40ohms.dStartTime + 1, 0.5);
+                        double dCurrent_42ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, m_40ohms.dStartTime + 1, 0.5);
 
                         SetTPRLoad42ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad42ohms.UpdateTestDesc("TPR_MP1C Switched its load to 42ohms at: " + StaticHelpers.FormatTime(m_40ohms.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad42ohms, m_40ohms.GlobalPktIndex, m_40ohms.dStartTime, m_40ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_40ohms.dStartTime.ToString(), "42", Measurement_Unit.OHM));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_40ohms.dStartTime.ToString(), "42", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -380,13 +380,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_Load27 != null)
                     {
-                        double dVoltage_27ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_Load27.dStartTime + 1, 0.5);
-                        double dCurrent_27ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_Load27.dStartTime + 1, 0.5);
+                        double dVoltage_27ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, m_Load27.dStartTime + 1, 0.5);
+                        double dCurrent_27ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, m_Load27.dStartTime + 1, 0.5);
 
                         SetTPRLoad27ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad27ohms.UpdateTestDesc("TPR_MP1C Switched its load to 27ohms at: " + StaticHelpers.FormatTime(m_Load27.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad27ohms, m_Load27.GlobalPktIndex, m_Load27.dStartTime, m_Load27.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_Load27.dStartTime.ToString(), "27", Measurement_Unit.OHM));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_Load27.dStartTime.ToString(), "27", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -420,12 +420,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (m_Load20 != null)
                     {
 
-                        double dVoltage_20ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_Load20.dStartTime + 1, 0.5);
-                        double dCurrent_20ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_Load20.dStartTime + 1, 0.5);
+                        double dVoltage_20ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, m_Load20.dStartTime + 1, 0.5);
+                        double dCurrent_20ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, m_Load20.dStartTime + 1, 0.5);
                         SetTPRLoad20ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad20ohms.UpdateTestDesc("TPR_MP1C Switched its load to 20ohms at: " + StaticHelpers.FormatTime(m_Load20.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad20ohms, m_Load20.GlobalPktIndex, m_Load20.dStartTime, m_Load20.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_Load20.dStartTime.ToString(), "20", Measurement_Unit.OHM));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_Load20.dStartTime.ToString(), "20", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -459,12 +459,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_Load16 != null)
                     {
-                        double dVoltage_16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_Load16.dStartTime + 1, 0.5);
-                        double dCurrent_16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_Load16.dStartTime + 1, 0.5);
+                        double dVoltage_16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, m_Load16.dStartTime + 1, 0.5);
+                        double dCurrent_16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, m_Load16.dStartTime + 1, 0.5);
                         SetTPRLoad16ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad16ohms.UpdateTestDesc("TPR_MP1C Switched its load to 16ohms at: " + StaticHelpers.FormatTime(m_Load16.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad16ohms, m_Load16.GlobalPktIndex, m_Load16.dStartTime, m_Load16.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_Load16.dStartTime.ToString(), "16", Measurement_Unit.OHM));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_Load16.dStartTime.ToString(), "16", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -496,12 +496,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_Load14dot4 != null)
                     {
-                        double dVoltage_14p4 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_Load14dot4.dStartTime + 1, 0.5);
-                        double dCurrent_14p4 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_Load14dot4.dStartTime + 1, 0.5);
+                        double dVoltage_14p4 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, m_Load14dot4.dStartTime + 1, 0.5);
+                        double dCurrent_14p4 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, m_Load14dot4.dStartTime + 1, 0.5);
                         SetTPRLoad14dot4ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad14dot4ohms.UpdateTestDesc("TPR_MP1C Switched its load to 14.4ohms at: " + StaticHelpers.FormatTime(m_Load14dot4.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad14dot4ohms, m_Load14dot4.GlobalPktIndex, m_Load14dot4.dStartTime, m_Load14dot4.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_Load14dot4.dStartTime.ToString(), "14.4", Measurement_Unit.OHM));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_Load14dot4.dStartTime.ToString(), "14.4", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -533,13 +533,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     if (m_load12 != null)
                     {
-                        double dVoltage_12 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_VRECT, m_load12.dStartTime + 1, 0.5);
-                        double dCurrent_12 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, m_load12.dStartTime + 1, 0.5);
+                        double dVoltage_12 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, m_load12.dStartTime + 1, 0.5);
+                        double dCurrent_12 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, m_load12.dStartTime + 1, 0.5);
 
                         SetTPRLoad12ohms.UpdateTestResult(TestResult.PASS);
                         SetTPRLoad12ohms.UpdateTestDesc("TPR_MP1C Switched its load to 12ohms at: " + StaticHelpers.FormatTime(m_load12.dStartTime));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SetTPRLoad12ohms, m_load12.GlobalPktIndex, m_load12.dStartTime, m_load12.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_load12.dStartTime.ToString(), "12", Measurement_Unit.OHM));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", m_load12.dStartTime.ToString(), "12", Measurement_Unit.Ohm));
                     }
                     else
                     {
@@ -586,7 +586,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Takes CONTROL_ERROR packets strictly after the 12 ohm switch and
                         // strictly before the stop time of the last phase packet. This is the
                         // window in which the BSUT must settle at the final load.
-                        var TXrecivedmsgs = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.QI_AIRGAP_MSG && x.dStartTime > m_load12.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.CONTROL_ERROR);
+                        var TXrecivedmsgs = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.QI_AIRGAP_MSG && x.dStartTime > m_load12.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.Control_Error);
                         // At least 10 control-error packets are needed before looking for a run of
                         // 10 consecutive values in {-1, 0, +1}. With fewer packets the step fails
                         // without that search.
@@ -617,7 +617,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // packet, and this reads the LOGDATA_IRECT channel.
                                             // The 11.4 to 12.6 window is 12 V ± 5%, for example 12
                                             // × 0.95 = 11.4.
-                                            dvrecq = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.LOGDATA_IRECT, CEmess.dStartTime - 0.04, 0.01);
+                                            dvrecq = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, CEmess.dStartTime - 0.04, 0.01);
 
                                             // Out-of-range values are marked ERROR and not FAIL.
                                             // The recorded time is the packet start, while the
@@ -628,7 +628,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 RectivierVoltage.UpdateTestResult(TestResult.PASS);
                                             RectivierVoltage.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dvrecq) + " ,at " + StaticHelpers.FormatTime(CEmess.dStartTime - 0.04) + " Limits[11.4v ~ 12.6v]");
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(RectivierVoltage, CEmess.GlobalPktIndex, CEmess.dStartTime - 0.04, CEmess.dStopTime - 0.04);
-                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", CEmess.dStartTime.ToString(), dvrecq.ToString(), Measurement_Unit.VOLT));
+                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", CEmess.dStartTime.ToString(), dvrecq.ToString(), Measurement_Unit.Volt));
                                         }
                                         else
                                         {
@@ -740,7 +740,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs_MP1C()
         {
             List<StatusMessageElement> s_statmsgelements = new List<StatusMessageElement>() {
-                 new StatusMessageElement(AppFrameWork.MsgType.CONTROL_ERROR, false, 1) { strReceivedExpData ="Tester established Communication with BSUT.", strNotreceivedExpData ="Tester yet to establish Communication with BSUT, please adjust the coil!" },
+                 new StatusMessageElement(AppFrameWork.MsgType.Control_Error, false, 1) { strReceivedExpData ="Tester established Communication with BSUT.", strNotreceivedExpData ="Tester yet to establish Communication with BSUT, please adjust the coil!" },
                 new StatusMessageElement(AppFrameWork.MsgType.LOAD_REPLY, true, 2){ EloadinOhms =240, strReceivedExpData ="Tester draws Load of 240 ohms."},
                   new StatusMessageElement(AppFrameWork.MsgType.LOAD_REPLY, true, 3){ EloadinOhms =120, strReceivedExpData ="Tester draws Load of 120 ohms."},
                    new StatusMessageElement(AppFrameWork.MsgType.LOAD_REPLY, true, 4){ EloadinOhms =82, strReceivedExpData ="Tester draws Load of 82 ohms."},

@@ -127,12 +127,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // -----------------------------------------------------------------------
                     qITest1 = new QITestResult("TD_6_2_1 : Set TPR to 16ohms Load", 3);
                     //check test measurement timing and result.
-                    AssersionMsg contrltest1 = ObjComm.objhelper.GetloadMessage(qIvalidationhelpers[0].FWassersionMsgs, 16, EloadMode.CR, -1);
+                    AssersionMsg contrltest1 = ObjComm.objhelper.GetloadMessage(qIvalidationhelpers[0].FWassersionMsgs, 16, EloadMode.CR_Mode, -1);
 
                     // The 16 ohm load message is looked up a second time here, so this test and
                     // contrltest1 come from the same search; the control-error search below uses
                     // contrltest1 and needs it non-null.
-                    if (ObjComm.objhelper.GetloadMessage(qIvalidationhelpers[0].FWassersionMsgs, 16, EloadMode.CR, -1) != null)
+                    if (ObjComm.objhelper.GetloadMessage(qIvalidationhelpers[0].FWassersionMsgs, 16, EloadMode.CR_Mode, -1) != null)
                     {
                         // The control error packet with value 0 after the load change marks the
                         // point where the voltage has settled, and the samples below are taken 5
@@ -144,8 +144,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Rectifier voltage and output current are each averaged over a 1 ms
                             // window at that point; power is their product, for example 5.0 V
                             // times 0.3 A is reported as "1.5w".
-                            double v_r = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Actual_Rectifier_Voltage, pauseQImsg.dStopTime + 5, 1);
-                            double i_out = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Actual_Output_Current, pauseQImsg.dStopTime + 5, 1);
+                            double v_r = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, pauseQImsg.dStopTime + 5, 1);
+                            double i_out = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Current, pauseQImsg.dStopTime + 5, 1);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, pauseQImsg.GlobalPktIndex, pauseQImsg.dStopTime + 5, pauseQImsg.dStopTime + 5);
                             m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load_Resistance", contrltest1.dStartTime.ToString(), "16", Measurement_Unit.ohms));
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     qITest1 = new QITestResult("TD_6_2_1 : Set TPR to 8ohms Load", 4);
                     //check test measurement timing and result.
-                    contrltest1 = ObjComm.objhelper.GetloadMessage(qIvalidationhelpers[0].FWassersionMsgs, 8, EloadMode.CR, -1);
+                    contrltest1 = ObjComm.objhelper.GetloadMessage(qIvalidationhelpers[0].FWassersionMsgs, 8, EloadMode.CR_Mode, -1);
                     if (contrltest1 != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, contrltest1.GlobalPktIndex, contrltest1.dStopTime + 5, contrltest1.dStopTime + 5);
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // -----------------------------------------------------------------------
                     qITest1 = new QITestResult("TD_6_2_1 : Set TPR to 3.5ohms Load", 4);
                     //check test measurement timing and result.
-                    contrltest1 = ObjComm.objhelper.GetloadMessage(qIvalidationhelpers[0].FWassersionMsgs, 3.5, EloadMode.CR, -1);
+                    contrltest1 = ObjComm.objhelper.GetloadMessage(qIvalidationhelpers[0].FWassersionMsgs, 3.5, EloadMode.CR_Mode, -1);
                     if (contrltest1 != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, contrltest1.GlobalPktIndex, contrltest1.dStopTime + 5, contrltest1.dStopTime + 5);
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     qITest1 = new QITestResult("TD_6_2_1 : Verify End Power Transfer Packet", 5);
                     //Check the status of ept packet captured after 7 phases.
-                    QIMsg qImsgpwr = ObjComm.objhelper.GetQImessage(qIvalidationhelpers[0].qIMsgs, true, MsgType.EndPowerTransfer, MsgCategory.Undefined);
+                    QIMsg qImsgpwr = ObjComm.objhelper.GetQImessage(qIvalidationhelpers[0].qIMsgs, true, MsgType.End_Power_Transfer, MsgCategory.UNKNOWN);
                     if (qImsgpwr != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, qImsgpwr.GlobalPktIndex, qImsgpwr.dStartTime, qImsgpwr.dStopTime);
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // it again.
                     for (int i = 0; i < qIvalidationhelpers[0].qIMsgs.Count; i++)
                     {
-                        if (qIvalidationhelpers[0].qIMsgs[i].msgType == MsgType.EndPowerTransfer)
+                        if (qIvalidationhelpers[0].qIMsgs[i].msgType == MsgType.End_Power_Transfer)
                         {
                             countrenegoreq++;
                             // check the message following the end power transfer packet for detach
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qITest1.UpdateTestResult(TestResult.INF_ValidationComplete);
-                                    qITest1.UpdateTestDesc("BSUT detached after sending EPT/nr at " + StaticHelpers.FormatTime(qIvalidationhelpers[0].qIMsgs[i + 1].dStartTime, Units.Seconds));
+                                    qITest1.UpdateTestDesc("BSUT detached after sending EPT/nr at " + StaticHelpers.FormatTime(qIvalidationhelpers[0].qIMsgs[i + 1].dStartTime, Units.SECONDS));
 
                                 }
                         }
@@ -307,25 +307,25 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement sm1 = new QiDataModelTPR.StatusMessageElement(MsgType.IdentificationPacket,false, 2, MsgDecodedEnum.None);
+            StatusMessageElement sm1 = new QiDataModelTPR.StatusMessageElement(MsgType.Identification,false, 2, MsgDecodedEnum.NONE);
             sm1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sm1.strNotreceivedExpData = "Tester yet to establishes Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(sm1);
             // FOD status entries carry the load in ohms the tester should draw when that message
             // is seen.
-            QiDataModelTPR.StatusMessageElement sm2 = new QiDataModelTPR.StatusMessageElement(MsgType.FOD_Status, true, 3, MsgDecodedEnum.None);
+            QiDataModelTPR.StatusMessageElement sm2 = new QiDataModelTPR.StatusMessageElement(MsgType.FOD_Status, true, 3, MsgDecodedEnum.NONE);
             sm2.EloadinOhms = 16;
             sm2.strReceivedExpData = "Tester draws Load of 16 ohms.";
             statusMessageElements.Add(sm2);
-            QiDataModelTPR.StatusMessageElement sm3 = new QiDataModelTPR.StatusMessageElement(MsgType.FOD_Status, true, 4, MsgDecodedEnum.None);
+            QiDataModelTPR.StatusMessageElement sm3 = new QiDataModelTPR.StatusMessageElement(MsgType.FOD_Status, true, 4, MsgDecodedEnum.NONE);
             sm3.EloadinOhms = 8;
             sm3.strReceivedExpData = "Tester draws Load of 8 ohms.";
             statusMessageElements.Add(sm3);
-            QiDataModelTPR.StatusMessageElement sm4 = new QiDataModelTPR.StatusMessageElement(MsgType.FOD_Status, true, 4, MsgDecodedEnum.None);
+            QiDataModelTPR.StatusMessageElement sm4 = new QiDataModelTPR.StatusMessageElement(MsgType.FOD_Status, true, 4, MsgDecodedEnum.NONE);
             sm4.EloadinOhms = 3.5;
             sm4.strReceivedExpData = "Tester draws Load of 3.5 ohms.";
             statusMessageElements.Add(sm4);
-            QiDataModelTPR.StatusMessageElement sm5 = new QiDataModelTPR.StatusMessageElement(MsgType.EndPowerTransfer, false, 7, MsgDecodedEnum.None);
+            QiDataModelTPR.StatusMessageElement sm5 = new QiDataModelTPR.StatusMessageElement(MsgType.End_Power_Transfer, false, 7, MsgDecodedEnum.NONE);
             // The base station should stay with the receiver after end of power so the re-entry
             // count covers enough time.
             sm5.strReceivedExpData = "Tester Sent End of power message, Do not remove TPR#1A from BSUT atleast 10mins.";

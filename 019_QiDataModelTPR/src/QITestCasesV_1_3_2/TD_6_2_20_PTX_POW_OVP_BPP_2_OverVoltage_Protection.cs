@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 			}
 			// The transmitter must reach the power transfer phase with the 820 ohm load, otherwise
 			// only sub-test 1 is reported, as NA.
-			QIPhaseControl PTO_With_Given_Load = m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.PowerTransferPhase, 0, 0, 820);
+			QIPhaseControl PTO_With_Given_Load = m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 0, 0, 820);
 			if (PTO_With_Given_Load != null)
 			{
 				testCasetest_1.UpdateTestResult(TestResult.OUTCOME_FAIL);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 					testCasetest_2.UpdateTestDesc("TPR Switched its load to 820ohms. Observed at " + (StaticHelpers.FormatTime(asr820ohms.dStartTime, Units.UNIT_S)), -1);
 					testobj.AddTest(testCasetest_2);
 					ModuleHelperTPR.Map_TestResult_Index_Timing(testCasetest_2,asr820ohms.GlobalPktIndex, asr820ohms.dStartTime, asr820ohms.dStartTime);
-					m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr820ohms.dStartTime.ToString(),"820",Measurement_Unit.Ohm_, "None"));
+					m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr820ohms.dStartTime.ToString(),"820",Measurement_Unit.Ohm, "None"));
 
 					double val, Rcurrent;
 					// Averages the rectified voltage over a 2 s window that starts 1 s before the
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 					{
 						testCasetest_3.UpdateTestResult(TestResult.OUTCOME_PASS);
 						testCasetest_3.UpdateTestDesc("TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rcurrent, Units.UNIT_V, 3), -1);
-						m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (asr820ohms.dStartTime - 1).ToString(), Rcurrent.ToString(), Measurement_Unit.Volt_,"None"));
+						m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (asr820ohms.dStartTime - 1).ToString(), Rcurrent.ToString(), Measurement_Unit.Volt,"None"));
 					}
 					else
 					{
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 									testCasetest_4.UpdateTestDesc("Load voltage exceeded 16V measured Vr is " + (StaticHelpers.FormatVolt(Rvalue, Units.UNIT_V, 3)) + " at " + (StaticHelpers.FormatTime((data.dStartTime + 0.01), Units.UNIT_S)), -1);
 									testCasetest_4.UpdateTestResult(TestResult.OUTCOME_PASS);
 									ModuleHelperTPR.Map_TestResult_Index_Timing(testCasetest_4,data.GlobalPktIndex, data.dStartTime, data.dStartTime);
-									m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", data.dStartTime.ToString(), Rvalue.ToString(), Measurement_Unit.Volt_,"None"));
+									m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", data.dStartTime.ToString(), Rvalue.ToString(), Measurement_Unit.Volt,"None"));
 
 									break;
 

@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 			}
 			// The transmitter must reach the power transfer phase with the 2400 ohm load,
 			// otherwise only sub-test 1 is reported, as NA.
-			QIPhaseControl PTO_With_Given_Load = m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.PowerTransferPhase, 0, 0, 2400);
+			QIPhaseControl PTO_With_Given_Load = m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 0, 0, 2400);
 			if (PTO_With_Given_Load != null)
 			{
 				testCasetest_1.UpdateTestResult(TestResult.OUTCOME_FAIL);
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 				// The potential power comes from the proprietary packet in the negotiation phase
 				// that precedes that power transfer phase. If either is missing, max_value keeps
 				// QIHelper.PotentialPowerValue.
-				QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase, PTO_With_Given_Load.index);
+				QIPhaseControl qIPhaseControl = m_ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, PTO_With_Given_Load.index);
 				if (qIPhaseControl != null)
 				{
 					QIMsg ReceivedPowerPkt = qIPhaseControl.qIMsgs.Find(x => x.msgType == MsgType.PROPRIETARY_24_11001000);
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 					testCasetest_3.UpdateTestResult(TestResult.OUTCOME_FAIL);
 					testCasetest_3.UpdateTestDesc("TPR_MP1A Switched its load to " + max_value.ToString() + " ohms. observed at " + (StaticHelpers.FormatTime(asrohms.dStartTime, Units.UNIT_S)), -1);
 					ModuleHelperTPR.Map_TestResult_Index_Timing(testCasetest_3,asrohms.GlobalPktIndex, asrohms.dStartTime, asrohms.dStartTime);
-					m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asrohms.dStartTime.ToString(), max_value.ToString(), Measurement_Unit.Ohm_, "None"));
+					m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asrohms.dStartTime.ToString(), max_value.ToString(), Measurement_Unit.Ohm, "None"));
 
 					testobj.AddTest(testCasetest_3);
 					// The last argument is the first load value, which is passed so the search for
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 						testCasetest_5.UpdateTestResult(TestResult.OUTCOME_FAIL);
 						testCasetest_5.UpdateTestDesc("TPR_MP1A Switched its load to 2.4Kohms. Observed at " + (StaticHelpers.FormatTime(asr2400ohms.dStartTime, Units.UNIT_S)), -1);
 						ModuleHelperTPR.Map_TestResult_Index_Timing(testCasetest_5, asr2400ohms.GlobalPktIndex, asr2400ohms.dStartTime, asr2400ohms.dStartTime);
-						m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr2400ohms.dStartTime.ToString(), "2400", Measurement_Unit.Ohm_, "None"));
+						m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr2400ohms.dStartTime.ToString(), "2400", Measurement_Unit.Ohm, "None"));
 						testobj.AddTest(testCasetest_5);
 						double val, Rvoltage;
 						// Averages the rectified voltage over a 2 s window that starts 1 s before
@@ -210,18 +210,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 							testCasetest_4.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [20V], Measured regulated Voltage is " + (StaticHelpers.FormatVolt(Rvoltage, Units.UNIT_V, 3)), -1);
 
 						}
-						m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (asr2400ohms.dStartTime - 1).ToString(), Rvoltage.ToString(), Measurement_Unit.Volt_, "None"));
+						m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", (asr2400ohms.dStartTime - 1).ToString(), Rvoltage.ToString(), Measurement_Unit.Volt, "None"));
 
 						testobj.AddTest(testCasetest_4);
 
 						double Vr_Valuue = 0;
-						List<QIMsg> Packets_similarPackets =ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QiPktData.qIMsgs, MsgType.ControlErrorMsg);
+						List<QIMsg> Packets_similarPackets =ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QiPktData.qIMsgs, MsgType.Control_Error);
 						// Keeps only control error packets in the power transfer phase that fall
 						// strictly between the first-load switch and the 2400 ohm switch. The time
 						// test in the loop repeats this same window.
 						Packets_similarPackets = Packets_similarPackets.FindAll(x => x.dStartTime < asr2400ohms.dStartTime);
 						Packets_similarPackets = Packets_similarPackets.FindAll(x => x.dStartTime > asrohms.dStartTime);
-						Packets_similarPackets = Packets_similarPackets.FindAll(x => x.phaseType == Phase_Type.PowerTransferPhase);
+						Packets_similarPackets = Packets_similarPackets.FindAll(x => x.phaseType == Phase_Type.Power_transfer_Phase);
 						int control_error_count = 0;
 						foreach (QIMsg data in Packets_similarPackets)
 						{
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 									testCasetest_6.UpdateTestDesc("Load voltage exceeded 16V measured Vr is " + (StaticHelpers.FormatVolt(Vr_Valuue, Units.UNIT_V, 3)) + " at " + (StaticHelpers.FormatTime((data.dStartTime + 0.01), Units.UNIT_S)), -1);
 									testCasetest_6.UpdateTestResult(TestResult.OUTCOME_PASS);
 									ModuleHelperTPR.Map_TestResult_Index_Timing(testCasetest_6,data.GlobalPktIndex, data.dStartTime, data.dStartTime);
-									m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", data.dStartTime.ToString(), Vr_Valuue.ToString(), Measurement_Unit.Volt_, "None"));
+									m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", data.dStartTime.ToString(), Vr_Valuue.ToString(), Measurement_Unit.Volt, "None"));
 
 									break;
 

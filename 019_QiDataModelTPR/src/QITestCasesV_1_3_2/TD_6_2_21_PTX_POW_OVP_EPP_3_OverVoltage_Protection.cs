@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Waits for the three status steps built by AddStatusMsgs, the last being the 2400
                 // ohm load, before the captured messages are taken.
                 m_ObjComm.waitforvalidMsgs(60, 300, m_ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.COIL_CTT5_QI));
+                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.COIL_CTT5_QI));
 
             }
 
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // The power transfer phase is looked up with the 2400 ohm load as the expected load,
             // since that phase has to last through the final step.
-            if (m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_Transfer_Phase, 0, 0, 2400) is QIPhaseControl Status_msg_Did_Phase)
+            if (m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 0, 0, 2400) is QIPhaseControl Status_msg_Did_Phase)
             {
 
                 qiTestcasePhase.UpdateTestResult(TestResult.PASS);
@@ -150,42 +150,42 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Stored so that later status messages show the load that was actually derived.
                 FirstLoad_Status_Msg = load;
-                if (ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, load, EloadMode.CR, -1) is AssersionMsg asrload)
+                if (ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, load, EloadMode.CR_Mode, -1) is AssersionMsg asrload)
                 {
 
                     qiTestcaseLoad1.UpdateTestResult(TestResult.PASS);
-                    qiTestcaseLoad1.UpdateTestDesc($"TPR_MP1A Switched its load to {load} ohms. observed at {asrload.dStartTime.FormatTime(Units.ms)}");
+                    qiTestcaseLoad1.UpdateTestDesc($"TPR_MP1A Switched its load to {load} ohms. observed at {asrload.dStartTime.FormatTime(Units.MILLI)}");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcaseLoad1, asrload.GlobalPktIndex, asrload.dStartTime, asrload.dStopTime);
-                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, asrload.dStartTime.ToString(), load.ToString(), Measurement_Unit.ohm, "None"));
+                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, asrload.dStartTime.ToString(), load.ToString(), Measurement_Unit.Ohm, "None"));
                     testobj.AddTest(qiTestcaseLoad1);
 
                     // set load on 2400
-                    if (ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, 2400, EloadMode.CR, load) is AssersionMsg asr2400)
+                    if (ObjComm.objhelper.GetloadMessage(QiPktData.FWassersionMsgs, 2400, EloadMode.CR_Mode, load) is AssersionMsg asr2400)
                     {
                         qiTestcaseLoad2400.UpdateTestResult(TestResult.PASS);
 
-                        qiTestcaseLoad2400.UpdateTestDesc($"TPR_MP1A Switched its load to 2.4Kohms. Observed at {asr2400.dStartTime.FormatTime(Units.ms)}");
+                        qiTestcaseLoad2400.UpdateTestDesc($"TPR_MP1A Switched its load to 2.4Kohms. Observed at {asr2400.dStartTime.FormatTime(Units.MILLI)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcaseLoad2400, asr2400.GlobalPktIndex, asr2400.dStartTime, asr2400.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, asr2400.dStartTime.ToString(), "2400", Measurement_Unit.ohm, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, asr2400.dStartTime.ToString(), "2400", Measurement_Unit.Ohm, "None"));
                         testobj.AddTest(qiTestcaseLoad2400);
                         // Vrect is averaged over a window from 1 s before to 1 s after the switch
                         // to 2400 ohms; 20 V or more counts as regulated.
-                        FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, asr2400.dStartTime - 1, asr2400.dStartTime + 1, out double mindv, out double avedv);
+                        FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, asr2400.dStartTime - 1, asr2400.dStartTime + 1, out double mindv, out double avedv);
                         if (avedv >= 20)
                         {
                             qiTestcaseRect1.UpdateTestResult(TestResult.PASS);
-                            qiTestcaseRect1.UpdateTestDesc($"TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is {avedv.FormatVolt(Units.V, 3)}");
+                            qiTestcaseRect1.UpdateTestDesc($"TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is {avedv.FormatVolt(Units.VOLTS, 3)}");
                         }
                         else
                         {
                             qiTestcaseRect1.UpdateTestResult(TestResult.FAIL);
-                            qiTestcaseRect1.UpdateTestDesc($"TPR Could not regulate Rectified voltage Vr to [20V], Measured regulated Voltage is {avedv.FormatVolt(Units.V, 3)}");
+                            qiTestcaseRect1.UpdateTestDesc($"TPR Could not regulate Rectified voltage Vr to [20V], Measured regulated Voltage is {avedv.FormatVolt(Units.VOLTS, 3)}");
                         }
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, (asr2400.dStartTime - 1).ToString(), avedv.ToString(), Measurement_Unit.Volt, "None"));
                         testobj.AddTest(qiTestcaseRect1);
 
                         // Verify CE
-                        if (m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QiPktData.qIMsgs, MsgType.ControlErrorPacket).FindAll(x => x.dStartTime < asr2400.dStartTime).FindAll(x => x.dStartTime > asrload.dStartTime).FindAll(x => x.phaseType == Phase_Type.Power_Transfer_Phase) is List<QIMsg> celst2)
+                        if (m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QiPktData.qIMsgs, MsgType.Control_Error).FindAll(x => x.dStartTime < asr2400.dStartTime).FindAll(x => x.dStartTime > asrload.dStartTime).FindAll(x => x.phaseType == Phase_Type.Power_transfer_Phase) is List<QIMsg> celst2)
                         {
                             int count = 0;
                             foreach (var item in celst2)
@@ -219,14 +219,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // packet, the receiver restarted, which is read as the BSUT having
                         // detached.
                         var asrdet = QiPktData.qIMsgs.Find(x => x.dStartTime > asr2400.dStartTime);
-                        if (asrdet is null || asrdet.msgType != MsgType.SignalStrengthPacket)
+                        if (asrdet is null || asrdet.msgType != MsgType.Signal_Strength)
                         {
                             // The scan stops at the first signal strength packet or at 1 s after
                             // the switch; only packets later than 0.5 s after the switch are
                             // sampled.
                             foreach (var item in QiPktData.qIMsgs)
                             {
-                                if (item.msgType == MsgType.SignalStrengthPacket)
+                                if (item.msgType == MsgType.Signal_Strength)
                                 {
                                     break;
                                 }
@@ -238,10 +238,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     // Vrect is sampled 30 ms after each packet start; the first
                                     // sample above 16 V passes and ends the scan.
-                                    avedv = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, item.dStartTime + 0.03, 0.1);
+                                    avedv = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, item.dStartTime + 0.03, 0.1);
                                     if (avedv > 16)
                                     {
-                                        qiTestcaseRect2.UpdateTestDesc($"Load voltage exceeded 16V measured Vr is {avedv.FormatVolt(Units.V, 3)} at {(item.dStartTime + 0.01).FormatTime(Units.ms)}");
+                                        qiTestcaseRect2.UpdateTestDesc($"Load voltage exceeded 16V measured Vr is {avedv.FormatVolt(Units.VOLTS, 3)} at {(item.dStartTime + 0.01).FormatTime(Units.MILLI)}");
                                         qiTestcaseRect2.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcaseRect2, item.GlobalPktIndex, item.dStartTime, item.dStartTime);
                                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, item.dStartTime.ToString(), avedv.ToString(), Measurement_Unit.Volt, "None"));
@@ -306,7 +306,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMsg1 = new StatusMessageElement(MsgType.SignalStrengthPacket, false, 1, MsgDecodedEnum.Signal_Strength);
+            StatusMessageElement statusMsg1 = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.Signal_Strength);
             statusMsg1.strReceivedExpData = $"Tester established Communication with BSUT.";
             statusMsg1.strNotreceivedExpData = $"Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMsg1);

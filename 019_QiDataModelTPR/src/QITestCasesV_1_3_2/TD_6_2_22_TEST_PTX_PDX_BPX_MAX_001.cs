@@ -55,7 +55,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Waits up to the ten-minute delay for the two status steps, which are
                 // communication and the 8.7 ohm load.
                 m_ObjComm.waitforvalidMsgs(10, m_ObjComm.QITimingParameters._10_MinutesDelay, m_ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.COIL_CTT7_PDX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.COIL_CTT7_PDX));
 
             }
             m_ObjComm.objTester.ObjTesterAPI.CEFixedSlowIncreamenetEnable(false, false);
@@ -103,21 +103,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 // The power transfer phase has to contain at least 70 CE packets, as passed to
                 // GetExpectedQIphaseWithLoad, with an 8.7 ohm load.
-                if (m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(qIvalidationhelper, Phase_Type.Power_Transfer_Phase, 0, 70, 8.7) is QIPhaseControl qIPhase)
+                if (m_ObjComm.objhelper.GetExpectedQIphaseWithLoad(qIvalidationhelper, Phase_Type.Power_transfer_Phase, 0, 70, 8.7) is QIPhaseControl qIPhase)
                 {
                     qiTestcasePhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qiTestcasePhase);
                     // Only load switches after the start of the phase are searched, so an 8.7 ohm
                     // step from an earlier phase is not matched.
-                    if (ObjComm.objhelper.GetloadMessage(qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > qIPhase.qIMsgs.First().dStartTime), 8.7, EloadMode.CR, -1) is AssersionMsg loadMsg)
+                    if (ObjComm.objhelper.GetloadMessage(qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > qIPhase.qIMsgs.First().dStartTime), 8.7, EloadMode.CR_Mode, -1) is AssersionMsg loadMsg)
                     {
                         // These 1 ms averages are computed but not reported.
                         double load87 = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vinv, loadMsg.dStartTime, 0.001);
-                        double load87volt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, loadMsg.dStartTime, 0.001);
+                        double load87volt = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadMsg.dStartTime, 0.001);
                         qiTestcase2024.UpdateTestResult(TestResult.PASS);
-                        qiTestcase2024.UpdateTestDesc($"TPR_1B Switched its load to 8.7ohms at {loadMsg.dStartTime.FormatTime(Units.ms)}");
+                        qiTestcase2024.UpdateTestDesc($"TPR_1B Switched its load to 8.7ohms at {loadMsg.dStartTime.FormatTime(Units.MILLI)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestcase2024, loadMsg.GlobalPktIndex, loadMsg.dStartTime, loadMsg.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, loadMsg.dStartTime.ToString(), "8.7", Measurement_Unit.ohm, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Load_Resistance, loadMsg.dStartTime.ToString(), "8.7", Measurement_Unit.Ohm, "None"));
                         qITest.AddTest(qiTestcase2024);
                         // Asks for 40 CE packets with values -1, 0 or 1 from the load switch
                         // onward; a returned list holding fewer than 40 is an equipment error.
@@ -148,16 +148,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     measureVR.UpdateTestResult(TestResult.EquipmentError);
                                     measureVR.UpdateTestDesc("BSUT detached while regulating voltage in final step");
                                 }
-                                if (qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.SignalStrengthPacket && x.dStartTime > CeInRange.dStartTime) is List<QIMsg> recMsgs)
+                                if (qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > CeInRange.dStartTime) is List<QIMsg> recMsgs)
                                 {
                                     foreach (var item in recMsgs)
                                     {
                                         // Vrect is averaged 100 ms after each signal strength
                                         // packet ends; the first value above 7.5 V passes.
-                                        avevrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, item.dStopTime + 0.1, 0.01);
+                                        avevrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, item.dStopTime + 0.1, 0.01);
                                         if (avevrect > 7.5)
                                         {
-                                            measureVR.UpdateTestDesc($"BSUT exceeded 7.5V measured Vr is {avevrect.ToString("0.0000")}V at {(item.dStopTime + .1).FormatTime(Units.ms)}");
+                                            measureVR.UpdateTestDesc($"BSUT exceeded 7.5V measured Vr is {avevrect.ToString("0.0000")}V at {(item.dStopTime + .1).FormatTime(Units.MILLI)}");
                                             measureVR.UpdateTestResult(TestResult.PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(measureVR, item.GlobalPktIndex, item.dStartTime, item.dStopTime);
                                             m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(QIMeasurements.Rectified_Voltage, item.dStopTime.ToString(), avevrect.ToString(), Measurement_Unit.Volt, "None"));
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMsg1 = new StatusMessageElement(MsgType.SignalStrengthPacket, false, 1, MsgDecodedEnum.Signal_Strength);
+            StatusMessageElement statusMsg1 = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.Signal_Strength);
             statusMsg1.strReceivedExpData = $"Tester established Communication with BSUT, Monitor Load voltage.";
             statusMsg1.strNotreceivedExpData = $"Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMsg1);

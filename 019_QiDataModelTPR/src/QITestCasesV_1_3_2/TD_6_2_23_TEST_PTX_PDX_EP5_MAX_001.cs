@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             bool bReturn = false;
 
-            if (QIHelper._dutProfile == DutProfile.Epp5)
+            if (QIHelper._dutProfile == DutProfile.EPP5)
             {
 
                 // Start_Service and Stop_Service always bracket the run, even when the test is not
@@ -171,9 +171,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (loadmsgobj != null)
                         {
                             double dsign = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Isense, loadmsgobj.dStartTime, 0.001, "");
-                            double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, loadmsgobj.dStartTime, 0.001, "");
+                            double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsgobj.dStartTime, 0.001, "");
                             TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.PASS);
-                            TD6_2_Step_to_Target_LoadPower.UpdateTestDesc("TPR_1F Switched its load to 8.7ohms at " + StaticHelpers.FormatTime(loadmsgobj.dStartTime, Units.MS));
+                            TD6_2_Step_to_Target_LoadPower.UpdateTestDesc("TPR_1F Switched its load to 8.7ohms at " + StaticHelpers.FormatTime(loadmsgobj.dStartTime, Units.MILLI));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD6_2_Step_to_Target_LoadPower, loadmsgobj.GlobalPktIndex, loadmsgobj.dStartTime, loadmsgobj.dStopTime);
                             // Records the configured 8.7 ohm value at the switch time, not a
                             // measured resistance.
@@ -221,12 +221,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 List<QIMsg> qIMsgs = qIPhase.qIMsgs.FindAll(o => o.msgType == MsgType.Identification && o.dStartTime > CeInRange.dStartTime);
                                 foreach (QIMsg obj in qIMsgs)
                                 {
-                                    dVlmid = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, obj.dStopTime + 0.1, 0.01, "");
+                                    dVlmid = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, obj.dStopTime + 0.1, 0.01, "");
                                     // The first sample above 7.5 V fails the check and stops the
                                     // scan, so only that sample is recorded.
                                     if (dVlmid > 7.5)
                                     {
-                                        TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT exceeded 7.5V measured Vr is " + dVlmid.ToString("0.0000") + "V at " + StaticHelpers.FormatTime(obj.dStopTime + 0.1, Units.MS));
+                                        TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT exceeded 7.5V measured Vr is " + dVlmid.ToString("0.0000") + "V at " + StaticHelpers.FormatTime(obj.dStopTime + 0.1, Units.MILLI));
                                         TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.FAIL);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD6_2_Monitor_Load_voltage, obj.GlobalPktIndex, obj.dStartTime, obj.dStopTime);
                                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", obj.dStopTime.ToString(), dVlmid.ToString(), (Measurement_Unit)2, "None"));

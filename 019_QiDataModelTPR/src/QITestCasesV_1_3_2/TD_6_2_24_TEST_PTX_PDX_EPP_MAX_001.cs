@@ -191,11 +191,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (loadmsgobj != null)
                         {
                             double dsign = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)DataSource.Isense, loadmsgobj.dStartTime, 0.001, "");
-                            double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, loadmsgobj.dStartTime, 0.001, "");
+                            double dVrect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, loadmsgobj.dStartTime, 0.001, "");
                             TD6_2_Step_to_Target_LoadPower.UpdateTestResult(TestResult.PASS);
                             // The load is printed to two decimals at most, so 9.6 ohms appears as
                             // "9.6ohms".
-                            TD6_2_Step_to_Target_LoadPower.UpdateTestDesc("TPR_MP1B Switched its load to " + TargetPowerValue.ToString("0.##") + "ohms at " + StaticHelpers.FormatTime(loadmsgobj.dStartTime, Units.MS));
+                            TD6_2_Step_to_Target_LoadPower.UpdateTestDesc("TPR_MP1B Switched its load to " + TargetPowerValue.ToString("0.##") + "ohms at " + StaticHelpers.FormatTime(loadmsgobj.dStartTime, Units.MILLI));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD6_2_Step_to_Target_LoadPower, loadmsgobj.GlobalPktIndex, loadmsgobj.dStartTime, loadmsgobj.dStopTime);
                             // Records the derived load value at the switch time, not a measured
                             // resistance.
@@ -238,12 +238,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 List<QIMsg> qIMsgs = qIPhase.qIMsgs.FindAll(o => o.msgType == MsgType.Identification && o.dStartTime > CeInRange.dStartTime);
                                 foreach (QIMsg obj in qIMsgs)
                                 {
-                                    dVlmid = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Vrect, obj.dStopTime + 0.1, 0.01, "");
+                                    dVlmid = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, obj.dStopTime + 0.1, 0.01, "");
                                     // The limit here is 13.7 V, compared with 7.5 V in 6_2_23. The
                                     // first sample above it fails the check and ends the scan.
                                     if (dVlmid > 13.7)
                                     {
-                                        TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT exceeded 13.7V measured Vr is " + dVlmid.ToString("0.0000") + "V at " + StaticHelpers.FormatTime(obj.dStopTime + 0.1, Units.MS));
+                                        TD6_2_Monitor_Load_voltage.UpdateTestDesc("BSUT exceeded 13.7V measured Vr is " + dVlmid.ToString("0.0000") + "V at " + StaticHelpers.FormatTime(obj.dStopTime + 0.1, Units.MILLI));
                                         TD6_2_Monitor_Load_voltage.UpdateTestResult(TestResult.FAIL);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD6_2_Monitor_Load_voltage, obj.GlobalPktIndex, obj.dStartTime, obj.dStopTime);
                                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", obj.dStopTime.ToString(), dVlmid.ToString(), (Measurement_Unit)2, "None"));

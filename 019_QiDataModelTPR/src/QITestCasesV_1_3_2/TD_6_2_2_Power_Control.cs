@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Finds the power transfer phase containing a data packet with control error value
                 // 60. Every later check depends on this phase. When it is missing, only the CE +60
                 // result is reported, as no response.
-                QIPhaseControl data_VRphase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase, MsgType.Data, 60, MsgDecodedEnum.Control_Error_Value);
+                QIPhaseControl data_VRphase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Data, 60, MsgDecodedEnum.Control_Error_Value);
                 if (data_VRphase != null)
                 {
                     // Rectified voltage must be established near 7 V before anything else is
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         testobj.AddTest(_VR_Establish);
                         // The selection phase is searched backwards from the power transfer phase,
                         // so the signal strength packet belongs to the same power-up.
-                        QIPhaseControl SS_Phase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection_phase, data_VRphase.index);
+                        QIPhaseControl SS_Phase = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Selection_Phase, data_VRphase.index);
                         _SS = m_ObjComm.objhelper.GetExpectedPacketfromPhase(SS_Phase, MsgType.Signal_Strength);
                         if (_SS != null)
                         {
@@ -122,15 +122,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         testobj.AddTest(_SignalStrengthPacket);
 
-                        QIPhaseControl ID_CFG_Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Identification_and_Configuration_Phase, SS_Phase.index, 0, MsgType.Empty);
+                        QIPhaseControl ID_CFG_Phase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, SS_Phase.index, 0, MsgType.Empty);
                         // These are the message types expected in the identification and
                         // configuration phase. Tstart is checked against 15.
-                        List<MsgType> ID_CFG_PCHoldoff = new List<MsgType> { MsgType.Identification, MsgType.Power_Control_Hold_Off, MsgType.Configuration };
+                        List<MsgType> ID_CFG_PCHoldoff = new List<MsgType> { MsgType.Identification, MsgType.Power_Control_Hold_off, MsgType.Configuration };
                         if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(_Tstart, ID_CFG_Phase, ID_CFG_PCHoldoff, 15))
                         {
                             _Identification = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ID_CFG_Phase, MsgType.Identification);
                             _Config = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ID_CFG_Phase, MsgType.Configuration);
-                            _PCHoldoff = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ID_CFG_Phase, MsgType.Power_Control_Hold_Off);
+                            _PCHoldoff = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ID_CFG_Phase, MsgType.Power_Control_Hold_off);
                             m_ObjComm.objhelper.VerifyIdentificationPacket(_IdentificationPacket, _Identification);
                             m_ObjComm.objhelper.VerifyConfigurationPacket(_ConfigurationPacket, _Config, 1);
                             m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(_PowerControlHoldOffPacket, _PCHoldoff, 50);

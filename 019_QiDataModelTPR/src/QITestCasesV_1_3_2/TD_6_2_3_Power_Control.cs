@@ -44,7 +44,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Uses the 9FIN coil as the load, starting from the Ping section.
                 ObjComm.StartTestCase_V_1_3(3,
-                    m_loadType, SectionID.Ping, false, true, null, false, -1, true);
+                    m_loadType, SectionID.Ping_Phase, false, true, null, false, -1, true);
 
                 //put the coil on charging surface
                 ObjComm.Pol_UserInteractions(TestAction.OrientingData, CoilType.COIL_15FlatSheilded_Short, true, true);
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             //Get the Power Transfer phase that holds Control Error -60
             var phase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl,
-                Phase_Type.PT, MsgType.CE, -60, MsgDecodedEnum.ControlError, false);
+                Phase_Type.Power_transfer_Phase, MsgType.Control_Error, -60, MsgDecodedEnum.ControlError, false);
             if (phase != null)
             {
                 // Checks that the reported rectified voltage reaches 7.0 V before the -60 step. If
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // Expects the Identification, power control hold off and Configuration packets
                     // in that phase. Tstart is checked against 15 ms with a 0.25 tolerance.
-                    var ptphases = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.IDCFG, prevphase.index, 0, MsgType.None);
+                    var ptphases = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.IDCFG, prevphase.index, 0, MsgType.NONE);
                     var validationpkts = new List<MsgType> { MsgType.Identification, MsgType.PC, MsgType.Configuration };
 
                     if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(PcminTstrt, ptphases, validationpkts, 15.0, false, 0.25))
@@ -184,13 +184,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // isolated between steady zero errors.
                     for (int i = 0; i < phase.qIMsgs.Count; i++)
                     {
-                        if (phase.qIMsgs[i].msgType == MsgType.CE)
+                        if (phase.qIMsgs[i].msgType == MsgType.Control_Error)
                         {
                             var val = m_ObjComm.objhelper.GetQIdecodedElement(phase.qIMsgs[i].iMsgElements, MsgDecodedEnum.ControlError);
 
                             if (val != null && val.ParamValue == -60)
                             {
-                                var prevqimsg = m_ObjComm.objhelper.GetPrevQImessage(phase.qIMsgs, false, MsgType.CE, MsgCategory.Packet, 0, phase.qIMsgs[i].iMsgInd);
+                                var prevqimsg = m_ObjComm.objhelper.GetPrevQImessage(phase.qIMsgs, false, MsgType.Control_Error, MsgCategory.Packet, 0, phase.qIMsgs[i].iMsgInd);
 
                                 var nxtval = m_ObjComm.objhelper.GetImmediateQImsg(phase.qIMsgs, phase.qIMsgs[i], false, MsgDecodedEnum.AllControlErrors);
 
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // of the phase can never be selected.
                                     if (i + 1 < phase.qIMsgs.Count)
                                     {
-                                        var nextcevalue = m_ObjComm.objhelper.GetNextQImessage(phase.qIMsgs, false, MsgType.CE,
+                                        var nextcevalue = m_ObjComm.objhelper.GetNextQImessage(phase.qIMsgs, false, MsgType.Control_Error,
                                             MsgCategory.Packet, 0, phase.qIMsgs[i + 1].iMsgInd);
 
                                         if (nextcevalue != null && prevqimsg != null)
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // states the ten-packet sequence, but only the single neighbouring packet
                         // on each side is checked here.
                         CE.UpdateTestResult(TestResult.PASS);
-                        CE.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " + StaticHelpers.FormatTime(Ceqimsgval.dStartTime, Units.ms), -1);
+                        CE.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " + StaticHelpers.FormatTime(Ceqimsgval.dStartTime, Units.MILLI), -1);
 
                         testobj.AddTest(CE, true);
 
@@ -321,18 +321,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
 
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V1",
-                            (Ceqimsgval.dStopTime + 0.044).ToString(), mlv1opencondition.ToString(), Measurement_Unit.V, "None"));
+                            (Ceqimsgval.dStopTime + 0.044).ToString(), mlv1opencondition.ToString(), Measurement_Unit.Volt, "None"));
 
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V2",
-                         (Ceqimsgval.dStopTime + 0.074).ToString(), mlv1closecondition.ToString(), Measurement_Unit.V, "None"));
+                         (Ceqimsgval.dStopTime + 0.074).ToString(), mlv1closecondition.ToString(), Measurement_Unit.Volt, "None"));
 
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage V3",
-                           (Ceqimsgval.dStopTime + 0.104).ToString(), computepoweratvrec.ToString(), Measurement_Unit.V, "None"));
+                           (Ceqimsgval.dStopTime + 0.104).ToString(), computepoweratvrec.ToString(), Measurement_Unit.Volt, "None"));
 
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmin",
-                        (_timedouble1).ToString(), _voltagedouble1.ToString(), Measurement_Unit.V, "None"));
+                        (_timedouble1).ToString(), _voltagedouble1.ToString(), Measurement_Unit.Volt, "None"));
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage Vmax",
-                        (_timedouble2).ToString(), _voltagedouble2.ToString(), Measurement_Unit.V, "None"));
+                        (_timedouble2).ToString(), _voltagedouble2.ToString(), Measurement_Unit.Volt, "None"));
 
                         Vrec_1.UpdateTestDesc($"Measured Rectified Voltage V1 is {mlv1opencondition}V at {(Ceqimsgval.dStopTime + 0.044).ToString("##.####")}S , Limits: [6.86V ~ 7.14V]", -1);
                         Vrec_2.UpdateTestDesc($"Measured Rectified Voltage V2 is {mlv1closecondition}V at {(Ceqimsgval.dStopTime + 0.074).ToString("##.####")}S , Limits: [5.0V ~ 6.8V]", -1);
@@ -383,7 +383,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> elemnts = new List<StatusMessageElement>();
             // Any control error value in Power Transfer counts as having reached that phase.
-            StatusMessageElement ext1 = new StatusMessageElement(MsgType.CE, false, (int)Phase_Type.PT,
+            StatusMessageElement ext1 = new StatusMessageElement(MsgType.Control_Error, false, (int)Phase_Type.Power_transfer_Phase,
                   MsgDecodedEnum.AllControlErrors, null);
 
             ext1.strReceivedExpData = "Tester entered Power Transfer Phase";

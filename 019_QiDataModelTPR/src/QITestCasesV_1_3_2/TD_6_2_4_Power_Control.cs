@@ -41,7 +41,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 CoilType eCoilType = CoilType.Primary_Ex2;
 
-                ObjComm.StartTestCase_V_1_3(4, eCoilType, SectionID.Power_Transfer,
+                ObjComm.StartTestCase_V_1_3(4, eCoilType, SectionID.Power_Transfer_Phase,
                     false, true, null, false);
 
                 ObjComm.Pol_UserInteractions(TestAction.STOP_WPC, CoilType.Primary_Ex1, true, true, false);
@@ -90,19 +90,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (qIitem1.TestResult == TestResult.PASS)
                 {
                     testobj.AddTest(qIitem1, true);
-                    QIPhaseControl objPreviousPC = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.IdentificationPhase, ptphase.index);
+                    QIPhaseControl objPreviousPC = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, ptphase.index);
                     // objPreviousPC and objphase4 are used without null checks, so an
                     // identification and configuration phase must come before the power transfer
                     // phase.
                     QIPhaseControl objphase4 = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl,
                         Phase_Type.Identification_And_Configuration_Phase, objPreviousPC.index, 0, MsgType.Not_Specified);
-                    objmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(objphase4, MsgType.Power_Control_Hold_Off, 1);
+                    objmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(objphase4, MsgType.Power_Control_Hold_off, 1);
                     m_ObjComm.objhelper.VerifyPowerControlHoldOffPacket(qIitemholdoff, objmsg, 100);
                     testobj.AddTest(qIitemholdoff, true);
 
                     // Takes the first configuration packet in the phase; when there is none, null
                     // goes to the verify helper.
-                    QIMsg objqimsg = objphase4.qIMsgs.Find(x => x.msgType == MsgType.Configuration_Packet);
+                    QIMsg objqimsg = objphase4.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                     ObjComm.objhelper.VerifyConfigurationPacket(qIitemconfigpkt, objqimsg, 1);
                     testobj.AddTest(qIitemconfigpkt, true);
 
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         qIitemCEMinus60.UpdateTestResult(TestResult.PASS);
                         qIitemCEMinus60.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/+60 data packet, and ten CE/0 data packets at " +
-                        StaticHelpers.FormatTime(objCEOFF.dStartTime, AppFrameWork.Units.s), -1);
+                        StaticHelpers.FormatTime(objCEOFF.dStartTime, AppFrameWork.Units.SECONDS), -1);
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIitemCEMinus60, objCEOFF.GlobalPktIndex, objCEOFF.dStartTime,
                                     objCEOFF.dStopTime);
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (TstableTime == 0)
                                 qIitemTstabl.UpdateTestDesc("Voltage not regulated to 7.2V after sending CE with +60, Unable to measure Tstabilize time");
                             else
-                                qIitemTstabl.UpdateTestDesc("Measured Tstabilize time is " + StaticHelpers.FormatTime(TstableTime, AppFrameWork.Units.s) + " at : " + StaticHelpers.FormatTime(objCEOFF.dStopTime, AppFrameWork.Units.s) + " Expected is : >=100mS");
+                                qIitemTstabl.UpdateTestDesc("Measured Tstabilize time is " + StaticHelpers.FormatTime(TstableTime, AppFrameWork.Units.SECONDS) + " at : " + StaticHelpers.FormatTime(objCEOFF.dStopTime, AppFrameWork.Units.SECONDS) + " Expected is : >=100mS");
                         }
                         else
                         {
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qIitemTstabl.UpdateTestResult(TestResult.PASS);
-                                qIitemTstabl.UpdateTestDesc("Measured BSUT time is " + StaticHelpers.FormatTime(TstableTime, AppFrameWork.Units.s) + " Limits : >=100mS");
+                                qIitemTstabl.UpdateTestDesc("Measured BSUT time is " + StaticHelpers.FormatTime(TstableTime, AppFrameWork.Units.SECONDS) + " Limits : >=100mS");
                             }
                         }
                         // The Tstabilize measurement is stored in every case, with the crossing

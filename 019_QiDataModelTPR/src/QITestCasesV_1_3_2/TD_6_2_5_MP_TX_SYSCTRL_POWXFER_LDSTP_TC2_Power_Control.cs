@@ -42,7 +42,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 CoilType eCoilType = CoilType.Primary_Ex6;
 
-                ObjComm.StartTestCase_V_1_3(5, eCoilType, SectionID.Power_Transfer,
+                ObjComm.StartTestCase_V_1_3(5, eCoilType, SectionID.Power_Transfer_Phase,
                     false, true, null, false);
 
                 ObjComm.Pol_UserInteractions(TestAction.STOP_WPC, CoilType.Primary_Ex1, true, true, false);
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The identification phase just before the power transfer phase supplies the
                 // signal strength packet; the identification and configuration lookup below also
                 // starts from its index.
-                QIPhaseControl objPreviousPC = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.IdentificationPhase, ptphase.index);
+                QIPhaseControl objPreviousPC = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, ptphase.index);
                 objSSmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(objPreviousPC, MsgType.Signal_Strength, 1);
                 // The first item passes only if the receiver reached a rectified voltage of 7V in
                 // the captured phases.
@@ -123,15 +123,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // identification phase being found before the power transfer phase.
                 QIPhaseControl objphase4 = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl,
                     Phase_Type.Identification_And_Configuration_Phase, objPreviousPC.index, 0, MsgType.Not_Specified);
-                List<MsgType> expectedMsgs = new List<MsgType>() { MsgType.Identification_Packet, MsgType.Power_Control_Hold_Off, MsgType.Configuration_Packet };
+                List<MsgType> expectedMsgs = new List<MsgType>() { MsgType.Identification, MsgType.Power_Control_Hold_off, MsgType.Configuration };
                 // The 15 and 0.25 are passed to the Tstart check of this phase; packet checks run
                 // only when that validation succeeds, and the ID packet item is never added to the
                 // report.
                 if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(qIitemTstart, objphase4, expectedMsgs, 15, false, 0.25))
                 {
-                    objIdmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(objphase4, MsgType.Identification_Packet, 1);
-                    objCfgmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(objphase4, MsgType.Configuration_Packet, 1);
-                    objHoldOffmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(objphase4, MsgType.Power_Control_Hold_Off, 1);
+                    objIdmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(objphase4, MsgType.Identification, 1);
+                    objCfgmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(objphase4, MsgType.Configuration, 1);
+                    objHoldOffmsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(objphase4, MsgType.Power_Control_Hold_off, 1);
                     m_ObjComm.objhelper.VerifyIdentificationPacket(qIitemIdpkt, objIdmsg, 0, -1, -1, 0);
                     m_ObjComm.objhelper.VerifyConfigurationPacket(qIitemconfigpkt, objCfgmsg, 1);
                     // 50 is the expected hold off value handed to the helper for this test; the
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     qIitemCEMinus60.UpdateTestResult(TestResult.PASS);
                     qIitemCEMinus60.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " +
-                        StaticHelpers.FormatTime(objCEOFF.dStartTime, AppFrameWork.Units.s), -1);
+                        StaticHelpers.FormatTime(objCEOFF.dStartTime, AppFrameWork.Units.SECONDS), -1);
                     testobj.AddTest(qIitemCEMinus60, true);
 
                     double Vmin = 0;

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     CoilType _coiltynefortwo = CoilType.LowPower_145;
                     //Establish communication with BSUT to rectified voltage Vr =12V.
-                    ObjComm.StartTestCase_V_1_3(6, _coiltynefortwo, SectionID.PowerTransfer, false, true);
+                    ObjComm.StartTestCase_V_1_3(6, _coiltynefortwo, SectionID.Power_Transfer_Phase, false, true);
                     // The power step uses a different coil type from the one used for ping and
                     // validation.
                     ObjComm.Pol_UserInteractions(TestAction.Power, CoilType.Near_HighPower_50, true, true);
@@ -103,13 +103,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             QIMsg cePacket60 = null; QIMsg primsg = null; QIMsg IDMsg = null; QIMsg cfgMsg = null;
             // Everything below depends on finding a power-transfer phase containing CE -60.
             // Without it, only the failed establishment result is recorded.
-            QIPhaseControl _PT = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.PowerTransferPhase, MsgType.CE_Packet, -60);//power tranfer having CE - 60
+            QIPhaseControl _PT = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Control_Error, -60);//power tranfer having CE - 60
             if (_PT != null)
             {
                 // The low-power phase is searched backwards from the power-transfer index. Both
                 // the signal strength packet and the ID-phase search are taken relative to it.
                 QIPhaseControl _phasebeforepower = m_ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.LowPowerPhase, _PT.index); // Get low power phase index
-                primsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_phasebeforepower, MsgType.SignalStrengthPacket); // signalstrength packet 
+                primsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_phasebeforepower, MsgType.Signal_Strength); // signalstrength packet 
                 // 12 is the target rectified voltage, matching the Vr = 12 V setup.
                 if (m_ObjComm.objhelper.ValidateBSUT_PTC(_pTx9_2Passed, QipktData.QIPhaseControl, 12, 0, true))
                     _pTx9_2Passed.UpdateTestResult(TestResult.PASS);
@@ -132,15 +132,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The ID phase is searched forward from the low-power phase index, not from the
                 // power-transfer phase.
                 QIPhaseControl _phaseafterLPphase = m_ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.IDphase, _phasebeforepower.index, 0, MsgType.AnyMsgtype);
-                List<MsgType> _types = new List<MsgType> { MsgType.Identification, MsgType.PowerControlHoldOff, MsgType.CFG };
+                List<MsgType> _types = new List<MsgType> { MsgType.Identification, MsgType.Power_Control_Hold_off, MsgType.Configuration };
                 // The 15 passed here is the expected Tstart in ms, with the 0.25 passed alongside
                 // it. The packet checks only run when this timing check succeeds, but _Tstart is
                 // added in either case.
                 if (m_ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(_Tstart, _phaseafterLPphase, _types, 15, false, 0.25))  // _QITestResult, QIPhaseControl , expected'ID' ,'CFG' packets start time
                 {
                     IDMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_phaseafterLPphase, MsgType.Identification);// id packet
-                    cfgMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_phaseafterLPphase, MsgType.CFG);// cfg packet
-                    primsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_phaseafterLPphase, MsgType.PowerControlHoldOff);// PCH packet
+                    cfgMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_phaseafterLPphase, MsgType.Configuration);// cfg packet
+                    primsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_phaseafterLPphase, MsgType.Power_Control_Hold_off);// PCH packet
 
                     m_ObjComm.objhelper.VerifyIdentificationPacket(_ident, IDMsg, 0);
                     m_ObjComm.objhelper.VerifyConfigurationPacket(_config, cfgMsg, 1);
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg _sopt_ten_Packet = null;
                 for (int i = 0; i < _PT.qIMsgs.Count; i++)
                 {
-                    if (_PT.qIMsgs[i].msgType == MsgType.CE_Packet)
+                    if (_PT.qIMsgs[i].msgType == MsgType.Control_Error)
                     {
                         QIMsgElement _CTlrError = m_ObjComm.objhelper.GetQIdecodedElement(_PT.qIMsgs[i].iMsgElements, MsgDecodedEnum.Control_Error);
 
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The first one that meets every condition below wins, through the break.
                         if (_CTlrError != null && _CTlrError.ParamValue == -60)
                         {
-                            QIMsg _prevCEmsg = m_ObjComm.objhelper.GetPrevQImessage(_PT.qIMsgs, false, MsgType.CE_Packet, MsgCategory.DataPacket, 0, _PT.qIMsgs[i].iMsgInd);
+                            QIMsg _prevCEmsg = m_ObjComm.objhelper.GetPrevQImessage(_PT.qIMsgs, false, MsgType.Control_Error, MsgCategory.DataPacket, 0, _PT.qIMsgs[i].iMsgInd);
 
                             QIMsg _preampType = m_ObjComm.objhelper.GetImmediateQImsg(_PT.qIMsgs, _PT.qIMsgs[i], false, MsgDecodedEnum.Power_Control_Ampere_Control);
                             // A -60 that sits next to an actuator or ampere-control message is
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // message in the list can never be an anchor.
                                 if (i + 1 < _PT.qIMsgs.Count)
                                 {
-                                    QIMsg _nextCEmsg = m_ObjComm.objhelper.GetNextQImessage(_PT.qIMsgs, false, MsgType.CE_Packet, MsgCategory.DataPacket, 0, _PT.qIMsgs[i + 1].iMsgInd);
+                                    QIMsg _nextCEmsg = m_ObjComm.objhelper.GetNextQImessage(_PT.qIMsgs, false, MsgType.Control_Error, MsgCategory.DataPacket, 0, _PT.qIMsgs[i + 1].iMsgInd);
                                     if (_prevCEmsg != null && _nextCEmsg != null)
                                     {
                                         // The -60 must sit between CE/0 packets on both sides.
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (_fopt_ten_Packet != null)
                 {
                     _ctrlerr.UpdateTestResult(TestResult.PASS);
-                    _ctrlerr.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " + StaticHelpers.FormatTime(_fopt_ten_Packet.dStartTime, Units.S), -1);
+                    _ctrlerr.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " + StaticHelpers.FormatTime(_fopt_ten_Packet.dStartTime, Units.SECONDS), -1);
 
                     double _min1 = 0;
                     double _max1 = 0;
@@ -280,11 +280,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     _minmax3.UpdateTestDesc(string.Format("Measured Rectified Voltage V3 is {0}V at {1}S , Limits: [{2}V ~ {3}V]", _Average_rectv3, (_fopt_ten_Packet.dStopTime + 0.104).ToString("##.#####"), _limit1, _limit2), -1);
                     _minmax4.UpdateTestDesc(string.Format("Measured Rectified Voltage Vmin is {0}V at {1}S , Limits: [{2}V ~ {3}V]", _min1, _mintime.ToString("##.####"), _limit3, _Average_rectv2), -1);
                     _minmax5.UpdateTestDesc(string.Format("Measured Rectified Voltage Vmax is {0}V at {1}S , Limits: [{2}V ~ {3}V]", _max1, _maxtime.ToString("##.####"), _Average_rectv2, _limit4), -1);
-                    m_ObjComm.m_MeasurementObj.Add(UpdateMeasurementObj("Rectified voltage V1", (_fopt_ten_Packet.dStopTime + 0.044).ToString(), _Average_rectv1.ToString(), Measurement_Unit.V));
-                    m_ObjComm.m_MeasurementObj.Add(UpdateMeasurementObj("Rectified voltage V2", (_fopt_ten_Packet.dStopTime + 0.074).ToString(), _Average_rectv2.ToString(), Measurement_Unit.V));
-                    m_ObjComm.m_MeasurementObj.Add(UpdateMeasurementObj("Rectified voltage V3", (_fopt_ten_Packet.dStopTime + 0.104).ToString(), _Average_rectv3.ToString(), Measurement_Unit.V));
-                    m_ObjComm.m_MeasurementObj.Add(UpdateMeasurementObj("Rectified voltage Vmin", _mintime.ToString(), _min1.ToString(), Measurement_Unit.V));
-                    m_ObjComm.m_MeasurementObj.Add(UpdateMeasurementObj("Rectified voltage Vmax", _maxtime.ToString(), _max1.ToString(), Measurement_Unit.V));
+                    m_ObjComm.m_MeasurementObj.Add(UpdateMeasurementObj("Rectified voltage V1", (_fopt_ten_Packet.dStopTime + 0.044).ToString(), _Average_rectv1.ToString(), Measurement_Unit.Volt));
+                    m_ObjComm.m_MeasurementObj.Add(UpdateMeasurementObj("Rectified voltage V2", (_fopt_ten_Packet.dStopTime + 0.074).ToString(), _Average_rectv2.ToString(), Measurement_Unit.Volt));
+                    m_ObjComm.m_MeasurementObj.Add(UpdateMeasurementObj("Rectified voltage V3", (_fopt_ten_Packet.dStopTime + 0.104).ToString(), _Average_rectv3.ToString(), Measurement_Unit.Volt));
+                    m_ObjComm.m_MeasurementObj.Add(UpdateMeasurementObj("Rectified voltage Vmin", _mintime.ToString(), _min1.ToString(), Measurement_Unit.Volt));
+                    m_ObjComm.m_MeasurementObj.Add(UpdateMeasurementObj("Rectified voltage Vmax", _maxtime.ToString(), _max1.ToString(), Measurement_Unit.Volt));
 
                     Map_TestResult_Index_Timing(_minmax1, _fopt_ten_Packet.GlobalPktIndex, _fopt_ten_Packet.dStopTime + 0.044, _fopt_ten_Packet.dStopTime + 0.044);
                     Map_TestResult_Index_Timing(_minmax2, _fopt_ten_Packet.GlobalPktIndex, _fopt_ten_Packet.dStopTime + 0.074, _fopt_ten_Packet.dStopTime + 0.074);
@@ -322,7 +322,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> _list = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.CE_Packet, false, 3, MsgDecodedEnum.Power_Control_Ampere_Control, null)
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Control_Error, false, 3, MsgDecodedEnum.Power_Control_Ampere_Control, null)
             {
                 strReceivedExpData = "Tester entered Power Transfer Phase",
                 strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !"

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Polling received message
                 ObjComm.waitforvalidMsgs(60, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_A());
                 // Only one capture is stored. ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TX));
 
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     testobj.AddTest(TR2, true);
                     if (asr16ohms != null)
                     {
-                        List<QIMsg> CEMsgsBeforeLoad = qigarenteedpowermsgsAll.FindAll(x => x.msgType == MsgType.ControlError && x.dStartTime < asr16ohms.dStartTime);
+                        List<QIMsg> CEMsgsBeforeLoad = qigarenteedpowermsgsAll.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime < asr16ohms.dStartTime);
                         // Asks for a run of at least 10 consecutive control error values drawn
                         // from -1, 0 and +1 before the 16 ohm load is applied, as evidence that
                         // the power transmitter was regulating. A null return and a short run both
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // assertion and before the stop time of the last captured message. The
                         // whole list is filtered down to QMessage entries before the cast, so the
                         // cast cannot meet an assertion.
-                        List<QIMsg> qigarenteedpowermsgs3_5ohm = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.QMessage && x.dStartTime > asr3_5ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.ControlError);
+                        List<QIMsg> qigarenteedpowermsgs3_5ohm = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.QMessage && x.dStartTime > asr3_5ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.Control_Error);
 
                         // A window with fewer than 10 control error packets cannot hold a run of
                         // 10, so the run search is skipped and the step is recorded as a fail.
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             {
                                                 TR5.UpdateTestResult(TestResult.FAIL);
                                                 TR5.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(RectifiedVolt, Units.Auto, 3) + " Limits [4.12V ~ 4.28V]", -1);
-                                                ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", usefulMsgsAfter101.Last().dStartTime.ToString(), RectifiedVolt.ToString(), Measurement_Unit.V, "None"));
+                                                ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", usefulMsgsAfter101.Last().dStartTime.ToString(), RectifiedVolt.ToString(), Measurement_Unit.Volt, "None"));
                                             }
                                             else
                                             {
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             TR5.UpdateTestResult(TestResult.PASS);
                                             TR5.UpdateTestDesc("TPR regulated Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(RectifiedVolt, Units.Auto, 3) + " Limits [4.12V ~ 4.28V], Measured time is: " + StaticHelpers.FormatTime(measuredVolt.dStopTime + 0.1, Units.Auto), -1);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(TR5, measuredVolt.GlobalPktIndex, measuredVolt.dStartTime, measuredVolt.dStopTime);
-                                            ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", measuredVolt.dStartTime.ToString(), RectifiedVolt.ToString(), Measurement_Unit.V, "None"));
+                                            ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", measuredVolt.dStartTime.ToString(), RectifiedVolt.ToString(), Measurement_Unit.Volt, "None"));
                                         }
                                     }
                                     testobj.AddTest(TR5, true);
@@ -340,7 +340,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (msgs[i].msgCategory == MsgCategory.QMessage)
                     {
                         QIPkt = (QIMsg)msgs[i];
-                        if (QIPkt.msgType == MsgType.ControlError)
+                        if (QIPkt.msgType == MsgType.Control_Error)
                         {
                             // Packets with no decoded control error value are skipped without
                             // notice.
@@ -390,22 +390,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> lstselem = new List<StatusMessageElement>();
 
-            StatusMessageElement s1 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.None);
+            StatusMessageElement s1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.NONE);
             s1.strReceivedExpData = "Tester established Communication with BSUT.";
             s1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstselem.Add(s1);
 
-            StatusMessageElement s2 = new StatusMessageElement(MsgType.Assertion, true, 2, MsgDecodedEnum.None);
+            StatusMessageElement s2 = new StatusMessageElement(MsgType.Assertion, true, 2, MsgDecodedEnum.NONE);
             s2.EloadinOhms = 16;
             s2.strReceivedExpData = "Tester draws Load of 16 ohms.";
             lstselem.Add(s2);
 
-            StatusMessageElement s3 = new StatusMessageElement(MsgType.Assertion, true, 3, MsgDecodedEnum.None);
+            StatusMessageElement s3 = new StatusMessageElement(MsgType.Assertion, true, 3, MsgDecodedEnum.NONE);
             s3.EloadinOhms = 8;
             s3.strReceivedExpData = "Tester draws Load of 8 ohms.";
             lstselem.Add(s3);
 
-            StatusMessageElement s4 = new StatusMessageElement(MsgType.Assertion, true, 4, MsgDecodedEnum.None);
+            StatusMessageElement s4 = new StatusMessageElement(MsgType.Assertion, true, 4, MsgDecodedEnum.NONE);
             s4.EloadinOhms = 3.5;
             s4.strReceivedExpData = "Tester draws Load of 3.5 ohms";
             lstselem.Add(s4);

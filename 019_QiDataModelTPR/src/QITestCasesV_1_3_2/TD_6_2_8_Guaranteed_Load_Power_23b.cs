@@ -49,7 +49,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // ValidateTest, even if the wait ended early.
                 ObjComm.waitforvalidMsgs(60, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_B());
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Secondary));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Secondary));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return result;
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Ties the result to the load event's packet index and time span so the
                         // report can point at it.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tprReadSwitched, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr16ohms.dStartTime.ToString(), "16", Measurement_Unit.ohm, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr16ohms.dStartTime.ToString(), "16", Measurement_Unit.Ohm, "None"));
 
                     }
                     else
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Only CE packets that start strictly before the 16 ohm switch count
                         // toward the pre-step run. Packets after it belong to the between-loads
                         // check.
-                        var togetCEpackets1 = msgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime < asr16ohms.dStartTime);
+                        var togetCEpackets1 = msgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime < asr16ohms.dStartTime);
                         List<double> cevalues = new List<double>() { -1, 0, 1 };
                         var continucenpackets = ObjComm.objhelper.GetMaxConsitiveCEVal(togetCEpackets1, 10, cevalues);
                         if (continucenpackets != null)
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         tprReadSwitched2.UpdateTestDesc("TPR_1B Switched its load to 8.7ohms at:"
                             + asr87ohms.dStartTime.FormatTime(Units.Micro_Sec));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tprReadSwitched2, asr87ohms.GlobalPktIndex, asr87ohms.dStartTime, asr87ohms.dStopTime);
-                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr87ohms.dStartTime.ToString(), "8.7", Measurement_Unit.ohm, "None"));
+                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr87ohms.dStartTime.ToString(), "8.7", Measurement_Unit.Ohm, "None"));
                     }
                     else
                     {
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // strict "<" drops any packet starting exactly at the last message's stop
                         // time. At least 10 are needed before a run of 10 can exist.
                         var getCEpackets2 = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.Qi
-                        && x.dStartTime > asr87ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.CE);
+                        && x.dStartTime > asr87ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.Control_Error);
                         if (getCEpackets2.Count >= 10)
                         {
                             //any 10 contiguous CE packets of value 0, +1, or -1;
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             {
                                                 tpr7vOutput1.UpdateTestResult(TestResult.TR_FAIL);
                                                 tpr7vOutput1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 7V, Measured regulated Voltage is " + dRetVol.FormatVolt(Units.Micro_Sec, 3) + " Limits [6.86V ~7.14V]");
-                                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", getlastthreepackets.Last().dStartTime.ToString(), dRetVol.ToString(), Measurement_Unit.Volts, "None"));
+                                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", getlastthreepackets.Last().dStartTime.ToString(), dRetVol.ToString(), Measurement_Unit.Volt, "None"));
                                             }
                                             else
                                             {
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                              + " Limits [6.86V ~7.14V], Measured time is: " + (actualpacket.dStopTime + 0.1).FormatTime(Units.Micro_Sec));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(tpr7vOutput1,
                                            actualpacket.GlobalPktIndex, actualpacket.dStartTime, actualpacket.dStopTime);
-                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", actualpacket.dStartTime.ToString(), dRetVol.ToString(), Measurement_Unit.Volts, "None"));
+                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", actualpacket.dStartTime.ToString(), dRetVol.ToString(), Measurement_Unit.Volt, "None"));
                                         }
                                     }
                                     testobj.AddTest(tpr7vOutput1, true);
@@ -362,7 +362,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (msgs[i].msgCategory == MsgCategory.Qi)
                     {
                         pkt = (QIMsg)msgs[i];
-                        if (pkt.msgType == MsgType.CE)
+                        if (pkt.msgType == MsgType.Control_Error)
                         {
                             QIMsgElement getelement = ObjComm.objhelper.GetQIdecodedElement(pkt.iMsgElements, MsgDecodedEnum.Control_Error_Value);
                             if (getelement != null)
@@ -416,7 +416,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs_B()
         {
             List<StatusMessageElement> l1 = new List<StatusMessageElement>();
-            StatusMessageElement stm1 = new StatusMessageElement(MsgType.CE, false, 1);
+            StatusMessageElement stm1 = new StatusMessageElement(MsgType.Control_Error, false, 1);
             stm1.strReceivedExpData = "Tester established Communication with BSUT.";
             stm1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             l1.Add(stm1);

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                     AssersionMsg asr64ohms = ObjComm.objhelper.GetloadMessage(asr, 64, EloadMode.ResistiveLoad);
                     if (asr64ohms != null) {
                         _eSetload64ohms.UpdateTestResult(TestResult.PASS);
-                        _eSetload64ohms.UpdateTestDesc("TPR_1C Switched its load to 64ohms at: " + StaticHelpers.FormatTime(asr64ohms.dStartTime, Units.seconds));
+                        _eSetload64ohms.UpdateTestDesc("TPR_1C Switched its load to 64ohms at: " + StaticHelpers.FormatTime(asr64ohms.dStartTime, Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_eSetload64ohms, asr64ohms.GlobalPktIndex, asr64ohms.dStartTime, asr64ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr64ohms.dStartTime.ToString(), "64", Measurement_Unit.Ohms, "None"));
                     }
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                     if (asr64ohms != null) {
                         // Only control error packets that start before the 64 ohm switch count
                         // here. They show the link had settled before the first load change.
-                        var qibefore64 = qi.FindAll(x => (x.msgType == MsgType.Controlerror && x.dStartTime < asr64ohms.dStartTime));
+                        var qibefore64 = qi.FindAll(x => (x.msgType == MsgType.Control_Error && x.dStartTime < asr64ohms.dStartTime));
                         // At least 10 packets valued -1, 0 or +1 are asked for. A null result and
                         // a shorter run both give INVALID. The timing points at the switch packet
                         // itself, with zero length.
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                     var asr32ohms = ObjComm.objhelper.GetloadMessage(asr, 32, EloadMode.ResistiveLoad, 64);
                     if (asr32ohms != null) {
                         _eSetload32ohms.UpdateTestResult(TestResult.PASS);
-                        _eSetload32ohms.UpdateTestDesc("TPR_1C Switched its load to 32ohms at:" + StaticHelpers.FormatTime(asr32ohms.dStartTime, Units.seconds));
+                        _eSetload32ohms.UpdateTestDesc("TPR_1C Switched its load to 32ohms at:" + StaticHelpers.FormatTime(asr32ohms.dStartTime, Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_eSetload32ohms, asr32ohms.GlobalPktIndex, asr32ohms.dStartTime, asr32ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr32ohms.dStartTime.ToString(), "32", Measurement_Unit.Ohms, "None"));
                     }
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                     var asr16ohms = ObjComm.objhelper.GetloadMessage(asr, 16, EloadMode.ResistiveLoad, 32);
                     if (asr16ohms != null) {
                         _eSetload16ohms.UpdateTestResult(TestResult.PASS);
-                        _eSetload16ohms.UpdateTestDesc("TPR_1C Switched its load to 16ohms at:" + StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.seconds));
+                        _eSetload16ohms.UpdateTestDesc("TPR_1C Switched its load to 16ohms at:" + StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_eSetload16ohms, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr16ohms.dStartTime.ToString(), "16", Measurement_Unit.Ohms, "None"));
                     }
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                     var asr10ohms = ObjComm.objhelper.GetloadMessage(asr, 10, EloadMode.ResistiveLoad, 16);
                     if (asr10ohms != null) {
                         _eSetload10ohms.UpdateTestResult(TestResult.PASS);
-                        _eSetload10ohms.UpdateTestDesc("TPR_1C Switched its load to 10ohms at:" + StaticHelpers.FormatTime(asr10ohms.dStartTime, Units.seconds));
+                        _eSetload10ohms.UpdateTestDesc("TPR_1C Switched its load to 10ohms at:" + StaticHelpers.FormatTime(asr10ohms.dStartTime, Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_eSetload10ohms, asr10ohms.GlobalPktIndex, asr10ohms.dStartTime, asr10ohms.dStopTime);
                         m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Load Resistance", asr10ohms.dStartTime.ToString(), "10", Measurement_Unit.Ohms, "None"));
                     }
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                         // Control error packets that start after the 10 ohm switch and before the
                         // end of the last captured message.
                         var ceafter10ohmsApply = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.QI && x.dStartTime > asr10ohms.dStartTime
-                        && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.Controlerror);
+                        && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.Control_Error);
                         // Fewer than 10 such packets fails straight away, without looking for a
                         // settled run.
                         if (ceafter10ohmsApply.Count >= 10) {
@@ -277,9 +277,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                                         if (qILmn == null) {
                                             if (dVLML != 0) {
                                                 _eMeasuredload10ohms.UpdateTestResult(TestResult.FAIL);
-                                                _eMeasuredload10ohms.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVLML, Units.Volts, 3) +
+                                                _eMeasuredload10ohms.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVLML, Units.VOLTS, 3) +
                                                   " Limits [4.12V ~ 4.28V]");
-                                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", asqigarenteedpowermsgs.Last().dStartTime.ToString(), dVLML.ToString(), Measurement_Unit.Volts, "None"));
+                                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", asqigarenteedpowermsgs.Last().dStartTime.ToString(), dVLML.ToString(), Measurement_Unit.Volt, "None"));
                                             }
                                             else {
                                                 _eMeasuredload10ohms.UpdateTestResult(TestResult.Invalid);
@@ -291,10 +291,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                                             // The reported time is the sample point (packet stop +
                                             // 0.1 s), not the packet time used for the index
                                             // mapping.
-                                            _eMeasuredload10ohms.UpdateTestDesc("TPR regulated Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVLML, Units.Volts, 3) + " Limits [4.12V ~ 4.28V], Measured time is: " + StaticHelpers.FormatTime(qILmn.dStopTime + .100, Units.seconds));
+                                            _eMeasuredload10ohms.UpdateTestDesc("TPR regulated Rectified voltage Vr to 4.2V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dVLML, Units.VOLTS, 3) + " Limits [4.12V ~ 4.28V], Measured time is: " + StaticHelpers.FormatTime(qILmn.dStopTime + .100, Units.SECONDS));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(_eMeasuredload10ohms, qILmn.GlobalPktIndex,
                                                qILmn.dStartTime, qILmn.dStopTime);
-                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", qILmn.dStartTime.ToString(), dVLML.ToString(), Measurement_Unit.Volts, "None"));
+                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("Rectified voltage", qILmn.dStartTime.ToString(), dVLML.ToString(), Measurement_Unit.Volt, "None"));
                                         }
                                     }
                                     testobj.AddTest(_eMeasuredload10ohms, true);
@@ -342,7 +342,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
                     QIMsg qIMsg = null;
                     if (msgs[i].msgCategory == MsgCategory.QI) {
                         qIMsg = (QIMsg)msgs[i];
-                        if (qIMsg.msgType == MsgType.Controlerror) {
+                        if (qIMsg.msgType == MsgType.Control_Error) {
                             var controlerrElem = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.ControlError);
                             if (controlerrElem != null) {
                                 // The value is read as a signed byte, so 0xFF gives -1 and 0x01
@@ -386,7 +386,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2 {
 
             // The numbers 1 to 5 order the status elements. The 5 passed to StatusMessage at 352
             // must match how many are added.
-            StatusMessageElement stsMsg_Validatecommunication = new StatusMessageElement(MsgType.Controlerror, false, 1, MsgDecodedEnum.Configuration);
+            StatusMessageElement stsMsg_Validatecommunication = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Configuration);
             stsMsg_Validatecommunication.strReceivedExpData = "Tester established Communication with BSUT.";
             stsMsg_Validatecommunication.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             messages.Add(stsMsg_Validatecommunication);

@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             bool isValidate = false;
 
-            QIPhaseControl powerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.None);
+            QIPhaseControl powerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.NONE);
             if (powerTransferPhase != null)
             {
                 double dTimeLapse = 0;

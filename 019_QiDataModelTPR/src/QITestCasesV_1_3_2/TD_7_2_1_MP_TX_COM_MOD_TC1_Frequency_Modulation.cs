@@ -193,13 +193,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         var dsSampledData = new FSKEyeData();
                         // Phase lookup always uses the first validation helper, which is the one
                         // added during ExecuteTestcase; an empty list throws and is caught below.
-                        QIPhaseControl lastNegPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Neg);
+                        QIPhaseControl lastNegPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase);
                         if (lastNegPhase != null)
                         {
                             // The ID/CFG phase searched for is the one before the last negotiation
                             // phase, so the configuration packet used is the one that led into
                             // negotiation.
-                            QIPhaseControl lastReceivedIDCfgPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.ID_CFG, lastNegPhase.index);
+                            QIPhaseControl lastReceivedIDCfgPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, lastNegPhase.index);
                             if (lastReceivedIDCfgPhase != null)
                             {
                                 // The first configuration packet of that phase marks where the

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         // Disarms the packet trigger before stopping the service, in the reverse
                         // order of setup.
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.None, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, (SpecificRequest)256, 0, 0);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, (SpecificRequest)256, 0, 0);
                         ObjComm.Stop_Service(testObj.TestId);
                     }
                     else //ModeOfRunningScope.Online
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
 
                             ObjComm.ScopeObj.Wait();
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.None, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, (SpecificRequest)256, 0, 0);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.FOD_PARM_MULTICOIL_ID, (SpecificRequest)256, 0, 0);
                             ObjComm.Stop_Service(testObj.TestId);
                         }
                         else
@@ -184,12 +184,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Looks up the Calibration phase in the first captured run. Although the
                     // variable is called powerTransferPhase, the first message of this phase marks
                     // the end of the analysis window.
-                    QIPhaseControl powerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, 0, 0, MsgType.None);
+                    QIPhaseControl powerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, 0, 0, MsgType.NONE);
                     if (powerTransferPhase != null)
                     {
                         // The negotiation phase must come before the calibration phase's index.
                         // Its first Data packet's stop time marks the start of the window.
-                        QIPhaseControl preideneg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, powerTransferPhase.index);
+                        QIPhaseControl preideneg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, powerTransferPhase.index);
                         if (preideneg != null)
                         {
                             QIMsg cfgMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(preideneg, MsgType.Data, 1);

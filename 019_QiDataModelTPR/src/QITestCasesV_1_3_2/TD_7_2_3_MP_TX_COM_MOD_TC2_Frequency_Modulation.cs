@@ -178,10 +178,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The power-transfer phase is looked up first, and the ID phase is then
                         // searched backward from its index; a missing phase leads to an Abort
                         // whose message names the phase that was not reached.
-                        var Inverval_Open_Neg_Iden_AYN = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_Transfer);
+                        var Inverval_Open_Neg_Iden_AYN = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase);
                         if (Inverval_Open_Neg_Iden_AYN != null)
                         {
-                            var Inverval_BPP_Neg_ID_AYN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.ID, Inverval_Open_Neg_Iden_AYN.index);
+                            var Inverval_BPP_Neg_ID_AYN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Inverval_Open_Neg_Iden_AYN.index);
                             if (Inverval_BPP_Neg_ID_AYN != null)
                             {
                                 // The first Configuration packet of the ID phase is used to mark

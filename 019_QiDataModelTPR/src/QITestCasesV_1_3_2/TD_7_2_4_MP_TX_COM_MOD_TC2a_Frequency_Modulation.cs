@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Half_Offline and Manual_Scope do not drive a connected scope here. The
                     // waveform comes from a saved file or a data stream log instead.
-                    if (ModuleHelperTPR.scopeModeOfRun == AppFrameWork.ModeOfRunningScope.Half_Offline || ModuleHelperTPR.scopeModeOfRun == AppFrameWork.ModeOfRunningScope.Manual_Scope)
+                    if (ModuleHelperTPR.scopeModeOfRun == AppFrameWork.ModeOfRunningScope.Half_Offline || ModuleHelperTPR.scopeModeOfRun == AppFrameWork.ModeOfRunningScope.Manual)
                     {
                         CoilType currentCoil = CoilType.BRIVATRA_L_WPCTx15W_MTP_TC2a;
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection((currentCoil), true);
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The packet trigger is armed on the ID message before the test case
                         // starts, so the capture window opens at identification. It is re-armed
                         // with GeneralRequest after capture.
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.ID, false, GeneralRequest.GetFWUpdateResponse, SpecificRequest.TxTestId_Frequency_Modulation);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Identification, false, GeneralRequest.GetFWUpdateResponse, SpecificRequest.TxTestId_Frequency_Modulation);
                         ObjComm.StartTestCase_V_1_3((int)QIHelper._dutProfile, currentCoil, SectionID.Section2, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.Digital_Ping, CoilType.BRIVATRA_C_WPC_UE, true, true, false);
                         ObjComm.Pol_UserInteractions(TestAction.Cs_MTP_Removal, currentCoil, true, false, false);
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // ValidateTest reads only element 0 of this list, so this must be the
                         // first entry added.
                         qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 0, currentCoil));
-                        if (ModuleHelperTPR.scopeModeOfRun == AppFrameWork.ModeOfRunningScope.Manual_Scope)
+                        if (ModuleHelperTPR.scopeModeOfRun == AppFrameWork.ModeOfRunningScope.Manual)
                         {
                             // In Manual_Scope this log path only needs to exist. The samples
                             // themselves are read from DataStreamService during validation.
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             FWAppObj.FWHost.ShowMessage("Save CV+ connected channel waveform and copy file manually from scope Location to PC location \n" + FWAppObj.FWHost.DirSignalPath + " as " + shortTestID + ".wfm \n once copied click Ok", "", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                             outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                         }
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.GeneralRequest, false, GeneralRequest.GetFWUpdateResponse, SpecificRequest.TxTestId_Frequency_Modulation);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.General_Request, false, GeneralRequest.GetFWUpdateResponse, SpecificRequest.TxTestId_Frequency_Modulation);
                         ObjComm.Stop_Service(testObj.TestId, null, false);
                     }
                     else
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // test start, so the ping sequence falls inside the capture.
                             ObjComm.ScopeObj.RunSingle();
                             ObjComm.ScopeObj.Wait();
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.ID, false, GeneralRequest.GetFWUpdateResponse, SpecificRequest.TxTestId_Frequency_Modulation);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Identification, false, GeneralRequest.GetFWUpdateResponse, SpecificRequest.TxTestId_Frequency_Modulation);
                             ObjComm.StartTestCase_V_1_3((int)QIHelper._dutProfile, currentCoil, SectionID.Section2, true, true);
                             ObjComm.Pol_UserInteractions(TestAction.Digital_Ping, CoilType.BRIVATRA_C_WPC_UE, true, true, false);
                             ObjComm.Pol_UserInteractions(TestAction.Cs_MTP_Removal, currentCoil, true, false, false);
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                             }
                             ObjComm.ScopeObj.Wait();
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.GeneralRequest, false, GeneralRequest.GetFWUpdateResponse, SpecificRequest.TxTestId_Frequency_Modulation);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.General_Request, false, GeneralRequest.GetFWUpdateResponse, SpecificRequest.TxTestId_Frequency_Modulation);
                             ObjComm.Stop_Service(testObj.TestId, null, false);
                         }
                         else
@@ -170,18 +170,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         FSKEyeData fskdata = new FSKEyeData();
                         // The ID phase is looked up in the first stored message log. The
                         // negotiation phase is then searched backwards from the ID phase's index.
-                        QIPhaseControl idphase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.ID, 0);
+                        QIPhaseControl idphase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0);
                         if (idphase != null)
                         {
-                            QIPhaseControl negphase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEG, idphase.index);
+                            QIPhaseControl negphase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, idphase.index);
                             if (negphase != null)
                             {
-                                QIMsg fwupdatemsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(negphase, MsgType.ID, 1);
+                                QIMsg fwupdatemsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(negphase, MsgType.Identification, 1);
 
                                 List<FSKEyeData> comclss = new List<FSKEyeData>();
                                 QISignalLane signal = new QISignalLane();
                                 double Fstep = 0, Tstep = 0, FDev = 0;
-                                if (ModuleHelperTPR.scopeModeOfRun == AppFrameWork.ModeOfRunningScope.Manual_Scope)
+                                if (ModuleHelperTPR.scopeModeOfRun == AppFrameWork.ModeOfRunningScope.Manual)
                                 {
                                     DataStreamService dmaservice = DataStreamService.getDatastreamerServiceObj(false);
                                     // The data stream window runs from the stop time of the first
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // In Manual_Scope, a result that is not PASSED triggers a second
                                 // attempt from the raw coil voltage samples. ResetTestResults
                                 // clears the first set of results first, so only one set remains.
-                                if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Manual_Scope)
+                                if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Manual)
                                 {
                                     if (testCase.TestResultObject.TestResult != TestResult.PASS)
                                     {
@@ -375,7 +375,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement QMessageHdrRe = new StatusMessageElement(MsgType.ID, false, 1, MsgDecodedEnum.GetFirmwareUpdateRequest, null);
+            StatusMessageElement QMessageHdrRe = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.GetFirmwareUpdateRequest, null);
             QMessageHdrRe.strReceivedExpData = "Tester Sent Configuration Message";
             QMessageHdrRe.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             StatusMsgs.Add(QMessageHdrRe);

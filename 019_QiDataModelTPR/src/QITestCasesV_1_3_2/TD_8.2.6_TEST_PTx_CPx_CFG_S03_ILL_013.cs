@@ -117,9 +117,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Unlike the FOD and SRQ cases, no field is decoded; finding the packet at
                         // all is a Pass.
                         QI_Illegalpacket.UpdateTestResult(TestResult.PASS);
-                        QI_Illegalpacket.UpdateTestDesc("Tester sent Prop/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milli));
+                        QI_Illegalpacket.UpdateTestDesc("Tester sent Prop/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(QI_Illegalpacket, true);
-                        QIMsg IdenphasePkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedQIphase_config, MsgType.ID);
+                        QIMsg IdenphasePkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedQIphase_config, MsgType.Identification);
                         ObjComm.objhelper.VerifyIdentificationPacket(QI_Illegalpacket_ExtFrame, IdenphasePkt, 1);
                         qITest.AddTest(QI_Illegalpacket_ExtFrame, true);
 

@@ -98,11 +98,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The high power phase must contain an SRQ packet, otherwise the
                     // configuration-phase termination check runs instead.
-                    QIPhaseControl ExpectedQIphase_hp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.High_Power_Transfer_Phase, ExpectedQIphase_config.index, 1, MsgType.SRQ);
+                    QIPhaseControl ExpectedQIphase_hp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.High_Power_Transfer_Phase, ExpectedQIphase_config.index, 1, MsgType.Specific_Request);
                     if (ExpectedQIphase_hp != null)
                     {
 
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedQIphase_hp, MsgType.SRQ);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedQIphase_hp, MsgType.Specific_Request);
                         if (Illegal_pkt != null)
                         {
                             // The request element is read before the timing is mapped; the order
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (requestElement.DecodedVal == 1)
                             {
                                 QI_Illegalpacket.UpdateTestResult(TestResult.PASS);
-                                QI_Illegalpacket.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + requestElement.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milli), -1);
+                                QI_Illegalpacket.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + requestElement.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                                 qITest.AddTest(QI_Illegalpacket, true);
                             }
                             else
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QI_Illegalpacket.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + requestElement.ParamValue.ToString("X"), -1);
                                 qITest.AddTest(QI_Illegalpacket, true);
                             }
-                            QIMsg IdenphasePkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedQIphase_config, MsgType.ID);
+                            QIMsg IdenphasePkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedQIphase_config, MsgType.Identification);
                             ObjComm.objhelper.VerifyIdentificationPacket(QI_Illegalpacket_ExtFrame, IdenphasePkt, 1);
                             qITest.AddTest(QI_Illegalpacket_ExtFrame, true);
 
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Uses the SRQ message length for the configuration-phase termination
                         // check.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_Illegalpacket, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_Illegalpacket, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request));
                         qITest.AddTest(QI_Illegalpacket, true);
                     }
                 }
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusMsg = new List<StatusMessageElement>();
-            StatusMessageElement mEle = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.MSG_PR_1O, null);
+            StatusMessageElement mEle = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.MSG_PR_1O, null);
             mEle.strReceivedExpData = "Tester sent SRQ/gp data packet.";
             mEle.strNotreceivedExpData = "Tester yet to send SRQ/gp data packet, please adjust the coil!";
             lstStatusMsg.Add(mEle);

@@ -124,11 +124,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // If no high power phase containing a FOD packet follows, the transmitter is
                     // taken to have ended power during configuration, handled in the outer else.
-                    QIPhaseControl ExpectedQIphase_hp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.High_Power_Transfer_Phase, ExpectedQIphase_config.index, 1, MsgType.FOD);
+                    QIPhaseControl ExpectedQIphase_hp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.High_Power_Transfer_Phase, ExpectedQIphase_config.index, 1, MsgType.FOD_Status);
                     if (ExpectedQIphase_hp != null)
                     {
 
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedQIphase_hp, MsgType.FOD);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedQIphase_hp, MsgType.FOD_Status);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QI_Illegalpacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (fodElement.DecodedVal == 57)
                             {
                                 QI_Illegalpacket.UpdateTestResult(TestResult.PASS);
-                                QI_Illegalpacket.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + fodElement.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milli), -1);
+                                QI_Illegalpacket.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + fodElement.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                                 qITest.AddTest(QI_Illegalpacket, true);
                             }
                             else
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             }
                             // The identification packet is taken from the configuration phase, not
                             // the high power phase, because that is where it was sent.
-                            QIMsg IdenphasePkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedQIphase_config, MsgType.ID);
+                            QIMsg IdenphasePkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedQIphase_config, MsgType.Identification);
                             ObjComm.objhelper.VerifyIdentificationPacket(QI_Illegalpacket_ExtFrame, IdenphasePkt, 1);
                             qITest.AddTest(QI_Illegalpacket_ExtFrame, true);
 
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Passes the FOD message length so the helper can judge termination
                         // against the configuration-phase capture.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_Illegalpacket, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_Illegalpacket, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD_Status));
                         qITest.AddTest(QI_Illegalpacket, true);
                     }
                 }
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusMsg = new List<StatusMessageElement>();
-            StatusMessageElement mEle = new StatusMessageElement(MsgType.FOD, false, 1, MsgDecodedEnum.MSG_PR_1O, null);
+            StatusMessageElement mEle = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.MSG_PR_1O, null);
             mEle.strReceivedExpData = "Tester sent FOD/qf data packet.";
             mEle.strNotreceivedExpData = "Tester yet to send FOD/qf data packet, please adjust the coil!";
             lstStatusMsg.Add(mEle);

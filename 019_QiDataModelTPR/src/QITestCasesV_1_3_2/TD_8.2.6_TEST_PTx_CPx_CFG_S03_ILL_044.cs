@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QITestResult Steps1 = new QITestResult("TD_8_2_6 : Verify Ext bit field", 2);
                     QITestResult Steps2 = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
 
-                    QIPhaseControl Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 2);
+                    QIPhaseControl Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2);
                     if (Phase != null)
                     {
                         // The search type must match the 0xE2 byte sent by ExecuteTestcase.
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Steps, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             Steps.UpdateTestResult(TestResult.PASS);
-                            Steps.UpdateTestDesc("Tester sent Prop/20 data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.SEC));
+                            Steps.UpdateTestDesc("Tester sent Prop/20 data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.SECONDS));
                             qITest.AddTest(Steps);
                             //Validate Ext field of Identificaiton packet
                             QIMsg IDpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.Identification, 1);

@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // Looks up the CFG phase in the captured phases. When none is found, the
                     // fallback branch below judges termination from the raw captured messages.
-                    QIPhaseControl Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 2);
+                    QIPhaseControl Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2);
                     if (Phase != null)
                     {
                         // Searches only inside the CFG phase for the packet type that was actually
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Steps, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             Steps.UpdateTestResult(TestResult.PASS);
-                            Steps.UpdateTestDesc("Tester sent Reserved data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.SEC));
+                            Steps.UpdateTestDesc("Tester sent Reserved data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.SECONDS));
                             qITest.AddTest(Steps);
                             //Validate Ext field of Identificaiton packet
                             QIMsg IDpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.Identification, 1);

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only one capture is stored per run. ValidateTest reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, tCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, tCoil));
             }
 
             ObjComm.Stop_Service(testCase.TestId, null);

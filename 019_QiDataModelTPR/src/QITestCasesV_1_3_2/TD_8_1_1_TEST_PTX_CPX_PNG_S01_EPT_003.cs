@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The expected EPT subcode is the feature enum value minus EPT_PWR_SUBCODE_00, so
                 // the enum values must stay contiguous from that base. The local results are not
                 // added; Validate812 writes into the test result object directly.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.EPT, (int)(AdditionalTestcasesEnum_V_1_3.IF_FEATURE)- (int)(AdditionalTestcasesEnum_V_1_3.EPT_PWR_SUBCODE_00), MsgDecodedEnum.EPT_CANCEL,ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.End_Power_Transfer, (int)(AdditionalTestcasesEnum_V_1_3.IF_FEATURE)- (int)(AdditionalTestcasesEnum_V_1_3.EPT_PWR_SUBCODE_00), MsgDecodedEnum.EPT_CANCEL,ObjComm);
 
             }
             catch (Exception ex)
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> retVal = new List<StatusMessageElement>();
             // Completion is signalled by one EPT packet, filtered by the given decode code.
-            StatusMessageElement TesterResetRequest = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.TA_TO_FILTER_WRITE_CODE);
+            StatusMessageElement TesterResetRequest = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.TA_TO_FILTER_WRITE_CODE);
             TesterResetRequest.strReceivedExpData = "Tester sent EPT packet.";
             TesterResetRequest.strNotreceivedExpData = "Tester yet to send EPT packet!";
             retVal.Add(TesterResetRequest);

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Validate812 writes its verdict into TestResultObject; the two local results
                 // above are never added to it.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.EPT, 12, MsgDecodedEnum.Packets_Not_Found, ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.End_Power_Transfer, 12, MsgDecodedEnum.Packets_Not_Found, ObjComm);
 
             }
             catch (Exception ex)
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
 
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement element1 = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.Echoed_Response, null);
+            StatusMessageElement element1 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.Echoed_Response, null);
             element1.strReceivedExpData = "Tester sent EPT packet.";
             element1.strNotreceivedExpData = "Tester yet to send EPT packet!";
             statusMessageElements.Add(element1);

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Compares the captured EPT against eptRandom as set in ExecuteTestcase, so a
                 // changed value between the two calls makes the check expect the wrong code.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.EPT, eptRandom, MsgDecodedEnum.Packets_Not_Found, ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.End_Power_Transfer, eptRandom, MsgDecodedEnum.Packets_Not_Found, ObjComm);
 
             }
             catch (Exception ex)
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
 
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement element1 = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.Echoed_Response, null);
+            StatusMessageElement element1 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.Echoed_Response, null);
             element1.strReceivedExpData = "Tester sent EPT packet.";
             element1.strNotreceivedExpData = "Tester yet to send EPT packet!";
             statusMessageElements.Add(element1);

@@ -421,11 +421,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double Val = 0;
                 // Unlike the auxiliary-data cases, this one passes actualvalue 3 and expects
                 // MSG_DECODED_IDENTIFICATION rather than MSG_DECODED_PASS.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, msgType: MsgType.IDENTIFICATION, actualvalue: 3, MsgResults_x: MsgDecodedEnum.MSG_DECODED_IDENTIFICATION, ObjComm: ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, msgType: MsgType.Identification, actualvalue: 3, MsgResults_x: MsgDecodedEnum.ID, ObjComm: ObjComm);
 
                 // The PRMC sub-test is added only when an IDENTIFICATION message was captured.
                 // With none, only the result from Validate812 is recorded.
-                if (qIvalidationhelper.qIMsgs.Find(s => s.msgType == MsgType.IDENTIFICATION) != null)
+                if (qIvalidationhelper.qIMsgs.Find(s => s.msgType == MsgType.Identification) != null)
                 {
                     // Manufacturer codes 0, 0x24, 0xCACA and 0xFFFF record an execution error
                     // rather than a failure. The ID packet did arrive, so the case cannot be
@@ -450,7 +450,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
         List<StatusMessageElement> statusmessage_lst = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(MsgType.IDENTIFICATION, false, 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
+            StatusMessageElement statusMessageElement_ADTSL_15_2 = new StatusMessageElement(MsgType.Identification, false, 1, msgDecodedEnum: MsgDecodedEnum.MSG_DECODED_PASS);
             statusMessageElement_ADTSL_15_2.strReceivedExpData = "Tester sent ID packet.";
             statusMessageElement_ADTSL_15_2.strNotreceivedExpData = "Tester yet to send ID packet!";
             statusmessage_lst.Add(statusMessageElement_ADTSL_15_2);

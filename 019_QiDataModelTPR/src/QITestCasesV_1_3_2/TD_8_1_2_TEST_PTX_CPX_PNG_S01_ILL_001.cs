@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // -1 is passed as the expected value; here the check is against the
                 // Echoed_Response state rather than a code.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.CE, -1, MsgDecodedEnum.Echoed_Response, ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Control_Error, -1, MsgDecodedEnum.Echoed_Response, ObjComm);
             }
             catch (Exception ex)
             {
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
 
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement element1 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Echoed_Response, null);
+            StatusMessageElement element1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Echoed_Response, null);
             element1.strReceivedExpData = "Tester sent CE packet.";
             element1.strNotreceivedExpData = "Tester yet to send CE packet!";
             statusMessageElements.Add(element1);

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // one-minute delay. The captured messages are read straight after.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is added per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTx_restingCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PTx_restingCoil));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return bRetVal;

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // one-minute delay. The captured messages are read straight after.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is added per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTx_restingCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PTx_restingCoil));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return bRetVal;
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult testResultPoints = new QITestResult("TD_8_1_2 : Verify T-terminate", 1);
                 double tValue = 0;
                 // Validate812 records its outcome on testCase.TestResultObject.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Negotiation, 0, MsgDecodedEnum.Verify_General_Request_GRQ,ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Renegotiate, 0, MsgDecodedEnum.Verify_General_Request_GRQ,ObjComm);
             }
             catch (Exception ex)
             {
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> txsmg = new List<StatusMessageElement>();
-            StatusMessageElement t1Figsmgs1e = new StatusMessageElement(MsgType.Negotiation, false, 1, MsgDecodedEnum.initialstatusmg);
+            StatusMessageElement t1Figsmgs1e = new StatusMessageElement(MsgType.Renegotiate, false, 1, MsgDecodedEnum.initialstatusmg);
             t1Figsmgs1e.strReceivedExpData = "Tester sent NEGO packet.";
             t1Figsmgs1e.strNotreceivedExpData = "Tester yet to send NEGO packet!";
             txsmg.Add(t1Figsmgs1e);

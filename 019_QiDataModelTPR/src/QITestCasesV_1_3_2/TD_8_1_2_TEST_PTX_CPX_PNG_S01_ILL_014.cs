@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult qITerminateTestcase = new QITestResult("TD_8_1_2 : Verify T-terminate",1);
                 double t = 0;
                 // Validate ADC packet
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.ADC, 2, MsgDecodedEnum.TIMEOUT_ADC, ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Auxiliary_Data_Control, 2, MsgDecodedEnum.TIMEOUT_ADC, ObjComm);
  
             }
             catch (Exception e)
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> lstStatusMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement elem5 = new StatusMessageElement(MsgType.ADC);
+            StatusMessageElement elem5 = new StatusMessageElement(MsgType.Auxiliary_Data_Control);
             elem5.strReceivedExpData = "Tester sent ADC packet.";
             elem5.strNotreceivedExpData = "Tester yet to send ADC packet!";
             lstStatusMsgs.Add(elem5);

@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Validate812 checks for ADT2o messages using the mandatory-or-ignored decode
                 // rule.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.ADT2o, -1,
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Odd, -1,
                     AppFrameWork.MsgDecodedEnum.MANDAORIGNORED, ObjComm: ObjComm);
  
             }
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusmsgs = new List<StatusMessageElement>();
             // A single expected message is tracked: the tester's own ADT/2o packet.
-            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.ADT2o, false, 1, (AppFrameWork.MsgDecodedEnum)(AppFrameWork.MsgDecodedEnum.MANDAORIGNORED)));
+            statusmsgs.Add(new StatusMessageElement(AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Odd, false, 1, (AppFrameWork.MsgDecodedEnum)(AppFrameWork.MsgDecodedEnum.MANDAORIGNORED)));
             statusmsgs[0].strReceivedExpData = "Tester sent ADT/2o packet.";
             statusmsgs[0].strNotreceivedExpData = "Tester yet to send ADT/2o packet!";
 

@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult qITerminateTestcase = new QITestResult("TD_8_1_2 : Verify T-terminate", 1);
                 double t = 0;
                 // Expects a CFG packet with argument 0, and requires the CFG decode outcome.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.CFG, 0, MsgDecodedEnum.CFG, ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Configuration, 0, MsgDecodedEnum.CFG, ObjComm);
 
             }
             catch (Exception e)
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> lstStatusMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement elem5 = new StatusMessageElement(MsgType.CFG);
+            StatusMessageElement elem5 = new StatusMessageElement(MsgType.Configuration);
             elem5.strReceivedExpData = "Tester sent CFG packet.";
             elem5.strNotreceivedExpData = "Tester yet to send CFG packet!";
             lstStatusMsgs.Add(elem5);

@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double rt5 = 0.00;
                 // ADT messages are checked with -1 and MsgDecodedEnum.None, so no decoded value is
                 // compared. Exceptions are only logged.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.MSG_ADT_5o, -1, AppFrameWork.MsgDecodedEnum.None, ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Auxiliary_Data_Transport_5_Odd, -1, AppFrameWork.MsgDecodedEnum.NONE, ObjComm);
             }
             catch (Exception ex)
             {
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> MessageList = new List<StatusMessageElement>();
-            StatusMessageElement sme = new StatusMessageElement(MsgType.MSG_ADT_5o, false, 1);
+            StatusMessageElement sme = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Odd, false, 1);
             sme.strReceivedExpData = "Tester sent ADT/5o packet.";
             sme.strNotreceivedExpData = "Tester yet to send ADT/5o packet!";
             MessageList.Add(sme);

@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double rt5 = 0.00;
                 // The proprietary message is checked with -1 and MsgDecodedEnum.None, so no
                 // decoded value is compared. Exceptions are only logged.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.MSG_Prop_5, -1, AppFrameWork.MsgDecodedEnum.None, ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Proprietary_0x58, -1, AppFrameWork.MsgDecodedEnum.NONE, ObjComm);
             }
             catch (Exception ex)
             {
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> MessageList = new List<StatusMessageElement>();
-            StatusMessageElement sme = new StatusMessageElement(MsgType.MSG_Prop_5, false, 1);
+            StatusMessageElement sme = new StatusMessageElement(MsgType.Proprietary_0x58, false, 1);
             sme.strReceivedExpData = "Tester sent proprietary/5 packet.";
             sme.strNotreceivedExpData = "Tester yet to send proprietary/5 packet!";
             MessageList.Add(sme);

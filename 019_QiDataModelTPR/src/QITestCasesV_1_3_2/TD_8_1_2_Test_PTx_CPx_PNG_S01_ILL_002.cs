@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double actualTime = 0;
                 // RP8 and ReceivedPowerPacket must match the packet chosen in ExecuteTestcase and
                 // in AddStatusMsgs.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.RP8, 99, MsgDecodedEnum.ReceivedPowerPacket, ObjComm);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType._8_bit_Received_Power, 99, MsgDecodedEnum.Received_Power_Value, ObjComm);
             }
             catch (Exception ex)
             {
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstReceive = new List<StatusMessageElement>();
-            StatusMessageElement strReceive = new StatusMessageElement(MsgType.RP8, false, 1, MsgDecodedEnum.CheckAllMsgs);
+            StatusMessageElement strReceive = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 1, MsgDecodedEnum.CheckAllMsgs);
             strReceive.strReceivedExpData = "Tester sent RP8 packet.";
             strReceive.strNotreceivedExpData = "Tester yet to send RP8 packet!";
             lstReceive.Add(strReceive);

@@ -116,14 +116,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Searches for the identification phase with the arguments 0 and 1. If no such
                 // phase exists, the test fails before any packet is examined.
                 QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                   Phase_Type.Identification, 0, 1);
+                   Phase_Type.Identification_And_Configuration_Phase, 0, 1);
                 if (qIPhase != null)
                 {
-                    QIMsg expectedmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ID);
+                    QIMsg expectedmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Identification);
                     if (expectedmsg != null)
                     {
                         qITestPhase.UpdateTestResult(TestResult.PASS);
-                        qITestPhase.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(expectedmsg.dStartTime, Units.Milliseconds));
+                        qITestPhase.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(expectedmsg.dStartTime, Units.MILLI));
                         // Ties the pass to the index and timing of the captured packet, so the
                         // report can point to the exact message.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestPhase, expectedmsg.GlobalPktIndex, expectedmsg.dStartTime, expectedmsg.dStopTime);
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> lstStatusMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement elem5 = new StatusMessageElement(MsgType.ID, false, 1);
+            StatusMessageElement elem5 = new StatusMessageElement(MsgType.Identification, false, 1);
             elem5.strReceivedExpData = "Tester sent ID packet.";
             elem5.strNotreceivedExpData = "Tester yet to send ID packet!";
             lstStatusMsgs.Add(elem5);

@@ -90,16 +90,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                 // Looks up the first Power phase; both checks below depend on finding it.
-                QIPhaseControl SPpower = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power, 0, 1, MsgType._None);
+                QIPhaseControl SPpower = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power, 0, 1, MsgType.NONE);
                 if (SPpower != null)
                 {
 
                     // The Ping phase is searched backwards from the power phase's index, so it is
                     // the ping that led into this power phase.
-                    QIPhaseControl Ping = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, SPpower.index);
+                    QIPhaseControl Ping = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, SPpower.index);
                     if (Ping != null)
                     {
-                        QIMsg idpacket = ObjComm.objhelper.GetExpectedPacketfromPhase(Ping, MsgType.SS, 1);
+                        QIMsg idpacket = ObjComm.objhelper.GetExpectedPacketfromPhase(Ping, MsgType.Signal_Strength, 1);
                         QIMsg thetime = ObjComm.objhelper.GetExpectedPacketfromPhase(Ping, MsgType.SPPINGFRAME, 1);
                         // If either packet is missing, no wake result is added at all, because
                         // this branch has no else.
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Fail.
                             if (diff >= 0.0638 && diff <= 0.064) wake_power.UpdateTestResult(TestResult.PASS); else wake_power.UpdateTestResult(TestResult.FAIL);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(wake_power, thetime.GlobalPktIndex, thetime.dStartTime, idpacket.dStartheaderTime);
-                            wake_power.UpdateTestDesc("Tester set Twake as " + StaticHelpers.FormatTime(diff, Units.msec));
+                            wake_power.UpdateTestDesc("Tester set Twake as " + StaticHelpers.FormatTime(diff, Units.MILLI));
                             qITest.AddTest(wake_power);
                         }
                     }
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         id_Packet.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(id_Packet, id.GlobalPktIndex, id.dStartTime, id.dStopTime);
-                        id_Packet.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(id.dStartTime, Units.msec));
+                        id_Packet.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(id.dStartTime, Units.MILLI));
                         qITest.AddTest(id_Packet);
                     }
                     else

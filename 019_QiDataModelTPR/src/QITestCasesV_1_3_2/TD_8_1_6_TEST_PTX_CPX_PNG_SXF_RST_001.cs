@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult QI_T_nopower = new QITestResult("TD_8_1_6 : Measure T_nopower", 2);
                 double dtnopower = 0;
                 //For Negotiation phase.
-                QIPhaseControl qinego_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation,0,1);
+                QIPhaseControl qinego_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase,0,1);
                 //For ID packet
                 QIMsg qiidpacket = ObjComm.objhelper.GetExpectedRSSI2Packet(qinego_phase, Phase__Type_Reporter.None);
                 if (qiidpacket!=null)
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // qinego_phase is dereferenced here, so a missing negotiation phase throws and
                     // is only logged.
-                    QIPhaseControl qipwr_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power__Transfer, qinego_phase.index);
+                    QIPhaseControl qipwr_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qinego_phase.index);
 
                     if (qipwr_phase!=null)
                     {
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statuslist = new List<StatusMessageElement>();
-            StatusMessageElement statusmsgelement = new StatusMessageElement(MsgType.IdPacket, false, 1);
+            StatusMessageElement statusmsgelement = new StatusMessageElement(MsgType.Identification, false, 1);
             statusmsgelement.strReceivedExpData = "Tester sent ID packet.";
             statusmsgelement.strNotreceivedExpData = "Tester yet to send ID packet!";
             statuslist.Add(statusmsgelement);

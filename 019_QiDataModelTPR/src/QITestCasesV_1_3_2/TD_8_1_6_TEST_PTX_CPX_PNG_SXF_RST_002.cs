@@ -116,15 +116,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Each later lookup depends on the previous one; a missing configuration phase,
                 // CFG packet or negotiation phase ends validation at that level with
                 // CouldntDetermine.
-                QIPhaseControl Proptn = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, 0, 0, MsgType.CFG);
+                QIPhaseControl Proptn = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Configuration);
                  if (Proptn != null)
                 {
-                    QIMsg CFGMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(Proptn, MsgType.CFG, 1);
+                    QIMsg CFGMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(Proptn, MsgType.Configuration, 1);
                     if (CFGMsg != null)
                     {
                         // The negotiation phase is searched from the configuration phase index, so
                         // it must follow the CFG capture.
-                        QIPhaseControl CCPinPtn = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, Proptn.index, 0, MsgType.NONE);
+                        QIPhaseControl CCPinPtn = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, Proptn.index, 0, MsgType.NONE);
                         if (CCPinPtn != null)
                         {
                             QIMsg CCPmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(CCPinPtn, MsgType.NEGOTIATE_Guaentee, 1);
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> retVal = new List<StatusMessageElement>();
             // Completion is signalled by one EPT packet, filtered by the given decode code.
-            StatusMessageElement TesterResetRequest = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.TA_TO_FILTER_WRITE_CODE);
+            StatusMessageElement TesterResetRequest = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.TA_TO_FILTER_WRITE_CODE);
             TesterResetRequest.strReceivedExpData = "Tester sent EPT packet.";
             TesterResetRequest.strNotreceivedExpData = "Tester yet to send EPT packet!";
             retVal.Add(TesterResetRequest);

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult QI_T_nopower = new QITestResult("TD_8_1_6 : Measure T_nopower", 2);
                 double dtnopower = 0;
                 //For Negotiation phase.
-                QIPhaseControl qiphase_GRQ_CAP = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.Request, 49, MsgDecodedEnum.GRQ_CAP);
+                QIPhaseControl qiphase_GRQ_CAP = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Request, 49, MsgDecodedEnum.GRQ_CAP);
                 if (qiphase_GRQ_CAP != null)
                 {
                     //For GRQ/cap packet.
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Searching from the GRQ/cap phase index keeps earlier power transfer
                         // phases from matching.
-                        QIPhaseControl qitfrphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power__Transfer, qiphase_GRQ_CAP.index);
+                        QIPhaseControl qitfrphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qiphase_GRQ_CAP.index);
 
                         if (qitfrphase != null)
                         {
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statuslist = new List<StatusMessageElement>();
-            StatusMessageElement statusmsgelement = new StatusMessageElement(MsgType.EndPower__Transfer, false, 1);
+            StatusMessageElement statusmsgelement = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1);
             statusmsgelement.strReceivedExpData = "Tester sent EPT packet.";
             statusmsgelement.strNotreceivedExpData = "Tester yet to send EPT packet!";
             statuslist.Add(statusmsgelement);

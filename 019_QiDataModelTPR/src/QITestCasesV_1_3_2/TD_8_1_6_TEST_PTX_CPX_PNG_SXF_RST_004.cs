@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult QI_T_nopower = new QITestResult("TD_8_1_6 : Measure T_nopower", 1);
                 QITestResult QI_T_DATA = new QITestResult("TD_8_1_6 : Verify not to send data packets after CFG packet (3000 ± 500)ms", 2);
                 double dtnopower = 0;
-                QIPhaseControl qiconfig_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, 0, 0, MsgType.Configuration);
+                QIPhaseControl qiconfig_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Configuration);
                 if (qiconfig_phase != null)
                 {
                     QIMsg qicfg_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qiconfig_phase, MsgType.Configuration);
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The power transfer phase is searched from the configuration phase index,
                         // so a transfer phase from before configuration is not picked up.
-                        QIPhaseControl qitfrphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power__Transfer, qiconfig_phase.index);
+                        QIPhaseControl qitfrphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qiconfig_phase.index);
                         if (qitfrphase != null)
                         {
                             //For TFR ERR packet.
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statuslist = new List<StatusMessageElement>();
-            StatusMessageElement statusmsgelement = new StatusMessageElement(MsgType.EndPower__Transfer, false, 1);
+            StatusMessageElement statusmsgelement = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1);
             statusmsgelement.strReceivedExpData = "Tester sent EPT packet.";
             statusmsgelement.strNotreceivedExpData = "Tester yet to send EPT packet!";
             statuslist.Add(statusmsgelement);

@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> lst = new List<StatusMessageElement>();
             // The operator prompt waits on an ID packet, which marks a fresh start after the
             // reset.
-            StatusMessageElement litem = new StatusMessageElement(MsgType.ID, false, 1, MsgDecodedEnum.ID);
+            StatusMessageElement litem = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.ID);
             litem.strReceivedExpData = "Tester sent EPT packet.";
             litem.strNotreceivedExpData = "Tester yet to send EPT packet!";
             lst.Add(litem);

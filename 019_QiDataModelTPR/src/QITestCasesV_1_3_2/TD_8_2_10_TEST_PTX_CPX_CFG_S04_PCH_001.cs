@@ -73,7 +73,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Wait for 10 messages 
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTx_Coil_V1));
+                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PTx_Coil_V1));
             }
             
             this.ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -111,11 +111,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Same negotiation phase search as TD_8_2_11. A null result reports the hold-off
                 // child as not tested.
-                QIPhaseControl expqi_NegoPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase,0,2, MsgType._PCH_pkt);
+                QIPhaseControl expqi_NegoPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase,0,2, MsgType.Power_Control_Hold_off);
                 if (expqi_NegoPhase != null)
                 {
                     //2. Verify PCH Packet
-                    QIMsg expqi_Transpkt_Illegal_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expqi_NegoPhase, MsgType._PCH_pkt);
+                    QIMsg expqi_Transpkt_Illegal_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expqi_NegoPhase, MsgType.Power_Control_Hold_off);
 
                     if (expqi_Transpkt_Illegal_Pkt != null)
                     {
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // With no Power_off assertion, the first ping phase after the
                             // negotiation phase marks where power ended.
-                            QIPhaseControl expqi_PingPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PingPhase,expqi_NegoPhase.index,1);
+                            QIPhaseControl expqi_PingPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase,expqi_NegoPhase.index,1);
                             if (expqi_PingPhase1 != null)
                             {
                                 QIMsg expqi_PingpktFirst = ObjComm.objhelper.GetExpectedPacketfromPhase(expqi_PingPhase1, MsgType.Ping_CE);
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                     // The configuration check runs whatever the hold-off and timing outcomes were.
-                    QIMsg expqi_Configpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expqi_NegoPhase, MsgType._CFG_pkt);
+                    QIMsg expqi_Configpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expqi_NegoPhase, MsgType.Configuration);
                     if (expqi_Configpkt != null)
                     {
                         childtestResult_QIpkt2.UpdateTestDesc("Tester sent Configuration packet", -1);
@@ -306,12 +306,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> m_Ste = new List<StatusMessageElement>();
-            StatusMessageElement objsme_Config = new StatusMessageElement(MsgType._CFG_pkt, false, 1, MsgDecodedEnum._CE, null);
+            StatusMessageElement objsme_Config = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum._CE, null);
             objsme_Config.strReceivedExpData = "Tester entered configuration phase with BSUT.";
             objsme_Config.strNotreceivedExpData = "Tester yet to enter Configuration with BSUT, please adjust the coil!";
             m_Ste.Add(objsme_Config);//1
 
-            StatusMessageElement objsme_PCH = new StatusMessageElement(MsgType._PCH_pkt, false, 2, MsgDecodedEnum._CE, null);
+            StatusMessageElement objsme_PCH = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 2, MsgDecodedEnum._CE, null);
             objsme_PCH.strReceivedExpData = "Tester sent PCH data packet.";
             objsme_PCH.strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!";
             m_Ste.Add(objsme_PCH);//2

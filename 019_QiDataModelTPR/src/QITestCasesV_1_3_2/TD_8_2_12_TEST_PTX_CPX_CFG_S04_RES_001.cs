@@ -115,11 +115,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The first lookup only proves a control error packet reached the power transfer
                 // phase; the second, with index 2, requires a second one.
-                QIPhaseControl qicontrol = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.PCH_CE);
+                QIPhaseControl qicontrol = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.PCH_CE);
                 
                  if(qicontrol!=null)
                  {
-                     QIPhaseControl pt_qimsgphase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, 0, 2, MsgType.PCH_TYPE_C);
+                     QIPhaseControl pt_qimsgphase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 2, MsgType.PCH_TYPE_C);
 
                     if (pt_qimsgphase!=null)
                     {
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(qishow, true);
 
                         //3.for the intial cfg check
-                        QIPhaseControl prevphase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID, pt_qimsgphase.index);
+                        QIPhaseControl prevphase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, pt_qimsgphase.index);
                         
                         if(prevphase!=null)
                         {

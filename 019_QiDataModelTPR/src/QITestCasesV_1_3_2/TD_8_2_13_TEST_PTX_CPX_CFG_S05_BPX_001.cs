@@ -74,7 +74,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Wait for 10 messages 
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one capture is stored per run, and ValidateTest reads index 0 alone.
-                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTx_Coil_V1));
+                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PTx_Coil_V1));
             }
             
             this.ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult childtestResult_MinPackets = new QITestResult("TD_8_2_13 : Verify Second CE ", 2);
 
                 // A null result means no power transfer phase was found in the capture.
-                QIPhaseControl expqi_PT_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase);
+                QIPhaseControl expqi_PT_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
                 if (expqi_PT_Phase != null)
                 {
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> m_Ste = new List<StatusMessageElement>();
-            StatusMessageElement objsme_CEpkt = new StatusMessageElement(MsgType._CE_pkt, false, 1, MsgDecodedEnum._CE, null);
+            StatusMessageElement objsme_CEpkt = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum._CE, null);
             objsme_CEpkt.strReceivedExpData = "Tester established communication with BSUT, Monitor for second CE packet.";
             objsme_CEpkt.strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!";
             m_Ste.Add(objsme_CEpkt);//1

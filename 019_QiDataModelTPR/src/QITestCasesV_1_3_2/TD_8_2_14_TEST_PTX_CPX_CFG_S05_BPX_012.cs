@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The trailing RP8 argument restricts the match to a power transfer phase holding
                 // an RP8 packet, so reaching that phase alone is enough to pass point 1.
-                QIPhaseControl Powertransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP8);
+                QIPhaseControl Powertransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType._8_bit_Received_Power);
                 if (Powertransfer != null)
                 {
                     //TestPoint 1
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     List<QIMsg> RP8_pkts = new List<QIMsg>();  // get all RP8 packets
                     foreach (QIMsg pkt in Powertransfer.qIMsgs)
                     {
-                        if (pkt.msgType == MsgType.RP8)
+                        if (pkt.msgType == MsgType._8_bit_Received_Power)
                             RP8_pkts.Add(pkt);
                     }
                     //TestPoint 2
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     }
                     // Check correct Neg bit value
                     QIPhaseControl configphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.RelaxPhase, Powertransfer.index);
-                    QIMsg _CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(configphase, MsgType.CFG, 1);
+                    QIMsg _CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(configphase, MsgType.Configuration, 1);
                    if (_CFG != null)
                     {
                         // The trailing 1 is the expected neg bit; the two -1 arguments are left at
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             SatusMessageElement1.strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!";
             MSGlst.Add(SatusMessageElement1);
 
-            StatusMessageElement SatusMessageElement3 = new StatusMessageElement(MsgType.RP8, false, 2);
+            StatusMessageElement SatusMessageElement3 = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 2);
             SatusMessageElement3.strReceivedExpData = "Tester sent RP8 packet, Monitor for second RP8 packet.";
             SatusMessageElement3.strNotreceivedExpData = "Tester yet to send RP8 packet, please adjust the coil!";
             MSGlst.Add(SatusMessageElement3);

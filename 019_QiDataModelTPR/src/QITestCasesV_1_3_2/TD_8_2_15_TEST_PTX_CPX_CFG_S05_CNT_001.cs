@@ -119,10 +119,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Looks up a configuration phase in the capture; null means the base never reached
                 // configuration, which is reported as a setup failure rather than a compliance
                 // failure.
-                QIPhaseControl conphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 2);
+                QIPhaseControl conphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2);
                 if (conphase != null)
                 {
-                    QIMsg Config_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(conphase, MsgType.CFG, 1);
+                    QIMsg Config_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(conphase, MsgType.Configuration, 1);
                   
                     if (Config_pkt != null)
                     {
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 qITest2.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(teminateVal) + " Limit is <=28 mS");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, _Interfcae.GlobalPktIndex, _Interfcae.dStartTime, Config_pkt.dStopTime);
-                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", _Interfcae.dStartTime.ToString(), teminateVal.ToString(), Measurement_Unit.Seconds));
+                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", _Interfcae.dStartTime.ToString(), teminateVal.ToString(), Measurement_Unit.Second));
                                 qITest2.UpdateTestResult(TestResult.PASS);
                                 qITest.AddTest(qITest2, true);
                             }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Recomputed from the coil waveform, so this value, not the
                                     // late packet timing, decides pass or fail.
                                     teminateVal = Coilval - Config_pkt.dStopTime;
-                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", Config_pkt.dStopTime.ToString(), teminateVal.ToString(), Measurement_Unit.Seconds));
+                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", Config_pkt.dStopTime.ToString(), teminateVal.ToString(), Measurement_Unit.Second));
                                     if (teminateVal > 0.028)
                                     {
                                         qITest2.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(teminateVal) + " Limit is <=28 mS");
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     qITest2.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(teminateVal) + " Limit is <=28 mS");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, _EOI.GlobalPktIndex, _EOI.dStartTime, Config_pkt.dStopTime);
-                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", _EOI.dStartTime.ToString(), teminateVal.ToString(), Measurement_Unit.Seconds));
+                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", _EOI.dStartTime.ToString(), teminateVal.ToString(), Measurement_Unit.Second));
                                     qITest2.UpdateTestResult(TestResult.PASS);
                                     qITest.AddTest(qITest2, true);
                                 }
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (supplyval > 0)
                                     {
                                         teminateVal = Coilval - Config_pkt.dStopTime;
-                                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", Config_pkt.dStopTime.ToString(), teminateVal.ToString(), Measurement_Unit.Seconds));
+                                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", Config_pkt.dStopTime.ToString(), teminateVal.ToString(), Measurement_Unit.Second));
                                         if (teminateVal > 0.028)
                                         {
                                             qITest2.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(teminateVal) + " Limit is <=28 mS");

@@ -140,16 +140,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // match.
                 var expsequence = new List<MsgType>()
                 {
-                    MsgType.ID,
-                    MsgType.PCH,
+                    MsgType.Identification,
+                    MsgType.Power_Control_Hold_off,
                     randomProps.First(),
                     randomReserved.First(),
-                    MsgType.PCH,
+                    MsgType.Power_Control_Hold_off,
                     randomReserved.Last(),
                     randomProps.Last(),
-                    MsgType.PCH,
-                    MsgType.PCH,
-                    MsgType.CFG
+                    MsgType.Power_Control_Hold_off,
+                    MsgType.Power_Control_Hold_off,
+                    MsgType.Configuration
                 };
 
                 // Only a complete match of all 10 expected messages counts as a sent sequence. A
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     result3.UpdateTestResult(TestResult.PASS);
                     result3.UpdateTestDesc("Tester sent sequence of ID-PCH/10-PROP-reserved-PCH/100-reserved-PROP-PCH/5-PCH/10-CFG");
 
-                    QIMsg CFG = actalqIMsgs.Find(x => x.msgType == (MsgType.CFG));
+                    QIMsg CFG = actalqIMsgs.Find(x => x.msgType == (MsgType.Configuration));
                     if (CFG != null)
                     {
                         // The configuration packet is checked before the timing. result1 is
@@ -168,11 +168,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ObjComm.objhelper.VerifyConfigurationPacket(result1, CFG, 0);
                         qITest.AddTest(result1);
 
-                        QIPhaseControl detach = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.DETACH, 1, 3);
+                        QIPhaseControl detach = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Detach, 1, 3);
                         // The NEGOTIATE assertion is the first sign that the device under test
                         // ended power transfer. Only assertions that start after the CFG packet
                         // count. An earlier one cannot be the response to this sequence.
-                        AppFrameWork.AssersionMsg test = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == (RTAssertionMsgType)(Phase_Type.NEGOTIATE) && x.dStartTime > CFG.dStartTime);
+                        AppFrameWork.AssersionMsg test = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == (RTAssertionMsgType)(Phase_Type.Negotiation_phase) && x.dStartTime > CFG.dStartTime);
                         if (test != null)
                         {
 
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 result2.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(result2, test.GlobalPktIndex, test.dStartTime, CFG.dStopTime);
-                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", test.dStartTime.ToString(), deViperD210.ToString(), Measurement_Unit.S));
+                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", test.dStartTime.ToString(), deViperD210.ToString(), Measurement_Unit.Second));
                                 result2.UpdateTestDesc($"Measured T_terminate value is {StaticHelpers.FormatTime(deViperD210)} Limit is <=28 mS");
                                 qITest.AddTest(result2);
                             }
@@ -196,13 +196,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // If the timing limit is exceeded, the result falls back to the
                                 // rectified-voltage trace. The average VRect just after CFG ends
                                 // shows whether the coil was still powered.
-                                var val = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.VRect,
+                                var val = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage,
                                     CFG.dStopTime, 1e-05);
 
                                 // This is the time after CFG stop at which VRect crosses 0.2 V
                                 // peak to peak. It is used as the actual power-off instant when no
                                 // timely packet is seen.
-                                double coilvoltagedrop = FWAppObj.FWHost.RTDataManager.GetpeaktoPeakCrossoverTime((int)MeasurementChannels.VRect, CFG.dStopTime,
+                                double coilvoltagedrop = FWAppObj.FWHost.RTDataManager.GetpeaktoPeakCrossoverTime((int)MeasurementChannels.Rectified_Voltage, CFG.dStopTime,
                                     0.2, 1);
                                 // A zero or negative average means the coil was already unpowered
                                 // when CFG ended. In that case no termination time can be measured
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // In this fallback path the recorded reference time is CFG
                                     // stop, not the assertion start. The value is still in
                                     // seconds.
-                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", CFG.dStopTime.ToString(), deViperD210.ToString(), Measurement_Unit.S));
+                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", CFG.dStopTime.ToString(), deViperD210.ToString(), Measurement_Unit.Second));
 
                                     if (deViperD210 > 0.028)
                                     {
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // An ERR packet inside the CNT_RESP phase is taken as the
                                 // termination response. Its start time replaces the assertion time
                                 // in the same 28 ms check.
-                                var interfrenceidlepkt = ObjComm.objhelper.GetExpectedPacketfromPhase(cnt, MsgType.ERR, 1);
+                                var interfrenceidlepkt = ObjComm.objhelper.GetExpectedPacketfromPhase(cnt, MsgType.PTx_Error_status, 1);
 
                                 if (interfrenceidlepkt != null)
                                 {
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         result2.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(result2, interfrenceidlepkt.GlobalPktIndex, interfrenceidlepkt.dStartTime, CFG.dStopTime);
-                                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", interfrenceidlepkt.dStartTime.ToString(), deViperD210.ToString(), Measurement_Unit.S));
+                                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", interfrenceidlepkt.dStartTime.ToString(), deViperD210.ToString(), Measurement_Unit.Second));
                                         result2.UpdateTestDesc($"Measured T_terminate value is {StaticHelpers.FormatTime(deViperD210)} Limit is <=28 mS");
                                         qITest.AddTest(result2);
                                     }
@@ -274,15 +274,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         // This is the same VRect fallback as the assertion branch,
                                         // applied when the ERR packet came later than 28 ms.
-                                        var val = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.VRect,
+                                        var val = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage,
                                        CFG.dStopTime, 1e-05);
 
-                                        double coilvoltagedrop = FWAppObj.FWHost.RTDataManager.GetpeaktoPeakCrossoverTime((int)MeasurementChannels.VRect, CFG.dStopTime,
+                                        double coilvoltagedrop = FWAppObj.FWHost.RTDataManager.GetpeaktoPeakCrossoverTime((int)MeasurementChannels.Rectified_Voltage, CFG.dStopTime,
                                             0.2, 1);
                                         if (val > 0)
                                         {
                                             deViperD210 = coilvoltagedrop - CFG.dStopTime;
-                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", CFG.dStopTime.ToString(), deViperD210.ToString(), Measurement_Unit.S));
+                                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", CFG.dStopTime.ToString(), deViperD210.ToString(), Measurement_Unit.Second));
 
                                             if (deViperD210 > 0.028)
                                             {
@@ -360,7 +360,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // PCH appears three times with different sequence indices, so each is tracked as a
             // separate step.
-            StatusMessageElement msgElement = new StatusMessageElement(MsgType.PCH, false, 1, MsgDecodedEnum.VALUE_NOT_VERIFIED, null);
+            StatusMessageElement msgElement = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1, MsgDecodedEnum.VALUE_NOT_VERIFIED, null);
             msgElement.strReceivedExpData = "Tester sent PCH packet.";
             msgElement.strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!";
             statusMessageList.Add(msgElement);
@@ -375,7 +375,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             msgElement2.strNotreceivedExpData = $"Tester yet to send {randomReserved.First()} packet, please adjust the coil!";
             statusMessageList.Add(msgElement2);
 
-            StatusMessageElement msgElement3 = new StatusMessageElement(MsgType.PCH, false, 4, MsgDecodedEnum.VALUE_NOT_VERIFIED, null);
+            StatusMessageElement msgElement3 = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 4, MsgDecodedEnum.VALUE_NOT_VERIFIED, null);
             msgElement3.strReceivedExpData = "Tester sent PCH packet.";
             msgElement3.strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!";
             statusMessageList.Add(msgElement3);
@@ -390,7 +390,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             msgElement5.strNotreceivedExpData = $"Tester yet to send {randomProps.Last()} packet, please adjust the coil!";
             statusMessageList.Add(msgElement5);
 
-            StatusMessageElement msgElement6 = new StatusMessageElement(MsgType.PCH, false, 7, MsgDecodedEnum.VALUE_NOT_VERIFIED, null);
+            StatusMessageElement msgElement6 = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 7, MsgDecodedEnum.VALUE_NOT_VERIFIED, null);
             msgElement6.strReceivedExpData = "Tester sent PCH packet.";
             msgElement6.strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!";
             statusMessageList.Add(msgElement6);

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl CFG_qIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Out_Localization, ping_qIPhase.index);
                         if (CFG_qIPhase != null)
                         {
-                            QIMsg CFG_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFG_qIPhase, MsgType.CFG);
+                            QIMsg CFG_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFG_qIPhase, MsgType.Configuration);
                             if (CFG_pkt != null)
                             {
                                 //SRQ next immediate to CFG
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lststatusmsgs = new List<StatusMessageElement>();
-            StatusMessageElement cfg = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.MS_DEVICE_CLASS);
+            StatusMessageElement cfg = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.MS_DEVICE_CLASS);
             cfg.strReceivedExpData = "Tester sent Configuration packet.";
             cfg.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             lststatusmsgs.Add(cfg);

@@ -126,19 +126,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var objPhase_communication = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Digital_Ping_Phase);
                 if (objPhase_communication != null)
                 {
-                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objPhase_communication, MsgType.GRQ);
+                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objPhase_communication, MsgType.General_Request);
 
                     if (Illegal_pkt != null)
                     {
                        
                         // This looks for the power transfer phase before the ping phase's index.
                         // The configuration packet is taken from it.
-                        var objPhase_config = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, objPhase_communication.index);
+                        var objPhase_config = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, objPhase_communication.index);
 
                         if (objPhase_config != null)
                         {
                             
-                            var objPkt_cfg = ObjComm.objhelper.GetExpectedPacketfromPhase(objPhase_config, MsgType.CFG);
+                            var objPkt_cfg = ObjComm.objhelper.GetExpectedPacketfromPhase(objPhase_config, MsgType.Configuration);
 
                             if (objPkt_cfg != null)
                             {
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestGRQ, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GRQ));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestGRQ, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.General_Request));
                     qITest.AddTest(qITestGRQ);
                 }
             }
@@ -249,11 +249,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            var Elements = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.QiMsgRecord);
+            var Elements = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.QiMsgRecord);
             Elements.strReceivedExpData = "Tester sent Configuration packet.";
             Elements.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             statusMessageElements.Add(Elements);
-            var ElementsGRQ = new StatusMessageElement(MsgType.GRQ, false, 2, MsgDecodedEnum.QiMsgRecord);
+            var ElementsGRQ = new StatusMessageElement(MsgType.General_Request, false, 2, MsgDecodedEnum.QiMsgRecord);
             ElementsGRQ.strReceivedExpData = "Tester sent General Request data packet.";
             ElementsGRQ.strNotreceivedExpData = "Tester yet to send General Request data packet, please adjust the coil!";
             statusMessageElements.Add(ElementsGRQ);

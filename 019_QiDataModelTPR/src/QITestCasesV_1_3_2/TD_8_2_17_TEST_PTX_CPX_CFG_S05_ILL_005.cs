@@ -121,19 +121,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var objPhase_communication = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Digital_Ping_Phase);
                 if (objPhase_communication != null)
                 {
-                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objPhase_communication, MsgType.FOD);
+                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objPhase_communication, MsgType.FOD_Status);
 
                     if (Illegal_pkt != null)
                     {
                        
                         // This looks for the power transfer phase before the ping phase's index.
                         // The configuration packet is taken from it.
-                        var objPhase_config = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, objPhase_communication.index);
+                        var objPhase_config = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, objPhase_communication.index);
 
                         if (objPhase_config != null)
                         {
                            
-                            var objPkt_cfg = ObjComm.objhelper.GetExpectedPacketfromPhase(objPhase_config, MsgType.CFG);
+                            var objPkt_cfg = ObjComm.objhelper.GetExpectedPacketfromPhase(objPhase_config, MsgType.Configuration);
 
                             if (objPkt_cfg != null)
                             {
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestFOD, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestFOD, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD_Status));
                     qITest.AddTest(qITestFOD);
                 }
             }
@@ -240,11 +240,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            var Elements = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.QiMsgRecord);
+            var Elements = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.QiMsgRecord);
             Elements.strReceivedExpData = "Tester sent Configuration packet.";
             Elements.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             statusMessageElements.Add(Elements);
-            var ElementsFOD = new StatusMessageElement(MsgType.FOD, false, 2, MsgDecodedEnum.QiMsgRecord);
+            var ElementsFOD = new StatusMessageElement(MsgType.FOD_Status, false, 2, MsgDecodedEnum.QiMsgRecord);
             ElementsFOD.strReceivedExpData = "Tester sent FOD status data packet.";
             ElementsFOD.strNotreceivedExpData = "Tester yet to send FOD status data packet, please adjust the coil!";
             statusMessageElements.Add(ElementsFOD);

@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl qIPhaseControl_CFG = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_Cfg, qIPhaseControl_PING.index);
                         if (qIPhaseControl_CFG != null)
                         {
-                            QIMsg qIMsg_CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_CFG, MsgType.CFG);
+                            QIMsg qIMsg_CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_CFG, MsgType.Configuration);
                             if (qIMsg_CFG != null)
                             {
                                 //verify the WPID/hi packet
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if ((qIMsgElement_WPID != null) && (qIMsgElement_WPID.ParamValue == 0x238EA1) && (qIMsgElement_WPID_CRC != null) && (qIMsgElement_WPID_CRC.ParamValue == 0x53C6))
                                 {
                                     Subtest_WPID.UpdateTestResult(TestResult.PASS);
-                                    Subtest_WPID.UpdateTestDesc("Tester sent WPID data packet is " + qIMsgElement_WPID.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_msg.dStartTime, Units.us));
+                                    Subtest_WPID.UpdateTestDesc("Tester sent WPID data packet is " + qIMsgElement_WPID.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_msg.dStartTime, Units.MICRO));
                                     Subtest_WPID.UpdateTestDesc("Tester sent WPID packet With CRC value " + qIMsgElement_WPID_CRC.ParamValue.ToString());
                                 }
                                 else
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // The null-conditional operator lets the description print an
                                     // empty value, rather than throw, when an element was not
                                     // decoded.
-                                    Subtest_WPID.UpdateTestDesc("Tester sent WPID data packet is " + qIMsgElement_WPID?.ParamValue + " at " + StaticHelpers.FormatTime(Illegal_msg.dStartTime, Units.us));
+                                    Subtest_WPID.UpdateTestDesc("Tester sent WPID data packet is " + qIMsgElement_WPID?.ParamValue + " at " + StaticHelpers.FormatTime(Illegal_msg.dStartTime, Units.MICRO));
                                     Subtest_WPID.UpdateTestDesc("Tester sent WPID packet With CRC value " + qIMsgElement_WPID_CRC?.ParamValue);
                                 }
                                 //verify the packet is the first packet after CFG
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement CFG_Packet = new StatusMessageElement(MsgType.CFG, false, 1);
+            StatusMessageElement CFG_Packet = new StatusMessageElement(MsgType.Configuration, false, 1);
             CFG_Packet.strReceivedExpData = "Tester sent Configuration packet.";
             CFG_Packet.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             statusMsgs.Add(CFG_Packet);

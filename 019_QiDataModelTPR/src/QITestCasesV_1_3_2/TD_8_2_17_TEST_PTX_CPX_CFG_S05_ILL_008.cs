@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl qIPhaseControl_CFG = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_Cfg, qIPhaseControl_POWER_TRANS.index);
                         if (qIPhaseControl_CFG != null)
                         {
-                            QIMsg qIMsg_CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_CFG, MsgType.CFG);
+                            QIMsg qIMsg_CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_CFG, MsgType.Configuration);
                             if (qIMsg_CFG != null)
                             {
                                 QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(Illegal_msg.iMsgElements, MsgDecodedEnum.RP_Payload);
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement CFG_Packet = new StatusMessageElement(MsgType.CFG, false, 1);
+            StatusMessageElement CFG_Packet = new StatusMessageElement(MsgType.Configuration, false, 1);
             CFG_Packet.strReceivedExpData = "Tester sent Configuration packet.";
             CFG_Packet.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             statusMsgs.Add(CFG_Packet);

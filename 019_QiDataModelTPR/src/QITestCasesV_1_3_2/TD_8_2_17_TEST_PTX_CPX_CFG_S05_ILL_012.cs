@@ -51,7 +51,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 List<byte> EnumData = new List<byte>();
                 // need to pass Enum Value
-                EnumData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.ADC_Auth);
+                EnumData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.ADC_AUTH);
                 // Both appended bytes are 0x10, and validation expects a request parameter of
                 // 0x10.
                 EnumData.Add(0x10);//Req Parameter
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult testfc = new QITestResult("TD_8_2_17 : Verify Configuration Packet", 3);
                 double tterm = 0;
 
-                QIPhaseControl ping_qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation);
+                QIPhaseControl ping_qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
                 
                 if (ping_qIPhase != null)
                 {
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl CFG_qIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Out_Localization, ping_qIPhase.index);
                         if (CFG_qIPhase != null)
                         {
-                            QIMsg CFG_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFG_qIPhase, MsgType.CFG);
+                            QIMsg CFG_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFG_qIPhase, MsgType.Configuration);
                             if (CFG_pkt != null)
                             {
                                 //ADC next immediate to CFG
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lststatusmsgs = new List<StatusMessageElement>();
-            StatusMessageElement cfg = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.MS_DEVICE_CLASS);
+            StatusMessageElement cfg = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.MS_DEVICE_CLASS);
             cfg.strReceivedExpData = "Tester sent Configuration packet.";
             cfg.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             lststatusmsgs.Add(cfg);

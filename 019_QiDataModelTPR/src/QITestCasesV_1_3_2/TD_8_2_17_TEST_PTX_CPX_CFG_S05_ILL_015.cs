@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (NegoPhase != null)
                         {
                             // Validate Subsequent immediate packet after cfg is Illegal packet
-                            QIMsg Cfg_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(NegoPhase, MsgType.Configuration_MSG);
+                            QIMsg Cfg_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(NegoPhase, MsgType.Configuration);
                             if (Cfg_Pkt != null)
                             {
                                 QIMsg ImmIllpkt = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, Cfg_Pkt, true, MsgDecodedEnum.MsgConfigruationAC);
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> _msglist = new List<StatusMessageElement>();
-            _msglist.Add(new StatusMessageElement(MsgType.Configuration_MSG, false, 1, MsgDecodedEnum.MsgConfigruationAC)
+            _msglist.Add(new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.MsgConfigruationAC)
             {
                 strReceivedExpData = "Tester sent Configuration packet.",
                 strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!"

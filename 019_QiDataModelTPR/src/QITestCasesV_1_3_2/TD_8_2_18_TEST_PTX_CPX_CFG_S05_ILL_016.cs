@@ -46,7 +46,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> TestCaseControls = new List<byte>();
                 // This flag set differs from the other SRQ case: it adds multiple pings after and
                 // leaves out generic response, which changes how the tester behaves.
-                AdditionalTestcasesEnum_V_1_3 addTestCaseChoice = AdditionalTestcasesEnum_V_1_3.RESERVED | AdditionalTestcasesEnum_V_1_3.CFG_PTx_Legal | AdditionalTestcasesEnum_V_1_3.CFG_PTx_Illegal_1 | AdditionalTestcasesEnum_V_1_3.CPX_T_terminate | AdditionalTestcasesEnum_V_1_3.CPX_NoOtherPrimary | AdditionalTestcasesEnum_V_1_3.CPX_MultiplePingsAfter;
+                AdditionalTestcasesEnum_V_1_3 addTestCaseChoice = AdditionalTestcasesEnum_V_1_3.Reserved1 | AdditionalTestcasesEnum_V_1_3.CFG_PTx_Legal | AdditionalTestcasesEnum_V_1_3.CFG_PTx_Illegal_1 | AdditionalTestcasesEnum_V_1_3.CPX_T_terminate | AdditionalTestcasesEnum_V_1_3.CPX_NoOtherPrimary | AdditionalTestcasesEnum_V_1_3.CPX_MultiplePingsAfter;
 
                 // Enum decoding for Additional test cases
                 TestCaseControls = ObjComm.EnumDecodeV_1_3(addTestCaseChoice);
@@ -102,10 +102,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 QITestResult CFG_Phase = new QITestResult("TD_8_2_18 : Verify Configuration Packet", 3);
 
-                QIPhaseControl con_PowerTransferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFERPHASE, 0);
+                QIPhaseControl con_PowerTransferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0);
                 if (con_PowerTransferphase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(con_PowerTransferphase, MsgType.SRQ, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(con_PowerTransferphase, MsgType.Specific_Request, 1);
                     if (Illegal_pkt != null)
                     {
                         // Looks backwards from the power transfer index, so the configuration
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl con_CFGphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION_PTX, con_PowerTransferphase.index);
                         if (con_CFGphase != null)
                         {
-                            QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(con_CFGphase, MsgType.CFG);
+                            QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(con_CFGphase, MsgType.Configuration);
                             if (CFG != null)
                             {
 
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     // T_terminate is from the EPT
-                                    QIMsg nextillEPTpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.EPT && x.dStartTime > Illegal_pkt.dStartTime);// EPT is sent after illegal packet
+                                    QIMsg nextillEPTpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);// EPT is sent after illegal packet
 
                                     if (nextillEPTpkt != null)
                                     {
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without a power transfer phase, the SRQ is judged as a packet that should
                     // have caused termination before power transfer.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(RPP, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(RPP, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request));
                     qITest.AddTest(RPP);
                 }
             }
@@ -209,10 +209,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement CFG_STATUS = new StatusMessageElement(MsgType.CFG, false, 1) { strReceivedExpData = "Tester sent Configuration packet.", strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!" };
+            StatusMessageElement CFG_STATUS = new StatusMessageElement(MsgType.Configuration, false, 1) { strReceivedExpData = "Tester sent Configuration packet.", strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!" };
             statusMessageElements.Add(CFG_STATUS);
 
-            StatusMessageElement ILL_RPP_STATUS = new StatusMessageElement(MsgType.SRQ, false, 2) { strReceivedExpData = "Tester sent Specific Request data packet.", strNotreceivedExpData = "Tester yet to send Specific Request data packet, please adjust the coil!" };
+            StatusMessageElement ILL_RPP_STATUS = new StatusMessageElement(MsgType.Specific_Request, false, 2) { strReceivedExpData = "Tester sent Specific Request data packet.", strNotreceivedExpData = "Tester yet to send Specific Request data packet, please adjust the coil!" };
             statusMessageElements.Add(ILL_RPP_STATUS);
             return new StatusMessage(statusMessageElements, statusMessageElements.Count);
         }

@@ -101,10 +101,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 QITestResult CFG_Phase = new QITestResult("TD_8_2_18 : Verify Configuration Packet", 3);
 
-                QIPhaseControl con_PowerTransferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFERPHASE, 0);
+                QIPhaseControl con_PowerTransferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0);
                 if (con_PowerTransferphase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(con_PowerTransferphase, MsgType.GRQ, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(con_PowerTransferphase, MsgType.General_Request, 1);
                     if (Illegal_pkt != null)
                     {
                         // The configuration phase is searched backwards from the power transfer
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl con_CFGphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION_PTX, con_PowerTransferphase.index);
                         if (con_CFGphase != null)
                         {
-                            QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(con_CFGphase, MsgType.CFG);
+                            QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(con_CFGphase, MsgType.Configuration);
                             if (CFG != null)
                             {
                                 QIMsgElement ping_freq = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.GenericReq);
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     // T_terminate is from the EPT
-                                    QIMsg nextillEPTpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.EPT && x.dStartTime > Illegal_pkt.dStartTime);// EPT is sent after illegal packet
+                                    QIMsg nextillEPTpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);// EPT is sent after illegal packet
 
                                     if (nextillEPTpkt != null)
                                     {
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // The length looked up here is for GRQ, matching the packet this case sends.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(GRQ, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GRQ));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(GRQ, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.General_Request));
                     qITest.AddTest(GRQ);
                 }
             }
@@ -225,10 +225,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement CFG_STATUS = new StatusMessageElement(MsgType.CFG, false, 1) { strReceivedExpData = "Tester sent Configuration packet.", strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!" };
+            StatusMessageElement CFG_STATUS = new StatusMessageElement(MsgType.Configuration, false, 1) { strReceivedExpData = "Tester sent Configuration packet.", strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!" };
             statusMessageElements.Add(CFG_STATUS);
 
-            StatusMessageElement ILL_GRQ_STATUS = new StatusMessageElement(MsgType.GRQ, false, 2) { strReceivedExpData = "Tester sent General Request data packet.", strNotreceivedExpData = "Tester yet to send General Request data packet, please adjust the coil!" };
+            StatusMessageElement ILL_GRQ_STATUS = new StatusMessageElement(MsgType.General_Request, false, 2) { strReceivedExpData = "Tester sent General Request data packet.", strNotreceivedExpData = "Tester yet to send General Request data packet, please adjust the coil!" };
             statusMessageElements.Add(ILL_GRQ_STATUS);
             return new StatusMessage(statusMessageElements, statusMessageElements.Count);
         }

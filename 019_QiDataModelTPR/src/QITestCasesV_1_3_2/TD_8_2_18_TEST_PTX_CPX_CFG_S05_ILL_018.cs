@@ -48,7 +48,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> TestCaseControls = new List<byte>();
                 // These flags are decoded into the capability bytes the tester receives, so this
                 // combination picks which packets the tester sends in this case.
-                AdditionalTestcasesEnum_V_1_3 addTestCaseChoice = AdditionalTestcasesEnum_V_1_3.RESERVED | AdditionalTestcasesEnum_V_1_3.CFG_PTx_Legal | AdditionalTestcasesEnum_V_1_3.CFG_PTx_Illegal_1 | AdditionalTestcasesEnum_V_1_3.CFG_PTx_Illegal_2 | AdditionalTestcasesEnum_V_1_3.CPX_NoOtherPrimary | AdditionalTestcasesEnum_V_1_3.CPX_GenericRes | AdditionalTestcasesEnum_V_1_3.CPX_T_terminate;
+                AdditionalTestcasesEnum_V_1_3 addTestCaseChoice = AdditionalTestcasesEnum_V_1_3.Reserved1 | AdditionalTestcasesEnum_V_1_3.CFG_PTx_Legal | AdditionalTestcasesEnum_V_1_3.CFG_PTx_Illegal_1 | AdditionalTestcasesEnum_V_1_3.CFG_PTx_Illegal_2 | AdditionalTestcasesEnum_V_1_3.CPX_NoOtherPrimary | AdditionalTestcasesEnum_V_1_3.CPX_GenericRes | AdditionalTestcasesEnum_V_1_3.CPX_T_terminate;
 
                 // Enum decoding for Additional test cases
                 TestCaseControls = ObjComm.EnumDecodeV_1_3(addTestCaseChoice);
@@ -112,10 +112,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // If no power transfer phase is found, the tester's packet is judged in the else
                 // branch below as one that should have ended the session before power transfer.
-                QIPhaseControl con_PowerTransferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFERPHASE, 0);
+                QIPhaseControl con_PowerTransferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0);
                 if (con_PowerTransferphase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(con_PowerTransferphase, MsgType.SRQ, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(con_PowerTransferphase, MsgType.Specific_Request, 1);
                     if (Illegal_pkt != null)
                     {
                         // Searches backwards from the power transfer phase index, so the
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl con_CFGphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION_PTX, con_PowerTransferphase.index);
                         if (con_CFGphase != null)
                         {
-                            QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(con_CFGphase, MsgType.CFG);
+                            QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(con_CFGphase, MsgType.Configuration);
                             if (CFG != null)
                             {
                                 QIMsgElement ping_freq = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.GenericReq);
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     // T_terminate is from the EPT
-                                    QIMsg nextillEPTpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.EPT && x.dStartTime > Illegal_pkt.dStartTime);// EPT is sent after illegal packet
+                                    QIMsg nextillEPTpkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);// EPT is sent after illegal packet
 
                                     if (nextillEPTpkt != null)
                                     {
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // A missing power transfer phase is handled as a possible early termination
                     // and is judged by packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(RPP, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(RPP, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request));
                     qITest.AddTest(RPP);
                 }
             }
@@ -242,10 +242,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement CFG_STATUS = new StatusMessageElement(MsgType.CFG, false, 1) { strReceivedExpData = "Tester sent Configuration packet.", strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!" };
+            StatusMessageElement CFG_STATUS = new StatusMessageElement(MsgType.Configuration, false, 1) { strReceivedExpData = "Tester sent Configuration packet.", strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!" };
             statusMessageElements.Add(CFG_STATUS);
 
-            StatusMessageElement ILL_RPP_STATUS = new StatusMessageElement(MsgType.SRQ, false, 2) { strReceivedExpData = "Tester sent Specific Request data packet.", strNotreceivedExpData = "Tester yet to send Specific Request data packet, please adjust the coil!" };
+            StatusMessageElement ILL_RPP_STATUS = new StatusMessageElement(MsgType.Specific_Request, false, 2) { strReceivedExpData = "Tester sent Specific Request data packet.", strNotreceivedExpData = "Tester yet to send Specific Request data packet, please adjust the coil!" };
             statusMessageElements.Add(ILL_RPP_STATUS);
             return new StatusMessage(statusMessageElements, statusMessageElements.Count);
         }

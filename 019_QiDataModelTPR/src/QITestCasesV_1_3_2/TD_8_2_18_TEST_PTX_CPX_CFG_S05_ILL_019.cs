@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (PTxConfigphase != null)
                 {
 
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PTxConfigphase, MsgType.FOD, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PTxConfigphase, MsgType.FOD_Status, 1);
                     if (Illegal_pkt != null)
                     {
 
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (NegPingPhase != null)
                         {
 
-                            QIMsg CFGpkt_recvd = ObjComm.objhelper.GetExpectedPacketfromPhase(NegPingPhase, MsgType.CHARGE_STATUS, 1);
+                            QIMsg CFGpkt_recvd = ObjComm.objhelper.GetExpectedPacketfromPhase(NegPingPhase, MsgType.Charge_Status, 1);
                             if (CFGpkt_recvd != null)
                             {
 
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 // Timing prefers the rectified-voltage assertion and falls back to
                                 // OFF_AC.
-                                AssersionMsg coilassemsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Rectified_Voltage && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg coilassemsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Rectified_Volt_Current && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (coilassemsg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(tterminate, coilassemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // The negative check uses the FOD packet length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD_Status));
                     qITest.AddTest(qITestResult);
                 }
 
@@ -218,13 +218,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgelements = new List<StatusMessageElement>();
-            StatusMessageElement cfgmsg = new StatusMessageElement(MsgType.CHARGE_STATUS, false, 1);
+            StatusMessageElement cfgmsg = new StatusMessageElement(MsgType.Charge_Status, false, 1);
             cfgmsg.strReceivedExpData = "Tester sent Configuration packet.";
             cfgmsg.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             msgelements.Add(cfgmsg);
             // The FOD packet is display order 2, after the configuration packet; the count of 2
             // below matches.
-            StatusMessageElement fodmsg1 = new StatusMessageElement(MsgType.FOD, false, 2);
+            StatusMessageElement fodmsg1 = new StatusMessageElement(MsgType.FOD_Status, false, 2);
             fodmsg1.strReceivedExpData = "Tester sent FOD status data packet.";
             fodmsg1.strNotreceivedExpData = "Tester yet to send FOD status data packet, please adjust the coil!";
             msgelements.Add(fodmsg1);

@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (NegPingPhase != null)
                         {
 
-                            QIMsg CFGpkt_recvd = ObjComm.objhelper.GetExpectedPacketfromPhase(NegPingPhase, MsgType.CHARGE_STATUS, 1);
+                            QIMsg CFGpkt_recvd = ObjComm.objhelper.GetExpectedPacketfromPhase(NegPingPhase, MsgType.Charge_Status, 1);
                             if (CFGpkt_recvd != null)
                             {
 
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 // The rectified-voltage assertion is preferred for timing; the
                                 // first OFF_AC message after the illegal packet is the fallback.
-                                AssersionMsg coilassemsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Rectified_Voltage && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg coilassemsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Rectified_Volt_Current && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (coilassemsg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(tterminate, coilassemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgelements = new List<StatusMessageElement>();
-            StatusMessageElement cfgmsg = new StatusMessageElement(MsgType.CHARGE_STATUS, false, 1);
+            StatusMessageElement cfgmsg = new StatusMessageElement(MsgType.Charge_Status, false, 1);
             cfgmsg.strReceivedExpData = "Tester sent Configuration packet.";
             cfgmsg.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             msgelements.Add(cfgmsg);

@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (PTxConfigphase != null)
                 {
 
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PTxConfigphase, MsgType.POWER_CONTROL_HOLD_OFF, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PTxConfigphase, MsgType.Power_Control_Hold_off, 1);
                     if (Illegal_pkt != null)
                     {
 
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (NegPingPhase != null)
                         {
 
-                            QIMsg CFGpkt_recvd = ObjComm.objhelper.GetExpectedPacketfromPhase(NegPingPhase, MsgType.CHARGE_STATUS, 1);
+                            QIMsg CFGpkt_recvd = ObjComm.objhelper.GetExpectedPacketfromPhase(NegPingPhase, MsgType.Charge_Status, 1);
                             if (CFGpkt_recvd != null)
                             {
 
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Timing is taken from the first rectified-voltage assertion after
                                 // the illegal packet when one exists, and otherwise from the first
                                 // OFF_AC message.
-                                AssersionMsg coilassemsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Rectified_Voltage && x.dStartTime > Illegal_pkt.dStartTime);
+                                AssersionMsg coilassemsg = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.Rectified_Volt_Current && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (coilassemsg != null)
                                 {
                                     ObjComm.objhelper.GetT_terminatefromCoilVtg(tterminate, coilassemsg, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // When the configuration phase is missing, the illegal packet's length is
                     // passed to the negative termination check.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.POWER_CONTROL_HOLD_OFF));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Power_Control_Hold_off));
                     qITest.AddTest(qITestResult);
                 }
 
@@ -245,11 +245,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> msgelements = new List<StatusMessageElement>();
             // The last constructor argument sets display order: the configuration packet first and
             // the illegal packet second; the count of 2 below matches the two elements.
-            StatusMessageElement cfgmsg = new StatusMessageElement(MsgType.CHARGE_STATUS, false, 1);
+            StatusMessageElement cfgmsg = new StatusMessageElement(MsgType.Charge_Status, false, 1);
             cfgmsg.strReceivedExpData = "Tester sent Configuration packet.";
             cfgmsg.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             msgelements.Add(cfgmsg);
-            StatusMessageElement holdoffmsg = new StatusMessageElement(MsgType.POWER_CONTROL_HOLD_OFF, false, 2);
+            StatusMessageElement holdoffmsg = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 2);
             holdoffmsg.strReceivedExpData = "Tester sent WPID/lo data packet.";
             holdoffmsg.strNotreceivedExpData = "Tester yet to send WPID/lo data packet, please adjust the coil!";
             msgelements.Add(holdoffmsg);

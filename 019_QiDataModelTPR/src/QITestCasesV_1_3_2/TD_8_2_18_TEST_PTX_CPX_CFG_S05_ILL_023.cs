@@ -115,16 +115,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (objNegPhase1 != null)
                 {
                     //Get the Illegal Packet
-                    QIMsg objIllegalpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objNegPhase1, MsgType.RPP, 1);
+                    QIMsg objIllegalpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objNegPhase1, MsgType.Charge_Status, 1);
                     if (objIllegalpkt != null)
                     {
                         // The expected mode comes from the enum here, while 024 passes a literal.
                         ObjComm.objhelper.VerifyRPP(qITestRes1, objIllegalpkt, (int)createConfig_Parameters.illegal_Mod_to_legacy);
                         //Get the PingPhase
-                        QIPhaseControl objpingphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PingPhase, objNegPhase1.index);
+                        QIPhaseControl objpingphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, objNegPhase1.index);
                         if (objpingphase != null)
                         {
-                            QIMsg objConfigPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objpingphase, MsgType.CFG, 1);
+                            QIMsg objConfigPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objpingphase, MsgType.Configuration, 1);
                             if (objConfigPkt != null)
                             {
                                 // This line throws if the element is missing, and the catch only
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestRes1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RPP));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestRes1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Charge_Status));
                     qITest.AddTest(qITestRes1);
                 }
             }
@@ -228,11 +228,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> objSMelements = new List<StatusMessageElement>();
-            StatusMessageElement objSmele = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.PowerTransfer);
+            StatusMessageElement objSmele = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.PowerTransfer);
             objSmele.strReceivedExpData = "Tester sent Configuration packet.";
             objSmele.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             objSMelements.Add(objSmele);
-            StatusMessageElement objSmele1 = new StatusMessageElement(MsgType.RPP, false, 2, MsgDecodedEnum.PowerTransfer);
+            StatusMessageElement objSmele1 = new StatusMessageElement(MsgType.Charge_Status, false, 2, MsgDecodedEnum.PowerTransfer);
             objSmele1.strReceivedExpData = "Tester sent RP data packet.";
             objSmele1.strNotreceivedExpData = "Tester yet to send RP data packet, please adjust the coil!";
             objSMelements.Add(objSmele1);

@@ -126,16 +126,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (objNegPhase1 != null)
                 {
                     //Get the Illegal Packet
-                    QIMsg objIllegalpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objNegPhase1, MsgType.RPP, 1);
+                    QIMsg objIllegalpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objNegPhase1, MsgType.Charge_Status, 1);
                     if (objIllegalpkt != null)
                     {
                         // The hard-coded 2 here matches the mode value checked a few lines below.
                         ObjComm.objhelper.VerifyRPP(qITestRes1, objIllegalpkt, 2);
                         //Get the PingPhase
-                        QIPhaseControl objpingphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PingPhase, objNegPhase1.index);
+                        QIPhaseControl objpingphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, objNegPhase1.index);
                         if (objpingphase != null)
                         {
-                            QIMsg objConfigPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objpingphase, MsgType.CFG, 1);
+                            QIMsg objConfigPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(objpingphase, MsgType.Configuration, 1);
                             if (objConfigPkt != null)
                             {
                                 // qelement is not null-checked, so a packet without this element
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestRes1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RPP));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestRes1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Charge_Status));
                     qITest.AddTest(qITestRes1);
                 }
             }
@@ -241,11 +241,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> objSMelements = new List<StatusMessageElement>();
-            StatusMessageElement objSmele = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.PowerTransfer);
+            StatusMessageElement objSmele = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.PowerTransfer);
             objSmele.strReceivedExpData = "Tester sent Configuration packet.";
             objSmele.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             objSMelements.Add(objSmele);
-            StatusMessageElement objSmele1 = new StatusMessageElement(MsgType.RPP, false, 2, MsgDecodedEnum.PowerTransfer);
+            StatusMessageElement objSmele1 = new StatusMessageElement(MsgType.Charge_Status, false, 2, MsgDecodedEnum.PowerTransfer);
             objSmele1.strReceivedExpData = "Tester sent RP data packet.";
             objSmele1.strNotreceivedExpData = "Tester yet to send RP data packet, please adjust the coil!";
             objSMelements.Add(objSmele1);

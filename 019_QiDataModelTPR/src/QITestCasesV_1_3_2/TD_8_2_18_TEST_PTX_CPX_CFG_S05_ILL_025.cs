@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 #region GetIllegal PktData
                 // The third argument is 1 here, not 0, so which phase this picks differs from the
                 // other cases; null means the illegal packet branch at the end is used.
-                QIPhaseControl ExpectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 1);
+                QIPhaseControl ExpectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 1);
                 if (ExpectedPhase != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedPhase, MsgType.Illegal, 1);
@@ -123,10 +123,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIPhaseControl Cfg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.RelaxPhase, ExpectedPhase.index);
                         if (Cfg != null)
                         {
-                            QIMsg _CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(Cfg, MsgType.CFG, 1);
+                            QIMsg _CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(Cfg, MsgType.Configuration, 1);
                             if (_CFG != null)
                             {
-                                QIMsgElement RP_mode = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.MODE);
+                                QIMsgElement RP_mode = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Mode);
                                 // Mode 4 is the value that makes this RP packet illegal; any other
                                 // mode fails point 1 as a setup failure.
                                 if (RP_mode.ParamValue == 4)

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     primResult.UpdateTestResult(TestResult.PASS);
                                     // The reported time is the ADC packet's start, shown in
                                     // milliseconds.
-                                    primResult.UpdateTestDesc("ADC packet is sent next after to CFG packet at " + Illegal_pkt.dStartTime.FormatTime(Units.MSEC));
+                                    primResult.UpdateTestDesc("ADC packet is sent next after to CFG packet at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                                     qITest.AddTest(primResult);
                                 }
                                 else

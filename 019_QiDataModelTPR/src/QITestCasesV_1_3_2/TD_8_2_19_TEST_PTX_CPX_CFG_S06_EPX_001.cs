@@ -51,7 +51,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Waits for both the CFG and ACK status messages, up to the one-minute delay.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Stored under BudL so that validation matches the coil used in the capture.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, CoilType.BudL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, CoilType.BudL));
                
             }
             
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qiPhase_Cfg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QI_Idle, 0, 3, MsgType.QI_BEACON);
                 if (qiPhase_Cfg != null)
                 {
-                    QIMsg cfgpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhase_Cfg, MsgType.CFG, 1);
+                    QIMsg cfgpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhase_Cfg, MsgType.Configuration, 1);
                     if (cfgpkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(StrTest1, cfgpkt.GlobalPktIndex, cfgpkt.dStartTime, cfgpkt.dStopTime);
@@ -126,13 +126,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (T_response >= 0.003 && T_response <= 0.010)
                                 {
                                     StrTest3.UpdateTestResult(TestResult.CANTELL);
-                                    StrTest3.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(T_response, Units.msec), -1);
+                                    StrTest3.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(T_response, Units.MILLI), -1);
                                     qITest.AddTest(StrTest3, true);
                                 }
                                 else
                                 {
                                     StrTest3.UpdateTestResult(TestResult.FAIL);
-                                    StrTest3.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(T_response, Units.msec), -1);
+                                    StrTest3.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(T_response, Units.MILLI), -1);
                                     qITest.AddTest(StrTest3, true);
                                 }
                             }
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> StatusMsgObj = new List<StatusMessageElement>();
             // Status message 1 is the tester's CFG packet, and message 2 is the ACK. The count of
             // 2 means both are awaited.
-            StatusMessageElement msg1 = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.DONOT_CARE);
+            StatusMessageElement msg1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.DONOT_CARE);
             msg1.strReceivedExpData = "Tester sent Configuration packet.";
             msg1.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             StatusMsgObj.Add(msg1);

@@ -117,11 +117,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QiDataResultsModel.QITestResult subTestCase = new QiDataResultsModel.QITestResult("TD_8_2_1 : Verify Configuration packet", 1);
                 // A missing negotiation phase and a missing configuration packet both end as Error
                 // with the same message, so the report does not tell them apart.
-                var Config_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation,0,2);
+                var Config_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase,0,2);
 
                 if (Config_phase != null)
                 {
-                    var config = ObjComm.objhelper.GetExpectedPacketfromPhase(Config_phase, MsgType.ConfigurationPacket, 1);
+                    var config = ObjComm.objhelper.GetExpectedPacketfromPhase(Config_phase, MsgType.Configuration, 1);
                     if (config != null)
                     {
                         subTestCase.UpdateTestResult(TestResult.PASS);
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
                 // On an exception no sub-test is added, and only the log records why.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + "--> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + "--> ValidateTest()" + ex);
             }
 
             return bRes;
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> lstStatusMsgEle = new List<StatusMessageElement>();
 
-            StatusMessageElement objStatusMsgEleg = new StatusMessageElement(MsgType.ConfigurationPacket, false, 1, MsgDecodedEnum.TC243_Sent);
+            StatusMessageElement objStatusMsgEleg = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.TC243_Sent);
             objStatusMsgEleg.strReceivedExpData = "Tester sent Configuration data packet.";
             objStatusMsgEleg.strNotreceivedExpData = "Tester yet to send Configuration data packet, please adjust the coil!";
             lstStatusMsgEle.Add(objStatusMsgEleg);

@@ -132,11 +132,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Looks for the power-transfer phase, because the control-error packet is expected
                 // there.
-                var Control_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer,0,0);
+                var Control_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase,0,0);
 
                 if (Control_Phase != null)
                 {
-                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Control_Phase, MsgType.ControlError, 0);
+                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Control_Phase, MsgType.Control_Error, 0);
                     if (Illegal_pkt != null)
                     {
                         // Pass only needs the control-error packet to be present; its contents are
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without a power-transfer phase, termination is checked against
                     // control-error-length packets instead.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(subTestCase, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ControlError));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(subTestCase, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Control_Error));
 
                     qITest.AddTest(subTestCase);
 
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + "--> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + "--> ValidateTest()" + ex);
             }
 
             return bRes;
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // Status during the wait is tracked on the configuration-packet slot, while the prompt
             // text speaks of the control-error packet.
-            StatusMessageElement objStatusMsgEleg = new StatusMessageElement(MsgType.ConfigurationPacket, false, 1, MsgDecodedEnum.TC243_Sent);
+            StatusMessageElement objStatusMsgEleg = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.TC243_Sent);
             objStatusMsgEleg.strReceivedExpData = "Tester sent Control Error packet.";
             objStatusMsgEleg.strNotreceivedExpData = "Tester yet to send Control Error packet, please adjust the coil!";
             lstStatusMsgEle.Add(objStatusMsgEleg);

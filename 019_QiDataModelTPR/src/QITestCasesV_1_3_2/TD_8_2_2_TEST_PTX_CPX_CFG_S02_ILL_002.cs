@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (Illegal_phase != null)
                 {
-                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Illegal_phase, MsgType.ID, 2);
+                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Illegal_phase, MsgType.Identification, 2);
                     if (Illegal_pkt != null)
                     {
 
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
 
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(subTestCase, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ID));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(subTestCase, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Identification));
 
                     qITest.AddTest(subTestCase);
                 }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Exceptions are only logged, so a failure partway leaves whatever sub-tests were
                 // already added and returns false.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + "--> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + "--> ValidateTest()" + ex);
             }
 
             return bRes;
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // Progress during the wait is tracked on the ID message slot, which is where the
             // illegal packet is sent.
-            StatusMessageElement objStatusMsgEleg = new StatusMessageElement(MsgType.ID, false, 1, MsgDecodedEnum.TC243_Sent);
+            StatusMessageElement objStatusMsgEleg = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.TC243_Sent);
             objStatusMsgEleg.strReceivedExpData = "Tester sent Signal strength data packet.";
             objStatusMsgEleg.strNotreceivedExpData = "Tester yet to send Signal strength data packet, please adjust the coil!";
             lstStatusMsgEle.Add(objStatusMsgEleg);

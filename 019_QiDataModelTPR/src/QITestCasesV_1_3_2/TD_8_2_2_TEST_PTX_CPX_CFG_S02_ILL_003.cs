@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_3_Power_Transfer, 0, 1);
                 if (qIphase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.EPT, 0);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.End_Power_Transfer, 0);
                     if (Illegal_pkt != null)
                     {
                         // A null Reserved element throws on the next read and ends in the catch
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Fallback when the phase is missing: termination is judged by EPT message
                     // length over the whole capture.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(tr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.EPT));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(tr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.End_Power_Transfer));
                     qITest.AddTest(tr);
 
                 }
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> messagesToupdate = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMsg = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.not_applicable);
+            StatusMessageElement statusMsg = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.not_applicable);
             statusMsg.strReceivedExpData = "Tester sent EPT data packet.";
             statusMsg.strNotreceivedExpData = "Tester yet to send EPT data packet, please adjust the coil!";
             messagesToupdate.Add(statusMsg);

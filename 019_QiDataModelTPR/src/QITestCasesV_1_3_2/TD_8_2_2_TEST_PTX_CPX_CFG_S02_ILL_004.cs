@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_3_Power_Transfer);
                 if (qIphase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.RP8, 0);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType._8_bit_Received_Power, 0);
                     if (Illegal_pkt != null)
                     {
                         // A null element would throw on ParamValue; the catch block only logs it.
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // When the phase is not found, termination is judged over the whole capture
                     // using the RP8 message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(tr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RP8));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(tr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType._8_bit_Received_Power));
                     qITest.AddTest(tr);
 
                 }
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> messagesToupdate = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMsg = new StatusMessageElement(MsgType.RP8, false, 1, MsgDecodedEnum.not_applicable);
+            StatusMessageElement statusMsg = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 1, MsgDecodedEnum.not_applicable);
             statusMsg.strReceivedExpData = "Tester sent RP8 data packet.";
             statusMsg.strNotreceivedExpData = "Tester yet to send RP8 data packet, please adjust the coil!";
             messagesToupdate.Add(statusMsg);

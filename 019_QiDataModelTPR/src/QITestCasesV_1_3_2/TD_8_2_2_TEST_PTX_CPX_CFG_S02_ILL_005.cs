@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_3_Power_Transfer);
                 if (qIphase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.CHS, 0);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.Charge_Status, 0);
                     if (Illegal_pkt != null)
                     {
                         // A missing ChargeStatus element makes the ParamValue read throw, and the
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Fallback when no matching phase was found: termination is judged over the
                     // whole capture by CHS message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(tr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CHS));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(tr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Charge_Status));
                     qITest.AddTest(tr);
 
                 }
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> messagesToupdate = new List<StatusMessageElement>();
            
-            StatusMessageElement statusMsg = new StatusMessageElement(MsgType.CHS, false, 1, MsgDecodedEnum.not_applicable);
+            StatusMessageElement statusMsg = new StatusMessageElement(MsgType.Charge_Status, false, 1, MsgDecodedEnum.not_applicable);
             statusMsg.strReceivedExpData = "Tester sent CHS data packet.";
             statusMsg.strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!";
             messagesToupdate.Add(statusMsg);

@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_2_Full_WPT);
                 if (qIphase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.PCH, 0);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.Power_Control_Hold_off, 0);
                     if (Illegal_pkt != null)
                     {
                         // A null element here would throw on ParamValue and end in the catch
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without the expected phase, the helper grades termination from the whole
                     // capture, using the PCH message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(tr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PCH));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(tr, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Power_Control_Hold_off));
                     qITest.AddTest(tr);
 
                 }
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> messagesToupdate = new List<StatusMessageElement>();
            
 
-            StatusMessageElement statusMsg = new StatusMessageElement(MsgType.PCH, false, 1, MsgDecodedEnum.not_applicable);
+            StatusMessageElement statusMsg = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1, MsgDecodedEnum.not_applicable);
             statusMsg.strReceivedExpData = "Tester sent PCH data packet.";
             statusMsg.strNotreceivedExpData = "Tester yet to send PCH data packet, please adjust the coil!";
             messagesToupdate.Add(statusMsg);

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double terminateTime = 0;
 
                 // No ID phase means the absence check runs in place of the timing measurement.
-                QIPhaseControl TargetPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID_phase);
+                QIPhaseControl TargetPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (TargetPhase != null)
                 {
                     QIMsg Illegal_pkt;
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testchild_IDPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
 
                             testchild_IDPkt.UpdateTestResult(TestResult.PASS);
-                            testchild_IDPkt.UpdateTestDesc("Tester sent ADT/1e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                            testchild_IDPkt.UpdateTestDesc("Tester sent ADT/1e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
 
                             qITest.AddTest(testchild_IDPkt);
 

@@ -99,14 +99,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testchild_IDPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // The decoded Packet_ID confirms the header byte, independent of the
                         // message-type match done by the lookup.
-                        QIMsgElement decoded = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Packet_ID);
+                        QIMsgElement decoded = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.ID);
                         
 
                         if (decoded.DecodedVal == (int)MsgType.Proprietary_Ext_1e)
                         {
 
                             testchild_IDPkt.UpdateTestResult(TestResult.PASS);
-                            testchild_IDPkt.UpdateTestDesc("Tester sent Prop/1e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                            testchild_IDPkt.UpdateTestDesc("Tester sent Prop/1e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
 
                             qITest.AddTest(testchild_IDPkt);
 

@@ -94,14 +94,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Used to confirm that the captured packet really carries the expected
                         // Packet_ID, not just the message type the lookup matched.
-                        QIMsgElement decoded = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Packet_ID);
+                        QIMsgElement decoded = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.ID);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testchild_IDPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
 
                         if (decoded.DecodedVal == (int)MsgType.Proprietary_Ext_1o)
                         {
 
                             testchild_IDPkt.UpdateTestResult(TestResult.PASS);
-                            testchild_IDPkt.UpdateTestDesc("Tester sent Prop/1o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                            testchild_IDPkt.UpdateTestDesc("Tester sent Prop/1o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
 
                             qITest.AddTest(testchild_IDPkt);
 

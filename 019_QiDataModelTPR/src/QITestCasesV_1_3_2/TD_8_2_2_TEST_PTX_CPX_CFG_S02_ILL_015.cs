@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg Illegal_pkt = this.ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.TYPE_22_FOD_STATUS, 0);
                     if (Illegal_pkt != null)
                     {
-                        QIMsgElement QTM = this.ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.FOD_SupportData);
+                        QIMsgElement QTM = this.ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.FOD_support_data);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tR, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Support data must decode to 0x39. Any other value is marked Error
                         // because it points at the tester setup, not the transmitter.

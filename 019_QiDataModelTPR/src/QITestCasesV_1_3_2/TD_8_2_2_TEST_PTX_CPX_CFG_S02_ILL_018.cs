@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // When there is no ID phase in the capture, the test falls through to the absence
                 // check further down and no timing is measured.
-                QIPhaseControl TargetPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID_phase);
+                QIPhaseControl TargetPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (TargetPhase != null)
                 {
                     QIMsg Illegal_pkt;
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testchild_IDPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
 
                             testchild_IDPkt.UpdateTestResult(TestResult.PASS);
-                            testchild_IDPkt.UpdateTestDesc("Tester sent ADT/2o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                            testchild_IDPkt.UpdateTestDesc("Tester sent ADT/2o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
 
                             qITest.AddTest(testchild_IDPkt);
 

@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // Without a coil event, the first following SS packet is the reference
                             // for T_terminate.
-                            QIMsg SS_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SS && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg SS_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > Illegal_pkt.dStartTime);
                             if (SS_pkt != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(termtestResult, SS_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 			List<StatusMessageElement> stsMssg = new List<StatusMessageElement>();
 			// One Qi40 packet from the tester ends the wait. The strings guide the operator while
 			// waiting.
-			StatusMessageElement pingReqMsg0sts = new StatusMessageElement(MsgType.Qi40, false, 1, MsgDecodedEnum.PAYLOAD, null);
+			StatusMessageElement pingReqMsg0sts = new StatusMessageElement(MsgType.Qi40, false, 1, MsgDecodedEnum.Payload, null);
 			pingReqMsg0sts.strReceivedExpData = "Tester sent Prop/2e data packet.";
 			pingReqMsg0sts.strNotreceivedExpData = "Tester yet to send Prop/2e data packet, please adjust the coil!";
 			stsMssg.Add(pingReqMsg0sts);

@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // Otherwise the first SS packet after the injection is used to compute
                             // T_terminate.
-                            QIMsg SS_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SS && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg SS_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > Illegal_pkt.dStartTime);
                             if (SS_pkt != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(termtestResult, SS_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 		{
 			List<StatusMessageElement> stsMssg = new List<StatusMessageElement>();
 			// The wait completes when one Qi41 packet from the tester has been captured.
-			StatusMessageElement pingReqMsg0sts = new StatusMessageElement(MsgType.Qi41, false, 1, MsgDecodedEnum.PAYLOAD, null);
+			StatusMessageElement pingReqMsg0sts = new StatusMessageElement(MsgType.Qi41, false, 1, MsgDecodedEnum.Payload, null);
 			pingReqMsg0sts.strReceivedExpData = "Tester sent Prop/2o data packet.";
 			pingReqMsg0sts.strNotreceivedExpData = "Tester yet to send Prop/2o data packet, please adjust the coil!";
 			stsMssg.Add(pingReqMsg0sts);

@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // Fallback when coil voltage shows no termination: the first SS packet
                             // after the injection is used to compute T_terminate.
-                            QIMsg SS_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SS && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg SS_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > Illegal_pkt.dStartTime);
                             if (SS_pkt != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(termtestResult, SS_pkt, Illegal_pkt, ObjComm.m_MeasurementObj);
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> stsMssg = new List<StatusMessageElement>();
             // Waiting completes after one Qi64561 packet is seen. The not-received text prompts
             // the operator to reposition the coil.
-            StatusMessageElement pingReqMsg0sts = new StatusMessageElement(MsgType.Qi64561, false, 1, MsgDecodedEnum.PAYLOAD, null);
+            StatusMessageElement pingReqMsg0sts = new StatusMessageElement(MsgType.Qi64561, false, 1, MsgDecodedEnum.Payload, null);
             pingReqMsg0sts.strReceivedExpData = "Tester sent RP data packet.";
             pingReqMsg0sts.strNotreceivedExpData = "Tester yet to send RP data packet, please adjust the coil!";
             stsMssg.Add(pingReqMsg0sts);

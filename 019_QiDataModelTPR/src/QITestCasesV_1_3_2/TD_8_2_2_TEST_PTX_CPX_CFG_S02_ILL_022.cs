@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 							// When there is no coil event, the fallback is the next SS packet
 							// after the injection. The strict > excludes anything sent at the same
 							// instant.
-							QIMsg qimsg = qIvalidationhelper.qIMsgs.Find((QIMsg x) => x.msgType == MsgType.SS && x.dStartTime > expectedPacketfromPhase.dStartTime);
+							QIMsg qimsg = qIvalidationhelper.qIMsgs.Find((QIMsg x) => x.msgType == MsgType.Signal_Strength && x.dStartTime > expectedPacketfromPhase.dStartTime);
 							if (qimsg != null)
 							{
 								ObjComm.objhelper.GetT_terminate(qitestResult2, qimsg, expectedPacketfromPhase, ObjComm.m_MeasurementObj);
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 			List<StatusMessageElement> list = new List<StatusMessageElement>();
 			// The wait ends once one ADT/3e data packet has been seen from the tester. The strings
 			// are the prompts shown while waiting.
-			StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ptuData, false, 1, MsgDecodedEnum.PAYLOAD, null);
+			StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ptuData, false, 1, MsgDecodedEnum.Payload, null);
 			statusMessageElement.strReceivedExpData = "Tester sent ADT/3e data packet.";
 			statusMessageElement.strNotreceivedExpData = "Tester yet to send ADT/3e data packet, please adjust the coil!";
 			list.Add(statusMessageElement);

@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(overAllADT_3Illegl_Pkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         overAllADT_3Illegl_Pkt.UpdateTestResult(TestResult.PASS);
-                        overAllADT_3Illegl_Pkt.UpdateTestDesc("Tester sent ADT/3o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        overAllADT_3Illegl_Pkt.UpdateTestDesc("Tester sent ADT/3o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
 
                         qITest.AddTest(overAllADT_3Illegl_Pkt, true);
                         //assessions and in FW messages

@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(overAllAUX_Illegl_Pkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         overAllAUX_Illegl_Pkt.UpdateTestResult(TestResult.PASS);
-                        overAllAUX_Illegl_Pkt.UpdateTestDesc("Tester sent Prop/3 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        overAllAUX_Illegl_Pkt.UpdateTestDesc("Tester sent Prop/3 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
 
                         qITest.AddTest(overAllAUX_Illegl_Pkt, true);
 

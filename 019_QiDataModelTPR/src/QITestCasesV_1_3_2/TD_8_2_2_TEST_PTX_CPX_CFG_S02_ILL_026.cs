@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(overAllADT_4Illegl_Pkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         overAllADT_4Illegl_Pkt.UpdateTestResult(TestResult.PASS);
-                        overAllADT_4Illegl_Pkt.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        overAllADT_4Illegl_Pkt.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
 
                         qITest.AddTest(overAllADT_4Illegl_Pkt, true);
 

@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult testresult = new QITestResult("TD_8_2_2 : Verify Proprietary/4 packet", 1);
                 QITestResult tTerminatecalc = new QITestResult("TD_8_2_2 : Measure T_terminate");
                 // Negotiation feedback phase with index argument 0.
-                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NegPhaseFBPkts, 0, 0, MsgType.Undefined);
+                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NegPhaseFBPkts, 0, 0, MsgType.Unknown);
                 if (qIphase != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.ProprietaryIDd_4, 0);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Only the presence of the packet is checked, not its payload.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         testresult.UpdateTestResult(TestResult.PASS);
-                        testresult.UpdateTestDesc("Tester sent Prop/4 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                        testresult.UpdateTestDesc("Tester sent Prop/4 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                         qITest.AddTest(testresult, true);
 
                         //get Tterminate for the any responce from BSUT

@@ -118,17 +118,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult tTerminatecalc = new QITestResult("TD_8_2_2 : Measure T_terminate");
                 // Uses the negotiation feedback phase with index argument 1, unlike the
                 // Proprietary/4 case, which passes 0.
-                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NegPhaseFBPkts, 1, 0, MsgType.Undefined);
+                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NegPhaseFBPkts, 1, 0, MsgType.Unknown);
                 if (qIphase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.Config, 0);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.Configuration, 0);
                     if (Illegal_pkt != null)
                     {
                         // No content check here: finding a Config packet in that phase is enough
                         // for PASS.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         testresult.UpdateTestResult(TestResult.PASS);
-                        testresult.UpdateTestDesc("Tester sent CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                        testresult.UpdateTestDesc("Tester sent CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                         qITest.AddTest(testresult, true);
 
                         //get Tterminate for the any responce from BSUT
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without that phase, termination is judged in identification using the Config
                     // length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(testresult, qIvalidationhelper, MsgType.Config.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(testresult, qIvalidationhelper, MsgType.Configuration.GetMsgLengthfromEnum());
                     qITest.AddTest(testresult, true);
                 }
             }
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> StatusMsgslst = new List<StatusMessageElement>();
             // Waits for one Config packet while the user adjusts the coil.
-            StatusMessageElement paused = new StatusMessageElement(MsgType.Config, false, 1, MsgDecodedEnum.Mask, null);
+            StatusMessageElement paused = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.Mask, null);
             paused.strReceivedExpData = "Tester sent CFG data packet.";
             paused.strNotreceivedExpData = "Tester yet to send CFG data packet, please adjust the coil!";
             StatusMsgslst.Add(paused);

@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult tTerminatecalc = new QITestResult("TD_8_2_2 : Measure T_terminate");
                 // Looks only in the WPID phase, since the packet is injected after the receiver is
                 // detected there.
-                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.WPID, 0, 0, MsgType.Undefined);
+                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.WPID, 0, 0, MsgType.Unknown);
                 if (qIphase != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphase, MsgType.WPID_x, 0);
@@ -147,21 +147,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // report can point at it.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         QIMsgElement WPIDValue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.data_bytes0_3);
-                        QIMsgElement CrcValue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.crc);
+                        QIMsgElement CrcValue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.CRC);
                         // Both the data value and the CRC must match the expected illegal content;
                         // any other value means the tester sent something else, so the step is
                         // INCOMPLETE, not FAIL.
                         if ((WPIDValue.ParamValue == 2330273) && (CrcValue.ParamValue == 21446))
                         {
                             testresult.UpdateTestResult(TestResult.PASS);
-                            testresult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDValue.ParamValue + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                            testresult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDValue.ParamValue + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             testresult.UpdateTestDesc("Tester sent WPID packet With CRC value " + CrcValue.ParamValue);
                             qITest.AddTest(testresult, true);
                         }
                         else
                         {
                             testresult.UpdateTestResult(TestResult.INCOMPLETE);
-                            testresult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDValue.ParamValue + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                            testresult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDValue.ParamValue + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             testresult.UpdateTestDesc("Tester sent WPID packet With CRC value " + CrcValue.ParamValue);
                             qITest.AddTest(testresult, true);
                         }

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult testresult = new QITestResult("TD_8_2_2 : Verify WPID packet", 1);
                 QITestResult tTerminatecalc = new QITestResult("TD_8_2_2 : Measure T_terminate");
                 // Searched only within the WPID phase, where the packet is injected.
-                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.WPID, 0, 0, MsgType.Undefined);
+                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.WPID, 0, 0, MsgType.Unknown);
                 if (qIphase != null)
                 {
                     // Looks for the WPID_y packet, unlike the WPID_x variant.
@@ -133,20 +133,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         QIMsgElement WPIDValue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.data_bytes0_3);
-                        QIMsgElement CrcValue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.crc);
+                        QIMsgElement CrcValue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.CRC);
                         // Same expected data and CRC values as the WPID_x case; a mismatch leaves
                         // the step INCOMPLETE.
                         if (WPIDValue.ParamValue == 2330273 && CrcValue.ParamValue == 21446)
                         {
                             testresult.UpdateTestResult(TestResult.PASS);
-                            testresult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDValue.ParamValue + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                            testresult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDValue.ParamValue + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             testresult.UpdateTestDesc("Tester sent WPID packet With CRC value " + CrcValue.ParamValue);
                             qITest.AddTest(testresult, true);
                         }
                         else
                         {
                             testresult.UpdateTestResult(TestResult.INCOMPLETE);
-                            testresult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDValue.ParamValue + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                            testresult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDValue.ParamValue + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             testresult.UpdateTestDesc("Tester sent WPID packet With CRC value " + CrcValue.ParamValue);
                             qITest.AddTest(testresult, true);
                         }

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run. ValidateTest reads index 0 and ignores any
                 // later entries.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Mobile));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Mobile));
             }
             // This runs even when the test is not selected, so every Start_Service is paired with
             // a Stop_Service.
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> smeLst = new List<StatusMessageElement>();
 
             StatusMessageElement s1 = new StatusMessageElement(MsgType.Load_Release,
-                false, 1, MsgDecodedEnum.Invalid_Packet);
+                false, 1, MsgDecodedEnum.Invalid);
             s1.strReceivedExpData = "Tester sent ADT/5o data packet.";
             s1.strNotreceivedExpData = "Tester yet to send ADT/5o data packet, please adjust the coil!";
             smeLst.Add(s1);

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run. ValidateTest reads index 0 and ignores any
                 // later entries.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Mobile));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Mobile));
             }
             // This runs even when the test is not selected, so every Start_Service is paired with
             // a Stop_Service.
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult t_terminate = new QITestResult("TD_8_2_2 : Measure T_terminate");
                 // The proprietary packet is looked for in the negotiation phase. The ADT variants
                 // search the not-power-transfer phase instead.
-                QIPhaseControl _qIphasectrl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.negotiation, 0, 0);
+                QIPhaseControl _qIphasectrl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0);
                 if(_qIphasectrl1 != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIphasectrl1, MsgType.QI_REQUEST_PROP);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> smeLst = new List<StatusMessageElement>();
 
             StatusMessageElement s1 = new StatusMessageElement(MsgType.QI_REQUEST_PROP,
-                false, 1, MsgDecodedEnum.Invalid_Packet);
+                false, 1, MsgDecodedEnum.Invalid);
             s1.strReceivedExpData = "Tester sent Prop/5 data packet.";
             s1.strNotreceivedExpData = "Tester yet to send Prop/5 data packet, please adjust the coil!";
             smeLst.Add(s1);

@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult, Diff_NonQualified_Pkt.GlobalPktIndex, Diff_NonQualified_Pkt.dStartTime, Diff_NonQualified_Pkt.dStopTime);
                         testResult.UpdateTestResult(TestResult.PASS);
-                        testResult.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Diff_NonQualified_Pkt.dStartTime, Units.ms));
+                        testResult.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Diff_NonQualified_Pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(testResult, true);
 
                         // A link re-establish assertion after the packet takes priority, and

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         testResult.UpdateTestResult(TestResult.PASS);
-                        testResult.UpdateTestDesc("Tester sent Prop/8 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        testResult.UpdateTestDesc("Tester sent Prop/8 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(testResult, true);
 
                         // Re-establish after the packet is checked before link-terminated, and

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         testResult.UpdateTestResult(TestResult.PASS);
-                        testResult.UpdateTestDesc("Tester sent Prop/12 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        testResult.UpdateTestDesc("Tester sent Prop/12 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(testResult, true);
 
                         // Re-establish is preferred over link-terminated, and both must start

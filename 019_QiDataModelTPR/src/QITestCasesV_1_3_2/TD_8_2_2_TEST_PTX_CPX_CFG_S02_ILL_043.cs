@@ -88,7 +88,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double terminate_time = 0.0;
                 // A missing power-transfer phase sends the check to the ID-based path, which uses
                 // the Proprietary196 length.
-                QIPhaseControl Qi_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer);
+                QIPhaseControl Qi_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (Qi_phase != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Qi_phase, MsgType.Proprietary196);

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double terminate_time = 0.0;
                 // Without a power-transfer phase, the check falls back to the ID-based termination
                 // check, which uses the Proprietary226 length.
-                QIPhaseControl Qi_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer);
+                QIPhaseControl Qi_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (Qi_phase != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Qi_phase, MsgType.Proprietary226);

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double terminate_time = 0.0;
                 // Without a power-transfer phase in the capture, the result falls back to the
                 // ID-based termination check below.
-                QIPhaseControl Qi_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer);
+                QIPhaseControl Qi_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (Qi_phase != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Qi_phase, randomPacket.First());

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(VfyConfigpacket, PrimaryPacket.GlobalPktIndex, PrimaryPacket.dStartTime, PrimaryPacket.dStopTime);
                         VfyConfigpacket.UpdateTestResult(TestResult.PASS);
-                        VfyConfigpacket.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(PrimaryPacket.dStartTime, Units.MILLISECS));
+                        VfyConfigpacket.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(PrimaryPacket.dStartTime, Units.MILLI));
                         qITest.AddTest(VfyConfigpacket);
                     }
                     else

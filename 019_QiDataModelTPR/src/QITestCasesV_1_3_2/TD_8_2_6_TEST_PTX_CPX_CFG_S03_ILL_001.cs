@@ -120,14 +120,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //1.Get the identification phase
 
                 QIPhaseControl qiphase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, 
-                                                                Phase_Type.ID, 0, 1, MsgType.PCH_CE);
+                                                                Phase_Type.Identification_And_Configuration_Phase, 0, 1, MsgType.PCH_CE);
                 
                 
                 if(qiphase!=null)
                 {
                     //3.Get the configuration phase
                 QIPhaseControl config_phase = m_ObjComm.objhelper.GetExpectedQIphase(
-                                              qIvalidationhelper.QIPhaseControl, Phase_Type.PT, 0, 1, 
+                                              qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 1, 
                                               MsgType.PCH_TYPE_C);
 
                 if (config_phase != null)

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         // missing packet is graded later.
         this.ObjComm.waitforvalidMsgs(10, this.ObjComm.QITimingParameters._1_MinutesDelay, this.ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
         // Adds one capture per run. ValidateTest reads only index 0.
-        this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._None));
+        this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE));
       }
       this.ObjComm.Stop_Service(this.testCase.TestId.ToString(), null, false);
       return flag;
@@ -89,22 +89,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         QITestResult qiTestResult1 = new QITestResult("TD_8_2_6 : Verify Signal Strength packet", 1);
         QITestResult qiTestResult2 = new QITestResult("TD_8_2_6 : Verify Ext bit field", 2);
         QITestResult qiTestResult3 = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
-        QIPhaseControl expectedQiphase1 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 1, MsgType._NONE);
+        QIPhaseControl expectedQiphase1 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1, MsgType.NONE);
         if (expectedQiphase1 != null)
         {
           // Unlike the other cases, this one first looks at the packet that directly follows the
           // identification packet in configuration. Only if that packet is Signal Strength does
           // the search go further.
           List<QIMsg> qiMsgs = expectedQiphase1.qIMsgs;
-          QIMsg expMsg = qiMsgs.Find((Predicate<QIMsg>) (x => x.msgType == MsgType.ID));
-          QIMsg immediateQimsg = this.ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, expMsg, false, MsgDecodedEnum.PacketType);
+          QIMsg expMsg = qiMsgs.Find((Predicate<QIMsg>) (x => x.msgType == MsgType.Identification));
+          QIMsg immediateQimsg = this.ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, expMsg, false, MsgDecodedEnum.Type);
           // Any other follower, or none at all, is graded as a termination using the Signal
           // Strength packet length.
           if (immediateQimsg != null && immediateQimsg.msgType == MsgType.SigStrength)
           {
             // The injected packet is looked for in a Ping phase after configuration, not a
             // Black_Packet phase. Here the count argument is 0 and no message type is given.
-            QIPhaseControl expectedQiphase2 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, expectedQiphase1.index, 0, MsgType._NONE);
+            QIPhaseControl expectedQiphase2 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, expectedQiphase1.index, 0, MsgType.NONE);
             if (expectedQiphase2 != null)
             {
               QIMsg ILLecalMsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQiphase2, MsgType.SigStrength, 1);
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                   qiTestResult1.UpdateTestDesc("Tester sent Signal Strength data packet with payload 0x" + element.ParamValue.ToString("X") + " at " + ILLecalMsg.dStartTime.FormatTime(Units.Milli_seconds));
                   qITest.AddTest(qiTestResult1);
                 }
-                QIMsg expectedPacketfromPhase = this.ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQiphase1, MsgType.ID, 1);
+                QIMsg expectedPacketfromPhase = this.ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQiphase1, MsgType.Identification, 1);
                 this.ObjComm.objhelper.VerifyIdentificationPacket(qiTestResult2, expectedPacketfromPhase, 1);
                 qITest.AddTest(qiTestResult2);
                 // The termination time comes first from a firmware Vrect assertion that starts
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
     public StatusMessage AddStatusMsgs()
     {
       List<StatusMessageElement> msgs = new List<StatusMessageElement>();
-      StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.SigStrength, false, 1, MsgDecodedEnum.PacketType);
+      StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.SigStrength, false, 1, MsgDecodedEnum.Type);
       statusMessageElement.strReceivedExpData = "Tester sent Signal strength data packet.";
       statusMessageElement.strNotreceivedExpData = "Tester yet to send Signal strength data packet, please adjust the coil!";
       msgs.Add(statusMessageElement);

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         // Returns once an EPT packet is reported, or after the one-minute delay.
         this.ObjComm.waitforvalidMsgs(10, this.ObjComm.QITimingParameters._1_MinutesDelay, this.ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
         // Adds one capture per run. ValidateTest reads only index 0.
-        this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._None));
+        this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE));
       }
       this.ObjComm.Stop_Service(this.testCase.TestId.ToString(), null, false);
       return flag;
@@ -88,15 +88,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         QITestResult qiTestResult1 = new QITestResult("TD_8_2_6 : Verify EPT packet", 1);
         QITestResult qiTestResult2 = new QITestResult("TD_8_2_6 : Verify Ext bit field", 2);
         QITestResult qiTestResult3 = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
-        QIPhaseControl expectedQiphase1 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 1, MsgType._NONE);
+        QIPhaseControl expectedQiphase1 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1, MsgType.NONE);
         if (expectedQiphase1 != null)
         {
           // If no Black_Packet phase holds the EPT packet after configuration, the capture is
           // graded as a termination using the EPT packet length.
-          QIPhaseControl expectedQiphase2 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Black_Packet, expectedQiphase1.index, 1, MsgType.EPT);
+          QIPhaseControl expectedQiphase2 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Black_Packet, expectedQiphase1.index, 1, MsgType.End_Power_Transfer);
           if (expectedQiphase2 != null)
           {
-            QIMsg ILLecalMsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQiphase2, MsgType.EPT, 1);
+            QIMsg ILLecalMsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQiphase2, MsgType.End_Power_Transfer, 1);
             if (ILLecalMsg != null)
             {
               QIMsgElement element = this.ObjComm.objhelper.GetQIdecodedElement(ILLecalMsg.iMsgElements, MsgDecodedEnum.Reason);
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qiTestResult1.UpdateTestDesc("Tester unable to send EPT/null data packet at " + ILLecalMsg.dStartTime.FormatTime(Units.Milli_seconds));
                 qITest.AddTest(qiTestResult1);
               }
-              QIMsg expectedPacketfromPhase = this.ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQiphase1, MsgType.ID, 1);
+              QIMsg expectedPacketfromPhase = this.ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQiphase1, MsgType.Identification, 1);
               this.ObjComm.objhelper.VerifyIdentificationPacket(qiTestResult2, expectedPacketfromPhase, 1);
               qITest.AddTest(qiTestResult2);
               // The termination time comes first from a firmware Vrect assertion that starts
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
           }
           else
           {
-            this.ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.EPT));
+            this.ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.End_Power_Transfer));
             qITest.AddTest(qiTestResult1);
           }
         }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
     public StatusMessage AddStatusMsgs()
     {
       List<StatusMessageElement> msgs = new List<StatusMessageElement>();
-      StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.PacketType);
+      StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.Type);
       statusMessageElement.strReceivedExpData = "Tester sent EPT/null data packet.";
       statusMessageElement.strNotreceivedExpData = "Tester yet to send EPT/null data packet, please adjust the coil!";
       msgs.Add(statusMessageElement);

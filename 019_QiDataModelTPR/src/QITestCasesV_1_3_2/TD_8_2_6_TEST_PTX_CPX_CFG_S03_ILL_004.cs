@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         this.ObjComm.waitforvalidMsgs(10, this.ObjComm.QITimingParameters._1_MinutesDelay, this.ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
         // Adds one capture per run. ValidateTest reads only index 0, so if the list is not
         // cleared, a repeat run is still graded on the first capture.
-        this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._None));
+        this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE));
       }
       this.ObjComm.Stop_Service(this.testCase.TestId.ToString(), null, false);
       return flag;
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         QITestResult qiTestResult3 = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
         // The configuration phase is the anchor. Its index bounds the search for the injected
         // packet, and its identification packet is checked in subresult 2.
-        QIPhaseControl expectedQiphase1 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 1, MsgType._NONE);
+        QIPhaseControl expectedQiphase1 = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1, MsgType.NONE);
         if (expectedQiphase1 != null)
         {
           // If no Black_Packet phase holds the injected packet after configuration, the capture is
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qiTestResult1.UpdateTestDesc("Tester sent RP8 data packet with payload as 0x" + element.ParamValue.ToString("X"));
                 qITest.AddTest(qiTestResult1);
               }
-              QIMsg expectedPacketfromPhase = this.ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQiphase1, MsgType.ID, 1);
+              QIMsg expectedPacketfromPhase = this.ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQiphase1, MsgType.Identification, 1);
               this.ObjComm.objhelper.VerifyIdentificationPacket(qiTestResult2, expectedPacketfromPhase, 1);
               qITest.AddTest(qiTestResult2);
               // The termination time comes first from a firmware Vrect assertion that starts
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
     public StatusMessage AddStatusMsgs()
     {
       List<StatusMessageElement> msgs = new List<StatusMessageElement>();
-      StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.C_ReceivedPower, false, 1, MsgDecodedEnum.PacketType);
+      StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.C_ReceivedPower, false, 1, MsgDecodedEnum.Type);
       statusMessageElement.strReceivedExpData = "Tester sent RP8 data packet.";
       statusMessageElement.strNotreceivedExpData = "Tester yet to send RP8 data packet, please adjust the coil!";
       msgs.Add(statusMessageElement);

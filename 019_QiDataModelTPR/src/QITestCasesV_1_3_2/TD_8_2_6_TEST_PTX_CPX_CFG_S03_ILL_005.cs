@@ -141,18 +141,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult TestTermiTime = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
 
                 // Looks up the first configuration phase, starting the search at index 0.
-                QIPhaseControl configPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, 0);
+                QIPhaseControl configPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0);
 
                 if (configPhase != null)
                 {
                     // Searches for an In_Data phase holding a CHS packet, starting from the
                     // configuration phase's index so that only a phase after configuration can
                     // match.
-                    QIPhaseControl iData = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.In_Data, configPhase.index, 1, MsgType.CHS);
+                    QIPhaseControl iData = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.In_Data, configPhase.index, 1, MsgType.Charge_Status);
                     if (iData != null)
                     {
                         // check for phase time's
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iData, MsgType.CHS, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iData, MsgType.Charge_Status, 1);
                         if (Illegal_pkt != null)
                         {
                             // chsvalue is dereferenced without a null check; if it is null, the
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 TestCHSpkt.UpdateTestResult(TestResult.PASS);
                                 // The pass text adds the send time, so a reader can match the
                                 // packet to the trace.
-                                TestCHSpkt.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + chsvalue.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.sec));
+                                TestCHSpkt.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + chsvalue.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                                 qITest.AddTest(TestCHSpkt, true);
                             }
                             else
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // When no In_Data phase with a CHS packet exists, the check is handed to
                         // the termination helper, which is given the CHS message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(TestCHSpkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CHS));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(TestCHSpkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Charge_Status));
                         qITest.AddTest(TestCHSpkt, true);
                     }
 
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // message collection
             List<StatusMessageElement> messages = new List<StatusMessageElement>();
 
-            StatusMessageElement chsPkt = new StatusMessageElement(MsgType.CHS, false, 1, MsgDecodedEnum.Reserved_block_size_indicator, null);
+            StatusMessageElement chsPkt = new StatusMessageElement(MsgType.Charge_Status, false, 1, MsgDecodedEnum.Reserved_block_size_indicator, null);
             chsPkt.strReceivedExpData = "Tester sent CHS data packet.";
             chsPkt.strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!";
             messages.Add(chsPkt);

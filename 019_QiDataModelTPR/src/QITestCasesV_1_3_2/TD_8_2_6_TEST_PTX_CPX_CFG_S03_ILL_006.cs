@@ -128,24 +128,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The extra argument 2 is passed only here and not in the other cases; the phase
                 // found is then searched for the PCH packet.
-                QIPhaseControl configPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, 0, 2);
+                QIPhaseControl configPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2);
                 if (configPhase != null)
                 {
                     // PCH is expected inside the configuration phase, so no search for a later
                     // phase is made.
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(configPhase, MsgType.PCH, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(configPhase, MsgType.Power_Control_Hold_off, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestCHSpkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
 
                         // If the decoded element is null, the exception is logged and the
                         // remaining subtests are skipped.
-                        QIMsgElement pchvalue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Power_Control_Hold_off_Time);
+                        QIMsgElement pchvalue = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Power_Control_Hold_Off_Time);
                         // The payload must be exactly 0x0A to pass.
                         if (pchvalue.ParamValue == 0x0A)
                         {
                             TestCHSpkt.UpdateTestResult(TestResult.PASS);
-                            TestCHSpkt.UpdateTestDesc("Tester sent PCH data packet with payload as 0x" + pchvalue.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.sec));
+                            TestCHSpkt.UpdateTestDesc("Tester sent PCH data packet with payload as 0x" + pchvalue.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             qITest.AddTest(TestCHSpkt, true);
                         }
                         else
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // When no configuration phase is found, the check goes to the termination
                     // helper with the PCH length instead of failing outright.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestCHSpkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PCH));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestCHSpkt, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Power_Control_Hold_off));
                     qITest.AddTest(TestCHSpkt, true);
                 }
 
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // message collection
             List<StatusMessageElement> messages = new List<StatusMessageElement>();
 
-            StatusMessageElement chsPkt = new StatusMessageElement(MsgType.PCH, false, 1, MsgDecodedEnum.Reserved_block_size_indicator, null);
+            StatusMessageElement chsPkt = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1, MsgDecodedEnum.Reserved_block_size_indicator, null);
             chsPkt.strReceivedExpData = "Tester sent PCH data packet.";
             chsPkt.strNotreceivedExpData = "Tester yet to send PCH data packet, please adjust the coil!";
             messages.Add(chsPkt);

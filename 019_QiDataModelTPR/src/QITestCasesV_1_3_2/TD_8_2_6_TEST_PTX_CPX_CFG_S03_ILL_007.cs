@@ -127,16 +127,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult TestExtbit = new QITestResult("TD_8_2_6 : Verify Ext bit field", 2);
                 QITestResult TestTermiTime = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
 
-                QIPhaseControl configPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, 0);
+                QIPhaseControl configPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0);
                 if (configPhase != null)
                 {
                     // The search starts at the configuration phase's index, so only a later
                     // External_Object_Detection phase holding a General Request can match.
-                    QIPhaseControl iData = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.External_Object_Detection, configPhase.index, 1, MsgType.GeneralRequest);
+                    QIPhaseControl iData = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.External_Object_Detection, configPhase.index, 1, MsgType.General_Request);
                     if (iData != null)
                     {
                         // check for phase time's
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iData, MsgType.GeneralRequest, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iData, MsgType.General_Request, 1);
                         if (Illegal_pkt != null)
                         {
                             // If the decoded element is null, the exception is logged and the
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (grqpostcon.DecodedVal == 49)
                             {
                                 TestGeneralReq.UpdateTestResult(TestResult.PASS);
-                                TestGeneralReq.UpdateTestDesc("Tester sent GRQ data packet with payload as 0x" + grqpostcon.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.sec));
+                                TestGeneralReq.UpdateTestDesc("Tester sent GRQ data packet with payload as 0x" + grqpostcon.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                                 qITest.AddTest(TestGeneralReq, true);
 
                             }
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // When no later phase with a General Request exists, the check goes to the
                         // termination helper with the General Request length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(TestGeneralReq, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GeneralRequest));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(TestGeneralReq, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.General_Request));
                         qITest.AddTest(TestGeneralReq, true);
                     }
 
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // message collection
             List<StatusMessageElement> messages = new List<StatusMessageElement>();
 
-            StatusMessageElement chsPkt = new StatusMessageElement(MsgType.GeneralRequest, false, 1, MsgDecodedEnum.Reserved_block_size_indicator, null);
+            StatusMessageElement chsPkt = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.Reserved_block_size_indicator, null);
             chsPkt.strReceivedExpData = "Tester sent GRQ/cap data packet.";
             chsPkt.strNotreceivedExpData = "Tester yet to send GRQ/cap data packet, please adjust the coil!";
             messages.Add(chsPkt);

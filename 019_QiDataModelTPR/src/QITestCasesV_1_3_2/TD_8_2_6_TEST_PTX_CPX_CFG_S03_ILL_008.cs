@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<Byte> testTypes = new List<Byte>();
 
                 // The bytes come from the illegal-negotiation entry.
-                testTypes = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.ILLEGAL_NEGO_PKT, -1);
+                testTypes = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Illegal_NEGO, -1);
 
                 ObjComm.StartTestCase_V_1_3(6, CoilType.defaultcoil, SectionID.T_STRTUP_Auto, false, true, testTypes, false, -1);
 

@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The search starts from the ready phase index so only a configuration phase
                     // after readiness that contains the ADT/1e packet is used.
                     QIPhaseControl CFG_PhaseControl_illegalpkt = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                         Phase_Type.CONFIGURATION, CFG_PhaseControl.index, 1, MsgType.Illegal_ADT_1e_DATA);
+                         Phase_Type.Identification_And_Configuration_Phase, CFG_PhaseControl.index, 1, MsgType.Illegal_ADT_1e_DATA);
                     if(CFG_PhaseControl_illegalpkt != null)
                     {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFG_PhaseControl_illegalpkt, MsgType.Illegal_ADT_1e_DATA, 1);
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception exp)
             {
                 // Logged only. Sub-tests added so far stay in the result.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + exp);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + exp);
             }
             return blResult;
         }

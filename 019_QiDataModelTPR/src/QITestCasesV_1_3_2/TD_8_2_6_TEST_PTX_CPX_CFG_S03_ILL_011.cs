@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The search for the configuration phase holding the illegal packet starts at
                     // the ready phase index, so a packet before readiness is not matched.
                     QIPhaseControl CFG_PhaseControl_illegalpkt = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                         Phase_Type.CONFIGURATION, CFG_PhaseControl.index, 1, MsgType.Illegal_ADT_1o_DATA);
+                         Phase_Type.Identification_And_Configuration_Phase, CFG_PhaseControl.index, 1, MsgType.Illegal_ADT_1o_DATA);
                     if(CFG_PhaseControl_illegalpkt != null)
                     {
                      
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception exp)
             {
                 // Exceptions are only logged, and partial sub-tests remain recorded.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + exp);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + exp);
             }
             return blResult;
         }

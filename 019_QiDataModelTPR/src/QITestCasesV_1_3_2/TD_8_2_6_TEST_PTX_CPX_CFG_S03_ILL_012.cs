@@ -220,7 +220,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Any exception is only logged. Sub-tests added before the failure stay in qITest,
                 // and the method still returns false.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + exp);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + exp);
             }
             return blResult;
         }

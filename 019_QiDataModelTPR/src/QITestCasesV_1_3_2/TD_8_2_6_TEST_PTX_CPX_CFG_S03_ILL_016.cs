@@ -113,10 +113,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (phaseControl != null)
                 {
                     QIPhaseControl phaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Test_Part_1,
-                     phaseControl.index, 1, MsgType.ADC);
+                     phaseControl.index, 1, MsgType.Auxiliary_Data_Control);
                     if (phaseControl1 != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl1, MsgType.ADC, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl1, MsgType.Auxiliary_Data_Control, 1);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // No ADC phase was found, so termination is checked from the capture using
                         // the ADC message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(test1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(test1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Control));
 
                         qITest.AddTest(test1, true);
                     }
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> list = new List<StatusMessageElement>();
             // Header_Only means the wait ends on any ADC packet, whatever the value that test1
             // checks later.
-            StatusMessageElement _Auth = new StatusMessageElement(MsgType.ADC, false, 1, (MsgDecodedEnum)(ReportIF.Header_Only));
+            StatusMessageElement _Auth = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, 1, (MsgDecodedEnum)(ReportIF.Header_Only));
             _Auth.strReceivedExpData = "Tester sent ADC/auth data packet.";
             _Auth.strNotreceivedExpData = "Tester yet to send ADC/auth data packet, please adjust the coil!";
             list.Add(_Auth);

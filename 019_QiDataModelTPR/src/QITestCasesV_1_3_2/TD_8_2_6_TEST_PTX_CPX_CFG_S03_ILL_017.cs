@@ -61,8 +61,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The frame sent is the ADT/2e header byte followed by the payload built for that
                 // type, so header and payload must name the same message type.
-                this.payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT2e);
-                List<byte> TestTerminalMsg = new List<byte>() { (byte)MsgType.ADT2e };
+                this.payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_2_Even);
+                List<byte> TestTerminalMsg = new List<byte>() { (byte)MsgType.Auxiliary_Data_Transport_2_Even };
                 TestTerminalMsg.AddRange(payload);
                 ObjComm.StartTestCase_V_1_3(6, CoilType.PS_TX,
                (Packets_Lib.SectionID.SectionIDFive | Packets_Lib.SectionID.SectionIDThree), false, true, TestTerminalMsg, false, -1,
@@ -116,10 +116,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (phaseControl != null)
                 {
                     QIPhaseControl phaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Test_Part_1,
-                     phaseControl.index, 1, MsgType.ADT2e);
+                     phaseControl.index, 1, MsgType.Auxiliary_Data_Transport_2_Even);
                     if (phaseControl1 != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl1, MsgType.ADT2e, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl1, MsgType.Auxiliary_Data_Transport_2_Even, 1);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // No ADT/2e phase was found, so termination is checked from the capture
                         // using the ADT/2e message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(test1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT2e));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(test1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_2_Even));
 
                         qITest.AddTest(test1, true);
                     }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> list = new List<StatusMessageElement>();
             // Header_Only means the wait ends once the packet type is seen, whatever its content.
-            StatusMessageElement _ADT2e = new StatusMessageElement(MsgType.ADT2e, false, 1, (MsgDecodedEnum)(ReportIF.Header_Only));
+            StatusMessageElement _ADT2e = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_2_Even, false, 1, (MsgDecodedEnum)(ReportIF.Header_Only));
             _ADT2e.strReceivedExpData = "Tester sent ADT/2e data packet.";
             _ADT2e.strNotreceivedExpData = "Tester yet to send ADT/2e data packet, please adjust the coil!";
             list.Add(_ADT2e);

@@ -61,8 +61,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The frame sent is the ADT/2o header byte followed by the payload built for that
                 // type, so header and payload must name the same message type.
-                this.payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT2o);
-                List<byte> TestTerminalMsg = new List<byte>() { (byte)MsgType.ADT2o };
+                this.payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_2_Odd);
+                List<byte> TestTerminalMsg = new List<byte>() { (byte)MsgType.Auxiliary_Data_Transport_2_Odd };
                 TestTerminalMsg.AddRange(payload);
                 ObjComm.StartTestCase_V_1_3(6, CoilType.PS_TX,
                (Packets_Lib.SectionID.SectionIDFive | Packets_Lib.SectionID.SectionIDThree), false, true, TestTerminalMsg, false, -1,
@@ -116,10 +116,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (phaseControl != null)
                 {
                     QIPhaseControl phaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Test_Part_1,
-                     phaseControl.index, 1, MsgType.ADT2o);
+                     phaseControl.index, 1, MsgType.Auxiliary_Data_Transport_2_Odd);
                     if (phaseControl1 != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl1, MsgType.ADT2o, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl1, MsgType.Auxiliary_Data_Transport_2_Odd, 1);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(test1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // No ADT/2o phase was found, so termination is checked from the capture
                         // using the ADT/2o message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(test1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT2o));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(test1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_2_Odd));
 
                         qITest.AddTest(test1, true);
                     }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> list = new List<StatusMessageElement>();
             // Header_Only means the wait ends once the packet type is seen, whatever its content.
-            StatusMessageElement _ADT2o = new StatusMessageElement(MsgType.ADT2o, false, 1, (MsgDecodedEnum)(ReportIF.Header_Only));
+            StatusMessageElement _ADT2o = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_2_Odd, false, 1, (MsgDecodedEnum)(ReportIF.Header_Only));
             _ADT2o.strReceivedExpData = "Tester sent ADT/2o data packet.";
             _ADT2o.strNotreceivedExpData = "Tester yet to send ADT/2o data packet, please adjust the coil!";
             list.Add(_ADT2o);

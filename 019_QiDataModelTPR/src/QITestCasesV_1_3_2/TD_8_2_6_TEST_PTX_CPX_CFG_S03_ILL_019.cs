@@ -41,7 +41,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             if (testCase.TestResultObject.m_IsSelected)
             {
-                payload = ObjComm.objhelper.UpdatePayload((Int32)MsgType.PROP_2e);
+                payload = ObjComm.objhelper.UpdatePayload((Int32)MsgType.Proprietary_0x28);
                 // Header byte 0x28 goes before the PROP_2e payload. It must stay first in the list
                 // that is sent.
                 List<byte> payload_prop = new List<byte> { 0x28 };
@@ -97,16 +97,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult TD_8_2_6_Qi_1_12= new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
                 // The second configuration phase is searched. A missing phase goes to the
                 // termination check instead of reporting a send failure.
-                QIPhaseControl negophase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationPhase, 0, 2, 0x0);//8.2.6!
+                QIPhaseControl negophase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2, 0x0);//8.2.6!
                 if (negophase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negophase, MsgType.PROP_2e,1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negophase, MsgType.Proprietary_0x28,1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_2_6_Qi_1_10, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Seeing the packet is enough to pass. Its content is not inspected.
                         TD_8_2_6_Qi_1_10.UpdateTestResult(TestResult.PASS);
-                        TD_8_2_6_Qi_1_10.UpdateTestDesc("Tester sent Prop/2e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milli));
+                        TD_8_2_6_Qi_1_10.UpdateTestDesc("Tester sent Prop/2e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(TD_8_2_6_Qi_1_10, true);
                         QIMsg identification = ObjComm.objhelper.GetExpectedPacketfromPhase(negophase, MsgType.Identification, 1);
                         ObjComm.objhelper.VerifyIdentificationPacket(TD_8_2_6_Qi_1_11, identification);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The PROP_2e message length is passed so the helper can evaluate how the
                     // transmitter terminated when the phase is absent.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TD_8_2_6_Qi_1_10, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PROP_2e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TD_8_2_6_Qi_1_10, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_0x28));
                     qITest.AddTest(TD_8_2_6_Qi_1_10, true);
 
                 }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             
             List<StatusMessageElement> newstatus = new List<StatusMessageElement>();
 
-            StatusMessageElement Prop2o = new StatusMessageElement(MsgType.PROP_2e, false, 1, MsgDecodedEnum.DATAPKTVALUE);
+            StatusMessageElement Prop2o = new StatusMessageElement(MsgType.Proprietary_0x28, false, 1, MsgDecodedEnum.DATAPKTVALUE);
             Prop2o.strReceivedExpData = "Tester sent Prop/2e data packet.";
             Prop2o.strNotreceivedExpData = "Tester yet to send Prop/2e data packet, please adjust the coil!";
 

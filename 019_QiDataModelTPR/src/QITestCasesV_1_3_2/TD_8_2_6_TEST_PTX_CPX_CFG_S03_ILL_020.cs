@@ -43,7 +43,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The header byte 0x29 goes before the payload built for PROP_2o. Reordering the
                 // two changes the packet that is sent.
-                payload = ObjComm.objhelper.UpdatePayload((Int32)MsgType.PROP_2o);
+                payload = ObjComm.objhelper.UpdatePayload((Int32)MsgType.Proprietary_0x29);
                 List<byte> payload_prop = new List<byte> { 0x29 };
                 payload_prop.AddRange(payload);
                 ObjComm.StartTestCase_V_1_3(6, CoilType.MP_A1, SectionID.PTxCxPair, false, true, payload_prop);
@@ -98,17 +98,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult TD_8_2_6_Qi_1_13 = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
                 // Despite its name, this variable holds the second configuration phase. The
                 // illegal packet and the identification packet are both taken from it.
-                QIPhaseControl negophase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationPhase, 0, 2, 0x0);//8.2.6!
+                QIPhaseControl negophase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2, 0x0);//8.2.6!
                 if (negophase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negophase, MsgType.PROP_2o, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negophase, MsgType.Proprietary_0x29, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_2_6_Qi_1_11, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Pass here only means the packet was seen on the bus. Its content is not
                         // checked, unlike the Received Power value in case 021.
                         TD_8_2_6_Qi_1_11.UpdateTestResult(TestResult.PASS);
-                        TD_8_2_6_Qi_1_11.UpdateTestDesc("Tester sent Prop/2o data packet with at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milli));
+                        TD_8_2_6_Qi_1_11.UpdateTestDesc("Tester sent Prop/2o data packet with at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(TD_8_2_6_Qi_1_11, true);
                         QIMsg identification = ObjComm.objhelper.GetExpectedPacketfromPhase(negophase, MsgType.Identification, 1);
                         ObjComm.objhelper.VerifyIdentificationPacket(TD_8_2_6_Qi_1_12, identification);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // If the phase is missing, the transmitter may have terminated earlier. The
                     // length of the expected packet is passed so the helper can judge that
                     // termination.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TD_8_2_6_Qi_1_11, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PROP_2o));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TD_8_2_6_Qi_1_11, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_0x29));
                     qITest.AddTest(TD_8_2_6_Qi_1_11, true);
 
                 }
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             List<StatusMessageElement> newstatus = new List<StatusMessageElement>();
 
-            StatusMessageElement Prop2o = new StatusMessageElement(MsgType.PROP_2o, false, 1, MsgDecodedEnum.DATAPKTVALUE);
+            StatusMessageElement Prop2o = new StatusMessageElement(MsgType.Proprietary_0x29, false, 1, MsgDecodedEnum.DATAPKTVALUE);
             Prop2o.strReceivedExpData = "Tester sent Prop/2o data packet.";
             Prop2o.strNotreceivedExpData = "Tester yet to send Prop/2o data packet, please adjust the coil!";
 

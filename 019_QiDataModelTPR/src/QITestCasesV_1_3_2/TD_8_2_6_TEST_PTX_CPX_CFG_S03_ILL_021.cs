@@ -108,13 +108,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult TD_8_2_6_Qi_1_13= new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
                 // Finds the configuration phase first. Its index is the starting point for the
                 // search for the negotiation phase that follows.
-                QIPhaseControl configphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationPhase, 0, 1, 0x0);//8.2.6!
+                QIPhaseControl configphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1, 0x0);//8.2.6!
                 if (configphase != null)
                 {
                     // No negotiation phase after configuration is taken to mean the transmitter
                     // ended the link. That case is judged by the termination check in the else
                     // branch, not treated as an error.
-                    QIPhaseControl negophase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase, configphase.index, 1, MsgType.ReceivedPower);
+                    QIPhaseControl negophase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, configphase.index, 1, MsgType.ReceivedPower);
                     if (negophase != null)
                     {
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negophase, MsgType.ReceivedPower, 1);
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (rpvalue == 0x7463)
                             {
                                 TD_8_2_6_Qi_1_9.UpdateTestResult(TestResult.PASS);
-                                TD_8_2_6_Qi_1_9.UpdateTestDesc("Tester sent RP data packet with estimated received power value as 0x" + rpvalue.ToString("X") + "at " + StaticHelpers.FormatTime (Illegal_pkt.dStartTime, Units.milli));
+                                TD_8_2_6_Qi_1_9.UpdateTestDesc("Tester sent RP data packet with estimated received power value as 0x" + rpvalue.ToString("X") + "at " + StaticHelpers.FormatTime (Illegal_pkt.dStartTime, Units.MILLI));
                                 qITest.AddTest(TD_8_2_6_Qi_1_9, true);
                             }
                             else

@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 double dfTStart = 0;
 
-                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTxInitAXI, 0, 1, MsgType.None);
+                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTxInitAXI, 0, 1, MsgType.NONE);
 
 
                 if (phase != null)
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         QITestPktsRetransmission.UpdateTestResult(TestResult.PASS);
 
-                        QITestPktsRetransmission.UpdateTestDesc("Tester sent ADT/3e data packet with at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
+                        QITestPktsRetransmission.UpdateTestDesc("Tester sent ADT/3e data packet with at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
 
                         qITest.AddTest(QITestPktsRetransmission, true);
 

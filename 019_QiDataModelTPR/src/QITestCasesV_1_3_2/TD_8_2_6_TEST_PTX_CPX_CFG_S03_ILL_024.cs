@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Unlike cases 022 and 023, the illegal packet is searched for in the init phase
                 // itself, with no separate configuration phase.
-                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTxInitAXI, 0, 2, MsgType.None);
+                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTxInitAXI, 0, 2, MsgType.NONE);
 
 
                 if (phase != null)
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         QITestPktsRetransmission.UpdateTestResult(TestResult.PASS);
 
-                        QITestPktsRetransmission.UpdateTestDesc("Tester sent Prop/3 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
+                        QITestPktsRetransmission.UpdateTestDesc("Tester sent Prop/3 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
 
                         qITest.AddTest(QITestPktsRetransmission, true);
 

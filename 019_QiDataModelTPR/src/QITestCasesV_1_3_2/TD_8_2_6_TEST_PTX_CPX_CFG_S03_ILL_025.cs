@@ -94,8 +94,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qItest2 = new QITestResult("TD_8_2_6 : Verify Ext bit field", 2);
                 qItest3 = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
                 // Get expected configuration phase 
-                QIPhaseControl qIphase_exp_cfg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.eConfiguration,
-                    0, 1, enumMsgType.RESERVED);
+                QIPhaseControl qIphase_exp_cfg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,
+                    0, 1, enumMsgType.Reserved);
                 if (qIphase_exp_cfg != null)
                 {
                     /* Get Expected data phase */

@@ -107,8 +107,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qItest2 = new QITestResult("TD_8_2_6 : Verify Ext bit field", 2);
                 qItest3 = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
                 /* Get expected configuration phase */
-                QIPhaseControl qIphase_exp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.eConfiguration,
-                    0, 2, enumMsgType.RESERVED);
+                QIPhaseControl qIphase_exp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,
+                    0, 2, enumMsgType.Reserved);
                 // A null phase means configuration was never seen; that case goes to the generic
                 // illegal-packet termination check, which is given the Prop/4 packet length.
                 if (qIphase_exp != null)

@@ -95,8 +95,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qItest3 = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
 
                 /* Get expected configuration phase */
-                QIPhaseControl qIphase_exp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.eConfiguration,
-                    0, 2, enumMsgType.RESERVED);
+                QIPhaseControl qIphase_exp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,
+                    0, 2, enumMsgType.Reserved);
                 // Without a configuration phase the termination check runs using the length of
                 // RES_DATA_SHORT_RX.
                 if (qIphase_exp != null)

@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (Ph_Idle != null)
                 {
                     // After coil detect - CONGIGURATION UPDATE PHASE message. 
-                    QIPhaseControl Ph_config = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationPhase, Ph_Idle.index, 1, MsgType.ADT_ILLEGAL_WPID_HI);
+                    QIPhaseControl Ph_config = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Ph_Idle.index, 1, MsgType.ADT_ILLEGAL_WPID_HI);
                     // The WPID_HI packet is looked for in ConfigurationPhase, after the idle phase
                     // index.
                     if (Ph_config != null)
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if ((WPIDvalue.ParamValue == 2330273) & (CRCvalue.ParamValue == 0x53C6))
                             {
                                 QITestResult_19.UpdateTestResult(TestResult.PASS);
-                                QITestResult_19.UpdateTestDesc("Tester sent WPID data packet is " + WPIDvalue.ParamValue.ToString() + " at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
+                                QITestResult_19.UpdateTestDesc("Tester sent WPID data packet is " + WPIDvalue.ParamValue.ToString() + " at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                                 QITestResult_19.UpdateTestDesc("Tester sent WPID packet with CRC value " + CRCvalue.ParamValue.ToString());
                                 qITest.AddTest(QITestResult_19);
                             }
@@ -143,13 +143,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // A wrong value also stops sub-result 1 from passing, but
                                 // sub-results 2 and 3 are still measured.
                                 QITestResult_19.UpdateTestResult(TestResult.NoTestExecuted);
-                                QITestResult_19.UpdateTestDesc("Tester sent WPID data packet is " + WPIDvalue.ParamValue.ToString() + " at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
+                                QITestResult_19.UpdateTestDesc("Tester sent WPID data packet is " + WPIDvalue.ParamValue.ToString() + " at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                                 QITestResult_19.UpdateTestDesc("Tester sent WPID packet With CRC value " + CRCvalue.ParamValue.ToString());
                                 qITest.AddTest(QITestResult_19);
                             }
     
                             // WPT has identification phase after idle
-                            QIMsg idnt = ObjComm.objhelper.GetExpectedPacketfromPhase(Ph_Idle, MsgType.IDENTIFICATION);
+                            QIMsg idnt = ObjComm.objhelper.GetExpectedPacketfromPhase(Ph_Idle, MsgType.Identification);
                             ObjComm.objhelper.VerifyIdentificationPacket(QITestResult_21, idnt, 1);
                             qITest.AddTest(QITestResult_21);
     
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // Waits for one ADT_ILLEGAL_WPID_HI packet, matched on message length; the strings are
             // operator prompts.
             StatusMessageElement s1 = new StatusMessageElement(MsgType.ADT_ILLEGAL_WPID_HI, false, 1,
-                                      MsgDecodedEnum.MSG_LENGTH,null);
+                                      MsgDecodedEnum.Length,null);
             s1.strReceivedExpData = "Tester sent WPID/hi data packet.";
             s1.strNotreceivedExpData = "Tester yet to send WPID/hi data packet, please adjust the coil!";
             slist.Add(s1);

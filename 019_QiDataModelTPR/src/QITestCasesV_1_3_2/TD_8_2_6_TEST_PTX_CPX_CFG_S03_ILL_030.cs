@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (Ph_Idle != null)
                 {
                     // After coil detect - CONGIGURATION UPDATE PHASE message. 
-                    QIPhaseControl Ph_config = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationPhase, Ph_Idle.index, 1, MsgType.ADT_ILLEGAL_WPID_LO);
+                    QIPhaseControl Ph_config = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Ph_Idle.index, 1, MsgType.ADT_ILLEGAL_WPID_LO);
                     // The illegal packet is looked for in ConfigurationPhase, starting after the
                     // idle phase index.
                     if (Ph_config != null)
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if ((WPIDvalue.ParamValue == 2330273) & (CRCvalue.ParamValue == 0x53C6))
                             {
                                 QITestResult_19.UpdateTestResult(TestResult.PASS);
-                                QITestResult_19.UpdateTestDesc("Tester sent WPID data packet is " + WPIDvalue.ParamValue.ToString() + " at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
+                                QITestResult_19.UpdateTestDesc("Tester sent WPID data packet is " + WPIDvalue.ParamValue.ToString() + " at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                                 QITestResult_19.UpdateTestDesc("Tester sent WPID packet With CRC value " + CRCvalue.ParamValue.ToString());
                                 qITest.AddTest(QITestResult_19);
                             }
@@ -145,13 +145,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // A wrong value also stops sub-result 1 from passing, but
                                 // sub-results 2 and 3 are still measured.
                                 QITestResult_19.UpdateTestResult(TestResult.NoTestExecuted);
-                                QITestResult_19.UpdateTestDesc("Tester sent WPID data packet is " + WPIDvalue.ParamValue.ToString() + " at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
+                                QITestResult_19.UpdateTestDesc("Tester sent WPID data packet is " + WPIDvalue.ParamValue.ToString() + " at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                                 QITestResult_19.UpdateTestDesc("Tester sent WPID packet With CRC value " + CRCvalue.ParamValue.ToString());
                                 qITest.AddTest(QITestResult_19);
                             }
     
                             // WPT has identification phase after idle
-                            QIMsg idnt = ObjComm.objhelper.GetExpectedPacketfromPhase(Ph_Idle, MsgType.IDENTIFICATION);
+                            QIMsg idnt = ObjComm.objhelper.GetExpectedPacketfromPhase(Ph_Idle, MsgType.Identification);
                             ObjComm.objhelper.VerifyIdentificationPacket(QITestResult_21, idnt, 1);
                             qITest.AddTest(QITestResult_21);
     
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // Waits for one ADT_ILLEGAL_WPID_LO packet, matched on message length; the strings are
             // operator prompts.
             StatusMessageElement s1 = new StatusMessageElement(MsgType.ADT_ILLEGAL_WPID_LO, false, 1,
-                                      MsgDecodedEnum.MSG_LENGTH,null);
+                                      MsgDecodedEnum.Length,null);
             s1.strReceivedExpData = "Tester sent WPID/lo data packet.";
             s1.strNotreceivedExpData = "Tester yet to send WPID/lo data packet, please adjust the coil!";
             slist.Add(s1);

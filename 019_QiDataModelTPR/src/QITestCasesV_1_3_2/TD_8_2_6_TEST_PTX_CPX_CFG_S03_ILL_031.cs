@@ -142,11 +142,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITestResult_19, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             QITestResult_19.UpdateTestResult(TestResult.PASS);//Update misc index 
-                            QITestResult_19.UpdateTestDesc("Tester sent ADT/5e data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
+                            QITestResult_19.UpdateTestDesc("Tester sent ADT/5e data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                             qITest.AddTest(QITestResult_19);
     
                             // WPT has identification phase after idle
-                            QIMsg idnt = ObjComm.objhelper.GetExpectedPacketfromPhase(Ph_Idle, MsgType.IDENTIFICATION);
+                            QIMsg idnt = ObjComm.objhelper.GetExpectedPacketfromPhase(Ph_Idle, MsgType.Identification);
                             ObjComm.objhelper.VerifyIdentificationPacket(QITestResult_21, idnt, 1);
                             qITest.AddTest(QITestResult_21);
     
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // Waits for a single ADT_ILLEGAL_ADT_CONFIG packet, matched on message length; the two
             // strings are shown to the operator while waiting.
             StatusMessageElement s1 = new StatusMessageElement(MsgType.ADT_ILLEGAL_ADT_CONFIG, false, 1,
-                                      MsgDecodedEnum.MSG_LENGTH, null);
+                                      MsgDecodedEnum.Length, null);
             s1.strReceivedExpData = "Tester sent ADT/5e data packet.";
             s1.strNotreceivedExpData = "Tester yet to send ADT/5e data packet, please adjust the coil!";
             slist.Add(s1);

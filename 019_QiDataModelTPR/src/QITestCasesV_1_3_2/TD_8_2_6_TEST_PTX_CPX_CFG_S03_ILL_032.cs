@@ -122,21 +122,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult PacketfieldPass = new QITestResult("TD_8_2_6 : Verify Ext bit field", 2);
                 QITestResult Timepass = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
                 //Step 1 Identification phase
-                 QIPhaseControl IdentificationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_phase, 0, 1, MsgType.IdPkt);
+                 QIPhaseControl IdentificationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1, MsgType.Identification);
                 //step2: Verify illegal pkt in setup
                 if (IdentificationPhase != null)
                 {
                     // The search for the configuration phase holding ADT/5o starts at the
                     // identification index, so the packet must come after identification.
-                    QIPhaseControl sm_87 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_phase, IdentificationPhase.index, 1,MsgType.ADT_5o);
+                    QIPhaseControl sm_87 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, IdentificationPhase.index, 1,MsgType.Auxiliary_Data_Transport_5_Odd);
                     if (sm_87 != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(sm_87, MsgType.ADT_5o);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(sm_87, MsgType.Auxiliary_Data_Transport_5_Odd);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(IllegalPacketPass, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             IllegalPacketPass.UpdateTestResult(TestResult.Info);
-                            IllegalPacketPass.UpdateTestDesc("Tester sent ADT/5o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                            IllegalPacketPass.UpdateTestDesc("Tester sent ADT/5o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             qITest.AddTest(IllegalPacketPass, true);
                             QIMsg Idpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IdentificationPhase, MsgType.I_PTx_CPx);
                             ObjComm.objhelper.VerifyIdentificationPacket(PacketfieldPass, Idpkt, 1);
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         //else phase terminate
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(IllegalPacketPass, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_5o));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(IllegalPacketPass, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_5_Odd));
                         qITest.AddTest(IllegalPacketPass, true);
                     }
 
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lststatuselmt = new List<StatusMessageElement>();
-            StatusMessageElement packet = new StatusMessageElement(MsgType.ADT_5o, false, 1, MsgDecodedEnum.NoDecode);
+            StatusMessageElement packet = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Odd, false, 1, MsgDecodedEnum.NoDecode);
             packet.strReceivedExpData = "Tester sent ADT/5o data packet.";
             packet.strNotreceivedExpData = "Tester yet to send ADT/5o data packet, please adjust the coil!";
             lststatuselmt.Add(packet);

@@ -123,16 +123,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult PacketfieldPass = new QITestResult("TD_8_2_6 : Verify Ext bit field", 2);
                 QITestResult Timepass = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
                 //Step 1 Identification phase
-                 QIPhaseControl IdentificationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_phase, 0, 2, MsgType.IdPkt);
+                 QIPhaseControl IdentificationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2, MsgType.Identification);
                 //step2: Verify illegal pkt in setup
                 if (IdentificationPhase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IdentificationPhase, MsgType.Prop_5);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IdentificationPhase, MsgType.Proprietary_0x58);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(IllegalPacketPass, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         IllegalPacketPass.UpdateTestResult(TestResult.Info);
-                        IllegalPacketPass.UpdateTestDesc("Tester sent Prop/5 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                        IllegalPacketPass.UpdateTestDesc("Tester sent Prop/5 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                         qITest.AddTest(IllegalPacketPass, true);
                         QIMsg Idpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IdentificationPhase, MsgType.I_PTx_CPx);
                         ObjComm.objhelper.VerifyIdentificationPacket(PacketfieldPass, Idpkt, 1);
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     //else phase terminate
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(IllegalPacketPass, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Prop_5));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(IllegalPacketPass, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_0x58));
                     qITest.AddTest(IllegalPacketPass, true);
                 }
             }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lststatuselmt = new List<StatusMessageElement>();
-            StatusMessageElement packet = new StatusMessageElement(MsgType.Prop_5, false, 1, MsgDecodedEnum.NoDecode);
+            StatusMessageElement packet = new StatusMessageElement(MsgType.Proprietary_0x58, false, 1, MsgDecodedEnum.NoDecode);
             packet.strReceivedExpData = "Tester sent Prop/5 data packet.";
             packet.strNotreceivedExpData = "Tester yet to send Prop/5 data packet, please adjust the coil!";
             lststatuselmt.Add(packet);

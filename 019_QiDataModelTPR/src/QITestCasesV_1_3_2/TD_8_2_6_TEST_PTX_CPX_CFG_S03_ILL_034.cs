@@ -130,13 +130,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult PacketfieldPass = new QITestResult("TD_8_2_6 : Verify Ext bit field", 2);
                 QITestResult Timepass = new QITestResult("TD_8_2_6 : Measure T_terminate", 3);
                 //Step 1 Identification phase
-                 QIPhaseControl IdentificationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_phase, 0, 1, MsgType.IdPkt);
+                 QIPhaseControl IdentificationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1, MsgType.Identification);
                 //step2: Verify illegal pkt in setup
                 if (IdentificationPhase != null)
                 {
                     // The search for the configuration phase that holds ADT/6e starts at the
                     // identification phase index, so only a packet after identification counts.
-                    QIPhaseControl sm_102 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_phase, IdentificationPhase.index, 1,MsgType.T_ADT_T_e);
+                    QIPhaseControl sm_102 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, IdentificationPhase.index, 1,MsgType.T_ADT_T_e);
                     if (sm_102 != null)
                     {
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(sm_102, MsgType.T_ADT_T_e);
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(IllegalPacketPass, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             IllegalPacketPass.UpdateTestResult(TestResult.Info);
-                            IllegalPacketPass.UpdateTestDesc("Tester sent ADT/6e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                            IllegalPacketPass.UpdateTestDesc("Tester sent ADT/6e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             qITest.AddTest(IllegalPacketPass, true);
                             QIMsg Idpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IdentificationPhase, MsgType.I_PTx_CPx);
                             ObjComm.objhelper.VerifyIdentificationPacket(PacketfieldPass, Idpkt, 1);

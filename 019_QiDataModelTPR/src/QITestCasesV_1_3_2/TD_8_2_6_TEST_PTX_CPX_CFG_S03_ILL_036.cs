@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestIDPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITestIDPkt.UpdateTestResult(TestResult.Info);
-                        qITestIDPkt.UpdateTestDesc("Tester sent Prop/6 data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.second));
+                        qITestIDPkt.UpdateTestDesc("Tester sent Prop/6 data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.SECONDS));
                         qITest.AddTest(qITestIDPkt);
                         QIMsg msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, (MsgType)MsgType.MT_SUP_PE_PTX_CPX_CFG_S03, 1);
                         ObjComm.objhelper.VerifyIdentificationPacket(qITestIDPktExtfield, msg, 1);

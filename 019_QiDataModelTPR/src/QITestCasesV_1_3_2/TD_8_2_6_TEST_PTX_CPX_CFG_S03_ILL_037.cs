@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestIDPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITestIDPkt.UpdateTestResult(TestResult.Info);
-                        qITestIDPkt.UpdateTestDesc("Tester sent ID data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.second));
+                        qITestIDPkt.UpdateTestDesc("Tester sent ID data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.SECONDS));
                         ObjComm.objhelper.VerifyIdentificationPacket(qITestIDPkt, Illegal_pkt, -1, 3, (int)CoilType.ptx);
                         // A randomly drawn PRMC equal to 0 or one of the listed INVALID values
                         // makes this sub-result FRPA instead of INFO, because the tester itself

@@ -56,9 +56,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // The header byte ADT_7e must come before the payload in the injected frame.
-                payload = ObjComm.objhelper.UpdatePayload(Convert.ToInt32(MsgType.ADT_7e));
+                payload = ObjComm.objhelper.UpdatePayload(Convert.ToInt32(MsgType.Auxiliary_Data_Transport_7_Even));
 
-                List<byte> lst = new List<byte> { (byte)MsgType.ADT_7e };
+                List<byte> lst = new List<byte> { (byte)MsgType.Auxiliary_Data_Transport_7_Even };
                 lst.AddRange(payload);
 
                 ObjComm.StartTestCase_V_1_3(6, CoilType.PTx_Bsut_CPx, SectionID.Section1_TD_8_2_1, false, true, lst, false, -1, true);
@@ -109,10 +109,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The ADT/7e message phase is searched for from the beacon phase's index
                     // onward.
-                    QIPhaseControl ADT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.MSG_PHASE, option.index, 1, MsgType.ADT_7e);
+                    QIPhaseControl ADT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.MSG_PHASE, option.index, 1, MsgType.Auxiliary_Data_Transport_7_Even);
                     if (ADT != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ADT, MsgType.ADT_7e, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ADT, MsgType.Auxiliary_Data_Transport_7_Even, 1);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testresult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // With no ADT/7e phase, the generic check decides the result, using the
                         // ADT/7e message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_7e));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_7_Even));
                         qITest.AddTest(testresult1);
                     }
                 }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> ltStatus = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ADT_7e, false, 1, MsgDecodedEnum.SendingPktType);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_7_Even, false, 1, MsgDecodedEnum.SendingPktType);
             statusMessageElement.strReceivedExpData = @"Tester sent ADT/7e data packet.";
             statusMessageElement.strNotreceivedExpData = @"Tester yet to send ADT/7e data packet, please adjust the coil!";
             ltStatus.Add(statusMessageElement);

@@ -57,9 +57,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The frame sent is the ADT/7o header byte followed by the payload from
                 // UpdatePayload; the order matters.
-                payload = ObjComm.objhelper.UpdatePayload(Convert.ToInt32(MsgType.ADT_7o));
+                payload = ObjComm.objhelper.UpdatePayload(Convert.ToInt32(MsgType.Auxiliary_Data_Transport_7_Odd));
 
-                List<byte> lst = new List<byte> { (byte)MsgType.ADT_7o };
+                List<byte> lst = new List<byte> { (byte)MsgType.Auxiliary_Data_Transport_7_Odd };
                 lst.AddRange(payload);
 
                 ObjComm.StartTestCase_V_1_3(6, CoilType.PTx_Bsut_CPx, SectionID.Section1_TD_8_2_1, false, true, lst, false, -1, true);
@@ -110,10 +110,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The search begins at the beacon phase's index so that the ADT/7o found
                     // belongs to this configuration attempt.
-                    QIPhaseControl ADT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.MSG_PHASE, option.index, 1, MsgType.ADT_7o);
+                    QIPhaseControl ADT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.MSG_PHASE, option.index, 1, MsgType.Auxiliary_Data_Transport_7_Odd);
                     if (ADT != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ADT, MsgType.ADT_7o, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ADT, MsgType.Auxiliary_Data_Transport_7_Odd, 1);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(testresult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The ADT/7o message length identifies the packet in the generic
                         // termination check when no ADT message phase was found.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_7o));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_7_Odd));
                         qITest.AddTest(testresult1);
                     }
                 }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> ltStatus = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ADT_7o, false, 1, MsgDecodedEnum.SendingPktType);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_7_Odd, false, 1, MsgDecodedEnum.SendingPktType);
             statusMessageElement.strReceivedExpData = @"Tester sent ADT/7o data packet.";
             statusMessageElement.strNotreceivedExpData = @"Tester yet to send ADT/7o data packet, please adjust the coil!";
             ltStatus.Add(statusMessageElement);

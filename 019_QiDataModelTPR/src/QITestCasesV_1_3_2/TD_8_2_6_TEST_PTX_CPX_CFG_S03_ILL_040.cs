@@ -58,9 +58,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The injected frame is the Prop/7 header byte followed by this payload, so the
                 // header must stay first in the list.
-                payload = ObjComm.objhelper.UpdatePayload(Convert.ToInt32(MsgType.Prop_7));
+                payload = ObjComm.objhelper.UpdatePayload(Convert.ToInt32(MsgType.Proprietary_0x78));
 
-                List<byte> lst = new List<byte> { (byte)MsgType.Prop_7 };
+                List<byte> lst = new List<byte> { (byte)MsgType.Proprietary_0x78 };
                 lst.AddRange(payload);
 
                 ObjComm.StartTestCase_V_1_3(6, CoilType.PTx_Bsut_CPx, SectionID.Section1_TD_8_2_1, false, true, lst, false, -1, true);
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl option = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.BEACON_PHASE, 0, 2);
                 if (option != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(option, MsgType.Prop_7, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(option, MsgType.Proprietary_0x78, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // With no matching phase, judgement goes to the generic configuration
                     // termination check, using the Prop/7 message length to identify the packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Prop_7));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(testresult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_0x78));
                     qITest.AddTest(testresult1);
                 }
             }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> ltStatus = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Prop_7, false, 1, MsgDecodedEnum.SendingPktType);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Proprietary_0x78, false, 1, MsgDecodedEnum.SendingPktType);
             statusMessageElement.strReceivedExpData = @"Tester sent Prop/7 data packet.";
             statusMessageElement.strNotreceivedExpData = @"Tester yet to send Prop/7 data packet, please adjust the coil!";
             ltStatus.Add(statusMessageElement);

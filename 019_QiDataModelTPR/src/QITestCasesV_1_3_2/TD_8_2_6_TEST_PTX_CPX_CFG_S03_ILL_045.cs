@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         //TD_8_2_6 : Verify Ext field
 
-                        QIMsg identpkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhCtrl, MsgType.IDENT_PKT, 1);
+                        QIMsg identpkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhCtrl, MsgType.Identification, 1);
                         m_ObjComm.objhelper.VerifyIdentificationPacket(extField, identpkt, 1);
                         qITest.AddTest(extField);
 

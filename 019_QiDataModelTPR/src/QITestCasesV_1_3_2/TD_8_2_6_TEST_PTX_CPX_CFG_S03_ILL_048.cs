@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one capture is stored, and ValidateTest reads index 0, so a second run
                 // without clearing the list keeps validating the first capture.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, CoilType.GRID_COIL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.GRID_COIL));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             // Always false; the verdict is carried by TestResultObject, not this return value.
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(TerminateIllegal_Test, true);
 
                         // Identify BSUT responds with IdentificationPacket
-                        var iDpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.IdentificationPacket, 1);
+                        var iDpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase, MsgType.Identification, 1);
                         ObjComm.objhelper.VerifyIdentificationPacket(Verify_StatusPass, iDpkt, 1);
                         qITest.AddTest(Verify_StatusPass, true);
 

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult Ext = new QITestResult("TD_8_2_7 : Verify Ext bit field", 2);
                 QITestResult qitest = new QITestResult("TD_8_2_7 : Verify Extended Identification packet", 3);
 
-                QIPhaseControl qicontrol = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID, 0, 0, MsgType.PRU_CFG);
+                QIPhaseControl qicontrol = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.PRU_CFG);
                 
                if (qicontrol!=null)
                {

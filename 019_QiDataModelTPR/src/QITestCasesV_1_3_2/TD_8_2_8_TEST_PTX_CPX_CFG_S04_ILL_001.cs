@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 #region 
 
                 // get Op phase
-                QIPhaseControl OPPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.OperationPhase, 0, (int)Phases.OperationPhase, MsgType.UNKNOWN);
+                QIPhaseControl OPPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.OperationPhase, 0, (int)Phases.OperationPhase, MsgType.Unknown);
 
                 if (OPPhase != null)
                 {

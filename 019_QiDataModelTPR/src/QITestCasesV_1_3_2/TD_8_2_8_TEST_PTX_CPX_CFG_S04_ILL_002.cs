@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 #region 
                 // get Config phase
-                QIPhaseControl OPPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationPhase, 0, (int)Phases.OperationPhase, MsgType.UNKNOWN);
+                QIPhaseControl OPPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, (int)Phases.OperationPhase, MsgType.Unknown);
 
                 if (OPPhase != null)
                 {

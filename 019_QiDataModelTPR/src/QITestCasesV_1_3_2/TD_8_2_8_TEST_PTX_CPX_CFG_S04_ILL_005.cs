@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CPX_I_BEGIN_SUB_PHASE, 0, (int)CoilType.PTX);
                 if (phase != null)
                 {
-                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.CHS, (int)CoilType.PTX);
+                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.Charge_Status, (int)CoilType.PTX);
 
                     if (Illegal_pkt != null)
                     {
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                             Illegal_subtest.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + CBC_Invalid_32.ParamValue.ToString("X") +
-                                "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
+                                "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
 
                         }
                         else
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             Illegal_subtest.UpdateTestResult(TestResult.INCONCLUSIVE);
 
                             Illegal_subtest.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + CBC_Invalid_32.ParamValue.ToString("X") +
-                                "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
+                                "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                         }
 
                         //Tterminate
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CHS));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Charge_Status));
                     qITest.AddTest(Illegal_subtest, true);
                 }
 
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Exceptions are only logged. Sub-tests added before the exception stay on the
                 // result, and the method still returns false.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex.ToString());
             }
             return bretval;
         }
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
 
-            var StatusMsg = new StatusMessageElement(MsgType.CHS, false, (int)CoilType.PTX, MsgDecodedEnum.NONE);
+            var StatusMsg = new StatusMessageElement(MsgType.Charge_Status, false, (int)CoilType.PTX, MsgDecodedEnum.NONE);
 
             StatusMsg.strReceivedExpData = "Tester sent CHS data packet.";
             StatusMsg.strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!";

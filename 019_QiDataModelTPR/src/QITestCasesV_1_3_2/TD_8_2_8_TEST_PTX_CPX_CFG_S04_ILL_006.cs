@@ -127,12 +127,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CPX_II_BEGIN_SUB_PHASE, 0, (int)CoilType.PTX);
                 if (phase != null)
                 {
-                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.GRQ, (int)CoilType.PTX);
+                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.General_Request, (int)CoilType.PTX);
 
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_subtest, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        var Illegal_payload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.REQUEST);
+                        var Illegal_payload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Request);
 
                         // Any request value other than 0x31 counts as a tester-side problem and
                         // gives Inconclusive, not Fail.
@@ -140,13 +140,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             Illegal_subtest.UpdateTestResult(TestResult.PASS);
                             Illegal_subtest.UpdateTestDesc("Tester sent GRQ data packet with payload as 0x" + Illegal_payload.ParamValue.ToString("X") +
-                                "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
+                                "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                         }
                         else
                         {
                             Illegal_subtest.UpdateTestResult(TestResult.INCONCLUSIVE);
                             Illegal_subtest.UpdateTestDesc("Tester sent GRQ data packet with payload as 0x" + Illegal_payload.ParamValue.ToString("X") +
-                                "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
+                                "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                         }
 
                         //Tterminate
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Without the expected phase, termination is judged from the GRQ message
                     // length alone.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GRQ));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.General_Request));
                     qITest.AddTest(Illegal_subtest, true);
                 }
 
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
                 // Exceptions are logged and swallowed, so a partial result may remain on qITest.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex.ToString());
             }
             return bretval;
         }
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
 
-            var StatusMsg = new StatusMessageElement(MsgType.GRQ, false, (int)CoilType.PTX, MsgDecodedEnum.NONE);
+            var StatusMsg = new StatusMessageElement(MsgType.General_Request, false, (int)CoilType.PTX, MsgDecodedEnum.NONE);
 
             StatusMsg.strReceivedExpData = "Tester sent GRQ/cap data packet.";
             StatusMsg.strNotreceivedExpData = "Tester yet to send GRQ/cap data packet, please adjust the coil!";

@@ -133,12 +133,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, expectedPhase, 0, (int)CoilType.PTX);
                 if (phase != null)
                 {
-                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.NEGO, (int)CoilType.PTX);
+                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.Renegotiate, (int)CoilType.PTX);
 
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_subtest, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                        var Illegal_payload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.REQUEST);
+                        var Illegal_payload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Request);
 
                         // The expected NEGO request value is 0. The "0x0" prefix plus the hex
                         // digit prints it as "0x00".
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             Illegal_subtest.UpdateTestResult(TestResult.PASS);
                             Illegal_subtest.UpdateTestDesc("Tester sent NEGO data packet with payload as 0x0" + Illegal_payload.ParamValue.ToString("X") +
-                                "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
+                                "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                         }
                         else
                         {
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Falls back to a length-based termination check when the chosen sub-phase is
                     // absent.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.NEGO));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Renegotiate));
                     qITest.AddTest(Illegal_subtest, true);
                 }
 
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
                 // The exception is only logged, so any sub-tests already added are kept.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex.ToString());
             }
             return bretval;
         }
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
 
-            var StatusMsg = new StatusMessageElement(MsgType.NEGO, false, (int)CoilType.PTX, MsgDecodedEnum.NONE);
+            var StatusMsg = new StatusMessageElement(MsgType.Renegotiate, false, (int)CoilType.PTX, MsgDecodedEnum.NONE);
 
             StatusMsg.strReceivedExpData = "Tester sent NEGO data packet.";
             StatusMsg.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";

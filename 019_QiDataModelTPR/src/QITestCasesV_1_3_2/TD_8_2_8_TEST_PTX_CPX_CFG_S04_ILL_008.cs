@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CPX_I_BEGIN_SUB_PHASE, 0, (int)CoilType.PTX);
                 if (phase != null)
                 {
-                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.DSR, (int)CoilType.PTX);
+                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.Data_Stream_Response, (int)CoilType.PTX);
 
                     if (Illegal_pkt != null)
                     {
@@ -143,14 +143,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (Illegal_payload.DecodedVal == 0xFF)
                         {
                             Illegal_subtest.UpdateTestResult(TestResult.PASS);
-                            Illegal_subtest.UpdateTestDesc("Tester sent DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
+                            Illegal_subtest.UpdateTestDesc("Tester sent DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                         }
                         else
                         {
                             Illegal_subtest.UpdateTestResult(TestResult.INCONCLUSIVE);
                             // A mismatch still shows 0xFF in the text, not the value actually
                             // sent, and is marked Inconclusive.
-                            Illegal_subtest.UpdateTestDesc("Tester unable to send DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microseconds));
+                            Illegal_subtest.UpdateTestDesc("Tester unable to send DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                         }
 
                         //Tterminate
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 else
                 {
                     // If CPX_I is not found, only a length-based termination check for DSR runs.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.DSR));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_subtest, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Data_Stream_Response));
                     qITest.AddTest(Illegal_subtest, true);
                 }
 
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
                 // Exceptions are logged and not rethrown; the method returns false.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex.ToString());
             }
             return bretval;
         }
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
 
-            var StatusMsg = new StatusMessageElement(MsgType.DSR, false, (int)CoilType.PTX, MsgDecodedEnum.NONE);
+            var StatusMsg = new StatusMessageElement(MsgType.Data_Stream_Response, false, (int)CoilType.PTX, MsgDecodedEnum.NONE);
 
             StatusMsg.strReceivedExpData = "Tester sent DSR data packet.";
             StatusMsg.strNotreceivedExpData = "Tester yet to send DSR data packet, please adjust the coil!";

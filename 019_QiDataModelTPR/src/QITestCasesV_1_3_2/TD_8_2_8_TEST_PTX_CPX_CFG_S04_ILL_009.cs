@@ -70,7 +70,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Exactly one helper is added per selected run, and ValidateTest reads only the
                 // first entry. The list is not cleared here, so a second run leaves the first
                 // capture at index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, CoilType.OdL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, CoilType.OdL));
                
             }
             
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Sending the packet is only recorded as the starting point here. It is
                         // not a pass or fail of the transmitter, so the result is CANTELL.
                         StrTest1.UpdateTestResult(TestResult.CANTELL);
-                        StrTest1.UpdateTestDesc("Tester sent ADT/1e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec), -1);
+                        StrTest1.UpdateTestDesc("Tester sent ADT/1e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                         qITest.AddTest(StrTest1, true);
                         // The coil-voltage assertion message is preferred as the end marker. The
                         // condition dStartTime > Illegal_pkt.dStartTime keeps any message that

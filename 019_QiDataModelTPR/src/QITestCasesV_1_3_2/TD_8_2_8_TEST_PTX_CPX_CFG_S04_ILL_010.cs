@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.ActionId_0, CoilType.OdL, true, true);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // One helper is added per selected run, and validation reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, CoilType.OdL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, CoilType.OdL));
                
             }
             
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // The tester sending the packet is recorded only for its index and timing,
                         // with the result CANTELL.
                         StrTest1.UpdateTestResult(TestResult.CANTELL);
-                        StrTest1.UpdateTestDesc("Tester sent ADT/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec), -1);
+                        StrTest1.UpdateTestDesc("Tester sent ADT/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                         qITest.AddTest(StrTest1, true);
                         // Only messages that start after the packet are used. An earlier IL_MSGS
                         // entry would give a wrong termination time.

@@ -47,7 +47,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         List<byte> payload = new List<byte> { };
         // The SRQ error payload comes from the enum decode and is passed as is.
         payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SRQErr_Transmit_error);
-        ObjComm.StartTestCase_V_1_3(8, CoilType.DUT, SectionID.CFG, false, true, payload);
+        ObjComm.StartTestCase_V_1_3(8, CoilType.DUT, SectionID.Configuration_Phase, false, true, payload);
 
         ObjComm.Pol_UserInteractions(TestAction.ACTION_CPX, CoilType.DUT, true, true);
         ObjComm.Pol_UserInteractions(TestAction.ACTION_PTX, CoilType.DUT, true, true);
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         QIPhaseControl testphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.AUTHENTICATION, 0, 1, MsgType.MOB);
         if (testphase != null)
         {
-          QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(testphase, MsgType.SRQ, 1);
+          QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(testphase, MsgType.Specific_Request, 1);
           if (Illegal_pkt != null)
           {
             ModuleHelperTPR.Map_TestResult_Index_Timing(Test1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (Illegalvalue.DecodedVal ==1)
             {
               Test1.UpdateTestResult(TestResult.TR_NOTE);
-              Test1.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + Illegalvalue.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
+              Test1.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + Illegalvalue.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
             }
             else
             {
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
           // With no authentication phase found, termination is judged from the SRQ message length
           // alone.
-          ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.SRQ.GetMsgLengthfromEnum());
+          ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.Specific_Request.GetMsgLengthfromEnum());
           qITest.AddTest(Test1, true);
         }
       }
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
     {
       List<StatusMessageElement> StatusMsgElementlst = new List<StatusMessageElement>();
       // The SRQ element carries the MOB_2E tag, the same as the other cases.
-      StatusMessageElement StatusMsgElementobj = new StatusMessageElement(MsgType.SRQ,false, 1, MsgDecodedEnum.MOB_2E );
+      StatusMessageElement StatusMsgElementobj = new StatusMessageElement(MsgType.Specific_Request,false, 1, MsgDecodedEnum.MOB_2E );
       StatusMsgElementobj.strReceivedExpData = "Tester sent SRQ/gp data packet.";
       StatusMsgElementobj.strNotreceivedExpData = "Tester yet to send SRQ/gp data packet, please adjust the coil!";
       StatusMsgElementlst.Add(StatusMsgElementobj);

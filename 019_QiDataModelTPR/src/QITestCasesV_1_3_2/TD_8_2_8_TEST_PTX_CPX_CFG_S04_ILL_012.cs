@@ -47,7 +47,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         List<byte> payload = new List<byte> { };
         // The FOD error payload comes from the enum decode and is passed as is.
         payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.QiFODError);
-        ObjComm.StartTestCase_V_1_3(8, CoilType.DUT, SectionID.CFG, false, true, payload);
+        ObjComm.StartTestCase_V_1_3(8, CoilType.DUT, SectionID.Configuration_Phase, false, true, payload);
 
         ObjComm.Pol_UserInteractions(TestAction.ACTION_CPX, CoilType.DUT, true, true);
         ObjComm.Pol_UserInteractions(TestAction.ACTION_PTX, CoilType.DUT, true, true);
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         QIPhaseControl testphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.AUTHENTICATION, 0, 1, MsgType.MOB);
         if (testphase != null)
         {
-          QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(testphase, MsgType.FOD, 1);
+          QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(testphase, MsgType.FOD_Status, 1);
           if (Illegal_pkt != null)
           {
             // The result is used without a null check; if qf is missing, the exception is caught
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
               Test1.UpdateTestResult(TestResult.TR_NOTE);
               // ParamValue is shown in hex; no space separates it from "at" in the output text.
-              Test1.UpdateTestDesc("Tester sent FOD data packet with payload as 0x" + Illegalvalue.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
+              Test1.UpdateTestDesc("Tester sent FOD data packet with payload as 0x" + Illegalvalue.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
             }
             else
             {
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
           // With no authentication phase found, termination is judged from the FOD message length
           // alone.
-          ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.FOD.GetMsgLengthfromEnum());
+          ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.FOD_Status.GetMsgLengthfromEnum());
           qITest.AddTest(Test1, true);
         }
       }
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
     public StatusMessage AddStatusMsgs()
     {
       List<StatusMessageElement> StatusMsgElementlst = new List<StatusMessageElement>();
-      StatusMessageElement StatusMsgElementobj = new StatusMessageElement(MsgType.FOD,false, 1, MsgDecodedEnum.MOB_2E );
+      StatusMessageElement StatusMsgElementobj = new StatusMessageElement(MsgType.FOD_Status,false, 1, MsgDecodedEnum.MOB_2E );
       StatusMsgElementobj.strReceivedExpData = "Tester sent FOD/qf data packet.";
       StatusMsgElementobj.strNotreceivedExpData = "Tester yet to send FOD/qf data packet, please adjust the coil!";
       StatusMsgElementlst.Add(StatusMsgElementobj);

@@ -48,7 +48,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         // The payload comes from the enum decode, so no leading selector byte is added here,
         // unlike the ADT case.
         payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.BSUT_Sends_ADC_Transmit_Error);
-        ObjComm.StartTestCase_V_1_3(8, CoilType.DUT, SectionID.CFG, false, true, payload);
+        ObjComm.StartTestCase_V_1_3(8, CoilType.DUT, SectionID.Configuration_Phase, false, true, payload);
 
         ObjComm.Pol_UserInteractions(TestAction.ACTION_CPX, CoilType.DUT, true, true);
         ObjComm.Pol_UserInteractions(TestAction.ACTION_PTX, CoilType.DUT, true, true);
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         QIPhaseControl testphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.DETECTION_GROUP, 0, 1, MsgType.MOB);
         if (testphase != null)
         {
-          QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(testphase, MsgType.ADC, 1);
+          QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(testphase, MsgType.Auxiliary_Data_Control, 1);
           if (Illegal_pkt != null)
           {
             ModuleHelperTPR.Map_TestResult_Index_Timing(Test1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // description replace whatever it writes to Test1.
             ObjComm.objhelper.VerifyADCPacket(Test1, Illegal_pkt, 2, 16);
             Test1.UpdateTestResult(TestResult.TR_NOTE);
-            Test1.UpdateTestDesc("Tester sent ADC/auth data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
+            Test1.UpdateTestDesc("Tester sent ADC/auth data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
             qITest.AddTest(Test1, true);
             // A DEACTIVATE assertion after the packet start takes priority over a later UA_REM
             // removal packet for timing.
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         else
         {
           // With no matching phase, termination is judged from the ADC message length alone.
-          ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.ADC.GetMsgLengthfromEnum());
+          ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.Auxiliary_Data_Control.GetMsgLengthfromEnum());
           qITest.AddTest(Test1, true);
         }
       }
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
     public StatusMessage AddStatusMsgs()
     {
       List<StatusMessageElement> StatusMsgElementlst = new List<StatusMessageElement>();
-      StatusMessageElement StatusMsgElementobj = new StatusMessageElement(MsgType.ADC,false, 1, MsgDecodedEnum.MOB_2E );
+      StatusMessageElement StatusMsgElementobj = new StatusMessageElement(MsgType.Auxiliary_Data_Control,false, 1, MsgDecodedEnum.MOB_2E );
       StatusMsgElementobj.strReceivedExpData = "Tester sent ADC/auth data packet.";
       StatusMsgElementobj.strNotreceivedExpData = "Tester yet to send ADC/auth data packet, please adjust the coil!";
       StatusMsgElementlst.Add(StatusMsgElementobj);

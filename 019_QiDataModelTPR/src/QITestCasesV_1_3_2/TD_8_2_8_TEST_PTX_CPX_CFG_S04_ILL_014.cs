@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         // 38 always leads the list.
         List<byte> payload_1 = new List<byte> { 38 };
         payload_1.AddRange(payload);
-        ObjComm.StartTestCase_V_1_3(8, CoilType.DUT, SectionID.CFG, false, true, payload_1);
+        ObjComm.StartTestCase_V_1_3(8, CoilType.DUT, SectionID.Configuration_Phase, false, true, payload_1);
 
         // CPX is polled before PTX; both wait on user interaction with the DUT coil.
         ObjComm.Pol_UserInteractions(TestAction.ACTION_CPX, CoilType.DUT, true, true);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
           {
             ModuleHelperTPR.Map_TestResult_Index_Timing(Test1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
             Test1.UpdateTestResult(TestResult.TR_NOTE);
-            Test1.UpdateTestDesc("Tester sent ADT/2e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
+            Test1.UpdateTestDesc("Tester sent ADT/2e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
             qITest.AddTest(Test1, true);
             // A firmware DEACTIVATE assertion after the illegal packet is preferred, with timing
             // taken from coil voltage; the UA_REM removal packet is used only when no assertion

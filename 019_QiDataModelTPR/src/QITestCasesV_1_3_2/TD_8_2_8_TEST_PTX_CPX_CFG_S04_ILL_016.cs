@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // If the decoded payload element is absent, the ParamValue access throws,
                         // and the catch below only logs it.
-                        QIMsgElement payload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.ePayload);
+                        QIMsgElement payload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Payload);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(pktchk, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Only this exact payload value confirms the expected RP packet. Any other
                         // value marks the packet check Inconclusive, yet T_terminate is still

@@ -35,8 +35,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 // The payload source and the header byte are both ADT_5_e.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_5_e);
-                List<Byte> senddata = new List<Byte>() { (int)MsgType.ADT_5_e };
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_5_Even);
+                List<Byte> senddata = new List<Byte>() { (int)MsgType.Auxiliary_Data_Transport_5_Even };
                 senddata.AddRange(payload);
 
                 // The send buffer is the header byte followed by the payload, sent on coil
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl TestStateControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Timing, 0, 1, MsgType.NA);
                 if (TestStateControl != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TestStateControl, MsgType.ADT_5_e, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TestStateControl, MsgType.Auxiliary_Data_Transport_5_Even, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(p2_5Result, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(p2_5Result, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_5_e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(p2_5Result, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_5_Even));
                     qITest.AddTest(p2_5Result);
                 }
             }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> msgfilter = new List<StatusMessageElement>();
 
-            StatusMessageElement msg1 = new StatusMessageElement(MsgType.ADT_5_e, false, 1, MsgDecodedEnum.TESTER_DATA_WAVE);
+            StatusMessageElement msg1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Even, false, 1, MsgDecodedEnum.TESTER_DATA_WAVE);
             msg1.strReceivedExpData = "Tester sent ADT/5e data packet.";
             msg1.strNotreceivedExpData = "Tester yet to send ADT/5e data packet, please adjust the coil!";
             msgfilter.Add(msg1);

@@ -34,8 +34,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 // The payload source and the header byte are both ADT_5_o.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_5_o);
-                List<Byte> senddata = new List<Byte>() { (int)MsgType.ADT_5_o };
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_5_Odd);
+                List<Byte> senddata = new List<Byte>() { (int)MsgType.Auxiliary_Data_Transport_5_Odd };
                 senddata.AddRange(payload);
 
                 // The send buffer is the header byte followed by the payload, sent on coil
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl TestStateControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Timing, 0, 1, MsgType.NA);
                 if (TestStateControl != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TestStateControl, MsgType.ADT_5_o, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TestStateControl, MsgType.Auxiliary_Data_Transport_5_Odd, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(p2_5Result, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(p2_5Result, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_5_o));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(p2_5Result, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_5_Odd));
                     qITest.AddTest(p2_5Result);
                 }
             }
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> msgfilter = new List<StatusMessageElement>();
 
-            StatusMessageElement msg1 = new StatusMessageElement(MsgType.ADT_5_o, false, 1, MsgDecodedEnum.TESTER_DATA_WAVE);
+            StatusMessageElement msg1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Odd, false, 1, MsgDecodedEnum.TESTER_DATA_WAVE);
             msg1.strReceivedExpData = "Tester sent ADT/5o data packet.";
             msg1.strNotreceivedExpData = "Tester yet to send ADT/5o data packet, please adjust the coil!";
             msgfilter.Add(msg1);

@@ -34,8 +34,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 // The payload source and the header byte are both ADT_6_e.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_6_e);
-                List<Byte> senddata = new List<Byte>() { (int)MsgType.ADT_6_e };
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_6_Even);
+                List<Byte> senddata = new List<Byte>() { (int)MsgType.Auxiliary_Data_Transport_6_Even };
                 senddata.AddRange(payload);
 
                 // The send buffer is the header byte followed by the payload, sent on coil
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl TestStateControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Timing, 0, 1, MsgType.NA);
                 if (TestStateControl != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TestStateControl, MsgType.ADT_6_e, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TestStateControl, MsgType.Auxiliary_Data_Transport_6_Even, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(p2_5Result, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(p2_5Result, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_6_e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(p2_5Result, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_6_Even));
                     qITest.AddTest(p2_5Result);
                 }
             }
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> msgfilter = new List<StatusMessageElement>();
 
-            StatusMessageElement msg1 = new StatusMessageElement(MsgType.ADT_6_e, false, 1, MsgDecodedEnum.TESTER_DATA_WAVE);
+            StatusMessageElement msg1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Even, false, 1, MsgDecodedEnum.TESTER_DATA_WAVE);
             msg1.strReceivedExpData = "Tester sent ADT/6e data packet.";
             msg1.strNotreceivedExpData = "Tester yet to send ADT/6e data packet, please adjust the coil!";
             msgfilter.Add(msg1);

@@ -36,8 +36,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The payload is built from ADT_6_e while the header byte below is ADT_6_o, so the
                 // header and payload source differ in this case.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_6_e);
-                List<Byte> senddata = new List<Byte>() { (int)MsgType.ADT_6_o };
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_6_Even);
+                List<Byte> senddata = new List<Byte>() { (int)MsgType.Auxiliary_Data_Transport_6_Odd };
                 senddata.AddRange(payload);
 
                 // The send buffer is the header byte followed by the payload, passed into
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl TestStateControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Timing, 0, 1, MsgType.NA);
                 if (TestStateControl != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TestStateControl, MsgType.ADT_6_o, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TestStateControl, MsgType.Auxiliary_Data_Transport_6_Odd, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(p2_5Result, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(p2_5Result, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_6_o));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(p2_5Result, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_6_Odd));
                     qITest.AddTest(p2_5Result);
                 }
             }
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> msgfilter = new List<StatusMessageElement>();
 
-            StatusMessageElement msg1 = new StatusMessageElement(MsgType.ADT_6_o, false, 1, MsgDecodedEnum.TESTER_DATA_WAVE);
+            StatusMessageElement msg1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Odd, false, 1, MsgDecodedEnum.TESTER_DATA_WAVE);
             msg1.strReceivedExpData = "Tester sent ADT/6o data packet.";
             msg1.strNotreceivedExpData = "Tester yet to send ADT/6o data packet, please adjust the coil!";
             msgfilter.Add(msg1);

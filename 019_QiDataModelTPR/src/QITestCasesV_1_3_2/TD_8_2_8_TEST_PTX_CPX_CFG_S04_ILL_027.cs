@@ -59,7 +59,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Frame starts with the identification type byte and the fixed 0x13 byte, followed
                 // by the two code bytes and four random bytes.
-                List<byte> _payload = new List<byte> { (byte)MsgType.IDENTIFICATION, 0x13 };
+                List<byte> _payload = new List<byte> { (byte)MsgType.Identification, 0x13 };
                 mancode = ModuleHelperTPR.GetRandomPRMC();
                 // Code is written high byte first, for example 0x1234 gives 0x12 then 0x34; only
                 // the low 16 bits are sent.
@@ -109,13 +109,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var _objPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Test_Sequence, 0, 2, MsgType.POLLING);
                 if (_objPhase != null)
                 {
-                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_objPhase, MsgType.IDENTIFICATION, 2);
+                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_objPhase, MsgType.Identification, 2);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_subtestResults_SubTest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // The descriptions set after this call follow it in the same result.
                         ObjComm.objhelper.VerifyIdentificationPacket(_subtestResults_SubTest1, Illegal_pkt);
-                        _subtestResults_SubTest1.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        _subtestResults_SubTest1.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         // Codes 0x0000, 0x0024, 0xCACA and 0xFFFF make subtest 1 Invalid instead
                         // of Pass, because those values are not taken as a random illegal code.
                         if (!(mancode != 0x0000 && mancode != 0x0024 && mancode != 0x0000CACA) || mancode == 0xFFFF)
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
-                            var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)MsgType.PHASE_INFORMATION && (x.dStartTime > Illegal_pkt.dStartTime)));
+                            var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)MsgType.Phase_Info && (x.dStartTime > Illegal_pkt.dStartTime)));
                             if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
@@ -155,14 +155,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // If the phase is missing, termination is judged by the identification message
                     // length.
                     ObjComm.objhelper.ValidateIllegalPacketsTermination(_subtestResults_SubTest1, qIvalidationhelper,
-                    EnumHelper.GetMsgLengthfromEnum(MsgType.IDENTIFICATION)); ;
+                    EnumHelper.GetMsgLengthfromEnum(MsgType.Identification)); ;
                     qITest.AddTest(_subtestResults_SubTest1);
                 }
             }
             catch (Exception ex)
             {
                 // Exceptions are logged only, so partial results stay.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex);
             }
             return _bretValue;
         }
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> tcStatusList = new List<StatusMessageElement>();
-            StatusMessageElement sme1 = new StatusMessageElement(MsgType.IDENTIFICATION, false, 1, MsgDecodedEnum.Any);
+            StatusMessageElement sme1 = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.Any);
             sme1.strReceivedExpData = "Tester sent Identification data packet.";
             sme1.strNotreceivedExpData = "Tester yet to send Identification data packet, please adjust the coil!";
             tcStatusList.Add(sme1);

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_subtestResults_SubTest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         _subtestResults_SubTest1.UpdateTestResult(TestResult.PASS);
-                        _subtestResults_SubTest1.UpdateTestDesc("Tester sent ADT/7e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        _subtestResults_SubTest1.UpdateTestDesc("Tester sent ADT/7e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(_subtestResults_SubTest1);
 
                         // Coil voltage going on after the packet is the first timing source; phase
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
-                            var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)MsgType.PHASE_INFORMATION && (x.dStartTime > Illegal_pkt.dStartTime)));
+                            var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)MsgType.Phase_Info && (x.dStartTime > Illegal_pkt.dStartTime)));
                             if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
                 // Exceptions are logged and swallowed so later test cases still run.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex);
             }
             return _bretValue;
         }

@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_subtestResults_SubTest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         _subtestResults_SubTest1.UpdateTestResult(TestResult.PASS);
-                        _subtestResults_SubTest1.UpdateTestDesc("Tester sent XID data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        _subtestResults_SubTest1.UpdateTestDesc("Tester sent XID data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(_subtestResults_SubTest1);
 
                         // The first coil voltage event after the packet is preferred for
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (_coilvtgMsg != null) ObjComm.objhelper.GetT_terminatefromCoilVtg(_subtestResults_SubTest2, _coilvtgMsg, Illegal_pkt, ObjComm.m_MeasurementObj);
                         else
                         {
-                            var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)MsgType.PHASE_INFORMATION && (x.dStartTime > Illegal_pkt.dStartTime)));
+                            var _qiIlegal = qIvalidationhelper.qIMsgs.Find(x => ((int)x.msgType == (int)MsgType.Phase_Info && (x.dStartTime > Illegal_pkt.dStartTime)));
                             if (_qiIlegal != null) ObjComm.objhelper.GetT_terminate(_subtestResults_SubTest2, _qiIlegal, Illegal_pkt, ObjComm.m_MeasurementObj);
                             else
                             {
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Any exception is only logged, so the result keeps whatever subtests were added
                 // before the failure.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex);
             }
             return _bretValue;
         }

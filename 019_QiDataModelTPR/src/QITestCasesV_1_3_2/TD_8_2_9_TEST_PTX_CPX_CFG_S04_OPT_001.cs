@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Attach, CoilType.GRID_COIL, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Detach, CoilType.GRID_COIL, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, CoilType.GRID_COIL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.GRID_COIL));
             }
           
             ObjComm.Stop_Service(testCase.TestId);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // and configuration packet are still checked on the whole message list.
                 if (Phase3 != null)
                 {
-                    var ErrorPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase3, MsgType.ControlError, 1);
+                    var ErrorPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase3, MsgType.Control_Error, 1);
                     if (ErrorPkt != null)
                     {
                         Illegal_Test.UpdateTestResult(TestResult.PASS);
@@ -163,8 +163,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Expected order: identification, PCH, first proprietary, first reserved,
                         // PCH, second reserved, second proprietary, PCH, configuration; nine
                         // entries in all.
-                        var SequenceList = new List<MsgType>() { MsgType.IdentificationPacket, MsgType.PCHPacket, randomProps.First(), randomReserved.First(), MsgType.PCHPacket,
-                                                           randomReserved.Last(), randomProps.Last(), MsgType.PCHPacket, MsgType.ConfigurationPacket };
+                        var SequenceList = new List<MsgType>() { MsgType.Identification, MsgType.Power_Control_Hold_off, randomProps.First(), randomReserved.First(), MsgType.Power_Control_Hold_off,
+                                                           randomReserved.Last(), randomProps.Last(), MsgType.Power_Control_Hold_off, MsgType.Configuration };
 
                         // The sequence is searched in all captured messages, not only Phase2;
                         // Phase2 is used only for the configuration packet fallback.
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Result timing points at the first packet of the matched sequence,
                             // the identification packet.
                             ModuleHelperTPR.Map_TestResult_Index_Timing(SequenceTest, orderList.First().GlobalPktIndex, orderList.First().dStartTime, orderList.First().dStopTime);
-                            var cfgpkt = orderList.Find(x => x.msgType == MsgType.ConfigurationPacket);
+                            var cfgpkt = orderList.Find(x => x.msgType == MsgType.Configuration);
                             if (cfgpkt != null)
                                 ObjComm.objhelper.VerifyConfigurationPacket(ConfigurationPacket, cfgpkt, 7);
                             else
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // With the sequence broken, the configuration packet is still checked
                             // on its own if Phase2 holds one.
-                            var qipkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase2, MsgType.ConfigurationPacket, 1);
+                            var qipkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase2, MsgType.Configuration, 1);
 
                             if (qipkt != null)
                                 ObjComm.objhelper.VerifyConfigurationPacket(ConfigurationPacket, qipkt, 7);
@@ -219,15 +219,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     Illegal_Test.UpdateTestResult(TestResult.FAIL);
                     qITest.AddTest(Illegal_Test, true);
 
-                    var SequenceList = new List<MsgType>() { MsgType.IdentificationPacket, MsgType.PCHPacket, randomProps.First(), randomReserved.First(), MsgType.PCHPacket,
-                                                   randomReserved.Last(), randomProps.Last(), MsgType.PCHPacket, MsgType.ConfigurationPacket };
+                    var SequenceList = new List<MsgType>() { MsgType.Identification, MsgType.Power_Control_Hold_off, randomProps.First(), randomReserved.First(), MsgType.Power_Control_Hold_off,
+                                                   randomReserved.Last(), randomProps.Last(), MsgType.Power_Control_Hold_off, MsgType.Configuration };
 
                     var orderList = ObjComm.objhelper.GetQImsgSequencefromList(qIvalidationhelper.qIMsgs, SequenceList, out List<MsgType> missingList);
                     if (orderList.Count == SequenceList.Count)
                     {
                         SequenceTest.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SequenceTest, orderList.First().GlobalPktIndex, orderList.First().dStartTime, orderList.First().dStopTime);
-                        var cfgpkt = orderList.Find(x => x.msgType == MsgType.ConfigurationPacket);
+                        var cfgpkt = orderList.Find(x => x.msgType == MsgType.Configuration);
                         if (cfgpkt != null)
                             ObjComm.objhelper.VerifyConfigurationPacket(ConfigurationPacket, cfgpkt, 7);
                         else
@@ -241,8 +241,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Phase2 may be null here, and it is passed on unchecked to the packet
                         // lookup.
-                        var Phase2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Interrogation, 0, 0,MsgType.ConfigurationPacket);
-                        var qipkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase2, MsgType.ConfigurationPacket, 1);
+                        var Phase2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Interrogation, 0, 0,MsgType.Configuration);
+                        var qipkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase2, MsgType.Configuration, 1);
 
                         if (qipkt != null)
                             ObjComm.objhelper.VerifyConfigurationPacket(ConfigurationPacket, qipkt, 7);
@@ -274,7 +274,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             var StatusMessages = new List<StatusMessageElement>();
             // The status window tracks seven packets: the three PCH packets and the four random
             // ones, in the order they are sent; identification and configuration are not tracked.
-            var StatusMessage1 = new StatusMessageElement(MsgType.PCHPacket, false, 1);
+            var StatusMessage1 = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1);
             StatusMessage1.strReceivedExpData = "Tester sent PCH packet.";
             StatusMessage1.strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!";
             StatusMessages.Add(StatusMessage1);
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             StatusMessage3.strNotreceivedExpData = string.Format("Tester yet to send {0} packet, please adjust the coil!", randomReserved.First());
             StatusMessages.Add(StatusMessage3);
 
-            var StatusMessage4 = new StatusMessageElement(MsgType.PCHPacket, false, 4);
+            var StatusMessage4 = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 4);
             StatusMessage4.strReceivedExpData = "Tester sent PCH packet.";
             StatusMessage4.strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!";
             StatusMessages.Add(StatusMessage4);
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             StatusMessage6.strNotreceivedExpData = string.Format("Tester yet to send {0} packet, please adjust the coil!", randomProps.Last());
             StatusMessages.Add(StatusMessage6);
 
-            var StatusMessage7 = new StatusMessageElement(MsgType.PCHPacket, false, 7);
+            var StatusMessage7 = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 7);
             StatusMessage7.strReceivedExpData = "Tester sent PCH packet.";
             StatusMessage7.strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!";
             StatusMessages.Add(StatusMessage7);

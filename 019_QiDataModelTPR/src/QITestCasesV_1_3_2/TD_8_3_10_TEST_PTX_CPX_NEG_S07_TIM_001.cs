@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //• Verify that Tester sends (CE) packet.
                 //• Verify that BSUT does not send CE
 
-                QIPhaseControl CE_Phase_CPX_BLM = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping);
+                QIPhaseControl CE_Phase_CPX_BLM = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase);
                 if (CE_Phase_CPX_BLM != null)
                 {
                     qITest_CE_Pkt.UpdateTestResult(TestResult.PASS);
@@ -97,14 +97,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // The Configuration and Negotiation phases are searched backwards from the CE
                     // phase, so they are the ones that led to it.
-                    QIPhaseControl CFG_Phase_CPX_BLM = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, CE_Phase_CPX_BLM.index);
+                    QIPhaseControl CFG_Phase_CPX_BLM = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, CE_Phase_CPX_BLM.index);
                     if (CFG_Phase_CPX_BLM != null)
                     {
                         //This is for loose or high resistant coil scenario.
-                        QIMsg CFG_CPX_BLM = ObjComm.objhelper.GetExpectedPacketfromPhase(CFG_Phase_CPX_BLM, MsgType.CFG, 1);
+                        QIMsg CFG_CPX_BLM = ObjComm.objhelper.GetExpectedPacketfromPhase(CFG_Phase_CPX_BLM, MsgType.Configuration, 1);
                         if (CFG_CPX_BLM != null)
                         {
-                            QIPhaseControl Negotiation_CPX_BLM = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, CE_Phase_CPX_BLM.index);
+                            QIPhaseControl Negotiation_CPX_BLM = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, CE_Phase_CPX_BLM.index);
                             if (Negotiation_CPX_BLM != null)
                             {
                                 QIMsg CfgResp1 = ObjComm.objhelper.GetQImessageResponse(CFG_Phase_CPX_BLM.qIMsgs, CFG_CPX_BLM, MsgDecodedEnum.Response_Received);
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement TesterDiscovered_Data = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Response_Received);
+            StatusMessageElement TesterDiscovered_Data = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Response_Received);
             TesterDiscovered_Data.strReceivedExpData = "Tester established Communication with BSUT.";
             TesterDiscovered_Data.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(TesterDiscovered_Data);

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double deltatiming = 0;
                 // The extra arguments 0 and 3 bound the Identification search by the helper's own
                 // rules; the result must be non-null before CFG is looked up in it.
-                QIPhaseControl Identification_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification, 0, 3);
+                QIPhaseControl Identification_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 3);
                 if (Identification_Phase != null)
                 {
                     //1.1. Power level (PTX) requirements = CPX << BLM. 
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qITest.AddTest(qITest_idPhase);
 
                     // Takes the first CFG inside the Identification phase; later CFGs are ignored.
-                    QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(Identification_Phase, MsgType.CFG, 1);
+                    QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(Identification_Phase, MsgType.Configuration, 1);
 
                     if (CFG != null)
                     {
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             //OR
                             //v. Verify BSUT detach occurred  ( by checking BSUT stopped sending power).
 
-                            QIPhaseControl Negotiaiton_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, Identification_Phase.index);
+                            QIPhaseControl Negotiaiton_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, Identification_Phase.index);
                             if (Negotiaiton_Phase != null)
                             {
                                 QIMsg CPQ_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Negotiaiton_Phase, MsgType.CPQ, 1);
@@ -144,9 +144,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     qITest_T_Total.UpdateTestResult(TestResult.FAIL);
                                 else
                                     qITest_T_Total.UpdateTestResult(TestResult.PASS);
-                                qITest_T_Total.UpdateTestDesc("Measured T_total is " + StaticHelpers.FormatTime(deltatiming, Units.Microseconds));
+                                qITest_T_Total.UpdateTestDesc("Measured T_total is " + StaticHelpers.FormatTime(deltatiming, Units.MICRO));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_T_Total, CFG_Response.GlobalPktIndex, CPQ_Pkt.dStartTime, CFG_Response.dStopTime);
-                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_total", CPQ_Pkt.dStartTime.ToString(), deltatiming.ToString(), Measurement_Unit.s, "None"));
+                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_total", CPQ_Pkt.dStartTime.ToString(), deltatiming.ToString(), Measurement_Unit.Second, "None"));
                                 qITest.AddTest(qITest_T_Total);
 
                                 //Qi.PrimaryExposure.PrimaryExposure_Identification_CPX = "CFG + RSP"
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             TesterSentID_Data.strNotreceivedExpData = "Tester yet to send identification data packet, please adjust the coil!";
             statusMessageElements.Add(TesterSentID_Data);
 
-            StatusMessageElement TesterSentCfg_Data = new StatusMessageElement(MsgType.CFG, false, 2, MsgDecodedEnum.Response_Received);
+            StatusMessageElement TesterSentCfg_Data = new StatusMessageElement(MsgType.Configuration, false, 2, MsgDecodedEnum.Response_Received);
             TesterSentCfg_Data.strReceivedExpData = "Tester sent configuration data packet.";
             TesterSentCfg_Data.strNotreceivedExpData = "Tester yet to send configuration data packet, please adjust the coil!";
             statusMessageElements.Add(TesterSentCfg_Data);

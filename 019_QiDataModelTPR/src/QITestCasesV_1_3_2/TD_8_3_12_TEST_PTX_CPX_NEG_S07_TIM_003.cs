@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double diff_delta_inner = 0;
                 // Phase lookup with no start index searches from the start of the capture; a null
                 // result means Negotiation was never entered.
-                QIPhaseControl Negotiaiton_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation);
+                QIPhaseControl Negotiaiton_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (Negotiaiton_Phase != null)
                 {
                     //2.1. Power level (PTX) requirements = CPX << BLM →
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qITest_TotalPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_TotalPhase);
 
-                    QIMsg GRQ = ObjComm.objhelper.GetExpectedQIMessage(Negotiaiton_Phase.qIMsgs, MsgType.GRQ, MsgDecodedEnum.Direct, GrlLoggerAPI.EnmMessageId.MsgId_QiGlobalPacket_49);
+                    QIMsg GRQ = ObjComm.objhelper.GetExpectedQIMessage(Negotiaiton_Phase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.Direct, GrlLoggerAPI.EnmMessageId.MsgId_QiGlobalPacket_49);
                     if (GRQ != null)
                     {
                         //we are expecting only RSP packet from BSUT.
@@ -166,9 +166,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                     qITest_TTotal.UpdateTestResult(TestResult.PASS);
 
-                                qITest_TTotal.UpdateTestDesc("Measured T_total is " + StaticHelpers.FormatTime(delta, Units.Microseconds));
+                                qITest_TTotal.UpdateTestDesc("Measured T_total is " + StaticHelpers.FormatTime(delta, Units.MICRO));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_TTotal, GRQ_Response.GlobalPktIndex, CPQ.dStartTime, GRQ_Response.dStopTime);
-                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_total", CPQ.dStartTime.ToString(), delta.ToString(), Measurement_Unit.s, "None"));
+                                m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_total", CPQ.dStartTime.ToString(), delta.ToString(), Measurement_Unit.Second, "None"));
                                 qITest.AddTest(qITest_TTotal);
                                 //Qi.PrimaryExposure.PrimaryExposure_Timings_CPX:
                                 //If Qi.PrimaryExposure.PrimaryExposure_Functionalities_CPX = "Detach after CPQ": 
@@ -181,10 +181,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // With no CPQ, the first Configuration phase after Negotiation
                                 // serves as the end point, covering a return to Configuration
                                 // instead of a detach.
-                                QIPhaseControl Cfg_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, Negotiaiton_Phase.index);
+                                QIPhaseControl Cfg_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Negotiaiton_Phase.index);
                                 if (Cfg_Phase != null)
                                 {
-                                    QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(Cfg_Phase, MsgType.CFG, 1);
+                                    QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(Cfg_Phase, MsgType.Configuration, 1);
                                     // CFG is used without a null check; a Configuration phase
                                     // without a CFG lands in the catch, which only logs and adds
                                     // no timing sub-test.
@@ -193,9 +193,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         qITest_TTotal.UpdateTestResult(TestResult.FAIL);
                                     else
                                         qITest_TTotal.UpdateTestResult(TestResult.PASS);
-                                    qITest_TTotal.UpdateTestDesc("Measured T_total is " + StaticHelpers.FormatTime(delta, Units.Microseconds));
+                                    qITest_TTotal.UpdateTestDesc("Measured T_total is " + StaticHelpers.FormatTime(delta, Units.MICRO));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_TTotal, GRQ_Response.GlobalPktIndex, CFG.dStartTime, GRQ_Response.dStopTime);
-                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_total", CFG.dStartTime.ToString(), delta.ToString(), Measurement_Unit.s, "None"));
+                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_total", CFG.dStartTime.ToString(), delta.ToString(), Measurement_Unit.Second, "None"));
                                     qITest.AddTest(qITest_TTotal);
                                 }
                                 else
@@ -247,12 +247,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement BSUTEntered_Negotiation_Data = new StatusMessageElement(MsgType.FOD, false, 1, MsgDecodedEnum.Response_Received);
+            StatusMessageElement BSUTEntered_Negotiation_Data = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.Response_Received);
             BSUTEntered_Negotiation_Data.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             BSUTEntered_Negotiation_Data.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             statusMessageElements.Add(BSUTEntered_Negotiation_Data);
 
-            StatusMessageElement GRQ_Data = new StatusMessageElement(MsgType.GRQ, false, 2, MsgDecodedEnum.Response_Received);
+            StatusMessageElement GRQ_Data = new StatusMessageElement(MsgType.General_Request, false, 2, MsgDecodedEnum.Response_Received);
             GRQ_Data.strReceivedExpData = "Tester sent GRQ data packet.";
             GRQ_Data.strNotreceivedExpData = "Tester yet to send GRQ data packet, please adjust the coil!";
             statusMessageElements.Add(GRQ_Data);            

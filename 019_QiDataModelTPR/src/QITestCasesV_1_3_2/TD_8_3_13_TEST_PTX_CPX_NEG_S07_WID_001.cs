@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // At least 2 CE packets in power transfer are needed. NP and ID are then found by
                 // searching backwards from that point.
-                QIPhaseControl PTStart_CE_2Pkts = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, 0, 2);
+                QIPhaseControl PTStart_CE_2Pkts = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 2);
 
                 if (PTStart_CE_2Pkts != null)
                 {
@@ -116,9 +116,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIPhaseControl NPStart = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NP, PTStart_CE_2Pkts.index);
                     if (NPStart != null)
                     {
-                        QIPhaseControl IDStart = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID, NPStart.index);
+                        QIPhaseControl IDStart = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, NPStart.index);
 
-                        QIMsg CFGPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IDStart, MsgType.CFG);
+                        QIMsg CFGPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IDStart, MsgType.Configuration);
                         QIMsg WPID_Msg = null;
                         if (CFGPkt != null)
                         {
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             listSM_Elements.Add(WPID_HI);
 
 
-            StatusMessageElement commstatus = new StatusMessageElement(MsgType.NEG, false, 2, MsgDecodedEnum.NONE);
+            StatusMessageElement commstatus = new StatusMessageElement(MsgType.Renegotiate, false, 2, MsgDecodedEnum.NONE);
             commstatus.strReceivedExpData = "Tester established communication with BSUT.";
             commstatus.strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!";
             listSM_Elements.Add(commstatus);

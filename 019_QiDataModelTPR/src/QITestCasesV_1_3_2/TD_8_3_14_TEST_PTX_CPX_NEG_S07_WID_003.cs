@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This looks for a power-transfer phase that holds at least 2 CE packets. It
                 // anchors the search backwards through NP and ID.
-                QIPhaseControl PTStart_CE_2Pkts = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, 0, 2);
+                QIPhaseControl PTStart_CE_2Pkts = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 2);
 
                 if (PTStart_CE_2Pkts != null)
                 {
@@ -146,9 +146,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // IDStart may be null here. The lookup of the CFG packet gets whatever the
                         // helper returns for a missing phase.
-                        QIPhaseControl IDStart = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID, NPStart.index);
+                        QIPhaseControl IDStart = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, NPStart.index);
 
-                        QIMsg CFGPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IDStart, MsgType.CFG);
+                        QIMsg CFGPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IDStart, MsgType.Configuration);
                         QIMsg WPID_HI_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(NPStart, MsgType.WPID_HI);
                         QIMsg WPID_LO_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(NPStart, MsgType.WPID_LO);
 
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // The out list comes back empty when the whole CFG, WPID/hi,
                                     // WPID/lo sequence is found in order. A non-empty list holds
                                     // what is missing.
-                                    List<QIMsg> WPIDSeq = ObjComm.objhelper.GetQImsgSequencefromList(qIvalidationhelper.qIMsgs, new List<MsgType> { MsgType.CFG, MsgType.WPID_HI, MsgType.WPID_LO }, out listseqMsgsFoud);
+                                    List<QIMsg> WPIDSeq = ObjComm.objhelper.GetQImsgSequencefromList(qIvalidationhelper.qIMsgs, new List<MsgType> { MsgType.Configuration, MsgType.WPID_HI, MsgType.WPID_LO }, out listseqMsgsFoud);
                                     if (listseqMsgsFoud.Count == 0)
                                     {
                                         // Pass is set before verification so that VerifyWPIDPacket
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             WPID_LO.strNotreceivedExpData = "Tester yet to send WPID_LO data packet, please adjust the coil!";
             listSM_Elements.Add(WPID_LO);
 
-            StatusMessageElement commstatus = new StatusMessageElement(MsgType.NEG, false, 3, MsgDecodedEnum.NONE);
+            StatusMessageElement commstatus = new StatusMessageElement(MsgType.Renegotiate, false, 3, MsgDecodedEnum.NONE);
             commstatus.strReceivedExpData = "Tester established communication with BSUT.";
             commstatus.strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!";
             listSM_Elements.Add(commstatus);

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // The negotiation phase is taken as the one before the control phase found, so
                     // a negotiation phase from an earlier attempt is not used.
-                    QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, ControlErrorPhase.index);
+                    QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, ControlErrorPhase.index);
                     if (NegotiationPhase != null)
                     {
 
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         /* expected sequence CFG,WPID_hi,WPID_lo */
 
-                        QIPhaseControl PingPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, NegotiationPhase.index);
+                        QIPhaseControl PingPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, NegotiationPhase.index);
 
                         /*1. CFG */
                         QIMsg CFG_Msg = ObjComm.objhelper.GetExpectedPacketfromPhase(PingPhase, MsgType.mCFG);

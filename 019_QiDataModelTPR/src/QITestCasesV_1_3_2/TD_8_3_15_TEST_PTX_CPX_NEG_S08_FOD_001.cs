@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Selects the high-power phase that holds at least three Fixed ID Parameter
                 // messages; a null phase means the whole sequence was missing and only step 1 is
                 // recorded, as INVALID.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_HiPower, MsgType.FixedIDParameter, 3, MsgDecodedEnum.MSG_TYPE);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_HiPower, MsgType.FixedIDParameter, 3, MsgDecodedEnum.Type);
 
                 if(qIPhaseControl != null)
                 {
@@ -91,9 +91,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg fod3_msg = null;
                     // The final argument is the occurrence number: 1 is FOD/rf, 2 is FOD/2 and 3
                     // is FOD/3, searched only within the chosen phase.
-                    fr_msg =ObjComm.objhelper.GetExpectedQIMessage( qIPhaseControl.qIMsgs, MsgType.FixedIDParameter, MsgDecodedEnum.MSG_TYPE, 1);
-                    fod2_msg = ObjComm.objhelper.GetExpectedQIMessage( qIPhaseControl.qIMsgs, MsgType.FixedIDParameter, MsgDecodedEnum.MSG_TYPE, 2);
-                    fod3_msg = ObjComm.objhelper.GetExpectedQIMessage( qIPhaseControl.qIMsgs, MsgType.FixedIDParameter, MsgDecodedEnum.MSG_TYPE, 3);
+                    fr_msg =ObjComm.objhelper.GetExpectedQIMessage( qIPhaseControl.qIMsgs, MsgType.FixedIDParameter, MsgDecodedEnum.Type, 1);
+                    fod2_msg = ObjComm.objhelper.GetExpectedQIMessage( qIPhaseControl.qIMsgs, MsgType.FixedIDParameter, MsgDecodedEnum.Type, 2);
+                    fod3_msg = ObjComm.objhelper.GetExpectedQIMessage( qIPhaseControl.qIMsgs, MsgType.FixedIDParameter, MsgDecodedEnum.Type, 3);
 
                     if( fr_msg != null && fod2_msg != null && fod3_msg != null)
                     {
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // A response other than Control Error, Data, No Authentication or Not
                             // Supported leaves the result unset while the description is still
                             // written.
-                            if (resmsg.msgType == MsgType.ControlError)
+                            if (resmsg.msgType == MsgType.Control_Error)
                                 _resfod2.UpdateTestResult(TestResult.PASS);
 
                             else if (resmsg.msgType == MsgType.Data || resmsg.msgType == MsgType.NoAuthentication || resmsg.msgType == MsgType.NotSupported)
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         var resmsg3 = ObjComm.objhelper.GetQImessageResponse( qIPhaseControl.qIMsgs, fod3_msg);
                         if (resmsg3 != null)
                         {
-                            if (resmsg3.msgType == MsgType.ControlError)
+                            if (resmsg3.msgType == MsgType.Control_Error)
                                 _resfod3.UpdateTestResult(TestResult.PASS);
 
                             else if (resmsg3.msgType == MsgType.Data || resmsg3.msgType == MsgType.NoAuthentication || resmsg3.msgType == MsgType.NotSupported)

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl negotiationPhase = null;
                 // The phase is looked up by the FSK depth field equal to 1 rather than by sub
                 // type, so a capture where the depth differs reads as not entering negotiation.
-                negotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.SPECIFIC_REQUEST, 1, MsgDecodedEnum.FSK_srq_depth);
+                negotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 1, MsgDecodedEnum.FSK_srq_depth);
 
                 if (negotiationPhase != null) // entered into negotiation phase
                 {
@@ -97,14 +97,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg specificrequest = null;
                     // Despite its name, the anchor packet is an SRQ with sub type 2, and the
                     // SRQ/FSK must follow it immediately.
-                    general_request_packet = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.SPECIFIC_REQUEST, MsgDecodedEnum.SRQsub_type, 0x02);// check here SRQ/ Request type should be 0x02
+                    general_request_packet = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.parameter, 0x02);// check here SRQ/ Request type should be 0x02
                     if (general_request_packet != null)
                     {
-                        QIMsg immediate_packet = ObjComm.objhelper.GetImmediateQImsg(negotiationPhase.qIMsgs, general_request_packet, true, MsgDecodedEnum.SRQsub_type);
+                        QIMsg immediate_packet = ObjComm.objhelper.GetImmediateQImsg(negotiationPhase.qIMsgs, general_request_packet, true, MsgDecodedEnum.parameter);
 
-                        if (immediate_packet != null && immediate_packet.msgType == MsgType.SPECIFIC_REQUEST) // check the immediate packet to SRQ/FSK packet is SRQ or not
+                        if (immediate_packet != null && immediate_packet.msgType == MsgType.Specific_Request) // check the immediate packet to SRQ/FSK packet is SRQ or not
                         {
-                            QIMsgElement sub_type = ObjComm.objhelper.GetQIdecodedElement(immediate_packet.iMsgElements, MsgDecodedEnum.SRQsub_type);
+                            QIMsgElement sub_type = ObjComm.objhelper.GetQIdecodedElement(immediate_packet.iMsgElements, MsgDecodedEnum.parameter);
                             QIMsgElement depth = ObjComm.objhelper.GetQIdecodedElement(immediate_packet.iMsgElements, MsgDecodedEnum.FSK_srq_depth);
                             QIMsgElement polarity = ObjComm.objhelper.GetQIdecodedElement(immediate_packet.iMsgElements, MsgDecodedEnum.FSK_srq_polarity);
 
@@ -120,12 +120,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     qpacket_inserted.UpdateTestResult(TestResult.을_PASSED);
 
                                     QIMsgElement fsk_point1 = ObjComm.objhelper.GetQIdecodedElement(immediate_packet.iMsgElements, MsgDecodedEnum.FSK_srq_polarity);
-                                    qpacket_inserted.UpdateTestDesc("Tester sent SRQ/fsk data packet with polarity field is " + fsk_point1.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.ms));
+                                    qpacket_inserted.UpdateTestDesc("Tester sent SRQ/fsk data packet with polarity field is " + fsk_point1.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.MILLI));
                                     QIMsgElement fsk_point2 = ObjComm.objhelper.GetQIdecodedElement(immediate_packet.iMsgElements, MsgDecodedEnum.FSK_srq_depth);
-                                    qpacket_inserted.UpdateTestDesc("Tester sent SRQ/fsk data packet with depth field is " + fsk_point2.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.ms));
+                                    qpacket_inserted.UpdateTestDesc("Tester sent SRQ/fsk data packet with depth field is " + fsk_point2.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.MILLI));
 
-                                    QIMsgElement sub_type2 = ObjComm.objhelper.GetQIdecodedElement(specificrequest.iMsgElements, MsgDecodedEnum.SRQsub_type);
-                                    qpacket_inserted.UpdateTestDesc("Tester sent SRQ/FSK data packet is " + sub_type2.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.ms));
+                                    QIMsgElement sub_type2 = ObjComm.objhelper.GetQIdecodedElement(specificrequest.iMsgElements, MsgDecodedEnum.parameter);
+                                    qpacket_inserted.UpdateTestDesc("Tester sent SRQ/FSK data packet is " + sub_type2.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.MILLI));
 
                                     qpacket_inserted.UpdateTestDesc("SRQ/fsk is sent next immediate to SRQ/rpr packet");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qpacket_inserted, specificrequest.GlobalPktIndex, specificrequest.dStartTime, specificrequest.dStopTime);
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 if (specific_request_response.msgType == MsgType.POWER_CURTAILMENT_REQUEST)
                                     qpacket_response.UpdateTestResult(TestResult.을_PASSED);
-                                else if (specific_request_response.msgType == MsgType.RENEGOTIATE || specific_request_response.msgType == MsgType.GUARANTEED_POWER || specific_request_response.msgType == MsgType.POWER_CURTAILMENT_BROADCAST)
+                                else if (specific_request_response.msgType == MsgType.Renegotiate || specific_request_response.msgType == MsgType.GUARANTEED_POWER || specific_request_response.msgType == MsgType.POWER_CURTAILMENT_BROADCAST)
                                     qpacket_response.UpdateTestResult(TestResult.을_FAILED);
                                 qpacket_response.UpdateTestDesc("Response for SRQ/FSK packet is " + specific_request_response.msgType);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qpacket_response, specific_request_response.GlobalPktIndex, specific_request_response.dStartTime, specific_request_response.dStopTime);
@@ -236,11 +236,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageses = new List<StatusMessageElement>();
-            StatusMessageElement statusMessage1 = new StatusMessageElement(MsgType.NEGOTIATION, false, 1, MsgDecodedEnum.CapabilityNegotiationtype);
+            StatusMessageElement statusMessage1 = new StatusMessageElement(MsgType.Renegotiate, false, 1, MsgDecodedEnum.CapabilityNegotiationtype);
             statusMessage1.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             statusMessage1.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             statusMessageses.Add(statusMessage1);
-            StatusMessageElement statusMessage2 = new StatusMessageElement(MsgType.SPECIFIC_REQUEST, false, 2, MsgDecodedEnum.CapabilityNegotiationtype);
+            StatusMessageElement statusMessage2 = new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.CapabilityNegotiationtype);
             statusMessage2.strReceivedExpData = "Tester sent SRQ data packet.";
             statusMessage2.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             statusMessageses.Add(statusMessage2);

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult qpacket_inserted = new QITestResult("TD_8_3_17 : Verify inserted SRQ/GP packet", 2);
                 QITestResult qpacket_response = new QITestResult("TD_8_3_17 : Verify the Response of SRQ/GP packet", 3);
                 QIPhaseControl negotiationPhase = null;
-                negotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.SPECIFIC_REQUEST, 1, MsgDecodedEnum.SRQsub_type);
+                negotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 1, MsgDecodedEnum.parameter);
 
                 if (negotiationPhase != null) // entered into negotiation phase
                 {
@@ -109,25 +109,25 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     QIMsg general_request_packet = null;
                     QIMsg specificrequest = null;
-                    general_request_packet = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.GENERAL_REQUEST, MsgDecodedEnum.SRQsub_type, 0x31);// check here GRQ packet Request type should be 0x31
+                    general_request_packet = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.parameter, 0x31);// check here GRQ packet Request type should be 0x31
                     if (general_request_packet != null)
                     {
-                        QIMsg immediate_packet = ObjComm.objhelper.GetImmediateQImsg(negotiationPhase.qIMsgs, general_request_packet, true, MsgDecodedEnum.SRQsub_type);
+                        QIMsg immediate_packet = ObjComm.objhelper.GetImmediateQImsg(negotiationPhase.qIMsgs, general_request_packet, true, MsgDecodedEnum.parameter);
 
-                        if (immediate_packet != null && immediate_packet.msgType == MsgType.SPECIFIC_REQUEST) // check the immediate packet to GRQ is SRQ or not
+                        if (immediate_packet != null && immediate_packet.msgType == MsgType.Specific_Request) // check the immediate packet to GRQ is SRQ or not
                         {
-                            QIMsgElement sub_type = ObjComm.objhelper.GetQIdecodedElement(immediate_packet.iMsgElements, MsgDecodedEnum.SRQsub_type);
+                            QIMsgElement sub_type = ObjComm.objhelper.GetQIdecodedElement(immediate_packet.iMsgElements, MsgDecodedEnum.parameter);
 
                             if (sub_type.DecodedVal == 1)// check here sub_type=0x01 only then packet is called SRQ/gp
                             {
 
                                 specificrequest = immediate_packet;
                                 QIMsgElement requested_load_power = ObjComm.objhelper.GetQIdecodedElement(specificrequest.iMsgElements, MsgDecodedEnum.SRQPower);
-                                qpacket_inserted.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + requested_load_power.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.ms));
+                                qpacket_inserted.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + requested_load_power.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.MILLI));
 
 
 
-                                qpacket_inserted.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.ms));
+                                qpacket_inserted.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.MILLI));
 
                                 qpacket_inserted.UpdateTestResult(TestResult.을_PASSED);
                                 qpacket_inserted.UpdateTestDesc("SRQ/gp is sent next immediate to GRQ/cap packet");
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // not listed leaves the result at its default.
                                 if (specific_request_response.msgType == MsgType.POWER_CURTAILMENT_REQUEST)
                                     qpacket_response.UpdateTestResult(TestResult.을_PASSED);
-                                else if (specific_request_response.msgType == MsgType.RENEGOTIATE || specific_request_response.msgType == MsgType.GUARANTEED_POWER || specific_request_response.msgType == MsgType.POWER_CURTAILMENT_BROADCAST)
+                                else if (specific_request_response.msgType == MsgType.Renegotiate || specific_request_response.msgType == MsgType.GUARANTEED_POWER || specific_request_response.msgType == MsgType.POWER_CURTAILMENT_BROADCAST)
                                     qpacket_response.UpdateTestResult(TestResult.을_FAILED);
                                 qpacket_response.UpdateTestDesc("Response for SRQ/GP packet is " + specific_request_response.msgType);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qpacket_response, specific_request_response.GlobalPktIndex, specific_request_response.dStartTime, specific_request_response.dStopTime);
@@ -240,16 +240,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageses = new List<StatusMessageElement>();
-            StatusMessageElement statusMessage1 = new StatusMessageElement(MsgType.NEGOTIATION, false, 1, MsgDecodedEnum.CapabilityNegotiationtype);
+            StatusMessageElement statusMessage1 = new StatusMessageElement(MsgType.Renegotiate, false, 1, MsgDecodedEnum.CapabilityNegotiationtype);
             statusMessage1.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             statusMessage1.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             statusMessageses.Add(statusMessage1);
 
-            StatusMessageElement statusMessage2 = new StatusMessageElement(MsgType.GENERAL_REQUEST, false, 2, MsgDecodedEnum.CapabilityNegotiationtype);
+            StatusMessageElement statusMessage2 = new StatusMessageElement(MsgType.General_Request, false, 2, MsgDecodedEnum.CapabilityNegotiationtype);
             statusMessage2.strReceivedExpData = "Tester sent GRQ data packet.";
             statusMessage2.strNotreceivedExpData = "Tester yet to send GRQ data packet, please adjust the coil!";
             statusMessageses.Add(statusMessage2);
-            StatusMessageElement statusMessage3 = new StatusMessageElement(MsgType.SPECIFIC_REQUEST, false, 3, MsgDecodedEnum.CapabilityNegotiationtype);
+            StatusMessageElement statusMessage3 = new StatusMessageElement(MsgType.Specific_Request, false, 3, MsgDecodedEnum.CapabilityNegotiationtype);
             statusMessage3.strReceivedExpData = "Tester sent SRQ data packet.";
             statusMessage3.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             statusMessageses.Add(statusMessage3);

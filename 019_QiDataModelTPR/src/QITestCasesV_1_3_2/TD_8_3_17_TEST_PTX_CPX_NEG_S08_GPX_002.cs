@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult GQRresp = new QITestResult("TD_8_3_17 : Verify the Response of SRQ/GP packet", 3);
                 // Looks for a negotiation phase holding an SRQ with value 0x03 in the decoded
                 // field; if there is none, every later check is skipped.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_NEG, MsgType.SRQ, 0x03, MsgDecodedEnum.GETDESCREPANCY_BMSB);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_NEG, MsgType.Specific_Request, 0x03, MsgDecodedEnum.GETDESCREPANCY_BMSB);
 
                 if (qIPhaseControl != null)
                 {
@@ -150,12 +150,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg SRQ_GPQimsg = null;
                     // The GRQ with 0x31 in its second message byte is the anchor, and the inserted
                     // SRQ must come right after it.
-                    QIMsg GRQ_Capqimsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.GRQ, MsgDecodedEnum.MSGBYTE2, 0x31);
+                    QIMsg GRQ_Capqimsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.General_Request, MsgDecodedEnum.MSGBYTE2, 0x31);
                     if (GRQ_Capqimsg != null)
                     {
                         QIMsg qIMsgimm = ObjComm.objhelper.GetImmediateQImsg(qIPhaseControl.qIMsgs, GRQ_Capqimsg, true,
                                        MsgDecodedEnum.MSGBYTE2);
-                        if ((qIMsgimm != null) && (qIMsgimm.msgType == MsgType.SRQ))
+                        if ((qIMsgimm != null) && (qIMsgimm.msgType == MsgType.Specific_Request))
                         {
                             QIMsgElement msgele = ObjComm.objhelper.GetQIdecodedElement(qIMsgimm.iMsgElements, MsgDecodedEnum.MSGBYTE2);
                             // Only an SRQ whose second byte is 0x01 counts as the inserted packet;
@@ -166,9 +166,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 SRQ_GPQimsg = qIMsgimm;
                                 QIMsgElement msgreceivedpwrele = ObjComm.objhelper.GetQIdecodedElement(SRQ_GPQimsg.iMsgElements, MsgDecodedEnum.GETDESCREPANCY_BMSB);
                                 GRQdataPkt.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + msgreceivedpwrele.ParamValue
-                                + " observed at " + StaticHelpers.FormatTime(SRQ_GPQimsg.dStartTime, Units.ms));
+                                + " observed at " + StaticHelpers.FormatTime(SRQ_GPQimsg.dStartTime, Units.MILLI));
 
-                                GRQdataPkt.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(SRQ_GPQimsg.dStartTime, Units.ms));
+                                GRQdataPkt.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(SRQ_GPQimsg.dStartTime, Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(GRQdataPkt, qIMsgimm.GlobalPktIndex, qIMsgimm.dStartTime, qIMsgimm.dStopTime);
                                 GRQdataPkt.UpdateTestResult(TestResult.SELECTED);
                                 GRQdataPkt.UpdateTestDesc("SRQ/gp is sent next immediate to GRQ/cap packet");
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // result as it was.
                                 if (responseMsg.msgType == MsgType.AcknowledgeRenegotiation)
                                     GQRresp.UpdateTestResult(TestResult.SELECTED);
-                                else if (responseMsg.msgType == MsgType.PT_NEG_OVER || responseMsg.msgType == MsgType.POWER_TRANSFER || responseMsg.msgType==MsgType.CONFIG)
+                                else if (responseMsg.msgType == MsgType.PT_NEG_OVER || responseMsg.msgType == MsgType.POWER_TRANSFER || responseMsg.msgType==MsgType.Configuration)
                                     GQRresp.UpdateTestResult(TestResult.NotSelected);
 
                                 GQRresp.UpdateTestDesc("Response for SRQ/GP packet is " + responseMsg.msgType.ToString());
@@ -248,17 +248,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> messageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement BSUT_enter_neg = new StatusMessageElement(MsgType.NEG, false, 1, MsgDecodedEnum.WIDORGETREQA1POR125);
+            StatusMessageElement BSUT_enter_neg = new StatusMessageElement(MsgType.Renegotiate, false, 1, MsgDecodedEnum.WIDORGETREQA1POR125);
             BSUT_enter_neg.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             BSUT_enter_neg.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             messageElements.Add(BSUT_enter_neg);
 
-            StatusMessageElement Tester_sent_GRQ = new StatusMessageElement(MsgType.GRQ, false, 2, MsgDecodedEnum.WIDORGETREQA1POR125);
+            StatusMessageElement Tester_sent_GRQ = new StatusMessageElement(MsgType.General_Request, false, 2, MsgDecodedEnum.WIDORGETREQA1POR125);
             Tester_sent_GRQ.strReceivedExpData = "Tester sent GRQ data packet.";
             Tester_sent_GRQ.strNotreceivedExpData = "Tester yet to send GRQ data packet, please adjust the coil!";
             messageElements.Add(Tester_sent_GRQ);
 
-            StatusMessageElement Tester_sent_SRQ = new StatusMessageElement(MsgType.SRQ, false, 3, MsgDecodedEnum.WIDORGETREQA1POR125);
+            StatusMessageElement Tester_sent_SRQ = new StatusMessageElement(MsgType.Specific_Request, false, 3, MsgDecodedEnum.WIDORGETREQA1POR125);
             Tester_sent_SRQ.strReceivedExpData = "Tester sent SRQ data packet.";
             Tester_sent_SRQ.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             messageElements.Add(Tester_sent_SRQ);

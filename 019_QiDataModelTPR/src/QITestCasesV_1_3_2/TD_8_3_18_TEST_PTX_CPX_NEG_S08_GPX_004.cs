@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The phase is picked as the negotiation phase holding a specific request whose
                 // sub type decodes to 1, so a capture with only other SRQ kinds reads as not
                 // entering negotiation.
-                negotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.SPECIFIC_REQUEST, 1, MsgDecodedEnum.SRQsub_type);
+                negotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 1, MsgDecodedEnum.parameter);
 
                 if (negotiationPhase != null) // entered into negotiation phase
                 {
@@ -109,22 +109,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     QIMsg general_request_packet = null;
                     QIMsg specificrequest = null;
-                    general_request_packet = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.GENERAL_REQUEST, MsgDecodedEnum.SRQsub_type, 0x31);// check here GRQ packet Request type should be 0x31
+                    general_request_packet = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.parameter, 0x31);// check here GRQ packet Request type should be 0x31
                     if (general_request_packet != null)
                     {
                         QIMsg general_request_response = ObjComm.objhelper.GetQImessageResponse(negotiationPhase.qIMsgs, general_request_packet, MsgDecodedEnum.CapabilityNegotiationtype);// check here GRQ packet response
 
                         // The capability response must be kept in scope, because the load power
                         // check later reads the negotiable power from this same packet.
-                        if (general_request_response != null && general_request_response.msgType == MsgType.POWER_TRANSMITTER_CAPABILITY)// check here PTC response type should be 0xFF31
+                        if (general_request_response != null && general_request_response.msgType == MsgType.Power_Transmitter_Capability)// check here PTC response type should be 0xFF31
                         {
                             // The packet must come immediately after the GRQ. A correct SRQ/gp
                             // sent later in the phase is not accepted here.
-                            QIMsg immediate_packet = ObjComm.objhelper.GetImmediateQImsg(negotiationPhase.qIMsgs, general_request_packet, true, MsgDecodedEnum.SRQsub_type);
+                            QIMsg immediate_packet = ObjComm.objhelper.GetImmediateQImsg(negotiationPhase.qIMsgs, general_request_packet, true, MsgDecodedEnum.parameter);
 
-                            if (immediate_packet != null && immediate_packet.msgType == MsgType.SPECIFIC_REQUEST) // check the immediate packet to GRQ is SRQ or not
+                            if (immediate_packet != null && immediate_packet.msgType == MsgType.Specific_Request) // check the immediate packet to GRQ is SRQ or not
                             {
-                                QIMsgElement sub_type = ObjComm.objhelper.GetQIdecodedElement(immediate_packet.iMsgElements, MsgDecodedEnum.SRQsub_type);
+                                QIMsgElement sub_type = ObjComm.objhelper.GetQIdecodedElement(immediate_packet.iMsgElements, MsgDecodedEnum.parameter);
 
                                 if (sub_type.DecodedVal == 1)// check here sub_type=0x01 only then packet is called SRQ/gp
                                 {
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                     QIMsgElement requested_load_power = ObjComm.objhelper.GetQIdecodedElement(specificrequest.iMsgElements, MsgDecodedEnum.SRQPower);
                                     qpacket_inserted.UpdateTestResult(TestResult.을_PASSED);
-                                    qpacket_inserted.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + requested_load_power.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.ms));
+                                    qpacket_inserted.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + requested_load_power.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(specificrequest.dStartTime, Units.MILLI));
                                     qpacket_inserted.UpdateTestDesc("SRQ/gp is sent next immediate to GRQ/cap packet");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qpacket_inserted, specificrequest.GlobalPktIndex, specificrequest.dStartTime, specificrequest.dStopTime);
 
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Renegotiate is the only passing response in this case. Any
                                     // other message type that is not listed keeps the default
                                     // result, yet its type is still written into the description.
-                                    if (specific_request_response.msgType == MsgType.RENEGOTIATE)// response is renegotiate
+                                    if (specific_request_response.msgType == MsgType.Renegotiate)// response is renegotiate
                                         qpacket_response.UpdateTestResult(TestResult.을_PASSED);
                                     else if (specific_request_response.msgType == MsgType.GUARANTEED_POWER || specific_request_response.msgType == MsgType.POWER_CURTAILMENT_REQUEST || specific_request_response.msgType == MsgType.POWER_CURTAILMENT_BROADCAST)
                                         qpacket_response.UpdateTestResult(TestResult.을_FAILED);
@@ -285,11 +285,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageses = new List<StatusMessageElement>();
-            StatusMessageElement statusMessage1 = new StatusMessageElement(MsgType.POWER_TRANSMITTER_CAPABILITY, false, 1, MsgDecodedEnum.CapabilityNegotiationtype);
+            StatusMessageElement statusMessage1 = new StatusMessageElement(MsgType.Power_Transmitter_Capability, false, 1, MsgDecodedEnum.CapabilityNegotiationtype);
             statusMessage1.strReceivedExpData = "BSUT sent PTC data packet.";
             statusMessage1.strNotreceivedExpData = "BSUT yet to send PTC data packet, please adjust the coil!";
             statusMessageses.Add(statusMessage1);
-            StatusMessageElement statusMessage2 = new StatusMessageElement(MsgType.SPECIFIC_REQUEST, false, 2, MsgDecodedEnum.CapabilityNegotiationtype);
+            StatusMessageElement statusMessage2 = new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.CapabilityNegotiationtype);
             statusMessage2.strReceivedExpData = "Tester sent packet SRQ/gp data packet.";
             statusMessage2.strNotreceivedExpData = "Tester yet to send SRQ/gp data packet, please adjust the coil!";
             statusMessageses.Add(statusMessage2);

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Set after the coil is placed and before waiting for messages; it is restored
                 // only after Stop_Service, so an exception in between would leave the profile at
                 // None.
-                QIHelper._dutProfile = DutProfile.None;
+                QIHelper._dutProfile = DutProfile.NONE;
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()));
             }
@@ -103,14 +103,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     configresult = new QITestResult("TD_8_3_1 : Verify Configuration packet", 2);
                 // Uses the first power-transfer phase that contains a baserp_8 packet, which is
                 // occurrence 0.
-                QIPhaseControl QphaseFlag = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.baserp_8);
+                QIPhaseControl QphaseFlag = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.baserp_8);
                 if (QphaseFlag != null)
                 {
                     List<QIMsg> RP8_pkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QphaseFlag.qIMsgs, MsgType.baserp_8);
                     if (RP8_pkts.Count >= 2)
                     {
                         SecondRP8result.UpdateTestResult(TestResult.PASS);
-                        SecondRP8result.UpdateTestDesc("Tester sent second RP8 packet at " + RP8_pkts[1].dStartTime.FormatTime(Units.msec));
+                        SecondRP8result.UpdateTestDesc("Tester sent second RP8 packet at " + RP8_pkts[1].dStartTime.FormatTime(Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SecondRP8result, RP8_pkts[1].GlobalPktIndex, RP8_pkts[1].dStartTime, RP8_pkts[1].dStopTime);
                         qITest.AddTest(SecondRP8result, true);
                     }
@@ -124,10 +124,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(SecondRP8result, true);
                     }
 
-                    QIPhaseControl ID_Config_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_Configuration, QphaseFlag.index);
+                    QIPhaseControl ID_Config_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, QphaseFlag.index);
                     if (ID_Config_Phase != null)
                     {
-                        QIMsg cfg_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ID_Config_Phase, MsgType.CFG, 1);
+                        QIMsg cfg_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ID_Config_Phase, MsgType.Configuration, 1);
                         if (cfg_Pkt != null)
                         {
                             QIMsgElement eleNEGflag = ObjComm.objhelper.GetQIdecodedElement(cfg_Pkt.iMsgElements, MsgDecodedEnum.NegotiatedPowerSupport);
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The fallback searches by identification. If such a power-transfer phase
                     // exists, power transfer was reached with fewer than two RP8 packets (Fail);
                     // otherwise the tester never got that far (NotTested).
-                    QphaseFlag = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.identification);
+                    QphaseFlag = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Identification);
                     if (QphaseFlag == null)
                     {
                         SecondRP8result.UpdateTestResult(TestResult.NotTested);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> lstMsglistout = new List<StatusMessageElement>();
 
-            StatusMessageElement CONFIGMsgReceive = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.NotReceived);
+            StatusMessageElement CONFIGMsgReceive = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.NotReceived);
             CONFIGMsgReceive.strReceivedExpData = "Tester sent configuration data packet.";
             CONFIGMsgReceive.strNotreceivedExpData = "Tester yet to send configuration data packet, please adjust the coil!";
             lstMsglistout.Add(CONFIGMsgReceive);

@@ -102,7 +102,7 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
 
             // Looks for a negotiation phase holding a ping with TX_POW_SRC 6; without one the
             // negotiation check is not applicable and nothing else is graded.
-            QIPhaseControl qipxrSR6test = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.SRQ_PING_RPR, 6, MsgDecodedEnum.TX_POW_SRC);
+            QIPhaseControl qipxrSR6test = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.SRQ_PING_RPR, 6, MsgDecodedEnum.TX_POW_SRC);
 
 
             if (qipxrSR6test != null)
@@ -180,7 +180,7 @@ internal class TD_8_3_20_TEST_PTX_CPX_NEG_S08_RCS_001 : iTestCase
                                 // the description set.
                                 if (qispkt.msgType == MsgType.SRQ_ACK_CON_RSP)
                                     qITestgrqrsp.UpdateTestResult(TestResult.PASS);
-                                else if (qispkt.msgType == MsgType.SRQ_PROP_DATA || qispkt.msgType == MsgType.SRQ_EN || qispkt.msgType == MsgType._NA_)
+                                else if (qispkt.msgType == MsgType.SRQ_PROP_DATA || qispkt.msgType == MsgType.SRQ_EN || qispkt.msgType == MsgType.NA)
                                 {
                                     qITestgrqrsp.UpdateTestResult(TestResult.FAIL);
                                 }

@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Looks for a Digital_Ping phase that holds a SpecificRequest whose
                 // QuestionIdentifier decodes to 62, which is the second payload byte from
                 // ExecuteTestcase.
-                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Digital_Ping, MsgType.SpecificRequest, Convert.ToDouble(62), MsgDecodedEnum.QuestionIdentifier, false);
+                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Digital_Ping, MsgType.Specific_Request, Convert.ToDouble(62), MsgDecodedEnum.QuestionIdentifier, false);
 
                 if (qiphase != null)
                 {
@@ -171,14 +171,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Finds the SpecificRequest whose StopCharging_RepingTime decodes to 2. The
                     // message texts call this the SRQ/rpr packet, and the request under test has
                     // to come straight after it.
-                    QIMsg ChkPkt = ObjComm.objhelper.GetExpectedQIMessage(qiphase.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.StopCharging_RepingTime, 2);
+                    QIMsg ChkPkt = ObjComm.objhelper.GetExpectedQIMessage(qiphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.StopCharging_RepingTime, 2);
                     if (ChkPkt != null)
                     {
 
                         // Takes the message immediately after the anchor packet. Only a
                         // SpecificRequest in that position counts as the inserted request.
                         QIMsg impQImsg = ObjComm.objhelper.GetImmediateQImsg(qiphase.qIMsgs, ChkPkt, true, MsgDecodedEnum.StopCharging_RepingTime);
-                        if (impQImsg != null && impQImsg.msgType == MsgType.SpecificRequest)
+                        if (impQImsg != null && impQImsg.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement nextrepingtime = ObjComm.objhelper.GetQIdecodedElement(impQImsg.iMsgElements, MsgDecodedEnum.StopCharging_RepingTime);
                             // 5 is the first payload byte sent in ExecuteTestcase. If any other
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> Messages = new List<StatusMessageElement>();
             // One status criterion is used: a SpecificRequest with a Response. The texts guide the
             // operator while waitforvalidMsgs is polling.
-            StatusMessageElement eMsg1 = new StatusMessageElement(MsgType.SpecificRequest, false, 1, MsgDecodedEnum.Response);
+            StatusMessageElement eMsg1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.Response);
             eMsg1.strReceivedExpData = "Tester sent SRQ/Rep data packet.";
             eMsg1.strNotreceivedExpData = "Tester yet to send SRQ/Rep data packet, please adjust the coil!";
 

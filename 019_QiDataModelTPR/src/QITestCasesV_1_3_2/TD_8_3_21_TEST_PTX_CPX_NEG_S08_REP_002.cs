@@ -81,7 +81,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // ValidateTest expects it decoded as 0.
                 TestData.Add(0x00);
                 // Section 21 in the negotiation section.
-                ObjComm.StartTestCase_V_1_3(21, CoilType.Modulation4 | CoilType.NOLOAD, SectionID.Negotiation, false, true, TestData);
+                ObjComm.StartTestCase_V_1_3(21, CoilType.Modulation4 | CoilType.NOLOAD, SectionID.Negotiation_Phase, false, true, TestData);
 
                 //Aline and remove
                 ObjComm.Pol_UserInteractions(TestAction.Replace, CoilType.WPTM, true, true, false);
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 #endregion
 
                 //Get the Ping Phase holding the expected SRQ/rep packet
-                QIPhaseControl ohandoffphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.SpecificRequest, msgDecodedEnum: MsgDecodedEnum.uspecific);
+                QIPhaseControl ohandoffphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.Specific_Request, msgDecodedEnum: MsgDecodedEnum.uspecific);
 
                 if (ohandoffphase != null)
                 {
@@ -163,13 +163,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // The anchor is the SRQ with srqack value 2; the inserted SRQ/rep must follow
                     // it directly.
-                    QIMsg specificreqmsg = ObjComm.objhelper.GetExpectedQIMessage(ohandoffphase.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.srqack, 2);
+                    QIMsg specificreqmsg = ObjComm.objhelper.GetExpectedQIMessage(ohandoffphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.srqack, 2);
                     if (specificreqmsg != null)
                     {
                         //check for the SRQ/rep packet next immediate to SRQ/rpr
                         QIMsg nextpackt = ObjComm.objhelper.GetImmediateQImsg(ohandoffphase.qIMsgs, specificreqmsg, true, MsgDecodedEnum.srqack);
                         // The packet following the anchor must itself be a SpecificRequest.
-                        if (nextpackt != null && nextpackt.msgType == MsgType.SpecificRequest)
+                        if (nextpackt != null && nextpackt.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement revdusvalueele = ObjComm.objhelper.GetQIdecodedElement(nextpackt.iMsgElements, MsgDecodedEnum.srqack);
                             // A following SpecificRequest whose request type is not 5 fails the
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> temp = new List<StatusMessageElement>();
-            StatusMessageElement StatusEle1 = new StatusMessageElement(MsgType.SpecificRequest, false, 1, MsgDecodedEnum.DataRepTimeResult);
+            StatusMessageElement StatusEle1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.DataRepTimeResult);
 
             StatusEle1.strReceivedExpData = "Tester sent SRQ/Rep data packet.";
             StatusEle1.strNotreceivedExpData = "Tester yet to send SRQ/Rep data packet, please adjust the coil!"; temp.Add(StatusEle1);

@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         
                         // Only Control Error passes; Data, No Authentication and Not Supported
                         // fail, and any other response is INVALID rather than FAIL.
-                        if (resmsg.msgType == MsgType.ControlError)
+                        if (resmsg.msgType == MsgType.Control_Error)
                             _resfod2.UpdateTestResult(TestResult.PASS);
                         else if (resmsg.msgType == MsgType.Data || resmsg.msgType == MsgType.NoAuthentication || resmsg.msgType == MsgType.NotSupported)
                             _resfod2.UpdateTestResult(TestResult.FAIL);

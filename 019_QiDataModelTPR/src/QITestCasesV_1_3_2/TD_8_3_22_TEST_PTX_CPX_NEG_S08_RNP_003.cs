@@ -102,8 +102,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<QIMsg> ReservedPkts = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == reserved.First());
                 foreach (QIMsg pkt1 in ReservedPkts)
                 {
-                    QIMsg prevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.REPORT, 0, pkt1.iMsgInd);
-                    if (prevPkt.msgType == MsgType.RPP)
+                    QIMsg prevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.REPORT, 0, pkt1.iMsgInd);
+                    if (prevPkt.msgType == MsgType.Charge_Status)
                     {
                         QIMsgElement SID = ObjComm.objhelper.GetQIdecodedElement(prevPkt.iMsgElements, MsgDecodedEnum.SID_Type);
                         // A SID type of 2 in the preceding RPP is what marks the candidate; a
@@ -118,11 +118,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (pkt != null)
                 {
                     extestcase6_4_1_10.UpdateTestResult(TestResult.PASS);
-                    extestcase6_4_1_10.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(pkt.dStartTime, Units.Seconds));
+                    extestcase6_4_1_10.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(pkt.dStartTime, Units.SECONDS));
                     // Looked up again only for wording, which tells whether the packet came
                     // straight after the RPP.
-                    QIMsg prevPkt_1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.REPORT, 0, pkt.iMsgInd);
-                    if (prevPkt_1.msgType == MsgType.RPP)
+                    QIMsg prevPkt_1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.REPORT, 0, pkt.iMsgInd);
+                    if (prevPkt_1.msgType == MsgType.Charge_Status)
                         extestcase6_4_1_10.UpdateTestDesc("Reserved data packet is sent next immediate to SRQ/rpr packet");
                     else
                         extestcase6_4_1_10.UpdateTestDesc("Reserved data packet is not sent next immediate to SRQ/rpr packet");

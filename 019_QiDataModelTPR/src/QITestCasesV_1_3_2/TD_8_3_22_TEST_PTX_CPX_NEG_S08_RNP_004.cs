@@ -108,8 +108,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The previous message is dereferenced directly; a failure here is logged by
                     // the catch and no sub-test is added.
-                    QIMsg prevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.REPORT, 0, ReservedPkt.iMsgInd);
-                    if (prevPkt.msgType == MsgType.RPP)
+                    QIMsg prevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.REPORT, 0, ReservedPkt.iMsgInd);
+                    if (prevPkt.msgType == MsgType.Charge_Status)
                     {
                         QIMsgElement SID = ObjComm.objhelper.GetQIdecodedElement(prevPkt.iMsgElements, MsgDecodedEnum.SID_Type);
                         if (SID?.DecodedVal == 2)
@@ -122,11 +122,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (resPkt != null)
                 {
                     extestcase6_4_1_10.UpdateTestResult(TestResult.PASS);
-                    extestcase6_4_1_10.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(resPkt.dStartTime, Units.Seconds));
+                    extestcase6_4_1_10.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(resPkt.dStartTime, Units.SECONDS));
                     // Second lookup only selects the description text; the first sub-test is
                     // already Passed.
-                    QIMsg prevPkt_1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.REPORT, 0, resPkt.iMsgInd);
-                    if (prevPkt_1.msgType == MsgType.RPP)
+                    QIMsg prevPkt_1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.REPORT, 0, resPkt.iMsgInd);
+                    if (prevPkt_1.msgType == MsgType.Charge_Status)
                         extestcase6_4_1_10.UpdateTestDesc("Reserved data packet is sent next immediate to SRQ/rpr packet");
                     else
                         extestcase6_4_1_10.UpdateTestDesc("Reserved data packet is not sent next immediate to SRQ/rpr packet");

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ObjComm.Pol_UserInteractions(TestAction.REMOVE, CoilType.VRX_TX_CA3);
                     ObjComm.Pol_UserInteractions(TestAction.PLACE, CoilType.PRX_5W_DUT);
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PRX_5W_DUT));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRX_5W_DUT));
                 }
                 else
                 {
@@ -132,10 +132,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Takes the first proprietary packet whose preceding SRQ data packet has
                     // request field 2.
-                    QIMsg msg_srq = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.SRQ, MsgCategory.Data, 0, msg.iMsgInd);
+                    QIMsg msg_srq = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Specific_Request, MsgCategory.Data, 0, msg.iMsgInd);
                     // The code does not check for null here, so it assumes GetPrevQImessage always
                     // returns an object.
-                    if (msg_srq.msgType == MsgType.SRQ)
+                    if (msg_srq.msgType == MsgType.Specific_Request)
                     {
                         QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(msg_srq.iMsgElements, MsgDecodedEnum.Requestfield);
                         if (element != null && element.DecodedVal == 2)
@@ -148,9 +148,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (previousmssg != null)
                 {
                     vrfyproprietaryPkt.UpdateTestResult(TestResult.PASS);
-                    vrfyproprietaryPkt.UpdateTestDesc("Tester sent Proprietary data packet at " + StaticHelpers.FormatTime(previousmssg.dStartTime, Units.ms));
-                    QIMsg msg_rpr = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.SRQ, MsgCategory.Data, 0, previousmssg.iMsgInd);
-                    if (msg_rpr.msgType == MsgType.SRQ)
+                    vrfyproprietaryPkt.UpdateTestDesc("Tester sent Proprietary data packet at " + StaticHelpers.FormatTime(previousmssg.dStartTime, Units.MILLI));
+                    QIMsg msg_rpr = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Specific_Request, MsgCategory.Data, 0, previousmssg.iMsgInd);
+                    if (msg_rpr.msgType == MsgType.Specific_Request)
                         vrfyproprietaryPkt.UpdateTestDesc("Proprietary data packet is sent next immediate to SRQ/rpr packet");
                     else
                         vrfyproprietaryPkt.UpdateTestDesc("Proprietary data packet is not sent next immediate to SRQ/rpr packet");

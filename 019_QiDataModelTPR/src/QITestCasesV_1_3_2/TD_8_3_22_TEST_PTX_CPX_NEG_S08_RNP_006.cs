@@ -137,8 +137,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Looks back from each candidate for the nearest RPP report; the result is
                     // dereferenced without a null check, and any exception falls to the catch and
                     // leaves both sub-tests unrecorded.
-                    QIMsg prevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.REPORT, 0, SrqPkt.iMsgInd);
-                    if (prevPkt.msgType == MsgType.RPP)
+                    QIMsg prevPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.REPORT, 0, SrqPkt.iMsgInd);
+                    if (prevPkt.msgType == MsgType.Charge_Status)
                     {
                         QIMsgElement SID = ObjComm.objhelper.GetQIdecodedElement(prevPkt.iMsgElements, MsgDecodedEnum.SID_Type);
                         // Only a candidate whose preceding RPP has SID type 2 counts; the first
@@ -153,12 +153,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (PropPkt != null)
                 {
                 extestcase6_4_1_10.UpdateTestResult(TestResult.PASS);
-                extestcase6_4_1_10.UpdateTestDesc("Tester sent Proprietary data packet at " + StaticHelpers.FormatTime(PropPkt.dStartTime, Units.Seconds));
+                extestcase6_4_1_10.UpdateTestDesc("Tester sent Proprietary data packet at " + StaticHelpers.FormatTime(PropPkt.dStartTime, Units.SECONDS));
                    
                     // Repeats the lookup from the chosen packet only to word the description; it
                     // does not change the Passed result.
-                    QIMsg prevPkt_1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.REPORT, 0, PropPkt.iMsgInd);
-                    if (prevPkt_1.msgType == MsgType.RPP)
+                    QIMsg prevPkt_1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.REPORT, 0, PropPkt.iMsgInd);
+                    if (prevPkt_1.msgType == MsgType.Charge_Status)
                         extestcase6_4_1_10.UpdateTestDesc("Proprietary data packet is sent next immediate to SRQ/rpr packet");
                     else
                         extestcase6_4_1_10.UpdateTestDesc("Proprietary data packet is not sent next immediate to SRQ/rpr packet");

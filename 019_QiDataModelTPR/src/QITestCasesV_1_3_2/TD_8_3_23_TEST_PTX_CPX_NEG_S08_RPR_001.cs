@@ -134,13 +134,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult qiQESRP = new QITestResult("TD_8_3_23 : Verify the Response of SRQ/RPR packet", Convert.ToInt32(GroupID.Group3));
                 // The phase qualifies only if a SpecificRequest has StopCharging_RepingTime equal
                 // to 2. The same value is used to pick the packet below.
-                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Digital_Ping, MsgType.SpecificRequest, Convert.ToDouble(2), MsgDecodedEnum.StopCharging_RepingTime, false);
+                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Digital_Ping, MsgType.Specific_Request, Convert.ToDouble(2), MsgDecodedEnum.StopCharging_RepingTime, false);
                 if (qiphase != null)
                 {
                     qITestPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPhase);
 
-                    QIMsg specficReq = ObjComm.objhelper.GetExpectedQIMessage(qiphase.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.StopCharging_RepingTime, Convert.ToDouble(2));
+                    QIMsg specficReq = ObjComm.objhelper.GetExpectedQIMessage(qiphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.StopCharging_RepingTime, Convert.ToDouble(2));
                     if (specficReq != null)
                     {
                         qiQERPR.UpdateTestResult(TestResult.PASS);
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> Messages = new List<StatusMessageElement>();
             // One criterion is used: a SpecificRequest with a Response, with texts for the
             // operator while polling.
-            StatusMessageElement eMsg1 = new StatusMessageElement(MsgType.SpecificRequest, false, 1, MsgDecodedEnum.Response);
+            StatusMessageElement eMsg1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.Response);
             eMsg1.strReceivedExpData = "Tester sent SRQ/rpr data packet.";
             eMsg1.strNotreceivedExpData = "Tester yet to send SRQ/rpr data packet, please adjust the coil!";
             Messages.Add(eMsg1);

@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult qiresponse = new QITestResult("TD_8_3_24 : Verify the Response of SRQ/RP packet", Convert.ToInt32(GroupID.Group3));
                 // The phase qualifies only if it contains a SpecificRequest whose PTMax decodes to
                 // 20, which the failure text reports as 20W.
-                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Digital_Ping, MsgType.SpecificRequest, Convert.ToDouble(20), MsgDecodedEnum.PTMax, false);
+                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Digital_Ping, MsgType.Specific_Request, Convert.ToDouble(20), MsgDecodedEnum.PTMax, false);
                 if (qiphase != null)
                 {
                     qITestPhase.UpdateTestResult(TestResult.PASS);
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                        // Selects the request by its StopCharging_RepingTime value
                                        // of 4. This matches the 0x04 byte sent in ExecuteTestcase.
-                                       QIMsg findsrqrp = ObjComm.objhelper.GetExpectedQIMessage(qiphase.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.StopCharging_RepingTime, 4);
+                                       QIMsg findsrqrp = ObjComm.objhelper.GetExpectedQIMessage(qiphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.StopCharging_RepingTime, 4);
                     if (findsrqrp != null)
                     {
                         // OK is set as soon as the packet is found and is then overwritten by the
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> Messages = new List<StatusMessageElement>();
             // The single status criterion tells the operator whether the SRQ/Rp packet has been
             // seen yet.
-            StatusMessageElement eMsg1 = new StatusMessageElement(MsgType.SpecificRequest, false, 1, MsgDecodedEnum.Response);
+            StatusMessageElement eMsg1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.Response);
             eMsg1.strReceivedExpData = "Tester sent SRQ/Rp data packet.";
             eMsg1.strNotreceivedExpData = "Tester yet to send SRQ/Rp data packet, please adjust the coil!";
 

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Each injected packet is four bytes: SRQ header, the byte 0x02, the request
                     // field and a random data byte. Four reserved plus two proprietary packets
                     // give 24 bytes in all.
-                    SrpData.Add((byte)MsgType.SRQ);
+                    SrpData.Add((byte)MsgType.Specific_Request);
                     SrpData.Add((byte)0x02);
                     SrpData.Add(randomSrqReservedHeaders[x]);
                     // Random.Next treats its upper bound as exclusive, so the data byte falls in 0
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // ValidateTest walks (SRQ_5 and SRQ_6).
                 for (int x = 0; x < 2; x++)
                 {
-                    SrpData.Add((byte)MsgType.SRQ);
+                    SrpData.Add((byte)MsgType.Specific_Request);
                     SrpData.Add((byte)0x02);
                     SrpData.Add(randomSrqPropHeaders[x]);
                     SrpData.Add((byte)rnd.Next(0, 255));
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount,AddStatusMsgs());
                     // Only the first capture is validated; ValidateTest reads
                     // qIvalidationhelpers[0].
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PRX_5W_DUT));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRX_5W_DUT));
                 }
             }
             else
@@ -172,20 +172,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult vrfyResponses =new QITestResult("TD_8_3_25 : Verify Responses of the inserted packets ", 4);
                 // Picks the negotiation phase in the capture with the most SRQ traffic; null means
                 // negotiation was never seen.
-                QIPhaseControl negoPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper,Phase_Type.Negotiation, MsgType.SRQ);
+                QIPhaseControl negoPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper,Phase_Type.Negotiation_phase, MsgType.Specific_Request);
                 if (negoPhase != null)
                 {
                     vrfyNegotiation.UpdateTestResult(TestResult.PASS);
                     QIMsg srqmsg = null, msgsrq1 = null, msgsrq2 = null, msgsrq3 = null, msgsrq4 = null, msgsrq5 = null, msgsrq6 = null;
                     // Precondition: some SRQ with request field 2 must appear in the phase before
                     // the injected packets are looked for.
-                    srqmsg = ObjComm.objhelper.GetExpectedQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, 2);
+                    srqmsg = ObjComm.objhelper.GetExpectedQIMessage(negoPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Requestfield, 2);
                     if (srqmsg != null)
                     {
                         // Uses the last SRQ carrying this request value, so an earlier SRQ with
                         // the same value does not hide the injected one.
-                        msgsrq1 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, randomSrqReservedHeaders[0]);
-                        if (msgsrq1 != null && msgsrq1.msgType == MsgType.SRQ)
+                        msgsrq1 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Requestfield, randomSrqReservedHeaders[0]);
+                        if (msgsrq1 != null && msgsrq1.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(msgsrq1.iMsgElements, MsgDecodedEnum.Requestfield);
                             // Request values 0 to 6 and 240 to 255 are outside the reserved range
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                             else
                                 vrfyInsertedPackets.UpdateTestResult(TestResult.PASS);
-                            vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x"+ element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq1.dStartTime, Units.ms));
+                            vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x"+ element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq1.dStartTime, Units.MILLI));
                             QIMsg resp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msgsrq1, MsgDecodedEnum.RequestData_Reserved);
                             // A reserved SRQ should go unanswered. An Unresolved reply passes, and
                             // NAK, rpr or BST fail; any other type leaves the result unchanged but
@@ -213,15 +213,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 vrfyResponses.UpdateTestResult(TestResult.NotTested);
                                 vrfyResponses.UpdateTestDesc("No response was generated for SRQ_1 packet, verify the setup and rerun");
                             }
-                            msgsrq2 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, randomSrqReservedHeaders[1]);
-                            if (msgsrq2 != null && msgsrq2.msgType == MsgType.SRQ)
+                            msgsrq2 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Requestfield, randomSrqReservedHeaders[1]);
+                            if (msgsrq2 != null && msgsrq2.msgType == MsgType.Specific_Request)
                             {
                                 element = ObjComm.objhelper.GetQIdecodedElement(msgsrq2.iMsgElements, MsgDecodedEnum.Requestfield);
                                 if (element.DecodedVal >= 0 && element.DecodedVal <= 6 || (element.DecodedVal >= 240 && element.DecodedVal <= 255))
                                     vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                 else
                                     vrfyInsertedPackets.UpdateTestResult(TestResult.PASS); 
-                                vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x"+ element.ParamValue.ToString("X") +" at " + StaticHelpers.FormatTime(msgsrq2.dStartTime, Units.ms));
+                                vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x"+ element.ParamValue.ToString("X") +" at " + StaticHelpers.FormatTime(msgsrq2.dStartTime, Units.MILLI));
                                 resp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msgsrq2, MsgDecodedEnum.RequestData_Reserved);
                                 if (resp != null)
                                 {
@@ -237,15 +237,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     vrfyResponses.UpdateTestResult(TestResult.NotTested);
                                     vrfyResponses.UpdateTestDesc("No response was generated for SRQ_2 packet, verify the setup and rerun");
                                 }
-                                msgsrq3 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, randomSrqReservedHeaders[2]);
-                                if (msgsrq3 != null && msgsrq3.msgType == MsgType.SRQ)
+                                msgsrq3 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Requestfield, randomSrqReservedHeaders[2]);
+                                if (msgsrq3 != null && msgsrq3.msgType == MsgType.Specific_Request)
                                 {
                                     element = ObjComm.objhelper.GetQIdecodedElement(msgsrq3.iMsgElements, MsgDecodedEnum.Requestfield);
                                     if (element.DecodedVal >= 0 && element.DecodedVal <= 6 || (element.DecodedVal >= 240 && element.DecodedVal <= 255))
                                         vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                     else
                                         vrfyInsertedPackets.UpdateTestResult(TestResult.PASS);
-                                    vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq3.dStartTime, Units.ms));
+                                    vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq3.dStartTime, Units.MILLI));
                                     resp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msgsrq3, MsgDecodedEnum.RequestData_Reserved);
                                     if (resp != null)
                                     {
@@ -260,15 +260,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         vrfyResponses.UpdateTestResult(TestResult.NotTested);
                                         vrfyResponses.UpdateTestDesc("No response was generated for SRQ_3 packet, verify the setup and rerun");
                                     }
-                                    msgsrq4 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, randomSrqReservedHeaders[3]);
-                                    if (msgsrq4 != null && msgsrq4.msgType == MsgType.SRQ)
+                                    msgsrq4 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Requestfield, randomSrqReservedHeaders[3]);
+                                    if (msgsrq4 != null && msgsrq4.msgType == MsgType.Specific_Request)
                                     {
                                         element = ObjComm.objhelper.GetQIdecodedElement(msgsrq4.iMsgElements, MsgDecodedEnum.Requestfield);
                                         if (element.DecodedVal >= 0 && element.DecodedVal <= 6 || (element.DecodedVal >= 240 && element.DecodedVal <= 255))
                                             vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
                                         else
                                             vrfyInsertedPackets.UpdateTestResult(TestResult.PASS);
-                                        vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq4.dStartTime, Units.ms));
+                                        vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq4.dStartTime, Units.MILLI));
                                         resp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msgsrq4, MsgDecodedEnum.RequestData_Reserved);
                                         if (resp != null)
                                         {
@@ -283,8 +283,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             vrfyResponses.UpdateTestResult(TestResult.NotTested);
                                             vrfyResponses.UpdateTestDesc("No response was generated for SRQ_4 packet, verify the setup and rerun");
                                         }
-                                        msgsrq5 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, randomSrqPropHeaders[0]);
-                                        if (msgsrq5 != null && msgsrq5.msgType == MsgType.SRQ)
+                                        msgsrq5 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Requestfield, randomSrqPropHeaders[0]);
+                                        if (msgsrq5 != null && msgsrq5.msgType == MsgType.Specific_Request)
                                         {
                                             element = ObjComm.objhelper.GetQIdecodedElement(msgsrq5.iMsgElements, MsgDecodedEnum.Requestfield);
                                             // The proprietary packets are checked the other way
@@ -293,7 +293,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 vrfyInsertedPackets.UpdateTestResult(TestResult.PASS);
                                             else
                                                 vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
-                                            vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq5.dStartTime, Units.ms));
+                                            vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq5.dStartTime, Units.MILLI));
                                             resp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msgsrq5, MsgDecodedEnum.RequestData_Reserved);
                                             if (resp != null)
                                             {
@@ -308,8 +308,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 vrfyResponses.UpdateTestResult(TestResult.NotTested);
                                                 vrfyResponses.UpdateTestDesc("No response was generated for SRQ_5 packet, verify the setup and rerun");
                                             }
-                                            msgsrq6 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Requestfield, randomSrqPropHeaders[1]);
-                                            if (msgsrq6 != null && msgsrq6.msgType == MsgType.SRQ)
+                                            msgsrq6 = ObjComm.objhelper.GetExpectedLastQIMessage(negoPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Requestfield, randomSrqPropHeaders[1]);
+                                            if (msgsrq6 != null && msgsrq6.msgType == MsgType.Specific_Request)
                                             {
                                                 element = ObjComm.objhelper.GetQIdecodedElement(msgsrq6.iMsgElements, MsgDecodedEnum.Requestfield);
                                                 // Only the sixth packet closes the sequence, so the
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 }
                                                 else
                                                     vrfyInsertedPackets.UpdateTestResult(TestResult.NotTested);
-                                                vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq6.dStartTime, Units.ms));
+                                                vrfyInsertedPackets.UpdateTestDesc("Tester sent SRQ data packet with request field as 0x" + element.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(msgsrq6.dStartTime, Units.MILLI));
                                                 resp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msgsrq6, MsgDecodedEnum.RequestData_Reserved);
                                                 if (resp != null)
                                                 {
@@ -418,7 +418,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgs = new List<StatusMessageElement>();
-            StatusMessageElement statusMsgs_1 = new StatusMessageElement(MsgType.SRQ, false, 1,MsgDecodedEnum.RequestData_Reserved);
+            StatusMessageElement statusMsgs_1 = new StatusMessageElement(MsgType.Specific_Request, false, 1,MsgDecodedEnum.RequestData_Reserved);
             statusMsgs_1.strReceivedExpData = "Tester sent sequence of SRQ data packets.";
             statusMsgs_1.strNotreceivedExpData= "Tester yet to send sequence of SRQ data packets, please adjust the coil!";
             statusMsgs.Add(statusMsgs_1);

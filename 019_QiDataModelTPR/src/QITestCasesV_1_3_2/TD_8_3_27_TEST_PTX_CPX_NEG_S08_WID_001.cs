@@ -101,7 +101,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     TestData.Add(0xD2);//210
 
                     // Section 27 in the negotiation section.
-                    ObjComm.StartTestCase_V_1_3(27, CoilType.Modulation4 | CoilType.NOLOAD, SectionID.Negotiation, false, true, TestData);
+                    ObjComm.StartTestCase_V_1_3(27, CoilType.Modulation4 | CoilType.NOLOAD, SectionID.Negotiation_Phase, false, true, TestData);
 
                     //Aline and remove
                     ObjComm.Pol_UserInteractions(TestAction.Replace, CoilType.WPTM, true, true, false);
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 #endregion
 
                 //Get the Ping Phase holding the expected WPID/hi packet
-                QIPhaseControl ohandoffphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.WPID, 5206620, MsgDecodedEnum.wpid);
+                QIPhaseControl ohandoffphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.WPID_MSB, 5206620, MsgDecodedEnum.WPID);
 
                 // A null result means no ping phase holds a WPID packet with data 5206620.
                 if (ohandoffphase != null)
@@ -186,16 +186,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     #region Check Whether WPID/hi packet is sent next immediate to SRQ/rpr
 
                     // Anchor SRQ with srqack value 2; the WPID must follow it directly.
-                    QIMsg pingrepmsg = ObjComm.objhelper.GetExpectedQIMessage(ohandoffphase.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.srqack, 02);
+                    QIMsg pingrepmsg = ObjComm.objhelper.GetExpectedQIMessage(ohandoffphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.srqack, 02);
                     if (pingrepmsg != null)
                     {
                         //check for the WPID/hi packet next immediate to SRQ/rpr
                         QIMsg nextpackt = ObjComm.objhelper.GetImmediateQImsg(ohandoffphase.qIMsgs, pingrepmsg, true, MsgDecodedEnum.srqack);
-                        if (nextpackt != null && nextpackt.msgType == MsgType.WPID)
+                        if (nextpackt != null && nextpackt.msgType == MsgType.WPID_MSB)
                         {
                             oWPIDPacket = nextpackt;
                             //Get the WPID/hi data element
-                            QIMsgElement dataelement = ObjComm.objhelper.GetQIdecodedElement(nextpackt.iMsgElements, MsgDecodedEnum.wpid);
+                            QIMsgElement dataelement = ObjComm.objhelper.GetQIdecodedElement(nextpackt.iMsgElements, MsgDecodedEnum.WPID);
                             //Get the WPID/hi crc element
                             QIMsgElement packetcrc = ObjComm.objhelper.GetQIdecodedElement(nextpackt.iMsgElements, MsgDecodedEnum.wpidcrc);
                             // Expects the data and CRC exactly as sent (5206620 and 0xD5D2 =
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> temp = new List<StatusMessageElement>();
-            StatusMessageElement StatusEle1 = new StatusMessageElement(MsgType.WPID, false, 1, MsgDecodedEnum.DataRepTimeResult);
+            StatusMessageElement StatusEle1 = new StatusMessageElement(MsgType.WPID_MSB, false, 1, MsgDecodedEnum.DataRepTimeResult);
             StatusEle1.strReceivedExpData = "Tester sent WPID/hi data packet.";
             StatusEle1.strNotreceivedExpData = "Tester yet to send WPID/hi data packet, please adjust the coil!";
             temp.Add(StatusEle1);

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // Section 27 in the negotiation section; the payload built above is handed to
                     // the tester.
-                    ObjComm.StartTestCase_V_1_3(27, CoilType.Modulation4 | CoilType.NOLOAD, SectionID.Negotiation, false, true, TestData);
+                    ObjComm.StartTestCase_V_1_3(27, CoilType.Modulation4 | CoilType.NOLOAD, SectionID.Negotiation_Phase, false, true, TestData);
 
                     //Aline and remove
                     ObjComm.Pol_UserInteractions(TestAction.Replace, CoilType.WPTM, true, true, false);
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 #endregion
 
                 //Get the Ping Phase holding the expected WPID/hi packet
-                QIPhaseControl ohandoffphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.WPID, 5206620, MsgDecodedEnum.wpid);
+                QIPhaseControl ohandoffphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.WPID_MSB, 5206620, MsgDecodedEnum.WPID);
 
                 // A null result means no ping phase contains a WPID packet with data 5206620, and
                 // the later checks are skipped.
@@ -206,18 +206,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // Looks for the SRQ packet whose srqack value is 2; the inserted WPID must
                     // follow this packet directly.
-                    QIMsg pingrepmsg = ObjComm.objhelper.GetExpectedQIMessage(ohandoffphase.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.srqack, 02);
+                    QIMsg pingrepmsg = ObjComm.objhelper.GetExpectedQIMessage(ohandoffphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.srqack, 02);
                     if (pingrepmsg != null)
                     {
                         //check for the WPID/hi packet next immediate to SRQ/rpr
                         QIMsg nextpackt = ObjComm.objhelper.GetImmediateQImsg(ohandoffphase.qIMsgs, pingrepmsg, true, MsgDecodedEnum.srqack);
                         // Any other packet type directly after the SRQ fails the position check,
                         // and the response check is then skipped.
-                        if (nextpackt != null && nextpackt.msgType == MsgType.WPID)
+                        if (nextpackt != null && nextpackt.msgType == MsgType.WPID_MSB)
                         {
                             oWPIDPacket = nextpackt;
                             //Get the WPID/hi data element
-                            QIMsgElement dataelement = ObjComm.objhelper.GetQIdecodedElement(nextpackt.iMsgElements, MsgDecodedEnum.wpid);
+                            QIMsgElement dataelement = ObjComm.objhelper.GetQIdecodedElement(nextpackt.iMsgElements, MsgDecodedEnum.WPID);
                             //Get the WPID/hi crc element
                             QIMsgElement packetcrc = ObjComm.objhelper.GetQIdecodedElement(nextpackt.iMsgElements, MsgDecodedEnum.wpidcrc);
                             // The data and CRC must both equal the values sent in ExecuteTestcase
@@ -317,7 +317,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> temp = new List<StatusMessageElement>();
-            StatusMessageElement StatusEle1 = new StatusMessageElement(MsgType.WPID, false, 1, MsgDecodedEnum.DataRepTimeResult);
+            StatusMessageElement StatusEle1 = new StatusMessageElement(MsgType.WPID_MSB, false, 1, MsgDecodedEnum.DataRepTimeResult);
             StatusEle1.strReceivedExpData = "Tester sent WPID/hi data packet.";
             StatusEle1.strNotreceivedExpData = "Tester yet to send WPID/hi data packet, please adjust the coil!";
             temp.Add(StatusEle1);

@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qITest.AddTest(qi_Negotiation);
 
                     QIMsg qiPingPkt = null;
-                    QIMsg qiSpecificReqpkt = m_ObjComm.objhelper.GetExpectedQIMessage(qi_PhaseControl_negotiation.qIMsgs, MsgType.SPECIFIC_REQUEST, MsgDecodedEnum.SENT_COMMAND_SPECIFIC_STATUS, 2);
+                    QIMsg qiSpecificReqpkt = m_ObjComm.objhelper.GetExpectedQIMessage(qi_PhaseControl_negotiation.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SENT_COMMAND_SPECIFIC_STATUS, 2);
                     if (qiSpecificReqpkt != null) //Specific request packet received
                     {
                         /* To check if WPID/lo packet is sent immediately after the Specific request packet */
@@ -229,13 +229,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qi_data.ParamValue == 15509298 & qi_CRC.ParamValue == 22180)
                             {
                                 qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.PASS);
-                                qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.Seconds)}");
+                                qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.SECONDS)}");
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo packet With CRC value 0x{qi_CRC.ParamValue.ToString("X")}");
                             }
                             else
                             {
                                 qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.FAIL);
-                                qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.Seconds)}");
+                                qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.SECONDS)}");
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo packet With CRC value 0x{qi_CRC.ParamValue.ToString("X")}");
                             }
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qi_Insert_WPID_lo_packet, qiPingPkt.GlobalPktIndex, qiPingPkt.dStartTime, qiPingPkt.dStopTime);
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // invalid-CRC error packet give a warning.
                                 if (qiSRQ.msgType == MsgType.SSTATUSLO)
                                     qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.PASS);
-                                else if (qiSRQ.msgType == MsgType.SRQ || qiSRQ.msgType == MsgType.PROP || qiSRQ.msgType == MsgType.ERRORPACKETRECEIVEDINVALIDCRC)
+                                else if (qiSRQ.msgType == MsgType.Specific_Request || qiSRQ.msgType == MsgType.PROP || qiSRQ.msgType == MsgType.ERRORPACKETRECEIVEDINVALIDCRC)
                                     qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.Warning);
 
                                 qi_Verify_WPID_lo_packet_Response.UpdateTestDesc($"Response for WPID/lo packet is {qiSRQ.msgType.ToString()}");

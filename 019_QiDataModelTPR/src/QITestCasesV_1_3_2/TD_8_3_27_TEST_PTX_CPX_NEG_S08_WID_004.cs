@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg qiPingPkt = null;
                     // The Specific Request is looked up inside the matched phase only. Its
                     // position in that phase anchors the next-packet check.
-                    QIMsg qiSpecificReqpkt = m_ObjComm.objhelper.GetExpectedQIMessage(qi_PhaseControl_negotiation.qIMsgs, MsgType.SPECIFIC_REQUEST, MsgDecodedEnum.SENT_COMMAND_SPECIFIC_STATUS, 2);
+                    QIMsg qiSpecificReqpkt = m_ObjComm.objhelper.GetExpectedQIMessage(qi_PhaseControl_negotiation.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SENT_COMMAND_SPECIFIC_STATUS, 2);
                     if (qiSpecificReqpkt != null) //Specific request packet received
                     {
                         /* To check if WPID/lo packet is sent immediately after the Specific request packet */
@@ -240,13 +240,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qi_data.ParamValue == 15509298 & qi_CRC.ParamValue == 30372)
                             {
                                 qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.PASS);
-                                qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.Seconds)}");
+                                qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.SECONDS)}");
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo packet With CRC value 0x{qi_CRC.ParamValue.ToString("X")}");
                             }
                             else
                             {
                                 qi_Insert_WPID_lo_packet.UpdateTestResult(TestResult.FAIL);
-                                qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.Seconds)}");
+                                qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo data packet is 0x{qi_data.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(qiPingPkt.dStartTime, Units.SECONDS)}");
                                 qi_Insert_WPID_lo_packet.UpdateTestDesc($"Tester sent WPID/lo packet With CRC value 0x{qi_CRC.ParamValue.ToString("X")}");
                             }
                             qi_Insert_WPID_lo_packet.UpdateTestDesc($"WPID/lo is sent next immediate to SRQ/rpr packet");
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // a packet with a bad CRC.
                                 if (qiSRQ.msgType == MsgType.ERRORPACKETRECEIVEDINVALIDCRC)
                                     qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.PASS);                                
-                                else if (qiSRQ.msgType == MsgType.SRQ || qiSRQ.msgType == MsgType.PROP || qiSRQ.msgType == MsgType.SSTATUSLO)
+                                else if (qiSRQ.msgType == MsgType.Specific_Request || qiSRQ.msgType == MsgType.PROP || qiSRQ.msgType == MsgType.SSTATUSLO)
                                     qi_Verify_WPID_lo_packet_Response.UpdateTestResult(TestResult.Warning);
 
                                 qi_Verify_WPID_lo_packet_Response.UpdateTestDesc($"Response for WPID/lo packet is {qiSRQ.msgType.ToString()}");

@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // The SRQ with 2 in its second message byte is the anchor that the WPID/hi
                     // packet must follow directly.
-                    GRQ_Capqimsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.SRQ, MsgDecodedEnum.MSGBYTE2, 2);
+                    GRQ_Capqimsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.MSGBYTE2, 2);
                     if (GRQ_Capqimsg != null)
                     {
                         QIMsg qIMsgimm = ObjComm.objhelper.GetImmediateQImsg(qIPhaseControl.qIMsgs, GRQ_Capqimsg, true,
@@ -172,13 +172,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (msgele.ParamValue == 0x4F725C && msgele1.ParamValue == 0xD5D2)
                             {
                                 WPIDpkt.UpdateTestResult(TestResult.SELECTED);
-                                WPIDpkt.UpdateTestDesc("Tester sent WPID/hi data packet is 0x" + msgele.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(WPID_PktQimsg.dStartTime, Units.ms));
+                                WPIDpkt.UpdateTestDesc("Tester sent WPID/hi data packet is 0x" + msgele.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(WPID_PktQimsg.dStartTime, Units.MILLI));
                                 WPIDpkt.UpdateTestDesc("Tester sent WPID/hi packet With CRC value 0x" + msgele1.ParamValue.ToString("X"));
                             }
                             else
                             {
                                 WPIDpkt.UpdateTestResult(TestResult.RETEST);
-                                WPIDpkt.UpdateTestDesc("Tester sent WPID/hi data packet is 0x" + msgele.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(WPID_PktQimsg.dStartTime, Units.ms));
+                                WPIDpkt.UpdateTestDesc("Tester sent WPID/hi data packet is 0x" + msgele.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(WPID_PktQimsg.dStartTime, Units.MILLI));
                                 WPIDpkt.UpdateTestDesc("Tester sent WPID/hi packet With CRC value 0x" + msgele1.ParamValue.ToString("X")); 
                             }
                             WPIDpkt.UpdateTestDesc("WPID/hi is sent next immediate to SRQ/rpr packet");
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Only a Config reply passes. The three listed types fail, and any
                                 // other type leaves the result unchanged.
-                                if (responseMsg.msgType == MsgType.CONFIG)
+                                if (responseMsg.msgType == MsgType.Configuration)
                                     WPIDresponse.UpdateTestResult(TestResult.SELECTED);
                                 else if (responseMsg.msgType == MsgType.PT_NEG_OVER || responseMsg.msgType == MsgType.POWER_TRANSFER || responseMsg.msgType == MsgType.AcknowledgeRenegotiation)
                                     WPIDresponse.UpdateTestResult(TestResult.NotSelected);

@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // Despite its name, this holds the SRQ with 2 in the second message byte,
                     // which is the anchor the WPID packet must follow.
-                    GRQ_Capqimsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.SRQ, MsgDecodedEnum.MSGBYTE2, 2);
+                    GRQ_Capqimsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.MSGBYTE2, 2);
                     if (GRQ_Capqimsg != null)
                     {
                         QIMsg qIMsgimm = ObjComm.objhelper.GetImmediateQImsg(qIPhaseControl.qIMsgs, GRQ_Capqimsg, true,
@@ -173,13 +173,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (msgele.ParamValue==0x4F725C && msgele1.ParamValue==0xD5D2)
                             {
                                 WPIDpkt.UpdateTestResult(TestResult.SELECTED);
-                                WPIDpkt.UpdateTestDesc("Tester sent WPID/lo data packet is 0x" + msgele.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(WPID_PktQimsg.dStartTime, Units.ms));
+                                WPIDpkt.UpdateTestDesc("Tester sent WPID/lo data packet is 0x" + msgele.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(WPID_PktQimsg.dStartTime, Units.MILLI));
                                 WPIDpkt.UpdateTestDesc("Tester sent WPID/lo packet With CRC value 0x" + msgele1.ParamValue.ToString("X"));
                             }
                             else
                             {
                                 WPIDpkt.UpdateTestResult(TestResult.RETEST);
-                                WPIDpkt.UpdateTestDesc("Tester sent WPID/lo data packet is 0x" + msgele.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(WPID_PktQimsg.dStartTime, Units.ms));
+                                WPIDpkt.UpdateTestDesc("Tester sent WPID/lo data packet is 0x" + msgele.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(WPID_PktQimsg.dStartTime, Units.MILLI));
                                 WPIDpkt.UpdateTestDesc("Tester sent WPID/lo packet With CRC value 0x" + msgele1.ParamValue.ToString("X")); 
                             }
                             ModuleHelperTPR.Map_TestResult_Index_Timing(WPIDpkt, WPID_PktQimsg.GlobalPktIndex, WPID_PktQimsg.dStartTime, WPID_PktQimsg.dStopTime);
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Config is the only reply that passes. End of negotiation, power
                                 // transfer or acknowledge-renegotiation fail, and other types
                                 // leave the result unchanged.
-                                if (responseMsg.msgType == MsgType.CONFIG)
+                                if (responseMsg.msgType == MsgType.Configuration)
                                     WPIDresponse.UpdateTestResult(TestResult.SELECTED);
                                 else if (responseMsg.msgType == MsgType.PT_NEG_OVER || responseMsg.msgType == MsgType.POWER_TRANSFER || responseMsg.msgType == MsgType.AcknowledgeRenegotiation)
                                     WPIDresponse.UpdateTestResult(TestResult.NotSelected);

@@ -145,14 +145,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The negotiation phase counts as found only if it holds a config packet with
                 // packet type 49. For this test that is the GRQ/cap request.
-                QIPhaseControl qIPhaseControlNeg = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, MsgType.CONFIG, 49);
+                QIPhaseControl qIPhaseControlNeg = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Configuration, 49);
 
                 if (qIPhaseControlNeg != null)
                 {
                     test_negotiationPhase.UpdateTestResult(TestResult.STATUS_PASS);
                     qITest.AddTest(test_negotiationPhase, true);
 
-                    QIMsg qIMsg_GRQCAP = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControlNeg.qIMsgs, MsgType.CONFIG, MsgDecodedEnum.PACKET_TYPE, 49);
+                    QIMsg qIMsg_GRQCAP = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControlNeg.qIMsgs, MsgType.Configuration, MsgDecodedEnum.Type, 49);
 
                     if (qIMsg_GRQCAP != null)
                     {
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // The decoded elements are read without a null check. A missing
                                 // element throws and ends up in the catch below, leaving later
                                 // sub-results unrecorded.
-                                QIMsgElement decodedelem = ObjComm.objhelper.GetQIdecodedElement(qIMsg_capResponse.iMsgElements, MsgDecodedEnum.NEGOTIABLE_LOAD_POWER);
+                                QIMsgElement decodedelem = ObjComm.objhelper.GetQIdecodedElement(qIMsg_capResponse.iMsgElements, MsgDecodedEnum.Negotiable_Load_Power);
                                 // The raw values 10, 16, 24 and 30 are half-watt steps. They
                                 // correspond to 5, 8, 12 and 15 W, the same set that gates
                                 // execution.
@@ -280,14 +280,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 // Two reserved fields share one sub-result. The second check's
                                 // result and description are written after the first one's.
-                                decodedelem = ObjComm.objhelper.GetQIdecodedElement(qIMsg_capResponse.iMsgElements, MsgDecodedEnum.RESERVED1);
+                                decodedelem = ObjComm.objhelper.GetQIdecodedElement(qIMsg_capResponse.iMsgElements, MsgDecodedEnum.Reserved_1);
                                 if (decodedelem.ParamValue == 0)
                                     test_ReserBits.UpdateTestResult(TestResult.STATUS_PASS);
                                 else
                                     test_ReserBits.UpdateTestResult(TestResult.STATUS_FAIL);
                                 test_ReserBits.UpdateTestDesc("Bits b6 and b7 of byte B0 of Power Transmitter capability packet is " + decodedelem.DecodedVal + " Expected is 0");
 
-                                decodedelem = ObjComm.objhelper.GetQIdecodedElement(qIMsg_capResponse.iMsgElements, MsgDecodedEnum.RESERVED2);
+                                decodedelem = ObjComm.objhelper.GetQIdecodedElement(qIMsg_capResponse.iMsgElements, MsgDecodedEnum.Reserved_2);
                                 if (decodedelem.ParamValue == 0) test_ReserBits.UpdateTestResult(TestResult.STATUS_PASS);
                                 else test_ReserBits.UpdateTestResult(TestResult.STATUS_FAIL);
                                 test_ReserBits.UpdateTestDesc("Reserved bits of Power Transmitter Capability packet is " + decodedelem.DecodedVal + ", Expected is 0");

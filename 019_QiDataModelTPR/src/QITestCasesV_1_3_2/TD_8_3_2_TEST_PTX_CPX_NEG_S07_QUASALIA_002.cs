@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (RP8_pkts.Count >= 2)
                     {
                         SecondRP8result.UpdateTestResult(TestResult.PASS);
-                        SecondRP8result.UpdateTestDesc("Second RP packet is observed at " + RP8_pkts[1].dStartTime.FormatTime(Units.msec));
+                        SecondRP8result.UpdateTestDesc("Second RP packet is observed at " + RP8_pkts[1].dStartTime.FormatTime(Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SecondRP8result, RP8_pkts[1].GlobalPktIndex, RP8_pkts[1].dStartTime, RP8_pkts[1].dStopTime);
                     }
                     else
@@ -130,12 +130,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // CFG is looked up in the identification and configuration phase just before
                     // the phase that holds the repeated RP8 packets.
-                    QIPhaseControl ID_Config_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_Configuration, QphasewithmodulationFlag.index);
+                    QIPhaseControl ID_Config_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, QphasewithmodulationFlag.index);
                     if (ID_Config_Phase != null)
                     {
                         // Asks for the CFG with occurrence argument 1; the meaning of that index
                         // depends on how the helper counts occurrences.
-                        QIMsg cfg_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ID_Config_Phase, MsgType.CFG, 1);
+                        QIMsg cfg_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ID_Config_Phase, MsgType.Configuration, 1);
                         if (cfg_Pkt != null)
                         {
                             QIMsgElement eleNEGflag = ObjComm.objhelper.GetQIdecodedElement(cfg_Pkt.iMsgElements, MsgDecodedEnum.NegotiatedPowerSupport);
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // No phase had two RP8 packets. A power-transfer phase that contains a
                     // baserp_8 means the device reached power transfer with only one RP8 (Fail);
                     // without one, the tester never started (NotTested).
-                    QphasewithmodulationFlag = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.baserp_8);
+                    QphasewithmodulationFlag = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.baserp_8);
                     if (QphasewithmodulationFlag != null)
                     {
                         SecondRP8result.UpdateTestResult(TestResult.FAIL);
@@ -220,18 +220,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> lstMsglistout = new List<StatusMessageElement>();
 
-            StatusMessageElement CFGMsgReceive = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.NotReceived);
+            StatusMessageElement CFGMsgReceive = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.NotReceived);
             CFGMsgReceive.strReceivedExpData = "Tester sent CFG data packet.";
             CFGMsgReceive.strNotreceivedExpData = "Tester yet to send CFG data packet, please adjust the coil!";
             lstMsglistout.Add(CFGMsgReceive);
 
-            StatusMessageElement PWRStatusMsgReceive = new StatusMessageElement(MsgType.identification, false, 2, MsgDecodedEnum.NotReceived);
+            StatusMessageElement PWRStatusMsgReceive = new StatusMessageElement(MsgType.Identification, false, 2, MsgDecodedEnum.NotReceived);
             PWRStatusMsgReceive.strReceivedExpData = "Tester established Communication with BSUT.";
             PWRStatusMsgReceive.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstMsglistout.Add(PWRStatusMsgReceive);
 
 
-            StatusMessageElement RP8MsgReceive = new StatusMessageElement(MsgType.rp_8, false, 3, MsgDecodedEnum.NotReceived);
+            StatusMessageElement RP8MsgReceive = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 3, MsgDecodedEnum.NotReceived);
             RP8MsgReceive.strReceivedExpData = "Tester sent RP8 data packet.";
             RP8MsgReceive.strNotreceivedExpData = "Tester yet to send RP8 data packet, please adjust the coil!";
             lstMsglistout.Add(RP8MsgReceive);

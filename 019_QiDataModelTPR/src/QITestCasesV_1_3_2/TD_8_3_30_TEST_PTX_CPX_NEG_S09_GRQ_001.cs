@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Only a GRQ whose Protocol Extensions value is 0 and whose preceding specific SRQ
                 // has Protocol Extensions 2 is taken as the start message; the first such match in
                 // capture order wins.
-                List<QIMsg> grqList = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.GRQ);
+                List<QIMsg> grqList = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request);
                 foreach (QIMsg qimsg in grqList)
                 {
                     QIMsgElement qiMsgElement = ObjComm.objhelper.GetQIdecodedElement(qimsg.iMsgElements, MsgDecodedEnum.ProtocolExtensions);
@@ -109,8 +109,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // The search runs backward from this GRQ's own index, so the SRQ found is
                         // the one before it, not any SRQ in the capture.
-                        QIMsg prev_qimessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.SRQ, MsgCategory.Specific, 0, qimsg.iMsgInd);
-                        if (prev_qimessage?.msgType == MsgType.SRQ)
+                        QIMsg prev_qimessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Specific_Request, MsgCategory.Specific, 0, qimsg.iMsgInd);
+                        if (prev_qimessage?.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement qiMsgElement1 = ObjComm.objhelper.GetQIdecodedElement(prev_qimessage.iMsgElements, MsgDecodedEnum.ProtocolExtensions);
                             if (qiMsgElement1?.DecodedVal == 2)
@@ -130,9 +130,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     
                     // Repeats the same lookup the loop already did for this message, so on this
                     // path prev is never null and its type is always SRQ.
-                    QIMsg prev = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.SRQ, MsgCategory.Specific, 0, strtQImsg.iMsgInd);
+                    QIMsg prev = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Specific_Request, MsgCategory.Specific, 0, strtQImsg.iMsgInd);
 
-                    if (prev.msgType == MsgType.SRQ)
+                    if (prev.msgType == MsgType.Specific_Request)
                         Test1.UpdateTestDesc("GRQ/null data packet is sent next immediate to SRQ/rpr packet", -1);
                     else
                         Test1.UpdateTestDesc("GRQ/null data packet is not sent next immediate to SRQ/rpr packet", -1);
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> Elements = new List<StatusMessageElement>();
             // The wait ends once one GRQ is seen, matched by its Direct Message Identifier, or
             // when the two-minute delay runs out.
-            StatusMessageElement StatusMessage1 = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.DirectMessageIdentifier);
+            StatusMessageElement StatusMessage1 = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.DirectMessageIdentifier);
             StatusMessage1.strReceivedExpData = "Tester sent GRQ/null data packet.";
             StatusMessage1.strNotreceivedExpData = "Tester yet to send GRQ/null data packet, please adjust the coil!";
             Elements.Add(StatusMessage1);

@@ -140,7 +140,7 @@ public bool ValidateTest(QITestResult qITest, QIvalidationhelper qIvalidationhel
         if (grqPropPkt != null)
         {
             qITestgrq.UpdateTestResult(TestResult.PASS);
-            qITestgrq.UpdateTestDesc("Tester sent GRQ/Prop data packet at " + StaticHelpers.FormatTime(grqPropPkt.dStartTime, Units.ms));
+            qITestgrq.UpdateTestDesc("Tester sent GRQ/Prop data packet at " + StaticHelpers.FormatTime(grqPropPkt.dStartTime, Units.MILLI));
 
             QIMsg immprevspn = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.SRQ_PING_RPR, MsgCategory.TRANSMITTER_MESSAGES, 0, grqPropPkt.iMsgInd);
             if (immprevspn.msgType == MsgType.SRQ_PING_RPR)

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (grqmsg != null)
                     {
                         qITest_2.UpdateTestResult(TestResult.Cannot_Run_Test);
-                        qITest_2.UpdateTestDesc($"GRQ/cap data packet is observed at {StaticHelpers.FormatTime(grqmsg.dStartTime, Units.milliseconds)}", -1);
+                        qITest_2.UpdateTestDesc($"GRQ/cap data packet is observed at {StaticHelpers.FormatTime(grqmsg.dStartTime, Units.MILLI)}", -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_2, grqmsg.GlobalPktIndex, grqmsg.dStartTime, grqmsg.dStopTime);
                     }
                     else
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qITest.AddTest(qITest_2);
                     if (grqmsg_id != null)
                     {
-                        qITest_3.UpdateTestDesc($"GRQ/id data packet is observed at {StaticHelpers.FormatTime(grqmsg_id.dStartTime, Units.milliseconds)}", -1);
+                        qITest_3.UpdateTestDesc($"GRQ/id data packet is observed at {StaticHelpers.FormatTime(grqmsg_id.dStartTime, Units.MILLI)}", -1);
                         qITest_3.UpdateTestResult(TestResult.PASS);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_3, grqmsg_id.GlobalPktIndex, grqmsg_id.dStartTime, grqmsg_id.dStopTime);
                         qITest.AddTest(qITest_3);
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 qITest_4.UpdateTestResult(TestResult.PASS);
                             else
                                 qITest_4.UpdateTestResult(TestResult.FAIL);
-                            QIMsgElement qiElement = ObjComm.objhelper.GetQIdecodedElement(responsemsg.iMsgElements, MsgDecodedEnum.Major_version);
+                            QIMsgElement qiElement = ObjComm.objhelper.GetQIdecodedElement(responsemsg.iMsgElements, MsgDecodedEnum.Major_Version);
                             // The identification reply must report version 1.3, that is, major
                             // version 1 and minor version 3.
                             if (qiElement.ParamValue == 1)
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 qITest_4.UpdateTestResult(TestResult.FAIL);
                             qITest_4.UpdateTestDesc($"Major version of Power Transmitter identification packet is {qiElement.DecodedVal} Expected is 1", -1);
-                            qiElement = ObjComm.objhelper.GetQIdecodedElement(responsemsg.iMsgElements, MsgDecodedEnum.Minor_version);
+                            qiElement = ObjComm.objhelper.GetQIdecodedElement(responsemsg.iMsgElements, MsgDecodedEnum.Minor_Version);
                             if (qiElement.ParamValue == 3)
                                 qITest_4.UpdateTestResult(TestResult.PASS);
                             else

@@ -107,24 +107,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Here the phase is matched on packet type 0, the GRQ/null request, rather than on
                 // 49.
-                QIPhaseControl qIPhaseControlNeg = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, MsgType.CONFIG, 0);
+                QIPhaseControl qIPhaseControlNeg = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Configuration, 0);
 
                 if (qIPhaseControlNeg != null)
                 {
                     test_negotiationPhase.UpdateTestResult(TestResult.STATUS_PASS);
                     qITest.AddTest(test_negotiationPhase, true);
 
-                    List<QIMsg> lsqiMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControlNeg.qIMsgs, MsgType.CONFIG);
+                    List<QIMsg> lsqiMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControlNeg.qIMsgs, MsgType.Configuration);
 
-                    QIMsg qIMsgGRQcap = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControlNeg.qIMsgs, MsgType.CONFIG, MsgDecodedEnum.PACKET_TYPE, 49);
-                    QIMsg qIMsGRQlNull = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControlNeg.qIMsgs, MsgType.CONFIG, MsgDecodedEnum.PACKET_TYPE, 0);
+                    QIMsg qIMsgGRQcap = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControlNeg.qIMsgs, MsgType.Configuration, MsgDecodedEnum.Type, 49);
+                    QIMsg qIMsGRQlNull = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControlNeg.qIMsgs, MsgType.Configuration, MsgDecodedEnum.Type, 0);
 
                     // Seeing a GRQ/cap packet here is inconclusive, not fail, and its absence
                     // passes. This case expects only the null request.
                     if (qIMsgGRQcap != null)
                     {
                         test_GRQcap.UpdateTestResult(TestResult.STATUS_INCONCLUSIVE);
-                        test_GRQcap.UpdateTestDesc("GRQ/cap data packet is observed at " + qIMsgGRQcap.dStartTime.FormatTime(Units.Milli), -1);
+                        test_GRQcap.UpdateTestDesc("GRQ/cap data packet is observed at " + qIMsgGRQcap.dStartTime.FormatTime(Units.MILLI), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test_GRQcap, qIMsgGRQcap.GlobalPktIndex, qIMsgGRQcap.dStartTime, qIMsgGRQcap.dStopTime);
                     }
                     else
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (qIMsGRQlNull != null)
                     {
                         test_GRQnull.UpdateTestResult(TestResult.STATUS_PASS);
-                        test_GRQnull.UpdateTestDesc("GRQ/null data packet is observed at " + qIMsGRQlNull.dStartTime.FormatTime(Units.Milli), -1);
+                        test_GRQnull.UpdateTestDesc("GRQ/null data packet is observed at " + qIMsGRQlNull.dStartTime.FormatTime(Units.MILLI), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test_GRQnull, qIMsGRQlNull.GlobalPktIndex, qIMsGRQlNull.dStartTime, qIMsGRQlNull.dStopTime);
                         qITest.AddTest(test_GRQnull, true);
 
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> sTMsgElements = new List<StatusMessageElement>();
-            StatusMessageElement sTMsgelem = new StatusMessageElement(MsgType.CONFIG, false, 1, MsgDecodedEnum.RawHexData);
+            StatusMessageElement sTMsgelem = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.RawHexData);
             sTMsgelem.strReceivedExpData = "Tester sent GRQ/CAP data packet.";
             sTMsgelem.strNotreceivedExpData = "Tester yet to send GRQ/CAP data packet, please adjust the coil!";
             sTMsgElements.Add(sTMsgelem);

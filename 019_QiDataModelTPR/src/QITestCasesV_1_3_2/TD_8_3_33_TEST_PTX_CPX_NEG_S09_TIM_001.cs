@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 // A null result means no negotiation phase containing this request was found.
                 // Every later check depends on this phase.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper,Phase_Type.NEGOTIATION, MsgType.PT2PR_MSG_SRQ);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper,Phase_Type.Negotiation_phase, MsgType.PT2PR_MSG_SRQ);
                 if (qIPhaseControl != null)
                 {
                     qITestResult1.UpdateTestResult(TestResult.PASS);

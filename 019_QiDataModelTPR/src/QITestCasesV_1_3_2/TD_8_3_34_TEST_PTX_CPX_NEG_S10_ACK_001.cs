@@ -112,11 +112,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // searches for a negotiation phase that holds an SRQ/en.
                 var qICommandQIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Command);
                 if (qICommandQIPhase != null)
-                    qINegotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, qICommandQIPhase.index);
-                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ_rp, 0, MsgDecodedEnum.TXON_Ack_Nack_S10, true) != null)
-                    qINegotiation = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ_rp, 0, MsgDecodedEnum.TXON_Ack_Nack_S10, true);
+                    qINegotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qICommandQIPhase.index);
+                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.SRQ_rp, 0, MsgDecodedEnum.TXON_Ack_Nack_S10, true) != null)
+                    qINegotiation = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.SRQ_rp, 0, MsgDecodedEnum.TXON_Ack_Nack_S10, true);
                 else
-                    qINegotiation = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ_rp, 0, MsgDecodedEnum.TXON_Ack_Nack_S10);
+                    qINegotiation = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.SRQ_rp, 0, MsgDecodedEnum.TXON_Ack_Nack_S10);
 
 
 

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // The messages are captured after the wait returns. Anything arriving later is
                     // not seen by validation.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.test_1));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Test_1));
 
 
                 }
@@ -159,23 +159,23 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // phase. Failing that, a negotiation phase with an SRQ found using the true flag.
                 // Failing that, the same search without the flag.
                 QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                                                                      Phase_Type.Calibration, 0, 0, MsgType.None);
+                                                                      Phase_Type.Calibration_Phase, 0, 0, MsgType.NONE);
                 if (qIPhase != null)
                 {
                     qiphasenagotion = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,
                        Phase_Type.Negonn, qIPhase.index);
                 }
                 else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl,
-                   Phase_Type.Negonn, MsgType.SRQ, 0, MsgDecodedEnum.MSG_SRQ_FSK1_ld, true) != null)
+                   Phase_Type.Negonn, MsgType.Specific_Request, 0, MsgDecodedEnum.MSG_SRQ_FSK1_ld, true) != null)
                 {
                     // The lookup is repeated here because the condition above discards its result.
                     qiphasenagotion = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl,
-                       Phase_Type.Negonn, MsgType.SRQ, 0, MsgDecodedEnum.MSG_SRQ_FSK1_ld, true);
+                       Phase_Type.Negonn, MsgType.Specific_Request, 0, MsgDecodedEnum.MSG_SRQ_FSK1_ld, true);
                 }
                 else
                 {
                     qiphasenagotion = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl,
-                       Phase_Type.Negonn, MsgType.SRQ, 0, MsgDecodedEnum.MSG_SRQ_FSK1_ld);
+                       Phase_Type.Negonn, MsgType.Specific_Request, 0, MsgDecodedEnum.MSG_SRQ_FSK1_ld);
                 }          
                 //Negotiation Phase?
                 if (qiphasenagotion != null)
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qITest.AddTest(qITestResultHeader, true);
 
                     //enter into neg phase
-                    List<QIMsg> qIMsgs_NEG = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiphasenagotion.qIMsgs, MsgType.SRQ);
+                    List<QIMsg> qIMsgs_NEG = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiphasenagotion.qIMsgs, MsgType.Specific_Request);
                     //SRQ/fsk#2
                     QIMsg qiMessage_SRQ_FSK_2_ld = null;
                     //SRQ/gp#1
@@ -205,13 +205,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     //Verify SRQ/fsk#2
                     qiMessage_SRQ_FSK_2_ld = ObjComm.objhelper.GetExpectedQIMessage(qiphasenagotion.qIMsgs,
-                                                                                    MsgType.SRQ,
+                                                                                    MsgType.Specific_Request,
                                                                                     MsgDecodedEnum.MSG_SRQ_FSK1_ld,
                                                                                     3);                   
 
                     // The first packet must still be a plain SRQ. A null or any other type fails
                     // the whole sequence at its first step.
-                    if (qiMessage_SRQ_FSK_2_ld != null && qiMessage_SRQ_FSK_2_ld.msgType == MsgType.SRQ)
+                    if (qiMessage_SRQ_FSK_2_ld != null && qiMessage_SRQ_FSK_2_ld.msgType == MsgType.Specific_Request)
                     {
                         // qITest1 is set to Pass only here. Every later missing packet overwrites
                         // it with NotDetected, so Pass survives only if all seven are found.
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // enforces the order, and it is why the chain nests: a missing packet
                         // leaves every later one null.
                         qiMessage_SRQ_gp_1 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasenagotion.qIMsgs,
-                                                                                        MsgType.SRQ,
+                                                                                        MsgType.Specific_Request,
                                                                                         MsgDecodedEnum.MSG_SRQ_FSK1_ld,
                                                                                         1, qiMessage_SRQ_FSK_2_ld.iMsgInd);
 
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                                     16,
                                                                     -1);
                             qiMessage_SRQ_rep_1 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasenagotion.qIMsgs,
-                                                                                             MsgType.SRQ,
+                                                                                             MsgType.Specific_Request,
                                                                                              MsgDecodedEnum.MSG_SRQ_FSK1_ld,
                                                                                              5, qiMessage_SRQ_gp_1.iMsgInd);
 
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                                         -1);
 
                                 qiMessage_SRQ_rp_1 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasenagotion.qIMsgs,
-                                                                                                MsgType.SRQ,
+                                                                                                MsgType.Specific_Request,
                                                                                                 MsgDecodedEnum.MSG_SRQ_FSK1_ld,
                                                                                                 4, qiMessage_SRQ_rep_1.iMsgInd);
 
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                                             -1);
 
                                     qiMessage_SRQ_rpres_1 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasenagotion.qIMsgs,
-                                                                                                       MsgType.SRQ,
+                                                                                                       MsgType.Specific_Request,
                                                                                                        MsgDecodedEnum.MSG_SRQ_FSK1_ld,
                                                                                                        2, qiMessage_SRQ_rp_1.iMsgInd);
 
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         qITest1.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(qiMessage_SRQ_rpres_1.dStartTime, Units.TIME_ms));
                                         //CHECK - 7
                                         qiMessage_SRQ_gp_2 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasenagotion.qIMsgs,
-                                                                                                        MsgType.SRQ,
+                                                                                                        MsgType.Specific_Request,
                                                                                                         MsgDecodedEnum.MSG_SRQ_FSK1_ld,
                                                                                                         1, qiMessage_SRQ_rpres_1.iMsgInd);
 
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                                             -1);
 
                                             qiMessage_SRQ_en_1 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasenagotion.qIMsgs,
-                                                                                                            MsgType.SRQ,
+                                                                                                            MsgType.Specific_Request,
                                                                                                             MsgDecodedEnum.MSG_SRQ_FSK1_ld,
                                                                                                             0, qiMessage_SRQ_gp_2.iMsgInd);
                                             if (qiMessage_SRQ_en_1 != null)
@@ -409,7 +409,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // Create a new status Message - which needs to be active while test is in progress
             List<StatusMessageElement> statusMsgElementInfo = new List<StatusMessageElement>();
             // add strings to be shown in box by using existing indices
-            StatusMessageElement spSetupReq_I = new StatusMessageElement(MsgType.SRQ, false, Convert.ToInt32(1), MsgDecodedEnum.DECODED_AFTER_DIGITAL_PING, null);
+            StatusMessageElement spSetupReq_I = new StatusMessageElement(MsgType.Specific_Request, false, Convert.ToInt32(1), MsgDecodedEnum.DECODED_AFTER_DIGITAL_PING, null);
             spSetupReq_I.strReceivedExpData = "Tester sent sequence of SRQ data packets.";
             spSetupReq_I.strNotreceivedExpData = "Tester yet to send sequence of SRQ packets, please adjust the coil!";
             statusMsgElementInfo.Add(spSetupReq_I);

@@ -125,12 +125,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // power-transfer phase (occurrence 1).
                 Null_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.No_ReverseCommunication_Phase, 0, 0, default(MsgType));
                 if (Null_Phase == null)
-                    Null_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 1, 0, default(MsgType));
+                    Null_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 1, 0, default(MsgType));
                 else
-                    Null_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, Null_Phase.index);
+                    Null_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, Null_Phase.index);
                 if (Null_Phase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Null_Phase, MsgType.EPT, 0);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Null_Phase, MsgType.End_Power_Transfer, 0);
                     if (Illegal_pkt != null)
                     {
                         QIMsgElement Eptresult = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.NullEPT);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (Eptresult.ParamValue == 0)
                         {
                             indextestresult.UpdateTestResult(TestResult.PASS);
-                            indextestresult.UpdateTestDesc("Tester sent EPT/null data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.msec));
+                            indextestresult.UpdateTestDesc("Tester sent EPT/null data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                         }
                         else
                         {
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Only the last EPT is used as the reference for termination timing,
                         // because power should stop after the final EPT of the burst.
-                        List<QIMsg> QEPT_packets = Null_Phase.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                        List<QIMsg> QEPT_packets = Null_Phase.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                         if (QEPT_packets.Count > 0)
                             Illegal_pkt = QEPT_packets.Last();
                         else
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // One expected status element, the EPT, with the count 1 below matching the number of
             // elements in the list.
-            StatusMessageElement EPTMsgReceive = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.NotReceived);
+            StatusMessageElement EPTMsgReceive = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.NotReceived);
             EPTMsgReceive.strReceivedExpData = "Tester sent EPT data packet.";
             EPTMsgReceive.strNotreceivedExpData = "Tester yet to send EPT data packet, please adjust the coil!";
             lstMsglistout.Add(EPTMsgReceive);

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (iElement.ParamValue == 1) //EPT/cc is '1'
                         {
                             m_QITestCase_8_3_3_EPT_cc.UpdateTestResult(TestResult.PASS);
-                            m_QITestCase_8_3_3_EPT_cc.UpdateTestDesc("Tester sent EPT/cc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                            m_QITestCase_8_3_3_EPT_cc.UpdateTestDesc("Tester sent EPT/cc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                         }
                         else
                         {

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (iElement.ParamValue == 2) //EPT/if is '2'
                         {
                             m_QITestCase_8_3_3_EPT_if.UpdateTestResult(TestResult.PASS);
-                            m_QITestCase_8_3_3_EPT_if.UpdateTestDesc("Tester sent EPT/if data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                            m_QITestCase_8_3_3_EPT_if.UpdateTestDesc("Tester sent EPT/if data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                         }
                         else
                         {

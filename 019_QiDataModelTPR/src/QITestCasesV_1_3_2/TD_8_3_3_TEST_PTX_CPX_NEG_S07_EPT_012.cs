@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (iElement.ParamValue == 13) //EPT/nfc is '13'
                         {
                             m_QITestCase_8_3_3_EPT_nfc.UpdateTestResult(TestResult.PASS);
-                            m_QITestCase_8_3_3_EPT_nfc.UpdateTestDesc("Tester sent EPT/nfc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                            m_QITestCase_8_3_3_EPT_nfc.UpdateTestDesc("Tester sent EPT/nfc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                         }
                         else
                         {

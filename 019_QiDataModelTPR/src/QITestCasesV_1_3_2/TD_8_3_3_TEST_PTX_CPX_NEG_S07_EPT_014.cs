@@ -104,12 +104,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // falls back to the first negotiation phase by index 1.
                 QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.LOW_POWER_ID, 0, 0);
                 if (qIPhaseControl == null)
-                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, 1, 0);
+                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 1, 0);
                 else
-                    qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, qIPhaseControl.index);
+                    qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhaseControl.index);
                 if (qIPhaseControl != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.EPT, 0);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.End_Power_Transfer, 0);
                     if (Illegal_pkt != null)
                     {
                         QIMsgElement qiMsgElement =ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.EPT_PAYLOAD);
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Timing is measured from the last EPT, since the transmitter may keep
                         // power up while EPTs are still being repeated.
-                        List<QIMsg> lstReservedpkts = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                        List<QIMsg> lstReservedpkts = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                         // This list always contains Illegal_pkt, because it came from the same
                         // phase, so Count is at least 1 here.
                         if (lstReservedpkts.Count > 0)
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> StausMsgElements = new List<StatusMessageElement>();
 
             // The wait treats one EPT as enough to stop early.
-            StatusMessageElement qiStatusmsg1 = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.NONE);
+            StatusMessageElement qiStatusmsg1 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.NONE);
             qiStatusmsg1.strReceivedExpData = "Tester sent EPT data packet.";
             qiStatusmsg1.strNotreceivedExpData = "Tester yet to send EPT data packet, please adjust the coil!";
             StausMsgElements.Add(qiStatusmsg1);

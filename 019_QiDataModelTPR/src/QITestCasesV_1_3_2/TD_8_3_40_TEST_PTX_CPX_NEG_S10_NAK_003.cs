@@ -87,10 +87,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl tempphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QINGEXIT);
                 if (tempphase != null)
                     negphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, tempphase.index);
-                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.SRQ, 0, MsgDecodedEnum.IDHs_411f, true) != null)
-                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.SRQ, 0, MsgDecodedEnum.IDHs_411f, true);
+                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.Specific_Request, 0, MsgDecodedEnum.IDHs_411f, true) != null)
+                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.Specific_Request, 0, MsgDecodedEnum.IDHs_411f, true);
                 else
-                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.SRQ, 0, MsgDecodedEnum.IDHs_411f, false);
+                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.Specific_Request, 0, MsgDecodedEnum.IDHs_411f, false);
 
                 //Negotiation phase
                 if (negphase != null)
@@ -101,8 +101,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The trailing 2 selects a later SRQ occurrence in the phase, taken here as
                     // the SRQ/rpr request; without it this lookup would return the same packet as
                     // SRQen and check 3 would always fail.
-                    QIMsg SRQrpr = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.IDHs_411f, 2);
-                    QIMsg SRQen = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.IDHs_411f);
+                    QIMsg SRQrpr = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.IDHs_411f, 2);
+                    QIMsg SRQen = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.IDHs_411f);
 
                     //Check 2 and 3
                     if (SRQen != null)
@@ -172,12 +172,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> slist = new List<StatusMessageElement>();
             // The first entry watches for the SRQ/rpr request through the RST decode; the second,
             // below, watches for SRQ/en itself.
-            StatusMessageElement s1 = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.RST);
+            StatusMessageElement s1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.RST);
             s1.strReceivedExpData = "Tester sent SRQ/rpr data packet.";
             s1.strNotreceivedExpData = "Tester havent sent SRQ/rpr data packet";
             slist.Add(s1);
 
-            StatusMessageElement s2 = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.SRQ_EN);
+            StatusMessageElement s2 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.SRQ_EN);
             s2.strReceivedExpData = "Tester sent SRQ/en data packet.";
             s2.strNotreceivedExpData = "Tester havent sent SRQ/en data packet";
             slist.Add(s2);

@@ -90,10 +90,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl tempphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QINGEXIT);
                 if (tempphase != null)
                     negphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, tempphase.index);
-                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.SRQ, 0, MsgDecodedEnum.IDHs_411f, true) != null)
-                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.SRQ, 0, MsgDecodedEnum.IDHs_411f, true);
+                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.Specific_Request, 0, MsgDecodedEnum.IDHs_411f, true) != null)
+                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.Specific_Request, 0, MsgDecodedEnum.IDHs_411f, true);
                 else
-                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.SRQ, 0, MsgDecodedEnum.IDHs_411f, false);
+                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.Specific_Request, 0, MsgDecodedEnum.IDHs_411f, false);
 
                 //Negotiation phase
                 if (negphase != null)
@@ -103,8 +103,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // Unlike NAK_005, no occurrence number is given, so any FOD REPORT_VALUE
                     // packet in the phase trips check 3.
-                    QIMsg FOD = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.FOD, MsgDecodedEnum.REPORT_VALUE);
-                    QIMsg SRQen = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.IDHs_411f);
+                    QIMsg FOD = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.FOD_Status, MsgDecodedEnum.REPORT_VALUE);
+                    QIMsg SRQen = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.IDHs_411f);
 
                     //Check 2 and 3
                     if (SRQen != null)
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> slist = new List<StatusMessageElement>();
-            StatusMessageElement s1 = new StatusMessageElement(MsgType.FOD, false, 1, MsgDecodedEnum.TIME_TO_RESPOND);
+            StatusMessageElement s1 = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.TIME_TO_RESPOND);
             s1.strReceivedExpData = "Tester havent sent FOD/qf data packet.";
             s1.strNotreceivedExpData = "Tester sent FOD/qf data packet.";
             slist.Add(s1);

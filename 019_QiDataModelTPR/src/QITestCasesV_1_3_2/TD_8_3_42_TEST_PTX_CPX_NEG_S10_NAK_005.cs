@@ -98,10 +98,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl tempphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QINGEXIT);
                 if (tempphase != null)
                     negphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, tempphase.index);
-                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.SRQ, 0, MsgDecodedEnum.IDHs_411f, true) != null)
-                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.SRQ, 0, MsgDecodedEnum.IDHs_411f, true);
+                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.Specific_Request, 0, MsgDecodedEnum.IDHs_411f, true) != null)
+                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.Specific_Request, 0, MsgDecodedEnum.IDHs_411f, true);
                 else
-                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.SRQ, 0, MsgDecodedEnum.IDHs_411f, false);
+                    negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QINEG, MsgType.Specific_Request, 0, MsgDecodedEnum.IDHs_411f, false);
 
                 //Negotiation phase
                 if (negphase != null)
@@ -112,10 +112,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The SRQ/en and FOD lookups are limited to the chosen negotiation phase, but
                     // the response search below runs over the whole capture, so a reply logged
                     // after the phase ends still counts.
-                    QIMsg SRQen = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.IDHs_411f);
+                    QIMsg SRQen = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.IDHs_411f);
                     // The trailing 1 selects which matching FOD/rf occurrence is sought; its
                     // presence is what fails check 3.
-                    QIMsg FOD = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.FOD, MsgDecodedEnum.REPORT_VALUE, 1);
+                    QIMsg FOD = ObjComm.objhelper.GetExpectedQIMessage(negphase.qIMsgs, MsgType.FOD_Status, MsgDecodedEnum.REPORT_VALUE, 1);
 
                     //Check 2 and 3
                     if (SRQen != null)
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> slist = new List<StatusMessageElement>();
             // Watches for FOD with the TIME_TO_RESPOND decode; the texts below label whether it
             // arrived, using the qf suffix even though the checks above name it rf.
-            StatusMessageElement s1 = new StatusMessageElement(MsgType.FOD, false, 1, MsgDecodedEnum.TIME_TO_RESPOND);
+            StatusMessageElement s1 = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.TIME_TO_RESPOND);
             s1.strReceivedExpData = "Tester havent sent FOD/qf data packet.";
             s1.strNotreceivedExpData = "Tester sent FOD/qf data packet.";
             slist.Add(s1);

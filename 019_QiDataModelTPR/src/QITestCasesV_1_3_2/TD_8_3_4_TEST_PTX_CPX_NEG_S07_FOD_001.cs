@@ -85,10 +85,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // The control error packets are searched in the negotiation phase that
                     // precedes the FOD phase found above.
-                    var qiprevphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, qifod_Qfphase.index);
+                    var qiprevphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qifod_Qfphase.index);
                     if (qiprevphase != null)
                     {
-                        var fod_Qfmsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiprevphase.qIMsgs, MsgType.CONTROL_ERROR);
+                        var fod_Qfmsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiprevphase.qIMsgs, MsgType.Control_Error);
                         QIMsg firstcontrolerrormsg = null;
                         // Takes the first packet whose decoded parameter is 0 as FOD/qf; later
                         // matches are ignored.
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (FOD_Qfval.DecodedVal == 0)
                             {
                                 firstcontrolerrormsg = ele;
-                                qiSubTest2Result1.UpdateTestDesc("Inserted FOD/qf data packet is " + FOD_Qfval.ParamValue.ToString() + " observed at " + firstcontrolerrormsg.dStartTime.FormatTime(Units.ms));
+                                qiSubTest2Result1.UpdateTestDesc("Inserted FOD/qf data packet is " + FOD_Qfval.ParamValue.ToString() + " observed at " + firstcontrolerrormsg.dStartTime.FormatTime(Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qiSubTest2Result1, ele.GlobalPktIndex, ele.dStartTime, ele.dStopTime);
                                 break;
                             }
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (FOD_Qfval.DecodedVal == 1)
                             {
                                 secondcontrolerrormsg = element;
-                                qiSubTest2Result1.UpdateTestDesc("Inserted FOD/rf data packet is " + FOD_Qfval.ParamValue.ToString() + " observed at " + secondcontrolerrormsg.dStartTime.FormatTime(Units.ms));
+                                qiSubTest2Result1.UpdateTestDesc("Inserted FOD/rf data packet is " + FOD_Qfval.ParamValue.ToString() + " observed at " + secondcontrolerrormsg.dStartTime.FormatTime(Units.MILLI));
                                 break;
                             }
                         }
@@ -178,12 +178,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // The third argument orders the expected packets: FOD/rf is listed first and FOD/qf
             // second, and the final 2 gives the number of elements listed.
-            var se = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 1, MsgDecodedEnum.TYPE_OF_MSG);
+            var se = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Type);
             se.strReceivedExpData = "Tester sent FOD/rf data packet.";
             se.strNotreceivedExpData = "Tester yet to send FOD/rf data packet, please adjust the coil!";
             statusMessageelements.Add(se);
 
-            var s2 = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 2, MsgDecodedEnum.TYPE_OF_MSG);
+            var s2 = new StatusMessageElement(MsgType.Control_Error, false, 2, MsgDecodedEnum.Type);
             s2.strReceivedExpData = "Tester sent FOD/qf data packet.";
             s2.strNotreceivedExpData = "Tester yet to send FOD/qf data packet, please adjust the coil!";
             statusMessageelements.Add(s2);

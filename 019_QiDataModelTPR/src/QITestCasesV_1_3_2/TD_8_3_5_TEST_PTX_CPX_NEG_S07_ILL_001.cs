@@ -86,7 +86,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Start test ends
                 ObjComm.Pol_UserInteractions(TestAction.TestDone, CoilType.PTx, true, true);
 
-                // The wait is for CHS messages (MsgType.CHS in the ILL_002 case), and the user is
+                // The wait is for CHS messages (MsgType.Charge_Status in the ILL_002 case), and the user is
                 // asked to adjust the coil until one arrives.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceAnalysis, CoilType.PTx));
@@ -142,9 +142,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     if (qIvalidationhelper.QIPhaseControl[i].PhaseType == Phase_Type.Configuartion)
                     {
-                        if (ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, qIvalidationhelper.QIPhaseControl[i].index)?.PhaseType == Phase_Type.Ping)
+                        if (ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, qIvalidationhelper.QIPhaseControl[i].index)?.PhaseType == Phase_Type.Ping_Phase)
                         {
-                            qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, qIvalidationhelper.QIPhaseControl[i].index);
+                            qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, qIvalidationhelper.QIPhaseControl[i].index);
                             break;
                         }
                     }
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (qIMsgElement.DecodedVal == 0xe2)
                         {
                             QI_test1.UpdateTestResult(TestResult.PASS);
-                            QI_test1.UpdateTestDesc("Tester sent illegal Signal Strength data packet at " + StaticHelpers.FormatTime(qiexpIllegalpackets.dStartTime, Units.s));
+                            QI_test1.UpdateTestDesc("Tester sent illegal Signal Strength data packet at " + StaticHelpers.FormatTime(qiexpIllegalpackets.dStartTime, Units.SECONDS));
                         }
                         else
                         {
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(QI_test4, true);
 
                         //power trasmission
-                        QIPhaseControl qIPhaseControl11 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, qIPhaseControl1.index, 1);
+                        QIPhaseControl qIPhaseControl11 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl1.index, 1);
                         if (qIPhaseControl11 != null)
                         {
                             //get first config packet
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 ObjComm.objhelper.GetT_terminate(QI_test2, qiexp, qiexpIllegalpackets, ObjComm.m_MeasurementObj);
                             }
-                            QIMsg qiprevconfigpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.cfg, MsgCategory.Detection_Configuration, 0, qiexp.iMsgInd);
+                            QIMsg qiprevconfigpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Detection_Configuration, 0, qiexp.iMsgInd);
                             // Null if there is no earlier detection configuration packet, and in
                             // that case the 60 s check is skipped.
                             T_terminate = qiexp.dStartTime - qiprevconfigpkt?.dStartTime;
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qIMsgElement1.DecodedVal == 0x01)
                             {
                                 qIgenmsgs = qIgenpkt;
-                                QI_test3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIgenmsgs.dStartTime, Units.s));
+                                QI_test3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIgenmsgs.dStartTime, Units.SECONDS));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QI_test3, qIgenpkt.GlobalPktIndex, qIgenpkt.dStartTime, qIgenpkt.dStopTime);
                                 break;
                             }

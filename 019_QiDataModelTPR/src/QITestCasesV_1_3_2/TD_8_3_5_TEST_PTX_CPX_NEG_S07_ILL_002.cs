@@ -149,10 +149,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QI_test4 = new QiDataResultsModel.QITestResult("TD_8_3_5 : Verify timing of consecutive CHS packets", 4);
                 T_terminate = 0;
                 //Negotiation.
-                qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0);
+                qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0);
                 if (qIPhaseControl != null)
                 {
-                    QIMsg qiexpIllegalpackets = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.CHS);
+                    QIMsg qiexpIllegalpackets = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Charge_Status);
                     if (qiexpIllegalpackets != null)
                     {
                         QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(qiexpIllegalpackets.iMsgElements, MsgDecodedEnum.ChargeStatus_Data_Val);
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (qIMsgElement.DecodedVal == 0x52)
                         {
                             QI_test1.UpdateTestResult(TestResult.PASS);
-                            QI_test1.UpdateTestDesc("Tester sent Charge status data packet at " + StaticHelpers.FormatTime(qiexpIllegalpackets.dStartTime, Units.s)
+                            QI_test1.UpdateTestDesc("Tester sent Charge status data packet at " + StaticHelpers.FormatTime(qiexpIllegalpackets.dStartTime, Units.SECONDS)
                             + " with payload as 0x" + qIMsgElement.ParamValue.ToString("X"));
                         }
                         else
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Every CHS packet in the phase counts toward the timing check. After this
                         // step the last one becomes the reference point for T_terminate.
-                        List<QIMsg> Negotiation_pkt = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.CHS);
+                        List<QIMsg> Negotiation_pkt = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.Charge_Status);
                         if (Negotiation_pkt.Count > 0)
                         {
                             qiexpIllegalpackets = Negotiation_pkt.Last();
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(QI_test4, true);
 
                         //power trasmission
-                        QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, qIPhaseControl.index, 1);
+                        QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl.index, 1);
                         if (qIPhaseControl1 != null)
                         {
                             //get first config packet
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 ObjComm.objhelper.GetT_terminate(QI_test2, qiexp, qiexpIllegalpackets, ObjComm.m_MeasurementObj);
                             }
-                            QIMsg qiprevconfigpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.cfg, MsgCategory.Detection_Configuration, 0, qiexp.iMsgInd);
+                            QIMsg qiprevconfigpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Detection_Configuration, 0, qiexp.iMsgInd);
                             // Time from the previous detection configuration packet to this one.
                             // If that packet is missing, the nullable result is null and the 60 s
                             // check below does not fire.
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (qIMsgElement.DecodedVal == 0x01)
                         {
                             qIgenmsgs = qIgenpkt;
-                            QI_test3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIgenmsgs.dStartTime, Units.s));
+                            QI_test3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIgenmsgs.dStartTime, Units.SECONDS));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QI_test3, qIgenpkt.GlobalPktIndex, qIgenpkt.dStartTime, qIgenpkt.dStartTime);
                             break;
                         }
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsg = new List<StatusMessageElement>();
-            StatusMessageElement smg1 = new StatusMessageElement(MsgType.CHS, false, 1, MsgDecodedEnum.In_Band)
+            StatusMessageElement smg1 = new StatusMessageElement(MsgType.Charge_Status, false, 1, MsgDecodedEnum.In_Band)
             {
                 strReceivedExpData = String.Format("Tester sent CHS data packet."),
                 strNotreceivedExpData = String.Format("Tester yet to send CHS data packet, please adjust the coil!"),

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Queued for the negotiation phase on Coil_2, so the PCH packet goes out in place
                 // of the request packet.
-                ObjComm.StartTestCase_V_1_3(5, CoilType.Coil_2, SectionID.NegotiationPhase,
+                ObjComm.StartTestCase_V_1_3(5, CoilType.Coil_2, SectionID.Negotiation_Phase,
                     false, false, DataPacket, false, -1, true, 0, false, false, -1);
 
                 // The inter-packet gap is set to 78 minus the PCH packet length.
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // DataPhase_2; index 0 is excluded from the search.
                 for (int index = qIvalidationhelper.QIPhaseControl.Count - 1; index > 0; index--)
                 {
-                    if (qIvalidationhelper.QIPhaseControl[index].PhaseType == Phase_Type.Negotiation && ((
+                    if (qIvalidationhelper.QIPhaseControl[index].PhaseType == Phase_Type.Negotiation_phase && ((
                         ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.DataPhase_2, qIvalidationhelper.QIPhaseControl[index].index))?.PhaseType == Phase_Type.DataPhase_2))
                     {
                         // It is seen that two negotiation/data_2 phases , hence for this test it is considered only last phase is relevant
@@ -145,10 +145,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Only the negotiation phase after that last DataPhase_2 is searched for the
                     // PCH packet.
-                    lastdata3_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, lastdata2_phase.index, 0);
+                    lastdata3_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, lastdata2_phase.index, 0);
                     if (lastdata3_phase != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(lastdata3_phase, MsgType.PCH_Pkt, 1);   //PCH packet
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(lastdata3_phase, MsgType.Power_Control_Hold_off, 1);   //PCH packet
                         if (Illegal_pkt != null)
                         {
                             var PCHpayload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.PCH_Payload);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // Failed here records that the tester did send the packet; the
                                 // device's reaction is judged in the later steps.
                                 TD_8_3_5_1_1.UpdateTestResult(TestResult.FAIL);
-                                TD_8_3_5_1_1.UpdateTestDesc("Tester sent PCH data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s) + " with payload as 0x"+PCHpayload.ParamValue.ToString("X"));
+                                TD_8_3_5_1_1.UpdateTestDesc("Tester sent PCH data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS) + " with payload as 0x"+PCHpayload.ParamValue.ToString("X"));
                             }
                             else
                             {
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             qITest.AddTest(TD_8_3_5_1_1, true);
 
-                            List<QIMsg> PCHpkts = lastdata3_phase.qIMsgs.FindAll(x => x.msgType == MsgType.PCH_Pkt);//check for other consecutive PCH packets
+                            List<QIMsg> PCHpkts = lastdata3_phase.qIMsgs.FindAll(x => x.msgType == MsgType.Power_Control_Hold_off);//check for other consecutive PCH packets
                             if(PCHpkts.Count > 0)
                             {
                                 // The last PCH repeat becomes the reference for T_terminate and
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (GroupIndex.DecodedVal == 1)//group ID 01 , out of scope
                                 {
                                     qIMsgb = qIMsg;
-                                    TD_8_3_5_1_3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIMsgb.dStartTime, Units.s));
+                                    TD_8_3_5_1_3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIMsgb.dStartTime, Units.SECONDS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_5_1_3, qIMsgb.GlobalPktIndex, qIMsgb.dStartTime, qIMsgb.dStartTime);
                                     break;
                                 }
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> _Statusmsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement cfg = new StatusMessageElement(MsgType.PCH_Pkt, false);
+            StatusMessageElement cfg = new StatusMessageElement(MsgType.Power_Control_Hold_off, false);
             cfg.strReceivedExpData = "Tester sent PCH data packet.";
             cfg.strNotreceivedExpData = "Tester yet to send PCH data packet, please adjust the coil!";
             _Statusmsgs.Add(cfg);

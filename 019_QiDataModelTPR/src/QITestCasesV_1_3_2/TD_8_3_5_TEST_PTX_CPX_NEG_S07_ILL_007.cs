@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Exactly one helper is added per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.COIL2));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.COIL2));
 
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         tc_AUXPKT1.UpdateTestResult(TestResult.Needs_Review);
                         // This sub-test is only marked Needs_Review because seeing the packet
                         // proves it was sent, not how the receiver handled it.
-                        tc_AUXPKT1.UpdateTestDesc("Tester sent ADT/1o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milliseconds));
+                        tc_AUXPKT1.UpdateTestDesc("Tester sent ADT/1o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tc_AUXPKT1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime);
                         qITest.AddTest(tc_AUXPKT1);
 
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (SRQ_GP_decodedele.DecodedVal == 1)
                         {
                             ilegal_SRQgp_pkt = item;
-                            tc_Check_SRQpkt.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(ilegal_SRQgp_pkt.dStartTime, Units.milliseconds));
+                            tc_Check_SRQpkt.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(ilegal_SRQgp_pkt.dStartTime, Units.MILLI));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(tc_Check_SRQpkt, ilegal_SRQgp_pkt.GlobalPktIndex, ilegal_SRQgp_pkt.dStartTime);
                             break;
                         }

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Illegal_pkt != null)
                     {
                         qiSubTest1Result.UpdateTestResult(TestResult.PASS);
-                        qiSubTest1Result.UpdateTestDesc("Tester sent ADC packet at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
+                        qiSubTest1Result.UpdateTestDesc("Tester sent ADC packet at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiSubTest1Result, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
                         qITest.AddTest(qiSubTest1Result);
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Searches for a detach phase after the retention phase; if none is found,
                         // termination is graded as failed.
-                        var qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.DETACH, adcqiphase.index, 1);
+                        var qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Detach, adcqiphase.index, 1);
                         if (qiphase != null)
                         {
                             // Both searches cover only messages that start after the last ADC
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (FOD_Qfval.DecodedVal == 1)
                         {
                             firstcontrolerrormsg = ele;
-                            qiSubTest3Result.UpdateTestDesc("Tester sent SRQ/gp data packet at " + firstcontrolerrormsg.dStartTime.FormatTime(Units.ms));
+                            qiSubTest3Result.UpdateTestDesc("Tester sent SRQ/gp data packet at " + firstcontrolerrormsg.dStartTime.FormatTime(Units.MILLI));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiSubTest3Result, firstcontrolerrormsg.GlobalPktIndex, firstcontrolerrormsg.dStartTime, firstcontrolerrormsg.dStartTime);
                             break;
                         }
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMessageelements = new List<StatusMessageElement>();
 
-            var se = new StatusMessageElement(MsgType.QI_CONFIGURABLE_EXTENDED, false, 1, MsgDecodedEnum.TYPE_OF_MSG);
+            var se = new StatusMessageElement(MsgType.QI_CONFIGURABLE_EXTENDED, false, 1, MsgDecodedEnum.Type);
             se.strReceivedExpData = "Tester sent ADC data packet.";
             se.strNotreceivedExpData = "Tester yet to send ADC data packet, please adjust the coil!";
             statusMessageelements.Add(se);

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // One helper is added per run, and only index 0 is validated.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.COIL2));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.COIL2));
 
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         //a) Check if tester sent ADT/2e pkt
                         tc_AUXPKT1.UpdateTestResult(TestResult.Needs_Review);
-                        tc_AUXPKT1.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milliseconds));
+                        tc_AUXPKT1.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tc_AUXPKT1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime);
                         qITest.AddTest(tc_AUXPKT1);
 
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (SRQ_GP_decodedele.DecodedVal == 1)
                         {
                             ilegal_SRQgp_pkt = item;
-                            tc_Check_SRQpkt.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(ilegal_SRQgp_pkt.dStartTime, Units.milliseconds));
+                            tc_Check_SRQpkt.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(ilegal_SRQgp_pkt.dStartTime, Units.MILLI));
                             break;
                         }
                     }

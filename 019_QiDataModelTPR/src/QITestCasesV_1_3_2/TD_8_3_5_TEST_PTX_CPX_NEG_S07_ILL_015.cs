@@ -212,11 +212,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // negotiation phase wins.
                 for (int iNumPhases = qIvalidationhelper.QIPhaseControl.Count - 1; iNumPhases > 0; iNumPhases--)
                 {
-                    if (qIvalidationhelper.QIPhaseControl[iNumPhases].PhaseType == Phase_Type.ID_Config_Phase)
+                    if (qIvalidationhelper.QIPhaseControl[iNumPhases].PhaseType == Phase_Type.Identification_And_Configuration_Phase)
                     {
-                        if (m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_Phase, qIvalidationhelper.QIPhaseControl[iNumPhases].index)?.PhaseType == Phase_Type.Negotiation_Phase)
+                        if (m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qIvalidationhelper.QIPhaseControl[iNumPhases].index)?.PhaseType == Phase_Type.Negotiation_phase)
                         {
-                            negotiationPhase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_Phase, qIvalidationhelper.QIPhaseControl[iNumPhases].index);
+                            negotiationPhase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qIvalidationhelper.QIPhaseControl[iNumPhases].index);
                             break;
                         }
                     }
@@ -225,10 +225,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The ID/Config phase is looked up again, this time starting from the
                     // negotiation phase found above.
-                    QIPhaseControl idConfigPhase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID_Config_Phase, negotiationPhase.index, 0);
+                    QIPhaseControl idConfigPhase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, negotiationPhase.index, 0);
                     if (idConfigPhase != null)
                     {
-                        QIMsg Illegal_pkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(idConfigPhase, MsgType.Configuration_Packet, 1);
+                        QIMsg Illegal_pkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(idConfigPhase, MsgType.Configuration, 1);
 
                         if (Illegal_pkt != null)
                         {
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // The first CFG packet found above is replaced by the last one, so
                             // T_terminate is measured from the end of the run of consecutive
                             // packets.
-                            List<QIMsg> cfgPackets = idConfigPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Configuration_Packet);
+                            List<QIMsg> cfgPackets = idConfigPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Configuration);
                             if (cfgPackets.Count > 0)
                             {
                                 Illegal_pkt = cfgPackets.Last();
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     m_ObjComm.objhelper.GetT_terminate(testresult2, removalPacket, Illegal_pkt, m_ObjComm.m_MeasurementObj);
                                 }
 
-                                QIMsg prevCfgPacket = m_ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration_Packet, MsgCategory.Tester_Msg, 0, removalPacket.iMsgInd);
+                                QIMsg prevCfgPacket = m_ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Tester_Msg, 0, removalPacket.iMsgInd);
                                 // The lifted subtraction yields null when no earlier CFG packet
                                 // exists, so the comparison is false and the result is left
                                 // unchanged.
@@ -365,7 +365,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // One expected CFG packet is the wait condition used by waitforvalidMsgs in
             // ExecuteTestcase.
-            StatusMessageElement smgse = new StatusMessageElement(MsgType.Configuration_Packet, false, 1, MsgDecodedEnum.Control_protocol_revision);
+            StatusMessageElement smgse = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.Control_protocol_revision);
             smgse.strReceivedExpData = "Tester sent CFG data packet.";
             smgse.strNotreceivedExpData = "Tester yet to send CFG data packet, please adjust the coil!";
             _lstStatusMsgs.Add(smgse);

@@ -217,21 +217,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // negotiation phase wins.
                 for (int iNumPhases = qIvalidationhelper.QIPhaseControl.Count - 1; iNumPhases > 0; iNumPhases--)
                 {
-                    if (qIvalidationhelper.QIPhaseControl[iNumPhases].PhaseType == Phase_Type.ID_Config_Phase)
+                    if (qIvalidationhelper.QIPhaseControl[iNumPhases].PhaseType == Phase_Type.Identification_And_Configuration_Phase)
                     {
-                        if (m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_Phase, qIvalidationhelper.QIPhaseControl[iNumPhases].index)?.PhaseType == Phase_Type.Negotiation_Phase)
+                        if (m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qIvalidationhelper.QIPhaseControl[iNumPhases].index)?.PhaseType == Phase_Type.Negotiation_phase)
                         {
-                            negotiationPhase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_Phase, qIvalidationhelper.QIPhaseControl[iNumPhases].index);
+                            negotiationPhase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qIvalidationhelper.QIPhaseControl[iNumPhases].index);
                             break;
                         }
                     }
                 }
                 if (negotiationPhase != null)
                 {
-                    QIPhaseControl idConfigPhase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID_Config_Phase, negotiationPhase.index, 0);
+                    QIPhaseControl idConfigPhase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, negotiationPhase.index, 0);
                     if (idConfigPhase != null)
                     {
-                        QIMsg Illegal_pkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(idConfigPhase, MsgType.Identification_Packet, 1);
+                        QIMsg Illegal_pkt = m_ObjComm.objhelper.GetExpectedPacketfromPhase(idConfigPhase, MsgType.Identification, 1);
 
                         if (Illegal_pkt != null)
                         {
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             testresult1.UpdateTestDesc("Tester set PRMC field is 0x" + mancode.ToString("X").ToUpper());
                             qITest.AddTest(testresult1, true);
 
-                            List<QIMsg> idPackets = idConfigPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Identification_Packet);
+                            List<QIMsg> idPackets = idConfigPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Identification);
                             if (idPackets.Count > 0)
                             {
                                 // The first ID packet is replaced by the last one, so T_terminate
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 // The one-minute check is measured from the last CFG packet before
                                 // the removal, not from the last ID packet.
-                                QIMsg prevCfgPacket = m_ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration_Packet, MsgCategory.Tester_Msg, 0, removalPacket.iMsgInd);
+                                QIMsg prevCfgPacket = m_ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Tester_Msg, 0, removalPacket.iMsgInd);
                                 // The lifted subtraction yields null when no earlier CFG packet
                                 // exists, so the comparison is false and the result is left
                                 // unchanged.
@@ -383,7 +383,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // One expected ID packet is the wait condition used by waitforvalidMsgs in
             // ExecuteTestcase.
-            StatusMessageElement smgse = new StatusMessageElement(MsgType.Identification_Packet, false, 1, MsgDecodedEnum.Control_protocol_revision);
+            StatusMessageElement smgse = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.Control_protocol_revision);
             smgse.strReceivedExpData = "Tester sent ID data packet.";
             smgse.strNotreceivedExpData = "Tester yet to send ID data packet, please adjust the coil!";
             _lstStatusMsgs.Add(smgse);

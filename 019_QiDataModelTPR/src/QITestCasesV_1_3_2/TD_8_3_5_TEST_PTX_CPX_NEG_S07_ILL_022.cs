@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 PayLoad.AddRange(ObjComm.objhelper.UpdatePayload(0x77));
 
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
-                ObjComm.StartTestCase_V_1_3(5, CoilType.BSUT1_COIL, SectionID.NEG_SECTION, false, false, PayLoad, false, -1);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.BSUT1_COIL, SectionID.Negotiation_Phase, false, false, PayLoad, false, -1);
                 // The gap is 78 minus the ADT packet length, so the packet plus the gap totals 78.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADT_7_Pkt_length);
 

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The packet is queued for the negotiation phase on Coil_2 before the tester
                 // starts sending, so it replaces the request packet there.
-                ObjComm.StartTestCase_V_1_3(5, CoilType.Coil_2, SectionID.NegotiationPhase,
+                ObjComm.StartTestCase_V_1_3(5, CoilType.Coil_2, SectionID.Negotiation_Phase,
                     false, false, DataPacket, false, -1, true, 0, false, false, -1);
 
                 // The packet-to-packet gap is set as 78 minus the XID packet length, so a longer
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // index 0 is never checked, so a negotiation phase at the very start is not used.
                 for (int index = qIvalidationhelper.QIPhaseControl.Count - 1; index > 0; index--)
                 {
-                    if (qIvalidationhelper.QIPhaseControl[index].PhaseType == Phase_Type.Negotiation && ((
+                    if (qIvalidationhelper.QIPhaseControl[index].PhaseType == Phase_Type.Negotiation_phase && ((
                         ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.DataPhase_2, qIvalidationhelper.QIPhaseControl[index].index))?.PhaseType == Phase_Type.DataPhase_2))
                     {
                         // It is seen that two negotiation/data_2 phases , hence for this test it is considered only last phase is relevant
@@ -151,22 +151,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Takes the negotiation phase that comes after the last DataPhase_2; the XID
                     // packet is searched for only inside it.
-                    lastdata3_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, lastdata2_phase.index, 0);
+                    lastdata3_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, lastdata2_phase.index, 0);
                     if (lastdata3_phase != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(lastdata3_phase, MsgType.XID_Pkt, 1);   //illegal XID packet
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(lastdata3_phase, MsgType.Extended_Identification, 1);   //illegal XID packet
                         if (Illegal_pkt != null)
                         {
                             // Failed here records that the tester did send the XID packet; the
                             // verdict comes from how the device reacts, checked in the steps
                             // below.
                             TD_8_3_5_2_1.UpdateTestResult(TestResult.FAIL);
-                            TD_8_3_5_2_1.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
+                            TD_8_3_5_2_1.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_5_2_1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
 
                             qITest.AddTest(TD_8_3_5_2_1, true);
 
-                            List<QIMsg> XIDpkts = lastdata3_phase.qIMsgs.FindAll(x => x.msgType == MsgType.XID_Pkt);       //check for other consecutive XID packets
+                            List<QIMsg> XIDpkts = lastdata3_phase.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Identification);       //check for other consecutive XID packets
                             if (XIDpkts.Count > 0)
                             {
                                 // From here on the last XID packet is the reference point, so
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (GroupIndex.DecodedVal == 1)//group ID 01 , out of scope
                                 {
                                     qIMsgb = qIMsg;
-                                    TD_8_3_5_2_3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIMsgb.dStartTime, Units.s));
+                                    TD_8_3_5_2_3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIMsgb.dStartTime, Units.SECONDS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_3_5_2_3, qIMsgb.GlobalPktIndex, qIMsgb.dStartTime, qIMsgb.dStartTime);
                                     break;
                                 }
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> _Statusmsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement cfg = new StatusMessageElement(MsgType.XID_Pkt, false);
+            StatusMessageElement cfg = new StatusMessageElement(MsgType.Extended_Identification, false);
             cfg.strReceivedExpData = "Tester sent XID data packet.";
             cfg.strNotreceivedExpData = "Tester yet to send XID data packet, please adjust the coil!";
             _Statusmsgs.Add(cfg);

@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Step 13.a
                         if (detaching_phase != null)
                         {
-                            QIMsg CFG_msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.CONFIGURATION && x.dStartTime > Illegal_pkt.dStartTime); // Step 13.e
+                            QIMsg CFG_msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Configuration && x.dStartTime > Illegal_pkt.dStartTime); // Step 13.e
                             AssersionMsg Col_Vtg_Assertn_Msg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FW_LOG_COIL_VOLT_DET_ASSERTED && x.dStartTime > Illegal_pkt.dStartTime);
                             // A firmware coil-voltage assertion takes priority for T_terminate.
                             // The CFG packet is used only when no assertion follows the last
@@ -448,7 +448,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Step 13.a
                         if (detaching_phase != null)
                         {
-                            QIMsg CFG_msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.CONFIGURATION && x.dStartTime > Illegal_pkt.dStartTime); // Step 13.e
+                            QIMsg CFG_msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Configuration && x.dStartTime > Illegal_pkt.dStartTime); // Step 13.e
                             AssersionMsg Col_Vtg_Assertn_Msg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.FW_LOG_COIL_VOLT_DET_ASSERTED && x.dStartTime > Illegal_pkt.dStartTime);
                             // The coil-voltage assertion takes priority over the CFG packet for
                             // T_terminate.

@@ -117,13 +117,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if ((iFODqfTmp?.msgType == MsgType.QI_VAL_SPECIFIC_REQUEST_P))
                         {
                             QIMsgElement qIelem = ObjComm.objhelper.GetQIdecodedElement(iFODqfTmp.iMsgElements, MsgDecodedEnum.DECODED_RESPONSE_REQUEST);
-                            QIMsgElement qqIelem = ObjComm.objhelper.GetQIdecodedElement(iFODqfTmp.iMsgElements, MsgDecodedEnum.DECODED_DATA);
+                            QIMsgElement qqIelem = ObjComm.objhelper.GetQIdecodedElement(iFODqfTmp.iMsgElements, MsgDecodedEnum.Data);
                             // A response-request field of 0 and data of 63 identify the FOD/qf
                             // packet this case configured.
                             if (qIelem.DecodedVal == 0 && qqIelem.DecodedVal == 63)
                             {
                                 iFODqf = iFODqfTmp;
-                                qITestedTest.UpdateTestDesc($"Tester sent FOD/qf data packet is with payload as 0x{qqIelem.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(iFODqfTmp.dStartTime, Units.ms)}", -1);
+                                qITestedTest.UpdateTestDesc($"Tester sent FOD/qf data packet is with payload as 0x{qqIelem.ParamValue.ToString("X")} observed at {StaticHelpers.FormatTime(iFODqfTmp.dStartTime, Units.MILLI)}", -1);
                                 qITestedTest.UpdateTestDesc("FOD/qf is sent next immediate to SRQ/rpr packet", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestedTest, iFODqf.GlobalPktIndex, iFODqf.dStartTime, iFODqf.dStopTime);
                             }

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult verifyResponseMessage = new QITestResult("TD_8_3_7 : Verify the Response of SRQ packet", 3);
 
                 //to verify whether the BUT could enter into negotiation phase
-                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.mEXTENDED_Y5, 0, MsgDecodedEnum.Request_Byte, false);
+                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.mEXTENDED_Y5, 0, MsgDecodedEnum.Request_Byte, false);
                 if (NegotiationPhase != null)
                 {   //critical test point 
 

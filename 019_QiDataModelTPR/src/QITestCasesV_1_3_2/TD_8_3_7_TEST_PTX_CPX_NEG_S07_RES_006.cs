@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                 //to verify whether the BUT could enter into negotiation phase
-                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.mEXTENDED_Y5, 5, MsgDecodedEnum.Mode_Byte,false);
+                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.mEXTENDED_Y5, 5, MsgDecodedEnum.Mode_Byte,false);
                 // A null phase means no negotiation phase containing the expected extended packet
                 // was captured; the later checks then have nothing to inspect.
                 if (NegotiationPhase != null)

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QiDataResultsModel.QITestResult Test3 = (new QiDataResultsModel.QITestResult("TD_8_3_7 : Verify the Response of SRQ packet", 3));
                 // The phase must hold an SRQ matched on TestStatus2 with value 5, unlike RES_008
                 // which matches on Message Identifier, and it must agree with AddStatusMsgs below.
-                QIPhaseControl negPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ,5, MsgDecodedEnum.TestStatus2);
+                QIPhaseControl negPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request,5, MsgDecodedEnum.TestStatus2);
                 
                 if (negPhase != null)
                 {
@@ -109,11 +109,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // The SRQ with Protocol Extensions 2 is the SRQ/rpr anchor; the packet right
                     // after it must be the SRQ/rp.
-                    lstQImsg = ObjComm.objhelper.GetExpectedLastQIMessage(negPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.ProtocolExtensions, 2.0f); 
+                    lstQImsg = ObjComm.objhelper.GetExpectedLastQIMessage(negPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.ProtocolExtensions, 2.0f); 
                     if (lstQImsg != null)
                     {
                         QIMsg strtQImsg = ObjComm.objhelper.GetImmediateQImsg(negPhase.qIMsgs, lstQImsg, true, MsgDecodedEnum.ProtocolExtensions);
-                        if (strtQImsg?.msgType == MsgType.SRQ)
+                        if (strtQImsg?.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement qIMsgExtP = ObjComm.objhelper.GetQIdecodedElement(strtQImsg.iMsgElements, MsgDecodedEnum.ProtocolExtensions);
                             // qIMsgExtP is not null-checked; an exception here skips Test2 and
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> Elements = new List<StatusMessageElement>();
             // Matches the SRQ on TestStatus2 with count 1, the same element the phase lookup uses.
-            StatusMessageElement StatusMessage1 = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.TestStatus2);
+            StatusMessageElement StatusMessage1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.TestStatus2);
             StatusMessage1.strReceivedExpData = "Tester sent SRQ/RP data packet.";
             StatusMessage1.strNotreceivedExpData = "Tester yet to send SRQ/RP data packet, please adjust the coil!";
             Elements.Add(StatusMessage1);

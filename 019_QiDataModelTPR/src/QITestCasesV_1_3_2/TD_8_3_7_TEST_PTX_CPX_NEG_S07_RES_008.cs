@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QiDataResultsModel.QITestResult Test3 = (new QiDataResultsModel.QITestResult("TD_8_3_7 : Verify the Response of SRQ packet", 3));
                 // Test1 passes only if a negotiation phase containing at least one SRQ matched by
                 // Message Identifier exists; without it no later sub-test is recorded.
-                QIPhaseControl negPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ, 1, MsgDecodedEnum.MsgIdentifier);
+                QIPhaseControl negPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 1, MsgDecodedEnum.MsgIdentifier);
                 
                 if (negPhase != null)
                 {
@@ -103,13 +103,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // Finds the last SRQ in the phase whose Protocol Extensions equals 2, the
                     // SRQ/rpr packet; the float 2.0f is the value compared.
-                    lstQImsg = ObjComm.objhelper.GetExpectedLastQIMessage(negPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.ProtocolExtensions, 2.0f); 
+                    lstQImsg = ObjComm.objhelper.GetExpectedLastQIMessage(negPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.ProtocolExtensions, 2.0f); 
                     if (lstQImsg != null)
                     {
                         // Takes the message right next to the SRQ/rpr, by the true flag, so the
                         // check is adjacency, not any later SRQ.
                         QIMsg strtQImsg = ObjComm.objhelper.GetImmediateQImsg(negPhase.qIMsgs ,lstQImsg, true, MsgDecodedEnum.ProtocolExtensions);
-                        if (strtQImsg?.msgType == MsgType.SRQ)
+                        if (strtQImsg?.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement qIMsgExtP = ObjComm.objhelper.GetQIdecodedElement(strtQImsg.iMsgElements, MsgDecodedEnum.ProtocolExtensions);
                             // qIMsgExtP is not null-checked; a missing element throws and the
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> Elements = new List<StatusMessageElement>();
             // Capture waits for one SRQ matched by Message Identifier, up to 3 * 60 = 180 seconds.
-            StatusMessageElement StatusMessage1 = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.MsgIdentifier);
+            StatusMessageElement StatusMessage1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.MsgIdentifier);
             StatusMessage1.strReceivedExpData = "Tester sent SRQ/RePing data packet.";
             StatusMessage1.strNotreceivedExpData = "Tester yet to send SRQ/Reping data packet, please adjust the coil!";
             Elements.Add(StatusMessage1);

@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(qITestNeg, true);
                         // Finds a GRQ whose requested-power element decodes to 49. SRQ/rpr must be
                         // the packet that directly follows it.
-                        QIMsg qiiGRQ = ObjComm.objhelper.GetExpectedQIMessage(qIpow.qIMsgs, MsgType.GRQ, MsgDecodedEnum.REQUESTED_POWER_MW, 49);
+                        QIMsg qiiGRQ = ObjComm.objhelper.GetExpectedQIMessage(qIpow.qIMsgs, MsgType.General_Request, MsgDecodedEnum.REQUESTED_POWER_MW, 49);
                         QIMsg qiSPR = null;
                         if (qiiGRQ != null)
                         {

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 level3_2 = new QITestResult("TD_8_3_9 : Verify the Response of FOD packet", 2);
                 QIMsg Actpkt = null;
                 // The first FOD packet with F_2 of 0x9c that directly follows a CFG is selected.
-                List<QIMsg> fodmsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.FOD);
+                List<QIMsg> fodmsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Status);
                 foreach (var item in fodmsgs)
                 {
                     var qf = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.F_2);
@@ -108,8 +108,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // ExcludedMsgCount set to the packet's own index limits the search to
                         // messages before it.
-                        QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, item.iMsgInd);
-                        if (previousmsg?.msgType == MsgType.CFG)
+                        QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Base, item.iMsgInd);
+                        if (previousmsg?.msgType == MsgType.Configuration)
                         {
                             Actpkt = item;
                             break;
@@ -119,15 +119,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (Actpkt != null)
                 {
                     ModuleHelperTPR.Map_TestResult_Index_Timing(level3_1, Actpkt.GlobalPktIndex, Actpkt.dStartTime, Actpkt.dStopTime);
-                    QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, Actpkt.iMsgInd);
+                    QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Base, Actpkt.iMsgInd);
                     // No null check is needed because the loop only keeps packets whose
                     // predecessor is a CFG.
-                    if (previousmsg.msgType == MsgType.CFG)
+                    if (previousmsg.msgType == MsgType.Configuration)
                         level3_1.UpdateTestDesc("FOD/qf is sent next immediate to CFG/ep packet");
                     else
                         level3_1.UpdateTestDesc("FOD/qf is not sent next immediate to CFG/ep packet");
 
-                    if (Actpkt != null && Actpkt.msgType == MsgType.FOD)
+                    if (Actpkt != null && Actpkt.msgType == MsgType.FOD_Status)
                     {
                         var dStrength = ObjComm.objhelper.GetQIdecodedElement(Actpkt.iMsgElements, MsgDecodedEnum.D_Strength);
                         var qf1 = ObjComm.objhelper.GetQIdecodedElement(Actpkt.iMsgElements, MsgDecodedEnum.F_2);
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> lst = new List<StatusMessageElement>();
             // Operator prompt stays until one FOD packet with an F_2 element is captured.
-            StatusMessageElement litem = new StatusMessageElement(MsgType.FOD, false, 1, MsgDecodedEnum.F_2);
+            StatusMessageElement litem = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.F_2);
             litem.strReceivedExpData = "Tester sent FOD/QF data packet.";
             litem.strNotreceivedExpData = "Tester yet to send FOD/QF data packet, please adjust the coil!";
             lst.Add(litem);

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (iSRQgpReqRP.DecodedVal == 0x01 && iSRQgpPwrLvl?.DecodedVal == 0x05)
                     {
                         qITestedTest.UpdateTestResult(TestResult.PASS);
-                        qITestedTest.UpdateTestDesc($"Tester sent SRQ/gp data packet with payload as 0x{iSRQgpPwrLvl.ParamValue.ToString("X")} at {StaticHelpers.FormatTime(iSRQgp.dStartTime, Units.ms)}", -1);
+                        qITestedTest.UpdateTestDesc($"Tester sent SRQ/gp data packet with payload as 0x{iSRQgpPwrLvl.ParamValue.ToString("X")} at {StaticHelpers.FormatTime(iSRQgp.dStartTime, Units.MILLI)}", -1);
                     }
                     else
                     {

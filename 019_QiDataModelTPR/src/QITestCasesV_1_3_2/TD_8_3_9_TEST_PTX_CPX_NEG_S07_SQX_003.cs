@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (CPX_REQUEST != null && CPX_REQUEST.DecodedVal == 2 && CPX_REQUEST_DATA_VALUE != null && CPX_REQUEST_DATA_VALUE.DecodedVal == 0x31)
                     {
                         test_step_1.UpdateTestResult(TestResult.PASS);
-                        test_step_1.UpdateTestDesc("Tester sent SRQ/rpr data packet with payload as 0x" + CPX_REQUEST_DATA_VALUE.ParamValue.ToString("X") + " observed at "+ StaticHelpers.FormatTime(qIMsg.dStartTime,Units.MS));
+                        test_step_1.UpdateTestDesc("Tester sent SRQ/rpr data packet with payload as 0x" + CPX_REQUEST_DATA_VALUE.ParamValue.ToString("X") + " observed at "+ StaticHelpers.FormatTime(qIMsg.dStartTime,Units.MILLI));
                     }
                     else
                     {

@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         m_TestResult1.UpdateTestResult(TestResult.PASS);
                         // The status field's ParamValue is shown in hex. For example, a value of 1
                         // prints as "0x1".
-                        m_TestResult1.UpdateTestDesc("Tester sent SRQ/fsk data packet with payload as 0x" + qIMsgElement2.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.ms));
+                        m_TestResult1.UpdateTestDesc("Tester sent SRQ/fsk data packet with payload as 0x" + qIMsgElement2.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI));
                     }
                     else
                     {

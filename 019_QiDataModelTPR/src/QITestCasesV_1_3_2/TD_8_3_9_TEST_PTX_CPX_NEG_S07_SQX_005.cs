@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (decodeBufferId != null && decodeBufferId.DecodedVal == 0x4 && payload != null && payload.DecodedVal == 0x5)
                     {
                         test_step1.UpdateTestResult(TestResult.PASS);
-                        test_step1.UpdateTestDesc("Tester sent SRQ/rp data packet with payload as 0x" + payload.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(specificrp.dStartTime, Units.Second));
+                        test_step1.UpdateTestDesc("Tester sent SRQ/rp data packet with payload as 0x" + payload.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(specificrp.dStartTime, Units.SECONDS));
                     }
                     else
                     {
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Exceptions are logged and swallowed, so the case does not abort and false is
                 // returned.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex);
             }
             return blnResult;
         }

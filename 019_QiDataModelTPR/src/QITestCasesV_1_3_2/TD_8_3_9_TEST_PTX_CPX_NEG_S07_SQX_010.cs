@@ -112,10 +112,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Passing the packet's own index as ExcludedMsgCount makes the lookup
                         // start just before that packet.
-                        QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, item.iMsgInd);
+                        QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Base, item.iMsgInd);
                         // Null-conditional because no preceding CFG may exist; such a packet is
                         // skipped.
-                        if (previousmsg?.msgType == MsgType.CFG)
+                        if (previousmsg?.msgType == MsgType.Configuration)
                         {
                             Actpkt = item;
                             break;
@@ -138,10 +138,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         level3_1.UpdateTestDesc("Tester unable to send SRQ/prop data packet");
                     }
                     ModuleHelperTPR.Map_TestResult_Index_Timing(level3_1, Actpkt.GlobalPktIndex, Actpkt.dStartTime, Actpkt.dStopTime);
-                    QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Base, Actpkt.iMsgInd);
+                    QIMsg previousmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Base, Actpkt.iMsgInd);
                     // Accessed without a null check; safe here only because the same lookup
                     // succeeded in the loop.
-                    if (previousmsg.msgType == MsgType.CFG)
+                    if (previousmsg.msgType == MsgType.Configuration)
                         level3_1.UpdateTestDesc("SRQ/prop data packet is sent next immediate to CFG/ep packet");
                     else
                         level3_1.UpdateTestDesc("SRQ/prop data packet is not sent next immediate to CFG/ep packet");
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> lst = new List<StatusMessageElement>();
             // Shows progress to the operator until one SpecificReqProp packet with a request
             // parameter is seen.
-            StatusMessageElement litem = new StatusMessageElement(MsgType.SpecificReqProp, false, 1, MsgDecodedEnum.RequestParameter);
+            StatusMessageElement litem = new StatusMessageElement(MsgType.SpecificReqProp, false, 1, MsgDecodedEnum.Request_Parameter);
             litem.strReceivedExpData = "Tester sent SRQ/Prop data packet.";
             litem.strNotreceivedExpData = "Tester yet to send SRQ/Prop data packet, please adjust the coil!";
             lst.Add(litem);

@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (iSRQgpReqRP.DecodedVal == 0xF2)
                     {
                         qITestedTest.UpdateTestResult(TestResult.PASS);
-                        qITestedTest.UpdateTestDesc($"Tester sent SRQ/prop data packet with request field as 0x{iSRQgpReqRP.ParamValue.ToString("X")} at {StaticHelpers.FormatTime(iSRQprop.dStartTime, Units.ms)}", -1);
+                        qITestedTest.UpdateTestDesc($"Tester sent SRQ/prop data packet with request field as 0x{iSRQgpReqRP.ParamValue.ToString("X")} at {StaticHelpers.FormatTime(iSRQprop.dStartTime, Units.MILLI)}", -1);
                     }
                     else
                     {

@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (Rqfield.DecodedVal == 0xF5)
                     {
                         objtstep1.UpdateTestResult(TestResult.PASS);
-                        objtstep1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + Rqfield.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Qimsg.dStartTime, Units.msec));
+                        objtstep1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + Rqfield.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Qimsg.dStartTime, Units.MILLI));
                     }
                     else
                     {

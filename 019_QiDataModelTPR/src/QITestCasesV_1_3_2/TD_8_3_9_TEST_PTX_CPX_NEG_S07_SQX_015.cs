@@ -195,9 +195,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // Only an ACK passes. A coil change, an unknown packet or a startup
                             // status means the exchange was disturbed, so it is skipped rather
                             // than judged.
-                            if (Narrowband_Response.msgType == MsgType.MSG_ACK)
+                            if (Narrowband_Response.msgType == MsgType.ACK)
                                 qITest2.UpdateTestResult(TestResult.PASS);
-                            else if(Narrowband_Response.msgType == MsgType.COIL_CHANGED_FOLLOWOPERATE || Narrowband_Response.msgType==MsgType.MSG_UNKNOWN_PKT || Narrowband_Response.msgType == MsgType.STARTUP_STATUS_MSG)
+                            else if(Narrowband_Response.msgType == MsgType.COIL_CHANGED_FOLLOWOPERATE || Narrowband_Response.msgType==MsgType.Unknown || Narrowband_Response.msgType == MsgType.STARTUP_STATUS_MSG)
                                 qITest2.UpdateTestResult(TestResult.SKIPPED);
                             else 
                                 qITest2.UpdateTestResult(TestResult.NA);

@@ -175,9 +175,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // An ACK passes. A coil change, an unknown packet or a startup status
                             // is skipped. Any other reply is not applicable.
-                            if (Narrowband_Response.msgType == MsgType.MSG_ACK)
+                            if (Narrowband_Response.msgType == MsgType.ACK)
                                 qITest2.UpdateTestResult(TestResult.PASS);
-                            else if(Narrowband_Response.msgType == MsgType.COIL_CHANGED_FOLLOWOPERATE || Narrowband_Response.msgType==MsgType.MSG_UNKNOWN_PKT || Narrowband_Response.msgType == MsgType.STARTUP_STATUS_MSG)
+                            else if(Narrowband_Response.msgType == MsgType.COIL_CHANGED_FOLLOWOPERATE || Narrowband_Response.msgType==MsgType.Unknown || Narrowband_Response.msgType == MsgType.STARTUP_STATUS_MSG)
                                 qITest2.UpdateTestResult(TestResult.SKIPPED);
                             else 
                                 qITest2.UpdateTestResult(TestResult.NA);

@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement ele = new StatusMessageElement(MsgType.SRQ_PROP_DATA, false, 1, MsgDecodedEnum.REQUEST);
+            StatusMessageElement ele = new StatusMessageElement(MsgType.SRQ_PROP_DATA, false, 1, MsgDecodedEnum.Request);
             ele.strReceivedExpData = "Tester sent SRQ/Prop data packet.";
             ele.strNotreceivedExpData = "Tester yet to send SRQ/Prop data packet, please adjust the coil!";
             statusMessageElements.Add(ele);

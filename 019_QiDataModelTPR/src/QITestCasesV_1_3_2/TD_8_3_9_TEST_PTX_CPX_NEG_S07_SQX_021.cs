@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (SRQ_data.DecodedVal == 252)
                     {
                         test_step_1.UpdateTestResult(TestResult.PASS);
-                        test_step_1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + SRQ_data.ParamValue.ToString("X") + " at "+ StaticHelpers.FormatTime(qIMsg.dStartTime,Units.MS));
+                        test_step_1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + SRQ_data.ParamValue.ToString("X") + " at "+ StaticHelpers.FormatTime(qIMsg.dStartTime,Units.MILLI));
                     }
                     else
                     {

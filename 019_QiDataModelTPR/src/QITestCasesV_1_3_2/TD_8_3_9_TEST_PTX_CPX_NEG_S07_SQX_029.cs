@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (qIMsg != null)
                 {
                     m_TestResult1.UpdateTestResult(TestResult.PASS);
-                    m_TestResult1.UpdateTestDesc("Tester sent Proprietary/1o data packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.ms));
+                    m_TestResult1.UpdateTestDesc("Tester sent Proprietary/1o data packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI));
                     // Same lookup as in the loop, so in practice this always finds CFG/ep and
                     // takes the "next immediate" branch.
                     QIMsg qq = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG_ep, MsgCategory.Request_EP, 0, qIMsg.iMsgInd);

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (qIMsg != null)
                 {
                     m_TestResult1.UpdateTestResult(TestResult.PASS);
-                    m_TestResult1.UpdateTestDesc("Tester sent Proprietary/2e data packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.ms));
+                    m_TestResult1.UpdateTestDesc("Tester sent Proprietary/2e data packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI));
                     // Repeats the loop's lookup for the chosen packet, so the "next immediate"
                     // text is the one normally written.
                     QIMsg qq = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG_ep, MsgCategory.Request_EP, 0, qIMsg.iMsgInd);

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (_msg != null)
                 {
                     qITestResult1.UpdateTestResult(TestResult.PASS);
-                    qITestResult1.UpdateTestDesc("Tester sent Proprietary/2o data packet at " + StaticHelpers.FormatTime(_msg.dStartTime, Units.ms), -1);
+                    qITestResult1.UpdateTestDesc("Tester sent Proprietary/2o data packet at " + StaticHelpers.FormatTime(_msg.dStartTime, Units.MILLI), -1);
                     var _mss = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PRx_Cfg_Response_23, MsgCategory.PrUc, 0, _msg.iMsgInd);
                     // _mss is found by the same lookup that already matched in the loop, so this
                     // branch always reports "next immediate". _mss is not null-checked here,

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (_msg != null)
                 {
                     qITestResult1.UpdateTestResult(TestResult.PASS);
-                    qITestResult1.UpdateTestDesc("Tester sent Proprietary/3 data packet at " + StaticHelpers.FormatTime(_msg.dStartTime, Units.ms), -1);
+                    qITestResult1.UpdateTestDesc("Tester sent Proprietary/3 data packet at " + StaticHelpers.FormatTime(_msg.dStartTime, Units.MILLI), -1);
                     var _mss = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PRx_Cfg_Response_23, MsgCategory.PrUc, 0, _msg.iMsgInd);
                     // Uses the same lookup as the loop, so in practice the "not sent" text appears
                     // only if that lookup stops matching.

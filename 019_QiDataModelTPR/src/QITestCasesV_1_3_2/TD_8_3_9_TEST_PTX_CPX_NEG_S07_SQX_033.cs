@@ -92,7 +92,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (_msg != null)
                 {
                     qITestResult1.UpdateTestResult(TestResult.PASS);
-                    qITestResult1.UpdateTestDesc("Tester sent Proprietary/4 data packet at " + StaticHelpers.FormatTime(_msg.dStartTime, Units.ms), -1);
+                    qITestResult1.UpdateTestDesc("Tester sent Proprietary/4 data packet at " + StaticHelpers.FormatTime(_msg.dStartTime, Units.MILLI), -1);
                     var _mss = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PRx_Cfg_Response_23, MsgCategory.PrUc, 0, _msg.iMsgInd);
                     // _mss is dereferenced without a null check. If it is null, the exception is
                     // caught below and neither sub-test is added.

@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (tx_Exid != null)
                 {
 
-                    TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID/hi data packet at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
+                    TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID/hi data packet at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.MILLI));
                     // This repeats the lookup from the search loop, so for a packet found there
                     // this always reports sent after CFG.
                     var QMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RXCfg, MsgCategory.DIGITALPING, 0, tx_Exid.iMsgInd);
@@ -192,13 +192,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (vendorID.ParamValue == 0x239A61 && subHeader.ParamValue == 0x53C6)
                         {
                             TD_8_3_9_QSPEED.UpdateTestResult(TestResult.PASS);
-                            TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
+                            TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.MILLI));
                             TD_8_3_9_QSPEED.UpdateTestDesc("Received WPID packet With CRC value 0x" + subHeader.ParamValue.ToString("X"));
                         }
                         else
                         {
                             TD_8_3_9_QSPEED.UpdateTestResult(TestResult.FAIL);
-                            TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
+                            TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.MILLI));
                             TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + subHeader.ParamValue.ToString("X"));
                         }
 

@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (tx_Exid != null)
                 {
 
-                    TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID/lo data packet at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
+                    TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID/lo data packet at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.MILLI));
                     var QMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RXCfg, MsgCategory.DIGITALPING, 0, tx_Exid.iMsgInd);
                     // QMsg is not checked for null here; a null would throw, and the catch would
                     // only log the exception.
@@ -161,13 +161,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (vendorID.ParamValue == 0x239A61 && subHeader.ParamValue == 0x53C6)
                         {
                             TD_8_3_9_QSPEED.UpdateTestResult(TestResult.PASS);
-                            TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
+                            TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.MILLI));
                             TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID packet with CRC value 0x" + subHeader.ParamValue.ToString("X"));
                         }
                         else
                         {
                             TD_8_3_9_QSPEED.UpdateTestResult(TestResult.FAIL);
-                            TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
+                            TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID data packet is 0x" + vendorID.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.MILLI));
                             TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + subHeader.ParamValue.ToString("X"));
                         }
                     }

@@ -86,8 +86,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The payload is the message type byte followed by the bytes UpdatePayload returns
                 // for that type, so the order matters to the tester.
-                List<byte> payload = new List<byte>() { (byte)MsgType.TXProprietaryHeader4 };
-                payload.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.TXProprietaryHeader4));
+                List<byte> payload = new List<byte>() { (byte)MsgType.Proprietary_0x58 };
+                payload.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.Proprietary_0x58));
                 ObjComm.StartTestCase_V_1_3((int)ComplianceSubtestEnum.TD_8_3_9, CoilType.GoldCoil, SectionID.ComplianceTestingPowerControl, false, true, payload);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.DUT, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveObject, CoilType.GoldCoil, true, true);
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             try
             {
                 QIMsg tx_Exid = null;
-                List<QIMsg> QIlst = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.TXProprietaryHeader4);
+                List<QIMsg> QIlst = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.Proprietary_0x58);
 
                 foreach (var item in QIlst)
                 {
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Step 1 passes as soon as a packet after CFG is found, because no content is
                     // checked.
                     TD_8_3_9_QSPEED.UpdateTestResult(TestResult.PASS);
-                    TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent Proprietary/5 data packet at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.ms));
+                    TD_8_3_9_QSPEED.UpdateTestDesc("Tester sent Proprietary/5 data packet at " + StaticHelpers.FormatTime(tx_Exid.dStartTime, Units.MILLI));
                     var QMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RXCfg, MsgCategory.DIGITALPING, 0, tx_Exid.iMsgInd);
                     // QMsg is used without a null check, and any exception from it is only logged
                     // by the catch.
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> list = new List<StatusMessageElement>();
             // Waits for a single TXProprietaryHeader4 packet by header field.
-            var elmnt = new StatusMessageElement(MsgType.TXProprietaryHeader4, false, 1, MsgDecodedEnum.HeaderField);          
+            var elmnt = new StatusMessageElement(MsgType.Proprietary_0x58, false, 1, MsgDecodedEnum.HeaderField);          
             elmnt.strReceivedExpData = "Tester sent Proprietary 0x58 data packet.";
             elmnt.strNotreceivedExpData = "Tester yet to send Proprietary 0x58 data packet, please adjust the coil!";
             list.Add(elmnt);

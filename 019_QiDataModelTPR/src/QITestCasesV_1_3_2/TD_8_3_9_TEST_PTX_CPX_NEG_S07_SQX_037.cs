@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (Filteredmsg != null)
                 {
                     tcQimesssagecheck_0.UpdateTestResult(TestResult.PASS);
-                    tcQimesssagecheck_0.UpdateTestDesc("Tester sent Proprietary/6 data packet at " + StaticHelpers.FormatTime(Filteredmsg.dStartTime, Units.ms), -1);
+                    tcQimesssagecheck_0.UpdateTestDesc("Tester sent Proprietary/6 data packet at " + StaticHelpers.FormatTime(Filteredmsg.dStartTime, Units.MILLI), -1);
 
                     var Prev1 = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG_EP, MsgCategory.TypeI, FWConstants.zeroIndex, Filteredmsg.iMsgInd);
                     // This repeats the lookup from the loop, so for the chosen packet it always

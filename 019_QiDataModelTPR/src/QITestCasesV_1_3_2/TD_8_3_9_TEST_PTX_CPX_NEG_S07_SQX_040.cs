@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (punsolinResp != null)
                 {
                     test_step1.UpdateTestResult(TestResult.PASS);
-                    test_step1.UpdateTestDesc("Tester sent Proprietary/12 data packet at " + StaticHelpers.FormatTime(punsolinResp.dStartTime, Units.Second));
+                    test_step1.UpdateTestDesc("Tester sent Proprietary/12 data packet at " + StaticHelpers.FormatTime(punsolinResp.dStartTime, Units.SECONDS));
                     QIMsg prevMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AIAG_Command, MsgCategory.RequestCommand, 0, punsolinResp.iMsgInd);
                     // punsolinResp was only chosen when this lookup found a configuration command,
                     // so the first message is the one expected here.
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Any exception is only logged, so steps not yet added are absent from the result
                 // and false is returned.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex);
             }
             return blnResult;
         }

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (punsolinResp != null)
                 {
                     test_step1.UpdateTestResult(TestResult.PASS);
-                    test_step1.UpdateTestDesc("Tester sent Proprietary/16 data packet at " + StaticHelpers.FormatTime(punsolinResp.dStartTime, Units.Second));
+                    test_step1.UpdateTestDesc("Tester sent Proprietary/16 data packet at " + StaticHelpers.FormatTime(punsolinResp.dStartTime, Units.SECONDS));
                     QIMsg prevMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AIAG_Command, MsgCategory.RequestCommand, 0, punsolinResp.iMsgInd);
                     if (prevMsg.msgType == MsgType.AIAG_Command)
                         test_step1.UpdateTestDesc("Proprietary/16 data packet is sent next immediate to CFG/ep packet");
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             catch (Exception ex)
             {
                 // Exceptions are only logged, so steps not yet added are missing from the result.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex);
             }
             return blnResult;
         }

@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Add validation for all the messages
                 
                 QIMsg obj = null;
-                List<QIMsg> lstmsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.SRQ);
+                List<QIMsg> lstmsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.Specific_Request);
                 foreach (QIMsg item in lstmsgs)
                 {
                     QIMsgElement compVal = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.SRQreqSpecificHeader);
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // rather than the byte value; the status element is therefore built without an
             // expected header value. Indexing [0] also requires ExecuteTestcase to have filled
             // ReservedHeader first, or this throws.
-            StatusMessageElement element = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.SRQreqSpecificHeader, ReservedHeader[0] as int?);
+            StatusMessageElement element = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.SRQreqSpecificHeader, ReservedHeader[0] as int?);
             element.strReceivedExpData = "Tester sent Reserved data packet.";
             element.strNotreceivedExpData = "Tester yet to send Reserved data packet, please adjust the coil!";
             LstStausMsgs.Add(element);
@@ -406,7 +406,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 //Add validation for all the messages
 
                 QIMsg obj = null;
-                List<QIMsg> lstmsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.SRQ);
+                List<QIMsg> lstmsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.Specific_Request);
                 foreach (QIMsg item in lstmsgs)
                 {
                     QIMsgElement compVal = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.SRQreqSpecificHeader);
@@ -513,7 +513,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // rather than the byte value; the status element is therefore built without an
             // expected header value. Indexing [0] also requires ExecuteTestcase to have filled
             // ReservedHeader first, or this throws.
-            StatusMessageElement element = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.SRQreqSpecificHeader, ReservedHeader[0] as int?);
+            StatusMessageElement element = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.SRQreqSpecificHeader, ReservedHeader[0] as int?);
             element.strReceivedExpData = "Tester sent Reserved data packet.";
             element.strNotreceivedExpData = "Tester yet to send Reserved data packet, please adjust the coil!";
             LstStausMsgs.Add(element);
@@ -643,7 +643,7 @@ Note:This test requires that the PTx and PRx prerequisite tests have been run an
                 //Add validation for all the messages
 
                 QIMsg obj = null;
-                List<QIMsg> lstmsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.SRQ);
+                List<QIMsg> lstmsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.Specific_Request);
                 foreach (QIMsg item in lstmsgs)
                 {
                     QIMsgElement compVal = ObjComm.objhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.SRQreqSpecificHeader);
@@ -764,7 +764,7 @@ Note:This test requires that the PTx and PRx prerequisite tests have been run an
             List<StatusMessageElement> LstStausMsgs = new List<StatusMessageElement>();
             // Unlike the Reserved cases, this element watches the Payload field with no expected
             // value, so any SRQ payload counts toward the status prompt.
-            StatusMessageElement element = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.Payload, null);
+            StatusMessageElement element = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.Payload, null);
             element.strReceivedExpData = "Tester sent SRQ/RePing data packet.";
             element.strNotreceivedExpData = "Tester yet to send SRQ/RePing data packet, please adjust the coil!";
             LstStausMsgs.Add(element);

@@ -47,7 +47,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                          ObjComm.iFWmsupdateCount,
                                          AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-                                                               AppFrameWork.ComplianceSubtestEnum.None,
+                                                               AppFrameWork.ComplianceSubtestEnum.NONE,
                                                                CoilType.LowPower));
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     test3 = new QiDataResultsModel.QITestResult("TD_8_4_11 : Verify T_received for RP/0 packets", 3);
                 }
                 //Identifying the Power Transfer Phase
-                var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, ExpectedmsginPhase: MsgType.FullMatch);
+                var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, ExpectedmsginPhase: MsgType.FullMatch);
                 if (PTPhase != null)
                 {
                     test1.UpdateTestResult(TestResult.PASS);

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                          ObjComm.iFWmsupdateCount, 
                                          AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-                                                               AppFrameWork.ComplianceSubtestEnum.None,
+                                                               AppFrameWork.ComplianceSubtestEnum.NONE,
                                                                CoilType.LowPower));
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     test3 = new QiDataResultsModel.QITestResult("TD_8_4_12 : Verify Response for RP/4 packets", 3);
                 }
                 //Identifying the Power Transfer Phase
-                var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer,10);
+                var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase,10);
                 if (PTPhase != null)
                 {
                     test1.UpdateTestResult(TestResult.PASS);

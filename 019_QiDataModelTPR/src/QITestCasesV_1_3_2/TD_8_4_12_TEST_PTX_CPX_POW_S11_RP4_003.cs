@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                          AddStatusMsgs());
                 // Exactly one helper is added per run. ValidateTest reads only element 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-                                                               AppFrameWork.ComplianceSubtestEnum.None,
+                                                               AppFrameWork.ComplianceSubtestEnum.NONE,
                                                                CoilType.LowPower));
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (qIvalidationhelpers.Count > 0)
                 {
                     //Identifying the Power Transfer Phase
-                    var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 5);
+                    var PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 5);
                     if (PTPhase != null)
                     {
                         test1.UpdateTestResult(TestResult.PASS);

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }   
 
                 // check if phase is power transfer
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power, 0, 0, MsgType.MSG_NONE);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power, 0, 0, MsgType.NONE);
                 if (qIPhaseControl != null)
                 {
                     QI_powertransfer.UpdateTestResult(TestResult.PASS);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // so only the last one observed remains. A later branch below can
                             // replace it again.
                             verifyRP4.UpdateTestResult(TestResult.INCOMPLETE);
-                            verifyRP4.UpdateTestDesc("RP/0 packet is observed at" + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.seconds), -1);
+                            verifyRP4.UpdateTestDesc("RP/0 packet is observed at" + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(verifyRP4, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                             continue;
                         }
@@ -196,12 +196,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (timeval > 23.996 && timeval < 24.016)
                             {
                                 VerT_RP4_Multiple_Cal.UpdateTestResult(TestResult.PASS);
-                                VerT_RP4_Multiple_Cal.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(list_RP4[i].dStartTime, Units.seconds) + " is " + StaticHelpers.FormatTime(timeval, Units.seconds), -1);
+                                VerT_RP4_Multiple_Cal.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(list_RP4[i].dStartTime, Units.SECONDS) + " is " + StaticHelpers.FormatTime(timeval, Units.SECONDS), -1);
                             }
                             else
                             {
                                 VerT_RP4_Multiple_Cal.UpdateTestResult(TestResult.INCOMPLETE);
-                                VerT_RP4_Multiple_Cal.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(list_RP4[i].dStartTime, Units.seconds) + " is " + StaticHelpers.FormatTime(timeval, Units.seconds), -1);
+                                VerT_RP4_Multiple_Cal.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(list_RP4[i].dStartTime, Units.SECONDS) + " is " + StaticHelpers.FormatTime(timeval, Units.SECONDS), -1);
                             }
                             // Unlike TD_8_4_15, the marked span runs from the earlier packet's
                             // stop time to the later packet's start time.

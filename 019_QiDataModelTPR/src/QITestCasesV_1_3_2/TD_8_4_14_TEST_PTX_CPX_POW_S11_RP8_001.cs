@@ -137,10 +137,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
                 // check if phase is power transfer
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power, MsgType.MSG_RP_8);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power, MsgType._8_bit_Received_Power);
                 if (qIPhaseControl != null)
                 {
-                    var dataCountVar = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.MSG_RP_8);
+                    var dataCountVar = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType._8_bit_Received_Power);
                     // More than four RP8 packets are required, so five is the minimum pass. The
                     // comparison is false when the list is null, and that case takes the fail
                     // branch.
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QI_powertransfer.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(QI_powertransfer);
                         // check if RP8 packet is present or not
-                        List<QIMsg> list_RP8 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl.qIMsgs, MsgType.MSG_RP_8);
+                        List<QIMsg> list_RP8 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl.qIMsgs, MsgType._8_bit_Received_Power);
                         // This repeats the count check on the list returned by
                         // GetListOfSimilarPacketsinPhase; the two counts can differ if that helper
                         // filters differently from FindAll.
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             statusMessages.Add(msgs);
 
 
-            StatusMessageElement msgs2 = new StatusMessageElement(MsgType.MSG_RP_8, false, 2, MsgDecodedEnum.MsgSigStrVal_12);
+            StatusMessageElement msgs2 = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 2, MsgDecodedEnum.MsgSigStrVal_12);
             msgs2.strReceivedExpData = "Tester sent RP8 data packet.";
             msgs2.strNotreceivedExpData = "Tester yet to send RP8 data packet, please adjust the coil!";
             statusMessages.Add(msgs2);

@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
                 // check if phase is power transfer
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power, 0, 0, MsgType.MSG_RP_8);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power, 0, 0, MsgType._8_bit_Received_Power);
                 // A null phase means no power transfer phase was found, which is reported as
                 // incomplete rather than failed.
                 if (qIPhaseControl != null)
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QI_powertransfer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(QI_powertransfer);
                     // check if RP8 packet is present or not
-                    List<QIMsg> list_RP8 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl.qIMsgs, MsgType.MSG_RP_8);
+                    List<QIMsg> list_RP8 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl.qIMsgs, MsgType._8_bit_Received_Power);
                     // The null-conditional checks here do not protect the later list_RP8.Count
                     // reads, so a null list still throws and ends in the catch below.
                     if (list_RP8?.Count == 0) verifyTrev_RP4_single_Cal.UpdateTestDesc("Tester unable to send atleast 2 RP8 packet", -1);
@@ -187,13 +187,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (timeval > 7.957 && timeval < 7.977)
                             {
                                 verifyTrevVal.UpdateTestResult(TestResult.PASS);
-                                verifyTrevVal.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(list_RP8[i].dStartTime, Units.seconds) + " is " + StaticHelpers.FormatTime(timeval, Units.seconds) + "Limits[7.957S ~ 7.977S]", -1);
+                                verifyTrevVal.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(list_RP8[i].dStartTime, Units.SECONDS) + " is " + StaticHelpers.FormatTime(timeval, Units.SECONDS) + "Limits[7.957S ~ 7.977S]", -1);
                             }
                             else
                             {
                                 // An out-of-range interval is recorded as incomplete, not failed.
                                 verifyTrevVal.UpdateTestResult(TestResult.INCOMPLETE);
-                                verifyTrevVal.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(list_RP8[i].dStartTime, Units.seconds) + " is " + StaticHelpers.FormatTime(timeval, Units.seconds) + "Limits[7.957S ~ 7.977S]", -1);
+                                verifyTrevVal.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(list_RP8[i].dStartTime, Units.SECONDS) + " is " + StaticHelpers.FormatTime(timeval, Units.SECONDS) + "Limits[7.957S ~ 7.977S]", -1);
 
                             }
                             // The marked span runs from the start of the earlier packet to the end
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             statusMessages.Add(msgs);
 
 
-            StatusMessageElement msgs2 = new StatusMessageElement(MsgType.MSG_RP_8, false, 2, MsgDecodedEnum.MsgSigStrVal_12);
+            StatusMessageElement msgs2 = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 2, MsgDecodedEnum.MsgSigStrVal_12);
             msgs2.strReceivedExpData = "Tester sent RP8 data packet.";
             msgs2.strNotreceivedExpData = "Tester yet to send RP8 data packet, please adjust the coil!";
             statusMessages.Add(msgs2);

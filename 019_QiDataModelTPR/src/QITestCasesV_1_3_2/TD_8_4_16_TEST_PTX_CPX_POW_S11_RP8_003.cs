@@ -137,12 +137,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (Treceived > 23.996 && Treceived < 24.016)
                             {
                                 T_received.UpdateTestResult(TestResult.QI_PASS);
-                                T_received.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(CFGMessages[i].dStartTime, Units.Sec) + " is " + StaticHelpers.FormatTime(Treceived, Units.Sec));
+                                T_received.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(CFGMessages[i].dStartTime, Units.SECONDS) + " is " + StaticHelpers.FormatTime(Treceived, Units.SECONDS));
                             }
                             else
                             {
                                 T_received.UpdateTestResult(TestResult.QI_INVALID);
-                                T_received.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(CFGMessages[i].dStartTime, Units.Sec) + " is " + StaticHelpers.FormatTime(Treceived, Units.Sec));
+                                T_received.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(CFGMessages[i].dStartTime, Units.SECONDS) + " is " + StaticHelpers.FormatTime(Treceived, Units.SECONDS));
                             }
                             ModuleHelperTPR.Map_TestResult_Index_Timing(T_received, CFGMessages[i].GlobalPktIndex, CFGMessages[i].dStartTime, CFGMessages[i + 1].dStopTime);
                             qITest.AddTest(T_received);

@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 {
                                                     Last_RP8 = CurruptedPackets[i + 3];
                                                     SENT_RP8_TEST.UpdateTestResult(TestResult.QI_PASS);
-                                                    SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP8, at " + StaticHelpers.FormatTime(CurruptedPackets[i].dStartTime, Units.Sec));
+                                                    SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP8, at " + StaticHelpers.FormatTime(CurruptedPackets[i].dStartTime, Units.SECONDS));
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(SENT_RP8_TEST, CurruptedPackets[i].GlobalPktIndex,CurruptedPackets[i].dStartTime, CurruptedPackets[i].dStopTime);
                                                     // Jumps past the matched window. Later matches
                                                     // overwrite Last_RP8, so the last RP8 found is the
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                     // is a fail, not invalid.
                                                     SENT_RP8_TEST.UpdateTestResult(TestResult.QiFail);
                                                     SENT_RP8_TEST.UpdateTestDesc("RP8 packet is not inserted in place of fourth RP packet");
-                                                    SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP, at " + StaticHelpers.FormatTime(CurruptedPackets[i].dStartTime, Units.Sec));
+                                                    SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP, at " + StaticHelpers.FormatTime(CurruptedPackets[i].dStartTime, Units.SECONDS));
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(SENT_RP8_TEST, CurruptedPackets[i].GlobalPktIndex, CurruptedPackets[i].dStartTime, CurruptedPackets[i].dStopTime);
                                                     break;
                                                 }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 // RPs) marks the sequence invalid and stops the
                                                 // scan; any earlier pass is overwritten.
                                                 SENT_RP8_TEST.UpdateTestResult(TestResult.QI_INVALID);
-                                                SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP8, at " + StaticHelpers.FormatTime(CurruptedPackets[i].dStartTime, Units.Sec));
+                                                SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP8, at " + StaticHelpers.FormatTime(CurruptedPackets[i].dStartTime, Units.SECONDS));
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(SENT_RP8_TEST, CurruptedPackets[i].GlobalPktIndex, CurruptedPackets[i].dStartTime, CurruptedPackets[i].dStopTime);
                                                 break;
                                             }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else
                                         {
                                             SENT_RP8_TEST.UpdateTestResult(TestResult.QI_INVALID);
-                                            SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP8, at " + StaticHelpers.FormatTime(CurruptedPackets[i].dStartTime, Units.Sec));
+                                            SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP8, at " + StaticHelpers.FormatTime(CurruptedPackets[i].dStartTime, Units.SECONDS));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(SENT_RP8_TEST, CurruptedPackets[i].GlobalPktIndex, CurruptedPackets[i].dStartTime, CurruptedPackets[i].dStopTime);
                                             break;
                                         }
@@ -214,14 +214,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 {
                                                     Last_RP8 = CurruptedPackets[i + 4];
                                                     SENT_RP8_TEST.UpdateTestResult(TestResult.QI_PASS);
-                                                    SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP8 at " + StaticHelpers.FormatTime(CurruptedPackets[i + 1].dStartTime, Units.Sec));
+                                                    SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP8 at " + StaticHelpers.FormatTime(CurruptedPackets[i + 1].dStartTime, Units.SECONDS));
                                                     i = i + 4;
                                                 }
                                                 else
                                                 {
                                                     SENT_RP8_TEST.UpdateTestResult(TestResult.QiFail);
                                                     SENT_RP8_TEST.UpdateTestDesc("RP8 packet is not inserted in place of fourth RP packet");
-                                                    SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence is RP-RP-RP-RP, at " + StaticHelpers.FormatTime(CurruptedPackets[i + 1].dStartTime, Units.Sec));
+                                                    SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence is RP-RP-RP-RP, at " + StaticHelpers.FormatTime(CurruptedPackets[i + 1].dStartTime, Units.SECONDS));
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(SENT_RP8_TEST, CurruptedPackets[i+1].GlobalPktIndex, CurruptedPackets[i+1].dStartTime, CurruptedPackets[i+1].dStopTime);
                                                     break;
                                                 }
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             else
                                             {
                                                 SENT_RP8_TEST.UpdateTestResult(TestResult.QI_INVALID);
-                                                SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP, at " + StaticHelpers.FormatTime(CurruptedPackets[i+1].dStartTime, Units.Sec));
+                                                SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP, at " + StaticHelpers.FormatTime(CurruptedPackets[i+1].dStartTime, Units.SECONDS));
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(SENT_RP8_TEST,CurruptedPackets[i+1].GlobalPktIndex, CurruptedPackets[i+1].dStartTime, CurruptedPackets[i+1].dStopTime);
                                                 break;
                                             }
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else
                                         {
                                             SENT_RP8_TEST.UpdateTestResult(TestResult.QI_INVALID);
-                                            SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP8, at " + StaticHelpers.FormatTime(CurruptedPackets[i + 1].dStartTime, Units.Sec));
+                                            SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP-RP8, at " + StaticHelpers.FormatTime(CurruptedPackets[i + 1].dStartTime, Units.SECONDS));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(SENT_RP8_TEST, CurruptedPackets[i + 1].GlobalPktIndex, CurruptedPackets[i + 1].dStartTime, CurruptedPackets[i + 1].dStopTime);
                                             break;
                                         }
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         SENT_RP8_TEST.UpdateTestResult(TestResult.QI_INVALID);
-                                        SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP8, at " + StaticHelpers.FormatTime(CurruptedPackets[i + 1].dStartTime, Units.Sec));
+                                        SENT_RP8_TEST.UpdateTestDesc("Tester sent sequence of RP-RP8, at " + StaticHelpers.FormatTime(CurruptedPackets[i + 1].dStartTime, Units.SECONDS));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(SENT_RP8_TEST, CurruptedPackets[i + 1].GlobalPktIndex, CurruptedPackets[i + 1].dStartTime, CurruptedPackets[i + 1].dStopTime);
                                         break;
                                     }
@@ -265,11 +265,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // T_terminate is 0.020 s, which passes the 0.028 s limit.
                                     Tterminate = TerminatePingLast.dStartTime - Last_RP8.dStopTime;
 
-                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", TerminatePingLast.dStartTime.ToString(), Tterminate.ToString(), Measurement_Unit.SEC, "None"));
+                                    m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", TerminatePingLast.dStartTime.ToString(), Tterminate.ToString(), Measurement_Unit.Second, "None"));
 
                                     if (Tterminate <= 28 * 0.001)
                                     {
-                                        MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.Sec) + " Limit is <=28 mS");
+                                        MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.SECONDS) + " Limit is <=28 mS");
                                         MEAS_TTERMINATE.UpdateTestResult(TestResult.QI_PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(MEAS_TTERMINATE, TerminatePingLast.GlobalPktIndex, TerminatePingLast.dStartTime, Last_RP8.dStopTime);
                                     }
@@ -279,20 +279,20 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // checked as well: the time after the RP8 when it first
                                         // crosses 0.200 V becomes T_terminate instead.
                                         // MM_PostAvgValue is computed but not used.
-                                        double MM_PostAvgValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 10.0 / 1e6);
-                                        double MM_Cross = FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)MeasurementChannels.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 0.200, 1,false);
+                                        double MM_PostAvgValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Coil_Voltage, Last_RP8.dStopTime, 10.0 / 1e6);
+                                        double MM_Cross = FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)MeasurementChannels.Coil_Voltage, Last_RP8.dStopTime, 0.200, 1,false);
 
                                         if (Last_RP8.dStopTime < MM_Cross)
                                         {
                                             Tterminate = MM_Cross - Last_RP8.dStopTime;
                                             if (Tterminate > 28 * 0.001)
                                             {
-                                                MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.Sec) + " Limit is <=28 mS");
+                                                MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.SECONDS) + " Limit is <=28 mS");
                                                 MEAS_TTERMINATE.UpdateTestResult(TestResult.QiFail);
                                             }
                                             else
                                             {
-                                                MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.Sec) + " Limit is <=28 mS");
+                                                MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.SECONDS) + " Limit is <=28 mS");
                                                 MEAS_TTERMINATE.UpdateTestResult(TestResult.QI_PASS);
                                             }
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(MEAS_TTERMINATE, TerminatePingLast.GlobalPktIndex, TerminatePingLast.dStartTime, Last_RP8.dStopTime);
@@ -342,30 +342,30 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // without adding MEAS_TTERMINATE.
                                         Tterminate = DetPackets.dStartTime - Last_RP8.dStopTime;
 
-                                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", DetPackets.dStartTime.ToString(), Tterminate.ToString(), Measurement_Unit.SEC, "None"));
+                                        m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T_terminate", DetPackets.dStartTime.ToString(), Tterminate.ToString(), Measurement_Unit.Second, "None"));
 
                                         if (Tterminate <= 28 * 0.001)
                                         {
-                                            MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.Sec) + " Limit is <=28 mS");
+                                            MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.SECONDS) + " Limit is <=28 mS");
                                             MEAS_TTERMINATE.UpdateTestResult(TestResult.QI_PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(MEAS_TTERMINATE, DetPackets.GlobalPktIndex, DetPackets.dStartTime, Last_RP8.dStopTime);
                                         }
                                         else
                                         {
-                                            double MM_PostAvgValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 10.0 / 1e6);
-                                            double MM_Cross = FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)MeasurementChannels.QI_COIL_VOLTAGE, Last_RP8.dStopTime, 0.200, 1,false);
+                                            double MM_PostAvgValue = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Coil_Voltage, Last_RP8.dStopTime, 10.0 / 1e6);
+                                            double MM_Cross = FWAppObj.FWHost.RTDataManager.GetCrossOverTime((int)MeasurementChannels.Coil_Voltage, Last_RP8.dStopTime, 0.200, 1,false);
 
                                             if (Last_RP8.dStopTime < MM_Cross)
                                             {
                                                 Tterminate = MM_Cross - Last_RP8.dStopTime;
                                                 if (Tterminate > 28 * 0.001)
                                                 {
-                                                    MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.Sec) + " Limit is <=28 mS");
+                                                    MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.SECONDS) + " Limit is <=28 mS");
                                                     MEAS_TTERMINATE.UpdateTestResult(TestResult.QiFail);
                                                 }
                                                 else
                                                 {
-                                                    MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.Sec) + " Limit is <=28 mS");
+                                                    MEAS_TTERMINATE.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tterminate, Units.SECONDS) + " Limit is <=28 mS");
                                                     MEAS_TTERMINATE.UpdateTestResult(TestResult.QI_PASS);
                                                 }
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(MEAS_TTERMINATE, DetPackets.GlobalPktIndex, DetPackets.dStartTime, Last_RP8.dStopTime);

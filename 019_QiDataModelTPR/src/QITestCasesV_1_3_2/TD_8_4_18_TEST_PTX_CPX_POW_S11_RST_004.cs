@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     nptc_8_4_18_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(nptc_8_4_18_1, true);
                     //NPTC 8.4.18- Test Steps 3-5 : Verify EPT packet
-                    QIMsg nptc_8_4_18_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(nptc_8_4_18_PTInd, MsgType.CE, 1);
+                    QIMsg nptc_8_4_18_RP = ObjComm.objhelper.GetExpectedPacketfromPhase(nptc_8_4_18_PTInd, MsgType.Control_Error, 1);
                     QIMsg nptc_8_4_18_EPT = ObjComm.objhelper.GetExpectedPacketfromPhase(nptc_8_4_18_PTInd, MsgType.RST, 1);//rst
                     if (nptc_8_4_18_EPT != null)
                     {
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         else
                             nptc_8_4_18_2.UpdateTestResult(TestResult.Error);
 
-                        nptc_8_4_18_2.UpdateTestDesc("Tester sent EPT packet at " + StaticHelpers.FormatTime(nptc_8_4_18_EPT.dStartTime, Units._sec) + " Limits[ " + StaticHelpers.FormatTime(nptc_8_4_18_RP.dStartTime + 2, Units._sec) + "~" + StaticHelpers.FormatTime(nptc_8_4_18_RP.dStartTime + 8, Units._sec) + " ]", -1);
+                        nptc_8_4_18_2.UpdateTestDesc("Tester sent EPT packet at " + StaticHelpers.FormatTime(nptc_8_4_18_EPT.dStartTime, Units.SECONDS) + " Limits[ " + StaticHelpers.FormatTime(nptc_8_4_18_RP.dStartTime + 2, Units.SECONDS) + "~" + StaticHelpers.FormatTime(nptc_8_4_18_RP.dStartTime + 8, Units.SECONDS) + " ]", -1);
                         List<QIMsg> nptc_8_4_18_RPpkts = nptc_8_4_18_PTInd.qIMsgs.FindAll(x => x.msgType == MsgType.RST);
                         // All RST packets in the phase are passed to the consecutive-timing check
                         // with 5000 and 3000 as its limits; that check may change sub-result 2
@@ -137,13 +137,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else nptc_8_4_18_3.UpdateTestResult(TestResult.FAIL);
                             // The time printed in this message is the EPT start time, while the
                             // measurement itself runs from the EPT stop time.
-                            nptc_8_4_18_3.UpdateTestDesc("Measured T nextping is " + StaticHelpers.FormatTime(nptc_8_4_18_time, Units._sec) + " at " + StaticHelpers.FormatTime(nptc_8_4_18_EPT.dStartTime, Units._sec) + " Limits[60 mS ~ 500 mS]", -1);
+                            nptc_8_4_18_3.UpdateTestDesc("Measured T nextping is " + StaticHelpers.FormatTime(nptc_8_4_18_time, Units.SECONDS) + " at " + StaticHelpers.FormatTime(nptc_8_4_18_EPT.dStartTime, Units.SECONDS) + " Limits[60 mS ~ 500 mS]", -1);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(nptc_8_4_18_3, nptc_8_4_18_EPT.GlobalPktIndex, nptc_8_4_18_EPT.dStopTime, nptc_8_4_18_newping.dStartTime);
 
                             // The measurement is recorded using the ping start time and the
                             // measured interval in seconds, formatted as default doubles.
-                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T nextping", nptc_8_4_18_newping.dStartTime.ToString(), nptc_8_4_18_time.ToString(), Measurement_Unit._sec, "None"));
+                            m_ObjComm.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj("T nextping", nptc_8_4_18_newping.dStartTime.ToString(), nptc_8_4_18_time.ToString(), Measurement_Unit.Second, "None"));
 
                         }
                         else
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement conDetect = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.CENELEC_ANALOG_PING);
+            StatusMessageElement conDetect = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.CENELEC_ANALOG_PING);
             conDetect.strReceivedExpData = "Tester establishes Communication with BSUT.";
             conDetect.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(conDetect);

@@ -94,22 +94,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 //NPTC 8.4.19- Test Steps 1-6 : Verify RP packet
                 //Extract Calibration data object to check RP packet during callibration phase.
-                QIPhaseControl nptc_8_4_19_calbr = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, 0, 0, MsgType.RP);
+                QIPhaseControl nptc_8_4_19_calbr = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, 0, 0, MsgType._24_bit_Received_Power);
                 if (nptc_8_4_19_calbr != null)
                 {
                     nptc_8_4_19_1.UpdateTestResult(TestResult.PASS);
                     // This Find cannot come back null, because the calibration phase was looked up
                     // by its RP message.
-                    nptc_8_4_19_1.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(nptc_8_4_19_calbr.qIMsgs.Find(x => x.msgType == MsgType.RP).dStartTime, Units._sec), -1);
+                    nptc_8_4_19_1.UpdateTestDesc("Tester sent RP data packet at " + StaticHelpers.FormatTime(nptc_8_4_19_calbr.qIMsgs.Find(x => x.msgType == MsgType._24_bit_Received_Power).dStartTime, Units.SECONDS), -1);
                     qITest.AddTest(nptc_8_4_19_1, true);
 
                     // Negotiation is searched backwards from the calibration phase index, so only
                     // a negotiation that comes before calibration counts.
-                    QIPhaseControl nptc_8_4_19_neg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, nptc_8_4_19_calbr.index);
+                    QIPhaseControl nptc_8_4_19_neg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, nptc_8_4_19_calbr.index);
                     if (nptc_8_4_19_neg != null)
                     {
                         //NPTC 8.4.19- Test Steps 7 : Verify SRQ/en Responses
-                        List<QIMsg> nptc_8_4_19_versPackts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(nptc_8_4_19_neg.qIMsgs, MsgType.SRQ);
+                        List<QIMsg> nptc_8_4_19_versPackts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(nptc_8_4_19_neg.qIMsgs, MsgType.Specific_Request);
                         List<QIMsg> nptc_8_4_19_srqNotsupported = new List<QIMsg>();
                         List<QIMsg> nptc_8_4_19_srqPackets = new List<QIMsg>();
                         for (int nptc_8_4_19_i = 0; nptc_8_4_19_i < nptc_8_4_19_versPackts.Count; nptc_8_4_19_i++)
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Sub-result 3 is overwritten for each SRQ packet, so the last
                                     // packet checked decides the recorded pass or fail and its
                                     // timing.
-                                    nptc_8_4_19_3.UpdateTestDesc("Response observed for SRQ packet at " + StaticHelpers.FormatTime(nptc_8_4_19_versPackts[nptc_8_4_19_i].dStartTime, Units._sec) + " is " + nptc_8_4_19_response.msgType.ToString(), -1);
+                                    nptc_8_4_19_3.UpdateTestDesc("Response observed for SRQ packet at " + StaticHelpers.FormatTime(nptc_8_4_19_versPackts[nptc_8_4_19_i].dStartTime, Units.SECONDS) + " is " + nptc_8_4_19_response.msgType.ToString(), -1);
                                     if (nptc_8_4_19_response?.msgType == MsgType.UTP)
                                         nptc_8_4_19_3.UpdateTestResult(TestResult.PASS);
                                     else
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // A missing response is scored as a pass; only a response of
                                     // any type other than UTP is a fail.
                                     nptc_8_4_19_3.UpdateTestResult(TestResult.PASS);
-                                    nptc_8_4_19_3.UpdateTestDesc("No response is observed for SRQ/en data packet at " + StaticHelpers.FormatTime(nptc_8_4_19_versPackts[nptc_8_4_19_i].dStartTime, Units._sec), -1);
+                                    nptc_8_4_19_3.UpdateTestDesc("No response is observed for SRQ/en data packet at " + StaticHelpers.FormatTime(nptc_8_4_19_versPackts[nptc_8_4_19_i].dStartTime, Units.SECONDS), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(nptc_8_4_19_3, nptc_8_4_19_versPackts[nptc_8_4_19_i].GlobalPktIndex, nptc_8_4_19_versPackts[nptc_8_4_19_i].dStartTime, nptc_8_4_19_versPackts[nptc_8_4_19_i].dStopTime);
                                 }
 
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             // The wait ends once a single SRQ packet decoded as PTx_SEND_SRQ has been seen.
-            StatusMessageElement conDetect = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.PTx_SEND_SRQ);
+            StatusMessageElement conDetect = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.PTx_SEND_SRQ);
             conDetect.strReceivedExpData = "Tester sent SRQ/en data packet.";
             conDetect.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
             statusMessageElements.Add(conDetect);

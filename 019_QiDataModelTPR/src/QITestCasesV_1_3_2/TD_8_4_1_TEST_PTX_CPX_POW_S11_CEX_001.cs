@@ -103,7 +103,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The trailing 0 and 2 arguments ask the helper for a Power Transfer phase meeting
                 // a count of two, which the timing check below needs.
-                QIPhaseControl qIPase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, 0, 2);
+                QIPhaseControl qIPase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 2);
 
                 if (qIPase_PT != null)
                 {
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             TestD_8_4_1b.UpdateTestResult(TestResult.INCONCLUSIVE);
                         else
                             TestD_8_4_1b.UpdateTestResult(TestResult.FAILEDDUETOINSUFFICIENTMESSAGES);
-                        TestD_8_4_1b.UpdateTestDesc("TPR set timing  between " + qIMsginitial.msgType + " and " + qIMsgfinal.msgType + " data packets is " + StaticHelpers.FormatTime(measureTime, Units.ms) + " at " + StaticHelpers.FormatTime(qIMsginitial.dStartTime, Units.ms) + ", Limit:[799.8 ms ~ 800 ms]");
+                        TestD_8_4_1b.UpdateTestDesc("TPR set timing  between " + qIMsginitial.msgType + " and " + qIMsgfinal.msgType + " data packets is " + StaticHelpers.FormatTime(measureTime, Units.MILLI) + " at " + StaticHelpers.FormatTime(qIMsginitial.dStartTime, Units.MILLI) + ", Limit:[799.8 ms ~ 800 ms]");
                         // Links the sub-test to the first packet's index and to the start times of
                         // both packets, so the result can be traced back to the capture.
                         CommonHelper.Map_TestResult_Index_Timing(TestD_8_4_1b, qIMsginitial.GlobalPktIndex, qIMsginitial.dStartTime, qIMsgfinal.dStartTime);

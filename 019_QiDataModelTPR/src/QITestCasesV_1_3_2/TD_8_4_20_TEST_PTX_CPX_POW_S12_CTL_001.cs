@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qitestVerifyCEmsg = new QITestResult("TD_8_4_21 : Verify CE/-60 Packets", 2);
                 }
 
-                var powerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX, MsgType.CE, -60, MsgDecodedEnum.Control_error_value);
+                var powerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX, MsgType.Control_Error, -60, MsgDecodedEnum.Control_Error_Value);
 
                 if (powerTransferPhase != null)
                 {
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 if (packetCount == 5)
                                     break;
-                                var decodedValue = ObjComm.objhelper.GetQIdecodedElement(PO_Initial_RegulationEnd[controlErrorcnt].iMsgElements, MsgDecodedEnum.Control_error_value);
+                                var decodedValue = ObjComm.objhelper.GetQIdecodedElement(PO_Initial_RegulationEnd[controlErrorcnt].iMsgElements, MsgDecodedEnum.Control_Error_Value);
                                 if (decodedValue?.DecodedVal == -60)
                                 {
                                     packetCount++;
@@ -212,11 +212,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgList = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Configuration_FOD_Slope);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Configuration_FOD_Slope);
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgList.Add(statusMessageElement);
-            StatusMessageElement expData61 = new StatusMessageElement(MsgType.CE, false, 2, MsgDecodedEnum.Control_error_value, -60);
+            StatusMessageElement expData61 = new StatusMessageElement(MsgType.Control_Error, false, 2, MsgDecodedEnum.Control_Error_Value, -60);
             expData61.strReceivedExpData = "Tester sent CE/-60 data packet.";
             expData61.strNotreceivedExpData = "Tester yet to send CE/-60 data packet, please adjust the coil!";
             msgList.Add(expData61);

@@ -168,8 +168,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // Uro is averaged 10 ms before the CE packet starts and Vro
                                     // 99.5 ms after it stops, both over a 0.1 ms window. For a
                                     // packet at 2.000 to 2.020 that is 1.990 and 2.1195.
-                                    double Uro = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.eFWVRect, qIMsgs[i].dStartTime - 0.01, 0.0001);
-                                    double Vro = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.eFWVRect, qIMsgs[i].dStopTime + 0.0995, 0.0001);
+                                    double Uro = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, qIMsgs[i].dStartTime - 0.01, 0.0001);
+                                    double Vro = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, qIMsgs[i].dStopTime + 0.0995, 0.0001);
 
                                     qITest_gainURo = new QITestResult(string.Format("TD_8_4_22 : Measure Voltage Uro{0}", count), (int)RequirementEnum.REQ3);
                                     qITest_calcDelta = new QITestResult(string.Format("TD_8_4_22 : Verify the Voltage difference Uro{0} - Vro{1}", count, count), (int)RequirementEnum.REQ4);
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIMsg expectedQIpacket = ObjComm.objhelper.GetExpectedPacketfromPhase(Ndrop, MsgType.ReceivedPower, 1);
                         if (expectedQIpacket != null)
                             ObjComm.objhelper.VerifyPowerControlHoldOffPacket(qITest_gainPCH, expectedQIpacket, 100);
-                        QIMsg expectedQIpacket_CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(Ndrop, MsgType.ConfigurationPacket, 1);
+                        QIMsg expectedQIpacket_CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(Ndrop, MsgType.Configuration, 1);
                         if (expectedQIpacket_CFG != null)
                             ObjComm.objhelper.VerifyConfigurationPacket(qITest_gainCFG, expectedQIpacket_CFG);
                         qITest.AddTest(qITest_gainPCH);

@@ -197,7 +197,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     // Both Status and End Power Transfer replies count as a pass;
                                     // any other response type fails.
-                                    if (expectedQIpacket_resp != null && expectedQIpacket_resp.msgType == MsgType.Status || ((expectedQIpacket_resp != null) && (expectedQIpacket_resp.msgType == MsgType.EndPowerTransfer)))
+                                    if (expectedQIpacket_resp != null && expectedQIpacket_resp.msgType == MsgType.Status || ((expectedQIpacket_resp != null) && (expectedQIpacket_resp.msgType == MsgType.End_Power_Transfer)))
                                         qITest_reqained_adc_ACK.UpdateTestResult(TestResult.PASS);
                                     else
                                         qITest_reqained_adc_ACK.UpdateTestResult(TestResult.FAIL);

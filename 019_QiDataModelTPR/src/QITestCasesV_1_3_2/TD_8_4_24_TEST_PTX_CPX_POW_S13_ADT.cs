@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Only the first helper is validated, so a second run without clearing this list
                 // would still be judged on the first capture.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, flags));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, flags));
 
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, flags));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, flags));
 
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);

@@ -50,8 +50,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<QiPacket> Packets = new List<QiPacket>();
-                QiPacket packet1 = new QiPacket(3, 0, (byte)MsgType.ADT_1E, 0, false, false);
-                packet1.payload.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_1E));
+                QiPacket packet1 = new QiPacket(3, 0, (byte)MsgType.Auxiliary_Data_Transport_1_Even, 0, false, false);
+                packet1.payload.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_1_Even));
                 packet1.PreambleCount = 0;
                 packet1.enableRandomPayload = true;
                 Packets.Add(packet1);
@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.Adjust_coil, modifiedcoil);
                 ObjComm.waitforvalidMsgs(phasetimout, (int)ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // One capture per run; ValidateTest uses index 0 only.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, modifiedcoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, modifiedcoil));
                 //test_end
             }
             ObjComm.Stop_Service(testCase.TestId, null);
@@ -111,11 +111,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ADTrespTestCase = null;
                     ADTrespTimeTestCase = new QITestResult("TD_8_4_25 : Verify ADT/1e response packets timing", (int)ComplianceSubtestEnum.FSK_ADTResponseTiming);
                 }
-                QIPhaseControl PolPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX, 0, 0, MsgType.ADT_1E);
+                QIPhaseControl PolPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX, 0, 0, MsgType.Auxiliary_Data_Transport_1_Even);
                 if (PolPhase != null)
                 {
                     // The phase with the most ADT/1e messages is used for every later check.
-                    PolPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTX, MsgType.ADT_1E);
+                    PolPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTX, MsgType.Auxiliary_Data_Transport_1_Even);
                     Pol_testCase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Pol_testCase, true);
                     QIMsg modeMsg = ObjComm.objhelper.GetExpectedQIMessage(PolPhase.qIMsgs, MsgType.Control, MsgDecodedEnum.DecodedCTL, 0);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Searches the full capture for the first transmitted ADT/1e after the
                         // control packet's index.
-                        QIMsg CommonModeInfoMsg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT_1E, MsgCategory.TX, 0, modeMsg.iMsgInd);
+                        QIMsg CommonModeInfoMsg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_1_Even, MsgCategory.TX, 0, modeMsg.iMsgInd);
                         if (CommonModeInfoMsg != null)
                         {
                             // Exclusive window: control at 10.0 s means the packet must fall
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             ADTtestCase.UpdateTestDesc("Tester failed to send ADT/1e data packet.");
                             qITest.AddTest(ADTtestCase);
                         }
-                        List<QIMsg> commoninfoPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PolPhase.qIMsgs, MsgType.ADT_1E);
+                        List<QIMsg> commoninfoPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PolPhase.qIMsgs, MsgType.Auxiliary_Data_Transport_1_Even);
                         if (commoninfoPackets.Count >= 5)
                         {
                             // startindex is never read.
@@ -245,11 +245,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> elements = new List<StatusMessageElement>();
-            StatusMessageElement ele = new StatusMessageElement((int)MsgType.Config, false, 1, MsgDecodedEnum.DecodedHI);
+            StatusMessageElement ele = new StatusMessageElement((int)MsgType.Configuration, false, 1, MsgDecodedEnum.DecodedHI);
             ele.strReceivedExpData = "Tester establishes Communication with BSUT.";
             ele.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             elements.Add(ele);
-            StatusMessageElement ele1 = new StatusMessageElement((int)MsgType.ADT_1E, false, 2, MsgDecodedEnum.DecodedHI);
+            StatusMessageElement ele1 = new StatusMessageElement((int)MsgType.Auxiliary_Data_Transport_1_Even, false, 2, MsgDecodedEnum.DecodedHI);
             ele1.strReceivedExpData = "Tester sent ADT/1e data packet.";
             ele1.strNotreceivedExpData = "Tester yet to send ADT/1e data packet, please adjust the coil!";
             elements.Add(ele1);

@@ -131,14 +131,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // A null phase means power transfer with ADT/1o was never reached, and every later
                 // check is skipped.
-                QIPhaseControl QITP = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.ADT1o);
+                QIPhaseControl QITP = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Auxiliary_Data_Transport_1_Odd);
 
                 if (QITP != null)
                 {
 
                     // Replaces the phase found above with the one GetMaxPhaseMsgs returns before
                     // any messages are searched.
-                    QITP = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransferPhase, MsgType.ADT1o);
+                    QITP = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_1_Odd);
 
                     qITestinput1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestinput1);
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Searches the full capture, not just the phase, starting at the reference
                         // message's index.
-                        QIMsg jusuccess = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT1o, MsgCategory.SuccessMessage, 0, ConfReceived.iMsgInd);
+                        QIMsg jusuccess = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_1_Odd, MsgCategory.SuccessMessage, 0, ConfReceived.iMsgInd);
                         if (jusuccess != null)
                         {
                             // Both bounds are exclusive: with a reference at 10.0, a start of 10.0
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Only ADT/1o packets inside the chosen power transfer phase are counted
                         // here.
-                        List<QIMsg> ADT1os = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QITP.qIMsgs, MsgType.ADT1o);
+                        List<QIMsg> ADT1os = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QITP.qIMsgs, MsgType.Auxiliary_Data_Transport_1_Odd);
 
                         //Award recieved for the ADT/1o shall be less than 2 seconds from BSUT
                         if (ADT1os.Count >= 5)
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             lst.Add(msg);
 
-            msg = new StatusMessageElement(MsgType.ADT1o, false, 2);
+            msg = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_1_Odd, false, 2);
             msg.strReceivedExpData = "Tester sent ADT/1o data packet.";
             msg.strNotreceivedExpData = "Tester yet to send ADT/1o data packet, please adjust the coil!";
 

@@ -120,14 +120,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // A null phase means power transfer with ADT/2e was never reached, and every later
                 // check is skipped.
-                QIPhaseControl QITP = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.ADT2e);
+                QIPhaseControl QITP = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Auxiliary_Data_Transport_2_Even);
 
                 if (QITP != null)
                 {
 
                     // Replaces the phase found above with the one GetMaxPhaseMsgs returns before
                     // any messages are searched.
-                    QITP = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransferPhase, MsgType.ADT2e);
+                    QITP = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_2_Even);
 
                     qITestinput1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestinput1);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // timing window.
                     if (ConfReceived != null)
                     {
-                        QIMsg jusuccess = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT2e, MsgCategory.SuccessMessage, 0, ConfReceived.iMsgInd);
+                        QIMsg jusuccess = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_2_Even, MsgCategory.SuccessMessage, 0, ConfReceived.iMsgInd);
                         if (jusuccess != null)
                         {
                             // Both bounds are exclusive: with a reference at 20.0, a start of 21.0
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Only ADT/2e packets inside the chosen power transfer phase are counted
                         // here.
-                        List<QIMsg> ADT2es = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QITP.qIMsgs, MsgType.ADT2e);
+                        List<QIMsg> ADT2es = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QITP.qIMsgs, MsgType.Auxiliary_Data_Transport_2_Even);
 
                         //Award recieved for the ADT/2e shall be less than 2 seconds from BSUT
                         if (ADT2es.Count >= 5)
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             lst.Add(msg);
 
-            msg = new StatusMessageElement(MsgType.ADT2e, false, 2);
+            msg = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_2_Even, false, 2);
             msg.strReceivedExpData = "Tester sent ADT/2e data packet.";
             msg.strNotreceivedExpData = "Tester yet to send ADT/2e data packet, please adjust the coil!";
 

@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
                 // get the power transfer phase messages
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,Phase_Type.PowerTransfer,0,0,MsgType._0x27_);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,Phase_Type.Power_transfer_Phase,0,0,MsgType._0x27_);
 
                 // The power transfer phase must contain 0x27 packets. Without it no later check is
                 // added.
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Switches to the power transfer phase with the most 0x27 messages. Later
                     // lookups use this phase, not the first match.
-                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType._0x27_);
+                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType._0x27_);
                     // set qiTests result
                     qiPowerTransferPhasePresent.UpdateTestResult(TestResult.PASS);
                     

@@ -154,12 +154,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
                 // get the power transfer phase messages
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType._0x36_);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType._0x36_);
 
                 if (qIPhaseControl != null) // atleast power transfer phase must be there to proceed
                 {
                     // Later checks use the power transfer phase holding the most 0x36 messages.
-                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType._0x36_);
+                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType._0x36_);
                     // set qiTests result
                     qiPowerTransferPhasePresent.UpdateTestResult(TestResult.PASS);
 

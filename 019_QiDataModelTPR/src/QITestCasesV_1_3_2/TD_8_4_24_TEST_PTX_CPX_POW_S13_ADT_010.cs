@@ -61,8 +61,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<QiPacket> lstSendPkts = new List<QiPacket>();
                 // Packet is rebuilt with random payload on each loop, so responses are matched per
                 // packet rather than by content.
-                QiPacket AdtQiPkt = new QiPacket(3, 0, (byte)MsgType.Msg_ADT_5o, 0, false, false);
-                AdtQiPkt.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Msg_ADT_5o));
+                QiPacket AdtQiPkt = new QiPacket(3, 0, (byte)MsgType.Auxiliary_Data_Transport_5_Odd, 0, false, false);
+                AdtQiPkt.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_5_Odd));
                 AdtQiPkt.PreambleCount = 0;
                 AdtQiPkt.enableRandomPayload = true;                    
                 lstSendPkts.Add(AdtQiPkt);
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // captured by then is what gets validated.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount,AddStatusMsgs());                    
                 // fetching the messages
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, csttype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, csttype));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             #endregion Execute Test Case
@@ -141,12 +141,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     tcres4 = new QITestResult("TD_8_4_25 : Verify ADT/5o response packets timing", 4);
                 }
 
-                QIPhaseControl MainQIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer,0,0,MsgType.Msg_ADT_5o);
+                QIPhaseControl MainQIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase,0,0,MsgType.Auxiliary_Data_Transport_5_Odd);
                 if (MainQIPhase != null)
                 {
                     // The phase located above is only a presence check; the phase with the most
                     // ADT/5o messages is what the later checks use.
-                    MainQIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.Msg_ADT_5o);
+                    MainQIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_5_Odd);
                     tcres1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(tcres1, true);
 
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg DigPingmsg = ObjComm.objhelper.GetExpectedQIMessage(MainQIPhase.qIMsgs, MsgType.QI_EVT, MsgDecodedEnum.Msg_Cmp_Ended, 0);
                     if (DigPingmsg != null)
                     {
-                        QIMsg msg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Msg_ADT_5o, MsgCategory.MS_IB, 0, DigPingmsg.iMsgInd);
+                        QIMsg msg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_5_Odd, MsgCategory.MS_IB, 0, DigPingmsg.iMsgInd);
                         if (msg != null)
                         {
                             // Both bounds are exclusive: with the event at 10.0 s, 11.0 and 15.0
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             tcres2.UpdateTestDesc("Tester failed to send ADT/5o data packet.");
                             qITest.AddTest(tcres2, true);
                         }
-                        List<QIMsg> lstADT = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(MainQIPhase.qIMsgs, MsgType.Msg_ADT_5o);
+                        List<QIMsg> lstADT = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(MainQIPhase.qIMsgs, MsgType.Auxiliary_Data_Transport_5_Odd);
                         // Five packets are required because the loop below reads index ch + 1 up
                         // to 4.
                         if (lstADT.Count >= 5)
@@ -297,12 +297,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatsMssg = new List<StatusMessageElement>();
-            StatusMessageElement status1 = new StatusMessageElement(MsgType.Msg_Ping, false, 1, MsgDecodedEnum.ACK_FF, null);
+            StatusMessageElement status1 = new StatusMessageElement(MsgType.Ping, false, 1, MsgDecodedEnum.ACK_FF, null);
             status1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             status1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatsMssg.Add(status1);
 
-            StatusMessageElement status2 = new StatusMessageElement(MsgType.Msg_ADT_5o, false, 2, MsgDecodedEnum.ACK_FF, null);
+            StatusMessageElement status2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Odd, false, 2, MsgDecodedEnum.ACK_FF, null);
             status2.strReceivedExpData = "Tester sent ADT/5o data packet.";
             status2.strNotreceivedExpData = "Tester yet to send ADT/5o data packet, please adjust the coil!";
 

@@ -60,8 +60,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<QiPacket> lstSendPkts = new List<QiPacket>();
                 // Random payload is enabled so each looped ADT/6e differs; responses are then
                 // matched per packet.
-                QiPacket AdtQiPkt = new QiPacket(3, 0, (byte)MsgType.Msg_ADT_6e, 0, false, false);
-                AdtQiPkt.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Msg_ADT_6e));
+                QiPacket AdtQiPkt = new QiPacket(3, 0, (byte)MsgType.Auxiliary_Data_Transport_6_Even, 0, false, false);
+                AdtQiPkt.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_6_Even));
                 AdtQiPkt.PreambleCount = 0;
                 AdtQiPkt.enableRandomPayload = true;                    
                 lstSendPkts.Add(AdtQiPkt);
@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // capture is taken either way.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount,AddStatusMsgs());                    
                 // fetching the messages
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, csttype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, csttype));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             #endregion Execute Test Case
@@ -130,12 +130,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     tcres4 = new QITestResult("TD_8_4_25 : Verify ADT/6e response packets timing", 4);
                 }
 
-                QIPhaseControl MainQIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer,0,0,MsgType.Msg_ADT_6e);
+                QIPhaseControl MainQIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase,0,0,MsgType.Auxiliary_Data_Transport_6_Even);
                 if (MainQIPhase != null)
                 {
                     // Replaces the found phase with the one holding the most ADT/6e messages;
                     // later checks read only that phase.
-                    MainQIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.Msg_ADT_6e);
+                    MainQIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_6_Even);
                     tcres1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(tcres1, true);
 
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg DigPingmsg = ObjComm.objhelper.GetExpectedQIMessage(MainQIPhase.qIMsgs, MsgType.QI_EVT, MsgDecodedEnum.Msg_Cmp_Ended, 0);
                     if (DigPingmsg != null)
                     {
-                        QIMsg msg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Msg_ADT_6e, MsgCategory.MS_IB, 0, DigPingmsg.iMsgInd);
+                        QIMsg msg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_6_Even, MsgCategory.MS_IB, 0, DigPingmsg.iMsgInd);
                         if (msg != null)
                         {
                             // Exclusive window from 1 s to 5 s after the event: event at 20.0 s
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             tcres2.UpdateTestDesc("Tester failed to send ADT/6e data packet.");
                             qITest.AddTest(tcres2, true);
                         }
-                        List<QIMsg> lstADT = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(MainQIPhase.qIMsgs, MsgType.Msg_ADT_6e);
+                        List<QIMsg> lstADT = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(MainQIPhase.qIMsgs, MsgType.Auxiliary_Data_Transport_6_Even);
                         // At least five packets are needed since the loop reads five entries and
                         // pairs each with the next.
                         if (lstADT.Count >= 5)
@@ -286,12 +286,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatsMssg = new List<StatusMessageElement>();
-            StatusMessageElement status1 = new StatusMessageElement(MsgType.Msg_Ping, false, 1, MsgDecodedEnum.ACK_FF, null);
+            StatusMessageElement status1 = new StatusMessageElement(MsgType.Ping, false, 1, MsgDecodedEnum.ACK_FF, null);
             status1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             status1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatsMssg.Add(status1);
 
-            StatusMessageElement status2 = new StatusMessageElement(MsgType.Msg_ADT_6e, false, 2, MsgDecodedEnum.ACK_FF, null);
+            StatusMessageElement status2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Even, false, 2, MsgDecodedEnum.ACK_FF, null);
             status2.strReceivedExpData = "Tester sent ADT/6e data packet.";
             status2.strNotreceivedExpData = "Tester yet to send ADT/6e data packet, please adjust the coil!";
 

@@ -125,13 +125,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
                 QIPhaseControl qITmp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                    Phase_Type.POWER_TRANSFER, 0, 0, MsgType.ADT_6o);
+                    Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Auxiliary_Data_Transport_6_Odd);
                 if (qITmp != null)
                 {
                    
                     // After the phase is confirmed, the phase object is replaced with the one
                     // holding the most ADT/6o messages, and all later lookups use that phase.
-                    qITmp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER, MsgType.ADT_6o);
+                    qITmp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_6_Odd);
                     qt1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qt1);
                     QIMsg qm = ObjComm.objhelper.GetExpectedQIMessage(qITmp.qIMsgs,
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Finds the first transmitted ADT/6o at or after the power-entry message
                         // index, so packets sent before power entry are never graded.
-                        QIMsg qmt = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT_6o, MsgCategory.TX, 0, qm.iMsgInd);
+                        QIMsg qmt = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_6_Odd, MsgCategory.TX, 0, qm.iMsgInd);
 
                         if (qmt != null)
                         {
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qITest.AddTest(qt2);
                         }
 
-                        List<QIMsg> qTmp = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qITmp.qIMsgs, MsgType.ADT_6o);
+                        List<QIMsg> qTmp = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qITmp.qIMsgs, MsgType.Auxiliary_Data_Transport_6_Odd);
                         if (qTmp.Count >= 5)
                         {
                             int temp;
@@ -279,12 +279,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> slist = new List<StatusMessageElement>();
 
-            StatusMessageElement ms1 = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 1, MsgDecodedEnum.RX_RESPONSE);
+            StatusMessageElement ms1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.RX_RESPONSE);
             ms1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             ms1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             slist.Add(ms1);
 
-            StatusMessageElement ms2 = new StatusMessageElement(MsgType.ADT_6o, false, 2, MsgDecodedEnum.RX_RESPONSE);
+            StatusMessageElement ms2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Odd, false, 2, MsgDecodedEnum.RX_RESPONSE);
             ms2.strReceivedExpData = "Tester sent ADT/6o data packet.";
             ms2.strNotreceivedExpData = "Tester yet to send ADT/6o data packet, please adjust the coil!";
             slist.Add(ms2);

@@ -109,12 +109,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     qt4 = new QITestResult("TD_8_4_25 : Verify ADT/7e response packets timing", 4);
                 }
                 QIPhaseControl qITmp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                    Phase_Type.POWER_TRANSFER, 0, 0, MsgType.ADT_7e);
+                    Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Auxiliary_Data_Transport_7_Even);
                 if (qITmp != null)
                 {
                     // The phase object is replaced with the power-transfer phase holding the most
                     // ADT/7e messages; later lookups depend on this.
-                    qITmp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER, MsgType.ADT_7e);
+                    qITmp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_7_Even);
                     qt1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qt1);
                     QIMsg qm = ObjComm.objhelper.GetExpectedQIMessage(qITmp.qIMsgs,
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Searches from the power-entry index forward, so only ADT/7e packets sent
                         // after power entry are timed.
-                        QIMsg qmt = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT_7e, MsgCategory.TX, 0, qm.iMsgInd);
+                        QIMsg qmt = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_7_Even, MsgCategory.TX, 0, qm.iMsgInd);
 
                         if (qmt != null)
                         {
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qITest.AddTest(qt2);
                         }
 
-                        List<QIMsg> qTmp = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qITmp.qIMsgs, MsgType.ADT_7e);
+                        List<QIMsg> qTmp = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qITmp.qIMsgs, MsgType.Auxiliary_Data_Transport_7_Even);
                         if (qTmp.Count >= 5)
                         {
                             int temp;
@@ -254,12 +254,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> slist = new List<StatusMessageElement>();
 
-            StatusMessageElement ms1 = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 1, MsgDecodedEnum.RX_RESPONSE);
+            StatusMessageElement ms1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.RX_RESPONSE);
             ms1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             ms1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             slist.Add(ms1);
 
-            StatusMessageElement ms2 = new StatusMessageElement(MsgType.ADT_7e, false, 2, MsgDecodedEnum.RX_RESPONSE);
+            StatusMessageElement ms2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_7_Even, false, 2, MsgDecodedEnum.RX_RESPONSE);
             ms2.strReceivedExpData = "Tester sent ADT/7e data packet.";
             ms2.strNotreceivedExpData = "Tester yet to send ADT/7e data packet, please adjust the coil!";
             slist.Add(ms2);

@@ -52,8 +52,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<QiPacket> Packets = new List<QiPacket>();
                 // Payload is filled from the helper and then randomised per send, so the contents
                 // are not fixed across repeats.
-                QiPacket packet1 = new QiPacket(3, 0, (byte)MsgType.ADT_7O, 0, false, false);
-                packet1.payload.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_7O));
+                QiPacket packet1 = new QiPacket(3, 0, (byte)MsgType.Auxiliary_Data_Transport_7_Odd, 0, false, false);
+                packet1.payload.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_7_Odd));
                 packet1.PreambleCount = 0;
                 packet1.enableRandomPayload = true;
                 Packets.Add(packet1);
@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // captured messages are fetched right after.
                 ObjComm.waitforvalidMsgs(phasetimout, (int)ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one capture is stored per run; ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, modifiedcoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, modifiedcoil));
                 //test_end
             }
             ObjComm.Stop_Service(testCase.TestId, null);
@@ -119,12 +119,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ADTrespTestCase = null;
                     ADTrespTimeTestCase = new QITestResult("TD_8_4_25 : Verify ADT/7o response packets timing", (int)ComplianceSubtestEnum.FSK_ADTResponseTiming);
                 }
-                QIPhaseControl PolPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX, 0, 0, MsgType.ADT_7O);
+                QIPhaseControl PolPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX, 0, 0, MsgType.Auxiliary_Data_Transport_7_Odd);
                 if (PolPhase != null)
                 {
                     // Once a power transfer phase carrying ADT/7o is known to exist, the phase
                     // with the most messages is the one used for all later checks.
-                    PolPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTX, MsgType.ADT_7O);
+                    PolPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTX, MsgType.Auxiliary_Data_Transport_7_Odd);
                     Pol_testCase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Pol_testCase, true);
                     // The first control packet in the phase is the reference time for the first
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // Searches the whole capture, not just the chosen phase, for the first
                         // transmitted ADT/7o after the control packet's index.
-                        QIMsg CommonModeInfoMsg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT_7O, MsgCategory.TX, 0, modeMsg.iMsgInd);
+                        QIMsg CommonModeInfoMsg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_7_Odd, MsgCategory.TX, 0, modeMsg.iMsgInd);
                         if (CommonModeInfoMsg != null)
                         {
                             // Both bounds are exclusive: with the control packet at 10.0 s, a
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         // Only packets inside the chosen phase count toward the five needed for
                         // the spacing and reply checks.
-                        List<QIMsg> commoninfoPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PolPhase.qIMsgs, MsgType.ADT_7O);
+                        List<QIMsg> commoninfoPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PolPhase.qIMsgs, MsgType.Auxiliary_Data_Transport_7_Odd);
                         if (commoninfoPackets.Count >= 5)
                         {
                             // startindex is never read.
@@ -263,11 +263,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> elements = new List<StatusMessageElement>();
-            StatusMessageElement ele = new StatusMessageElement((int)MsgType.Config, false, 1, MsgDecodedEnum.DecodedHI);
+            StatusMessageElement ele = new StatusMessageElement((int)MsgType.Configuration, false, 1, MsgDecodedEnum.DecodedHI);
             ele.strReceivedExpData = "Tester establishes Communication with BSUT.";
             ele.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             elements.Add(ele);
-            StatusMessageElement ele1 = new StatusMessageElement((int)MsgType.ADT_7O, false, 2, MsgDecodedEnum.DecodedHI);
+            StatusMessageElement ele1 = new StatusMessageElement((int)MsgType.Auxiliary_Data_Transport_7_Odd, false, 2, MsgDecodedEnum.DecodedHI);
             ele1.strReceivedExpData = "Tester sent ADT/7o data packet.";
             ele1.strNotreceivedExpData = "Tester yet to send ADT/7o data packet, please adjust the coil!";
             elements.Add(ele1);

@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // Any reply other than the four acknowledgement kinds fails but still
                             // records its type and timing.
-                            if (rp2responeMsg.msgType == MsgType.AckReceived || rp2responeMsg.msgType == MsgType.Ack || rp2responeMsg.msgType == MsgType.AckReceivedFromRx ||
+                            if (rp2responeMsg.msgType == MsgType.AckReceived || rp2responeMsg.msgType == MsgType.ACK || rp2responeMsg.msgType == MsgType.AckReceivedFromRx ||
                                      rp2responeMsg.msgType == MsgType.AckFromRx)
                                 rpResPktData.UpdateTestResult(TestResult.P);
                             else

@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg rpresMsg = ObjComm.objhelper.GetQImessageResponse(QIPhase_PowerTransferPhase.qIMsgs, msg, MsgDecodedEnum.DigitalPing);
                             // Any of the four acknowledgement types passes; a missing or other
                             // reply fails.
-                            if (rpresMsg != null && (rpresMsg.msgType == MsgType.AckReceived || rpresMsg.msgType == MsgType.Ack || rpresMsg.msgType == MsgType.AckReceivedFromRx ||
+                            if (rpresMsg != null && (rpresMsg.msgType == MsgType.AckReceived || rpresMsg.msgType == MsgType.ACK || rpresMsg.msgType == MsgType.AckReceivedFromRx ||
                                  rpresMsg.msgType == MsgType.AckFromRx))
                             {
                                 rpResPktData.UpdateTestResult(TestResult.P);

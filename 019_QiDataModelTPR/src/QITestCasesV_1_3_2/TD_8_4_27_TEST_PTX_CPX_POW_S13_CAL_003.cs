@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             QIMsg rp2responeMsg = ObjComm.objhelper.GetQImessageResponse(QIPhase_PowerTransferPhase.qIMsgs, msg, MsgDecodedEnum.DigitalPing);
                             // All four acknowledgement kinds count as a pass; any other reply or
                             // no reply fails.
-                            if (rp2responeMsg != null && (rp2responeMsg.msgType == MsgType.AckReceived || rp2responeMsg.msgType == MsgType.Ack || rp2responeMsg.msgType == MsgType.AckReceivedFromRx ||
+                            if (rp2responeMsg != null && (rp2responeMsg.msgType == MsgType.AckReceived || rp2responeMsg.msgType == MsgType.ACK || rp2responeMsg.msgType == MsgType.AckReceivedFromRx ||
                                  rp2responeMsg.msgType == MsgType.AckFromRx))
                             {
                                 rpPktData.UpdateTestResult(TestResult.P);

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Although the variables are named for power transfer, this looks for the
                 // calibration phase with arguments 0 and 16. The failure text still says power
                 // transfer.
-                QIPhaseControl qIPowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CalibrationPhase, 0, 16, MsgType.Unknown);
+                QIPhaseControl qIPowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, 0, 16, MsgType.Unknown);
                 if (qIPowerTransferPhase != null)
                 {
                     qiPowerTrasfer.UpdateTestResult(TestResult.PASS);

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 // The phase is looked up by type alone with MsgType.Unknown. The arguments 0 and 4
                 // go to GetExpectedQIphase, which is not shown.
-                QIPhaseControl qIPowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 4, MsgType.Unknown);
+                QIPhaseControl qIPowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 4, MsgType.Unknown);
                 if (qIPowerTransferPhase != null)
                 {
                     qiPowerTrasfer.UpdateTestResult(TestResult.PASS);

@@ -117,13 +117,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This call only checks that a Power Transfer phase exists; the phase actually
                 // examined is chosen on the next line.
-                qIPase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT);
+                qIPase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
                 if (qIPase_PT != null)
                 {
                     // Replaces the phase found above with the Power Transfer phase that holds the
                     // most Control Error packets.
-                    qIPase_PT = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PT, MsgType.CTL_error_packet);
+                    qIPase_PT = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.CTL_error_packet);
                     List<QIMsg> CountCE = qIPase_PT.qIMsgs.FindAll(x => x.msgType == MsgType.CTL_error_packet);
                     // Two or more packets are needed to show a second Control Error packet; a
                     // count of 0 or 1 ends as inconclusive.

@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // The phase is found by asking for a power transfer phase that holds a
                 // received-power packet whose power adjustment decodes to 2, so a null here means
                 // no RP/2 packet was seen.
-                QIPhaseControl qInegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, MsgType.ReceivedPowerDataPacket_MPP, 2, MsgDecodedEnum.Power_Adjustment);
+                QIPhaseControl qInegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.ReceivedPowerDataPacket_MPP, 2, MsgDecodedEnum.Power_Adjustment);
                 if (qInegotiationPhase != null)
                 {
                     qIfoptimizationPhaseResult.UpdateTestResult(TestResult.PASS);

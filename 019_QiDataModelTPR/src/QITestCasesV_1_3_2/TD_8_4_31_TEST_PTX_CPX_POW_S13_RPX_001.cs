@@ -107,18 +107,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 // Only proves that at least one RP/3 packet exists in the phase; the checks below
                 // use the phase picked next.
-                QIPhaseControl valRPfragPhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PAYMENT_CAPABILNEG, MsgType.ControlError,3, MsgDecodedEnum.MessageValue_);
+                QIPhaseControl valRPfragPhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PAYMENT_CAPABILNEG, MsgType.Control_Error,3, MsgDecodedEnum.MessageValue_);
                 if (valRPfragPhase != null)
                 {
 
                     // Replaces the phase with the one returned for the most ControlError messages.
-                    valRPfragPhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PAYMENT_CAPABILNEG, MsgType.ControlError);
+                    valRPfragPhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PAYMENT_CAPABILNEG, MsgType.Control_Error);
                     powerTransferTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(powerTransferTest);                   
                     // Adds one sub-result per RP/0 to RP/3 pair; the return value is ignored.
                     ReplacementOfRPPacket(testobj,valRPfragPhase, 0, 3, qITest);
                    
-                    List<QIMsg> RPidentification = m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(valRPfragPhase.qIMsgs, MsgType.ControlError);
+                    List<QIMsg> RPidentification = m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(valRPfragPhase.qIMsgs, MsgType.Control_Error);
                     List<QIMsg> RPidentificationCount = new List<QIMsg>();
                     foreach (QIMsg obj in RPidentification) {
                         var decode_control_RP = m_ObjComm.objhelper.GetQIdecodedElement(obj.iMsgElements, MsgDecodedEnum.MessageValue_);
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public bool ReplacementOfRPPacket(QITestResult testobj, QIPhaseControl qIPhase, int First_Mode, int Second_Mode, QITestResult mainTestRes)
         {
             bool bValidated= false ;
-            List<QIMsg> RPidentification = m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.ControlError);
+            List<QIMsg> RPidentification = m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.Control_Error);
 
             for (int i = 0; i < RPidentification.Count - 1; i++)
             {
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
             };
             StatusMsg.Add(Status1);
-            var Status2 = new StatusMessageElement(MsgType.ControlError, false, 2, MsgDecodedEnum.MessageValue_, 3)
+            var Status2 = new StatusMessageElement(MsgType.Control_Error, false, 2, MsgDecodedEnum.MessageValue_, 3)
             {
                 strReceivedExpData ="Tester sent RP/3 data packet.",
                 strNotreceivedExpData = "Tester yet to send RP/3 data packet, please adjust the coil!"

@@ -132,17 +132,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 // The phase check passes only if a power-transfer phase holds at least one RP
                 // packet with mode value 5.
-                QIPhaseControl qIPhase = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_Phase, MsgType.RP, 5, MsgDecodedEnum.ReceivedPowerPacketValueRP_5);
+                QIPhaseControl qIPhase = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_Phase, MsgType._24_bit_Received_Power, 5, MsgDecodedEnum.ReceivedPowerPacketValueRP_5);
                 if (qIPhase != null)
                 {
                     // Once the phase exists, checks run on the power-transfer phase with the most
                     // RP messages, which may not be the phase found above.
-                    qIPhase = this.ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTx_Phase, MsgType.RP);
+                    qIPhase = this.ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PTx_Phase, MsgType._24_bit_Received_Power);
                     Phasetest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Phasetest, true);
                     ReplacementOfRPPacket(RPPackettest, qIPhase, 0, 5, qITest);
 
-                    List<QIMsg> msgs = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.RP);
+                    List<QIMsg> msgs = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType._24_bit_Received_Power);
                     var Filltermsgs = new List<QIMsg>();
                     foreach (QIMsg qIMsg in msgs)
                     {
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // A NAK or UNDEFINED answer passes and any other answer only
                                 // warns. Each pass overwrites the result, so the earliest of the
                                 // five packets sets the final status.
-                                if (qmsg != null && qmsg.msgType == MsgType.NAK || (qmsg != null && qmsg.msgType == MsgType.UNDEFINED))
+                                if (qmsg != null && qmsg.msgType == MsgType.NAK || (qmsg != null && qmsg.msgType == MsgType.Unknown))
                                     RPResponsetest.UpdateTestResult(TestResult.PASS);
                                 else
                                     RPResponsetest.UpdateTestResult(TestResult.Warning);
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             bool status = false;
 
-            List<QIMsg> Rpmsgs = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.RP);
+            List<QIMsg> Rpmsgs = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType._24_bit_Received_Power);
 
             // The bound stops at Count - 1 so that i + 1 always stays within the list; fewer than
             // two packets add nothing.
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             sts1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sts1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             sts.Add(sts1);
-            var sts2 = new StatusMessageElement(MsgType.RP, false, 2, MsgDecodedEnum.ReceivedPowerPacketValueRP_5, 5);
+            var sts2 = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 2, MsgDecodedEnum.ReceivedPowerPacketValueRP_5, 5);
             sts2.strReceivedExpData = "Tester sent RP/5 data packet.";
             sts2.strNotreceivedExpData = "Tester yet to send RP/5 data packet, please adjust the coil!";
             sts.Add(sts2);

@@ -114,13 +114,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 // This only checks that at least one RP/7 control packet exists in the phase; the
                 // phase used for the later checks is picked separately just below.
-                QIPhaseControl valRPfragPhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PAYMENT_CAPABILNEG, MsgType.ControlError,7, MsgDecodedEnum.MessageValue_);
+                QIPhaseControl valRPfragPhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PAYMENT_CAPABILNEG, MsgType.Control_Error,7, MsgDecodedEnum.MessageValue_);
                 if (valRPfragPhase != null)
                 {
 
                     // The phase is replaced with the one returned for the most ControlError
                     // messages, and all further checks run on it.
-                    valRPfragPhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PAYMENT_CAPABILNEG, MsgType.ControlError );
+                    valRPfragPhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PAYMENT_CAPABILNEG, MsgType.Control_Error );
                     powerTransferTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(powerTransferTest);                   
                     // Records one sub-result per RP/0 followed by RP/7 pair; its return value is
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                    
                     // Only packets whose decoded value is exactly 7 are kept; packets without a
                     // decoded value are skipped.
-                    List<QIMsg> RPidentification = m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(valRPfragPhase.qIMsgs, MsgType.ControlError);
+                    List<QIMsg> RPidentification = m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(valRPfragPhase.qIMsgs, MsgType.Control_Error);
                     List<QIMsg> RPidentificationCount = new List<QIMsg>();
                     foreach (QIMsg obj in RPidentification) {
                         var decode_control_RP = m_ObjComm.objhelper.GetQIdecodedElement(obj.iMsgElements, MsgDecodedEnum.MessageValue_);
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public bool ReplacementOfRPPacket(QITestResult testobj, QIPhaseControl qIPhase, int First_Mode, int Second_Mode, QITestResult mainObj)
         {
             bool bValidated= false ;
-            List<QIMsg> RPidentification = m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.ControlError);
+            List<QIMsg> RPidentification = m_ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.Control_Error);
             for (int i = 0; i < RPidentification.Count-1; i++)
             {
                 // The testobj argument is always replaced, so the caller's object is never used.
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
             };
             StatusMsg.Add(Status1);
-            var Status2 = new StatusMessageElement(MsgType.ControlError, false, 2, MsgDecodedEnum.MessageValue_, 7)
+            var Status2 = new StatusMessageElement(MsgType.Control_Error, false, 2, MsgDecodedEnum.MessageValue_, 7)
             {
                 strReceivedExpData ="Tester sent RP/7 data packet.",
                 strNotreceivedExpData = "Tester yet to send RP/7 data packet, please adjust the coil!"

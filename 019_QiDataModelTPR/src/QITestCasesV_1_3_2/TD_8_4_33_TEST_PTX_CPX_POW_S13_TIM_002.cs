@@ -100,11 +100,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ADC_auth_Response_Packets_Timing = new QITestResult("TD_8_4_34 : Verify ADC/auth response packets timing", 5);
                 }
                 //Get ADC/auth Data packet
-                QIPhaseControl cmdsReceived = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.P134, 2, MsgDecodedEnum.WPC_ADC_AUTH_COUNT);
+                QIPhaseControl cmdsReceived = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.P134, 2, MsgDecodedEnum.WPC_ADC_AUTH_COUNT);
                 //Verify ADC/auth Data packet
                 if (cmdsReceived != null)
                 {
-                    cmdsReceived = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.P134);
+                    cmdsReceived = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.P134);
                     TestPhase_Info.UpdateTestResult(TestResult.Completed);
                     qITest.AddTest(TestPhase_Info, true);
                     QIMsg adcalthMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(cmdsReceived, MsgType.P134);

@@ -95,14 +95,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ADT_1e_Response_Packets_Timing = new QITestResult("TD_8_4_34 : Verify ADT/1e response packets timing", 5);
                 }
                 //Get ADT/1e Data packet
-                QIPhaseControl cmdsReceived = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.TypedepPacket, -1, MsgDecodedEnum.PACKET_TYPE_30);
+                QIPhaseControl cmdsReceived = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.TypedepPacket, -1, MsgDecodedEnum.PACKET_TYPE_30);
                 //Verify ADT/1e Data packet
                 if (cmdsReceived != null)
                 {
                     // The first lookup only proves that an ADT/1e packet exists in a power
                     // transfer phase. From here on, the phase returned by GetMaxPhaseMsgs for
                     // typed packets is used.
-                    cmdsReceived = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.TypedepPacket);
+                    cmdsReceived = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.TypedepPacket);
                     TestPhase_Info.UpdateTestResult(TestResult.Completed);
                     qITest.AddTest(TestPhase_Info, true);
                     QIMsg adt1eMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(cmdsReceived, MsgType.TypedepPacket);

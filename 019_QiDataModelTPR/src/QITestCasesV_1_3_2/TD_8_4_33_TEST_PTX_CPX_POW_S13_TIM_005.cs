@@ -56,8 +56,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The first byte of the injected packet is the ADT/2e message type, and
                 // UpdatePayload supplies the bytes that follow it.
-                List<byte> dataBytes = new List<byte>() { (byte)MsgType.ADT_2E_MSG };
-                dataBytes.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT_2E_MSG));
+                List<byte> dataBytes = new List<byte>() { (byte)MsgType.Auxiliary_Data_Transport_2_Even };
+                dataBytes.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_2_Even));
                 CoilType coiltype = CoilType.RPP_MID_CPP_MID;
                 ObjComm.StartTestCase_V_1_3(3, coiltype, SectionID.PTx_Tests, true, true, dataBytes);
                 // The coil is changed before the fixture is adjusted. Both prompts go to the user
@@ -124,16 +124,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             try
             {
-                QIPhaseControl qIPhasePow = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADT_2E_MSG);
+                QIPhaseControl qIPhasePow = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_2_Even);
                 if (qIPhasePow != null)
                 {
                     #region TD_8_4_33_S1
                     // The first lookup only confirms that a power transfer phase containing ADT/2e
                     // exists. The phase used from here on is the one returned by GetMaxPhaseMsgs.
-                    qIPhasePow = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_2E_MSG);
+                    qIPhasePow = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_2_Even);
                     PowerTransfer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransfer);
-                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePow, MsgType.ADT_2E_MSG, 1);
+                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePow, MsgType.Auxiliary_Data_Transport_2_Even, 1);
                     if (qIMsg != null)
                     {
                         ADTpacket.UpdateTestResult(TestResult.PASS);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(ADTpacket, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         qITest.AddTest(ADTpacket);
                         #region Test Insertion seq
-                        List<MsgType> input = new List<MsgType>() { MsgType.RP_0, MsgType.CE_3, MsgType.ADT_2E_MSG };
+                        List<MsgType> input = new List<MsgType>() { MsgType.RP_0, MsgType.CE_3, MsgType.Auxiliary_Data_Transport_2_Even };
                         List<MsgType> inputSeq=null;
                         // Five iterations mean five expected insertions. The index i picks which
                         // occurrence of the sequence GetQImsgSequencefromList returns.
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         #region Tresponse timing
                         // Every ADT/2e in the phase is considered here, not just the five matched
                         // sequences. ADT/2e packets with no response are skipped.
-                        List<QIMsg> qIMsgs1 = qIPhasePow.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_2E_MSG);
+                        List<QIMsg> qIMsgs1 = qIPhasePow.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_2_Even);
                         List<QIMsg> MsgResp = new List<QIMsg>();
                         foreach (var msg in qIMsgs1)
                         {
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             sme13.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             elements.Add(sme13);
 
-            StatusMessageElement sme23 = new StatusMessageElement(MsgType.ADT_2E_MSG, false, 2, MsgDecodedEnum.CommonPacketSet);
+            StatusMessageElement sme23 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_2_Even, false, 2, MsgDecodedEnum.CommonPacketSet);
             sme23.strReceivedExpData = "Tester sent ADT/2e data packet.";
             sme23.strNotreceivedExpData = "Tester yet to send ADT/2e data packet, please adjust the coil!";
             elements.Add(sme23);

@@ -119,13 +119,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             try
             {
-                QIPhaseControl qIPhasePow = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADT_2O_OLD_MSG);
+                QIPhaseControl qIPhasePow = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.ADT_2O_OLD_MSG);
                 if (qIPhasePow != null)
                 {
                     #region TD_8_4_33_S1
                     // After the phase is confirmed to exist, the phase returned by GetMaxPhaseMsgs
                     // is the one inspected.
-                    qIPhasePow = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_2O_OLD_MSG);
+                    qIPhasePow = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.ADT_2O_OLD_MSG);
                     PowerTransfer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransfer);
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePow, MsgType.ADT_2O_OLD_MSG, 1);

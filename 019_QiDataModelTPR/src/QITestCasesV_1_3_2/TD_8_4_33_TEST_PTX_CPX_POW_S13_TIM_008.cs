@@ -151,11 +151,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // This only confirms that a Power Transfer phase holding SetParameter_1 exists.
                 // The next line replaces it with the phase that GetMaxPhaseMsgs selects, and that
                 // phase is the one used for all later checks.
-                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.SetParameter_1, -1, MsgDecodedEnum.ADTcontrolPCTX_0);
+                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.SetParameter_1, -1, MsgDecodedEnum.ADTcontrolPCTX_0);
 
                 if (PowerTransferPhase != null)
                 {
-                    PowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.SetParameter_1);
+                    PowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.SetParameter_1);
 
                     Outer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Outer);

@@ -37,10 +37,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 //Send ADT/4e packet
-                List<byte> PktBytes = new List <byte>() { (byte)MsgType.ADT4e };
+                List<byte> PktBytes = new List <byte>() { (byte)MsgType.Auxiliary_Data_Transport_4_Even };
                 // The packet sent is the ADT/4e header byte followed by the payload bytes built
                 // for that same header.
-                PktBytes.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT4e));
+                PktBytes.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_4_Even));
 
                 CoilType coiltype = CoilType.CENTRAL;
                 // The prepared packet is handed to the tester here so it can be inserted during
@@ -106,26 +106,26 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
                 // This lookup only confirms that a power transfer phase containing ADT/4e exists.
                 // The next line replaces it with the phase that has the most messages.
-                QIPhaseControl qIp = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, MsgType.ADT4e);
+                QIPhaseControl qIp = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_4_Even);
                 if (qIp != null) //Get the power phase
                     {
-                    qIp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER, MsgType.ADT4e);
+                    qIp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_4_Even);
                     qIT1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qIT1);
 
                     //Power Transfer Phase
                     //TC: 8.4.33 - Step 13-002 : , Step 13-003:
 
-                    QIMsg qIMsg=ObjComm.objhelper.GetExpectedPacketfromPhase(qIp,MsgType.ADT4e, 1);//First instance of ADT/4e
+                    QIMsg qIMsg=ObjComm.objhelper.GetExpectedPacketfromPhase(qIp,MsgType.Auxiliary_Data_Transport_4_Even, 1);//First instance of ADT/4e
                     if (qIMsg != null)
                     {
                         qIT2.UpdateTestResult(TestResult.PASS);
-                        qIT2.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.ms));
+                        qIT2.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIT2, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         qITest.AddTest(qIT2);
                         // Each inserted set is expected in this order: RP, then CE, then the data
                         // packet.
-                        List<MsgType> lmsgtypes = new List<MsgType>() { MsgType.RP_,MsgType.CE,MsgType.ADT4e};
+                        List<MsgType> lmsgtypes = new List<MsgType>() { MsgType._24_bit_Received_Power,MsgType.Control_Error,MsgType.Auxiliary_Data_Transport_4_Even};
                         List<MsgType> lampmsgtype;
                         // Five separate sets are checked. Each pass creates fresh result entries,
                         // so all five appear in the results on their own.
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qIT3.UpdateTestResult(TestResult.PASS);
-                                    qIT3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4e at " + StaticHelpers.FormatTime(qImsg.First().dStartTime, Units.ms));
+                                    qIT3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4e at " + StaticHelpers.FormatTime(qImsg.First().dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIT3, qImsg.First().GlobalPktIndex, qImsg.First().dStartTime, qImsg.First().dStopTime);
                                 }
 
@@ -175,13 +175,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         qIT4.UpdateTestResult(TestResult.PASS);
                                     else
                                         qIT4.UpdateTestResult(TestResult.DoesNotConformToQi);
-                                    qIT4.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(time, Units.ms) + " at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.ms));
+                                    qIT4.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(time, Units.MILLI) + " at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIT4, qIMsg1.GlobalPktIndex,qIMsg1.dStartTime,qIMsg1.dStopTime);
                                 }
                                 else
                                 {
                                     qIT4.UpdateTestResult(TestResult.FatalError);
-                                    qIT4.UpdateTestDesc("No Response is observed for ADT/4e packet at " + StaticHelpers.FormatTime(qImsg.Last().dStartTime, Units.ms));
+                                    qIT4.UpdateTestDesc("No Response is observed for ADT/4e packet at " + StaticHelpers.FormatTime(qImsg.Last().dStartTime, Units.MILLI));
                                 }
                             }
                             else
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         //Step 13-005: Check response for ADT/4e packet from next instance
                         //TD 8.4.33: Verify that the PTx sent response packet should not exceed 60s of the first ADT/4e response packet.
-                        var lstADT4e = qIp.qIMsgs.FindAll(x => x.msgType == MsgType.ADT4e);
+                        var lstADT4e = qIp.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_4_Even);
                         // The responses are collected across the whole phase, not only within the
                         // five sets above. Packets that get no response add nothing.
                         List<QIMsg> qIMsgs = new List<QIMsg>(); 
@@ -259,12 +259,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.FALSE);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.FALSE);
             statusMessageElement1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessages.Add(statusMessageElement1);
 
-            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.ADT4e, false, 2, MsgDecodedEnum.FALSE);
+            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Even, false, 2, MsgDecodedEnum.FALSE);
             statusMessageElement2.strReceivedExpData = "Tester sent ADT/4e data packet.";
             statusMessageElement2.strNotreceivedExpData = "Tester yet to send ADT/4e data packet, please adjust the coil!";
             statusMessages.Add(statusMessageElement2);

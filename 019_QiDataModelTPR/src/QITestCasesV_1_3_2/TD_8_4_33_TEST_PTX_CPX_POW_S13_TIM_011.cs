@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 CoilType coilType = CoilType.CX7007;
                 //Start test case and set validation inputs for packet: ADT/5e in power transfer Phase
-                m_ObjComm.StartTestCase_V_1_3((int)Phase_Type.POWER_TRANSFER_PHASE, coilType, SectionID.S_8_4_33, true,
+                m_ObjComm.StartTestCase_V_1_3((int)Phase_Type.Power_transfer_Phase, coilType, SectionID.S_8_4_33, true,
                                                true, packetToSend, false,
                                                 isAtomicTest: true);
 
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 m_ObjComm.waitforvalidMsgs(10, m_ObjComm.QITimingParameters._2_MinutesDelay, m_ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 //Add Qi validation helper
-                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None,coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE,coilType));
             }
 
           
@@ -136,11 +136,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This first lookup only confirms that a power transfer phase holding an ADT/5e
                 // packet exists. The phase that is used is picked by the next call.
-                var _codePhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER_PHASE, MsgType.ADT_5e);
+                var _codePhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_5_Even);
                 if (_codePhase != null)
                 {
                     //get maximum running phase with expected data
-                    _codePhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER_PHASE, MsgType.ADT_5e);
+                    _codePhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_5_Even);
                     // The phase row passes once the phase is found. Later rows can still fail on
                     // their own.
                     _121.UpdateTestResult(TestResult.PASS);
@@ -148,17 +148,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // A null result means no ADT/5e packet was captured in the chosen phase. That
                     // case is reported as ERROR on row 2 and skips all later checks.
-                    var _ObjMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_codePhase, MsgType.ADT_5e);
+                    var _ObjMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_codePhase, MsgType.Auxiliary_Data_Transport_5_Even);
                     if (_ObjMsg != null)
                     {
                         _122.UpdateTestResult(TestResult.PASS);
-                        _122.UpdateTestDesc($"Tester sent ADT/5e packet at {StaticHelpers.FormatTime(_ObjMsg.dStartTime, Units.ms)}");
+                        _122.UpdateTestDesc($"Tester sent ADT/5e packet at {StaticHelpers.FormatTime(_ObjMsg.dStartTime, Units.MILLI)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_122, _ObjMsg.GlobalPktIndex, _ObjMsg.dStartTime, _ObjMsg.dStopTime);
                         qITest.AddTest(_122, true);
 
                         // Expected Id: RP/0 CE ADT/5e
                         // Observed Id: RP/0 CE ADT/5e RP/0 CE ADT/5e RP/0 CE ADT/5e RP/0 CE ADT/5e
-                        var _ObjMsgSeqReceived = new List<MsgType> { (MsgType)0xFC31, MsgType.CE, MsgType.ADT_5e };
+                        var _ObjMsgSeqReceived = new List<MsgType> { (MsgType)0xFC31, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_5_Even };
                         List<MsgType> _msgSeqreceived = null;
                         // Checks the first five occurrences of the sequence. Each value of k asks
                         // for the next occurrence, so every pass of the loop adds its own pair of
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     _123.UpdateTestResult(TestResult.PASS);
-                                    _123.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/5e at {StaticHelpers.FormatTime(_qimsgs.First().dStartTime, Units.ms)}");
+                                    _123.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/5e at {StaticHelpers.FormatTime(_qimsgs.First().dStartTime, Units.MILLI)}");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(_123, _qimsgs.First().GlobalPktIndex, _qimsgs.First().dStartTime, _qimsgs.First().dStopTime);
                                 }
 
@@ -216,13 +216,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                         _124.UpdateTestResult(TestResult.POSTPEND);
 
-                                    _124.UpdateTestDesc($"Measured Tresponse is {StaticHelpers.FormatTime(dtResponse, Units.ms)} at {StaticHelpers.FormatTime(_8msgsResponse.dStartTime, Units.ms)}");
+                                    _124.UpdateTestDesc($"Measured Tresponse is {StaticHelpers.FormatTime(dtResponse, Units.MILLI)} at {StaticHelpers.FormatTime(_8msgsResponse.dStartTime, Units.MILLI)}");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(_124, _8msgsResponse.GlobalPktIndex, _8msgsResponse.dStartTime, _8msgsResponse.dStopTime);
                                 }
                                 else
                                 {
                                     _124.UpdateTestResult(TestResult.Error);
-                                    _124.UpdateTestDesc($"No Response is observed for ADT/5e packet at {StaticHelpers.FormatTime(_qimsgs.Last().dStartTime, Units.ms)}");
+                                    _124.UpdateTestDesc($"No Response is observed for ADT/5e packet at {StaticHelpers.FormatTime(_qimsgs.Last().dStartTime, Units.MILLI)}");
                                 }
                             }
                             else
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
 
                         // Validate that 5 responses to the ADT/5e packets are received within 60 sec
-                        var _ObjExpMsgs = _codePhase.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_5e);        // expected msgs
+                        var _ObjExpMsgs = _codePhase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_5_Even);        // expected msgs
                         // Collects a reply for every ADT/5e packet in the phase. Packets with no
                         // reply are left out, so the list index counts replies and not packets.
                         var _8msgsResponses = new List<QIMsg>();
@@ -309,12 +309,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> dynamicMsgs = new List<StatusMessageElement>();
             // The number argument sets this element's position in the list of status messages, so
             // CE is shown first.
-            StatusMessageElement statusmsg1 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.DataMsgsDefault);
+            StatusMessageElement statusmsg1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.DataMsgsDefault);
             statusmsg1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusmsg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             dynamicMsgs.Add(statusmsg1);
 
-            StatusMessageElement statusmsg2 = new StatusMessageElement(MsgType.ADT_5e, false, 2, MsgDecodedEnum.DataMsgsDefault);
+            StatusMessageElement statusmsg2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Even, false, 2, MsgDecodedEnum.DataMsgsDefault);
             statusmsg2.strReceivedExpData = "Tester sent ADT/5e data packet.";
             statusmsg2.strNotreceivedExpData = "Tester yet to send ADT/5e data packet, please adjust the coil!";
             dynamicMsgs.Add(statusmsg2);

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 CoilType coilType = CoilType.CX7007;
                 //Start test case and set validation inputs for packet: ADT/5o in power transfer Phase
-                m_ObjComm.StartTestCase_V_1_3((int)Phase_Type.POWER_TRANSFER_PHASE, coilType, SectionID.S_8_4_33, true,
+                m_ObjComm.StartTestCase_V_1_3((int)Phase_Type.Power_transfer_Phase, coilType, SectionID.S_8_4_33, true,
                                                true, packetToSend, false,
                                                 isAtomicTest: true);
 
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 m_ObjComm.waitforvalidMsgs(10, m_ObjComm.QITimingParameters._2_MinutesDelay, m_ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 //Add Qi validation helper
-                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None,coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE,coilType));
             }
 
           
@@ -130,11 +130,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This lookup only proves that a power transfer phase holding an ADT/5o packet
                 // exists. The phase that is checked comes from the next call.
-                var _codePhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER_PHASE, MsgType.ADT_5o);
+                var _codePhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_5_Odd);
                 if (_codePhase != null)
                 {
                     //get maximum running phase with expected data
-                    _codePhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER_PHASE, MsgType.ADT_5o);
+                    _codePhase = m_ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_5_Odd);
                     // The phase row passes as soon as the phase is found. The other rows are
                     // judged on their own.
                     _131.UpdateTestResult(TestResult.PASS);
@@ -142,17 +142,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // A null result means no ADT/5o was captured in the chosen phase. This is
                     // reported as ERROR on row 2 and all later checks are skipped.
-                    var _ObjMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_codePhase, MsgType.ADT_5o);
+                    var _ObjMsg = m_ObjComm.objhelper.GetExpectedPacketfromPhase(_codePhase, MsgType.Auxiliary_Data_Transport_5_Odd);
                     if (_ObjMsg != null)
                     {
                         _132.UpdateTestResult(TestResult.PASS);
-                        _132.UpdateTestDesc($"Tester sent ADT/5o packet at {StaticHelpers.FormatTime(_ObjMsg.dStartTime, Units.ms)}");
+                        _132.UpdateTestDesc($"Tester sent ADT/5o packet at {StaticHelpers.FormatTime(_ObjMsg.dStartTime, Units.MILLI)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_132, _ObjMsg.GlobalPktIndex, _ObjMsg.dStartTime, _ObjMsg.dStopTime);
                         qITest.AddTest(_132, true);
 
                         // Expected Id: RP/0 CE ADT/5o
                         // Observed Id: RP/0 CE ADT/5o RP/0 CE ADT/5o RP/0 CE ADT/5o RP/0 CE ADT/5o
-                        var _ObjMsgSeqReceived = new List<MsgType> { (MsgType)0xFC31, MsgType.CE, MsgType.ADT_5o };
+                        var _ObjMsgSeqReceived = new List<MsgType> { (MsgType)0xFC31, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_5_Odd };
                         List<MsgType> _msgSeqreceived = null;
                         // Checks the first five occurrences of the sequence. k picks which
                         // occurrence the helper returns.
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     _133.UpdateTestResult(TestResult.PASS);
-                                    _133.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/5o at {StaticHelpers.FormatTime(_qimsgs.First().dStartTime, Units.ms)}");
+                                    _133.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/5o at {StaticHelpers.FormatTime(_qimsgs.First().dStartTime, Units.MILLI)}");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(_133, _qimsgs.First().GlobalPktIndex, _qimsgs.First().dStartTime, _qimsgs.First().dStopTime);
                                 }
 
@@ -205,13 +205,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                         _134.UpdateTestResult(TestResult.POSTPEND);
 
-                                    _134.UpdateTestDesc($"Measured Tresponse is {StaticHelpers.FormatTime(dtResponse, Units.ms)} at {StaticHelpers.FormatTime(_8msgsResponse.dStartTime, Units.ms)}");
+                                    _134.UpdateTestDesc($"Measured Tresponse is {StaticHelpers.FormatTime(dtResponse, Units.MILLI)} at {StaticHelpers.FormatTime(_8msgsResponse.dStartTime, Units.MILLI)}");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(_134, _8msgsResponse.GlobalPktIndex, _8msgsResponse.dStartTime, _8msgsResponse.dStopTime);
                                 }
                                 else
                                 {
                                     _134.UpdateTestResult(TestResult.Error);
-                                    _134.UpdateTestDesc($"No Response is observed for ADT/5o packet at {StaticHelpers.FormatTime(_qimsgs.Last().dStartTime, Units.ms)}");
+                                    _134.UpdateTestDesc($"No Response is observed for ADT/5o packet at {StaticHelpers.FormatTime(_qimsgs.Last().dStartTime, Units.MILLI)}");
                                 }
                             }
                             else
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
 
                         // Validate that 5 responses to the ADT/5o packets are received within 60 sec
-                        var _ObjExpMsgs = _codePhase.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_5o);        // expected msgs
+                        var _ObjExpMsgs = _codePhase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_5_Odd);        // expected msgs
                         // Holds only the replies that were found. Unanswered ADT/5o packets are
                         // skipped, so an index here counts replies.
                         var _8msgsResponses = new List<QIMsg>();
@@ -291,12 +291,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> dynamicMsgs = new List<StatusMessageElement>();
             // The number argument gives this element's position in the status list.
-            StatusMessageElement statusmsg1 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.DataMsgsDefault);
+            StatusMessageElement statusmsg1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.DataMsgsDefault);
             statusmsg1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusmsg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             dynamicMsgs.Add(statusmsg1);
 
-            StatusMessageElement statusmsg2 = new StatusMessageElement(MsgType.ADT_5o, false, 2, MsgDecodedEnum.DataMsgsDefault);
+            StatusMessageElement statusmsg2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Odd, false, 2, MsgDecodedEnum.DataMsgsDefault);
             statusmsg2.strReceivedExpData = "Tester sent ADT/5o data packet.";
             statusmsg2.strNotreceivedExpData = "Tester yet to send ADT/5o data packet, please adjust the coil!";
             dynamicMsgs.Add(statusmsg2);

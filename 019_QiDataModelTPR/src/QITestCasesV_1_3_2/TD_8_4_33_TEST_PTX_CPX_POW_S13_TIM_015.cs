@@ -132,18 +132,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This call is used only as a check that some power transfer phase contains an
                 // ADT/7e packet. The next call replaces the phase that is actually examined.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADT_7E);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_7_Even);
                 if (qIPhase != null)
                 {
 
                     // Switches to the power transfer phase chosen by GetMaxPhaseMsgs for ADT/7e,
                     // so every later lookup uses this phase.
-                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_7E);
+                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_7_Even);
 
 
                     Pt1_Test.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Pt1_Test, true);
-                    QIMsg qIMsg_ADT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ADT_7E);
+                    QIMsg qIMsg_ADT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Auxiliary_Data_Transport_7_Even);
 
                     if (qIMsg_ADT != null)
                     {
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Pt2_Test, qIMsg_ADT.GlobalPktIndex, qIMsg_ADT.dStartTime, qIMsg_ADT.dStopTime);
                         qITest.AddTest(Pt2_Test, true);
 
-                        List<MsgType> expectedmsgTypes = new List<MsgType> { MsgType.RP_0, MsgType.CE, MsgType.ADT_7E };
+                        List<MsgType> expectedmsgTypes = new List<MsgType> { MsgType.RP_0, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_7_Even };
                         List<MsgType> rmissingQIMsg;
                         // Expects five RP/0, CE, ADT/7e groups. j selects the occurrence, and each
                         // pass adds its own pair of sub-tests 3 and 4.
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Counts every ADT/7e in the phase that got a valid response, not only the
                         // five sequences checked above.
-                        List<QIMsg> adts = qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_7E);
+                        List<QIMsg> adts = qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_7_Even);
                         List<QIMsg> responses = new List<QIMsg>();
                         foreach (var adt in adts)
                         {
@@ -284,12 +284,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> ES = new List<StatusMessageElement>();
-            StatusMessageElement E1 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Valid_payload);
+            StatusMessageElement E1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Valid_payload);
             E1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             E1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             ES.Add(E1);
 
-            StatusMessageElement E2 = new StatusMessageElement(MsgType.ADT_7E, false, 2, MsgDecodedEnum.Valid_payload);
+            StatusMessageElement E2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_7_Even, false, 2, MsgDecodedEnum.Valid_payload);
             E2.strReceivedExpData = "Tester sent ADT/7e data packet.";
             E2.strNotreceivedExpData = "Tester yet to send ADT/7e data packet, please adjust the coil!";
             ES.Add(E2);

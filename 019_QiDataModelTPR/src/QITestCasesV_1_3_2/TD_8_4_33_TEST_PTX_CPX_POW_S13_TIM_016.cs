@@ -125,16 +125,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This call serves only as an existence check. The phase that is examined comes
                 // from GetMaxPhaseMsgs on the next step.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADT_7O);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_7_Odd);
                 if (qIPhase != null)
                 {
 
-                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_7O);
+                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_7_Odd);
 
 
                     Pt1_Test.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Pt1_Test, true);
-                    QIMsg qIMsg_ADT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ADT_7O);
+                    QIMsg qIMsg_ADT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Auxiliary_Data_Transport_7_Odd);
 
                     if (qIMsg_ADT != null)
                     {
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Pt2_Test, qIMsg_ADT.GlobalPktIndex, qIMsg_ADT.dStartTime, qIMsg_ADT.dStopTime);
                         qITest.AddTest(Pt2_Test, true);
 
-                        List<MsgType> expectedmsgTypes = new List<MsgType> { MsgType.RP_0, MsgType.CE, MsgType.ADT_7O };
+                        List<MsgType> expectedmsgTypes = new List<MsgType> { MsgType.RP_0, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_7_Odd };
                         List<MsgType> rmissingQIMsg;
                         // Checks five RP/0, CE, ADT/7o occurrences, with a separate pair of
                         // sub-tests 3 and 4 per occurrence j.
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Uses every responded ADT/7o in the phase, regardless of the sequence
                         // matches above.
-                        List<QIMsg> adts = qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_7O);
+                        List<QIMsg> adts = qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_7_Odd);
                         List<QIMsg> responses = new List<QIMsg>();
                         foreach (var adt in adts)
                         {
@@ -272,12 +272,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> ES = new List<StatusMessageElement>();
-            StatusMessageElement E1 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Valid_payload);
+            StatusMessageElement E1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Valid_payload);
             E1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             E1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             ES.Add(E1);
 
-            StatusMessageElement E2 = new StatusMessageElement(MsgType.ADT_7O, false, 2, MsgDecodedEnum.Valid_payload);
+            StatusMessageElement E2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_7_Odd, false, 2, MsgDecodedEnum.Valid_payload);
             E2.strReceivedExpData = "Tester sent ADT/7o data packet.";
             E2.strNotreceivedExpData = "Tester yet to send ADT/7o data packet, please adjust the coil!";
             ES.Add(E2);

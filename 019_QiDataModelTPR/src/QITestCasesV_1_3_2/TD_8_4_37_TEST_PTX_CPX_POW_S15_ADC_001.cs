@@ -222,7 +222,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     testChallengePTX.UpdateTestResult( TestResult.FAIL);
                                 else
                                     testChallengePTX.UpdateTestResult(TestResult.PASS);
-                                testChallengePTX.UpdateTestDesc(string.Format("Logged ADC packet with Request field value is: {0}, observed at {1}", msgelem.ParamValue, StaticHelpers.FormatTime(adcmsginlist[i].dStartTime, Units.Seconds)));
+                                testChallengePTX.UpdateTestDesc(string.Format("Logged ADC packet with Request field value is: {0}, observed at {1}", msgelem.ParamValue, StaticHelpers.FormatTime(adcmsginlist[i].dStartTime, Units.SECONDS)));
                             }
                         }
                         // The description is updated for each packet and once more with the total;
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             //e.Confirm that Length70 is 0x10
 
             QIMsgElement msgSlot, msgOffset70, msgOffset98, msgLength70, msgLength98;
-            msgSlot = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.SlotNumber);
+            msgSlot = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Slot_Number);
             msgOffset70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Offset70);
             msgOffset98 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Offset98);
             msgLength70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Length70);

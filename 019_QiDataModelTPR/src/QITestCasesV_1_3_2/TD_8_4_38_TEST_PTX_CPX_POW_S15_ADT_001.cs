@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 ADT_datachk.UpdateTestResult(TestResult.PASS);
                             else
                                 ADT_datachk.UpdateTestResult(TestResult.FAIL);
-                            ADT_datachk.UpdateTestDesc(string.Format("{0} was found after ADC/auth packet at {1}", ADTpktsgot[d].msgType, StaticHelpers.FormatTime(ADTpktsgot[d].dStartTime, Units.Sec)));
+                            ADT_datachk.UpdateTestDesc(string.Format("{0} was found after ADC/auth packet at {1}", ADTpktsgot[d].msgType, StaticHelpers.FormatTime(ADTpktsgot[d].dStartTime, Units.SECONDS)));
                         }
                         ADT_datachk.UpdateTestDesc(string.Format("Total number of ADT packets logged and validated from Certificate_Chain is: {0}", ADTpktsgot.Count));
                         testobj.AddTest(ADT_datachk, true);
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         /// </summary>
         public void validateGetCertElements(AuthMsg msgGetCert, QITestResult testRes)
         {
-            QIMsgElement SlotN = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.SlotNumber);
+            QIMsgElement SlotN = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Slot_Number);
             QIMsgElement Offset70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Offset70);
             QIMsgElement Offset98 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Offset98);
             QIMsgElement Length70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Length70);

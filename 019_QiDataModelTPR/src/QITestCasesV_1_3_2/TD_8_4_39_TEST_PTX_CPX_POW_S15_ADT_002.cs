@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             adtMsg = respmesg.QiMsgs[k];
                             adtFound = true;
                         }
-                        if (respmesg.QiMsgs[k].msgType == MsgType.DSR && respmesg.QiMsgs[k].msgCategory == MsgCategory.SpecialCode_Low)
+                        if (respmesg.QiMsgs[k].msgType == MsgType.Data_Stream_Response && respmesg.QiMsgs[k].msgCategory == MsgCategory.SpecialCode_Low)
                         {
                             if (adtFound)
                             {
@@ -207,13 +207,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 else
                                                 {
                                                     ADT_datachk.UpdateTestResult(TestResult.FAIL);
-                                                    ADT_datachk.UpdateTestDesc(string.Format("Byte {0} mismatches between logged ADT packets at {1} and {2}", b, StaticHelpers.FormatTime(adtMsg.dStartTime, Units.Sec), StaticHelpers.FormatTime(adtResponse.dStartTime, Units.Sec)));
+                                                    ADT_datachk.UpdateTestDesc(string.Format("Byte {0} mismatches between logged ADT packets at {1} and {2}", b, StaticHelpers.FormatTime(adtMsg.dStartTime, Units.SECONDS), StaticHelpers.FormatTime(adtResponse.dStartTime, Units.SECONDS)));
                                                 }
                                             }
                                             // The "identical" line is written only for the first
                                             // five requests.
                                             if (getcertwindex <= 5 && ADT_datachk.TestResult == TestResult.PASS)
-                                                ADT_datachk.UpdateTestDesc("Logged ADT packets at " + StaticHelpers.FormatTime(adtMsg.dStartTime, Units.Sec) + " and " + StaticHelpers.FormatTime(adtResponse.dStartTime, Units.Sec) + " are identical.");
+                                                ADT_datachk.UpdateTestDesc("Logged ADT packets at " + StaticHelpers.FormatTime(adtMsg.dStartTime, Units.SECONDS) + " and " + StaticHelpers.FormatTime(adtResponse.dStartTime, Units.SECONDS) + " are identical.");
                                             // Stops after the first compared pair, so later DSRs
                                             // in this response are not checked.
                                             break;
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
         public void validateGetCertElements(AuthMsg msgGetCert, QITestResult testRes)
         {
-            QIMsgElement SlotN = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.SlotNumber);
+            QIMsgElement SlotN = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Slot_Number);
             QIMsgElement Offset70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Offset70);
             QIMsgElement Offset98 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Offset98);
             QIMsgElement Length70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Length70);

@@ -130,11 +130,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Only checks whether a power-transfer phase holding an ADC/end packet exists; the
                 // phase that is then used comes from GetMaxPhaseMsgs.
-                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, MsgType.ADC_END, 0, MsgDecodedEnum.POWER_CONTROL, false);
+                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.ADC_END, 0, MsgDecodedEnum.POWER_CONTROL, false);
 
                 if (phase != null)
                 {
-                    phase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER, MsgType.ADC_END);
+                    phase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.ADC_END);
 
                     //Verify PTx is in PT phase
                     measureResult.UpdateTestResult(TestResult.PASS);
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(measureResult_2, endMsg.GlobalPktIndex, endMsg.dStartTime, endMsg.dStopTime);
                         qITest.AddTest(measureResult_2);
 
-                        List<MsgType> qIMsgTypes = new List<MsgType>() { MsgType.COMM, MsgType.CE, MsgType.ADC_END };
+                        List<MsgType> qIMsgTypes = new List<MsgType>() { MsgType.COMM, MsgType.Control_Error, MsgType.ADC_END };
                         List<MsgType> foundMsgTypes = null;
 
                         // Runs one more pass than the number of packet types, so for three types
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> smeList = new List<StatusMessageElement>();
             // The status list stands at 1 until the tester reaches communication over CE.
-            StatusMessageElement comm = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.QI_1_2_COMPLIANCE);
+            StatusMessageElement comm = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.QI_1_2_COMPLIANCE);
             comm.strReceivedExpData = "Tester establishes Communication with BSUT.";
             comm.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             smeList.Add(comm);

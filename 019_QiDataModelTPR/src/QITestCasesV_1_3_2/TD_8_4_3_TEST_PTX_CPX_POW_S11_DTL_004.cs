@@ -135,24 +135,24 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qITest_CaseF = new QITestResult("TD_8_4_3 : Verify Inserted Packet sequence", 3);
 
                 //Phase Identification
-                CapturedQIcontrol = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, MsgType.ADC,5, MsgDecodedEnum.Maximum_Power_Transfer_Value_Watts_);
+                CapturedQIcontrol = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control,5, MsgDecodedEnum.Maximum_Power_Transfer_Value_Watts_);
                     if (CapturedQIcontrol != null)
                     {
-                      CapturedQIcontrol= ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER, MsgType.ADC);
+                      CapturedQIcontrol= ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control);
                         qITest_CaseA.UpdateTestResult(TestResult.e_Pass);
                         qITest.AddTest(qITest_CaseA);
 
                         // The index 1 asks for the first ADC packet in the chosen phase; a null
                         // result means the injection was not seen.
-                        msgFAMAns = ObjComm.objhelper.GetExpectedPacketfromPhase(CapturedQIcontrol, MsgType.ADC,1);
+                        msgFAMAns = ObjComm.objhelper.GetExpectedPacketfromPhase(CapturedQIcontrol, MsgType.Auxiliary_Data_Control,1);
                         if (msgFAMAns != null)
                         {
                             qITest_CaseD.UpdateTestResult(TestResult.e_Pass);
-                            qITest_CaseD.UpdateTestDesc("Tester sent ADC/rst packet at " + StaticHelpers.FormatTime(msgFAMAns.dStartTime, Units.ms));
+                            qITest_CaseD.UpdateTestDesc("Tester sent ADC/rst packet at " + StaticHelpers.FormatTime(msgFAMAns.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_CaseD, msgFAMAns.GlobalPktIndex, msgFAMAns.dStartTime, msgFAMAns.dStopTime);
                         qITest.AddTest(qITest_CaseD);
 
-                        msgTypeCheck = new List<MsgType> { MsgType.RP_0, MsgType.ControlError, MsgType.ADC};
+                        msgTypeCheck = new List<MsgType> { MsgType.RP_0, MsgType.Control_Error, MsgType.Auxiliary_Data_Control};
                         responseStates = new List<MsgType>();
                         // Four passes check up to four occurrences of the RP/0, CE, ADC sequence;
                         // a pass with no match is reported as Skip, not as a failure.
@@ -179,15 +179,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (testelement.ParamValue == 0)
                                 {
                                     qITest_CaseF.UpdateTestResult(TestResult.e_Pass);
-                                    qITest_CaseF.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.ms));                                                                           
+                                    qITest_CaseF.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.MILLI));                                                                           
                                 }
                                 else
                                 {
                                     qITest_CaseF.UpdateTestResult(TestResult.e_Skip);
-                                    qITest_CaseF.UpdateTestDesc("Tester sent RP/" + testelement.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.ms));                                    
+                                    qITest_CaseF.UpdateTestDesc("Tester sent RP/" + testelement.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.MILLI));                                    
                                 }
                               }
-                            if (MsgCond_Seq[2].msgType == MsgType.ADC )
+                            if (MsgCond_Seq[2].msgType == MsgType.Auxiliary_Data_Control )
                             { 
                                 adcElement = ObjComm.objhelper.GetQIdecodedElement(MsgCond_Seq[2].iMsgElements, MsgDecodedEnum.Maximum_Power_Transfer_Value_Watts_);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_CaseF, MsgCond_Seq[2].GlobalPktIndex, MsgCond_Seq[2].dStartTime, MsgCond_Seq[2].dStopTime);                                                              
@@ -198,12 +198,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (adcElement?.ParamValue == 5)
                                 {
                                 qITest_CaseF.UpdateTestResult(TestResult.e_Pass);
-                                    qITest_CaseF.UpdateTestDesc("Tester sent ADC/rst in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq[2].dStartTime, Units.ms));
+                                    qITest_CaseF.UpdateTestDesc("Tester sent ADC/rst in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq[2].dStartTime, Units.MILLI));
                                 }
                                 else
                                 {
                                     qITest_CaseF.UpdateTestResult(TestResult.e_Skip);
-                                    qITest_CaseF.UpdateTestDesc("Tester unable to send ADC/rst in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq[2].dStartTime, Units.ms));
+                                    qITest_CaseF.UpdateTestDesc("Tester unable to send ADC/rst in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq[2].dStartTime, Units.MILLI));
                                 }
                             }
 
@@ -217,9 +217,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qITest_CaseF.UpdateTestResult(TestResult.e_Pass);
-                                qITest_CaseF.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC/rst at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.ms));
+                                qITest_CaseF.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC/rst at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.MILLI));
                             }
-                                msgCond12 = MsgCond_Seq.Find(x => x.msgType == MsgType.ADC);
+                                msgCond12 = MsgCond_Seq.Find(x => x.msgType == MsgType.Auxiliary_Data_Control);
                                 if (msgCond12 != null)
                                 {
                                     // The response is searched for after the ADC packet in the
@@ -236,13 +236,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                                 qITest_CaseE.UpdateTestResult(TestResult.E_Fail_);
 
-                                    qITest_CaseE.UpdateTestDesc("BSUT generated " + msgCond_Ans.msgType + " response for ADC/rst packet at " + StaticHelpers.FormatTime(msgCond_Ans.dStartTime, Units.ms));
+                                    qITest_CaseE.UpdateTestDesc("BSUT generated " + msgCond_Ans.msgType + " response for ADC/rst packet at " + StaticHelpers.FormatTime(msgCond_Ans.dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_CaseE, msgCond_Ans.GlobalPktIndex, msgCond_Ans.dStartTime, msgCond_Ans.dStopTime);
                                     }
                                     else
                                     {
                                         qITest_CaseE.UpdateTestResult(TestResult.e_Skip);
-                                        qITest_CaseE.UpdateTestDesc("No Response is observed for ADC/rst packet at " + StaticHelpers.FormatTime(msgCond12.dStartTime, Units.ms));
+                                        qITest_CaseE.UpdateTestDesc("No Response is observed for ADC/rst packet at " + StaticHelpers.FormatTime(msgCond12.dStartTime, Units.MILLI));
                                     }
                                 }
 
@@ -300,11 +300,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement establishCommunication = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.ProductID_HardwareFWMajor_HardwareFWMiDecodedBytevorValueRevision_SoftwareFWMajor_SoftwareFWMinor_Revision_);
+            StatusMessageElement establishCommunication = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.ProductID_HardwareFWMajor_HardwareFWMiDecodedBytevorValueRevision_SoftwareFWMajor_SoftwareFWMinor_Revision_);
             establishCommunication.strReceivedExpData = "Tester establishes Communication with BSUT.";
             establishCommunication.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(establishCommunication);
-            StatusMessageElement sendCE = new StatusMessageElement(MsgType.ADC, false, 2, MsgDecodedEnum.Maximum_Power_Transfer_Value_Watts_, 5);
+            StatusMessageElement sendCE = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, 2, MsgDecodedEnum.Maximum_Power_Transfer_Value_Watts_, 5);
             sendCE.strReceivedExpData = "Tester sent ADC/rst data packet.";
             sendCE.strNotreceivedExpData = "Tester yet to send ADC/rst, please adjust the coil!";
             statusMessageElements.Add(sendCE);

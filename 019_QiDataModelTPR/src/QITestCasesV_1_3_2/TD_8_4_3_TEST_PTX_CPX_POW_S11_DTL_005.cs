@@ -138,22 +138,22 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qITest_CaseF = new QITestResult("TD_8_4_3 : Verify Inserted Packet sequence", 3);
 
                 //Phase Identification
-                CapturedQIcontrol = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, MsgType.ADC,-1, MsgDecodedEnum.ProductID_HardwareFWMajor_HardwareFWMiDecodedBytevorValueRevision_SoftwareFWMajor_SoftwareFWMinor_Revision_);
+                CapturedQIcontrol = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control,-1, MsgDecodedEnum.ProductID_HardwareFWMajor_HardwareFWMiDecodedBytevorValueRevision_SoftwareFWMajor_SoftwareFWMinor_Revision_);
                     if (CapturedQIcontrol != null)
                     {
-                      CapturedQIcontrol= ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER, MsgType.ADC);
+                      CapturedQIcontrol= ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control);
                         qITest_CaseA.UpdateTestResult(TestResult.e_Pass);
                         qITest.AddTest(qITest_CaseA);
 
-                        msgFAMAns = ObjComm.objhelper.GetExpectedPacketfromPhase(CapturedQIcontrol, MsgType.ADC,1);
+                        msgFAMAns = ObjComm.objhelper.GetExpectedPacketfromPhase(CapturedQIcontrol, MsgType.Auxiliary_Data_Control,1);
                         if (msgFAMAns != null)
                         {
                             qITest_CaseD.UpdateTestResult(TestResult.e_Pass);
-                            qITest_CaseD.UpdateTestDesc("Tester sent ADC/prop packet at " + StaticHelpers.FormatTime(msgFAMAns.dStartTime, Units.ms));
+                            qITest_CaseD.UpdateTestDesc("Tester sent ADC/prop packet at " + StaticHelpers.FormatTime(msgFAMAns.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_CaseD, msgFAMAns.GlobalPktIndex, msgFAMAns.dStartTime, msgFAMAns.dStopTime);
                         qITest.AddTest(qITest_CaseD);
 
-                        msgTypeCheck = new List<MsgType> { MsgType.RP_0, MsgType.ControlError, MsgType.ADC};
+                        msgTypeCheck = new List<MsgType> { MsgType.RP_0, MsgType.Control_Error, MsgType.Auxiliary_Data_Control};
                         responseStates = new List<MsgType>();
                         loopCount_Control = 4;
                         for (loopCount = 0; loopCount < loopCount_Control; loopCount++)
@@ -171,17 +171,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (testelement.ParamValue == 0)
                                 {
                                     qITest_CaseF.UpdateTestResult(TestResult.e_Pass);
-                                    qITest_CaseF.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.ms));                                                                           
+                                    qITest_CaseF.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.MILLI));                                                                           
                                 }
                                 else
                                 {
                                     qITest_CaseF.UpdateTestResult(TestResult.e_Skip);
-                                    qITest_CaseF.UpdateTestDesc("Tester sent RP/" + testelement.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.ms));
+                                    qITest_CaseF.UpdateTestDesc("Tester sent RP/" + testelement.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.MILLI));
                                     }
                                 }
                             // Indexes 0 and 2 are only valid after the full three-packet match
                             // checked above.
-                            if (MsgCond_Seq[2].msgType == MsgType.ADC )
+                            if (MsgCond_Seq[2].msgType == MsgType.Auxiliary_Data_Control )
                             { 
                                 adcElement = ObjComm.objhelper.GetQIdecodedElement(MsgCond_Seq[2].iMsgElements, MsgDecodedEnum.Maximum_Power_Transfer_Value_Watts_);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_CaseF, MsgCond_Seq[2].GlobalPktIndex, MsgCond_Seq[2].dStartTime, MsgCond_Seq[2].dStopTime);                                                              
@@ -191,12 +191,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (adcElement?.ParamValue == unSupportedADCProp.First())
                                 {
                                 qITest_CaseF.UpdateTestResult(TestResult.e_Pass);
-                                    qITest_CaseF.UpdateTestDesc("Tester sent ADC/prop in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq[2].dStartTime, Units.ms));
+                                    qITest_CaseF.UpdateTestDesc("Tester sent ADC/prop in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq[2].dStartTime, Units.MILLI));
                                 }
                                 else
                                 {
                                     qITest_CaseF.UpdateTestResult(TestResult.e_Skip);
-                                    qITest_CaseF.UpdateTestDesc("Tester unable to send ADC/prop in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq[2].dStartTime, Units.ms));
+                                    qITest_CaseF.UpdateTestDesc("Tester unable to send ADC/prop in the sequence, at " + StaticHelpers.FormatTime(MsgCond_Seq[2].dStartTime, Units.MILLI));
                                 }
                             }
 
@@ -210,12 +210,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                             {
                                 qITest_CaseF.UpdateTestResult(TestResult.e_Pass);
-                                qITest_CaseF.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC/prop at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.ms));
+                                qITest_CaseF.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC/prop at " + StaticHelpers.FormatTime(MsgCond_Seq.First().dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_CaseF, MsgCond_Seq.First().GlobalPktIndex, MsgCond_Seq.First().dStartTime, MsgCond_Seq.First().dStopTime);
 
                             }
 
-                                msgCond12 = MsgCond_Seq.Find(x => x.msgType == MsgType.ADC);
+                                msgCond12 = MsgCond_Seq.Find(x => x.msgType == MsgType.Auxiliary_Data_Control);
                                 if (msgCond12 != null)
                                 {
                                     msgCond_Ans = ObjComm.objhelper.GetQImessageResponse(CapturedQIcontrol.qIMsgs, msgCond12, MsgDecodedEnum.ProductID_HardwareFWMajor_HardwareFWMiDecodedBytevorValueRevision_SoftwareFWMajor_SoftwareFWMinor_Revision_);
@@ -229,13 +229,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else
                                             qITest_CaseE.UpdateTestResult(TestResult.E_Fail_);
 
-                                        qITest_CaseE.UpdateTestDesc("BSUT generated " + msgCond_Ans.msgType + " response for ADC/prop packet at " + StaticHelpers.FormatTime(msgCond_Ans.dStartTime, Units.ms));
+                                        qITest_CaseE.UpdateTestDesc("BSUT generated " + msgCond_Ans.msgType + " response for ADC/prop packet at " + StaticHelpers.FormatTime(msgCond_Ans.dStartTime, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_CaseE, msgCond_Ans.GlobalPktIndex, msgCond_Ans.dStartTime, msgCond_Ans.dStopTime);
                                     }
                                     else
                                     {
                                         qITest_CaseE.UpdateTestResult(TestResult.e_Skip);
-                                        qITest_CaseE.UpdateTestDesc("No Response is observed for ADC/prop packet at " + StaticHelpers.FormatTime(msgCond12.dStartTime, Units.ms));
+                                        qITest_CaseE.UpdateTestDesc("No Response is observed for ADC/prop packet at " + StaticHelpers.FormatTime(msgCond12.dStartTime, Units.MILLI));
                                     }
                                 }
 
@@ -286,13 +286,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement establishCommunication = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.ProductID_HardwareFWMajor_HardwareFWMiDecodedBytevorValueRevision_SoftwareFWMajor_SoftwareFWMinor_Revision_);
+            StatusMessageElement establishCommunication = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.ProductID_HardwareFWMajor_HardwareFWMiDecodedBytevorValueRevision_SoftwareFWMajor_SoftwareFWMinor_Revision_);
             establishCommunication.strReceivedExpData = "Tester establishes Communication with BSUT.";
             establishCommunication.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(establishCommunication);
             // The wait condition expects the ADC packet to decode to 16, which does not follow the
             // injected property, so the wait may run until the two-minute timeout.
-            StatusMessageElement sendCE = new StatusMessageElement(MsgType.ADC, false, 2, MsgDecodedEnum.Maximum_Power_Transfer_Value_Watts_, 16);
+            StatusMessageElement sendCE = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, 2, MsgDecodedEnum.Maximum_Power_Transfer_Value_Watts_, 16);
             sendCE.strReceivedExpData = "Tester sent ADC/prop data packet.";
             sendCE.strNotreceivedExpData = "Tester yet to send ADC/prop, please adjust the coil!";
             statusMessageElements.Add(sendCE);

@@ -155,13 +155,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // This first call only confirms that some power transfer phase contains an
                 // ADC/prop packet. The next call then chooses the phase with the most messages to
                 // run the checks on.
-                QIPhaseControl pPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADC_Prop);
+                QIPhaseControl pPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control);
                 if (pPhaseControl != null)
                 {
-                    pPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADC_Prop);
+                    pPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control);
                     testResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(testResult);
-                    QIMsg expTest = ObjComm.objhelper.GetExpectedPacketfromPhase(pPhaseControl, MsgType.ADC_Prop);
+                    QIMsg expTest = ObjComm.objhelper.GetExpectedPacketfromPhase(pPhaseControl, MsgType.Auxiliary_Data_Control);
                     if (expTest != null)
                     {
                         testResult1.UpdateTestResult(TestResult.PASS);
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult1, expTest.GlobalPktIndex, expTest.dStartTime, expTest.dStopTime);
                         qITest.AddTest(testResult1);
 
-                        List<MsgType> lstofMsgs = new List<MsgType>() { MsgType.SignalStrength, MsgType.CE, MsgType.ADC_Prop };
+                        List<MsgType> lstofMsgs = new List<MsgType>() { MsgType.Signal_Strength, MsgType.Control_Error, MsgType.Auxiliary_Data_Control };
                         List<MsgType> sequenceFound = null;
                         // Checks the first four occurrences of the RP/0, CE, ADC/prop sequence.
                         // Each pass adds its own sequence result and response result, so eight
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             testResult3 = new QITestResult("TD_8_4_3 : Verify Response of " + StaticHelpers.nthDescription(i + 1) + " ADC/prop Packet", 4);
                             if (seqList?.Count == lstofMsgs.Count)
                             {
-                                if (seqList[0].msgType == MsgType.SignalStrength)
+                                if (seqList[0].msgType == MsgType.Signal_Strength)
                                 {
                                     QIMsgElement idmsgelement = ObjComm.objhelper.GetQIdecodedElement(seqList[0].iMsgElements, MsgDecodedEnum.RP);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testResult2, seqList[0].GlobalPktIndex, seqList[0].dStartTime, seqList[0].dStopTime);
@@ -202,10 +202,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     }
 
                                 }
-                                if (seqList[2].msgType == MsgType.ADC_Prop)
+                                if (seqList[2].msgType == MsgType.Auxiliary_Data_Control)
                                 {
                                     //verify the ADC/prop
-                                    QIMsgElement idmsgelement = ObjComm.objhelper.GetQIdecodedElement(seqList[2].iMsgElements, MsgDecodedEnum.ADC_Prop_ID);
+                                    QIMsgElement idmsgelement = ObjComm.objhelper.GetQIdecodedElement(seqList[2].iMsgElements, MsgDecodedEnum.Estimated_Received_Power_Value);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testResult2, seqList[2].GlobalPktIndex, seqList[2].dStartTime, seqList[2].dStopTime);
                                     // The null-conditional means a missing ID element compares
                                     // unequal and records a failure rather than throwing.
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testResult2, seqList.First().GlobalPktIndex, seqList.First().dStartTime, seqList.First().dStopTime);
                                 }
                                 // to verify the response for ADC/prop packet
-                                var adcpacket = seqList.Find(x => x.msgType == MsgType.ADC_Prop);
+                                var adcpacket = seqList.Find(x => x.msgType == MsgType.Auxiliary_Data_Control);
                                 if (adcpacket != null)
                                 {
                                     QIMsg msgresp =ObjComm.objhelper.GetQImessageResponse(pPhaseControl.qIMsgs, adcpacket, MsgDecodedEnum.BSUT_SremgDecId);
@@ -299,12 +299,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>(); ;
             // The third argument appears to give the order in which the status messages are
             // expected: CE first, then ADC/prop.
-            StatusMessageElement omsg = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.BSUT_SremgDecId);
+            StatusMessageElement omsg = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.BSUT_SremgDecId);
             omsg.strReceivedExpData = "Tester establishes Communication with BSUT.";
             omsg.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(omsg);
             // This status entry matches the ADC/prop ID element, with an extra argument of 16.
-            StatusMessageElement omsg1 = new StatusMessageElement(MsgType.ADC_Prop, false, 2, MsgDecodedEnum.ADC_Prop_ID, 16);
+            StatusMessageElement omsg1 = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, 2, MsgDecodedEnum.Estimated_Received_Power_Value, 16);
             omsg1.strReceivedExpData = "Tester sent ADC/prop data packet.";
             omsg1.strNotreceivedExpData = "Tester yet to send ADC/prop, please adjust the coil!";
             statusMessageElements.Add(omsg1);

@@ -131,13 +131,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult testResult3 = new QITestResult("TD_8_4_3 : Verify Response of ADC/reserved Packet", 4);
                 // This call confirms that an ADC/prop packet occurs in power transfer, and the
                 // next call chooses the phase with the most messages for the detailed checks.
-                QIPhaseControl pPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADC_Prop);
+                QIPhaseControl pPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control);
                 if (pPhaseControl != null)
                 {
-                    pPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADC_Prop);
+                    pPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control);
                     testResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(testResult);
-                    QIMsg expTest = ObjComm.objhelper.GetExpectedPacketfromPhase(pPhaseControl, MsgType.ADC_Prop);
+                    QIMsg expTest = ObjComm.objhelper.GetExpectedPacketfromPhase(pPhaseControl, MsgType.Auxiliary_Data_Control);
                     if (expTest != null)
                     {
                         testResult1.UpdateTestResult(TestResult.PASS);
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testResult1, expTest.GlobalPktIndex, expTest.dStartTime, expTest.dStopTime);
                         qITest.AddTest(testResult1);
 
-                        List<MsgType> lstofMsgs = new List<MsgType>() { MsgType.SignalStrength, MsgType.CE, MsgType.ADC_Prop };
+                        List<MsgType> lstofMsgs = new List<MsgType>() { MsgType.Signal_Strength, MsgType.Control_Error, MsgType.Auxiliary_Data_Control };
                         List<MsgType> sequenceFound = null;
                         // Four occurrences of the RP/0, CE, ADC sequence are checked, and each
                         // adds two sub-results whether or not it is found.
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             testResult3 = new QITestResult("TD_8_4_3 : Verify Response of " + StaticHelpers.nthDescription(i + 1) + " ADC Packet", 4);
                             if (seqList?.Count == lstofMsgs.Count)
                             {
-                                if (seqList[0].msgType == MsgType.SignalStrength)
+                                if (seqList[0].msgType == MsgType.Signal_Strength)
                                 {
                                     QIMsgElement idmsgelement = ObjComm.objhelper.GetQIdecodedElement(seqList[0].iMsgElements, MsgDecodedEnum.RP);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(testResult2, seqList[0].GlobalPktIndex, seqList[0].dStartTime, seqList[0].dStopTime);
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     testResult2.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + StaticHelpers.FormatTime(seqList.First().dStartTime, Units.mSec));
                                 }
                                 // to verify the response for ADC/prop packet
-                                var adcpacket = seqList.Find(x => x.msgType == MsgType.ADC_Prop);
+                                var adcpacket = seqList.Find(x => x.msgType == MsgType.Auxiliary_Data_Control);
                                 if (adcpacket != null)
                                 {
                                     QIMsg msgresp = ObjComm.objhelper.GetQImessageResponse(pPhaseControl.qIMsgs, adcpacket, MsgDecodedEnum.BSUT_SremgDecId);
@@ -250,13 +250,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>(); ;
-            StatusMessageElement omsg = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.BSUT_SremgDecId);
+            StatusMessageElement omsg = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.BSUT_SremgDecId);
             omsg.strReceivedExpData = "Tester establishes Communication with BSUT.";
             omsg.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(omsg);
             // Unlike the _006 case, this status entry matches on BSUT_SremgDecId rather than
             // ADC_Prop_ID, and it has no trailing argument.
-            StatusMessageElement omsg1 = new StatusMessageElement(MsgType.ADC_Prop, false, 2, MsgDecodedEnum.BSUT_SremgDecId);
+            StatusMessageElement omsg1 = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, 2, MsgDecodedEnum.BSUT_SremgDecId);
             omsg1.strReceivedExpData = "Tester sent ADC data packet.";
             omsg1.strNotreceivedExpData = "Tester yet to send ADC, please adjust the coil!";
             statusMessageElements.Add(omsg1);

@@ -106,25 +106,25 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult adctestdata = new QITestResult("TD_8_4_3 : Verify ADC/reserved Packet", (int)ValidateTestCase_TestSteps.TS2);
                 QITestResult adcsequencetestdata = new QITestResult("TD_8_4_3 : Verify Inserted Packet sequence", (int)ValidateTestCase_TestSteps.TS3);
                 QITestResult adcresponsetestdata = new QITestResult("TD_8_4_3 : Verify Response of ADC/reserved Packet", (int)ValidateTestCase_TestSteps.TS4);
-                var qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.ADC_RESERVED);
+                var qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.ADC_RESERVED);
                 if (qiphase != null)
                 {
                     // The first lookup only proves that the phase exists. The messages are then
                     // taken from the phase returned by GetMaxPhaseMsgs, presumably the one holding
                     // the most of them.
-                    qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADC_RESERVED);
+                    qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.ADC_RESERVED);
                     powertransferphase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(powertransferphase, true);
                     var adcmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphase, MsgType.ADC_RESERVED);
                     if (adcmsg != null)
                     {
                         adctestdata.UpdateTestResult(TestResult.PASS);
-                        adctestdata.UpdateTestDesc("Tester sent ADC/reserved packet at " + adcmsg.dStartTime.FormatTime(Units.Microsecond));
+                        adctestdata.UpdateTestDesc("Tester sent ADC/reserved packet at " + adcmsg.dStartTime.FormatTime(Units.MICRO));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(adctestdata, adcmsg.GlobalPktIndex, adcmsg.dStartTime, adcmsg.dStopTime);
                         qITest.AddTest(adctestdata, true);
                         // Expected order for each insertion: control error, then request power,
                         // then the inserted packet.
-                        List<MsgType> msgtypeseq = new List<MsgType> { MsgType.Control_Error_Packet, MsgType.REQUEST_POWER, MsgType.ADC_RESERVED };
+                        List<MsgType> msgtypeseq = new List<MsgType> { MsgType.Control_Error, MsgType.REQUEST_POWER, MsgType.ADC_RESERVED };
                         List<MsgType> msgseq;
                         for (int i = 0; i < 4; i++)
                         {
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // falls into the failure branch below.
                             if (msgadcseq?.Count == msgtypeseq.Count)
                             {
-                                if (msgadcseq[0].msgType == MsgType.Control_Error_Packet)
+                                if (msgadcseq[0].msgType == MsgType.Control_Error)
                                 {
                                     var rpval = ObjComm.objhelper.GetQIdecodedElement(msgadcseq[0].iMsgElements, MsgDecodedEnum.Control_Error_Packet_RPm);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(adcsequencetestdata, msgadcseq[0].GlobalPktIndex, msgadcseq[0].dStartTime, msgadcseq[0].dStopTime);
@@ -147,12 +147,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (rpval.ParamValue == 0)
                                     {
                                         adcsequencetestdata.UpdateTestResult(TestResult.PASS);
-                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
+                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.MICRO));
                                     }
                                     else
                                     {
                                         adcsequencetestdata.UpdateTestResult(TestResult.FAIL);
-                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/" + rpval.DecodedVal + " in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
+                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/" + rpval.DecodedVal + " in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.MICRO));
                                     }
                                 }
                                 if (msgseq.Count > 1)
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     adcsequencetestdata.UpdateTestResult(TestResult.PASS);
-                                    adcsequencetestdata.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
+                                    adcsequencetestdata.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + msgadcseq.First().dStartTime.FormatTime(Units.MICRO));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(adcsequencetestdata, msgadcseq.First().GlobalPktIndex, msgadcseq.First().dStartTime, msgadcseq.First().dStopTime);
                                 }
 
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                     if (adcstrength != null)
                                     {
-                                        if (adcstrength.msgType == MsgType.POWER_CONTROL || adcstrength.msgType == MsgType.CONFIGURATION)
+                                        if (adcstrength.msgType == MsgType.POWER_CONTROL || adcstrength.msgType == MsgType.Configuration)
                                         {
                                             adcresponsetestdata.UpdateTestResult(TestResult.PASS);
                                         }
@@ -184,13 +184,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // rather than Pass or Fail.
                                             adcresponsetestdata.UpdateTestResult(default(TestResult));
                                         }
-                                        adcresponsetestdata.UpdateTestDesc($"BSUT generated {adcstrength.msgType.ToString()} response for ADC packet at " + adcstrength.dStartTime.FormatTime(Units.Microsecond));
+                                        adcresponsetestdata.UpdateTestDesc($"BSUT generated {adcstrength.msgType.ToString()} response for ADC packet at " + adcstrength.dStartTime.FormatTime(Units.MICRO));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(adcresponsetestdata, adcstrength.GlobalPktIndex, adcstrength.dStartTime, adcstrength.dStopTime);
                                     }
                                     else
                                     {
                                         adcresponsetestdata.UpdateTestResult(TestResult.FAIL);
-                                        adcresponsetestdata.UpdateTestDesc("No Response is observed for ADC packet at " + msgresp.dStartTime.FormatTime(Units.Microsecond));
+                                        adcresponsetestdata.UpdateTestDesc("No Response is observed for ADC packet at " + msgresp.dStartTime.FormatTime(Units.MICRO));
                                     }
                                 }
                             }
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + "--> ValidateTest()" + ex.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + "--> ValidateTest()" + ex.ToString());
             }
             return toReturn;
         }

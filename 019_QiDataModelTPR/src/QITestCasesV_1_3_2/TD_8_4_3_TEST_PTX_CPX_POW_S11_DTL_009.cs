@@ -91,12 +91,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult adcsequencetestdata = new QITestResult("TD_8_4_3 : Verify Inserted Packet sequence", (int)ValidateTestCase_TestSteps.TS3);
                 QITestResult adcresponsetestdata = new QITestResult("TD_8_4_3 : Verify Response of ADT/1e Packet", (int)ValidateTestCase_TestSteps.TS4);
 
-                var qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.ADT);
+                var qiphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.ADT);
                 if (qiphase != null)
                 {
                     // The existence check uses the first matching phase, and the messages come
                     // from the phase chosen by GetMaxPhaseMsgs.
-                    qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT);
+                    qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.ADT);
 
                     powertransferphase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(powertransferphase, true);
@@ -104,10 +104,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (adcmsg != null)
                     {
                         adctestdata.UpdateTestResult(TestResult.PASS);
-                        adctestdata.UpdateTestDesc("Tester sent ADT/1e packet at " + adcmsg.dStartTime.FormatTime(Units.Microsecond));
+                        adctestdata.UpdateTestDesc("Tester sent ADT/1e packet at " + adcmsg.dStartTime.FormatTime(Units.MICRO));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(adctestdata, adcmsg.GlobalPktIndex, adcmsg.dStartTime, adcmsg.dStopTime);
                         qITest.AddTest(adctestdata, true);
-                        List<MsgType> msgtypeseq = new List<MsgType> { MsgType.Control_Error_Packet, MsgType.REQUEST_POWER, MsgType.ADT };
+                        List<MsgType> msgtypeseq = new List<MsgType> { MsgType.Control_Error, MsgType.REQUEST_POWER, MsgType.ADT };
                         List<MsgType> msgseq;
                         for (int i = 0; i < 4; i++)
                         {
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // insertion.
                             if (msgadcseq?.Count == msgtypeseq.Count)
                             {
-                                if (msgadcseq[0].msgType == MsgType.Control_Error_Packet)
+                                if (msgadcseq[0].msgType == MsgType.Control_Error)
                                 {
                                     var rpval = ObjComm.objhelper.GetQIdecodedElement(msgadcseq[0].iMsgElements, MsgDecodedEnum.Control_Error_Packet_RPm);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(adcsequencetestdata, msgadcseq[0].GlobalPktIndex, msgadcseq[0].dStartTime, msgadcseq[0].dStopTime);
@@ -130,12 +130,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (rpval.ParamValue == 0)
                                     {
                                         adcsequencetestdata.UpdateTestResult(TestResult.PASS);
-                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
+                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.MICRO));
                                     }
                                     else
                                     {
                                         adcsequencetestdata.UpdateTestResult(TestResult.FAIL);
-                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/" + rpval.DecodedVal + " in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
+                                        adcsequencetestdata.UpdateTestDesc("Tester sent RP/" + rpval.DecodedVal + " in the sequence, at " + msgadcseq.First().dStartTime.FormatTime(Units.MICRO));
                                     }
                                 }
                                 if (msgseq.Count > 1)
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     adcsequencetestdata.UpdateTestResult(TestResult.PASS);
-                                    adcsequencetestdata.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/1e at " + msgadcseq.First().dStartTime.FormatTime(Units.Microsecond));
+                                    adcsequencetestdata.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/1e at " + msgadcseq.First().dStartTime.FormatTime(Units.MICRO));
                                 }
 
                                 var msgresp = msgadcseq.Find(x => x.msgType == MsgType.ADT);
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // POWERPROFILE get the default result. Any other type
                                         // leaves the result untouched, though a description is
                                         // still written.
-                                        if (adcstrength.msgType == MsgType.CONFIGURATION || adcstrength.msgType == MsgType.POWER_CONTROL)
+                                        if (adcstrength.msgType == MsgType.Configuration || adcstrength.msgType == MsgType.POWER_CONTROL)
                                         {
                                             adcresponsetestdata.UpdateTestResult(TestResult.PASS);
                                         }
@@ -172,13 +172,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         }
                                         // The time shown is taken from the last packet of the
                                         // sequence, not from the response packet.
-                                        adcresponsetestdata.UpdateTestDesc($"BSUT generated {adcstrength.msgType.ToString()} response for ADT/1e packet at" + msgadcseq.Last().dStartTime.FormatTime(Units.Microsecond));
+                                        adcresponsetestdata.UpdateTestDesc($"BSUT generated {adcstrength.msgType.ToString()} response for ADT/1e packet at" + msgadcseq.Last().dStartTime.FormatTime(Units.MICRO));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(adcresponsetestdata, adcstrength.GlobalPktIndex, adcstrength.dStartTime, adcstrength.dStopTime);
                                     }
                                     else
                                     {
                                         adcresponsetestdata.UpdateTestResult(TestResult.FAIL);
-                                        adcresponsetestdata.UpdateTestDesc("No Response is observed for ADT/1e packet at " + msgresp.dStartTime.FormatTime(Units.Microsecond));
+                                        adcresponsetestdata.UpdateTestDesc("No Response is observed for ADT/1e packet at " + msgresp.dStartTime.FormatTime(Units.MICRO));
                                     }
                                 }
                             }
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + "--> ValidateTest()" + ex.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + "--> ValidateTest()" + ex.ToString());
             }
             return toReturn;
         }

@@ -94,10 +94,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qiResponse = new QITestResult("TD_8_4_3 : Verify Response of ADT/1o Packet", 4);
                 // This first lookup only checks that a power transfer phase with an ADT packet
                 // exists; the next line replaces it with the phase that has the most ADT messages.
-                analysephase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.ADT);
+                analysephase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.ADT);
                 if(analysephase != null)
                 {
-                analysephase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT);
+                analysephase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.ADT);
                 qITestCase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestCase);
                         // The ADT packet is looked for in the power transfer phase itself, not in
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (qIMsg != null)
                         {
                             qiADTPKt.UpdateTestResult(TestResult.PASS);
-                            qiADTPKt.UpdateTestDesc("Tester sent ADT/1o packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Second));
+                            qiADTPKt.UpdateTestDesc("Tester sent ADT/1o packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiADTPKt, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                             qITest.AddTest(qiADTPKt);
 
@@ -132,12 +132,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (qIMsgElement.ParamValue == 0)
                                         {
                                             qiSeq.UpdateTestResult(TestResult.PASS);
-                                            qiSeq.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
+                                            qiSeq.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.SECONDS));
                                         }
                                         else
                                         {
                                             qiSeq.UpdateTestResult(TestResult.FAIL);
-                                            qiSeq.UpdateTestDesc("Tester sent RP/" + qIMsgElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
+                                            qiSeq.UpdateTestDesc("Tester sent RP/" + qIMsgElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.SECONDS));
                                         }
                                     }
                                     // This result replaces the RP/0 result set just above, so an
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         qiSeq.UpdateTestResult(TestResult.PASS);
-                                        qiSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/1o at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
+                                        qiSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/1o at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.SECONDS));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiSeq, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                     }
                                     qIMsg = qIMsgs.Find(x => x.msgType == MsgType.ADT);
@@ -165,13 +165,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             else if (qIMsg1.msgType == MsgType.LD_ACK || qIMsg1.msgType == MsgType.AC_MISSING)
                                                 qiResponse.UpdateTestResult(TestResult.Warning);
 
-                                            qiResponse.UpdateTestDesc("BSUT generated " + qIMsg1.msgType.ToString() + " response for ADT/1o packet at" + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.Second));
+                                            qiResponse.UpdateTestDesc("BSUT generated " + qIMsg1.msgType.ToString() + " response for ADT/1o packet at" + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.SECONDS));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiResponse, qIMsg1.GlobalPktIndex, qIMsg1.dStartTime, qIMsg1.dStopTime);
                                         }
                                         else
                                         {
                                             qiResponse.UpdateTestResult(TestResult.FAIL);
-                                            qiResponse.UpdateTestDesc("No Response is observed for ADT packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Second));
+                                            qiResponse.UpdateTestDesc("No Response is observed for ADT packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS));
                                         }
                                     }
                                 }

@@ -50,10 +50,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The message handed to the tester is the ADT/2e header byte followed by this
                 // payload.
-                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT_2e);
+                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_2_Even);
 
                 List<byte> msgtoOpen = new List<byte>();
-                msgtoOpen.Add((byte)MsgType.ADT_2e);
+                msgtoOpen.Add((byte)MsgType.Auxiliary_Data_Transport_2_Even);
                 msgtoOpen.AddRange(payload);
                 CoilType testingCoil = AppFrameWork.CoilType.Power_Class1;
                 ObjComm.StartTestCase_V_1_3(3, testingCoil, SectionID.On_Ch_Stats, true, true,
@@ -123,19 +123,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // A power-transfer phase with no ADT/2e packet counts as a failed phase check, not
                 // a failed packet check.
                 Phase_Control = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl,
-                   AppFrameWork.Phase_Type.Power_Transfer, AppFrameWork.MsgType.ADT_2e, -1);
+                   AppFrameWork.Phase_Type.Power_transfer_Phase, AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Even, -1);
 
                 if (Phase_Control != null)
                 {
                     // Re-selects the power-transfer phase that holds the most ADT/2e messages, so
                     // all later searches run on that phase instead of the first match.
                     Phase_Control = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper,
-                    AppFrameWork.Phase_Type.Power_Transfer, AppFrameWork.MsgType.ADT_2e);
+                    AppFrameWork.Phase_Type.Power_transfer_Phase, AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Even);
                     qITest1_Verify_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest1_Verify_Phase);
 
                     expected_ADT2e_PTX = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase_Control,
-                        AppFrameWork.MsgType.ADT_2e, 1);
+                        AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Even, 1);
 
                     if (expected_ADT2e_PTX != null)
                     {
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // the ACK, then ADT/2e, as the messages below put it.
                         exp_msg_sequence = new List<MsgType> {
                             MsgType.Ignored,
-                            MsgType.ACK,MsgType.ADT_2e};
+                            MsgType.ACK,MsgType.Auxiliary_Data_Transport_2_Even};
                         // Four inserted sequences are graded; the index i picks which occurrence
                         // the helper returns, and each pass adds its own step 3 and step 4
                         // results.
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 // The response lookup needs the ADT/2e inside this sequence; if it
                                 // is absent, step 4 is added with no result set.
-                                pkt_QMD_PTX = sequence.Find(x => x.msgType == AppFrameWork.MsgType.ADT_2e);
+                                pkt_QMD_PTX = sequence.Find(x => x.msgType == AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Even);
                                 if (pkt_QMD_PTX != null)
                                 {
                                     pkt_QMD_PTXresponse = ObjComm.objhelper.GetQImessageResponse(Phase_Control.qIMsgs,
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             };
             listMsgElements.Add(comstatus);
 
-            StatusMessageElement status_Timeout = new StatusMessageElement(AppFrameWork.MsgType.ADT_2e, false, 2,
+            StatusMessageElement status_Timeout = new StatusMessageElement(AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Even, false, 2,
                 MsgDecodedEnum.all_msgs)
             {
                 strReceivedExpData = "Tester sent ADT/2e data packet.",

@@ -48,10 +48,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The message handed to the tester is the ADT/2o header byte followed by this
                 // payload.
-                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT_2o);
+                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_2_Odd);
 
                 List<byte> msgtoOpen = new List<byte>();
-                msgtoOpen.Add((byte)MsgType.ADT_2o);
+                msgtoOpen.Add((byte)MsgType.Auxiliary_Data_Transport_2_Odd);
                 msgtoOpen.AddRange(payload);
                 CoilType testingCoil = AppFrameWork.CoilType.Power_Class1;
                 ObjComm.StartTestCase_V_1_3(3, testingCoil, SectionID.On_Ch_Stats, true, true,
@@ -121,19 +121,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // A power-transfer phase with no ADT/2o packet counts as a failed phase check, not
                 // a failed packet check.
                 Phase_Control = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl,
-                   AppFrameWork.Phase_Type.Power_Transfer, AppFrameWork.MsgType.ADT_2o, -1);
+                   AppFrameWork.Phase_Type.Power_transfer_Phase, AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Odd, -1);
 
                 if (Phase_Control != null)
                 {
                     // Re-selects the power-transfer phase that holds the most ADT/2o messages, so
                     // all later searches run on that phase instead of the first match.
                     Phase_Control = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper,
-                    AppFrameWork.Phase_Type.Power_Transfer, AppFrameWork.MsgType.ADT_2o);
+                    AppFrameWork.Phase_Type.Power_transfer_Phase, AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Odd);
                     qITest1_Verify_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest1_Verify_Phase);
 
                     expected_ADT2o_PTX = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase_Control,
-                        AppFrameWork.MsgType.ADT_2o, 1);
+                        AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Odd, 1);
 
                     if (expected_ADT2o_PTX != null)
                     {
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // the ACK, then ADT/2o.
                         exp_msg_sequence = new List<MsgType> {
                             MsgType.Ignored,
-                            MsgType.ACK,MsgType.ADT_2o};
+                            MsgType.ACK,MsgType.Auxiliary_Data_Transport_2_Odd};
                         // Four inserted sequences are graded; the index i picks which occurrence
                         // the helper returns, and each pass adds its own step 3 and step 4
                         // results.
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
                                 // The response lookup needs the ADT/2o inside this sequence; if it
                                 // is absent, step 4 is added with no result set.
-                                pkt_QMD_PTX = sequence.Find(x => x.msgType == AppFrameWork.MsgType.ADT_2o);
+                                pkt_QMD_PTX = sequence.Find(x => x.msgType == AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Odd);
                                 if (pkt_QMD_PTX != null)
                                 {
                                     pkt_QMD_PTXresponse = ObjComm.objhelper.GetQImessageResponse(Phase_Control.qIMsgs,
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             };
             listMsgElements.Add(comstatus);
 
-            StatusMessageElement status_Timeout = new StatusMessageElement(AppFrameWork.MsgType.ADT_2o, false, 2,
+            StatusMessageElement status_Timeout = new StatusMessageElement(AppFrameWork.MsgType.Auxiliary_Data_Transport_2_Odd, false, 2,
                 MsgDecodedEnum.all_msgs)
             {
                 strReceivedExpData = "Tester sent ADT/2o data packet.",

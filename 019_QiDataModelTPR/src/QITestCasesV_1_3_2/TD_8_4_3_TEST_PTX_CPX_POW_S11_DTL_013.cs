@@ -134,12 +134,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This call only checks that a power transfer phase containing 0x36 exists. The
                 // phase actually examined is the one returned by GetMaxPhaseMsgs below.
-                QIPhaseControl qIPhasePp = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, (MsgType)0x36);
+                QIPhaseControl qIPhasePp = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, (MsgType)0x36);
 
                 if (qIPhasePp != null)
                 {
 
-                    qIPhasePp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, (MsgType)0x36);
+                    qIPhasePp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, (MsgType)0x36);
                     PPtest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PPtest, true);
 
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(uadt, true);
 
                         #region Sec-2(Inserted Packets sequence validation)
-                        List<MsgType> Expectedmsgsseq = new List<MsgType>() { MsgType.RP, MsgType.CC, (MsgType)0x36 };
+                        List<MsgType> Expectedmsgsseq = new List<MsgType>() { MsgType._24_bit_Received_Power, MsgType.CC, (MsgType)0x36 };
                         List<MsgType> missingMsgs = null;
                         List<QIMsg> lineo;
                         int CounterFour = 0;
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // The RP verdict set here can be overwritten by the missingMsgs
                                 // check that follows. Only the last UpdateTestResult call stands.
-                                if (lineo[0].msgType == MsgType.RP)
+                                if (lineo[0].msgType == MsgType._24_bit_Received_Power)
                                 {
                                     var dec = ObjComm.objhelper.GetQIdecodedElement(lineo[0].iMsgElements, MsgDecodedEnum.RP_TesterSends);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Ipkttest, lineo[0].GlobalPktIndex, lineo[0].dStartTime, lineo[0].dStopTime);

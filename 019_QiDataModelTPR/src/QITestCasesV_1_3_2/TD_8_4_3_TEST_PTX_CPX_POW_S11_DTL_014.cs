@@ -131,12 +131,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This call only confirms that a suitable phase exists. The phase validated is the
                 // one returned by GetMaxPhaseMsgs below.
-                QIPhaseControl qIPhasePp = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, (MsgType)0x37);
+                QIPhaseControl qIPhasePp = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, (MsgType)0x37);
 
 
                 if (qIPhasePp != null)
                 {
-                    qIPhasePp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, (MsgType)0x37);
+                    qIPhasePp = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, (MsgType)0x37);
                     PPtest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PPtest, true);
 
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(uadt, true);
 
                         #region Sec-2(Inserted Packets sequence validation)
-                        List<MsgType> Expectedmsgsseq = new List<MsgType>() { MsgType.RP, MsgType.CC, (MsgType)0x37 };
+                        List<MsgType> Expectedmsgsseq = new List<MsgType>() { MsgType._24_bit_Received_Power, MsgType.CC, (MsgType)0x37 };
                         List<MsgType> missingMsgs = null;
                         List<QIMsg> lineo;
                         int CounterFour = 0;
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // This RP verdict is replaced by the missingMsgs check right
                                 // after, because the last UpdateTestResult call wins.
-                                if (lineo[0].msgType == MsgType.RP)
+                                if (lineo[0].msgType == MsgType._24_bit_Received_Power)
                                 {
                                     var dec = ObjComm.objhelper.GetQIdecodedElement(lineo[0].iMsgElements, MsgDecodedEnum.RP_TesterSends);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Ipkttest, lineo[0].GlobalPktIndex, lineo[0].dStartTime, lineo[0].dStopTime);

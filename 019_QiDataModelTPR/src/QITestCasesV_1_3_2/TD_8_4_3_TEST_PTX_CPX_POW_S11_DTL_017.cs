@@ -69,7 +69,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 CoilType coilTypeForDataload = CoilType.Coil_C;
                 // The data frame is handed over before the user prompts, so it is ready when the
                 // tester reaches power transfer on Coil_C.
-                ObjComm.StartTestCase_V_1_3((int)Phase_Type.PowerTransfer, coilTypeForDataload, SectionID.SECTION_10, true, true, dataTosend);
+                ObjComm.StartTestCase_V_1_3((int)Phase_Type.Power_transfer_Phase, coilTypeForDataload, SectionID.SECTION_10, true, true, dataTosend);
                 ObjComm.Pol_UserInteractions(TestAction.Setup_Test_Monitor_ChargeStatus, CoilType.Coil_1);
                 ObjComm.Pol_UserInteractions(TestAction.User_Prompt_Data_Tx, coilTypeForDataload);
                 // Blocks until the two status messages from AddStatusMsgs are seen or the
@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());//wait for 10msc for 2 mints
                 // At most one helper is added per run. ValidateTest reads only index 0, so a stale
                 // entry from an earlier run would be the one validated.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none,
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE,
                     coilTypeForDataload));
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -121,17 +121,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult subQiTest_ADT5e_Resp = new QITestResult("TD_8_4_3 : Verify Response of ADT/5e Packet", 4);
                 // This first lookup only checks that some power transfer phase contains ADT/5e.
                 // The phase that is actually inspected comes from GetMaxPhaseMsgs.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.PP_ADTE);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.PP_ADTE);
                 if (qIPhaseControl != null)
                 {
-                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.PP_ADTE);
+                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.PP_ADTE);
                     subQiTest_PTPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(subQiTest_PTPhase, true);
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.PP_ADTE, 1);
                     if (qIMsg != null)
                     {
                         subQiTest_ADT5e.UpdateTestResult(TestResult.PASS);
-                        subQiTest_ADT5e.UpdateTestDesc("Tester sent ADT/5e packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MS));
+                        subQiTest_ADT5e.UpdateTestDesc("Tester sent ADT/5e packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTest_ADT5e, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         qITest.AddTest(subQiTest_ADT5e, true);
 
@@ -161,12 +161,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (qIMsg1.ParamValue == 0)
                                     {
                                         subQiTest_InsertedPktSeq.UpdateTestResult(TestResult.PASS);
-                                        subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MS));
+                                        subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MILLI));
                                     }
                                     else
                                     {
                                         subQiTest_InsertedPktSeq.UpdateTestResult(TestResult.INCONCLUSIVE);
-                                        subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent RP/" + qIMsg1.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MS));
+                                        subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent RP/" + qIMsg1.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MILLI));
                                     }
                                 }
 
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     subQiTest_InsertedPktSeq.UpdateTestResult(TestResult.PASS);
-                                    subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/5e at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MS));
+                                    subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/5e at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTest_InsertedPktSeq, observed[0].GlobalPktIndex, observed.First().dStartTime, observed.First().dStopTime);
                                 }
 
@@ -200,14 +200,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else if (rspmsg.msgType == (MsgType)0xAAE8 || rspmsg.msgType == (MsgType)0xAAE7)
                                             subQiTest_ADT5e_Resp.UpdateTestResult(TestResult.FAIL);
                                         subQiTest_ADT5e_Resp.UpdateTestDesc("BSUT generated " + rspmsg.msgType.ToString() + " response for ADT/5e packet at" +
-                                            StaticHelpers.FormatTime(rspmsg.dStartTime, Units.MS));
+                                            StaticHelpers.FormatTime(rspmsg.dStartTime, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTest_ADT5e_Resp, rspmsg.GlobalPktIndex, rspmsg.dStartTime, rspmsg.dStopTime);
                                     }
                                     else
                                     {
                                         subQiTest_ADT5e_Resp.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         subQiTest_ADT5e_Resp.UpdateTestDesc("No Response is observed for ADT/5e packet at "
-                                            + StaticHelpers.FormatTime(expmsg.dStartTime, Units.MS));
+                                            + StaticHelpers.FormatTime(expmsg.dStartTime, Units.MILLI));
                                     }
                                 }
                             }

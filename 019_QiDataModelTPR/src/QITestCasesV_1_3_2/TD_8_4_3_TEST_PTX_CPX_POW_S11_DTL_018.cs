@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<byte> dataTosend = new List<byte>() { 0x57 };//0x57 ADT/5o data
                 dataTosend.AddRange(payload);
                 CoilType coilTypeForDataload = CoilType.Coil_C;
-                ObjComm.StartTestCase_V_1_3((int)Phase_Type.PowerTransfer, coilTypeForDataload, SectionID.SECTION_10, true, true, dataTosend);
+                ObjComm.StartTestCase_V_1_3((int)Phase_Type.Power_transfer_Phase, coilTypeForDataload, SectionID.SECTION_10, true, true, dataTosend);
                 ObjComm.Pol_UserInteractions(TestAction.Setup_Test_Monitor_ChargeStatus, CoilType.Coil_1);
                 ObjComm.Pol_UserInteractions(TestAction.User_Prompt_Data_Tx, coilTypeForDataload);
                 // Waits for both status milestones or for two minutes. A partial capture is still
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());//wait for 10msc for 2 mints
                 // ValidateTest reads only index 0, so a helper left from a previous run would take
                 // precedence over this one.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none,
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE,
                     coilTypeForDataload));
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -113,17 +113,17 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult subQiTest_ADT5e_Resp = new QITestResult("TD_8_4_3 : Verify Response of ADT/5o Packet", 4);
                 // This only checks that some power transfer phase contains ADT/5o. GetMaxPhaseMsgs
                 // then picks the phase actually examined.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.PP_ADTO);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.PP_ADTO);
                 if (qIPhaseControl != null)
                 {
-                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.PP_ADTO);
+                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.PP_ADTO);
                     subQiTest_PTPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(subQiTest_PTPhase, true);
                     QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.PP_ADTO, 1);
                     if (qIMsg != null)
                     {
                         subQiTest_ADT5e.UpdateTestResult(TestResult.PASS);
-                        subQiTest_ADT5e.UpdateTestDesc("Tester sent ADT/5o packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MS));
+                        subQiTest_ADT5e.UpdateTestDesc("Tester sent ADT/5o packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTest_ADT5e, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         qITest.AddTest(subQiTest_ADT5e, true);
 
@@ -151,12 +151,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (qIMsg1.ParamValue == 0)
                                     {
                                         subQiTest_InsertedPktSeq.UpdateTestResult(TestResult.PASS);
-                                        subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MS));
+                                        subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MILLI));
                                     }
                                     else
                                     {
                                         subQiTest_InsertedPktSeq.UpdateTestResult(TestResult.INCONCLUSIVE);
-                                        subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent RP/" + qIMsg1.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MS));
+                                        subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent RP/" + qIMsg1.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MILLI));
                                     }
                                 }
 
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     subQiTest_InsertedPktSeq.UpdateTestResult(TestResult.PASS);
-                                    subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/5o at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MS));
+                                    subQiTest_InsertedPktSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/5o at " + StaticHelpers.FormatTime(observed.First().dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTest_InsertedPktSeq, observed.First().GlobalPktIndex, observed.First().dStartTime, observed.First().dStopTime);
                                 }
 
@@ -187,14 +187,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else if (rspmsg.msgType == (MsgType)0xAAE8 || rspmsg.msgType == (MsgType)0xAAE7)
                                             subQiTest_ADT5e_Resp.UpdateTestResult(TestResult.FAIL);
                                         subQiTest_ADT5e_Resp.UpdateTestDesc("BSUT generated " + rspmsg.msgType.ToString() + " response for ADT/5o packet at" +
-                                            StaticHelpers.FormatTime(rspmsg.dStartTime, Units.MS));
+                                            StaticHelpers.FormatTime(rspmsg.dStartTime, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTest_ADT5e_Resp, rspmsg.GlobalPktIndex, rspmsg.dStartTime, rspmsg.dStopTime);
                                     }
                                     else
                                     {
                                         subQiTest_ADT5e_Resp.UpdateTestResult(TestResult.INCONCLUSIVE);
                                         subQiTest_ADT5e_Resp.UpdateTestDesc("No Response is observed for ADT/5o packet at "
-                                            + StaticHelpers.FormatTime(expmsg.dStartTime, Units.MS));
+                                            + StaticHelpers.FormatTime(expmsg.dStartTime, Units.MILLI));
                                     }
                                 }
                             }

@@ -44,8 +44,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The message ID byte goes first and the generated payload follows it, so msg2
                 // holds the ID byte plus the payload.
-                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT_6E);
-                var msg2 = new List<byte> { (byte)MsgType.ADT_6E };
+                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_6_Even);
+                var msg2 = new List<byte> { (byte)MsgType.Auxiliary_Data_Transport_6_Even };
                 msg2.AddRange(payload);
                 var testCoil = CoilType._V3_COIL;
                 ObjComm.StartTestCase_V_1_3(3, testCoil, SectionID.SEC_10, true, true, msg2, true, -1);
@@ -106,15 +106,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This first lookup only confirms that a power-transfer phase containing ADT/6e
                 // exists. The phase that is actually checked comes from GetMaxPhaseMsgs below.
-                var qiphaseFwd = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PWE, MsgType.ADT_6E);
+                var qiphaseFwd = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PWE, MsgType.Auxiliary_Data_Transport_6_Even);
 
                 if (qiphaseFwd != null)
                 {
-                    qiphaseFwd = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PWE, MsgType.ADT_6E);
+                    qiphaseFwd = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PWE, MsgType.Auxiliary_Data_Transport_6_Even);
 
                     _QITest1.UpdateTestResult(TestResult.PASS); qITest.AddTest(_QITest1);
 
-                    var qimsg2 = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphaseFwd, MsgType.ADT_6E);
+                    var qimsg2 = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphaseFwd, MsgType.Auxiliary_Data_Transport_6_Even);
                     if (qimsg2 != null)
                     {
                         _QITest2.UpdateTestResult(TestResult.PASS); _QITest2.UpdateTestDesc("Tester sent ADT/6e packet at " + StaticHelpers.FormatTime(qimsg2.dStartTime));
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         //Verify Inserted Packet sequence four times
 
-                        var msgsecnc = new List<MsgType> { MsgType.ADT_RP, MsgType.ADT_CE, MsgType.ADT_6E };
+                        var msgsecnc = new List<MsgType> { MsgType.ADT_RP, MsgType.ADT_CE, MsgType.Auxiliary_Data_Transport_6_Even };
                         List<MsgType> iRetmsgs;
                         // The index i picks the i-th occurrence of the sequence, so the four
                         // passes check four separate insertions.
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (iRetmsgs.Count > 1) { _QIDetailTest1.UpdateTestResult(TestResult.FAIL); _QIDetailTest1.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/6e"); }
                                 else { _QIDetailTest1.UpdateTestResult(TestResult.PASS); _QIDetailTest1.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/6e at " + StaticHelpers.FormatTime(lstqimsg.First().dStartTime)); ModuleHelperTPR.Map_TestResult_Index_Timing(_QIDetailTest1, lstqimsg.First().GlobalPktIndex, lstqimsg.First().dStartTime, lstqimsg.First().dStopTime); }
                                 //Verify response of Main ADT msg
-                                var mainmsg = lstqimsg.Find(x => x.msgType == MsgType.ADT_6E);
+                                var mainmsg = lstqimsg.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_6_Even);
                                 if (mainmsg != null)
                                 {
                                     var respMsg = ObjComm.objhelper.GetQImessageResponse(qiphaseFwd.qIMsgs, mainmsg, MsgDecodedEnum.MAX_DEC);
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             var vadStsMsglist = new List<StatusMessageElement>();
             vadStsMsglist.Add(new StatusMessageElement(MsgType.ADT_CE, false, 1) { strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
-            vadStsMsglist.Add(new StatusMessageElement(MsgType.ADT_6E, false, 2) { strReceivedExpData = "Tester sent ADT/6e data packet.", strNotreceivedExpData = "Tester yet to send ADT/6e, please adjust the coil!" });
+            vadStsMsglist.Add(new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Even, false, 2) { strReceivedExpData = "Tester sent ADT/6e data packet.", strNotreceivedExpData = "Tester yet to send ADT/6e, please adjust the coil!" });
 
             return new StatusMessage(vadStsMsglist, 2);
         }

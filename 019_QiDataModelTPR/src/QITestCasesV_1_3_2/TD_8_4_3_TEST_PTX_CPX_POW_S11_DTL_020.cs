@@ -42,8 +42,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // msg2 is the ADT/6o ID byte followed by the payload generated for that ID.
-                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT_6O);
-                var msg2 = new List<byte> { (byte)MsgType.ADT_6O };
+                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_6_Odd);
+                var msg2 = new List<byte> { (byte)MsgType.Auxiliary_Data_Transport_6_Odd };
                 msg2.AddRange(payload);
                 var testCoil = CoilType._V3_COIL;
                 ObjComm.StartTestCase_V_1_3(3, testCoil, SectionID.SEC_10, true, true, msg2, true, -1);
@@ -102,15 +102,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This lookup only proves that a power-transfer phase with ADT/6o exists. The
                 // phase checked afterwards comes from GetMaxPhaseMsgs.
-                var qiphaseFwd = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PWE, MsgType.ADT_6O);
+                var qiphaseFwd = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PWE, MsgType.Auxiliary_Data_Transport_6_Odd);
 
                 if (qiphaseFwd != null)
                 {
-                    qiphaseFwd = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PWE, MsgType.ADT_6O);
+                    qiphaseFwd = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PWE, MsgType.Auxiliary_Data_Transport_6_Odd);
 
                     _QITest1.UpdateTestResult(TestResult.PASS); qITest.AddTest(_QITest1);
 
-                    var qimsg2 = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphaseFwd, MsgType.ADT_6O);
+                    var qimsg2 = ObjComm.objhelper.GetExpectedPacketfromPhase(qiphaseFwd, MsgType.Auxiliary_Data_Transport_6_Odd);
                     if (qimsg2 != null)
                     {
                         _QITest2.UpdateTestResult(TestResult.PASS); _QITest2.UpdateTestDesc("Tester sent ADT/6o packet at " + StaticHelpers.FormatTime(qimsg2.dStartTime));
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         //Verify Inserted Packet sequence four times
 
-                        var msgsecnc = new List<MsgType> { MsgType.ADT_RP, MsgType.ADT_CE, MsgType.ADT_6O };
+                        var msgsecnc = new List<MsgType> { MsgType.ADT_RP, MsgType.ADT_CE, MsgType.Auxiliary_Data_Transport_6_Odd };
                         List<MsgType> iRetmsgs;
                         // Each pass looks for the i-th RP, CE, ADT/6o occurrence, for i from 0 to
                         // 3.
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (iRetmsgs.Count > 1) { _QIDetailTest1.UpdateTestResult(TestResult.FAIL); _QIDetailTest1.UpdateTestDesc("Tester failed to send the sequence of packets i.e, RP/0 CE ADT/6o"); }
                                 else { _QIDetailTest1.UpdateTestResult(TestResult.PASS); _QIDetailTest1.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/6o at " + StaticHelpers.FormatTime(lstqimsg.First().dStartTime)); ModuleHelperTPR.Map_TestResult_Index_Timing(_QIDetailTest1, lstqimsg[0].GlobalPktIndex, lstqimsg[0].dStartTime, lstqimsg[0].dStopTime); }
                                 //Verify response of Main ADT msg
-                                var mainmsg = lstqimsg.Find(x => x.msgType == MsgType.ADT_6O);
+                                var mainmsg = lstqimsg.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_6_Odd);
                                 if (mainmsg != null)
                                 {
                                     var respMsg = ObjComm.objhelper.GetQImessageResponse(qiphaseFwd.qIMsgs, mainmsg, MsgDecodedEnum.MAX_DEC);
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             var vadStsMsglist = new List<StatusMessageElement>();
             vadStsMsglist.Add(new StatusMessageElement(MsgType.ADT_CE, false, 1) { strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
-            vadStsMsglist.Add(new StatusMessageElement(MsgType.ADT_6O, false, 2) { strReceivedExpData = "Tester sent ADT/6o data packet.", strNotreceivedExpData = "Tester yet to send ADT/6o, please adjust the coil!" });
+            vadStsMsglist.Add(new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Odd, false, 2) { strReceivedExpData = "Tester sent ADT/6o data packet.", strNotreceivedExpData = "Tester yet to send ADT/6o, please adjust the coil!" });
 
             return new StatusMessage(vadStsMsglist, 2);
         }

@@ -45,7 +45,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 CoilType coilType2 = CoilType.TxPM;
                 // Section is PowerTransfer so the packet is inserted only after power transfer
                 // begins.
-                ObjComm.StartTestCase_V_1_3(3, coilType2, SectionID.PowerTransfer, true, true, adtPayload, false, -1, true);
+                ObjComm.StartTestCase_V_1_3(3, coilType2, SectionID.Power_Transfer_Phase, true, true, adtPayload, false, -1, true);
                 ObjComm.Pol_UserInteractions(TestAction.MonitorTesterValues, CoilType.TxLoaDriver, true);
                 ObjComm.Pol_UserInteractions(TestAction.MonitorSourceValues, coilType2, true);
                 // Blocks until both status messages from AddStatusMsgs are seen or the two-minute
@@ -94,10 +94,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This only checks that some PT phase holds the ADT packet. The next line swaps in
                 // the PT phase with the most messages for the checks that follow.
-                QIPhaseControl ptPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, (MsgType)MsgType.MT_FREE_P_STR_76, -1, MsgDecodedEnum.DET_PP_SIG_STR, false);
+                QIPhaseControl ptPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, (MsgType)MsgType.MT_FREE_P_STR_76, -1, MsgDecodedEnum.DET_PP_SIG_STR, false);
                 if (ptPhase != null)
                 {
-                    ptPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PT, (MsgType)MsgType.MT_FREE_P_STR_76);
+                    ptPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, (MsgType)MsgType.MT_FREE_P_STR_76);
                     phase.UpdateTestResult(TestResult.TR_PASS);
                     qITest.AddTest(phase);
 

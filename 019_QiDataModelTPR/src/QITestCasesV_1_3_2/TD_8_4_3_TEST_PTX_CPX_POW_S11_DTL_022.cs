@@ -41,7 +41,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 adtPayload.AddRange(payload);
                 CoilType coilType2 = CoilType.TxPM;
                 // The packet is inserted in the PowerTransfer section.
-                ObjComm.StartTestCase_V_1_3(3, coilType2, SectionID.PowerTransfer, true, true, adtPayload, false, -1, true);
+                ObjComm.StartTestCase_V_1_3(3, coilType2, SectionID.Power_Transfer_Phase, true, true, adtPayload, false, -1, true);
                 ObjComm.Pol_UserInteractions(TestAction.MonitorTesterValues, CoilType.TxLoaDriver, true);
                 ObjComm.Pol_UserInteractions(TestAction.MonitorSourceValues, coilType2, true);
                 // Whether it completes or times out after two minutes, the capture below is still
@@ -82,10 +82,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Confirms the ADT/7o packet exists in some PT phase. The phase with the most
                 // messages is then used for the checks.
-                QIPhaseControl ptPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, (MsgType)MsgType.MT_FREE_P_DC_77, -1, MsgDecodedEnum.DET_PP_SIG_STR, false);
+                QIPhaseControl ptPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, (MsgType)MsgType.MT_FREE_P_DC_77, -1, MsgDecodedEnum.DET_PP_SIG_STR, false);
                 if (ptPhase != null)
                 {
-                    ptPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PT, (MsgType)MsgType.MT_FREE_P_DC_77);
+                    ptPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, (MsgType)MsgType.MT_FREE_P_DC_77);
                     phase.UpdateTestResult(TestResult.TR_PASS);
                     qITest.AddTest(phase);
 

@@ -105,7 +105,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qiResponse = new QITestResult("TD_8_4_3 : Verify Response of Proprietary 0x18 Packet", 4);
                 // Sub-test 1 passes as soon as any power transfer phase is found; later checks
                 // hang off this phase.
-                analysephase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer);
+                analysephase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (analysephase != null)
                 {
                     qITestCase.UpdateTestResult(TestResult.PASS);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (qIMsg != null)
                         {
                             qiPropPKt.UpdateTestResult(TestResult.PASS);
-                            qiPropPKt.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Second));
+                            qiPropPKt.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiPropPKt, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                             qITest.AddTest(qiPropPKt);
 
@@ -150,12 +150,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         if (qIMsgElement.ParamValue == 0)
                                         {
                                             qiSeq.UpdateTestResult(TestResult.PASS);
-                                            qiSeq.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
+                                            qiSeq.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.SECONDS));
                                         }
                                         else
                                         {
                                             qiSeq.UpdateTestResult(TestResult.FAIL);
-                                            qiSeq.UpdateTestDesc("Tester sent RP/" + qIMsgElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
+                                            qiSeq.UpdateTestDesc("Tester sent RP/" + qIMsgElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.SECONDS));
                                         }
                                     }
 
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         qiSeq.UpdateTestResult(TestResult.PASS);
-                                        qiSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.Second));
+                                        qiSeq.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.SECONDS));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiSeq, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                     }
 
@@ -185,13 +185,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                                 qiResponse.UpdateTestResult(TestResult.PASS);
                                             else if (qIMsg1.msgType == MsgType.LD_ACK || qIMsg1.msgType == MsgType.AC_MISSING)
                                                 qiResponse.UpdateTestResult(TestResult.Warning);
-                                            qiResponse.UpdateTestDesc("BSUT generated " + qIMsg1.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.Second));
+                                            qiResponse.UpdateTestDesc("BSUT generated " + qIMsg1.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.SECONDS));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiResponse, qIMsg1.GlobalPktIndex, qIMsg1.dStartTime, qIMsg1.dStopTime);
                                         }
                                         else
                                         {
                                             qiResponse.UpdateTestResult(TestResult.FAIL);
-                                            qiResponse.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Second));
+                                            qiResponse.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS));
                                         }
                                     }
                                 }

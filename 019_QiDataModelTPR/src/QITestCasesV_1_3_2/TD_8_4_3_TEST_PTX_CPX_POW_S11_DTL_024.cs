@@ -127,7 +127,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 				//Validation 1 :
 				//BSUT shall be in PTD phase
-				QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT);
+				QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 				if (qIPhaseControl != null)
 				{
 					QITest1.UpdateTestResult(TestResult.PASS);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     //Validation 2 :
                     //Validate for Proprietary receive packet(0x19)
-					QIPhaseControl qIPropPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGO, qIPhaseControl.index);
+					QIPhaseControl qIPropPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhaseControl.index);
 					if (qIPropPhaseControl != null)
 					{
 						QIMsg ChkQImsg_1 = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPropPhaseControl, MsgType.PROP, 1);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 							ModuleHelperTPR.Map_TestResult_Index_Timing(QITest2, ChkQImsg_1.GlobalPktIndex, ChkQImsg_1.dStartTime, ChkQImsg_1.dStopTime);
 							qITest.AddTest(QITest2);
 							//Validation 3 : Inserted packet sequence check
-							List<MsgType> respectedPkts_3 = new List<MsgType> { MsgType.RP, MsgType.CE, MsgType.PROP};
+							List<MsgType> respectedPkts_3 = new List<MsgType> { MsgType._24_bit_Received_Power, MsgType.Control_Error, MsgType.PROP};
 							List<QIMsg> insertedPkts_3 = null;
 							List<QIMsg> ChkQImsgs_3 = null;
 
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 								// PROP). A partial or missing match is a Fail for this occurrence.
 								if (ChkQImsgs_3 != null && ChkQImsgs_3.Count == respectedPkts_3.Count)
 								{
-									if (ChkQImsgs_3[0].msgType == MsgType.RP)
+									if (ChkQImsgs_3[0].msgType == MsgType._24_bit_Received_Power)
 									{
 										QIMsgElement qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(ChkQImsgs_3[0].iMsgElements, MsgDecodedEnum.m_RP_Val);
 										// The sequence must start with an RP packet whose decoded
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 									if (QImessage != null)
 									{
 										//Validation for RESP_0x19
-										QIMsg qiMessageResponse = ObjComm.objhelper.GetQImessageResponse(qIPhaseControl.qIMsgs, QImessage, MsgDecodedEnum.None);
+										QIMsg qiMessageResponse = ObjComm.objhelper.GetQImessageResponse(qIPhaseControl.qIMsgs, QImessage, MsgDecodedEnum.NONE);
 										QITest4 = new QITestResult("TD_8_4_3 : Verify Response of Proprietary 0x19 Packet", 4);
 										if (qiMessageResponse != null)
 										{
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 		public StatusMessage AddStatusMsgs()
 		{
 			List<StatusMessageElement> Statusmsgs = new List<StatusMessageElement>();
-			StatusMessageElement msg1 = new StatusMessageElement(MsgType.CE, false, 1);
+			StatusMessageElement msg1 = new StatusMessageElement(MsgType.Control_Error, false, 1);
 			msg1.strReceivedExpData = "Tester establishes Communication with BSUT.";
 			msg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
 			Statusmsgs.Add(msg1);

@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 				//Validation 1 :
 				//BSUT shall be in PTD phase
-				QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT);
+				QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 				if (qIPhaseControl != null)
 				{
 					QITest1.UpdateTestResult(TestResult.PASS);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 						qITest.AddTest(QITest2);
 
 						//Validation 3 : Inserted packet sequence check
-						List<MsgType> respectedPkts_3 = new List<MsgType> { MsgType.RP, MsgType.CE, MsgType.PROP_0x28 };
+						List<MsgType> respectedPkts_3 = new List<MsgType> { MsgType._24_bit_Received_Power, MsgType.Control_Error, MsgType.PROP_0x28 };
 						List<QIMsg> insertedPkts_3 = null;
 						List<QIMsg> ChkQImsgs_3 = null;
 
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 							// match fails this occurrence.
 							if (ChkQImsgs_3 != null && ChkQImsgs_3.Count == respectedPkts_3.Count)
 							{
-								if (ChkQImsgs_3[0].msgType == MsgType.RP)
+								if (ChkQImsgs_3[0].msgType == MsgType._24_bit_Received_Power)
 								{
 									QIMsgElement qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(ChkQImsgs_3[0].iMsgElements, MsgDecodedEnum.m_RP_Val);
 									// The leading RP packet must decode to value 0. Any other
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 								if (QImessage != null)
 								{
 									//Validation for RESP_0x28
-									QIMsg qiMessageResponse = ObjComm.objhelper.GetQImessageResponse(qIPhaseControl.qIMsgs, QImessage, MsgDecodedEnum.None);
+									QIMsg qiMessageResponse = ObjComm.objhelper.GetQImessageResponse(qIPhaseControl.qIMsgs, QImessage, MsgDecodedEnum.NONE);
 									QITest4 = new QITestResult("TD_8_4_3 : Verify Response of Proprietary 0x28 Packet", 4);
 									if (qiMessageResponse != null)
 									{
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 		public StatusMessage AddStatusMsgs()
 		{
 			List<StatusMessageElement> Statusmsgs = new List<StatusMessageElement>();
-			StatusMessageElement msg1 = new StatusMessageElement(MsgType.CE, false, 1);
+			StatusMessageElement msg1 = new StatusMessageElement(MsgType.Control_Error, false, 1);
 			msg1.strReceivedExpData = "Tester establishes Communication with BSUT.";
 			msg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
 			Statusmsgs.Add(msg1);

@@ -155,7 +155,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult qITestResult3 = new QITestResult("TD_8_4_3 : Verify Response of Proprietary 0x68 Packet", 4);
                 // Looks for a power transfer phase that has a CHARACTERISTIC_INFORMATION message;
                 // null means the phase was not reached.
-                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.CHARACTERISTIC_INFORMATION);
+                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.CHARACTERISTIC_INFORMATION);
 
                 if (qIphase != null)
                 {
@@ -168,13 +168,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (PktMessage != null)
                     {
                         qITestResult1.UpdateTestResult(TestResult.PASS);
-                        qITestResult1.UpdateTestDesc("Tester sent Proprietary packet at " + PktMessage.dStartTime.FormatTime(Units._Milli_));
+                        qITestResult1.UpdateTestDesc("Tester sent Proprietary packet at " + PktMessage.dStartTime.FormatTime(Units.MILLI));
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult1, PktMessage.GlobalPktIndex, PktMessage.dStartTime, PktMessage.dStopTime);
                         qITest.AddTest(qITestResult1);
 
                         // The expected order is RP/0, then CE, then the 0x68 packet.
-                        List<MsgType> lstTypes = new List<MsgType>() { MsgType.PROP_PROT_RESP_TYPE9, MsgType.CONTROL_ERROR, MsgType.COILDET_PROP_0x68 };
+                        List<MsgType> lstTypes = new List<MsgType>() { MsgType.PROP_PROT_RESP_TYPE9, MsgType.Control_Error, MsgType.COILDET_PROP_0x68 };
                         List<MsgType> missingmsgs;
 
                         // Checks four occurrences of the sequence, indexes 0 to 3. Each pass adds
@@ -198,13 +198,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (resp.ParamValue == 0)
                                     {
                                         qITestResult2.UpdateTestResult(TestResult.PASS);
-                                        qITestResult2.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + seqmessages.First().dStartTime.FormatTime(Units._Milli_));
+                                        qITestResult2.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + seqmessages.First().dStartTime.FormatTime(Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, seqmessages.First().GlobalPktIndex, seqmessages.First().dStartTime, seqmessages.First().dStopTime);
                                     }
                                     else
                                     {
                                         qITestResult2.UpdateTestResult(TestResult.TestCase_Not_Completed);
-                                        qITestResult2.UpdateTestDesc("Tester sent RP/" + resp.DecodedVal + " in the sequence, at " + seqmessages.First().dStartTime.FormatTime(Units._Milli_));
+                                        qITestResult2.UpdateTestDesc("Tester sent RP/" + resp.DecodedVal + " in the sequence, at " + seqmessages.First().dStartTime.FormatTime(Units.MILLI));
                                     }
                                 }
 
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     qITestResult2.UpdateTestResult(TestResult.PASS);
-                                    qITestResult2.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + seqmessages.First().dStartTime.FormatTime(Units._Milli_));
+                                    qITestResult2.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + seqmessages.First().dStartTime.FormatTime(Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, seqmessages.First().GlobalPktIndex, seqmessages.First().dStartTime, seqmessages.First().dStopTime);
                                 }
 
@@ -243,13 +243,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else if (qIResp.msgType == MsgType.PROP_PROT_RESP_TYPE3 || qIResp.msgType == MsgType.PROP_PROT_RESP_TYPE1)
                                             qITestResult3.UpdateTestResult(TestResult.FAIL);
 
-                                        qITestResult3.UpdateTestDesc("BSUT generated " + qIResp.msgType.ToString() + " response for PROP packet at " + qIResp.dStartTime.FormatTime(Units._Milli_));
+                                        qITestResult3.UpdateTestDesc("BSUT generated " + qIResp.msgType.ToString() + " response for PROP packet at " + qIResp.dStartTime.FormatTime(Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult3, qIResp.GlobalPktIndex, qIResp.dStartTime, qIResp.dStopTime);
                                     }
                                     else
                                     {
                                         qITestResult3.UpdateTestResult(TestResult.TestCase_Not_Completed);
-                                        qITestResult3.UpdateTestDesc("No Response is observed for PROP packet at " + qIMsg.dStartTime.FormatTime(Units._Milli_));
+                                        qITestResult3.UpdateTestDesc("No Response is observed for PROP packet at " + qIMsg.dStartTime.FormatTime(Units.MILLI));
                                     }
                                 }
                             }
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> stmsgs = new List<StatusMessageElement>();
             StatusMessageElement stmgselem = new StatusMessageElement(
-                                                MsgType.CONTROL_ERROR,
+                                                MsgType.Control_Error,
                                                 false,
                                                 1
                                                 );

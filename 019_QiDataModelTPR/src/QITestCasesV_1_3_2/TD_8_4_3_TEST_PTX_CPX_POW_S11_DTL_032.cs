@@ -174,7 +174,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         qITest.AddTest(tempres2);
                         //Tester must send the sequence RP/0, CE, Proprietary.
-                        List<MsgType> messagesequence = new List<MsgType>() { MsgType.RP_PACKET, MsgType.CE_PACKET, MsgType.COMMAND_PACKET_0x84 };
+                        List<MsgType> messagesequence = new List<MsgType>() { MsgType._24_bit_Received_Power, MsgType.Control_Error, MsgType.COMMAND_PACKET_0x84 };
                         List<MsgType> err;
                         // Looks for four occurrences of the RP, CE, command sequence, one per
                         // index i. Each pass adds its own sequence and response results to the
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (Ltemp?.Count == messagesequence.Count)
                                 {
 
-                                if (Ltemp[0].msgType == MsgType.RP_PACKET)
+                                if (Ltemp[0].msgType == MsgType._24_bit_Received_Power)
                                     {
                                     QIMsgElement element0 = ObjComm.objhelper.GetQIdecodedElement(Ltemp[0].iMsgElements, MsgDecodedEnum.R_PACKET_VALUE_0);
                                     // Only an RP value of 0 passes. Any other value records a
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                     // Searches the whole phase message list for the charger's
                                     // reply to this specific command packet.
-                                    QIMsg Responsetocommandpacket = ObjComm.objhelper.GetQImessageResponse(Phase.qIMsgs, SpecificPingResponsepacket, MsgDecodedEnum.None);
+                                    QIMsg Responsetocommandpacket = ObjComm.objhelper.GetQImessageResponse(Phase.qIMsgs, SpecificPingResponsepacket, MsgDecodedEnum.NONE);
                                     tempres4 = new QITestResult("TD_8_4_3 : Verify Response of Proprietary 0x84 Packet", 4);
 
                                     if (Responsetocommandpacket != null)
@@ -239,9 +239,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         // A request or RP reply passes and an acknowledgement
                                         // gives a warning. Any other reply type keeps the result's
                                         // previous state, but its description is still written.
-                                        if (Responsetocommandpacket.msgType == MsgType.REQUEST_PACKET_0x3f || Responsetocommandpacket.msgType == MsgType.RP_PACKET)
+                                        if (Responsetocommandpacket.msgType == MsgType.REQUEST_PACKET_0x3f || Responsetocommandpacket.msgType == MsgType._24_bit_Received_Power)
                                             tempres4.UpdateTestResult(TestResult.PASS);
-                                        else if (Responsetocommandpacket.msgType == MsgType.ACK_PACKET || Responsetocommandpacket.msgType == MsgType.ACK_MSG_PACKET)
+                                        else if (Responsetocommandpacket.msgType == MsgType.ACK || Responsetocommandpacket.msgType == MsgType.ACK)
                                             tempres4.UpdateTestResult(TestResult.Warning);
                                         tempres4.UpdateTestDesc("BSUT generated " + Responsetocommandpacket.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(Responsetocommandpacket.dStartTime, Units.mSec));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(tempres4, Responsetocommandpacket.GlobalPktIndex, Responsetocommandpacket.dStartTime, Responsetocommandpacket.dStopTime);
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // Waits first for CE, meaning communication is established, and then for the command.
             // The third argument gives each element's position.
-            StatusMessageElement item1 = new StatusMessageElement(MsgType.CE_PACKET, false, 1)
+            StatusMessageElement item1 = new StatusMessageElement(MsgType.Control_Error, false, 1)
                 {
                 strReceivedExpData = "Tester establishes Communication with BSUT.",
                 strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"

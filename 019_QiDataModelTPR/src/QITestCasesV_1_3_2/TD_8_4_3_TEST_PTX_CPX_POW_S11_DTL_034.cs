@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult qIRTest_1 = new QITestResult("TD_8_4_3 : Verify Response of Proprietary 0xC4Packet", 4);
 
                 //Step 1: Verify Power Transfer Phase
-                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer);
+                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (qiphase != null)
                 {
                     phasetest.UpdateTestResult(TestResult.PASS);
@@ -130,12 +130,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     if (regQIMsg != null)
                     {
                         prop_c4_test.UpdateTestResult(TestResult.PASS);
-                        prop_c4_test.UpdateTestDesc("Tester sent Proprietary packet at " + regQIMsg.dStartTime.FormatTime(Units.ms));
+                        prop_c4_test.UpdateTestDesc("Tester sent Proprietary packet at " + regQIMsg.dStartTime.FormatTime(Units.MILLI));
                         prop_c4_test.Map_TestResult_Index_Timing(regQIMsg.GlobalPktIndex, regQIMsg.dStartTime, regQIMsg.dStopTime);
                         qITest.AddTest(prop_c4_test);
 
                         //Step 3: Verify Inserted Packet sequence
-                        List<MsgType> sequenceList = new List<MsgType> { MsgType.RP, MsgType.Control_Error, MsgType.PROP_C4 };
+                        List<MsgType> sequenceList = new List<MsgType> { MsgType._24_bit_Received_Power, MsgType.Control_Error, MsgType.PROP_C4 };
 
                         // Four passes, indexes 0 to 3, one for each insertion of the RP, CE and
                         // PROP sequence; the index picks which occurrence to look for.
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // same as a partial match, and goes to the failure branch.
                             if (sequenceFoundOrder?.Count == sequenceList.Count)
                             {
-                                if (sequenceFoundOrder[0].msgType == MsgType.RP)
+                                if (sequenceFoundOrder[0].msgType == MsgType._24_bit_Received_Power)
                                 {
                                     var rpvalue = ObjComm.objhelper.GetQIdecodedElement(sequenceFoundOrder[0].iMsgElements, MsgDecodedEnum.RP);
                                     // The inserted RP is expected to carry the value 0; the
@@ -161,13 +161,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (rpvalue.ParamValue == 0)
                                     {
                                         sequenceTest.UpdateTestResult(TestResult.PASS);
-                                        sequenceTest.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.ms));
+                                        sequenceTest.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.MILLI));
                                         sequenceTest.Map_TestResult_Index_Timing(sequenceFoundOrder.First().GlobalPktIndex, sequenceFoundOrder.First().dStartTime, sequenceFoundOrder.First().dStopTime);
                                     }
                                     else
                                     {
                                         sequenceTest.UpdateTestResult(TestResult.FAIL);
-                                        sequenceTest.UpdateTestDesc("Tester sent RP/" + rpvalue.DecodedVal.ToString() + " in the sequence, at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.ms));
+                                        sequenceTest.UpdateTestDesc("Tester sent RP/" + rpvalue.DecodedVal.ToString() + " in the sequence, at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.MILLI));
                                     }
 
                                 }
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                 {
                                     sequenceTest.UpdateTestResult(TestResult.PASS);
-                                    sequenceTest.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.ms));
+                                    sequenceTest.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + sequenceFoundOrder.First().dStartTime.FormatTime(Units.MILLI));
                                     sequenceTest.Map_TestResult_Index_Timing(sequenceFoundOrder.First().GlobalPktIndex, sequenceFoundOrder.First().dStartTime, sequenceFoundOrder.First().dStopTime);
                                 }
 
@@ -207,13 +207,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         else if (responsemsg.msgType == MsgType.Proprietary_C4_0 || responsemsg.msgType == MsgType.Prop_C4_1)
                                             qIRTest_1.UpdateTestResult(TestResult.eBSUT_NonResponsive);
 
-                                        qIRTest_1.UpdateTestDesc("BSUT generated " + responsemsg.msgType.ToString() + " response for PROP packet at " + responsemsg.dStartTime.FormatTime(Units.ms));
+                                        qIRTest_1.UpdateTestDesc("BSUT generated " + responsemsg.msgType.ToString() + " response for PROP packet at " + responsemsg.dStartTime.FormatTime(Units.MILLI));
                                         qIRTest_1.Map_TestResult_Index_Timing(responsemsg.GlobalPktIndex, responsemsg.dStartTime, responsemsg.dStopTime);
                                     }
                                     else
                                     {
                                         qIRTest_1.UpdateTestResult(TestResult.FAIL);
-                                        qIRTest_1.UpdateTestDesc("No Response is observed for PROP packet at " + tempqimsg.dStartTime.FormatTime(Units.ms));
+                                        qIRTest_1.UpdateTestDesc("No Response is observed for PROP packet at " + tempqimsg.dStartTime.FormatTime(Units.MILLI));
                                     }
                                 }
 

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 List<QiPacket> lstQIpacket = new List<QiPacket>();
                 // A single EPT packet with a one-byte zero payload is looped by the tester during
                 // power transfer.
-                QiPacket _qiNullPkt = new QiPacket(5, 0, (byte)MsgType.EPT, 0x00);
+                QiPacket _qiNullPkt = new QiPacket(5, 0, (byte)MsgType.End_Power_Transfer, 0x00);
                 _qiNullPkt.payload = new List<byte> { 0x00 };
                 _qiNullPkt.PreambleCount = 0;
                 lstQIpacket.Add(_qiNullPkt);
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(4, CoilType.RXCOIL, SectionID.POWER_TRANSFER_CONTRACT);
                 ObjComm.Pol_UserInteractions(TestAction.Messaging, CoilType.RXCOIL);
 
-                ObjComm.Pol_UserInteractions(TestAction.NullTest, CoilType.RXCOIL);
+                ObjComm.Pol_UserInteractions(TestAction.Null, CoilType.RXCOIL);
                 //Validate message receiveds
                 int totalExpectedMsgCount = 10;
 
@@ -130,15 +130,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The power transfer phase is located through an EPT packet. A null result means
                 // no such phase was captured and only the first sub-result is recorded as FAIL.
-                QIPhaseControl _QIPhasePrevious = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.POWER_TRANSFER, 0, 5, MsgType.EPT);
+                QIPhaseControl _QIPhasePrevious = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Power_transfer_Phase, 0, 5, MsgType.End_Power_Transfer);
                 if (_QIPhasePrevious != null)
                 {
                     // A CE packet must be present in that phase; otherwise the EPT check is not
                     // attempted.
-                    QIMsg _QiMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(_QIPhasePrevious, MsgType.CE, 1);
+                    QIMsg _QiMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(_QIPhasePrevious, MsgType.Control_Error, 1);
                     if (_QiMsg != null)
                     {
-                        var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_QIPhasePrevious, MsgType.EPT, 0);
+                        var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_QIPhasePrevious, MsgType.End_Power_Transfer, 0);
 
                         if (Illegal_pkt != null)
                         {
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // From here Illegal_pkt is the last EPT packet in the phase, not the
                             // one checked above. T-terminate and the timing lookups below measure
                             // from it.
-                            var ListAllNullPkts = _QIPhasePrevious.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                            var ListAllNullPkts = _QIPhasePrevious.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                             if (ListAllNullPkts.Count > 0)
                                 Illegal_pkt = ListAllNullPkts.Last();
                             else
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             // A ping phase after the EPT phase shows that the transmitter removed
                             // power. Without it T-terminate fails directly.
-                            var _QIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.PING, _QIPhasePrevious.index, 1, MsgType.Null);
+                            var _QIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Ping_Phase, _QIPhasePrevious.index, 1, MsgType.Power_Transmitter_Data_Not_Available);
                             if (_QIPhase != null)
                             {
                                 // The search covers all captured messages, not only the phase, and
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     ObjComm.objhelper.GetT_terminate(testresult2, PTPkt, Illegal_pkt, ObjComm.m_MeasurementObj);
                                 }
                                 //find cfg pkt
-                                var cfgpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, AppFrameWork.MsgCategory.TreatedMessage, 0, PTPkt.iMsgInd);
+                                var cfgpkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, AppFrameWork.MsgCategory.TreatedMessage, 0, PTPkt.iMsgInd);
                                 var dstoptime = PTPkt.dStartTime;
                                 var dstarttime1 = cfgpkt?.dStartTime;
                                 // dstarttime1 is a nullable double, so subtract is null when no
@@ -266,11 +266,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusMsgs = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageEl = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.ERROR_MESSAGE);
+            StatusMessageElement statusMessageEl = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.ERROR_MESSAGE);
             statusMessageEl.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageEl.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMsgs.Add(statusMessageEl);
-            statusMessageEl = new StatusMessageElement(MsgType.EPT, false, 2, MsgDecodedEnum.ERROR_MESSAGE);
+            statusMessageEl = new StatusMessageElement(MsgType.End_Power_Transfer, false, 2, MsgDecodedEnum.ERROR_MESSAGE);
             statusMessageEl.strReceivedExpData = "Tester sent EPT/null data packet.";
             statusMessageEl.strNotreceivedExpData = "Tester yet to send EPT/null, please adjust the coil!";
             lstStatusMsgs.Add(statusMessageEl);
@@ -340,7 +340,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.StartTestCase_V_1_3(6, CoilType.RXCOIL, SectionID.POWER_TRANSFER_CONTRACT);
                 ObjComm.Pol_UserInteractions(TestAction.Messaging, CoilType.RXCOIL);
 
-                ObjComm.Pol_UserInteractions(TestAction.NullTest, CoilType.RXCOIL);
+                ObjComm.Pol_UserInteractions(TestAction.Null, CoilType.RXCOIL);
                 //Validate message receiveds
                 int totalExpectedMsgCount = 10;
 
@@ -395,13 +395,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // The power transfer phase with the most messages is taken here, not a phase
                 // located by an expected EPT packet as in TD_8_4_4.
-                QIPhaseControl _QIPhasePrevious = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, AppFrameWork.Phase_Type.POWER_TRANSFER, MsgType.Null);
+                QIPhaseControl _QIPhasePrevious = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, AppFrameWork.Phase_Type.Power_transfer_Phase, MsgType.Power_Transmitter_Data_Not_Available);
                 if (_QIPhasePrevious != null)
                 {
                     // Reserved packets are matched by the enum name containing "Reserved", so any
                     // reserved type counts regardless of which one was sent.
                     var lstRes = _QIPhasePrevious.qIMsgs.FindAll(x => x.msgType.ToString().Contains("Reserved"));
-                    var PTPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_QIPhasePrevious, MsgType.CE, 1);
+                    var PTPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_QIPhasePrevious, MsgType.Control_Error, 1);
                     if (PTPkt != null)
                     {
                         // A CE packet in the phase shows power transfer went on after reserved
@@ -478,7 +478,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusMsgs = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageEl = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.ERROR_MESSAGE);
+            StatusMessageElement statusMessageEl = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.ERROR_MESSAGE);
             statusMessageEl.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageEl.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMsgs.Add(statusMessageEl);

@@ -124,12 +124,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Looks for a power transfer phase between 0 and 10 in the captured phase control.
                 // A null result aborts the whole test.
-                var qipc_powtransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 10);
+                var qipc_powtransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
                 if (qipc_powtransfer != null)
                 {
                     itest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(itest1, true);
-                    var QI_EPT_0 = ObjComm.objhelper.GetExpectedQIMessage(qipc_powtransfer.qIMsgs, MsgType.EPT, MsgDecodedEnum.Resaon, 0);
+                    var QI_EPT_0 = ObjComm.objhelper.GetExpectedQIMessage(qipc_powtransfer.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.Resaon, 0);
                     var qimsgg = ObjComm.objhelper.GetExpectedQIMessage(qipc_powtransfer.qIMsgs, MsgType.control, MsgDecodedEnum.ResponseCode, 0x033);
                     if (QI_EPT_0 != null)
                     {
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 itest2.UpdateTestResult(TestResult.Aborted);
 
-                            itest2.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(qimsgg.dStartTime, Units.ms) + " Limits[ " + StaticHelpers.FormatTime(QI_EPT_0.dStartTime + 1, Units.ms) + "~" + StaticHelpers.FormatTime(QI_EPT_0.dStartTime + 5, Units.ms) + " ]");
+                            itest2.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(qimsgg.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(QI_EPT_0.dStartTime + 1, Units.MILLI) + "~" + StaticHelpers.FormatTime(QI_EPT_0.dStartTime + 5, Units.MILLI) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(itest2, qimsgg.GlobalPktIndex, qimsgg.dStartTime, qimsgg.dStopTime);
 
                         }
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 itest3.UpdateTestDesc("Response generated for DSR/Poll data packet is "
                                     + qiresponse.msgType.ToString() + " at " + StaticHelpers.FormatTime(qiresponse.dStartTime,
-                                    Units.ms));
+                                    Units.MILLI));
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(itest3, qiresponse.GlobalPktIndex, qiresponse.dStartTime,
                                 qiresponse.dStopTime);
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 itest3.UpdateTestResult(TestResult.Aborted);
                                 itest3.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(qimsgs[s].dStartTime,
-                                    Units.ms));
+                                    Units.MILLI));
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(itest3, qimsgs[s].GlobalPktIndex, qimsgs[s].dStartTime,
                                 qimsgs[s].dStopTime);
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> temp = new List<StatusMessageElement>();
-            temp.Add(new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Any)
+            temp.Add(new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Any)
             {
                 strReceivedExpData = "Tester establishes Communication with BSUT.",
                 strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!",

@@ -161,14 +161,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             AuthenticationHelper objAuthHelper = new AuthenticationHelper();
             // Validation only proceeds if the captured session reached the expected phase;
             // otherwise a single Incomplete phase result is reported.
-            QIPhaseControl qiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0);
+            QIPhaseControl qiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0);
             if (qiPhase != null)
             {
                 int certCounter = 0;
                 AuthMsg authrsp = null;
                 // Each pass handles one GET_CERTIFICATE, by index certCounter, until the helper
                 // finds no more. So certCounter ends as the number of certificate streams seen.
-                while (ObjComm.objhelper.ValidateAuthExpectedMsgs(authGetCert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GetCertificate, certCounter) != null)
+                while (ObjComm.objhelper.ValidateAuthExpectedMsgs(authGetCert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, certCounter) != null)
                 {
                     // Recreated every pass, so after the loop prevADTPwrtrsf holds only the last
                     // stream's ADT result, labelled with its 1-based index.
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // A separate throwaway result object is passed here, so whatever this second
                     // lookup records stays off authGetCert.
                     QITestResult authrsptest = new QITestResult("", 2);
-                    authrsp = ObjComm.objhelper.ValidateAuthExpectedMsgs(authrsptest, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GetCertificate, certCounter);
+                    authrsp = ObjComm.objhelper.ValidateAuthExpectedMsgs(authrsptest, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, certCounter);
                     if (authrsp != null)
                         validateGetCertElements(authrsp, authGetCert);
 
@@ -400,7 +400,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         testObj.UpdateTestResult(TestResult.FAIL);
-                        testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.Milli));
+                        testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.MILLI));
                         break;
 
                     }
@@ -420,7 +420,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     else
                     {
                         testObj.UpdateTestResult(TestResult.FAIL);
-                        testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.Milli));
+                        testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.MILLI));
                         break;
 
                     }

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qITest1 = new QITestResult("TD 8_4_44 : Validate GET_CERTIFICATE", 2);
                 qITest2 = new QITestResult("TD 8_4_44 : Validate Tdts between ADC/ADT datat packets in Certificate_Chain", 3);
             }
-            QIPhaseControl qiPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_POWER_TRANSFER);
+            QIPhaseControl qiPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             AuthenticationHelper authHelper = new AuthenticationHelper();
             AuthMsg msgGetCertFirst = null;
             if (qiPhase_PT != null)

@@ -124,13 +124,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
                 double dTNextPing = 0.0;
-                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.EPT);
+                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
 
                 if (phase != null)
                 {
                     // Last with a predicate throws when no EPT packet is found, so it never
                     // returns null; that exception ends in the catch below.
-                    QIMsg reqPT = phase.qIMsgs.Last(x => x.msgType == MsgType.EPT);
+                    QIMsg reqPT = phase.qIMsgs.Last(x => x.msgType == MsgType.End_Power_Transfer);
                     if (reqPT != null)
                     {
                         QIMsgElement reqPTElement = ObjComm.objhelper.GetQIdecodedElement(reqPT.iMsgElements, MsgDecodedEnum.EndPower);
@@ -153,10 +153,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // Searches for a selection phase from the EPT phase's index onward,
                         // standing for the transmitter detaching after EPT.
-                        QIPhaseControl detachPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.SELECTION, phase.index, 0, MsgType.NOTDEF);
+                        QIPhaseControl detachPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Selection_Phase, phase.index, 0, MsgType.NOTDEF);
                         if (detachPhase != null)
                         {
-                            QIMsg otherPkt = detachPhase.qIMsgs.Find(x => x.msgType == MsgType.CFG);
+                            QIMsg otherPkt = detachPhase.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                             // Finds the host ping message before the CFG packet, the start point
                             // for the shutdown time.
                             QIMsg prevPingPacket = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.OTHER, MsgCategory.HOST_MESSAGES, 0, otherPkt.iMsgInd);
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> smeList = new List<StatusMessageElement>();
-            StatusMessageElement EPTpacket = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.QI_1_2_COMPLIANCE);
+            StatusMessageElement EPTpacket = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.QI_1_2_COMPLIANCE);
             EPTpacket.strReceivedExpData = "Tester sent EPT/cc data packet.";
             EPTpacket.strNotreceivedExpData = "Tester yet to send EPT/cc data packet, please adjust the coil!";
             smeList.Add(EPTpacket);

@@ -137,10 +137,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // The attach phase is searched for starting from the zone phase index, so
                         // it must come after the EPT packet.
-                        QIPhaseControl Phasea = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX_ENTER_ATTACH, zoneDetection.index,0, MsgType.CFG);
+                        QIPhaseControl Phasea = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX_ENTER_ATTACH, zoneDetection.index,0, MsgType.Configuration);
                         if (Phasea !=null)
                         {
-                            var packet = Phasea.qIMsgs.Find(x => x.msgType == MsgType.CFG_PKT);
+                            var packet = Phasea.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                             var prevPacket = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.END_POWER, MsgCategory.PTx_MSG, 0, packet.iMsgInd);
                             // Unlike the EPT_003 step, the shutdown result here is mapped to the
                             // EPT packet's index and timing, not to the previous end-power

@@ -142,10 +142,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         // The search for the attach phase starts at the zone phase's index, so
                         // only an attach after the end-power packet is found.
-                        QIPhaseControl Phasea = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX_ENTER_ATTACH, zoneDetection.index, 0, MsgType.CFG);
+                        QIPhaseControl Phasea = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX_ENTER_ATTACH, zoneDetection.index, 0, MsgType.Configuration);
                         if (Phasea != null)
                         {
-                            var packet = Phasea.qIMsgs.Find(x => x.msgType == MsgType.CFG_PKT);
+                            var packet = Phasea.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                             // Looks back from the CFG packet for the last end-power message sent
                             // by the transmitter.
                             var prevPacket = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.END_POWER, MsgCategory.PTx_MSG, 0, packet.iMsgInd);

@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (ePTPofPkt.ParamValue == (int)eptpkt.oc)
                         {
                             verifyEPTpkt.UpdateTestResult(TestResult.PASS);
-                            verifyEPTpkt.UpdateTestDesc("Tester sent EPT/oc data packet at " + StaticHelpers.FormatTime(endPowMsg.dStartTime, Units.S));
+                            verifyEPTpkt.UpdateTestDesc("Tester sent EPT/oc data packet at " + StaticHelpers.FormatTime(endPowMsg.dStartTime, Units.SECONDS));
                         }
                         else
                         {
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // Find returns null when the phase has no CFG packet, and the next
                             // line then throws; the whole validation ends in the catch.
-                            var cfg_pkt_found = _phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.CFG);
+                            var cfg_pkt_found = _phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Configuration);
                                                                                                             // as the ept Timer have expired to 0 at last, so entered into power class phase to negotiate
                                                                                                             // TX checks the configuration request packet with as045,as050 or as055, as it doesn't find, devoie doesn't shut down as well.
                             var prev_detach_msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.DET, MsgCategory.Defaults, 0, cfg_pkt_found.iMsgInd);
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             NextPingPeriod = NextPing.dStartTime - endPowMsg.dStopTime;
                             if (NextPingPeriod >= 1) { measure_NextPing.UpdateTestResult(TestResult.PASS); }
                             else { measure_NextPing.UpdateTestResult(TestResult.FAIL); }
-                            measure_NextPing.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(NextPingPeriod, Units.S) + ", Limit : >=1s");
+                            measure_NextPing.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(NextPingPeriod, Units.SECONDS) + ", Limit : >=1s");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(measure_NextPing, NextPing.GlobalPktIndex, NextPing.dStartTime, NextPing.dStartTime);
                         }
                         else

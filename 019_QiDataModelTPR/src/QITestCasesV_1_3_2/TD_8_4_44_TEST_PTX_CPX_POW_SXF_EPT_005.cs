@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (ePTPofPkt.ParamValue == (int)eptpkt.bf)
                         {
                             verifyEPTpkt.UpdateTestResult(TestResult.PASS);
-                            verifyEPTpkt.UpdateTestDesc("Tester sent EPT/bf data packet at " + StaticHelpers.FormatTime(endPowMsg.dStartTime, Units.S));
+                            verifyEPTpkt.UpdateTestDesc("Tester sent EPT/bf data packet at " + StaticHelpers.FormatTime(endPowMsg.dStartTime, Units.SECONDS));
                         }
                         else
                         {
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // A missing CFG packet makes the next line throw, and validation ends
                             // in the catch.
-                            var cfg_pkt_found = _phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.CFG);
+                            var cfg_pkt_found = _phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Configuration);
                                                                                                             // as the ept Timer have expired to 0 at last, so entered into power class phase to negotiate
                                                                                                             // TX checks the configuration request packet with as045,as050 or as055, as it doesn't find, devoie doesn't shut down as well.
                             var prev_detach_msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.DET, MsgCategory.Defaults, 0, cfg_pkt_found.iMsgInd);
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // ping at 630.0 s gives 610 s, a pass.
                             if (NextPingPeriod >= 600) { measure_NextPing.UpdateTestResult(TestResult.PASS); }
                             else { measure_NextPing.UpdateTestResult(TestResult.FAIL); }
-                            measure_NextPing.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(NextPingPeriod, Units.S) + ", Limit : >=600s");
+                            measure_NextPing.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(NextPingPeriod, Units.SECONDS) + ", Limit : >=600s");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(measure_NextPing, NextPing.GlobalPktIndex, NextPing.dStartTime, NextPing.dStartTime);
                         }
                         else

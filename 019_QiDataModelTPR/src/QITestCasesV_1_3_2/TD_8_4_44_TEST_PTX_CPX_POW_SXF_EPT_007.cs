@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (eptdata.ParamValue == EPTrand)
                         {
                             EPTpayload.UpdateTestResult(TestResult.PASS);
-                            EPTpayload.UpdateTestDesc("Tester sent EPT/reserved data packet at " + StaticHelpers.FormatTime(endpowerpkttime.dStartTime, Units.us));
+                            EPTpayload.UpdateTestDesc("Tester sent EPT/reserved data packet at " + StaticHelpers.FormatTime(endpowerpkttime.dStartTime, Units.MICRO));
                         }
                         else
                         {
@@ -149,13 +149,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(EPTpayload, true);
                         // The search for the detach phase starts at the end-power phase index, so
                         // an earlier detach is not counted.
-                        var detachphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_PHASE, endpowertestphase.index, 0, MsgType.All);
+                        var detachphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, endpowertestphase.index, 0, MsgType.All);
                         if (detachphase != null)
                         {
                             // A phase without this message leaves posedgetimestamp null and the
                             // next line throws into the catch.
                             var posedgetimestamp = detachphase.qIMsgs.Find(x => (int)x.msgType == 0xFE2);//PosEdgeTimestamp
-                            var cfgpktpreceding = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Digital, 0, posedgetimestamp.iMsgInd);
+                            var cfgpktpreceding = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Digital, 0, posedgetimestamp.iMsgInd);
                             // With no preceding CFG the difference is null; a null is never
                             // greater than the limit, so the check passes.
                             var timestampdiff = posedgetimestamp.dStartTime - cfgpktpreceding?.dStartTime;
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 timemeasure.UpdateTestResult(TestResult.FAIL);
 
-                            timemeasure.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(tnextping, Units.us) + ", Limit : >=600s");
+                            timemeasure.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(tnextping, Units.MICRO) + ", Limit : >=600s");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(timemeasure, pingphase.GlobalPktIndex, pingphase.dStartTime, pingphase.dStartTime);
                         }
                         else

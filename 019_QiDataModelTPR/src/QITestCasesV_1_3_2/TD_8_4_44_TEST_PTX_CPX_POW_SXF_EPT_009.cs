@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
                 double t_Assert = 0;
-                QIPhaseControl test_3_phase_qiControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.DATA);
+                QIPhaseControl test_3_phase_qiControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.DATA);
                 if (test_3_phase_qiControl != null)
                 {
 
@@ -497,7 +497,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
                 double t_Assert = 0;
-                QIPhaseControl test_3_phase_qiControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.DATA);
+                QIPhaseControl test_3_phase_qiControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.DATA);
                 if (test_3_phase_qiControl != null)
                 {
 

@@ -114,7 +114,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if ((int)DecodedElement.ParamValue == 8)// 8 is for EPT/Nr
                         {
                             qITestResult_8_4_44.UpdateTestResult(TestResult.PASS);
-                            qITestResult_8_4_44.UpdateTestDesc("Tester sent EPT/nr data packet at " + StaticHelpers.FormatTime(CCmsg.dStartTime, Units.Seconds));
+                            qITestResult_8_4_44.UpdateTestDesc("Tester sent EPT/nr data packet at " + StaticHelpers.FormatTime(CCmsg.dStartTime, Units.SECONDS));
                         }
                         else
                         {
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(qITestResult_8_4_44, true);
                         // The end-condition phase is searched from the deadline phase index
                         // onward.
-                        QIPhaseControl getEndConditionPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_ENDCOND, QIphase.index, 0, MsgType.MSG_NONE);
+                        QIPhaseControl getEndConditionPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_ENDCOND, QIphase.index, 0, MsgType.NONE);
                         if (getEndConditionPhase != null)
                         {
                             QIMsg CFGmessage = getEndConditionPhase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.eFWMsg_TriggerCapturedPkt);
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 qiTestResult_T_nextping.UpdateTestResult(TestResult.PASS);
                             else
                                 qiTestResult_T_nextping.UpdateTestResult(TestResult.FAIL);
-                            qiTestResult_T_nextping.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(dnextpingtime, Units.Seconds) + ", Limit : >=60ms");
+                            qiTestResult_T_nextping.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(dnextpingtime, Units.SECONDS) + ", Limit : >=60ms");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiTestResult_T_nextping, ptxdinMsg.GlobalPktIndex, ptxdinMsg.dStartTime, ptxdinMsg.dStartTime);
                         }
                         else

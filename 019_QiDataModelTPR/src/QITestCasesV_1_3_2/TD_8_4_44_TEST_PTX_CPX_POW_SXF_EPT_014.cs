@@ -80,13 +80,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double time = 0;
                 // Looks up a power-transfer phase holding an end-power packet; if none is found,
                 // the step is marked UT rather than FAIL, since the tester never got that far.
-                QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.EPT);
+                QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
                 if (phaseControl != null)
                 {
                     // Last() throws on an empty list, so the null check below never sees null; the
                     // exception ends up in the catch, which only logs it, and the result entries
                     // built so far are not added.
-                    var eptmessage = phaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.EPT).Last();
+                    var eptmessage = phaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer).Last();
                     // Timing is mapped before the null check, so eptmessage must already be
                     // non-null at this point.
                     ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_EPT, eptmessage.GlobalPktIndex, eptmessage.dStartTime, eptmessage.dStartTime);
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatus = new List<StatusMessageElement>();
-            StatusMessageElement qiMsg = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.None);
+            StatusMessageElement qiMsg = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.NONE);
             qiMsg.strReceivedExpData = "Tester sent EPT/an data packet.";
             qiMsg.strNotreceivedExpData = "Tester yet to send EPT/an data packet, please adjust the coil!";
             lstStatus.Add(qiMsg);

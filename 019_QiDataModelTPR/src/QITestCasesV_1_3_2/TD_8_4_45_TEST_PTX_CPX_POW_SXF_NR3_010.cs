@@ -82,16 +82,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIMsg SsPkt = null;
                 // The fourth argument is 1 here where case 44 uses 0, so a different match among
                 // phases with an end-power packet may be chosen.
-                QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 1, MsgType.EPT);
+                QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 1, MsgType.End_Power_Transfer);
                 if (phaseControl != null)
                 {
                     // The ping response is taken from the calibration phase just before the
                     // end-power phase; the capture start for the 600 s window is measured from it.
-                    QIPhaseControl prevphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, phaseControl.index);
+                    QIPhaseControl prevphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, phaseControl.index);
                     if (prevphase != null)
                     {
                         //"---> Verify digital ping response"
-                        SsPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(prevphase, MsgType.SS,1);
+                        SsPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(prevphase, MsgType.Signal_Strength,1);
                         var allassertionsMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.MsgDesc == TestStatus.TerminationAssertion.ToString());
                         double timestamp = -1;
                         if (allassertionsMsg == null)
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // Every power-transfer phase containing an end-power packet counts
                                 // as one attempt by the tester.
-                                var nxtEPT = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.PowerTransfer && x.qIMsgs.Find(x1 => x1.msgType == MsgType.EPT) != null);
+                                var nxtEPT = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase && x.qIMsgs.Find(x1 => x1.msgType == MsgType.End_Power_Transfer) != null);
 
 
 
@@ -124,13 +124,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     Verify_EPT.UpdateTestDesc(string.Format("TPR sent {0} EPT/nr data sequence from the start of SIG data packet", nxtEPT.Count));
                                     phaseControl = nxtEPT.Last();
                                 }
-                                List<MsgType> MsgSequence = new List<MsgType> { MsgType.EPT, MsgType.TPSDetect };
+                                List<MsgType> MsgSequence = new List<MsgType> { MsgType.End_Power_Transfer, MsgType.TPSDetect };
                                 // Each complete sequence is an end-power packet followed by a
                                 // detection message; sequences that are cut short are not counted.
                                 var eptnrmessage = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, MsgSequence);
                                 if (eptnrmessage.Count > 0)
                                 {
-                                    var finalEpt = eptnrmessage.Last().Find(x => x.msgType == MsgType.EPT);
+                                    var finalEpt = eptnrmessage.Last().Find(x => x.msgType == MsgType.End_Power_Transfer);
                                     var phase = qIvalidationhelper.QIPhaseControl.Find(x => x.qIMsgs.Contains(finalEpt));
                                     {
                                         if (finalEpt != null)
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                 // With less than 600 s captured, only raw end-power packets are
                                 // counted; four or more means a fourth attempt.
-                                var qIMsgsEPT = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                                var qIMsgsEPT = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                                 if (qIMsgsEPT.Count > 3)
                                 {
                                     Verify_Tnextping.UpdateTestResult(TestResult.FAIL);
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         }
                         else
                         {
-                            var qIMsgsEPT = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                            var qIMsgsEPT = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                             if (qIMsgsEPT.Count > 3)
                             {
                                 Verify_Tnextping.UpdateTestResult(TestResult.FAIL);
@@ -309,7 +309,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatus = new List<StatusMessageElement>();
-            StatusMessageElement qiMsg = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.None);
+            StatusMessageElement qiMsg = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.NONE);
             qiMsg.strReceivedExpData = "Tester sent EPT/nr data packet.";
             qiMsg.strNotreceivedExpData = "Tester yet to send EPT/nr data packet, please adjust the coil!";
             lstStatus.Add(qiMsg);

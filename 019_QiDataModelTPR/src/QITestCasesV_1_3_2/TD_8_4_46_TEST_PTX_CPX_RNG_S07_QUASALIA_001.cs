@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (lstQImsg.Count > 0)
                 {
                     List<List<QIMsg>> Sequences_List = new List<List<QIMsg>>();
-                    List<MsgType> l_Include = new List<MsgType>() { MsgType.NegoPing, MsgType.SRQ, MsgType.CE  };
+                    List<MsgType> l_Include = new List<MsgType>() { MsgType.NegoPing, MsgType.Specific_Request, MsgType.Control_Error  };
 
                     QIMsg qIMsg = null;
                     QIMsg SRQ_CE = null;
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
                                     // A CE or EPT packet in the group is taken as evidence of the
                                     // power transfer phase.
-                                    qIMsg = lstQImsg[s].Find(x => x.msgType == MsgType.CE || x.msgType == MsgType.EPT);
+                                    qIMsg = lstQImsg[s].Find(x => x.msgType == MsgType.Control_Error || x.msgType == MsgType.End_Power_Transfer);
                                 
                                     if (qIMsg != null)
                                         itest1.UpdateTestResult(TestResult.PASS);
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     if (QImsg != null && QImsg.msgType == MsgType.EHHO_1)
                                     {
                                         itest4.TestResult = TestResult.PASS;
-                                        itest4.UpdateTestDesc("Response generated for SRQ/fsk packet at " + StaticHelpers.FormatTime(QImsg.dStartTime, Units.ms) + " is ACK.");
+                                        itest4.UpdateTestDesc("Response generated for SRQ/fsk packet at " + StaticHelpers.FormatTime(QImsg.dStartTime, Units.MILLI) + " is ACK.");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(itest4, QImsg.GlobalPktIndex, QImsg.dStartTime, QImsg.dStartTime);
                                         qITest.AddTest(itest4, true);
                                         break;
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                     {
                                         itest5.UpdateTestResult(TestResult.FAIL);
-                                        itest5.UpdateTestDesc("Measured modulation depth is not in limits at " + StaticHelpers.FormatTime(assersions[i].dStartTime, Units.ms));
+                                        itest5.UpdateTestDesc("Measured modulation depth is not in limits at " + StaticHelpers.FormatTime(assersions[i].dStartTime, Units.MILLI));
                                         break;
                                     }
                             }
@@ -367,7 +367,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> temp = new List<StatusMessageElement>();
-            temp.Add(new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Any)
+            temp.Add(new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Any)
             {
                 strReceivedExpData = "Tester establishes Communication with BSUT.",
                 strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
@@ -378,12 +378,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 strReceivedExpData = "Tester sent NEGO data packet.",
                 strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!"
             });
-            temp.Add(new StatusMessageElement(MsgType.SRQ, false, 3, MsgDecodedEnum.MOd)
+            temp.Add(new StatusMessageElement(MsgType.Specific_Request, false, 3, MsgDecodedEnum.MOd)
             {
                 strReceivedExpData = "Tester sent SRQ/fsk data packet.",
                 strNotreceivedExpData = "Tester yet to send SRQ/fsk data packet, please adjust the coil!"
             });
-            temp.Add(new StatusMessageElement(MsgType.CE, false, 4, MsgDecodedEnum.Any)
+            temp.Add(new StatusMessageElement(MsgType.Control_Error, false, 4, MsgDecodedEnum.Any)
             {
                 strReceivedExpData = "Tester sent CE data packet.",
                 strNotreceivedExpData = "Tester yet to send CE data packet, please adjust the coil!"

@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     {
                                         var Q = ObjComm.objhelper.GetQIdecodedElement(_2ndmsg.iMsgElements, MsgDecodedEnum.SRQFSKIdType);
                                         var Q1 = ObjComm.objhelper.GetQIdecodedElement(_2ndmsg.iMsgElements, MsgDecodedEnum.Sequence_Number);
-                                        var Q2 = ObjComm.objhelper.GetQIdecodedElement(_2ndmsg.iMsgElements, MsgDecodedEnum.PacketLength);
+                                        var Q2 = ObjComm.objhelper.GetQIdecodedElement(_2ndmsg.iMsgElements, MsgDecodedEnum.Length);
                                         var Q3 = ObjComm.objhelper.GetQIdecodedElement(_2ndmsg.iMsgElements, MsgDecodedEnum.PacketHeader);
                                         ModuleOps.Map_TestResult_Index_Timing(qIAllDataPackets, _2ndmsg.GlobalPktIndex, _2ndmsg.dStartTime, _2ndmsg.dStartTime);
                                         // SRQ/fsk must carry type 3, sequence number 0, packet
@@ -372,7 +372,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             s2.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             msgcontainer.Add(s2);
             //SRQ/fsk packet
-            StatusMessageElement s3 = new StatusMessageElement(MsgType.SRQOrFSKId, false, 3, MsgDecodedEnum.PacketLength);
+            StatusMessageElement s3 = new StatusMessageElement(MsgType.SRQOrFSKId, false, 3, MsgDecodedEnum.Length);
             s3.strReceivedExpData = "Tester sent SRQ/fsk data packet.";
             s3.strNotreceivedExpData = "Tester yet to send SRQ/fsk data packet, please adjust the coil!";
             msgcontainer.Add(s3);

@@ -127,18 +127,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double time = 0;
                 // With a time of 0 for both bounds, this searches from the start of the capture
                 // for the first Combined_Comms_And_Control phase.
-                QIPhaseControl objtime = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Combined_Comms_And_Control, (int)time, (int)time, MsgType.None);
+                QIPhaseControl objtime = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Combined_Comms_And_Control, (int)time, (int)time, MsgType.NONE);
                 if (objtime != null)
                 {
                     // The window begins at the Power_Transfer phase that comes before the combined
                     // phase, so the renegotiation packets sent after power transfer are included.
-                    QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, objtime.index);
+                    QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, objtime.index);
                     if (qIPhase_PT != null)
                     {
                         List<QIMsg> ShutdownMsgs = null;
                         // If a later Demodulation phase exists, the window is capped at its first
                         // message; if not, the window runs to the end of the capture.
-                        QIPhaseControl qIPhase_D = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Demodulation, objtime.index, (int)time, MsgType.None);
+                        QIPhaseControl qIPhase_D = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Demodulation, objtime.index, (int)time, MsgType.NONE);
                         if (qIPhase_D != null)
                             ShutdownMsgs = qIvalidationhelper.qIMsgs.FindAll(x => (x.dStartTime >= qIPhase_PT.qIMsgs.First().dStartTime)
                             && (x.dStartTime <= qIPhase_D.qIMsgs.First().dStartTime));
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Any exception is only logged; the sub-tests already added stay in qITest, and
                 // the method still returns false.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex.ToString());
             }
             return blnRetStatus;
         }

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // Finds the power transfer phase before the BSID phase, so the renegotiations
                     // looked at are the ones that follow power transfer.
-                    QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_POWER_TRANSFER, phaseIdentification.index);
+                    QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, phaseIdentification.index);
                     if (qIPhase_PT != null)
                     {
                         List<QIMsg> oMsg = null;
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 {
                                     BSUT_response_Nego_Nak_temp.Add(unknown);
                                     QIMsg EndNego  = m_ObjComm.objhelper.GetImmediateQImsg(Nego_srq_groups[i], unknown, false, MsgDecodedEnum.UNDEFINED);
-                                    if (EndNego!=null && EndNego.msgCategory == MsgCategory.UNDEFINED)
+                                    if (EndNego!=null && EndNego.msgCategory == MsgCategory.UNKNOWN)
                                         BSUT_response_Nego_Nak_temp.Add(EndNego);
                                     BSUT_response_Nego_Nak.Add(BSUT_response_Nego_Nak_temp);
                                     BSUT_response_Nego_Nak_temp = new List<QIMsg>();

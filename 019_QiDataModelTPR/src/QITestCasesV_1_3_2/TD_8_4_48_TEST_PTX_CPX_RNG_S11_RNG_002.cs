@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // this step.
                 ObjComm.waitforvalidMsgs(10, 650, ObjComm.iFWmsupdateCount);
                 // At most one capture is added per run. ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, _coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, _coilType));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retValue;
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
                 double starttime = 0;
-                QIPhaseControl expectedQIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWERTRANSFER, 0, 0, default(MsgType));
+                QIPhaseControl expectedQIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, default(MsgType));
                 if (expectedQIPhase_PT != null)
                 {
                     // The capture window starts at the first message of the digital ping phase
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(testResult1, true);
 
                         List<List<QIMsg>> lstQIMsgs = new List<List<QIMsg>>();
-                        List<MsgType> sequence = new List<MsgType>() { MsgType.NEG, MsgType.SRQ, MsgType.SRQ };
+                        List<MsgType> sequence = new List<MsgType>() { MsgType.Renegotiate, MsgType.Specific_Request, MsgType.Specific_Request };
                         List<AppFrameWork.MsgType> msgs = new List<AppFrameWork.MsgType>();
                         AppFrameWork.QIMsg eNegQIMsg = null;
                         AppFrameWork.QIMsg srqEnQIMsg = null;
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // If five or more NEG packets were sent but fewer than five groups
                             // were found, the base station is blamed. With fewer NEG packets, the
                             // tester did not complete the sequence and the step cannot be judged.
-                            var lstnegomessages = lstQIMgsPT.FindAll(x => x.msgType == MsgType.NEG);
+                            var lstnegomessages = lstQIMgsPT.FindAll(x => x.msgType == MsgType.Renegotiate);
                             if (lstnegomessages.Count > 4)
                             {
                                 testResult3.UpdateTestResult(TestResult.FAIL);
@@ -302,19 +302,19 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstSMsgs = new List<StatusMessageElement>();
-            var ds = new StatusMessageElement(MsgType.CE, false, 1);
+            var ds = new StatusMessageElement(MsgType.Control_Error, false, 1);
             ds.strReceivedExpData = "Tester establishes Communication with BSUT.";
             ds.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstSMsgs.Add(ds);
-            var ds1 = new StatusMessageElement(MsgType.NEG, false, 2);
+            var ds1 = new StatusMessageElement(MsgType.Renegotiate, false, 2);
             ds1.strReceivedExpData = "Tester sent NEGO data packet.";
             ds1.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             lstSMsgs.Add(ds1);
-            var ds2 = new StatusMessageElement(MsgType.SRQ, false, 3, MsgDecodedEnum.Generic_GeneralPurpose_SRQService, 9);
+            var ds2 = new StatusMessageElement(MsgType.Specific_Request, false, 3, MsgDecodedEnum.Generic_GeneralPurpose_SRQService, 9);
             ds2.strReceivedExpData = "Tester sent SRQ/gp data packet.";
             ds2.strNotreceivedExpData = "Tester yet to send SRQ/gp data packet, please adjust the coil!";
             lstSMsgs.Add(ds2);
-            var ds3 = new StatusMessageElement(MsgType.SRQ, false, 4, MsgDecodedEnum.Generic_Confidential_SRQService, 1);
+            var ds3 = new StatusMessageElement(MsgType.Specific_Request, false, 4, MsgDecodedEnum.Generic_Confidential_SRQService, 1);
             ds3.strReceivedExpData = "Tester sent SRQ/en data packet.";
             ds3.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
             lstSMsgs.Add(ds3);

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Here the status prompts are passed, so the operator sees which stage of the
                 // sequence is still missing while the capture runs.
                 ObjComm.waitforvalidMsgs(10, 650, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, _coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, _coilType));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retValue;
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
                 double starttime = 0;
-                QIPhaseControl expectedQIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWERTRANSFER, 0, 0, default(MsgType));
+                QIPhaseControl expectedQIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, default(MsgType));
                 if (expectedQIPhase_PT != null)
                 {
                     // The capture window starts at the digital ping phase before power transfer.
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         qITest.AddTest(testResult1, true);
 
                         List<List<QIMsg>> lstQIMsgs = new List<List<QIMsg>>();
-                        List<MsgType> sequence = new List<MsgType>() { MsgType.NEG, MsgType.SRQ, MsgType.SRQ };
+                        List<MsgType> sequence = new List<MsgType>() { MsgType.Renegotiate, MsgType.Specific_Request, MsgType.Specific_Request };
                         List<AppFrameWork.MsgType> msgs = new List<AppFrameWork.MsgType>();
                         AppFrameWork.QIMsg eNegQIMsg = null;
                         AppFrameWork.QIMsg srqEnQIMsg = null;
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             // Five or more NEG packets without enough groups count as a base
                             // station failure. Fewer NEG packets give Could_Not_Test.
-                            var lstnegomessages = lstQIMgsPT.FindAll(x => x.msgType == MsgType.NEG);
+                            var lstnegomessages = lstQIMgsPT.FindAll(x => x.msgType == MsgType.Renegotiate);
                             if (lstnegomessages.Count > 4)
                             {
                                 testResult3.UpdateTestResult(TestResult.FAIL);
@@ -267,21 +267,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstSMsgs = new List<StatusMessageElement>();
-            var ds = new StatusMessageElement(MsgType.CE, false, 1);
+            var ds = new StatusMessageElement(MsgType.Control_Error, false, 1);
             ds.strReceivedExpData = "Tester establishes Communication with BSUT.";
             ds.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstSMsgs.Add(ds);
-            var ds1 = new StatusMessageElement(MsgType.NEG, false, 2);
+            var ds1 = new StatusMessageElement(MsgType.Renegotiate, false, 2);
             ds1.strReceivedExpData = "Tester sent NEGO data packet.";
             ds1.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             lstSMsgs.Add(ds1);
             // The third stage waits for the SRQ/rp power need query instead of the SRQ/gp request
             // that RNG_002 expects.
-            var ds2 = new StatusMessageElement(MsgType.SRQ, false, 3, MsgDecodedEnum.Generic_PowerNeedQueryService, 11);
+            var ds2 = new StatusMessageElement(MsgType.Specific_Request, false, 3, MsgDecodedEnum.Generic_PowerNeedQueryService, 11);
             ds2.strReceivedExpData = "Tester sent SRQ/rp data packet.";
             ds2.strNotreceivedExpData = "Tester yet to send SRQ/rp data packet, please adjust the coil!";
             lstSMsgs.Add(ds2);
-            var ds3 = new StatusMessageElement(MsgType.SRQ, false, 4, MsgDecodedEnum.Generic_Confidential_SRQService, 1);
+            var ds3 = new StatusMessageElement(MsgType.Specific_Request, false, 4, MsgDecodedEnum.Generic_Confidential_SRQService, 1);
             ds3.strReceivedExpData = "Tester sent SRQ/en data packet.";
             ds3.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
             lstSMsgs.Add(ds3);

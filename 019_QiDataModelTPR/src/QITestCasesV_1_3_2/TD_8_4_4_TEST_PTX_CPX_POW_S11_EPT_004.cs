@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                         if (Illegal_pkt != null)
                         {
-                            QIMsgElement ept = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.ERROR_CODE);
+                            QIMsgElement ept = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Error_Code);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qIIllegalTest, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             // 3 matches the payload byte this case loops. A different code means

@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qisendillegalresponse, MsgType.RX_EPT, 0);
                         if (Illegal_pkt != null)
                         {
-                            QIMsgElement ept = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.ERROR_CODE);
+                            QIMsgElement ept = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Error_Code);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qIIllegalTest, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             // 4 is the same byte this case put in the EPT payload. Any other code

@@ -76,9 +76,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // EPT packet is sent.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Baseline, Packet_List);
-                ObjComm.StartTestCase_V_1_3((int)Phase_Type.PowerTransfer, CoilType.Primary, SectionID.Primary, false, false, null, false, -1, true, 0);//Retry count 0 for EPT pkts
+                ObjComm.StartTestCase_V_1_3((int)Phase_Type.Power_transfer_Phase, CoilType.Primary, SectionID.Primary, false, false, null, false, -1, true, 0);//Retry count 0 for EPT pkts
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.Primary);
-                ObjComm.Pol_UserInteractions(TestAction.None, CoilType.Primary);
+                ObjComm.Pol_UserInteractions(TestAction.NONE, CoilType.Primary);
                 // Blocks until both status checks from AddStatusMsgs are met or the one-minute
                 // delay runs out.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -121,15 +121,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double dDelay = 0;
                 // Looks for the ContinuedPower phase that contains an EPT message; without it no
                 // EPT check can be made.
-                QIPhaseControl Qi = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ContinuedPower, 0, 5, MsgType.EPT);
+                QIPhaseControl Qi = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ContinuedPower, 0, 5, MsgType.End_Power_Transfer);
                 if (Qi != null)
                 {
                     // A CFG packet must be present in the phase before the EPT is taken as sent
                     // after negotiation.
-                    QIMsg cfg = ObjComm.objhelper.GetExpectedPacketfromPhase(Qi, MsgType.CFG, 1);
+                    QIMsg cfg = ObjComm.objhelper.GetExpectedPacketfromPhase(Qi, MsgType.Configuration, 1);
                     if (cfg != null)
                     {
-                        QIMsg qi = ObjComm.objhelper.GetExpectedPacketfromPhase(Qi, MsgType.EPT, 0);
+                        QIMsg qi = ObjComm.objhelper.GetExpectedPacketfromPhase(Qi, MsgType.End_Power_Transfer, 0);
                         if(qi!=null)
                         {
                             QIMsgElement ept_oc = ObjComm.objhelper.GetQIdecodedElement(qi.iMsgElements, MsgDecodedEnum.ept_reason);
@@ -139,15 +139,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (ept_oc.ParamValue == 5)//reason =5->oc
                             {
                                 qEPT_oc.UpdateTestResult(TestResult.PASS);
-                                qEPT_oc.UpdateTestDesc("Tester sent EPT/oc data packet at "+StaticHelpers.FormatTime(qi.dStartTime,Units.Milliseconds), -1);
+                                qEPT_oc.UpdateTestDesc("Tester sent EPT/oc data packet at "+StaticHelpers.FormatTime(qi.dStartTime,Units.MILLI), -1);
                             }
                             else
                             {
                                 qEPT_oc.UpdateTestResult(TestResult.Error);
-                                qEPT_oc.UpdateTestDesc("Tester unable to send EPT/oc data packet at " + StaticHelpers.FormatTime(qi.dStartTime, Units.Milliseconds), -1);
+                                qEPT_oc.UpdateTestDesc("Tester unable to send EPT/oc data packet at " + StaticHelpers.FormatTime(qi.dStartTime, Units.MILLI), -1);
                             }
                             qITest.AddTest(qEPT_oc);
-                            var EPTs = Qi.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                            var EPTs = Qi.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                             // From here qi refers to the last EPT, so both the power-removal
                             // search and T-terminate are measured from the final repeat, not the
                             // first.
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             qITest.AddTest(qTiming);
                             // Searches for a RemovePowerSignal phase starting from the EPT phase
                             // index; if none is found, T-terminate is an Error.
-                            QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.RemovePowerSignal, Qi.index, 1, MsgType.Undefined);
+                            QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.RemovePowerSignal, Qi.index, 1, MsgType.Unknown);
                             if(qIPhaseControl!=null)
                             {
                                 QIMsg renegotiation = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PHY_L_POWER_DETECTED && x.dStartTime > qi.dStartTime);
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             statuschk1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statuschk1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgstatuscontrol.Add(statuschk1);
-            StatusMessageElement statuschk2 = new StatusMessageElement(MsgType.EPT, false, 2, MsgDecodedEnum.Undefined, null);
+            StatusMessageElement statuschk2 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 2, MsgDecodedEnum.Undefined, null);
             statuschk2.strReceivedExpData = "Tester sent EPT/oc data packet.";
             statuschk2.strNotreceivedExpData = "Tester yet to send EPT/oc, please adjust the coil!";
             msgstatuscontrol.Add(statuschk2);

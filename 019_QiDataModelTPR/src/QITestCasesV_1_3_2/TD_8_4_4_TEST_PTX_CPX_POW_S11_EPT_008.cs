@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 qi_packet.Add(Dig_Ping);
                 // Clears any packets left from an earlier test before the new loop is queued.
                 m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();              
-                m_ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.MODE_4, qi_packet);
+                m_ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Mode_4, qi_packet);
 
                 this.m_ObjComm.StartTestCase_V_1_3(
                                       Protocol_Type._Compliance_CPC
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 			}
 			catch (Exception ee)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType._DEBUG, this.testCase.TestId + " --> ValidateTest()" + ee);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, this.testCase.TestId + " --> ValidateTest()" + ee);
             }
             return blnRtn;
         }

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();              
                 // The packet is queued before StartTestCase_V_1_3, so it is ready when the session
                 // starts.
-                m_ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.MODE_4, qi_packet);
+                m_ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Mode_4, qi_packet);
 
                 this.m_ObjComm.StartTestCase_V_1_3(
                                       Protocol_Type._Compliance_CPC
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 			}
 			catch (Exception ee)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType._DEBUG, this.testCase.TestId + " --> ValidateTest()" + ee);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, this.testCase.TestId + " --> ValidateTest()" + ee);
             }
             return blnRtn;
         }

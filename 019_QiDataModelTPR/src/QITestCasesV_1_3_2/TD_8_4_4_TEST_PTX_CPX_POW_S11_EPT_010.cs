@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Clear first, then arm the loop, then start the section; otherwise stale packets
                 // could be sent.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
-                ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.mode0,lstpackets);
+                ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Mode_0,lstpackets);
                 ObjComm.StartTestCase_V_1_3(4, CoilType.HPP, SectionID.section_4, false,
                                   false, null);
                 #endregion
@@ -117,13 +117,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Only the first five phases are searched for an on-power-detection phase that
                 // holds an EPT.
                 QIPhaseControl iEPT_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.OnPowerDetection,
-                                                                                        0, 5, MsgType.EPT);
+                                                                                        0, 5, MsgType.End_Power_Transfer);
                 if (iEPT_phase != null)
                 {
                     QIMsg valid_pack = ObjComm.objhelper.GetExpectedPacketfromPhase(iEPT_phase, MsgType.Ready_For_Power_Transfer, 1);
                     if (valid_pack != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iEPT_phase, MsgType.EPT, 0);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iEPT_phase, MsgType.End_Power_Transfer, 0);
                         if (Illegal_pkt != null)
                         {
                             QIMsgElement EPTReason = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.EPT_Reason);
@@ -134,15 +134,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
 
                                 reqITest1.UpdateTestResult(TestResult.PASS);
-                                reqITest1.UpdateTestDesc("Tester sent EPT/rst data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.us));
+                                reqITest1.UpdateTestDesc("Tester sent EPT/rst data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                             }
                             else
                             {
                                 reqITest1.UpdateTestResult(TestResult.FAIL_Conf);
-                                reqITest1.UpdateTestDesc("Tester usent EPT/rst data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.us));
+                                reqITest1.UpdateTestDesc("Tester usent EPT/rst data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                             }
                             qITest.AddTest(reqITest1, true);
-                            List<QIMsg> lstEPTs = iEPT_phase.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                            List<QIMsg> lstEPTs = iEPT_phase.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                             // T-terminate is measured from the last EPT of the phase.
                             if (lstEPTs.Count > 0) Illegal_pkt = lstEPTs.Last(); else Illegal_pkt = null;
                             reqITest3.UpdateTestDesc("Tester sent " + lstEPTs.Count.ToString() + " consecutive EPT packets.");
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             element1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             element1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             locStatusMsgs.Add(element1);
-            StatusMessageElement element2 = new StatusMessageElement(MsgType.EPT, false, 2, MsgDecodedEnum.Optional_bit_0_ping);
+            StatusMessageElement element2 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 2, MsgDecodedEnum.Optional_bit_0_ping);
             element2.strReceivedExpData = "Tester sent EPT/rst data packet.";
             element2.strNotreceivedExpData = "Tester yet to send EPT/rst, please adjust the coil!";
             locStatusMsgs.Add(element2);

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 // The packet list is armed before StartTestCase_V_1_3 so the tester already has it
                 // when the section starts.
-                ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.mode0, lstpackets);
+                ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Mode_0, lstpackets);
                 ObjComm.StartTestCase_V_1_3(4, CoilType.HPP, SectionID.section_4, false,
                                   false, null);
                 #endregion
@@ -128,14 +128,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Searches only the first five phases from index 0 for an on-power-detection phase
                 // holding an EPT.
                 QIPhaseControl iEPT_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.OnPowerDetection,
-                                                                                        0, 5, MsgType.EPT);
+                                                                                        0, 5, MsgType.End_Power_Transfer);
                 if (iEPT_phase != null)
                 {
                     // The phase only counts if it also holds a ready-for-power-transfer message.
                     QIMsg valid_pack = ObjComm.objhelper.GetExpectedPacketfromPhase(iEPT_phase, MsgType.Ready_For_Power_Transfer, 1);
                     if (valid_pack != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iEPT_phase, MsgType.EPT, 0);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iEPT_phase, MsgType.End_Power_Transfer, 0);
                         if (Illegal_pkt != null)
                         {
                             QIMsgElement EPTReason = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.EPT_Reason);
@@ -146,15 +146,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             {
 
                                 reqITest1.UpdateTestResult(TestResult.PASS);
-                                reqITest1.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.us));
+                                reqITest1.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                             }
                             else
                             {
                                 reqITest1.UpdateTestResult(TestResult.FAIL_Conf);
-                                reqITest1.UpdateTestDesc("Tester unable to send EPT/rep data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.us));
+                                reqITest1.UpdateTestDesc("Tester unable to send EPT/rep data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                             }
                             qITest.AddTest(reqITest1, true);
-                            List<QIMsg> lstEPTs = iEPT_phase.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                            List<QIMsg> lstEPTs = iEPT_phase.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                             // From here Illegal_pkt is the last EPT of the phase, so the
                             // T-terminate timing is measured from the final packet, not the first.
                             if (lstEPTs.Count > 0) Illegal_pkt = lstEPTs.Last(); else Illegal_pkt = null;
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             element1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             element1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             locStatusMsgs.Add(element1);
-            StatusMessageElement element2 = new StatusMessageElement(MsgType.EPT, false, 2, MsgDecodedEnum.Optional_bit_0_ping);
+            StatusMessageElement element2 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 2, MsgDecodedEnum.Optional_bit_0_ping);
             element2.strReceivedExpData = "Tester sent EPT/rep data packet.";
             element2.strNotreceivedExpData = "Tester yet to send EPT/rep, please adjust the coil!";
             locStatusMsgs.Add(element2);

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.RESET_CPX_COIL_PMC, CoilType.CPX, true, true, false);//cpx coil colcating
                 // Up to one minute is allowed to see both entries from AddStatusMsgs.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount,AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.CPX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.CPX));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return retVal;
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QIPhaseControl PowerSignal = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QI_POWER_TRANSFER, 0, 5, MsgType.RX);// changed the QI phase to 5 here 
                 if (PowerSignal != null)
                 {
-                    QIMsg tp_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerSignal, MsgType.TX, 1);
+                    QIMsg tp_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerSignal, MsgType.Tx_Type, 1);
                     if (tp_pkt != null)
                     {
                         // The first RX packet in the phase is the one whose code is checked.
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> Statuslist = new List<StatusMessageElement>();
             // Add Analog ping response
-            StatusMessageElement Reqanaping = new StatusMessageElement(MsgType.TX, false, (int)AnaPingMsgvalidationEnum.Coilgotదetected, MsgDecodedEnum.MSG_DEC_PKT_TYPE);
+            StatusMessageElement Reqanaping = new StatusMessageElement(MsgType.Tx_Type, false, (int)AnaPingMsgvalidationEnum.Coilgotదetected, MsgDecodedEnum.MSG_DEC_PKT_TYPE);
             Reqanaping.strReceivedExpData = "Tester establishes Communication with BSUT.";
             Reqanaping.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             Statuslist.Add(Reqanaping);

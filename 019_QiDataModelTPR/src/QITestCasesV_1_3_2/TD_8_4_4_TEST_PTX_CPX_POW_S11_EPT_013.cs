@@ -80,7 +80,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.Pol_UserInteractions(TestAction.RESET_CPX_COIL_PMC, CoilType.CPX, true, true, false);//cpx coil colcating
                 // Waits for both status messages from AddStatusMsgs, up to one minute.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount,AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.CPX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.CPX));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return retVal;
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // A TX packet at index 1 must exist in the phase before the RX packets are
                     // inspected; without it the tester is treated as not having sent.
-                    QIMsg tp_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerSignal, MsgType.TX, 1);
+                    QIMsg tp_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerSignal, MsgType.Tx_Type, 1);
                     if (tp_pkt != null)
                     {
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerSignal, MsgType.RX, 0);// get's first rx packet.
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> Statuslist = new List<StatusMessageElement>();
             // Add Analog ping response
-            StatusMessageElement Reqanaping = new StatusMessageElement(MsgType.TX, false, (int)AnaPingMsgvalidationEnum.Coilgotదetected, MsgDecodedEnum.MSG_DEC_PKT_TYPE);
+            StatusMessageElement Reqanaping = new StatusMessageElement(MsgType.Tx_Type, false, (int)AnaPingMsgvalidationEnum.Coilgotదetected, MsgDecodedEnum.MSG_DEC_PKT_TYPE);
             Reqanaping.strReceivedExpData = "Tester establishes Communication with BSUT.";
             Reqanaping.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             Statuslist.Add(Reqanaping);

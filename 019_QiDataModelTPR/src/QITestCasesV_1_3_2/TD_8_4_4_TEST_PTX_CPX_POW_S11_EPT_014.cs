@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Looks for a Power Transfer phase that holds illegal packets, with the count
                 // argument set to 5.
-                QIPhaseControl qIPase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, 0, 5, MsgType.illegal_packet);
+                QIPhaseControl qIPase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 5, MsgType.illegal_packet);
 
                 if (qIPase_PT != null)
                 {
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         AppFrameWork.QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPase_PT, MsgType.illegal_packet, 0);
                         if (Illegal_pkt != null)
                         {
-                            QIMsgElement qIMsgElementpl = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.payLoad);
+                            QIMsgElement qIMsgElementpl = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Payload);
                             
                             // Map IIllegal packet Data
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TestD_8_4_4, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -161,12 +161,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qIMsgElementpl.ParamValue == eptRandom)
                             {
                                 TestD_8_4_4.UpdateTestResult(TestResult.INCONCLUSIVE);
-                                TestD_8_4_4.UpdateTestDesc($"Tester sent EPT/resreved data packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms)}");
+                                TestD_8_4_4.UpdateTestDesc($"Tester sent EPT/resreved data packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI)}");
                             }
                             else
                             {
                                 TestD_8_4_4.UpdateTestResult(TestResult.FAILEDDUETOINSUFFICIENTMESSAGES);
-                                TestD_8_4_4.UpdateTestDesc($"Tester unable to send EPT/resreved data packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms)}");
+                                TestD_8_4_4.UpdateTestDesc($"Tester unable to send EPT/resreved data packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI)}");
                             }
                             qITest.AddTest(TestD_8_4_4, true);
 
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                                 // Searches backward from the termination packet for the
                                 // configuration packet that comes before it.
-                                AppFrameWork.QIMsg PktPrevCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.config_packet, MsgCategory.CfgPackt, 0, PktTterminate.iMsgInd);
+                                AppFrameWork.QIMsg PktPrevCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.CfgPackt, 0, PktTterminate.iMsgInd);
                                 double dPktTterminate = PktTterminate.dStartTime;
 
                                 // Null when no earlier configuration packet exists; tdiff is then

@@ -47,7 +47,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     List<QiPacket> SendPackets = new List<QiPacket>();
                     {
-                        QiPacket qPkt = new QiPacket(5, 0, (byte)MsgType.SS, 0);
+                        QiPacket qPkt = new QiPacket(5, 0, (byte)MsgType.Signal_Strength, 0);
                         // A single SS packet with payload 0xE2 and no preamble. ValidateTest never
                         // checks the received payload value.
                         qPkt.payload = new List<byte>() { 0xE2 };
@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Waits for up to three minutes for the CE and SS status messages, then
                         // stores whatever was captured.
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTx_9W_MP_BPP));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PTx_9W_MP_BPP));
                     }
                 }
             }
@@ -103,10 +103,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double dCEPktTime = 0;
                 {
                     // Verify CE Packet from the Power transfer phase
-                    QIPhaseControl qIphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 20);
+                    QIPhaseControl qIphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20);
                     if (qIphasecontrol != null)
                     {
-                        QIMsg CE_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol, MsgType.CE, 1);
+                        QIMsg CE_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol, MsgType.Control_Error, 1);
                         if (CE_pkt != null)
                         {
                             qITest1.UpdateTestResult(TestResult.PASS);
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qIphasecontrol2 != null)
                             {
                                 //Signal strength packet is expected to be observed between 2ms and 8ms of CE packet time
-                                QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol2, MsgType.SS, 1);
+                                QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol2, MsgType.Signal_Strength, 1);
                                 if (Illegal_pkt != null)
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         {
                                             // Counting stops at the first EPT after CE, so only SS
                                             // packets sent while power was still on are counted.
-                                            if (qIMsg.msgType == MsgType.EPT)
+                                            if (qIMsg.msgType == MsgType.End_Power_Transfer)
                                             {
                                                 break;
                                             }
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     qITest.AddTest(qITest2);
 
                                     // Illegal packet did not remove the Power signal
-                                    QIMsg EPT_Msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.EPT && x.dStartTime > Illegal_pkt.dStartTime);
+                                    QIMsg EPT_Msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);
                                     AssersionMsg coilVtgAssertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COIL_VTG_STATUS_UPDATE && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (EPT_Msg != null)
                                     {
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             ObjComm.objhelper.GetT_terminate(qITest3, EPT_Msg, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                                         //Power off within 1 min from the start of CFG data packet
-                                        QIMsg Prev_CFG_Msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Config, 0, EPT_Msg.iMsgInd);
+                                        QIMsg Prev_CFG_Msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Config, 0, EPT_Msg.iMsgInd);
                                         // Evaluates to null when no CFG packet precedes the EPT,
                                         // and then the 60 s limit is never triggered.
                                         double? t_termin = EPT_Msg.dStartTime - Prev_CFG_Msg?.dStartTime;
@@ -215,8 +215,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     QIPhaseControl qIphasecontrol3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CollectResult_Phase, qIphasecontrol.index, 1);
                                     if (qIphasecontrol3 != null)
                                     {
-                                        QIMsg prop_fail_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol3, MsgType.EPT, 1);
-                                        ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest3, CE_pkt, prop_fail_msg, EnumHelper.GetMsgLengthfromEnum(MsgType.SS));
+                                        QIMsg prop_fail_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol3, MsgType.End_Power_Transfer, 1);
+                                        ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest3, CE_pkt, prop_fail_msg, EnumHelper.GetMsgLengthfromEnum(MsgType.Signal_Strength));
                                     }
                                     else
                                     {
@@ -232,8 +232,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIPhaseControl qIphasecontrol3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CollectResult_Phase, qIphasecontrol.index, 1);
                                 if (qIphasecontrol3 != null)
                                 {
-                                    QIMsg prop_fail_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol3, MsgType.EPT, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest3, CE_pkt, prop_fail_msg, EnumHelper.GetMsgLengthfromEnum(MsgType.SS));
+                                    QIMsg prop_fail_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol3, MsgType.End_Power_Transfer, 1);
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest3, CE_pkt, prop_fail_msg, EnumHelper.GetMsgLengthfromEnum(MsgType.Signal_Strength));
                                 }
                                 else
                                 {
@@ -269,12 +269,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             {
-                StatusMessageElement dd = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.iComSigStr);
+                StatusMessageElement dd = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.iComSigStr);
                 dd.strReceivedExpData = "Tester establishes Communication with BSUT.";
                 dd.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
                 statusMessageElements.Add(dd);
 
-                StatusMessageElement cc = new StatusMessageElement(MsgType.SS, false, 2, MsgDecodedEnum.iComSigStr);
+                StatusMessageElement cc = new StatusMessageElement(MsgType.Signal_Strength, false, 2, MsgDecodedEnum.iComSigStr);
                 cc.strReceivedExpData = "Tester sent SS data packet.";
                 cc.strNotreceivedExpData = "Tester yet to send SS data packet, please adjust the coil!";
                 statusMessageElements.Add(cc);

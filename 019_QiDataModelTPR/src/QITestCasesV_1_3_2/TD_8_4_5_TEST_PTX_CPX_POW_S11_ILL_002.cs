@@ -52,7 +52,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         // One PCH packet with a payload of 10 and no preamble; ValidateTest
                         // expects the received hold-off value to equal this 10.
-                        QiPacket qPkt = new QiPacket(5, 0, (byte)MsgType.PCH, 0);
+                        QiPacket qPkt = new QiPacket(5, 0, (byte)MsgType.Power_Control_Hold_off, 0);
                         qPkt.payload = new List<byte>() { 10 };
                         qPkt.PreambleCount = 0;
                         SendPackets.Add(qPkt);
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         // Only the first helper in this list is ever validated, so each run is
                         // expected to add exactly one.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTx_9W_MP_BPP));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PTx_9W_MP_BPP));
                     }
                 }
             }
@@ -120,10 +120,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double dCEPktTime = 0;
                 {
                     // Verify CE Packet from the Power transfer phase
-                    QIPhaseControl qIphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 20);
+                    QIPhaseControl qIphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20);
                     if (qIphasecontrol != null)
                     {
-                        QIMsg CE_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol, MsgType.CE, 1);
+                        QIMsg CE_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol, MsgType.Control_Error, 1);
                         if (CE_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, CE_pkt.GlobalPktIndex, CE_pkt.dStartTime, CE_pkt.dStartTime);
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qIphasecontrol2 != null)
                             {
                                 //Power control hold-off data packet is expected to be observed between 2ms and 8ms of CE packet time
-                                QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol2, MsgType.PCH, 1);
+                                QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol2, MsgType.Power_Control_Hold_off, 1);
                                 if (Illegal_pkt != null)
                                 {
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             // Collection stops at the first EPT after CE, so only
                                             // PCH packets sent before power was removed are
                                             // counted.
-                                            if (qIMsg.msgType == MsgType.EPT)
+                                            if (qIMsg.msgType == MsgType.End_Power_Transfer)
                                             {
                                                 break;
                                             }
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     qITest.AddTest(qITest2);
 
                                     // Illegal packet did not remove the Power signal
-                                    QIMsg EPT_Msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.EPT && x.dStartTime > Illegal_pkt.dStartTime);
+                                    QIMsg EPT_Msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);
                                     AssersionMsg coilVtgAssertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.COIL_VTG_STATUS_UPDATE && x.dStartTime > Illegal_pkt.dStartTime);
                                     if (EPT_Msg != null)
                                     {
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                             ObjComm.objhelper.GetT_terminate(qITest3, EPT_Msg, Illegal_pkt, ObjComm.m_MeasurementObj);
 
                                         //Power off within 1 min from the start of CFG data packet
-                                        QIMsg Prev_CFG_Msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Config, 0, EPT_Msg.iMsgInd);
+                                        QIMsg Prev_CFG_Msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Config, 0, EPT_Msg.iMsgInd);
                                         // Evaluates to null when there is no earlier CFG packet. A
                                         // comparison with null is false, so the 60 s check then
                                         // passes silently.
@@ -251,10 +251,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     QIPhaseControl qIphasecontrol3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CollectResult_Phase, qIphasecontrol.index, 1);
                                     if (qIphasecontrol3 != null)
                                     {
-                                        QIMsg prop_fail_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol3, MsgType.EPT, 1);
+                                        QIMsg prop_fail_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol3, MsgType.End_Power_Transfer, 1);
                                         // Passes the PCH message length, which the termination
                                         // check uses together with the last CE packet.
-                                        ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest3, CE_pkt, prop_fail_msg, EnumHelper.GetMsgLengthfromEnum(MsgType.PCH));
+                                        ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest3, CE_pkt, prop_fail_msg, EnumHelper.GetMsgLengthfromEnum(MsgType.Power_Control_Hold_off));
                                     }
                                     else
                                     {
@@ -270,8 +270,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIPhaseControl qIphasecontrol3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CollectResult_Phase, qIphasecontrol.index, 1);
                                 if (qIphasecontrol3 != null)
                                 {
-                                    QIMsg prop_fail_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol3, MsgType.EPT, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest3, CE_pkt, prop_fail_msg, EnumHelper.GetMsgLengthfromEnum(MsgType.PCH));
+                                    QIMsg prop_fail_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIphasecontrol3, MsgType.End_Power_Transfer, 1);
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest3, CE_pkt, prop_fail_msg, EnumHelper.GetMsgLengthfromEnum(MsgType.Power_Control_Hold_off));
                                 }
                                 else
                                 {
@@ -311,12 +311,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Uses step 1 for the CE packet and step 2 for the PCH packet; the 2 passed to
                 // StatusMessage matches the number of elements.
-                StatusMessageElement dd = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.iComSigStr);
+                StatusMessageElement dd = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.iComSigStr);
                 dd.strReceivedExpData = "Tester establishes Communication with BSUT.";
                 dd.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
                 statusMessageElements.Add(dd);
 
-                StatusMessageElement cc = new StatusMessageElement(MsgType.PCH, false, 2, MsgDecodedEnum.iComSigStr);
+                StatusMessageElement cc = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 2, MsgDecodedEnum.iComSigStr);
                 cc.strReceivedExpData = "Tester sent PCH data packet.";
                 cc.strNotreceivedExpData = "Tester yet to send PCH data packet, please adjust the coil!";
                 statusMessageElements.Add(cc);

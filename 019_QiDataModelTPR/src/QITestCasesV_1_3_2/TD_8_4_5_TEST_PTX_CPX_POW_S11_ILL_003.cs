@@ -130,7 +130,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var elem = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Monitoring, 0, 20);
                 if (elem != null)
                 {
-                    var eleprop = ObjComm.objhelper.GetExpectedPacketfromPhase(elem, MsgType.ControlError, 1);
+                    var eleprop = ObjComm.objhelper.GetExpectedPacketfromPhase(elem, MsgType.Control_Error, 1);
                     if (eleprop != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_CTRLerror, eleprop.GlobalPktIndex, eleprop.dStartTime, eleprop.dStartTime);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         var elem1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_Phase, elem.index, 1);
                         if (elem1 != null)
                         {
-                            var eleprop1 = ObjComm.objhelper.GetExpectedPacketfromPhase(elem1, MsgType.GeneralRequest, 1);
+                            var eleprop1 = ObjComm.objhelper.GetExpectedPacketfromPhase(elem1, MsgType.General_Request, 1);
                             if (eleprop1 != null)
                             {
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_GRQ, eleprop1.GlobalPktIndex, eleprop1.dStartTime, eleprop1.dStartTime);
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     var elepropPT = ObjComm.objhelper.GetExpectedPacketfromPhase(elemPT, MsgType.PowerTransferMode, 1);
                                     // The General Request length is passed so the helper can take
                                     // account of the packet's duration.
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest_Tdetatch, lastPhaseMsg, elepropPT, MsgType.GeneralRequest.GetMsgLengthfromEnum());
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest_Tdetatch, lastPhaseMsg, elepropPT, MsgType.General_Request.GetMsgLengthfromEnum());
                                 }
                                 else
                                 {
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (elem2 != null)
                             {
                                 var eleprop2 = ObjComm.objhelper.GetExpectedPacketfromPhase(elem2, MsgType.PowerTransferMode, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest_Tdetatch, lastMsg, eleprop2, MsgType.GeneralRequest.GetMsgLengthfromEnum());
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest_Tdetatch, lastMsg, eleprop2, MsgType.General_Request.GetMsgLengthfromEnum());
 
                             }
                             else
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             mse.strReceivedExpData = "Tester establishes Communication with BSUT.";
             mse.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             e.Add(mse);
-            StatusMessageElement msf = new StatusMessageElement(AppFrameWork.MsgType.GeneralRequest, false, 2, MsgDecodedEnum.MsgTypeInt);
+            StatusMessageElement msf = new StatusMessageElement(AppFrameWork.MsgType.General_Request, false, 2, MsgDecodedEnum.MsgTypeInt);
             msf.strReceivedExpData = "Tester sent GRQ data packet.";
             msf.strNotreceivedExpData = "Tester yet to send GRQ data packet, please adjust the coil!";
             e.Add(msf);

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 var elem = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Monitoring, 0, 20);
                 if (elem != null)
                 {
-                    var eleprop = ObjComm.objhelper.GetExpectedPacketfromPhase(elem, MsgType.ControlError, 1);
+                    var eleprop = ObjComm.objhelper.GetExpectedPacketfromPhase(elem, MsgType.Control_Error, 1);
                     if (eleprop != null)
                     {
                         // Start and end timing are both the control error packet's start time,

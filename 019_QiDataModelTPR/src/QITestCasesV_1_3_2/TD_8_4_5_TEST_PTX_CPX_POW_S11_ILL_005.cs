@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (ILLphase != null)
                         {
                             //Get FOD packet
-                            QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ILLphase, MsgType.FOD, 1);
+                            QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ILLphase, MsgType.FOD_Status, 1);
                             if (Illegal_pkt != null)
                             {
                                 //Verify the required FOD packet sent within the limits
@@ -122,8 +122,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     fod_test.UpdateTestResult(TestResult.PASS);
                                 else
                                     fod_test.UpdateTestResult(TestResult.FAIL);
-                                fod_test.UpdateTestDesc("Tester sent FOD packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime,Units.ms) + " Limits[ " +
-                                StaticHelpers.FormatTime(lastmsg.dStartTime + 2, Units.ms) + "~" + StaticHelpers.FormatTime(lastmsg.dStartTime + 8, Units.ms) + " ]");
+                                fod_test.UpdateTestDesc("Tester sent FOD packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime,Units.MILLI) + " Limits[ " +
+                                StaticHelpers.FormatTime(lastmsg.dStartTime + 2, Units.MILLI) + "~" + StaticHelpers.FormatTime(lastmsg.dStartTime + 8, Units.MILLI) + " ]");
                                 //Validate consecutive FOD packet
                                 QIMsgs = new List<QIMsg>();
                                 // Reads qIvalidationhelpers[0] instead of the parameter, so this
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         ObjComm.objhelper.GetT_terminate(Transition_Test, EOT_msg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     //Validate Detach in 60s
-                                    QIMsg DET_msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.QTesterMsgs, 0, EOT_msg.iMsgInd);
+                                    QIMsg DET_msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.QTesterMsgs, 0, EOT_msg.iMsgInd);
                                     // A null DET_msg makes the comparison false, so the check is
                                     // skipped. The threshold is 60 in dStartTime units.
                                     if ((EOT_msg.dStartTime - DET_msg?.dStartTime) > 60)
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (Tphase != null)
                                 {
                                     QIMsg EOT_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(Tphase, MsgType.END_OF_DATA_TRANSACTION, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Transition_Test, lastmsg, EOT_msg,EnumHelper.GetMsgLengthfromEnum(MsgType.FOD));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Transition_Test, lastmsg, EOT_msg,EnumHelper.GetMsgLengthfromEnum(MsgType.FOD_Status));
                                 }
                                 else
                                 {
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (Tphase != null)
                             {
                                 QIMsg EOT_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(Tphase, MsgType.END_OF_DATA_TRANSACTION, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Transition_Test, lastmsg, EOT_msg, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Transition_Test, lastmsg, EOT_msg, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD_Status));
                             }
                             else
                             {
@@ -276,11 +276,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             //Add Message to the Status Msg
             List<StatusMessageElement> msgs = new List<StatusMessageElement>();
-            StatusMessageElement expSignalStrengthMsg = new StatusMessageElement(MsgType.SIG, false, 1);
+            StatusMessageElement expSignalStrengthMsg = new StatusMessageElement(MsgType.Signal_Strength, false, 1);
             expSignalStrengthMsg.strReceivedExpData = "Tester establishes Communication with BSUT.";
             expSignalStrengthMsg.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgs.Add(expSignalStrengthMsg);
-            StatusMessageElement expPTmsg = new StatusMessageElement(MsgType.FOD, false, 2);
+            StatusMessageElement expPTmsg = new StatusMessageElement(MsgType.FOD_Status, false, 2);
             expPTmsg.strReceivedExpData = "Tester sent FOD/qf data packet.";
             expPTmsg.strNotreceivedExpData = "Tester yet to send FOD/qf data packet, please adjust the coil!";
             msgs.Add(expPTmsg);

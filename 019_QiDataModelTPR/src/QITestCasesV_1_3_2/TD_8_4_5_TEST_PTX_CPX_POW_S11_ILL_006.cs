@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (ILLphase != null)
                         {
                             //Get configuration packet
-                            QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ILLphase, MsgType.CFG, 1);
+                            QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ILLphase, MsgType.Configuration, 1);
                             if (Illegal_pkt != null)
                             {
                                 //Verify the required CFG packet sent within the limits
@@ -130,8 +130,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     cfg_test.UpdateTestResult(TestResult.PASS);
                                 else
                                     cfg_test.UpdateTestResult(TestResult.FAIL);
-                                cfg_test.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime,Units.ms) + " Limits[ " +
-                                StaticHelpers.FormatTime(lastmsg.dStartTime + 2, Units.ms) + "~" + StaticHelpers.FormatTime(lastmsg.dStartTime + 8, Units.ms) + " ]");
+                                cfg_test.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime,Units.MILLI) + " Limits[ " +
+                                StaticHelpers.FormatTime(lastmsg.dStartTime + 2, Units.MILLI) + "~" + StaticHelpers.FormatTime(lastmsg.dStartTime + 8, Units.MILLI) + " ]");
                                 //Validate consecutive Configuration packet
                                 QIMsgs = new List<QIMsg>();
                                 // Reads qIvalidationhelpers[0] rather than the parameter; they are
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                         ObjComm.objhelper.GetT_terminate(Transition_Test, EOT_msg, Illegal_pkt, ObjComm.m_MeasurementObj);
                                     }
                                     //Validate Detach in 60s
-                                    QIMsg DET_msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.QTesterMsgs, 0, EOT_msg.iMsgInd);
+                                    QIMsg DET_msg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.QTesterMsgs, 0, EOT_msg.iMsgInd);
                                     // If DET_msg is null the lifted subtraction is null and the
                                     // comparison is false, so a missing CFG never fails this
                                     // check. The threshold is 60 in dStartTime units.
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     // The SRQ message length is passed as the packet length for
                                     // the termination check even though the looped packet is a
                                     // CFG.
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Transition_Test, lastmsg, EOT_msg,EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Transition_Test, lastmsg, EOT_msg,EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request));
                                 }
                                 else
                                 {
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (Tphase != null)
                             {
                                 QIMsg EOT_msg = ObjComm.objhelper.GetExpectedPacketfromPhase(Tphase, MsgType.END_OF_DATA_TRANSACTION, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Transition_Test, lastmsg, EOT_msg,EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Transition_Test, lastmsg, EOT_msg,EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request));
                             }
                             else
                             {
@@ -272,11 +272,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             //Add Message to the Status Msg
             List<StatusMessageElement> msgs = new List<StatusMessageElement>();
-            StatusMessageElement expSignalStrengthMsg = new StatusMessageElement(MsgType.SIG, false, 1);
+            StatusMessageElement expSignalStrengthMsg = new StatusMessageElement(MsgType.Signal_Strength, false, 1);
             expSignalStrengthMsg.strReceivedExpData = "Tester establishes Communication with BSUT.";
             expSignalStrengthMsg.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgs.Add(expSignalStrengthMsg);
-            StatusMessageElement expPTmsg = new StatusMessageElement(MsgType.CFG, false, 2);
+            StatusMessageElement expPTmsg = new StatusMessageElement(MsgType.Configuration, false, 2);
             expPTmsg.strReceivedExpData = "Tester sent CFG data packet.";
             expPTmsg.strNotreceivedExpData = "Tester yet to send CFG data packet, please adjust the coil!";
             msgs.Add(expPTmsg);

@@ -113,13 +113,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult TR_Tterminate = new QITestResult("TD_8_4_5 : Verify T-terminate", 3);
 
                 // verify if the BSU enters in to the Power Transfer Phase
-                QIPhaseControl PTX_POW = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 20, MsgType.Empty);
+                QIPhaseControl PTX_POW = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20, MsgType.Empty);
 
                 if (PTX_POW != null)
                 {
 
                     // CE packet 
-                    QIMsg CE = ObjComm.objhelper.GetExpectedPacketfromPhase(PTX_POW, MsgType.CE, 1);
+                    QIMsg CE = ObjComm.objhelper.GetExpectedPacketfromPhase(PTX_POW, MsgType.Control_Error, 1);
                     if (CE != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TR_CE, CE.GlobalPktIndex, CE.dStartTime, CE.dStartTime);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 else
                                     TR_WPID.UpdateTestResult(TestResult.E_Fail_);
 
-                                TR_WPID.UpdateTestDesc("Tester sent WPID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.seconds) + " Limits[ " + StaticHelpers.FormatTime(CE.dStartTime + 2, Units.seconds) + "~" + StaticHelpers.FormatTime(CE.dStartTime + 8, Units.seconds) + " ]");
+                                TR_WPID.UpdateTestDesc("Tester sent WPID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS) + " Limits[ " + StaticHelpers.FormatTime(CE.dStartTime + 2, Units.SECONDS) + "~" + StaticHelpers.FormatTime(CE.dStartTime + 8, Units.SECONDS) + " ]");
 
                                 //Count consecutive WPID/hi packets 
                                 List<QIMsg> cnt = new List<QIMsg>();
@@ -180,13 +180,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 if (WPIDdatapkt.ParamValue == 0x238EA1 & WPIDCrcpkt.ParamValue == 0x53C6) //2330273&21446
                                 {
                                     TR_WPID.UpdateTestResult(TestResult.A_Pass);
-                                    TR_WPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + WPIDdatapkt.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.seconds));
+                                    TR_WPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + WPIDdatapkt.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                                     TR_WPID.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + WPIDCrcpkt.ParamValue.ToString("X"));
                                 }
                                 else
                                 {
                                     TR_WPID.UpdateTestResult(TestResult.E_Fail_);
-                                    TR_WPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + WPIDdatapkt.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.seconds));
+                                    TR_WPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + WPIDdatapkt.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                                     TR_WPID.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + WPIDCrcpkt.ParamValue.ToString("X"));
                                 }
                                 qITest.AddTest(TR_WPID); // Test result added into Hierarchical structure
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                         ObjComm.objhelper.GetT_terminate(TR_Tterminate, MCD, Illegal_pkt, ObjComm.m_MeasurementObj);
 
-                                    QIMsg CFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Packet, 0,MCD.iMsgInd);
+                                    QIMsg CFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Packet, 0,MCD.iMsgInd);
 
                                     double time1 = MCD.dStartTime;
                                     double? time2 = CFG?.dStartTime;
@@ -310,7 +310,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> evl = new List<StatusMessageElement>();
 
-            StatusMessageElement Commestablished = new StatusMessageElement(MsgType.CE, false, 1);
+            StatusMessageElement Commestablished = new StatusMessageElement(MsgType.Control_Error, false, 1);
             Commestablished.strReceivedExpData = "Tester establishes Communication with BSUT.";
             Commestablished.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             evl.Add(Commestablished);

@@ -119,10 +119,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult testResult1 = new QITestResult("TD_8_4_5 : Verify T-terminate", 0x03);
 
                 //Control Error pkt debounce
-                var iExpectedCE = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, (Phase_Type)MsgType.ControlError, 0, 20);
+                var iExpectedCE = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, (Phase_Type)MsgType.Control_Error, 0, 20);
                 if (iExpectedCE != null)
                 {
-                    QIMsg expectedCE = ObjComm.objhelper.GetExpectedPacketfromPhase(iExpectedCE, (MsgType)MsgType.ControlError);
+                    QIMsg expectedCE = ObjComm.objhelper.GetExpectedPacketfromPhase(iExpectedCE, (MsgType)MsgType.Control_Error);
                     if (expectedCE != null)
                     {
                         // Updating Test Result
@@ -175,9 +175,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 }
 
                                 idtestResult.UpdateTestDesc("Tester sent Identification packet at " +
-                                    StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s) + " Limits[ " +
-                                    StaticHelpers.FormatTime(expectedCE.dStartTime + 2, Units.s) + "~" +
-                                    StaticHelpers.FormatTime(expectedCE.dStartTime + 8, Units.s) + " ]", -1);
+                                    StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS) + " Limits[ " +
+                                    StaticHelpers.FormatTime(expectedCE.dStartTime + 2, Units.SECONDS) + "~" +
+                                    StaticHelpers.FormatTime(expectedCE.dStartTime + 8, Units.SECONDS) + " ]", -1);
 
                                 List<QIMsg> pingPackets = new List<QIMsg>();
                                 // This reads qIvalidationhelpers[0] rather than the parameter. It
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             var statusMessages = new List<StatusMessageElement>();
 
-            var statusMsg = new StatusMessageElement(MsgType.ControlError, false, 1);
+            var statusMsg = new StatusMessageElement(MsgType.Control_Error, false, 1);
             statusMsg.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMsg.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
 

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // The negotiation phase must be found before anything else, because every later
                 // timing is taken relative to a packet inside it.
-                QIPhaseControl NegoPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, 0, 20, MsgType.Nego_Msg);
+                QIPhaseControl NegoPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20, MsgType.Renegotiate);
                 if (NegoPhase != null)
                 {
                     QIMsg isReceivedPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(NegoPhase, MsgType.GPP, 1);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (LordeLix.QIHelper._dutProfile == DutProfile.KitchenV1_3_V2)
                             IlldPhase = NegoPhase;
                         else
-                            IlldPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ILDP, NegoPhase.index, 1, MsgType.Nego_Msg);
+                            IlldPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ILDP, NegoPhase.index, 1, MsgType.Renegotiate);
                         if (IlldPhase != null)
                         {
                             QIMsg IlldPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(IlldPhase, MsgType.Illegal_Packet, 1);
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                     else
                                         ObjComm.objhelper.GetT_terminate(tResultT1Term, TerminateMsg, IlldPacket, ObjComm.m_MeasurementObj);
 
-                                    var PrevCFGPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.MSG, 0, TerminateMsg.iMsgInd);
+                                    var PrevCFGPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.MSG, 0, TerminateMsg.iMsgInd);
                                     // When no CFG packet precedes TERM, PrevCFGPkt is null, the
                                     // lifted subtraction yields null, the comparison is false, and
                                     // the 60-limit check is skipped without failing.
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 // message of the negotiation phase.
                                 isReceivedPkt = NegoPhase.qIMsgs.Last();
 
-                                QIPhaseControl exitidleP = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TERM, NegoPhase.index, 1, MsgType.Nego_Msg);
+                                QIPhaseControl exitidleP = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TERM, NegoPhase.index, 1, MsgType.Renegotiate);
                                 if (exitidleP != null)
                                 {
                                     QIMsg termipkt = ObjComm.objhelper.GetExpectedPacketfromPhase(exitidleP, MsgType.TERM, 1);
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         {
                             isReceivedPkt = NegoPhase.qIMsgs.Last();
 
-                            QIPhaseControl exitidleP = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TERM, NegoPhase.index, 1, MsgType.Nego_Msg);
+                            QIPhaseControl exitidleP = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TERM, NegoPhase.index, 1, MsgType.Renegotiate);
                             if (exitidleP != null)
                             {
                                 QIMsg termipkt = ObjComm.objhelper.GetExpectedPacketfromPhase(exitidleP, MsgType.TERM, 1);

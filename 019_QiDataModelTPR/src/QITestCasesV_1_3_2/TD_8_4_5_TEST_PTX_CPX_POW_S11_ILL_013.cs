@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (phase != null)
                 {
                     // Get first response
-                    QIMsg iMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.CE);
+                    QIMsg iMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.Control_Error);
                     if (iMsg != null)
                     {
                         // A single message supplies both timestamps, so the start and end times
@@ -268,7 +268,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lt = new List<StatusMessageElement>();
-            StatusMessageElement element = new StatusMessageElement(MsgType.SIG, false, 1, MsgDecodedEnum.PackedHex);
+            StatusMessageElement element = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.PackedHex);
             element.strReceivedExpData = "Tester establishes Communication with BSUT.";
             element.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lt.Add(element);

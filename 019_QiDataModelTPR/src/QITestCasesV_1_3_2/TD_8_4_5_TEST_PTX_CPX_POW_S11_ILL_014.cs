@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // To Analyse and validate the capture data with respect to test
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 //Get the capture data for validation 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Coil1));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Coil1));
             }
 
             // Stop the QI Service
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 double? T_termination = 0;
 
                 // Check for any of the Valid phases
-                QIPhaseControl qIPhaseObj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Powertransfer, 0, 20);
+                QIPhaseControl qIPhaseObj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20);
 
                 if (qIPhaseObj != null)
                 {
@@ -170,9 +170,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                             // This description is replaced by the consecutive-count text written a
                             // few lines below.
-                            tc_2.UpdateTestDesc("Tester sent ADT/1o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC) +
-                                                " Limits[ " + StaticHelpers.FormatTime(prevMsg.dStartTime + 2, Units.SEC) + "~"
-                                                            + StaticHelpers.FormatTime(prevMsg.dStartTime + 8, Units.SEC) + " ]");
+                            tc_2.UpdateTestDesc("Tester sent ADT/1o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS) +
+                                                " Limits[ " + StaticHelpers.FormatTime(prevMsg.dStartTime + 2, Units.SECONDS) + "~"
+                                                            + StaticHelpers.FormatTime(prevMsg.dStartTime + 8, Units.SECONDS) + " ]");
                             //  Check for more than one illegal packets, if sent then get the first and last packet for timing calculation
                             List<QIMsg> sphd_illegal = qIPhaseObj.qIMsgs.FindAll(x => x.msgType == MsgType.Ext_ExtPacket);
                             // T-terminate is measured from the last illegal packet sent, not the
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 double? startTime = null;
                                 // verify bsut perform rwm event
 
-                                QIMsg rwm = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.End_PowerTransfer, MsgCategory.RWM, 0, sigTerminate.iMsgInd);
+                                QIMsg rwm = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.End_Power_Transfer, MsgCategory.RWM, 0, sigTerminate.iMsgInd);
                                 // If no earlier RWM End Power Transfer packet exists, startTime
                                 // stays null and the 60 s check below is skipped.
                                 startTime = rwm?.dStartTime;

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<QiPacket> pkts = new List<QiPacket>();
-                QiPacket iPacket = new QiPacket((int)CmdPktOpType.PT_TX_CPX_POW, 0, (byte)MsgType.ADC, 0, false, false);
+                QiPacket iPacket = new QiPacket((int)CmdPktOpType.PT_TX_CPX_POW, 0, (byte)MsgType.Auxiliary_Data_Control, 0, false, false);
                 // A fixed two-byte payload with no enableRandomPayload, so every repetition of the
                 // ADC packet is identical.
                 iPacket.payload = new List<byte> { 0x10, 0x10 };
@@ -123,13 +123,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 if (phase != null)
                 {
                     // Get first response
-                    QIMsg iMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.CE);
+                    QIMsg iMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.Control_Error);
                     if (iMsg != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tr1, iMsg.GlobalPktIndex, iMsg.dStartTime, iMsg.dStartTime);
                         tr1.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(tr1);
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.ADC);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.Auxiliary_Data_Control);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(tr2, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 StaticHelpers.FormatTime(iMsg.dStartTime + 2) + "~" + StaticHelpers.FormatTime(iMsg.dStartTime + 8) + " ]");
                             // The last ADC in the phase becomes the reference point for every
                             // check that follows.
-                            List<QIMsg> lt = phase.qIMsgs.FindAll(x => x.msgType == MsgType.ADC);
+                            List<QIMsg> lt = phase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Control);
                             if (lt.Count > 0)
                                 Illegal_pkt = lt.Last();
                             else
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 QIMsg nqmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(nqphase, MsgType.QMsg);
                                 // The helper is given the ADC message length for the termination
                                 // check.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(tr3, iMsg, nqmsg, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(tr3, iMsg, nqmsg, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Control));
 
                             }
                             else
@@ -254,11 +254,11 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lt = new List<StatusMessageElement>();
-            StatusMessageElement element = new StatusMessageElement(MsgType.SIG, false, 1, MsgDecodedEnum.PackedHex);
+            StatusMessageElement element = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.PackedHex);
             element.strReceivedExpData = "Tester establishes Communication with BSUT.";
             element.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lt.Add(element);
-            element = new StatusMessageElement(MsgType.ADC, false, 2, MsgDecodedEnum.PackedHex);
+            element = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, 2, MsgDecodedEnum.PackedHex);
             element.strReceivedExpData = "Tester sent ADC/auth data packet.";
             element.strNotreceivedExpData = "Tester yet to send ADC/auth data packet, please adjust the coil!";
             lt.Add(element);

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (ce_phase != null)
                 {
-                    var signalstrength_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ce_phase, MsgType.msgSignalStrength,1);
+                    var signalstrength_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ce_phase, MsgType.Signal_Strength,1);
                     if (signalstrength_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_ControlError, signalstrength_pkt.GlobalPktIndex, signalstrength_pkt.dStartTime, signalstrength_pkt.dStartTime);
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             List<StatusMessageElement> listStatusMessageElements = new List<StatusMessageElement>();
             StatusMessageElement statusMessageElement;
 
-            statusMessageElement = new StatusMessageElement(MsgType.msgSignalStrength, false, 1, MsgDecodedEnum.Decoded_0_20_128, null);
+            statusMessageElement = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.Decoded_0_20_128, null);
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             listStatusMessageElements.Add(statusMessageElement);

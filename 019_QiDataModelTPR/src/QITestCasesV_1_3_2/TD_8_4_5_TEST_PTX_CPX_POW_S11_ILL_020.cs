@@ -225,12 +225,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement staTusMsg1 = new StatusMessageElement(MsgType.CE_03H, false, 1, MsgDecodedEnum.None);
+            StatusMessageElement staTusMsg1 = new StatusMessageElement(MsgType.CE_03H, false, 1, MsgDecodedEnum.NONE);
             staTusMsg1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             staTusMsg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMessageElements.Add(staTusMsg1);
             // Order 2 after the Control Error entry, matching the expected message sequence.
-            StatusMessageElement staTusMsg3 = new StatusMessageElement(MsgType.Illegal_55H, false, 2, MsgDecodedEnum.None);
+            StatusMessageElement staTusMsg3 = new StatusMessageElement(MsgType.Illegal_55H, false, 2, MsgDecodedEnum.NONE);
             staTusMsg3.strReceivedExpData = "Tester sent ADT/3o data packet.";
             staTusMsg3.strNotreceivedExpData = "Tester yet to send ADT/3o data packet, please adjust the coil!";
             StatusMessageElements.Add(staTusMsg3);

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // from AddStatusMsgs are seen.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._3_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added per run, and ValidateTest reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Primary_Coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Primary_Coil));
             }// if (testobj)
             ObjComm.Stop_Service(testCase.TestId);
             return retValue;
@@ -113,10 +113,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 QITestResult TD_8_4_5_T_term = new QITestResult("TD_8_4_5 : Verify T-terminate", 3);
                 double t_terminate = 0;
                 // Searches for the first power transfer phase starting from phase index 0.
-                QIPhaseControl PTphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0);
+                QIPhaseControl PTphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0);
                 if (PTphase != null)
                 {
-                    QIMsg CEpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PTphase, MsgType.Control_Error_Packet);
+                    QIMsg CEpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PTphase, MsgType.Control_Error);
                     if (CEpkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TD_8_4_5_CE, CEpkt.GlobalPktIndex, CEpkt.dStartTime, CEpkt.dStartTime);
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             StatusMessageElement[] sm_lst = new StatusMessageElement[]
             {
-            new StatusMessageElement(MsgType.Control_Error_Packet,false, 1){ strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" },
+            new StatusMessageElement(MsgType.Control_Error,false, 1){ strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" },
             new StatusMessageElement(MsgType.ADT_Packet_control_point_6e,false,2){ strReceivedExpData = "Tester sent ADT/6e data packet.", strNotreceivedExpData = "Tester yet to send ADT/6e data packet, please adjust the coil!" },
             };
 

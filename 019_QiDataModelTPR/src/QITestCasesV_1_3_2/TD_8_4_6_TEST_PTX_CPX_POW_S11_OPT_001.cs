@@ -115,7 +115,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // Selects the power transfer phase that contains a charge status packet; null
                 // means no such phase was captured.
-                QIPhaseControl power_transfer_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.ChargeStatus);
+                QIPhaseControl power_transfer_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Charge_Status);
                 if (power_transfer_phase != null)
                 {
                     var last_Cont_Error = ObjComm.objhelper.GetExpectedPacketfromPhase(power_transfer_phase, MsgType.Control_Error);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     {
                         tstSt_PwrCon.UpdateTestResult(TestResult.PASS);
                         tstSt_PwrCon.Map_TestResult_Index_Timing(last_Cont_Error.GlobalPktIndex, last_Cont_Error.dStartTime, last_Cont_Error.dStartTime);
-                        var trnsmtd_CHS = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(power_transfer_phase.qIMsgs, MsgType.ChargeStatus);
+                        var trnsmtd_CHS = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(power_transfer_phase.qIMsgs, MsgType.Charge_Status);
                         // Fewer than five charge status packets is a Warning, not a Fail, and the
                         // count is still written to the description.
                         if (trnsmtd_CHS.Count >= 5)
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         { tstSt_CHS.UpdateTestResult(TestResult.Warning); }
                         tstSt_CHS.UpdateTestDesc("Tester sent " + trnsmtd_CHS.Count.ToString() + " CHS packets");
 
-                        var trnsmtd_CHS_optional = ObjComm.objhelper.GetExpectedPacketfromPhase(power_transfer_phase, MsgType.ChargeStatus);
+                        var trnsmtd_CHS_optional = ObjComm.objhelper.GetExpectedPacketfromPhase(power_transfer_phase, MsgType.Charge_Status);
                         if (trnsmtd_CHS_optional != null)
                         {
                             // Checks the payload against 50 and writes into the count subtest, so
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             tstSt_PwrConCHS.UpdateTestDesc("Tester sent CHS packet at " + StaticHelpers.FormatTime(trnsmtd_CHS_optional.dStartTime) +
                                 " Limits[ " + StaticHelpers.FormatTime(last_Cont_Error.dStartTime + 2.00d) + "~" + StaticHelpers.FormatTime(last_Cont_Error.dStartTime + 8.00d) + " ]");
 
-                            var trnsmtd_CHS_P = power_transfer_phase.qIMsgs.FindAll(x => x.msgType == MsgType.ChargeStatus);
+                            var trnsmtd_CHS_P = power_transfer_phase.qIMsgs.FindAll(x => x.msgType == MsgType.Charge_Status);
                             // Also checks the spacing between consecutive charge status packets
                             // against 5000 and 3000, adding to the same timing subtest.
                             ObjComm.objhelper.ValidateConsecutivePacketTiming(tstSt_PwrConCHS, trnsmtd_CHS_P, 5000d, 3000d);
@@ -195,10 +195,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             var statusmsgs = new List<StatusMessageElement>();
-            statusmsgs.Add(new StatusMessageElement(MsgType.ID, false, 1)
+            statusmsgs.Add(new StatusMessageElement(MsgType.Identification, false, 1)
             { strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
 
-            statusmsgs.Add(new StatusMessageElement(MsgType.ChargeStatus, false, 2)
+            statusmsgs.Add(new StatusMessageElement(MsgType.Charge_Status, false, 2)
             { strReceivedExpData = "Tester sent CHS data packet.", strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!" });
             return new StatusMessage(statusmsgs, 2);
         }

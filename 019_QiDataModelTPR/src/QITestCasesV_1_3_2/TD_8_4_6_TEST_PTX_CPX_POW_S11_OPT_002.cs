@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // Selects the power transfer phase that contains a proprietary packet; null means
                 // no such phase was captured.
-                QIPhaseControl power_transfer_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.Proprietary);
+                QIPhaseControl power_transfer_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Proprietary);
                 if (power_transfer_phase != null)
                 {
                     var last_Cont_Error = ObjComm.objhelper.GetExpectedPacketfromPhase(power_transfer_phase, MsgType.Control_Error);
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             var statusmsgs = new List<StatusMessageElement>();
-            statusmsgs.Add(new StatusMessageElement(MsgType.ID, false, 1)
+            statusmsgs.Add(new StatusMessageElement(MsgType.Identification, false, 1)
             { strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
 
             statusmsgs.Add(new StatusMessageElement(MsgType.Proprietary, false, 2)

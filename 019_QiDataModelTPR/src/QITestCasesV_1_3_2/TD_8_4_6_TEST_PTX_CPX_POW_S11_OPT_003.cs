@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The first PWR packet is the control error reference and the zero point of
                     // the timing window.
-                    QIMsg prop0x19QIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.PWR, 1);
+                    QIMsg prop0x19QIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Power, 1);
                     if (prop0x19QIMsg != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testControlErrorPac, prop0x19QIMsg.GlobalPktIndex, prop0x19QIMsg.dStartTime, prop0x19QIMsg.dStartTime);
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> msgElements = new List<StatusMessageElement>();
             
-            StatusMessageElement coilCommunicationStatus = new StatusMessageElement(MsgType.PWR, false, 1, MsgDecodedEnum.COMMAND);
+            StatusMessageElement coilCommunicationStatus = new StatusMessageElement(MsgType.Power, false, 1, MsgDecodedEnum.COMMAND);
             coilCommunicationStatus.strReceivedExpData = "Tester establishes Communication with BSUT.";
             coilCommunicationStatus.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgElements.Add(coilCommunicationStatus);

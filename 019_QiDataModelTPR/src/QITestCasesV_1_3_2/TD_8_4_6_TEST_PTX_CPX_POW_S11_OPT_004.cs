@@ -140,7 +140,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The first PWR packet is the control error reference; the timing window is
                     // measured from its start time.
-                    QIMsg prop0x28QIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.PWR, 1);
+                    QIMsg prop0x28QIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Power, 1);
                     if (prop0x28QIMsg != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testControlErrorPac, prop0x28QIMsg.GlobalPktIndex, prop0x28QIMsg.dStartTime, prop0x28QIMsg.dStartTime);
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> msgElements = new List<StatusMessageElement>();
             
-            StatusMessageElement coilCommunicationStatus = new StatusMessageElement(MsgType.PWR, false, 1, MsgDecodedEnum.COMMAND);
+            StatusMessageElement coilCommunicationStatus = new StatusMessageElement(MsgType.Power, false, 1, MsgDecodedEnum.COMMAND);
             coilCommunicationStatus.strReceivedExpData = "Tester establishes Communication with BSUT.";
             coilCommunicationStatus.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgElements.Add(coilCommunicationStatus);

@@ -161,12 +161,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 // This looks up the power-transfer phase that holds P0x29 packets. Null means no
                 // such phase was captured, and only packet2 is reported.
-                QIPhaseControl powerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.P0x29);
+                QIPhaseControl powerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.P0x29);
                 if (powerTransfer != null)
                 {
                     // Despite its name, this is the CE packet. Its start time anchors the timing
                     // window below.
-                    QIMsg lastprop = ObjComm.objhelper.GetExpectedPacketfromPhase(powerTransfer, MsgType.CE, 1);
+                    QIMsg lastprop = ObjComm.objhelper.GetExpectedPacketfromPhase(powerTransfer, MsgType.Control_Error, 1);
 
                     if (lastprop != null)
                     {
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 packet3.UpdateTestResult(TestResult.Error);
 
-                            packet3.UpdateTestDesc("Tester sent Proprietary/2o packet at " + StaticHelpers.FormatTime(lastcepkt.dStartTime,Units.MS) + " Limits[ " + StaticHelpers.FormatTime(lastprop.dStartTime + 2.000, Units.MS) + "~" + StaticHelpers.FormatTime(lastprop.dStartTime + 8.000, Units.MS) + " ]");
+                            packet3.UpdateTestDesc("Tester sent Proprietary/2o packet at " + StaticHelpers.FormatTime(lastcepkt.dStartTime,Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(lastprop.dStartTime + 2.000, Units.MILLI) + "~" + StaticHelpers.FormatTime(lastprop.dStartTime + 8.000, Units.MILLI) + " ]");
 
                             // This takes every P0x29 message in the phase, in capture order, for
                             // the spacing check. The upper limit is passed before the lower one.
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (qIMsgElement.ParamValue == (int)MsgType.P0x29)
                             {
                                 packet1.UpdateTestResult(TestResult.PASS);
-                                packet1.UpdateTestDesc("Tester sent " + lastcepkt.msgType.ToString() + " at " + StaticHelpers.FormatTime(lastcepkt.dStartTime, Units.MS));
+                                packet1.UpdateTestDesc("Tester sent " + lastcepkt.msgType.ToString() + " at " + StaticHelpers.FormatTime(lastcepkt.dStartTime, Units.MILLI));
                             }
                             else
                             {
@@ -269,7 +269,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             // The order values 1 and 2 put the CE prompt before the P0x29 prompt.
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
-            StatusMessageElement statusElement1 = new StatusMessageElement(MsgType.CE, false, 1);
+            StatusMessageElement statusElement1 = new StatusMessageElement(MsgType.Control_Error, false, 1);
             statusElement1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusElement1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMsgElements.Add(statusElement1);

@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                     // The first PWR packet in the phase serves as the control error reference; its
                     // start time anchors the timing window below.
-                    QIMsg prop0x38QIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.PWR, 1);
+                    QIMsg prop0x38QIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Power, 1);
                     if (prop0x38QIMsg != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testControlErrorPac, prop0x38QIMsg.GlobalPktIndex, prop0x38QIMsg.dStartTime, prop0x38QIMsg.dStartTime);
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         {
             List<StatusMessageElement> msgElements = new List<StatusMessageElement>();
             
-            StatusMessageElement coilCommunicationStatus = new StatusMessageElement(MsgType.PWR, false, 1, MsgDecodedEnum.COMMAND);
+            StatusMessageElement coilCommunicationStatus = new StatusMessageElement(MsgType.Power, false, 1, MsgDecodedEnum.COMMAND);
             coilCommunicationStatus.strReceivedExpData = "Tester establishes Communication with BSUT.";
             coilCommunicationStatus.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgElements.Add(coilCommunicationStatus);

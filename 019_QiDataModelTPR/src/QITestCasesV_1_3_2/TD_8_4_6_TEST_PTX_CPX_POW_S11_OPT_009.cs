@@ -100,10 +100,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A null phase means no power transfer phase containing Proprietary/6 was
                 // captured.
-                QIPhaseControl expectedQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, ExpectedmsginPhase: MsgType.PROPRIETARY_TYPE_6);
+                QIPhaseControl expectedQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.PROPRIETARY_TYPE_6);
                 if (expectedQIphase != null)
                 {
-                    QIMsg compliant68pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.CONTROL_ERROR, 1);
+                    QIMsg compliant68pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedQIphase, MsgType.Control_Error, 1);
                     if (compliant68pkt != null)
                     {
                         QiDataModelTPR.ModuleHelperTPR.Map_TestResult_Index_Timing(p2, compliant68pkt.GlobalPktIndex, compliant68pkt.dStartTime, compliant68pkt.dStartTime);
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         }
         public StatusMessage AddStatusMsgs() {
             List<StatusMessageElement> lstUserMsgs = new List<StatusMessageElement>();
-            StatusMessageElement smeele = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 1, MsgDecodedEnum.END_OF_DECODED_ITEMS);
+            StatusMessageElement smeele = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.END_OF_DECODED_ITEMS);
             smeele.strReceivedExpData = "Tester establishes Communication with BSUT.";
             smeele.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstUserMsgs.Add(smeele);

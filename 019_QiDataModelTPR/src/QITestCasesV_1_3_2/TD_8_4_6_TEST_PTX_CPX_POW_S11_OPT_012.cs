@@ -160,9 +160,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 testCase3.UpdateTestResult(TestResult.FAIL);
                             testCase3.UpdateTestDesc("Tester sent Proprietary/12 packet at " +
-                                prop_Reply.dStartTime.FormatTime(Units.ms) + " Limits[ " +
-                                (tester_msg.dStartTime + 2).FormatTime(Units.ms) + "~" +
-                                (tester_msg.dStartTime + 8).FormatTime(Units.ms) + " ]");
+                                prop_Reply.dStartTime.FormatTime(Units.MILLI) + " Limits[ " +
+                                (tester_msg.dStartTime + 2).FormatTime(Units.MILLI) + "~" +
+                                (tester_msg.dStartTime + 8).FormatTime(Units.MILLI) + " ]");
 
                             var prop_interval = PowerTransfer.qIMsgs.FindAll(x => x.msgType == MsgType.Proprietary_12);
                             // Consecutive Proprietary_12 spacing is checked with 5000 and 3000,
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (matchedElements.ParamValue == 164)
                             {
                                 testCase1.UpdateTestResult(TestResult.PASS);
-                                testCase1.UpdateTestDesc("Tester sent " + prop_Reply.msgType.ToString() + " at " + prop_Reply.dStartTime.FormatTime(Units.ms));
+                                testCase1.UpdateTestDesc("Tester sent " + prop_Reply.msgType.ToString() + " at " + prop_Reply.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {

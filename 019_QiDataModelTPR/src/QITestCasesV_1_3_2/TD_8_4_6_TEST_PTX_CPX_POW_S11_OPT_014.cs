@@ -180,9 +180,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 testCase3.UpdateTestResult(TestResult.FAIL);
                             testCase3.UpdateTestDesc("Tester sent Proprietary/20 packet at " +
-                                prop_Reply.dStartTime.FormatTime(Units.ms) + " Limits[ " +
-                                (tester_msg.dStartTime + 2).FormatTime(Units.ms) + "~" +
-                                (tester_msg.dStartTime + 8).FormatTime(Units.ms) + " ]");
+                                prop_Reply.dStartTime.FormatTime(Units.MILLI) + " Limits[ " +
+                                (tester_msg.dStartTime + 2).FormatTime(Units.MILLI) + "~" +
+                                (tester_msg.dStartTime + 8).FormatTime(Units.MILLI) + " ]");
                             
                             var prop_interval = PowerTransfer.qIMsgs.FindAll(x=>x.msgType == MsgType.Proprietary_20);
                             // Checks the spacing between consecutive Proprietary_20 packets
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             if (matchedElements.ParamValue == 226)
                             {
                                 testCase1.UpdateTestResult(TestResult.PASS);
-                                testCase1.UpdateTestDesc("Tester sent " + prop_Reply.msgType.ToString() + " at " + prop_Reply.dStartTime.FormatTime(Units.ms));
+                                testCase1.UpdateTestDesc("Tester sent " + prop_Reply.msgType.ToString() + " at " + prop_Reply.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {

@@ -138,13 +138,13 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             {
                 // A null result means no power transfer phase was found. Only the Control Error
                 // result is then recorded, as INVALID.
-                var maxPkt = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper,Phase_Type.POW, MsgType.XID);
+                var maxPkt = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper,Phase_Type.POW, MsgType.Extended_Identification);
                 if (maxPkt != null)
                 {
                     // Matching is done on the enum name, so every type whose name contains
                     // "Reserved" is counted, not only the type chosen in ExecuteTestcase.
                     var lowermsgs = maxPkt.qIMsgs.FindAll(x => x.msgType.ToString().Contains("Reserved"));
-                    var exceptedPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(maxPkt, MsgType.CE, 1);
+                    var exceptedPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(maxPkt, MsgType.Control_Error, 1);
                     if (exceptedPacket != null)
                     {
                         TD_9_3_4.Map_TestResult_Index_Timing(exceptedPacket.GlobalPktIndex, exceptedPacket.dStartTime, exceptedPacket.dStartTime);
@@ -213,14 +213,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> status = new List<StatusMessageElement>();
-            StatusMessageElement status_MS_CP_relatd = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.NULL);
+            StatusMessageElement status_MS_CP_relatd = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.NONE);
             status_MS_CP_relatd.strReceivedExpData = "Tester establishes Communication with BSUT.";
             status_MS_CP_relatd.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             status.Add(status_MS_CP_relatd);
 
             // The second element waits for the chosen reserved type, so randomReservedPacket must
             // already be filled.
-            StatusMessageElement status_PowerTransferPhase = new StatusMessageElement(randomReservedPacket.First(), false, 2, MsgDecodedEnum.NULL);
+            StatusMessageElement status_PowerTransferPhase = new StatusMessageElement(randomReservedPacket.First(), false, 2, MsgDecodedEnum.NONE);
             status_PowerTransferPhase.strReceivedExpData = $"Tester sent {randomReservedPacket.First()} data packet.";
             status_PowerTransferPhase.strNotreceivedExpData = $"Tester yet to send {randomReservedPacket.First()} data packet, please adjust the coil!";
             status.Add(status_PowerTransferPhase);

@@ -172,18 +172,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Only when an EPT packet-hop phase exists is the transmitter-behaviour path
                 // taken; otherwise the else branch reports what the transmitter answered to
                 // SRQ/rep.
-                QIPhaseControl ReceivedPhase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Packet_Hop_Phase, 0, 0, MsgType.EPT);
+                QIPhaseControl ReceivedPhase = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Packet_Hop_Phase, 0, 0, MsgType.End_Power_Transfer);
 
                 if (ReceivedPhase != null)
                 {
                     k1_EPT_2s_Test.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(k1_EPT_2s_Test);
 
-                    QIMsg firstCE = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ReceivedPhase, MsgType.CE, 1);
+                    QIMsg firstCE = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ReceivedPhase, MsgType.Control_Error, 1);
 
                     // The power transfer phase that precedes the EPT phase is the one that should
                     // contain both the SRQ/rep and the SRQ/en packets.
-                    QIPhaseControl QiphasetoReview = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, ReceivedPhase.index);
+                    QIPhaseControl QiphasetoReview = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, ReceivedPhase.index);
                     if (QiphasetoReview != null)
                     {
                         //Rep_request_2s_Test
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
                         // EPT generation
-                        QIMsg EPT = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ReceivedPhase, MsgType.EPT, 1);
+                        QIMsg EPT = m_ObjComm.objhelper.GetExpectedPacketfromPhase(ReceivedPhase, MsgType.End_Power_Transfer, 1);
                         if (EPT != null)
                         {
                             QIMsgElement Reason = m_ObjComm.objhelper.GetQIdecodedElement(EPT.iMsgElements, MsgDecodedEnum.PowerEPTRsn);
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // precedes the EPT phase; it dereferences both qIPhaseCal and msg
                             // without a null check, so a capture lacking that phase or a CE lands
                             // in the catch block and the remaining sub-tests are never added.
-                            QIMsg msg = qIPhaseCal.qIMsgs.Find(x => x.msgType == MsgType.CE);
+                            QIMsg msg = qIPhaseCal.qIMsgs.Find(x => x.msgType == MsgType.Control_Error);
                             // The EPT/rep must start more than 2 s and less than 8 s after the
                             // first CE in the re-power phase, i.e. 5 s ± 3 s; this overwrites the
                             // reason-code result set just above, so a correct reason code alone
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             // excluding, the stop message; when stopMsg is the last captured
                             // message, that message itself falls outside the window.
                             List<QIMsg> list1 =  qIvalidationhelper.qIMsgs.FindAll(x => (x.dStartTime >= qIPhaseCal.qIMsgs.First().dStartTime) && (x.dStartTime < stopMsg?.dStartTime));
-                            List<QIMsg> plist = list1.FindAll(x => x.msgType == MsgType.EPT);
+                            List<QIMsg> plist = list1.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                             // EPT is re-pointed to the last EPT inside the window so that the
                             // next-ping measurement starts from the final EPT; if the window holds
                             // none, EPT becomes null and the GetValidNextPing call below throws
@@ -389,7 +389,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // keep the values from the last phase examined when no such response is found.
                     for (int ipIndex = 0; ipIndex < qIvalidationhelper.QIPhaseControl.Count; ipIndex++)
                     {
-                        current = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, iQIPhaseIndex, 0, MsgType.Alt_Rep);
+                        current = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, iQIPhaseIndex, 0, MsgType.Alt_Rep);
                         if (current != null)
                         {
                            msg = m_ObjComm.objhelper.GetExpectedLastQIMessage(current.qIMsgs, MsgType.Alt_Rep, MsgDecodedEnum.PowPPMins,5,-1);
@@ -460,7 +460,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusmessageelements = new List<StatusMessageElement>();
-            StatusMessageElement handshakeelement = new StatusMessageElement(MsgType.CE, false,1, MsgDecodedEnum.AckGrlQiStrp, null);
+            StatusMessageElement handshakeelement = new StatusMessageElement(MsgType.Control_Error, false,1, MsgDecodedEnum.AckGrlQiStrp, null);
             handshakeelement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             handshakeelement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusmessageelements.Add(handshakeelement);
@@ -470,7 +470,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             firstinstanceTestcase.strNotreceivedExpData = "Tester yet to send SRQ/rep data packet, please adjust the coil!";
             statusmessageelements.Add(firstinstanceTestcase);
 
-            StatusMessageElement secondinstanceTestcase = new StatusMessageElement(MsgType.EPT, false,3, MsgDecodedEnum.PowerEPTRsn, 0x0C);
+            StatusMessageElement secondinstanceTestcase = new StatusMessageElement(MsgType.End_Power_Transfer, false,3, MsgDecodedEnum.PowerEPTRsn, 0x0C);
             secondinstanceTestcase.strReceivedExpData = "Tester sent EPT/rep data packet.";
             secondinstanceTestcase.strNotreceivedExpData = "Tester yet to send EPT/rep data packet, please adjust the coil!";
             statusmessageelements.Add(secondinstanceTestcase);

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                
                 // One helper is added per run, but ValidateTest reads only the first one.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Definition));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Definition));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return bresult;
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 #endregion
 
                 #region 8.4.8.4.1 -> 8.4.8.4.6
-                var objNeg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_Negotiation, 0, 0, MsgType.RecPkts);
+                var objNeg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.RecPkts);
                 if (objNeg != null)
                 {
                     TSTrep_rx_01.UpdateTestResult(TestResult.PASS);
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // This value is overwritten before it is read.
                     var objrep = ObjComm.objhelper.GetExpectedPacketfromPhase(objNeg, MsgType.ErrChk, 1);
                     var objcalreq = ObjComm.objhelper.GetPreviousQIPhase
-                       (qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_Calibration, objNeg.index);
+                       (qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, objNeg.index);
                     if (objcalreq != null)
                     {
                         QIMsg objVD1024Packet = null;
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         QIMsg EPT = ObjComm.objhelper.GetExpectedPacketfromPhase(objNeg, MsgType.RecPkts, 1);
                         if (EPT != null)
                         {
-                            var decodedNego = ObjComm.objhelper.GetQIdecodedElement(EPT.iMsgElements, MsgDecodedEnum.NEGOTIATION);
+                            var decodedNego = ObjComm.objhelper.GetQIdecodedElement(EPT.iMsgElements, MsgDecodedEnum.Neg);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TSTrep_rx_05, EPT.GlobalPktIndex, EPT.dStartTime, EPT.dStartTime);
                             // The EPT passes only if its NEGOTIATION value matches the payload set
                             // in ExecuteTestcase.
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 TSTrep_rx_05.UpdateTestDesc("Tester unable to send EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.MilliSec));
                             }
 
-                            QIPhaseControl qIPhaseCal = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_PowerTransfer, objNeg.index);
+                            QIPhaseControl qIPhaseCal = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, objNeg.index);
                             // Replaces the ErrChk packet found earlier in the negotiation phase
                             // with the first ErrChk of the power-transfer phase that comes before
                             // negotiation. The timing window and the reported difference are both
@@ -334,7 +334,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     QIMsg objsrppktoP2 = null;
                     for (int i = 0; i < qIvalidationhelper.QIPhaseControl.Count; i++)
                     {
-                        objNeg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_Calibration, index, 0, MsgType.SendPkts);
+                        objNeg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, index, 0, MsgType.SendPkts);
                         if (objNeg != null)
                         {
                             objsrppktoP2 = ObjComm.objhelper.GetExpectedLastQIMessage(objNeg.qIMsgs, MsgType.SendPkts, MsgDecodedEnum.FOD_Param1_Value, 5, -1);
@@ -409,7 +409,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             str1.strReceivedExpData = "Tester sent SRQ/rep data packet.";
             str1.strNotreceivedExpData = "Tester yet to send SRQ/rep data packet, please adjust the coil!";
             lst.Add(str1);
-            StatusMessageElement str2 = new StatusMessageElement(MsgType.RecPkts, false, 3, MsgDecodedEnum.NEGOTIATION, 12);
+            StatusMessageElement str2 = new StatusMessageElement(MsgType.RecPkts, false, 3, MsgDecodedEnum.Neg, 12);
             str2.strReceivedExpData = "Tester sent EPT/rep data packet.";
             str2.strNotreceivedExpData = "Tester yet to send EPT/rep data packet, please adjust the coil!";
             lst.Add(str2);

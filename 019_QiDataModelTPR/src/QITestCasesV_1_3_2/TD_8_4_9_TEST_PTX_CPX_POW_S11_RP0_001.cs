@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 }
 
                 // Checking whether BSUT is in Power Transfer Phase for atleast 8sec
-                QIPhaseControl qIPhaseObj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Powertransfer, 0, 10);
+                QIPhaseControl qIPhaseObj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
                 // A null phase means no Power Transfer phase matched, so only sub-test 1 is
                 // reported, as Fail.
                 if (qIPhaseObj != null)
@@ -189,8 +189,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                             else
                                 tc_3.UpdateTestResult(TestResult.FAIL);
 
-                            tc_3.UpdateTestDesc("Measured T_received is " + StaticHelpers.FormatTime(T_recieved, Units.SEC)
-                                + " observed at " + StaticHelpers.FormatTime(qIList_Dup[i].dStartTime, Units.SEC) + "Limits[7.957S ~ 7.977S]");
+                            tc_3.UpdateTestDesc("Measured T_received is " + StaticHelpers.FormatTime(T_recieved, Units.SECONDS)
+                                + " observed at " + StaticHelpers.FormatTime(qIList_Dup[i].dStartTime, Units.SECONDS) + "Limits[7.957S ~ 7.977S]");
                         }
                         qITest.AddTest(tc_2);
                         qITest.AddTest(tc_3);

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     ObjComm.Pol_UserInteractions(TestAction.CHALLANGE_FIRST_START, CoilType.APX, true, true);
                     ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Only one capture is stored. ValidateTest reads just index 0.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.APX));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.APX));
                     // Challenge-first is switched off again so later tests don't inherit it. This
                     // is skipped if an earlier call throws.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableChallangeFirst(false);
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             QITestResult sub2_result = new QITestResult("TD 9_2_1_CFF : Validate Challenge First Flow", 2);
             QITestResult sub3_result = new QITestResult("TD 9_2_1_CFF : Validate Challenge_Auth Signature", 3);
             QITestResult sub4_result = new QITestResult("TD 9_2_1_CFF : Validate Get_Certificate and Ceritificate Sequence", 4);
-            QIPhaseControl qiphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
+            QIPhaseControl qiphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
             if (qiphasecontrol != null)// pt entry is validated.
             {

@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // Power_Transfer is the section requested here because ValidateSubTest1 later
                     // looks for a Power_Transfer phase in the capture and reports Inconclusive
                     // without it.
-                    m_ObjComm.StartTestCase_V_1_3(1, CoilType.FWC, SectionID.Power_Transfer, false, true, null,false,-1,true,0,false,false,-1);
+                    m_ObjComm.StartTestCase_V_1_3(1, CoilType.FWC, SectionID.Power_Transfer_Phase, false, true, null,false,-1,true,0,false,false,-1);
 
                     // Enable Caching, this will store all the messages in cache irrespective of the phases..
                     // This is required to check the Msgs which are out of context also in a log..
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // If no Power_Transfer phase was captured, the authentication messages are not
             // examined at all and only the Inconclusive power-transfer result is added.
-            QIPhaseControl PhaseType = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer);
+            QIPhaseControl PhaseType = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (PhaseType != null)
             {
                 // Validate CERTIFICATE Msg..

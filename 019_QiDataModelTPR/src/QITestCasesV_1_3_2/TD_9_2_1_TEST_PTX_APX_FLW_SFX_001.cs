@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             #region Validate PowerTransfer Phase
 
-            QIPhaseControl objPowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
+            QIPhaseControl objPowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
             if (objPowerTransferPhase != null)
             {
@@ -149,10 +149,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Sub2.
                 if (ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Certificate_Request) != null)
                 {
-                    ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate, 0, false);
+                    ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, 0, false);
 
                     if (ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_EQ0) != null)
-                        ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth, 0, false);
+                        ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE_AUTH, 0, false);
                   
                     // Only the first Challenge_Auth assertion in the capture is used.
                     AssersionMsg objAssersions = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.Challenge_Auth);

@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.FWC, false);
 
                     //Start the test case by configuring the required parameter.
-                    m_ObjComm.StartTestCase_V_1_3(1, CoilType.FWC, SectionID.Power_Transfer, false, true, null, false, -1, true, 0, false, false, -1);
+                    m_ObjComm.StartTestCase_V_1_3(1, CoilType.FWC, SectionID.Power_Transfer_Phase, false, true, null, false, -1, true, 0, false, false, -1);
 
                     // Enable Caching, this will store all the messages in cache irrespective of the phases..
                     // This is required to check the Msgs which are out of context also in a log..
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             // authenticationHelper is created but is not used in this method.
             AuthenticationHelper authenticationHelper = new AuthenticationHelper();
             // Message checks run only when a Power_Transfer phase is present in the capture.
-            QIPhaseControl PhaseType = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer);
+            QIPhaseControl PhaseType = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (PhaseType != null)
             {
                 // DIGEST is checked before the certificate and challenge messages because the

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // Exactly one helper is stored per run; ValidateTest only reads index 0, and
                     // an empty list means nothing was captured.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._none, CoilType.APPLE_GRL_APX_UUT));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.APPLE_GRL_APX_UUT));
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             QITestResult FLowWithCachingResult = new QITestResult("TD 9_2_3 : Validate Flow with caching", 2);
             QITestResult SlotReturnedMaskResult = new QITestResult("TD 9_2_3 : Validate Slot Returned Mask", 3);
-            QIPhaseControl qIPhase_PowerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer);
+            QIPhaseControl qIPhase_PowerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (qIPhase_PowerTransfer != null)
             {
                 // Each call records its outcome into the flow-with-caching result; expected true

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         // Caching is enabled after the test starts but before the slot mask is
                         // changed and the coils are applied, so the DIGEST produced under the new
                         // mask is captured.
-                        m_ObjComm.StartTestCase_V_1_3(1, CoilType.FWC, SectionID.Power_Transfer, false, true, null,false,-1,true,0,false,false,-1);
+                        m_ObjComm.StartTestCase_V_1_3(1, CoilType.FWC, SectionID.Power_Transfer_Phase, false, true, null,false,-1,true,0,false,false,-1);
                         m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         // The tester is given the ones' complement of the recorded mask, a mask
                         // the PTx did not report itself, and the DIGEST is captured under that
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
 
             // Message checks run only when a Power_Transfer phase was captured.
-            QIPhaseControl PhaseType = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer);
+            QIPhaseControl PhaseType = m_ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (PhaseType != null)
             {
                 // The digest exchange is checked first because the byte-count grading depends on

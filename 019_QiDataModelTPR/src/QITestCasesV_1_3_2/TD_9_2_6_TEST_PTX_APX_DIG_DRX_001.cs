@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
            
             #region Validate PowerTransfer Phase
 
-            QIPhaseControl objPowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
+            QIPhaseControl objPowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
             if (objPowerTransferPhase != null)
             {
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // If slot mask in GET_DIGESTS is not set to 0xF, testobjby_reference_Sub1 result is Failure_Tester
                     if (objauth_expreqmsg != null)
                     {
-                        QIMsgElement objSlotMask = ObjComm.objhelper.GetQIdecodedElement(objauth_expreqmsg.msgElements, MsgDecodedEnum.SlotMask);
+                        QIMsgElement objSlotMask = ObjComm.objhelper.GetQIdecodedElement(objauth_expreqmsg.msgElements, MsgDecodedEnum.Slot_Mask);
                         // 15 is the 0xF mask set with ChangeSlotMask in ExecuteTestcase. A missing
                         // SlotMask element also counts as a failure.
                         if (objSlotMask == null || objSlotMask.ParamValue != 15)
@@ -189,10 +189,10 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     AuthMsg objDigest = ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Digest, 0, false);
 
                     if (ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Certificate_Request) != null)
-                        ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate, 0, false);
+                        ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, 0, false);
 
                     if (ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_EQ0) != null)
-                        ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth, 0, false);
+                        ObjComm.objhelper.ValidateAuthExpectedMsgs(testobjby_reference_Sub1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE_AUTH, 0, false);
 
                     //Validate slot Returnedmask and Digest byte count
                     if (objDigest != null)

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                     // Stores the full stream message list rather than the updated subset used by
                     // the 9.2.3 case.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.m_StrmSrv.AllQImsgs, ComplianceSubtestEnum._none, CoilType.APPLE_GRL_APX_UUT));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.m_StrmSrv.AllQImsgs, ComplianceSubtestEnum.NONE, CoilType.APPLE_GRL_APX_UUT));
 
                     // Challenge-first mode is turned off after capture, so the tester is left with
                     // it disabled when the run ends.
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             QITestResult ChallangeAuthSequenceFound = new QITestResult("TD 9_2_7 : Validate Challenge Auth Responses", 4);
             QITestResult ChallengeAuthResponseSignatureCheck = new QITestResult("TD 9_2_7 : Validate Signature in Challenge Auth Responses", 3);
 
-            QIPhaseControl qIPhase_PowerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer);
+            QIPhaseControl qIPhase_PowerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (qIPhase_PowerTransfer != null)
             {
                 ObjComm.objhelper.ValidateAuthExpectedMsgs(SimpleFlow, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Ping_Req, 0, true);
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 {
                 ChallangeAuthSequenceFound.UpdateTestResult(TestResult.Info);
                 ChallangeAuthSequenceFound.UpdateTestDesc("Challenge Auth response sequence 1 found at "
-                                                            + StaticHelpers.FormatTime(challengeauthreschallenge1.dStartTime, Units._us));
+                                                            + StaticHelpers.FormatTime(challengeauthreschallenge1.dStartTime, Units.MICRO));
                 }
                 else
                 {
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // added reflects only the second response.
                 ChallangeAuthSequenceFound.UpdateTestResult(TestResult.Info);
                 ChallangeAuthSequenceFound.UpdateTestDesc("Challenge Auth response sequence 2 found at "
-                                                            + StaticHelpers.FormatTime(challengeauthreschallenge2.dStartTime, Units._us));
+                                                            + StaticHelpers.FormatTime(challengeauthreschallenge2.dStartTime, Units.MICRO));
                 }
                 else
                 {

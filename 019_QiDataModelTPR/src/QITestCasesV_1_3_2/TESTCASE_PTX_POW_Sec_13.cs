@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // Finding a power transfer phase that holds a power-control-hold packet is what
                 // counts as reaching power transfer. Without it, only the "not tested" phase
                 // result is reported.
-                QIPhaseControl  findQIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ePower_Transfer, 0, 0, MsgType.ePowerControlHold);
+                QIPhaseControl  findQIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.ePowerControlHold);
                 if(findQIPhase != null)
                 {
                     pres.UpdateTestResult(TestResult.PASS);
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The previous-phase lookup is used without a null check. A null phase throws
                     // here, the catch below only logs it, and RPReceived is never added to the
                     // result.
-                    QIPhaseControl findPreviousQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ePing_Phase, findQIPhase.index);
+                    QIPhaseControl findPreviousQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, findQIPhase.index);
                     List<QIMsg> PPh = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(findPreviousQIPhase.qIMsgs, MsgType.ePowerControlHold);
                     List<List<QIMsg>> LDRPDataMsg = new List<List<QIMsg>>();
                     List<List<QIMsg>> MDRPDataMsg = new List<List<QIMsg>>();
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 RPReceived.UpdateTestResult(TestResult.PASS);
                             else
                                 RPReceived.UpdateTestResult(TestResult.FAIL);
-                            RPReceived.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + duration.FormatTime(Units.ms) + " at " + LDRPDataMsg[0][0].dStopTime.FormatTime());
+                            RPReceived.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + duration.FormatTime(Units.MILLI) + " at " + LDRPDataMsg[0][0].dStopTime.FormatTime());
                             RPReceived.UpdateTestDesc("Response received for RP/0 packet is " + RPDataRsp.msgType.ToString() + " at " + RPDataRsp.dStartTime.FormatTime());
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RPReceived, RPDataRsp.GlobalPktIndex, RPDataRsp.dStartTime, RPDataRsp.dStopTime);
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 RPReceived.UpdateTestResult(TestResult.PASS);
                             else
                                 RPReceived.UpdateTestResult(TestResult.FAIL);
-                            RPReceived.UpdateTestDesc("Measured response for RP/1 packet is " + duration.FormatTime(Units.ms) + " at " + MDRPDataMsg[0][0].dStopTime.FormatTime());
+                            RPReceived.UpdateTestDesc("Measured response for RP/1 packet is " + duration.FormatTime(Units.MILLI) + " at " + MDRPDataMsg[0][0].dStopTime.FormatTime());
                             RPReceived.UpdateTestDesc("Response received for RP/1 packet is " + RPDataRsp.msgType.ToString() + " at " + RPDataRsp.dStartTime.FormatTime());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RPReceived, RPDataRsp.GlobalPktIndex, RPDataRsp.dStartTime, RPDataRsp.dStopTime);
                         }
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 RPReceived.UpdateTestResult(TestResult.PASS);
                             else
                                 RPReceived.UpdateTestResult(TestResult.FAIL);
-                            RPReceived.UpdateTestDesc("Measured response for RP/2 packet is " + duration.FormatTime(Units.ms) + " at " + ADRPDataMsg[0][0].dStopTime.FormatTime());
+                            RPReceived.UpdateTestDesc("Measured response for RP/2 packet is " + duration.FormatTime(Units.MILLI) + " at " + ADRPDataMsg[0][0].dStopTime.FormatTime());
                             RPReceived.UpdateTestDesc("Response received for RP/2 packet is " + RPDataRsp.msgType.ToString() + " at " + RPDataRsp.dStartTime.FormatTime());
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RPReceived, RPDataRsp.GlobalPktIndex, RPDataRsp.dStartTime, RPDataRsp.dStopTime);
@@ -306,7 +306,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 RPReceived.UpdateTestResult(TestResult.PASS);
                             else
                                 RPReceived.UpdateTestResult(TestResult.FAIL);
-                            RPReceived.UpdateTestDesc("Measured response for RP/2 packet is " + duration.FormatTime(Units.ms) + " at " + lstLDRPDataMsg[0].dStopTime.FormatTime());
+                            RPReceived.UpdateTestDesc("Measured response for RP/2 packet is " + duration.FormatTime(Units.MILLI) + " at " + lstLDRPDataMsg[0].dStopTime.FormatTime());
                             RPReceived.UpdateTestDesc("Response received for RP/2 packet is " + RPDataRsp.msgType.ToString() + " at " + RPDataRsp.dStartTime.FormatTime());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(RPReceived, RPDataRsp.GlobalPktIndex, RPDataRsp.dStartTime, RPDataRsp.dStopTime);
                         }
@@ -332,7 +332,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.eDebug, testCase.TestId + "--> ValidateTest()" + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + "--> ValidateTest()" + e);
             }
             return ReturnResult;
         }
@@ -455,16 +455,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                 // If an unlimited-sleep ping phase is found, the search looks back from it for the
                 // reporting phase. Otherwise it looks directly for a reporting phase that contains
                 // an EPT packet carrying reason value 0.
-                QIPhaseControl qIPhase =    ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ePing_Phase, 0, 0, MsgType.eUnlimitedSleep);
+                QIPhaseControl qIPhase =    ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, 0, 0, MsgType.eUnlimitedSleep);
                 if (qIPhase != null)
                     findQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ePower_Transfer_reporting_1, qIPhase.index);
                 else
-                    findQIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.ePower_Transfer_reporting_1, MsgType.eEPT, 0, MsgDecodedEnum.eEPTReason);
+                    findQIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.ePower_Transfer_reporting_1, MsgType.End_Power_Transfer, 0, MsgDecodedEnum.eEPTReason);
                 if (findQIPhase != null)
                 {
                     // Only an EPT packet with reason value 0 qualifies as the SRQ/en packet under
                     // test.
-                    QIMsg LPMsg = ObjComm.objhelper.GetExpectedQIMessage(findQIPhase.qIMsgs, MsgType.eEPT, MsgDecodedEnum.eEPTReason, 0);
+                    QIMsg LPMsg = ObjComm.objhelper.GetExpectedQIMessage(findQIPhase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.eEPTReason, 0);
                     if (LPMsg != null)
                     {
                         LPof.UpdateTestResult(TestResult.PASS);
@@ -483,7 +483,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                                 PofLPof.UpdateTestResult(TestResult.PASS);
                             else
                                 PofLPof.UpdateTestResult(TestResult.FAIL);
-                            PofLPof.UpdateTestDesc("Measured T_response for SRQ/en packet is " + duration.FormatTime(Units.ms));
+                            PofLPof.UpdateTestDesc("Measured T_response for SRQ/en packet is " + duration.FormatTime(Units.MILLI));
                             // The timestamp shown here is when the EPT packet started, not when
                             // the response arrived.
                             PofLPof.UpdateTestDesc("Response observed for SRQ/en packet at " + LPMsg.dStartTime.FormatTime() + " is " + qIMsg.msgType.ToString());
@@ -515,7 +515,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.eDebug, testCase.TestId + "--> ValidateTest()" + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + "--> ValidateTest()" + e);
             }
             return ReturnResult;
         }
@@ -526,7 +526,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
             // This case waits only for the single EPT status message, so the count passed below is
             // 1.
-            StatusMessageElement elem = new StatusMessageElement(MsgType.eEPT, false, 1, MsgDecodedEnum.eData);
+            StatusMessageElement elem = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.Data);
             elem.strReceivedExpData = "Tester sent SRQ/en data packet.";
             elem.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";           
             lststatusmessageelements.Add(elem);

@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (fodmessage != null)
                 {
-                    foddata.UpdateTestDesc($"Tester sent FOD data packet at " + StaticHelpers.FormatTime(fodmessage.dStartTime, Units.ms));
+                    foddata.UpdateTestDesc($"Tester sent FOD data packet at " + StaticHelpers.FormatTime(fodmessage.dStartTime, Units.MILLI));
                     // This is the same lookup that selected fodmessage in the loop, so here it
                     // returns a non-null request.
                     var prev = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AdditionalControlRequestinBPP, MsgCategory.TesterToPRU,0, fodmessage.iMsgInd);
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (prop.DecodedVal == 2)
                         {
                             foddata.UpdateTestResult(TestResult.TEST_FAIL_5);
-                            foddata.UpdateTestDesc($"Tester sent FOD/2 data packet at " + StaticHelpers.FormatTime(fodmessage.dStartTime, Units.ms));
+                            foddata.UpdateTestDesc($"Tester sent FOD/2 data packet at " + StaticHelpers.FormatTime(fodmessage.dStartTime, Units.MILLI));
                         }
                         else
                         {
@@ -356,7 +356,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
 
                 if (fodmessage != null)
                 {
-                    foddata.UpdateTestDesc($"Tester sent FOD/3 data packet at " + StaticHelpers.FormatTime(fodmessage.dStartTime, Units.ms) );
+                    foddata.UpdateTestDesc($"Tester sent FOD/3 data packet at " + StaticHelpers.FormatTime(fodmessage.dStartTime, Units.MILLI) );
                     // This is the same lookup that selected fodmessage in the loop, so it is
                     // non-null here.
                     var prev = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AdditionalControlRequestinBPP, MsgCategory.TesterToPRU,0, fodmessage.iMsgInd);
@@ -377,7 +377,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                         if (prop.DecodedVal == 3)
                         {
                             foddata.UpdateTestResult(TestResult.TEST_FAIL_5);
-                            foddata.UpdateTestDesc($"Tester sent FOD/3 data packet at " + StaticHelpers.FormatTime(fodmessage.dStartTime, Units.ms));
+                            foddata.UpdateTestDesc($"Tester sent FOD/3 data packet at " + StaticHelpers.FormatTime(fodmessage.dStartTime, Units.MILLI));
                         }
                         else
                         {
@@ -561,7 +561,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_2
                     // The packet sub-result is set to failed as soon as the packet is found. The
                     // reply sub-result is reported separately.
                     proprietarydata.UpdateTestResult(TestResult.TEST_FAIL_5);
-                    proprietarydata.UpdateTestDesc($"Tester sent Proprietary/1e data packet at " + StaticHelpers.FormatTime(propmessage.dStartTime, Units.ms) );
+                    proprietarydata.UpdateTestDesc($"Tester sent Proprietary/1e data packet at " + StaticHelpers.FormatTime(propmessage.dStartTime, Units.MILLI) );
                     // This is the same lookup that selected propmessage, so it is non-null here.
                     var previousqimsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.AdditionalControlRequestinBPP, MsgCategory.TesterToPRU, 0, propmessage.iMsgInd);
                     if (previousqimsg.msgType == MsgType.AdditionalControlRequestinBPP)

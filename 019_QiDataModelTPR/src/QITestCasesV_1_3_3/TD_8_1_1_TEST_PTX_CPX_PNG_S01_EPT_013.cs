@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 QITestResult SubQIResult_1 = new QITestResult("TD_8_1_1 : Verify T-terminate", 1);
                 //Validate EPT
                 ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject,
-                    MsgType.TX, 14, MsgDecodedEnum.T_TERMINATE, null);
+                    MsgType.Tx_Type, 14, MsgDecodedEnum.T_TERMINATE, null);
             }
             catch (Exception err)
             {
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             // A single TX element for the EPT packet; StatusMessage is built with 1, matching the
             // one element in the list.
             List<StatusMessageElement> sts = new List<StatusMessageElement>();
-            StatusMessageElement sst = new StatusMessageElement(MsgType.TX, false, 1, (byte)MsgDecodedEnum.MSG_EPT,
+            StatusMessageElement sst = new StatusMessageElement(MsgType.Tx_Type, false, 1, (byte)MsgDecodedEnum.MSG_EPT,
                 null);
             sst.strReceivedExpData = "Tester sent EPT packet.";
             sst.strNotreceivedExpData = "Tester yet to send EPT packet!";

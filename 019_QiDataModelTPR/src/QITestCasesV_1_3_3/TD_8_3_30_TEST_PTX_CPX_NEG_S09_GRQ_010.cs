@@ -79,7 +79,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     // messages gathered so far are stored whether or not it arrived.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount,AddStatusMsgs());
 
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.InductionPri));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.InductionPri));
                 }
 
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 if (objGRQ != null)
                 {
                     H_1_19_1_Response.UpdateTestResult(TestResult.PASS);
-                    H_1_19_1_Response.UpdateTestDesc("Tester sent GRQ/xcap data packet at " + StaticHelpers.FormatTime(objGRQ.dStartTime, Units.msec));
+                    H_1_19_1_Response.UpdateTestDesc("Tester sent GRQ/xcap data packet at " + StaticHelpers.FormatTime(objGRQ.dStartTime, Units.MILLI));
 
                     QIMsg objNeg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PT_NEG, MsgCategory.Incoming, 0, objGRQ.iMsgInd);
                     if (objNeg.msgType == MsgType.PT_NEG)

@@ -106,7 +106,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
                         qITest_GRQ_XCAP_Response.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(gRQMsg.dStartTime, Units.uSec));
                         QIMsg rsp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, gRQMsg, MsgDecodedEnum.QI1_7_XCAP_Support);
                         if (rsp != null) {
-                            if (rsp.msgType == MsgType.Xcap) {
+                            if (rsp.msgType == MsgType.Power_Transmitter_Extended_Capability) {
                                 qITest_GRQ_XCAP_Response.UpdateTestResult(TestResult.PASS);
                                 qITest_GRQ_XCAP_Response.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(rsp.dStartTime, Units.uSec));
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qITest_GRQ_XCAP_Reserved, rsp, 0, MsgDecodedEnum.PwrCtrlData_Reserved, ByteInd._1st_Byte);
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3 {
             GRQ_XCAP_Request.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             elements.Add(GRQ_XCAP_Request);
 
-            StatusMessageElement GRQ_XCAP_Response = new StatusMessageElement(MsgType.Xcap, false, 2, MsgDecodedEnum.MW_QI1_6_GenericRequestCode);
+            StatusMessageElement GRQ_XCAP_Response = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.MW_QI1_6_GenericRequestCode);
             GRQ_XCAP_Response.strReceivedExpData = "BSUT sent XCAP packet.";
             GRQ_XCAP_Response.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
 

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     // This waits up to two minutes for the two status messages built by
                     // AddStatusMsgs before the captured messages are read back.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TX_UNIVERSAL_COIL));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TX_UNIVERSAL_COIL));
                 }
             }
             else
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     var xCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QMESSAGE7 && x.iMsgElements[0].ParamValue == 0x32);
                     if (xCAP != null)
                     {
-                        qiparentTest1.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.Seconds), -1);
+                        qiparentTest1.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.SECONDS), -1);
                         // The reply is looked up relative to the request, keyed by message ID.
                         QIMsg XCAP = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, xCAP, MsgDecodedEnum.QMESSAGE_ID);
                         if (XCAP != null)
@@ -134,9 +134,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             if (XCAP.msgType == MsgType.NFC_EPP_REQUEST)
                             {
                                 qiparentTest1.UpdateTestResult(TestResult.PASS);
-                                qiparentTest1.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(XCAP.dStartTime, Units.Seconds), -1);
+                                qiparentTest1.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(XCAP.dStartTime, Units.SECONDS), -1);
 
-                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qiparentTest2, XCAP, 0,MsgDecodedEnum.RESERVED, ByteInd.FirstByte);
+                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qiparentTest2, XCAP, 0,MsgDecodedEnum.Reserved, ByteInd.FirstByte);
                                 qITest.AddTest(qiparentTest2);
 
                                 // The positional arguments select a single field. Here it is TPS,
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             else
                             {
                                 qiparentTest1.UpdateTestResult(TestResult.FailedNoResponseReceived);
-                                qiparentTest1.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.Seconds), -1);
+                                qiparentTest1.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.SECONDS), -1);
                             }
                             // Timing and index come from the reply, so a reply of the wrong type
                             // is still located in the capture.
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         else
                         {
                             qiparentTest1.UpdateTestResult(TestResult.FailedWithDiscrepancy);
-                            qiparentTest1.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.Seconds), -1);
+                            qiparentTest1.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.SECONDS), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiparentTest1, xCAP.GlobalPktIndex, xCAP.dStartTime, xCAP.dStopTime);
                             qITest.AddTest(qiparentTest1);
                         }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 else
                 {
                     qiparentTest.UpdateTestResult(TestResult.FailedWithDiscrepancy);
-                    qiparentTest.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(cAP.dStartTime, Units.Seconds), -1);
+                    qiparentTest.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(cAP.dStartTime, Units.SECONDS), -1);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qiparentTest, cAP.GlobalPktIndex, cAP.dStartTime, cAP.dStopTime);
                     qITest.AddTest(qiparentTest);
                 }

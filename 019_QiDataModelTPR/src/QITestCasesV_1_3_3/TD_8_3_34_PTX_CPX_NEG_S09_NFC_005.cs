@@ -56,7 +56,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     ObjComm.Pol_UserInteractions(TestAction.Test_Stop, CoilType.TX_UNIVERSAL_COIL, false, true);
                     // Capture ends once both expected messages are seen, or after two minutes.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TX_UNIVERSAL_COIL));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TX_UNIVERSAL_COIL));
                 }
             }
             else
@@ -113,16 +113,16 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     var xCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.QMESSAGE7 && x.iMsgElements[0].ParamValue == 0x32);
                     if (xCAP != null)
                     {
-                        qiparentTest1.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.Seconds), -1);
+                        qiparentTest1.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.SECONDS), -1);
                         QIMsg XCAP = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, xCAP, MsgDecodedEnum.QMESSAGE_ID);
                         if (XCAP != null)
                         {
                             if (XCAP.msgType == MsgType.NFC_EPP_REQUEST)
                             {
                                 qiparentTest1.UpdateTestResult(TestResult.PASS);
-                                qiparentTest1.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(XCAP.dStartTime, Units.Seconds), -1);
+                                qiparentTest1.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(XCAP.dStartTime, Units.SECONDS), -1);
 
-                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qiparentTest2, XCAP, 0, MsgDecodedEnum.RESERVED, ByteInd.FirstByte);
+                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qiparentTest2, XCAP, 0, MsgDecodedEnum.Reserved, ByteInd.FirstByte);
                                 qITest.AddTest(qiparentTest2);
 
                                 // VerifyXCAP takes one expected value per field, with -1 meaning
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             else
                             {
                                 qiparentTest1.UpdateTestResult(TestResult.FailedNoResponseReceived);
-                                qiparentTest1.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.Seconds), -1);
+                                qiparentTest1.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.SECONDS), -1);
                             }
                             // The result is mapped to the reply packet's index and times,
                             // whichever message type it turned out to be.
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         else
                         {
                             qiparentTest1.UpdateTestResult(TestResult.FailedWithDiscrepancy);
-                            qiparentTest1.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.Seconds), -1);
+                            qiparentTest1.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(xCAP.dStartTime, Units.SECONDS), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiparentTest1, xCAP.GlobalPktIndex, xCAP.dStartTime, xCAP.dStopTime);
                             qITest.AddTest(qiparentTest1);
                         }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 else
                 {
                     qiparentTest.UpdateTestResult(TestResult.FailedWithDiscrepancy);
-                    qiparentTest.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(cAP.dStartTime, Units.Seconds), -1);
+                    qiparentTest.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(cAP.dStartTime, Units.SECONDS), -1);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qiparentTest, cAP.GlobalPktIndex, cAP.dStartTime, cAP.dStopTime);
                     qITest.AddTest(qiparentTest);
                 }

@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // Any GRQ whose first element is 0x31 means the tester fell back to the plain CAP
                 // request, so the XCAP sequence below cannot be judged. The lambda assumes every
                 // GRQ has at least one element. An empty one throws into the catch below.
-                QIMsg grqmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x31);
+                QIMsg grqmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x31);
                 if (grqmsg == null)
                 {
                     Step4_1.UpdateTestResult(TestResult.TestCasePassed);
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                     // Only the first GRQ carrying 0x32 is paired with a response, so later repeats
                     // are ignored.
-                    QIMsg xcapmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x32);
+                    QIMsg xcapmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x32);
 
                     if (xcapmsg != null)
                     {
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         QIMsg capmsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, xcapmsg, MsgDecodedEnum.QVALIDATOR1_IDENTIFY_APPLICATION_PROFILE_REQUEST_CLASS);
                         if (capmsg != null)
                         {
-                            if (capmsg.msgType == MsgType.XCAP)
+                            if (capmsg.msgType == MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 Step4_2.UpdateTestResult(TestResult.TestCasePassed);
                                 Step4_2.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(capmsg.dStartTime));
@@ -283,12 +283,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         {
             List<StatusMessageElement> msgStatus = new List<StatusMessageElement>();
 
-            StatusMessageElement testerGRQXCAP = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.QVALIDATOR1_IDENTIFY_APPLICATION_PROFILE_REQUEST_CLASS);
+            StatusMessageElement testerGRQXCAP = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.QVALIDATOR1_IDENTIFY_APPLICATION_PROFILE_REQUEST_CLASS);
             testerGRQXCAP.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             testerGRQXCAP.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             msgStatus.Add(testerGRQXCAP);
 
-            StatusMessageElement ptxXcap = new StatusMessageElement(MsgType.XCAP, false, 2, MsgDecodedEnum.QVALIDATOR1_IDENTIFY_APPLICATION_PROFILE_REQUEST_CLASS);
+            StatusMessageElement ptxXcap = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.QVALIDATOR1_IDENTIFY_APPLICATION_PROFILE_REQUEST_CLASS);
             ptxXcap.strReceivedExpData = "BSUT sent XCAP packet.";
             ptxXcap.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             msgStatus.Add(ptxXcap);

@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // A GRQ with first element 0x31 means the plain CAP request was used, so the run
                 // is incomplete rather than failed. The lambda indexes element 0 of every GRQ, and
                 // an empty one throws into the catch.
-                QIMsg grqmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x31);
+                QIMsg grqmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x31);
                 if (grqmsg == null)
                 {
                     Step4_1.UpdateTestResult(TestResult.TestCasePassed);
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                     // The first GRQ with 0x32 is the request whose reply is judged. Later repeats
                     // are ignored.
-                    QIMsg xcapmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x32);
+                    QIMsg xcapmsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x32);
 
                     if (xcapmsg != null)
                     {
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         QIMsg capmsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, xcapmsg, MsgDecodedEnum.QVALIDATOR1_IDENTIFY_APPLICATION_PROFILE_REQUEST_CLASS);
                         if (capmsg != null)
                         {
-                            if (capmsg.msgType == MsgType.XCAP)
+                            if (capmsg.msgType == MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 Step4_2.UpdateTestResult(TestResult.TestCasePassed);
                                 Step4_2.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(capmsg.dStartTime));
@@ -285,12 +285,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         {
             List<StatusMessageElement> msgStatus = new List<StatusMessageElement>();
 
-            StatusMessageElement testerGRQXCAP = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.QVALIDATOR1_IDENTIFY_APPLICATION_PROFILE_REQUEST_CLASS);
+            StatusMessageElement testerGRQXCAP = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.QVALIDATOR1_IDENTIFY_APPLICATION_PROFILE_REQUEST_CLASS);
             testerGRQXCAP.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             testerGRQXCAP.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             msgStatus.Add(testerGRQXCAP);
 
-            StatusMessageElement ptxXcap = new StatusMessageElement(MsgType.XCAP, false, 2, MsgDecodedEnum.QVALIDATOR1_IDENTIFY_APPLICATION_PROFILE_REQUEST_CLASS);
+            StatusMessageElement ptxXcap = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.QVALIDATOR1_IDENTIFY_APPLICATION_PROFILE_REQUEST_CLASS);
             ptxXcap.strReceivedExpData = "BSUT sent XCAP packet.";
             ptxXcap.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             msgStatus.Add(ptxXcap);

@@ -130,21 +130,21 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                 // Every GRQ's element 0 is read. An empty element list throws, and the catch block
                 // only logs it, so the sub-results added so far stay as they are.
-                QIMsg Grqcap = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 49);
+                QIMsg Grqcap = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 49);
                 if (Grqcap == null)
                 {
                     TestStep.UpdateTestResult(TestResult.PASS);
                     TestStep.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(TestStep);
 
-                    QIMsg GRQxcap = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 50);
+                    QIMsg GRQxcap = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 50);
                     if (GRQxcap != null)
                     {
                         ResGRQ_XCAP.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(GRQxcap.dStartTime));
                         QIMsg ResponseGRQxcap = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, GRQxcap, MsgDecodedEnum.XCAP);
                         if (ResponseGRQxcap != null)
                         {
-                            if (ResponseGRQxcap.msgType == MsgType.XCAP)
+                            if (ResponseGRQxcap.msgType == MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 ResGRQ_XCAP.UpdateTestResult(TestResult.PASS);
                                 ResGRQ_XCAP.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(ResponseGRQxcap.dStartTime));
@@ -233,12 +233,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>(); ;
 
-            StatusMessageElement eGrqxcap = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.XCAP);
+            StatusMessageElement eGrqxcap = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.XCAP);
             eGrqxcap.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             eGrqxcap.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             statusMessageElements.Add(eGrqxcap);
 
-            StatusMessageElement eXcap = new StatusMessageElement(MsgType.XCAP, false, 2, MsgDecodedEnum.XCAP);
+            StatusMessageElement eXcap = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.XCAP);
             eXcap.strReceivedExpData = "BSUT sent XCAP packet.";
             eXcap.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             statusMessageElements.Add(eXcap);

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         QIMsg xcap_pkt = ObjComm.objhelper.GetQImessageResponse((qIvalidationhelper.qIMsgs), GRQ_XCAP, MsgDecodedEnum.QIV2HeaderTO);
                         if (xcap_pkt != null)
                         {
-                            if (xcap_pkt.msgType == MsgType.XCAP)
+                            if (xcap_pkt.msgType == MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 test2.UpdateTestResult(TestResult.PASS);
                                 test2.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(xcap_pkt.dStartTime), -1);
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             refsatusmessageElement_1.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             statusMessageElements.Add(refsatusmessageElement_1);
 
-            StatusMessageElement refsatusmessageElement_2 = new StatusMessageElement(MsgType.XCAP, false, 2, MsgDecodedEnum.QIV2HeaderTO);
+            StatusMessageElement refsatusmessageElement_2 = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.QIV2HeaderTO);
             refsatusmessageElement_2.strReceivedExpData = "BSUT sent XCAP packet.";
             refsatusmessageElement_2.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             statusMessageElements.Add(refsatusmessageElement_2);

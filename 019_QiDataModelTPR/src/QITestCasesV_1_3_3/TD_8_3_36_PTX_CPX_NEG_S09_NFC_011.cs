@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs()); //FW-updates
                     // Only this single capture is added, and ValidateTest reads index 0 of the
                     // list.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Compliance_None, CoilType._FOD));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType._FOD));
                 }
             }
             else
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     {
                         ts1.UpdateTestResult(TestResult.PASS);
                         // The reported time is the start of the first EPT in the capture.
-                        ts1.UpdateTestDesc(string.Format("Tester sent {0} EPT/ptxnfc packets before SS packet at ", EPTs.Count) + EPTs.First().dStartTime.FormatTime(Units.ms));
+                        ts1.UpdateTestDesc(string.Format("Tester sent {0} EPT/ptxnfc packets before SS packet at ", EPTs.Count) + EPTs.First().dStartTime.FormatTime(Units.MILLI));
                         qITest.AddTest(ts1);
                     }
                     else
@@ -193,15 +193,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                            // Sets the description early so it remains if no response branch
                            // overwrites it.
-                           ts3.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.ms));
+                           ts3.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.MILLI));
 
                            var GRQ_XCAP_Response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, GRQ_XCAP, MsgDecodedEnum.MSG_ALL);
                            if(GRQ_XCAP_Response!=null)
                            {
-                               if (GRQ_XCAP_Response.msgType == MsgType.MSG_XCAP)
+                               if (GRQ_XCAP_Response.msgType == MsgType.Power_Transmitter_Extended_Capability)
                                {
                                    ts3.UpdateTestResult(TestResult.PASS);
-                                   ts3.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + GRQ_XCAP_Response.dStartTime.FormatTime(Units.ms));
+                                   ts3.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + GRQ_XCAP_Response.dStartTime.FormatTime(Units.MILLI));
 
                                    //Validate the reserved bits are 0 here
                                    ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(ts4, GRQ_XCAP_Response, 0, MsgDecodedEnum.FwValues,ByteInd.Message_ID);
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                    // A response of the wrong type is marked Error rather than
                                    // Fail, and ts4 to ts7 are not added.
                                    ts3.UpdateTestResult(TestResult.Error);
-                                   ts3.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.ms));
+                                   ts3.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.MILLI));
                                }
 
                                #region sendtoips
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                            else
                            {
                                ts3.UpdateTestResult(TestResult.FAIL);
-                               ts3.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.ms));
+                               ts3.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.MILLI));
 
                                #region sendtoips
                                // With no response, timing is mapped to the request packet instead.
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     else
                     {
                         ts2.UpdateTestResult(TestResult.FAIL);
-                        ts2.UpdateTestDesc("GRQ/CAP is observed at "+GRQ_CAP.dStartTime.FormatTime(Units.ms));
+                        ts2.UpdateTestDesc("GRQ/CAP is observed at "+GRQ_CAP.dStartTime.FormatTime(Units.MILLI));
 
                         #region sendtoips
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ts2, GRQ_CAP.GlobalPktIndex, GRQ_CAP.dStartTime, GRQ_CAP.dStopTime);
@@ -304,7 +304,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             
             statusMessageElements.Add(strEle1);
 
-            StatusMessageElement strEle2 = new StatusMessageElement(MsgType.MSG_XCAP, false, 3, MsgDecodedEnum.MSG_ALL);
+            StatusMessageElement strEle2 = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 3, MsgDecodedEnum.MSG_ALL);
             strEle2.strReceivedExpData = "BSUT sent XCAP packet.";
             strEle2.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
 

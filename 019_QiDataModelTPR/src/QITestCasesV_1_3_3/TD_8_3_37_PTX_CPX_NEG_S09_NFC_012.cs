@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs()); //FW-updates
                     // Only this single capture is added, and ValidateTest reads index 0 of the
                     // list.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Compliance_None, CoilType._FOD));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType._FOD));
                 }
             }
             else
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     if (EPTs.Count >= 10)
                     {
                         ts1.UpdateTestResult(TestResult.PASS);
-                        ts1.UpdateTestDesc(string.Format("Tester sent {0} EPT/ptxnfc packets before SS packet at ", EPTs.Count) + EPTs.First().dStartTime.FormatTime(Units.ms));
+                        ts1.UpdateTestDesc(string.Format("Tester sent {0} EPT/ptxnfc packets before SS packet at ", EPTs.Count) + EPTs.First().dStartTime.FormatTime(Units.MILLI));
                         qITest.AddTest(ts1);
                     }
                     else
@@ -174,15 +174,15 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             ts2.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                             qITest.AddTest(ts2);
 
-                            ts3.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.ms));
+                            ts3.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.MILLI));
 
                             var GRQ_XCAP_Response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, GRQ_XCAP, MsgDecodedEnum.MSG_ALL);
                             if (GRQ_XCAP_Response != null)
                             {
-                                if (GRQ_XCAP_Response.msgType == MsgType.MSG_XCAP)
+                                if (GRQ_XCAP_Response.msgType == MsgType.Power_Transmitter_Extended_Capability)
                                 {
                                     ts3.UpdateTestResult(TestResult.PASS);
-                                    ts3.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + GRQ_XCAP_Response.dStartTime.FormatTime(Units.ms));
+                                    ts3.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + GRQ_XCAP_Response.dStartTime.FormatTime(Units.MILLI));
 
                                     //Validate the reserved bits are 0 here
                                     ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(ts4, GRQ_XCAP_Response, 0, MsgDecodedEnum.FwValues, ByteInd.Message_ID);
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                                     // A reply that is not XCAP is marked Error, and ts4 to ts7 are
                                     // skipped.
                                     ts3.UpdateTestResult(TestResult.Error);
-                                    ts3.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.ms));
+                                    ts3.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.MILLI));
                                 }
 
                                 #region sendtoips
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             else
                             {
                                 ts3.UpdateTestResult(TestResult.FAIL);
-                                ts3.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.ms));
+                                ts3.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + GRQ_XCAP.dStartTime.FormatTime(Units.MILLI));
 
                                 #region sendtoips
                                 // With no response, timing is mapped to the request packet.
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     else
                     {
                         ts2.UpdateTestResult(TestResult.FAIL);
-                        ts2.UpdateTestDesc("GRQ/CAP is observed at " + GRQ_CAP.dStartTime.FormatTime(Units.ms));
+                        ts2.UpdateTestDesc("GRQ/CAP is observed at " + GRQ_CAP.dStartTime.FormatTime(Units.MILLI));
 
                         #region sendtoips
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ts2, GRQ_CAP.GlobalPktIndex, GRQ_CAP.dStartTime, GRQ_CAP.dStopTime);
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
             statusMessageElements.Add(strEle1);
 
-            StatusMessageElement strEle2 = new StatusMessageElement(MsgType.MSG_XCAP, false, 3, MsgDecodedEnum.MSG_ALL);
+            StatusMessageElement strEle2 = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 3, MsgDecodedEnum.MSG_ALL);
             strEle2.strReceivedExpData = "BSUT sent XCAP packet.";
             strEle2.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
 

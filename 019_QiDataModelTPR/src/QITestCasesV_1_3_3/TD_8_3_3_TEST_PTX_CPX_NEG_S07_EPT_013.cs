@@ -88,14 +88,14 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 #region TD_8_3_3 : Verify EPT/ptxnfc packet
                 // The EPT is looked for in the ReTurn phase just before the Selection phase. If
                 // there is no Selection phase, the first ReTurn phase is used instead.
-                QIPhaseControl ExpectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Selection);
+                QIPhaseControl ExpectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Selection_Phase);
                 if (ExpectedPhase == null)
                     ExpectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ReTurn, 1);
                 else
                     ExpectedPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.ReTurn, ExpectedPhase.index);
                 if (ExpectedPhase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedPhase, MsgType.EPT);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ExpectedPhase, MsgType.End_Power_Transfer);
                     if (Illegal_pkt != null)
                     {
                         // The code does not check for a null element, so a missing reason goes to
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         // The last EPT in the phase is the reference point for T-terminate. An
                         // empty list sets Illegal_pkt to null, and the Find calls below would then
                         // throw into the catch.
-                        List<QIMsg> packets = ExpectedPhase.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                        List<QIMsg> packets = ExpectedPhase.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                         if (packets.Count > 0)
                         {
                             Illegal_pkt = packets.Last();
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement refsatusmessageElement_1 = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.QIV2HeaderTO);
+            StatusMessageElement refsatusmessageElement_1 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.QIV2HeaderTO);
             refsatusmessageElement_1.strReceivedExpData = "Tester sent EPT data packet.";
             refsatusmessageElement_1.strNotreceivedExpData = "Tester yet to send EPT data packet, please adjust the coil!";
             statusMessageElements.Add(refsatusmessageElement_1);

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         qITest1.UpdateTestDesc("Tester sent RP/0 packet at " + qIMsg_RP.dStartTime.ToString("0.##"), -1);
                         qITest.AddTest(qITest1, true);
 
-                        List<QIMsg> listCHSPwr = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(updatedQIMsgs, MsgType.CHS);
+                        List<QIMsg> listCHSPwr = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(updatedQIMsgs, MsgType.Charge_Status);
                         // Three or more CHS packets are needed to pass; fewer makes the step
                         // incomplete, not failed.
                         if (listCHSPwr.Count >= 3)
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                         QIPhaseControl qIPhaseControl_Config = this.ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_Configuration, qIPhaseControl_Power.index);
                         if (qIPhaseControl_Config != null)
-                            this.ObjComm.objhelper.VerifyIdentificationPacket(qITest3, qIPhaseControl_Config.qIMsgs.Find(x => x.msgType == MsgType.ID), -1, 2, -1, 0u);
+                            this.ObjComm.objhelper.VerifyIdentificationPacket(qITest3, qIPhaseControl_Config.qIMsgs.Find(x => x.msgType == MsgType.Identification), -1, 2, -1, 0u);
                         else
                         {
                             qITest3.UpdateTestDesc("BSUT could not enter into Configuration Phase.", -1);
@@ -174,12 +174,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement_Ping = new StatusMessageElement(MsgType.PING, false, 1, MsgDecodedEnum.TX_PPP_STATUS_WORD);
+            StatusMessageElement statusMessageElement_Ping = new StatusMessageElement(MsgType.Ping, false, 1, MsgDecodedEnum.TX_PPP_STATUS_WORD);
             statusMessageElement_Ping.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement_Ping.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessages.Add(statusMessageElement_Ping);
 
-            StatusMessageElement statusMessageElement_CHS = new StatusMessageElement(MsgType.CHS, false, 2, MsgDecodedEnum.TX_PPP_STATUS_WORD);
+            StatusMessageElement statusMessageElement_CHS = new StatusMessageElement(MsgType.Charge_Status, false, 2, MsgDecodedEnum.TX_PPP_STATUS_WORD);
             statusMessageElement_CHS.strReceivedExpData = "Tester sent CHS data packet.";
             statusMessageElement_CHS.strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!";
             statusMessages.Add(statusMessageElement_CHS);

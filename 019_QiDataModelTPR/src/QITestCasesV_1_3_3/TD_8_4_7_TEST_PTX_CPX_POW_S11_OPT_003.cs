@@ -49,8 +49,8 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 List<byte> tempBytes = new List<byte>();
                 // The payload is the packet code followed by its payload bytes, in that order. The
                 // helper builds the payload bytes for that code.
-                tempBytes.Add((byte)MsgType.Prop_1E);
-                tempBytes.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.Prop_1E));
+                tempBytes.Add((byte)MsgType.Proprietary_0x18);
+                tempBytes.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.Proprietary_0x18));
                 // Clears the previous test case on the tester, so packets from an earlier run are
                 // not mixed into this capture.
                 this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         QIPhaseControl qIPhaseControl_Calib = this.ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_Calibration_Static, qIPhaseControl_Power.index);
                         if (qIPhaseControl_Calib != null)
                         {
-                            List<QIMsg> listProp1E = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl_Calib.qIMsgs, MsgType.PROP_1E);
+                            List<QIMsg> listProp1E = this.ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl_Calib.qIMsgs, MsgType.Proprietary_0x18);
                             // Three or more packets are needed to pass; fewer makes the step
                             // incomplete, not failed.
                             if (listProp1E.Count >= 3)
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                         QIPhaseControl qIPhaseControl_Config = this.ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTx_Configuration, qIPhaseControl_Power.index);
                         if (qIPhaseControl_Config != null)
-                            this.ObjComm.objhelper.VerifyIdentificationPacket(qITest3, qIPhaseControl_Config.qIMsgs.Find(x => x.msgType == MsgType.ID), -1, 2, -1, 0u);
+                            this.ObjComm.objhelper.VerifyIdentificationPacket(qITest3, qIPhaseControl_Config.qIMsgs.Find(x => x.msgType == MsgType.Identification), -1, 2, -1, 0u);
                         else
                         {
                             qITest3.UpdateTestDesc("BSUT could not enter into Configuration Phase.", -1);
@@ -177,12 +177,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement_Ping = new StatusMessageElement(MsgType.PING, false, 1, MsgDecodedEnum.TX_PPP_STATUS_WORD);
+            StatusMessageElement statusMessageElement_Ping = new StatusMessageElement(MsgType.Ping, false, 1, MsgDecodedEnum.TX_PPP_STATUS_WORD);
             statusMessageElement_Ping.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement_Ping.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessages.Add(statusMessageElement_Ping);
 
-            StatusMessageElement statusMessageElement_Prop1E = new StatusMessageElement(MsgType.PROP_1E, false, 2, MsgDecodedEnum.TX_PPP_STATUS_WORD);
+            StatusMessageElement statusMessageElement_Prop1E = new StatusMessageElement(MsgType.Proprietary_0x18, false, 2, MsgDecodedEnum.TX_PPP_STATUS_WORD);
             statusMessageElement_Prop1E.strReceivedExpData = "Tester sent Prop/1e data packet.";
             statusMessageElement_Prop1E.strNotreceivedExpData = "Tester yet to send Prop/1e data packet, please adjust the coil!";
             statusMessages.Add(statusMessageElement_Prop1E);

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                 // Looks for a negotiation phase that contains RP/0; the later lookups use its
                 // index as the anchor.
-                QIPhaseControl RP_0sentphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, PowerTransfer_Type.NotApplicable, 0, MsgType.RP_0);
+                QIPhaseControl RP_0sentphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, PowerTransfer_Type.NotApplicable, 0, MsgType.RP_0);
                 if (RP_0sentphase != null)
                 {
                     //1.Verify RP/0 packet
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         qITest.AddTest(phaseResult, true);
 
                         //2.Verify correcteness of PROP/2o packets
-                        QIPhaseControl Cal_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CALIBRATION, RP_0sentphase.index);
+                        QIPhaseControl Cal_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, RP_0sentphase.index);
                         if (Cal_Phase != null)
                         {
                             var matchingPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(Cal_Phase.qIMsgs, MsgType.PROP_41);
@@ -135,12 +135,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         qITest.AddTest(subtest1, true);
 
                         //3.Verify Identification Phase packet
-                        QIPhaseControl configphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, RP_0sentphase.index);
+                        QIPhaseControl configphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, RP_0sentphase.index);
                         if (configphase != null)
                         {
                             // Find returns null when there is no identification packet, and that
                             // null is passed straight to VerifyIdentificationPacket.
-                            QIMsg IDpacket = configphase.qIMsgs.Find(x => x.msgType == MsgType.IDENTIFICATION);
+                            QIMsg IDpacket = configphase.qIMsgs.Find(x => x.msgType == MsgType.Identification);
                             ObjComm.objhelper.VerifyIdentificationPacket(minorversioncheck, IDpacket);
                         }
                         else

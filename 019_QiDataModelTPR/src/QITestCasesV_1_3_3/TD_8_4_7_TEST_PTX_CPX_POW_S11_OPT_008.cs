@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 QITestResult qITestResult = new QITestResult("TD_8_4_7 : Verify RP/0 Packet", 0);
                 QITestResult qITestResult2 = new QITestResult("TD_8_4_7 : Verify PROP/4 Packet", 1);
                 QITestResult qITestResult3 = new QITestResult("TD_8_4_7 : Verify Minor version of ID Packet", 2);
-                var qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.Resonant_Freq_Phase_RP0);
+                var qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Resonant_Freq_Phase_RP0);
                 if (qIPhaseControl != null)
                 {
                     qITestResult.UpdateTestResult(TestResult.PASS);
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         qITest.AddTest(qITestResult);
                         // Calibration and Configuration are looked up before the power-transfer
                         // phase's index, so only phases preceding RP/0 count.
-                        var qIPhaseControl1 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_phase, qIPhaseControl.index);
+                        var qIPhaseControl1 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, qIPhaseControl.index);
                         if (qIPhaseControl1 != null)
                         {
                             var allprops4 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl1.qIMsgs, MsgType.UserDefined_4);
@@ -168,12 +168,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                             qITestResult2.UpdateTestResult(TestResult.Error_OperationCancelledManually);
                         }
                         qITest.AddTest(qITestResult2);
-                        var qIPhaseControl2 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_phase, qIPhaseControl.index);
+                        var qIPhaseControl2 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhaseControl.index);
                         if (qIPhaseControl2 != null)
                         {
                            // Find gives null when the Configuration phase holds no identification
                            // packet, and that null is passed on to the check.
-                           ObjComm.objhelper.VerifyIdentificationPacket(qITestResult3, qIPhaseControl2.qIMsgs.Find(x => x.msgType == MsgType.IdentificationPkt), -1, 2);
+                           ObjComm.objhelper.VerifyIdentificationPacket(qITestResult3, qIPhaseControl2.qIMsgs.Find(x => x.msgType == MsgType.Identification), -1, 2);
                         }
                         else
                         {

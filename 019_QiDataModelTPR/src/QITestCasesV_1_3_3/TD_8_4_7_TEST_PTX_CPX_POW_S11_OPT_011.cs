@@ -121,27 +121,27 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                 // Power transfer must be reached with an RP packet before anything else is
                 // checked.
-                QIPhaseControl Phase3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.power_transfer_phase
-                                                                                    , 0, 0, MsgType.RP);
+                QIPhaseControl Phase3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase
+                                                                                    , 0, 0, MsgType._24_bit_Received_Power);
                 if (Phase3 != null)
                 {
                     t_RP_Packet_Check.UpdateTestResult(TestResult.PASS);
                     //check for RP/1
-                    QIMsg rpattime = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase3, MsgType.RP, 1);
+                    QIMsg rpattime = ObjComm.objhelper.GetExpectedPacketfromPhase(Phase3, MsgType._24_bit_Received_Power, 1);
                     if (rpattime != null)
                     {
                         t_RP_Packet_Check.UpdateTestDesc("Tester sent RP/0 packet at " + rpattime.dStartTime.ToString("0.##"), -1);
                         qITest.AddTest(t_RP_Packet_Check, true);
 
                         //Verify Prop/7
-                        QIPhaseControl Phase5 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.calibration_phase
+                        QIPhaseControl Phase5 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase
                                                                             , Phase3.index);
                         // The calibration phase is looked up before the power transfer phase's
                         // index, so packets sent after power transfer are not counted.
                         if (Phase5 != null)
                         {
                             List<QIMsg> prop7 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(Phase5.qIMsgs
-                                                                                                , MsgType.PROP_7);
+                                                                                                , MsgType.Proprietary_0x78);
                             // At least 3 packets are needed. For example, 2 gives NOTAPPLICABLE,
                             // not FAIL, and the count is still reported below.
                             if (prop7.Count >= 3)
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         }
                         qITest.AddTest(t_Prop7_Packet_Check, true);
                         //Verify Minor Version
-                        QIPhaseControl Phase2 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.configuration_phase
+                        QIPhaseControl Phase2 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase
                                                                              , Phase3.index);
                         // The configuration phase is also searched before the power transfer
                         // phase's index.
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         {
                             // Find returns null when the phase has no ID packet, and that null is
                             // passed to the verifier as it is.
-                            QIMsg id = Phase2.qIMsgs.Find(x => x.msgType == MsgType.ID);
+                            QIMsg id = Phase2.qIMsgs.Find(x => x.msgType == MsgType.Identification);
                             ObjComm.objhelper.VerifyIdentificationPacket(t_ID_MinVersion_Check, id, -1, 2, -1, 0);
                         }
                         else
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             setup.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMsg.Add(setup);
 
-            StatusMessageElement rp = new StatusMessageElement(MsgType.PROP_7, false, 2,
+            StatusMessageElement rp = new StatusMessageElement(MsgType.Proprietary_0x78, false, 2,
                                                        MsgDecodedEnum.NA);
             rp.strReceivedExpData = "Tester sent Prop/7 data packet.";
             rp.strNotreceivedExpData = "Tester yet to send Prop/7 data packet, please adjust the coil!";

@@ -74,9 +74,9 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // The packet is the message type byte followed by the payload for that same type,
                 // so both must name the same MsgType.
                 List<byte> packet = new List<byte>();
-                packet.Add((byte)(MsgType.PROP_16));
+                packet.Add((byte)(MsgType.Proprietary_0xC4));
 
-                packet.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.PROP_16));
+                packet.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.Proprietary_0xC4));
 
                 // Clearing the previous test case before starting keeps earlier captures out of
                 // this run's message set.
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // The power transfer phase is looked up together with CCD_GP, the type later
                 // reported as RP/0. If it is missing, test00 fails and no other sub-test is
                 // recorded.
-                QIPhaseControl expphase_Power_Transfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTrans,
+                QIPhaseControl expphase_Power_Transfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase,
                  (int)(0), 0, MsgType.CCD_GP);
                 if (expphase_Power_Transfer != null)
                 {
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
                         if (null != preqiphase)
                         {
-                            List<QIMsg> qisCount = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(preqiphase.qIMsgs, MsgType.PROP_16);
+                            List<QIMsg> qisCount = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(preqiphase.qIMsgs, MsgType.Proprietary_0xC4);
                             // Fewer than three PROP/16 packets gives INVALID, not FAIL. First()
                             // cannot throw here, because the count is at least three.
                             if (qisCount.Count >= 3)
@@ -181,12 +181,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         qITest.AddTest(test01, true);
                         //Verify ID Packet
 
-                        QIPhaseControl expphaseCfg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, expphase_Power_Transfer.index);
+                        QIPhaseControl expphaseCfg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, expphase_Power_Transfer.index);
                         if (null != expphaseCfg)
                         {
                             // Find returns null when the phase holds no ID packet, and that null
                             // is passed straight to VerifyIdentificationPacket.
-                            QIMsg qIMsgId = expphaseCfg.qIMsgs.Find(x => x.msgType == MsgType.ID);
+                            QIMsg qIMsgId = expphaseCfg.qIMsgs.Find(x => x.msgType == MsgType.Identification);
                             ObjComm.objhelper.VerifyIdentificationPacket(test02, qIMsgId, -1, 2, -1, 0);
                         }
                         else
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
             stat1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusmsgs.Add(stat1);
 
-            StatusMessageElement stat2 = new StatusMessageElement(MsgType.PROP_16, false, 2, MsgDecodedEnum.IDPACKETDATA, null);
+            StatusMessageElement stat2 = new StatusMessageElement(MsgType.Proprietary_0xC4, false, 2, MsgDecodedEnum.IDPACKETDATA, null);
             stat2.strReceivedExpData = "Tester sent Prop/16 data packet." ;
             stat2.strNotreceivedExpData = "Tester yet to send Prop/16 data packet, please adjust the coil!";
             statusmsgs.Add(stat2);

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // The power transfer phase is looked up together with CCD_GP, the type later
                 // reported as RP/0. If it is missing, test00 fails and no other sub-test is
                 // recorded.
-                QIPhaseControl expphase_Power_Transfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTrans,
+                QIPhaseControl expphase_Power_Transfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase,
                  (int)(0), 0, MsgType.CCD_GP);
                 if (expphase_Power_Transfer != null)
                 {
@@ -182,12 +182,12 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         qITest.AddTest(test01, true);
                         //Verify ID Packet
 
-                        QIPhaseControl expphaseCfg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, expphase_Power_Transfer.index);
+                        QIPhaseControl expphaseCfg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, expphase_Power_Transfer.index);
                         if (null != expphaseCfg)
                         {
                             // Find returns null when the phase holds no ID packet, and that null
                             // is passed straight to VerifyIdentificationPacket.
-                            QIMsg qIMsgId = expphaseCfg.qIMsgs.Find(x => x.msgType == MsgType.ID);
+                            QIMsg qIMsgId = expphaseCfg.qIMsgs.Find(x => x.msgType == MsgType.Identification);
                             ObjComm.objhelper.VerifyIdentificationPacket(test02, qIMsgId, -1, 2, -1, 0);
                         }
                         else

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 // taken.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is added per selected run. ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.MPP));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.MPP));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return success;
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 QITestResult verifyIDPkt = new QITestResult("TD_8_4_7 : Verify Minor version of ID Packet", 2);
 
                 //1.Verify RP/0 packet is received
-                QIPhaseControl powtransphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.RP);
+                QIPhaseControl powtransphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType._24_bit_Received_Power);
                 // No power transfer phase with RP means the device held off power transfer, which
                 // is the expected behaviour, so this is marked as a pass.
                 if (powtransphase != null)
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                     // Marked failed first. The else branch overwrites this with a pass when the
                     // phase has no RP packet.
                     verifyRP.UpdateTestResult(TestResult.E_Fail_);
-                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(powtransphase, MsgType.RP, 1);
+                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(powtransphase, MsgType._24_bit_Received_Power, 1);
                     if (qIMsg != null)
                     {
                         verifyRP.UpdateTestDesc("Tester sent RP/0 packet at " + qIMsg.dStartTime.ToString("0.##"));
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         // The calibration phase is searched backwards from the power transfer
                         // phase index. This means the earliest calibration before that point is
                         // not what gets checked.
-                        QIPhaseControl calphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CALIBRATION, powtransphase.index);
+                        QIPhaseControl calphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, powtransphase.index);
                         // get "Reserved 229" packets sent in the calibration phase.
                         if (calphase != null)
                         {
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         }
                         qITest.AddTest(verifyReservedpkts, true);
 
-                        QIPhaseControl confiPhare = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, powtransphase.index);
+                        QIPhaseControl confiPhare = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, powtransphase.index);
                         if (confiPhare != null)
                         {
                             // Find returns null when the configuration phase holds no IDp packet.
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 ObjComm.WaitFor(500, null, false, 0, null, false);
                 ObjComm.Pol_UserInteractions(TestAction.StartTest, CoilType.MPP, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.MPP));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.MPP));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return success;
@@ -301,18 +301,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
 
                 //1.Verify RP/0 packet is received
-                QIPhaseControl powtransphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.RP);
+                QIPhaseControl powtransphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType._24_bit_Received_Power);
                 // Entering power transfer with RP is the failing case. Its absence passes.
                 if (powtransphase != null)
                 {
                     verifyRP.UpdateTestResult(TestResult.E_Fail_);
-                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(powtransphase, MsgType.RP, 1);
+                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(powtransphase, MsgType._24_bit_Received_Power, 1);
                     if (qIMsg != null)
                     {
                         verifyRP.UpdateTestDesc("Tester sent RP/0 packet at " + qIMsg.dStartTime.ToString("0.##"));
                         qITest.AddTest(verifyRP, true);
 
-                        QIPhaseControl calphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CALIBRATION, powtransphase.index);
+                        QIPhaseControl calphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, powtransphase.index);
                         // get "Reserved 230" packets sent in the calibration phase.
                         if (calphase != null)
                         {
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
 
 
-                        QIPhaseControl confiPhare = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, powtransphase.index);
+                        QIPhaseControl confiPhare = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, powtransphase.index);
                         if (confiPhare != null)
                         {
                             // The same ID packet check as the other reserved-packet tests, with
@@ -446,7 +446,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                 ObjComm.WaitFor(500, null, false, 0, null, false);
                 ObjComm.Pol_UserInteractions(TestAction.StartTest, CoilType.MPP, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.MPP));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.MPP));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return success;
@@ -481,18 +481,18 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
 
 
                 //1.Verify RP/0 packet is received
-                QIPhaseControl powtransphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.RP);
+                QIPhaseControl powtransphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType._24_bit_Received_Power);
                 // Entering power transfer with RP is the failing case. Its absence passes.
                 if (powtransphase != null)
                 {
                     verifyRP.UpdateTestResult(TestResult.E_Fail_);
-                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(powtransphase, MsgType.RP, 1);
+                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(powtransphase, MsgType._24_bit_Received_Power, 1);
                     if (qIMsg != null)
                     {
                         verifyRP.UpdateTestDesc("Tester sent RP/0 packet at " + qIMsg.dStartTime.ToString("0.##"));
                         qITest.AddTest(verifyRP, true);
 
-                        QIPhaseControl calphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CALIBRATION, powtransphase.index);
+                        QIPhaseControl calphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, powtransphase.index);
                         // get "Reserved 231" packets sent in the calibration phase.
                         if (calphase != null)
                         {
@@ -516,7 +516,7 @@ namespace QiDataModelTPR.QITestCasesV_1_3_3
                         qITest.AddTest(verifyReservedpkts, true);
 
 
-                        QIPhaseControl confiPhare = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, powtransphase.index);
+                        QIPhaseControl confiPhare = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, powtransphase.index);
                         if (confiPhare != null)
                         {
                             // The same ID packet check as the other reserved-packet tests, with

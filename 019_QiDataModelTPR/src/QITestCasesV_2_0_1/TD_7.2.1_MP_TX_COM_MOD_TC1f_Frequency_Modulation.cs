@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // The negotiation phase is located as the one preceding the
                             // load-modulation phase, using that phase's index. Both therefore come
                             // from the first helper entry.
-                            QIPhaseControl qIPhase_Fsk_setup = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, qIPhase_Fsk_Findings.index);
+                            QIPhaseControl qIPhase_Fsk_setup = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase_Fsk_Findings.index);
                             if (qIPhase_Fsk_setup != null)
                             {
                                 // RPR_1 acts only as a presence check for the second SRQ_RP

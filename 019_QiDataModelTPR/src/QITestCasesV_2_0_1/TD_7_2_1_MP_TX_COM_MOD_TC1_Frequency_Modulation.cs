@@ -131,7 +131,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         // ValidateTest reads only index 0 of this list, so this must stay the
                         // first entry added.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
 
 
                         // In ONLY_FULL_SAMPLE mode the path is set even if the log file was never
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                             m_ObjComm.waitforvalidMsgs(10, m_ObjComm.QITimingParameters._5_MinutesDelay, m_ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
-                            qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(m_ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
 
                             // The operator confirms the capture before the save is attempted,
                             // because SaveSignal writes whatever the scope holds at that moment.
@@ -269,7 +269,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         // The request phase is the Negotiation phase that holds message type
                         // 64561. Without it, the case is reported as failing to enter Calibration.
-                        var requestPhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, (MsgType)64561);
+                        var requestPhase = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, (MsgType)64561);
 
                         if (requestPhase != null)
                         {
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                 // The SRQ packets are looked up in the Calibration phase that
                                 // comes before the request phase's index.
-                                var responsePhase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, requestPhase.index);
+                                var responsePhase = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, requestPhase.index);
 
                                 if (responsePhase != null)
                                 {
@@ -316,7 +316,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     t4.UpdateTestResult(TestResult.FAIL);
                                                 }
 
-                                                t4.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", responseMsg.msgType, StaticHelpers.FormatTime(responseMsg.dStartTime, Units.Milliseconds)));
+                                                t4.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", responseMsg.msgType, StaticHelpers.FormatTime(responseMsg.dStartTime, Units.MILLI)));
                                             }
                                             else
                                             {

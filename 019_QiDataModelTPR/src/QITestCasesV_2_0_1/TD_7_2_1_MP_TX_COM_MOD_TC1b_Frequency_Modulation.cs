@@ -120,7 +120,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // Arms the packet trigger on RP messages before the FSK request is
                         // started, so the capture window covers the power-transfer packets that
                         // ValidateTest searches.
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.RP, false, GeneralRequest.NONE, SpecificRequest.NONE, 0, 0x00);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._24_bit_Received_Power, false, GeneralRequest.None, SpecificRequest.None, 0, 0x00);
 
                         List<byte> options = new List<byte>();
                         // Builds the test options from the SendingRecievingFSK request and then
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         options = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SendingRecievingFSK, -1);
                         options.Add(3);
                         options.Add(8);
-                        ObjComm.StartTestCase_V_1_3(1, coiltype, SectionID.CONFIGURATION_PHASE, true, true, options);
+                        ObjComm.StartTestCase_V_1_3(1, coiltype, SectionID.Configuration_Phase, true, true, options);
                         ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.PRx3, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.Replace_Remove, coiltype, true);
                         // Blocks until the CFG status message arrives or the five-minute delay
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
                         // Re-arms the trigger on ERROR messages once the capture is finished, then
                         // stops the service.
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.ERROR, false, GeneralRequest.NONE, SpecificRequest.NONE, 0, 0x00);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.QDef_Error, false, GeneralRequest.None, SpecificRequest.None, 0, 0x00);
                         ObjComm.Stop_Service(testObj.TestId, null, false);
                     }
                     #endregion
@@ -165,13 +165,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // packets, so the FSK burst falls inside the capture.
                         ObjComm.ScopeObj.RunSingle();
                         ObjComm.ScopeObj.Wait();
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.RP, false, GeneralRequest.NONE, SpecificRequest.NONE, 0, 0x00);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._24_bit_Received_Power, false, GeneralRequest.None, SpecificRequest.None, 0, 0x00);
 
                         List<byte> options = new List<byte>();
                         options = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.SendingRecievingFSK, -1);
                         options.Add(3);
                         options.Add(8);
-                        ObjComm.StartTestCase_V_1_3(1, coiltype, SectionID.CONFIGURATION_PHASE, true, true, options);
+                        ObjComm.StartTestCase_V_1_3(1, coiltype, SectionID.Configuration_Phase, true, true, options);
                         ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.PRx3, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.Replace_Remove, coiltype, true);
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                         }
                         ObjComm.ScopeObj.Wait();
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.ERROR, false, GeneralRequest.NONE, SpecificRequest.NONE, 0, 0x00);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.QDef_Error, false, GeneralRequest.None, SpecificRequest.None, 0, 0x00);
                         ObjComm.Stop_Service(testObj.TestId, null, false);
                     }
                         else
@@ -232,19 +232,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // Finds the power-transfer phase that contains RP/CFG. The negotiation phase, and
                 // the SRQ/rpr and SRQ/fsk packets inside it, are then looked up before that
                 // phase's index.
-                QIPhaseControl PT_QIphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_Transfer_Phase, MsgType.RP, -1, MsgDecodedEnum.RP_CFG, false);
+                QIPhaseControl PT_QIphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType._24_bit_Received_Power, -1, MsgDecodedEnum.RP_CFG, false);
                 if (PT_QIphase != null)
                 {
                     if (File.Exists(outloaction))
                     {
                         FSKEyeData fskdata = new FSKEyeData();
-                        QIPhaseControl Neg_QIphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_Phase, PT_QIphase.index);
+                        QIPhaseControl Neg_QIphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, PT_QIphase.index);
                         if (Neg_QIphase != null)
                         {
-                            QIMsg RPR = ObjComm.objhelper.GetExpectedQIMessage(Neg_QIphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_SPEC, 2);
+                            QIMsg RPR = ObjComm.objhelper.GetExpectedQIMessage(Neg_QIphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_SPEC, 2);
                             if (RPR != null)
                             {
-                                QIMsg FSK = ObjComm.objhelper.GetExpectedQIMessage(Neg_QIphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_SPEC, 3);
+                                QIMsg FSK = ObjComm.objhelper.GetExpectedQIMessage(Neg_QIphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_SPEC, 3);
                                 if (FSK != null)
                                 {
                                     // The fields of the SRQ/fsk packet are checked whatever the
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     if (response_recevied)
                                     {
 
-                                        QIMsg RP_1 = ObjComm.objhelper.GetExpectedQIMessage(PT_QIphase.qIMsgs, MsgType.RP, MsgDecodedEnum.RP_CFG, 1);
+                                        QIMsg RP_1 = ObjComm.objhelper.GetExpectedQIMessage(PT_QIphase.qIMsgs, MsgType._24_bit_Received_Power, MsgDecodedEnum.RP_CFG, 1);
                                         // Marks the end of the measurement window with the first
                                         // FSK message that starts after RP/1. Null-propagation on
                                         // RP_1 makes the comparison false when RP_1 is missing, so
@@ -510,7 +510,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             List<StatusMessageElement> ll = new List<StatusMessageElement>();
             // Waits for one CFG message tagged as the SRQ/fsk specific request. The text prompts
             // the operator to adjust the coil while it is still pending.
-            StatusMessageElement s1 = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.MSG_SRQSPEC_FSK);
+            StatusMessageElement s1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.MSG_SRQSPEC_FSK);
             s1.strReceivedExpData = "Tester Sent Configuration Message";
             s1.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             ll.Add(s1);

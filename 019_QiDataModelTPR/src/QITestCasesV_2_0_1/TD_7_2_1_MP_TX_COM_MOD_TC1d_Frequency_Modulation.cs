@@ -218,7 +218,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // The signal is analysed after the calibration phase that carries the SSP
                         // packet stream. Negotiation is then searched backwards from the index of
                         // this phase.
-                        QIPhaseControl preCalQIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, MsgType.SSP_Msg_Others_Packet_Stream);
+                        QIPhaseControl preCalQIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.SSP_Msg_Others_Packet_Stream);
                         if (preCalQIPhase != null)
                         {
                             // When the capture file is missing, Error is set only if the result is
@@ -228,15 +228,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // This instance is replaced by FormatFSKEyeData in Hardware mode,
                                 // and its CoilVoltage is used in the full-sample retry.
                                 FSKEyeData fSKEyeData = new FSKEyeData();
-                                QIPhaseControl NegQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, preCalQIPhase.index);
+                                QIPhaseControl NegQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, preCalQIPhase.index);
                                 if (NegQIPhase != null)
                                 {
                                     // The SRQ with value 2 (rpr) must exist first. Without it the
                                     // SRQ/fsk request is not looked for at all.
-                                    QIMsg expmsg = ObjComm.objhelper.GetExpectedQIMessage(NegQIPhase.qIMsgs, MsgType.SRQ_Packet, MsgDecodedEnum.Specific_Request, 2);
+                                    QIMsg expmsg = ObjComm.objhelper.GetExpectedQIMessage(NegQIPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Specific_Request, 2);
                                    if(expmsg!=null)
                                     {
-                                        QIMsg SRQFSKmsg = ObjComm.objhelper.GetExpectedQIMessage(NegQIPhase.qIMsgs, MsgType.SRQ_Packet, MsgDecodedEnum.Specific_Request, 3);
+                                        QIMsg SRQFSKmsg = ObjComm.objhelper.GetExpectedQIMessage(NegQIPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Specific_Request, 3);
                                         if (SRQFSKmsg != null)
                                         {
                                             // Checks the fields of the SRQ/fsk packet and writes
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 // marks where the modulated signal starts. The next
                                                 // Response message after it marks where the signal
                                                 // ends.
-                                                QIMsg fopData = ObjComm.objhelper.GetExpectedQIMessage(preCalQIPhase.qIMsgs, MsgType.SSP_Msg_Others_Packet_Stream, MsgDecodedEnum.Received_Power, 1);
+                                                QIMsg fopData = ObjComm.objhelper.GetExpectedQIMessage(preCalQIPhase.qIMsgs, MsgType.SSP_Msg_Others_Packet_Stream, MsgDecodedEnum.Received_Power_Value, 1);
                                                 // The find runs before the null check on fopData.
                                                 // When fopData is null, the comparison with a null
                                                 // time is false and no message matches.
@@ -547,7 +547,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> listobj = new List<StatusMessageElement>();
-            StatusMessageElement Confpkt = new StatusMessageElement(MsgType.Configuration_Packet, false);
+            StatusMessageElement Confpkt = new StatusMessageElement(MsgType.Configuration, false);
             Confpkt.strReceivedExpData = "Tester Sent Configuration Message";
             Confpkt.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             listobj.Add(Confpkt);

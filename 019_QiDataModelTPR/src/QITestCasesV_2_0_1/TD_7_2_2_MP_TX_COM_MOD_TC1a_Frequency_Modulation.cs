@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // listed in AddStatusMsgs, then the captured messages are stored as the
                         // only validation entry; ValidateTest reads index 0.
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coiltype));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, coiltype));
 
                         if (ModuleHelperTPR.scopeModeOfRun == AppFrameWork.ModeOfRunningScope.Automatic) // Automatic
                         {
@@ -108,9 +108,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             AppFrameWork.FWAppObj.FWHost.ShowMessage("Save CV+ connected channel waveform and copy file manually from scope Location to PC location \n" + AppFrameWork.FWAppObj.FWHost.DirSignalPath + " as " + shortTestID + ".wfm \n once copied click Ok", "", "", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk, System.Windows.Forms.MessageBoxDefaultButton.Button1);
                             outloaction = AppFrameWork.FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                         }
-                        // Passing MsgType.None disarms the packet trigger armed above, before the
+                        // Passing MsgType.NONE disarms the packet trigger armed above, before the
                         // service stops.
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, AppFrameWork.MsgType.None, false,
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, AppFrameWork.MsgType.NONE, false,
                                             AppFrameWork.GeneralRequest.Extended_identification, AppFrameWork.SpecificRequest.FSK_parameter_support, 0, 0x00);
 
                         ObjComm.Stop_Service(testObj.TestId);
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.StartTestcase, coiltype, true, false, false);
 
                             ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coiltype));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, coiltype));
 
                             AppFrameWork.FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK");
 
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                             ObjComm.ScopeObj.Wait();
 
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, AppFrameWork.MsgType.None, false,
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, AppFrameWork.MsgType.NONE, false,
                                                                             AppFrameWork.GeneralRequest.Extended_identification, AppFrameWork.SpecificRequest.FSK_parameter_support, 0, 0x00);
 
                             ObjComm.Stop_Service(testObj.TestId);
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     #endregion
 
                     //Calibration IP
-                    var calibPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, AppFrameWork.Phase_Type.CalibrationPhase, AppFrameWork.MsgType.SRQ_control_variable_change, msgDecodedEnum: AppFrameWork.MsgDecodedEnum.softval_IP);
+                    var calibPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, AppFrameWork.Phase_Type.Calibration_Phase, AppFrameWork.MsgType.SRQ_control_variable_change, msgDecodedEnum: AppFrameWork.MsgDecodedEnum.softval_IP);
                     if (calibPhase != null)
                     {
                         //measurements
@@ -361,7 +361,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                         // reset results
                                                         testObj.TestResultObject.ResetTestResults();
 
-                                                        AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.Debug, testCase.TestCaseEnum + " using CoilFullSample Data");
+                                                        AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.DEBUG, testCase.TestCaseEnum + " using CoilFullSample Data");
                                                         if (qIvalidationhelpers.Count > 0)
                                                         {
                                                             if (fskdata.CoilVoltage.Count > 0)
@@ -502,7 +502,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             catch (Exception ex)
             {
-                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.Debug, testCase.TestId + " -> ValidateTest()" + ex);
+                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.DEBUG, testCase.TestId + " -> ValidateTest()" + ex);
                 testObj.TestResultObject.UpdateTestResult(AppFrameWork.TestResult.InvalidMeasurements);
                 testObj.TestResultObject.UpdateTestDesc("Invalid Data received, Unable to calculate required measurements");
             }

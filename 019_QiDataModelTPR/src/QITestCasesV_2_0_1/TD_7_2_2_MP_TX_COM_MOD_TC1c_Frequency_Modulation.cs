@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     QITestResult TR_4 = new QITestResult("TD_7_2_2 : Validate SRQ/fsk data packet fields", 4);
                     bool isparameterssupported = false;
                     //Getting Calibration Phase
-                    QIPhaseControl CalPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, MsgType.Digital, -1, MsgDecodedEnum.RPP);
+                    QIPhaseControl CalPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.Digital, -1, MsgDecodedEnum.RPP);
                     if (CalPhase != null)
                     {
                         // The waveform file must exist on both routes, even though the
@@ -218,15 +218,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         {
                             FSKEyeData eyedata = new FSKEyeData();
                             //Getting Negotiation Phase and Verifying SRQ/fsk packet response.
-                            QIPhaseControl SrqPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, CalPhase.index);
+                            QIPhaseControl SrqPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, CalPhase.index);
                             if (SrqPhase != null)
                             {
                                 // SRQ/rpr must be present before SRQ/fsk is looked for. Its
                                 // absence leaves the case NotVerified.
-                                QIMsg _SRQrpr = ObjComm.objhelper.GetExpectedQIMessage(SrqPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ, 2);
+                                QIMsg _SRQrpr = ObjComm.objhelper.GetExpectedQIMessage(SrqPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ, 2);
                                 if (_SRQrpr != null)
                                 {
-                                    QIMsg _SRQ_fsk = ObjComm.objhelper.GetExpectedQIMessage(SrqPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ, 3);
+                                    QIMsg _SRQ_fsk = ObjComm.objhelper.GetExpectedQIMessage(SrqPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ, 3);
                                     if (_SRQ_fsk != null)
                                     {
                                         // TR_4 first records the field check of the SRQ/fsk
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             // Only an FSK-type response counts as support. Any
                                             // other response type fails TR_4 and skips all
                                             // measurements.
-                                            if (resp.msgType == MsgType.FSK)
+                                            if (resp.msgType == MsgType.Renegotiate)
                                             {
                                                 isparameterssupported = true;
                                                 TR_4.UpdateTestResult(TestResult.PASS);
@@ -251,7 +251,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 TR_4.UpdateTestResult(TestResult.FAIL);
                                             }
 
-                                            TR_4.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", resp.msgType, StaticHelpers.FormatTime(resp.dStartTime, AppFrameWork.Units.millisecond)));
+                                            TR_4.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", resp.msgType, StaticHelpers.FormatTime(resp.dStartTime, AppFrameWork.Units.MILLI)));
                                         }
                                         else
                                         {

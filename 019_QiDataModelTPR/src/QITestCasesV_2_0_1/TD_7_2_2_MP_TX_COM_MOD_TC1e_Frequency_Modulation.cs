@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // Only the first validation helper is read, so ExecuteTestcase must have added
                     // one before this runs; an empty list throws here and lands in the catch as
                     // engineer review.
-                    QIPhaseControl CaliPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[onlineinitialization - 1].QIPhaseControl, Phase_Type.Calibration, MsgType_Str._0xFC31, -1, MsgDecodedEnum.RP_1);
+                    QIPhaseControl CaliPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[onlineinitialization - 1].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType_Str._0xFC31, -1, MsgDecodedEnum.RP_1);
                     if (CaliPhase != null)
                     {
                         // outloaction is set only by ExecuteTestcase; if that did not reach the
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         {
                             FSKEyeData fskdata = new FSKEyeData();
                             //get Epp Negotiation phase 
-                            QIPhaseControl NegoPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[onlineinitialization - 1].QIPhaseControl, Phase_Type.Negotiation, CaliPhase.index);
+                            QIPhaseControl NegoPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[onlineinitialization - 1].QIPhaseControl, Phase_Type.Negotiation_phase, CaliPhase.index);
                             if (NegoPhase != null)
                             {
                                 // The SRQ/fsk and SRQ/rpr requests are told apart only by the
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 nerrocount = false;
                                                 Result4.UpdateTestResult(TestResult.FAIL);
                                             }
-                                            Result4.UpdateTestDesc($"Received {Response.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime(Response.dStartTime, Units.Nanoseconds)}");
+                                            Result4.UpdateTestDesc($"Received {Response.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime(Response.dStartTime, Units.NANO)}");
                                         }
                                         else
                                         {

@@ -289,7 +289,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // The negotiation phase that holds CONN_TEMPERATURE anchors everything after it.
                 // The calibration phase is searched backward from its index, and RP/1 is looked up
                 // inside it.
-                QIPhaseControl objqiphasectrl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.CONN_TEMPERATURE);
+                QIPhaseControl objqiphasectrl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.CONN_TEMPERATURE);
                 if (objqiphasectrl != null)
                 {
                     if (File.Exists(outloaction))

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         // Each run adds one snapshot of the received messages. ValidateTest reads
                         // only index 0, so the first snapshot is the one that gets validated.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._none_, selectedcoil));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, selectedcoil));
                         //end timer & pol to remove coil   
                         
                         if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Certification)
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                         }
                        
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.None, false, GeneralRequest.Srq_X, SpecificRequest.SRQTXmodulation, 0, 0x00);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.Srq_X, SpecificRequest.SRQTXmodulation, 0, 0x00);
 
                         //stop the service
                         ObjComm.Stop_Service(this.testObj.TestId, null, false);
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                             //To verify all mandatory messages are received from the DUT.Minimum 10 messages and 5 minutes timer.
                             ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._none_, selectedcoil));
+                            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, selectedcoil));
                             //end timer & pol to remove coil                        
                             FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again." +" \n once captured click OK");
                             //To acquire channel 1 new data.
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                            
                             //Stop Singal
                             ObjComm.ScopeObj.Wait();
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.None, false, GeneralRequest.Srq_X, SpecificRequest.SRQTXmodulation, 0, 0x00);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NONE, false, GeneralRequest.Srq_X, SpecificRequest.SRQTXmodulation, 0, 0x00);
                             
                             //stop the service
                             ObjComm.Stop_Service(this.testObj.TestId, null, false);
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 bool SRQfsktest = false;
                 ////Get the Qi message details for Calibration phase from QIvalidationhelpers
-                QIPhaseControl mediateds1Phasedetails = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.calibration, MsgType.Rpr, -1, MsgDecodedEnum.RP_1, false);
+                QIPhaseControl mediateds1Phasedetails = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.Rpr, -1, MsgDecodedEnum.RP_1, false);
                 
                 if ((mediateds1Phasedetails != null))
                 {
@@ -251,17 +251,17 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         FSKEyeData formatedpackets = new FSKEyeData();
                         // This looks for the negotiation phase that comes before the calibration
                         // phase found above. The SRQ/fsk request is searched only in that phase.
-                        QIPhaseControl med3Phasedetails = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.negotiation, mediateds1Phasedetails.index);
+                        QIPhaseControl med3Phasedetails = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, mediateds1Phasedetails.index);
                         if ((med3Phasedetails != null))
                         {
-                            QIMsg mediatedsOra2Message = ObjComm.objhelper.GetExpectedQIMessage(med3Phasedetails.qIMsgs, MsgType.Srq, MsgDecodedEnum.SRQ_2, 2);
+                            QIMsg mediatedsOra2Message = ObjComm.objhelper.GetExpectedQIMessage(med3Phasedetails.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_2, 2);
 
                             if (mediatedsOra2Message != null)
                             {
                                 // Both lookups, with arguments 2 and 3, must succeed. Only the
                                 // message from the second lookup is checked against the expected
                                 // request fields and matched to its response.
-                                QIMsg mediatedsOra3Message = ObjComm.objhelper.GetExpectedQIMessage(med3Phasedetails.qIMsgs, MsgType.Srq, MsgDecodedEnum.SRQ_2, 3);
+                                QIMsg mediatedsOra3Message = ObjComm.objhelper.GetExpectedQIMessage(med3Phasedetails.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_2, 3);
                                 if (mediatedsOra3Message != null)
                                 {
                                     //Verify the expected values for Request Section and page info in negotiation phase 
@@ -565,7 +565,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             List<StatusMessageElement> statusMessageElement = new List<StatusMessageElement>();
 
             //Expect the configuration packet
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Cfg, false, 1, MsgDecodedEnum.RP_8);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.RP_8);
             statusMessageElement1.strReceivedExpData = "Tester Sent Configuration Message";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             statusMessageElement.Add(statusMessageElement1);

@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     Boolean isSFIExpected = false;
 
                     // get the SFI packet and get the response
-                    QIPhaseControl objNegoSFI = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, MsgType.PowerTransfer_FreqModulationPkt_1, -1, MsgDecodedEnum.PT_FSK);
+                    QIPhaseControl objNegoSFI = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.PowerTransfer_FreqModulationPkt_1, -1, MsgDecodedEnum.PT_FSK);
                     // If no negotiation phase holds an FSK RP/1 packet, the outer else reports
                     // "Unable to enter Calibration phase", not a negotiation error.
                     if (objNegoSFI != null)
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 _7255testResult4.UpdateTestResult(TestResult.FAIL);
                                             }
                                             //Upate test results and results message
-                                            _7255testResult4.UpdateTestDesc(String.Format("Received {0} response for SRQ/fsk packet at {1}", SFI_resp.msgType, StaticHelpers.FormatTime(SFI_resp.dStartTime,  Units.Seconds)));
+                                            _7255testResult4.UpdateTestDesc(String.Format("Received {0} response for SRQ/fsk packet at {1}", SFI_resp.msgType, StaticHelpers.FormatTime(SFI_resp.dStartTime,  Units.SECONDS)));
                                         }
                                         else
                                         {

@@ -201,23 +201,23 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // The calibration phase is found in the first captured message set only.
                         // qIvalidationhelpers[0] throws if ExecuteTestcase never added an entry;
                         // the catch below then turns that into Abort.
-                        QIPhaseControl Calib = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, MsgType.RP1, -1, MsgDecodedEnum.ReceivedPowerValue);
+                        QIPhaseControl Calib = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.RP1, -1, MsgDecodedEnum.Received_Power_Value);
                         if (Calib != null)
                         {
                             if (File.Exists(outloaction))
                             {
                                 FSKEyeData eyedata = new FSKEyeData();
-                                QIPhaseControl Negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, Calib.index);
+                                QIPhaseControl Negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, Calib.index);
                                 if (Negotiation != null)
                                 {
                                     // The SRQ control-policy message with value 2 has to be
                                     // present, even though only the one with value 3 is checked
                                     // afterwards. If it is missing, the case aborts with the
                                     // SRQ/rpr message.
-                                    QIMsg SR = ObjComm.objhelper.GetExpectedQIMessage(Negotiation.qIMsgs, MsgType.SRQ, MsgDecodedEnum.ControlPolicy, 2);
+                                    QIMsg SR = ObjComm.objhelper.GetExpectedQIMessage(Negotiation.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.ControlPolicy, 2);
                                     if (SR != null)
                                     {
-                                        QIMsg Dutyfmreq = ObjComm.objhelper.GetExpectedQIMessage(Negotiation.qIMsgs, MsgType.SRQ , MsgDecodedEnum.ControlPolicy, 3);
+                                        QIMsg Dutyfmreq = ObjComm.objhelper.GetExpectedQIMessage(Negotiation.qIMsgs, MsgType.Specific_Request , MsgDecodedEnum.ControlPolicy, 3);
                                         if (Dutyfmreq != null)
                                         {
                                             // The SRQ/fsk field check is recorded as a separate
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                             testObj.TestResultObject.AddTest(Dutyfm4);
                                             if (issupported == true)
                                             {
-                                                QIMsg RP_1 = ObjComm.objhelper.GetExpectedQIMessage(Calib.qIMsgs, MsgType.RP1, MsgDecodedEnum.ReceivedPowerValue, 1);
+                                                QIMsg RP_1 = ObjComm.objhelper.GetExpectedQIMessage(Calib.qIMsgs, MsgType.RP1, MsgDecodedEnum.Received_Power_Value, 1);
                                                 // Looks for the first download-category message
                                                 // after RP/1 inside the calibration phase. Its start
                                                 // time marks the end of the window passed to
@@ -495,7 +495,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement s1 = new StatusMessageElement(AppFrameWork.MsgType.CFG, false, 1, MsgDecodedEnum.CommunicationsAndModulationCtrlField);
+            StatusMessageElement s1 = new StatusMessageElement(AppFrameWork.MsgType.Configuration, false, 1, MsgDecodedEnum.CommunicationsAndModulationCtrlField);
             s1.strReceivedExpData = "Tester Sent Configuration Message";
             s1.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             statusMessageElements.Add(s1);

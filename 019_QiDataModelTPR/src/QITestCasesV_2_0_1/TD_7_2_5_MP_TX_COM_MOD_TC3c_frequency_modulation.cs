@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         temp = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.eGetFSK);
                         temp.Add(3);
                         temp.Add(31);
-                        ObjComm.StartTestCase_V_1_3(1, _coilType, SectionID.eNegotiation, true, true, temp, false);
+                        ObjComm.StartTestCase_V_1_3(1, _coilType, SectionID.Negotiation_Phase, true, true, temp, false);
                         ObjComm.Pol_UserInteractions(TestAction.Wait, CoilType.Digital_Ping, true, true, false);
                         ObjComm.Pol_UserInteractions(TestAction.Start, _coilType, true, false, false);
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             FWAppObj.FWHost.ShowMessage("Save CV+ connected channel waveform and copy file manually from scope Location to PC location \n" + FWAppObj.FWHost.DirSignalPath + " as " + shortTestID + ".wfm \n once copied click Ok", "", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                             outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                         }
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.UNKNOWN, false, GeneralRequest.eGR_AllDecodedMsgs, SpecificRequest.eSR_AppDataMsg, 0, (byte)0);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Unknown, false, GeneralRequest.eGR_AllDecodedMsgs, SpecificRequest.eSR_AppDataMsg, 0, (byte)0);
                         ObjComm.Stop_Service(testObj.TestId, null, false);
                     }
                     else
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             temp = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.eGetFSK);
                             temp.Add(3);
                             temp.Add(31);
-                            ObjComm.StartTestCase_V_1_3(1, _coilType, SectionID.eNegotiation, true, true, temp, false);
+                            ObjComm.StartTestCase_V_1_3(1, _coilType, SectionID.Negotiation_Phase, true, true, temp, false);
                             ObjComm.Pol_UserInteractions(TestAction.Wait, CoilType.Digital_Ping, true, true, false);
                             ObjComm.Pol_UserInteractions(TestAction.Start, _coilType, true, false, false);
                             ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                             }
                             ObjComm.ScopeObj.Wait();                            
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.UNKNOWN, false, GeneralRequest.eGR_AllDecodedMsgs, SpecificRequest.eSR_AppDataMsg, 0, (byte)0);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Unknown, false, GeneralRequest.eGR_AllDecodedMsgs, SpecificRequest.eSR_AppDataMsg, 0, (byte)0);
                             ObjComm.Stop_Service(testObj.TestId, null, false);
                         }
                         else
@@ -189,21 +189,21 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     bool _eCoilResponse = false;
                     // Looks for the calibration phase that holds an RP1b packet sent by the BSUT.
                     // The negotiation phase is searched backward from that phase's index.
-                    QIPhaseControl qicalib = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, MsgType.MSG_RP1b, -1, MsgDecodedEnum.BSUT_Sent);
+                    QIPhaseControl qicalib = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.MSG_RP1b, -1, MsgDecodedEnum.BSUT_Sent);
                     if (qicalib != null)
                     {
                         if (File.Exists(outloaction))
                         {
                             FSKEyeData fskEye = new FSKEyeData();
-                            QIPhaseControl qinego = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, qicalib.index);
+                            QIPhaseControl qinego = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qicalib.index);
                             if (qinego != null)
                             {
                                 // The SRQ at position 2 (SRQ/rpr) must be present before the
                                 // position-3 SRQ/fsk is looked at. Otherwise the run is Aborted.
-                                QIMsg qisrq = ObjComm.objhelper.GetExpectedQIMessage(qinego.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.TESTER_SENT_SRQ, 2);
+                                QIMsg qisrq = ObjComm.objhelper.GetExpectedQIMessage(qinego.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.TESTER_SENT_SRQ, 2);
                                 if (qisrq != null)
                                 {
-                                    QIMsg qifsk = ObjComm.objhelper.GetExpectedQIMessage(qinego.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.TESTER_SENT_SRQ, 3);
+                                    QIMsg qifsk = ObjComm.objhelper.GetExpectedQIMessage(qinego.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.TESTER_SENT_SRQ, 3);
                                     if (qifsk != null)
                                     {
                                         ObjComm.objhelper.VerifySpecificRequest_V2_0(Test_2, qifsk, 3, -1, 3, 1, 3);
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 _eCoilResponse = false;
                                                 Test_2.UpdateTestResult(TestResult.FAIL);
                                             }
-                                            Test_2.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", response.msgType, StaticHelpers.FormatTime(response.dStartTime, Units.ms)));
+                                            Test_2.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", response.msgType, StaticHelpers.FormatTime(response.dStartTime, Units.MILLI)));
                                         }
                                         else
                                         {
@@ -471,7 +471,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgs = new List<StatusMessageElement>();
-            var statusMsg = new StatusMessageElement(MsgType.MSG_CFG, false, 1, MsgDecodedEnum.ALL);
+            var statusMsg = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.ALL);
             statusMsg.strReceivedExpData = "Tester Sent Configuration Message";
             statusMsg.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             statusMsgs.Add(statusMsg);

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             FWAppObj.FWHost.ShowMessage("Save CV+ connected channel waveform and copy file manually from scope Location to PC location \n" + FWAppObj.FWHost.DirSignalPath + " as " + shortTestID + ".wfm \n once copied click Ok", "", "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                             outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                         }
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.ERROR, enabled: false, GeneralRequest.CounterReport, SpecificRequest.End_Power_Transfer);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.QDef_Error, enabled: false, GeneralRequest.CounterReport, SpecificRequest.End_Power_Transfer);
 
                         ObjComm.Stop_Service(testObj.TestId);
 
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 outloaction = FWAppObj.FWHost.DirSignalPath + shortTestID + ".wfm";
                             }
                             ObjComm.ScopeObj.Wait();
-                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.ERROR, enabled: false, GeneralRequest.CounterReport, SpecificRequest.End_Power_Transfer);
+                            ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.QDef_Error, enabled: false, GeneralRequest.CounterReport, SpecificRequest.End_Power_Transfer);
 
                             ObjComm.Stop_Service(testObj.TestId);
                         }
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             FSKEyeData fsKEyeData = new FSKEyeData();
                             // SRQ packets are searched in the negotiation phase that comes just
                             // before the renegotiation phase found above, not anywhere in the log.
-                            QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, renegotiationphase.index);
+                            QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, renegotiationphase.index);
                             if (qIPhaseControl != null)
                             {
                                 // The SRQ/rpr packet, matched with 2, must be present before
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                         // both the first and the second set of results in
                                                         // the report.
                                                         testObj.TestResultObject.ResetTestResults();
-                                                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, String.Format("{0} using CoilFullSample Data", testCase.TestCaseEnum));
+                                                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, String.Format("{0} using CoilFullSample Data", testCase.TestCaseEnum));
                                                         if (qIvalidationhelpers.Count > 0)
                                                         {
                                                             if (fsKEyeData.CoilVoltage.Count > 0)
@@ -438,7 +438,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + $" -> ValidateTest()" + ex?.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + $" -> ValidateTest()" + ex?.ToString());
                 testObj.TestResultObject.UpdateTestResult(TestResult.FailedDataNotValid);
                 testObj.TestResultObject.UpdateTestDesc("Invalid Data received, Unable to calculate required measurements");
             }

@@ -211,7 +211,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         // Only the first capture set is used, because ExecuteTestcase adds exactly
                         // one helper per run.
-                        QIPhaseControl CalibPhase = objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.CALIBRATION, MsgType.AirInterface, -1, MsgDecodedEnum.MsgReceived);
+                        QIPhaseControl CalibPhase = objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.AirInterface, -1, MsgDecodedEnum.MsgReceived);
                         if (CalibPhase != null)// Calibration Phase
                         {
                             if (File.Exists(outloaction))
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                 // Negotiation is searched backward from the calibration phase
                                 // index, so it must come before calibration.
-                                QIPhaseControl NegotiationPhase = objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEGOTIATION, CalibPhase.index);
+                                QIPhaseControl NegotiationPhase = objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, CalibPhase.index);
                                 if (NegotiationPhase != null)// match the SRQ and RPr */
                                 {
                                     // The SRQ/rpr packet must be present before the SRQ/fsk packet
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                     FSKResponseValid = false;
                                                     qIfskvalidation.UpdateTestResult(TestResult.FAIL);
                                                 }
-                                                qIfskvalidation.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", reqResponse.msgType, StaticHelpers.FormatTime(reqResponse.dStartTime, Units.Milli)));
+                                                qIfskvalidation.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", reqResponse.msgType, StaticHelpers.FormatTime(reqResponse.dStartTime, Units.MILLI)));
                                             }
                                             else
                                             {
@@ -356,7 +356,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                             // validation result added earlier.
                                                             testObj.TestResultObject.ResetTestResults();
 
-                                                            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, $"{testCase.TestCaseEnum} using CoilFullSample Data");
+                                                            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testCase.TestCaseEnum} using CoilFullSample Data");
 
                                                             #region Read using CoilFullSample ID
                                                             if (qIvalidationhelpers.Count > 0)
@@ -493,7 +493,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, $"{testCase.TestId} -> ValidateTest()" + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testCase.TestId} -> ValidateTest()" + e);
                 testObj.TestResultObject.UpdateTestResult(TestResult.TDERROR);
                 testObj.TestResultObject.UpdateTestDesc("Invalid Data received, Unable to calculate required measurements");
             }

@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // Index -1 together with the helper name suggests the last RP/1 in the
                     // Calibration phase. The Negotiation phase before it is searched for the SRQ
                     // packets.
-                    QIPhaseControl qiphNeg = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, MsgType.RP_1, -1, MsgDecodedEnum.RP_1);
+                    QIPhaseControl qiphNeg = m_ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.RP_1, -1, MsgDecodedEnum.RP_1);
                     if (qiphNeg != null)
                     {
                         // outloaction is the DMA log in data-alert mode, or the .wfm file
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         if (File.Exists(outloaction))
                         {
                             FSKEyeData data = new FSKEyeData();
-                            QIPhaseControl qiph = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, qiphNeg.index);
+                            QIPhaseControl qiph = m_ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qiphNeg.index);
                             if (qiph != null)
                             {
                                 // The second SRQ/fsk request is expected to be present. Its

@@ -125,20 +125,20 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // Looks for a negotiation phase that holds an SRQ recognised as a negotiation
                 // message; without one, nothing after it can be checked.
-                QIPhaseControl negotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ, 1, MsgDecodedEnum.IsNegotiationMsg, false);
+                QIPhaseControl negotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 1, MsgDecodedEnum.IsNegotiationMsg, false);
                 if (negotiationPhase != null)
                 {
                     qITestnegotiation.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestnegotiation);
                     // Finds the specific request that sits before the inserted packet; the packet
                     // right after it is the one under test.
-                    QIMsg specificrequest = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.PTTC, 2);
+                    QIMsg specificrequest = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.PTTC, 2);
                     if (specificrequest != null)
                     {
                         QIMsg immediatprsrqMisc = ObjComm.objhelper.GetImmediateQImsg(negotiationPhase.qIMsgs, specificrequest, true, MsgDecodedEnum.PTTC);
                         // The next packet must be an SRQ. A null next packet also takes the else
                         // branch, and the message then shows an empty type.
-                        if (immediatprsrqMisc?.msgType == MsgType.SRQ)
+                        if (immediatprsrqMisc?.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement eleMiscSorT = ObjComm.objhelper.GetQIdecodedElement(immediatprsrqMisc.iMsgElements, MsgDecodedEnum.PTTC);
                             // A PTTC value of 3 matches the byte added to the payload in
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 // FSK counts as a pass, and NoChange, CRR or CRq count as not
                                 // applicable. Any other type sets no result here and only writes
                                 // the description.
-                                if (resp.msgType == MsgType.FSK)
+                                if (resp.msgType == MsgType.Renegotiate)
                                     qITestMiscsrqresponce.UpdateTestResult(TestResult.PASS);
                                 else
                                 if (resp.msgType == MsgType.NoChange || resp.msgType == MsgType.CRR || resp.msgType == MsgType.CRq)
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             SMENego.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             SMENego.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             lstSME.Add(SMENego);
-            StatusMessageElement SMESRQ = new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.MiscManufactureSpecificB11toB8bitf15);
+            StatusMessageElement SMESRQ = new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.MiscManufactureSpecificB11toB8bitf15);
             SMESRQ.strReceivedExpData = "Tester sent SRQ data packet.";
             SMESRQ.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             lstSME.Add(SMESRQ);

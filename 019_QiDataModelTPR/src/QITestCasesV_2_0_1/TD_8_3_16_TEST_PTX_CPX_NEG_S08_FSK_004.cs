@@ -124,17 +124,17 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QITestResult SRQFSKResp = new QITestResult("TD_8_3_16 : Verify the Response of SRQ/FSK packet", 3);
 
                 // Null here stops validation with only the negotiation sub-result recorded.
-                QIPhaseControl qiphcontrol = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.SPECIFIC_REQ, 1, MsgDecodedEnum.SPECIFIC_REQUEST_ID, false);
+                QIPhaseControl qiphcontrol = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 1, MsgDecodedEnum.SPECIFIC_REQUEST_ID, false);
                 if (qiphcontrol != null)
                 {
                     TestResult.UpdateTestResult(AppFrameWork.TestResult.PASS);
                     qITest.AddTest(TestResult);
                     // The packet checked is the one right after the second specific request.
-                    QIMsg sresqMsg = this.ObjComm.objhelper.GetExpectedQIMessage(qiphcontrol.qIMsgs, MsgType.SPECIFIC_REQ, MsgDecodedEnum.SPECIFIC_REQUEST_ID, 2);
+                    QIMsg sresqMsg = this.ObjComm.objhelper.GetExpectedQIMessage(qiphcontrol.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SPECIFIC_REQUEST_ID, 2);
                     if (sresqMsg != null)
                     {
                         QIMsg specreqmsg = this.ObjComm.objhelper.GetImmediateQImsg(qiphcontrol.qIMsgs, sresqMsg, true, MsgDecodedEnum.SPECIFIC_REQUEST_ID);
-                        if (specreqmsg != null && specreqmsg.msgType == MsgType.SPECIFIC_REQ)
+                        if (specreqmsg != null && specreqmsg.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement srqidele = this.ObjComm.objhelper.GetQIdecodedElement(specreqmsg.iMsgElements, MsgDecodedEnum.SPECIFIC_REQUEST_ID);
                             // The decoded ID element must exist, since a null here goes to the
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             stsele.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             lststsmsg.Add(stsele);
 
-            StatusMessageElement stsele1 = new StatusMessageElement(MsgType.SPECIFIC_REQ, false, 2, MsgDecodedEnum.ERROR_EVENT_CODE);
+            StatusMessageElement stsele1 = new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.ERROR_EVENT_CODE);
             stsele1.strReceivedExpData = "Tester sent SRQ data packet.";
             stsele1.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             lststsmsg.Add(stsele1);

@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 oChkRes_res.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(bsutXCAP.dStartTime), -1);
 
 
-                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(oChkRes_byte0, bsutXCAP, 0, MsgDecodedEnum.Reserved, ByteInd.Byte0);
+                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(oChkRes_byte0, bsutXCAP, 0, MsgDecodedEnum.Reserved, ByteInd.B0);
                                 qITest.AddTest(oChkRes_byte0, true);
 
                                 // The -1 and 0 arguments pick which XCAP field is checked. Here

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // A GRQ whose first element is 0x31 counts as the plain CAP request. Finding one
                 // anywhere in the capture fails the first sub-test.
-                QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x31);
+                QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x31);
                 if (qIMsg == null)
                 {
                     ObjTR001.UpdateTestResult(TestResult.PASS);
@@ -148,22 +148,22 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                     // The first GRQ whose first element is 0x32 is taken as the XCAP request.
                     // Later requests are ignored.
-                    QIMsg ObjQiMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x32);
+                    QIMsg ObjQiMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x32);
             
                     if (ObjQiMsg != null)
                     {
 
-                        ObjTR002.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECOND));
+                        ObjTR002.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECONDS));
                         QIMsg ObjQIMsgResponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, ObjQiMsg,MsgDecodedEnum.Misc_Notification_Response); 
                         if(ObjQIMsgResponse!=null)
                         {
                             // The response is only inspected further when it is XCAP. A response
                             // of any other type fails the check, but its packet timing is still
                             // mapped below.
-                            if(ObjQIMsgResponse.msgType==MsgType.XCAP)
+                            if(ObjQIMsgResponse.msgType==MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 ObjTR002.UpdateTestResult(TestResult.PASS);
-                                ObjTR002.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(ObjQIMsgResponse.dStartTime, Units.SECOND));
+                                ObjTR002.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(ObjQIMsgResponse.dStartTime, Units.SECONDS));
 
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(ObjTR003, ObjQIMsgResponse, 0, MsgDecodedEnum.XCAP_MessageType, ByteInd.B0); 
                                 qITest.AddTest(ObjTR003, true);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             else
                             {
                                 ObjTR002.UpdateTestResult(TestResult.FAIL);
-                                ObjTR002.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECOND));
+                                ObjTR002.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECONDS));
                             }
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ObjTR002, ObjQIMsgResponse.GlobalPktIndex, ObjQIMsgResponse.dStartTime, ObjQIMsgResponse.dStopTime);
                             qITest.AddTest(ObjTR002, true);
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         else
                         {
                             ObjTR002.UpdateTestResult(TestResult.FailedByTimeOut);
-                            ObjTR002.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECOND));
+                            ObjTR002.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECONDS));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ObjTR002, ObjQiMsg.GlobalPktIndex, ObjQiMsg.dStartTime, ObjQiMsg.dStopTime);
                             qITest.AddTest(ObjTR002, true);
                         }
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // The CAP request showing up is reported as FailedByTimeOut, not Failed, and
                     // the XCAP checks are skipped.
                     ObjTR001.UpdateTestResult(TestResult.FailedByTimeOut);
-                    ObjTR001.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECOND));
+                    ObjTR001.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(ObjTR001, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                     qITest.AddTest(ObjTR001, true);
                 }
@@ -229,12 +229,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         {
            
             List<StatusMessageElement> ltsMessagesElements = new List<StatusMessageElement>();
-            StatusMessageElement ObjStatusMsg1 = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.Misc_Notification_Response);
+            StatusMessageElement ObjStatusMsg1 = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.Misc_Notification_Response);
             ObjStatusMsg1.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             ObjStatusMsg1.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             ltsMessagesElements.Add(ObjStatusMsg1);
 
-            StatusMessageElement ObjStatusMsg2 = new StatusMessageElement(MsgType.XCAP, false, 2, MsgDecodedEnum.Misc_Notification_Response);
+            StatusMessageElement ObjStatusMsg2 = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.Misc_Notification_Response);
             ObjStatusMsg2.strReceivedExpData = "BSUT sent XCAP packet.";
             ObjStatusMsg2.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             ltsMessagesElements.Add(ObjStatusMsg2);

@@ -129,27 +129,27 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // A GRQ with first element 0x31 is the plain CAP request. Any occurrence fails the
                 // first sub-test and skips the rest.
-                QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x31);
+                QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x31);
                 if (qIMsg == null)
                 {
                     ObjTR001.UpdateTestResult(TestResult.PASS);
                     ObjTR001.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                     qITest.AddTest(ObjTR001, true);
 
-                    QIMsg ObjQiMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x32);
+                    QIMsg ObjQiMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x32);
 
                     if (ObjQiMsg != null)
                     {
 
-                        ObjTR002.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECOND));
+                        ObjTR002.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECONDS));
                         // The response is matched to the first 0x32 GRQ request only.
                         QIMsg ObjQIMsgResponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, ObjQiMsg, MsgDecodedEnum.Misc_Notification_Response);
                         if (ObjQIMsgResponse != null)
                         {
-                            if (ObjQIMsgResponse.msgType == MsgType.XCAP)
+                            if (ObjQIMsgResponse.msgType == MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 ObjTR002.UpdateTestResult(TestResult.PASS);
-                                ObjTR002.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(ObjQIMsgResponse.dStartTime, Units.SECOND));
+                                ObjTR002.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(ObjQIMsgResponse.dStartTime, Units.SECONDS));
 
                                 ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(ObjTR003, ObjQIMsgResponse, 0, MsgDecodedEnum.XCAP_MessageType, ByteInd.B0);
                                 qITest.AddTest(ObjTR003, true);
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             else
                             {
                                 ObjTR002.UpdateTestResult(TestResult.FAIL);
-                                ObjTR002.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECOND));
+                                ObjTR002.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECONDS));
                             }
                             // Timing is mapped from the response packet whether or not it is XCAP,
                             // so a wrong-type reply still points at its own packet.
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // No response at all is a timeout. The timing then points at the
                             // request packet instead.
                             ObjTR002.UpdateTestResult(TestResult.FailedByTimeOut);
-                            ObjTR002.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECOND));
+                            ObjTR002.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(ObjQiMsg.dStartTime, Units.SECONDS));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ObjTR002, ObjQiMsg.GlobalPktIndex, ObjQiMsg.dStartTime, ObjQiMsg.dStopTime);
                             qITest.AddTest(ObjTR002, true);
                         }
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 {
                     ObjTR001.UpdateTestResult(TestResult.FailedByTimeOut);
-                    ObjTR001.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECOND));
+                    ObjTR001.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(ObjTR001, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                     qITest.AddTest(ObjTR001, true);
                 }
@@ -228,12 +228,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         {
 
             List<StatusMessageElement> ltsMessagesElements = new List<StatusMessageElement>();
-            StatusMessageElement ObjStatusMsg1 = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.Misc_Notification_Response);
+            StatusMessageElement ObjStatusMsg1 = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.Misc_Notification_Response);
             ObjStatusMsg1.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             ObjStatusMsg1.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             ltsMessagesElements.Add(ObjStatusMsg1);
 
-            StatusMessageElement ObjStatusMsg2 = new StatusMessageElement(MsgType.XCAP, false, 2, MsgDecodedEnum.Misc_Notification_Response);
+            StatusMessageElement ObjStatusMsg2 = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.Misc_Notification_Response);
             ObjStatusMsg2.strReceivedExpData = "BSUT sent XCAP packet.";
             ObjStatusMsg2.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             ltsMessagesElements.Add(ObjStatusMsg2);

@@ -136,7 +136,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             {
                                 qiTestResult1.UpdateTestResult(TestResult.Justification_Rejected);
                                 qiTestResult1.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(qIMsg.dStartTime));
-                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qiTestResult2, qIMsg, 0, MsgDecodedEnum.P_REQ_FCN, ByteInd.byte0);
+                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qiTestResult2, qIMsg, 0, MsgDecodedEnum.P_REQ_FCN, ByteInd.B0);
                                 qITest.AddTest(qiTestResult2);
                                 ObjComm.objhelper.VerifyXCAP(qiTestResult3, qIMsg, -1, 1);
                                 qITest.AddTest(qiTestResult3);

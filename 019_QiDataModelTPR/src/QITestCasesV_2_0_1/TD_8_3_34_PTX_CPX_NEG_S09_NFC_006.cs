@@ -122,7 +122,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     //Wait for packets 
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Only one helper is ever added, and ValidateTest reads only index 0.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Coil_10_6));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Coil_10_6));
 
                 }
 
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // Any GRQ carrying the CAP value anywhere in the capture fails sub-test 1; only an
                 // absent GRQ/CAP counts as a pass.
-                QIMsg GRCAPmsg = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == MsgType.GeneralRequest && x.iMsgElements[0].ParamValue == (int)GeneralRequestType.CAP));
+                QIMsg GRCAPmsg = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == (int)GeneralRequestType.CAP));
                 if (GRCAPmsg == null)
                 {
 
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                     // Find returns the first match, so the first GRQ/XCAP found in the capture is
                     // the one used for the response check.
-                    QIMsg GRXCAP = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == MsgType.GeneralRequest && x.iMsgElements[0].ParamValue == (int)GeneralRequestType.XCAP));
+                    QIMsg GRXCAP = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == (int)GeneralRequestType.XCAP));
                     if (GRXCAP != null)
                     {
                         qITest2.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(GRXCAP.dStartTime, Units.MILLI_SECS));
@@ -453,7 +453,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             // The second argument, the index (1 for the request, 2 for the reply) and the count of
             // 2 passed to StatusMessage follow the meaning set by StatusMessageElement and
             // StatusMessage.
-            StatusMessageElement p2 = new StatusMessageElement(MsgType.GeneralRequest, false, 1, MsgDecodedEnum.GlobalCompleteData);
+            StatusMessageElement p2 = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.GlobalCompleteData);
 
             p2.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             p2.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";

@@ -121,7 +121,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     //Wait for packets 
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Only one helper is ever added, and ValidateTest reads only index 0.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Coil_10_6));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Coil_10_6));
 
                 }
 
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // Any GRQ carrying the CAP value anywhere in the capture fails sub-test 1; only an
                 // absent GRQ/CAP counts as a pass.
-                QIMsg GRCAPmsg = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == MsgType.GeneralRequest && x.iMsgElements[0].ParamValue == (int)GeneralRequestType.CAP));
+                QIMsg GRCAPmsg = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == (int)GeneralRequestType.CAP));
                 if (GRCAPmsg == null)
                 {
 
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                     #region QITest2: Verify Response for GRQ/XCAP
 
-                    QIMsg GRXCAP = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == MsgType.GeneralRequest && x.iMsgElements[0].ParamValue == (int)GeneralRequestType.XCAP));
+                    QIMsg GRXCAP = qIvalidationhelper.qIMsgs.Find(x => (x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == (int)GeneralRequestType.XCAP));
                     if (GRXCAP != null)
                     {
                         qITest2.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(GRXCAP.dStartTime, Units.MILLI_SECS));
@@ -442,7 +442,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
             // Capture waits for the tester's GRQ, index 1, and the BSUT's XCAP, index 2, with 2
             // passed to StatusMessage for the pair.
-            StatusMessageElement p2 = new StatusMessageElement(MsgType.GeneralRequest, false, 1, MsgDecodedEnum.GlobalCompleteData);
+            StatusMessageElement p2 = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.GlobalCompleteData);
 
             p2.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             p2.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";

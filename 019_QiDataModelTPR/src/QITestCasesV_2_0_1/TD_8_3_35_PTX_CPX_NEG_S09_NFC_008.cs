@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // A GRQ whose first element is 49 marks the old capability request; the case
                 // passes this step only if no such GRQ appears anywhere in the capture. A GRQ with
                 // no elements would throw here and end validation through the catch.
-                var GRQ_CAP_MSGS = qIvalidationhelper.qIMsgs.Find(Msg => Msg.msgType == MsgType.GRQ && Msg.iMsgElements[0].ParamValue == 49);
+                var GRQ_CAP_MSGS = qIvalidationhelper.qIMsgs.Find(Msg => Msg.msgType == MsgType.General_Request && Msg.iMsgElements[0].ParamValue == 49);
                 if (null == GRQ_CAP_MSGS)
                 {
                     GRQ_CAP.UpdateTestResult(TestResult.PASS);
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // The first GRQ whose first element is 50 is taken as the tester's extended
                     // request; later ones are ignored.
                     var Tester_GRQ_XCPS_MSG = qIvalidationhelper.qIMsgs.Find(
-                    Msg => Msg.msgType == MsgType.GRQ && Msg.iMsgElements[0].ParamValue == 50);
+                    Msg => Msg.msgType == MsgType.General_Request && Msg.iMsgElements[0].ParamValue == 50);
 
                     if (null != Tester_GRQ_XCPS_MSG)
                     {
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         {
                             // Any answer other than an XCAP packet fails the step, and none of the
                             // field checks below run.
-                            if (BSUT_GRQ_XCPS_Response.msgType == (MsgType)MsgType.XCAPPacket)
+                            if (BSUT_GRQ_XCPS_Response.msgType == (MsgType)MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 Tester_GRQ_XCPS.UpdateTestResult(TestResult.PASS);
                                 Tester_GRQ_XCPS.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " +
@@ -290,13 +290,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lststatusMeg = new List<StatusMessageElement>();
-            var TesterGRQ_XCAP = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.Generic_Duration);
+            var TesterGRQ_XCAP = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.Generic_Duration);
 
             TesterGRQ_XCAP.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             TesterGRQ_XCAP.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             lststatusMeg.Add(TesterGRQ_XCAP);
 
-            var BSUTXCPS = new StatusMessageElement((MsgType)MsgType.XCAPPacket, false, 2, MsgDecodedEnum.Generic_Duration);
+            var BSUTXCPS = new StatusMessageElement((MsgType)MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.Generic_Duration);
 
             BSUTXCPS.strReceivedExpData = "BSUT sent XCAP packet.";
             BSUTXCPS.strNotreceivedExpData = "BSUT yet to send XCAP packet!";

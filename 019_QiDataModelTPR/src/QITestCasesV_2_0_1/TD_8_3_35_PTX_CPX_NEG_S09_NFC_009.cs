@@ -157,7 +157,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // First element 49 marks the old capability request; its presence anywhere in the
                 // capture fails the replacement step. A GRQ without elements would throw and end
                 // validation through the catch.
-                var GRQ_CAP_MSGS = qIvalidationhelper.qIMsgs.Find(Msg => Msg.msgType == MsgType.GRQ && Msg.iMsgElements[0].ParamValue == 49);
+                var GRQ_CAP_MSGS = qIvalidationhelper.qIMsgs.Find(Msg => Msg.msgType == MsgType.General_Request && Msg.iMsgElements[0].ParamValue == 49);
                 if (null == GRQ_CAP_MSGS)
                 {
                     GRQ_CAP.UpdateTestResult(TestResult.PASS);
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                     // First element 50 marks the extended request; only the first match is used.
                     var Tester_GRQ_XCPS_MSG = qIvalidationhelper.qIMsgs.Find(
-                    Msg => Msg.msgType == MsgType.GRQ && Msg.iMsgElements[0].ParamValue == 50);
+                    Msg => Msg.msgType == MsgType.General_Request && Msg.iMsgElements[0].ParamValue == 50);
 
                     if (null != Tester_GRQ_XCPS_MSG)
                     {
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         if (BSUT_GRQ_XCPS_Response != null)
                         {
                             // A non-XCAP answer fails the step and skips every field check.
-                            if (BSUT_GRQ_XCPS_Response.msgType == (MsgType)MsgType.XCAPPacket)
+                            if (BSUT_GRQ_XCPS_Response.msgType == (MsgType)MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 Tester_GRQ_XCPS.UpdateTestResult(TestResult.PASS);
                                 Tester_GRQ_XCPS.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " +
@@ -275,13 +275,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lststatusMeg = new List<StatusMessageElement>();
-            var TesterGRQ_XCAP = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.Generic_Duration);
+            var TesterGRQ_XCAP = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.Generic_Duration);
 
             TesterGRQ_XCAP.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             TesterGRQ_XCAP.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             lststatusMeg.Add(TesterGRQ_XCAP);
 
-            var BSUTXCPS = new StatusMessageElement((MsgType)MsgType.XCAPPacket, false, 2, MsgDecodedEnum.Generic_Duration);
+            var BSUTXCPS = new StatusMessageElement((MsgType)MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.Generic_Duration);
 
             BSUTXCPS.strReceivedExpData = "BSUT sent XCAP packet.";
             BSUTXCPS.strNotreceivedExpData = "BSUT yet to send XCAP packet!";

@@ -133,7 +133,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // A GRQ whose first element is 0x31 is the plain CAP request; its absence is the
                 // pass condition for the first sub-test.
-                QIMsg _QIMsgGRQCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x31);
+                QIMsg _QIMsgGRQCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x31);
                 // Any GRQ/CAP in the capture fails the whole chain as Error, and no XCAP checks
                 // are recorded.
                 if (_QIMsgGRQCAP == null)
@@ -143,23 +143,23 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     qITest.AddTest(qIGRQCAPTest);
                     // The XCAP request is a GRQ whose first element is 0x32; the first match is
                     // used if several are captured.
-                    QIMsg _QIMsgGRQXCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x32);
+                    QIMsg _QIMsgGRQXCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x32);
                     if (_QIMsgGRQXCAP != null)
                     {
-                        qIGRQXCAPTest.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.us));
+                        qIGRQXCAPTest.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.MICRO));
                         // The response is the packet paired with this request by
                         // GetQImessageResponse, and it may be a type other than XCAP.
                         QIMsg _qiXCAPResponsepkt = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, _QIMsgGRQXCAP, QIElements_List.str_PacketData);
                         if (_qiXCAPResponsepkt != null)
                         {
-                            if (_qiXCAPResponsepkt.msgType == MsgType.XCAP)
+                            if (_qiXCAPResponsepkt.msgType == MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 qIGRQXCAPTest.UpdateTestResult(TestResult.PASS);
-                                qIGRQXCAPTest.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(_qiXCAPResponsepkt.dStartTime, Units.us));
+                                qIGRQXCAPTest.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(_qiXCAPResponsepkt.dStartTime, Units.MICRO));
 
                                 // Byte 0 of the XCAP response is expected to be 0 for the
                                 // reserved-bit check.
-                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(_qiXCAPRevBitTest, _qiXCAPResponsepkt, 0, QIElements_List.ParamValue, ByteInd.byte0);
+                                ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(_qiXCAPRevBitTest, _qiXCAPResponsepkt, 0, QIElements_List.ParamValue, ByteInd.B0);
                                 qITest.AddTest(_qiXCAPRevBitTest);
 
                                 ObjComm.objhelper.VerifyXCAP(_qiXCAPTPSTest, _qiXCAPResponsepkt, 1);
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             else
                             {
                                 qIGRQXCAPTest.UpdateTestResult(TestResult.FAIL);
-                                qIGRQXCAPTest.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.us));
+                                qIGRQXCAPTest.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.MICRO));
 
                             }
 
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         else
                         {
                             qIGRQXCAPTest.UpdateTestResult(TestResult.Error);
-                            qIGRQXCAPTest.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.us));
+                            qIGRQXCAPTest.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.MICRO));
 
                             // With no response, the request packet's index and times are mapped
                             // instead.
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 else
                 {
                     qIGRQCAPTest.UpdateTestResult(TestResult.Error);
-                    qIGRQCAPTest.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(_QIMsgGRQCAP.dStartTime, Units.us));
+                    qIGRQCAPTest.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(_QIMsgGRQCAP.dStartTime, Units.MICRO));
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIGRQCAPTest, _QIMsgGRQCAP.GlobalPktIndex, _QIMsgGRQCAP.dStartTime, _QIMsgGRQCAP.dStopTime);
                     qITest.AddTest(qIGRQCAPTest);
@@ -243,11 +243,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsgsList = new List<StatusMessageElement>();
-            StatusMessageElement GRQPktCaptured = new StatusMessageElement(MsgType.GRQ, false, 1, QIElements_List.str_PacketData);
+            StatusMessageElement GRQPktCaptured = new StatusMessageElement(MsgType.General_Request, false, 1, QIElements_List.str_PacketData);
             GRQPktCaptured.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             GRQPktCaptured.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             StatusMsgsList.Add(GRQPktCaptured);
-            StatusMessageElement XCAPPktCaptured = new StatusMessageElement(MsgType.XCAP, false, 2, QIElements_List.str_PacketData);
+            StatusMessageElement XCAPPktCaptured = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, QIElements_List.str_PacketData);
             XCAPPktCaptured.strReceivedExpData = "BSUT sent XCAP packet.";
             XCAPPktCaptured.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             StatusMsgsList.Add(XCAPPktCaptured);

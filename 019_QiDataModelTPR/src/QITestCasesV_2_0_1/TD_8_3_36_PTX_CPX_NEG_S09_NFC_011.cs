@@ -137,7 +137,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // All EPT packets are counted here whatever their first element is; finalEPTPhase
                 // filters on 0x0E, but this check does not.
-                List<QIMsg> EPTPktcollection = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                List<QIMsg> EPTPktcollection = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
 
                 // When no EPT packet is captured, qIEPTTest1 is not added here; the else branch
                 // below adds it as Error.
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     if (EPTPktcollection.Count >= 10)
                     {
                         qIEPTTest1.UpdateTestResult(TestResult.PASS);
-                        qIEPTTest1.UpdateTestDesc("Tester sent " + EPTPktcollection.Count + " EPT/ptxnfc packets before SS packet at " + StaticHelpers.FormatTime(EPTPktcollection.First().dStartTime, Units.us));
+                        qIEPTTest1.UpdateTestDesc("Tester sent " + EPTPktcollection.Count + " EPT/ptxnfc packets before SS packet at " + StaticHelpers.FormatTime(EPTPktcollection.First().dStartTime, Units.MICRO));
                         qITest.AddTest(qIEPTTest1);
                     }
                     else
@@ -164,10 +164,10 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 if (qIEPTTest1.TestResult == TestResult.PASS)
                 {
 
-                    QIMsg _QIMsgGRQCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x31);
+                    QIMsg _QIMsgGRQCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x31);
                     if (_QIMsgGRQCAP == null)
                     {
-                        QIMsg _QIMsgGRQXCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 0x32);
+                        QIMsg _QIMsgGRQXCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x32);
                         // Unlike NFC_010, CAP is marked replaced only once an XCAP request is
                         // actually found.
                         if (_QIMsgGRQXCAP != null)
@@ -176,18 +176,18 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             qIGRQCAPTest.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                             qITest.AddTest(qIGRQCAPTest);
 
-                            qIGRQXCAPTest.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.us));
+                            qIGRQXCAPTest.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.MICRO));
                             QIMsg _qiXCAPResponsepkt = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, _QIMsgGRQXCAP, QIElements_List.str_PacketData);
                             if (_qiXCAPResponsepkt != null)
                             {
-                                if (_qiXCAPResponsepkt.msgType == MsgType.XCAP)
+                                if (_qiXCAPResponsepkt.msgType == MsgType.Power_Transmitter_Extended_Capability)
                                 {
                                     qIGRQXCAPTest.UpdateTestResult(TestResult.PASS);
-                                    qIGRQXCAPTest.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(_qiXCAPResponsepkt.dStartTime, Units.us));
+                                    qIGRQXCAPTest.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(_qiXCAPResponsepkt.dStartTime, Units.MICRO));
 
                                     // Byte 0 of the response is expected to be 0 as the
                                     // reserved-bit value.
-                                    ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(_qiXCAPRevBitTest, _qiXCAPResponsepkt, 0, QIElements_List.ParamValue, ByteInd.byte0);
+                                    ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(_qiXCAPRevBitTest, _qiXCAPResponsepkt, 0, QIElements_List.ParamValue, ByteInd.B0);
                                     qITest.AddTest(_qiXCAPRevBitTest);
 
                                     ObjComm.objhelper.VerifyXCAP(_qiXCAPTPSTest, _qiXCAPResponsepkt, 1);
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 else
                                 {
                                     qIGRQXCAPTest.UpdateTestResult(TestResult.FAIL);
-                                    qIGRQXCAPTest.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.us));
+                                    qIGRQXCAPTest.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.MICRO));
                                 }
                                 // Maps the response packet's position and timing whether or not it
                                 // is XCAP.
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             else
                             {
                                 qIGRQXCAPTest.UpdateTestResult(TestResult.Error);
-                                qIGRQXCAPTest.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.us));
+                                qIGRQXCAPTest.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(_QIMsgGRQXCAP.dStartTime, Units.MICRO));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qIGRQXCAPTest, _QIMsgGRQXCAP.GlobalPktIndex, _QIMsgGRQXCAP.dStartTime, _QIMsgGRQXCAP.dStopTime);
                                 qITest.AddTest(qIGRQXCAPTest);
                             }
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     else
                     {
                         qIGRQCAPTest.UpdateTestResult(TestResult.Error);
-                        qIGRQCAPTest.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(_QIMsgGRQCAP.dStartTime, Units.us));
+                        qIGRQCAPTest.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(_QIMsgGRQCAP.dStartTime, Units.MICRO));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIGRQCAPTest, _QIMsgGRQCAP.GlobalPktIndex, _QIMsgGRQCAP.dStartTime, _QIMsgGRQCAP.dStopTime);
                         qITest.AddTest(qIGRQCAPTest);
 
@@ -262,17 +262,17 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsgsList = new List<StatusMessageElement>();
-            StatusMessageElement EPTPktCaptured = new StatusMessageElement(MsgType.EPT, false, 1, QIElements_List.str_PacketData);
+            StatusMessageElement EPTPktCaptured = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, QIElements_List.str_PacketData);
             EPTPktCaptured.strReceivedExpData = "Tester sent EPT/ptxnfc packet.";
             EPTPktCaptured.strNotreceivedExpData = "Tester yet to send EPT/ptxnfc packet!";
             StatusMsgsList.Add(EPTPktCaptured);
 
-            StatusMessageElement GRQPktCaptured = new StatusMessageElement(MsgType.GRQ, false, 2, QIElements_List.str_PacketData);
+            StatusMessageElement GRQPktCaptured = new StatusMessageElement(MsgType.General_Request, false, 2, QIElements_List.str_PacketData);
             GRQPktCaptured.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             GRQPktCaptured.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             StatusMsgsList.Add(GRQPktCaptured);
 
-            StatusMessageElement XCAPPktCaptured = new StatusMessageElement(MsgType.XCAP, false, 3, QIElements_List.str_PacketData);
+            StatusMessageElement XCAPPktCaptured = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 3, QIElements_List.str_PacketData);
             XCAPPktCaptured.strReceivedExpData = "BSUT sent XCAP packet.";
             XCAPPktCaptured.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             StatusMsgsList.Add(XCAPPktCaptured);
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 // The null check guards against a null element, but an empty element list still
                 // throws.
-                if (phase.qIMsgs.FindAll(x => x.msgType == MsgType.EPT && x.iMsgElements[0] != null
+                if (phase.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer && x.iMsgElements[0] != null
                                         && x.iMsgElements[0].ParamValue == 0x0E).Count >= 10)
                 {
                     _finalEPTPhase = phase;

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // elements from AddStatusMsgs drive the progress text shown while waiting.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount,AddStatusMsgs());
                     // Only one helper is ever added per run, and ValidateTest reads just index 0.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Coil1));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Coil1));
                 }
             }
             else
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QITestResult qTDSTest = new QITestResult("TD_8_3_37 : Verify TDS in XCAP", SubTestId.SStest7);
 
                 // Every EPT in the capture is counted, whatever its first element holds.
-                List<QIMsg> qIMsgslis = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                List<QIMsg> qIMsgslis = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                 // With no EPT at all, nothing is added here; the else branch below then records
                 // NORESPONSE because the sub-result never became PASS.
                 if (qIMsgslis.Count > 0)
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     {
                         qIMsgTransmittedtest.UpdateTestResult(TestResult.PASS);
                         qIMsgTransmittedtest.UpdateTestDesc(string.Format("Tester sent {0} EPT/ptxnfc packets before SS packet at ", qIMsgslis.Count)
-                            + StaticHelpers.FormatTime(qIMsgslis.First().dStartTime, Units.ms));
+                            + StaticHelpers.FormatTime(qIMsgslis.First().dStartTime, Units.MILLI));
                         qITest.AddTest(qIMsgTransmittedtest);
                     }
                     else
@@ -145,29 +145,29 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 {
                     // A GRQ whose first element is 49 is the plain capability request; finding one
                     // means the tester did not switch to the extended request.
-                    QIMsg qIRxMsgGrqtest = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 49);
+                    QIMsg qIRxMsgGrqtest = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 49);
 
                     if (qIRxMsgGrqtest == null)
                     {
                         // A first element of 50 marks the GRQ as the extended capability request
                         // this case expects.
-                        QIMsg qIRxcapGrqtest = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements[0].ParamValue == 50);
+                        QIMsg qIRxcapGrqtest = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 50);
                         if (qIRxcapGrqtest != null)
                         {
                             qIGrqCapTest.UpdateTestResult(TestResult.PASS);
                             qIGrqCapTest.UpdateTestDesc("GRQ/CAP is replaced with GRQ/XCAP");
                             qITest.AddTest(qIGrqCapTest);
-                            qGRQXCAPTest.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(qIRxcapGrqtest.dStartTime, Units.ms));
+                            qGRQXCAPTest.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(qIRxcapGrqtest.dStartTime, Units.MILLI));
                             // Looks up the transmitter's reply to this particular GRQ in the same
                             // capture.
                             QIMsg qIMsg1 = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIRxcapGrqtest, MsgDecodedEnum.DECODED_XCAP_CAP);
                             if (qIMsg1 != null)
                             {
 
-                                if (qIMsg1.msgType == MsgType.XCAPPacket)
+                                if (qIMsg1.msgType == MsgType.Power_Transmitter_Extended_Capability)
                                 {
                                     qGRQXCAPTest.UpdateTestResult(TestResult.PASS);
-                                    qGRQXCAPTest.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.ms));
+                                    qGRQXCAPTest.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.MILLI));
                                     // Byte 0 of the reply is checked as the reserved bits.
                                     ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(qSRXCAPTest, qIMsg1, 0, MsgDecodedEnum.DECODED_CAP, ByteInd.byt0);
                                     qITest.AddTest(qSRXCAPTest);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 else
                                 {
                                     qGRQXCAPTest.UpdateTestResult(TestResult.FAIL);
-                                    qGRQXCAPTest.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(qIRxcapGrqtest.dStartTime, Units.ms));
+                                    qGRQXCAPTest.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(qIRxcapGrqtest.dStartTime, Units.MILLI));
                                 }
                                 // Index and timing are mapped to the reply for both PASS and FAIL,
                                 // so the report points at the packet that was actually received.
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             else
                             {
                                 qGRQXCAPTest.UpdateTestResult(TestResult.NORESPONSE);
-                                qGRQXCAPTest.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(qIRxcapGrqtest.dStartTime, Units.ms));
+                                qGRQXCAPTest.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(qIRxcapGrqtest.dStartTime, Units.MILLI));
                                 // With no reply, the timing points at the GRQ request itself.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qGRQXCAPTest, qIRxcapGrqtest.GlobalPktIndex, qIRxcapGrqtest.dStartTime, qIRxcapGrqtest.dStopTime);
                                 qITest.AddTest(qGRQXCAPTest);
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         qIGrqCapTest.UpdateTestResult(TestResult.NORESPONSE);
                         // Failure points at the plain GRQ that was observed, using its index and
                         // times.
-                        qIGrqCapTest.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(qIRxMsgGrqtest.dStartTime, Units.ms));
+                        qIGrqCapTest.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(qIRxMsgGrqtest.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIGrqCapTest, qIRxMsgGrqtest.GlobalPktIndex, qIRxMsgGrqtest.dStartTime, qIRxMsgGrqtest.dStopTime);
                         qITest.AddTest(qIGrqCapTest);
                     }
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug,
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG,
                     testCase.TestId + " --> ValidateTest()" + ex);
             }
             return bStatus;
@@ -240,15 +240,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgelements = new List<StatusMessageElement>();
-            StatusMessageElement msgele1 = new StatusMessageElement(MsgType.EPT, false, 1);
+            StatusMessageElement msgele1 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1);
             msgele1.strReceivedExpData = "Tester sent EPT/ptxnfc packet.";
             msgele1.strNotreceivedExpData = "Tester yet to send EPT/ptxnfc packet!";
             msgelements.Add(msgele1);
-            StatusMessageElement msgele2 = new StatusMessageElement(MsgType.GRQ, false, 2);
+            StatusMessageElement msgele2 = new StatusMessageElement(MsgType.General_Request, false, 2);
             msgele2.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             msgele2.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             msgelements.Add(msgele2);
-            StatusMessageElement msgele3 = new StatusMessageElement(MsgType.XCAPPacket, false, 3);
+            StatusMessageElement msgele3 = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 3);
             msgele3.strReceivedExpData = "BSUT sent XCAP packet.";
             msgele3.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             msgelements.Add(msgele3);
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                 // Break keeps the earliest qualifying phase, even if a later phase has more
                 // packets.
-                if (item.qIMsgs.FindAll(x => x.msgType == MsgType.EPT && x.iMsgElements[0] != null && x.iMsgElements[0].ParamValue == 14).Count >= 10)
+                if (item.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer && x.iMsgElements[0] != null && x.iMsgElements[0].ParamValue == 14).Count >= 10)
                 {
                     qIPhaseControl = item;
                     break;

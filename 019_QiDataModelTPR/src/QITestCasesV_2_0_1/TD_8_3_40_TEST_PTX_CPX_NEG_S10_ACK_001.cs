@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 #region Step2:Ensure Validate Transition out of Idle phase
                 // First looks for a Negotiation phase; if one exists, the Idle phase before it is
                 // taken as the one holding the SRQ packets.
-                QIPhaseControl negotiationPhase = ObjComm.objhelper.GetExpectedQIphase(checkSrqPhaseActive, Phase_Type.Negotiation, 0, 0);
+                QIPhaseControl negotiationPhase = ObjComm.objhelper.GetExpectedQIphase(checkSrqPhaseActive, Phase_Type.Negotiation_phase, 0, 0);
                 if (negotiationPhase != null)
                 {
                     SrqPhaseActive = ObjComm.objhelper.GetPreviousQIPhase(checkSrqPhaseActive, Phase_Type.Idle, negotiationPhase.index);
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     if (srqFskPkt != null && srqFskPkt.msgType == MsgType.SpecRevision)
                     {
                         insertedPktSeq.UpdateTestResult(TestResult.PASS);
-                        insertedPktSeq.UpdateTestDesc("Tester sent SRQ/fsk packet at " + StaticHelpers.FormatTime(srqFskPkt.dStartTime, Units.ms), -1);
+                        insertedPktSeq.UpdateTestDesc("Tester sent SRQ/fsk packet at " + StaticHelpers.FormatTime(srqFskPkt.dStartTime, Units.MILLI), -1);
                         ObjComm.objhelper.VerifySpecificRequest_V2_0(insertedPktValid, srqFskPkt, 3, -1, 3, 0, 0);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(insertedPktSeq, srqFskPkt.GlobalPktIndex, srqFskPkt.dStartTime, srqFskPkt.dStopTime);
 
@@ -216,19 +216,19 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             srqGpPkt = ObjComm.objhelper.GetExpectedLastQIMessage(SrqPhaseActive.qIMsgs, MsgType.SpecRevision, MsgDecodedEnum.TranstionFromNegotiateToSSRP, 1.0, srqFskPkt.iMsgInd);
                             if (srqGpPkt != null)
                             {
-                                insertedPktSeq.UpdateTestDesc("Tester sent SRQ/gp packet at " + StaticHelpers.FormatTime(srqGpPkt.dStartTime, Units.ms), -1);
+                                insertedPktSeq.UpdateTestDesc("Tester sent SRQ/gp packet at " + StaticHelpers.FormatTime(srqGpPkt.dStartTime, Units.MILLI), -1);
                                 ObjComm.objhelper.VerifySpecificRequest(insertedPktValid, srqGpPkt, 1, -1, 10, -1);
 
                                 srqRepPkt = ObjComm.objhelper.GetExpectedLastQIMessage(SrqPhaseActive.qIMsgs, MsgType.SpecRevision, MsgDecodedEnum.TranstionFromNegotiateToSSRP, 5.0, srqGpPkt.iMsgInd);
                                 if (srqRepPkt != null)
                                 {
-                                    insertedPktSeq.UpdateTestDesc("Tester sent SRQ/rep packet at " + StaticHelpers.FormatTime(srqRepPkt.dStartTime, Units.ms), -1);
+                                    insertedPktSeq.UpdateTestDesc("Tester sent SRQ/rep packet at " + StaticHelpers.FormatTime(srqRepPkt.dStartTime, Units.MILLI), -1);
                                     ObjComm.objhelper.VerifySpecificRequest(insertedPktValid, srqRepPkt, 5, -1, 62, -1);
 
                                     srqRpPkt = ObjComm.objhelper.GetExpectedLastQIMessage(SrqPhaseActive.qIMsgs, MsgType.SpecRevision, MsgDecodedEnum.TranstionFromNegotiateToSSRP, 4.0, srqRepPkt.iMsgInd);
                                     if (srqRpPkt != null)
                                     {
-                                        insertedPktSeq.UpdateTestDesc("Tester sent SRQ/rp packet at " + StaticHelpers.FormatTime(srqRpPkt.dStartTime, Units.ms), -1);
+                                        insertedPktSeq.UpdateTestDesc("Tester sent SRQ/rp packet at " + StaticHelpers.FormatTime(srqRpPkt.dStartTime, Units.MILLI), -1);
                                         ObjComm.objhelper.VerifySpecificRequest(insertedPktValid, srqRpPkt, 4, -1, 10, -1);
 
                                         srqRprPkt = ObjComm.objhelper.GetExpectedLastQIMessage(SrqPhaseActive.qIMsgs, MsgType.SpecRevision, MsgDecodedEnum.TranstionFromNegotiateToSSRP, 2.0, srqRpPkt.iMsgInd);
@@ -236,12 +236,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         {
                                             // SRQ/rpr is logged but not passed to
                                             // VerifySpecificRequest, unlike the other packets.
-                                            insertedPktSeq.UpdateTestDesc("Tester sent SRQ/rpr packet at " + StaticHelpers.FormatTime(srqRprPkt.dStartTime, Units.ms), -1);
+                                            insertedPktSeq.UpdateTestDesc("Tester sent SRQ/rpr packet at " + StaticHelpers.FormatTime(srqRprPkt.dStartTime, Units.MILLI), -1);
 
                                             srqEnPkt = ObjComm.objhelper.GetExpectedLastQIMessage(SrqPhaseActive.qIMsgs, MsgType.SpecRevision, MsgDecodedEnum.TranstionFromNegotiateToSSRP, 0.0, srqRprPkt.iMsgInd);
                                             if (srqEnPkt != null)
                                             {
-                                                insertedPktSeq.UpdateTestDesc("Tester sent SRQ/en packet at " + StaticHelpers.FormatTime(srqEnPkt.dStartTime, Units.ms), -1);
+                                                insertedPktSeq.UpdateTestDesc("Tester sent SRQ/en packet at " + StaticHelpers.FormatTime(srqEnPkt.dStartTime, Units.MILLI), -1);
                                                 negotiaionTest.UpdateTestDesc("Tester sent expected packet sequence ie, SRQ/fsk SRQ/gp SRQ/rep SRQ/rp SRQ/rpr SRQ/en", -1);
                                                 ObjComm.objhelper.VerifySpecificRequest(insertedPktValid, srqEnPkt, 0, 3, -1, -1);
 

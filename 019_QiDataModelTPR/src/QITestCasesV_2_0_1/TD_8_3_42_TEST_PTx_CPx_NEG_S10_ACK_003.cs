@@ -143,11 +143,11 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // SRQ/en search with true, then the same search with false.
                 QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.FSK, 0);
                 if (qIPhaseControl != null)
-                    NegoQIphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, qIPhaseControl.index);
-                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.Sequence, 0, MsgDecodedEnum.Sequence_SRQ, true) != null)
-                    NegoQIphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.Sequence, 0, MsgDecodedEnum.Sequence_SRQ, true);
+                    NegoQIphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhaseControl.index);
+                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Sequence, 0, MsgDecodedEnum.Sequence_SRQ, true) != null)
+                    NegoQIphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Sequence, 0, MsgDecodedEnum.Sequence_SRQ, true);
                 else
-                    NegoQIphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.Sequence, 0, MsgDecodedEnum.Sequence_SRQ, false);
+                    NegoQIphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Sequence, 0, MsgDecodedEnum.Sequence_SRQ, false);
 
                 if (NegoQIphase != null)
                 {
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex);
             }
 
             return rFlag;

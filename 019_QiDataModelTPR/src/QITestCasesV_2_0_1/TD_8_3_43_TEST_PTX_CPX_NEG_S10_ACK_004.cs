@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     if (qiSrqFSK != null &&  (qiSrqFSK.msgType == MsgType.kSRQ_General_Packet))
                     {
                         testdesc_negotiation.UpdateTestResult(TestResult.PASS);
-                        testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(qiSrqFSK.dStartTime, Units.SEC));
+                        testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(qiSrqFSK.dStartTime, Units.SECONDS));
                         ObjComm.objhelper.VerifySpecificRequest_V2_0(testdesc_Inserted, qiSrqFSK, 0x3, -1, 0x3, 0x0, 0);
                         var qiSrqResponseFSK = ObjComm.objhelper.GetQImessageResponse(QINegoPhase.qIMsgs, qiSrqFSK, MsgDecodedEnum.QI_V_1_0_PTU_STATUS);
 
@@ -192,25 +192,25 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                             if (qiSrqGP != null)
                             {
-                                testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(qiSrqGP.dStartTime, Units.SEC));
+                                testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(qiSrqGP.dStartTime, Units.SECONDS));
                                 ObjComm.objhelper.VerifySpecificRequest(testdesc_Inserted, qiSrqGP, 0x1, -1, 0x10, -1);
                                 var qiSrqREP = ObjComm.objhelper.GetExpectedLastQIMessage(QINegoPhase.qIMsgs, MsgType.kSRQ_General_Packet, MsgDecodedEnum.QI_V_1_0_SRQENDDATA, 5.0, qiSrqGP.iMsgInd);
 
                                 if (qiSrqREP != null)
                                 {
-                                    testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(qiSrqREP.dStartTime, Units.SEC));
+                                    testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(qiSrqREP.dStartTime, Units.SECONDS));
                                     ObjComm.objhelper.VerifySpecificRequest(testdesc_Inserted, qiSrqREP, 0x5, -1, 0x3E, -1);
                                     var qiSrqRP = ObjComm.objhelper.GetExpectedLastQIMessage(QINegoPhase.qIMsgs, MsgType.kSRQ_General_Packet, MsgDecodedEnum.QI_V_1_0_SRQENDDATA, 4.0, qiSrqREP.iMsgInd);
 
                                     if (qiSrqRP != null)
                                     {
-                                        testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rp at " + StaticHelpers.FormatTime(qiSrqRP.dStartTime, Units.SEC));
+                                        testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rp at " + StaticHelpers.FormatTime(qiSrqRP.dStartTime, Units.SECONDS));
                                         ObjComm.objhelper.VerifySpecificRequest(testdesc_Inserted, qiSrqRP, 0x4, -1, 0xA, -1);
                                         var qiSrqRPR = ObjComm.objhelper.GetExpectedLastQIMessage(QINegoPhase.qIMsgs, MsgType.kSRQ_General_Packet, MsgDecodedEnum.QI_V_1_0_SRQENDDATA, 2.0, qiSrqRP.iMsgInd);
 
                                         if (qiSrqRPR != null)
                                         {
-                                            testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(qiSrqRPR.dStartTime, Units.SEC));
+                                            testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(qiSrqRPR.dStartTime, Units.SECONDS));
                                             // The second SRQ/gp is searched after SRQ/rpr and is
                                             // checked with 0xA, whereas the first SRQ/gp was
                                             // checked with 0x10.
@@ -218,13 +218,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                                             if (qiSrqGP2 != null)
                                             {
-                                                testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(qiSrqGP2.dStartTime, Units.SEC));
+                                                testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(qiSrqGP2.dStartTime, Units.SECONDS));
                                                 ObjComm.objhelper.VerifySpecificRequest(testdesc_Inserted, qiSrqGP2, 0x1, -1, 0xA, -1);
                                                 var qiSrqEND = ObjComm.objhelper.GetExpectedLastQIMessage(QINegoPhase.qIMsgs, MsgType.kSRQ_General_Packet, MsgDecodedEnum.QI_V_1_0_SRQENDDATA, 0.0, qiSrqGP2.iMsgInd);
 
                                                 if (qiSrqEND != null)
                                                 {
-                                                    testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/en at " + StaticHelpers.FormatTime(qiSrqEND.dStartTime, Units.SEC));
+                                                    testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/en at " + StaticHelpers.FormatTime(qiSrqEND.dStartTime, Units.SECONDS));
                                                     testdesc_negotiation.UpdateTestDesc("Tester sent expected packet sequence i.e, SRQ/fsk SRQ/gp SRQ/rep SRQ/rp SRQ/rpr SRQ/gp SRQ/en ");
                                                     // In this ACK case the end request is checked with 3
                                                     // as its second value; the NAK_002 case uses 1 here.

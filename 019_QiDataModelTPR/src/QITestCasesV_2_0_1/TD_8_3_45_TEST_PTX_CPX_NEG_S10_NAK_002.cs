@@ -141,7 +141,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     if (qiSrqFSK != null && (qiSrqFSK.msgType == MsgType.kSRQ_General_Packet))
                     {
                         testdesc_negotiation.UpdateTestResult(TestResult.PASS);
-                        testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(qiSrqFSK.dStartTime, Units.SEC));
+                        testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(qiSrqFSK.dStartTime, Units.SECONDS));
                         ObjComm.objhelper.VerifySpecificRequest_V2_0(testdesc_Inserted, qiSrqFSK, 0x3, -1, 0x3, 0x0, 0);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testdesc_negotiation, qiSrqFSK.GlobalPktIndex, qiSrqFSK.dStartTime, qiSrqFSK.dStopTime);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testdesc_Inserted, qiSrqFSK.GlobalPktIndex, qiSrqFSK.dStartTime, qiSrqFSK.dStopTime);
@@ -156,32 +156,32 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                             if (qiSrqGP != null)
                             {
-                                testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(qiSrqGP.dStartTime, Units.SEC));
+                                testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(qiSrqGP.dStartTime, Units.SECONDS));
                                 ObjComm.objhelper.VerifySpecificRequest(testdesc_Inserted, qiSrqGP, 0x1, -1, 0xA, -1);
                                 var qiSrqREP = ObjComm.objhelper.GetExpectedLastQIMessage(QINegoPhase.qIMsgs, MsgType.kSRQ_General_Packet, MsgDecodedEnum.QI_V_1_0_SRQENDDATA, 5.0, qiSrqGP.iMsgInd);
 
                                 if (qiSrqREP != null)
                                 {
-                                    testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(qiSrqREP.dStartTime, Units.SEC));
+                                    testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(qiSrqREP.dStartTime, Units.SECONDS));
                                     ObjComm.objhelper.VerifySpecificRequest(testdesc_Inserted, qiSrqREP, 0x5, -1, 0x3E, -1);
                                     var qiSrqRP = ObjComm.objhelper.GetExpectedLastQIMessage(QINegoPhase.qIMsgs, MsgType.kSRQ_General_Packet, MsgDecodedEnum.QI_V_1_0_SRQENDDATA, 4.0, qiSrqREP.iMsgInd);
 
                                     if (qiSrqRP != null)
                                     {
-                                        testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rp at " + StaticHelpers.FormatTime(qiSrqRP.dStartTime, Units.SEC));
+                                        testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rp at " + StaticHelpers.FormatTime(qiSrqRP.dStartTime, Units.SECONDS));
                                         ObjComm.objhelper.VerifySpecificRequest(testdesc_Inserted, qiSrqRP, 0x4, -1, 0xA, -1);
                                         var qiSrqRPR = ObjComm.objhelper.GetExpectedLastQIMessage(QINegoPhase.qIMsgs, MsgType.kSRQ_General_Packet, MsgDecodedEnum.QI_V_1_0_SRQENDDATA, 2.0, qiSrqRP.iMsgInd);
 
                                         if (qiSrqRPR != null)
                                         {
-                                            testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(qiSrqRPR.dStartTime, Units.SEC));
+                                            testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(qiSrqRPR.dStartTime, Units.SECONDS));
                                             // SRQ/en is searched directly after SRQ/rpr; inserting
                                             // another step here would shift every later index.
                                             var qiSrqEND = ObjComm.objhelper.GetExpectedLastQIMessage(QINegoPhase.qIMsgs, MsgType.kSRQ_General_Packet, MsgDecodedEnum.QI_V_1_0_SRQENDDATA, 0.0, qiSrqRPR.iMsgInd);
 
                                             if (qiSrqEND != null)
                                             {
-                                                testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/en at " + StaticHelpers.FormatTime(qiSrqEND.dStartTime, Units.SEC));
+                                                testdesc_negotiation.UpdateTestDesc("Tester sent SRQ/en at " + StaticHelpers.FormatTime(qiSrqEND.dStartTime, Units.SECONDS));
                                                 testdesc_negotiation.UpdateTestDesc("Tester sent expected packet sequence i.e, SRQ/fsk SRQ/gp SRQ/rep SRQ/rp SRQ/rpr SRQ/en ");
                                                 // The second checked value is 1 here, against 3 in
                                                 // the ACK case.

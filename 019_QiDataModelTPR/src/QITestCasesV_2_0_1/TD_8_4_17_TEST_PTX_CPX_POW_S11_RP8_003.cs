@@ -139,12 +139,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             if (T_rec > 24.028 && T_rec < 24.048)
                             {
                                 qITestResult.UpdateTestResult(TestResult.Info);
-                                qITestResult.UpdateTestDesc($"Measured T_received at {StaticHelpers.FormatTime(RP8packets[i].dStartTime, Units.ms)} is {StaticHelpers.FormatTime(T_rec, Units.ms)}" , -1);
+                                qITestResult.UpdateTestDesc($"Measured T_received at {StaticHelpers.FormatTime(RP8packets[i].dStartTime, Units.MILLI)} is {StaticHelpers.FormatTime(T_rec, Units.MILLI)}" , -1);
                             }
                             else
                             {
                                 qITestResult.UpdateTestResult(TestResult.Fail_No_or_Incomplete_Data_Capture);
-                                qITestResult.UpdateTestDesc($"Measured T_received at {StaticHelpers.FormatTime(RP8packets[i].dStartTime, Units.ms)} is {StaticHelpers.FormatTime(T_rec, Units.ms)}", -1);
+                                qITestResult.UpdateTestDesc($"Measured T_received at {StaticHelpers.FormatTime(RP8packets[i].dStartTime, Units.MILLI)} is {StaticHelpers.FormatTime(T_rec, Units.MILLI)}", -1);
                             }
                             // Each timing result spans from the first packet's start to the second
                             // packet's stop.

@@ -165,7 +165,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             SecondPacketResult.UpdateTestResult(TestResult.PASS);
                         else
                             SecondPacketResult.UpdateTestResult(TestResult.Error);
-                        SecondPacketResult.UpdateTestDesc("Measured T_interval is " + StaticHelpers.FormatTime(IntervalTime, Units.Milli) + ", Limits (1,828 ± 0.1)ms");
+                        SecondPacketResult.UpdateTestDesc("Measured T_interval is " + StaticHelpers.FormatTime(IntervalTime, Units.MILLI) + ", Limits (1,828 ± 0.1)ms");
                         // The timing span is mapped from the first packet's start to the second
                         // packet's stop, so the displayed window covers both packets.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(SecondPacketResult, QIMessage_FSK[0].GlobalPktIndex, QIMessage_FSK[0].dStartTime, QIMessage_FSK[1].dStopTime);

@@ -158,17 +158,17 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     if (Negotiation_Phase != null)
                     {
                         // Select first SRQ/RPR packet in Phase 4
-                        QIMsg NegoRQ_RPR = ObjComm.objhelper.GetExpectedQIMessage(Negotiation_Phase.qIMsgs, MsgType.MsgType_Extended_Identification, MsgDecodedEnum.Decoded_SM_Type, (int)MsgSMTypeEnum.MsgSMType_Negotiation_Request_RPR);
+                        QIMsg NegoRQ_RPR = ObjComm.objhelper.GetExpectedQIMessage(Negotiation_Phase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.Decoded_SM_Type, (int)MsgSMTypeEnum.MsgSMType_Negotiation_Request_RPR);
                         if (NegoRQ_RPR != null)
                         {
                             // Select last SRQ/fsk packet in Phase 4
-                            QIMsg SRQ_FSK = ObjComm.objhelper.GetExpectedQIMessage(Negotiation_Phase.qIMsgs, MsgType.MsgType_Extended_Identification, MsgDecodedEnum.Decoded_SM_Type, (int)MsgSMTypeEnum.Negotiation_Request);
+                            QIMsg SRQ_FSK = ObjComm.objhelper.GetExpectedQIMessage(Negotiation_Phase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.Decoded_SM_Type, (int)MsgSMTypeEnum.Negotiation_Request);
                             if (SRQ_FSK != null)
                             {
                                 // The inserted-packet check runs before the response lookup. Its
                                 // result may then be overwritten by the response outcome below.
                                 ObjComm.objhelper.VerifySpecificRequest_V2_0(Inserted_Packet, SRQ_FSK, 3);
-                                QIMsg Response = ObjComm.objhelper.GetQImessageResponse(Negotiation_Phase.qIMsgs, SRQ_FSK, MsgDecodedEnum.Decoded_Response);
+                                QIMsg Response = ObjComm.objhelper.GetQImessageResponse(Negotiation_Phase.qIMsgs, SRQ_FSK, MsgDecodedEnum.Response);
                                 if (Response != null)
                                 {
                                     // Only a NAK_PCH response to the SRQ/fsk passes. Any other
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         Inserted_Packet.UpdateTestResult(TestResult.PASS);
                                     else
                                         Inserted_Packet.UpdateTestResult(TestResult.Error);
-                                    Inserted_Packet.UpdateTestDesc($"Received {Response.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime(Response.dStartTime, Units.Milli)}");
+                                    Inserted_Packet.UpdateTestDesc($"Received {Response.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime(Response.dStartTime, Units.MILLI)}");
                                 }
                                 else
                                 {
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         {
                             // Responses are searched across the whole capture, not only Phase 5,
                             // so a response logged after the phase still counts.
-                            QIMsg Response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, item, MsgDecodedEnum.Decoded_Response);
+                            QIMsg Response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, item, MsgDecodedEnum.Response);
                             // A fresh result is made per packet so that each RP/1 response is
                             // reported as its own sub-test.
                             Verify_RP1_Responses_FOD = new QITestResult("TD_8_4_30 : Verify Responses of RP/1 packets", 3);
@@ -247,13 +247,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     Verify_RP1_Responses_FOD.UpdateTestResult(TestResult.PASS);
                                 else if (Response.msgType == MsgType.MsgType_Data_ACK_PCH || Response.msgType == MsgType.MsgType_Data_ACK_CH)
                                     Verify_RP1_Responses_FOD.UpdateTestResult(TestResult.Info);
-                                Verify_RP1_Responses_FOD.UpdateTestDesc($"Response observed for RP/1 packet at {StaticHelpers.FormatTime(item.dStartTime, Units.Milli)} is {Response.msgType}");
+                                Verify_RP1_Responses_FOD.UpdateTestDesc($"Response observed for RP/1 packet at {StaticHelpers.FormatTime(item.dStartTime, Units.MILLI)} is {Response.msgType}");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_RP1_Responses_FOD, Response.GlobalPktIndex, Response.dStartTime, Response.dStopTime);
                             }
                             else
                             {
                                 Verify_RP1_Responses_FOD.UpdateTestResult(TestResult.Error);
-                                Verify_RP1_Responses_FOD.UpdateTestDesc($"No response observed for RP/1 packet at {StaticHelpers.FormatTime(item.dStartTime, Units.Milli)}");
+                                Verify_RP1_Responses_FOD.UpdateTestDesc($"No response observed for RP/1 packet at {StaticHelpers.FormatTime(item.dStartTime, Units.MILLI)}");
                             }
                             qITest.AddTest(Verify_RP1_Responses_FOD, true);
                         }

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                // The user input list starts with the RP/1 selector bytes; the two bytes added
                // below must follow in this order, as the tester reads them by position.
-               bytist = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.RP1);
+               bytist = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.RP);
                bytist.Add((byte)QI_Silabs_Parameters.SSVariable3.SS3);
                // This scenario selects the plain transition; the 003 script differs only in this
                // byte and in the scenario checked during validation.
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                // Reads helper index 0 rather than the qIvalidationhelper parameter; the two are
                // the same only when this overload is called from ValidateTest().
                QIPhaseControl qiNegoPhase = ObjComm.objhelper.GetPreviousQIPhase(
-                                                            qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEGOTIATION, qIPhasePTX.index);
+                                                            qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qIPhasePTX.index);
                if (qiNegoPhase != null)
                {
                   // Both requests come from the Negotiation phase before Power Transfer: element 2
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                               result4.UpdateTestResult(TestResult.FAIL);
                            result4.UpdateTestDesc(
                               string.Format("Received {0} response for SRQ/fsk packet at {1}",
-                              respqIMsg.msgType, StaticHelpers.FormatTime(respqIMsg.dStartTime,Units.MS)));
+                              respqIMsg.msgType, StaticHelpers.FormatTime(respqIMsg.dStartTime,Units.MILLI)));
                         }
                         else
                         {
@@ -274,7 +274,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                            result3.UpdateTestResult(TestResult.NOTVERIFIED);
 
                         result3.UpdateTestDesc("Response observed for RP/1 packet at " +
-                           StaticHelpers.FormatTime(rp1.dStartTime, Units.MS) + " is " + rp1resp.msgType);
+                           StaticHelpers.FormatTime(rp1.dStartTime, Units.MILLI) + " is " + rp1resp.msgType);
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(result3, rp1resp.GlobalPktIndex,
                            rp1resp.dStartTime, rp1resp.dStopTime);
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                      {
                         result3.UpdateTestResult(TestResult.FAIL);
                         result3.UpdateTestDesc("No response observed for RP/1 packet at " +
-                           StaticHelpers.FormatTime(rp1.dStartTime, Units.MS));
+                           StaticHelpers.FormatTime(rp1.dStartTime, Units.MILLI));
                      }
                      qITest.AddTest(result3);
                   }

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             {
                // The RP/1 selector bytes come first, followed in order by the SS3 variable and the
                // SS2 option byte; the tester reads them by position.
-               bytist = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.RP1);
+               bytist = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.RP);
                bytist.Add((byte)QI_Silabs_Parameters.SSVariable3.SS3);
                // This option byte is the only setup difference from the 002 script.
                bytist.Add((byte)QI_Silabs_Parameters.RP1Byte_SS_2.FROMIDLE.Transition_and_DoNotTransmitFSKPackets);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                // Uses helper index 0, not the parameter; the two match only when called through
                // ValidateTest().
                QIPhaseControl qiNegoPhase = ObjComm.objhelper.GetPreviousQIPhase(
-                                                            qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEGOTIATION, qIPhasePTX.index);
+                                                            qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qIPhasePTX.index);
                if (qiNegoPhase != null)
                {
                   // The data request at element 2 must be present before the inserted request at
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                               result4.UpdateTestResult(TestResult.FAIL);
                            result4.UpdateTestDesc(
                               string.Format("Received {0} response for SRQ/fsk packet at {1}",
-                              respqIMsg.msgType, StaticHelpers.FormatTime(respqIMsg.dStartTime, Units.MS)));
+                              respqIMsg.msgType, StaticHelpers.FormatTime(respqIMsg.dStartTime, Units.MILLI)));
                         }
                         else
                         {
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                            result3.UpdateTestResult(TestResult.NOTVERIFIED);
 
                         result3.UpdateTestDesc("Response observed for RP/1 packet at " +
-                           StaticHelpers.FormatTime(rp1.dStartTime, Units.MS) + " is " + rp1resp.msgType);
+                           StaticHelpers.FormatTime(rp1.dStartTime, Units.MILLI) + " is " + rp1resp.msgType);
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(result3, rp1resp.GlobalPktIndex,
                            rp1resp.dStartTime, rp1resp.dStopTime);
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                      {
                         result3.UpdateTestResult(TestResult.FAIL);
                         result3.UpdateTestDesc("No response observed for RP/1 packet at " +
-                           StaticHelpers.FormatTime(rp1.dStartTime, Units.MS));
+                           StaticHelpers.FormatTime(rp1.dStartTime, Units.MILLI));
                      }
                      qITest.AddTest(result3);
                   }

@@ -116,7 +116,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // Calibration phase lookup with 4 as the last argument; when it fails, the result
                 // text still speaks of power transfer.
-                QIPhaseControl phaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CalibrationPhase, 0, 4);
+                QIPhaseControl phaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, 0, 4);
                 if(phaseControl1!=null)
                 {
                     NegotiationPhase.UpdateTestResult(TestResult.PASS);
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         _SRQ_FSK_Packet.UpdateTestResult(TestResult.PASS);
                                     else
                                         _SRQ_FSK_Packet.UpdateTestResult(TestResult.Completewitherrors);
-                                    _SRQ_FSK_Packet.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", srqfsk_reply_msg.msgType, srqfsk_reply_msg.dStartTime.FormatTime(Units.Millisec)));
+                                    _SRQ_FSK_Packet.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", srqfsk_reply_msg.msgType, srqfsk_reply_msg.dStartTime.FormatTime(Units.MILLI)));
                                     
                                 }
                                 else
@@ -224,14 +224,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     ResponsePackets.UpdateTestResult(TestResult.PASS);
                                 else if ((int)bsutmsg.msgType == (int)MsgType.In_Nak || (int)bsutmsg.msgType == (int)MsgType.In_AkhPrime)
                                     ResponsePackets.UpdateTestResult(TestResult.FAIL);
-                                ResponsePackets.UpdateTestDesc("Response observed for RP/1 packet at " + RP1PacketsList[i].dStartTime.FormatTime(Units.Millisec) + " is " + bsutmsg.msgType.ToString());
+                                ResponsePackets.UpdateTestDesc("Response observed for RP/1 packet at " + RP1PacketsList[i].dStartTime.FormatTime(Units.MILLI) + " is " + bsutmsg.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ResponsePackets, bsutmsg.GlobalPktIndex, bsutmsg.dStartTime, bsutmsg.dStopTime);
 
                             }
                             else
                             {
                                 ResponsePackets.UpdateTestResult(TestResult.Completewitherrors);
-                                ResponsePackets.UpdateTestDesc("No response observed for RP/1 packet at " + RP1PacketsList[i].dStartTime.FormatTime(Units.Millisec));
+                                ResponsePackets.UpdateTestDesc("No response observed for RP/1 packet at " + RP1PacketsList[i].dStartTime.FormatTime(Units.MILLI));
                             }
                             qITest.AddTest(ResponsePackets);
                         }

@@ -148,7 +148,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // Power Transfer phase counts as found only if it holds an RP packet; every later
                 // check depends on it.
-                QIPhaseControl powerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.RP);
+                QIPhaseControl powerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType._24_bit_Received_Power);
                 if (powerTransferPhase != null)
                 {
                     powerTransferTest.UpdateTestResult(TestResult.PASS);
@@ -157,17 +157,17 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // Searches before the Power Transfer phase's index, so only a Negotiation
                     // phase preceding it is accepted. This reads qIvalidationhelpers[0], not the
                     // helper passed in, so both must refer to the same capture.
-                    QIPhaseControl negotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEGOTIATION, powerTransferPhase.index);
+                    QIPhaseControl negotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, powerTransferPhase.index);
                     if (negotiationPhase != null)
                     {
                         //Inserted SRQ/rpr and SRQ/fsk packets
-                        QIMsg srqRprMsg = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_REQUEST, 2);
+                        QIMsg srqRprMsg = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_REQUEST, 2);
                         if (srqRprMsg != null)
                         {
                             // The SRQ/fsk packet is looked for only when the SRQ/rpr packet
                             // (request value 2) was found first; without SRQ/rpr the fsk check is
                             // reported as not tested.
-                            QIMsg srqFskMsg = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_REQUEST, 3);
+                            QIMsg srqFskMsg = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_REQUEST, 3);
                             if (srqFskMsg != null)
                             {
                                 ObjComm.objhelper.VerifySpecificRequest_V2_0(srqFskTest, srqFskMsg, 3, -1, 0, 0, 0);
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         srqFskTest.UpdateTestResult(TestResult.PASS);
                                     else
                                         srqFskTest.UpdateTestResult(TestResult.NotTested);
-                                    srqFskTest.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", fskResponse.msgType, StaticHelpers.FormatTime(fskResponse.dStartTime, Units.ms)), -1);
+                                    srqFskTest.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", fskResponse.msgType, StaticHelpers.FormatTime(fskResponse.dStartTime, Units.MILLI)), -1);
                                 }
                                 else
                                 {
@@ -205,12 +205,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         }
 
                         //Collect RP packets with their responses
-                        List<QIMsg> powerTransferRPs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(powerTransferPhase.qIMsgs, MsgType.RP);
+                        List<QIMsg> powerTransferRPs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(powerTransferPhase.qIMsgs, MsgType._24_bit_Received_Power);
                         // The result is used without a null check; if no Calibration phase
                         // precedes Power Transfer, the next line throws and the catch block only
                         // logs it.
-                        QIPhaseControl calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CALIBRATION, powerTransferPhase.index);
-                        List<QIMsg> calibrationRPs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(calibrationPhase.qIMsgs, MsgType.RP);
+                        QIPhaseControl calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, powerTransferPhase.index);
+                        List<QIMsg> calibrationRPs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(calibrationPhase.qIMsgs, MsgType._24_bit_Received_Power);
                         List<List<QIMsg>> rp0Pairs = new List<List<QIMsg>>();
                         List<List<QIMsg>> rp1Pairs = new List<List<QIMsg>>();
                         List<List<QIMsg>> rp2Pairs = new List<List<QIMsg>>();
@@ -277,14 +277,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     rpResponseTest.UpdateTestResult(TestResult.PASS);
                                 else
                                     rpResponseTest.UpdateTestResult(TestResult.FAIL);
-                                rpResponseTest.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + StaticHelpers.FormatTime(responseTime, Units.ms) + " at " + StaticHelpers.FormatTime(rp0Pairs[0][0].dStopTime, Units.ms), -1);
-                                rpResponseTest.UpdateTestDesc("Response received for RP/0 packet is " + rp0Response.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp0Response.dStartTime, Units.ms), -1);
+                                rpResponseTest.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + StaticHelpers.FormatTime(responseTime, Units.MILLI) + " at " + StaticHelpers.FormatTime(rp0Pairs[0][0].dStopTime, Units.MILLI), -1);
+                                rpResponseTest.UpdateTestDesc("Response received for RP/0 packet is " + rp0Response.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp0Response.dStartTime, Units.MILLI), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpResponseTest, rp0Response.GlobalPktIndex, rp0Response.dStartTime, rp0Response.dStopTime);
                             }
                             else
                             {
                                 rpResponseTest.UpdateTestResult(TestResult.NotTested);
-                                rpResponseTest.UpdateTestDesc("No response received for RP/0 packet at " + StaticHelpers.FormatTime(rp0Pairs[0][0].dStartTime, Units.ms), -1);
+                                rpResponseTest.UpdateTestDesc("No response received for RP/0 packet at " + StaticHelpers.FormatTime(rp0Pairs[0][0].dStartTime, Units.MILLI), -1);
                             }
                         }
                         else
@@ -304,14 +304,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     rpResponseTest.UpdateTestResult(TestResult.PASS);
                                 else
                                     rpResponseTest.UpdateTestResult(TestResult.FAIL);
-                                rpResponseTest.UpdateTestDesc("Measured response for RP/1 packet is " + StaticHelpers.FormatTime(responseTime, Units.ms) + " at " + StaticHelpers.FormatTime(rp1Pairs[0][0].dStopTime, Units.ms), -1);
-                                rpResponseTest.UpdateTestDesc("Response received for RP/1 packet is " + rp1Response.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp1Response.dStartTime, Units.ms), -1);
+                                rpResponseTest.UpdateTestDesc("Measured response for RP/1 packet is " + StaticHelpers.FormatTime(responseTime, Units.MILLI) + " at " + StaticHelpers.FormatTime(rp1Pairs[0][0].dStopTime, Units.MILLI), -1);
+                                rpResponseTest.UpdateTestDesc("Response received for RP/1 packet is " + rp1Response.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp1Response.dStartTime, Units.MILLI), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpResponseTest, rp1Response.GlobalPktIndex, rp1Response.dStartTime, rp1Response.dStopTime);
                             }
                             else
                             {
                                 rpResponseTest.UpdateTestResult(TestResult.NotTested);
-                                rpResponseTest.UpdateTestDesc("No response received for RP/1 packet at " + StaticHelpers.FormatTime(rp1Pairs[0][0].dStartTime, Units.ms), -1);
+                                rpResponseTest.UpdateTestDesc("No response received for RP/1 packet at " + StaticHelpers.FormatTime(rp1Pairs[0][0].dStartTime, Units.MILLI), -1);
                             }
                         }
                         else
@@ -331,14 +331,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     rpResponseTest.UpdateTestResult(TestResult.PASS);
                                 else
                                     rpResponseTest.UpdateTestResult(TestResult.FAIL);
-                                rpResponseTest.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(responseTime, Units.ms) + " at " + StaticHelpers.FormatTime(rp2Pairs[0][0].dStopTime, Units.ms), -1);
-                                rpResponseTest.UpdateTestDesc("Response received for RP/2 packet is " + rp2Response.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp2Response.dStartTime, Units.ms), -1);
+                                rpResponseTest.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(responseTime, Units.MILLI) + " at " + StaticHelpers.FormatTime(rp2Pairs[0][0].dStopTime, Units.MILLI), -1);
+                                rpResponseTest.UpdateTestDesc("Response received for RP/2 packet is " + rp2Response.msgType.ToString() + " at " + StaticHelpers.FormatTime(rp2Response.dStartTime, Units.MILLI), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpResponseTest, rp2Response.GlobalPktIndex, rp2Response.dStartTime, rp2Response.dStopTime);
                             }
                             else
                             {
                                 rpResponseTest.UpdateTestResult(TestResult.NotTested);
-                                rpResponseTest.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(rp2Pairs[0][0].dStartTime, Units.ms), -1);
+                                rpResponseTest.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(rp2Pairs[0][0].dStartTime, Units.MILLI), -1);
                             }
                         }
                         else
@@ -361,14 +361,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     rpResponseTest.UpdateTestResult(TestResult.PASS);
                                 else
                                     rpResponseTest.UpdateTestResult(TestResult.FAIL);
-                                rpResponseTest.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(responseTime, Units.ms) + " at " + StaticHelpers.FormatTime(secondPair[0].dStopTime, Units.ms), -1);
-                                rpResponseTest.UpdateTestDesc("Response received for RP/2 packet is " + secondResponse.msgType.ToString() + " at " + StaticHelpers.FormatTime(secondResponse.dStartTime, Units.ms), -1);
+                                rpResponseTest.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(responseTime, Units.MILLI) + " at " + StaticHelpers.FormatTime(secondPair[0].dStopTime, Units.MILLI), -1);
+                                rpResponseTest.UpdateTestDesc("Response received for RP/2 packet is " + secondResponse.msgType.ToString() + " at " + StaticHelpers.FormatTime(secondResponse.dStartTime, Units.MILLI), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpResponseTest, secondResponse.GlobalPktIndex, secondResponse.dStartTime, secondResponse.dStopTime);
                             }
                             else
                             {
                                 rpResponseTest.UpdateTestResult(TestResult.NotTested);
-                                rpResponseTest.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(secondPair[0].dStartTime, Units.ms), -1);
+                                rpResponseTest.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(secondPair[0].dStartTime, Units.MILLI), -1);
                             }
                         }
                         else
@@ -407,22 +407,22 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         {
             List<StatusMessageElement> statusElements = new List<StatusMessageElement>();
 
-            StatusMessageElement communicationElement = new StatusMessageElement(MsgType.SIG, false, 1, MsgDecodedEnum.NONE, null);
+            StatusMessageElement communicationElement = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.NONE, null);
             communicationElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             communicationElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusElements.Add(communicationElement);
 
-            StatusMessageElement rp1Element = new StatusMessageElement(MsgType.RP, false, 2, MsgDecodedEnum.RP_MODE, 1);
+            StatusMessageElement rp1Element = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 2, MsgDecodedEnum.RP_MODE, 1);
             rp1Element.strReceivedExpData = "Tester sent RP/1 data packet.";
             rp1Element.strNotreceivedExpData = "Tester yet to send RP/1 data packet, please adjust the coil!";
             statusElements.Add(rp1Element);
 
-            StatusMessageElement rp2Element = new StatusMessageElement(MsgType.RP, false, 2, MsgDecodedEnum.RP_MODE, 2);
+            StatusMessageElement rp2Element = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 2, MsgDecodedEnum.RP_MODE, 2);
             rp2Element.strReceivedExpData = "Tester sent RP/2 data packet.";
             rp2Element.strNotreceivedExpData = "Tester yet to send RP/2 data packet, please adjust the coil!";
             statusElements.Add(rp2Element);
 
-            StatusMessageElement rp0Element = new StatusMessageElement(MsgType.RP, false, 2, MsgDecodedEnum.RP_MODE, 0);
+            StatusMessageElement rp0Element = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 2, MsgDecodedEnum.RP_MODE, 0);
             rp0Element.strReceivedExpData = "Tester sent RP/0 data packet.";
             rp0Element.strNotreceivedExpData = "Tester yet to send RP/0 data packet, please adjust the coil!";
             statusElements.Add(rp0Element);

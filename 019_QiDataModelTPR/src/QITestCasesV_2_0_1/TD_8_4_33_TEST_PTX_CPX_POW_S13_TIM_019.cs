@@ -170,7 +170,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // Power transfer counts as started only when the phase begins with an RP packet.
                 // Without this phase, nothing else is graded.
                 AppFrameWork.QIPhaseControl PTPhaseStart = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                    Phase_Type.Phase_StartofPowerTransfer, 0, 0, MsgType.RPP);
+                    Phase_Type.Phase_StartofPowerTransfer, 0, 0, MsgType.Charge_Status);
                 if (PTPhaseStart != null)
                 {
                     QITest.UpdateTestResult(TestResult.PASS);
@@ -186,12 +186,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     if (NegotiationtPhaseStart != null)
                     {
                         // verify presence of SRQ/fsk
-                        var SRQpacket = ObjComm.objhelper.GetExpectedQIMessage(NegotiationtPhaseStart.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_REQUEST_ID, 2);
+                        var SRQpacket = ObjComm.objhelper.GetExpectedQIMessage(NegotiationtPhaseStart.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_REQUEST_ID, 2);
 
                         if (SRQpacket != null)
                         {
 
-                            var SRQfskpacket = ObjComm.objhelper.GetExpectedQIMessage(NegotiationtPhaseStart.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_REQUEST_ID, 3);
+                            var SRQfskpacket = ObjComm.objhelper.GetExpectedQIMessage(NegotiationtPhaseStart.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_REQUEST_ID, 3);
                             if (SRQfskpacket != null)
                             {
                                 ObjComm.objhelper.VerifySpecificRequest_V2_0(QITest3, SRQfskpacket, 3, -1, 2);
@@ -231,10 +231,10 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // the power transfer start phase; the second comes from the power transfer
                         // phase found before it. If that phase lookup returns null, reading its
                         // messages throws, and the catch only logs the error.
-                        var ListOfSRQfskpackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PTPhaseStart.qIMsgs, MsgType.RPP);
-                        var PowerTransferPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_PowerTransfer, PTPhaseStart.index);
+                        var ListOfSRQfskpackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PTPhaseStart.qIMsgs, MsgType.Charge_Status);
+                        var PowerTransferPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, PTPhaseStart.index);
 
-                        var ListOfSRQPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PowerTransferPhase.qIMsgs, MsgType.RPP);
+                        var ListOfSRQPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PowerTransferPhase.qIMsgs, MsgType.Charge_Status);
 
 
 
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         {
                             List<QIMsg> PosSRQRPPair = new List<QIMsg>();
 
-                            var SRQPacketId = ObjComm.objhelper.GetQIdecodedElement(SRQFSKPacket.iMsgElements, MsgDecodedEnum.PowerTransfer_Mode);
+                            var SRQPacketId = ObjComm.objhelper.GetQIdecodedElement(SRQFSKPacket.iMsgElements, MsgDecodedEnum.Power_Transfer_Mode);
                             if (SRQPacketId.DecodedVal == 0)
                             {
                                 var responsepkt = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, SRQFSKPacket, MsgDecodedEnum.Response_Request_ID);
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         foreach (var SRQPacket in ListOfSRQPackets)
                         {
-                            var SRQPacketId = ObjComm.objhelper.GetQIdecodedElement(SRQPacket.iMsgElements, MsgDecodedEnum.PowerTransfer_Mode);
+                            var SRQPacketId = ObjComm.objhelper.GetQIdecodedElement(SRQPacket.iMsgElements, MsgDecodedEnum.Power_Transfer_Mode);
                             if (SRQPacketId.DecodedVal == 1)
                             {
                                 List<QIMsg> NegSRQRPPair = new List<QIMsg>();
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         foreach (var SRQPacket in ListOfSRQPackets)
                         {
-                            var SRQPacketId = ObjComm.objhelper.GetQIdecodedElement(SRQPacket.iMsgElements, MsgDecodedEnum.PowerTransfer_Mode);
+                            var SRQPacketId = ObjComm.objhelper.GetQIdecodedElement(SRQPacket.iMsgElements, MsgDecodedEnum.Power_Transfer_Mode);
                             if (SRQPacketId.DecodedVal == 2)
                             {
                                 List<QIMsg> NeutralSRQRPPair = new List<QIMsg>();
@@ -511,12 +511,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         {
             List<StatusMessageElement> status = new List<StatusMessageElement>();
 
-            StatusMessageElement stsPwrTx = new StatusMessageElement(MsgType.FOD, false, 1, MsgDecodedEnum.Response_Request_ID);
+            StatusMessageElement stsPwrTx = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.Response_Request_ID);
             stsPwrTx.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             stsPwrTx.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             status.Add(stsPwrTx);
 
-            StatusMessageElement stsNeg = new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.Response_Request_ID);
+            StatusMessageElement stsNeg = new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.Response_Request_ID);
             stsNeg.strReceivedExpData = "Tester sent SRQ data packet.";
             stsNeg.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             status.Add(stsNeg);

@@ -145,7 +145,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // Looks for a power transfer phase containing tester RP packets; its index anchors
                 // the search for the earlier phases.
-                QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.Out_RPpacket);
+                QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Out_RPpacket);
 
                 if (phaseControl != null)
                 {
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         SRQ_FSK_Packet.UpdateTestResult(TestResult.PASS);
                                     else
                                         SRQ_FSK_Packet.UpdateTestResult(TestResult.Completewitherrors);
-                                    SRQ_FSK_Packet.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", srqfsk_reply_msg.msgType, srqfsk_reply_msg.dStartTime.FormatTime(Units.Millisec)));
+                                    SRQ_FSK_Packet.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", srqfsk_reply_msg.msgType, srqfsk_reply_msg.dStartTime.FormatTime(Units.MILLI)));
                                     
                                 }
                                 else
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // RP/2 are taken from the calibration phase that precedes it.
                         List<QIMsg> Tester_comPkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(phaseControl.qIMsgs,
                                                      MsgType.Out_RPpacket);
-                        QIPhaseControl ComPhaseControl_BSUT = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CalibrationPhase,
+                        QIPhaseControl ComPhaseControl_BSUT = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase,
                             phaseControl.index);
 
                         // No null check on the calibration phase; if none is found, the exception
@@ -287,14 +287,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 if (t_Response <= ObjQIProtocolTimeParams.t_Response_max && t_Response >= ObjQIProtocolTimeParams.t_Response_min)
                                     RespondPackets.UpdateTestResult(TestResult.PASS);
                                 else RespondPackets.UpdateTestResult(TestResult.FAIL);
-                                RespondPackets.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + t_Response.FormatTime(Units.Millisec) + " at " + rp_0[0][0].dStopTime.FormatTime(Units.Millisec));
-                                RespondPackets.UpdateTestDesc("Response received for RP/0 packet is " + rp_0[0][1].msgType.ToString() + " at " + rp_0[0][1].dStartTime.FormatTime(Units.Millisec));
+                                RespondPackets.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + t_Response.FormatTime(Units.MILLI) + " at " + rp_0[0][0].dStopTime.FormatTime(Units.MILLI));
+                                RespondPackets.UpdateTestDesc("Response received for RP/0 packet is " + rp_0[0][1].msgType.ToString() + " at " + rp_0[0][1].dStartTime.FormatTime(Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(RespondPackets, rp_0[0][1].GlobalPktIndex, rp_0[0][1].dStartTime, rp_0[0][1].dStopTime);
                             }
                             else
                             {
                                 RespondPackets.UpdateTestResult(TestResult.Completewitherrors);
-                                RespondPackets.UpdateTestDesc("No response received for RP/0 packet at " + rp_0[0][0].dStartTime.FormatTime(Units.Millisec));
+                                RespondPackets.UpdateTestDesc("No response received for RP/0 packet at " + rp_0[0][0].dStartTime.FormatTime(Units.MILLI));
 
                             }
 
@@ -313,14 +313,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 if (t_Response <= ObjQIProtocolTimeParams.t_Response_max && t_Response >= ObjQIProtocolTimeParams.t_Response_min)
                                     RespondPackets.UpdateTestResult(TestResult.PASS);
                                 else RespondPackets.UpdateTestResult(TestResult.FAIL);
-                                RespondPackets.UpdateTestDesc("Measured response for RP/1 packet is " + t_Response.FormatTime(Units.Millisec) + " at " + rp_1[0][0].dStopTime.FormatTime(Units.Millisec));
-                                RespondPackets.UpdateTestDesc("Response received for RP/1 packet is " + rp_1[0][1].msgType.ToString() + " at " + rp_1[0][1].dStartTime.FormatTime(Units.Millisec));
+                                RespondPackets.UpdateTestDesc("Measured response for RP/1 packet is " + t_Response.FormatTime(Units.MILLI) + " at " + rp_1[0][0].dStopTime.FormatTime(Units.MILLI));
+                                RespondPackets.UpdateTestDesc("Response received for RP/1 packet is " + rp_1[0][1].msgType.ToString() + " at " + rp_1[0][1].dStartTime.FormatTime(Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(RespondPackets, rp_1[0][1].GlobalPktIndex, rp_1[0][1].dStartTime, rp_1[0][1].dStopTime);
                             }
                             else
                             {
                                 RespondPackets.UpdateTestResult(TestResult.Completewitherrors);
-                                RespondPackets.UpdateTestDesc("No response received for RP/1 packet at " + rp_1[0][0].dStartTime.FormatTime(Units.Millisec));
+                                RespondPackets.UpdateTestDesc("No response received for RP/1 packet at " + rp_1[0][0].dStartTime.FormatTime(Units.MILLI));
 
                             }
 
@@ -339,15 +339,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 t_Response = (rp_2[0][1].dStartTime - rp_2[0][0].dStopTime);
                                 if (t_Response <= ObjQIProtocolTimeParams.t_Response_max && t_Response >= ObjQIProtocolTimeParams.t_Response_min) RespondPackets.UpdateTestResult(TestResult.PASS);
                                 else RespondPackets.UpdateTestResult(TestResult.FAIL);
-                                RespondPackets.UpdateTestDesc("Measured response for RP/2 packet is " + t_Response.FormatTime(Units.Millisec) + " at " + rp_2[0][0].dStopTime.FormatTime(Units.Millisec));
-                                RespondPackets.UpdateTestDesc("Response received for RP/2 packet is " + rp_2[0][1].msgType.ToString() + " at " + rp_2[0][1].dStartTime.FormatTime(Units.Millisec));
+                                RespondPackets.UpdateTestDesc("Measured response for RP/2 packet is " + t_Response.FormatTime(Units.MILLI) + " at " + rp_2[0][0].dStopTime.FormatTime(Units.MILLI));
+                                RespondPackets.UpdateTestDesc("Response received for RP/2 packet is " + rp_2[0][1].msgType.ToString() + " at " + rp_2[0][1].dStartTime.FormatTime(Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(RespondPackets, rp_2[0][1].GlobalPktIndex, rp_2[0][1].dStartTime, rp_2[0][1].dStopTime);
 
                             }
                             else
                             {
                                 RespondPackets.UpdateTestResult(TestResult.Completewitherrors);
-                                RespondPackets.UpdateTestDesc("No response received for RP/2 packet at " + rp_2[0][0].dStartTime.FormatTime(Units.Millisec));
+                                RespondPackets.UpdateTestDesc("No response received for RP/2 packet at " + rp_2[0][0].dStartTime.FormatTime(Units.MILLI));
 
 
                             }
@@ -379,15 +379,15 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     RespondPackets.UpdateTestResult(TestResult.PASS);
                                 else
                                     RespondPackets.UpdateTestResult(TestResult.FAIL);
-                                RespondPackets.UpdateTestDesc("Measured response for RP/2 packet is " + t_Response.FormatTime(Units.Millisec) + " at " + final_RPPacket[1][0].dStopTime.FormatTime(Units.Millisec));
-                                RespondPackets.UpdateTestDesc("Response received for RP/2 packet is " + final_RPPacket[1][1].msgType.ToString() + " at " + final_RPPacket[1][1].dStartTime.FormatTime(Units.Millisec));
+                                RespondPackets.UpdateTestDesc("Measured response for RP/2 packet is " + t_Response.FormatTime(Units.MILLI) + " at " + final_RPPacket[1][0].dStopTime.FormatTime(Units.MILLI));
+                                RespondPackets.UpdateTestDesc("Response received for RP/2 packet is " + final_RPPacket[1][1].msgType.ToString() + " at " + final_RPPacket[1][1].dStartTime.FormatTime(Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(RespondPackets, final_RPPacket[1][1].GlobalPktIndex, final_RPPacket[1][1].dStartTime, final_RPPacket[1][1].dStopTime);
 
                             }
                             else
                             {
                                 RespondPackets.UpdateTestResult(TestResult.Completewitherrors);
-                                RespondPackets.UpdateTestDesc("No response received for RP/2 packet at " + final_RPPacket[1][0].dStartTime.FormatTime(Units.Millisec));
+                                RespondPackets.UpdateTestDesc("No response received for RP/2 packet at " + final_RPPacket[1][0].dStartTime.FormatTime(Units.MILLI));
 
 
                             }

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // Only the first helper in the list is validated, so each run adds exactly one
                 // entry.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.COIL7));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.COIL7));
 
             }
             
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QITestResult resp_test = new QITestResult("TD_8_4_43 : Verify T_Response of DSR/Poll packet", 3);
                 QITestResult srq_verify = new QITestResult("TD_8_4_43 : Verify inserted SRQ/fsk data packet", 4);
 
-                QIPhaseControl controlPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer);
+                QIPhaseControl controlPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
                 if (controlPhase != null)
                 {
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // Searches for the Negotiation phase that comes before the power transfer
                     // phase's index. It reads helper [0], which is the same object as the
                     // qIvalidationhelper parameter.
-                    QIPhaseControl negphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, controlPhase.index);
+                    QIPhaseControl negphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, controlPhase.index);
                     if (negphase != null)
                     {
                         // Occurrence 2 of the E8 request has to be present before occurrence 3,

@@ -182,12 +182,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     if (NegotiationtPhaseStart != null)
                     {
                         // verify presence of SRQ/fsk
-                        var SRQpacket = ObjComm.objhelper.GetExpectedQIMessage(NegotiationtPhaseStart.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_REQUEST_ID, 2);
+                        var SRQpacket = ObjComm.objhelper.GetExpectedQIMessage(NegotiationtPhaseStart.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_REQUEST_ID, 2);
 
                         if (SRQpacket != null)
                         {
 
-                            var SRQfskpacket = ObjComm.objhelper.GetExpectedQIMessage(NegotiationtPhaseStart.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_REQUEST_ID, 3);
+                            var SRQfskpacket = ObjComm.objhelper.GetExpectedQIMessage(NegotiationtPhaseStart.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_REQUEST_ID, 3);
                             if (SRQfskpacket != null)
                             {
                                 // The last argument is 1 here, while TD_8_4_33 passes 2 for the
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
 
 
-                        var PingRpp = ObjComm.objhelper.GetExpectedQIMessage(PTPhaseStart.qIMsgs, MsgType.RPP, MsgDecodedEnum.PowerTransfer_Mode, 0);
+                        var PingRpp = ObjComm.objhelper.GetExpectedQIMessage(PTPhaseStart.qIMsgs, MsgType.Charge_Status, MsgDecodedEnum.Power_Transfer_Mode, 0);
                         var DsrPackets = ObjComm.objhelper.GetExpectedQIMessage(PTPhaseStart.qIMsgs, MsgType.Poll_Request, MsgDecodedEnum.Poll_request_status, 0x33);
 
                         if (PingRpp != null)
@@ -358,12 +358,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         {
             List<StatusMessageElement> status = new List<StatusMessageElement>();
 
-            StatusMessageElement stsPwrTx = new StatusMessageElement(MsgType.FOD, false, 1, MsgDecodedEnum.Response_Request_ID);
+            StatusMessageElement stsPwrTx = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.Response_Request_ID);
             stsPwrTx.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             stsPwrTx.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             status.Add(stsPwrTx);
 
-            StatusMessageElement stsNeg = new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.Response_Request_ID);
+            StatusMessageElement stsNeg = new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.Response_Request_ID);
             stsNeg.strReceivedExpData = "Tester sent SRQ data packet.";
             stsNeg.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             status.Add(stsNeg);

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     List<QiPacket> lstPackets = new List<QiPacket>();
                     // The packet the tester repeats during power transfer. ValidateTest later
                     // collects every packet of this message type from the power transfer phase.
-                    QiPacket infdsrpacket = new QiPacket(3, 0x00, (byte)MsgType.POW_TRANSFER__EXTPOWER_PROFILE_CHANGE, 0x00);
+                    QiPacket infdsrpacket = new QiPacket(3, 0x00, (byte)MsgType.Data_Stream_Response, 0x00);
                     infdsrpacket.payload = new List<byte>() { 0x33 };
                     // A preamble count of zero is set explicitly on the looped packet instead of
                     // relying on the constructor default.
@@ -113,14 +113,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QITestResult rp2100response = new QITestResult("TD_8_4_43 : Verify T_Response of DSR/Poll packet", 3);
                 QITestResult inserted_fsk = new QITestResult("TD_8_4_43 : Verify inserted SRQ/fsk data packet", 4);
                 // Search window 0..10 passed to GetExpectedQIphase.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 10);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
                 if (qIPhase != null)
                 {
                     ptActive.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ptActive);
                     // Reads qIvalidationhelpers[0] instead of the parameter. This is the same
                     // object only when ValidateTest() is the caller.
-                    QIPhaseControl negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEGOTIATION, qIPhase.index);
+                    QIPhaseControl negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase.index);
                     if (negotiation != null)
                     {
                         // Occurrence 2 is the request the transmitter sends itself. Only if it is
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 {
                                     // The inserted request passes only if it is answered by a
                                     // CONFIGURATION packet. Any other response type fails.
-                                    if (inFSK_Response.msgType == MsgType.CONFIGURATION)
+                                    if (inFSK_Response.msgType == MsgType.Configuration)
                                         inserted_fsk.UpdateTestResult(TestResult.PASS);
                                     else
                                         inserted_fsk.UpdateTestResult(TestResult.FAIL);
@@ -166,8 +166,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             inserted_fsk.UpdateTestDesc("Tester failed to send SRQ/rpr packet");
                             qITest.AddTest(inserted_fsk);
                         }
-                        QIMsg rp0 = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.SIGNAL_STRENGTH,MsgDecodedEnum.PARENT_24__TEST_SPECIFIC,0);
-                        QIMsg extInfo = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.POW_TRANSFER__EXTPOWER_PROFILE_CHANGE, MsgDecodedEnum.PARENT_38_INFORMATION_PACKET,51);
+                        QIMsg rp0 = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.Signal_Strength,MsgDecodedEnum.PARENT_24__TEST_SPECIFIC,0);
+                        QIMsg extInfo = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.Data_Stream_Response, MsgDecodedEnum.PARENT_38_INFORMATION_PACKET,51);
                         if (rp0 != null)
                         {
                             if (extInfo!= null)
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // Every looped packet in the phase, in capture order. Spacing must fall
                         // between 2000 and 3000. The spacing check adds its outcome to
                         // extInfoPacket after the start-window check above.
-                        List<QIMsg> extinfochk = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.POW_TRANSFER__EXTPOWER_PROFILE_CHANGE);
+                        List<QIMsg> extinfochk = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs, MsgType.Data_Stream_Response);
                         ObjComm.objhelper.ValidateConsecutivePacketTiming(extInfoPacket, extinfochk, 3000, 2000);
                         qITest.AddTest(extInfoPacket);
                         QIProtocolTimeParams time = new QIProtocolTimeParams();

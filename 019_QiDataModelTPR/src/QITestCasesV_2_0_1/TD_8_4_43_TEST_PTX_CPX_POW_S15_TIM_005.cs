@@ -36,7 +36,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 {
                     //dsrpackets
                     List<QiPacket> lstPackets = new List<QiPacket>();
-                    QiPacket infdsrpacket = new QiPacket(3, 0x00, (byte)MsgType.POW_TRANSFER__EXTPOWER_PROFILE_CHANGE, 0x00);
+                    QiPacket infdsrpacket = new QiPacket(3, 0x00, (byte)MsgType.Data_Stream_Response, 0x00);
                     infdsrpacket.payload = new List<byte>() { 0x33 };
                     infdsrpacket.PreambleCount = 0;
                     lstPackets.Add(infdsrpacket);
@@ -91,13 +91,13 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 QITestResult extInfoPacket = new QITestResult("TD_8_4_43 : Verify DSR/Poll packet", 2);
                 QITestResult rp2100response = new QITestResult("TD_8_4_43 : Verify T_Response of DSR/Poll packet", 3);
                 QITestResult inserted_fsk = new QITestResult("TD_8_4_43 : Verify inserted SRQ/fsk data packet", 4);
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 10);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
                 if (qIPhase != null)
                 {
                     ptActive.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ptActive);
                     // Uses qIvalidationhelpers[0], not the parameter.
-                    QIPhaseControl negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEGOTIATION, qIPhase.index);
+                    QIPhaseControl negotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase.index);
                     if (negotiation != null)
                     {
                         // Occurrence 2 must exist before occurrence 3, the inserted request, is
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 QIMsg inFSK_Response = ObjComm.objhelper.GetQImessageResponse(negotiation.qIMsgs, inserted_FSKpkt, MsgDecodedEnum.CHILD_0_DATA_PACKET);
                                 if (inFSK_Response != null)
                                 {
-                                    if (inFSK_Response.msgType == MsgType.CONFIGURATION)
+                                    if (inFSK_Response.msgType == MsgType.Configuration)
                                         inserted_fsk.UpdateTestResult(TestResult.PASS);
                                     else
                                         inserted_fsk.UpdateTestResult(TestResult.FAIL);
@@ -140,8 +140,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             inserted_fsk.UpdateTestDesc("Tester failed to send SRQ/rpr packet");
                             qITest.AddTest(inserted_fsk);
                         }
-                        QIMsg rp0 = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.SIGNAL_STRENGTH,MsgDecodedEnum.PARENT_24__TEST_SPECIFIC, 0);
-                        QIMsg extInfo = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.POW_TRANSFER__EXTPOWER_PROFILE_CHANGE, MsgDecodedEnum.PARENT_38_INFORMATION_PACKET,51);
+                        QIMsg rp0 = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.Signal_Strength,MsgDecodedEnum.PARENT_24__TEST_SPECIFIC, 0);
+                        QIMsg extInfo = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.Data_Stream_Response, MsgDecodedEnum.PARENT_38_INFORMATION_PACKET,51);
                         if (rp0 != null)
                         {
                             if (extInfo != null)
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             extInfoPacket.UpdateTestResult(TestResult.FAIL);
                             extInfoPacket.UpdateTestDesc("Tester unable to send RP/0 data packet .");
                         }
-                        List<QIMsg> extinfochk = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs,MsgType.POW_TRANSFER__EXTPOWER_PROFILE_CHANGE);
+                        List<QIMsg> extinfochk = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase.qIMsgs,MsgType.Data_Stream_Response);
                         // Spacing between looped packets must be between 2000 and 3000, and the
                         // result is added to the same extInfoPacket entry.
                         ObjComm.objhelper.ValidateConsecutivePacketTiming(extInfoPacket, extinfochk, 3000, 2000);

@@ -135,7 +135,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 if (PowerTransferGroups.Count > 0)
                 {
                     var Sequences_List = new List<List<QIMsg>>();
-                    List<MsgType> SequenceTypes = new List<MsgType>() { MsgType.MSG_NEGO, MsgType.MSG_SRQ_FSK, MsgType.MSG_RP_0 };
+                    List<MsgType> SequenceTypes = new List<MsgType>() { MsgType.Renegotiate, MsgType.MSG_SRQ_FSK, MsgType.MSG_RP_0 };
                     QIMsg NegoPkt = null;
                     QIMsg SRQPkt = null;
                     QIMsg RPPkt = null;
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // sequence at index 2.
                             if (Sequences_List.Count > 2)
                             {
-                                QIMsg PowerTransferPkt = PowerTransferGroups[grp].Find(x => x.msgType == MsgType.MSG_CE || x.msgType == MsgType.MSG_RP_0);
+                                QIMsg PowerTransferPkt = PowerTransferGroups[grp].Find(x => x.msgType == MsgType.Control_Error || x.msgType == MsgType.MSG_RP_0);
                                 if (PowerTransferPkt != null)
                                 {
                                     requiredtransferandmode.UpdateTestResult(TestResult.PASS);
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                                 {
                                                     RenegotiateCheck.UpdateTestResult(TestResult.PASS);
                                                     ResponsePkt = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, SRQPkt, MsgDecodedEnum.MSG_DEC_M_RESPONSE);
-                                                    if (ResponsePkt != null && ResponsePkt.msgType == MsgType.MSG_ACK)
+                                                    if (ResponsePkt != null && ResponsePkt.msgType == MsgType.ACK)
                                                     {
                                                         SRQResponseCheck.TestResult = TestResult.PASS;
                                                         SRQResponseCheck.UpdateTestDesc("Response generated for SRQ/fsk packet at " + StaticHelpers.FormatTime(ResponsePkt.dStartTime, Units.MilliSec) + " is ACK.");
@@ -384,12 +384,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> _ret = new List<StatusMessageElement>();
-            StatusMessageElement sms = new StatusMessageElement(MsgType.MSG_CE, false, 1, MsgDecodedEnum.MSG_DEC_M_RESPONSE);
+            StatusMessageElement sms = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.MSG_DEC_M_RESPONSE);
             sms.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sms.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             _ret.Add(sms);
 
-            StatusMessageElement sms2 = new StatusMessageElement(MsgType.MSG_NEGO, false, 2, MsgDecodedEnum.MSG_DEC_M_RESPONSE);
+            StatusMessageElement sms2 = new StatusMessageElement(MsgType.Renegotiate, false, 2, MsgDecodedEnum.MSG_DEC_M_RESPONSE);
             sms2.strReceivedExpData = "Tester sent NEGO data packet.";
             sms2.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             _ret.Add(sms2);

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // The negotiation constraints ask the tester to send SRQ/fsk and then SRQ/en in
                 // each renegotiation; the list begins with the values decoded for
                 // SRQ_Fsk_Supported.
-                ObjComm.StartTestCase_V_1_3((uint)AppFrameWork.TOServicesEnum.TOMax_PowerTransfer, coilToActivate, AppFrameWork.SectionID.NEG, true, true, enumSupport, false, -1, true, 0);
+                ObjComm.StartTestCase_V_1_3((uint)AppFrameWork.TOServicesEnum.TOMax_PowerTransfer, coilToActivate, AppFrameWork.SectionID.Negotiation_Phase, true, true, enumSupport, false, -1, true, 0);
                 // Ping happens on COIL1 and the run then continues on COIL2, the coil the captured
                 // messages are tagged with.
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Ping, AppFrameWork.CoilType.COIL1, true, true, false);
@@ -44,7 +44,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // interval given here, before the captured messages are read.
                 ObjComm.waitforvalidMsgs(10, 650, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coilToActivate));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, coilToActivate));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return retVal;
@@ -87,14 +87,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 // Both the search for the Power Transfer phase and the Detection lookup start at
                 // the Power Transfer phase's index, so only phases after it are considered.
-                AppFrameWork.QIPhaseControl tftPngRcv = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Power_Transfer, 0, 0, AppFrameWork.MsgType.NULL);
+                AppFrameWork.QIPhaseControl tftPngRcv = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Power_transfer_Phase, 0, 0, AppFrameWork.MsgType.Power_Transmitter_Data_Not_Available);
                 if (tftPngRcv != null)
                 {
                     AppFrameWork.QIPhaseControl ptPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Digital_Ping, tftPngRcv.index);
                     if (ptPhase != null)
                     {
                         List<AppFrameWork.QIMsg> qiMessages = null;
-                        AppFrameWork.QIPhaseControl tftDetect = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Detection, tftPngRcv.index, 0, AppFrameWork.MsgType.NULL);
+                        AppFrameWork.QIPhaseControl tftDetect = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Detection, tftPngRcv.index, 0, AppFrameWork.MsgType.Power_Transmitter_Data_Not_Available);
 
                         // Messages are limited to the span from the Digital Ping before power
                         // transfer up to the next Detection, if any; without a later Detection the
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // Without five renegotiations, more than four End Power Transfer
                             // messages show the charger kept ending power instead of answering the
                             // sequence, which counts as a failure rather than an incomplete run.
-                            var ACKforATN_seenonandafterpkt11 = qiMessages.FindAll(x => x.msgType == AppFrameWork.MsgType.EndPowerTransfer);
+                            var ACKforATN_seenonandafterpkt11 = qiMessages.FindAll(x => x.msgType == AppFrameWork.MsgType.End_Power_Transfer);
                             if (ACKforATN_seenonandafterpkt11.Count > 4)
                             {
                                 qITestResult2.UpdateTestResult(AppFrameWork.TestResult.FAIL);

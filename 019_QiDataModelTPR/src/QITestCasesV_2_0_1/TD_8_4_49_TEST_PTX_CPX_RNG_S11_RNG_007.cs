@@ -171,7 +171,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                         else
                                             eQIPacket.UpdateTestResult(TestResult.TEST_EXCEPTION);
 
-                                        eQIPacket.UpdateTestDesc($"Received {qimsgres.msgType} response for SRQ/fsk packet at { StaticHelpers.FormatTime(qimsgres.dStartTime,Units.s) }");
+                                        eQIPacket.UpdateTestDesc($"Received {qimsgres.msgType} response for SRQ/fsk packet at { StaticHelpers.FormatTime(qimsgres.dStartTime,Units.SECONDS) }");
                                     }
                                     else
                                     {
@@ -334,7 +334,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             testrequires.strReceivedExpData = $"BSUT entered into Negotiation Phase.";
             testrequires.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
 
-            StatusMessageElement validateRPP = new StatusMessageElement(MsgType.Signal_Strength_Packet, false, 2, MsgDecodedEnum.Tester);
+            StatusMessageElement validateRPP = new StatusMessageElement(MsgType.Signal_Strength, false, 2, MsgDecodedEnum.Tester);
 
             validateRPP.strReceivedExpData = $"Tester sent SRQ data packet.";
             validateRPP.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";

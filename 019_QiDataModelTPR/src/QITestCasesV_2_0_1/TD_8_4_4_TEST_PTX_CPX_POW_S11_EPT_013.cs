@@ -61,7 +61,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 // The packet list is looped in no-response mode. Only Packet1 is in the list.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.NO_RESPONSE_MODE, lspkts);
-                ObjComm.StartTestCase_V_1_3(51, CoilType.LC1e5mA, SectionID.POWER_TRANSFER, false, false, null, false, -1, true, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(51, CoilType.LC1e5mA, SectionID.Power_Transfer_Phase, false, false, null, false, -1, true, 0, false, false, -1);
 
                 //Prompt operator to remove
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE, CoilType.LC1e5mA, true, true, false);
@@ -128,12 +128,12 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             if (element.ParamValue == 14)
                             {
                                 sub1Test.UpdateTestResult(TestResult.PASS);
-                                sub1Test.UpdateTestDesc("Tester sent EPT/ptxnfc data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
+                                sub1Test.UpdateTestDesc("Tester sent EPT/ptxnfc data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {
                                 sub1Test.UpdateTestResult(TestResult.FAIL);
-                                sub1Test.UpdateTestDesc("Tester unable to send EPT/ptxnfc data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.ms));
+                                sub1Test.UpdateTestDesc("Tester unable to send EPT/ptxnfc data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                             }
                             qITest.AddTest(sub1Test, true);
 

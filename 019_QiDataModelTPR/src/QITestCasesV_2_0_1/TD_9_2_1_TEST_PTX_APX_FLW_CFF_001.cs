@@ -160,9 +160,9 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             QITestResult TestCertValidationResult = new QITestResult("TD 9_2_1_CFF : Validate Get_Certificate and Certificate Sequence", 4);
             try
             {
-                Phase_Type phase = Phase_Type.PT;
+                Phase_Type phase = Phase_Type.Power_transfer_Phase;
 
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR) phase = Phase_Type.MPP_Power_Transfer;
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR) phase = Phase_Type.MPP_Power_transfer_phase;
                 QIPhaseControl PtPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase);
                 if (PtPhase != null)
                 {
@@ -175,14 +175,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                     // A null result means no Challenge_Auth was found, and in that case the
                     // signature subtest is not reported at all.
-                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth) != null)
+                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE_AUTH) != null)
                     {
                         var _msg = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.AuthPktType == Auth_Pkt_Type.CHALLNG_AUTHSIG);
                         if (_msg.Count > 0)
                         {
                             // The last CHALLNG_AUTHSIG assertion decides the result, so an earlier
                             // invalid signature followed by a valid one still passes.
-                            if (_msg.Last().AuthStat == Auth_Status.VALID) CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.PASS);
+                            if (_msg.Last().AuthStat == Auth_Status.Valid) CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.PASS);
                             else CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.FAIL);
                             CHALLNG_AUTHSIGstatus.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", _msg.Last().AuthStat));
                             ModuleHelperTPR.Map_TestResult_Timing(CHALLNG_AUTHSIGstatus, _msg.Last().dStartTime, _msg.Last().dStopTime);

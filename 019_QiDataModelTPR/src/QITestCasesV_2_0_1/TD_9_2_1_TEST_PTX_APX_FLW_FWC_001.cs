@@ -142,8 +142,8 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             QITestResult CHALLNG_AUTHSIGstatus = new QITestResult("TD 9_2_1_FWC : Validate Challenge_Auth Signature", 3);
             try
             {
-                Phase_Type phase = Phase_Type.PT;
-                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR) phase = Phase_Type.MPP_Power_Transfer;
+                Phase_Type phase = Phase_Type.Power_transfer_Phase;
+                if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR) phase = Phase_Type.MPP_Power_transfer_phase;
                 QIPhaseControl PtPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase);
                 if (PtPhase != null)
                 {
@@ -154,14 +154,14 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Cert, 0, false);
                         // Each response is checked only when its request was found: Digests after
                         // GetDigests, and Authsig after Challenge_Auth.
-                        if (ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GetDigests) != null) ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Digests, 0, false);
-                        if (ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth) != null) ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Authsig, 0, false);
+                        if (ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_DIGESTS) != null) ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.DIGESTS, 0, false);
+                        if (ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE_AUTH) != null) ObjComm.objhelper.ValidateAuthExpectedMsgs(TestSubResult2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Authsig, 0, false);
                         // Unlike the challenge-first test, this takes the first CHALLNG_AUTHSIG
                         // assertion, not the last.
                         var _msg = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.CHALLNG_AUTHSIG);
                         if (_msg != null)
                         {
-                            if (_msg.AuthStat == Auth_Status.VALID) CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.PASS);
+                            if (_msg.AuthStat == Auth_Status.Valid) CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.PASS);
                             else CHALLNG_AUTHSIGstatus.UpdateTestResult(TestResult.FAIL);
                             CHALLNG_AUTHSIGstatus.UpdateTestDesc(string.Format("Signature contained in Challenge_Auth is {0}", _msg.AuthStat));
                             ModuleHelperTPR.Map_TestResult_Timing(CHALLNG_AUTHSIGstatus, _msg.dStartTime, _msg.dStopTime);

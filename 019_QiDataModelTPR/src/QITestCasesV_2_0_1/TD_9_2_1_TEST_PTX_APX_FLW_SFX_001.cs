@@ -236,7 +236,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         // The signature verdict comes from the firmware assertion messages, not
                         // from AuthMsgList.
-                        var challngAuthMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.ChallengeAuth);
+                        var challngAuthMsg = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.Challenge_Auth);
                         if (challngAuthMsg != null)
                         {
 

@@ -89,7 +89,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                         // Only the first helper is read during validation, so this Add must stay
                         // the single entry per run.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coil));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, coil));
                         // Caching is turned off after capture in MPP mode. Challenge-first is
                         // turned off in the other branch instead.
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                         // This branch stores the raw stream list. The MPP branch stores
                         // Getupdatedmsgs instead.
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.m_StrmSrv.AllQImsgs, AppFrameWork.ComplianceSubtestEnum.None, CoilType.HighPower));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.m_StrmSrv.AllQImsgs, AppFrameWork.ComplianceSubtestEnum.NONE, CoilType.HighPower));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableChallangeFirst(false);
                     }
                 }
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     // qIvalidationhelper parameter.
                     for (int i = 0; i < qIvalidationhelpers[0].FWassersionMsgs.Count; i++)
                     {
-                        if (qIvalidationhelpers[0].FWassersionMsgs[i].AuthPktType == Auth_Pkt_Type.CHALLENGE_AUTH)
+                        if (qIvalidationhelpers[0].FWassersionMsgs[i].AuthPktType == Auth_Pkt_Type.Challenge_Auth)
                             signmsg.Add(qIvalidationhelpers[0].FWassersionMsgs[i]);
                     }
                     if (signmsg.Count > 0)

@@ -292,7 +292,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     (qIPhase.qIMsgs[i].msgType == AppFrameWork.MsgType.COM && qIPhase.qIMsgs[i].msgCategory == AppFrameWork.MsgCategory.Authentication))
                 {
                     digestMsg = qIPhase.qIMsgs[i];
-                    var listmsgele = m_ObjComm.objhelper.GetQIdecodedElement(qIPhase.qIMsgs[i].iMsgElements, AppFrameWork.MsgDecodedEnum.SlotMask);
+                    var listmsgele = m_ObjComm.objhelper.GetQIdecodedElement(qIPhase.qIMsgs[i].iMsgElements, AppFrameWork.MsgDecodedEnum.Slot_Mask);
                     if (listmsgele != null)
                     {
                         break;

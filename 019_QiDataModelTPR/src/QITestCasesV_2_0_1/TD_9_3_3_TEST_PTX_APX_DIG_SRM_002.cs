@@ -167,7 +167,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         var getdigestresult = m_ObjComm.objhelper.ValidateAuthExpectedMsgs(subResult, m_ObjComm.m_StrmSrv.AuthMsgList, AppFrameWork.AuthenticationMsgType.CertificateSignature);
                         if (getdigestresult != null)
                         {
-                            var slotReturnedmask = m_ObjComm.objhelper.GetQIdecodedElement(getdigestresult.msgElements, AppFrameWork.MsgDecodedEnum.SlotMask);
+                            var slotReturnedmask = m_ObjComm.objhelper.GetQIdecodedElement(getdigestresult.msgElements, AppFrameWork.MsgDecodedEnum.Slot_Mask);
                             // A missing element counts as a mismatch as well. On a mismatch,
                             // m_AuthResult is added here and then added again at the end, so it
                             // can appear twice.

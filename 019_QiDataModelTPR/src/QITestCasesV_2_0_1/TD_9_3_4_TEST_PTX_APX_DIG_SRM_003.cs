@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             try
             {
                 // To validate the flow pertaining to Power Transfer phase in case of PTx
-                Phase_Type phase = Phase_Type.PowerTransfer;
+                Phase_Type phase = Phase_Type.Power_transfer_Phase;
                 // In MPP mode the flow is checked in the MPP data phase instead of power transfer.
                 if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
@@ -323,7 +323,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
             // One expected QUERY_ID element; its two strings are shown depending on whether
             // communication with the BSUT has been seen.
-            StatusMessageElement msgElement = new StatusMessageElement(MsgType.QUERY_ID, false, 1, MsgDecodedEnum.none);
+            StatusMessageElement msgElement = new StatusMessageElement(MsgType.QUERY_ID, false, 1, MsgDecodedEnum.NONE);
             msgElement.strReceivedExpData = "Tester established Communication with BSUT.";
             msgElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMessages.Add(msgElement);

@@ -208,7 +208,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             try
             {
                 // To validate the flow pertaining to Power Transfer phase in case of PTx
-                Phase_Type phase = Phase_Type.PowerTransfer;
+                Phase_Type phase = Phase_Type.Power_transfer_Phase;
                 if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
                 {
                     phase = Phase_Type.MPP_Data;
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                         if (getdigestsMsg != null)
                         {
-                            QIMsgElement digestslotmask = m_ObjComm.objhelper.GetQIdecodedElement(getdigestsMsg.msgElements, MsgDecodedEnum.SlotMask);
+                            QIMsgElement digestslotmask = m_ObjComm.objhelper.GetQIdecodedElement(getdigestsMsg.msgElements, MsgDecodedEnum.Slot_Mask);
                             // A missing slot mask element also gives a null ParamValue here and is
                             // treated as not equal to 15.
                             if (digestslotmask?.ParamValue != 15)
@@ -326,7 +326,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
         {
             List<StatusMessageElement> StatusMessages = new List<StatusMessageElement>();
 
-            StatusMessageElement msgElement = new StatusMessageElement(MsgType.QUERY_ID, false, 1, MsgDecodedEnum.none);
+            StatusMessageElement msgElement = new StatusMessageElement(MsgType.QUERY_ID, false, 1, MsgDecodedEnum.NONE);
             msgElement.strReceivedExpData = "Tester established Communication with BSUT.";
             msgElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMessages.Add(msgElement);

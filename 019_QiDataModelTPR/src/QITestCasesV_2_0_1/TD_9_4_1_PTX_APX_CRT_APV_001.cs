@@ -76,7 +76,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.Pol_UserInteractions(TestAction.Wait, CoilType.NONE);
                         ObjComm.Pol_UserInteractions(TestAction.Remove_Add, coil);
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coil));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, coil));
                     }
                     else
                     {
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.Pol_UserInteractions(TestAction.Remove_Add, CoilType.HighPower);
 
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, CoilType.HighPower));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, CoilType.HighPower));
                     }
                 }
                 //To stop service

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // The MPP branch waits with a fixed 300 and an empty zero-count status
                         // message.
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coil_type)); // Added for validation purpose.
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coil_type)); // Added for validation purpose.
                     }
                     else
                     {
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.Pol_UserInteractions(TestAction.StopTx, CoilType._1700, true, true); // Stop TX
                         // The wait uses the ten-minute timing parameter and AddStatusMsgs.
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType._1700)); // Added for validation purpose.
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType._1700)); // Added for validation purpose.
                     }
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // 500 between them.
                         ObjComm.Pol_UserInteractions(TestAction.StopTx, coil_type, true, true); // Stop TX
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coil_type)); // Added for validation purpose.
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coil_type)); // Added for validation purpose.
                     }
                     else
                     {
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // The wait uses the ten-minute timing parameter and AddStatusMsgs, not the
                         // fixed 300 and zero-count message used in MPP mode.
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType._1700)); // Added for validation purpose.
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType._1700)); // Added for validation purpose.
                     }
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                     if (final_offset == (0x600))
                     {
                         TestResultObject.UpdateTestResult(TestResult.PASS);
-                        TestResultObject.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + GET_DIGEST_REQ_1.dStartTime.FormatTime(Units.milliseconds));
+                        TestResultObject.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + GET_DIGEST_REQ_1.dStartTime.FormatTime(Units.MILLI));
                         TestResultObject.Map_TestResult_Timing(GET_DIGEST_REQ_1.QiMsgs.First().dStartTime, GET_DIGEST_REQ_1.QiMsgs.Last().dStopTime);
                         qITest.AddTest(TestResultObject);
                         //verify certificate response

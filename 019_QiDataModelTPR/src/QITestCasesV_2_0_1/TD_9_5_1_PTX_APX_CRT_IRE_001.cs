@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 List<AuthMsg> lstAuthMsg = ObjComm.m_StrmSrv.AuthMsgList;
 
                 // Verify response to GET_CERTIFICATE Request 1
-                AuthMsg GetCertificate1 = lstAuthMsg.Find(x => x.AuthMsgType == AuthenticationMsgType.MSG_GET_CERTIFICATE 
+                AuthMsg GetCertificate1 = lstAuthMsg.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE 
                     && x.msgElements.GetMsgElement(MsgDecodedEnum.Slot_Number).DecodedVal == 2);
 
                 // The first request is found as the first GET_CERTIFICATE message whose slot
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             _offset = ((RspGetCertificate1.Payload[1] << 8) | (RspGetCertificate1.Payload[2]));
 
                             // Verify GET_CERTIFICATE Request 2
-                            AuthMsg GetCertificate2 = lstAuthMsg.Find(x => x.AuthMsgType == AuthenticationMsgType.MSG_GET_CERTIFICATE 
+                            AuthMsg GetCertificate2 = lstAuthMsg.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE 
                                 && x.dStartTime > GetCertificate1.dStartTime);
 
                             if (GetCertificate2 != null)
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     }
 
                                     // The decoded error code must be 1.
-                                    if (Rsp_GetCertificate2.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_CODE).DecodedVal == 1)
+                                    if (Rsp_GetCertificate2.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 1)
                                     {
                                         test4.TestResult = TestResult.PASS;
                                         test4.UpdateTestDesc("Error code set to 0x01");
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                     }
 
                                     // The decoded error data must be 0.
-                                    if (Rsp_GetCertificate2.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_DATA).DecodedVal == 0)
+                                    if (Rsp_GetCertificate2.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0)
                                     {
                                         test4.TestResult = TestResult.PASS;
                                         test4.UpdateTestDesc("Error data set to 0x00");

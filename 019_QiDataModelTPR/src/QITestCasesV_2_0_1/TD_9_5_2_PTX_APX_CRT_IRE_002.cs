@@ -180,7 +180,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         if (respAuthMsg != null && respAuthMsg.AuthMsgType == AuthenticationMsgType.RESP_ERROR)
                         {
                             // Passes only when both the error code is 1 and the error data is 0.
-                            if(respAuthMsg.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_CODE).DecodedVal == 1 && respAuthMsg.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_DATA).DecodedVal == 0)
+                            if(respAuthMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 1 && respAuthMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0)
                             {
                                 qITestRes.UpdateTestDesc("PTx responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
                                 qITestRes.UpdateTestResult(TestResult.PASS);
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + e);
             }
 
             #endregion

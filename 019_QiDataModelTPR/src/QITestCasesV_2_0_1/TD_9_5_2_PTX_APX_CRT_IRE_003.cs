@@ -75,7 +75,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // An empty status message with a zero count is passed here, while the
                         // other branch passes the one built by AddStatusMsgs with a count of 1.
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coil_type)); // Added for validation purpose.
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coil_type)); // Added for validation purpose.
                     }
                     else
                     {
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // The wait here uses the ten-minute timing parameter, not the fixed 300
                         // used in MPP mode.
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType._1700)); // Added for validation purpose.
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType._1700)); // Added for validation purpose.
                     }
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);

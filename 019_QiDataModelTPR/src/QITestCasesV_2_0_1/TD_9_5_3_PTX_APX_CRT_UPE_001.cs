@@ -173,7 +173,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // the description. The last check, error data, decides the final
                             // result. For example, a wrong header followed by correct code and
                             // data still ends as PASS with the text "Error data set to 0x01".
-                            if(firstAuthreceived.msgElements.GetMsgElement( MsgDecodedEnum.ERROR_CODE).DecodedVal == 0x02)
+                            if(firstAuthreceived.msgElements.GetMsgElement( MsgDecodedEnum.Error_Code).DecodedVal == 0x02)
                             {
                                 qITestErroe.TestResult = TestResult.PASS;
                                 qITestErroe.UpdateTestDesc("Error code set to 0x02");
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 qITestErroe.TestResult = TestResult.FAIL;
                                 qITestErroe.UpdateTestDesc("Error code not set to 0x02");
                             }
-                            if (firstAuthreceived.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_DATA).DecodedVal == 0x01)
+                            if (firstAuthreceived.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0x01)
                             {
                                 qITestErroe.TestResult = TestResult.PASS;
                                 qITestErroe.UpdateTestDesc("Error data set to 0x01");
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestCaseEnum.ToString() + " --> ValidateTest()" + e);
             }
 
             #endregion

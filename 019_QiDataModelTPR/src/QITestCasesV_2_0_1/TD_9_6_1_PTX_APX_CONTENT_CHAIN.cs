@@ -91,7 +91,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         // Blocks until at least 30 valid messages arrive or the ten-minute delay
                         // passes; whatever was captured is stored either way.
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, ctCoilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, ctCoilType));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
                     else
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.Primary_A1);
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Primary_A1));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Primary_A1));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
                 }
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 // Certificate responses come from the stream service's shared AuthMsgList, not
                 // from the helper passed in, so they include every transmitter seen in the
                 // session.
-                List<AuthMsg> qICertMsg = AuthMsgList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.Get_Certificate);
+                List<AuthMsg> qICertMsg = AuthMsgList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE);
                 // With fewer than two messages ToolError is set, but the loop still validates
                 // those present. A null list would make this comparison false and then throw in
                 // foreach, which the catch logs.

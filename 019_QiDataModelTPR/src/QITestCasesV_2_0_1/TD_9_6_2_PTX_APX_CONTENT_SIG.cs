@@ -77,7 +77,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.Primary_A4);
                         ObjComm.Pol_UserInteractions(TestAction.Place, ctCoilType);
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, ctCoilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, ctCoilType));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
                     else
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.Primary_A1);
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Primary_A1));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Primary_A1));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
                 }
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
                 List<AuthMsg> AuthMsgList = ObjComm.m_StrmSrv.AuthMsgList;
 
-                List<AuthMsg> qICertMsg = AuthMsgList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.Get_Certificate);
+                List<AuthMsg> qICertMsg = AuthMsgList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE);
                 // An empty message with the default start time, so the first Find matches the
                 // earliest type-128 assertion.
                 AssersionMsg certificateChain = new AssersionMsg();

@@ -203,7 +203,7 @@ using ManufacturerCACert = ElteNor.ManufacturerCACert;
                         if (LeafCertmsg != null)
                             LeafCert.UpdateCertificateFields(LeafCertmsg.PayloadBytes);
 
-                        List<MsgDecodedEnum> Lstcert = new List<MsgDecodedEnum>() { MsgDecodedEnum.SIGNATURE, MsgDecodedEnum.ECC_PUBLIC_KEY, MsgDecodedEnum.VERSION };
+                        List<MsgDecodedEnum> Lstcert = new List<MsgDecodedEnum>() { MsgDecodedEnum.signature, MsgDecodedEnum.ECC_PUBLIC_KEY, MsgDecodedEnum.Version };
                         // Only signature, ECC public key and version are checked here; serial
                         // numbers are checked by a separate test case.
                         ObjComm.objhelper.validateAuthenticationCertificateFields(certtest, PUC, LeafCert, Lstcert);

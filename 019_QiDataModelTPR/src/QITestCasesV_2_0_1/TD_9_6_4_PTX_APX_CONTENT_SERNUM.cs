@@ -208,12 +208,12 @@ using ManufacturerCACert = ElteNor.ManufacturerCACert;
                         if (LeafCertmsg != null)
                             LeafCert.UpdateCertificateFields(LeafCertmsg.PayloadBytes);
 
-                        List<MsgDecodedEnum> Lstcert = new List<MsgDecodedEnum>() { MsgDecodedEnum.SERIAL_NUMBER };
+                        List<MsgDecodedEnum> Lstcert = new List<MsgDecodedEnum>() { MsgDecodedEnum.serialNumber };
                         ObjComm.objhelper.validateAuthenticationCertificateFields(certtest, PUC, LeafCert, Lstcert);
                         // DecodedData is the decimal text of the serial number. If the leaf
                         // certificate has no serial number field, Find returns null, and the outer
                         // catch only logs the error and stops validation.
-                        string SerialNumber = LeafCert.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.SERIAL_NUMBER).DecodedData;
+                        string SerialNumber = LeafCert.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.serialNumber).DecodedData;
                         // The first certificate fills slot 1 and the second fills slot 2; the two
                         // slots are compared after the loop.
                         if (Certcount > 1)
@@ -230,7 +230,7 @@ using ManufacturerCACert = ElteNor.ManufacturerCACert;
                             {
                                 try
                                 {
-                                    var Serialval = LeafCert.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.SERIAL_NUMBER).Value;
+                                    var Serialval = LeafCert.certificateFields.Find(x => x.FieldName == MsgDecodedEnum.serialNumber).Value;
                                     // decimal holds about 28 significant digits, so a longer
                                     // serial number throws here, and the inner catch reports it as
                                     // INCOMPLETE.

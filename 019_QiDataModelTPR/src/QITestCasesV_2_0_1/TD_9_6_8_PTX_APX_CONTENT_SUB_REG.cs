@@ -212,7 +212,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                             // The expected PTMC is taken from bytes 2 and 3 of the last BASIC_ID
                             // GET packet when one exists; the capabilities value is used only as a
                             // fallback.
-                            QIMsg QIdata = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.GET | MsgType.BASIC_ID, MsgDecodedEnum.PROTOCOL_VERSION, -1);
+                            QIMsg QIdata = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.Get_Request | MsgType.BASIC_ID, MsgDecodedEnum.Protocol_Version, -1);
 
                             if(QIdata != null)
                             {

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 						ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount,
 						new StatusMessage(new List<StatusMessageElement>(), 0));
                         this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 
-                        ComplianceSubtestEnum.Enum_None, coilGetDigests));
+                        ComplianceSubtestEnum.NONE, coilGetDigests));
 
 						// Caching is turned off only after Getupdatedmsgs has read the messages,
 						// so the capture is complete first.
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 							ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
 						this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-						ComplianceSubtestEnum.Enum_None, CoilType.BottomRightDynamicCoil));
+						ComplianceSubtestEnum.NONE, CoilType.BottomRightDynamicCoil));
 
 						ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
 					}
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 qITestcase2.UpdateTestResult(TestResult.PASS);
                             else
                                 qITestcase2.UpdateTestResult(TestResult.FAIL);
-                            qITestcase2.UpdateTestDesc("Measured t_DigestReady is " + t_DigestReady.FormatTime(Units.milliseconds));
+                            qITestcase2.UpdateTestDesc("Measured t_DigestReady is " + t_DigestReady.FormatTime(Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Timing(qITestcase2, AdcEnd.dStopTime, u16_BlockType.dStartTime);
 

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 							new StatusMessage(new List<StatusMessageElement>(), 0));
 
 						this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), 
-						ComplianceSubtestEnum.Enum_None, coilGetCert));
+						ComplianceSubtestEnum.NONE, coilGetCert));
 					}
 					else
 					{
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 							ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
 						this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-						ComplianceSubtestEnum.Enum_None, CoilType.BottomRightDynamicCoil));
+						ComplianceSubtestEnum.NONE, CoilType.BottomRightDynamicCoil));
 					}                        
 				}
 
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                                 qITestcase2.UpdateTestResult(TestResult.PASS);
                             else
                                 qITestcase2.UpdateTestResult(TestResult.FAIL);
-                            qITestcase2.UpdateTestDesc("Measured t_CertReady is " + t_CertReady.FormatTime(Units.milliseconds));
+                            qITestcase2.UpdateTestDesc("Measured t_CertReady is " + t_CertReady.FormatTime(Units.MILLI));
 
                             ModuleHelperTPR.Map_TestResult_Timing(qITestcase2, AdcEnd.dStopTime, u16_BlockType.dStartTime);
 

@@ -238,7 +238,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
 
 
                         // The measured time is formatted in microseconds for the description.
-                        ChallengeAuthReady.UpdateTestDesc("Measured t_ChallengeAuthReady is " + StaticHelpers.FormatTime(time, Units.us));
+                        ChallengeAuthReady.UpdateTestDesc("Measured t_ChallengeAuthReady is " + StaticHelpers.FormatTime(time, Units.MICRO));
                         ModuleHelperTPR.Map_TestResult_Timing(ChallengeAuthReady, AdcEnd.dStopTime, auth_req.dStartTime);
 
                         qITest.AddTest(ChallengeAuthReady);

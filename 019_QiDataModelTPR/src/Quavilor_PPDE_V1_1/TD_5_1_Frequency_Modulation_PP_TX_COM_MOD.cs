@@ -152,7 +152,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     QISignalLane lane = new QISignalLane();
                     FSKEyeData fSKEye = new FSKEyeData();
                     QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl,
-                        Phase_Type.Power_Transfer_Phase, default, default, MsgType.PPDE);
+                        Phase_Type.Power_transfer_Phase, default, default, MsgType.PPDE);
 
                     if (phase != null)
                     {
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     // recorded as Failed straight away.
                                     if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.COIL_Mode)
                                     {
-                                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} using CoilFullSample Data", this.testCase.TestCaseEnum));
+                                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} using CoilFullSample Data", this.testCase.TestCaseEnum));
 
                                         if (qIvalidationhelpers.Count() > 0)
                                         {
@@ -349,7 +349,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             catch (Exception ex)
             {
                 // Any exception is only logged, and no result for this step is added in that case.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, ($"{testCase.TestId} -> ValidateTest()" + ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, ($"{testCase.TestId} -> ValidateTest()" + ex));
             }
 
             // Always false; the outcome is carried by the results added to the test case, not by

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 ObjComm.waitforvalidMsgs(60, (int)ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only one capture is stored per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Reference_TPR));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Reference_TPR));
             }
 
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 // This selects the power-transfer phase that carries proprietary data. The 40
                 // matches the step d control-error count. A null result means the whole sequence
                 // was not captured.
-                QIPhaseControl qIPhase_CE = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, CENegoCtrl.None, 40, MsgType.ProprietaryData);
+                QIPhaseControl qIPhase_CE = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, CENegoCtrl.None, 40, MsgType.ProprietaryData);
                 if (qIPhase_CE != null)
                 {
                     //Step a
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         if (asrEloadMsg_500mA != null)
                         {
                             TC1_Switch_to_500mA.UpdateTestResult(TestResult.PASS);
-                            TC1_Switch_to_500mA.UpdateTestDesc(string.Format("Tester applied 500mA load current at {0}", StaticHelpers.FormatTime(asrEloadMsg_500mA.dStartTime, Units.Milli_units)));
+                            TC1_Switch_to_500mA.UpdateTestDesc(string.Format("Tester applied 500mA load current at {0}", StaticHelpers.FormatTime(asrEloadMsg_500mA.dStartTime, Units.MILLI)));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(TC1_Switch_to_500mA, asrEloadMsg_500mA.GlobalPktIndex, asrEloadMsg_500mA.dStartTime, asrEloadMsg_500mA.dStopTime);
                             qITest.AddTest(TC1_Switch_to_500mA, true);
 
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             {
                                 // Control-error packets are counted from the 500 mA load switch up
                                 // to Request_PP_TX, inclusive at both ends.
-                                ptrWindowPostCEMsgs = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asrEloadMsg_500mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.ControlError);
+                                ptrWindowPostCEMsgs = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asrEloadMsg_500mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.Control_Error);
                                 // The packets are only counted, not checked for gaps, so any 10 or
                                 // more inside the window pass. A shortfall is a WARNING, not a
                                 // FAIL.
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 // Request_PP_TX passes as soon as the packet exists, whatever the
                                 // control-error count was.
                                 TC1_Verify_Request_PP_TX.UpdateTestResult(TestResult.PASS);
-                                TC1_Verify_Request_PP_TX.UpdateTestDesc(string.Format("Tester sent Request_PP_TX at {0}", StaticHelpers.FormatTime(Prop28.dStartTime, Units.Milli_units)));
+                                TC1_Verify_Request_PP_TX.UpdateTestDesc(string.Format("Tester sent Request_PP_TX at {0}", StaticHelpers.FormatTime(Prop28.dStartTime, Units.MILLI)));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TC1_Verify_Request_PP_TX, Prop28.GlobalPktIndex, Prop28.dStartTime, Prop28.dStopTime);
                                 qITest.AddTest(TC1_Verify_Request_PP_TX, true);
 
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 {
                                     // The window now runs from Request_PP_TX to PP_SET, and at
                                     // least 40 control-error packets are required within it.
-                                    ptrWindowPostCEMsgs = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.ControlError);
+                                    ptrWindowPostCEMsgs = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (ptrWindowPostCEMsgs.Count >= 40)
                                     {
                                         TC1_Verify40ConsecutiveControlErrorPackets.UpdateTestResult(TestResult.PASS);
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     }
 
                                     TC1_Verify_PP_SET.UpdateTestResult(TestResult.PASS);
-                                    TC1_Verify_PP_SET.UpdateTestDesc(string.Format("Tester sent PP_SET at {0}", StaticHelpers.FormatTime(Prop28062C.dStartTime, Units.Milli_units)));
+                                    TC1_Verify_PP_SET.UpdateTestDesc(string.Format("Tester sent PP_SET at {0}", StaticHelpers.FormatTime(Prop28062C.dStartTime, Units.MILLI)));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TC1_Verify_PP_SET, Prop28062C.GlobalPktIndex, Prop28062C.dStartTime, Prop28062C.dStopTime);
                                     qITest.AddTest(TC1_Verify_PP_SET, true);
 
@@ -217,8 +217,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                             TC1_Regulateto10V.UpdateTestResult(TestResult.PASS);
                                         else
                                             TC1_Regulateto10V.UpdateTestResult(TestResult.FAIL);
-                                        TC1_Regulateto10V.UpdateTestDesc(string.Format("Measured TPR regulated voltage is: {0} Limit[9.5V ~ 10.5V], measured at: {1}", StaticHelpers.FormatVolt(adVal, Units.Volt_units, 3),
-                                            StaticHelpers.FormatTime(asr10V.dStartTime, Units.Milli_units)));
+                                        TC1_Regulateto10V.UpdateTestDesc(string.Format("Measured TPR regulated voltage is: {0} Limit[9.5V ~ 10.5V], measured at: {1}", StaticHelpers.FormatVolt(adVal, Units.VOLTS, 3),
+                                            StaticHelpers.FormatTime(asr10V.dStartTime, Units.MILLI)));
                                     }else
                                     {
                                         TC1_Regulateto10V.UpdateTestResult(TestResult.Warning);
@@ -274,7 +274,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             List<StatusMessageElement> strelemetns = new List<StatusMessageElement>();
 
             //Add control error messages 
-            StatusMessageElement startpmsg = new StatusMessageElement(MsgType.ControlError,
+            StatusMessageElement startpmsg = new StatusMessageElement(MsgType.Control_Error,
                 false,
                 1, MsgDecodedEnum.TesterStartTimeStamp);
 

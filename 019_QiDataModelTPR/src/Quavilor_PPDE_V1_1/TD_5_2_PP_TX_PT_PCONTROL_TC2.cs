@@ -50,7 +50,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 //Wait for 60sec & Once the reported errors are processed, wait for 5 minutes
                 ObjComm.waitforvalidMsgs(60, (int)ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Reference_TPR));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Reference_TPR));
             }
 
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                 // The 50 differs from TC1's 40, and it shapes which phase is selected. A null
                 // result skips all the steps.
-                QIPhaseControl qIPhase_CE = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, CENegoCtrl.None, 50, MsgType.ProprietaryData);
+                QIPhaseControl qIPhase_CE = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, CENegoCtrl.None, 50, MsgType.ProprietaryData);
                 if (qIPhase_CE != null)
                 {
                     //Step a
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         if (asrEloadMsg_500mA != null)
                         {
                             TC1_Switch_to_500mA.UpdateTestResult(TestResult.PASS);
-                            TC1_Switch_to_500mA.UpdateTestDesc(string.Format("Tester applied 500mA load current at {0}", StaticHelpers.FormatTime(asrEloadMsg_500mA.dStartTime, Units.Milli_units)));
+                            TC1_Switch_to_500mA.UpdateTestDesc(string.Format("Tester applied 500mA load current at {0}", StaticHelpers.FormatTime(asrEloadMsg_500mA.dStartTime, Units.MILLI)));
                             // This is the same 500 mA fallback as TC1: exact first, then 490 to
                             // 510 mA.
                             qITest.AddTest(TC1_Switch_to_500mA, true);
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 // Control-error packets are counted from the 500 mA switch up to
                                 // Request_PP_TX, inclusive. Ten or more pass, and fewer give a
                                 // WARNING.
-                                var ptrWindowPostCEMsgs = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asrEloadMsg_500mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.ControlError);
+                                var ptrWindowPostCEMsgs = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asrEloadMsg_500mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.Control_Error);
                                 if (ptrWindowPostCEMsgs.Count >= 10)
                                 {
                                     TC1_Verify10ConsecutiveControlErrorPackets.UpdateTestResult(TestResult.PASS);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 }
 
                                 TC1_Verify_Request_PP_TX.UpdateTestResult(TestResult.PASS);
-                                TC1_Verify_Request_PP_TX.UpdateTestDesc(string.Format("Tester sent Request_PP_TX at {0}", StaticHelpers.FormatTime(Prop28.dStartTime, Units.Milli_units)));
+                                TC1_Verify_Request_PP_TX.UpdateTestDesc(string.Format("Tester sent Request_PP_TX at {0}", StaticHelpers.FormatTime(Prop28.dStartTime, Units.MILLI)));
                                 qITest.AddTest(TC1_Verify_Request_PP_TX, true);
 
                                 //Step d : 40 CE
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 {
                                     // The window reuses the same variable and counts between
                                     // Request_PP_TX and the 10 V PP_SET, requiring at least 40.
-                                    ptrWindowPostCEMsgs = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.ControlError);
+                                    ptrWindowPostCEMsgs = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (ptrWindowPostCEMsgs.Count >= 40)
                                     {
                                         TC1_Verify40ConsecutiveControlErrorPackets.UpdateTestResult(TestResult.PASS);
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     }
 
                                     TC1_Verify_PP_SET.UpdateTestResult(TestResult.PASS);
-                                    TC1_Verify_PP_SET.UpdateTestDesc(string.Format("Tester sent PP_SET(Prop 28 06 2C) at {0}", StaticHelpers.FormatTime(Prop28062C.dStartTime, Units.Milli_units)));
+                                    TC1_Verify_PP_SET.UpdateTestDesc(string.Format("Tester sent PP_SET(Prop 28 06 2C) at {0}", StaticHelpers.FormatTime(Prop28062C.dStartTime, Units.MILLI)));
                                     qITest.AddTest(TC1_Verify_PP_SET, true);
 
                                     //Step e
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     {
                                         TC1_Regulateto10V.UpdateTestResult(TestResult.PASS);
                                         TC1_Regulateto10V.UpdateTestDesc(string.Format("TPR voltage is regulated to {0}V measured at: {1}", 10, 
-                                            StaticHelpers.FormatTime(asr10V.dStartTime, Units.Milli_units)));
+                                            StaticHelpers.FormatTime(asr10V.dStartTime, Units.MILLI)));
                                     }
                                     else
                                     {
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 if (asrEloadMsg_200mA != null)
                                 {
                                     TC1_Switch_to_200mA.UpdateTestResult(TestResult.PASS);
-                                    TC1_Switch_to_200mA.UpdateTestDesc(string.Format("Tester applied 200mA load current at {0}", StaticHelpers.FormatTime(asrEloadMsg_200mA.dStartTime, Units.Milli_units)));
+                                    TC1_Switch_to_200mA.UpdateTestDesc(string.Format("Tester applied 200mA load current at {0}", StaticHelpers.FormatTime(asrEloadMsg_200mA.dStartTime, Units.MILLI)));
                                     qITest.AddTest(TC1_Switch_to_200mA, true);
 
                                     //Step f
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     if (Prop280605 != null)
                                     {
                                         TC1_Verify_PP_SET_5V.UpdateTestResult(TestResult.PASS);
-                                        TC1_Verify_PP_SET_5V.UpdateTestDesc(string.Format("Tester sent PP_SET(Prop 28 06 05) at {0}", StaticHelpers.FormatTime(Prop280605.dStartTime, Units.Milli_units)));
+                                        TC1_Verify_PP_SET_5V.UpdateTestDesc(string.Format("Tester sent PP_SET(Prop 28 06 05) at {0}", StaticHelpers.FormatTime(Prop280605.dStartTime, Units.MILLI)));
                                         qITest.AddTest(TC1_Verify_PP_SET_5V, true);
 
                                         //Step g
@@ -240,8 +240,8 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                                 TC1_Regulateto5V_2.UpdateTestResult(TestResult.PASS);
                                             else
                                                 TC1_Regulateto5V_2.UpdateTestResult(TestResult.FAIL);
-                                            TC1_Regulateto5V_2.UpdateTestDesc(string.Format("Measured TPR regulated voltage is: {0} Limit[4.75V ~ 5.25V], measured at: {1}", StaticHelpers.FormatVolt(adVal, Units.Volt_units, 3),
-                                                StaticHelpers.FormatTime(asr5V.dStartTime, Units.Milli_units)));
+                                            TC1_Regulateto5V_2.UpdateTestDesc(string.Format("Measured TPR regulated voltage is: {0} Limit[4.75V ~ 5.25V], measured at: {1}", StaticHelpers.FormatVolt(adVal, Units.VOLTS, 3),
+                                                StaticHelpers.FormatTime(asr5V.dStartTime, Units.MILLI)));
                                         }
                                         else
                                         {
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             List<StatusMessageElement> strelemetns = new List<StatusMessageElement>();
 
             //Add control error messages 
-            StatusMessageElement startpmsg = new StatusMessageElement(MsgType.ControlError,
+            StatusMessageElement startpmsg = new StatusMessageElement(MsgType.Control_Error,
                 false,
                 1, MsgDecodedEnum.TesterStartTimeStamp);
 

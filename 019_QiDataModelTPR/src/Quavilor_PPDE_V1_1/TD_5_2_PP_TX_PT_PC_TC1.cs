@@ -100,7 +100,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 // Only the first negotiation phase containing a proprietary packet is graded,
                 // searched within a window of 0 to 20; every later check reads its packets from
                 // this phase.
-                QIPhaseControl objsecondphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_Negotiation, 0, 20, MsgType.MSG_PROPRIETARY);
+                QIPhaseControl objsecondphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 20, MsgType.MSG_PROPRIETARY);
                 if (objsecondphase != null)
                 {
                     ObjComm.objhelper.validateVR(objTestResult1, objsecondphase.qIMsgs, 5.0, 5, true);
@@ -110,14 +110,14 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     if (objTestResult1.TestResult == TestResult.PASS)
                     {
                         //Pass
-                        AssersionMsg objAssertionMsg = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 500, EloadMode.CCmode, -1, 0);
+                        AssersionMsg objAssertionMsg = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 500, EloadMode.CC_Mode, -1, 0);
                         if (objAssertionMsg == null)
-                            objAssertionMsg = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 490, 510, EloadMode.CCmode, -1);
+                            objAssertionMsg = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 490, 510, EloadMode.CC_Mode, -1);
                         if (objAssertionMsg != null)
                         {
                             //Pass
                             objTestResult2.UpdateTestResult(TestResult.PASS);
-                            objTestResult2.UpdateTestDesc(@"Tester applied 500mA load current at " + objAssertionMsg.dStartTime.FormatTime(Units.seconds),-1);
+                            objTestResult2.UpdateTestDesc(@"Tester applied 500mA load current at " + objAssertionMsg.dStartTime.FormatTime(Units.SECONDS),-1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult2, objAssertionMsg.GlobalPktIndex, objAssertionMsg.dStartTime, objAssertionMsg.dStopTime);
                             qITest.AddTest(objTestResult2, true);
 
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     qITest.AddTest(objTestResult280001, true);
                                 }
                                 objTestResult28280D01.UpdateTestResult(TestResult.PASS);
-                                objTestResult28280D01.UpdateTestDesc("Tester sent Request_PP_TX at " + objExpectProprPacket28280D.dStartTime.FormatTime(Units.seconds), -1);
+                                objTestResult28280D01.UpdateTestDesc("Tester sent Request_PP_TX at " + objExpectProprPacket28280D.dStartTime.FormatTime(Units.SECONDS), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult28280D01, objExpectProprPacket28280D.GlobalPktIndex, objExpectProprPacket28280D.dStartTime, objExpectProprPacket28280D.dStopTime);
                                 qITest.AddTest(objTestResult28280D01, true);
 
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 objExpectProprPacket = ObjComm.objhelper.GetQImessageResponse_PPDE(objsecondphase.qIMsgs, MsgType.MSG_PROPRIETARY, objExpectProprPacket28280D);
 
                                 // Observed Response 
-                                QIMsg PP_TX_Packet = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.MSG_PP_TX, MsgDecodedEnum.Load_Update, -1);
+                                QIMsg PP_TX_Packet = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.PP_TX, MsgDecodedEnum.Load_Update, -1);
                                 if (PP_TX_Packet != null )
                                 {
                                     // A strict less-than means a PP_TX stamped at exactly the
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     qITest.AddTest(objTestResult9, true);
                                 }
                                 objTestResult280201.UpdateTestResult(TestResult.PASS);
-                                objTestResult280201.UpdateTestDesc("Tester sent Request_TX_Type at " + objExpectProprPacket2802.dStartTime.FormatTime(Units.seconds), -1);
+                                objTestResult280201.UpdateTestDesc("Tester sent Request_TX_Type at " + objExpectProprPacket2802.dStartTime.FormatTime(Units.SECONDS), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult280201, objExpectProprPacket2802.GlobalPktIndex, objExpectProprPacket2802.dStartTime, objExpectProprPacket2802.dStopTime);
                                 qITest.AddTest(objTestResult280201, true);
 
@@ -226,11 +226,11 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             }
                             else
                             {
-                                if (objExpectProprPacket.msgType == MsgType.MSG_PP_TX)
+                                if (objExpectProprPacket.msgType == MsgType.PP_TX)
                                     objTestResult1020801.UpdateTestResult(TestResult.PASS);
                                 else
                                     objTestResult1020801.UpdateTestResult(TestResult.FAIL);
-                                objTestResult1020801.UpdateTestDesc(string.Format(@"Response observed for Request_PP_TX is {0} at {1}", objExpectProprPacket.msgType, objExpectProprPacket.dStartTime.FormatTime(Units.seconds)), -1);
+                                objTestResult1020801.UpdateTestDesc(string.Format(@"Response observed for Request_PP_TX is {0} at {1}", objExpectProprPacket.msgType, objExpectProprPacket.dStartTime.FormatTime(Units.SECONDS)), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult1020801, objExpectProprPacket.GlobalPktIndex, objExpectProprPacket.dStartTime, objExpectProprPacket.dStopTime);
                             }
                             qITest.AddTest(objTestResult1020801, true);
@@ -248,11 +248,11 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 }
                                 else
                                 {
-                                    if(objExpectProprPacket2801.msgType == MsgType.MSG_CAPABILITY || objExpectProprPacket2801.msgType == MsgType.MSG_PP_TX)
+                                    if(objExpectProprPacket2801.msgType == MsgType.MSG_CAPABILITY || objExpectProprPacket2801.msgType == MsgType.PP_TX)
                                         objTestResult10.UpdateTestResult(TestResult.PASS);
                                     else
                                         objTestResult10.UpdateTestResult(TestResult.FAIL);
-                                    objTestResult10.UpdateTestDesc(string.Format(@"Response observed for Request_TX_Type is {0} at {1}", objExpectProprPacket2801.msgType, objExpectProprPacket2801.dStartTime.FormatTime(Units.seconds)), -1);
+                                    objTestResult10.UpdateTestDesc(string.Format(@"Response observed for Request_TX_Type is {0} at {1}", objExpectProprPacket2801.msgType, objExpectProprPacket2801.dStartTime.FormatTime(Units.SECONDS)), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult10, objExpectProprPacket2801.GlobalPktIndex, objExpectProprPacket2801.dStartTime, objExpectProprPacket2801.dStopTime);
                                 }
                                 qITest.AddTest(objTestResult10, true);
@@ -267,11 +267,11 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 }
                                 else
                                 {
-                                    if(objExpectProprPacket2801.msgType == MsgType.MSG_CAPABILITY || objExpectProprPacket2801.msgType == MsgType.MSG_PP_TX)
+                                    if(objExpectProprPacket2801.msgType == MsgType.MSG_CAPABILITY || objExpectProprPacket2801.msgType == MsgType.PP_TX)
                                         objTestResult10.UpdateTestResult(TestResult.FAIL);
                                     else
                                         objTestResult10.UpdateTestResult(TestResult.Undefined);
-                                    objTestResult10.UpdateTestDesc(string.Format(@"Response observed for Request_TX_Type is {0} at {1}", objExpectProprPacket2801.msgType, objExpectProprPacket2801.dStartTime.FormatTime(Units.seconds)), -1);
+                                    objTestResult10.UpdateTestDesc(string.Format(@"Response observed for Request_TX_Type is {0} at {1}", objExpectProprPacket2801.msgType, objExpectProprPacket2801.dStartTime.FormatTime(Units.SECONDS)), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(objTestResult10, objExpectProprPacket2801.GlobalPktIndex, objExpectProprPacket2801.dStartTime, objExpectProprPacket2801.dStopTime);
                                 }
                                 qITest.AddTest(objTestResult10, true);

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                 // The search window here is 0 to 10, narrower than the 0 to 20 window used in the
                 // PC variant.
-                QIPhaseControl objsecondphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_Negotiation, 0, 10, MsgType.MSG_PROPRIETARY);
+                QIPhaseControl objsecondphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 10, MsgType.MSG_PROPRIETARY);
                 if (objsecondphase != null)
                 {
                     ObjComm.objhelper.validateVR(objTestResult1, objsecondphase.qIMsgs, 5.0, 5, true);
@@ -89,14 +89,14 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     if (objTestResult1.TestResult == TestResult.PASS)
                     {
                         //Pass
-                        AssersionMsg objAssertionMsg = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 500, EloadMode.CCmode, -1, 0);
+                        AssersionMsg objAssertionMsg = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 500, EloadMode.CC_Mode, -1, 0);
                         if (objAssertionMsg == null)
-                            objAssertionMsg = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 490, 510, EloadMode.CCmode, -1);
+                            objAssertionMsg = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 490, 510, EloadMode.CC_Mode, -1);
                         if (objAssertionMsg != null)
                         {
                             //Pass
                             objTestResult2.UpdateTestResult(TestResult.PASS);
-                            objTestResult2.UpdateTestDesc(@"Tester applied 500mA load current at " + objAssertionMsg.dStartTime.FormatTime(Units.seconds), -1);
+                            objTestResult2.UpdateTestDesc(@"Tester applied 500mA load current at " + objAssertionMsg.dStartTime.FormatTime(Units.SECONDS), -1);
                             qITest.AddTest(objTestResult2, true);
 
                             QIMsg objExpectProprPacket28280C = ObjComm.objhelper.GetExpectedQIMessage(objsecondphase.qIMsgs, MsgType.MSG_PROPRIETARY, MsgDecodedEnum.Ping_Request, 12);
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 // Request_PP_TX is graded Pass whenever it is found, whatever the
                                 // control error count was.
                                 objTestResult28280C00.UpdateTestResult(TestResult.PASS);
-                                objTestResult28280C00.UpdateTestDesc("Tester sent Request_PP_TX at " + objExpectProprPacket28280C.dStartTime.FormatTime(Units.seconds), -1);
+                                objTestResult28280C00.UpdateTestDesc("Tester sent Request_PP_TX at " + objExpectProprPacket28280C.dStartTime.FormatTime(Units.SECONDS), -1);
                                 qITest.AddTest(objTestResult28280C00, true);
                                 // Observed PP_Tx from response to Request_PPTX in Column "Verify Request_PP_TX(0x28 0x0C 0x00)".
                                 double dTime = -1;
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                         objTestResult5.UpdateTestResult(TestResult.FAIL);
                                     // The reported time is the request's stop time, not the time
                                     // of the response.
-                                    objTestResult5.UpdateTestDesc("Measured Tfskdelay is " + dTime.FormatTime(Units.seconds) + " , at " + objExpectProprPacket28280C.dStopTime.FormatTime(Units.seconds), -1);
+                                    objTestResult5.UpdateTestDesc("Measured Tfskdelay is " + dTime.FormatTime(Units.SECONDS) + " , at " + objExpectProprPacket28280C.dStopTime.FormatTime(Units.SECONDS), -1);
                                     qITest.AddTest(objTestResult5, true);
                                 }
                                 else

@@ -455,7 +455,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             qITest.AddTest(qITest_100mA);
 
                             //Prop28
-                            var Prop28 = ObjComm.objhelper.GetExpectedQIMessage(qIphase_CE.qIMsgs, MsgType.Control_Error, MsgDecodedEnum.Err, 12);
+                            var Prop28 = ObjComm.objhelper.GetExpectedQIMessage(qIphase_CE.qIMsgs, MsgType.Control_Error, MsgDecodedEnum.Error, 12);
                             if (Prop28 != null)
                             {
                                 // Counts CEofSig packets between applying the 100 mA load and the
@@ -483,7 +483,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 qITest.AddTest(qITest_Prop2806);
 
                                 // The packet with error value 6 marks PP_SET.
-                                var Prop28062C = ObjComm.objhelper.GetExpectedQIMessage(qIphase_CE.qIMsgs, MsgType.Control_Error, MsgDecodedEnum.Err, 6);
+                                var Prop28062C = ObjComm.objhelper.GetExpectedQIMessage(qIphase_CE.qIMsgs, MsgType.Control_Error, MsgDecodedEnum.Error, 6);
                                 if (Prop28062C != null)
                                 {
                                     // Counts CEofSig packets between the request and PP_SET; at

@@ -451,14 +451,14 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         // The 100 mA step is searched for after Start_Power_Transfer. An exact
                         // constant-current 100 mA message is preferred, with 98–102 mA accepted as
                         // a fallback.
-                        AssersionMsg asr100mA = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 100, EloadMode.CC, index, 0);
+                        AssersionMsg asr100mA = ObjComm.objhelper.Get_ExactloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 100, EloadMode.CC_Mode, index, 0);
                         if (asr100mA == null)
-                            asr100mA = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 98, 102, EloadMode.CC, index);
+                            asr100mA = ObjComm.objhelper.GetloadMessageIn_mA(qIvalidationhelper.FWassersionMsgs, 98, 102, EloadMode.CC_Mode, index);
 
                         if (asr100mA != null)
                         {
                             Eload100mARequest.UpdateTestResult(TestResult.PASS);
-                            Eload100mARequest.UpdateTestDesc("Tester applied 100mA load current at " + asr100mA.dStartTime.FormatTime(Units.Msec));
+                            Eload100mARequest.UpdateTestDesc("Tester applied 100mA load current at " + asr100mA.dStartTime.FormatTime(Units.MILLI));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Eload100mARequest, asr100mA.GlobalPktIndex, asr100mA.dStartTime, asr100mA.dStopTime);
                             qITest.AddTest(Eload100mARequest, true);
 
@@ -486,7 +486,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 }
 
                                 ReqPP_TX.UpdateTestResult(TestResult.PASS);
-                                ReqPP_TX.UpdateTestDesc("Tester sent Request_PP_TX at " + Prop28.dStartTime.FormatTime(Units.Msec) + "");
+                                ReqPP_TX.UpdateTestDesc("Tester sent Request_PP_TX at " + Prop28.dStartTime.FormatTime(Units.MILLI) + "");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(ReqPP_TX, Prop28.GlobalPktIndex, Prop28.dStartTime, Prop28.dStopTime);
                                 qITest.AddTest(ReqPP_TX, true);
 
@@ -511,7 +511,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     }
 
                                     PP_SET.UpdateTestResult(TestResult.PASS);
-                                    PP_SET.UpdateTestDesc("Tester sent PP_SET at " + Prop28062C.dStartTime.FormatTime(Units.Msec) + "");
+                                    PP_SET.UpdateTestDesc("Tester sent PP_SET at " + Prop28062C.dStartTime.FormatTime(Units.MILLI) + "");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(PP_SET, Prop28062C.GlobalPktIndex, Prop28062C.dStartTime, Prop28062C.dStopTime);
                                     qITest.AddTest(PP_SET, true);
                                     // Checks regulation to 10 V using only the packets from PP_SET

@@ -221,7 +221,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ExceptionHandling, "FOD test case : Start: Max current: " +dmaxcurrent_mA.ToString()+ " mA");
 
-            List<MeasurementChannels> mchannels = new List<MeasurementChannels>() { MeasurementChannels.ADCtrl3v3, MeasurementChannels.Vrect,
+            List<MeasurementChannels> mchannels = new List<MeasurementChannels>() { MeasurementChannels.ADCtrl3v3, MeasurementChannels.Rectified_Voltage,
                                 MeasurementChannels.IoutFromCAP, MeasurementChannels.Vout, MeasurementChannels.HWCurrentEload,
                                 MeasurementChannels.HWCurrentUsbCCoutput};
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 // current-limit or removal event and no over-temperature, the transmitter is still
                 // powering. The wait is then extended so the foreign object is held under power
                 // for the full period.
-                if ((ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.CONTROL_ERROR) && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x=>x.testStatus == TestStatus.FOD_CURRENT_LIMIT)==null) && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD_REMOVED) == null) && (!ModuleHelperTPR.fodReachedMaxTemp))
+                if ((ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Control_Error) && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x=>x.testStatus == TestStatus.FOD_CURRENT_LIMIT)==null) && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD_REMOVED) == null) && (!ModuleHelperTPR.fodReachedMaxTemp))
                 {
                     List<QIMsg> control_Err = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Control_Error).Last().qIMsgs;
                     // This is the span of the last control error phase, in the same units as
@@ -411,7 +411,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             {
                                 // Counts control error packets from the 100 mA load step up to the
                                 // request packet. Fewer than 10 gives skipped, not failed.
-                                List<QIMsg> ControlErrorPktsBefore28PP = tmpPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asrLoad100mA.dStartTime && x.dStartTime <= qiMsg28PP.dStartTime && x.msgType == MsgType.CONTROL_ERROR);
+                                List<QIMsg> ControlErrorPktsBefore28PP = tmpPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asrLoad100mA.dStartTime && x.dStartTime <= qiMsg28PP.dStartTime && x.msgType == MsgType.Control_Error);
                                 if (ControlErrorPktsBefore28PP.Count >= 10)
                                 {
                                     TestCEpkt10_Result.UpdateTestResult(TestResult.PASS);
@@ -435,7 +435,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 {
                                     // Counts packets from the request packet to the PP_SET packet.
                                     // At least 40 are needed.
-                                    List<QIMsg> ControlErrorPktsBefore28062C = tmpPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= qiMsg28PP.dStartTime  && x.dStartTime <= qiMsg28062C.dStartTime && x.msgType == MsgType.CONTROL_ERROR);
+                                    List<QIMsg> ControlErrorPktsBefore28062C = tmpPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= qiMsg28PP.dStartTime  && x.dStartTime <= qiMsg28062C.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (ControlErrorPktsBefore28062C.Count >= 40)
                                     {
                                         TestCEpkt40_Result.UpdateTestResult(TestResult.PASS);
@@ -499,7 +499,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
         public StatusMessage AddStatusMsgs_A()
         {
             List<StatusMessageElement> statusMsglst = new List<StatusMessageElement>();
-            StatusMessageElement objSM28206 = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 1, MsgDecodedEnum.COMM_CE_PP10_PROP_DATA_0806, null);
+            StatusMessageElement objSM28206 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.COMM_CE_PP10_PROP_DATA_0806, null);
             objSM28206.strReceivedExpData = "Tester established Communication with BSUT.";
             objSM28206.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
 

@@ -192,7 +192,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                 itempvalues.Add(dMaxTemp);
 
                 AssersionMsg m = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.eTestStopped);
-                AssersionMsg mm = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.eTestStarted);
+                AssersionMsg mm = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Started);
                 // Both start and stop markers must be present for the normal path. The detach
                 // current is read from the message just before the stop marker. That lookup
                 // assumes a message with that index exists in the list.
@@ -319,7 +319,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
                 // The power transfer phase must contain a received 0x28 packet. Every later search
                 // is limited to this phase's messages.
-                QIPhaseControl qIPhase_CExt28062C = ObjComm.objhelper.GetExpectedQIphase( qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0x28, MsgType.ReceivedPkt);
+                QIPhaseControl qIPhase_CExt28062C = ObjComm.objhelper.GetExpectedQIphase( qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0x28, MsgType.ReceivedPkt);
                 if (qIPhase_CExt28062C != null)
                 {
                     // Voltage regulation to 5.0 V is judged by validateVR with the argument 5.

@@ -106,7 +106,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
                                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false, false);
                                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(coilType, true, true);
-                                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.idMinorVersion(QISpecVersion.QI_v1_3);
+                                ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.idMinorVersion(QISpecVersion.V_1_3);
                                 ObjComm.startTestCaseQuavilorPpdeV110((int)1, coilType, SectionID_PPDE_1_0.PPDE_10_MTPR, true, false, false);
                                 // Party_Approved is sent on an R16 coil while the test itself uses
                                 // R20.
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     List<QIMsg> QIMSGs = qIvalidationhelpers[0].qIMsgs;
                     List<AssersionMsg> FWAssersionMsgs = qIvalidationhelpers[0].FWassersionMsgs;
                     QITestResult qITestStep_1 = new QITestResult("TD_6_3 : Measure V(r) of DC signal", 1);
-                    QIMsg sRectifiedvoltage = ObjComm.objhelper.GetQImessage(QIMSGs, true, MsgType.CE, MsgCategory.General_Status, 0);
+                    QIMsg sRectifiedvoltage = ObjComm.objhelper.GetQImessage(QIMSGs, true, MsgType.Control_Error, MsgCategory.General_Status, 0);
                     if (sRectifiedvoltage != null)
                     {
                         // Pass window is 12 V ±5%, which is 11.4 to 12.6 V.
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     QITestResult qITestStep_2 = new QITestResult("TD_6_3 : Verify SRQ/GP data packet", 2);
                     QIMsg startPT = null, configmsg = null, ExpectedPowerTransmitterDataPacket = null;
                     QIMsgElement Iload_expected = null;
-                    startPT = ObjComm.objhelper.GetNextMsg(qITestStep_2, QIMSGs, QIMSGs.First(), MsgType.RPP,
+                    startPT = ObjComm.objhelper.GetNextMsg(qITestStep_2, QIMSGs, QIMSGs.First(), MsgType.Charge_Status,
                                        MsgDecodedEnum.Start_Power_Transfer, 1, new List<MsgType> { MsgType.SRQ_GP });
                     ExpectedPowerTransmitterDataPacket = ObjComm.objhelper.GetExpectedQIMessage(QIMSGs, MsgType.PowerTransmitterDataPacket_GP,
                         MsgDecodedEnum.CC_IS_NGTTD_LOAD_DC_PWR, -1);
@@ -244,10 +244,10 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                             double requiredLoadPower = Iload_expected.DecodedVal * 2 / 12;
                             double approximateVal = requiredLoadPower * 5 / 100;
                             QIPhaseControl qIPhase_PowerTransfer =
-                            ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_Transfer);
+                            ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase);
                             if (qIPhase_PowerTransfer != null)
                             {
-                                var qIPhaseCE_PPs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase_PowerTransfer.qIMsgs, MsgType.CE);
+                                var qIPhaseCE_PPs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhase_PowerTransfer.qIMsgs, MsgType.Control_Error);
                                 // Searches from the newest CE packet backwards; the first 0.1 s
                                 // Iload average that falls inside the band passes the step.
                                 for (int i = qIPhaseCE_PPs.Count - 1; i >= 0; i--)
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                     // The power-transfer phase is looked up with the arguments 0, 50 and
                     // Proprietary_0x28; if it is not found, only step 4.1 is recorded, with a
                     // Fail_NC.
-                    QIPhaseControl qIPhase_CE = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_Transfer, 0, 50, MsgType.Proprietary_0x28);
+                    QIPhaseControl qIPhase_CE = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 50, MsgType.Proprietary_0x28);
                     if (qIPhase_CE != null)
                     {
                         ObjComm.objhelper.validateVR(qITestStep_4_1, qIPhase_CE.qIMsgs, 5, 5);
@@ -320,9 +320,9 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                         {
                             // An exact 500 mA constant-current load step is preferred; otherwise
                             // any step in 490-510 mA is accepted.
-                            AssersionMsg asr500mA = ObjComm.objhelper.Get_ExactloadMessageIn_mA(FWAssersionMsgs, 500, EloadMode.CC, -1, 0);
+                            AssersionMsg asr500mA = ObjComm.objhelper.Get_ExactloadMessageIn_mA(FWAssersionMsgs, 500, EloadMode.CC_Mode, -1, 0);
                             if (asr500mA == null)
-                                asr500mA = ObjComm.objhelper.GetloadMessageIn_mA(FWAssersionMsgs, 490, 510, EloadMode.CC, -1);
+                                asr500mA = ObjComm.objhelper.GetloadMessageIn_mA(FWAssersionMsgs, 490, 510, EloadMode.CC_Mode, -1);
                             if (asr500mA != null)
                             {
                                 qITestStep_4_2.UpdateTestResult(TestResult.PASS);
@@ -335,7 +335,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     // Counts CE packets between the 500 mA step and Request_PP_TX;
                                     // the count is the total in that window, not a check that they
                                     // are consecutive.
-                                    List<QIMsg> controlerrorpackets = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.CE);
+                                    List<QIMsg> controlerrorpackets = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (controlerrorpackets.Count >= 10)
                                     {
                                         qITestStep_4_3.UpdateTestResult(TestResult.PASS);
@@ -357,7 +357,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     QIMsg Prop28062C = ObjComm.objhelper.GetExpectedQIMessage(qIPhase_CE.qIMsgs, MsgType.Proprietary_0x28, MsgDecodedEnum.CC_ACTIVE_RECTIFIER_V, 6);
                                     if (Prop28062C != null)
                                     {
-                                        List<QIMsg> controlerrorpackets1 = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.CE);
+                                        List<QIMsg> controlerrorpackets1 = qIPhase_CE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.Control_Error);
                                         if (controlerrorpackets1.Count >= 40)
                                         {
                                             qITestStep_4_5.UpdateTestResult(TestResult.PASS);
@@ -433,7 +433,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusElements = new List<StatusMessageElement>();
-            StatusMessageElement reqMsg = new StatusMessageElement(MsgType.CE,
+            StatusMessageElement reqMsg = new StatusMessageElement(MsgType.Control_Error,
                 false, (int)MsgCategory.General_Status, MsgDecodedEnum.CE_Control_Error_Value);
             reqMsg.strReceivedExpData = ("Tester established Communication with BSUT.");
             reqMsg.strNotreceivedExpData = ("Tester yet to establish Communication with BSUT, please adjust the coil!");

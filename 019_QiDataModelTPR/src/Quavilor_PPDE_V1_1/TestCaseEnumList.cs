@@ -109,7 +109,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 // Counts the control errors from the 500 mA load step up to
                                 // Request_PP_TX. The count only checks for at least 10 packets; it
                                 // does not check that they are consecutive.
-                                var packets = phaseCE.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.ControlError);
+                                var packets = phaseCE.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= Prop28.dStartTime && x.msgType == MsgType.Control_Error);
                                 if (packets.Count >= 10)
                                 {
                                     TD_6_2_2_3.UpdateTestResult(TestResult.PASS);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                 {
                                     // This window runs from Request_PP_TX to PP_SET and needs at
                                     // least 40 control errors.
-                                    var Prop28toSet = phaseCE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.ControlError);
+                                    var Prop28toSet = phaseCE.qIMsgs.FindAll(x => x.dStartTime >= Prop28.dStartTime && x.dStartTime <= Prop28062C.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (Prop28toSet.Count >= 40)
                                     {
                                         TD_6_2_2_6.UpdateTestResult(TestResult.PASS);
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     // When no 1000 mA load record was found, asr1000mA is null and
                                     // the lifted comparison with null is false for every packet.
                                     // The list is then empty and this step fails.
-                                    var controlErrors = phaseCE.qIMsgs.FindAll(x => x.dStartTime >= asr1000mA?.dStartTime && x.dStartTime <= asr820.dStartTime && x.msgType == MsgType.ControlError);
+                                    var controlErrors = phaseCE.qIMsgs.FindAll(x => x.dStartTime >= asr1000mA?.dStartTime && x.dStartTime <= asr820.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (controlErrors.Count >= 10)
                                     {
                                         // Only control error packets whose first element decodes
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     qITest.AddTest(TD_6_2_2_12);
 
                                     //TD 6 2:  Measured Load Voltage 
-                                    var packets2 = phaseCE.qIMsgs.FindAll(x => x.dStartTime > asr820.dStartTime + 0.5 && x.msgType == MsgType.ControlError);
+                                    var packets2 = phaseCE.qIMsgs.FindAll(x => x.dStartTime > asr820.dStartTime + 0.5 && x.msgType == MsgType.Control_Error);
                                     for (var j = 0; j < packets2?.Count; j++)
                                     {
                                         // This average uses a 0.1 s window, wider than the 20 V
@@ -332,7 +332,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
 
             catch (Exception ex)
             {
-                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex.ToString());
+                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex.ToString());
             }
 
             return bRetValue;
@@ -347,7 +347,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             var _ExpStatusMsgList = new List<StatusMessageElement>();
             // Expected Status Message
 
-            var pt1 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.Minimum_Power_Receiver_Power_Profile_Capabilities, null);
+            var pt1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Minimum_Power_Receiver_Power_Profile_Capabilities, null);
             pt1.strReceivedExpData = "Tester established Communication with BSUT.";
             pt1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             _ExpStatusMsgList.Add(pt1);
@@ -446,7 +446,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
                                     }
                                     catch (Exception ex)
                                     {
-                                        AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "QiTestEnginePPDE -> ValidateTest()" + ex.ToString());
+                                        AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "QiTestEnginePPDE -> ValidateTest()" + ex.ToString());
                                     }
                                     // The rollup uses only the steps marked selected, and each
                                     // step result is passed to UpdateTestResult in list order.
@@ -469,7 +469,7 @@ namespace QiDataModelTPR.Quavilor_PPDE_V1_1
             }
             catch (Exception ex)
             {
-                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "QiTestEnginePPDE -> ExecuteQiTestcases()" + ex.ToString());
+                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "QiTestEnginePPDE -> ExecuteQiTestcases()" + ex.ToString());
             }
 
             return bRetValue;

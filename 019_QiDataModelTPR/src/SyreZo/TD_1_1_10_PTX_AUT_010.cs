@@ -163,7 +163,7 @@ namespace QiDataModelTPR.SyreZo
 
                         // -1 is passed as the search position argument; the first matching ID
                         // message supplies the device's code.
-                        var idMsg = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.ID, MsgDecodedEnum.MANUFACTURER_CODE, -1);
+                        var idMsg = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.Identification, MsgDecodedEnum.Manufacturer_Code, -1);
                         if (idMsg != null)
                         {
                             // Bytes 2 and 3 of the ID packet are read as the code, so the PTx side

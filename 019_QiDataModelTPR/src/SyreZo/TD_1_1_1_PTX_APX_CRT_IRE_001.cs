@@ -189,7 +189,7 @@ namespace QiDataModelTPR.SyreZo
                                         ErrorResponseforInvalidQuery.UpdateTestDesc("Authentication Message header not set to 0x17");
                                     }
 
-                                    if (ErrorResponse.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_CODE).DecodedVal == 0x01)
+                                    if (ErrorResponse.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 0x01)
                                     {
                                         ErrorResponseforInvalidQuery.TestResult = TestResult.PASS;
                                         ErrorResponseforInvalidQuery.UpdateTestDesc("Error code set to 0x01");
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.SyreZo
                                         ErrorResponseforInvalidQuery.UpdateTestDesc("Error code not set to 0x01");
                                     }
 
-                                    if (ErrorResponse.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_DATA).DecodedVal == 0x00)
+                                    if (ErrorResponse.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0x00)
                                     {
                                         ErrorResponseforInvalidQuery.TestResult = TestResult.PASS;
                                         ErrorResponseforInvalidQuery.UpdateTestDesc("Error data set to 0x00");

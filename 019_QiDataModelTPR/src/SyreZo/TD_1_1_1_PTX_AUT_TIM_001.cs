@@ -112,7 +112,7 @@ namespace QiDataModelTPR.SyreZo
                     var digest = ObjComm.objhelper.GetAuthMsgResponse(m_AuthMessages, getDigestMsg);
                     if (digest != null)
                     {
-                        var AuthVersion = digest.msgElements.GetMsgElement(MsgDecodedEnum.AuthenticationProtocolVersion).DecodedVal;
+                        var AuthVersion = digest.msgElements.GetMsgElement(MsgDecodedEnum.Authentication_Protocol_Version).DecodedVal;
 
                         // Only version 1 passes, and the sub test description records the value
                         // that was actually seen.
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.SyreZo
                         else
                             qiSubTest150.UpdateTestResult(TestResult.FAIL);
 
-                        qiSubTest150.UpdateTestDesc("Measured t_DigestReady is " + StaticHelpers.FormatTime(t_DigestReady, Units.milliseconds));
+                        qiSubTest150.UpdateTestDesc("Measured t_DigestReady is " + StaticHelpers.FormatTime(t_DigestReady, Units.MILLI));
 
                         qITest.AddTest(qiSubTest150, true);
 
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.SyreZo
                             qiSubTest151.UpdateTestResult(TestResult.PASS);
                         else
                             qiSubTest151.UpdateTestResult(TestResult.FAIL);
-                        qiSubTest151.UpdateTestDesc("Measured t_DigestTimeout is " + StaticHelpers.FormatTime(t_DigestTimeout, Units.milliseconds));
+                        qiSubTest151.UpdateTestDesc("Measured t_DigestTimeout is " + StaticHelpers.FormatTime(t_DigestTimeout, Units.MILLI));
                         qITest.AddTest(qiSubTest151, true);
                     }
                     else

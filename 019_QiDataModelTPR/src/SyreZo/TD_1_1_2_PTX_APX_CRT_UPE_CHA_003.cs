@@ -168,7 +168,7 @@ namespace QiDataModelTPR.SyreZo
                                 qiSubTest2.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
                             //Error code set to 0x02 for Challenge hence Error data set to 0x01                    
-                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Code).DecodedVal == 2)
+                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 2)
                             {
                                 qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error code set to 0x02");
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.SyreZo
                                 qiSubTest2.UpdateTestDesc("Error code not set to 0x02");
                             }
 
-                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Data).DecodedVal == 1)
+                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 1)
                             {
                                 qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error data set to 0x01");
@@ -358,7 +358,7 @@ namespace QiDataModelTPR.SyreZo
                                 qiSubTest2.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
                             //Error code set to 0x02 for Challenge hence Error data set to 0x01                    
-                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Code).DecodedVal == 2)
+                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 2)
                             {
                                 qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error code set to 0x02");
@@ -369,7 +369,7 @@ namespace QiDataModelTPR.SyreZo
                                 qiSubTest2.UpdateTestDesc("Error code not set to 0x02");
                             }
 
-                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Data).DecodedVal == 1)
+                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 1)
                             {
                                 qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error data set to 0x01");
@@ -545,7 +545,7 @@ namespace QiDataModelTPR.SyreZo
                                 qiSubTest2.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
                             //Error code set to 0x02 for Challenge hence Error data set to 0x01                    
-                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Code).DecodedVal == 2)
+                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 2)
                             {
                                 qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error code set to 0x02");
@@ -556,7 +556,7 @@ namespace QiDataModelTPR.SyreZo
                                 qiSubTest2.UpdateTestDesc("Error code not set to 0x02");
                             }
 
-                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Data).DecodedVal == 1)
+                            if (errMsgRsp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 1)
                             {
                                 qiSubTest2.TestResult = TestResult.PASS;
                                 qiSubTest2.UpdateTestDesc("Error data set to 0x01");

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.SyreZo
 
                 // The section is set to AUTHENTICATION so that the captured stream contains the
                 // authentication messages read later from AuthMsgList.
-                ObjComm.StartTestCase_V_1_3(3, CoilType.BSenseCoil, SectionID.AUTHENTICATION, false, true, null, false, -1, true, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(3, CoilType.BSenseCoil, SectionID.Authentication, false, true, null, false, -1, true, 0, false, false, -1);
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.PlacePTx, CoilType.Float, true);
 
                 // Gives the placed transmitter half a second before the voltage is raised.
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.SyreZo
                 var AuthMsgList = ObjComm.m_StrmSrv.AuthMsgList;
                 int total_Certificates = 0;
                 // Only messages of type Certificate are graded, in capture order.
-                var certificates = AuthMsgList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.Certificate);
+                var certificates = AuthMsgList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.CERTIFICATE);
                 AssersionMsg GenAuthStatus = new AssersionMsg();
                 foreach (var item in certificates)
                 {

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.SyreZo
 
                 // Uses case index 16 of the authentication section; the rest of the setup matches
                 // the other cases.
-                ObjComm.StartTestCase_V_1_3(16, CoilType.BSenseCoil, SectionID.AUTHENTICATION, false, true, null, false, -1, true, 0, false, false, -1);
+                ObjComm.StartTestCase_V_1_3(16, CoilType.BSenseCoil, SectionID.Authentication, false, true, null, false, -1, true, 0, false, false, -1);
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.PlacePTx, CoilType.Float, true);
 
                 ObjComm.WaitFor(500);
@@ -101,13 +101,13 @@ namespace QiDataModelTPR.SyreZo
                 var AuthMsgList = ObjComm.m_StrmSrv.AuthMsgList;
                 // Only the first GET_CERTIFICATE is used, and it fixes the start of the time
                 // window below.
-                AppFrameWork.AuthMsg GetCertificate = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GetCertificate);
+                AppFrameWork.AuthMsg GetCertificate = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE);
                 if (GetCertificate != null)
                 {
                     var Certificate = ObjComm.objhelper.GetAuthMsgResponse(AuthMsgList, GetCertificate);
                     if (Certificate != null)
                     {
-                        double Version = Certificate.msgElements.GetMsgElement(MsgDecodedEnum.ProtocolVersion).DecodedVal;
+                        double Version = Certificate.msgElements.GetMsgElement(MsgDecodedEnum.Protocol_Version).DecodedVal;
                         // The version is compared as a double against 2, and anything else fails.
                         if (Version == 0x02) testResult.UpdateTestResult(TestResult.PASS);
                         else testResult.UpdateTestResult(TestResult.FAIL);

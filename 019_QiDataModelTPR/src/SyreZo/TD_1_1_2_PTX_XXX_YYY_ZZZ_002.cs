@@ -42,7 +42,7 @@ namespace QiDataModelTPR.SyreZo
 
                 // The last argument is 2 here, while case 003 passes 3 with different field
                 // settings.
-                ObjComm.StartTestCase_V_1_3(11, CoilType.BSenseCoil, SectionID.AUTHENTICATION, false, true, null, false, -1, true, 0, false, false, 2);
+                ObjComm.StartTestCase_V_1_3(11, CoilType.BSenseCoil, SectionID.Authentication, false, true, null, false, -1, true, 0, false, false, 2);
                 // Both authentication fields are configured after the case starts and before the
                 // transmitter is placed, so they apply to the exchange that follows.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.LengthOfCertificate_Chain_segment, 0x0000);
@@ -101,10 +101,10 @@ namespace QiDataModelTPR.SyreZo
             {
                 var AuthMsgList = ObjComm.m_StrmSrv.AuthMsgList;
                 // Only the first captured Certificate message is measured.
-                var Certificate = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.Certificate);
+                var Certificate = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.CERTIFICATE);
                 if (Certificate != null)
                 {
-                    var LengthofChain_msg = ObjComm.objhelper.GetQIdecodedElement(Certificate.msgElements, MsgDecodedEnum.CertificateChainSegment);
+                    var LengthofChain_msg = ObjComm.objhelper.GetQIdecodedElement(Certificate.msgElements, MsgDecodedEnum.Certificate_Chain_Segment);
                     // The bounds are inclusive. A missing element fails rather than being reported
                     // as a tool error.
                     if (LengthofChain_msg != null && LengthofChain_msg.PayloadBytes.Count >= 1 && LengthofChain_msg.PayloadBytes.Count <= 16)

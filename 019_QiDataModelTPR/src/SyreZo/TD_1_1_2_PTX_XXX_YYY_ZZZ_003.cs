@@ -40,7 +40,7 @@ namespace QiDataModelTPR.SyreZo
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(CoilType.BSenseCoil);
 
                 // The last argument is 3 here, while case 002 passes 2.
-                ObjComm.StartTestCase_V_1_3(11, CoilType.BSenseCoil, SectionID.AUTHENTICATION, false, true, null, false, -1, true, 0, false, false, 3);
+                ObjComm.StartTestCase_V_1_3(11, CoilType.BSenseCoil, SectionID.Authentication, false, true, null, false, -1, true, 0, false, false, 3);
                 // The fields are configured before the transmitter is placed so they take effect
                 // for the authentication exchange.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.LengthOfCertificate_Chain_segment, 0x0001);
@@ -99,10 +99,10 @@ namespace QiDataModelTPR.SyreZo
             {
                 var AuthMsgList = ObjComm.m_StrmSrv.AuthMsgList;
                 // Only the first captured Certificate message is measured.
-                var Certificate = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.Certificate);
+                var Certificate = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.CERTIFICATE);
                 if (Certificate != null)
                 {
-                    var LengthofChain_msg = ObjComm.objhelper.GetQIdecodedElement(Certificate.msgElements, MsgDecodedEnum.CertificateChainSegment);
+                    var LengthofChain_msg = ObjComm.objhelper.GetQIdecodedElement(Certificate.msgElements, MsgDecodedEnum.Certificate_Chain_Segment);
                     // The bounds are inclusive and the upper limit is 256, against 16 in case 002.
                     // A missing element counts as a failure.
                     if (LengthofChain_msg != null && LengthofChain_msg.PayloadBytes.Count >= 1 && LengthofChain_msg.PayloadBytes.Count <= 256)

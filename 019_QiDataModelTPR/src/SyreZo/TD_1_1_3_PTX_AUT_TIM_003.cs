@@ -135,7 +135,7 @@ namespace QiDataModelTPR.SyreZo
                             stepResultB.UpdateTestResult(TestResult.PASS);
                         else
                             stepResultB.UpdateTestResult(TestResult.FAIL);
-                        stepResultB.UpdateTestDesc("Measured t_ChallengeAuthReady is " + StaticHelpers.FormatTime(response_time, Units.Seconds));
+                        stepResultB.UpdateTestDesc("Measured t_ChallengeAuthReady is " + StaticHelpers.FormatTime(response_time, Units.SECONDS));
                         qITest.AddTest(stepResultB, true);
 
                         // Measured from the same ADC end to the CHALLENGE stop; for example, 30.0
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.SyreZo
                             stepResultC.UpdateTestResult(TestResult.PASS);
                         else
                             stepResultC.UpdateTestResult(TestResult.FAIL);
-                        stepResultC.UpdateTestDesc("Measured t_ChallengeAuthTimeout is " + StaticHelpers.FormatTime(response_time, Units.Seconds));
+                        stepResultC.UpdateTestDesc("Measured t_ChallengeAuthTimeout is " + StaticHelpers.FormatTime(response_time, Units.SECONDS));
                         qITest.AddTest(stepResultC, true);
 
 

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.SyreZo
                     if (offset == 0x600)
                     {
                         stepResultA.UpdateTestResult(TestResult.PASS);
-                        stepResultA.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + StaticHelpers.FormatTime(AUT_GC.dStartTime, Units.Seconds));
+                        stepResultA.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + StaticHelpers.FormatTime(AUT_GC.dStartTime, Units.SECONDS));
                         qITest.AddTest(stepResultA, true);
 
                         // If no reply is paired, GP_RESP is null and the next line throws; the

@@ -162,7 +162,7 @@ namespace QiDataModelTPR.SyreZo
                 if (authgetCOmsg != null)
                 {
                     challengeTest.UpdateTestResult(TestResult.PASS);
-                    challengeTest.UpdateTestDesc("GET CERTIFICATE message was found at " + AppFrameWork.StaticHelpers.FormatTime(authgetCOmsg.dStartTime, Units.Seconds));
+                    challengeTest.UpdateTestDesc("GET CERTIFICATE message was found at " + AppFrameWork.StaticHelpers.FormatTime(authgetCOmsg.dStartTime, Units.SECONDS));
 
                     QIMsgElement certreqpart = authgetCOmsg.msgElements.GetMsgElement(MsgDecodedEnum.CertificateRequestPart);
                     QIMsgElement certreqoffset = authgetCOmsg.msgElements.GetMsgElement(MsgDecodedEnum.CertificateRequestOffset);

@@ -114,12 +114,12 @@ namespace WelvoTra.MPP_Development
         };
 
         //MPP
-        public static List<MsgType> neg_allowed_packets = new List<MsgType> { MsgType.PING, MsgType.CDPX_RESPONSE, MsgType.SADT_RESPONSE, MsgType.ACCESS_RESPONSE, MsgType.SDSR_RESPONSE, MsgType.SACA_RESPONSE, MsgType.XCE_RESPONSE };
+        public static List<MsgType> neg_allowed_packets = new List<MsgType> { MsgType.Ping, MsgType.CDPX_RESPONSE, MsgType.SADT_RESPONSE, MsgType.ACCESS_RESPONSE, MsgType.SDSR_RESPONSE, MsgType.SACA_RESPONSE, MsgType.XCE_RESPONSE };
 
         /// <summary>
         /// Packet types treated as belonging to the power transfer phase.
         /// </summary>
-        public static List<MsgType> PTphasePkts = new List<MsgType> { MsgType.T_STAR, MsgType.T_PING_RESPONSE_PGSR1, MsgType.ID };
+        public static List<MsgType> PTphasePkts = new List<MsgType> { MsgType.T_STAR, MsgType.T_PING_RESPONSE_PGSR1, MsgType.Identification };
 
         /// <summary>
         /// These are test group names matched as strings, so any rename of a group must be made

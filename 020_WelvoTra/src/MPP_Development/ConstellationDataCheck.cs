@@ -107,7 +107,7 @@ namespace WelvoTra.MPP_Development
                     // 153, short of the bit end.
                     int samplPart = (int)(totSample / 20);
 
-                    if (FWAppObj.FWHost.TestcaseOrExerciser == AppRunningMode.Exerciser)
+                    if (FWAppObj.FWHost.TestcaseOrExerciser == AppRunningMode.ExerciserMode)
                     {
                         UpdateDkWithModel(bitDetails, refData, samplPart, 3, 7);
                         UpdateDkWithModel(bitDetails, refData, samplPart, 13, 17);

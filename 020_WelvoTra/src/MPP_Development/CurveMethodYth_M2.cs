@@ -244,7 +244,7 @@ namespace WelvoTra.MPP_Development
                     int yindex = 0;
                     // Falling edges walk the bins from the top down. Rising edges, and any other
                     // edge type, start at the bottom.
-                    if (bit.edgeType == EdgeType.Falling)
+                    if (bit.edgeType == EdgeType.FALLING)
                         yindex = yBins.Length - 1; //edgeType.Falling or EdgeType.Both
 
                     // The window bounds are truncated to sample indices and are not clamped to
@@ -253,7 +253,7 @@ namespace WelvoTra.MPP_Development
                     for (int i = (int)bitStartTime; i <= (int)bitEndTime; i++)
                     {
                         double value = eyeData[i];
-                        if (bit.edgeType == EdgeType.Rising)
+                        if (bit.edgeType == EdgeType.RISING)
                         {
                             if (value > yBins[yindex])
                             {
@@ -323,13 +323,13 @@ namespace WelvoTra.MPP_Development
 
                     // traverse through the eyeData to finding crossings
                     int yindex = 0;
-                    if (bit.edgeType == EdgeType.Falling)
+                    if (bit.edgeType == EdgeType.FALLING)
                         yindex = yBins.Length - 1; //edgeType.Falling 
 
                     for (int i = (int)bitStartTime; i <= (int)bitEndTime; i++)
                     {
                         double value = eyeData[i];
-                        if (bit.edgeType == EdgeType.Rising)
+                        if (bit.edgeType == EdgeType.RISING)
                         {
                             if (value > yBins[yindex])
                             {

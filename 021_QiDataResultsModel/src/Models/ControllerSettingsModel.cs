@@ -8,10 +8,10 @@ namespace QiDataResultsModel.Models
     /// </summary>
     public class ControllerSettingsModel
     {
-        public ControllerSettings ConSettings = ControllerSettings.NONE;
+        public ControllerSettings ConSettings = ControllerSettings.None;
         public ControllerSettingsModel()
         {
-            ConSettings = ControllerSettings.NONE;
+            ConSettings = ControllerSettings.None;
         }
     }
     /// <summary>

@@ -34,7 +34,7 @@ namespace QiDataResultsModel.Models
             CorruptCheckSum = false;
             EachPacketTypeLength = 0;
             // The message type defaults to signal strength.
-            msgType = MsgType.SIG_STRENGTH;
+            msgType = MsgType.Signal_Strength;
             Checksum_Value = 0;
             enableReservedBits = false;
             IsLoopingEnabled = false;

@@ -63,7 +63,7 @@ namespace QiDataResultsModel.Models
             repetmsgindex = 0;
             CorruptCheckSum = false;
             EachPacketTypeLength = 0;
-            msgType = MsgType.SIG_STRENGTH;
+            msgType = MsgType.Signal_Strength;
             Checksum_Value = 0;
             enableReservedBits = false;
             IsLoopingEnabled = false;
@@ -89,13 +89,13 @@ namespace QiDataResultsModel.Models
             sendOnlyOddPacket = false;
             sendOnlyevenPacket = false;
         }
-        public FSK_CYCLES CfgCycles_Decoded = FSK_CYCLES.CYCLES_FSK_NONE;
+        public FSK_CYCLES CfgCycles_Decoded = FSK_CYCLES.None;
         public string fskCycles="";
-        public SCOPE_TRIGGER CfgScope_Decoded = SCOPE_TRIGGER.SCOPE_TRIGGER_NONE;
+        public SCOPE_TRIGGER CfgScope_Decoded = SCOPE_TRIGGER.None;
         public string scopeTrigger = "";
-        public DEPTH_FIELD CfgDepth_Decoded = DEPTH_FIELD.DEPTH_NONE;
+        public DEPTH_FIELD CfgDepth_Decoded = DEPTH_FIELD.None;
         public string depth="";
-        public POLARITY CfgPolarity_Decoded = POLARITY.POLARITY_NONE;
+        public POLARITY CfgPolarity_Decoded = POLARITY.None;
         public string polarity="";
         public Runtime_Config CfgRuntimeConfig_Decoded = Runtime_Config.CfgNONE;
         public string runtimeConfig="";

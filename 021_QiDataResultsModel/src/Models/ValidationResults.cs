@@ -7,9 +7,7 @@ namespace QiDataResultsModel.Models
     public enum ValidationResults
     {
         PASS = 0,   //test case pass
-        Success = PASS,
         FAIL = 1,  //test case fail
-        Failure = FAIL,
         /// <summary>
         /// ERROR is kept separate from FAIL.
         /// </summary>

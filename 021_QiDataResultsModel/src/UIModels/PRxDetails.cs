@@ -458,7 +458,7 @@ namespace QiDataResultsModel.UIModels
             a2Conif = GetMatedQValue(AppFrameWork.MatedQData_TPT25W.A2_BASELINE, 0.0349165);
             frequency = GetMatedQValue(AppFrameWork.MatedQData_TPT25W.FREQUENCY, 187.7675);
             qConfig = GetMatedQValue(AppFrameWork.MatedQData_TPT25W.Q_CONFIG, 25.05891);
-            qOpenAir = GetMatedQValue(AppFrameWork.MatedQData_TPT25W.Q_OPEN_AIR, 32.825);
+            qOpenAir = GetMatedQValue(AppFrameWork.MatedQData_TPT25W.TPT_MatedQ_OpenAir, 32.825);
 
             // Setting this global is a side effect of construction, so every new instance resets
             // the helper's ping mechanism to phase shift.
@@ -842,7 +842,7 @@ namespace QiDataResultsModel.UIModels
 
         public ADCassertionRegister()
         {
-            enableAssertion = AppFrameWork.EnumHelper.GetEnumDescription(AppFrameWork.TriggerType.DISABLE, true);
+            enableAssertion = AppFrameWork.EnumHelper.GetEnumDescription(AppFrameWork.TriggerType.Disable_trigger, true);
             noOfbytes = AppFrameWork.EnumHelper.GetEnumDescription(AppFrameWork.ADC_asset_byte_data.SINGLE_BYTE_DATA, true);
             receivedPowerConfig = 250;
         }
@@ -854,7 +854,7 @@ namespace QiDataResultsModel.UIModels
 
         public TunningCapData()
         {
-            highLow = AppFrameWork.EnumHelper.GetEnumDescription(AppFrameWork.TuningCaps_calib.HIGH, true);
+            highLow = AppFrameWork.EnumHelper.GetEnumDescription(AppFrameWork.TuningCaps_calib.High, true);
         }
     }
 }

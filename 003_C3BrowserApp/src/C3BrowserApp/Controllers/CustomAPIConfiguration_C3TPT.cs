@@ -28,7 +28,7 @@ namespace C3BrowserApp.Controllers
                 // The default and the V_200 branch give the same string, so every path currently
                 // returns "V_2.0.1" whatever CustomVer holds.
                 string SpecModeStr = "V_2.0.1";
-                if (QIHelper.CustomVer == CustomModeVersion.V_200) SpecModeStr = "V_2.0.1";
+                if (QIHelper.CustomVer == CustomModeVersion.V_2_0_0) SpecModeStr = "V_2.0.1";
                 return SpecModeStr;
             }
             catch (Exception ex)
@@ -48,7 +48,7 @@ namespace C3BrowserApp.Controllers
             {
                  // The host is switched to exerciser mode before the spec mode is forwarded, so
                  // the mode change holds even if the forwarding call throws.
-                 FWAppObj.FWHost.TestcaseOrExerciser = AppRunningMode.Exerciser;
+                 FWAppObj.FWHost.TestcaseOrExerciser = AppRunningMode.ExerciserMode;
                  ControllerHelper.C3Engine._CustomAPIConfigurtionModel.PutSelectedQiSpecMode(SpecMode);
                 
             }

@@ -626,7 +626,7 @@ namespace C3BrowserApp.Controllers
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(null), e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(null), e);
             }
         }
 
@@ -643,7 +643,7 @@ namespace C3BrowserApp.Controllers
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(null), e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(null), e);
             }
         }
         [HttpPut("PutADCAsserRegisterConfig")]
@@ -673,7 +673,7 @@ namespace C3BrowserApp.Controllers
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(null), e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(null), e);
             }
         }
 

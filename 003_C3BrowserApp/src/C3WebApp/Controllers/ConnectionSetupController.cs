@@ -45,7 +45,7 @@ namespace C3WebApp.Controllers
                 // The same list instance is mutated and then written back, so the history grows
                 // with every well-formed address the client submits. Whether it is reachable does
                 // not matter.
-                var ipAddresses = ((List<string>)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.LastIps));
+                var ipAddresses = ((List<string>)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_IPAddressHistory));
                 var cs = new ConnectionSetupInfo() { TesterIpAddress = IpAddress };
                 FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.DebugMode, false);
                 // TryParse alone accepts shortened IPv4 forms such as "10.1" and also IPv6, so
@@ -60,11 +60,11 @@ namespace C3WebApp.Controllers
                             // The state is reset before connecting, so a failed attempt never
                             // leaves an earlier Connected flag in place. Only the Ethernet layer
                             // can set it back.
-                            FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.Disconnected;
+                            FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.DISCONNECTED;
                             if (!ipAddresses.Contains(IpAddress))
                             {
                                 ipAddresses.Add(IpAddress);
-                                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.LastIps, ipAddresses);
+                                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_IPAddressHistory, ipAddresses);
                             }
                             // The 1 ms timeout makes this a quick reachability check. Any status
                             // other than Success skips the connect silently and returns no
@@ -80,11 +80,11 @@ namespace C3WebApp.Controllers
                                 // Read after the connect, because the connect is what establishes
                                 // whether a short fixture is attached.
                                 cs.isShortFixture = FWAppObj.FWHost.IsShortFixtureConnected;
-                                var conn = (C3HWConnStatus)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Connected);
+                                var conn = (C3HWConnStatus)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_TesterStatus);
                                 if (conn == C3HWConnStatus.Connected)
                                 {
                                     cs.TesterStatus = "Connected";
-                                    cs.FirmwareVersion = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Firmware);
+                                    cs.FirmwareVersion = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_FirmwareVersion);
                                     if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                                     {
                                         string[] firmwareversion_split = cs.FirmwareVersion.Split('.');
@@ -106,17 +106,17 @@ namespace C3WebApp.Controllers
                                         // the profile from isQiSpecificationMode.
                                         VerifyFwProfileStatus();
                                     }
-                                    cs.SerialNumber = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.SerialNo);
-                                    cs.TesterIpAddress = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.IpAddress);
-                                    cs.PortInfo = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.PowerConfigString);
-                                    string calib_sdt = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CalibStartDT);
-                                    string calib_edt = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CalibEndDT);
+                                    cs.SerialNumber = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_SerialNumber);
+                                    cs.TesterIpAddress = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_C3IpAddress);
+                                    cs.PortInfo = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_C3PortNumber);
+                                    string calib_sdt = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.C3_CalibrationData);
+                                    string calib_edt = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.C3_CalibrationDueData);
                                     // The calibration values are already strings.
                                     // String.ToString(IFormatProvider) returns the same text, so
                                     // the culture has no effect on the result.
                                     cs.CalibrationStartDate = calib_sdt.ToString(new CultureInfo("en-US"));
                                     cs.CalibrationEndDate = calib_edt.ToString(new CultureInfo("en-US"));
-                                    var licenseData = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.LicInfo);
+                                    var licenseData = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_LicenseList);
                                     // LicInfo is dynamic. The null-conditional chain treats a
                                     // missing map or key collection as "no licenses" instead of
                                     // throwing.
@@ -139,14 +139,14 @@ namespace C3WebApp.Controllers
                                     // the same "unreachable" text is reported as for a ping
                                     // failure.
                                     cs.TesterStatus = "IP address \"" + IpAddress + "\" unreachable";
-                                    FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.Disconnected;
+                                    FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.DISCONNECTED;
                                 }
                             }
                         }
                         catch (Exception ex)
                         {
                             cs.TesterStatus = "IP address \"" + IpAddress + "\" unreachable";
-                            FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.Disconnected;
+                            FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.DISCONNECTED;
                            
                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, MethodBase.GetCurrentMethod().Name + " - " + "Exception: " + ex.Message);
                         }
@@ -155,7 +155,7 @@ namespace C3WebApp.Controllers
                 else if (!string.IsNullOrEmpty(IpAddress))
                 {
                     cs.TesterStatus = "Invalid IP address format : " + IpAddress;
-                    FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.Disconnected;
+                    FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.DISCONNECTED;
                 }
                 return cs;
             }
@@ -235,7 +235,7 @@ namespace C3WebApp.Controllers
                 // This overload uses the address from the last successful connect rather than one
                 // supplied by the client. An empty or missing address returns an empty info
                 // object.
-                string testerIpAddress = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.IpAddress);
+                string testerIpAddress = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_C3IpAddress);
                 if (!string.IsNullOrEmpty(testerIpAddress))
                 {
                     if (IPAddress.TryParse(testerIpAddress, out IPAddress ipaddress) && testerIpAddress.Split('.').Count() == 4)
@@ -247,16 +247,16 @@ namespace C3WebApp.Controllers
                                 PingReply reply = ping.Send(ipaddress, 1);
                                 if (reply.Status == IPStatus.Success)
                                 {
-                                    var conn = (C3HWConnStatus)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Connected);
+                                    var conn = (C3HWConnStatus)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_TesterStatus);
                                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Enable, "ConnectionSetuController: Reconnection:Connection Property:"+ conn.ToString()+ "EthernetConnection: "+ FWAppObj.FWHost.EthernetConnectionStatus.ToString());
                                     // Both the stored property and the Ethernet state must agree
                                     // before the earlier connection is trusted. Otherwise the
                                     // property is forced to Disconnected so GetTesterInfo reports
                                     // it that way.
-                                    if (conn != C3HWConnStatus.Connected || FWAppObj.FWHost.EthernetConnectionStatus != EthernetConnectionState.Connected)
+                                    if (conn != C3HWConnStatus.Connected || FWAppObj.FWHost.EthernetConnectionStatus != EthernetConnectionState.CONNECTED)
                                     {
                                         conn = C3HWConnStatus.Disconnected;
-                                        FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.Connected, C3HWConnStatus.Disconnected);
+                                        FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_TesterStatus, C3HWConnStatus.Disconnected);
                                         // Automatic reconnection happens only for the default
                                         // address. Any other stored address stays disconnected
                                         // until the client calls the connect endpoint with it
@@ -265,14 +265,14 @@ namespace C3WebApp.Controllers
                                         {
                                             Task.Run(() => ControllerHelper.C3Engine.InitializeC3HWComm(testerIpAddress, true)).Wait();
                                             cs.isShortFixture = FWAppObj.FWHost.IsShortFixtureConnected;
-                                            conn = (C3HWConnStatus)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Connected);
+                                            conn = (C3HWConnStatus)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_TesterStatus);
                                         }
                                     }
                                     if (conn == C3HWConnStatus.Connected)
                                     {
                                         if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                                         {
-                                            cs.FirmwareVersion = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Firmware);
+                                            cs.FirmwareVersion = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_FirmwareVersion);
                                             string[] firmwareversion_split = cs.FirmwareVersion.Split('.');
                                             if (firmwareversion_split.Length > 0)
                                             {
@@ -284,7 +284,7 @@ namespace C3WebApp.Controllers
                                             VerifyFwProfileStatus();
                                         }
                                     }
-                                    cs.TesterIpAddress = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.IpAddress);
+                                    cs.TesterIpAddress = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_C3IpAddress);
                                     // Fills in the rest from the property bag. When not connected,
                                     // it only sets TesterStatus if the Ethernet layer flagged an
                                     // unexpected error.
@@ -292,15 +292,15 @@ namespace C3WebApp.Controllers
                                 }
                                 else
                                 {
-                                    cs.TesterIpAddress = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.IpAddress);
-                                    FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.Disconnected;
-                                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.Connected, C3HWConnStatus.Disconnected);
+                                    cs.TesterIpAddress = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_C3IpAddress);
+                                    FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.DISCONNECTED;
+                                    FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_TesterStatus, C3HWConnStatus.Disconnected);
                                 }
                             }
                             catch (Exception ex)
                             {
                                 cs.TesterStatus = "IP address \"" + testerIpAddress + "\" unreachable";
-                                FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.Disconnected;
+                                FWAppObj.FWHost.EthernetConnectionStatus = EthernetConnectionState.DISCONNECTED;
                                 
                                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, MethodBase.GetCurrentMethod().Name + " - " + "Exception: " + ex.Message);
                             }
@@ -320,19 +320,19 @@ namespace C3WebApp.Controllers
         {
             try
             {
-                var conn = (C3HWConnStatus)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Connected);
+                var conn = (C3HWConnStatus)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_TesterStatus);
                 if (conn == C3HWConnStatus.Connected)
                 {
                     setupInfo.TesterStatus = "Connected";
-                    setupInfo.FirmwareVersion = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.Firmware);
-                    setupInfo.SerialNumber = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.SerialNo);
-                    setupInfo.TesterIpAddress = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.IpAddress);
-                    setupInfo.PortInfo = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.PowerConfigString);
-                    string calib_sdt = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CalibStartDT);
-                    string calib_edt = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CalibEndDT);
+                    setupInfo.FirmwareVersion = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_FirmwareVersion);
+                    setupInfo.SerialNumber = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_SerialNumber);
+                    setupInfo.TesterIpAddress = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_C3IpAddress);
+                    setupInfo.PortInfo = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_C3PortNumber);
+                    string calib_sdt = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.C3_CalibrationData);
+                    string calib_edt = (string)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.C3_CalibrationDueData);
                     setupInfo.CalibrationStartDate = calib_sdt.ToString(new CultureInfo("en-US"));
                     setupInfo.CalibrationEndDate = calib_edt.ToString(new CultureInfo("en-US"));
-                    var licenseData = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.LicInfo);
+                    var licenseData = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_LicenseList);
                     if (licenseData?.Keys?.Count > 0)
                     {
                         foreach (var item in licenseData.Keys)
@@ -365,7 +365,7 @@ namespace C3WebApp.Controllers
             try
             {
                 List<C3AddressModel> c3AddressModels = new List<C3AddressModel>();
-                var ipAddressList = (List<string>)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.LastIps);
+                var ipAddressList = (List<string>)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_IPAddressHistory);
 
                 if (ipAddressList?.Count > 0)
                 {
@@ -425,7 +425,7 @@ namespace C3WebApp.Controllers
                 // it being present even when the ping fails.
                 c3AddressModel.Add(c3DefaultIpAddress, new C3AddressModel(c3DefaultIpAddress, isActive));
 
-                var ipAddressList = (List<string>)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.LastIps);
+                var ipAddressList = (List<string>)FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.CS_IPAddressHistory);
                 if (ipAddressList?.Count > 0)
                 {
                     // History entries start as inactive. Only a broadcast received below marks
@@ -502,7 +502,7 @@ namespace C3WebApp.Controllers
                 // The saved history is replaced by every key found in this run, including the
                 // default address and any newly discovered instruments. Keys keep insertion order:
                 // default first, then earlier history, then new finds.
-                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.LastIps, c3AddressModel.Keys?.ToList());
+                FWAppObj.FWHost.PropertyBag.UpdateProperty(PropertyItem.CS_IPAddressHistory, c3AddressModel.Keys?.ToList());
                 return items;
             }
             catch (Exception ex)

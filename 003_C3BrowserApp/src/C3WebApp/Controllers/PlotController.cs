@@ -291,7 +291,7 @@ namespace C3WebApp.Controllers
             {
                 return ControllerHelper.C3Engine._PlotControllerModel.GetFileReadStatus();
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message); return HostState.Idle; }
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message); return HostState.READY; }
         }
 
 
@@ -460,7 +460,7 @@ namespace C3WebApp.Controllers
                 if (!String.IsNullOrEmpty(WaveformFile.FilePath))
                 {
                     string path = WaveformFile.FilePath;
-                    if (FWAppObj.FWHost.HostState != HostState.Busy)
+                    if (FWAppObj.FWHost.HostState != HostState.BUSY)
                     {
                         ControllerHelper.C3Engine._PlotControllerModel.PutLoadWaveformFile(path);
                         LordeLix.QIHelper.CurrentTestID = "";
@@ -489,7 +489,7 @@ namespace C3WebApp.Controllers
                 string singlaFileName = Path.Combine(saveDir, "SignalFile.grltrace");
                 FWAppObj.FWHost.isADCTextFile = false;
                 ControllerHelper.C3Engine._PlotControllerModel.WaveformFilePut(singlaFileName, true);
-                if (FWAppObj.FWHost.HostState != HostState.Busy)
+                if (FWAppObj.FWHost.HostState != HostState.BUSY)
                 {
                     FWAppObj.FWHost.isPicoScopeFile = false;
                     FWAppObj.FWHost.isTekScopeFile = false;
@@ -659,7 +659,7 @@ namespace C3WebApp.Controllers
             {
                 
                 string path = FilePath.FilePath;
-                if (FWAppObj.FWHost.HostState != HostState.Busy)
+                if (FWAppObj.FWHost.HostState != HostState.BUSY)
                 {
 
                     ControllerHelper.C3Engine._PlotControllerModel.WaveformFilePut(path, true);

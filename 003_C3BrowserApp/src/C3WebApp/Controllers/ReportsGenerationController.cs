@@ -378,7 +378,7 @@ namespace C3WebApp.Controllers
                 _propertyBag.UpdateProperty(PropertyItem.DUTmanufacturer, ReportInputs.Manufacturer);
                 _propertyBag.UpdateProperty(PropertyItem.DUTmodel, ReportInputs.ModelNumber);
                 _propertyBag.UpdateProperty(PropertyItem.DUTRemarks, ReportInputs.RemarksComments);
-                _propertyBag.UpdateProperty(PropertyItem.DUTserialNumber, ReportInputs.SerialNumber);
+                _propertyBag.UpdateProperty(PropertyItem.DUT_SerialNumber, ReportInputs.SerialNumber);
                 _propertyBag.UpdateProperty(PropertyItem.TesterName, ReportInputs.TestEngineer);
                 _propertyBag.UpdateProperty(PropertyItem.TestLabName, ReportInputs.TestLab);
                 _propertyBag.UpdateProperty(PropertyItem.TesterManager, ReportInputs.TestLabManager);
@@ -499,7 +499,7 @@ namespace C3WebApp.Controllers
         internal static TEnumType ConvertStringToEnumType<TEnumType>(string value)
         {
             string enumText = value.Split(':')[1].TrimStart();
-            return EnumHelper.GetEnumBasedOnAttribute<TEnumType>(enumText, TestCaseAttributes.Description);
+            return EnumHelper.GetEnumBasedOnAttribute<TEnumType>(enumText, TestCaseAttributes.TEST_DESCRIPTION);
         }
     }
 }

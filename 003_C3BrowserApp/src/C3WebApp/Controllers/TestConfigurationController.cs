@@ -42,7 +42,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
 
         }
@@ -60,7 +60,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
                 // On failure the UI gets an empty list rather than an error, so a fault looks the
                 // same as having no test cases.
                 return new List<TestSelectionNode>();
@@ -76,7 +76,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
                 return new List<TestSelectionNode>();
             }
 
@@ -95,7 +95,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
                 return new List<string>();
             }
 
@@ -114,7 +114,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             // Null is the failure signal for this and the other object getters. Callers must
             // handle it.
@@ -135,7 +135,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return null;
         }
@@ -158,7 +158,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
         /// <summary>
@@ -174,7 +174,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -191,7 +191,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -214,7 +214,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -294,7 +294,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -313,7 +313,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
 
         }
@@ -330,7 +330,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -351,7 +351,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
 
         }
@@ -372,7 +372,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
 
         }
@@ -390,7 +390,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
 
         }
@@ -408,7 +408,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
 
 
@@ -427,7 +427,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return null;
         }
@@ -445,7 +445,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -462,7 +462,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return null;
         }
@@ -482,7 +482,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             // String getters return empty text on failure, which callers cannot tell apart from a
             // real empty value.
@@ -501,7 +501,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return string.Empty;
         }
@@ -540,7 +540,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return null;
         }
@@ -560,7 +560,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -578,7 +578,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -594,7 +594,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -612,7 +612,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -629,7 +629,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return null;
         }
@@ -649,7 +649,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return null;
         }
@@ -664,7 +664,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return null;
         }
@@ -679,7 +679,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             // A failed read reports 0.0, which looks like a real zero load.
             return 0.0;
@@ -697,7 +697,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return null;
         }
@@ -723,7 +723,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
                 // Unlike most endpoints here, a failure gives a 400 response rather than an empty
                 // default.
                 return BadRequest();
@@ -796,7 +796,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
                 // False covers both a failed save and an exception.
                 return false;
             }
@@ -811,7 +811,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return new List<string>();
         }
@@ -825,7 +825,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return new List<string>();
         }
@@ -847,7 +847,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return null;
         }
@@ -865,7 +865,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -881,7 +881,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -897,7 +897,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
 
             }
             return string.Empty;
@@ -915,7 +915,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
 
             }
             return null;
@@ -934,7 +934,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -950,7 +950,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
 
             return string.Empty;
@@ -969,7 +969,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
 
             return string.Empty;
@@ -987,7 +987,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return string.Empty;
         }
@@ -1004,7 +1004,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return string.Empty;
         }
@@ -1018,7 +1018,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
 
         }
@@ -1035,7 +1035,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -1068,7 +1068,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return string.Empty;
         }
@@ -1088,7 +1088,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
 
         }
@@ -1106,7 +1106,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
                 return null;
             }
         }
@@ -1126,7 +1126,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
                 return null;
             }
         }
@@ -1147,7 +1147,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
                 return null;
             }
         }
@@ -1163,7 +1163,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -1177,7 +1177,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -1194,7 +1194,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
         }
 
@@ -1212,7 +1212,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return null;
         }
@@ -1237,7 +1237,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return null;
         }
@@ -1293,7 +1293,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception exp)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + exp.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + exp.Message));
             }
         }
 
@@ -1313,7 +1313,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message));
             }
             return string.Empty;
         }
@@ -1330,7 +1330,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception exp)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + exp.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + exp.Message));
             }
             return string.Empty;
         }
@@ -1348,7 +1348,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception exp)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + exp.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + exp.Message));
             }
             return string.Empty;
         }
@@ -1382,7 +1382,7 @@ namespace C3WebApp.Controllers
             }
             catch (Exception exp)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + exp.Message));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + exp.Message));
                 return string.Empty;
             }
             return result;
@@ -1402,7 +1402,7 @@ namespace C3WebApp.Controllers
             {
                 // This one logs the class and method name through the helper instead of the
                 // message text the other endpoints use.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(ex));
             }
         }
         #endregion

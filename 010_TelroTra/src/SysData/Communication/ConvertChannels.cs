@@ -17,15 +17,15 @@ namespace TelroTra.SysData.Communication
         public static MeasurementChannels ToStreamer(TelroTra.SysData.ADC_Channel channel)
         {
             if (channel == ADC_Channel.BANK1_Coil_Voltage)
-                return MeasurementChannels.CoilVoltage;
+                return MeasurementChannels.Coil_Voltage;
             else if (channel == ADC_Channel.BANK2_Coil_Current)
-                return MeasurementChannels.CoilCurrent;
+                return MeasurementChannels.Coil_Current;
             else if (channel == ADC_Channel.BANK3_Programmable_Gain_0_Rectified_Voltage ||
                 channel == ADC_Channel.BANK3_Programmable_Gain_1_Rectified_Voltage ||
                 channel == ADC_Channel.BANK3_Programmable_Gain_2_Rectified_Voltage)
-                return MeasurementChannels.RectifiedVoltage;
+                return MeasurementChannels.Rectified_Voltage;
             else if (channel == ADC_Channel.BANK3_Rectified_Current_High_Side)
-                return MeasurementChannels.RectifiedCurrent;
+                return MeasurementChannels.Rectified_Current;
             else
                 return MeasurementChannels.Undefined;
         }
@@ -38,17 +38,17 @@ namespace TelroTra.SysData.Communication
         {
             List<MeasurementChannels> convertedChannels = new List<MeasurementChannels>();
             if (channel.Contains(TelroTra.SysData.ADC_Channel.BANK1_Coil_Voltage))
-                convertedChannels.Add(MeasurementChannels.CoilVoltage);
+                convertedChannels.Add(MeasurementChannels.Coil_Voltage);
             if (channel.Contains(TelroTra.SysData.ADC_Channel.BANK2_Coil_Current))
-                convertedChannels.Add(MeasurementChannels.CoilCurrent);
+                convertedChannels.Add(MeasurementChannels.Coil_Current);
             // Any mix of the three gain channels adds RectifiedVoltage only once; for example
             // {Gain0, Gain2} yields a single entry.
             if (channel.Contains(TelroTra.SysData.ADC_Channel.BANK3_Programmable_Gain_0_Rectified_Voltage) ||
                 channel.Contains(TelroTra.SysData.ADC_Channel.BANK3_Programmable_Gain_1_Rectified_Voltage) ||
                 channel.Contains(TelroTra.SysData.ADC_Channel.BANK3_Programmable_Gain_2_Rectified_Voltage))
-                convertedChannels.Add(MeasurementChannels.RectifiedVoltage);
+                convertedChannels.Add(MeasurementChannels.Rectified_Voltage);
             if (channel.Contains(TelroTra.SysData.ADC_Channel.BANK3_Rectified_Current_High_Side))
-                convertedChannels.Add(MeasurementChannels.RectifiedCurrent);
+                convertedChannels.Add(MeasurementChannels.Rectified_Current);
             // Channels with no stream mapping are dropped, so an empty or unmapped input gives an
             // empty list; a null list throws.
             return convertedChannels;

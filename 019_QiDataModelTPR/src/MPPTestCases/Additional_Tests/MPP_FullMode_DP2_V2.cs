@@ -309,7 +309,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     QIMsg XID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(_FM_CFG_1.qIMsgs, MsgType.QIMSG_TYPE_IDENTIFICATION, MsgDecodedEnum.ExtBit, 1);
                     if (XID != null)
                     {
-                        QIMsgElement Manufacturercode = XID.iMsgElements.GetMsgElement(MsgDecodedEnum.Manufacturercode);
+                        QIMsgElement Manufacturercode = XID.iMsgElements.GetMsgElement(MsgDecodedEnum.Manufacturer_Code);
                         QIMsgElement BasicID = XID.iMsgElements.GetMsgElement(MsgDecodedEnum.BasicID);
                         QIMsgElement PrimaryPingFrequency = XID.iMsgElements.GetMsgElement(MsgDecodedEnum.ExtBit);
                         // A missing element still writes the key, with just ",Fail" as its value.
@@ -457,7 +457,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                 #endregion
 
                 #region Negotiation Phase
-                QIPhaseControl _negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 0, MsgType.QIMSG_TYPE_GET_REQ, 0);
+                QIPhaseControl _negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.QIMSG_TYPE_GET_REQ, 0);
                 if (_negotiation != null)
                 {
                     //SRQ-freqSel
@@ -559,7 +559,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                 #endregion
 
                 #region PT Phase
-                QIPhaseControl _PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.QIMSG_TYPE_DATA_RESP, 0);
+                QIPhaseControl _PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.QIMSG_TYPE_DATA_RESP, 0);
                 QIMsg PTstartmessage = null;
                 if (_PT_Phase_1 != null)
                 {
@@ -763,7 +763,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                 #region Negotiation Phase - 360kHz
                 // The search is anchored to the 360kHz ID/CFG phase index, so an earlier
                 // negotiation phase cannot match.
-                QIPhaseControl _negotiation_363 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, _IDCFG_phase.index);
+                QIPhaseControl _negotiation_363 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, _IDCFG_phase.index);
                 if (_negotiation_363 != null)
                 {
                     #region Negotiation Phase 360kHz- XCAP
@@ -855,7 +855,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         QIMsg _neg_GetXCAPresp = ObjComm.obj_MPPhelper.GetQImessageResponse(_negotiation_363.qIMsgs, _neg_GetXCAP, MsgDecodedEnum.ResponseType);
                         if (_neg_GetXCAPresp != null)
                         {
-                            QIMsgElement _pp_potLoad = _neg_GetXCAPresp.iMsgElements.GetMsgElement(MsgDecodedEnum.PotentialLoadpower);
+                            QIMsgElement _pp_potLoad = _neg_GetXCAPresp.iMsgElements.GetMsgElement(MsgDecodedEnum.Potential_Load_Power);
                             QIMsgElement _pp_negLoad = _neg_GetXCAPresp.iMsgElements.GetMsgElement(MsgDecodedEnum.NegotiablePowerlevel);
                             if (_pp_potLoad != null)
                             {
@@ -987,7 +987,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
 
                 #region PT Phase - 360kHz
                 // The search is anchored to the 360kHz negotiation phase.
-                QIPhaseControl _PT_363 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER, _negotiation_363.index);
+                QIPhaseControl _PT_363 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, _negotiation_363.index);
                 if (_PT_363 != null)
                 {
                     QIMsg _PT_XCE = ObjComm.obj_MPPhelper.GetExpectedQIMessage(_PT_363.qIMsgs, MsgType.QIMSG_TYPE_XCE, MsgDecodedEnum.ReceivedPowerMessage, -1);
@@ -997,15 +997,15 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                         if (_PT_XCE_Response != null)
                         {
                             if (_PT_XCE_Response.msgType == QIMessageType.QIMSG_TYPE_ACK)
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_response, "ACK" + Pass);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Response, "ACK" + Pass);
                             else if (_PT_XCE_Response.msgType == QIMessageType.QIMSG_TYPE_NAK)
-                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_response, "NAK" + Fail);
+                                QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Response, "NAK" + Fail);
                         }
                         else
                         {
                             // A missing response writes only ",Fail" and does not set Error,
                             // unlike most other missing items.
-                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_response, Fail);
+                            QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.PLAX_Response, Fail);
                         }
                     }
                     else

@@ -257,7 +257,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
 
                 //Configuration Phase
                 #region Configuration Phase
-                QIPhaseControl QIGroup_Conf_0 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.CFG, 0, 0, MsgType.QI_CFG);
+                QIPhaseControl QIGroup_Conf_0 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.QI_CFG);
                 if (QIGroup_Conf_0 != null)
                 {
                     //Get ACK for ID package Recived
@@ -283,8 +283,8 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                     QIMsg QIGroup_Conf_0_MSG_1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIGroup_Conf_0.qIMsgs, MsgType.QI_ID, MsgDecodedEnum.ExtendedID, 1);
                     if (QIGroup_Conf_0_MSG_1 != null)
                     {
-                        QIMsgElement MsgElement_Minor_Ver = QIGroup_Conf_0_MSG_1.iMsgElements.GetMsgElement(MsgDecodedEnum.MinorVersion);
-                        QIMsgElement MsgElement_Major_Ver = QIGroup_Conf_0_MSG_1.iMsgElements.GetMsgElement(MsgDecodedEnum.MajorVersion);
+                        QIMsgElement MsgElement_Minor_Ver = QIGroup_Conf_0_MSG_1.iMsgElements.GetMsgElement(MsgDecodedEnum.Minor_Version);
+                        QIMsgElement MsgElement_Major_Ver = QIGroup_Conf_0_MSG_1.iMsgElements.GetMsgElement(MsgDecodedEnum.Major_Version);
                         QIMsgElement MsgElement_Ext_ID = QIGroup_Conf_0_MSG_1.iMsgElements.GetMsgElement(MsgDecodedEnum.ExtendedID);
                         if (MsgElement_Minor_Ver != null)
                             MppReportDataFields.Add(MPP_ReportDataFields.ConfPhase_ID_MinVersion, MsgElement_Minor_Ver.ParamValue.ToString() + pass);
@@ -426,7 +426,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                 #endregion
                 //Negotiation Phase
                 #region Negotiation Phase
-                QIPhaseControl QIGroup_Nego_0 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGO, 0, 0, MsgType.QI_GRQ);
+                QIPhaseControl QIGroup_Nego_0 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.QI_GRQ);
                 if (QIGroup_Nego_0 != null)
                 {
                     //Wait For QI_SRQ Receieved
@@ -528,7 +528,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                 #endregion
                 //PT Phase
                 #region PT Phase
-                QIPhaseControl QIGroup_PT_0 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.QI_RESIDUAL);
+                QIPhaseControl QIGroup_PT_0 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.QI_RESIDUAL);
                 QIMsg QIMSG_PT_Start = null;
                 if (QIGroup_PT_0 != null)
                 {
@@ -551,7 +551,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                 if (QIGroup_Nego_1 != null)
                 {
 
-                    QIMsg QIMSG_Nego_1_MSG_1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIGroup_Nego_1.qIMsgs, MsgType.MsgStart, MsgDecodedEnum.ManufacturerCode, -1);
+                    QIMsg QIMSG_Nego_1_MSG_1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIGroup_Nego_1.qIMsgs, MsgType.MsgStart, MsgDecodedEnum.Manufacturer_Code, -1);
                     if (QIMSG_Nego_1_MSG_1 != null)
                         MppReportDataFields.Add(MPP_ReportDataFields.First_Nego_Phase_ID_PktReceived, "Y" + pass);
                     else
@@ -649,7 +649,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                 #endregion
                 //Second Config Phase
                 #region Second Config Phase
-                QIPhaseControl QIGroup_Conf_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.CFG, QIGroup_Nego_1.index, 0, MsgType.QI_ID);
+                QIPhaseControl QIGroup_Conf_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, QIGroup_Nego_1.index, 0, MsgType.QI_ID);
                 if (QIGroup_Conf_2 != null)
                 {
                     //Power Transfer Pase ACK received from configuraiton 
@@ -739,7 +739,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
 
                 //Negotiation phase at 360kHz
                 #region Second Nego phase
-                QIPhaseControl QIGroup_Nego_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGO, QIGroup_Conf_2.index, 0, MsgType.QI_NULL);
+                QIPhaseControl QIGroup_Nego_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, QIGroup_Conf_2.index, 0, MsgType.QI_NULL);
                 if (QIGroup_Nego_2 != null)
                 {
                     QIMsg QIMSG_Nego_2_MSG_0 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIGroup_Nego_2.qIMsgs, MsgType.QI_XCAP, MsgDecodedEnum.QI_Mask_Request, -1);
@@ -948,7 +948,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests
                 #endregion
                 //PT phase at 360kHz
                 #region PT phase 360kHz
-                QIPhaseControl QIGroup_PT_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT, QIGroup_Nego_2.index, 0, MsgType.QI_NULL);
+                QIPhaseControl QIGroup_PT_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, QIGroup_Nego_2.index, 0, MsgType.QI_NULL);
                 if (QIGroup_PT_2 != null)
                 {
                     QIMsg QIMSG_PT_2_MSG_1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIGroup_PT_2.qIMsgs, MsgType.QI_XCE, MsgDecodedEnum.QI_PT_Power_Error, -1);

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType GpcoilType = CoilType.GPP;
-                ObjComm.startTestCase_MPP(3, GpcoilType, MPP_TestCase_Phase.Power_Transfer, true, true);
+                ObjComm.startTestCase_MPP(3, GpcoilType, MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.POWER_TX_UPDATE, CoilType.PTX, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.COIL_DETACH, GpcoilType, true, true);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -124,14 +124,14 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                             // Both outcomes tie the result to the last SS_1 packet
                                             // and report its stop time.
                                             tResult4.UpdateTestResult(TestResult.PASS);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, recv_pkt.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + recv_pkt.Last().dStopTime.FormatTime(Units.ms));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, recv_pkt.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + recv_pkt.Last().dStopTime.FormatTime(Units.MILLI));
                                             testobj.AddTest(tResult4);
                                         }
 
                                         else
                                         {
                                             tResult4.UpdateTestResult(TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, recv_pkt.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + recv_pkt.Last().dStopTime.FormatTime(Units.ms));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, recv_pkt.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + recv_pkt.Last().dStopTime.FormatTime(Units.MILLI));
                                             testobj.AddTest(tResult4);
                                         }
                                     }

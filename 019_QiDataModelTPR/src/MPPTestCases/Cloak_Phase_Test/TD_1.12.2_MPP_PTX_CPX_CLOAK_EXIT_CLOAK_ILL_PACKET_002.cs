@@ -38,7 +38,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType GpcoilType = CoilType.GPP;
-                ObjComm.startTestCase_MPP(3, GpcoilType, MPP_TestCase_Phase.Power_Transfer, true, true);
+                ObjComm.startTestCase_MPP(3, GpcoilType, MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.POWER_TX_UPDATE, CoilType.PTX, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.COIL_DETACH, GpcoilType, true, true);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 
                         // Searches from the cloak phase index for a Power Transfer phase holding
                         // the Power Control Error packets.
-                        QIPhaseControl qi_IllegalPacket = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, qiCloakphase.index, 2, MsgType.PT_Power_Control_Error_Packet, 0);
+                        QIPhaseControl qi_IllegalPacket = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qiCloakphase.index, 2, MsgType.PT_Power_Control_Error_Packet, 0);
 
                         // Matches any detach indication in the capture, whatever its position
                         // relative to the illegal packet.
@@ -124,14 +124,14 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                             // Pass and fail both map to the last error packet and
                                             // report its stop time.
                                             tResult4.UpdateTestResult(TestResult.PASS);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, recv_pkt.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + recv_pkt.Last().dStopTime.FormatTime(Units.ms));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, recv_pkt.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + recv_pkt.Last().dStopTime.FormatTime(Units.MILLI));
                                             testobj.AddTest(tResult4);
                                         }
 
                                         else
                                         {
                                             tResult4.UpdateTestResult(TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, recv_pkt.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + recv_pkt.Last().dStopTime.FormatTime(Units.ms));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, recv_pkt.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + recv_pkt.Last().dStopTime.FormatTime(Units.MILLI));
                                             testobj.AddTest(tResult4);
                                         }
                                     }

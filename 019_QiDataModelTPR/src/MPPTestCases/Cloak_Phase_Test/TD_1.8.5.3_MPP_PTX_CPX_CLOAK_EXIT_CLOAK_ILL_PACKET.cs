@@ -44,7 +44,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                 CoilType GpcoilType = CoilType.GPP;
                 // Starts on the GPP coil in Power Transfer, then the PTx update and coil detach
                 // prompts run in that order before capture.
-                ObjComm.startTestCase_MPP(3, GpcoilType, MPP_TestCase_Phase.Power_Transfer, true, true);
+                ObjComm.startTestCase_MPP(3, GpcoilType, MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.POWER_TX_UPDATE, CoilType.PTX, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.COIL_DETACH, GpcoilType, true, true);
                 // Collects firmware status messages for up to the given counts before the capture
@@ -142,14 +142,14 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                             // Pass and fail both map the result to the last
                                             // SysConfig packet and report its stop time.
                                             tResult4.UpdateTestResult(TestResult.PASS);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, PTxSysConfig.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + PTxSysConfig.Last().dStopTime.FormatTime(Units.ms));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, PTxSysConfig.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + PTxSysConfig.Last().dStopTime.FormatTime(Units.MILLI));
                                             testobj.AddTest(tResult4);
                                         }
 
                                         else
                                         {
                                             tResult4.UpdateTestResult(TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, PTxSysConfig.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + PTxSysConfig.Last().dStopTime.FormatTime(Units.ms));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResult4, PTxSysConfig.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + PTxSysConfig.Last().dStopTime.FormatTime(Units.MILLI));
                                             testobj.AddTest(tResult4);
 
                                         }

@@ -124,13 +124,13 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                 // The pass result is logged but never added to testobj. Only the
                                 // Error branches for this check add it.
                                 testobj_SRQCloakDelay.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj_SRQCloakDelay, qIMsg_SRQ, "SRQ/Cloakl packet with 500ms delay configuration was found at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.Milliseconds));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj_SRQCloakDelay, qIMsg_SRQ, "SRQ/Cloakl packet with 500ms delay configuration was found at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.MILLI));
 
                                 // This is the first cloak phase. Its EOP has to carry reason code
                                 // 0 before any timing is measured. Each check below only runs when
                                 // the one before it passed, and every missing step is reported as
                                 // Error instead of Fail.
-                                QIPhaseControl qIPhase_PTXEOP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CloakPhase, 0, 0, MsgType.MSGTYPE_QIANY_FROM_RX, 0);
+                                QIPhaseControl qIPhase_PTXEOP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak_Phase, 0, 0, MsgType.MSGTYPE_QIANY_FROM_RX, 0);
 
                                 if (qIPhase_PTXEOP != null)
                                 {
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         {
 
                                             testobj_PTX_EOPCloak.UpdateTestResult(TestResult.PASS);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj_PTX_EOPCloak, qIMsg_pptxEOP, "EOP with Cloak:Genric reason was found at " + StaticHelpers.FormatTime(qIMsg_pptxEOP.dStartTime, Units.Milliseconds));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj_PTX_EOPCloak, qIMsg_pptxEOP, "EOP with Cloak:Genric reason was found at " + StaticHelpers.FormatTime(qIMsg_pptxEOP.dStartTime, Units.MILLI));
                                             testobj.AddTest(testobj_PTX_EOPCloak);
 
                                             List<QIPhaseControl> qIPhase_CloakPhase_list;
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                             // rather than null, so with no matches the loop simply
                                             // never runs and nothing is added for tTerminate or
                                             // tCloak.
-                                            qIPhase_CloakPhase_list = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.CloakPhase && x.qIMsgs.Find(y => y.msgType == MsgType.MSGTYPE_RXSIGNAL_EOT) != null);
+                                            qIPhase_CloakPhase_list = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Cloak_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.MSGTYPE_RXSIGNAL_EOT) != null);
                                             QIMsg qIMsg_cloak = null;
                                             QIMsg qIMsg_PowermodePhaseLastpkt = null;
                                             if (qIPhase_CloakPhase_list != null)
@@ -186,14 +186,14 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                         // the last one and the loop stops without measuring
                                                         // it, because no later packet exists to end the
                                                         // interval.
-                                                        var nextEOPPhase = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.CloakPhase && x.index > qIPhase_CloakPhase_list[i].index);
+                                                        var nextEOPPhase = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.Cloak_Phase && x.index > qIPhase_CloakPhase_list[i].index);
                                                         if (nextEOPPhase != null)
                                                         {
                                                             // This is the last ping phase before the next cloak
                                                             // cycle, which is when the transmitter comes back
                                                             // after the cloak. If it is missing, the loop stops
                                                             // and later cycles are not checked.
-                                                            QIPhaseControl lastCloakphase = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Ping && x.index < nextEOPPhase.index);
+                                                            QIPhaseControl lastCloakphase = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Ping_Phase && x.index < nextEOPPhase.index);
 
                                                             if (lastCloakphase != null)
                                                             {
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                             testObj_tTerminate.UpdateTestResult(TestResult.PASS);
                                                                         else
                                                                             testObj_tTerminate.UpdateTestResult(TestResult.FAIL);
-                                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj_tTerminate, qIMsg_pwrloss.GlobalPktIndex, qIMsg_PowermodePhaseLastpkt.dStopTime, qIMsg_pwrloss.dStartTime, "Measured tTerminate at "+ StaticHelpers.FormatTime(qIMsg_pwrloss.dStartTime, Units.Milliseconds) + " is " + StaticHelpers.FormatTime(deltaT_PowerModePhase, Units.Milliseconds));
+                                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj_tTerminate, qIMsg_pwrloss.GlobalPktIndex, qIMsg_PowermodePhaseLastpkt.dStopTime, qIMsg_pwrloss.dStartTime, "Measured tTerminate at "+ StaticHelpers.FormatTime(qIMsg_pwrloss.dStartTime, Units.MILLI) + " is " + StaticHelpers.FormatTime(deltaT_PowerModePhase, Units.MILLI));
                                                                         testobj.AddTest(testObj_tTerminate);
                                                                     }
                                                                     else
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                         testObj_tCloak.UpdateTestResult(TestResult.PASS);
                                                                     else
                                                                         testObj_tCloak.UpdateTestResult(TestResult.FAIL);
-                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj_tCloak, qIMsg_lastcloakpkt.GlobalPktIndex, qIMsg_lastcloakpkt.dStartTime, qIMsg_PowermodePhaseLastpkt.dStopTime, "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(qIMsg_PowermodePhaseLastpkt.dStopTime, Units.Milliseconds) + " and next EOP start time " + StaticHelpers.FormatTime(qIMsg_lastcloakpkt.dStartTime, Units.Milliseconds) + " is " + StaticHelpers.FormatTime(deltaT_CloakKeephigh_afterPacketEnd, Units.Milliseconds));
+                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj_tCloak, qIMsg_lastcloakpkt.GlobalPktIndex, qIMsg_lastcloakpkt.dStartTime, qIMsg_PowermodePhaseLastpkt.dStopTime, "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(qIMsg_PowermodePhaseLastpkt.dStopTime, Units.MILLI) + " and next EOP start time " + StaticHelpers.FormatTime(qIMsg_lastcloakpkt.dStartTime, Units.MILLI) + " is " + StaticHelpers.FormatTime(deltaT_CloakKeephigh_afterPacketEnd, Units.MILLI));
                                                                     testobj.AddTest(testObj_tCloak);
                                                                 }
                                                                 else
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                         testObj_tCloak.UpdateTestResult(TestResult.PASS);
                                                                     else
                                                                         testObj_tCloak.UpdateTestResult(TestResult.FAIL);
-                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj_tCloak, qIMsg_lastcloakpkt, "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(qIMsg_cloak.dStopTime, Units.Milliseconds) + " and next EOP start time " + StaticHelpers.FormatTime(qIMsg_lastcloakpkt.dStartTime, Units.Milliseconds) + " is " + StaticHelpers.FormatTime(deltaT_CloakKeephigh_afterPacketEnd, Units.Milliseconds));
+                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj_tCloak, qIMsg_lastcloakpkt, "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(qIMsg_cloak.dStopTime, Units.MILLI) + " and next EOP start time " + StaticHelpers.FormatTime(qIMsg_lastcloakpkt.dStartTime, Units.MILLI) + " is " + StaticHelpers.FormatTime(deltaT_CloakKeephigh_afterPacketEnd, Units.MILLI));
                                                                     testobj.AddTest(testObj_tCloak);
                                                                 }
 
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         else
                                         {
                                             testobj_PTX_EOPCloak.UpdateTestResult(TestResult.Error);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj_PTX_EOPCloak, qIMsg_pptxEOP, "EOP packet doesn't contains Cloak:Genric reason " + StaticHelpers.FormatTime(qIMsg_pptxEOP.dStartTime, Units.Milliseconds) + " ");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj_PTX_EOPCloak, qIMsg_pptxEOP, "EOP packet doesn't contains Cloak:Genric reason " + StaticHelpers.FormatTime(qIMsg_pptxEOP.dStartTime, Units.MILLI) + " ");
                                             testobj.AddTest(testobj_PTX_EOPCloak);
                                         }
 

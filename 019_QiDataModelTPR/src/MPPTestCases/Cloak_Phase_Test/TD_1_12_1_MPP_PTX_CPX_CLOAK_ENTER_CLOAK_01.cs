@@ -58,7 +58,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                 // Waits for captured messages before reading them; the captured set is stored as
                 // the first validation helper, which ValidateTest reads at index 0.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, test));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, test));
             }
             ObjComm.Stop_Service(testCase.TestId);
             // Always false; the outcome is reported through the subtest results added to the test
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                 {
                                                                     //Get tTerminate
                                                                     QIPhaseControl qIPhase_Ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                                                                        Phase_Type.PING_PHASE, qIPhase_CloakPhase_list[i].index, ExpectedmsginPhase: MsgType.SI_PKT1);
+                                                                        Phase_Type.Ping_Phase, qIPhase_CloakPhase_list[i].index, ExpectedmsginPhase: MsgType.SI_PKT1);
                                                                     if (qIPhase_Ping != null)
                                                                     {
                                                                         QIMsg piMsg = qIPhase_Ping.qIMsgs.Find(x => x.msgType == MsgType.SI_PKT1);

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                 bExpectedRegValues.Add(0x04);
                 //Start the MPP test case and pass the parameters
                 ObjComm.startTestCase_MPP((byte)CmdID.ID_GUI_SET_REGISTERS, ct,
-                    MPP_TestCase_Phase.CLOAK_PHASE, true, true, bExpectedRegValues, 0, 0, false);
+                    MPP_TestCase_Phase.Cloak_Phase, true, true, bExpectedRegValues, 0, 0, false);
 
                 //Wait for user to place the corresponding coil
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE, CoilType.SOURCE_SIMULATOR);
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                 if (Cloakphase != null)
                 {
                     //Get last SRQ/cloak packet
-                    QIMsg msg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Cloakphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Request, 0xF5, -1);
+                    QIMsg msg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Cloakphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 0xF5, -1);
                     if (msg != null)
                     {
                         QIMsgElement Mel = msg.iMsgElements.GetMsgElement(MsgDecodedEnum.Time_Cloak_x100ms);
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             {
                                 ResultSRQcloak.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultSRQcloak, msg, "SRQ/Cloakl packet with 500ms delay configuration was found at " +
-                                     StaticHelpers.FormatTime(msg.dStartTime, Units.Units_ms));
+                                     StaticHelpers.FormatTime(msg.dStartTime, Units.MILLI));
 
                                 //Cloak enter cloak only settings.
                                 QIPhaseControl power = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_power, 0,
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         {
                                             EOPWithCloak.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EOPWithCloak, eopwithcloak, "EOP with Cloak:Coex Mitigation was found at " +
-                                                StaticHelpers.FormatTime(eopwithcloak.dStartTime, Units.Units_ms));
+                                                StaticHelpers.FormatTime(eopwithcloak.dStartTime, Units.MILLI));
                                             testobj.AddTest(EOPWithCloak);
 
                                             // Every negotiation phase that holds an EOP is a
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                     // index, so a detach that belongs to an earlier
                                                                     // cycle is not used.
                                                                     QIPhaseControl phaseDetach = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                                                                        Phase_Type.Phase_Detach, qIPhase_CloakPhase_list[i].index,
+                                                                        Phase_Type.Detach, qIPhase_CloakPhase_list[i].index,
                                                                         0, MsgType.PCH_TIMEOUT_TX_CPX_ERROR, 0);
                                                                     if (phaseDetach != null)
                                                                     {
@@ -220,8 +220,8 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                         // measured.
                                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tTerminate, detachmsg.GlobalPktIndex,
                                                                         cloakEOPmsgResp0.dStopTime,
-                                                                   detachmsg.dStartTime, "Measured tTerminate at " + StaticHelpers.FormatTime(detachmsg.dStartTime, Units.Units_ms) +
-                                                                                          " is " + StaticHelpers.FormatTime(detachTime1, Units.Units_ms));
+                                                                   detachmsg.dStartTime, "Measured tTerminate at " + StaticHelpers.FormatTime(detachmsg.dStartTime, Units.MILLI) +
+                                                                                          " is " + StaticHelpers.FormatTime(detachTime1, Units.MILLI));
                                                                         testobj.AddTest(tTerminate);
                                                                     }
                                                                     else
@@ -244,9 +244,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                     // gives 510 ms, which passes.
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tCloak, nextEOPMsg_prev.GlobalPktIndex,
                                                                         cloakEOPmsgResp0.dStopTime, nextEOPMsg_prev.dStartTime,
-                                                                        "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(cloakEOPmsgResp0.dStopTime, Units.Units_ms) +
-                                                                        " and next EOP start time " + StaticHelpers.FormatTime(nextEOPMsg_prev.dStartTime, Units.Units_ms) +
-                                                                        " is " + StaticHelpers.FormatTime(delta, Units.Units_ms));
+                                                                        "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(cloakEOPmsgResp0.dStopTime, Units.MILLI) +
+                                                                        " and next EOP start time " + StaticHelpers.FormatTime(nextEOPMsg_prev.dStartTime, Units.MILLI) +
+                                                                        " is " + StaticHelpers.FormatTime(delta, Units.MILLI));
                                                                     testobj.AddTest(tCloak);
                                                                 }
                                                                 else //Between tcloaks of different cloak phases 
@@ -263,9 +263,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                             (TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tCloak, nextEOPMsg_prev.GlobalPktIndex,
                                                                         nextEOPMsg_prev.dStartTime, cloakEOPmsg.dStopTime,
-                                                                        "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(cloakEOPmsg.dStopTime, Units.Units_ms) +
-                                                                        " and next EOP start time " + StaticHelpers.FormatTime(nextEOPMsg_prev.dStartTime, Units.Units_ms) +
-                                                                        " is " + StaticHelpers.FormatTime(delta, Units.Units_ms));
+                                                                        "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(cloakEOPmsg.dStopTime, Units.MILLI) +
+                                                                        " and next EOP start time " + StaticHelpers.FormatTime(nextEOPMsg_prev.dStartTime, Units.MILLI) +
+                                                                        " is " + StaticHelpers.FormatTime(delta, Units.MILLI));
                                                                     testobj.AddTest(tCloak);
                                                                 }
                                                             }
@@ -304,7 +304,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                         {
                                             EOPWithCloak.UpdateTestResult(TestResult.TEST_RESULT_ERRORED);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EOPWithCloak, eopwithcloak,
-                                           "EOP packet doesn't contains Cloak:Coex Mitigation " + StaticHelpers.FormatTime(eopwithcloak.dStartTime, Units.Units_ms) + " ");
+                                           "EOP packet doesn't contains Cloak:Coex Mitigation " + StaticHelpers.FormatTime(eopwithcloak.dStartTime, Units.MILLI) + " ");
                                             testobj.AddTest(EOPWithCloak);
                                         }
                                     }

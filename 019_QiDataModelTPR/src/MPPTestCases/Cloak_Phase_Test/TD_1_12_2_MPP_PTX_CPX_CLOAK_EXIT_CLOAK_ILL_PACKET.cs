@@ -94,7 +94,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                 var PTxThreeSixtyPhase_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ThreeHundredSixtyKHzPhase, 0, 0, MsgType.QppMsg);
                 if (PTxThreeSixtyPhase_o != null)
                 {
-                    var Phase2_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CloakPhase, 0, 0, MsgType.Autonomous);
+                    var Phase2_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak_Phase, 0, 0, MsgType.Autonomous);
                     if (Phase2_o != null)
                     {
                         // The cloak phase passes as soon as it is found, before any later step is
@@ -105,14 +105,14 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                         // The search for the ping phase starts at the cloak phase index and passes
                         // 2 as the fourth argument, so the ping that follows the cloak phase is
                         // measured and not an earlier one.
-                        var PTxPingPhase_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PingPhase, Phase2_o.index, 2, MsgType.PingMsg);
+                        var PTxPingPhase_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, Phase2_o.index, 2, MsgType.Ping);
                         // The firmware assertion is looked up separately from the phase data. It
                         // must exist before the detach timing is checked.
                         var IllegalPacket_o = QiPktData.FWassersionMsgs.Find(x => x.msgType == AssersionMsg.MessageTypeAssersion.IlligalpacketsAfterInActivityPhase_CLOAKMODE);
 
                         if (PTxPingPhase_o != null)
                         {
-                            var PTxIllegalBytes_o = PTxPingPhase_o.qIMsgs.FindAll(x => x.msgType == MsgType.PingMsg);
+                            var PTxIllegalBytes_o = PTxPingPhase_o.qIMsgs.FindAll(x => x.msgType == MsgType.Ping);
                             // Exactly two ping messages are required after the cloak phase. Any
                             // other count, including zero or three, marks the illegal packet check
                             // as not tested rather than failed.
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                 var PTxThreeSixtyPhase_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ThreeHundredSixtyKHzPhase, 0, 0, MsgType.QppMsg);
                 if (PTxThreeSixtyPhase_o != null)
                 {
-                    var Phase2_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CloakPhase, 0, 0, MsgType.Autonomous);
+                    var Phase2_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak_Phase, 0, 0, MsgType.Autonomous);
                     if (Phase2_o != null)
                     {
                         tr2.UpdateTestResult(TestResult.PASS);
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 
                         // The phase is searched as Negotiation with NegoReq messages, starting at
                         // the cloak phase index. The variable name is kept from the ping variant.
-                        var PTxPingPhase_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, Phase2_o.index, 2, MsgType.NegoReq);
+                        var PTxPingPhase_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, Phase2_o.index, 2, MsgType.NegoReq);
                         var IllegalPacket_o = QiPktData.FWassersionMsgs.Find(x => x.msgType == AssersionMsg.MessageTypeAssersion.IlligalpacketsAfterInActivityPhase_CLOAKMODE);
 
                         if (PTxPingPhase_o != null)
@@ -433,7 +433,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                 var PTxThreeSixtyPhase_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ThreeHundredSixtyKHzPhase, 0, 0, MsgType.QppMsg);
                 if (PTxThreeSixtyPhase_o != null)
                 {
-                    var Phase2_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CloakPhase, 0, 0, MsgType.Autonomous);
+                    var Phase2_o = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak_Phase, 0, 0, MsgType.Autonomous);
                     if (Phase2_o != null)
                     {
                         tr2.UpdateTestResult(TestResult.PASS);

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                 // collected.
                 ObjComm.waitforvalidMsgs((int)10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-                    ComplianceSubtestEnum.None, testAntenna));
+                    ComplianceSubtestEnum.NONE, testAntenna));
             }
 
             ObjComm.Stop_Service(testCase.TestId, null);

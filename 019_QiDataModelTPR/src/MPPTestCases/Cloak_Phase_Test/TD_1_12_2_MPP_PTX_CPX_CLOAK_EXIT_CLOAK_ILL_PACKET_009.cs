@@ -70,7 +70,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 				var Test3 = new QiDataResultsModel.QITestResult("TD_1_12_2: Verify Illegal Packet", 3);
 				// Shares sequence number 3 with Test3, so both results carry the same number.
 				var Test4 = new QiDataResultsModel.QITestResult("TD_1_12_2: Verify tTerminate", 3);
-				var PTPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.Q_SIGxxxx, 0);
+				var PTPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Q_SIGxxxx, 0);
 				if (PTPhase1 != null)
 				{
 					var CPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CP, 0, 0, MsgType.Q_CLOAKxx, 0);
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 						testobj.AddTest(Test2);
 						// Searches only after the cloak phase index, looking for a phase that
 						// holds the unrecognised packet type.
-						var Phase7 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.unknown_phase, CPhase.index, 2, MsgType.Q_UNRECPxx, 0);
+						var Phase7 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Unknown, CPhase.index, 2, MsgType.Q_UNRECPxx, 0);
 						var assersionmsg = QiPktData.FWassersionMsgs.Find(x => x.msgType == FWassersionMsgType.Q_CLOAKEXIT);
 						if (Phase7 != null)
 						{
@@ -104,13 +104,13 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 										if (dur <= 0.028)
 										{
 											Test4.UpdateTestResult(TestResult.PASS);
-											ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, illlegalpackets.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + StaticHelpers.FormatTime(illlegalpackets.Last().dStopTime, Units.SECOND));
+											ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, illlegalpackets.Last(), "Measured tTerminate is within limit[<28ms], Measured at " + StaticHelpers.FormatTime(illlegalpackets.Last().dStopTime, Units.SECONDS));
 											testobj.AddTest(Test4);
 										}
 										else
 										{
 											Test4.UpdateTestResult(TestResult.FAIL);
-											ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, illlegalpackets.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + StaticHelpers.FormatTime(illlegalpackets.Last().dStopTime, Units.SECOND));
+											ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, illlegalpackets.Last(), "Measured tTerminate is not within limit[<28ms], Measured at " + StaticHelpers.FormatTime(illlegalpackets.Last().dStopTime, Units.SECONDS));
 											testobj.AddTest(Test4);
 										}
 

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 			try
 			{
 				// Check 360 Khz sequences
-				var PTPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.Q_SIGxxxx, 0);
+				var PTPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Q_SIGxxxx, 0);
 				if (PTPhase1 != null)
 				{
 					var CPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CP, 0, 0, MsgType.Q_CLOAKxx, 0);

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
 							}
 							// If no phase contains the shutdown message, detachPhase stays null
 							// and this line throws. That exception is then caught and logged.
-							var WC2phase = QiPktData.QIPhaseControl.Find(x => x.index > detachPhase.index && x.PhaseType == Phase_Type.PT);
+							var WC2phase = QiPktData.QIPhaseControl.Find(x => x.index > detachPhase.index && x.PhaseType == Phase_Type.Power_transfer_Phase);
 							if (WC2phase == null)
 							{
 								Test4.UpdateTestDesc("PT phase was not found after Cloakexit sequence ");

@@ -108,7 +108,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
             if (objqiPhase_PT128 != null)
             {
                 // The result is used as the 360kHz phase for every later CE-packet window.
-                QIPhaseControl objqiPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT128, objqiPhase_PT128.index, 0, MsgType.CE);
+                QIPhaseControl objqiPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT128, objqiPhase_PT128.index, 0, MsgType.Control_Error);
                 if (objqiPhase_PT360 != null)
                 {
                     testSubStep1.UpdateTestResult(TestResult.PASS);
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         {
                             // Only CE packets strictly between the two load messages count toward
                             // settling at the first load.
-                            List<QIMsg> qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > firstIrect_312.dStartTime && x.dStartTime < firstIrect_625.dStartTime);
+                            List<QIMsg> qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime > firstIrect_312.dStartTime && x.dStartTime < firstIrect_625.dStartTime);
                             // Looks in that window for a run of consecutive CE packets, passing 3
                             // and 5 as the criteria. A value above zero is the message index where
                             // stability was found. Zero or less means not found.
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 {
                                      // This reuses the window variable. The window is bounded by
                                      // the 625mA and 536mA messages.
-                                     qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > firstIrect_625.dStartTime && x.dStartTime < Irect_536.dStartTime);
+                                     qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime > firstIrect_625.dStartTime && x.dStartTime < Irect_536.dStartTime);
                                     MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep5, out _, out _, qIMsg_TartPT360, 3, 5);
                                     if (MsgInd > 0)
                                     {
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                         AssersionMsg Irect_1071 = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime > Irect_536.dStartTime), 1071);
                                         if (Irect_1071 != null)
                                         {
-                                            qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > Irect_536.dStartTime && x.dStartTime < Irect_1071.dStartTime);
+                                            qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime > Irect_536.dStartTime && x.dStartTime < Irect_1071.dStartTime);
                                             MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep7, out _, out _, qIMsg_TartPT360, 3, 5);
                                             if (MsgInd > 0)
                                             {
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                                                 // The final window has no upper bound. Every CE
                                                 // packet after the 1071mA message counts.
-                                                qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > Irect_1071.dStartTime);
+                                                qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime > Irect_1071.dStartTime);
                                                 MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep9, out _, out _, qIMsg_TartPT360, 3, 5);
                                                 if (MsgInd > 0)
                                                 {

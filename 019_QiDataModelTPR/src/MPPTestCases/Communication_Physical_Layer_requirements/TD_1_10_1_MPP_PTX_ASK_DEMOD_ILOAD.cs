@@ -95,7 +95,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
             QIPhaseControl objqiPhase_PT128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT128);
             if (objqiPhase_PT128 != null)
             {
-                QIPhaseControl objqiPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT128, objqiPhase_PT128.index, 0, MsgType.CE);
+                QIPhaseControl objqiPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT128, objqiPhase_PT128.index, 0, MsgType.Control_Error);
                 if (objqiPhase_PT360 != null)
                 {
                     testSubStep1.UpdateTestResult(TestResult.PASS);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         {
                             // Only CE packets strictly between the two load messages count toward
                             // settling.
-                            List<QIMsg> qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > firstIrect_312.dStartTime && x.dStartTime < firstIrect_625.dStartTime);
+                            List<QIMsg> qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime > firstIrect_312.dStartTime && x.dStartTime < firstIrect_625.dStartTime);
                             // A value above zero is the message index where consecutive CE packets
                             // met the criteria 3 and 5. Zero or less means no stable point.
                             int MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep3, out _, out _, qIMsg_TartPT360, 3, 5);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 AssersionMsg Irect_536 = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime > firstIrect_625.dStartTime), 536);
                                 if (Irect_536 != null)
                                 {
-                                     qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > firstIrect_625.dStartTime && x.dStartTime < Irect_536.dStartTime);
+                                     qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime > firstIrect_625.dStartTime && x.dStartTime < Irect_536.dStartTime);
                                     MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep5, out _, out _, qIMsg_TartPT360, 3, 5);
                                     if (MsgInd > 0)
                                     {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                         AssersionMsg Irect_1071 = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime > Irect_536.dStartTime), 1071);
                                         if (Irect_1071 != null)
                                         {
-                                            qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > Irect_536.dStartTime && x.dStartTime < Irect_1071.dStartTime);
+                                            qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime > Irect_536.dStartTime && x.dStartTime < Irect_1071.dStartTime);
                                             MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep7, out _, out _, qIMsg_TartPT360, 3, 5);
                                             if (MsgInd > 0)
                                             {
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                                                 // The last window is open-ended and takes all CE
                                                 // packets after the 1071mA message.
-                                                qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.dStartTime > Irect_1071.dStartTime);
+                                                qIMsg_TartPT360 = objqiPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime > Irect_1071.dStartTime);
                                                 MsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(testSubStep9, out _, out _, qIMsg_TartPT360, 3, 5);
                                                 if (MsgInd > 0)
                                                 {

@@ -189,7 +189,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                 // The Vrect reading is treated as volts, with a pass limit of at
                                 // least 13.7.
                                 vrect_power_TEST.UpdateTestResult(dVrect >= 13.7 ? TestResult.PASS : TestResult.FAIL);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vrect_power_TEST, pTestMessage.GlobalPktIndex, pTestMessage.dStartTime, pTestMessage.dStartTime + 0.01, "Measured Vrect is " + StaticHelpers.FormatVolt(dVrect, Units.milli, 3));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vrect_power_TEST, pTestMessage.GlobalPktIndex, pTestMessage.dStartTime, pTestMessage.dStartTime + 0.01, "Measured Vrect is " + StaticHelpers.FormatVolt(dVrect, Units.MILLI, 3));
                                 testobj.AddTest(vrect_power_TEST);
 
                                 // Prect in watts is Vrect times the 1071 mA load divided by 1000.

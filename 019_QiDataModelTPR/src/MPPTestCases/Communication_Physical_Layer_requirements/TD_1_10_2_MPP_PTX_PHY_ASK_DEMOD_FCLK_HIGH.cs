@@ -58,7 +58,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 CoilType coilType = CoilType.WPC3_TPR_24_74; // is used to establish comm, so send a valid one
                 // Test case 2 starts in the power transfer phase; the coil passed here must be one
                 // the tester can communicate with.
-                this.ObjComm.startTestCase_MPP(2, coilType, MPP_TestCase_Phase.PowerTransfer, true, true,null,1,0,false);
+                this.ObjComm.startTestCase_MPP(2, coilType, MPP_TestCase_Phase.Power_Transfer_Phase, true, true,null,1,0,false);
                 this.ObjComm.Pol_UserInteractions(TestAction.TEST_RUNNING, CoilType.WPC3_TPR_12_74, true, true);
                 this.ObjComm.Pol_UserInteractions(TestAction.FULL_POWER_TRANSFER, coilType, true, true); // Prompt to put Pri.
                 // Waits for packets until the expected count arrives, bounded by the two numeric
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 // Selects the power transfer phase marked by a WS_SS_PTMeasurements packet;
                 // without it no other subtest is rated and only the communication step is
                 // reported.
-                QIPhaseControl phasectrlPT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.WS_SS_PTMeasurements);
+                QIPhaseControl phasectrlPT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.WS_SS_PTMeasurements);
                 if (phasectrlPT != null)
                 {
                     // Looks for the electronic load set to exactly 1071 mA; a missing setting is

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 CoilType coilType = CoilType.WPC3_TPR_24_74; // is used to establish comm, so send a valid one
                 // Differs from TD_1_10_2 in the test case number and in passing 0 rather than 1
                 // for the seventh argument.
-                this.ObjComm.startTestCase_MPP(3, coilType, MPP_TestCase_Phase.PowerTransfer, true, true, null, 0, 0, false);
+                this.ObjComm.startTestCase_MPP(3, coilType, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, 0, 0, false);
                 this.ObjComm.Pol_UserInteractions(TestAction.TEST_RUNNING, CoilType.WPC3_TPR_12_74, true, true);
                 this.ObjComm.Pol_UserInteractions(TestAction.FULL_POWER_TRANSFER, coilType, true, true); // Prompt to put Pri.
                 this.ObjComm.waitforvalidMsgs(10, 180, this.ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0)); // this is the expect count, will change based on test
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                 // Without a WS_SS_PTMeasurements power transfer phase no preamble or power checks
                 // are done.
-                QIPhaseControl phasectrlPT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.WS_SS_PTMeasurements);
+                QIPhaseControl phasectrlPT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.WS_SS_PTMeasurements);
                 if (phasectrlPT != null)
                 {
                     AssersionMsg loadmsg = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 1071, EloadMode.EloadSettingValue, -1);
@@ -127,10 +127,10 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     // verfiy preamble length during ASK Demodulation, in ID&Config, negotiation, and power transfer phase.
                     // get  the specified mode ID phase packets
                     QIPhaseControl phasectrlID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDandConfig);
-                    QIPhaseControl phasectrlNEG = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation);
+                    QIPhaseControl phasectrlNEG = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
                     // The power transfer phase here is the one marked by a PTX_SRQ packet, not the
                     // measurement packet used for phasectrlPT.
-                    QIPhaseControl phasectrlPTx = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.PTX_SRQ);
+                    QIPhaseControl phasectrlPTx = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.PTX_SRQ);
                     // Pre-set to Passed before the check, yet a passing ID result is never added,
                     // because the result is added only when the check returns false.
                     VerifypreambleLengthID.UpdateTestResult(TestResult.PASS);
@@ -164,10 +164,10 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         // The second ID and negotiation phases are searched from the PTX_SRQ phase
                         // index onwards, so they come after the first power transfer phase.
                         QIPhaseControl phasectrlID1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDandConfig, phasectrlPTx.index);
-                        QIPhaseControl phasectrlNEG1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, phasectrlPTx.index);
+                        QIPhaseControl phasectrlNEG1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, phasectrlPTx.index);
                         // Looked up without a start index, so it can resolve to the same phase as
                         // phasectrlPT.
-                        QIPhaseControl phasectrlPT1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.WS_SS_PTMeasurements);
+                        QIPhaseControl phasectrlPT1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.WS_SS_PTMeasurements);
                         if (phasectrlID1 != null)
                         {
                             if (!Verify_ASKPreambleLength(phasectrlID1.qIMsgs, VerifyIDphase))

@@ -53,7 +53,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 CoilType coilType = CoilType.COIL3;
 
                 //configure and start test case in power transfer phase
-                ObjComm.startTestCase_MPP(6, coilType, MPP_TestCase_Phase.POWERTRANSFER);
+                ObjComm.startTestCase_MPP(6, coilType, MPP_TestCase_Phase.Power_Transfer_Phase);
 
                 //wait for power transfer phase
                 ObjComm.Pol_UserInteractions(TestAction.CONNECT_BSUT, CoilType.COIL_COMMON);

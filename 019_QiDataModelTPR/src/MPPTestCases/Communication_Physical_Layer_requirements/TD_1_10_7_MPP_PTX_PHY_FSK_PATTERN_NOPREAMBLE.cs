@@ -50,7 +50,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 CoilType coilType = CoilType.COIL3;
 
                 //configure and start test case in power transfer phase
-                ObjComm.startTestCase_MPP(7, coilType, MPP_TestCase_Phase.POWERTRANSFER);
+                ObjComm.startTestCase_MPP(7, coilType, MPP_TestCase_Phase.Power_Transfer_Phase);
 
                 //wait for power transfer phase
                 ObjComm.Pol_UserInteractions(TestAction.CONNECT_BSUT, CoilType.COIL_COMMON);
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             // in any position and any number of times.
                             if (qimsg.msgType == MsgType.QiMatchConfigPassWithByte_0 || qimsg.msgType == MsgType.QiMatchConfigPass || qimsg.msgType == MsgType.QiMatchConfigPassWithByte_1)
                                 laspassframe = true;
-                            else if (qimsg.msgType != MsgType.TPRpropdatanopreamble && qimsg.msgType != MsgType.Fod && qimsg.msgType != MsgType.Cnum)
+                            else if (qimsg.msgType != MsgType.TPRpropdatanopreamble && qimsg.msgType != MsgType.FOD_Status && qimsg.msgType != MsgType.Cnum)
                                 error++;
 
                         }

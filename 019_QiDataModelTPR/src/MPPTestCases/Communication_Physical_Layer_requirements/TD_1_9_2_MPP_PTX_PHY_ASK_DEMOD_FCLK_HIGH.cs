@@ -105,7 +105,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 // Only one helper is ever added per run, and ValidateTest reads just index 0.
-                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, CurCoilResp));
+                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CurCoilResp));
             }
 
             ObjComm.Stop_Service(testCase.TestId);
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Result_TD_1_9_2_Prect, 
                                                                                                 XCEOfPT.GlobalPktIndex,
                                                                                                 Vadv, Vadv + PowerTransferDurationToCheck,
-                                                                                                "Measured Prect is" + StaticHelpers.FormatPower(Iold, Units.Watts) + ", Limit[>=14.6W]");                                    
+                                                                                                "Measured Prect is" + StaticHelpers.FormatPower(Iold, Units.WATT) + ", Limit[>=14.6W]");                                    
                                     testobj.AddTest(Result_TD_1_9_2_Prect);
                                 }
                                 else

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 // Prepare data for validation
-                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, CurCoilResp));
+                this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CurCoilResp));
             }
             ObjComm.Stop_Service(testCase.TestId);
 
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     QIPhaseControl NEG_config_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferNegotiation_P1, 0x00, ExpectedmsginPhase: MsgType.Unknown);
                     // The PT phase is searched up to EndPowerTransfer, while the later PT search
                     // uses ReceivedPower_P1.
-                    QIPhaseControl PT_config_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, 0x00, ExpectedmsginPhase: MsgType.EndPowerTransfer);
+                    QIPhaseControl PT_config_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_P2, 0x00, ExpectedmsginPhase: MsgType.End_Power_Transfer);
 
                     // Preset to PASS; it is added to the report only when Verify_ASKPreambleLength
                     // returns false or the phase is missing.
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                         // Prect passes at 14.6 W or more, graded from the Iold
                                         // output.
                                         Result_TD_1_9_3_Prect.UpdateTestResult(Iold >= 14.6 ? TestResult.PASS : TestResult.FAIL);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Result_TD_1_9_3_Prect, XCEOfPT.GlobalPktIndex, Vadv, Vadv + PowerTransferDurationToCheck, "Measured Prect is " + StaticHelpers.FormatPower(Iold, Units.Watts) + ", Limit [Prect ≥ 14.6W]");                                            
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Result_TD_1_9_3_Prect, XCEOfPT.GlobalPktIndex, Vadv, Vadv + PowerTransferDurationToCheck, "Measured Prect is " + StaticHelpers.FormatPower(Iold, Units.WATT) + ", Limit [Prect ≥ 14.6W]");                                            
                                         testobj.AddTest(Result_TD_1_9_3_Prect);
                                     }
                                     else

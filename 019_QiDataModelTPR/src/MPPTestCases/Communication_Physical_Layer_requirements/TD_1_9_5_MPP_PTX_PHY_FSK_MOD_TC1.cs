@@ -123,7 +123,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 QIPhaseControl nextPosNegPhase = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.ChangedPhase_80kHz);
                 if (nextPosNegPhase != null)
                 {
-                    QIPhaseControl pingphase = ObjComm.obj_MPPhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.PingPhase, nextPosNegPhase.index);
+                    QIPhaseControl pingphase = ObjComm.obj_MPPhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Ping_Phase, nextPosNegPhase.index);
 
                     if (pingphase != null)
                     {

@@ -47,7 +47,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType phaseCoil = BRIVATRADevice.Low;
-                ObjComm.startTestCase_MPP(7, phaseCoil, MPP_TestCase_Phase.Power_trans, true, true, null, 0, 0,
+                ObjComm.startTestCase_MPP(7, phaseCoil, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, 0, 0,
           false, false);
 
                 //StartPower tx
@@ -83,10 +83,10 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                 QITestResult test3 = new QITestResult("TD_1_9_6: Evaluate Npass", 12);
                 // The negotiation phase response anchors the search; the configuration phase is
                 // then looked up backwards from its index.
-                var pktDetailsMPP = ObjComm.obj_MPPhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.NEG_PHASE_RES, 0);
+                var pktDetailsMPP = ObjComm.obj_MPPhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.NEG_PHASE_RES, 0);
                 if (pktDetailsMPP != null)
                 {
-                    var pktDetailsCfg = ObjComm.obj_MPPhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Configuration, pktDetailsMPP.index);
+                    var pktDetailsCfg = ObjComm.obj_MPPhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, pktDetailsMPP.index);
                     if (pktDetailsCfg != null)
                     {
                         // Each tuple is (window start, response start, response stop, type). The
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                         else
                             testresult.UpdateTestResult(TestResult.FAIL);
 
-                        if (idata[i].PacketType == MsgType.MPPACK)
+                        if (idata[i].PacketType == MsgType.MPP_ACK)
                         {
                             // For mode 512 (128*4) the half-bit period must lie within 254..258;
                             // any other mode uses 63..65.

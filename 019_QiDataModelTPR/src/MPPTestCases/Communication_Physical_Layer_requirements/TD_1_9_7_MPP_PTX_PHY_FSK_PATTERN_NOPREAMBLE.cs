@@ -40,7 +40,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
             {
                 CoilType phaseCoil = BRIVATRADevice.Low;
                 // This differs from TC3 only in the test number (8) and the final argument (true).
-                ObjComm.startTestCase_MPP(8, phaseCoil, MPP_TestCase_Phase.Power_trans, true, true, null, 0, 0,
+                ObjComm.startTestCase_MPP(8, phaseCoil, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, 0, 0,
           false,true);
 
                 //StartPower tx
@@ -93,19 +93,19 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                 // The phases are chained by index: the 128kHz power transfer phase (SRQ), then the
                 // configuration phase (CFG), then the 360kHz start.
-                var pktFirstPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_MPP, 0, 0, MsgType.SRQ, 0);
+                var pktFirstPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_MPP, 0, 0, MsgType.Specific_Request, 0);
 
                 if (pktFirstPhase != null)
                 {
                     var lstMppTestpackets = new List<QIMsg>();
 
                     //checking FSK response in Configuration phase
-                    var pktSecondphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Configuration, pktFirstPhase.index, 0, MsgType.CFG, 0);
+                    var pktSecondphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, pktFirstPhase.index, 0, MsgType.Configuration, 0);
                     if (pktSecondphase != null)
                     {
                         // Only the first CFG packet in the phase is used; its ACK is the
                         // configuration-phase FSK response.
-                        var pktCfgReq = pktSecondphase.qIMsgs.Find(x => x.msgType == MsgType.CFG);
+                        var pktCfgReq = pktSecondphase.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
 
                        
 
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                                     // Only MPP response types go through the preamble check;
                                     // lstTest must not be empty, because First() and Last() are
                                     // called on it below.
-                                    List<QIMsg> lstTest = lstMppTestpackets.FindAll(x => x.msgCategory == MsgCategory.Response && (x.msgType == MsgType.MPPACK || x.msgType == MsgType.MPPPing || x.msgType == MsgType.MPPACKNoParity || x.msgType == MsgType.MPPACKTimingAchr || x.msgType == MsgType.MPPPingInvalid));
+                                    List<QIMsg> lstTest = lstMppTestpackets.FindAll(x => x.msgCategory == MsgCategory.Response && (x.msgType == MsgType.MPP_ACK || x.msgType == MsgType.MPPPing || x.msgType == MsgType.MPPACKNoParity || x.msgType == MsgType.MPPACKTimingAchr || x.msgType == MsgType.MPPPingInvalid));
 
                                     var flag = false;
                                     QIMsg failmsg = null;

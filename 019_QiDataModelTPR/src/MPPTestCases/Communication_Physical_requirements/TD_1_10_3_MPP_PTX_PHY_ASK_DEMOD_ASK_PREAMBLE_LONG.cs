@@ -86,7 +86,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
 
                 // PT_Phase is found by its first OperatingPoint packet and acts as the gate for
                 // every later check.
-                QIPhaseControl PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.OperatingPoint);
+                QIPhaseControl PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.OperatingPoint);
                 if (PT_Phase != null)
                 {
                     // Finds the firmware assertion for a ramp to exactly 1071.0 mA; its time is
@@ -104,11 +104,11 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         LoadCurrent1071mA.UpdateTestDesc("Load current change 1071mA not found, verify setup and rerun");
                         testobj.AddTest(LoadCurrent1071mA);
                     }
-                    QIPhaseControl idandConfigPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationPhase, 0, 0, MsgType.ExtndSignStrgth);
-                    QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NegotiationPhase, 0, 0, MsgType.ExtndSignStrgth);
+                    QIPhaseControl idandConfigPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.ExtndSignStrgth);
+                    QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.ExtndSignStrgth);
                     // Despite its name, this is the power transfer phase holding the 360 kHz ASK
                     // request, and its index anchors the 360 kHz phase searches.
-                    QIPhaseControl Neg360phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.Get_ASKPckt_360KHZ);
+                    QIPhaseControl Neg360phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Get_ASKPckt_360KHZ);
                     if (idandConfigPhase != null)
                     {
                         // Verify_ASKPreambleLength returns false both on a mismatch and when a
@@ -137,11 +137,11 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         if (!Verify_ASKPreambleLength(Neg360phase.qIMsgs, ASKPreambleLength_128_PT)) testobj.AddTest(ASKPreambleLength_128_PT);
 
                         // For 360KHz Phase
-                        QIPhaseControl idandConfigPhase360KHZ = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationPhase, Neg360phase.index, 0, MsgType.ExtndSignStrgth);
-                        QIPhaseControl Neg360PhasePkts = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NegotiationPhase, Neg360phase.index, 0, MsgType.ExtndSignStrgth);
+                        QIPhaseControl idandConfigPhase360KHZ = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Neg360phase.index, 0, MsgType.ExtndSignStrgth);
+                        QIPhaseControl Neg360PhasePkts = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, Neg360phase.index, 0, MsgType.ExtndSignStrgth);
                         // Starts at index 0, so this can return the same phase as PT_Phase rather
                         // than the power transfer phase after the switch.
-                        QIPhaseControl PT360KHZPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.OperatingPoint);
+                        QIPhaseControl PT360KHZPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.OperatingPoint);
                         if (idandConfigPhase360KHZ != null)
                         {
                             if (!Verify_ASKPreambleLength(idandConfigPhase360KHZ.qIMsgs, ASKPreambleLength_360)) testobj.AddTest(ASKPreambleLength_360);

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                 CoilType consolecoilType = CoilType.MPP_Console; 
                 // Runs at power level 4 into the power transfer phase; the trailing 1 is the
                 // argument in which this test differs from the parity-bit variant, which passes 0.
-                ObjComm.startTestCase_MPP(4, consolecoilType, MPP_TestCase_Phase.PowerTransfer, true, true, null, 1);
+                ObjComm.startTestCase_MPP(4, consolecoilType, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, 1);
                 // Placing the light load then removing the test transmitter is an ordered step;
                 // the capture is only read after both interactions finish.
                 ObjComm.Pol_UserInteractions(TestAction.PlaceTestPTx, CoilType.LightLoad, true, true);
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                 QiDataResultsModel.QITestResult a_PC1_tTimeout = new QiDataResultsModel.QITestResult("TD_1_10_4 : Verify tTimeout", 5);
                 QiDataResultsModel.QITestResult a_Xce_msgs_number = new QiDataResultsModel.QITestResult("TD_1_10_4 : Verify PTX Ttimeout  ", 6);
                 // find the power transfer phase 
-                QIPhaseControl ptp_wired_beacon = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PS_trans, 0, 0, MsgType.XCE);
+                QIPhaseControl ptp_wired_beacon = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PS_trans, 0, 0, MsgType.Extended_Control_Error);
                 if (ptp_wired_beacon != null)
                 {
                     // 1071 is the load current in mA that marks the 15 W step; the search is over
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         testobj.AddTest(a_PC1_15W);
                         // Unlike the parity-bit variant, XCEs here are not filtered to after the
                         // load step, so the stable run may be found before it.
-                        var PT_XCE_msgs = ptp_wired_beacon.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
+                        var PT_XCE_msgs = ptp_wired_beacon.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
                         // Looks for a consecutive XCE run using 3 and 5 and returns the index of
                         // the qualifying message; 0 or less means none was found.
                         int ImsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(a_PC1_stable_Pow_Dev,out _, out _, PT_XCE_msgs, 3, 5);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                             {
                                 // Indices compare across assertion and packet streams, so both
                                 // must share one message numbering.
-                                var Re_attempt_impair_Xce = QIPktData.qIMsgs.FindAll(x => x.iMsgInd > parity_Invert.iMsgInd && x.msgType == MsgType.XCE);
+                                var Re_attempt_impair_Xce = QIPktData.qIMsgs.FindAll(x => x.iMsgInd > parity_Invert.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
                                 // At least two XCEs are needed: the first is the corrupted one and
                                 // the second bounds the ENDPT search.
                                 if (Re_attempt_impair_Xce.Count > 1)

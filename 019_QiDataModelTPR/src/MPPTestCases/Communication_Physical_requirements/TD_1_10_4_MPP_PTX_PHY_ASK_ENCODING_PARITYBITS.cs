@@ -65,7 +65,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
             {//check the current test is selected or not
                 CoilType consolecoilType = CoilType.MPP_Console;
                 // Same setup as the checksum variant except the last argument is 0 instead of 1.
-                ObjComm.startTestCase_MPP(4, consolecoilType, MPP_TestCase_Phase.PowerTransfer, true, true, null, 0);
+                ObjComm.startTestCase_MPP(4, consolecoilType, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, 0);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceTestPTx, CoilType.LightLoad, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveTestPTx, consolecoilType, true, true);
                 // The wait must follow the user interactions so the capture covers the removal of
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                 QiDataResultsModel.QITestResult a_PC1_No_of_PT_attempts = new QiDataResultsModel.QITestResult("TD_1_10_4 : Verify PTX Attempts PT phase ", 5);
                 QiDataResultsModel.QITestResult a_PC1_tTimeout = new QiDataResultsModel.QITestResult("TD_1_10_4 : Verify PTX Ttimeout  ", 6);
                 // find the power transfer phase 
-                QIPhaseControl ptp_wired_beacon = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PS_trans, 0, 0, MsgType.XCE);
+                QIPhaseControl ptp_wired_beacon = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PS_trans, 0, 0, MsgType.Extended_Control_Error);
                 if (ptp_wired_beacon != null)
                 {
                     AssersionMsg Irect = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 1071, EloadMode.LoadModulation);
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(a_PC1_15W, Irect, "Load current changed 1071mA at " + StaticHelpers.FormatTime(Irect.dStartTime));
                         testobj.AddTest(a_PC1_15W);
                         // Only XCEs after the 1071 mA load step count towards the stable run.
-                        var PT_XCE_msgs = ptp_wired_beacon.qIMsgs.FindAll(x => x.msgType == MsgType.XCE && x.iMsgInd > Irect.iMsgInd);
+                        var PT_XCE_msgs = ptp_wired_beacon.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error && x.iMsgInd > Irect.iMsgInd);
                         int ImsgInd = ObjComm.obj_MPPhelper.IsconsecutiveXCE(a_PC1_stable_Pow_Dev,out _, out _, PT_XCE_msgs, 3, 5);
                         if (ImsgInd > 0)
                         {
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                             AssersionMsg AskEncoding_Select = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgXCE.iMsgInd && x.msgType == MsgType.ASK_Encode_Select);
                             if (AskEncoding_Select != null)
                             {
-                                var Re_attempt_impair_Xce = QIPktData.qIMsgs.FindAll(x => x.iMsgInd > AskEncoding_Select.iMsgInd && x.msgType == MsgType.XCE);
+                                var Re_attempt_impair_Xce = QIPktData.qIMsgs.FindAll(x => x.iMsgInd > AskEncoding_Select.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
                                 // Two or more XCEs after the marker pass the attempts check; one
                                 // or none aborts it.
                                 if (Re_attempt_impair_Xce.Count > 1)

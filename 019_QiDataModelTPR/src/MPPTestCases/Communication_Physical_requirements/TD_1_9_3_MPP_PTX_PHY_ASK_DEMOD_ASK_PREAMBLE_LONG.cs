@@ -137,7 +137,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                 QITestResult Res_10 = new QITestResult("TD_1_9_3 : Verify Prect", 6);
 
                 #endregion
-                QIPhaseControl phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.Control_Error);
+                QIPhaseControl phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Control_Error);
                 if (phase != null)
                 {
                     #region EPTS Asserted at the end of CCE(single coil with Irect = 1050+ 21(2%)  =  1071 mA)
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                         if (EPTS_assertion != null)
                         {
                             Res_1.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Res_1, EPTS_assertion, "Load current changed 1071mA at " + StaticHelpers.FormatTime(Irect_assertion.dStartTime, Units.SEC));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Res_1, EPTS_assertion, "Load current changed 1071mA at " + StaticHelpers.FormatTime(Irect_assertion.dStartTime, Units.SECONDS));
                         }
                         else
                         {
@@ -176,11 +176,11 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                     // Check ASK packets preamble length in ID, Negotiation & PT phases at Data Stream 1B_660#to_1200uS, 2B_600uS & 3B_300uS
 
                     //Get ID phase
-                    QIPhaseControl IDphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationPhase, 0, 0, MsgType.Null);
+                    QIPhaseControl IDphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Power_Transmitter_Data_Not_Available);
                     //Get 128KHZ Neg phase
-                    QIPhaseControl Negphase128Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NegotiationPhase, 0, 0, MsgType.Null);
+                    QIPhaseControl Negphase128Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Power_Transmitter_Data_Not_Available);
                     //Get 128KHZ PT phase
-                    QIPhaseControl PTphase128Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.Command);
+                    QIPhaseControl PTphase128Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Command);
 
                     if (IDphase != null)
                     {
@@ -218,11 +218,11 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
 
                         //360KHz phases
                         //Get 360KHZ ID phase
-                        QIPhaseControl IDphase360Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationPhase, PTphase128Khz.index, 0, MsgType.Null);
+                        QIPhaseControl IDphase360Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PTphase128Khz.index, 0, MsgType.Power_Transmitter_Data_Not_Available);
                         //Get 360KHZ Neg phase
-                        QIPhaseControl Negphase360Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NegotiationPhase, PTphase128Khz.index, 0, MsgType.Null);
+                        QIPhaseControl Negphase360Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, PTphase128Khz.index, 0, MsgType.Power_Transmitter_Data_Not_Available);
                         //Get 360KHZ PT phase
-                        QIPhaseControl PTphase360Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.Control_Error);
+                        QIPhaseControl PTphase360Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Control_Error);
 
 
 
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_requirements
                                     if (XCEPkt != null)
                                     {
 
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Res_8, XCEPkt, "Power level stable operating point found at " + StaticHelpers.FormatTime(XCEPkt.dStartTime, Units.SEC));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Res_8, XCEPkt, "Power level stable operating point found at " + StaticHelpers.FormatTime(XCEPkt.dStartTime, Units.SECONDS));
                                         Res_8.UpdateTestResult(TestResult.PASS);
                                         testobj.AddTest(Res_8);
 

@@ -133,7 +133,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements
                                 test3.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test3, ackpkt,
                                 string.Format("BSUT responded with {0} message at {1}",
-                                ackpkt.msgType, StaticHelpers.FormatTime(ackpkt.dStartTime, Units.Milli)));
+                                ackpkt.msgType, StaticHelpers.FormatTime(ackpkt.dStartTime, Units.MILLI)));
                             testobj.AddTest(test3);
 
                         }

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                 CoilType PTx = CoilType.MPP;
                 ObjComm.startTestCase_MPP(1, PTx, MPP_TestCase_Phase.TP360_POW, true);
                 ObjComm.Pol_UserInteractions(TestAction.MoveOnFromDetectionPhase, CoilType.None, true, true, false);
-                ObjComm.Pol_UserInteractions(TestAction.None, PTx, true, true, false);
+                ObjComm.Pol_UserInteractions(TestAction.NONE, PTx, true, true, false);
                 // Waits for valid messages with the arguments 10 and 180, starting from the
                 // current update count.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -109,19 +109,19 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
             try
             {
                 #region Sequence
-                QIPhaseControl ID_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification);
+                QIPhaseControl ID_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (ID_phase != null)
                 {
                     // Uses the last ping phase before identification, so that the ping the
                     // receiver answered is judged.
-                    var ping_phase = QiPktData.QIPhaseControl.FindLast(x => x.index < ID_phase.index && x.PhaseType == Phase_Type.Ping);
+                    var ping_phase = QiPktData.QIPhaseControl.FindLast(x => x.index < ID_phase.index && x.PhaseType == Phase_Type.Ping_Phase);
                     if (ping_phase != null)
                     {
                         QIMsg signal_strength = null;
                         AssersionMsg Fop = null;
                         double readingPing1_VRect=-1;
 
-                        signal_strength = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(ping_phase, MsgType.SignalStrength);
+                        signal_strength = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(ping_phase, MsgType.Signal_Strength);
                         if (signal_strength != null)
                         {
                             // Takes the first frequency assertion logged before the signal
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                                 // at 1.000 s gives a window from 0.9891 to 0.9911 s.
                                 var seconds = signal_strength.dStartTime-0.011;
                                 var TimeToConsider = 0.002;
-                                readingPing1_VRect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.V_Rect, seconds+0.0001, TimeToConsider);
+                                readingPing1_VRect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, seconds+0.0001, TimeToConsider);
                                 if (readingPing1_VRect > 4 && readingPing1_VRect < 8.5)
                                     rectVolt1.UpdateTestResult(TestResult.PASS);
                                 else
@@ -168,20 +168,20 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                                 // Looks for a ping phase after identification that has a signal
                                 // strength packet and a message before the ping X frequency.
                                 if (Fop_2 != null)
-                                    ping1_phase = QiPktData.QIPhaseControl.Find(x => x.index > ID_phase.index && x.PhaseType == Phase_Type.Ping && x.qIMsgs.Any(y => y.msgType == MsgType.SignalStrength) && x.qIMsgs.Find(y => y.iMsgInd < Fop_2.iMsgInd) != null);
+                                    ping1_phase = QiPktData.QIPhaseControl.Find(x => x.index > ID_phase.index && x.PhaseType == Phase_Type.Ping_Phase && x.qIMsgs.Any(y => y.msgType == MsgType.Signal_Strength) && x.qIMsgs.Find(y => y.iMsgInd < Fop_2.iMsgInd) != null);
                                 else
                                     ping1_phase = ping_phase;
 
                                 if (ping1_phase != null)
                                 {
-                                    var pingx_msg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(ping1_phase, MsgType.SignalStrength);
+                                    var pingx_msg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(ping1_phase, MsgType.Signal_Strength);
                                     // Also true when pingx_msg is null, which would then throw;
                                     // the exception is only logged.
                                     if (!(pingx_msg?.iMsgInd == signal_strength.iMsgInd))
                                     {
                                         seconds = pingx_msg.dStartTime - 0.011;
                                         TimeToConsider = 0.002;
-                                        readingPingsX_VRect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.V_Rect, seconds+0.0001, TimeToConsider);
+                                        readingPingsX_VRect = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, seconds+0.0001, TimeToConsider);
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(rectVoltX, pingx_msg.GlobalPktIndex, seconds, seconds + TimeToConsider, "Measured Vrect_pingX is " + readingPingsX_VRect.ToString("##.###") + "V, Limit [4V ~ 13V].");
 
                                     }

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                             // 1.993 s.
                             double dStartTime =Signal_message.dStartTime - 0.010;
                             double vrectAvg = FWAppObj.FWHost.RTDataManager.GetAverageValue(
-                                (int)MeasurementChannels.VRECT, dStartTime, 0.003);
+                                (int)MeasurementChannels.Rectified_Voltage, dStartTime, 0.003);
 
                             // Passes between 4 V and 8.5 V exclusive, although the mapped
                             // description quotes 4 V to 13 V.
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                                 // Every iteration samples the same window, 10 ms after the CPOP
                                 // packet, so the average equals that one reading whenever at least
                                 // one phase matched.
-                                vrect_g += FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.VRECT, Signal_message.dStartTime + 0.010, 0.003);
+                                vrect_g += FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, Signal_message.dStartTime + 0.010, 0.003);
                                 cnt++;
                             }
                             // If no ping phase matches, cnt is 0 and the division gives NaN, and

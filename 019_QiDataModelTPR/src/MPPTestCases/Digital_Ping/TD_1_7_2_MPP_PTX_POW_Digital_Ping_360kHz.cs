@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPPTestCases.Digital_Ping
                                 // 128 kHz case. It passes between 7 V and 13 V exclusive, while
                                 // the description quotes 4 V.
                                 double vrectAvg = FWAppObj.FWHost.RTDataManager.GetAverageValue(
-                                    (int)MeasurementChannels.VRECT, dStartTime , 0.003);
+                                    (int)MeasurementChannels.Rectified_Voltage, dStartTime , 0.003);
 
                                 if ((vrectAvg > 7) && (vrectAvg < 13))
                                     test3.UpdateTestResult(TestResult.PASS);

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
                 QITestResult powerRemoval_test = new QITestResult("TD_1_16_2_3 : Verify power signal removal", 3);
                 QITestResult plaresponse_Test = new QITestResult("TD_1_16_2_3 : Verify PLA response", 4);
                 //Start validation here
-                var _360KhzPhse = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, expectedPhase: Phase_Type.Null, ExpectedmsginPhase: MsgType.ControlError);
+                var _360KhzPhse = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, expectedPhase: Phase_Type.Null, ExpectedmsginPhase: MsgType.Control_Error);
 
                 if (_360KhzPhse != null)
                 {
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
 
                     if (msgAssersion_end != null)
                     {
-                        var ExpectedMsgs = _360KhzPhse.qIMsgs.FindAll(x => x.msgType == MsgType.ControlError && x.iMsgInd > msgAssersion_end.iMsgInd);
+                        var ExpectedMsgs = _360KhzPhse.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.iMsgInd > msgAssersion_end.iMsgInd);
 
                         //Finding the Consecutive XCE messages  
                         var XCEMsg = ObjComm.obj_MPPhelper.IsconsecutiveXCE(targetload_powerTest, out _, out _, ExpectedMsgs, 3, 5);
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
                         if (PhseTransferPhase != null)
                         {
                             powerRemoval_test.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(powerRemoval_test,PhseTransferPhase.qIMsgs.First(), $"Detach found at {StaticHelpers.FormatTime(PhseTransferPhase.qIMsgs.First().dStartTime, Units.ms)}");
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(powerRemoval_test,PhseTransferPhase.qIMsgs.First(), $"Detach found at {StaticHelpers.FormatTime(PhseTransferPhase.qIMsgs.First().dStartTime, Units.MILLI)}");
                             testobj.AddTest(powerRemoval_test);
                         }
                         else
@@ -115,10 +115,10 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
                                 Req_pkt = ObjComm.obj_MPPhelper.GetQImessageResponse(_360KhzPhse.qIMsgs, ExpectedMsg_PLA[i], MsgDecodedEnum.MPPAdvPotentialRxPower);
                                 if (Req_pkt != null)
                                 {
-                                    if(Req_pkt.msgType ==MsgType.EPT || Req_pkt.msgType == MsgType.EPT_req_MPP)
+                                    if(Req_pkt.msgType ==MsgType.End_Power_Transfer || Req_pkt.msgType == MsgType.EPT_req_MPP)
                                     {
                                         plaresponse_Test.UpdateTestResult(TestResult.FAIL);
-                                        plaresponse_Test.UpdateTestDesc($"{Req_pkt.msgType} Response found for PLA packet at {StaticHelpers.FormatTime(Req_pkt.dStartTime, Units.ms)}");
+                                        plaresponse_Test.UpdateTestDesc($"{Req_pkt.msgType} Response found for PLA packet at {StaticHelpers.FormatTime(Req_pkt.dStartTime, Units.MILLI)}");
                                         break;
                                     }
                                     else

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 //add the results of the device to validate the test case
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, eCoilID));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, eCoilID));
             }
 
             ObjComm.Stop_Service(testCase.TestId);
@@ -111,11 +111,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 // Only an identification/configuration phase containing an ID packet is accepted.
                 // Every later check is nested under this one, so a missing phase leaves only
                 // Test_DevCon in the result.
-                QIPhaseControl qIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_and_configuration, 0, 0, MsgType.MsgTyp_ID_PACKET);
+                QIPhaseControl qIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.MsgTyp_ID_PACKET);
                 if (qIPhase != null)
                 {
                     //23/1 - Q1.0 - D1 - Verify Identification packet
-                    QIMsg Msg_IDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.MsgTyp_ID_PACKET, MsgDecodedEnum.MSG_TYPE, -1);
+                    QIMsg Msg_IDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.MsgTyp_ID_PACKET, MsgDecodedEnum.Type, -1);
                     if (Msg_IDPkt != null)
                     {
                         // The expected values are passed positionally, and -1 appears to mean a
@@ -144,12 +144,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 if (d_FOP1 > 127.5 && d_FOP1 < 128.5)
                                 {
                                     Test_FOP1.UpdateTestResult(TestResult.FAR_PASS);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_FOP1, FOP1, "Measured operating frequency is " + d_FOP1 + "kHz at " + StaticHelpers.FormatTime(FOP1.dStartTime, Units.ms) + ", limit[127.5 - 128.5]kHz");
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_FOP1, FOP1, "Measured operating frequency is " + d_FOP1 + "kHz at " + StaticHelpers.FormatTime(FOP1.dStartTime, Units.MILLI) + ", limit[127.5 - 128.5]kHz");
                                 }
                                 else
                                 {
                                     Test_FOP1.UpdateTestResult(TestResult.FAR_FAIL);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_FOP1, FOP1, "Measured operating frequency is " + d_FOP1 + "kHz at "+ StaticHelpers.FormatTime(FOP1.dStartTime, Units.ms) + ", limit[127.5 - 128.5]kHz");
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_FOP1, FOP1, "Measured operating frequency is " + d_FOP1 + "kHz at "+ StaticHelpers.FormatTime(FOP1.dStartTime, Units.MILLI) + ", limit[127.5 - 128.5]kHz");
                                     Test_FOP1.UpdateTestDesc("Operating frequency was not in expected range");
                                 }
                                 testobj.AddTest(Test_FOP1, true);
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 if (SRQ_Freqsel_Resp.msgType == MsgType.MSGPWR_TX_ACK)
                                                 {
                                                     Test_PTxResp.UpdateTestResult(TestResult.FAR_PASS);
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_PTxResp, SRQ_Freqsel_Resp, "PTx sent " + SRQ_Freqsel_Resp.msgType + " at " + StaticHelpers.FormatTime(SRQ_Freqsel_Resp.dStartTime,Units.Sec) + ".");
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_PTxResp, SRQ_Freqsel_Resp, "PTx sent " + SRQ_Freqsel_Resp.msgType + " at " + StaticHelpers.FormatTime(SRQ_Freqsel_Resp.dStartTime,Units.SECONDS) + ".");
                                                     testobj.AddTest(Test_PTxResp, true);
 
                                                     // This finds the last PTx request whose frequency
@@ -210,14 +210,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                         }
 
                                                         //EPT/rep must be sent in 128kHz sequence
-                                                        QIPhaseControl qIPhase3Exp = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer, 0, 0, MsgType.MsgTyp_PT_PACKET);
+                                                        QIPhaseControl qIPhase3Exp = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.MsgTyp_PT_PACKET);
                                                         if (qIPhase3Exp != null)
                                                         {
                                                             //PTx must send EPT/rep in 128kHz sequence
                                                             QIMsg EPT_Rep = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase3Exp.qIMsgs, MsgType.MsgTyp_PT_PACKET, MsgDecodedEnum.MSG_SUB_CLASS, 12);
                                                             if (EPT_Rep != null)
                                                             {
-                                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_EPT_Rep, EPT_Rep, "Tester sent " + EPT_Rep.msgType + " packet at " + StaticHelpers.FormatTime(EPT_Rep.dStartTime, Units.Sec) + ".");
+                                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_EPT_Rep, EPT_Rep, "Tester sent " + EPT_Rep.msgType + " packet at " + StaticHelpers.FormatTime(EPT_Rep.dStartTime, Units.SECONDS) + ".");
                                                                 Test_EPT_Rep.UpdateTestResult(TestResult.FAR_PASS);
                                                                 testobj.AddTest(Test_EPT_Rep, true);
 
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     // Fop2 only matters inside that window, because 128
                                                                     // kHz can never fall in it.
                                                                     Test_FOP2.UpdateTestResult(Fop2.F_operatingFreq_kHz > 359.4 && Fop2.F_operatingFreq_kHz < 360.5 && d_FOP1 != Fop2.F_operatingFreq_kHz ? TestResult.FAR_PASS : TestResult.FAR_FAIL);
-                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_FOP2, Fop2, "Measured operating frequency is " + Fop2.F_operatingFreq_kHz.ToString("###.##") + "kHz at " + StaticHelpers.FormatTime(Fop2.dStartTime, Units.ms) + ", limit[359.4 - 360.5]kHz");
+                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_FOP2, Fop2, "Measured operating frequency is " + Fop2.F_operatingFreq_kHz.ToString("###.##") + "kHz at " + StaticHelpers.FormatTime(Fop2.dStartTime, Units.MILLI) + ", limit[359.4 - 360.5]kHz");
                                                                 }
                                                                 else
                                                                 {
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 //add the results of the device to validate the test case
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, eCoilID));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, eCoilID));
             }
 
             ObjComm.Stop_Service(testCase.TestId);
@@ -520,7 +520,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
 
                     //EPT/rep must be sent in 128kHz sequence
-                    QIPhaseControl qIPhase3Exp = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer, qIPhase.index, 0, MsgType.MsgTyp_PT_PACKET);
+                    QIPhaseControl qIPhase3Exp = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhase.index, 0, MsgType.MsgTyp_PT_PACKET);
                     if (qIPhase3Exp != null)
                     {
                         // The last sub-class 12 packet in that phase is used here, where
@@ -529,7 +529,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         if (EPT_rep != null)
                         {
                             //With EPT/rep - the PTX transmitted with 360kHz in following msg flow packets.
-                            QIPhaseControl qIPhase4Exp = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, qIPhase3Exp.index, 0, MsgType.DIGITAL_PING);
+                            QIPhaseControl qIPhase4Exp = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, qIPhase3Exp.index, 0, MsgType.DIGITAL_PING);
                             if (qIPhase4Exp != null)
                             {
                                 Test_EPT_Rep.UpdateTestResult(TestResult.FAR_PASS);

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 // Blocks until valid messages arrive or the wait ends; the capture is stored even
                 // if it is incomplete.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, qi_coiltype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, qi_coiltype));
             }
 
             ObjComm.Stop_Service(testCase.TestId, null, false);
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // The SRQ/pcp and its response must both lie in the power transfer phase that
                 // reports the 360 kHz operating frequency; any other phase is ignored.
-                QIPhaseControl PowTransOper360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.PowerTransfer360kHzOperatingFrequency, 0);
+                QIPhaseControl PowTransOper360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.PowerTransfer360kHzOperatingFrequency, 0);
 
                 if (PowTransOper360 != null)
                 {                   
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateSubtest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateSubtest()" + ex);
             }
 
             return (ret);

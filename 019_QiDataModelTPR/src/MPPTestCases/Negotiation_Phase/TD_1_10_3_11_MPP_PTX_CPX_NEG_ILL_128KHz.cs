@@ -58,7 +58,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Only the first helper in this list is validated, so running this method twice
                 // adds a second capture that is never checked.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, qi_coiltype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, qi_coiltype));
             }
 
             ObjComm.Stop_Service(testCase.TestId, null, false);
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             {
                 MsgType IllegalPacket = illegalPacketBasedOnEnum(EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
 
-                if (IllegalPacket != MsgType.None)
+                if (IllegalPacket != MsgType.NONE)
                 {
                     QITestResult enterNegResult = new QITestResult("TD_1_10_3_11 : Verify PTx entering negotiation phase", 1);
                     QITestResult illegalpktResult = new QITestResult(string.Format("TD_1_10_3_11 : Verify illegal packet-{0}",IllegalPacket), 2);
@@ -102,22 +102,22 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     // The helper gives the phase in which the illegal packet is expected to
                     // appear. Negotiation is excluded here, so for that case no result is added.
                     Phase_Type expectedsequence = ObjComm.obj_MPPhelper.expectedPhaseBasedOnIllegal(IllegalPacket);
-                    if (expectedsequence != Phase_Type.NegotiationPhase)
+                    if (expectedsequence != Phase_Type.Negotiation_phase)
                     {
                         //Identify Power transfer start phase
-                        QIPhaseControl ExpPowXferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.None, 0);
+                        QIPhaseControl ExpPowXferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.NONE, 0);
                         if (ExpPowXferPhase != null)
                         {
                             // Sets where the illegal-packet search starts. It restarts from 0 when
                             // the packet is expected in power transfer itself.
                             int powerphaseindex = ExpPowXferPhase.index;
-                            if (expectedsequence == Phase_Type.PowerTransfer)
+                            if (expectedsequence == Phase_Type.Power_transfer_Phase)
                                 powerphaseindex = 0;
                             else if (expectedsequence == Phase_Type.CommunicationAnalog || expectedsequence == Phase_Type.Communication)
                             {
                                 // For a communication phase, the search starts from the last power
                                 // transfer phase that carries the illegal packet, if there is one.
-                                var prevcomm = QIPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.PowerTransfer && x.qIMsgs.Find(y => y.msgType == IllegalPacket) != null);
+                                var prevcomm = QIPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Power_transfer_Phase && x.qIMsgs.Find(y => y.msgType == IllegalPacket) != null);
                                 if (prevcomm != null)
                                     powerphaseindex = prevcomm.index;
                             }
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpktResult, Illegal_Pkt, "Tester initiated illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime) + ".");
                                 testobj.AddTest(illegalpktResult, true);
                                 //Find next ping packet after the illegal packet
-                                QIPhaseControl ExpPingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, ExpPowXferPhase.index, 0, (MsgType)0x0FE2, 0);
+                                QIPhaseControl ExpPingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, ExpPowXferPhase.index, 0, (MsgType)0x0FE2, 0);
 
                                 if (ExpPingPhase != null)
                                 {
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     if (termTime != -1)
                                     {
                                         //Find  EPT which may come in between
-                                        QIPhaseControl ExpPowerPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.EndPowerTransfer, 0, 0, MsgType.EPT, 0);
+                                        QIPhaseControl ExpPowerPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.EndPowerTransfer, 0, 0, MsgType.End_Power_Transfer, 0);
 
                                         // Any EPT phase anywhere in the capture fails the check,
                                         // even when the timing is within limits.
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             {
                 // Any exception is only logged, so earlier results stay recorded and later ones
                 // are missing.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateSubtest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateSubtest()" + ex);
             }
 
             return (ret);
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 case 13:
                     return MsgType.MPP_Capability_0xFF81;
                 default:
-                    return MsgType.None;
+                    return MsgType.NONE;
             }
         }
 

@@ -141,7 +141,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     Phase_Type expectedPhase = ObjComm.obj_MPPhelper.expectedPhaseBasedOnIllegal(illegalMessage);
                     if (expectedPhase != Phase_Type.Unknown)
                     {
-                        QIPhaseControl expectedNegotiationPhase_act = ObjComm.obj_MPPhelper.GetExpectedQIphase(expectedIllegal_act, Phase_Type.Negotiation, 0);
+                        QIPhaseControl expectedNegotiationPhase_act = ObjComm.obj_MPPhelper.GetExpectedQIphase(expectedIllegal_act, Phase_Type.Negotiation_phase, 0);
                         if (expectedNegotiationPhase_act != null)
                         {
                             // Finds the last frequency-config ping in the first negotiation phase.
@@ -203,14 +203,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 // Looks for a later negotiation phase starting at
                                                 // the first one's index. This is the phase the
                                                 // transmitter enters at 360kHz.
-                                                QIPhaseControl expectedNegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(expectedIllegal_act, Phase_Type.Negotiation, expectedNegotiationPhase_act.index);
+                                                QIPhaseControl expectedNegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(expectedIllegal_act, Phase_Type.Negotiation_phase, expectedNegotiationPhase_act.index);
                                                 if (expectedNegotiationPhase != null)
                                                 {
                                                     int expectedPhaseIndex = expectedNegotiationPhase.index;
                                                     // An illegal packet that belongs to negotiation is
                                                     // looked for from the first negotiation phase;
                                                     // otherwise the search starts from the later one.
-                                                    if (expectedPhase == Phase_Type.Negotiation) expectedPhaseIndex = expectedNegotiationPhase_act.index;
+                                                    if (expectedPhase == Phase_Type.Negotiation_phase) expectedPhaseIndex = expectedNegotiationPhase_act.index;
                                                     QIPhaseControl actual_NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(expectedIllegal_act, expectedPhase, expectedPhaseIndex, 0, illegalMessage);
                                                     if (actual_NegPhase != null)
                                                     {
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                         // confirms the injection happened. It always passes
                                                         // here.
                                                         ResultObj_validateIllegalPKt.UpdateTestResult(TestResult.PASS);
-                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultObj_validateIllegalPKt, Illegal_Pkt, "Tester initiated illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.ms) + ".");
+                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultObj_validateIllegalPKt, Illegal_Pkt, "Tester initiated illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.MILLI) + ".");
 
                                                         testobj.AddTest(ResultObj_validateIllegalPKt, true);
 
@@ -254,13 +254,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     ResultObj_validateTerminatePKt.UpdateTestResult(dTT_terminate > 0 && dTT_terminate <= 0.028 ? TestResult.PASS : TestResult.FAIL);
                                                                     // The measured value is formatted in microseconds,
                                                                     // while the limit text says ms.
-                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultObj_validateTerminatePKt, Illegal_Pkt.GlobalPktIndex, PRTxOffPkt.dStartTime, Illegal_Pkt.dStopTime, "Measured T_terminate is " + StaticHelpers.FormatTime(dTT_terminate, Units.us) + ", limit [<=28ms].");
+                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultObj_validateTerminatePKt, Illegal_Pkt.GlobalPktIndex, PRTxOffPkt.dStartTime, Illegal_Pkt.dStopTime, "Measured T_terminate is " + StaticHelpers.FormatTime(dTT_terminate, Units.MICRO) + ", limit [<=28ms].");
                                                                 }
                                                                 else
                                                                 {
                                                                     ResultObj_validateTerminatePKt.UpdateTestResult(TestResult.FAIL);
                                                                     ResultObj_validateTerminatePKt.UpdateTestDesc(string.Format("Power transmitter failed to detach after illegal packet: {0}.", illegalMessage));
-                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultObj_validateTerminatePKt, Illegal_Pkt.GlobalPktIndex, PRTxOffPkt.dStartTime, Illegal_Pkt.dStopTime, "Measured T_terminate is " + StaticHelpers.FormatTime(dTT_terminate, Units.us) + ", limit [<=28ms].");
+                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResultObj_validateTerminatePKt, Illegal_Pkt.GlobalPktIndex, PRTxOffPkt.dStartTime, Illegal_Pkt.dStopTime, "Measured T_terminate is " + StaticHelpers.FormatTime(dTT_terminate, Units.MICRO) + ", limit [<=28ms].");
                                                                 }
                                                             }
                                                             else

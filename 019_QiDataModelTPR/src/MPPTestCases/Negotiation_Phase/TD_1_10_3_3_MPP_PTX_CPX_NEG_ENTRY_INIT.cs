@@ -67,7 +67,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // The captured messages are stored with subtest 1 and the BBB coil type for
                 // ValidateTest to use later.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.TestSubtest1, suT_CoilOutputTypes));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Test_1, suT_CoilOutputTypes));
             }
 
             ObjComm.Stop_Service((testCase.TestId));
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult negTime_res = new QITestResult("TD_1_10_3_3 : Verify timing between 1 & 2 Sequence", 4);
                 // This is the first negotiation phase in the capture. If it is null, the device
                 // never negotiated, and only the communication result is reported.
-                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg, 0, 0, 0, 0);
+                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, 0, 0);
                 if (qIPhase_Neg != null)
                 {
                     var endNegCount1 = 0;
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             endNegCount1 = endnego.ParamValue;
                             negoCount_res.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negoCount_res, ssqrenMsg, string.Format("{0} End negotiation at {1}.", ssqrenMsg.msgType, StaticHelpers.FormatTime(ssqrenMsg.dStartTime, Units.Seconds)));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negoCount_res, ssqrenMsg, string.Format("{0} End negotiation at {1}.", ssqrenMsg.msgType, StaticHelpers.FormatTime(ssqrenMsg.dStartTime, Units.SECONDS)));
                         }
                         else
                         {
@@ -181,12 +181,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             if ((timing < 5 || timing > 10) && (qiRenegt != null && qirss != null))
                             {
                                 negTime_res.UpdateTestResult(TestResult.FAIL);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negTime_res, qiRenegt.GlobalPktIndex, qirss.dStartTime, qiRenegt.dStartTime, "Remove and place coil measured timing is " + StaticHelpers.FormatTime(timing, Units.Seconds));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negTime_res, qiRenegt.GlobalPktIndex, qirss.dStartTime, qiRenegt.dStartTime, "Remove and place coil measured timing is " + StaticHelpers.FormatTime(timing, Units.SECONDS));
                             }
                             else if ((timing >= 5 || timing <= 10) && (qiRenegt != null && qirss != null))
                             {
                                 negTime_res.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negTime_res, qiRenegt.GlobalPktIndex, qirss.dStartTime, qiRenegt.dStartTime, "Remove and place coil measured timing is " + StaticHelpers.FormatTime(timing, Units.Seconds));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negTime_res, qiRenegt.GlobalPktIndex, qirss.dStartTime, qiRenegt.dStartTime, "Remove and place coil measured timing is " + StaticHelpers.FormatTime(timing, Units.SECONDS));
                             }
                             else if (consObserved != null)
                             {
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             {
                                 // The first phase's index is passed in. The 2nd SRQ/en count is
                                 // read from the phase this returns rather than from qIPhase_Neg.
-                                QIPhaseControl phase128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg, qIPhase_Neg.index);
+                                QIPhaseControl phase128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase_Neg.index);
                                 if (phase128 != null)
                                 {
                                     QIMsg expectedendConSrQ2 = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phase128.qIMsgs, MsgType.SsrqenMessage, MsgDecodedEnum.EndNegotiation_srqen_srqCount);
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         {
                                             endNegCount2 = endnego.ParamValue;
                                             negoCount_res2.UpdateTestResult(TestResult.PASS);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negoCount_res2, expectedendConSrQ2, string.Format("{0} End negotiation at {1}.", ssqrenMsg.msgType, StaticHelpers.FormatTime(expectedendConSrQ2.dStartTime, Units.Seconds)));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negoCount_res2, expectedendConSrQ2, string.Format("{0} End negotiation at {1}.", ssqrenMsg.msgType, StaticHelpers.FormatTime(expectedendConSrQ2.dStartTime, Units.SECONDS)));
                                             testobj.AddTest(negoCount_res2, true);
                                             //compare endNegCount1 with endNegCount2                     
                                             negCompa_res.UpdateTestResult(endNegCount1 == endNegCount2 ? TestResult.PASS : TestResult.NONE);

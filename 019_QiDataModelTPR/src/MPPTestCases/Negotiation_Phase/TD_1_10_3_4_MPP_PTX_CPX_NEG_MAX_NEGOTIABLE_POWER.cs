@@ -101,11 +101,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 
                 // The search is for the first negotiation phase from index 0 that contains an XCAP
                 // message. The Get request and its response are both looked up inside it.
-                QIPhaseControl xcap = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.XCAP);
+                QIPhaseControl xcap = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Power_Transmitter_Extended_Capability);
 
                 if (xcap != null)
                 {
-                    var hasxcap = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(xcap.qIMsgs, MsgType.Get, MsgDecodedEnum.qi_get_prop, 4);
+                    var hasxcap = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(xcap.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.qi_get_prop, 4);
                     if (hasxcap != null)
                     {
                         var response = ObjComm.obj_MPPhelper.GetQImessageResponse(xcap.qIMsgs, hasxcap, MsgDecodedEnum.qi_get_resp_Success_Ack);

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 if (sqPhase != null)
                 {
                     // Scenario[0]  
-                    QIMsg sqQiMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(sqPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.Identification);
+                    QIMsg sqQiMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(sqPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.ID);
 
                     if (sqQiMsg != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subtestTc, sqQiMsg, 2, 0, -1, 1, -1, -1);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                     //verify BSUT entering negoitantion phase
 
-                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, sqPhase.index);
+                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, sqPhase.index);
                     if (qIPhase_Neg != null)
                     {
                         // Reaching a negotiation phase is the pass condition, and the first
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         // branch. When negotiation is missing, only subtest 3 is reported.
                         testobj.AddTest(subtestTc4, true);
 
-                        QIMsg qqMsg_per = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, MsgType.Get, MsgDecodedEnum.qi_get_prop, 0);
+                        QIMsg qqMsg_per = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Neg.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.qi_get_prop, 0);
                         if (qqMsg_per != null)
                         {
 
@@ -347,16 +347,16 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         testobj.AddTest(subtestTc7, true);
 
                         //Scenario- Verify EPT/rep
-                        var epr128Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power, qIPhase_Neg.index, 0, MsgType.EPT);
+                        var epr128Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power, qIPhase_Neg.index, 0, MsgType.End_Power_Transfer);
                         if (epr128Phase != null)
                         {
-                            var EPtrep = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(epr128Phase.qIMsgs, MsgType.EPT, MsgDecodedEnum.power_Contrl_EPT, 12);
+                            var EPtrep = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(epr128Phase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.power_Contrl_EPT, 12);
                             if (EPtrep != null)
                             {
                                 // A later ID phase that starts with a ping counts as the
                                 // transmitter repinging after EPT/rep. The report calls this 360
                                 // kHz, but no frequency is checked here.
-                                var reping360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID, epr128Phase.index, 0, MsgType.Ping, 0);
+                                var reping360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, epr128Phase.index, 0, MsgType.Ping, 0);
                                 if (reping360 != null)
                                 {
                                     subtestTc8.UpdateTestResult(TestResult.PASS);

@@ -167,14 +167,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // The power transfer phase is found first, and its index anchors the search for
                 // the identification phase before it.
-                var obj_PowerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
+                var obj_PowerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
                 if (obj_PowerTransferPhase != null)
                 {
                     // Takes the identification phase tied to the power transfer phase index with
                     // an ID message type, so identification packets from other attempts in the
                     // capture are not picked up.
-                    var obj_IdentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_Phase, obj_PowerTransferPhase.index,  ExpectedmsginPhase: MsgType.ID);
+                    var obj_IdentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, obj_PowerTransferPhase.index,  ExpectedmsginPhase: MsgType.Identification);
 
                     if (obj_IdentificationPhase != null)
                     {
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         // The negotiation phase is searched from the identification phase index,
                         // so it must follow that identification phase. Every later check is scoped
                         // to this phase's messages.
-                        QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, obj_IdentificationPhase.index);
+                        QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, obj_IdentificationPhase.index);
 
                         if (qIPhase_Neg != null)
                         {
@@ -287,7 +287,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             if (obj_QIMsg3 != null)
                             {
                                 var obj_QIMsg3b = ObjComm.obj_MPPhelper.getPTXResponsePattern(qIPhase_Neg.qIMsgs, obj_QIMsg3);
-                                if (obj_QIMsg3b!=null && obj_QIMsg3b.msgType == MsgType.ECAP)
+                                if (obj_QIMsg3b!=null && obj_QIMsg3b.msgType == MsgType.Extended_Power_Receiver_Capabilities)
                                 {
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg3b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs);
                                     if (ObjAssertionmsg != null)
@@ -391,8 +391,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             if (obj_QIMsg6 != null)
                             {
-                                var obj_QIMsg6b = ObjComm.obj_MPPhelper.getPTXResponsePattern(qIPhase_Neg.qIMsgs, obj_QIMsg6, MsgType.PLA);
-                                if ((obj_QIMsg6b != null) && (obj_QIMsg6b.msgType == MsgType.PLA))
+                                var obj_QIMsg6b = ObjComm.obj_MPPhelper.getPTXResponsePattern(qIPhase_Neg.qIMsgs, obj_QIMsg6, MsgType.Power_Loss_Accounting);
+                                if ((obj_QIMsg6b != null) && (obj_QIMsg6b.msgType == MsgType.Power_Loss_Accounting))
                                 {
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg6b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs);
                                     if (ObjAssertionmsg != null)
@@ -427,8 +427,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             if (obj_QIMsg7 != null)
                             {
-                                var obj_QIMsg7b = ObjComm.obj_MPPhelper.getPTXResponsePattern(qIPhase_Neg.qIMsgs, obj_QIMsg7, MsgType.PLA);
-                                if (obj_QIMsg7b!=null && obj_QIMsg7b.msgType == MsgType.PLA)
+                                var obj_QIMsg7b = ObjComm.obj_MPPhelper.getPTXResponsePattern(qIPhase_Neg.qIMsgs, obj_QIMsg7, MsgType.Power_Loss_Accounting);
+                                if (obj_QIMsg7b!=null && obj_QIMsg7b.msgType == MsgType.Power_Loss_Accounting)
                                 {
                                     var ObjAssertionmsg = ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(obj_QIMsg7b, QIPktData.FWassersionMsgs, qIPhase_Neg.qIMsgs);
                                     if (ObjAssertionmsg != null)
@@ -457,8 +457,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             if (obj_QIMsg8 != null)
                             {
-                                var obj_QIMsg8b = ObjComm.obj_MPPhelper.getPTXResponsePattern(qIPhase_Neg.qIMsgs, obj_QIMsg8, MsgType.PLA);
-                                if (obj_QIMsg8b != null && obj_QIMsg8b.msgType == MsgType.PLA)
+                                var obj_QIMsg8b = ObjComm.obj_MPPhelper.getPTXResponsePattern(qIPhase_Neg.qIMsgs, obj_QIMsg8, MsgType.Power_Loss_Accounting);
+                                if (obj_QIMsg8b != null && obj_QIMsg8b.msgType == MsgType.Power_Loss_Accounting)
                                 {
                                     // End negotiation is the last exchange of the phase, so the
                                     // phase after negotiation is passed along. This lets the

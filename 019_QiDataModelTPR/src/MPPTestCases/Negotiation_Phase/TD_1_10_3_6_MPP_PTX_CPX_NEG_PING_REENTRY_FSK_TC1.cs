@@ -69,7 +69,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // ValidateTest reads this list at index (int)ComplianceSubtestEnum.Test1. The
                 // order of Add calls must therefore match the enum values.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Test1, _pwrCoilId));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Test_1, _pwrCoilId));
             }
             // Stop_Service runs whether or not the case was selected, so every Start_Service call
             // is paired with a stop.
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             // NotCompleted instead of running the item checks.
             if (_qivalidation.Count > 0)
             {
-                ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[(int)ComplianceSubtestEnum.Test1]);
+                ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[(int)ComplianceSubtestEnum.Test_1]);
                 // Re-applies the object's own result after ValidateSubtest has added its items.
                 testCase.TestResultObject.UpdateTestResult(testCase.TestResultObject.TestResult);
             }
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 //==[Items]==//
                 //** Identification ** //
                 //Check if Ident phase exists
-                QIPhaseControl _qIPhase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification,0,0);
+                QIPhaseControl _qIPhase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,0,0);
                 if (_qIPhase_ID != null)
                 {
                     //--> Step 3
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                     //** Negotiation ** //                    
                     //Check Negotiation phase exists
-                    QIPhaseControl _qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation,_qIPhase_ID.index,0);
+                    QIPhaseControl _qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase,_qIPhase_ID.index,0);
                     if (_qIPhase_Neg != null)
                     {
                         //-->Step 5
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                 //-->Step 6
                                 //Check BSUT enters Ping after Get_PTX_XID
-                                QIPhaseControl _qIPhase_ping =  ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, _qIPhase_Neg.index);
+                                QIPhaseControl _qIPhase_ping =  ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, _qIPhase_Neg.index);
                                 if (_qIPhase_ping != null)
                                 {
                                     _Item4.UpdateTestResult(TestResult.PASS);
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                     //-->Step 7
                                     //Check BSUT enters identification phase after Ping phase                        
-                                    QIPhaseControl _qIPhase_ID1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, _qIPhase_ping.index);
+                                    QIPhaseControl _qIPhase_ID1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, _qIPhase_ping.index);
                                     // Without this second identification phase, only item 5 is
                                     // reported with NotCompleted, and items 6 to 8 are never
                                     // added.
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             // MPP ACK FSK response found, now verify parameters
                                             if (_respackFSK.msgType == MsgType.MPPpulseSeq)
                                             {
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_Item5, _respackFSK, "PTx sent MPP-ACK response at "+ StaticHelpers.FormatTime(_respackFSK.dStartTime, Units.us) + ".");
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_Item5, _respackFSK, "PTx sent MPP-ACK response at "+ StaticHelpers.FormatTime(_respackFSK.dStartTime, Units.MICRO) + ".");
                                                 //Get FOP message after last MPPfskMessage
                                                 QIPhaseControl _qiNextPhase = QIPktData.QIPhaseControl.Find(x => x.index > _qIPhase_ID1.index);
                                                AssersionMsg _fopmsg= ObjComm.obj_MPPhelper.GetFOP_msgAfterFSK_Packet(_respackFSK, QIPktData.FWassersionMsgs, _qIPhase_ID1.qIMsgs, _qiNextPhase);
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         }                            
                                         
                                         //-->Step 8
-                                        QIPhaseControl _Neg_Phase_afterPing = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, _qIPhase_ID.index, 0, MsgType.SetResourceQuery, 0);
+                                        QIPhaseControl _Neg_Phase_afterPing = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, _qIPhase_ID.index, 0, MsgType.SetResourceQuery, 0);
                                         if(_Neg_Phase_afterPing!=null)
                                         {
                                             //SRQ freqsel packet and RESP
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         }
 
                                         //-->Step 9
-                                        QIPhaseControl _pwrtransfer = _Neg_Phase_afterPing != null ? ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, _Neg_Phase_afterPing.index,0,MsgType.RECP_Fragment,0) : null;
+                                        QIPhaseControl _pwrtransfer = _Neg_Phase_afterPing != null ? ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, _Neg_Phase_afterPing.index,0,MsgType.RECP_Fragment,0) : null;
                                         if(_pwrtransfer!=null)
                                         {
                                             // Check EPT received
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             {
                                                 // A ping phase after power transfer shows that the
                                                 // PTx pings again once EPT has been sent.
-                                                QIPhaseControl _qIPhase_afterEPT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, _pwrtransfer.index, 0, MsgType.AnalogPing, 0);
+                                                QIPhaseControl _qIPhase_afterEPT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, _pwrtransfer.index, 0, MsgType.AnalogPing, 0);
                                                 // This finds the first analog ping frequency
                                                 // measurement after the EPT message, skipping
                                                 // assertions whose description mentions Depth. The

@@ -98,13 +98,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
 				// The power transfer phase must end with an EndPowerTransfer message. The searches
 				// below are anchored to its index.
-				QIPhaseControl iQIXPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowTransPhase, 0, 0, MsgType.EndPowerTransfer, 0);
+				QIPhaseControl iQIXPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer, 0);
 
 				if (iQIXPhase != null)
 				{
 					// Only an identification phase after the power transfer phase counts, so an
 					// earlier identification is not matched.
-					QIPhaseControl iQXPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, iQIXPhase.index);
+					QIPhaseControl iQXPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, iQIXPhase.index);
 					if (iQXPhase != null)
 					{
 						QIMsg ObjIDExtMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(iQXPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.ObjIDExtMsg);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 						}
 						testobj.AddTest(result2, true);
 
-						QIMsg ObjExtendedIdMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(iQXPhase.qIMsgs, MsgType.ExtendedIdentification, MsgDecodedEnum.ObjExtendedIDmsg);
+						QIMsg ObjExtendedIdMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(iQXPhase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.ObjExtendedIDmsg);
 						if (ObjExtendedIdMsg != null)
 							ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(result3, ObjExtendedIdMsg, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
 						else
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
 						// The "failed to enter Negotiation Phase" outcome below is recorded under
 						// result2, which has already been added once above.
-						var iQXPhaseNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, iQXPhase.index);
+						var iQXPhaseNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, iQXPhase.index);
 						if (iQXPhaseNeg != null)
 						{
 							// The last GET in the phase is used, so an earlier GET with no
@@ -145,27 +145,27 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 									if (PTxXidResponsepkt.msgType == MsgType.PRU_Data)
 									{
 										result4.UpdateTestResult(TestResult.PASS);
-										ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result4, PTxXidResponsepkt, $"Tester sent {PTxXidResponsepkt.msgType} at {StaticHelpers.FormatTime(PTxXidResponsepkt.dStartTime, Units.milli)}.");
+										ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result4, PTxXidResponsepkt, $"Tester sent {PTxXidResponsepkt.msgType} at {StaticHelpers.FormatTime(PTxXidResponsepkt.dStartTime, Units.MILLI)}.");
 										testobj.AddTest(result4, true);
 
 										// Identification Phase
-										QIPhaseControl qIPhase_128_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, iQXPhaseNeg.index);
+										QIPhaseControl qIPhase_128_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, iQXPhaseNeg.index);
 										if (qIPhase_128_ID != null)
 										{
 											result5.UpdateTestResult(TestResult.PASS);
 											// The first message of the phase gives the reported
 											// entry time, so First() needs the phase to hold at
 											// least one message.
-											ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result5, qIPhase_128_ID.qIMsgs.First(), $"BSUT entered 128kHz identification phase at {StaticHelpers.FormatTime(qIPhase_128_ID.qIMsgs.First().dStartTime, Units.milli)}.");
+											ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result5, qIPhase_128_ID.qIMsgs.First(), $"BSUT entered 128kHz identification phase at {StaticHelpers.FormatTime(qIPhase_128_ID.qIMsgs.First().dStartTime, Units.MILLI)}.");
 											testobj.AddTest(result5, true);
 
-											var MPPAckResp = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_128_ID.qIMsgs, MsgType.Configuration, MsgDecodedEnum.None);
+											var MPPAckResp = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_128_ID.qIMsgs, MsgType.Configuration, MsgDecodedEnum.NONE);
 											if (MPPAckResp != null)
 											{
-												if (MPPAckResp.msgType == MsgType.MPP_Ack)
+												if (MPPAckResp.msgType == MsgType.MPP_ACK)
 												{
 													ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(result7, MPPAckResp, "PTx sent MPP-ACK response at "
-																		+ StaticHelpers.FormatTime(MPPAckResp.dStartTime, Units.micro) + ".");
+																		+ StaticHelpers.FormatTime(MPPAckResp.dStartTime, Units.MICRO) + ".");
 													// Find returns null when no later phase exists. The
 													// FSK search is then bounded by the captured
 													// messages only.

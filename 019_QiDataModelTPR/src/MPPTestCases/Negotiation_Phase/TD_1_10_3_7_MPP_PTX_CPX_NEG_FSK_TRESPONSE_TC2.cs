@@ -85,13 +85,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 				// Shares index 4 with result4.
 				var result5 = new QITestResult("TD_1_10_3_7 : Verify tResponse timing for Get request PTx Estimated K ", 4);
 
-				QIPhaseControl iQIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowTransPhase, 0, 0, MsgType.EndPowerTransfer, 0);
+				QIPhaseControl iQIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer, 0);
 
 				if (iQIPhase != null)
 				{
 					// The negotiation phase must come after the power transfer phase and contain
 					// an MPP_NegotiationRequest.
-					QIPhaseControl iQXPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, iQIPhase.index, 0, MsgType.MPP_NegotiationRequest, 0);
+					QIPhaseControl iQXPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, iQIPhase.index, 0, MsgType.MPP_NegotiationRequest, 0);
 
 					if (iQXPhase != null)
 					{

@@ -135,13 +135,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 // The first Identification phase is searched from index 0. Its index later anchors
                 // the search for the negotiation phase, so the negotiation phase is taken only
                 // from after this ID phase.
-                QIPhaseControl exppid = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.Id, 0);
+                QIPhaseControl exppid = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification, 0);
                 if (exppid != null)
                 {
                     Tc1.UpdateTestResult(TestResult.PASS);
                     Tc1.UpdateTestDesc("Tester entered ID & Config phase Phase");
                     //Tester ID Packet
-                    QIMsg expid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(exppid.qIMsgs, MsgType.Id, MsgDecodedEnum.Id_Rp, -1);
+                    QIMsg expid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(exppid.qIMsgs, MsgType.Identification, MsgDecodedEnum.Id_Rp, -1);
                     if (expid != null)
                     {
                         // The same expected values are used for the high-band ID packet check
@@ -159,13 +159,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             // check under Tc7.
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(Tc2, expxid, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                             testobj.AddTest(Tc2, true);//Tc2
-                            QIPhaseControl exppte = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPPNegotiation, exppid.index, 0, MsgType.SignalStrength, 0);
+                            QIPhaseControl exppte = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPPNegotiation, exppid.index, 0, MsgType.Signal_Strength, 0);
                             if (exppte != null)
                             {
                                 // This takes the last signal-strength message matching 240, not
                                 // the first. If several such requests are captured, only the final
                                 // one is graded.
-                                QIMsg expfsreq = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(exppte.qIMsgs, MsgType.SignalStrength, MsgDecodedEnum.Signal_Strength, 240, -1);
+                                QIMsg expfsreq = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(exppte.qIMsgs, MsgType.Signal_Strength, MsgDecodedEnum.Signal_Strength, 240, -1);
                                 if (expfsreq != null)
                                 {
                                     QIMsgElement ss = expfsreq.iMsgElements.GetMsgElement(MsgDecodedEnum.Preferred_Frequency);
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             // If a response arrived but was not an ACK, the result
                                             // is marked invalidated here. For ECAP under Tc8, the
                                             // same case is marked Fail.
-                                            if (expfsrsp.msgType == MsgType.Ack)
+                                            if (expfsrsp.msgType == MsgType.ACK)
                                             {
                                                 Tc4.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Tc4, expfsrsp, string.Format("PTx sent {0} at {1}", expfsrsp.msgType, StaticHelpers.FormatTime(expfsrsp.dStartTime, Units.mSec)));
@@ -197,24 +197,24 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 // SRQ/EndNeg request. Tc5 grades both its ACK and
                                                 // the later EPT, so Tc5 is recorded only once, after
                                                 // the EPT is found.
-                                                QIMsg expss = ObjComm.obj_MPPhelper.GetExpectedQIMessage(exppte.qIMsgs, MsgType.SignalStrength, MsgDecodedEnum.Signal_Strength, 0);
+                                                QIMsg expss = ObjComm.obj_MPPhelper.GetExpectedQIMessage(exppte.qIMsgs, MsgType.Signal_Strength, MsgDecodedEnum.Signal_Strength, 0);
                                                 if (expss != null)
                                                 {
                                                     QIMsg expss_rsp = ObjComm.obj_MPPhelper.GetQImessageResponse(exppte.qIMsgs, expss, MsgDecodedEnum.AcknowledgePopcode);
                                                     if (expss_rsp != null)
                                                     {
-                                                        if (expss_rsp.msgType == MsgType.Ack)
+                                                        if (expss_rsp.msgType == MsgType.ACK)
                                                         {
                                                             // The power-transfer phase is searched from index 0,
                                                             // not from the negotiation phase's index. The first
                                                             // power-transfer phase in the whole capture is used.
-                                                            QIPhaseControl exppt = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.None, 0);
+                                                            QIPhaseControl exppt = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.NONE, 0);
                                                             if (exppt != null)
                                                             {
                                                                 // The EPT packet matching 12 is required for Tc5 to
                                                                 // pass. Its index then anchors the search for the
                                                                 // high-band Identification phase.
-                                                                QIMsg expept = ObjComm.obj_MPPhelper.GetExpectedQIMessage(exppt.qIMsgs, MsgType.EndPowerTransfer, MsgDecodedEnum.EndPowerTransfer, 12);
+                                                                QIMsg expept = ObjComm.obj_MPPhelper.GetExpectedQIMessage(exppt.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EndPowerTransfer, 12);
                                                                 if (expept != null)
                                                                 {
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Tc5, expept, string.Format("Tester sent {0} packet at {1}", expept.msgType, StaticHelpers.FormatTime(expept.dStartTime, Units.mSec)));
@@ -223,10 +223,10 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     // The search starts at exppt.index so that the
                                                                     // low-band ID phase found earlier is not matched
                                                                     // again.
-                                                                    QIPhaseControl exppid1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, exppt.index, 0, MsgType.None, 0);
+                                                                    QIPhaseControl exppid1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, exppt.index, 0, MsgType.NONE, 0);
                                                                     if (exppid1 != null)
                                                                     {
-                                                                        QIMsg expid1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(exppid1.qIMsgs, MsgType.Id, MsgDecodedEnum.Id_Rp, -1);
+                                                                        QIMsg expid1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(exppid1.qIMsgs, MsgType.Identification, MsgDecodedEnum.Id_Rp, -1);
                                                                         if (expid1 != null)
                                                                         {
                                                                             // A missing phase and a missing ID packet both
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                 // The search starts after the high-band ID phase, so
                                                                                 // the earlier low-band negotiation phase cannot be
                                                                                 // matched again.
-                                                                                QIPhaseControl expecap = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPPNegotiation, exppid1.index, 0, MsgType.None, 0);
+                                                                                QIPhaseControl expecap = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPPNegotiation, exppid1.index, 0, MsgType.NONE, 0);
                                                                                 if (expecap != null)
                                                                                 {
                                                                                     // The request is looked up using
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                             // Tc8 is the only check whose non-ACK response is
                                                                                             // marked Fail. For SRQ requests a non-ACK is marked
                                                                                             // invalidated.
-                                                                                            if (expe_cap_rsp.msgType == MsgType.Ack)
+                                                                                            if (expe_cap_rsp.msgType == MsgType.ACK)
                                                                                             {
                                                                                                 Tc8.UpdateTestResult(TestResult.PASS);
                                                                                                 Tc8.UpdateTestDesc("PTx sent ACK for ECAP packet");

@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 var phases = QIPktData.QIPhaseControl;
                 #endregion Variables
                 //ID & CFG Phase
-                QIPhaseControl id_cfg_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.ID_CFG, 0, 0, MsgType.Identification);
+                QIPhaseControl id_cfg_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification);
                 if (id_cfg_phase != null)
                 {
                     // The pass is set before the packet checks, so Verify_MPP_IdentificationPacket
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     RESULT_1.UpdateTestResult(TestResult.PASS);
                     RESULT_1.UpdateTestDesc("Tester entered ID & Config phase Phase");
                     ///ID PKT -02h
-                    QIMsg idpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_cfg_phase.qIMsgs, MsgType.Identification, MsgDecodedEnum.TYPE);
+                    QIMsg idpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_cfg_phase.qIMsgs, MsgType.Identification, MsgDecodedEnum.Type);
 
                     if (idpkt != null)
                     {
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                       idpkt, 2, 0, -1);
                         testobj.AddTest(RESULT_1, true);
                         ///XID PKT-FE00h
-                        QIMsg xid_pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_cfg_phase.qIMsgs, MsgType.ExtendedIdentification, MsgDecodedEnum.XID_SELECTOR);
+                        QIMsg xid_pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_cfg_phase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XID_Selector);
 
                         if (xid_pkt != null)
                         {
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             testobj.AddTest(RESULT_2, true);
                             //360 PKTS
                             QIPhaseControl power_transfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases,
-                                    Phase_Type.NEGOTIATION, id_cfg_phase.index, 0, MsgType.GENERIC_8BIT_W);
+                                    Phase_Type.Negotiation_phase, id_cfg_phase.index, 0, MsgType.GENERIC_8BIT_W);
 
                             if (power_transfer != null)
                             {
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         // Looks for the transmitter's reply to this exact request
                                         // within the same negotiation phase.
                                         var brcq = ObjComm.obj_MPPhelper.GetQImessageResponse(power_transfer.qIMsgs, srq_freqsel,
-                                         MsgDecodedEnum.RESPONSE);
+                                         MsgDecodedEnum.Response);
 
                                         if (brcq != null)
                                         {
@@ -202,21 +202,21 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 var srq_endneg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(power_transfer.qIMsgs, MsgType.GENERIC_8BIT_W, MsgDecodedEnum.CSD_SEL, 0);
                                                 if (srq_endneg != null)
                                                 {
-                                                    var endneg_response = ObjComm.obj_MPPhelper.GetQImessageResponse(power_transfer.qIMsgs, srq_endneg, MsgDecodedEnum.RESPONSE);
+                                                    var endneg_response = ObjComm.obj_MPPhelper.GetQImessageResponse(power_transfer.qIMsgs, srq_endneg, MsgDecodedEnum.Response);
                                                     if (endneg_response != null)
                                                     {
                                                         if (endneg_response.msgType == MsgType.ACK)
                                                         {
                                                             ///power transfer
                                                             QIPhaseControl extendedId_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases,
-                                                                    Phase_Type.POWER_TRANSFER, 0, 0);
+                                                                    Phase_Type.Power_transfer_Phase, 0, 0);
 
                                                             if (extendedId_phase != null)
                                                             {
                                                                 // An end power transfer with XMIT 12 is taken as the
                                                                 // restart request; its absence is a fail, not a
                                                                 // rerun.
-                                                                var EPT_PKT = ObjComm.obj_MPPhelper.GetExpectedQIMessage(extendedId_phase.qIMsgs, MsgType.EndPowerTransfer,
+                                                                var EPT_PKT = ObjComm.obj_MPPhelper.GetExpectedQIMessage(extendedId_phase.qIMsgs, MsgType.End_Power_Transfer,
                                                                   MsgDecodedEnum.XMIT, 12);
                                                                 if (EPT_PKT != null)
                                                                 {
@@ -227,13 +227,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                                                     //ID &CFG phase
                                                                     QIPhaseControl id_cfg_phase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases,
-                                                                            Phase_Type.ID_CFG, extendedId_phase.index, 0
+                                                                            Phase_Type.Identification_And_Configuration_Phase, extendedId_phase.index, 0
                                                                             );
 
                                                                     if (id_cfg_phase1 != null)
                                                                     {
                                                                         //ID PKT -02h
-                                                                        QIMsg idpkt1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_cfg_phase1.qIMsgs, MsgType.Identification, MsgDecodedEnum.TYPE);
+                                                                        QIMsg idpkt1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_cfg_phase1.qIMsgs, MsgType.Identification, MsgDecodedEnum.Type);
 
                                                                         if (idpkt1 != null)
                                                                         {
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                             RESULT_5.UpdateTestResult(TestResult.PASS);
                                                                             testobj.AddTest(RESULT_5, true);
                                                                             //XID PKT-FE00h
-                                                                            QIMsg xid_pkt1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_cfg_phase1.qIMsgs, MsgType.ExtendedIdentification, MsgDecodedEnum.XID_SELECTOR);
+                                                                            QIMsg xid_pkt1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_cfg_phase1.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XID_Selector);
 
                                                                             if (xid_pkt1 != null)
                                                                             {
@@ -256,20 +256,20 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                 testobj.AddTest(RESULT_6, true);
 
                                                                                 QIPhaseControl restrict_peak = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases,
-                                                                                   Phase_Type.NEGOTIATION, id_cfg_phase1.index, 0);
+                                                                                   Phase_Type.Negotiation_phase, id_cfg_phase1.index, 0);
 
                                                                                 if (restrict_peak != null)
                                                                                 {
                                                                                     // The last GET request with command 3 is used, so a
                                                                                     // repeated query is judged on its final instance.
-                                                                                    var get_plapx = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(restrict_peak.qIMsgs, MsgType.GET_REQUEST,
+                                                                                    var get_plapx = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(restrict_peak.qIMsgs, MsgType.Get_Request,
                                                                                     MsgDecodedEnum.COMMAND, 3);
 
                                                                                     if (get_plapx != null)
                                                                                     {
 
                                                                                         var plapx_response = ObjComm.obj_MPPhelper.GetQImessageResponse(restrict_peak.qIMsgs, get_plapx,
-                                                                                         MsgDecodedEnum.RESPONSE);
+                                                                                         MsgDecodedEnum.Response);
                                                                                         if (plapx_response != null)
                                                                                         {
                                                                                             // Only a restricted peak reply is accepted; any

@@ -131,11 +131,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // The variable name says negotiation, but the Identification phase is fetched
                 // here.
-                QIPhaseControl negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification);
+                QIPhaseControl negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 //Verify Identification packet PTX Version Major and Minor Values, extended packet
                 if (negotiationphase != null)
                 {
-                    QIMsg packet1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.QI_Identification, MsgDecodedEnum.MajorVersion);
+                    QIMsg packet1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.QI_Identification, MsgDecodedEnum.Major_Version);
 
                     if (packet1 != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subteststep1, packet1);
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     testobj.AddTest(subteststep1);
 
                     //Verify Extended ID packet Valid_Protocol ,Receive_mode, Max Negotiable_Power,power_level_encoding
-                    QIMsg packet2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.QI_Extd_Identification, MsgDecodedEnum.XIDSelector);
+                    QIMsg packet2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.QI_Extd_Identification, MsgDecodedEnum.XID_Selector);
                     if (packet2 != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(subteststep2, packet2);
                     else
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
 
                     //check Negotiation Phase is present
-                    QIPhaseControl qIPhaseobj = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation);
+                    QIPhaseControl qIPhaseobj = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
                     if (qIPhaseobj != null)
                     {
                         subteststep3.UpdateTestResult(TestResult.PASS);
@@ -169,21 +169,21 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                         // Unlike the ping re-entry case, this takes the first matching GET
                         // request, not the last.
-                        QIMsg gr = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseobj.qIMsgs, MsgType.GetRequest, MsgDecodedEnum.PTXExtendedXID, 0);
+                        QIMsg gr = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseobj.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.PTXExtendedXID, 0);
                         if (gr != null)
                         {
                             // Pass is set and then set again when the response is found; subtest 4
                             // is added only once, after the response check.
                             subteststep4.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep4, gr
-                                , string.Format("Tester sent {0} packet to get the PTx Extended Identification at {1}", gr.msgType, gr.dStartTime.FormatTime(Units.S)));
+                                , string.Format("Tester sent {0} packet to get the PTx Extended Identification at {1}", gr.msgType, gr.dStartTime.FormatTime(Units.SECONDS)));
 
                             QIMsg response = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhaseobj.qIMsgs, gr, MsgDecodedEnum.BSUTExtendedXID);
                             if (response != null)
                             {
                                 subteststep4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep4, response
-                                    , string.Format("PTx sent {0} packet at {1}", response.msgType, response.dStartTime.FormatTime(Units.S)));
+                                    , string.Format("PTx sent {0} packet at {1}", response.msgType, response.dStartTime.FormatTime(Units.SECONDS)));
                                 testobj.AddTest(subteststep4);
 
 

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 CoilType cTypeMPP = CoilType.eMPP_CoilType;
 
                 //invoke stack for requested coil configuration
-                m_ObjComm.startTestCase_MPP(5, cTypeMPP, MPP_TestCase_Phase.Negotiation_phase, true, true);
+                m_ObjComm.startTestCase_MPP(5, cTypeMPP, MPP_TestCase_Phase.Negotiation_Phase, true, true);
 
                 //Remove Load
                 m_ObjComm.Pol_UserInteractions(TestAction.UserTouchAction_NONE, CoilType.eBPP_CoilType, true, true);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 //**************************************************************************
                 //**Get qiphase info
                 //**************************************************************************
-                QIPhaseControl qIphaseID = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Id_Config, 0, 0, MsgType.NONE, 1);
+                QIPhaseControl qIphaseID = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.NONE, 1);
 
                 //**************************************************************************
                 //**Check if qiphase item is null
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     //**************************************************************************
                     //**Confirm that ID packet is reached with major version as 13 & Ext field as 2
                     //**************************************************************************
-                    QIMsg IDMsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphaseID.qIMsgs, MsgType.ID, MsgDecodedEnum.DECODED_CORRECTLY);
+                    QIMsg IDMsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphaseID.qIMsgs, MsgType.Identification, MsgDecodedEnum.DECODED_CORRECTLY);
                     //**************************************************************************
                     //**Check if IDMsg item is null
                     //**************************************************************************
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     //**************************************************************************
                     //**Confirm that XID packet is reached with XID selector is (254 byte response), Restricted bit is set to 0 and fc_r bit should be set to 1
                     //**************************************************************************
-                    QIMsg XIDMsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphaseID.qIMsgs, MsgType.XID, MsgDecodedEnum.DECODED_XID);
+                    QIMsg XIDMsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphaseID.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.DECODED_XID);
 
                     //**************************************************************************
                     //**Check if XIDMsg is null
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     testobj.AddTest(XIDPkettest);
 
                     // Get qiphase
-                    QIPhaseControl qIphaseNego = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, qIphaseID.index);
+                    QIPhaseControl qIphaseNego = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qIphaseID.index);
                     //**************************************************************************
                     //**Check if qiphase item is null
                     //**************************************************************************

@@ -127,12 +127,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // Fetches the negotiation phase with the extra EndNegotiation argument, unlike the
                 // other cases, which call it without one.
-                QIPhaseControl negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.EndNegotiation);
+                QIPhaseControl negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.EndNegotiation);
                 if (negotiationphase != null)
                 {
                     // Takes the last GET request for PTx XID, with 4 as the value argument where
                     // the re-entry case passes 0.
-                    QIMsg gr = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.GetRequest, MsgDecodedEnum.PTXExtendedXID, 4);
+                    QIMsg gr = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.PTXExtendedXID, 4);
                     if (gr != null)
                     {
                         QIMsg response = ObjComm.obj_MPPhelper.GetQImessageResponse(negotiationphase.qIMsgs, gr, MsgDecodedEnum.BSUTExtendedXID);
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 subteststep2.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep2, gr2
                                                     , string.Format("SRQ/egpl packet with power level {0}W was requested at {1}"
-                                                        , srq.DecodedVal, gr2.dStartTime.FormatTime(Units.S)));
+                                                        , srq.DecodedVal, gr2.dStartTime.FormatTime(Units.SECONDS)));
 
 
                                                 // The response lookup reuses BSUTExtendedXID as its
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                         subteststep3.UpdateTestResult(TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep3, srqresponse
                                                         , string.Format("PTx sent {0} response for {1} packet at {2}"
-                                                            , srqresponse.msgType, gr2.MsgDesc, srqresponse.dStartTime.FormatTime(Units.S)));
+                                                            , srqresponse.msgType, gr2.MsgDesc, srqresponse.dStartTime.FormatTime(Units.SECONDS)));
                                                     testobj.AddTest(subteststep3);
                                                 }
                                                 else

@@ -140,11 +140,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // The variable is named negotiationphase, but it holds the first Identification
                 // phase; subtests 1 and 2 read their packets from it.
-                QIPhaseControl negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification);
+                QIPhaseControl negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 //Verify Identification packetPTXVersion Major Minor Values, extended packet
                 if (negotiationphase != null)
                 {
-                    QIMsg packet1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.QI_Identification, MsgDecodedEnum.MajorVersion);
+                    QIMsg packet1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.QI_Identification, MsgDecodedEnum.Major_Version);
 
                     if (packet1 != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subteststep1, packet1);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     testobj.AddTest(subteststep1);
 
                     //Verify Extended ID packet Valid_Protocol ,Receive_mode, Max Negotiable_Power,power_level_encoding
-                    QIMsg packet2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.QI_Extd_Identification, MsgDecodedEnum.XIDSelector);
+                    QIMsg packet2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.QI_Extd_Identification, MsgDecodedEnum.XID_Selector);
                     if (packet2 != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(subteststep2, packet2);
                     else
@@ -168,12 +168,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     testobj.AddTest(subteststep2);
 
                     //Verify GET request PTx XID & its response packet
-                    QIPhaseControl negphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation);
+                    QIPhaseControl negphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
                     if (negphase != null)
                     {
                         // Takes the last GET request for PTx XID in the negotiation phase, so a
                         // repeated request uses the final one.
-                        QIMsg gr = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negphase.qIMsgs, MsgType.GetRequest, MsgDecodedEnum.PTXExtendedXID, 0);
+                        QIMsg gr = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negphase.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.PTXExtendedXID, 0);
                         if (gr != null)
                         {
                             QIMsg response = ObjComm.obj_MPPhelper.GetQImessageResponse(negphase.qIMsgs, gr, MsgDecodedEnum.BSUTExtendedXID);
@@ -181,22 +181,22 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             {
                                 subteststep3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep3, response
-                                    , string.Format("Tester sent {0} at {1}", response.msgType, response.dStartTime.FormatTime(Units.S)));
+                                    , string.Format("Tester sent {0} at {1}", response.msgType, response.dStartTime.FormatTime(Units.SECONDS)));
                                 testobj.AddTest(subteststep3);
 
 
                                 //Verify BSUT enter ping phase 
-                                QIPhaseControl pingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, negphase.index, 0);
+                                QIPhaseControl pingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, negphase.index, 0);
                                 if (pingphase != null)
                                 {
                                     subteststep4.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep4, pingphase.qIMsgs.First(),
-                                        "BSUT entered Ping phase at " + pingphase.qIMsgs.First().dStartTime.FormatTime(Units.S));
+                                        "BSUT entered Ping phase at " + pingphase.qIMsgs.First().dStartTime.FormatTime(Units.SECONDS));
                                     testobj.AddTest(subteststep4);
 
                                     // The identification phase must follow that ping phase; the
                                     // MPP-ACK is taken only from this re-entry.
-                                    QIPhaseControl ptxphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, pingphase.index, 0);
+                                    QIPhaseControl ptxphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, pingphase.index, 0);
                                     if (ptxphase != null)
                                     {
                                         //Verify MPP ACK packet
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             // Invalid.
                                             if (FSKpacket.msgType == MsgType.MPP_ACK_FSK)
                                             {
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep5, FSKpacket, "PTx sent MPP-ACK response at " + FSKpacket.dStartTime.FormatTime(Units.US));
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subteststep5, FSKpacket, "PTx sent MPP-ACK response at " + FSKpacket.dStartTime.FormatTime(Units.MICRO));
 
                                                 // The packet duration is in seconds. Dividing by a
                                                 // bit time of 1/128 s and by 7, then multiplying by

@@ -99,12 +99,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // The identification and extended identification packets are searched in the first
                 // identification phase, not the negotiation phase.
-                var Negotiation_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0);
+                var Negotiation_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0);
 
                 
                 if (Negotiation_Phase != null) 
                 {
-                    var Identification_Packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Negotiation_Phase.qIMsgs, MsgType.Identification_Packet, MsgDecodedEnum.PTxIDPacket, -1);
+                    var Identification_Packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Negotiation_Phase.qIMsgs, MsgType.Identification, MsgDecodedEnum.PTxIDPacket, -1);
                     if (Identification_Packet != null)
                     {
                         // The numeric arguments are the expected field values passed to the
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         XID_Packet.UpdateTestDesc("Identification packet was not found, Verify setup and rerun");
                     }
                     testobj.AddTest(XID_Packet);
-                    var Extended_Identification_Packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Negotiation_Phase.qIMsgs, MsgType.Extended_Identification_Packet, MsgDecodedEnum.PTxExtendedID, -1);
+                    var Extended_Identification_Packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Negotiation_Phase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.PTxExtendedID, -1);
                     if (Extended_Identification_Packet != null)
                     {
                         // As above, 254 is the first expected field value and every -1 is a field
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     // The re-entry sequence is searched from the first negotiation phase onward.
                     // Each later phase lookup starts from the previous phase's index, which
                     // enforces the order negotiation, ping, identification.
-                    var Reentry_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0);
+                    var Reentry_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0);
 
                     if (Reentry_Phase != null)
                     {
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(XID_Req_Packet, XID_Request, $"Tester sent {XID_Request.msgType} at {XID_Request.dStartTime.FormatTime(Units.TimeMs)}");
                                 testobj.AddTest(XID_Req_Packet);
 
-                                var Ping_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, Reentry_Phase.index);
+                                var Ping_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, Reentry_Phase.index);
                                 if (Ping_Phase != null)
                                 {
                                     Reentry_Ping.UpdateTestResult(TestResult.PASS);
@@ -162,21 +162,21 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Reentry_Ping, Ping_Phase.qIMsgs.First(), "BSUT entered Ping phase at " + Ping_Phase.qIMsgs.First().dStartTime.FormatTime(Units.TimeMs));
                                     testobj.AddTest(Reentry_Ping);
 
-                                    var Identification_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, Ping_Phase.index);
+                                    var Identification_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Ping_Phase.index);
 
                                     if (Identification_Phase != null)
                                     {
                                         // This looks up the response to an MPP-ACK in the
                                         // identification phase after the re-entered ping. Only an
                                         // MPP_FSK_REQ message type is timed.
-                                        var MppWSTPS = ObjComm.obj_MPPhelper.GetQImessageResponse(Identification_Phase.qIMsgs, MsgType.Mpp_Ack, 0);
+                                        var MppWSTPS = ObjComm.obj_MPPhelper.GetQImessageResponse(Identification_Phase.qIMsgs, MsgType.MPP_ACK, 0);
 
                                         if (MppWSTPS != null)
                                         {
                                             if (MppWSTPS.msgType == MsgType.MPP_FSK_REQ)
                                             {
                                                 MPP_ACK_FSK.UpdateTestResult(TestResult.PASS);
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_ACK_FSK, MppWSTPS, "PTx sent MPP-ACK response at " + MppWSTPS.dStartTime.FormatTime(Units.Microsecond));
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_ACK_FSK, MppWSTPS, "PTx sent MPP-ACK response at " + MppWSTPS.dStartTime.FormatTime(Units.MICRO));
                                                 // Duration of the whole FSK response, in the same
                                                 // time units as dStartTime and dStopTime.
                                                 double iFskDuration = ((MppWSTPS.dStopTime - MppWSTPS.dStartTime));

@@ -125,7 +125,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                     /*Mpp mode, get request message*/
 
-                    QIMsg GetFormatMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.GetRequest, MsgDecodedEnum.msgDesReq_ExtendedIdFormat);
+                    QIMsg GetFormatMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.msgDesReq_ExtendedIdFormat);
 
                     if (GetFormatMsg != null) //Sending  Get request for ID & Ext ID Format 
                     {

@@ -85,9 +85,9 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 var Response_Time_ECAP = new QITestResult("TD_1_11_12 : Verify tResponse timing for GetRequest ECAP ", 3);
                 var Response_Time_PLAP = new QITestResult("TD_1_11_12 : Verify tResponse timing for GetRequest PLAP ", 4);
 
-                // The extra arguments (0, 0, MsgType.None, 1) narrow the phase search. Only a
+                // The extra arguments (0, 0, MsgType.NONE, 1) narrow the phase search. Only a
                 // non-null phase counts as entering negotiation.
-                var Negotiation_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.None, 1);
+                var Negotiation_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.NONE, 1);
 
                 if (Negotiation_Phase != null)
                 {

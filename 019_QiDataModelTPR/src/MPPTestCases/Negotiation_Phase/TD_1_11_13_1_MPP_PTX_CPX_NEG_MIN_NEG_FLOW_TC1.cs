@@ -93,13 +93,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 // Named subTest9 but numbered 8; there is no subtest 8 variable.
                 QiDataResultsModel.QITestResult subTest9 = new QiDataResultsModel.QITestResult("TD_1_11_13_1 : In 360khz MPP negotiation, verify tester is sending Get_request PTx XID & its response", 8);
                 //Check if Tester can enter ID & Configuration phase
-                QIPhaseControl ccphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Id_and_config_phase, 0, 0, MsgType.Identification_pkt, 0); //Check if id&cfg phase is at 0 offset
+                QIPhaseControl ccphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification, 0); //Check if id&cfg phase is at 0 offset
                 if (ccphase != null)
                 {
                     subTest1.UpdateTestResult(TestResult.PASS);
                     subTest1.UpdateTestDesc("Tester entered ID & Config phase Phase");
                     //Check if tester sending valid ID
-                    QIMsg Idpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ccphase.qIMsgs, MsgType.Identification_pkt, MsgDecodedEnum.P_Header); //IDp packet was transmitted with offset = 0
+                    QIMsg Idpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ccphase.qIMsgs, MsgType.Identification, MsgDecodedEnum.P_Header); //IDp packet was transmitted with offset = 0
                     if (Idpkt != null)
                     {
                         // subTest1 is only added once the ID packet itself is verified; if the
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subTest1, Idpkt);
                         testobj.AddTest(subTest1);
                         //Check if tester sending XID pkt
-                        QIMsg XidPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ccphase.qIMsgs, MsgType.ExtendedIdentification_pkt, MsgDecodedEnum.P_XID);
+                        QIMsg XidPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ccphase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.P_XID);
                         if (XidPkt != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(subTest2, XidPkt);
@@ -129,16 +129,16 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     if (freqsel.ParamValue == 1)
                                     {
                                         subTest3.UpdateTestResult(TestResult.PASS);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest3, printreqpkt, "Tester sent SRQ/freqsel set to 360khz  at " + StaticHelpers.FormatTime(printreqpkt.dStartTime, Units.us));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest3, printreqpkt, "Tester sent SRQ/freqsel set to 360khz  at " + StaticHelpers.FormatTime(printreqpkt.dStartTime, Units.MICRO));
                                         testobj.AddTest(subTest3);
                                         //PTx response for preferred freqsel from tester
                                         QIMsg pftrsp = ObjComm.obj_MPPhelper.GetQImessageResponse(pcofCfgAndId.qIMsgs, printreqpkt, MsgDecodedEnum.P_Response);
                                         if (pftrsp != null)
                                         {
-                                            if ((MsgType)pftrsp.msgType == MsgType.ACK_pkt)
+                                            if ((MsgType)pftrsp.msgType == MsgType.ACK)
                                             {
                                                 subTest4.UpdateTestResult(TestResult.PASS);
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest4, pftrsp, string.Format("PTx sent {0} at {1}", pftrsp.msgType, StaticHelpers.FormatTime(pftrsp.dStartTime, Units.us)));
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest4, pftrsp, string.Format("PTx sent {0} at {1}", pftrsp.msgType, StaticHelpers.FormatTime(pftrsp.dStartTime, Units.MICRO)));
                                                 testobj.AddTest(subTest4);
                                                 // Tester should send SRQ-En as per ETA8395 - Section 8.6
                                                 QIMsg srqenpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(pcofCfgAndId.qIMsgs, MsgType.Power_ControlMsgs, MsgDecodedEnum.P_PowerControlMsgType, 0);
@@ -148,28 +148,28 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                     QIMsg enpktrsp = ObjComm.obj_MPPhelper.GetQImessageResponse(pcofCfgAndId.qIMsgs, srqenpkt, MsgDecodedEnum.P_Response);//ENpkt _rsp
                                                     if (enpktrsp != null)
                                                     {
-                                                        if ((MsgType)enpktrsp.msgType == MsgType.ACK_pkt)
+                                                        if ((MsgType)enpktrsp.msgType == MsgType.ACK)
                                                         {
                                                             // Reaching power transfer after the end-negotiation
                                                             // ACK is required before looking for the
                                                             // end-power-transfer packet.
-                                                            QIPhaseControl ccphase2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_phase, 0, 0, MsgType.PCP_pkt, 0);
+                                                            QIPhaseControl ccphase2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.PCP_pkt, 0);
                                                             if (ccphase2 != null)
                                                             {
                                                                 //tester should send EPT/rep in power transfer phase
-                                                                QIMsg eptpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ccphase2.qIMsgs, MsgType.EndPowerTransfer_pkt, MsgDecodedEnum.P_EPTCode, 12);
+                                                                QIMsg eptpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ccphase2.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.P_EPTCode, 12);
                                                                 if (eptpkt != null)
                                                                 {
-                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest5, eptpkt, string.Format("Tester sent {0} packet at {1}", eptpkt.msgType, StaticHelpers.FormatTime(eptpkt.dStartTime, Units.us)));
+                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest5, eptpkt, string.Format("Tester sent {0} packet at {1}", eptpkt.msgType, StaticHelpers.FormatTime(eptpkt.dStartTime, Units.MICRO)));
                                                                     subTest5.UpdateTestResult(TestResult.PASS);
                                                                     testobj.AddTest(subTest5);
                                                                     // Offset 1 selects the second ID and configuration
                                                                     // phase, the one started after the restart at 360
                                                                     // kHz.
-                                                                    QIPhaseControl NegPCPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Id_and_config_phase, 0, 0, MsgType.PCP_pkt, 1); //ID and cfg phase should start from second PCP
+                                                                    QIPhaseControl NegPCPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.PCP_pkt, 1); //ID and cfg phase should start from second PCP
                                                                     if (NegPCPhase != null)
                                                                     {
-                                                                        QIMsg Idpkt1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegPCPhase.qIMsgs, MsgType.Identification_pkt, MsgDecodedEnum.P_Header); //IDp packet was transmitted with offset = 0
+                                                                        QIMsg Idpkt1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegPCPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.P_Header); //IDp packet was transmitted with offset = 0
                                                                         if (Idpkt1 != null)
                                                                         {
                                                                             // Idpkt1 only proves the 360 kHz ID packet exists;
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subTest6, Idpkt); //Reuse the ID packet captured in ID phase in nego phase also
                                                                             testobj.AddTest(subTest6);
 
-                                                                            QIMsg XIDpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegPCPhase.qIMsgs, MsgType.ExtendedIdentification_pkt, MsgDecodedEnum.P_XID);
+                                                                            QIMsg XIDpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegPCPhase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.P_XID);
                                                                             if (XIDpkt != null)
                                                                             {
                                                                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(subTest7, XIDpkt);
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                     // The last get request of data type 0 is used; its
                                                                                     // reply is expected to be the transmitter extended
                                                                                     // ID.
-                                                                                    QIMsg getreq = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(pp.qIMsgs, MsgType.Get_pkt, MsgDecodedEnum.P_GetPktDataType, 0); //RID & XID should be requested as per ETA-spec
+                                                                                    QIMsg getreq = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(pp.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.P_GetPktDataType, 0); //RID & XID should be requested as per ETA-spec
                                                                                     if (getreq != null)
                                                                                     {
                                                                                         QIMsg getReqPcrsp = ObjComm.obj_MPPhelper.GetQImessageResponse(pp.qIMsgs, getreq, MsgDecodedEnum.P_Response); //RID & XID should be requested as per ETA-spec
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                             // packet, so a reply of another kind is judged by
                                                                                             // that check rather than rejected here.
                                                                                             ObjComm.obj_MPPhelper.Verify_ExtendedPowerTransmitter_IdentificationPacket(subTest9, getReqPcrsp);
-                                                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest9, getReqPcrsp, string.Format("PTX sent{0} at{1} ", getReqPcrsp.msgType, StaticHelpers.FormatTime(getReqPcrsp.dStartTime, Units.us)));
+                                                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest9, getReqPcrsp, string.Format("PTX sent{0} at{1} ", getReqPcrsp.msgType, StaticHelpers.FormatTime(getReqPcrsp.dStartTime, Units.MICRO)));
                                                                                         }
                                                                                         else { subTest9.UpdateTestResult(TestResult.Error); }
                                                                                         testobj.AddTest(subTest9);

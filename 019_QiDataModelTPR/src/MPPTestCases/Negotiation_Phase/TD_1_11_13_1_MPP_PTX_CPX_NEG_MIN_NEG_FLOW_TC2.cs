@@ -132,7 +132,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // The first Identification and Config phase (occurrence 0), found by its ID
                 // packet, is the root of the whole chain.
-                QIPhaseControl IDAndConfigPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_and_Config, 0, 0, MsgType.ID_71, 0);
+                QIPhaseControl IDAndConfigPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.ID_71, 0);
                 if (IDAndConfigPhase1 != null)
                 {
                     ValidProtocol.UpdateTestResult(TestResult.PASS);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(ValidProtocol1, (QIMsg)ExtendedIdPktMsg, 254, 0);
                             testobj.AddTest(ValidProtocol1);
 
-                            QIPhaseControl NegotiationPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, 0, 0, MsgType.EPT_1FF301, 0);
+                            QIPhaseControl NegotiationPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.EPT_1FF301, 0);
                             // ExpectedReqBit is looked up only when the negotiation phase exists.
                             // The null checks that follow rely on this guard, which avoids
                             // dereferencing NegotiationPhase1.qIMsgs when the phase is absent.
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                         if (EndNegatiaonPktResponse.msgType == MsgType.PTx_Response_ACK_18)
                                                         {
 
-                                                            QIPhaseControl PTTransferPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 0, MsgType.EPT_1FF301, 0);
+                                                            QIPhaseControl PTTransferPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.EPT_1FF301, 0);
 
                                                             if (PTTransferPhase1 != null)
                                                             {
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     // lookup, so this selects the second Identification
                                                                     // and Config phase, the one after the switch to 360
                                                                     // kHz.
-                                                                    QIPhaseControl IDAndConfigPhase2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_and_Config, 0, 0, MsgType.EPT_1FF301, 1);
+                                                                    QIPhaseControl IDAndConfigPhase2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.EPT_1FF301, 1);
 
                                                                     if (IDAndConfigPhase2 != null)
                                                                     {
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                 // Despite its name, this variable holds the second
                                                                                 // Negotiation phase (occurrence 1), which is where
                                                                                 // the ECAP exchange is searched for.
-                                                                                QIPhaseControl PowerTransferPhase2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, 0, 0, MsgType.EPT_1FF301, 1);
+                                                                                QIPhaseControl PowerTransferPhase2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.EPT_1FF301, 1);
                                                                                 if (PowerTransferPhase2 != null)
                                                                                 {
                                                                                     // The ECAP message is looked up with the

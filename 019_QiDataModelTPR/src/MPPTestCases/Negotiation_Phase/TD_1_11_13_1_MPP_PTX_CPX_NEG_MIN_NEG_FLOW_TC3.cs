@@ -114,14 +114,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult td_1_11_13_8 = new QITestResult("TD_1_11_13_1 : In 360khz MPP negotiation, verify tester is sending Get_request PLAP & its response", 8);
 
                 /// Getting the ID & Config Phase
-                var NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID, 0, 0, MsgType.MSG_IDENTIFICATION, 0);
+                var NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification, 0);
                 if (NegotiationPhase != null)
                 {
                     td_1_11_13_1.UpdateTestResult(TestResult.PASS);
                     td_1_11_13_1.UpdateTestDesc("Tester entered ID & Config phase Phase");
 
                     ///Getting the ID packet
-                    var LastIDPacketWrtNegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase.qIMsgs, MsgType.MSG_IDENTIFICATION, MsgDecodedEnum.DEC_ID, -1);
+                    var LastIDPacketWrtNegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.DEC_ID, -1);
                     if (LastIDPacketWrtNegoPhase != null)
                     {
                         // The same expected values are used for the ID packet after the switch, so
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             testobj.AddTest(td_1_11_13_2);
 
                             ///Getting the power negotation
-                            var PTXCapabilitiesNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 0, MsgType.MSG_SYSTEM_COMMAND, 0);
+                            var PTXCapabilitiesNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.MSG_SYSTEM_COMMAND, 0);
                             // The frequency-select request is searched only when a negotiation
                             // phase exists. The null check on the phase comes first below, so a
                             // missing phase is reported before a missing request.
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                             if (PTXstarttime != null)
                                                             {
                                                                 /// Getting the end power transfer packet
-                                                                var get_PLAPX = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PTXstarttime.qIMsgs, MsgType.MSG_END_POWER_TRANSFER, MsgDecodedEnum.DEC_EPT, 12);
+                                                                var get_PLAPX = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PTXstarttime.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.DEC_EPT, 12);
                                                                 if (get_PLAPX != null)
                                                                 {
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(td_1_11_13_5, get_PLAPX, String.Format("Tester sent {0} packet at {1}", get_PLAPX.msgType, StaticHelpers.FormatTime(get_PLAPX.dStartTime)));
@@ -197,11 +197,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     // Occurrence 1 is the second ID phase, the one
                                                                     // entered after the end-power-transfer and the new
                                                                     // ping at the higher frequency.
-                                                                    var PING_ID_PktInPow_Ph = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID, 0, 0, MsgType.MSG_SYSTEM_COMMAND, 1);
+                                                                    var PING_ID_PktInPow_Ph = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.MSG_SYSTEM_COMMAND, 1);
                                                                     if (PING_ID_PktInPow_Ph != null)
                                                                     {
                                                                         //Getting the ID packet
-                                                                        var NewID_Pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PING_ID_PktInPow_Ph.qIMsgs, MsgType.MSG_IDENTIFICATION, MsgDecodedEnum.DEC_ID, -1);
+                                                                        var NewID_Pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PING_ID_PktInPow_Ph.qIMsgs, MsgType.Identification, MsgDecodedEnum.DEC_ID, -1);
                                                                         if (NewID_Pkt != null)
                                                                         {
                                                                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(td_1_11_13_6, NewID_Pkt, 2, 0, -1, 1, -1, -1);
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                 testobj.AddTest(td_1_11_13_7);
 
                                                                                 /// Getting the 360khz negotiation phase
-                                                                                var CFGinNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 0, MsgType.MSG_SYSTEM_COMMAND, 1);
+                                                                                var CFGinNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.MSG_SYSTEM_COMMAND, 1);
                                                                                 if (CFGinNegotiation != null)
                                                                                 {
                                                                                     // Takes the last GET_PLAPX request, filtered by 3,

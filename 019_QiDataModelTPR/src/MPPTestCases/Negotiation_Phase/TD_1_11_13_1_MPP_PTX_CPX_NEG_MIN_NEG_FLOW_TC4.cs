@@ -102,7 +102,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 CoilType cTypeMPP = CoilType.eMPP_CoilType;
 
                 //invoke stack for requested coil configuration
-                m_ObjComm.startTestCase_MPP(9, cTypeMPP, MPP_TestCase_Phase.Negotiation_phase, true, true);
+                m_ObjComm.startTestCase_MPP(9, cTypeMPP, MPP_TestCase_Phase.Negotiation_Phase, true, true);
 
                 //Remove Load
                 m_ObjComm.Pol_UserInteractions(TestAction.UserTouchAction_NONE, CoilType.eBPP_CoilType, true, true);
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 //**************************************************************************
                 //**Get qiphase
                 //**************************************************************************
-                QIPhaseControl qIphase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Id_Config, 0, 0, MsgType.ID);
+                QIPhaseControl qIphase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification);
 
                 //**************************************************************************
                 //**Check if qiphase item is null
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     //**************************************************************************
                     //**Confirm Id packet 
                     //**************************************************************************
-                    QIMsg IDMsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphase.qIMsgs, MsgType.ID, MsgDecodedEnum.DECODED_CORRECTLY);
+                    QIMsg IDMsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphase.qIMsgs, MsgType.Identification, MsgDecodedEnum.DECODED_CORRECTLY);
 
                     //**************************************************************************
                     //**Check if qiphase item is null
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         //**************************************************************************
                         //**Confirm Xid packet 
                         //**************************************************************************
-                        QIMsg XIDMsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphase.qIMsgs, MsgType.XID, MsgDecodedEnum.DECODED_XID_MPP);
+                        QIMsg XIDMsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.DECODED_XID_MPP);
 
                         //**************************************************************************
                         //**Check if qiphase item is null
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             //**************************************************************************
                             //**Get qiphase
                             //**************************************************************************
-                            QIPhaseControl qIphase128Negotiation = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation);
+                            QIPhaseControl qIphase128Negotiation = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
 
                             //**************************************************************************
                             //**Check if qiphase item is null
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 //**************************************************************************
                                 //**Confirm SRQ/FreqSel packet 
                                 //**************************************************************************
-                                QIMsg SRQFreqSelpkt = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIphase128Negotiation.qIMsgs, MsgType.SRQ, MsgDecodedEnum.DECODED_SRQ, (int)ReqEnum.PreferredFrequency_Request);
+                                QIMsg SRQFreqSelpkt = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIphase128Negotiation.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.DECODED_SRQ, (int)ReqEnum.PreferredFrequency_Request);
 
                                 //**************************************************************************
                                 //**Check if qiphase item is null
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // Assumes an SRQ found with the preferred frequency request
                                     // always carries this element; a null here throws and is only
                                     // logged by the catch below.
-                                    QIMsgElement prefferedfreqsel = SRQFreqSelpkt.iMsgElements.GetMsgElement(MsgDecodedEnum.DECODED_PREFERRED_FREQUENCY);
+                                    QIMsgElement prefferedfreqsel = SRQFreqSelpkt.iMsgElements.GetMsgElement(MsgDecodedEnum.Preferred_Frequency);
 
                                     // The last matching SRQ/FreqSel is used, so if the tester sent
                                     // several only the final request decides the frequency check.
@@ -320,7 +320,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 //**************************************************************************
                                                 //**Confirm SRQ/EndNeg packet 
                                                 //**************************************************************************
-                                               QIMsg SRQendneg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphase128Negotiation.qIMsgs, MsgType.SRQ, MsgDecodedEnum.DECODED_SRQ, 0);
+                                               QIMsg SRQendneg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphase128Negotiation.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.DECODED_SRQ, 0);
 
                                                 //**************************************************************************
                                                 //**Check if qiphase item is null
@@ -344,7 +344,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                             //**************************************************************************
                                                             //**Get qiphase
                                                             //**************************************************************************
-                                                            QIPhaseControl qEPT_REP_phase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer);
+                                                            QIPhaseControl qEPT_REP_phase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
                                                             //**************************************************************************
                                                             //**Check if qiphase item is null
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                 //**************************************************************************
                                                                 //**Confirm that tester sends EPT REP packet
                                                                 //**************************************************************************
-                                                                QIMsg EPT_Rep = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qEPT_REP_phase.qIMsgs, MsgType.EPT, MsgDecodedEnum.DECODED_EPT, 12);
+                                                                QIMsg EPT_Rep = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qEPT_REP_phase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.DECODED_EPT, 12);
 
                                                                 //**************************************************************************
                                                                 //**Check if qiphase item is null
@@ -381,7 +381,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                     //**************************************************************************
                                                                     //**Get qiphase
                                                                     //**************************************************************************
-                                                                    QIPhaseControl qIphase360Negotiation = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Id_Config, 0, 0, MsgType.NONE, 1);
+                                                                    QIPhaseControl qIphase360Negotiation = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.NONE, 1);
 
                                                                     //**************************************************************************
                                                                     //**Check if qiphase item is null
@@ -391,7 +391,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                         //**************************************************************************
                                                                         //**Confirm Id packet 
                                                                         //**************************************************************************
-                                                                        QIMsg IDMsg360 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphase360Negotiation.qIMsgs, MsgType.ID, MsgDecodedEnum.DECODED_CORRECTLY);
+                                                                        QIMsg IDMsg360 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphase360Negotiation.qIMsgs, MsgType.Identification, MsgDecodedEnum.DECODED_CORRECTLY);
 
                                                                         //**************************************************************************
                                                                         //**Check if qiphase item is null
@@ -413,7 +413,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                             //**************************************************************************
                                                                             //**Confirm Xid packet 
                                                                             //**************************************************************************
-                                                                            QIMsg XIDMsg360 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphase360Negotiation.qIMsgs, MsgType.XID, MsgDecodedEnum.DECODED_XID_MPP);
+                                                                            QIMsg XIDMsg360 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIphase360Negotiation.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.DECODED_XID_MPP);
 
                                                                             //**************************************************************************
                                                                             //**Check if qiphase item is null
@@ -431,7 +431,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                                 //**************************************************************************
                                                                                 //**Get qiphase
                                                                                 //**************************************************************************
-                                                                                QIPhaseControl qIphase360PT = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.NONE, 1);
+                                                                                QIPhaseControl qIphase360PT = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.NONE, 1);
 
                                                                                 //**************************************************************************
                                                                                 //**Check if qiphase item is null

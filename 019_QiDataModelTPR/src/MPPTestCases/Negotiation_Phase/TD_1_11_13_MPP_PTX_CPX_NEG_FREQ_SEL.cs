@@ -151,7 +151,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // The configuration phase is located by its Identification message. Its index is
                 // later used as the starting point for finding the communications phase.
-                QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Phase_Configuration, 0, 0, MsgType.Identification);
+                QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification);
 
                 if (NegPhase != null)
                 {
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subTest1, Msg_ID, majorVer: 2, minorVer: 0);
                         testobj.AddTest(subTest1);
 
-                        QIMsg Msg_XID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegPhase.qIMsgs, MsgType.ExtendedIdentification, MsgDecodedEnum.msgDes_PtxSupDevFormats);//Extended Identification Packet
+                        QIMsg Msg_XID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegPhase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.msgDes_PtxSupDevFormats);//Extended Identification Packet
                         if (Msg_XID != null)
                         {
                             // 254 is passed through to the helper as the expected value for the
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                 {
                                     subTest3.UpdateTestResult(TestResult.Comp_Pass);
                                     subTest3.UpdateTestDesc(String.Format("Measured  Operating Frequency is {0}kHz at {1}",
-                                        Msg_Operatingfreq.F_operatingFreq_kHz, StaticHelpers.FormatTime(Msg_Operatingfreq.dStartTime, Units.Milli)), -1);
+                                        Msg_Operatingfreq.F_operatingFreq_kHz, StaticHelpers.FormatTime(Msg_Operatingfreq.dStartTime, Units.MILLI)), -1);
                                     testobj.AddTest(subTest3);
 
                                     /*Send Mpp Demod Pattern*/
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 {
                                                     subTest4.UpdateTestResult(TestResult.Comp_Pass);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest5, SRQ_Fsel_msg, "Tester sent SRQ/freqsel set to 360khz  at " +
-                                                             StaticHelpers.FormatTime(SRQ_Fsel_msg.dStartTime, Units.Micro));
+                                                             StaticHelpers.FormatTime(SRQ_Fsel_msg.dStartTime, Units.MICRO));
 
                                                     // This looks up the PTx reply that follows the
                                                     // SRQ/freqsel message. Only an ACK counts as a pass,
@@ -230,11 +230,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                                     if (AckRespDemod != null)
                                                     {
-                                                        if (AckRespDemod.msgType == MsgType.AckPkt)
+                                                        if (AckRespDemod.msgType == MsgType.ACK)
                                                         {
                                                             subTest5.UpdateTestResult(TestResult.Comp_Pass);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest5, AckRespDemod, String.Format(
-                                                                     "PTx sent {0} at {1}", AckRespDemod.msgType, StaticHelpers.FormatTime(AckRespDemod.dStartTime, Units.Micro)));
+                                                                     "PTx sent {0} at {1}", AckRespDemod.msgType, StaticHelpers.FormatTime(AckRespDemod.dStartTime, Units.MICRO)));
 
                                                             testobj.AddTest(subTest5);
 
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                                                 if (AckResponse != null)
                                                                 {
-                                                                    if (AckResponse.msgType == MsgType.AckPkt)
+                                                                    if (AckResponse.msgType == MsgType.ACK)
                                                                         subTest6.UpdateTestResult(TestResult.Comp_Pass);
                                                                     else
                                                                     {
@@ -268,19 +268,19 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                                                 // The power transfer phase is searched from index 0,
                                                                 // not from the communications phase.
-                                                                QIPhaseControl PowerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Phase_Power_Transfer, 0, 0, MsgType.EndPowerTransfer);
+                                                                QIPhaseControl PowerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
                                                                 if (PowerTransferPhase != null)
                                                                 {
                                                                     // 0012 is an integer literal equal to 12, because C#
                                                                     // has no octal prefix.
-                                                                    QIMsg EPT_Rep = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PowerTransferPhase.qIMsgs, MsgType.EndPowerTransfer,
+                                                                    QIMsg EPT_Rep = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PowerTransferPhase.qIMsgs, MsgType.End_Power_Transfer,
                                                                      MsgDecodedEnum.msgdec_unknown, 0012);
                                                                     if (EPT_Rep != null)
                                                                     {
                                                                         // Finding EPT/rep overrides the earlier sub-test 6
                                                                         // outcome with Pass.
                                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest6, EPT_Rep,
-                                                                            String.Format("Tester sent {0} packet at {1}", EPT_Rep.msgType, StaticHelpers.FormatTime(EPT_Rep.dStartTime, Units.Micro)));
+                                                                            String.Format("Tester sent {0} packet at {1}", EPT_Rep.msgType, StaticHelpers.FormatTime(EPT_Rep.dStartTime, Units.MICRO)));
                                                                         subTest6.UpdateTestResult(TestResult.Comp_Pass);
                                                                         testobj.AddTest(subTest6);
 

@@ -112,19 +112,19 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             if (msgelemforlowkpower.ParamValue == 1)
                             {
                                 subTest2.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest2, srqReq, "SRQ/pcp packet with Low-K Power profile was found in negotiation phase at " + StaticHelpers.FormatTime(srqReq.dStartTime, Units.ms));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest2, srqReq, "SRQ/pcp packet with Low-K Power profile was found in negotiation phase at " + StaticHelpers.FormatTime(srqReq.dStartTime, Units.MILLI));
                                 testobj.AddTest(subTest2);
                                 QIMsg srqReply = ObjComm.obj_MPPhelper.GetQImessageResponse(ccphase.qIMsgs, srqReq, MsgDecodedEnum.P_Response);
                                 if (srqReply != null)
                                 {
                                     // Any reply other than ACK, including NAK or ND, fails the
                                     // subtest; a missing reply also fails.
-                                    if ((MsgType)srqReply.msgType == MsgType.ACK_pkt) { subTest3.UpdateTestResult(TestResult.PASS); }
+                                    if ((MsgType)srqReply.msgType == MsgType.ACK) { subTest3.UpdateTestResult(TestResult.PASS); }
                                     else { subTest3.UpdateTestResult(TestResult.FAIL); }
                                     // The message keeps the request as its mapped packet but
                                     // prints the reply time in microseconds, unlike the
                                     // millisecond time used for the request.
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest3, srqReq, string.Format("{0} Response message for SRQ/pcp was found at {1}", srqReply.msgType, StaticHelpers.FormatTime(srqReply.dStartTime, Units.us)));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest3, srqReq, string.Format("{0} Response message for SRQ/pcp was found at {1}", srqReply.msgType, StaticHelpers.FormatTime(srqReply.dStartTime, Units.MICRO)));
                                     testobj.AddTest(subTest3);
                                 }
                                 else
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             else
                             {
                                 subTest2.UpdateTestResult(TestResult.Error);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest2, srqReq, "SRQ/pcp packet with Low-K Power profile was not found in negotiation phase at " + StaticHelpers.FormatTime(srqReq.dStartTime, Units.ms));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest2, srqReq, "SRQ/pcp packet with Low-K Power profile was not found in negotiation phase at " + StaticHelpers.FormatTime(srqReq.dStartTime, Units.MILLI));
                                 testobj.AddTest(subTest2);
                             }
                         }

@@ -93,14 +93,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 #endregion
 
                 #region Phase extracting
-                var Negotiation_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation);
+                var Negotiation_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
                 #endregion
                 if (Negotiation_Phase != null)
                 {
                    
                     // The illegal packet is looked for in the ping phase that follows negotiation,
                     // not in negotiation itself.
-                    var Recovery_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, Negotiation_Phase.index, 0, MsgType.Unknown, 0);
+                    var Recovery_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, Negotiation_Phase.index, 0, MsgType.Unknown, 0);
                    
                     if (Recovery_Phase != null)
                     {
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                         // Only the first shutdown message whose index follows the illegal packet
                         // counts. Earlier shutdowns are ignored.
-                        var MsgShutdown = QIPktData.qIMsgs.Find(x => x.iMsgInd > Illegal_Pkt.iMsgInd && x.msgType == MsgType.Shutdown_Msg);
+                        var MsgShutdown = QIPktData.qIMsgs.Find(x => x.iMsgInd > Illegal_Pkt.iMsgInd && x.msgType == MsgType.Shutdown);
                         
                         if (MsgShutdown != null)
                         {                            
@@ -155,13 +155,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                 // The mapped interval is from the illegal packet's stop time to
                                 // the shutdown's start time, shown in microseconds.
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T_terminate, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + Data_Tterminate.FormatTime(Units.Microsecond));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T_terminate, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + Data_Tterminate.FormatTime(Units.MICRO));
                             }
                             else
                             {
                                 T_terminate.UpdateTestResult(TestResult.NA);
                                 T_terminate.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");                                
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T_terminate, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "TMeasured T_terminate is " + Data_Tterminate.FormatTime(Units.Microsecond));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T_terminate, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "TMeasured T_terminate is " + Data_Tterminate.FormatTime(Units.MICRO));
                             }
                             testobj.AddTest(T_terminate);
 

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 ObjComm.Pol_UserInteractions(TestAction.AddRemove, CoilType.Tx_MpP_128, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.AddBack, sutcoilselected, true, true);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, sutcoilselected));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, sutcoilselected));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return isSuccss;
@@ -111,17 +111,17 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult _qitestresult1 = new QITestResult("TD_1_11_15 : Verify PTx entering Negotiation Phase", 1);
                 QITestResult _qitestresult2 = new QITestResult("TD_1_11_15 : Verify illegal packet", 2);
                 QITestResult _qitestresult3 = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 3);
-                QIPhaseControl NegControl = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.eMsgStandardCompliant);
+                QIPhaseControl NegControl = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.eMsgStandardCompliant);
                 if (NegControl != null)
                 {
                     // Starting after the negotiation phase index, this searches for an
                     // Identification phase that contains a packet-revision message.
-                    QIPhaseControl qIPhaseControl_Verify = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, NegControl.index, 0, MsgType.ePropPacketRevision);
+                    QIPhaseControl qIPhaseControl_Verify = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, NegControl.index, 0, MsgType.ePropPacketRevision);
                     if (qIPhaseControl_Verify != null)
                     {
                         QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qIPhaseControl_Verify, MsgType.ePropPacketRevision, 1);
                         _qitestresult2.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qitestresult2, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.Milliseconds));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qitestresult2, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.MILLI));
                         testobj.AddTest(_qitestresult2);
                         QIMsg MsgShutdown = QIPktData.qIMsgs.Find(x => x.iMsgInd > Illegal_Pkt.iMsgInd && x.msgType == MsgType.eMsgShutdownIndicator);
                         if (MsgShutdown != null)

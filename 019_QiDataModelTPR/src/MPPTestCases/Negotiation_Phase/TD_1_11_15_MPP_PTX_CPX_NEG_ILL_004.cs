@@ -81,7 +81,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     0x09,
                     0x10
                 };
-                ObjComm.startTestCase_MPP((int)FullLoadFlag.PTX_Full_Load, currentcoil, MPP_TestCase_Phase.NEGOTIATION_PHASE, true, true, config_Array_Target);
+                ObjComm.startTestCase_MPP((int)FullLoadFlag.PTX_Full_Load, currentcoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, config_Array_Target);
                 ObjComm.Pol_UserInteractions(TestAction.SETUP, CoilType.SERIAL, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.START, currentcoil, true, true);
                 // Blocks until valid messages arrive or the wait gives up. Getupdatedmsgs is read
@@ -138,13 +138,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // The illegal-packet search below starts from this phase's index, so the packet is
                 // accepted only if it comes after negotiation.
-                QIPhaseControl Phase_neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.PTx_Digital_Ping);
+                QIPhaseControl Phase_neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.PTx_Digital_Ping);
 
                 // Check for Negotiation;
 
                 if (Phase_neg != null)
                 {
-                    QIPhaseControl Illegal_Pkt_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, Phase_neg.index, 0, MsgType.CEPD_Temperature_Event);
+                    QIPhaseControl Illegal_Pkt_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Phase_neg.index, 0, MsgType.CEPD_Temperature_Event);
                     if (Illegal_Pkt_Phase != null)
                     {
                         // The result is not checked for null. If no packet of this type is in the
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             double Del_t = MsgShutdown.dStartTime - Illegal_Pkt.dStopTime;
 
                             /* Check if that should be Continued further : Meaning there is NO matching end and detach phase  */
-                            QIPhaseControl Phase_End = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.End, 0, 0, MsgType.EPT);
+                            QIPhaseControl Phase_End = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.End, 0, 0, MsgType.End_Power_Transfer);
 
                             // An End phase with an EPT anywhere in the capture sends the check to
                             // NA instead of judging the timing.

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     0x15,
                     0xFF
                 };
-                ObjComm.startTestCase_MPP((int)FullLoadFlag.PTX_Full_Load, currentcoil, MPP_TestCase_Phase.NEGOTIATION_PHASE, true, true, config_Array_Target);
+                ObjComm.startTestCase_MPP((int)FullLoadFlag.PTX_Full_Load, currentcoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, config_Array_Target);
                 ObjComm.Pol_UserInteractions(TestAction.SETUP, CoilType.SERIAL, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.START, currentcoil, true, true);
                 // Getupdatedmsgs is read only after this wait returns, so the capture holds
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult testlet_Ill_Pkt = new QITestResult("TD_1_11_15 : Verify illegal packet", 2);
                 QITestResult testlet_shut_Check = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 3);
 
-                QIPhaseControl Phase_neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.PTx_Digital_Ping);
+                QIPhaseControl Phase_neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.PTx_Digital_Ping);
 
                 // Check for Negotiation;
 
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             double Del_t = MsgShutdown.dStartTime - Illegal_Pkt.dStopTime;
 
                             /* Check if that should be Continued further : Meaning there is NO matching end and detach phase  */
-                            QIPhaseControl Phase_End = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.End, 0, 0, MsgType.EPT);
+                            QIPhaseControl Phase_End = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.End, 0, 0, MsgType.End_Power_Transfer);
 
                             // Any End phase with an EPT in the capture makes the timing subtest
                             // NA.

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     0x48,
                     0x00
                 };
-                ObjComm.startTestCase_MPP((int)FullLoadFlag.PTX_Full_Load, currentcoil, MPP_TestCase_Phase.NEGOTIATION_PHASE, true, true, config_Array_Target);
+                ObjComm.startTestCase_MPP((int)FullLoadFlag.PTX_Full_Load, currentcoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, config_Array_Target);
                 ObjComm.Pol_UserInteractions(TestAction.SETUP, CoilType.SERIAL, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.START, currentcoil, true, true);
                 // The capture read on the next line holds only what had arrived when this wait
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 // Finding this phase also proves the illegal packet type is present, so there is
                 // no separate negotiation subtest. A miss is reported as the illegal-packet
                 // subtest NA.
-                QIPhaseControl Phase_neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, Illegal_Pkt_MsgType);
+                QIPhaseControl Phase_neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, Illegal_Pkt_MsgType);
 
                 // Check for Negotiation;
 
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         double Del_t = MsgShutdown.dStartTime - Illegal_Pkt.dStopTime;
 
                         /* Check if that should be Continued further : Meaning there is NO matching end and detach phase  */
-                        QIPhaseControl Phase_End = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.End, 0, 0, MsgType.EPT);
+                        QIPhaseControl Phase_End = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.End, 0, 0, MsgType.End_Power_Transfer);
 
                         // An End phase with an EPT anywhere in the capture makes the timing
                         // subtest NA.

@@ -104,7 +104,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // A null phase means the injected illegal packet never showed up in negotiation,
                 // so every timing check is skipped.
-                var PhaseIdentification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.MSG_ID_ILLEGAL_PKT_38, 0);
+                var PhaseIdentification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.MSG_ID_ILLEGAL_PKT_38, 0);
                 if (PhaseIdentification != null)
                 {
                     // The illegal packet is marked compliant as soon as it is found, because the
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                     //Illegal Value observed on Message
                     TestResult_6.UpdateTestResult(TestResult.Compliant);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_6, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.Seconds));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_6, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.SECONDS));
                     testobj.AddTest(TestResult_6);
 
                     // Only a shutdown that comes after the illegal packet, by message index,

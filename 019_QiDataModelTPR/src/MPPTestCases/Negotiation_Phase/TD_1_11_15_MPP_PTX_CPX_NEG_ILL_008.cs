@@ -97,14 +97,14 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // If this is null, the packet was not seen in negotiation and no shutdown timing
                 // is checked.
-                var PhaseIdentification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.MSG_ID_ILLEGAL_PKT_26, 0);
+                var PhaseIdentification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.MSG_ID_ILLEGAL_PKT_26, 0);
                 if (PhaseIdentification != null)
                 {
                     QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(PhaseIdentification, MsgType.MSG_ID_ILLEGAL_PKT_26, 1);
 
                     //Illegal Value observed on Message
                     TestResult_8.UpdateTestResult(TestResult.Compliant);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_8, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.Seconds));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_8, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.SECONDS));
                     testobj.AddTest(TestResult_8);
 
                     // The first shutdown after the illegal packet, by message index, is the one

@@ -102,12 +102,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult TestResult_12 = new QITestResult("TD_1_11_15 : Verify PTx entering Negotiation Phase", 1);
 
                 // The negotiation phase is found by a ping, not by an illegal packet ID.
-                var PhaseIdentification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.MSG_ID_PING, 0);
+                var PhaseIdentification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.MSG_ID_PING, 0);
                 if (PhaseIdentification != null)
                 {
                     // Search for the identification phase, starting from the negotiation phase's
                     // index, that holds the unilateral ID packet.
-                    var PreviousPhaseIdentification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, PhaseIdentification.index, 0, MsgType.MSG_ID_UNILATERAL_ID, 0);
+                    var PreviousPhaseIdentification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PhaseIdentification.index, 0, MsgType.MSG_ID_UNILATERAL_ID, 0);
                     if (PreviousPhaseIdentification != null)
                     {
                         // The unilateral ID packet stands in as the illegal packet for all the
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                         //Illegal Value observed on Message
                         TestResult_10.UpdateTestResult(TestResult.Compliant);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_10, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.Seconds));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_10, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.SECONDS));
                         testobj.AddTest(TestResult_10);
 
                         // Only a shutdown after that packet, by message index, counts.

@@ -118,22 +118,22 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult TD_1_11_15_Sub2 = new QITestResult("TD_1_11_15 : Verify illegal packet", 2);
                 QITestResult TD_1_11_15_Sub3 = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 3);
 
-                QIPhaseControl PingPhaseObject = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping);
+                QIPhaseControl PingPhaseObject = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase);
 
                 if (PingPhaseObject != null)
                 {
                     // The Negotiation phase is searched from the ping phase's index onward and
                     // must hold an Identification message, which is the injected packet.
-                    QIPhaseControl Negoatiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, PingPhaseObject.index, 0, MsgType.Identification);
+                    QIPhaseControl Negoatiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, PingPhaseObject.index, 0, MsgType.Identification);
                     if (Negoatiation != null)
                     {
                         QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Negoatiation, MsgType.Identification);
                         TD_1_11_15_Sub2.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_11_15_Sub2, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.ms));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_11_15_Sub2, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.MILLI));
                         testobj.AddTest(TD_1_11_15_Sub2);
                         // List.Find returns the first EPT after the illegal packet by message
                         // index, or null if none exists. Later EPTs are ignored.
-                        QIMsg MsgShutdown = QIPktData.qIMsgs.Find(x => x.iMsgInd > Illegal_Pkt.iMsgInd && x.msgType == MsgType.EPT);
+                        QIMsg MsgShutdown = QIPktData.qIMsgs.Find(x => x.iMsgInd > Illegal_Pkt.iMsgInd && x.msgType == MsgType.End_Power_Transfer);
                         if (MsgShutdown != null)
                         {
                             // Termination time in seconds from the end of the illegal packet to
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             QIPhaseControl Analogping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.AnalogPing);// We should not have Analog ping
                             if (Analogping == null)
                             {
-                                if (MsgShutdown.msgType == MsgType.EPT)
+                                if (MsgShutdown.msgType == MsgType.End_Power_Transfer)
                                 {
                                     // The re-ping search starts after the EPT index, so a
                                     // Digital_Ping before the shutdown does not count.

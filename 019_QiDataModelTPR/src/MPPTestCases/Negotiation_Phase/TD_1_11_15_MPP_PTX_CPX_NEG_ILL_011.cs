@@ -114,22 +114,22 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult TD_1_11_15_Sub2 = new QITestResult("TD_1_11_15 : Verify illegal packet", 2);
                 QITestResult TD_1_11_15_Sub3 = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 3);
 
-                QIPhaseControl PingPhaseObject = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping);
+                QIPhaseControl PingPhaseObject = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase);
                 
                 if (PingPhaseObject != null)
                 {
                     // The Negotiation phase must contain a Parameter_Reset message after the ping
                     // phase. Otherwise the illegal packet is reported as not found.
-                    QIPhaseControl Negoatiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, PingPhaseObject.index, 0, MsgType.Parameter_Reset);
+                    QIPhaseControl Negoatiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, PingPhaseObject.index, 0, MsgType.Parameter_Reset);
                     if (Negoatiation != null)
                     {
                         QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Negoatiation, MsgType.Parameter_Reset);
                         TD_1_11_15_Sub2.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_11_15_Sub2, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.ms));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_11_15_Sub2, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.MILLI));
                         testobj.AddTest(TD_1_11_15_Sub2);
                         // Only the first EPT after the illegal packet is taken. Null sends the
                         // test to the "Detach not observed" branch.
-                        QIMsg MsgShutdown = QIPktData.qIMsgs.Find(x => x.iMsgInd > Illegal_Pkt.iMsgInd && x.msgType == MsgType.EPT);
+                        QIMsg MsgShutdown = QIPktData.qIMsgs.Find(x => x.iMsgInd > Illegal_Pkt.iMsgInd && x.msgType == MsgType.End_Power_Transfer);
                         if (MsgShutdown != null)
                         {
                             // The result is in seconds. For example, an EPT starting 0.030 s after
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             QIPhaseControl Analogping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.AnalogPing);// We should not have Analog ping
                             if (Analogping == null)
                             {
-                                if (MsgShutdown.msgType == MsgType.EPT)
+                                if (MsgShutdown.msgType == MsgType.End_Power_Transfer)
                                 {
                                     QIMsg MsgPowerReduction = QIPktData.qIMsgs.Find(x => x.iMsgInd > MsgShutdown.iMsgInd && x.msgType == MsgType.Digital_Ping);
                                     // Both conditions must hold to pass: 0 < t ≤ 28 ms and a

@@ -108,12 +108,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult TD_1_11_15_Sub3 = new QITestResult("TD_1_11_15 : Verify illegal packet", 3);
                 QITestResult TD_1_11_15_Sub4 = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
 
-                QIPhaseControl PingPhaseObject = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping);
+                QIPhaseControl PingPhaseObject = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase);
                 if (PingPhaseObject != null)
                 {
                     // Takes the last SRQ message decoded as FREQ_SEL within the ping phase, using
                     // argument 240. Null means the frequency request was never seen.
-                    QIMsg SRQ_FreqMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PingPhaseObject.qIMsgs, MsgType.SRQ, MsgDecodedEnum.FREQ_SEL, 240);
+                    QIMsg SRQ_FreqMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PingPhaseObject.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.FREQ_SEL, 240);
                     if (SRQ_FreqMsg != null)
                     {
                         // The element is used without a null check. If PREFERRED_FREQ is absent,
@@ -127,25 +127,25 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                             // A second Ping phase is searched from the first ping's index onward.
                             // It must exist before Calibration is examined.
-                            QIPhaseControl Neg_360_Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, PingPhaseObject.index);
+                            QIPhaseControl Neg_360_Khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, PingPhaseObject.index);
                             if (Neg_360_Khz != null)
                             {
                                 // Calibration is searched after that second ping and must contain
                                 // Charge_Status, which is the injected packet.
-                                QIPhaseControl Calibration = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Calibration, Neg_360_Khz.index, 0, MsgType.Charge_Status);
+                                QIPhaseControl Calibration = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Calibration_Phase, Neg_360_Khz.index, 0, MsgType.Charge_Status);
                                 if (Calibration != null)
                                 {
                                     // The injected packet is taken from the Calibration phase, so
                                     // timing is measured from its stop time.
                                     QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Calibration, MsgType.Charge_Status);
                                     TD_1_11_15_Sub3.UpdateTestResult(TestResult.PASS);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_11_15_Sub3, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.ms));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TD_1_11_15_Sub3, Illegal_Pkt, "Tester Initiated Illegal packet at " + Illegal_Pkt.dStartTime.FormatTime(Units.MILLI));
                                     testobj.AddTest(TD_1_11_15_Sub3);
 
 
                                     // Only the first EPT after the illegal packet counts. Without
                                     // one, the timing subtest is TestNotSupported.
-                                    QIMsg MsgShutdown = QIPktData.qIMsgs.Find(x => x.iMsgInd > Illegal_Pkt.iMsgInd && x.msgType == MsgType.EPT);
+                                    QIMsg MsgShutdown = QIPktData.qIMsgs.Find(x => x.iMsgInd > Illegal_Pkt.iMsgInd && x.msgType == MsgType.End_Power_Transfer);
                                     if (MsgShutdown != null)
                                     {
                                         // Seconds from the packet's end to the EPT start; for
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         QIPhaseControl Analogping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.AnalogPing);// We should not have Analog ping
                                         if (Analogping == null)
                                         {
-                                            if (MsgShutdown.msgType == MsgType.EPT)
+                                            if (MsgShutdown.msgType == MsgType.End_Power_Transfer)
                                             {
                                                 QIMsg MsgPowerReduction = QIPktData.qIMsgs.Find(x => x.iMsgInd > MsgShutdown.iMsgInd && x.msgType == MsgType.Digital_Ping);
                                                 // A pass requires 0 < t ≤ 0.028 s plus a

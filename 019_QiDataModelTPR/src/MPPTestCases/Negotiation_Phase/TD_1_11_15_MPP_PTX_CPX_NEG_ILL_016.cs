@@ -162,13 +162,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // Each step below needs the one before it; the first missing item records ERROR on
                 // that step's subtest, and the later subtests are never added.
-                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg_Phase);
+                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
 
                 if (NegPhase != null)
                 {
                     // Takes the last SRQ frequency-select request in the negotiation phase; 240
                     // and -1 are passed through to the helper unchanged.
-                    QIMsg SRQpkt = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Req_PwrCtrl_freq_sel, 240, -1);
+                    QIMsg SRQpkt = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Req_PwrCtrl_freq_sel, 240, -1);
 
                     if (SRQpkt != null)
                     {
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             // Looks for a second negotiation phase after NegPhase.index, that is,
                             // the session at the requested frequency.
-                            QIPhaseControl SessionQiPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg_Phase, NegPhase.index);
+                            QIPhaseControl SessionQiPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, NegPhase.index);
                             if (SessionQiPhase != null)
                             {
                                 // The illegal phase is searched only after that session's index,
@@ -210,13 +210,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         // ms limit.
                                         double dTerminate_Start = MsgShutdown.dStartTime - (Illegal_Pkt.dStopTime);
 
-                                        QIPhaseControl qiPhasePowerTransfer = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 0, MsgType.Power_Transfer);
+                                        QIPhaseControl qiPhasePowerTransfer = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Power_Transfer);
                                         // Entering power transfer means the transmitter did not
                                         // cut power, so that case goes to ERROR and the timing is
                                         // not judged.
                                         if (qiPhasePowerTransfer == null)
                                         {
-                                            QIMsg MsgOP = QIPktData.qIMsgs.Find(x => x.iMsgInd > MsgShutdown.iMsgInd && x.msgType == MsgType.Re_Ping);
+                                            QIMsg MsgOP = QIPktData.qIMsgs.Find(x => x.iMsgInd > MsgShutdown.iMsgInd && x.msgType == MsgType.Re_Ping_time);
 
                                             // PASS needs a positive gap of at most 28e-3 s and a
                                             // Re_Ping after the shutdown; a zero or negative gap

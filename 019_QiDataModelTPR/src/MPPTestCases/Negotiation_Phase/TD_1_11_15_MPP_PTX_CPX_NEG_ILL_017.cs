@@ -158,11 +158,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                 // Each step below needs the one before it; the first missing item records ERROR on
                 // that step's subtest, and the later subtests are never added.
-                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg_Phase);
+                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
 
                 if (NegPhase != null)
                 {
-                    QIMsg SRQpkt = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.SRQ,
+                    QIMsg SRQpkt = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.Specific_Request,
                                                                                     MsgDecodedEnum.Req_PwrCtrl_freq_sel,
                                                                                     240, -1);
 
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         // validation with ERROR.
                         if (SRQfreqsel.ParamValue == 1)
                         {
-                            QIPhaseControl PingFrequencyPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg_Phase, NegPhase.index);
+                            QIPhaseControl PingFrequencyPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, NegPhase.index);
                             if (PingFrequencyPhase != null)
                             {
                                 // The search starts after the second negotiation phase and looks
@@ -203,12 +203,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         // Unlike NEG_ILL_016, power transfer is searched for only
                                         // after the illegal phase, so power transfer from an
                                         // earlier session does not count.
-                                        QIPhaseControl qiPhasePowerTransfer = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase, qiPhaseIllegal.index, 0, MsgType.Power_Transfer);
+                                        QIPhaseControl qiPhasePowerTransfer = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qiPhaseIllegal.index, 0, MsgType.Power_Transfer);
                                         if (qiPhasePowerTransfer == null)
                                         {
                                             if (MsgShutdown != null && MsgShutdown.msgType == MsgType.XID_PingFreq)
                                             {
-                                                QIMsg MsgOP = QIPktData.qIMsgs.Find(x => x.iMsgInd > MsgShutdown.iMsgInd && x.msgType == MsgType.Re_Ping);
+                                                QIMsg MsgOP = QIPktData.qIMsgs.Find(x => x.iMsgInd > MsgShutdown.iMsgInd && x.msgType == MsgType.Re_Ping_time);
 
                                                 // PASS needs a gap greater than 0 and at most 28 ms,
                                                 // plus a Re_Ping after the shutdown message.

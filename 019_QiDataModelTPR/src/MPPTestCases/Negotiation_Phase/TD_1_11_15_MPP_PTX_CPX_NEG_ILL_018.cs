@@ -152,11 +152,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult Tterminate = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
                 // Each step below needs the one before it; the first missing item records ERROR on
                 // that step's subtest, and the later subtests are never added.
-                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg_Phase);
+                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
 
                 if (NegPhase != null)
                 {
-                    QIMsg SRQpkt = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Req_PwrCtrl_freq_sel, 240, -1);
+                    QIMsg SRQpkt = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Req_PwrCtrl_freq_sel, 240, -1);
 
                     if (SRQpkt != null)
                     {
@@ -198,12 +198,12 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         // Power transfer is searched for from index 0, so power
                                         // transfer anywhere in the capture turns the result into
                                         // ERROR.
-                                        QIPhaseControl qiPhasePowerTransfer = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 0, MsgType.Power_Transfer);
+                                        QIPhaseControl qiPhasePowerTransfer = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Power_Transfer);
                                         if (qiPhasePowerTransfer == null)
                                         {
                                             if (MsgShutdown.msgType == MsgType.XID_PingFreq)
                                             {
-                                                QIMsg MsgOP = QIPktData.qIMsgs.Find(x => x.iMsgInd > MsgShutdown.iMsgInd && x.msgType == MsgType.Re_Ping);
+                                                QIMsg MsgOP = QIPktData.qIMsgs.Find(x => x.iMsgInd > MsgShutdown.iMsgInd && x.msgType == MsgType.Re_Ping_time);
 
                                                 // PASS needs a gap greater than 0 and at most 28 ms,
                                                 // plus a Re_Ping after the shutdown message.

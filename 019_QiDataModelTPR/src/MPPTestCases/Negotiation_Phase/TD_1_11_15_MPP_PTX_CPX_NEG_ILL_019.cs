@@ -96,7 +96,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 lstParam.Add(0);
                 // The load, the negotiation phase and the parameter bytes sent here are what the
                 // firmware uses to build the injected packet.
-                ObjComm.startTestCase_MPP(QI_FWCommands.CMDSET_9_DEMO, LOADInitail, MPP_TestCase_Phase.NEGOTIATION, true, true, lstParam, 1, 0, false);
+                ObjComm.startTestCase_MPP(QI_FWCommands.CMDSET_9_DEMO, LOADInitail, MPP_TestCase_Phase.Negotiation_Phase, true, true, lstParam, 1, 0, false);
                 // The load is removed before it is applied again, so the capture starts from a
                 // fresh ping instead of an ongoing power transfer.
                 ObjComm.Pol_UserInteractions(TestAction.Remove_Load, CoilType.Noload, true, true);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult obj4Pholdoff = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
                 // Looks for the negotiation phase that contains an SRQ/Freq_sel message. Without
                 // it, none of the later checks has a reference point.
-                QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.SRQFreq_sel_mppRD1_3);
+                QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ExpectedmsginPhase: MsgType.SRQFreq_sel_mppRD1_3);
 
 
                 if (NegoPhase != null)
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             // This is a second phase lookup, keyed on the injected illegal packet.
                             // The test needs both this phase and the SRQ/Freq_sel phase to be
                             // found.
-                            QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.Illegal_Data_Pkt_d72_all_0_mppRD1_3);
+                            QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ExpectedmsginPhase: MsgType.Illegal_Data_Pkt_d72_all_0_mppRD1_3);
 
                             if (negotiationPhase != null)
                             {
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     // If a renegotiation phase with a reping appears, the timing
                                     // is still reported, but the result is set to INCOMPLETE
                                     // instead of judged.
-                                    QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, ExpectedmsginPhase: MsgType.Reping_0xff19_mppRD1_3);
+                                    QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation_phase, ExpectedmsginPhase: MsgType.Reping_0xff19_mppRD1_3);
 
                                     if (renegPhase == null)
                                     {
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                             // The timing is mapped to packet indices and times for
                                             // every judged outcome, pass or fail.
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(TimetoDetach, Units.Seconds));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(TimetoDetach, Units.SECONDS));
                                         }
                                         else
                                         {
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         // INCOMPLETE.
                                         obj4Pholdoff.UpdateTestResult(TestResult.INCOMPLETE);
                                         obj4Pholdoff.UpdateTestDesc("Shutdown message not observed immediate after illegal packet", -1);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(TimetoDetach, Units.Seconds));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(TimetoDetach, Units.SECONDS));
                                         testobj.AddTest(obj4Pholdoff);
                                     }
                                 }

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 lstParam.Add(0);
                 // The firmware builds the injected packet from the load, the phase and these
                 // parameter bytes.
-                ObjComm.startTestCase_MPP(QI_FWCommands.CMDSET_9_DEMO, LOADInitail, MPP_TestCase_Phase.NEGOTIATION, true, true, lstParam, 1, 0, false);
+                ObjComm.startTestCase_MPP(QI_FWCommands.CMDSET_9_DEMO, LOADInitail, MPP_TestCase_Phase.Negotiation_Phase, true, true, lstParam, 1, 0, false);
                 // Removing and re-applying the load forces a fresh ping, so the capture covers
                 // negotiation from the start.
                 ObjComm.Pol_UserInteractions(TestAction.Remove_Load, CoilType.Noload, true, true);
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult obj4Pholdoff = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
                 // The negotiation phase holding the SRQ/Freq_sel is the entry point. If it is
                 // missing, the case ends at step 1.
-                QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.SRQFreq_sel_mppRD1_3);
+                QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ExpectedmsginPhase: MsgType.SRQFreq_sel_mppRD1_3);
 
 
                 if (NegoPhase != null)
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             // The phase containing the injected d56 illegal packet is looked up
                             // separately from the SRQ phase.
-                            QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.Illegal_Data_Pkt_d56_all_0_mppRD1_3);
+                            QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ExpectedmsginPhase: MsgType.Illegal_Data_Pkt_d56_all_0_mppRD1_3);
 
                             // In this case no PASS is added for the entering-negotiation step. It
                             // is only added as INCOMPLETE when this lookup fails.
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                     // A renegotiation with a reping turns the timing outcome into
                                     // INCOMPLETE instead of PASS or FAIL.
-                                    QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, ExpectedmsginPhase: MsgType.Reping_0xff19_mppRD1_3);
+                                    QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation_phase, ExpectedmsginPhase: MsgType.Reping_0xff19_mppRD1_3);
 
                                     if (renegPhase == null)
                                     {
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 obj4Pholdoff.UpdateTestResult(TestResult.FAIL);
 
                                             // Timing evidence is attached for pass and fail alike.
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is  " + StaticHelpers.FormatTime(TimetoDetach, Units.Seconds));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is  " + StaticHelpers.FormatTime(TimetoDetach, Units.SECONDS));
                                         }
                                         else
                                         {
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         // but the measured time is still attached.
                                         obj4Pholdoff.UpdateTestResult(TestResult.INCOMPLETE);
                                         obj4Pholdoff.UpdateTestDesc("Shutdown message not observed immediate after illegal packet", -1);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(TimetoDetach, Units.Seconds));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(TimetoDetach, Units.SECONDS));
                                         testobj.AddTest(obj4Pholdoff);
                                     }
                                 }

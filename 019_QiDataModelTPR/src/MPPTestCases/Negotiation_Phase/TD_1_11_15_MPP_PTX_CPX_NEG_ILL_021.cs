@@ -92,7 +92,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 lstParam.Add(0);
                 // The firmware builds the injected packet from the load, the phase and these
                 // parameter bytes.
-                ObjComm.startTestCase_MPP(QI_FWCommands.CMDSET_9_DEMO, LOADInitail, MPP_TestCase_Phase.NEGOTIATION, true, true, lstParam, 1, 0, false);
+                ObjComm.startTestCase_MPP(QI_FWCommands.CMDSET_9_DEMO, LOADInitail, MPP_TestCase_Phase.Negotiation_Phase, true, true, lstParam, 1, 0, false);
                 // The load is removed, then applied again, so the capture starts with a new ping
                 // and negotiation.
                 ObjComm.Pol_UserInteractions(TestAction.Remove_Load, CoilType.Noload, true, true);
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult obj4Pholdoff = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
                  // The negotiation phase containing SRQ/Freq_sel is required before anything else
                  // is checked.
-                 QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.SRQFreq_sel_mppRD1_3);
+                 QIPhaseControl NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ExpectedmsginPhase: MsgType.SRQFreq_sel_mppRD1_3);
                
 
                     if (NegoPhase != null)
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                             {
                                 // The phase carrying the injected d38 illegal packet is a separate
                                 // lookup from the SRQ phase.
-                                QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.Illegal_Data_Pkt_d38_all_0_mppRD1_3);
+                                QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ExpectedmsginPhase: MsgType.Illegal_Data_Pkt_d38_all_0_mppRD1_3);
 
                                 if (negotiationPhase != null)
                                 {
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         
                                         // If a reping renegotiation was captured, the timing
                                         // outcome becomes INCOMPLETE.
-                                        QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, ExpectedmsginPhase: MsgType.Reping_0xff19_mppRD1_3);
+                                        QIPhaseControl renegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation_phase, ExpectedmsginPhase: MsgType.Reping_0xff19_mppRD1_3);
 
                                         if (renegPhase == null)
                                         {
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
                                                 // The timing mapping is attached to every judged
                                                 // outcome.
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(TimetoDetach, Units.Seconds));
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(TimetoDetach, Units.SECONDS));
                                             }
                                             else
                                             {
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             // INCOMPLETE, with the measured time still shown.
                                             obj4Pholdoff.UpdateTestResult(TestResult.INCOMPLETE);
                                             obj4Pholdoff.UpdateTestDesc("Shutdown message not observed immediate after illegal packet", -1);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(TimetoDetach, Units.Seconds));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(obj4Pholdoff, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(TimetoDetach, Units.SECONDS));
                                             testobj.AddTest(obj4Pholdoff);
                                         }
                                     }

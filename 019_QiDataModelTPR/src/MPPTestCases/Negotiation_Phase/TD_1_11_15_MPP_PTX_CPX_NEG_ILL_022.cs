@@ -172,13 +172,13 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult MSG4Check = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
 
 
-                QIPhaseControl ObjNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseTypeNeg, 0, 0, MsgType.SRQ_FREQ_SEL_16);
+                QIPhaseControl ObjNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.SRQ_FREQ_SEL_16);
 
                 if (ObjNeg != null)
                 {
                     // ParamValue 1 for the frequency selection is treated below as the 360 kHz
                     // request.
-                    QIMsg Objpkt1 = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(ObjNeg.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQSelFreq, 240);
+                    QIMsg Objpkt1 = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(ObjNeg.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQSelFreq, 240);
                     if (Objpkt1 != null)
                     {
                         QIMsgElement Objpkt1param = Objpkt1.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQSel_Freq);
@@ -187,11 +187,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             // The trailing 1 asks for a further negotiation phase after the first,
                             // and its index marks where the search for the illegal packet starts.
-                            QIPhaseControl ObjNegExt = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseTypeNeg, 0, 0, MsgType.SRQ_FREQ_SEL_16, 1);
+                            QIPhaseControl ObjNegExt = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.SRQ_FREQ_SEL_16, 1);
 
                             if (ObjNegExt != null)
                             {
-                                QIPhaseControl Objpkt2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseTypeUnknown, ObjNegExt.index, 0, MsgType.IllegalPktX51);
+                                QIPhaseControl Objpkt2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Unknown, ObjNegExt.index, 0, MsgType.IllegalPktX51);
 
                                 if (Objpkt2 != null)
                                 {

@@ -154,11 +154,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult MSG4Check = new QITestResult("TD_1_11_15 : verify timing of voltage drop from Illegal to shutdown packet", 4);
 
 
-                QIPhaseControl ObjNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseTypeNeg, 0, 0, MsgType.SRQ_FREQ_SEL_16);
+                QIPhaseControl ObjNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.SRQ_FREQ_SEL_16);
 
                 if (ObjNeg != null)
                 {
-                    QIMsg Objpkt1 = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(ObjNeg.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQSelFreq, 240);
+                    QIMsg Objpkt1 = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(ObjNeg.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQSelFreq, 240);
                     if (Objpkt1 != null)
                     {
                         QIMsgElement Objpkt1param = Objpkt1.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQSel_Freq);
@@ -167,11 +167,11 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         {
                             // The trailing 1 asks for the next negotiation phase, and its index is
                             // where the illegal packet search begins.
-                            QIPhaseControl ObjNegExt = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseTypeNeg, 0, 0, MsgType.SRQ_FREQ_SEL_16, 1);
+                            QIPhaseControl ObjNegExt = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.SRQ_FREQ_SEL_16, 1);
 
                             if (ObjNegExt != null)
                             {
-                                QIPhaseControl Objpkt2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseTypeUnknown, ObjNegExt.index, 0, MsgType.IllegalPkt_71);
+                                QIPhaseControl Objpkt2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Unknown, ObjNegExt.index, 0, MsgType.IllegalPkt_71);
 
                                 if (Objpkt2 != null)
                                 {

@@ -141,7 +141,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                         // of the shutdown, in seconds; for example 10.020 - 10.000
                                         // = 0.020 s, inside the 0.028 s limit.
                                         double Tterminate = (MsgShutdown.dStartTime - Illegal_Pkt.dStopTime);
-                                        var TerminatePhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Null, ExpectedmsginPhase: MsgType.ControlError);
+                                        var TerminatePhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Null, ExpectedmsginPhase: MsgType.Control_Error);
                                         // A Null phase carrying ControlError means power transfer
                                         // continued, so the timing result is Error instead of
                                         // being judged.
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
 
 
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Tterminate_test, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime,
-                                                $"Measured T_terminate is {StaticHelpers.FormatTime(Tterminate, Units.ms)}");
+                                                $"Measured T_terminate is {StaticHelpers.FormatTime(Tterminate, Units.MILLI)}");
 
                                             }
                                             else
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             Tterminate_test.UpdateTestResult(TestResult.Error);
                                             Tterminate_test.UpdateTestDesc($"Shutdown message not observed immediate after illegal packet");
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Tterminate_test, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime,
-                                           $"Measured T_terminate is {StaticHelpers.FormatTime(Tterminate, Units.ms)}");
+                                           $"Measured T_terminate is {StaticHelpers.FormatTime(Tterminate, Units.MILLI)}");
                                             testobj.AddTest(Tterminate_test);
                                         }
 

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 // Waits for captured messages using the update count taken before the wait as the
                 // starting point; the captured set is then wrapped in a single helper.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, sutcoilselected));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, sutcoilselected));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return isSuccss;
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                 QITestResult _qitestresult4 = new QITestResult("TD_1_11_9 : Verify SRQ Count 1 equals to SRQ Count 2", 4);
                 // The index argument 0 starts the search at the beginning of the capture, so this
                 // finds the first negotiation phase.
-                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.eMsgStandardCompliant);
+                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.eMsgStandardCompliant);
                 if (qIPhase_Neg != null)
                 {
                     int numberofSRQ1 = 0, numberofSRQ2 = 0;
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                     {
                         // Passing the first phase's index makes the search start after it, so this
                         // returns the second negotiation phase rather than the same one.
-                        qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, qIPhase_Neg.index, 0, MsgType.eMsgStandardCompliant);//This is for 2nd Negotiation Phase
+                        qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase_Neg.index, 0, MsgType.eMsgStandardCompliant);//This is for 2nd Negotiation Phase
                         if (qIPhase_Neg != null)
                         {
                             QIMsg SRQEnPktin2ndNegPhase = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Neg.qIMsgs, MsgType.eMsgPropPMCompliance, MsgDecodedEnum.eEndNegotiationCount);

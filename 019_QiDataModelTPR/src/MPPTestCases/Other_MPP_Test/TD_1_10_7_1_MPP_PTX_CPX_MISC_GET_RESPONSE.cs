@@ -72,7 +72,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                 // capture holds the phases that ValidateSubtest later searches in order.
                 ObjComm.startTestCase_MPP(1,
                    SelectCoil,
-                      MPP_TestCase_Phase.PowerTransfer,
+                      MPP_TestCase_Phase.Power_Transfer_Phase,
                            true,
                            true,
                            DPPRequest,
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                 // The first power transfer phase is the anchor. If it is absent, nothing else is
                 // searched and only the phase Warning is recorded.
                 QIPhaseControl PTX_Neg_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                   Phase_Type.Power_Transfer,
+                   Phase_Type.Power_transfer_Phase,
                    0, 0, MsgType.MPP_RESPONSE_TIMEOUT, 0);
                 if (PTX_Neg_Phase != null)
                 {
@@ -143,12 +143,12 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                     if (PTX_360_Phase != null)
                     {
                         //Get_Request_0 response message
-                        QIMsg GR_0_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.CHARGE_STATUS, MsgDecodedEnum.GET_REQUEST);
-                        QIMsg GR_2_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.CHARGE_STATUS, MsgDecodedEnum.GET_REQUEST, 2);
-                        QIMsg GR_3_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.CHARGE_STATUS, MsgDecodedEnum.GET_REQUEST, 3);
-                        QIMsg GR_4_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.CHARGE_STATUS, MsgDecodedEnum.GET_REQUEST, 4);
-                        QIMsg GR_7_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.CHARGE_STATUS, MsgDecodedEnum.GET_REQUEST, 7);
-                        QIMsg GR_9_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.CHARGE_STATUS, MsgDecodedEnum.GET_REQUEST, 9);
+                        QIMsg GR_0_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.Charge_Status, MsgDecodedEnum.GET_REQUEST);
+                        QIMsg GR_2_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.Charge_Status, MsgDecodedEnum.GET_REQUEST, 2);
+                        QIMsg GR_3_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.Charge_Status, MsgDecodedEnum.GET_REQUEST, 3);
+                        QIMsg GR_4_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.Charge_Status, MsgDecodedEnum.GET_REQUEST, 4);
+                        QIMsg GR_7_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.Charge_Status, MsgDecodedEnum.GET_REQUEST, 7);
+                        QIMsg GR_9_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_360_Phase.qIMsgs, MsgType.Charge_Status, MsgDecodedEnum.GET_REQUEST, 9);
 
                         // Assigned only after the first group of requests is checked, so those
                         // results are added even when this phase is never found.
@@ -160,17 +160,17 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                             // The response is looked up in the same message list as the request. A
                             // response that lands in a different phase counts as not found and
                             // gives Fail.
-                            QIMsg Res_0_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_0_req, MsgDecodedEnum.RESPONSE);
+                            QIMsg Res_0_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_0_req, MsgDecodedEnum.Response);
 
                             // Pass needs both a response and the message type expected for this
                             // parameter. A response of any other type fails the same way a missing
                             // one does.
-                            if (Res_0_req != null && Res_0_req.msgType == MsgType.CHARGE_STATUS)
+                            if (Res_0_req != null && Res_0_req.msgType == MsgType.Charge_Status)
                             {
                                 TR_Req_0.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                            TR_Req_0, Res_0_req, "Response message found for Get Request with parameter value 0 at " +
-                                           Res_0_req.dStartTime.FormatTime(Units.ms));
+                                           Res_0_req.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {
@@ -192,14 +192,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                         if (GR_2_req != null)
                         {
-                            QIMsg Res_2_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_2_req, MsgDecodedEnum.RESPONSE);
+                            QIMsg Res_2_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_2_req, MsgDecodedEnum.Response);
 
                             if (Res_2_req != null && Res_2_req.msgType == MsgType.SPP_COMMUNICATIONS_ERROR)
                             {
                                 TR_Req_2.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                           TR_Req_2, Res_2_req, "Response message found for Get Request with parameter value 2 at " +
-                                          Res_2_req.dStartTime.FormatTime(Units.ms));
+                                          Res_2_req.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {
@@ -216,14 +216,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                         if (GR_3_req != null)
                         {
-                            QIMsg Res_3_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_3_req, MsgDecodedEnum.RESPONSE);
+                            QIMsg Res_3_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_3_req, MsgDecodedEnum.Response);
 
                             if (Res_3_req != null && Res_3_req.msgType == MsgType.P_TX_INPUT_POWER)
                             {
                                 TR_Req_3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                     TR_Req_3, Res_3_req, "Response message found for Get Request with parameter value 3 at " +
-                                    Res_3_req.dStartTime.FormatTime(Units.ms));
+                                    Res_3_req.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {
@@ -240,14 +240,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                         if (GR_4_req != null)
                         {
-                            QIMsg Res_4_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_4_req, MsgDecodedEnum.RESPONSE);
+                            QIMsg Res_4_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_4_req, MsgDecodedEnum.Response);
 
                             if (Res_4_req != null && Res_4_req.msgType == MsgType.MPP_RESPONSE_TIMEOUT)
                             {
                                 TR_Req_4.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                     TR_Req_4, Res_4_req, "Response message found for Get Request with parameter value 4 at " +
-                                    Res_4_req.dStartTime.FormatTime(Units.ms));
+                                    Res_4_req.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {
@@ -264,14 +264,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                         if (GR_7_req != null)
                         {
-                            QIMsg Res_7_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_7_req, MsgDecodedEnum.RESPONSE);
+                            QIMsg Res_7_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_7_req, MsgDecodedEnum.Response);
 
                             if (Res_7_req != null && Res_7_req.msgType == MsgType.SPP_COMMUNICATIONS_ERROR_retransmit_requested)
                             {
                                 TR_Req_7.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                     TR_Req_7, Res_7_req, "Response message found for Get Request with parameter value 7 at " +
-                                    Res_7_req.dStartTime.FormatTime(Units.ms));
+                                    Res_7_req.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {
@@ -288,14 +288,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                         if (GR_9_req != null)
                         {
-                            QIMsg Res_9_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_9_req, MsgDecodedEnum.RESPONSE);
+                            QIMsg Res_9_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_360_Phase.qIMsgs, GR_9_req, MsgDecodedEnum.Response);
 
                             if (Res_9_req != null && Res_9_req.msgType == MsgType.Tx_configuration)
                             {
                                 TR_Req_9.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                     TR_Req_9, Res_9_req, "Response message found for Get Request with parameter value 9 at " +
-                                    Res_9_req.dStartTime.FormatTime(Units.ms));
+                                    Res_9_req.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {
@@ -317,25 +317,25 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         // corrections phase is used, never the earlier one that held requests 0 to
                         // 9.
                         PTX_300_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                         Phase_Type.Power_Transfer,
+                         Phase_Type.Power_transfer_Phase,
                          PTX_360_Phase.index, 0, MsgType.Get_Request);
                         if (PTX_300_Phase != null)
                         {
                             //Get_Request_5 response message
-                            QIMsg GR_5_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_300_Phase.qIMsgs, MsgType.CHARGE_STATUS, MsgDecodedEnum.GET_REQUEST, 5);
+                            QIMsg GR_5_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_300_Phase.qIMsgs, MsgType.Charge_Status, MsgDecodedEnum.GET_REQUEST, 5);
                             //Get_Request_6 response message
-                            QIMsg GR_6_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_300_Phase.qIMsgs, MsgType.CHARGE_STATUS, MsgDecodedEnum.GET_REQUEST, 6);
+                            QIMsg GR_6_req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTX_300_Phase.qIMsgs, MsgType.Charge_Status, MsgDecodedEnum.GET_REQUEST, 6);
 
                             if (GR_5_req != null)
                             {
-                                QIMsg Res_5_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_300_Phase.qIMsgs, GR_5_req, MsgDecodedEnum.RESPONSE);
+                                QIMsg Res_5_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_300_Phase.qIMsgs, GR_5_req, MsgDecodedEnum.Response);
 
                                 if (Res_5_req != null && Res_5_req.msgType == MsgType.IN_BAND_COMMUNICATION)
                                 {
                                     TR_Req_5.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                         TR_Req_5, Res_5_req, "Response message found for Get Request with parameter value 5 at " +
-                                        Res_5_req.dStartTime.FormatTime(Units.ms));
+                                        Res_5_req.dStartTime.FormatTime(Units.MILLI));
                                 }
                                 else
                                 {
@@ -352,14 +352,14 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
 
                             if (GR_6_req != null)
                             {
-                                QIMsg Res_6_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_300_Phase.qIMsgs, GR_6_req, MsgDecodedEnum.RESPONSE);
+                                QIMsg Res_6_req = ObjComm.obj_MPPhelper.GetQImessageResponse(PTX_300_Phase.qIMsgs, GR_6_req, MsgDecodedEnum.Response);
 
                                 if (Res_6_req != null && Res_6_req.msgType == MsgType.Renegotiate_Reason)
                                 {
                                     TR_Req_6.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(
                                         TR_Req_6, Res_6_req, "Response message found for Get Request with parameter value 6 at " +
-                                        Res_6_req.dStartTime.FormatTime(Units.ms));
+                                        Res_6_req.dStartTime.FormatTime(Units.MILLI));
                                 }
                                 else
                                 {

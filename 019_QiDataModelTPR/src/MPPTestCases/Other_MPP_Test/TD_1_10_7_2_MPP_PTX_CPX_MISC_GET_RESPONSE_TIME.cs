@@ -130,12 +130,12 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
             {
 
                 //Access Power transfer phase messages
-                QIPhaseControl QIphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.DSID, 0);
+                QIPhaseControl QIphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.DSID, 0);
                 if (QIphase != null)
                 {
 
                     //Access Get request message
-                    QIPhaseControl qIPhaseControl = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Instant_Phase, QIphase.index, 0, MsgType.None, 0);
+                    QIPhaseControl qIPhaseControl = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Instant_Phase, QIphase.index, 0, MsgType.NONE, 0);
                     if (qIPhaseControl != null)
                     {
 
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.MPPTestCases.Other_MPP_Test
                         testobj.AddTest(Checkpoint_Test_ID_21, true);
                         
                         //160kHz Get request messages
-                        QIPhaseControl qIPhaseControl_160 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, qIPhaseControl.index, 0, (MsgType)0xff19, 0);
+                        QIPhaseControl qIPhaseControl_160 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl.index, 0, (MsgType)0xff19, 0);
                         if (qIPhaseControl_160 != null)
                         {
 

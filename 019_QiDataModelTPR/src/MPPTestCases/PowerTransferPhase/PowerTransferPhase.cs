@@ -81,7 +81,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
 
                 // Takes the first Power Transfer phase that contains a CEV message. Null means
                 // power transfer was never reached.
-                var pt = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.CEV);
+                var pt = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.CEV);
 
                 if (pt != null)
                 {
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
             try
             {
 
-                var pt = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.CEV);
+                var pt = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.CEV);
 
                 if (pt != null)
                 {
@@ -369,13 +369,13 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
             try
             {
 
-                var pt = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.CEV);
+                var pt = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.CEV);
 
                 if (pt != null)
                 {
                     // The tester's LoadRampEnd assertion marks when the load was applied. Without
                     // it the target load is recorded as NT.
-                    var loadRampEndAssertion = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.LoadRampEnd);
+                    var loadRampEndAssertion = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Load_Ramp_End);
                     if (loadRampEndAssertion != null)
                     {
 

@@ -59,7 +59,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType CoilToActivate = CoilType.CoilA7;
-                ObjComm.startTestCase_MPP(MPP_product.Reference_PRx, CoilToActivate, MPP_TestCase_Phase.PowerTransfer_Phase, true);
+                ObjComm.startTestCase_MPP(MPP_product.Reference_PRx, CoilToActivate, MPP_TestCase_Phase.Power_Transfer_Phase, true);
                 // The stop is sent to CoilA1 while the coil that was started and reactivated is
                 // CoilA7; the steps after this rely on the power signal being removed here and the
                 // transmitter pinging again.
@@ -122,10 +122,10 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
             {
                // The first identification phase must end with an MPP_ECAP; its index is the anchor
                // that the re-ping search below depends on.
-               QIPhaseControl QIPhaseAnalysisMPP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.MPP_ECAP );
+               QIPhaseControl QIPhaseAnalysisMPP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.MPP_ECAP );
                 if (QIPhaseAnalysisMPP != null)
                 {
-                    QIMsg idpkt= ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIPhaseAnalysisMPP.qIMsgs, MsgType.ID, MsgDecodedEnum.Version);
+                    QIMsg idpkt= ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIPhaseAnalysisMPP.qIMsgs, MsgType.Identification, MsgDecodedEnum.Version);
                     if (idpkt != null)
                     {
 
@@ -151,11 +151,11 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                 QIPhaseControl PingResponse= ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PingResponse, reping.index, 0, MsgType.MPP_ECAP);
                                 if (PingResponse != null)
                                 {
-                                    QIPhaseControl idphase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification, PingResponse.index, 0, MsgType.MPP_ECAP);
+                                    QIPhaseControl idphase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PingResponse.index, 0, MsgType.MPP_ECAP);
                                     if (idphase360 != null)
                                     {
 
-                                        QIMsg idpkt360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(idphase360.qIMsgs, MsgType.ID, MsgDecodedEnum.Version);
+                                        QIMsg idpkt360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(idphase360.qIMsgs, MsgType.Identification, MsgDecodedEnum.Version);
                                         if (idpkt360 != null)
                                         {
 
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                             {
                                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(r2, xidpkt360, 0xFE, 1);                                               
 
-                                                QIMsg PowerControlHoldoff_1 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(idphase360, MsgType.PowerControlHoldoff ,1);
+                                                QIMsg PowerControlHoldoff_1 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(idphase360, MsgType.Power_Control_Hold_off ,1);
                                                 if (PowerControlHoldoff_1 != null)
                                                 {
                                                     QIMsgElement PowerControlHoldoffTime =PowerControlHoldoff_1.iMsgElements.GetMsgElement(MsgDecodedEnum.MaxRestrictedModeRetryTime);
@@ -180,14 +180,14 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                     if (PowerControlHoldoffTime.DecodedVal == 20)
                                                         r2.UpdateTestResult(TestResult.PASS);
                                                     else r2.UpdateTestResult(TestResult.FAIL);
-                                                    r2.UpdateTestDesc(" PRX PowerControlHoldoff value"+StaticHelpers.FormatTime(PowerControlHoldoffTime.DecodedVal,Units.us));
+                                                    r2.UpdateTestDesc(" PRX PowerControlHoldoff value"+StaticHelpers.FormatTime(PowerControlHoldoffTime.DecodedVal,Units.MICRO));
                                                     testobj.AddTest(r2);
 
                                                     // This search starts from index 0 rather than from
                                                     // idphase360, so it returns the first PowerTransfer
                                                     // phase that ends with an MPP_ECAP anywhere in the
                                                     // capture.
-                                                    QIPhaseControl PTphase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.MPP_ECAP);
+                                                    QIPhaseControl PTphase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.MPP_ECAP);
                                                     if (PTphase360 != null)
                                                     {
                                                         // Find returns the first, not the last, control
@@ -209,12 +209,12 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
 
                                                                 // Renegotiation is searched for after the power
                                                                 // transfer phase and must end with an SRQ.
-                                                                QIPhaseControl NegoPhase=  ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, PTphase360.index, 0, MsgType.SRQ);
+                                                                QIPhaseControl NegoPhase=  ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, PTphase360.index, 0, MsgType.Specific_Request);
                                                                 if(NegoPhase!=null)
                                                                 {
 
 
-                                                                    QIMsg SRQpkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(NegoPhase, MsgType.SRQ,1);
+                                                                    QIMsg SRQpkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(NegoPhase, MsgType.Specific_Request,1);
                                                                     // The ACK is looked up in the whole capture rather
                                                                     // than in the negotiation phase, unlike the report
                                                                     // and ECAP ACKs further down, which are looked up
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                                                // The move to full mode is confirmed by an
                                                                                                // MPP_PowerTransfer phase that ends with an
                                                                                                // MPP_ECAPFSK and comes after the report phase.
-                                                                                               QIPhaseControl Power_transfer= ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_PowerTransfer, TPregophase.index, 0, MsgType.MPP_ECAPFSK);
+                                                                                               QIPhaseControl Power_transfer= ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, TPregophase.index, 0, MsgType.MPP_ECAPFSK);
                                                                                                 if(Power_transfer !=null)
                                                                                                 {
                                                                                                     r6.UpdateTestResult(TestResult.PASS);

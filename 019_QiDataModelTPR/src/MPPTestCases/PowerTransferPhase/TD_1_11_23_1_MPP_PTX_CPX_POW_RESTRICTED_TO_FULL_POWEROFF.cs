@@ -89,7 +89,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                 CoilType lstrReferenceCoil = CoilType.RefMPP_PTX_Coil;
                 // The first argument selects the station-side test script; it must match this test
                 // case, since the sibling test passes a different number.
-                ObjComm.startTestCase_MPP((uint)11, lstrReferenceCoil, MPP_TestCase_Phase.MPP_PT, true, true, null);
+                ObjComm.startTestCase_MPP((uint)11, lstrReferenceCoil, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null);
                 // The receiver is removed and then the reference coil placed, so that the capture
                 // starts from a fresh placement.
                 ObjComm.Pol_UserInteractions(TestAction.RemovePRU, CoilType.MPP_PRX_Coil, true, true);
@@ -195,11 +195,11 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                     // The decoded count is shown formatted as
                                                     // milliseconds in the description, for example 20
                                                     // gives the text of FormatTime(20, ms).
-                                                    TestRes2.UpdateTestDesc(" PRX PowerControlHoldoff value" + StaticHelpers.FormatTime(PowerControlHoldOff_value.DecodedVal, Units.ms), -1);
+                                                    TestRes2.UpdateTestDesc(" PRX PowerControlHoldoff value" + StaticHelpers.FormatTime(PowerControlHoldOff_value.DecodedVal, Units.MILLI), -1);
                                                     testobj.AddTest(TestRes2);
                                                     // This search also starts from index 0, so it is not
                                                     // tied to the second restricted phase found above.
-                                                    QIPhaseControl PT_AckPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.Configuration_16);
+                                                    QIPhaseControl PT_AckPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Configuration_16);
                                                     if (PT_AckPhase != null)
                                                     {
                                                         // Takes the first CE packet whose magnitude is at
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                 testobj.AddTest(TestRes3);
                                                                 // The EPT phase has to come at or after the
                                                                 // power-transfer phase that held the CE packets.
-                                                                QIPhaseControl PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_PT, PT_AckPhase.index, 0, MsgType.Configuration_16);
+                                                                QIPhaseControl PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, PT_AckPhase.index, 0, MsgType.Configuration_16);
                                                                 if (PT_Phase != null)
                                                                 {
 
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                                                 // 0.028 s limit.
                                                                                 var Time_Diff = Reply_D7.dStartTime - EPT_Packet.dStartheaderTime;
                                                                                 TestRes5.UpdateTestResult(Time_Diff <= 0.028 ? TestResult.PASS : TestResult.FAIL);
-                                                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestRes5, EPT_Packet.GlobalPktIndex, EPT_Packet.dStartheaderTime, Reply_D7.dStartTime, "Measured timing between EPT/RST & Re_ping is " + StaticHelpers.FormatTime(Time_Diff, Units.ms));
+                                                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestRes5, EPT_Packet.GlobalPktIndex, EPT_Packet.dStartheaderTime, Reply_D7.dStartTime, "Measured timing between EPT/RST & Re_ping is " + StaticHelpers.FormatTime(Time_Diff, Units.MILLI));
                                                                             }
                                                                             else
                                                                             {

@@ -80,7 +80,7 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                 CoilType lstrReferenceCoil = CoilType.RefMPP_PTX_Coil;
                 // Script number 12 selects this case's station sequence; 11 belongs to the sibling
                 // test.
-                ObjComm.startTestCase_MPP((uint)12, lstrReferenceCoil, MPP_TestCase_Phase.MPP_PT, true, true, null);
+                ObjComm.startTestCase_MPP((uint)12, lstrReferenceCoil, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null);
                 ObjComm.Pol_UserInteractions(TestAction.RemovePRU, CoilType.MPP_PRX_Coil, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.PlacePRU, lstrReferenceCoil, true, true);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -168,9 +168,9 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                                         TestRes2.UpdateTestResult(TestResult.PASS);
                                                     else
                                                         TestRes2.UpdateTestResult(TestResult.Error);
-                                                    TestRes2.UpdateTestDesc(" PRX PowerControlHoldoff value" + StaticHelpers.FormatTime(PowerControlHoldOff_value.DecodedVal, Units.ms), -1);
+                                                    TestRes2.UpdateTestDesc(" PRX PowerControlHoldoff value" + StaticHelpers.FormatTime(PowerControlHoldOff_value.DecodedVal, Units.MILLI), -1);
                                                     testobj.AddTest(TestRes2);
-                                                    QIPhaseControl PT_AckPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.Configuration_16);
+                                                    QIPhaseControl PT_AckPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Configuration_16);
                                                     if (PT_AckPhase != null)
                                                     {
                                                         // Unlike the sibling, this compares the signed

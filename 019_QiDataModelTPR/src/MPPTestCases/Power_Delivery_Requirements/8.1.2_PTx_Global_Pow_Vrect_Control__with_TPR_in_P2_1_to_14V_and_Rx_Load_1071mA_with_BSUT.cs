@@ -146,7 +146,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         Test2.UpdateTestResult(TestResult.PASS);
                         // The text says 12V while the filter checks 14000 mV; keep the two
                         // consistent when editing.
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test2, vrectMessage, "Initial condition Vrect_TPR was regulated to 12V, Measured at " + StaticHelpers.FormatTime(vrectMessage.dStartTime, Units._ms));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test2, vrectMessage, "Initial condition Vrect_TPR was regulated to 12V, Measured at " + StaticHelpers.FormatTime(vrectMessage.dStartTime, Units.MILLI));
                         testobj.AddTest(Test2);
 
                         List<QIMsg> xcMsgsFiltered = pc.qIMsgs.FindAll(x => x.msgType == MsgType.MPP_TX_XCE);
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 if (msg_900 != null)
                                 {
                                     Test5.UpdateTestResult(TestResult.PASS);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test5, msg_900, "Load current was switched to 900mA at " + StaticHelpers.FormatTime(msg_900.dStartTime, Units._ms));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test5, msg_900, "Load current was switched to 900mA at " + StaticHelpers.FormatTime(msg_900.dStartTime, Units.MILLI));
                                     testobj.AddTest(Test5);
                                     AssersionMsg fwMsg1 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > msg_900.iMsgInd && x.msgType == MsgType.MPP_TX_END_POWER_TRANSFER);
                                     if (fwMsg1 != null)

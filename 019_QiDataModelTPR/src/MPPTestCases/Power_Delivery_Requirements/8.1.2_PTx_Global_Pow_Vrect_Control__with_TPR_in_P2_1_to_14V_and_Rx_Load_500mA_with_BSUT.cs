@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         Test2.UpdateTestResult(TestResult.PASS);
                         // The text says 12V although the match above is on 14000 mV; edit the text
                         // and the filter together.
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test2, vrectMessage, "Initial condition Vrect_TPR was regulated to 12V, Measured at " + StaticHelpers.FormatTime(vrectMessage.dStartTime, Units._ms));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test2, vrectMessage, "Initial condition Vrect_TPR was regulated to 12V, Measured at " + StaticHelpers.FormatTime(vrectMessage.dStartTime, Units.MILLI));
                         testobj.AddTest(Test2);
 
                         List<QIMsg> xcMsgsFiltered = pc.qIMsgs.FindAll(x => x.msgType == MsgType.MPP_TX_XCE);
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 if (msg_700 != null)
                                 {
                                     Test5.UpdateTestResult(TestResult.PASS);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test5, msg_700, "Load current was switched to 700mA at " + StaticHelpers.FormatTime(msg_700.dStartTime, Units._ms));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test5, msg_700, "Load current was switched to 700mA at " + StaticHelpers.FormatTime(msg_700.dStartTime, Units.MILLI));
                                     testobj.AddTest(Test5);
                                     // End power transfer after the load step closes the window in
                                     // which XCE packets are counted.

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 
                 // Everything below depends on finding the Identification phase; without it, only
                 // the ID subtest is recorded, as Error.
-                QIPhaseControl IDphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.Xdpkt, 0);
+                QIPhaseControl IDphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Xdpkt, 0);
                 if (IDphase != null)
                 {
 
@@ -99,12 +99,12 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(test_idpacket, Idpacket, 1, 2, 90);
                         testobj.AddTest(test_idpacket);
 
-                        QIMsg XIDpacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDphase.qIMsgs, MsgType.Xdpkt, MsgDecodedEnum.XIDSelector, 254);
+                        QIMsg XIDpacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDphase.qIMsgs, MsgType.Xdpkt, MsgDecodedEnum.XID_Selector, 254);
 
                         if (XIDpacket != null)
                         {
                             //Validate MFG manfer field 
-                            var Mfgval = XIDpacket.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Modelnum && x.ByteIndex == ByteInd.Byte2);
+                            var Mfgval = XIDpacket.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Modelnum && x.ByteIndex == ByteInd.B2);
                             if (Mfgval != null)
                             {
                                 // Drops the two low bits of Byte2 and compares the remaining upper
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 
                         // Without a power-transfer phase containing XCE4, the run is treated as a
                         // communication failure with the BSUT.
-                        QIPhaseControl PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.XCE4, 0);
+                        QIPhaseControl PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.XCE4, 0);
                         if (PT_Phase != null)
                         {
                             ////Observed PTX in PT phase 

@@ -57,7 +57,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     // firmware can switch from the first to the second during power transfer.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.loadSelectionAPI(true, vrect_Condition[1]);
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.loadSelectionAPI(false, vrect_Condition[3]);
-                    ObjComm.startTestCase_MPP(2, coil, MPP_TestCase_Phase.PowerTransfer, false, true, null,
+                    ObjComm.startTestCase_MPP(2, coil, MPP_TestCase_Phase.Power_Transfer_Phase, false, true, null,
                         EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum), 0, false, true, -1);
                     // The transmitter is stopped on the Primary coil and started again on the Flex
                     // coil, so the capture begins with a new negotiation on the coil under test.
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     double vrect_temp = 0.0, iload_temp = 0.0, timestamp_to_prints = 0.0, duration_to_prints = 0.0;
                     // Returns null when no negotiation phase was captured. Every later search
                     // starts from this phase's first message index.
-                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation);
+                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
 
                     if (qIPhase_Neg != null)
                     {
@@ -151,11 +151,11 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 
                         //Get Power Transfer Phase
                         if(asersion_MinpTx_NegoEnds != null)
-                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, asersion_MinpTx_NegoEnds, Phase_Type.PowerTransfer);
+                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, asersion_MinpTx_NegoEnds, Phase_Type.Power_transfer_Phase);
                         // The fallback runs only when the first lookup gave no power transfer
                         // phase, so a phase found through MinPTx always takes priority.
                         if (qIPhase_PT == null && asersion_MaxOfPktStats_NegoEnds != null)
-                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, asersion_MaxOfPktStats_NegoEnds, Phase_Type.PowerTransfer);
+                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, asersion_MaxOfPktStats_NegoEnds, Phase_Type.Power_transfer_Phase);
 
                         if (qIPhase_PT != null)
                         {
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                     // 3 ms. For an XCE at 1.250 s the window is 1.242 s
                                                     // to 1.245 s.
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_2, XcePacket.GlobalPktIndex, XcePacket.dStartTime - 0.008, (XcePacket.dStartTime - 0.008) + 0.003,
-                                                        $"Initial condition Vrect_TPR was regulated to {intial_vrect}V and {initial_targetCurr}mA, measured at {StaticHelpers.FormatTime(XcePacket.dStartTime - 0.008, Units.ms)}.");
+                                                        $"Initial condition Vrect_TPR was regulated to {intial_vrect}V and {initial_targetCurr}mA, measured at {StaticHelpers.FormatTime(XcePacket.dStartTime - 0.008, Units.MILLI)}.");
                                                     testobj.AddTest(Test_2);
 
                                                     //Get Sample Collection 
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                     {
                                                         Test_4.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_4, XcePacket.GlobalPktIndex, timestamp_to_prints, timestamp_to_prints + duration_to_prints,
-                                                               $"Measured Vrect_Rx value is { vrect_temp.ToString(stringFormat) }V at { StaticHelpers.FormatTime(timestamp_to_prints, Units.s) }");
+                                                               $"Measured Vrect_Rx value is { vrect_temp.ToString(stringFormat) }V at { StaticHelpers.FormatTime(timestamp_to_prints, Units.SECONDS) }");
                                                         testobj.AddTest(Test_4);
                                                     }
                                                     else
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                             {
                                                                 Test_5.UpdateTestResult(TestResult.PASS);
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_5, XcePacket_2.GlobalPktIndex, XcePacket_2.dStartTime - 0.008, (XcePacket_2.dStartTime - 0.008) + 0.003,
-                                                                   $"Load current was switched to {second_targetCurr}mA at { StaticHelpers.FormatTime(XcePacket_2.dStartTime - 0.008, Units.ms) }.");
+                                                                   $"Load current was switched to {second_targetCurr}mA at { StaticHelpers.FormatTime(XcePacket_2.dStartTime - 0.008, Units.MILLI) }.");
                                                                 testobj.AddTest(Test_5);
 
                                                                 // Time from the new load command starting to the
@@ -341,7 +341,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                                     Test_6.UpdateTestResult(txce_stable < 30 ? TestResult.PASS : TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_6, msg_2ndmA_InitialLoad.GlobalPktIndex,
                                                                          msg_2ndmA_InitialLoad.dStartTime, XcePacket_2.dStopTime,
-                                                                         $"Measured Txce_stable is { StaticHelpers.FormatTime(txce_stable, Units.s) }");
+                                                                         $"Measured Txce_stable is { StaticHelpers.FormatTime(txce_stable, Units.SECONDS) }");
                                                                     testobj.AddTest(Test_6);
 
                                                                     // Only tester-sent XCE packets that start within 2

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 ObjComm.Pol_UserInteractions_maxSweepGain(TestAction.START_DP_S, prime_coil, true, true, true);
 
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, prime_coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, prime_coil));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return BRetStatus;
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         dVrect_max = Math.Round(dVrect_max, 3);
                         double startTime_Vrect = dataPktMsg.dStartTime - 0.011;
                         double endTime_Vrect = dataPktMsg.dStartTime - 0.011 + .002;
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, dataPktMsg.GlobalPktIndex, (startTime_Vrect), (endTime_Vrect), "Measured maximum VRECT is " + dVrect_max.ToString(formatted_1) + "V at " + StaticHelpers.FormatTime((startTime_Vrect), Units.s) + ".");
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, dataPktMsg.GlobalPktIndex, (startTime_Vrect), (endTime_Vrect), "Measured maximum VRECT is " + dVrect_max.ToString(formatted_1) + "V at " + StaticHelpers.FormatTime((startTime_Vrect), Units.SECONDS) + ".");
                         testobj.UpdateTestResult(TestResult.PASS);
                     }
                     else

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     ObjComm.Pol_UserInteractions(TestAction.STOP_DP_S, CoilType.CommonTestCoil, true, true, false);
                     ObjComm.Pol_UserInteractions(TestAction.START_DP_S, prime_coil, true, true, false);
                     ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, prime_coil));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, prime_coil));
                 }
                 ObjComm.Stop_Service(testCase.TestId);
                 return BRetStatus;
@@ -135,10 +135,10 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                     // Prefers the phase tied to the XCE ideal-voltage assertion and falls back to
                     // the RS485-on assertion only when the first gives no phase.
                     if (_Power_Trans != null)
-                    _RectParameterPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, _Power_Trans, Phase_Type.Power_Transfer);
+                    _RectParameterPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, _Power_Trans, Phase_Type.Power_transfer_Phase);
                     // or 
                     if (_RectParameterPhase == null && _RS485ON_Assersion != null)
-                    _RectParameterPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, _RS485ON_Assersion, Phase_Type.Power_Transfer);
+                    _RectParameterPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, _RS485ON_Assersion, Phase_Type.Power_transfer_Phase);
 
                     if (_RectParameterPhase != null)
                     {
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                         _qiTest_2.UpdateTestResult(TestResult.PASS);
                                         // The mapped window is 3 ms long, starting 8 ms before the
                                         // packet.
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_2, _QiPkts.GlobalPktIndex, (_QiPkts.dStartTime - 0.008), (_QiPkts.dStartTime - 0.008 + .003), "Initial load current " + StaticHelpers.FormatTime(_QiPkts.dStartTime - 0.008, Units.s) + ".");
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_2, _QiPkts.GlobalPktIndex, (_QiPkts.dStartTime - 0.008), (_QiPkts.dStartTime - 0.008 + .003), "Initial load current " + StaticHelpers.FormatTime(_QiPkts.dStartTime - 0.008, Units.SECONDS) + ".");
                                         testobj.AddTest(_qiTest_2, true);
 
                                         double dVrect;
@@ -181,14 +181,14 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                         if (bIsRegulated)
                                         {
                                             _qiTest_3.UpdateTestResult(TestResult.PASS);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_3, _QiPkts.GlobalPktIndex, (_QiPkts.dStartTime - 0.008), (_QiPkts.dStartTime - 0.008 + .003), "Control is stabilized at " + StaticHelpers.FormatTime(_QiPkts.dStartTime - 0.008, Units.s) + ".");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_3, _QiPkts.GlobalPktIndex, (_QiPkts.dStartTime - 0.008), (_QiPkts.dStartTime - 0.008 + .003), "Control is stabilized at " + StaticHelpers.FormatTime(_QiPkts.dStartTime - 0.008, Units.SECONDS) + ".");
                                             testobj.AddTest(_qiTest_3, true);
 
                                             AssersionMsg Irect_1_assertion = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 80);
                                             if (Irect_1_assertion != null)
                                             {
                                                 _qiTest_4.UpdateTestResult(TestResult.PASS);
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_4, Irect_1_assertion, "Target load current switched at " + StaticHelpers.FormatTime(Irect_1_assertion.dStartTime, Units.s));
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_4, Irect_1_assertion, "Target load current switched at " + StaticHelpers.FormatTime(Irect_1_assertion.dStartTime, Units.SECONDS));
                                                 testobj.AddTest(_qiTest_4, true);
 
                                                 // Uses extended packets within ±1 s of the 80 mA
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                         else
                                         {
                                             _qiTest_3.UpdateTestResult(TestResult.Warning);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_3, _QiPkts.GlobalPktIndex, (_QiPkts.dStartTime - 0.008), (_QiPkts.dStartTime - 0.008 + .003), string.Format("Measured voltage {0}V not regulated to {1}V measured at {2}", Math.Round(dVrect, 4), _XceVTarget, StaticHelpers.FormatTime(_QiPkts.dStartTime - 0.008, Units.s)));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_qiTest_3, _QiPkts.GlobalPktIndex, (_QiPkts.dStartTime - 0.008), (_QiPkts.dStartTime - 0.008 + .003), string.Format("Measured voltage {0}V not regulated to {1}V measured at {2}", Math.Round(dVrect, 4), _XceVTarget, StaticHelpers.FormatTime(_QiPkts.dStartTime - 0.008, Units.SECONDS)));
                                             testobj.AddTest(_qiTest_3, true);
                                         }
                                     }

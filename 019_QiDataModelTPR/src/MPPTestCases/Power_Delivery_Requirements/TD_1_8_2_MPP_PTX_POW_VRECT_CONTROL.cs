@@ -67,7 +67,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.loadSelectionAPI(true, 500);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.loadSelectionAPI(false, 1071);
                 // Moving to the coil
-                ObjComm.startTestCase_MPP(2, CoilUnderTest, MPP_TestCase_Phase.ePower_Transfer, false, true,null,2);
+                ObjComm.startTestCase_MPP(2, CoilUnderTest, MPP_TestCase_Phase.Power_Transfer_Phase, false, true,null,2);
                 ObjComm.Pol_UserInteractions(TestAction.eLoadOn, CoilType.eNone);
                ObjComm.Pol_UserInteractions(TestAction.ePlaceCorrectProduct, CoilUnderTest);
                 // This waits on the firmware message update count with an empty status message.
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
             {
                 // Only the power transfer phase is used for the XCE search. A null result ends
                 // validation with a single NotDone entry.
-                QIPhaseControl QIPhases = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ePower_Transfer);
+                QIPhaseControl QIPhases = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (QIPhases != null)
                 {
                     // The load must match 500mA exactly with EloadMode.eNone, and a CFPBC message
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(intialResult, msg_500mA_IntialLoad, "Initial condition Vrect_TPR was regulated to 12V, Measured at " + StaticHelpers.FormatTime(msg_500mA_IntialLoad.dStartTime, Units.mSec));
                         testobj.AddTest(intialResult);
                         //get XCE After V_ctrl = 3 happend 
-                        List<QIMsg> XCE = QIPhases.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
+                        List<QIMsg> XCE = QIPhases.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
                         // The helper is asked for 5 consecutive XCE values of 3 or less and
                         // returns a positive message index on success. It also receives
                         // consec5XCE, so on failure that result is added with whatever state the
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                         // message is counted. The indexes come from
                                         // QiPktData.qIMsgs, the full capture, not from the power
                                         // transfer phase list used above.
-                                        List<QIMsg> XCE1 = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > msg_1071mA_InitialLoad.iMsgInd && x.iMsgInd < assersionMsg_XCeIdea.iMsgInd && x.msgType == MsgType.XCE);
+                                        List<QIMsg> XCE1 = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > msg_1071mA_InitialLoad.iMsgInd && x.iMsgInd < assersionMsg_XCeIdea.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
 
                                         if (XCE1.Count > 0)
                                         {
@@ -343,7 +343,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.loadSelectionAPI(true, 1071);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.loadSelectionAPI(false, 500);
                 // Moving to the coil
-                ObjComm.startTestCase_MPP(2, CoilUnderTest, MPP_TestCase_Phase.ePower_Transfer, false, true, null, 3);
+                ObjComm.startTestCase_MPP(2, CoilUnderTest, MPP_TestCase_Phase.Power_Transfer_Phase, false, true, null, 3);
                 ObjComm.Pol_UserInteractions(TestAction.eLoadOn, CoilType.eNone);
                 ObjComm.Pol_UserInteractions(TestAction.ePlaceCorrectProduct, CoilUnderTest);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -385,7 +385,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 
             try
             {
-                QIPhaseControl QIPhases = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ePower_Transfer);
+                QIPhaseControl QIPhases = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (QIPhases != null)
                 {
                     // The initial condition requires exactly 1071mA with EloadMode.eNone, along
@@ -398,7 +398,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(intialResult, msg_1071mA_IntialLoad, "Initial condition Vrect_TPR was regulated to 12V, Measured at " + StaticHelpers.FormatTime(msg_1071mA_IntialLoad.dStartTime,Units.mSec));
                         testobj.AddTest(intialResult);
                         //get XCE After V_ctrl = 3 happend 
-                        List<QIMsg> XCE = QIPhases.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
+                        List<QIMsg> XCE = QIPhases.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
                         int consecutiveIdeal = ObjComm.obj_MPPhelper.IsconsecutiveXCE(consec5XCE, out _, out _, XCE, 3, 5);
                         if (consecutiveIdeal > 0)
                         {
@@ -429,7 +429,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                         // The settling window lies strictly between the 500mA step
                                         // and the next ADT assertion, counted over the full
                                         // capture.
-                                        List<QIMsg> XCE1 = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > msg_500mA_InitialLoad.iMsgInd && x.iMsgInd < assersionMsg_XCeIdea.iMsgInd && x.msgType == MsgType.XCE);
+                                        List<QIMsg> XCE1 = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > msg_500mA_InitialLoad.iMsgInd && x.iMsgInd < assersionMsg_XCeIdea.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
 
                                         if (XCE1.Count > 0)
                                         {

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                 m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.loadSelectionAPI(true, 625);
                 m_ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.loadSelectionAPI(false, 50);
                 // Unlike the 50mA to 625mA case, the seventh argument here is 1 rather than 0.
-                ObjComm.startTestCase_MPP(2, coilType, MPP_TestCase_Phase.Power_Transfer, false, true, null, 1, 0, false);
+                ObjComm.startTestCase_MPP(2, coilType, MPP_TestCase_Phase.Power_Transfer_Phase, false, true, null, 1, 0, false);
                 // The receiver is removed and then put back so that capture starts from a fresh
                 // power-up and the whole power-transfer flow is recorded.
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE, CoilType.NONE, true, true);

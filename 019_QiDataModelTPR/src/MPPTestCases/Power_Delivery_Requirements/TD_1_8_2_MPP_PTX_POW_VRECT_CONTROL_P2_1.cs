@@ -135,12 +135,12 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
             {
                 // Looks up the received power adjustment phase that carries XCE packets; a null
                 // result means no usable adjustment flow was captured.
-                QIPhaseControl expectedflow = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ReceivedPowerAdjustmentPhase, 0, 0, MsgType.XCE, 0);
+                QIPhaseControl expectedflow = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ReceivedPowerAdjustmentPhase, 0, 0, MsgType.Extended_Control_Error, 0);
                 if (expectedflow != null)
                 {
                     // Both the 50mA constant current load message and the 12V regulation limit
                     // message must be present before the initial condition counts as met.
-                    AssersionMsg msg_TX_PT_Startup = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 50, EloadMode.CC, -1, 0); //Expected Value
+                    AssersionMsg msg_TX_PT_Startup = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 50, EloadMode.CC_Mode, -1, 0); //Expected Value
 
                     AssersionMsg lessthan12msg = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.ReceivedPowercontrolLimit && x.voltRegulationVal_mV == 12000);//Get infromation about 12v
                     if (lessthan12msg != null && msg_TX_PT_Startup != null)
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         testobj.AddTest(curFlowinitload);
 
                         //On capturing Control Error packet form this point, Verify 5 XCE Value <=3
-                        List<QIMsg> XCEmsgs = expectedflow.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
+                        List<QIMsg> XCEmsgs = expectedflow.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
                         // The arguments 3 and 5 ask for five consecutive XCE packets with a value
                         // of at most 3; a result of 0 or less means no such run was found.
                         int iStartTime = ObjComm.obj_MPPhelper.IsconsecutiveXCE(curxcecount, out _, out _, XCEmsgs, 3, 5);//Verificaion Check 1
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 testobj.AddTest(curvrecttpr);
 
                                 //Switch Over from 50 further 500mA load with 12v load..
-                                AssersionMsg msg_500mA_InitialLoad = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > iStartTime && x.eloadMode == EloadMode.CC && x.EloadValue == 500);
+                                AssersionMsg msg_500mA_InitialLoad = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > iStartTime && x.eloadMode == EloadMode.CC_Mode && x.EloadValue == 500);
 
                                 if (msg_500mA_InitialLoad != null)
 
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                     {
                                         // Both bounds are exclusive, so the packets at the load
                                         // step and at the Vrect message are not counted.
-                                        List<QIMsg> xcMsgs = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > msg_500mA_InitialLoad.iMsgInd && x.iMsgInd < XcMsgIdeaal.iMsgInd && x.msgType == MsgType.XCE); //Get XCE Count FOr Concern during initial and final step
+                                        List<QIMsg> xcMsgs = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > msg_500mA_InitialLoad.iMsgInd && x.iMsgInd < XcMsgIdeaal.iMsgInd && x.msgType == MsgType.Extended_Control_Error); //Get XCE Count FOr Concern during initial and final step
 
                                         if (xcMsgs.Count > 0)
                                         {

@@ -123,12 +123,12 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 
             try
             {
-                QIPhaseControl expectedflow = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ReceivedPowerAdjustmentPhase, 0, 0, MsgType.XCE, 0);
+                QIPhaseControl expectedflow = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ReceivedPowerAdjustmentPhase, 0, 0, MsgType.Extended_Control_Error, 0);
                 if (expectedflow != null)
                 {
                     // The 625mA constant current load message and the 12V limit message must both
                     // exist before the initial condition can pass.
-                    AssersionMsg msg_TX_PT_Startup = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 625, EloadMode.CC, -1, 0); //Expected Value
+                    AssersionMsg msg_TX_PT_Startup = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 625, EloadMode.CC_Mode, -1, 0); //Expected Value
 
                     AssersionMsg lessthan12msg = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.ReceivedPowercontrolLimit && x.voltRegulationVal_mV == 12000);//Get infromation about 12v
                     if (lessthan12msg != null && msg_TX_PT_Startup != null)
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         testobj.AddTest(curFlowinitload);
 
                         //On capturing Control Error packet form this point, Verify 5 XCE Value <=3
-                        List<QIMsg> XCEmsgs = expectedflow.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
+                        List<QIMsg> XCEmsgs = expectedflow.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
                         // A return of 0 or less means no five consecutive XCE packets with value
                         // at most 3 were found.
                         int iStartTime = ObjComm.obj_MPPhelper.IsconsecutiveXCE(curxcecount, out _, out _, XCEmsgs, 3, 5);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 testobj.AddTest(curvrecttpr);
 
                                 //Switch Over from 625 further 400mA load with 12v load..
-                                AssersionMsg msg_400mA_InitialLoad = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > iStartTime && x.eloadMode == EloadMode.CC && x.EloadValue == 400);
+                                AssersionMsg msg_400mA_InitialLoad = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > iStartTime && x.eloadMode == EloadMode.CC_Mode && x.EloadValue == 400);
 
                                 if (msg_400mA_InitialLoad != null)
                                 {
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                     {
                                         // The bounds are exclusive; packets are counted strictly
                                         // between the load step and the next VRECT_TPR message.
-                                        List<QIMsg> xcMsgs = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > msg_400mA_InitialLoad.iMsgInd && x.iMsgInd < XcMsgIdeaal.iMsgInd && x.msgType == MsgType.XCE); //Get XCE Count between initial and final step
+                                        List<QIMsg> xcMsgs = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > msg_400mA_InitialLoad.iMsgInd && x.iMsgInd < XcMsgIdeaal.iMsgInd && x.msgType == MsgType.Extended_Control_Error); //Get XCE Count between initial and final step
 
                                         if (xcMsgs.Count > 0)
                                         {

@@ -165,7 +165,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
         {
             try
             {
-                QIPhaseControl pingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(qiData.QIPhaseControl, Phase_Type.Ping, msgindex: QI_Msg_Index.BeforeStart, msgType:MsgType.Qi_Digital_Ping);
+                QIPhaseControl pingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(qiData.QIPhaseControl, Phase_Type.Ping_Phase, msgindex: QI_Msg_Index.BeforeStart, msgType:MsgType.Qi_Digital_Ping);
                 if (pingPhase != null)
                 {
                     double currentValue = -1;
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 
                     if (highValue != -1 && MaxMsg != null)
                     {
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, MaxMsg, "Measured maximum VRECT is " + StaticHelpers.FormatVolt(highValue,Units.V, 3) + " at " + StaticHelpers.FormatTime(MaxMsg.dStartTime));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, MaxMsg, "Measured maximum VRECT is " + StaticHelpers.FormatVolt(highValue,Units.VOLTS, 3) + " at " + StaticHelpers.FormatTime(MaxMsg.dStartTime));
                         testobj.UpdateTestResult(TestResult.Passed_NR);
                     }
                     else
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
         {
             try
             {
-                QIPhaseControl pingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(qiData.QIPhaseControl, Phase_Type.Ping, msgindex: QI_Msg_Index.BeforeStart, msgType: MsgType.PTX_TPC_Ping);//01-07-2022, for MPP
+                QIPhaseControl pingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(qiData.QIPhaseControl, Phase_Type.Ping_Phase, msgindex: QI_Msg_Index.BeforeStart, msgType: MsgType.PTX_TPC_Ping);//01-07-2022, for MPP
                 List<QIMsg> PingPkt = new List<QIMsg>(qiData.qIMsgs.Count);
                 // Works on a copied list so that the helper call never reorders or trims
                 // qiData.qIMsgs.
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                             testObj.UpdateTestResult(TestResult.Passed_NR);
                         else
                             testObj.UpdateTestResult(TestResult.FAIL);
-                        m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj, pingMsgs.First().GlobalPktIndex, pingMsgs.First().dStartTime, pingMsgs.Last().dStopTime, "Average Vrect for 10 digital ping is: " + StaticHelpers.FormatVolt(avgValue, Units.V, 3));
+                        m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testObj, pingMsgs.First().GlobalPktIndex, pingMsgs.First().dStartTime, pingMsgs.Last().dStopTime, "Average Vrect for 10 digital ping is: " + StaticHelpers.FormatVolt(avgValue, Units.VOLTS, 3));
                         return currentValue;
                     }
                     else

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.QITestCasesV_2_0_1
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is added per run, holding every message captured while
                 // waiting.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.FB500_Sense));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.FB500_Sense));
             }
 
             // Runs whether or not the case was selected, so a started service is always stopped.

@@ -508,7 +508,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPP
             if (FWTH_Assersion != null)
             {
                 status = true;
-                AssertionMsgElement TH_Reason = FWTH_Assersion.assertionMsgElements.GetMsgElement(MsgDecodedEnum.TestHaltReason);
+                AssertionMsgElement TH_Reason = FWTH_Assersion.assertionMsgElements.GetMsgElement(MsgDecodedEnum.test_halt_reason);
                 AssertionMsgElement Invalid_Exe = FWTH_Assersion.assertionMsgElements.GetMsgElement(MsgDecodedEnum.Invalid_Exe);
                 double invalidExe_Value = 0;
                 if (Invalid_Exe != null)

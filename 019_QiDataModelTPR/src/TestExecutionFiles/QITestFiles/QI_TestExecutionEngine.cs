@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles
                             ObjCommunication.objhelper.ValidateSSCheck(testObj.TestResultObject, TC_abstractObj.qIvalidationhelpers);
                             TC_abstractObj.ValidateTest();
                             // Completed is only set when all checks finish without throwing.
-                            TC_abstractObj.testCase.TestExecutionStatus = TestRunningStatus.Completed;
+                            TC_abstractObj.testCase.TestExecutionStatus = TestRunningStatus.COMPLETED;
                         }
                         catch (Exception e)
                         {

@@ -105,7 +105,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                 // All later checks search only the Power Transfer phase that holds the PP_SET
                 // proprietary message. If no such phase exists, only the voltage sub-result is
                 // recorded, as aborted.
-                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.QI_PROPRIETARY, 6, MsgDecodedEnum.PP_SET, false);
+                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.QI_PROPRIETARY, 6, MsgDecodedEnum.PP_SET, false);
                 if (phase != null)
                 {
                     // This checks the voltage request against a 5.5V target. The 5 and the true
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
 
                                 List<QIMsg> control_error_250mAto500mA = phase.qIMsgs.FindAll(x =>
                                                                            x.dStartTime >= asr250mA.dStartTime && x.dStartTime <= asr500mA.dStartTime &&
-                                                                           x.msgType == MsgType.ControlError);
+                                                                           x.msgType == MsgType.Control_Error);
                                 // Ten or more packets in the window pass, and extra ones are
                                 // allowed. The check only counts packets, so ten packets with gaps
                                 // between them still pass. Fewer than ten gives an abort rather
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     // the packet at the 500mA boundary.
                                     List<QIMsg> control_error_500mAtill_Request_PPTX = phase.qIMsgs.FindAll(x =>
                                                     x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= opQIMsg.dStartTime &&
-                                                    x.msgType == MsgType.ControlError);
+                                                    x.msgType == MsgType.Control_Error);
                                     if (control_error_500mAtill_Request_PPTX.Count >= 10)
                                     {
                                         non3.UpdateTestResult(TestResult.PASS);
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     qIMsg = ObjComm.objhelper.GetQImessageResponse_PPDE(phase.qIMsgs, MsgType.QI_PROPRIETARY, opQIMsg);
                                     if (qIMsg != null)
                                     {
-                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(qIMsg, MsgType.PPTX, non5, false);
+                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(qIMsg, MsgType.PP_TX, non5, false);
                                         qITest.AddTest(non5, true);
                                     }
                                     else
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     // of Request_PPID.
                                     List<QIMsg> control_error_pptxTillPPID = phase.qIMsgs.FindAll(x =>
                                                     x.dStartTime >= opQIMsg.dStartTime && x.dStartTime <= opQImsg_PPID.dStartTime &&
-                                                    x.msgType == MsgType.ControlError);
+                                                    x.msgType == MsgType.Control_Error);
                                     if (control_error_pptxTillPPID.Count >= 10)
                                     {
                                         non6.UpdateTestResult(TestResult.PASS);
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     qIMsg = ObjComm.objhelper.GetQImessageResponse_PPDE(phase.qIMsgs, MsgType.QI_PROPRIETARY, opQImsg_PPID);
                                     if (qIMsg != null)
                                     {
-                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(qIMsg, MsgType.PPID, non8, false);
+                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(qIMsg, MsgType.PP_ID, non8, false);
                                         qITest.AddTest(non8, true);
 
                                         //*****************Authentication****************
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                                 // signature and fails, not aborts.
                                                 if (authMsg != null && authMsg.msgElements.Count > 0)
                                                 {
-                                                    if (objCertificate.VerifyQuavilorChipSignature(authMsg.msgElements.GetMsgElement(MsgDecodedEnum.SIGNATURE).PayloadBytes, authMsg.msgElements.GetMsgElement(MsgDecodedEnum.QUAVILOR_CHALLENGE).PayloadBytes
+                                                    if (objCertificate.VerifyQuavilorChipSignature(authMsg.msgElements.GetMsgElement(MsgDecodedEnum.signature).PayloadBytes, authMsg.msgElements.GetMsgElement(MsgDecodedEnum.QUAVILOR_CHALLENGE).PayloadBytes
                                                         , authMsg.msgElements.GetMsgElement(MsgDecodedEnum.PPSPP_CHALLENGE).PayloadBytes) == true)
                                                     {
                                                         non14.UpdateTestResult(TestResult.PASS);
@@ -426,7 +426,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
             // The single status element waits on a ControlError packet to tell the operator
             // whether communication with the BSUT is established, and asks for coil adjustment
             // until it is.
-            StatusMessageElement sm5 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.PP_DSD, null);
+            StatusMessageElement sm5 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.PP_DSD, null);
             sm5.strReceivedExpData = "Tester established Communication with BSUT.";
             sm5.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstSM.Add(sm5);

@@ -336,7 +336,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                         // service's list rather than the scoped QI messages;
                                         // request lookups pass true and response lookups pass
                                         // false as the last argument.
-                                        var InitReq = ObjComm.objhelper.ValidateAuthExpectedMsgs(Key_Request, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Key_Request, 0, true);
+                                        var InitReq = ObjComm.objhelper.ValidateAuthExpectedMsgs(Key_Request, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.KEY_REQUEST, 0, true);
                                         qITest.AddTest(Key_Request, true);
                                         #endregion
 
@@ -346,7 +346,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                         if (InitReq != null)
                                         {
                                             #region  Verify Initiate Response
-                                            var InitResp = ObjComm.objhelper.ValidateAuthExpectedMsgs(Key_Response, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Key_Response, 0, false);
+                                            var InitResp = ObjComm.objhelper.ValidateAuthExpectedMsgs(Key_Response, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.KEY_RESPONSE, 0, false);
                                             qITest.AddTest(Key_Response, true);
                                             #endregion
 

@@ -261,7 +261,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     var rspPPTX = ObjComm.objhelper.GetQImessageResponse_PPDE(expPhase53.qIMsgs, MsgType.PPDE, expMsgPPTX);
                                     if (rspPPTX != null)
                                     {
-                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(rspPPTX, MsgType.PPTX, qTdResultRspPPTX, false);
+                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(rspPPTX, MsgType.PP_TX, qTdResultRspPPTX, false);
                                         qITest.AddTest(qTdResultRspPPTX);
                                         Out_expMsgPPTX = rspPPTX;
                                     }
@@ -319,7 +319,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                     var rspPPID = ObjComm.objhelper.GetQImessageResponse_PPDE(expPhase53.qIMsgs, MsgType.PPDE, expMsgPPID);
                                     if (rspPPID != null)
                                     {
-                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(rspPPID, MsgType.PPID, qTdResultRspPPID, false);
+                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(rspPPID, MsgType.PP_ID, qTdResultRspPPID, false);
                                         qITest.AddTest(qTdResultRspPPID);
                                         Out_expMsgPPID = rspPPID;
 
@@ -336,7 +336,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                             // with an index below the key request, not the one
                                             // nearest to it. Changing this to the closest packet
                                             // changes which ADC/start is judged.
-                                            var Request_PPTX_msg = expPhase53.qIMsgs.Find(x => x.msgType == MsgType.ADC && x.iMsgInd < KeyReqInd);
+                                            var Request_PPTX_msg = expPhase53.qIMsgs.Find(x => x.msgType == MsgType.Auxiliary_Data_Control && x.iMsgInd < KeyReqInd);
                                             if (Request_PPTX_msg != null)
                                             {
                                                 // This guard lets byte [1] be read without going out
@@ -381,7 +381,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                             // ADC/End
                                             // Verify occurence of expKEYREQ with '00' in StartEnd bool. 
 
-                                            var AuthKeyReq1 = AuthKeyReq.QiMsgs.Find(x => x.msgType == MsgType.ADC);
+                                            var AuthKeyReq1 = AuthKeyReq.QiMsgs.Find(x => x.msgType == MsgType.Auxiliary_Data_Control);
                                             if (AuthKeyReq1 != null)
                                             {
                                                 var adcEndElem = AuthKeyReq1.iMsgElements.GetMsgElement(MsgDecodedEnum.AuthType);
@@ -577,7 +577,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
             // the messages shown when communication with the BSUT is or is not seen.
             List<StatusMessageElement> lst = new List<StatusMessageElement>()
             { 
-                new StatusMessageElement(MsgType.Control_Error, false,1,MsgDecodedEnum.Identification,null)
+                new StatusMessageElement(MsgType.Control_Error, false,1,MsgDecodedEnum.ID,null)
                 {
                     strReceivedExpData = "Tester established Communication with BSUT.",
                     strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"

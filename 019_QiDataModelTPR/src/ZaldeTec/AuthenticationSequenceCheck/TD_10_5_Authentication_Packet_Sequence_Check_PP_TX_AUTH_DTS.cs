@@ -52,7 +52,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                 ObjComm.waitforvalidMsgs(60, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // A capture is added even if the wait timed out, so validation always has an entry
                 // after a selected run.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PPDE_Highest_Power_Coil_15_0W));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PPDE_Highest_Power_Coil_15_0W));
                 
             }
             // The service is stopped on both the selected and the unselected path, but not if an
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                 // Every later search runs on the messages of the phase found here. When no phase
                 // matches, only the first subtest is reported and every other subtest stays out of
                 // the result.
-                var lstQi = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, MsgType.Proprietary, 6, MsgDecodedEnum.Proprietary, false);
+                var lstQi = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, MsgType.Proprietary, 6, MsgDecodedEnum.Proprietary, false);
                 if (lstQi != null)
                 {
                     // The 5.5 and 5 passed here are the values given to the voltage check for the
@@ -252,11 +252,11 @@ namespace QiDataModelTPR.ZaldeTec.AuthenticationSequenceCheck
                                         // message was located in the stream service's list. The
                                         // subtest is added to the result whether or not it was
                                         // found.
-                                        if (ObjComm.objhelper.ValidateAuthExpectedMsgs(sTest12, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.KeyRequest, 0) != null)
+                                        if (ObjComm.objhelper.ValidateAuthExpectedMsgs(sTest12, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.KEY_REQUEST, 0) != null)
                                         {
                                             qITest.AddTest(sTest12, true);
                                             //Key Response(0xF2)
-                                            var lstKvp = ObjComm.objhelper.ValidateAuthExpectedMsgs(sTest13, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.KeyResponse, 0, false);
+                                            var lstKvp = ObjComm.objhelper.ValidateAuthExpectedMsgs(sTest13, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.KEY_RESPONSE, 0, false);
                                             qITest.AddTest(sTest13, true);
                                             if (lstKvp != null)
                                             {

@@ -147,7 +147,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                 // Every proprietary and control error search below runs only on the messages of
                 // this contract phase. Null means no such phase was found, and that is reported
                 // under the voltage entry.
-                QIPhaseControl phase_Contrct = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_2_Contract, MsgType.RECEIVED, 6, MsgDecodedEnum.ReceivedPowerPkt);
+                QIPhaseControl phase_Contrct = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_2_Contract, MsgType.RECEIVED, 6, MsgDecodedEnum.Received_Power_Value);
 
                 if (phase_Contrct != null)
                 {
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                 // 500 mA start. Packets are counted by type only, so any 10 or
                                 // more in the window pass, not just 10 in an unbroken row. With
                                 // fewer than 10 the entry is Review, not Fail.
-                                var cntrlpkts = phase_Contrct.qIMsgs.FindAll(x => (x.dStartTime >= msg250.dStartTime && x.dStartTime <= msg500.dStartTime && x.msgType == MsgType.ControlErrorPkt));
+                                var cntrlpkts = phase_Contrct.qIMsgs.FindAll(x => (x.dStartTime >= msg250.dStartTime && x.dStartTime <= msg500.dStartTime && x.msgType == MsgType.Control_Error));
 
                                 if (cntrlpkts.Count >= 10)
                                 {
@@ -208,14 +208,14 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
 
                                 // Finds the received power packet with the value 12, which is
                                 // reported below as Request_PP_TX.
-                                Prop280C = ObjComm.objhelper.GetExpectedQIMessage(phase_Contrct.qIMsgs, MsgType.RECEIVED, MsgDecodedEnum.ReceivedPowerPkt, 12);
+                                Prop280C = ObjComm.objhelper.GetExpectedQIMessage(phase_Contrct.qIMsgs, MsgType.RECEIVED, MsgDecodedEnum.Received_Power_Value, 12);
 
                                 if (Prop280C != null)
                                 {
                                     // Control error packets from the 500 mA step up to
                                     // Request_PP_TX, same counting rule as before: 10 or more
                                     // gives Pass, fewer gives Review.
-                                    var cntrlpkts_500_Prop280C = phase_Contrct.qIMsgs.FindAll(x => (x.dStartTime >= msg500.dStartTime && x.dStartTime <= Prop280C.dStartTime && x.msgType == MsgType.ControlErrorPkt));
+                                    var cntrlpkts_500_Prop280C = phase_Contrct.qIMsgs.FindAll(x => (x.dStartTime >= msg500.dStartTime && x.dStartTime <= Prop280C.dStartTime && x.msgType == MsgType.Control_Error));
 
                                     if (cntrlpkts_500_Prop280C.Count >= 10)
                                     {
@@ -263,12 +263,12 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
 
                                 // Request_PP_ID is searched whether or not Request_PP_TX was
                                 // found. Its window below starts at the Request_PP_TX time.
-                                Prop2801 = ObjComm.objhelper.GetExpectedQIMessage(phase_Contrct.qIMsgs, MsgType.RECEIVED, MsgDecodedEnum.ReceivedPowerPkt, 01);
+                                Prop2801 = ObjComm.objhelper.GetExpectedQIMessage(phase_Contrct.qIMsgs, MsgType.RECEIVED, MsgDecodedEnum.Received_Power_Value, 01);
                                 if (Prop2801 != null)
                                 {
                                     // Counts control error packets between the two proprietary
                                     // requests, both ends included.
-                                    var cntrlpkts_280C_2801 = phase_Contrct.qIMsgs.FindAll(x => (x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop2801.dStartTime && x.msgType == MsgType.ControlErrorPkt));
+                                    var cntrlpkts_280C_2801 = phase_Contrct.qIMsgs.FindAll(x => (x.dStartTime >= Prop280C.dStartTime && x.dStartTime <= Prop2801.dStartTime && x.msgType == MsgType.Control_Error));
 
                                     if (cntrlpkts_280C_2801.Count >= 10)
                                     {
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                     {
                                         // A signature that is present but not VALID is a Fail. A
                                         // missing one is Review.
-                                        if (pktSig.AuthPktType == Auth_Pkt_Type.Signatute && pktSig.AuthStat == Auth_Status.VALID)
+                                        if (pktSig.AuthPktType == Auth_Pkt_Type.Signatute && pktSig.AuthStat == Auth_Status.Valid)
                                         {
                                             PktSig.UpdateTestResult(TestResult.PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(PktSig, pktSig.GlobalPktIndex, pktSig.dStartTime, pktSig.dStopTime);
@@ -387,7 +387,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
 
                                     // The charge stop and ping checks sit under Request_PP_SET, so
                                     // they are skipped when that request is missing.
-                                    QIMsg Prop2806 = ObjComm.objhelper.GetExpectedQIMessage(phase_Contrct.qIMsgs, MsgType.RECEIVED, MsgDecodedEnum.ReceivedPowerPkt, 06);
+                                    QIMsg Prop2806 = ObjComm.objhelper.GetExpectedQIMessage(phase_Contrct.qIMsgs, MsgType.RECEIVED, MsgDecodedEnum.Received_Power_Value, 06);
                                     if (Prop2806 != null)
                                     {
                                         Rqst_PPSET.UpdateTestResult(TestResult.PASS);
@@ -578,7 +578,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessage = new List<StatusMessageElement>();
-            statusMessage.Add(new StatusMessageElement(MsgType.ControlErrorPkt, false, 1, MsgDecodedEnum.BeaconPkt, null) { strReceivedExpData = "Tester established Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
+            statusMessage.Add(new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.BeaconPkt, null) { strReceivedExpData = "Tester established Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
 
             return new StatusMessage(statusMessage, 10);
         }

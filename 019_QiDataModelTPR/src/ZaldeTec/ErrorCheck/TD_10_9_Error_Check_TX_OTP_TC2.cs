@@ -124,7 +124,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                         if (asr250mA != null)
                         {
                             load250mA.UpdateTestResult(TestResult.PASS);
-                            load250mA.UpdateTestDesc("Tester applied 250mA load current at " + StaticHelpers.FormatTime(asr250mA.dStartTime, Units.Milli), -1);  
+                            load250mA.UpdateTestDesc("Tester applied 250mA load current at " + StaticHelpers.FormatTime(asr250mA.dStartTime, Units.MILLI), -1);  
                             ModuleHelperTPR.Map_TestResult_Index_Timing(load250mA, asr250mA.GlobalPktIndex, asr250mA.dStartTime, asr250mA.dStopTime);
                             qITest.AddTest(load250mA, true);
                             // An exact 500 mA step is preferred. If none is found, any step
@@ -135,13 +135,13 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                             if (asr500mA != null)
                             {
                                 load500mA.UpdateTestResult(TestResult.PASS);
-                                load500mA.UpdateTestDesc("Tester applied 500mA load current at " + StaticHelpers.FormatTime(asr500mA.dStartTime, Units.Milli),-1);
+                                load500mA.UpdateTestDesc("Tester applied 500mA load current at " + StaticHelpers.FormatTime(asr500mA.dStartTime, Units.MILLI),-1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(load500mA, asr500mA.GlobalPktIndex, asr500mA.dStartTime, asr500mA.dStopTime);
                                 qITest.AddTest(load500mA, true);
                                 // The window is inclusive and is bounded by the start times of the
                                 // two load steps. For example, with steps at 2.000 s and 4.500 s,
                                 // a control error starting at 4.500 s still counts.
-                                List<QIMsg> controlErrors = ppPhase.qIMsgs.FindAll(x => x.dStartTime >= asr250mA.dStartTime && x.dStartTime <= asr500mA.dStartTime && x.msgType == MsgType.ControlError);
+                                List<QIMsg> controlErrors = ppPhase.qIMsgs.FindAll(x => x.dStartTime >= asr250mA.dStartTime && x.dStartTime <= asr500mA.dStartTime && x.msgType == MsgType.Control_Error);
                                 // Only the number of control errors in the window is checked, and
                                 // ten or more passes.
                                 if (controlErrors.Count >= 10)
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                 {
                                     // This window runs from the 500 mA step to the start of
                                     // Request_PP_TX.
-                                    List<QIMsg> deviceErrors = ppPhase.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= ppReqPropMsg280C.dStartTime && x.msgType == MsgType.ControlError);
+                                    List<QIMsg> deviceErrors = ppPhase.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= ppReqPropMsg280C.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (deviceErrors.Count >= 10)
                                     {
                                         sent10CtrlError.UpdateTestResult(TestResult.PASS);
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                     // The request point passes as soon as the request is seen,
                                     // whatever the control-error count was.
                                     req280C.UpdateTestResult(TestResult.PASS);
-                                    req280C.UpdateTestDesc("Tester sent Request_PP_TX at " + StaticHelpers.FormatTime(ppReqPropMsg280C.dStartTime, Units.Milli));
+                                    req280C.UpdateTestDesc("Tester sent Request_PP_TX at " + StaticHelpers.FormatTime(ppReqPropMsg280C.dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(req280C, ppReqPropMsg280C.GlobalPktIndex, ppReqPropMsg280C.dStartTime, ppReqPropMsg280C.dStopTime);
                                     qITest.AddTest(req280C, true);
                                     // The reply is matched to this particular request; its content
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                 {
                                     // This window starts at Request_PP_TX and ends at
                                     // Request_PP_ID.
-                                    List<QIMsg> deviceErrors = ppPhase.qIMsgs.FindAll(x => x.dStartTime >= ppReqPropMsg280C.dStartTime && x.dStartTime <= ppReqPropMsg280D.dStartTime && x.msgType == MsgType.ControlError);
+                                    List<QIMsg> deviceErrors = ppPhase.qIMsgs.FindAll(x => x.dStartTime >= ppReqPropMsg280C.dStartTime && x.dStartTime <= ppReqPropMsg280D.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (deviceErrors.Count >= 10)
                                     {
                                         sent10CtrlErrorpp.UpdateTestResult(TestResult.PASS);
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                         qITest.AddTest(sent10CtrlErrorpp, true);
                                     }
                                     ppReq280D.UpdateTestResult(TestResult.PASS);
-                                    ppReq280D.UpdateTestDesc("Tester sent Request_PP_ID at " + StaticHelpers.FormatTime(ppReqPropMsg280D.dStartTime, Units.Milli));
+                                    ppReq280D.UpdateTestDesc("Tester sent Request_PP_ID at " + StaticHelpers.FormatTime(ppReqPropMsg280D.dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(ppReq280D, ppReqPropMsg280D.GlobalPktIndex, ppReqPropMsg280D.dStartTime, ppReqPropMsg280D.dStopTime);
                                     qITest.AddTest(ppReq280D, true);
 
@@ -333,7 +333,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ppReq280F, ppReqPropMsg280F.GlobalPktIndex, ppReqPropMsg280F.dStartTime, ppReqPropMsg280F.dStopTime);
                                         // This time stamp is formatted in seconds, unlike the
                                         // other request points, which use milliseconds.
-                                        ppReq280F.UpdateTestDesc("Tester sent Request_PP_SET message at " + StaticHelpers.FormatTime(ppReqPropMsg280F.dStartTime, Units.Second));
+                                        ppReq280F.UpdateTestDesc("Tester sent Request_PP_SET message at " + StaticHelpers.FormatTime(ppReqPropMsg280F.dStartTime, Units.SECONDS));
                                         qITest.AddTest(ppReq280F, true);
 
                                         ppsetreq = ObjComm.objhelper.GetQImessageResponse_PPDE(ppPhase.qIMsgs, MsgType.Proprietary, ppReqPropMsg280F);
@@ -353,7 +353,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                         QIMsg msgEndPow = ObjComm.objhelper.GetExpectedQIMessage(ppPhase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.End_Power_Transfer_Code, 3);
                                         if (msgEndPow != null)
                                         {
-                                            EPT.UpdateTestDesc("DUT initiated End Power Transfer packet at " + StaticHelpers.FormatTime(msgEndPow.dStartTime, Units.Milli));
+                                            EPT.UpdateTestDesc("DUT initiated End Power Transfer packet at " + StaticHelpers.FormatTime(msgEndPow.dStartTime, Units.MILLI));
                                             EPT.UpdateTestResult(TestResult.PASS);
                                             qITest.AddTest(EPT, true);
                                             // The search is made in the whole capture, by message
@@ -382,7 +382,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                                                 errorDurationPing.UpdateTestResult(TestResult.PASS);
                                                             else
                                                                 errorDurationPing.UpdateTestResult(TestResult.FAIL);
-                                                            errorDurationPing.UpdateTestDesc("Error mode Ping Duration is " + StaticHelpers.FormatTime(minAttachtime, Units.Milli) + ", Measured at: " + StaticHelpers.FormatTime(Attach.dStartTime, Units.Milli) + ", Limit [<100ms]", -1);
+                                                            errorDurationPing.UpdateTestDesc("Error mode Ping Duration is " + StaticHelpers.FormatTime(minAttachtime, Units.MILLI) + ", Measured at: " + StaticHelpers.FormatTime(Attach.dStartTime, Units.MILLI) + ", Limit [<100ms]", -1);
                                                             qITest.AddTest(errorDurationPing, true);
 
                                                         }
@@ -418,7 +418,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                                             errorPingInterval.UpdateTestResult(TestResult.PASS);
                                                         else
                                                             errorPingInterval.UpdateTestResult(TestResult.FAIL);
-                                                        errorPingInterval.UpdateTestDesc("Measured Ping interval is " + StaticHelpers.FormatTime(minAttachintervaltime, Units.Milli), -1);
+                                                        errorPingInterval.UpdateTestDesc("Measured Ping interval is " + StaticHelpers.FormatTime(minAttachintervaltime, Units.MILLI), -1);
                                                         qITest.AddTest(errorPingInterval, true);
                                                     }
                                                     else
@@ -439,7 +439,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
 
                                                 // The first control error after the EPT index marks
                                                 // the return to power transfer.
-                                                QIMsg tor = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ControlError, MsgCategory.ControlError, 0, msgEndPow.iMsgInd);                                               
+                                                QIMsg tor = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Control_Error, MsgCategory.ControlError, 0, msgEndPow.iMsgInd);                                               
                                                 if (tor != null)
                                                 {
                                                     double time_totalPower0 = tor.dStartTime - msgEndPow.dStopTime;
@@ -454,7 +454,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
                                                     else
                                                     {
                                                         errorTime.UpdateTestResult(TestResult.FAIL);
-                                                        errorTime.UpdateTestDesc("BSUT failed to be in Error mode for 15mins, Measured error mode duration is " + StaticHelpers.FormatTime(time_totalPower0, Units.Second));
+                                                        errorTime.UpdateTestDesc("BSUT failed to be in Error mode for 15mins, Measured error mode duration is " + StaticHelpers.FormatTime(time_totalPower0, Units.SECONDS));
                                                     }
                                                     qITest.AddTest(errorTime, true);
                                                 }
@@ -538,7 +538,7 @@ namespace QiDataModelTPR.ZaldeTec.ErrorCheck
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> Status_msgs = new List<StatusMessageElement>();
-            StatusMessageElement StatusMsg1 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.QI_BPP_POWER);
+            StatusMessageElement StatusMsg1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.QI_BPP_POWER);
             StatusMsg1.strReceivedExpData = "Tester established communication with BSUT.";
             StatusMsg1.strNotreceivedExpData = "Tester yet to establish communication, please adjust the coil!";
             Status_msgs.Add(StatusMsg1);

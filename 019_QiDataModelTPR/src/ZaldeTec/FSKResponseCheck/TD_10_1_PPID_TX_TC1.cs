@@ -131,7 +131,7 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
                                 // counted. The check needs at least 10 of them in that window, not
                                 // 10 in an unbroken run. For example, 12 CE packets in the window
                                 // pass.
-                                var pktsBetweenLoads = qIPowerTransfer.qIMsgs.FindAll(x => x.dStartTime >= asr250mA.dStartTime && x.dStartTime <= asr500mA.dStartTime && x.msgType == MsgType.CEPacket);
+                                var pktsBetweenLoads = qIPowerTransfer.qIMsgs.FindAll(x => x.dStartTime >= asr250mA.dStartTime && x.dStartTime <= asr500mA.dStartTime && x.msgType == MsgType.Control_Error);
                                 if (pktsBetweenLoads.Count >= 10)
                                 {
                                     qIpkts250mA.UpdateTestResult(TestResult.Passed_Go_Mission_Success);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
                                 {
                                     // This window runs from the 500 mA step up to the Request_PPTX
                                     // start, inclusive, counting CE packets only.
-                                    var pkts280C = qIPowerTransfer.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= QImsgReq_PPTX.dStartTime && x.msgType == MsgType.CEPacket);
+                                    var pkts280C = qIPowerTransfer.qIMsgs.FindAll(x => x.dStartTime >= asr500mA.dStartTime && x.dStartTime <= QImsgReq_PPTX.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (pkts280C.Count >= 10)
                                     {
                                         qIpkts500mA.UpdateTestResult(TestResult.Passed_Go_Mission_Success);
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
                                 {
                                     // The CE packet window runs from the Request_PPTX start to the
                                     // Request_PPID start, inclusive at both ends.
-                                    var pkts280C = qIPowerTransfer.qIMsgs.FindAll(x => x.dStartTime >= QImsgReq_PPTX.dStartTime && x.dStartTime <= QImsgReq_PPID.dStartTime && x.msgType == MsgType.CEPacket);
+                                    var pkts280C = qIPowerTransfer.qIMsgs.FindAll(x => x.dStartTime >= QImsgReq_PPTX.dStartTime && x.dStartTime <= QImsgReq_PPID.dStartTime && x.msgType == MsgType.Control_Error);
                                     if (pkts280C.Count >= 10)
                                     {
                                         qPktCounts.UpdateTestResult(TestResult.Passed_Go_Mission_Success);
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.ZaldeTec.FSKResponseCheck
             // and the text shown while it is still awaited.
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             {
-                StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.CEPacket, false, 1, MsgDecodedEnum.Ping, null)
+                StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Ping, null)
                 {
                     strReceivedExpData = "Tester established communication with BSUT.",
                     strNotreceivedExpData = "Tester yet to establish communication, please adjust the coil!"

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                         // The coil and the spec minor version are set before the PPDE start
                         // command, so the sequence that follows runs with this coil and a 1.3 ID.
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(coilType, true, true);
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.idMinorVersion(QISpecVersion.v1_3);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.idMinorVersion(QISpecVersion.V_1_3);
 
                         ObjComm.startTestCaseZaldeTec(5, coilType, SectionID_PPDE_2_0.PPDE, true);
                         // The Stop then Start order resets the power link. Start carries the coil
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                     List<AssersionMsg> asserionMsg = qIvalidationhelpers[0].FWassersionMsgs;
 
                     // pp set , assertion msg for 10V/11v and qi msg for req pp set package for phase 4
-                    var QIPhaseControl = qIvalidationhelpers[0].QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.PowerTransfer);
+                    var QIPhaseControl = qIvalidationhelpers[0].QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
                     // This picks the first power-transfer phase whose messages span at least 3360
                     // time units, measured from the first message start to the last message stop.
                     // If no phase qualifies, validation ends with "failed to maintain Power
@@ -323,7 +323,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                         // All later message searches run inside the power-transfer phase that
                         // contains the PRP control message with value 6, the Request_PP_SET. That
                         // may be a different phase from validPhase4.
-                        QIPhaseControl PhasesetPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ControlMessage, 6, MsgDecodedEnum.PRP, false);
+                        QIPhaseControl PhasesetPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.ControlMessage, 6, MsgDecodedEnum.PRP, false);
                         if (PhasesetPhase != null)
                         {
                             // The check is made against 5.5 V. Only a PASS here lets the load-step
@@ -363,7 +363,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                         // 250 mA and 500 mA assertion starts, with both ends
                                         // inclusive. Ten or more passes, and consecutiveness is
                                         // not checked beyond the count.
-                                        List<QIMsg> controlerrpkts_3_11s = PhasesetPhase.qIMsgs.FindAll(x => x.dStartTime >= assmsg250mA.dStartTime && x.dStartTime <= assmsg500mA.dStartTime && x.msgType == MsgType.ControlError);
+                                        List<QIMsg> controlerrpkts_3_11s = PhasesetPhase.qIMsgs.FindAll(x => x.dStartTime >= assmsg250mA.dStartTime && x.dStartTime <= assmsg500mA.dStartTime && x.msgType == MsgType.Control_Error);
                                         if (controlerrpkts_3_11s.Count >= 10)
                                         {
                                             testCase3.UpdateTestResult(TestResult.PASS);
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                             // This window runs from the 500 mA step up to the
                                             // Request_PP_TX start, again needing at least 10
                                             // control errors.
-                                            List<QIMsg> controlerrpkts_3_0Cs = PhasesetPhase.qIMsgs.FindAll(x => x.dStartTime >= assmsg500mA.dStartTime && x.dStartTime <= ctrlMsgpkt.dStartTime && x.msgType == MsgType.ControlError);
+                                            List<QIMsg> controlerrpkts_3_0Cs = PhasesetPhase.qIMsgs.FindAll(x => x.dStartTime >= assmsg500mA.dStartTime && x.dStartTime <= ctrlMsgpkt.dStartTime && x.msgType == MsgType.Control_Error);
                                             if (controlerrpkts_3_0Cs.Count >= 10)
                                             {
                                                 testCase5.UpdateTestResult(TestResult.PASS);
@@ -444,7 +444,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                         {
                                             // This window starts at the Request_PP_TX start and
                                             // ends at the Request_PP_ID start.
-                                            List<QIMsg> controlerrpkts_3_1Cs = PhasesetPhase.qIMsgs.FindAll(x => x.dStartTime >= ctrlMsgpkt.dStartTime && x.dStartTime <= writeID_Pkt_1.dStartTime && x.msgType == MsgType.ControlError);
+                                            List<QIMsg> controlerrpkts_3_1Cs = PhasesetPhase.qIMsgs.FindAll(x => x.dStartTime >= ctrlMsgpkt.dStartTime && x.dStartTime <= writeID_Pkt_1.dStartTime && x.msgType == MsgType.Control_Error);
                                             if (controlerrpkts_3_1Cs.Count >= 10)
                                             {
                                                 testCase8.UpdateTestResult(TestResult.PASS);
@@ -505,7 +505,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
                                             }
 
                                             //Chip Signature
-                                            AuthMsg keyresp = ObjComm.objhelper.ValidateAuthExpectedMsgs(new QITestResult(), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.KeyResponsePacket, 0);
+                                            AuthMsg keyresp = ObjComm.objhelper.ValidateAuthExpectedMsgs(new QITestResult(), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.KEY_RESPONSE, 0);
                                             if (keyresp != null)
                                             {
                                                 //Compare the Chip cert
@@ -729,7 +729,7 @@ namespace QiDataModelTPR.ZaldeTec.ThermalCheck
         {
             List<StatusMessageElement> statuselements = new List<StatusMessageElement>();
 
-            StatusMessageElement st4 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.Ping_v20);
+            StatusMessageElement st4 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Ping_v20);
             st4.strReceivedExpData = "Tester established Communication with BSUT.";
             st4.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statuselements.Add(st4);

@@ -47,7 +47,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
 
                     for (int i = 0; i < lstmsglist.Count; i++)
                     {
-                        iMsg iData = lstmsglist[i].Find(x => x.msgType == MsgType.ID_PKT);
+                        iMsg iData = lstmsglist[i].Find(x => x.msgType == MsgType.Identification);
                         if (iData != null)
                         {
                             QIMsg data = (QIMsg)iData;
@@ -66,7 +66,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                     if (lstextbitSettled.Count > 0)
                     {
                         List<MsgType> missingmsgtypes = new List<MsgType>();
-                        List<MsgType> collectSingleMsgtypefromlist = new List<MsgType> { MsgType.ID_PKT, MsgType.XID_PKT };
+                        List<MsgType> collectSingleMsgtypefromlist = new List<MsgType> { MsgType.Identification, MsgType.Extended_Identification };
                         // Asks for an ID packet followed by an XID packet. Fewer than two returned
                         // messages means no XID packet followed.
                         var retMsgs = ObjComm.objhelper.GetQImsgSequencefromList(lstextbitSettled, collectSingleMsgtypefromlist, out missingmsgtypes, 0, false);
@@ -84,11 +84,11 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
                                 testPktByte.UpdateTestResult(TestResult.Error);
                                 ModuleHelperTPT.Map_TestResult_Timing(testPktByte, retMsgs[0].dStartTime, retMsgs[0].dStopTime);
                                 testobj.AddTest(testPktByte, updateTestRes: true);
-                                testPkt.UpdateTestDesc("TPT logged XID packet after ID packet at " + StaticHelpers.FormatTime(retMsgs[1].dStartTime, Units.ms));
+                                testPkt.UpdateTestDesc("TPT logged XID packet after ID packet at " + StaticHelpers.FormatTime(retMsgs[1].dStartTime, Units.MILLI));
                             }
                             else
                             {
-                                testPkt.UpdateTestDesc("TPT logged XID packet after ID/x packet at " + StaticHelpers.FormatTime(retMsgs[1].dStartTime, Units.ms));
+                                testPkt.UpdateTestDesc("TPT logged XID packet after ID/x packet at " + StaticHelpers.FormatTime(retMsgs[1].dStartTime, Units.MILLI));
                             }
                         }
                         else
@@ -121,7 +121,7 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
             {
                 // B0 equal to 254 (0xFE) fails. Any other value passes.
                 var testPkt = new QITestResult("Verify Byte B0 of XID doesn't contain 0xFE", 4);
-                QIMsg xidData = retMsgs.Find(x => x.msgType == MsgType.XID_PKT && x.msgCategory == MsgCategory.QI);
+                QIMsg xidData = retMsgs.Find(x => x.msgType == MsgType.Extended_Identification && x.msgCategory == MsgCategory.QI);
                 if (xidData != null)
                 {
                     ModuleHelperTPT.Map_TestResult_Index_Timing(testPkt, xidData.GlobalPktIndex, xidData.dStartTime, xidData.dStopTime);
@@ -157,14 +157,14 @@ namespace WelvoTra.HelperMthd_TestCase.QI_Development
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusmsgs = new List<StatusMessageElement>();
-            var retmsg1 = new StatusMessageElement(MsgType.ID_PKT, false, 1, MsgDecodedEnum.Set17Ext_2388, 1)
+            var retmsg1 = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.Set17Ext_2388, 1)
             {
                 strReceivedExpData = $"TPT logged ID/x packet.",
                 strNotreceivedExpData = "TPT yet to log ID/x packet, please wait until PRx sends ID/x packet!"
             };
             lstStatusmsgs.Add(retmsg1);
 
-            var retmsg2 = new StatusMessageElement(MsgType.XID_PKT, false, 2, MsgDecodedEnum.XIDPkt_2298, null)
+            var retmsg2 = new StatusMessageElement(MsgType.Extended_Identification, false, 2, MsgDecodedEnum.XIDPkt_2298, null)
             {
                 strReceivedExpData = $"TPT logged XID packet.",
                 strNotreceivedExpData = "TPT yet to log XID packet, please wait until PRx sends XID packet!"

@@ -108,7 +108,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases
                                         }
                                     }
                                 }
-                                testObj.TestExecutionStatus = TestRunningStatus.Completed;
+                                testObj.TestExecutionStatus = TestRunningStatus.COMPLETED;
 
                             }
                             else
@@ -168,7 +168,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases
                         // Tests already marked Completed are skipped. This covers sibling subtests
                         // that an earlier grouped run has already validated, so they are not
                         // executed a second time.
-                        if (testObj.TestExecutionStatus == TestRunningStatus.Completed)
+                        if (testObj.TestExecutionStatus == TestRunningStatus.COMPLETED)
                         {
                             continue;
                         }
@@ -292,7 +292,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases
                                             testCase.ObjComm.obj_MPPhelper.ValidateCommonCheck(testObj, testCase);
                                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Function, string.Format("{0} Test Validation Started", DateTime.Now));
                                             ValidateTestCase(testObj, testCase);
-                                            testObj.TestExecutionStatus = TestRunningStatus.Completed;
+                                            testObj.TestExecutionStatus = TestRunningStatus.COMPLETED;
                                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Function, string.Format("{0} Test Validation Completed", DateTime.Now));
                                             // Only groups still have a non-null dictionary here.
                                             // The remaining siblings reuse this run's captured
@@ -332,7 +332,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases
                                 }
                                 // Marked Completed even when the optimum check failed, so this
                                 // test is not retried later in the same run.
-                                testObj.TestExecutionStatus = TestRunningStatus.Completed;
+                                testObj.TestExecutionStatus = TestRunningStatus.COMPLETED;
                             }
                             else
                             {
@@ -461,7 +461,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases
                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Function, string.Format("{0} SubTest {1} Validation Started", DateTime.Now, item.Key));
                             testCase.ObjComm.obj_MPPhelper.ValidateCommonCheck(randTestCase, testCaseNew);
                             ValidateTestCase(randTestCase, testCaseNew);
-                            randTestCase.TestExecutionStatus = TestRunningStatus.Completed;
+                            randTestCase.TestExecutionStatus = TestRunningStatus.COMPLETED;
                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Function, string.Format("{0} SubTest {1} Validation Completed", DateTime.Now, item.Key));
                         }
 
@@ -506,7 +506,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases
                         {
                             randTestCase.TestResultObject.TestResult = MPP_Helper.AddTionalQITestResult.TestResult;
                             randTestCase.TestResultObject.TestDesc = MPP_Helper.AddTionalQITestResult.TestDesc;
-                            randTestCase.TestExecutionStatus = TestRunningStatus.Completed;
+                            randTestCase.TestExecutionStatus = TestRunningStatus.COMPLETED;
                         }
                     }
                 }

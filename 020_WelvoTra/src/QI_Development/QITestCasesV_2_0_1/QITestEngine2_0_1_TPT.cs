@@ -52,7 +52,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
                         TestCaseDetails testObjFirstSelTC = CommonHelper.sortedTestcasesWrtCoil[testCaseIndex];
                         // Completed cases are skipped; this matters because multi-condition sub
                         // tests are marked Completed during their parent's validation.
-                        if (testObjFirstSelTC.IsSelected && testObjFirstSelTC.TestExecutionStatus != TestRunningStatus.Completed)
+                        if (testObjFirstSelTC.IsSelected && testObjFirstSelTC.TestExecutionStatus != TestRunningStatus.COMPLETED)
                         {
                             ModuleHelperTPT.ResetForCommonChecks();
                             ObjCommunication.objTester.ObjTesterAPI.PrxParametersConfig(1,0,0);     //Set controler to control mode on Tester side
@@ -211,7 +211,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
                                                     ObjCommunication.objhelper.ValidateSSCheck(testObjFirstSelTC, testCase.qIvalidationhelpers);
                                                     ModuleHelperTPT.ValidateTestCase(testObjFirstSelTC, testCase);                  // will call validateTest in the specified class
                                                     ModuleHelperTPT.WriteTransmitterDataToCsv(testCase.qIvalidationhelpers[0], testCase.testCase.TestCaseEnum);
-                                                    testObjFirstSelTC.TestExecutionStatus = TestRunningStatus.Completed;
+                                                    testObjFirstSelTC.TestExecutionStatus = TestRunningStatus.COMPLETED;
                                                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Verbose, string.Format("{0} Test Validation Completed", DateTime.Now));  
                                                     //Evalute Next Condition
                                                     if (testCase.testCase.TestGroup == TestGroup.BPP_P3 && multiCondTestListwithCondKey.Count > 0)                               //check next condtion only if parent case is completed
@@ -241,7 +241,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
                                     }
                                     // The case is marked Completed even after an error, so a rerun
                                     // in the same session skips it.
-                                    testObjFirstSelTC.TestExecutionStatus = TestRunningStatus.Completed;
+                                    testObjFirstSelTC.TestExecutionStatus = TestRunningStatus.COMPLETED;
                                 }
                                 else
                                 {
@@ -304,7 +304,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
                         iTestCase testCaseforMulCond = (iTestCase)Activator.CreateInstance(t1);
                         testCaseforMulCond.testCase = mulCondTestObj;
                         testCaseforMulCond.testCase.groupingFolderName = testObj.groupingFolderName;
-                        var mppValhelper = new QIvalidationhelper(testCase.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._NONE, coilType);
+                        var mppValhelper = new QIvalidationhelper(testCase.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType);
                         testCaseforMulCond.qIvalidationhelpers.Add(mppValhelper);
                         testCaseforMulCond.qIvalidationhelpers.Add(new QIvalidationhelper(mppValhelper.allmgs, mppValhelper.CompSubtestEnum, mppValhelper.coilType_TPR));
                         var _mppBppUpdateVallParams = false;
@@ -320,7 +320,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1
                             // The CSV is written from the parent's helper and enum, not from the
                             // sub test's.
                             ModuleHelperTPT.WriteTransmitterDataToCsv(testCase.qIvalidationhelpers[0], testCase.testCase.TestCaseEnum);
-                            mulCondTestObj.TestExecutionStatus = TestRunningStatus.Completed;
+                            mulCondTestObj.TestExecutionStatus = TestRunningStatus.COMPLETED;
                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Verbose, string.Format("{0} SubTest {1} Validation Completed", DateTime.Now, multiCondTest.Key));
                         }
                     }

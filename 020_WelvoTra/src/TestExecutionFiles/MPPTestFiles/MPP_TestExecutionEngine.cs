@@ -46,7 +46,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles
                     {
                         TestCaseDetails testObj = CommonHelper.sortedTestcasesWrtPosition[idx];
                         // Sub-conditions validated with an earlier test are already Completed.
-                        if (!testObj.IsSelected || testObj.TestExecutionStatus == TestRunningStatus.Completed)
+                        if (!testObj.IsSelected || testObj.TestExecutionStatus == TestRunningStatus.COMPLETED)
                             continue;
 
                         ResetToDefaultsBeforeTC_Starts();
@@ -126,7 +126,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles
                                             {
                                                 subTest.TestResultObject.TestResult = MPP_Helper.AddTionalQITestResult.TestResult;
                                                 subTest.TestResultObject.TestDesc = MPP_Helper.AddTionalQITestResult.TestDesc;
-                                                subTest.TestExecutionStatus = TestRunningStatus.Completed;
+                                                subTest.TestExecutionStatus = TestRunningStatus.COMPLETED;
                                             }
                                         }
                                     }
@@ -145,7 +145,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles
                             testObj.TestResultObject.UpdateTestDesc("Test case is not supported for :" + profileInUse.ToString() + " Power Profile");
                         }
                         // Completed on every path, so the test is not run again in this run.
-                        testObj.TestExecutionStatus = TestRunningStatus.Completed;
+                        testObj.TestExecutionStatus = TestRunningStatus.COMPLETED;
                         if (QIHelper.update_MPPDecoderto_V2)
                             QIHelper.update_MPPDecoderto_V2 = false;
 
@@ -228,7 +228,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles
                 {
                     int startInd = qiPktData.tcParams.TestStartAssertion.iMsgInd;
                     int stopInd = qiPktData.tcParams.TestStopInd;
-                    AssersionMsg haltAssertion = qiPktData.FWassersionMsgs.Find(x => x.iMsgInd > startInd && x.iMsgInd <= stopInd && x.testStatus == TestStatus.Halt);
+                    AssersionMsg haltAssertion = qiPktData.FWassersionMsgs.Find(x => x.iMsgInd > startInd && x.iMsgInd <= stopInd && x.testStatus == TestStatus.Test_Halt);
                     if (haltAssertion != null)
                     {
                         QITestResult haltResult = new QITestResult("Verify test execution", 0);
@@ -273,7 +273,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles
                 if (testObj.TestResultObject.TestList[i].m_IsSelected)
                     testObj.TestResultObject.UpdateTestResult(testObj.TestResultObject.TestList[i].TestResult);
             }
-            testObj.TestExecutionStatus = TestRunningStatus.Completed;
+            testObj.TestExecutionStatus = TestRunningStatus.COMPLETED;
         }
 
         /// <summary>

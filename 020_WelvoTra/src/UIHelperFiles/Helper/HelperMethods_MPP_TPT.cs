@@ -1364,73 +1364,73 @@ namespace WelvoTra.UIHelperFiles.Helper
                     // All SADT variants share one builder; only the MsgType passed to the
                     // constructor changes the header.
                     case "SADT/1e (0x26)":
-                        var obj_sadt_1e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT1e);
+                        var obj_sadt_1e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_1_even);
                         SubHeader.Add(obj_sadt_1e.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_1e);
                         obj_sadt_1e.ClearPayloadData();
                         break;
                     case "SADT/1o (0x27)":
-                        var obj_sadt_1o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT1o);
+                        var obj_sadt_1o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_1_odd);
                         SubHeader.Add(obj_sadt_1o.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_1o);
                         obj_sadt_1o.ClearPayloadData();
                         break;
                     case "SADT/2e (0x36)":
-                        var obj_sadt_2e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT2e);
+                        var obj_sadt_2e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_2_even);
                         SubHeader.Add(obj_sadt_2e.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_2e);
                         obj_sadt_2e.ClearPayloadData();
                         break;
                     case "SADT/2o (0x37)":
-                        var obj_sadt_2o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT2o);
+                        var obj_sadt_2o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_2_odd);
                         SubHeader.Add(obj_sadt_2o.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_2o);
                         obj_sadt_2o.ClearPayloadData();
                         break;
                     case "SADT/3e (0x46)":
-                        var obj_sadt_3e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT3e);
+                        var obj_sadt_3e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_3_even);
                         SubHeader.Add(obj_sadt_3e.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_3e);
                         obj_sadt_3e.ClearPayloadData();
                         break;
                     case "SADT/3o (0x47)":
-                        var obj_sadt_3o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT3o);
+                        var obj_sadt_3o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_3_odd);
                         SubHeader.Add(obj_sadt_3o.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_3o);
                         obj_sadt_3o.ClearPayloadData();
                         break;
                     case "SADT/4e (0x56)":
-                        var obj_sadt_4e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT4e);
+                        var obj_sadt_4e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_4_even);
                         SubHeader.Add(obj_sadt_4e.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_4e);
                         obj_sadt_4e.ClearPayloadData();
                         break;
                     case "SADT/4o (0x57)":
-                        var obj_sadt_4o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT4o);
+                        var obj_sadt_4o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_4_odd);
                         SubHeader.Add(obj_sadt_4o.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_4o);
                         obj_sadt_4o.ClearPayloadData();
                         break;
                     case "SADT/5e (0x66)":
-                        var obj_sadt_5e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT5e);
+                        var obj_sadt_5e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_5_even);
                         SubHeader.Add(obj_sadt_5e.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_5e);
                         obj_sadt_5e.ClearPayloadData();
                         break;
                     case "SADT/5o (0x67)":
-                        var obj_sadt_5o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT5o);
+                        var obj_sadt_5o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_5_odd);
                         SubHeader.Add(obj_sadt_5o.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_5o);
                         obj_sadt_5o.ClearPayloadData();
                         break;
                     case "SADT/6e (0x76)":
-                        var obj_sadt_6e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT6e);
+                        var obj_sadt_6e = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_6_even);
                         SubHeader.Add(obj_sadt_6e.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_6e);
                         obj_sadt_6e.ClearPayloadData();
                         break;
                     case "SADT/6o (0x77)":
-                        var obj_sadt_6o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.SADT6o);
+                        var obj_sadt_6o = new SimultaneousAuxiliaryDataTransport_PTx(MsgType.Simultaneous_Auxiliary_Data_Transport_6_odd);
                         SubHeader.Add(obj_sadt_6o.Header);
                         retPayload = GetSADTPayloadsData(qiPacketInfo, retPayload, obj_sadt_6o);
                         obj_sadt_6o.ClearPayloadData();
@@ -1452,145 +1452,145 @@ namespace WelvoTra.UIHelperFiles.Helper
                     // All ADT variants share one builder; the MsgType passed to the constructor
                     // sets both the header and the variant.
                     case "ADT/1e (0x16)":
-                        var obj_adt1e = new AuxiliaryDataTransport_PTx(MsgType.ADT1e);
+                        var obj_adt1e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_1_Even);
                         SubHeader.Add(obj_adt1e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt1e);
                         obj_adt1e.ClearPayloadData();
                         break;
                     case "ADT/1o (0x17)":
-                        var obj_adt1o = new AuxiliaryDataTransport_PTx(MsgType.ADT1o);
+                        var obj_adt1o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_1_Odd);
                         SubHeader.Add(obj_adt1o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt1o);
                         obj_adt1o.ClearPayloadData();
                         break;
                     case "ADT/2e (0x26)":
-                        var obj_adt2e = new AuxiliaryDataTransport_PTx(MsgType.ADT2e);
+                        var obj_adt2e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_2_Even);
                         SubHeader.Add(obj_adt2e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt2e);
                         obj_adt2e.ClearPayloadData();
                         break;
                     case "ADT/2o (0x27)":
-                        var obj_adt2o = new AuxiliaryDataTransport_PTx(MsgType.ADT2o);
+                        var obj_adt2o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_2_Odd);
                         SubHeader.Add(obj_adt2o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt2o);
                         obj_adt2o.ClearPayloadData();
                         break;
                     case "ADT/3e (0x36)":
-                        var obj_adt3e = new AuxiliaryDataTransport_PTx(MsgType.ADT3e);
+                        var obj_adt3e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_3_Even);
                         SubHeader.Add(obj_adt3e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt3e);
                         obj_adt3e.ClearPayloadData();
                         break;
                     case "ADT/3o (0x37)":
-                        var obj_adt3o = new AuxiliaryDataTransport_PTx(MsgType.ADT3o);
+                        var obj_adt3o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_3_Odd);
                         SubHeader.Add(obj_adt3o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt3o);
                         obj_adt3o.ClearPayloadData();
                         break;
                     case "ADT/4e (0x46)":
-                        var obj_adt4e = new AuxiliaryDataTransport_PTx(MsgType.ADT4e);
+                        var obj_adt4e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_4_Even);
                         SubHeader.Add(obj_adt4e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt4e);
                         obj_adt4e.ClearPayloadData();
                         break;
                     case "ADT/4o (0x47)":
-                        var obj_adt4o = new AuxiliaryDataTransport_PTx(MsgType.ADT4o);
+                        var obj_adt4o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_4_Odd);
                         SubHeader.Add(obj_adt4o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt4o);
                         obj_adt4o.ClearPayloadData();
                         break;
                     case "ADT/5e (0x56)":
-                        var obj_adt5e = new AuxiliaryDataTransport_PTx(MsgType.ADT5e);
+                        var obj_adt5e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_5_Even);
                         SubHeader.Add(obj_adt5e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt5e);
                         obj_adt5e.ClearPayloadData();
                         break;
                     case "ADT/5o (0x57)":
-                        var obj_adt5o = new AuxiliaryDataTransport_PTx(MsgType.ADT5o);
+                        var obj_adt5o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_5_Odd);
                         SubHeader.Add(obj_adt5o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt5o);
                         obj_adt5o.ClearPayloadData();
                         break;
                     case "ADT/6e (0x66)":
-                        var obj_adt6e = new AuxiliaryDataTransport_PTx(MsgType.ADT6e);
+                        var obj_adt6e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_6_Even);
                         SubHeader.Add(obj_adt6e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt6e);
                         obj_adt6e.ClearPayloadData();
                         break;
                     case "ADT/6o (0x67)":
-                        var obj_adt6o = new AuxiliaryDataTransport_PTx(MsgType.ADT6o);
+                        var obj_adt6o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_6_Odd);
                         SubHeader.Add(obj_adt6o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt6o);
                         obj_adt6o.ClearPayloadData();
                         break;
                     case "ADT/7e (0x76)":
-                        var obj_adt7e = new AuxiliaryDataTransport_PTx(MsgType.ADT7e);
+                        var obj_adt7e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_7_Even);
                         SubHeader.Add(obj_adt7e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt7e);
                         obj_adt7e.ClearPayloadData();
                         break;
                     case "ADT/7o (0x77)":
-                        var obj_adt7o = new AuxiliaryDataTransport_PTx(MsgType.ADT7o);
+                        var obj_adt7o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_7_Odd);
                         SubHeader.Add(obj_adt7o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt7o);
                         obj_adt7o.ClearPayloadData();
                         break;
                     case "ADT/11e (0x98)":
-                        var obj_adt11e = new AuxiliaryDataTransport_PTx(MsgType.ADT11e);
+                        var obj_adt11e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_11_Even);
                         SubHeader.Add(obj_adt11e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt11e);
                         obj_adt11e.ClearPayloadData();
                         break;
                     case "ADT/11o (0x99)":
-                        var obj_adt11o = new AuxiliaryDataTransport_PTx(MsgType.ADT11o);
+                        var obj_adt11o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_11_Odd);
                         SubHeader.Add(obj_adt11o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt11o);
                         obj_adt11o.ClearPayloadData();
                         break;
                     case "ADT/15e (0xB8)":
-                        var obj_adt15e = new AuxiliaryDataTransport_PTx(MsgType.ADT15e);
+                        var obj_adt15e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_15_Even);
                         SubHeader.Add(obj_adt15e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt15e);
                         obj_adt15e.ClearPayloadData();
                         break;
                     case "ADT/15o (0xB9)":
-                        var obj_adt15o = new AuxiliaryDataTransport_PTx(MsgType.ADT15o);
+                        var obj_adt15o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_15_Odd);
                         SubHeader.Add(obj_adt15o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt15o);
                         obj_adt15o.ClearPayloadData();
                         break;
                     case "ADT/19e (0xE0)":
-                        var obj_adt19e = new AuxiliaryDataTransport_PTx(MsgType.ADT19e);
+                        var obj_adt19e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_19_Even);
                         SubHeader.Add(obj_adt19e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt19e);
                         obj_adt19e.ClearPayloadData();
                         break;
                     case "ADT/19o (0xE1)":
-                        var obj_adt19o = new AuxiliaryDataTransport_PTx(MsgType.ADT19o);
+                        var obj_adt19o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_19_Odd);
                         SubHeader.Add(obj_adt19o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt19o);
                         obj_adt19o.ClearPayloadData();
                         break;
                     case "ADT/23e (0xEC)":
-                        var obj_adt23e = new AuxiliaryDataTransport_PTx(MsgType.ADT23e);
+                        var obj_adt23e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_23_Even);
                         SubHeader.Add(obj_adt23e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt23e);
                         obj_adt23e.ClearPayloadData();
                         break;
                     case "ADT/23o (0xED)":
-                        var obj_adt23o = new AuxiliaryDataTransport_PTx(MsgType.ADT23o);
+                        var obj_adt23o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_23_Odd);
                         SubHeader.Add(obj_adt23o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt23o);
                         obj_adt23o.ClearPayloadData();
                         break;
                     case "ADT/27e (0xFC)":
-                        var obj_adt27e = new AuxiliaryDataTransport_PTx(MsgType.ADT27e);
+                        var obj_adt27e = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_27_Even);
                         SubHeader.Add(obj_adt27e.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt27e);
                         obj_adt27e.ClearPayloadData();
                         break;
                     case "ADT/27o (0xFD)":
-                        var obj_adt27o = new AuxiliaryDataTransport_PTx(MsgType.ADT27o);
+                        var obj_adt27o = new AuxiliaryDataTransport_PTx(MsgType.Auxiliary_Data_Transport_27_Odd);
                         SubHeader.Add(obj_adt27o.Header);
                         retPayload = GetADTPayloadsData(qiPacketInfo, retPayload, obj_adt27o);
                         obj_adt27o.ClearPayloadData();

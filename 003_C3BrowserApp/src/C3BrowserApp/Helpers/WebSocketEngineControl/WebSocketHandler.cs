@@ -133,7 +133,7 @@ namespace C3BrowserApp.Helpers.WebSocketEngineControl
             try
             {
                 // power chart data is requested
-                if (type == EnumHelper.GetEnumDescription(WebSocketPrimaryKeys.PowerData, true))
+                if (type == EnumHelper.GetEnumDescription(WebSocketPrimaryKeys.PowerChart, true))
                 {
                     if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPT)
                     {

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                 // Only one helper is added per run, and only when the test is selected.
                 // ValidateTest reads index 0, so it must not run unless ExecuteTestcase captured a
                 // session.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, CoilType.Coil_360_kHz));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, CoilType.Coil_360_kHz));
 
             }
 
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                 ObjComm.obj_MPPhelper.ValidateMPP_Default_Sequence_DataFields(testobj, QiPktData);
                 // The XCE and PLA checks, the power check and the FOD check all look inside this
                 // PT phase. When it is missing, only the NA fields are written.
-                QIPhaseControl qIPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PTphase, 0, 0, MsgType.XCE, 0);
+                QIPhaseControl qIPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Extended_Control_Error, 0);
 
                 if (qIPhase_PT360 != null)
                 {
@@ -139,12 +139,12 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     bool IsXCEresponseFound = false;
                     // FindAll never returns null. With no XCE packets the verifier writes no
                     // Item51 entry and returns false.
-                    List<QIMsg> msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
+                    List<QIMsg> msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
                     IsXCEresponseFound = VerifyXCEResponse(testobj, qIPhase_PT360, IsXCEresponseFound, msgList_XCE);
 
                     //2.PLA
                     bool IsPLAresponseFound = false;
-                    List<QIMsg> msgList_PLA = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.PLA);
+                    List<QIMsg> msgList_PLA = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Power_Loss_Accounting);
                     IsPLAresponseFound = VerifyPLAResponse(testobj, qIPhase_PT360, IsPLAresponseFound, msgList_PLA);
 
                     ////************************************ PowerPrectOut test from Plugfest2 test cases     *******************
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     {
                         // Find returns the first PLA packet after the assertion, so only that
                         // single packet's PRect value is graded.
-                        QIMsg PLAX = qIPhase_PT360.qIMsgs.Find(x => x.msgType == MsgType.PLA && x.iMsgInd > msg_Load.iMsgInd) as QIMsg;
+                        QIMsg PLAX = qIPhase_PT360.qIMsgs.Find(x => x.msgType == MsgType.Power_Loss_Accounting && x.iMsgInd > msg_Load.iMsgInd) as QIMsg;
                         if (PLAX != null)
                         {
                             QIMsgElement PLA_PowerPrect = PLAX.iMsgElements.GetMsgElement(MsgDecodedEnum.PRect_IDAC);
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                         // An end-of-charge packet anywhere in the PT phase counts the same as a
                         // detach. Either one means the charger reacted to the offset.
                         var Eocmessage = qIPhase_PT360.qIMsgs.Find(x => x.msgType == (MsgType)0xFE2);
-                        var messages_Plamultiple = qIPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.PLA && x.iMsgInd > msg_MPPFOD.iMsgInd);
+                        var messages_Plamultiple = qIPhase_PT360.qIMsgs.FindAll(x => x.msgType == MsgType.Power_Loss_Accounting && x.iMsgInd > msg_MPPFOD.iMsgInd);
                         bool Detachfound = false;
                         foreach (QIMsg Plamultiple in messages_Plamultiple)
                         {

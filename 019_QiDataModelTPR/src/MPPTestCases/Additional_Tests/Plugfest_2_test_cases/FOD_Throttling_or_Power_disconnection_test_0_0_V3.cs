@@ -84,7 +84,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 //Add to list
-                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coi));
+                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coi));
                 
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -121,13 +121,13 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
 
             // The max-load power-transfer phase is the reference for every later lookup. When it
             // is missing, only the NA result and the filler fields are written.
-            QIPhaseControl qiphase_maxload = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PTMaxLoad, 0, 0, MsgType.XCE, 0);
+            QIPhaseControl qiphase_maxload = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PTMaxLoad, 0, 0, MsgType.Extended_Control_Error, 0);
             if (qiphase_maxload != null)
             {
                 bool IsXCEresponseFound = false;
                 bool IsPLAresponseFound = false;
 
-                List<QIMsg> msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
+                List<QIMsg> msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
                 IsXCEresponseFound = VerifyXCEResponse(testobj, qiphase_maxload, IsXCEresponseFound, msgList_XCE);
 
                 List<QIMsg> msgList_PLA = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.PLA_Max);

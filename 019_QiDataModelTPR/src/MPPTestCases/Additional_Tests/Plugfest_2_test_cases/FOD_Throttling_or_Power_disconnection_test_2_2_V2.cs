@@ -103,16 +103,16 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                 // The remaining checks need the 360 kHz identification and configuration phase. If
                 // it is missing, only an error is recorded, and the NA fields are still written
                 // below.
-                qIvalidationHelper360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.BPP_360KHzIdentificationConfiguration, 0,0, MsgType.XCE, 0);
+                qIvalidationHelper360KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.BPP_360KHzIdentificationConfiguration, 0,0, MsgType.Extended_Control_Error, 0);
                 if (qIvalidationHelper360KHz != null)
                 {
                     bool IsXEDresponseFound = false;
                     bool isPLAXrespFound = false;
-                    List<QIMsg> msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
+                    List<QIMsg> msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
                     // The flags passed in are only starting values. The helpers reset them from
                     // the replies they find.
                     IsXEDresponseFound = VerifyXCEResponse(testobj, qIvalidationHelper360KHz, IsXEDresponseFound, msgList_XCE);
-                    List<QIMsg> PLAXmsgList = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.PLA);
+                    List<QIMsg> PLAXmsgList = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Power_Loss_Accounting);
                     isPLAXrespFound = VerifyPLAResponse(testobj, qIvalidationHelper360KHz, isPLAXrespFound, PLAXmsgList);
                     // Bounds are in the same unit as PLA_PowerRcvdExceedBy's decoded value.
                     double guranteedpowerlw = 0 ;
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                         // Takes the first PLA after the final-load assertion, which is the reading
                         // taken once the load was applied. Earlier PLAs would show power from
                         // before the load.
-                        var maxrecievedforwardpower = qIvalidationHelper360KHz.qIMsgs.Find(x => x.msgType == AppFrameWork.MsgType.PLA && x.iMsgInd > msg_Load.iMsgInd);
+                        var maxrecievedforwardpower = qIvalidationHelper360KHz.qIMsgs.Find(x => x.msgType == AppFrameWork.MsgType.Power_Loss_Accounting && x.iMsgInd > msg_Load.iMsgInd);
                         if(maxrecievedforwardpower != null)
                         {
                             AppFrameWork.QIMsgElement validate_maxrecievedforwardpower = maxrecievedforwardpower.iMsgElements.GetMsgElement(MsgDecodedEnum.PLA_PowerRcvdExceedBy);
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                         var presencePLAXmsg = qIvalidationHelper360KHz.qIMsgs.Find(x => x.msgType == MsgType.PLAX);
                         // Only PLA packets sent after the FOD-offset assertion are checked, so
                         // replies given before the offset was applied do not count.
-                        var payloadpresencePLAXmsg = qIvalidationHelper360KHz.qIMsgs.FindAll(x => x.msgType == AppFrameWork.MsgType.PLA && x.iMsgInd > msg_MPPFOD.iMsgInd);
+                        var payloadpresencePLAXmsg = qIvalidationHelper360KHz.qIMsgs.FindAll(x => x.msgType == AppFrameWork.MsgType.Power_Loss_Accounting && x.iMsgInd > msg_MPPFOD.iMsgInd);
                         bool NAKorDETACHpresent = false;
                         foreach (var MPPFOD in payloadpresencePLAXmsg)
                         {

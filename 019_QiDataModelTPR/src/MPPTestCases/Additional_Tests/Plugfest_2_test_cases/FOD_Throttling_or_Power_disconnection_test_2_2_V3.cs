@@ -99,7 +99,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
 
                 // The 360kHz power-transfer phase is the reference for all checks below. If it is
                 // missing, only the NA fields are written.
-                QIPhaseControl qIPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PTPhase, 0, 0, MsgType.TxAveraging);
+                QIPhaseControl qIPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.TxAveraging);
                 if (qIPhase_PT360 != null)
                 {
                     bool IsXCEresponseFound = false;
@@ -405,7 +405,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     {
                         IsPLAresponseFound = false;
                         testobj.UpdateTestResult(TestResult.AnalyzingExistingData);
-                        testobj.UpdateTestDesc($"Response message was not found for PLA packet at " + StaticHelpers.FormatTime(qiMsg_PLA.dStartTime, Units.milliseconds) + ", verify sequence and rerun");
+                        testobj.UpdateTestDesc($"Response message was not found for PLA packet at " + StaticHelpers.FormatTime(qiMsg_PLA.dStartTime, Units.MILLI) + ", verify sequence and rerun");
                         break;
                     }
                 }
@@ -443,7 +443,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     {
                         IsXCEresponseFound = false;
                         testobj.UpdateTestResult(TestResult.AnalyzingExistingData);
-                        testobj.UpdateTestDesc($"Response message was not found for XCE packet at " + StaticHelpers.FormatTime(qiMsg_XCE.dStartTime, Units.milliseconds) + ", verify sequence and rerun");
+                        testobj.UpdateTestDesc($"Response message was not found for XCE packet at " + StaticHelpers.FormatTime(qiMsg_XCE.dStartTime, Units.MILLI) + ", verify sequence and rerun");
                         break;
                     }
                 }

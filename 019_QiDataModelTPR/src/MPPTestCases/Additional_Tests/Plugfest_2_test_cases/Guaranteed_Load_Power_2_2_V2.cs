@@ -85,18 +85,18 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
 
                 // Every XCE and PLA check below needs this phase. Without it the case is marked
                 // SKIPBYADMIN.
-                var qIPhaseList_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.InsufficientPowerPhase, 0, 0, MsgType.XCE, 0);
+                var qIPhaseList_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.InsufficientPowerPhase, 0, 0, MsgType.Extended_Control_Error, 0);
 
                 if (qIPhaseList_PT360 != null)
                 {
                     bool IsXCEresponseFound = false;
                     bool IsPLAresponseFound = false;
-                    var msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
+                    var msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
                     //XCE Response Verification
                     IsXCEresponseFound = VerifyXCEResponse(testobj, qIPhaseList_PT360, IsXCEresponseFound, msgList_XCE);
 
                     //PLA Response Verification
-                    var msgList_PLA = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.PLA);
+                    var msgList_PLA = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Power_Loss_Accounting);
                     // An empty message list makes the Verify methods return false and add no Res_
                     // field.
                     IsPLAresponseFound = VerifyPLAResponse(testobj, qIPhaseList_PT360, IsPLAresponseFound, msgList_PLA);
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     {
                         // Only PLA packets inside the phase and after the marker count. FindLast
                         // takes the latest one.
-                        QIMsg final_packett = qIPhaseList_PT360.qIMsgs.FindLast(x => x.msgType == MsgType.PLA && x.iMsgInd > Msg_final_MaxMppValue.iMsgInd);
+                        QIMsg final_packett = qIPhaseList_PT360.qIMsgs.FindLast(x => x.msgType == MsgType.Power_Loss_Accounting && x.iMsgInd > Msg_final_MaxMppValue.iMsgInd);
                         if (final_packett != null)
                         {
                             QIMsgElement finalMssgPostload = final_packett.iMsgElements.GetMsgElement(MsgDecodedEnum.Remaining_MPP_value);

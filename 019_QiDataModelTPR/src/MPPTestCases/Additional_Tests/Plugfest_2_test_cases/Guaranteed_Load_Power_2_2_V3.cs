@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                 //Validate Default MPP Fields
                 ObjComm.obj_MPPhelper.ValidateMPP_Default_Sequence_DataFields_V3(testobj, QiPktData);
                 // Validate MPP Specific Data Field
-                QIPhaseControl xcePTphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TYPE_360kHz, 0, 0, MsgType.CHARGE_STATUS);
+                QIPhaseControl xcePTphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TYPE_360kHz, 0, 0, MsgType.Charge_Status);
                 // All power and acknowledgement checks depend on the 360 kHz phase holding a
                 // charge status packet; without it only the not-tested result and the NA fields
                 // are written.
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                     bool IsPLAresponseFound = false;
                     bool IsXCEresponseFound = false;
 
-                    List<AppFrameWork.QIMsg> msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.CHARGE_STATUS);
+                    List<AppFrameWork.QIMsg> msgList_XCE = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Charge_Status);
                     // Each charge status packet needs an ACK response inside the 360 kHz phase;
                     // the first non-ACK writes W as FAIL and stops the loop.
                     IsXCEresponseFound = VerifyXCEResponse(testobj, xcePTphase, IsXCEresponseFound, msgList_XCE);
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
             {
                 foreach (var objPLA in msgList_PLA)
                 {
-                    AppFrameWork.QIMsg response_PLA = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_PT360.qIMsgs, objPLA, MsgDecodedEnum.MSG_TYPE);
+                    AppFrameWork.QIMsg response_PLA = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_PT360.qIMsgs, objPLA, MsgDecodedEnum.Type);
                     if (response_PLA != null)
                     {
                         if (response_PLA.msgType == MsgType.ACK)
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
             {
                 foreach (var objXCE in msgList_XCE)
                 {
-                    AppFrameWork.QIMsg response_XCE = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_PT360.qIMsgs, objXCE, MsgDecodedEnum.MSG_TYPE);
+                    AppFrameWork.QIMsg response_XCE = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_PT360.qIMsgs, objXCE, MsgDecodedEnum.Type);
                     if (response_XCE != null)
                     {
                         if (response_XCE.msgType == MsgType.ACK)

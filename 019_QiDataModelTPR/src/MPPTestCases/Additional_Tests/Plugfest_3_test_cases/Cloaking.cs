@@ -118,14 +118,14 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
 
                                     // The two cloak phases must follow each other in order; each
                                     // search starts one index past the previous phase.
-                                    QIPhaseControl cloak_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TYPE_H_CLOAK, cloak_phase_1.index + 1, 0, MsgType.PING_PACKET);
+                                    QIPhaseControl cloak_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TYPE_H_CLOAK, cloak_phase_1.index + 1, 0, MsgType.Ping);
                                     if (cloak_phase != null)
                                     {
-                                        QIPhaseControl cloak_phase_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TYPE_H_CLOAK, cloak_phase.index + 1, 0, MsgType.PING_PACKET);
+                                        QIPhaseControl cloak_phase_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TYPE_H_CLOAK, cloak_phase.index + 1, 0, MsgType.Ping);
 
                                         if (cloak_phase_2 != null)
                                         {
-                                            QIMsg msgPing_cloak_2 = cloak_phase_2.qIMsgs.Find(x => x.msgType == MsgType.PING_PACKET);
+                                            QIMsg msgPing_cloak_2 = cloak_phase_2.qIMsgs.Find(x => x.msgType == MsgType.Ping);
 
                                             if (msgPing_cloak_2 != null)
                                             {
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                                                     // last ping before the second detect request.
                                                     // msgEOP_2 is not null-checked, so a phase without
                                                     // that message throws and ends in the empty catch.
-                                                    QIMsg msgPing_beforecloak = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.PING_PACKET && x.iMsgInd < msgEOP_2.iMsgInd);
+                                                    QIMsg msgPing_beforecloak = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.Ping && x.iMsgInd < msgEOP_2.iMsgInd);
 
                                                     if (msgPing_beforecloak != null)
                                                     {
@@ -178,10 +178,10 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                                                         }
 
                                                         ////Testcase Completion Time validation
-                                                        QIPhaseControl cloak_phase_after = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TYPE_H_CLOAK, cloak_phase_2.index, 0, MsgType.PING_PACKET);
+                                                        QIPhaseControl cloak_phase_after = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TYPE_H_CLOAK, cloak_phase_2.index, 0, MsgType.Ping);
                                                         if (cloak_phase_after != null)
                                                         {
-                                                            QIMsg msgpingfter_clk = cloak_phase_after.qIMsgs.Find(x => x.msgType == MsgType.PING_PACKET);
+                                                            QIMsg msgpingfter_clk = cloak_phase_after.qIMsgs.Find(x => x.msgType == MsgType.Ping);
 
                                                             QIMsgElement Cloak_Completion_Msg = msgSetConfig_Complete.iMsgElements.GetMsgElement(MsgDecodedEnum.Cloak_Completion_T_Cloak);
                                                             double CloakCompletionMsg_Val = Cloak_Completion_Msg.DecodedVal;

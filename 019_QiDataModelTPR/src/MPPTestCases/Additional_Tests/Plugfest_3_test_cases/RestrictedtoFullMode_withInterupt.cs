@@ -108,7 +108,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
             try
             {
                 //Mode_Test_Procedure 6.2.4.3 
-                QIPhaseControl idnconfigPTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ID_CFG, 0, 0, MsgType.MPP_Ext_ID, 0);
+                QIPhaseControl idnconfigPTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.MPP_Ext_ID, 0);
                 if (idnconfigPTPhase != null)
                 {
                     QIMsg _XIDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(idnconfigPTPhase.qIMsgs, MsgType.MPP_Ext_ID, MsgDecodedEnum.MPP_XID_PROTOCOL_CAP, 1);
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                             {
                                 // Chained from the EPT reset's index, so full power must resume
                                 // after the interruption to pass.
-                                QIPhaseControl fullPTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Full_Power, eptPTPhase.index, 0, MsgType.ept, 0);
+                                QIPhaseControl fullPTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Full_Power, eptPTPhase.index, 0, MsgType.End_Power_Transfer, 0);
                                 if (fullPTPhase != null)
                                 {
                                     testobj.UpdateTestResult(TestResult.PASS);

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
             try
             {
                 //Mode_Test_Procedure 6.2.4.3 
-                QIPhaseControl idnconfigPTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ID_CFG, 0, 0, MsgType.MPP_Ext_ID, 0);
+                QIPhaseControl idnconfigPTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.MPP_Ext_ID, 0);
                 if (idnconfigPTPhase != null)
                 {
                     QIMsg _XIDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(idnconfigPTPhase.qIMsgs, MsgType.MPP_Ext_ID, MsgDecodedEnum.MPP_XID_PROTOCOL_CAP, 1);
@@ -103,12 +103,12 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                             // The renegotiation phase must start with an ID packet at or after the
                             // restricted phase's index. This is what replaces the EPT reset of the
                             // interrupted variant.
-                            QIPhaseControl reneoPTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Nego, restricetedPTPhase.index, 0, MsgType.ID, 0);
+                            QIPhaseControl reneoPTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, restricetedPTPhase.index, 0, MsgType.Identification, 0);
                             if (reneoPTPhase != null)
                             {
                                 // Chained from the renegotiation index, so full power reached
                                 // before renegotiation does not count.
-                                QIPhaseControl fullPTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Full_Power, reneoPTPhase.index, 0, MsgType.ept, 0);
+                                QIPhaseControl fullPTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Full_Power, reneoPTPhase.index, 0, MsgType.End_Power_Transfer, 0);
                                 if (fullPTPhase != null)
                                 {
                                     // Unlike the other outcomes, a pass sets no description, so

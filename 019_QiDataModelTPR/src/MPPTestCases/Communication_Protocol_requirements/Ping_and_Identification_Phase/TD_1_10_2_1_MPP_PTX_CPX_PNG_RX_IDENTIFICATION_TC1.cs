@@ -80,7 +80,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
             if ((testCase.TestResultObject.m_IsSelected))
             {
                 CoilType action = CoilType.CoilC;
-                ObjComm.startTestCase_MPP(1, action, MPP_TestCase_Phase.MPP_Ping_and_IdentificationPhase, true, true, null, 0, 0, false, true);
+                ObjComm.startTestCase_MPP(1, action, MPP_TestCase_Phase.Ping_ID_Phase, true, true, null, 0, 0, false, true);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.CoilA, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, action, true, true);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -122,11 +122,11 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                 var ts1 = new QiDataResultsModel.QITestResult($"TD_1_10_2_1 : Verify ID packet Major, Minor versions and Ext field", 1);
                 var ts2 = new QiDataResultsModel.QITestResult($"TD_1_10_2_1 : Verify XID selector and restricted fields", 2);
                 var ts3 = new QiDataResultsModel.QITestResult($"TD_1_10_2_1 : Verify Uro dropping below " + 200 + " mV (pk-pk)", 3);
-                var MPP_ID_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.qiPhase_ID_Extended, 0, 0, MsgType.ID);
+                var MPP_ID_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.qiPhase_ID_Extended, 0, 0, MsgType.Identification);
                 if (MPP_ID_Phase != null)
                 {
                     //verify Id pkt
-                    var id_pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_ID_Phase.qIMsgs, MsgType.ID, MsgDecodedEnum.BasicDevice, -1);
+                    var id_pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_ID_Phase.qIMsgs, MsgType.Identification, MsgDecodedEnum.BasicDevice, -1);
 
                     if (id_pkt != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(ts1, id_pkt, 2, 0, -1, 1, -1, -1);

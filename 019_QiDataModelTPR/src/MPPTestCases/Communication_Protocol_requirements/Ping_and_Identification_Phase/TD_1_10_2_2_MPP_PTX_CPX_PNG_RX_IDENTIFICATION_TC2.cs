@@ -82,7 +82,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
             if ((testCase.TestResultObject.m_IsSelected))
             {
                 CoilType action = CoilType.CoilC;
-                ObjComm.startTestCase_MPP(2, action, MPP_TestCase_Phase.MPP_Ping_and_IdentificationPhase, true, true, null, 0, 0, false, true);
+                ObjComm.startTestCase_MPP(2, action, MPP_TestCase_Phase.Ping_ID_Phase, true, true, null, 0, 0, false, true);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.CoilA, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, action, true, true);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -136,10 +136,10 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                     {
                         // The second ID phase is searched from the first one's index, so only a
                         // later identification phase matches.
-                        var nextPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.qiPhase_ID_Extended, MPPXID.index, 0, MsgType.ID);
+                        var nextPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.qiPhase_ID_Extended, MPPXID.index, 0, MsgType.Identification);
                         if (nextPhase != null)
                         {
-                            var idphase = ObjComm.obj_MPPhelper.GetExpectedQIMessage(nextPhase.qIMsgs, MsgType.ID, MsgDecodedEnum.BasicDevice, -1);
+                            var idphase = ObjComm.obj_MPPhelper.GetExpectedQIMessage(nextPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.BasicDevice, -1);
                             if (idphase != null)
                                 ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(ts1, idphase, 2, 0, -1, 1, -1, -1);
                             else

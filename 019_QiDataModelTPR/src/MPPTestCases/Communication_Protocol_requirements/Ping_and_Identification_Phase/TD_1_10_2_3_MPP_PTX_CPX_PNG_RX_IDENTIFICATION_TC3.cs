@@ -156,7 +156,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                     // Each subtest is added whether it was graded or marked Invalid, so every
                     // subtest appears once when the phase exists.
                     testobj.AddTest(_subtest1, true);
-                    QIMsg xid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Identification.qIMsgs, MsgType.XID_PACKET, MsgDecodedEnum.MPP_XID_PACKET);
+                    QIMsg xid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Identification.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_XID_PACKET);
                     if (xid != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(_subtest2, xid, 0xFE);
                     else
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                     testobj.AddTest(_subtest2, true);
                     // Looks up the reply to the configuration packet rather than the packet
                     // itself, so msgType here is the transmitter's answer.
-                    QIMsg cfg = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_Identification.qIMsgs, MsgType.CFG_PACKET, 0);
+                    QIMsg cfg = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_Identification.qIMsgs, MsgType.Configuration, 0);
                     if (cfg != null)
                     {
                         // Only an ACK reply is compliant; any other reply type, such as a NAK, is

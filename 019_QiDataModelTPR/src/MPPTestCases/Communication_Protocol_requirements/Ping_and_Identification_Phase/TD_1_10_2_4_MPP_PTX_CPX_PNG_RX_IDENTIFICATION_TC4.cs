@@ -145,23 +145,23 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                 QiDataResultsModel.QITestResult _subtest6 = new QiDataResultsModel.QITestResult("TD_1_10_2_4 : Verify MPP ACK FSK pattern", 4);
 
                 // Find last Negotiation phase where the power transfer occurred without power loss.
-                QIPhaseControl qIPhase_PT128KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PTX128KHz, 0, 0, MsgType.PING, 0);
+                QIPhaseControl qIPhase_PT128KHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PTX128KHz, 0, 0, MsgType.Ping, 0);
                 // Everything hinges on a 128 kHz power transfer phase that contains a ping;
                 // without one only subtest 1 is reported, as Invalid.
                 if (qIPhase_PT128KHz != null)
                 {
                     // Takes the last negotiation phase that comes before the power transfer phase,
                     // so an earlier negotiation never supplies the SRQ packets.
-                    QIPhaseControl qIPhase_Negotiaion = QIPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Negotiationphase && x.index < qIPhase_PT128KHz.index);
+                    QIPhaseControl qIPhase_Negotiaion = QIPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Negotiation_phase && x.index < qIPhase_PT128KHz.index);
                     if (qIPhase_Negotiaion != null)
                     {
-                        QIMsg setrepsrq = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Negotiaion.qIMsgs, MsgType.SRQ, MsgDecodedEnum.FREQUENCY_SELECTED_128KHz);
+                        QIMsg setrepsrq = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Negotiaion.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.FREQUENCY_SELECTED_128KHz);
                         if (setrepsrq != null)
                         {
                             // Subtest 1 needs both a frequency-select SRQ and a repeat-request SRQ
                             // whose last argument is 12; a missing repeat request gives Invalid,
                             // not NonCompliant.
-                            QIMsg srq = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Negotiaion.qIMsgs, MsgType.SRQ, MsgDecodedEnum.REPEAT_REQUEST, 12);
+                            QIMsg srq = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Negotiaion.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.REPEAT_REQUEST, 12);
                             if (srq != null)
                                 _subtest1.UpdateTestResult(TestResult.Compliant);
                             else
@@ -182,13 +182,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         testobj.AddTest(_subtest1, true);
                         // The EPT and shutdown phases are searched from the 128 kHz phase index
                         // onward, so an earlier shutdown is ignored.
-                        QIPhaseControl qIPhase_EPT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.OpFrequencyPhase, qIPhase_PT128KHz.index, 0, MsgType.EPT, 0);
+                        QIPhaseControl qIPhase_EPT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.OpFrequencyPhase, qIPhase_PT128KHz.index, 0, MsgType.End_Power_Transfer, 0);
                         QIPhaseControl qIPhase_SD = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Sldectionphase, qIPhase_PT128KHz.index, 0, MsgType.SD, 0);
                         if (qIPhase_SD != null && qIPhase_EPT != null)
                         {
-                            QIMsg ping = qIPhase_PT128KHz.qIMsgs.Find(x => x.msgType == MsgType.PING);
+                            QIMsg ping = qIPhase_PT128KHz.qIMsgs.Find(x => x.msgType == MsgType.Ping);
                             QIMsg sd = qIPhase_SD.qIMsgs.Find(x => x.msgType == MsgType.SD);
-                            QIMsg ept = qIPhase_EPT.qIMsgs.Find(x => x.msgType == MsgType.EPT);
+                            QIMsg ept = qIPhase_EPT.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer);
                             // Only the ping is null-checked; ept and sd come from phases already
                             // filtered by those message types.
                             if (ping != null)
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                     _subtest3.UpdateTestResult(TestResult.Compliant);
                                 else
                                     _subtest3.UpdateTestResult(TestResult.NonCompliant);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest3, sd.GlobalPktIndex, ept.dStopTime, sd.dStartTime, "Treping is " + StaticHelpers.FormatTime(tRePing, Units.Seconds) + ", Limit[2.4s ±20%]");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest3, sd.GlobalPktIndex, ept.dStopTime, sd.dStartTime, "Treping is " + StaticHelpers.FormatTime(tRePing, Units.SECONDS) + ", Limit[2.4s ±20%]");
                                 testobj.AddTest(_subtest3, true);
                             }
                             else
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         testobj.AddTest(_subtest4, true);
                         // Unlike test 3, the extended identification must decode as the 360 kHz
                         // variant.
-                        QIMsg xid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Identification.qIMsgs, MsgType.XID_PACKET, MsgDecodedEnum.MPP_XID_PACKET_360KHz);
+                        QIMsg xid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Identification.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_XID_PACKET_360KHz);
                         if (xid != null)
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(_subtest5, xid, 0xFE);
                         else
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                             _subtest5.UpdateTestDesc("XID packet was not found. Verify setup and rerun.", -1);
                         }
                         testobj.AddTest(_subtest5, true);
-                        QIMsg cfg = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_Identification.qIMsgs, MsgType.CFG_PACKET, 0);
+                        QIMsg cfg = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_Identification.qIMsgs, MsgType.Configuration, 0);
                         if (cfg != null)
                         {
                             // Only an ACK reply to the configuration packet is compliant.

@@ -168,7 +168,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                 QiDataResultsModel.QITestResult _subtest1 = new QiDataResultsModel.QITestResult("TD_1_10_2_5 : Verify tnopower", 2);
 
                 //// Select pings only between latest assertion message package and shutdown
-                List<QIMsg> msgpingandshutdwnList = QIPktData.qIMsgs.FindAll(x => x.iMsgInd > placeCoil.iMsgInd && (x.msgType == MsgType.EPT || x.msgType == MsgType.SD));
+                List<QIMsg> msgpingandshutdwnList = QIPktData.qIMsgs.FindAll(x => x.iMsgInd > placeCoil.iMsgInd && (x.msgType == MsgType.End_Power_Transfer || x.msgType == MsgType.SD));
 
                 // With no EPT or shutdown packets the parent result is marked Invalid directly and
                 // no subtest is added.
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                 // shutdown each add their own subtest measured against the same shutdown.
                 for (int i = 0; i < msgpingandshutdwnList.Count; i++)
                 {
-                    if (msgpingandshutdwnList[i].msgType == MsgType.EPT)
+                    if (msgpingandshutdwnList[i].msgType == MsgType.End_Power_Transfer)
                     {
                         QIMsg shutdwn = msgpingandshutdwnList.Find(x => x.msgType == MsgType.SD && x.iMsgInd > msgpingandshutdwnList[i].iMsgInd);
                         // An EPT with no later shutdown is skipped without adding a verdict.
@@ -198,13 +198,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                             if (measurement >= 50)
                             {
                                 _subtest1.UpdateTestResult(TestResult.Compliant);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest1, shutdwn.GlobalPktIndex, msgpingandshutdwnList[i].dStartTime, shutdwn.dStopTime, "tNoPower is within limit[>=50ms], Calculated tNoPower is: " + StaticHelpers.FormatTime(measurement, Units.Milliseconds) + ". Measured at: " + StaticHelpers.FormatTime(msgpingandshutdwnList[i].dStopTime, Units.Seconds));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest1, shutdwn.GlobalPktIndex, msgpingandshutdwnList[i].dStartTime, shutdwn.dStopTime, "tNoPower is within limit[>=50ms], Calculated tNoPower is: " + StaticHelpers.FormatTime(measurement, Units.MILLI) + ". Measured at: " + StaticHelpers.FormatTime(msgpingandshutdwnList[i].dStopTime, Units.SECONDS));
                                 testObj.AddTest(_subtest1, true);
                             }
                             else
                             {
                                 _subtest1.UpdateTestResult(TestResult.NonCompliant);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest1, shutdwn.GlobalPktIndex, msgpingandshutdwnList[i].dStartTime, shutdwn.dStopTime, "Measured tNopower is not in limit [>=50ms], Calculated tNoPower is: " + StaticHelpers.FormatTime(measurement, Units.Milliseconds) + ". Measured at: " + StaticHelpers.FormatTime(msgpingandshutdwnList[i].dStopTime, Units.Seconds));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_subtest1, shutdwn.GlobalPktIndex, msgpingandshutdwnList[i].dStartTime, shutdwn.dStopTime, "Measured tNopower is not in limit [>=50ms], Calculated tNoPower is: " + StaticHelpers.FormatTime(measurement, Units.MILLI) + ". Measured at: " + StaticHelpers.FormatTime(msgpingandshutdwnList[i].dStopTime, Units.SECONDS));
                                 testObj.AddTest(_subtest1, true);
                             }
                         }

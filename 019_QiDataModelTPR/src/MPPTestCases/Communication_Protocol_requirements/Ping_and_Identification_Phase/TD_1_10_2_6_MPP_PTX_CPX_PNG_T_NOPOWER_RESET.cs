@@ -142,15 +142,15 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
             try
             {
                 // Searches from index 0 for an identification phase that contains an ID packet.
-                QIPhaseControl Id_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationPhase, 0, 0,MsgType.ID);
+                QIPhaseControl Id_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0,MsgType.Identification);
                 if(Id_phase != null)
                 {
-                    QIMsg ID = Id_phase.qIMsgs.Find(x => x.msgType == MsgType.ID);
+                    QIMsg ID = Id_phase.qIMsgs.Find(x => x.msgType == MsgType.Identification);
                     if(ID != null)
                     {
                         // The XID type is matched as the sum of the ID and XID enum values, so
                         // this depends on how those enum values are encoded.
-                        QIMsg XID = Id_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.ID + (int)MsgType.XID);
+                        QIMsg XID = Id_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Identification + (int)MsgType.Extended_Identification);
                         // Finding an XID makes the result UN instead of PASSED, because this
                         // scenario needs an identification phase without XID.
                         if(XID == null)
@@ -160,20 +160,20 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
 
                             // The detach phase must be the entry at exactly the next index. A
                             // detach phase found later does not count.
-                            QIPhaseControl Detach_phase = QIPktData.QIPhaseControl.Find(x => x.index == Id_phase.index + 1 && x.PhaseType == Phase_Type.DetachPhase);
+                            QIPhaseControl Detach_phase = QIPktData.QIPhaseControl.Find(x => x.index == Id_phase.index + 1 && x.PhaseType == Phase_Type.Detach);
                             if(Detach_phase != null)
                             {
                                 // The end-power request is matched as the EPT value plus the FC
                                 // value, using the same combined-enum encoding as XID.
-                                QIMsg PwrStop = Detach_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.EPT + (int)MsgType.FC);
+                                QIMsg PwrStop = Detach_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.End_Power_Transfer + (int)MsgType.FC);
                                 if (PwrStop != null)
                                 {
                                     // Ping_phase is used without a null check. If no ping follows,
                                     // the exception is caught below and logged, and this result is
                                     // never added.
-                                    QIPhaseControl Ping_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PingPhase, Detach_phase.index, 0, MsgType.Digital_Ping);
+                                    QIPhaseControl Ping_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, Detach_phase.index, 0, MsgType.Digital_Ping);
                                     QIMsg Ping = Ping_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Digital_Ping);
-                                    double tnopower = ObjComm.obj_MPPhelper.VerifyTimingParams(PwrStop,Ping,MPP_TimingParam.t_nopower);
+                                    double tnopower = ObjComm.obj_MPPhelper.VerifyTimingParams(PwrStop,Ping,MPP_TimingParam.tNopower);
                                     ObjComm.obj_MPPhelper.LogCoilChnlData(PwrStop.dStartTime, PwrStop.dStopTime);
                                     // Limit is in seconds: at least 0.05, so 50 ms, passes. For
                                     // example, 0.0498 fails and is reported as 49.8 ms.
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                     // Converted to milliseconds only for the report text, after
                                     // the pass or fail decision is made.
                                     tnopower = tnopower * 1000;
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(InsufficientPower_Res, PwrStop.GlobalPktIndex, PwrStop.dStopTime, Ping.dStartTime, "Measured t_nopower between two pings is " + StaticHelpers.FormatTime(tnopower, Units.MSEC));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(InsufficientPower_Res, PwrStop.GlobalPktIndex, PwrStop.dStopTime, Ping.dStartTime, "Measured t_nopower between two pings is " + StaticHelpers.FormatTime(tnopower, Units.MILLI));
                                     testobj.AddTest(InsufficientPower_Res);
                                 }
                                 else

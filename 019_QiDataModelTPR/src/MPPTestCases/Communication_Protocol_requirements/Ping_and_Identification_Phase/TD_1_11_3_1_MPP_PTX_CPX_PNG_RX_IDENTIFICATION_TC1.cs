@@ -115,7 +115,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
 
                 // Takes the first identification phase that contains an Identification message.
                 QIPhaseControl qiid_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                    Phase_Type.ID_Phase, 0, 0, MsgType.QI_Identification);
+                    Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.QI_Identification);
                 if (qiid_phase != null)
                 {
                     QIMsg msg_Identification = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qiid_phase.qIMsgs,

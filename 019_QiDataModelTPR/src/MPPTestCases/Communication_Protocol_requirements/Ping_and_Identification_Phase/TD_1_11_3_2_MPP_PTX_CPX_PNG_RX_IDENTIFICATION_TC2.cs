@@ -100,7 +100,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                 QITestResult gqiChild3 = new QITestResult("TD_1_11_3_2 : Verify PTx enters MPP restricted mode", 3);
 
                 QIPhaseControl qiid_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl,
-                    Phase_Type.ID_Phase, 0, 0, MsgType.QI_Extended_Identification);
+                    Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.QI_Extended_Identification);
                 if (qiid_phase != null)
                 {
 
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         // The search starts from the found phase's index so the later
                         // identification sequence is taken, not the first one again.
                         QIPhaseControl next128kSeq = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl,
-                            Phase_Type.ID_Phase, qiid_phase.index, 0, MsgType.QI_Identification);
+                            Phase_Type.Identification_And_Configuration_Phase, qiid_phase.index, 0, MsgType.QI_Identification);
                         if (next128kSeq != null)
                         {
                             QIMsg msg_Identification = ObjComm.obj_MPPhelper.GetExpectedQIMessage(next128kSeq.qIMsgs,

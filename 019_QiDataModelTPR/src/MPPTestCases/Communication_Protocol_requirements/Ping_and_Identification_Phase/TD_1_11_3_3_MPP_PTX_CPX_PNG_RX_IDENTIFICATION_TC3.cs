@@ -97,7 +97,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                 QITestResult gqiChild2 = new QITestResult("TD_1_11_3_3 : Verify XID selector, Restricted, frequency change request bit", 2);
                 QITestResult gqiChild3 = new QITestResult("TD_1_11_3_3 : Verify MPP ACK FSK pattern", 3);
 
-                QIPhaseControl qiid_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID_Phase,
+                QIPhaseControl qiid_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,
                     0, 0, MsgType.QI_Serial_Number_MPPRestrictedMode);
                 if (qiid_phase != null)
                 {

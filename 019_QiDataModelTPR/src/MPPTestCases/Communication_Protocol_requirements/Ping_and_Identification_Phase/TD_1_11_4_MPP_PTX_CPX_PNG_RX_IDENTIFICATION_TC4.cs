@@ -102,7 +102,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                 0, 0, MsgType.QI_128K_Ping, 0);
             if (qiPTphase != null)
             {
-                QIPhaseControl qiID128KHSphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID_Phase,
+                QIPhaseControl qiID128KHSphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,
                     qiPTphase.index, 0, MsgType.QI_Serial_Number_MPPRestrictedMode, 0);
                 if (qiID128KHSphase != null)
                 {
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                             testobj.AddTest(gqiChild3);
 
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gqiChild3, msgPTR.GlobalPktIndex,
-                                msgPing.dStartTime, msgPTR.dStopTime, "Treping is " + dDeltatime.FormatTime(Units.Seconds));
+                                msgPing.dStartTime, msgPTR.dStopTime, "Treping is " + dDeltatime.FormatTime(Units.SECONDS));
                             // The acknowledgement check is nested here, so it runs only when the
                             // ping phase was found; otherwise child 4 is never reported.
                             QIMsg msgFSK = ObjComm.obj_MPPhelper.GetQImessageResponse(qiID128KHSphase.qIMsgs, MsgType.QI_Config, 0);

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
 
                 // The identification phase is located by its IdentificationErrorPckt, so a normal
                 // identification does not match.
-                QIPhaseControl Id_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationPhase, 0, 0, MsgType.IdentificationErrorPckt);
+                QIPhaseControl Id_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.IdentificationErrorPckt);
                 if (Id_phase != null)
                 {
                     QIMsg IdentPkt = Id_phase.qIMsgs.Find(x => x.msgType == MsgType.IdentificationErrorPckt);
@@ -90,13 +90,13 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                     {
                         // Any XID packet after the ID error means the receiver moved on instead of
                         // stopping, which fails the no-data subtest.
-                        QIMsg XID_pkt = Id_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.XID_pkt);
+                        QIMsg XID_pkt = Id_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Extended_Identification);
                         if (XID_pkt == null)
                         {
                             Idpkt.UpdateTestResult(TestResult.PASS);
                             // The detach phase has to sit at the very next index; a detach phase
                             // further on does not count.
-                            QIPhaseControl Det_phase = QIPktData.QIPhaseControl.Find(x => x.index == Id_phase.index + 1 && x.PhaseType == Phase_Type.DetachPhase);
+                            QIPhaseControl Det_phase = QIPktData.QIPhaseControl.Find(x => x.index == Id_phase.index + 1 && x.PhaseType == Phase_Type.Detach);
                             if (Det_phase != null)
                             {
                                 QIMsg ShutdownPkt = Det_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.ShutdownPckt);
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                     // index so that the ping from before identification is not
                                     // used.
                                     QIPhaseControl ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl
-                                        , Phase_Type.PingPhase, Det_phase.index, 0, MsgType.PingPckt);
+                                        , Phase_Type.Ping_Phase, Det_phase.index, 0, MsgType.PingPckt);
                                     // ping is not null-checked; if no later ping phase exists this
                                     // throws and only the catch block logs it.
                                     QIMsg pingPckt = ping.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PingPckt);

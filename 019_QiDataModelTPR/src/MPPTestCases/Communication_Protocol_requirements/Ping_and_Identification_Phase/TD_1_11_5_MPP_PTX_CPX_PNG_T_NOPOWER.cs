@@ -85,7 +85,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
             {
                 QITestResult pingPhase = new QITestResult("TD_1_11_5 : Verify PingPhase", 1);
                 QITestResult finishPhase = new QITestResult("TD_1_11_5 : Verify tnopower", 1);
-                List<QIPhaseControl> PingPhases = QIPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.PingPhase);
+                List<QIPhaseControl> PingPhases = QIPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Ping_Phase);
                 // At least two ping phases are needed: the first marks where power stopped and the
                 // second where pinging resumed.
                 if (PingPhases.Count >= 2)

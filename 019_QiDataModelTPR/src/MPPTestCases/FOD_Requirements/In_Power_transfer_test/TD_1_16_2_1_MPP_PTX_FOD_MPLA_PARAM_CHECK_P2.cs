@@ -82,7 +82,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                 // prompt precedes it.
                 ObjComm.Pol_UserInteractions(TestAction.Close, coilAuto, true);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None,coilAuto));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE,coilAuto));
             }
             ObjComm.Stop_Service(testCase.TestId);
             
@@ -114,22 +114,22 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                 QITestResult subtest5 = new QITestResult("TD_1_16_2_1 : Verify NAK response for PLAX packet", 4);
 
 
-                QIPhaseControl expfirstphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT, 0, 0, PowerTransfer_Phase.PTX_15W_128kHz_aa, 0);
+                QIPhaseControl expfirstphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, PowerTransfer_Phase.PTX_15W_128kHz_aa, 0);
 
                 if (expfirstphase != null)
                 {
-                    QIPhaseControl expphasenegrenegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, expfirstphase.index, 0,
+                    QIPhaseControl expphasenegrenegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, expfirstphase.index, 0,
                         PowerTransfer_Phase.PTX_15W_350kHz_aa_NEG, 0);
 
                     if (expphasenegrenegotiation != null)
                     {
                         // The last argument is the Alpha_FM value to match; the same 26 is checked
                         // again below.
-                        QIMsg msgPLAX = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expphasenegrenegotiation.qIMsgs, MsgType.PROP, MsgDecodedEnum.MSG_Alpha_FM, 26);
+                        QIMsg msgPLAX = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expphasenegrenegotiation.qIMsgs, MsgType.PROP, MsgDecodedEnum.Alpha_FM, 26);
                         // check packet to validate
                         if (msgPLAX != null)
                         {
-                            var Alphavalue = msgPLAX.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_Alpha_FM);
+                            var Alphavalue = msgPLAX.iMsgElements.GetMsgElement(MsgDecodedEnum.Alpha_FM);
                             var AlphaDC = msgPLAX.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_Alpha_FM_DC);
                             var GCoil = msgPLAX.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_G_Coil_Tx);
 
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             testobj.AddTest(subtest4);
                         }
 
-                        QIPhaseControl expsecondphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT, expphasenegrenegotiation.index, 0, PowerTransfer_Phase.PTX_95W_350kHz_aa, 0);
+                        QIPhaseControl expsecondphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, expphasenegrenegotiation.index, 0, PowerTransfer_Phase.PTX_95W_350kHz_aa, 0);
                         // extract msgs regarding 360KHz
                         if (expsecondphase != null)
                         {

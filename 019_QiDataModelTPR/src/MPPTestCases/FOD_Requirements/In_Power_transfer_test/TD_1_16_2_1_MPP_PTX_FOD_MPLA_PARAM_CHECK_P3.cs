@@ -135,10 +135,10 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                 // The phases are chained: each search starts from the index of the phase found
                 // before it. The order baseline PING, then negotiation, then baseline
                 // Get_Sys_Op_Param reflects the expected capture sequence.
-                var Ptveriphasecntl360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.BASELINE_COLLECTION, 0, 0, MsgType.PING, 0);
+                var Ptveriphasecntl360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.BASELINE_COLLECTION, 0, 0, MsgType.Ping, 0);
                 if (Ptveriphasecntl360 != null)
                 {
-                    var txphase360Kh = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, Ptveriphasecntl360.index, 0, MsgType.Specific_Request, 0);
+                    var txphase360Kh = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, Ptveriphasecntl360.index, 0, MsgType.Specific_Request, 0);
                     if (txphase360Kh != null)
                     {
 
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                 testaderesp.UpdateTestResult(TestResult.INCOMPLETE);
                                 testaderesp.UpdateTestDesc("G_Coil_Tx data not found, verify setup and rerun");
                             }
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testaderesp, qiMsgadeRequest, "TPR initiated PLAPX packet at " + StaticHelpers.FormatTime(qiMsgadeRequest.dStartTime, Units.msecs));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testaderesp, qiMsgadeRequest, "TPR initiated PLAPX packet at " + StaticHelpers.FormatTime(qiMsgadeRequest.dStartTime, Units.MILLI));
                             testobj.AddTest(testaderesp);
                         }
                         else
@@ -223,13 +223,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             if (qiMsgcoolResp != null)
                             {
                                 testaderespgc.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testaderespgc, qiMsgcoolResp, "gcoil_Rx data found at " + StaticHelpers.FormatTime(qiMsgcoolResp.dStartTime, Units.msecs));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testaderespgc, qiMsgcoolResp, "gcoil_Rx data found at " + StaticHelpers.FormatTime(qiMsgcoolResp.dStartTime, Units.MILLI));
                                 testobj.AddTest(testaderespgc);
                             }
                             else
                             {
                                 testaderespgc.UpdateTestResult(TestResult.FAIL);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testaderespgc, qiMsgadeResponse, "Response message not found for Get_Request[PLAP] at " + StaticHelpers.FormatTime(qiMsgadeResponse.dStartTime, Units.msecs));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testaderespgc, qiMsgadeResponse, "Response message not found for Get_Request[PLAP] at " + StaticHelpers.FormatTime(qiMsgadeResponse.dStartTime, Units.MILLI));
                                 testobj.AddTest(testaderespgc);
                             }
                         }
@@ -267,13 +267,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                             nakrespsub.UpdateTestResult(TestResult.PASS);
                                             else
                                                 nakrespsub.UpdateTestResult(TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(nakrespsub, qinakresp, qinakresp.msgType.ToString() + " Response message found at " + StaticHelpers.FormatTime(qinakresp.dStartTime, Units.msecs));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(nakrespsub, qinakresp, qinakresp.msgType.ToString() + " Response message found at " + StaticHelpers.FormatTime(qinakresp.dStartTime, Units.MILLI));
                                             testobj.AddTest(nakrespsub);
                                         }
                                         else
                                         {
                                             nakrespsub.UpdateTestResult(TestResult.INCOMPLETE);
-                                            nakrespsub.UpdateTestDesc("Response for PLA packet at " + StaticHelpers.FormatTime(qingpa.dStartTime, Units.msecs) + " was not found, verify setup and rerun");
+                                            nakrespsub.UpdateTestDesc("Response for PLA packet at " + StaticHelpers.FormatTime(qingpa.dStartTime, Units.MILLI) + " was not found, verify setup and rerun");
                                             testobj.AddTest(nakrespsub);
                                         }
                                     }

@@ -148,11 +148,11 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         // Any power-transfer phase with a Data_TX_Phase message after the baseline
                         // phase is treated as a detach. This fails the power-maintained check and
                         // maps to its first message.
-                        var Detachmesg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER, Ptveriphase360.index, 0, MsgType.Data_TX_Phase, 0);
+                        var Detachmesg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Ptveriphase360.index, 0, MsgType.Data_TX_Phase, 0);
                         if (Detachmesg != null)
                         {
                             subtest2_3.UpdateTestResult(TestResult.FAIL);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest2_3, Detachmesg.qIMsgs.First(), "Detach found at " + StaticHelpers.FormatTime(Detachmesg.qIMsgs.First().dStartTime, Units.msecs));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest2_3, Detachmesg.qIMsgs.First(), "Detach found at " + StaticHelpers.FormatTime(Detachmesg.qIMsgs.First().dStartTime, Units.MILLI));
                             testobj.AddTest(subtest2_3);
                         }
                         else
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                     else
                                     {
                                         subtest1.UpdateTestResult(TestResult.FAIL);
-                                        subtest1.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", qiMsgrsp.msgType, StaticHelpers.FormatTime(qiMsgrsp.dStartTime, Units.msecs)));
+                                        subtest1.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", qiMsgrsp.msgType, StaticHelpers.FormatTime(qiMsgrsp.dStartTime, Units.MILLI)));
                                         break;
                                     }
                                 }
@@ -357,11 +357,11 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 
                         // A later power-transfer phase with Data_TX_Phase is read as the receiver
                         // detaching. In that case the power-maintained check fails.
-                        var Detachmesg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER, Ptveriphase360.index, 0, MsgType.Data_TX_Phase, 0);
+                        var Detachmesg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Ptveriphase360.index, 0, MsgType.Data_TX_Phase, 0);
                         if (Detachmesg != null)
                         {
                             subtest2_3.UpdateTestResult(TestResult.FAIL);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest2_3, Detachmesg.qIMsgs.First(), "Detach found at " + StaticHelpers.FormatTime(Detachmesg.qIMsgs.First().dStartTime, Units.msecs));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest2_3, Detachmesg.qIMsgs.First(), "Detach found at " + StaticHelpers.FormatTime(Detachmesg.qIMsgs.First().dStartTime, Units.MILLI));
                             testobj.AddTest(subtest2_3);
                         }
                         else
@@ -383,7 +383,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                     else
                                     {
                                         subtest1.UpdateTestResult(TestResult.FAIL);
-                                        subtest1.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", qiMsgrsp.msgType, StaticHelpers.FormatTime(qiMsgrsp.dStartTime, Units.msecs)));
+                                        subtest1.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", qiMsgrsp.msgType, StaticHelpers.FormatTime(qiMsgrsp.dStartTime, Units.MILLI)));
                                         break;
                                     }
                                 }

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             TestStep4.UpdateTestResult(AppFrameWork.TestResult.PASS);
                             // First() throws if the phase holds no messages. The catch below only
                             // logs it, and steps 4 and 5 are then not added.
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestStep4, qIPhaseControlFOD.qIMsgs.First(), "Detach found at " + AppFrameWork.StaticHelpers.FormatTime(qIPhaseControlFOD.qIMsgs.First().dStartTime, AppFrameWork.Units.ms));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestStep4, qIPhaseControlFOD.qIMsgs.First(), "Detach found at " + AppFrameWork.StaticHelpers.FormatTime(qIPhaseControlFOD.qIMsgs.First().dStartTime, AppFrameWork.Units.MILLI));
                             testobj.AddTest(TestStep4);
                         }
                         else
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                     else
                                     {
                                         TestStep5.UpdateTestResult(AppFrameWork.TestResult.PASS);
-                                        TestStep5.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", ResponceMsg.msgType, AppFrameWork.StaticHelpers.FormatTime(ResponceMsg.dStartTime, AppFrameWork.Units.ms)), -1);
+                                        TestStep5.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", ResponceMsg.msgType, AppFrameWork.StaticHelpers.FormatTime(ResponceMsg.dStartTime, AppFrameWork.Units.MILLI)), -1);
                                         // Here the passing response is mapped inside the loop, and
                                         // it is mapped again after the loop.
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestStep5, ResponceMsg.GlobalPktIndex, ResponceMsg.dStartTime, ResponceMsg.dStopTime, "");

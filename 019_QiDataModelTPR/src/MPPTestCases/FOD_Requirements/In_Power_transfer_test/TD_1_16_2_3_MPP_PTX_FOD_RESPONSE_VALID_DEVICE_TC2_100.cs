@@ -108,7 +108,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                 QITestResult testResult4 = new QITestResult("TD_1_16_2_3 : Verify PLA response", 4);
                 // Locates the power transfer phase that holds target load modulation messages;
                 // null means the session never reached it and only result 1 is reported.
-                QIPhaseControl power_Class = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.TargetLoadPowerModulationMSG);
+                QIPhaseControl power_Class = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.TargetLoadPowerModulationMSG);
                 if (power_Class != null)
                 {
                     // Only modulation messages after the first SetTargetLoad marker are judged, so
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             testResult3.UpdateTestResult(TestResult.FAIL);
                             // First() is safe only while a found phase holds at least one message;
                             // an empty list would throw and be caught below.
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult3,DetachClass.qIMsgs.First(), "Detach found at " + DetachClass.qIMsgs.First().dStartTime.FormatTime( Units.msec));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult3,DetachClass.qIMsgs.First(), "Detach found at " + DetachClass.qIMsgs.First().dStartTime.FormatTime( Units.MILLI));
                             testobj.AddTest(testResult3);
 
                         }
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             testobj.AddTest(testResult3);
                         }
 
-                        List<QIMsg> PLAMsgs = power_Class.qIMsgs.FindAll(x => x.msgType == MsgType.PLA);
+                        List<QIMsg> PLAMsgs = power_Class.qIMsgs.FindAll(x => x.msgType == MsgType.Power_Loss_Accounting);
                         // FindAll never returns null, so the Count check is what decides whether
                         // any PLA packet exists.
                         if (PLAMsgs != null && PLAMsgs.Count > 0)
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                     if (plamsg.msgType == MsgType.DataReceivedACK || plamsg.msgType == MsgType.DataReceivedNAK)
                                     {
                                         testResult4.UpdateTestResult(TestResult.PASS);
-                                        testResult4.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", plamsg.msgType, plamsg.dStartTime.FormatTime(Units.msec)));
+                                        testResult4.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", plamsg.msgType, plamsg.dStartTime.FormatTime(Units.MILLI)));
                                         break;
 
                                     }

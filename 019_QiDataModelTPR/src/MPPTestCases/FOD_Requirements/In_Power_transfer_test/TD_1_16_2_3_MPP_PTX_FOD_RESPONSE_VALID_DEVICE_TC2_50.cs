@@ -92,7 +92,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                 QITestResult testResult2 = new QITestResult("TD_1_16_2_3 : Verify Target load power", 2);
                 QITestResult testResult3 = new QITestResult("TD_1_16_2_3 : Verify power signal removal", 3);
                 QITestResult testResult4 = new QITestResult("TD_1_16_2_3 : Verify PLA response", 4);
-                QIPhaseControl power_Class = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.TargetLoadPowerModulationMSG);
+                QIPhaseControl power_Class = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.TargetLoadPowerModulationMSG);
                 if (power_Class != null)
                 {
                     AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.SetTargetLoad);
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                         if (DetachClass != null)
                         { 
                             testResult3.UpdateTestResult(TestResult.FAIL);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult3,DetachClass.qIMsgs.First(), "Detach found at " + DetachClass.qIMsgs.First().dStartTime.FormatTime( Units.msec));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult3,DetachClass.qIMsgs.First(), "Detach found at " + DetachClass.qIMsgs.First().dStartTime.FormatTime( Units.MILLI));
                             testobj.AddTest(testResult3);
 
                         }
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                             testobj.AddTest(testResult3);
                         }
 
-                        List<QIMsg> PLAMsgs = power_Class.qIMsgs.FindAll(x => x.msgType == MsgType.PLA);
+                        List<QIMsg> PLAMsgs = power_Class.qIMsgs.FindAll(x => x.msgType == MsgType.Power_Loss_Accounting);
                         if (PLAMsgs != null && PLAMsgs.Count > 0)
                         {
                             QIMsg plamsg = null;
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                     if (plamsg.msgType == MsgType.DataReceivedACK || plamsg.msgType == MsgType.DataReceivedNAK)
                                     {
                                         testResult4.UpdateTestResult(TestResult.PASS);
-                                        testResult4.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", plamsg.msgType, plamsg.dStartTime.FormatTime(Units.msec)));
+                                        testResult4.UpdateTestDesc(string.Format("{0} Response found for PLA packet at {1}", plamsg.msgType, plamsg.dStartTime.FormatTime(Units.MILLI)));
                                         break;
 
                                     }
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
                                     testResult4.UpdateTestResult(TestResult.Info_11);
                                     // Unlike the other levels, this names the time of the
                                     // unanswered PLA so it can be found in the capture.
-                                    testResult4.UpdateTestDesc("Response message for PLA packet at " + PLAMsgs[i].dStartTime.FormatTime(Units.msec) + " was not found, Verify sequence and rerun");
+                                    testResult4.UpdateTestDesc("Response message for PLA packet at " + PLAMsgs[i].dStartTime.FormatTime(Units.MILLI) + " was not found, Verify sequence and rerun");
                                     break;
                                 }
                             }

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
             bool result = false;
             List<MeasurementChannels> channels = new List<MeasurementChannels>();
             channels.Add(MeasurementChannels.ISense);
-            channels.Add(MeasurementChannels.VRECT);
+            channels.Add(MeasurementChannels.Rectified_Voltage);
             channels.Add(MeasurementChannels.Temp7);
             channels.Add(MeasurementChannels.Temp8);
             // Stop_Service runs at the end whether or not the case is selected, so start and stop

@@ -66,10 +66,10 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 
 				// Every later check in this method depends on this power transfer phase; when it
 				// is null, only sub-test 1 is reported, as Inconclusive.
-				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWERTRANSFER, 0, 0, (MsgType)0xFF19);
+				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, (MsgType)0xFF19);
 				if (qiPhase360 != null)
 				{
-					AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(item => item.msgType == MsgType.EPT);
+					AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(item => item.msgType == MsgType.End_Power_Transfer);
 					if (msgLOadEnd != null)
 					{
 						// Only 0xFF19 messages logged after the EPT assertion count, so packets
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 						// The power preservation phase is searched from the index of the 360 phase
 						// onward, so a preservation phase from before power transfer is not
 						// counted as the signal removal.
-						QIPhaseControl qiPhasePP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWERPRESERVATION, qiPhase360.index, 0, MsgType.FOD);
+						QIPhaseControl qiPhasePP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWERPRESERVATION, qiPhase360.index, 0, MsgType.FOD_Status);
 						if (qiPhasePP != null)
 						{
 							_objsubTest3.UpdateTestResult(TestResult.PASS);
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 							testobj.AddTest(_objsubTest3);
 						}
 
-						List<QIMsg> lstPLA = qiPhase360.qIMsgs.FindAll(item => item.msgType == MsgType.PLA);
+						List<QIMsg> lstPLA = qiPhase360.qIMsgs.FindAll(item => item.msgType == MsgType.Power_Loss_Accounting);
 						// FindAll returns an empty list rather than null, so with no PLA packets
 						// the loop does not run and sub-test 4 is added with no result set.
 						if (lstPLA != null)
@@ -230,18 +230,18 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 				QITestResult _objsubTest3 = new QITestResult(@"TD_1_16_2_5 : Verify power signal disconnect", 3);
 				QITestResult _objsubTest4 = new QITestResult(@"TD_1_16_2_5 : Verify VSafe after NAK response", 3);
 
-				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWERTRANSFER, 0, 0, (MsgType)0xFF19);
+				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, (MsgType)0xFF19);
 				if (qiPhase360 != null)
 				{
-					AssersionMsg msgLoad_rampEnd = QIPktData.FWassersionMsgs.Find(item => item.msgType == MsgType.EPT);
+					AssersionMsg msgLoad_rampEnd = QIPktData.FWassersionMsgs.Find(item => item.msgType == MsgType.End_Power_Transfer);
 					if (msgLoad_rampEnd != null)
 					{
 						// The first PLA after the load ramp is only used as a starting point; the
 						// packets examined are those that come strictly after it.
-						QIMsg firstPla = qiPhase360.qIMsgs.Find(y => y.iMsgInd > msgLoad_rampEnd.iMsgInd && y.msgType == (MsgType)MsgType.PLA);
+						QIMsg firstPla = qiPhase360.qIMsgs.Find(y => y.iMsgInd > msgLoad_rampEnd.iMsgInd && y.msgType == (MsgType)MsgType.Power_Loss_Accounting);
 						if (firstPla != null)
 						{
-							List<QIMsg> msgListPLA = qiPhase360.qIMsgs.FindAll(x => x.iMsgInd > firstPla.iMsgInd && x.msgType == (MsgType)MsgType.PLA);
+							List<QIMsg> msgListPLA = qiPhase360.qIMsgs.FindAll(x => x.iMsgInd > firstPla.iMsgInd && x.msgType == (MsgType)MsgType.Power_Loss_Accounting);
 							for (int i = 0; i < msgListPLA.Count; i++)
 							{
 								QIMsg objResp = ObjComm.obj_MPPhelper.GetQImessageResponse(qiPhase360.qIMsgs, msgListPLA[i], MsgDecodedEnum.CEBITSTRING);
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 										// The NAK must be a response to a PLA sent after the
 										// acknowledged one, so a NAK earlier in the trace is not
 										// counted.
-										List<QIMsg> lstPLa520 = qiPhase360.qIMsgs.FindAll(x => x.iMsgInd > msgListPLA[i].iMsgInd && x.msgType == (MsgType)MsgType.PLA);
+										List<QIMsg> lstPLa520 = qiPhase360.qIMsgs.FindAll(x => x.iMsgInd > msgListPLA[i].iMsgInd && x.msgType == (MsgType)MsgType.Power_Loss_Accounting);
 										if (lstPLa520.Count > 0)
 										{
 											bool val1 = false;
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 									testobj.AddTest(_objsubTest1);
 								}
 							}
-							QIPhaseControl qiPhasePP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWERPRESERVATION, qiPhase360.index, 0, MsgType.FOD);
+							QIPhaseControl qiPhasePP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWERPRESERVATION, qiPhase360.index, 0, MsgType.FOD_Status);
 							// The detach must be in the phase right after the 360 power transfer
 							// phase; a preservation phase found later, with other phases between,
 							// counts as no detach.
@@ -327,7 +327,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 								// If this phase has no FOD message, Find returns null and the next
 								// line throws, which goes to the catch and logs with no sub-test 3
 								// reported.
-								QIMsg fodPP = qiPhasePP.qIMsgs.Find(x => x.msgType == MsgType.FOD);
+								QIMsg fodPP = qiPhasePP.qIMsgs.Find(x => x.msgType == MsgType.FOD_Status);
 								// msgListPLA[0] throws when the list is empty; the catch block
 								// then logs it and adds no further result.
 								double diff = Math.Abs(fodPP.dStopTime - msgListPLA[0].dStopTime);
@@ -482,10 +482,10 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 				QITestResult _objsubTest2 = new QITestResult(@"TD_1_16_2_6 : Verify load power", 2);
 				QITestResult _objsubTest3 = new QITestResult(@"TD_1_16_2_6 : Verify Max Temperature", 3);
 
-				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWERTRANSFER, 0, 0, (MsgType)0xFF19);
+				QIPhaseControl qiPhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, (MsgType)0xFF19);
 				if (qiPhase360 != null)
 				{
-					AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(item => item.msgType == MsgType.EPT);
+					AssersionMsg msgLOadEnd = QIPktData.FWassersionMsgs.Find(item => item.msgType == MsgType.End_Power_Transfer);
 					if (msgLOadEnd != null)
 					{
 						// Load power passes only because the EPT assertion exists; the load value

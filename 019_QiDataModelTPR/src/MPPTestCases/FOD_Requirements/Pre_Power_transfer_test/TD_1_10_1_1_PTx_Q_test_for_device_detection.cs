@@ -82,7 +82,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
 
                 // The search starts at phase index 0. A missing ping phase is a Fail of the
                 // transmitter, not a setup Error.
-                QIPhaseControl expectedPING_act = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, 0, 0, MsgType.PRMpingDu);
+                QIPhaseControl expectedPING_act = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, 0, 0, MsgType.PRMpingDu);
                 if (expectedPING_act != null)
                 {
                     TRx_PREN.UpdateTestResult(TestResult.PASS);

@@ -245,7 +245,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                 QITestResult testSubTest_Offset = new QITestResult("TD_1_12_2_1 : Verify Offset ", 4);
 
                 // validation for subcat_1 - Power Transfer 
-                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.Power_Transfer, MsgType.SS);
+                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.Power_transfer_Phase, MsgType.Signal_Strength);
                 // A null phase means Power Transfer was never entered; then neither the Power
                 // Transfer nor the offset sub-test is added, while the temperature sub-test still
                 // is.
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                     double expectedOffset = 72;
                     // Only PLA messages after the start of Power Transfer count; the first one
                     // decides the result.
-                    var msgs = QIPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > qIPhase_PT_360.qIMsgs.First().iMsgInd && x.msgType == MsgType.PLA);
+                    var msgs = QIPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > qIPhase_PT_360.qIMsgs.First().iMsgInd && x.msgType == MsgType.Power_Loss_Accounting);
                     if (msgs.Count > 0)
                     {
                         // The exact value of 72 is required; any other offset fails the sub-test.

@@ -168,13 +168,13 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                                     ObjComm.startTestCase_MPP(2, PTx, MPP_TestCase_Phase.TP360_FOD, true, true, null, 0, 0, false, true);
                                                     ObjComm.Pol_UserInteractions(TestAction.MoveOnFromDetectionPhase, PTx, true, true, true);
                                                     ObjComm.WaitFor(500, null, false);
-                                                    ObjComm.Pol_UserInteractions(TestAction.None, CoilType.None, false, true, true);
+                                                    ObjComm.Pol_UserInteractions(TestAction.NONE, CoilType.None, false, true, true);
                                                     // Takes the packet index of the first
-                                                    // TestAction.None message, but only if a StartPing
+                                                    // TestAction.NONE message, but only if a StartPing
                                                     // is present, and 0 otherwise. It assumes a None
                                                     // message exists whenever a StartPing does.
                                                     ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.StartPing) != null ?
-                                                                ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.None).GlobalPktIndex : 0;
+                                                                ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.NONE).GlobalPktIndex : 0;
 
 
 
@@ -278,7 +278,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                 QITestResult offsetapply = new QITestResult("TD_1_12_2_2 : Verify Offset value", 4);
 
 
-                QIPhaseControl PT_360_Phase = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.PowerTransfer, MsgType.ReceivedPowerPacket);
+                QIPhaseControl PT_360_Phase = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.Power_transfer_Phase, MsgType.ReceivedPowerPacket);
                 if (PT_360_Phase != null)
                 {
 

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                 QITestResult temp_Test = new QITestResult("TD_1_16_1_1 : Verify maximum temperature", 3);
 
 
-                var PhaseTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Null, ExpectedmsginPhase: MsgType.ControlError);
+                var PhaseTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Null, ExpectedmsginPhase: MsgType.Control_Error);
 
                 if (PhaseTransferPhase != null)
                 {

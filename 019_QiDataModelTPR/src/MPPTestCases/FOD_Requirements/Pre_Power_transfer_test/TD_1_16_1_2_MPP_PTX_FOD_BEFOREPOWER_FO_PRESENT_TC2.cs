@@ -71,8 +71,8 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
         {
             bool result = false;
             List<MeasurementChannels> channels = new List<MeasurementChannels>();
-            channels.Add(MeasurementChannels.VRECT);
-            channels.Add(MeasurementChannels.IRECT);
+            channels.Add(MeasurementChannels.Rectified_Voltage);
+            channels.Add(MeasurementChannels.Rectified_Current);
             channels.Add(MeasurementChannels.VOUT);
             channels.Add(MeasurementChannels.IOUT);
 
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                     // Nothing is added to qIvalidationhelpers if either prompt is
                                     // not confirmed with OK or no positions are found, and
                                     // ValidateTest then fails on index 0.
-                                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coilAuto));
+                                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, coilAuto));
                                 }
                             }
                         }
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                 {
                     // A helper is still added on the error path so ValidateTest has an entry at
                     // index 0.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, coilAuto));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, coilAuto));
                     testCase.TestResultObject.UpdateTestResult(TestResult.ValidationError);
                     testCase.TestResultObject.UpdateTestDesc("Unable to get Thermomux Data, Verfiy setup and re-run again.");
                   
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                 QITestResult subtest2 = new QITestResult("TD_1_16_1_2 : Verify Power Transfer Phase", 2);
                 QITestResult subtest3 = new QITestResult("TD_1_16_1_2 : Verify maximum temperature", 3);
 
-                QIPhaseControl expectedphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT, 0, 0, PowerTransfer_Phase.PTX_95W_350kHz_aa, 0);
+                QIPhaseControl expectedphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, PowerTransfer_Phase.PTX_95W_350kHz_aa, 0);
 
                 if (expectedphase != null)
                 {

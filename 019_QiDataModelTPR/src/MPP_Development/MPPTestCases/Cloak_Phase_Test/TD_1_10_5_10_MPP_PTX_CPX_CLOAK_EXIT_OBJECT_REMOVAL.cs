@@ -147,7 +147,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                 {
                     // The negotiation phase must come before the PT phase found above, because it
                     // carries the ID configuration with the cloak time.
-                    QIPhaseControl nego360khzPhase = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Negotiation && x.index < PTPhaseTCloak.index);
+                    QIPhaseControl nego360khzPhase = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Negotiation_phase && x.index < PTPhaseTCloak.index);
                     if (nego360khzPhase != null)
                     {
                         var TCloakcalue = ObjComm.obj_MPPhelper.GetExpectedQIMessage(nego360khzPhase.qIMsgs, Gen_MsgType.ID_CONFIGURATION, MsgDecodedEnum.Cloak_Time_qi12High, 8.8);

@@ -128,7 +128,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                 // Sub-result 7 reuses number 6, so it shares the same step number in the report.
                 QiDataResultsModel.QITestResult subTestResult_7 = new QiDataResultsModel.QITestResult("TD_1_10_5_2 : Verify Power signal is not removed", 6);
                 //sub step 1 verify power transfer
-                var mpp_360KPT_1 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_PT_Phase, 0, 0, MsgType.Received_Power_OL);
+                var mpp_360KPT_1 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, 0, 0, MsgType.Received_Power_OL);
                 if (mpp_360KPT_1 != null)
                 {
                     //sub step 2 -> verify eop cloak insufficient power
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                         var EOP_pkt = mpp_Cloak.qIMsgs.Find(x => x.msgType == MsgType.ReceivedPowerCloakEn && x.IsTesterMsg);
                         if (EOP_pkt != null)
                         {
-                            var eop_code = EOP_pkt.iMsgElements.GetMsgElement(MsgDecodedEnum.EndOfPowerTransferCode);
+                            var eop_code = EOP_pkt.iMsgElements.GetMsgElement(MsgDecodedEnum.End_Power_Transfer_Code);
                             if (eop_code != null)
                             {
                                 // Any EOP code other than 3 marks step 2 incomplete rather than
@@ -167,12 +167,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                             if (cloakexit_pkt != null)
                                             {
                                                 //validation of cloak exit
-                                                subTestResult_4.UpdateTestResult(cloakexit_pkt.msgType == MsgType.Ack ? TestResult.TR_PASS : TestResult.TR_FAIL);
+                                                subTestResult_4.UpdateTestResult(cloakexit_pkt.msgType == MsgType.ACK ? TestResult.TR_PASS : TestResult.TR_FAIL);
                                                 m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTestResult_4, cloakexit_pkt, $"{cloakexit_pkt.msgType} response for Report Packet in cloakExit");
                                                 testobj.AddTest(subTestResult_4);
 
                                                 //subt step 5 , get[PT_XId] and response in CloakExitPhase
-                                                var getRequest = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(pins[pins.Count - 1].qIMsgs, MsgType.Get, MsgDecodedEnum.ParameterId_Fsk);
+                                                var getRequest = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(pins[pins.Count - 1].qIMsgs, MsgType.Get_Request, MsgDecodedEnum.ParameterId_Fsk);
                                                 if (getRequest != null)
                                                 {
                                                     var res_GetRequest = m_ObjComm.obj_MPPhelper.GetQImessageResponse(pins[pins.Count - 1].qIMsgs, getRequest, MsgDecodedEnum.ResponseValue);
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                     testobj.AddTest(subTestResult_5);
 
                                                     //sub step 6 verify power transfer phase after cloak exit
-                                                    var mpp_PtPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_PT_Phase, pins[pins.Count - 1].index, 0, MsgType.Received_Power_OL);
+                                                    var mpp_PtPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, pins[pins.Count - 1].index, 0, MsgType.Received_Power_OL);
                                                     if (mpp_PtPhase != null)
                                                     {
                                                         var pkts_qua = mpp_PtPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Received_Power_OL);

@@ -145,7 +145,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     // PhaseBasedOnIllegalPacket.
                     Phase_Type phase = PhaseBasedOnIllegalPacket(illegal_packet);
 
-                    if (ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PHASE2, 0, 0, MsgType.ID, 0) != null)
+                    if (ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PHASE2, 0, 0, MsgType.Identification, 0) != null)
                     {
                         // The cloak phase is located by a FOD-type message in PHASE3.
                         QIPhaseControl cloakPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PHASE3, 0, 0, (MsgType)ExtendedMsgType.FOD, 0);
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                 {
                                     // A STR illegal packet passes only if its ack mask decodes to
                                     // 0xff, so that the transmitter was required to respond.
-                                    if (qIMsgs[0].msgType == MsgType.STR)
+                                    if (qIMsgs[0].msgType == MsgType.Data_Stream_Response)
                                     {
                                         if (qIMsgs[0].iMsgElements.GetMsgElement(MsgDecodedEnum.ACK_MASK_VAL).DecodedVal != 0xff)
                                         {
@@ -178,14 +178,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                     }
                                     else
                                         iLLpacketstest.UpdateTestResult(TestResult.PASS);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iLLpacketstest, qIMsgs[0], string.Format("{0} at {1}", qIMsgs[0].msgType, StaticHelpers.FormatTime(qIMsgs[0].dStartTime, Units.ms)));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iLLpacketstest, qIMsgs[0], string.Format("{0} at {1}", qIMsgs[0].msgType, StaticHelpers.FormatTime(qIMsgs[0].dStartTime, Units.MILLI)));
                                     testobj.AddTest(iLLpacketstest, true);
                                     if (msgClk_Exit != null)
                                     {
-                                        QIPhaseControl FODPing = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PHASE1, cloakExitPhase.index, 0, MsgType.FOD, 0);
+                                        QIPhaseControl FODPing = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PHASE1, cloakExitPhase.index, 0, MsgType.FOD_Status, 0);
                                         if (FODPing != null)
                                         {
-                                            QIMsg FODMsg = FODPing.qIMsgs.Find(x => x.msgType == MsgType.FOD);
+                                            QIMsg FODMsg = FODPing.qIMsgs.Find(x => x.msgType == MsgType.FOD_Status);
                                             // tTerminate runs from the end of the last illegal
                                             // packet to the end of the first FOD message in the
                                             // following PHASE1. For example, 0.100 s to 0.120 s is
@@ -196,13 +196,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                             if (t_Terminate <= (0.014 * 2))
                                             {
                                                 tterminatetest.UpdateTestResult(TestResult.PASS);
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tterminatetest, FODMsg.GlobalPktIndex, FODMsg.dStopTime, qIMsgs.Last().dStopTime, "Measured tTerminate is " + StaticHelpers.FormatTime(t_Terminate, Units.ms) + " within limit[<28ms], Measured at " + StaticHelpers.FormatTime(qIMsgs.Last().dStopTime, Units.ms));
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tterminatetest, FODMsg.GlobalPktIndex, FODMsg.dStopTime, qIMsgs.Last().dStopTime, "Measured tTerminate is " + StaticHelpers.FormatTime(t_Terminate, Units.MILLI) + " within limit[<28ms], Measured at " + StaticHelpers.FormatTime(qIMsgs.Last().dStopTime, Units.MILLI));
                                                 testobj.AddTest(tterminatetest, true);
                                             }
                                             else
                                             {
                                                 tterminatetest.UpdateTestResult(TestResult.FAIL);
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tterminatetest, FODMsg.GlobalPktIndex, FODMsg.dStopTime, qIMsgs.Last().dStopTime, "Measured tTerminate is " + StaticHelpers.FormatTime(t_Terminate, Units.ms) + " not within limit[<28ms], Measured at " + StaticHelpers.FormatTime(qIMsgs.Last().dStopTime, Units.ms));
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tterminatetest, FODMsg.GlobalPktIndex, FODMsg.dStopTime, qIMsgs.Last().dStopTime, "Measured tTerminate is " + StaticHelpers.FormatTime(t_Terminate, Units.MILLI) + " not within limit[<28ms], Measured at " + StaticHelpers.FormatTime(qIMsgs.Last().dStopTime, Units.MILLI));
                                                 testobj.AddTest(tterminatetest, true);
                                             }
                                             // The ping phase must come after the FOD ping, located
@@ -303,15 +303,15 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
             switch (testCaseID)
             {
                 case 1:
-                    return MsgType.ID;
+                    return MsgType.Identification;
                 case 2:
-                    return MsgType.RPP; //0x05
+                    return MsgType.Charge_Status; //0x05
                 case 3:
-                    return MsgType.CE; //0x06
+                    return MsgType.Control_Error; //0x06
                 case 4:
-                    return MsgType.FSK; //0x09
+                    return MsgType.Renegotiate; //0x09
                 case 5:
-                    return MsgType.STR; //0x15
+                    return MsgType.Data_Stream_Response; //0x15
                 case 6:
                     return MsgType.PNR;
                 case 7:
@@ -319,13 +319,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                 case 8:
                     return MsgType.LI_QX;
                 case 9:
-                    return MsgType.NEGOTIATION; //0x51
+                    return MsgType.Renegotiate; //0x51
                 case 10:
-                    return MsgType.EV_CHARGE_STATUS; //0x71
+                    return MsgType.Identification; //0x71
                 case 11:
-                    return MsgType.EPT;
+                    return MsgType.End_Power_Transfer;
                 case 12:
-                    return MsgType.SIG_STRENGTH; //0x03
+                    return MsgType.Signal_Strength; //0x03
                 case 13:
                     return MsgType.POWER_CAP;
                 default:
@@ -342,16 +342,16 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
         {
             // Maps each illegal packet to the phase type in which it is searched for. Types not
             // listed here go to PHASE4.
-            if (illegalPacket == MsgType.ID || illegalPacket == MsgType.STR || illegalPacket == MsgType.RPP
+            if (illegalPacket == MsgType.Identification || illegalPacket == MsgType.Data_Stream_Response || illegalPacket == MsgType.Charge_Status
                 || illegalPacket == MsgType.PNR || illegalPacket == MsgType.READY || illegalPacket == MsgType.RX_READY
                 || illegalPacket == MsgType.LI_QX || illegalPacket == MsgType.POWER_CAP)
                 return Phase_Type.PHASE2;
-            else if (illegalPacket == MsgType.SIG_STRENGTH)
+            else if (illegalPacket == MsgType.Signal_Strength)
                 return Phase_Type.PHASE7;
-            else if (illegalPacket == MsgType.CE || illegalPacket == MsgType.NEGOTIATION || illegalPacket == MsgType.EV_CHARGE_STATUS
-                || illegalPacket == MsgType.EPT)
+            else if (illegalPacket == MsgType.Control_Error || illegalPacket == MsgType.Renegotiate || illegalPacket == MsgType.Identification
+                || illegalPacket == MsgType.End_Power_Transfer)
                 return Phase_Type.PHASE8;
-            else if (illegalPacket == MsgType.FSK)
+            else if (illegalPacket == MsgType.Renegotiate)
                 return Phase_Type.PHASE5;
             else
                 return Phase_Type.PHASE4;

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                             QIPhaseControl pingPhase = QiPktData.QIPhaseControl.FindLast(x => (x.index > PTcloakSequence.index && x.qIMsgs.Find(y => y.iMsgInd < cloakExit.iMsgInd) != null) && (x.PhaseType == Phase_Type.Digital_Ping));
                             if (pingPhase != null)
                             {
-                                QIPhaseControl detachPhase = QiPktData.QIPhaseControl.Find(x => x.index > pingPhase.index && x.PhaseType == Phase_Type.Power_Transfer);
+                                QIPhaseControl detachPhase = QiPktData.QIPhaseControl.Find(x => x.index > pingPhase.index && x.PhaseType == Phase_Type.Power_transfer_Phase);
                                 if (detachPhase != null)
                                 {
                                     var powersignalStart = pingPhase.qIMsgs.Find(x => x.msgType == Gen_MsgType.PWR_CONTROL_MSG);

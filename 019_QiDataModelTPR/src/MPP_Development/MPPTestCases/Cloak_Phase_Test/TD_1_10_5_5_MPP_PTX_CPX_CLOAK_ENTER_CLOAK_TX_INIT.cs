@@ -62,7 +62,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     var coilType = CoilType.TxCoil5_1v1;
                     // Test number 5 and the cloak phase select the sequence on the tester; the
                     // exit test uses 6 with the same coil.
-                    this.ObjComm.startTestCase_MPP(5, coilType, MPP_TestCase_Phase.CloakTest);
+                    this.ObjComm.startTestCase_MPP(5, coilType, MPP_TestCase_Phase.Cloak_Phase);
                     this.ObjComm.Pol_UserInteractions(TestAction.BlackBoxPowerOn, CoilType.NPP_Coil, true);
                     this.ObjComm.Pol_UserInteractions(TestAction.SendPing, coilType, true);
                     // Blocks until the tester reports the cloak messages or the wait limits run
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
             // later ones are absent.
             try
             {
-                var Ptphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase);
+                var Ptphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (Ptphase != null)
                 {
                     // The cloak search is anchored on the tester's DSR/POLL in the negotiation

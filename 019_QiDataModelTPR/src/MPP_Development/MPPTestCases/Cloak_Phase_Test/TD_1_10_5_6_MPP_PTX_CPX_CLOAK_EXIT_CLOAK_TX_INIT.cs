@@ -59,7 +59,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                 {
                     //Create Test case on NPP page
                     var coilType = CoilType.TxCoil5_1v1;
-                    this.ObjComm.startTestCase_MPP(6, coilType, MPP_TestCase_Phase.CloakTest);
+                    this.ObjComm.startTestCase_MPP(6, coilType, MPP_TestCase_Phase.Cloak_Phase);
                     this.ObjComm.Pol_UserInteractions(TestAction.BlackBoxPowerOn, CoilType.NPP_Coil, true);
                     this.ObjComm.Pol_UserInteractions(TestAction.SendPing, coilType, true);
                     this.ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>()));
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
             var v_t_atn_res = new QITestResult("TD_1_10_5_6 : Verify DSR/POLL packet and t_atn", 5);
             try
             {
-                var Ptphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase);
+                var Ptphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (Ptphase != null)
                 {
                     // Unlike the entry test, this match does not require the DSR/POLL to come from
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                         // A control error is the expected reply to
                                                         // report[PRx ID]; any other reply type fails.
                                                         v_prx_rpt_resp.UpdateTestResult(report_PRx_ID_Resp.msgType == MsgType.MtpMsgControlError ? TestResult.PASS : TestResult.FAIL);
-                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_prx_rpt_resp, report_PRx_ID_Resp, "Response for report[PRx ID] packet at " + report_PRx_ID_Resp.dStartTime.FormatTime(Units.msec));
+                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_prx_rpt_resp, report_PRx_ID_Resp, "Response for report[PRx ID] packet at " + report_PRx_ID_Resp.dStartTime.FormatTime(Units.MILLI));
                                                     }
                                                     else
                                                     {
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                         if (get_PRx_ID_Resp != null)
                                                         {
                                                             v_prx_getxid_resp.UpdateTestResult(get_PRx_ID_Resp.msgType == MsgType.MtpMsgData ? TestResult.PASS : TestResult.FAIL);
-                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_prx_getxid_resp, get_PRx_ID_Resp, "Response for GET[PTx XID] packet at " + get_PRx_ID_Resp.dStartTime.FormatTime(Units.msec));
+                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_prx_getxid_resp, get_PRx_ID_Resp, "Response for GET[PTx XID] packet at " + get_PRx_ID_Resp.dStartTime.FormatTime(Units.MILLI));
                                                         }
                                                         else
                                                         {
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                     // The first negotiation phase after this cloak phase
                                                     // that carries MPP power transfer marks the return
                                                     // to power transfer.
-                                                    var afterCloak_Mpp_Ptphase = QiPktData.QIPhaseControl.Find(x => x.index > cloak.index && x.PhaseType == Phase_Type.NegotiationPhase && x.qIMsgs.Find(y => y.msgType == MsgType.MPP_PowerTransfer) != null);
+                                                    var afterCloak_Mpp_Ptphase = QiPktData.QIPhaseControl.Find(x => x.index > cloak.index && x.PhaseType == Phase_Type.Negotiation_phase && x.qIMsgs.Find(y => y.msgType == MsgType.MPP_PowerTransfer) != null);
                                                     if (afterCloak_Mpp_Ptphase != null)
                                                     {
                                                         // A calibration phase between the cloak phase and
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                         var PT_DSR_Poll = ObjComm.obj_MPPhelper.GetExpectedQIMessage(afterCloak_Mpp_Ptphase.qIMsgs, MsgType.MtpMsgsPBidsInfo, MsgDecodedEnum.Is_DSR_POLL);
                                                         if (PT_DSR_Poll != null)
                                                         {
-                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_t_atn_res, PT_DSR_Poll, "DSR/POLL packet found in protocol sequence at " + PT_DSR_Poll.dStartTime.FormatTime(Units.msec));
+                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(v_t_atn_res, PT_DSR_Poll, "DSR/POLL packet found in protocol sequence at " + PT_DSR_Poll.dStartTime.FormatTime(Units.MILLI));
                                                             if (get_PRx_ID_Resp != null)
                                                             {
                                                                 // Time from the end of the GET[PTx XID] reply to the

@@ -115,7 +115,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
             try
             {
                 //sub step 1
-                QIPhaseControl mpp_360KHz = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_PT_Phase, 0, 0, MsgType.Received_Power_OL, 0);
+                QIPhaseControl mpp_360KHz = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, 0, 0, MsgType.Received_Power_OL, 0);
                 if (mpp_360KHz != null)
                 {
                     //sub step 2 -> verify eop cloak insufficient power
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     {
                         // This finds the last ReceivedPowerCloakEn with EOP code 3 in each phase;
                         // the loop stops at the first phase that has one.
-                        var pkt_EOP_I_P = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phase.qIMsgs, MsgType.ReceivedPowerCloakEn, MsgDecodedEnum.EndOfPowerTransferCode,3);
+                        var pkt_EOP_I_P = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phase.qIMsgs, MsgType.ReceivedPowerCloakEn, MsgDecodedEnum.End_Power_Transfer_Code,3);
                         if (pkt_EOP_I_P != null)
                         {
                             subTestResult_2.UpdateTestResult(TestResult.TR_PASS);
@@ -168,10 +168,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                             //sub step 4
                             //get identification signal before cloak phase with PRX Id
                             var cloakid = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhases_clk[qIPhases_clk.Count-1].index 
-                            && x.qIMsgs.Find(y => y.msgType == MsgType.Id)!=null);
+                            && x.qIMsgs.Find(y => y.msgType == MsgType.Identification)!=null);
                             if (cloakid != null)
                             {
-                                QIMsg ReportPkt = cloakid.qIMsgs.Find(x => x.msgType == MsgType.Id);
+                                QIMsg ReportPkt = cloakid.qIMsgs.Find(x => x.msgType == MsgType.Identification);
                                 // GetMsgElement is dereferenced directly; a packet without
                                 // IdContinued throws and ends in the catch.
                                 var PRX_ID = ReportPkt.iMsgElements.GetMsgElement(MsgDecodedEnum.IdContinued).DecodedVal;

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                     // Exactly one helper is added per run. ValidateTest reads only the first one,
                     // so a reused instance would validate stale data from an earlier run.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, cType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, cType));
                 }
                 ObjComm.Stop_Service(testCase.TestId);
             }
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     timeout = new QITestResult("TD_1_10_5_9 : Verify Pla_timeout", 7);
                 // Every later phase search is anchored on this power transfer phase index. If it
                 // is missing, only the load-ramp NA entry is reported.
-                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_PT, 0, 0, MsgType.MPP_LDScan);
+                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, 0, 0, MsgType.MPP_LDScan);
                 if (qIPhase_PT_360 != null)
                 {
                     // A missing load-ramp-complete assertion adds an NA entry but does not stop
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                     }
                     // The negotiation phase is taken as the last one before the 360 kHz power
                     // transfer phase, so an earlier negotiation in the same capture is ignored.
-                    QIPhaseControl NegotiatePhase = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Negotiate && x.index < qIPhase_PT_360.index);
+                    QIPhaseControl NegotiatePhase = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Negotiation_phase && x.index < qIPhase_PT_360.index);
                     if (NegotiatePhase != null)
                     {
                         // The last SRQ/cloak request in the negotiation phase is used, so a
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                                         else
                                                             msgId = MsgType.MPP_LDScan;
 
-                                                        QIPhaseControl MMPPT_Cloak = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_PT, CloakPhases[CloakPhases.Count - 1].index, 0, msgId);
+                                                        QIPhaseControl MMPPT_Cloak = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, CloakPhases[CloakPhases.Count - 1].index, 0, msgId);
                                                         if (MMPPT_Cloak != null)
                                                         {
 

@@ -151,7 +151,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             ctrlstbl.UpdateTestResult(meanpower > mintolerance ? TestResult.PASS : TestResult.Info);
                                             // The mapped range runs from the start of the stable
                                             // window to its end (start plus stable duration).
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ctrlstbl, xcepkt.GlobalPktIndex, mean_starttime, mean_starttime + stable_duration, $"{(ctrlstbl.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(mean_starttime, Units.us)}");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ctrlstbl, xcepkt.GlobalPktIndex, mean_starttime, mean_starttime + stable_duration, $"{(ctrlstbl.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(mean_starttime, Units.MICRO)}");
                                         }
                                         else
                                         {
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                 testobj.AddTest(achal);
 
                                 //Validate TDTS
-                                var tdts_s_adtList = ObjComm.obj_MPPhelper.filterQimsgWithSADT(QIPktData.qIMsgs.FindAll(x => x.iMsgInd > eds_360.qIMsgs.Last().iMsgInd && !x.IsTesterMsg), MsgType.S_ADC, MsgType.S_ADT, false);
+                                var tdts_s_adtList = ObjComm.obj_MPPhelper.filterQimsgWithSADT(QIPktData.qIMsgs.FindAll(x => x.iMsgInd > eds_360.qIMsgs.Last().iMsgInd && !x.IsTesterMsg), MsgType.Simultaneous_Auxilory_Data_Control, MsgType.S_ADT, false);
                                 verifyTDTS(tdts_s_adtList, tdts);
                                 testobj.AddTest(tdts);
 
@@ -259,10 +259,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                             if (!isalltdtspassed)
                             {
                                 isalltdtspassed = true;
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, tdtsList[i].GlobalPktIndex, tdtsList[i].dStartTime, tdtsList[i + 1].dStartTime, $"Measured Tdts is {StaticHelpers.FormatTime(timePassed, Units.us)} from {tdtsList[i].msgType} {StaticHelpers.FormatTime(tdtsList[i].dStartTime, Units.us)} to {tdtsList[i + 1].msgType} {StaticHelpers.FormatTime(tdtsList[i + 1].dStartTime, Units.us)}, Limit: tdts ≤ 5000ms ");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, tdtsList[i].GlobalPktIndex, tdtsList[i].dStartTime, tdtsList[i + 1].dStartTime, $"Measured Tdts is {StaticHelpers.FormatTime(timePassed, Units.MICRO)} from {tdtsList[i].msgType} {StaticHelpers.FormatTime(tdtsList[i].dStartTime, Units.MICRO)} to {tdtsList[i + 1].msgType} {StaticHelpers.FormatTime(tdtsList[i + 1].dStartTime, Units.MICRO)}, Limit: tdts ≤ 5000ms ");
                             }
                             else
-                                itest.UpdateTestDesc($"Measured Tdts is {StaticHelpers.FormatTime(timePassed, Units.us)} from {tdtsList[i].msgType} {StaticHelpers.FormatTime(tdtsList[i].dStartTime, Units.us)} to {tdtsList[i + 1].msgType} {StaticHelpers.FormatTime(tdtsList[i + 1].dStartTime, Units.us)}, Limit: tdts ≤ 5000ms ", -1);
+                                itest.UpdateTestDesc($"Measured Tdts is {StaticHelpers.FormatTime(timePassed, Units.MICRO)} from {tdtsList[i].msgType} {StaticHelpers.FormatTime(tdtsList[i].dStartTime, Units.MICRO)} to {tdtsList[i + 1].msgType} {StaticHelpers.FormatTime(tdtsList[i + 1].dStartTime, Units.MICRO)}, Limit: tdts ≤ 5000ms ", -1);
 
                         }
                         else
@@ -286,21 +286,21 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
 
                     // One within-limit example is reported per ordered pair of types. Only the
                     // first is mapped; the other three are added as descriptions.
-                    var s_s = getExpectedSequence(newList, MsgType.S_ADC, MsgType.S_ADT);
+                    var s_s = getExpectedSequence(newList, MsgType.Simultaneous_Auxilory_Data_Control, MsgType.S_ADT);
                     var s_r = getExpectedSequence(newList, MsgType.S_ADT, MsgType.S_ADT);
-                    var r_s = getExpectedSequence(newList, MsgType.S_ADT, MsgType.S_ADC);
-                    var r_r = getExpectedSequence(newList, MsgType.S_ADC, MsgType.S_ADC);
+                    var r_s = getExpectedSequence(newList, MsgType.S_ADT, MsgType.Simultaneous_Auxilory_Data_Control);
+                    var r_r = getExpectedSequence(newList, MsgType.Simultaneous_Auxilory_Data_Control, MsgType.Simultaneous_Auxilory_Data_Control);
 
                     // An empty list means no pair of that kind was found. The Count > 1 check
                     // skips it.
                     if (s_s.Count > 1)
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, s_s[0].GlobalPktIndex, s_s[0].dStartTime, s_s[1].dStartTime, $"Measured Tdts is {StaticHelpers.FormatTime(s_s[1].dStartTime - s_s[0].dStartTime, Units.us)}  from {s_s[0].msgType} {StaticHelpers.FormatTime(s_s[0].dStartTime, Units.us)} to {s_s[1].msgType} {StaticHelpers.FormatTime(s_s[1].dStartTime, Units.us)}, Limit: tdts ≤ 5000ms ");
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, s_s[0].GlobalPktIndex, s_s[0].dStartTime, s_s[1].dStartTime, $"Measured Tdts is {StaticHelpers.FormatTime(s_s[1].dStartTime - s_s[0].dStartTime, Units.MICRO)}  from {s_s[0].msgType} {StaticHelpers.FormatTime(s_s[0].dStartTime, Units.MICRO)} to {s_s[1].msgType} {StaticHelpers.FormatTime(s_s[1].dStartTime, Units.MICRO)}, Limit: tdts ≤ 5000ms ");
                     if (s_r.Count > 1)
-                        itest.UpdateTestDesc($"Measured Tdts is {StaticHelpers.FormatTime(s_r[1].dStartTime - s_r[0].dStartTime, Units.us)} from {s_r[0].msgType} {StaticHelpers.FormatTime(s_r[0].dStartTime, Units.us)} to {s_r[1].msgType} {StaticHelpers.FormatTime(s_r[1].dStartTime, Units.us)}, Limit: tdts ≤ 5000ms ", -1);
+                        itest.UpdateTestDesc($"Measured Tdts is {StaticHelpers.FormatTime(s_r[1].dStartTime - s_r[0].dStartTime, Units.MICRO)} from {s_r[0].msgType} {StaticHelpers.FormatTime(s_r[0].dStartTime, Units.MICRO)} to {s_r[1].msgType} {StaticHelpers.FormatTime(s_r[1].dStartTime, Units.MICRO)}, Limit: tdts ≤ 5000ms ", -1);
                     if (r_s.Count > 1)
-                        itest.UpdateTestDesc($"Measured Tdts is {StaticHelpers.FormatTime(r_s[1].dStartTime - r_s[0].dStartTime, Units.us)} from {r_s[0].msgType} {StaticHelpers.FormatTime(r_s[0].dStartTime, Units.us)} to {r_s[1].msgType} {StaticHelpers.FormatTime(r_s[1].dStartTime, Units.us)}, Limit: tdts ≤ 5000ms ", -1);
+                        itest.UpdateTestDesc($"Measured Tdts is {StaticHelpers.FormatTime(r_s[1].dStartTime - r_s[0].dStartTime, Units.MICRO)} from {r_s[0].msgType} {StaticHelpers.FormatTime(r_s[0].dStartTime, Units.MICRO)} to {r_s[1].msgType} {StaticHelpers.FormatTime(r_s[1].dStartTime, Units.MICRO)}, Limit: tdts ≤ 5000ms ", -1);
                     if (r_r.Count > 1)
-                        itest.UpdateTestDesc($"Measured Tdts is {StaticHelpers.FormatTime(r_r[1].dStartTime - r_r[0].dStartTime, Units.us)}from {r_r[0].msgType} {StaticHelpers.FormatTime(r_r[0].dStartTime, Units.us)} to {r_r[1].msgType} {StaticHelpers.FormatTime(r_r[1].dStartTime, Units.us)}, Limit: tdts ≤ 5000ms ", -1);
+                        itest.UpdateTestDesc($"Measured Tdts is {StaticHelpers.FormatTime(r_r[1].dStartTime - r_r[0].dStartTime, Units.MICRO)}from {r_r[0].msgType} {StaticHelpers.FormatTime(r_r[0].dStartTime, Units.MICRO)} to {r_r[1].msgType} {StaticHelpers.FormatTime(r_r[1].dStartTime, Units.MICRO)}, Limit: tdts ≤ 5000ms ", -1);
 
                 }
 

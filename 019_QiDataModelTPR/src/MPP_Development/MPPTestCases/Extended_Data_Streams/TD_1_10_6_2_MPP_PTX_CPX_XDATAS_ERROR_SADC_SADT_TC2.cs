@@ -125,7 +125,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             // Mean power above the lower bound of a 5/5 tolerance
                                             // window passes. Otherwise the result is Info.
                                             ctrlstbl.UpdateTestResult(meanpower > mintolerance ? TestResult.PASS : TestResult.Info);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ctrlstbl, xcepkt.GlobalPktIndex, mean_starttime, mean_starttime + stable_duration, $"{(ctrlstbl.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(mean_starttime, Units.us)}");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ctrlstbl, xcepkt.GlobalPktIndex, mean_starttime, mean_starttime + stable_duration, $"{(ctrlstbl.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(mean_starttime, Units.MICRO)}");
                                         }
                                         else
                                         {
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                 else
                                                 {
                                                     resendSADC.UpdateTestResult(TestResult.FAIL);
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resendSADC, afterResendsadt, $"{beforeResendsadt.msgType} Payload content was not matching with {afterResendsadt.msgType} at {StaticHelpers.FormatTime(afterResendsadt.dStartTime, Units.us)}.");
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resendSADC, afterResendsadt, $"{beforeResendsadt.msgType} Payload content was not matching with {afterResendsadt.msgType} at {StaticHelpers.FormatTime(afterResendsadt.dStartTime, Units.MICRO)}.");
                                                 }
                                             }
                                             else if (beforeResendsadt == null || (afterResendsadt != null && afterResendsadt.msgType != beforeResendsadt.msgType))

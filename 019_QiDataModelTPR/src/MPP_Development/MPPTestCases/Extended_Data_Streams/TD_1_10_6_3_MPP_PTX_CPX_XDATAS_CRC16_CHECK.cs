@@ -112,12 +112,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                     // The name refers to 360 kHz, and the failure text below says the same, but
                     // the frequency is not passed here and the arguments ask only for a
                     // negotiation phase that holds an EDS message.
-                    var NegotiationPhase360Hz = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.EDS, 0);
+                    var NegotiationPhase360Hz = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Enabled_Data_Streams, 0);
                     if (NegotiationPhase360Hz != null)
                     {
                         // Looks for an EDS message decoded as PP_HSC_PRI inside that negotiation
                         // phase.
-                        var EDS_Pkt = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase360Hz.qIMsgs, MsgType.EDS, MsgDecodedEnum.PP_HSC_PRI, -1);
+                        var EDS_Pkt = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase360Hz.qIMsgs, MsgType.Enabled_Data_Streams, MsgDecodedEnum.PP_HSC_PRI, -1);
                         #region Verify EDS packet
                         {
 
@@ -134,13 +134,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     // The power transfer phase is searched for from the
                                     // negotiation phase index onward, so a power transfer phase
                                     // before negotiation is not picked.
-                                    AppFrameWork.QIPhaseControl MPP_PT_Phase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, NegotiationPhase360Hz.index, 0, MsgType.XCE, 0);
+                                    AppFrameWork.QIPhaseControl MPP_PT_Phase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, NegotiationPhase360Hz.index, 0, MsgType.Extended_Control_Error, 0);
                                     if (MPP_PT_Phase != null)
                                     {
                                         // Load ramp end and the idle operating point assertion
                                         // must come in order after the first message of the power
                                         // transfer phase; each Find returns the earliest match.
-                                        AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LOAD_RAMP_END);
+                                        AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.Load_Ramp_End);
                                         if (loadrampEnd != null)
                                         {
                                             AssersionMsg ideal_op_pt = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XCE_VideLESS_0X21 && x.iMsgInd > loadrampEnd.iMsgInd);
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                     // The check is strict, so an average power exactly
                                                     // at _Pmin fails.
                                                     ControlStability.UpdateTestResult(_AvgPower > _Pmin ? TestResult.PASS : TestResult.FAIL);
-                                                    m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ControlStability, xce_Sss.GlobalPktIndex, _stableStartTime, _stableStartTime + _stableDuration, (ControlStability.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_stableStartTime, Units.Sec));
+                                                    m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ControlStability, xce_Sss.GlobalPktIndex, _stableStartTime, _stableStartTime + _stableDuration, (ControlStability.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_stableStartTime, Units.SECONDS));
                                                 }
                                                 else
                                                 {
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                                 // treats as ERR_CRC. If any S-DSR from the PTx lacks
                                                                 // that element, DecodedVal throws and the catch ends
                                                                 // the rest of the validation.
-                                                                QIMsg crcError = Get_Certificate.QiMsgs.Find(x => !x.IsTesterMsg && x.msgType == MsgType.S_DSR && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SDSR_CODE).DecodedVal == 3);
+                                                                QIMsg crcError = Get_Certificate.QiMsgs.Find(x => !x.IsTesterMsg && x.msgType == MsgType.Simultaneous_Data_Stream_Response && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SDSR_CODE).DecodedVal == 3);
                                                                 // Here no CRC error during Get_Certificate is the
                                                                 // pass case; a CRC error at this point gives ERROR,
                                                                 // not FAILED.
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                             // request 3 after the certificate exchange, while
                                                             // the S-DSR search below takes the first reply after
                                                             // it.
-                                                            QIMsg S_ADC_Pkt = afterCertificate.FindLast(x => x.msgType == MsgType.S_ADC && (int)x.iMsgElements.GetMsgElement(MsgDecodedEnum.SADC_REQUEST).DecodedVal == 3 && x.IsTesterMsg);
+                                                            QIMsg S_ADC_Pkt = afterCertificate.FindLast(x => x.msgType == MsgType.Simultaneous_Auxilory_Data_Control && (int)x.iMsgElements.GetMsgElement(MsgDecodedEnum.SADC_REQUEST).DecodedVal == 3 && x.IsTesterMsg);
                                                             if (S_ADC_Pkt != null)
                                                             {
                                                                 S_ADC.UpdateTestResult(TestResult.PASS);
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                                     // Searches the whole capture by message index, not
                                                                     // only afterCertificate, for the first PTx S-DSR
                                                                     // after the chosen S-ADC.
-                                                                    QIMsg S_DSR_Pkt = QIPktData.qIMsgs.Find(x => x.iMsgInd > S_ADC_Pkt.iMsgInd && x.msgType == MsgType.S_DSR && !x.IsTesterMsg);
+                                                                    QIMsg S_DSR_Pkt = QIPktData.qIMsgs.Find(x => x.iMsgInd > S_ADC_Pkt.iMsgInd && x.msgType == MsgType.Simultaneous_Data_Stream_Response && !x.IsTesterMsg);
                                                                     if (S_DSR_Pkt != null)
                                                                     {
                                                                         // A reply whose code is not 3 gives ERROR, while a

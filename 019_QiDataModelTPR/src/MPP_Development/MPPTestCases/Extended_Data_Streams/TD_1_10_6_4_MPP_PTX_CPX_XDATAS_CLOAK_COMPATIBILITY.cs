@@ -114,7 +114,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                 QiDataResultsModel.QITestResult restrem_sub_tst = new QiDataResultsModel.QITestResult("TD_1_10_6_4 : Verify PTx restart strem open, payload transfer and close sequence ", 8); //  PTx restart stream after interrupt with payload packet
 
                 /// step1  verify negotiation tests....
-                QIPhaseControl Neg_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg_Phase, 0, 0, MsgType.XDS, 0);
+                QIPhaseControl Neg_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.XDS, 0);
                 // Negotiation must contain an XDS packet, or nothing after it is checked.
                 if (Neg_Phase != null)
                 {
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                 // Load ramp end and then the ideal state assertion are looked up
                                 // by message index. This keeps the order power phase start, then
                                 // load ramp end, then ideal state.
-                                AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRampEnd);
+                                AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.Load_Ramp_End);
                                 if (loadrampEnd != null)
                                 {
                                     AssersionMsg IdealAssertion = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XCE_IdealState && x.iMsgInd > loadrampEnd.iMsgInd);
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             // maximum is computed but not checked.
                                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out double minpower, out double maxpower);
                                             atn_sub_tst.UpdateTestResult(avg_P_rect > minpower ? TestResult.PASS : TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(atn_sub_tst, Xpe_iPkt.GlobalPktIndex, stablepoint_start, stablepoint_start + stablepoint_duration, (atn_sub_tst.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + stablepoint_start.FormatTime(Units.Seconds));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(atn_sub_tst, Xpe_iPkt.GlobalPktIndex, stablepoint_start, stablepoint_start + stablepoint_duration, (atn_sub_tst.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + stablepoint_start.FormatTime(Units.SECONDS));
                                         }
                                         else
                                         {
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             if (reportMsg != null)
                                             {
                                                 validCloakPhase = phase;
-                                                QIMsg getXidMsg = phase.qIMsgs.Find(x => x.msgType == MsgType.GET && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_Request).DecodedVal == 0);
+                                                QIMsg getXidMsg = phase.qIMsgs.Find(x => x.msgType == MsgType.Get_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_Request).DecodedVal == 0);
                                                 if (getXidMsg != null)
                                                 {
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(cloak_sub_tst, phase.qIMsgs.First().GlobalPktIndex, phase.qIMsgs.First().dStartTime, phase.qIMsgs.Last().dStopTime, "");

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                 QiDataResultsModel.QITestResult atn_sub_tst = new QiDataResultsModel.QITestResult("TD_1_10_6_5 : Verify control stability", 4);  //  control stabiltiy
 
                 /// step1  verify negotiation tests....
-                QIPhaseControl Neg_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg_Phase, 0, 0, MsgType.XDS, 0);
+                QIPhaseControl Neg_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.XDS, 0);
                 if (Neg_Phase != null)
                 {
                     // The XDS packet is taken from the negotiation phase. Without it the EDS
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                             QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pwr_Phase, Neg_Phase.index, 0, MsgType.XCP, 0);
                             if (MPP_PT_Phase != null)
                             {
-                                AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRampEnd);
+                                AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.Load_Ramp_End);
                                 if (loadrampEnd != null)
                                 {
                                     AssersionMsg IdealAssertion = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XCE_IdealState && x.iMsgInd > loadrampEnd.iMsgInd);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                             // strictly above the lower tolerance bound from
                                             // GetMin_Max_PowerTolerance.
                                             atn_sub_tst.UpdateTestResult(avg_P_rect > minpower ? TestResult.PASS : TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(atn_sub_tst, Xpe_iPkt.GlobalPktIndex, stablepoint_start, stablepoint_start + stablepoint_duration, (atn_sub_tst.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + stablepoint_start.FormatTime(Units.Seconds));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(atn_sub_tst, Xpe_iPkt.GlobalPktIndex, stablepoint_start, stablepoint_start + stablepoint_duration, (atn_sub_tst.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + stablepoint_start.FormatTime(Units.SECONDS));
                                         }
                                         else
                                         {

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                 // The case number 6 passed here selects this test's setup and must stay in step
                 // with the TD_1_10_6_6 identity of this class.
                 ObjComm.startTestCase_MPP(6, uur_ct,
-                        MPP_TestCase_Phase.MPP_Power_Transfer, true, true);
+                        MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
                 // The load step is requested before the ping, so the target load is already in
                 // place when the power transfer phase begins.
                 ObjComm.Pol_UserInteractions(TestAction.PERFORM_LOAD_STEP, CoilType.TPC750LRCR);
@@ -107,11 +107,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                 // Searches from index 0 for the negotiation phase that holds an EDS packet; its
                 // index later bounds the power transfer search.
                 QIPhaseControl negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Negotiation,
-                    0, 0, MsgType.EDS_Type);//Negotiation phase
+                    0, 0, MsgType.Enabled_Data_Streams);//Negotiation phase
                 if (negotiation != null)
                 {
                     #region Verify extended subframe
-                    QIMsg eds = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiation.qIMsgs, MsgType.EDS_Type, MsgDecodedEnum.EDS_STREAM_TYPE);
+                    QIMsg eds = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiation.qIMsgs, MsgType.Enabled_Data_Streams, MsgDecodedEnum.EDS_STREAM_TYPE);
                     if (eds != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_EDS(testres_2, eds, 2);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                             // The EDS result is added only once a response exists; otherwise the
                             // failure branches below add it with their own verdict.
                             testobj.AddTest(testres_2);
-                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer,
+                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase,
                                                                                     negotiation.index, 0, MsgType.Power_Transfer_Type);
                             if (MPP_PT_Phase != null)
                             {
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     // A respond command value of 3 marks the SADC/Close packet
                                     // that carries the reported CRC in its requested value
                                     // element.
-                                    var SADC_close = msg_cresp.QiMsgs.Find(x => x.msgType == MsgType.SADC
+                                    var SADC_close = msg_cresp.QiMsgs.Find(x => x.msgType == MsgType.Simultaneous_Auxilory_Data_Control
                                                                   && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.GEN_PKT_RESPOND_COMMAND
                                                                                                 && y.ParamValue == 3) != null);
                                     if (SADC_close != null)
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     // The same CRC routine and the same SADC/Close lookup are
                                     // applied to the CHALLENGE_AUTH payload.
                                     ushort calculatedCRC_auth = CalculateCRC(msg_authchlng.Payload.ToArray());
-                                    var SADC_close_auth = msg_authchlng.QiMsgs.Find(x => x.msgType == MsgType.SADC
+                                    var SADC_close_auth = msg_authchlng.QiMsgs.Find(x => x.msgType == MsgType.Simultaneous_Auxilory_Data_Control
                                                                   && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.GEN_PKT_RESPOND_COMMAND
                                                                                                 && y.ParamValue == 3) != null);
                                     if (SADC_close_auth != null)

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                 // Case number 7 selects the setup for this test and must match the TD_1_10_6_7
                 // identity of this class.
                 ObjComm.startTestCase_MPP(7, uur_ct,
-                        MPP_TestCase_Phase.MPP_Power_Transfer, true, true);
+                        MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.PERFORM_LOAD_STEP, CoilType.TPC750LRCR);
                 ObjComm.Pol_UserInteractions(TestAction.INITIATE_PING, uur_ct);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -86,11 +86,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                 QITestResult testres_8 = new QITestResult("TD_1_10_6_7 : Verify control stability", 4);
                 
                 QIPhaseControl negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Negotiation,
-                    0, 0, MsgType.EDS_Type);//Negotiation phase
+                    0, 0, MsgType.Enabled_Data_Streams);//Negotiation phase
                 if (negotiation != null)
                 {
                     #region Verify extended subframe
-                    QIMsg eds = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiation.qIMsgs, MsgType.EDS_Type, MsgDecodedEnum.EDS_STREAM_TYPE);
+                    QIMsg eds = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiation.qIMsgs, MsgType.Enabled_Data_Streams, MsgDecodedEnum.EDS_STREAM_TYPE);
                     if (eds != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_EDS(testres_2, eds, 2);
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                         if (msg_AER != null)
                         {
                             testobj.AddTest(testres_2);
-                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Power_Transfer,
+                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase,
                                                                                     negotiation.index, 0, MsgType.Power_Transfer_Type);
                             if (MPP_PT_Phase != null)
                             {
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                 if (msg_auth != null)
                                 {
                                     // find sadc thn find Error_CRC(S-DSR) in Certifcate req then verify re transmission of SADC/CR
-                                    QIMsg msg_SADC_close = MPP_PT_Phase.qIMsgs.Find(x => x.msgType == MsgType.SADC
+                                    QIMsg msg_SADC_close = MPP_PT_Phase.qIMsgs.Find(x => x.msgType == MsgType.Simultaneous_Auxilory_Data_Control
                                                               && x.iMsgInd > msg_auth.QiMsgs.Last().iMsgInd
                                                               && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.GEN_PKT_RESPOND_COMMAND
                                                                                             && y.ParamValue == 3) != null);
@@ -162,12 +162,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     {
                                         // Any SDSR after the close is taken as the error report;
                                         // its contents are not checked here.
-                                        var msg_SDSR_err = MPP_PT_Phase.qIMsgs.Find(x => x.msgType == MsgType.SDSR && x.iMsgInd > msg_SADC_close.iMsgInd);
+                                        var msg_SDSR_err = MPP_PT_Phase.qIMsgs.Find(x => x.msgType == MsgType.Simultaneous_Data_Stream_Response && x.iMsgInd > msg_SADC_close.iMsgInd);
                                         if (msg_SDSR_err != null)
                                         {
                                             // A respond command value of 4, in contrast to 3 for
                                             // Close, marks the SADC that follows the error.
-                                            var msg_new_SADC_close = MPP_PT_Phase.qIMsgs.Find(x => x.msgType == MsgType.SADC
+                                            var msg_new_SADC_close = MPP_PT_Phase.qIMsgs.Find(x => x.msgType == MsgType.Simultaneous_Auxilory_Data_Control
                                                   && x.iMsgInd > msg_SDSR_err.iMsgInd
                                                   && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.GEN_PKT_RESPOND_COMMAND
                                                                                 && y.ParamValue == 4) != null);

@@ -120,7 +120,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                     // The search runs from phase index 0 and takes the negotiation phase held at
                     // the 360 kHz command. The power transfer lookup below starts from that
                     // phase's index.
-                    QIPhaseControl QIP_Neg360_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, 0, 0, MsgType._360K_Communications_Mode_Command);
+                    QIPhaseControl QIP_Neg360_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType._360K_Communications_Mode_Command);
                     if (QIP_Neg360_phase != null)
                     {
                         QIMsg cmdToTest = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIP_Neg360_phase.qIMsgs, MsgType._360K_Communications_Mode_Command, MsgDecodedEnum.EDS_Data_Payload, -1);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     // ignored.
                                     QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.
                                         GetExpectedQIphase(QIPktData.QIPhaseControl,
-                                        Phase_Type.Power_Transfer_Phase, QIP_Neg360_phase.index, 0, MsgType._353K_MPP_Communications_Mode);
+                                        Phase_Type.Power_transfer_Phase, QIP_Neg360_phase.index, 0, MsgType._353K_MPP_Communications_Mode);
 
                                     if (MPP_PT_Phase != null)
                                     {
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                     // The mapped time window runs from the start of the
                                                     // stable period for its settle duration, for example
                                                     // 2.0 s plus 0.5 s gives 2.0 to 2.5 s.
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, qimsgbefore_XCE.GlobalPktIndex, stblsttime, stblsttime + stblsetdurtn, ((control_stability.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stblsttime, AppFrameWork.Units.Seconds)));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, qimsgbefore_XCE.GlobalPktIndex, stblsttime, stblsttime + stblsetdurtn, ((control_stability.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stblsttime, AppFrameWork.Units.SECONDS)));
 
                                                 }
                                                 else

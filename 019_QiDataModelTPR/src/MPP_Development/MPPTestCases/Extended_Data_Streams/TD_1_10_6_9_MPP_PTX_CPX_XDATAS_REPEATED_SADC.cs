@@ -105,7 +105,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
 
                 #region Test-1 >> "TD_1_10_6_9: Verify EDS packet with response"
                 {
-                    QIPhaseControl QIP_Neg360_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, 0, 0, MsgType._360K_Communications_Mode_Command);
+                    QIPhaseControl QIP_Neg360_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType._360K_Communications_Mode_Command);
                     if (QIP_Neg360_phase != null)
                     {
                         QIMsg cmdToTest = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIP_Neg360_phase.qIMsgs, MsgType._360K_Communications_Mode_Command, MsgDecodedEnum.EDS_Data_Payload, -1);
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
 
                                 QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.
                                     GetExpectedQIphase(QIPktData.QIPhaseControl,
-                                    Phase_Type.Power_Transfer_Phase, QIP_Neg360_phase.index, 0, MsgType._353K_MPP_Communications_Mode);
+                                    Phase_Type.Power_transfer_Phase, QIP_Neg360_phase.index, 0, MsgType._353K_MPP_Communications_Mode);
 
                                 if (MPP_PT_Phase != null)
                                 {
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                                 // A voltage below the low 5% tolerance gives Skip,
                                                 // not Fail.
                                                 control_stability.UpdateTestResult(vin > powererror_min ? TestResult.PASS : TestResult.SKIPPED);
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, qimsgbefore_XCE.GlobalPktIndex, stblsttime, stblsttime + stblsetdurtn, ((control_stability.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stblsttime, AppFrameWork.Units.Seconds)));
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, qimsgbefore_XCE.GlobalPktIndex, stblsttime, stblsttime + stblsetdurtn, ((control_stability.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + AppFrameWork.StaticHelpers.FormatTime(stblsttime, AppFrameWork.Units.SECONDS)));
 
                                             }
                                             else

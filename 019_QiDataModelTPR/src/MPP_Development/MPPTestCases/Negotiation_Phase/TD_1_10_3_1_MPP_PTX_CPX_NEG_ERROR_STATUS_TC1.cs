@@ -49,7 +49,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 CoilType coilType = CoilType.Auto_PTX;
                 // Sub-test 1 of the negotiation phase, using the Auto_PTX coil. The sub-test id
                 // passed here comes from the test case enum.
-                ObjComm.startTestCase_MPP(1, coilType,MPP_TestCase_Phase.negotiation,true,true,null, EnumHelper.GetSubTestIDFromENUM((Enum)testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP(1, coilType,MPP_TestCase_Phase.Negotiation_Phase,true,true,null, EnumHelper.GetSubTestIDFromENUM((Enum)testCase.TestCaseEnum));
                 // The coil is removed and then placed again so the capture starts from a fresh
                 // ping rather than from a transfer already running.
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoilFromCharger);
@@ -105,18 +105,18 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 // Each phase lookup is anchored to a start index. 0 searches from the beginning of
                 // the capture, and later lookups pass the previous phase's index so they only
                 // match phases that come after it.
-                QIPhaseControl iden_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0,0, MsgType.SIGNAL_STRENGTH);
+                QIPhaseControl iden_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0,0, MsgType.Signal_Strength);
                 if(iden_phase != null)
                 {
-                    QIMsg SigStPacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(iden_phase, MsgType.SIGNAL_STRENGTH, 1);
+                    QIMsg SigStPacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(iden_phase, MsgType.Signal_Strength, 1);
                     if(SigStPacket != null)
                     {
                         QIPhaseControl negotiation_phase = ObjComm.obj_MPPhelper.
-                   GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.RECEIVED_POWER);
+                   GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.RECEIVED_POWER);
                         if (negotiation_phase != null)
                         {
                             QIMsg ConfigPacket = ObjComm.obj_MPPhelper.
-                               GetExpectedPacketfromPhase(negotiation_phase, MsgType.CONFIGURATION, 1);
+                               GetExpectedPacketfromPhase(negotiation_phase, MsgType.Configuration, 1);
                             if (ConfigPacket != null)
                             {
                                 QIMsg configpacketresponse = ObjComm.obj_MPPhelper.
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                        // Looked up as a Power_Transfer phase that follows the
                                        // negotiation phase and contains a GET request.
                                        QIPhaseControl qinegotiationphase = ObjComm.obj_MPPhelper.
-                           GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, negotiation_phase.index, 0, MsgType.GET_OR_RESPONSE);
+                           GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, negotiation_phase.index, 0, MsgType.GET_OR_RESPONSE);
                                         if (qinegotiationphase != null)
                                         {
                                             // Selects the GET request whose Set_value equals 9,
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                             testobj.AddTest(negPhaseGETERRORSTATUS, true);
                                             // The SRQ/en is the first SRQ in this phase whose
                                             // Signal element decodes to 0.
-                                            QIMsg SRQpacktdet = qinegotiationphase.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Signal).DecodedVal == 0);
+                                            QIMsg SRQpacktdet = qinegotiationphase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Signal).DecodedVal == 0);
                                             if (SRQpacktdet != null)
                                             {
                                                 QIMsg negPhaseSRQRes = ObjComm.obj_MPPhelper.GetQImessageResponse(qinegotiationphase.qIMsgs, SRQpacktdet, MsgDecodedEnum.Msg_Received_Power_Hold_Off);
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                         else
                                                         {
                                                             testobj.AddTest(negPhaseSRQPacket, true);
-                                                            QIMsg powertransfer_lastmsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qinegotiationphase.qIMsgs, MsgType.END_POWER_TRANSFER, MsgDecodedEnum.Operating_Frequency, 11);
+                                                            QIMsg powertransfer_lastmsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qinegotiationphase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.Operating_Frequency, 11);
                                                             if (powertransfer_lastmsg != null)
                                                             {
                                                                 ObjComm.obj_MPPhelper.GetT_terminate(detachTresult, iDettachmsg, powertransfer_lastmsg);

@@ -134,14 +134,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 // The chain is identification, then configuration, then negotiation (GET), then
                 // detach. Each phase search starts from the index of the phase before it. The
                 // first missing link adds one EXECUTED result and ends validation.
-                QIPhaseControl qIPhaseControl_Identification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Selection, 0, 0, MsgType.SignalStrength, 0);
+                QIPhaseControl qIPhaseControl_Identification = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection_Phase, 0, 0, MsgType.Signal_Strength, 0);
 
                 if(qIPhaseControl_Identification!=null)
                 {
-                    QIMsg signal_Stength_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qIPhaseControl_Identification, MsgType.SignalStrength, 1);
+                    QIMsg signal_Stength_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qIPhaseControl_Identification, MsgType.Signal_Strength, 1);
                     if(signal_Stength_Pkt!=null)
                     {
-                        QIPhaseControl qIPhaseControl_Nego = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_IdentificationConfiguration, 0, 0, MsgType.Config_PktFromMsP_128KHz, 0);
+                        QIPhaseControl qIPhaseControl_Nego = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Config_PktFromMsP_128KHz, 0);
                         if(qIPhaseControl_Nego!=null)
                         {
                             QIMsg cfg_pkt_With_Error1 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qIPhaseControl_Nego, MsgType.Configuration_PacketwithError1, 1);
@@ -153,17 +153,17 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     // ND, MPP or ACK all count as PASS for the reply to the faulty
                                     // configuration. The GET error-status checks go on only after
                                     // an ND reply, so an MPP or ACK reply ends validation here.
-                                    newTest2.UpdateTestResult((res_for_inv_cfg_pkt_with_Error1.msgType != MsgType.ND_Packet) && (res_for_inv_cfg_pkt_with_Error1.msgType != MsgType.MPP_Packet) && (res_for_inv_cfg_pkt_with_Error1.msgType != MsgType.ACK_Packet) ? TestResult.FAIL : TestResult.PASS);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(newTest2, res_for_inv_cfg_pkt_with_Error1, string.Format("{0} Response for configuration packet at {1}, Expected response: {2} or MPP or ACK.", res_for_inv_cfg_pkt_with_Error1.msgType, StaticHelpers.FormatTime(res_for_inv_cfg_pkt_with_Error1.dStartTime, Units.Microsecond), MsgType.ND_Packet));
+                                    newTest2.UpdateTestResult((res_for_inv_cfg_pkt_with_Error1.msgType != MsgType.ND) && (res_for_inv_cfg_pkt_with_Error1.msgType != MsgType.MPP_Packet) && (res_for_inv_cfg_pkt_with_Error1.msgType != MsgType.ACK) ? TestResult.FAIL : TestResult.PASS);
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(newTest2, res_for_inv_cfg_pkt_with_Error1, string.Format("{0} Response for configuration packet at {1}, Expected response: {2} or MPP or ACK.", res_for_inv_cfg_pkt_with_Error1.msgType, StaticHelpers.FormatTime(res_for_inv_cfg_pkt_with_Error1.dStartTime, Units.MICRO), MsgType.ND));
                                     testobj.AddTest(newTest2);
-                                    if(res_for_inv_cfg_pkt_with_Error1.msgType == MsgType.ND_Packet)
+                                    if(res_for_inv_cfg_pkt_with_Error1.msgType == MsgType.ND)
                                     {
-                                        QIPhaseControl qIPhaseControl_Get = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Negotiation, qIPhaseControl_Nego.index, 0, MsgType.Get_Packet, 0);
+                                        QIPhaseControl qIPhaseControl_Get = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhaseControl_Nego.index, 0, MsgType.Get_Request, 0);
                                         if(qIPhaseControl_Get!=null)
                                         {
                                             // Looks for the GET packet whose address field equals
                                             // 9.
-                                            QIMsg get_error_status = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseControl_Get.qIMsgs, MsgType.Get_Packet, MsgDecodedEnum.AddressVal, 9);
+                                            QIMsg get_error_status = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseControl_Get.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.AddressVal, 9);
 
                                             if(get_error_status!=null)
                                             {
@@ -178,12 +178,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                         if((int)actual_status==1)
                                                         {
                                                             newTest3.UpdateTestResult(TestResult.PASS);
-                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(newTest3, res_for_get_pkt, string.Format("{0} response for Get[Error Status] at {1}.", res_for_get_pkt.msgType, StaticHelpers.FormatTime(res_for_get_pkt.dStartTime, Units.Microsecond)));
+                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(newTest3, res_for_get_pkt, string.Format("{0} response for Get[Error Status] at {1}.", res_for_get_pkt.msgType, StaticHelpers.FormatTime(res_for_get_pkt.dStartTime, Units.MICRO)));
                                                         }
                                                         else
                                                         {
                                                             newTest3.UpdateTestResult(TestResult.FAIL);
-                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(newTest3, res_for_get_pkt, string.Format("{0} response for Get[Error Status] at {1}.", res_for_get_pkt.msgType, StaticHelpers.FormatTime(res_for_get_pkt.dStartTime, Units.Microsecond)));
+                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(newTest3, res_for_get_pkt, string.Format("{0} response for Get[Error Status] at {1}.", res_for_get_pkt.msgType, StaticHelpers.FormatTime(res_for_get_pkt.dStartTime, Units.MICRO)));
                                                         }
                                                     }
                                                     else
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                 // The termination time is measured only when an
                                                 // EPT/rst packet exists, from that packet to the
                                                 // first Detach_packet.
-                                                QIPhaseControl qIPhaseControl_Detach = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Detach, qIPhaseControl_Get.index, 0, MsgType.Detach_packet, 0);
+                                                QIPhaseControl qIPhaseControl_Detach = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Detach, qIPhaseControl_Get.index, 0, MsgType.Detach_packet, 0);
 
                                                 if (qIPhaseControl_Detach != null)
                                                 {

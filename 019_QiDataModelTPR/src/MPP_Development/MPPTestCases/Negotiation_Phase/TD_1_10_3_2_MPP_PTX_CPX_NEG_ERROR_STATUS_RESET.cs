@@ -45,7 +45,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             {
                 CoilType coilType = CoilType.Auto_PTX;
                 // Sub-test 2. Unlike TC1, no sub-test id is passed here.
-                ObjComm.startTestCase_MPP(2, coilType, MPP_TestCase_Phase.negotiation, true, true, null);
+                ObjComm.startTestCase_MPP(2, coilType, MPP_TestCase_Phase.Negotiation_Phase, true, true, null);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoilFromCharger);
                 ObjComm.Pol_UserInteractions(TestAction.ChargeCoilWith, coilType);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)AppFrameWork.ComplianceSubtestEnum.QI));
@@ -87,18 +87,18 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 QITestResult detachTresult = new QITestResult("TD_1_10_3_2 : Verify power signal removal", 6);
                 QITestResult pingResultAfterReset = new QITestResult("TD_1_10_3_2 : Verify response after CFG packet in re-identification phase", 8);
                 QITestResult pingFrequencyPacket = new QITestResult("TD_1_10_3_2 : Verify 128kHz digital ping in Tdetect", 2);
-                QIPhaseControl iden_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.SIGNAL_STRENGTH);
+                QIPhaseControl iden_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Signal_Strength);
                 if (iden_phase != null)
                 {
-                    QIMsg SigStPacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(iden_phase, MsgType.SIGNAL_STRENGTH, 1);
+                    QIMsg SigStPacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(iden_phase, MsgType.Signal_Strength, 1);
                     if (SigStPacket != null)
                     {
                         QIPhaseControl negotiation_phase = ObjComm.obj_MPPhelper.
-                   GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.RECEIVED_POWER);
+                   GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.RECEIVED_POWER);
                         if (negotiation_phase != null)
                         {
                             QIMsg ConfigPacket = ObjComm.obj_MPPhelper.
-                               GetExpectedPacketfromPhase(negotiation_phase, MsgType.CONFIGURATION, 1);
+                               GetExpectedPacketfromPhase(negotiation_phase, MsgType.Configuration, 1);
                             if (ConfigPacket != null)
                             {
                                 QIMsg configpacketresponse = ObjComm.obj_MPPhelper.
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     if (configpacketresponse.msgType == MsgType.REPS)
                                     {
                                         QIPhaseControl qinegotiationphase = ObjComm.obj_MPPhelper.
-                            GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, negotiation_phase.index, 0, MsgType.GET_OR_RESPONSE);
+                            GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, negotiation_phase.index, 0, MsgType.GET_OR_RESPONSE);
                                         if (qinegotiationphase != null)
                                         {
                                             QIMsg getpacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qinegotiationphase.qIMsgs, MsgType.GET_OR_RESPONSE, MsgDecodedEnum.Set_value, 9);
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                 negPhaseGETERRORSTATUS.UpdateTestResult(TestResult.SKIPPED);
                                             }
                                             testobj.AddTest(negPhaseGETERRORSTATUS, true);
-                                            QIMsg SRQpacktdet = qinegotiationphase.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Signal).DecodedVal == 0);
+                                            QIMsg SRQpacktdet = qinegotiationphase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Signal).DecodedVal == 0);
                                             if (SRQpacktdet != null)
                                             {
                                                 QIMsg negPhaseSRQRes = ObjComm.obj_MPPhelper.GetQImessageResponse(qinegotiationphase.qIMsgs, SRQpacktdet, MsgDecodedEnum.Msg_Received_Power_Hold_Off);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                     // The re-ping is searched from the detach index, so
                                                     // it can only match an identification phase that
                                                     // occurs after power was removed.
-                                                    QIPhaseControl re_ping_phase = detachphase != null ? ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, detachphase.index, 0, MsgType.SIGNAL_STRENGTH) : null;
+                                                    QIPhaseControl re_ping_phase = detachphase != null ? ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, detachphase.index, 0, MsgType.Signal_Strength) : null;
                                                     if (re_ping_phase != null)
                                                     {
                                                         // Takes the latest DIGITAL_PING measurement logged
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             pingFrequencyPacket.UpdateTestDesc("Frequency measurement data was not found. Verify setup and rerun.");
                                                         }
                                                         testobj.AddTest(pingFrequencyPacket, true);
-                                                        QIMsg pingpacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(re_ping_phase, MsgType.SIGNAL_STRENGTH, 1);
+                                                        QIMsg pingpacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(re_ping_phase, MsgType.Signal_Strength, 1);
 
                                                         if (pingpacket != null)
                                                         {
@@ -216,11 +216,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             // re-ping phase. The first negotiation phase
                                                             // containing CONFIGURATION after the detach is used.
                                                             QIPhaseControl ReIden_phase = ObjComm.obj_MPPhelper.
-                                       GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, detachphase.index, 0, MsgType.CONFIGURATION);
+                                       GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, detachphase.index, 0, MsgType.Configuration);
                                                             if (ReIden_phase != null)
                                                             {
                                                                 ConfigPacket = ObjComm.obj_MPPhelper.
-                                   GetExpectedPacketfromPhase(ReIden_phase, MsgType.CONFIGURATION, 1);
+                                   GetExpectedPacketfromPhase(ReIden_phase, MsgType.Configuration, 1);
                                                                 if (ConfigPacket != null)
                                                                 {
                                                                     configpacketresponse = ObjComm.obj_MPPhelper.

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 List<byte> OverRidePing = new List<byte>();
                 OverRidePing.Add(0x19);
                 OverRidePing.Add(0x09);
-                ObjComm.startTestCase_MPP(11, PTxCoil, MPP_TestCase_Phase.Negotiation, true, true, OverRidePing, 0, 0);
+                ObjComm.startTestCase_MPP(11, PTxCoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, OverRidePing, 0, 0);
                 ObjComm.Pol_UserInteractions(TestAction.PlacePhone, CoilType.MPP_KVZ, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceUTX_PhaseRectifier, PTxCoil, true, true);
                 // Uses the general message wait, not the MPP 1.6.3 wait used by the power-delivery
@@ -111,15 +111,15 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 
                 // A null result means no negotiation phase containing an ill-formed packet was
                 // found.
-                QIPhaseControl NegotiatioQIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation,0,0,MsgType.MSG_ILLFORMED);                
+                QIPhaseControl NegotiatioQIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase,0,0,MsgType.MSG_ILLFORMED);                
                 if (NegotiatioQIPhase != null)
                 {
                     // Picks an XCE packet from the negotiation phase and treats it as the illegal
                     // packet, using the argument 1. A null here throws below and is logged in the
                     // catch.
-                    QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(NegotiatioQIPhase,MsgType.MSG_XCE, 1);                    
+                    QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(NegotiatioQIPhase,MsgType.Extended_Control_Error, 1);                    
                     ResTest2.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResTest2,Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.sec));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResTest2,Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.SECONDS));
                     testobj.AddTest(ResTest2);
                     // Only an End Power Transfer after the illegal packet's index counts, so an
                     // earlier shutdown can't be matched.
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         // the shutdown. For example, 1.020 − 1.000 = 0.020, which is 20 ms.
                         var T_terminate = MsgShutdown.dStartTime - Illegal_Pkt.dStopTime;
 
-                        var shutdownQIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_Begins,0,0, MsgType.MSG_CE);
+                        var shutdownQIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_Begins,0,0, MsgType.Control_Error);
                         // If a power-transfer phase with CE packets exists, power continued after
                         // negotiation, and the timing is then reported as Error instead of Pass or
                         // Fail.
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 // Maps the result to the span from the end of the illegal packet
                                 // to the start of the shutdown, so the measured window can be
                                 // shown on the trace.
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResTest3, Illegal_Pkt.GlobalPktIndex,Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(T_terminate, Units.ms));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResTest3, Illegal_Pkt.GlobalPktIndex,Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(T_terminate, Units.MILLI));
                             }
                             else{
                                 ResTest3.UpdateTestResult(TestResult.FAIL);
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         {
                             ResTest3.UpdateTestResult(TestResult.Error);
                             ResTest3.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");                            
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResTest3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(T_terminate, Units.ms));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ResTest3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(T_terminate, Units.MILLI));
                             testobj.AddTest(ResTest3);
                         }
                     }

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 List<byte> Contract = new List<byte>() { 3, 9 };
                 // The contract bytes go to the tester as given; the trailing comment gives the
                 // meaning of this contract.
-                ObjComm.startTestCase_MPP(11, exectestCoil, MPP_TestCase_Phase.NEG, true, true, Contract);
+                ObjComm.startTestCase_MPP(11, exectestCoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, Contract);
 
                 //Step2: Prompt user to make Tx Test Mode equipment available and press any key
                 ObjComm.Pol_UserInteractions(TestAction.PTX_Available, CoilType.PRU0, true, true);
@@ -149,13 +149,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             try
             {
                 ///We need the negotiation phase and the attempt#1 of the negotiation phase as the Data Packet(0xFFFFFF) is expected to occur in the 1st attempt
-                QIPhaseControl qiNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 0, MsgType.PTx_SRQFREQ_Sel, 0);
+                QIPhaseControl qiNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.PTx_SRQFREQ_Sel, 0);
 
                 if (qiNeg != null)
                 {
                     // The ping is searched for from the negotiation phase index, so a ping before
                     // negotiation is not taken.
-                    QIPhaseControl qiPing = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PING, qiNeg.index, 0, MsgType.PTx_Dig_Ping, 0);
+                    QIPhaseControl qiPing = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, qiNeg.index, 0, MsgType.PTx_Dig_Ping, 0);
 
                     if (qiPing != null)
                     {
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                         // illegal packet.
                         QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qiPing, MsgType.PTx_Dig_Ping, 1);
                         testcase2.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase2, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.ms));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase2, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.MILLI));
                         testobj.AddTest(testcase2);
                        
 
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                         testcase3.UpdateTestResult(TestResult.FAIL);
 
 
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.s));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.SECONDS));
                                 }
                                 else
                                 {
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                 testcase3.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");
                                 // Timing is still mapped in the inconclusive case so the report
                                 // shows the measured gap.
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.s));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.SECONDS));
                                 testobj.AddTest(testcase3);
                             }
                         }                       

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 List<byte> Contract = new List<byte>() { 88, 32, 16, 16, 16, 16 };
                 // Six contract bytes here, against two in the sibling cases; the comment above
                 // gives their meaning.
-                ObjComm.startTestCase_MPP(11, exectestCoil, MPP_TestCase_Phase.NEG, true, true, Contract);
+                ObjComm.startTestCase_MPP(11, exectestCoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, Contract);
 
                 //Step2: Prompt user to make Tx Test Mode equipment available and press any key
                 ObjComm.Pol_UserInteractions(TestAction.PTX_Available, CoilType.PRU0, true, true);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             {
                 ///We need the negotiation phase and the attempt#1 of the negotiation phase as the Data Packet(0xFFFDFF) is expected to occur in the 1st attempt
 
-                QIPhaseControl qiNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 0, MsgType.PTx_SRQ_Illegal, 0);
+                QIPhaseControl qiNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.PTx_SRQ_Illegal, 0);
 
                 if (qiNeg != null)
                 {
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                     // in the sibling cases.
                     QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qiNeg, MsgType.PTx_SRQ_Illegal, 1);
                     testcase2.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase2, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.ms));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase2, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.MILLI));
                     testobj.AddTest(testcase2);
                        
 
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     testcase3.UpdateTestResult(TestResult.FAIL);
 
 
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.s));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.SECONDS));
                             }
                             else
                             {
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                             testcase3.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");
                             // Timing is mapped even when inconclusive so the measured gap shows in
                             // the report.
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.s));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.SECONDS));
                             testobj.AddTest(testcase3);
                         }
                     }                       

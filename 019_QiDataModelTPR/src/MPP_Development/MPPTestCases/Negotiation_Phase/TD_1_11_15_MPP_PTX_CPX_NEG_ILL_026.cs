@@ -75,7 +75,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 // PS_Hold_Off= 200ms, ReneType=2ms
                 List<byte> Contract = new List<byte>() { 25, 9 };
                 // Unlike the sibling cases, this call passes an extra trailing argument of 1.
-                ObjComm.startTestCase_MPP(11, exectestCoil, MPP_TestCase_Phase.NEG, true, true, Contract, 1);
+                ObjComm.startTestCase_MPP(11, exectestCoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, Contract, 1);
 
                 //Step2: Prompt user to make Tx Test Mode equipment available and press any key
                 ObjComm.Pol_UserInteractions(TestAction.PTX_Available, CoilType.PRU0, true, true);
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 
                 ///We need the negotiation phase and the attempt#1 of the negotiation phase as the Data Packet(0xFF9F69) is expected to occur in the 1st attempt
                 //Check is SRQ/Freq_sel msg and validate if prefered freq is set for 360
-                QIPhaseControl qiNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 0, MsgType.PTx_SRQFREQ_Sel, 0);
+                QIPhaseControl qiNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.PTx_SRQFREQ_Sel, 0);
 
                 if (qiNeg != null)
                 {
@@ -158,14 +158,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
 
                             ///The phase checked is after Negotiatino is validated as true
                             //Check if expected data packet is FFF8FE (expected phase)
-                            QIPhaseControl qiNeg360Setp = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 0, MsgType.PTx_Illegal_Data, 0);
+                            QIPhaseControl qiNeg360Setp = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.PTx_Illegal_Data, 0);
 
                             if (qiNeg360Setp != null)
                             {
 
                                 QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(qiNeg360Setp, MsgType.PTx_Illegal_Data, 1);
                                 testcase3.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.ms));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase3, Illegal_Pkt, "Tester Initiated Illegal packet at " + StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.MILLI));
                                 testobj.AddTest(testcase3);
 
 
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                             // The illegal packet stop and the shutdown start are
                                             // mapped so the report shows both ends of the measured
                                             // gap.
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase4, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.s));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase4, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.SECONDS));
                                         }
                                         else
                                         {
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                         testcase4.UpdateTestDesc("Shutdown message not observed immediate after illegal packet");
                                         // Timing is mapped even when inconclusive so the measured
                                         // gap shows in the report.
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase4, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.s));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testcase4, Illegal_Pkt.GlobalPktIndex, Illegal_Pkt.dStopTime, MsgShutdown.dStartTime, "Measured T_terminate is " + StaticHelpers.FormatTime(value, Units.SECONDS));
                                         testobj.AddTest(testcase4);
                                     }
                                 }

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 msgSequence.Add(9);
 
                 // resetresults is false, so captured results are not cleared before this run.
-                m_ObjComm.startTestCase_MPP(11, Coiltype, MPP_TestCase_Phase.NEG, true, true, msgSequence, 1, 0, false);
+                m_ObjComm.startTestCase_MPP(11, Coiltype, MPP_TestCase_Phase.Negotiation_Phase, true, true, msgSequence, 1, 0, false);
                 m_ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.FunctionalRestingPosition, true, true);
                 m_ObjComm.Pol_UserInteractions(TestAction.Remove, Coiltype, true, true);
                 // A StatusMessage with no elements is passed, so no particular status reply is
@@ -124,10 +124,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
             try
             {
 
-                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pow_TransferPhase, ExpectedmsginPhase: (MsgType)16748305);
+                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: (MsgType)16748305);
                 if (NegPhase != null)
                 {
-                    QIMsg msgSRQ_FreqSel = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.Message_FieldValue);
+                    QIMsg msgSRQ_FreqSel = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Message_FieldValue);
                     if (msgSRQ_FreqSel != null)
                     {
 
@@ -139,10 +139,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                             // phaseoccurance 1 selects a later occurrence of the same
                             // power-transfer phase than NegPhase. The negotiation search below
                             // starts from its index.
-                            QIPhaseControl ClearPingPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pow_TransferPhase, ExpectedmsginPhase: (MsgType)16748305, expectedOccurence: 1);
+                            QIPhaseControl ClearPingPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: (MsgType)16748305, expectedOccurence: 1);
                             if (ClearPingPhase != null)
                             {
-                                QIPhaseControl NegPhase2 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ClearPingPhase.index, ExpectedmsginPhase: MsgType.Data);
+                                QIPhaseControl NegPhase2 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ClearPingPhase.index, ExpectedmsginPhase: MsgType.Data);
                                 if (NegPhase2 != null)
                                 {
                                     // The result is not null-checked, so a missing packet throws
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                         double t_terminate = (MsgShutdown.dStartTime - Illegal_Pkt.dStopTime);
                                         // If a renegotiation phase was triggered by clear ping,
                                         // timing is reported as inconclusive instead of graded.
-                                        QIPhaseControl clearPingtriggerednegophase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, ExpectedmsginPhase: (MsgType)65305);
+                                        QIPhaseControl clearPingtriggerednegophase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation_phase, ExpectedmsginPhase: (MsgType)65305);
                                         if (clearPingtriggerednegophase == null)
                                         {
                                             if (MsgShutdown != null && MsgShutdown.msgType == MsgType.SetSignalShutdownCommand)

@@ -64,7 +64,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 msgSequence.Add(16);
 
                 // resetresults is false, so earlier captured results are kept.
-                m_ObjComm.startTestCase_MPP(11, Coiltype, MPP_TestCase_Phase.NEG, true, true, msgSequence, 1, 0, false);
+                m_ObjComm.startTestCase_MPP(11, Coiltype, MPP_TestCase_Phase.Negotiation_Phase, true, true, msgSequence, 1, 0, false);
                 m_ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.FunctionalRestingPosition, true, true);
                 m_ObjComm.Pol_UserInteractions(TestAction.Remove, Coiltype, true, true);
                 m_ObjComm.waitforvalidMsgs(10, 180, m_ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -110,10 +110,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
 
             try
             {
-                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pow_TransferPhase, ExpectedmsginPhase: (MsgType)16748305);
+                QIPhaseControl NegPhase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: (MsgType)16748305);
                 if (NegPhase != null)
                 {
-                    QIMsg msgSRQ_FreqSel = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.Message_FieldValue);
+                    QIMsg msgSRQ_FreqSel = m_ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Message_FieldValue);
                     if (msgSRQ_FreqSel != null)
                     {
 
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                             // The same code is used as the phase detail and as the packet type on
                             // the next line, so the phase and the illegal packet are found by one
                             // value.
-                            QIPhaseControl NegPhase2 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Pow_TransferPhase, ExpectedmsginPhase: (MsgType)16734209);
+                            QIPhaseControl NegPhase2 = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: (MsgType)16734209);
                             if (NegPhase2 != null)
                             {
                                 // Used without a null check. If no packet is found, the exception
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     // the shutdown. For example, 0.0512 − 0.0400 = 0.0112 s, which
                                     // is within 0.028.
                                     double t_terminate = (MsgShutdown.dStartTime - Illegal_Pkt.dStopTime);
-                                    QIPhaseControl clearPingtriggerednegophase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation, ExpectedmsginPhase: (MsgType)65305);
+                                    QIPhaseControl clearPingtriggerednegophase = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Renegotiation_phase, ExpectedmsginPhase: (MsgType)65305);
                                     if (clearPingtriggerednegophase == null)
                                     {
                                         if (MsgShutdown != null && MsgShutdown.msgType == MsgType.SetSignalShutdownCommand)

@@ -103,10 +103,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 // Only an identification phase that contains an Extended Identification message is
                 // used; without one, every later check is skipped and only the identification
                 // result is recorded as inconclusive.
-                QIPhaseControl IdentificationSection = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDENTIFICATION, 0, 0, MsgType.EXTENDEDIDENTIFICATION);
+                QIPhaseControl IdentificationSection = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Extended_Identification);
                 if (IdentificationSection != null)
                 {
-                    QIMsg SignalStrengthpkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(IdentificationSection, MsgType.SIG_STRENGTH, 1);
+                    QIMsg SignalStrengthpkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(IdentificationSection, MsgType.Signal_Strength, 1);
                     if (SignalStrengthpkt != null)
                     {
                         // Channel 2 is averaged over a 3 ms window that starts 10 ms before the
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
 
                             #region MsgChecks
                             #region Unsupported Message-Configuration
-                            QIMsg configpkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(IdentificationSection, MsgType.CONFIGURATION, 1);
+                            QIMsg configpkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(IdentificationSection, MsgType.Configuration, 1);
                             if (configpkt != null)
                             {
                                 // The response is looked up among the identification phase
@@ -142,12 +142,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     // The negotiation phase is searched from the identification
                                     // phase index onward, so a negotiation block captured before
                                     // identification is never used.
-                                    QIPhaseControl NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, IdentificationSection.index, 0, MsgType.NEGOTIATION);
+                                    QIPhaseControl NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, IdentificationSection.index, 0, MsgType.Renegotiate);
                                     if (NegotiationPhase != null)
                                     {
                                         // The Get request is matched on a request type value of 9
                                         // inside the negotiation phase messages only.
-                                        QIMsg GetErrorStatus = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase.qIMsgs, MsgType.NEGOTIATION, 
+                                        QIMsg GetErrorStatus = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegotiationPhase.qIMsgs, MsgType.Renegotiate, 
                                             MsgDecodedEnum.GET_REQUEST_TYPE, 9);
                                         if (GetErrorStatus != null)
                                         {
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                     // GetMsgElement is called on every Specific Request,
                                                     // so each one must carry an SRQ request-type element
                                                     // for the search to complete.
-                                                    QIMsg SRQ_en_pkt = NegotiationPhase.qIMsgs.Find(x => x.msgType == MsgType.SPECIFIC_REQUEST && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_REQUEST_TYPE).DecodedVal == 0);
+                                                    QIMsg SRQ_en_pkt = NegotiationPhase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_REQUEST_TYPE).DecodedVal == 0);
                                                     if (SRQ_en_pkt != null)
                                                     {
                                                         QIMsg ResponseSRQ_EN = ObjComm.obj_MPPhelper.GetQImessageResponse(NegotiationPhase.qIMsgs, SRQ_en_pkt, MsgDecodedEnum.MSGPROCESSSTATUS);
@@ -187,19 +187,19 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             // and is keyed on an EPT message. Its first EPT
                                                             // packet is taken as the starting point of the
                                                             // Tterminate measurement.
-                                                            QIPhaseControl negophase_to_next_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEG_TO_NEXT_PHASE, NegotiationPhase.index, 0, MsgType.EPT);
+                                                            QIPhaseControl negophase_to_next_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEG_TO_NEXT_PHASE, NegotiationPhase.index, 0, MsgType.End_Power_Transfer);
                                                             if (negophase_to_next_phase != null)
                                                             {
-                                                                QIMsg EPT_rst_pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(negophase_to_next_phase, MsgType.EPT, 1);
+                                                                QIMsg EPT_rst_pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(negophase_to_next_phase, MsgType.End_Power_Transfer, 1);
                                                                 // The power transfer phase is optional. When it
                                                                 // exists, termination is timed up to its last End
                                                                 // Power Transfer packet with response code 11. When
                                                                 // it does not, timing falls back to the SRQ/en
                                                                 // response.
-                                                                QIPhaseControl PTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWERTRANSFER, NegotiationPhase.index, 0, MsgType.END_POWER_TRANSFER);
+                                                                QIPhaseControl PTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, NegotiationPhase.index, 0, MsgType.End_Power_Transfer);
                                                                 if (PTPhase != null)
                                                                 {
-                                                                    QIMsg EPTpkt = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTPhase.qIMsgs, MsgType.END_POWER_TRANSFER, MsgDecodedEnum.RESPONSE_CODE_DECODED, 11);
+                                                                    QIMsg EPTpkt = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PTPhase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.RESPONSE_CODE_DECODED, 11);
                                                                     if (EPTpkt != null)
                                                                     {
                                                                         ObjComm.obj_MPPhelper.GetT_terminate(Detachphase, EPT_rst_pkt, EPTpkt, isFail: true);

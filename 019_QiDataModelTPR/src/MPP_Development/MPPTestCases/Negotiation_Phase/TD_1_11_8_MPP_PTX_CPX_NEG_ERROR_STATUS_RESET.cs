@@ -116,7 +116,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                 QITestResult PTx_FSKNAK_AfterErrStatusSRQ = new QITestResult("TD_1_11_8 : Vrect FSK-NAK after CFG Packet in re_identification Phase", 8);
                 QITestResult PTx_resp_GetErrStatus_AfterDetach = new QITestResult("TD_1_11_8 : Verify GET[Error Status] response", 8);
 
-                QIPhaseControl ID_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_Phase);
+                QIPhaseControl ID_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (ID_Phase != null)
                 {
                     QIMsg msg_SignalStrpkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(ID_Phase, MsgType.Signal_Strength);
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                     // The search starts at the ID phase index and is anchored on a
                                     // Get_Op_Fq packet, so a Negotiation phase from earlier in the
                                     // capture is never taken.
-                                    QIPhaseControl Negotiation_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, ID_Phase.index, 0, MsgType.Get_Op_Fq);
+                                    QIPhaseControl Negotiation_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ID_Phase.index, 0, MsgType.Get_Op_Fq);
                                     if (Negotiation_Phase != null)
                                     {
 
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                     // returns null for an SRQ without that field, the
                                                     // lambda throws and the catch ends the whole
                                                     // validation.
-                                                    QIMsg msg_srqen = Negotiation_Phase.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.En_and_Opt_Fq_Check).DecodedVal == (double)En_and_Opt_Fq_Check.En_Or_Subset);
+                                                    QIMsg msg_srqen = Negotiation_Phase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.En_and_Opt_Fq_Check).DecodedVal == (double)En_and_Opt_Fq_Check.En_Or_Subset);
                                                     if (msg_srqen != null)
                                                     {
                                                         QIMsg QImsg_Resp_SRQen = ObjComm.obj_MPPhelper.GetQImessageResponse(Negotiation_Phase.qIMsgs, msg_srqen, MsgDecodedEnum.NAK);
@@ -199,10 +199,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             // Searched from the Negotiation phase index,
                                                             // anchored on EPT, so the EPT found belongs to this
                                                             // attempt.
-                                                            QIPhaseControl Power_Transfer_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase, Negotiation_Phase.index, 0, MsgType.EPT);
+                                                            QIPhaseControl Power_Transfer_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Negotiation_Phase.index, 0, MsgType.End_Power_Transfer);
                                                             if (Power_Transfer_Phase != null)
                                                             {
-                                                                QIMsg msg_EPT = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Power_Transfer_Phase, MsgType.EPT);
+                                                                QIMsg msg_EPT = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Power_Transfer_Phase, MsgType.End_Power_Transfer);
                                                                 // If a second power transfer phase with a RST packet
                                                                 // exists, the termination time is measured from its
                                                                 // last matching rectified power packet. Otherwise it
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                 // Re-identification is searched from the power
                                                                 // transfer index, so the first ID phase can never
                                                                 // match here.
-                                                                QIPhaseControl ID_Phase_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_Phase, Power_Transfer_Phase.index, 0, MsgType.Signal_Strength);
+                                                                QIPhaseControl ID_Phase_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Power_Transfer_Phase.index, 0, MsgType.Signal_Strength);
                                                                 if (ID_Phase_2 != null)
                                                                 {
                                                                     QIMsg msg_SignalStrpkt2 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(ID_Phase_2, MsgType.Signal_Strength);
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PTx_FSKNAK_AfterErrStatusSRQ, QImsg_ConfigResp_1, "Response for Configuration packet at " + QImsg_ConfigResp_1.dStartTime.FormatTime());
                                                                                     testobj.AddTest(PTx_FSKNAK_AfterErrStatusSRQ); // add pass/failure/info testcase to Package testresult
 
-                                                                                    QIPhaseControl Negotiation_Phase_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, ID_Phase_2.index, 0, MsgType.Get_Op_Fq);
+                                                                                    QIPhaseControl Negotiation_Phase_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ID_Phase_2.index, 0, MsgType.Get_Op_Fq);
                                                                                     if (Negotiation_Phase_2 != null)
                                                                                     {
                                                                                         QIMsg msg_GetError_1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Negotiation_Phase_2.qIMsgs, MsgType.Get_Op_Fq, MsgDecodedEnum.Reg_Addr, (double)OperatingValueIndex.ErrorStatus);

@@ -147,14 +147,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Other_MPP_Test
                 // Despite its name, this variable holds the phase found as
                 // PhaseType_PowerTransfer, and its index is the start point for the next search.
                 QIPhaseControl qIPhaseControl_Negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                    Phase_Type.PhaseType_PowerTransfer, 0, 0, MsgType.Power_Transfer, 0);
+                    Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Power_Transfer, 0);
 
                 if (qIPhaseControl_Negotiation != null)
                 {
                     // Despite its name, this variable holds the negotiation phase. The later
                     // power-transfer search starts from its index.
                     QIPhaseControl qIPhaseControl_Power_Transfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                        Phase_Type.PhaseType_Negotiation, qIPhaseControl_Negotiation.index, 0, MsgType.Configuration_Packet, 0);
+                        Phase_Type.Negotiation_phase, qIPhaseControl_Negotiation.index, 0, MsgType.Configuration, 0);
                     if(qIPhaseControl_Power_Transfer!=null)
                     {
                       var prop_pkt_in_360= qIPhaseControl_Power_Transfer.qIMsgs.FindAll(x => x.msgType == illegalMsgtype);
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Other_MPP_Test
                         // Despite its name, this variable holds the later power-transfer phase
                         // that follows negotiation.
                         QIPhaseControl qIPhaseControl_Digital_Ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(
-                            QiPktData.QIPhaseControl, Phase_Type.PhaseType_PowerTransfer, qIPhaseControl_Power_Transfer.index, 0, MsgType.PowerReceiverDataPacket, 0);
+                            QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl_Power_Transfer.index, 0, MsgType.PowerReceiverDataPacket, 0);
 
                         if (qIPhaseControl_Digital_Ping != null)
                         {
@@ -293,7 +293,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Other_MPP_Test
                 case 0:
                     return MsgType.Extended_Configuration_ID_Packet;
                 case 1:
-                    return MsgType.Extended_Identification_Packet;
+                    return MsgType.Extended_Identification;
                 case 2:
                     return MsgType.Data_Read;
                 case 3:
@@ -319,7 +319,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Other_MPP_Test
             {
                 case MsgType.Extended_Configuration_ID_Packet:
                     return 0x1A;
-                case MsgType.Extended_Identification_Packet:
+                case MsgType.Extended_Identification:
                     return 0x1B;
                 case MsgType.Data_Read:
                     return 0x2A;
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Other_MPP_Test
                     illegalPacketByte.Add(0x1A);
                     illegalPacketByte.AddRange(ObjComm.obj_MPPhelper.getrandomData(1));
                     break;
-                case MsgType.Extended_Identification_Packet:
+                case MsgType.Extended_Identification:
                     illegalPacketByte.Add(0x1B);
                     illegalPacketByte.AddRange(ObjComm.obj_MPPhelper.getrandomData(1));
                     break;

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 // The value 10 and the modular coil select the tester scenario for the power
                 // transfer phase. The central coil is used only for the power reduction step that
                 // follows.
-                ObjComm.startTestCase_MPP(10, Rxtype, MPP_TestCase_Phase.PowerTransfer_Phase);
+                ObjComm.startTestCase_MPP(10, Rxtype, MPP_TestCase_Phase.Power_Transfer_Phase);
                 ObjComm.Pol_UserInteractions(TestAction.ReducePower, CoilType.Central_Coil);
                 ObjComm.Pol_UserInteractions(TestAction.MaximisePower, Rxtype);
                 // Blocks until valid messages arrive or the wait ends. The captured messages are
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                     // PT_Phase_1 is the power transfer phase reached with a ControlError packet.
                     // The load, renegotiation and timing checks all hang off it.
-                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.IdentificationConfiguration, 0, 0, MsgType.ControlError);
+                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Control_Error);
                     // When no IdentificationConfiguration-to-power-transfer phase exists, the last
                     // phase index is used so the searches below still have an upper bound.
                     int ptPhase_index = PT_Phase_1 != null ? PT_Phase_1.index : QiPktData.QIPhaseControl.Last().index;
@@ -108,13 +108,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     // holding an XID packet at or before the power transfer phase. When no power
                     // transfer phase was found, ptPhase_index falls back to the last phase, so the
                     // search covers the whole capture.
-                    QIPhaseControl qIPhaseChild = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Transition && x.qIMsgs.Find(y => y.msgType == MsgType.ExtendedIdentificationPacket) != null);
+                    QIPhaseControl qIPhaseChild = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Transition && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
                     qIPhase_ID_360 = qIPhaseChild != null ? qIPhaseChild.index :QiPktData.QIPhaseControl.Last().index;
 
                     // The 128kHz sequence is the previous Transition phase with an XID, found
                     // strictly before the 360kHz one. If only one such phase exists, it is treated
                     // as the 128kHz sequence and the 360kHz check reports not found.
-                    QIPhaseControl qIPhaseParent = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Transition && x.qIMsgs.Find(y => y.msgType == MsgType.ExtendedIdentificationPacket) != null);
+                    QIPhaseControl qIPhaseParent = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Transition && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
                     if (qIPhaseParent == null)
                     {
                         qIPhaseParent = qIPhaseChild;
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     {
                         // An index of -1 passes no fixed position to the lookup. The XID lookup
                         // below passes 1 instead.
-                        sentIDPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseParent.qIMsgs, MsgType.IdentificationPacket, MsgDecodedEnum.WPCVersion, -1); 
+                        sentIDPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseParent.qIMsgs, MsgType.Identification, MsgDecodedEnum.WPCVersion, -1); 
 
                         if (sentIDPacket != null)
                         {
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             // 360kHz check uses the same values.
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(test1, sentIDPacket, 2, 0, -1, 1, -1, -1);
 
-                            XIDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseParent.qIMsgs, MsgType.ExtendedIdentificationPacket, MsgDecodedEnum.XID, 1);
+                            XIDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseParent.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XID, 1);
                             if (XIDPkt != null)
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test1, XIDPkt, 254, 1);
                             else
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         QIPhaseControl PT_powerremove = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerRemoval, qIPhaseParent.index, 0, MsgType.BasePowerSignal);
                         if (PT_powerremove != null)
                         {
-                            QIPhaseControl PT_powerremove_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping, PT_powerremove.index, 0, MsgType.PingSignal);
+                            QIPhaseControl PT_powerremove_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, PT_powerremove.index, 0, MsgType.PingSignal);
                             if (PT_powerremove_360 != null)
                             {
                                 test2_1.UpdateTestResult(TestResult.INCONCLUSIVE);
@@ -192,13 +192,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     // 2nd Sequence - 360kHz
                     if (qIPhaseChild != null)
                     {
-                        sentIDPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseChild.qIMsgs, MsgType.IdentificationPacket, MsgDecodedEnum.WPCVersion, -1);
+                        sentIDPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseChild.qIMsgs, MsgType.Identification, MsgDecodedEnum.WPCVersion, -1);
                         
                         if (sentIDPacket != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(test2, sentIDPacket, 2, 0, -1, 1, -1, -1);
 
-                            XIDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseChild.qIMsgs, MsgType.ExtendedIdentificationPacket, MsgDecodedEnum.XID, 1);
+                            XIDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhaseChild.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XID, 1);
                             if (XIDPkt != null)
                             {
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test2, XIDPkt, 254, 1);
@@ -299,12 +299,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // The negotiation phase searched for is the last one before the
                                 // detach, so an earlier negotiation in the same capture is
                                 // skipped.
-                                QIPhaseControl Tnego_Phase = QiPktData.QIPhaseControl.FindLast(x =>x.index < detach_index && x.PhaseType == Phase_Type.NegotiationPhase);
+                                QIPhaseControl Tnego_Phase = QiPktData.QIPhaseControl.FindLast(x =>x.index < detach_index && x.PhaseType == Phase_Type.Negotiation_phase);
                                 if (Tnego_Phase != null)
                                 {
                                     // The last ReNegotiate packet in that phase is used. Its stop
                                     // time is the start of the timeout measurement further down.
-                                    QIMsg renegoPacket = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Tnego_Phase.qIMsgs, MsgType.ReNegotiate, MsgDecodedEnum.ReqNeg, 0);
+                                    QIMsg renegoPacket = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Tnego_Phase.qIMsgs, MsgType.Renegotiate, MsgDecodedEnum.ReqNeg, 0);
                                     if (renegoPacket != null)
                                     {
                                         // The response is looked up in the whole capture, not just
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                             // The renegotiated power transfer phase is searched
                                             // for from the negotiation phase onward, keyed on a
                                             // GetRequest.
-                                            QIPhaseControl PT_Phase_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, Tnego_Phase.index, 0, MsgType.GetRequest);
+                                            QIPhaseControl PT_Phase_2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Tnego_Phase.index, 0, MsgType.Get_Request);
                                             if (PT_Phase_2 != null)
                                             {
                                                 QIMsg ECAP = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(PT_Phase_2, MsgType.ExtendedCapabilityPacket, 1);
@@ -338,13 +338,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                         // expected reply is an extended capability response.
                                                         // Value 3 below selects the one expecting a primary
                                                         // load align report.
-                                                        QIMsg lastGET = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PT_Phase_2.qIMsgs, MsgType.GetRequest, MsgDecodedEnum.GETDATAX, 4);
+                                                        QIMsg lastGET = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PT_Phase_2.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.GETDATAX, 4);
                                                         if (lastGET != null)
                                                         {
                                                             QIMsg ECAPrespnse = ObjComm.obj_MPPhelper.GetQImessageResponse(PT_Phase_2.qIMsgs, lastGET, MsgDecodedEnum.ARM);
                                                             if (ECAPrespnse != null && ECAPrespnse.msgType == MsgType.ExtendedCapabilityResponse)
                                                             {
-                                                                QIMsg PLAP = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PT_Phase_2.qIMsgs, MsgType.GetRequest, MsgDecodedEnum.GETDATAX, 3);
+                                                                QIMsg PLAP = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PT_Phase_2.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.GETDATAX, 3);
                                                                 if (PLAP != null)
                                                                 {
                                                                     QIMsg PLAPresponse = ObjComm.obj_MPPhelper.GetQImessageResponse(PT_Phase_2.qIMsgs, PLAP, MsgDecodedEnum.ARM);
@@ -399,7 +399,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                         // after the renegotiated phase. If that phase
                                                         // appears, the detach is not a timeout termination
                                                         // and test7 fails.
-                                                        var iddetect = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_PowerTransfer, PT_Phase_2.index,0,MsgType.SpecificCoil);
+                                                        var iddetect = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, PT_Phase_2.index,0,MsgType.SpecificCoil);
                                                         if (iddetect == null )
                                                         {
                                                             //T_NEG_TRANSITION_TIMEOUT check

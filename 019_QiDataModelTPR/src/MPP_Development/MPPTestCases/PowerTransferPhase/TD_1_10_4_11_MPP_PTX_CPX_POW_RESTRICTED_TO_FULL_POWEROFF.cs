@@ -38,7 +38,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 // The tester runs this case on the MPP coil J0350076 in the power transfer phase.
                 // The DUT is placed on TX1 before the button step, and the two interactions happen
                 // in that order.
-                ObjComm.startTestCase_MPP((int)MPP_TestCase.MPP_PTX_CPX_POW_RESTRICTED_TO_FULL_POWEROFF, FWCoilId, MPP_TestCase_Phase.PowerTransfer, true, true);
+                ObjComm.startTestCase_MPP((int)MPP_TestCase.MPP_PTX_CPX_POW_RESTRICTED_TO_FULL_POWEROFF, FWCoilId, MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceDUT, CoilType.TX1, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.ClickButton, FWCoilId, true, true);
                 // This waits for firmware messages from the current update count onward. The
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 if (QiPktData.QIPhaseControl.Count > 0)
                 {
                     int qIPhase_ID_360 = 0;
-                    var PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.ce);
+                    var PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Control_Error);
                     // If no power transfer phase with a CE message exists, the last captured phase
                     // bounds the search. Identification phases can then still be located and
                     // checked.
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     // Takes the last identification phase that has an eFSK message and sits at or
                     // before the first power transfer phase. In this sequence that is the 360kHz
                     // identification, the one that leads into power transfer.
-                    QIPhaseControl Ident_Phase_360 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.IdentificationAndConfiguration && x.qIMsgs.Find(y => y.msgType == MsgType.eFSK) != null);
+                    QIPhaseControl Ident_Phase_360 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.eFSK) != null);
 #pragma warning restore CS0618
                     // With no match, the index falls back to the last phase. The 128kHz search
                     // then looks at every phase before it.
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     // The 128kHz identification phase is the last identification phase with an
                     // eFSK message that starts strictly before the 360kHz one. The search
                     // therefore depends on qIPhase_ID_360 having been resolved first.
-                    QIPhaseControl Ident_Phase_128 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.IdentificationAndConfiguration && x.qIMsgs.Find(y => y.msgType == MsgType.eFSK) != null);
+                    QIPhaseControl Ident_Phase_128 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.eFSK) != null);
 #pragma warning restore CS0618
                     // When only one identification phase with an eFSK message precedes power
                     // transfer, it is treated as the 128kHz sequence. The 360kHz slot is then
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     if (Ident_Phase_128 == null) { Ident_Phase_128 = Ident_Phase_360; Ident_Phase_360 = null; }
                     if (Ident_Phase_128 != null)
                     {
-                        QIMsg Identification = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Ident_Phase_128.qIMsgs, MsgType.ID, MsgDecodedEnum.Device_Category, -1);
+                        QIMsg Identification = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Ident_Phase_128.qIMsgs, MsgType.Identification, MsgDecodedEnum.Device_Category, -1);
                         if (Identification != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(T1, Identification, (int)MsgDecodedVal.PTX_Data, 0);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         var Ident_Phase_128_rep_start = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TerminateRemoveGUI, Ident_Phase_128.index, 0, MsgType.tst_mpp);
                         if (Ident_Phase_128_rep_start != null)
                         {
-                            var Ident_phase_128_re_ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Selection, Ident_Phase_128_rep_start.index, 0, MsgType.mpp_eot);
+                            var Ident_phase_128_re_ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Selection_Phase, Ident_Phase_128_rep_start.index, 0, MsgType.mpp_eot);
                             if (Ident_phase_128_re_ping != null)
                             {
                                 T3.UpdateTestResult(TestResult.PASS);
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                     if (Ident_Phase_360 != null)
                     {
-                        QIMsg Identification = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Ident_Phase_360.qIMsgs, MsgType.ID, MsgDecodedEnum.Device_Category, -1);
+                        QIMsg Identification = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Ident_Phase_360.qIMsgs, MsgType.Identification, MsgDecodedEnum.Device_Category, -1);
                         if (Identification != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(T2, Identification, (int)MsgDecodedVal.PTX_Data, 0);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             if (XID != null)
                             {
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(T2, XID, MsgDecodedVal.MPP_Ext_Category_Extended, 1);
-                                var PCH = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Ident_Phase_360, MsgType.pch);
+                                var PCH = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Ident_Phase_360, MsgType.Power_Control_Hold_off);
                                 if (PCH != null)
                                 {
                                     var timeout = PCH.iMsgElements.GetMsgElement(MsgDecodedEnum.Operating_Frequency_Ping_Offset_value);
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             if (ce_ideal != null)
                             {
                                 T4.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T4, ce_ideal, "Power stabilized at " + StaticHelpers.FormatTime(ce_ideal.dStartTime, Units.secs) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T4, ce_ideal, "Power stabilized at " + StaticHelpers.FormatTime(ce_ideal.dStartTime, Units.SECONDS) + ".");
                                 testobj.AddTest(T4);
 
                                 var loadpkt = ObjComm.obj_MPPhelper.Get_CEpkt_before_xcevIdealAssertion(PT_Phase_1.qIMsgs, ce_ideal);
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     // the maximum rectified power strictly exceeds Pmin.
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5.0, 5, out double Pmin, out double Pmax);
                                     T5.UpdateTestResult(PrectMax > Pmin ? TestResult.PASS : TestResult.Error);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T5, loadpkt.GlobalPktIndex, starttime, starttime + dStableTime, (T5.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(starttime, Units.secs));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T5, loadpkt.GlobalPktIndex, starttime, starttime + dStableTime, (T5.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(starttime, Units.SECONDS));
                                 }
                                 else
                                 {
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // Only CE packets sent before power stabilised count here. An
                                 // empty list stops all EPT and re-ping checks, and T6 is recorded
                                 // instead.
-                                var CEpkts = PT_Phase_1.qIMsgs.FindAll(x => x.iMsgInd < ce_ideal.iMsgInd && x.msgType == MsgType.ce);
+                                var CEpkts = PT_Phase_1.qIMsgs.FindAll(x => x.iMsgInd < ce_ideal.iMsgInd && x.msgType == MsgType.Control_Error);
                                 if (CEpkts.Count > 0)
                                 {
                                     // The EPT packet is searched for in the first Termination
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                             if (Idletermination_phase != null)
                                             {
                                                 var Idletermination_tst = Idletermination_phase.qIMsgs.Find(x => x.msgType == MsgType.tst_mpp);
-                                                var reping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Selection, Idletermination_phase.index, 0, MsgType.mpp_eot);
+                                                var reping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Selection_Phase, Idletermination_phase.index, 0, MsgType.mpp_eot);
                                                 if (reping != null)
                                                 {
                                                     var rep = reping.qIMsgs.Find(x => x.msgType == MsgType.mpp_eot);
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                     // than Error. The measured value is still written to
                                                     // the description.
                                                     T8.UpdateTestResult(Tterminate <= 0.028 ? TestResult.PASS : TestResult.NotTested);
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T8, EPTpkt.GlobalPktIndex, EPTpkt.dStopTime, Idletermination_tst.dStartTime, "Power transmitter has initiated re-ping after removing power signal, Measured Tterminate is " + StaticHelpers.FormatTime(Tterminate, Units.secs));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(T8, EPTpkt.GlobalPktIndex, EPTpkt.dStopTime, Idletermination_tst.dStartTime, "Power transmitter has initiated re-ping after removing power signal, Measured Tterminate is " + StaticHelpers.FormatTime(Tterminate, Units.SECONDS));
                                                 }
                                                 else
                                                 {

@@ -104,7 +104,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 {
                     int qIPhase_ID_360 = 0;
                     //GetTPphase
-                    var PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.ControlErr, 0);
+                    var PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Control_Error, 0);
                     // When no power transfer phase containing a CE packet is found, the last
                     // captured phase is used as the upper bound.
                     int ptPhase_index = ((PT_Phase_1 != null) ? PT_Phase_1.index : QiPktData.QIPhaseControl.Last().index);
@@ -112,12 +112,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     // Despite its name, this holds the latest identification phase with an XID at
                     // or before power transfer, which is the 360kHz sequence. Result 2 checks this
                     // phase.
-                    var QIPhase_ID_128 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification && x.qIMsgs.Find(y => y.msgType == MsgType.VendorSpecificXIDPacket) != null);
+                    var QIPhase_ID_128 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.VendorSpecificXIDPacket) != null);
                     qIPhase_ID_360 = ((QIPhase_ID_128 != null) ? QIPhase_ID_128.index : QiPktData.QIPhaseControl.Last().index);
 
                     // The identification phase with an XID before the 360kHz one is the first,
                     // 128kHz sequence.
-                    var PT_Phase_1_BF360 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification && x.qIMsgs.Find(y => y.msgType == MsgType.VendorSpecificXIDPacket) != null);
+                    var PT_Phase_1_BF360 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.VendorSpecificXIDPacket) != null);
                     // If only one XID identification phase exists, it is treated as the first
                     // sequence and the 360kHz check is skipped. Result 2 then reports incomplete.
                     if (PT_Phase_1_BF360 == null)
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         var PHTransfer_BF360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ShutDownPhase, PT_Phase_1_BF360.index, 0, MsgType.MPPSER_0xFE2, 0);
                         if(PHTransfer_BF360 != null)
                         {
-                            var PingAt360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping, PHTransfer_BF360.index, 0, MsgType.MPPSER_0xFE1, 0);
+                            var PingAt360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, PHTransfer_BF360.index, 0, MsgType.MPPSER_0xFE1, 0);
                             if (PingAt360 != null)
                             {
                                 objTestResult3.UpdateTestResult(TestResult.PASS);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(objTestResult2, XID_0xFEA, 0xFE, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
 
 
-                                var PCH3 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(QIPhase_ID_128, MsgType.PCH, 1);
+                                var PCH3 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(QIPhase_ID_128, MsgType.Power_Control_Hold_off, 1);
                                 if (PCH3 != null)
                                 {
                                     var T_phch =  PCH3.iMsgElements.GetMsgElement(MsgDecodedEnum.T_phch);
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             {
                             
                                 objTestResult4.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(objTestResult4, ce_ideal, "Power stabilized at " + StaticHelpers.FormatTime(ce_ideal.dStartTime, Units.ms) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(objTestResult4, ce_ideal, "Power stabilized at " + StaticHelpers.FormatTime(ce_ideal.dStartTime, Units.MILLI) + ".");
                                 testobj.AddTest(objTestResult4, true);
 
                                 var lastCepkt = ObjComm.obj_MPPhelper.Get_CEpkt_before_xcevIdealAssertion(PT_Phase_1.qIMsgs, ce_ideal);
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     // granularity, and falling short gives incomplete, never fail.
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out min, out max);
                                     objTestResult5.UpdateTestResult(granularity > min ? TestResult.PASS : TestResult.TestRunIncomplete);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(objTestResult5, lastCepkt.GlobalPktIndex, timeMSG, timeMSG + duration, (objTestResult5.TestResult == TestResult.PASS  ?  "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(timeMSG, Units.ms));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(objTestResult5, lastCepkt.GlobalPktIndex, timeMSG, timeMSG + duration, (objTestResult5.TestResult == TestResult.PASS  ?  "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(timeMSG, Units.MILLI));
                                 }
                                 else
                                 {
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                                 // Counts CE packets up to stability, then the MPP category packets
                                 // strictly between the first and last of them.
-                                var AllCEMsg = PT_Phase_1.qIMsgs.FindAll(x => x.msgType == MsgType.ControlErr && x.iMsgInd <= ce_ideal.iMsgInd);
+                                var AllCEMsg = PT_Phase_1.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.iMsgInd <= ce_ideal.iMsgInd);
                                 List<QIMsg> CEpackets = new List<QIMsg>();
                                 if(AllCEMsg.Count > 0)
                                     CEpackets = PT_Phase_1.qIMsgs.FindAll(x => x.iMsgInd > AllCEMsg.First().iMsgInd && x.iMsgInd < AllCEMsg.Last().iMsgInd && x.msgCategory == MsgCategory.MPP);

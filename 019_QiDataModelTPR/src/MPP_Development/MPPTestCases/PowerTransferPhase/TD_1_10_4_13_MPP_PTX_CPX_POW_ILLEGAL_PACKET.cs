@@ -138,12 +138,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                     // When the helper expects a renegotiation phase for this packet type, no
                     // subresult is added.
-                    if (expectedPhase!= Phase_Type.Renegotiation)
+                    if (expectedPhase!= Phase_Type.Renegotiation_phase)
                     {
                         // Phases are searched in order: ping first, then the phase holding the
                         // illegal packet after that ping's index, then a shutdown after that
                         // phase.
-                        var BSUTpingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, 0, 0, MsgType.MPPSER_0x12C8, 0);
+                        var BSUTpingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, 0, 0, MsgType.MPPSER_0x12C8, 0);
 
                         if (BSUTpingPhase != null)
                         {

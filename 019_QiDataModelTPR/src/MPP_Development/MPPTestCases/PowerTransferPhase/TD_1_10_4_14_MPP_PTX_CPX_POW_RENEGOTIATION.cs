@@ -120,7 +120,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 #region SSP_360_PT phase
                 // Everything below searches inside this phase, so packets outside the 360 kHz
                 // power transfer phase are ignored.
-                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase,
+                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase,
                     ExpectedmsginPhase: MsgType.SSP_PROP_360KHzPingFreq_PTx);
                 #endregion
 
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         {
                             testResultStableControl.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultStableControl, xce_ideal,
-                                 "Power control stabilized at " + StaticHelpers.FormatTime(xce_ideal.dStartTime, Units.MICROSECONDS) + ".");
+                                 "Power control stabilized at " + StaticHelpers.FormatTime(xce_ideal.dStartTime, Units.MICRO) + ".");
                             testobj.AddTest(testResultStableControl);
 
                             #region check for power stability
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 testResultTargetLoad.UpdateTestResult(MeasuredValue > expPowerVr_lowerlimit ? TestResult.PASS : TestResult.FAIL_CANNOT_EVALUATE);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultTargetLoad, loadRampEndPkt.GlobalPktIndex, StartTime, StartTime + read_perc,
                                          (testResultTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " +
-                                         StaticHelpers.FormatTime(StartTime, Units.MICROSECONDS));
+                                         StaticHelpers.FormatTime(StartTime, Units.MICRO));
 
                                 #endregion
 
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                             double timetak = tritation330.dStopTime - PrctrlErrProp_response.dStopTime;
                                             testResultTterminateAndTrenegotiate.UpdateTestResult(timetak >= 0.7 && timetak <= 0.928 ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultTterminateAndTrenegotiate, PrctrlErrProp_response.GlobalPktIndex,
-                                                PrctrlErrProp_response.dStopTime, tritation330.dStopTime, "Measured detach time after the response for NEGO packet is " + StaticHelpers.FormatTime(timetak, Units.MILLISECONDS) + ", Limit [(700 ~ 928)ms].");
+                                                PrctrlErrProp_response.dStopTime, tritation330.dStopTime, "Measured detach time after the response for NEGO packet is " + StaticHelpers.FormatTime(timetak, Units.MILLI) + ", Limit [(700 ~ 928)ms].");
                                         }
                                         else
                                         {

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             {
                 #region SSP_360_PT phase
 
-                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase,
+                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase,
                     ExpectedmsginPhase: MsgType.SSP_PROP_360KHzPingFreq_PTx);
                 #endregion
 
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     // The load step is recognised as a constant power APEC load of exactly 10000,
                     // and every later search starts after it.
                     AssersionMsg msgload10W = QiPktData.FWassersionMsgs.Find(x => x.pheripheralSet == HW_PheripheralSet.APEC_Task
-                                                                                 && x.eloadMode == EloadMode.CP
+                                                                                 && x.eloadMode == EloadMode.CP_Mode
                                                                                  && x.EloadValue == 10000);
                     if (msgload10W != null)
                     {
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 testResultTargetLoad.UpdateTestResult(targetPowerRecieved > lowerlimit && targetPowerRecieved < upperlimit ? TestResult.PASS : TestResult.FAIL_CANNOT_EVALUATE);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultTargetLoad, loadRampEndPkt.GlobalPktIndex, StartTime, StartTime + pwWHvalue,
                                          (testResultTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " +
-                                         StaticHelpers.FormatTime(StartTime, Units.MICROSECONDS));
+                                         StaticHelpers.FormatTime(StartTime, Units.MICRO));
                                 #endregion
                             }
                             else
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         if (!isatnreceived)
                                         {
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultAtn,
-                                atnmsg, "ATN response received from PTx at " + StaticHelpers.FormatTime(atnmsg.dStartTime, Units.MICROSECONDS) + ".");
+                                atnmsg, "ATN response received from PTx at " + StaticHelpers.FormatTime(atnmsg.dStartTime, Units.MICRO) + ".");
                                             isatnreceived = true;
 
                                         }
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                     testResultTCAPupdate.UpdateTestResult(timeResp <= 1 ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultTCAPupdate,
                                                         msg.GlobalPktIndex, msg.dStopTime, DSRack_resp.dStartTime,
-                                                        "Measured tcapupdate timing is " + StaticHelpers.FormatTime(timeResp, Units.MICROSECONDS) + ".");
+                                                        "Measured tcapupdate timing is " + StaticHelpers.FormatTime(timeResp, Units.MICRO) + ".");
                                                     break;
                                                 }
                                             }

@@ -121,12 +121,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             {
                 // Only a power transfer phase at 360 kHz that contains XCE packets counts; without
                 // one, none of the other checks run.
-                QIPhaseControl qIPhase_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT_360kHz, 0, 0, MsgType.XCE);
+                QIPhaseControl qIPhase_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT_360kHz, 0, 0, MsgType.Extended_Control_Error);
 
                 if (qIPhase_PT != null)
                 {
                     List<MsgType> iMsgSeqType = new List<MsgType>();
-                    var Qmsgs = ObjComm.obj_MPPhelper.GetQImsgSequencefromList(qIPhase_PT.qIMsgs, new List<MsgType> { MsgType.XCE, MsgType.ACK, MsgType.XCE }, out iMsgSeqType);
+                    var Qmsgs = ObjComm.obj_MPPhelper.GetQImsgSequencefromList(qIPhase_PT.qIMsgs, new List<MsgType> { MsgType.Extended_Control_Error, MsgType.ACK, MsgType.Extended_Control_Error }, out iMsgSeqType);
                     // At least three messages are needed so that the first and last entries are
                     // two different XCE packets.
                     if (Qmsgs.Count > 2)
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // Only the lower bound is checked, so power above the maximum
                                 // still passes. A miss is Undefined, not Fail.
                                 testResultTargetLoad.UpdateTestResult(stableppower > minTargetPower ? TestResult.PASS : TestResult.Undefined);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultTargetLoad, firstXcePkt.GlobalPktIndex, tstart, (tstart + ttotal), (stableppower > minTargetPower ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tstart, Units.Sec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultTargetLoad, firstXcePkt.GlobalPktIndex, tstart, (tstart + ttotal), (stableppower > minTargetPower ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tstart, Units.SECONDS));
                             }
                             else
                             {
@@ -181,15 +181,15 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             testResultControlStability.UpdateTestResult(TestResult.PASS);
                             var pwrStable = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(qIPhase_PT.qIMsgs, vIdealreached);
                             if (pwrStable != null)
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultControlStability, pwrStable, "Control stabilized at " + StaticHelpers.FormatTime(pwrStable.dStartTime, Units.Sec) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultControlStability, pwrStable, "Control stabilized at " + StaticHelpers.FormatTime(pwrStable.dStartTime, Units.SECONDS) + ".");
                             else
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultControlStability, vIdealreached, "Control stabilized at " + StaticHelpers.FormatTime(vIdealreached.dStartTime, Units.Sec) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultControlStability, vIdealreached, "Control stabilized at " + StaticHelpers.FormatTime(vIdealreached.dStartTime, Units.SECONDS) + ".");
 
 
                             testobj.AddTest(testResultControlStability, true);
 
                             //Verify 100 consecutive XCE packets
-                            var xcePkts = qIPhase_PT.qIMsgs.FindAll(x => x.msgType == MsgType.XCE);
+                            var xcePkts = qIPhase_PT.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
                             var Tn_notifypID = true;
                             bool DidNotRespond = true;
                             int r_responses = 0, xemissing = 0;
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         if (Tn_notifypID)
                                         {
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tResponseResult, xcePkts[i].GlobalPktIndex, xcePkts[i].dStartTime, xcePkts[i].dStopTime,
-                                                "Measured Tresponse time between XCE and its response " + StaticHelpers.FormatTime(tResponseresult[2], Units.Sec) + ".");
+                                                "Measured Tresponse time between XCE and its response " + StaticHelpers.FormatTime(tResponseresult[2], Units.SECONDS) + ".");
                                             Tn_notifypID = false;
                                         }
                                     }
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // response time was measured; otherwise Min and Max would throw on
                                 // the empty list.
                                 if (tresponses.Count > 0)
-                                    tResponseResult.UpdateTestDesc("Measured min Tresponse is " + StaticHelpers.FormatTime(tresponses.Min(), Units.Sec) + ", max Tresponse is " + StaticHelpers.FormatTime(tresponses.Max(), Units.Sec) + ", limit [3ms ~ 10ms].");
+                                    tResponseResult.UpdateTestDesc("Measured min Tresponse is " + StaticHelpers.FormatTime(tresponses.Min(), Units.SECONDS) + ", max Tresponse is " + StaticHelpers.FormatTime(tresponses.Max(), Units.SECONDS) + ", limit [3ms ~ 10ms].");
 
                                 testobj.AddTest(tResponseResult, true);
                             }

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             try
             {
                 #region Verify Power Transfer Phase
-                QIPhaseControl qIPhase_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP_CONTROL_ERROR_PKT);
+                QIPhaseControl qIPhase_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.RP_CONTROL_ERROR_PKT);
                 if (qIPhase_PT != null)
                 {
                     #region Time between XCE
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         else
                             tintervals.UpdateTestResult(TestResult.TestRerunRequired);
 
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tintervals, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.Last().dStartTime, $"Measured txce_interval is {StaticHelpers.FormatTime(txceinterval, Units.MSECS)}, limit : 1000 ± 100ms.");
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tintervals, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.Last().dStartTime, $"Measured txce_interval is {StaticHelpers.FormatTime(txceinterval, Units.MILLI)}, limit : 1000 ± 100ms.");
                         testobj.AddTest(tintervals);
                     }
                     #endregion
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out mintheoretical_val, out max_theoretical_val);
 
                                 qiTResult2.UpdateTestResult(stableCount_rect > mintheoretical_val ? TestResult.PASS : TestResult.TestRerunRequired);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiTResult2, xce_N.GlobalPktIndex, stable_timestamp, stable_timestamp + stability_time, (qiTResult2.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stable_timestamp, Units.SECS)}");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiTResult2, xce_N.GlobalPktIndex, stable_timestamp, stable_timestamp + stability_time, (qiTResult2.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stable_timestamp, Units.SECONDS)}");
                             }
                             else
                             {
@@ -163,9 +163,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             // the fixed-load assertion when no packet is found.
                             QIMsg xce_NN = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(qIPhase_PT.qIMsgs, fixedLoad);
                             if (xce_NN != null)
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, xce_NN, $"Control stabilized at {StaticHelpers.FormatTime(xce_NN.dStartTime, Units.SECS)}.");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, xce_NN, $"Control stabilized at {StaticHelpers.FormatTime(xce_NN.dStartTime, Units.SECONDS)}.");
                             else
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, fixedLoad, $"Control stabilized at {StaticHelpers.FormatTime(fixedLoad.dStartTime, Units.SECS)}.");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(control_stability, fixedLoad, $"Control stabilized at {StaticHelpers.FormatTime(fixedLoad.dStartTime, Units.SECONDS)}.");
 
                             testobj.AddTest(control_stability);
 
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                                         if (test3_msg)
                                         {
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_tRe, all_xce[index].GlobalPktIndex, all_xce[index].dStartTime, all_xce[index].dStopTime, $"Measured Tresponse time between XCE and its response {StaticHelpers.FormatTime(findXCE[2], Units.SECS)}.");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(res_tRe, all_xce[index].GlobalPktIndex, all_xce[index].dStartTime, all_xce[index].dStopTime, $"Measured Tresponse time between XCE and its response {StaticHelpers.FormatTime(findXCE[2], Units.SECONDS)}.");
                                             test3_msg = false;
                                         }
                                     }
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // This description is set after the percentage text above. Whether
                                 // it replaces or adds to it depends on UpdateTestDesc.
                                 if (val.Count > 0)
-                                    res_tRe.UpdateTestDesc($"Measured min Tresponse is {StaticHelpers.FormatTime(val.Min(), Units.SECS)}, max Tresponse is {StaticHelpers.FormatTime(val.Max(), Units.SECS)}, limit [3ms ~ 10ms].");
+                                    res_tRe.UpdateTestDesc($"Measured min Tresponse is {StaticHelpers.FormatTime(val.Min(), Units.SECONDS)}, max Tresponse is {StaticHelpers.FormatTime(val.Max(), Units.SECONDS)}, limit [3ms ~ 10ms].");
 
                                 testobj.AddTest(res_tRe);
                             }
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, $"{testCase.TestId} --> ValidateSubtest(){ex}");
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testCase.TestId} --> ValidateSubtest(){ex}");
             }
 
             return result;

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             try
             {
                 #region Verify Power Transfer Phase
-                QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP_CONTROL_ERROR_PKT);
+                QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.RP_CONTROL_ERROR_PKT);
                 if (pt_phase != null)
                 {
                     //Verify the Target Load
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // since it means the tester's load was not reached.
                                 qiTResult2.UpdateTestResult(stableCount_rect > mintheoretical_val ? TestResult.PASS : TestResult.TestRerunRequired);
 
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiTResult2, xce_N.GlobalPktIndex, stable_timestamp, stable_timestamp + stability_time, (qiTResult2.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stable_timestamp, Units.SECS)}");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiTResult2, xce_N.GlobalPktIndex, stable_timestamp, stable_timestamp + stability_time, (qiTResult2.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + $" at {StaticHelpers.FormatTime(stable_timestamp, Units.SECONDS)}");
                             }
                             else
                             {
@@ -209,19 +209,19 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         }
                                         else
                                         {
-                                            qIRms_result.UpdateTestDesc($"RMS data was not found at {StaticHelpers.FormatTime(qIMsg.dStopTime + (0.021 + ideal_dtime), Units.SECS)} after  XCE response packet");
+                                            qIRms_result.UpdateTestDesc($"RMS data was not found at {StaticHelpers.FormatTime(qIMsg.dStopTime + (0.021 + ideal_dtime), Units.SECONDS)} after  XCE response packet");
                                             qIRms_result.UpdateTestResult(TestResult.TestRerunRequired);
                                         }
                                     }
                                     else if (qimessage_response != null && qimessage_response.msgType != MsgType.ACK_RESPONSE_PACKET)
                                     {
                                         globalpktid = qimessage_response.iMsgInd;
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qIRms_result, qimessage_response, $"ACK response is not observed for XCE -60 at {StaticHelpers.FormatTime(qimessage_response.dStartTime, Units.MSECS)}.");
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qIRms_result, qimessage_response, $"ACK response is not observed for XCE -60 at {StaticHelpers.FormatTime(qimessage_response.dStartTime, Units.MILLI)}.");
                                         qIRms_result.UpdateTestResult(TestResult.TestRerunRequired);
                                     }
                                     else if (qimessage_response == null)
                                     {
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qIRms_result, qIMsg, $"BSUT did not respond to XCEV -60 at {StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MSECS)}.");
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qIRms_result, qIMsg, $"BSUT did not respond to XCEV -60 at {StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI)}.");
                                         qIRms_result.UpdateTestResult(TestResult.TestRerunRequired);
                                     }
                                 }
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, $"{testCase.TestId} --> ValidateSubtest(){ex}");
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testCase.TestId} --> ValidateSubtest(){ex}");
             }
 
             return result;

@@ -106,7 +106,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             double respDelay = 0.005;
             try
             {
-                QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT_360kHz, 0, 0, MsgType.XCE);
+                QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT_360kHz, 0, 0, MsgType.Extended_Control_Error);
 
                 if (pt_phase != null)
                 {
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, TargetLoad._5W_Load, out double minTargetPower, out double maxTargetPower);
 
                                 testResultTargetLoad.UpdateTestResult(stableppower > minTargetPower ? TestResult.PASS : TestResult.Undefined);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultTargetLoad, firstXcePkt.GlobalPktIndex, tstart, (tstart + ttotal), (testResultTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tstart, Units.Sec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResultTargetLoad, firstXcePkt.GlobalPktIndex, tstart, (tstart + ttotal), (testResultTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tstart, Units.SECONDS));
                             }
                             else
                             {
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         // Counts only XCE -60 packets after the load step. GetMsgElement must not
                         // return null for any XCE packet, or the lookup throws and the rest of the
                         // checks are skipped.
-                        var xcePkts = pt_phase.qIMsgs.FindAll(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.XCE && x.iMsgElements.GetMsgElement(MsgDecodedEnum.XCE_CMD).DecodedVal == -60);
+                        var xcePkts = pt_phase.qIMsgs.FindAll(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.Extended_Control_Error && x.iMsgElements.GetMsgElement(MsgDecodedEnum.XCE_CMD).DecodedVal == -60);
                         if (xcePkts.Count >= 5)
                         {
                             testResulttXCEV3.UpdateTestResult(TestResult.PASS);
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             // load step as well, and skips the last message.
                             for (int i = 0; i < pt_phase.qIMsgs.Count - 1; i++)
                             {
-                                if (pt_phase.qIMsgs[i].msgType == MsgType.XCE && pt_phase.qIMsgs[i].iMsgElements.GetMsgElement(MsgDecodedEnum.XCE_CMD).DecodedVal == -60)
+                                if (pt_phase.qIMsgs[i].msgType == MsgType.Extended_Control_Error && pt_phase.qIMsgs[i].iMsgElements.GetMsgElement(MsgDecodedEnum.XCE_CMD).DecodedVal == -60)
                                 {
                                     var StartXCE = pt_phase.qIMsgs[i];
 
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                 {
                                                     // The time shown here uses 20 ms and 21 ms, not the
                                                     // 21 ms and 21.5 ms used for the lookup above.
-                                                    uvariation_result.UpdateTestDesc("RMS data was not found at " + StaticHelpers.FormatTime(StartXCE.dStopTime + (0.02 + respDelay + 0.021), Units.Sec) + "after  XCE response packet");
+                                                    uvariation_result.UpdateTestDesc("RMS data was not found at " + StaticHelpers.FormatTime(StartXCE.dStopTime + (0.02 + respDelay + 0.021), Units.SECONDS) + "after  XCE response packet");
                                                     uvariation_result.UpdateTestResult(TestResult.Undefined);
                                                 }
                                             }

@@ -125,7 +125,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             {
                 // Search starts at phase index 0 and takes the power transfer phase that carries
                 // load modulation (XCE) messages.
-                QIPhaseControl QIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Phase_Power_Transfer, 0, 0, MsgType.Load_ModulationMsg);
+                QIPhaseControl QIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Load_ModulationMsg);
                 if (QIPhase_360_PT != null)
                 {
                     // Only assertions after the first message of that phase count, so a ramp from
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                             // fails, even though the message prints the limits
                                             // with ≤.
                                             txce_timeout.UpdateTestResult(timeBetweenXceandStop > 2 && timeBetweenXceandStop < 2.1 ? TestResult.PASS : TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(txce_timeout, LastXceAfterTargetLoad.GlobalPktIndex, LastXceAfterTargetLoad.dStartheaderTime, stopPowerPkt.dStopTime, "Measured  txce_timeout is " + StaticHelpers.FormatTime(timeBetweenXceandStop, Units.ms) + ", Limit [2000ms ≤ txce_timeout ≤ 2100ms]");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(txce_timeout, LastXceAfterTargetLoad.GlobalPktIndex, LastXceAfterTargetLoad.dStartheaderTime, stopPowerPkt.dStopTime, "Measured  txce_timeout is " + StaticHelpers.FormatTime(timeBetweenXceandStop, Units.MILLI) + ", Limit [2000ms ≤ txce_timeout ≤ 2100ms]");
                                             testobj.AddTest(txce_timeout);
                                         }
                                         else

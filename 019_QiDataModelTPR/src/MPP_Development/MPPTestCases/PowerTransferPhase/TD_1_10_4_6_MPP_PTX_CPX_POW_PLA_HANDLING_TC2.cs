@@ -69,7 +69,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             if (testCase.TestResultObject.m_IsSelected)
             {
                 //Excecute test Step
-                ObjComm.startTestCase_MPP(6, CoilType.Medium, MPP_TestCase_Phase.Power_Transfer, true, true);
+                ObjComm.startTestCase_MPP(6, CoilType.Medium, MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
 
                 //Load Tranceiver setup
                 ObjComm.Pol_UserInteractions(TestAction.Vout, CoilType.Load, true, true);
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                 // The load ramp search below reads the first message of this phase, so the phase
                 // is assumed to hold at least one message.
-                QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer);
+                QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 
                 if (pt_phase != null)
                 {
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // because the setup, not the transmitter, is suspect.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(10, 5, out mind, out maxd);
                                 testResult_designLoadReached.UpdateTestResult(pwer > mind ? TestResult.PASS : TestResult.Error);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_designLoadReached, pkt_beforextentStart.GlobalPktIndex, iip, iip + duration, (testResult_designLoadReached.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(iip, Units.ms));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_designLoadReached, pkt_beforextentStart.GlobalPktIndex, iip, iip + duration, (testResult_designLoadReached.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(iip, Units.MILLI));
                                 testobj.AddTest(testResult_designLoadReached, true);
                                 List<AssersionMsg> MppFod = new List<AssersionMsg>();
                                 // Repeats the search at line 121 with the same conditions, so it
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     MppFod = QiPktData.FWassersionMsgs.FindAll(x => x.dStartTime > xceldeal.dStartTime && x.msgType == EventType.MppDetection);
                                     List<QIMsg> plaPktsMpp = new List<QIMsg>();
                                     if (MppFod.Count > 0)
-                                        plaPktsMpp = pt_phase.qIMsgs.FindAll(x => x.dStartTime > MppFod.First().dStartTime && x.msgType == MsgType.PLA);
+                                        plaPktsMpp = pt_phase.qIMsgs.FindAll(x => x.dStartTime > MppFod.First().dStartTime && x.msgType == MsgType.Power_Loss_Accounting);
                                     // Offset the transmitter must report, in mW; compared by exact
                                     // equality, so any other value in the event counts as not
                                     // applied.
@@ -254,13 +254,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                          }
                                                          else
                                                          {
-                                                             testResult_gdgf.UpdateTestDesc("RMS data was not found at " + StaticHelpers.FormatTime(pla.dStopTime + 0.047, Units.ms) + " after NAK response packet");
+                                                             testResult_gdgf.UpdateTestDesc("RMS data was not found at " + StaticHelpers.FormatTime(pla.dStopTime + 0.047, Units.MILLI) + " after NAK response packet");
                                                              testResult_gdgf.UpdateTestResult(TestResult.Error);
                                                          }
                                                      }
                                                      else if (rmsPkt != null && rmsPkt.msgType == MsgType.NAK)
                                                      {
-                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_gdgf, rmsPkt, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(rmsPkt.dStartTime, Units.ms));
+                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_gdgf, rmsPkt, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(rmsPkt.dStartTime, Units.MILLI));
                                                          testResult_gdgf.UpdateTestResult(TestResult.Error);
                                                      }
                                                      else if (rmsPkt == null)
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                          if (testResult_gdgf.TestResult == TestResult.NA)
                                                          {
                                                              testResult_gdgf.UpdateTestResult(TestResult.PASS);
-                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_gdgf, rmsPkt, "Response is not observed for PLA Packet at " + StaticHelpers.FormatTime(pla.dStartTime, Units.ms));
+                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_gdgf, rmsPkt, "Response is not observed for PLA Packet at " + StaticHelpers.FormatTime(pla.dStartTime, Units.MILLI));
                                                          }
 
                                                      }

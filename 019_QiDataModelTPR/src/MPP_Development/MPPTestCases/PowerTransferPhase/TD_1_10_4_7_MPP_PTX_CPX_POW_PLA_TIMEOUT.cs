@@ -67,7 +67,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             if (testCase.TestResultObject.m_IsSelected)
             {
                 //Excecute test Step
-                ObjComm.startTestCase_MPP(7, CoilType.Medium, MPP_TestCase_Phase.Power_Transfer, true, true);
+                ObjComm.startTestCase_MPP(7, CoilType.Medium, MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
 
                 //Load Tranceiver setup
                 ObjComm.Pol_UserInteractions(TestAction.Vout, CoilType.Load, true, true);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             {
 
 
-                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer);
+                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (qIPhase_360_PT != null)
                 {
                     // The phase is assumed to hold at least one message, since its first index
@@ -143,12 +143,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 // 10), so the load threshold is not shared.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out mind, out maxd);
                                 testResult_loadvalidation.UpdateTestResult(pwer > mind ? TestResult.PASS : TestResult.Error);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_loadvalidation, xcepkt.GlobalPktIndex, iip, iip + ew, (testResult_loadvalidation.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(iip, Units.ms));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_loadvalidation, xcepkt.GlobalPktIndex, iip, iip + ew, (testResult_loadvalidation.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(iip, Units.MILLI));
                                 testobj.AddTest(testResult_loadvalidation, true);
 
                                 // PLA packets are matched by message index after the idle event,
                                 // not by time.
-                                var PLanatper = qIPhase_360_PT.qIMsgs.FindAll(x => x.iMsgInd > xceIdeal.iMsgInd && x.msgType == MsgType.PLA);
+                                var PLanatper = qIPhase_360_PT.qIMsgs.FindAll(x => x.iMsgInd > xceIdeal.iMsgInd && x.msgType == MsgType.Power_Loss_Accounting);
                                 if (PLanatper.Count > 0)
                                 {
                                     double rgp = 0;
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                             // Limits are in the unit the measured times use, while
                                             // the reported text shows them as 7600 to 8400 ms.
                                             testResult_ttimeout.UpdateTestResult((rgp >= 7.6 && rgp <= 8.4) ? TestResult.PASS : TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_ttimeout, PLanatper[0].GlobalPktIndex, PLanatper[0].dStartheaderTime, Progress_pkt.dStopTime, "Measured pla_timeout is " + StaticHelpers.FormatTime(rgp, Units.ms) + ", Limit [7600 ≤ tpla_timeout ≤ 8400]ms");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_ttimeout, PLanatper[0].GlobalPktIndex, PLanatper[0].dStartheaderTime, Progress_pkt.dStopTime, "Measured pla_timeout is " + StaticHelpers.FormatTime(rgp, Units.MILLI) + ", Limit [7600 ≤ tpla_timeout ≤ 8400]ms");
                                             testobj.AddTest(testResult_ttimeout, true);
                                         }
                                         else 
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         rgp = PLanatper[1].dStartTime - PLanatper[0].dStartTime;
                                          testResult_controlphase.UpdateTestDesc("BSUT failed to remove Power Signal within Ttimeout");
                                         testResult_controlphase.UpdateTestResult(TestResult.FAIL);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_controlphase, PLanatper[0].GlobalPktIndex, PLanatper[0].dStartheaderTime, PLanatper[1].dStartTime, "Measured timing between PLA packets is " + StaticHelpers.FormatTime(rgp, Units.ms) + ",Limit [7600ms ≤ tpla_timeout ≤ 8400ms]");
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_controlphase, PLanatper[0].GlobalPktIndex, PLanatper[0].dStartheaderTime, PLanatper[1].dStartTime, "Measured timing between PLA packets is " + StaticHelpers.FormatTime(rgp, Units.MILLI) + ",Limit [7600ms ≤ tpla_timeout ≤ 8400ms]");
                                         testobj.AddTest(testResult_controlphase, true);
                                     }
 

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 {
                     int sec128Index = 0;
 
-                    var PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.CE, 0);
+                    var PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Control_Error, 0);
                     // With no CE power transfer phase, the search bound falls back to the last
                     // captured phase, so the ID/config lookups still run over the whole capture.
                     int ptPhase_index = PT_Phase_1 != null ? PT_Phase_1.index : QiPktData.QIPhaseControl.Last().index;
@@ -107,14 +107,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     // The Identification_Configuration phase with an XID nearest at or before the
                     // power transfer phase is taken as the later sequence and graded under
                     // result2.
-                    var sec_360_nearestPT = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_Configuration && x.qIMsgs.Find(y => y.msgType == MsgType.MPP_XID) != null);
+                    var sec_360_nearestPT = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.MPP_XID) != null);
                     sec128Index = sec_360_nearestPT != null ? sec_360_nearestPT.index : QiPktData.QIPhaseControl.Last().index;
 
 
                     // Strict less-than keeps this search from returning the phase already picked
                     // above, so it finds the earlier Identification_Configuration sequence, which
                     // is graded under the first result.
-                    var sec360_phase_idconfig = QiPktData.QIPhaseControl.FindLast(x => x.index < sec128Index && x.PhaseType == Phase_Type.Identification_Configuration && x.qIMsgs.Find(y => y.msgType == MsgType.MPP_XID) != null);
+                    var sec360_phase_idconfig = QiPktData.QIPhaseControl.FindLast(x => x.index < sec128Index && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.MPP_XID) != null);
                     // When only one ID/config phase with an XID exists, it is graded as the
                     // earlier sequence, and clearing sec_360_nearestPT makes result2 report that
                     // its phase was not found.
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             if (xidpkt != null)
                             {
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(result2, xidpkt, 254, 1);
-                                var pchpkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(sec_360_nearestPT, MsgType.PCH, 1);
+                                var pchpkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(sec_360_nearestPT, MsgType.Power_Control_Hold_off, 1);
                                 if (pchpkt != null)
                                 {
                                     var pchval = pchpkt.iMsgElements.GetMsgElement(MsgDecodedEnum.PCH_PTM_END_OFFSET);
@@ -384,7 +384,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             {
                 // Exceptions are logged and swallowed. Sub-results added before the failure stay
                 // in testobj, and the rest are not added.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> " + "ValidateSubtest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> " + "ValidateSubtest()" + ex);
             }
 
             return status;

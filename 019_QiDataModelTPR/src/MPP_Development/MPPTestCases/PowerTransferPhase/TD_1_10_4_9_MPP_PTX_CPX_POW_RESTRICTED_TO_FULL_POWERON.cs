@@ -149,7 +149,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     int qIPhase_ID_360 = 0;
 
                     // Get the Power transfer phase
-                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.CE_Assertion);
+                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.CE_Assertion);
 
                     // When no power transfer phase with a CE assertion is found, the last captured
                     // phase bounds the identification search instead.
@@ -157,13 +157,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                     // This is the latest identification phase that carries an XID and sits at or
                     // before the power transfer phase. It is the later sequence and feeds the
                     // second subtest, which is titled for 360kHz.
-                    var qIPhase_ID_128 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
+                    var qIPhase_ID_128 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
                     // Only an index is kept here. It is the upper bound for finding the earlier
                     // identification phase, and falls back to the last phase index when no later
                     // phase exists.
                     qIPhase_ID_360 = qIPhase_ID_128 != null ? qIPhase_ID_128.index : QiPktData.QIPhaseControl.Last().index;
                     //Find the  128kHz sequence starting index
-                    var id_phase = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
+                    var id_phase = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
                     //sometimes due to the change of deployment message, qi controller is sending extended ID, which causes the confusion in selecting the id phase
                     if (id_phase == null)
                     {
@@ -423,12 +423,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                                     // The negotiation phase is searched from the power transfer
                                     // phase onward, so an earlier negotiation does not count.
-                                    var negoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, PT_Phase_1.index, 0, MsgType.FSK);
+                                    var negoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, PT_Phase_1.index, 0, MsgType.Renegotiate);
 
                                     if (negoPhase != null)
                                     {
                                         //FSK Pattern with renego packet if present
-                                        var FSK_msg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(negoPhase, MsgType.FSK, 1);
+                                        var FSK_msg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(negoPhase, MsgType.Renegotiate, 1);
                                         // FSK_msg is passed even when null. Only an ACK response
                                         // passes; any other response type or none gives Error.
                                         var FSK_response = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, FSK_msg, MsgDecodedEnum.Response);
@@ -447,7 +447,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                             var tpr_pktphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Loss_Error_Handling, negoPhase.index, 0, MsgType.Unknown);
                                             if (tpr_pktphase != null)
                                             {
-                                                var ecap_msg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(tpr_pktphase, MsgType.ECAP, 1);
+                                                var ecap_msg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(tpr_pktphase, MsgType.Extended_Power_Receiver_Capabilities, 1);
                                                 if (ecap_msg != null)
                                                 {
                                                     var ecap_response = ObjComm.obj_MPPhelper.GetQImessageResponse(tpr_pktphase.qIMsgs, ecap_msg, MsgDecodedEnum.Response);
@@ -456,7 +456,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                         // The last GET whose requested packet field is 4 is
                                                         // taken, and its response must be a TPR packet. Any
                                                         // other response type counts as not found.
-                                                        var get_tpr_msg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(tpr_pktphase.qIMsgs, MsgType.GET, MsgDecodedEnum.Requested_Optional_QI_Packet, 4, -1);
+                                                        var get_tpr_msg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(tpr_pktphase.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.Requested_Optional_QI_Packet, 4, -1);
                                                         if (get_tpr_msg != null)
                                                         {
                                                             var get_tpr_msg_response = ObjComm.obj_MPPhelper.GetQImessageResponse(tpr_pktphase.qIMsgs, get_tpr_msg, MsgDecodedEnum.Response);
@@ -464,15 +464,15 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                             {
                                                                 // The same lookup with field 3, where the response
                                                                 // must be a PLAP packet.
-                                                                var get_plap_msg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(tpr_pktphase.qIMsgs, MsgType.GET, MsgDecodedEnum.Requested_Optional_QI_Packet, 3, -1);
+                                                                var get_plap_msg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(tpr_pktphase.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.Requested_Optional_QI_Packet, 3, -1);
                                                                 if (get_plap_msg != null)
                                                                 {
                                                                     var get_plap_msg_response = ObjComm.obj_MPPhelper.GetQImessageResponse(tpr_pktphase.qIMsgs, get_plap_msg, MsgDecodedEnum.Response);
-                                                                    if (get_plap_msg_response != null && get_plap_msg_response.msgType == MsgType.PLAP)
+                                                                    if (get_plap_msg_response != null && get_plap_msg_response.msgType == MsgType.Power_Loss_Accounting_Parameters_Extended)
                                                                     {
                                                                         // The PLAP search is bounded by the index of the GET
                                                                         // response, tying the checked PLAP to that request.
-                                                                        var PLAP_msg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(tpr_pktphase.qIMsgs, MsgType.PLAP, MsgDecodedEnum.Power_Used, 0, get_plap_msg_response.iMsgInd);
+                                                                        var PLAP_msg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(tpr_pktphase.qIMsgs, MsgType.Power_Loss_Accounting_Parameters_Extended, MsgDecodedEnum.Power_Used, 0, get_plap_msg_response.iMsgInd);
                                                                         if (PLAP_msg != null)
                                                                         {
                                                                             var PLAP_response = ObjComm.obj_MPPhelper.GetQImessageResponse(tpr_pktphase.qIMsgs, PLAP_msg, MsgDecodedEnum.Response);
@@ -509,7 +509,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                                                         // mapping.
                                                                                         if (pow_removal_phase == null)
                                                                                         {
-                                                                                            var re_negotiation_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Renegotiation, tpr_pktphase.index, 0, MsgType.MPP_Power_Transfer, 0);
+                                                                                            var re_negotiation_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Renegotiation_phase, tpr_pktphase.index, 0, MsgType.MPP_Power_Transfer, 0);
                                                                                             if (re_negotiation_phase != null)
                                                                                             {
                                                                                                 pow.UpdateTestResult(TestResult.PASS);

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 // This blocks until valid messages arrive, within the limits passed here. Only one
                 // capture is stored, and ValidateTest reads only index 0.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Null, load));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, load));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return _result;

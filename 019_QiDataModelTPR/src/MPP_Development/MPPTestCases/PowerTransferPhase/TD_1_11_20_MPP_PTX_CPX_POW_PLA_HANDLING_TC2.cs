@@ -72,7 +72,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 CoilType coilType = CoilType.AD12;
                 // The order matters: the tester is set up for this case before the operator
                 // configures and places the DUT, so capture covers the whole exchange.
-                ObjComm.startTestCase_MPP(6, coilType, MPP_TestCase_Phase.PowerTransferPhase);
+                ObjComm.startTestCase_MPP(6, coilType, MPP_TestCase_Phase.Power_Transfer_Phase);
                 ObjComm.Pol_UserInteractions(TestAction.ConfigureDUT, CoilType.ConfigureDUT);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceDUT, coilType);
                 
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                         // Only PLA packets inside the power phase and captured after that
                         // assertion are used, compared by message index rather than time.
-                        List<QIMsg> plaQIMsgs = pthase.qIMsgs.FindAll(x => x.iMsgInd > Load834mA.iMsgInd && x.msgType == MsgType.PLAPacket);
+                        List<QIMsg> plaQIMsgs = pthase.qIMsgs.FindAll(x => x.iMsgInd > Load834mA.iMsgInd && x.msgType == MsgType.Power_Loss_Accounting);
                         if (plaQIMsgs.Count > 0)
                         {
                             plaResult.UpdateTestResult(TestResult.PASS);
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             // example dsum1 = 250000 and dsum2 = 180000 give 70, which passes.
                             var plas = (dsum1 - dsum2) / 1000;
                             rmsResult.UpdateTestResult(plas < 100 ? TestResult.PASS : TestResult.FAIL);
-                            rmsResult.UpdateTestDesc("Difference between measured Uro1− Uro2 is " + StaticHelpers.FormatTime(plas, Units.micro));
+                            rmsResult.UpdateTestDesc("Difference between measured Uro1− Uro2 is " + StaticHelpers.FormatTime(plas, Units.MICRO));
                             testobj.AddTest(rmsResult);
                         }
                         else

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilType = CoilType.AD12;
-                ObjComm.startTestCase_MPP(10, coilType, MPP_TestCase_Phase.PowerTransferPhase);
+                ObjComm.startTestCase_MPP(10, coilType, MPP_TestCase_Phase.Power_Transfer_Phase);
                 ObjComm.Pol_UserInteractions(TestAction.ConfigureDUT, CoilType.ConfigureDUT);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceDUT, coilType);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -112,10 +112,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
             QITestResult tR_tnegtransitiontimeout = new QITestResult("TD_1_11_23 : Verify Tnegtransitiontimeout", 6);
             try
             {
-                QIPhaseControl S1QIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.S1_Phase, 0, 0, MsgType.ExtendedID, 1);
+                QIPhaseControl S1QIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.S1_Phase, 0, 0, MsgType.Extended_Identification, 1);
                 if (S1QIPhase != null)
                 {
-                    QIMsg ID_pkt = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(S1QIPhase.qIMsgs, MsgType.IDPacket, MsgDecodedEnum.IDPktOpFreq, 2f);
+                    QIMsg ID_pkt = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(S1QIPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.IDPktOpFreq, 2f);
                     if (ID_pkt != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(tR_360KHz_ID_pkt, ID_pkt, 2);
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                     // The ID, XID and PCH checks do not gate the rest; the negotiation checks
                     // still run when any of them is missing.
-                    QIMsg XID_pkt = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(S1QIPhase.qIMsgs, MsgType.ExtendedID, MsgDecodedEnum.XIDPktTotalXIDCount, 254f);
+                    QIMsg XID_pkt = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(S1QIPhase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XIDPktTotalXIDCount, 254f);
                     if (XID_pkt != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(tR_360KHz_XID_pkt, XID_pkt, 254, 1);
@@ -153,13 +153,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         testobj.AddTest(tR_360KHz_PCH_pkt);
                     }
 
-                    QIPhaseControl psnNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, S1QIPhase.index, 0, MsgType.SignalStrength);
+                    QIPhaseControl psnNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, S1QIPhase.index, 0, MsgType.Signal_Strength);
                     if (psnNegotiation != null)
                     {
                         // A signal strength between -3 and 3 inclusive means power settled, which
                         // is treated as a setup error here; the renegotiation path runs only when
                         // no such packet exists.
-                        QIMsg SSEcapend = psnNegotiation.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SSSigStrength).DecodedVal <= 3 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SSSigStrength).DecodedVal >= -3);
+                        QIMsg SSEcapend = psnNegotiation.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SSSigStrength).DecodedVal <= 3 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SSSigStrength).DecodedVal >= -3);
                         if (SSEcapend == null)
                         {
                             QIPhaseControl Renegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Re_negotiation, psnNegotiation.index, 0, MsgType.ConfigExtended);
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     QIPhaseControl Nego = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.postReneogiation, Renegotiation.index, 0, MsgType.LoadModulationPacket_FSK);
                                     if (Nego != null)
                                     {
-                                        QIMsg ReportPkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Nego, MsgType.ReportPacket, 1);
+                                        QIMsg ReportPkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(Nego, MsgType.Report, 1);
                                         if (ReportPkt != null)
                                         {
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tR_RenegoPhase, ReportPkt, "Report packet sent by TPR ");
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                     {
                                                         tR_NegoPhase.UpdateTestResult(TestResult.PASS);
                                                         testobj.AddTest(tR_NegoPhase);
-                                                        QIPhaseControl temination = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Termination, Nego.index, 0, MsgType.EndPowerTransfer);
+                                                        QIPhaseControl temination = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Termination, Nego.index, 0, MsgType.End_Power_Transfer);
                                                         if (temination != null)
                                                         {
                                                             QIPhaseControl Power = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerPhase, Nego.index, 0, MsgType.PowerTransferPacket);
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                             {
                                                                 tR_NegoPhase.UpdateTestResult(TestResult.PASS);
                                                                 testobj.AddTest(tR_NegoPhase);
-                                                                QIMsg EPToptional = temination.qIMsgs.Find(x => x.msgType == MsgType.EndPowerTransfer);
+                                                                QIMsg EPToptional = temination.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer);
                                                                 // 28 µs is taken off the measured gap before the
                                                                 // window check and added back for display. For
                                                                 // example, a gap of 1.900028 s is checked as 1.9 s
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                                                 var Negotiationresendtimeout = EPToptional.dStartTime - ConfigExtended.dStopTime - 28 * 0.000001;
                                                                 if (Negotiationresendtimeout >= 1.8 && Negotiationresendtimeout <= 2.0) tR_tnegtransitiontimeout.UpdateTestResult(TestResult.PASS);
                                                                 else tR_tnegtransitiontimeout.UpdateTestResult(TestResult.FAIL);
-                                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tR_tnegtransitiontimeout, ConfigExtended.GlobalPktIndex, ConfigExtended.dStopTime, EPToptional.dStartTime, " Measured Tnegtransitiontimeout is " + StaticHelpers.FormatTime(Negotiationresendtimeout + 28 * 0.000001, Units.milli));
+                                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tR_tnegtransitiontimeout, ConfigExtended.GlobalPktIndex, ConfigExtended.dStopTime, EPToptional.dStartTime, " Measured Tnegtransitiontimeout is " + StaticHelpers.FormatTime(Negotiationresendtimeout + 28 * 0.000001, Units.MILLI));
                                                                 testobj.AddTest(tR_tnegtransitiontimeout);
                                                             }
                                                             else

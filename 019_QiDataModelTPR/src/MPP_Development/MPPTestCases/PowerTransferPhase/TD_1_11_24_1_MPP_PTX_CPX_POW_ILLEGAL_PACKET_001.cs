@@ -63,7 +63,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 // during capture. The false argument is passed to startTestCase_MPP here, unlike
                 // the other cases.
                 ObjComm.objTester.ObjTesterAPI.illegelPacketwithTiming(0x03);
-                ObjComm.startTestCase_MPP(13, coilType, MPP_TestCase_Phase.PowerTransferPhase,false);
+                ObjComm.startTestCase_MPP(13, coilType, MPP_TestCase_Phase.Power_Transfer_Phase,false);
                 ObjComm.Pol_UserInteractions(TestAction.ConfigureDUT, CoilType.ConfigureDUT);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceDUT, coilType);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -104,25 +104,25 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                 QIPhaseControl PTFull = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerPhase, 0, 0, MsgType.PowerTransferPacket);
                 if (PTFull != null)
                 {
-                    QIPhaseControl psnNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.SignalStrength);
+                    QIPhaseControl psnNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Signal_Strength);
                     if (psnNegotiation != null)
                     {
                         // Any SignalStrength packet counts; its value is not inspected, so an
                         // empty list is the only case reported as not found.
-                        List<QIMsg> Illegalpkt = psnNegotiation.qIMsgs.FindAll(x => x.msgType == MsgType.SignalStrength);
+                        List<QIMsg> Illegalpkt = psnNegotiation.qIMsgs.FindAll(x => x.msgType == MsgType.Signal_Strength);
                         if (Illegalpkt.Count > 0)
                         {
                             tR_Illegalpacket.UpdateTestResult(TestResult.PASS);
                             testobj.AddTest(tR_Illegalpacket);
                             // Termination is searched for from the negotiation index, so only an
                             // End Power Transfer after negotiation counts as power removal.
-                            QIPhaseControl Termination = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Termination, psnNegotiation.index, 0, MsgType.EndPowerTransfer);
+                            QIPhaseControl Termination = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Termination, psnNegotiation.index, 0, MsgType.End_Power_Transfer);
                             if (Termination != null)
                             {
                                 tR_power_removal.UpdateTestResult(TestResult.PASS);
                                 tR_power_removal.UpdateTestDesc("DUT removed power signal after an illegal packet");
                                 testobj.AddTest(tR_power_removal);
-                                QIMsg EPToptional = Termination.qIMsgs.Find(x => x.msgType == MsgType.EndPowerTransfer);
+                                QIMsg EPToptional = Termination.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer);
                                 // Tterminate is measured from the first illegal packet to End
                                 // Power Transfer; a null EPToptional is passed on unchanged.
                                 ObjComm.obj_MPPhelper.GetT_terminate(tR_Termination, EPToptional, Illegalpkt[0], isFail: true);

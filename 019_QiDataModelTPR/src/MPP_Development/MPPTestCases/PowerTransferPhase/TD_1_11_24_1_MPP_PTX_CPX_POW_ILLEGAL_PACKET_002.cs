@@ -138,7 +138,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
 
                             // Finding any later power-transfer phase that carries an MPPPowerLevel
                             // message counts as proof that power was removed.
-                            QIPhaseControl _powersignalremove = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, _Ephase_.index, 0, MsgType.MPPPowerLevel);
+                            QIPhaseControl _powersignalremove = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, _Ephase_.index, 0, MsgType.MPPPowerLevel);
                             if (_powersignalremove != null)
                             {
                                 _TestremovePowerSignal.UpdateTestResult(TestResult.PASS);

@@ -122,14 +122,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                         // Signal strength must be within -3 to +3 inclusive; the first such packet
                         // after the ramp is used. GetMsgElement is assumed to return an element
                         // for SignalStrength messages; otherwise the exception is only logged.
-                        QIMsg _confirmedSigstrengthpacket = _FSK360.qIMsgs.Find(x => x.iMsgInd > loadRampEndAssertion.iMsgInd && x.msgType == MsgType.SignalStrength
+                        QIMsg _confirmedSigstrengthpacket = _FSK360.qIMsgs.Find(x => x.iMsgInd > loadRampEndAssertion.iMsgInd && x.msgType == MsgType.Signal_Strength
                         && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SignalStrength).DecodedVal <= 3 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SignalStrength).DecodedVal >= -3);
                         if (_confirmedSigstrengthpacket != null)
                         {
                             // This search and the power-transfer search below both start at index
                             // 0, not at the settled packet, so they do not require the phases to
                             // come after it.
-                            QIPhaseControl _Renegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.RenegotiationPhase, 0, 0, MsgType.ReNegotiatingPowerContracts);
+                            QIPhaseControl _Renegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Renegotiation_phase, 0, 0, MsgType.ReNegotiatingPowerContracts);
                             if (_Renegotiation != null)
                             {
                                 QIMsg _Renegotiationpacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(_Renegotiation, MsgType.ReNegotiatingPowerContracts);
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 if (_Renegotiationpacketresponse != null)
                                 {
                                     // Now UUt has to reach power transfer phase
-                                    QIPhaseControl _PTtrenegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.MPPPowerLevel);
+                                    QIPhaseControl _PTtrenegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.MPPPowerLevel);
                                     if (_PTtrenegotiation != null)
                                     {
                                         QIMsg _PTtrenegotiationpacketcpacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(_PTtrenegotiation, MsgType.MPPPowerLevel);

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                     _checkreceived = true;
                                     // The mapping is recorded, but this item is added to the
                                     // report only on the Incomplete paths below.
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_mppbdyde, _responseatn, "ATN response received from PTx at " + _responseatn.dStartTime.FormatTime(Units.Milli));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_mppbdyde, _responseatn, "ATN response received from PTx at " + _responseatn.dStartTime.FormatTime(Units.MILLI));
                                     break;
                                 }
 
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                 QIMsg DSR_poll = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(_FSK360, MsgType.DSR_Poll);
                                 if (DSR_poll != null)
                                 {
-                                    QIMsg _ecappacket = _FSK360.qIMsgs.Find(x => x.iMsgInd > DSR_poll.iMsgInd && x.msgType == MsgType.ECAP);
+                                    QIMsg _ecappacket = _FSK360.qIMsgs.Find(x => x.iMsgInd > DSR_poll.iMsgInd && x.msgType == MsgType.Extended_Power_Receiver_Capabilities);
 
                                     if (_ecappacket != null)
                                     {
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         // gives 450, which passes the limit of 500 or less.
                                         double _timing = (_ecappacket.dStartTime - _responseatn.dStopTime) / 1000d;
                                         _PingATN.UpdateTestResult(_timing <= 500 ? TestResult.PASS : TestResult.FAIL);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_PingATN, _responseatn.GlobalPktIndex, _responseatn.dStopTime, _ecappacket.dStartTime, "Measured tcapupdate timing is" + _timing.FormatTime(AppFrameWork.Units.Milli));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_PingATN, _responseatn.GlobalPktIndex, _responseatn.dStopTime, _ecappacket.dStartTime, "Measured tcapupdate timing is" + _timing.FormatTime(AppFrameWork.Units.MILLI));
                                         testobj.AddTest(_PingATN);
                                     }
                                     else

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilUsed = CoilType.LowInteropCoil;
-                ObjComm.startTestCase_MPP(1, coilUsed, MPP_TestCase_Phase.PwrTrans_Phase, SubTestID: EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP(1, coilUsed, MPP_TestCase_Phase.Power_Transfer_Phase, SubTestID: EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
 
                 // The capture is polled before processing starts, and both happen before waiting
                 // for messages, so keep this order.
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                 ObjComm.Pol_UserInteractions(TestAction.StatrtProcess, coilUsed);
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Only one capture is stored per run, and ValidateTest reads only element 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilUsed));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilUsed));
             }
             ObjComm.Stop_Service(testCase.TestId);
             // This always returns false, so callers must read the outcome from
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                     double XceVrectmin = XceMinimumvalues[2];
                     double Xceprectmin = XceMinimumvalues[3];
 
-                    QIPhaseControl qIPhase_Neg = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.eTypeNeg);
+                    QIPhaseControl qIPhase_Neg = m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
                     if (qIPhase_Neg != null)
                     {
                         // The last XCE assertion in the whole capture is tried first to locate the
@@ -149,11 +149,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                         AssersionMsg msgLoadRamp_Neg = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd && x.msgType == MsgType.MSG_PRU_ASS__LL_RAMP_COMPLATE);
                         QIPhaseControl qIPhase_PT = null;
                         if (XCE_Ideal_assertion != null)
-                            qIPhase_PT = m_ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, XCE_Ideal_assertion, Phase_Type.ePwrTransfer);
+                            qIPhase_PT = m_ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, XCE_Ideal_assertion, Phase_Type.Power_transfer_Phase);
                         // Falls back to the first load-ramp-complete message after negotiation
                         // starts when the XCE assertion gives no phase.
                         if (qIPhase_PT == null && msgLoadRamp_Neg != null)
-                            qIPhase_PT = m_ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msgLoadRamp_Neg, Phase_Type.ePwrTransfer);
+                            qIPhase_PT = m_ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msgLoadRamp_Neg, Phase_Type.Power_transfer_Phase);
                         if (qIPhase_PT != null)
                         {
                             AssersionMsg msgLoadRampEnd = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MSG_PRU_ASS__LL_RAMP_COMPLATE && x.iMsgInd > qIPhase_PT.qIMsgs[0].iMsgInd);

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                 string textformat = "##.##0";
                 // The negotiation phase anchors the search. The XPC and XDC markers below count
                 // only if they come after its first message.
-                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase, 0, 0, MsgType.BPP_GRL_INTERNAL_OPERATING_POINT); // fetching negotiation phase
+                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.BPP_GRL_INTERNAL_OPERATING_POINT); // fetching negotiation phase
                 if (qIPhase_Neg != null)
                 {
                     // The first XPC and the first XDC after negotiation are both looked up. The
@@ -112,9 +112,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                     // a power transfer phase, so swapping these two ifs changes which phase gets
                     // checked.
                     if (ClassLotxce != null) //order of below if conditions  
-                        qIpowertransfer = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, ClassLotxce, Phase_Type.MPP_PowerTransferPhase);
+                        qIpowertransfer = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, ClassLotxce, Phase_Type.MPP_Power_transfer_phase);
                     if (qIpowertransfer == null && ClassHItxce != null)
-                        qIpowertransfer = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, ClassHItxce, Phase_Type.MPP_PowerTransferPhase); //  fetching power transfer phase
+                        qIpowertransfer = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, ClassHItxce, Phase_Type.MPP_Power_transfer_phase); //  fetching power transfer phase
                     if (qIpowertransfer != null)
                     {
                         // Only header and fixed-length first-byte packets in the power transfer
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                 if (Ciptest_Entry != null)
                                 {
                                     IsNAKfound = true;
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(NAK_test, Ciptest_Entry, "NAK response was observed at " + Ciptest_Entry.dStartTime.FormatTime(Units.Milli));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(NAK_test, Ciptest_Entry, "NAK response was observed at " + Ciptest_Entry.dStartTime.FormatTime(Units.MILLI));
                                     NAK_test.UpdateTestResult(TestResult.PASS);
                                     break;
                                 }
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                             if (Irect_1_assertion != null)
                             {
                                 Irect1checktest.UpdateTestResult(TestResult.PASS); //updating clause pass result
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Irect1checktest, Irect_1_assertion, "Target load current switched at " + Irect_1_assertion.dStartTime.FormatTime(Units.Milli));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Irect1checktest, Irect_1_assertion, "Target load current switched at " + Irect_1_assertion.dStartTime.FormatTime(Units.MILLI));
                                 testobj.AddTest(Irect1checktest);
                                 /* Vrectmax subtest*/
                                 List<QIMsg> deciPcktlist = QiPktData.qIMsgs.FindAll(x => x.dStartTime > Irect_1_assertion.dStartTime - 1 && x.msgType == MsgType.PP_FIRST_BYTE_IN_FIXED_LENGTH_PACKETS && x.dStartTime < Irect_1_assertion.dStartTime + 1);

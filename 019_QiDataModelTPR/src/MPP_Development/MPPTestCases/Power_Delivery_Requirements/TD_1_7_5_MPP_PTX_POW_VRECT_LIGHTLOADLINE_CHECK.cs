@@ -65,13 +65,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
             {
                 CoilType coilUsed = CoilType.LowInteropCoil;
                 // Unlike TD_1_7_1, this passes pauseWhenPingStart false.
-                ObjComm.startTestCase_MPP(5, coilUsed, MPP_TestCase_Phase.PwrTrans_Phase, false, SubTestID: EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP(5, coilUsed, MPP_TestCase_Phase.Power_Transfer_Phase, false, SubTestID: EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
 
                 ObjComm.Pol_UserInteractions(TestAction.CapturePoll, CoilType.NONE);
 
                 ObjComm.Pol_UserInteractions(TestAction.StatrtProcess, coilUsed);
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilUsed));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilUsed));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return _retValue;
@@ -127,10 +127,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
 
                 // Takes the last negotiation phase. The power transfer phase is then searched for
                 // after its index, containing an XCE packet.
-                QIPhaseControl qIPhase_neg = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.eTypeNeg);
+                QIPhaseControl qIPhase_neg = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Negotiation_phase);
                 if (qIPhase_neg != null)
                 {
-                    QIPhaseControl qIPhase_PT =m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ePwrTransfer,qIPhase_neg.index, 0, MsgType.MSG_IDAC_XCE_PACKET);
+                    QIPhaseControl qIPhase_PT =m_ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase,qIPhase_neg.index, 0, MsgType.MSG_IDAC_XCE_PACKET);
                     if (qIPhase_PT != null)
                     {
                         // Picks the group with the most XCE_3000 or XCE_4100 assertions. On a tie

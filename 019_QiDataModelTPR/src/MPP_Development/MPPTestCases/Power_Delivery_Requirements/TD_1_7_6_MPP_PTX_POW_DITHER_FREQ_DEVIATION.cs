@@ -66,7 +66,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                 ObjComm.Pol_UserInteractions(TestAction.EnterDigitalPing, CoilType.ALL, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.PutDevice, coilName, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilName));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilName));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return coilStatus;
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                         if (XCEIdealAssertionmsg!=null)
                         {
                             XPTStatus.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(XPTStatus, XCEIdealAssertionmsg, "Power stabilized at " + StaticHelpers.FormatTime(XCEIdealAssertionmsg.dStartTime, Units.sec));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(XPTStatus, XCEIdealAssertionmsg, "Power stabilized at " + StaticHelpers.FormatTime(XCEIdealAssertionmsg.dStartTime, Units.SECONDS));
                             testobj.AddTest(XPTStatus);
                             // The Fop sample must follow the stabilisation point, must not be a
                             // "Depth" message, and must carry at least one period.
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                             // outer catch logs the error without adding Freqvalues.
                             if(FOpAssertionmsg!=null && FOpAssertionmsg.Fop_Tperiod.Count>= 16)
                             {
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Freqvalues, FOpAssertionmsg, "Fop packet at " + StaticHelpers.FormatTime(FOpAssertionmsg.dStartTime, Units.sec) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Freqvalues, FOpAssertionmsg, "Fop packet at " + StaticHelpers.FormatTime(FOpAssertionmsg.dStartTime, Units.SECONDS) + ".");
                                 List<int> timeperiod = GetFreqValueWithoutGlitch_TottimePeriodApproach(FOpAssertionmsg.Fop_Tperiod);
                                 // This is the nominal period for 360 kHz, in the same units as
                                 // Fop_Tperiod: 1e6 / 360 ≈ 2777.78.

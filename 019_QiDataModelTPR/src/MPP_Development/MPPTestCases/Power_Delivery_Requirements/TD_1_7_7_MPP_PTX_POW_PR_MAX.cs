@@ -122,7 +122,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                 // Three decimal places, matching the rounding of vMeanRect.
                 string format = "##.##0";
 
-                QIPhaseControl negotiationPhase_ = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.TPR, 0);
+                QIPhaseControl negotiationPhase_ = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.TPR, 0);
 
                 if (negotiationPhase_ != null)
                 {
@@ -133,9 +133,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                     AssersionMsg supportsss_ = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > negotiationPhase_.qIMsgs.First().iMsgInd && x.msgType == MsgType.FrequencyHopRequest);
                     QIPhaseControl powertransferPhase_ = null;
                     if (supportBegin_ != null)
-                        powertransferPhase_ = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, supportBegin_, Phase_Type.PowerTransferPhase, 0);
+                        powertransferPhase_ = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, supportBegin_, Phase_Type.Power_transfer_Phase, 0);
                     if (powertransferPhase_ == null && supportsss_ != null)
-                        powertransferPhase_ = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, supportsss_, Phase_Type.PowerTransferPhase, 0);
+                        powertransferPhase_ = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, supportsss_, Phase_Type.Power_transfer_Phase, 0);
 
                     if (powertransferPhase_ != null)
                     {
@@ -164,17 +164,17 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                 // unrounded mean. Only the reported text and later G1 use the
                                 // value rounded to three decimals.
                                 vMeanRect = Math.Round((double)vMeanRect, 3);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(initialload, msgXCE_stable.GlobalPktIndex, Pkt_StableVal, Pkt_StableVal + Pkt_StableDuration, "Vrect target " + vMeanRect.ToString(format) + "V found at: " + StaticHelpers.FormatTime(Pkt_StableVal, Units.Milli) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(initialload, msgXCE_stable.GlobalPktIndex, Pkt_StableVal, Pkt_StableVal + Pkt_StableDuration, "Vrect target " + vMeanRect.ToString(format) + "V found at: " + StaticHelpers.FormatTime(Pkt_StableVal, Units.MILLI) + ".");
                                 testobj.AddTest(initialload, true);
 
                                 // Control stability passes only because a stable XCE packet was
                                 // located. No further measurement is made for this step.
                                 ri_amb_measurement.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ri_amb_measurement, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime, Units.Milli) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ri_amb_measurement, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime, Units.MILLI) + ".");
                                 testobj.AddTest(ri_amb_measurement, true);
 
                                 vrect_1.UpdateTestResult(vMeanRect > 0 ? TestResult.PASS : TestResult.FAIL);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vrect_1, msgXCE_stable.GlobalPktIndex, Pkt_StableVal, Pkt_StableVal + Pkt_StableDuration, "VRECT-1 is  " + vMeanRect.ToString(format) + "V found at: " + StaticHelpers.FormatTime(Pkt_StableVal, Units.Milli) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vrect_1, msgXCE_stable.GlobalPktIndex, Pkt_StableVal, Pkt_StableVal + Pkt_StableDuration, "VRECT-1 is  " + vMeanRect.ToString(format) + "V found at: " + StaticHelpers.FormatTime(Pkt_StableVal, Units.MILLI) + ".");
                                 testobj.AddTest(vrect_1, true);
                                 // Layout of G: [0] and [1] bound G1, [2] and [3] bound G2, and [4]
                                 // is the inverter delta limit shown in mV. A sub-test ID outside
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                 // exactly 0.
                                 double[] G = getGRangeAndVINVLimit(EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
                                 //Find the Get request packet
-                                QIMsg getRequest_Inverter = powertransferPhase_.qIMsgs.Find(x => x.iMsgInd > msgXCE_stable.iMsgInd && x.msgType == MsgType.GetRequest && x.iMsgElements.GetMsgElement(MsgDecodedEnum.NAMEDIRVALUEVAL) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.NAMEDIRVALUEVAL).DecodedVal == 2);
+                                QIMsg getRequest_Inverter = powertransferPhase_.qIMsgs.Find(x => x.iMsgInd > msgXCE_stable.iMsgInd && x.msgType == MsgType.Get_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.NAMEDIRVALUEVAL) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.NAMEDIRVALUEVAL).DecodedVal == 2);
                                 if (getRequest_Inverter != null)
                                 {
                                     double VINV1 = 0;
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     // This search is not bounded by message index. The first
                                     // constant-current 400 mA assertion anywhere in the capture is
                                     // taken, even one before the first Get request.
-                                    AssersionMsg loadUpdate = QiPktData.FWassersionMsgs.Find(x => x.eloadMode == EloadMode.CC && x.EloadValue == 400);
+                                    AssersionMsg loadUpdate = QiPktData.FWassersionMsgs.Find(x => x.eloadMode == EloadMode.CC_Mode && x.EloadValue == 400);
                                     if (loadUpdate != null)
                                     {
                                         loadramp.UpdateTestResult(TestResult.PASS);
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                         // The second inverter voltage request must come after the
                                         // load change. Otherwise its response would describe the
                                         // pre-ramp state and G2 would duplicate G1.
-                                        QIMsg getRequest_Inverter_ = powertransferPhase_.qIMsgs.Find(x => x.iMsgInd > loadUpdate.iMsgInd && x.msgType == MsgType.GetRequest && x.iMsgElements.GetMsgElement(MsgDecodedEnum.NAMEDIRVALUEVAL) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.NAMEDIRVALUEVAL).DecodedVal == 2);
+                                        QIMsg getRequest_Inverter_ = powertransferPhase_.qIMsgs.Find(x => x.iMsgInd > loadUpdate.iMsgInd && x.msgType == MsgType.Get_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.NAMEDIRVALUEVAL) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.NAMEDIRVALUEVAL).DecodedVal == 2);
 
                                         if (getRequest_Inverter_ != null)
                                         {
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                                     // division by zero happens on this path.
                                                     if (_VMeanRect > 0)
                                                     {
-                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vrect_2, xce_afterloadincreased.GlobalPktIndex, Pkt_StableVal_, Pkt_StableVal_ + Pkt_StableDuration_, "VRECT-2 is  " + _VMeanRect.ToString(format) + "V found at: " + StaticHelpers.FormatTime(Pkt_StableVal_, Units.Milli) + ".");
+                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vrect_2, xce_afterloadincreased.GlobalPktIndex, Pkt_StableVal_, Pkt_StableVal_ + Pkt_StableDuration_, "VRECT-2 is  " + _VMeanRect.ToString(format) + "V found at: " + StaticHelpers.FormatTime(Pkt_StableVal_, Units.MILLI) + ".");
                                                         vrect_2.UpdateTestResult(TestResult.PASS);
                                                         testobj.AddTest(vrect_2, true);
 

@@ -154,20 +154,20 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                 QITestResult TD_1_07_08_TestVout_PeakCurr = new QITestResult("TD_1_7_8 : Measure TPR peak coil AC current", 5);
                 string TD_1_07_08vFormat = "##.##0";
                 // Get the messages
-                QIPhaseControl qiphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation);
+                QIPhaseControl qiphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (qiphase != null)
                 {
                     //Get the first XCE packet after negotiation
-                    AssersionMsg msg_xce_idealLast = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qiphase.qIMsgs.First().iMsgInd && x.msgType == MsgType.XID);
+                    AssersionMsg msg_xce_idealLast = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qiphase.qIMsgs.First().iMsgInd && x.msgType == MsgType.Extended_Identification);
                     AssersionMsg msgctrlerror = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qiphase.qIMsgs.First().iMsgInd && x.msgType == MsgType.CRT);
                     QIPhaseControl qiphase_pt = null;
                     if (msg_xce_idealLast != null)
-                        qiphase_pt = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msg_xce_idealLast, Phase_Type.PowerTransfer);
+                        qiphase_pt = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msg_xce_idealLast, Phase_Type.Power_transfer_Phase);
 
                     // The CRT message is used as the anchor for the power transfer phase only if
                     // no XID message gave a phase.
                     if (qiphase_pt == null && msgctrlerror!=null)
-                        qiphase_pt = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msgctrlerror, Phase_Type.PowerTransfer);
+                        qiphase_pt = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msgctrlerror, Phase_Type.Power_transfer_Phase);
                     if (qiphase_pt != null)
                     {
                         //Get the coil current peak value at the minimum or max power target  which ever is least sampls counts
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                         {
                             // This reuses the variable to hold the first XID message after the
                             // ramp ends; the stable XCE search is bounded by it.
-                            msg_xce_idealLast = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XID && x.iMsgInd > msgLoadRampEnd.iMsgInd);
+                            msg_xce_idealLast = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Extended_Identification && x.iMsgInd > msgLoadRampEnd.iMsgInd);
                             if (msg_xce_idealLast != null)
                             {
                                 // FindLast picks the stable XCE packet closest before that XID,
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                         // The peak current comes from the first FOD message after
                                         // the short event, so it reflects the coil current once
                                         // the load was shorted.
-                                        AssersionMsg msgShrtCntlData = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.FOD && x.iMsgInd > msgShrtCntrl.iMsgInd);
+                                        AssersionMsg msgShrtCntlData = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.FOD_Status && x.iMsgInd > msgShrtCntrl.iMsgInd);
                                         if (msgShrtCntlData != null)
                                         {
                                             AssertionMsgElement msgShrtCntlpeakiElement = msgShrtCntlData.assertionMsgElements.Find(x => x.msgDecoded == AssertionmsgDecoded.Msg_TPRbdCoilCurrentPeak);

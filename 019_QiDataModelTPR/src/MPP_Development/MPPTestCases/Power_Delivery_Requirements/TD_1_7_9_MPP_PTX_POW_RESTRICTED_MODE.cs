@@ -52,7 +52,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
             {
                 CoilType iBSUTCoilID = CoilType.MPP_PTX_B4PR_COIL;
 
-                ObjComm.startTestCase_MPP(10, iBSUTCoilID, MPP_TestCase_Phase.Power_Transfer, true, true, null, 0, 0, false, true, -1);
+                ObjComm.startTestCase_MPP(10, iBSUTCoilID, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, 0, 0, false, true, -1);
 
                 //Polarity detection phase
                 ObjComm.Pol_UserInteractions(TestAction.WARMRESET, CoilType.MPP_PRX_A11_COIL);
@@ -113,13 +113,13 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
             try
             {
                 int qIPhase_ID_360 = 0;
-                QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation);
+                QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
                 int ptPhase_index;
                 ptPhase_index = (PT_Phase_1 != null) ? PT_Phase_1.index : QiPktData.QIPhaseControl.Count - 1;
                 // Takes the last identification phase at or before the power-transfer phase that
                 // carries an XID packet. If no power-transfer phase was found, the search runs
                 // over the whole capture, up to the last phase.
-                QIPhaseControl qIPhase_ID_128 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification && x.qIMsgs.Find(y => y.msgType == MsgType.XID) != null);
+                QIPhaseControl qIPhase_ID_128 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
                 // Despite their names, qIPhase_ID_360 holds an index and qIPhase_ID_128 holds the
                 // later identification phase. If no such phase exists, the index falls back to the
                 // last phase, so the earlier search below still has an upper bound.
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                 // Looks for an earlier identification phase with an XID packet, strictly before
                 // the one found above. That gives two phases in time order: this one is checked
                 // under t1 and the later one under t2.
-                QIPhaseControl qIPhase_ID_360_1 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification && x.qIMsgs.Find(y => y.msgType == MsgType.XID) != null);
+                QIPhaseControl qIPhase_ID_360_1 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
                 // With only one identification phase found, it is moved into the t1 slot and the
                 // t2 slot is cleared. t1 then reports on the single sequence and t2 reports the
                 // second one as missing.
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                     if (msg_id_128 != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(t1, msg_id_128, 2, 0, -1, 1);
-                        QIMsg msg_xid_128 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_360_1.qIMsgs, MsgType.XID, MsgDecodedEnum.Manufacturer, 1);
+                        QIMsg msg_xid_128 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_360_1.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.Manufacturer, 1);
                         if (msg_xid_128 != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(t1, msg_xid_128, 0xFE, 1);
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                     if (qIMsg_ID_360 != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(t2, qIMsg_ID_360, 2, 0, -1, 1);
-                        QIMsg msg_xid_360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_128.qIMsgs, MsgType.XID, MsgDecodedEnum.Manufacturer, 1);
+                        QIMsg msg_xid_360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_128.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.Manufacturer, 1);
                         if (msg_xid_360 != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(t2, msg_xid_360, 0xFE, 1);
@@ -287,7 +287,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                 AssersionMsg msg_xce_idealLast = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XCE_I && x.iMsgInd > loadRamp.iMsgInd);
                                 if (msg_xce_idealLast != null)
                                 {
-                                    QIMsg msgXCE_stable = PT_Phase_1.qIMsgs.FindLast(x => x.msgType == MsgType.CE && x.iMsgInd < msg_xce_idealLast.iMsgInd);
+                                    QIMsg msgXCE_stable = PT_Phase_1.qIMsgs.FindLast(x => x.msgType == MsgType.Control_Error && x.iMsgInd < msg_xce_idealLast.iMsgInd);
                                     if (msgXCE_stable != null)
                                     {
                                         double val_Vrect; double val_Vrect_Max; double val_Vrect_min; double val_PDout; double stable_time;
@@ -309,17 +309,17 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
 
                                         // A voltage outside the band is reported as DNF, not FAIL.
                                         t4.UpdateTestResult(val_Vrect>= minval && val_Vrect <= maxval ? TestResult.PASS : TestResult.DNF);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t4, msgXCE_stable.GlobalPktIndex, val_PDout, val_PDout + stable_time, "Vrect_Target " + val_Vrect.ToString(strFmt) + "V found at: " + StaticHelpers.FormatTime(val_PDout, Units.MILLISEC) + ".");
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t4, msgXCE_stable.GlobalPktIndex, val_PDout, val_PDout + stable_time, "Vrect_Target " + val_Vrect.ToString(strFmt) + "V found at: " + StaticHelpers.FormatTime(val_PDout, Units.MILLI) + ".");
                                         testobj.AddTest(t4);
 
                                         // t5 passes as soon as a stable CE packet exists. Its
                                         // result depends on nothing else.
                                         t5.UpdateTestResult(TestResult.PASS);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t5, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime, Units.MILLISEC) + ".");
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t5, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime, Units.MILLI) + ".");
                                         testobj.AddTest(t5);
 
                                         //Check 40 CE messages
-                                        var msg_CE_Rx = PT_Phase_1.qIMsgs.FindAll(x => x.iMsgInd > loadRamp.iMsgInd && x.msgType == MsgType.CE && x.iMsgInd < msg_xce_idealLast.iMsgInd);
+                                        var msg_CE_Rx = PT_Phase_1.qIMsgs.FindAll(x => x.iMsgInd > loadRamp.iMsgInd && x.msgType == MsgType.Control_Error && x.iMsgInd < msg_xce_idealLast.iMsgInd);
 
                                         if (msg_CE_Rx.Count >= 40)
                                         {
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                             // This search runs over every captured message, not
                                             // just the power-transfer phase. It takes the last RP8
                                             // packet before the XCE_I assertion.
-                                            QIMsg pkt_RP8 = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < msg_xce_idealLast.iMsgInd && x.msgType == MsgType.RP8);
+                                            QIMsg pkt_RP8 = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < msg_xce_idealLast.iMsgInd && x.msgType == MsgType._8_bit_Received_Power);
                                             if (pkt_RP8 != null)
                                             {
                                                 //10.7.13
@@ -369,14 +369,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                         if (asIrect_after40XCE != null)
                                         {
                                             t8.UpdateTestResult(TestResult.PASS);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t8, asIrect_after40XCE, "Final load ramp at " + StaticHelpers.FormatTime(asIrect_after40XCE.dStartTime, Units.MILLISEC));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t8, asIrect_after40XCE, "Final load ramp at " + StaticHelpers.FormatTime(asIrect_after40XCE.dStartTime, Units.MILLI));
                                             testobj.AddTest(t8);
                                             double Previved_Prev = 0d;
                                             // Collects RP8 packets from the power-transfer phase
                                             // that come after the final load step and stop within
                                             // 120 of that step's stop time. This 120 is the
                                             // two-minute window, with times taken as seconds.
-                                            var msg_RP8_List = PT_Phase_1.qIMsgs.FindAll(x => x.iMsgInd > asIrect_after40XCE.iMsgInd && x.msgType == MsgType.RP8 && x.dStopTime <= asIrect_after40XCE.dStopTime + 120d);
+                                            var msg_RP8_List = PT_Phase_1.qIMsgs.FindAll(x => x.iMsgInd > asIrect_after40XCE.iMsgInd && x.msgType == MsgType._8_bit_Received_Power && x.dStopTime <= asIrect_after40XCE.dStopTime + 120d);
                                             // The label " 2mins" appears only when the RP8 packets
                                             // span at least 2 time units from the first start to
                                             // the last stop; otherwise it is empty. With times in

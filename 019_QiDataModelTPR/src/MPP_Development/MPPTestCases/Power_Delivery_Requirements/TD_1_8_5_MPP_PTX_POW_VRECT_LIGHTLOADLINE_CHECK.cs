@@ -127,7 +127,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                 
                 // A null result means no power-transfer phase with XCE packets was found, and that
                 // is reported as no communication with the BSUT.
-                QIPhaseControl EPTメ=ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer_Begins,0,0, MsgType.MSG_XCE);
+                QIPhaseControl EPTメ=ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer_Begins,0,0, MsgType.Extended_Control_Error);
                 if (EPTメ != null)
                 {
                     // Matches only an exact 14750 mV target; a target even 1 mV off counts as "not
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                         AssersionMsg msg250 = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 50, EloadMode.Actual_load, -1, 0);                        
                         if (msg250 != null)
                         {
-                            List<QIMsg> QImsg1 = EPTメ.qIMsgs.FindAll(x => x.msgType == MsgType.MSG_XCE);
+                            List<QIMsg> QImsg1 = EPTメ.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
 
                             // A result above zero is the message index where the run of
                             // consecutive XCE packets was found; zero or below means no such run.
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                     testobj.AddTest(ResTest4);
                                     // Only XCE packets after the 15 V target message are searched,
                                     // so packets from the 14.75 V step can't satisfy this step.
-                                    QImsg1 = EPTメ.qIMsgs.FindAll(x => x.iMsgInd > msgVoltReg_2.iMsgInd && x.msgType == MsgType.MSG_XCE);
+                                    QImsg1 = EPTメ.qIMsgs.FindAll(x => x.iMsgInd > msgVoltReg_2.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
                                     int Consecutive_IndexAfter15v = ObjComm.obj_MPPhelper.IsconsecutiveXCE(ResTest3, QImsg1, 3);
                                     if (Consecutive_IndexAfter15v > 0)
                                     {
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                                             testobj.AddTest(ResTest6);
                                             // As above, the search is limited to packets after the
                                             // 15.25 V target.
-                                            QImsg1 = EPTメ.qIMsgs.FindAll(x => x.iMsgInd > msgVoltReg_3.iMsgInd && x.msgType == MsgType.MSG_XCE);
+                                            QImsg1 = EPTメ.qIMsgs.FindAll(x => x.iMsgInd > msgVoltReg_3.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
                                             int Consecutive_IndexAfter15_25v = ObjComm.obj_MPPhelper.IsconsecutiveXCE(ResTest3, QImsg1, 3);
                                             if (Consecutive_IndexAfter15_25v > 0)
                                             {

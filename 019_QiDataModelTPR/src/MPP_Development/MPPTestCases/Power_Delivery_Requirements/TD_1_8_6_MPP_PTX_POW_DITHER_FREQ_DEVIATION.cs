@@ -95,7 +95,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                 QITestResult ResTest1 = new QITestResult("TD_1_8_6 : Verify Power Transfer Phase", 1);
                 QITestResult ResTest2 = new QITestResult("TD_1_8_6 : Verify Load & voltagelevel", 2);
                 QITestResult ResTest3 = new QITestResult("TD_1_8_6 : Verify 5 consecutive XCE packets after power stabilized at 14.75V", 3);
-                QIPhaseControl EPTメ = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer_Begins,0,0,MsgType.MSG_XCE);
+                QIPhaseControl EPTメ = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer_Begins,0,0,MsgType.Extended_Control_Error);
                 if (EPTメ != null)
                 {
                     // Only an exact 14000 mV target counts.
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                         AssersionMsg msg250 = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, 50, EloadMode.Actual_load, -1, 0);                        
                         if (msg250 != null)
                         {
-                            List<QIMsg> QImsg1 = EPTメ.qIMsgs.FindAll(x => x.msgType == MsgType.MSG_XCE);
+                            List<QIMsg> QImsg1 = EPTメ.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error);
 
                             // A value above zero means a run of consecutive XCE packets was found.
                             // ResTest3 is added on both branches, but only the found case marks it

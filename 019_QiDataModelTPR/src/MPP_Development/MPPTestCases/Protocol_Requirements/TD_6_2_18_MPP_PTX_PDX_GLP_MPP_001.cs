@@ -109,9 +109,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
                 // XPC is tried before XDC. XDC is only a fallback when no phase is found through
                 // XPC.
                 if (ClassLotxce != null) //order of below if conditions
-                    qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, ClassLotxce, Phase_Type.PowerTransferPhase);
+                    qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, ClassLotxce, Phase_Type.Power_transfer_Phase);
                 if (qIPhase_PT == null && ClassHItxce != null)
-                    qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, ClassHItxce, Phase_Type.PowerTransferPhase); //  fetching power transfer phase
+                    qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, ClassHItxce, Phase_Type.Power_transfer_Phase); //  fetching power transfer phase
                 if (qIPhase_PT != null)
                 {
                     //arrange all XIDE message in static array list
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
 
                             // checking for LOC 3A
 
-                            var deciPcktlist = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal.iMsgInd &&  x.msgType == MsgType.CONTROL_ERROR_PACKET);
+                            var deciPcktlist = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal.iMsgInd &&  x.msgType == MsgType.Control_Error);
                             //s6 : Power Stabilized
                             if (deciPcktlist != null)
                                 verifyLoadVolatgeUL(XIDIstabi_rect_check, deciPcktlist);
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
                                     testOEPFI_250.UpdateTestResult(TestResult.PASS);
                                     testobj.AddTest(testOEPFI_250); //add test to clause result
 
-                                    deciPcktlist = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal.iMsgInd && x.msgType == MsgType.CONTROL_ERROR_PACKET);
+                                    deciPcktlist = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal.iMsgInd && x.msgType == MsgType.Control_Error);
                                     //s6 : Power Stabilized
                                     if (deciPcktlist != null)
                                         verifyLoadVolatgeUL(XIDIstabi_rect_check_2, deciPcktlist);
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Protocol_Requirements
 
                                                 testobj.AddTest(testOEPF_timing); //add test to clause result
                                             }
-                                            deciPcktlist = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal.iMsgInd && x.msgType == MsgType.CONTROL_ERROR_PACKET);
+                                            deciPcktlist = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal.iMsgInd && x.msgType == MsgType.Control_Error);
                                             //s6 : Power Stabilized
                                             if (deciPcktlist!=null)
                                                 verifyLoadVolatgeUL(XIDIstabi_rect_check_3, deciPcktlist);

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                     // check later reads comes back in resAfterEPT.
                     ObjComm.waitforvalidMsgs_PPDE_2_0_TC5_10(10, ObjComm.QITimingParameters._5_MinutesDelay, out resAfterEPT, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Only one helper is added per run, and ValidateTest grades only index 0.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Quavilor_3a));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Quavilor_3a));
                 }
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                 // Every later packet search runs on this identification-phase message list. The
                 // lookup uses the same Prop_30 argument as the Request_PP_SET search below, which
                 // is why a miss fails the 5.5 V step with the Request_PPSET text.
-                QIPhaseControl qIPhaseControl_ping = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification, MsgType.FSK_Packet, 6, MsgDecodedEnum.Prop_30);
+                QIPhaseControl qIPhaseControl_ping = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, MsgType.FSK_Packet, 6, MsgDecodedEnum.Prop_30);
 
                 if (qIPhaseControl_ping != null)
                 {
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                 // of the 500 mA step, inclusive at both ends. The check passes
                                 // when at least 10 SS packets start inside it; the count is all
                                 // that is examined.
-                                List<QIMsg> controlerrormsgs = qIPhaseControl_ping.qIMsgs.FindAll(x => x.dStartTime >= assertionMsg_250mA.dStartTime && x.dStartTime <= assertionMsg_500mA.dStartTime && x.msgType == MsgType.SS_Packet);
+                                List<QIMsg> controlerrormsgs = qIPhaseControl_ping.qIMsgs.FindAll(x => x.dStartTime >= assertionMsg_250mA.dStartTime && x.dStartTime <= assertionMsg_500mA.dStartTime && x.msgType == MsgType.Signal_Strength);
                                 if (controlerrormsgs.Count >= 10)
                                 {
                                     Test_Verify_10_consequent_Control_error_packets_250_500.UpdateTestResult(TestResult.PASS);
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                     // The second window runs from the start of the 500 mA step to
                                     // the start of Request_PP_TX, with the same rule of at least
                                     // 10 SS packets.
-                                    List<QIMsg> controlerrormsgs1 = qIPhaseControl_ping.qIMsgs.FindAll(x => x.dStartTime >= assertionMsg_500mA.dStartTime && x.dStartTime <= ReqPPTX.dStartTime && x.msgType == MsgType.SS_Packet);
+                                    List<QIMsg> controlerrormsgs1 = qIPhaseControl_ping.qIMsgs.FindAll(x => x.dStartTime >= assertionMsg_500mA.dStartTime && x.dStartTime <= ReqPPTX.dStartTime && x.msgType == MsgType.Signal_Strength);
                                     if (controlerrormsgs1.Count >= 10)
                                     {
                                         Test_Verify_10_consequent_Control_error_packets.UpdateTestResult(TestResult.PASS);
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
                                 {
                                     // When Request_PP_TX was not found, the lower bound is dropped
                                     // and the window starts at the beginning of the capture.
-                                    List<QIMsg> controlerrormsgs2 = qIPhaseControl_ping.qIMsgs.FindAll(x => (ReqPPTX == null || x.dStartTime >= ReqPPTX.dStartTime) && x.dStartTime <= ReqPPID.dStartTime && x.msgType == MsgType.SS_Packet);
+                                    List<QIMsg> controlerrormsgs2 = qIPhaseControl_ping.qIMsgs.FindAll(x => (ReqPPTX == null || x.dStartTime >= ReqPPTX.dStartTime) && x.dStartTime <= ReqPPID.dStartTime && x.msgType == MsgType.Signal_Strength);
                                     if (controlerrormsgs2.Count >= 10)
                                     {
                                         Test_Verify_10_consequent_Control_error_packets_.UpdateTestResult(TestResult.PASS);
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
 
                                     if (ppIDMsg != null)
                                     {
-                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(ppIDMsg, (MsgType)MsgType.Quavilor_PPID, Test_Verify_PP_ID);
+                                        ObjComm.objhelper.Verify_PPDE_2_0_Response(ppIDMsg, (MsgType)MsgType.PP_ID, Test_Verify_PP_ID);
                                         qITest.AddTest(Test_Verify_PP_ID, true);
                                     }
                                     else
@@ -392,7 +392,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
 
                                         if (ppSETMsg != null)
                                         {
-                                            ObjComm.objhelper.Verify_PPDE_2_0_Response(ppSETMsg, (MsgType)MsgType.Quavilor_PPSET, Test_Verify_PP_SET);
+                                            ObjComm.objhelper.Verify_PPDE_2_0_Response(ppSETMsg, (MsgType)MsgType.PP_SET, Test_Verify_PP_SET);
                                             qITest.AddTest(Test_Verify_PP_SET, true);
                                             // The LED sub-result is recorded only when the EPT/if
                                             // packet is found. If EPT is missing, only the EPT
@@ -486,7 +486,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.LEDCheck
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statMsgList = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.SS_Packet, false, 1, MsgDecodedEnum.SS);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.SS);
 
             statusMessageElement.strReceivedExpData = "Tester established Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";

@@ -266,7 +266,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
 
                                     #region Authentication Part
                                     //TD_10_6_12
-                                    AuthMsg Key_Response_Msgs = ObjComm.objhelper.ValidateAuthExpectedMsgs(new QITestResult(), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Key_Response, 0, false);
+                                    AuthMsg Key_Response_Msgs = ObjComm.objhelper.ValidateAuthExpectedMsgs(new QITestResult(), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.KEY_RESPONSE, 0, false);
                                     if (Key_Response_Msgs != null)
                                     {
                                         CertificateEngine certificateEngine = new CertificateEngine();
@@ -346,7 +346,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                     {
                                         Test_TD_10_6_13.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_TD_10_6_13, PP_SET_Req_1206.GlobalPktIndex, PP_SET_Req_1206.dStartTime, PP_SET_Req_1206.dStopTime);
-                                        Test_TD_10_6_13.UpdateTestDesc("Tester sent Request_PP_SET message at " + PP_SET_Req_1206.dStartTime.FormatTime(Units.ns), -1);
+                                        Test_TD_10_6_13.UpdateTestDesc("Tester sent Request_PP_SET message at " + PP_SET_Req_1206.dStartTime.FormatTime(Units.NANO), -1);
                                         qITest.AddTest(Test_TD_10_6_13, true);
 
                                         //Check for the response.
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                 // whatever voltage is measured.
                                                 FWAppObj.FWHost.RTDataManager.GetAverageValue(2, (PTxPwrCtrlMsg.dStartTime + 0.100), 2, out double startTime, out double avgRecoded_V1);
                                                 Test_TD_10_6_15.UpdateTestResult(TestResult.PASS);
-                                                Test_TD_10_6_15.UpdateTestDesc("TPR voltage is regulated to 11V, Measured value is: " + avgRecoded_V1.FormatVolt(Units.V, 3) + ", measured at: " + PTxPwrCtrlMsg.dStartTime.FormatTime(),-1);
+                                                Test_TD_10_6_15.UpdateTestDesc("TPR voltage is regulated to 11V, Measured value is: " + avgRecoded_V1.FormatVolt(Units.VOLTS, 3) + ", measured at: " + PTxPwrCtrlMsg.dStartTime.FormatTime(),-1);
                                                 #endregion
 
                                                 #region TD_10_6_16
@@ -416,8 +416,8 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                         // Both descriptions are written with -1, once for
                                                         // the voltage before the step and once for the
                                                         // voltage after it.
-                                                        Test_TD_10_6_18.UpdateTestDesc("Recorded voltage 10s before applying 1300mA is = " + avgRecoded_before_least_VMIN1_DELTA_TIME.FormatVolt(Units.mV, 3) + "Limit[10.45V ~ 11.55V], Measured at " + (asr1300mA.dStartTime- 10).FormatTime(Units.ns), -1);
-                                                        Test_TD_10_6_18.UpdateTestDesc("Recorded voltage 10s after applying 1300mA is = " + avgRecoded_after_least_VMIN1_DELTA_TIME.FormatVolt(Units.mV, 3) + "Limit[10.45V ~ 11.55V], Measured at " + (asr1300mA.dStartTime + 10).FormatTime(Units.ns), -1);
+                                                        Test_TD_10_6_18.UpdateTestDesc("Recorded voltage 10s before applying 1300mA is = " + avgRecoded_before_least_VMIN1_DELTA_TIME.FormatVolt(Units.mV, 3) + "Limit[10.45V ~ 11.55V], Measured at " + (asr1300mA.dStartTime- 10).FormatTime(Units.NANO), -1);
+                                                        Test_TD_10_6_18.UpdateTestDesc("Recorded voltage 10s after applying 1300mA is = " + avgRecoded_after_least_VMIN1_DELTA_TIME.FormatVolt(Units.mV, 3) + "Limit[10.45V ~ 11.55V], Measured at " + (asr1300mA.dStartTime + 10).FormatTime(Units.NANO), -1);
                                                         qITest.AddTest(Test_TD_10_6_18, true);
                                                     }
                                                     else

@@ -94,7 +94,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                    
                     // Only the first helper is ever validated. A second run on the same instance
                     // would append another entry that ValidateTest ignores.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Null, CoilType.CoilE18));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.CoilE18));
 
                 }
 
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                  
 
                 //Identify the Expected block
-                QIPhaseControl objQIphasectrl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation,
+                QIPhaseControl objQIphasectrl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase,
                                     MsgType.QI_PROP, 0x0006, MsgDecodedEnum.PROPRIETARY_28_06_STANDARD, false);
 
                 if (objQIphasectrl != null)
@@ -344,7 +344,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                     // A throwaway result object is passed here, so this lookup
                                     // adds nothing to the report. Only the returned key response
                                     // is used.
-                                    AuthMsg kvp = ObjComm.objhelper.ValidateAuthExpectedMsgs(new QITestResult(), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.KeyResponse);
+                                    AuthMsg kvp = ObjComm.objhelper.ValidateAuthExpectedMsgs(new QITestResult(), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.KEY_RESPONSE);
                                     
                                     if (kvp != null)
                                     {
@@ -437,7 +437,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                             objProprietaryPacketReq2806.dStartTime, objProprietaryPacketReq2806.dStopTime);
                                         // The time here is formatted in seconds, unlike most other
                                         // steps, which use milliseconds.
-                                        VerifyProprietary280669.UpdateTestDesc("Tester sent Request_PP_SET message at " + StaticHelpers.FormatTime(objProprietaryPacketReq2806.dStartTime, Units.S), -1);
+                                        VerifyProprietary280669.UpdateTestDesc("Tester sent Request_PP_SET message at " + StaticHelpers.FormatTime(objProprietaryPacketReq2806.dStartTime, Units.SECONDS), -1);
                                         qITest.AddTest(VerifyProprietary280669, true);
 
                                         objProprietaryPackethReq2806 = ObjComm.objhelper.GetQImessageResponse_PPDE(objQIphasectrl.qIMsgs, MsgType.QI_PROP, objProprietaryPacketReq2806);
@@ -464,7 +464,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                     VerifyRegulationto11v.UpdateTestResult(TestResult.PASS);
                                                 else
                                                     VerifyRegulationto11v.UpdateTestResult(TestResult.FAIL);
-                                                VerifyRegulationto11v.UpdateTestDesc("Measured TPR regulated voltage is: " + StaticHelpers.FormatVolt(readvolt, Units.V)
+                                                VerifyRegulationto11v.UpdateTestDesc("Measured TPR regulated voltage is: " + StaticHelpers.FormatVolt(readvolt, Units.VOLTS)
                                                     + " Limit[10.45V ~ 11.55V], measured at: " + StaticHelpers.FormatTime(msg11V.dStartTime, Units.mS), -1);
                                                 qITest.AddTest(VerifyRegulationto11v, true);
 
@@ -540,7 +540,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                         VerifyProprietary280605.UpdateTestResult(TestResult.PASS);
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyProprietary280605, objProprietaryPackethReq2806.GlobalPktIndex,
                                                             objProprietaryPackethReq2806.dStartTime, objProprietaryPackethReq2806.dStopTime);
-                                                        VerifyProprietary280605.UpdateTestDesc("Tester Initiated Request_PP_SET with(0x28 0x06 0x05) at " + StaticHelpers.FormatTime(objProprietaryPacketReq2806_05.dStartTime, Units.S), -1);
+                                                        VerifyProprietary280605.UpdateTestDesc("Tester Initiated Request_PP_SET with(0x28 0x06 0x05) at " + StaticHelpers.FormatTime(objProprietaryPacketReq2806_05.dStartTime, Units.SECONDS), -1);
                                                         qITest.AddTest(VerifyProprietary280605, true);
 
                                                         #region Regulation to 5V
@@ -565,7 +565,7 @@ namespace QiDataModelTPR.QuavilorPPDEV2._0.PowerCheck
                                                             else
                                                                 VerifyRegulationto5v.UpdateTestResult(TestResult.FAIL);
                                                             ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyRegulationto5v, msg5V.GlobalPktIndex, msg5V.dStartTime,msg5V.dStopTime);
-                                                            VerifyRegulationto5v.UpdateTestDesc("Measured TPR regulated voltage is: " + StaticHelpers.FormatVolt(readvolt5v, Units.V)
+                                                            VerifyRegulationto5v.UpdateTestDesc("Measured TPR regulated voltage is: " + StaticHelpers.FormatVolt(readvolt5v, Units.VOLTS)
                                                                 + " Limit[5.2V ~ 5.7V], measured at: " + StaticHelpers.FormatTime(msg5V.dStartTime, Units.mS), -1);
                                                         }
                                                         else

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             //step1:Enter 360kHz
             QIPhaseControl phaseControl = ObjComm.obj_MPPhelper.verify360PTPhase(itest1, QiPktData, false);
             //step2: find the packets after Cloak entry
-            AssersionMsg CloakEntry = QiPktData.FWassersionMsgs?.FindLast(x => x.msgType == MsgType.CLOAK);
+            AssersionMsg CloakEntry = QiPktData.FWassersionMsgs?.FindLast(x => x.msgType == MsgType.Cloak);
             // Uses the start time of the latest CLOAK assertion. The comparison is strict, so a
             // packet starting at the same instant is excluded.
             if (CloakEntry != null) packetAfterCloakEntry = QiPktData.qIMsgs?.FindAll(s => s.dStartTime > CloakEntry?.dStartTime);
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         double avgvoltage = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, QImsg.dStartTime - 0.01, 0.002, "");
                         voltageMeasurmentInVrectPeak vrectInPk = new voltageMeasurmentInVrectPeak(QImsg.dStartTime - 0.01, QImsg.dStartTime - 0.01 + 0.002, avgvoltage, QImsg);
                         CalculatedVrect.Add(vrectInPk);
-                        _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Voltage, vrectInPk.startTime.ToString(), avgvoltage, Measurement_Unit.volt, Measurement_Unit_Prefix.Prefix_x10const_Negative3));
+                        _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Voltage, vrectInPk.startTime.ToString(), avgvoltage, Measurement_Unit.Volt, Measurement_Unit_Prefix.Prefix_x10const_Negative3));
                     }
                     VerifyMeasuredVrect(itest1, CalculatedVrect, SequenceMsgs, vrectString);
                 }
@@ -139,9 +139,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     // On equal values, this keeps the later entry. The same holds for the max
                     // below.
                     voltageMeasurmentInVrectPeak vrectminEntry = rectsInLast10Pings.Aggregate((l, r) => l.Vrectpeak < r.Vrectpeak ? l : r);
-                    string vrectmin = StaticHelpers.FormatVolt(vrectminEntry.Vrectpeak, Units.milli, 3);
+                    string vrectmin = StaticHelpers.FormatVolt(vrectminEntry.Vrectpeak, Units.MILLI, 3);
                     voltageMeasurmentInVrectPeak vectmaxEntry = rectsInLast10Pings.Aggregate((l, r) => l.Vrectpeak > r.Vrectpeak ? l : r);
-                    string vrectmax = StaticHelpers.FormatVolt(vectmaxEntry.Vrectpeak, Units.milli, 3);
+                    string vrectmax = StaticHelpers.FormatVolt(vectmaxEntry.Vrectpeak, Units.MILLI, 3);
                     string desc_1 = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(vrectminEntry.startTime, vrectminEntry.stopTime);
                     string desc_2 = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(vectmaxEntry.startTime, vectmaxEntry.stopTime);
                     testDesc = "Vrect_ping360 value for 10 cloak pings followed 4V < Vrect_ping360 < 19V limits. Vrect_ping360 min value: " + vrectmin + desc_1 +
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                         avgVrectInPk, maxTime, avgVrectInPk * 0.95, askForGetPT.dStartTime, tvrect95Nominal, VrectPeak95.getTramp()));
 
                 double Trampmsec = VrectPeak95.getTramp();
-                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Duration, VrectPeak95.startTime.ToString(), Trampmsec, Measurement_Unit.second, Measurement_Unit_Prefix.Prefix_x10const_0));
+                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Duration, VrectPeak95.startTime.ToString(), Trampmsec, Measurement_Unit.Second, Measurement_Unit_Prefix.Prefix_x10const_0));
                 // Only a t_ramp strictly above 12 ms fails, so 12.0 ms passes. The loop stops at
                 // the first failing ping, and later pings are not measured.
                 if (VrectPeak95.getTramp() > 12)
@@ -235,10 +235,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // Aggregate throws on an empty list, so callers must pass at least one entry.
             minEntry = t_rampInList.Aggregate((l, r) => l.getTramp() < r.getTramp() ? l : r);
             desc_1 = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(minEntry.startTime, minEntry.stopTime);
-            string Vrectmin = StaticHelpers.FormatVolt(minEntry.Vrectpeak, Units.milli, 3);
+            string Vrectmin = StaticHelpers.FormatVolt(minEntry.Vrectpeak, Units.MILLI, 3);
             maxEntry = t_rampInList.Aggregate((l, r) => l.getTramp() > r.getTramp() ? l : r);
             desc_2 = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(maxEntry.startTime, maxEntry.stopTime);
-            string Vrectmax = StaticHelpers.FormatVolt(maxEntry.Vrectpeak, Units.milli, 3);
+            string Vrectmax = StaticHelpers.FormatVolt(maxEntry.Vrectpeak, Units.MILLI, 3);
         }
     }
    
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             //step1:Enter 360kHz
             QIPhaseControl phaseControl = ObjComm.obj_MPPhelper.verify360PTPhase(itest1, QiPktData,false);
             //step2: find the packets after Cloak entry
-            AssersionMsg CloakEntry = QiPktData.FWassersionMsgs?.FindLast(x => x.msgType == MsgType.CLOAK);
+            AssersionMsg CloakEntry = QiPktData.FWassersionMsgs?.FindLast(x => x.msgType == MsgType.Cloak);
             // Strict comparison against the latest CLOAK assertion, as in the Vrect_ping360
             // helper.
             if (CloakEntry != null) packetAfterCloakEntry = QiPktData.qIMsgs?.FindAll(s => s.dStartTime > CloakEntry?.dStartTime);
@@ -339,7 +339,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 if (avgVrectInPk > 22)
                 {
                     isVrectfailed = true;
-                    string _Vrect = StaticHelpers.FormatVolt(avgVrectInPk, Units.milli, 3);
+                    string _Vrect = StaticHelpers.FormatVolt(avgVrectInPk, Units.MILLI, 3);
                     string testDesc = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(VrectPeak1.startTime, VrectPeak1.stopTime);
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.FAIL, "Vrect_peak: " + _Vrect + desc + " " + testDesc,
                         askForGetPT, askForGetPT.dStartTime, packetAfterAsk.dStartTime);
@@ -347,16 +347,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 }
                 // Reached only for pings within the limit, so the failing ping is never added to
                 // m_MeasurementObj.
-                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.PeakVoltage, askForGetPT.dStartTime.ToString(), avgVrectInPk, Measurement_Unit.volt, Measurement_Unit_Prefix.Prefix_x10const_Negative3));
+                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.PeakVoltage, askForGetPT.dStartTime.ToString(), avgVrectInPk, Measurement_Unit.Volt, Measurement_Unit_Prefix.Prefix_x10const_Negative3));
             }
             // The count check keeps Aggregate from throwing on an empty list.
             if (!isVrectfailed && VrectInpk.Count > 0)
             {
                 var minEntry = VrectInpk.Aggregate((l, r) => l.Vrectpeak < r.Vrectpeak ? l : r);
-                string vrectMin = StaticHelpers.FormatVolt(minEntry.Vrectpeak, Units.milli, 3);
+                string vrectMin = StaticHelpers.FormatVolt(minEntry.Vrectpeak, Units.MILLI, 3);
 
                 var maxEntry = VrectInpk.Aggregate((l, r) => l.Vrectpeak > r.Vrectpeak ? l : r);
-                string vrectmax = StaticHelpers.FormatVolt(maxEntry.Vrectpeak, Units.milli, 3);
+                string vrectmax = StaticHelpers.FormatVolt(maxEntry.Vrectpeak, Units.MILLI, 3);
                 string desc_1 = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(minEntry.startTime, minEntry.stopTime);
                 string desc_2 = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(maxEntry.startTime, maxEntry.stopTime);
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.PASS, "Vrect_peak value for 10 cloak pings followed" + desc + ",\nminimum Vrect_peak from 10 cloak pings:" + vrectMin + desc_1 + ",\nmaximum Vrect_peak from 10 cloak pings:" + vrectmax + desc_2,

@@ -52,8 +52,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     QITestResult PtxPhase = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify Power Transfer Phase", 1);
                     QITestResult TXcloakphase = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify Cloak Phase", 2);
                     QITestResult illegalpkt = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify Illegal Packet - " + illegal_packet.GetEnumDescription(true), 3);
-                    QITestResult DturtLimit = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify " + MeasurementType_C3_TPR.T_terminate.GetEnumDescription(true), 4);
-                    QITestResult pingaftDutrt = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify 128kHz ping phase after " + MeasurementType_C3_TPR.T_terminate.GetEnumDescription(true), 5);
+                    QITestResult DturtLimit = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify " + MeasurementType_C3_TPR.t_terminate.GetEnumDescription(true), 4);
+                    QITestResult pingaftDutrt = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify 128kHz ping phase after " + MeasurementType_C3_TPR.t_terminate.GetEnumDescription(true), 5);
                     QITestResult foprange = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify FOP Range", 6);
                     var illegalpacket = illegal_packet;
                     var expectedphase = PhaseBasedOnIllegalPacket(illegalpacket);
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                     }
                                     else
                                         illegalpkt.UpdateTestResult(TestResult.PASS);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpkt, IllegalPktlist.First(), $"{IllegalPktlist.First().msgType} at {StaticHelpers.FormatTime(IllegalPktlist.First().dStartTime, Units.s)}");
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpkt, IllegalPktlist.First(), $"{IllegalPktlist.First().msgType} at {StaticHelpers.FormatTime(IllegalPktlist.First().dStartTime, Units.SECONDS)}");
                                     // Kept for ValidateTrestartAftIllegal and ValidateVrect. If
                                     // this line is never reached, IllegalPkt stays null.
                                     IllegalPkt = IllegalPktlist[0];
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                             }
                                             else
                                             {
-                                                pingaftDutrt.UpdateTestDesc($"Ping phase after {MeasurementType_C3_TPR.T_terminate.GetEnumDescription(true)} was not found");
+                                                pingaftDutrt.UpdateTestDesc($"Ping phase after {MeasurementType_C3_TPR.t_terminate.GetEnumDescription(true)} was not found");
                                                 pingaftDutrt.UpdateTestResult(TestResult.FAIL);
                                                 _testobj.AddTest(pingaftDutrt, true);
                                             }
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             else if (illegalPacket == MsgType.UHBX_REC_UHB_DATA_PKT)
                 return Phase_Type.ClkExitPhase;
             else if (illegalPacket == MsgType.IPP_SDP__SETUP || illegalPacket == MsgType.RPP__DAT || illegalPacket == MsgType.RPPX_DAT || illegalPacket == MsgType.UHB_DATA_PKT)
-                return Phase_Type.CalibrationPhase;
+                return Phase_Type.Calibration_Phase;
             else if (illegalPacket == MsgType.IPP__CKD)
                 return Phase_Type.JammingDetection;
             else

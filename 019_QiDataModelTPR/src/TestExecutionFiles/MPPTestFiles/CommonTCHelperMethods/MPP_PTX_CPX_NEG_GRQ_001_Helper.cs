@@ -53,9 +53,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 		{
 			string _sequence = is360kHz ? "360kHz" : "128kHz";
 
-			QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ExpectedmsginPhase: MsgType.GeneralRequest_PTxID);
+			QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ExpectedmsginPhase: MsgType.GeneralRequest_PTxID);
 			// For the 360kHz pass the search result above is discarded and replaced.
-			if (is360kHz) { NegPhase = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation); }
+			if (is360kHz) { NegPhase = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase); }
 
 			QIMsg GrqID = null;
 			if (NegPhase == null)
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 		{
 			// The value 48 selects the PTx ID request; the last match is taken, so a repeated
 			// request in the same phase uses the latest one.
-			return ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.GeneralRequest, MsgDecodedEnum.Cmd, 48);
+			return ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.Cmd, 48);
 		}
 		/***
 		 * @descriptiom	:	This method gets Power Transmitter ID data packet in given Negotiation Phase patterns

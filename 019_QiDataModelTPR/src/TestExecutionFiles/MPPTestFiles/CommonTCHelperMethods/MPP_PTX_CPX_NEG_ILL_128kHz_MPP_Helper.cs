@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
                     if (expectedphase != Phase_Type.UNDEF)
                     {
-                        var qiphasePacket = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase, 0, 0, MsgType.UNDEF, 0);
+                        var qiphasePacket = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.UNDEF, 0);
                         if (qiphasePacket != null)
                         {
                             // The search start depends on the phase. Negotiation-phase packets are
@@ -52,11 +52,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                             // negotiation phase that contains the packet, and otherwise at the
                             // first negotiation phase.
                             int index = qiphasePacket.index;
-                            if (expectedphase == Phase_Type.NegotiationPhase)
+                            if (expectedphase == Phase_Type.Negotiation_phase)
                                 index = 0;
-                            else if (expectedphase == Phase_Type.PPhase_128 || expectedphase == Phase_Type.CalibrationPhase)
+                            else if (expectedphase == Phase_Type.PPhase_128 || expectedphase == Phase_Type.Calibration_Phase)
                             {
-                                var qi = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.NegotiationPhase && x.qIMsgs.Find(y => y.msgType == illegal_packet) != null);
+                                var qi = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Negotiation_phase && x.qIMsgs.Find(y => y.msgType == illegal_packet) != null);
                                 if (qi != null)
                                     index = qi.index;
                             }
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 // such packet, the call throws and is caught by the handler below.
                                 QIMsg Illegal_Pkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(cloakqiphase, illegal_packet, 1);
                                 illegalpkt.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpkt, Illegal_Pkt, $"Tester initiated illegal packet at {StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.ms)}.");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(illegalpkt, Illegal_Pkt, $"Tester initiated illegal packet at {StaticHelpers.FormatTime(Illegal_Pkt.dStartTime, Units.MILLI)}.");
                                 IllegalPkt = Illegal_Pkt;
                                 _testobj.AddTest(illegalpkt, true);
 

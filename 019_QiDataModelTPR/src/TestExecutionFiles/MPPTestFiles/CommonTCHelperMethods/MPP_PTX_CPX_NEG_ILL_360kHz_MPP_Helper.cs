@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                         // A response that is not an Ack is recorded as NotDone but
                                         // does not stop the sequence. The method carries on to
                                         // SRQ/en.
-                                        if (srqfrqselrsp.msgType != MsgType.AckPkt)
+                                        if (srqfrqselrsp.msgType != MsgType.ACK)
                                         {
                                             qITestResultPreferedFrequency.UpdateTestResult(TestResult.NotDone);
                                             qITestResultPreferedFrequency.UpdateTestDesc("Ack response for SRQ/freqsel packet was not found. Verify setup and rerun.");
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                             QIMsg srqenrsp = ObjComm.obj_MPPhelper.GetQImessageResponse(expectedPingphase.qIMsgs, srqen, MsgDecodedEnum.AckPkt);
                                             if(srqenrsp != null)
                                             {
-                                                if (srqenrsp.msgType != MsgType.AckPkt)
+                                                if (srqenrsp.msgType != MsgType.ACK)
                                                 {
                                                     qitestresultsrqfreqsel.UpdateTestResult(TestResult.NotDone);
                                                     qitestresultsrqfreqsel.UpdateTestDesc("Ack response for SRQ/en packet was not found. Verify setup and rerun.");
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                         // after the illegal packet means the transmitter
                                                         // kept power on, so this counts as a Fail rather
                                                         // than NotDone.
-                                                        QIPhaseControl TerminationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TerminatePT_ILL_CMDTimeOut, negphase.index,0, MsgType.ShutdownPkt,0);
+                                                        QIPhaseControl TerminationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TerminatePT_ILL_CMDTimeOut, negphase.index,0, MsgType.Shutdown,0);
 
                                                         if (TerminationPhase != null)
                                                         {
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                             // packet. The shutdown and voltage drop must start
                                                             // after its stop time, while the coil power reading
                                                             // only needs to start after its start time.
-                                                            MsgShutdown = QiPktData.qIMsgs.Find(x => x.dStartTime > Illegal_Pkt.dStopTime && x.msgType == MsgType.ShutdownPkt);
+                                                            MsgShutdown = QiPktData.qIMsgs.Find(x => x.dStartTime > Illegal_Pkt.dStopTime && x.msgType == MsgType.Shutdown);
                                                             QIMsg VoltageCoilPower = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.CoilPwr_VPeak && x.dStartTime > Illegal_Pkt.dStartTime);
                                                             AssersionMsg coilVoltdrop = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Voltmatch_Started && x.dStartTime > Illegal_Pkt.dStopTime && x.voltRegulationVal_mV <= coilVoltagedrop);
 
@@ -322,7 +322,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // Only a SignalStrength packet after the restart ping counts. Without that ping, any
             // value from an earlier call is reused.
             if (pingAftIllegal != null)
-                SignalStrength = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength && x.dStartTime > pingAftIllegal.dStopTime);
+                SignalStrength = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > pingAftIllegal.dStopTime);
             // Expected VRECT is 19, with 0.011 passed as the timing argument.
             ObjComm.obj_MPPhelper.VrectMeasurementDuringRestart(coilvoltdrop, SignalStrength, QITestresultVrectDuringRestart, VRECT, 0.011);
 
@@ -386,7 +386,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
                 //Illegal signal strength packet
                 case 24:
-                    return MsgType.SignalStrength;
+                    return MsgType.Signal_Strength;
 
                 //Illegal FOD
                 case 25:

@@ -86,9 +86,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
                 // The first of these packet types after the XID is taken as the illegal packet for
                 // the Tterminate timing.
-                QIMsg badQfactorMsg = QiPktData.qIMsgs.FirstOrDefault(x => (x.msgType == MsgType.SignalStrength ||
+                QIMsg badQfactorMsg = QiPktData.qIMsgs.FirstOrDefault(x => (x.msgType == MsgType.Signal_Strength ||
                 x.msgType == MsgType.MSM_ServiceRequest || x.msgType == MsgType.Configuration_DataInRsp || x.msgType == MsgType.Press_Signal) && x.dStartTime > _360kHzXID.dStartTime);
-                QIMsg coilTonLim = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.ShutdownPkt && x.dStartTime > _360kHzXID.dStartTime);
+                QIMsg coilTonLim = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Shutdown && x.dStartTime > _360kHzXID.dStartTime);
                 QIMsg VoltageCoilPower = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.CoilPwr_VPeak && x.dStartTime > _360kHzXID.dStartTime);
                 AssersionMsg coilVoltdrop = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Voltmatch_Started && x.dStartTime > _360kHzXID.dStopTime && x.voltRegulationVal_mV <= coilVoltagedrop);
                 // Coil voltage at or above the limit marks the restart power level used for VRECT,
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     {
                         ObjComm.obj_MPPhelper.Validate_tRestartAftIllegal(QiPktData.FWassersionMsgs, _360kHzXID, coilVoltagedrop, coilVoltageLimit, QITestTrestartAftIllegal, pingAftIllegal);
                         //vrect
-                        SignalStrength = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength && x.dStartTime > pingAftIllegal.dStartTime);
+                        SignalStrength = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > pingAftIllegal.dStartTime);
                         ObjComm.obj_MPPhelper.VrectMeasurementDuringRestart(coilVoltWhenLP, SignalStrength, QITestVrectAftIllegal, VRECT, 0.011);
                     }
                     else

@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     if (expectedPhase != Phase_Type.IllegalPacket) {
                         // The illegal packet is searched for only after this power transfer phase,
                         // so packets from earlier phases are not matched.
-                        QIPhaseControl _230Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_PowerTransfer, 0, 0, MsgType.PTx_ControlError, 0);
+                        QIPhaseControl _230Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, 0, 0, MsgType.PTx_ControlError, 0);
                         if (_230Phase != null)
                         {
                             QIPhaseControl illegalPacketPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, expectedPhase, _230Phase.index, 0, expectedMsgType, 0);
@@ -109,9 +109,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                         if(phase!=null)
                                         pingAftIllegal = phase.qIMsgs.First();
 
-                                        QIPhaseControl phase2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.SSapInitialPing, switchDownPhase.index, 0, MsgType.SignalStrength, 0);
+                                        QIPhaseControl phase2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.SSapInitialPing, switchDownPhase.index, 0, MsgType.Signal_Strength, 0);
                                         if (phase2 != null)
-                                        SignalStrength = phase2.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength && x.dStartTime > pingAftIllegal.dStopTime);
+                                        SignalStrength = phase2.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > pingAftIllegal.dStopTime);
                                     }
                                     else
                                     {
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // lambda throws.
             AssersionMsg changeVoltCtrl = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.PTx_Assertion_Voltage && x.dStartTime > IllegalPkt.dStopTime && x.voltRegulationVal_mV <= coilVoltagedrop);
             if (pingAftIllegal != null)
-                SignalStrength = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength && x.dStartTime > pingAftIllegal.dStopTime);
+                SignalStrength = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > pingAftIllegal.dStopTime);
             ObjComm.obj_MPPhelper.VrectMeasurementDuringRestart(changeVoltCtrl, SignalStrength, vRect, TestPeriod, 0.011);
             _testobj.AddTest(vRect, true);
         }

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             {
                 // First DPCAL_PARAM strictly after the first stable point, so a packet stamped at
                 // the same instant is not taken.
-                CP1Pkt = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.DPCAL_PARAM && x.dStartTime > FirstXCIDeal.dStartTime);
+                CP1Pkt = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.DPCAL_Param && x.dStartTime > FirstXCIDeal.dStartTime);
                 if (CP1Pkt != null)
                 {
                     acp1 = CP1Pkt.iMsgElements.GetMsgElement(MsgDecodedEnum.dpcal_alpha).DecodedVal;
@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 else
                 {
                     itest1.UpdateTestResult(TestResult.Invalid);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, FirstXCIDeal, $"Could not capture {MsgType.DPCAL_PARAM} packet");
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, FirstXCIDeal, $"Could not capture {MsgType.DPCAL_Param} packet");
                 }
             }
             else
@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             {
                 // Last DPCAL_PARAM strictly before the final stable point, giving the values in
                 // force just before it.
-                CP2Pkt = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.DPCAL_PARAM && x.dStartTime < LastXCEIdeal.dStartTime);
+                CP2Pkt = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.DPCAL_Param && x.dStartTime < LastXCEIdeal.dStartTime);
                 if (CP2Pkt != null)
                 {
                     acp2 = CP2Pkt.iMsgElements.GetMsgElement(MsgDecodedEnum.dpcal_alpha).DecodedVal;
@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 else
                 {
                     itest1.UpdateTestResult(TestResult.Invalid);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, LastXCEIdeal, $"Could not capture {MsgType.DPCAL_PARAM} packet");
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, LastXCEIdeal, $"Could not capture {MsgType.DPCAL_Param} packet");
                 }
             }
             else
@@ -77,8 +77,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // Exact equality on decoded doubles; any difference, however small, is a Fail.
                 itest1.UpdateTestResult((acp1 == acp2 && bcp1 == bcp2) ? TestResult.PASS : TestResult.FAIL);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, CP1Pkt.GlobalPktIndex, CP1Pkt.dStartTime, CP2Pkt.dStopTime,
-                    $"Received alpha1 = {acp1} and beta1 = {bcp1} from {MsgType.DPCAL_PARAM} packet at {CP1Pkt.dStartTime.FormatTime()}\n" +
-                    $"Received alpha2 = {acp2} and beta2 = {bcp2} from {MsgType.DPCAL_PARAM} packet at {CP2Pkt.dStartTime.FormatTime()}\n" +
+                    $"Received alpha1 = {acp1} and beta1 = {bcp1} from {MsgType.DPCAL_Param} packet at {CP1Pkt.dStartTime.FormatTime()}\n" +
+                    $"Received alpha2 = {acp2} and beta2 = {bcp2} from {MsgType.DPCAL_Param} packet at {CP2Pkt.dStartTime.FormatTime()}\n" +
                     $"alpha1 = {acp1}, alpha2 = {acp2}\nbeta1 = {bcp1}, beta2 = {bcp2}\nExpected [alpha1 = alpha2, beta1 = beta2]");
             };
             #endregion
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
         /// </summary>
         internal void GetCalOpRSpPacketStatus(QIvalidationhelper QipktData, QITestResult itest3, string mode_desc = "MODE1")
         {
-            AssersionMsg CalRsp = QipktData.FWassersionMsgs.Find(x => (MsgType)x.msgType == MsgType.DPCAL_PARAM_PACKET && x.assertionMsgElements.GetMsgElement(MsgDecodedEnum.dp_cal_fullyqualified).DecodedVal == 1);
+            AssersionMsg CalRsp = QipktData.FWassersionMsgs.Find(x => (MsgType)x.msgType == MsgType.DPCAL_Param && x.assertionMsgElements.GetMsgElement(MsgDecodedEnum.dp_cal_fullyqualified).DecodedVal == 1);
             if (CalRsp == null)
             {
                 itest3.UpdateTestResult(TestResult.Invalid);
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 QIMsg CalPRsp = ObjComm.obj_MPPhelper.GetQImessageResponse(QipktData.qIMsgs, CalOP, MsgDecodedEnum.cal_op_status);
                 if (CalPRsp != null)
                 {
-                    if (CalPRsp.msgType == MsgType.CAL_OPRSP)
+                    if (CalPRsp.msgType == MsgType.CAL_Op_Rsp)
                     {
                         itest3.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, CalPRsp, $"PTxDUT completes calibration in {mode_desc} with CAL_OP_RSP[Status=ACCEPTED]");
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
         internal void VerifyECAPdataPacket(QIvalidationhelper QiPktData, QITestResult itest4, AssersionMsg lastXCEIdeal)
         {
             // get the last ECAP data packet before the last stable power control
-            QIMsg ECAPpkt = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.ECAP && x.dStartTime < lastXCEIdeal.dStartTime);
+            QIMsg ECAPpkt = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.Extended_Power_Receiver_Capabilities && x.dStartTime < lastXCEIdeal.dStartTime);
             if (ECAPpkt != null)
             {
                 double NegLoadesttot = ECAPpkt.iMsgElements.GetMsgElement(MsgDecodedEnum.negloadout).DecodedVal;
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             else
             {
                 itest4.UpdateTestResult(TestResult.Invalid);
-                itest4.UpdateTestDesc($"TPR could not capture { MsgType.ECAP} packet");
+                itest4.UpdateTestDesc($"TPR could not capture { MsgType.Extended_Power_Receiver_Capabilities} packet");
             }
         }
 
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 return;
             }
 
-            List<QIMsg> AllPLaAftrXCEIdeal = QipktData.qIMsgs.FindAll(x => x.dStartTime > lastXCEideal.dStartTime && x.msgType == MsgType.PLA_2);
+            List<QIMsg> AllPLaAftrXCEIdeal = QipktData.qIMsgs.FindAll(x => x.dStartTime > lastXCEideal.dStartTime && x.msgType == MsgType.Power_Loss_Accounting_2);
             // No packets gives Fail, not Invalid, and returns before ValidatePrect, whose Average
             // would throw on an empty list.
             if (AllPLaAftrXCEIdeal.Count == 0)
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             else
                 itest5.UpdateTestResult(TestResult.FAIL);
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, AllPLaAftrXCEIdeal.FirstOrDefault().GlobalPktIndex, AllPLaAftrXCEIdeal.FirstOrDefault().dStartTime, AllPLaAftrXCEIdeal.LastOrDefault().dStopTime, $"Measured Prect_avg is {PreAvg}W, Limit: Prect_avg > {Powvalue}W");
-            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_Prct, AllPLaAftrXCEIdeal.FirstOrDefault().dStartTime.ToString(), PreAvg, Measurement_Unit.WATTS, Measurement_Unit_Prefix.NONE));
+            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_Prct, AllPLaAftrXCEIdeal.FirstOrDefault().dStartTime.ToString(), PreAvg, Measurement_Unit.Watt, Measurement_Unit_Prefix.None));
         }
         /// <summary>
         /// Takes the first and second MPP_PTx assertions in list order; any later ones are ignored,

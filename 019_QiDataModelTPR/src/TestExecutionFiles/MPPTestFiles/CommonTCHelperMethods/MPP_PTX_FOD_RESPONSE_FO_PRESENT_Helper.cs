@@ -36,14 +36,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 QITestResult MPP_446_power_Throttling = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Verify PTx power throttling after NAK response", 5);
 
                 //----------------------------------------------//
-                QIPhaseControl iPhase_PT_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.RxPower360, 0, 0, MsgType.XCE, 0);
+                QIPhaseControl iPhase_PT_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.RxPower360, 0, 0, MsgType.Extended_Control_Error, 0);
                 if (iPhase_PT_360 != null)
                 {
                     QIPhaseControl iPhase_Negotiation_360 = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.TxNegotiatePower360, iPhase_PT_360.index);
 
                     if (iPhase_Negotiation_360 != null)
                     {
-                        QIMsg ecap = iPhase_Negotiation_360.qIMsgs.Find(x => x.msgType == MsgType.ECAP);
+                        QIMsg ecap = iPhase_Negotiation_360.qIMsgs.Find(x => x.msgType == MsgType.Extended_Power_Receiver_Capabilities);
 
                         if (ecap != null)
                         {
@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
                                 // Uses the last XCE before the settling assertion. Last() throws
                                 // on an empty list, which lands in the catch and returns false.
-                                QIMsg xce = iPhase_PT_360.qIMsgs.FindAll(x => x.msgType == MsgType.XCE && x.dStartTime < XCE_Ideal.dStartTime).Last();
+                                QIMsg xce = iPhase_PT_360.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Control_Error && x.dStartTime < XCE_Ideal.dStartTime).Last();
 
                                 ValidateVrect(MPP_445_Vrect, xce, is5W_testcase);
                                 _testobj.AddTest(MPP_445_Vrect, true);
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                 if (qIMsg_PLA.Count > 0)
                                 {
 
-                                    QIPhaseControl nextPhase_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.RxPowerConfirmation360, iPhase_PT_360.index, 0, MsgType.EPT, 0);
+                                    QIPhaseControl nextPhase_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.RxPowerConfirmation360, iPhase_PT_360.index, 0, MsgType.End_Power_Transfer, 0);
                                     // No confirmation phase ending in EPT means the transmitter
                                     // kept delivering power, so the throttling checks apply.
                                     // Otherwise the shutdown path is timed.
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                                 (qIMsg_PLA[i].dStopTime + 0.047), ("Measured " + vrectString + " drop is " + Math.Abs(MinXC3 - MaxXC3).ToString("##.###") + "V, Limit : " + vrectString + " drop < 1V"));
                                                             _testobj.AddTest(MPP_446_power_Throttling, true);
 
-                                                            _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Xc32v1u32_stable, (qIMsg_PLA[i].dStopTime + 0.024).ToString(), Vrect_Drop, Measurement_Unit.Volts, Measurement_Unit_Prefix.Milli));
+                                                            _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Xc32v1u32_stable, (qIMsg_PLA[i].dStopTime + 0.024).ToString(), Vrect_Drop, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
                                                         }
                                                     }
 
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                     // The safe power level is the last ECAP sent between
                                                     // the first refused PLAP and the accepting ACK. If
                                                     // there is none, VSafe fails.
-                                                    newSafePower = iPhase_PT_360.qIMsgs.FindLast(x => x.iMsgInd > nakPLA_Power_Throttle.iMsgInd && x.msgType == MsgType.ECAP && x.iMsgInd < respacket1.iMsgInd);
+                                                    newSafePower = iPhase_PT_360.qIMsgs.FindLast(x => x.iMsgInd > nakPLA_Power_Throttle.iMsgInd && x.msgType == MsgType.Extended_Power_Receiver_Capabilities && x.iMsgInd < respacket1.iMsgInd);
                                                     if (newSafePower != null)
                                                     {
                                                         // Takes the latest Vrect packet after that ECAP as
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                                                         QIMsg xcV_eventaul = iPhase_PT_360.qIMsgs.FindLast(x => x.iMsgInd > newSafePower.iMsgInd && x.msgType == MsgType.XC_VECV2U16);
                                                         if (xcV_eventaul != null)
                                                         {
-                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_445_VSafe, newSafePower.GlobalPktIndex, newSafePower.dStartTime, xcV_eventaul.dStartTime, "New safe power level reached at " + StaticHelpers.FormatTime(xcV_eventaul.dStartTime, Units.Seconds));
+                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_445_VSafe, newSafePower.GlobalPktIndex, newSafePower.dStartTime, xcV_eventaul.dStartTime, "New safe power level reached at " + StaticHelpers.FormatTime(xcV_eventaul.dStartTime, Units.SECONDS));
                                                             MPP_445_VSafe.UpdateTestResult(TestResult.PASS);
                                                         }
                                                         else
@@ -361,7 +361,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     }
                     // END QIEL-10540 NAK observed
 
-                    QIMsg EPTpacket = qi_Phase_detach.qIMsgs.Find(x => x.msgType == MsgType.EPT);
+                    QIMsg EPTpacket = qi_Phase_detach.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer);
                     // This is the gap between the end of the EPT and the end of the reference
                     // packet, which is the first NAK or else the RFO assertion. For example, a NAK
                     // ending at 12.500 s and an EPT ending at 15.250 s give 2.75 s. EPTpacket must

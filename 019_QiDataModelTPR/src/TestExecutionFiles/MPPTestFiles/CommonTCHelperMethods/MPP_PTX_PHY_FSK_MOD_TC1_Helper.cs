@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 {
                     // The ping phase is searched backwards from the negotiation phase index, so
                     // both phases come from the same session.
-                    QIPhaseControl PingTemp = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Ping, NegPwrTemp.index);
+                    QIPhaseControl PingTemp = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, NegPwrTemp.index);
                     if (PingTemp != null)
                     {
                         List<(double, double, double, MsgType)> timeList = new List<(double, double, double, MsgType)>();
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             List<FSKEyeData> templist = new List<FSKEyeData>();
             // Keeps only the MPP ACK and the FA9, FAB and EOP responses carried in IMPP. Every
             // other FSK response found in the capture is dropped before evaluation.
-            templist = eyedata.FindAll(x => (x.PacketType == MsgType.MPPAckMsg || x.PacketType == MsgType.MPPFA9EncodedInImpp || x.PacketType == MsgType.MPPFABEncodedInImpp) || x.PacketType == MsgType.MPPEOPEncodedInImpp);
+            templist = eyedata.FindAll(x => (x.PacketType == MsgType.MPP_ACK || x.PacketType == MsgType.MPPFA9EncodedInImpp || x.PacketType == MsgType.MPPFABEncodedInImpp) || x.PacketType == MsgType.MPPEOPEncodedInImpp);
             return templist;
         }
         private void ValidateFSK_Parameters(List<FSKEyeData> idata_Raw, string tesenum)
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         {
                             // ACK responses can pass or fail on their own, but they are kept out
                             // of Npass, just as they are kept out of Ntotal.
-                            if (idata[datacollectIndex].PacketType != MsgType.MPPAckMsg)
+                            if (idata[datacollectIndex].PacketType != MsgType.MPP_ACK)
                                 _nPassCount += 1;
                             itest4.UpdateTestResult(TestResult.PASS);
                             itest4.UpdateTestDesc("MPPResponsePass = True");

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         QITestResult testobj2 = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Capture Eye Diagram", 3);
                         QITestResult testobj11 = new QITestResult(_testCase.TestDetailsfromSpecVersion._testID + " : Evaluate Npass", 12);
 
-                        QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, 0, 0, MsgType.MPP_Default_Response, 0);
+                        QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.MPP_Default_Response, 0);
                         if (NegPhase != null)
                         {
                             // Defaults to a new message so that msgType can be read later even
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // A packet of the configured response type is let through only when it is the first
             // eye-data entry (index 0) and the type is not None. ACK handshake pattern packets are
             // let through at any index.
-            if((index == 0 && config_responseType != MsgType.None && packetype == config_responseType) || packetype == MsgType.MPP_Response_ACK_Handshake_Pattern)
+            if((index == 0 && config_responseType != MsgType.NONE && packetype == config_responseType) || packetype == MsgType.MPP_Response_ACK_Handshake_Pattern)
                 return true;
             else
                 return false;

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 else ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.FAIL, "Vrect_peak: " + vrectp + vrectPeakLimitMsg + usedBoundry + "}", pingPacket,
                         pingPacket.dStartTime, shutDown.dStartTime);
 
-                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_peak, pingPacket.dStartTime.ToString(), vrectPeak, Measurement_Unit.V, Measurement_Unit_Prefix.micro));
+                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_Peak, pingPacket.dStartTime.ToString(), vrectPeak, Measurement_Unit.Volt, Measurement_Unit_Prefix.micro));
             }
             else
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itestA, TestResult.INCOMPLETE, "Vrect_peak measurement could not be completed due to insufficient data.");

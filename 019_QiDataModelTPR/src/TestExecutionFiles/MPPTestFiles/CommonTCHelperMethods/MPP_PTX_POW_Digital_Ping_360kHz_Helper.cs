@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
             // The 360 kHz ping phase is searched only after the Ext_PT phase is found, starting
             // from its index.
-            cp360digitalpg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ext_PT, 0, 0, MsgType.EPT, 0);
+            cp360digitalpg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ext_PT, 0, 0, MsgType.End_Power_Transfer, 0);
 
             if (cp360digitalpg != null)
                 cp7504 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Digital_Ping, cp360digitalpg.index, 0, MsgType.SIG_STR);
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // not a failure signal.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, $"Vrect_peak:{vrectHigh}, maxTime={maxTime}, 95% of Vrect_peak: {vrectHigh * 0.95}, startTime: {pingPacket.dStartTime}, StopTime: {Vrect_avgStartTime}, t_ramp={t_rampresult}");
 
-                this._testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP360KhzPingT_Ramp, pingPacket.dStartTime.ToString(), t_rampresult, Measurement_Unit.SECONDS, Measurement_Unit_Prefix.MILI));
+                this._testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP360KhzPingT_Ramp, pingPacket.dStartTime.ToString(), t_rampresult, Measurement_Unit.Second, Measurement_Unit_Prefix.MILI));
             }
             else
             {
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
             itest.UpdateTestResult(foperProp > 359.46 && foperProp < 360.54 ? TestResult.PASS : TestResult.FAIL);
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, FOPassersion, $"Measured fop: {foperProp}kHz and limit [359.46kHz ~ 360.54kHz].");
-            this._testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPPPingFrequency, FOPassersion.dStartTime.ToString(), foperProp, Measurement_Unit.HZ, Measurement_Unit_Prefix.KILO));
+            this._testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPPPingFrequency, FOPassersion.dStartTime.ToString(), foperProp, Measurement_Unit.Hz, Measurement_Unit_Prefix.KILO));
         }
 
         private void Validate_TR1(QITestResult itest, QIMsg ssPacket)
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, ssPacket.GlobalPktIndex, startTime, startTime + AvgRange,
                 $"Measured Vrect_ping360 is {avgVrect.ToString("##.###")}V, Limit [{4}V ~ {19}V]{t_ramp_Extended_details}");
-            this._testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP360KhzPingVrect_ping360, startTime.ToString(), avgVrect, Measurement_Unit.VOLT, Measurement_Unit_Prefix.NONE));
+            this._testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP360KhzPingVrect_ping360, startTime.ToString(), avgVrect, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
         }
     }
 }

@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 if (PrectString == prect2String)
                     PowerUsedtoChargeBattery = MeasurmentType.PowerUsedtoChargeBattery_Prect2;
 
-                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(PowerUsedtoChargeBattery, Plaafr1stXCE.dStartTime.ToString(), Prect1, Measurement_Unit.W, Measurement_Unit_Prefix.micro));
+                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(PowerUsedtoChargeBattery, Plaafr1stXCE.dStartTime.ToString(), Prect1, Measurement_Unit.Watt, Measurement_Unit_Prefix.micro));
             }
             else
             {
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
         {
             double PrectValue = -1;
 
-            PLAAftrXCEIdeal = PTphaseMsgs.FirstOrDefault(x => x.dStartTime > XCEIDeal.dStartTime && x.msgType == MsgType.PLA2);
+            PLAAftrXCEIdeal = PTphaseMsgs.FirstOrDefault(x => x.dStartTime > XCEIDeal.dStartTime && x.msgType == MsgType.Power_Loss_Accounting_2);
             if (PLAAftrXCEIdeal != null)
                 PrectValue = PLAAftrXCEIdeal.iMsgElements.GetMsgElement(MsgDecodedEnum.PRECT).DecodedVal;
 
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             double PotentialPowerValue = -1;
 
             // FindLast is used so the most recent MODEXCAP in the negotiation phase wins.
-            MODEXCAP = Neg360phaseMsgs.FindLast(x => x.msgType == MsgType.ModeXCAP);
+            MODEXCAP = Neg360phaseMsgs.FindLast(x => x.msgType == MsgType.Power_Mode_Extended_Capabilities);
             if(MODEXCAP !=null)
             {
                 // The field read depends on the test case; an unmapped case falls back to
@@ -253,12 +253,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             double activeMainModedecodedVal = -1;
             
             // The packet searched for here is ModeCAP, not ModeXCAP.
-            QIMsg ModeXCAPPacket = Neg360phaseMsgs.Find(s => s.msgType == MsgType.ModeCAP);
+            QIMsg ModeXCAPPacket = Neg360phaseMsgs.Find(s => s.msgType == MsgType.Power_Mode_Capabilities);
             
 
             if (ModeXCAPPacket != null)
             {
-                double ActivemainmodedecodVal = ModeXCAPPacket.iMsgElements.GetMsgElement(MsgDecodedEnum.ActiveMainMode).DecodedVal;
+                double ActivemainmodedecodVal = ModeXCAPPacket.iMsgElements.GetMsgElement(MsgDecodedEnum.Active_Main_Mode).DecodedVal;
 
                 // An unknown powerMode maps to -1, which compares unequal to any decoded mode and
                 // so produces Fail.

@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             {
                 // Every later check depends on this phase. Without it all four results are marked
                 // Aborted together and nothing else is evaluated.
-                QIPhaseControl _360kHzNegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Selection_Ping_Identification_Configuration_360kHz, 0, 0, MsgType.ID, QI_PhaseCompare.ATLEAST);
+                QIPhaseControl _360kHzNegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Selection_Ping_Identification_Configuration_360kHz, 0, 0, MsgType.Identification, QI_PhaseCompare.ATLEAST);
                 if (_360kHzNegoPhase == null)
                 {
                     string msg = "360kHz negotiation phase not found. Verify setup and rerun";
@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
 
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.debug, MethodBase.GetCurrentMethod().Name + " : " + ex.Message); }
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, MethodBase.GetCurrentMethod().Name + " : " + ex.Message); }
             finally
             {
 
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             }
             // FindLast takes the last ID packet after the re-ping, so a later re-ping in the log
             // wins over the first one after EPTR.
-            QIMsg modecap = QiPktData.qIMsgs.FindLast(x => x.iMsgInd > reping.iMsgInd && x.msgType == MsgType.ID);
+            QIMsg modecap = QiPktData.qIMsgs.FindLast(x => x.iMsgInd > reping.iMsgInd && x.msgType == MsgType.Identification);
             if (modecap == null || modecap.iMsgElements.GetMsgElement(MsgDecodedEnum.ACT_MAIN_MODE) == null)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, "MODECAP packet not found. Verify setup and rerun", reping);
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.FAIL, "EPTR packet not found. Verify setup and rerun");
                 return rePing;
             }
-            if (EPTR.msgType == MsgType.MSS)
+            if (EPTR.msgType == MsgType.Mode_Select_Status)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.PASS, "PTx DUT sent MSS packet after t_modecomplete");
                 return rePing;
@@ -162,12 +162,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
             // Taking the first SIG_STRENGTH after EPTR marks the re-ping. The EPT search below is
             // bounded by it so an EPT after the re-ping is not matched.
-            rePing = QiPktData.qIMsgs.Find(x => x.iMsgInd > EPTR.iMsgInd && x.msgType == MsgType.SIG_STRENGTH);
+            rePing = QiPktData.qIMsgs.Find(x => x.iMsgInd > EPTR.iMsgInd && x.msgType == MsgType.Signal_Strength);
             QIMsg EPTpmc = null;
             if (rePing == null)
-                EPTpmc = QiPktData.qIMsgs.Find(x => x.iMsgInd > EPTR.iMsgInd && x.msgType == MsgType.EPT && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EPT_CODE) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EPT_CODE).DecodedVal == 0x10);
+                EPTpmc = QiPktData.qIMsgs.Find(x => x.iMsgInd > EPTR.iMsgInd && x.msgType == MsgType.End_Power_Transfer && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EPT_CODE) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EPT_CODE).DecodedVal == 0x10);
             else
-                EPTpmc = QiPktData.qIMsgs.Find(x => x.iMsgInd > EPTR.iMsgInd && x.msgType == MsgType.EPT && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EPT_CODE) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EPT_CODE).DecodedVal == 0x10 && x.iMsgInd < rePing.iMsgInd);
+                EPTpmc = QiPktData.qIMsgs.Find(x => x.iMsgInd > EPTR.iMsgInd && x.msgType == MsgType.End_Power_Transfer && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EPT_CODE) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EPT_CODE).DecodedVal == 0x10 && x.iMsgInd < rePing.iMsgInd);
 
             if (EPTpmc == null)
             {
@@ -184,10 +184,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // of 10.200 s and 11.450 s give 1250 ms, which passes against 2000.
             double t_ept_modechange_ms = (rePing.dStopTime - EPTpmc.dStopTime) * 1000;
             ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, (t_ept_modechange_ms <= t_modechange_timeout) ? TestResult.PASS : TestResult.FAIL
-                , $" t_ept_modechange : {StaticHelpers.FormatTime(t_ept_modechange_ms, Units.ms)},Limit[ t_ept_modechange ≤ {t_modechange_timeout}ms]", EPTpmc, EPTpmc.dStopTime, rePing.dStopTime);
+                , $" t_ept_modechange : {StaticHelpers.FormatTime(t_ept_modechange_ms, Units.MILLI)},Limit[ t_ept_modechange ≤ {t_modechange_timeout}ms]", EPTpmc, EPTpmc.dStopTime, rePing.dStopTime);
 
             //measurements
-            _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.t_ept_modechange, EPTpmc.dStartTime.ToString(), t_ept_modechange_ms, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+            _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.t_ept_modechange, EPTpmc.dStartTime.ToString(), t_ept_modechange_ms, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
 
 
 
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 return EPTR;
             }
             // Only MSR packets sent by the tester count. Receiver-side MSR packets are ignored.
-            QIMsg EPT_MSR = QiPktData.qIMsgs.Find(x => (x.iMsgInd > XCEIdeal.iMsgInd) && (x.msgType == MsgType.MSR) && (x.IsTesterMsg == true));
+            QIMsg EPT_MSR = QiPktData.qIMsgs.Find(x => (x.iMsgInd > XCEIdeal.iMsgInd) && (x.msgType == MsgType.Mode_Select_Request) && (x.IsTesterMsg == true));
 
             if (EPT_MSR == null)
             {
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
             QIMsg? NextRXmessage = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, EPT_MSR, MsgDecodedEnum.NONE);
 
-            if (NextRXmessage == null || NextRXmessage.msgType != MsgType.MSS || NextRXmessage.iMsgElements.GetMsgElement(MsgDecodedEnum.PEND_UNK) == null)
+            if (NextRXmessage == null || NextRXmessage.msgType != MsgType.Mode_Select_Status || NextRXmessage.iMsgElements.GetMsgElement(MsgDecodedEnum.PEND_UNK) == null)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest4, TestResult.FAIL, "MSS packet not found. Verify setup and rerun");
                 return EPTR;
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             }
             // The index bound applies only to the MSS term. An EPTR anywhere in the log, even
             // before the pending MSS, matches, and it can produce a negative time.
-            EPTR = QiPktData.qIMsgs.Find(x => (x.iMsgInd > NextRXmessage.iMsgInd && x.msgType == MsgType.MSS) || x.msgType == MsgType.EPTR);
+            EPTR = QiPktData.qIMsgs.Find(x => (x.iMsgInd > NextRXmessage.iMsgInd && x.msgType == MsgType.Mode_Select_Status) || x.msgType == MsgType.End_Power_Transfer_Request);
             if (EPTR == null)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, TestResult.Aborted, "MSS or EPTR packet not found after MSS[PENDING] packet", NextRXmessage);
@@ -249,11 +249,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             double t_modecomplete_s = EPTR.dStartTime - NextRXmessage.dStopTime;
             double t_modecomplete_ms = (EPTR.dStartTime - NextRXmessage.dStopTime) * 1000;
             ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest4, (t_modecomplete_ms <= t_modecomplete_timeout) ? TestResult.PASS : TestResult.FAIL
-                , $" t_modecomplete : {StaticHelpers.FormatTime(t_modecomplete_ms, Units.ms)}, Limit[ t_modecomplete ≤ {t_modecomplete_timeout}ms] ", NextRXmessage, NextRXmessage.dStopTime, EPTR.dStartTime);
+                , $" t_modecomplete : {StaticHelpers.FormatTime(t_modecomplete_ms, Units.MILLI)}, Limit[ t_modecomplete ≤ {t_modecomplete_timeout}ms] ", NextRXmessage, NextRXmessage.dStopTime, EPTR.dStartTime);
 
 
             //Measurements
-            _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.t_modecomplete, NextRXmessage.dStartTime.ToString(), t_modecomplete_ms, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+            _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.t_modecomplete, NextRXmessage.dStartTime.ToString(), t_modecomplete_ms, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
 
 
             return EPTR;
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest3, TestResult.Aborted, "TPR failed to set target load power:15W. Verify setup and rerun");
                 return XCEIdeal;
             }
-            var pl2packet = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.PLA_2 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.PL_POWER_WTD) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.PL_POWER_WTD).DecodedVal > 11);
+            var pl2packet = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Power_Loss_Accounting_2 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.PL_POWER_WTD) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.PL_POWER_WTD).DecodedVal > 11);
             if (pl2packet == null || pl2packet.iMsgElements.GetMsgElement(MsgDecodedEnum.PL_POWER_WTD) == null)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest3, TestResult.Aborted, "PLA_2 packet not found after target load power:15W. Verify setup and rerun");
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
         {
             // Uses the first ID packet in the 360 kHz negotiation phase as the MODECAP that gives
             // the mode before the change.
-            QIMsg modecap = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(_360Neg, MsgType.ID, 1);
+            QIMsg modecap = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(_360Neg, MsgType.Identification, 1);
 
             if (modecap == null || modecap.iMsgElements.GetMsgElement(MsgDecodedEnum.ACT_MAIN_MODE) == null)
             {
@@ -395,7 +395,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     return (3, ComparisonType.NEQ);
                 default:
                     {
-                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.debug, $"{testcaseEnum} : Invalid TestCaseEnum");
+                        FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testcaseEnum} : Invalid TestCaseEnum");
                         return (0, 0);
                     }
 

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 //Test step 3 - Verify Extended Control Error packet response
                 ValidateTR1(QiPktData, itest1);                
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.debug, MethodBase.GetCurrentMethod().Name + " : " + ex.Message); }
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, MethodBase.GetCurrentMethod().Name + " : " + ex.Message); }
             finally
             {
                 _testobj.AddTest(new List<QITestResult> { itest1 }, true);
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
 
 
                 //Get Power transfer phasephase
-                var phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase_360kHz, 0, 0, MsgType.CFG, QI_PhaseCompare.ALL);
+                var phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase_360kHz, 0, 0, MsgType.Configuration, QI_PhaseCompare.ALL);
 
                 if (phase == null)
                 {
@@ -89,11 +89,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     return;
                 }
                 //Get all positive XCE packets in the power transfer phase
-                allPositiveXCEmsgs = phase.qIMsgs.FindAll(x => x.msgType == MsgType.CFG && x.iMsgElements.GetMsgElement(MsgDecodedEnum.XCE_VALUE).DecodedVal >= 0);
+                allPositiveXCEmsgs = phase.qIMsgs.FindAll(x => x.msgType == MsgType.Configuration && x.iMsgElements.GetMsgElement(MsgDecodedEnum.XCE_VALUE).DecodedVal >= 0);
                 ValidateXCEResponse(phase.qIMsgs, allPositiveXCEmsgs, itest1, expectedMsgtype, QiPktData);
                 
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.debug, MethodBase.GetCurrentMethod().Name + " : " + ex.Message); };
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, MethodBase.GetCurrentMethod().Name + " : " + ex.Message); };
         }
 
 
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 // The default delay is 5 ms. If an RPP packet is present, its RPP80 value in
                 // milliseconds replaces it, after division by 1000.
                 double tdelay = 0.005;
-                QIMsg? xce_qIMsg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.RPP);
+                QIMsg? xce_qIMsg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Charge_Status);
                 if (xce_qIMsg != null)
                 {
                     tdelay = xce_qIMsg.iMsgElements.GetMsgElement(MsgDecodedEnum.RPP80).DecodedVal / 1000; //in seconds
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                     itest1.UpdateTestDesc($"No Extended Control Error data packets with non negative Control error value were sent", -1);
                 }
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.debug, MethodBase.GetCurrentMethod().Name + " : " + ex.Message); };
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, MethodBase.GetCurrentMethod().Name + " : " + ex.Message); };
         }
 
 
@@ -155,10 +155,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                 maxVrect_ini = System.Math.Round(maxVrect_ini, 5);
 
 
-                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_min, checkmsg.dStartTime.ToString(), Vrect_min, Measurement_Unit.V, Measurement_Unit_Prefix.None));
-                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_ini, checkmsg.dStartTime.ToString(), avgVrect_ini, Measurement_Unit.V, Measurement_Unit_Prefix.None));
+                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.VrectMin, checkmsg.dStartTime.ToString(), Vrect_min, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
+                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_ini, checkmsg.dStartTime.ToString(), avgVrect_ini, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
                 // The Delta_Vrect measurement records the window maximum, not a difference.
-                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Delta_Vrect, checkmsg.dStartTime.ToString(), maxVrect_ini, Measurement_Unit.V, Measurement_Unit_Prefix.None));
+                _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Delta_Vrect, checkmsg.dStartTime.ToString(), maxVrect_ini, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
 
                 // Get an SGC response
                 QIMsg? resPacket = ObjComm.obj_MPPhelper.GetQImessageResponse(allQimsgs, checkmsg, MsgDecodedEnum.NONE);

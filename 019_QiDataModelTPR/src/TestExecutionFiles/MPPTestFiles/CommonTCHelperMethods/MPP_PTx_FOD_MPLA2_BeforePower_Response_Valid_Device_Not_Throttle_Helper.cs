@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
                         // ACK, the throttle result is still added, as configured and never
                         // evaluated.
                         if (testPass1>1)
-                            verifyPowerThrottlingWhenACKResponse(VerifyPtxThrottlingWhenSendingAckForPLA_2, QIPktData.qIMsgs, MsgType.PLA_2, MsgType.NAK, qiMsgCfgbytePacket.iMsgInd, 0, true, QIPktData.FWassersionMsgs, _expectedOffset);
+                            verifyPowerThrottlingWhenACKResponse(VerifyPtxThrottlingWhenSendingAckForPLA_2, QIPktData.qIMsgs, MsgType.Power_Loss_Accounting_2, MsgType.NAK, qiMsgCfgbytePacket.iMsgInd, 0, true, QIPktData.FWassersionMsgs, _expectedOffset);
                         // The throttle result is reported only when at least one ACK was seen.
                         _testobj.AddTest((testPass1 > 0) ? new List<QITestResult> { powerSignalRemoved, ptxSendsResponsePLA_2, VerifyPtxThrottlingWhenSendingAckForPLA_2 } : new List<QITestResult> { powerSignalRemoved, ptxSendsResponsePLA_2 }, true);
                     
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             var ptxResponseCount = (0, 0, 0);
             try
             {
-                var resposnes = ObjComm.obj_MPPhelper.TakeAllExpectedresponseForExpectedPackets(qimssgs, MsgType.PLA_2, new List<MsgType> { MsgType.ACK, MsgType.ATN, MsgType.NAK }, StartIndex, 0,MsgDecodedEnum.PTxResponseToPkt, true, assersionMsgs, expectedOffsetValue);
+                var resposnes = ObjComm.obj_MPPhelper.TakeAllExpectedresponseForExpectedPackets(qimssgs, MsgType.Power_Loss_Accounting_2, new List<MsgType> { MsgType.ACK, MsgType.ATN, MsgType.NAK }, StartIndex, 0,MsgDecodedEnum.PTxResponseToPkt, true, assersionMsgs, expectedOffsetValue);
                 if (resposnes.Count > 0)
                 {
                     ptxResponseCount.Item1 = resposnes.Count(x => x.msgType == MsgType.ACK);

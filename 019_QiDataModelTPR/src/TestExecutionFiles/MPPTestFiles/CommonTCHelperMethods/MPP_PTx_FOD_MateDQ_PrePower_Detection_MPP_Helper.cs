@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods
             // FindLast picks the most recent hot temperature assertion when there are several.
             AssersionMsg hotTempSpecified = QiPktData.FWassersionMsgs.FindLast(z => z.msgType == MsgType.PTx_Assertion_TFOHotTemp);
             AssersionMsg hotTempUpdated = ObjComm.obj_MPPhelper.GetTempinfoassertion(QiPktData);
-            if ((pTPhase360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.MPP_PowerTransfer)) == null)
+            if ((pTPhase360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase)) == null)
             {
                 itest1.UpdateTestResult(TestResult.NotTested);
                 itest1.UpdateTestDesc("TPR unable to find 360kHz Power transfer phase sequence", -1);

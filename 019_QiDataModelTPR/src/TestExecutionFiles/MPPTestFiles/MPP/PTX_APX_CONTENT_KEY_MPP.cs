@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP
                     // kept, so certificates from earlier runs are not compared.
                     authMsgList = ObjComm.obj_MPPhelper.GetAuthMessageAfterFinalExeCount(qIvalidationhelper, authMsgList);
 
-                    List<AuthMsg> AuthMessages = authMsgList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.Certificate);
+                    List<AuthMsg> AuthMessages = authMsgList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.CERTIFICATE);
 
                     AuthMessages = ObjComm.objhelper.GetValidCertificates(AuthMessages);
 

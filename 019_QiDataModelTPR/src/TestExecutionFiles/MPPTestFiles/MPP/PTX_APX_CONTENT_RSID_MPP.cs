@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP
                     // certificates are not compared.
                     authMsgList = ObjComm.obj_MPPhelper.GetAuthMessageAfterFinalExeCount(qIvalidationhelper, authMsgList);
 
-                    List<AuthMsg> AuthMessages = authMsgList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.Certificate);
+                    List<AuthMsg> AuthMessages = authMsgList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.CERTIFICATE);
 
                     AuthMessages = ObjComm.objhelper.GetValidCertificates(AuthMessages);
 

@@ -166,7 +166,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
                     else
                     {
                         itest2.UpdateTestResult(TestResult.FAIL);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, SRQ_8pktMatchmsg, "[FAIL] SRQ/en packet found at " + StaticHelpers.FormatTime(SRQ_8pktMatchmsg.dStartTime, Units.s));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, SRQ_8pktMatchmsg, "[FAIL] SRQ/en packet found at " + StaticHelpers.FormatTime(SRQ_8pktMatchmsg.dStartTime, Units.SECONDS));
                     }
 
 

@@ -193,7 +193,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
         {
             try
             {
-                QIMsg reqpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.ExtendedIdentification, StInd, SpInd);
+                QIMsg reqpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Extended_Identification, StInd, SpInd);
                 if (reqpkt != null)
                 {
                     // Moving the start to the extended ID packet makes the configuration packet

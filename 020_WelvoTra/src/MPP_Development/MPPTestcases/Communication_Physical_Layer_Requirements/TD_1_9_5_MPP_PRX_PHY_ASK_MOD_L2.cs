@@ -177,7 +177,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
 
             try
             {
-                QIMsg pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.ExtendedId, StInd, SpInd);
+                QIMsg pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Extended_Identification, StInd, SpInd);
                 if (pkt != null)
                 {
                     StInd = pkt.iMsgInd;
@@ -189,7 +189,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
                     testresult.UpdateTestDesc("PRx failed to Extended identification packet");
                 }
 
-                pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Cfg, StInd, SpInd);
+                pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Configuration, StInd, SpInd);
                 if (pkt != null)
                     reqPktslist.Add(pkt);
                 else
@@ -223,7 +223,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
             {
                 PhaseEyeResults = null;
                 MagEyeResults = null;
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(e));
             }
         }
 

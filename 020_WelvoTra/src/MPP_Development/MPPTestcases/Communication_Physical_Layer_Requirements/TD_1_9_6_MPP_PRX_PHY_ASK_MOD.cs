@@ -245,7 +245,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
             {
                 PhaseEyeResults = null;
                 MagEyeResults = null;
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(e));
             }
         }
 

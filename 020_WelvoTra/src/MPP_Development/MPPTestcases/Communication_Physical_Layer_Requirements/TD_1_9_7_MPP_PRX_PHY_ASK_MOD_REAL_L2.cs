@@ -176,7 +176,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
         {
             try
             {
-                QIMsg pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.ExtendedId, StInd, SpInd);
+                QIMsg pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Extended_Identification, StInd, SpInd);
                 if (pkt != null)
                 {
                     StInd = pkt.iMsgInd;
@@ -187,7 +187,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
                     itest1.UpdateTestResult(TestResult.INCOMPLETE);
                     itest1.UpdateTestDesc("PRx failed to Extended identification packet");
                 }
-                pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Cfg, StInd, SpInd);
+                pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Configuration, StInd, SpInd);
                 if (pkt != null)
                     reqPktslist.Add(pkt);
                 else
@@ -210,7 +210,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Physical_Layer_Req
             try
             {
                 itest2.UpdateTestResult(TestResult.PASS);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, askPkt, selectedPkt + " found at " + StaticHelpers.FormatTime(askPkt.dStartTime, Units.Sec));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, askPkt, selectedPkt + " found at " + StaticHelpers.FormatTime(askPkt.dStartTime, Units.SECONDS));
                 //Both reference channels are measured.
                 bool chkstatus1, chkstatus2 = false;
                 EyeSignalDataASK RefCh150SDataAsk = ObjComm.obj_MPPhelper.EyeMeasurements(MeasurementChannels.Ch150, askPkt, true, out chkstatus1, itest3);

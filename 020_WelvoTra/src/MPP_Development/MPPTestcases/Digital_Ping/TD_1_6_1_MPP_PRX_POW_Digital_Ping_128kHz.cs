@@ -25,7 +25,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Digital_Ping
             MPP_Helper.isMultipleCondition = false;
             // Sets the packets expected for the ID/config phase, with XID included, before any
             // validation runs.
-            var eventVerificationPktslist = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.XID);
+            var eventVerificationPktslist = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.Extended_Identification);
             ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq128kHz, Phase_Type.PowerTRansfer, eventVerificationPktslist);
            
         }
@@ -40,7 +40,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Digital_Ping
             {
                 var coilType = (CoilType)25;
                 // Runs as TestId_1 in the digital ping phase.
-                ObjComm.startTestCase_MPP((int)MPP_TestCase_TPT.TestId_1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.DigitalPing, true, 0);
+                ObjComm.startTestCase_MPP((int)MPP_TestCase_TPT.TestId_1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Digital_Ping, true, 0);
                 ObjComm.waitforvalidMsgs(10, durationInSec, ObjComm.iFWmsupdateCount);
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.MPP_Normal, coilType));
             }
@@ -126,7 +126,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Digital_Ping
         private QIMsg ValidateSigPkt(QITestResult testobj, QITestResult itest2, List<iMsg> expPktList, int StInd, int SpInd)
         {
             QIMsgElement TwkValMsgElem;
-            var sigPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.Sig, MsgDecodedEnum.DigiPingSigVal, out TwkValMsgElem, StInd, SpInd, false);
+            var sigPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.Signal_Strength, MsgDecodedEnum.DigiPingSigVal, out TwkValMsgElem, StInd, SpInd, false);
             if (sigPkt != null)
             {
                 // Strictly greater than 28 is needed; a value of exactly 28 fails.
@@ -152,7 +152,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Digital_Ping
         private QIMsg ValidateIDPkt(QITestResult testobj, QITestResult itest3, List<iMsg> expPktList, int StInd, int SpInd)
         {
             QIMsgElement TwkValMsgElem;
-            var idPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.ID, MsgDecodedEnum.Ext, out TwkValMsgElem, StInd, SpInd, false);
+            var idPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.Identification, MsgDecodedEnum.Ext, out TwkValMsgElem, StInd, SpInd, false);
             if (idPkt != null)
             {
                 // The Ext element must equal 1 for a pass.
@@ -178,7 +178,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Digital_Ping
         private QIMsg ValidateXIDPkt(QITestResult testobj, QITestResult itest4, List<iMsg> expPktList, int StInd, int SpInd)
         {
             QIMsgElement TwkValMsgElem;
-            var xidPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.XID, MsgDecodedEnum.ExtIdB0, out TwkValMsgElem, StInd, SpInd, false);
+            var xidPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.Extended_Identification, MsgDecodedEnum.ExtIdB0, out TwkValMsgElem, StInd, SpInd, false);
             if (xidPkt != null)
             {
                 // 254 is 0xFE, the byte 0 value named in the result text.

@@ -46,7 +46,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.K_est_requirements
             List<PacketDataModel> lst_pktsearch = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.RPPING_RX_POWER_CONTROL_MIX_MODE_SUPPORT_CHANGE_NOTIFICATION);
             // Registers the power control notification as the expected ID/config phase packet,
             // because UpdateVrectValue later reads the rectified voltage from that message.
-            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.ListenHI, Phase_Type.ID_CONFIG_PHASE, lst_pktsearch);
+            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.ListenHI, Phase_Type.Identification_And_Configuration_Phase, lst_pktsearch);
 
         }
         public bool ExecuteTestcase()

@@ -79,13 +79,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
                 // give twice the base wait in seconds.
                 int dMAX_WAIT_TIME = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
                 ObjComm.startTestCase_MPP(2, MPP_Helper.subTestId,
-                     MPP_TestCase_Phase_TPT.MPP_POWER_TRANSFER_PHASE, true);
+                     MPP_TestCase_Phase_TPT.power_transfer_phase, true);
                 // Blocks until valid messages arrive or the wait time runs out; validation then
                 // works only on whatever Getupdatedmsgs returns.
                 ObjComm.waitforvalidMsgs(10, dMAX_WAIT_TIME, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Only the first helper in this list is validated, so each execution is expected
                 // to add exactly one capture.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, cType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, cType));
 
             }
             ObjComm.Stop_Service(testCase.TestId);

@@ -66,9 +66,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.PowerDeliveryRequirements
             {
                 CoilType cType = CoilType.ACTIVE;
                 ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId,
-                      MPP_TestCase_Phase_TPT.MPP_POWER_TRANSFER_PHASE, true);
+                      MPP_TestCase_Phase_TPT.power_transfer_phase, true);
                 ObjComm.waitforvalidMsgs(10, dMAX_WAIT_TIME, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, cType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, cType));
 
             }
             ObjComm.Stop_Service(testCase.TestId);

@@ -41,7 +41,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.TTV
                 // The capture starts from the current update count, so only messages received
                 // after this point are returned.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)StatusMessageSource.CharacterizationTest));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return status;

@@ -291,7 +291,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
                     int stopInd = spInd;
                     QIMsg plaPkt = PLAPkts[iCount];
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, plaPkt);
-                    QIMsgElement receivedPwrEle = plaPkt.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.ReceivedPower);
+                    QIMsgElement receivedPwrEle = plaPkt.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Received_Power_Value);
                     if (receivedPwrEle != null)
                     {
                        
@@ -329,7 +329,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.FOD_Requirements
                         else
                         {
                             itest3.UpdateTestResult(TestResult.INCOMPLETE);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, plaPkt, "[INC]:Couldn't capture MPLA Loss assertion for PLA packet at " + StaticHelpers.FormatTime(plaPkt.dStartTime, Units.ms));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, plaPkt, "[INC]:Couldn't capture MPLA Loss assertion for PLA packet at " + StaticHelpers.FormatTime(plaPkt.dStartTime, Units.MILLI));
                         }
                     }
                     // The loop stops after 10 usable packets. Only reaching 10 makes this method

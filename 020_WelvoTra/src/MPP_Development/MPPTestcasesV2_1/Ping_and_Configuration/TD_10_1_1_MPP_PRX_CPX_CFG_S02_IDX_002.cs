@@ -147,7 +147,7 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.Ping_and_Configuration
 
             if (idQiPkt != null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testRes, idQiPkt, "ID Packet found at "+ StaticHelpers.FormatTime(idQiPkt.dStartTime, Units.s));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testRes, idQiPkt, "ID Packet found at "+ StaticHelpers.FormatTime(idQiPkt.dStartTime, Units.SECONDS));
 
                 ValIdVersionFld(testRes, idQiPkt);
 
@@ -168,8 +168,8 @@ namespace WelvoTra.MPP_Development.MPPTestcasesV2_1.Ping_and_Configuration
         /// <param name="_360IdPkt">The _360 identifier PKT.</param>
         private void ValIdVersionFld(QITestResult testRes, QIMsg _360IdPkt)
         {
-            QIMsgElement MajorVersionFld = ObjComm.obj_MPPhelper.GetQIdecodedElement(_360IdPkt.iMsgElements, MsgDecodedEnum.MajorVersion);
-            QIMsgElement MinVersionFld = ObjComm.obj_MPPhelper.GetQIdecodedElement(_360IdPkt.iMsgElements, MsgDecodedEnum.MinorVersion);
+            QIMsgElement MajorVersionFld = ObjComm.obj_MPPhelper.GetQIdecodedElement(_360IdPkt.iMsgElements, MsgDecodedEnum.Major_Version);
+            QIMsgElement MinVersionFld = ObjComm.obj_MPPhelper.GetQIdecodedElement(_360IdPkt.iMsgElements, MsgDecodedEnum.Minor_Version);
 
             if (MajorVersionFld != null && MinVersionFld != null)
             {

@@ -52,11 +52,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.ConfigurationPhase
                 int noOfPRx_CPXCfg = 1;
                 // Runs configuration case 13 once; the second argument picks the case, so changing
                 // it runs a different configuration-phase script.
-                ObjComm.startTestCase_V201(SectionID_V201.configuration, 13, noOfPRx_CPXCfg);
+                ObjComm.startTestCase_V201(SectionID_V201.Configuration_Phase, 13, noOfPRx_CPXCfg);
                 // Blocks for up to 120 before reading the captured messages; whatever arrived by
                 // then is what gets validated.
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)StatusMessageSource.CharacterizationTest));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
 
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
@@ -109,7 +109,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.ConfigurationPhase
                 {
                     for (int i = 0; i < idattachdetach.Count; i++)
                     {
-                        if (idattachdetach[i].Find(x => x.msgType == MsgType.CFG) != null)
+                        if (idattachdetach[i].Find(x => x.msgType == MsgType.Configuration) != null)
                         {
                             idtodigital.AddRange(idattachdetach[i].FindAll(x => x.msgCategory == MsgCategory.Data).Cast<QIMsg>());
                             break;
@@ -133,14 +133,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.ConfigurationPhase
                         // are left out, so dtlist holds only the other packets in that window.
                         foreach (QIMsg item in idtodigital)
                         {
-                            if (item.msgType == MsgType.PCH)
+                            if (item.msgType == MsgType.Power_Control_Hold_off)
                                 flag = true;
                             if (flag)
                             {
-                                if (item.msgType != MsgType.PCH && (int)item.msgType != (int)MsgType.PFD && item.msgType != MsgType.CFG)
+                                if (item.msgType != MsgType.Power_Control_Hold_off && (int)item.msgType != (int)MsgType.PFD && item.msgType != MsgType.Configuration)
                                     dtlist.Add(item);
 
-                                if (item.msgType == MsgType.CFG)
+                                if (item.msgType == MsgType.Configuration)
                                 {
                                     flag = false;
                                     break;

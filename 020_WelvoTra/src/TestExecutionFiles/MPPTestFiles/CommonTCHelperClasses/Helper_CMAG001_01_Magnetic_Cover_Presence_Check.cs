@@ -43,7 +43,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses
             else if (currentProfile.Equals(DutProfile.EPP))
             {
                 CurrentProfile = DutProfile.EPP;
-                MsgTypeValue = MsgType.CE;
+                MsgTypeValue = MsgType.Control_Error;
             }
         }
         #endregion Constructor
@@ -191,7 +191,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses
                 }
 
                 (isPTEntered, startIndex) = ObjComm.obj_MPPhelper.VerifyPRxPTPhase(QiPktData, itest1CntCheck, startIndex, lastIndex);
-                ProcessPTPackets(QiPktData.qIMsgs, startIndex, lastIndex, itest1CntCheck, itest, "S1", MsgType.CE);
+                ProcessPTPackets(QiPktData.qIMsgs, startIndex, lastIndex, itest1CntCheck, itest, "S1", MsgType.Control_Error);
             }
             catch (Exception ex)
             {
@@ -252,7 +252,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses
                 else
                 {
                     // First CE Packet Which is responsible from entering PT
-                    var _1stCEPkt = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.CE);
+                    var _1stCEPkt = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Control_Error);
                     if (_1stCEPkt != null)
                     {
                         // ">=" keeps the first CE packet itself in the set.

@@ -259,7 +259,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1
                     foreach (var phaseMsgs in phaseInfoList)
                     {
                         //if a phase between isn't given wanna capture till detach phase
-                        if (startWithDetachPhase && phaseMsgs.PhaseType == Phase_Type.DetachPhase)
+                        if (startWithDetachPhase && phaseMsgs.PhaseType == Phase_Type.Detach)
                         {
                             //for detach case 
                             qIMsgs.AddRange(phaseMsgs.qIMsgs);

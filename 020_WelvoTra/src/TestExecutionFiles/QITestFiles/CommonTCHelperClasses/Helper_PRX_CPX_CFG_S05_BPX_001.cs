@@ -58,18 +58,18 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
             QITestResult iTest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Log data packets upto second RP8 data packet", 2);
             try
             {
-                QIPhaseControl qip = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Calibration, MsgType.RP8);
-                List<QIMsg> rep8msgcount = qip?.qIMsgs?.FindAll(x => x.msgType == MsgType.RP8);
+                QIPhaseControl qip = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Calibration_Phase, MsgType._8_bit_Received_Power);
+                List<QIMsg> rep8msgcount = qip?.qIMsgs?.FindAll(x => x.msgType == MsgType._8_bit_Received_Power);
                 // A null count compares false, so a missing calibration phase lands in the
                 // Untested branch.
                 if (rep8msgcount?.Count > 1)
                 {
                     // The CFG packet comes from the negotiation phase before the RP8 phase, found
                     // by that phase's index.
-                    QIPhaseControl qip1 = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, qip.index);
+                    QIPhaseControl qip1 = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qip.index);
                     if (qip1 != null)
                     {
-                        QIMsg cfg = qip1.qIMsgs.Find(x => x.msgType == MsgType.CFG);
+                        QIMsg cfg = qip1.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                         if (cfg != null)
                         {
                             QIMsgElement ele = cfg.iMsgElements.GetMsgElement(MsgDecodedEnum.CFG_BitEnNegotiation);
@@ -103,12 +103,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
                     {
                         if (count > 1)
                             break;
-                        if (msg.msgType == MsgType.RP8)
+                        if (msg.msgType == MsgType._8_bit_Received_Power)
                             count++;
-                        if (msg.msgType != MsgType.CE && msg.msgType != MsgType.RP8 && msg.msgType != MsgType.CHS && !CommonHelper.allPropMsgTypes.Contains(msg.msgType))
+                        if (msg.msgType != MsgType.Control_Error && msg.msgType != MsgType._8_bit_Received_Power && msg.msgType != MsgType.Charge_Status && !CommonHelper.allPropMsgTypes.Contains(msg.msgType))
                         {
                             iTest2.UpdateTestResult(TestResult.FAIL);
-                            ObjComm.objhelper.UpdateTestResultswithMapping(iTest2, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("TPT logged {0} at {1}", msg.msgType, msg.dStartTime.FormatTime(Units.ms)));
+                            ObjComm.objhelper.UpdateTestResultswithMapping(iTest2, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("TPT logged {0} at {1}", msg.msgType, msg.dStartTime.FormatTime(Units.MILLI)));
                             testobj.AddTest(iTest2, true);
                             // Ends on the first disallowed type, which leaves iTest2 as Fail so
                             // the pass branch below is skipped.
@@ -150,11 +150,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.CommonTCHelperClasses
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             StatusMessageElement temp;
-            temp = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.CFG_Month, null);
+            temp = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.CFG_Month, null);
             temp.strReceivedExpData = "TPT logged Configuration packet.";
             temp.strNotreceivedExpData = "TPT yet to log Configuration packet, please wait until PRx sends Configuration packet!";
             statusMessageElements.Add(temp);
-            temp = new StatusMessageElement(MsgType.RP8, false, 2, MsgDecodedEnum.CFG_Month, null);
+            temp = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 2, MsgDecodedEnum.CFG_Month, null);
             temp.strReceivedExpData = "TPT logged RP8 packet.";
             temp.strNotreceivedExpData = "TPT yet to log RP8 packet, please wait until PRx sends RP8 packet!";
             statusMessageElements.Add(temp);

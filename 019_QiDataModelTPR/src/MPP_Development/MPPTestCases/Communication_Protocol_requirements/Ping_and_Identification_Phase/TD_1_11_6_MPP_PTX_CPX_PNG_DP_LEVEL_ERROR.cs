@@ -98,7 +98,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Communication_Protocol_req
 
                 // Takes the first Identification phase (index 0) from the captured phase list.
                 // Null means the receiver never reached identification.
-                var phID = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0);
+                var phID = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0);
 
                 if (phID != null)
                 {
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Communication_Protocol_req
                                     // Identification phase's index, so a Negotiation phase earlier
                                     // in the capture is not used. The phase must contain a
                                     // BSUT_Power message.
-                                    var qiBeforeNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, phID.index, 0, MsgType.BSUT_Power);
+                                    var qiBeforeNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, phID.index, 0, MsgType.BSUT_Power);
                                     if (qiBeforeNeg != null)
                                     {
                                         QIMsg neg;

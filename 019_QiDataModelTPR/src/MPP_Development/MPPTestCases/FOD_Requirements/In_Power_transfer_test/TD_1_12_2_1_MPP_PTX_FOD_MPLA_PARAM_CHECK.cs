@@ -265,24 +265,24 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
             {
                 // Uses the PT phase returned by GetMaxPhaseMsgs for CEP messages. If there is
                 // none, only the communication failure is reported.
-                var ptPhase = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.PT, MsgType.CEP);
+                var ptPhase = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.Power_transfer_Phase, MsgType.CEP);
                 if (ptPhase != null)
                 {
                     // The Negotiation phase is looked up as the one before that PT phase's index,
                     // so the parameter packets found belong to the same power-up.
-                    var negotiationPhase = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ptPhase.index);
+                    var negotiationPhase = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ptPhase.index);
                     if (negotiationPhase != null)
                     {
                         //1.validate PLAPX packet
                         QIMsg PLA_packet_A = negotiationPhase.qIMsgs.Find(x => (int)x.msgType == 0xFF7800 && x.msgCategory == MsgCategory.BSUT);
                         if (PLA_packet_A != null)
                         {
-                            QIMsgElement alphaFM = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.alphaFM);
+                            QIMsgElement alphaFM = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.Alpha_FM);
                             QIMsgElement alphaFM_DC = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.alphaFMDC);
                             QIMsgElement g_Coil_Tx = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.gCoilTx);
                             // Only the alphaFM entry gets a timestamped mapping note; the other
                             // two entries are mapped to the same packet without text.
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PLA_Packet_alphaFM, PLA_packet_A, "TPR initiated PLAPX packet at " + StaticHelpers.FormatTime(PLA_packet_A.dStartTime, Units.msec));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PLA_Packet_alphaFM, PLA_packet_A, "TPR initiated PLAPX packet at " + StaticHelpers.FormatTime(PLA_packet_A.dStartTime, Units.MILLI));
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PLA_Packet_alphaFM_DC, PLA_packet_A);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PLA_Packet_g_Coil_tx, PLA_packet_A);
 
@@ -298,7 +298,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     PLA_Packet_alphaFM.UpdateTestResult(TestResult.ValidationPass);
                                     PLA_Packet_alphaFM.UpdateTestDesc(String.Format("Recorded AlphaFM data is {0} (decoded raw data value : {1})",
                                         alphaFM.ParamValue,
-                                        ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(alphaFM.ParamValue, MsgDecodedEnum.alphaFM)));
+                                        ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(alphaFM.ParamValue, MsgDecodedEnum.Alpha_FM)));
                                 }
                                 else
                                 {
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                         if (PLA_packet_A1 != null)
                         {
                             gCoil_Rx_packet.UpdateTestResult(TestResult.ValidationPass);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gCoil_Rx_packet, PLA_packet_A1, "Received PLAPX at " + StaticHelpers.FormatTime(PLA_packet_A1.dStartTime, Units.msec));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gCoil_Rx_packet, PLA_packet_A1, "Received PLAPX at " + StaticHelpers.FormatTime(PLA_packet_A1.dStartTime, Units.MILLI));
                             gCoil_Rx_packet.UpdateTestDesc(String.Format("Recorded gCoil_Rx data is {0} (decoded raw data value : {1})",
                                 PLA_packet_A1.iMsgElements.GetMsgElement(MsgDecodedEnum.gCoilRx).ParamValue,
                                 ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(PLA_packet_A1.iMsgElements.GetMsgElement(MsgDecodedEnum.gCoilRx).ParamValue, MsgDecodedEnum.gCoilRx)));
@@ -396,7 +396,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             if (mppXceIdeal != null)
                             {
                                 CtrlTestIdeal.UpdateTestResult(TestResult.ValidationPass);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CtrlTestIdeal, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.msec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CtrlTestIdeal, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.MILLI));
                                 ParentTest.AddTest(CtrlTestIdeal);
 
                                 //Vrect assertion
@@ -430,7 +430,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 ParentTest.AddTest(Vrect_Iout_Assertions);
 
                                 //Check for 14V
-                                QIMsg mppPLA_14w = msgPLAPackets.Find(x => x.iMsgElements.GetMsgElement(MsgDecodedEnum.vrect).DecodedVal > 14.25);
+                                QIMsg mppPLA_14w = msgPLAPackets.Find(x => x.iMsgElements.GetMsgElement(MsgDecodedEnum.VRECT).DecodedVal > 14.25);
                                 if (mppPLA_14w == null)
                                 {
                                     PtPhase_Power14W.UpdateTestResult(TestResult.ValidationFail);
@@ -441,7 +441,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 else
                                 {
                                     PtPhase_Power14W.UpdateTestResult(TestResult.ValidationPass);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PtPhase_Power14W, mppPLA_14w, "Regulated to 15W at " + StaticHelpers.FormatTime(mppPLA_14w.dStartTime, Units.msec));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PtPhase_Power14W, mppPLA_14w, "Regulated to 15W at " + StaticHelpers.FormatTime(mppPLA_14w.dStartTime, Units.MILLI));
                                     ParentTest.AddTest(PtPhase_Power14W);
 
                                     //Assuming this is a valid PLA packet!
@@ -474,7 +474,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                                                     NAK_Response_PLA.TestResult = TestResult.ValidationPass;
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(NAK_Response_PLA, msgRespPLA,
-                                                        String.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.msec)));
+                                                        String.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.MILLI)));
                                                     break;
                                                 }
                                             }
@@ -600,17 +600,17 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
             double temp1;
             try
             {
-                var ptPhase = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.PT, MsgType.CEP);
+                var ptPhase = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.Power_transfer_Phase, MsgType.CEP);
                 if (ptPhase != null)
                 {
-                    var negotiationPhase = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ptPhase.index);
+                    var negotiationPhase = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ptPhase.index);
                     if (negotiationPhase != null)
                     {
                         //1.validate PLAPX packet
                         QIMsg PLA_packet_A = negotiationPhase.qIMsgs.Find(x => (int)x.msgType == 0xFF7800 && x.msgCategory == MsgCategory.BSUT);
                         if (PLA_packet_A != null)
                         {
-                            QIMsgElement alphaFM = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.alphaFM);
+                            QIMsgElement alphaFM = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.Alpha_FM);
                             QIMsgElement alphaFM_DC = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.alphaFMDC);
                             QIMsgElement gCoil_Tx = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.gCoilTx);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PLA_Packet_alphaFM, PLA_packet_A);
@@ -624,7 +624,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     PLA_Packet_alphaFM.UpdateTestResult(TestResult.ValidationPass);
                                     PLA_Packet_alphaFM.UpdateTestDesc(String.Format("Recorded AlphaFM data is {0} (decoded raw data value : {1})",
                                     alphaFM.ParamValue,
-                                    ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(alphaFM.ParamValue, MsgDecodedEnum.alphaFM)));
+                                    ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(alphaFM.ParamValue, MsgDecodedEnum.Alpha_FM)));
                                 }
                                 else
                                 {
@@ -697,7 +697,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                         if (PLA_packet_B != null)
                         {
                             PtPhase_Power14W.UpdateTestResult(TestResult.ValidationPass);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PtPhase_Power14W, PLA_packet_B, "Received PLAPX at " + StaticHelpers.FormatTime(PLA_packet_B.dStartTime, Units.msec));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PtPhase_Power14W, PLA_packet_B, "Received PLAPX at " + StaticHelpers.FormatTime(PLA_packet_B.dStartTime, Units.MILLI));
                             PtPhase_Power14W.UpdateTestDesc(String.Format("Recorded gCoil_Rx data is {0} (decoded raw data value : {1})",
                                 PLA_packet_B.iMsgElements.GetMsgElement(MsgDecodedEnum.gCoilRx).ParamValue,
                                 ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(PLA_packet_B.iMsgElements.GetMsgElement(MsgDecodedEnum.gCoilRx).ParamValue, MsgDecodedEnum.gCoilRx)));
@@ -718,7 +718,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             if (mppXceIdeal != null)
                             {
                                 CtrlTestIdeal.UpdateTestResult(TestResult.ValidationPass);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CtrlTestIdeal, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.msec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CtrlTestIdeal, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.MILLI));
                                 ParentTest.AddTest(CtrlTestIdeal);
 
                                 //Vrect assertion
@@ -744,7 +744,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 ParentTest.AddTest(Vrect_Iout_Assertions);
 
                                 //Check for 14V
-                                var PLAP_14W = msgPLAPackets.Find(x => x.dStartTime > mppXceIdeal.dStartTime && x.iMsgElements.GetMsgElement(MsgDecodedEnum.vrect).DecodedVal > 14.25);
+                                var PLAP_14W = msgPLAPackets.Find(x => x.dStartTime > mppXceIdeal.dStartTime && x.iMsgElements.GetMsgElement(MsgDecodedEnum.VRECT).DecodedVal > 14.25);
                                 if (PLAP_14W == null)
                                 {
                                     gCoil_Rx_packet.UpdateTestResult(TestResult.ValidationFail);
@@ -754,7 +754,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 else
                                 {
                                     gCoil_Rx_packet.UpdateTestResult(TestResult.ValidationPass);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gCoil_Rx_packet, PLAP_14W, "Regulated to 15W at " + StaticHelpers.FormatTime(PLAP_14W.dStartTime, Units.msec));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gCoil_Rx_packet, PLAP_14W, "Regulated to 15W at " + StaticHelpers.FormatTime(PLAP_14W.dStartTime, Units.MILLI));
                                     ParentTest.AddTest(gCoil_Rx_packet);
 
                                     //Assuming this is a valid PLA packet!
@@ -787,7 +787,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                                                     NAK_Response_PLA.TestResult = TestResult.ValidationPass;
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(NAK_Response_PLA, msgRespPLA,
-                                                        String.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.msec)));
+                                                        String.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.MILLI)));
                                                     break;
                                                 }
                                             }
@@ -901,17 +901,17 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
             double temp1;
             try
             {
-                var ptPhase = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.PT, MsgType.CEP);
+                var ptPhase = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.Power_transfer_Phase, MsgType.CEP);
                 if (ptPhase != null)
                 {
-                    var negotiationPhase = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ptPhase.index);
+                    var negotiationPhase = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ptPhase.index);
                     if (negotiationPhase != null)
                     {
                         //1.validate PLAPX packet
                         QIMsg PLA_packet_A = negotiationPhase.qIMsgs.Find(x => (int)x.msgType == 0xFF7800 && x.msgCategory == MsgCategory.BSUT);
                         if (PLA_packet_A != null)
                         {
-                            QIMsgElement alphaFM = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.alphaFM);
+                            QIMsgElement alphaFM = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.Alpha_FM);
                             QIMsgElement alphaFM_DC = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.alphaFMDC);
                             QIMsgElement g_Coil_Tx = PLA_packet_A.iMsgElements.GetMsgElement(MsgDecodedEnum.gCoilTx);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PLA_Packet_alphaFM, PLA_packet_A);
@@ -927,7 +927,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                     PLA_Packet_alphaFM.UpdateTestResult(TestResult.ValidationPass);
                                     PLA_Packet_alphaFM.UpdateTestDesc(String.Format("Recorded AlphaFM data is {0} (decoded raw data value : {1})",
                                     alphaFM.ParamValue,
-                                    ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(alphaFM.ParamValue, MsgDecodedEnum.alphaFM)));
+                                    ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(alphaFM.ParamValue, MsgDecodedEnum.Alpha_FM)));
                                 }
                                 else
                                 {
@@ -998,7 +998,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                         if (PLA_packet_C != null)
                         {
                             PtPhase_Power14W.UpdateTestResult(TestResult.ValidationPass);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PtPhase_Power14W, PLA_packet_C, "Received PLAPX at " + StaticHelpers.FormatTime(PLA_packet_C.dStartTime, Units.msec));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PtPhase_Power14W, PLA_packet_C, "Received PLAPX at " + StaticHelpers.FormatTime(PLA_packet_C.dStartTime, Units.MILLI));
                             PtPhase_Power14W.UpdateTestDesc(String.Format("Recorded gCoil_Rx data is {0} (decoded raw data value : {1})",
                                 PLA_packet_C.iMsgElements.GetMsgElement(MsgDecodedEnum.gCoilRx).ParamValue,
                                 ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(PLA_packet_C.iMsgElements.GetMsgElement(MsgDecodedEnum.gCoilRx).ParamValue, MsgDecodedEnum.gCoilRx)));
@@ -1019,7 +1019,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             if (mppXceIdeal != null)
                             {
                                 CtrlTestIdeal.UpdateTestResult(TestResult.ValidationPass);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CtrlTestIdeal, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.msec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(CtrlTestIdeal, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.MILLI));
                                 ParentTest.AddTest(CtrlTestIdeal);
 
                                 //Vrect assertion
@@ -1045,7 +1045,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 ParentTest.AddTest(Vrect_Iout_Assertions);
 
                                 //Check for 14V
-                                var PLAP_14W = msgPLAPackets.Find(x => x.dStartTime > mppXceIdeal.dStartTime && x.iMsgElements.GetMsgElement(MsgDecodedEnum.vrect).DecodedVal > 14.25);
+                                var PLAP_14W = msgPLAPackets.Find(x => x.dStartTime > mppXceIdeal.dStartTime && x.iMsgElements.GetMsgElement(MsgDecodedEnum.VRECT).DecodedVal > 14.25);
                                 if (PLAP_14W == null)
                                 {
                                     gCoil_Rx_packet.UpdateTestResult(TestResult.ValidationFail);
@@ -1055,7 +1055,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 else
                                 {
                                     gCoil_Rx_packet.UpdateTestResult(TestResult.ValidationPass);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gCoil_Rx_packet, PLAP_14W, "Regulated to 15W at " + StaticHelpers.FormatTime(PLAP_14W.dStartTime, Units.msec));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gCoil_Rx_packet, PLAP_14W, "Regulated to 15W at " + StaticHelpers.FormatTime(PLAP_14W.dStartTime, Units.MILLI));
                                     ParentTest.AddTest(gCoil_Rx_packet);
 
                                     //Assuming this is a valid PLA packet!
@@ -1088,7 +1088,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                                                     NAK_Response_PLA.TestResult = TestResult.ValidationPass;
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(NAK_Response_PLA, msgRespPLA,
-                                                        String.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.msec)));
+                                                        String.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.MILLI)));
                                                     break;
                                                 }
                                             }

@@ -175,7 +175,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             // A Ping phase with SIG after power transfer started means the
                             // transmitter dropped power and pinged again. Null means power was
                             // maintained.
-                            QIPhaseControl ECapReceievdPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, TPhaseinitPhase.index, 0, MsgType.SIG, 0);
+                            QIPhaseControl ECapReceievdPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, TPhaseinitPhase.index, 0, MsgType.Signal_Strength, 0);
 
                             if (ECapReceievdPhase == null)
                             {
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                                             // Only PLA packets sent after the offset took effect
                                             // are judged.
-                                            msgPLAPackets = TPhaseinitPhase.qIMsgs.FindAll(x => x.msgType == MsgType.PLA && x.dStartTime > MPP_FOD.dStartTime);
+                                            msgPLAPackets = TPhaseinitPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Power_Loss_Accounting && x.dStartTime > MPP_FOD.dStartTime);
 
                                             QIMsg expectedPktD4 = null;
                                             List<AssersionMsg> MppFod = new List<AssersionMsg>();
@@ -384,7 +384,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                     // This maps the result to the first PLA packet after
                                                     // that assertion, found by message index rather than
                                                     // by time.
-                                                    QIMsg lastPLA = QIPktData.qIMsgs.Find(x => x.iMsgInd > MppFod.Last().iMsgInd && x.msgType == MsgType.PLA);
+                                                    QIMsg lastPLA = QIPktData.qIMsgs.Find(x => x.iMsgInd > MppFod.Last().iMsgInd && x.msgType == MsgType.Power_Loss_Accounting);
                                                     if(lastPLA != null)
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifyPCHECEIVEDAftrCSAPP, lastPLA, "");
                                                     verifyPCHECEIVEDAftrCSAPP.UpdateTestDesc($"TPR sent PLA Received power {MppFod[0].offsetApplied}mw offset, Expected offset {pOffset}mw", -1);

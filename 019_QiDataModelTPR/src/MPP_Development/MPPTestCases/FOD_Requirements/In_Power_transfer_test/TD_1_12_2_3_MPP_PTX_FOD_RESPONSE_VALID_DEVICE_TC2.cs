@@ -126,7 +126,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     QIPhaseControl qIPhase_BPT = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.BPP_PT, qIPhase_PT_360.index);
                     if (qIPhase_BPT != null)
                     {
-                        var msgECAP_OnBPP = qIPhase_BPT.qIMsgs.Find(x => x.msgType == MsgType.ECAP);
+                        var msgECAP_OnBPP = qIPhase_BPT.qIMsgs.Find(x => x.msgType == MsgType.Extended_Power_Receiver_Capabilities);
                         //get the potential power
                         if (msgECAP_OnBPP != null)
                         {
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                             //get the indexes for packets.
                             //get the QIphase for detach, to get the indexes for detach.
-                            var qIPhase_Detach = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT_DETACH, qIPhase_PT_360.index, 0, MsgType.EPT);
+                            var qIPhase_Detach = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT_DETACH, qIPhase_PT_360.index, 0, MsgType.End_Power_Transfer);
 
                             if (qIPhase_Detach != null)
                             {
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                         #endregion
                                         // Only PLA packets sent after the offset was applied are
                                         // judged.
-                                        msgPLAPackets = qIPhase_PT_360.qIMsgs.FindAll(x => x.msgType == MsgType.PLA && x.dStartTime > MPP_FOD.dStartTime);
+                                        msgPLAPackets = qIPhase_PT_360.qIMsgs.FindAll(x => x.msgType == MsgType.Power_Loss_Accounting && x.dStartTime > MPP_FOD.dStartTime);
                                         QIMsg QimsgFODAutoNegoClear = null;
 
                                         List<AssersionMsg> MppFod = new List<AssersionMsg>();
@@ -378,7 +378,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 // prints the first one, so the two numbers can
                                                 // differ when several offsets were applied.
                                                 TestPreceived.UpdateTestResult(MppFod.Last().offsetApplied == expectedOffsetValue ? TestResult.PASS : TestResult.FAIL);
-                                                var nextpla = QIPktData.qIMsgs.Find(x => x.iMsgInd > MppFod.Last().iMsgInd && x.msgType == MsgType.PLA);
+                                                var nextpla = QIPktData.qIMsgs.Find(x => x.iMsgInd > MppFod.Last().iMsgInd && x.msgType == MsgType.Power_Loss_Accounting);
                                                 if (nextpla != null)
                                                 {
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestPreceived, nextpla);

@@ -133,7 +133,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                 QIPhaseControl PTPhase = null;
                 // Power transfer is located through its SPO query packet, and every later packet
                 // search is limited to this phase's messages.
-                PTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.SPOquery);
+                PTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.SPOquery);
                 if (PTPhase != null)
                 {
                     // The initial 450 mA internal e-load setting is the anchor; the ramp end and
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     {
                         // Vrect is graded only once the load ramp has finished, so the first
                         // LoadRampEnd after the 450 mA command must exist.
-                        AssersionMsg LoadRampEnd_450mA = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msg_450mA_InitialLoad.dStartTime && x.msgType == MsgType.LoadRampEnd);
+                        AssersionMsg LoadRampEnd_450mA = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msg_450mA_InitialLoad.dStartTime && x.msgType == MsgType.Load_Ramp_End);
                         if (LoadRampEnd_450mA == null)
                         {
                             QIVar.UpdateTestResult(TestResult.INCOMPLETE);
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                         }
                         // Uses the first XCE after the ramp end; the SPO query just before it is
                         // the sample point for the 12 V check.
-                        AssersionMsg XCE_Ideal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > LoadRampEnd_450mA.dStartTime && x.msgType == MsgType.XCE);
+                        AssersionMsg XCE_Ideal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > LoadRampEnd_450mA.dStartTime && x.msgType == MsgType.Extended_Control_Error);
                         if (XCE_Ideal == null)
                         {
                             QIVar.UpdateTestResult(TestResult.INCOMPLETE);
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             testobj.AddTest(XCEVar_VerifyLoadRamp_L550mA, true);
 
 
-                                            Prect_Comparison.UpdateTestDesc($"Recorded Prect1: {StaticHelpers.FormatPower(prect1, Units.W)} \n Recorded Prect2: {StaticHelpers.FormatPower(prect2, Units.W)}", -1);
+                                            Prect_Comparison.UpdateTestDesc($"Recorded Prect1: {StaticHelpers.FormatPower(prect1, Units.WATT)} \n Recorded Prect2: {StaticHelpers.FormatPower(prect2, Units.WATT)}", -1);
                                             // Strictly less than: equal powers, for example 5.40 W
                                             // and 5.40 W, count as Fail.
                                             if (prect1 < prect2)
@@ -244,11 +244,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 // PLA packets after the 50 mA command whose stop
                                                 // time is within 60 s of that command's stop time;
                                                 // this window drives the one minute check.
-                                                List<QIMsg> plaAfterLoadRamp50mA = PTPhase.qIMsgs.FindAll(x => x.iMsgInd > msg_50mA_InitialLoad.iMsgInd && x.dStopTime <= msg_50mA_InitialLoad.dStopTime + 60 && x.msgType == MsgType.PLA);
+                                                List<QIMsg> plaAfterLoadRamp50mA = PTPhase.qIMsgs.FindAll(x => x.iMsgInd > msg_50mA_InitialLoad.iMsgInd && x.dStopTime <= msg_50mA_InitialLoad.dStopTime + 60 && x.msgType == MsgType.Power_Loss_Accounting);
                                                 // Every PLA after the 550 mA command is checked for
                                                 // a NAK reply; the first NAK fails the PLA check and
                                                 // ends the scan.
-                                                List<QIMsg> plaAfterLL_550 = PTPhase.qIMsgs.FindAll(x => x.dStartTime > msg_550mA_InitialLoad.dStartTime && x.msgType == MsgType.PLA);
+                                                List<QIMsg> plaAfterLL_550 = PTPhase.qIMsgs.FindAll(x => x.dStartTime > msg_550mA_InitialLoad.dStartTime && x.msgType == MsgType.Power_Loss_Accounting);
                                                 foreach (QIMsg pla in plaAfterLL_550)
                                                 {
                                                     // The reply is matched by the package content ID
@@ -397,7 +397,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, $"{testCase.TestId} --> ValidateTest(){ex}");
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testCase.TestId} --> ValidateTest(){ex}");
             }
             return blnResult;
         }
@@ -426,7 +426,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                 QIPhaseControl PTPhase = null;
                 // Power transfer is located through its SPO query packet, and every later packet
                 // search is limited to this phase's messages.
-                PTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.SPOquery);
+                PTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.SPOquery);
                 if (PTPhase != null)
                 {
                     // The initial 450 mA internal e-load setting is the anchor; the ramp end and
@@ -436,7 +436,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     {
                         // Vrect is graded only once the load ramp has finished, so the first
                         // LoadRampEnd after the 450 mA command must exist.
-                        AssersionMsg LoadRampEnd_450mA = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msg_450mA_InitialLoad.dStartTime && x.msgType == MsgType.LoadRampEnd);
+                        AssersionMsg LoadRampEnd_450mA = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msg_450mA_InitialLoad.dStartTime && x.msgType == MsgType.Load_Ramp_End);
                         if (LoadRampEnd_450mA == null)
                         {
                             QIVar.UpdateTestResult(TestResult.INCOMPLETE);
@@ -444,7 +444,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             testobj.AddTest(QIVar, true);
                             return false;
                         }
-                        AssersionMsg XCE_Ideal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > LoadRampEnd_450mA.dStartTime && x.msgType == MsgType.XCE);
+                        AssersionMsg XCE_Ideal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > LoadRampEnd_450mA.dStartTime && x.msgType == MsgType.Extended_Control_Error);
                         if (XCE_Ideal == null)
                         {
                             QIVar.UpdateTestResult(TestResult.INCOMPLETE);
@@ -512,9 +512,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             // reported in the first PLA after the 450 mA stable
                                             // run. If no PLA is found, the measured value from
                                             // above is kept.
-                                            QIMsg PLAPrect1 = PTPhase.qIMsgs.Find(x => x.msgType == MsgType.PLA && x.dStartTime > PrectXCE1.dStartTime);
+                                            QIMsg PLAPrect1 = PTPhase.qIMsgs.Find(x => x.msgType == MsgType.Power_Loss_Accounting && x.dStartTime > PrectXCE1.dStartTime);
                                             if (PLAPrect1 != null)
-                                                prect = PLAPrect1.iMsgElements.GetMsgElement(MsgDecodedEnum.RectifiedPowerValue).DecodedVal;
+                                                prect = PLAPrect1.iMsgElements.GetMsgElement(MsgDecodedEnum.Rectified_Power_Value).DecodedVal;
                                             else
                                             {
                                                 Prect_Comparison.UpdateTestResult(TestResult.INCOMPLETE);
@@ -523,9 +523,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 
                                             // Prect2 is taken the same way after the 550 mA stable
                                             // run. If no PLA is found, the measured value is kept.
-                                            QIMsg PLAPrect2 = PTPhase.qIMsgs.Find(x => x.msgType == MsgType.PLA && x.dStartTime > PrectXCE2.dStartTime);
+                                            QIMsg PLAPrect2 = PTPhase.qIMsgs.Find(x => x.msgType == MsgType.Power_Loss_Accounting && x.dStartTime > PrectXCE2.dStartTime);
                                             if (PLAPrect2 != null)
-                                                prect2 = PLAPrect2.iMsgElements.GetMsgElement(MsgDecodedEnum.RectifiedPowerValue).DecodedVal;
+                                                prect2 = PLAPrect2.iMsgElements.GetMsgElement(MsgDecodedEnum.Rectified_Power_Value).DecodedVal;
                                             else
                                             {
                                                 Prect_Comparison.UpdateTestResult(TestResult.INCOMPLETE);
@@ -536,7 +536,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                             // The result below is set after the Incomplete marks
                                             // above, so the final Pass or Fail replaces them while
                                             // the description shows both powers.
-                                            Prect_Comparison.UpdateTestDesc($"Recorded Prect1: {StaticHelpers.FormatPower(prect, Units.W)} \n Recorded Prect2: {StaticHelpers.FormatPower(prect2, Units.W)}", -1);
+                                            Prect_Comparison.UpdateTestDesc($"Recorded Prect1: {StaticHelpers.FormatPower(prect, Units.WATT)} \n Recorded Prect2: {StaticHelpers.FormatPower(prect2, Units.WATT)}", -1);
                                             // Strictly less than: equal reported powers count as
                                             // Fail.
                                             if (prect < prect2)
@@ -559,11 +559,11 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 // PLA packets after the 50 mA command whose stop
                                                 // time is within 60 s of that command's stop time;
                                                 // this window drives the one minute check.
-                                                List<QIMsg> plaAfterLoadRamp50mA = PTPhase.qIMsgs.FindAll(x => x.iMsgInd > msg_50mA_InitialLoad.iMsgInd && x.dStopTime <= msg_50mA_InitialLoad.dStopTime + 60 && x.msgType == MsgType.PLA);
+                                                List<QIMsg> plaAfterLoadRamp50mA = PTPhase.qIMsgs.FindAll(x => x.iMsgInd > msg_50mA_InitialLoad.iMsgInd && x.dStopTime <= msg_50mA_InitialLoad.dStopTime + 60 && x.msgType == MsgType.Power_Loss_Accounting);
                                                 // Every PLA after the 550 mA command is checked for
                                                 // a NAK reply, and the first NAK found fails the PLA
                                                 // check.
-                                                List<QIMsg> plaAfterLL_550 = PTPhase.qIMsgs.FindAll(x => x.dStartTime > msg_550mA_InitialLoad.dStartTime && x.msgType == MsgType.PLA);
+                                                List<QIMsg> plaAfterLL_550 = PTPhase.qIMsgs.FindAll(x => x.dStartTime > msg_550mA_InitialLoad.dStartTime && x.msgType == MsgType.Power_Loss_Accounting);
                                                 foreach (QIMsg pla in plaAfterLL_550)
                                                 {
                                                     QIMsg getQIMsg_response = ObjComm.obj_MPPhelper.GetQImessageResponse(PTPhase.qIMsgs, pla, MsgDecodedEnum.PackageContentIdFrom51);
@@ -701,7 +701,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, $"{testCase.TestId} --> ValidateTest(){ex}");
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, $"{testCase.TestId} --> ValidateTest(){ex}");
             }
             return blnResult;
         }

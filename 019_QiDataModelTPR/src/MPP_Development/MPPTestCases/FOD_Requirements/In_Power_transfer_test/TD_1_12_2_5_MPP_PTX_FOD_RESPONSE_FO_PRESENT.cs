@@ -127,12 +127,12 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                 // Finds the power transfer phase that holds an ECAP. Every later step depends on
                 // this phase and its index.
-                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ePT_Phase, 0, 0, MsgType.ECAP);
+                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Extended_Power_Receiver_Capabilities);
                 if (qIPhase_PT_360 != null)
                 {
                     // The negotiation phase before the power transfer phase must hold a PRACK.
                     // Otherwise the ECAP exchange is treated as not having happened.
-                    var prevPh =  ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.eNeg_Phase, qIPhase_PT_360.index);
+                    var prevPh =  ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase_PT_360.index);
                     if (prevPh != null)
 
                     {
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 // Uses the last ECAP sent before the settling assertion as the
                                 // power point of the ramp. Last() throws if there is none; the
                                 // exception is caught below and no ramp result is added.
-                                QIMsg pwr_msg = qIPhase_PT_360.qIMsgs.FindAll(x => x.msgType == MsgType.ECAP && x.dStartTime < XCE_Ideal.dStartTime).Last();
+                                QIMsg pwr_msg = qIPhase_PT_360.qIMsgs.FindAll(x => x.msgType == MsgType.Extended_Power_Receiver_Capabilities && x.dStartTime < XCE_Ideal.dStartTime).Last();
                                 double sample_Count = 0;
                                 
                                 double V_rect, I_rect, Vprect_end, Vprect_est;
@@ -187,14 +187,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 double Vpr_RFO = -1;
                                 // Only RPP packets after the ramp end are examined. Earlier ones
                                 // would measure the load ramp rather than the response to the RFO.
-                                var PTharwr = qIPhase_PT_360.qIMsgs.FindAll(x => x.dStartTime > msgLoad_rampEnd.dStartTime && x.msgType == MsgType.RPP).ToList();
+                                var PTharwr = qIPhase_PT_360.qIMsgs.FindAll(x => x.dStartTime > msgLoad_rampEnd.dStartTime && x.msgType == MsgType.Charge_Status).ToList();
                                 if (PTharwr.Count > 0)
                                 {
                                     // A calibration phase holding a PPP message after the power
                                     // transfer phase means the PTx left power transfer after the
                                     // RFO was present. This branch is entered only when no such
                                     // phase is found.
-                                    QIPhaseControl qIPhase_PTX_360_Capability = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.eCalib_Phase, qIPhase_PT_360.index, 0, MsgType.PPP);
+                                    QIPhaseControl qIPhase_PTX_360_Capability = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Calibration_Phase, qIPhase_PT_360.index, 0, MsgType.PPP);
                                     if (qIPhase_PTX_360_Capability == null)
                                     {
                                         bool IsNPP = false, IsEPT = false;
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 // An EPT counts only after at least one NAK has been
                                                 // seen. An EPT before any NAK is ignored and the
                                                 // loop goes on.
-                                                if (Response_For_RFO.msgType == MsgType.EPT && IsNPP)
+                                                if (Response_For_RFO.msgType == MsgType.End_Power_Transfer && IsNPP)
                                                 {
                                                     IsEPT = true;
                                                     Vpr_RFO = PTharwr[i].iMsgElements.GetMsgElement(MsgDecodedEnum.EPVAL).DecodedVal;

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     Is_testInconclusive_exec = true;
 
                 // Only the first helper is validated, so one capture per run is expected.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.None, _TestCoil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.NONE, _TestCoil));
             }
 
             ObjComm.Stop_Service(testCase.TestId);
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                 List<QIMsg> NAKMsg = QIphase_360kHz.qIMsgs.FindAll(x => (x.dStartTime > msgLoad_rampEnd.dStartTime && x.msgType == MsgType.NegativeAcknowledgement));
                                 if (NAKMsg.Count > 0)
                                 {
-                                    QIPhaseControl configPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ConfigPhase, QIphase_360kHz.index, 0, MsgType.ConfigurationAcknowledgement);
+                                    QIPhaseControl configPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, QIphase_360kHz.index, 0, MsgType.ConfigurationAcknowledgement);
 
                                     // No configuration phase after power transfer means the PTx
                                     // kept transferring power, so the NAK and renegotiation
@@ -274,7 +274,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                     isNewsafevrectReached = true;
                                                     Vol = NAKMsg[nakcount].iMsgElements.GetMsgElement(MsgDecodedEnum.NewTargetVoltage).DecodedVal;
 
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vSafeTestResult, NAKresponse, "New safe power reached at " + StaticHelpers.FormatTime(NAKresponse.dStartTime, Units.Seconds));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(vSafeTestResult, NAKresponse, "New safe power reached at " + StaticHelpers.FormatTime(NAKresponse.dStartTime, Units.SECONDS));
 
                                                     vSafeTestResult.UpdateTestResult(TestResult.PASS);
                                                     testobj.AddTest(vSafeTestResult);

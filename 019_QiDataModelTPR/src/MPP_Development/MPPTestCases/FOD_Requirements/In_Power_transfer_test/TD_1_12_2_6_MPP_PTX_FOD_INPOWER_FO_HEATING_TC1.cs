@@ -121,7 +121,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                     // global packet index of the advance-phase message,
                                                     // but only once a RUNNING message exists; otherwise
                                                     // counting starts from zero.
-                                                    ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.RUNNING) != null ? ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.TA_ADVANCE_PHASE).GlobalPktIndex : 0;
+                                                    ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Running) != null ? ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.TA_ADVANCE_PHASE).GlobalPktIndex : 0;
 
                                                     // Waits with an 85 °C limit for up to 30 minutes
                                                     // plus 30 seconds of heating. The index taken above
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                 if (qIvalidationhelpers.Count > 0)
                 {
                     //Test Result & Description
-                    if (qIvalidationhelpers[0].FWassersionMsgs.Find(x => x.testStatus == TestStatus.RUNNING) == null)
+                    if (qIvalidationhelpers[0].FWassersionMsgs.Find(x => x.testStatus == TestStatus.Test_Running) == null)
                     {
                         testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
                         testCase.TestResultObject.UpdateTestDesc("TPR unable to start the Test", -1);
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                 // The reference point is the power transfer phase that has the most voltage
                 // control error messages. Later checks look only at messages after its first
                 // message.
-                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.PHASE_POWER_TRANSFER, MsgType.MPP_VOLTAGE_CONTROL_ERROR
+                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.Power_transfer_Phase, MsgType.MPP_VOLTAGE_CONTROL_ERROR
                     );
                 if (qIPhase_PT_360 != null)
                 {

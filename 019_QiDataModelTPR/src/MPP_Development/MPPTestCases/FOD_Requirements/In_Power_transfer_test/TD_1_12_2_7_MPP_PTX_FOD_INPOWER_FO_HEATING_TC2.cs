@@ -309,7 +309,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                     double val = FWAppObj.FWHost.RTDataManager.MaxTemperatureValue;
                     qisubmaxtemp.UpdateTestResult(val <= limit ? TestResult.PASS : TestResult.FAIL);
                     double time = FWAppObj.FWHost.RTDataManager.GetTimeForTicks(FWAppObj.FWHost.RTDataManager.MaxTemperatureValueTimeStamp);
-                    qisubmaxtemp.UpdateTestDesc(string.Format("Measured temperature is {0}°c at {1}, Maximum Limit of RFO_{2} is {3}°c", val, StaticHelpers.FormatTime(time, Units.Seconds), rfo[0], limit));
+                    qisubmaxtemp.UpdateTestDesc(string.Format("Measured temperature is {0}°c at {1}, Maximum Limit of RFO_{2} is {3}°c", val, StaticHelpers.FormatTime(time, Units.SECONDS), rfo[0], limit));
                     ModuleHelperTPR.Map_TestResult_Timing(qisubmaxtemp, time, time);
                     testobj.AddTest(qisubmaxtemp);
                 }

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                 // Anchored on XCE from index 0, so the first phase containing an XCE packet is
                 // used.
-                QIPhaseControl PowerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_Phase_2, 0, 0, MsgType.XCE);
+                QIPhaseControl PowerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer_Phase_2, 0, 0, MsgType.Extended_Control_Error);
                 if (PowerTransferPhase != null)
                 {
                     AssersionMsg msg_450mA_InitialLoad = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 450);
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
 
                         // Takes XCE packets only after the 450 mA load assertion, so earlier
                         // packets cannot satisfy the consecutive count.
-                        xceat450mA = PowerTransferPhase.qIMsgs.FindAll(x => x.iMsgInd > msg_450mA_InitialLoad.iMsgInd && (uint)x.msgType == (uint)MsgType.XCE);
+                        xceat450mA = PowerTransferPhase.qIMsgs.FindAll(x => x.iMsgInd > msg_450mA_InitialLoad.iMsgInd && (uint)x.msgType == (uint)MsgType.Extended_Control_Error);
                         // A positive return means the required run of XCE packets at the set
                         // interval was found; the value is later also used as a message index.
                         int isconsecutive = ObjComm.obj_MPPhelper.IsconsecutiveXCE(subtest4, xceat450mA, Constant.XCE_MSG_INTERVAL, Constant.CONSECUTIVE_TIMES);
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                             {
                                 // The list is reused for packets after the 550 mA step despite its
                                 // name.
-                                xceat450mA = PowerTransferPhase.qIMsgs.FindAll(x => x.iMsgInd > msg_550mA_InitialLoad.iMsgInd && (uint)x.msgType == (uint)MsgType.XCE);
+                                xceat450mA = PowerTransferPhase.qIMsgs.FindAll(x => x.iMsgInd > msg_550mA_InitialLoad.iMsgInd && (uint)x.msgType == (uint)MsgType.Extended_Control_Error);
                                 isconsecutive = ObjComm.obj_MPPhelper.IsconsecutiveXCE(subtest5, xceat450mA, Constant.XCE_MSG_INTERVAL, Constant.CONSECUTIVE_TIMES);
                                 if (isconsecutive > 0)
                                 {
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                         // Takes PLA packets after the 50 mA step whose stop time
                                         // is within 60 time units of its stop; for example, a step
                                         // stopping at 100 admits PLAs ending by 160.
-                                        List<QIMsg> plaAfterLoadRamp50mA = PowerTransferPhase.qIMsgs.FindAll(x => x.iMsgInd > msg_50mA_InitialLoad.iMsgInd && x.dStopTime <= msg_50mA_InitialLoad.dStopTime + 60 && (uint)x.msgType == (uint)MsgType.PLA);
+                                        List<QIMsg> plaAfterLoadRamp50mA = PowerTransferPhase.qIMsgs.FindAll(x => x.iMsgInd > msg_50mA_InitialLoad.iMsgInd && x.dStopTime <= msg_50mA_InitialLoad.dStopTime + 60 && (uint)x.msgType == (uint)MsgType.Power_Loss_Accounting);
                                         foreach (QIMsg plamsg in plaAfterLoadRamp50mA)
                                         {
                                             QIMsg respfor_pla = ObjComm.obj_MPPhelper.GetQImessageResponse(PowerTransferPhase.qIMsgs, plamsg, MsgDecodedEnum.NAK);
@@ -172,14 +172,14 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                         //   detection of the Communication Loss, then the MPP_PTx is non - compliant.
                                         //The end of the test case is reached if the PTx does not remove power signal
                                         //within 5 - 10 ms or if five XCEs were sent and PTx continues to send power.
-                                        QIPhaseControl PowerTransfer_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase, PowerTransferPhase.index, 0, MsgType.EPT);
+                                        QIPhaseControl PowerTransfer_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, PowerTransferPhase.index, 0, MsgType.End_Power_Transfer);
                                         if (PowerTransfer_Phase != null)
                                         {
                                             // FindLast on an empty PLA list returns null, so
                                             // .dStartTime throws and the catch ends validation. An
                                             // EPT that starts before the last PLA counts as
                                             // removing power too early.
-                                            QIMsg lastpowertransfermsg = PowerTransfer_Phase.qIMsgs.Find(x => (uint)x.msgType == (uint)MsgType.EPT && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
+                                            QIMsg lastpowertransfermsg = PowerTransfer_Phase.qIMsgs.Find(x => (uint)x.msgType == (uint)MsgType.End_Power_Transfer && x.dStartTime < plaAfterLoadRamp50mA.FindLast(y => y != null).dStartTime);
                                             if (lastpowertransfermsg != null)
                                             {
                                                 subtest7.UpdateTestResult(TestResult.FAIL);

@@ -149,7 +149,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                     QIPhaseControl loadnegQIPhase = m_ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.ReadingConfigurationPacketInformation, loadQIPhase.index);
                     if (loadnegQIPhase != null)
                     {
-                        QIMsg ECAPqImsg = loadnegQIPhase.qIMsgs.Find(x => x.msgType == MsgType.ExtendedIdentification);
+                        QIMsg ECAPqImsg = loadnegQIPhase.qIMsgs.Find(x => x.msgType == MsgType.Extended_Identification);
                         if (ECAPqImsg != null)
                         {
                             //Decide QIPhase during Stabilization 

@@ -125,10 +125,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                 // Every check is anchored on the 360 kHz power-transfer phase. Its index limits
                 // the Negotiation and Detach searches, and its message list supplies the PLA
                 // packets.
-                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.QI_ASSERTION_OBJ, 0);
+                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.QI_ASSERTION_OBJ, 0);
                 if (qIPhase_PT_360 != null)
                 {
-                    var NegotiationCheck = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, qIPhase_PT_360.index);
+                    var NegotiationCheck = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase_PT_360.index);
                     if (NegotiationCheck != null)
                     {
                         // The ECAP packet is taken from the Negotiation phase just before 360 kHz
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                         {
                             double ecapPLP = ECAP.iMsgElements.GetMsgElement(MsgDecodedEnum.msg330000_ECAPFINALPLP).DecodedVal;
 
-                            QIPhaseControl qIPhase_Detach = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.DETACH, qIPhase_PT_360.index, 0, MsgType.QI_MSG_DETACH, 0);
+                            QIPhaseControl qIPhase_Detach = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Detach, qIPhase_PT_360.index, 0, MsgType.QI_MSG_DETACH, 0);
                             if (qIPhase_Detach != null)
                             {
                                 // This looks for an MPP_FOD assertion strictly between the start

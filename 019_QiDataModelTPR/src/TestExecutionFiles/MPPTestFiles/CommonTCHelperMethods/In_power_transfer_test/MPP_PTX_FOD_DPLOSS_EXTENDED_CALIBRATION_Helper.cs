@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                     {
                         QITestResult currenttestresult = new QITestResult();
                         var CAL_OP_COMMIT_RSP = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, CommitPacket, MsgDecodedEnum.CAL_RSP);
-                        if (CAL_OP_COMMIT_RSP != null && CAL_OP_COMMIT_RSP.msgType == MsgType.CAL_OP_RSP)
+                        if (CAL_OP_COMMIT_RSP != null && CAL_OP_COMMIT_RSP.msgType == MsgType.CAL_Op_Rsp)
                         {
                             var CAL_OP_COMMIT_Status = ObjComm.obj_MPPhelper.GetQIdecodedElement(CAL_OP_COMMIT_RSP.iMsgElements, MsgDecodedEnum.CAL_ACT_RSP).DecodedVal;
                             // Status 0 or 2 is accepted here (ACCEPTED or ERR_MODE_VALIDATION_FAIL
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
 
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(currenttestresult, CommitPacket.GlobalPktIndex, CommitPacket.dStopTime, CAL_OP_COMMIT_RSP.dStartTime);
                                     currenttestresult.TestName = $"Measured t_CAL_OP_PROC = {(Math.Round(dDiffSec, 3).FormatValue(Measurement_Unit.mS))} " +
-                                        $"at {Math.Round(CommitPacket.dStopTime, 3).FormatValue(Measurement_Unit.Sec)}";
+                                        $"at {Math.Round(CommitPacket.dStopTime, 3).FormatValue(Measurement_Unit.Second)}";
                                 }
                                 else
                                 {
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
             limits = new Limits(IsTC1);
             // Start and end power level 0 with PLA_1 select the MPP power transfer phase.
             // ValidatePRECT1 repeats the same lookup.
-            var MPPpowertransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, StartPowerLevel: 0, EndPowerLevel: 0, MsgType.PLA_1, AltPowerProtocol: AltPowerProtocol.MPP);
+            var MPPpowertransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, StartPowerLevel: 0, EndPowerLevel: 0, MsgType.PLA_1, AltPowerProtocol: AltPowerProtocol.MPP);
             if (MPPpowertransferPhase != null)
             {
                 CapcaptureMsg = GetCAL_Capture_Vrect(MPPpowertransferPhase.qIMsgs, limits.Level3VrectLimits);
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                     // Only messages after the level-3 capture are searched, so a CAL_ENTER sent
                     // earlier is ignored.
                     var msgs = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > CapcaptureMsg.iMsgInd);
-                    CAL_ENTER_ASK = ObjComm.obj_MPPhelper. GetExpectedQIMessage(msgs, MsgType.CAL_ENTER, MsgDecodedEnum.RESUME, 1);
+                    CAL_ENTER_ASK = ObjComm.obj_MPPhelper. GetExpectedQIMessage(msgs, MsgType.CAL_ENTER, MsgDecodedEnum.Resume, 1);
                     if (CAL_ENTER_ASK != null)
                         CAL_ENTER_RSP = ObjComm.obj_MPPhelper.GetQImessageResponse(msgs,CAL_ENTER_ASK,MsgDecodedEnum.CAL_RSP);
                 }
@@ -307,7 +307,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
             }
             else
             {
-                if (CAL_OP_RSP.msgType == MsgType.CAL_OP_RSP)
+                if (CAL_OP_RSP.msgType == MsgType.CAL_Op_Rsp)
                 {
                     var Cal_response = CAL_OP_RSP.GetMsgElement(MsgDecodedEnum.CAL_ACT_RSP).DecodedVal;
                     if (Cal_response == (double)Status.ACCEPTED)
@@ -345,14 +345,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
         {
             // The last Stabilization_Ideal assertion is used, and the first PLA_2 that starts
             // after it supplies PRECT.
-            var StabilizationMsgIdeal = QiPktData.FWassersionMsgs.FindLast(x =>x.msgType==MsgType.Stabilization_Ideal);
-            var MPPpowertransferPhase= ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, StartPowerLevel: 0, EndPowerLevel: 0, MsgType.PLA_1, AltPowerProtocol: AltPowerProtocol.MPP);
+            var StabilizationMsgIdeal = QiPktData.FWassersionMsgs.FindLast(x =>x.msgType==MsgType.MPP_XCE_Stabilized);
+            var MPPpowertransferPhase= ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, StartPowerLevel: 0, EndPowerLevel: 0, MsgType.PLA_1, AltPowerProtocol: AltPowerProtocol.MPP);
             QIMsg PLA_2 = null;
             if (MPPpowertransferPhase != null)
             {
                 if (StabilizationMsgIdeal!= null)
                 {
-                    PLA_2 = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.PLA_2 && x.dStartTime > StabilizationMsgIdeal.dStartTime);
+                    PLA_2 = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Power_Loss_Accounting_2 && x.dStartTime > StabilizationMsgIdeal.dStartTime);
                 }
             }
             if (MPPpowertransferPhase == null)
@@ -392,7 +392,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
             QIMsg res = null;
             for (int i = 0; i < messages.Count; i++)
             {
-                if (messages[i].msgType == MsgType.CAL_CAPTURE)
+                if (messages[i].msgType == MsgType.CAL_Capture)
                 {
                     // The type check comes before the element lookup, so only CAL_CAPTURE packets
                     // are decoded.

@@ -32,14 +32,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
             var powerStabilisesOrNot2 = (false, false, null as QIMsg);
             try
             {
-                MPPpowertransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, StartPowerLevel: 0, EndPowerLevel: 0, MsgType.PLA_1, AltPowerProtocol: AltPowerProtocol.MPP);
+                MPPpowertransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, StartPowerLevel: 0, EndPowerLevel: 0, MsgType.PLA_1, AltPowerProtocol: AltPowerProtocol.MPP);
                 if (MPPpowertransferPhase != null)
                 {
                     // Retrieve power stabilization status and stabilization Msg for two stages
                     powerStabilisesOrNot1  = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(teststep3,
                      MPPpowertransferPhase.qIMsgs, QiPktData.FWassersionMsgs, 
                      XceIdealOrTimeoutSequence.ActivePowerTransferPrect_IdealORTimeout, 
-                     false, ElectricalMetrics.None, 
+                     false, ElectricalMetrics.none, 
                      false, 
                      true);
 
@@ -47,11 +47,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                     powerStabilisesOrNot2 = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(teststep3,
                          MPPpowertransferPhase.qIMsgs, QiPktData.FWassersionMsgs,
                          XceIdealOrTimeoutSequence.ActivePowerTransferPrect_IdealORTimeout_Sequence2,
-                         false, ElectricalMetrics.None,
+                         false, ElectricalMetrics.none,
                          false,
                          true);
                     // Extract PLA_2 seq 1 if power stabilizes
-                    lastPLA_2 = MPPpowertransferPhase.qIMsgs.Find(x => powerStabilisesOrNot1.Item1 && x.iMsgInd > powerStabilisesOrNot1.Item3.iMsgInd && x.msgType == MsgType.PLA_2);
+                    lastPLA_2 = MPPpowertransferPhase.qIMsgs.Find(x => powerStabilisesOrNot1.Item1 && x.iMsgInd > powerStabilisesOrNot1.Item3.iMsgInd && x.msgType == MsgType.Power_Loss_Accounting_2);
                 }
 
                 if (MPPpowertransferPhase == null)
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
                     {
                         // If no PLA_2 follows sequence 2, the next line throws. The catch logs it,
                         // and step 3 is left as it was.
-                        PLA_2Msg_1 = MPPpowertransferPhase.qIMsgs.Find(x => x.iMsgInd > powerStabilisesOrNot2.Item3.iMsgInd && x.msgType == MsgType.PLA_2);
+                        PLA_2Msg_1 = MPPpowertransferPhase.qIMsgs.Find(x => x.iMsgInd > powerStabilisesOrNot2.Item3.iMsgInd && x.msgType == MsgType.Power_Loss_Accounting_2);
                         //10.13.75-000 : Verify PTx Prect1 is lower than Prect2
                         double PRECT1 = lastPLA_2.GetMsgElement(MsgDecodedEnum.PLA_PRECT).DecodedVal;
                         double PRECT2 = PLA_2Msg_1.GetMsgElement(MsgDecodedEnum.PLA_PRECT).DecodedVal;
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.I
         {
             // This collects DATA_ACK replies to PLA_2 whose ACK_ACK field matches a NAK, from the
             // sequence 1 PLA_2 to the end of the phase. An empty result means no NAK was seen.
-            var PLARSP1 = ObjComm.obj_MPPhelper.TakeAllExpectedresponseForExpectedPackets(MPPpowertransferPhase.qIMsgs, MsgType.PLA_2, new List<MsgType> { MsgType.DATA_ACK }, PLA_2_seq_1.iMsgInd, MPPpowertransferPhase.qIMsgs.LastOrDefault().iMsgInd, MsgDecodedEnum.ACK_ACK,false,null,0 );
+            var PLARSP1 = ObjComm.obj_MPPhelper.TakeAllExpectedresponseForExpectedPackets(MPPpowertransferPhase.qIMsgs, MsgType.Power_Loss_Accounting_2, new List<MsgType> { MsgType.DATA_ACK }, PLA_2_seq_1.iMsgInd, MPPpowertransferPhase.qIMsgs.LastOrDefault().iMsgInd, MsgDecodedEnum.ACK_ACK,false,null,0 );
             if (PLARSP1.Count > 0)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest2, TestResult.FAIL, "PTx replied with NAK to PLA_2 packet",PLARSP1.FirstOrDefault());

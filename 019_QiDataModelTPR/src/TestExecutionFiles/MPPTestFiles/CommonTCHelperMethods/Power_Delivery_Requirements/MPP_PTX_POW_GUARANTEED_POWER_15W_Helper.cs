@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.P
                 itest1.UpdateTestResult(TestResult.FAIL);
             }
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, PLAAftrXCEIdeal, $"The measured Prect is {prect}W. Limits [{PrectString} ≥ {tolerance}W]");
-            this._testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_Prect, PLAAftrXCEIdeal.dStartTime.ToString(), prect, Measurement_Unit.WATTS, Measurement_Unit_Prefix.NONE));
+            this._testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_Prect, PLAAftrXCEIdeal.dStartTime.ToString(), prect, Measurement_Unit.Watt, Measurement_Unit_Prefix.None));
 
         }
         private void GettheXCEIdlePkts(QITestResult testObj, ref QIPhaseControl PT360, ref AssersionMsg _1stXCEIdeal, QIvalidationhelper QiPktData)

@@ -106,12 +106,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.P
             try
             {
                 // Find the last QIMessage with specific attributes
-                var modeCap = qiPktData.qIMsgs.LastOrDefault(x => x.msgType == MsgType.MODEXCAP && x.msgCategory == MsgCategory.Foreign_Object);
+                var modeCap = qiPktData.qIMsgs.LastOrDefault(x => x.msgType == MsgType.Power_Mode_Extended_Capabilities && x.msgCategory == MsgCategory.Foreign_Object);
 
                 if (modeCap == null)
                 {
                     testResult.UpdateTestResult(TestResult.Testcase_Ineffective);
-                    testResult.UpdateTestDesc("TPR could not capture " + EnumHelper.GetPacketShortForm(MsgType.MODEXCAP) + " packet");
+                    testResult.UpdateTestDesc("TPR could not capture " + EnumHelper.GetPacketShortForm(MsgType.Power_Mode_Extended_Capabilities) + " packet");
                     return false;
                 }
 
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.P
         {
             QIMsg prectQImsg = null;
 
-            PT360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.Powertransfer);
+            PT360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (PT360 == null)
             {
                 itest.UpdateTestResult(TestResult.Testcase_Ineffective);
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.P
             QIMsg LastGetReqCalcapMsg;
             QIMsg calcapMsg = null;
 
-            PT360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.Powertransfer);
+            PT360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (PT360 == null)
             {
                 itest0.UpdateTestResult(TestResult.Testcase_Ineffective);
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.P
 
             // The value 16 in CC_Action_Commands selects the calibration-capabilities request.
             // Only the last such request within the power-transfer phase is used.
-            LastGetReqCalcapMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PT360.qIMsgs, MsgType.GET_REQ, MsgDecodedEnum.CC_Action_Commands, 16, -1);
+            LastGetReqCalcapMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PT360.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.CC_Action_Commands, 16, -1);
             if (LastGetReqCalcapMsg == null)
             {
                 itest0.UpdateTestResult(TestResult.Testcase_Ineffective);
@@ -302,11 +302,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.P
 
             // The measurement is keyed by the start time of the Prect packet, so PLAAftrXCEIdeal
             // must not be null here.
-            _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurementKey, PLAAftrXCEIdeal.dStartTime.ToString(), prect, Measurement_Unit.Watts));
+            _testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurementKey, PLAAftrXCEIdeal.dStartTime.ToString(), prect, Measurement_Unit.Watt));
         }
         private void ValidateCAL_CAPdataPacket(QIMsg CalCAPPacket, QITestResult itest0)
         {
-            if (CalCAPPacket.msgType == MsgType.CAL_CAP)
+            if (CalCAPPacket.msgType == MsgType.CAL_Cap)
             {
                 // The null-conditional operator makes a missing CAL_M0 element give null, which is
                 // reported as ineffective. Only the exact value 1 passes.
@@ -373,7 +373,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.CommonTCHelperMethods.P
         {
             // The value 2 in CC_Action_Commands selects the inverter-voltage request. It is
             // searched across all captured packets, not only the power-transfer phase.
-            var GetReqInvMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(QiPktData.qIMsgs, MsgType.GET_REQ, MsgDecodedEnum.CC_Action_Commands, 2, -1);
+            var GetReqInvMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(QiPktData.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.CC_Action_Commands, 2, -1);
             return GetReqInvMsg;
         }
         /// <summary>

@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 if (this.testCase.TestResultObject.m_IsSelected)
                 {
                     var CoilMode = CoilType.TxLoadingCoil;
-                    ObjComm.startTestCase_MPP(7, CoilMode, MPP_TestCase_Phase.Negotiation);
+                    ObjComm.startTestCase_MPP(7, CoilMode, MPP_TestCase_Phase.Negotiation_Phase);
                     // Caching is turned on only in Metrics mode and turned off again after the
                     // messages are collected; the two calls must stay paired.
                     if (QIHelper.QIAppmode == QIAppMode.Metrics)
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         break;
                     else if (msg != null)
                     {
-                        var MCcert = ObjComm.objhelper.GetQIdecodedElement(msg.msgElements, MsgDecodedEnum.ManufacturerCACertificate);
+                        var MCcert = ObjComm.objhelper.GetQIdecodedElement(msg.msgElements, MsgDecodedEnum.Manufacturer_CA_Certificate);
                         var ManufacturerCert = new ManufacturerCACert();
                         // A missing decoded certificate leaves an empty certificate object, and
                         // the field validation below then reports the fields as absent.

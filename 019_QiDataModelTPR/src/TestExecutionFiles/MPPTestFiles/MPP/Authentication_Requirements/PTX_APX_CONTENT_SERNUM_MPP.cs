@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 if (this.testCase.TestResultObject.m_IsSelected)
                 {
                     var CoilMode = CoilType.TxLoadingCoil;
-                    ObjComm.startTestCase_MPP(7, CoilMode, MPP_TestCase_Phase.Negotiation);
+                    ObjComm.startTestCase_MPP(7, CoilMode, MPP_TestCase_Phase.Negotiation_Phase);
                     // Caching is enabled only in Metrics mode and must be disabled again after
                     // collection.
                     if (QIHelper.QIAppmode == QIAppMode.Metrics)
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     else if (msg != null)
                     {
                         #region Decode Certificates
-                        var MCcert = ObjComm.objhelper.GetQIdecodedElement(msg.msgElements, MsgDecodedEnum.ManufacturerCACertificate);
+                        var MCcert = ObjComm.objhelper.GetQIdecodedElement(msg.msgElements, MsgDecodedEnum.Manufacturer_CA_Certificate);
                         var ManufacturerCert = new ManufacturerCACert();
                         if (MCcert != null)
                             ManufacturerCert.UpdateCertificateFields(MCcert.PayloadBytes);

@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         // Each pass moves to the next CertificateChain assertion after the
                         // previous one, pairing assertions with chains in order; if none is found,
                         // the next line throws and is caught.
-                        certificateChain = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.CertificateChain && x.dStartTime > certificateChain.dStartTime);
+                        certificateChain = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.Certificate_Chain && x.dStartTime > certificateChain.dStartTime);
                         if(certificateChain.AuthStat == Auth_Status.Error)
                         {
                             itest2.UpdateTestResult(TestResult.FAIL);

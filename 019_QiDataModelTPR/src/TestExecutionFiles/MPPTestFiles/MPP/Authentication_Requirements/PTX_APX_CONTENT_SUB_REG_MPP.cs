@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     ObjComm.Pol_UserInteractions(TestAction.Place, coilType, true, true, false);
                     ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Only the first helper is used by ValidateTest.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
                     if (QIHelper.QIAppmode == QIAppMode.Ethernet)
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                 }
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 // Keeps only the messages after the final execution count, so certificates from
                 // earlier runs are not counted.
                 authMessages = ObjComm.obj_MPPhelper.GetAuthMessageAfterFinalExeCount(qIvalidationhelper, authMessages);
-                List<AuthMsg> certificates = authMessages.FindAll(x => x.AuthMsgType == AuthenticationMsgType.Certificate);
+                List<AuthMsg> certificates = authMessages.FindAll(x => x.AuthMsgType == AuthenticationMsgType.CERTIFICATE);
                 certificates = ObjComm.objhelper.GetValidCertificates(certificates);
                 // With fewer than two certificates the result is marked Inconclusive, but the loop
                 // still checks those present. A null list makes the comparison false and then
@@ -166,10 +166,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             ptmcBytes.RemoveRange(4, ptmcBytes.Count - 4);
                             string leafPtmc = Encoding.UTF8.GetString(ptmcBytes.ToArray());
                             string expectedPtmc = "";
-                            QIMsg identificationMsg = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.Identification, MsgDecodedEnum.ManufacturerCode, -1d);
+                            QIMsg identificationMsg = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.Identification, MsgDecodedEnum.Manufacturer_Code, -1d);
                             if (identificationMsg != null)
                             {
-                                QIMsgElement manufacturerCode = ExtensionMethods.GetMsgElement(identificationMsg.iMsgElements, MsgDecodedEnum.ManufacturerCode);
+                                QIMsgElement manufacturerCode = ExtensionMethods.GetMsgElement(identificationMsg.iMsgElements, MsgDecodedEnum.Manufacturer_Code);
                                 // The identification code is formatted as hex and padded to four
                                 // digits, so 0x3A becomes "003A". The comparison is numeric, so
                                 // letter case and leading zeros do not matter.

@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     CoilType coilType = CoilType.InRange;
-                    ObjComm.startTestCase_MPP(4, coilType, MPP_TestCase_Phase.Authentication_Phase);
+                    ObjComm.startTestCase_MPP(4, coilType, MPP_TestCase_Phase.Authentication);
                     // A length LSB of 2 is what ValidateSubTest uses to pick out GET_CERTIFICATE
                     // 1.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration_V2_0(MsgDecodedEnum.Authentication_GetCertificateCommandLengthLSB, 2);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 // Fetches the same response as GetCertificate2_Response, this time
                                 // for the error checks.
                                 var errorMessage = ObjComm.objhelper.GetAuthMsgResponse(listofmsgs, GetCertificate2);
-                                if (errorMessage != null && errorMessage.AuthMsgType == AuthenticationMsgType.Authentication_Error)
+                                if (errorMessage != null && errorMessage.AuthMsgType == AuthenticationMsgType.ERROR)
                                 {
                                     // This Pass is provisional; the three checks below overwrite
                                     // it.

@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     CoilType coilType = CoilType.InRange;
-                    ObjComm.startTestCase_MPP(5, coilType, MPP_TestCase_Phase.Authentication_Phase);
+                    ObjComm.startTestCase_MPP(5, coilType, MPP_TestCase_Phase.Authentication);
                     // Unlike the other tests, the interaction is set inactive before the fields
                     // are configured and reactivated after them.
                     ObjComm.Pol_UserInteractions(TestAction.InActive);
@@ -97,13 +97,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
 
                     // Only confirms that some error message starts after the request; the error
                     // code itself is checked on the direct response.
-                    var Auth_Error_Msg = listofmsgs.Find(x => x.AuthMsgType == AuthenticationMsgType.Authentication_Error && x.dStartTime > GetCertificate.dStartTime);
+                    var Auth_Error_Msg = listofmsgs.Find(x => x.AuthMsgType == AuthenticationMsgType.ERROR && x.dStartTime > GetCertificate.dStartTime);
                     if (Auth_Error_Msg != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Timing(Prod_Unit_Cert_Part_PRX_Check, Auth_Error_Msg.QiMsgs.First().dStartTime, Auth_Error_Msg.QiMsgs.Last().dStopTime);
 
                         var errorMessage = ObjComm.objhelper.GetAuthMsgResponse(listofmsgs, GetCertificate);
-                        if (errorMessage != null && errorMessage.AuthMsgType == AuthenticationMsgType.Authentication_Error)
+                        if (errorMessage != null && errorMessage.AuthMsgType == AuthenticationMsgType.ERROR)
                         {
 
                             // Status 0x01 with data 0x00 is the only combination accepted as the

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         if ((errMsg != null) && (errMsg.AuthMsgType == AuthenticationMsgType.ERROR))
                         {
                             // PTx shall reply with Error Code=0x01 and Error Data=0x00.
-                            if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorCode).DecodedVal == 0x01 && errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorData).DecodedVal == 0x00)
+                            if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 0x01 && errMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0x00)
                             {
                                 qIGetCert.UpdateTestDesc("PTx responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");
                                 qIGetCert.UpdateTestResult(TestResult.PASS);

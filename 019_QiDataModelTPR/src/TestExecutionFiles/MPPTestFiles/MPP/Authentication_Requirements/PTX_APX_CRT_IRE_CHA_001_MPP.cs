@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // Waits with a 300 delay value here, unlike the content test's ten-minute
                     // wait.
                     ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             }
@@ -128,13 +128,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 List<AuthMsg> authMessages = ObjComm.m_StrmSrv.AuthMsgList;
                 // Uses the first challenge in the whole list, which is not filtered by execution
                 // count.
-                AuthMsg challenge = authMessages.Find(x => x.AuthMsgType == AuthenticationMsgType.Challenge);
+                AuthMsg challenge = authMessages.Find(x => x.AuthMsgType == AuthenticationMsgType.CHALLENGE);
                 if (challenge != null)
                 {
                     AuthMsg response = ObjComm.objhelper.GetAuthMsgResponse(authMessages, challenge);
                     if (response != null)
                     {
-                        if (response.AuthMsgType == AuthenticationMsgType.Error)
+                        if (response.AuthMsgType == AuthenticationMsgType.ERROR)
                         {
                             responseResult.UpdateTestResult(TestResult.PASS);
                             responseResult.UpdateTestDesc("PTx initiated Error response for CHALLENGE", -1);
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             errorCodeResult.UpdateTestResult(TestResult.PASS);
                             // Throws if the response has no ErrorCode element. The catch below
                             // only logs it, so errorCodeResult is then never added.
-                            if (ExtensionMethods.GetMsgElement(response.msgElements, MsgDecodedEnum.ErrorCode).DecodedVal != 1d)
+                            if (ExtensionMethods.GetMsgElement(response.msgElements, MsgDecodedEnum.Error_Code).DecodedVal != 1d)
                             {
                                 // Assigned directly rather than through UpdateTestResult.
                                 errorCodeResult.TestResult = TestResult.FAIL;

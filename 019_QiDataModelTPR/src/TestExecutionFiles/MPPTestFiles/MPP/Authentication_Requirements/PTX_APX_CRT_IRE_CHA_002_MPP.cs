@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.Default, true, true, false);
                     ObjComm.Pol_UserInteractions(TestAction.Place, coilType, true, true, false);
                     ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             }
@@ -119,20 +119,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             {
                 List<AuthMsg> authMessages = ObjComm.m_StrmSrv.AuthMsgList;
                 // Takes the first challenge in the full, unfiltered list.
-                AuthMsg challenge = authMessages.Find(x => x.AuthMsgType == AuthenticationMsgType.Challenge);
+                AuthMsg challenge = authMessages.Find(x => x.AuthMsgType == AuthenticationMsgType.CHALLENGE);
                 if (challenge != null)
                 {
                     AuthMsg response = ObjComm.objhelper.GetAuthMsgResponse(authMessages, challenge);
                     if (response != null)
                     {
-                        if (response.AuthMsgType == AuthenticationMsgType.Error)
+                        if (response.AuthMsgType == AuthenticationMsgType.ERROR)
                         {
                             responseResult.UpdateTestResult(TestResult.PASS);
                             responseResult.UpdateTestDesc("PTx initiated Error response for CHALLENGE", -1);
                             qITest.AddTest(responseResult, true);
                             errorCodeResult.UpdateTestResult(TestResult.PASS);
                             // A missing ErrorCode element throws, and only the log records it.
-                            if (ExtensionMethods.GetMsgElement(response.msgElements, MsgDecodedEnum.ErrorCode).DecodedVal != 1d)
+                            if (ExtensionMethods.GetMsgElement(response.msgElements, MsgDecodedEnum.Error_Code).DecodedVal != 1d)
                             {
                                 // Assigned directly instead of through UpdateTestResult.
                                 errorCodeResult.TestResult = TestResult.FAIL;

@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     CoilType coilType = CoilType.InRange;
-                    ObjComm.startTestCase_MPP(3, coilType, MPP_TestCase_Phase.Authentication_Phase);
+                    ObjComm.startTestCase_MPP(3, coilType, MPP_TestCase_Phase.Authentication);
                     // The tester's offset is split into bytes: MSB 6 and LSB 0 combine to 0x600,
                     // the value ValidateSubTest expects to see back.
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration_V2_0(MsgDecodedEnum.Authentication_GetCertificateCommandOffsetMSB, 6);
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     if (offset == 0x600)
                     {
                         GET_CERTIFICATE_PTX_Check.UpdateTestResult(TestResult.PASS);
-                        GET_CERTIFICATE_PTX_Check.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + StaticHelpers.FormatTime(GET_CERT_Auth_Msg.dStartTime, Units.ms));
+                        GET_CERTIFICATE_PTX_Check.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + StaticHelpers.FormatTime(GET_CERT_Auth_Msg.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Timing(GET_CERTIFICATE_PTX_Check, GET_CERT_Auth_Msg.QiMsgs.First().dStartTime, GET_CERT_Auth_Msg.QiMsgs.Last().dStopTime);
                         qITest.AddTest(GET_CERTIFICATE_PTX_Check, true);
 

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 List<AuthMsg> lstAuth = ObjComm.m_StrmSrv.AuthMsgList;
                 // The search matches only certificate requests for slot 0x02 and takes the first
                 // one.
-                AuthMsg GetCertificate = lstAuth.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE && x.msgElements.GetMsgElement(MsgDecodedEnum.SlotNumber).DecodedVal == 0x02);
+                AuthMsg GetCertificate = lstAuth.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE && x.msgElements.GetMsgElement(MsgDecodedEnum.Slot_Number).DecodedVal == 0x02);
                 if (GetCertificate != null)
                 {
                     #region Timeing
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 qIError.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
 
-                            if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorCode).DecodedVal == 0x02)
+                            if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 0x02)
                             {
                                 qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Error code set to 0x02");
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                                 qIError.TestResult = TestResult.FAIL;
                                 qIError.UpdateTestDesc("Error code not set to 0x02");
                             }
-                            if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.ErrorData).DecodedVal == 0x01)
+                            if (errMsg.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0x01)
                             {
                                 qIError.TestResult = TestResult.PASS;
                                 qIError.UpdateTestDesc("Error data set to 0x01");

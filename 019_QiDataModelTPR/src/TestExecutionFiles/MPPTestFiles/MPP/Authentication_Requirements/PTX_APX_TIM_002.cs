@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             if (TreadyTime <= 3) TestResult2.UpdateTestResult(TestResult.PASS);
                             else TestResult2.UpdateTestResult(TestResult.FAILED_Default);
 
-                            TestResult2.UpdateTestDesc("Measured t_CertReady is " + StaticHelpers.FormatTime(TreadyTime, Units.milliseconds));
+                            TestResult2.UpdateTestDesc("Measured t_CertReady is " + StaticHelpers.FormatTime(TreadyTime, Units.MILLI));
                             ModuleHelperTPR.Map_TestResult_Timing(TestResult2, AdcEnd.dStopTime, AdcStart.dStartTime);
                             qITest.AddTest(TestResult2, true);
 

@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // Capture waits here; whatever arrived is copied into a single validation
                     // helper, which ValidateTest later reads as entry 0.
                     ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, AR));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, AR));
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 List<AuthMsg> authMsgList = ObjComm.m_StrmSrv.AuthMsgList;
                 // Only the first GetDigests request in the authentication list is used; later ones
                 // are ignored.
-                var GetDigest = authMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GetDigests);
+                var GetDigest = authMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_DIGESTS);
                 if (GetDigest != null)
                 {
                     // Timing is mapped first to the request and then again to the response, so
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             qITest_1.UpdateTestResult(TestResult.PASS);
                         else
                             qITest_1.UpdateTestResult(TestResult.FAIL);
-                        qITest_1.UpdateTestDesc("Measured t_DigestReady is " + t_DigestReady.FormatTime(Units.Milli));
+                        qITest_1.UpdateTestDesc("Measured t_DigestReady is " + t_DigestReady.FormatTime(Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Timing(qITest_1, AdcEnd.dStopTime, startMsg.dStartTime);
                         qITest.AddTest(qITest_1);
                         // The measurement is keyed by AdcEnd's stop time, written as a string.

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // The captured messages are wrapped in one helper that ValidateSubTest reads
                     // as entry 0.
                     ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, AR));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, AR));
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             }
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 List<QIMsg> qIValidationHelper_MsgList = new List<QIMsg>();
                 List<AuthMsg> authMsgList = ObjComm.m_StrmSrv.AuthMsgList;
                 // Only the first GetCertificate request found is checked.
-                var GetCertificate = authMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GetCertificate);
+                var GetCertificate = authMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE);
                 if (GetCertificate != null)
                 {
                     // qITest_0 is mapped to the request window first and then to the response
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             qITest_1.UpdateTestResult(TestResult.PASS);
                         else
                             qITest_1.UpdateTestResult(TestResult.FAIL);
-                        qITest_1.UpdateTestDesc("Measured t_CertReady is " + t_CertReady.FormatTime(Units.Milli));
+                        qITest_1.UpdateTestDesc("Measured t_CertReady is " + t_CertReady.FormatTime(Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Timing(qITest_1, AdcEnd.dStopTime, startMsg.dStartTime);
                         qITest.AddTest(qITest_1);
                         // The measurement is stored under AdcEnd's stop time, written as a string.

@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     ObjComm.Pol_UserInteractions(TestAction.jampap, AR);
                     // One capture feeds one helper, which is the only one that validation reads.
                     ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, AR));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, AR));
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             }
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 List<AuthMsg> authMsgList = ObjComm.m_StrmSrv.AuthMsgList;
                 // Only the first Challenge request in the authentication list is matched with its
                 // response.
-                var CHALLENGE = authMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.Challenge);
+                var CHALLENGE = authMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.CHALLENGE);
                 if (CHALLENGE != null)
                 {
                     // Request timing is mapped first, then the response timing is mapped on the
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                             qITest_1.UpdateTestResult(TestResult.PASS);
                         else
                             qITest_1.UpdateTestResult(TestResult.FAIL);
-                        qITest_1.UpdateTestDesc("Measured t_ChallengeAuthReady is " + t_ChallengeAuthReady.FormatTime(Units.Milli));
+                        qITest_1.UpdateTestDesc("Measured t_ChallengeAuthReady is " + t_ChallengeAuthReady.FormatTime(Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Timing(qITest_1, AdcEnd.dStopTime, startMsg.dStartTime);
                         
                         qITest.AddTest(qITest_1);

@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     CoilType primarycoil = CoilType.MPP_BSUT_Top_Center;
                     // The first argument is 2 here, against 1 in the single-flow cases, matching
                     // the two challenges this case expects.
-                    ObjComm.startTestCase_MPP(2, primarycoil, MPP_TestCase_Phase.Power_Transfer, true, true, null, 0, 0, false, true, -1);
+                    ObjComm.startTestCase_MPP(2, primarycoil, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, 0, 0, false, true, -1);
                     ObjComm.Pol_UserInteractions(TestAction.CouplingPhaseAct, CoilType.MPP_TestTool, true, true);
                     ObjComm.Pol_UserInteractions(TestAction.PowerTranferAct,   primarycoil, true, true);
                     // Uses a dedicated wait routine for this case instead of the general one.
@@ -120,18 +120,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
 
             try
             {
-                Phase_Type VerifyPT = Phase_Type.Power_Transfer;
+                Phase_Type VerifyPT = Phase_Type.Power_transfer_Phase;
                 QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, VerifyPT);
                 if (phase != null)
                 {
                     // Unlike the flow cases, every pair is checked unconditionally.
-                    ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge, 0, true);
+                    ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE, 0, true);
 
                     ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Resp, 0, false);
 
                     // Certificate lookups use throw-away results so their faults stay off itest2;
                     // only the returned messages are used.
-                    ObjComm.objhelper.ValidateAuthExpectedMsgs(new QITestResult(), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Certificate, 0, true);
+                    ObjComm.objhelper.ValidateAuthExpectedMsgs(new QITestResult(), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, 0, true);
 
                     AuthMsg itestresult = ObjComm.objhelper.ValidateAuthExpectedMsgs(new QITestResult(), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate_Auth, 0, false);
 
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     if (itestresult != null)
                     {
                         itest4.UpdateTestResult(TestResult.PASS);
-                        itest4.UpdateTestDesc("Challenge Auth response sequence 1 found at " + StaticHelpers.FormatTime(itestresult.dStartTime, Units.ms), -1);
+                        itest4.UpdateTestDesc("Challenge Auth response sequence 1 found at " + StaticHelpers.FormatTime(itestresult.dStartTime, Units.MILLI), -1);
                     }
                     else
                     {
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     if (itestresult1 != null)
                     {
                         itest4.UpdateTestResult(TestResult.PASS);
-                        itest4.UpdateTestDesc("Challenge Auth response sequence 2 found at " + StaticHelpers.FormatTime(itestresult1.dStartTime, Units.ms), -1);
+                        itest4.UpdateTestDesc("Challenge Auth response sequence 2 found at " + StaticHelpers.FormatTime(itestresult1.dStartTime, Units.MILLI), -1);
                     }
                     else
                     {

@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             try
             {
                 AuthenticationHelper authenticationHelper = new AuthenticationHelper();
-                Phase_Type phaseType = Phase_Type.PwrTransfer;
+                Phase_Type phaseType = Phase_Type.Power_transfer_Phase;
 
                 // The phase is only checked for presence; the auth messages themselves are read
                 // from the stream service list, not from this phase.
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
         public StatusMessage AddStatusMsgs()
         {
             var statusMessageList = new List<StatusMessageElement>();
-            var element = new StatusMessageElement(MsgType.Auth, false, 1, MsgDecodedEnum.MsgStatus);
+            var element = new StatusMessageElement(MsgType.Auth, false, 1, MsgDecodedEnum.Status);
             element.strReceivedExpData = "Tester established Communication with BSUT.";
             element.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageList.Add(element);

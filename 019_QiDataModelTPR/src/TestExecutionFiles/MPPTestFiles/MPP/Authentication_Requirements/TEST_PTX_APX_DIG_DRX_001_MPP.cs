@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         if (authDigestreq != null)
                         {
                             //Verify ,every bit in slotMask val is one
-                            QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(authDigestreq.msgElements, MsgDecodedEnum.SLOT_MASK);
+                            QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(authDigestreq.msgElements, MsgDecodedEnum.Slot_Mask);
                             // A missing or different mask marks GetDigests insufficient and adds
                             // it here; GetDigests is added again after the checks below.
                             if (qIMsgElement ==null || qIMsgElement.ParamValue != 15)

@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
             QITestResult validateslotMaskTest = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Compare Slot Returned Mask and Slot Populated Mask", 3);
             try
             {
-                Phase_Type phaseType = Phase_Type.PwrTransfer;
+                Phase_Type phaseType = Phase_Type.Power_transfer_Phase;
 
                 QIPhaseControl powertransferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phaseType, 0, 0);
 
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
         public StatusMessage AddStatusMsgs()
         {
             var statusMessageList = new List<StatusMessageElement>();
-            var element = new StatusMessageElement(MsgType.Auth, false, 1, MsgDecodedEnum.MsgStatus);
+            var element = new StatusMessageElement(MsgType.Auth, false, 1, MsgDecodedEnum.Status);
             element.strReceivedExpData = "Tester established Communication with BSUT.";
             element.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageList.Add(element);

@@ -121,13 +121,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // Both calls write to the same sub-result, so the Certificate check can
                     // overwrite the Get_Certificate outcome. That sub-result is added only when it
                     // ended Failed or Skipped.
-                    ObjComm.objhelper.ValidateAuthExpectedMsgs(objCheck_GetCert_Cert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GetCertificate, 0, true);
-                    ObjComm.objhelper.ValidateAuthExpectedMsgs(objCheck_GetCert_Cert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate, 0);
+                    ObjComm.objhelper.ValidateAuthExpectedMsgs(objCheck_GetCert_Cert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, 0, true);
+                    ObjComm.objhelper.ValidateAuthExpectedMsgs(objCheck_GetCert_Cert, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, 0);
                     if ((objCheck_GetCert_Cert.TestResult == TestResult.FAIL) || (objCheck_GetCert_Cert.TestResult == TestResult.SKIPPED))
                         testobj.AddTest(objCheck_GetCert_Cert);
                     // The signature sub-result is evaluated only when Challenge_Auth was found.
                     // The flow sub-result itself is always added afterwards.
-                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(objCheck_ChallengeFirstFlow, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth, 0, true) != null)
+                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(objCheck_ChallengeFirstFlow, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE_AUTH, 0, true) != null)
                     {
                         List<AssersionMsg> lstassertionmsg = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.AuthPktType == Auth_Pkt_Type.Challenge_Auth);
                         if (lstassertionmsg.Count > 0)

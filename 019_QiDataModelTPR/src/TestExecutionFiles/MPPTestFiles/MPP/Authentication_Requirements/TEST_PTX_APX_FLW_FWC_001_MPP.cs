@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     CoilType primarycoil = CoilType.MPP_BSUT_Top_Center;
                     // The first argument is 1 here, against 2 in the repeated-challenge case, and
                     // the phase target is Power_Transfer.
-                    ObjComm.startTestCase_MPP(1, primarycoil, MPP_TestCase_Phase.Power_Transfer, true, true, null, 0, 0, false, true, -1);
+                    ObjComm.startTestCase_MPP(1, primarycoil, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, 0, 0, false, true, -1);
 
                     // Caching is switched on only for this session and switched off again once the
                     // messages are captured, so the flow under test is the cached one.
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
 
             try
             {
-                Phase_Type VerifyPT = Phase_Type.Power_Transfer;
+                Phase_Type VerifyPT = Phase_Type.Power_transfer_Phase;
                 QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, VerifyPT);
                 if (phase != null)
                 {
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     // Each request type is checked first; its response is looked for only when the
                     // request was found, so a missing request does not also report a missing
                     // response.
-                    AuthMsg itestres = ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge, 0, true);
+                    AuthMsg itestres = ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE, 0, true);
                     if (itestres != null)
                     {
                         // The response result is not kept; any fault is recorded on itest2 by the
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                         if (itestres != null)
                             ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Digest, 0, false);
 
-                        itestres = ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Certificate, 0, true);
+                        itestres = ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, 0, true);
                         if (itestres != null)
                             ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate_Auth, 0, false);
 

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                     CoilType primarycoil = CoilType.MPP_BSUT_Top_Center;
                     // Same session setup as the cached-flow case, but EnableCaching is never
                     // called here.
-                    ObjComm.startTestCase_MPP(1, primarycoil, MPP_TestCase_Phase.Power_Transfer, true, true, null, 0, 0, false, true, -1);
+                    ObjComm.startTestCase_MPP(1, primarycoil, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, 0, 0, false, true, -1);
 
                     ObjComm.Pol_UserInteractions(TestAction.CouplingPhaseAct, CoilType.MPP_TestTool, true, true);
                     ObjComm.Pol_UserInteractions(TestAction.PowerTranferAct, primarycoil, true, true);
@@ -130,21 +130,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Authentication_Requ
                 QITestResult itest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate Simple-flow", 2);
                 QITestResult itest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate Challenge_Auth Signature", 3);
 
-                Phase_Type VerifyPT = Phase_Type.Power_Transfer;
+                Phase_Type VerifyPT = Phase_Type.Power_transfer_Phase;
                 QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, VerifyPT);
                 if (phase != null)
                 {
 
                     // Responses are checked only when their matching request is seen, which keeps
                     // one missing request from being reported twice.
-                    AuthMsg itestres = ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge, 0, true);
+                    AuthMsg itestres = ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE, 0, true);
                     if (itestres != null)
                     {
                         ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Resp, 0, false);
 
                         // Get_Certificate follows the challenge directly; no Get_Digest step is
                         // expected in this flow.
-                        itestres = ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Certificate, 0, true);
+                        itestres = ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, 0, true);
                         if (itestres != null)
                             ObjComm.objhelper.ValidateAuthExpectedMsgs(itest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate_Auth, 0, false);
 

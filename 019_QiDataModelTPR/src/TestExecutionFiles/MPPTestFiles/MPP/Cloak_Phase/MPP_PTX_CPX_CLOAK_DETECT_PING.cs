@@ -70,13 +70,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             {
                 // Every later check is anchored to this negotiation phase. If no SRQ phase is
                 // found, only the CloakL row is reported, as failed.
-                var FWcontrolPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.SRQ_en);
+                var FWcontrolPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.SRQ_en);
                 if (FWcontrolPhase != null)
                 {
 
                     double cloakDelay = 8700;
                     // verify SRQ for CloakL 
-                    var qiTEST = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(FWcontrolPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.NegotiationCloakDelay_ms, cloakDelay / 100);
+                    var qiTEST = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(FWcontrolPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.NegotiationCloakDelay_ms, cloakDelay / 100);
                     if (qiTEST != null)
                     {
                         // DecodedVal is rounded to one decimal before the exact equality test, so
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     //verify SRQ for Detect
                     double detectTime = 200;
                     // The detection length is matched in seconds: 200 ms becomes 0.2.
-                    var qimsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(FWcontrolPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.NEG_Combined_Detection_Length_ms, detectTime / 1000);
+                    var qimsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(FWcontrolPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.NEG_Combined_Detection_Length_ms, detectTime / 1000);
                     if (qimsg != null)
                     {
                         var Response = ObjComm.obj_MPPhelper.GetQImessageResponse(FWcontrolPhase.qIMsgs, qimsg, MsgDecodedEnum.CMD);
@@ -234,9 +234,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         tCloakTime = startTimeNxtpkt - stopTimecurentPkt;
                         // The window is 8.7 s ±5%: 8.265 to 9.135 s.
                         itest.UpdateTestResult(tCloakTime >= 8.265 && tCloakTime <= 9.135 ? TestResult.PASS : TestResult.FAIL);
-                        itest.UpdateTestDesc(string.Format("Measured TCloak {0} is {1} at {2}", i + 1, StaticHelpers.FormatTime(tCloakTime, Units.ms), StaticHelpers.FormatTime(startTimeNxtpkt, Units.ms)));
+                        itest.UpdateTestDesc(string.Format("Measured TCloak {0} is {1} at {2}", i + 1, StaticHelpers.FormatTime(tCloakTime, Units.MILLI), StaticHelpers.FormatTime(startTimeNxtpkt, Units.MILLI)));
                         // The value is stored in milliseconds: seconds × 1000.
-                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tCloak, stopTimecurentPkt.ToString(), tCloakTime * 1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tcloak, stopTimecurentPkt.ToString(), tCloakTime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
 
                         if (itest.TestResult == TestResult.FAIL)
                         {

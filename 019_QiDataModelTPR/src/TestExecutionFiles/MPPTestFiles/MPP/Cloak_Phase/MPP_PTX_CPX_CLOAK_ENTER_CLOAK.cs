@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     ObjComm.objTester.ObjTesterAPI.configureUserDefinedVersion(true, QIAppMode.QI10_DUT);
 
                 
-                    ObjComm.startTestCase_MPP(1, activeCoiltype, MPP_TestCase_Phase.CLOAK_PHASE);
+                    ObjComm.startTestCase_MPP(1, activeCoiltype, MPP_TestCase_Phase.Cloak_Phase);
 
                 
                 // The subtest id picks the cloak reason, and ValidateSubTest must derive it the
@@ -104,10 +104,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                 SRQPacket.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SRQPacket, SRQ_cloak, "SRQ/Cloakl packet with 500ms delay configuration was found at " + StaticHelpers.FormatTime(SRQ_cloak.dStartTime));
                                 testobj.AddTest(SRQPacket, true);
-                                QIPhaseControl EOPCloak_Cmd = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CLOAK);
+                                QIPhaseControl EOPCloak_Cmd = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak_Phase);
                                 if (EOPCloak_Cmd != null)
                                 {
-                                    QIMsg EOP = ObjComm.obj_MPPhelper.GetExpectedQIMessage(EOPCloak_Cmd.qIMsgs, MsgType.END_OF_POWER_TRANSFER, MsgDecodedEnum.EOP_REASON);
+                                    QIMsg EOP = ObjComm.obj_MPPhelper.GetExpectedQIMessage(EOPCloak_Cmd.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EOP_REASON);
                                     if (EOP != null)
                                     {
                                         var eopReason = EOP.iMsgElements.GetMsgElement(MsgDecodedEnum.EOP_REASON);
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                             // Only cloak phases that contain an
                                             // END_OF_POWER_TRANSFER count as cycles; their list
                                             // order sets the numbering used in the result names.
-                                            var qIPhase_CloakPhase_list = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.CLOAK && x.qIMsgs.Find(y => y.msgType == MsgType.END_OF_POWER_TRANSFER) != null);
+                                            var qIPhase_CloakPhase_list = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Cloak_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.End_Power_Transfer) != null);
                                             QIMsg TerminateMSG = null, CloakMSG = null;
                                             // Strictly more than five cloak phases that hold an
                                             // EOP are required, so exactly five is reported as a
@@ -136,8 +136,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                 // compared against the DPL.
                                                 for (int i = 1; i < qIPhase_CloakPhase_list.Count; i++)
                                                 {
-                                                    TerminateMSG = qIPhase_CloakPhase_list[i].qIMsgs.Find(x => x.msgType == MsgType.END_OF_POWER_TRANSFER);
-                                                    var ping = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.PING && x.index < qIPhase_CloakPhase_list[i].index && x.qIMsgs.Find(y => y.msgType == MsgType.LP_COIL_FERTOD) != null);
+                                                    TerminateMSG = qIPhase_CloakPhase_list[i].qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer);
+                                                    var ping = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Ping_Phase && x.index < qIPhase_CloakPhase_list[i].index && x.qIMsgs.Find(y => y.msgType == MsgType.LP_COIL_FERTOD) != null);
                                                     if (ping != null)
                                                     {
                                                         var temp = ping.qIMsgs.Find(x => x.msgType == MsgType.LP_COIL_FERTOD);
@@ -158,11 +158,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                 {
                                                     tTerm = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + string.Format(" : Verify tTerminate {0} cloak sequence", i + 1), 4);
                                                     tCloak = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + string.Format(" : Verify tCloak {0} cloak sequence", i + 1), 5);
-                                                    TerminateMSG = qIPhase_CloakPhase_list[i].qIMsgs.Find(x => x.msgType == MsgType.END_OF_POWER_TRANSFER);
+                                                    TerminateMSG = qIPhase_CloakPhase_list[i].qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer);
                                                     CloakMSG = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_CloakPhase_list[i].qIMsgs, TerminateMSG, MsgDecodedEnum.CHARGE_STATUS_VALUE);
-                                                    if (CloakMSG != null && CloakMSG.msgType == MsgType.CHARGE_STATUS)
+                                                    if (CloakMSG != null && CloakMSG.msgType == MsgType.Charge_Status)
                                                     {
-                                                        QIPhaseControl tIMsgGap = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER, qIPhase_CloakPhase_list[i].index, 0, MsgType.POWER_TRANSMITTING_STARTING);
+                                                        QIPhaseControl tIMsgGap = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhase_CloakPhase_list[i].index, 0, MsgType.POWER_TRANSMITTING_STARTING);
                                                         if (tIMsgGap != null)
                                                         {
                                                             QIMsg TMsg = tIMsgGap.qIMsgs.Find(x => x.msgType == MsgType.POWER_TRANSMITTING_STARTING);
@@ -178,16 +178,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                             // Delays are held in seconds and multiplied by 1000
                                                             // here, so the stored value is in milliseconds,
                                                             // matching the MILLI prefix.
-                                                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.T_TERMINATE, CloakMSG.dStopTime.ToString(), tIMsgGapDelay * 1000, Measurement_Unit.SECONDS, Measurement_Unit_Prefix.MILLI));
+                                                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tterminate, CloakMSG.dStopTime.ToString(), tIMsgGapDelay * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.MILLI));
 
 
-                                                            QIPhaseControl nextCloakPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CLOAK, qIPhase_CloakPhase_list[i].index);
+                                                            QIPhaseControl nextCloakPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak_Phase, qIPhase_CloakPhase_list[i].index);
 
 
                                                             if (nextCloakPhase != null)
                                                             {
 
-                                                                QIPhaseControl nextpingPhase = QiPktData.QIPhaseControl.FindLast(x => x.index < nextCloakPhase.index && x.PhaseType == Phase_Type.PING && x.qIMsgs.Find(y => y.msgType == MsgType.LP_COIL_FERTOD) != null);
+                                                                QIPhaseControl nextpingPhase = QiPktData.QIPhaseControl.FindLast(x => x.index < nextCloakPhase.index && x.PhaseType == Phase_Type.Ping_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.LP_COIL_FERTOD) != null);
                                                                 if (nextpingPhase != null)
                                                                 {
                                                                     QIMsg NextPing = nextpingPhase.qIMsgs.Find(x => x.msgType == MsgType.LP_COIL_FERTOD);
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                                     var tCload = NextPing.dStartTime - CloakMSG.dStopTime;
                                                                     tCloak.UpdateTestResult(tCload >= 0.475 && tCload <= 0.525 ? TestResult.PASS : TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tCloak, NextPing.GlobalPktIndex, CloakMSG.dStopTime, NextPing.dStartTime, "Measured tCloak between EOP end time " + StaticHelpers.FormatTime(CloakMSG.dStopTime) + " and next EOP start time " + StaticHelpers.FormatTime(NextPing.dStartTime) + " is " + StaticHelpers.FormatTime(tCload) + ", Limit [475 <=tCloak<= 525]ms");
-                                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.T_CLOAK, CloakMSG.dStopTime.ToString(), tCload * 1000, Measurement_Unit.SECONDS, Measurement_Unit_Prefix.MILLI));
+                                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tcloak, CloakMSG.dStopTime.ToString(), tCload * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.MILLI));
                                                                 }
                                                                 else
                                                                 {
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                     testobj.AddTest(tTerm, true);
                                                 }
                                                 double actDpl = 0.0;
-                                                var preCloakPing = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.PING && x.index < nego_360.index);
+                                                var preCloakPing = QiPktData.QIPhaseControl.FindLast(x => x.PhaseType == Phase_Type.Ping_Phase && x.index < nego_360.index);
                                                 if (preCloakPing != null)
                                                 {
                                                     var sdpkt_precloak = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(preCloakPing, MsgType.LP_RECTIFIERVOLTAGE_ROCTEST, 1);
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                                     // carries that same timestamp. It is null if that
                                                                     // cycle had no reply, and the exception ends up in
                                                                     // the catch.
-                                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.CPL, CloakMSG.dStopTime.ToString(), meas_valu, Measurement_Unit.VOLT, Measurement_Unit_Prefix.MICRO));
+                                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.CPL, CloakMSG.dStopTime.ToString(), meas_valu, Measurement_Unit.Volt, Measurement_Unit_Prefix.MICRO));
                                                                 }
                                                             }
                                                         }

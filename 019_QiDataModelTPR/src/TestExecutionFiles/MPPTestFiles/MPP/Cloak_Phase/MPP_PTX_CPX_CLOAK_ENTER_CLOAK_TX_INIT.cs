@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
         ObjComm.startTestCase_MPP(5,
                                   coiltype,
-                                  MPP_TestCase_Phase.Power_Transfer,
+                                  MPP_TestCase_Phase.Power_Transfer_Phase,
                                   true, true,
                                   null, 0,
                                   0,
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
       try
       {
-        var Ptphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.MSG_ID_POWER_SIGNAL, 0);
+        var Ptphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.MSG_ID_POWER_SIGNAL, 0);
         if (Ptphase != null)
         {
           // The DSR/POLL packet must come from the tester. PTx-initiated cloak packets are only

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 case 2:
                     return MsgType.FODDetectedPacket;
                 case 3:
-                    return MsgType.ErrorPacket;
+                    return MsgType.QDef_Error;
                 case 4:
                     return MsgType.InitializationRequired;
                 case 5:
@@ -115,9 +115,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 case 8:
                     return MsgType.DetachPacket;
                 case 9:
-                    return MsgType.ReportPacket;
+                    return MsgType.Report;
                 case 10:
-                    return MsgType.RenegotiationPacket;
+                    return MsgType.Renegotiate;
                 case 11:
                     return MsgType.PTxGetPTXXIDPacket;
                 case 12:

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                         if (lastReport != null)
                                         {
                                             QIMsg lastReportResponse = this.ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhases_clk[qIPhases_clk.Count - 1].qIMsgs,
-                                                                                            lastReport, MsgDecodedEnum.ResponsePacket);
+                                                                                            lastReport, MsgDecodedEnum.Response);
 
                                             if (lastReportResponse != null)
                                             {
@@ -154,13 +154,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                 // The last GET request in the final cloak cycle is
                                                 // taken, so earlier requests in the same phase do
                                                 // not affect the result.
-                                                QIMsg lastGetPT_XIDReuqest = this.ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhases_clk[qIPhases_clk.Count - 1].qIMsgs, MsgType.GetRequestPacket, MsgDecodedEnum.GetRequestPacket);
+                                                QIMsg lastGetPT_XIDReuqest = this.ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhases_clk[qIPhases_clk.Count - 1].qIMsgs, MsgType.Get_Request, MsgDecodedEnum.GetRequestPacket);
                                                 if (lastGetPT_XIDReuqest != null)
                                                 {
-                                                    QIMsg lastGetPT_XIDReport = this.ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhases_clk[qIPhases_clk.Count - 1].qIMsgs, lastGetPT_XIDReuqest, MsgDecodedEnum.ResponsePacket);
+                                                    QIMsg lastGetPT_XIDReport = this.ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhases_clk[qIPhases_clk.Count - 1].qIMsgs, lastGetPT_XIDReuqest, MsgDecodedEnum.Response);
                                                     if (lastGetPT_XIDReport != null)
                                                     {
-                                                        qiRes_Report_response.UpdateTestResult(lastGetPT_XIDReport.msgType == MsgType.ExtendedIDPacket ? TestResult.PASS : TestResult.FAIL);
+                                                        qiRes_Report_response.UpdateTestResult(lastGetPT_XIDReport.msgType == MsgType.Extended_Identification ? TestResult.PASS : TestResult.FAIL);
                                                         this.ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(qiRes_Report_response, lastGetPT_XIDReport, " PTx Extended_ID Response for Get_Request[PTX_XID]");
 
                                                     }

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                             // before the exit marker, i.e. the ping ending the cloak period.
                             QIPhaseControl pingPhase = QiPktData.QIPhaseControl.FindLast(x => x.index > qIPhases_clk.index
                                                                                      && x.qIMsgs.Find(y => y.iMsgInd < cloakExit.iMsgInd) != null
-                                                                                     && x.PhaseType == Phase_Type.PhasePing);
+                                                                                     && x.PhaseType == Phase_Type.Ping_Phase);
 
                             if (pingPhase != null)
                             {
@@ -133,12 +133,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP,
                                             lastPingPacket.dStartTime.ToString(),
                                             tCloakTimeout * 1000,
-                                            Measurement_Unit.Sec,
+                                            Measurement_Unit.Second,
                                             Measurement_Unit_Prefix.m));
 
                                     // A new ping phase after power-off is required before the
                                     // operating frequency is checked.
-                                    QIPhaseControl postCloakPingPhase = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhasePing, nextPhase.index, 0, MsgType.FSKPingPacket);
+                                    QIPhaseControl postCloakPingPhase = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, nextPhase.index, 0, MsgType.FSKPingPacket);
 
                                     if (postCloakPingPhase != null)
                                     {

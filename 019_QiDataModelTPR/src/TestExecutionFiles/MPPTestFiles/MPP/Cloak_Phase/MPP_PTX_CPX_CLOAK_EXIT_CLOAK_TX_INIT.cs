@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
         // the capture starts from a fresh session.
         ObjComm.startTestCase_MPP(6,
                                   coiltype,
-                                  MPP_TestCase_Phase.Power_Transfer,
+                                  MPP_TestCase_Phase.Power_Transfer_Phase,
                                   true, true,
                                   null, 0,
                                   0,
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
       try
       {
-        var Ptphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.MSG_ID_POWER_SIGNAL, 0);
+        var Ptphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.MSG_ID_POWER_SIGNAL, 0);
 
         if (Ptphase != null)
         {
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     {
                       // The reply to the SAR packet must be FSK-ATN. Any other reply type is
                       // recorded as FAILED.
-                      responseMessage = ObjComm.obj_MPPhelper.GetQImessageResponse(item.qIMsgs, actMessage, MsgDecodedEnum.Packet_Response);
+                      responseMessage = ObjComm.obj_MPPhelper.GetQImessageResponse(item.qIMsgs, actMessage, MsgDecodedEnum.Response);
 
                       if (responseMessage != null)
                       {
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         if (prxReport != null)
                         {
                           //Report[PRx ID]
-                          var report = ObjComm.obj_MPPhelper.GetQImessageResponse(item.qIMsgs, prxReport, MsgDecodedEnum.Packet_Response);
+                          var report = ObjComm.obj_MPPhelper.GetQImessageResponse(item.qIMsgs, prxReport, MsgDecodedEnum.Response);
                           if (report != null)
                           {
                             Report.UpdateTestResult(report.msgType == MsgType.MSG_ID_SET_CONFIG_RESPONSE ? TestResult.PASS : TestResult.FAIL);
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                           QIMsg xidGetResponse = null;
                           if (prxgetXid != null)
                           {
-                            xidGetResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(item.qIMsgs, prxgetXid, MsgDecodedEnum.Packet_Response);
+                            xidGetResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(item.qIMsgs, prxgetXid, MsgDecodedEnum.Response);
 
                             if (xidGetResponse != null)
                             {
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
                           // This is the first power-transfer phase after the cloak phase that
                           // carries a power signal packet.
-                          var afterCloak_Mpp_Ptphase = QiPktData.QIPhaseControl.Find(x => x.index > item.index && x.PhaseType == Phase_Type.Power_Transfer && x.qIMsgs.Find(y => y.msgType == MsgType.MSG_ID_POWER_SIGNAL) != null);
+                          var afterCloak_Mpp_Ptphase = QiPktData.QIPhaseControl.Find(x => x.index > item.index && x.PhaseType == Phase_Type.Power_transfer_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.MSG_ID_POWER_SIGNAL) != null);
 
                           if (afterCloak_Mpp_Ptphase != null)
                           {

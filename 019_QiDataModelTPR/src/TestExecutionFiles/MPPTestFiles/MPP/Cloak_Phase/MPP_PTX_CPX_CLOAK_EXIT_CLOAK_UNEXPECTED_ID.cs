@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
             try
             {
-                var _360phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Signal_Strength, 0, 0, MsgType.CE);
+                var _360phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Signal_Strength, 0, 0, MsgType.Control_Error);
                 if (_360phase != null)
                 {
                     var CloakPhases = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Cloak_Phase);
@@ -113,11 +113,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         {
                             // The ID packet must come from a phase before the last cloak phase.
                             // FindLast picks the ID phase closest to it.
-                            var idPhase = QiPktData.QIPhaseControl.FindLast(x => x.index < CloakPhases[CloakPhases.Count - 1].index && x.qIMsgs.Find(y => y.msgType == MsgType.ID) != null);
+                            var idPhase = QiPktData.QIPhaseControl.FindLast(x => x.index < CloakPhases[CloakPhases.Count - 1].index && x.qIMsgs.Find(y => y.msgType == MsgType.Identification) != null);
                             if (idPhase != null)
                             {
-                                var idPkt = idPhase.qIMsgs.Find(x => x.msgType == MsgType.ID);
-                                double idIdentifier = idPkt.iMsgElements.GetMsgElement(MsgDecodedEnum.Basic_Device_Identifier).DecodedVal;
+                                var idPkt = idPhase.qIMsgs.Find(x => x.msgType == MsgType.Identification);
+                                double idIdentifier = idPkt.iMsgElements.GetMsgElement(MsgDecodedEnum.Basic_Device_identifier).DecodedVal;
                                 double reportIdentifier = reportPkt.iMsgElements.GetMsgElement(CommonHelper.GetMsgDecodedEnumForReport_Identifier()).DecodedVal;
                                 // The row passes when the two identifiers differ, because the
                                 // receiver is expected to present an unexpected ID.
@@ -129,21 +129,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
                                     // The detach search starts at the phase that held the chosen
                                     // Report.
-                                    var detachPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Detach, reportPhase.index, 0, MsgType.ShutDown);
+                                    var detachPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Detach, reportPhase.index, 0, MsgType.Shutdown);
                                     if (detachPhase != null)
                                     {
-                                        QIMsg shutDown = detachPhase.qIMsgs.Find(x => x.msgType == MsgType.ShutDown);
+                                        QIMsg shutDown = detachPhase.qIMsgs.Find(x => x.msgType == MsgType.Shutdown);
                                         // Measured from the end of the Report to the end of the
                                         // ShutDown, in seconds. The limit is 0.028 s (28 ms).
                                         double tTerminateTime = shutDown.dStopTime - reportPkt.dStopTime;
                                         tterminate.UpdateTestResult(tTerminateTime <= 0.028 ? TestResult.PASS : TestResult.FAIL);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tterminate, reportPkt.GlobalPktIndex, reportPkt.dStopTime, shutDown.dStopTime, "Measured Tterminate is " + StaticHelpers.FormatTime(tTerminateTime, Units.ms) + ", Limit[ ≤ 28]ms");
-                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tTerminate, reportPkt.dStopTime.ToString(), tTerminateTime * 1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tterminate, reportPkt.GlobalPktIndex, reportPkt.dStopTime, shutDown.dStopTime, "Measured Tterminate is " + StaticHelpers.FormatTime(tTerminateTime, Units.MILLI) + ", Limit[ ≤ 28]ms");
+                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tterminate, reportPkt.dStopTime.ToString(), tTerminateTime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                                         testobj.AddTest(tterminate);
 
                                         // The re-ping must be a Ping phase with a VOut after the
                                         // detach phase. Without it, FOP is not checked.
-                                        var repingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping, detachPhase.index, 0, MsgType.VOut);
+                                        var repingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, detachPhase.index, 0, MsgType.VOut);
                                         if (repingPhase != null)
                                         {
                                             // Only frequency assertions after the ShutDown count,

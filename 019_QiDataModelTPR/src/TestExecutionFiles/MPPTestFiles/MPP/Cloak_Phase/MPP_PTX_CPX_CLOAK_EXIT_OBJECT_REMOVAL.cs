@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             try
             {
                 //360kHz sequence PT Phase
-                var p2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT_phase, 0, 0, MsgType.MPP_PowerTransfer);
+                var p2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.MPP_PowerTransfer);
                 // Everything else is anchored on this first MPP power-transfer phase. Without it,
                 // only Negotiate is reported.
                 if (p2 != null)
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
 
                         //Cloak sequence PT Phase
-                        var cloakSequencePT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak, 0, 0, MsgType.DCP_EOP_Cloak, 0);
+                        var cloakSequencePT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak_Phase, 0, 0, MsgType.DCP_EOP_Cloak, 0);
 
                         if (cloakSequencePT != null)
                         {
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                     if (Reason.ParamValue == 0)
                                     {
                                         VerifyEOPpacket.UpdateTestResult(TestResult.PASS);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VerifyEOPpacket, EOPwithGenericRsp, "EOP with Cloak reason:Generic was found at " + (EOPwithGenericRsp.dStartTime.FormatTime(Units.nanoseconds)));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VerifyEOPpacket, EOPwithGenericRsp, "EOP with Cloak reason:Generic was found at " + (EOPwithGenericRsp.dStartTime.FormatTime(Units.NANO)));
                                         testobj.AddTest(VerifyEOPpacket);
 
 
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                         // meaning one that follows the first power transfer. It is
                                         // separate from the earlier EOP lookup, which started at
                                         // 0.
-                                        var p3_popup_while_cloak_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak, p2.index, 0, 0, 0);
+                                        var p3_popup_while_cloak_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Cloak_Phase, p2.index, 0, 0, 0);
                                         if (p3_popup_while_cloak_phase != null)
                                         {
                                             VerifyCloakPhase.UpdateTestResult(TestResult.PASS);
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
                                                                     VerifyDetectTime.UpdateTestResult(TDetect < 5 ? TestResult.PASS : TestResult.FAIL);
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VerifyDetectTime, p9_startSessionstart.GlobalPktIndex, VerifyCloakPhsTime, p9_startSessionstart.dStartTime,
-                                                                        "Measured t-detect is " + (TDetect.FormatTime(Units.nanoseconds)));
+                                                                        "Measured t-detect is " + (TDetect.FormatTime(Units.NANO)));
 
                                                                     VerifyDetectTime.UpdateTestDesc(
                                                                         "Measured t-detect is " + (VerifyDetectTime.TestResult == TestResult.PASS ? "within 5000 mSec" : "not within 5000 mSec limits"));
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Measurement_SendSPT_TDetect, VerifyCloakPhsTime.ToString(), TDetect * 1000, Measurement_Unit.mS, Measurement_Unit_Prefix.milli));
 
                                                                     //PT phase after Cloak Exit & reattach
-                                                                    var NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT_phase, p9_selectPhase.index, 0, MsgType.MPP_PowerTransfer, 0);
+                                                                    var NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, p9_selectPhase.index, 0, MsgType.MPP_PowerTransfer, 0);
 
                                                                     //Verify Initiate  PT phase 
                                                                     if (NegoPhase != null)

@@ -236,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                     // EOP packet with Cloak was found with reason as Insufficient power
                                     testVerifyEOPInsufficentPower.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerifyEOPInsufficentPower, qIMsg1,
-                                        "EOP with Cloak reason:Insufficent power was found at " + qIMsg1.dStartTime.FormatTime(Units.Milli));
+                                        "EOP with Cloak reason:Insufficent power was found at " + qIMsg1.dStartTime.FormatTime(Units.MILLI));
                                     testobj.AddTest(testVerifyEOPInsufficentPower);
 
                                     // Cloak Timing: Insufficient Power-Verify 1 cloak cycle
@@ -315,11 +315,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                                     measuredtimeValue = Math.Round(measuredtimeValue, 3,MidpointRounding.AwayFromZero);
                                                                     testVerifyTimeOut.UpdateTestResult((measuredtimeValue >= 2) && (measuredtimeValue <= 2.1) ? TestResult.PASS : TestResult.FAIL);                                                                
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerifyTimeOut, qIMsgResp_Get_Request_PTX_XID.GlobalPktIndex,qIMsgResp_Get_Request_PTX_XID.dStopTime,
-                                                                    QImsgdetach_PT_afterCSA.dStopTime, "Measured txce_timeout is " + measuredtimeValue.FormatTime(Units.Milli)+ ", Limit [2 - 2.1]sec ");
+                                                                    QImsgdetach_PT_afterCSA.dStopTime, "Measured txce_timeout is " + measuredtimeValue.FormatTime(Units.MILLI)+ ", Limit [2 - 2.1]sec ");
                                                                     // Stored in milliseconds: 2.045 s is recorded as
                                                                     // 2045 with a milli prefix.
                                                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.CE_timeout, qIMsgResp_Get_Request_PTX_XID.dStopTime.ToString(),
-                                                                    measuredtimeValue*1e3, Measurement_Unit.sec, Measurement_Unit_Prefix.m));
+                                                                    measuredtimeValue*1e3, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                                                                 }
                                                                 else
                                                                 {
@@ -327,9 +327,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                                                     // 8.4 s limits compare against the raw difference.
                                                                     testVerifyTimeOut.UpdateTestResult((measuredtimeValue >= 7.6) && (measuredtimeValue <= 8.4) ? TestResult.PASS : TestResult.FAIL);                                                                
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerifyTimeOut, qIMsgResp_Get_Request_PTX_XID.GlobalPktIndex,qIMsgResp_Get_Request_PTX_XID.dStopTime,
-                                                                    QImsgdetach_PT_afterCSA.dStopTime, "Measured tpla_timeout is " + measuredtimeValue.FormatTime(Units.Milli)+ ", Limit [7.6 - 8.4]sec ");
+                                                                    QImsgdetach_PT_afterCSA.dStopTime, "Measured tpla_timeout is " + measuredtimeValue.FormatTime(Units.MILLI)+ ", Limit [7.6 - 8.4]sec ");
                                                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.PLA_timeout, qIMsgResp_Get_Request_PTX_XID.dStopTime.ToString(),
-                                                                    (measuredtimeValue*1e3), Measurement_Unit.sec, Measurement_Unit_Prefix.m));
+                                                                    (measuredtimeValue*1e3), Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                                                                 }                                                            
                                                             }
                                                             else

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                 // The last flag differs from the FO test. This run is started in the negotiation
                 // phase.
-                ObjComm.startTestCase_MPP(5, ptype, MPP_TestCase_Phase.Neg, true, true, null, 1, 0, false, true);
+                ObjComm.startTestCase_MPP(5, ptype, MPP_TestCase_Phase.Negotiation_Phase, true, true, null, 1, 0, false, true);
 
                 ObjComm.Pol_UserInteractions(TestAction.Removing, CoilType.P9Receiver, true, true, false);
 
@@ -94,11 +94,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     {
                         // The load ramp end must come after that load command, going by message
                         // index.
-                        var loadRamp_1071 = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > eload_15000.iMsgInd && x.msgType == MsgType.loadRampEnd);
+                        var loadRamp_1071 = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > eload_15000.iMsgInd && x.msgType == MsgType.Load_Ramp_End);
                         if (loadRamp_1071 != null)
                         {
                             testPower.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPower, loadRamp_1071, $"Load current changed 1071mA at {StaticHelpers.FormatTime(loadRamp_1071.dStartTime, Units.ms)}");
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testPower, loadRamp_1071, $"Load current changed 1071mA at {StaticHelpers.FormatTime(loadRamp_1071.dStartTime, Units.MILLI)}");
                             testobj.AddTest(testPower);
                             var XCE_assertvIdeal = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > loadRamp_1071.iMsgInd && x.msgType == AppFrameWork.MsgType.id_assertion_xcevIdeal);
 
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     // 80 ms before the XCE.
                                     double st_time_XCE_const = msgXCE.dStartTime - 80 * 0.001;
                                     double Le_mesrdmnt = 3 * 0.001;
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testStablePowerDelivery, msgXCE.GlobalPktIndex, st_time_XCE_const, st_time_XCE_const - Le_mesrdmnt, $"Power level stable operating point found at {StaticHelpers.FormatTime(msgXCE.dStartTime, Units.ms)}");
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testStablePowerDelivery, msgXCE.GlobalPktIndex, st_time_XCE_const, st_time_XCE_const - Le_mesrdmnt, $"Power level stable operating point found at {StaticHelpers.FormatTime(msgXCE.dStartTime, Units.MILLI)}");
                                 }
                                 else
                                 {

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                 QITestResult Testcase6 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify PTX Ttimeout  ", 6);
 
                 //>> 3. Getting the Test Specific packets.
-                QIPhaseControl pteal = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer);
+                QIPhaseControl pteal = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 //>> 4. Verifying: Power Transfer Phase  
                 if (pteal != null)  
                 {
@@ -124,12 +124,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                 // Step 4 is added on both branches.
                                 testobj.AddTest(Testcase4);
                                 //>> 4.3.Verify: XCE checksum error testcase 
-                                AssersionMsg checkSum_Invert = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgXCE.iMsgInd && (MsgType)x.msgType == MsgType.xcef1_XCE_Checksum_Invert);
+                                AssersionMsg checkSum_Invert = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgXCE.iMsgInd && (MsgType)x.msgType == MsgType.MPP_Checksum_Invert);
                                 if (checkSum_Invert != null)
                                 {
                                     // Only extended control messages after the checksum inversion
                                     // count as retry packets.
-                                    List<QIMsg> Re_attempt_impair_Xce = QIPktData.qIMsgs.FindAll(x => x.iMsgInd > checkSum_Invert.iMsgInd && (MsgType)x.msgType == MsgType.Extended_Control_msg);
+                                    List<QIMsg> Re_attempt_impair_Xce = QIPktData.qIMsgs.FindAll(x => x.iMsgInd > checkSum_Invert.iMsgInd && (MsgType)x.msgType == MsgType.Extended_Control_Error);
                                    
                                     // At least two are needed: the first is graded, and the second
                                     // sets where the search for the end-of-power message starts.

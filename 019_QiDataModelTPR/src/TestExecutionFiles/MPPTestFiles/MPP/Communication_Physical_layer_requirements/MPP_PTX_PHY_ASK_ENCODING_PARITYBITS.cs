@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
 
                 // Get POWER TRansfer phase
-                QIPhaseControl PowerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER_INDEX, 0, 0, MsgType.XCE);
+                QIPhaseControl PowerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER_INDEX, 0, 0, MsgType.Extended_Control_Error);
                 if (PowerTransferPhase != null)
                 {
                     // A 15000 load message in power transfer mode marks where the load step
@@ -144,14 +144,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                  * Step :	
 									Send XCE with extension header extension parity bits modified
                                 */
-                                AssersionMsg Assertion_parity_Invert = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > pMsgXCE.iMsgInd && x.msgType == MsgType.ASSERTION_PARITY_INVERT));
+                                AssersionMsg Assertion_parity_Invert = QIPktData.FWassersionMsgs.Find(x => (x.iMsgInd > pMsgXCE.iMsgInd && x.msgType == MsgType.MPP_Parity_Invert));
                                 if (Assertion_parity_Invert != null)
                                 {
                                     /*
                                      * Step:  
                                         Check for repeated attempts of power transfer
                                     */
-                                    List<QIMsg> Re_attempt_after_impair_Xce = QIPktData.qIMsgs.FindAll(y => y.iMsgInd > Assertion_parity_Invert.iMsgInd && y.msgType == MsgType.XCE);
+                                    List<QIMsg> Re_attempt_after_impair_Xce = QIPktData.qIMsgs.FindAll(y => y.iMsgInd > Assertion_parity_Invert.iMsgInd && y.msgType == MsgType.Extended_Control_Error);
 
                                     // At least two XCE packets are needed because the SS search
                                     // below starts after the second one.
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                         testobj.AddTest(testresPTXAttemptsinPTcn, true);
 
                                         //Find RX SS after imapired XCE
-                                        QIMsg pMsgSS_after_impair_Xce = QIPktData.qIMsgs.Find(y => y.iMsgInd > Re_attempt_after_impair_Xce[1].iMsgInd && y.msgType == MsgType.SS);
+                                        QIMsg pMsgSS_after_impair_Xce = QIPktData.qIMsgs.Find(y => y.iMsgInd > Re_attempt_after_impair_Xce[1].iMsgInd && y.msgType == MsgType.Signal_Strength);
 
                                         if (pMsgSS_after_impair_Xce != null)
                                         {

@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                 QITestResult TestResultRectVoltageStable = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Vrect", 5);
                 QITestResult TestResultRectPowerStable = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Prect", 6);
 
-                var PtPhase_QiPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_PowerTransfer, iIndex: 0);
+                var PtPhase_QiPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, iIndex: 0);
 
                 if (PtPhase_QiPhase != null)
                 {
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         {
                             TestResult15WSetup.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult15WSetup, laodRampEnd.GlobalPktIndex, laodRampEnd.dStartTime, laodRampEnd.dStopTime,
-                                                                                                                            "Load current changed 1071mA at " + StaticHelpers.FormatTime(laodRampEnd.dStartTime, Units.Milli));
+                                                                                                                            "Load current changed 1071mA at " + StaticHelpers.FormatTime(laodRampEnd.dStartTime, Units.MILLI));
                             testobj.AddTest(TestResult15WSetup);
                         }
                         else
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                 {
                                     TestResultCollationLoadModulation.UpdateTestResult(TestResult.PASS);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultCollationLoadModulation, qiPkt.GlobalPktIndex, qiPkt.dStartTime, qiPkt.dStopTime,
-                                                                                                                    "Power level stable operating point found at " + StaticHelpers.FormatTime(qiPkt.dStartTime, Units.Milli));
+                                                                                                                    "Power level stable operating point found at " + StaticHelpers.FormatTime(qiPkt.dStartTime, Units.MILLI));
                                     testobj.AddTest(TestResultCollationLoadModulation);
 
 

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                 // Every later check depends on this power transfer phase; if it is missing, only
                 // step 1 is reported, as a warning.
-                QIPhaseControl pteal = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer);
+                QIPhaseControl pteal = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
                 //>> 4. Verifying: Power Transfer Phase  
                 if (pteal!=null) 
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     multyplewindows = QIPktData.allmgs.FindAll(assrmsg => (MsgCategory)assrmsg.msgCategory == MsgCategory.MeasuredValue).Cast<AssersionMsg>().ToList();
                     if (multyplewindows.Count > 0)
                     {
-                        AssersionMsg request = multyplewindows.Find(x=> (MsgType)x.msgType == MsgType.Measurement_clk_fre_var_msg);
+                        AssersionMsg request = multyplewindows.Find(x=> (MsgType)x.msgType == MsgType.MPP_FCLK);
                         
                         if (request != null) 
                         {
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Testcase5, msgXCE.GlobalPktIndex, stablized_time, stablized_time+ stablized_time_period,
                                         $"Measured Vrect is {Vrect.ToString("##.###")}V, Limit[>=13.7V]");
                                     testobj.AddTest(Testcase5);
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.VRECT, stablized_time.ToString(), Vrect, Measurement_Unit.Volt,Measurement_Unit_Prefix.m_small));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect, stablized_time.ToString(), Vrect, Measurement_Unit.Volt,Measurement_Unit_Prefix.m_small));
 
                                     // Prect is compared with 14.6, and the text gives the limit as
                                     // 14.6W.
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Testcase6, msgXCE.GlobalPktIndex, stablized_time, stablized_time + stablized_time_period,
                                         $"Measured Prect is{ StaticHelpers.FormatPower(Prect, Units.MilliWatt) }, Limit[>=14.6W]");
                                     testobj.AddTest(Testcase6);
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.PRECT, stablized_time.ToString(), Prect, Measurement_Unit.Watt, Measurement_Unit_Prefix.m_small));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Prect, stablized_time.ToString(), Prect, Measurement_Unit.Watt, Measurement_Unit_Prefix.m_small));
                                 }
                                 else
                                 {

@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                 // The rest of the validation is skipped unless a power transfer phase was
                 // captured. Otherwise only the "Establish communication" result is reported.
-                var PtPhase_QiPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_PowerTransfer, iIndex: 0);
+                var PtPhase_QiPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, iIndex: 0);
 
                 if (PtPhase_QiPhase != null)
                 {
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         if (Irect_after_laodRampEnd != null)
                         {
                             TestResult15WSetup.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult15WSetup, Irect_after_laodRampEnd, "Load current changed 1071mA at " + StaticHelpers.FormatTime(Irect_after_laodRampEnd.dStartTime, Units.Milli));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult15WSetup, Irect_after_laodRampEnd, "Load current changed 1071mA at " + StaticHelpers.FormatTime(Irect_after_laodRampEnd.dStartTime, Units.MILLI));
                         }
                         else
                         {
@@ -144,9 +144,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                     // The 128kHz sequences are the first (index 0) of each phase type in the
                     // capture.
-                    QIPhaseControl ConFigPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Configuration, iIndex: 0, ExpectedmsginPhase: default(AppFrameWork.MsgType));
-                    QIPhaseControl CollPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Negotiation, iIndex: 0, ExpectedmsginPhase: default(AppFrameWork.MsgType));
-                    QIPhaseControl CpReqPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_PowerTransfer, iIndex: 0, ExpectedmsginPhase: AppFrameWork.MsgType.REQ);
+                    QIPhaseControl ConFigPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, iIndex: 0, ExpectedmsginPhase: default(AppFrameWork.MsgType));
+                    QIPhaseControl CollPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, iIndex: 0, ExpectedmsginPhase: default(AppFrameWork.MsgType));
+                    QIPhaseControl CpReqPktDetails128k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, iIndex: 0, ExpectedmsginPhase: AppFrameWork.MsgType.REQ);
 
 
                     if (ConFigPktDetails128k != null)
@@ -194,11 +194,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
                         // The search starts at the 128kHz PT phase index, so the configuration and
                         // negotiation phases are the ones after the frequency switch.
-                        QIPhaseControl ConFigPktDetails360k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Configuration, iIndex: CpReqPktDetails128k.index, ExpectedmsginPhase: default(AppFrameWork.MsgType));
-                        QIPhaseControl CollPktDetails360k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_Negotiation, iIndex: CpReqPktDetails128k.index, ExpectedmsginPhase: default(AppFrameWork.MsgType));
+                        QIPhaseControl ConFigPktDetails360k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, iIndex: CpReqPktDetails128k.index, ExpectedmsginPhase: default(AppFrameWork.MsgType));
+                        QIPhaseControl CollPktDetails360k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, iIndex: CpReqPktDetails128k.index, ExpectedmsginPhase: default(AppFrameWork.MsgType));
                         // This uses index 0 and no message type, so it can return a different
                         // match from the 128kHz REQ lookup.
-                        QIPhaseControl CpReqPktDetails360k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PhaseType_PowerTransfer, iIndex: 0);
+                        QIPhaseControl CpReqPktDetails360k = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, iIndex: 0);
 
                         if (ConFigPktDetails360k != null)
                         {
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                     var qiPkt = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(PtPhase_QiPhase.qIMsgs, xcev);
                                     if (qiPkt != null)
                                     {
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultCollationLoadModulation, qiPkt,"Power level stable operating point found at " + StaticHelpers.FormatTime(qiPkt.dStartTime, Units.Milli));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResultCollationLoadModulation, qiPkt,"Power level stable operating point found at " + StaticHelpers.FormatTime(qiPkt.dStartTime, Units.MILLI));
                                         TestResultCollationLoadModulation.UpdateTestResult(TestResult.PASS);
                                         testobj.AddTest(TestResultCollationLoadModulation);
 
@@ -274,7 +274,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                         testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_QiV_Ripple,
                                                                                                           (NDLS).ToString(),
                                                                                                           Convert.ToDouble(maxVrect),
-                                                                                                          Measurement_Unit.V,
+                                                                                                          Measurement_Unit.Volt,
                                                                                                           Measurement_Unit_Prefix.None));
 
 
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                         testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_QiP_Ripple,
                                                                     (NDLS).ToString(),
                                                                      Convert.ToDouble(msgPTX),
-                                                                     Measurement_Unit.W,
+                                                                     Measurement_Unit.Watt,
                                                                      Measurement_Unit_Prefix.None));
                                     }
                                     else

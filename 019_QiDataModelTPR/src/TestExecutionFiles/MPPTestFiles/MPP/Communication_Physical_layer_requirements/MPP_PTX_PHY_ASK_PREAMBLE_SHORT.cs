@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
 
                 // Get POWER TRansfer phase
-                QIPhaseControl PowerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER_INDEX, 0, 0, MsgType.XCE);
+                QIPhaseControl PowerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER_INDEX, 0, 0, MsgType.Extended_Control_Error);
                 if (PowerTransferPhase != null)
                 {
                     AssersionMsg Irect_assertion = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs, 15000, EloadMode.PowerTransfer);
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         QIPhaseControl NEGO_Phase_360kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION_INDEX, PT_Phase.index);
                         // The second power transfer phase is found by XCE and not limited to after
                         // PT_Phase, unlike the two searches above.
-                        QIPhaseControl PT_Phase_360kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER_INDEX, 0, 0, MsgType.XCE);
+                        QIPhaseControl PT_Phase_360kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER_INDEX, 0, 0, MsgType.Extended_Control_Error);
 
                         #region 360kHz ID Phase
                         if (ID_Phase_360kHz != null)
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                         // Measurements are stored with start time as text and
                                         // prefix m, while the limits above compare values in V and
                                         // W.
-                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(AppFrameWork.MeasurmentType.VRECT, startTime.ToString(), max, Measurement_Unit.V, Measurement_Unit_Prefix.m));
+                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(AppFrameWork.MeasurmentType.Vrect, startTime.ToString(), max, Measurement_Unit.Volt, Measurement_Unit_Prefix.m));
 
                                         // Prect passes at 14.6 W or above, checked against msg
                                         // rather than max.
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testresPrect, pMsgFirstXCE.GlobalPktIndex, startTime, startTime + duration,
                                             "Measured Prect is "+ StaticHelpers.FormatPower(msg) + ", Limit [Prect ≥ 14.6W]");
                                         testobj.AddTest(testresPrect, true);
-                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(AppFrameWork.MeasurmentType.PRECT, startTime.ToString(), msg, Measurement_Unit.W, Measurement_Unit_Prefix.m));
+                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(AppFrameWork.MeasurmentType.Prect, startTime.ToString(), msg, Measurement_Unit.Watt, Measurement_Unit_Prefix.m));
                                     }
                                     else
                                     {

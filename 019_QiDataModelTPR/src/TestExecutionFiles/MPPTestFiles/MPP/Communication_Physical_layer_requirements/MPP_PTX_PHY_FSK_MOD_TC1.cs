@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType _cellphone = CoilType.Cellphone;
-                ObjComm.startTestCase_MPP(6, _cellphone, MPP_TestCase_Phase.Negotiation);
+                ObjComm.startTestCase_MPP(6, _cellphone, MPP_TestCase_Phase.Negotiation_Phase);
                 ObjComm.Pol_UserInteractions(TestAction.POP, CoilType.Coil1);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveReplace, _cellphone);
                 // Waits for valid messages before the snapshot below is stored. ValidateTest reads
@@ -66,7 +66,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                 // evaluate subtest 1
                 QITestResult objEyeCaptureResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Capture Eye Diagram", 3);
                 QITestResult objNpassResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Evaluate Npass", 12);
-                var expectmsgs = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation);
+                var expectmsgs = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (expectmsgs != null)
                 {
                     var FSKphase = ObjComm.obj_MPPhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.InitPeriodStart, expectmsgs.index);

@@ -96,12 +96,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     QITestResult NPasscount = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Evaluate Npass", (int)sectionID.Npass);
                     // The negotiation phase is found first because the identification phase is
                     // then searched backwards from its index.
-                    QIPhaseControl qIPhase_NegPhasetemp = ObjComm.obj_MPPhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.negconfigpacket);//sending neg config packet
+                    QIPhaseControl qIPhase_NegPhasetemp = ObjComm.obj_MPPhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.negconfigpacket);//sending neg config packet
                     if (qIPhase_NegPhasetemp != null)
                     {
                         var qimessage = new QIMsg();
 
-                        var qIPhase_PT128 = ObjComm.obj_MPPhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Identification, qIPhase_NegPhasetemp.index);
+                        var qIPhase_PT128 = ObjComm.obj_MPPhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhase_NegPhasetemp.index);
                         if (qIPhase_PT128 != null)
                         {
                             List<(double dStart, double dMid, double dStop, MsgType pkttype)> eyemessages = new List<(double dStart, double dMid, double dStop, MsgType pkttype)>();
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         EvalFSKParams.UpdateTestDesc($"Logged SNR is {snr} dB, Limits : ≥ 20 dB");
                         EvalFSKParams.UpdateTestResult(snr >= 20 ? TestResult.PASS : TestResult.FAIL);
 
-                        if (idata[i].PacketType == MsgType.MPPAck)
+                        if (idata[i].PacketType == MsgType.MPP_ACK)
                         {
                             double t2t1 = Math.Round(eyesigfsk.HorizontalEyeMeas.HalfBitPeriod, 2);
                             // Half-bit limits depend on cycle mode: 512 gives 254..258 cycles, any

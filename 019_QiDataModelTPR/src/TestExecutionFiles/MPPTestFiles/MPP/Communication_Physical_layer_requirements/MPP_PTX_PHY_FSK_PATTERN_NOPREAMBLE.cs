@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
 
 
                 //Verify 128kHz_PT_Phase
-                QIPhaseControl qIPhase_PT128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.ldoenablepacket); //Sending LDO Enable packet  
+                QIPhaseControl qIPhase_PT128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.ldoenablepacket); //Sending LDO Enable packet  
                 // Phases are located in order: 128kHz power transfer, then the 360kHz
                 // identification after it, then the 360kHz power transfer after that; a missing
                 // phase records one failure and skips the rest.
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                     System.Collections.Generic.List<QIMsg> FSKResponses = new System.Collections.Generic.List<QIMsg>();
 
                     //Verify PTx begins 360kHz
-                    QIPhaseControl qIPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, qIPhase_PT128.index, 0, MsgType.xceidentify);
+                    QIPhaseControl qIPhase_PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhase_PT128.index, 0, MsgType.xceidentify);
                     if (qIPhase_PT360 != null)
                     {
                         AppFrameWork.QIMsg negpkt = qIPhase_PT360.qIMsgs.Find(x => x.msgType == MsgType.xceidentify);
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                             if (confresp != null)
                             {
                                 PreambleNotDetected.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PreambleNotDetected, confresp, $"FSK response was found at " + StaticHelpers.FormatTime(confresp.dStartTime, Units.Millisecond));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PreambleNotDetected, confresp, $"FSK response was found at " + StaticHelpers.FormatTime(confresp.dStartTime, Units.MILLI));
                                 // The configuration response is collected first so it counts
                                 // toward Ntotal alongside the power transfer responses.
                                 FSKResponses.Add(confresp);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physi
                         }
                         testobj.AddTest(PreambleNotDetected);
 
-                        QIPhaseControl qIPhase_PT360negpkt = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, qIPhase_PT360.index, 0, MsgType.negconfigpacket); //Sending Neg config packet  
+                        QIPhaseControl qIPhase_PT360negpkt = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhase_PT360.index, 0, MsgType.negconfigpacket); //Sending Neg config packet  
                         if (qIPhase_PT360negpkt != null)
                         {
                             //Validate response pattern                            

@@ -82,11 +82,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
             try
             {
                 //get identification phase
-                QIPhaseControl ID_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_phase);
+                QIPhaseControl ID_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (ID_phase != null)
                 {
                     //select ping phase before identification phase
-                    QIPhaseControl ping_phase = QiPktData.QIPhaseControl.FindLast(x => x.index < ID_phase.index && x.PhaseType == Phase_Type.Ping_phase);
+                    QIPhaseControl ping_phase = QiPktData.QIPhaseControl.FindLast(x => x.index < ID_phase.index && x.PhaseType == Phase_Type.Ping_Phase);
                     if (ping_phase != null)
                     {
                         QIMsg SignalStrength_1 = null;
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
 
                                 QIPhaseControl next_ping_phase = null;
                                 if (Fop_2 != null)
-                                    next_ping_phase = QiPktData.QIPhaseControl.Find(x => x.index > ID_phase.index && x.PhaseType == Phase_Type.Ping_phase && x.qIMsgs.Any(y => y.msgType == MsgType.Data) && x.qIMsgs.Find(y => y.iMsgInd < Fop_2.iMsgInd) != null);
+                                    next_ping_phase = QiPktData.QIPhaseControl.Find(x => x.index > ID_phase.index && x.PhaseType == Phase_Type.Ping_Phase && x.qIMsgs.Any(y => y.msgType == MsgType.Data) && x.qIMsgs.Find(y => y.iMsgInd < Fop_2.iMsgInd) != null);
                                 else
                                     next_ping_phase = ping_phase;
                                 if (next_ping_phase != null)

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                 {
                     // Searches for a ping phase that starts from the EPP restart index, so the
                     // earlier 128kHz ping is not picked.
-                    QIPhaseControl EPPping_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_phase, EPprestart_phase.index);
+                    QIPhaseControl EPPping_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, EPprestart_phase.index);
                     if (EPPping_phase != null)
                     {
                         QIMsg msgSS = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(EPPping_phase, MsgType.Data, 1);

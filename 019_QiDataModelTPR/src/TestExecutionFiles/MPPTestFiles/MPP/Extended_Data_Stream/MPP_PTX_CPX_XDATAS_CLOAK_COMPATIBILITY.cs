@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                 QITestResult GETCERTIFICATE_RESEARCH_1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PTx restart stream open, payload transfer and close sequence ", 8);
 
                 List<AuthMsg> FinalRefinedMessages = ObjComm.obj_MPPhelper.filterAuthMssgs(QIPktData.FWassersionMsgs, ObjComm.m_StrmSrv.AuthMsgList);
-                QIPhaseControl Negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.NCAF);
+                QIPhaseControl Negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.NCAF);
                 if (Negotiation != null)
                 {
                     QIMsg EDS = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Negotiation.qIMsgs, MsgType.NCAF, MsgDecodedEnum.TemplateId2013, -1);
@@ -93,10 +93,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                         if (EDS_Response_Msg != null)
                         {
                             testobj.AddTest(EDS_Response, true);
-                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, Negotiation.index, 0, MsgType.NCAE);
+                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Negotiation.index, 0, MsgType.NCAE);
                             if (MPP_PT_Phase != null)
                             {
-                                AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRampEnd);
+                                AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.Load_Ramp_End);
                                 if (loadrampEnd != null)
                                 {
                                     AssersionMsg xlost = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.xlost && x.iMsgInd > loadrampEnd.iMsgInd);
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5.0, 5, out Target_Power_min, out Target_Power_max);
 
                                             EDS_Research_1.UpdateTestResult(avg_power > Target_Power_min ? TestResult.PASS : TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EDS_Research_1, XCE.GlobalPktIndex, tLogStart_ms, tLogStart_ms + tDuration_ms, (EDS_Research_1.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tLogStart_ms, Units.ms));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EDS_Research_1, XCE.GlobalPktIndex, tLogStart_ms, tLogStart_ms + tDuration_ms, (EDS_Research_1.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tLogStart_ms, Units.MILLI));
                                         }
                                         else
                                         {
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     }
                                     testobj.AddTest(ATN_Research_1, true);
                                     QIMsg SADC_START = null;
-                                    QIMsg SADC_OPEN = QIPktData.qIMsgs.Find(x => x.iMsgInd > GETCERTIFICATE.QiMsgs.Last().iMsgInd && x.msgType == MsgType.SADC && x.iMsgElements.GetMsgElement(MsgDecodedEnum.AttachmentType).DecodedVal == 4);
+                                    QIMsg SADC_OPEN = QIPktData.qIMsgs.Find(x => x.iMsgInd > GETCERTIFICATE.QiMsgs.Last().iMsgInd && x.msgType == MsgType.Simultaneous_Auxilory_Data_Control && x.iMsgElements.GetMsgElement(MsgDecodedEnum.AttachmentType).DecodedVal == 4);
                                     if (SADC_OPEN != null)
                                     {
                                         SADC_START = QIPktData.qIMsgs.Find(x => x.iMsgInd > SADC_OPEN.iMsgInd && x.IsTesterMsg && x.msgType == MsgType.ACK && x.iMsgElements.GetMsgElement(MsgDecodedEnum.PollType).DecodedVal == 0);
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     }
                                     testobj.AddTest(SADC_OPEN_1, true);
                                     QIPhaseControl cloakphase = null;
-                                    List<QIPhaseControl> CloakPhase = QIPktData.QIPhaseControl.FindAll(x => x.qIMsgs.First().iMsgInd > GETCERTIFICATE.QiMsgs.Last().iMsgInd && x.PhaseType == Phase_Type.Cloak);
+                                    List<QIPhaseControl> CloakPhase = QIPktData.QIPhaseControl.FindAll(x => x.qIMsgs.First().iMsgInd > GETCERTIFICATE.QiMsgs.Last().iMsgInd && x.PhaseType == Phase_Type.Cloak_Phase);
                                     if (CloakPhase.Count > 2)
                                     {
                                         QIMsg cloakinit = null;

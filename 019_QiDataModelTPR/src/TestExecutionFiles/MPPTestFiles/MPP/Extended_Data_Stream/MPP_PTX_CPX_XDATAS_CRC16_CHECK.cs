@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                     // the ERR_BUSY case.
                     ObjComm.startTestCase_MPP(3, 
                         selected_coiltype, 
-                        MPP_TestCase_Phase.PowerTransfer,
+                        MPP_TestCase_Phase.Power_Transfer_Phase,
                         true,
                         true);
                     ObjComm.Pol_UserInteractions(TestAction.LoadOn, CoilType.CPX_Generic, true, true);
@@ -98,12 +98,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                         if(eds_response != null)
                         {
                             testobj.AddTest(eds_reception, true);
-                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_PT, selComphase.index, 0, MsgType.RPP, 0);
+                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, selComphase.index, 0, MsgType.Charge_Status, 0);
                             if(MPP_PT_Phase != null)
                             {
                                 // First() throws on an empty phase message list, which lands in
                                 // the catch block.
-                                var loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRampEnd);
+                                var loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.Load_Ramp_End);
                                 if(loadrampEnd != null)
                                 {
                                     var NDP = QIPktData.FWassersionMsgs.Find(x => (x.msgType == MsgType.XCEValidationings) && (x.iMsgInd > loadrampEnd.iMsgInd));
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             // Looks for a packet that has a charge_status element
                                             // and an error_code element, with error_code decoding
                                             // to 0.
-                                            var S_ADC_ = unexpected_error_response.Find(x=> x.iMsgElements.GetMsgElement(MsgDecodedEnum.charge_status) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.error_code) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.error_code).DecodedVal == 0);
+                                            var S_ADC_ = unexpected_error_response.Find(x=> x.iMsgElements.GetMsgElement(MsgDecodedEnum.charge_status) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Error_Code) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 0);
                                             if(S_ADC_ != null)
                                             {
 
@@ -176,12 +176,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                     // Get_Certificate fails the CRC check; GetMsgElement
                                                     // is dereferenced with no null check, so a missing
                                                     // element throws into the catch block.
-                                                    var busyErrResponse = get_certificate.QiMsgs.Find(x => !x.IsTesterMsg && x.msgType == MsgType.S_DSR && x.iMsgElements.GetMsgElement(MsgDecodedEnum.DSR_Response_Code).DecodedVal == 3);
+                                                    var busyErrResponse = get_certificate.QiMsgs.Find(x => !x.IsTesterMsg && x.msgType == MsgType.Simultaneous_Data_Stream_Response && x.iMsgElements.GetMsgElement(MsgDecodedEnum.DSR_Response_Code).DecodedVal == 3);
                                                     if (busyErrResponse == null)
                                                     {
                                                         // The CRC value is read from the tester's S-ADC with
                                                         // request code 3 inside Get_Certificate.
-                                                        var crcErrResposne = get_certificate.QiMsgs.Find(x =>x.IsTesterMsg && x.msgType == MsgType.S_ADC && x.iMsgElements.GetMsgElement(MsgDecodedEnum.request_code).DecodedVal == 3);
+                                                        var crcErrResposne = get_certificate.QiMsgs.Find(x =>x.IsTesterMsg && x.msgType == MsgType.Simultaneous_Auxilory_Data_Control && x.iMsgElements.GetMsgElement(MsgDecodedEnum.request_code).DecodedVal == 3);
                                                         if (crcErrResposne != null)
                                                         {
                                                             // A missing CRC16Value element shows as 0, so the
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
 
                                                 // Takes the last tester S-ADC with request code 3 in
                                                 // the packets after the certificate.
-                                                var S_ADC = ptx_qi_msg.FindLast(x => x.msgType == MsgType.S_ADC && (int)x.iMsgElements.GetMsgElement(MsgDecodedEnum.request_code).DecodedVal == 3 && x.IsTesterMsg);
+                                                var S_ADC = ptx_qi_msg.FindLast(x => x.msgType == MsgType.Simultaneous_Auxilory_Data_Control && (int)x.iMsgElements.GetMsgElement(MsgDecodedEnum.request_code).DecodedVal == 3 && x.IsTesterMsg);
                                                 if (S_ADC != null)
                                                 {
                                                     s_adt_challenge_verification.UpdateTestResult(TestResult.PASS);
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                     // The reply is the first transmitter S-DSR after
                                                     // that S-ADC, searched across all packets; response
                                                     // code 3 is the expected pass.
-                                                    var SDSR = QIPktData.qIMsgs.Find(x => x.iMsgInd > S_ADC.iMsgInd && x.msgType == MsgType.S_DSR && !x.IsTesterMsg);
+                                                    var SDSR = QIPktData.qIMsgs.Find(x => x.iMsgInd > S_ADC.iMsgInd && x.msgType == MsgType.Simultaneous_Data_Stream_Response && !x.IsTesterMsg);
                                                     if (SDSR != null)
                                                     {
                                                         s_dsr_validation.UpdateTestResult((int)SDSR.iMsgElements.GetMsgElement(MsgDecodedEnum.DSR_Response_Code).DecodedVal == 3 ? TestResult.PASS : TestResult.FAIL);

@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                     ObjComm.Pol_UserInteractions(TestAction.Apply_Target_Load, coilType, true, true, false);
                     ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount);//update the validation count
                     // One helper is captured per run. ValidateTest reads only the first entry.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
                 }
                 ObjComm.Stop_Service(testCase.TestId, null, false);
             }
@@ -97,12 +97,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                 List<AuthMsg> authmsgs = ObjComm.obj_MPPhelper.filterAuthMssgs(QIPktData.FWassersionMsgs, ObjComm.m_StrmSrv.AuthMsgList);
                 // The negotiation phase is located by its EDS message. A null result means no such
                 // phase was captured, and only the negotiation subtest is reported.
-                QIPhaseControl negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Control_Protocol, 0, 0, MsgType.EDS, 0);
+                QIPhaseControl negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Control_Protocol, 0, 0, MsgType.Enabled_Data_Streams, 0);
                 if (negPhase != null)
                 {
 
                     //negotiation phase was found at 360kHz
-                    QIMsg QIPktEDS = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negPhase.qIMsgs, MsgType.EDS, MsgDecodedEnum.EDS_1_1, -1);
+                    QIMsg QIPktEDS = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negPhase.qIMsgs, MsgType.Enabled_Data_Streams, MsgDecodedEnum.EDS_1_1, -1);
                     if (QIPktEDS != null)
                     {
                         // Verify_EDS fills the subtest before the response lookup, so its findings
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
             {
                 // Any exception while validating is only logged. Subtests already added keep their
                 // results.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex);
             }
             return result;
         }
@@ -298,25 +298,25 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                         // The delta is converted from seconds to milliseconds to match the milli
                         // prefix. For example, 2.4 s becomes 2400.
                         var timeDelta = (SDCADTL[1].dStartTime - SDCADTL[0].dStartTime) * 1000;
-                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Tdts, SDCADTL[0].dStartTime.ToString(), timeDelta, Measurement_Unit.Time_Delta, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tdts, SDCADTL[0].dStartTime.ToString(), timeDelta, Measurement_Unit.Time_Delta, Measurement_Unit_Prefix.milli));
                     }
                     if (SDADTD.Count > 1)
                     {
                         itest.UpdateTestDesc(string.Format("Measured Tdts is {0} from {1} {2} to {3} {4}, Limit: tdts ≤ 5000ms ", ((SDADTD[1].dStartTime - SDADTD[0].dStartTime).FormatTime()), SDADTD[0].msgType, SDADTD[0].dStartTime.FormatTime(), SDADTD[1].msgType, SDADTD[1].dStartTime.FormatTime()));
                         var timeDelta = (SDADTD[1].dStartTime - SDADTD[0].dStartTime) * 1000;
-                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Tdts, SDADTD[0].dStartTime.ToString(), timeDelta, Measurement_Unit.Time_Delta, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tdts, SDADTD[0].dStartTime.ToString(), timeDelta, Measurement_Unit.Time_Delta, Measurement_Unit_Prefix.milli));
                     }
                     if (SDADTDL.Count > 1)
                     {
                         itest.UpdateTestDesc(string.Format("Measured Tdts is {0} from {1} {2} to {3} {4}, Limit: tdts ≤ 5000ms ", ((SDADTDL[1].dStartTime - SDADTDL[0].dStartTime).FormatTime()), SDADTDL[0].msgType, SDADTDL[0].dStartTime.FormatTime(), SDADTDL[1].msgType, SDADTDL[1].dStartTime.FormatTime()));
                         var timeDelta = (SDADTDL[1].dStartTime - SDADTDL[0].dStartTime) * 1000;
-                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Tdts, SDADTDL[0].dStartTime.ToString(), timeDelta, Measurement_Unit.Time_Delta, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tdts, SDADTDL[0].dStartTime.ToString(), timeDelta, Measurement_Unit.Time_Delta, Measurement_Unit_Prefix.milli));
                     }
                     if (SDCADTLL.Count > 1)
                     {
                         itest.UpdateTestDesc(string.Format("Measured Tdts is {0} from {1} {2} to {3} {4}, Limit: tdts ≤ 5000ms ", ((SDCADTLL[1].dStartTime - SDCADTLL[0].dStartTime).FormatTime()), SDCADTLL[0].msgType, SDCADTLL[0].dStartTime.FormatTime(), SDCADTLL[1].msgType, SDCADTLL[1].dStartTime.FormatTime()));                    
                         var timeDelta = (SDCADTLL[1].dStartTime - SDCADTLL[0].dStartTime) * 1000;
-                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Tdts, SDCADTLL[0].dStartTime.ToString(), timeDelta, Measurement_Unit.Time_Delta, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tdts, SDCADTLL[0].dStartTime.ToString(), timeDelta, Measurement_Unit.Time_Delta, Measurement_Unit_Prefix.milli));
                     }
                 }
             }

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                     // phase; the 2 selects this scenario, while the CRC16 case passes 3.
                     ObjComm.startTestCase_MPP(2, 
                         selected_coiltype, 
-                        MPP_TestCase_Phase.PowerTransfer,
+                        MPP_TestCase_Phase.Power_Transfer_Phase,
                         true,
                         true,
                         null,
@@ -118,12 +118,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             // The power transfer phase is searched from the index of the
                             // negotiation phase, so a power transfer phase seen before negotiation
                             // is not picked up.
-                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_PT, selComphase.index, 0, MsgType.RPP, 0);
+                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.MPP_Power_transfer_phase, selComphase.index, 0, MsgType.Charge_Status, 0);
                             if (MPP_PT_Phase != null)
                             {
                                 // First() throws on an empty phase message list, which lands in
                                 // the catch block.
-                                var loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRampEnd);
+                                var loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.Load_Ramp_End);
                                 if(loadrampEnd != null)
                                 {
                                     var NDP = QIPktData.FWassersionMsgs.Find(x => (x.msgType == MsgType.XCEValidationings) && (x.iMsgInd > loadrampEnd.iMsgInd));
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     {
                                         // Takes the last S-DSR whose response code decodes to 2,
                                         // which the result texts call ERR_BUSY.
-                                        var unexpectedError_SDSR = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(ptx_qi_msg, MsgType.S_DSR, MsgDecodedEnum.DSR_Response_Code, 2); 
+                                        var unexpectedError_SDSR = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(ptx_qi_msg, MsgType.Simultaneous_Data_Stream_Response, MsgDecodedEnum.DSR_Response_Code, 2); 
                                         if(unexpectedError_SDSR != null)
                                         {
                                             //find next S_ADC or S_ADT
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(s_adt_challenge_verification, NextSADT, $"{S_ADT.msgType} Payload content was not matching with {NextSADT.msgType} at {AppFrameWork.StaticHelpers.FormatTime(NextSADT.dStartTime, Units.Time_uS)}.");
                                                 }
                                             }
-                                            else if(NextSADT != null && NextSADT.msgType == MsgType.S_ADC)
+                                            else if(NextSADT != null && NextSADT.msgType == MsgType.Simultaneous_Auxilory_Data_Control)
                                             {
                                                 s_adt_challenge_verification.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(s_adt_challenge_verification, NextSADT,

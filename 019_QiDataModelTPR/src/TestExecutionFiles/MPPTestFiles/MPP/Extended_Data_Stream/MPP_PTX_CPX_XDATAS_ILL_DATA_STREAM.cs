@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                 QITestResult EDS_Res = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify control stability", 4);
 
                 List<AuthMsg> FinalRefinedMessages = ObjComm.obj_MPPhelper.filterAuthMssgs(QIPktData.FWassersionMsgs, ObjComm.m_StrmSrv.AuthMsgList);
-                QIPhaseControl Negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.NCAF);
+                QIPhaseControl Negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.NCAF);
                 if (Negotiation != null)
                 {
                     QIMsg EDS = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Negotiation.qIMsgs, MsgType.NCAF, MsgDecodedEnum.TemplateId2013, -1);
@@ -97,10 +97,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                         if (EDS_Response_Msg != null)
                         {
                             testobj.AddTest(EDS_Response, true);
-                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, Negotiation.index, 0, MsgType.NCAE);
+                            QIPhaseControl MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Negotiation.index, 0, MsgType.NCAE);
                             if (MPP_PT_Phase != null)
                             {
-                                AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRampEnd);
+                                AssersionMsg loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.Load_Ramp_End);
                                 if (loadrampEnd != null)
                                 {
                                     AssersionMsg xlost = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.xlost && x.iMsgInd > loadrampEnd.iMsgInd);
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             double Target_Power_min = 0, Target_Power_max = 0;
                                             ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5.0, 5, out Target_Power_min, out Target_Power_max);
                                             EDS_Res.UpdateTestResult(avg_power > Target_Power_min ? TestResult.PASS : TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EDS_Res, XCE.GlobalPktIndex, tLogStart_ms, tLogStart_ms + tDuration_ms, (EDS_Res.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tLogStart_ms, Units.ms));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(EDS_Res, XCE.GlobalPktIndex, tLogStart_ms, tLogStart_ms + tDuration_ms, (EDS_Res.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(tLogStart_ms, Units.MILLI));
                                         }
                                         else
                                         {

@@ -118,12 +118,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
 
 
                 // A missing negotiation phase ends the check with one Inconclusive result.
-                var PT_NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0,
-                    MsgType.SS);
+                var PT_NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0,
+                    MsgType.Signal_Strength);
 
                 if (PT_NegoPhase != null)
                 {
-                    var dataRequest = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PT_NegoPhase.qIMsgs, MsgType.SS, MsgDecodedEnum.Protocol, -1);
+                    var dataRequest = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PT_NegoPhase.qIMsgs, MsgType.Signal_Strength, MsgDecodedEnum.Protocol, -1);
                     if (dataRequest != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_EDS(ValidateExtedNegoDataRequest, dataRequest, 2);
@@ -134,18 +134,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
 
                             // The search for the power transfer phase starts from the negotiation
                             // phase index.
-                            var MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, PT_NegoPhase.index);
+                            var MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, PT_NegoPhase.index);
 
                             if (MPP_PT_Phase != null)
                             {
                                 // First() throws on an empty phase message list; the catch below
                                 // only logs it, so the remaining checks are skipped.
                                 var loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd
-                                 && x.msgType == MsgType.LoadRampEnd);
+                                 && x.msgType == MsgType.Load_Ramp_End);
 
                                 if (loadrampEnd != null)
                                 {
-                                    AssersionMsg XCEvIdealAssersion = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XCE && x.iMsgInd > loadrampEnd.iMsgInd);
+                                    AssersionMsg XCEvIdealAssersion = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Extended_Control_Error && x.iMsgInd > loadrampEnd.iMsgInd);
                                     if (XCEvIdealAssersion != null)
                                     {
                                         #region get Power confirm by comparing Loadpower 
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             // short gives Inconclusive, not Failed.
                                             Validate_ACK_CountinThreshold.UpdateTestResult(vrectAverage > min ? TestResult.PASS : TestResult.INCONCLUSIVE);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Validate_ACK_CountinThreshold, MPP_lastXCE.GlobalPktIndex, tInternal, tInternal + vrect,
-                                                    $"{ (Validate_ACK_CountinThreshold.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(tInternal, Units.ms)}");
+                                                    $"{ (Validate_ACK_CountinThreshold.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached")} at {StaticHelpers.FormatTime(tInternal, Units.MILLI)}");
                                         }
                                         else
                                         {
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     // Only tester S-ADC packets whose request equals the expected
                                     // value are counted; two or more are needed.
                                     var SADT_SADC_list = MPP_PT_Phase.qIMsgs.FindAll(x => 
-                                    x.IsTesterMsg && x.msgType == MsgType.S_ADC && x.iMsgElements.GetMsgElement(MsgDecodedEnum.request).DecodedVal == request_SADC);
+                                    x.IsTesterMsg && x.msgType == MsgType.Simultaneous_Auxilory_Data_Control && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Request).DecodedVal == request_SADC);
 
                                     if (SADT_SADC_list.Count > 1)
                                     {
@@ -208,8 +208,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                         // fewer of them than the expected-request packets. For
                                         // example, 3 expected and 1 other passes, while 2 expected
                                         // and 2 other gives Inconclusive.
-                                        var opion2to59Sample = MPP_PT_Phase.qIMsgs.FindAll(x => x.IsTesterMsg && x.msgType == MsgType.S_ADC 
-                                                                        && x.iMsgElements.GetMsgElement(MsgDecodedEnum.request).DecodedVal != request_SADC);
+                                        var opion2to59Sample = MPP_PT_Phase.qIMsgs.FindAll(x => x.IsTesterMsg && x.msgType == MsgType.Simultaneous_Auxilory_Data_Control 
+                                                                        && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Request).DecodedVal != request_SADC);
                                         if (opion2to59Sample.Count > 0&& opion2to59Sample.Count<SADT_SADC_list.Count)
                                         {
                                             Validate_SADT.UpdateTestResult(TestResult.PASS);
@@ -218,11 +218,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
 
                                             // Only the response to the last repeated S-ADC is
                                             // checked.
-                                            var ResponseToPing = ObjComm.obj_MPPhelper.GetQImessageResponse(MPP_PT_Phase.qIMsgs, SADT_SADC_list.Last(), MsgDecodedEnum.response);
+                                            var ResponseToPing = ObjComm.obj_MPPhelper.GetQImessageResponse(MPP_PT_Phase.qIMsgs, SADT_SADC_list.Last(), MsgDecodedEnum.Response);
 
                                             if (ResponseToPing != null)
                                             {
-                                                QIMsgElement ResponsetoPing = ResponseToPing.iMsgElements.GetMsgElement(MsgDecodedEnum.response);
+                                                QIMsgElement ResponsetoPing = ResponseToPing.iMsgElements.GetMsgElement(MsgDecodedEnum.Response);
 
                                                 // Only an SDSR[ACK] whose response field decodes to
                                                 // 0 passes.

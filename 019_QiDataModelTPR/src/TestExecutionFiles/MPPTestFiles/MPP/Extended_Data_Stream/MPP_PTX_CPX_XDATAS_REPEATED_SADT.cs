@@ -127,12 +127,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                 #endregion
 
 
-                var PT_NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0,
-                    MsgType.SS);
+                var PT_NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0,
+                    MsgType.Signal_Strength);
 
                 if (PT_NegoPhase != null)
                 {
-                    var dataRequest = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PT_NegoPhase.qIMsgs, MsgType.SS, MsgDecodedEnum.Protocol, -1);
+                    var dataRequest = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PT_NegoPhase.qIMsgs, MsgType.Signal_Strength, MsgDecodedEnum.Protocol, -1);
                     if (dataRequest != null)
                     {
                         // Verify_EDS records its verdict on ValidateExtedNegoDataRequest, but that
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             // The search for the power transfer phase starts at the negotiation
                             // phase index, so only a power transfer phase that follows this
                             // negotiation is accepted.
-                            var MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, PT_NegoPhase.index);
+                            var MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, PT_NegoPhase.index);
 
                             if (MPP_PT_Phase != null)
                             {
@@ -155,13 +155,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                 // caught at the bottom and only logged, so no later sub-results
                                 // are added.
                                 var loadrampEnd = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd
-                                 && x.msgType == MsgType.LoadRampEnd);
+                                 && x.msgType == MsgType.Load_Ramp_End);
 
                                 if (loadrampEnd != null)
                                 {
                                     // Only an XCE assertion after the load ramp end counts as the
                                     // stable operating point under target load.
-                                    AssersionMsg XCEvIdealAssersion = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XCE && x.iMsgInd > loadrampEnd.iMsgInd);
+                                    AssersionMsg XCEvIdealAssersion = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Extended_Control_Error && x.iMsgInd > loadrampEnd.iMsgInd);
                                     if (XCEvIdealAssersion != null)
                                     {
                                         #region get Power confirm by comparing Loadpower 
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             // plus tvIdeal, both values taken from the sampling
                                             // call above.
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Validate_ACK_CountinThreshold, MPP_lastXCE.GlobalPktIndex, tInternal, tInternal + tvIdeal,
-                                                    $"{ (Validate_ACK_CountinThreshold.TestResult == TestResult.PASS ? "Target load is reached": "Target load is not reached") } at {StaticHelpers.FormatTime(tInternal, Units.ms)}");
+                                                    $"{ (Validate_ACK_CountinThreshold.TestResult == TestResult.PASS ? "Target load is reached": "Target load is not reached") } at {StaticHelpers.FormatTime(tInternal, Units.MILLI)}");
                                         }
                                         else
                                         {
@@ -239,8 +239,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                         // The S-ADC must follow the last packet of the repeated
                                         // run and carry request 3; an earlier S-ADC or one with
                                         // another request does not count.
-                                        var SADC = MPP_PT_Phase.qIMsgs.Find(x => x.iMsgInd > SADT_msgsList.Last().iMsgInd && x.msgType == MsgType.S_ADC
-                                            && x.iMsgElements.GetMsgElement(MsgDecodedEnum.request).DecodedVal == 3);
+                                        var SADC = MPP_PT_Phase.qIMsgs.Find(x => x.iMsgInd > SADT_msgsList.Last().iMsgInd && x.msgType == MsgType.Simultaneous_Auxilory_Data_Control
+                                            && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Request).DecodedVal == 3);
 
                                         if (SADC != null)
                                         {
@@ -293,11 +293,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             testobj.AddTest(validate_SADT_All);
 
 
-                                            var ResponseToPing = ObjComm.obj_MPPhelper.GetQImessageResponse(MPP_PT_Phase.qIMsgs, SADC, MsgDecodedEnum.response);
+                                            var ResponseToPing = ObjComm.obj_MPPhelper.GetQImessageResponse(MPP_PT_Phase.qIMsgs, SADC, MsgDecodedEnum.Response);
 
                                             if (ResponseToPing != null)
                                             {
-                                                QIMsgElement ResponsetoPing = ResponseToPing.iMsgElements.GetMsgElement(MsgDecodedEnum.response);
+                                                QIMsgElement ResponsetoPing = ResponseToPing.iMsgElements.GetMsgElement(MsgDecodedEnum.Response);
 
                                                 // Only an SDSR[ACK] whose response field decodes to
                                                 // 0 passes; any other response type or value fails.

@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                 // far remain.
                                 AssersionMsg? loadrampEnd = QIPktData.FWassersionMsgs.Find(x =>
                                                             x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd
-                                                            && (int)x.msgType == (int)MsgType.LOAD_RAMP_END);
+                                                            && (int)x.msgType == (int)MsgType.Load_Ramp_End);
                                 if (loadrampEnd is not null)
                                 {
                                     // Find returns the earliest ideal operating point after the
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     // Only the first 0xFF4800 message in the certificate sequence
                                     // whose MsgReq element equals 3 is used. Its CRC element holds
                                     // the reported value.
-                                    var auth_response = cert.QiMsgs.Find(x => (int)x.msgType == 0xFF4800 && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.MsgReq && y.ParamValue == 3) is not null);
+                                    var auth_response = cert.QiMsgs.Find(x => (int)x.msgType == 0xFF4800 && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.Request && y.ParamValue == 3) is not null);
                                     if (auth_response is not null)
                                     {
                                         var respobj = auth_response.iMsgElements.GetMsgElement(MsgDecodedEnum.CRC);
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     ushort crc = CalculateCRC(chal_auth.Payload.ToArray());
                                     // As with the certificate, only the first 0xFF4800 message
                                     // with request 3 inside the CHALLENGE_AUTH sequence is used.
-                                    var auth_response = chal_auth.QiMsgs.Find(x => (int)x.msgType == 0xFF4800 && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.MsgReq && y.ParamValue == 3) is not null);
+                                    var auth_response = chal_auth.QiMsgs.Find(x => (int)x.msgType == 0xFF4800 && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.Request && y.ParamValue == 3) is not null);
                                     if (auth_response is not null)
                                     {
                                         var respobj = auth_response.iMsgElements.GetMsgElement(MsgDecodedEnum.CRC);
@@ -439,7 +439,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                             {
                                 AssersionMsg? loadrampEnd = QIPktData.FWassersionMsgs.Find(x =>
                                                             x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd
-                                                            && (int)x.msgType == (int)MsgType.LOAD_RAMP_END);
+                                                            && (int)x.msgType == (int)MsgType.Load_Ramp_End);
                                 if (loadrampEnd is not null)
                                 {
                                     AssersionMsg? Ideal_assertion = QIPktData.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.IDEAL_OP && x.iMsgInd > loadrampEnd.iMsgInd);
@@ -484,7 +484,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                     // cannot match.
                                     var msg_SADC_close = MPP_PT_Phase.qIMsgs.Find(x => (int)x.msgType == 0xFF4800
                                                     && x.iMsgInd > Get_cert.QiMsgs.Last().iMsgInd
-                                                    && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.MsgReq && y.ParamValue == 3) is not null);
+                                                    && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.Request && y.ParamValue == 3) is not null);
                                     if (msg_SADC_close is not null)
                                     {
                                         // Only a 0xFF3800 message after that 0xFF4800 message
@@ -497,10 +497,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Strea
                                             // does not satisfy it.
                                             var res_SACD_close = MPP_PT_Phase.qIMsgs.Find(x => (int)x.msgType == 0xFF4800
                                                     && x.iMsgInd > msg_SDSR_err.iMsgInd
-                                                    && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.MsgReq && y.ParamValue == 4) is not null);
+                                                    && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.Request && y.ParamValue == 4) is not null);
                                             if (res_SACD_close is not null)
                                             {
-                                                var queryType = res_SACD_close.iMsgElements.GetMsgElement(MsgDecodedEnum.MsgReq);
+                                                var queryType = res_SACD_close.iMsgElements.GetMsgElement(MsgDecodedEnum.Request);
                                                 // The filter above already requires a MsgReq of 4,
                                                 // so this lookup returns that same element.
                                                 if (queryType is not null)

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.General_Comms_Test
                 QITestResult MPP_ACK_Test = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify MPP-ACK from PTx", 3);
                 // All later checks search only the messages of this Communication phase; if it is
                 // missing, only the communication sub-result is reported.
-                QIPhaseControl tx_Control = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Communication, 0, 0, MsgType.ID);
+                QIPhaseControl tx_Control = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Communication, 0, 0, MsgType.Identification);
                 if (tx_Control != null)
                 {
                     // A missing XID packet marks that sub-result IS but does not stop the
@@ -96,10 +96,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.General_Comms_Test
 
                     // The lookup already filters for Negotiation equal to 1, so the bit check
                     // below acts as a consistency guard.
-                    QIMsg qIMsg_cfg_packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(tx_Control.qIMsgs, MsgType.ID, MsgDecodedEnum.Negotiation, 1);
+                    QIMsg qIMsg_cfg_packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(tx_Control.qIMsgs, MsgType.Identification, MsgDecodedEnum.Neg, 1);
                     if (qIMsg_cfg_packet != null)
                     {
-                        QIMsgElement negotiationMsg = qIMsg_cfg_packet.iMsgElements.GetMsgElement(MsgDecodedEnum.Negotiation);  
+                        QIMsgElement negotiationMsg = qIMsg_cfg_packet.iMsgElements.GetMsgElement(MsgDecodedEnum.Neg);  
                         // If the element is missing, no NEG result is added, but the
                         // acknowledgement is still checked.
                         if (negotiationMsg != null)
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.General_Comms_Test
                         if (qIMsg_ACK != null)
                         {
                             MPP_ACK_Test.UpdateTestResult(qIMsg_ACK.msgType == MsgType.ACK ? TestResult.PASS : TestResult.FAIL);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_ACK_Test, qIMsg_ACK, $"PTx responded with {qIMsg_ACK.msgType} message at {StaticHelpers.FormatTime(qIMsg_ACK.dStartTime, Units.milliseconds)}");
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPP_ACK_Test, qIMsg_ACK, $"PTx responded with {qIMsg_ACK.msgType} message at {StaticHelpers.FormatTime(qIMsg_ACK.dStartTime, Units.MILLI)}");
                             testobj.AddTest(MPP_ACK_Test);
                         }
                         else

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     // run.
                                                     FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = false;
                                                     //Validate Phase
-                                                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, Selected_Coiltype));
+                                                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, Selected_Coiltype));
                                                 }
                                             }
                                         }
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                 // The maximum control-error phase in power transfer is used as the marker; FOD
                 // measurements are searched only after its first message.
-                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.InPower, MsgType.ControlError);
+                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.InPower, MsgType.Control_Error);
                 if (qIPhase_PT_360 != null)
                 {
                     Phase360Result.UpdateTestResult(TestResult.PASS);

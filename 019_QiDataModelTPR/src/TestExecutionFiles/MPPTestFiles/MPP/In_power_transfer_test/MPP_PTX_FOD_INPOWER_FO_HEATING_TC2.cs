@@ -248,7 +248,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 QITestResult LoadPowerTestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Load power", 2);
                 QITestResult maxTempTestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify maximum temperature", 3);
                 QITestResult offsetTestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Offset value", 3);
-                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.Power_Transfer, MsgType.MPP_DATA_360kHz);
+                QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.GetMaxPhaseMsgs(QIPktData, Phase_Type.Power_transfer_Phase, MsgType.MPP_DATA_360kHz);
                 if (qIPhase_PT_360 != null)
                 {
                     phasePt.UpdateTestResult(TestResult.PASS);
@@ -288,10 +288,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                     maxTempTestResult.UpdateTestResult(MaxMeasuredTemp <= limit ? TestResult.PASS : TestResult.FAIL);
                     double temperatureTimestamp = FWAppObj.FWHost.RTDataManager.GetTimeForTicks(FWAppObj.FWHost.RTDataManager.MaxTemperatureValueTimeStamp);
-                    maxTempTestResult.UpdateTestDesc($"Measured temperature is {MaxMeasuredTemp}°c at {StaticHelpers.FormatTime(temperatureTimestamp, Units.seconds)}, Maximum Limit of RFO_{stringList[0]} is {limit}°c");
+                    maxTempTestResult.UpdateTestDesc($"Measured temperature is {MaxMeasuredTemp}°c at {StaticHelpers.FormatTime(temperatureTimestamp, Units.SECONDS)}, Maximum Limit of RFO_{stringList[0]} is {limit}°c");
                     ModuleHelperTPR.Map_TestResult_Timing(maxTempTestResult, temperatureTimestamp, temperatureTimestamp);
                     testobj.AddTest(maxTempTestResult);
-                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Max_Coil_Temperature, temperatureTimestamp.ToString(), MaxMeasuredTemp, Measurement_Unit.degree, Measurement_Unit_Prefix.Celsius));
+                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Max_Coil_Temperature, temperatureTimestamp.ToString(), MaxMeasuredTemp, Measurement_Unit.Degree, Measurement_Unit_Prefix.Celsius));
                 }
                 else
                 {

@@ -266,7 +266,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             QIMsgElement ME_gcoil_t = msgPLAPX_packet.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketcoil_APlappacketcoilNumberEncoding);
                             // Only the alphaFM row gets the timestamp note. The other two rows are
                             // mapped to the same packet without text.
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AlphaFMPLAP, msgPLAPX_packet, "TPR initiated PLAPX packet at " + StaticHelpers.FormatTime(msgPLAPX_packet.dStartTime, Units.us));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AlphaFMPLAP, msgPLAPX_packet, "TPR initiated PLAPX packet at " + StaticHelpers.FormatTime(msgPLAPX_packet.dStartTime, Units.MICRO));
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AlphaFMDCPLAP, msgPLAPX_packet);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gcoil_tPLAP, msgPLAPX_packet);
                             if (ME_alphaFM != null)
@@ -366,7 +366,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             // code is recorded as None, not Fail, while the description still
                             // shows "Expected value : 1".
                             gcoil_rPLAP.UpdateTestResult(responsecode == 10000 ? TestResult.Info : TestResult.NONE);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gcoil_rPLAP, msgPLAPX_response, "Received PLAPX at " + StaticHelpers.FormatTime(msgPLAPX_response.dStartTime, Units.us));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gcoil_rPLAP, msgPLAPX_response, "Received PLAPX at " + StaticHelpers.FormatTime(msgPLAPX_response.dStartTime, Units.MICRO));
                             gcoil_rPLAP.UpdateTestDesc(string.Format("Recorded {0} data is {1} (decoded raw data value : {2}, Expected value : 1)", gcoil_r, msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding)));
                             ConditionA.AddTest(gcoil_rPLAP);
                         }
@@ -378,7 +378,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         }
                         // This collects every PLA message in the power phase. The first one
                         // anchors the stabilization search below.
-                        List<QIMsg> msgPLAPackets = phaseControl.qIMsgs.FindAll((x) => (int)(x.msgType) == (int)MsgType.PLA);
+                        List<QIMsg> msgPLAPackets = phaseControl.qIMsgs.FindAll((x) => (int)(x.msgType) == (int)MsgType.Power_Loss_Accounting);
                         if (msgPLAPackets.Count > 0)
                         {
                             // The stabilized point is the first MPPXceIdeal assertion after the
@@ -387,7 +387,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             if (mppXceIdeal != null)
                             {
                                 verifystablecontrol.UpdateTestResult(TestResult.Info);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifystablecontrol, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.us));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifystablecontrol, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.MICRO));
                                 ConditionA.AddTest(verifystablecontrol);
 
                                 // The Vrect check uses the XCE packet that comes before the
@@ -435,7 +435,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 else
                                 {
                                     Verify15w.UpdateTestResult(TestResult.Info);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Verify15w, GetData, "Regulated to 15W at " + StaticHelpers.FormatTime(GetData.dStartTime, Units.us));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Verify15w, GetData, "Regulated to 15W at " + StaticHelpers.FormatTime(GetData.dStartTime, Units.MICRO));
                                     ConditionA.AddTest(Verify15w);
 
                                     // PLA packets are walked in capture order, and only those
@@ -482,7 +482,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     ConditionA.AddTest(PPR_offsetA);
 
                                                     verifynak.TestResult = TestResult.Info;
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifynak, msgRespPLA, string.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.us)));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifynak, msgRespPLA, string.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.MICRO)));
                                                     break;
                                                 }
                                             }
@@ -709,7 +709,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         {
                             int responsecode = (int)msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).DecodedVal;
                             gcoil_rPLAP.UpdateTestResult(responsecode == 10000 ? TestResult.Info : TestResult.NONE);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gcoil_rPLAP, msgPLAPX_response, "Received PLAPX at " + StaticHelpers.FormatTime(msgPLAPX_response.dStartTime, Units.us));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gcoil_rPLAP, msgPLAPX_response, "Received PLAPX at " + StaticHelpers.FormatTime(msgPLAPX_response.dStartTime, Units.MICRO));
                             gcoil_rPLAP.UpdateTestDesc(string.Format("Recorded {0} data is {1} (decoded raw data value : {2}, Expected value : 1)", gcoil_r, msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding)));
                             ConditionB.AddTest(gcoil_rPLAP);
                         }
@@ -721,14 +721,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         }
                         #endregion
 
-                        List<QIMsg> msgPLAPackets = phaseControl.qIMsgs.FindAll((x) => (int)(x.msgType) == (int)MsgType.PLA);
+                        List<QIMsg> msgPLAPackets = phaseControl.qIMsgs.FindAll((x) => (int)(x.msgType) == (int)MsgType.Power_Loss_Accounting);
                         if (msgPLAPackets.Count > 0)
                         {
                             AssersionMsg mppXceIdeal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msgPLAPackets.First().dStartTime && x.msgType == MsgType.MPPXceIdeal);
                             if (mppXceIdeal != null)
                             {
                                 verifystablecontrol.UpdateTestResult(TestResult.Info);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifystablecontrol, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.us));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifystablecontrol, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.MICRO));
                                 ConditionB.AddTest(verifystablecontrol);
 
                                 QIMsg msgGet = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(phaseControl.qIMsgs, mppXceIdeal);
@@ -762,7 +762,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 else
                                 {
                                     Verify15w.UpdateTestResult(TestResult.Info);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Verify15w, GetData, "Regulated to 15W at " + StaticHelpers.FormatTime(GetData.dStartTime, Units.us));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Verify15w, GetData, "Regulated to 15W at " + StaticHelpers.FormatTime(GetData.dStartTime, Units.MICRO));
                                     ConditionB.AddTest(Verify15w);
 
                                     foreach (var item in msgPLAPackets)
@@ -793,7 +793,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     ConditionB.AddTest(PPR_offsetB);
 
                                                     verifynak.TestResult = TestResult.Info;
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifynak, msgRespPLA, string.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.us)));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifynak, msgRespPLA, string.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.MICRO)));
                                                     break;
                                                 }
                                             }
@@ -996,7 +996,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                         {
                             int responsecode = (int)msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).DecodedVal;
                             gcoil_rPLAP.UpdateTestResult(responsecode == 10000 ? TestResult.Info : TestResult.NONE);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gcoil_rPLAP, msgPLAPX_response, "Received PLAPX at " + StaticHelpers.FormatTime(msgPLAPX_response.dStartTime, Units.us));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(gcoil_rPLAP, msgPLAPX_response, "Received PLAPX at " + StaticHelpers.FormatTime(msgPLAPX_response.dStartTime, Units.MICRO));
                             gcoil_rPLAP.UpdateTestDesc(string.Format("Recorded {0} data is {1} (decoded raw data value : {2}, Expected value : 1)", gcoil_r, msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, ObjComm.obj_MPPhelper.EcoSystemParameterAlphaFMDC_GcoilRxTx(msgPLAPX_response.iMsgElements.GetMsgElement(MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding).ParamValue, MsgDecodedEnum.APlappacketoffset_APlappacketResponseEncoding)));
                             ConditionC.AddTest(gcoil_rPLAP);
                         }
@@ -1007,7 +1007,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             ConditionC.AddTest(gcoil_rPLAP);
                         }
                         #endregion
-                        List<QIMsg> msgPLAPackets = phaseControl.qIMsgs.FindAll((x) => (int)(x.msgType) == (int)MsgType.PLA);
+                        List<QIMsg> msgPLAPackets = phaseControl.qIMsgs.FindAll((x) => (int)(x.msgType) == (int)MsgType.Power_Loss_Accounting);
                         if (msgPLAPackets.Count > 0)
                         {
 
@@ -1015,7 +1015,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             if (mppXceIdeal != null)
                             {
                                 verifystablecontrol.UpdateTestResult(TestResult.Info);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifystablecontrol, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.us));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifystablecontrol, mppXceIdeal, "Control Stabilized at " + StaticHelpers.FormatTime(mppXceIdeal.dStartTime, Units.MICRO));
                                 ConditionC.AddTest(verifystablecontrol);
 
                                 QIMsg msgGet = ObjComm.obj_MPPhelper.Get_XCEpkt_before_xcevIdealAssertion(phaseControl.qIMsgs, mppXceIdeal);
@@ -1049,7 +1049,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                 else
                                 {
                                     Verify15w.UpdateTestResult(TestResult.Info);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Verify15w, GetData, "Regulated to 15W at " + StaticHelpers.FormatTime(GetData.dStartTime, Units.us));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Verify15w, GetData, "Regulated to 15W at " + StaticHelpers.FormatTime(GetData.dStartTime, Units.MICRO));
                                     ConditionC.AddTest(Verify15w);
 
                                     foreach (var item in msgPLAPackets)
@@ -1080,7 +1080,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     ConditionC.AddTest(PPR_offsetC);
 
                                                     verifynak.TestResult = TestResult.Info;
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifynak, msgRespPLA, string.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.us)));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifynak, msgRespPLA, string.Format("{0} Response message found at {1}", msgRespPLA.msgType, StaticHelpers.FormatTime(msgRespPLA.dStartTime, Units.MICRO)));
                                                     break;
                                                 }
                                             }

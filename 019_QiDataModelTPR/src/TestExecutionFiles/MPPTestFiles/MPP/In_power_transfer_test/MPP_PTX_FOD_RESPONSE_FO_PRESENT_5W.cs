@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             // Only the load ramp end that comes after the first packet of the
                             // power transfer phase counts. A ramp from an earlier phase is
                             // ignored.
-                            AssersionMsg msgLoad_rampEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == AppFrameWork.MsgType.loadRampEnd && x.dStartTime > phase_360PT.qIMsgs.First().dStartTime);
+                            AssersionMsg msgLoad_rampEnd = QIPktData.FWassersionMsgs.Find(x => x.msgType == AppFrameWork.MsgType.Load_Ramp_End && x.dStartTime > phase_360PT.qIMsgs.First().dStartTime);
                             if (msgLoad_rampEnd != null)
                             {
                                 var XCE_Ideal = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > msgLoad_rampEnd.dStartTime && x.msgType == AppFrameWork.MsgType.id_assertion_xcevIdeal);
@@ -177,12 +177,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                     test_loadvalue.UpdateTestResult(TestResult.PASS);
                                     // The report time is 8 ms before the XCE start. For example,
                                     // an XCE at 1.250 s is reported at 1.242 s.
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_loadvalue, msg.GlobalPktIndex, Iout, Iout + Psw, $"Measured Vrect is {Vrect.ToString("##.###")}V at {StaticHelpers.FormatTime(msg.dStartTime - 8 * 0.001, Units.ms)}");
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_loadvalue, msg.GlobalPktIndex, Iout, Iout + Psw, $"Measured Vrect is {Vrect.ToString("##.###")}V at {StaticHelpers.FormatTime(msg.dStartTime - 8 * 0.001, Units.MILLI)}");
                                 }
                                 else
                                 {
                                     test_loadvalue.UpdateTestResult(TestResult.INCONCLUSIVE);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_loadvalue, msg.GlobalPktIndex, Iout, Iout + Psw, $"Measured Vrect is {Vrect.ToString("##.###")}V at {StaticHelpers.FormatTime(msg.dStartTime - 8 * 0.001, Units.ms)}");
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_loadvalue, msg.GlobalPktIndex, Iout, Iout + Psw, $"Measured Vrect is {Vrect.ToString("##.###")}V at {StaticHelpers.FormatTime(msg.dStartTime - 8 * 0.001, Units.MILLI)}");
                                 }
                                 testobj.AddTest(test_loadvalue);
 
@@ -301,7 +301,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                             bool t1 = false;
                                                             // timeL and t1 are computed but not used.
                                                             double timeL = Math.Abs(nakPLA.dStopTime - fop[i].dStopTime);
-                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_vrectatNewsafePower, newSafePower.GlobalPktIndex, newSafePower.dStartTime, loadBalance.dStartTime, $"New safe power level reached at {StaticHelpers.FormatTime(loadBalance.dStartTime, Units.us)}");
+                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_vrectatNewsafePower, newSafePower.GlobalPktIndex, newSafePower.dStartTime, loadBalance.dStartTime, $"New safe power level reached at {StaticHelpers.FormatTime(loadBalance.dStartTime, Units.MICRO)}");
                                                             test_vrectatNewsafePower.UpdateTestResult(TestResult.PASS);
                                                         }
                                                         else
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                     }
                                                     else
                                                     {
-                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_vrectatNewsafePower, msgResp, $"New safe power level not reached {StaticHelpers.FormatTime(msgResp.dStartTime, Units.us)}");
+                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_vrectatNewsafePower, msgResp, $"New safe power level not reached {StaticHelpers.FormatTime(msgResp.dStartTime, Units.MICRO)}");
                                                         test_vrectatNewsafePower.UpdateTestResult(TestResult.FAIL);
                                                     }
 
@@ -373,7 +373,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                             // diffShutdown is compared with 8 against the stated 8
                                             // s limit. This assumes dStopTime is in seconds.
                                             test_shutdown.UpdateTestResult(diffShutdown <= 8 ? TestResult.PASS : TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_shutdown, plaAfterFO.GlobalPktIndex, rfoPlacement.dStopTime, plaAfterFO.dStopTime, $"PTx took {StaticHelpers.FormatTime(diffShutdown, Units.ms)} to Shutdown, after receving NAK response for PLA, Limit: 8Sec");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test_shutdown, plaAfterFO.GlobalPktIndex, rfoPlacement.dStopTime, plaAfterFO.dStopTime, $"PTx took {StaticHelpers.FormatTime(diffShutdown, Units.MILLI)} to Shutdown, after receving NAK response for PLA, Limit: 8Sec");
                                             testobj.AddTest(test_shutdown);
                                         }
                                         else

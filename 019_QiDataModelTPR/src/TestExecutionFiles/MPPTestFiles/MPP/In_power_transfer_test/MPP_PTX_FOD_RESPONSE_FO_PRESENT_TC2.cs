@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                 //Validate Phase
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-                    ComplianceSubtestEnum.None, Selected_Coiltype));
+                    ComplianceSubtestEnum.NONE, Selected_Coiltype));
             }
 
             //Stop Data Service

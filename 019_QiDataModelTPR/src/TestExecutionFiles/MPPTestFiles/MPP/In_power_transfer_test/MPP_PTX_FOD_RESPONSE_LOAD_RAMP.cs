@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
             {
                 // All later lookups search this power transfer phase; if it is missing, only the
                 // communication check is reported.
-                QIPhaseControl qIXCEPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, (MsgType)0xFF19);
+                QIPhaseControl qIXCEPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, (MsgType)0xFF19);
 
                 if (qIXCEPhase1 != null)
                 {
@@ -255,8 +255,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
 
                                         // Timestamps are stored as text, 8 ms before each stable
                                         // packet, matching the mapping of the comparison result.
-                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Rectified_Power_under_test, (PrectXCE1.dStartTime - 0.008).ToString(), StbFinPrect, Measurement_Unit.Watts, Measurement_Unit_Prefix.milli));
-                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Power_tx_Power, (PrectXCE2.dStartTime - 0.008).ToString(), StbPrect_After550mA, Measurement_Unit.Watts, Measurement_Unit_Prefix.milli));
+                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Rectified_Power_under_test, (PrectXCE1.dStartTime - 0.008).ToString(), StbFinPrect, Measurement_Unit.Watt, Measurement_Unit_Prefix.milli));
+                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Power_tx_Power, (PrectXCE2.dStartTime - 0.008).ToString(), StbPrect_After550mA, Measurement_Unit.Watt, Measurement_Unit_Prefix.milli));
                                         // Compared with isconsecutive, the index of the stable 550
                                         // mA packet, so only a 50 mA command after stabilisation
                                         // counts.

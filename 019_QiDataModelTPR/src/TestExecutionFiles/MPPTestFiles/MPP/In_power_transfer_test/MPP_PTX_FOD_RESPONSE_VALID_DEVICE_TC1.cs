@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                 // Wait for minimum of 10s and maximum of 180s for valid messages
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Only one capture is stored; ValidateTest reads only the first entry.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
 
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tStabilizeLoopControl,
                                                                XCEXpert360_behaves_before_load.GlobalPktIndex,
                                                                XCEXpert360_behaves_before_load.dStartTime,
-                                                               XCEXpert360_behaves_before_load.dStopTime, "Control Stabilized at " + XCEXpert360_behaves_before_load.dStartTime.FormatTime(Units.microsecond));
+                                                               XCEXpert360_behaves_before_load.dStopTime, "Control Stabilized at " + XCEXpert360_behaves_before_load.dStartTime.FormatTime(Units.MICRO));
                                     testobj.AddTest(tStabilizeLoopControl);
 
                                     double StartTime, StopTime, iAvgPrec = 0, iStableStart = 0, iStableDuration = 0;
@@ -230,7 +230,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                         // The foreign-object offset must be applied after control
                                         // stabilized; if it was not, the PLA response cannot be
                                         // judged and validation stops.
-                                        AssersionMsg MPP_FOD = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > XCEXpert360_behaves_before_load.dStartTime && x.msgType == MsgType.Power_Offset);
+                                        AssersionMsg MPP_FOD = QIPktData.FWassersionMsgs.Find(x => x.dStartTime > XCEXpert360_behaves_before_load.dStartTime && x.msgType == MsgType.MPP_FOD);
 
                                         if (MPP_FOD == null)
                                         {
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                                                 // after the loop it holds the offsets from the last
                                                 // iteration that ran this branch; the offset check
                                                 // further down reads MppFod[0] from that list.
-                                                MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < msgPLAPackets[i].dStartTime && x.msgType == MsgType.Power_Offset);
+                                                MppFod = QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < msgPLAPackets[i].dStartTime && x.msgType == MsgType.MPP_FOD);
                                                 if (MppFod.Count == 0)
                                                 {
                                                     tVerifyPrect_received.UpdateTestResult(TestResult.Error);
@@ -406,7 +406,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_t
                             {
                                 tVerifypowersignalToRemain.UpdateTestResult(TestResult.FAIL);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tVerifypowersignalToRemain,
-                                xpt360_end_of_load.qIMsgs.First(), "DUT removed the power signal at " + xpt360_end_of_load.qIMsgs.First().dStartTime.FormatTime(Units.microsecond));
+                                xpt360_end_of_load.qIMsgs.First(), "DUT removed the power signal at " + xpt360_end_of_load.qIMsgs.First().dStartTime.FormatTime(Units.MICRO));
 
                                 testobj.AddTest(tVerifypowersignalToRemain);
                             }

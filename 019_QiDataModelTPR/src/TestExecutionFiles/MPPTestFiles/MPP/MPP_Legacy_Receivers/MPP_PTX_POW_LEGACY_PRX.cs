@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                         {
                             // A 50mA constant-current assertion must exist before any power check,
                             // since the initial condition is defined at that load.
-                            AssersionMsg xcv_ideal_vol = QiPktData.FWassersionMsgs.Find(x => x.eloadMode == EloadMode.CCMode && x.EloadValue == 50);
+                            AssersionMsg xcv_ideal_vol = QiPktData.FWassersionMsgs.Find(x => x.eloadMode == EloadMode.CC_Mode && x.EloadValue == 50);
                             if (xcv_ideal_vol != null)
                             {
                                 List<AssersionMsg> msgXCEideal = QiPktData.FWassersionMsgs.FindAll(x => x.msgType == MsgType.MPP_IDEAL_XCE || x.msgType == MsgType.MPP_IDEAL_REGULATED_NEG);
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                             // Only a 440mA constant-current assertion logged after
                                             // the first XCE ideal assertion counts, so an earlier
                                             // 440mA step cannot be taken as the load ramp.
-                                            AssersionMsg msgLoad_440mA = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgXCEideal[0].iMsgInd && x.eloadMode == EloadMode.CCMode && x.EloadValue == 440);
+                                            AssersionMsg msgLoad_440mA = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgXCEideal[0].iMsgInd && x.eloadMode == EloadMode.CC_Mode && x.EloadValue == 440);
                                             if (msgLoad_440mA != null)
                                             {
                                                 QITest_LoadCurrent.UpdateTestResult(TestResult.PASS);
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
 
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest_PowerTransfered_after_loadramp,
                                                             xce_packet_1.GlobalPktIndex, peakVoltage_1, peakVoltage_1 + avgRectPower_1,
-                                                            "Obtained power " + StaticHelpers.FormatPower(peakCurrent_1, Units.W) + " after load ramp to 440mA at " + StaticHelpers.FormatTime(peakVoltage_1, Units.mS));//mapping
+                                                            "Obtained power " + StaticHelpers.FormatPower(peakCurrent_1, Units.WATT) + " after load ramp to 440mA at " + StaticHelpers.FormatTime(peakVoltage_1, Units.mS));//mapping
 
                                                         testobj.AddTest(QITest_PowerTransfered_after_loadramp, true);
                                                         // Control error packets are only counted after the
@@ -269,8 +269,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.MPP_Legacy_Receiver
                                                                     QITest_observedRP8.UpdateTestResult(average > 4.5 ? TestResult.PASS : TestResult.NotCompleted);
 
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest_observedRP8, msgRP8.First().GlobalPktIndex, msgRP8.First().dStartTime, msgRP8.First().dStartTime + 2,
-                                                                        "Observed RP8 average value is " + StaticHelpers.FormatPower(average, Units.W) + " from " + StaticHelpers.FormatTime(msgRP8[0].dStartTime, Units.mS) + " to " + StaticHelpers.FormatTime(msgRP8[0].dStartTime + 2, Units.mS) + ", limit [RP8average > 4.5W]");
-                                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.RP8_Ave, msgRP8.First().dStartTime.ToString(), average, Measurement_Unit.W));
+                                                                        "Observed RP8 average value is " + StaticHelpers.FormatPower(average, Units.WATT) + " from " + StaticHelpers.FormatTime(msgRP8[0].dStartTime, Units.mS) + " to " + StaticHelpers.FormatTime(msgRP8[0].dStartTime + 2, Units.mS) + ", limit [RP8average > 4.5W]");
+                                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.RP8_Ave, msgRP8.First().dStartTime.ToString(), average, Measurement_Unit.Watt));
                                                                 }
                                                             }
                                                             else

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 QITestResult ResVerifyRemoveNcoil_Time = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify timing between 1 & 2 Sequence", (int)QiCommLib.SubTest.Sub_Test_4);
                 // This is the first negotiation phase in the capture. Its last SRQ/en packet
                 // supplies the count that the second sequence must repeat.
-                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation);
+                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (qIPhase_Neg != null)
                 {
                     int EndNegotaition = 0;
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         if (msgCoilPlace != null)
                         {
                             //Last EPT packet before coil placement
-                            QIMsg srqEN_78_COIL_Remove = QIPktData.qIMsgs.FindLast(x => x.msgType == MsgType.EPT && x.iMsgInd < msgCoilPlace.iMsgInd);
+                            QIMsg srqEN_78_COIL_Remove = QIPktData.qIMsgs.FindLast(x => x.msgType == MsgType.End_Power_Transfer && x.iMsgInd < msgCoilPlace.iMsgInd);
 
                             //UserPlacedPtx_confirmation Coil Place
                             AssersionMsg msg_UserPlacedPtxconfirmation = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > msgCoilPlace.iMsgInd && x.msgType == MsgType.UserPlacedPtxconfirmation);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             {
 
                                 //Get NegPhase
-                                QIPhaseControl qIPhase_Neg_End = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, qIPhase_Neg.index);
+                                QIPhaseControl qIPhase_Neg_End = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase_Neg.index);
 
                                 if (qIPhase_Neg_End != null)
                                 {

@@ -92,14 +92,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 // The starting point is the first ping phase that contains a signal strength
                 // packet. Every later phase search counts forward from a phase index found along
                 // this chain.
-                QIPhaseControl ExpectedInitIdentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, 0, 0, MsgType.SIG_STRNGTH);
+                QIPhaseControl ExpectedInitIdentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, 0, 0, MsgType.SIG_STRNGTH);
                 if (ExpectedInitIdentificationPhase != null)
                 {
                     QIMsg qIMsg_Neg_Mpp01 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(ExpectedInitIdentificationPhase, MsgType.SIG_STRNGTH, 1);
                     if (qIMsg_Neg_Mpp01 != null)
                     {
 
-                        QIPhaseControl PTxidentificationPhase_CFGXResponse = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.CFG_X_MPP);
+                        QIPhaseControl PTxidentificationPhase_CFGXResponse = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.CFG_X_MPP);
                         if (PTxidentificationPhase_CFGXResponse != null)
                         {
                             // This is the first optional configuration packet inside the
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                         // The search starts from the identification phase's index,
                                         // so the negotiation phase found follows that
                                         // identification.
-                                        QIPhaseControl Neg_ERROR_STATUS_RESET = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, PTxidentificationPhase_CFGXResponse.index, 0, MsgType.GET64_MANDATORY);
+                                        QIPhaseControl Neg_ERROR_STATUS_RESET = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, PTxidentificationPhase_CFGXResponse.index, 0, MsgType.GET64_MANDATORY);
                                         if (Neg_ERROR_STATUS_RESET != null)
                                         {
 
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                     // detach phase containing an EPT after the
                                                     // negotiation phase. The mapping points at that
                                                     // phase's first message.
-                                                    QIPhaseControl Neg_DetachPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Detach, Neg_ERROR_STATUS_RESET.index, 0, MsgType.EPT);
+                                                    QIPhaseControl Neg_DetachPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Detach, Neg_ERROR_STATUS_RESET.index, 0, MsgType.End_Power_Transfer);
                                                     if (Neg_DetachPhase != null)
                                                     {
                                                         ResVerifyNeg_PowerSignaRemoval.UpdateTestResult(TestResult.PASS);
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
 
                                                     //Getting PingPhase
-                                                    QIPhaseControl re_ping_phase = Neg_DetachPhase != null ? ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, Neg_DetachPhase.index, 0, MsgType.SIG_STRNGTH) : null;
+                                                    QIPhaseControl re_ping_phase = Neg_DetachPhase != null ? ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, Neg_DetachPhase.index, 0, MsgType.SIG_STRNGTH) : null;
                                                     if (re_ping_phase != null)
                                                     {
                                                         //Getting OP frequency
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                             // Re-identification is searched from the detach
                                                             // phase index, so the first identification phase
                                                             // cannot be matched again.
-                                                            QIPhaseControl PTxidentificationPhase_CFGXResponse_reident = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, Neg_DetachPhase.index, 0, MsgType.OPTIONAL_CONFIGURATION);
+                                                            QIPhaseControl PTxidentificationPhase_CFGXResponse_reident = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Neg_DetachPhase.index, 0, MsgType.OPTIONAL_CONFIGURATION);
 
                                                             if (PTxidentificationPhase_CFGXResponse_reident != null)
                                                             {

@@ -91,18 +91,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 QITestResult testTerminateEPT = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Tterminate", 6);
 
                 //negotiation phase is a sub phase of identification phase, this support is provided by  QIPacketCategoey
-                QIPhaseControl objIdentPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.SignalStrength);
+                QIPhaseControl objIdentPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Signal_Strength);
                 // A missing signal strength packet or identification phase is treated as a capture
                 // problem and reported as Error, not Fail.
                 if (objIdentPhase != null)
                 {
                     //3.2.14.3.15 Optional SS
-                    QIMsg objSS = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(objIdentPhase, MsgType.SignalStrength);
+                    QIMsg objSS = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(objIdentPhase, MsgType.Signal_Strength);
                     if (objSS != null)
                     {
                         // Searches from the start of the capture for a negotiation phase
                         // containing a status request.
-                        QIPhaseControl objNegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.Set_StatusRequest);
+                        QIPhaseControl objNegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Set_StatusRequest);
                         if (objNegoPhase != null)
                         {
                             //verify PRU response to cfg packet
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                         {
                                                             testobj.AddTest(testPrTxConfirmsPRURemoval);
                                                             //need to check for EPT/rst, in case variant spec is not properly mapped
-                                                            QIMsg objProposLast = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(objFailDetPhase.qIMsgs, MsgType.EPT, MsgDecodedEnum.EPTrstReason, (float)EPTReason.EndPowerTransferReceived);
+                                                            QIMsg objProposLast = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(objFailDetPhase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EPTrstReason, (float)EPTReason.EndPowerTransferReceived);
                                                             if (objProposLast != null)
                                                             {
                                                                 //GetT_terminate on time stamp of current test.

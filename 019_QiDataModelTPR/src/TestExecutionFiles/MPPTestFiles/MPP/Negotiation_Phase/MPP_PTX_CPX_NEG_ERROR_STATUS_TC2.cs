@@ -75,14 +75,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 QITestResult testTerminateEPT = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Tterminate", 6);
 
                 //negotiation phase is a sub phase of identification phase, this support is provided by  QIPacketCategoey
-                QIPhaseControl objIdentPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.SignalStrength);
+                QIPhaseControl objIdentPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Signal_Strength);
                 if (objIdentPhase != null)
                 {
                     //3.2.14.3.15 Optional SS
-                    QIMsg objSS = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(objIdentPhase, MsgType.SignalStrength);
+                    QIMsg objSS = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(objIdentPhase, MsgType.Signal_Strength);
                     if (objSS != null)
                     {
-                        QIPhaseControl objNegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.Set_StatusRequest);
+                        QIPhaseControl objNegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Set_StatusRequest);
                         if (objNegoPhase != null)
                         {
                             //verify PRU response to cfg packet
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             // Uses the EPT/rst with reason
                                             // EndPowerTransferReceived; an EPT with any other
                                             // reason is not accepted.
-                                            QIMsg objEPT = ObjComm.obj_MPPhelper.GetExpectedQIMessage(objFailDetPhase.qIMsgs, MsgType.EPT, MsgDecodedEnum.EPTrstReason, (float)EPTReason.EndPowerTransferReceived);
+                                            QIMsg objEPT = ObjComm.obj_MPPhelper.GetExpectedQIMessage(objFailDetPhase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EPTrstReason, (float)EPTReason.EndPowerTransferReceived);
                                             // A missing EPT/rst is reported as Error, never Fail.
                                             testPrTxConfirmsPRURemoval.UpdateTestResult(objEPT != null ? TestResult.PASS : TestResult.Error);
                                             // When no EPT is found, the result is mapped to the

@@ -95,10 +95,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             {
                 // Takes the first identification and configuration phase that holds an ID packet;
                 // the later phase lookups use its index as their starting point.
-                var initialQIphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID_CONFIG_NEG, 0, 0, MsgType.ID_PACKET);
+                var initialQIphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID_CONFIG_NEG, 0, 0, MsgType.Identification);
                 if (initialQIphase != null)
                 {
-                    var msgCount = ObjComm.obj_MPPhelper.GetExpectedQIMessage(initialQIphase.qIMsgs, MsgType.ID_PACKET, MsgDecodedEnum.PRCTL_ID_MajorVersion, -1);
+                    var msgCount = ObjComm.obj_MPPhelper.GetExpectedQIMessage(initialQIphase.qIMsgs, MsgType.Identification, MsgDecodedEnum.PRCTL_ID_MajorVersion, -1);
                     if (msgCount != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(test2, msgCount);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                     // Request code 240 selects the frequency-select SRQ; the last
                                     // one in the phase is used, so a retried request is judged by
                                     // its final attempt.
-                                    var SRQ_EN = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.SRQ_PACKET, MsgDecodedEnum.PRCTL_SRQ_Request, 240);
+                                    var SRQ_EN = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.PRCTL_SRQ_Request, 240);
                                     if (SRQ_EN != null)
                                     {
                                         var attribute = SRQ_EN.iMsgElements.GetMsgElement(MsgDecodedEnum.PRCTL_SRQ_Attribute);
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                             var SRQ_ACK = ObjComm.obj_MPPhelper.GetQImessageResponse(NegPhase.qIMsgs, SRQ_EN, MsgDecodedEnum.ANALYSIS_RSPRecvd);
                                             if (SRQ_ACK != null)
                                             {
-                                                if (SRQ_ACK.msgType == MsgType.ACK_PACKET)
+                                                if (SRQ_ACK.msgType == MsgType.ACK)
                                                 {
                                                     test10.UpdateTestResult(TestResult.PASS);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test10, SRQ_ACK,string.Format("PTx sent {0} response at {1}.", SRQ_ACK.msgType, StaticHelpers.FormatTime(SRQ_ACK.dStartTime, Units.MilliSecond)));
@@ -161,13 +161,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                                                     // Request code 0 is the end-negotiation SRQ, again
                                                     // taking the last one in the phase.
-                                                    var EN_Req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.SRQ_PACKET, MsgDecodedEnum.PRCTL_SRQ_Request, 0);
+                                                    var EN_Req = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.PRCTL_SRQ_Request, 0);
                                                     if (EN_Req != null)
                                                     {
                                                         var EN_Ack = ObjComm.obj_MPPhelper.GetQImessageResponse(NegPhase.qIMsgs, EN_Req, MsgDecodedEnum.ANALYSIS_RSPRecvd);
                                                         if (EN_Ack != null)
                                                         {
-                                                            if (EN_Ack.msgType == MsgType.ACK_PACKET)
+                                                            if (EN_Ack.msgType == MsgType.ACK)
                                                                 test12.UpdateTestResult(TestResult.PASS);
                                                             else
                                                                 test12.UpdateTestResult(TestResult.NOT_EXECUTED);
@@ -184,12 +184,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                         // Looked up from phase index 0 rather than after
                                                         // NegPhase, and it requires an EPT packet in the
                                                         // phase.
-                                                        var PTphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.EPT_PACKET);
+                                                        var PTphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
                                                         if (PTphase != null)
                                                         {
                                                             // The EPT code must be 12 for the end-power packet
                                                             // to count.
-                                                            var EPT_Rep = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PTphase.qIMsgs, MsgType.EPT_PACKET, MsgDecodedEnum.PRCTL_EPT_EPTCode, 12);
+                                                            var EPT_Rep = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PTphase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.PRCTL_EPT_EPTCode, 12);
                                                             if (EPT_Rep != null)
                                                             {
                                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test13, EPT_Rep, string.Format("Tester sent {0} packet at {1}.",EPT_Rep.msgType ,StaticHelpers.FormatTime(EPT_Rep.dStartTime, Units.MilliSecond)));

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                 // Takes the first negotiation phase in the whole capture, with no anchor phase
                 // before it.
-                QIPhaseControl phase_360kHz_NEG = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation);
+                QIPhaseControl phase_360kHz_NEG = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (phase_360kHz_NEG != null)
                 {
                     QIMsg qIMsg_GetExtXIDMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phase_360kHz_NEG.qIMsgs, MsgType.qIConfiguration_FF23, MsgDecodedEnum.qIConfiguration);
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     }
 
                     //reverted to 128kHz power transfer phase
-                    QIPhaseControl phase_128kHz_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, phase_360kHz_NEG.index, 0, MsgType.qIEndPowerTransfer_03);
+                    QIPhaseControl phase_128kHz_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, phase_360kHz_NEG.index, 0, MsgType.qIEndPowerTransfer_03);
                     if (phase_128kHz_PT != null)
                     {
                         // The 12 selects the EPT reason code that is taken as rep.
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         if (Result_EPT_rep != null)
                         {
                             //qIMsg_EPT is observed in FOP[2]
-                            QIPhaseControl qIMsgPhase_FOP2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection, phase_128kHz_PT.index, 0, MsgType.qIPowerReception_FF3F);
+                            QIPhaseControl qIMsgPhase_FOP2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection_Phase, phase_128kHz_PT.index, 0, MsgType.qIPowerReception_FF3F);
                             if (qIMsgPhase_FOP2 != null)
                             {
                                 resultTest5.UpdateTestResult(TestResult.PASS);

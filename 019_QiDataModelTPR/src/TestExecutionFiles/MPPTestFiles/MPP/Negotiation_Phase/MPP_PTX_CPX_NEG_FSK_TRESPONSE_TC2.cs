@@ -71,12 +71,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 QITestResult resultTest4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify tResponse timing for Get request PLAP ", 4);
                 QITestResult resultTest5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify tResponse timing for Get request PTx Estimated K ", 4);
 
-                QIPhaseControl phase_CALIBRATION = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.qIEndPowerTransfer_03);
+                QIPhaseControl phase_CALIBRATION = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.qIEndPowerTransfer_03);
                 if (phase_CALIBRATION != null)
                 {
                     // The negotiation phase must also contain a configuration packet; a phase
                     // without one is skipped.
-                    QIPhaseControl qIPhase_GET_XID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, phase_CALIBRATION.index, 0, MsgType.qIConfigurationPacket_FF24);
+                    QIPhaseControl qIPhase_GET_XID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, phase_CALIBRATION.index, 0, MsgType.qIConfigurationPacket_FF24);
                     if (qIPhase_GET_XID != null)
                     {
                         // No sub-selector is given here, so the last configuration request of any

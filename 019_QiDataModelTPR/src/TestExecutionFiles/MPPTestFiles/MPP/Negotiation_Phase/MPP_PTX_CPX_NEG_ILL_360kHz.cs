@@ -99,11 +99,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             {
                 case 14:
                     {
-                        return MsgType.SRQ;
+                        return MsgType.Specific_Request;
                     }
                 case 15:
                     {
-                        return MsgType.DSR;
+                        return MsgType.Data_Stream_Response;
                     }
                 case 16:
                     {
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     }
                 case 17:
                     {
-                        return MsgType.CE;
+                        return MsgType.Control_Error;
                     }
                 case 18:
                     {
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     }
                 case 24:
                     {
-                        return MsgType.SS;
+                        return MsgType.Signal_Strength;
                     }
                 case 25:
                     {
@@ -167,19 +167,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             List<byte> _illegalByteList = new List<byte>();
             // Each case's payload length differs from what a valid packet of that type carries, so
             // the transmitter should ignore it.
-            if (illegalMsgType == MsgType.SS)
+            if (illegalMsgType == MsgType.Signal_Strength)
             {
-                _illegalByteList.Add((byte)MsgType.SS);
+                _illegalByteList.Add((byte)MsgType.Signal_Strength);
                 _illegalByteList.Add((byte)0x09);
             }
-            else if (illegalMsgType == MsgType.SRQ)
+            else if (illegalMsgType == MsgType.Specific_Request)
             {
-                _illegalByteList.Add((byte)MsgType.SRQ);
+                _illegalByteList.Add((byte)MsgType.Specific_Request);
                 _illegalByteList.Add((byte)0x10);
             }
-            else if (illegalMsgType == MsgType.DSR)
+            else if (illegalMsgType == MsgType.Data_Stream_Response)
             {
-                _illegalByteList.Add((byte)MsgType.DSR);
+                _illegalByteList.Add((byte)MsgType.Data_Stream_Response);
                 _illegalByteList.Add((byte)0x10);
             }
             else if (illegalMsgType == MsgType.CSR)
@@ -187,9 +187,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 _illegalByteList.Add((byte)MsgType.CSR);
                 _illegalByteList.Add((byte)0x10);
             }
-            else if (illegalMsgType == MsgType.CE)
+            else if (illegalMsgType == MsgType.Control_Error)
             {
-                _illegalByteList.Add((byte)MsgType.CE);
+                _illegalByteList.Add((byte)MsgType.Control_Error);
                 _illegalByteList.Add((byte)0xFF);
             }
             else if (illegalMsgType == MsgType.Wrong_EPT_EPTrst)

@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 // added below must be the same one passed to startTestCase_MPP.
                 var secondaryCoil = CoilType.SecondCoil2;
                 //Put Testcase specific steps here
-                ObjComm.startTestCase_MPP(4, secondaryCoil, MPP_TestCase_Phase.Negotiation, true, true, null, (int)ComplianceSubtestEnum.NONE, 0, false, true, -1);
+                ObjComm.startTestCase_MPP(4, secondaryCoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, null, (int)ComplianceSubtestEnum.NONE, 0, false, true, -1);
 
                 //Method to remove Primary coil
                 ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.PrimaryCoil, true, true, false);
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 QITestResult itest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ACK response for SRQ/egpl packet", 3);
                 // Finds the negotiation phase that contains an ECAP message; if it is null, no
                 // communication with the PTx is assumed.
-                var phase_negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, AppFrameWork.Phase_Type.NEGOTIATION_PHASE, 0, 0, AppFrameWork.MsgType.ECAP, 0);
+                var phase_negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, AppFrameWork.Phase_Type.Negotiation_phase, 0, 0, AppFrameWork.MsgType.Extended_Power_Receiver_Capabilities, 0);
                 if (phase_negotiation != null)
                 {
                     // Takes the last XCAP GET request in the phase, so a retried request is judged
@@ -140,8 +140,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         // is reported as a missing XCAP response.
                         if (expectedResponseMessage != null && expectedResponseMessage.msgType == AppFrameWork.MsgType.XDATA)
                         {
-                            QIMsgElement ne_negotiableLoadPower = expectedResponseMessage.iMsgElements.GetMsgElement(MsgDecodedEnum.NEGOTIABLE_LOAD_POWER);
-                            QIMsgElement ne_potentialLoadPower = expectedResponseMessage.iMsgElements.GetMsgElement(MsgDecodedEnum.POTENTIAL_LOAD_POWER);
+                            QIMsgElement ne_negotiableLoadPower = expectedResponseMessage.iMsgElements.GetMsgElement(MsgDecodedEnum.Negotiable_Load_Power);
+                            QIMsgElement ne_potentialLoadPower = expectedResponseMessage.iMsgElements.GetMsgElement(MsgDecodedEnum.Potential_Load_Power);
                             var esdfvalue = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<int>(AppFrameWork.ESDFElement.MaximumPtxMultiPowerTransferPower);
                             if (ne_negotiableLoadPower != null && ne_potentialLoadPower != null)
                             {
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             {
                 // Selects the negotiation phase that contains the power request, so both checks
                 // below read from that same phase.
-                var phase = ObjComm.obj_MPPhelper.getPhaseWithExpectedMssg(QiPktData.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, MsgType.ELOAD_POWER, MsgDecodedEnum.POWER, 243);
+                var phase = ObjComm.obj_MPPhelper.getPhaseWithExpectedMssg(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.ELOAD_POWER, MsgDecodedEnum.POWER, 243);
                 Validate_Srq_Egpl_response(iTest1, phase);
                 Validate_ECAP_Power_With_ESDF(iTest2, phase);
             }
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 {
                     // The tester's ECAP message only gates the result; if it is absent the check
                     // is NotExecuted even when a power request exists.
-                    ask = qIPhase_Neg.qIMsgs.Find(x => x.msgType == MsgType.ECAP && x.IsTesterMsg);
+                    ask = qIPhase_Neg.qIMsgs.Find(x => x.msgType == MsgType.Extended_Power_Receiver_Capabilities && x.IsTesterMsg);
                     expectedAsk = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Neg.qIMsgs, MsgType.ELOAD_POWER, MsgDecodedEnum.POWER, 243);
                     if (expectedAsk != null)
                         response = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_Neg.qIMsgs, expectedAsk, MsgDecodedEnum.MSGTYPE);
@@ -343,7 +343,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 {
                     // ptxPotentialLoadPower is dereferenced without a null check; if the element
                     // is missing, the catch only logs it and itest1 keeps its default result.
-                    var ptxPotentialLoadPower = response.iMsgElements.GetMsgElement(MsgDecodedEnum.POTENTIAL_LOAD_POWER);
+                    var ptxPotentialLoadPower = response.iMsgElements.GetMsgElement(MsgDecodedEnum.Potential_Load_Power);
 
                     int maxLoadPower = AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<int>(ESDFElement.MaximumPtxMultiPowerTransferPower);
                     // The match is exact with no tolerance, the same rule as the older mode.

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 QITestResult test15 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : In 360kHz MPP negotiation, verify tester is sending Get request for PTx XID and its response", 8);
 
 
-                var initialQIphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID_CONFIG_NEG, 0, 0, MsgType.ID_PACKET);
+                var initialQIphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID_CONFIG_NEG, 0, 0, MsgType.Identification);
                 if (initialQIphase != null)
                 {
                     // test2 is marked Pass here, but the identification check below may overwrite
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     test2.UpdateTestResult(TestResult.PASS);
                     test2.UpdateTestDesc("Tester entered identification and configuration phase.");
 
-                    var msgCount = ObjComm.obj_MPPhelper.GetExpectedQIMessage(initialQIphase.qIMsgs, MsgType.ID_PACKET, MsgDecodedEnum.PRCTL_ID_MajorVersion, -1);
+                    var msgCount = ObjComm.obj_MPPhelper.GetExpectedQIMessage(initialQIphase.qIMsgs, MsgType.Identification, MsgDecodedEnum.PRCTL_ID_MajorVersion, -1);
                     if (msgCount != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(test2, msgCount);
@@ -101,13 +101,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                             // Unlike the sibling test, the negotiation phase here must contain an
                             // SRQ packet to match.
-                            var NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEG_NEGOTIATION, initialQIphase.index, 0, MsgType.SRQ_PACKET);
+                            var NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEG_NEGOTIATION, initialQIphase.index, 0, MsgType.Specific_Request);
                             if (NegPhase != null)
                             {
 
                                 // Request code 240 is the frequency-select SRQ; attribute 1 below
                                 // is taken as the 360 kHz preference.
-                                var SRQ_Freqsel = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.SRQ_PACKET, MsgDecodedEnum.PRCTL_SRQ_Request, 240);
+                                var SRQ_Freqsel = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.PRCTL_SRQ_Request, 240);
                                 if (SRQ_Freqsel != null)
                                 {
                                     var attribute = SRQ_Freqsel.iMsgElements.GetMsgElement(MsgDecodedEnum.PRCTL_SRQ_Attribute);
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                         var SRQ_ACK = ObjComm.obj_MPPhelper.GetQImessageResponse(NegPhase.qIMsgs, SRQ_Freqsel, MsgDecodedEnum.ANALYSIS_RSPRecvd);
                                         if (SRQ_ACK != null)
                                         {
-                                            if (SRQ_ACK.msgType == MsgType.ACK_PACKET)
+                                            if (SRQ_ACK.msgType == MsgType.ACK)
                                             {
                                                 test10.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test10, SRQ_ACK, string.Format("PTx sent {0} at {1}.", SRQ_ACK.msgType, StaticHelpers.FormatTime(SRQ_ACK.dStartTime, Units.MilliSecond)));
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                 // This uses the first matching end-negotiation SRQ,
                                                 // while the sibling test takes the last one; with
                                                 // retries they can pick different packets.
-                                                var EN_Req = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegPhase.qIMsgs, MsgType.SRQ_PACKET, MsgDecodedEnum.PRCTL_SRQ_Request, 0);
+                                                var EN_Req = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.PRCTL_SRQ_Request, 0);
                                                 if (EN_Req != null)
                                                 {
                                                     var EN_Ack = ObjComm.obj_MPPhelper.GetQImessageResponse(NegPhase.qIMsgs, EN_Req, MsgDecodedEnum.ANALYSIS_RSPRecvd);
@@ -138,16 +138,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                         // The whole post-switch sequence is checked only if
                                                         // end of negotiation is ACKed. Any other reply skips
                                                         // everything from test12 onward.
-                                                        if (EN_Ack.msgType == MsgType.ACK_PACKET)
+                                                        if (EN_Ack.msgType == MsgType.ACK)
                                                         {
                                                             // No EPT-packet filter and no start index, so the
                                                             // first power-transfer phase is used.
-                                                            var PTphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER);
+                                                            var PTphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                                                             if (PTphase != null)
                                                             {
                                                                 // EPT code 12 marks the end-power packet that ends
                                                                 // 128 kHz operation before renegotiation.
-                                                                var EPT_Rep = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PTphase.qIMsgs, MsgType.EPT_PACKET, MsgDecodedEnum.PRCTL_EPT_EPTCode, 12);
+                                                                var EPT_Rep = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PTphase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.PRCTL_EPT_EPTCode, 12);
                                                                 if (EPT_Rep != null)
                                                                 {
                                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test12, EPT_Rep, string.Format("Tester sent {0} packet at {1}.", EPT_Rep.msgType, StaticHelpers.FormatTime(EPT_Rep.dStartTime, Units.MilliSecond)));
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                     var NewnegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID_CONFIG_NEG, PTphase.index);
                                                                     if (NewnegPhase != null)
                                                                     {
-                                                                        var MsgID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NewnegPhase.qIMsgs, MsgType.ID_PACKET, MsgDecodedEnum.PRCTL_ID_MajorVersion, -1);
+                                                                        var MsgID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NewnegPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.PRCTL_ID_MajorVersion, -1);
                                                                         if (MsgID != null)
                                                                         {
                                                                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(test13, MsgID);

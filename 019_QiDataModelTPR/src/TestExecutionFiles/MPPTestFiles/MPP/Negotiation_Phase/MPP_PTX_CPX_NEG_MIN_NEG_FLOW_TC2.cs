@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 // The coil type given here must be the same one passed to the guided flow command
                 // and to the validation helper. Otherwise the captured messages are interpreted
                 // against a different coil.
-                ObjComm.startTestCase_MPP(9, clCoilTypetouse, MPP_TestCase_Phase.MPP_Negotiation,true, true);
+                ObjComm.startTestCase_MPP(9, clCoilTypetouse, MPP_TestCase_Phase.Negotiation_Phase,true, true);
                 // Initialization is exited before the guided flow command is sent, so the flow
                 // starts from a known state.
                 ObjComm.Pol_UserInteractions(TestAction.ExitInitialization);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                 // The search for the first identification phase starts at phase index 0 and is
                 // anchored on a PTx ID message.
-                QIPhaseControl NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.PTX_ID);
+                QIPhaseControl NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.PTX_ID);
                 if (NegotiationPhase != null)
                 {
                     subResult1.UpdateTestResult(TestResult.PASS);
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             // The search begins at the index of the first negotiation phase, so
                             // the frequency request must come after the initial identification. A
                             // selection phase captured earlier is ignored.
-                            QIPhaseControl phase128khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection, NegotiationPhase.index, 0, MsgType.SRQ_FreqSelection);
+                            QIPhaseControl phase128khz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection_Phase, NegotiationPhase.index, 0, MsgType.SRQ_FreqSelection);
                             if (phase128khz != null)
                             {
                                 // The last matching frequency selection request is taken, so when
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                         if (ackForEndnegpkt.msgType == MsgType.ACK)
                                                         {
                                                             //SRQ EndNeg Packet
-                                                            QIPhaseControl SRQ360Negpkt = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer);
+                                                            QIPhaseControl SRQ360Negpkt = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                                                             if (SRQ360Negpkt != null)
                                                             {
                                                                 // The end-of-negotiation request is searched for
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                     // index, so only the renegotiation that follows the
                                                                     // frequency switch is matched. The first negotiation
                                                                     // phase cannot be matched here.
-                                                                    QIPhaseControl MPPnegotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, SRQ360Negpkt.index);
+                                                                    QIPhaseControl MPPnegotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, SRQ360Negpkt.index);
                                                                     if (MPPnegotiationphase != null)
                                                                     {
                                                                         // Sub-tests 6 and 7 repeat the identification checks
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                                 testobj.AddTest(subTest7);
 
                                                                                 //360 khz Negotiation phase
-                                                                                QIPhaseControl Negotiation360Khzphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection, MPPnegotiationphase.index);
+                                                                                QIPhaseControl Negotiation360Khzphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection_Phase, MPPnegotiationphase.index);
                                                                                 if (Negotiation360Khzphase != null)
                                                                                 {
                                                                                     QIMsg Ecappkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Negotiation360Khzphase.qIMsgs, MsgType.MPP_OpCmd_ECAP, MsgDecodedEnum.ACK);

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                
                 // The first ID phase in the capture is taken as the 128 kHz identification and
                 // configuration phase.
-                QIPhaseControl QIPHase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID, 0, 0, MsgType.Identification_Packet, 0);
+                QIPhaseControl QIPHase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification, 0);
 
                 if (QIPHase_ID != null)
                 {
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     // Index -1 is passed as the occurrence value when looking up the
                     // identification packet; the same is done for the extended ID and for the 360
                     // kHz packets.
-                    QIMsg QIms_ID_XID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIPHase_ID.qIMsgs, MsgType.Identification_Packet, MsgDecodedEnum.IDEN, -1);
+                    QIMsg QIms_ID_XID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QIPHase_ID.qIMsgs, MsgType.Identification, MsgDecodedEnum.IDEN, -1);
                     if (QIms_ID_XID != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(QITR_ID, QIms_ID_XID);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                             // The negotiation phase is searched from the index of the ID phase
                             // just found, tying it to the 128 kHz identification that precedes it.
-                            QIPhaseControl Neg_QIPHase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEG, QIPHase_ID.index, 0, MsgType.BPP_Power_Control_Hold_Off);
+                            QIPhaseControl Neg_QIPHase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, QIPHase_ID.index, 0, MsgType.BPP_Power_Control_Hold_Off);
                             if (Neg_QIPHase != null)
                             {
 
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                             // The power-transfer phase is looked up from the
                                                             // start of the capture rather than from the
                                                             // negotiation phase index.
-                                                            QIPhaseControl PW_QIPHase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PT);
+                                                            QIPhaseControl PW_QIPHase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
                                                             if (PW_QIPHase != null)
                                                             {
@@ -211,10 +211,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                     QITR_full_NEG.UpdateTestResult(TestResult.Compliant);
                                                                     testobj.AddTest(QITR_full_NEG, true);
                                                                     //frequency 360
-                                                                    QIPhaseControl ID360QIPHase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ID, PW_QIPHase.index);
+                                                                    QIPhaseControl ID360QIPHase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PW_QIPHase.index);
                                                                     if (ID360QIPHase != null)
                                                                     {
-                                                                        QIMsg QIms_ID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ID360QIPHase.qIMsgs, MsgType.Identification_Packet, MsgDecodedEnum.IDEN, -1);
+                                                                        QIMsg QIms_ID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ID360QIPHase.qIMsgs, MsgType.Identification, MsgDecodedEnum.IDEN, -1);
                                                                         if (QIms_ID != null)
                                                                         {
                                                                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(QITR_360_ID, QIms_ID);
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                                                                                 // The 360 kHz negotiation phase is searched from the
                                                                                 // index of the 360 kHz ID phase.
-                                                                                QIPhaseControl Neg360QIPHase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEG, ID360QIPHase.index);
+                                                                                QIPhaseControl Neg360QIPHase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ID360QIPHase.index);
                                                                                 if (Neg360QIPHase != null)
                                                                                 {
                                                                                     // The last Get request carrying SRQ_EN with value 3

@@ -97,14 +97,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 QITestResult tstTesterGet = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : In 360kHz MPP negotiation, verify tester is sending Get request PTx ECAP and its response", 7);
 
                 //tester Identification
-                QIPhaseControl qINegID_Config_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Idenfication_Config, 0, 0, MsgType.XID);
+                QIPhaseControl qINegID_Config_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Idenfication_Config, 0, 0, MsgType.Extended_Identification);
                 if (qINegID_Config_Phase != null)
                 {
                     tstTesterIDPkt1.UpdateTestResult(TestResult.PASS);
                     tstTesterIDPkt1.UpdateTestDesc("Tester entered identification and configuration phase.");
 
                     //check for identification packet
-                    QIMsg QIXID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qINegID_Config_Phase.qIMsgs, MsgType.XID, MsgDecodedEnum.idMajorVersion);
+                    QIMsg QIXID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qINegID_Config_Phase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.idMajorVersion);
                     if (QIXID != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(tstTesterIDPkt1, QIXID);
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                         // The extended identification packet is recognised by its xidSelector
                         // field within the same phase as the ID packet.
-                        QIMsg QIExtXID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qINegID_Config_Phase.qIMsgs, MsgType.ExtendedXID, MsgDecodedEnum.xidSelector);
+                        QIMsg QIExtXID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qINegID_Config_Phase.qIMsgs, MsgType.ExtendedXID, MsgDecodedEnum.XID_Selector);
                         if (QIExtXID != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(tstTesterXIDMsg1, QIExtXID);
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                         if (QIRequestEnACK.msgType == MsgType.ReqAck)
                                                         {
                                                             //Verify EPT/requsest
-                                                            QIPhaseControl tprPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer);
+                                                            QIPhaseControl tprPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                                                             if (tprPhase != null)
                                                             {
                                                                 // The EPT request is looked up inside the power
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                     if (nego_Phase2 != null)
                                                                     {
                                                                         //check for identification packet
-                                                                        QIMsg QIXID_360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(nego_Phase2.qIMsgs, MsgType.XID, MsgDecodedEnum.idMajorVersion);
+                                                                        QIMsg QIXID_360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(nego_Phase2.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.idMajorVersion);
                                                                         if (QIXID_360 != null)
                                                                         {
                                                                             // The verification result is followed by an explicit
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                                             tstTesterIDPkt2.UpdateTestResult(TestResult.PASS);
                                                                             testobj.AddTest(tstTesterIDPkt2);
 
-                                                                            QIMsg QIExtXID_360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(nego_Phase2.qIMsgs, MsgType.ExtendedXID, MsgDecodedEnum.xidSelector);
+                                                                            QIMsg QIExtXID_360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(nego_Phase2.qIMsgs, MsgType.ExtendedXID, MsgDecodedEnum.XID_Selector);
                                                                             if (QIExtXID_360 != null)
                                                                             {
                                                                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(tstTesterExtIDPkt2, QIExtXID_360);

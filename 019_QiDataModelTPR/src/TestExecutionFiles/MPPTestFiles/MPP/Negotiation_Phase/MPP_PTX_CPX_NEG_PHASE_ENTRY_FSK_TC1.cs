@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             {
                 var secondaryCoil = CoilType.SecondCoil2;
                 //Put Testcase specific steps here
-                ObjComm.startTestCase_MPP(5, secondaryCoil, MPP_TestCase_Phase.Negotiation, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP(5, secondaryCoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
 
                 //Method to remove Primary coil
                 ObjComm.Pol_UserInteractions(TestAction.Remove, CoilType.PrimaryCoil, true, true, false);
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                 // Identification and extended identification packets are looked for in the
                 // selection phase only.
-                QIPhaseControl phase0 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.SELECTION_PHASE);
+                QIPhaseControl phase0 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection_Phase);
                 if (phase0 != null)
                 {
                     var identificationMessage = ObjComm.obj_MPPhelper.GetExpectedQIMessage(phase0.qIMsgs, MsgType.COM_PROTVERSION, MsgDecodedEnum.COM_PROTOCOL_MAJ_VER_KEY, -1);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     // missing packet shows up as NotExecuted rather than being left out.
                     testobj.AddTest(itest1);
 
-                    QIMsg xIdentificationmessage = ObjComm.obj_MPPhelper.GetExpectedQIMessage(phase0.qIMsgs, MsgType.XID, MsgDecodedEnum.EXTENDED_IDENTIFICATION, -1);
+                    QIMsg xIdentificationmessage = ObjComm.obj_MPPhelper.GetExpectedQIMessage(phase0.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.EXTENDED_IDENTIFICATION, -1);
                     if (xIdentificationmessage != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest2, xIdentificationmessage, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                     else
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                     // The search starts from the selection phase index, so the negotiation phase
                     // must follow it.
-                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, phase0.index);
+                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, phase0.index);
                     if (qIPhase_Neg != null)
                     {
                         itest3.UpdateTestResult(TestResult.PASS);
@@ -182,17 +182,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
         private void ValidateRepingAfterNegPhase(QITestResult testobj, QIvalidationhelper QIPktData, QITestResult itest8, QIPhaseControl qIPhase_Neg)
         {
             // of kind normal ept_rep            
-            var tempRep = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.EPT_REP_PHASE, qIPhase_Neg.index, 0, MsgType.EPT, 0);
+            var tempRep = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.EPT_REP_PHASE, qIPhase_Neg.index, 0, MsgType.End_Power_Transfer, 0);
 
             if (tempRep != null)
             {
                 // Takes the last EPT message with the reason value in its search arguments inside
                 // the EPT/rep phase that follows negotiation.
-                var EPT_rep = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(tempRep.qIMsgs, MsgType.EPT, MsgDecodedEnum.REASON, 12, -1);
+                var EPT_rep = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(tempRep.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.Reason, 12, -1);
                 if (EPT_rep != null)
                 {
                     // find powerphase
-                    var tempPowerPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerPhase, tempRep.index, 0, MsgType.SIG_STRENGTH, 0);
+                    var tempPowerPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerPhase, tempRep.index, 0, MsgType.Signal_Strength, 0);
 
                     if (tempPowerPhase1 != null)
                     {

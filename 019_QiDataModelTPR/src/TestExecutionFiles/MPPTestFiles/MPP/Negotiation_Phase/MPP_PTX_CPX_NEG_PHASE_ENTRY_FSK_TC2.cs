@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             if (testCase.TestResultObject.m_IsSelected)
             {
                 var coltype = CoilType.RefinedCoil;
-                ObjComm.startTestCase_MPP(5, coltype, MPP_TestCase_Phase.PowerTransfer, true, true, null, EnumHelper.GetSubTestIDFromENUM((Enum)testCase.TestCaseEnum), 0, false, true, -1);
+                ObjComm.startTestCase_MPP(5, coltype, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, EnumHelper.GetSubTestIDFromENUM((Enum)testCase.TestCaseEnum), 0, false, true, -1);
                 ObjComm.Pol_UserInteractions(TestAction.DisplayMessage, CoilType.LegacyCoil, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.WaitVerification, coltype, true, true, false);
                 // Blocks until valid messages arrive or the wait limits run out. Whatever was
@@ -93,15 +93,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 // Every later phase is searched starting from the index of the phase found before
                 // it. This keeps the matches in capture order, so changing one anchor moves every
                 // check after it.
-                QIPhaseControl qIPhase_Ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.EPT_rep);
+                QIPhaseControl qIPhase_Ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.EPT_rep);
                
                 if (qIPhase_Ping != null)
                 {
-                    QIPhaseControl qIPhase_Id = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDPhase, qIPhase_Ping.index);
+                    QIPhaseControl qIPhase_Id = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhase_Ping.index);
                     if(qIPhase_Id != null)
                     {
                         //1.10.3.5 - check 1 version packet - 8.0, 21- 01
-                        QIMsg qITestData1_Id = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Id.qIMsgs, MsgType.ID_packet, MsgDecodedEnum.ID_VERSION, -1);
+                        QIMsg qITestData1_Id = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Id.qIMsgs, MsgType.Identification, MsgDecodedEnum.ID_VERSION, -1);
                         if (qITestData1_Id != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(TestResult1, qITestData1_Id, 2, 0, -1, 1, -1, -1);
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             TestResult1.UpdateTestDesc("Identification packet was not found. Verify setup and rerun.");
                         }
                         testobj.AddTest(TestResult1);
-                        QIMsg qITestData2_Xid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Id.qIMsgs, MsgType.NegoPXIDPacket, MsgDecodedEnum.XID_SELECTOR, -1);
+                        QIMsg qITestData2_Xid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_Id.qIMsgs, MsgType.NegoPXIDPacket, MsgDecodedEnum.XID_Selector, -1);
                         if (qITestData2_Xid != null)
                         {
                             // The value 254 is the expected XID selector. Each -1 passed here

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 var coltype = CoilType.RefinedCoil;
                 // Differs from TC2 only in the first argument, 6 instead of 5, which selects a
                 // different tester sequence.
-                ObjComm.startTestCase_MPP(6, coltype, MPP_TestCase_Phase.PowerTransfer, true, true, null, EnumHelper.GetSubTestIDFromENUM((Enum)testCase.TestCaseEnum), 0, false, true, -1);
+                ObjComm.startTestCase_MPP(6, coltype, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, EnumHelper.GetSubTestIDFromENUM((Enum)testCase.TestCaseEnum), 0, false, true, -1);
                 ObjComm.Pol_UserInteractions(TestAction.DisplayMessage, CoilType.LegacyCoil, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.WaitVerification, coltype, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -84,12 +84,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                 // No start index is given here, so this takes the first ID phase in the whole
                 // capture.
-                QIPhaseControl qIPhase_ID1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDPhase);
+                QIPhaseControl qIPhase_ID1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
 
                 if (qIPhase_ID1 != null)
                 {
                     //1.10.3.5 - check 1 version packet - 8.0, 21- 01
-                    QIMsg qITestData1_Id = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID1.qIMsgs, MsgType.ID_packet, MsgDecodedEnum.ID_VERSION, -1);
+                    QIMsg qITestData1_Id = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID1.qIMsgs, MsgType.Identification, MsgDecodedEnum.ID_VERSION, -1);
                     if (qITestData1_Id != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(TestResult1, qITestData1_Id, 2, 0, -1, 1, -1, -1);
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                     testobj.AddTest(TestResult1);
 
                     //1.11.8.5 - check xid - 8.0, 21- 02
-                    QIMsg qITestData2_Xid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID1.qIMsgs, MsgType.NegoPXIDPacket, MsgDecodedEnum.XID_SELECTOR, -1);
+                    QIMsg qITestData2_Xid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID1.qIMsgs, MsgType.NegoPXIDPacket, MsgDecodedEnum.XID_Selector, -1);
                     if (qITestData2_Xid != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(TestResult2, qITestData2_Xid, 254, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
@@ -130,20 +130,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                             if (qITestData4_response != null && qITestData4_response.msgType == MsgType.GET_UUID)
                             {
                                 TestResult3.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult3, qITestData4_response, "Tester sent " + qITestData4_response.msgType + " at " + qITestData4_response.dStartTime.FormatTime(Units.msec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult3, qITestData4_response, "Tester sent " + qITestData4_response.msgType + " at " + qITestData4_response.dStartTime.FormatTime(Units.MILLI));
 
                                 testobj.AddTest(TestResult3);
 
-                                QIPhaseControl qIPhase_Start = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PingPhase, qIPhase_Ping.index);
+                                QIPhaseControl qIPhase_Start = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, qIPhase_Ping.index);
 
                                 if (qIPhase_Start != null)
                                 {
                                     TestResult4.UpdateTestResult(TestResult.PASS);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult4, qIPhase_Start.qIMsgs.First(), "PTx entered ping phase at " + qIPhase_Start.qIMsgs.First().dStartTime.FormatTime(Units.msec) + ".");
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult4, qIPhase_Start.qIMsgs.First(), "PTx entered ping phase at " + qIPhase_Start.qIMsgs.First().dStartTime.FormatTime(Units.MILLI) + ".");
 
                                     testobj.AddTest(TestResult4);
 
-                                    QIPhaseControl qIPhase_ID2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDPhase, qIPhase_Start.index);
+                                    QIPhaseControl qIPhase_ID2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhase_Start.index);
 
                                     if (qIPhase_ID2 != null)
                                     {
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                 // The mapping is written before the bit-length
                                                 // verdict and is overwritten by one of the branches
                                                 // below.
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult5, qITestData5_MPP_ACK, "PTx sent MPP-ACK response at " + qITestData5_MPP_ACK.dStartTime.FormatTime(Units.usec) + ".");
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult5, qITestData5_MPP_ACK, "PTx sent MPP-ACK response at " + qITestData5_MPP_ACK.dStartTime.FormatTime(Units.MICRO) + ".");
 
                                                 QIPhaseControl QIPhase_IDph = QIPktData.QIPhaseControl.Find(x => x.index > qIPhase_ID2.index);
                                                 // Finds the operating-frequency assertion that
@@ -210,13 +210,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                         // second ID phase, and requires an SRQ message. It may
                                         // therefore match a negotiation phase earlier than the
                                         // re-ping.
-                                        QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ExplicitPowerControl, qIPhase_ID1.index, 0, MsgType.SRQ);
+                                        QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ExplicitPowerControl, qIPhase_ID1.index, 0, MsgType.Specific_Request);
                                         if (qIPhase_Neg != null)
                                         {
                                             // The argument 1 restricts this to the last SRQ whose
                                             // frequency-index field matches the value the helper
                                             // filters on.
-                                            QIMsg qITestDat15_F = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Neg.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_FREQUENCYINDEX,1);
+                                            QIMsg qITestDat15_F = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Neg.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_FREQUENCYINDEX,1);
                                             if (qITestDat15_F != null)
                                             {
                                                 QIMsg qITestData6_F = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_Neg.qIMsgs, qITestDat15_F , MsgDecodedEnum.DATARESPONSE);
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                         // The enable request is searched only after the
                                                         // frequency-select request has been acknowledged.
                                                         // Otherwise TestResult7 is never added.
-                                                        QIMsg qITestDat15_En = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Neg.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_EN,0);
+                                                        QIMsg qITestDat15_En = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(qIPhase_Neg.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_EN,0);
                                                         if (qITestDat15_En != null)
                                                         {
                                                             QIMsg qITestData6_En = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_Neg.qIMsgs, qITestDat15_En, MsgDecodedEnum.DATARESPONSE);
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                         // The power transfer phase is searched only after a
                                         // negotiation phase was found. Without one, TestResult8 is
                                         // recorded as aborted.
-                                        QIPhaseControl qIPhase_Pt = qIPhase_Neg != null ? ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, qIPhase_Neg.index, 0, MsgType.EPT_rep) : null;
+                                        QIPhaseControl qIPhase_Pt = qIPhase_Neg != null ? ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhase_Neg.index, 0, MsgType.EPT_rep) : null;
 
                                         if (qIPhase_Pt != null)
                                         {
@@ -308,7 +308,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                                 // Digital_Ping follows the power transfer phase. The
                                                 // EPT/rep above only gates this check and adds
                                                 // nothing to the result mapping itself.
-                                                QIPhaseControl qIPhase_Pg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PingPhase, qIPhase_Pt.index, 0, MsgType.Digital_Ping);
+                                                QIPhaseControl qIPhase_Pg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, qIPhase_Pt.index, 0, MsgType.Digital_Ping);
                                                 if (qIPhase_Pg != null)
                                                 {
                                                     TestResult8.UpdateTestResult(TestResult.PASS);

@@ -102,12 +102,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 // The anchor is the first power transfer phase that ends with End Power Transfer.
                 // Starting from index 0 means an earlier capture session is never used as the
                 // anchor.
-                QIPhaseControl phase_CALIBRATION = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.qIEndPowerTransfer_03);
+                QIPhaseControl phase_CALIBRATION = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.qIEndPowerTransfer_03);
                 if (phase_CALIBRATION != null)
                 {
                     // The ping phase is searched only after the power transfer anchor, so ID and
                     // XID are taken from the re-entry and not from the initial ping.
-                    QIPhaseControl qIPhase_SelectXID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, phase_CALIBRATION.index);
+                    QIPhaseControl qIPhase_SelectXID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, phase_CALIBRATION.index);
                     if (qIPhase_SelectXID != null)
                     {
                         QIMsg result_IDmsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_SelectXID.qIMsgs, MsgType.qIIdentificationPacket_0600, MsgDecodedEnum.qIIdentificationPacket);
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                         //=========================================GET XID==============================================================
 
                         //Adding Test Case:4 
-                        QIPhaseControl qIPhase_GET_XID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, qIPhase_SelectXID.index);
+                        QIPhaseControl qIPhase_GET_XID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase_SelectXID.index);
                         if (qIPhase_GET_XID != null)
                         {
                             // Uses the last configuration request in the phase, so a repeated GET
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                                     //====================================================================================
 
                                     //==================================STARTS AT 128 kHz=========================================
-                                    QIPhaseControl qIPhase_098_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, qIPhase_GET_XID.index);
+                                    QIPhaseControl qIPhase_098_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, qIPhase_GET_XID.index);
                                     if (qIPhase_098_ID != null)
                                     {
                                         resultTest5.UpdateTestResult(TestResult.PASS);

@@ -129,13 +129,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             {
                 // Starting index 0 makes this the first matching power transfer phase in the
                 // capture; the failure text calls it the 128kHz one.
-                QIPhaseControl powerTransferPhaseDetails = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhasePowerTransfer, 0, 0, MsgType.MPP_TX_MSG);
+                QIPhaseControl powerTransferPhaseDetails = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.MPP_TX_MSG);
 
                 if (powerTransferPhaseDetails != null)
                 {
                     // The search starts at the index of the phase above, so negotiation messages
                     // captured before it are never matched.
-                    QIPhaseControl phaseNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhaseNegotiation, powerTransferPhaseDetails.index, 0, MsgType.MPP_RX_MSG);
+                    QIPhaseControl phaseNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, powerTransferPhaseDetails.index, 0, MsgType.MPP_RX_MSG);
 
                     if (phaseNeg != null)
                     {
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
 
                         // The search starts after negotiation using MPP_TX_MSG2 so it finds the
                         // later power transfer phase and not the one found first.
-                        QIPhaseControl powerTransferPhasePhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhasePowerTransfer, phaseNeg.index, 0, MsgType.MPP_TX_MSG2);
+                        QIPhaseControl powerTransferPhasePhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, phaseNeg.index, 0, MsgType.MPP_TX_MSG2);
 
                         if (powerTransferPhasePhase360 != null)
                         {

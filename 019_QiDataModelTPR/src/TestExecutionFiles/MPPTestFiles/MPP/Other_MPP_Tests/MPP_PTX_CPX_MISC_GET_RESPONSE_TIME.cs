@@ -118,11 +118,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             {
                 // The first power transfer phase from index 0; its index limits where negotiation
                 // is looked for.
-                QIPhaseControl powerTransferPhaseDetails = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhasePowerTransfer, 0, 0, MsgType.MPP_TX_MSG);
+                QIPhaseControl powerTransferPhaseDetails = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.MPP_TX_MSG);
 
                 if (powerTransferPhaseDetails != null)
                 {
-                    QIPhaseControl phaseNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhaseNegotiation, powerTransferPhaseDetails.index, 0, MsgType.MPP_RX_MSG);
+                    QIPhaseControl phaseNeg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, powerTransferPhaseDetails.index, 0, MsgType.MPP_RX_MSG);
 
                     if (phaseNeg != null)
                     {
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                         
                         // The later phase is looked for after negotiation using MPP_TX_MSG2; if it
                         // is missing, requests 5 and 6 are never timed.
-                        QIPhaseControl powerTransferPhasePhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhasePowerTransfer, phaseNeg.index, 0, MsgType.MPP_TX_MSG2);
+                        QIPhaseControl powerTransferPhasePhase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, phaseNeg.index, 0, MsgType.MPP_TX_MSG2);
 
                         if (powerTransferPhasePhase360 != null)
                         {

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                         // the session starts.
                         int packetlog = (int)FWAppObj.FWHost.ConfigurationFile.LoadCfgProperty(ConfigurationItem.RPCB);
                         ObjComm.objTester.ObjTesterAPI.configureRPCB(packetlog);
-                        ObjComm.startTestCase_MPP(9, voltagecoil, MPP_TestCase_Phase.PowerTransfer, true, true);
+                        ObjComm.startTestCase_MPP(9, voltagecoil, MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
 
 
                         ObjComm.Pol_UserInteractions(TestAction.ApplySettings, CoilType.TX, true, true);
@@ -141,11 +141,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                     AssersionMsg msg_xce_trained = QiPktData.FWassersionMsgs.Find(x => (x.iMsgInd > qIPhasecontrol_XTPSneg.qIMsgs.First().iMsgInd) && x.msgType == MsgType.DurningPowerTransfer);
                     QIPhaseControl qIPhase_PT = null;
                     if (msg_xce_idealLast != null)
-                        qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msg_xce_idealLast, Phase_Type.PowerTransfer);
+                        qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msg_xce_idealLast, Phase_Type.Power_transfer_Phase);
                     // The communications assertion is tried first; the power-transfer assertion is
                     // used only when that gives no phase.
                     if (qIPhase_PT == null && msg_xce_trained != null)
-                        qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msg_xce_trained, Phase_Type.PowerTransfer);
+                        qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msg_xce_trained, Phase_Type.Power_transfer_Phase);
 
                     if (qIPhase_PT != null)
                     {
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Over_Current_Protec
                                                 // The value is logged as a measurement even when it
                                                 // is over the limit, so the report keeps the actual
                                                 // reading.
-                                                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_OCP_TPR_AC_COIL_Current, AsnMsgEngLast_TPRCoilCurrent.dStartTime.ToString(), dTPRCoilCurrentValue, Measurement_Unit.Ampere, Measurement_Unit_Prefix.Milli));
+                                                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_OCP_TPR_AC_COIL_Current, AsnMsgEngLast_TPRCoilCurrent.dStartTime.ToString(), dTPRCoilCurrentValue, Measurement_Unit.Amps, Measurement_Unit_Prefix.Milli));
                                             }
                                             else
                                             {

@@ -173,11 +173,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                 if (startPT != null)
 
-                    qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, startPT, Phase_Type.PowerTransferPhase);
+                    qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, startPT, Phase_Type.Power_transfer_Phase);
 
                 if (qIPhase_PT == null && startnego != null)
 
-                    qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, startnego, Phase_Type.PowerTransferPhase);
+                    qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, startnego, Phase_Type.Power_transfer_Phase);
 
                 if (qIPhase_PT != null)
 
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                         //verify CE
 
-                        var tempMsg = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal.iMsgInd && x.msgType == MsgType.CE);
+                        var tempMsg = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal.iMsgInd && x.msgType == MsgType.Control_Error);
 
                         if (tempMsg != null)
 
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                             //verify Ul
 
-                            var tempMsg = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal_100.iMsgInd && x.msgType == MsgType.CE);
+                            var tempMsg = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal_100.iMsgInd && x.msgType == MsgType.Control_Error);
 
                             if (tempMsg != null)
 
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
                                     testobj.AddTest(itestStabilize250, true);
 
 
-                                    var tempMsg250 = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal_250.iMsgInd && x.msgType == MsgType.CE);
+                                    var tempMsg250 = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal_250.iMsgInd && x.msgType == MsgType.Control_Error);
 
                                     if (tempMsg250 != null)
 
@@ -412,7 +412,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
 
                                             // verify Ul 
-                                            var tempMsg500 = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal_500.iMsgInd && x.msgType == MsgType.CE);
+                                            var tempMsg500 = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < Msgxce_ideal_500.iMsgInd && x.msgType == MsgType.Control_Error);
 
                                             if (tempMsg500 != null)
 
@@ -563,7 +563,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.PTx_ComBook_Connect
 
                 // The voltage is also stored as a measurement, keyed by its start time as a
                 // string.
-                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.LoadVoltage, dstarttime.ToString(), measuredLoadvoltage, Measurement_Unit.V, Measurement_Unit_Prefix.Actual));
+                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Load_Voltage, dstarttime.ToString(), measuredLoadvoltage, Measurement_Unit.Volt, Measurement_Unit_Prefix.Actual));
 
             }
 

@@ -91,15 +91,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                 #endregion
 
                 //Ping phase should contain signal strength packet
-                var negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping,0,0, MsgType.SignalStrength);
+                var negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase,0,0, MsgType.Signal_Strength);
                 if(negPhase != null)
                 {
-                    var signalStrengthPkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(negPhase, MsgType.SignalStrength);
+                    var signalStrengthPkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(negPhase, MsgType.Signal_Strength);
                     if (signalStrengthPkt != null)
                     {
                         // The identification phase is located by its XID packet, and the
                         // configuration packet must be inside that same phase.
-                        var ConfigurationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0,0, MsgType.XID);
+                        var ConfigurationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0,0, MsgType.Extended_Identification);
                         if (ConfigurationPhase != null)
                         {
                             var ConfigrationPhasepkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(ConfigurationPhase, MsgType.Configuration);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                                 // The response is looked up among that phase's messages, matched
                                 // by decoded message type.
                                 var responsetoConfiguraionpacket = ObjComm.obj_MPPhelper.GetQImessageResponse(ConfigurationPhase.qIMsgs, ConfigrationPhasepkt, 
-                                                                            MsgDecodedEnum.MsgType);
+                                                                            MsgDecodedEnum.Type);
                                 if(responsetoConfiguraionpacket != null)
                                 {
                                     // CFGAck1, CFGAck2 and CFGMPP1 all pass. Any other response
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                                         // The negotiation phase is searched from the
                                         // identification phase's index onward and must contain
                                         // GetErrorStatus.
-                                        var powerTransferphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ConfigurationPhase.index, 0, MsgType.GetErrorStatus);
+                                        var powerTransferphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ConfigurationPhase.index, 0, MsgType.GetErrorStatus);
                                         if (powerTransferphase != null)
                                         {
                                             // Only a GetErrorStatus request whose requested data

@@ -87,12 +87,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                 QITestResult itestXIDSelector = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify XID selector and restricted fields", 2);
                 QITestResult itestPRurdr = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Uro dropping below 200 mV (pk-pk)", 3);
 
-                QIPhaseControl qIPhase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.SelectionPhase, ExpectedmsginPhase: MsgType.Identification);
+                QIPhaseControl qIPhase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Selection_Phase, ExpectedmsginPhase: MsgType.Identification);
 
                 if (qIPhase_ID != null)
                 {
                     #region verify Identification packet
-                    QIMsg idPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID.qIMsgs, MsgType.Identification, MsgDecodedEnum.MSG_ID);
+                    QIMsg idPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID.qIMsgs, MsgType.Identification, MsgDecodedEnum.ID);
 
 
 
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                     #region verify  XID packet
                     // 254 is passed both as the expected XID value and to the packet search that
                     // finds it.
-                    QIMsg xidPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID.qIMsgs, MsgType.ExtendedIdentification, MsgDecodedEnum.MSG_XID, 254);
+                    QIMsg xidPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MSG_XID, 254);
 
 
                     if (xidPacket != null)
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
 
                         // The negotiation phase must directly follow the identification phase by
                         // index; a later, unrelated negotiation does not count.
-                        var negoPhase = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.NegotiationPhase && x.index == qIPhase_ID.index + 1);
+                        var negoPhase = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.Negotiation_phase && x.index == qIPhase_ID.index + 1);
 
                         #region verify Pr urdr
 

@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                             }
                             // The measurement is recorded for both pass and fail, keyed by the
                             // start time of the 0xFE2 message.
-                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tNoPower, msgpingandshutdwnList[i].dStartTime.ToString(),global_timesecdiff, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tnopower, msgpingandshutdwnList[i].dStartTime.ToString(),global_timesecdiff, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                             
                         }
                     }

@@ -91,15 +91,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
             try
             {
                 //Identification phase should contain Id packet
-                var Id_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.ID);
+                var Id_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification);
                 if (Id_phase != null)
                 {
-                    var IDpacket = Id_phase.qIMsgs.Find(x => x.msgType == MsgType.ID);
+                    var IDpacket = Id_phase.qIMsgs.Find(x => x.msgType == MsgType.Identification);
                     if (IDpacket != null)
                     {
                         // An XID inside the identification phase makes the run inconclusive, not
                         // failed, since the expected sequence was not produced.
-                        var XIDenum = Id_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.XID); //check if XID is found, to be considered an error
+                        var XIDenum = Id_phase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Extended_Identification); //check if XID is found, to be considered an error
                         if (XIDenum == null)
                         {
                             checkXIDpacketAfterID.UpdateTestResult(TestResult.PASS);
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                                 if (Shutdown != null)
                                 {
                                     //get ping
-                                    var Negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, detahphase.index, 0, MsgType.ReShutdwnPing);
+                                    var Negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, detahphase.index, 0, MsgType.ReShutdwnPing);
                                     // Only the first re-ping after the detach is timed.
                                     var pingafterdetach = Negotiationphase?.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.ReShutdwnPing); //taking the first reping
                                     if (pingafterdetach != null)
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                                         // The comparison with 0.05 implies this value is in
                                         // seconds. For example, 0.072 passes and is reported as 72
                                         // ms.
-                                        double Tnopower = ObjComm.obj_MPPhelper.VerifyTimingParams(Shutdown, pingafterdetach, MPP_TimingParam.tNOPower);
+                                        double Tnopower = ObjComm.obj_MPPhelper.VerifyTimingParams(Shutdown, pingafterdetach, MPP_TimingParam.tNopower);
                                         ObjComm.obj_MPPhelper.LogCoilChnlData(Shutdown.dStartTime, Shutdown.dStopTime, ""); //Log
                                         if (Tnopower >= 0.05)
                                             tnopowervalidation.UpdateTestResult(TestResult.PASS);
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
 
                                         // The measurement is stored in ms, keyed by the re-ping
                                         // start time.
-                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tNoPower, pingafterdetach.dStartTime.ToString(),Tnopower, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tnopower, pingafterdetach.dStartTime.ToString(),Tnopower, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                                     }
                                     else
                                     {

@@ -80,10 +80,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
 
                 // The last negotiation phase is used, so an earlier aborted negotiation in the
                 // same capture does not anchor the search.
-                QIPhaseControl qIPhase_Neg = QiPktData.QIPhaseControl.FindLast((x => (x.PhaseType == Phase_Type.PHASE_NEGOTIATION)));
+                QIPhaseControl qIPhase_Neg = QiPktData.QIPhaseControl.FindLast((x => (x.PhaseType == Phase_Type.Negotiation_phase)));
                 if (qIPhase_Neg != null)
                 {
-                    QIPhaseControl qIPhase_PTX = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PHASE_POWER_TRANSFER, qIPhase_Neg.index, 0, MsgType.QI_MSG_FORWARD_ACTIVE, 0);
+                    QIPhaseControl qIPhase_PTX = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhase_Neg.index, 0, MsgType.QI_MSG_FORWARD_ACTIVE, 0);
                     if (qIPhase_PTX != null)
                     {
                         // verify pwr Stability...
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                             // Dither-info assertions whose description contains "Depth" are
                             // skipped, and the first one after stabilisation with period data is
                             // taken.
-                            AssersionMsg msgFrequencyValues = QiPktData.FWassersionMsgs.Find((x => (x.msgType == MsgType.QI_ASSERTION_DITHER_INFO && x.iMsgInd > XCE_Ideal_assertion.iMsgInd && !x.MsgDesc.Contains("Depth") && x.Fop_Tperiod.Count > 0)));                            
+                            AssersionMsg msgFrequencyValues = QiPktData.FWassersionMsgs.Find((x => (x.msgType == MsgType.Dither && x.iMsgInd > XCE_Ideal_assertion.iMsgInd && !x.MsgDesc.Contains("Depth") && x.Fop_Tperiod.Count > 0)));                            
                             // At least 16 periods are needed because the glitch filter and its
                             // fallback both work on 16-sample windows.
                             if (msgFrequencyValues != null && msgFrequencyValues.Fop_Tperiod.Count >= 16)
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                 {
                                     frequency_Verification.UpdateTestResult(TestResult.PASS);
                                     frequency_Verification.UpdateTestDescWithoutDecimalRounding("Measured Ftol is " + dFtol.ToString("0.00000") + " and it is with in limit [<= 0.0015].");
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Dither_Frequency_Deviation, msgFrequencyValues.dStartTime.ToString(), dFtol, Measurement_Unit.FREQUENCY, Measurement_Unit_Prefix.NONE));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Dither_Frequency_Deviation, msgFrequencyValues.dStartTime.ToString(), dFtol, Measurement_Unit.FREQUENCY, Measurement_Unit_Prefix.None));
                                 }
                                 else
                                 {

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                     double dlimit1 = valueChkLst[2];
                     double dlimit2 = valueChkLst[3];
 
-                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PHASE_NEGOTIATION, 0, 0, MsgType.QI_MSG_REVERSE_POWER_LIMIT, 0);
+                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.QI_MSG_REVERSE_POWER_LIMIT, 0);
 
                     if (qIPhase_Neg != null)
                     {
@@ -102,12 +102,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                         AssersionMsg msgLoadStep = QiPktData.FWassersionMsgs.Find((x => (x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd) && (x.msgType == MsgType.QI_ASSERTION_PWR_CONSISTENCY_CHECK)));
                         QIPhaseControl qIPhase_PT = null;
                         if (XCE_Ideal_assertion != null)
-                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, XCE_Ideal_assertion, Phase_Type.PHASE_POWER_TRANSFER);
+                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, XCE_Ideal_assertion, Phase_Type.Power_transfer_Phase);
 
                         // The load-step consistency assertion is a fallback anchor when no
                         // ideal-power assertion maps to a power-transfer phase.
                         if (qIPhase_PT == null && msgLoadStep != null)
-                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msgLoadStep, Phase_Type.PHASE_POWER_TRANSFER);
+                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, msgLoadStep, Phase_Type.Power_transfer_Phase);
 
                         if (qIPhase_PT != null)
                         {
@@ -150,19 +150,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         {
                                             isCorrectVolvalue.UpdateTestResult(TestResult.PASS);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(isCorrectVolvalue, qMsg.GlobalPktIndex, dActualY, (dActualY + cnt), string.Format("Measured {0} is {1}V at {2} and it is greater than or equal to Vlim [{3}V].", strVrect, dVoltage.ToString(strPowerFormat), dActualY.FormatTime(),dlimit1));
-                                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Voltage, dActualY.ToString(), dVoltage, Measurement_Unit.VOLTAGE, Measurement_Unit_Prefix.NONE));
+                                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Voltage, dActualY.ToString(), dVoltage, Measurement_Unit.VOLTAGE, Measurement_Unit_Prefix.None));
                                             testobj.AddTest(isCorrectVolvalue, true);
 
                                             // The current check passes only if a constant-current
                                             // load step of the expected mA appears in the capture.
                                             // The measured current itself is reported, not
                                             // compared.
-                                            AssersionMsg msgExactload = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, dParameter2, EloadMode.CC, -1);
+                                            AssersionMsg msgExactload = ObjComm.obj_MPPhelper.Get_ExactloadMessageIn_mA(QiPktData.FWassersionMsgs, dParameter2, EloadMode.CC_Mode, -1);
                                             if (msgExactload != null)
                                             {
                                                 isCorrectIlvalue.UpdateTestResult(TestResult.PASS);
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(isCorrectIlvalue, qMsg.GlobalPktIndex, dActualY, (dActualY + cnt), "Measured " + strIrect + " is " + dcurrent.FormatCurrent() + " at " + dActualY.FormatTime());
-                                                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Current, dActualY.ToString(), dcurrent, Measurement_Unit.CURRENT, Measurement_Unit_Prefix.NONE));
+                                                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Current, dActualY.ToString(), dcurrent, Measurement_Unit.CURRENT, Measurement_Unit_Prefix.None));
                                                 testobj.AddTest(isCorrectIlvalue, true);
 
                                                 double p = dPower;
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                     isCorrectPvalue.UpdateTestDesc(string.Format("Measured {0} is {1} at {2} and it is less than Plim {3}W.", strPrect, p.FormatPower(), dActualY.FormatTime(), dlimit2));
                                                 }
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(isCorrectPvalue, qMsg.GlobalPktIndex, dActualY, (dActualY + cnt), "");
-                                                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Power_rect, dActualY.ToString(), p, Measurement_Unit.POWER, Measurement_Unit_Prefix.NONE));
+                                                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Power_rect, dActualY.ToString(), p, Measurement_Unit.POWER, Measurement_Unit_Prefix.None));
 
                                                 testobj.AddTest(isCorrectPvalue, true);
                                             }

@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                         testobj.UpdateTestResult(TestResult.PASS);
                         
                         var measureType = GetVrectEnumFromTestName(seq);
-                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(measureType, timeSInSeconds.ToString(), maxVrect,Measurement_Unit.V, Measurement_Unit_Prefix.NA));
+                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(measureType, timeSInSeconds.ToString(), maxVrect,Measurement_Unit.Volt, Measurement_Unit_Prefix.NA));
                     }
                     else
                     {
@@ -247,13 +247,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
             switch (seq)
             {
 	            case 1:
-                    measurmentResult = MeasurmentType.VrectRef_0;
+                    measurmentResult = MeasurmentType.Vrect_ref_0;
                     break;
 	            case 2:
-                    measurmentResult = MeasurmentType.VrectRef_1;
+                    measurmentResult = MeasurmentType.Vrect_ref_1;
                     break;
 	            case 3:
-                    measurmentResult = MeasurmentType.VrectRef_2;
+                    measurmentResult = MeasurmentType.Vrect_ref_2;
                     break;
 	            default:
 	                break;

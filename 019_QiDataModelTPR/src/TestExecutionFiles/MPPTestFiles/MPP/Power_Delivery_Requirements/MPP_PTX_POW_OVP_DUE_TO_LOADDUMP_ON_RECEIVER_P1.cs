@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 string timeformat = "##.##0";
 
                 // check negotiation phase 
-                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase, 0, 0, MsgType.ASSERTION_PP_STATE, 0);
+                QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.ASSERTION_PP_STATE, 0);
                 if (qIPhase_Neg != null)
                 {
                     // Both assertions are searched only after the negotiation phase starts, so
@@ -104,11 +104,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                     // prepare the expected load and voltage regulation
                     double loadCurrentInmA = 584, loadVoltage = 12;
                     if (expectedSS != null)
-                        qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, expectedSS, Phase_Type.PowerTransfer, 0);
+                        qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, expectedSS, Phase_Type.Power_transfer_Phase, 0);
                     // The power transfer phase is found from the SS ping assertion first; the
                     // MPRESP ping assertion is the fallback when the first finds nothing.
                     if (qIPhase_PT == null && expectedMRP != null)
-                        qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, expectedMRP, Phase_Type.PowerTransfer, 0);
+                        qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, expectedMRP, Phase_Type.Power_transfer_Phase, 0);
 
                         // check PT phase
                     if (qIPhase_PT != null)
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                     VrectMax = Math.Round(VrectMax, 3);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(test5Obj, maxVrectPkt.GlobalPktIndex, (maxVrectPkt.dStartTime - 8 / (double)1000), (maxVrectPkt.dStartTime - 8 / (double)1000 + 3 / (double)1000), $"Measured Vrect_Max voltage is: {VrectMax.ToString(timeformat)}V, limit [<20.4V].");
 
-                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Maximum_Vrect_Measurement, (maxVrectPkt.dStartTime - 8 / (double)1000).ToString(), VrectMax,Measurement_Unit.V, Measurement_Unit_Prefix.NA));
+                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Maximum_Vrect_Measurement, (maxVrectPkt.dStartTime - 8 / (double)1000).ToString(), VrectMax,Measurement_Unit.Volt, Measurement_Unit_Prefix.NA));
                                                 }
                                                 else
                                                 {

@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                         if (Irect_1_assertion != null)
                         {
                             testVerify_TargetLoadCurrentSwitch.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerify_TargetLoadCurrentSwitch, Irect_1_assertion, "Target load current switched at " + Irect_1_assertion.dStartTime.FormatTime(Units.Milli));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testVerify_TargetLoadCurrentSwitch, Irect_1_assertion, "Target load current switched at " + Irect_1_assertion.dStartTime.FormatTime(Units.MILLI));
                             testobj.AddTest(testVerify_TargetLoadCurrentSwitch);
 
                             // Verify expected sequences after new Irect

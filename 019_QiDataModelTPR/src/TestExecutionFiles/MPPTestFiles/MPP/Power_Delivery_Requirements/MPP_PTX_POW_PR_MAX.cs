@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // A helper is added only when the test case is selected. With none added,
                 // ValidateTest reports NotComplete instead of calling ValidateSubTest.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
             }
 
             // The service is stopped whether or not the case was selected, so a run never leaves
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 int TargetLoad = 400;//400mA
 
                 //Localize the result from the expected point of negotiation based on the control error clear message and also the first ASK 
-                var qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, (MsgType)0xFF8400, 0);
+                var qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, (MsgType)0xFF8400, 0);
                 // With no negotiation phase, nothing after it can be located, so only this one
                 // sub-result is recorded.
                 if (qIPhase_Neg != null)
@@ -122,9 +122,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                     var CCT_B = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd && (int)x.msgType == 4095);
                     QIPhaseControl PowerTransferphase = null;
                     if (CCT != null)
-                        PowerTransferphase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, CCT, Phase_Type.Power_Transfer, 0);
+                        PowerTransferphase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, CCT, Phase_Type.Power_transfer_Phase, 0);
                     if (PowerTransferphase == null && CCT_B != null)
-                        PowerTransferphase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, CCT_B, Phase_Type.Power_Transfer, 0);
+                        PowerTransferphase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, CCT_B, Phase_Type.Power_transfer_Phase, 0);
                     if (PowerTransferphase != null)
                     {
                         // CCT is searched again from the start of the power-transfer phase. The
@@ -151,11 +151,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                 // Rounding happens after the limit check, so it affects only the
                                 // text shown.
                                 vtOutMinMax[0] = Math.Round(vtOutMinMax[0], 3);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(InitialLoadVRECT, msgXCE_stable.GlobalPktIndex, stablerectvolttime, stablerectvolttime + max15STime, "Vrect target " + vtOutMinMax[0].ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(stablerectvolttime, Units.ms) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(InitialLoadVRECT, msgXCE_stable.GlobalPktIndex, stablerectvolttime, stablerectvolttime + max15STime, "Vrect target " + vtOutMinMax[0].ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(stablerectvolttime, Units.MILLI) + ".");
                                 testobj.AddTest(InitialLoadVRECT, true);
 
                                 ControlStabilitySubResult.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ControlStabilitySubResult, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime, Units.ms) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ControlStabilitySubResult, msgXCE_stable, "Stable XCE packet found at: " + StaticHelpers.FormatTime(msgXCE_stable.dStartTime, Units.MILLI) + ".");
                                 testobj.AddTest(ControlStabilitySubResult, true);
 
                                 double[] grangeandvinvlimit = getGRangeAndVINVLimit(EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             // The window shown starts at reply start minus the
                                             // threshold time and spans the measured gap, matching
                                             // where VRECT was sampled.
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VRECT1SubResult, getRequest_InverterReply.GlobalPktIndex, getRequest_InverterReply.dStartTime - beforethreshtime, getRequest_InverterReply.dStartTime - beforethreshtime + betweentwosk, "VRECT-1 is  " + vrectValue.ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(getRequest_InverterReply.dStartTime - beforethreshtime, Units.ms) + ".");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VRECT1SubResult, getRequest_InverterReply.GlobalPktIndex, getRequest_InverterReply.dStartTime - beforethreshtime, getRequest_InverterReply.dStartTime - beforethreshtime + betweentwosk, "VRECT-1 is  " + vrectValue.ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(getRequest_InverterReply.dStartTime - beforethreshtime, Units.MILLI) + ".");
                                             VRECT1SubResult.UpdateTestResult(TestResult.PASS);
                                         }
                                         else
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                 ObjComm.obj_MPPhelper.GetStableRectifiedValueBetweenASkAndFSK(getRequest_Sw_Inverter_2_Reply.dStartTime, out double vrectValue_2, out double freq_2, out stablevrect, threshouldtime, threshouldtimediff, "");
                                                 if (vrectValue_2 > 0)
                                                 {
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VRECT2SubResult, getRequest_Sw_Inverter_2_Reply.GlobalPktIndex, getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime, getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime + threshouldtimediff, "VRECT-2 is  " + vrectValue_2.ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime, Units.ms) + ".");
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(VRECT2SubResult, getRequest_Sw_Inverter_2_Reply.GlobalPktIndex, getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime, getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime + threshouldtimediff, "VRECT-2 is  " + vrectValue_2.ToString(energy_format) + "V found at: " + StaticHelpers.FormatTime(getRequest_Sw_Inverter_2_Reply.dStartTime - threshouldtime, Units.MILLI) + ".");
                                                     VRECT2SubResult.UpdateTestResult(TestResult.PASS);
                                                     testobj.AddTest(VRECT2SubResult, true);
 

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 enCoilType = CoilType.PRX_FCC_P;
 
                 //Tester should load Ptx
-                ObjComm.startTestCase_MPP(10, enCoilType, MPP_TestCase_Phase.Power_Transfer);
+                ObjComm.startTestCase_MPP(10, enCoilType, MPP_TestCase_Phase.Power_Transfer_Phase);
 
                 // The board is removed before the device is loaded, so the capture starts from an
                 // unloaded surface.
@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 //Get all messages after end of Ping Phase
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, enCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, enCoilType));
             }
             // The service is stopped even when the test is not selected, to pair with
             // Start_Service above.
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 string str = "##.##0";
                 //Validate Id Packet and Xid packt
                 int qIPhase_ID_360 = 0;
-                QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.CE);
+                QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Control_Error);
                 // When no power transfer phase is found, the search bound falls back to the last
                 // phase index, so the whole capture is searched for identification phases.
                 int ptPhase_index = (PT_Phase_1?.index) ?? (QiPktData.QIPhaseControl.Count - 1);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 // 360kHz sequence, because the 128kHz sequence is expected to come first.
                 QIPhaseControl x_Phase_360kHz = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index
                                                                            && x.PhaseType == Phase_Type.IdntConfig
-                                                                           && x.qIMsgs.Find(y => y.msgType == MsgType.XID) != null);
+                                                                           && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
 
                 // The same fallback applies here: without a 360kHz candidate, every phase below
                 // the last index qualifies as a 128kHz candidate.
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                 // for 360kHz, so a strict "<" is used on the index.
                 QIPhaseControl x_Phase_128kHz = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360
                                                                                   && x.PhaseType == Phase_Type.IdntConfig
-                                                                                  && x.qIMsgs.Find(y => y.msgType == MsgType.XID) != null);
+                                                                                  && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
                 // When only one identification phase with an XID exists, it is reported as the
                 // 128kHz sequence, and the 360kHz check then reports its phase as missing.
                 if (x_Phase_128kHz == null)
@@ -129,13 +129,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
 
                 if (x_Phase_128kHz != null)
                 {
-                    QIMsg msgID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(x_Phase_128kHz.qIMsgs, MsgType.ID, MsgDecodedEnum.PWRClss);
+                    QIMsg msgID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(x_Phase_128kHz.qIMsgs, MsgType.Identification, MsgDecodedEnum.PWRClss);
                     if (msgID != null)
                     {
                         // The identification checks for both frequencies use the same arguments,
                         // so the two sequences are held to the same expected values.
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(res_IDPkt_128kHz, msgID, 2);
-                        QIMsg msgXID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(x_Phase_128kHz.qIMsgs, MsgType.XID, MsgDecodedEnum.VendorSpecificVal, 1);
+                        QIMsg msgXID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(x_Phase_128kHz.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.VendorSpecificVal, 1);
                         if (msgXID != null)
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(res_IDPkt_128kHz, msgXID, 254, 1);
                         else
@@ -193,17 +193,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
 
                 if (x_Phase_360kHz != null)
                 {
-                    QIMsg msgID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(x_Phase_360kHz.qIMsgs, MsgType.ID, MsgDecodedEnum.PWRClss);
+                    QIMsg msgID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(x_Phase_360kHz.qIMsgs, MsgType.Identification, MsgDecodedEnum.PWRClss);
                     if (msgID != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(res_IDPkt_360kHz, msgID, 2);
-                        QIMsg msgXID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(x_Phase_360kHz.qIMsgs, MsgType.XID, MsgDecodedEnum.VendorSpecificVal, 1);
+                        QIMsg msgXID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(x_Phase_360kHz.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.VendorSpecificVal, 1);
                         if (msgXID != null)
                         {                             
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(res_IDPkt_360kHz, msgXID, 254, 1);
                             // The PCH packet is only looked for in the 360kHz sequence, not in the
                             // 128kHz one.
-                            QIMsg msgPCH = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(x_Phase_360kHz, MsgType.PCH, 1);
+                            QIMsg msgPCH = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(x_Phase_360kHz, MsgType.Power_Control_Hold_off, 1);
                             //Verify PCH
                             if (msgPCH != null)
                             {
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                     // Uses the last CE packet before the ideal comparator result
                                     // as the stable point. The rectified voltage and the final
                                     // load search are both measured from this packet.
-                                    QIMsg msgXCE_stable = PT_Phase_1.qIMsgs.FindLast(x => x.msgType == MsgType.CE && x.iMsgInd < msg_xce_ideal_last.iMsgInd);
+                                    QIMsg msgXCE_stable = PT_Phase_1.qIMsgs.FindLast(x => x.msgType == MsgType.Control_Error && x.iMsgInd < msg_xce_ideal_last.iMsgInd);
                                     if (msgXCE_stable != null)
                                     {
                                         ObjComm.obj_MPPhelper.GetStableRectifiedValues_during_XCE(msgXCE_stable.dStartTime, out double Vrect, out double VOut, out double Irect, out double tStable, out double Dur, "");
@@ -307,7 +307,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
 
                                         //TC start from load ramp
                                         List<QIMsg> lst_CE_2mins = PT_Phase_1.qIMsgs.FindAll(x => x.iMsgInd > loadRamp.iMsgInd
-                                                                                                    && x.msgType == MsgType.CE
+                                                                                                    && x.msgType == MsgType.Control_Error
                                                                                                     && x.iMsgInd < msg_xce_ideal_last.iMsgInd);
                                         if (lst_CE_2mins.Count() >= 40)
                                         {
@@ -326,7 +326,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             // Searches the whole capture, not just the power
                                             // transfer phase, for the last RP8 packet before the
                                             // stable point.
-                                            QIMsg msgRP8_ideal = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < msg_xce_ideal_last.iMsgInd && x.msgType == MsgType.RP8);
+                                            QIMsg msgRP8_ideal = QiPktData.qIMsgs.FindLast(x => x.iMsgInd < msg_xce_ideal_last.iMsgInd && x.msgType == MsgType._8_bit_Received_Power);
                                             if (msgRP8_ideal != null)
                                             {
                                                 double Prec_idealCE = msgRP8_ideal.iMsgElements.GetMsgElement(MsgDecodedEnum.PRXRectifiedPwr).DecodedVal;
@@ -367,7 +367,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             // that message stops. With the load message stopping
                                             // at 500 s, a packet stopping at 619 s is kept and one
                                             // stopping at 621 s is dropped.
-                                            IEnumerable<QIMsg> lstRP8_after800ma = PT_Phase_1.qIMsgs.FindAll(q => q.iMsgInd > t_fLoadMsg.iMsgInd && q.msgType == MsgType.RP8
+                                            IEnumerable<QIMsg> lstRP8_after800ma = PT_Phase_1.qIMsgs.FindAll(q => q.iMsgInd > t_fLoadMsg.iMsgInd && q.msgType == MsgType._8_bit_Received_Power
                                                                                                                   && q.dStopTime <= t_fLoadMsg.dStopTime + 120);
                                             // Builds the duration text used in the final result
                                             // description: if the captured RP8 packets span at

@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                     double measVrect = 0;
                     double measVout = 0;
                     double measImRx = 0, measlInd = 0, measlRed = 0;
-                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.configurationcontrol, 0);
+                    QIPhaseControl qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.configurationcontrol, 0);
                     // Without a negotiation phase there is no start point for any search, so only
                     // the communication step is reported.
                     if (qIPhase_Neg != null)
@@ -139,9 +139,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
 
                         QIPhaseControl qIPhase_PT = null;
                         if (XceIdeal_or_timeout != null)
-                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, XceIdeal_or_timeout, Phase_Type.Power_Transfer);
+                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, XceIdeal_or_timeout, Phase_Type.Power_transfer_Phase);
                         if (qIPhase_PT == null && power_transfer_compleated != null)
-                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, power_transfer_compleated, Phase_Type.Power_Transfer);
+                            qIPhase_PT = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, power_transfer_compleated, Phase_Type.Power_transfer_Phase);
 
                         if (qIPhase_PT != null)
                         {
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                             if (XceIdeal_or_Timeout_1?.msgType == MsgType.FWasst_Timeout)
                                             {
                                                 //Find xceIdel or timeout received after the msg_InitialLoadmA.
-                                                QIMsg XcePacket_1 = qIPhase_PT.qIMsgs.FindLast(x => x.iMsgInd < XceIdeal_or_Timeout_1.iMsgInd && x.msgType == MsgType.XCE);
+                                                QIMsg XcePacket_1 = qIPhase_PT.qIMsgs.FindLast(x => x.iMsgInd < XceIdeal_or_Timeout_1.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
                                                 if (XcePacket_1 != null)
                                                 {
                                                     initialCond.UpdateTestResult(TestResult.PASS);
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                         if (XceIdeal_or_Timeout_2?.msgType == MsgType.FWasst_Timeout)
                                                         {
                                                             //Find xceIdel or timeout received after the msg_2ndmA_InitialLoad.
-                                                            QIMsg XcePacket_2 = qIPhase_PT.qIMsgs.FindLast(x => x.iMsgInd < XceIdeal_or_Timeout_2.iMsgInd && x.msgType == MsgType.XCE);
+                                                            QIMsg XcePacket_2 = qIPhase_PT.qIMsgs.FindLast(x => x.iMsgInd < XceIdeal_or_Timeout_2.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
                                                             if (XcePacket_2 != null)
                                                             {
                                                                 newCondition.UpdateTestResult(TestResult.PASS);
@@ -311,7 +311,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                                                     // Only tester XCE packets starting within 2 s after
                                                                     // the new-condition XCE ends are used to find the
                                                                     // extreme Vrect.
-                                                                    List<QIMsg> qiMsgs = qIPhase_PT.qIMsgs.FindAll(x => x.iMsgInd > XcePacket_2.iMsgInd && x.IsTesterMsg && x.dStartTime <= (XcePacket_2.dStopTime + 2) && x.msgType == MsgType.XCE);
+                                                                    List<QIMsg> qiMsgs = qIPhase_PT.qIMsgs.FindAll(x => x.iMsgInd > XcePacket_2.iMsgInd && x.IsTesterMsg && x.dStartTime <= (XcePacket_2.dStopTime + 2) && x.msgType == MsgType.Extended_Control_Error);
                                                                     // Any XPTERR packet in the same 2 s window makes the
                                                                     // extreme Vrect step incomplete, even when XCE
                                                                     // packets are present.

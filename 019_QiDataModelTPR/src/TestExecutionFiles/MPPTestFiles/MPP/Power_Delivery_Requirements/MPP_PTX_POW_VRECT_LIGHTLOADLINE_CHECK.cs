@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         QITest6.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest6, xid2_ch1[0].GlobalPktIndex, startTime, startTime + measuringDuration, string.Format("Vrectfinal 0= {0}V, Limit[{1} - {2}]V", voltsatervin_neg_0_ch1.ToString(format), targetVoltages[0] - 0.25, targetVoltages[0] + 0.25));
                                     testobj.AddTest(QITest6);
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrectfinal_0, startTime.ToString(), voltsatervin_neg_0_ch1, Measurement_Unit.Volt, Measurement_Unit_Prefix.n));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrectfinal0, startTime.ToString(), voltsatervin_neg_0_ch1, Measurement_Unit.Volt, Measurement_Unit_Prefix.n));
                                 }
                                 else
                                 {
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         QITest7.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest7, xid2_ch1[1].GlobalPktIndex, startTime, startTime + measuringDuration, string.Format("Vrectfinal 1= {0}V, Limit[{1} - {2}]V", voltsatervin_neg_1_ch1.ToString(format), targetVoltages[1] - 0.25, targetVoltages[1] + 0.25));
                                     testobj.AddTest(QITest7);
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrectfinal_1, startTime.ToString(), voltsatervin_neg_1_ch1, Measurement_Unit.Volt, Measurement_Unit_Prefix.n));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrectfinal1, startTime.ToString(), voltsatervin_neg_1_ch1, Measurement_Unit.Volt, Measurement_Unit_Prefix.n));
                                 }
                                 else
                                 {
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requ
                                         QITest9.UpdateTestResult(TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QITest9, xid2_ch1[2].GlobalPktIndex, startTime, startTime + measuringDuration, string.Format("Vrectfinal 2= {0}V, Limit[{1} - {2}]V", voltsatervin_neg_2_ch1.ToString(format), targetVoltages[2] - 0.25, targetVoltages[2] + 0.25));
                                     testobj.AddTest(QITest9);
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrectfinal_2, startTime.ToString(), voltsatervin_neg_2_ch1, Measurement_Unit.Volt, Measurement_Unit_Prefix.n));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrectfinal2, startTime.ToString(), voltsatervin_neg_2_ch1, Measurement_Unit.Volt, Measurement_Unit_Prefix.n));
 
                                     // The order check runs only when all three readings are above
                                     // 0. Any skipped slot leaves its reading at 0, so the summary

@@ -87,16 +87,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 if (QiPktData.QIPhaseControl.Count > 0)
                 {
                     int qIPhase_ID_360 = 0;
-                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.CE, 0);
+                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Control_Error, 0);
                     // With no power transfer phase found, the search bound falls back to the last
                     // phase index, so identification phases anywhere in the capture still qualify.
                     int ptPhase_index = PT_Phase_1 != null ? PT_Phase_1.index : QiPktData.QIPhaseControl.Last().index;
                     // Takes the latest identification phase carrying an MPP structure packet at or
                     // before power transfer; this is treated as the 360kHz sequence.
-                    QIPhaseControl PI_Phase_2 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification && x.qIMsgs.Find(y => y.msgType == MsgType.MPP_STRUCUTURE_SINGLE_PACKET) != null);
+                    QIPhaseControl PI_Phase_2 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.MPP_STRUCUTURE_SINGLE_PACKET) != null);
                     qIPhase_ID_360 = PI_Phase_2 != null ? PI_Phase_2.index : QiPktData.QIPhaseControl.Last().index;
                     // The strictly earlier such phase is treated as the 128kHz sequence.
-                    QIPhaseControl Pt_Phase_2 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification && x.qIMsgs.Find(y => y.msgType == MsgType.MPP_STRUCUTURE_SINGLE_PACKET) != null);
+                    QIPhaseControl Pt_Phase_2 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.MPP_STRUCUTURE_SINGLE_PACKET) != null);
                     // With only one identification phase, it is graded as the 128kHz sequence and
                     // the 360kHz check is reported as not found.
                     if (Pt_Phase_2 == null)
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         QIPhaseControl PT_CEPhase_Remove3W = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.XPT_XCE, Pt_Phase_2.index, 0,  MsgType.XCE_Transmit3weight, 0);
                         if(PT_CEPhase_Remove3W != null)
                         {
-                            QIPhaseControl XPT_Configphase_After3Wremove = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Configuration, PT_CEPhase_Remove3W.index, 0, MsgType.LBT_IdAndConfiguration, 0);
+                            QIPhaseControl XPT_Configphase_After3Wremove = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PT_CEPhase_Remove3W.index, 0, MsgType.LBT_IdAndConfiguration, 0);
                             if(XPT_Configphase_After3Wremove != null)
                             {
                                 RPPTestCase.UpdateTestResult(TestResult.PASS);
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             if (QIxidMsg != null)
                             {
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(IDVerification_QI360, QIxidMsg, 254, 1);
-                                QIMsg PchMsg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(PI_Phase_2, MsgType.PCH, 1);
+                                QIMsg PchMsg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(PI_Phase_2, MsgType.Power_Control_Hold_off, 1);
                                 if (PchMsg != null)
                                 {
                                     QIMsgElement elemt = PchMsg.iMsgElements.GetMsgElement((MsgDecodedEnum)15);
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             if (CE_Ideal != null)
                             {
                                 powerStableTC.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(powerStableTC, CE_Ideal, "Power stabilized at " + CE_Ideal.dStartTime.FormatTime(Units.Milliseconds) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(powerStableTC, CE_Ideal, "Power stabilized at " + CE_Ideal.dStartTime.FormatTime(Units.MILLI) + ".");
                                 testobj.AddTest(powerStableTC);
 
                                 QIMsg lastCE = ObjComm.obj_MPPhelper.Get_CEpkt_before_xcevIdealAssertion(PT_Phase_1.qIMsgs, CE_Ideal);
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     // greater than min; max is not used.
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out min, out max);
                                     targetLoadTestCase.UpdateTestResult(rcv_peakMilllt > min ? TestResult.PASS : TestResult.NOT_EXECUTED);
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(targetLoadTestCase, lastCE.GlobalPktIndex, rcv_valMilllty, rcv_valMilllty + dis, (targetLoadTestCase.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + rcv_valMilllty.FormatTime(Units.Milliseconds));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(targetLoadTestCase, lastCE.GlobalPktIndex, rcv_valMilllty, rcv_valMilllty + dis, (targetLoadTestCase.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + rcv_valMilllty.FormatTime(Units.MILLI));
                                 }
                                 else
                                 {
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 // Counts control packets up to and including the stable point;
                                 // packets sent later are not counted.
-                                List<QIMsg> AllCEMsg = PT_Phase_1.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.iMsgInd <= CE_Ideal.iMsgInd);
+                                List<QIMsg> AllCEMsg = PT_Phase_1.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.iMsgInd <= CE_Ideal.iMsgInd);
                                 List<QIMsg> AllCEresponses = new List<QIMsg>();
                                 if(AllCEMsg.Count > 0)
                                     AllCEresponses = PT_Phase_1.qIMsgs.FindAll(x => x.iMsgInd > AllCEMsg.First().iMsgInd &&

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 ObjComm.waitforvalidMsgs(10, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 // perform validations
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coil));
             }
 
             ObjComm.Stop_Service(testCase.TestId);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // strictly between min and max to pass.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(10, 5, out double min, out double max);
                                 resultLoadAppliedTestResult.UpdateTestResult(dstablePower > min && dstablePower < max ? TestResult.PASS : TestResult.FAIL);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStableTime, Units.sec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStableTime, Units.SECONDS));
                             }
                             else
                             {
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     {
                                         if (!ackfound)
                                         {
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforpttxxidupdate, ackmsg, "ATN response received from PTx at " + StaticHelpers.FormatTime(ackmsg.dStartTime, Units.sec) + ".");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforpttxxidupdate, ackmsg, "ATN response received from PTx at " + StaticHelpers.FormatTime(ackmsg.dStartTime, Units.SECONDS) + ".");
                                             ackfound = true;
                                         }
                                         resultforpttxxidupdate.UpdateTestResult(TestResult.PASS);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     {
                                         // The DSR poll must be a PING within three message indexes
                                         // after the ACK; one arriving later is not counted.
-                                        QIMsg dsrpoll = QiPktData.qIMsgs.Find(x => x.iMsgInd > PLAREspValidationPKT.iMsgInd && x.msgType == MsgType.PING && x.iMsgInd <= PLAREspValidationPKT.iMsgInd + 3);
+                                        QIMsg dsrpoll = QiPktData.qIMsgs.Find(x => x.iMsgInd > PLAREspValidationPKT.iMsgInd && x.msgType == MsgType.Ping && x.iMsgInd <= PLAREspValidationPKT.iMsgInd + 3);
                                         if (dsrpoll != null)
                                         {
                                             // A CEP packet between the ACK and the PING means the
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                     // Each timed pair overwrites the mapping, so the
                                                     // reported span is the one from the last ACK
                                                     // processed, which is the earliest PLA in time.
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforECAPmaxtimingvalidation, PLAREspValidationPKT.GlobalPktIndex, PLAREspValidationPKT.dStopTime, DSRresponce.dStartTime, string.Format("Measured TCapupdate timing from {0} TO {1} is {2}; Limit Tcapupdate ≤ 1000 ms.", (Object)PLAREspValidationPKT.dStopTime, (Object)DSRresponce.dStartTime, (object)StaticHelpers.FormatTime(dt, Units.sec)));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforECAPmaxtimingvalidation, PLAREspValidationPKT.GlobalPktIndex, PLAREspValidationPKT.dStopTime, DSRresponce.dStartTime, string.Format("Measured TCapupdate timing from {0} TO {1} is {2}; Limit Tcapupdate ≤ 1000 ms.", (Object)PLAREspValidationPKT.dStopTime, (Object)DSRresponce.dStartTime, (object)StaticHelpers.FormatTime(dt, Units.SECONDS)));
                                                     //append to measurement xml
                                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.ECAPNoResponseTiming, PLAREspValidationPKT.dStopTime.ToString(), dt * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                                                 }

@@ -87,10 +87,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
             try
             {
-                QIPhaseControl PT_QIPhase_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.XCE, 0);
+                QIPhaseControl PT_QIPhase_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Extended_Control_Error, 0);
                 if (PT_QIPhase_360 != null)
                 {
-                    var LoadRamp = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > PT_QIPhase_360.qIMsgs.First().iMsgInd && x.msgType == MsgType.GE_t_LOAD_RAMP_END);
+                    var LoadRamp = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > PT_QIPhase_360.qIMsgs.First().iMsgInd && x.msgType == MsgType.Load_Ramp_End);
                     if (LoadRamp != null)
                     {
                         var PtxModeXceIdeal = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.XCE_IDEAL);
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // the value is strictly above the lower tolerance.
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(10, 5, out MinTolerance, out MaxTolerance);
                                 testResTargetLoad.UpdateTestResult(_Temp_measured_vrect_min > MinTolerance ? TestResult.PASS : TestResult.FAIL);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResTargetLoad, ce_stablePacket.GlobalPktIndex, _Temp_measured_vrect_max, _Temp_measured_vrect_max + _Temp_measured_vrect_timestamp, (testResTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_Temp_measured_vrect_max, Units.s));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResTargetLoad, ce_stablePacket.GlobalPktIndex, _Temp_measured_vrect_max, _Temp_measured_vrect_max + _Temp_measured_vrect_timestamp, (testResTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_Temp_measured_vrect_max, Units.SECONDS));
                                 testobj.AddTest(testResTargetLoad, true);
 
                                 List<AssersionMsg> MppFod = new List<AssersionMsg>();
@@ -213,11 +213,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                         testResurodata1.UpdateTestResult(res <= 100 ? TestResult.PASS : TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResurodata1, PLApackets[i].GlobalPktIndex, recRms.dStopTime, rmsMeasEndAssertion.dStartTime, "Measured Uro1 - Uro2 is " + (res != 0 ? res.ToString("##.###") : "0") + "mV, Limit [≤ 100 mV(rms)].");
                                                         lastindex = rmsMeasEndAssertion.iMsgInd;
-                                                        this.testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.UROREC_VRECT_PLAPREAM_TIME, recRms.dStopTime.ToString(), res, Measurement_Unit.VOLT, Measurement_Unit_Prefix.M));
+                                                        this.testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.UROREC_VRECT_PLAPREAM_TIME, recRms.dStopTime.ToString(), res, Measurement_Unit.Volt, Measurement_Unit_Prefix.M));
                                                     }
                                                     else
                                                     {
-                                                        testResurodata1.UpdateTestDesc("RMS data was not found at " + StaticHelpers.FormatTime(qiMsg.dStopTime + (double)26 / 1000, Units.s) + " after NAK response packet");
+                                                        testResurodata1.UpdateTestDesc("RMS data was not found at " + StaticHelpers.FormatTime(qiMsg.dStopTime + (double)26 / 1000, Units.SECONDS) + " after NAK response packet");
                                                         testResurodata1.UpdateTestResult(TestResult.FAIL);
                                                     }
 
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                     lastindex = response.iMsgInd;
                                                     if (TCount > maxcount)
                                                     {
-                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResurodata1, response, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(response.dStartTime, Units.s));
+                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResurodata1, response, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(response.dStartTime, Units.SECONDS));
                                                         testResurodata1.UpdateTestResult(TestResult.FAIL);
                                                     }
                                                 }
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                     if (testResurodata1.TestResult == TestResult.NotSelected)
                                                     {
                                                         testResurodata1.UpdateTestResult(TestResult.PASS);
-                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResurodata1, response, "Response is not observed for PLA Packet at " + StaticHelpers.FormatTime(qiMsg.dStartTime, Units.s));
+                                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResurodata1, response, "Response is not observed for PLA Packet at " + StaticHelpers.FormatTime(qiMsg.dStartTime, Units.SECONDS));
                                                     }
                                                 }
                                             }
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // no response.
                                         if (TCount > 0 && testResurodata1?.TestResult == TestResult.NotSelected)
                                         {
-                                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(testResurodata1, TestResult.FAIL, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(response.dStartTime, Units.s));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(testResurodata1, TestResult.FAIL, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(response.dStartTime, Units.SECONDS));
                                             testobj.AddTest(testResurodata1, true);
                                         }
                                     }

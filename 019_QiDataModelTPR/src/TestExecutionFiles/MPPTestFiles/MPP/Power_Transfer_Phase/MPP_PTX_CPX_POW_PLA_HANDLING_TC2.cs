@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 CoilType CoilModel = CoilType.Small;
                 // Scenario 6 in the power transfer phase; the timeout test uses scenario 7 with
                 // the same arguments otherwise.
-                ObjComm.startTestCase_MPP(6, CoilModel,MPP_TestCase_Phase.Power_Transfer,true,true);
+                ObjComm.startTestCase_MPP(6, CoilModel,MPP_TestCase_Phase.Power_Transfer_Phase,true,true);
                 //Play the Video
                 ObjComm.Pol_UserInteractions(TestAction.PlayVideo, CoilType.None);
                 //Place the Phone
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
             try
             {
-                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer);
+                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (qIPhase_360_PT != null)
                 {
                     /**
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // than Failed, because reaching the load is a precondition here,
                                 // not the item under test.
                                 MPPPtx_loadramp.UpdateTestResult(Power>FromTestTolerance ? TestResult.PASS: TestResult.INCONCLUSIVE);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_loadramp, xce.GlobalPktIndex, Starttime, Starttime + StableTimeDuration,(MPPPtx_loadramp.TestResult == TestResult.PASS ? "Target load is reached":"Target load is not reached") + " at " + StaticHelpers.FormatTime(Starttime, Units.seconds));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_loadramp, xce.GlobalPktIndex, Starttime, Starttime + StableTimeDuration,(MPPPtx_loadramp.TestResult == TestResult.PASS ? "Target load is reached":"Target load is not reached") + " at " + StaticHelpers.FormatTime(Starttime, Units.SECONDS));
                                 testobj.AddTest(MPPPtx_loadramp,true);
 
                                 List<AssersionMsg> MppFod = new List<AssersionMsg>();
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             // The reference point is the first packet after the
                                             // PLA that is not an ACK, NAK or ND, meaning the next
                                             // data packet from the receiver.
-                                            nextMsg = QiPktData.qIMsgs.Find(x => x.iMsgInd > PLA.iMsgInd && x.msgType != MsgType.Nak && x.msgType != MsgType.Ack && x.msgType != MsgType.ND);
+                                            nextMsg = QiPktData.qIMsgs.Find(x => x.iMsgInd > PLA.iMsgInd && x.msgType != MsgType.NAK && x.msgType != MsgType.ACK && x.msgType != MsgType.ND);
 
                                             if (nextMsg != null)
                                             {
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                                     //Look for Ack/Nak response
                                                     NakQimessage = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_360_PT.qIMsgs, PLA, MsgDecodedEnum.ACK_NAK);
-                                                    if (NakQimessage != null && NakQimessage.msgType != MsgType.Nak)
+                                                    if (NakQimessage != null && NakQimessage.msgType != MsgType.NAK)
                                                     {
                                                         //Look for rms data after ACK
                                                         var postassertion = ObjComm.obj_MPPhelper.GetUroAssertions(QiPktData.allmgs, PLA, 0.047, 0.0005, false);
@@ -230,16 +230,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                         }
                                                         else
                                                         {
-                                                            MPPPtx_pla_Uro3_Uro4.UpdateTestDesc("RMS data was not found at " + StaticHelpers.FormatTime(PLA.dStopTime + 0.047, Units.seconds) + " after NAK response packet");
+                                                            MPPPtx_pla_Uro3_Uro4.UpdateTestDesc("RMS data was not found at " + StaticHelpers.FormatTime(PLA.dStopTime + 0.047, Units.SECONDS) + " after NAK response packet");
                                                             MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                         }
                                                     }
-                                                    else if (NakQimessage != null && NakQimessage.msgType == MsgType.Nak)
+                                                    else if (NakQimessage != null && NakQimessage.msgType == MsgType.NAK)
                                                     {
                                                         NoOfNaksReceived++;
                                                         if (NoOfNaksReceived > NakLimitAllowed)
                                                         {
-                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_pla_Uro3_Uro4, NakQimessage, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(NakQimessage.dStartTime, Units.seconds));
+                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_pla_Uro3_Uro4, NakQimessage, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(NakQimessage.dStartTime, Units.SECONDS));
                                                             MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.INCONCLUSIVE);
                                                         }
                                                     }
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                         if (MPPPtx_pla_Uro3_Uro4.TestResult == TestResult.Missing) // means... other exit conditions didnt update the result
                                                         {
                                                             MPPPtx_pla_Uro3_Uro4.UpdateTestResult(TestResult.PASS);
-                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_pla_Uro3_Uro4, NakQimessage, "Response is not observed for PLA Packet at " + StaticHelpers.FormatTime(PLA.dStartTime, Units.seconds));
+                                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_pla_Uro3_Uro4, NakQimessage, "Response is not observed for PLA Packet at " + StaticHelpers.FormatTime(PLA.dStartTime, Units.SECONDS));
                                                         }
                                                     }
                                                     // tempIdx is assigned but never read.
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // last value was a NAK.
                                         if (NoOfNaksReceived > 0 && MPPPtx_pla_Uro3_Uro4 != null && MPPPtx_pla_Uro3_Uro4.TestResult == TestResult.Missing)
                                         {
-                                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(MPPPtx_pla_Uro3_Uro4, TestResult.INCONCLUSIVE, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(NakQimessage.dStartTime, Units.seconds));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(MPPPtx_pla_Uro3_Uro4, TestResult.INCONCLUSIVE, "NAK response is not observed for PLA Packet at " + StaticHelpers.FormatTime(NakQimessage.dStartTime, Units.SECONDS));
                                             testobj.AddTest(MPPPtx_pla_Uro3_Uro4,true);
                                         }
                                     }

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 CoilType CoilModel = CoilType.Small;
                 // Scenario 7 differs from the PLA handling case only in its number; the coil,
                 // phase and flags are the same.
-                ObjComm.startTestCase_MPP(7, CoilModel, MPP_TestCase_Phase.Power_Transfer, true, true);
+                ObjComm.startTestCase_MPP(7, CoilModel, MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
                 //Play the Video
                 ObjComm.Pol_UserInteractions(TestAction.PlayVideo, CoilType.None);
                 //Place the Phone
@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             QITestResult MPPPtx_TimeOut = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ttimeout", 4);
             try
             {
-                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer);
+                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (qIPhase_360_PT != null)
                 {
                     // The load ramp is searched after the first message of the power transfer
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5, 5, out FromTestTolerance, out ToTestTolerance);
                                 MPPPtx_loadramp.UpdateTestResult(Power > FromTestTolerance? TestResult.PASS : TestResult.INCONCLUSIVE);
                                 
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_loadramp, xce.GlobalPktIndex, Starttime, Starttime + StableTimeDuration,(MPPPtx_loadramp.TestResult == TestResult.PASS ? "Target load is reached":"Target load is not reached") + " at " + StaticHelpers.FormatTime(Starttime, Units.seconds));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_loadramp, xce.GlobalPktIndex, Starttime, Starttime + StableTimeDuration,(MPPPtx_loadramp.TestResult == TestResult.PASS ? "Target load is reached":"Target load is not reached") + " at " + StaticHelpers.FormatTime(Starttime, Units.SECONDS));
                                 testobj.AddTest(MPPPtx_loadramp,true);
                                 // Application packets are taken after the ideal assertion by
                                 // message index, the same ordering used for the earlier searches.
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             // outside it fails, because the phase change itself
                                             // was seen.
                                             MPPPtx_TimeOut.UpdateTestResult(time >= 7.6 && time <= 8.4 ? TestResult.PASS : TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_TimeOut, AppD[0].GlobalPktIndex, AppD[0].dStartheaderTime, qIType1FODDetected.dStopTime, $"Measured pla_timeout is {StaticHelpers.FormatTime(time * 1000, Units.ms)}, Limit [7600 ≤ tpla_timeout ≤ 8400]ms");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_TimeOut, AppD[0].GlobalPktIndex, AppD[0].dStartheaderTime, qIType1FODDetected.dStopTime, $"Measured pla_timeout is {StaticHelpers.FormatTime(time * 1000, Units.MILLI)}, Limit [7600 ≤ tpla_timeout ≤ 8400]ms");
                                             testobj.AddTest(MPPPtx_TimeOut,true);
                                             // The measurement is stored in ms; the ms unit and
                                             // milli prefix go with time * 1000.
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         time = AppD[1].dStartTime - AppD[0].dStartTime;
                                         MPPPtx_Pla.UpdateTestDesc("PTx failed to remove Power Signal within Ttimeout");
                                         MPPPtx_Pla.UpdateTestResult(TestResult.FAIL);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_Pla, AppD[0].GlobalPktIndex, AppD[0].dStartTime, AppD[1].dStartTime, $"Measured timing between PLA packets is {StaticHelpers.FormatTime(time, Units.seconds)},Limit [7600ms ≤ tpla_timeout ≤ 8400ms]");
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MPPPtx_Pla, AppD[0].GlobalPktIndex, AppD[0].dStartTime, AppD[1].dStartTime, $"Measured timing between PLA packets is {StaticHelpers.FormatTime(time, Units.SECONDS)},Limit [7600ms ≤ tpla_timeout ≤ 8400ms]");
                                         testobj.AddTest(MPPPtx_Pla,true);
                                     }
                                 }

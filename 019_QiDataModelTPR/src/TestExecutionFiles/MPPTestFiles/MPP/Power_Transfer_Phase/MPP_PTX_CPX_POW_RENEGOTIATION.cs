@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 ObjComm.waitforvalidMsgs(10, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
                 // perform validations
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coil));
             }
 
             // Stop_Service is called whether or not the test was selected, so every Start_Service
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         if (xce_ideal != null) {
 
                             resultforpttxpowcontrolstability.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforpttxpowcontrolstability, xce_ideal, string.Format("Power control stabilized at {0}.", StaticHelpers.FormatTime(xce_ideal.dStartTime, Units.sec)));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultforpttxpowcontrolstability, xce_ideal, string.Format("Power control stabilized at {0}.", StaticHelpers.FormatTime(xce_ideal.dStartTime, Units.SECONDS)));
                             testobj.AddTest(resultforpttxpowcontrolstability, true);
 
                             // Check measurements
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // Only the lower bound is used, so a load above max still passes;
                                 // a shortfall is reported as Error rather than Failed.
                                 resultLoadAppliedTestResult.UpdateTestResult(dAppliedLoad > min ? TestResult.PASS : TestResult.Error);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStableTime, Units.sec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(resultLoadAppliedTestResult, XCEpkt.GlobalPktIndex, dStableTime, (dStableTime + dStableperiod), (resultLoadAppliedTestResult.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(dStableTime, Units.SECONDS));
 
                             }
                             else {
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             // of 0.8 s (800 ms) passes, while 0.95 s fails.
                                             Resultfortterminateandtretry.UpdateTestResult(duration >= 0.7 && duration <= 0.928 ? TestResult.PASS : TestResult.FAIL);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Resultfortterminateandtretry, ResponseForRenegPoket.GlobalPktIndex, ResponseForRenegPoket.dStopTime, ceidPkt1.dStopTime,
-                                                "Measured detach time after the response for NEGO packet is " + StaticHelpers.FormatTime(duration, Units.msec) + ", Limit [(700 ~ 928)ms].");
+                                                "Measured detach time after the response for NEGO packet is " + StaticHelpers.FormatTime(duration, Units.MILLI) + ", Limit [(700 ~ 928)ms].");
 
                                             //append to measurement xml
                                             testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.TRENEGODetachTime, ResponseForRenegPoket.dStopTime.ToString(), duration * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));

@@ -88,12 +88,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     // configuration phase nearest before it that carries an XID packet; if no
                     // power transfer phase was found, the search runs up to the last captured
                     // phase instead.
-                    QIPhaseControl pt_QIPhase_360 = QiPktData.QIPhaseControl.FindLast((QIPhaseControl x) => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Configuration_360khz && x.qIMsgs.Find((QIMsg y) => y.msgType == MsgType.ExtendedIdentification) != null);
+                    QIPhaseControl pt_QIPhase_360 = QiPktData.QIPhaseControl.FindLast((QIPhaseControl x) => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Configuration_360khz && x.qIMsgs.Find((QIMsg y) => y.msgType == MsgType.Extended_Identification) != null);
                     qIPhase_ID_360 = pt_QIPhase_360?.index ?? (QiPktData.QIPhaseControl).Last().index;
                     // A second 360kHz configuration phase with XID, strictly earlier than the one
                     // above, is the first identification and configuration pass; the one above is
                     // then the repeat after re-ping.
-                    QIPhaseControl id_idle_config_mpp = QiPktData.QIPhaseControl.FindLast((QIPhaseControl x) => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Configuration_360khz && x.qIMsgs.Find((QIMsg y) => y.msgType == MsgType.ExtendedIdentification) != null);
+                    QIPhaseControl id_idle_config_mpp = QiPktData.QIPhaseControl.FindLast((QIPhaseControl x) => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Configuration_360khz && x.qIMsgs.Find((QIMsg y) => y.msgType == MsgType.Extended_Identification) != null);
                     //* Check if config & id phases are given right
                     if (id_idle_config_mpp == null)
                     {
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             // The same identification and XID expectations are applied to both
                             // passes so the repeat can be compared with the first.
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(_ID_Pkt_obj, id_pkt, 2, 0, -1, 1, -1, -1);
-                            QIMsg xid_pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_idle_config_mpp.qIMsgs, MsgType.ExtendedIdentification, MsgDecodedEnum.MPP_ManufactureCode, 1);
+                            QIMsg xid_pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_idle_config_mpp.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_ManufactureCode, 1);
                             if (xid_pkt != null)
                             {
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(_ID_Pkt_obj, xid_pkt, (int)0xFE, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         if (id_pkt_360 != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(_ID_Pkt_Obj_at360, id_pkt_360, 2, 0, -1, 1, -1, -1);
-                            QIMsg xid_pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(pt_QIPhase_360.qIMsgs, MsgType.ExtendedIdentification, MsgDecodedEnum.MPP_ManufactureCode, 1);
+                            QIMsg xid_pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(pt_QIPhase_360.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_ManufactureCode, 1);
                             if (xid_pkt != null)
                             {
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(_ID_Pkt_Obj_at360, xid_pkt, 0xFE, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         }
                                         // The measurement is recorded for both pass and fail so
                                         // the frequency appears in results either way.
-                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Fop, fopPkt.dStartTime.ToString(), operatingFreq, Measurement_Unit._Hertz, Measurement_Unit_Prefix.Kilo));
+                                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.f_op, fopPkt.dStartTime.ToString(), operatingFreq, Measurement_Unit._Hertz, Measurement_Unit_Prefix.Kilo));
                                         testobj.AddTest(_fop_Pkt_Obj);
                                         //
                                         // MPP pattern after CE packet

@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 CoilType m_coiltype = CoilType.CPxType2;
                 // The coil is switched from type 1 to type 2 before waiting for messages, so the
                 // capture holds the sequence on the type 2 coil.
-                ObjComm.startTestCase_MPP(11, m_coiltype, MPP_TestCase_Phase.PowerTransferPhase);
+                ObjComm.startTestCase_MPP(11, m_coiltype, MPP_TestCase_Phase.Power_Transfer_Phase);
                 ObjComm.Pol_UserInteractions (TestAction.DisconnectCoil, CoilType.CPxType1);
                 ObjComm.Pol_UserInteractions (TestAction.ConnectCoil, m_coiltype);
                 ObjComm.waitforvalidMsgs(10, 300, ObjComm.iFWmsupdateCount);
@@ -90,12 +90,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     // The 360 kHz identification phase is taken as the last ID phase carrying an
                     // XID packet at or before the power transfer phase; with no such phase it
                     // falls back to the index of the last captured phase.
-                    QIPhaseControl identificationPhase_360kHz = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.ID && x.qIMsgs.Find(y => y.msgType == MsgType.extnd_XID) != null);
+                    QIPhaseControl identificationPhase_360kHz = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.extnd_XID) != null);
                     qIPhase_ID_360 = identificationPhase_360kHz != null ? identificationPhase_360kHz.index : QiPktData.QIPhaseControl.Last().index;
 
                     // The 128 kHz identification phase must come strictly before the 360 kHz one,
                     // so the two searches never return the same phase.
-                    QIPhaseControl identificationPhase_128kHz = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.ID && x.qIMsgs.Find(y => y.msgType == MsgType.extnd_XID) != null);
+                    QIPhaseControl identificationPhase_128kHz = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.extnd_XID) != null);
 
                     // When only one ID phase with XID was captured, it is treated as the 128 kHz
                     // sequence and the 360 kHz checks report that phase as missing.
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     //Validate identification Phase at 128 kHz
                     if (identificationPhase_128kHz != null)
                     {                                       
-                        QIMsg id128kHz = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase_128kHz.qIMsgs, MsgType.Extnded_ID_PRU, MsgDecodedEnum.Identification, -1);
+                        QIMsg id128kHz = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase_128kHz.qIMsgs, MsgType.Extnded_ID_PRU, MsgDecodedEnum.ID, -1);
                         if (id128kHz != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(Test_ID_128, id128kHz);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         // A configuration phase after the 128 kHz identification, followed by a
                         // negotiation phase, shows the transmitter removed power and re-pinged at
                         // 360 kHz.
-                        QIPhaseControl configrationPhase128kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CFG, identificationPhase_128kHz.index, 0, MsgType.REQ_xCPx_CAP_PTU);
+                        QIPhaseControl configrationPhase128kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, identificationPhase_128kHz.index, 0, MsgType.REQ_xCPx_CAP_PTU);
                         if (configrationPhase128kHz != null)
                         {
                             QIPhaseControl ePhase128kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NgtnPhase, configrationPhase128kHz.index, 0, MsgType.uS_PTU_Pwr_Trfr);
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     //Validate identification Phase at 360 kHz
                     if (identificationPhase_360kHz != null)
                     {                        
-                        QIMsg id360kHz = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase_360kHz.qIMsgs, MsgType.Extnded_ID_PRU, MsgDecodedEnum.Identification, -1);
+                        QIMsg id360kHz = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase_360kHz.qIMsgs, MsgType.Extnded_ID_PRU, MsgDecodedEnum.ID, -1);
                         if (id360kHz != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(Test_ID_360, id360kHz);
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             if (ce_ideal != null)
                             {
                                 Test_360_PowerTransferStability.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_360_PowerTransferStability, ce_ideal, "Power stabilized at " + ce_ideal.dStartTime.FormatTime(Units.ms) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_360_PowerTransferStability, ce_ideal, "Power stabilized at " + ce_ideal.dStartTime.FormatTime(Units.MILLI) + ".");
                                 testobj.AddTest(Test_360_PowerTransferStability, true);
 
                                 QIMsg cePkt = ObjComm.obj_MPPhelper.Get_CEpkt_before_xcevIdealAssertion(ptPhase.qIMsgs, ce_ideal);
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test_360_PowerTargetLoad,
                                         cePkt.GlobalPktIndex, avg,
                                         avg + measuringinterval,
-                                        (Test_360_PowerTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + avg.FormatTime(Units.ms));
+                                        (Test_360_PowerTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + avg.FormatTime(Units.MILLI));
 
                                 }
                                 else
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             // After the EPT/rst packet, a new configuration phase
                                             // with a capability request marks that the transmitter
                                             // stopped power and started again.
-                                            QIPhaseControl powerTransferEnd = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.CFG, permanentPT_Phase.index, 0, MsgType.REQ_xCPx_CAP_PTU);
+                                            QIPhaseControl powerTransferEnd = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, permanentPT_Phase.index, 0, MsgType.REQ_xCPx_CAP_PTU);
                                             if (powerTransferEnd != null)
                                             {
                                                 QIMsg ePhase_ePow = powerTransferEnd.qIMsgs.Find(x => x.msgType == MsgType.REQ_xCPx_CAP_PTU);
@@ -308,10 +308,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                     // InValidate, which points at the setup rather than
                                                     // the transmitter.
                                                     Test4.UpdateTestResult(Tterminate <= 0.028 ? TestResult.PASS : TestResult.FAIL);
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, eptRst.GlobalPktIndex, eptRst.dStopTime, ePhase_ePow.dStartTime, "Power transmitter has initiated re-ping after removing power signal, Measured Tterminate is " + Tterminate.FormatTime(Units.ms));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Test4, eptRst.GlobalPktIndex, eptRst.dStopTime, ePhase_ePow.dStartTime, "Power transmitter has initiated re-ping after removing power signal, Measured Tterminate is " + Tterminate.FormatTime(Units.MILLI));
                                                     // The measurement is stored in milliseconds, so
                                                     // 0.025 s is recorded as 25 with the milli prefix.
-                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.TTerminate, eptRst.dStopTime.ToString(), Tterminate * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.tterminate, eptRst.dStopTime.ToString(), Tterminate * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                                                 }
                                                 else
                                                 {

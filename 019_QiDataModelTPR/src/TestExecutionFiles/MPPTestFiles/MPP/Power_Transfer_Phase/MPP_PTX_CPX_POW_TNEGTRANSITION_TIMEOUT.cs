@@ -85,17 +85,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                 if (QiPktData.QIPhaseControl.Count > 0)
                 {
                     int qIPhase_ID_360 = 0;
-                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TEST, 0, 0, MsgType.CE_PACKET, 0);
+                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.TEST, 0, 0, MsgType.Control_Error, 0);
                     int ptPhase_index = PT_Phase_1 != null ? PT_Phase_1.index : QiPktData.QIPhaseControl.Last().index; //Find the 128kHz phase index.
                     // This takes the last ID phase that has an XID packet at or before the 128kHz
                     // power phase, and treats it as the 360kHz sequence. If no power phase was
                     // found, the last captured phase bounds the search.
-                    QIPhaseControl qnotherZeroPtLoad_Phase = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.ID && x.qIMsgs.Find(y => y.msgType == MsgType.ID_PACKET_EXTENTION) != null);  //Second ID phase or Third ID phase
+                    QIPhaseControl qnotherZeroPtLoad_Phase = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.ID_PACKET_EXTENTION) != null);  //Second ID phase or Third ID phase
                     qIPhase_ID_360 = qnotherZeroPtLoad_Phase != null ? qnotherZeroPtLoad_Phase.index : QiPktData.QIPhaseControl.Last().index;
                     // The ID phase with an XID packet just before the 360kHz one is taken as the
                     // first ID phase. The comparison is strict, so the same phase is never picked
                     // twice.
-                    QIPhaseControl PT_Phase_2 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.ID && x.qIMsgs.Find(y => y.msgType == MsgType.ID_PACKET_EXTENTION) != null); //First ID Phase.
+                    QIPhaseControl PT_Phase_2 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.ID_PACKET_EXTENTION) != null); //First ID Phase.
                     // With only one ID phase captured, that phase is verified as the first ID
                     // phase. The 360kHz sequence is then reported as not found.
                     if (PT_Phase_2 == null)
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     if (PT_Phase_2 != null)
                     {
                         List<QIMsg> id_Phase_1_Msgs = PT_Phase_2.qIMsgs;
-                        QIMsg idPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_Phase_1_Msgs, MsgType.ID_PACKET, MsgDecodedEnum.MajorVersion);
+                        QIMsg idPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(id_Phase_1_Msgs, MsgType.Identification, MsgDecodedEnum.Major_Version);
                         if (idPkt != null)
                         {
                             // The same identification and XID arguments are used for the 360kHz
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     // checked.
                     if (qnotherZeroPtLoad_Phase != null)
                     {
-                        QIMsg ZeroptLoad_IDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qnotherZeroPtLoad_Phase.qIMsgs, MsgType.ID_PACKET, MsgDecodedEnum.MajorVersion);
+                        QIMsg ZeroptLoad_IDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qnotherZeroPtLoad_Phase.qIMsgs, MsgType.Identification, MsgDecodedEnum.Major_Version);
                         if (ZeroptLoad_IDPkt != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subtest_XID, ZeroptLoad_IDPkt, 2, 0, -1, 1, -1);
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         // The load ramp end is searched for strictly inside the power phase's
                         // message range, and the last such assertion is used. An earlier ramp in
                         // the same phase is ignored.
-                        AssersionMsg loadRampEnd = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd > PT_Phase_1.qIMsgs.First().iMsgInd && x.msgType == MsgType.LoadRampFinished && x.iMsgInd < PT_Phase_1.qIMsgs.Last().iMsgInd);
+                        AssersionMsg loadRampEnd = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd > PT_Phase_1.qIMsgs.First().iMsgInd && x.msgType == MsgType.Load_Ramp_End && x.iMsgInd < PT_Phase_1.qIMsgs.Last().iMsgInd);
 
                         if (loadRampEnd != null)
                         {
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             if (powerXferMsg != null)
                             {
                                 subtest_PTX.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest_PTX, powerXferMsg, "Power transfer stabilized at " + powerXferMsg.dStartTime.FormatTime(Units.Millisecond) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest_PTX, powerXferMsg, "Power transfer stabilized at " + powerXferMsg.dStartTime.FormatTime(Units.MILLI) + ".");
                                 testobj.AddTest(subtest_PTX);
 
                                 // The steady state CE packet is the one before the power transfer
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                     ObjComm.obj_MPPhelper.GetMin_Max_PowerTolerance(5.0, 5, out minPowerTolerance, out maxPowerTolerance); //+- 5%
                                     subtest_LoadPower.UpdateTestResult(rectifiedPower > minPowerTolerance ? TestResult.PASS : TestResult.NotAvailable);  
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest_LoadPower, ceSteadyState.GlobalPktIndex, stableTimeStamp,
-                                        stableTimeStamp + stableDuration,(subtest_LoadPower.TestResult == TestResult.PASS ? "Target load is reached": "Target load is not reached") +" at " + stableTimeStamp.FormatTime(Units.Millisecond));
+                                        stableTimeStamp + stableDuration,(subtest_LoadPower.TestResult == TestResult.PASS ? "Target load is reached": "Target load is not reached") +" at " + stableTimeStamp.FormatTime(Units.MILLI));
                                 }
                                 else
                                 {
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 // FindLast picks the renegotiation phase closest to the detach
                                 // point.
-                                QIPhaseControl renegotPhase = QiPktData.QIPhaseControl.FindLast(x => x.index < detach_index && x.PhaseType == Phase_Type.RenegPhase);
+                                QIPhaseControl renegotPhase = QiPktData.QIPhaseControl.FindLast(x => x.index < detach_index && x.PhaseType == Phase_Type.Renegotiation_phase);
                                 if (renegotPhase != null)
                                 {
                                     QIMsg renegPkt = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(renegotPhase.qIMsgs, MsgType.REN_PACKET, MsgDecodedEnum.ReqOpFrequency, 0);
@@ -304,7 +304,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             // timestamp.
                                             subtest_RenegPhase.UpdateTestResult(renegPktRes.msgType == MsgType.ACK_RESPONSE ? TestResult.PASS : TestResult.NotAvailable);
                                             var value = subtest_RenegPhase.TestResult == TestResult.PASS ? "ACK" : "Unexpected";
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest_RenegPhase, renegPktRes, value + " reponse for renegotiate packet found at " + renegPktRes.dStartTime.FormatTime(Units.Millisecond));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest_RenegPhase, renegPktRes, value + " reponse for renegotiate packet found at " + renegPktRes.dStartTime.FormatTime(Units.MILLI));
                                             testobj.AddTest(subtest_RenegPhase);
                                             // The phase that follows renegotiation is located by
                                             // its ECAP message. Every capability check below is
@@ -406,12 +406,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                             else
                                                                 subtest_Measurement.UpdateTestResult(TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subtest_Measurement, renegPkt.GlobalPktIndex, renegPkt.dStopTime, negoDetachPkt.dStopTime,
-                                                            " Measured Tnegtransitiontimeout + Tterminate is " + timeElapsed.FormatTime(Units.Millisecond) + ", Limit [1800ms ~ 2028ms].");
+                                                            " Measured Tnegtransitiontimeout + Tterminate is " + timeElapsed.FormatTime(Units.MILLI) + ", Limit [1800ms ~ 2028ms].");
                                                             // The elapsed time is multiplied by 1000 so the
                                                             // stored value is in milliseconds, with the unit
                                                             // given as seconds plus the milli prefix. Example:
                                                             // 1.950 s is stored as 1950.
-                                                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.T_NEG_TRANSITION_TIMEOUT, renegPkt.dStopTime.ToString(), timeElapsed * 1000.0, Measurement_Unit.Seconds, Measurement_Unit_Prefix.m));
+                                                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.T_NEG_TRANSITION_TIMEOUT, renegPkt.dStopTime.ToString(), timeElapsed * 1000.0, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                                                         }
                                                         else
                                                         {

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             {
                 // Get the expected phase data
                 QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                    Phase_Type.PowerTransfer, 0, 0, MsgType.XCE);
+                    Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Extended_Control_Error);
                 if (pt_phase != null)
                 {
                     // Default Tp is 0.005 s. It is replaced by the PTxDefinitionTp value from the
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         // case it keeps whatever state it had at construction.
                         testobj.AddTest(TCValidationResult2);
                         //Find XCE -60 packets after load ramp
-                        List<QIMsg> validxcevminus60s = pt_phase.qIMsgs.FindAll(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.XCE && x.iMsgElements.GetMsgElement(MsgDecodedEnum.XceCommand).DecodedVal == -60);
+                        List<QIMsg> validxcevminus60s = pt_phase.qIMsgs.FindAll(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.Extended_Control_Error && x.iMsgElements.GetMsgElement(MsgDecodedEnum.XceCommand).DecodedVal == -60);
                         // At least five -60 packets are required. More than five are accepted, and
                         // every one of them gets its own voltage check below.
                         if (validxcevminus60s.Count>=5)

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             {
                 // Get the expected phase data
                 QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                    Phase_Type.PowerTransfer, 0, 0, MsgType.XCE);
+                    Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Extended_Control_Error);
                 if (pt_phase != null)
                 {
                     // Default Tp is 0.005 s, replaced by PTxDefinitionTp / 1000 when the CEP
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         testobj.AddTest(TCValidationResult2);
                         // This count only gates the check. The loop below rescans the whole phase,
                         // including -60 packets from before the load ramp.
-                        List<QIMsg> validxcevminus60s = pt_phase.qIMsgs.FindAll(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.XCE && x.iMsgElements.GetMsgElement(MsgDecodedEnum.XceCommand).DecodedVal == -60);
+                        List<QIMsg> validxcevminus60s = pt_phase.qIMsgs.FindAll(x => x.iMsgInd > LoadRamp.iMsgInd && x.msgType == MsgType.Extended_Control_Error && x.iMsgElements.GetMsgElement(MsgDecodedEnum.XceCommand).DecodedVal == -60);
                         if (validxcevminus60s.Count >=5)
                         {
                             TCValidationResult3.UpdateTestResult(TestResult.PASS);
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                             // we are sending -60 for 5pkts so we have to validate them all
                             for (int i = 0; i < pt_phase.qIMsgs.Count - 1; i++)
                             {
-                                if (pt_phase.qIMsgs[i].msgType == MsgType.XCE &&
+                                if (pt_phase.qIMsgs[i].msgType == MsgType.Extended_Control_Error &&
                                   pt_phase.qIMsgs[i].iMsgElements.GetMsgElement(MsgDecodedEnum.XceCommand).DecodedVal == -60)
                                 {
                                     QIMsg xce = pt_phase.qIMsgs[i];

@@ -99,12 +99,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
             {
                 // The power-transfer phase holding XCE packets. If it is missing, only the "power
                 // transfer phase" sub-result is reported.
-                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.XCE, 0);
+                QIPhaseControl qIPhase_360_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Extended_Control_Error, 0);
                 if (qIPhase_360_PT != null)
                 {
                     // The load-ramp-end assertion must come after the first message of that phase,
                     // compared by message index and not by time.
-                    var loadRampEndAssertion = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_360_PT.qIMsgs.First().iMsgInd && x.msgType == MsgType.GE_t_LOAD_RAMP_END);
+                    var loadRampEndAssertion = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_360_PT.qIMsgs.First().iMsgInd && x.msgType == MsgType.Load_Ramp_End);
                     if (loadRampEndAssertion != null)
                     {
                         var xceIdealAssertion = QiPktData.FWassersionMsgs.Find(X => X.iMsgInd > loadRampEndAssertion.iMsgInd && X.msgType == MsgType.XCE_IDEAL);
@@ -126,11 +126,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                 // the lower tolerance from GetMin_Max_PowerTolerance(5, 5). The
                                 // upper tolerance is fetched but not compared.
                                 paramTestResTargetload.UpdateTestResult(_Temp_measured_vrect_max > MinTolerance ? TestResult.PASS : TestResult.FAIL);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(paramTestResTargetload, ce_stablePacket.GlobalPktIndex, _Temp_measured_vrect_min, _Temp_measured_vrect_min + _Temp_measured_vrect_timestanp, (paramTestResTargetload.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_Temp_measured_vrect_min, Units.s));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(paramTestResTargetload, ce_stablePacket.GlobalPktIndex, _Temp_measured_vrect_min, _Temp_measured_vrect_min + _Temp_measured_vrect_timestanp, (paramTestResTargetload.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(_Temp_measured_vrect_min, Units.SECONDS));
                                 testobj.AddTest(paramTestResTargetload, true);
                                 // FindLast picks the final XCE packet after the stable one; the
                                 // timeout is measured from its header start.
-                                var packetpostXCE_TimeOut_CPX = qIPhase_360_PT.qIMsgs.FindLast(x => x.iMsgInd > ce_stablePacket.iMsgInd && x.msgType == MsgType.XCE);
+                                var packetpostXCE_TimeOut_CPX = qIPhase_360_PT.qIMsgs.FindLast(x => x.iMsgInd > ce_stablePacket.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
                                 if (packetpostXCE_TimeOut_CPX != null)
                                 {
                                     double res = 0;
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                         // the TM phase exists, before checking that the event
                                         // packet is present.
                                         testtResPtxRemotePwrSignal.UpdateTestResult(TestResult.PASS);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testtResPtxRemotePwrSignal, qIPowEventTest.qIMsgs.First(), "Removed power signal at " + StaticHelpers.FormatTime(qIPowEventTest.qIMsgs.First().dStopTime, Units.s));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testtResPtxRemotePwrSignal, qIPowEventTest.qIMsgs.First(), "Removed power signal at " + StaticHelpers.FormatTime(qIPowEventTest.qIMsgs.First().dStopTime, Units.SECONDS));
                                         testobj.AddTest(testtResPtxRemotePwrSignal, true);
                                         if (packetcustompower != null)
                                         {
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             // Inclusive window of 2.0 to 2.1 s; the report text
                                             // shows this as 2000 to 2100 ms.
                                             testResPulseWidth.UpdateTestResult(res >= 2 && res <= 2.1 ? TestResult.PASS : TestResult.FAIL);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResPulseWidth, packetpostXCE_TimeOut_CPX.GlobalPktIndex, packetpostXCE_TimeOut_CPX.dStartheaderTime, packetcustompower.dStopTime, "Measured  txce_timeout is " + StaticHelpers.FormatTime(res, Units.ms) + ", Limit [2000ms ≤ txce_timeout ≤ 2100ms]");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResPulseWidth, packetpostXCE_TimeOut_CPX.GlobalPktIndex, packetpostXCE_TimeOut_CPX.dStartheaderTime, packetcustompower.dStopTime, "Measured  txce_timeout is " + StaticHelpers.FormatTime(res, Units.MILLI) + ", Limit [2000ms ≤ txce_timeout ≤ 2100ms]");
                                             testobj.AddTest(testResPulseWidth, true);
                                             // The measurement is stored in milliseconds (res *
                                             // 1000) and keyed by the XCE header start time.

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     // The power transfer phase is the first POWER_TRANSFER phase containing a CE,
                     // searched from phase 0. It anchors the search for the identification phases
                     // that must precede it.
-                    PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.CE);
+                    PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Control_Error);
                     // When no power transfer phase is found, the last captured phase is used as
                     // the upper bound, so the identification search still covers the whole trace.
                     ptPhase_index = PT_Phase_1?.index ?? QiPktData.QIPhaseControl.Last().index;
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                     }
                     if (qIPhase_ID_128 != null)
                     {
-                        firstIdentificationPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_128.qIMsgs, MsgType.Identification_Packet);
+                        firstIdentificationPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_128.qIMsgs, MsgType.Identification);
                         if (firstIdentificationPacket != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subTest1, firstIdentificationPacket, 2, 0, -1, 1);
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                         powerRemovedPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.OP_STATE_2, qIPhase_ID_128.index, 0, MsgType.AST_PTX_PS_REMOVED);
                         if (powerRemovedPhase != null)
                         {
-                            repingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PING, powerRemovedPhase.index, 0, MsgType.AST_PTX_PING_START);
+                            repingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, powerRemovedPhase.index, 0, MsgType.AST_PTX_PING_START);
                             if (repingPhase != null)
                             {
                                 subTest3.UpdateTestResult(TestResult.PASS);
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                     if (qIPhase_ID_360 != null)
                     {
-                        firstIdentification = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_360.qIMsgs, MsgType.Identification_Packet);
+                        firstIdentification = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_360.qIMsgs, MsgType.Identification);
                         if (firstIdentification != null)
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subTest2, firstIdentification, 2, 0, -1, 1);
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
 
                                 // tResponse is checked for every CE in the power transfer phase
                                 // that precedes the stability assertion.
-                                List<QIMsg> controlError = PT_Phase_1.qIMsgs.FindAll(x => x.msgType == MsgType.CE && x.iMsgInd < xceIdeal.iMsgInd);
+                                List<QIMsg> controlError = PT_Phase_1.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.iMsgInd < xceIdeal.iMsgInd);
                                 if (controlError.Count > 0)
                                 {
                                     isFailed = false;
@@ -389,7 +389,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                             // PLAP, a PLAP level-0 write and its ACK, and finally
                                             // the SRQ/en ACK. The first missing step ends the
                                             // chain with a FAIL on subtest 8.
-                                            opState3_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NEGOTIATION, renegoPhase.index, 0);
+                                            opState3_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, renegoPhase.index, 0);
                                             if (opState3_1 != null)
                                             {
                                                 firstIdentificationPacket = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(opState3_1, MsgType.QPP_CTRL_ECAP);
@@ -402,7 +402,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                         if (identificationPacket != null)
                                                         {
                                                             XIDPacket = ObjComm.obj_MPPhelper.GetQImessageResponse(opState3_1.qIMsgs, identificationPacket, MsgDecodedEnum.D_DATA_RATE);
-                                                            if (XIDPacket != null && XIDPacket.msgType == MsgType.XID)
+                                                            if (XIDPacket != null && XIDPacket.msgType == MsgType.Extended_Identification)
                                                             {
                                                                 identificationPacket = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(opState3_1.qIMsgs, MsgType.RPP_PWR_CTRL_GET, MsgDecodedEnum.D_RPP_GET_Identifier, 3);
                                                                 if (identificationPacket != null)
@@ -419,7 +419,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phas
                                                                             identificationPacket = ObjComm.obj_MPPhelper.GetQImessageResponse(opState3_1.qIMsgs, firstIdentificationPacket, MsgDecodedEnum.D_DATA_RATE);
                                                                             if (identificationPacket != null && identificationPacket.msgType == MsgType.ACK)
                                                                             {
-                                                                                QIMsg SRQ_en = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(opState3_1.qIMsgs, MsgType.SRQ, MsgDecodedEnum.D_RPP_SRQ_SubMessage, 0);
+                                                                                QIMsg SRQ_en = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(opState3_1.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.D_RPP_SRQ_SubMessage, 0);
                                                                                 if (SRQ_en != null)
                                                                                 {
                                                                                     identificationPacket = ObjComm.obj_MPPhelper.GetQImessageResponse(opState3_1.qIMsgs, SRQ_en, MsgDecodedEnum.D_DATA_RATE);

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                         // asked to connect in the preceding prompt.
                         List<MeasurementChannels> eFIDchannels = new List<MeasurementChannels>()
                     {
-                        MeasurementChannels.Temperaturechannel1, MeasurementChannels.Temperaturechannel2,MeasurementChannels.Mina,MeasurementChannels.Minb,
+                        MeasurementChannels.Temperature_Channel1, MeasurementChannels.Temperature_Channel2,MeasurementChannels.Mina,MeasurementChannels.Minb,
                     };
                         ObjComm.Start_Service(testCase.TestId, eFIDchannels, true, 1000);
                         if (testCase.TestResultObject.m_IsSelected)
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                                                         // is taken from the Removal assertion's packet
                                                         // index. Find returns null if no Removal assertion
                                                         // exists.
-                                                        ObjComm.iFWmsupdateCount = (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Started) != null) ?
+                                                        ObjComm.iFWmsupdateCount = (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Started) != null) ?
                                                                  ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.Removal).GlobalPktIndex : 0;
                                                         // The run lasts thirty and a half minutes, with 10
                                                         // passed as a numeric argument. _h_FO_Temp is passed
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateSubtest()" + ex?.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateSubtest()" + ex?.ToString());
             }
             return m_b_test;
 

@@ -133,23 +133,23 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                     // Anchor for every later lookup: the first 360 kHz power transfer phase that
                     // starts with an XID message. Later searches use its index and its message
                     // list.
-                    QIPhaseControl iphase_360Khz_PowerTransfer1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.XID, 0);
+                    QIPhaseControl iphase_360Khz_PowerTransfer1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Extended_Identification, 0);
 
                     if (iphase_360Khz_PowerTransfer1 != null)
                     {
                         // The ECAP packet is expected in the ping phase that comes before the
                         // anchor. It supplies the received power that PRECT is scaled from.
-                        QIPhaseControl iphase_modkCollection = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Ping, iphase_360Khz_PowerTransfer1.index);
+                        QIPhaseControl iphase_modkCollection = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, iphase_360Khz_PowerTransfer1.index);
                         if (iphase_modkCollection != null)
                         {
-                            QIMsg msgECAP = iphase_modkCollection.qIMsgs.Find(x => x.msgType == MsgType.ECAP);
+                            QIMsg msgECAP = iphase_modkCollection.qIMsgs.Find(x => x.msgType == MsgType.Extended_Power_Receiver_Capabilities);
                             if (msgECAP != null)
                             {
                                 double Expected_received_power = msgECAP.iMsgElements.GetMsgElement(MsgDecodedEnum.ECAP_ReceivedPower).DecodedVal;
 
                                 // If an EPT phase appears after the anchor, the PTx removed the
                                 // power signal. Only a null result lets the remaining checks run.
-                                QIPhaseControl iphase_ppp = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.EPT, iphase_360Khz_PowerTransfer1.index, 0, MsgType.EPT, 0);
+                                QIPhaseControl iphase_ppp = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.EPT, iphase_360Khz_PowerTransfer1.index, 0, MsgType.End_Power_Transfer, 0);
 
                                 if(iphase_ppp==null)
                                 {

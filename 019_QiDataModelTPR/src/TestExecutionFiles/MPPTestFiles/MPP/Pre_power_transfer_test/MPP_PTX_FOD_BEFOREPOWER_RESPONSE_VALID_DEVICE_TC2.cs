@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_
                 if (TpPhase360_PPT != null)
                 {
                    
-                    var tpPhase_360_Cn = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase, TpPhase360_PPT.index);
+                    var tpPhase_360_Cn = ObjComm.obj_MPPhelper.GetPreviousQIPhase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, TpPhase360_PPT.index);
                     if (tpPhase_360_Cn != null)
                     {
                         var pktCn = tpPhase_360_Cn.qIMsgs.Find(x => x.msgType == MsgType.MSGTYPE_CE);

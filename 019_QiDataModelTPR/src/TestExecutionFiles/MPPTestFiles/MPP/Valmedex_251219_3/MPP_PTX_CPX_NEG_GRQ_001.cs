@@ -114,12 +114,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_251219_3
             string tst = is360kHz ? "360kHz" : "128kHz";
             // The 128kHz phase is looked up first and replaced when the 360kHz sequence is
             // requested, so only one of the two lookups decides the outcome.
-            QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Neg, 0, 0, MsgType.GRQ_PTX_ID, 0);
+            QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.GRQ_PTX_ID, 0);
 
             if (is360kHz)
             {
                 //Get 360kHz NEG frequency based NEG power phase
-                NegPhase = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QIPktData.QIPhaseControl, Phase_Type.Neg);
+                NegPhase = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
             }
 
             // No matching phase means the sequence was not seen, which is reported as NA rather
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex_251219_3
         {
             // Takes the last PTxID general request in the phase, so with several requests the
             // reply is matched against the latest one.
-            QIMsg qimsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.GRQ, MsgDecodedEnum.General_Request_data_Requested_Message_PTxID, (double)QIMsgs.General_Request.PTxID);
+            QIMsg qimsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.General_Request_data_Requested_Message_PTxID, (double)QIMsgs.General_Request.PTxID);
             return qimsg;
         }
 

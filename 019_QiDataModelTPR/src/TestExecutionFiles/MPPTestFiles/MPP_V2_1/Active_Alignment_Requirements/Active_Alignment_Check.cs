@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                 QITestResult VerifyPower1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PL-1, " + "Limit[>= 14.9W ]",(int)ValidationTestResult.DCPowerVerify);
                 QITestResult VerifyPower2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PL-2, " + "Limit[>= 14.9W ]",(int)ValidationTestResult.DCPowerVerify);
                 QITestResult VerifyComparisonOfVinv = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify G(1) and G(2)" + ", " + "Limit[ 0.9*G(1) ≦ G(2) ≦ 1.1*G(1) ] ",(int)ValidationTestResult.DCPowerVerify);
-                QIPhaseControl Negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, 0, 0, MsgType.MPP_ADVT);
+                QIPhaseControl Negotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.MPP_ADVT);
                 if (Negotiation != null)
                 {
                     // Both searches look only at messages after the first message of the
@@ -138,9 +138,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                     AssersionMsg EPR_Renegotation = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > Negotiation.qIMsgs.First().iMsgInd && x.msgType == MsgType.EPR_RENEGOTIATE_REQUEST);
                     AssersionMsg Negotiation_End = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > Negotiation.qIMsgs.First().iMsgInd && x.msgType == MsgType.MPP_NEGO_END);
                     if (EPR_Renegotation != null)
-                        MPP_PT_QiPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, EPR_Renegotation, Phase_Type.MPP_POWER_TRANSFER, 0);                        
+                        MPP_PT_QiPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, EPR_Renegotation, Phase_Type.MPP_Power_transfer_phase, 0);                        
                     if (MPP_PT_QiPhase == null && Negotiation_End !=null)                    
-                    MPP_PT_QiPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, Negotiation_End, Phase_Type.MPP_POWER_TRANSFER, 0);
+                    MPP_PT_QiPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(QiPktData.QIPhaseControl, Negotiation_End, Phase_Type.MPP_Power_transfer_phase, 0);
 
                     if (MPP_PT_QiPhase != null)
                     {

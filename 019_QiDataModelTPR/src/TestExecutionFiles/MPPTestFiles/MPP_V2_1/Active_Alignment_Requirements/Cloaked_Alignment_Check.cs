@@ -93,12 +93,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                 if (qIPhase_Neg != null)
                 {
                     var af = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd && x.msgType == MsgType.FOD_Status);
-                    var af1 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd && x.msgType == MsgType.Control_Error_Packet);
+                    var af1 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd && x.msgType == MsgType.Control_Error);
 
                     if (af != null)
-                        targetLoadPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(((QIvalidationhelper)QiPktData).QIPhaseControl, af, Phase_Type.Power_Transfer, 0);
+                        targetLoadPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(((QIvalidationhelper)QiPktData).QIPhaseControl, af, Phase_Type.Power_transfer_Phase, 0);
                     if (targetLoadPhase == null && af1 != null)
-                        targetLoadPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(((QIvalidationhelper)QiPktData).QIPhaseControl, af1, Phase_Type.Power_Transfer, 0);
+                        targetLoadPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(((QIvalidationhelper)QiPktData).QIPhaseControl, af1, Phase_Type.Power_transfer_Phase, 0);
 
 
 

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
                             // 2.0 and SIG at 8.5 gives 6.5, which passes.
                             var time = sigpacket.dStartTime - placed.dStartTime;
                             Initialt1t0.UpdateTestResult(time < 7 ? TestResult.PASS : TestResult.FAIL);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Initialt1t0, sigpacket.GlobalPktIndex, placed.dStartTime, sigpacket.dStartTime, "Measured timing between t1 - t0 is " + time.FormatTime(Units.seconds) + ", Limit[< 7 seconds]");
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(Initialt1t0, sigpacket.GlobalPktIndex, placed.dStartTime, sigpacket.dStartTime, "Measured timing between t1 - t0 is " + time.FormatTime(Units.SECONDS) + ", Limit[< 7 seconds]");
                             testobj.AddTest(Initialt1t0, true);
                         }
                         else

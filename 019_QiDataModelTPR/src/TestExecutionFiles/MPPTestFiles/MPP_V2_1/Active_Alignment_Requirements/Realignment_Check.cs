@@ -122,12 +122,12 @@ using System.Collections.Generic;
                     // The FOD status assertion is tried first; the control error assertion is only
                     // a fallback for locating the power transfer phase.
                     var af = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd && x.msgType == MsgType.FOD_Status);
-                    var af1 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd && x.msgType == MsgType.Control_Error_Packet);
+                    var af1 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd && x.msgType == MsgType.Control_Error);
 
                     if (af != null)
-                        targetLoadPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(((QIvalidationhelper)QiPktData).QIPhaseControl, af, Phase_Type.Power_Transfer, 0);
+                        targetLoadPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(((QIvalidationhelper)QiPktData).QIPhaseControl, af, Phase_Type.Power_transfer_Phase, 0);
                     if (targetLoadPhase == null && af1 != null)
-                        targetLoadPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(((QIvalidationhelper)QiPktData).QIPhaseControl, af1, Phase_Type.Power_Transfer, 0);
+                        targetLoadPhase = ObjComm.obj_MPPhelper.GetPhasewithExpectedAssertions(((QIvalidationhelper)QiPktData).QIPhaseControl, af1, Phase_Type.Power_transfer_Phase, 0);
 
 
 
@@ -198,7 +198,7 @@ using System.Collections.Generic;
                                                     // = 12.30 s and t1 = 16.80 s gives 4.50 s, which
                                                     // passes.
                                                     tc4.UpdateTestResult(t1 - t0 < 5 ? TestResult.PASS : TestResult.FAIL);
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tc4, atnResponse.GlobalPktIndex, t0, t1, "Measured (t1 - t0) is " + StaticHelpers.FormatTime(t1 - t0, Units.sec) + ", Limit < 5seconds ");
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(tc4, atnResponse.GlobalPktIndex, t0, t1, "Measured (t1 - t0) is " + StaticHelpers.FormatTime(t1 - t0, Units.SECONDS) + ", Limit < 5seconds ");
                                                 }
                                             }
                                             // This also covers the case where no messages follow

@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
 
                 // The power transfer phase holding a CTL packet anchors every later search;
                 // without it no subtest is added.
-                QIPhaseControl Qiphase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.CTL, 0);
+                QIPhaseControl Qiphase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.CTL, 0);
 
                 if (Qiphase_Neg != null)
                 {
@@ -154,13 +154,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Active_Alignme
 
                                 // The end-of-test marker bounds the shutdown search so packets
                                 // captured after the test stopped are not used.
-                                AssersionMsg tesstop = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > powerStabilises_1.iMsgInd && x.testStatus == TestStatus.TEST_STOP);
+                                AssersionMsg tesstop = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > powerStabilises_1.iMsgInd && x.testStatus == TestStatus.Test_Stop);
                                 
                                 QIMsg shutdown = null;
                                 if (tesstop == null)
-                                    shutdown = QiPktData.qIMsgs.Find(x => x.iMsgInd > slide.iMsgInd && x.msgType == MsgType.SHUTDOWN);
+                                    shutdown = QiPktData.qIMsgs.Find(x => x.iMsgInd > slide.iMsgInd && x.msgType == MsgType.Shutdown);
                                 else
-                                    shutdown = QiPktData.qIMsgs.Find(x => x.iMsgInd > slide.iMsgInd && x.iMsgInd < tesstop.iMsgInd && x.msgType == MsgType.SHUTDOWN);
+                                    shutdown = QiPktData.qIMsgs.Find(x => x.iMsgInd > slide.iMsgInd && x.iMsgInd < tesstop.iMsgInd && x.msgType == MsgType.Shutdown);
 
                                 if (shutdown != null)
                                 {

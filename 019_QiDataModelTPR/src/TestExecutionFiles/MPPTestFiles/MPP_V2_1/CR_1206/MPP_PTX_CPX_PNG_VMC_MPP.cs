@@ -125,15 +125,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.CR_1206
 
                 // All later phase searches start from Id_phase.index, so the power transfer and
                 // calibration phases must come after identification.
-                var Id_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDandCfg, 0, 0, MsgType.ID);
+                var Id_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDandCfg, 0, 0, MsgType.Identification);
                 if (Id_phase != null)
                 {
-                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(Test1, Id_phase, MsgType.Config, MsgDecodedEnum.Ping, 0, (MsgType)0xAAF0, false, false);
+                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(Test1, Id_phase, MsgType.Configuration, MsgDecodedEnum.Ping, 0, (MsgType)0xAAF0, false, false);
                     testobj.AddTest(Test1, true);
 
                     // The search starts at the ID phase index, so a power transfer phase that
                     // comes before identification is not picked up.
-                    var pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.powerTransfer, Id_phase.index, 0, (MsgType)65305);
+                    var pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Id_phase.index, 0, (MsgType)65305);
 
                     if (pt_phase != null)
                     {
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.CR_1206
                             // Takes the last calibration phase carrying a Ping that lies strictly
                             // between the ID phase and the power transfer phase, meaning the ping
                             // nearest before power transfer.
-                            var preDigipolaPhase = QIPktData.QIPhaseControl.FindLast(x => x.index > Id_phase.index && x.PhaseType == Phase_Type.calibration && x.qIMsgs.Any(y => y.msgType == MsgType.Ping) && x.index<pt_phase.index);
+                            var preDigipolaPhase = QIPktData.QIPhaseControl.FindLast(x => x.index > Id_phase.index && x.PhaseType == Phase_Type.Calibration_Phase && x.qIMsgs.Any(y => y.msgType == MsgType.Ping) && x.index<pt_phase.index);
                             if (preDigipolaPhase != null)
                             {
                                 var pingRPP = preDigipolaPhase.qIMsgs.Find(x => x.msgType == MsgType.Ping);

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Communication_
                 QITestResult QiRes_VrectStat = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Vrect", 5);
                 QITestResult QiRes_Prect = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Prect", 6);
                 //Need power transfer phase for additional verification, as per test cases for MPP2.1 for 6MW PRU
-                QIPhaseControl Q_presPwrState = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0);
+                QIPhaseControl Q_presPwrState = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0);
                 // Without a power transfer phase only the communication sub-result is reported,
                 // and the later checks are skipped.
                 if (Q_presPwrState != null)
@@ -204,13 +204,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Communication_
                                     // Update to UI
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_VrectStat, IrectXCE.GlobalPktIndex, dStTime, dStTime + dDuration, "Measured Vrect is " + Vrect.ToString("##.###") + "V, Limit[>=13.7V]");
                                     testobj.AddTest(QiRes_VrectStat);
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect, dStTime.ToString(), Vrect, Measurement_Unit.V, Measurement_Unit_Prefix.Base));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect, dStTime.ToString(), Vrect, Measurement_Unit.Volt, Measurement_Unit_Prefix.Base));
                                     //Validate for measured Pmax when DUT is in XCE[mode] power transfer
                                     QiRes_Prect.UpdateTestResult(Rimp >= 14.6 ? TestResult.PASS : TestResult.FAIL);
                                     // Update to UI
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(QiRes_Prect, IrectXCE.GlobalPktIndex, dStTime, dStTime + dDuration, "Measured Prect is" + StaticHelpers.FormatPower(Rimp) + ", Limit[>=14.6W]");
                                     testobj.AddTest(QiRes_Prect);
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Prect, dStTime.ToString(), Rimp, Measurement_Unit.W, Measurement_Unit_Prefix.Base));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Prect, dStTime.ToString(), Rimp, Measurement_Unit.Watt, Measurement_Unit_Prefix.Base));
                                 }
                                 else
                                 {

@@ -79,13 +79,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Compliance_wit
                 {
                     // The negotiation search also starts at index 0, so it is not required to
                     // follow the POL phase.
-                    QIPhaseControl qIPhase_NP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.SRQ);
+                    QIPhaseControl qIPhase_NP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Specific_Request);
 
                     if (qIPhase_NP != null)
                     {
                         // The GET[PTx XID] request is identified here as the SRQ renewal-power
                         // packet.
-                        QIMsg srqMessage = qIPhase_NP.qIMsgs.Find(x => x.msgType == MsgType.SRQ
+                        QIMsg srqMessage = qIPhase_NP.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request
                            && x.MsgDecodedEnum == MsgDecodedEnum.SRQ_ReqRenewalPower
                            );
 

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                 //wait until expected messages are found or timeout occurs.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null);
             return blnResult;
@@ -80,10 +80,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             QiDataResultsModel.QITestResult test7 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Fop2 range", (int)QiDataResultsModel.ListViewItemOrderEnum.NinthRow);
             try
             {
-                QIPhaseControl IDconfigphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_and_Configuration, 0, 0, MsgType.ID, 0);
+                QIPhaseControl IDconfigphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification, 0);
                 if (IDconfigphase != null)
                 {
-                    QIMsg IDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDconfigphase.qIMsgs, MsgType.ID, MsgDecodedEnum.IdPacket_All);
+                    QIMsg IDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDconfigphase.qIMsgs, MsgType.Identification, MsgDecodedEnum.IdPacket_All);
                     if (IDPkt != null)
                     {
                         // The -1 arguments are passed through to the shared ID verifier unchanged,
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(test1, IDPkt, -1, -1, -1, 1);
                         testobj.AddTest(test1, true);
 
-                        QIMsg Msg_XID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDconfigphase.qIMsgs, MsgType.XID, MsgDecodedEnum.XidPacketsV10);
+                        QIMsg Msg_XID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDconfigphase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XidPacketsV10);
                         if(Msg_XID != null)
                         {
                             // The values 254 and 0 are passed unchanged to the shared XID
@@ -132,13 +132,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                 // Negotiation is searched only from the identification phase's
                                 // index onward, so an earlier negotiation phase in the capture is
                                 // ignored.
-                                QIPhaseControl Negeocphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, IDconfigphase.index);
+                                QIPhaseControl Negeocphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, IDconfigphase.index);
                                 if (Negeocphase != null)
                                 {
                                     // The last SRQ in the negotiation phase whose descriptor field
                                     // equals 240 is taken as the frequency-select request. Its
                                     // GP_Label value is checked next.
-                                    QIMsg SRQEn = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Negeocphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_AT_PR_ID_CFG_DESCRIPTOR, 240);
+                                    QIMsg SRQEn = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Negeocphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_AT_PR_ID_CFG_DESCRIPTOR, 240);
                                     if (SRQEn != null)
                                     {
                                         QIMsgElement element1 = SRQEn.iMsgElements.GetMsgElement(MsgDecodedEnum.GP_Label);
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                                     // A descriptor value of 0 selects the SRQ/en
                                                     // request. Because the last such SRQ is taken, a
                                                     // repeated SRQ/en is judged by its final instance.
-                                                    QIMsg SRQ2 = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Negeocphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_AT_PR_ID_CFG_DESCRIPTOR, 0);
+                                                    QIMsg SRQ2 = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Negeocphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_AT_PR_ID_CFG_DESCRIPTOR, 0);
                                                     if (SRQ2 != null)
                                                     {
                                                         QIMsg Ack2 = ObjComm.obj_MPPhelper.GetQImessageResponse(Negeocphase.qIMsgs, SRQ2, MsgDecodedEnum.SRQ_Response);
@@ -352,7 +352,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                 //wait until expected messages are found or timeout occurs.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null);
             return blnResult;
@@ -393,10 +393,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 QiDataResultsModel.QITestResult test7 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : In 360kHz MPP negotiation, verify tester is sending Get request for PTx XID and its response", (int)QiDataResultsModel.ListViewItemOrderEnum.SeventhRow);
 
 
-                QIPhaseControl IDconfigphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_and_Configuration, 0, 0, MsgType.ID, 0);
+                QIPhaseControl IDconfigphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification, 0);
                 if (IDconfigphase != null)
                 {
-                    QIMsg XIDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDconfigphase.qIMsgs, MsgType.XID, MsgDecodedEnum.XidPacketsV10);
+                    QIMsg XIDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDconfigphase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XidPacketsV10);
                     if (XIDPkt != null)
                     {
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test1, XIDPkt, 254, 0);
@@ -404,18 +404,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                         // Unlike the first test, this lookup requires a Negotiation phase
                         // containing an SRQ, searched after the identification phase.
-                        QIPhaseControl Negeocphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, IDconfigphase.index, 0, MsgType.SRQ, 0);
+                        QIPhaseControl Negeocphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, IDconfigphase.index, 0, MsgType.Specific_Request, 0);
                         if (Negeocphase != null)
                         {
                             // The SRQ with GP_Label 1 must be answered by an ACK. Both flags are
                             // passed through to the shared helper as true.
-                            QIMsg SRQ_FreqPkt = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(test2, Negeocphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.GP_Label, 1, MsgType.ACK, true, true);
+                            QIMsg SRQ_FreqPkt = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(test2, Negeocphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.GP_Label, 1, MsgType.ACK, true, true);
                             testobj.AddTest(test2, true);
 
                             #region verify  SRQ/EN and SRQ/T packets
                             // Descriptor 0 selects SRQ/en, and ACK is its expected response. The
                             // region name also mentions SRQ/T, but only SRQ/en is checked here.
-                            QIMsg SRQEN = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(test3, Negeocphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_AT_PR_ID_CFG_DESCRIPTOR, 0, MsgType.ACK, true, true);
+                            QIMsg SRQEN = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(test3, Negeocphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_AT_PR_ID_CFG_DESCRIPTOR, 0, MsgType.ACK, true, true);
                             testobj.AddTest(test3, true);
                             #endregion
 
@@ -434,7 +434,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                 QIPhaseControl powerRemovedPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Removal, eptrepPhase.index);
                                 if (powerRemovedPhase != null)
                                 {
-                                    QIPhaseControl pingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, powerRemovedPhase.index);
+                                    QIPhaseControl pingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, powerRemovedPhase.index);
                                     if(pingPhase != null)
                                     {
                                         test5.UpdateTestResult(TestResult.PASS);
@@ -461,10 +461,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                 // The second identification phase is searched after the EPT/rep
                                 // phase so that the original 128 kHz identification is not matched
                                 // again.
-                                QIPhaseControl identificationPhase_360kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_and_Configuration, eptrepPhase.index);
+                                QIPhaseControl identificationPhase_360kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, eptrepPhase.index);
                                 if (identificationPhase_360kHz != null)
                                 {
-                                    QIMsg XIDPkt_360kHz = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase_360kHz.qIMsgs, MsgType.XID, MsgDecodedEnum.XidPacketsV10);
+                                    QIMsg XIDPkt_360kHz = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase_360kHz.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.XidPacketsV10);
                                     if(XIDPkt_360kHz != null)
                                     {
                                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test6, XIDPkt_360kHz, 254, 0);
@@ -473,7 +473,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                         // MsgType.NONE imposes no message filter on the 360 kHz
                                         // negotiation phase. GetX must then be answered with
                                         // DataX_Config.
-                                        QIPhaseControl Negeocphase_360kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, identificationPhase_360kHz.index, 0, MsgType.NONE, 0);
+                                        QIPhaseControl Negeocphase_360kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, identificationPhase_360kHz.index, 0, MsgType.NONE, 0);
                                         if (Negeocphase_360kHz != null)
                                         {
                                             // The returned message is not used, because the helper

@@ -82,11 +82,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                 // The search starts from phase index 0 and needs an Identification message in the
                 // phase; every later search is anchored on the index this phase returns.
-                QIPhaseControl qIPhase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.Identification);
+                QIPhaseControl qIPhase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification);
                 if (qIPhase_ID != null)
                 {
 
-                    QIMsg qIMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID.qIMsgs, MsgType.XID, MsgDecodedEnum.MPP_TX_XID);
+                    QIMsg qIMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_TX_XID);
                     if (qIMsg != null)
                     {
                         // Both captures must report major version 0xFE and minor version 0x00 in
@@ -94,31 +94,31 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest1, qIMsg, 0xFE, 0x00);
                         testobj.AddTest(itest1, true);
                         //verify  SRQ fx 360 
-                        QIPhaseControl qIPhase_NP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, qIPhase_ID.index, 0, MsgType.SRQ);
+                        QIPhaseControl qIPhase_NP = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase_ID.index, 0, MsgType.Specific_Request);
                         if (qIPhase_NP != null)
                         {
                             // Looks for the SRQ frequency-select packet carrying value 1.0, then
                             // the response that follows it.
-                            QIMsg qIMsg4 = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(itest2, qIPhase_NP.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_freqselect, 1.0,
+                            QIMsg qIMsg4 = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(itest2, qIPhase_NP.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_freqselect, 1.0,
                         MsgType.WHATWEREYOUDOING, true, true);
                             testobj.AddTest(itest2, true);
                             //verify SRQ data packet
-                            QIMsg qIMsg5 = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(itest3, qIPhase_NP.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_ReqPower, 0.0,
+                            QIMsg qIMsg5 = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(itest3, qIPhase_NP.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_ReqPower, 0.0,
                         MsgType.WHATWEREYOUDOING, true, true);
                             testobj.AddTest(itest3, true);
                             // No start index is passed here, so this may match a power transfer
                             // phase that does not come after the negotiation above.
-                            QIPhaseControl qIPhase_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer);
+                            QIPhaseControl qIPhase_PT = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                             if (qIPhase_PT != null)
                             {
                                 // EPT/rep
-                                ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(itest4, qIPhase_PT.qIMsgs, MsgType.EPT, MsgDecodedEnum.MPP_EPTRep, 12, true);
+                                ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(itest4, qIPhase_PT.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.MPP_EPTRep, 12, true);
                                 testobj.AddTest(itest4, true);
                                 // Ptx Removes power siganl and restart digital Ping at 360 kHz
                                 QIPhaseControl qiPowerOff = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerOff, qIPhase_PT.index);
                                 if (qiPowerOff != null)
                                 {
-                                    QIPhaseControl qiDigitalPing360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping, qiPowerOff.index);
+                                    QIPhaseControl qiDigitalPing360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Ping_Phase, qiPowerOff.index);
                                     if (qiDigitalPing360 != null)
                                     {
                                         itest5.UpdateTestResult(TestResult.PASS);
@@ -141,20 +141,20 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                 }
                                 testobj.AddTest(itest5, true);
                                 //360 tester comm trails
-                                QIPhaseControl qiConfiguration = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, qIPhase_PT.index);
+                                QIPhaseControl qiConfiguration = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhase_PT.index);
                                 if (qiConfiguration != null)
                                 {
-                                    QIMsg qiMsg360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qiConfiguration.qIMsgs, MsgType.XID, MsgDecodedEnum.MPP_TX_XID);
+                                    QIMsg qiMsg360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qiConfiguration.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_TX_XID);
                                     if (qiMsg360 != null)
                                     {
                                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest6, qiMsg360, 0xFE, 0x00);
                                         testobj.AddTest(itest6, true);
-                                        QIPhaseControl qiNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, qiConfiguration.index);
+                                        QIPhaseControl qiNegotiation = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qiConfiguration.index);
                                         if (qiNegotiation != null)
                                         {
                                             // Expects a GET for the PTx ECAP with value 4,
                                             // followed by a DATA response.
-                                            QIMsg qIMsg1 = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(itest7, qiNegotiation.qIMsgs, MsgType.GET,
+                                            QIMsg qIMsg1 = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(itest7, qiNegotiation.qIMsgs, MsgType.Get_Request,
                                         MsgDecodedEnum.MPP_GET_ECAP, 4, MsgType.DATA, true, true);
                                         }
                                         else

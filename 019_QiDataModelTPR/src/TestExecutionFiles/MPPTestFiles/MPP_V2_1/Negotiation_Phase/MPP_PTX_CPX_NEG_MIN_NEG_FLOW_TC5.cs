@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 			if (testCase.TestResultObject.m_IsSelected)
 			{
 				CoilType coiltype = CoilType.TxCoil_120mm;
-				ObjComm.startTestCase_MPP(9, coiltype, MPP_TestCase_Phase.Negotiation);
+				ObjComm.startTestCase_MPP(9, coiltype, MPP_TestCase_Phase.Negotiation_Phase);
 				ObjComm.Pol_UserInteractions(TestAction.MFGSelect, CoilType.RxCoil_529mm);
 				ObjComm.Pol_UserInteractions(TestAction.PrimarySelect, coiltype);
 
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 				// Every later phase search is anchored on this phase's index, so a missing 128kHz
 				// identification phase leaves only the parent result marked inconclusive and no
 				// sub-results added.
-				QIPhaseControl expected128kphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDandConfig, ExpectedmsginPhase: MsgType.XID);
+				QIPhaseControl expected128kphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDandConfig, ExpectedmsginPhase: MsgType.Extended_Identification);
 				if (expected128kphase != null)
 				{
 					QIMsg testerXID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expected128kphase.qIMsgs, MsgType.PseudoXID, MsgDecodedEnum.PseudoXID_PL);
@@ -90,23 +90,23 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
 						// Searching from the 128kHz phase index keeps a later 360kHz negotiation
 						// from being matched here.
-						QIPhaseControl Negphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, expected128kphase.index, ExpectedmsginPhase: MsgType.SRQ);
+						QIPhaseControl Negphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, expected128kphase.index, ExpectedmsginPhase: MsgType.Specific_Request);
 						if (Negphase != null)
 						{
 							// The argument values 1 and 0 distinguish the frequency-select request
 							// from the enable request; both must be answered with ARQ.
-							ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(iTest_02, Negphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Ctrl, 1, MsgType.ARQ);
+							ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(iTest_02, Negphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Ctrl, 1, MsgType.ARQ);
 							testobj.AddTest(iTest_02);
 
-							ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(iTest_03, Negphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Cmd, 0, MsgType.ARQ);
+							ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(iTest_03, Negphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Cmd, 0, MsgType.ARQ);
 							testobj.AddTest(iTest_03);
 
-							QIPhaseControl powertransferphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer);
+							QIPhaseControl powertransferphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 							if (powertransferphase != null)
 							{
 								// The value 12 is the EPT reason code the transmitter must report
 								// before it restarts.
-								ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(iTest_04, powertransferphase.qIMsgs, MsgType.EPT, MsgDecodedEnum.Reason, 12);
+								ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(iTest_04, powertransferphase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.Reason, 12);
 								testobj.AddTest(iTest_04);
 
 								// Power removal is looked for only after the power transfer phase,
@@ -145,12 +145,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 									{
 										ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(iTest_06, testerXID_360);
 										testobj.AddTest(iTest_06);
-										QIPhaseControl Negphase_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, expected360kphase.index);
+										QIPhaseControl Negphase_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, expected360kphase.index);
 										if (Negphase_360 != null)
 										{
 											// The returned message is not used; the call records
 											// the pass or fail in iTest_07.
-											QIMsg testerGeneralRequest = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(iTest_07, Negphase_360.qIMsgs, MsgType.GeneralRequest, MsgDecodedEnum.Cmd, 48, MsgType.GeneralRequest_PTxID);
+											QIMsg testerGeneralRequest = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(iTest_07, Negphase_360.qIMsgs, MsgType.General_Request, MsgDecodedEnum.Cmd, 48, MsgType.GeneralRequest_PTxID);
 										}
 										else
 										{

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 var coil = CoilType.WPC;
                 // Only the selected case records data; when it is unselected, nothing is added to
                 // the helper list and validation reports a failed capture.
-                ObjComm.startTestCase_MPP(14, coil, MPP_TestCase_Phase.Neg_Phase, true, true, null);
+                ObjComm.startTestCase_MPP(14, coil, MPP_TestCase_Phase.Negotiation_Phase, true, true, null);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoil);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, coil);
 
@@ -85,35 +85,35 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 QITestResult testResult_3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PTx DUT responds for SRQ/PCH- 5 ms with ACK ", 3);
                 QITestResult testResult_4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PTx DUT responds to SRQ/ en with NAK. ", 3);
 
-                var ptPacket = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.EPT);
+                var ptPacket = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
                 if (ptPacket != null)
                 {
                     // CFG is searched from the end-of-power packet's index onward, so only an
                     // identification phase after it counts.
-                    var listOfMessages = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, ptPacket.index, 0, MsgType.CFG);
+                    var listOfMessages = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, ptPacket.index, 0, MsgType.Configuration);
                     if(listOfMessages != null)
                     {
                         // Expects a PCH hold-off limit of exactly 5 ms in the identification
                         // messages; the returned packet is not used further.
-                        var pchPacket = ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(testResult_1, listOfMessages.qIMsgs, MsgType.PCH, MsgDecodedEnum.PowerControlHoldOffLimit, 5, false);
+                        var pchPacket = ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(testResult_1, listOfMessages.qIMsgs, MsgType.Power_Control_Hold_off, MsgDecodedEnum.PowerControlHoldOffLimit, 5, false);
                         testobj.AddTest(testResult_1);
                         // Expects the CFG optional data length to be 1.
-                        var noOfCFGData = ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(testResult_2, listOfMessages.qIMsgs, MsgType.CFG, MsgDecodedEnum.CFGOptionalDataLength, 1, false);
+                        var noOfCFGData = ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(testResult_2, listOfMessages.qIMsgs, MsgType.Configuration, MsgDecodedEnum.CFGOptionalDataLength, 1, false);
                         testobj.AddTest(testResult_2);
                     }
                     else
                     {
                         testobj.UpdateTestResult(TestResult.FAIL);
-                        testobj.UpdateTestDesc($"{EnumHelper.GetEnumDescription(MsgType.CFG, true)} packet was not found.", -1);
+                        testobj.UpdateTestDesc($"{EnumHelper.GetEnumDescription(MsgType.Configuration, true)} packet was not found.", -1);
                     }
 
                     // Negotiation is also searched from the end-of-power packet, independent of
                     // whether CFG was found.
-                    var cfgPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, ptPacket.index, 0, MsgType.SRQ);
+                    var cfgPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ptPacket.index, 0, MsgType.Specific_Request);
                     if (cfgPhase != null)
                     {
                         // Passes only if an SRQ carrying a 5 ms hold-off is answered with ACK.
-                        var ackAfterSRQ = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(testResult_3, cfgPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.PowerControlHoldOffLimit, 5, MsgType.ACK, false);
+                        var ackAfterSRQ = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(testResult_3, cfgPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.PowerControlHoldOffLimit, 5, MsgType.ACK, false);
                         testobj.AddTest(testResult_3);
 
                         // The refusal check runs only after the ACK was seen, so testResult_4 is
@@ -122,8 +122,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         {
                             // Both calls below write to testResult_4, so the later call can
                             // overwrite the earlier outcome before it is added.
-                            var nakAfterSRQ_EN = ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(testResult_4, cfgPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.DetailedErrorCode, 2, true);
-                            var resAfterNAK = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(testResult_4, cfgPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.RePingDesired, 0, MsgType.RPT_Depth, true);
+                            var nakAfterSRQ_EN = ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(testResult_4, cfgPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.DetailedErrorCode, 2, true);
+                            var resAfterNAK = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(testResult_4, cfgPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.RePingDesired, 0, MsgType.RPT_Depth, true);
                             testobj.AddTest(testResult_4);
 
                         }
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 else
                 {
                     testobj.UpdateTestResult(TestResult.FAIL);
-                    testobj.UpdateTestDesc($"{EnumHelper.GetEnumDescription(MsgType.EPT, true)} packet was not found in 128KHz. Verify setup and rerun.", -1);
+                    testobj.UpdateTestDesc($"{EnumHelper.GetEnumDescription(MsgType.End_Power_Transfer, true)} packet was not found in 128KHz. Verify setup and rerun.", -1);
                 }
             }
             catch (Exception ex)

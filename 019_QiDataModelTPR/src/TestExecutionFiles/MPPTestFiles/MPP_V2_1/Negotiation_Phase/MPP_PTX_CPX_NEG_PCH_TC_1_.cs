@@ -75,19 +75,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                 // The 128 kHz contract phase containing a SIG packet must exist first; its index
                 // bounds the search for negotiation.
-                QIPhaseControl Qiphase_128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Contract_and_Foreign_Object_Detection, 0, 0, MsgType.SIG, 0);
+                QIPhaseControl Qiphase_128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Contract_and_Foreign_Object_Detection, 0, 0, MsgType.Signal_Strength, 0);
 
                 if (Qiphase_128 != null)
                 {
                     // Only power transfer phases after the 128 kHz phase that contain an SRQ are
                     // considered the 360 kHz negotiation.
-                    QIPhaseControl Qiphase_Neg_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, Qiphase_128.index, 0, MsgType.SRQ, 0);
+                    QIPhaseControl Qiphase_Neg_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Qiphase_128.index, 0, MsgType.Specific_Request, 0);
 
                     if (Qiphase_Neg_360 != null)
                     {
                         // The 20 is the expected PCH value and STAT_TAP_PN the expected response
                         // pattern, for the outcome shown as ACK.
-                        QIMsg pchRequest = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(responseToPch, Qiphase_Neg_360.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_PCH, 20, MsgType.STAT_TAP_PN, true, true, "", "");
+                        QIMsg pchRequest = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(responseToPch, Qiphase_Neg_360.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_PCH, 20, MsgType.STAT_TAP_PN, true, true, "", "");
                         testobj.AddTest(responseToPch, true);
 
                         // The en request is checked only when the PCH request was found, since it
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         {
                             // Zero is passed as the value here because the en request carries no
                             // phase change time.
-                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(responseToEn, Qiphase_Neg_360.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_EN, 0, MsgType.STAT_TAP_PN, true, true, "", "");
+                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(responseToEn, Qiphase_Neg_360.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_EN, 0, MsgType.STAT_TAP_PN, true, true, "", "");
                             testobj.AddTest(responseToEn, true);
                         }
                     }
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 else
                 {
                     testobj.UpdateTestResult(TestResult.NotTested);
-                    testobj.UpdateTestDesc(EnumHelper.GetEnumDescription(MsgType.SIG, true) + " packet was not found in 128KHz. Verify setup and rerun.");
+                    testobj.UpdateTestDesc(EnumHelper.GetEnumDescription(MsgType.Signal_Strength, true) + " packet was not found in 128KHz. Verify setup and rerun.");
                 }
 
             }
@@ -183,22 +183,22 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 QITestResult responseToPch = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PTx DUT responds for SRQ/PCH- 5 ms with ACK ", 3);
                 QITestResult reducedpower = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PTx DUT responds to SRQ/ en with ACK. ", 3);
 
-                QIPhaseControl Qiphase_128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Contract_and_Foreign_Object_Detection, 0, 0, MsgType.SIG, 0);
+                QIPhaseControl Qiphase_128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Contract_and_Foreign_Object_Detection, 0, 0, MsgType.Signal_Strength, 0);
 
                 if (Qiphase_128 != null)
                 {
-                    QIPhaseControl Qiphase_Neg_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, Qiphase_128.index, 0, MsgType.SRQ, 0);
+                    QIPhaseControl Qiphase_Neg_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Qiphase_128.index, 0, MsgType.Specific_Request, 0);
 
                     if (Qiphase_Neg_360 != null)
                     {
                         // Unlike TC1 the first flag is false for the 5 ms request, so the helper
                         // is asked to check it differently; the en check keeps true.
-                        QIMsg pchRequest = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(responseToPch, Qiphase_Neg_360.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_PCH, 5, MsgType.STAT_TAP_PN, false, true, "", "");
+                        QIMsg pchRequest = ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(responseToPch, Qiphase_Neg_360.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_PCH, 5, MsgType.STAT_TAP_PN, false, true, "", "");
                         testobj.AddTest(responseToPch, true);
 
                         if (pchRequest != null)
                         {
-                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(reducedpower, Qiphase_Neg_360.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_EN, 0, MsgType.STAT_TAP_PN, true, true, "", "");
+                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(reducedpower, Qiphase_Neg_360.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_EN, 0, MsgType.STAT_TAP_PN, true, true, "", "");
                             testobj.AddTest(reducedpower, true);
                         }
                     }
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 else
                 {
                     testobj.UpdateTestResult(TestResult.NotTested);
-                    testobj.UpdateTestDesc(EnumHelper.GetEnumDescription(MsgType.SIG, true) + " packet was not found in 128KHz. Verify setup and rerun.");
+                    testobj.UpdateTestDesc(EnumHelper.GetEnumDescription(MsgType.Signal_Strength, true) + " packet was not found in 128KHz. Verify setup and rerun.");
                 }
             }
             catch (Exception ex)

@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 var coil = CoilType.WPC;
                 // Passes the subtest ID taken from the test case enum so the capture session is
                 // tied to this case.
-                ObjComm.startTestCase_MPP(5, coil, MPP_TestCase_Phase.Neg_Phase, SubTestID: EnumHelper.GetSubTestIDFromENUM(this.testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP(5, coil, MPP_TestCase_Phase.Negotiation_Phase, SubTestID: EnumHelper.GetSubTestIDFromENUM(this.testCase.TestCaseEnum));
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoil);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, coil);
                 ObjComm.waitforvalidMsgs();
@@ -90,10 +90,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                 // With no arguments the first identification phase in the capture is taken;
                 // without one, no further checks run.
-                var identificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification);
+                var identificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (identificationPhase != null)
                 {
-                    var idPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, (MsgType)MsgType.ID, MsgDecodedEnum.ExtField);
+                    var idPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, (MsgType)MsgType.Identification, MsgDecodedEnum.ExtField);
                     if (idPacket != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(itest6, idPacket, -1, -1, -1, 1);
                     else
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                     testobj.AddTest(itest6);
 
-                    var XID_Packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, (MsgType)MsgType.XID, MsgDecodedEnum.MPPSupportedFeatures);
+                    var XID_Packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, (MsgType)MsgType.Extended_Identification, MsgDecodedEnum.MPPSupportedFeatures);
                     if (XID_Packet != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest7, XID_Packet, 254, 0);
                     else
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     testobj.AddTest(itest7);
 
                     // Negotiation must come after the identification phase that was found.
-                    var qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, identificationPhase.index);
+                    var qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, identificationPhase.index);
 
                     if (qIPhase_Neg != null)
                     {
@@ -163,10 +163,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
         /// </summary>
         private void ValidateRepingAfterNegPhase(QITestResult testobj, QIvalidationhelper QIPktData, QITestResult itest8, QIPhaseControl qIPhase_Neg)
         {
-            var powerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, qIPhase_Neg.index, 0, MsgType.EPT);
+            var powerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhase_Neg.index, 0, MsgType.End_Power_Transfer);
             if (powerTransferPhase != null)
             {
-                var EPT_rep = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(powerTransferPhase.qIMsgs, (MsgType)MsgType.EPT, MsgDecodedEnum.endofSentAfter_switchingFreq, 12);
+                var EPT_rep = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(powerTransferPhase.qIMsgs, (MsgType)MsgType.End_Power_Transfer, MsgDecodedEnum.endofSentAfter_switchingFreq, 12);
                 if (EPT_rep != null)
                 {
                     var qIPhase_Ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.ManualPing, powerTransferPhase.index, 0, MsgType.S_Reping);

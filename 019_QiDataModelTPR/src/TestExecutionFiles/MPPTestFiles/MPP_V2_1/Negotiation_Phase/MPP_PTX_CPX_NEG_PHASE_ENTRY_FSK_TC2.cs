@@ -27,7 +27,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             if (testCase.TestResultObject.m_IsSelected)
             {
                 var coil = CoilType.WPC;
-                ObjComm.startTestCase_MPP(5, coil, MPP_TestCase_Phase.Neg_Phase, SubTestID: EnumHelper.GetSubTestIDFromENUM(this.testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP(5, coil, MPP_TestCase_Phase.Negotiation_Phase, SubTestID: EnumHelper.GetSubTestIDFromENUM(this.testCase.TestCaseEnum));
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoil);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, coil);
                 ObjComm.waitforvalidMsgs();
@@ -68,14 +68,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                 // The first power transfer phase with an end-of-power packet is the anchor;
                 // everything checked here must come after it.
-                var powerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.EPT);
+                var powerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
                 if (powerTransferPhase != null)
                 {
                     // Identification is searched from that power phase's index on.
-                    var identificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, powerTransferPhase.index);
+                    var identificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, powerTransferPhase.index);
                     if (identificationPhase != null)
                     {
-                        var idPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, (MsgType)MsgType.ID, MsgDecodedEnum.ExtField);
+                        var idPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, (MsgType)MsgType.Identification, MsgDecodedEnum.ExtField);
                         if (idPacket != null)
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(itest6, idPacket, -1, -1, -1, 1);
                         else
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                         testobj.AddTest(itest6);
 
-                        var XID_Packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, (MsgType)MsgType.XID, MsgDecodedEnum.MPPSupportedFeatures);
+                        var XID_Packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, (MsgType)MsgType.Extended_Identification, MsgDecodedEnum.MPPSupportedFeatures);
                         if (XID_Packet != null)
                             ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(itest7, XID_Packet, 254, 0);
                         else
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                         testobj.AddTest(itest7);
 
-                        var qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, identificationPhase.index);
+                        var qIPhase_Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, identificationPhase.index);
 
                         if (qIPhase_Neg != null)
                         {

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 QITestResult testResult_EPT_REP = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify EPT/rep", 7);
 
                 // checking negotiation phase 
-                var NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PHASE_NEGOTIATION);
+                var NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
 
                 // Every later check hangs off this phase, so a missing negotiation phase yields a
                 // single inconclusive result and the remaining sub-results are never added.
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                     testobj.AddTest(testResult_XID_SELECTOR_RESTRICTED_BITS, true);
 
                     // Identification phase 
-                    var IdentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PHASE_IDENTIFICATION, NegotiationPhase.index);
+                    var IdentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, NegotiationPhase.index);
 
                     if (IdentificationPhase != null)
                     {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                             {
                                 testResult_GET_REQ.UpdateTestResult(TestResult.TC_pass);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_GET_REQ, powerlineModMsgResp,
-                                                    String.Format("Tester sent {0} at {1}", powerlineModMsgResp.msgType, StaticHelpers.FormatTime(powerlineModMsgResp.dStartTime, Units.ms)));
+                                                    String.Format("Tester sent {0} at {1}", powerlineModMsgResp.msgType, StaticHelpers.FormatTime(powerlineModMsgResp.dStartTime, Units.MILLI)));
 
                                 testobj.AddTest(testResult_GET_REQ, true);
 
@@ -179,11 +179,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                     // First() is safe only if a found phase always holds at least
                                     // one message; an empty phase would throw and be caught below,
                                     // losing the remaining results.
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_PING_PHASE, PingPhase.qIMsgs.First(), "PTx entered ping phase at " + StaticHelpers.FormatTime(PingPhase.qIMsgs.First().dStartTime, Units.ms) + "."); ;
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_PING_PHASE, PingPhase.qIMsgs.First(), "PTx entered ping phase at " + StaticHelpers.FormatTime(PingPhase.qIMsgs.First().dStartTime, Units.MILLI) + "."); ;
                                     testobj.AddTest(testResult_PING_PHASE, true);
 
                                     // negotiation phase after reping 
-                                    var IdentificationPhase_reping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PHASE_NEGOTIATION,
+                                    var IdentificationPhase_reping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase,
                                                                                                         PingPhase.index);
 
                                     if (IdentificationPhase_reping != null)
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                             // type, so the type is checked again before measuring.
                                             if (MPPFSKAckMsg.msgType == MsgType.MPP_ACKFSK)
                                             {
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_MPP_FREQ, MPPFSKAckMsg, "PTx sent MPP-ACK response at " + StaticHelpers.FormatTime(MPPFSKAckMsg.dStartTime, Units.us) + ".");
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_MPP_FREQ, MPPFSKAckMsg, "PTx sent MPP-ACK response at " + StaticHelpers.FormatTime(MPPFSKAckMsg.dStartTime, Units.MICRO) + ".");
 
                                                 // The next phase bounds the search window for the
                                                 // frequency message; null means no later phase,
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
 
                                         //overtemperature modulation SRQ/freq sel
-                                        var QiPhase_id5 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PHASE_IDENTIFICATION, NegotiationPhase.index, 0, MsgType.RenewPowerPTX);
+                                        var QiPhase_id5 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, NegotiationPhase.index, 0, MsgType.RenewPowerPTX);
 
                                         if (QiPhase_id5 != null)
                                         {
@@ -338,13 +338,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                                         // power transfer phase wtih 128 khz operating frequency 
 
-                                        var QiPhase_id9 = QiPhase_id5 != null ? ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PHASE_POWER_TRANSFER, QiPhase_id5.index, 0, MsgType.EPT) : null;
+                                        var QiPhase_id9 = QiPhase_id5 != null ? ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, QiPhase_id5.index, 0, MsgType.End_Power_Transfer) : null;
 
                                         if (QiPhase_id9 != null)
                                         {
                                             // The final argument, 12.0, is passed to the lookup
                                             // unchanged.
-                                            var EPT_rep = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(QiPhase_id9.qIMsgs, MsgType.EPT, MsgDecodedEnum.EP_STAT, 12.0);
+                                            var EPT_rep = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(QiPhase_id9.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EP_STAT, 12.0);
 
                                             if (EPT_rep != null)
                                             {
@@ -352,7 +352,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                                 var NegotiationPhase_id10 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PHASE_ANALOG_PING, QiPhase_id9.index, 0, MsgType.RenegotiationComplete);
 
                                                 // ping pahse predict 360 khz 
-                                                var PingPhaseQIMsg_id11 = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > EPT_rep.iMsgInd && x.msgType == MsgType.PingPacket && !x.MsgDesc.Contains("Depth"));
+                                                var PingPhaseQIMsg_id11 = QIPktData.FWassersionMsgs.Find(x => x.iMsgInd > EPT_rep.iMsgInd && x.msgType == MsgType.Ping && !x.MsgDesc.Contains("Depth"));
 
 
                                                 // The phase searched for is an analog ping phase

@@ -100,13 +100,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 QITestResult testResult_MPP_FREQ = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify MPP 512 cycle", 5);
                 // checking 128 khz sequence 
 
-                var qIPhase_128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PHASE_POWER_TRANSFER, 0, 0, MsgType.EPT);
+                var qIPhase_128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
 
                 if (qIPhase_128 != null)
                 {
                     // negotiation phase 
 
-                    var NegotiationPhase_128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PHASE_NEGOTIATION, qIPhase_128.index);
+                    var NegotiationPhase_128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase_128.index);
 
                     if (NegotiationPhase_128 != null)
                     {
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         testobj.AddTest(testResult_XID_SELECTOR_RESTRICTED_BITS, true);
 
                         // Identification phase 
-                        var IdentificationPhase_128_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PHASE_IDENTIFICATION, NegotiationPhase_128.index);
+                        var IdentificationPhase_128_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, NegotiationPhase_128.index);
 
                         if (IdentificationPhase_128_ID != null)
                         {
@@ -159,12 +159,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                 {
                                     testResult_GET_REQ.UpdateTestResult(TestResult.TC_pass);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_GET_REQ, powerlineModMsgResp,
-                                                        String.Format("Tester sent {0} at {1}.", powerlineModMsgResp.msgType, StaticHelpers.FormatTime(powerlineModMsgResp.dStartTime, Units.ms)));
+                                                        String.Format("Tester sent {0} at {1}.", powerlineModMsgResp.msgType, StaticHelpers.FormatTime(powerlineModMsgResp.dStartTime, Units.MILLI)));
 
                                     testobj.AddTest(testResult_GET_REQ, true);
 
                                     // negotiation phase 128kHz
-                                    var PTPhase_128_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PHASE_NEGOTIATION, IdentificationPhase_128_ID.index);
+                                    var PTPhase_128_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, IdentificationPhase_128_ID.index);
 
                                     if (PTPhase_128_ID != null)
                                     {
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                         // First() assumes the found phase holds at least one
                                         // message; an empty phase would throw, and the catch would
                                         // drop the rest.
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_PING_PHASE, PTPhase_128_ID.qIMsgs.First(), "PTx entered 128kHz identification phase at " + StaticHelpers.FormatTime(PTPhase_128_ID.qIMsgs.First().dStartTime, Units.ms) + "."); ;
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_PING_PHASE, PTPhase_128_ID.qIMsgs.First(), "PTx entered 128kHz identification phase at " + StaticHelpers.FormatTime(PTPhase_128_ID.qIMsgs.First().dStartTime, Units.MILLI) + "."); ;
                                         testobj.AddTest(testResult_PING_PHASE, true);
 
                                         // Verifying MPP ACK FSK response 
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                         {
                                             if (MPPFSKAckMsg.msgType == MsgType.MPP_ACKFSK)
                                             {
-                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_MPP_FREQ, MPPFSKAckMsg, "PTx sent MPP-ACK response at " + StaticHelpers.FormatTime(MPPFSKAckMsg.dStartTime, Units.us) + ".");
+                                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testResult_MPP_FREQ, MPPFSKAckMsg, "PTx sent MPP-ACK response at " + StaticHelpers.FormatTime(MPPFSKAckMsg.dStartTime, Units.MICRO) + ".");
 
                                                 // Null means no later phase, and the frequency
                                                 // message search is then left open to the end of the

@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilType = CoilType.Coil_U;
-                ObjComm.startTestCase_MPP(9, coilType, MPP_TestCase_Phase.Negotiation);
+                ObjComm.startTestCase_MPP(9, coilType, MPP_TestCase_Phase.Negotiation_Phase);
                 // Power is removed from the other coil first so the capture starts from a fresh
                 // power-up on the chosen coil.
                 ObjComm.Pol_UserInteractions(TestAction.AC_Disconnect, CoilType.Coil_A11, true, true);
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 QITestResult XID360 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify in 360kHz XID packet", 5);
                 QITestResult ECAP = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : In 360kHz MPP negotiation, verify tester is sending ECAP and its response", 6);
                 // Searches from index 0 for an identification phase that holds an XID message.
-                var IdentPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification,0,0,MsgType.XID,0);
+                var IdentPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,0,0,MsgType.Extended_Identification,0);
                 if(IdentPhase != null)
                 {
                     var XIDmsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IdentPhase.qIMsgs, MsgType.MPP_MPPDescriptor, MsgDecodedEnum.MPPdescriptor_birectionalCommunication);
@@ -100,21 +100,21 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         testobj.AddTest(XIDpacket);
                         // The search starts from the identification phase's index, so only a
                         // negotiation phase that follows it counts.
-                        var NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, IdentPhase.index, 0, MsgType.SRQ);
+                        var NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, IdentPhase.index, 0, MsgType.Specific_Request);
                         if(NegPhase != null)
                         {
-                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(NegoPhase_SRQFreqselPacketandAck, NegPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.FreqSel, 1, MsgType.ACK, true, true);
+                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(NegoPhase_SRQFreqselPacketandAck, NegPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.FreqSel, 1, MsgType.ACK, true, true);
                             testobj.AddTest(NegoPhase_SRQFreqselPacketandAck);
-                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(NegoPhase_SRQEnPacketandAck, NegPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Enable_Authentication, 0, MsgType.ACK, true, true);
+                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(NegoPhase_SRQEnPacketandAck, NegPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Enable_Authentication, 0, MsgType.ACK, true, true);
                             testobj.AddTest(NegoPhase_SRQEnPacketandAck);
                             // Searches from index 0 rather than from the negotiation phase, so the
                             // first power transfer phase in the capture is used.
-                            var PowerPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0,MsgType.NONE);
+                            var PowerPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0,MsgType.NONE);
                             if(PowerPhase != null)
                             {
                                 // Expects an end-power request with the renewal reason, which
                                 // makes the transmitter re-ping.
-                                ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(PowerTransferReport, PowerPhase.qIMsgs, MsgType.EPT, MsgDecodedEnum.EPT_EPTReasonSpecific_renewal, 12);
+                                ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(PowerTransferReport, PowerPhase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EPT_EPTReasonSpecific_renewal, 12);
                                 testobj.AddTest(PowerTransferReport);
                                 // A Tdeselect phase after power transfer shows that the power
                                 // signal was removed; without it the restart is not checked.
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                 // The second identification phase is searched from the power
                                 // phase's index so that the first one before power transfer is
                                 // skipped.
-                                var MPPIdentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, PowerPhase.index, 0, MsgType.NONE);
+                                var MPPIdentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PowerPhase.index, 0, MsgType.NONE);
                                 if (MPPIdentificationPhase != null)
                                 {
                                     var XIDPacket360kHz = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPPIdentificationPhase.qIMsgs, MsgType.MPP_MPPDescriptor, MsgDecodedEnum.MPPdescriptor_birectionalCommunication);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                     {
                                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XID360, XIDPacket360kHz, 254, 0);
                                         testobj.AddTest(XID360);
-                                        var MPPNegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, MPPIdentificationPhase.index, 0, MsgType.NONE);
+                                        var MPPNegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, MPPIdentificationPhase.index, 0, MsgType.NONE);
                                         if(MPPNegotiationPhase != null)
                                         {
                                             // The last argument is false here but true for the

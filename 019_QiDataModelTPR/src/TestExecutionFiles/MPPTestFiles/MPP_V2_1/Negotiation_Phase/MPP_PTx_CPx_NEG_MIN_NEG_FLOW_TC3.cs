@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilType = CoilType.Coil_U;
-                ObjComm.startTestCase_MPP(9, coilType, MPP_TestCase_Phase.Negotiation);
+                ObjComm.startTestCase_MPP(9, coilType, MPP_TestCase_Phase.Negotiation_Phase);
                 // The other coil is disconnected before the chosen coil is powered, so the capture
                 // covers a fresh start.
                 ObjComm.Pol_UserInteractions(TestAction.AC_Disconnect, CoilType.Coil_A11, true, true);
@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                 QITestResult powerRemovedanddigitalPing = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " :Verify PTxDUT removes the power signal and restarts the Digital Ping at 360 kHz", 4);
                 QITestResult XID360 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify in 360kHz XID packet", 5);
                 QITestResult PTxPLAP = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : In 360kHz MPP negotiation, verify tester is sending Get request for PTx PLAP and its response", 6);
-                var identificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.XID);
+                var identificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Extended_Identification);
                 if (identificationPhase != null)
                 {
                     var XIDmsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(identificationPhase.qIMsgs, MsgType.MPP_MPPDescriptor, MsgDecodedEnum.MPPdescriptor_birectionalCommunication);
@@ -88,23 +88,23 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XIDpacket, XIDmsg, 254, 0);
                         testobj.AddTest(XIDpacket);
                         // Negotiation must follow the first identification phase and hold an SRQ.
-                        var NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, identificationPhase.index, 0, MsgType.SRQ);
+                        var NegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, identificationPhase.index, 0, MsgType.Specific_Request);
                         if (NegotiationPhase != null)
                         {
                             // The frequency-select SRQ is checked with the value 1 and the
                             // authentication-enable SRQ with 0, and each needs an ACK.
-                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(NegoPhase_SRQFreqselPacketandAck, NegotiationPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.FreqSel, 1, MsgType.ACK, true, true);
+                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(NegoPhase_SRQFreqselPacketandAck, NegotiationPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.FreqSel, 1, MsgType.ACK, true, true);
                             testobj.AddTest(NegoPhase_SRQFreqselPacketandAck);
-                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(NegoPhase_SRQEnPacketandAck, NegotiationPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Enable_Authentication, 0, MsgType.ACK, true, true);
+                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(NegoPhase_SRQEnPacketandAck, NegotiationPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Enable_Authentication, 0, MsgType.ACK, true, true);
                             testobj.AddTest(NegoPhase_SRQEnPacketandAck);
                             // Searches from index 0, so the first power transfer phase is used,
                             // not one chosen relative to negotiation.
-                            var PowerPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.NONE);
+                            var PowerPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.NONE);
                             if (PowerPhase != null)
                             {
                                 // The renewal reason should make the transmitter re-ping. The
                                 // value 12 is passed unchanged to the helper.
-                                ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(PowerTransferReport, PowerPhase.qIMsgs, MsgType.EPT, MsgDecodedEnum.EPT_EPTReasonSpecific_renewal, 12);
+                                ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(PowerTransferReport, PowerPhase.qIMsgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EPT_EPTReasonSpecific_renewal, 12);
                                 testobj.AddTest(PowerTransferReport);
                                 // Power removal is taken as proven by a Tdeselect phase after
                                 // power transfer.
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
 
                                 // The search starts from the power phase's index so that the
                                 // identification after the restart is found, not the first one.
-                                var MPPidentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, PowerPhase.index, 0, MsgType.NONE);
+                                var MPPidentificationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PowerPhase.index, 0, MsgType.NONE);
                                 if (MPPidentificationPhase != null)
                                 {
                                     var XIDPacket360kHz = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPPidentificationPhase.qIMsgs, MsgType.MPP_MPPDescriptor, MsgDecodedEnum.MPPdescriptor_birectionalCommunication);
@@ -143,13 +143,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Negotiation_Ph
                                     {
                                         ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(XID360, XIDPacket360kHz, 254, 0);
                                         testobj.AddTest(XID360);
-                                        var MPPNegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, MPPidentificationPhase.index, 0, MsgType.NONE);
+                                        var MPPNegotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, MPPidentificationPhase.index, 0, MsgType.NONE);
                                         if(MPPNegotiationPhase != null)
                                         {
                                             // The Get request for PTx PLAP must be answered with
                                             // returned data rather than an ACK; 3 is passed
                                             // unchanged to the helper.
-                                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(PTxPLAP, MPPNegotiationPhase.qIMsgs, MsgType.Get, MsgDecodedEnum.PTxPLAP, 3, MsgType.RETURNDATA, true, true);
+                                            ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(PTxPLAP, MPPNegotiationPhase.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.PTxPLAP, 3, MsgType.RETURNDATA, true, true);
                                         }
                                         else
                                         {

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                 QIPhaseControl PrevIDPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_Negotiation, 0, 0, MsgType.Identification);
                 if (PrevIDPhase != null)
                 {
-                    QIMsg IDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PrevIDPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.IDENTIFICATION_PACKET);
+                    QIMsg IDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PrevIDPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.ID);
                     if (IDMsg != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IdentificationSent, IDMsg, true, ignprot: true, ignerrflag: true, mppsup: true);
                     else
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                             // the Uro sub-test is never added.
                             QIMsg rmpk = uro.qIMsgs.Find(x => x.msgType == MsgType.NearField_Power_Reduction);
                             SubTestResult_UroDeassert.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SubTestResult_UroDeassert, rmpk, "Uro dropped below 200mV (pk-pk) at " + StaticHelpers.FormatTime(rmpk.dStartTime, Units.milliseconds) + ".");
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SubTestResult_UroDeassert, rmpk, "Uro dropped below 200mV (pk-pk) at " + StaticHelpers.FormatTime(rmpk.dStartTime, Units.MILLI) + ".");
                             ObjComm.obj_MPPhelper.LogCoilChnlData(rmpk.dStartTime, rmpk.dStopTime);
                         }
                         else

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                     QIPhaseControl MPPIDPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_Negotiation, FirstIDPhase.index, 0, MsgType.Identification);
                     if (MPPIDPhase != null)
                     {
-                        QIMsg IDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPPIDPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.IDENTIFICATION_PACKET);
+                        QIMsg IDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPPIDPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.ID);
                         if (IDMsg != null)
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IDPkt, IDMsg, true, ignprot: true, ignerrflag: true, mppsup: true);
                         else

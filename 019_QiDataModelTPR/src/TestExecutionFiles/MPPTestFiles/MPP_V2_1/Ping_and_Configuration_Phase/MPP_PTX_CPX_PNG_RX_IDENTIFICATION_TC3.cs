@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                 QIPhaseControl IDphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_Negotiation, 0, 0, default(MsgType));
                 if (IDphase != null)
                 {
-                    QIMsg IDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDphase.qIMsgs, MsgType.Identification, MsgDecodedEnum.IDENTIFICATION_PACKET);
+                    QIMsg IDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDphase.qIMsgs, MsgType.Identification, MsgDecodedEnum.ID);
                     if (IDMsg != null)
                         ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IDPkt, IDMsg,  true,ignprot:true,ignerrflag:true,mppsup:true);
                     else
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                             SubTestResult_MPPFSKVerification.UpdateTestResult(TestResult.PASS);
                         else
                             SubTestResult_MPPFSKVerification.UpdateTestResult(TestResult.FAIL);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SubTestResult_MPPFSKVerification, MPPResponse, string.Format("PTx responded with {0} message at {1}.", MPPResponse.msgType,StaticHelpers.FormatTime(MPPResponse.dStartTime, Units.milliseconds)));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SubTestResult_MPPFSKVerification, MPPResponse, string.Format("PTx responded with {0} message at {1}.", MPPResponse.msgType,StaticHelpers.FormatTime(MPPResponse.dStartTime, Units.MILLI)));
                     }
                     else
                     {

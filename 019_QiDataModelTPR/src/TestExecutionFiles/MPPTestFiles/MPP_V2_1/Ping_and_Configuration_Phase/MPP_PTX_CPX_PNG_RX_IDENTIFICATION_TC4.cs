@@ -131,16 +131,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                                 // Treping is measured between the removal message and the
                                 // far-field power reduction message. The limit is 1.92 to 2.88 s,
                                 // for example 2.40 s passes and 2.90 s fails.
-                                double treping = ObjComm.obj_MPPhelper.VerifyTimingParams(Rpkmsg, Tmovemsg, MPP_TimingParam.Treping);
+                                double treping = ObjComm.obj_MPPhelper.VerifyTimingParams(Rpkmsg, Tmovemsg, MPP_TimingParam.tReping);
                                 if (treping >= 1.92 && treping <= 2.88)
                                     SubTestResult_Treping.UpdateTestResult(TestResult.PASS);
                                 else
                                     SubTestResult_Treping.UpdateTestResult(TestResult.FAIL);
                                 // The value is formatted in microseconds while the limit text is
                                 // in seconds.
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SubTestResult_Treping, Tmovemsg.GlobalPktIndex, Rpkmsg.dStopTime, Tmovemsg.dStartTime,"Treping is "+StaticHelpers.FormatTime(treping,Units.Microseconds)+", Limit[ 1.92s\u00A0≤\u00A0treping\u00A0≤\u00A02.88s]");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SubTestResult_Treping, Tmovemsg.GlobalPktIndex, Rpkmsg.dStopTime, Tmovemsg.dStartTime,"Treping is "+StaticHelpers.FormatTime(treping,Units.MICRO)+", Limit[ 1.92s\u00A0≤\u00A0treping\u00A0≤\u00A02.88s]");
                                 testobj.AddTest(SubTestResult_Treping);
-                                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_TREPING_DELTA, Tmovemsg.dStartTime.ToString(), treping, Measurement_Unit.s, Measurement_Unit_Prefix.micro));
+                                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_TREPING_DELTA, Tmovemsg.dStartTime.ToString(), treping, Measurement_Unit.Second, Measurement_Unit_Prefix.micro));
                             }
                             else
                             {
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                     QIPhaseControl IDphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_Negotiation, MPPpingphase_128kHzNegotiation.index, 0, default(MsgType));
                     if (IDphase != null)
                     {
-                        QIMsg IDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDphase.qIMsgs, MsgType.Identification, MsgDecodedEnum.IDENTIFICATION_PACKET);
+                        QIMsg IDMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDphase.qIMsgs, MsgType.Identification, MsgDecodedEnum.ID);
                         if (IDMsg != null)
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(SubTestResult_IDPkt, IDMsg, true, ignprot: true, ignerrflag: true, mppsup: true);
                         else
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Ping_and_Confi
                                 SubTestResult_MPPFSKVerification.UpdateTestResult(TestResult.PASS);
                             else
                                 SubTestResult_MPPFSKVerification.UpdateTestResult(TestResult.FAIL);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SubTestResult_MPPFSKVerification, MPPResponse, string.Format("PTx responded with {0} message at {1}.", MPPResponse.msgType, StaticHelpers.FormatTime(MPPResponse.dStartTime, Units.milliseconds)));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(SubTestResult_MPPFSKVerification, MPPResponse, string.Format("PTx responded with {0} message at {1}.", MPPResponse.msgType, StaticHelpers.FormatTime(MPPResponse.dStartTime, Units.MILLI)));
                         }
                         else
                         {

@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                 int dPhIndex = 0;
                 // The first negotiation phase containing a PTx XCE packet anchors the 360kHz
                 // identification search and all of the power-transfer checks.
-                QIPhaseControl NegotiationPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.eNegotiation, 0, 0, MsgType.ePTx_XCE);
+                QIPhaseControl NegotiationPhase1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.ePTx_XCE);
                 int negoPhaseIndex = NegotiationPhase1 != null ? NegotiationPhase1.index : QiPktData.QIPhaseControl.Count - 1;
 
                 // The 360kHz identification phase is the last identification phase at or before
@@ -400,8 +400,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(TestResult_PreceivedMinMax, lastpacket != null ? lastpacket.GlobalPktIndex : min_qimgs.GlobalPktIndex, startmapping, endmapping,
                                                     string.Format("Measured Preceived min {0}W, Limit[>= 5W] and Preceived Max power {1}W, Limit[<= 7.5W]", RPmin, RPmax));
 
-                                                testCase.m_MeasurementObj.Add(UpdateMeasurementObj_MPP(MeasurmentType.eRPHeaderTMax, min_qimgs.dStartTime.ToString(), RPmin, Measurement_Unit.watt, Measurement_Unit_Prefix.Mili));
-                                                testCase.m_MeasurementObj.Add(UpdateMeasurementObj_MPP(MeasurmentType.eRPHeaderTMin, max_qimgs.dStartTime.ToString(), RPmax, Measurement_Unit.watt, Measurement_Unit_Prefix.Mili));
+                                                testCase.m_MeasurementObj.Add(UpdateMeasurementObj_MPP(MeasurmentType.eRPHeaderTMax, min_qimgs.dStartTime.ToString(), RPmin, Measurement_Unit.Watt, Measurement_Unit_Prefix.Mili));
+                                                testCase.m_MeasurementObj.Add(UpdateMeasurementObj_MPP(MeasurmentType.eRPHeaderTMin, max_qimgs.dStartTime.ToString(), RPmax, Measurement_Unit.Watt, Measurement_Unit_Prefix.Mili));
                                             }
                                             else if (rpMessages.Count == 0)
                                             {

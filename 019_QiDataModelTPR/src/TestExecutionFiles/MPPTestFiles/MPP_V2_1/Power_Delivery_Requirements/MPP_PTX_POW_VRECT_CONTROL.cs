@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                         // tried first to locate the power-transfer phase, and the EPC message is
                         // used only when the Ack gives no phase. Calling First() assumes the
                         // negotiation phase holds at least one message.
-                        AssersionMsg startConstVoltage = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd && x.msgType == MsgType.Ack);
+                        AssersionMsg startConstVoltage = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd && x.msgType == MsgType.ACK);
                         AssersionMsg endContract = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > qIPhase_Neg.qIMsgs.First().iMsgInd && x.msgType == MsgType.EpcMessage);
                         QIPhaseControl qIPhase_PT = null;
                         if (startConstVoltage != null)
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                         if (stablePower.Count > 0)
                                         {
                                             xce_ideal_1 = stablePower[0];
-                                            if (xce_ideal_1?.msgType == MsgType.Ack)
+                                            if (xce_ideal_1?.msgType == MsgType.ACK)
 
                                             {
                                                 // This takes the last 0xFF19 message in the
@@ -237,8 +237,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                                         // ramp-end EPC message. This replaces the value
                                                         // taken from stablePower[1], so only the one found
                                                         // here is used.
-                                                        xce_ideal_2 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > load_ramp_end_2ndmA.iMsgInd && x.msgType == MsgType.Ack);//stable rectified value
-                                                        if (xce_ideal_2?.msgType == MsgType.Ack)
+                                                        xce_ideal_2 = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > load_ramp_end_2ndmA.iMsgInd && x.msgType == MsgType.ACK);//stable rectified value
+                                                        if (xce_ideal_2?.msgType == MsgType.ACK)
                                                         {
                                                             QIMsg finalVrectTpr = qIPhase_PT.qIMsgs.FindLast(x => x.iMsgInd < xce_ideal_2.iMsgInd && x.msgType == (MsgType)0xFF19);
                                                             if (finalVrectTpr != null)
@@ -257,9 +257,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Delivery
                                                                     // Times come from dStartTime and dStopTime and are
                                                                     // compared in seconds.
                                                                     verify_Txce_stable.UpdateTestResult(txceStable < 30 ? TestResult.PASS : TestResult.FAIL);
-                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_Txce_stable, msg_2ndmA_InitialLoad.GlobalPktIndex, msg_2ndmA_InitialLoad.dStartTime, finalVrectTpr.dStopTime, "Measured Txce_stable is " + StaticHelpers.FormatTime(txceStable, Units.Sec));
+                                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verify_Txce_stable, msg_2ndmA_InitialLoad.GlobalPktIndex, msg_2ndmA_InitialLoad.dStartTime, finalVrectTpr.dStopTime, "Measured Txce_stable is " + StaticHelpers.FormatTime(txceStable, Units.SECONDS));
                                                                     testobj.AddTest(verify_Txce_stable);
-                                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Detection_limitCurrent, msg_2ndmA_InitialLoad.dStartTime.ToString(), txceStable, Measurement_Unit.Sec, Measurement_Unit_Prefix.NONE));
+                                                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Detection_limitCurrent, msg_2ndmA_InitialLoad.dStartTime.ToString(), txceStable, Measurement_Unit.Second, Measurement_Unit_Prefix.None));
                                                                 }
                                                                 else
                                                                 {

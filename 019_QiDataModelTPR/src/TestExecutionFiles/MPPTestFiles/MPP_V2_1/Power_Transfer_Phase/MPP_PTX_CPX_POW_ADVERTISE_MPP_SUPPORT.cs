@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
               CoilType clcoillype = CoilType.PRU_Mixed;
               // Coil type PRU_Mixed is used for the MPP run and for the CE user prompt. The loaded
               // signal prompt uses PRU_Baseline.
-              ObjComm.startTestCase_MPP(12, clcoillype, MPP_TestCase_Phase.Power_Transfer);         
+              ObjComm.startTestCase_MPP(12, clcoillype, MPP_TestCase_Phase.Power_Transfer_Phase);         
 
               /***User has to provide 5W loaded send Control error packet ntimes ffffffff**/
               ObjComm.Pol_UserInteractions(TestAction.LoadedSigalStrength , CoilType.PRU_Baseline);
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                     int qIPhase_ID_360 = 0;
                     // This is the first power transfer phase that contains a Control Error packet.
                     // It bounds the identification search and drives sub-tests 14 to 16.
-                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.ControlError, 0);
+                    QIPhaseControl PT_Phase_1 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Control_Error, 0);
                     // Without a power transfer phase, the index of the last captured phase is
                     // used, so later searches still have an upper bound.
                     int ptPhase_index = PT_Phase_1 != null ? PT_Phase_1.index : QiPktData.QIPhaseControl.Last().index;
@@ -104,15 +104,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                     // The 360kHz identification phase is the last Identification_Config phase
                     // carrying an XID packet at or before the power transfer phase. If no power
                     // transfer phase was found, the last captured phase bounds the search.
-                    QIPhaseControl ID_Phase_360 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_Config
-                                                                                       && x.qIMsgs.Find(y => y.msgType == MsgType.XID) != null);
+                    QIPhaseControl ID_Phase_360 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase
+                                                                                       && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
                     qIPhase_ID_360 = ID_Phase_360 != null ? ID_Phase_360.index : QiPktData.QIPhaseControl.Last().index;
 
                     // The 128kHz phase must come strictly before the 360kHz one. If only one
                     // XID-bearing identification phase exists, the swap below treats it as the
                     // 128kHz sequence and leaves the 360kHz one as null.
-                    QIPhaseControl ID_Phase_128 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification_Config
-                                                                                       && x.qIMsgs.Find(y => y.msgType == MsgType.XID) != null);
+                    QIPhaseControl ID_Phase_128 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase
+                                                                                       && x.qIMsgs.Find(y => y.msgType == MsgType.Extended_Identification) != null);
                     if (ID_Phase_128 == null)
                     {
                         ID_Phase_128 = ID_Phase_360;
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         {
                            ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subTest11, msgIDpkt, -1, -1, -1, 1);
 
-                           QIMsg XIDpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ID_Phase_128.qIMsgs, MsgType.XID, MsgDecodedEnum.size, 1);
+                           QIMsg XIDpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ID_Phase_128.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.size, 1);
                            if (XIDpkt != null)
                            {
                               ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(subTest11, XIDpkt, 254, 1);
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         QIPhaseControl PowerRemovalPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Removal, ID_Phase_128.index, 0, MsgType.PowerSignalRemoved, 0);
                         if (PowerRemovalPhase != null)
                         {
-                            QIPhaseControl PingPhase_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping, PowerRemovalPhase.index, 0, MsgType.DigitalPing360kHz, 0);
+                            QIPhaseControl PingPhase_360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, PowerRemovalPhase.index, 0, MsgType.DigitalPing360kHz, 0);
                             if (PingPhase_360 != null)
                             {
                                 subTest13.UpdateTestResult(TestResult.PASS);
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subTest12, msgIDpkt360, -1, -1, -1, 1);
 
-                            QIMsg XIDpkt360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ID_Phase_360.qIMsgs, MsgType.XID, MsgDecodedEnum.size, 1);
+                            QIMsg XIDpkt360 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ID_Phase_360.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.size, 1);
                             if (XIDpkt360 != null)
                             {
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(subTest12, XIDpkt360, 254, 1);
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 QIMsg PCHpkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(ID_Phase_360, MsgType.Power_Control_Hold_off, 1);
                                 if (PCHpkt != null)
                                 {
-                                    QIMsgElement PCHElement = PCHpkt.iMsgElements.GetMsgElement(MsgDecodedEnum.Power_Control_Hold_off_Time);
+                                    QIMsgElement PCHElement = PCHpkt.iMsgElements.GetMsgElement(MsgDecodedEnum.Power_Control_Hold_Off_Time);
                                     if (PCHElement != null)
                                     {
                                         // Sub-test 12 passes only on a decoded hold-off value of
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
 
                                 // Only CE packets up to the xCEV_ideal assertion are counted, so
                                 // the CE/response ratio covers the ramp up to stable power.
-                                List<QIMsg> AllCEMsg = PT_Phase_1.qIMsgs.FindAll(x => x.msgType == MsgType.ControlError && !(x.iMsgInd > ce_ideal.iMsgInd));
+                                List<QIMsg> AllCEMsg = PT_Phase_1.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && !(x.iMsgInd > ce_ideal.iMsgInd));
                                 List<QIMsg> AllCEresponses = new List<QIMsg>();
                                 if (AllCEMsg.Count > 0)
                                 {

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                 CoilType tcCoilType = CoilType.Primary_Ctx;
                 // The MPP test case is started on the primary CTX coil in the power transfer
                 // phase.
-                ObjComm.startTestCase_MPP(11, tcCoilType, MPP_TestCase_Phase.PowerTransferPhase, true, true, null, 0, 0, false, true);
+                ObjComm.startTestCase_MPP(11, tcCoilType, MPP_TestCase_Phase.Power_Transfer_Phase, true, true, null, 0, 0, false, true);
                 // Communication on the PRX coil is stopped before the field is applied on the CTX
                 // coil, so the capture holds only the sequence under test.
                 ObjComm.Pol_UserInteractions(TestAction.StopWPCModeandCommunication, CoilType.Primary_Prx,true,true);
@@ -100,14 +100,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                     // Take the last identification phase with an XID packet at or before the power
                     // transfer phase; it is treated as the 360kHz sequence. With no power transfer
                     // phase, the last recorded phase is the bound.
-                    var qiId360 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.IdentificationConfigPhase &&
+                    var qiId360 = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase &&
                     x.qIMsgs.Find(y => y.msgType == MsgType.M_MPP_ExtendedIndentificationPacket) != null);
                     // If no identification phase matches, this falls back to the last phase index.
                     // That only bounds the 128kHz search below; qiId360 itself stays null.
                     qIPhase_ID_360 = qiId360 != null ? qiId360.index : QiPktData.QIPhaseControl.Last().index;
                     // The strict "<" picks an earlier identification phase with an XID packet,
                     // treated as the 128kHz sequence. It can never be the same phase as qiId360.
-                    var QIPhase_ID_128 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.IdentificationConfigPhase &&
+                    var QIPhase_ID_128 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.Identification_And_Configuration_Phase &&
                     x.qIMsgs.Find(y => y.msgType == MsgType.M_MPP_ExtendedIndentificationPacket) != null);
                     // With only one identification phase with an XID packet, it counts as the
                     // 128kHz sequence. qiId360 is cleared so the 360kHz check reports its phase as
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         {
                             // The re-ping must come after the removal phase. A ping with an SRP
                             // message is taken as the 360kHz re-ping.
-                            var rePingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PingPhase, qiPowerTransfer.index, ExpectedmsginPhase: MsgType.M_SRP);
+                            var rePingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, qiPowerTransfer.index, ExpectedmsginPhase: MsgType.M_SRP);
                             if (rePingphase != null)
                             {
                                 _QITestResult_SubRemovePowerSignalReping.UpdateTestResult(TestResult.PASS);
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         // Only RampEndLoad assertions strictly between the first and last messages
                         // of the power transfer phase count. The last one is taken, so the final
                         // load ramp is judged.
-                        var loadRampEnd = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd > ptTransferPhase.qIMsgs.First().iMsgInd && x.msgType == MsgType.RampEndLoad && x.iMsgInd < ptTransferPhase.qIMsgs.Last().iMsgInd);
+                        var loadRampEnd = QiPktData.FWassersionMsgs.FindLast(x => x.iMsgInd > ptTransferPhase.qIMsgs.First().iMsgInd && x.msgType == MsgType.Load_Ramp_End && x.iMsgInd < ptTransferPhase.qIMsgs.Last().iMsgInd);
                         if (loadRampEnd != null)
                         {
                             // This takes the first PTX_POWERIDEAL assertion after the ramp end, so
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                             {
                                 _QITestResult_SubPowStability.UpdateTestResult(TestResult.PASS);
 
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubPowStability, idealPhase, "Power stabilized at " + StaticHelpers.FormatTime(idealPhase.dStartTime, Units.secs) + ".");
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubPowStability, idealPhase, "Power stabilized at " + StaticHelpers.FormatTime(idealPhase.dStartTime, Units.SECONDS) + ".");
 
                                 testobj.AddTest(_QITestResult_SubPowStability, true);
 
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                     // The mapped window runs from the stabilization time to
                                     // stabilization plus stable time, so the report shows when the
                                     // load held.
-                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubTargetLoad, ce_Ideal.GlobalPktIndex, perStabilized, perStabilized + stableTime, (_QITestResult_SubTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(perStabilized, Units.secs));
+                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubTargetLoad, ce_Ideal.GlobalPktIndex, perStabilized, perStabilized + stableTime, (_QITestResult_SubTargetLoad.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached") + " at " + StaticHelpers.FormatTime(perStabilized, Units.SECONDS));
                                 }
                                 else
                                 {
@@ -326,7 +326,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                 // above. Without it the result is Fail, not
                                                 // Inconclusive, because the PTx itself did not
                                                 // respond.
-                                                var reping128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PingPhase, qipowertransferphase.index, ExpectedmsginPhase: MsgType.M_SRP);
+                                                var reping128 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, qipowertransferphase.index, ExpectedmsginPhase: MsgType.M_SRP);
                                                 if (reping128 != null)
                                                 {
                                                     // qi_128 is looked up but not used. The ping phase
@@ -343,7 +343,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                     // The upper bound is inclusive: exactly 0.028 s
                                                     // still passes.
                                                     _QITestResult_SubReping.UpdateTestResult(t72 <= 0.028 ? TestResult.PASS : TestResult.FAIL);
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubReping, QI_59.GlobalPktIndex, QI_59.dStopTime, qi_76.dStartTime, "Power transmitter has initiated re-ping after removing power signal, Measured Tterminate is " + StaticHelpers.FormatTime(t72, Units.secs));
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_QITestResult_SubReping, QI_59.GlobalPktIndex, QI_59.dStopTime, qi_76.dStartTime, "Power transmitter has initiated re-ping after removing power signal, Measured Tterminate is " + StaticHelpers.FormatTime(t72, Units.SECONDS));
                                                     // The measurement is stored in milliseconds, so the
                                                     // seconds value is scaled by 1000. The packet stop
                                                     // time, as text, is the measurement's reference

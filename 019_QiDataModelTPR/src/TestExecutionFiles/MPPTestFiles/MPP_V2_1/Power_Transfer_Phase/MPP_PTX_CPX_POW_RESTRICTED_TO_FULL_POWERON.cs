@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                                                             Phase_Type.PropLevelCtrlPhase,
                                                                                                                             0,
                                                                                                                             0,
-                                                                                                                            MsgType.ControlError);
+                                                                                                                            MsgType.Control_Error);
                     // Falls back to the last captured phase so the identification checks still run
                     // when no power transfer phase carrying a control error was captured.
                     ptPhase_index = PT_Phase_1?.index ?? QiPktData.QIPhaseControl.Last().index;
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(t_Result2, xidPkt1_2);
 
                                 //Verify PCH packet (must send PCH packet with 20ms pch off value)
-                                QIMsg quPktPCH = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(QIPhase_360khz, MsgType.PCH, 1);
+                                QIMsg quPktPCH = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(QIPhase_360khz, MsgType.Power_Control_Hold_off, 1);
                                 // When the PCH packet exists but lacks the holdoff field,
                                 // t_Result2 keeps whatever the ID and XID checks left in it.
                                 if (quPktPCH != null)
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 t_Result3.UpdateTestResult(TestResult.PASS);
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t_Result3,
                                                                                         xceIdeal,
-                                  $"Power transfer stabilized at {StaticHelpers.FormatTime(xceIdeal.dStartTime, Units.Millisecond)}.");
+                                  $"Power transfer stabilized at {StaticHelpers.FormatTime(xceIdeal.dStartTime, Units.MILLI)}.");
                                 testobj.AddTest(t_Result3);
 
                                 //t_response values will not ensure this, as this is valid only when tester must send xid packet
@@ -334,7 +334,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                         avgsupport,
                                                                                         avgsupport + targetloadn,
                                                                                        $"{(t_Result5.TestResult == TestResult.PASS ? "Target load is reached" : "Target load is not reached")} " +
-                                                                                       $"at {StaticHelpers.FormatTime(avgsupport, Units.Millisecond)}");
+                                                                                       $"at {StaticHelpers.FormatTime(avgsupport, Units.MILLI)}");
 
                                 }
                                 else
@@ -345,7 +345,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                 testobj.AddTest(t_Result5);
 
                                 //-------------Tresponse verification->sends control error to timeout the session---------------
-                                List<QIMsg> CEpkt = PT_Phase_1.qIMsgs.FindAll(x => x.msgType == MsgType.ControlError &&
+                                List<QIMsg> CEpkt = PT_Phase_1.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error &&
                                                                                     x.iMsgInd < xceIdeal.iMsgInd);
                                 if (CEpkt.Count > 0)
                                 {
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                             t_Result4.UpdateTestResult(TestResult.Error);
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(t_Result4,
                                                                                                 pkt,
-                                                                                                $"Measured T_response is {StaticHelpers.FormatTime(tresVals[2], Units.Millisecond)}");
+                                                                                                $"Measured T_response is {StaticHelpers.FormatTime(tresVals[2], Units.MILLI)}");
                                             isErrorfound = true;
                                             break;
                                         }
@@ -394,13 +394,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                             CEpkt.First().GlobalPktIndex,
                                                                                             CEpkt.First().dStartTime,
                                                                                             CEpkt.Last().dStartTime,
-                                                                                            $"Measured min Tresponse is {StaticHelpers.FormatTime(tresList.Min(), Units.Millisecond)}, " +
-                                                                                            $"max Tresponse is {StaticHelpers.FormatTime(tresList.Max(), Units.Millisecond)}, limit [3ms ~ 10ms].");
+                                                                                            $"Measured min Tresponse is {StaticHelpers.FormatTime(tresList.Min(), Units.MILLI)}, " +
+                                                                                            $"max Tresponse is {StaticHelpers.FormatTime(tresList.Max(), Units.MILLI)}, limit [3ms ~ 10ms].");
                                     }
 
                                     //--------------Negotiation FSK regonitation: only nescessary for CPP/HPP--------
                                     QIPhaseControl RenegoAck = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                                                                                    Phase_Type.NegoPhase,
+                                                                                    Phase_Type.Negotiation_phase,
                                                                                     PT_Phase_1.index,
                                                                                     0,
                                                                                     MsgType.REG);
@@ -422,7 +422,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                             //TPR/ECAP check
                                             //nego phase check
                                             QIPhaseControl Negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl,
-                                                                                                                        Phase_Type.NegotiationPhase,
+                                                                                                                        Phase_Type.Negotiation_phase,
                                                                                                                         RenegoAck.index);
                                             if (Negotiationphase != null)
                                             {
@@ -439,7 +439,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                         // applied, going by the use of quPlap.iMsgInd in the
                                                         // same position further down.
                                                         QIMsg quPktGetEcap = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Negotiationphase.qIMsgs,
-                                                                    MsgType.GetPkt, MsgDecodedEnum.DataField, 4, -1);
+                                                                    MsgType.Get_Request, MsgDecodedEnum.DataField, 4, -1);
                                                         if (quPktGetEcap != null)
                                                         {
                                                             QIMsg quECAP = ObjComm.obj_MPPhelper.GetQImessageResponse(Negotiationphase.qIMsgs, quPktGetEcap, MsgDecodedEnum.LastPktIndex);
@@ -448,7 +448,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                 // The GET packet data field 3 selects the PLAP
                                                                 // request.
                                                                 QIMsg quPktGetPLAP = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Negotiationphase.qIMsgs,
-                                                                MsgType.GetPkt, MsgDecodedEnum.DataField, 3, -1);
+                                                                MsgType.Get_Request, MsgDecodedEnum.DataField, 3, -1);
 
                                                                 if (quPktGetPLAP != null)
                                                                 {
@@ -469,7 +469,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                 // The PCH packet must carry a holdoff request value
                                                                                 // of 5. Any other value leaves the check failing
                                                                                 // with the "not found" message in the else branch.
-                                                                                QIMsg SRQ_pch = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Negotiationphase.qIMsgs, MsgType.PchPkt,
+                                                                                QIMsg SRQ_pch = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Negotiationphase.qIMsgs, MsgType.Power_Control_Hold_off,
                                                                                     MsgDecodedEnum.PowerControlHoldoffReqModeField, 5, -1);
                                                                                 if (SRQ_pch != null)
                                                                                 {
@@ -563,7 +563,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                                                                 MeasurmentType.UroMPPTX,
                                                                                                 uro[0].dStartTime.ToString(),
                                                                                                 (uro.FirstOrDefault().rmsVoltage) / 1000,
-                                                                                                Measurement_Unit.V,
+                                                                                                Measurement_Unit.Volt,
                                                                                                 Measurement_Unit_Prefix.unit));
                                                                                         }
                                                                                     }

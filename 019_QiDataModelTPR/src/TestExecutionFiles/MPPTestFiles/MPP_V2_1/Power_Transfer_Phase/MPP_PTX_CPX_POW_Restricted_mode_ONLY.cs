@@ -293,7 +293,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         // transfer phase, using message indexes and not times.
                         var loadRampEnd = QiPktData.FWassersionMsgs.FindLast(x =>
                                                (x.iMsgInd > PT_Phase_1.qIMsgs.First().iMsgInd)
-                                                && (x.msgType == MsgType.eMPP_LoadRampEnd)
+                                                && (x.msgType == MsgType.Load_Ramp_End)
                                                 && (x.iMsgInd < PT_Phase_1.qIMsgs.Last().iMsgInd));
 
                         if (loadRampEnd != null)

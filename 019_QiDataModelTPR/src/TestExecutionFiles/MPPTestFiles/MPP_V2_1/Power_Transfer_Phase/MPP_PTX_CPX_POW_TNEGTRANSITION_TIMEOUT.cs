@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                     int ptPhase_index = PT_Phase_1?.index ?? QiPktData.QIPhaseControl.Last().index;
                     //Find XID packet in 360kHz
                     QIPhaseControl qIPhase_ID_360kHz = QiPktData.QIPhaseControl.FindLast(x => x.index <= ptPhase_index && x.PhaseType == Phase_Type.PhaseType_RP
-                                                 && x.qIMsgs.Find(x1 => x1.msgType == MsgType.ExtendedIdentification) != null);
+                                                 && x.qIMsgs.Find(x1 => x1.msgType == MsgType.Extended_Identification) != null);
                     // This uses the same fallback as above. The 128 kHz search below only looks at
                     // phases strictly before this index, so it finds an earlier XID phase than the
                     // 360 kHz one.
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
 
                     //Find XID packet in 128kHz
                     QIPhaseControl qIPhase_ID_128 = QiPktData.QIPhaseControl.FindLast(x => x.index < qIPhase_ID_360 && x.PhaseType == Phase_Type.PhaseType_RP
-                                                 && x.qIMsgs.Find(x1 => x1.msgType == MsgType.ExtendedIdentification) != null);
+                                                 && x.qIMsgs.Find(x1 => x1.msgType == MsgType.Extended_Identification) != null);
                     // When only one XID phase exists, it is treated as the 128 kHz sequence and
                     // the 360 kHz sequence is reported as missing. This avoids grading the same
                     // phase twice.
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(test_ID_128kHz, qIPing);
 
-                            QIMsg QIXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_128.qIMsgs, MsgType.ExtendedIdentification, (MsgDecodedEnum)0x7EA, 1);
+                            QIMsg QIXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_128.qIMsgs, MsgType.Extended_Identification, (MsgDecodedEnum)0x7EA, 1);
                             if (QIXid != null)
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test_ID_128kHz, QIXid, 254);
                             else
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                         {
                             ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(test_ID_360kHz, qIPing);
 
-                            QIMsg QIXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_360kHz.qIMsgs, MsgType.ExtendedIdentification, (MsgDecodedEnum)0x7EA, 1);
+                            QIMsg QIXid = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qIPhase_ID_360kHz.qIMsgs, MsgType.Extended_Identification, (MsgDecodedEnum)0x7EA, 1);
                             if (QIXid != null)
                             {
                                 ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(test_ID_360kHz, QIXid, 254);
@@ -341,7 +341,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                             testobj.AddTest(test_PTx_Rendo);
 
                                             //Find Negociation phase (7)
-                                            QIPhaseControl negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PhaseType_NEG, renegotiationphase.index, extmsgtype: (MsgType)0xFF2800);
+                                            QIPhaseControl negotiationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, renegotiationphase.index, extmsgtype: (MsgType)0xFF2800);
                                             // The negotiation phase is searched from the
                                             // renegotiation phase onward. The timeout check below
                                             // is nested under the ECAP lookup, so a missing
@@ -450,7 +450,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Power_Transfer
                                                             // s difference is recorded as 1950 with a milli
                                                             // prefix, keyed by the renegotiate stop time.
                                                             this.testCase.m_MeasurementObj.Add(
-                                                                MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_PTX_Tnego_Transition_Time, QIRenego.dStopTime.ToString(), diffTime * 1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.Milli));
+                                                                MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.MPP_PTX_Tnego_Transition_Time, QIRenego.dStopTime.ToString(), diffTime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
 
 
                                                         }

@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Self_Declarati
                 QITestResult packetSupport = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify  GET[PTx XID] data packet response", 1);
 
                 // Searches the power transfer phase that contains a GET[PTx XID] request.
-                QIPhaseControl Qiphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.DR_GET_PTX_XID);
+                QIPhaseControl Qiphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.DR_GET_PTX_XID);
 
                 if (Qiphase != null)
                 {

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Valmedex_25062
 
                 // The identification search starts at phase index 0 and the power transfer search
                 // starts after it.
-                QIPhaseControl qIPhase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.Identification);
+                QIPhaseControl qIPhase_ID = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Identification);
 
                 if (qIPhase_ID != null)
                 {
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Valmedex_25062
                         MsgDecodedEnum.MPP_Config, 0.0, MsgType.ACK, false);
                     testobj.AddTest(itest1, true);
 
-                    QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer, qIPhase_ID.index, 0, MsgType.PING);
+                    QIPhaseControl pt_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhase_ID.index, 0, MsgType.Ping);
 
                     if (pt_phase != null)
                     {
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Valmedex_25062
                             // Takes the last Ping phase with a Control message that lies between
                             // identification and power transfer; it gives the 360 kHz reference
                             // time.
-                            QIPhaseControl qiPowerPhase = QIPktData.QIPhaseControl.FindLast(x => x.index > qIPhase_ID.index && x.PhaseType == Phase_Type.Ping &&
+                            QIPhaseControl qiPowerPhase = QIPktData.QIPhaseControl.FindLast(x => x.index > qIPhase_ID.index && x.PhaseType == Phase_Type.Ping_Phase &&
                             x.qIMsgs.Any(y => y.msgType == MsgType.Control)
                             && x.index < pt_phase.index);
 
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Valmedex_25062
                                     // message start time.
                                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Mea_38b,
                                         qIMsg360Ctrl.dStartTime.ToString(), qIMsg360RecievedPT.dStartTime - qIMsg360Ctrl.dStartTime,
-                                         Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                                         Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                                 }
                             }
                             else

@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_1.Valmedex_25121
 			if (testCase.TestResultObject.m_IsSelected)
 			{
 				CoilType coiltype = CoilType.TxCoil_120mm;
-				ObjComm.startTestCase_MPP(19, coiltype, MPP_TestCase_Phase.Negotiation, true);
+				ObjComm.startTestCase_MPP(19, coiltype, MPP_TestCase_Phase.Negotiation_Phase, true);
 				ObjComm.Pol_UserInteractions(TestAction.MFGSelect, CoilType.RxCoil_529mm);
 				ObjComm.Pol_UserInteractions(TestAction.PrimarySelect, coiltype);
 

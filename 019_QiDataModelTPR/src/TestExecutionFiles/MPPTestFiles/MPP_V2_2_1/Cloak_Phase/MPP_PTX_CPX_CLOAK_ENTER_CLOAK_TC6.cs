@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
                 //Waitfor Complete messages
                 ObjComm.waitforvalidMsgs(10 * 60, 10, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
               
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilTobeUsed));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilTobeUsed));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return termiantionflag; 
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
             try
             {
                 //get power transfer phase
-                powerTransfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.Power_Control_Hold_Off, 0);
+                powerTransfer = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Power_Control_Hold_off, 0);
 
                 //if power transfer phase exist ,then get the cloak phase after power transfer phase 
                 if (powerTransfer != null)
@@ -172,12 +172,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Cloak_Phase
                     if (cloak != null)
                         cloak_Response = ObjComm.obj_MPPhelper.GetQImessageResponse(Cloakphase.qIMsgs, cloak, MsgDecodedEnum.Response_QI1p2);
                     //get the phase after cloak phase to check for detach phase  
-                    detachPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Fod_and_Termination_check, Cloakphase.index, 0, MsgType.Error_packet, 0);
+                    detachPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Fod_and_Termination_check, Cloakphase.index, 0, MsgType.QDef_Error, 0);
                     //if detach phase exist 
                     if (detachPhase != null)
                     {
                         // get cloak termination check (detach) qi msg 
-                        detach = detachPhase.qIMsgs.Find(x => x.msgType == MsgType.Error_packet);
+                        detach = detachPhase.qIMsgs.Find(x => x.msgType == MsgType.QDef_Error);
                         // look for 2nd cloak phase 
                         QIPhaseControl _2ndcloakPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Calibration_NoPowerTransfer, detachPhase.index, 0, MsgType.Signal_Strength, 0);
                         //if second cloak phase is preset look between detach -> 2nd cloak for first ping

@@ -11,7 +11,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
     {
         public static void TR1_ValidateEDSresponse(QI_TesterCommCfg ObjComm, QITestResult testobj1, QIvalidationhelper QiPktData)
         {
-            QIPhaseControl qiphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, 0, 0, MsgType.EPP_ReservedSet_ID8a, 0);
+            QIPhaseControl qiphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.EPP_ReservedSet_ID8a, 0);
             QIMsg eds = null;
             QIMsg edsresponse = null;
             if (qiphase != null)

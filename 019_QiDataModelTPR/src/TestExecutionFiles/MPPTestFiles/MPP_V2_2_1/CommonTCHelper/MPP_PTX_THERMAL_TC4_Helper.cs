@@ -105,11 +105,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                             {
                                 if (msg.msgCategory == MsgCategory.Pri_PTx_Msg)
                                 {
-                                    if (msg.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_ID).ParamValue == 1)
+                                    if (msg.iMsgElements.GetMsgElement(MsgDecodedEnum.ID).ParamValue == 1)
                                     {
                                         ObjThermalMessages.ThermalMessageType = ThermalMessageType.COOLING_INFO;
                                     }
-                                    else if (msg.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_ID).ParamValue == 2)
+                                    else if (msg.iMsgElements.GetMsgElement(MsgDecodedEnum.ID).ParamValue == 2)
                                     {
                                         ObjThermalMessages.ThermalMessageType = ThermalMessageType.SET_COOLING_PARAM;
                                     }
@@ -147,15 +147,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                         {
                             ObjThermalMessages.ThermalMessages.Add(msg);
 
-                            if (msg.iMsgElements?.GetMsgElement(MsgDecodedEnum.MSG_ID)?.ParamValue == 1)
+                            if (msg.iMsgElements?.GetMsgElement(MsgDecodedEnum.ID)?.ParamValue == 1)
                             {
                                 ObjThermalMessages.ThermalMessageType = ThermalMessageType.COOLING_PARAM;
                             }
-                            else if (msg.iMsgElements?.GetMsgElement(MsgDecodedEnum.MSG_ID)?.ParamValue == 2)
+                            else if (msg.iMsgElements?.GetMsgElement(MsgDecodedEnum.ID)?.ParamValue == 2)
                             {
                                 ObjThermalMessages.ThermalMessageType = ThermalMessageType.COOLING_PARA_RSP;
                             }
-                            else if (msg.iMsgElements?.GetMsgElement(MsgDecodedEnum.MSG_ID)?.ParamValue == 14)
+                            else if (msg.iMsgElements?.GetMsgElement(MsgDecodedEnum.ID)?.ParamValue == 14)
                             {
                                 ObjThermalMessages.ThermalMessageType = ThermalMessageType.SADT_HSDT_PTx;
                             }
@@ -273,25 +273,25 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             foreach (var thermalSeq in GroupedThermalSeq)
             {
                 QIMsg setCooling = thermalSeq[0].ThermalMessages.Where(msg => allSADTPackets.Contains(msg.msgType) && msg.msgCategory == MsgCategory.Pri_PTx_Msg)
-                                    .FirstOrDefault(msg => msg.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_ID).ParamValue == 2);
+                                    .FirstOrDefault(msg => msg.iMsgElements.GetMsgElement(MsgDecodedEnum.ID).ParamValue == 2);
                 // The cooling info is taken from the fourth exchange of the group, the host-sent
                 // packet with MSG_ID 1.
                 QIMsg coolingInfo = thermalSeq[3].ThermalMessages.Where(msg => allSADTPackets.Contains(msg.msgType) && msg.msgCategory == MsgCategory.Pri_HOST_Msg)
-                                    .FirstOrDefault(msg => msg.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_ID).ParamValue == 1);
+                                    .FirstOrDefault(msg => msg.iMsgElements.GetMsgElement(MsgDecodedEnum.ID).ParamValue == 1);
                 QIMsg coolingResp = thermalSeq[1].ThermalMessages.Where(msg => allSADTPackets.Contains(msg.msgType) && msg.msgCategory == MsgCategory.Pri_HOST_Msg)
-                                    .FirstOrDefault(msg => msg.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_ID).ParamValue == 2);
+                                    .FirstOrDefault(msg => msg.iMsgElements.GetMsgElement(MsgDecodedEnum.ID).ParamValue == 2);
                 if (setCooling != null && coolingInfo != null && coolingResp != null)
                 {
                     // Requested level equal to the maximum counts as within range and expects an
                     // OK response. Only a strictly higher request expects an error.
-                    if (setCooling.iMsgElements.GetMsgElement(MsgDecodedEnum.COOLING_LEVEL).ParamValue <= coolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.MAX_COOL_LEVEL).ParamValue)
+                    if (setCooling.iMsgElements.GetMsgElement(MsgDecodedEnum.Cooling_Level).ParamValue <= coolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.MAX_COOL_LEVEL).ParamValue)
                     {
                         bool isFailed = ValidateTR_1CoolingLevelIfLessthnMaxCoolLevel(setCooling, coolingInfo, coolingResp, itest1, ObjComm);
                         if (isFailed)
                             break;
                         isCondition1 = true;
                     }
-                    else if (setCooling.iMsgElements.GetMsgElement(MsgDecodedEnum.COOLING_LEVEL).ParamValue > coolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.MAX_COOL_LEVEL).ParamValue)
+                    else if (setCooling.iMsgElements.GetMsgElement(MsgDecodedEnum.Cooling_Level).ParamValue > coolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.MAX_COOL_LEVEL).ParamValue)
                     {
                         bool isFailed = ValidateTR_1CoolingLevelIfHighthnMaxCoolLevel(setCooling, coolingInfo, coolingResp, itest1, ObjComm);
                         if (isFailed)
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 if (CoolingParamRSP.iMsgElements.GetMsgElement(MsgDecodedEnum.CoolingParam_RSP_VALUE).ParamValue == 0)
                 {
                     itest1.UpdateTestResult(TestResult.PASS);
-                    if (CoolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.CURRENT_COOLING_LEVEL).ParamValue == SetCooling.iMsgElements.GetMsgElement(MsgDecodedEnum.COOLING_LEVEL).ParamValue)
+                    if (CoolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.Current_Cooling_Level).ParamValue == SetCooling.iMsgElements.GetMsgElement(MsgDecodedEnum.Cooling_Level).ParamValue)
                     {
                         itest1.UpdateTestResult(TestResult.PASS);
                     }
@@ -358,7 +358,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             if (CoolingParamRSP.iMsgElements.GetMsgElement(MsgDecodedEnum.CoolingParam_RSP_VALUE).ParamValue == 1)
             {
                 itest1.UpdateTestResult(TestResult.PASS);
-                if (CoolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.CURRENT_COOLING_LEVEL).ParamValue == CoolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.MAX_COOL_LEVEL).ParamValue)
+                if (CoolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.Current_Cooling_Level).ParamValue == CoolingInfo.iMsgElements.GetMsgElement(MsgDecodedEnum.MAX_COOL_LEVEL).ParamValue)
                 {
                     itest1.UpdateTestResult(TestResult.PASS);
                 }

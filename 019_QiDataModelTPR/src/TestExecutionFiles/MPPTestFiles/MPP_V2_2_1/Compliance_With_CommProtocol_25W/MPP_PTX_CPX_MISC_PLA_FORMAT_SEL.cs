@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
         {
             QIPhaseControl PT360 = null;
             //get 360khz phase
-            QIPhaseControl Neg360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation);
+            QIPhaseControl Neg360 = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
 
             if (Neg360 == null)
             {
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
 
             // The power transfer phase is searched only after the negotiation phase index, so a
             // power transfer phase from earlier in the capture is not picked.
-            if (((PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, Neg360.index)) == null))
+            if (((PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, Neg360.index)) == null))
             {
                 itest1.UpdateTestResult(TestResult.OPERATOR_ABORT);
                 itest1.UpdateTestDesc("TPR did not enter 360kHz Power transfer phase");
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
         private void VerifyTestCaseResult(bool isACKResponse, bool isNAKResponse, QIPhaseControl PT360, QIMsg SRQPlaResPonse, QITestResult itest1)
         {
             //Get the first PLA packet received
-            QIMsg PLARecivedPacket = PT360.qIMsgs.Find(s => s.msgType == MsgType.PLA || s.msgType == MsgType.BPP_IID);
+            QIMsg PLARecivedPacket = PT360.qIMsgs.Find(s => s.msgType == MsgType.Power_Loss_Accounting || s.msgType == MsgType.BPP_IID);
             MsgType ExpectedPTXPLAPacket = MsgType.NOT_SET;
 
             if (PLARecivedPacket == null)
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
 
             // An ACK means BPP_IID is expected, and a NAK means PLA. With neither flag set, the
             // earlier abort result is left as it is.
-            ExpectedPTXPLAPacket = isACKResponse ? MsgType.BPP_IID : isNAKResponse ? MsgType.PLA : MsgType.NOT_SET;
+            ExpectedPTXPLAPacket = isACKResponse ? MsgType.BPP_IID : isNAKResponse ? MsgType.Power_Loss_Accounting : MsgType.NOT_SET;
 
             if (ExpectedPTXPLAPacket != MsgType.NOT_SET)
             {
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
         private void CheckPLAPacketType(MsgType expectedMsgType, QIMsg RecievedMessage, QITestResult itest1)
         {
             // Any expected type other than PLA is labelled PLA_2, which here covers BPP_IID.
-            string PLAtype= expectedMsgType == MsgType.PLA? "PLA":"PLA_2";
+            string PLAtype= expectedMsgType == MsgType.Power_Loss_Accounting? "PLA":"PLA_2";
             bool isMsgPresentForExpectedPacket = false;
             isMsgPresentForExpectedPacket = RecievedMessage.msgType == expectedMsgType;
             // PASS or FAIL depends only on whether the first data packet type matches the expected

@@ -288,7 +288,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
         {
             // The request is told apart from the one in VerifyGetRequestPMECPkt only by the last
             // argument, 10 here and 11 there. The last matching message is the one taken.
-            QIMsg Ren = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Neg360Qimsgs, (MsgType.GET_REQUEST), MsgDecodedEnum.GETREQ_EXPC_PKT, 10);
+            QIMsg Ren = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Neg360Qimsgs, (MsgType.Get_Request), MsgDecodedEnum.GETREQ_EXPC_PKT, 10);
             return Ren;
         }
         /// <summary>
@@ -297,7 +297,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
         /// <param name="Neg360Qimsgs">Phase object of 360kHz Neogtiation</param>
         private QIMsg VerifyGetRequestPMECPkt(List<QIMsg> Neg360Qimsgs)
         {
-            QIMsg Ren = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Neg360Qimsgs, (MsgType.GET_REQUEST), MsgDecodedEnum.GETREQ_EXPC_PKT, 11);
+            QIMsg Ren = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(Neg360Qimsgs, (MsgType.Get_Request), MsgDecodedEnum.GETREQ_EXPC_PKT, 11);
             return Ren;
         }
         /// <summary>
@@ -340,7 +340,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
         {
             // Collects every ControlError message after the stabilization point, across the whole
             // capture rather than a single phase.
-            List<QIMsg> XCEAftrControlStable = QiPktData.qIMsgs.FindAll(i => ((i.dStartTime > AssereentMsgs.dStartTime) && (i.msgType == MsgType.ControlError)));
+            List<QIMsg> XCEAftrControlStable = QiPktData.qIMsgs.FindAll(i => ((i.dStartTime > AssereentMsgs.dStartTime) && (i.msgType == MsgType.Control_Error)));
             verifyXCETimeInterval(itest1, XCEAftrControlStable);
             // Vrect is read from the first SendPing after stabilization. If there is none, TR1
             // gets no verdict here.

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 //Waitfor Complete messages
                 ObjComm.waitforvalidMsgs(10 * 60, 10, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
               
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilTobeUsed));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilTobeUsed));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return termiantionflag; 
@@ -107,16 +107,16 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             double elementDeocded = -1;
 
             //get the last phase of 128khz
-            QIPhaseControl phaseFor128kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.Negotiation, 0, 0, MsgType.A5_A51000, 0);
+            QIPhaseControl phaseFor128kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.Negotiation_phase, 0, 0, MsgType.A5_A51000, 0);
             if (phaseFor128kHz != null)
             {
                 //get the second phase of 360kHz
-                phaseFor360kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.Negotiation, phaseFor128kHz.index, 0, MsgType.A5_A51000, 0);
+                phaseFor360kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.Negotiation_phase, phaseFor128kHz.index, 0, MsgType.A5_A51000, 0);
                 // The search starts at the 128kHz phase index, so it can only return a later
                 // negotiation phase. Because the last matching SRQ is taken, a repeated SRQ is
                 // judged by its final copy.
                 if (phaseFor360kHz != null)
-                    xceMethodPacket = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phaseFor360kHz.qIMsgs, MsgType.SRQ, MsgDecodedEnum.ReceiveBuffSize_DecVal, 161, -1);
+                    xceMethodPacket = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phaseFor360kHz.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.ReceiveBuffSize_DecVal, 161, -1);
                 if (xceMethodPacket != null)
                 {
                     element41 = xceMethodPacket.iMsgElements.GetMsgElement(MsgDecodedEnum.XceConfig); //Get the byte 41 

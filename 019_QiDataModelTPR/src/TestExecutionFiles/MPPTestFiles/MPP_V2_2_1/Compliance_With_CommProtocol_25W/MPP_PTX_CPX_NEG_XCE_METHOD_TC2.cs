@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 //Waitfor Complete messages
                 ObjComm.waitforvalidMsgs(10 * 60, 10, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
               
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilTobeUsed));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilTobeUsed));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return termiantionflag; 
@@ -104,15 +104,15 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             double elementDeocded = -1;
 
             //get the last phase of 128khz
-            QIPhaseControl phaseFor128kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.Negotiation, 0, 0, MsgType.A5_A51000, 0);
+            QIPhaseControl phaseFor128kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.Negotiation_phase, 0, 0, MsgType.A5_A51000, 0);
             if (phaseFor128kHz != null)
             {
                 //get the second phase of 360kHz
-                phaseFor360kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.Negotiation, phaseFor128kHz.index, 0, MsgType.A5_A51000, 0);
+                phaseFor360kHz = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.Negotiation_phase, phaseFor128kHz.index, 0, MsgType.A5_A51000, 0);
                 // The search starts after the 128kHz phase, so only a later negotiation phase
                 // matches.
                 if (phaseFor360kHz != null)
-                    xceMethodPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(phaseFor360kHz.qIMsgs, MsgType.SRQ, MsgDecodedEnum.ReceiveBuffSize_DecVal, 161);
+                    xceMethodPacket = ObjComm.obj_MPPhelper.GetExpectedQIMessage(phaseFor360kHz.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.ReceiveBuffSize_DecVal, 161);
                 if (xceMethodPacket != null)
                 {
                     element41 = xceMethodPacket.iMsgElements.GetMsgElement(MsgDecodedEnum.XceConfig); //Get the byte 41 
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 QIMsg qiMessage_xceGain = null;
                 // Any response other than Data_Fault reaches this branch. The last SRQ matching
                 // 169 in the same 360kHz phase is taken as the xceGain packet.
-                xceGainPacket = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phaseFor360kHz.qIMsgs, MsgType.SRQ, MsgDecodedEnum.ReceiveBuffSize_DecVal, 169, -1);
+                xceGainPacket = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(phaseFor360kHz.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.ReceiveBuffSize_DecVal, 169, -1);
                 if (xceGainPacket != null)
                     qiMessage_xceGain = ObjComm.obj_MPPhelper.GetQImessageResponse(phaseFor360kHz.qIMsgs, xceGainPacket, MsgDecodedEnum.Response_QI1p2);
                 //If TPR unable to send SRQ/xceGain packet

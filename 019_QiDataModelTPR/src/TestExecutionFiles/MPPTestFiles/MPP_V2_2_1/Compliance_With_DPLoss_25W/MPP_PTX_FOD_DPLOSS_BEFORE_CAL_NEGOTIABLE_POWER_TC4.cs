@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 #region "Execute" 
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount);
                 #endregion
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilID));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilID));
 
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -104,17 +104,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             try
             {
                 #region Get Phases/assertions
-                QIPhaseControl powerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, 0);
+                QIPhaseControl powerTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0);
                 // Calibration counts as done at the first CAS assertion that has any element with
                 // value 2.
                 AssersionMsg msgDPLOSSDone = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.CAS && x.assertionMsgElements.Find(y => y.ParamValue == 2) != null);
 
 
-                AssersionMsg msgStableXCE = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XCE);
+                AssersionMsg msgStableXCE = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Extended_Control_Error);
                 QIMsg msgEPT = null;
 
                 if (msgStableXCE != null)
-                    msgEPT = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.EPT && x.dStartTime > msgStableXCE.dStartTime);
+                    msgEPT = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > msgStableXCE.dStartTime);
 
                 QIPhaseControl powermaintainingphase_removalCoil = null;
                 QIPhaseControl negotiateControlPhase_insertcoil = null;
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                     // index and must hold an ECAP message.
                     powermaintainingphase_removalCoil = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerMaintainingPhase, powerTransferPhase.index, 0, MsgType.POWER_SIGNAL);
                     if (powermaintainingphase_removalCoil != null)
-                        negotiateControlPhase_insertcoil = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NegotiatePowerPhase, powerTransferPhase.index, 0, MsgType.ECAP);
+                        negotiateControlPhase_insertcoil = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NegotiatePowerPhase, powerTransferPhase.index, 0, MsgType.Extended_Power_Receiver_Capabilities);
                 }
 
 
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 else
                 {
                     #region get EAP send during power maintenance after removal of coil
-                    QIMsg ecap_Get = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiateControlPhase_insertcoil.qIMsgs, MsgType.GET, MsgDecodedEnum.ECAP, 4);
+                    QIMsg ecap_Get = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negotiateControlPhase_insertcoil.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.ECAP, 4);
 
                     #endregion
                     if (ecap_Get == null)

@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 #region "Execute" 
                 ObjComm.waitforvalidMsgs(10, 600,ObjComm.iFWmsupdateCount);
                #endregion
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilID));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilID));
 
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
         {
             bool retVal = false;
             // The first power transfer phase is searched for the calibration exchange.
-            QIPhaseControl calibraitonPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, 0);
+            QIPhaseControl calibraitonPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0);
             QIMsg msgXCECal = null;
             QIMsg msgXCECalResponce = null;
             if (calibraitonPhase != null)

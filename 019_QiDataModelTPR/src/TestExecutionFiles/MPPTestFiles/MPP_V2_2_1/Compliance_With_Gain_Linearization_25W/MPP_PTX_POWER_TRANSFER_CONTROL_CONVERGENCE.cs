@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
               
                     #endregion
                 // Only one capture is stored per run; ValidateTest reads index 0 only.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilID));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilID));
 
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -245,19 +245,19 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             QIMsg ModeCAP_Response = null;
             AssersionMsg xceIdeal = null;
             //Get Power stransfer phase
-            QIPhaseControl phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.PowerTransferPhase);
+            QIPhaseControl phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(phases, Phase_Type.Power_transfer_Phase);
             if (phase != null)
             {
                 //Get phase where TPR sends GET_MODEXCAP 
                 PowerMaintainingPhase = phases.FindLast(x => x.PhaseType == Phase_Type.NegotiatePowerPhase);
                 if (PowerMaintainingPhase != null)
                 {
-                    lastxcePckt = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PowerMaintainingPhase.qIMsgs, MsgType.GET, MsgDecodedEnum.ECAP, 10);                    
+                    lastxcePckt = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(PowerMaintainingPhase.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.ECAP, 10);                    
                     if (lastxcePckt !=null)
                     {
                         ModeCAP_Response = ObjComm.obj_MPPhelper.GetQImessageResponse(PowerMaintainingPhase.qIMsgs, lastxcePckt, MsgDecodedEnum.CAP);
                         if (ModeCAP_Response != null)
-                            xceIdeal = assersions.FindLast(x => x.iMsgInd > ModeCAP_Response.iMsgInd && x.msgType == MsgType.XCE);
+                            xceIdeal = assersions.FindLast(x => x.iMsgInd > ModeCAP_Response.iMsgInd && x.msgType == MsgType.Extended_Control_Error);
                     }
                 }
             }
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
 
                 // XCE packets are taken from the power transfer phase, strictly after the CAP
                 // response and strictly before the ideal point.
-                List<QIMsg> XCE_Packets = phase.qIMsgs.FindAll(x => x.iMsgInd>ModeCAP_Response.iMsgInd && x.msgType == MsgType.XCE && x.dStartTime < xceIdeal.dStartTime);
+                List<QIMsg> XCE_Packets = phase.qIMsgs.FindAll(x => x.iMsgInd>ModeCAP_Response.iMsgInd && x.msgType == MsgType.Extended_Control_Error && x.dStartTime < xceIdeal.dStartTime);
                 List<QIMsg> atLeastFiveXCE = new List<QIMsg>();
                 if (XCE_Packets.Count >= 5)
                 {

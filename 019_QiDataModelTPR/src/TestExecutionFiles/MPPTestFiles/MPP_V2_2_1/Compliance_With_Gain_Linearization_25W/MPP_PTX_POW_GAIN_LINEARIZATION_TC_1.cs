@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 ObjComm.waitforvalidMsgs(10, 600,  ObjComm.iFWmsupdateCount);
                 #endregion
                 // Only one capture is stored; ValidateTest reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilID));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilID));
 
             }
             ObjComm.Stop_Service(testCase.TestId);

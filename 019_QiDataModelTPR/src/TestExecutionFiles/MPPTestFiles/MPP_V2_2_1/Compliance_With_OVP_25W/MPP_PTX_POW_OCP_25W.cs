@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                 {
                     // The power transfer phase is located from the digital ping response; without
                     // it no time origin exists for the XCE search.
-                    QIPhaseControl PTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, ExpectedmsginPhase: MsgType.DigitalPingResponse);
+                    QIPhaseControl PTPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.DigitalPingResponse);
                     if (PTPhase == null)
                     { itest1.UpdateTestResult(TestResult.NA); itest1.UpdateTestDesc("Power transfer phase not found, please verify setup and rerun"); }
                     else

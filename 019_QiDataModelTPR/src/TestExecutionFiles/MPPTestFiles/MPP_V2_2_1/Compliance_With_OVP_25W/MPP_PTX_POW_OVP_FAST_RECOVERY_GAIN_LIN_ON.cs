@@ -154,10 +154,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
                     {
                         // First Stop status after the first stabilized XCE; it bounds the voltage
                         // window when no shutdown was seen.
-                        var TestStop = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > xceStablizeList.FirstOrDefault().iMsgInd && x.testStatus == TestStatus.Stop);
+                        var TestStop = QiPktData.FWassersionMsgs.Find(x => x.iMsgInd > xceStablizeList.FirstOrDefault().iMsgInd && x.testStatus == TestStatus.Test_Stop);
                         // A shutdown after the 400 mA load takes precedence over TestStop as the
                         // end of the window.
-                        var ShutDown = QiPktData.qIMsgs.Find(x => x.dStartTime > _400MALoad.dStartTime && x.msgType == MsgType.SHUTDOWN);
+                        var ShutDown = QiPktData.qIMsgs.Find(x => x.dStartTime > _400MALoad.dStartTime && x.msgType == MsgType.Shutdown);
 
                         //1.TR1 message to check final number of XCEP
 

@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Compliance_W
             int iRes = 0;
             // Looks for the negotiation phase at 360kHz, as the error text below states; a missing
             // phase is a setup error, not a PTx failure.
-            QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase, iRes, 0, MsgType.DigitalSpecificData_Control, 0);
+            QIPhaseControl NegPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, iRes, 0, MsgType.DigitalSpecificData_Control, 0);
             if (NegPhase != null)
             {
                 // Check for PTX response with ModeXcap data packet

@@ -171,14 +171,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 if (yValue > 22)
                 {
                     exceedLimit = true;
-                    string measuredVvalue = yValue.FormatVolt(Units.milli, 3);
+                    string measuredVvalue = yValue.FormatVolt(Units.MILLI, 3);
                     string timinginfo= ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(cloak.startTime, cloak.stopTime);
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itestA, TestResult.FAIL, $"Vrect_peak: " + measuredVvalue + limit +" "+ timinginfo, messageOdd, messageOdd.dStartTime,messageEven.dStartTime);
                     break;
                 }
                 // A measurement is recorded only for pings within the limit, because the failing
                 // ping breaks out of the loop before reaching this line.
-                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_peak, messageOdd.dStartTime.ToString(), yValue, Measurement_Unit.VOLT, Measurement_Unit_Prefix.none));
+                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_Peak, messageOdd.dStartTime.ToString(), yValue, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
             }
 
             // The Pass report needs at least one measured ping. It names the pings with the lowest
@@ -186,10 +186,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             if (!exceedLimit && cloakpingVrect_Peak.Count>0)
             {
                 voltageMeasurmentInVrectPeak minVrect = cloakpingVrect_Peak.Aggregate((l, r) => l.Vrectpeak < r.Vrectpeak ? l : r);
-                string minvVal = minVrect.Vrectpeak.FormatVolt(Units.milli, 3);
+                string minvVal = minVrect.Vrectpeak.FormatVolt(Units.MILLI, 3);
 
                 voltageMeasurmentInVrectPeak maxVrect = cloakpingVrect_Peak.Aggregate((l, r) => l.Vrectpeak > r.Vrectpeak ? l : r);
-                string maxVal = maxVrect.Vrectpeak.FormatVolt(Units.milli, 3);
+                string maxVal = maxVrect.Vrectpeak.FormatVolt(Units.MILLI, 3);
 
                 string reportstartime = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(minVrect.startTime, minVrect.stopTime);
                 string reportstoptime = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(maxVrect.startTime, maxVrect.stopTime);

@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                         double avgValue = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, e2.dStartTime - 0.01, 0.002);
                         voltageMeasurmentInVrectPeak voltageMeasRow = new voltageMeasurmentInVrectPeak(e2.dStartTime - 0.01, e2.dStartTime - 0.01 + 0.002, avgValue, e2);
                         CalculatedVrect.Add(voltageMeasRow);
-                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_peak, voltageMeasRow.startTime.ToString(), avgValue, Measurement_Unit.Voltage, Measurement_Unit_Prefix.None));
+                        testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_Peak, voltageMeasRow.startTime.ToString(), avgValue, Measurement_Unit.Voltage, Measurement_Unit_Prefix.None));
                     }
                     VerifyMeasuredVrect(itest1, CalculatedVrect, SequenceMsgs,vrectString);
 

@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, signalStrength.GlobalPktIndex, RtDataStartTime, RtDataStartTime + measurement_time, string.Format("Measured Vrect_ping128_HPM is {0}V, Limit [{1}V ~ {2}V].", avgVrect.ToString("##.###"),limit.LowerLimit,limit.UpperLimit));
 
-                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_Ping128_HPM, RtDataStartTime.ToString(), avgVrect, Measurement_Unit.VOLT, Measurement_Unit_Prefix.MILLI));
+                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_ping128_HPM, RtDataStartTime.ToString(), avgVrect, Measurement_Unit.Volt, Measurement_Unit_Prefix.MILLI));
             }
           
         }
@@ -174,14 +174,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
 				var testresult=( fop_measured > 127.5 && fop_measured < 128.5) ? TestResult.PASS : TestResult.FAIL;
 				itest.UpdateTestResult(testresult);
 			    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, fop, string.Format("Measured fop: {0}kHz and limit [127.5kHz ~ 128.5kHz].", fop_measured));
-                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.fop, fop.dStartTime.ToString(), fop_measured, Measurement_Unit.HZ, Measurement_Unit_Prefix.KILLO));
+                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.f_op, fop.dStartTime.ToString(), fop_measured, Measurement_Unit.Hz, Measurement_Unit_Prefix.KILLO));
             }
         }
         private void validateTR_3(QITestResult itest, List<QIMsg> mssgs, double startTime)
         {
             QIMsg response = null;
             // Takes the first CFG packet strictly after startTime.
-            var cfg = mssgs.Find(x => x.dStartTime > startTime&& x.msgType == MsgType.CFG);
+            var cfg = mssgs.Find(x => x.dStartTime > startTime&& x.msgType == MsgType.Configuration);
             if (cfg != null)
                 response = ObjComm.obj_MPPhelper.GetQImessageResponse(mssgs, cfg,MsgDecodedEnum.NACK );
           

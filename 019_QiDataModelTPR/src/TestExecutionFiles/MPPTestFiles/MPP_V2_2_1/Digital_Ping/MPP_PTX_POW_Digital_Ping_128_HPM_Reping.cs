@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             // The reference point is the first power transfer phase that contains a
             // Get_PtxMaxPwrDissipationThreshold message. Only ping phases with a higher index
             // count as re-pings after the HPM request.
-            var PtPhase = phases.Find(x => x.PhaseType == Phase_Type.POWER_TRANSFER_PHASE && x.qIMsgs.Find(y => y.msgType == MsgType.Get_PtxMaxPwrDissipationThreshold) != null);
+            var PtPhase = phases.Find(x => x.PhaseType == Phase_Type.Power_transfer_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.Get_PtxMaxPwrDissipationThreshold) != null);
             if(PtPhase==null)
             {
                 itest.UpdateTestResult(TestResult.NA);
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             else
             {
                 // Where() never returns null, so the ?. check only reduces to Count == 0.
-                var phasesafterpt = phases.Where(x => x.index > PtPhase.index && x.PhaseType == Phase_Type.PING_PHASE).ToList();
+                var phasesafterpt = phases.Where(x => x.index > PtPhase.index && x.PhaseType == Phase_Type.Ping_Phase).ToList();
                 if (phasesafterpt?.Count == 0)
                 {
                     itest.UpdateTestResult(TestResult.NA);
@@ -381,7 +381,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
                 else if (i == 2)
                     measurementType = MeasurmentType._31mm_100Pos_Vrect_ping3;
                 testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(measurementType,
-                                VrectInPings[i].VrectPingStartTime.ToString(), VrectInPings[i].VRECTValue, Measurement_Unit.VOLTS, Measurement_Unit_Prefix.Exe0));
+                                VrectInPings[i].VrectPingStartTime.ToString(), VrectInPings[i].VRECTValue, Measurement_Unit.Volt, Measurement_Unit_Prefix.Exe0));
             }
             // The parent result is marked passed only after every child result has been added.
             ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(parentItest,
@@ -397,7 +397,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             // the last one are counted. An empty message list would throw here, but callers only
             // reach this method when the list is non-empty.
             fopcycles = assersionMsgs.FindAll(
-                assersionMsg => assersionMsg.msgType == MsgType.FOP_CYCLE && 
+                assersionMsg => assersionMsg.msgType == MsgType.Fop_DutyCycle && 
                 assersionMsg.dStartTime >= mssgs.FirstOrDefault().dStartTime && assersionMsg.dStartTime < mssgs.LastOrDefault().dStartTime);
 
             if (fopcycles.Count == 0)
@@ -414,7 +414,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             pings.Zip(pings.Skip(1), (ping1, ping2) => {
                 // The bounds are applied to the frequency rounded to 0.1 kHz. Example: 127.46
                 // rounds to 127.5 and passes, while 127.44 rounds to 127.4 and fails.
-                var fopcyclesBwPings = assersionMsgs.Where(assersionMsg => assersionMsg.msgType == MsgType.FOP_CYCLE
+                var fopcyclesBwPings = assersionMsgs.Where(assersionMsg => assersionMsg.msgType == MsgType.Fop_DutyCycle
                  && assersionMsg.dStartTime >= ping1.dStartTime && assersionMsg.dStartTime < ping2.dStartTime
                  && (Math.Round(assersionMsg.F_operatingFreq_kHz, 1) < 127.5 || Math.Round(assersionMsg.F_operatingFreq_kHz, 1) > 128.5));
 

@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Digital_Ping
             string reportstoptime = ObjComm.obj_MPPhelper.updateMeasurementDescriptionStartAndEndTime(startTime, startTime + 0.002);
 
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, ssPacket.GlobalPktIndex, startTime, startTime + timeDurationToMeasure, $"Measured Vrect_ping360 is {measuredVal.ToString("##.###")}V, Limit [{4}V ~ {19}V]" + reportstoptime);
-            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_ping360, startTime.ToString(), measuredVal, Measurement_Unit.VOLT, Measurement_Unit_Prefix.none));
+            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Vrect_Ping360, startTime.ToString(), measuredVal, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
         }
 
 

@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
             // The CLOAK assertion is matched by message index, but the next CAL_ENTER is matched
             // by start time, so the two search keys differ.
-            AssersionMsg cloakEnterAssersion = assersions.Find(x => ((long)x.iMsgInd) > CAL_ENTERResponse.iMsgInd && x.msgType == MsgType.CLOAK);
+            AssersionMsg cloakEnterAssersion = assersions.Find(x => ((long)x.iMsgInd) > CAL_ENTERResponse.iMsgInd && x.msgType == MsgType.Cloak);
             if (cloakEnterAssersion == null)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.NOT_EXECUTED, "CLOAK EXIT not found, Verify setup and rerun.");
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             ObjComm.obj_MPPhelper.verifyPacketExpectedFieldWithUpdateItest(itest, CAL_ENTERResponse3, MsgDecodedEnum.StatusCode, 00, ComparisonType.NotEqual, true, packetname);
             // ExtCalFlag is compared with LessThanorEqualTo against 80 and the label reads ">=
             // 80", so the comparison direction follows the helper's own convention.
-            ObjComm.obj_MPPhelper.verifyPacketExpectedFieldWithUpdateItest(itest, CAL_ENTERResponse3, MsgDecodedEnum.MPP_ExtCalFlag, 80, ComparisonType.LessThanorEqualTo, true, packetname, string.Concat("[>= 80]"));
+            ObjComm.obj_MPPhelper.verifyPacketExpectedFieldWithUpdateItest(itest, CAL_ENTERResponse3, MsgDecodedEnum.MPP_ExtCalFlag, 80, ComparisonType.LessThanOrEqualTo, true, packetname, string.Concat("[>= 80]"));
             // The compared value is 5 but the label says "= 10"; the last argument changes how the
             // helper evaluates this field.
             ObjComm.obj_MPPhelper.verifyPacketExpectedFieldWithUpdateItest(itest, CAL_ENTERResponse3, MsgDecodedEnum.MPP_CalQOption, 5, ComparisonType.NotEqual, true, packetname, string.Concat("[= 10]"), true);

@@ -220,7 +220,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
 
             try
             {
-                var expectedStartTime = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.CalibrationControl, 0);
+                var expectedStartTime = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.CalibrationControl, 0);
                 if (expectedStartTime == null)
                 {
                     itest2.UpdateTestResult(TestResult.SKIPPED);

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                             ObjComm.ConfigureTemperatureFlag();
                             // This file reads the coil type from the database. The RFO2 variant
                             // always uses CoilType.Zero instead.
-                            CoilType coiltype = AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(this.testCase.TestCaseEnum, AppFrameWork.TestCaseAttributes.TestCoilType);
+                            CoilType coiltype = AppFrameWork.DataBaseInfo.DBHelper.GetDBInfoFromEnum(this.testCase.TestCaseEnum, AppFrameWork.TestCaseAttributes.COIL_TYPE);
 
                             // The powered run only starts once the temperature stream is reported
                             // as enabled. Otherwise the result is marked Inconclusive without
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                                         // current firmware update count. The captured packets are
                                         // then queued for ValidateTest.
                                         ObjComm.waitforvalidMsgs_INPOWER_FO_HEATING(10, 2400, MaxRFOMovement, availableRTX[0], coiltype, ObjComm.iFWmsupdateCount, new StatusMessage(new System.Collections.Generic.List<StatusMessageElement>(), 0));
-                                        this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coiltype));
+                                        this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coiltype));
                                     }
                                 }
                             }
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             {
                 // Exceptions are logged and swallowed. The failed run shows up only as missing
                 // packets, which leads to an Inconclusive result in ValidateTest.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, MethodBase.GetCurrentMethod().Name + " : " + e.Message);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, MethodBase.GetCurrentMethod().Name + " : " + e.Message);
             }
             finally
             {
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, MethodBase.GetCurrentMethod().Name + " : " + ex.Message);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, MethodBase.GetCurrentMethod().Name + " : " + ex.Message);
             }
             finally
             {

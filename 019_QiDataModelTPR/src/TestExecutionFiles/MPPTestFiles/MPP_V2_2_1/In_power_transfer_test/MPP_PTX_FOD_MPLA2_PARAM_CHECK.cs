@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
         /// </summary>
         void VerifyPLAP2(QIvalidationhelper currSeq, QITestResult testresult, QITestResult itest4, MPLA2_conditions enCond)
         {
-            QIPhaseControl QIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(currSeq.QIPhaseControl, Phase_Type.Negotiation_Phase, ExpectedmsginPhase: MsgType.PropSet_Def_NoSig);
+            QIPhaseControl QIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(currSeq.QIPhaseControl, Phase_Type.Negotiation_phase, ExpectedmsginPhase: MsgType.PropSet_Def_NoSig);
 
             QIMsg GetRequPLAP_2 = null;
             QIMsg PLAP_2 = null;
@@ -302,7 +302,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
             double dblReturn = -1;
             offset = null;
 
-            QIPhaseControl QIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(currSeq.QIPhaseControl, Phase_Type.Power_Transfer_Phase, ExpectedmsginPhase: MsgType.Prop_Def_PLA2);
+            QIPhaseControl QIPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(currSeq.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.Prop_Def_PLA2);
             AssersionMsg xceIdealState = currSeq.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.PowerTransferStart);
 
             List<QIMsg> propPLA_2TxMsgs = null;
@@ -392,18 +392,18 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 else
                     itest1.UpdateTestResult(TestResult.FAIL);
 
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, responseMsg, string.Format("PTx sends g_coil_R,PLA2 value set to {0} at {1} in {2},Expected value : 1", PLA_2g_coil_Rx.DecodedVal, StaticHelpers.FormatTime(responseMsg.dStartTime, Units.SEC), enCond.GetEnumDescription()));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, responseMsg, string.Format("PTx sends g_coil_R,PLA2 value set to {0} at {1} in {2},Expected value : 1", PLA_2g_coil_Rx.DecodedVal, StaticHelpers.FormatTime(responseMsg.dStartTime, Units.SECONDS), enCond.GetEnumDescription()));
             }
             else
             {
                 itest4.UpdateTestResult(TestResult.FAIL);
                 itest1.UpdateTestResult(TestResult.FAIL);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, responseMsg, "PTx responded with " + responseMsg.msgType.GetPacketShortForm() + " packet at " + StaticHelpers.FormatTime(responseMsg.dStartTime, Units.SEC) + " in " + enCond.GetEnumDescription() + ", Expected : PLAP_2 packet");
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, responseMsg, "PTx responded with " + responseMsg.msgType.GetPacketShortForm() + " packet at " + StaticHelpers.FormatTime(responseMsg.dStartTime, Units.SECONDS) + " in " + enCond.GetEnumDescription() + ", Expected : PLAP_2 packet");
             }
 
             // Written in both branches, so the packet check always gets a description with the
             // reply time.
-            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, responseMsg, "PTx DUT sends Power Loss Accounting Parameters (0x88) data packet at " + StaticHelpers.FormatTime(responseMsg.dStartTime, Units.SEC) + " in " + enCond.GetEnumDescription() + ", Expected : PLAP_2 packet");
+            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, responseMsg, "PTx DUT sends Power Loss Accounting Parameters (0x88) data packet at " + StaticHelpers.FormatTime(responseMsg.dStartTime, Units.SECONDS) + " in " + enCond.GetEnumDescription() + ", Expected : PLAP_2 packet");
         }
 
         #endregion Validation Routines

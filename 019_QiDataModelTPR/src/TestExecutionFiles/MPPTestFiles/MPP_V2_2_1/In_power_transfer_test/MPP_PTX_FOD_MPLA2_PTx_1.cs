@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
 
             // Looked up once and shared, so the packet check and the element check both use the
             // same negotiation phase.
-            QIPhaseControl QIPhase_1To360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_Phase, ExpectedmsginPhase: MsgType.PropSet_Def_NoSig);
+            QIPhaseControl QIPhase_1To360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ExpectedmsginPhase: MsgType.PropSet_Def_NoSig);
 
             QIMsg PLAP_2 = null;
 

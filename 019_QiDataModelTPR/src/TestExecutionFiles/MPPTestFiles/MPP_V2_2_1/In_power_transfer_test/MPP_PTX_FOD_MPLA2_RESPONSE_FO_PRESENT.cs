@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                     // The capture uses the MPLA_2-specific wait with the FO coil; the arguments 10
                     // and 600 are passed unchanged to the helper.
                     ObjComm.waitforvalidMsgs_MPLA_2_FO(10, 600, out updatedCount, coilType, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
                     ObjComm.Stop_Service(testCase.TestId);
                 }
             }
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
         {
             // This selects the PLA_2 packets whose response is NAK; throttling is judged only over
             // that span.
-            List<QIMsg> PLA_2_For_Nak = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(MPP_PowerTransferPhase.qIMsgs, MsgType.PLA_2, MsgType.NAK);
+            List<QIMsg> PLA_2_For_Nak = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(MPP_PowerTransferPhase.qIMsgs, MsgType.Power_Loss_Accounting_2, MsgType.NAK);
             List<QIMsg> PLA_2_For_Nak_without_Crx = new List<QIMsg>();
             if (PLA_2_For_Nak.Count > 0)
             {
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                     testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.PTx_Throttle_Measurement,
                         PLA_2_For_Nak.FirstOrDefault().ToString(),
                         maxThrottle.getVrectDrop(),
-                        Measurement_Unit.V,
+                        Measurement_Unit.Volt,
                         Measurement_Unit_Prefix.None));
                 }
                 else
@@ -186,14 +186,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                         indx = qimsgs.FindIndex(x => x.msgCategory == MsgCategory.Push && x.dStartTime > CrxAssertion.dStartTime);
                         indx1 = qimsgs.FindLastIndex(x => x.msgCategory == MsgCategory.Push && x.dStartTime < CrxAssertion.dStartTime);
 
-                        if (indx != -1 && qimsgs[indx].msgType == MsgType.PLA_2)
+                        if (indx != -1 && qimsgs[indx].msgType == MsgType.Power_Loss_Accounting_2)
                         {
                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, string.Format("Removed PLA2 at {0}", qimsgs[indx].dStartTime));
                             // Removing the later index first keeps indx1 valid, because indx1
                             // always lies before indx.
                             qimsgs.RemoveAt(indx);
                         }
-                        if (indx1 != -1 && qimsgs[indx1].msgType == MsgType.PLA_2)
+                        if (indx1 != -1 && qimsgs[indx1].msgType == MsgType.Power_Loss_Accounting_2)
                         {
                             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, string.Format("Removed PLA2 at {0}", qimsgs[indx1].dStartTime));
                             qimsgs.RemoveAt(indx1);
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                     // redone on the filtered list.
                     lst.AddRange(qimsgs.FindAll(x => x.msgCategory == MsgCategory.Push || x.msgCategory == MsgCategory.Pull).ConvertAll(x => (QIMsg)x));
 
-                    lst = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(lst, MsgType.PLA_2, MsgType.NAK);
+                    lst = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(lst, MsgType.Power_Loss_Accounting_2, MsgType.NAK);
                 }
                 else
                 {
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
         {
             // Only PLA_2 packets sent after the last NAKed one are candidates for the ACK that
             // ends the negotiation.
-            List<QIMsg> PLA_2_After_ACK = MPP_PowerTransferPhase.qIMsgs.FindAll(x => x.dStartTime > PLA_2_With_Nak.LastOrDefault().dStartTime && x.msgType == MsgType.PLA_2);
+            List<QIMsg> PLA_2_After_ACK = MPP_PowerTransferPhase.qIMsgs.FindAll(x => x.dStartTime > PLA_2_With_Nak.LastOrDefault().dStartTime && x.msgType == MsgType.Power_Loss_Accounting_2);
             QIMsg ackResponse = null;
             QIMsg msg = null;
             foreach (QIMsg PLA_2_2 in PLA_2_After_ACK)
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 // is none.
                 TransferPhaseStarted = QiPktData.FWassersionMsgs.FindLast(x => x.dStartTime > PowerTransferPhase.qIMsgs.FirstOrDefault().dStartTime && x.testAction == TestAction.Ref_Position_Change);
 
-                PLA_2_Nak_responses = ObjComm.obj_MPPhelper.TakeAllExpectedresponseForExpectedPackets(PowerTransferPhase.qIMsgs, MsgType.PLA_2, new List<MsgType> { MsgType.NAK }, TransferPhaseStarted is null ? 0 : TransferPhaseStarted.iMsgInd);
+                PLA_2_Nak_responses = ObjComm.obj_MPPhelper.TakeAllExpectedresponseForExpectedPackets(PowerTransferPhase.qIMsgs, MsgType.Power_Loss_Accounting_2, new List<MsgType> { MsgType.NAK }, TransferPhaseStarted is null ? 0 : TransferPhaseStarted.iMsgInd);
             }
 
             // The checks run in order and the first missing prerequisite decides the Inconclusive

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 WebUIMessageReply reply = FWAppObj.FWHost.ShowMessage("Click Ok then, Mate the PTxDUT and the TPR.");
                 // If the operator does not click Ok, nothing is captured and ValidateTest reports
                 // Inconclusive.
-                if (reply.ResponseButton == ResponseButton.Ok)
+                if (reply.ResponseButton == ResponseButton.OK)
                 {
                     ObjComm.startTestCase_MPP_25W(15, coilType, MPP_TestCase_Phase_25W.Power_Transfer);
                     ObjComm.Pol_UserInteractions(TestAction.Response, CoilType.NONE);
@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                     // This uses the generic message wait, not the MPLA_2 FO variant, because no
                     // foreign-object coil count is tracked here.
                     ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
                 }
             }
             

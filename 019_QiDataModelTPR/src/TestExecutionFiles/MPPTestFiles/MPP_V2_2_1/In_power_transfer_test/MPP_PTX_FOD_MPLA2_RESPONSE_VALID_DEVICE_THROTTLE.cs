@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_tra
                 {
                     // qIPhase_PT_360 is dereferenced here. If it is null, the exception is caught
                     // and itest2 keeps its initial result.
-                    PLA_2_Packets = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(qIPhase_PT_360.qIMsgs, MsgType.PLA_2, MsgType.NAK, PrectConfigMsg.iMsgInd);
+                    PLA_2_Packets = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(qIPhase_PT_360.qIMsgs, MsgType.Power_Loss_Accounting_2, MsgType.NAK, PrectConfigMsg.iMsgInd);
                 }
                 // Runs even when the list is empty. The result is only used when packets were
                 // found.

@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requir
             {
                 foreach (QIvalidationhelper Seq in ConsiderableSeq)
                 {
-                    EstimatedK = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Seq.qIMsgs, MsgType.GetReq, MsgDecodedEnum.TxEstimatedK, 7);
+                    EstimatedK = ObjComm.obj_MPPhelper.GetExpectedQIMessage(Seq.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.TxEstimatedK, 7);
 
                     // Reset per segment so a stale response from the previous segment is not used
                     // for this one's error message.
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requir
         }
         private QIMsg verifyGetReqpkt(List<QIMsg> NegPhaseMsgs)
         {
-            QIMsg result = (ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhaseMsgs, MsgType.GetReq, MsgDecodedEnum.TxEstimatedK, 7));
+            QIMsg result = (ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(NegPhaseMsgs, MsgType.Get_Request, MsgDecodedEnum.TxEstimatedK, 7));
             return result;
         }
         private QIMsg verifyGetReqpktResponse(List<QIMsg> NegPhaseMsgs, QIMsg GetReqpacket)
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requir
             double KestErr = Math.Abs(KestSliding - K) / K;
             if (KestErr < 0.06)
             {Passcount++;
-                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Value, EstimatedK.dStartTime.ToString(), KestErr, Measurement_Unit.unitless, Measurement_Unit_Prefix.none));
+                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Value, EstimatedK.dStartTime.ToString(), KestErr, Measurement_Unit.unitless, Measurement_Unit_Prefix.None));
             }
             return KestErr;
         }

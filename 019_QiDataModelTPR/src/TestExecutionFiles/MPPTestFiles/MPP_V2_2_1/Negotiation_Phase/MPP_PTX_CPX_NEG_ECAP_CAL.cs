@@ -84,13 +84,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
             {
                 // A null phase means no extended identification packet was found in negotiation,
                 // which is reported as a fail rather than thrown.
-                QIPhaseControl qIPhaseControl = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.ExtendedIdentification, 0);
+                QIPhaseControl qIPhaseControl = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Extended_Identification, 0);
                 if (qIPhaseControl == null)
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.QiFail, "PTx-DUT did not send ECAP[CAL= ONE(Supported)] in negotiation phase. Verify setup and rerun.");
                 else
                 {
                     // Passes only when the calibration control field of that packet decodes to 1.
-                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(itest1, qIPhaseControl.qIMsgs, MsgType.ExtendedIdentification, MsgDecodedEnum.CalibrationControl, 1, true, "[CAL =ONE(Supported)]");
+                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(itest1, qIPhaseControl.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.CalibrationControl, 1, true, "[CAL =ONE(Supported)]");
                 }
 
             }

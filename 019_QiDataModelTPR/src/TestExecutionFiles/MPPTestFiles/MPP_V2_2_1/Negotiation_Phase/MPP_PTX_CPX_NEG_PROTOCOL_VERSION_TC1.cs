@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
                 QITestResult TestObj_2 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify PTx-DUT responds to SRQ/en", TestStepIndex+1);
                 try
                 {
-                    QIPhaseControl xQIPhase_VerSelPh = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.VERSION_SELECTION, 0, 0, MsgType.EPT, 0);
+                    QIPhaseControl xQIPhase_VerSelPh = this.ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.VERSION_SELECTION, 0, 0, MsgType.End_Power_Transfer, 0);
                     List<QIMsg> expectedQIMsg = new List<QIMsg>();
                     if (xQIPhase_VerSelPh != null)
                     {

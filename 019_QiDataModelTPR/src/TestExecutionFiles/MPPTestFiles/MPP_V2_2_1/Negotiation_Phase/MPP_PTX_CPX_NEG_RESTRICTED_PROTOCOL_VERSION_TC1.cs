@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
             {
 
                 //Get Nego phase for 360 KHz
-                QIPhaseControl Re_360NegoPhase = ObjComm.obj_MPPhelper.getPhaseWithExpectedMssg(QiPktData.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.FW2, MsgDecodedEnum._25W_SRQ_VERSION_SELECTION, 167);
+                QIPhaseControl Re_360NegoPhase = ObjComm.obj_MPPhelper.getPhaseWithExpectedMssg(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.FW2, MsgDecodedEnum._25W_SRQ_VERSION_SELECTION, 167);
                 // test1Result stays false if this check fails or throws, and that decides how much
                 // gets reported.
                 test1Result = Prot_helper.verify360NegCompletedSuccessfully(Re_360NegoPhase, t1_360Nego);
@@ -198,37 +198,37 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
             switch (testCase.TestCaseEnum)
             {
                 case ComplianceTestEnum.MPP_PTX_CPX_NEG_RESTRICTED_PROTOCOL_VERSION_TC1_V2_1:
-                    version_selection_data = new Version_selection_Data(2,ComparisonType.EQUAL_TO,2, ComparisonType.GREATER_THAN); //Major Version ==2 and minor Version > 2
+                    version_selection_data = new Version_selection_Data(2,ComparisonType.EqualTo,2, ComparisonType.GreaterThan); //Major Version ==2 and minor Version > 2
                     break;
                 case ComplianceTestEnum.MPP_PTX_CPX_NEG_RESTRICTED_PROTOCOL_VERSION_TC2_V2_1:
-                    version_selection_data = new Version_selection_Data(2, ComparisonType.EQUAL_TO, 2, ComparisonType.LessthanTo);//Major Version ==2 and minor Version < 2
+                    version_selection_data = new Version_selection_Data(2, ComparisonType.EqualTo, 2, ComparisonType.LessthanTo);//Major Version ==2 and minor Version < 2
                     break;
                 case ComplianceTestEnum.MPP_PTX_CPX_NEG_RESTRICTED_PROTOCOL_VERSION_TC3_V2_1:
-                    version_selection_data = new Version_selection_Data(2, ComparisonType.EQUAL_TO, 2, ComparisonType.LessthanTo);//Major Version ==2 and minor Version < 2
+                    version_selection_data = new Version_selection_Data(2, ComparisonType.EqualTo, 2, ComparisonType.LessthanTo);//Major Version ==2 and minor Version < 2
                     break;
                 case ComplianceTestEnum.MPP_PTX_CPX_NEG_RESTRICTED_PROTOCOL_VERSION_TC4_V2_1:
-                    version_selection_data = new Version_selection_Data(2, ComparisonType.EQUAL_TO, 2, ComparisonType.GREATER_THAN);//Major Version ==2 and minor Version >2
+                    version_selection_data = new Version_selection_Data(2, ComparisonType.EqualTo, 2, ComparisonType.GreaterThan);//Major Version ==2 and minor Version >2
                     break;
                 case ComplianceTestEnum.MPP_PTX_CPX_NEG_RESTRICTED_PROTOCOL_VERSION_TC5_V2_1:
-                    version_selection_data = new Version_selection_Data(2, ComparisonType.EQUAL_TO, 2, ComparisonType.GREATER_THAN);//Major Version ==2 and minor Version > 2
+                    version_selection_data = new Version_selection_Data(2, ComparisonType.EqualTo, 2, ComparisonType.GreaterThan);//Major Version ==2 and minor Version > 2
                     break;
                 case ComplianceTestEnum.MPP_PTX_CPX_NEG_RESTRICTED_PROTOCOL_VERSION_TC6_V2_1:
-                    version_selection_data = new Version_selection_Data(2, ComparisonType.EQUAL_TO, 2, ComparisonType.GREATER_THAN);//Major Version ==2 and minor Version >2
+                    version_selection_data = new Version_selection_Data(2, ComparisonType.EqualTo, 2, ComparisonType.GreaterThan);//Major Version ==2 and minor Version >2
                     break;
                 case ComplianceTestEnum.MPP_PTX_CPX_NEG_RESTRICTED_PROTOCOL_VERSION_TC7_V2_1:
-                    version_selection_data = new Version_selection_Data(2, ComparisonType.EQUAL_TO, 2, ComparisonType.GREATER_THAN);//Major Version ==2 and minor Version > 2
+                    version_selection_data = new Version_selection_Data(2, ComparisonType.EqualTo, 2, ComparisonType.GreaterThan);//Major Version ==2 and minor Version > 2
                     break;
                 case ComplianceTestEnum.MPP_PTX_CPX_NEG_RESTRICTED_PROTOCOL_VERSION_TC8_V2_1:
-                    version_selection_data = new Version_selection_Data(2, ComparisonType.EQUAL_TO, 2, ComparisonType.GREATER_THAN);//Major Version ==2 and minor Version > 2
+                    version_selection_data = new Version_selection_Data(2, ComparisonType.EqualTo, 2, ComparisonType.GreaterThan);//Major Version ==2 and minor Version > 2
                     break;
                 case ComplianceTestEnum.MPP_PTX_CPX_NEG_RESTRICTED_PROTOCOL_VERSION_TC9_V2_1:
-                    version_selection_data = new Version_selection_Data(2, ComparisonType.EQUAL_TO, 2, ComparisonType.GREATER_THAN);//Major Version ==2 and minor Version >2
+                    version_selection_data = new Version_selection_Data(2, ComparisonType.EqualTo, 2, ComparisonType.GreaterThan);//Major Version ==2 and minor Version >2
                     break;
                 case ComplianceTestEnum.MPP_PTX_CPX_NEG_RESTRICTED_PROTOCOL_VERSION_TC10_V2_1:
-                    version_selection_data = new Version_selection_Data(2, ComparisonType.EQUAL_TO, 2, ComparisonType.GREATER_THAN);//Major Version ==2 and minor Version >2
+                    version_selection_data = new Version_selection_Data(2, ComparisonType.EqualTo, 2, ComparisonType.GreaterThan);//Major Version ==2 and minor Version >2
                     break;
                 default:
-                    version_selection_data = new Version_selection_Data(0, ComparisonType.EQUAL_TO, 0, ComparisonType.EQUAL_TO);
+                    version_selection_data = new Version_selection_Data(0, ComparisonType.EqualTo, 0, ComparisonType.EqualTo);
                     break;
             }
 
@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
             try
             {
                 //Get Nego phase where SRQ/Version Selection is received
-                QIPhaseControl Re_360NegoPhase = ObjComm.obj_MPPhelper.getPhaseWithExpectedMssg(QiPktData.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.FW2, MsgDecodedEnum._25W_SRQ_VERSION_SELECTION, 167);
+                QIPhaseControl Re_360NegoPhase = ObjComm.obj_MPPhelper.getPhaseWithExpectedMssg(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.FW2, MsgDecodedEnum._25W_SRQ_VERSION_SELECTION, 167);
                 //Verify Expected response for SRQ/verSel  is received
                 Prot_helper.verifyExpectedResponseForExpectedPacket(QiPktData.qIMsgs, t2_SRQ_Sel, MsgType.FW2, MsgDecodedEnum._25W_SRQ_VERSION_SELECTION, 167,
                     new List<MsgType> { MsgType.SRQ_Control_NAK, MsgType.SRQ_Control_ND }, "SRQ/verSel");

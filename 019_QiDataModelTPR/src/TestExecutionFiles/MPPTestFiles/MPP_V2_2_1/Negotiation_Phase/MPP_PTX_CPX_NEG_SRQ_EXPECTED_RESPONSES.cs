@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
             try
             {
 
-                QIPhaseControl Re_360NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 0, MsgType.SRQ_DMP_Version_Selection, 0);
+                QIPhaseControl Re_360NegoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.SRQ_DMP_Version_Selection, 0);
 
                 // Without the phase every subtest is marked INCOMPLETE; the finally block still
                 // adds them.

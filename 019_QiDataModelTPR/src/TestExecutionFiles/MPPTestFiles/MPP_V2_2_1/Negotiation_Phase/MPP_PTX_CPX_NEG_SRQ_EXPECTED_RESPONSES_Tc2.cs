@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_
 
             // The 360 kHz negotiation phase is searched anew on every call; without it the request
             // cannot be paired with a response, so the sub-test fails early.
-            QIPhaseControl qIPhaseControl = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation);
+            QIPhaseControl qIPhaseControl = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
             if (qIPhaseControl == null)
             {
                 itest1.UpdateTestResult(TestResult.QiFail);

@@ -135,13 +135,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Ping_and_Con
 
                 // A null result means no identification phase was captured, and the whole test is
                 // marked Not_Tested.
-                QIPhaseControl identificationPRMC = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.ID_PRMC);
+                QIPhaseControl identificationPRMC = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.ID_PRMC);
 
                 #region Identification Configuration
 
                 if (identificationPRMC != null)
                 {
-                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(testLogsIDPacketsPRMC, identificationPRMC.qIMsgs, MsgType.configuration, MsgDecodedEnum.ACK, 0);
+                    ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(testLogsIDPacketsPRMC, identificationPRMC.qIMsgs, MsgType.Configuration, MsgDecodedEnum.ACK, 0);
 
                     testobj.AddTest(testLogsIDPacketsPRMC);
 
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Ping_and_Con
                             // Takes the last power transfer phase that lies strictly between the
                             // identification phase and the ping phase and holds a 16-byte packet.
                             // This packet is the start point of the timing.
-                            QIPhaseControl powerTransferPhase = QIPktData.QIPhaseControl.FindLast(x => x.index > identificationPRMC.index && x.PhaseType == Phase_Type.PowerTransfer && x.qIMsgs.Any(y => y.msgType == MsgType.Packet16Bytes) && x.index < pingphase360.index);
+                            QIPhaseControl powerTransferPhase = QIPktData.QIPhaseControl.FindLast(x => x.index > identificationPRMC.index && x.PhaseType == Phase_Type.Power_transfer_Phase && x.qIMsgs.Any(y => y.msgType == MsgType.Packet16Bytes) && x.index < pingphase360.index);
 
                             if (powerTransferPhase != null)
                             {
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Ping_and_Con
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testLogStatusPackets, FSKMPCPM.GlobalPktIndex, FSKMPCPM.dStartTime, QiResponce.dStartTime, string.Format("PLA_2 packet response received within {0} seconds of the 360kHz Digital Ping. Limit: [ <5 seconds]", Math.Round(QiResponce.dStartTime - FSKMPCPM.dStartTime, 3)));
                                     // The measurement holds the same difference in seconds, though
                                     // it is tagged with a milli prefix.
-                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.FSKtoFSKTime, FSKMPCPM.dStartTime.ToString(), (QiResponce.dStartTime - FSKMPCPM.dStartTime), Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                                    testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.FSKtoFSKTime, FSKMPCPM.dStartTime.ToString(), (QiResponce.dStartTime - FSKMPCPM.dStartTime), Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                                 }
                             }
                             else

@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                             // The deviation, which has no unit, is stored under the VRect
                             // millivolt measurement type. The timestamp comes from the after-step
                             // message.
-                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.VRect_mv, Vreect_vrect_after1_target.dStartTime.ToString(), actualvalue_to_compare, Measurement_Unit.Volts, Measurement_Unit_Prefix.milli));
+                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.VRect_mv, Vreect_vrect_after1_target.dStartTime.ToString(), actualvalue_to_compare, Measurement_Unit.Volt, Measurement_Unit_Prefix.milli));
                         }
                         else
                         {

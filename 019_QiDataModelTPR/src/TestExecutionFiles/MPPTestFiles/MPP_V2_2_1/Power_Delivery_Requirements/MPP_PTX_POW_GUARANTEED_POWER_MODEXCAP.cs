@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 if (PrectString == prect2String)
                     measurmentType = MeasurmentType.MPP_PRECT2;
 
-                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(measurmentType, Plaafr1stXCE.dStartTime.ToString(), Prect1, Measurement_Unit.W, Measurement_Unit_Prefix.None));
+                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(measurmentType, Plaafr1stXCE.dStartTime.ToString(), Prect1, Measurement_Unit.Watt, Measurement_Unit_Prefix.None));
             }
             else
             {
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
         private double GetPRectfromPLA2Packet(AssersionMsg XCEIDeal, List<QIMsg> PTphaseMsgs, ref QIMsg PLAAftrXCEIdeal)
         {
             double Prect = -1;
-            PLAAftrXCEIdeal = PTphaseMsgs.FirstOrDefault(x => x.dStartTime > XCEIDeal.dStartTime && x.msgType == MsgType.PLA2);
+            PLAAftrXCEIdeal = PTphaseMsgs.FirstOrDefault(x => x.dStartTime > XCEIDeal.dStartTime && x.msgType == MsgType.Power_Loss_Accounting_2);
 
             if (PLAAftrXCEIdeal != null)
                 Prect = PLAAftrXCEIdeal.iMsgElements.GetMsgElement(MsgDecodedEnum.PowerTransfer_LoadPower).DecodedVal;
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             double MODEXCAPPotentialPower = -1;
             // The last MODEXCAP in the negotiation phase is used, in case it was sent more than
             // once.
-            MODEXCAP = Neg360phaseMsgs.FindLast(x => x.msgType == MsgType.MODEXCAP);
+            MODEXCAP = Neg360phaseMsgs.FindLast(x => x.msgType == MsgType.Power_Mode_Extended_Capabilities);
             if (MODEXCAP != null)
             {
                 MsgDecodedEnum msgDecodedEnum = GetEnumforPotentialPow(testCase.TestCaseEnum);

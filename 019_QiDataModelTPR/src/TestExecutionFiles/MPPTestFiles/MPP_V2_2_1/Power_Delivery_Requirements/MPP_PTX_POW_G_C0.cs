@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 ObjComm.Pol_UserInteractions(TestAction.WaitUntilNonNegNotify, currentcoilType, true, true);
                 ObjComm.waitforvalidMsgs_PowerDelivery(10, ObjComm.QITimingParameters._1_Hour_30_Minutes_Delay, currentcoilType, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Exactly one helper is added per run; ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, currentcoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, currentcoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return retStatus;
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             iMsg _1stIncreaseby05mm = QiPktData.allmgs.FirstOrDefault(x => x.msgCategory == MsgCategory._StatusMessage && x.MsgDesc == TestAction.Increase.ToString());
             iMsg FinalIncreaseby05mm = QiPktData.allmgs.LastOrDefault(x => x.msgCategory == MsgCategory._StatusMessage && x.MsgDesc == TestAction.Increase.ToString());
             iMsg ExecutionStart = QiPktData.allmgs.FirstOrDefault(x => x.msgCategory == MsgCategory._StatusMessage && x.msgType == MsgType._WPC_ExecutionStart);
-            iMsg testStop = QiPktData.allmgs.FirstOrDefault(x => x.msgCategory == MsgCategory._StatusMessage && x.MsgDesc == TestStatus.TestStop.ToString());
+            iMsg testStop = QiPktData.allmgs.FirstOrDefault(x => x.msgCategory == MsgCategory._StatusMessage && x.MsgDesc == TestStatus.Test_Stop.ToString());
 
             if (!is2nddata)
             {
@@ -273,7 +273,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
 
                 if (EPTrst != null)
                 {
-                    PLA2AfterXCEIdeal = ReqSequence.qIMsgs.FindLast(x => x.msgType == MsgType.PLA_2 && x.dStartTime < EPTrst.dStartTime);
+                    PLA2AfterXCEIdeal = ReqSequence.qIMsgs.FindLast(x => x.msgType == MsgType.Power_Loss_Accounting_2 && x.dStartTime < EPTrst.dStartTime);
                 }
 
                 // The PRU_ALERT packet is the only source of the coefficient the device reports.
@@ -428,7 +428,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             }
             else
             {
-                PLAAftrXCEIdeal = PTphaseMsgs.LastOrDefault(x => x.msgType == MsgType.PLA_2 && x.dStartTime < EPTrst.dStartTime);
+                PLAAftrXCEIdeal = PTphaseMsgs.LastOrDefault(x => x.msgType == MsgType.Power_Loss_Accounting_2 && x.dStartTime < EPTrst.dStartTime);
                 if (PLAAftrXCEIdeal != null)
                     retPrect = PLAAftrXCEIdeal.iMsgElements.GetMsgElement(MsgDecodedEnum.Prect_1_Q).DecodedVal;
                 return retPrect;
@@ -518,7 +518,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
         {
             if (ReqQimsgs.Count > 0)
             {
-                List<QIMsg> QIMsg_PLA_Before_XCE_Packets = ReqQimsgs.Where(x => x.msgType == MsgType.PLA_2).ToList();
+                List<QIMsg> QIMsg_PLA_Before_XCE_Packets = ReqQimsgs.Where(x => x.msgType == MsgType.Power_Loss_Accounting_2).ToList();
                 if (QIMsg_PLA_Before_XCE_Packets.Count > 0)
                 {
                     bool IsPass = false;

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 // Looks for the 360 kHz negotiation phase by its IDENTIFICATION packet. Without it
                 // no sub-test can be judged, so all four are marked Not_Evaluated and the method
                 // returns early. The finally block still runs on that return.
-                QIPhaseControl _360Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase((List<QIPhaseControl>)QiPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.IDENTIFICATION, 1);
+                QIPhaseControl _360Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase((List<QIPhaseControl>)QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Identification, 1);
                 if (_360Neg == null)
                 {
                     string description = "360kHz negotiation phase not found. Verify setup and rerun";
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
             {
                 // Uses the last IDENTIFICATION packet after the re-ping, so it reads the mode
                 // reported once the new session is negotiated.
-                QIMsg sid9 = QiPktData.qIMsgs.FindLast(x => x.iMsgInd > reping.iMsgInd && x.msgType == MsgType.IDENTIFICATION);
+                QIMsg sid9 = QiPktData.qIMsgs.FindLast(x => x.iMsgInd > reping.iMsgInd && x.msgType == MsgType.Identification);
                 if (sid9 == null || sid9.iMsgElements.GetMsgElement(MsgDecodedEnum.MODECAP_Active_Main_Mode_qi_v2_2_1) == null)
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest1, TestResult.FAIL, "MODECAP packet not found. Verify setup and rerun", reping);
                 else
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
                 else
                 {
                     //Re-ping
-                    rePing = QiPktData.qIMsgs.Find(x => x.iMsgInd > EPTR.iMsgInd && x.msgType == MsgType.PING);
+                    rePing = QiPktData.qIMsgs.Find(x => x.iMsgInd > EPTR.iMsgInd && x.msgType == MsgType.Ping);
                     QIMsg firsteptpmc = null;
                     if (rePing == null)
                     {
@@ -329,7 +329,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Delive
         /// <param name="notExpectedModeValue"></param>
         private bool validate_PowerMode_0(QIPhaseControl _360Neg, QITestResult itest1, byte notExpectedModeValue)
         {
-            QIMsg mcap360Kh = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(_360Neg, MsgType.IDENTIFICATION, 1);
+            QIMsg mcap360Kh = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(_360Neg, MsgType.Identification, 1);
             if (mcap360Kh == null || mcap360Kh.iMsgElements.GetMsgElement(MsgDecodedEnum.MODECAP_Active_Main_Mode_qi_v2_2_1) == null)
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.FAIL, "MODECAP[Active Main Mode]packet not found in 360kHz negotiation phase. Verify setup and rerun");
             else

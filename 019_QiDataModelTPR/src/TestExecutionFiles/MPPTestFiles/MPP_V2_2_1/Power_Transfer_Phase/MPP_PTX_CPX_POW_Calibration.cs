@@ -260,7 +260,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transf
         {
             bool bRes = false;
             // The search covers only the first negotiation phase that contains a MODECAP packet.
-            negoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NEGO, 0, 0, MsgType.MSG_ID_MODECAP, 0);
+            negoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.MSG_ID_MODECAP, 0);
             if (negoPhase == null)
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest1, TestResult.Error, "negotiation phase not found, verify setup and rerun");
             else

@@ -24,7 +24,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
             // Only the first RFO position entry selects the limit; when none is configured,
             // thresholdTemp stays 0 and that 0 is what gets sent to the tester and used in
             // validation.
-            string[] strArray = testCase.TestCaseEnum.GetDBInfoFromEnum(TestCaseAttributes.RFOPosition);
+            string[] strArray = testCase.TestCaseEnum.GetDBInfoFromEnum(TestCaseAttributes.RFO_POSITION);
 
             if (strArray != null && strArray.Length != 0)
                 thresholdTemp = ObjComm.obj_MPPhelper.GetMaxTemperatureLimitBasedOnRFO(strArray[0]);
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
             QITestResult tr1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T_FO measurement throughout the test case" + "", 2);
 
 
-            string[] RFOposition = testCase.TestCaseEnum.GetDBInfoFromEnum(TestCaseAttributes.RFOPosition);
+            string[] RFOposition = testCase.TestCaseEnum.GetDBInfoFromEnum(TestCaseAttributes.RFO_POSITION);
 
             // The last Temperature_Info assertion is taken, so it reflects the latest temperature
             // reported in the capture.
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
 
             if (MaregPt != null)
             {
-                AssersionMsg mppexendsel = QiPktData.FWassersionMsgs.Find(x => x.dStartTime > MaregPt?.qIMsgs.FirstOrDefault().dStartTime && x.msgType == MsgType.Execution_Start);
+                AssersionMsg mppexendsel = QiPktData.FWassersionMsgs.Find(x => x.dStartTime > MaregPt?.qIMsgs.FirstOrDefault().dStartTime && x.msgType == MsgType.Execution_start);
                 retVal = mppexendsel != null;
             }
 

@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 // power removal check reports NOTTESTED.
                 QIPhaseControl qIPhase_PT_360 = ObjComm.obj_MPPhelper.verify360PTPhase(itest1, QiPktData);
 
-                AssersionMsg XCE_Ideal = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.XID);
+                AssersionMsg XCE_Ideal = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Extended_Identification);
                 TR_1VerifyPowerSignalRemoval(QiPktData, qIPhase_PT_360, XCE_Ideal, itest1);
                 // The throttle check dereferences the phase's messages when an offset assertion
                 // exists. An exception here is logged, and itest2 keeps whatever result it had.
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
                 if (XCE_Ideal != null)
                 {
                     //Get PLA_2 packets sent after applying offset
-                    CFG_5_XID_ACKList = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(qIPhase_PT_360.qIMsgs, MsgType.PLA_2_PACKET, MsgType.SCP_2_PACKET, XCE_Ideal.iMsgInd);
+                    CFG_5_XID_ACKList = ObjComm.obj_MPPhelper.TakeAllExpectedPacketsForExpectedResponse(qIPhase_PT_360.qIMsgs, MsgType.Power_Loss_Accounting_2, MsgType.SCP_2_PACKET, XCE_Ideal.iMsgInd);
                 }
 
                 // The throttle count is computed before the branches. A count of zero or less
@@ -508,7 +508,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Pre_power_tr
             QIPhaseControl mppPowertransferPhase = null;
 
             if (qIvalidationhelpers.Count > 0)
-                mppPowertransferPhase = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.PowerTransfer);
+                mppPowertransferPhase = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
 
             if (mppPowertransferPhase != null)
             {

@@ -232,9 +232,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Thermal_requ
                 {
                     // Messages without a Prect element, or null messages, are skipped rather than
                     // plotted as zero.
-                    if (msg?.iMsgElements?.GetMsgElement(MsgDecodedEnum.Prect) != null)
+                    if (msg?.iMsgElements?.GetMsgElement(MsgDecodedEnum.PRECT) != null)
                     {
-                        var prectElement = msg.iMsgElements.GetMsgElement(MsgDecodedEnum.Prect);
+                        var prectElement = msg.iMsgElements.GetMsgElement(MsgDecodedEnum.PRECT);
                         PrectSeries.Points.AddXY(msg.dStartTime, prectElement.DecodedVal);
                     }
                 }

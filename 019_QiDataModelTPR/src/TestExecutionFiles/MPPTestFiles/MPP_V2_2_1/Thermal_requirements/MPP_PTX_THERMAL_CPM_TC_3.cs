@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Thermal_requ
                 // non-thermal cases.
                 ObjComm.waitforvalidMsgs(10, 5400, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.NotTested));
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, iCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, iCoilType));
                 
 
             }
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Thermal_requ
                 ObjComm.Pol_UserInteractions(TestAction.Place, iCoilType);
                 ObjComm.waitforvalidMsgs(10, 5400, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)TestResult.NotTested));
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, iCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, iCoilType));
                 
             }
 

@@ -105,14 +105,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.V_2_2_Pre_Va
                     // retrieve GET[Inverter] packet after the first assertion
                     QIMsg QiPllPacket1 = QiPktData.qIMsgs.Find(x =>
                                  x.iMsgInd > requestAssertionTimes[0].iMsgInd
-                                    && x.msgType == MsgType.GET
+                                    && x.msgType == MsgType.Get_Request
                                     && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID) != null
                                         && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID).DecodedVal == 2
                                     && x.iMsgInd < requestAssertionTimes[1].iMsgInd);
 
                     QIMsg QiPllPacket2 = QiPktData.qIMsgs.Find(x =>
                                 x.iMsgInd > requestAssertionTimes[1].iMsgInd
-                                    && x.msgType == MsgType.GET
+                                    && x.msgType == MsgType.Get_Request
                                     && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID) != null
                                         && x.iMsgElements.GetMsgElement(MsgDecodedEnum.GET_ParamID).DecodedVal == 2);
 

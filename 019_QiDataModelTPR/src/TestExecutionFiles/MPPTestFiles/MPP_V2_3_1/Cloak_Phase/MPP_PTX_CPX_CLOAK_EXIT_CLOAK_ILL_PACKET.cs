@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
                 ObjComm.startTestCase_MPP(
                     3,
                     eTestCoil,
-                    MPP_TestCase_Phase.MPP_Cloak_Phase,
+                    MPP_TestCase_Phase.Cloak_Phase,
                     true,
                     true);
 
@@ -101,13 +101,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
                 case 1:
                     return MsgType.msg_type_request;
                 case 2:
-                    return MsgType.msg_type_signal_strength;
+                    return MsgType.Signal_Strength;
                 case 3:
-                    return MsgType.msg_type_power_control_hold_off;
+                    return MsgType.Power_Control_Hold_off;
                 case 4:
-                    return MsgType.msg_type_identification;
+                    return MsgType.Identification;
                 case 5:
-                    return MsgType.msg_type_configuration;
+                    return MsgType.Configuration;
                 case 6:
                     return MsgType.msg_type_data_stream_control;
                 case 7:
@@ -115,17 +115,17 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
                 case 8:
                     return MsgType.msg_type_stream_data_cont;
                 case 9:
-                    return MsgType.msg_type_negotiation;
+                    return MsgType.Renegotiate;
                 case 10:
-                    return MsgType.msg_type_id;
+                    return MsgType.Identification;
                 case 11:
                     return MsgType.msg_type_capabilities;
                 case 12:
-                    return MsgType.msg_type_end_power_transfer;
+                    return MsgType.End_Power_Transfer;
                 case 13:
                     return MsgType.msg_type_Extended1;
                 default:
-                    return MsgType.Undefined;
+                    return MsgType.Unknown;
             }
         }
     }

@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
 
                 ObjComm.startTestCase_MPP_25W(Trans_CloakExit,
                     coil_in_Test,
-                    AppFrameWork.MPP_TestCase_Phase_25W.MPP_Cloak,
+                    AppFrameWork.MPP_TestCase_Phase_25W.Cloak_Phase_Test,
                     true,
                     true);
 
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Cloak_Phase
                     itest1.UpdateTestResult(TestResult.FAIL);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, qi,
                         "PTx DUT does not correctly acknowledge the retransmitted GET_CERTIFICATE request after Cloak exit." +
-                        "\nReceived " + EnumHelper.GetEnumDescription(qi.msgType) + "/" + qi.iMsgElements.GetMsgElement(MsgDecodedEnum.Type).ElementDes + " at " + UnitFormatter.FormatValue(qi.dStartTime, Measurement_Unit.MilliSeconds));
+                        "\nReceived " + EnumHelper.GetEnumDescription(qi.msgType) + "/" + qi.iMsgElements.GetMsgElement(MsgDecodedEnum.Type).ElementDes + " at " + UnitFormatter.FormatValue(qi.dStartTime, Measurement_Unit.MilliSec));
                     // Stops at the first bad SDSR so that the Fail and its mapping are not
                     // overwritten by later packets.
                     break;

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Communicatio
 
                 // Reads qIvalidationhelpers[0], so ExecuteTestcase must have run with the case
                 // selected; otherwise the index throws and the catch only logs it.
-                QIPhaseControl qipc = ObjComm.obj_MPPhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 0, MsgType.RP, 0);
+                QIPhaseControl qipc = ObjComm.obj_MPPhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType._24_bit_Received_Power, 0);
                 //Power_Transfer_Phase search 10 occurance of fsk data and swich phase acordingly.
                 if (qipc != null)
                 {

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Development
 
             try
             {
-                var ptPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, ExpectedmsginPhase: MsgType.msg_type_request);
+                var ptPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.msg_type_request);
                 if (ptPhase == null)
                 {
                     SP0TR1.UpdateTestResult(TestResult.INCONCLUSIVE);
@@ -163,9 +163,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Development
             {
                 if (item != null)
                 {
-                    if (item.msgType == MsgType.msg_type_power_control_hold_off)
+                    if (item.msgType == MsgType.Power_Control_Hold_off)
                     {
-                        double holdofftime = ObjComm.obj_MPPhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.POWER_CONTROL_HOLD_OFF_TIME).DecodedVal;
+                        double holdofftime = ObjComm.obj_MPPhelper.GetQIdecodedElement(item.iMsgElements, MsgDecodedEnum.Power_Control_Hold_Off_Time).DecodedVal;
                         return (true, holdofftime);
                     }
                 }

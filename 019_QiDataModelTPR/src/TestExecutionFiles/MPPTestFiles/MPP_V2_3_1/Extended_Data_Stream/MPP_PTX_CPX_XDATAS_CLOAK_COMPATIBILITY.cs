@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
                 var itest8 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify first byte of s2 is 0x12", 3);
                 var itest9 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify bytes in s1 are equal to the corresponding bytes in s2", 4);
 
-                var MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.EPT_ACK_WAIT_LONG, 0);
+                var MPP_PT_Phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.EPT_ACK_WAIT_LONG, 0);
 
                 // When this returns false, itest6 has already been added, so nothing further is
                 // reported.
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
                 // The poll must come after the first Power Transfer message, be sent by the
                 // tester, and carry a field value of 51. Every later search is ordered from this
                 // message's index.
-                localDsrPoll = QIPktData.qIMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.DSR && x.IsTesterMsg && x.iMsgElements.GetMsgElement(MsgDecodedEnum.AckNack_DSEPT_Field).DecodedVal == 51);
+                localDsrPoll = QIPktData.qIMsgs.Find(x => x.iMsgInd > MPP_PT_Phase.qIMsgs.First().iMsgInd && x.msgType == MsgType.Data_Stream_Response && x.IsTesterMsg && x.iMsgElements.GetMsgElement(MsgDecodedEnum.AckNack_DSEPT_Field).DecodedVal == 51);
                 if (localDsrPoll == null)
                 {
                     failReason = "DSR/poll packet not found";
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
                         // The searches are chained by message index: cloak entry after the s1
                         // open, then exit after entry. A cloak cycle that happened before s1 is
                         // therefore ignored.
-                        localCloakEnter = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.CLOAKTRANSITIONSTART && x.iMsgInd > localSadcOpenS1.iMsgInd);
+                        localCloakEnter = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MPP_Cloak_Enter && x.iMsgInd > localSadcOpenS1.iMsgInd);
                         if (localCloakEnter == null)
                         {
                             failReason = "PRx failed to enter cloak mode";
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Extended_Dat
                         }
                         else
                         {
-                            localCloakExit = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.UNCLOAK && x.iMsgInd > localCloakEnter.iMsgInd);
+                            localCloakExit = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.MPP_Cloak_Exit && x.iMsgInd > localCloakEnter.iMsgInd);
                             if (localCloakExit == null)
                             {
                                 failReason = "PRx failed to exit cloak mode";

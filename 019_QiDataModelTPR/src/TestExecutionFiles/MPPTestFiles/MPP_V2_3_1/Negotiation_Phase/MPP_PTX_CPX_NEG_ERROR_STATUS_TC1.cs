@@ -27,7 +27,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType L_CoilType = CoilType.L5_Ref;
-                ObjComm.startTestCase_MPP((int)MsgType.SignalStrength, L_CoilType, MPP_TestCase_Phase.Negotiation, true, true, null, (int)EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
+                ObjComm.startTestCase_MPP((int)MsgType.Signal_Strength, L_CoilType, MPP_TestCase_Phase.Negotiation_Phase, true, true, null, (int)EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
                 ObjComm.Pol_UserInteractions(TestAction.Place, CoilType.L1, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.Set, L_CoilType, true, true);
                 // Waits with 180 as the second argument, against 600 in the ping cases.
@@ -71,23 +71,23 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                 _test_CFG_packet = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify response after CFG packet", 3);
                 _test_GetErrorStatus = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify GET[Error Status] response", 4);
                 _test__SRQ_en_Response = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify SRQ/en packet", 5);
-                _test_T_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify " + EnumHelper.GetEnumDescription(MeasurmentType.T_terminate, true), 6);
+                _test_T_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify " + EnumHelper.GetEnumDescription(MeasurmentType.tterminate, true), 6);
 
                 // The identification phase has to hold a signal strength packet before any
                 // negotiation check is attempted.
-                QI_IDPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.SignalStrength);
+                QI_IDPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Signal_Strength);
 
                 if (QI_IDPhase != null)
                 {
-                    SigStrength = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(QI_IDPhase, MsgType.SignalStrength, 1);
+                    SigStrength = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(QI_IDPhase, MsgType.Signal_Strength, 1);
                     if (SigStrength != null)
                     {
                         // The negotiation phase is located by MPP_ConfigurationPacket, but the
                         // packet is then fetched as ConfigurationPacket.
-                        QI_NegKoKgPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.MPP_ConfigurationPacket);
+                        QI_NegKoKgPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.MPP_ConfigurationPacket);
                         if (QI_NegKoKgPhase != null)
                         {
-                            RC_KoKg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(QI_NegKoKgPhase, MsgType.ConfigurationPacket, 1);
+                            RC_KoKg = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(QI_NegKoKgPhase, MsgType.Configuration, 1);
                             if (RC_KoKg != null)
                             {
                                 /*****************   Response for T1 start time **********************************/
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                                     // a pass for the configuration reply.
                                     _test_CFG_packet.UpdateTestResult((((KoKg_response.msgType == MsgType.ACK || KoKg_response.msgType == MsgType.MPP_TestResponse) || KoKg_response.msgType == MsgType.RenegotiationResponse)) ? TestResult.PASS : TestResult.FAIL);
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_test_CFG_packet, KoKg_response,
-                                       $"{KoKg_response.msgType} response (R1) for configuration packet at {StaticHelpers.FormatTime(KoKg_response.dStartTime, Units.Millisecond)}, Expected response: {MsgType.ACK} or MPP or ACK.");
+                                       $"{KoKg_response.msgType} response (R1) for configuration packet at {StaticHelpers.FormatTime(KoKg_response.dStartTime, Units.MILLI)}, Expected response: {MsgType.ACK} or MPP or ACK.");
                                     testobj.AddTest(_test_CFG_packet, true);
                                     /****************** Identification Request start time ****************************/
                                     if (KoKg_response.msgType == MsgType.ACK)
@@ -124,13 +124,13 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                                                     {
                                                         _test_GetErrorStatus.UpdateTestResult(TestResult.PASS);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_test_GetErrorStatus, Getpktresponse,
-                                                            $"{Getpktresponse.msgType} response (E1) for Get[Error Status] at {StaticHelpers.FormatTime(Getpktresponse.dStartTime, Units.Millisecond)}.");
+                                                            $"{Getpktresponse.msgType} response (E1) for Get[Error Status] at {StaticHelpers.FormatTime(Getpktresponse.dStartTime, Units.MILLI)}.");
                                                     }
                                                     else
                                                     {
                                                         _test_GetErrorStatus.UpdateTestResult(TestResult.FAIL);
                                                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_test_GetErrorStatus, Getpktresponse,
-                                                                       $"{Getpktresponse.msgType} response (E1) for Get[Error Status] value not set to 1 at {StaticHelpers.FormatTime(Getpktresponse.dStartTime, Units.Millisecond)}.");
+                                                                       $"{Getpktresponse.msgType} response (E1) for Get[Error Status] value not set to 1 at {StaticHelpers.FormatTime(Getpktresponse.dStartTime, Units.MILLI)}.");
                                                     }
                                                 }
                                                 else
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 
                                                     _test__SRQ_en_Response.UpdateTestResult(SRQ_en_response.msgType == MsgType.ACK ? TestResult.PASS : TestResult.FAIL);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(_test__SRQ_en_Response, SRQ_en_response,
-                                                        $"{SRQ_en_response.msgType} response (R2) for SRQ/en packet was found at {StaticHelpers.FormatTime(SRQ_en_response.dStartTime, Units.Millisecond)}, expected response: {MsgType.ACK}.");
+                                                        $"{SRQ_en_response.msgType} response (R2) for SRQ/en packet was found at {StaticHelpers.FormatTime(SRQ_en_response.dStartTime, Units.MILLI)}, expected response: {MsgType.ACK}.");
 
                                                     // Detach is searched from the second negotiation
                                                     // phase onward, keyed on the voltage drop trigger

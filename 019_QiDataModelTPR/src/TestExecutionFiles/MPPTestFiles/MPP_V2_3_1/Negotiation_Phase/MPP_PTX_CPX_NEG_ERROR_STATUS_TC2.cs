@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 
                 // Starts the tester in negotiation phase with no injected bytes, using the
                 // sub-test ID taken from the test case enum.
-                ObjComm.startTestCase_MPP(1, currCoil, MPP_TestCase_Phase.PhaseNegotiation, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum), 0, false, false, -1);
+                ObjComm.startTestCase_MPP(1, currCoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, null, EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum), 0, false, false, -1);
 
                 // Polling is started with the HPP coil type even though the FSS coil is placed
                 // next; the placement must follow STARTPOL.
@@ -107,9 +107,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                 QITestResult getErrResp_Result = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify  GET[Error Status] response", 4);
                 // Uses the same index 4 as getErrResp_Result.
                 QITestResult EPT_Result = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify  EPT/rst", 4);
-                QITestResult detachResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + MeasurmentType.T_Terminate.GetEnumDescription(true), 6);
+                QITestResult detachResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + MeasurmentType.tterminate.GetEnumDescription(true), 6);
                 #region Identification phase
-                QIPhaseControl idPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IDENTIFICATION, 0, 0, MsgType.SSTRENGTH);
+                QIPhaseControl idPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.SSTRENGTH);
                 if (idPhase != null)
                 {
                     #region Validate SigStrength
@@ -117,10 +117,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                     if (sstrength != null)
                     {
                         #region Negotiation Phase
-                        QIPhaseControl negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 0, MsgType.PRUCompatibleMode);
+                        QIPhaseControl negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.PRUCompatibleMode);
                         if (negPhase != null)
                         {
-                            QIMsg cfgPkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(negPhase, MsgType.CFG);
+                            QIMsg cfgPkt = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(negPhase, MsgType.Configuration);
                             if (cfgPkt != null)
                             {
                                 // Looks for the transmitter's reply only inside the negotiation
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                                             {
                                                 // Detach is looked for in the first selection phase
                                                 // after phase24, identified by an IDT packet.
-                                                QIPhaseControl idphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.SELECTION, phase24.index, 0, MsgType.IDT);
+                                                QIPhaseControl idphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection_Phase, phase24.index, 0, MsgType.IDT);
                                                 // A firmware RXSTAT assertion after the EPT is
                                                 // preferred over the IDT packet as the detach
                                                 // reference for T_terminate.

@@ -99,12 +99,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
             string sequenceString = is360kHz ? "360kHz" : "128kHz";
 
             //Get sequence
-            QIPhaseControl negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.MPP_GeneralRequestResponsePacket);
+            QIPhaseControl negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.MPP_GeneralRequestResponsePacket);
             // For 360 kHz the 128 kHz lookup result is thrown away and replaced with the phase
             // from Get360KhzExpectedphase.
             if (is360kHz)
             {
-                negPhase = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation);
+                negPhase = ObjComm.obj_MPPhelper.Get360KhzExpectedphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase);
             }
 
             if (negPhase == null)

@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 
                 // Mode 11 with an injected byte list. The argument 0 here is 1 in the 360kHz
                 // variant, which is the only difference between their start calls.
-                ObjComm.startTestCase_MPP(11, currCoil, MPP_TestCase_Phase.PhaseNegotiation, true, true, illegalByteList, 0, 0, false, true, -1);
+                ObjComm.startTestCase_MPP(11, currCoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, illegalByteList, 0, 0, false, true, -1);
                 
                 ObjComm.Pol_UserInteractions(TestAction.STARTPOL, CoilType.HPP, true, true);
                 //Place FSS coil on Base
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                 case (int)MPP_NEG_Phase_OE_128.Illegal_PRU_Response:
                     return MsgType.PRUAuthenticateResponse;                   
                 case (int)MPP_NEG_Phase_OE_128.Illegal_PRU_ConfigPkt:
-                    return MsgType.CFG;                    
+                    return MsgType.Configuration;                    
                 case (int)MPP_NEG_Phase_OE_128.Illegal_PRU_Proprietary:
                     return MsgType.GenProprietary;
                 case (int)MPP_NEG_Phase_OE_128.Illegal_PRU_CompatibilityMode:
@@ -213,9 +213,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                 retval.Add((byte)0x10);
                 retval.Add((byte)0xff);              
             }
-            else if (illegalMsgType == MsgType.CFG)
+            else if (illegalMsgType == MsgType.Configuration)
             {
-                retval.Add((byte)MsgType.CFG);
+                retval.Add((byte)MsgType.Configuration);
                 retval.Add((byte)0x10);
                 retval.Add((byte)0x10);
                 retval.Add((byte)0x10);

@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 
                 // Mode 11 with the injected byte list. The argument 1 here is 0 in the 128kHz
                 // variant.
-                ObjComm.startTestCase_MPP(11, currCoil, MPP_TestCase_Phase.PhaseNegotiation, true, true, illegalByteList, 1, 0, false, true, -1);
+                ObjComm.startTestCase_MPP(11, currCoil, MPP_TestCase_Phase.Negotiation_Phase, true, true, illegalByteList, 1, 0, false, true, -1);
                 
                 ObjComm.Pol_UserInteractions(TestAction.STARTPOL, CoilType.HPP, true, true);
                 //Place FSS coil on Base
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                 case (int)MPP_NEG_Phase_OE_360.Illegal_PRU_Response:
                     return MsgType.PRUAuthenticateResponse;
                 case (int)MPP_NEG_Phase_OE_360.Illegal_PRU_ConfigPkt:
-                    return MsgType.CFG;
+                    return MsgType.Configuration;
                 case (int)MPP_NEG_Phase_OE_360.Illegal_PRU_Proprietary:
                     return MsgType.GenProprietary;
                 case (int)MPP_NEG_Phase_OE_360.Illegal_PRU_CompatibilityMode:
@@ -210,9 +210,9 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
                 retval.Add((byte)0x10);
                 retval.Add((byte)0xff);              
             }
-            else if (illegalMsgType == MsgType.CFG)
+            else if (illegalMsgType == MsgType.Configuration)
             {
-                retval.Add((byte)MsgType.CFG);
+                retval.Add((byte)MsgType.Configuration);
                 retval.Add((byte)0x10);
                 retval.Add((byte)0x10);
                 retval.Add((byte)0x10);

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 				CoilType coilType = CoilType.CoilDesignName40;
 				// Starting the case clears the stored Qi packets, so the capture taken below holds
 				// only this run's traffic.
-				ObjComm.startTestCase_MPP(9, coilType, MPP_TestCase_Phase.Negotiation); //clear qi data pkts
+				ObjComm.startTestCase_MPP(9, coilType, MPP_TestCase_Phase.Negotiation_Phase); //clear qi data pkts
 				// Mate here 
 				ObjComm.Pol_UserInteractions(TestAction.MateTest, CoilType.EPP_Coil, true, true, false);
 				// Mating uses the EPP coil, and only the negotiation step uses the case's own
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 
 				// 1.2.1 Check Tester XID and finish reason
 				QIPhaseControl identificationphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.IdentificationNConfigPhase, 0, 0,
-					MsgType.MPP_ExtendedIdentificationPacketMsgType, default(int));
+					MsgType.MPP_Extended_Identification, default(int));
 				// Without an identification phase no sub-test is added at all, and the whole
 				// result fails directly.
 				if (identificationphase != null)
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 
 						// The search starts at the identification phase's index, so it finds the
 						// negotiation that follows this XID and not an earlier one.
-						QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation, identificationphase.index, 0, MsgType.ReceivedPowerPacket);
+						QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase, identificationphase.index, 0, MsgType.ReceivedPowerPacket);
 						if (negotiationPhase != null)// Validate 1.2.2 + 1.2.3
 						{
 							//1.2.2 frequency change req and ack response
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 							testobj.AddTest(itest3, true);
 
 							//1.2.4 Check PTX End Power Transfer
-							QIPhaseControl powertransferPhasept1_2_4 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.PowerTransfer,
+							QIPhaseControl powertransferPhasept1_2_4 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase,
 															0, 0);
 
 							if (powertransferPhasept1_2_4 != null)
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 								ObjComm.obj_MPPhelper.verifyExpectedPacketWithUpdateItest(
 									itest4,
 									powertransferPhasept1_2_4.qIMsgs,
-									MsgType.EndPowerTransferPacket,
+									MsgType.End_Power_Transfer,
 									MsgDecodedEnum.Power_Transfer_End, 12);
 								testobj.AddTest(itest4, true);
 
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 								powertransferPhasept1_2_4.index, 0);
 								if (digitalpingpkt_mppptransitionLoad != null)// test 1.2.5
 								{
-									QIPhaseControl Selectionphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection,
+									QIPhaseControl Selectionphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Selection_Phase,
 									digitalpingpkt_mppptransitionLoad.index, 0);
 									// A selection phase after the new digital ping is taken as the
 									// ping at 360 kHz. The first message of that phase is mapped
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Negotiation_
 										testobj.AddTest(itest6, true);
 
 										// Check negotiation and PCH seq
-										QIPhaseControl Negotiationphase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation,
+										QIPhaseControl Negotiationphase360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl, Phase_Type.Negotiation_phase,
 											identificationphase1.index, 0);
 										// itest7 is only added when the 360 kHz XID was found, so
 										// a missing XID hides the 1.2.7 result.

@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Ping_and_Con
         private void ValidateTR1(QITestResult itest1, QIvalidationhelper QiPktData)
         {
             //Get the phase control
-            QIPhaseControl IDPhaseControl = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.id_phase, 0, 0, MsgType.msg_TPconfiguration_packet);
+            QIPhaseControl IDPhaseControl = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.msg_TPconfiguration_packet);
             if (IDPhaseControl == null)
             {
                 itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
@@ -171,14 +171,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Ping_and_Con
         }
         private void ValidateTR2(QITestResult itest2, QIvalidationhelper QiPktData)
         {
-            QIPhaseControl pwrTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.power_transfer_phase);
+            QIPhaseControl pwrTransferPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (pwrTransferPhase == null || pwrTransferPhase.qIMsgs == null)
             {
                 itest2.UpdateTestResult(TestResult.INCONCLUSIVE);
                 itest2.UpdateTestDesc("PTx could not enter Power transfer phase. Verify Setup and Rerun");
                 return;
             }
-            List<QIMsg> lstRP8pkts = pwrTransferPhase.qIMsgs.FindAll(x => x.msgType == MsgType.RP8);
+            List<QIMsg> lstRP8pkts = pwrTransferPhase.qIMsgs.FindAll(x => x.msgType == MsgType._8_bit_Received_Power);
             // At least two RP8 packets must be present; the mapping runs from the first one to the
             // last.
             if (lstRP8pkts.Count >= 2)

@@ -43,7 +43,7 @@ ObjComm._25wCTSPlaceCoilPTX_Popup(coilType);
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Only the first helper in this list is validated, so one capture per run is
                 // expected.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
 
             }
             ObjComm.Stop_Service(this.testCase.TestId, null, false);
@@ -82,7 +82,7 @@ ObjComm._25wCTSPlaceCoilPTX_Popup(coilType);
             {
                 // The negotiation-phase response anchors the search: its index is the start point
                 // for finding power transfer below.
-                QIPhaseControl phasectrl2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, 0, 0, MsgType.RSP);
+                QIPhaseControl phasectrl2 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.RSP);
 
                 if (phasectrl2 == null)
                 {
@@ -98,7 +98,7 @@ ObjComm._25wCTSPlaceCoilPTX_Popup(coilType);
 
                 // Power transfer is located only after the negotiation index and must contain a
                 // CAL_ENTER_RSP_V2 message.
-                QIPhaseControl phasectrl = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, phasectrl2.index, 0, MsgType.CAL_ENTER_RSP_V2);
+                QIPhaseControl phasectrl = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, phasectrl2.index, 0, MsgType.CAL_ENTER_RSP_V2);
                 if (phasectrl == null)
                 {
                     string errormsg = "Power transfer phase not found, verify setup and rerun";
@@ -124,7 +124,7 @@ ObjComm._25wCTSPlaceCoilPTX_Popup(coilType);
             {
                 // Exceptions are only logged; any sub-result not yet graded keeps the state it was
                 // created with.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, MethodBase.GetCurrentMethod().Name);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, MethodBase.GetCurrentMethod().Name);
             }
             finally
             {

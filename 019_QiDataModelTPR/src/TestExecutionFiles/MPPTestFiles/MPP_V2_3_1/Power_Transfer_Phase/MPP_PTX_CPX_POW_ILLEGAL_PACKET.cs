@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
                 ObjComm.Pol_UserInteractions(TestAction.Confirm_PTx_Mated, coilType, true, true, false);
                 // Waits for at most 300, half the 600 used by the other tests in this folder.
                 ObjComm.waitforvalidMsgs(10, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
 
             }
             ObjComm.Stop_Service(this.testCase.TestId, null, false);
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
             {
                 // A throw in an earlier check skips the later ones; the failure is only written to
                 // the debug log.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, nameof(MPP_PTX_CPX_POW_ILLEGAL_PACKET) + "-> ValidateSubTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, nameof(MPP_PTX_CPX_POW_ILLEGAL_PACKET) + "-> ValidateSubTest()" + ex);
 
             }
             return errorsFound;

@@ -24,7 +24,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
         private int EPTpayload;
         private int minPasslimitms, maxPasslimitms;
 
-        private static readonly string EPTPacketShortname = EnumHelper.GetPacketShortForm(MsgType.EPT);
+        private static readonly string EPTPacketShortname = EnumHelper.GetPacketShortForm(MsgType.End_Power_Transfer);
 
         private readonly struct EPTConfiguration
         {
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
                 ObjComm.Pol_UserInteractions(TestAction.Mate_PTx_to_TPR, CoilType.TypeAA, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Confirm_PTx_Mated, coilType, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 600, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
 
             }
             ObjComm.Stop_Service(this.testCase.TestId, null, false);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, MethodBase.GetCurrentMethod().Name + " : " + ex.Message);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, MethodBase.GetCurrentMethod().Name + " : " + ex.Message);
             }
             finally
             {
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
             // Threshold in mV (4000 mV = 4 V) the asserted voltage regulation must reach to count
             // as the PTx re-energising.
             double coilVoltagedrop = 4000d;
-            QIPhaseControl txpowerphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.CAL_ENTER_RSP_V2);
+            QIPhaseControl txpowerphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.CAL_ENTER_RSP_V2);
             if (txpowerphase == null)
             {
                 itest1.UpdateTestResult(TestResult.Warning);
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Power_Transf
             }
             // Matches the EPT by its decoded reason equal to the payload actually sent, so a
             // random payload is still found.
-            if ((ept_pkt = txpowerphase.qIMsgs.Find(x => x.msgType == MsgType.EPT && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EPTReason).DecodedVal == EPTpayload)) == null)
+            if ((ept_pkt = txpowerphase.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EPTReason).DecodedVal == EPTpayload)) == null)
             {
                 itest1.UpdateTestResult(TestResult.Warning);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, txpowerphase.qIMsgs.FirstOrDefault(), "Unable to send " + EPTshortname + " data packet");

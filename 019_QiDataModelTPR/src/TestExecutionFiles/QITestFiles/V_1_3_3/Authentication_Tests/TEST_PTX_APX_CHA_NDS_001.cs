@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             if (tempQIPhase_PowerPhase != null)
             {
                 ObjComm.objhelper.ValidateAuthExpectedMsgs(SimpleFlowSequence, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Authentication_Init_Request, 0, true);
-                ObjComm.objhelper.ValidateAuthExpectedMsgs(SimpleFlowSequence, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge, 0, false);
+                ObjComm.objhelper.ValidateAuthExpectedMsgs(SimpleFlowSequence, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE, 0, false);
 
                 // A throwaway result object is passed so that these lookups return messages
                 // without adding their outcome to any reported subtest.

@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             QiDataResultsModel.QITestResult SubTestResArray1 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Flow with caching", 2);
             QiDataResultsModel.QITestResult SubTestResArray2 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Authentication Protocol Version", 3);
             AuthenticationHelper helper = new AuthenticationHelper();
-            var PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
+            var PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (PowerTransferPhase != null)
             {
                 // The rest of the exchange is checked only when a DIGESTS response was captured.
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                         ObjComm.objhelper.ValidateAuthExpectedMsgs(SubTestResArray1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE_7, 0, false);
                     if(getdigestmsg != null)
                     {
-                        var ProtocolVersion= ObjComm.objhelper.GetQIdecodedElement(getdigestmsg.msgElements, MsgDecodedEnum.PROTOCOL_VERSION);
+                        var ProtocolVersion= ObjComm.objhelper.GetQIdecodedElement(getdigestmsg.msgElements, MsgDecodedEnum.Protocol_Version);
                         // Only a version of exactly 1 passes.
                         if (ProtocolVersion.ParamValue == 1)
                         {

@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                     ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // ValidateTest reads only the first helper, so one captured session per run is
                     // assumed.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.NORMAL));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.NORMAL));
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     
                 }
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             QITestResult cmdListPT = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Flow with caching", 2);
             QITestResult SlotMask = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Slot Returned Mask and Digest Byte Count", 3);
             QITestResult cmdPTCacheFlow = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Flow with caching sequence", 4);
-            QIPhaseControl QIPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER);
+            QIPhaseControl QIPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (QIPT != null)
             {
                 if (ObjComm.objhelper.ValidateAuthExpectedMsgs(cmdListPT, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_DIGESTS) != null)
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> MessageElements = new List<StatusMessageElement>();
-            StatusMessageElement element1 = new StatusMessageElement(MsgType.IdPacket, false, (int)DataDecoding.MsgDirection.MSG_FROMBSUT, MsgDecodedEnum.Dynamic) { strReceivedExpData = "Tester established Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" };
+            StatusMessageElement element1 = new StatusMessageElement(MsgType.Identification, false, (int)DataDecoding.MsgDirection.MSG_FROMBSUT, MsgDecodedEnum.Dynamic) { strReceivedExpData = "Tester established Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" };
             MessageElements.Add(element1);
             StatusMessage SMessage = new StatusMessage(MessageElements, (int)StatusMessgageType.ForQITestCase);
             return SMessage;

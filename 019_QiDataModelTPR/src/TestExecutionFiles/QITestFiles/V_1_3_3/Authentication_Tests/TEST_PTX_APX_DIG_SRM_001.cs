@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             QiDataResultsModel.QITestResult SubTestResArray = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate Power transfer phase", 1);
             QiDataResultsModel.QITestResult SubTestResArray2 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate Flow with caching", 2);
             QiDataResultsModel.QITestResult SubTestResArray3 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate Slot Returned Mask", 3);
-            var PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
+            var PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (PowerTransferPhase != null)
             {
                 // The remaining checks run only if a DIGESTS response was captured.

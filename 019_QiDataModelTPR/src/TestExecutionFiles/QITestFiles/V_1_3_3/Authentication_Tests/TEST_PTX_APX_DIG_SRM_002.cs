@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
 			QiDataResultsModel.QITestResult SubTestResArray = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Power transfer phase", 1);
 			QiDataResultsModel.QITestResult SubTestResArray1 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Flow with caching", 2);
 			QiDataResultsModel.QITestResult SubTestResArray2 = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Compare Slot Returned Mask and Slot Populated Mask", 3);
-			var PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
+			var PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 			if (PowerTransferPhase != null)
 			{
 				var digestmessageresponse = ObjComm.objhelper.ValidateAuthExpectedMsgs(SubTestResArray1, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.DIGESTS_11, 0, true);
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
 					var getdigestmessage = ObjComm.objhelper.ValidateAuthExpectedMsgs(new QiDataResultsModel.QITestResult("", 2), ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.DIGESTS_11, 0, true);
 					if (getdigestmessage != null)
 					{
-						var slotmask = ObjComm.objhelper.GetQIdecodedElement(getdigestmessage.msgElements, MsgDecodedEnum.SLOT_MASK);
+						var slotmask = ObjComm.objhelper.GetQIdecodedElement(getdigestmessage.msgElements, MsgDecodedEnum.Slot_Mask);
 						// A missing mask, or any value other than 0x0F, marks the flow Not_Tested
 						// because the configured precondition is not met.
 						if (slotmask == null || slotmask.ParamValue != 0x0F)

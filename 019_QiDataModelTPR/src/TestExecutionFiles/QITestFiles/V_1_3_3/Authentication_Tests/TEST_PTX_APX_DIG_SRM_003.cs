@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
                         // Waits up to 5 minutes for valid messages. The status message reports
                         // whether the ID packet from the BSUT has arrived yet.
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.NORMAL));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.NORMAL));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }
                     else
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
             QITestResult cmdPT = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Power transfer phase", 1);
             QITestResult cmdListPT = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Flow with caching", 2);
             QITestResult cmdDigestCount = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Digest Byte Count", 3);
-            QIPhaseControl QIPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER);
+            QIPhaseControl QIPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (QIPT != null)
             {
                 if (ObjComm.objhelper.ValidateAuthExpectedMsgs(cmdListPT, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_DIGESTS) != null)
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Authentication_T
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> MessageElements = new List<StatusMessageElement>();
-            StatusMessageElement element1 = new StatusMessageElement(MsgType.IdPacket, false, (int)DataDecoding.MsgDirection.MSG_FROMBSUT, MsgDecodedEnum.Dynamic) { strReceivedExpData = "Tester established Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" };
+            StatusMessageElement element1 = new StatusMessageElement(MsgType.Identification, false, (int)DataDecoding.MsgDirection.MSG_FROMBSUT, MsgDecodedEnum.Dynamic) { strReceivedExpData = "Tester established Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" };
             MessageElements.Add(element1);
             StatusMessage SMessage = new StatusMessage(MessageElements, (int)StatusMessgageType.ForQITestCase);
             return SMessage;

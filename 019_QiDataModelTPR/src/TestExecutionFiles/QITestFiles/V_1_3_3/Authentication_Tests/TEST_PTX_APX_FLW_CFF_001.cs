@@ -163,19 +163,19 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
 
             // A null result means the capture never reached power transfer, and no authentication
             // checks run.
-            var PTphaseSeq = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ePower_Transfer);
+            var PTphaseSeq = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
             if (PTphaseSeq != null)
             {
-                var authlist = ObjComm.objhelper.ValidateAuthExpectedMsgs(challgTrueResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Certificate);
-                _ = ObjComm.objhelper.ValidateAuthExpectedMsgs(challgTrueResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate, 0, false);
+                var authlist = ObjComm.objhelper.ValidateAuthExpectedMsgs(challgTrueResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE);
+                _ = ObjComm.objhelper.ValidateAuthExpectedMsgs(challgTrueResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, 0, false);
 
                 if (challgTrueResult.TestResult == TestResult.PASS || challgTrueResult.TestResult == TestResult.eTCExecutionError)
                     testobj.AddTest(challgTrueResult);
 
                 // The signature check runs only when Challenge was found; the flow result is added
                 // either way.
-                var challngTrueList = ObjComm.objhelper.ValidateAuthExpectedMsgs(flowResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge);
+                var challngTrueList = ObjComm.objhelper.ValidateAuthExpectedMsgs(flowResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE);
 
                 if (challngTrueList != null)
                 {

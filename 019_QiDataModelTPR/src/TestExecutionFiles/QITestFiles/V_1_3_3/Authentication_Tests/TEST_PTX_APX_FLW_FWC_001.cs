@@ -136,18 +136,18 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
             var cachingResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Flow with caching", 2);
             var signatureResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Challenge_Auth Signature", 3);
 
-            var PTphaseSeq = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ePower_Transfer);
+            var PTphaseSeq = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
             if (PTphaseSeq != null)
             {
                 // The rest of the flow is checked only when Get_Certificate was found; otherwise
                 // only the slot-mask update and the caching result follow.
-                var authlist = ObjComm.objhelper.ValidateAuthExpectedMsgs(cachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Certificate);
+                var authlist = ObjComm.objhelper.ValidateAuthExpectedMsgs(cachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE);
 
                 if (authlist != null)  
                 {
                     // validate certificate should be sent
-                    ObjComm.objhelper.ValidateAuthExpectedMsgs(cachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate, 0, false);
+                    ObjComm.objhelper.ValidateAuthExpectedMsgs(cachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, 0, false);
 
                     //  validate get_digest
                     var exDigList = ObjComm.objhelper.ValidateAuthExpectedMsgs(cachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Digest);
@@ -157,11 +157,11 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
                         ObjComm.objhelper.ValidateAuthExpectedMsgs(cachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Digest, 0, false);
 
                     // check if received challenge, then validate challenge_auth
-                    var exGetDigList = ObjComm.objhelper.ValidateAuthExpectedMsgs(cachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge);
+                    var exGetDigList = ObjComm.objhelper.ValidateAuthExpectedMsgs(cachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE);
 
                     // Challenge_Auth is looked for only after a Challenge was seen.
                     if (exGetDigList != null)
-                        ObjComm.objhelper.ValidateAuthExpectedMsgs(cachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth, 0, false);
+                        ObjComm.objhelper.ValidateAuthExpectedMsgs(cachingResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE_AUTH, 0, false);
 
                     // check signature received and validated or not
                     var challgAuthList = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.Challenge_Auth);

@@ -131,25 +131,25 @@ using AuthenticationHelper = ElteNor.AuthenticationHelper;
                 var flowResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Simple-flow", 2);
                 var signatureResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Challenge_Auth Signature", 3);
 
-                var PTphaseSeq = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ePower_Transfer);
+                var PTphaseSeq = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
                 if (PTphaseSeq != null)
                 {
                     // The certificate, challenge and signature checks run only after
                     // Get_Certificate is found; all message checks write into flowResult.
-                    var authlist = ObjComm.objhelper.ValidateAuthExpectedMsgs(flowResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Certificate);
+                    var authlist = ObjComm.objhelper.ValidateAuthExpectedMsgs(flowResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE);
 
                     if (authlist != null)
                     {
                         // validate certificate should be sent
-                        var challgAuthList = ObjComm.objhelper.ValidateAuthExpectedMsgs(flowResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Certificate, 0, false);
+                        var challgAuthList = ObjComm.objhelper.ValidateAuthExpectedMsgs(flowResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CERTIFICATE, 0, false);
 
                         // check if received challenge, then validate challenge_auth
-                        var exGetDigList = ObjComm.objhelper.ValidateAuthExpectedMsgs(flowResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge);
+                        var exGetDigList = ObjComm.objhelper.ValidateAuthExpectedMsgs(flowResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE);
 
                         // Challenge_Auth is looked for only after a Challenge was seen.
                         if (exGetDigList != null)
-                            ObjComm.objhelper.ValidateAuthExpectedMsgs(flowResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth, 0, false);
+                            ObjComm.objhelper.ValidateAuthExpectedMsgs(flowResult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE_AUTH, 0, false);
 
                         // check signature received and validated or not
                         var challgAuthSignature = qIvalidationhelper.FWassersionMsgs.Find(x => x.AuthPktType == Auth_Pkt_Type.Challenge_Auth);

@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.Polling, m_CoilType, true, true);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one capture is stored per run. ValidateTest reads index 0 only.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, m_CoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, m_CoilType));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return res;
@@ -99,12 +99,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult _verifymancode = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Manufacturer code", 3);
 
                 // Validating Configpkt
-                QIPhaseControl temqIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase);
+                QIPhaseControl temqIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 // If no Configuration phase was captured, the case reports a FAIL on the
                 // configuration packet node.
                 if (temqIphase != null)
                 {
-                    QIMsg idpkt =ObjComm.objhelper.GetExpectedPacketfromPhase(temqIphase, MsgType.ConfigurationPkt);
+                    QIMsg idpkt =ObjComm.objhelper.GetExpectedPacketfromPhase(temqIphase, MsgType.Configuration);
                     if (idpkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_ConfigpktPresenceResult, idpkt.GlobalPktIndex, idpkt.dStartTime, idpkt.dStopTime);
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         qITest.AddTest(_ConfigpktPresenceResult);
                     }
                 
-                    QIMsg idpkt1 = ObjComm.objhelper.GetExpectedPacketfromPhase(temqIphase, MsgType.IdentPkt);
+                    QIMsg idpkt1 = ObjComm.objhelper.GetExpectedPacketfromPhase(temqIphase, MsgType.Identification);
                     if (idpkt1 != null)
                     {                       
                          // The low nibble of the version byte is passed before the high nibble.
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> _statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement _configpkt = new StatusMessageElement(MsgType.ConfigurationPkt, false, 1);
+            StatusMessageElement _configpkt = new StatusMessageElement(MsgType.Configuration, false, 1);
             _configpkt.strReceivedExpData = "Tester sent Configuration data packet.";
             _configpkt.strNotreceivedExpData = "Tester yet to send Configuration data packet, please adjust the coil!";
             _statusMessageElements.Add(_configpkt);
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.Polling, m_CoilType, true, true);
 
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, m_CoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, m_CoilType));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return res;
@@ -260,8 +260,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // that contain the injected Control Error packet.
                 List<MsgType> ExpectedMsgTypes = new List<MsgType>
                                 {
-                                    MsgType.SignalStrengthPkt,
-                                    MsgType.IdentPkt,
+                                    MsgType.Signal_Strength,
+                                    MsgType.Identification,
                                     MsgType.CtrlErrPkt
                                 };
                 var ilegalpackets = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, ExpectedMsgTypes);
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     // sequences are ignored.
                     foreach (var _item in ilegalpackets)
                     {
-                        idmsg = _item.Find(x => x.msgType == MsgType.IdentPkt);
+                        idmsg = _item.Find(x => x.msgType == MsgType.Identification);
                         if (idmsg != null)
                         {
                             temqIMsgs.AddRange(_item);
@@ -397,7 +397,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.Polling, m_CoilType, true, true);
 
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, m_CoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, m_CoilType));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return res;
@@ -434,9 +434,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<QIMsg> temqIMsgs = new List<QIMsg>();
                 List<MsgType> ExpectedMsgTypes = new List<MsgType>
                                 {
-                                    MsgType.IdentPkt,
-                                    MsgType.ConfigurationPkt,
-                                    MsgType.SignalStrengthPkt
+                                    MsgType.Identification,
+                                    MsgType.Configuration,
+                                    MsgType.Signal_Strength
                                 };
                 var ilegalpackets = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, ExpectedMsgTypes);
                 QIMsg idmsg = null;
@@ -444,7 +444,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     foreach (var _item in ilegalpackets)
                     {
-                        idmsg = _item.Find(x => x.msgType == MsgType.IdentPkt);
+                        idmsg = _item.Find(x => x.msgType == MsgType.Identification);
                         if (idmsg != null)
                         {
                             temqIMsgs.AddRange(_item);
@@ -456,9 +456,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     // generic termination check.
                     var next = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, idmsg);
 
-                    if (next?.msgType == MsgType.SignalStrengthPkt)
+                    if (next?.msgType == MsgType.Signal_Strength)
                     {
-                        var reqmsgwithcorrectsequence = temqIMsgs.Find(x => x.msgType == MsgType.SignalStrengthPkt && x.dStartTime > idmsg.dStartTime);
+                        var reqmsgwithcorrectsequence = temqIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > idmsg.dStartTime);
                         if (reqmsgwithcorrectsequence != null)
                         {
                             QIMsgElement TempMsgEle = ObjComm.objhelper.GetQIdecodedElement(reqmsgwithcorrectsequence.iMsgElements, MsgDecodedEnum.PTU_Signal_Strength, 1);
@@ -546,7 +546,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> _statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement _signalstrength = new StatusMessageElement(MsgType.SignalStrengthPkt, false, 1);
+            StatusMessageElement _signalstrength = new StatusMessageElement(MsgType.Signal_Strength, false, 1);
             _signalstrength.strReceivedExpData = "Tester sent Signal strength data packet.";
             _signalstrength.strNotreceivedExpData = "Tester yet to send Signal strength data packet, please adjust the coil!";
             _statusMessageElements.Add(_signalstrength);

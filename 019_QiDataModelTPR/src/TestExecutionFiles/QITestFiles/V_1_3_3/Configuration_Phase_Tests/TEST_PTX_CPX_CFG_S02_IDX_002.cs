@@ -68,15 +68,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult QI_TT = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration packet", 1);
                 // This case asks for the configuration phase with the arguments 0 and 2, not 0 and
                 // 3.
-                QIPhaseControl qIconfiguration = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.configuration, 0, 2, MsgType.NUL);
+                QIPhaseControl qIconfiguration = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2, MsgType.NUL);
                 if (qIconfiguration != null)
                 {
                     
-                    QIMsg expected = ObjComm.objhelper.GetExpectedPacketfromPhase(qIconfiguration, MsgType.CFG, 1);     //GetExpectedPacketfromPhase
+                    QIMsg expected = ObjComm.objhelper.GetExpectedPacketfromPhase(qIconfiguration, MsgType.Configuration, 1);     //GetExpectedPacketfromPhase
                     if (expected != null)
                     {
                         QI_TT.UpdateTestResult(TestResult.PASS);
-                        QI_TT.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(expected.dStartTime, Units.s), -1);
+                        QI_TT.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(expected.dStartTime, Units.SECONDS), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QI_TT, expected.GlobalPktIndex, expected.dStartTime, expected.dStopTime);
                     }
                     else
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
-            StatusMessageElement sme = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.MsgTypeDecode);
+            StatusMessageElement sme = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.MsgTypeDecode);
             sme.strReceivedExpData = "Tester sent Configuration data packet.";
             sme.strNotreceivedExpData = "Tester yet to send Configuration data packet, please adjust the coil!";
             statusMsgElements.Add(sme);

@@ -71,11 +71,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 double time_ = 0;
                 //check in configregisters for IllegalCFG
-                QIPhaseControl qIconfiguration = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.negotiation, 0, 0, MsgType.NUL);
+                QIPhaseControl qIconfiguration = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.NUL);
                 if (qIconfiguration != null)
                 {
                     // The CE packet is taken by the index 0 within that phase.
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIconfiguration, MsgType.CE, 0);     //GetExpectedPacketfromPhase
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIconfiguration, MsgType.Control_Error, 0);     //GetExpectedPacketfromPhase
                     if (Illegal_pkt != null)
                     {
                         QI_TT.UpdateTestResult(TestResult.PASS);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     //While PowerTx Controller failed to enter CFG phase
                     //RECheck the message sent for timing and result, ask for the CFG packet
                     //IF NOT MSG not recieved, failed the test
-                     ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(QI_TT, qIvalidationhelper, MsgType.CE.GetMsgLengthfromEnum());
+                     ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(QI_TT, qIvalidationhelper, MsgType.Control_Error.GetMsgLengthfromEnum());
                      qITest.AddTest(QI_TT, true);
                 
                 }
@@ -134,13 +134,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         }
         
         /// <summary>
-        /// The status element waits for MsgType.CFG although its text speaks of a control error
+        /// The status element waits for MsgType.Configuration although its text speaks of a control error
         /// packet.
         /// </summary>
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
-            StatusMessageElement sme = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.MsgTypeDecode);
+            StatusMessageElement sme = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.MsgTypeDecode);
             sme.strReceivedExpData = "Tester sent Control Error packet.";
             sme.strNotreceivedExpData = "Tester yet to send Control Error packet, please adjust the coil!";
             statusMsgElements.Add(sme);

@@ -98,11 +98,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // For EPT the Configuration phase is looked up with 0, 1. The three other tests
                 // pass 0, 0 at this call.
-                QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase,
+                QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,
                     0, 1, MsgType.Unk);
                 if (iPhaseControlm != null)
                 {
-                    QIMsg Illegal_pkt= ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType.EPT, 0);
+                    QIMsg Illegal_pkt= ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType.End_Power_Transfer, 0);
                     if (Illegal_pkt != null)
                     {
                         QIMsgElement qIPacketfield = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements,
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     //EPT not recieved or Invalid EPT received
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestResult_Header, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.EPT));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestResult_Header, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.End_Power_Transfer));
                     qITest.AddTest(qITestResult_Header);
                 }
             }
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement EPT = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.All, null);
+            StatusMessageElement EPT = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.All, null);
             EPT.strReceivedExpData = "Tester sent EPT data packet.";
             EPT.strNotreceivedExpData = "Tester yet to send EPT data packet, please adjust the coil!";
             statusMessageElements.Add(EPT);

@@ -93,11 +93,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // The Configuration phase is looked up with 0, 0. The EPT test (ILL_003) passes 0,
                 // 1 at this call.
-                QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase,
+                QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,
                     0, 0, MsgType.Unk);
                 if (iPhaseControlm != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType.RP_8, 0);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType._8_bit_Received_Power, 0);
                     if (Illegal_pkt != null)
                     {
                         QIMsgElement qIPacketfield = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements,
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // If no Configuration phase exists, this checks for termination using the RP8
                     // message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestResult_Header, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RP_8));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestResult_Header, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType._8_bit_Received_Power));
                     qITest.AddTest(qITestResult_Header);
                 }
             }
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement Rp8 = new StatusMessageElement(MsgType.RP_8, false, 1, MsgDecodedEnum.All, null);
+            StatusMessageElement Rp8 = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 1, MsgDecodedEnum.All, null);
             Rp8.strReceivedExpData = "Tester sent RP8 data packet.";
             Rp8.strNotreceivedExpData = "Tester yet to send RP8 data packet, please adjust the coil!";
             statusMessageElements.Add(Rp8);

@@ -91,11 +91,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 double totalRnRPowerLost = 0; //mW
 
                 // Looks up the Configuration phase with 0, 0, the same values ILL_004 uses.
-                QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase,
+                QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,
                     0, 0, MsgType.Unk);
                 if (iPhaseControlm != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType.CHS, 0);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType.Charge_Status, 0);
                     if (Illegal_pkt != null)
                     {
                         QIMsgElement qIPacketfield = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements,
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Without a Configuration phase, termination is checked by the CHS message
                     // length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestResult_Header, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CHS));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestResult_Header, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Charge_Status));
                     qITest.AddTest(qITestResult_Header);
                 }
             }
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement chs = new StatusMessageElement(MsgType.CHS, false, 1, MsgDecodedEnum.All, null);
+            StatusMessageElement chs = new StatusMessageElement(MsgType.Charge_Status, false, 1, MsgDecodedEnum.All, null);
             chs.strReceivedExpData = "Tester sent CHS data packet.";
             chs.strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!";
             statusMessageElements.Add(chs);

@@ -90,11 +90,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // Unlike the other three tests, this one looks for PCH in the Identification
                 // phase, with 0, 0.
-                QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_Phase,
+                QIPhaseControl iPhaseControlm = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,
                     0, 0, MsgType.Unk);
                 if (iPhaseControlm != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType.PCH, 0);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iPhaseControlm, MsgType.Power_Control_Hold_off, 0);
                     if (Illegal_pkt != null)
                     {
                         QIMsgElement qIPacketfield = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements,
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When the phase lookup returns null, termination is checked by the PCH
                     // message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestResult_Header, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.PCH));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestResult_Header, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Power_Control_Hold_off));
                     qITest.AddTest(qITestResult_Header);
                 }
             }
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement PCH = new StatusMessageElement(MsgType.PCH, false, 1, MsgDecodedEnum.All, null);
+            StatusMessageElement PCH = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1, MsgDecodedEnum.All, null);
             PCH.strReceivedExpData = "Tester sent PCH data packet.";
             PCH.strNotreceivedExpData = "Tester yet to send PCH data packet, please adjust the coil!";
             statusMessageElements.Add(PCH);

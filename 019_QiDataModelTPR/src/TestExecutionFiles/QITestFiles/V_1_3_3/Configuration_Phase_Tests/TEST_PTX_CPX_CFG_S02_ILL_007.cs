@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // one-minute limit runs out; capture continues either way.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is added per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._None, CoilType._PowerTransmitter));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType._PowerTransmitter));
             }
             // Stop_Service runs whether or not the case was selected, which pairs it with the
             // unconditional Start_Service.
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // The search is limited to the ID and configuration phase. A null result sends
                 // validation to the generic termination check below, because the session may have
                 // ended before this phase was recorded.
-                qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type._IDandConfig, 0, 0, MsgType._None);
+                qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type._IDandConfig, 0, 0, MsgType.NONE);
                 if (qIPhaseControl != null)
                 {
                     // Only the first GRQ/cap packet in the phase is taken, which is index 0.
@@ -117,13 +117,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (qimsgelement.DecodedVal == 0x31)
                         {
                             qIsubTest1.UpdateTestResult(TestResult.PASS);
-                            qIsubTest1.UpdateTestDesc("Tester sent GRQ/cap data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units._us), -1);
+                            qIsubTest1.UpdateTestDesc("Tester sent GRQ/cap data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO), -1);
                             qITest.AddTest(qIsubTest1, true);
                         }
                         else
                         {
                             qIsubTest1.UpdateTestResult(TestResult.FAIL);
-                            qIsubTest1.UpdateTestDesc("Tester unable to send GRQ/cap data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units._us), -1);
+                            qIsubTest1.UpdateTestDesc("Tester unable to send GRQ/cap data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO), -1);
                             qITest.AddTest(qIsubTest1, true);
                         }
                         // A firmware power-removed assertion is preferred for timing, because
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> stsMsgElements = new List<StatusMessageElement>();
             // The status window waits for one GRQ/cap packet before it reports that the tester
             // sent it.
-            StatusMessageElement qigrq = new StatusMessageElement(MsgType._GeneralRequest_CAP_Data, false, 1, MsgDecodedEnum._None, null);
+            StatusMessageElement qigrq = new StatusMessageElement(MsgType._GeneralRequest_CAP_Data, false, 1, MsgDecodedEnum.NONE, null);
             qigrq.strReceivedExpData = "Tester sent GRQ data packet.";
             qigrq.strNotreceivedExpData = "Tester yet to send GRQ data packet, please adjust the coil!";
             stsMsgElements.Add(qigrq);

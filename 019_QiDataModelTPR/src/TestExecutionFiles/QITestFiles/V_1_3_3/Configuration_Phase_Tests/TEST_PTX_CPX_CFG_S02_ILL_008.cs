@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // first.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is stored, and validation uses index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._None, CoilType._PowerTransmitter));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType._PowerTransmitter));
             }
             ObjComm.Stop_Service(this.testCase.TestId.ToString(), null, false);
             return retVal;
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 phase_Type = Phase_Type._Proprietary;
                 if (!this.ObjComm.objhelper.VerifyBPPProfileForC3TPR()) phase_Type = Phase_Type._PropAlignmentNegotiationP;
                 // A null phase sends validation to the generic termination check below.
-                qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase_Type, 0, 0, MsgType._None);
+                qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase_Type, 0, 0, MsgType.NONE);
                 if (qIPhaseControl != null)
                 {
                     // Only the first NEGO packet in the phase is inspected.
@@ -113,13 +113,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (qimsgelement.DecodedVal == 0x00)
                         {
                             qIsubTest1.UpdateTestResult(TestResult.PASS);
-                            qIsubTest1.UpdateTestDesc("Tester sent NEGO data packet with payload as 0 at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units._us), -1);
+                            qIsubTest1.UpdateTestDesc("Tester sent NEGO data packet with payload as 0 at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO), -1);
                             qITest.AddTest(qIsubTest1, true);
                         }
                         else
                         {
                             qIsubTest1.UpdateTestResult(TestResult.FAIL);
-                            qIsubTest1.UpdateTestDesc("Tester unable to sent NEGO data packet with payload as 0 at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units._us), -1);
+                            qIsubTest1.UpdateTestDesc("Tester unable to sent NEGO data packet with payload as 0 at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO), -1);
                             qITest.AddTest(qIsubTest1, true);
                         }
                         // A firmware power-removed assertion after the packet is preferred, so
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> stsMsgElements = new List<StatusMessageElement>();
             // Capture is considered complete once one NEGO packet has been seen.
-            StatusMessageElement statusMsgElement = new StatusMessageElement(MsgType._Neg_Data, false, 1, MsgDecodedEnum._None, null);
+            StatusMessageElement statusMsgElement = new StatusMessageElement(MsgType._Neg_Data, false, 1, MsgDecodedEnum.NONE, null);
             statusMsgElement.strReceivedExpData = "Tester sent NEGO data packet.";
             statusMsgElement.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             stsMsgElements.Add(statusMsgElement);

@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions((TestAction)(QITestAction._ConfirmPlace), CoilType._PowerTransmitter, true, true, false);
                 // This waits for the DSR status message or the one-minute limit.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._None, CoilType._PowerTransmitter));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType._PowerTransmitter));
             }
             ObjComm.Stop_Service(this.testCase.TestId.ToString(), null, false);
             return retVal;
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 tolerance = 0;   //Set to zero 0ms
                 // The DSR is looked for only in the _Proprietary phase. A null phase falls back to
                 // the generic termination check.
-                qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type._Proprietary, 0, 0, MsgType._None);
+                qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type._Proprietary, 0, 0, MsgType.NONE);
                 if (qIPhaseControl != null)
                 {
                     // Only the first disparity packet in the phase is taken.
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> stsMsgElements = new List<StatusMessageElement>();
             // Capture is complete after one disparity packet.
-            StatusMessageElement qigrq = new StatusMessageElement(MsgType._Disparity_Data, false, 1, MsgDecodedEnum._None, null);
+            StatusMessageElement qigrq = new StatusMessageElement(MsgType._Disparity_Data, false, 1, MsgDecodedEnum.NONE, null);
             qigrq.strReceivedExpData = "Tester sent DSR data packet.";
             qigrq.strNotreceivedExpData = "Tester yet to send DSR data packet, please adjust the coil!";
             stsMsgElements.Add(qigrq);

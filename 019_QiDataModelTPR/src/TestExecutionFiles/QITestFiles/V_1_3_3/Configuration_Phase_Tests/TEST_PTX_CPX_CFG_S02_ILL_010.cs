@@ -56,7 +56,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions((TestAction)(QITestAction._ConfirmPlace), CoilType._PowerTransmitter, true, true, false);
                 // This waits for the ADT/1e status message or the one-minute limit.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._None, CoilType._PowerTransmitter));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType._PowerTransmitter));
             }
             ObjComm.Stop_Service(this.testCase.TestId.ToString(), null, false);
             return retVal;
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 tolerance = 0;   //Set to zero 0ms
                 // The ADT/1e packet is looked for only in the _Proprietary phase. A null phase
                 // falls back to the generic termination check.
-                qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type._Proprietary, 0, 0, MsgType._None);
+                qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type._Proprietary, 0, 0, MsgType.NONE);
                 if (qIPhaseControl != null)
                 {
                     // Only the first ADT/1e packet in the phase is considered.
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // The payload is not decoded here. Finding the packet at all is enough for
                         // sub-test 1 to pass.
                         qIsubTest1.UpdateTestResult(TestResult.PASS);
-                        qIsubTest1.UpdateTestDesc("Tester sent ADT/1e packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units._us), -1);
+                        qIsubTest1.UpdateTestDesc("Tester sent ADT/1e packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO), -1);
                         qITest.AddTest(qIsubTest1, true);
 
                         // A firmware power-removed assertion after the packet is preferred, so
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> stsMsgElements = new List<StatusMessageElement>();
             // Capture is complete once one ADT/1e packet has been seen.
-            StatusMessageElement ADT1e = new StatusMessageElement(MsgType._Additional_Config_Data_1_Even, false, 1, MsgDecodedEnum._None, null);
+            StatusMessageElement ADT1e = new StatusMessageElement(MsgType._Additional_Config_Data_1_Even, false, 1, MsgDecodedEnum.NONE, null);
             ADT1e.strReceivedExpData = "Tester sent ADT/1e data packet.";
             ADT1e.strNotreceivedExpData = "Tester yet to send ADT/1e data packet, please adjust the coil!";
             stsMsgElements.Add(ADT1e);

@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<byte> list1SendData = new List<byte>() { 25 };
                 list1SendData.AddRange(payload);
                 //Start the engine with PI cmd
-                ObjComm.StartTestCase_V_1_3((int)TestCasePurpose.Compliance, CoilType.Type1_CommunicationCoil, SectionID.ConfigurationPhase, false, true, list1SendData,
+                ObjComm.StartTestCase_V_1_3((int)TestCasePurpose.Compliance, CoilType.Type1_CommunicationCoil, SectionID.Configuration_Phase, false, true, list1SendData,
                     false, -1, true, 0, false, false, -1, QiSpecVer);
 
                 //Start polling and wait for user to align
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // The packet is looked for in the negotiation phase; with no such phase the
                 // termination id check runs instead.
-                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase);
+                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
 
                 if (qIphase != null)
                 {

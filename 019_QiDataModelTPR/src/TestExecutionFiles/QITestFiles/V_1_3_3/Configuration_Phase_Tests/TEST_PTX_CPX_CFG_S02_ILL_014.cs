@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // from an id byte plus payload.
                 list1SendData = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.CFGPh_InvalidrequestspecificReadrequestphaseIllegalPacket, -1);
                 //Start the engine with PI cmd
-                ObjComm.StartTestCase_V_1_3((int)TestCasePurpose.Compliance, CoilType.Type1_CommunicationCoil, SectionID.ConfigurationPhase, false, true, list1SendData,
+                ObjComm.StartTestCase_V_1_3((int)TestCasePurpose.Compliance, CoilType.Type1_CommunicationCoil, SectionID.Configuration_Phase, false, true, list1SendData,
                     false, -1, true, 0, false, false, -1, QiSpecVer);
 
                 //Start polling and wait for user to align
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult qITTerm = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate");
 
                 // Here the packet is looked for in the renegotiation phase.
-                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation);
+                QIPhaseControl qIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase);
 
                 if (qIphase != null)
                 {

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // alone, in the else branch.
                 if (qIPhaseIntilization != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseIntilization, MsgType.FOD);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseIntilization, MsgType.FOD_Status);
 
                     if (Illegal_pkt != null)
                     {                        
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Pass the FOD message length so the helper can find the packet without phase
                     // data.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestrdq, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestrdq, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD_Status));
                     qITest.AddTest(qITestrdq, true);
                 }
             }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgsList = new List<StatusMessageElement>();
-            StatusMessageElement Smseinit = new StatusMessageElement(MsgType.FOD, false, 1, MsgDecodedEnum.NONE);
+            StatusMessageElement Smseinit = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.NONE);
             Smseinit.strReceivedExpData = "Tester sent FOD status data packet.";
             Smseinit.strNotreceivedExpData = "Tester yet to send FOD status data packet, please adjust the coil!";            
             statusMsgsList.Add(Smseinit);            

@@ -90,12 +90,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 double dTterminate = 0;
                 // Current Phase
-                QIPhaseControl qIPhaseIntilization = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.IDENTIFICATION);
+                QIPhaseControl qIPhaseIntilization = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 // With no IDENTIFICATION phase in the capture, termination is checked by ADC
                 // message length instead.
                 if (qIPhaseIntilization != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseIntilization, MsgType.ADC);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseIntilization, MsgType.Auxiliary_Data_Control);
 
                     if (Illegal_pkt != null)
                     {
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestrdq, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(qITestrdq, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Control));
                     qITest.AddTest(qITestrdq, true);
                 }
             }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgsList = new List<StatusMessageElement>();
-            StatusMessageElement Smseinit = new StatusMessageElement(MsgType.ADC, false, 1, MsgDecodedEnum.NONE);
+            StatusMessageElement Smseinit = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, 1, MsgDecodedEnum.NONE);
             Smseinit.strReceivedExpData = "Tester sent ADC/auth data packet.";
             Smseinit.strNotreceivedExpData = "Tester yet to send ADC/auth data packet, please adjust the coil!";
             statusMsgsList.Add(Smseinit);

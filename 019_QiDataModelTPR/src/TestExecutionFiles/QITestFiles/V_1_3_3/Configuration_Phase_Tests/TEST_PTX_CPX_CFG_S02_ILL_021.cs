@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 var qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QIPhase_5, 0);
                 if (qiPhaseControl != null)
                 {
-                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhaseControl, MsgType.RP);
+                    var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qiPhaseControl, MsgType._24_bit_Received_Power);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Res1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(Res1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RP));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(Res1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType._24_bit_Received_Power));
                     testResultObj.AddTest(Res1, true);
                 }
 
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgLists = new List<StatusMessageElement>();
-            StatusMessageElement sE_1 = new StatusMessageElement(MsgType.RP, false, 1, MsgDecodedEnum.OutOfScope_2298);
+            StatusMessageElement sE_1 = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 1, MsgDecodedEnum.OutOfScope_2298);
             sE_1.strReceivedExpData = "Tester sent RP data packet.";
             sE_1.strNotreceivedExpData = "Tester yet to send RP data packet, please adjust the coil!";
             msgLists.Add(sE_1);

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 data.AddRange(payload);
                 // Section is ConfigurationPhase and the coil is SST. The spec version passed must
                 // match this test's folder.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.SST, SectionID.ConfigurationPhase, false, true, data, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.SST, SectionID.Configuration_Phase, false, true, data, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
                 // The coil is placed and then removed, and the capture below then collects the
                 // messages from that exchange.
                 ObjComm.Pol_UserInteractions(TestAction.placeCoil, CoilType.SST, true, true);
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Check, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         Illegal_Check.UpdateTestResult(TestResult.PASS);
-                        Illegal_Check.UpdateTestDesc("Tester sent ADT/3o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        Illegal_Check.UpdateTestDesc("Tester sent ADT/3o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(Illegal_Check);
 
                         // Coil voltage timing is preferred, so it is the first source checked.

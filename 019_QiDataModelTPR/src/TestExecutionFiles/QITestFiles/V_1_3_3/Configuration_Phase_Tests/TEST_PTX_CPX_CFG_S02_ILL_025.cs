@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<byte> data = new List<byte>() { (byte)MsgType.ADT_04_Even_Transport };
                 data.AddRange(payload);
                 // The setup is the configuration phase on the SST coil, using spec V_1_3_3.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.SST, SectionID.ConfigurationPhase, false, true, data, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.SST, SectionID.Configuration_Phase, false, true, data, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.placeCoil, CoilType.SST, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, CoilType.SST, true, true);
                 // This waits until ADT/4e is seen or about one minute passes, prompting to adjust
@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Check, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         Illegal_Check.UpdateTestResult(TestResult.PASS);
-                        Illegal_Check.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        Illegal_Check.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(Illegal_Check);
 
                         // Only events after the packet's start time count. Coil voltage timing is

@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 data.AddRange(payload);
                 // It uses the same configuration-phase setup on SST as the other ILL tests. Only
                 // the injected data is different.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.SST, SectionID.ConfigurationPhase, false, true, data, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.SST, SectionID.Configuration_Phase, false, true, data, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.placeCoil, CoilType.SST, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoil, CoilType.SST, true, true);
                 // This waits up to about one minute for ADT/4o to appear before the capture is
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Check, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         Illegal_Check.UpdateTestResult(TestResult.PASS);
-                        Illegal_Check.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        Illegal_Check.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(Illegal_Check);
 
                         // Events before the packet are ignored. An assertion message leads to coil

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 var testResult1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Proprietary/4 packet", 1);
                 var testResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate");
 
-                var Configphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationPhase);
+                var Configphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
 
                 if (Configphase != null)
                 {

@@ -47,8 +47,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             //Check if Test selected
             if (testCase.TestResultObject.m_IsSelected)
             {
-                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.MsgADT_5e);
-                List<byte> _mSG = new List<byte>() { (byte)MsgType.MsgADT_5e };
+                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_5_Even);
+                List<byte> _mSG = new List<byte>() { (byte)MsgType.Auxiliary_Data_Transport_5_Even };
                 _mSG.AddRange(payload.ToList());
 
                 // The sent frame is the ADT/5e header byte followed by the payload returned for
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // termination by packet length alone.
                 if (_qIphaseObj != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIphaseObj, MsgType.MsgADT_5e);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIphaseObj, MsgType.Auxiliary_Data_Transport_5_Even);
                     
                     if (Illegal_pkt != null)
                     {
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // Validate ADT/5e termination.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(_tvIllegal, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MsgADT_5e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(_tvIllegal, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_5_Even));
                     qITest.AddTest(_tvIllegal, true);
                 }
 
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             // Array of status msg objects
             List<StatusMessageElement> _smeArray = new List<StatusMessageElement>();
             // Expected message list for this status message
-            StatusMessageElement _sme = new StatusMessageElement(MsgType.MsgADT_5e, false, 1);
+            StatusMessageElement _sme = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Even, false, 1);
             _sme.strReceivedExpData = "Tester sent ADT/5e data packet.";
             _sme.strNotreceivedExpData = "Tester yet to send ADT/5e data packet, please adjust the coil!";
             _smeArray.Add(_sme);

@@ -49,8 +49,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 // The frame is the ADT/5o header byte followed by the payload returned for that
                 // header.
-                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.MsgADT_5o);
-                List<byte> _mSG = new List<byte>() { (byte)MsgType.MsgADT_5o };
+                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_5_Odd);
+                List<byte> _mSG = new List<byte>() { (byte)MsgType.Auxiliary_Data_Transport_5_Odd };
                 _mSG.AddRange(payload.ToList());
 
                 ObjComm.StartTestCase_V_1_3((int)InbandCmdType.TxIBI, CoilType.COIL_WPC_PRIMARY, SectionID.CFG1_TPR_Transmitter_Block_Tests, false, true, _mSG);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // timed one.
                 if (_qIphaseObj != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIphaseObj, MsgType.MsgADT_5o);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIphaseObj, MsgType.Auxiliary_Data_Transport_5_Odd);
                     
                     if (Illegal_pkt != null)
                     {
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // Validate ADT/5o termination.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(_tvIllegal, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MsgADT_5o));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(_tvIllegal, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_5_Odd));
                     qITest.AddTest(_tvIllegal, true);
                 }
 
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             // Array of status msg objects
             List<StatusMessageElement> _smeArray = new List<StatusMessageElement>();
             // Expected message list for this status message
-            StatusMessageElement _sme = new StatusMessageElement(MsgType.MsgADT_5o, false, 1);
+            StatusMessageElement _sme = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Odd, false, 1);
             _sme.strReceivedExpData = "Tester sent ADT/5o data packet.";
             _sme.strNotreceivedExpData = "Tester yet to send ADT/5o data packet, please adjust the coil!";
             _smeArray.Add(_sme);

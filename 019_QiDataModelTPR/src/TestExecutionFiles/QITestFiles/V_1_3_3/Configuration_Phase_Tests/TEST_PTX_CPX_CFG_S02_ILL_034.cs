@@ -49,8 +49,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 // The frame is the ADT/6e header byte followed by the payload returned for that
                 // header.
-                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.MsgADT_6e);
-                List<byte> _mSG = new List<byte>() { (byte)MsgType.MsgADT_6e };
+                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_6_Even);
+                List<byte> _mSG = new List<byte>() { (byte)MsgType.Auxiliary_Data_Transport_6_Even };
                 _mSG.AddRange(payload.ToList());
 
                 ObjComm.StartTestCase_V_1_3((int)InbandCmdType.TxIBI, CoilType.COIL_WPC_PRIMARY, SectionID.CFG1_TPR_Transmitter_Block_Tests, false, true, _mSG);
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // A missing phase 2 switches to the length-based termination check.
                 if (_qIphaseObj != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIphaseObj, MsgType.MsgADT_6e);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIphaseObj, MsgType.Auxiliary_Data_Transport_6_Even);
                     
                     if (Illegal_pkt != null)
                     {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // Validate ADT/6e termination.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(_tvIllegal, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MsgADT_6e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination_ID(_tvIllegal, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_6_Even));
                     qITest.AddTest(_tvIllegal, true);
                 }
 
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             // Array of status msg objects
             List<StatusMessageElement> _smeArray = new List<StatusMessageElement>();
             // Expected message list for this status message
-            StatusMessageElement _sme = new StatusMessageElement(MsgType.MsgADT_6e, false, 1);
+            StatusMessageElement _sme = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Even, false, 1);
             _sme.strReceivedExpData = "Tester sent ADT/6e data packet.";
             _sme.strNotreceivedExpData = "Tester yet to send ADT/6e data packet, please adjust the coil!";
             _smeArray.Add(_sme);

@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // A helper is added only when the test is selected. An unselected run therefore
                 // leaves the list empty, and ValidateTest reports Error.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Null, AppFrameWork.CoilType.PRIMARY_COIL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, AppFrameWork.CoilType.PRIMARY_COIL));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null);
             return retVal;
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest1.UpdateTestResult(TestResult.FAIL);
-                        qITest1.UpdateTestDesc("Tester sent ADT/6o packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.Microseconds));
+                        qITest1.UpdateTestDesc("Tester sent ADT/6o packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.MICRO));
                         qITest.AddTest(qITest1);
 
                         // List.Find returns the first command response in list order whose start
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // As in ILL_035, nothing is added when the test is not selected, and validation
                 // then reports Error.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Null, AppFrameWork.CoilType.PRIMARY_COIL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, AppFrameWork.CoilType.PRIMARY_COIL));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null);
             return retVal;
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest1.UpdateTestResult(TestResult.FAIL);
-                        qITest1.UpdateTestDesc("Tester sent Prop/6 packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.Microseconds));
+                        qITest1.UpdateTestDesc("Tester sent Prop/6 packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.MICRO));
                         qITest.AddTest(qITest1);
 
                         // Uses the first command response after the packet, or null if there is
@@ -362,7 +362,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ValidateAllProtocolData, AppFrameWork.CoilType.PRIMARY_COIL, true, true);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // The helper is added only for a selected test.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Null, AppFrameWork.CoilType.PRIMARY_COIL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, AppFrameWork.CoilType.PRIMARY_COIL));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null);
             return retVal;
@@ -405,7 +405,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest1.UpdateTestResult(TestResult.FAIL);
-                        qITest1.UpdateTestDesc("Tester sent ADT/7e packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.Microseconds));
+                        qITest1.UpdateTestDesc("Tester sent ADT/7e packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.MICRO));
                         qITest.AddTest(qITest1);
 
                         // Picks the first command response after the packet. It is used ahead of
@@ -506,7 +506,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.ValidateAllProtocolData, AppFrameWork.CoilType.PRIMARY_COIL, true, true);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // The helper is added only for a selected test.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.Null, AppFrameWork.CoilType.PRIMARY_COIL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, AppFrameWork.CoilType.PRIMARY_COIL));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null);
             return retVal;
@@ -549,7 +549,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest1.UpdateTestResult(TestResult.FAIL);
-                        qITest1.UpdateTestDesc("Tester sent ADT/7o packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.Microseconds));
+                        qITest1.UpdateTestDesc("Tester sent ADT/7o packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.MICRO));
                         qITest.AddTest(qITest1);
 
                         // Picks the first command response after the packet. It is used ahead of

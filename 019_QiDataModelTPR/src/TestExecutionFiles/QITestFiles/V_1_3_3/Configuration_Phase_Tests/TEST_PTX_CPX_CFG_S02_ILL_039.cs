@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 test_data.AddRange(payload);
                 // The user interactions and the message wait below depend on this sequence having
                 // been started first.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.TX1, SectionID.CFG, false, true, test_data, false);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.TX1, SectionID.Configuration_Phase, false, true, test_data, false);
                 ObjComm.Pol_UserInteractions(TestAction.ADJUST_REMOVE, CoilType.TX1, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.ADJUST_POWER, CoilType.TX1, true, true, false);
                 // Blocks until the status message from AddStatusMsgs is seen or the one-minute
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // Sending the packet is marked AreaOfFocus instead of Passed. It records
                         // the start time that T_terminate is measured from.
                         q_Illegalpkt.UpdateTestResult(TestResult.AreaOfFocus);
-                        q_Illegalpkt.UpdateTestDesc("Tester sent Prop/7 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
+                        q_Illegalpkt.UpdateTestDesc("Tester sent Prop/7 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                         qITest.AddTest(q_Illegalpkt);
 
                         // A 50 ms assertion from the firmware that comes after the illegal packet

@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 test_data = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Unidentified_XID_subtest, -1);
                 test_data.AddRange(ObjComm.objhelper.UpdatePayload(129));
                 // This start must come before the user prompts and the wait that follow.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.TX1, SectionID.CFG, false, true, test_data, false);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.TX1, SectionID.Configuration_Phase, false, true, test_data, false);
                 ObjComm.Pol_UserInteractions(TestAction.ADJUST_REMOVE, CoilType.TX1, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.ADJUST_POWER, CoilType.TX1, true, true, false);
                 // Waits for the XID element for up to one minute. The capture is stored even if
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // AreaOfFocus marks that the packet was sent. Its start time is the
                         // reference point for T_terminate.
                         q_Illegalpkt.UpdateTestResult(TestResult.AreaOfFocus);
-                        q_Illegalpkt.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
+                        q_Illegalpkt.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                         qITest.AddTest(q_Illegalpkt);
 
                         // The first 50 ms framework assertion after the XID packet is used, and

@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 test_data = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Proprietary_8_subtest, -1);
                 test_data.AddRange(ObjComm.objhelper.UpdatePayload(132));
                 // Has to run before the prompts and the wait.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.TX1, SectionID.CFG, false, true, test_data, false);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.TX1, SectionID.Configuration_Phase, false, true, test_data, false);
                 ObjComm.Pol_UserInteractions(TestAction.ADJUST_REMOVE, CoilType.TX1, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.ADJUST_POWER, CoilType.TX1, true, true, false);
                 // Waits up to one minute for the Prop/8 element. The capture is stored even if the
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // AreaOfFocus records the send. Its start time is the T_terminate
                         // reference.
                         q_Illegalpkt.UpdateTestResult(TestResult.AreaOfFocus);
-                        q_Illegalpkt.UpdateTestDesc("Tester sent Prop/8 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
+                        q_Illegalpkt.UpdateTestDesc("Tester sent Prop/8 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                         qITest.AddTest(q_Illegalpkt);
 
                         // A framework 50 ms assertion after the packet takes priority, and the

@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 test_data = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.Proprietary_12_subtest, -1);
                 test_data.AddRange(ObjComm.objhelper.UpdatePayload(164));
                 // Must come before the prompts and the wait that follow.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.TX1, SectionID.CFG, false, true, test_data, false);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.TX1, SectionID.Configuration_Phase, false, true, test_data, false);
                 ObjComm.Pol_UserInteractions(TestAction.ADJUST_REMOVE, CoilType.TX1, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.ADJUST_POWER, CoilType.TX1, true, true, false);
                 // Waits up to one minute for the Prop/12 element. The capture is stored even if
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(q_Illegalpkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // AreaOfFocus records the send. Its start time anchors T_terminate.
                         q_Illegalpkt.UpdateTestResult(TestResult.AreaOfFocus);
-                        q_Illegalpkt.UpdateTestDesc("Tester sent Prop/12 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
+                        q_Illegalpkt.UpdateTestDesc("Tester sent Prop/12 packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                         qITest.AddTest(q_Illegalpkt);
 
                         // The first 50 ms framework assertion after the packet is preferred, and

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // packet payload follows it.
                 detailspayload = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)MsgType.ProprietaryPkt16);
                 detailspayload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.ProprietaryPkt16)); //Payload
-                ObjComm.StartTestCase_V_1_3(2, CoilType.PowerTransmitCoil, SectionID.ConfigurationPhase, false, true, detailspayload);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.PowerTransmitCoil, SectionID.Configuration_Phase, false, true, detailspayload);
                 ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.PowerTransmitCoil);
                 ObjComm.Pol_UserInteractions(TestAction.Stop, CoilType.PowerTransmitCoil);
                 // Waits until the status message reports the Prop/16 packet, or the one-minute
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult verifyT_term = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate");
                 double dPreviousStart = 0;
 
-				QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationPhase);
+				QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (qiphase != null)
                 {
                     // The packet is looked up only inside the configuration phase. A Prop/16 seen
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ProprietaryPkt16, false, MsgExpirationReferenceTime.Received, MsgDecodedEnum.Null);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ProprietaryPkt16, false, MsgExpirationReferenceTime.Received, MsgDecodedEnum.NONE);
             statusMessageElement.strReceivedExpData = "Tester sent Prop/16 data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send Prop/16 data packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);

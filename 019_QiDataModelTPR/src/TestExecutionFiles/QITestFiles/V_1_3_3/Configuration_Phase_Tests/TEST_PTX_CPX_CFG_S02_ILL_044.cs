@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // it.
                 detailspayload = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)MsgType.ProprietaryPkt20);
                 detailspayload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.ProprietaryPkt20)); //Payload
-                ObjComm.StartTestCase_V_1_3(2, CoilType.PowerTransmitCoil, SectionID.ConfigurationPhase, false, true, detailspayload);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.PowerTransmitCoil, SectionID.Configuration_Phase, false, true, detailspayload);
                 ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.PowerTransmitCoil);
                 ObjComm.Pol_UserInteractions(TestAction.Stop, CoilType.PowerTransmitCoil);
                 // Waits up to one minute for the status message to report the Prop/20 packet.
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult verifyT_term = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate");
                 double dPreviousStart = 0;
 
-                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationPhase);
+                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (qiphase != null)
                 {
                     // Only a Prop/20 inside the configuration phase counts as sent.
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ProprietaryPkt20, false, MsgExpirationReferenceTime.Received, MsgDecodedEnum.Null);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ProprietaryPkt20, false, MsgExpirationReferenceTime.Received, MsgDecodedEnum.NONE);
             statusMessageElement.strReceivedExpData = "Tester sent Prop/20 data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send Prop/20 data packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // The packet type byte goes first, followed by the payload made for that type.
                 detailspayload.Add((byte)randomPacket.First());
                 detailspayload.AddRange(ObjComm.objhelper.UpdatePayload((byte)randomPacket.First())); //Payload
-                ObjComm.StartTestCase_V_1_3(2, CoilType.PowerTransmitCoil, SectionID.ConfigurationPhase, false, true, detailspayload);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.PowerTransmitCoil, SectionID.Configuration_Phase, false, true, detailspayload);
                 ObjComm.Pol_UserInteractions(TestAction.Start, CoilType.PowerTransmitCoil);
                 ObjComm.Pol_UserInteractions(TestAction.Stop, CoilType.PowerTransmitCoil);
                 // Waits up to one minute until the chosen reserved packet is reported as sent.
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult verifyT_term = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate");
                 double dPreviousStart = 0;
 
-                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ConfigurationPhase);
+                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (qiphase != null)
                 {
                     // Only a packet of the chosen type inside the configuration phase counts as
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(randomPacket.First(), false, MsgExpirationReferenceTime.Received, MsgDecodedEnum.Null);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(randomPacket.First(), false, MsgExpirationReferenceTime.Received, MsgDecodedEnum.NONE);
             statusMessageElement.strReceivedExpData = "Tester sent Reserved packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send Reserved packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                  // A control error packet anywhere in the capture means the session went on past
                  // phase 3, so the phase-4 occurrence is located first and the phase-3 before it
                  // is used.
-                 QIMsg Permanent_Detach = qIvalidationhelper.qIMsgs.Find(s => s.msgType == MsgType.CONTROL_ERROR);
+                 QIMsg Permanent_Detach = qIvalidationhelper.qIMsgs.Find(s => s.msgType == MsgType.Control_Error);
                 if (Permanent_Detach != null)
                 {
                     phase_Type = Phase_Type.Communications_phase4;
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (Assertion1 != null)
                         {
                             TnextTterminate = Assertion1.dStartTime - ID.dStopTime;
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.IDENT_PKT_T_START, ID?.dStartTime.ToString(), TnextTterminate * 1000, Measurement_Unit.seconds, Measurement_Unit_Prefix.milli));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.IDENT_PKT_T_START, ID?.dStartTime.ToString(), TnextTterminate * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
 
                         }
                         else
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 QIMsg Detachigntration = ObjComm.objhelper.GetExpectedPacketfromPhase(Detach, MsgType.DETACHING_REGISTRATION, 1);
                                 TDetach = Detachigntration.dStartTime - ID.dStopTime;
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.IDENT_PKT_T_START, Detachigntration?.dStartTime.ToString(), TDetach * 1000, Measurement_Unit.seconds, Measurement_Unit_Prefix.milli));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.IDENT_PKT_T_START, Detachigntration?.dStartTime.ToString(), TDetach * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
 
                             }
                             else

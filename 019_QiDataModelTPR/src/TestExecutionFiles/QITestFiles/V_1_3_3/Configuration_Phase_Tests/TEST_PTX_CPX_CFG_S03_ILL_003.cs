@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // The enum value chooses which extension bytes go to the tester; it is what makes
                 // this test send an EPT packet during configuration.
                 LDO_Debug_Messages = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)512L, -1);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Config, false, true,
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Configuration_Phase, false, true,
                                                        LDO_Debug_Messages, false, -1, true, 0, false, false, -1, QISpecVersion.Typical);
                 ObjComm.Pol_UserInteractions(TestAction.PlacetheDevice, CoilType.PTx,
                                                         true, true, false);
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<QIMsg> newQImsgList = new List<QIMsg>();
                 // The capture must hold signal strength, then identification, then EPT, in that
                 // order, for a sequence to match.
-                var _mType_Order = new List<MsgType>() { MsgType.SSP, MsgType.ID, MsgType.EPT };
+                var _mType_Order = new List<MsgType>() { MsgType.SSP, MsgType.Identification, MsgType.End_Power_Transfer };
                 var _listofqimsgs = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, _mType_Order);
                 if (_listofqimsgs.Count > 0)
                 {
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // The first sequence with an ID packet is used; the EPT lookup below
                         // compares against that packet's start time.
-                        qIdmsg = _newQImsgList.Find(x => x.msgType == MsgType.ID);
+                        qIdmsg = _newQImsgList.Find(x => x.msgType == MsgType.Identification);
                         if (qIdmsg != null)
                         {
                             newQImsgList.AddRange(_newQImsgList);
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     // The EPT packet must start after the ID packet, so a packet sent before
                     // configuration is not counted.
-                    var _eptqimsg = newQImsgList.Find(x => x.msgType == MsgType.EPT && x.dStartTime > qIdmsg.dStartTime);
+                    var _eptqimsg = newQImsgList.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > qIdmsg.dStartTime);
 
                     if (_eptqimsg != null)
                     {
@@ -122,13 +122,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (EPTCommand.DecodedVal == 0.0d)
                         {
                             dResult1.UpdateTestResult(TestResult.P);
-                            dResult1.UpdateTestDesc("Tester sent EPT/null data packet at " + _eptqimsg.dStartTime.FormatTime(Units.ms));
+                            dResult1.UpdateTestDesc("Tester sent EPT/null data packet at " + _eptqimsg.dStartTime.FormatTime(Units.MILLI));
                             qITest.AddTest(dResult1);
                         }
                         else
                         {
                             dResult1.UpdateTestResult(TestResult.NT);
-                            dResult1.UpdateTestDesc("Tester unable to send EPT/null data packet at " + _eptqimsg.dStartTime.FormatTime(Units.ms));
+                            dResult1.UpdateTestDesc("Tester unable to send EPT/null data packet at " + _eptqimsg.dStartTime.FormatTime(Units.MILLI));
                             qITest.AddTest(dResult1);
                         }
 
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no matching sequence, a shared helper judges termination from the EPT
                     // message length alone.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(dResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.EPT));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(dResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.End_Power_Transfer));
                     qITest.AddTest(dResult1);
                 }
             }
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             var _statusMsgs = new List<StatusMessageElement>();
             // One EPT packet is enough to end the wait; the second text is shown to the operator
             // until it arrives.
-            _statusMsgs.Add(new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.None) { strReceivedExpData = "Tester sent EPT/null data packet.", strNotreceivedExpData = "Tester yet to send EPT/null data packet, please adjust the coil!" });
+            _statusMsgs.Add(new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.NONE) { strReceivedExpData = "Tester sent EPT/null data packet.", strNotreceivedExpData = "Tester yet to send EPT/null data packet, please adjust the coil!" });
             return new StatusMessage(_statusMsgs, 1);
         }
     }

@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // This enum value selects the extension bytes that make the tester send a
                 // received-power packet in configuration.
                 LDO_Debug_Messages = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)1123L, -1);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Config, false, true,
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Configuration_Phase, false, true,
                                                        LDO_Debug_Messages, false, -1, true, 0, false, false, -1, QISpecVersion.Typical);
                 ObjComm.Pol_UserInteractions(TestAction.PlacetheDevice, CoilType.PTx,
                                                         true, true, false);
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<QIMsg> newQImsgList = new List<QIMsg>();
                 // A sequence must run signal strength, identification and RP8 in that order to
                 // match.
-                var _mType_Order = new List<MsgType>() { MsgType.SSP, MsgType.ID, MsgType.RP8};
+                var _mType_Order = new List<MsgType>() { MsgType.SSP, MsgType.Identification, MsgType._8_bit_Received_Power};
                 var _listofqimsgs = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, _mType_Order);
                 if (_listofqimsgs.Count > 0)
                 {
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Stops at the first sequence holding an ID packet; its start time anchors
                         // the RP8 lookup.
-                        qIdmsg = _newQImsgList.Find(x => x.msgType == MsgType.ID);
+                        qIdmsg = _newQImsgList.Find(x => x.msgType == MsgType.Identification);
                         if (qIdmsg != null)
                         {
                             newQImsgList.AddRange(_newQImsgList);
@@ -98,18 +98,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
 
                     // Only an RP8 packet that starts after the ID packet counts.
-                    var _rpqimsg = newQImsgList.Find(x => x.msgType == MsgType.RP8 && x.dStartTime > qIdmsg.dStartTime);
+                    var _rpqimsg = newQImsgList.Find(x => x.msgType == MsgType._8_bit_Received_Power && x.dStartTime > qIdmsg.dStartTime);
 
                     if (_rpqimsg != null)
                     {
-                        var EPTCommand = ObjComm.objhelper.GetQIdecodedElement(_rpqimsg.iMsgElements, MsgDecodedEnum.ReceivedPower);
+                        var EPTCommand = ObjComm.objhelper.GetQIdecodedElement(_rpqimsg.iMsgElements, MsgDecodedEnum.Received_Power_Value);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(dResult1, _rpqimsg.GlobalPktIndex, _rpqimsg.dStartTime, _rpqimsg.dStopTime);
                         // A received-power value of 99 is taken as the expected payload; any other
                         // value gives NT, and the hex form goes into the description.
                         if (EPTCommand.ParamValue == 99)
                         {
                             dResult1.UpdateTestResult(TestResult.P);
-                            dResult1.UpdateTestDesc("Tester sent RP8 data packet with payload as 0x" + EPTCommand.ParamValue.ToString("X") + "at " + _rpqimsg.dStartTime.FormatTime(Units.ms));
+                            dResult1.UpdateTestDesc("Tester sent RP8 data packet with payload as 0x" + EPTCommand.ParamValue.ToString("X") + "at " + _rpqimsg.dStartTime.FormatTime(Units.MILLI));
                             qITest.AddTest(dResult1);
                         }
                         else
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No full sequence was captured; termination is judged from the RP8 message
                     // length instead.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(dResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.RP8));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(dResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType._8_bit_Received_Power));
                     qITest.AddTest(dResult1);
                 }
             }
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             var _statusMsgs = new List<StatusMessageElement>();
             // Waiting ends on the first RP8 packet; until then the operator is asked to adjust the
             // coil.
-            _statusMsgs.Add(new StatusMessageElement(MsgType.RP8, false, 1, MsgDecodedEnum.None) { strReceivedExpData = "Tester sent RP8 data packet.", strNotreceivedExpData = "Tester yet to send RP8 data packet, please adjust the coil!" });
+            _statusMsgs.Add(new StatusMessageElement(MsgType._8_bit_Received_Power, false, 1, MsgDecodedEnum.NONE) { strReceivedExpData = "Tester sent RP8 data packet.", strNotreceivedExpData = "Tester yet to send RP8 data packet, please adjust the coil!" });
             return new StatusMessage(_statusMsgs, 1);
         }
     }

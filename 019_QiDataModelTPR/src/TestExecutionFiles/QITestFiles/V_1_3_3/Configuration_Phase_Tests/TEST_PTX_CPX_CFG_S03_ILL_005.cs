@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // This enum value selects the extension bytes that make the tester send a
                 // charge-status packet in configuration.
                 LDO_Debug_Messages = ObjComm.EnumDecodeV_1_3((AdditionalTestcasesEnum_V_1_3)1362L, -1);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Config, false, true,
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx, SectionID.Configuration_Phase, false, true,
                                                        LDO_Debug_Messages, false, -1, true, 0, false, false, -1, QISpecVersion.Typical);
                 ObjComm.Pol_UserInteractions(TestAction.PlacetheDevice, CoilType.PTx,
                                                         true, true, false);
@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // Start of Test - Sub test 1
                 List<QIMsg> newQImsgList = new List<QIMsg>();
                 // Requires signal strength, then identification, then CHS, in that order.
-                var _mType_Order = new List<MsgType>() { MsgType.SSP, MsgType.ID, MsgType.CHS };
+                var _mType_Order = new List<MsgType>() { MsgType.SSP, MsgType.Identification, MsgType.Charge_Status };
                 var _listofqimsgs = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, _mType_Order);
                 if (_listofqimsgs.Count > 0)
                 {
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // The first sequence holding an ID packet is kept; its start time bounds
                         // the CHS search.
-                        qIdmsg = _newQImsgList.Find(x => x.msgType == MsgType.ID);
+                        qIdmsg = _newQImsgList.Find(x => x.msgType == MsgType.Identification);
                         if (qIdmsg != null)
                         {
                             newQImsgList.AddRange(_newQImsgList);
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
 
                     // The CHS packet must start later than the ID packet to count.
-                    var _chsqimsg = newQImsgList.Find(x => x.msgType == MsgType.CHS && x.dStartTime > qIdmsg.dStartTime);
+                    var _chsqimsg = newQImsgList.Find(x => x.msgType == MsgType.Charge_Status && x.dStartTime > qIdmsg.dStartTime);
 
                     if (_chsqimsg != null)
                     {
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (EPTCommand.ParamValue == 82)
                         {
                             dResult1.UpdateTestResult(TestResult.P);
-                            dResult1.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + EPTCommand.ParamValue.ToString("X") + "at " + _chsqimsg.dStartTime.FormatTime(Units.ms));
+                            dResult1.UpdateTestDesc("Tester sent CHS data packet with payload as 0x" + EPTCommand.ParamValue.ToString("X") + "at " + _chsqimsg.dStartTime.FormatTime(Units.MILLI));
                             qITest.AddTest(dResult1);
                         }
                         else
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Without a full sequence, termination is checked using the CHS message
                     // length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(dResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CHS));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(dResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Charge_Status));
                     qITest.AddTest(dResult1);
                 }
 
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             var _statusMsgs = new List<StatusMessageElement>();
             // One CHS packet satisfies the wait in ExecuteTestcase.
-            _statusMsgs.Add(new StatusMessageElement(MsgType.CHS, false, 1, MsgDecodedEnum.None) { strReceivedExpData = "Tester sent CHS data packet.", strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!" });
+            _statusMsgs.Add(new StatusMessageElement(MsgType.Charge_Status, false, 1, MsgDecodedEnum.NONE) { strReceivedExpData = "Tester sent CHS data packet.", strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!" });
             return new StatusMessage(_statusMsgs, 1);
         }
     }

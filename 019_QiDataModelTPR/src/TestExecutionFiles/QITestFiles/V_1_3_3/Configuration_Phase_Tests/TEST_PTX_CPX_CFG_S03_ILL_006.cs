@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // The packet list decoded for this case is passed along here, so the tester knows
                 // which packet to inject.
-                ObjComm.StartTestCase_V_1_3(6, CoilType.EPP2000, SectionID.CFG, false, true, lst, false);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.EPP2000, SectionID.Configuration_Phase, false, true, lst, false);
 
                 ObjComm.Pol_UserInteractions(TestAction.Insertion, CoilType.EPP2000, true);
                 ObjComm.Pol_UserInteractions(TestAction.Connection, CoilType.EPP2000, true);

@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<Byte> lst = new List<byte>();
                 lst = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TEST_PTX_CPX_CFG_S03_ILL_007, -1);
 
-                ObjComm.StartTestCase_V_1_3(6, CoilType.EPP2000, SectionID.CFG, false, true, lst, false);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.EPP2000, SectionID.Configuration_Phase, false, true, lst, false);
 
                 ObjComm.Pol_UserInteractions(TestAction.Insertion, CoilType.EPP2000, true);
                 ObjComm.Pol_UserInteractions(TestAction.Connection, CoilType.EPP2000, true);

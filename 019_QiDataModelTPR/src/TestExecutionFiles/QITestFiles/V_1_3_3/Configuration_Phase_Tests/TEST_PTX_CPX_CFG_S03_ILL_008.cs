@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<Byte> lst = new List<byte>();
                 lst = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TEST_PTX_CPX_CFG_S03_ILL_008, -1);
 
-                ObjComm.StartTestCase_V_1_3(6, CoilType.EPP2000, SectionID.CFG, false, true, lst, false);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.EPP2000, SectionID.Configuration_Phase, false, true, lst, false);
 
                 ObjComm.Pol_UserInteractions(TestAction.Insertion, CoilType.EPP2000, true);
                 ObjComm.Pol_UserInteractions(TestAction.Connection, CoilType.EPP2000, true);
@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult qITestResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", (int)subtestnumbers.test3);
 
                 List<QIMsg> qIMsgs = new List<QIMsg>();
-                List<MsgType> msgs = new List<MsgType>() { MsgType.DigPingRes, MsgType.FODPingRespPKt, MsgType.NEGOTIATION_PKT };
+                List<MsgType> msgs = new List<MsgType>() { MsgType.DigPingRes, MsgType.FODPingRespPKt, MsgType.Renegotiate };
                 // Runs of digital ping response, FOD ping response and negotiation packet are
                 // searched in that order.
                 List<List<QIMsg>> qIMsg1 = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, msgs);
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     // Only a negotiation packet after the FOD ping response is taken as the
                     // injected packet.
-                    QIMsg Illegal_pkt = qIMsgs.Find(x => x.msgType == MsgType.NEGOTIATION_PKT && x.dStartTime > dstPktInfo.dStartTime);
+                    QIMsg Illegal_pkt = qIMsgs.Find(x => x.msgType == MsgType.Renegotiate && x.dStartTime > dstPktInfo.dStartTime);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Without a matching sequence, termination is checked using the expected
                     // length of the negotiation message.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.NEGOTIATION_PKT));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITestResult1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((Enum)MsgType.Renegotiate));
                     qITest.AddTest(qITestResult1);
                 }
             }
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> testT1 = new List<StatusMessageElement>();
-            StatusMessageElement eActiveState = new StatusMessageElement(MsgType.NEGOTIATION_PKT, false, 1, MsgDecodedEnum.COIL_LOAD_VOLTAGE);
+            StatusMessageElement eActiveState = new StatusMessageElement(MsgType.Renegotiate, false, 1, MsgDecodedEnum.COIL_LOAD_VOLTAGE);
             eActiveState.strReceivedExpData = "Tester sent NEGO data packet.";
             eActiveState.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             testT1.Add(eActiveState);

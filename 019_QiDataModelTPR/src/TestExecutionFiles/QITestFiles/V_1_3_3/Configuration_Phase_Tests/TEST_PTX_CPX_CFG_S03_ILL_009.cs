@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (element.ParamValue == (int)255)
                         {
                             qIVerify_Illegal_DSR_Packet.UpdateTestResult(TestResult.PASS);
-                            qIVerify_Illegal_DSR_Packet.UpdateTestDesc("Tester sent DSR data packet with payload as 0x" + element.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC));
+                            qIVerify_Illegal_DSR_Packet.UpdateTestDesc("Tester sent DSR data packet with payload as 0x" + element.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             qITest.AddTest(qIVerify_Illegal_DSR_Packet);
                         }
                         else

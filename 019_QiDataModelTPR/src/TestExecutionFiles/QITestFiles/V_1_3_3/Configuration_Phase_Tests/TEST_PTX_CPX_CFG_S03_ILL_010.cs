@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIVerify_Illegal_DSR_ack_packet, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.PASS);
-                        qIVerify_Illegal_DSR_ack_packet.UpdateTestDesc("Tester sent ADT/1e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC));
+                        qIVerify_Illegal_DSR_ack_packet.UpdateTestDesc("Tester sent ADT/1e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                         qITest.AddTest(qIVerify_Illegal_DSR_ack_packet);
                         ObjComm.objhelper.VerifyIdentificationPacket(qIVerify_Ext_bitfield, validQIMsg, 1);
                         qITest.AddTest(qIVerify_Ext_bitfield);

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 double MsgTime = 0;
                 List<QIMsg> IllegalTerm_packets = new List<QIMsg>();
                 // Sequences are matched on IdReq, then the identification header, then ADT_1o.
-                List<MsgType> msgTypes = new List<MsgType> { MsgType.IdReq, MsgType.IDReq_BSUT_id_header, MsgType.ADT_1o };
+                List<MsgType> msgTypes = new List<MsgType> { MsgType.IdReq, MsgType.IDReq_BSUT_id_header, MsgType.Auxiliary_Data_Transport_1_Odd };
 
                 List<List<QIMsg>> allMsgs = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, msgTypes);
                 QIMsg validQIMsg = null;
@@ -106,13 +106,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     // The ADT_1o packet must start after the identification header; its payload is
                     // not checked.
-                    QIMsg Illegal_pkt = IllegalTerm_packets.Find(x => x.msgType == MsgType.ADT_1o && x.dStartTime > validQIMsg.dStartTime);
+                    QIMsg Illegal_pkt = IllegalTerm_packets.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_1_Odd && x.dStartTime > validQIMsg.dStartTime);
                     
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIVerify_Illegal_DSR_ack_packet, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qIVerify_Illegal_DSR_ack_packet.UpdateTestResult(TestResult.PASS);
-                        qIVerify_Illegal_DSR_ack_packet.UpdateTestDesc("Tester sent ADT/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC));
+                        qIVerify_Illegal_DSR_ack_packet.UpdateTestDesc("Tester sent ADT/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                         qITest.AddTest(qIVerify_Illegal_DSR_ack_packet);
                         ObjComm.objhelper.VerifyIdentificationPacket(qIVerify_Ext_bitfield, validQIMsg, 1);
                         qITest.AddTest(qIVerify_Ext_bitfield);
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no sequence found, the ADT_1o message length is used to pick out the
                     // illegal packet from the whole capture.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qIVerify_Illegal_DSR_ack_packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_1o));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qIVerify_Illegal_DSR_ack_packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_1_Odd));
                     qITest.AddTest(qIVerify_Illegal_DSR_ack_packet);
 
                 }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             StatusMessageElement messageElement;
-            messageElement = new StatusMessageElement(MsgType.ADT_1o, false, 1, MsgDecodedEnum.Description);
+            messageElement = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_1_Odd, false, 1, MsgDecodedEnum.Description);
             messageElement.strReceivedExpData = "Tester sent ADT/1o data packet."; messageElement.strNotreceivedExpData = "Tester yet to send ADT/1o data packet, please adjust the coil!";
             statusMessageElements.Add(messageElement);
 

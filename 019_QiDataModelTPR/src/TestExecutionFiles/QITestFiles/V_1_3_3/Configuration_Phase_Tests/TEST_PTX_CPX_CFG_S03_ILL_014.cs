@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<AppFrameWork.QIMsg> CFGMsgs = new List<AppFrameWork.QIMsg>();
                 // The sequence ends at SRQ, not at an illegal packet type; the SRQ is treated as
                 // the offending packet.
-                List<MsgType> lststartmsgs = new List<MsgType>() { MsgType.Digital_Ping, MsgType.Slug_Measure, MsgType.SRQ };
+                List<MsgType> lststartmsgs = new List<MsgType>() { MsgType.Digital_Ping, MsgType.Slug_Measure, MsgType.Specific_Request };
                 List<List<QIMsg>> qlMsgs = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, lststartmsgs,-1,false);
 
                 QIMsg qImsg = null;
@@ -116,12 +116,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     // The SRQ is only used if it comes after Slug_Measure; qImsg is null and this
                     // throws when no sequence held Slug_Measure.
-                    QIMsg Illegal_pkt = CFGMsgs.Find(x => x.msgType == MsgType.SRQ && x.dStartTime > qImsg.dStartTime);
+                    QIMsg Illegal_pkt = CFGMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.dStartTime > qImsg.dStartTime);
                     if (Illegal_pkt != null)
                     {
                         // req is used without a null check; if the Req field is not decoded, the
                         // exception is caught and logged, and no further subtests are added.
-                        QIMsgElement req = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Req);                 
+                        QIMsgElement req = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Request);                 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Pkt_Status, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Only request value 1 counts as the intended SRQ; any other value is NA,
                         // not Fail, and the identification and timing checks still run.
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             Illegal_Pkt_Status.UpdateTestResult(TestResult.PASS);
                             // The time is appended with no space after the hex value, e.g. "0x1at
                             // 12.3 ms" when the time formats that way.
-                            Illegal_Pkt_Status.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + req.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms), -1);
+                            Illegal_Pkt_Status.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + req.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                             qITest.AddTest(Illegal_Pkt_Status);
                         }                      
                         else
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Used when no Digital_Ping, Slug_Measure, SRQ sequence exists; the SRQ length
                     // guides the generic termination check.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_Pkt_Status, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_Pkt_Status, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request));
                     qITest.AddTest(Illegal_Pkt_Status);
                 }
             }
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> statusMessageElem = new List<StatusMessageElement>();
             // The status element ends the wait once one SRQ is seen; the Req value is not checked
             // here.
-            StatusMessageElement StatusIllegalpkt = new StatusMessageElement(MsgType.SRQ,
+            StatusMessageElement StatusIllegalpkt = new StatusMessageElement(MsgType.Specific_Request,
                                                                             false, 1,
                                                                             MsgDecodedEnum.NONE);
             StatusIllegalpkt.strReceivedExpData = "Tester sent SRQ/gp data packet.";

@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         {
                             qtr.UpdateTestResult(TestResult.PASS);
                             qtr.UpdateTestDesc("Tester sent FOD data packet with support data as 0x" + qIMsgElement.ParamValue.ToString("X") +
-                                " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                                " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                             qITest.AddTest(qtr);
                         }
                         else
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> statusMessageElementsList = new List<StatusMessageElement>();
             // The status message tracks only FOD_Status, and a count of one is enough.
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.None, null)
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.NONE, null)
             {
                 strReceivedExpData = "Tester sent FOD/qf data packet.",
                 strNotreceivedExpData = "Tester yet to send FOD/qf data packet, please adjust the coil!"

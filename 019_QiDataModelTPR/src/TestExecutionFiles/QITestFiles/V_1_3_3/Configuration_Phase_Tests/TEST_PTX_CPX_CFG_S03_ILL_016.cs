@@ -127,14 +127,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qtr, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // The Parameter element of the authentication packet is decoded here.
-                        QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Parameter);
+                        QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.parameter);
                         // Only a decoded parameter of 16 means the intended packet was sent. Any
                         // other value is NotRun, not Fail.
                         if (qIMsgElement.DecodedVal == 16)
                         {
                             qtr.UpdateTestResult(TestResult.PASS);
                             qtr.UpdateTestDesc("Tester sent ADC data packet with parameter as 0x" + qIMsgElement.ParamValue.ToString("X") +
-                                " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                                " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                             qITest.AddTest(qtr);
                         }
                         else
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> statusMessageElementsList = new List<StatusMessageElement>();
             // The status message waits for a single Authentication message.
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Authentication, false, 1, MsgDecodedEnum.None, null)
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Authentication, false, 1, MsgDecodedEnum.NONE, null)
             {
                 strReceivedExpData = "Tester sent ADC/auth data packet.",
                 strNotreceivedExpData = "Tester yet to send ADC/auth data packet, please adjust the coil!"

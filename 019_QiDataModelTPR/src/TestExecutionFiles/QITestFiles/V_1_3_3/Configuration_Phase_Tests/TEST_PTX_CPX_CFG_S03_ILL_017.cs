@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // There is no payload check here. Finding the packet alone passes this
                         // subtest.
                         qtr.UpdateTestResult(TestResult.PASS);
-                        qtr.UpdateTestDesc("Tester sent ADT/2e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        qtr.UpdateTestDesc("Tester sent ADT/2e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(qtr);
                         // The Ext bit field is checked on the capabilities message.
                         ObjComm.objhelper.VerifyIdentificationPacket(qtrIdentificationPacket, qInegot);
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> statusMessageElementsList = new List<StatusMessageElement>();
             // The status message tracks PacketType_Authentication_Request, the same type used in
             // the matched sequence.
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.PacketType_Authentication_Request, false, 1, MsgDecodedEnum.None, null)
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.PacketType_Authentication_Request, false, 1, MsgDecodedEnum.NONE, null)
             {
                 strReceivedExpData = "Tester sent ADT/2e data packet.",
                 strNotreceivedExpData = "Tester yet to send ADT/2e data packet, please adjust the coil!"

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 var RelatedPackets = new List<QIMsg>();
                 // Sequence searched for: identification, then out-of-range voltage, then the
                 // injected packet.
-                var temp = new List<MsgType> { MsgType.IdentificationPacket, MsgType.Outofrange_voltage, MsgType.ADT_2o };
+                var temp = new List<MsgType> { MsgType.Identification, MsgType.Outofrange_voltage, MsgType.Auxiliary_Data_Transport_2_Odd };
 
                 var GetmsgsUptoIdentification = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, temp);
                 QIMsg ID_pkt = null;
@@ -106,13 +106,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     // If no sequence matched, RelatedPackets is empty, so this Find returns null
                     // before the lambda ever reads ID_pkt.
-                    var Illegal_pkt = RelatedPackets.Find(x => x.msgType == MsgType.ADT_2o && x.dStartTime > ID_pkt.dStartTime);
+                    var Illegal_pkt = RelatedPackets.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_2_Odd && x.dStartTime > ID_pkt.dStartTime);
                     //Illegal Packet Verification
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         Test_1.UpdateTestResult(TestResult.PASS);
-                        Test_1.UpdateTestDesc("Tester sent ADT/2o data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.milli));
+                        Test_1.UpdateTestDesc("Tester sent ADT/2o data packet at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                         qITest.AddTest(Test_1);
                         // Checks the extension bit of the identification-stage packet against the
                         // value 1.
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No ordered sequence was captured at all. A helper then judges termination
                     // from the capture, using the ADT/2o message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test_1, qIvalidationhelper, MsgType.ADT_2o.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test_1, qIvalidationhelper, MsgType.Auxiliary_Data_Transport_2_Odd.GetMsgLengthfromEnum());
                     qITest.AddTest(Test_1);
                 }
             }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             var SMgs = new List<StatusMessageElement>()
             {
                 
-                new StatusMessageElement(MsgType.ADT_2o) {strReceivedExpData = "Tester sent ADT/2o data packet.", strNotreceivedExpData = "Tester yet to send ADT/2o data packet, please adjust the coil!" },              
+                new StatusMessageElement(MsgType.Auxiliary_Data_Transport_2_Odd) {strReceivedExpData = "Tester sent ADT/2o data packet.", strNotreceivedExpData = "Tester yet to send ADT/2o data packet, please adjust the coil!" },              
             };
             return new StatusMessage(SMgs);
         }

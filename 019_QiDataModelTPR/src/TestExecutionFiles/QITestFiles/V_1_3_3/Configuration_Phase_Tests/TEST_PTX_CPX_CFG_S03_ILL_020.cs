@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 var RelatedPackets = new List<QIMsg>();
                 // Expected order: identification, out-of-range voltage, Prop/2o.
-                var temp = new List<MsgType> { MsgType.IdentificationPacket, MsgType.Outofrange_voltage, MsgType.ReservedMessage_2o };
+                var temp = new List<MsgType> { MsgType.Identification, MsgType.Outofrange_voltage, MsgType.ReservedMessage_2o };
 
                 var GetmsgsUptoIdentification = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, temp);
                 QIMsg ID_pkt = null;
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test_1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         Test_1.UpdateTestResult(TestResult.PASS);
-                        Test_1.UpdateTestDesc("Tester sent Prop/2o data packet with at " + Illegal_pkt.dStartTime.FormatTime(Units.milli));
+                        Test_1.UpdateTestDesc("Tester sent Prop/2o data packet with at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                         qITest.AddTest(Test_1);
                         // The extension bit is checked against 1.
                         ObjComm.objhelper.VerifyIdentificationPacket(Test_2, ID_pkt, 1);

@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // The tester must be configured with the inject bytes before the coil is placed
                 // and power is turned on, or the injection point is passed before the tester is
                 // armed.
-                ObjComm.StartTestCase_V_1_3((int)WPC_States.PTx_NEGOTIATION, CoilType.Flat_Medium_Power_Coil, SectionID.Annex_C4_4_3, false, true, Inject, false, -1, SubtestIndex: -1, QISpecVersion: QISpecVersion.V1_3);
+                ObjComm.StartTestCase_V_1_3((int)WPC_States.PTx_NEGOTIATION, CoilType.Flat_Medium_Power_Coil, SectionID.Annex_C4_4_3, false, true, Inject, false, -1, SubtestIndex: -1, QISpecVersion: QISpecVersion.V_1_3);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.Flat_Medium_Power_Coil, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.TurnON, CoilType.Flat_Medium_Power_Coil, true, true);
                 // Blocks until the Received Power packet status is seen or the one-minute limit
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult TestResult_Stage2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ext bit field", 2);
                 QITestResult TestResult_Stage3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 3);
                 List<QIMsg> QIPackets = new List<QIMsg>();
-                List<MsgType> Pkts = new List<MsgType> { MsgType.PowerControlHold, MsgType.IdentificationPacket, MsgType.ReceivedPowerPacket };
+                List<MsgType> Pkts = new List<MsgType> { MsgType.PowerControlHold, MsgType.Identification, MsgType.ReceivedPowerPacket };
                 // Splits the captured messages into sequences built from these three packet types.
                 // Only the first sequence that holds an identification packet is used.
                 List<List<QIMsg>> qIMsgssequence = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, Pkts);
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     foreach (List<QIMsg> qIMsgs in qIMsgssequence)
                     {
-                        iden_packet = qIMsgs.Find(x => x.msgType == MsgType.IdentificationPacket);
+                        iden_packet = qIMsgs.Find(x => x.msgType == MsgType.Identification);
                         if (iden_packet != null)
                         {
                             QIPackets.AddRange(qIMsgs);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            QIMsg nextStatePkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.EndPowerTransferPacket && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg nextStatePkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);
                             if (nextStatePkt != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(TestResult_Stage3, nextStatePkt, Illegal_pkt, testCase.m_MeasurementObj);

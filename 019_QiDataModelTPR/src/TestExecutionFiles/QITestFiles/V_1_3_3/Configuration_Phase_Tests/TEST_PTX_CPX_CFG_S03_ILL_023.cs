@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // The header byte is placed first, and the payload follows it in the same list.
                 List<byte> Inject = new List<byte>() { 0x37 };
                 Inject.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3((int)WPC_States.PTx_NEGOTIATION, CoilType.Flat_Medium_Power_Coil, SectionID.Annex_C4_4_3, false, true, Inject, false, -1, SubtestIndex: -1, QISpecVersion: QISpecVersion.V1_3);
+                ObjComm.StartTestCase_V_1_3((int)WPC_States.PTx_NEGOTIATION, CoilType.Flat_Medium_Power_Coil, SectionID.Annex_C4_4_3, false, true, Inject, false, -1, SubtestIndex: -1, QISpecVersion: QISpecVersion.V_1_3);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoil, CoilType.Flat_Medium_Power_Coil, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.TurnON, CoilType.Flat_Medium_Power_Coil, true, true);
                 // Waits up to one minute for the ADT/3o packet, then the collected messages are
@@ -75,14 +75,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<QIMsg> QIPackets = new List<QIMsg>();
                 // The sequence filter must list the injected ADT/3o type so the injected packet
                 // ends up in the chosen sequence.
-                List<MsgType> Pkts = new List<MsgType> { MsgType.PowerControlHold, MsgType.IdentificationPacket, MsgType.AdditionalData_ChgCapLim_18 };
+                List<MsgType> Pkts = new List<MsgType> { MsgType.PowerControlHold, MsgType.Identification, MsgType.AdditionalData_ChgCapLim_18 };
                 List<List<QIMsg>> qIMsgssequence = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, Pkts);
                 QIMsg iden_packet = null;
                 if (qIMsgssequence.Count > 0)
                 {
                     foreach (List<QIMsg> qIMsgs in qIMsgssequence)
                     {
-                        iden_packet = qIMsgs.Find(x => x.msgType == MsgType.IdentificationPacket);
+                        iden_packet = qIMsgs.Find(x => x.msgType == MsgType.Identification);
                         if (iden_packet != null)
                         {
                             QIPackets.AddRange(qIMsgs);
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                         else
                         {
-                            QIMsg nextStatePkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.EndPowerTransferPacket && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg nextStatePkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);
                             if (nextStatePkt != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(TestResult_Stage3, nextStatePkt, Illegal_pkt, testCase.m_MeasurementObj);

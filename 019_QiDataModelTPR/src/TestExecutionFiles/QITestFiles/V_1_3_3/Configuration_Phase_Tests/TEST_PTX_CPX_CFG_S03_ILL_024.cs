@@ -32,10 +32,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 //Update command Prop/3 in payload
 
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.MSG_PROP_COMM_0);
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Proprietary_0x38);
                 // The message type byte goes first, followed by its payload, as one command list
                 // for the tester.
-                List<byte> commands = new List<byte> { (byte)MsgType.MSG_PROP_COMM_0 };
+                List<byte> commands = new List<byte> { (byte)MsgType.Proprietary_0x38 };
                 commands.AddRange(payload);
 
                 //Execute the test case
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     QITestResult Ext_Bit_Test = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ext bit field", 2);
                     QITestResult t_terminate_Test = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 3);
                     List<QIMsg> QIMsgSequence = new List<QIMsg>();
-                    List<MsgType> expSequence = new List<MsgType>() { MsgType.NotifyFull,MsgType.MSG_ADT_REQ_IDENT,MsgType.MSG_PROP_COMM_0 };
+                    List<MsgType> expSequence = new List<MsgType>() { MsgType.NotifyFull,MsgType.MSG_ADT_REQ_IDENT,MsgType.Proprietary_0x38 };
                 // Each returned sequence follows the order Notify, identification request, Prop/3.
                 // An empty result means the tester never got that far, and the fallback check
                 // below is used instead.
@@ -108,12 +108,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // qIMsgId is non-null here only if some sequence held an identification
                         // request. If none did, this lambda dereferences null, and the catch below
                         // logs the exception instead of recording a result.
-                        QIMsg Illegal_pkt = QIMsgSequence.Find(x => x.msgType == MsgType.MSG_PROP_COMM_0 && x.dStartTime > qIMsgId.dStartTime);
+                        QIMsg Illegal_pkt = QIMsgSequence.Find(x => x.msgType == MsgType.Proprietary_0x38 && x.dStartTime > qIMsgId.dStartTime);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QI_Prop3_Test, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             QI_Prop3_Test.UpdateTestResult(AppFrameWork.TestResult.PASS);
-                            QI_Prop3_Test.UpdateTestDesc("Tester sent Prop/3 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milliseconds));
+                            QI_Prop3_Test.UpdateTestDesc("Tester sent Prop/3 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                             qITest.AddTest(QI_Prop3_Test, true);
                             // The identification request found above is checked here, with
                             // expected value 1 and the other fields left at -1 and 0.
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Only the Prop/3 subtest is reported on this path. The Ext bit and
                         // T_terminate subtests are never added.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_Prop3_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MSG_PROP_COMM_0));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_Prop3_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_0x38));
                         qITest.AddTest(QI_Prop3_Test, true);
                     }
                 }
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
 
             List<StatusMessageElement> StatusMessageElements = new List<StatusMessageElement> {
-                    new StatusMessageElement(MsgType.MSG_PROP_COMM_0, false, 1, MsgDecodedEnum.MSG_WITH_DATA),
+                    new StatusMessageElement(MsgType.Proprietary_0x38, false, 1, MsgDecodedEnum.MSG_WITH_DATA),
             };
 
             StatusMessageElements[0].strReceivedExpData = "Tester sent Prop/3 data packet.";

@@ -30,10 +30,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 //Update command ADT/4e in payload
 
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.MSG_ADT_COMM_E);
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_4_Even);
                 // The type byte is prepended to the payload so the tester gets one complete ADT/4e
                 // command.
-                List<byte> commands = new List<byte> { (byte)MsgType.MSG_ADT_COMM_E };
+                List<byte> commands = new List<byte> { (byte)MsgType.Auxiliary_Data_Transport_4_Even };
                 commands.AddRange(payload);
 
                 //Execute the test case
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     QITestResult Ext_Bit_Test = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ext bit field", 2);
                     QITestResult t_terminate_Test = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 3);
                     List<QIMsg> QIMsgSequence = new List<QIMsg>();
-                    List<MsgType> expSequence = new List<MsgType>() { MsgType.NotifyFull, MsgType.MSG_ADT_REQ_IDENT, MsgType.MSG_ADT_COMM_E };
+                    List<MsgType> expSequence = new List<MsgType>() { MsgType.NotifyFull, MsgType.MSG_ADT_REQ_IDENT, MsgType.Auxiliary_Data_Transport_4_Even };
                 // A sequence must run in the order Notify, identification request, ADT/4e. An
                 // empty list leads to the fallback check below.
                 List<List<QIMsg>> qIMsgSequences = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, expSequence); ;
@@ -104,12 +104,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // If no sequence contained an identification request, qIMsgId is null and
                         // this throws. The exception is logged by the catch and no subtest is
                         // recorded.
-                        QIMsg Illegal_pkt = QIMsgSequence.Find(x => x.msgType == MsgType.MSG_ADT_COMM_E && x.dStartTime > qIMsgId.dStartTime);
+                        QIMsg Illegal_pkt = QIMsgSequence.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_4_Even && x.dStartTime > qIMsgId.dStartTime);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QI_ADTE_Test, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             QI_ADTE_Test.UpdateTestResult(TestResult.PASS);
-                            QI_ADTE_Test.UpdateTestDesc("Tester sent ADT/4e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milliseconds));
+                            QI_ADTE_Test.UpdateTestDesc("Tester sent ADT/4e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                             qITest.AddTest(QI_ADTE_Test, true);
                             ObjComm.objhelper.VerifyIdentificationPacket(Ext_Bit_Test, qIMsgId, 1, -1, -1, 0u);
                             qITest.AddTest(Ext_Bit_Test, true);
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Only the ADT/4e subtest is reported on this path. The Ext bit and
                         // T_terminate subtests are skipped.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_ADTE_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MSG_ADT_COMM_E));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_ADTE_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_4_Even));
                         qITest.AddTest(QI_ADTE_Test, true);
                     }
                 }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
 
             List<StatusMessageElement> StatusMessageElements = new List<StatusMessageElement> {
-                    new StatusMessageElement(MsgType.MSG_ADT_COMM_E, false, 1, MsgDecodedEnum.MSG_WITH_DATA),
+                    new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Even, false, 1, MsgDecodedEnum.MSG_WITH_DATA),
             };
 
             StatusMessageElements[0].strReceivedExpData = "Tester sent ADT/4e data packet.";

@@ -30,9 +30,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 //Update command ADT/4o in payload
 
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.MSG_ADT_COMM_O);
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_4_Odd);
                 // The type byte leads the payload so the tester gets one complete ADT/4o command.
-                List<byte> commands = new List<byte> { (byte)MsgType.MSG_ADT_COMM_O };
+                List<byte> commands = new List<byte> { (byte)MsgType.Auxiliary_Data_Transport_4_Odd };
                 commands.AddRange(payload);
 
                 //Execute the test case
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     QITestResult Ext_Bit_Test = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ext bit field", 2);
                     QITestResult t_terminate_Test = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 3);
                     List<QIMsg> QIMsgSequence = new List<QIMsg>();
-                    List<MsgType> expSequence = new List<MsgType>() { MsgType.NotifyFull, MsgType.MSG_ADT_REQ_IDENT, MsgType.MSG_ADT_COMM_O };
+                    List<MsgType> expSequence = new List<MsgType>() { MsgType.NotifyFull, MsgType.MSG_ADT_REQ_IDENT, MsgType.Auxiliary_Data_Transport_4_Odd };
                 // A sequence must follow the order Notify, identification request, ADT/4o. An
                 // empty list falls through to the fallback check.
                 List<List<QIMsg>> qIMsgSequences = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, expSequence); ;
@@ -102,12 +102,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             } }
                         // qIMsgId is null if no sequence held an identification request, and then
                         // this throws. The catch logs the exception and no subtest is recorded.
-                        QIMsg Illegal_pkt = QIMsgSequence.Find(x => x.msgType == MsgType.MSG_ADT_COMM_O && x.dStartTime > qIMsgId.dStartTime);
+                        QIMsg Illegal_pkt = QIMsgSequence.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_4_Odd && x.dStartTime > qIMsgId.dStartTime);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QI_ADTO_Test, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             QI_ADTO_Test.UpdateTestResult(TestResult.PASS);
-                            QI_ADTO_Test.UpdateTestDesc("Tester sent ADT/4o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milliseconds));
+                            QI_ADTO_Test.UpdateTestDesc("Tester sent ADT/4o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                             qITest.AddTest(QI_ADTO_Test, true);
                             ObjComm.objhelper.VerifyIdentificationPacket(Ext_Bit_Test, qIMsgId, 1, -1, -1, 0u);
                             qITest.AddTest(Ext_Bit_Test, true);
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Only the ADT/4o subtest is reported on this path. The Ext bit and
                         // T_terminate subtests are not added.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_ADTO_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.MSG_ADT_COMM_O));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(QI_ADTO_Test, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_4_Odd));
                         qITest.AddTest(QI_ADTO_Test, true);
                     }
                 }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
 
             List<StatusMessageElement> StatusMessageElements = new List<StatusMessageElement> {
-                    new StatusMessageElement(MsgType.MSG_ADT_COMM_O, false, 1, MsgDecodedEnum.MSG_WITH_DATA),
+                    new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Odd, false, 1, MsgDecodedEnum.MSG_WITH_DATA),
             };
 
             StatusMessageElements[0].strReceivedExpData = "Tester sent ADT/4o data packet.";

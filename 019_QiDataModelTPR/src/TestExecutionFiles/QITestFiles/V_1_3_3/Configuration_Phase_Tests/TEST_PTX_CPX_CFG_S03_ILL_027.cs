@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // Blocks until at least 10 messages arrive or one minute passes, showing the
                 // Prop/4 status prompt to the operator while it waits.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE));
 
             }
 
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<QIMsg> qichunk = new List<QIMsg>();
                 // Only sequences made of these three packet types are searched for the illegal
                 // packet.
-                List<MsgType> qIMsgIDs = new List<MsgType>() { MsgType.SIG, MsgType.MSG_ID, MsgType.Proprietary_4_Data };
+                List<MsgType> qIMsgIDs = new List<MsgType>() { MsgType.Signal_Strength, MsgType.Identification, MsgType.Proprietary_4_Data };
                 List<List<QIMsg>> lstOfSequences = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, qIMsgIDs);
                 QIMsg idMsg = null;
 
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     // are ignored; if none holds one, qichunk stays empty and idMsg stays null.
                     foreach (List<QIMsg> qiMSgSeq in lstOfSequences)
                     {
-                        idMsg = qiMSgSeq.Find(x => x.msgType == MsgType.MSG_ID);
+                        idMsg = qiMSgSeq.Find(x => x.msgType == MsgType.Identification);
                         if (idMsg != null)
                         {
                             qichunk.AddRange(qiMSgSeq);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Packet, Illegal_pkt.GlobalPktIndex,Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         Illegal_Packet.UpdateTestResult(TestResult.Informative);
-                        Illegal_Packet.UpdateTestDesc("Tester sent Prop/4 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msecs));
+                        Illegal_Packet.UpdateTestDesc("Tester sent Prop/4 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(Illegal_Packet);
                         ObjComm.objhelper.VerifyIdentificationPacket(Ext_Bit_Field, idMsg, 1);
                         qITest.AddTest(Ext_Bit_Field);

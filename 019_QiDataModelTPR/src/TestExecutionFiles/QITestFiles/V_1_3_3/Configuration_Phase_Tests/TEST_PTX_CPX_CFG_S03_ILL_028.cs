@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // while waitforvalidMsgs collects the packets.
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE_BSUT, CoilType.Primary);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE));
 
             }
 
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<QIMsg> qichunk = new List<QIMsg>();
                 // The CFG type sits in the sequence filter because the illegal packet in this test
                 // is itself a configuration packet.
-                List<MsgType> qIMsgIDs = new List<MsgType>() { MsgType.SIG, MsgType.MSG_ID, MsgType.CFG };
+                List<MsgType> qIMsgIDs = new List<MsgType>() { MsgType.Signal_Strength, MsgType.Identification, MsgType.Configuration };
                 List<List<QIMsg>> lstOfSequences = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, qIMsgIDs);
                 QIMsg idMsg = null;
 
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     // even if later sequences would also match.
                     foreach (List<QIMsg> qiMSgSeq in lstOfSequences)
                     {
-                        idMsg = qiMSgSeq.Find(x => x.msgType == MsgType.MSG_ID);
+                        idMsg = qiMSgSeq.Find(x => x.msgType == MsgType.Identification);
                         if (idMsg != null)
                         {
                             qichunk.AddRange(qiMSgSeq);
@@ -102,13 +102,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
 
                     // find sequence that condition properly reached
-                    QIMsg Illegal_pkt = qichunk.Find(x => x.msgType == MsgType.CFG && x.dStartTime > idMsg.dStartTime);
+                    QIMsg Illegal_pkt = qichunk.Find(x => x.msgType == MsgType.Configuration && x.dStartTime > idMsg.dStartTime);
 
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_Packet, Illegal_pkt.GlobalPktIndex,Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         Illegal_Packet.UpdateTestResult(TestResult.Informative);
-                        Illegal_Packet.UpdateTestDesc("Tester sent CFG data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msecs));
+                        Illegal_Packet.UpdateTestDesc("Tester sent CFG data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(Illegal_Packet);
                         ObjComm.objhelper.VerifyIdentificationPacket(Ext_Bit_Field, idMsg, 1);
                         qITest.AddTest(Ext_Bit_Field);
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // This fallback runs when no SIG/ID/CFG sequence was captured, and it uses the
                     // CFG message length to find the packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_Packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.CFG));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Illegal_Packet, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Configuration));
                     qITest.AddTest(Illegal_Packet);
                 }
 
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> MessageElements = new List<StatusMessageElement>();
             // Status prompts stay up until one CFG packet has been received.
-            StatusMessageElement mse = new StatusMessageElement(MsgType.CFG, false,1);
+            StatusMessageElement mse = new StatusMessageElement(MsgType.Configuration, false,1);
             mse.strReceivedExpData = "Tester sent Configuration data packet.";
             mse.strNotreceivedExpData = "Tester yet to send Configuration data packet, please adjust the coil!";
             MessageElements.Add(mse);

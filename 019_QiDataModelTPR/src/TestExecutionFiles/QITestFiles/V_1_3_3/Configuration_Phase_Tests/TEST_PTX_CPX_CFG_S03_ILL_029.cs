@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.ADD_BSUT, CoilType.Primary);
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE_BSUT, CoilType.Primary);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE));
 
             }
 
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<QIMsg> qichunk = new List<QIMsg>();
                 // IDHi is included so the sequence search can find the WPID/hi packet after the
                 // identification packet.
-                List<MsgType> qIMsgIDs = new List<MsgType>() { MsgType.SIG, MsgType.MSG_ID, MsgType.IDHi };
+                List<MsgType> qIMsgIDs = new List<MsgType>() { MsgType.Signal_Strength, MsgType.Identification, MsgType.IDHi };
                 List<List<QIMsg>> lstOfSequences = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, qIMsgIDs);
                 QIMsg idMsg = null;
 
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     // if there is none, idMsg stays null.
                     foreach (List<QIMsg> qiMSgSeq in lstOfSequences)
                     {
-                        idMsg = qiMSgSeq.Find(x => x.msgType == MsgType.MSG_ID);
+                        idMsg = qiMSgSeq.Find(x => x.msgType == MsgType.Identification);
                         if (idMsg != null)
                         {
                             qichunk.AddRange(qiMSgSeq);
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (con1.ParamValue == 2330273 & Wpid.ParamValue == 21446)
                         {
                             Illegal_Packet.UpdateTestResult(TestResult.Informative);
-                            Illegal_Packet.UpdateTestDesc("Tester sent WPID data packet is " + con1.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msecs));
+                            Illegal_Packet.UpdateTestDesc("Tester sent WPID data packet is " + con1.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                             Illegal_Packet.UpdateTestDesc("Tester sent WPID packet with CRC value " + Wpid.ParamValue.ToString());
                             qITest.AddTest(Illegal_Packet);
                         }
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             // A mismatch makes only this sub-result inconclusive; the
                             // identification and T_terminate checks below still run.
                             Illegal_Packet.UpdateTestResult(TestResult.INCONCLUSIVE);
-                            Illegal_Packet.UpdateTestDesc("Tester sent WPID data packet is " + con1.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msecs));
+                            Illegal_Packet.UpdateTestDesc("Tester sent WPID data packet is " + con1.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                             Illegal_Packet.UpdateTestDesc("Tester sent WPID packet With CRC value " + Wpid.ParamValue.ToString());
                             qITest.AddTest(Illegal_Packet);
                         }

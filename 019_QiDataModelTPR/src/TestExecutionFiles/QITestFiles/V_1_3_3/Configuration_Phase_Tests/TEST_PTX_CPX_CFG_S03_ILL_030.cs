@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // Waits up to the one-minute limit for the status messages from AddStatusMsgs, so
                 // the capture holds the injected packet before it is stored.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._NONE_, CoilType.TX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TX));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             // The return value is always false; the outcome is recorded in the test result objects
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 List<MsgType> WPIDpacket = new List<MsgType>();
                 WPIDpacket.Add(MsgType.Q_DEMOD_ACK);
                 WPIDpacket.Add(MsgType.Notify);
-                WPIDpacket.Add(MsgType.WPID);               
+                WPIDpacket.Add(MsgType.WPID_MSB);               
                 List<List<QIMsg>> qIMsgs = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, WPIDpacket,-1,false);
                 QIMsg QdemodAckmsgID = null;
                 if (qIMsgs.Count > 0)
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     // If no sequence had a Notify, QdemodAckmsgID is still null here. The lambda
                     // then throws, which the catch below turns into a log entry.
-                    QIMsg Illegal_pkt = message.Find(x => x.msgType == MsgType.WPID && x.dStartTime > QdemodAckmsgID.dStartTime);
+                    QIMsg Illegal_pkt = message.Find(x => x.msgType == MsgType.WPID_MSB && x.dStartTime > QdemodAckmsgID.dStartTime);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qItest0, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -133,14 +133,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if ((WPID_val.ParamValue == 0x238EA1) &(WPID_val1.ParamValue == 21446))
                         {
                             qItest0.UpdateTestResult(TestResult.PASS);
-                            qItest0.UpdateTestDesc("Tester sent WPID data packet is " + WPID_val.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US));
+                            qItest0.UpdateTestDesc("Tester sent WPID data packet is " + WPID_val.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                             qItest0.UpdateTestDesc("Tester sent WPID packet With CRC value " + WPID_val1.ParamValue.ToString());
                             qITest.AddTest(qItest0);
                         }
                         else
                         {
                             qItest0.UpdateTestResult(TestResult.INCOMPLETE);
-                            qItest0.UpdateTestDesc("Tester sent WPID data packet is " + WPID_val.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US));
+                            qItest0.UpdateTestDesc("Tester sent WPID data packet is " + WPID_val.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                             qItest0.UpdateTestDesc("Tester sent WPID packet With CRC value " + WPID_val1.ParamValue.ToString());
                             qITest.AddTest(qItest0);
                         }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // T_terminate is taken from the coil voltage. A decoded End Power Transfer
                         // packet is used only when that assertion is missing. Both must start
                         // after the injected packet.
-                        AssersionMsg assersionMsgx = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.END_OF_POWER_TRANSFER && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assersionMsgx = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assersionMsgx != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest2, assersionMsgx, Illegal_pkt, testCase.m_MeasurementObj);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When the expected sequence never appears, termination is judged by the
                     // shared configuration-phase check, using the WPID message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qItest0, qIvalidationhelper, MsgType.WPID.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qItest0, qIvalidationhelper, MsgType.WPID_MSB.GetMsgLengthfromEnum());
                     qITest.AddTest(qItest0);
                 }
             }
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> elements = new List<StatusMessageElement>();
-            StatusMessageElement element1 = new StatusMessageElement(MsgType.WPID, false, 1, MsgDecodedEnum.WPID_AUTH_KEY);
+            StatusMessageElement element1 = new StatusMessageElement(MsgType.WPID_MSB, false, 1, MsgDecodedEnum.WPID_AUTH_KEY);
             element1.strReceivedExpData = "Tester sent WPID/lo data packet.";
             element1.strNotreceivedExpData = "Tester yet to send WPID/lo data packet, please adjust the coil!";
             elements.Add(element1);

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.INSERT_COIL, CoilType.TX);
                 ObjComm.Pol_UserInteractions(TestAction.RESET, CoilType.TX);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum._NONE_, CoilType.TX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TX));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return bRetStatus;
@@ -108,13 +108,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // PASS needs only that the packet was sent after the Notify; the payload
                         // is not compared.
                         qItest0.UpdateTestResult(TestResult.PASS);
-                        qItest0.UpdateTestDesc("Tester sent ADT/5o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US));
+                        qItest0.UpdateTestDesc("Tester sent ADT/5o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                         qITest.AddTest(qItest0);
                         ObjComm.objhelper.VerifyIdentificationPacket(qItest1, qIMsg: QdemodAckmsgID);
                         qITest.AddTest(qItest1);
                         // The coil-voltage measurement from the firmware assertion takes priority
                         // over the decoded End Power Transfer packet.
-                        AssersionMsg assersionMsgx = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.END_OF_POWER_TRANSFER && x.dStartTime > Illegal_pkt.dStartTime);
+                        AssersionMsg assersionMsgx = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);
                         if (assersionMsgx != null)
                         {
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(qItest2, assersionMsgx, Illegal_pkt, testCase.m_MeasurementObj);

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 List<QIMsg> lstIllegalpktSequence = new List<QIMsg>();
                 //1. check Illegaly sent Prop/5 packet
-                List<MsgType> lstillegal = new List<MsgType>() { MsgType.WPT_Link_Entry_Request, MsgType.ILL_CFG_Phase_Sent, MsgType.Prop_5 };
+                List<MsgType> lstillegal = new List<MsgType>() { MsgType.WPT_Link_Entry_Request, MsgType.ILL_CFG_Phase_Sent, MsgType.Proprietary_0x58 };
                 // The pattern runs link entry request, then the phase marker, then Prop/5, in that
                 // order.
                 List<List<QIMsg>> lstentry_samples = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, lstillegal, -1);
@@ -112,12 +112,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     // If no sequence held the marker, the list stays empty and this Find returns
                     // null, so the marker is never dereferenced; the start-time check keeps a
                     // Prop/5 that came before the marker from counting.
-                    var lstIllegalPktPermitFound = lstIllegalpktSequence.Find(x => x.msgType == MsgType.Prop_5 && x.dStartTime > qIMsg_PRE_ILL_CFG_sent_PktId.dStartTime);
+                    var lstIllegalPktPermitFound = lstIllegalpktSequence.Find(x => x.msgType == MsgType.Proprietary_0x58 && x.dStartTime > qIMsg_PRE_ILL_CFG_sent_PktId.dStartTime);
                     if (lstIllegalPktPermitFound != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_ILL_Prop5, lstIllegalPktPermitFound.GlobalPktIndex, lstIllegalPktPermitFound.dStartTime, lstIllegalPktPermitFound.dStopTime);
                         qITest_ILL_Prop5.UpdateTestResult(TestResult.Info);
-                        qITest_ILL_Prop5.UpdateTestDesc("Tester sent Prop/5 data packet at " + StaticHelpers.FormatTime(lstIllegalPktPermitFound.dStartTime, Units.s));
+                        qITest_ILL_Prop5.UpdateTestDesc("Tester sent Prop/5 data packet at " + StaticHelpers.FormatTime(lstIllegalPktPermitFound.dStartTime, Units.SECONDS));
                         qITest.AddTest(qITest_ILL_Prop5);
                         //Ext bit check
                         ObjComm.objhelper.VerifyIdentificationPacket(qITest_ExtCheck, qIMsg_PRE_ILL_CFG_sent_PktId, 0x01, -1, -1, 0);
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No complete sequence was found, so termination is checked using the Prop/5
                     // message length alone.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_ILL_Prop5, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Prop_5));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_ILL_Prop5, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_0x58));
                     qITest.AddTest(qITest_ILL_Prop5);
                 }
             }
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> lst_StatusMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement _lomeas = new StatusMessageElement(MsgType.Prop_5);
+            StatusMessageElement _lomeas = new StatusMessageElement(MsgType.Proprietary_0x58);
             _lomeas.strReceivedExpData = "Tester sent Prop/5 data packet.";
             _lomeas.strNotreceivedExpData = "Tester yet to send Prop/5 data packet, please adjust the coil!";
             lst_StatusMsgs.Add(_lomeas);

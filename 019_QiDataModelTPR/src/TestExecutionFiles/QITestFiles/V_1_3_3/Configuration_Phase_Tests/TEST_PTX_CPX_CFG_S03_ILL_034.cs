@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 List<QIMsg> lstIllegalpktSequence = new List<QIMsg>();
                 //1. check Illegaly sent ADT/6e packet
-                List<MsgType> lstillegal = new List<MsgType>() { MsgType.WPT_Link_Entry_Request, MsgType.ILL_CFG_Phase_Sent, MsgType.ADT_6E };
+                List<MsgType> lstillegal = new List<MsgType>() { MsgType.WPT_Link_Entry_Request, MsgType.ILL_CFG_Phase_Sent, MsgType.Auxiliary_Data_Transport_6_Even };
                 // Expected order is link entry request, phase marker, ADT/6e.
                 List<List<QIMsg>> lstentry_samples = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, lstillegal, -1);
                 QIMsg qIMsg_PRE_ILL_CFG_sent_PktId = null;
@@ -96,12 +96,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     // An empty sequence list makes this null, so the marker is not read; ADT/6e
                     // must start after the marker.
-                    var lstIllegalPktPermitFound = lstIllegalpktSequence.Find(x => x.msgType == MsgType.ADT_6E && x.dStartTime > qIMsg_PRE_ILL_CFG_sent_PktId.dStartTime);
+                    var lstIllegalPktPermitFound = lstIllegalpktSequence.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_6_Even && x.dStartTime > qIMsg_PRE_ILL_CFG_sent_PktId.dStartTime);
                     if (lstIllegalPktPermitFound != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_ILL_ADT6E, lstIllegalPktPermitFound.GlobalPktIndex, lstIllegalPktPermitFound.dStartTime, lstIllegalPktPermitFound.dStopTime);
                         qITest_ILL_ADT6E.UpdateTestResult(TestResult.Info);
-                        qITest_ILL_ADT6E.UpdateTestDesc("Tester sent ADT/6e data packet at " + StaticHelpers.FormatTime(lstIllegalPktPermitFound.dStartTime, Units.s));
+                        qITest_ILL_ADT6E.UpdateTestDesc("Tester sent ADT/6e data packet at " + StaticHelpers.FormatTime(lstIllegalPktPermitFound.dStartTime, Units.SECONDS));
                         qITest.AddTest(qITest_ILL_ADT6E);
                         //Ext bit check
                         ObjComm.objhelper.VerifyIdentificationPacket(qITest_ExtCheck, qIMsg_PRE_ILL_CFG_sent_PktId, 0x01, -1, -1, 0);
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Without a matched sequence, termination is judged from the ADT/6e message
                     // length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_ILL_ADT6E, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_6E));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_ILL_ADT6E, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_6_Even));
                     qITest.AddTest(qITest_ILL_ADT6E);
                 }
             }
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> lst_StatusMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement _lomeas = new StatusMessageElement(MsgType.ADT_6E);
+            StatusMessageElement _lomeas = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Even);
             _lomeas.strReceivedExpData = "Tester sent ADT/6e data packet.";
             _lomeas.strNotreceivedExpData = "Tester yet to send ADT/6e data packet, please adjust the coil!";
             lst_StatusMsgs.Add(_lomeas);

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 List<QIMsg> lstIllegalpktSequence = new List<QIMsg>();
                 //1. check Illegaly sent ADT/6o packet
-                List<MsgType> lstillegal = new List<MsgType>() { MsgType.WPT_Link_Entry_Request, MsgType.ILL_CFG_Phase_Sent, MsgType.ADT_6O };
+                List<MsgType> lstillegal = new List<MsgType>() { MsgType.WPT_Link_Entry_Request, MsgType.ILL_CFG_Phase_Sent, MsgType.Auxiliary_Data_Transport_6_Odd };
                 // Sequence must be link entry request, phase marker, then ADT/6o.
                 List<List<QIMsg>> lstentry_samples = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, lstillegal, -1);
                 QIMsg qIMsg_PRE_ILL_CFG_sent_PktId = null;
@@ -95,12 +95,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
                     }
                     // Null when no marker was found; only an ADT/6o after the marker counts.
-                    var lstIllegalPktPermitFound = lstIllegalpktSequence.Find(x => x.msgType == MsgType.ADT_6O && x.dStartTime > qIMsg_PRE_ILL_CFG_sent_PktId.dStartTime);
+                    var lstIllegalPktPermitFound = lstIllegalpktSequence.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_6_Odd && x.dStartTime > qIMsg_PRE_ILL_CFG_sent_PktId.dStartTime);
                     if (lstIllegalPktPermitFound != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_ILL_ADT6o, lstIllegalPktPermitFound.GlobalPktIndex, lstIllegalPktPermitFound.dStartTime, lstIllegalPktPermitFound.dStopTime);
                         qITest_ILL_ADT6o.UpdateTestResult(TestResult.Info);
-                        qITest_ILL_ADT6o.UpdateTestDesc("Tester sent ADT/6o data packet at " + StaticHelpers.FormatTime(lstIllegalPktPermitFound.dStartTime, Units.s));
+                        qITest_ILL_ADT6o.UpdateTestDesc("Tester sent ADT/6o data packet at " + StaticHelpers.FormatTime(lstIllegalPktPermitFound.dStartTime, Units.SECONDS));
                         qITest.AddTest(qITest_ILL_ADT6o);
                         //Ext bit check
                         ObjComm.objhelper.VerifyIdentificationPacket(qITest_ExtCheck, qIMsg_PRE_ILL_CFG_sent_PktId, 0x01, -1, -1, 0);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // Falls back to judging termination from the ADT/6o message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_ILL_ADT6o, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_6O));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qITest_ILL_ADT6o, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_6_Odd));
                     qITest.AddTest(qITest_ILL_ADT6o);
                 }
             }
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> lst_StatusMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement _lomeas = new StatusMessageElement(MsgType.ADT_6O);
+            StatusMessageElement _lomeas = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Odd);
             _lomeas.strReceivedExpData = "Tester sent ADT/6o data packet.";
             _lomeas.strNotreceivedExpData = "Tester yet to send ADT/6o data packet, please adjust the coil!";
             lst_StatusMsgs.Add(_lomeas);

@@ -33,8 +33,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 // The header byte is put in front of the payload here because UpdatePayload
                 // returns only the data bytes for the given message type.
-                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.Prop6);
-                List<byte> pktData = new List<byte>() { (byte)MsgType.Prop6 };
+                payload = ObjComm.objhelper.UpdatePayload((byte)MsgType.Proprietary_0x68);
+                List<byte> pktData = new List<byte>() { (byte)MsgType.Proprietary_0x68 };
                 pktData.AddRange(payload);
                 ObjComm.StartTestCase_V_1_3(6, CoilType.Power, SectionID.SEC_04_SEND_IDENTIFICATION_PACKET, false, true, pktData);
                 ObjComm.Pol_UserInteractions(TestAction.Prompt, CoilType.Power);
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 List<QIMsg> IllegalPackets = new List<QIMsg>();
 
-                List <MsgType> msgtype = new List<MsgType>() { MsgType.Q, MsgType.Identification,MsgType.Prop6};
+                List <MsgType> msgtype = new List<MsgType>() { MsgType.Q, MsgType.Identification,MsgType.Proprietary_0x68};
                 // The expected capture is a Q packet, then identification, then the Prop/6 packet
                 // the tester injects.
                 List<List<QIMsg>> lstQIdataMsgs = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, msgtype);
@@ -108,13 +108,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     // The packet must start after identification, so an earlier Prop/6 in the same
                     // sequence is not counted.
-                    QIMsg Illegal_pkt = IllegalPackets.Find(_ => _.msgType == MsgType.Prop6 && _.dStartTime > identification_msg.dStartTime);
+                    QIMsg Illegal_pkt = IllegalPackets.Find(_ => _.msgType == MsgType.Proprietary_0x68 && _.dStartTime > identification_msg.dStartTime);
 
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestPktTermination, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         TestPktTermination.UpdateTestResult(TestResult.PASS);
-                        TestPktTermination.UpdateTestDesc("Tester sent Prop/6 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli));
+                        TestPktTermination.UpdateTestDesc("Tester sent Prop/6 data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(TestPktTermination);
                         // The Ext bit field is checked on the identification packet, not on the
                         // injected packet.
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestPktTermination, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Prop6));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(TestPktTermination, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Proprietary_0x68));
                     qITest.AddTest(TestPktTermination);
                 }
             }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> StatusMessageelements = new List<StatusMessageElement>(); ;
             // A single expected element: one Prop/6 packet from the tester ends the wait.
-            StatusMessageElement Prop6Obj = new StatusMessageElement(MsgType.Prop6, false, 1, MsgDecodedEnum.BRIVATRA_CCHBSTM_READ_B, new int?());
+            StatusMessageElement Prop6Obj = new StatusMessageElement(MsgType.Proprietary_0x68, false, 1, MsgDecodedEnum.BRIVATRA_CCHBSTM_READ_B, new int?());
 
             #region StatusMessageElement_Description
             Prop6Obj.strReceivedExpData = "Tester sent Prop/6 data packet.";

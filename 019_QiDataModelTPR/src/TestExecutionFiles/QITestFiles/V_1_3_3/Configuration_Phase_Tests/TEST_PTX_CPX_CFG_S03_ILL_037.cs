@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             {
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TestPktTermination, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                                 TestPktTermination.UpdateTestResult(TestResult.PASS);
-                                TestPktTermination.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli));
+                                TestPktTermination.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                                 // The injected packet is checked against the expected field values
                                 // given here, and its manufacturer code is checked against
                                 // mancode.

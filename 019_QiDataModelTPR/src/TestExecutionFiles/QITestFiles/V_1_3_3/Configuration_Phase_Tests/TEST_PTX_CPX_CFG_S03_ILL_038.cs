@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(TestPktTermination, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         TestPktTermination.UpdateTestResult(TestResult.PASS);
-                        TestPktTermination.UpdateTestDesc("Tester sent ADT/7e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli));
+                        TestPktTermination.UpdateTestDesc("Tester sent ADT/7e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         qITest.AddTest(TestPktTermination);
                         // The Ext bit check is done on the transmitter's identification packet.
                         ObjComm.objhelper.VerifyIdentificationPacket(ExtBitfield, identification_msg);

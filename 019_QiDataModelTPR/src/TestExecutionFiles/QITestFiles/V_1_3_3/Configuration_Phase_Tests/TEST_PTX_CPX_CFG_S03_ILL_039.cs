@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         StaticHelpers.Map_TestResult_Index_Timing(qITestExecuted, Illegal_pkt.GlobalPktIndex,Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITestExecuted.UpdateTestResult(TestResult.PASS);
-                        qITestExecuted.UpdateTestDesc("Tester sent ADT/7o data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
+                        qITestExecuted.UpdateTestDesc("Tester sent ADT/7o data packet at " + AppFrameWork.StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                         qITest.AddTest(qITestExecuted);
                         // The identification bit field is read from the Attach packet, not from
                         // the illegal packet.

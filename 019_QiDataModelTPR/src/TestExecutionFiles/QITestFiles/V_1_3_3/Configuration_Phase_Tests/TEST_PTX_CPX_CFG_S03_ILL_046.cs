@@ -25,7 +25,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // The frame the tester sends is the header byte followed by the payload built for
                 // that header.
                 pkt.AddRange(ObjComm.objhelper.UpdatePayload((byte)randomPacket.First()));
-                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx_SPEC_A4WP, SectionID.Cfg_Phase, false, true, pkt);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.PTx_SPEC_A4WP, SectionID.Configuration_Phase, false, true, pkt);
                 //startTestcase,trigger test equipment to follow LPP and start streaming messages
                 ObjComm.Pol_UserInteractions(TestAction.STARTLPP, CoilType.PTx_SPEC_A4WP);
 
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Detectpacket, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         Detectpacket.UpdateTestResult(TestResult.PASS);
-                        Detectpacket.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.S));
+                        Detectpacket.UpdateTestDesc("Tester sent Reserved data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                         qITest.AddTest(Detectpacket);
                         ObjComm.objhelper.VerifyIdentificationPacket(IDPacketsent, QIMsgextId);
                         qITest.AddTest(IDPacketsent);

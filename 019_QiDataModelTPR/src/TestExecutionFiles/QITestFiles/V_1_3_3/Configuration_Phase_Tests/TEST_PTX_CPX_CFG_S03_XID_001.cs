@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // The 0, 0 arguments choose the phase instance passed to GetExpectedQIphase. The
                 // illegal-packet tests pass 0, 1 here instead.
-                QIPhaseControl CfgPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Cfg, 0, 0, MsgType.Configuration);
+                QIPhaseControl CfgPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Configuration);
 
                 if (CfgPhase != null)
                 {
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
                     // Validate Ext bit field
 
-                    QIMsg expCfgpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CfgPhase, MsgType.ID);
+                    QIMsg expCfgpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CfgPhase, MsgType.Identification);
                     // iExplength 1 is the expected length handed to the identification check,
                     // which tests the Ext bit. A null expCfgpkt goes straight to the helper
                     // without a check here.
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         test_report_3.Map_TestResult_Index_Timing(xidPkt.GlobalPktIndex, xidPkt.dStartTime, xidPkt.dStopTime);
                         test_report_3.UpdateTestResult(TestResult.PASS);
 
-                        test_report_3.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(xidPkt.dStartTime, Units.microsecond));
+                        test_report_3.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(xidPkt.dStartTime, Units.MICRO));
 
                         qITest.AddTest(test_report_3, true);
                     }

@@ -84,16 +84,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // Power transfer phase instance 1 is requested. If the transmitter ends power
                 // correctly after the illegal CE, no such phase exists and validation goes to the
                 // else branch.
-                QIPhaseControl PwrTxPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PwrTransfer, 0, 1);
+                QIPhaseControl PwrTxPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 1);
                 if (PwrTxPhase != null)
                 {
 
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PwrTxPhase, MsgType.ControlError);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PwrTxPhase, MsgType.Control_Error);
                     if (Illegal_pkt != null) // Pass -> received correct packet 
                     {
                         test_report_1.Map_TestResult_Index_Timing(Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         test_report_1.UpdateTestResult(TestResult.PASS);
-                        test_report_1.UpdateTestDesc("Tester sent CE data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microsecond));
+                        test_report_1.UpdateTestDesc("Tester sent CE data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                         qITest.AddTest(test_report_1, true);
 
                         // The termination evidence must come after the start of the illegal
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     // No power transfer phase is the expected path here. The helper judges
                     // termination during configuration, using the CE message length to find the
                     // illegal packet.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ControlError));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Control_Error));
                     qITest.AddTest(test_report_1, true);
 
                 }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> listofSME = new List<StatusMessageElement>();
 
-            StatusMessageElement sme1 = new StatusMessageElement(MsgType.ControlError
+            StatusMessageElement sme1 = new StatusMessageElement(MsgType.Control_Error
                 , false, 1, MsgDecodedEnum.ExtendedIDBit);
             sme1.strReceivedExpData = "Tester sent CE data packet.";
             sme1.strNotreceivedExpData = "Tester yet to send CE data packet, please adjust the coil!";

@@ -80,14 +80,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 double dTterminate = 0.0d;
                 // Configuration phase instance 1 is required. Without it the tester is considered
                 // never to have reached configuration, which is reported as not supported.
-                QIPhaseControl CfgPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Cfg, 0, 1);
+                QIPhaseControl CfgPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1);
                 
               
                 if (CfgPhase != null)
                 {
                     // The pattern SS, ID, SS is a normal ping, an identification packet, and then
                     // the illegal SS that replaces the next expected packet.
-                    List<MsgType> types = new List<MsgType>() { MsgType.SignalStrength, MsgType.ID, MsgType.SignalStrength };
+                    List<MsgType> types = new List<MsgType>() { MsgType.Signal_Strength, MsgType.Identification, MsgType.Signal_Strength };
 
                     List<List<QIMsg>> illegalMsgSequence = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs,
                         types);
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Only the last matching sequence is used. The illegal packet is the SS
                         // that starts after that sequence's ID entry at index 1, not the first SS.
-                        QIMsg Illegal_pkt = illegalMsgSequence.Last().Find(x => x.msgType == MsgType.SignalStrength && x.dStartTime > illegalMsgSequence.Last()[1].dStartTime);
+                        QIMsg Illegal_pkt = illegalMsgSequence.Last().Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > illegalMsgSequence.Last()[1].dStartTime);
                         if (Illegal_pkt != null) // Pass -> received correct packet 
                         {
                             test_report_1.Map_TestResult_Index_Timing(Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -108,12 +108,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             if (token.DecodedVal == 0xE2)
                             {
                                 test_report_1.UpdateTestResult(TestResult.PASS);
-                                test_report_1.UpdateTestDesc("Tester sent SS data packet with payload as 0x" + token.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microsecond));
+                                test_report_1.UpdateTestDesc("Tester sent SS data packet with payload as 0x" + token.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                             }
                             else
                             {
                                 test_report_1.UpdateTestResult(TestResult.BrivatraNotSupported);
-                                test_report_1.UpdateTestDesc("Tester sent SS data packet with payload as 0x" + token.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microsecond));
+                                test_report_1.UpdateTestDesc("Tester sent SS data packet with payload as 0x" + token.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                             }
 
                             qITest.AddTest(test_report_1, true);
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // When the SS, ID, SS sequence is missing, termination is judged from the
                         // configuration capture, using the SignalStrength message length.
-                        ObjComm.objhelper.ValidateIllegalPacketsTermination(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.SignalStrength));
+                        ObjComm.objhelper.ValidateIllegalPacketsTermination(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Signal_Strength));
 
                         qITest.AddTest(test_report_1, true);
                     }
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> listofSME = new List<StatusMessageElement>();
 
-            StatusMessageElement sme1 = new StatusMessageElement(MsgType.SignalStrength
+            StatusMessageElement sme1 = new StatusMessageElement(MsgType.Signal_Strength
                 , false, 1, MsgDecodedEnum.ExtendedIDBit);
             sme1.strReceivedExpData = "Tester sent SS data packet.";
             sme1.strNotreceivedExpData = "Tester yet to send SS data packet, please adjust the coil!";

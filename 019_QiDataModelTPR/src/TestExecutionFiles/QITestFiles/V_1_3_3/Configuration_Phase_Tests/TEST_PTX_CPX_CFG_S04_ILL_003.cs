@@ -80,11 +80,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 double dTterminate = 0.0d;
                 // Despite its name, CfgPhase holds power transfer phase instance 1. When it is
                 // absent, the else branch judges termination inside configuration instead.
-                QIPhaseControl CfgPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PwrTransfer, 0, 1);
+                QIPhaseControl CfgPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 1);
 
                 if (CfgPhase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CfgPhase, MsgType.EPT);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CfgPhase, MsgType.End_Power_Transfer);
                     if (Illegal_pkt != null) // Pass -> received correct packet 
                     {
                         test_report_1.Map_TestResult_Index_Timing(Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (token.DecodedVal == 0x0)
                         {
                             test_report_1.UpdateTestResult(TestResult.PASS);
-                            test_report_1.UpdateTestDesc("Tester sent EPT/null data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.microsecond));
+                            test_report_1.UpdateTestDesc("Tester sent EPT/null data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO));
                         }
                         else
                         {
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // The EPT message length is how the helper finds the illegal packet in the
                     // configuration capture.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.EPT));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(test_report_1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.End_Power_Transfer));
 
                     qITest.AddTest(test_report_1, true);
                 }
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> listofSME = new List<StatusMessageElement>();
 
-            StatusMessageElement sme1 = new StatusMessageElement(MsgType.EPT
+            StatusMessageElement sme1 = new StatusMessageElement(MsgType.End_Power_Transfer
                 , false, 1, MsgDecodedEnum.ExtendedIDBit);
             sme1.strReceivedExpData = "Tester sent EPT data packet.";
             sme1.strNotreceivedExpData = "Tester yet to send EPT data packet, please adjust the coil!";

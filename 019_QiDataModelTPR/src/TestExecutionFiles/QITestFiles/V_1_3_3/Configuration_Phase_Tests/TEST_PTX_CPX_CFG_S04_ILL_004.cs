@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // The 1 asks for a single RP8 inside the configuration phase found above. A
                     // null result means the tester never sent it, and only step 1 is reported.
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_expIPhase, MsgType.RP8,1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_expIPhase, MsgType._8_bit_Received_Power,1);
                     if (Illegal_pkt != null)
                     {
                         var _enumPayload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Optimal_Coil_Current);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         else
                         {
                             var _nextEndPkt = qIvalidationhelper.qIMsgs
-                            .Find(x => x.msgType == MsgType.EPT && x.dStartTime > Illegal_pkt.dStartTime);
+                            .Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);
 
                             if (_nextEndPkt != null)
                             {
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no configuration phase found, the whole check is handed to the shared
                     // helper with the RP8 length, and only step 1 is reported.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType.RP8.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType._8_bit_Received_Power.GetMsgLengthfromEnum());
                     qITest.AddTest(ComplianceStep1);
 
                 }
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> _stats = new List<StatusMessageElement>()
             {
                 // STAT1
-                new StatusMessageElement(MsgType.RP8,false,1,MsgDecodedEnum.Any_MsgByte_0)
+                new StatusMessageElement(MsgType._8_bit_Received_Power,false,1,MsgDecodedEnum.Any_MsgByte_0)
                 {
                     strReceivedExpData="Tester sent RP8 data packet.",
                     strNotreceivedExpData="Tester yet to send RP8 data packet, please adjust the coil!"

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // A null result means no CHS was found in the configuration phase, so only
                     // step 1 is recorded, as Informational.
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_expIPhase, MsgType.CHS, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_expIPhase, MsgType.Charge_Status, 1);
                     if (Illegal_pkt != null)
                     {
                         var _enumPayload = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Power_Class);
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         else
                         {
                             var _nextEndPkt = qIvalidationhelper.qIMsgs
-                            .Find(x => x.msgType == MsgType.EPT && x.dStartTime > Illegal_pkt.dStartTime);
+                            .Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);
 
                             if (_nextEndPkt != null)
                             {
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // When no configuration phase is found, the shared helper checks termination
                     // using the CHS length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType.CHS.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType.Charge_Status.GetMsgLengthfromEnum());
                     qITest.AddTest(ComplianceStep1);
 
                 }
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> _stats = new List<StatusMessageElement>()
             {
                 // STAT1
-                new StatusMessageElement(MsgType.CHS,false,1,MsgDecodedEnum.Any_MsgByte_0)
+                new StatusMessageElement(MsgType.Charge_Status,false,1,MsgDecodedEnum.Any_MsgByte_0)
                 {
                     strReceivedExpData="Tester sent CHS data packet.",
                     strNotreceivedExpData="Tester yet to send CHS data packet, please adjust the coil!"

@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // A null result records only step 1, as Informational; T_terminate is not
                     // measured.
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_expIPhase, MsgType.GRQ ,1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_expIPhase, MsgType.General_Request ,1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ComplianceStep1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         else
                         {
                             var _nextEndPkt = qIvalidationhelper.qIMsgs
-                            .Find(x => x.msgType == MsgType.EPT && x.dStartTime > Illegal_pkt.dStartTime);
+                            .Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);
 
                             if (_nextEndPkt != null)
                             {
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Falls back to the shared termination check with the GRQ length when the
                     // capability phase is missing.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType.GRQ.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType.General_Request.GetMsgLengthfromEnum());
                     qITest.AddTest(ComplianceStep1);
 
                 }
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> _stats = new List<StatusMessageElement>()
             {
                 // STAT1
-                new StatusMessageElement(MsgType.GRQ,false,1,MsgDecodedEnum.Any_MsgByte_0)
+                new StatusMessageElement(MsgType.General_Request,false,1,MsgDecodedEnum.Any_MsgByte_0)
                 {
                     strReceivedExpData="Tester sent GRQ/cap data packet.",
                     strNotreceivedExpData="Tester yet to send GRQ/cap data packet, please adjust the coil!"

@@ -108,14 +108,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // false, the negotiation phase is searched instead.
                 var _phase = Phase_Type.GetConfiguration_Phase;
                 if(!ObjComm.objhelper.VerifyBPPProfileForC3TPR())
-                    _phase = Phase_Type.Negotiation_Phase;
+                    _phase = Phase_Type.Negotiation_phase;
 
                 // This overwrites the QIPhaseControl created just above, so a null here still
                 // reaches the fallback branch.
                 _expIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, _phase, 0);
                 if (_expIPhase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_expIPhase, MsgType.NEGO,1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(_expIPhase, MsgType.Renegotiate,1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ComplianceStep1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         else
                         {
                             var _nextEndPkt = qIvalidationhelper.qIMsgs
-                            .Find(x => x.msgType == MsgType.EPT && x.dStartTime > Illegal_pkt.dStartTime);
+                            .Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);
 
                             if (_nextEndPkt != null)
                             {
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 else
                 {
                     // The shared helper uses the NEGO length when the chosen phase is not found.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType.NEGO.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(ComplianceStep1, qIvalidationhelper, MsgType.Renegotiate.GetMsgLengthfromEnum());
                     qITest.AddTest(ComplianceStep1);
 
                 }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> _stats = new List<StatusMessageElement>()
             {
                 // STAT1
-                new StatusMessageElement(MsgType.NEGO,false,1,MsgDecodedEnum.Any_MsgByte_0)
+                new StatusMessageElement(MsgType.Renegotiate,false,1,MsgDecodedEnum.Any_MsgByte_0)
                 {
                     strReceivedExpData="Tester sent NEGO data packet.",
                     strNotreceivedExpData="Tester yet to send NEGO data packet, please adjust the coil!"

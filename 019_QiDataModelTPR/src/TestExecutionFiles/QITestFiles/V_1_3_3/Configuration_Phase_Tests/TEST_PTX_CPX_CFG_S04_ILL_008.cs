@@ -82,12 +82,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         {
 
                             Test1.UpdateTestResult(TestResult.Info);
-                            Test1.UpdateTestDesc("Tester sent DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US), -1);
+                            Test1.UpdateTestDesc("Tester sent DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO), -1);
                         }
                         else
                         {
                             Test1.UpdateTestResult(TestResult.NotAvailable);
-                            Test1.UpdateTestDesc("Tester unable to send DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US), -1);
+                            Test1.UpdateTestDesc("Tester unable to send DSR data packet with payload as 0xFF at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO), -1);
                         }
                         qITest.AddTest(Test1, true);
                         // The firmware PKR_START assertion is preferred as the termination point;

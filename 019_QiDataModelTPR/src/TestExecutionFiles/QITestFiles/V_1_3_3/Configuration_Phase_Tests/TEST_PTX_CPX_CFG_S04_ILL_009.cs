@@ -19,8 +19,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 // The payload is kept in a field; the header byte must come first in the pattern,
                 // followed by this payload.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT1E);
-                List<byte> pattern = new List<byte>() {(byte)MsgType.ADT1E };
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_1_Even);
+                List<byte> pattern = new List<byte>() {(byte)MsgType.Auxiliary_Data_Transport_1_Even };
                 pattern.AddRange(payload);
                 ObjComm.StartTestCase_V_1_3((byte)8, CoilType.TPR_MP1, (SectionID)8, false, true, pattern, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.QI_POWERUP, CoilType.TPR_MP1, true, true, false);
@@ -60,14 +60,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 if (Q3Packets != null)
                 {
                     // Check whether any illegal packets are transmitted
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Q3Packets, MsgType.ADT1E, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Q3Packets, MsgType.Auxiliary_Data_Transport_1_Even, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // No payload check is made here, so any ADT/1e packet found counts as
                         // sent.
                         Test1.UpdateTestResult(TestResult.Info);
-                        Test1.UpdateTestDesc("Tester sent ADT/1e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US), -1);
+                        Test1.UpdateTestDesc("Tester sent ADT/1e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO), -1);
                         qITest.AddTest(Test1, true);
 
                         // PKR_START from the firmware is preferred; the FOD ping packet is the
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
 
                     // Without the phase, only Test1 is checked, using the ADT/1e message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.ADT1E.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.Auxiliary_Data_Transport_1_Even.GetMsgLengthfromEnum());
                     qITest.AddTest(Test1, true);
                 }
             }
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> smElements = new List<StatusMessageElement>();
             // The variable name is reused from the DSR test but holds the ADT/1e element.
-            StatusMessageElement DSR = new StatusMessageElement(MsgType.ADT1E, false, (int)COMPLIANCE.MANDATORY, MsgDecodedEnum.NONE);
+            StatusMessageElement DSR = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_1_Even, false, (int)COMPLIANCE.MANDATORY, MsgDecodedEnum.NONE);
             DSR.strReceivedExpData = "Tester sent ADT/1e data packet.";
             DSR.strNotreceivedExpData = "Tester yet to send ADT/1e data packet, please adjust the coil!";
             smElements.Add(DSR);

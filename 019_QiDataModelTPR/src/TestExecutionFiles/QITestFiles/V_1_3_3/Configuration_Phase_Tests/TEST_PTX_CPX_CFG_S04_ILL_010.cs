@@ -19,8 +19,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 // The payload comes from the helper for the ADT/1o type and is appended after its
                 // header byte.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT1O);
-                List<byte> pattern = new List<byte>() { (byte)MsgType.ADT1O };
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_1_Odd);
+                List<byte> pattern = new List<byte>() { (byte)MsgType.Auxiliary_Data_Transport_1_Odd };
                 pattern.AddRange(payload);
                 ObjComm.StartTestCase_V_1_3((byte)8, CoilType.TPR_MP1, (SectionID)8, false, true, pattern, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.QI_POWERUP, CoilType.TPR_MP1, true, true, false);
@@ -60,13 +60,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 if (Q3Packets != null)
                 {
                     // Check whether any illegal packets are transmitted
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Q3Packets, MsgType.ADT1O, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Q3Packets, MsgType.Auxiliary_Data_Transport_1_Odd, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Test1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Any ADT/1o packet found counts as sent; its payload is not checked.
                         Test1.UpdateTestResult(TestResult.Info);
-                        Test1.UpdateTestDesc("Tester sent ADT/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US), -1);
+                        Test1.UpdateTestDesc("Tester sent ADT/1o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO), -1);
                         qITest.AddTest(Test1, true);
 
                         // Firmware PKR_START is preferred; the FOD ping packet is the fallback for
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
 
                     // Without the phase, the length-based check runs on Test1 only.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.ADT1O.GetMsgLengthfromEnum());
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(Test1, qIvalidationhelper, MsgType.Auxiliary_Data_Transport_1_Odd.GetMsgLengthfromEnum());
                     qITest.AddTest(Test1, true);
                 }
             }
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             List<StatusMessageElement> smElements = new List<StatusMessageElement>();
             // The variable name is reused but holds the ADT/1o element.
-            StatusMessageElement DSR = new StatusMessageElement(MsgType.ADT1O, false, (int)COMPLIANCE.MANDATORY, MsgDecodedEnum.NONE);
+            StatusMessageElement DSR = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_1_Odd, false, (int)COMPLIANCE.MANDATORY, MsgDecodedEnum.NONE);
             DSR.strReceivedExpData = "Tester sent ADT/1o data packet.";
             DSR.strNotreceivedExpData = "Tester yet to send ADT/1o data packet, please adjust the coil!";
             smElements.Add(DSR);

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         if (Decodedmsg.DecodedVal == 0x01)
                         {
                             Test1.UpdateTestResult(TestResult.Info);
-                            Test1.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + Decodedmsg.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.US), -1);
+                            Test1.UpdateTestDesc("Tester sent SRQ data packet with request as 0x" + Decodedmsg.ParamValue.ToString("X") + "at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO), -1);
                         }
                         else
                         {

@@ -105,10 +105,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QIMsg Illegal_pkt;
                 // Looks for a configuration phase in the capture. If none is found, the else
                 // branch falls back to a check based on packet length.
-                QIPhaseControl phasectrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 1);
+                QIPhaseControl phasectrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1);
                 if (phasectrl != null)
                 {
-                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phasectrl, MsgType.FOD, 1);
+                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phasectrl, MsgType.FOD_Status, 1);
                     if (Illegal_pkt != null)
                     {
                         QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.FOD_PAYLOAD);
@@ -165,7 +165,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No configuration phase was found, so termination is judged from the captured
                     // messages using the expected FOD message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD_Status));
                     qITest.AddTest(v1, true);
                 }
             }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
             StatusMessageElement Att_startMsg;
-            Att_startMsg = new StatusMessageElement(MsgType.FOD, false, 1, MsgDecodedEnum.TX_MSG_INDEX);
+            Att_startMsg = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.TX_MSG_INDEX);
             Att_startMsg.strReceivedExpData = "Tester sent FOD/qf data packet.";
             Att_startMsg.strNotreceivedExpData = "Tester yet to send FOD/qf data packet, please adjust the coil!";
 

@@ -93,10 +93,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QIMsg Illegal_pkt;
                 // The ADC packet is looked for inside the negotiation phase, not the configuration
                 // phase.
-                QIPhaseControl phasectrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 1);
+                QIPhaseControl phasectrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 1);
                 if (phasectrl != null)
                 {
-                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phasectrl, MsgType.ADC, 1);
+                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phasectrl, MsgType.Auxiliary_Data_Control, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(v1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // No negotiation phase was captured, so termination is judged from the ADC
                     // message length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Control));
                     qITest.AddTest(v1, true);
 
                 }
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
             StatusMessageElement Att_startMsg;
-            Att_startMsg = new StatusMessageElement(MsgType.ADC, false, 1, MsgDecodedEnum.TX_MSG_INDEX);
+            Att_startMsg = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, 1, MsgDecodedEnum.TX_MSG_INDEX);
             Att_startMsg.strReceivedExpData = "Tester sent ADC/auth data packet.";
             Att_startMsg.strNotreceivedExpData = "Tester yet to send ADC/auth data packet, please adjust the coil!";
 

@@ -94,10 +94,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 QIMsg Illegal_pkt;
                 // ADT packets are searched for in the negotiation phase.
-                QIPhaseControl phasectrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 1);
+                QIPhaseControl phasectrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 1);
                 if (phasectrl != null)
                 {
-                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phasectrl, MsgType.ADT_2e, 1);
+                    Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phasectrl, MsgType.Auxiliary_Data_Transport_2_Even, 1);
                     if (Illegal_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(v1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // Without a negotiation phase, the check falls back to the ADT_2e message
                     // length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_2e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(v1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_2_Even));
                     qITest.AddTest(v1, true);
                 }
             }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
             StatusMessageElement Att_startMsg;
-            Att_startMsg = new StatusMessageElement(MsgType.ADT_2e, false, 1, MsgDecodedEnum.TX_MSG_INDEX);
+            Att_startMsg = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_2_Even, false, 1, MsgDecodedEnum.TX_MSG_INDEX);
             Att_startMsg.strReceivedExpData = "Tester sent ADT/2e data packet.";
             Att_startMsg.strNotreceivedExpData = "Tester yet to send ADT/2e data packet, please adjust the coil!";
 

@@ -28,8 +28,8 @@ using System.Collections.Generic;
             {
                 // UpdatePayload fills the shared payload field. The packet sent is the ADT4o
                 // header byte followed by that payload.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT4o);
-                List<byte> ADT4o = new List<byte> { (byte)MsgType.ADT4o };  
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_4_Odd);
+                List<byte> ADT4o = new List<byte> { (byte)MsgType.Auxiliary_Data_Transport_4_Odd };  
                 ADT4o.AddRange(payload);             
                 ObjComm.StartTestCase_V_1_3(8, CoilType.A10, SectionID.A4, false, true, ADT4o, false, -1, true, 0, false, false);
 
@@ -82,11 +82,11 @@ using System.Collections.Generic;
 
                     // The illegal packet is looked up only inside the first CONFIGURATION phase.
                     // If that phase is missing, the shared termination check runs instead.
-                    QIPhaseControl pxCpxPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, 0, 1);
+                    QIPhaseControl pxCpxPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1);
 
                     if (pxCpxPhase != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pxCpxPhase, MsgType.ADT4o);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pxCpxPhase, MsgType.Auxiliary_Data_Transport_4_Odd);
 
                         if (Illegal_pkt != null)
                         {
@@ -141,7 +141,7 @@ using System.Collections.Generic;
                     else
                     {
                         ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTR,
-                        qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT4o));
+                        qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_4_Odd));
                         qITest.AddTest(qiTR, true);
                     }
                 }
@@ -161,7 +161,7 @@ using System.Collections.Generic;
         {
             List<StatusMessageElement> eDecodeVariable = new List<StatusMessageElement>();
 
-            StatusMessageElement stmsgs = new StatusMessageElement(MsgType.ADT4o, false, 1, MsgDecodedEnum.VALIDATION_STATUS);
+            StatusMessageElement stmsgs = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Odd, false, 1, MsgDecodedEnum.VALIDATION_STATUS);
             stmsgs.strReceivedExpData = "Tester sent ADT/4o data packet.";
             stmsgs.strNotreceivedExpData = "Tester yet to send ADT/4o data packet, please adjust the coil!";
 

@@ -76,7 +76,7 @@ using System.Collections.Generic;
 
                     // The packet is looked up in the first NEGOTIATION phase, although the test
                     // sits under the configuration tests.
-                    QIPhaseControl pxCpxPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 1);
+                    QIPhaseControl pxCpxPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 1);
 
                     if (pxCpxPhase != null)
                     {

@@ -74,7 +74,7 @@ using System.Collections.Generic;
                     QITestResult qiTR1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2);
 
                     // The packet is looked up in the first NEGOTIATION phase.
-                    QIPhaseControl pxCpxPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 1);
+                    QIPhaseControl pxCpxPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 1);
 
                     if (pxCpxPhase != null)
                     {

@@ -26,8 +26,8 @@ using System.Collections.Generic;
             {
                 // The packet is the ADT5e header byte followed by the payload from UpdatePayload,
                 // which is stored in the shared field.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT5e);
-                List<byte> ADT5e = new List<byte> { (byte)MsgType.ADT5e };  
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_5_Even);
+                List<byte> ADT5e = new List<byte> { (byte)MsgType.Auxiliary_Data_Transport_5_Even };  
                 ADT5e.AddRange(payload);             
                 ObjComm.StartTestCase_V_1_3(8, CoilType.A10, SectionID.A4, false, true, ADT5e, false, -1, true, 0, false, false);
 
@@ -76,11 +76,11 @@ using System.Collections.Generic;
 
                     // The packet is looked up in the first CONFIGURATION phase. If that phase is
                     // missing, the shared termination check runs instead.
-                    QIPhaseControl pxCpxPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, 0, 1);
+                    QIPhaseControl pxCpxPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1);
 
                     if (pxCpxPhase != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pxCpxPhase, MsgType.ADT5e);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pxCpxPhase, MsgType.Auxiliary_Data_Transport_5_Even);
 
                         if (Illegal_pkt != null)
                         {
@@ -129,7 +129,7 @@ using System.Collections.Generic;
                     else
                     {
                         ObjComm.objhelper.ValidateIllegalPacketsTermination(qiTR,
-                        qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT5e));
+                        qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_5_Even));
                         qITest.AddTest(qiTR, true);
                     }
                 }
@@ -148,7 +148,7 @@ using System.Collections.Generic;
         {
             List<StatusMessageElement> eDecodeVariable = new List<StatusMessageElement>();
 
-            StatusMessageElement stmsgs = new StatusMessageElement(MsgType.ADT5e, false, 1, MsgDecodedEnum.VALIDATION_STATUS);
+            StatusMessageElement stmsgs = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Even, false, 1, MsgDecodedEnum.VALIDATION_STATUS);
             stmsgs.strReceivedExpData = "Tester sent ADT/5e data packet.";
             stmsgs.strNotreceivedExpData = "Tester yet to send ADT/5e data packet, please adjust the coil!";
 

@@ -25,13 +25,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // length and the status message.
                 List<byte> initreqdata = new List<byte>() { 0x57 };
                 initreqdata.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3(8, CoilType.Rx, SectionID.S04, false, true, initreqdata, false, -1, true, 0, false, false, -1, QISpecVersion.v11);
+                ObjComm.StartTestCase_V_1_3(8, CoilType.Rx, SectionID.S04, false, true, initreqdata, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_1);
                 ObjComm.Pol_UserInteractions(TestAction.PTx_Act, CoilType.Rx, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.CPx_Act, CoilType.Rx, true, true);
                 // Waits up to one minute for the packet before taking the capture.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // ValidateTest reads only index 0; an empty list becomes Could_not_validate.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Rx));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Rx));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retStatus;
@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult qiTest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2);
                 double cmp_tmp = 0;
                 // If the phase is missing, the generic termination check is used instead.
-                QIPhaseControl ph = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.FWAMusgdet, 0, 1, MsgType.unknown);
+                QIPhaseControl ph = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.FWAMusgdet, 0, 1, MsgType.Unknown);
                 if (ph != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ph, MsgType.Detached, 1);
@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         // Pass here records only the sending; compliance is judged by T_terminate.
                         qiTest.UpdateTestResult(TestResult.PASS);
-                        qiTest.UpdateTestDesc("Tester sent ADT/5o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s), -1);
+                        qiTest.UpdateTestDesc("Tester sent ADT/5o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS), -1);
                         qITest.AddTest(qiTest,true);
                         // Detaches before the packet start are ignored, so only a later removal of
                         // power is measured.
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             catch (Exception e)
             {
                 // Logged only; the method returns false either way.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + e);
             }
             return eflg;
         }

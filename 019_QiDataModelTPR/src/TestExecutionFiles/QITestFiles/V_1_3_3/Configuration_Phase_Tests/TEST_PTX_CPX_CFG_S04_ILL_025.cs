@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // The header-plus-payload bytes go into StartTestCase_V_1_3 as the data the tester
                 // sends; changing the header byte changes which packet type the validation must
                 // look for.
-                ObjComm.StartTestCase_V_1_3(8, CoilType.Rx, SectionID.S04, false, true, initreqdata, false, -1, true, 0, false, false, -1, QISpecVersion.v11);
+                ObjComm.StartTestCase_V_1_3(8, CoilType.Rx, SectionID.S04, false, true, initreqdata, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_1);
                 ObjComm.Pol_UserInteractions(TestAction.PTx_Act, CoilType.Rx, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.CPx_Act, CoilType.Rx, true, true);
                 // Waits up to a minute for the status messages from AddStatusMsgs, so the capture
@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added, and ValidateTest reads index 0, so an unselected case
                 // leaves the list empty and is reported as Could_not_validate.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Rx));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Rx));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retStatus;
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 double cmp_tmp = 0;
                 // When no phase of this type is found, the else branch hands the whole capture to
                 // the generic illegal-packet termination check.
-                QIPhaseControl ph = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.FWAMusgdet, 0, 1, MsgType.unknown);
+                QIPhaseControl ph = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.FWAMusgdet, 0, 1, MsgType.Unknown);
                 if (ph != null)
                 {
                     // The type searched for here must match the type in AddStatusMsgs, or the wait
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // Pass here only records that the packet was sent; the compliance verdict
                         // comes from the T_terminate sub-test.
                         qiTest.UpdateTestResult(TestResult.PASS);
-                        qiTest.UpdateTestDesc("Tester sent ADT/6e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s), -1);
+                        qiTest.UpdateTestDesc("Tester sent ADT/6e data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS), -1);
                         qITest.AddTest(qiTest, true);
                         // A detach assertion from the coil-voltage stream is preferred, and only
                         // detaches that start after the illegal packet count, so an earlier detach
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 // Exceptions are only logged; the parent result keeps whatever sub-tests were
                 // added before the failure.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + e);
             }
             return eflg;
         }

@@ -26,13 +26,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // together, or the wait and validation look for a packet that was never sent.
                 List<byte> initreqdata = new List<byte>() { 0x67 };
                 initreqdata.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3(8, CoilType.Rx, SectionID.S04, false, true, initreqdata, false, -1, true, 0, false, false, -1, QISpecVersion.v11);
+                ObjComm.StartTestCase_V_1_3(8, CoilType.Rx, SectionID.S04, false, true, initreqdata, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_1);
                 ObjComm.Pol_UserInteractions(TestAction.PTx_Act, CoilType.Rx, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.CPx_Act, CoilType.Rx, true, true);
                 // Waits for up to one minute for the _3u packet before taking the capture.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // ValidateTest uses only index 0; an empty list yields Could_not_validate.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Rx));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Rx));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retStatus;
@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 double cmp_tmp = 0;
                 // If the phase is missing, the generic termination check runs on the full capture
                 // instead.
-                QIPhaseControl ph = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.FWAMusgdet, 0, 1, MsgType.unknown);
+                QIPhaseControl ph = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.FWAMusgdet, 0, 1, MsgType.Unknown);
                 if (ph != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ph, MsgType._3u, 1);
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // Pass marks only that the packet was sent; the termination sub-test
                         // decides compliance.
                         qiTest.UpdateTestResult(TestResult.PASS);
-                        qiTest.UpdateTestDesc("Tester sent ADT/6o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s), -1);
+                        qiTest.UpdateTestDesc("Tester sent ADT/6o data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS), -1);
                         qITest.AddTest(qiTest, true);
                         // Only detaches after the packet start are considered, so power removal
                         // before the packet is not credited.
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             catch (Exception e)
             {
                 // Errors are logged, not rethrown, and the method still returns false.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + e);
             }
             return eflg;
         }

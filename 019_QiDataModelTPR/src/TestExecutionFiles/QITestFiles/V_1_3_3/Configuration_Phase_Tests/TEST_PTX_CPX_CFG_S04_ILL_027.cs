@@ -35,13 +35,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // Sent as the configuration-phase data, replacing the regular identification
                 // packet.
-                ObjComm.StartTestCase_V_1_3(8, CoilType.Rx, SectionID.S04, false, true, initreqdata, false, -1, true, 0, false, false, -1, QISpecVersion.v11);
+                ObjComm.StartTestCase_V_1_3(8, CoilType.Rx, SectionID.S04, false, true, initreqdata, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_1);
                 ObjComm.Pol_UserInteractions(TestAction.PTx_Act, CoilType.Rx, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.CPx_Act, CoilType.Rx, true, true);
                 // Waits up to one minute for the identification packet declared in AddStatusMsgs.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only index 0 is validated later; a skipped case leaves the list empty.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Rx));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Rx));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retStatus;
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // Unlike the auxiliary-data cases, this looks up the one-way configuration phase
                 // with different index arguments, and the packet lookup below uses index 2.
-                QIPhaseControl ph = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CfgPhase_OneWay, 0,2, MsgType.unknown);
+                QIPhaseControl ph = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CfgPhase_OneWay, 0,2, MsgType.Unknown);
                 if (ph != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ph, MsgType._71, 2);
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // The field checks are applied to the captured packet before the
                         // manufacturer code is compared.
                         ObjComm.objhelper.VerifyIdentificationPacket(qiTest, Illegal_pkt, -1, 3,1,0);
-                        qiTest.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s), -1);
+                        qiTest.UpdateTestDesc("Tester sent ID data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS), -1);
                         // Compares against the value drawn in ExecuteTestcase, so validation is
                         // only meaningful on the same instance that ran the execution.
                         ObjComm.objhelper.VerifyManufacturerCode(qiTest, mancode, Illegal_pkt);
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             catch (Exception e)
             {
                 // Logged only; sub-tests added before the exception remain on the parent.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + e);
             }
             return eflg;
         }

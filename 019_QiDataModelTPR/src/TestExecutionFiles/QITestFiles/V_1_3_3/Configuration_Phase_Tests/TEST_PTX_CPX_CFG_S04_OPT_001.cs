@@ -48,8 +48,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             // helper is added, and ValidateTest reports NA.
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.StartTestCase_V_1_3((byte)Phase_Type.CFG, CoilType.PTx, SectionID.PROP,
-                    false, true, TestSeq, true, 4, true, 0, false, false, -1, QISpecVersion.v1_3);
+                ObjComm.StartTestCase_V_1_3((byte)Phase_Type.Identification_And_Configuration_Phase, CoilType.PTx, SectionID.PROP,
+                    false, true, TestSeq, true, 4, true, 0, false, false, -1, QISpecVersion.V_1_3);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceCoilOnPTX, CoilType.PTx, true);
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoilFromPTX, CoilType.PTx, true);
                 // This waits for the status elements from AddStatusMsgs. The update count is
@@ -93,14 +93,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // This finds the configuration phase where the tester's control error data packet
                 // should appear. If it is missing, sTest1 fails, but the packet order is still
                 // checked from the raw message list in the else branch.
-                QIPhaseControl qIStartTimeqiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG,0, 0, 0);
+                QIPhaseControl qIStartTimeqiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase,0, 0, 0);
                 if (qIStartTimeqiPhase != null)
                 {
                     QIMsg ExpectedMessage = ObjComm.objhelper.GetExpectedPacketfromPhase(qIStartTimeqiPhase, MsgType.PXDa, 1);
                     if (ExpectedMessage != null)
                     {
                         sTest1.UpdateTestResult(TestResult.PASS);
-                        sTest1.UpdateTestDesc("Tester sent Control Error packet at " + StaticHelpers.FormatTime(ExpectedMessage.dStartTime, Units.millisec), -1);
+                        sTest1.UpdateTestDesc("Tester sent Control Error packet at " + StaticHelpers.FormatTime(ExpectedMessage.dStartTime, Units.MILLI), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sTest1, ExpectedMessage.GlobalPktIndex, ExpectedMessage.dStartTime, ExpectedMessage.dStopTime);
                     }
                     else
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // this list and the prompts in AddStatusMsgs must change with it.
                         List<MsgType> expectedqimsgTypes = new List<MsgType>
                         {
-                            MsgType.ID, MsgType.PhaseTransition, randomProps.First(),randomReserved.First(),
+                            MsgType.Identification, MsgType.PhaseTransition, randomProps.First(),randomReserved.First(),
                             MsgType.PhaseTransition, randomReserved.Last(), randomProps.Last(), MsgType.PhaseTransition,
                             MsgType.PCHPA
                         };
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     qITest.AddTest(sTest1);
                     List<MsgType> expectedqimsgTypes = new List<MsgType>
                     {
-                        MsgType.ID, MsgType.PhaseTransition, randomProps.First(),randomReserved.First(),
+                        MsgType.Identification, MsgType.PhaseTransition, randomProps.First(),randomReserved.First(),
                         MsgType.PhaseTransition, randomReserved.Last(), randomProps.Last(), MsgType.PhaseTransition,
                         MsgType.PCHPA
                     };

@@ -71,10 +71,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult Configsubtestcase = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration packet", 3);
 
                 double tterminate = 0;
-                QIPhaseControl PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TransferPhase, 0, 2, MsgType.PowerControlHoldOff);
+                QIPhaseControl PTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.TransferPhase, 0, 2, MsgType.Power_Control_Hold_off);
                 if (PTPhase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PTPhase, MsgType.PowerControlHoldOff, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PTPhase, MsgType.Power_Control_Hold_off, 1);
                     if (Illegal_pkt != null)
                     {
                         #region 1 PCH validation
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // after the start of the hold-off packet. Example: an assertion 21 ms
                         // after the packet stop gives 21 ms, which passes because it is within 28
                         // ms.
-                        AssersionMsg AssertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == MsgType.EndPowerTransfer && x.dStartTime > Illegal_pkt.dStartTime));
+                        AssersionMsg AssertMsg = qIvalidationhelper.FWassersionMsgs.Find(x => (x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime));
                         if (AssertMsg != null)
                         {
                             tterminate = AssertMsg.dStartTime - Illegal_pkt.dStopTime;
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             // end-of-data packet of the next configuration phase. resppkt is not
                             // null-checked, so a missing packet throws and ends the remaining
                             // subtests in the catch.
-                            QIPhaseControl PCHresp_Confphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, PTPhase.index, 1, MsgType.StartBit);
+                            QIPhaseControl PCHresp_Confphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PTPhase.index, 1, MsgType.StartBit);
                             if (PCHresp_Confphase != null)
                             {
                                 QIMsg resppkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PCHresp_Confphase, MsgType.EndOfData, 1);
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             statusMsgEle.strNotreceivedExpData = "Tester yet to enter Configuration with BSUT, please adjust the coil!";
             statusMsg.Add(statusMsgEle);
 
-            StatusMessageElement statusMsgEle1 = new StatusMessageElement(MsgType.PowerControlHoldOff, false, 2, MsgDecodedEnum.FWAssertion, null);
+            StatusMessageElement statusMsgEle1 = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 2, MsgDecodedEnum.FWAssertion, null);
             statusMsgEle1.strReceivedExpData = "Tester sent PCH data packet.";
             statusMsgEle1.strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!";
             statusMsg.Add(statusMsgEle1);

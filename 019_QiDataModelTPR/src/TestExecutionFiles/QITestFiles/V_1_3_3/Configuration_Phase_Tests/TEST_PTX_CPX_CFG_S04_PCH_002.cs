@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             {
                 // The first argument selects the tester scenario for this case; the sibling cases
                 // use 12, 13 and 14, so each class must keep its own number.
-                ObjComm.StartTestCase_V_1_3(11, CoilType.Primary, SectionID.POWER_TRANSFER_PHASE, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion._1_3_3);
+                ObjComm.StartTestCase_V_1_3(11, CoilType.Primary, SectionID.Power_Transfer_Phase, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion._1_3_3);
                 // The coil is reset and the BSUT detached before capture, so the captured messages
                 // start from a clean attach.
                 ObjComm.Pol_UserInteractions(TestAction.CoilReset, CoilType.Primary, true, true, false);
@@ -96,10 +96,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // LastOrDefault takes the most recent matching configuration phase, so earlier
                 // aborted attempts in the capture are ignored.
-                QIPhaseControl ConfigPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Config, (int)ConfigPackets.PacketBeforeCFG_Zero, (int)MsgDetails_Variant2_Star126300.PCH_var2_start).LastOrDefault();
+                QIPhaseControl ConfigPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, (int)ConfigPackets.PacketBeforeCFG_Zero, (int)MsgDetails_Variant2_Star126300.PCH_var2_start).LastOrDefault();
                 if (ConfigPhase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ConfigPhase, MsgType.PCH, (int)MsgDetails_Variant2_Star126300.PCH_var2_end);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ConfigPhase, MsgType.Power_Control_Hold_off, (int)MsgDetails_Variant2_Star126300.PCH_var2_end);
                     if (Illegal_pkt != null)
                     {
                         // The hold-off value is checked against the 101 mW setting the tester is
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 Ttermtest.UpdateTestResult(TestResult.PASS);
                                 // The measurement is stored in milliseconds, so 0.020 s is
                                 // recorded as 20.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TTERMINATE, BSutresponsepacket?.dStartTime.ToString(), ttermvalue * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_terminate, BSutresponsepacket?.dStartTime.ToString(), ttermvalue * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Ttermtest, BSutresponsepacket.GlobalPktIndex, BSutresponsepacket.dStartTime, Illegal_pkt.dStopTime);
                                 qITest.AddTest(Ttermtest, false);
                             }
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     // peak-to-peak crossover on the trace instead of to the
                                     // asserted event.
                                     ttermvalue = Crossover - Illegal_pkt.dStopTime;
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TTERMINATE, Illegal_pkt?.dStopTime.ToString(), ttermvalue * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_terminate, Illegal_pkt?.dStopTime.ToString(), ttermvalue * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Ttermtest, BSutresponsepacket.GlobalPktIndex, Crossover, Illegal_pkt.dStopTime);
                                     if (ttermvalue > 28e-3)
                                     {
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                         {
                             //Expected to exit entire PTX, so wait for start of next config phase adn check for errors
-                            var Nextcompletephase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transmit, ConfigPhase.index, 1, MsgType.NULL_PKT);
+                            var Nextcompletephase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transmit, ConfigPhase.index, 1, MsgType.NONE);
                             // With no collapse event the BSUT should have left power transfer
                             // entirely, so the next power-transmit phase after this configuration
                             // phase is searched for instead.
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 {
                                     Ttermtest.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(ttermvalue, Units.mS));
                                     Ttermtest.UpdateTestResult(TestResult.PASS);
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TTERMINATE, bsutresponse?.dStartTime.ToString(), ttermvalue * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_terminate, bsutresponse?.dStartTime.ToString(), ttermvalue * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Ttermtest, bsutresponse.GlobalPktIndex, bsutresponse.dStartTime, Illegal_pkt.dStopTime);
                                     qITest.AddTest(Ttermtest, false);
                                 }
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     if (avrgvalue > 0)
                                     {
                                         ttermvalue = Crossover - Illegal_pkt.dStopTime;
-                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TTERMINATE, Illegal_pkt?.dStopTime.ToString(), ttermvalue * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
+                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_terminate, Illegal_pkt?.dStopTime.ToString(), ttermvalue * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(Ttermtest, bsutresponse.GlobalPktIndex, Crossover, Illegal_pkt.dStopTime);
                                         if (ttermvalue > 28e-3)
                                         {
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     }
 
                     //test to validate CFG message
-                    var Configpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ConfigPhase, MsgType.CFG, (int)MsgDetails_Variant2_Star126300.CFG_var2_start);
+                    var Configpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ConfigPhase, MsgType.Configuration, (int)MsgDetails_Variant2_Star126300.CFG_var2_start);
                     if (Configpkt != null)
                     {
                         CFGtest.UpdateTestDesc("Tester sent Configuration packet");
@@ -282,13 +282,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> MsgsLst = new List<StatusMessageElement>();
-            StatusMessageElement Configphase = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.Start, null)
+            StatusMessageElement Configphase = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.Start, null)
             {
                 strReceivedExpData = "Tester entered configuration phase with BSUT.",
                 strNotreceivedExpData = "Tester yet to enter Configuration with BSUT, please adjust the coil!"
             };
             MsgsLst.Add(Configphase);
-            StatusMessageElement ochPkt = new StatusMessageElement(MsgType.PCH, false, 2, MsgDecodedEnum.Start, null)
+            StatusMessageElement ochPkt = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 2, MsgDecodedEnum.Start, null)
             {
                 strReceivedExpData = "Tester sent PCH data packet.",
                 strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!"

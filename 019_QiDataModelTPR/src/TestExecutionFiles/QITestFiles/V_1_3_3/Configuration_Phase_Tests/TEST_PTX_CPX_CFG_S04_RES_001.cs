@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             ObjComm.Start_Service(testCase.TestId, null, false, (int)Modulecontrolid.Config);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.StartTestCase_V_1_3(12, CoilType.Primary, SectionID.POWER_TRANSFER_PHASE, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion._1_3_3);
+                ObjComm.StartTestCase_V_1_3(12, CoilType.Primary, SectionID.Power_Transfer_Phase, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion._1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.CoilReset, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.DetachBSUT, CoilType.Primary, true, true, false);
                 // Waits up to two minutes, longer than the hold-off case, for the status step from
@@ -79,12 +79,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 #region Verify power phase with 2*CE Msg
                 // First confirms that any power transfer phase was reached before looking for the
                 // one with two control error packets.
-                QIPhaseControl pwrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transmit, (int)ConfigPackets.Packetat_0, 0, MsgType.NULL_PKT);
+                QIPhaseControl pwrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transmit, (int)ConfigPackets.Packetat_0, 0, MsgType.NONE);
                 if (pwrPhase != null)
                 {
                     // The count 2 requires the power phase to contain a second control error
                     // packet; a phase with only one leaves this null and the case fails.
-                    QIPhaseControl CEpwrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transmit, (int)ConfigPackets.Packetat_0, 2, MsgType.CE);
+                    QIPhaseControl CEpwrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transmit, (int)ConfigPackets.Packetat_0, 2, MsgType.Control_Error);
                     if (CEpwrPhase != null)
                     {
                         Configtest.UpdateTestResult(TestResult.PASS);
@@ -92,10 +92,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         qITest.AddTest(Configtest, true);
                         // The Configuration packet is taken from the configuration phase that
                         // precedes the matched power phase, so it is the one that led into it.
-                        var configphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Config, CEpwrPhase.index);
+                        var configphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, CEpwrPhase.index);
                         if (configphase != null)
                         {
-                            var config = ObjComm.objhelper.GetExpectedPacketfromPhase(configphase, MsgType.CFG, 1);
+                            var config = ObjComm.objhelper.GetExpectedPacketfromPhase(configphase, MsgType.Configuration, 1);
                             if (config != null)
                             {
                                 // Each call checks a single field and passes -1 for the rest; this
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> MsgsLst = new List<StatusMessageElement>();
-            StatusMessageElement Configphase = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Start, null)
+            StatusMessageElement Configphase = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Start, null)
             {
                 strReceivedExpData = "Tester established communication with BSUT, Monitor for second CE packet.",
                 strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!"

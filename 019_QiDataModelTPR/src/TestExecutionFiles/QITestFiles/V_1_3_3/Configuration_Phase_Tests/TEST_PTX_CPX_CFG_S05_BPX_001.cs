@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             ObjComm.Start_Service(testCase.TestId.ToString(), null, false, (int)Modulecontrolid.Config);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.StartTestCase_V_1_3(13, CoilType.Primary, SectionID.POWER_TRANSFER_PHASE, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion._1_3_3);
+                ObjComm.StartTestCase_V_1_3(13, CoilType.Primary, SectionID.Power_Transfer_Phase, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion._1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.CoilReset, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.DetachBSUT, CoilType.Primary, true, true, false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // Finds the first power transmit phase from the start of the capture; the message
                 // count is checked separately below.
-                QIPhaseControl CEpwrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transmit, (int)ConfigPackets.Packetat_0, 1, MsgType.NULL_PKT);
+                QIPhaseControl CEpwrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transmit, (int)ConfigPackets.Packetat_0, 1, MsgType.NONE);
                 if (CEpwrPhase != null)
                 {
                     Phasetest.UpdateTestResult(TestResult.PASS);
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> MsgsLst = new List<StatusMessageElement>();
-            StatusMessageElement Configphase = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Start, null)
+            StatusMessageElement Configphase = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Start, null)
             {
                 strReceivedExpData = "Tester established communication with BSUT, Monitor for second CE packet.",
                 strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!"

@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             ObjComm.Start_Service(testCase.TestId.ToString(), null, false, (int)Modulecontrolid.Config);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.StartTestCase_V_1_3(14, CoilType.Primary, SectionID.POWER_TRANSFER_PHASE, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion._1_3_3);
+                ObjComm.StartTestCase_V_1_3(14, CoilType.Primary, SectionID.Power_Transfer_Phase, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion._1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.CoilReset, CoilType.Primary, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.DetachBSUT, CoilType.Primary, true, true, false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -102,8 +102,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     }
                     //Get the configreserved packet
-                    var config = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Config, Pwrphase.index);
-                    var QIconfig = ObjComm.objhelper.GetExpectedPacketfromPhase(config, MsgType.CFG, 1);
+                    var config = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Pwrphase.index);
+                    var QIconfig = ObjComm.objhelper.GetExpectedPacketfromPhase(config, MsgType.Configuration, 1);
                     if (QIconfig != null)
                     {
                         // Only the third field is checked, for the value 1; the -1 entries skip
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> MsgsLst = new List<StatusMessageElement>();
-            StatusMessageElement Configphase = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Start, null)
+            StatusMessageElement Configphase = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Start, null)
             {
                 strReceivedExpData = "Tester established communication with BSUT.",
                 strNotreceivedExpData = "Tester yet to establish communication with BSUT, please adjust the coil!"

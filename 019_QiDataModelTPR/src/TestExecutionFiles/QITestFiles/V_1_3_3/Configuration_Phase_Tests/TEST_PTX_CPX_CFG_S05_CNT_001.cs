@@ -69,10 +69,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult ConfigurationTest = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify configuration packet", 1);
                 QITestResult Tterminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 3);
                 double termintetime = 0;
-                QIPhaseControl BSUT_Configuration_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration);
+                QIPhaseControl BSUT_Configuration_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (BSUT_Configuration_phase != null)
                 {
-                    QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(BSUT_Configuration_phase, MsgType.CFG);
+                    QIMsg CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(BSUT_Configuration_phase, MsgType.Configuration);
                     if (CFG != null)
                     {
                         ObjComm.objhelper.VerifyConfigurationPacket(ConfigurationTest, CFG, 1);
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Tterminate, QT_12_PKT.GlobalPktIndex, QT_12_PKT.dStartTime, CFG.dStopTime);
                                 // termintetime is in seconds and is multiplied by 1000 because the
                                 // unit prefix given is milli.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPTerminate, QT_12_PKT?.dStartTime.ToString(), termintetime * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPTerminate, QT_12_PKT?.dStartTime.ToString(), termintetime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                                 Tterminate.UpdateTestResult(TestResult.PASS);
                                 qITest.AddTest(Tterminate, true);
 
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     termintetime = crossingtime - CFG.dStopTime;
                                     // Both fallbacks record the measurement under the CFG stop
                                     // time, not under the packet that ended the transfer.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPTerminate, CFG?.dStopTime.ToString(), termintetime * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPTerminate, CFG?.dStopTime.ToString(), termintetime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                                     // Times are in seconds, so 0.028 is the 28 mS limit. A value
                                     // exactly at the limit passes.
                                     if (termintetime > 0.028)
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 {
                                     Tterminate.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime((termintetime), Units.mS) + " Limit is <=28 mS");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Tterminate, QT05PKT.GlobalPktIndex, QT05PKT.dStartTime, CFG.dStopTime);
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPTerminate, QT05PKT?.dStartTime.ToString(), termintetime * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPTerminate, QT05PKT?.dStartTime.ToString(), termintetime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                                     Tterminate.UpdateTestResult(TestResult.PASS);
                                     qITest.AddTest(Tterminate, true);
 
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     if (avg > 0)
                                     {
                                         termintetime = crossingtime - CFG.dStopTime;
-                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPTerminate, CFG?.dStopTime.ToString(), termintetime * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
+                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPTerminate, CFG?.dStopTime.ToString(), termintetime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                                         if (termintetime > 0.028)
                                         {
                                             Tterminate.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(termintetime, Units.mS) + " Limit is <=28 mS");
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             List<StatusMessageElement> status = new List<StatusMessageElement>();
             // A single element waits for one CFG packet. The text shown to the operator changes
             // depending on whether it has been received.
-            StatusMessageElement cfgElement = new StatusMessageElement(AppFrameWork.MsgType.CFG, false, 1, MsgDecodedEnum.SendCFGPacket);
+            StatusMessageElement cfgElement = new StatusMessageElement(AppFrameWork.MsgType.Configuration, false, 1, MsgDecodedEnum.SendCFGPacket);
             cfgElement.strReceivedExpData = "Tester sent Configuration packet.";
             cfgElement.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             status.Add(cfgElement);

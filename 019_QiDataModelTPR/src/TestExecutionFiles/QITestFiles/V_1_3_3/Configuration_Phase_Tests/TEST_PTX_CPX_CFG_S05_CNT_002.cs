@@ -110,14 +110,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // Must stay in step with the order the payloads are built in ExecuteTestcase and
                 // with the random picks made there.
                 List<MsgType> ExpectedSequenceofQImsgs = new List<MsgType>() {
-                                    MsgType.ID, MsgType.PCH,
+                                    MsgType.Identification, MsgType.Power_Control_Hold_off,
                                     randomProps.First(),
                                     randomReserved.First(),
-                                    MsgType.PCH,
+                                    MsgType.Power_Control_Hold_off,
                                     randomReserved.Last() ,
                                     randomProps.Last() ,
-                                    MsgType.PCH,MsgType.PCH,
-                                    MsgType.CFG
+                                    MsgType.Power_Control_Hold_off,MsgType.Power_Control_Hold_off,
+                                    MsgType.Configuration
                 };
                 ReceivedQIMsgSequence = ObjComm.objhelper.GetQImsgSequencefromList(qIvalidationhelper.qIMsgs, ExpectedSequenceofQImsgs, out ActualQIMsgSequence);
                 // Only an exact match in length counts as the sequence being sent; a partial match
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                     /* corresponding packet : Configuration packet */
 
-                    QIMsg CFG = ReceivedQIMsgSequence.Find(x => x.msgType == MsgType.CFG);
+                    QIMsg CFG = ReceivedQIMsgSequence.Find(x => x.msgType == MsgType.Configuration);
                     if (CFG != null)
                     {
                         ObjComm.objhelper.VerifyConfigurationPacket(II_StaticPrimAck, CFG);
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 III_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(III_StaticPrimAck, assertion_msg.GlobalPktIndex, assertion_msg.dStartTime, CFG.dStopTime);
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Measurement_Tterminate, assertion_msg?.dStartTime.ToString(), t_Terminate * 1000, Measurement_Unit.time, Measurement_Unit_Prefix.milli));
-                                III_StaticPrimAck.UpdateTestDesc("Measured T_terminate value is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
+                                III_StaticPrimAck.UpdateTestDesc("Measured T_terminate value is " + t_Terminate.FormatTime(Units.MILLI) + " Limit is <=28 mS", -1);
                                 qITest.AddTest(III_StaticPrimAck, true);
                             }
                             else
@@ -169,13 +169,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                                     if (t_Terminate > 0.028)
                                     {
-                                        III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
+                                        III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.MILLI) + " Limit is <=28 mS", -1);
                                         III_StaticPrimAck.UpdateTestResult(TestResult.FAIL);
 
                                     }
                                     else
                                     {
-                                        III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
+                                        III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.MILLI) + " Limit is <=28 mS", -1);
                                         III_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                                     }
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(III_StaticPrimAck, assertion_msg.GlobalPktIndex, assertion_msg.dStartTime, CFG.dStopTime);
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         III_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(III_StaticPrimAck, Ng_Or_Sn.GlobalPktIndex, Ng_Or_Sn.dStartTime, CFG.dStopTime);
                                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Measurement_Tterminate, Ng_Or_Sn?.dStartTime.ToString(), t_Terminate * 1000, Measurement_Unit.time, Measurement_Unit_Prefix.milli));
-                                        III_StaticPrimAck.UpdateTestDesc("Measured T_terminate value is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
+                                        III_StaticPrimAck.UpdateTestDesc("Measured T_terminate value is " + t_Terminate.FormatTime(Units.MILLI) + " Limit is <=28 mS", -1);
                                         qITest.AddTest(III_StaticPrimAck, true);
                                     }
                                     else
@@ -221,13 +221,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                                             if (t_Terminate > 0.028)
                                             {
-                                                III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
+                                                III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.MILLI) + " Limit is <=28 mS", -1);
                                                 III_StaticPrimAck.UpdateTestResult(TestResult.FAIL);
 
                                             }
                                             else
                                             {
-                                                III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.Milliseconds) + " Limit is <=28 mS", -1);
+                                                III_StaticPrimAck.UpdateTestDesc("Measured T_terminate is " + t_Terminate.FormatTime(Units.MILLI) + " Limit is <=28 mS", -1);
                                                 III_StaticPrimAck.UpdateTestResult(TestResult.PASS);
                                             }
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(III_StaticPrimAck, Ng_Or_Sn.GlobalPktIndex, Ng_Or_Sn.dStartTime, CFG.dStopTime);
@@ -301,7 +301,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> Msgs = new List<StatusMessageElement>();
-            StatusMessageElement ID_StaticPrimAck = new StatusMessageElement(MsgType.PCH, false, 1);
+            StatusMessageElement ID_StaticPrimAck = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1);
             ID_StaticPrimAck.strReceivedExpData = "Tester sent PCH packet.";
             ID_StaticPrimAck.strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!";
             Msgs.Add(ID_StaticPrimAck);
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             randomReserved_StaticPrimAck.strReceivedExpData = $"Tester sent {randomReserved.First()} packet.";
             randomReserved_StaticPrimAck.strNotreceivedExpData = $"Tester yet to send {randomReserved.First()} packet, please adjust the coil!";
             Msgs.Add(randomReserved_StaticPrimAck);
-            StatusMessageElement ID1_StaticPrimAck = new StatusMessageElement(MsgType.PCH, false, 4);
+            StatusMessageElement ID1_StaticPrimAck = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 4);
             ID1_StaticPrimAck.strReceivedExpData = "Tester sent PCH packet.";
             ID1_StaticPrimAck.strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!";
             Msgs.Add(ID1_StaticPrimAck);
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             randomProp_StaticPrimAck1.strReceivedExpData = $"Tester sent {randomProps.Last()} packet.";
             randomProp_StaticPrimAck1.strNotreceivedExpData = $"Tester yet to send {randomProps.Last()} packet, please adjust the coil!";
             Msgs.Add(randomProp_StaticPrimAck1);
-            StatusMessageElement ID2_StaticPrimAck = new StatusMessageElement(MsgType.PCH, false, 7);
+            StatusMessageElement ID2_StaticPrimAck = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 7);
             ID2_StaticPrimAck.strReceivedExpData = "Tester sent PCH packet.";
             ID2_StaticPrimAck.strNotreceivedExpData = "Tester yet to send PCH packet, please adjust the coil!";
             Msgs.Add(ID2_StaticPrimAck);

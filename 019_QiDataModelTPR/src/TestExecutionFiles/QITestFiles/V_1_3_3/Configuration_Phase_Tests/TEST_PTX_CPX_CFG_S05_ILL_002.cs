@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         var config_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Conn_Check_Transaction, Illegal_Packet_Phase.index);
                         if (config_Phase != null)
                         {
-                            var CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(config_Phase, MsgType.CFG, 1);
+                            var CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(config_Phase, MsgType.Configuration, 1);
                             if (CFG != null)
                             {
                                 // The packet right after CFG must be the illegal packet itself;
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> Msgs = new List<StatusMessageElement>();
-            StatusMessageElement CFG_StaticPrimAck = new StatusMessageElement(MsgType.CFG, false, 1);
+            StatusMessageElement CFG_StaticPrimAck = new StatusMessageElement(MsgType.Configuration, false, 1);
             CFG_StaticPrimAck.strReceivedExpData = "Tester sent Configuration packet.";
             CFG_StaticPrimAck.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             Msgs.Add(CFG_StaticPrimAck);

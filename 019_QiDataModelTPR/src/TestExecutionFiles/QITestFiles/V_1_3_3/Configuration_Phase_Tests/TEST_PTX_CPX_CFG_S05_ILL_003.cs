@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // configuration packet.
                 QIAdditionalTCs = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.GRQ_0x1F_attach, -1);
                 //Create an entry in result
-                ObjComm.StartTestCase_V_1_3(17, CoilType.BaseUnderTest, SectionID.COIL_BASE_0x009, false, true, QIAdditionalTCs, false, -1, true, default(byte), false, false, -1,QISpecVersion.v1_3);
+                ObjComm.StartTestCase_V_1_3(17, CoilType.BaseUnderTest, SectionID.COIL_BASE_0x009, false, true, QIAdditionalTCs, false, -1, true, default(byte), false, false, -1,QISpecVersion.V_1_3);
                 // Detaching and then attaching again makes the base start a fresh power transfer,
                 // so the capture holds a new configuration phase.
                 ObjComm.Pol_UserInteractions(TestAction.Detach, CoilType.BaseUnderTest, true, true);
@@ -84,10 +84,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult t3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration Packet", 3);
                 // Takes the first configuration phase. If none is found, the else branch at the
                 // end checks for termination on the illegal packet length.
-                QIPhaseControl CFGphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type._Config, 0, 1, MsgType.Undefined);
+                QIPhaseControl CFGphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1, MsgType.Unknown);
                 if (CFGphase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGphase, MsgType.GeneralRequest, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGphase, MsgType.General_Request, 1);
                     if (Illegal_pkt != null)
                     {
                         // The configuration packet is searched in the power phase that comes
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 }
                 else
                 {
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(t1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.GeneralRequest));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(t1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.General_Request));
                     qITest.AddTest(t1, true);
                 }
             }
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             stmelespecReq.strReceivedExpData = "Tester sent Configuration packet.";
             stmelespecReq.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             statusMgsLst.Add(stmelespecReq);
-            var stmelspStatcpk = new StatusMessageElement(MsgType.GeneralRequest, false, 2, MsgDecodedEnum.GenericResponseCodeDataPkt);
+            var stmelspStatcpk = new StatusMessageElement(MsgType.General_Request, false, 2, MsgDecodedEnum.GenericResponseCodeDataPkt);
             stmelspStatcpk.strReceivedExpData = "Tester sent General Request data packet.";
             stmelspStatcpk.strNotreceivedExpData = "Tester yet to send General Request data packet, please adjust the coil!";
             statusMgsLst.Add(stmelspStatcpk);

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 // packet to the configuration packet.
                 QIAdditionalTCs = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.FOD_0x22_attach, -1);
                 //Create an entry in result
-                ObjComm.StartTestCase_V_1_3(17, CoilType.BaseUnderTest, SectionID.COIL_BASE_0x009, false, true, QIAdditionalTCs, false, -1, true, default(byte), false, false, -1,QISpecVersion.v1_3);
+                ObjComm.StartTestCase_V_1_3(17, CoilType.BaseUnderTest, SectionID.COIL_BASE_0x009, false, true, QIAdditionalTCs, false, -1, true, default(byte), false, false, -1,QISpecVersion.V_1_3);
                 // Detaching and then attaching again restarts power transfer, so a new
                 // configuration phase is captured.
                 ObjComm.Pol_UserInteractions(TestAction.Detach, CoilType.BaseUnderTest, true, true);
@@ -76,10 +76,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult t1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify FOD/qf packet", 1);
                 QITestResult t2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2);
                 QITestResult t3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration Packet", 3);
-                QIPhaseControl CFGphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type._Config, 0, 1, MsgType.Undefined);
+                QIPhaseControl CFGphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1, MsgType.Unknown);
                 if (CFGphase != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGphase, MsgType.FODStatus, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGphase, MsgType.FOD_Status, 1);
                     if (Illegal_pkt != null)
                     {
                         // The configuration packet is taken from the power phase that comes before
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                             QIMsg Configpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerPhase, MsgType.ConfigurationPowerControl, 1);
                             if (Configpkt != null)
                             {
-                                QIMsgElement decodedFodVal = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.FODSupportData);
+                                QIMsgElement decodedFodVal = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.FOD_support_data);
                                 // Unlike the request tests, this compares ParamValue instead of
                                 // DecodedVal. A null element fails the comparison and the test
                                 // becomes INVALID.
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // With no configuration phase, the check falls back to termination on a packet
                     // of foreign-object status length.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(t1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FODStatus));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(t1, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum(MsgType.FOD_Status));
                     qITest.AddTest(t1, true);
                 }
             }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
             stmelespecReq.strReceivedExpData = "Tester sent Configuration packet.";
             stmelespecReq.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             statusMgsLst.Add(stmelespecReq);
-            var stmelspStatcpk = new StatusMessageElement(MsgType.FODStatus, false, 2, MsgDecodedEnum.GenericResponseCodeDataPkt);
+            var stmelspStatcpk = new StatusMessageElement(MsgType.FOD_Status, false, 2, MsgDecodedEnum.GenericResponseCodeDataPkt);
             stmelspStatcpk.strReceivedExpData = "Tester sent FOD status data packet.";
             stmelspStatcpk.strNotreceivedExpData = "Tester yet to send FOD status data packet, please adjust the coil!";
             statusMgsLst.Add(stmelspStatcpk);

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // The configuration phase is searched backwards from the authentication
                         // phase index, so the configuration packet checked is the one that came
                         // before the illegal packet.
-                        QIPhaseControl CFGPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase, WPIDConfigphase.index);
+                        QIPhaseControl CFGPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, WPIDConfigphase.index);
                         if (CFGPhase != null)
                         {
                             QIMsg msgCFGAck = ObjComm.objhelper.GetExpectedPacketfromPhase(CFGPhase, MsgType.CFG_IEC, 1);
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 if (WPIDPayload != null && WPIDPayload.ParamValue == 2330273 && WPIDcrcBytes != null && WPIDcrcBytes.ParamValue == 21446) // Payload and CRC Bytes checking
                                 {
                                     qITestResult.UpdateTestResult(TestResult.PASS);
-                                    qITestResult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDPayload.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec));
+                                    qITestResult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDPayload.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                                     qITestResult.UpdateTestDesc("Tester sent WPID packet With CRC value " + WPIDcrcBytes.ParamValue.ToString());
                                 }
                                 else
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                     qITestResult.UpdateTestResult(TestResult.MANUAL);
                                     // The null-conditional leaves an empty value in the text when
                                     // the element was not decoded, instead of throwing.
-                                    qITestResult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDPayload?.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec));
+                                    qITestResult.UpdateTestDesc("Tester sent WPID data packet is " + WPIDPayload?.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                                     qITestResult.UpdateTestDesc("Tester sent WPID packet With CRC value " + WPIDcrcBytes?.ParamValue.ToString());
                                 }
                                 #endregion

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // last.
                         ObjComm.objhelper.VerifyRPP(qITestResult, Illegal_pkt); // verify RPP
 
-                        QIPhaseControl WPIDphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase, CFGPhase.index);
+                        QIPhaseControl WPIDphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, CFGPhase.index);
                         if (WPIDphase != null)
                         {
                             QIMsg msgCFGAck = ObjComm.objhelper.GetExpectedPacketfromPhase(WPIDphase, MsgType.CFG_IEC, 1);

@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // The illegal packet is searched for inside the CFG phase. If no CFG phase was
                 // captured, the negative-termination path runs instead.
-                QIPhaseControl IllegalpacketQIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG);
+                QIPhaseControl IllegalpacketQIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
 
                 if (IllegalpacketQIPhaseControl != null)
                 {

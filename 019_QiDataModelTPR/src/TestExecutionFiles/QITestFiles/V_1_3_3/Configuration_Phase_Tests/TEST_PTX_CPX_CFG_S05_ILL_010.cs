@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // The illegal packet is expected inside the CFG phase. Without that phase, the
                 // negative-termination path runs.
-                QIPhaseControl IllegalpacketQIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG);
+                QIPhaseControl IllegalpacketQIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
 
                 if (IllegalpacketQIPhaseControl != null)
                 {

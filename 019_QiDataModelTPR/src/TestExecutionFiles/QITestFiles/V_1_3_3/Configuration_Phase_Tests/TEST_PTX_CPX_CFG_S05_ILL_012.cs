@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult qIResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2);
                 QITestResult qIResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration Packet", 3);
                 //Expected and Previous packets have isuse in decoding , so directly rely on testdetails and msgs timestamp
-                QIPhaseControl expect_QIPh = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT);
+                QIPhaseControl expect_QIPh = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (expect_QIPh != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expect_QIPh, MsgType.Type_ADCData);
@@ -112,10 +112,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         }
 
                         //Passing Expected phase's previous phase.
-                        QIPhaseControl Next_Previous_QIPh = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, expect_QIPh.index);
+                        QIPhaseControl Next_Previous_QIPh = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, expect_QIPh.index);
                         if (Next_Previous_QIPh != null && Illegal_pkt != null)
                         {
-                            QIMsg cfg_pkt  = ObjComm.objhelper.GetExpectedPacketfromPhase(Next_Previous_QIPh, (MsgType)MsgType.type_cfg);
+                            QIMsg cfg_pkt  = ObjComm.objhelper.GetExpectedPacketfromPhase(Next_Previous_QIPh, (MsgType)MsgType.Configuration);
                             if (cfg_pkt!= null)
                             {
                                 QIMsg ConfigMsg = ObjComm.objhelper.GetImmediateQImsg(qIvalidationhelper.qIMsgs, cfg_pkt, true, MsgDecodedEnum.Timestamp);
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.type_cfg, false, 1, MsgDecodedEnum.Timestamp, null);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.Timestamp, null);
             statusMessageElement1.strReceivedExpData = "Tester sent Configuration packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement1);

@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // If no configuration phase is found, the run is judged as an illegal-packet
                 // termination using the SRQ/gp packet length.
-                QIPhaseControl phaseobj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, 0, 1, MsgType.None);
+                QIPhaseControl phaseobj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1, MsgType.NONE);
                 if (phaseobj != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseobj, MsgType.SRQgpPkt, 1);

@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 QITestResult objqitest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration Packet", 3);
 
                 //One enter configuration phase is detected, service and FOD packet will be evaluated.
-                QIPhaseControl phaseobj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, 0, 1, MsgType.None);
+                QIPhaseControl phaseobj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1, MsgType.NONE);
                 if (phaseobj != null)
                 {
                     //Evaluate and verify FOD packet

@@ -116,13 +116,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         //T_TERMINATE AND PTU ENTERS CONFIG
 
                         //PREVIOUS PHASE SHOULD BE CONFIGURATION PHASE
-                        QIPhaseControl expectedPhase_Identify = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG_Phase, expPhase_illegalcmd.index);
+                        QIPhaseControl expectedPhase_Identify = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, expPhase_illegalcmd.index);
                         //EXPECTED MESSAGE FROM IDENTIFICATION PHASE SHOULD BE CONFIGURATION PACKET
                         if (expectedPhase_Identify != null)
                         {
                             // The configuration packet is the reference point; the next message
                             // after it must be the illegal packet.
-                            QIMsg expectedPkt_Idenfy = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPhase_Identify, MsgType.CfgPkt, 1);
+                            QIMsg expectedPkt_Idenfy = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPhase_Identify, MsgType.Configuration, 1);
                             if (expectedPkt_Idenfy != null)
                             {
                                 #region WPID/lo testresult update
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         {
             #region 
             List<StatusMessageElement> msgElemnts = new List<StatusMessageElement>();
-            StatusMessageElement strElement = new StatusMessageElement(MsgType.CfgPkt, false, 1);
+            StatusMessageElement strElement = new StatusMessageElement(MsgType.Configuration, false, 1);
             strElement.strReceivedExpData = "Tester sent Configuration packet.";
             strElement.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             msgElemnts.Add(strElement);

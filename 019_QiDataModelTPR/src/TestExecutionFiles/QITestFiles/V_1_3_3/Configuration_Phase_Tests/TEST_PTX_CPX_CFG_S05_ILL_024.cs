@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         // The configuration phase is searched for relative to the operating phase
                         // index, so the CFG packet found here is the one that came just before the
                         // illegal packet.
-                        QIPhaseControl PreviousQiPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, qIPhaseControl.index);
+                        QIPhaseControl PreviousQiPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhaseControl.index);
                         if (PreviousQiPhase != null)
                         {
                             QIMsg previousqimsg = ObjComm.objhelper.GetExpectedPacketfromPhase(PreviousQiPhase, MsgType.CFGTYPE, 1);

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         ObjComm.objhelper.VerifyRPP(qITest1, Illegal_pkt, 4);
                         // Finds the configuration phase before this operating phase, so the CFG
                         // packet belongs to the same session.
-                        QIPhaseControl PreviousQiPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, qIPhaseControl.index);
+                        QIPhaseControl PreviousQiPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhaseControl.index);
                         if (PreviousQiPhase != null)
                         {
                             QIMsg previousqimsg = ObjComm.objhelper.GetExpectedPacketfromPhase(PreviousQiPhase, MsgType.CFGTYPE, 1);

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         qITest1.UpdateTestResult(TestResult.PASS);
                         // Uses the configuration phase before this operating phase, so that its
                         // CFG packet is the one directly before the ADC packet.
-                        QIPhaseControl PreviousQiPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, qIPhaseControl.index);
+                        QIPhaseControl PreviousQiPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhaseControl.index);
                         if (PreviousQiPhase != null)
                         {
                             QIMsg previousqimsg = ObjComm.objhelper.GetExpectedPacketfromPhase(PreviousQiPhase, MsgType.CFGTYPE, 1);
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 if (immediateQIMsg.msgType == Illegal_pkt.msgType)
                                 {
                                     qITest1.UpdateTestResult(TestResult.PASS);
-                                    qITest1.UpdateTestDesc("ADC packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLISECONDS));
+                                    qITest1.UpdateTestDesc("ADC packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                                     qITest.AddTest(qITest1);
                                 }
                                 else

@@ -85,24 +85,24 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 double dtermTimefromCoilVtg = 0;
                 //get cfg021 config phase
-                QIPhaseControl qIPhaseControl_cfg021 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 1);
+                QIPhaseControl qIPhaseControl_cfg021 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1);
                 // The first CFG phase holds the forbidden packet; without one, validation falls
                 // back to the generic illegal-packet termination check.
                 if (qIPhaseControl_cfg021 != null)
                 {
                     //get illegal packet from CFG phase
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_cfg021, MsgType.ADT_1e, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_cfg021, MsgType.Auxiliary_Data_Transport_1_Even, 1);
                     if (Illegal_pkt != null)
                     {
                         // Set early so that finding the packet counts as compliant; the order
                         // check below may overwrite it.
                         qtres.UpdateTestResult(TestResult.Compliant);
                         // verify previous to this phase, (not CFG phase)
-                        QIPhaseControl qIPCBefore = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, qIPhaseControl_cfg021.index);
+                        QIPhaseControl qIPCBefore = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl_cfg021.index);
                         if (qIPCBefore != null)
                         {
                             //from main pt phase, last CFG pkt
-                            QIMsg cfgsentbeforeNeg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPCBefore, MsgType.CFG, 1);
+                            QIMsg cfgsentbeforeNeg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPCBefore, MsgType.Configuration, 1);
                             if (cfgsentbeforeNeg != null)
                             {
                                 //check next immediate pkt after to cfg
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 if (immPktaftrcfg.msgType == Illegal_pkt.msgType)
                                 {
                                     qtres.UpdateTestResult(TestResult.Compliant);
-                                    qtres.UpdateTestDesc("ADT/1e packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.sec));
+                                    qtres.UpdateTestDesc("ADT/1e packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                                     qITest.AddTest(qtres, true);
                                 }
                                 else
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                 {
                     // The expected length of the forbidden packet is passed so the helper can
                     // recognise it when no CFG phase is found.
-                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qtres, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)MsgType.ADT_1e));
+                    ObjComm.objhelper.ValidateIllegalPacketsTermination(qtres, qIvalidationhelper, EnumHelper.GetMsgLengthfromEnum((MsgType)MsgType.Auxiliary_Data_Transport_1_Even));
                     qITest.AddTest(qtres, true);
                 }
             }
@@ -196,12 +196,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lst_statusmsg = new List<StatusMessageElement>();
-            StatusMessageElement element = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.PKTS_WITH_ALLFIELDS);
+            StatusMessageElement element = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.PKTS_WITH_ALLFIELDS);
             element.strReceivedExpData = "Tester sent Configuration packet.";
             element.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             lst_statusmsg.Add(element);
 
-            StatusMessageElement element2 = new StatusMessageElement(MsgType.ADT_1e, false, 2, MsgDecodedEnum.PKTS_WITH_ALLFIELDS);
+            StatusMessageElement element2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_1_Even, false, 2, MsgDecodedEnum.PKTS_WITH_ALLFIELDS);
             element2.strReceivedExpData = "Tester sent ADT/1e data packet.";
             element2.strNotreceivedExpData = "Tester yet to send ADT/1e data packet, please adjust the coil!";
             lst_statusmsg.Add(element2);

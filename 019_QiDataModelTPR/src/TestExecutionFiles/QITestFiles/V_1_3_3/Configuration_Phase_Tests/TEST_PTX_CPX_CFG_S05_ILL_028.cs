@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 double dtermTimefromCoilVtg = 0;
                 //get cfg021 config phase
-                QIPhaseControl qIPhaseControl_cfg021 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 1);
+                QIPhaseControl qIPhaseControl_cfg021 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 1);
                 // Without a CFG phase, validation falls back to the generic illegal-packet
                 // termination check using the DSR length.
                 if (qIPhaseControl_cfg021 != null)
@@ -89,11 +89,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         qtres.UpdateTestResult(TestResult.Compliant);
                         // verify previous to this phase, (not CFG phase)
-                        QIPhaseControl qIPCBefore = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, qIPhaseControl_cfg021.index);
+                        QIPhaseControl qIPCBefore = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl_cfg021.index);
                         if (qIPCBefore != null)
                         {
                             //from main pt phase, last CFG pkt
-                            QIMsg cfgsentbeforeNeg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPCBefore, MsgType.CFG, 1);
+                            QIMsg cfgsentbeforeNeg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPCBefore, MsgType.Configuration, 1);
                             if (cfgsentbeforeNeg != null)
                             {
                                 //check next immediate pkt after to cfg
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 if (immPktaftrcfg.msgType == Illegal_pkt.msgType)
                                 {
                                     qtres.UpdateTestResult(TestResult.Compliant);
-                                    qtres.UpdateTestDesc("DSR packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.sec));
+                                    qtres.UpdateTestDesc("DSR packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                                     qITest.AddTest(qtres, true);
                                 }
                                 else
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lst_statusmsg = new List<StatusMessageElement>();
-            StatusMessageElement element = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.PKTS_WITH_ALLFIELDS);
+            StatusMessageElement element = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.PKTS_WITH_ALLFIELDS);
             element.strReceivedExpData = "Tester sent Configuration packet.";
             element.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             lst_statusmsg.Add(element);

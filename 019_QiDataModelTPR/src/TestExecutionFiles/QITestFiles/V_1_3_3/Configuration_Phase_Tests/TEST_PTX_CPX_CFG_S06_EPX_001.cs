@@ -77,10 +77,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
 
                 // Looks for the configuration phase with the arguments 0 and 3; a null result
                 // means the BSUT never entered configuration and the case is not executed.
-                QIPhaseControl qIconfiguration = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.configuration, 0, 3, MsgType.NUL);
+                QIPhaseControl qIconfiguration = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 3, MsgType.NUL);
                 if (qIconfiguration != null)
                 {
-                    QIMsg expected = ObjComm.objhelper.GetExpectedPacketfromPhase(qIconfiguration, MsgType.CFG, 1);     //GetExpectedPacketfromPhase
+                    QIMsg expected = ObjComm.objhelper.GetExpectedPacketfromPhase(qIconfiguration, MsgType.Configuration, 1);     //GetExpectedPacketfromPhase
                     if (expected != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QI_TT, expected.GlobalPktIndex, expected.dStartTime, expected.dStopTime);
@@ -108,19 +108,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                         // 6.5 ms.
                                         time_ = (data.dStartTime - expected.dStopTime) * 1000;
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QI_T_Response, data.GlobalPktIndex, data.dStartTime, expected.dStopTime);
-                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppEnum.MeasurementType_C3_TPR.meas_t_response, data != null ? data.dStartTime.ToString() : null, time_, Measurement_Unit.Seconds, Measurement_Unit_Prefix.Milli));
+                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppEnum.MeasurementType_C3_TPR.meas_t_response, data != null ? data.dStartTime.ToString() : null, time_, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
                                         // Inclusive window: 3 ms and 10 ms both pass, 2.9 ms or
                                         // 10.1 ms fail.
                                         if (time_ >= 3 && time_ <= 10) 
                                         {
                                             QI_T_Response.UpdateTestResult(TestResult.PASS);
-                                            QI_T_Response.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(time_, Units.ms), -1);
+                                            QI_T_Response.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(time_, Units.MILLI), -1);
                                             qITest.AddTest(QI_T_Response, true);
                                         }
                                         else
                                         {
                                            QI_T_Response.UpdateTestResult(TestResult.FAIL);
-                                            QI_T_Response.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(time_, Units.ms), -1);
+                                            QI_T_Response.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(time_, Units.MILLI), -1);
                                             qITest.AddTest(QI_T_Response, true);
                                         }
                                         break;
@@ -145,9 +145,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                                 // 10 ms window check.
                                                 time_ = (data.dStartTime - expected.dStopTime) * 1000;
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QI_T_Response, data.GlobalPktIndex, data.dStartTime, data.dStopTime);
-                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppEnum.MeasurementType_C3_TPR.meas_t_response, data != null ? data.dStartTime.ToString() : null, time_, Measurement_Unit.Seconds, Measurement_Unit_Prefix.Milli));
+                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppEnum.MeasurementType_C3_TPR.meas_t_response, data != null ? data.dStartTime.ToString() : null, time_, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
                                                 QI_T_Response.UpdateTestResult(TestResult.PASS);
-                                                QI_T_Response.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(time_, Units.ms), -1);
+                                                QI_T_Response.UpdateTestDesc("Measured T_Response is " + StaticHelpers.FormatTime(time_, Units.MILLI), -1);
                                                 qITest.AddTest(QI_T_Response, true);
                                             }
                                             else
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
-            StatusMessageElement sme = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.MsgTypeDecode);
+            StatusMessageElement sme = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.MsgTypeDecode);
             sme.strReceivedExpData = "Tester sent Configuration packet.";
             sme.strNotreceivedExpData = "Tester yet to send configuration packet, please adjust the coil!";
             statusMsgElements.Add(sme);

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                         qITestTPR.UpdateTestResult(TestResult.PASS);
                         // The configuration phase is searched backwards from the NEGO phase index,
                         // so the CFG found is the one that preceded this NEGO.
-                        QIPhaseControl QIP_CFG = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer_Phase, neg_Phase.index);
+                        QIPhaseControl QIP_CFG = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, neg_Phase.index);
                         if (QIP_CFG != null)
                         {
                             QIMsg cfg_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(QIP_CFG, MsgType.CFG_d, 1);
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 if (actual_cfg?.msgType == neg_pkt.msgType)
                                 {
                                     qITestTPR.UpdateTestResult(TestResult.PASS);
-                                    qITestTPR.UpdateTestDesc("NEGO packet is sent next immediate to CFG packet at " + StaticHelpers.FormatTime(neg_pkt.dStartTime, Units.s));
+                                    qITestTPR.UpdateTestDesc("NEGO packet is sent next immediate to CFG packet at " + StaticHelpers.FormatTime(neg_pkt.dStartTime, Units.SECONDS));
                                     qITest.AddTest(qITestTPR);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestTPR, actual_cfg.GlobalPktIndex, actual_cfg.dStartTime, actual_cfg.dStopTime);
                                 }

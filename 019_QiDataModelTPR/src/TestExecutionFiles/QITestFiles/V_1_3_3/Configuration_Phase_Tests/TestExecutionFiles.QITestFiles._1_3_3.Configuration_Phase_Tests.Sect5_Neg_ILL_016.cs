@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     {
                         // Searches backwards from the SRQ phase for the configuration phase that
                         // came before it.
-                        QIPhaseControl QIP_CFG = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer_Phase, srq_Phase.index);
+                        QIPhaseControl QIP_CFG = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, srq_Phase.index);
                         if (QIP_CFG != null)
                         {
                             QIMsg cfg_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(QIP_CFG, MsgType.CFG_d, 1);
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                                 if (actual_cfg.msgType == srq_pkt.msgType)
                                 {
                                     qITestTPR.UpdateTestResult(TestResult.PASS);
-                                    qITestTPR.UpdateTestDesc("SRQ packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(srq_pkt.dStartTime, Units.s));
+                                    qITestTPR.UpdateTestDesc("SRQ packet is sent next after to CFG packet at " + StaticHelpers.FormatTime(srq_pkt.dStartTime, Units.SECONDS));
                                     qITest.AddTest(qITestTPR);
                                 }
                                 else

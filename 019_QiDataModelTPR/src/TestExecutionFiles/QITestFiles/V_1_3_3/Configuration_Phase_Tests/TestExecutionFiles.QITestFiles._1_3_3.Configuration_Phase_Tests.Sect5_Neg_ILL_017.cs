@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Ph
                     if (grq_pkt != null)
                     {
                         // The configuration phase is located before the GRQ phase index.
-                        QIPhaseControl QIP_CFG = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer_Phase, grq_Phase.index);
+                        QIPhaseControl QIP_CFG = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, grq_Phase.index);
                         if (QIP_CFG != null)
                         {
                             QIMsg cfg_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(QIP_CFG, MsgType.CFG_d, 1);

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         // Only control errors that start before the 16 ohm switch count here. This
                         // checks that regulation was stable before the first load step.
-                        var vals=quietmsgs.FindAll(x=>x.msgType == MsgType.ControlError && x.dStartTime<asr16ohms.dStartTime);
+                        var vals=quietmsgs.FindAll(x=>x.msgType == MsgType.Control_Error && x.dStartTime<asr16ohms.dStartTime);
                         // Asks for at least 10 consecutive control-error values from the set {-1,
                         // 0, 1}. A null result and a run shorter than 10 are both reported as
                         // errors.
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // before the end of the last captured message are counted. This is the
                         // settling interval after the final load step.
                         var CEs = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.Quiet && x.dStartTime > asr35ohms.dStartTime &&
-                          x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.ControlError);                       
+                          x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.Control_Error);                       
                         // Fewer than 10 packets after the 3.5 ohm switch cannot hold a run of 10
                         // in-band values, so that case goes straight to a failure.
                         if (CEs.Count >= 10)
@@ -279,7 +279,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                                 Measure_Rectified_voltage_Vr.UpdateTestResult(TestResult.FA);
                                                 Measure_Rectified_voltage_Vr.UpdateTestDesc(string.Format("TPR Could not regulate Rectified voltage Vr to 4.2V, Measured regulated Voltage is {0}" +
                                                     " Limits [4.12V ~ 4.28V]", dravgvrvalue.FormatVolt(Units.Rounded, 3)), -1);
-                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage, sampletimeafterload?.Last()?.dStartTime.ToString(),
+                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.rectified_voltage, sampletimeafterload?.Last()?.dStartTime.ToString(),
                                                    dravgvrvalue));
                                             }
                                             else
@@ -295,7 +295,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                                     " Limits [4.12V ~ 4.28V], Measured time is: {1}",
                                                     dravgvrvalue.FormatVolt(Units.Rounded, 3), $"{(Sucmsg.dStopTime + 0.1).FormatTime()}"), -1);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Measure_Rectified_voltage_Vr, Sucmsg.GlobalPktIndex, Sucmsg.dStartTime, Sucmsg.dStopTime);
-                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage, Sucmsg?.dStartTime.ToString(),
+                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.rectified_voltage, Sucmsg?.dStartTime.ToString(),
                                                    dravgvrvalue));
                                         }
                                     }
@@ -355,7 +355,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         qigarenteedpowermsg = (QIMsg)msgs[Pkt];
                         {
-                            if (qigarenteedpowermsg.msgType == MsgType.ControlError)
+                            if (qigarenteedpowermsg.msgType == MsgType.Control_Error)
                             {
                                 var cerr = ObjComm.objhelper.GetQIdecodedElement(qigarenteedpowermsg.iMsgElements, MsgDecodedEnum.ControlError);
                                 if (cerr != null)
@@ -416,7 +416,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
             // The first control-error packet is taken as proof that communication with the BSUT is
             // up.
-            statuselemennt = new StatusMessageElement(MsgType.ControlError, false, 1);
+            statuselemennt = new StatusMessageElement(MsgType.Control_Error, false, 1);
             statuselemennt.strReceivedExpData = "Tester established Communication with BSUT.";
             statuselemennt.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             elements.Add(statuselemennt);

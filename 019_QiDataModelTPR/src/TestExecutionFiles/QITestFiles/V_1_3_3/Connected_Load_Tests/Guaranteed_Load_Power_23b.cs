@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr16ohms != null)
                     {
                         StubTest2.UpdateTestResult(TestResult.PASS);
-                        StubTest2.UpdateTestDesc("TPR_1B Switched its load to 16ohms at: " + StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.Seconds), -1);
+                        StubTest2.UpdateTestDesc("TPR_1B Switched its load to 16ohms at: " + StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.SECONDS), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(StubTest2, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);  
                     }
                     else
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // Only control-error packets that start strictly before the 16-ohm switch
                         // count, so this checks that the receiver was regulated (-1, 0 or +1)
                         // before the load changed.
-                        var premsgs16ohms = Sptmsgs.FindAll((x) => x.msgType == MsgType.MSG_CONTROL_ERROR && x.dStartTime < asr16ohms.dStartTime);
+                        var premsgs16ohms = Sptmsgs.FindAll((x) => x.msgType == MsgType.Control_Error && x.dStartTime < asr16ohms.dStartTime);
                         var cevaluesreq16ohms = ObjComm.objhelper.GetMaxConsitiveCEVal(premsgs16ohms, 10, new List<double> { -1, 0, 1 });
 
                         if (cevaluesreq16ohms != null)
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr87ohms != null)
                     {
                         StubTest3.UpdateTestResult(TestResult.PASS);
-                        StubTest3.UpdateTestDesc("TPR_1B Switched its load to 8.7ohms at:" + StaticHelpers.FormatTime(asr87ohms.dStartTime, Units.Seconds), -1);
+                        StubTest3.UpdateTestDesc("TPR_1B Switched its load to 8.7ohms at:" + StaticHelpers.FormatTime(asr87ohms.dStartTime, Units.SECONDS), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(StubTest3, asr87ohms.GlobalPktIndex, asr87ohms.dStartTime, asr87ohms.dStopTime);
                     }
                     else
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // upper bound is the stop time of the last captured message, which
                         // excludes nothing that ends before it.
                         var Postsptmsgs = qigarenteedpowermsgs.FindAll((x) => x.msgCategory == MsgCategory.QIMsg && x.dStartTime > asr87ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList();
-                        var postcevaluesreq = Postsptmsgs.FindAll((x) => x.msgType == MsgType.MSG_CONTROL_ERROR);
+                        var postcevaluesreq = Postsptmsgs.FindAll((x) => x.msgType == MsgType.Control_Error);
 
 
                         // At least 10 raw control-error packets must exist before looking for a
@@ -268,9 +268,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             if (dMeasuredvoltage != 0)
                                             {
                                                 Test5.UpdateTestResult(TestResult.FAIL);
-                                                Test5.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 7V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dMeasuredvoltage, Units.Seconds, 3) + " Limits [6.86V ~7.14V]", -1);
+                                                Test5.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 7V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dMeasuredvoltage, Units.SECONDS, 3) + " Limits [6.86V ~7.14V]", -1);
                                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPR_Vr, postobjcepkts?.Last()?.dStartTime.ToString(), dMeasuredvoltage, Measurement_Unit.Volt,
-                           Measurement_Unit_Prefix.NONE));
+                           Measurement_Unit_Prefix.None));
                                             }
                                             else
                                             {
@@ -282,10 +282,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         else
                                         {
                                             Test5.UpdateTestResult(TestResult.PASS);
-                                            Test5.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dMeasuredvoltage, Units.Seconds, 3) + " Limits [6.86V ~7.14V], Measured time is: " + StaticHelpers.FormatTime(lastvrmeasurementmsg.dStopTime + 0.1, Units.Seconds), -1);
+                                            Test5.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(dMeasuredvoltage, Units.SECONDS, 3) + " Limits [6.86V ~7.14V], Measured time is: " + StaticHelpers.FormatTime(lastvrmeasurementmsg.dStopTime + 0.1, Units.SECONDS), -1);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(Test5, lastvrmeasurementmsg.GlobalPktIndex, lastvrmeasurementmsg.dStartTime, lastvrmeasurementmsg.dStopTime);
                                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TPR_Vr, lastvrmeasurementmsg?.dStartTime.ToString(), dMeasuredvoltage, Measurement_Unit.Volt,
-                           Measurement_Unit_Prefix.NONE));
+                           Measurement_Unit_Prefix.None));
                                         }
 
 
@@ -361,7 +361,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (msgs[j].msgCategory == MsgCategory.QIMsg)
                     {
                         currentqimsg = (QIMsg)msgs[j];
-                        if (currentqimsg.msgType == MsgType.MSG_CONTROL_ERROR)
+                        if (currentqimsg.msgType == MsgType.Control_Error)
                         {
                             var elements = ObjComm.objhelper.GetQIdecodedElement(currentqimsg.iMsgElements, MsgDecodedEnum.Control_Error_Value);
                             if (elements != null)
@@ -425,7 +425,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         public StatusMessage AddStatusMsgs_B()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement objst1 = new StatusMessageElement(MsgType.MSG_CONTROL_ERROR, false, 1, MsgDecodedEnum.Interaction_Bits);
+            StatusMessageElement objst1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Interaction_Bits);
             objst1.strReceivedExpData = "Tester established Communication with BSUT.";
             objst1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(objst1);

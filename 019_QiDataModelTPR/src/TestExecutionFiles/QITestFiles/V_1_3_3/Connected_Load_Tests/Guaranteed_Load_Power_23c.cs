@@ -304,7 +304,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                                 temp6.UpdateTestResult(TestResult.FAIL);
                                                 temp6.UpdateTestDesc($"TPR Could not regulate Rectified voltage Vr to 4.2V, Measured regulated Voltage is {StaticHelpers.FormatVolt(Vr, Units.mS, 3)} Limits [4.12V ~ 4.28V]");
 
-                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltagefter10ohm,sgachpkts?.Last().dStartTime.ToString(), Vr, Measurement_Unit.V));
+                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltagefter10ohm,sgachpkts?.Last().dStartTime.ToString(), Vr, Measurement_Unit.Volt));
                                             }
                                             else
                                             {
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             temp6.UpdateTestDesc($"TPR regulated Rectified voltage Vr to 4.2V, Measured regulated Voltage is {StaticHelpers.FormatVolt(Vr, Units.mS, 3)} Limits [4.12V ~ 4.28V], Measured time is: {StaticHelpers.FormatTime(smatch.dStopTime + 0.1, Units.mS)}");
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(temp6, smatch.GlobalPktIndex, smatch.dStartTime, smatch.dStopTime);
 
-                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltagefter10ohm, smatch?.dStartTime.ToString(), Vr, Measurement_Unit.V));
+                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltagefter10ohm, smatch?.dStartTime.ToString(), Vr, Measurement_Unit.Volt));
                                         }
                                     }
                                     testobj.AddTest(temp6, true);

@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr127ohms != null)
                     {
                         test2.UpdateTestResult(TestResult.PASS);
-                        test2.UpdateTestDesc("TPR_1D Switched its load to 127ohms at: " + StaticHelpers.FormatTime(asr127ohms.dStartTime, Units.s));
+                        test2.UpdateTestDesc("TPR_1D Switched its load to 127ohms at: " + StaticHelpers.FormatTime(asr127ohms.dStartTime, Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test2, asr127ohms.GlobalPktIndex, asr127ohms.dStartTime, asr127ohms.dStopTime);
                     }
                     else
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         // Only control errors that started before the 127 ohm step count toward
                         // the pre-step sequence.
-                        var LstCEbefore127 = iQipackets.FindAll(x => x.msgType == MsgType.ControlError && x.dStartTime< asr127ohms.dStartTime);
+                        var LstCEbefore127 = iQipackets.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime< asr127ohms.dStartTime);
                         var cEpacks = this.ObjComm.objhelper.GetMaxConsitiveCEVal(LstCEbefore127, 10, new List<double>() { -1, 0, 1 });
                         if (cEpacks != null)
                         {
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr75ohms != null)
                     {
                         test3.UpdateTestResult(TestResult.PASS);
-                        test3.UpdateTestDesc("TPR_1D Switched its load to 75ohms at:" + StaticHelpers.FormatTime(asr75ohms.dStartTime, Units.s));
+                        test3.UpdateTestDesc("TPR_1D Switched its load to 75ohms at:" + StaticHelpers.FormatTime(asr75ohms.dStartTime, Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test3, asr75ohms.GlobalPktIndex, asr75ohms.dStartTime, asr75ohms.dStopTime);
                     }
                     else
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         && x.dStartTime > asr75ohms.dStartTime 
                         && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList();
 
-                        var iQipackets2 = temp.FindAll(x=>x.msgType== MsgType.ControlError);
+                        var iQipackets2 = temp.FindAll(x=>x.msgType== MsgType.Control_Error);
 
                         // Fewer than ten control errors after the step cannot contain the required
                         // sequence, so the search is skipped.
@@ -283,12 +283,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             {
                                                 test4.UpdateTestResult(TestResult.FAIL);
                                                 test4.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 7.5V, Measured regulated Voltage is "
-                                                + StaticHelpers.FormatVolt(mVr, Units._V, 3) + " Limits [7.35V ~ 7.65V]");
+                                                + StaticHelpers.FormatVolt(mVr, Units.VOLTS, 3) + " Limits [7.35V ~ 7.65V]");
 
                                                 // Stamps the failed measurement with the start time
                                                 // of the last candidate packet, since no packet met
                                                 // the limits.
-                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr, qigarenteedpowermsgsdata?.Last()?.dStartTime.ToString(), mVr, Measurement_Unit.Volts, Measurement_Unit_Prefix.PlainText));
+                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr, qigarenteedpowermsgsdata?.Last()?.dStartTime.ToString(), mVr, Measurement_Unit.Volt, Measurement_Unit_Prefix.PlainText));
 
                                             }
                                             else
@@ -301,11 +301,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         {
                                             test4.UpdateTestResult(TestResult.PASS);
                                             test4.UpdateTestDesc("TPR regulated Rectified voltage Vr to 7.5V, Measured regulated Voltage is "
-                                            + StaticHelpers.FormatVolt(mVr, Units._V, 3) + " Limits [7.35V ~ 7.65V]"
+                                            + StaticHelpers.FormatVolt(mVr, Units.VOLTS, 3) + " Limits [7.35V ~ 7.65V]"
                                             + ", Measured time is: " + StaticHelpers.FormatTime(issueelm.dStopTime + 0.1));
 
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(test4, issueelm.GlobalPktIndex, issueelm.dStartTime, issueelm.dStopTime);
-                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr, issueelm?.dStartTime.ToString(), mVr, Measurement_Unit.Volts, Measurement_Unit_Prefix.PlainText));
+                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr, issueelm?.dStartTime.ToString(), mVr, Measurement_Unit.Volt, Measurement_Unit_Prefix.PlainText));
                                         }
                                     }
                                     
@@ -372,7 +372,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (msgs[index].msgCategory == MsgCategory.QiPkt)
                     {
                         qimsg = (QIMsg)msgs[index];
-                        if (qimsg.msgType == MsgType.ControlError)
+                        if (qimsg.msgType == MsgType.Control_Error)
                         {
                             QIMsgElement elementCE1 = ObjComm.objhelper.GetQIdecodedElement(qimsg.iMsgElements, MsgDecodedEnum.ControlErrorVal);
                             if (elementCE1 != null)
@@ -442,7 +442,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         public StatusMessage AddStatusMsgs_D()
         {
             List<StatusMessageElement> SetupMessages = new List<StatusMessageElement>();
-            var statusMsg1 = new StatusMessageElement(MsgType.ControlError, false, 1) {strReceivedExpData = "Tester established Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" };
+            var statusMsg1 = new StatusMessageElement(MsgType.Control_Error, false, 1) {strReceivedExpData = "Tester established Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" };
             SetupMessages.Add(statusMsg1);
             var statusMsg2 = new StatusMessageElement(MsgType.AssertMsg, true,2) { EloadinOhms = 127,  strReceivedExpData = "Tester draws Load of 127 ohms." };
             SetupMessages.Add(statusMsg2);

@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 {
                     //Verify atleast 10 consecutive packets min of 10 are sent with control error -1/0/1
                     // if the packets are not proper tester fails to send 10 CE packets.
-                    List<QIMsg> ceMsgs = ObjComm.objhelper.GetMaxConsitiveCEVal(temp.qIMsgs.FindAll(x => x.msgType == MsgType.CONTROL_ERROR_PKT), 
+                    List<QIMsg> ceMsgs = ObjComm.objhelper.GetMaxConsitiveCEVal(temp.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error), 
                                                                                  10, new List<double>() { -1, 0, 1});
 
 
@@ -289,7 +289,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         {
             List<StatusMessageElement> _stsMsgElmnts = new List<StatusMessageElement>();
 
-            StatusMessageElement _StsMsgEle1 = new StatusMessageElement(MsgType.CONTROL_ERROR_PKT, false, 0x01,MsgDecodedEnum.ID_COMMUNICATION_STATUS);
+            StatusMessageElement _StsMsgEle1 = new StatusMessageElement(MsgType.Control_Error, false, 0x01,MsgDecodedEnum.ID_COMMUNICATION_STATUS);
 
             _StsMsgEle1.strReceivedExpData = "Tester established Communication with BSUT.";
             _StsMsgEle1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
@@ -326,7 +326,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     {
                         tempMsg = (QIMsg)msgs[i];
 
-                        if (tempMsg.msgType == MsgType.CONTROL_ERROR_PKT)
+                        if (tempMsg.msgType == MsgType.Control_Error)
                         {
                             QIMsgElement ss = ObjComm.objhelper.GetQIdecodedElement(tempMsg.iMsgElements, MsgDecodedEnum.ID_CONTROLERROR_LOAD);
 

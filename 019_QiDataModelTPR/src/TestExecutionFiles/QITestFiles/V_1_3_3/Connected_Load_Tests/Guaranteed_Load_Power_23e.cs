@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 ObjComm.waitforvalidMsgs(60, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_E());
 
                 //Validation
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TX1));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TX1));
             }
 
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -319,7 +319,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         {
                                             t5.UpdateTestResult(TestResult.NotComplied);
                                             t5.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to 5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectvoltage, Units.None) + " Limits [4.9V ~ 5.1V]");
-                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standy_Power_Loss, garenteedpowerCEpkts5ohms?.Last()?.dStartTime.ToString(), Rectvoltage, Measurement_Unit.V));
+                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standy_Power_Loss, garenteedpowerCEpkts5ohms?.Last()?.dStartTime.ToString(), Rectvoltage, Measurement_Unit.Volt));
 
                                         }
                                         else
@@ -336,7 +336,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         t5.UpdateTestDesc("TPR regulated Rectified voltage Vr to 5V, Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectvoltage, Units.None) + " Limits [4.9V ~ 5.1V], Measured time is: " + StaticHelpers.FormatTime(vrmsg.dStopTime + 0.100));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(t5, vrmsg.GlobalPktIndex, vrmsg.dStartTime, vrmsg.dStopTime);
 
-                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standy_Power_Loss, vrmsg?.dStartTime.ToString(), Rectvoltage, Measurement_Unit.V));
+                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standy_Power_Loss, vrmsg?.dStartTime.ToString(), Rectvoltage, Measurement_Unit.Volt));
                                     }
 
                                 }

@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr16ohms != null)
                     {
                         QIT_16Ohms.UpdateTestResult(TestResult.PASS);
-                        QIT_16Ohms.UpdateTestDesc("TPR_6 Switched its load to 16ohms at: " + StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.s), -1);
+                        QIT_16Ohms.UpdateTestDesc("TPR_6 Switched its load to 16ohms at: " + StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.SECONDS), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QIT_16Ohms, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
                     }
                     else

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             // and ValidateTest takes its no-data branch.
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.StartTestCase_V_1_3(16, cl, SectionID.PARALLEL_COIL_SECTION, true, true, null, false, -1, true, 0, false, false, -1, QISpecVersion.v_1_3);
+                ObjComm.StartTestCase_V_1_3(16, cl, SectionID.PARALLEL_COIL_SECTION, true, true, null, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
                 // Regulate 
                 ObjComm.Pol_UserInteractions(TestAction.REGULATE, CoilType.NONE);
                 ObjComm.Pol_UserInteractions(TestAction.STARTRECORD, (CoilType)15);
@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs_MP1C());
                 // Only the first helper is read by ValidateTest, so this case expects exactly one
                 // capture per run.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, (CoilType)15));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, (CoilType)15));
             }
             ObjComm.Stop_Service(testCase.TestId);
             // Always false; callers cannot tell from this value whether the capture succeeded,
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         var Vr240OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi240OHMSLoad.dStartTime + 1, 0.5);
                         var Vout240OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi240OHMSLoad.dStartTime + 1, 0.5);
                         test2_Switch_load_to_240ohms.UpdateTestResult(TestResult.PASS);
-                        test2_Switch_load_to_240ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 240ohms at: {StaticHelpers.FormatTime(qi240OHMSLoad.dStartTime, Units.Second)}");
+                        test2_Switch_load_to_240ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 240ohms at: {StaticHelpers.FormatTime(qi240OHMSLoad.dStartTime, Units.SECONDS)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test2_Switch_load_to_240ohms, qi240OHMSLoad.GlobalPktIndex, qi240OHMSLoad.dStartTime, qi240OHMSLoad.dStopTime);
                     }
                     else
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         var Vr120OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi120OHMSLoad.dStartTime + 1, 0.5);
                         var Vout120OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi120OHMSLoad.dStartTime + 1, 0.5);
                         test3_Switch_load_to_120ohms.UpdateTestResult(TestResult.PASS);
-                        test3_Switch_load_to_120ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 120ohms at: {StaticHelpers.FormatTime(qi120OHMSLoad.dStartTime, Units.Second)}");
+                        test3_Switch_load_to_120ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 120ohms at: {StaticHelpers.FormatTime(qi120OHMSLoad.dStartTime, Units.SECONDS)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test3_Switch_load_to_120ohms, qi120OHMSLoad.GlobalPktIndex, qi120OHMSLoad.dStartTime, qi120OHMSLoad.dStopTime);
                     }
                     else
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         var Vr82OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi82OHMSLoad.dStartTime + 1, 0.5);
                         var Vout82OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi82OHMSLoad.dStartTime + 1, 0.5);
                         test4_Switch_load_to_82ohms.UpdateTestResult(TestResult.PASS);
-                        test4_Switch_load_to_82ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 82ohms at: {StaticHelpers.FormatTime(qi82OHMSLoad.dStartTime, Units.Second)}");
+                        test4_Switch_load_to_82ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 82ohms at: {StaticHelpers.FormatTime(qi82OHMSLoad.dStartTime, Units.SECONDS)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test4_Switch_load_to_82ohms, qi82OHMSLoad.GlobalPktIndex, qi82OHMSLoad.dStartTime, qi82OHMSLoad.dStopTime);
                     }
                     else
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         var Vr42OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi42ohmsLoad.dStartTime + 1, 0.5);
                         var Vout42OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi42ohmsLoad.dStartTime + 1, 0.5);
                         test5_Switch_load_to_42ohms.UpdateTestResult(TestResult.PASS);
-                        test5_Switch_load_to_42ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 42ohms at: {StaticHelpers.FormatTime(qi42ohmsLoad.dStartTime, Units.Second)}");
+                        test5_Switch_load_to_42ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 42ohms at: {StaticHelpers.FormatTime(qi42ohmsLoad.dStartTime, Units.SECONDS)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test5_Switch_load_to_42ohms, qi42ohmsLoad.GlobalPktIndex, qi42ohmsLoad.dStartTime, qi42ohmsLoad.dStopTime);
                     }
                     else
@@ -301,7 +301,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         var Vr27OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi27ohmsLoad.dStartTime + 1, 0.5);
                         var Vout27OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi27ohmsLoad.dStartTime + 1, 0.5);
                         test6_Switch_load_to_27ohms.UpdateTestResult(TestResult.PASS);
-                        test6_Switch_load_to_27ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 27ohms at: {StaticHelpers.FormatTime(qi27ohmsLoad.dStartTime, Units.Second)}");
+                        test6_Switch_load_to_27ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 27ohms at: {StaticHelpers.FormatTime(qi27ohmsLoad.dStartTime, Units.SECONDS)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test6_Switch_load_to_27ohms, qi27ohmsLoad.GlobalPktIndex, qi27ohmsLoad.dStartTime, qi27ohmsLoad.dStopTime);
                     }
                     else
@@ -336,7 +336,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         var Vr20OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi20ohmsLoad.dStartTime + 1, 0.5);
                         var Vout20OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi20ohmsLoad.dStartTime + 1, 0.5);
                         test7_Switch_load_to_20ohms.UpdateTestResult(TestResult.PASS);
-                        test7_Switch_load_to_20ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 20ohms at: {StaticHelpers.FormatTime(qi20ohmsLoad.dStartTime, Units.Second)}");
+                        test7_Switch_load_to_20ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 20ohms at: {StaticHelpers.FormatTime(qi20ohmsLoad.dStartTime, Units.SECONDS)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test7_Switch_load_to_20ohms, qi20ohmsLoad.GlobalPktIndex, qi20ohmsLoad.dStartTime, qi20ohmsLoad.dStopTime);
                     }
                     else
@@ -372,7 +372,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         var Vr16OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi16ohmsLoad.dStartTime + 1, 0.5);
                         var Vout16OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi16ohmsLoad.dStartTime + 1, 0.5);
                         test8_Switch_load_to_16ohms.UpdateTestResult(TestResult.PASS);
-                        test8_Switch_load_to_16ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 16ohms at: {StaticHelpers.FormatTime(qi16ohmsLoad.dStartTime, Units.Second)}");
+                        test8_Switch_load_to_16ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 16ohms at: {StaticHelpers.FormatTime(qi16ohmsLoad.dStartTime, Units.SECONDS)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test8_Switch_load_to_16ohms, qi16ohmsLoad.GlobalPktIndex, qi16ohmsLoad.dStartTime, qi16ohmsLoad.dStopTime);
                     }
                     else
@@ -406,7 +406,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         var Vr14_4_OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi14_4_ohmsLoad.dStartTime + 1, 0.5);
                         var Vout14_4_OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi14_4_ohmsLoad.dStartTime + 1, 0.5);
                         test9_Switch_load_to_14_4_ohms.UpdateTestResult(TestResult.PASS);
-                        test9_Switch_load_to_14_4_ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 14.4ohms at: {StaticHelpers.FormatTime(qi14_4_ohmsLoad.dStartTime, Units.Second)}");
+                        test9_Switch_load_to_14_4_ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 14.4ohms at: {StaticHelpers.FormatTime(qi14_4_ohmsLoad.dStartTime, Units.SECONDS)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test9_Switch_load_to_14_4_ohms, qi14_4_ohmsLoad.GlobalPktIndex, qi14_4_ohmsLoad.dStartTime, qi14_4_ohmsLoad.dStopTime);
                     }
                     else
@@ -441,7 +441,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         var Vr12_OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vr_Signal, qi12_ohmsLoad.dStartTime + 1, 0.5);
                         var Vout12_OHMS = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)AppSignalTypes._Vout_Signal, qi12_ohmsLoad.dStartTime + 1, 0.5);
                         test10_Switch_load_to_12_ohms.UpdateTestResult(TestResult.PASS);
-                        test10_Switch_load_to_12_ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 12ohms at: {StaticHelpers.FormatTime(qi12_ohmsLoad.dStartTime, Units.Second)}");
+                        test10_Switch_load_to_12_ohms.UpdateTestDesc($"TPR_MP1C Switched its load to 12ohms at: {StaticHelpers.FormatTime(qi12_ohmsLoad.dStartTime, Units.SECONDS)}");
                         ModuleHelperTPR.Map_TestResult_Index_Timing(test10_Switch_load_to_12_ohms, qi12_ohmsLoad.GlobalPktIndex, qi12_ohmsLoad.dStartTime, qi12_ohmsLoad.dStopTime);
                     }
                     else
@@ -488,7 +488,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // Keeps only control error packets that start after the 12 ohm switch and
                         // before the end of the phase, then narrows them to the CE message type,
                         // since the category filter alone can include other types.
-                        var qiCEMsgs12ohms = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.CEMessage && x.dStartTime > qi12_ohmsLoad.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll( x=> x.msgType == MsgType.CE);
+                        var qiCEMsgs12ohms = qigarenteedpowermsgs.FindAll(x => x.msgCategory == MsgCategory.CEMessage && x.dStartTime > qi12_ohmsLoad.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime).Cast<QIMsg>().ToList().FindAll( x=> x.msgType == MsgType.Control_Error);
                         // Fewer than 10 packets cannot hold the required run of 10, so this is a
                         // fail, not a test error; the load was applied and the packets simply did
                         // not arrive.
@@ -525,11 +525,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                                 test11_Vr.UpdateTestResult(TestResult.TE);
                                             else
                                                 test11_Vr.UpdateTestResult(TestResult.PASS);
-                                            test11_Vr.UpdateTestDesc($"Measured voltage is {StaticHelpers.FormatVolt(measuredVr, Units.Volt)} ,at {StaticHelpers.FormatTime(qiLastCEMsg.dStartTime - 0.04, Units.Second)} Limits[11.4v ~ 12.6v]");
+                                            test11_Vr.UpdateTestDesc($"Measured voltage is {StaticHelpers.FormatVolt(measuredVr, Units.VOLTS)} ,at {StaticHelpers.FormatTime(qiLastCEMsg.dStartTime - 0.04, Units.SECONDS)} Limits[11.4v ~ 12.6v]");
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(test11_Vr, qiLastCEMsg.GlobalPktIndex, qiLastCEMsg.dStartTime - 0.04, qiLastCEMsg.dStopTime - 0.04);
                                             // Recorded as the Vmin measurement at the time of the
                                             // last settled packet, in volts.
-                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vmin, qiLastCEMsg?.dStartTime.ToString(), measuredVr, Measurement_Unit.V));
+                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.load_voltage_Vmin, qiLastCEMsg?.dStartTime.ToString(), measuredVr, Measurement_Unit.Volt));
                                         }
                                         else
                                         {
@@ -642,7 +642,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             List<StatusMessageElement> ListstatusMsg = new List<StatusMessageElement>();
             // The first step tracks CE packets, and its not-received text prompts the operator to
             // adjust the coil until communication starts.
-            StatusMessageElement Initialstat = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Time_Diff)
+            StatusMessageElement Initialstat = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Time_Diff)
             {
                 strReceivedExpData = $"Tester established Communication with BSUT.",
                 strNotreceivedExpData = $"Tester yet to establish Communication with BSUT, please adjust the coil!"

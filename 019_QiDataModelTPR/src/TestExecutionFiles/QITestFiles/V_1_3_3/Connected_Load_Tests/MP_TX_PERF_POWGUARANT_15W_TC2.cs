@@ -230,7 +230,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr192ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr192ohms.dStartTime + 1.0, .5);
                         Set_TPR_to_192_ohms_Load.UpdateTestResult(TestResult.PASS);
-                        Set_TPR_to_192_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 192ohms at: " + StaticHelpers.FormatTime(asr192ohms.dStartTime, Units.milli));
+                        Set_TPR_to_192_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 192ohms at: " + StaticHelpers.FormatTime(asr192ohms.dStartTime, Units.MILLI));
                         Map_TestResult_Index_Timing(Set_TPR_to_192_ohms_Load, asr192ohms.GlobalPktIndex, asr192ohms.dStartTime, asr192ohms.dStopTime);
                     }
                     else
@@ -293,7 +293,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr96ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr96ohms.dStartTime + 1.0, .5);
                         Set_TPR_to_96_ohms_Load.UpdateTestResult(TestResult.PASS);
-                        Set_TPR_to_96_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 96ohms at: " + StaticHelpers.FormatTime(asr96ohms.dStartTime, Units.milli));
+                        Set_TPR_to_96_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 96ohms at: " + StaticHelpers.FormatTime(asr96ohms.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_96_ohms_Load, asr96ohms.GlobalPktIndex, asr96ohms.dStartTime, asr96ohms.dStopTime);
 
                     }
@@ -333,7 +333,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr82ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr82ohms.dStartTime + 1.0, .5);
                         Set_TPR_to_82_ohms_Load.UpdateTestResult(TestResult.PASS);
-                        Set_TPR_to_82_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 82ohms at: " + StaticHelpers.FormatTime(asr82ohms.dStartTime, Units.milli));
+                        Set_TPR_to_82_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 82ohms at: " + StaticHelpers.FormatTime(asr82ohms.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_82_ohms_Load, asr82ohms.GlobalPktIndex, asr82ohms.dStartTime, asr82ohms.dStopTime);
 
                     }
@@ -370,7 +370,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr42ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr42ohms.dStartTime + 1.0, .5);
                         Set_TPR_to_42_ohms_Load.UpdateTestResult(TestResult.PASS);
-                        Set_TPR_to_42_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 42ohms at: " + StaticHelpers.FormatTime(asr42ohms.dStartTime, Units.milli));
+                        Set_TPR_to_42_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 42ohms at: " + StaticHelpers.FormatTime(asr42ohms.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_42_ohms_Load, asr42ohms.GlobalPktIndex, asr42ohms.dStartTime, asr42ohms.dStopTime);
 
                     }
@@ -407,7 +407,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr27ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr27ohms.dStartTime + 1.0, .5);
                         Set_TPR_to_27_ohms_Load.UpdateTestResult(TestResult.PASS);
-                        Set_TPR_to_27_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 27ohms at: " + StaticHelpers.FormatTime(asr27ohms.dStartTime, Units.milli));
+                        Set_TPR_to_27_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 27ohms at: " + StaticHelpers.FormatTime(asr27ohms.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_27_ohms_Load, asr27ohms.GlobalPktIndex, asr27ohms.dStartTime, asr27ohms.dStopTime);
 
                     }
@@ -444,7 +444,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr20ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr20ohms.dStartTime + 1.0, .5);
                         Set_TPR_to_20_ohms_Load.UpdateTestResult(TestResult.PASS);
-                        Set_TPR_to_20_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 20ohms at: " + StaticHelpers.FormatTime(asr20ohms.dStartTime, Units.milli));
+                        Set_TPR_to_20_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 20ohms at: " + StaticHelpers.FormatTime(asr20ohms.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_20_ohms_Load, asr20ohms.GlobalPktIndex, asr20ohms.dStartTime, asr20ohms.dStopTime);
 
                     }
@@ -481,7 +481,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr16ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr16ohms.dStartTime + 1.0, .5);
                         Set_TPR_to_16_ohms_Load.UpdateTestResult(TestResult.PASS);
-                        Set_TPR_to_16_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 16ohms at: " + StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.milli));
+                        Set_TPR_to_16_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 16ohms at: " + StaticHelpers.FormatTime(asr16ohms.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_16_ohms_Load, asr16ohms.GlobalPktIndex, asr16ohms.dStartTime, asr16ohms.dStopTime);
 
                     }
@@ -518,7 +518,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr13ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr13ohms.dStartTime + 1.0, .5);
                         Set_TPR_to_13_ohms_Load.UpdateTestResult(TestResult.PASS);
-                        Set_TPR_to_13_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 13ohms at: " + StaticHelpers.FormatTime(asr13ohms.dStartTime, Units.milli));
+                        Set_TPR_to_13_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 13ohms at: " + StaticHelpers.FormatTime(asr13ohms.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_13_ohms_Load, asr13ohms.GlobalPktIndex, asr13ohms.dStartTime, asr13ohms.dStopTime);
 
                     }
@@ -555,7 +555,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr11ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr11ohms.dStartTime + 1.0, .5);
                         Set_TPR_to_11_ohms_Load.UpdateTestResult(TestResult.PASS);
-                        Set_TPR_to_11_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 11ohms at: " + StaticHelpers.FormatTime(asr11ohms.dStartTime, Units.milli));
+                        Set_TPR_to_11_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 11ohms at: " + StaticHelpers.FormatTime(asr11ohms.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_11_ohms_Load, asr11ohms.GlobalPktIndex, asr11ohms.dStartTime, asr11ohms.dStopTime);
 
                     }
@@ -592,7 +592,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double idel = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Iload, asr906ohms.dStartTime + 1.0, .5);
                         double vdreg = FWAppObj.FWHost.RTDataManager.GetAverageValue(CH_Names.Vrect, asr906ohms.dStartTime + 1.0, .5);
                         Set_TPR_to_9pt6_ohms_Load.UpdateTestResult(TestResult.PASS);
-                        Set_TPR_to_9pt6_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 9.6ohms at: " + StaticHelpers.FormatTime(asr906ohms.dStartTime, Units.milli));
+                        Set_TPR_to_9pt6_ohms_Load.UpdateTestDesc("TPR_MP3 Switched its load to 9.6ohms at: " + StaticHelpers.FormatTime(asr906ohms.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Set_TPR_to_9pt6_ohms_Load, asr906ohms.GlobalPktIndex, asr906ohms.dStartTime, asr906ohms.dStopTime);
 
                     }
@@ -638,7 +638,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // Only control error packets after the 9.6 ohm switch and before the end
                         // of the last captured packet count here. At least 10 are needed before
                         // looking for a consecutive run.
-                        List<QIMsg> cescntmsgs = qigarenteedpowermsgs.FindAll(x => (x.msgCategory == MsgCategory.QIMsgs && x.dStartTime > asr906ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime)).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.CONTROL_ERROR);
+                        List<QIMsg> cescntmsgs = qigarenteedpowermsgs.FindAll(x => (x.msgCategory == MsgCategory.QIMsgs && x.dStartTime > asr906ohms.dStartTime && x.dStartTime < qigarenteedpowermsgs.Last().dStopTime)).Cast<QIMsg>().ToList().FindAll(x => x.msgType == MsgType.Control_Error);
                         if (!(cescntmsgs.Count < 10))
                         {
                             List<double> vbcevals = new List<double>();
@@ -675,7 +675,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                             {
                                                 Measure_rectified_voltage_Vr.UpdateTestResult(TestResult.PASS);
                                             }
-                                            Measure_rectified_voltage_Vr.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dnMeasVal, Units.milli, 3) + " ,"
+                                            Measure_rectified_voltage_Vr.UpdateTestDesc("Measured voltage is " + StaticHelpers.FormatVolt(dnMeasVal, Units.MILLI, 3) + " ,"
                                                 + "at " + StaticHelpers.FormatTime(fnlCEmsg.dStartTime - CettimeDelay) + " Limits[11.4v ~ 12.6v]");
                                             Map_TestResult_Index_Timing(Measure_rectified_voltage_Vr, fnlCEmsg.GlobalPktIndex, fnlCEmsg.dStartTime - CettimeDelay, fnlCEmsg.dStopTime - CettimeDelay);
                                             // The measured value is kept as the VREG measurement
@@ -746,7 +746,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             {
                 for (int index = 0; index < QiPktData.QIPhaseControl.Count; index++)
                 {
-                    if (QiPktData.QIPhaseControl[index].PhaseType==Phase_Type.Power_Transfer)
+                    if (QiPktData.QIPhaseControl[index].PhaseType==Phase_Type.Power_transfer_Phase)
                     {
                         // Only the first Power_Transfer phase that holds a packet after the 9.6
                         // ohm load message is used; its first and last global indices bound the
@@ -780,7 +780,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         public StatusMessage AddStatusMsgs_MP3()
         {
             List<StatusMessageElement> slms = new List<StatusMessageElement>();
-            StatusMessageElement smm1 = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 1, MsgDecodedEnum.CommunicationEstblished);
+            StatusMessageElement smm1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.CommunicationEstblished);
             smm1.strReceivedExpData = "Tester established Communication with BSUT.";
             smm1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             slms.Add(smm1);

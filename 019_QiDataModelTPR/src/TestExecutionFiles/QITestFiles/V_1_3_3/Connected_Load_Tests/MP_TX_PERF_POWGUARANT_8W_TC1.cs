@@ -505,7 +505,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             {
                 for (int i = 0; i < QiPktData.QIPhaseControl.Count; i++)
                 {
-                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Calibration)
+                    if (QiPktData.QIPhaseControl[i].PhaseType == Phase_Type.Calibration_Phase)
                     {
                         // A calibration phase qualifies only if it holds at least one packet after
                         // the anchor switch. The first qualifying phase in list order wins.

@@ -95,13 +95,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             // Everything below depends on locating the power transfer phase that holds a decoded
             // CE of -60. When it is missing, only the Vr = 7 V result is recorded, as not
             // executed.
-            QIPhaseControl TransferQiphase = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.CE, -60, MsgDecodedEnum.CePktsdecoded);
+            QIPhaseControl TransferQiphase = this.ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Control_Error, -60, MsgDecodedEnum.CePktsdecoded);
             if (TransferQiphase != null)
             {
                 // The ping phase is searched backwards from the transfer phase index. This ties
                 // the signal strength packet to the same session that later sent CE/-60.
-                QIPhaseControl PingQiphase = this.ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Ping, TransferQiphase.index);
-                SignalStrengthQimsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(PingQiphase, MsgType.Signalstrength, 1);
+                QIPhaseControl PingQiphase = this.ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Ping_Phase, TransferQiphase.index);
+                SignalStrengthQimsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(PingQiphase, MsgType.Signal_Strength, 1);
 
                 // The Vr = 7 V step is recorded as not executed rather than failed when the BSUT
                 // check does not hold.
@@ -127,16 +127,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 // The identification and configuration phase is looked up from the ping index, so
                 // it belongs to the same session as the ping.
                 QIPhaseControl IdentConfigQiphase = this.ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Power_Transfer_Control_Phase, PingQiphase.index, 0);
-                List<MsgType> Identconfig = new List<MsgType>() { MsgType.Ident, MsgType.Power_control_hold_off, MsgType.Configuration };
+                List<MsgType> Identconfig = new List<MsgType>() { MsgType.Identification, MsgType.Power_Control_Hold_off, MsgType.Configuration };
                 // The three packet checks run and are recorded only when this phase validates with
                 // a 15 ms Tstart. Tstartverify is added in either case, but the Identification
                 // result is never added to testobj.
                 if (this.ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(Tstartverify, IdentConfigQiphase, Identconfig, 15))
                 {
 
-                    IdentQimsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(IdentConfigQiphase, MsgType.Ident);
+                    IdentQimsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(IdentConfigQiphase, MsgType.Identification);
                     configurationQimsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(IdentConfigQiphase, MsgType.Configuration);
-                    powercontrolQimsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(IdentConfigQiphase, MsgType.Power_control_hold_off);
+                    powercontrolQimsg = this.ObjComm.objhelper.GetExpectedPacketfromPhase(IdentConfigQiphase, MsgType.Power_Control_Hold_off);
                     this.ObjComm.objhelper.VerifyIdentificationPacket(Identificationverify, IdentQimsg);
                     this.ObjComm.objhelper.VerifyConfigurationPacket(Configurationverify, configurationQimsg, 1);
                     // 50 is the hold-off value passed to the check. 1 in the call above is passed
@@ -153,12 +153,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 // packets both carry 0. Any later CE/-60 is ignored.
                 for (int j = 0; j < TransferQiphase.qIMsgs.Count; j++) // For ten CE/0 sent before CE/ -60
                 {
-                    if (TransferQiphase.qIMsgs[j].msgType == MsgType.CE)
+                    if (TransferQiphase.qIMsgs[j].msgType == MsgType.Control_Error)
                     {
                         QIMsgElement cecount = this.ObjComm.objhelper.GetQIdecodedElement(TransferQiphase.qIMsgs[j].iMsgElements, MsgDecodedEnum.CePktsdecoded);
                         if (cecount != null && cecount.ParamValue == -60)
                         {
-                            QIMsg prev = this.ObjComm.objhelper.GetPrevQImessage(TransferQiphase.qIMsgs, false, MsgType.CE, MsgCategory.Rx, 0, TransferQiphase.qIMsgs[j].iMsgInd);
+                            QIMsg prev = this.ObjComm.objhelper.GetPrevQImessage(TransferQiphase.qIMsgs, false, MsgType.Control_Error, MsgCategory.Rx, 0, TransferQiphase.qIMsgs[j].iMsgInd);
                             QIMsg immaiate = this.ObjComm.objhelper.GetImmediateQImsg(TransferQiphase.qIMsgs, TransferQiphase.qIMsgs[j], false, MsgDecodedEnum.OperatingFrequencydecodedrange);
                             // A CE/-60 that is directly followed by an end power transfer packet
                             // is skipped, so the voltage is never graded on a link that is
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             // CE/-60 is the last message.
                             if (j + 1 < TransferQiphase.qIMsgs.Count)
                             {
-                                QIMsg nextQimsg = this.ObjComm.objhelper.GetNextQImessage(TransferQiphase.qIMsgs, false, MsgType.CE, MsgCategory.Rx, 0, TransferQiphase.qIMsgs[j + 1].iMsgInd);
+                                QIMsg nextQimsg = this.ObjComm.objhelper.GetNextQImessage(TransferQiphase.qIMsgs, false, MsgType.Control_Error, MsgCategory.Rx, 0, TransferQiphase.qIMsgs[j + 1].iMsgInd);
                                 if (prev != null && nextQimsg != null)
                                 {
                                     // Both neighbours must be CE/0. This confirms the zero, -60,
@@ -270,11 +270,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     // Values are in volts but are tagged with the milli prefix. Consumers of these
                     // records rely on that pairing as it stands.
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage_InCE_20ms, (maxQimsg.dStopTime + 0.044).ToString(), powerTransvalue_20ms, Measurement_Unit.Volts, Measurement_Unit_Prefix.Milli));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage_InCE_50ms, (maxQimsg.dStopTime + 0.074).ToString(), powerTransvalue_50ms, Measurement_Unit.Volts, Measurement_Unit_Prefix.Milli));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage_InCE_80ms, (maxQimsg.dStopTime + 0.104).ToString(), powerTransvalue_80ms, Measurement_Unit.Volts, Measurement_Unit_Prefix.Milli));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage_InCE_Minimum, (maxQimsg.dStopTime + 0.044).ToString(), avgval, Measurement_Unit.Volts, Measurement_Unit_Prefix.Milli));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage_InCE_Maximum, (maxQimsg.dStopTime + 0.044).ToString(), StdDev, Measurement_Unit.Volts, Measurement_Unit_Prefix.Milli));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage_InCE_20ms, (maxQimsg.dStopTime + 0.044).ToString(), powerTransvalue_20ms, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage_InCE_50ms, (maxQimsg.dStopTime + 0.074).ToString(), powerTransvalue_50ms, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage_InCE_80ms, (maxQimsg.dStopTime + 0.104).ToString(), powerTransvalue_80ms, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage_InCE_Minimum, (maxQimsg.dStopTime + 0.044).ToString(), avgval, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage_InCE_Maximum, (maxQimsg.dStopTime + 0.044).ToString(), StdDev, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
 
                     // The measurement results share the CE/-60 packet index, so each result links
                     // back to that packet in the trace.
@@ -312,7 +312,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             List<StatusMessageElement> ElementsList = new List<StatusMessageElement>();
             // Waits for a CE packet with a decoded operating frequency, which marks entry into
             // power transfer.
-            StatusMessageElement PingFreqPacket = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.OperatingFrequencydecodedrange);
+            StatusMessageElement PingFreqPacket = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.OperatingFrequencydecodedrange);
             PingFreqPacket.strReceivedExpData = "Tester entered Power Transfer Phase";
             PingFreqPacket.strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !";
             ElementsList.Add(PingFreqPacket);

@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 // helper below.
                 ObjComm.waitforvalidMsgs(60, 300, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coil));
             }
 
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -95,12 +95,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             // The whole check depends on a power transfer phase that holds a CE -60; without one
             // only the BSUT step is recorded, as a tool error.
             QIPhaseControl powtrnsphs = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl,
-                Phase_Type.Power_Transfer, MsgType.ControlError, -60, MsgDecodedEnum.Exponent, false);
+                Phase_Type.Power_transfer_Phase, MsgType.Control_Error, -60, MsgDecodedEnum.Exponent, false);
             if (powtrnsphs != null)
             {
                 // The signal strength packet is taken from the ping phase that comes before the
                 // power transfer phase holding the CE -60, so it belongs to the same session.
-                QIPhaseControl prevPhs = ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Ping, powtrnsphs.index);
+                QIPhaseControl prevPhs = ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Ping_Phase, powtrnsphs.index);
 
                 sigpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(prevPhs, MsgType.SigStrength, 1);
 
@@ -124,8 +124,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 testobj.AddTest(tr_SigStr);
 
 
-                QIPhaseControl idconfigphase = ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Identification, prevPhs.index, 0);
-                List<MsgType> lstMsg = new List<MsgType> { MsgType.Identification, MsgType.PowerControlHoldOff, MsgType.Configuration };
+                QIPhaseControl idconfigphase = ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, prevPhs.index, 0);
+                List<MsgType> lstMsg = new List<MsgType> { MsgType.Identification, MsgType.Power_Control_Hold_off, MsgType.Configuration };
                 // Tstart is checked against 15 ms with a tolerance factor of 0.25; the
                 // identification, hold-off and configuration results are added only when this
                 // phase validates.
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 {
                     idpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(idconfigphase, MsgType.Identification, 1);
                     cfgpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(idconfigphase, MsgType.Configuration, 1);
-                    holdoff = ObjComm.objhelper.GetExpectedPacketfromPhase(idconfigphase, MsgType.PowerControlHoldOff, 1);
+                    holdoff = ObjComm.objhelper.GetExpectedPacketfromPhase(idconfigphase, MsgType.Power_Control_Hold_off, 1);
                     ObjComm.objhelper.VerifyIdentificationPacket(tr_id, idpkt, 0);
                     ObjComm.objhelper.VerifyConfigurationPacket(tr_cfg, cfgpkt, 1);
                     // 50 is the hold-off value the hold-off packet is checked against.
@@ -149,13 +149,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 QIMsg ss = null; QIMsg minusSixtyCEPacket = null;
                 for (int ind_ce = 0; ind_ce < powtrnsphs.qIMsgs.Count; ind_ce++)
                 {
-                    if (powtrnsphs.qIMsgs[ind_ce].msgType == MsgType.ControlError)
+                    if (powtrnsphs.qIMsgs[ind_ce].msgType == MsgType.Control_Error)
                     {
                         QIMsgElement el = ObjComm.objhelper.GetQIdecodedElement(powtrnsphs.qIMsgs[ind_ce].iMsgElements, MsgDecodedEnum.Exponent);
                         if (el != null && el.ParamValue == -60)
                         {
 
-                            QIMsg prevMsgweres = ObjComm.objhelper.GetPrevQImessage(powtrnsphs.qIMsgs, false, MsgType.ControlError, MsgCategory.Control, 0, powtrnsphs.qIMsgs[ind_ce].iMsgInd);
+                            QIMsg prevMsgweres = ObjComm.objhelper.GetPrevQImessage(powtrnsphs.qIMsgs, false, MsgType.Control_Error, MsgCategory.Control, 0, powtrnsphs.qIMsgs[ind_ce].iMsgInd);
                             QIMsg prev8control = ObjComm.objhelper.GetImmediateQImsg(powtrnsphs.qIMsgs, powtrnsphs.qIMsgs[ind_ce], false, MsgDecodedEnum.Received_Power_Value);
                             // A CE -60 found right after a received-power, load-step or
                             // command-payload packet is skipped, so the step that is measured
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     // The search for the following control error starts at the
                                     // message after the CE -60, so the CE -60 itself can never be
                                     // taken as its own neighbour.
-                                    QIMsg nextMsgweres = ObjComm.objhelper.GetNextQImessage(powtrnsphs.qIMsgs, false, MsgType.ControlError, MsgCategory.Control, 0, powtrnsphs.qIMsgs[ind_ce + 1].iMsgInd);
+                                    QIMsg nextMsgweres = ObjComm.objhelper.GetNextQImessage(powtrnsphs.qIMsgs, false, MsgType.Control_Error, MsgCategory.Control, 0, powtrnsphs.qIMsgs[ind_ce + 1].iMsgInd);
 
                                     if (prevMsgweres != null && nextMsgweres != null)
                                     {
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 if (minusSixtyCEPacket != null)
                 {
                     tr_CE60.UpdateTestResult(TestResult.PASS);
-                    tr_CE60.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " + StaticHelpers.FormatTime(minusSixtyCEPacket.dStartTime, Units.us));
+                    tr_CE60.UpdateTestDesc("TPR send ten CE/0 data packets, one CE/-60 data packet, and ten CE/0 data packets at " + StaticHelpers.FormatTime(minusSixtyCEPacket.dStartTime, Units.MICRO));
                     testobj.AddTest(tr_CE60);
                     double MinV = 0;
                     double MaxV = 0;
@@ -252,11 +252,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     tr_Vmin.UpdateTestDesc(string.Format(@"Measured Rectified Voltage Vmin is {0}V at {1}S , Limits: [{2}V ~ {3}V]", MinV, TborderMax.ToString("##.####"), MinLimit, v2));
                     tr_Vmax.UpdateTestDesc(string.Format(@"Measured Rectified Voltage Vmax is {0}V at {1}S , Limits: [{2}V ~ {3}V]", MaxV, TborderMin.ToString("##.####"), v2, MaxLimit));
 
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltReduction1_minus60CE, (minusSixtyCEPacket.dStopTime + 44 * 0.001).ToString(), v1, Measurement_Unit.V));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltReduction2_minus60CE, (minusSixtyCEPacket.dStopTime + 74 * 0.001).ToString(), v2, Measurement_Unit.V));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltReduction3_minus60CE, (minusSixtyCEPacket.dStopTime + 104 * 0.001).ToString(), v3, Measurement_Unit.V));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltReductionMin_minus60CE, TborderMax.ToString(), MinV, Measurement_Unit.V));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltReductionMax_minus60CE, TborderMin.ToString(), MaxV, Measurement_Unit.V));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltReduction1_minus60CE, (minusSixtyCEPacket.dStopTime + 44 * 0.001).ToString(), v1, Measurement_Unit.Volt));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltReduction2_minus60CE, (minusSixtyCEPacket.dStopTime + 74 * 0.001).ToString(), v2, Measurement_Unit.Volt));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltReduction3_minus60CE, (minusSixtyCEPacket.dStopTime + 104 * 0.001).ToString(), v3, Measurement_Unit.Volt));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltReductionMin_minus60CE, TborderMax.ToString(), MinV, Measurement_Unit.Volt));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltReductionMax_minus60CE, TborderMin.ToString(), MaxV, Measurement_Unit.Volt));
 
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(tr_V1, minusSixtyCEPacket.GlobalPktIndex, minusSixtyCEPacket.dStopTime + 44 * 0.001, minusSixtyCEPacket.dStopTime + 44 * 0.001);
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         {
             // The status element watches for control error packets, which only appear once power
             // transfer has begun, and uses that to tell the operator whether to adjust the coil.
-            StatusMessageElement element = new StatusMessageElement(MsgType.ControlError, false, 3, MsgDecodedEnum.Received_Power_Value, null)
+            StatusMessageElement element = new StatusMessageElement(MsgType.Control_Error, false, 3, MsgDecodedEnum.Received_Power_Value, null)
             {
                 strReceivedExpData = "Tester entered Power Transfer Phase",
                 strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !"

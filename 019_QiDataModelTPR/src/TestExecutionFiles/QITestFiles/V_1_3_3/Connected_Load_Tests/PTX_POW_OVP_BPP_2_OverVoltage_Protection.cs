@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 // Waits against AddStatusMsgs, which expects the configuration step and the 820
                 // ohm load step.
                 ObjComm.waitforvalidMsgs(60, 300, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTX_A11));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PTX_A11));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             // Always returns false. The result is carried by TestResultObject.
@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             QITestResult aftInitLoadV = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Load Voltage after switching to 820Ohm", 4);
             // The power-transfer check uses a phase captured with an 820 ohm load. If none is
             // found, the load and voltage checks are skipped.
-            QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.POWER_TRANSFER, 0, 0, 820);
+            QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 0, 0, 820);
             if(qIPhaseControl1 !=null)
             {
                 power_transferTEST.UpdateTestResult(TestResult.PASS);
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 if (asr820ohms != null)
                 {
                     loadswitch820T.UpdateTestResult(TestResult.PASS);
-                    loadswitch820T.UpdateTestDesc($"TPR Switched its load to 820ohms. Observed at {StaticHelpers.FormatTime(asr820ohms.dStartTime, Units.Sec)}");
+                    loadswitch820T.UpdateTestDesc($"TPR Switched its load to 820ohms. Observed at {StaticHelpers.FormatTime(asr820ohms.dStartTime, Units.SECONDS)}");
                     testobj.AddTest(loadswitch820T, true);
                     ModuleHelperTPR.Map_TestResult_Index_Timing(loadswitch820T, asr820ohms.GlobalPktIndex, asr820ohms.dStartTime, asr820ohms.dStartTime);
 
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (avgVal >= 20)
                     {
                         measuredLoadTest.UpdateTestResult(TestResult.FAIL);
-                        measuredLoadTest.UpdateTestDesc($"TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is {StaticHelpers.FormatVolt(avgVal, Units.Sec, 3)}");
+                        measuredLoadTest.UpdateTestDesc($"TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is {StaticHelpers.FormatVolt(avgVal, Units.SECONDS, 3)}");
                     }
                     else
                     {
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     // Records the averaged value under the peak Vr measurement type, timestamped
                     // at the load switch.
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.C3_2_ABS_Vr_Measured_Peak, asr820ohms?.dStartTime.ToString(), avgVal, Measurement_Unit.VOLT, Measurement_Unit_Prefix.nNONE));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.C3_2_ABS_Vr_Measured_Peak, asr820ohms?.dStartTime.ToString(), avgVal, Measurement_Unit.Volt, Measurement_Unit_Prefix.nNONE));
                     double eachVal = 0;
                     QIMsg firstMsg = QiPktData.qIMsgs.Find(x => x.dStartTime > asr820ohms.dStartTime);
                     // If the first packet after the switch is a LOST_POWER_SIGNAL, the receiver
@@ -141,10 +141,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 {
                                     // The reported time is packet start plus 10 ms, while sampling
                                     // begins at plus 30 ms.
-                                    aftInitLoadV.UpdateTestDesc($"Load voltage exceeded 16V measured Vr is {StaticHelpers.FormatVolt(eachVal, Units.Sec, 3)} at {StaticHelpers.FormatTime(QiPktData.qIMsgs[i].dStartTime + 0.010, Units.Sec)}");
+                                    aftInitLoadV.UpdateTestDesc($"Load voltage exceeded 16V measured Vr is {StaticHelpers.FormatVolt(eachVal, Units.SECONDS, 3)} at {StaticHelpers.FormatTime(QiPktData.qIMsgs[i].dStartTime + 0.010, Units.SECONDS)}");
                                     aftInitLoadV.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(aftInitLoadV, QiPktData.qIMsgs[i].GlobalPktIndex, QiPktData.qIMsgs[i].dStartTime, QiPktData.qIMsgs[i].dStartTime);
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.C3_2_ABS_Vr_Measured_Peak, QiPktData.qIMsgs[i]?.dStartTime.ToString(), eachVal, Measurement_Unit.VOLT, Measurement_Unit_Prefix.nNONE));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.C3_2_ABS_Vr_Measured_Peak, QiPktData.qIMsgs[i]?.dStartTime.ToString(), eachVal, Measurement_Unit.Volt, Measurement_Unit_Prefix.nNONE));
                                     break;
                                 }
                             }

@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             QITestResult testResult4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Control Error Packets", 4);
             QITestResult testResult5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Monitor Vr while adjusting coil", 5);
 
-            QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.POWERTRANSFER);
+            QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
             if (PowerTransferPhase != null)
             {
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     // added to the test case.
                     QITestResult testResultdummy = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : dummy", 6);
                     QIMsg TenmsafteroneSPP = ObjComm.objhelper.GetNextMsg(testResultdummy, PowerTransferPhase.qIMsgs, PowerTransferPhase.qIMsgs.First(),
-                                                                          MsgType.SPP, MsgDecodedEnum.SPP_BYTE0, 2, new List<MsgType> { MsgType.EPT });
+                                                                          MsgType.SPP, MsgDecodedEnum.SPP_BYTE0, 2, new List<MsgType> { MsgType.End_Power_Transfer });
                     // The list name says SPP, but it holds REC packets. Its only use is to give
                     // the sample times for the 11 V check.
                     List<QIMsg> SPPmsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PowerTransferPhase.qIMsgs, MsgType.REC);
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 // If no plain power transfer phase is found, the code looks for one that has the
                 // 820-ohm load. The limit here is also 14 V, but it is sampled once, 0.02 s before
                 // the last packet starts.
-                PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.POWERTRANSFER, 0, 10, 820.0);
+                PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 0, 10, 820.0);
                 if (PowerTransferPhase != null)
                 {
                     double dlatestVrafterswitch = FWAppObj.FWHost.RTDataManager.GetAverageValue(2,

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             QITestResult SwitchingtoSecondLoad = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Monitor Rectfied Voltage After switching load", 6);
             QITestResult BeforeSwitchingSecondLoad = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Switch 2.4K ohm within 1ms", 7);
             QITestResult afterSwitchingSecondLoad = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure Rectified voltage before and after the 2.4K ohm load", 8);
-            QIPhaseControl QIPktPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.PowerTransfer, 0, 0, 2400);
+            QIPhaseControl QIPktPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 0, 0, 2400);
             if (QIPktPhase != null)
             {
                 EstablishPTinMP1aLoad.UpdateTestResult(TestResult.PASS);
@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 double VrBefore, VrAfter;
 
                 Load = QIHelper.PotentialPowerValue;
-                QIPhaseControl prevphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase, QIPktPhase.index);
+                QIPhaseControl prevphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, QIPktPhase.index);
                 if (prevphase != null)
                 {
                     QIMsg neghiationmsg = prevphase.qIMsgs.Find(x => x.msgType == MsgType.ePropRect);
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 if (asrohms != null)
                 {
                     FirstLoad.UpdateTestResult(TestResult.PASS);
-                    FirstLoad.UpdateTestDesc("TPR_MP1A Switched its load to " + Load.ToString() + " ohms. observed at " + StaticHelpers.FormatTime(asrohms.dStartTime, Units.ms));
+                    FirstLoad.UpdateTestDesc("TPR_MP1A Switched its load to " + Load.ToString() + " ohms. observed at " + StaticHelpers.FormatTime(asrohms.dStartTime, Units.MILLI));
 #if NSeriesPlatformBuild || PModelPlatformBuild
                     ModuleHelperTPR.Map_TestResult_Index_Timing(FirstLoad, asrohms.GlobalPktIndex, asrohms.dStartTime, asrohms.dStopTime);
 #else
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     if (asr2400ohms != null)
                     {
                         SecondLoad.UpdateTestResult(TestResult.PASS);
-                        SecondLoad.UpdateTestDesc("TPR_MP1A Switched its load to 2.4Kohms. Observed at " + StaticHelpers.FormatTime(asr2400ohms.dStartTime, Units.ms));
+                        SecondLoad.UpdateTestDesc("TPR_MP1A Switched its load to 2.4Kohms. Observed at " + StaticHelpers.FormatTime(asr2400ohms.dStartTime, Units.MILLI));
 #if NSeriesPlatformBuild || PModelPlatformBuild
                         ModuleHelperTPR.Map_TestResult_Index_Timing(BeforeSwitchingSecondLoad, asr2400ohms.GlobalPktIndex, asr2400ohms.dStartTime, asr2400ohms.dStopTime);
 #else
@@ -115,14 +115,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         if (((VrAfter) >= (20)))
                         {
                             StabilityofVrforfirstLoad.UpdateTestResult(TestResult.FAIL);
-                            StabilityofVrforfirstLoad.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [20V], Measured regulated Voltage is "  + StaticHelpers.FormatVolt(VrAfter,Units.V) );
+                            StabilityofVrforfirstLoad.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [20V], Measured regulated Voltage is "  + StaticHelpers.FormatVolt(VrAfter,Units.VOLTS) );
                         }
                         else
                         {
                             StabilityofVrforfirstLoad.UpdateTestResult(TestResult.PASS);
-                            StabilityofVrforfirstLoad.UpdateTestDesc("TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is "  + StaticHelpers.FormatVolt(VrAfter,Units.V) );
+                            StabilityofVrforfirstLoad.UpdateTestDesc("TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is "  + StaticHelpers.FormatVolt(VrAfter,Units.VOLTS) );
                         }
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vrect, asr2400ohms == null ? null : (asr2400ohms.dStartTime - 1).ToString(), VrAfter, Measurement_Unit.Volt, Measurement_Unit_Prefix.NONE));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VRECT, asr2400ohms == null ? null : (asr2400ohms.dStartTime - 1).ToString(), VrAfter, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
 
                         testobj.AddTest(StabilityofVrforfirstLoad, true);
                         #region Verify switching time with respect to Control Error and Stabilty
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         List<QIMsg> PTCE = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QiPktData.qIMsgs, MsgType.PROPRECT);
                         PTCE = PTCE.FindAll(x => x.dStartTime < asr2400ohms.dStartTime);
                         PTCE = PTCE.FindAll(x => x.dStartTime > asrohms.dStartTime);
-                        PTCE = PTCE.FindAll(x => x.phaseType == Phase_Type.PowerTransfer);
+                        PTCE = PTCE.FindAll(x => x.phaseType == Phase_Type.Power_transfer_Phase);
                         int Invalidcecount = 0;
                         foreach (QIMsg item in PTCE)
                         {
@@ -173,14 +173,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     VrAftertolerence = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)RTDataCommandTPR.RectV, item.dStartTime+ 0.03, 0.1);
                                     if (VrAftertolerence > 16)
                                     {
-                                        SwitchingtoSecondLoad.UpdateTestDesc("Load voltage exceeded 16V measured Vr is " + StaticHelpers.FormatVolt(VrAftertolerence,Units.V) + " at " + StaticHelpers.FormatTime(item.dStartTime + 0.01));
+                                        SwitchingtoSecondLoad.UpdateTestDesc("Load voltage exceeded 16V measured Vr is " + StaticHelpers.FormatVolt(VrAftertolerence,Units.VOLTS) + " at " + StaticHelpers.FormatTime(item.dStartTime + 0.01));
                                         SwitchingtoSecondLoad.UpdateTestResult(TestResult.FAIL);
 #if NSeriesPlatformBuild || PModelPlatformBuild
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(SwitchingtoSecondLoad, item.GlobalPktIndex, item.dStartTime, item.dStartTime);
 #else
                                          ModuleHelperTPR.Map_TestResult_Index_Timing(SwitchingtoSecondLoad,item.MsgIndex + QiPktData.PhaseStartIndex, item.dStartTime, item.dStartTime);
 #endif
-                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vrect, item == null ? null : item.dStartTime.ToString(), VrAftertolerence, Measurement_Unit.Volt, Measurement_Unit_Prefix.NONE));
+                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VRECT, item == null ? null : item.dStartTime.ToString(), VrAftertolerence, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
 
                                         break;
                                     }

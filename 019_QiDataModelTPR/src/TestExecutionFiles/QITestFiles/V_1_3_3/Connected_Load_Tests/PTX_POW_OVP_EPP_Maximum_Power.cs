@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             QITestResult result3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Control Error Packets", 4);
             QITestResult result4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Monitor Vr while adjusting coil", 5);
 
-            QIPhaseControl powerTransfer = ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
+            QIPhaseControl powerTransfer = ObjComm.objhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             if (powerTransfer != null)
             {
                 result.UpdateTestResult(AppFrameWork.TestResult.PASS);
@@ -115,9 +115,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     double Vr_15_value = 0;
                     QITestResult dummy = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : dummy", 6);
                     
-                    QIMsg cetimeout = ObjComm.objhelper.GetNextMsg(dummy, powerTransfer.qIMsgs, powerTransfer.qIMsgs.First(), MsgType.RP, MsgDecodedEnum.RP_Val, 2, 
+                    QIMsg cetimeout = ObjComm.objhelper.GetNextMsg(dummy, powerTransfer.qIMsgs, powerTransfer.qIMsgs.First(), MsgType._24_bit_Received_Power, MsgDecodedEnum.RP_Val, 2, 
                         new List<MsgType> { (MsgType)43751 }, false);
-                    var PCHmsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(powerTransfer.qIMsgs, MsgType.CE);
+                    var PCHmsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(powerTransfer.qIMsgs, MsgType.Control_Error);
                     foreach (QIMsg msg in PCHmsgs)
                     {
                         // Only CE packets between the RP packet found after the first message and
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
 
                     // Only CE packets whose index comes after the 820-ohm load message are
                     // counted, and only those whose decoded CE value is above zero.
-                    var msgs = powerTransfer.qIMsgs.FindAll(x => x.msgType == MsgType.CE);
+                    var msgs = powerTransfer.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error);
                     var errorpkts = new List<QIMsg>();
                     var powercontrolmsgs = powerTransfer.qIMsgs;
                     // The removal acts on powerTransfer.qIMsgs itself, not a copy, so the phase
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             {
                 // Without a plain power transfer phase, the search is retried for a phase whose
                 // load lies between 10 and 820 ohms.
-                powerTransfer = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_Transfer_Phase, 10, 820);
+                powerTransfer = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 10, 820);
                 if (powerTransfer != null)
                 {
                     // Vr is read over 10 ms starting 20 ms before the last message of that phase
@@ -267,7 +267,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> _statusele = new List<StatusMessageElement>();
-            StatusMessageElement obj1 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Ping_Mode);
+            StatusMessageElement obj1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Ping_Mode);
             obj1.strReceivedExpData = "Tester established Communication with BSUT.";
             obj1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             _statusele.Add(obj1);
@@ -305,7 +305,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             {
                 RUN_6_2_19();
             }
-            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.EPP_TPR_TX1));
+            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.EPP_TPR_TX1));
             return bRet;
         }
     }

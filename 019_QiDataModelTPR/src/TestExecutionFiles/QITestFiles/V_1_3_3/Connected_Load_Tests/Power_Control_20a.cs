@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 // The power-transfer phase picked here is the one that holds a CE packet with
                 // value +60. Every later lookup (ping phase, selection phase, CE/0 neighbours) is
                 // indexed relative to this phase.
-                var selectedpacket = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.POWER_TRANSFER, MsgType.CE, 60, MsgDecodedEnum.ControlError_axis3);
+                var selectedpacket = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Control_Error, 60, MsgDecodedEnum.ControlError_axis3);
                 if (selectedpacket != null)
                 {
                     //Sub Test 1. Establish Communication with Rectified Voltage Vr = 7 V
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // the CE +60.
                         var Pingphase = ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.POLLING_DETECT, selectedpacket.index);
                         //Validate Signal Strength Packet
-                        Sigstrength_QIPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Pingphase, MsgType.SS);
+                        Sigstrength_QIPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Pingphase, MsgType.Signal_Strength);
                         if (Sigstrength_QIPkt != null)
                         {
                             SigStrengthpkt.UpdateTestResult(TestResult.PASS);
@@ -122,21 +122,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         }
                         testobj.AddTest(SigStrengthpkt);
                         //Identification and configuration phase
-                        List<MsgType> IdConfigPktlist = new List<MsgType>() { MsgType.ID, MsgType.PP, MsgType.CFG};
+                        List<MsgType> IdConfigPktlist = new List<MsgType>() { MsgType.Identification, MsgType.PP, MsgType.Configuration};
                         // The identification and configuration packets are read only from the
                         // selection phase that follows this ping phase.
-                        var IdConfig = ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.SELECTION, Pingphase.index,0,MsgType.UNKNOWN);
+                        var IdConfig = ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.Selection_Phase, Pingphase.index,0,MsgType.Unknown);
                         // Tstart is checked against 15 ms. The packet checks below run only if
                         // this phase check passes. Otherwise only the Tstart result is added, and
                         // no ID, configuration or hold-off result is added.
                         if (ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(tStart, IdConfig, IdConfigPktlist,15,false))
                         {
                             //Validate Identification Packet
-                            IdPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IdConfig, MsgType.ID);
+                            IdPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IdConfig, MsgType.Identification);
                             //Pwr Ctrl Hmsg Pkt
                             PwrCtrlHmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(IdConfig, MsgType.PP);
                             //Config Pkt
-                            ConfigPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IdConfig, MsgType.CFG);
+                            ConfigPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(IdConfig, MsgType.Configuration);
                             //Verify Idtentification Packet
                             ObjComm.objhelper.VerifyIdentificationPacket(IdPKT, IdPkt, 0, -1, -1, 0);
                             ObjComm.objhelper.VerifyConfigurationPacket(ConfigPKT, ConfigPkt, 1, -1, -1, -1, -1,-1,-1,-1);
@@ -149,12 +149,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         QIMsg nextCE00Pkt = null, CE60Pkt = null;
                         for (int i = 0; i < selectedpacket.qIMsgs.Count; i++)
                         {
-                            if (selectedpacket.qIMsgs[i].msgType == MsgType.CE)
+                            if (selectedpacket.qIMsgs[i].msgType == MsgType.Control_Error)
                             {
                                 var Expectedvalue = ObjComm.objhelper.GetQIdecodedElement(selectedpacket.qIMsgs[i].iMsgElements, MsgDecodedEnum.ControlError_axis3);
                                 if (Expectedvalue?.ParamValue == 60)
                                 {
-                                    var PrevCE00Pkt = ObjComm.objhelper.GetPrevQImessage(selectedpacket.qIMsgs, false, MsgType.CE, MsgCategory.SIMULTANEOUS, 0, selectedpacket.qIMsgs[i].iMsgInd);
+                                    var PrevCE00Pkt = ObjComm.objhelper.GetPrevQImessage(selectedpacket.qIMsgs, false, MsgType.Control_Error, MsgCategory.SIMULTANEOUS, 0, selectedpacket.qIMsgs[i].iMsgInd);
                                     var immediateMsg = ObjComm.objhelper.GetImmediateQImsg(selectedpacket.qIMsgs, selectedpacket.qIMsgs[i], false, MsgDecodedEnum.ProtocolType);
                                     // A CE +60 that is immediately followed by an EPP, EPPSS or
                                     // EXTIDENT message is skipped, so only a baseline-protocol CE
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         // index of the next message.
                                         if (i + 1 < selectedpacket.qIMsgs.Count)
                                         {
-                                            nextCE00Pkt = ObjComm.objhelper.GetNextQImessage(selectedpacket.qIMsgs, false, MsgType.CE, MsgCategory.SIMULTANEOUS, 0, selectedpacket.qIMsgs[i + 1].iMsgInd);
+                                            nextCE00Pkt = ObjComm.objhelper.GetNextQImessage(selectedpacket.qIMsgs, false, MsgType.Control_Error, MsgCategory.SIMULTANEOUS, 0, selectedpacket.qIMsgs[i + 1].iMsgInd);
                                             if (PrevCE00Pkt != null && nextCE00Pkt != null)
                                             {
                                                 // The CE +60 counts only when it sits between CE/0
@@ -252,15 +252,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 measurementobjtest5.UpdateTestResult(TestResult.PASS);
 
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.GLOBALTIMINGDATA_200,(CE60Pkt.dStopTime + 0.044).ToString(),
-                                actvalue1, Measurement_Unit.Voltage, Measurement_Unit_Prefix.none));
+                                actvalue1, Measurement_Unit.Voltage, Measurement_Unit_Prefix.None));
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.GLOBALTIMINGDATA_201, (CE60Pkt.dStopTime + 0.074).ToString(),
-                                disvalue1, Measurement_Unit.Voltage, Measurement_Unit_Prefix.none));
+                                disvalue1, Measurement_Unit.Voltage, Measurement_Unit_Prefix.None));
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.GLOBALTIMINGDATA_202, (CE60Pkt.dStopTime + 0.104).ToString(),
-                                disvalue2, Measurement_Unit.Voltage, Measurement_Unit_Prefix.none));
+                                disvalue2, Measurement_Unit.Voltage, Measurement_Unit_Prefix.None));
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.GLOBALTIMINGDATA_203, (CE60Pkt.dStopTime + 0.044).ToString(),
-                                 actvalue, Measurement_Unit.Voltage, Measurement_Unit_Prefix.none));
+                                 actvalue, Measurement_Unit.Voltage, Measurement_Unit_Prefix.None));
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.GLOBALTIMINGDATA_204, (CE60Pkt.dStopTime + 0.044).ToString(),
-                                 disvalue, Measurement_Unit.Voltage, Measurement_Unit_Prefix.none));
+                                 disvalue, Measurement_Unit.Voltage, Measurement_Unit_Prefix.None));
 
                             measurementobjtest1.UpdateTestDesc($"Measured Rectified Voltage V1 is {actvalue1}V at {(CE60Pkt.dStopTime + 0.044).ToString("##.####")}S, Limits: [6.86V ~ 7.14V]", -1);
                             measurementobjtest2.UpdateTestDesc($"Measured Rectified Voltage V2 is {disvalue1}V at {(CE60Pkt.dStopTime + 0.074).ToString("##.####")}S, Limits: [7.2V ~ 9.0V] ", -1);
@@ -317,7 +317,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             List<StatusMessageElement> DCpingstatusmsgs = new List<StatusMessageElement>();
             // The status message expects a CE message, which marks entry into power transfer. The
             // text guides the operator to adjust the coil until the CE message arrives.
-            StatusMessageElement ssmsg = new StatusMessageElement(MsgType.CE, false, 3, MsgDecodedEnum.ProtocolType)
+            StatusMessageElement ssmsg = new StatusMessageElement(MsgType.Control_Error, false, 3, MsgDecodedEnum.ProtocolType)
             {
                 strReceivedExpData = "Tester entered Power Transfer Phase",
                 strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !"

@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             
             // The transfer phase is chosen by its containing a CE of -60; without one, every check
             // below is skipped and only the CE result is reported.
-            QIPhaseControl pt1 = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.TransferPhase, MsgType.CONTROL_ERROR, -60, MsgDecodedEnum.CONTROL_ERROR_VALUE, false);
+            QIPhaseControl pt1 = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.TransferPhase, MsgType.Control_Error, -60, MsgDecodedEnum.Control_Error_Value, false);
             if (pt1 != null)
             {
                 // Vr must be near 7 V before the step, or the voltage limits below have no
@@ -100,9 +100,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     testobj.AddTest(vr, true);
                     // The ping phase is searched backwards from the transfer phase, so the signal
                     // strength packet belongs to the same session.
-                    QIPhaseControl pt0 = ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.PingPhase, pt1.index);
+                    QIPhaseControl pt0 = ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Ping_Phase, pt1.index);
 
-                    ss_packet = ObjComm.objhelper.GetExpectedPacketfromPhase(pt0, MsgType.SIGNAL_STRENGTH, 1);
+                    ss_packet = ObjComm.objhelper.GetExpectedPacketfromPhase(pt0, MsgType.Signal_Strength, 1);
                     if (ss_packet != null)
                     {
                         ss.UpdateTestResult(TestResult.PASS);
@@ -119,12 +119,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     // Identification and configuration are searched forward from that ping phase;
                     // the 15 and 0.25 arguments go with the Tstart = 15ms check in vt.
                     QIPhaseControl pt2 = ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.IndentificationandConfigurationPhase, pt0.index);
-                    List<MsgType> lstmsgs = new List<MsgType>() { MsgType.IDENTIFICATION, MsgType.POWER_CONTROL_HOLD_OFF, MsgType.CONFIG_EXTENDED_CAPABILITIES };
+                    List<MsgType> lstmsgs = new List<MsgType>() { MsgType.Identification, MsgType.Power_Control_Hold_off, MsgType.CONFIG_EXTENDED_CAPABILITIES };
                     if (ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(vt, pt2, lstmsgs, 15, false, 0.25))
                     {
-                        id_packet = ObjComm.objhelper.GetExpectedPacketfromPhase(pt2, MsgType.IDENTIFICATION, 1);
+                        id_packet = ObjComm.objhelper.GetExpectedPacketfromPhase(pt2, MsgType.Identification, 1);
                         cfg_packet = ObjComm.objhelper.GetExpectedPacketfromPhase(pt2, MsgType.CONFIG_EXTENDED_CAPABILITIES, 1);
-                        phc_packet = ObjComm.objhelper.GetExpectedPacketfromPhase(pt2, MsgType.POWER_CONTROL_HOLD_OFF, 1);
+                        phc_packet = ObjComm.objhelper.GetExpectedPacketfromPhase(pt2, MsgType.Power_Control_Hold_off, 1);
                         ObjComm.objhelper.VerifyIdentificationPacket(vi, id_packet);
                         ObjComm.objhelper.VerifyConfigurationPacket(vc, cfg_packet, 1);
                         // Hold-off is checked against 50 here and against 100 in Power_Control_21.
@@ -141,12 +141,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     // packet; a later match is not looked for once one is found.
                     for (int r = 0; r < pt1.qIMsgs.Count; r++)
                     {
-                        if (pt1.qIMsgs[r].msgType == MsgType.CONTROL_ERROR)
+                        if (pt1.qIMsgs[r].msgType == MsgType.Control_Error)
                         {
-                            QIMsgElement ce_value = ObjComm.objhelper.GetQIdecodedElement(pt1.qIMsgs[r].iMsgElements, MsgDecodedEnum.CONTROL_ERROR_VALUE);
+                            QIMsgElement ce_value = ObjComm.objhelper.GetQIdecodedElement(pt1.qIMsgs[r].iMsgElements, MsgDecodedEnum.Control_Error_Value);
                             if (ce_value?.ParamValue == -60)
                             {
-                                QIMsg ce60before = ObjComm.objhelper.GetPrevQImessage(pt1.qIMsgs, false, MsgType.CONTROL_ERROR, MsgCategory.ACTUAL_PACKET, 0, pt1.qIMsgs[r].iMsgInd);
+                                QIMsg ce60before = ObjComm.objhelper.GetPrevQImessage(pt1.qIMsgs, false, MsgType.Control_Error, MsgCategory.ACTUAL_PACKET, 0, pt1.qIMsgs[r].iMsgInd);
                                 QIMsg phasemsg = ObjComm.objhelper.GetImmediateQImsg(pt1.qIMsgs, pt1.qIMsgs[r], false, MsgDecodedEnum.TRANSFER_PHASE_UUID);
                                 if (phasemsg == null || (phasemsg.msgType != MsgType.POWER_TRANSFER && phasemsg.msgType != MsgType.RECEIVED_POWER_PACKET && phasemsg.msgType != MsgType.COMMUNICATIONS_LOW_PRIORITY_REQUEST))
                                 {
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     // indexed past the end.
                                     if ((r + 1) < pt1.qIMsgs.Count)
                                     {
-                                        QIMsg ce60before60 = ObjComm.objhelper.GetNextQImessage(pt1.qIMsgs, false, MsgType.CONTROL_ERROR, MsgCategory.ACTUAL_PACKET, 0, pt1.qIMsgs[r + 1].iMsgInd);
+                                        QIMsg ce60before60 = ObjComm.objhelper.GetNextQImessage(pt1.qIMsgs, false, MsgType.Control_Error, MsgCategory.ACTUAL_PACKET, 0, pt1.qIMsgs[r + 1].iMsgInd);
                                         if (ce60before != null && ce60before60 != null)
                                         {
                                             if (ObjComm.objhelper.VerifyControlErrorExpectedValue(ce60before, 0) && ObjComm.objhelper.VerifyControlErrorExpectedValue(ce60before60, 0))
@@ -279,7 +279,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> _reqPkts = new List<StatusMessageElement>();
-            StatusMessageElement msg = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 3, MsgDecodedEnum.TRANSFER_PHASE_UUID);
+            StatusMessageElement msg = new StatusMessageElement(MsgType.Control_Error, false, 3, MsgDecodedEnum.TRANSFER_PHASE_UUID);
             msg.strReceivedExpData = "Tester entered Power Transfer Phase";
             msg.strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !";
             _reqPkts.Add(msg);

@@ -71,18 +71,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             QITestResult resce = new QITestResult((testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify CE +60 packet"), 4);
             QIMsg phc_packet = null;
             // The transfer phase is chosen by its containing a CE of +60.
-            QIPhaseControl pt1 = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.TransferPhase, MsgType.CONTROL_ERROR, 60, MsgDecodedEnum.CONTROL_ERROR_VALUE, false);
+            QIPhaseControl pt1 = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(QipktData.QIPhaseControl, Phase_Type.TransferPhase, MsgType.Control_Error, 60, MsgDecodedEnum.Control_Error_Value, false);
             if (pt1 != null)
             {
                 ObjComm.objhelper.validateVR(vr, pt1.qIMsgs, 7.0, 2);
                 if (vr.TestResult == TestResult.PASS)
                 {
                     testobj.AddTest(vr, true);
-                    QIPhaseControl pt2 = ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.PingPhase, pt1.index);
+                    QIPhaseControl pt2 = ObjComm.objhelper.GetPreviousQIPhase(QipktData.QIPhaseControl, Phase_Type.Ping_Phase, pt1.index);
                     // The Identification and Configuration phase is searched forward from the ping
                     // phase found just before the transfer phase.
                     QIPhaseControl pt3 = ObjComm.objhelper.GetExpectedQIphase(QipktData.QIPhaseControl, Phase_Type.IndentificationandConfigurationPhase, pt2.index);
-                    phc_packet = ObjComm.objhelper.GetExpectedPacketfromPhase(pt3, MsgType.POWER_CONTROL_HOLD_OFF, 1);
+                    phc_packet = ObjComm.objhelper.GetExpectedPacketfromPhase(pt3, MsgType.Power_Control_Hold_off, 1);
                     ObjComm.objhelper.VerifyPowerControlHoldOffPacket(vpch, phc_packet, 100);
                     testobj.AddTest(vpch, true);
                     // Unlike the other packets, the configuration packet is the first match in the
@@ -97,18 +97,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     // packet.
                     for (int r=0; r < pt1.qIMsgs.Count; r++)
                     {
-                        if(pt1.qIMsgs[r].msgType == MsgType.CONTROL_ERROR)
+                        if(pt1.qIMsgs[r].msgType == MsgType.Control_Error)
                         {
-                            QIMsgElement ce_value = ObjComm.objhelper.GetQIdecodedElement(pt1.qIMsgs[r].iMsgElements, MsgDecodedEnum.CONTROL_ERROR_VALUE);
+                            QIMsgElement ce_value = ObjComm.objhelper.GetQIdecodedElement(pt1.qIMsgs[r].iMsgElements, MsgDecodedEnum.Control_Error_Value);
                             if (ce_value?.ParamValue == 60)
                             {
-                                QIMsg ce60before = ObjComm.objhelper.GetPrevQImessage(pt1.qIMsgs, false, MsgType.CONTROL_ERROR, MsgCategory.ACTUAL_PACKET, 0, pt1.qIMsgs[r].iMsgInd);
+                                QIMsg ce60before = ObjComm.objhelper.GetPrevQImessage(pt1.qIMsgs, false, MsgType.Control_Error, MsgCategory.ACTUAL_PACKET, 0, pt1.qIMsgs[r].iMsgInd);
                                 QIMsg phasemsg = ObjComm.objhelper.GetImmediateQImsg(pt1.qIMsgs, pt1.qIMsgs[r], false, MsgDecodedEnum.TRANSFER_PHASE_UUID);
                                 if (phasemsg == null || (phasemsg.msgType != MsgType.POWER_TRANSFER && phasemsg.msgType != MsgType.RECEIVED_POWER_PACKET && phasemsg.msgType != MsgType.COMMUNICATIONS_LOW_PRIORITY_REQUEST))
                                 {
                                     if ((r + 1) < pt1.qIMsgs.Count)
                                     {
-                                        QIMsg ce60before60 = ObjComm.objhelper.GetNextQImessage(pt1.qIMsgs, false, MsgType.CONTROL_ERROR, MsgCategory.ACTUAL_PACKET, 0, pt1.qIMsgs[r + 1].iMsgInd);
+                                        QIMsg ce60before60 = ObjComm.objhelper.GetNextQImessage(pt1.qIMsgs, false, MsgType.Control_Error, MsgCategory.ACTUAL_PACKET, 0, pt1.qIMsgs[r + 1].iMsgInd);
                                         if (ce60before != null && ce60before60 != null)
                                         {
                                             if (ObjComm.objhelper.VerifyControlErrorExpectedValue(ce60before, 0) && ObjComm.objhelper.VerifyControlErrorExpectedValue(ce60before60, 0))
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         }
                             // The value is recorded in milliseconds. For example, Tstab = 0.15 s
                             // is stored as 150.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.PowerControl_Tstabilize, vstab.ToString(), Tstab*1000, Measurement_Unit.S, Measurement_Unit_Prefix.MILLI));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.PowerControl_Tstabilize, vstab.ToString(), Tstab*1000, Measurement_Unit.Second, Measurement_Unit_Prefix.MILLI));
                         testobj.AddTest(vt, true);
                      
                     }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> _reqPkts = new List<StatusMessageElement>();
-            StatusMessageElement msg = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 3, MsgDecodedEnum.TRANSFER_PHASE_UUID);
+            StatusMessageElement msg = new StatusMessageElement(MsgType.Control_Error, false, 3, MsgDecodedEnum.TRANSFER_PHASE_UUID);
             msg.strReceivedExpData = "Tester entered Power Transfer Phase";
             msg.strNotreceivedExpData = "Tester yet to enter Power Transfer Phase, please adjust the coil !";
             _reqPkts.Add(msg);

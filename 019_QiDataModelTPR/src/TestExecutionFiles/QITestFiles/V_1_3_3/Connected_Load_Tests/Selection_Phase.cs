@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     ObjComm.waitforvalidMsgs(600, 860, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Exactly one helper is added, and validation always reads index 0. If this
                     // block is skipped because the test is not selected, the list stays empty.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTX_POW));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PTX_POW));
                 }
                 // Runs whether or not the test is selected, so the service started above is always
                 // stopped.
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         qITest.AddTest(RECLoad3p5, true);
 
                         QITestResult endpowerTESTpkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify End Power Transfer Packet", 5);
-                        QIMsg eptMsg = ObjComm.objhelper.GetQImessage(qIvalidationhelpers[0].qIMsgs, true, MsgType.EPT, MsgCategory.control, 0, 0);
+                        QIMsg eptMsg = ObjComm.objhelper.GetQImessage(qIvalidationhelpers[0].qIMsgs, true, MsgType.End_Power_Transfer, MsgCategory.control, 0, 0);
 
                         if (eptMsg != null)
                         {
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         // immediately by a LOST_POWER_SIGNAL packet.
                         for (int msgCnt = 0; msgCnt < qIvalidationhelpers[0].qIMsgs.Count; msgCnt++)
                         {
-                            if (qIvalidationhelpers[0].qIMsgs[msgCnt].msgType == MsgType.EPT)
+                            if (qIvalidationhelpers[0].qIMsgs[msgCnt].msgType == MsgType.End_Power_Transfer)
                             {
                                 // Indexes QiPktData.qIMsgs with the counter for
                                 // qIvalidationhelpers[0].qIMsgs. These only line up because
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                         else
                                         {
                                             atmostThreeEPT.UpdateTestResult(TestResult.PASS);
-                                            atmostThreeEPT.UpdateTestDesc("BSUT detached after sending EPT/nr at " + StaticHelpers.FormatTime(qIvalidationhelpers[0].qIMsgs[msgCnt + 1].dStartTime, Units.Sec));
+                                            atmostThreeEPT.UpdateTestDesc("BSUT detached after sending EPT/nr at " + StaticHelpers.FormatTime(qIvalidationhelpers[0].qIMsgs[msgCnt + 1].dStartTime, Units.SECONDS));
                                         }
                                     }
                                 }
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             double lastEPTTime = eptMsgs.Last().dStartTime;
                             // With exactly three, any power-transfer packet that starts after the
                             // third EPT shows a fourth entry into power transfer.
-                            QIMsg fourthPT = qIvalidationhelpers[0].qIMsgs.Find(msg => (msg.dStartTime > lastEPTTime) && msg.phaseType == Phase_Type.POWER_TRANSFER);
+                            QIMsg fourthPT = qIvalidationhelpers[0].qIMsgs.Find(msg => (msg.dStartTime > lastEPTTime) && msg.phaseType == Phase_Type.Power_transfer_Phase);
                             if (fourthPT != null)
                             {
                                 atmostThreeEPT.UpdateTestResult(TestResult.FAIL);
@@ -327,7 +327,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
             msgElement4.strReceivedExpData = "Tester draws Load of 3.5 ohms.";
             statusMsgElements.Add(msgElement4);
 
-            StatusMessageElement msgElement6 = new StatusMessageElement(MsgType.EPT, false, 7);
+            StatusMessageElement msgElement6 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 7);
             // The message tells the operator to keep the receiver in place, because the EPT
             // retries and re-entry are observed over the rest of the capture.
             msgElement6.strReceivedExpData = "Tester Sent End of power message, Do not remove TPR#1A from BSUT atleast 10mins.";

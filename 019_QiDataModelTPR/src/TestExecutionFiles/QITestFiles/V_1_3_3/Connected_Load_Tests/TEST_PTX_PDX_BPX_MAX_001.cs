@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 // Looks for a power transfer phase under the 8.7 ohm load; the 0 and 70 arguments
                 // are passed through unchanged. A null result ends validation with an equipment
                 // error.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(qIvalidationhelper, Phase_Type.PowerTransfer_Phase, 0, 70, 8.7);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(qIvalidationhelper, Phase_Type.Power_transfer_Phase, 0, 70, 8.7);
 
                 if (qIPhase != null)
                 {
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double startVolt = 0.0;
                         // Takes the first CE assertion strictly inside the phase window; its start
                         // time anchors the voltage check.
-                        AssersionMsg? CeInRange = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.msg_CE && x.dStartTime < qIPhase.qIMsgs.Last().dStartTime && x.dStartTime > qIPhase.qIMsgs.First().dStartTime);
+                        AssersionMsg? CeInRange = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Control_Error && x.dStartTime < qIPhase.qIMsgs.Last().dStartTime && x.dStartTime > qIPhase.qIMsgs.First().dStartTime);
                         if (CeInRange != null)
                         {
                             // If the phase ends within 120 time units of that CE, the task is
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     pTx_Task3.UpdateTestDesc($"BSUT exceeded 7.5V measured Vr is {startVolt.ToString("0.0000")}V at {(item.dStopTime + 0.1).FormatTime(Units.New_Sample)}");
                                     pTx_Task3.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(pTx_Task3, item.GlobalPktIndex, item.dStartTime, item.dStopTime);
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MeasurementType_ExceedTheShutdown, item?.dStopTime.ToString(), startVolt, Measurement_Unit.Volts));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MeasurementType_ExceedTheShutdown, item?.dStopTime.ToString(), startVolt, Measurement_Unit.Volt));
                                     break;
                                 }
                             }
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             {
                                 pTx_Task3.UpdateTestResult(TestResult.PASS);
                                 pTx_Task3.UpdateTestDesc("BSUT does not exceeded 7.5V in Step5.");
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MeasurementType_ExceedTheShutdown, (CheckLessThan7Dot5?.LastOrDefault()?.dStopTime + 0.1).ToString(), startVolt, Measurement_Unit.Volts));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MeasurementType_ExceedTheShutdown, (CheckLessThan7Dot5?.LastOrDefault()?.dStopTime + 0.1).ToString(), startVolt, Measurement_Unit.Volt));
                             }
                         }
                         else
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     qITest.AddTest(qISubTest, true);
                 }
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.Debug, $"{testCase.TestId}  --> ValidateTest()" + ex); }
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.DEBUG, $"{testCase.TestId}  --> ValidateTest()" + ex); }
             return Result;
         }
 

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 QiDataResultsModel.QITestResult pTx_Task2 = new($"{testCase.TestDetailsfromSpecVersion._testID} : Verify CE packets", 3);
                 QiDataResultsModel.QITestResult pTx_Task3 = new($"{testCase.TestDetailsfromSpecVersion._testID} : Monitor Load Voltage", 4);
                 // A null phase makes the whole check an equipment error with no later tasks.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(qIvalidationhelper, Phase_Type.PowerTransfer_Phase, 0, 70, 8.7);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(qIvalidationhelper, Phase_Type.Power_transfer_Phase, 0, 70, 8.7);
 
                 if (qIPhase != null)
                 {
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                         double startVolt = 0.0;
                         // The first CE assertion strictly within the phase sets the start of the
                         // voltage window.
-                        AssersionMsg? CeInRange = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.msg_CE && x.dStartTime < qIPhase.qIMsgs.Last().dStartTime && x.dStartTime > qIPhase.qIMsgs.First().dStartTime);
+                        AssersionMsg? CeInRange = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.Control_Error && x.dStartTime < qIPhase.qIMsgs.Last().dStartTime && x.dStartTime > qIPhase.qIMsgs.First().dStartTime);
                         if (CeInRange != null)
                         {
                             // A phase ending within 120 of that CE sets an equipment error, which
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     pTx_Task3.UpdateTestDesc($"BSUT exceeded 7.5V measured Vr is {startVolt.ToString("0.0000")}V at {(item.dStopTime + 0.1).FormatTime(Units.New_Sample)}");
                                     pTx_Task3.UpdateTestResult(TestResult.FAIL);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(pTx_Task3, item.GlobalPktIndex, item.dStartTime, item.dStopTime);
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MeasurementType_ExceedTheShutdown, item?.dStopTime.ToString(), startVolt, Measurement_Unit.Volts));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MeasurementType_ExceedTheShutdown, item?.dStopTime.ToString(), startVolt, Measurement_Unit.Volt));
                                     // Stops at the first sample over 7.5 V so Fail and its timing
                                     // refer to that packet.
                                     break;
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                             {
                                 pTx_Task3.UpdateTestResult(TestResult.PASS);
                                 pTx_Task3.UpdateTestDesc("BSUT does not exceeded 7.5V in Step5.");
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MeasurementType_ExceedTheShutdown, (CheckLessThan7Dot5?.LastOrDefault()?.dStopTime + 0.1).ToString(), startVolt, Measurement_Unit.Volts));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MeasurementType_ExceedTheShutdown, (CheckLessThan7Dot5?.LastOrDefault()?.dStopTime + 0.1).ToString(), startVolt, Measurement_Unit.Volt));
                             }
                         }
                         else
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                     qITest.AddTest(qISubTest, true);
                 }
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.Debug, $"{testCase.TestId}  --> ValidateTest()" + ex); }
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(AppFrameWork.DebugModeType.DEBUG, $"{testCase.TestId}  --> ValidateTest()" + ex); }
             return Result;
         }
 

@@ -88,15 +88,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                 // Requires a power-transfer phase run at the computed load. The 0 and 70 bound the
                 // match inside the helper. A null result skips every later sub-result, and only
                 // sub-result 1 is recorded as Failed.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(qIvalidationhelper, Phase_Type.PowerTransfer, 0, 70, Rloaded);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(qIvalidationhelper, Phase_Type.Power_transfer_Phase, 0, 70, Rloaded);
                 if (qIPhase != null)
                 {
                     pow_trans_str_tst_res.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(pow_trans_str_tst_res, true);
-                    QIMsg srqmsg = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.Specific, MsgDecodedEnum.Potential_load_power);
+                    QIMsg srqmsg = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.Specific, MsgDecodedEnum.Potential_Load_Power);
                     if (srqmsg != null)
                     {
-                        QIMsgElement potentialloaddecoded = ObjComm.objhelper.GetQIdecodedElement(srqmsg.iMsgElements, MsgDecodedEnum.Potential_load_power);
+                        QIMsgElement potentialloaddecoded = ObjComm.objhelper.GetQIdecodedElement(srqmsg.iMsgElements, MsgDecodedEnum.Potential_Load_Power);
                         // This is an exact floating-point equality between the decoded value and
                         // the configured potential power. Any rounding in decoding will produce
                         // Failed.
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestResult(TestResult.FAIL);
                                 pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestDesc("BSUT detached while regulating voltage in final step");
                             }
-                            List<QIMsg> CEsinramp = qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.ControlError && x.dStartTime > CeInRange.dStartTime);
+                            List<QIMsg> CEsinramp = qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error && x.dStartTime > CeInRange.dStartTime);
                             foreach (QIMsg item in CEsinramp)
                             {
                                 // Vr is averaged over a 0.01 window that starts 0.1 after each
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                     pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestDesc("BSUT exceeded 13.7V measured Vr is " + Vr_tloop.ToString("0.0000") + "V at " + StaticHelpers.FormatTime(item.dStopTime + 0.1));
                                     pow_trans_Vload_Monitor_tim_4_tst_res.UpdateTestResult(TestResult.Warning);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(pow_trans_Vload_Monitor_tim_4_tst_res, item.GlobalPktIndex, item.dStartTime, item.dStopTime);
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr,item?.dStopTime.ToString(), Vr_tloop, Measurement_Unit.V, Measurement_Unit_Prefix.None));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr,item?.dStopTime.ToString(), Vr_tloop, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
                                     break;
                                 }
 
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
                                 // If CEsinramp is empty, Last() throws instead of returning null,
                                 // and the catch below swallows it. In that case this sub-result is
                                 // never added to qITest.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr, (CEsinramp?.Last()?.dStopTime + 0.1).ToString(), Vr_tloop, Measurement_Unit.V, Measurement_Unit_Prefix.None));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr, (CEsinramp?.Last()?.dStopTime + 0.1).ToString(), Vr_tloop, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
                             }
                         }
                         else
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_T
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> _StatusMessageElement = new List<StatusMessageElement>();
-            _StatusMessageElement.Add(new StatusMessageElement(MsgType.ControlError,false,1, MsgDecodedEnum.SSKStatus) { 
+            _StatusMessageElement.Add(new StatusMessageElement(MsgType.Control_Error,false,1, MsgDecodedEnum.SSKStatus) { 
 
             strReceivedExpData = "Tester established Communication with BSUT, Monitor Load voltage.",
             strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"

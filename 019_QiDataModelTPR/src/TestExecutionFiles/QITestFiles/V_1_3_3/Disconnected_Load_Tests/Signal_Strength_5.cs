@@ -102,12 +102,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                 QIMsg qiMsg_SS_Pkt = null;
                 // Locates the Negotiation phase of the capture; every later check is anchored to
                 // it.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0, 2);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 2);
                 if (qIPhaseControl != null)
                 {
                     // The Selection phase that precedes the Negotiation phase above is where the
                     // Signal Strength packet is expected.
-                    QIPhaseControl qpc = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Selection, qIPhaseControl.index);
+                    QIPhaseControl qpc = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Selection_Phase, qIPhaseControl.index);
                     if (qpc != null)
                     {
 
@@ -180,19 +180,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         {
                             qiSubTest3.UpdateTestResult(TestResult.FAIL);
                             qiSubTest3.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is "
-                           + StaticHelpers.FormatVolt(dRxAV, Units.Milli, 3) + " Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
+                           + StaticHelpers.FormatVolt(dRxAV, Units.MILLI, 3) + " Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
                         else
                         {
                             qiSubTest3.UpdateTestResult(TestResult.PASS);
                             qiSubTest3.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is "
-                           + StaticHelpers.FormatVolt(dRxAV, Units.Milli, 3) + " Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
+                           + StaticHelpers.FormatVolt(dRxAV, Units.MILLI, 3) + " Measured at " + StaticHelpers.FormatTime(assersionMsg.dStartTime));
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiSubTest3, assersionMsg.GlobalPktIndex, assersionMsg.dStartTime, assersionMsg.dStopTime);
                         // Recorded with the Milli prefix although dRxAV is compared against 3 and
                         // 9.
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vr_MaxMin_Check, assersionMsg?.dStartTime.ToString(),
-                            dRxAV, Measurement_Unit.Volts, Measurement_Unit_Prefix.Milli));
+                            dRxAV, Measurement_Unit.Volt, Measurement_Unit_Prefix.Milli));
                         qITest.AddTest(qiSubTest3, true);
 
 
@@ -250,14 +250,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
             List<StatusMessageElement> lststatusMsgsElement = new List<StatusMessageElement>();
 
             StatusMessageElement statusMessageElementCoil = new StatusMessageElement(MsgType.Identification_View, false, 1,
-                                                                              MsgDecodedEnum.Negotiation_Phase);
+                                                                              MsgDecodedEnum.Neg);
             statusMessageElementCoil.strReceivedExpData = "Tester entered Identification and Configuration phase.";
             statusMessageElementCoil.strNotreceivedExpData =
                 "Tester yet to enter Identification and Configuration phase, please adjust the coil !";
             lststatusMsgsElement.Add(statusMessageElementCoil);
 
             StatusMessageElement statusMessageElementCoil1 = new StatusMessageElement(MsgType.Test_Frequency, true, 1,
-                                                                                  MsgDecodedEnum.Negotiation_Phase);
+                                                                                  MsgDecodedEnum.Neg);
             statusMessageElementCoil1.strReceivedExpData = "Tester measured Operating Frequency.";
             statusMessageElementCoil1.strNotreceivedExpData =
                 "Tester yet to measure Operating Frequency, please adjust the coil !";

@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         #region 1 Validate phase validation , iden and conf maintained for 18ms
 
                         AssersionMsg SSStart = null;
-                        pktEndOfDataPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(Iden_ConfPhase, MsgType.SignalStrength, 1);
+                        pktEndOfDataPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(Iden_ConfPhase, MsgType.Signal_Strength, 1);
                         QIMsg pktPing = ObjComm.objhelper.GetExpectedPacketfromPhase(PingPhase, MsgType.LowVoltageStart, 1);
                         // The gap from the signal-strength packet to the low-voltage start must be
                         // 18 ms with a 1 ms tolerance. Example: a 17.4 ms gap lies in 17 to 19 ms.
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         #endregion
 
                         #region Measurement of Freq Packet
-                        QIMsg ssMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(Iden_ConfPhase, MsgType.SignalStrength, 1);
+                        QIMsg ssMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(Iden_ConfPhase, MsgType.Signal_Strength, 1);
                         // The delay runs from the stop bit of the signal-strength packet to the
                         // frequency assertion, in seconds. It must be 9 to 11 ms inclusive.
                         // Example: 10.2 ms passes.

@@ -223,20 +223,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         {
                             qITestResult_Vol.UpdateTestResult(TestResult.FAIL);
                             qITestResult_Vol.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
-                                                            StaticHelpers.FormatVolt(dvol, Units.Nano, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
+                                                            StaticHelpers.FormatVolt(dvol, Units.NANO, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
                         }
                         else
                         {
                             qITestResult_Vol.UpdateTestResult(TestResult.PASS);
                             qITestResult_Vol.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
-                                                            StaticHelpers.FormatVolt(dvol, Units.Nano, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
+                                                            StaticHelpers.FormatVolt(dvol, Units.NANO, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
                         }
 
                         //Map Packet Index and time for report
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_Vol, ModelMsg.GlobalPktIndex, ModelMsg.dStartTime, ModelMsg.dStartTime);
 
                         //Add Measured Value to Test result and description
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Rectified_Voltage, (ModelMsg != null ? ModelMsg.dStartTime.ToString() : null), dvol, Measurement_Unit.volt, Measurement_Unit_Prefix.nano));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.rectified_voltage, (ModelMsg != null ? ModelMsg.dStartTime.ToString() : null), dvol, Measurement_Unit.Volt, Measurement_Unit_Prefix.nano));
 
                     }
                     qITestResult.AddTest(qITestResult_Vol);
@@ -390,14 +390,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         {
                             qITestResult_Vol.UpdateTestResult(TestResult.FAIL);
                             qITestResult_Vol.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
-                                                            StaticHelpers.FormatVolt(dvol, Units.Nano, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
+                                                            StaticHelpers.FormatVolt(dvol, Units.NANO, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
 
                         }
                         else
                         {
                             qITestResult_Vol.UpdateTestResult(TestResult.PASS);
                             qITestResult_Vol.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
-                                                            StaticHelpers.FormatVolt(dvol, Units.Nano, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
+                                                            StaticHelpers.FormatVolt(dvol, Units.NANO, 3) + "Measured at " + StaticHelpers.FormatTime(ModelMsg.dStartTime));
 
                         }
 
@@ -406,7 +406,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
 
                         //Add Measured Value to Test result and description
 
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Rectified_Voltage, (ModelMsg != null ? ModelMsg.dStartTime.ToString() : null), dvol, Measurement_Unit.volt, Measurement_Unit_Prefix.nano));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.rectified_voltage, (ModelMsg != null ? ModelMsg.dStartTime.ToString() : null), dvol, Measurement_Unit.Volt, Measurement_Unit_Prefix.nano));
 
                     }
                     qITestResult.AddTest(qITestResult_Vol);
@@ -532,13 +532,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         {
                             qITestResult_Vol.UpdateTestResult(TestResult.FAIL);
                             qITestResult_Vol.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
-                                                            StaticHelpers.FormatVolt(ress, Units.Nano, 3) + " Measured at " + StaticHelpers.FormatTime(iMsg.dStartTime));
+                                                            StaticHelpers.FormatVolt(ress, Units.NANO, 3) + " Measured at " + StaticHelpers.FormatTime(iMsg.dStartTime));
                         }
                         else
                         {
                             qITestResult_Vol.UpdateTestResult(TestResult.PASS);
                             qITestResult_Vol.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " +
-                                                            StaticHelpers.FormatVolt(ress, Units.Nano, 3) + " Measured at " + StaticHelpers.FormatTime(iMsg.dStartTime));
+                                                            StaticHelpers.FormatVolt(ress, Units.NANO, 3) + " Measured at " + StaticHelpers.FormatTime(iMsg.dStartTime));
                         }
                         qITestResult.AddTest(qITestResult_Vol);
                     }

@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     else
                         testresultElement_0.UpdateTestResult(TestResult.FAIL);
 
-                    testresultElement_0.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperatingFreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue * 0.95 + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue * 1.05 + " kHz]. Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
+                    testresultElement_0.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperatingFreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue * 0.95 + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue * 1.05 + " kHz]. Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.MILLI));
 
 
 
@@ -215,18 +215,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         if (Rectifiedvolt < 3 || Rectifiedvolt > 15)
                         {
                             testresultElement_1.UpdateTestResult(TestResult.FAIL);
-                            testresultElement_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
+                            testresultElement_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.MILLI, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.MILLI));
                         }
                         else
                         {
                             testresultElement_1.UpdateTestResult(TestResult.PASS);
-                            testresultElement_1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
+                            testresultElement_1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.MILLI, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.MILLI));
                         }
 
 
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresultElement_1, FWMessage.GlobalPktIndex, FWMessage.dStartTime, FWMessage.dStopTime);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.V_CDC, FWMessage?.dStartTime.ToString(), Rectifiedvolt, Measurement_Unit.V, Measurement_Unit_Prefix.m));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.V_CDC, FWMessage?.dStartTime.ToString(), Rectifiedvolt, Measurement_Unit.Volt, Measurement_Unit_Prefix.m));
                     }
 
                     // The voltage result is added even when no reading was selected, in which case
@@ -354,7 +354,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                     else
                         testresultElement_0.UpdateTestResult(TestResult.FAIL);
 
-                    testresultElement_0.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperatingFreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue * 0.95 + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue * 1.05 + " kHz]. Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
+                    testresultElement_0.UpdateTestDesc("Transmitter Operating Frequency is : " + dOperatingFreq.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue * 0.95 + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue * 1.05 + " kHz]. Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.MILLI));
 
 
 
@@ -373,18 +373,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         if (Rectifiedvolt < 3 || Rectifiedvolt > 15)
                         {
                             testresultElement_1.UpdateTestResult(TestResult.FAIL);
-                            testresultElement_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
+                            testresultElement_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.MILLI, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.MILLI));
                         }
                         else
                         {
                             testresultElement_1.UpdateTestResult(TestResult.PASS);
-                            testresultElement_1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.Milli));
+                            testresultElement_1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.MILLI, 3) + "Measured at " + StaticHelpers.FormatTime(FWMessage.dStartTime, Units.MILLI));
                         }
 
 
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresultElement_1, FWMessage.GlobalPktIndex, FWMessage.dStartTime, FWMessage.dStopTime);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.V_CDC, FWMessage?.dStartTime.ToString(), Rectifiedvolt, Measurement_Unit.V, Measurement_Unit_Prefix.m));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.V_CDC, FWMessage?.dStartTime.ToString(), Rectifiedvolt, Measurement_Unit.Volt, Measurement_Unit_Prefix.m));
                     }
 
                     qITestResult.AddTest(testresultElement_1);
@@ -524,7 +524,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         else
                             testresultElement_0.UpdateTestResult(TestResult.FAIL);
 
-                        testresultElement_0.UpdateTestDesc("Transmitter Operating Frequency is : " + dcolOperFreq[m_bestMessage].ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue + " kHz]  Measured at " + StaticHelpers.FormatTime(m_bestMessage.dStartTime, Units.Milli));
+                        testresultElement_0.UpdateTestDesc("Transmitter Operating Frequency is : " + dcolOperFreq[m_bestMessage].ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue + " kHz]  Measured at " + StaticHelpers.FormatTime(m_bestMessage.dStartTime, Units.MILLI));
                         qITestResult.AddTest(testresultElement_0);
 
 
@@ -539,12 +539,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         if (Rectifiedvolt < 3 || Rectifiedvolt > 9)
                         {
                             testresultElement_1.UpdateTestResult(TestResult.FAIL);
-                            testresultElement_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + " Measured at " + StaticHelpers.FormatTime(m_bestMessage.dStartTime, Units.Milli));
+                            testresultElement_1.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.MILLI, 3) + " Measured at " + StaticHelpers.FormatTime(m_bestMessage.dStartTime, Units.MILLI));
                         }
                         else
                         {
                             testresultElement_1.UpdateTestResult(TestResult.PASS);
-                            testresultElement_1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.Milli, 3) + " Measured at " + StaticHelpers.FormatTime(m_bestMessage.dStartTime, Units.Milli));
+                            testresultElement_1.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(Rectifiedvolt, Units.MILLI, 3) + " Measured at " + StaticHelpers.FormatTime(m_bestMessage.dStartTime, Units.MILLI));
                         }
 
                         qITestResult.AddTest(testresultElement_1);

@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         _3dTransmitter.UpdateTestResult(TestResult.PASS);
                     else
                         _3dTransmitter.UpdateTestResult(TestResult.FAIL);
-                    _3dTransmitter.UpdateTestDesc("Transmitter Operating Frequency is : " + foperatingkHz.ToString("###.##") + "kHz, Limit[" + dMinvalue + " kHz ~" + dmaxvalue + " kHz]. Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.micro), -1);
+                    _3dTransmitter.UpdateTestDesc("Transmitter Operating Frequency is : " + foperatingkHz.ToString("###.##") + "kHz, Limit[" + dMinvalue + " kHz ~" + dmaxvalue + " kHz]. Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.MICRO), -1);
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(_3dTransmitter, frequencypacket.GlobalPktIndex, frequencypacket.dStartTime, frequencypacket.dStopTime);
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.INPUT_CURRENT_AMP_PICO_PKT, frequencypacket != null ? frequencypacket.dStartTime.ToString() : null, foperatingkHz, Measurement_Unit.HERTZ, Measurement_Unit_Prefix.kilo));
@@ -219,16 +219,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         if ((fop < 3) || (fop > 9))//...TPR_PKP_LF_039
                         {
                             _3dRectifier.UpdateTestResult(TestResult.FAIL);
-                            _3dRectifier.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, Units.micro, 3) + "Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.micro), -1);
+                            _3dRectifier.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, Units.MICRO, 3) + "Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.MICRO), -1);
                         }
                         else
                         {
                             _3dRectifier.UpdateTestResult(TestResult.PASS);
-                            _3dRectifier.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, Units.micro, 3) + "Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.micro), -1);
+                            _3dRectifier.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, Units.MICRO, 3) + "Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.MICRO), -1);
                         }
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_3dRectifier, frequencypacket.GlobalPktIndex, frequencypacket.dStartTime, frequencypacket.dStopTime);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.INPUT_VOLTAGE_PICO_PKT, frequencypacket != null ? frequencypacket.dStartTime.ToString() : null, fop, Measurement_Unit.VOLT, Measurement_Unit_Prefix.None));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.INPUT_VOLTAGE_PICO_PKT, frequencypacket != null ? frequencypacket.dStartTime.ToString() : null, fop, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
                     }
 
                     // The rectifier row is always added, even when no voltage was found. In that
@@ -376,7 +376,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         _3dTransmitter.UpdateTestResult(TestResult.PASS);
                     else
                         _3dTransmitter.UpdateTestResult(TestResult.FAIL);
-                    _3dTransmitter.UpdateTestDesc("Transmitter Operating Frequency is : " + foperatingkHz.ToString("###.##") + "kHz, Limit[" + dMinvalue + " kHz ~" + dmaxvalue + " kHz]. Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.micro), -1);
+                    _3dTransmitter.UpdateTestDesc("Transmitter Operating Frequency is : " + foperatingkHz.ToString("###.##") + "kHz, Limit[" + dMinvalue + " kHz ~" + dmaxvalue + " kHz]. Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.MICRO), -1);
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(_3dTransmitter, frequencypacket.GlobalPktIndex, frequencypacket.dStartTime, frequencypacket.dStopTime);
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.INPUT_CURRENT_AMP_PICO_PKT, frequencypacket != null ? frequencypacket.dStartTime.ToString() : null, foperatingkHz, Measurement_Unit.HERTZ, Measurement_Unit_Prefix.kilo));
@@ -391,16 +391,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         if ((fop < 3) || (fop > 9))//...TPR_PKP_LF_039
                         {
                             _3dRectifier.UpdateTestResult(TestResult.FAIL);
-                            _3dRectifier.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, Units.micro, 3) + "Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.micro), -1);
+                            _3dRectifier.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, Units.MICRO, 3) + "Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.MICRO), -1);
                         }
                         else
                         {
                             _3dRectifier.UpdateTestResult(TestResult.PASS);
-                            _3dRectifier.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, Units.micro, 3) + "Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.micro), -1);
+                            _3dRectifier.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, Units.MICRO, 3) + "Measured at " + StaticHelpers.FormatTime(frequencypacket.dStartTime, Units.MICRO), -1);
                         }
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_3dRectifier, frequencypacket.GlobalPktIndex, frequencypacket.dStartTime, frequencypacket.dStopTime);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.INPUT_VOLTAGE_PICO_PKT, frequencypacket != null ? frequencypacket.dStartTime.ToString() : null, fop, Measurement_Unit.VOLT, Measurement_Unit_Prefix.None));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.INPUT_VOLTAGE_PICO_PKT, frequencypacket != null ? frequencypacket.dStartTime.ToString() : null, fop, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
                     }
 
                     qITestResult.AddTest(_3dRectifier, true);
@@ -517,7 +517,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                             _3dTransmitter.UpdateTestResult(TestResult.PASS);
                         else
                             _3dTransmitter.UpdateTestResult(TestResult.FAIL);
-                        _3dTransmitter.UpdateTestDesc("Transmitter Operating Frequency is : " + foperatingkHz.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue + " kHz]  Measured at " + StaticHelpers.FormatTime(maxPowerfreqcheck.dStartTime, Units.micro), -1);
+                        _3dTransmitter.UpdateTestDesc("Transmitter Operating Frequency is : " + foperatingkHz.ToString("###.##") + "kHz, Limit[" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dMinvalue + " kHz ~" + ObjComm.objhelper.TrasnmitterLookupTable[CommonHelper.transmitterType].dmaxvalue + " kHz]  Measured at " + StaticHelpers.FormatTime(maxPowerfreqcheck.dStartTime, Units.MICRO), -1);
                         qITestResult.AddTest(_3dTransmitter, true);
 
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.INPUT_CURRENT_AMP_PICO_PKT, maxPowerfreqcheck != null ? maxPowerfreqcheck.dStartTime.ToString() : null, _3doperatingsfreqlist[maxPowerfreqcheck], Measurement_Unit.HERTZ, Measurement_Unit_Prefix.kilo));
@@ -528,12 +528,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Loa
                         if (_3dInputVoltagerectifiedvalue < 3 || _3dInputVoltagerectifiedvalue > 9)//...TPR_PKP_LF_039
                         {
                             _3dRectifier.UpdateTestResult(TestResult.FAIL);
-                            _3dRectifier.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(_3dInputVoltagerectifiedvalue, Units.micro, 3) + " Measured at " + StaticHelpers.FormatTime(maxPowerfreqcheck.dStartTime, Units.micro), -1);
+                            _3dRectifier.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(_3dInputVoltagerectifiedvalue, Units.MICRO, 3) + " Measured at " + StaticHelpers.FormatTime(maxPowerfreqcheck.dStartTime, Units.MICRO), -1);
                         }
                         else
                         {
                             _3dRectifier.UpdateTestResult(TestResult.PASS);
-                            _3dRectifier.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(_3dInputVoltagerectifiedvalue, Units.micro, 3) + " Measured at " + StaticHelpers.FormatTime(maxPowerfreqcheck.dStartTime, Units.micro), -1);
+                            _3dRectifier.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(_3dInputVoltagerectifiedvalue, Units.MICRO, 3) + " Measured at " + StaticHelpers.FormatTime(maxPowerfreqcheck.dStartTime, Units.MICRO), -1);
                         }
                         qITestResult.AddTest(_3dRectifier, true);
                     }

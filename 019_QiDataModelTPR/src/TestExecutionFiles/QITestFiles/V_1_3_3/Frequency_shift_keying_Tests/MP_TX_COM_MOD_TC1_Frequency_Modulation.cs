@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
             bool blFWUpdate = false;
             if (testCase.TestResultObject.m_IsSelected)
             {
-                if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.MANUAL || ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Diagnostic_MANUAL)
+                if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Manual || ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Diagnostic_MANUAL)
                 {
                     // Activate The Coil- coil6
                     CoilType myCoil = CoilType.Coil_6;
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                         TelroTra.QIPhaseControl configurationSentqiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEG_CFG, 0, 0);
                         if (configurationSentqiPhase != null)
                         {
-                            var previousqiPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.ID_CFG, configurationSentqiPhase.index);
+                            var previousqiPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, configurationSentqiPhase.index);
                             if (previousqiPhase != null)
                             {
                                 var confgPacketqiMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(previousqiPhase, MsgType.Configuration, 1);

@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                     this.ObjComm.Start_Service(testCase.TestId, null, false, 223);
                     // The packet trigger is set to CONFIGURATION before the test case starts, so
                     // the capture lines up with the configuration packet.
-                    this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.CONFIGURATION, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
+                    this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Configuration, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
                     this.ObjComm.StartTestCase_V_1_3(1, (CoilType)objcoilselect, SectionID._9_1_5, true, true);
                     this.ObjComm.Pol_UserInteractions(TestAction.SEND, CoilType.NoCoil, true, true, false);
                     this.ObjComm.Pol_UserInteractions(TestAction.RECEIVE, (CoilType)objcoilselect, true, false, false);
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
 
                     #region Stop Control packets
                     // Control Packets OFF
-                    this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.UNKNOWN, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
+                    this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Unknown, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
                     #endregion
                     // The packet trigger is turned off before the service stops, in both branches.
                     this.ObjComm.Stop_Service(testCase.TestId, null, false);
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                         // packet.
                         this.ObjComm.ScopeObj.RunSingle();
                         this.ObjComm.ScopeObj.Wait();
-                        this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.CONFIGURATION, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
+                        this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Configuration, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
                         this.ObjComm.StartTestCase_V_1_3(1, (CoilType)objcoilselect, SectionID._9_1_5, true, true);
                         this.ObjComm.Pol_UserInteractions(TestAction.SEND, CoilType.NoCoil, true, true, false);
                         this.ObjComm.Pol_UserInteractions(TestAction.RECEIVE, (CoilType)objcoilselect, true, false, false);
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                         this.ObjComm.ScopeObj.Wait();
                         #region Stop Control packets
                         // Control Packets OFF
-                        this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.UNKNOWN, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
+                        this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Unknown, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
                         #endregion
                         this.ObjComm.Stop_Service(testCase.TestId, null, false);
                     }
@@ -163,10 +163,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                         QIPhaseControl QiObj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.ANALOG_PING, 0, 0);
                         if (QiObj != null)
                         {
-                            QIPhaseControl QiObjN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEGOTIATION, QiObj.index);
+                            QIPhaseControl QiObjN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, QiObj.index);
                             if (QiObjN != null)
                             {
-                                QIMsg reqexpMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(QiObjN, MsgType.CONFIGURATION);
+                                QIMsg reqexpMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(QiObjN, MsgType.Configuration);
                                 QIMsg reqrecMsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelpers[0].qIMsgs, reqexpMsg, MsgDecodedEnum.CFG_PTx_Open_Loop_Mode);
                                 // reqexpMsg can be null here, so the log uses ?. to avoid an
                                 // exception.
@@ -299,7 +299,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
         {
             List<StatusMessageElement> Msgs = new List<StatusMessageElement>();
 
-            StatusMessageElement ele1 = new StatusMessageElement(MsgType.CONFIGURATION, false, 1, MsgDecodedEnum.CFG_PTx_Open_Loop_Mode);
+            StatusMessageElement ele1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.CFG_PTx_Open_Loop_Mode);
             ele1.strReceivedExpData = "Tester Sent Configuration Message";
             ele1.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             Msgs.Add(ele1);

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                     this.ObjComm.Start_Service(testCase.TestId, null, false, 223);
                     // The packet trigger is set to CONFIGURATION before the test case starts, so
                     // the capture lines up with the configuration packet.
-                    this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.CONFIGURATION, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
+                    this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Configuration, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
                     // Test case number 2 and the 100 coil set this step apart from TC1a, which
                     // uses 1 and the 114 coil.
                     this.ObjComm.StartTestCase_V_1_3(2, (CoilType)objcoilselect, SectionID._9_1_5, true, true);
@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
 
                     #region Stop Control packets
                     // Control Packets OFF
-                    this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.UNKNOWN, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
+                    this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Unknown, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
                     #endregion
                     this.ObjComm.Stop_Service(testCase.TestId, null, false);
                 }
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                         // packet.
                         this.ObjComm.ScopeObj.RunSingle();
                         this.ObjComm.ScopeObj.Wait();
-                        this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.CONFIGURATION, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
+                        this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Configuration, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
                         this.ObjComm.StartTestCase_V_1_3(2, (CoilType)objcoilselect, SectionID._9_1_5, true, true);
                         this.ObjComm.Pol_UserInteractions(TestAction.SEND, CoilType.NoCoil, true, true, false);
                         this.ObjComm.Pol_UserInteractions(TestAction.RECEIVE, (CoilType)objcoilselect, true, false, false);
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                         this.ObjComm.ScopeObj.Wait();
                         #region Stop Control packets
                         // Control Packets OFF
-                        this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.UNKNOWN, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
+                        this.ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Unknown, false, GeneralRequest.COMMON, SpecificRequest.ACK_MODE, 0, 0);
                         #endregion
                         this.ObjComm.Stop_Service(testCase.TestId, null, false);
                     }
@@ -157,10 +157,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
                         QIPhaseControl QiObj = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.ANALOG_PING, 0, 0);
                         if (QiObj != null)
                         {
-                            QIPhaseControl QiObjN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEGOTIATION, QiObj.index);
+                            QIPhaseControl QiObjN = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, QiObj.index);
                             if (QiObjN != null)
                             {
-                                QIMsg reqexpMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(QiObjN, MsgType.CONFIGURATION);
+                                QIMsg reqexpMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(QiObjN, MsgType.Configuration);
                                 QIMsg reqrecMsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelpers[0].qIMsgs, reqexpMsg, MsgDecodedEnum.CFG_PTx_Open_Loop_Mode);
                                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, $" STart time Considered for DMA3 data is {reqexpMsg?.dStopTime}");
                                 QISignalLane sigAnalyzer = new QISignalLane();
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_
         {
             List<StatusMessageElement> Msgs = new List<StatusMessageElement>();
 
-            StatusMessageElement ele1 = new StatusMessageElement(MsgType.CONFIGURATION, false, 1, MsgDecodedEnum.CFG_PTx_Open_Loop_Mode);
+            StatusMessageElement ele1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.CFG_PTx_Open_Loop_Mode);
             ele1.strReceivedExpData = "Tester Sent Configuration Message";
             ele1.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             Msgs.Add(ele1);

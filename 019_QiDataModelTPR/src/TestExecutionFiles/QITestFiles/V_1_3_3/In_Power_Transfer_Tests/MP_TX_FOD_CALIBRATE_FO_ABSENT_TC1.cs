@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
                 // Looks for a Calibration phase that contains an RP2 data packet whose header
                 // decodes to 2.
-                QIPhaseControl ObjCalphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, MsgType.DataRP2,2, MsgDecodedEnum.DataHeader, false);
+                QIPhaseControl ObjCalphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.DataRP2,2, MsgDecodedEnum.DataHeader, false);
                 if (ObjCalphase != null)
                 {
                     ModuleHelperTPR.Map_TestResult_Index_Timing(itest1, ObjCalphase.qIMsgs.First().GlobalPktIndex, ObjCalphase.qIMsgs.First().dStartTime, ObjCalphase.qIMsgs.First().dStartTime);
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             if (intType.DecodedVal == 2.0 )
                             {
                                 qIMsgRP2ObservedAckfromPRx = ObjComm.objhelper.GetQImessageResponse(ObjCalphase.qIMsgs, qIMsg);
-                                if (qIMsgRP2ObservedAckfromPRx != null && qIMsgRP2ObservedAckfromPRx.msgType == MsgType.Ack)
+                                if (qIMsgRP2ObservedAckfromPRx != null && qIMsgRP2ObservedAckfromPRx.msgType == MsgType.ACK)
                                 {
                                     qIMsgRP2_SendtoPRx = qIMsgRP2ObservedAckfromPRx;
                                     break;
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         if (qIMsgRP2_SendtoPRx != null)
                         {
                             itest3.UpdateTestResult(TestResult.PASS);
-                            itest3.UpdateTestDesc("Response generated for RP/2 data packet at " + StaticHelpers.FormatTime(qIMsgRP2_SendtoPRx.dStartTime, Units.Millisecond) + " is " + qIMsgRP2_SendtoPRx.msgType.ToString());
+                            itest3.UpdateTestDesc("Response generated for RP/2 data packet at " + StaticHelpers.FormatTime(qIMsgRP2_SendtoPRx.dStartTime, Units.MILLI) + " is " + qIMsgRP2_SendtoPRx.msgType.ToString());
                             ModuleHelperTPR.Map_TestResult_Index_Timing(itest3, qIMsgRP2_SendtoPRx.GlobalPktIndex, qIMsgRP2_SendtoPRx.dStartTime, qIMsgRP2_SendtoPRx.dStartTime);
                             qITest.AddTest(itest3);
                         }
@@ -159,13 +159,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             qIMsgDecodedmsg = ObjComm.objhelper.GetQImessageResponse(ObjPhase3.qIMsgs, qIMsgDecodedfromPTx);
                             if (qIMsgDecodedmsg != null)
                             {
-                                if (qIMsgDecodedmsg.msgType == MsgType.Ack)
+                                if (qIMsgDecodedmsg.msgType == MsgType.ACK)
                                     itest2.UpdateTestResult(TestResult.PASS);
                                 else
                                     itest2.UpdateTestResult(TestResult.FAIL);
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(itest2, qIMsgDecodedmsg.GlobalPktIndex, qIMsgDecodedmsg.dStartTime, qIMsgDecodedmsg.dStartTime);
-                                itest2.UpdateTestDesc("Response generated for SRQ/en data packet at " + StaticHelpers.FormatTime(qIMsgDecodedmsg.dStartTime, Units.Millisecond) + " is " + qIMsgDecodedmsg.msgType.ToString());
+                                itest2.UpdateTestDesc("Response generated for SRQ/en data packet at " + StaticHelpers.FormatTime(qIMsgDecodedmsg.dStartTime, Units.MILLI) + " is " + qIMsgDecodedmsg.msgType.ToString());
                                 qITest.AddTest(itest2);
                             }
                             else
@@ -200,10 +200,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 itest4.UpdateTestResult(TestResult.PASS);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(itest4, qIMsgDecodedmsg.GlobalPktIndex, qIMsgRP2_SendtoPRx.dStopTime, qIMsgDecodedmsg.dStopTime);
-                            itest4.UpdateTestDesc("Measured T_calibrate is " + StaticHelpers.FormatTime(Tcalecffect, Units.Millisecond) );
+                            itest4.UpdateTestDesc("Measured T_calibrate is " + StaticHelpers.FormatTime(Tcalecffect, Units.MILLI) );
                             // The value is stored in seconds, while the description shows
                             // milliseconds. The null check on qIMsgDecodedmsg is always true here.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.CalibrateAdjust, qIMsgDecodedmsg!=null? qIMsgDecodedmsg.dStartTime.ToString():null, Tcalecffect, Measurement_Unit.Sec, Measurement_Unit_Prefix.None));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.CalibrateAdjust, qIMsgDecodedmsg!=null? qIMsgDecodedmsg.dStartTime.ToString():null, Tcalecffect, Measurement_Unit.Second, Measurement_Unit_Prefix.None));
                             qITest.AddTest(itest4);
                         }
                         else

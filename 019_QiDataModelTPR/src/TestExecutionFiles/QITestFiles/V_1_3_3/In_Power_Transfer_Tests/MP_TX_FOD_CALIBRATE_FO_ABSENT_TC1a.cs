@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // first of these answered with an ACK is used.
                             if (CalibrateElement.DecodedVal == 2)
                             {
-                                ReceivedMsg = ObjComm.objhelper.GetQImessageResponse(CalibratePhase.qIMsgs, RP_2_Pkt, MsgDecodedEnum.eResponse);
+                                ReceivedMsg = ObjComm.objhelper.GetQImessageResponse(CalibratePhase.qIMsgs, RP_2_Pkt, MsgDecodedEnum.Response);
                                 // A response other than ACK is skipped and the search continues,
                                 // so a NAK alone ends as Incomplete and not as Fail.
                                 if (ReceivedMsg != null && ReceivedMsg.msgType == MsgType.ACK)
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         QIMsg SRQPing = ObjComm.objhelper.GetExpectedQIMessage(PreviousInnegotiation.qIMsgs, MsgType.SRQ_Ping_Device, MsgDecodedEnum.ePingRespondingAddress, 0);
                         if (SRQPing != null)
                         {
-                            ACKMsg = ObjComm.objhelper.GetQImessageResponse(PreviousInnegotiation.qIMsgs, SRQPing, MsgDecodedEnum.eResponse);
+                            ACKMsg = ObjComm.objhelper.GetQImessageResponse(PreviousInnegotiation.qIMsgs, SRQPing, MsgDecodedEnum.Response);
                             if (ACKMsg != null)
                             {
                                 // A non-ACK reply to SRQ/en is a Fail, while a missing reply is
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             TestResult4.UpdateTestDesc("Measured T_calibrate is " + StaticHelpers.FormatTime(t_Measured));
                             // The measurement is stamped with the start time of the SRQ/en ACK and
                             // not of the RP/2 ACK.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Calibrate_OP, ACKMsg.dStartTime.ToString(), t_Measured, Measurement_Unit.s, Measurement_Unit_Prefix.None));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Calibrate_OP, ACKMsg.dStartTime.ToString(), t_Measured, Measurement_Unit.Second, Measurement_Unit_Prefix.None));
                             qITest.AddTest(TestResult4, true);
                         }
                         else

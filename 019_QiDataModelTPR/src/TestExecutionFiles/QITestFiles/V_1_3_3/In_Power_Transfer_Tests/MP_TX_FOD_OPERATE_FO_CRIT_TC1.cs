@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgelements = new List<StatusMessageElement>();
-            StatusMessageElement statusMsgElement = new StatusMessageElement(MsgType.CDR_0, false, 1, MsgDecodedEnum.eResponse);
+            StatusMessageElement statusMsgElement = new StatusMessageElement(MsgType.CDR_0, false, 1, MsgDecodedEnum.Response);
             statusMsgElement.strReceivedExpData = "Tester established Communication with BSUT.";
             statusMsgElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgelements.Add(statusMsgElement);
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         QIMsg a3packet = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.A3);
                         if (a3packet != null)
                         {
-                            var Acknowledgementmsg = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, a3packet, false, MsgDecodedEnum.eResponse);
+                            var Acknowledgementmsg = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, a3packet, false, MsgDecodedEnum.Response);
                             if (Acknowledgementmsg?.msgType == MsgType.NAK)
                             {
                                 qITestResult.UpdateTestResult(TestResult.INCOMPLETE);

@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 // TestId_Run2 after a retry.
                 icount = icount + 1;
                 List<double> itempvalues = new List<double> { };
-                List<MeasurementChannels> l_OptChList = new List<MeasurementChannels>() { MeasurementChannels.Temperature_Channel_1, MeasurementChannels.Temperature_Channel_2, MeasurementChannels.Temperature_Channel_3, MeasurementChannels.Temperature_Channel_4, MeasurementChannels.AmbientTemperature_Channel_1, MeasurementChannels.AmbientTemperature_Channel_3 };
+                List<MeasurementChannels> l_OptChList = new List<MeasurementChannels>() { MeasurementChannels.Temperature_Channel1, MeasurementChannels.Temperature_Channel2, MeasurementChannels.Temperature_Channel_3, MeasurementChannels.Temperature_Channel_4, MeasurementChannels.AmbientTemperature_Channel_1, MeasurementChannels.AmbientTemperature_Channel_3 };
                 string fo = ObjComm.objhelper.GetFONameFor230Popup();
                 FWAppObj.FWHost.ShowMessage("Place the TPR#MP3" + " and " + fo + " on the Power Transmitter Product with the centre of the RFO at 50 mm from the centre of the TPR#MP3 coil and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                 ObjComm.Start_Service(testCase.TestId, l_OptChList);

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
         public bool RUN_Test(QITestResult qITestResult, CoilType coil, int MaxTemp)
         {
             bool bRetValue = false;
-            List<MeasurementChannels> l_OptChList = new List<MeasurementChannels>() { MeasurementChannels.Temperature_Channel_1, MeasurementChannels.Temperature_Channel_2, MeasurementChannels.Temperature_Channel_3, MeasurementChannels.Temperature_Channel_4, MeasurementChannels.AmbientTemperature_Channel_1, MeasurementChannels.AmbientTemperature_Channel_3 };
+            List<MeasurementChannels> l_OptChList = new List<MeasurementChannels>() { MeasurementChannels.Temperature_Channel1, MeasurementChannels.Temperature_Channel2, MeasurementChannels.Temperature_Channel_3, MeasurementChannels.Temperature_Channel_4, MeasurementChannels.AmbientTemperature_Channel_1, MeasurementChannels.AmbientTemperature_Channel_3 };
             // The data manager is reset first so the peak from an earlier run cannot carry into
             // this one.
             FWAppObj.FWHost.RTDataManager.ResetDataManager();

@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     if (imsg1 != null)
                     {
                         QIMsg imsg2 = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, imsg1, false, MsgDecodedEnum.BPP);
-                        if (imsg2 != null && imsg2.msgType == MsgType.UNDEFINED)
+                        if (imsg2 != null && imsg2.msgType == MsgType.Unknown)
                         {
                             qITestResult.UpdateTestResult(TestResult.Error);
                             qITestResult.UpdateTestDesc("Power Transmitter responded NAK for FOD status Message", -1);

@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         // Power transfer counts as reached when the PowerTransfer phase saw an
                         // EndPowerTransfer message. It also counts when a ReceivedPowerHold is
                         // immediately followed by a ReceivedTestScript.
-                        List<QIMsg> qImsglist = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.EndPowerTransfer_803 && x.phaseType == Phase_Type.PowerTransfer);
+                        List<QIMsg> qImsglist = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.EndPowerTransfer_803 && x.phaseType == Phase_Type.Power_transfer_Phase);
                         var TestEnded = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.ReceivedPowerHold_822);
                         bool testended = false;
                         if (TestEnded != null)
@@ -245,7 +245,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         {
                             // If the framework asserted TestEnded, the result is NotApplicable.
                             // Otherwise it is Failed.
-                            AssersionMsg msg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.MsgDesc == TestStatus.TestEnded.ToString());
+                            AssersionMsg msg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.MsgDesc == TestStatus.Test_End.ToString());
                             if (msg != null)
                                 qtestObjTemp.UpdateTestResult(TestResult.NA);
                             else

@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // Power transfer counts as reached if a PT-phase power handover
                             // message exists, or if the message right after START_POWER_TRANSFER
                             // has type 0xAAE8.
-                            List<QIMsg> check = ObjComm.m_StrmSrv.QiMsgList.FindAll(delegate (QIMsg x) { return x.msgType == MsgType.POWER_HANDOVER && x.phaseType == Phase_Type.PT_PHASE; });
+                            List<QIMsg> check = ObjComm.m_StrmSrv.QiMsgList.FindAll(delegate (QIMsg x) { return x.msgType == MsgType.POWER_HANDOVER && x.phaseType == Phase_Type.Power_transfer_Phase; });
                             QIMsg NegotiationMsg = ObjComm.m_StrmSrv.QiMsgList.Find(delegate (QIMsg x) { return x.msgType == MsgType.START_POWER_TRANSFER; });
                             bool Negotiation = false;
                             if (NegotiationMsg != null)
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                                                                                                                   fodMaxTemp,
                                                                                                                                   AppFrameWork.Measurement_Unit.degreeCelsius, AppFrameWork.Measurement_Unit_Prefix.Units));
                             }
-                            else if (ObjComm.m_StrmSrv.FWAserMsgList.Find(delegate (AssersionMsg x) { return x.MsgDesc == AppFrameWork.TestStatus.STARTED.ToString(); }) != null)
+                            else if (ObjComm.m_StrmSrv.FWAserMsgList.Find(delegate (AssersionMsg x) { return x.MsgDesc == AppFrameWork.TestStatus.Test_Started.ToString(); }) != null)
                                     testResult.UpdateTestResult(TestResult.SKIPPED);
                             else
                                     testResult.UpdateTestResult(TestResult.FAIL);

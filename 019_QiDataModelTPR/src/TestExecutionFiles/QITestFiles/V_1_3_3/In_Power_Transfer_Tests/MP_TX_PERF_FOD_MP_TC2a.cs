@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 else
                 {
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    List<QIMsg> messagelist = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.MsgsRcvd && x.phaseType == Phase_Type.PowerTransfer);
+                    List<QIMsg> messagelist = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.MsgsRcvd && x.phaseType == Phase_Type.Power_transfer_Phase);
                     QIMsg fodStatusMsg = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.FOD_Status);
                     bool stop = false;
                     if (fodStatusMsg != null)
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                         QIMsg immediateMsg = ObjComm.objhelper.GetImmediateQImsg(ObjComm.m_StrmSrv.QiMsgList, fodStatusMsg, false, MsgDecodedEnum.COMM_ESTABLISHED);
                         // Transfer counts as stopped only when the message right after the FOD
                         // status is END_POWER_TRANSFER.
-                        if (((immediateMsg != null) ? immediateMsg.msgType : MsgType.None) == MsgType.END_POWER_TRANSFER)
+                        if (((immediateMsg != null) ? immediateMsg.msgType : MsgType.NONE) == MsgType.End_Power_Transfer)
                             stop = true;
                     }
                     // If power transfer messages were seen, or the transmitter ended transfer

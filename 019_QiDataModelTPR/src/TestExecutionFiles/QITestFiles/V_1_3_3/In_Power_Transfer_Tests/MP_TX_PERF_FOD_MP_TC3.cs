@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             break;
                         }
                     }
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.None, CoilType.COIL_TYPE__BPP___Nominal__Power_Transfer));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.NONE, CoilType.COIL_TYPE__BPP___Nominal__Power_Transfer));
 
                 }
             }
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 LordeLix.QIHelper.IsFODTestEnabled = false;
                 FWAppObj.FWHost.RTDataManager.EnableTempMaxValue = true;
                 var DR1 = ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, false);
-                ObjComm.StartTestCase_V_1_3(3, CoilType.TPR__Nominal___APP9___RFO___Nominal__Power_Transfer, SectionID.Null_Section__Not_Start_Reference, true, false, null, false, -1, false, 0, false, false, -1, QISpecVersion.Null);
+                ObjComm.StartTestCase_V_1_3(3, CoilType.TPR__Nominal___APP9___RFO___Nominal__Power_Transfer, SectionID.Null_Section__Not_Start_Reference, true, false, null, false, -1, false, 0, false, false, -1, QISpecVersion.None);
                 // Load resistance is 5000/MaxLoad*1000, so it rises as MaxLoad drops: 1000 gives
                 // 5000, 950 gives about 5263, 350 gives about 14285. Integer cast truncates the
                 // fraction.
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // When the wait did not succeed, the run still counts as reaching power
                     // transfer if a Ping_NRST was seen in that phase, or if the packet right after
                     // End of Charge is an error-status data log.
-                    List<QIMsg> Datalog_Phase = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Ping_NRST && x.phaseType == Phase_Type.TYPE_PowerTransfer);
+                    List<QIMsg> Datalog_Phase = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Ping_NRST && x.phaseType == Phase_Type.Power_transfer_Phase);
                     QIMsg Datalog_Ec = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.ID_E_C__ID_E_C__End_of_Charge_Packet);
                     if (Datalog_Ec != null)
                     {

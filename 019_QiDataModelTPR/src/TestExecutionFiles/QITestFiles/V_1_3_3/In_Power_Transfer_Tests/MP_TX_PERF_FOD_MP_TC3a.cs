@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 WebUIMessageReply reply = FWAppObj.FWHost.ShowMessage("Please place 5.0mm Spacer in between TPR#MP3 coil and RFO#1 and click Ok.","",""
                     , MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
-                if (reply.ResponseButton == ResponseButton.Ok)
+                if (reply.ResponseButton == ResponseButton.OK)
                 {
                     // MaxLoad starts as a current in mA derived from the potential power: value *
                     // 1000 / 12000 * 1000. For example, 15 gives 15000 / 12000 * 1000 = 1250 mA,
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, IOPDeatchHandle: false);
                     qITestResult.UpdateTestResult(TestResult.FAIL);
                     qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", FWAppObj.FWHost.RTDataManager.MaxTemperatureValue));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_Temp_of_the_Foreign_Object, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.DegC, Measurement_Unit_Prefix.none));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_Temp_of_the_Foreign_Object, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.degC, Measurement_Unit_Prefix.None));
                     return true;
 
                 }
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             FODResultObj.UpdateTestResult(TestResult.FAIL);
                             FODResultObj.UpdateTestDesc("FO reached Max temperature of :" + maxval.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_Temp_of_the_Foreign_Object, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), temps.Max(), Measurement_Unit.DegC, Measurement_Unit_Prefix.none));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_Temp_of_the_Foreign_Object, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), temps.Max(), Measurement_Unit.degC, Measurement_Unit_Prefix.None));
 
                         qITestResult.AddTest(FODResultObj);
 
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // When the wait did not end validly, the transmitter is still judged on
                     // temperature if calibration-phase pings occurred or a NAK came right after
                     // CEPT. Otherwise it never reached power transfer.
-                    var calibrationPings = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.DIG_PING_RESPONSE && x.phaseType == Phase_Type.CALIBRATION);
+                    var calibrationPings = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.DIG_PING_RESPONSE && x.phaseType == Phase_Type.Calibration_Phase);
                     var ceptMsg = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.CEPT);
                     bool nakAfterCept = false;
                     if (ceptMsg != null)
@@ -264,7 +264,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             FODResultObj.UpdateTestResult(TestResult.FAIL);
                             FODResultObj.UpdateTestDesc("FO reached Max temperature of :" + maxval.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
                         }
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_Temp_of_the_Foreign_Object, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxval, Measurement_Unit.DegC, Measurement_Unit_Prefix.none));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Max_Temp_of_the_Foreign_Object, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), maxval, Measurement_Unit.degC, Measurement_Unit_Prefix.None));
                     }
                     else
                     {

@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             // ValidateTest renames only the last one.
             icount++;
             List<MeasurementChannels> channels = new List<MeasurementChannels>() { MeasurementChannels.IOUT_CH, MeasurementChannels.VOUT_CH,
-                MeasurementChannels.VRECT_CH , MeasurementChannels.IOUT_CH_Load2, MeasurementChannels.VOUT_CH_Load2, MeasurementChannels.VRECT_CH_Load2};
+                MeasurementChannels.Rectified_Voltage , MeasurementChannels.IOUT_CH_Load2, MeasurementChannels.VOUT_CH_Load2, MeasurementChannels.VRECT_CH_Load2};
             ObjComm.Start_Service(testCase.TestId, channels, true, (int)archiveFrequency.Hz_495);
 
             // Without live thermomux data no temperature can be judged, so the pass ends at once
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 {
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
                     //Check
-                    var check = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.PCH && x.phaseType == Phase_Type.RX_Req_Phase);
+                    var check = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Power_Control_Hold_off && x.phaseType == Phase_Type.RX_Req_Phase);
 
                     //if ACK(0x02)  is dected even tough state is false
                     var qiMsg = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.UnExpected_MSG);
@@ -268,7 +268,7 @@ System.Windows.Forms.MessageBoxIcon.Asterisk);
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgElements = new List<StatusMessageElement>();
-            StatusMessageElement sme1 = new StatusMessageElement(MsgType.PCH, false, 1, MsgDecodedEnum.ANY, null);
+            StatusMessageElement sme1 = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1, MsgDecodedEnum.ANY, null);
             sme1.strReceivedExpData = "Tester established Communication with BSUT.";
             sme1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgElements.Add(sme1);

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             if (testCase.TestResultObject.m_IsSelected)
             {
                 var dlgResult = FWAppObj.FWHost.ShowMessage("Please place RFO#1 off center in between TPR#MP3 and Base Station and click Ok.", "", "", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk, System.Windows.Forms.MessageBoxDefaultButton.Button1);
-                if (dlgResult.ResponseButton == ResponseButton.Ok)
+                if (dlgResult.ResponseButton == ResponseButton.OK)
                 {
                     // Converts the potential power value into a starting load current in mA as
                     // power * 1000 / 12000 * 1000. For example, a value of 15 gives 15 * 1000 /
@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             // icount makes every capture name unique ("_Run" + count). ValidateTest renames the
             // last capture using the same counter, so both must stay in step.
             icount = icount + 1;
-            List<MeasurementChannels> measurementChannels = new List<MeasurementChannels>() { MeasurementChannels.V_RECT_MEASURE, MeasurementChannels.I_RECT_MEASURE, MeasurementChannels.FREQ_MEASURE, MeasurementChannels.D_PWM_MEASURE, MeasurementChannels.VOL_LOAD, MeasurementChannels.CUR_LOAD };
+            List<MeasurementChannels> measurementChannels = new List<MeasurementChannels>() { MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current, MeasurementChannels.FREQ_MEASURE, MeasurementChannels.D_PWM_MEASURE, MeasurementChannels.VOL_LOAD, MeasurementChannels.CUR_LOAD };
             ObjComm.Start_Service(testCase.TestId, measurementChannels, true, 495);//evaluate based on data
             // Both the stream flag and live thermomux data are required. Without them, the method
             // skips the load run and reports NA with a setup message.
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 else
                 {
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount, null, false);
-                    var assertions = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Evt_Idt_Begin_Power_Transfer && x.phaseType == Phase_Type.Power_Transfer_Phase);
+                    var assertions = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Evt_Idt_Begin_Power_Transfer && x.phaseType == Phase_Type.Power_transfer_Phase);
                     var NonTxmsg = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.Evt_Pkt_Bst_Code);
                     bool NonTi_msg = false;
                     if (NonTxmsg != null)

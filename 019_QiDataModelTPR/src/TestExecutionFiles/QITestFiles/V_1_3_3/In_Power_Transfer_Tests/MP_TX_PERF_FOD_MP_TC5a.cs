@@ -251,7 +251,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 else
                 {
                     ObjComm.Stop_Service(testCase.TestId + "_Run" + icount.ToString());
-                    List<QIMsg> ActualTestMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.IdentificationMessage && x.phaseType == Phase_Type.Power_Transfer_Phase);
+                    List<QIMsg> ActualTestMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.IdentificationMessage && x.phaseType == Phase_Type.Power_transfer_Phase);
                     QIMsg QIndt = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.HandoverRequest);
                     bool IsNAk = false;
                     if (QIndt != null)

@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             // icount numbers the runs; the capture name "<TestId>_Run<icount>" is built from it
             // here and renamed in ValidateTest, so it must stay in step with the last run.
             icount = icount + 1;
-            List<MeasurementChannels> chnl_list = new List<MeasurementChannels>() { MeasurementChannels.VRect, MeasurementChannels.IRect, MeasurementChannels.TMohm, MeasurementChannels.IOut, MeasurementChannels.VOut, MeasurementChannels.ThermoMuxChannel2 };
+            List<MeasurementChannels> chnl_list = new List<MeasurementChannels>() { MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current, MeasurementChannels.TMohm, MeasurementChannels.IOut, MeasurementChannels.VOut, MeasurementChannels.ThermoMuxChannel2 };
 
             ObjComm.Start_Service(testCase.TestId, chnl_list, true, 495);
             // Both flags must be set before measuring; without thermomux data the run is ended as
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 			        // chain still fails if QiMsgList is empty, because First() throws on an empty
 			        // list.
 			        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TM1_FoD_MaxTemperature, ObjComm?.m_StrmSrv?.QiMsgList
-			                                      ?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.Celsius, Measurement_Unit_Prefix.none));
+			                                      ?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.Celsius, Measurement_Unit_Prefix.None));
 			        return true;
 			    }
                 else if (CommonHelper.DigitalPingMaxRetry)
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 			                t1.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
 			            }
 			            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TM1_FoD_MaxTemperature, ObjComm?.m_StrmSrv?.QiMsgList
-			                                          ?.First()?.dStartTime.ToString(), max, Measurement_Unit.Celsius, Measurement_Unit_Prefix.none));
+			                                          ?.First()?.dStartTime.ToString(), max, Measurement_Unit.Celsius, Measurement_Unit_Prefix.None));
 			            qITestResult.AddTest(t1);
 			            result = true;
 			            return result;
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 			        // A failed wait still counts as power transfer if an Identification message
 			        // was seen during the Power_Transfer phase, or if an End_Power_Transfer
 			        // message is directly followed by a message of type 43752.
-			        List<QIMsg> r =ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Identification && x.phaseType == Phase_Type.Power_Transfer);
+			        List<QIMsg> r =ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Identification && x.phaseType == Phase_Type.Power_transfer_Phase);
                     QIMsg endMsg, nextMsg;
                     endMsg = ObjComm.m_StrmSrv.QiMsgList.Find(x => x.msgType == MsgType.End_Power_Transfer);
                     bool r1=false;
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 			        t1.UpdateTestDesc("FO reached Max temperature of :" + max.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp + " °C]");
 			        }
 			        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TM1_FoD_MaxTemperature, ObjComm?.m_StrmSrv?.QiMsgList
-			                                      ?.First()?.dStartTime.ToString(), max, Measurement_Unit.Celsius, Measurement_Unit_Prefix.none));
+			                                      ?.First()?.dStartTime.ToString(), max, Measurement_Unit.Celsius, Measurement_Unit_Prefix.None));
                     }
                     else
                     {

@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             if (testCase.TestResultObject.m_IsSelected)
             {
                 WebUIMessageReply _DialogReply = FWAppObj.FWHost.ShowMessage("Please place RFO#3 in between TPR#MP3 and Base Station and click Ok.", "", "");
-                if (_DialogReply.ResponseButton == ResponseButton.YES)
+                if (_DialogReply.ResponseButton == ResponseButton.Yes)
                 {
                     // MaxLoad is derived from PotentialPowerValue as value * 1000 / 12000 * 1000;
                     // for a value of 15 this gives 1250, the same as the field's starting value.
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQGP(true, (int)QIHelper.PotentialPowerValue);
                 ObjComm.ShowMessage_Place_and_remove("Place the Coil on base Station along with FOD and click Ok.", FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, false);
 
-                ObjComm.StartTestCase_V_1_3(4, CoilType.mp3, SectionID.InPowerTransfer, true);
+                ObjComm.StartTestCase_V_1_3(4, CoilType.mp3, SectionID.In_Power_Transfer, true);
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.rPMultiRangeOffset(true, new List<int> { 335, 500, 750 }, new List<double> { 0, -0.3, -0.3});
                 // The resistance sent is 12000 / MaxLoad * 1000 truncated to int, so lowering
                 // MaxLoad raises it: 1250 gives 9600, 400 gives 30000.

@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
 
                     #region Temprature Validation
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.None, CoilType.None));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.NONE, CoilType.None));
                     #endregion
                 }
             }
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             bool ret = false;
             icount++;
             #region Service and hardware configuration
-            List<MeasurementChannels> Measurementchannels = new List<MeasurementChannels>() { MeasurementChannels.Vrect, MeasurementChannels.Irect, MeasurementChannels.Iout, MeasurementChannels.Vout, MeasurementChannels.AmbientTemperature, MeasurementChannels.InternalTemperature };
+            List<MeasurementChannels> Measurementchannels = new List<MeasurementChannels>() { MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current, MeasurementChannels.Iout, MeasurementChannels.Vout, MeasurementChannels.AmbientTemperature, MeasurementChannels.InternalTemperature };
             // Capture starts before the thermomux check, so the failure branch at the end also has
             // to call Stop_Service.
             ObjComm.Start_Service(testCase.TestId, Measurementchannels, isubsample: 495);

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
 
                     #region Temprature Validation
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.None, CoilType.None));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.NONE, CoilType.None));
                     #endregion
                     // SRQ MP and GP are switched off again after the last pass. Each pass turns
                     // them on in RUN_Load.
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             bool ret = false;
             icount++;
             #region Service and hardware configuration
-            List<MeasurementChannels> Measurementchannels = new List<MeasurementChannels>() { MeasurementChannels.Vrect, MeasurementChannels.Irect, MeasurementChannels.Iout, MeasurementChannels.Vout, MeasurementChannels.AmbientTemperature, MeasurementChannels.InternalTemperature };
+            List<MeasurementChannels> Measurementchannels = new List<MeasurementChannels>() { MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current, MeasurementChannels.Iout, MeasurementChannels.Vout, MeasurementChannels.AmbientTemperature, MeasurementChannels.InternalTemperature };
             ObjComm.Start_Service(testCase.TestId, Measurementchannels, isubsample: 495);
             if (FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled)
             {

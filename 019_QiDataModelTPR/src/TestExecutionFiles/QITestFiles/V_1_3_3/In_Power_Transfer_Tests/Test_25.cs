@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                  FWAppObj.FWHost.ShowMessage(string.Format("Position the TPR with a {0}mm lateral offset with the PTx coil, then click Ok", ((RfoDataModelC3)rfos).RADIAL_OFFSET_OF_TPR), FWAppObj.FWHost.AppDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly, true, null, false);
 
                }
-               ObjComm.StartTestCase_V_1_3(1, CoilType.TPR_5, SectionID.InPowerTransfer, false, true, null, false, -1, true);
+               ObjComm.StartTestCase_V_1_3(1, CoilType.TPR_5, SectionID.In_Power_Transfer, false, true, null, false, -1, true);
                ObjComm.HwCoilAction(testCase.TestCaseEnum);
                
                ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, iFWmsgCount);

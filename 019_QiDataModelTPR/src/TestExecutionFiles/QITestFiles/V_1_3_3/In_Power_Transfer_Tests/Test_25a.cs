@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     QiDataResultsModel.CommonHelper.IsSkip_testCase = false;
                     RunFOD(1000, testCase.TestResultObject, 60);
                     qIvalidationhelpers
-                        .Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.none, CoilType.SRC));
+                        .Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.NONE, CoilType.SRC));
                 }
             }
             return result;
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 ModuleHelperTPR.fodReachedMaxTemp = false;
                                 qITestResult.UpdateTestResult(TestResult.PASS);
                                 qITestResult.UpdateTestDesc(string.Format("Tester Force stopped Testcase due to reading high temperature ({0}°C)", AppFrameWork.FWAppObj.FWHost.RTDataManager.MaxTemperatureValue), -1);
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Case_temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), AppFrameWork.FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.Deg_Cel, Measurement_Unit_Prefix.NONE));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Case_temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), AppFrameWork.FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.Deg_Cel, Measurement_Unit_Prefix.None));
                                 return false;
                             }
                             else if (CommonHelper.DigitalPingMaxRetry == true)
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
                                             }
                                        
-                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Case_temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, Measurement_Unit.Deg_Cel, Measurement_Unit_Prefix.NONE));
+                                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Case_temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, Measurement_Unit.Deg_Cel, Measurement_Unit_Prefix.None));
                                             return TestComplete;
                                         }
 
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]", -1);
 
                                     }
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Case_temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, Measurement_Unit.Deg_Cel, Measurement_Unit_Prefix.NONE));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Case_temp, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, Measurement_Unit.Deg_Cel, Measurement_Unit_Prefix.None));
                                     return TestComplete;
                                 }
                             }
@@ -286,14 +286,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 //To Get Atleast 10 min of T2
                 //Step3 and Step 4 are added because in case Digital Ping is 1.1 second 
                 //then we need to repeat the Confijguration time once again
-                if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.RPP &&
+                if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Charge_Status &&
                     (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.MsgFailure) == null) //Check if SRP Timeour fails happened 
                     && (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestFailed) == null)) //Check to ensure T2 isn't sent
                 {
                     if (!ModuleHelperTPR.fodReachedMaxTemp)
                     {
                         var _Selectedmsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs())
-                            .FindAll(x => x.PhaseType == Phase_Type.CONFIG).Last().qIMsgs;
+                            .FindAll(x => x.PhaseType == Phase_Type.Identification_And_Configuration_Phase).Last().qIMsgs;
                         var _TestDuration = _Selectedmsgs.Last().dStopTime - _Selectedmsgs.First().dStartTime;
                         int _FinalDeleayTime = 0;
                         // Example: if the delay is 600 s and the configuration phase lasted 480 s,
@@ -316,7 +316,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
 
 
                 var asserMsgT3 = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestFailed);
-                var asserMsgT1 = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestStarted);
+                var asserMsgT1 = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Started);
 
 
                 // T1 and T3 both present means power was cut; duration runs from the end of T1 to
@@ -421,7 +421,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
         public StatusMessage AddStatusMsgs_A()
         {
             List<StatusMessageElement> lst = new List<StatusMessageElement>();
-            StatusMessageElement stmsg = new StatusMessageElement(MsgType.RPP, false, 1, MsgDecodedEnum.N, null);
+            StatusMessageElement stmsg = new StatusMessageElement(MsgType.Charge_Status, false, 1, MsgDecodedEnum.N, null);
             stmsg.strReceivedExpData = "Tester established Communication with BSUT.";
             stmsg.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lst.Add(stmsg);

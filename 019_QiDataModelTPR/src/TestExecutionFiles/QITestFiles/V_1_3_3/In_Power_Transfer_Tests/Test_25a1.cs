@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // 1000 mA is the starting maximum load, and 60 °C is the temperature limit
                     // that the result is judged against.
                     RunFOD(1000, testCase.TestResultObject, 60);
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), AppFrameWork.ComplianceSubtestEnum.None, AppFrameWork.CoilType.TestCoil));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), AppFrameWork.ComplianceSubtestEnum.NONE, AppFrameWork.CoilType.TestCoil));
                 }
             }
             // The returned value is always false. The outcome is carried in the test result
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             if (QiDataResultsModel.CommonHelper.IsSkip_testCase) return false; //skip the testcase
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.MEDIUM, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString() + " mA");
 
-            List<AppFrameWork.MeasurementChannels> Channels = new List<AppFrameWork.MeasurementChannels> { AppFrameWork.MeasurementChannels.Vrect, AppFrameWork.MeasurementChannels.Iin, AppFrameWork.MeasurementChannels.Vout, AppFrameWork.MeasurementChannels.Iout, AppFrameWork.MeasurementChannels.FOD_Ambient_Temp, AppFrameWork.MeasurementChannels.FOD_Signal_Temp };
+            List<AppFrameWork.MeasurementChannels> Channels = new List<AppFrameWork.MeasurementChannels> { AppFrameWork.MeasurementChannels.Rectified_Voltage, AppFrameWork.MeasurementChannels.Iin, AppFrameWork.MeasurementChannels.Vout, AppFrameWork.MeasurementChannels.Iout, AppFrameWork.MeasurementChannels.FOD_Ambient_Temp, AppFrameWork.MeasurementChannels.FOD_Signal_Temp };
             // The data manager is reset before streaming starts, so MaxTemperatureValue reflects
             // only this run.
             AppFrameWork.FWAppObj.FWHost.RTDataManager.ResetDataManager();

@@ -227,8 +227,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 return false;
             
             FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, "FOD test case : Start: Max current: " + dmaxcurrent_mA + " mA");
-            List<MeasurementChannels> lstMeasurementItems = new List<MeasurementChannels>(){ MeasurementChannels.VRect,
-                                                                                             MeasurementChannels.IRect,
+            List<MeasurementChannels> lstMeasurementItems = new List<MeasurementChannels>(){ MeasurementChannels.Rectified_Voltage,
+                                                                                             MeasurementChannels.Rectified_Current,
                                                                                              MeasurementChannels.IOut,
                                                                                              MeasurementChannels.VOut,
                                                                                              MeasurementChannels.Temp1,

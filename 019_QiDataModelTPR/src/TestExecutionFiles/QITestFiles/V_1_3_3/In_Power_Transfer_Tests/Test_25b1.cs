@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 if ((ObjComm.m_StrmSrv.QiMsgList.Count > 0) &&
                (ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.WPC &&
                ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestTimeoutError) == null &&
-               ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestEnd) == null &&
+               ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_End) == null &&
                ModuleHelperTPR.fodReachedMaxTemp == false))
                 {
                     //Wait untill completion of 10 Mins delay.
@@ -270,8 +270,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 // Dictionary.Add throws if the key exists; icount is incremented for every call,
                 // so each run adds a new key.
                 itempvalues.Add(icount, maxtemp);
-                AssersionMsg endMsg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestEnd);
-                AssersionMsg stariMsg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.TestStarted);
+                AssersionMsg endMsg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_End);
+                AssersionMsg stariMsg = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Started);
                 if (endMsg != null && stariMsg != null)
                 {
                     // Duration runs from the end of the start message to the start of the end

@@ -234,10 +234,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 // over-temperature event, the wait goes on for whatever remains of the 10-minute
                 // window, plus 10.
                 if ((ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.DIGPING) &&
-                    ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Stop) == null &&
+                    ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Stop) == null &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Max) == null && !(ModuleHelperTPR.fodReachedMaxTemp))
                 {
-                    List<QIMsg> ls = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_Transfer).Last().qIMsgs;
+                    List<QIMsg> ls = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
                     // The elapsed time is measured over the last power-transfer phase only, from
                     // its first message start to its last message stop.
                     double pwDuration = ls.Last().dStopTime - ls.First().dStartTime;
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 // Dictionary.Add throws on a duplicate key; icount rises on every call, so each
                 // run gets a new key.
                 itempvalues.Add(icount, t);
-                AssersionMsg fassm = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Stop);
+                AssersionMsg fassm = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Test_Stop);
                 AssersionMsg sassm = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Pwr_Trans);
                 if (fassm != null && sassm != null)
                 {

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             testCase.m_MeasurementObj
                                 .Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Foreign_Object_Temp_Deg_C,
                                     ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(),
-                                    FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.Degree_Celsius, Measurement_Unit_Prefix.None));
+                                    FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.degreeCelsius, Measurement_Unit_Prefix.None));
 
                             return TestCycleInterrupted;
                         }
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                             MeasurementType_C3_TPR.Foreign_Object_Temp_Deg_C,
                                             ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(),
                                             dmaxtemp,
-                                            Measurement_Unit.Degree_Celsius,
+                                            Measurement_Unit.degreeCelsius,
                                             Measurement_Unit_Prefix.None));
                                     return TestCycleInterrupted;
                                     
@@ -232,7 +232,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                     MeasurementType_C3_TPR.Foreign_Object_Temp_Deg_C,
                                     ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(),
                                     dmaxtemp,
-                                    Measurement_Unit.Degree_Celsius,
+                                    Measurement_Unit.degreeCelsius,
                                     Measurement_Unit_Prefix.None));
                             return TestCycleInterrupted;
                         }
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                 // Capture stopped on a control error with no FOD detected or not-detected assert
                 // and no over-temperature stop. The test waits again for the remainder of the
                 // ten-minute window, measured from the start of the last control error phase.
-                if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.ControlError &&
+                if (ObjComm.m_StrmSrv.QiMsgList.Count > 0 && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Control_Error &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD_Detection_Enabled_FOD_Detected) == null &&
                     ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.FOD_Detection_Enabled_FOD_Not_Detected) == null &&
                     !ModuleHelperTPR.fodReachedMaxTemp)
@@ -469,7 +469,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
             StatusMessageElement objstatusMessageElement1 = new StatusMessageElement(
-                MsgType.ControlError,
+                MsgType.Control_Error,
                 false,
                 1,
                 MsgDecodedEnum.fwReceivedValidMsg);

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                             // and the null-conditionals on the way to it give a null timestamp
                             // when there is no stream or list. First() still throws when the list
                             // exists but is empty, and the catch below only logs that exception.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MaxFODTemp, this.ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), AppFrameWork.FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.DegreeCelsius, Measurement_Unit_Prefix.Units));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MaxFODTemp, this.ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), AppFrameWork.FWAppObj.FWHost.RTDataManager.MaxTemperatureValue, Measurement_Unit.degreeCelsius, Measurement_Unit_Prefix.Units));
 
                             return false;
                         }
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                         qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                     }
 
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MaxFODTemp, this.ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, Measurement_Unit.DegreeCelsius, Measurement_Unit_Prefix.Units));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MaxFODTemp, this.ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, Measurement_Unit.degreeCelsius, Measurement_Unit_Prefix.Units));
                                     return funReturn;
                                 }
                                 else
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 qITestResult.UpdateTestDesc("FO reached Max temperature of :" + dmaxtemp.ToString("##.###") + " °C in run" + itempvalues.FirstOrDefault(x => x.Value == dmaxtemp).Key.ToString() + ", Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
 
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MaxFODTemp, this.ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, Measurement_Unit.DegreeCelsius, Measurement_Unit_Prefix.Units));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MaxFODTemp, this.ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp, Measurement_Unit.degreeCelsius, Measurement_Unit_Prefix.Units));
                             return funReturn;
                         }
                     }
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (testCase.TestId + " -> ValidateTest()" + (ex != null ? ex.ToString() : null)));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (testCase.TestId + " -> ValidateTest()" + (ex != null ? ex.ToString() : null)));
 
             }
 
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             if (QiDataResultsModel.CommonHelper.IsSkip_testCase)
                 return false;
 
-            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString() + " mA");
+            FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "FOD test case : Start: Max current: " + dmaxcurrent_mA.ToString() + " mA");
 
             List<MeasurementChannels> misc = new List<MeasurementChannels>() { MeasurementChannels.MobileThermo, MeasurementChannels.ProbeThemo, MeasurementChannels.ChannelThree, MeasurementChannels.MagCoilThermo, MeasurementChannels.FwMagCoilThermo, MeasurementChannels.FwProbThermo };
             FWAppObj.FWHost.RTDataManager.ResetDataManager();
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Pass) == null
                      && ModuleHelperTPR.fodReachedMaxTemp == false)
                 {
-                    List<QIMsg> aserQimsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_Transfer_Phase).Last().qIMsgs;
+                    List<QIMsg> aserQimsgs = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase).Last().qIMsgs;
 
                     // The elapsed time covers the last power-transfer phase. For example, if that
                     // phase took 7 minutes against a 10-minute window, the remaining wait is 3
@@ -376,7 +376,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, (testCase.TestId + " -> ValidateTest()" + (e != null ? e.ToString() : null)));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, (testCase.TestId + " -> ValidateTest()" + (e != null ? e.ToString() : null)));
 
             }
 

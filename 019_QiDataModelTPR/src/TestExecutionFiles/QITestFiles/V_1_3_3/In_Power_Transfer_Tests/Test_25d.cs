@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     CommonHelper.IsSkip_testCase = false;
                     RunFOD(1000, testCase.TestResultObject, 80);
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(),
-                        ComplianceSubtestEnum.None,
+                        ComplianceSubtestEnum.NONE,
                         CoilType.QiTestIntCoil1));
                 }
             }
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                 MeasurementType_C3_TPR.METEST_C3_FOD_MAX_TEMP,
                                 ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), FWAppObj.FWHost.RTDataManager.MaxTemperatureValue,
                                 Measurement_Unit.temperature_celsius,
-                                Measurement_Unit_Prefix.none));
+                                Measurement_Unit_Prefix.None));
 
                             return false;
                         }
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                              MeasurementType_C3_TPR.METEST_C3_FOD_MAX_TEMP,
                                              ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp,
                                              Measurement_Unit.temperature_celsius,
-                                             Measurement_Unit_Prefix.none));
+                                             Measurement_Unit_Prefix.None));
 
                                     return retvalue;
                                 }
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                                      MeasurementType_C3_TPR.METEST_C3_FOD_MAX_TEMP,
                                      ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), dmaxtemp,
                                      Measurement_Unit.temperature_celsius,
-                                     Measurement_Unit_Prefix.none));
+                                     Measurement_Unit_Prefix.None));
 
                             return retvalue;
                         }
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfe
                     // if no detach code , wait for the remaining part of the 10 mins.
                     
                        
-                        var phaseobj = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x=>x.PhaseType == Phase_Type.Power_Transfer).Last();
+                        var phaseobj = ModuleHelperTPR.updatePhasestoList(ObjComm.GetupdatedQImsgs()).FindAll(x=>x.PhaseType == Phase_Type.Power_transfer_Phase).Last();
                         var lastlist = phaseobj.qIMsgs.ToList();
                         // The time already spent in the last power-transfer phase is subtracted
                         // from the 10-minute budget. The second wait therefore brings the total

@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_
         {
             bool bReturn = false;
 
-            QIPhaseControl ptphaseExpected = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer);
+            QIPhaseControl ptphaseExpected = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
             if (ptphaseExpected != null)
             {

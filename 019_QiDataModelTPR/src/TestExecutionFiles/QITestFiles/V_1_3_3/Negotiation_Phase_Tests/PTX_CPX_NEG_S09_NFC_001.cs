@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Matching reads the first decoded element directly, so every GeneralRequest is
                 // expected to have at least one element.
-                QIMsg GRQCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GeneralRequest && x.iMsgElements[0].ParamValue==0x31);
+                QIMsg GRQCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue==0x31);
 
 
                 // Not finding any GRQ/CAP is what makes the replacement sub-test pass.
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     qITest.AddTest(qITestResultGRQ);
 
                     // The first GRQ with value 0x32 is used; later repeats are ignored.
-                    QIMsg GRQXCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.GeneralRequest && x.iMsgElements[0].ParamValue == 0x32);
+                    QIMsg GRQXCAP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == 0x32);
 
                     if (GRQXCAP != null)
                     {
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                         if (xcapmessage != null)
                         {
-                            if (xcapmessage.msgType == MsgType.XCAP)
+                            if (xcapmessage.msgType == MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 qITestResultcapability.UpdateTestResult(TestResult.PASS);
                                 qITestResultcapability.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " +
@@ -188,12 +188,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement element_1 = new StatusMessageElement(MsgType.GeneralRequest, false, 1, MsgDecodedEnum.NA);
+            StatusMessageElement element_1 = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.NA);
             element_1.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             element_1.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             statusMessageElements.Add(element_1);
 
-            StatusMessageElement element_2 = new StatusMessageElement(MsgType.XCAP, false, 2, MsgDecodedEnum.NA);
+            StatusMessageElement element_2 = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.NA);
             element_2.strReceivedExpData = "BSUT sent XCAP packet.";
             element_2.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             statusMessageElements.Add(element_2);

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         QIMsg qIMsg1 = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, GRQ1);
                         if (qIMsg1 != null)
                         {
-                            if (qIMsg1.msgType == MsgType.XCAP)
+                            if (qIMsg1.msgType == MsgType.Power_Transmitter_Extended_Capability)
                             {
                                 qITestResult2.UpdateTestResult(TestResult.PASS);
                                 qITestResult2.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + qIMsg1.dStartTime.FormatTime());
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex.ToString());
             }
             return valid;
         }
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             statusMessageElement1.strReceivedExpData = "Tester sent GRQ/xcap packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             statusMessageElements.Add(statusMessageElement1);
-            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.XCAP, false, 2, MsgDecodedEnum.CAP);
+            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.CAP);
             statusMessageElement2.strReceivedExpData = "BSUT sent XCAP packet.";
             statusMessageElement2.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             statusMessageElements.Add(statusMessageElement2);

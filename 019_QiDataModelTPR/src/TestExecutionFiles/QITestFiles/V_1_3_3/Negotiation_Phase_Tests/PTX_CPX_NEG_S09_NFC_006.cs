@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         var res_xcap = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, xcap, MsgDecodedEnum.QT_GRQ);
                         if (res_xcap != null)
                         {
-                            if (res_xcap.msgType == MsgType._XCAP)   // If XCAP res, verify the content of elements
+                            if (res_xcap.msgType == MsgType.Power_Transmitter_Extended_Capability)   // If XCAP res, verify the content of elements
                             {
                                 verifyResponse.UpdateTestResult(TestResult.PASS);
                                 verifyResponse.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(res_xcap.dStartTime));
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             XCAPGRQ.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             ElementList.Add(XCAPGRQ);
 
-            StatusMessageElement XCAPReply = new StatusMessageElement(MsgType._XCAP, false, 2, MsgDecodedEnum.QT_GRQ);
+            StatusMessageElement XCAPReply = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 2, MsgDecodedEnum.QT_GRQ);
             XCAPReply.strReceivedExpData = "BSUT sent XCAP packet.";
             XCAPReply.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             ElementList.Add(XCAPReply);

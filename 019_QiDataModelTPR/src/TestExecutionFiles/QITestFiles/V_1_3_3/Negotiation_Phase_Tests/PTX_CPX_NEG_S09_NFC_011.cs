@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (lstEPTpackets.Count >= 10)
                     {
                         subtest1.UpdateTestResult(TestResult.PASS);
-                        subtest1.UpdateTestDesc($"Tester sent {lstEPTpackets.Count} EPT/ptxnfc packets before SS packet at " + StaticHelpers.FormatTime(lstEPTpackets.First().dStartTime, Units.Milli));
+                        subtest1.UpdateTestDesc($"Tester sent {lstEPTpackets.Count} EPT/ptxnfc packets before SS packet at " + StaticHelpers.FormatTime(lstEPTpackets.First().dStartTime, Units.MILLI));
                     }
                     else
                     {
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
 
                             //Tester sent GRQ/XCAP packet at 
-                            subtest3.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(spingxpckt.dStartTime, Units.Milli));
+                            subtest3.UpdateTestDesc("Tester sent GRQ/XCAP packet at " + StaticHelpers.FormatTime(spingxpckt.dStartTime, Units.MILLI));
                             //After XCAP what BSUT telling?
                             QIMsg spingxresponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, spingxpckt, MsgDecodedEnum.ptxnfc);
 
@@ -151,12 +151,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // so the report points at the wrong reply.
                             if (spingxresponse != null)
                             {
-                                if (spingxresponse.msgType == MsgType.xcap)
+                                if (spingxresponse.msgType == MsgType.Power_Transmitter_Extended_Capability)
                                 {
                                     subtest3.UpdateTestResult(TestResult.PASS);
-                                    subtest3.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(spingxresponse.dStartTime,Units.Milli));
+                                    subtest3.UpdateTestDesc("Response received for GRQ/XCAP packet is XCAP at " + StaticHelpers.FormatTime(spingxresponse.dStartTime,Units.MILLI));
                                     //Reserved bits in XCAP packet?
-                                    ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(subtest4, spingxresponse, 0, MsgDecodedEnum.hex, ByteInd.Byte0);
+                                    ObjComm.objhelper.VerifyImsgElementValueForSpecificByte(subtest4, spingxresponse, 0, MsgDecodedEnum.hex, ByteInd.B0);
                                     qITest.AddTest(subtest4);
 
                                     //TPS in XCAP packet?
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 else
                                 {
                                     subtest3.UpdateTestResult(TestResult.FAIL);
-                                    subtest3.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(spingxpckt.dStartTime, Units.Milli));
+                                    subtest3.UpdateTestDesc("XCAP Response is not received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(spingxpckt.dStartTime, Units.MILLI));
                                 }
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subtest3, spingxresponse.GlobalPktIndex, spingxresponse.dStartTime , spingxresponse.dStopTime);
                                 qITest.AddTest(subtest3);
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             else
                             {
                                 subtest3.UpdateTestResult(TestResult.SKIPPED);
-                                subtest3.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(spingxpckt.dStartTime, Units.Milli));
+                                subtest3.UpdateTestDesc("No Response received for GRQ/XCAP packet at " + StaticHelpers.FormatTime(spingxpckt.dStartTime, Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subtest3, spingxpckt.GlobalPktIndex, spingxpckt.dStartTime, spingxpckt.dStopTime);
                                 qITest.AddTest(subtest3);
                             }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     else
                     {
                         subtest2.UpdateTestResult(TestResult.SKIPPED);
-                        subtest2.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(spingpckt.dStartTime, Units.Milli));
+                        subtest2.UpdateTestDesc("GRQ/CAP is observed at " + StaticHelpers.FormatTime(spingpckt.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subtest2, spingpckt.GlobalPktIndex, spingpckt.dStartTime, spingpckt.dStopTime);
                         qITest.AddTest(subtest2);
                     }
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             gcapmsg.strNotreceivedExpData = "Tester yet to send GRQ/xcap packet!";
             lstStatusInfo.Add(gcapmsg);
 
-            StatusMessageElement xcapmsg = new StatusMessageElement(MsgType.xcap, false, 3, MsgDecodedEnum.ptxnfc);
+            StatusMessageElement xcapmsg = new StatusMessageElement(MsgType.Power_Transmitter_Extended_Capability, false, 3, MsgDecodedEnum.ptxnfc);
             xcapmsg.strReceivedExpData = "BSUT sent XCAP packet.";
             xcapmsg.strNotreceivedExpData = "BSUT yet to send XCAP packet!";
             lstStatusInfo.Add(xcapmsg);

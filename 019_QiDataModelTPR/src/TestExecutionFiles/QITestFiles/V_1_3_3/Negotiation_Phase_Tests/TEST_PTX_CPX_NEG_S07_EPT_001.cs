@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
 				if (ptx_inuse_phase != null)
 				{
-					QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ptx_inuse_phase, MsgType.EPT, 0);
+					QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ptx_inuse_phase, MsgType.End_Power_Transfer, 0);
 					if (Illegal_pkt != null)
 					{
 						QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.EPT_RSN);
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 						}
 						qITest.AddTest(testcaseres1, true);
 
-						List<QIMsg> EPT_pkts_inptx_inuse = ptx_inuse_phase.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+						List<QIMsg> EPT_pkts_inptx_inuse = ptx_inuse_phase.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
 						if (EPT_pkts_inptx_inuse.Count > 0)
 						{
 							// The last EPT sent is the reference for T-terminate, since power
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 		{
 			List<StatusMessageElement> list = new List<StatusMessageElement>();
 
-			StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.Sub_ID, null);
+			StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.Sub_ID, null);
 			statusMessageElement1.strReceivedExpData = "Tester sent EPT data packet.";
 			statusMessageElement1.strNotreceivedExpData = "Tester yet to send EPT data packet, please adjust the coil!";
 			list.Add(statusMessageElement1);

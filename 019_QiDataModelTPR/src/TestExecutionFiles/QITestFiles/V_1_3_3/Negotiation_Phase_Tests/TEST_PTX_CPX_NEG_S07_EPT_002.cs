@@ -103,12 +103,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 if (EndPhase == null)
                 {
                     EndPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                                    Phase_Type.Negotiation, 1);
+                                    Phase_Type.Negotiation_phase, 1);
                 }
                 else
                 {
                     EndPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,
-                                       Phase_Type.Negotiation, EndPhase.index);
+                                       Phase_Type.Negotiation_phase, EndPhase.index);
                 }
 
                 if (EndPhase != null)
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             //Pass messages if tester sent EPT cc
                             msgResult.UpdateTestResult(TestResult.PASS);
-                            msgResult.UpdateTestDesc("Tester sent EPT/cc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec));
+                            msgResult.UpdateTestDesc("Tester sent EPT/cc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         }
                         else
                         {
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 ObjComm.objhelper.GetT_terminatefromCoilVtg(Tterminate, RectifierEnabled, Illegal_pkt, testCase.m_MeasurementObj);
                             else
                             {
-                                QIMsg FOD = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.FOD && x.dStartTime > Illegal_pkt.dStartTime);
+                                QIMsg FOD = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.FOD_Status && x.dStartTime > Illegal_pkt.dStartTime);
                                 if (FOD != null)
                                     ObjComm.objhelper.GetT_terminate(Tterminate, FOD, Illegal_pkt, testCase.m_MeasurementObj);
                                 else

@@ -95,9 +95,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // The EPT packet is searched for in the power transfer phase: the one just before
                 // the negotiation phase if there is one, otherwise the first power transfer phase.
-                QIPhaseControl Expected_qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_Phase, 0, 0, MsgType.CommandPacket);
-                if (Expected_qIPhase == null) Expected_qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 1, 0, MsgType.CommandPacket);
-                else Expected_qIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, Expected_qIPhase.index);
+                QIPhaseControl Expected_qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.CommandPacket);
+                if (Expected_qIPhase == null) Expected_qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 1, 0, MsgType.CommandPacket);
+                else Expected_qIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, Expected_qIPhase.index);
 
                 if (Expected_qIPhase != null)
                 {
@@ -107,14 +107,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     if (Illegal_pkt != null)
                     {
-                        QIMsgElement qMsg = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.PACKET_TYPE);
+                        QIMsgElement qMsg = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Type);
                         // Packet type 8 is the value this test treats as EPT/nr. Any other value
                         // gives UnDefined rather than No, because the fault lies with the tester
                         // and not with the device.
                         if(qMsg.ParamValue == 8)
                         {
                             subTest.UpdateTestResult(TestResult.Yes);
-                            subTest.UpdateTestDesc("Tester sent EPT/nr data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milliseconds), -1);
+                            subTest.UpdateTestDesc("Tester sent EPT/nr data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                         }
                         else
                         {

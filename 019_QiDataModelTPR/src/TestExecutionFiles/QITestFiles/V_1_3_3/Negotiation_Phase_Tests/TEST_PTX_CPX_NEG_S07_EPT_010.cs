@@ -85,9 +85,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Looks in the power transfer phase just before negotiation, or in the first power
                 // transfer phase if negotiation is not found.
-                QIPhaseControl Expected_qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_Phase, 0, 0, MsgType.CommandPacket);
-                if (Expected_qIPhase == null) Expected_qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 1, 0, MsgType.CommandPacket);
-                else Expected_qIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, Expected_qIPhase.index);
+                QIPhaseControl Expected_qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.CommandPacket);
+                if (Expected_qIPhase == null) Expected_qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 1, 0, MsgType.CommandPacket);
+                else Expected_qIPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, Expected_qIPhase.index);
 
                 if (Expected_qIPhase != null)
                 {
@@ -97,14 +97,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     if (Illegal_pkt != null)
                     {
-                        QIMsgElement qMsg = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.PACKET_TYPE);
+                        QIMsgElement qMsg = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Type);
                         // Packet type 11 is the value this test treats as EPT/rst. A mismatch
                         // gives UnDefined, which marks a tester problem rather than a device
                         // failure.
                         if(qMsg.ParamValue == 11)
                         {
                             subTest.UpdateTestResult(TestResult.Yes);
-                            subTest.UpdateTestDesc("Tester sent EPT/rst data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.milliseconds), -1);
+                            subTest.UpdateTestDesc("Tester sent EPT/rst data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                         }
                         else
                         {

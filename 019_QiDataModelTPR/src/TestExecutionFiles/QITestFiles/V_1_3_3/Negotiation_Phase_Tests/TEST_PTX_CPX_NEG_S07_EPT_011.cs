@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // powerOffset phase just before it is used, because the packets under test are
                 // sent there. If it does not exist, the first powerOffset phase is searched
                 // instead.
-                QIPhaseControl qIp_Open_Loop = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.powerTransfer_phase);
+                QIPhaseControl qIp_Open_Loop = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 //get power transfer phase stamps after this phase, if the phase not found then check in the negotiation phase with power offset 0
                 if (qIp_Open_Loop == null)
                     qIp_Open_Loop = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.powerOffset_phase, 1);
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (Packet_element.ParamValue == 0x0C)
                         {
                             All_Results_Section.UpdateTestResult(TestResult.PASS);
-                            All_Results_Section.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                            All_Results_Section.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         }
                         else
                         {
@@ -416,7 +416,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_012 : TCExecutionAbstract
             QITestResult t_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 2);
             QITestResult Consecutive_packets = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify consecutive EPT packets", 3);
 
-            QIPhaseControl qIp_Open_Loop = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.powerTransfer_phase);
+            QIPhaseControl qIp_Open_Loop = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             //get power transfer phase stamps after this phase, if the phase not found then check in the negotiation phase with power offset 0
             if (qIp_Open_Loop == null)
                 qIp_Open_Loop = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.powerOffset_phase, 1);
@@ -433,7 +433,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_012 : TCExecutionAbstract
                     if (Packet_element.ParamValue == 0x0D)
                     {
                         All_Results_Section.UpdateTestResult(TestResult.PASS);
-                        All_Results_Section.UpdateTestDesc("Tester sent EPT/nfc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        All_Results_Section.UpdateTestDesc("Tester sent EPT/nfc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                     }
                     else
                     {
@@ -666,7 +666,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_014 : TCExecutionAbstract
             QITestResult t_terminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 2);
             QITestResult Consecutive_packets = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify consecutive EPT packets", 3);
 
-            QIPhaseControl qIp_Open_Loop = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.powerTransfer_phase);
+            QIPhaseControl qIp_Open_Loop = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
             //get power transfer phase stamps after this phase, if the phase not found then check in the negotiation phase with power offset 0
             if (qIp_Open_Loop == null)
                 qIp_Open_Loop = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.powerOffset_phase, 1);
@@ -683,7 +683,7 @@ class TEST_PTX_CPX_NEG_S07_EPT_014 : TCExecutionAbstract
                     if (Packet_element.ParamValue == payload)
                     {
                         All_Results_Section.UpdateTestResult(TestResult.PASS);
-                        All_Results_Section.UpdateTestDesc("Tester sent EPT/reserved data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms));
+                        All_Results_Section.UpdateTestDesc("Tester sent EPT/reserved data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                     }
                     else
                     {

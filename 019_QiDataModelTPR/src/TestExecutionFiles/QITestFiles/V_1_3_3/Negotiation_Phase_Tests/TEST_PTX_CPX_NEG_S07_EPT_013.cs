@@ -85,12 +85,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // The search window starts at the ping before identification when identification
                 // exists, or at the second ping phase otherwise.
-                QIPhaseControl identificationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.QiSpecificDataPacket);
+                QIPhaseControl identificationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.QiSpecificDataPacket);
                 if (identificationPhase == null)
-                    identificationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, 1, 0, MsgType.QiSpecificDataPacket);
+                    identificationPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, 1, 0, MsgType.QiSpecificDataPacket);
 
                 else
-                    identificationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, identificationPhase.index);
+                    identificationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, identificationPhase.index);
 
                 if (identificationPhase != null)
                 {

@@ -81,9 +81,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // may never have been reached after an EPT.
                 QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.FixedPowerTransferPhase);
                 if (qIPhaseControl == null)
-                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_Phase, 1);
+                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 1);
                 else
-                    qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_Phase, qIPhaseControl.index);
+                    qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhaseControl.index);
 
                 if (qIPhaseControl != null)
                 {
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             SingleByteData.UpdateTestResult(TestResult.PASS);
                             SingleByteData.UpdateTestDesc("Tester sent EPT/reserved data packet at "
-                              + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.Seconds));
+                              + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, AppFrameWork.Units.SECONDS));
                         }
                         else
                         {
@@ -138,7 +138,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         else
                         {
-                            QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.End_power_transfer && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg qIMsg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.End_Power_Transfer && x.dStartTime > Illegal_pkt.dStartTime);
                             if (qIMsg != null)
                             {
                                 ObjComm.objhelper.GetT_terminate(TTerminate, qIMsg, Illegal_pkt, testCase.m_MeasurementObj);

@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run; ValidateTest reads index 0 and treats an empty
                 // list as a failed capture.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.CPX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.CPX));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return Result;
@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult FODResplacement = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Sequence of packet", 2);
                 // The second control error packet of calibration anchors the search; without it
                 // the negotiation phase is not looked up at all.
-                QIPhaseControl control_error_2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, 0 , 2);
+                QIPhaseControl control_error_2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, 0 , 2);
                 if (control_error_2 != null)
                 {
                     qITestResult.UpdateTestResult(TestResult.Yes);
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIPhaseControl negotiation = ((ObjComm.objhelper).GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.IloadGrant, control_error_2.index));
                     if (negotiation != null)
                     {
-                        List<QIMsg> qFODPhktList = ((ObjComm.objhelper).GetListOfSimilarPacketsinPhase(negotiation.qIMsgs, MsgType.FOD));
+                        List<QIMsg> qFODPhktList = ((ObjComm.objhelper).GetListOfSimilarPacketsinPhase(negotiation.qIMsgs, MsgType.FOD_Status));
                         QIMsg FODrfpkt = null ;
                         QIMsg FODqfpkt = null;
                         // The first FOD packet whose decoded FOD data is 0 counts as FOD/qf; later
@@ -184,12 +184,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement SecondcontrolError = new StatusMessageElement(MsgType.FOD, false, 1,MsgDecodedEnum.FOD_data_V_1_3);
+            StatusMessageElement SecondcontrolError = new StatusMessageElement(MsgType.FOD_Status, false, 1,MsgDecodedEnum.FOD_data_V_1_3);
             SecondcontrolError.strReceivedExpData  = "Tester sent FOD/rf data packet.";
             SecondcontrolError.strNotreceivedExpData = "Tester yet to send FOD/rf data packet, please adjust the coil!";
             statusMessageElements.Add(SecondcontrolError);
 
-            StatusMessageElement FOD_AFTERControl_error = new StatusMessageElement(MsgType.FOD, false, 2, MsgDecodedEnum.FOD_data_V_1_3);
+            StatusMessageElement FOD_AFTERControl_error = new StatusMessageElement(MsgType.FOD_Status, false, 2, MsgDecodedEnum.FOD_data_V_1_3);
             FOD_AFTERControl_error.strReceivedExpData = "Tester sent FOD/qf data packet.";
             FOD_AFTERControl_error.strNotreceivedExpData = "Tester yet to send FOD/qf data packet, please adjust the coil!";
             statusMessageElements.Add(FOD_AFTERControl_error);

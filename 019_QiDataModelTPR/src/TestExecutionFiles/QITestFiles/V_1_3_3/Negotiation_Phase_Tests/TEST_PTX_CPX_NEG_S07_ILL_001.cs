@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.Pol_UserInteractions(TestAction.Removal, CoilType.CPX);                
                 // Waits up to one minute for the single SRQ/GP packet named in AddStatusMsgs.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.CPX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.CPX));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return Result;
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // loop stops before index 0, so phase 0 is never checked.
                 for (int i=qIvalidationhelper.QIPhaseControl.Count-1; i > 0; i--)
                 {
-                    if ((qIvalidationhelper.QIPhaseControl[i].PhaseType == Phase_Type.Negotiation))
+                    if ((qIvalidationhelper.QIPhaseControl[i].PhaseType == Phase_Type.Negotiation_phase))
                     {
                         // The lookup runs twice; the second call repeats the first only to keep
                         // its result once the phase type is confirmed as IloadGrant.
@@ -95,8 +95,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // Takes the first negotiation phase after the found phase; it can be null,
                     // which the following packet lookup receives as is.
-                    negcontrol_err_1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, NEGOTIATION_PHASE.index, 0);
-                    QIMsg Illegal_pkt = ((ObjComm.objhelper).GetExpectedPacketfromPhase(negcontrol_err_1, MsgType.SS, 1));
+                    negcontrol_err_1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, NEGOTIATION_PHASE.index, 0);
+                    QIMsg Illegal_pkt = ((ObjComm.objhelper).GetExpectedPacketfromPhase(negcontrol_err_1, MsgType.Signal_Strength, 1));
                     if (Illegal_pkt != null)
                     {
                         QIMsgElement SS_strength = ((ObjComm.objhelper).GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.SS_strength));
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
                         qITest.AddTest(Qi_SS_PKT);
 
-                        List<QIMsg> SS_pkt = negcontrol_err_1.qIMsgs.FindAll(x => x.msgType == MsgType.SS);
+                        List<QIMsg> SS_pkt = negcontrol_err_1.qIMsgs.FindAll(x => x.msgType == MsgType.Signal_Strength);
                         if (SS_pkt.Count > 0)
                         {
                             // From here on Illegal_pkt means the last SS packet of the phase, not
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                         // A power transfer phase after the negotiation phase is taken to mean the
                         // charger did not detach in time.
-                        QIPhaseControl control_error_2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, negcontrol_err_1.index, 1);
+                        QIPhaseControl control_error_2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, negcontrol_err_1.index, 1);
                         if (control_error_2 != null)
                         {
                             // Only a Detach packet, or a coil voltage detach assertion, starting
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 (ObjComm.objhelper).GetT_terminate(Qi_T_Terminate, CFG_Packet, Illegal_pkt, testCase.m_MeasurementObj);
                             }
 
-                            QIMsg SS_PACKET_INITIAL = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Fixed, 0, CFG_Packet.iMsgInd);
+                            QIMsg SS_PACKET_INITIAL = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Fixed, 0, CFG_Packet.iMsgInd);
                             // The lifted subtraction gives null when no earlier CFG packet is
                             // found, and a null delta never passes the check below.
                             double? delta_Detach = CFG_Packet.dStartTime - SS_PACKET_INITIAL?.dStartTime;

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Only one helper is ever added, so validation reads index 0; an unselected test
                 // adds none and ends as not executed.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.CYLINDRICAL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.CYLINDRICAL));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
 
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult ValIndivTest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify SRQ/GP packet", 3);
                 QITestResult ValIndivTest4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify timing of consecutive CHS packets", 4);
 
-                QIPhaseControl ValidateNegSRQ = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0, 0);
+                QIPhaseControl ValidateNegSRQ = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0);
                 if (ValidateNegSRQ != null)
                 {
                     // The CHS packet here is taken from the first negotiation phase, the one found
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // A power-transfer phase after this negotiation phase is the sign the
                         // device detached and started again. If none is found, the T_terminate
                         // sub-result fails outright.
-                        QIPhaseControl ValidateCfg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, ValidateNegSRQ.index, 1, 0);
+                        QIPhaseControl ValidateCfg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, ValidateNegSRQ.index, 1, 0);
                         if (ValidateCfg != null)
                         {
                             // The coil voltage measurement takes priority over the first
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             List<StatusMessageElement> messages = new List<StatusMessageElement>();
             // Asks for one CHS packet; its texts are shown to the user while waiting for capture.
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.CHS_V1_2_Charge_Status_Data_Packet, false, 1, MsgDecodedEnum.None);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.CHS_V1_2_Charge_Status_Data_Packet, false, 1, MsgDecodedEnum.NONE);
             statusMessageElement1.strReceivedExpData = $"Tester sent CHS data packet.";
             statusMessageElement1.strNotreceivedExpData = $"Tester yet to send CHS data packet, please adjust the coil!";
             messages.Add(statusMessageElement1);

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.Pol_UserInteractions(TestAction.Negotiation, CoilType.CYLINDRICAL);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // One helper per run; ValidateTest reads only the first one.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.CYLINDRICAL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.CYLINDRICAL));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
 
@@ -74,11 +74,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // phase before it.
                 for (int ind = qIvalidationhelper.QIPhaseControl.Count - 1; ind > 0; ind--)
                 {
-                    if (qIvalidationhelper.QIPhaseControl[ind].PhaseType == Phase_Type.Configuration && ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification, qIvalidationhelper.QIPhaseControl[ind].index)?.PhaseType == Phase_Type.Identification)
+                    if (qIvalidationhelper.QIPhaseControl[ind].PhaseType == Phase_Type.Identification_And_Configuration_Phase && ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIvalidationhelper.QIPhaseControl[ind].index)?.PhaseType == Phase_Type.Identification_And_Configuration_Phase)
                     {
                         // Despite the variable name, this holds the Identification phase that
                         // comes before that Configuration; it is used only as the index anchor.
-                        QIPowerTransfer = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification, qIvalidationhelper.QIPhaseControl[ind].index);
+                        QIPowerTransfer = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIvalidationhelper.QIPhaseControl[ind].index);
                         break;
                     }
                 }
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // The PCH is searched for in the Configuration phase that follows that
                     // Identification phase.
-                    QIPhaseControl ValidateNegSRQ = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, QIPowerTransfer.index, 0, 0);
+                    QIPhaseControl ValidateNegSRQ = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, QIPowerTransfer.index, 0, 0);
                     if (ValidateNegSRQ != null)
                     {
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(ValidateNegSRQ, MsgType.PCH_Power_Control_Hold_Off_Packet, 1);
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // A power-transfer phase found after the PCH phase is taken as the
                             // sign that the device restarted. If none is found, T_terminate is
                             // marked as a fail.
-                            QIPhaseControl ValidateCfg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, ValidateNegSRQ.index, 1, 0);
+                            QIPhaseControl ValidateCfg = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, ValidateNegSRQ.index, 1, 0);
                             if (ValidateCfg != null)
                             {
                                 // first_pt has no null check but is dereferenced for the ping
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             List<StatusMessageElement> messages = new List<StatusMessageElement>();
             // Waiting ends once one PCH packet has been captured.
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.PCH_Power_Control_Hold_Off_Packet, false, 1, MsgDecodedEnum.None);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.PCH_Power_Control_Hold_Off_Packet, false, 1, MsgDecodedEnum.NONE);
             statusMessageElement1.strReceivedExpData = $"Tester sent PCH data packet.";
             statusMessageElement1.strNotreceivedExpData = $"Tester yet to send PCH data packet, please adjust the coil!";
             messages.Add(statusMessageElement1);

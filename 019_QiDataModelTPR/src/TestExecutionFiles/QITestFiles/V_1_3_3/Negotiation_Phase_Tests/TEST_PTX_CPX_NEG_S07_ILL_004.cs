@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIPhaseControl NE_phasectrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NE_PHASE, 0);
                 if (NE_phasectrl != null)
                 {
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(NE_phasectrl, MsgType.NEGO, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(NE_phasectrl, MsgType.Renegotiate, 1);
                     if (Illegal_pkt != null)
                     {
                         //Test Case 1
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // From here on, Illegal_pkt points to the last NEGO in the phase, so
                         // T_terminate is measured from the final illegal packet and not the first.
                         // The list is never empty here, since one NEGO was already found.
-                        List<QIMsg> Lstillegalpackets = NE_phasectrl.qIMsgs.FindAll(x => x.msgType == MsgType.NEGO);
+                        List<QIMsg> Lstillegalpackets = NE_phasectrl.qIMsgs.FindAll(x => x.msgType == MsgType.Renegotiate);
                         if (Lstillegalpackets.Count > 0)
                         {
                             Illegal_pkt = Lstillegalpackets.Last();
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 ObjComm.objhelper.GetT_terminate(T_Terminate, Powertransfer, Illegal_pkt, testCase.m_MeasurementObj);
                             }
                             //BSUT failed to detach within 1min after the start of CFG packet
-                            QIMsg lastCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Unknown_ChargeObs, 0, Powertransfer.iMsgInd);
+                            QIMsg lastCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Unknown_ChargeObs, 0, Powertransfer.iMsgInd);
                             double? timeintervalDT = Powertransfer.dStartTime - lastCFG?.dStartTime;
                             // An interval of more than 60 (one minute in this file's time units)
                             // overrides the T_terminate result with ERROR.
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> textissue = new List<StatusMessageElement>();
-            StatusMessageElement statusMessage = new StatusMessageElement(MsgType.NEGO, false, 1, MsgDecodedEnum.ILLEGAL_EXTENSION_BITS);
+            StatusMessageElement statusMessage = new StatusMessageElement(MsgType.Renegotiate, false, 1, MsgDecodedEnum.ILLEGAL_EXTENSION_BITS);
             statusMessage.strReceivedExpData = "Tester sent NEGO data packet.";
             statusMessage.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             textissue.Add(statusMessage);

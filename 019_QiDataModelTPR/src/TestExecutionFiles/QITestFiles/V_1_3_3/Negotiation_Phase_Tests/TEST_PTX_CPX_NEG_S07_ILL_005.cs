@@ -75,14 +75,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 if (NE_phasectrl != null)
                 {
                     //Test Case 1
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(NE_phasectrl, MsgType.DSR, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(NE_phasectrl, MsgType.Data_Stream_Response, 1);
                     if (Illegal_pkt != null)
                     {
                         verify_DSR_packet.UpdateTestResult(TestResult.PASS);
                         verify_DSR_packet.UpdateTestDesc(String.Format("Tester sent DSR packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli_Sec)));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(verify_DSR_packet, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
                         qITest.AddTest(verify_DSR_packet);
-                        List<QIMsg> Lstillegalpackets = NE_phasectrl.qIMsgs.FindAll(x => x.msgType == MsgType.DSR);
+                        List<QIMsg> Lstillegalpackets = NE_phasectrl.qIMsgs.FindAll(x => x.msgType == MsgType.Data_Stream_Response);
                         if (Lstillegalpackets.Count > 0)
                         {
                             // T_terminate is measured from the last DSR packet. The timing
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                             }
                             //BSUT failed to detach within 1min after the start of CFG packet
-                            QIMsg lastCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Unknown_ChargeObs, 0, Powertransfer.iMsgInd);
+                            QIMsg lastCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Unknown_ChargeObs, 0, Powertransfer.iMsgInd);
                             double? timeintervalDT = Powertransfer.dStartTime - lastCFG?.dStartTime;
                             // More than 60 between the last CFG and power transfer changes
                             // T_terminate to ERROR.
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> textissue = new List<StatusMessageElement>();
-            StatusMessageElement statusMessage = new StatusMessageElement(MsgType.DSR, false, 1, MsgDecodedEnum.ILLEGAL_EXTENSION_BITS);
+            StatusMessageElement statusMessage = new StatusMessageElement(MsgType.Data_Stream_Response, false, 1, MsgDecodedEnum.ILLEGAL_EXTENSION_BITS);
             statusMessage.strReceivedExpData = "Tester sent DSR data packet.";
             statusMessage.strNotreceivedExpData = "Tester yet to send DSR data packet, please adjust the coil!";
             textissue.Add(statusMessage);

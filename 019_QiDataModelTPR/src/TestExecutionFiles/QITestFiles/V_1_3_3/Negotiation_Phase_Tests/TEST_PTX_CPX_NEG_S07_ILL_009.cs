@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (Illegal_pkt != null)
                     {
                         verifyUsage.UpdateTestResult(TestResult.PASS);
-                        verifyUsage.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.msec));
+                        verifyUsage.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(verifyUsage, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
 
                         qITest.AddTest(verifyUsage, true);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (ele.DecodedVal == 1)
                         {
                             SRQ_GP_Packet = pkt;
-                            verifyIMI.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(SRQ_GP_Packet.dStartTime, Units.msec));
+                            verifyIMI.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(SRQ_GP_Packet.dStartTime, Units.MILLI));
                            
 
                             break;

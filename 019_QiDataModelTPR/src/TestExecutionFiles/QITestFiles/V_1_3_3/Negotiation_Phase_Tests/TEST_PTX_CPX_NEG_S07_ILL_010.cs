@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Takes the first negotiation phase, index 0, and uses it as the phase in which
                 // the illegal packets are expected.
-                QIPhaseControl SECID9PHASE3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, 0);
+                QIPhaseControl SECID9PHASE3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0);
                 if (SECID9PHASE3 != null)
                 {
                     QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(SECID9PHASE3, MsgType.ILL_PKT2o);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // Looks for a power-transfer phase that follows this negotiation phase. If
                         // none is found, the transmitter is taken to have stopped power, and the
                         // else branch records T_terminate as a failure.
-                        QIPhaseControl SECID5PHASE3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, SECID9PHASE3.index, 1);
+                        QIPhaseControl SECID5PHASE3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, SECID9PHASE3.index, 1);
 
                         if (SECID5PHASE3 != null)
                         {
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                             // If lastenconegPckt is null here, this dereference throws, and the
                             // exception handler leaves T_terminate unreported.
-                            QIMsg cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.ANALOG, 0, lastenconegPckt.iMsgInd);
+                            QIMsg cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.ANALOG, 0, lastenconegPckt.iMsgInd);
 
                             // The lifted comparison is false when cfg is null, so a missing CFG
                             // skips this inconclusive override.

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     // The first negotiation phase, index 0, is used as the phase in which the
                     // ADT/3e packets are expected.
-                    QIPhaseControl SECID9PHASE3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, 0);
+                    QIPhaseControl SECID9PHASE3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0);
                     if (SECID9PHASE3 != null)
                     {
                         QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(SECID9PHASE3, MsgType.ILL_PKT3e);
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                             // A missing power-transfer phase after negotiation is taken to mean
                             // power stopped, and the else branch records a failure.
-                            QIPhaseControl SECID5PHASE3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, SECID9PHASE3.index, 1);
+                            QIPhaseControl SECID5PHASE3 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, SECID9PHASE3.index, 1);
 
                             if (SECID5PHASE3 != null)
                             {
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 else
                                     ObjComm.objhelper.GetT_terminate(testCase_2, lastenconegPckt, Illegal_pkt, this.testCase.m_MeasurementObj);
 
-                                QIMsg cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.ANALOG, 0, lastenconegPckt.iMsgInd);
+                                QIMsg cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.ANALOG, 0, lastenconegPckt.iMsgInd);
 
                                 // The lifted comparison is false when cfg is null, so the override
                                 // applies only when a CFG exists and was more than 60 before the

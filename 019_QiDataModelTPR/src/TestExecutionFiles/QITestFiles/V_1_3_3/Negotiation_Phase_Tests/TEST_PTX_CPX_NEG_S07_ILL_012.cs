@@ -84,12 +84,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // The ping phase at index 0 is the one expected to hold the ADT packets the tester
                 // sent.
-                var reqPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ePing, 0);
+                var reqPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, 0);
 
                 if (reqPhase != null)
                 {
                     // Validate ADT/3o transmission
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(reqPhase, MsgType.ADT_3o);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(reqPhase, MsgType.Auxiliary_Data_Transport_3_Odd);
                     if (Illegal_pkt != null)
                     {
                         tp2DATA.UpdateTestResult(TestResult.Info);
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         qITest.AddTest(tp2DATA);
                         
                         ////Validate consequtive ADT Pkts
-                        List<QIMsg> TypeSpecfic = (reqPhase.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_3o));
+                        List<QIMsg> TypeSpecfic = (reqPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_3_Odd));
                         if (TypeSpecfic.Count > 0)
                         {
                             Illegal_pkt = TypeSpecfic.Last();
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // The first NEG after the last ADT is used; if none exists, qOTP is
                             // null and the 1-minute check below throws into the catch.
-                            QIMsg qOTP = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.NEG && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg qOTP = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Renegotiate && x.dStartTime > Illegal_pkt.dStartTime);
                             var QCFG_timings = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.QCFG_Start && x.dStartTime > Illegal_pkt.dStartTime);
                             // A QCFG_Start assertion from the firmware lets T_terminate be
                             // measured from the coil voltage; otherwise it is measured from the
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     // Looks for an SRQ packet with the GP bit set, whether or not an ADT was
                     // found.
-                    var msgstoValidate = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.SRQ);
+                    var msgstoValidate = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.Specific_Request);
                     QIMsg expectedPkt = null;
                     foreach (var qi in msgstoValidate)
                     {
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
-            StatusMessageElement statusreq = new StatusMessageElement(MsgType.ADT_3o, false, 1);
+            StatusMessageElement statusreq = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_3_Odd, false, 1);
             statusreq.strReceivedExpData = "Tester sent ADT/3o data packet.";
             statusreq.strNotreceivedExpData = "Tester yet to send ADT/3o data packet, please adjust the coil!";
             statusMessages.Add(statusreq);

@@ -71,12 +71,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult SERV_MSG = new QITestResult(String.Format("{0} : Verify SRQ/GP packet", testCase.TestDetailsfromSpecVersion._testID), 3);
                 QITestResult ADTPkts = new QITestResult(String.Format("{0} : Verify timing of consecutive ADT packets", testCase.TestDetailsfromSpecVersion._testID), 4);
 
-                var reqPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ePing, 0);
+                var reqPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, 0);
 
                 if (reqPhase != null)
                 {
                     // Validate ADT/4e transmission
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(reqPhase, MsgType.ADT_4e);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(reqPhase, MsgType.Auxiliary_Data_Transport_4_Even);
                     if (Illegal_pkt != null)
                     {
                         tp2DATA.UpdateTestResult(TestResult.Info);
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         qITest.AddTest(tp2DATA);
                         
                         ////Validate consequtive ADT Pkts
-                        List<QIMsg> TypeSpecfic = (reqPhase.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_4e));
+                        List<QIMsg> TypeSpecfic = (reqPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_4_Even));
                         if (TypeSpecfic.Count > 0)
                         {
                             Illegal_pkt = TypeSpecfic.Last();
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // If no NEG follows the last ADT, qOTP is null and the 1-minute check
                             // below throws into the catch.
-                            QIMsg qOTP = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.NEG && x.dStartTime > Illegal_pkt.dStartTime);
+                            QIMsg qOTP = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Renegotiate && x.dStartTime > Illegal_pkt.dStartTime);
                             var QCFG_timings = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.QCFG_Start && x.dStartTime > Illegal_pkt.dStartTime);
                             // A QCFG_Start assertion from the firmware lets T_terminate be
                             // measured from the coil voltage; otherwise it is measured from the
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
                     // Looks for an SRQ packet with the GP bit set, whether or not an ADT was
                     // found.
-                    var msgstoValidate = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.SRQ);
+                    var msgstoValidate = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.Specific_Request);
                     QIMsg expectedPkt = null;
                     foreach (var qi in msgstoValidate)
                     {
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
-            StatusMessageElement statusreq = new StatusMessageElement(MsgType.ADT_4e, false, 1);
+            StatusMessageElement statusreq = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Even, false, 1);
             statusreq.strReceivedExpData = "Tester sent ADT/4e data packet.";
             statusreq.strNotreceivedExpData = "Tester yet to send ADT/4e data packet, please adjust the coil!";
             statusMessages.Add(statusreq);

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 double dblPktStartTime = 0;
 
-                QIPhaseControl objNegoPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer);
+                QIPhaseControl objNegoPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (objNegoPhase != null)
                 {
                     // The first data transport packet in the power transfer phase proves the
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     {
 
                         Sec8_8_5_2_2_T1_Sub1_Test3.UpdateTestResult(TestResult.PASS);
-                        Sec8_8_5_2_2_T1_Sub1_Test3.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Msec), -1);
+                        Sec8_8_5_2_2_T1_Sub1_Test3.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Sec8_8_5_2_2_T1_Sub1_Test3, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest.AddTest(Sec8_8_5_2_2_T1_Sub1_Test3, true);
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (EV_DataType.DecodedVal == 1)
                         {
                             SRQIllegalPacket = EV_SRQ;
-                            Sec8_8_5_2_2_T1_Sub1_Test5.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(SRQIllegalPacket.dStartTime, Units.Msec), -1);
+                            Sec8_8_5_2_2_T1_Sub1_Test5.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(SRQIllegalPacket.dStartTime, Units.MILLI), -1);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Sec8_8_5_2_2_T1_Sub1_Test5, SRQIllegalPacket.GlobalPktIndex, SRQIllegalPacket.dStartTime, SRQIllegalPacket.dStopTime);
                             break;

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 //Identifying the last end power transfer phase followed by negotiation phase
                 for (int i = qIvalidationhelper.QIPhaseControl.Count - 1; i > 0; i--)
                 {
-                    if (qIvalidationhelper.QIPhaseControl[i].PhaseType == Phase_Type.Negotiation)
+                    if (qIvalidationhelper.QIPhaseControl[i].PhaseType == Phase_Type.Negotiation_phase)
                     {
                         //finding out if end power transfer phase followed by Neg Phase packet
                         if (ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.End_PowerTransfer, qIvalidationhelper.QIPhaseControl[i].index)
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // The negotiation phase is searched from the end power transfer index, so a
                     // negotiation phase from an earlier cycle is not picked up.
-                    objNegoPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, objEnd_PT_Phase.index);
+                    objNegoPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, objEnd_PT_Phase.index);
 
                     if (objNegoPhase != null)
                     {
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (Illegal_pkt != null)
                         {
                             Sec8_8_5_2_2_T1_Sub1_Test3.UpdateTestResult(TestResult.PASS);
-                            Sec8_8_5_2_2_T1_Sub1_Test3.UpdateTestDesc("Tester sent CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Msec), -1);
+                            Sec8_8_5_2_2_T1_Sub1_Test3.UpdateTestDesc("Tester sent CFG packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Sec8_8_5_2_2_T1_Sub1_Test3, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             qITest.AddTest(Sec8_8_5_2_2_T1_Sub1_Test3, true);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 if (EV_DataType.DecodedVal == 1)
                                 {
                                     SRQIllegalPacket = EV_SRQ;
-                                    Sec8_8_5_2_2_T1_Sub1_Test5.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(SRQIllegalPacket.dStartTime, Units.Msec), -1);
+                                    Sec8_8_5_2_2_T1_Sub1_Test5.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(SRQIllegalPacket.dStartTime, Units.MILLI), -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(Sec8_8_5_2_2_T1_Sub1_Test5, SRQIllegalPacket.GlobalPktIndex, SRQIllegalPacket.dStartTime, SRQIllegalPacket.dStopTime);
                                     break;
                                 }

@@ -85,12 +85,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult Consecutive_pkt_Test = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify timing of consecutive ADT packets", 4);
 
                 //====================   Negotiation Phase start   ================
-                QIPhaseControl negoqIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, 0, 0, MsgType.WPT);
+                QIPhaseControl negoqIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, 0, 0, MsgType.WPT);
                 if (negoqIPhase != null)
                 {
                     // The first ADT/5e packet in the phase proves that the tester sent one. Later
                     // packets are collected separately below.
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negoqIPhase, MsgType.ADT_5e, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negoqIPhase, MsgType.Auxiliary_Data_Transport_5_Even, 1);
                     if (Illegal_pkt != null)
                     {
                         Illegal_pkt_Test.UpdateTestResult(TestResult.PASS);
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_pkt_Test, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest.AddTest(Illegal_pkt_Test);
 
-                        List<QIMsg> iqImsgs = negoqIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_5e);
+                        List<QIMsg> iqImsgs = negoqIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_5_Even);
                         if (iqImsgs.Count > 0)
                         {
                             // T_terminate is measured from the last ADT/5e packet sent, not the
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // A Power_Transfer phase after this negotiation phase means the
                         // transmitter kept going after the ADT packets. If there is none,
                         // T_terminate is reported as failed.
-                        QIPhaseControl subsestqIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, negoqIPhase.index, 1);
+                        QIPhaseControl subsestqIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, negoqIPhase.index, 1);
                         if (subsestqIPhase != null)
                         {
                             // The search looks for the first Handoff and the first RemovePower
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             else
                                 ObjComm.objhelper.GetT_terminate(T_Detection, PLAtterDete, Illegal_pkt, testCase.m_MeasurementObj);
 
-                            QIMsg cfgmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.ReceivedMsgs, 0, PLAtterDete.iMsgInd);
+                            QIMsg cfgmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.ReceivedMsgs, 0, PLAtterDete.iMsgInd);
                             // If no CFG packet is found, the subtraction gives null and the
                             // comparison is false, so this branch is skipped. A gap above 60
                             // between Handoff and CFG replaces the timing result with
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             // during the wait.
             List<StatusMessageElement> statusMsgEls = new List<StatusMessageElement>();
             //============================== ADT/5e =====================  
-            StatusMessageElement ADT5e = new StatusMessageElement(MsgType.ADT_5e, false, 1, MsgDecodedEnum.Payload_Control_Word, null);
+            StatusMessageElement ADT5e = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Even, false, 1, MsgDecodedEnum.Payload_Control_Word, null);
             ADT5e.strReceivedExpData = "Tester sent ADT/5e data packet.";
             ADT5e.strNotreceivedExpData = "Tester yet to send ADT/5e data packet, please adjust the coil!";
             statusMsgEls.Add(ADT5e);

@@ -78,12 +78,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult Consecutive_pkt_Test = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify timing of consecutive ADT packets", 4);
 
                 //====================   Negotiation Phase start   ================
-                QIPhaseControl negoqIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, 0, 0, MsgType.WPT);
+                QIPhaseControl negoqIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, 0, 0, MsgType.WPT);
                 if (negoqIPhase != null)
                 {
                     // The first ADT/5o packet in the phase shows the tester sent one. The full set
                     // is gathered just below.
-                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negoqIPhase, MsgType.ADT_5o, 1);
+                    QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negoqIPhase, MsgType.Auxiliary_Data_Transport_5_Odd, 1);
                     if (Illegal_pkt != null)
                     {
                         Illegal_pkt_Test.UpdateTestResult(TestResult.PASS);
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_pkt_Test, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                         qITest.AddTest(Illegal_pkt_Test);
 
-                        List<QIMsg> iqImsgs = negoqIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_5o);
+                        List<QIMsg> iqImsgs = negoqIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_5_Odd);
                         if (iqImsgs.Count > 0)
                         {
                             // The last ADT/5o packet becomes the reference point for T_terminate.
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                         // If there is no Power_Transfer phase after negotiation, T_terminate is
                         // reported as failed.
-                        QIPhaseControl subsestqIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, negoqIPhase.index, 1);
+                        QIPhaseControl subsestqIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, negoqIPhase.index, 1);
                         if (subsestqIPhase != null)
                         {
                             // The RemovePower coil-voltage assertion after the last ADT/5o packet
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             else
                                 ObjComm.objhelper.GetT_terminate(T_Detection, PLAtterDete, Illegal_pkt, testCase.m_MeasurementObj);
 
-                            QIMsg cfgmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.ReceivedMsgs, 0, PLAtterDete.iMsgInd);
+                            QIMsg cfgmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.ReceivedMsgs, 0, PLAtterDete.iMsgInd);
                             // If no CFG packet is found, the null-lifted subtraction makes the
                             // comparison false, so the branch is skipped. A gap above 60 gives
                             // not-performed.
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             // One status element tracks whether an ADT/5o packet has appeared yet during the wait.
             List<StatusMessageElement> statusMsgEls = new List<StatusMessageElement>();
             //============================== ADT/5o =====================  
-            StatusMessageElement ADT5o = new StatusMessageElement(MsgType.ADT_5o, false, 1, MsgDecodedEnum.Payload_Control_Word, null);
+            StatusMessageElement ADT5o = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Odd, false, 1, MsgDecodedEnum.Payload_Control_Word, null);
             ADT5o.strReceivedExpData = "Tester sent ADT/5o data packet.";
             ADT5o.strNotreceivedExpData = "Tester yet to send ADT/5o data packet, please adjust the coil!";
             statusMsgEls.Add(ADT5o);

@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             {
                 // The packet is header, then 0x13, then the two bytes of mancode, then 4 random
                 // bytes, so 8 bytes in all.
-                List<byte> pkt = new List<byte>() { (byte)MsgType.MSG_TYPE_IDENTIFICATION, 0x13 };
+                List<byte> pkt = new List<byte>() { (byte)MsgType.Identification, 0x13 };
                 // Drawn from 1 to 65534, so it always fits the two bytes packed below.
                 mancode = ModuleHelperTPR.RandomValueWithinRange(1, 65534);
                 // High byte first. For example mancode 0x1234 gives 0x12 and then 0x34.
@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ID_Pkt_length);
 
                 //4. BPP Start PTx
-                ObjComm.StartTestCase_V_1_3(5, CoilType.PRIMARY_COIL, SectionID.Negotiation, false, false, pkt);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.PRIMARY_COIL, SectionID.Negotiation_Phase, false, false, pkt);
 
                 //9. PRU hits the Capabilities Test button and monitors for a new Comm Data Trace.
                 ObjComm.Pol_UserInteractions(TestAction.Capabilities, CoilType.SECONDARY_COIL, true, true);
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // phase that has a PT_PR_RXD phase before it is used.
                 for (int jIndex = qIvalidationhelper.QIPhaseControl.Count - 1; jIndex > 0; jIndex--)
                 {
-                    if (qIvalidationhelper.QIPhaseControl[jIndex].PhaseType == Phase_Type.IDENTIFICATION_CONFIG && ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_PR_RXD, qIvalidationhelper.QIPhaseControl[jIndex].index)?.PhaseType == Phase_Type.PT_PR_RXD)
+                    if (qIvalidationhelper.QIPhaseControl[jIndex].PhaseType == Phase_Type.Identification_And_Configuration_Phase && ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_PR_RXD, qIvalidationhelper.QIPhaseControl[jIndex].index)?.PhaseType == Phase_Type.PT_PR_RXD)
                     {
                         qIPhase2 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_PR_RXD, qIvalidationhelper.QIPhaseControl[jIndex].index);
                         break;
@@ -112,17 +112,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 if (qIPhase2 != null)
                 {
                     // The ID/config phase is searched for from the negotiation phase onwards.
-                    qIPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.IDENTIFICATION_CONFIG, qIPhase2.index, 0, MsgType.MSG_TYPE_UNKNOWN);
+                    qIPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhase2.index, 0, MsgType.Unknown);
 
                     if (qIPhase1 != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase1, MsgType.MSG_TYPE_IDENTIFICATION, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase1, MsgType.Identification, 1);
                         if (Illegal_pkt != null)
                         {
 
                             //4. Demodulate Identification data packet
                             _assert_Identification_packet.UpdateTestResult(TestResult.PASS);
-                            _assert_Identification_packet.UpdateTestDesc("Tester sent illegal ID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Millisecs), -1);
+                            _assert_Identification_packet.UpdateTestDesc("Tester sent illegal ID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(_assert_Identification_packet, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                             // The trailing arguments are passed straight to the helper, and their
                             // meaning is set there.
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             qITest.AddTest(_assert_Identification_packet, true);
 
                             //Verify Consecutive Packets
-                            List<QIMsg> ID_pktLst = qIPhase1.qIMsgs.FindAll(x => x.msgType == MsgType.MSG_TYPE_IDENTIFICATION);
+                            List<QIMsg> ID_pktLst = qIPhase1.qIMsgs.FindAll(x => x.msgType == MsgType.Identification);
                             if (ID_pktLst.Count > 0)
                             {
                                 // From here Illegal_pkt is the last ID packet in the phase, so
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             qITest.AddTest(_verifyconsecutivepkttiming, true);
 
                             //Measurement for Illegal ID Packet
-                            QIPhaseControl qIPhase_config_to_null = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIG_TO_NULL, qIPhase1.index, 1, MsgType.MSG_TYPE_UNKNOWN);
+                            QIPhaseControl qIPhase_config_to_null = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIG_TO_NULL, qIPhase1.index, 1, MsgType.Unknown);
 
                             if (qIPhase_config_to_null != null)
                             {
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         }
 
                         //Verfiy SRQ/GP packet
-                        List<QIMsg> qIMSGLst = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.MSG_TYPE_CONFIGURATION);
+                        List<QIMsg> qIMSGLst = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.Configuration);
                         QIMsg qIMsg = null;
                         foreach (var item in qIMSGLst)
                         {
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (elmnt.DecodedVal == 1)
                             {
                                 qIMsg = item;
-                                _verifySRQGP.UpdateTestDesc($"Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecs), -1);
+                                _verifySRQGP.UpdateTestDesc($"Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI), -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(_verifySRQGP, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStartTime);
                                 break;
                             }
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             List<StatusMessageElement> msgElmts = new List<StatusMessageElement>();
             // Tells the waiter to look for one Identification message marked as the illegal packet
             // that was sent.
-            StatusMessageElement msgElmt = new StatusMessageElement(MsgType.MSG_TYPE_IDENTIFICATION, false,
+            StatusMessageElement msgElmt = new StatusMessageElement(MsgType.Identification, false,
                                 1, MsgDecodedEnum.ILLEGAL_PKT_SENT);
             msgElmt.strReceivedExpData = "Tester sent ID data packet.";
             msgElmt.strNotreceivedExpData = "Tester yet to send ID data packet, please adjust the coil!";

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADT_7_Pkt_length);
 
                 //4. BPP Start PTx
-                ObjComm.StartTestCase_V_1_3(5, CoilType.PRIMARY_COIL, SectionID.Negotiation, false, false, pkt);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.PRIMARY_COIL, SectionID.Negotiation_Phase, false, false, pkt);
 
                 //9. PRU hits the Capabilities Test button and monitors for a new Comm Data Trace.
                 ObjComm.Pol_UserInteractions(TestAction.Capabilities, CoilType.SECONDARY_COIL, true, true);
@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult _verifyconsecutivepkttiming = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify timing of consecutive ADT packets", 4);
 
                 //Verify ADT packet in Negotiation phase
-                QIPhaseControl qIPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ADT_NEG, 0, 0, MsgType.MSG_TYPE_UNKNOWN);
+                QIPhaseControl qIPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ADT_NEG, 0, 0, MsgType.Unknown);
 
                 if (qIPhase1 != null)
                 {
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                         //4. Demodulate Auxiliary Data Transport packet
                         _assert_ADT_7_packet.UpdateTestResult(TestResult.PASS);
-                        _assert_ADT_7_packet.UpdateTestDesc("Tester sent ADT/7e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Millisecs), -1);
+                        _assert_ADT_7_packet.UpdateTestDesc("Tester sent ADT/7e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                         // Start and end are both the packet start, so the marker points at a
                         // single instant.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_assert_ADT_7_packet, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         qITest.AddTest(_verifyconsecutivepkttiming, true);
 
                         //Measurement for Illegal ADT/7e Packet
-                        QIPhaseControl qIPhase_config_to_null = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIG_TO_NULL, qIPhase1.index, 1, MsgType.MSG_TYPE_UNKNOWN);
+                        QIPhaseControl qIPhase_config_to_null = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIG_TO_NULL, qIPhase1.index, 1, MsgType.Unknown);
 
                         if (qIPhase_config_to_null != null)
                         {
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     }
 
                     //Verfiy SRQ/GP packet
-                    List<QIMsg> qIMSGLst = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.MSG_TYPE_CONFIGURATION);
+                    List<QIMsg> qIMSGLst = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.Configuration);
                     QIMsg qIMsg = null;
                     foreach (var item in qIMSGLst)
                     {
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (elmnt.DecodedVal == 1)
                         {
                             qIMsg = item;
-                            _verifySRQGP.UpdateTestDesc($"Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Millisecs), -1);
+                            _verifySRQGP.UpdateTestDesc($"Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(_verifySRQGP, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStartTime);
                             break;
                         }

@@ -20,13 +20,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             {
                 // The illegal packet is sent as its type byte followed by the payload bytes built
                 // for that type, so the header always comes first.
-                List<byte> payload = new List<byte>() { (byte)MsgType.ADT7oPacket };
-                payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT7oPacket));
+                List<byte> payload = new List<byte>() { (byte)MsgType.Auxiliary_Data_Transport_7_Odd };
+                payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_7_Odd));
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 // The packet-to-packet gap is 78 minus the ADT/7o packet length, so a longer
                 // packet leaves a shorter gap between consecutive sends.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 - (int)ObjComm.QITimingParameters.ADT_7_Pkt_length);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.PTx, SectionID.Negotiation, false, false, payload);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.PTx, SectionID.Negotiation_Phase, false, false, payload);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceDUT, CoilType.SPP, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.SendPackets, CoilType.PTx, true, true, false);
                 // Waits for at most 10 valid messages or one minute, using AddStatusMsgs to tell
@@ -75,21 +75,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult _testResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 2);
                 QITestResult _testResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify SRQ/GP packet", 3);
                 QITestResult _testResult4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify timing of consecutive ADT packets", 4);
-                var negotiationphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation);
+                var negotiationphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
                 if (negotiationphase != null)
                 {
                     // The first ADT/7o packet in the negotiation phase is taken as the illegal
                     // packet; finding one counts as step 1 failing by design, since the tester
                     // sent something illegal.
-                    var Illegal_7opkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negotiationphase, MsgType.ADT7oPacket, 1);
+                    var Illegal_7opkt = ObjComm.objhelper.GetExpectedPacketfromPhase(negotiationphase, MsgType.Auxiliary_Data_Transport_7_Odd, 1);
                     if (Illegal_7opkt!=null)
                     {
                         _testResult1.UpdateTestResult(TestResult.ComplianceFail);
-                        _testResult1.UpdateTestDesc("Tester sent ADT/7o packet at " + StaticHelpers.FormatTime(Illegal_7opkt.dStartTime,Units.s));
+                        _testResult1.UpdateTestDesc("Tester sent ADT/7o packet at " + StaticHelpers.FormatTime(Illegal_7opkt.dStartTime,Units.SECONDS));
                         Map_TestResult_Index_Timing(_testResult1, Illegal_7opkt.GlobalPktIndex, Illegal_7opkt.dStartTime,Illegal_7opkt.dStartTime);
                         qITest.AddTest(_testResult1);
 
-                        var qimsgs = negotiationphase.qIMsgs.FindAll(x=>x.msgType==MsgType.ADT7oPacket);
+                        var qimsgs = negotiationphase.qIMsgs.FindAll(x=>x.msgType==MsgType.Auxiliary_Data_Transport_7_Odd);
                         if (qimsgs.Count > 0)
                         {
                             // From here on the last ADT/7o packet is the reference, so T_terminate
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (ElementVal.DecodedVal==1)
                         {
                             replaced_srqmsg = msg;
-                            _testResult3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(replaced_srqmsg.dStartTime, Units.s));
+                            _testResult3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(replaced_srqmsg.dStartTime, Units.SECONDS));
                             Map_TestResult_Index_Timing(_testResult3, replaced_srqmsg.GlobalPktIndex, replaced_srqmsg.dStartTime, replaced_srqmsg.dStartTime);
                             break;
                         }
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statuselements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElementtemp1 = new StatusMessageElement(MsgType.ADT7oPacket, false, 1, MsgDecodedEnum.UnrecognizedOrMalformedPacket);
+            StatusMessageElement statusMessageElementtemp1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_7_Odd, false, 1, MsgDecodedEnum.UnrecognizedOrMalformedPacket);
             statusMessageElementtemp1.strReceivedExpData = "Tester sent ADT/7o data packet.";
             statusMessageElementtemp1.strNotreceivedExpData = "Tester yet to send ADT/7o data packet, please adjust the coil!";
             statuselements.Add(statusMessageElementtemp1);

@@ -25,7 +25,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 // The gap is 78 minus the XID packet length, the same rule as the ADT test.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(78 -(int)ObjComm.QITimingParameters.XID_Pkt_length);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.PTx, SectionID.Negotiation, false, false, payload);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.PTx, SectionID.Negotiation_Phase, false, false, payload);
                 ObjComm.Pol_UserInteractions(TestAction.PlaceDUT, CoilType.SPP, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.SendPackets, CoilType.PTx, true, true, false);
                 // Waits for at most 10 messages or one minute; the status tells the operator
@@ -73,9 +73,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // phase that has a calibration phase before it. Index 0 is never checked.
                 for (int i = qIvalidationhelper.QIPhaseControl.Count - 1; i > 0; i--)
                 {
-                    if (qIvalidationhelper.QIPhaseControl[i].PhaseType == Phase_Type.Identification_Configuration && ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, qIvalidationhelper.QIPhaseControl[i].index)?.PhaseType == Phase_Type.Calibration)
+                    if (qIvalidationhelper.QIPhaseControl[i].PhaseType == Phase_Type.Identification_And_Configuration_Phase && ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, qIvalidationhelper.QIPhaseControl[i].index)?.PhaseType == Phase_Type.Calibration_Phase)
                     {
-                        PrevlocateMsgPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, qIvalidationhelper.QIPhaseControl[i].index);
+                        PrevlocateMsgPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, qIvalidationhelper.QIPhaseControl[i].index);
                         break;
                     }
                 }
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // Finds the identification/configuration phase after that calibration phase,
                     // which is where the XID packet should appear.
-                    locateMsgPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_Configuration, PrevlocateMsgPhase.index);
+                    locateMsgPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PrevlocateMsgPhase.index);
                     if (locateMsgPhase1 != null)
                     {
                         // Any XID found marks step 1 as failed, because the tester sent it on
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (Illegalpkt != null)
                         {
                             _testResult1.UpdateTestResult(TestResult.ComplianceFail);
-                            _testResult1.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Illegalpkt.dStartTime, Units.s));
+                            _testResult1.UpdateTestDesc("Tester sent XID packet at " + StaticHelpers.FormatTime(Illegalpkt.dStartTime, Units.SECONDS));
                             Map_TestResult_Index_Timing(_testResult1, Illegalpkt.GlobalPktIndex, Illegalpkt.dStartTime, Illegalpkt.dStartTime);
                             qITest.AddTest(_testResult1);
 
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 if (ElementVal.DecodedVal == 1)
                                 {
                                     replaced_srqmsg = msg;
-                                    _testResult3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(replaced_srqmsg.dStartTime, Units.s));
+                                    _testResult3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(replaced_srqmsg.dStartTime, Units.SECONDS));
                                     Map_TestResult_Index_Timing(_testResult3, replaced_srqmsg.GlobalPktIndex, replaced_srqmsg.dStartTime, replaced_srqmsg.dStartTime);
                                     break;
                                 }

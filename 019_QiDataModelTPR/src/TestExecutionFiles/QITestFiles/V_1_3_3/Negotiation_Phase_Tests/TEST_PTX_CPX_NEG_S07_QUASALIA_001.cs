@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult pkttest = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration packet", 2);
                 // Looks for a power-transfer phase that holds an SPP8 packet; if there is none,
                 // the else branch checks PP8 to tell a missing RP8 apart from a missing phase.
-                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.SPP8);
+                QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.SPP8);
                 if (phase != null)
                 {
                     List<QIMsg> lstrp8 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(phase.qIMsgs, MsgType.SPP8);
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (lstrp8.Count >= 2)
                     {
                         phasetest.UpdateTestResult(TestResult.CPC_PARTIALLY_PASS);
-                        phasetest.UpdateTestDesc("Tester sent second RP8 packet at " + StaticHelpers.FormatTime(lstrp8[1].dStartTime, Units.s));
+                        phasetest.UpdateTestDesc("Tester sent second RP8 packet at " + StaticHelpers.FormatTime(lstrp8[1].dStartTime, Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(phasetest,lstrp8[1].GlobalPktIndex, lstrp8[1].dStartTime, lstrp8[1].dStopTime);
                         qITest.AddTest(phasetest);
                     }
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIPhaseControl prvphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PDT, phase.index);
                     if (prvphase != null)
                     {
-                        QIMsg filtData = ObjComm.objhelper.GetExpectedPacketfromPhase(prvphase, MsgType.CONFIG, 1);
+                        QIMsg filtData = ObjComm.objhelper.GetExpectedPacketfromPhase(prvphase, MsgType.Configuration, 1);
                         if (filtData != null)
                         {
                             QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(filtData.iMsgElements, MsgDecodedEnum.NEGOTIATION_BIT);
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     // There is no SPP8, but a PP8 power-transfer phase means the tester got to
                     // power transfer without special RP8 packets, so this is graded as a fail.
-                    phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.PP8);
+                    phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.PP8);
                     if (phase != null)
                     {
                         phasetest.UpdateTestResult(TestResult.CPC_FAIL);
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
              var Messages = new List<StatusMessageElement>();
 
-            Messages.Add(new StatusMessageElement(MsgType.CONFIG,false,1, MsgDecodedEnum.COMPLIANCE_SUCCESS,null));
+            Messages.Add(new StatusMessageElement(MsgType.Configuration,false,1, MsgDecodedEnum.COMPLIANCE_SUCCESS,null));
             Messages.Last().strReceivedExpData = "Tester sent configuration data packet.";
             Messages.Last().strNotreceivedExpData = "Tester yet to send configuration data packet, please adjust the coil!";
 

@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     {
                         rpPingTestResult.UpdateTestResult(TestResult.PASS);
 
-                        rpPingTestResult.UpdateTestDesc("Second RP packet is observed at " + StaticHelpers.FormatTime(qIMsgList[1].dStartTime, Units.s));
+                        rpPingTestResult.UpdateTestDesc("Second RP packet is observed at " + StaticHelpers.FormatTime(qIMsgList[1].dStartTime, Units.SECONDS));
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(rpPingTestResult, qIMsgList[1].GlobalPktIndex, qIMsgList[1].dStartTime, qIMsgList[1].dStopTime);
                     }
@@ -130,13 +130,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     // The configuration packet is looked for in the identification phase that
                     // comes before the chosen phase.
-                    var identificationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.IDENTIFICATION, NegPhase.index);
+                    var identificationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, NegPhase.index);
                     if (identificationPhase != null)
                     {
-                        var cfgPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(identificationPhase, MsgType.CFG, 0x1);
+                        var cfgPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(identificationPhase, MsgType.Configuration, 0x1);
                         if (cfgPacket != null)
                         {
-                            var negPacket = ObjComm.objhelper.GetQIdecodedElement(cfgPacket.iMsgElements, MsgDecodedEnum.NEG);
+                            var negPacket = ObjComm.objhelper.GetQIdecodedElement(cfgPacket.iMsgElements, MsgDecodedEnum.Neg);
                             // A NEG value other than 1 gives ABORTED rather than FAIL, since the
                             // tester, not the transmitter, did not request negotiation.
                             if (negPacket.ParamValue == 0x1)
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // With no phase holding two pings, a power-transfer phase starting with a ping
                     // shows the tester went on without repeating it, so this is a FAIL rather than
                     // an abort.
-                    NegPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0x0, 0x0, MsgType.DIGITAL_PING);
+                    NegPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0x0, 0x0, MsgType.DIGITAL_PING);
                     if (NegPhase != null)
                     {
                         rpPingTestResult.UpdateTestResult(TestResult.FAIL);
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             List<StatusMessageElement> ObjstatusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement strMsgs1 = new StatusMessageElement(MsgType.CFG, false, 0x1, MsgDecodedEnum.QI_PROTOCOL);
+            StatusMessageElement strMsgs1 = new StatusMessageElement(MsgType.Configuration, false, 0x1, MsgDecodedEnum.QI_PROTOCOL);
             strMsgs1.strReceivedExpData = "Tester sent CFG data packet.";
             strMsgs1.strNotreceivedExpData = "Tester yet to send CFG data packet, please adjust the coil!";
             ObjstatusMessageElements.Add(strMsgs1);

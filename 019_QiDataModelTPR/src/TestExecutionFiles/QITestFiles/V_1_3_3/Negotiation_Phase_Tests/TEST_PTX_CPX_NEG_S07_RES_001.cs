@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 payload = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.TEST_PTX_CPX_NEG_S07_RES_001);
                 payload.Add(0xFC);
                 payload.Add(0x9C);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.Reference_Coil, SectionID.S17, false, true, payload, false, -1, true, 0, false, false, -1, QISpecVersion._1_3);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.Reference_Coil, SectionID.S17, false, true, payload, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
                 // Charging is stopped and restarted so the new payload takes effect from a fresh
                 // power-up, letting the negotiation phase be captured from its start.
                 ObjComm.Pol_UserInteractions(TestAction.StopQiCharging);
@@ -83,21 +83,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult ResponseToFOD1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify the Response of FOD packet", 3);
                 // Finds the negotiation phase that contains a FOD message carrying 0x9C. If none
                 // is found, every later check is skipped and only the parent result is reported.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase, MsgType.FOD, 0x9C);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.FOD_Status, 0x9C);
                 if (qIPhaseControl != null)
                 {
                     ParentTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ParentTest, true);
                     // The FOD packet is judged by its position relative to this SRQ, so without
                     // the SRQ the FOD check cannot run at all.
-                    QIMsg sRQMsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Power_Class, 2);// SRQ /PC:2 is expected next FOD/qf msg.
+                    QIMsg sRQMsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Power_Class, 2);// SRQ /PC:2 is expected next FOD/qf msg.
                     QIMsg FODqfMsg = null;
                     if (sRQMsg != null)
                     {
                         QIMsg immediateSRQresponse = ObjComm.objhelper.GetImmediateQImsg(qIPhaseControl.qIMsgs, sRQMsg);
                         // The null-conditional handles an SRQ with no following message. In that
                         // case the comparison is false and the else branch marks FOD0 as failed.
-                        if (immediateSRQresponse?.msgType == MsgType.FOD)
+                        if (immediateSRQresponse?.msgType == MsgType.FOD_Status)
                         {
                             QIMsgElement FODSubMsgReserved = ObjComm.objhelper.GetQIdecodedElement(immediateSRQresponse.iMsgElements, MsgDecodedEnum.FOD_Sub_Msg_Reserved);
                             QIMsgElement FODSubMsgType = ObjComm.objhelper.GetQIdecodedElement(immediateSRQresponse.iMsgElements, MsgDecodedEnum.FOD_Subsequent_Message_Type);
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (FODSubMsgReserved.DecodedVal == 0 && FODSubMsgType.DecodedVal == 0x3F)
                             {
                                 FODqfMsg = immediateSRQresponse;
-                                FOD0.UpdateTestDesc("Tester sent FOD/qf data packet is with payload as 0x" + FODSubMsgType.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(immediateSRQresponse.dStartTime, Units.Seconds));
+                                FOD0.UpdateTestDesc("Tester sent FOD/qf data packet is with payload as 0x" + FODSubMsgType.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(immediateSRQresponse.dStartTime, Units.SECONDS));
                                 FOD0.UpdateTestDesc("FOD/qf is sent next immediate to SRQ/rpr packet");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(FOD0, FODqfMsg.GlobalPktIndex, FODqfMsg.dStartTime, FODqfMsg.dStopTime);
                             }
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.FOD);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.FOD_Status);
             statusMessageElement1.strReceivedExpData = "Tester sent FOD data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send FOD data packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement1);

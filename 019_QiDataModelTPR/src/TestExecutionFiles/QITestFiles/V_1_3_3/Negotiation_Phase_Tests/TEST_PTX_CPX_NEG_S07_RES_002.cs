@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // 0x6F must stay in step with the phase lookup and with the Profile argument
                 // passed to VerifyFODPacket.
                 payload.Add(0x6F);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.Reference_Coil, SectionID.S17, false, true, payload, false, -1, true, 0, false, false, -1, QISpecVersion._1_3);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.Reference_Coil, SectionID.S17, false, true, payload, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
                 // Restarting charging makes the transmitter negotiate again with the new payload,
                 // so the capture includes the whole negotiation phase.
                 ObjComm.Pol_UserInteractions(TestAction.StopQiCharging);
@@ -71,21 +71,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult ResponseToFOD3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify the Response of FOD packet", 3);
                 // The phase is matched by the FOD value 0x6F. A phase carrying a different value
                 // is not accepted.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase, MsgType.FOD, 0x6F);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.FOD_Status, 0x6F);
                 if (qIPhaseControl != null)
                 {
                     ParentTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ParentTest, true);
                     // This SRQ anchors the ordering check. If it is missing, only FOD0 is
                     // reported, as failed, and no response sub-result is added.
-                    QIMsg sRQMsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Power_Class, 2);// SRQ /PC:2 is expected next FOD/qf msg.
+                    QIMsg sRQMsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Power_Class, 2);// SRQ /PC:2 is expected next FOD/qf msg.
                     QIMsg FODqfMsg = null;
                     if (sRQMsg != null)
                     {
                         QIMsg immediateSRQresponse = ObjComm.objhelper.GetImmediateQImsg(qIPhaseControl.qIMsgs, sRQMsg);
                         // Evaluates false both when no message follows the SRQ and when the next
                         // message is not a FOD.
-                        if (immediateSRQresponse?.msgType == MsgType.FOD)
+                        if (immediateSRQresponse?.msgType == MsgType.FOD_Status)
                         {
                             QIMsgElement FODSubMsgReserved = ObjComm.objhelper.GetQIdecodedElement(immediateSRQresponse.iMsgElements, MsgDecodedEnum.FOD_Sub_Msg_Reserved);
                             QIMsgElement FODSubMsgType = ObjComm.objhelper.GetQIdecodedElement(immediateSRQresponse.iMsgElements, MsgDecodedEnum.FOD_Subsequent_Message_Type);
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (FODSubMsgReserved.DecodedVal == 1 && FODSubMsgType.DecodedVal == 0x3F)
                             {
                                 FODqfMsg = immediateSRQresponse;
-                                FOD0.UpdateTestDesc("Tester sent FOD/rf data packet with payload as 0x" + FODSubMsgType.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(immediateSRQresponse.dStartTime, Units.Seconds));
+                                FOD0.UpdateTestDesc("Tester sent FOD/rf data packet with payload as 0x" + FODSubMsgType.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(immediateSRQresponse.dStartTime, Units.SECONDS));
                                 FOD0.UpdateTestDesc("FOD/rf is sent next immediate to SRQ/rpr packet");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(FOD0, FODqfMsg.GlobalPktIndex, FODqfMsg.dStartTime, FODqfMsg.dStopTime);
                             }
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.FOD);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.FOD_Status);
             statusMessageElement1.strReceivedExpData = "Tester sent FOD data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send FOD data packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement1);

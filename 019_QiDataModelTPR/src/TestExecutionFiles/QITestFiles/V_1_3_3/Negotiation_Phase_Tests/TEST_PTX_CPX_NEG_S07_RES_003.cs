@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // 0x39 is reused as the phase lookup value and as the Profile argument, so all
                 // three must agree.
                 payload.Add(0x39);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.Reference_Coil, SectionID.S17, false, true, payload, false, -1, true, 0, false, false, -1, QISpecVersion._1_3);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.Reference_Coil, SectionID.S17, false, true, payload, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
                 ObjComm.Pol_UserInteractions(TestAction.StopQiCharging);
                 ObjComm.Pol_UserInteractions(TestAction.StartQiCharging, CoilType.Reference_Coil);
                 // Waits for the FOD prompt to be satisfied before the captured messages are
@@ -67,19 +67,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult FOD0 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify FOD packet", 2);
                 QITestResult ResponseToFOD3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify the Response of FOD packet", 3);
                 // Only a negotiation phase containing FOD 0x39 counts as entered.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase, MsgType.FOD, 0x39);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.FOD_Status, 0x39);
                 if (qIPhaseControl != null)
                 {
                     ParentTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ParentTest, true);
                     // The SRQ with power class 2 must be present so the FOD that follows it can be
                     // located.
-                    QIMsg sRQMsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Power_Class, 2);// SRQ /PC:2 is expected next FOD/qf msg.
+                    QIMsg sRQMsg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Power_Class, 2);// SRQ /PC:2 is expected next FOD/qf msg.
                     QIMsg FODqfMsg = null;
                     if (sRQMsg != null)
                     {
                         QIMsg immediateSRQresponse = ObjComm.objhelper.GetImmediateQImsg(qIPhaseControl.qIMsgs, sRQMsg);
-                        if (immediateSRQresponse?.msgType == MsgType.FOD)
+                        if (immediateSRQresponse?.msgType == MsgType.FOD_Status)
                         {
                             QIMsgElement FODSubMsgReserved = ObjComm.objhelper.GetQIdecodedElement(immediateSRQresponse.iMsgElements, MsgDecodedEnum.FOD_Sub_Msg_Reserved);
                             QIMsgElement FODSubMsgType = ObjComm.objhelper.GetQIdecodedElement(immediateSRQresponse.iMsgElements, MsgDecodedEnum.FOD_Subsequent_Message_Type);
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 FODqfMsg = immediateSRQresponse;
                                 // This description reports the reserved field's value, where the
                                 // other two cases report the message type's value.
-                                FOD0.UpdateTestDesc("Tester sent FOD/2 data packet with payload as 0x" + FODSubMsgReserved.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(immediateSRQresponse.dStartTime, Units.Seconds));
+                                FOD0.UpdateTestDesc("Tester sent FOD/2 data packet with payload as 0x" + FODSubMsgReserved.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(immediateSRQresponse.dStartTime, Units.SECONDS));
                                 FOD0.UpdateTestDesc("FOD/2 is sent next immediate to SRQ/rpr packet");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(FOD0, FODqfMsg.GlobalPktIndex, FODqfMsg.dStartTime, FODqfMsg.dStopTime);
                             }
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.FOD);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.FOD_Status);
             statusMessageElement1.strReceivedExpData = "Tester sent FOD data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send FOD data packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement1);

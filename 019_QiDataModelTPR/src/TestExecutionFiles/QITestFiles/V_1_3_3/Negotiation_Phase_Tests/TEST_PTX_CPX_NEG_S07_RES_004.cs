@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 decode.Add(0xFF);
                 decode.Add(57);
                 // The test instance count is 6 here, while the two sibling checks use 7.
-                ObjComm.StartTestCase_V_1_3(6, coilType: CoilType.Mid_Power_Coil, SectionID.NEGOTIATION_PHASE, false, true, decode, SpecVer: QISpecVersion.TPP);
+                ObjComm.StartTestCase_V_1_3(6, coilType: CoilType.Mid_Power_Coil, SectionID.Negotiation_Phase, false, true, decode, SpecVer: QISpecVersion.TPP);
                 // The operator prompts run in this order: power the system from the baseline coil
                 // setting first, then fit the mid power coil that the capture and validation
                 // assume.
@@ -89,21 +89,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // A negotiation phase only counts if it holds a FOD status message with 0x39
                 // decoded as modulation depth; 0x39 is 57, the same value sent in the decode
                 // bytes.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, msgType: MsgType.FOD_STATUS, 0x39, MsgDecodedEnum.MOD_DEPTH_DEC, false);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, msgType: MsgType.FOD_Status, 0x39, MsgDecodedEnum.MOD_DEPTH_DEC, false);
                 if (qIPhase != null)
                 {
                     testResult1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(testResult1, true);
                     // Only the specific request found within a maximum ping duration of 2 is used
                     // as the anchor for the next-packet check.
-                    QIMsg lastmsgbeforeMinimumPower = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.SPECIFIC_REQUEST, msgDecodedEnum: MsgDecodedEnum.MOD_FREQ_SELECT, ExpectedValue: 2);
+                    QIMsg lastmsgbeforeMinimumPower = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.Specific_Request, msgDecodedEnum: MsgDecodedEnum.MOD_FREQ_SELECT, ExpectedValue: 2);
                     QIMsg specificrequest = null;
                     if (lastmsgbeforeMinimumPower != null)
                     {
                         QIMsg immediatemsg = ObjComm.objhelper.GetImmediateQImsg(qIPhase.qIMsgs, lastmsgbeforeMinimumPower,true, msgDecodedEnum: MsgDecodedEnum.MOD_FREQ_SELECT);
                         // The packet must come next right after the anchor and be a FOD status
                         // packet; any other type means FOD/3 was not sent in place.
-                        if (immediatemsg != null && immediatemsg.msgType == MsgType.FOD_STATUS)
+                        if (immediatemsg != null && immediatemsg.msgType == MsgType.FOD_Status)
                         {
                             QIMsgElement srqarg0 = ObjComm.objhelper.GetQIdecodedElement(immediatemsg.iMsgElements, MsgDecodedEnum.FOD_MODE);
                             QIMsgElement srqarg1 = ObjComm.objhelper.GetQIdecodedElement(immediatemsg.iMsgElements, MsgDecodedEnum.FOD_VALUE);
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
-            StatusMessageElement Msg = new StatusMessageElement(MsgType.FOD_STATUS, false, 1, msgDecodedEnum: MsgDecodedEnum.RESPONDED_IN_MS);
+            StatusMessageElement Msg = new StatusMessageElement(MsgType.FOD_Status, false, 1, msgDecodedEnum: MsgDecodedEnum.RESPONDED_IN_MS);
             Msg.strReceivedExpData = "Tester sent FOD data packet.";
             Msg.strNotreceivedExpData = "Tester yet to send FOD data packet, please adjust the coil!";
             statusMessages.Add(Msg);

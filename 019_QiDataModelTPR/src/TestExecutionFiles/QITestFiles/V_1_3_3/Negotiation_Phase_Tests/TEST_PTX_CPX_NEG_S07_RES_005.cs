@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 decode.Add(0x03);
                 decode.Add(248);
                 // The test instance count is 7 here, while S07_RES_004 uses 6.
-                ObjComm.StartTestCase_V_1_3(7, coilType: CoilType.Mid_Power_Coil, SectionID.NEGOTIATION_PHASE, false, true, decode, SpecVer: QISpecVersion.TPP);
+                ObjComm.StartTestCase_V_1_3(7, coilType: CoilType.Mid_Power_Coil, SectionID.Negotiation_Phase, false, true, decode, SpecVer: QISpecVersion.TPP);
                 ObjComm.Pol_UserInteractions(TestAction.CONNECT_SYSTEM_POWER_SOURCE, CoilType.Baseline_Power_Profile_Coil);
                 ObjComm.Pol_UserInteractions(TestAction.CONNECT_COIL_FOR_APPLICABLE_POWER_PROFILE, CoilType.Mid_Power_Coil);
                 // This waits up to the given time for the FSK depth specific request described in
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult testResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify SRQ packet", 2);
                 QITestResult testResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the Response of SRQ packet", 3);
                 // The phase must hold a specific request with FSK polarity 0.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, msgType: MsgType.SPECIFIC_REQUEST, 0, MsgDecodedEnum.FSK_POLARITY, false);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, msgType: MsgType.Specific_Request, 0, MsgDecodedEnum.FSK_Polarity, false);
                 if (qIPhase != null)
                 {
                     testResult1.UpdateTestResult(TestResult.PASS);
@@ -77,11 +77,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsg specificrequest = null;
                     // The anchor is the last matching request within a ping duration of 2, where
                     // the FOD check takes a matching one instead of the last.
-                    currentmessage = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhase.qIMsgs, MsgType.SPECIFIC_REQUEST, msgDecodedEnum: MsgDecodedEnum.MODULATION_FREQUENCY_SELECT, MaxPingDuration: 2) ;
+                    currentmessage = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhase.qIMsgs, MsgType.Specific_Request, msgDecodedEnum: MsgDecodedEnum.MODULATION_FREQUENCY_SELECT, MaxPingDuration: 2) ;
                     if (currentmessage != null)
                     {
                         QIMsg immediatemsg = ObjComm.objhelper.GetImmediateQImsg(qIPhase.qIMsgs, currentmessage, true, msgDecodedEnum: MsgDecodedEnum.MODULATION_FREQUENCY_SELECT);
-                        if (immediatemsg != null && immediatemsg.msgType == MsgType.SPECIFIC_REQUEST)
+                        if (immediatemsg != null && immediatemsg.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement srqargument = ObjComm.objhelper.GetQIdecodedElement(immediatemsg.iMsgElements, MsgDecodedEnum.MODULATION_FREQUENCY_SELECT);
                             // SRQ/fsk is recognised by a modulation frequency select of 3,
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
-            StatusMessageElement Msg = new StatusMessageElement(MsgType.SPECIFIC_REQUEST, false, 1, msgDecodedEnum: MsgDecodedEnum.FSK_DEPTH);
+            StatusMessageElement Msg = new StatusMessageElement(MsgType.Specific_Request, false, 1, msgDecodedEnum: MsgDecodedEnum.FSK_Depth);
             Msg.strReceivedExpData = "Tester sent SRQ/FSK data packet.";
             Msg.strNotreceivedExpData = "Tester yet to send SRQ/FSK data packet, please adjust the coil!";
             statusMessages.Add(Msg);

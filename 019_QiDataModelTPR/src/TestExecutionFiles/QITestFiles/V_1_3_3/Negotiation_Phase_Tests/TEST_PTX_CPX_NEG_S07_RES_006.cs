@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 decode.Add(0x01);
                 decode.Add(202);
                 // The test instance count is 7, the same as in S07_RES_005.
-                ObjComm.StartTestCase_V_1_3(7, coilType: CoilType.Mid_Power_Coil, SectionID.NEGOTIATION_PHASE, false, true, decode, SpecVer: QISpecVersion.TPP);
+                ObjComm.StartTestCase_V_1_3(7, coilType: CoilType.Mid_Power_Coil, SectionID.Negotiation_Phase, false, true, decode, SpecVer: QISpecVersion.TPP);
                 ObjComm.Pol_UserInteractions(TestAction.CONNECT_SYSTEM_POWER_SOURCE, CoilType.Baseline_Power_Profile_Coil);
                 ObjComm.Pol_UserInteractions(TestAction.CONNECT_COIL_FOR_APPLICABLE_POWER_PROFILE, CoilType.Mid_Power_Coil);
                 // This waits for a specific request tagged with ping frequency, as built in
@@ -69,18 +69,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult testResult3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the Response of SRQ packet", 3);
                 // The phase must hold a specific request with ping frequency 0xA, which is 10;
                 // VerifySpecificRequest expects the same 0xA as its arg0.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, msgType: MsgType.SPECIFIC_REQUEST, 0xA, MsgDecodedEnum.PING_FREQ, false);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, msgType: MsgType.Specific_Request, 0xA, MsgDecodedEnum.PING_FREQ, false);
                 if (qIPhase != null)
                 {
                     testResult1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(testResult1, true);
                     QIMsg currentmessage = null;
                     QIMsg specificrequest = null;
-                    currentmessage =ObjComm.objhelper.GetExpectedLastQIMessage( qIPhase.qIMsgs, MsgType.SPECIFIC_REQUEST, msgDecodedEnum: MsgDecodedEnum.MODULATION_FREQUENCY_SELECT, MaxPingDuration: 2);
+                    currentmessage =ObjComm.objhelper.GetExpectedLastQIMessage( qIPhase.qIMsgs, MsgType.Specific_Request, msgDecodedEnum: MsgDecodedEnum.MODULATION_FREQUENCY_SELECT, MaxPingDuration: 2);
                     if (currentmessage != null)
                     {
                         QIMsg immediatemsg = ObjComm.objhelper.GetImmediateQImsg(qIPhase.qIMsgs, currentmessage, true, msgDecodedEnum: MsgDecodedEnum.MODULATION_FREQUENCY_SELECT);
-                        if (immediatemsg != null && immediatemsg.msgType == MsgType.SPECIFIC_REQUEST)
+                        if (immediatemsg != null && immediatemsg.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement srqargument = ObjComm.objhelper.GetQIdecodedElement(immediatemsg.iMsgElements, MsgDecodedEnum.MODULATION_FREQUENCY_SELECT);
                             // SRQ/gp is recognised by a modulation frequency select of 1.
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
-            StatusMessageElement Msg = new StatusMessageElement(MsgType.SPECIFIC_REQUEST, false, 1, msgDecodedEnum: MsgDecodedEnum.PING_FREQ);
+            StatusMessageElement Msg = new StatusMessageElement(MsgType.Specific_Request, false, 1, msgDecodedEnum: MsgDecodedEnum.PING_FREQ);
             Msg.strReceivedExpData = "Tester sent SRQ/GP data packet.";
             Msg.strNotreceivedExpData = "Tester yet to send SRQ/GP data packet, please adjust the coil!";
             statusMessages.Add(Msg);

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult qITestSRQresponse = new QITestResult(testCase.TestDetailsfromSpecVersion._testID+" : Verify the Response of SRQ packet",3);
                 // This needs a negotiation phase containing an SRQ with the ReceivedPower element.
                 // The 10 here matches the last argument passed to VerifySpecificRequest below.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegPhase, MsgType.SRQ, 10, MsgDecodedEnum.ReceivedPower);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 10, MsgDecodedEnum.Received_Power_Value);
                 if (qIPhaseControl != null)
                 {
                     qITestNeg.UpdateTestResult(TestResult.PASS);
@@ -82,11 +82,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsg _receivedMsg = null;
                     // The packet found here is used as the anchor, and the request under test must
                     // be the packet right after it.
-                    Dpr = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControl.qIMsgs, MsgType.SRQ,MsgDecodedEnum.RP);
+                    Dpr = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControl.qIMsgs, MsgType.Specific_Request,MsgDecodedEnum.RP);
                     if (Dpr != null)
                     {
                         QIMsg qIMsg = ObjComm.objhelper.GetImmediateQImsg(qIPhaseControl.qIMsgs, Dpr, true, MsgDecodedEnum.RP);
-                        if (qIMsg != null && qIMsg.msgType == MsgType.SRQ)
+                        if (qIMsg != null && qIMsg.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.RP);
                             // qIMsgElement is dereferenced without a null check. If it throws, the
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // overrides any result it records.
                                 ObjComm.objhelper.VerifySpecificRequest(qITestSRQ, _receivedMsg, 4, 3, 10);
                                 qITestSRQ.UpdateTestResult(TestResult.PASS);
-                                qITestSRQ.UpdateTestDesc("Tester sent SRQ/rp data packet at " + StaticHelpers.FormatTime(_receivedMsg.dStartTime, Units.MSEC), -1);
+                                qITestSRQ.UpdateTestDesc("Tester sent SRQ/rp data packet at " + StaticHelpers.FormatTime(_receivedMsg.dStartTime, Units.MILLI), -1);
                                 qITestSRQ.UpdateTestDesc("SRQ/rp is sent next immediate to SRQ/rpr packet", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSRQ, _receivedMsg.GlobalPktIndex, _receivedMsg.dStartTime, _receivedMsg.dStartTime);
                             }
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement element1 = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.ReceivedPower);
+            StatusMessageElement element1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.Received_Power_Value);
             element1.strReceivedExpData = "Tester sent SRQ/RP data packet.";
             element1.strNotreceivedExpData ="Tester yet to send SRQ/RP data packet, please adjust the coil!";
             StatusMessageElements.Add(element1);

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult qITestSRQresponse = new QITestResult(testCase.TestDetailsfromSpecVersion._testID+" : Verify the Response of SRQ packet",3);
                 // The phase must contain an SRQ with the Rep element. The 1 matches the last
                 // argument of VerifySpecificRequest below.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegPhase, MsgType.SRQ, 1, MsgDecodedEnum.Rep);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 1, MsgDecodedEnum.Rep);
                 if (qIPhaseControl != null)
                 {
                     qITestNeg.UpdateTestResult(TestResult.PASS);
@@ -79,11 +79,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsg _receivedMsg = null;
                     // The last matching SRQ is the anchor, and the packet under test must directly
                     // follow it.
-                    Dpr = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControl.qIMsgs, MsgType.SRQ,MsgDecodedEnum.RP);
+                    Dpr = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControl.qIMsgs, MsgType.Specific_Request,MsgDecodedEnum.RP);
                     if (Dpr != null)
                     {
                         QIMsg qIMsg = ObjComm.objhelper.GetImmediateQImsg(qIPhaseControl.qIMsgs, Dpr, true, MsgDecodedEnum.RP);
-                        if (qIMsg != null && qIMsg.msgType == MsgType.SRQ)
+                        if (qIMsg != null && qIMsg.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.RP);
                             // GetQIdecodedElement's result is used without a null check. If that
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // check.
                                 qITestSRQ.UpdateTestResult(TestResult.PASS);
                                 ObjComm.objhelper.VerifySpecificRequest(qITestSRQ, _receivedMsg, 5, 3, 1);
-                                qITestSRQ.UpdateTestDesc("Tester sent SRQ/rep data packet at " + StaticHelpers.FormatTime(_receivedMsg.dStartTime, Units.MSEC), -1);
+                                qITestSRQ.UpdateTestDesc("Tester sent SRQ/rep data packet at " + StaticHelpers.FormatTime(_receivedMsg.dStartTime, Units.MILLI), -1);
                                 qITestSRQ.UpdateTestDesc("SRQ/rep is sent next immediate to SRQ/rpr packet", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSRQ, _receivedMsg.GlobalPktIndex, _receivedMsg.dStartTime, _receivedMsg.dStartTime);
                             }
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement element1 = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.Rep);
+            StatusMessageElement element1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.Rep);
             element1.strReceivedExpData = "Tester sent SRQ/RePing data packet.";
             element1.strNotreceivedExpData ="Tester yet to send SRQ/Reping data packet, please adjust the coil!";
             StatusMessageElements.Add(element1);

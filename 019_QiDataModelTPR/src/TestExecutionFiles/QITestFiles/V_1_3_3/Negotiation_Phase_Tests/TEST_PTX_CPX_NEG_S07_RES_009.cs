@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult qITestSRQresponse = new QITestResult(testCase.TestDetailsfromSpecVersion._testID+" : Verify the Response of SRQ packet",3);
                 // The phase is found by an SRQ with the RP element, although the status prompt
                 // waits for RCS. Both selectors affect which captures succeed.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegPhase, MsgType.SRQ, 6, MsgDecodedEnum.RP);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 6, MsgDecodedEnum.RP);
                 if (qIPhaseControl != null)
                 {
                     qITestNeg.UpdateTestResult(TestResult.PASS);
@@ -77,11 +77,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsg _receivedMsg = null;
                     // The last matching SRQ is the anchor, and the request under test must come
                     // right after it.
-                    Dpr = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControl.qIMsgs, MsgType.SRQ, MsgDecodedEnum.RP);
+                    Dpr = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.RP);
                     if (Dpr != null)
                     {
                         QIMsg qIMsg = ObjComm.objhelper.GetImmediateQImsg(qIPhaseControl.qIMsgs, Dpr, true, MsgDecodedEnum.RP);
-                        if (qIMsg != null && qIMsg.msgType == MsgType.SRQ)
+                        if (qIMsg != null && qIMsg.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.RP);
                             // The decoded element is not null-checked. A throw here is logged by
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 _receivedMsg = qIMsg;
                                 qITestSRQ.UpdateTestResult(TestResult.PASS);
-                                qITestSRQ.UpdateTestDesc("Tester sent SRQ/rcs data packet at " + StaticHelpers.FormatTime(_receivedMsg.dStartTime, Units.MSEC), -1);
+                                qITestSRQ.UpdateTestDesc("Tester sent SRQ/rcs data packet at " + StaticHelpers.FormatTime(_receivedMsg.dStartTime, Units.MILLI), -1);
                                 qITestSRQ.UpdateTestDesc("SRQ/rcs is sent next immediate to SRQ/rpr packet", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestSRQ, _receivedMsg.GlobalPktIndex, _receivedMsg.dStartTime, _receivedMsg.dStartTime);
                             }
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement element1 = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.RCS);
+            StatusMessageElement element1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.RCS);
             element1.strReceivedExpData = "Tester sent SRQ/RCS data packet.";
             element1.strNotreceivedExpData ="Tester yet to send SRQ/RCS data packet, please adjust the coil!";
             StatusMessageElements.Add(element1);

@@ -93,12 +93,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult qlRprtest = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify SRQ packet", 2);
                 QITestResult qlstdrpr = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the Response of SRQ packet", 3);
                 //Finding the Negotiation Phase
-                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, 0, 2);
+                QIPhaseControl qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 2);
                 if (qiphase != null)
                 {
                     // The calibration phase before the found negotiation phase is searched for the
                     // general-request message, not the negotiation phase itself.
-                    QIPhaseControl qiPhonetype = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, qiphase.index);
+                    QIPhaseControl qiPhonetype = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, qiphase.index);
                     if (qiPhonetype != null)
                     {//Status1:
                         qINegotiationPhase.UpdateTestResult(TestResult.PASS);
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     // timing.
                                     if (SpecReqMsg.msgType == MsgType.gd)// Status4: response pass
                                         qlstdrpr.UpdateTestResult(TestResult.PASS);
-                                    else if (SpecReqMsg.msgType == MsgType.nd || SpecReqMsg.msgType == MsgType.cd || SpecReqMsg.msgType == MsgType.rd)
+                                    else if (SpecReqMsg.msgType == MsgType.ND || SpecReqMsg.msgType == MsgType.cd || SpecReqMsg.msgType == MsgType.rd)
                                         qlstdrpr.UpdateTestResult(TestResult.FAIL);
                                     qlstdrpr.UpdateTestDesc("Response for SRQ/rpr packet is " + SpecReqMsg.msgType);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qlstdrpr, SpecReqMsg.GlobalPktIndex, SpecReqMsg.dStartTime, SpecReqMsg.dStopTime);

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 
                 // Takes the first FOD packet that carries the sent support value and whose
                 // previous CE message is cap. Earlier FOD packets with other values are skipped.
-                List<QIMsg> get_satus = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.fod);
+                List<QIMsg> get_satus = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Status);
                 foreach (QIMsg qi in get_satus)
                 {
                     QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(qi.iMsgElements, MsgDecodedEnum.FODsupport);
@@ -86,8 +86,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // throws into the catch.
                     if (element.ParamValue == fodSupport)
                     {
-                        QIMsg CE_pckt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.cap, MsgCategory.CE, 0, qi.iMsgInd);
-                        if (CE_pckt?.msgType == MsgType.cap)
+                        QIMsg CE_pckt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Power_Transmitter_Capability, MsgCategory.CE, 0, qi.iMsgInd);
+                        if (CE_pckt?.msgType == MsgType.Power_Transmitter_Capability)
                         {
                             fod = qi;
                             break;
@@ -100,14 +100,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qlfodpower, fod.GlobalPktIndex, fod.dStartTime, fod.dStopTime);
                     // This repeats the lookup used to select fod, so the "next immediate" text
                     // always takes the positive branch.
-                    QIMsg FODMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.cap, MsgCategory.CE, 0, fod.iMsgInd);
-                    if (FODMsg.msgType == MsgType.cap)
+                    QIMsg FODMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Power_Transmitter_Capability, MsgCategory.CE, 0, fod.iMsgInd);
+                    if (FODMsg.msgType == MsgType.Power_Transmitter_Capability)
                         qlfodpower.UpdateTestDesc("FOD/qf is sent next immediate to CFG/ep packet");
                     else
                         qlfodpower.UpdateTestDesc("FOD/qf is not sent next immediate to CFG/ep packet");
 
 
-                    if (fod?.msgType == MsgType.fod)
+                    if (fod?.msgType == MsgType.FOD_Status)
                     {
                         QIMsgElement Data_Source = ObjComm.objhelper.GetQIdecodedElement(fod.iMsgElements, MsgDecodedEnum.miscDataSupport);
                         QIMsgElement FODsupport = ObjComm.objhelper.GetQIdecodedElement(fod.iMsgElements, MsgDecodedEnum.FODsupport);
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             qlfodpowerResp.UpdateTestResult(TestResult.PASS);
                         }
-                        else if (resp.msgType == MsgType.nd || resp.msgType == MsgType.cd)
+                        else if (resp.msgType == MsgType.ND || resp.msgType == MsgType.cd)
                         {
                             qlfodpowerResp.UpdateTestResult(TestResult.FAIL);
                         }
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             StatusMessageElement stausElement;
-            stausElement = new StatusMessageElement(MsgType.fod, false, 1, MsgDecodedEnum.FODsupport, null);
+            stausElement = new StatusMessageElement(MsgType.FOD_Status, false, 1, MsgDecodedEnum.FODsupport, null);
             stausElement.strReceivedExpData = "Tester sent FOD/QF data packet.";
             stausElement.strNotreceivedExpData = "Tester yet to send FOD/QF data packet, please adjust the coil!";
             statusMessageElements.Add(stausElement);

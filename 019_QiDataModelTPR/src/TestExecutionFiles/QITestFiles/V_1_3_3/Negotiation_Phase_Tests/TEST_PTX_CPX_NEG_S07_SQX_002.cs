@@ -78,8 +78,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // previous CE message is cap is used.
                     if (ExpDataReq != null && ExpDataReq.DecodedVal == 1 && qifam != null && qifam.DecodedVal == 5)
                     {
-                        QIMsg CE_pckt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.cap, MsgCategory.CE, 0, qi.iMsgInd);
-                        if (CE_pckt?.msgType == MsgType.cap)
+                        QIMsg CE_pckt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Power_Transmitter_Capability, MsgCategory.CE, 0, qi.iMsgInd);
+                        if (CE_pckt?.msgType == MsgType.Power_Transmitter_Capability)
                         {
                             spReq = qi;
                             break;
@@ -107,8 +107,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qlspcRqst, spReq.GlobalPktIndex, spReq.dStartTime, spReq.dStopTime);
                     // Repeats the lookup that selected spReq, so the placement text is always the
                     // positive one.
-                    QIMsg tokenResp = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.cap, MsgCategory.CE, 0, spReq.iMsgInd);
-                    if (tokenResp.msgType == MsgType.cap)
+                    QIMsg tokenResp = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Power_Transmitter_Capability, MsgCategory.CE, 0, spReq.iMsgInd);
+                    if (tokenResp.msgType == MsgType.Power_Transmitter_Capability)
                         qlspcRqst.UpdateTestDesc("SRQ/gp data packet is sent next immediate to CFG/ep packet");
                     else
                         qlspcRqst.UpdateTestDesc("SRQ/gp data packet is not sent next immediate to CFG/ep packet");
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 qlspcRqstResp.UpdateTestResult(TestResult.PASS);
                             }
-                            else if (RespMsg.msgType == MsgType.nd || RespMsg.msgType == MsgType.cd)
+                            else if (RespMsg.msgType == MsgType.ND || RespMsg.msgType == MsgType.cd)
                             {
                                 qlspcRqstResp.UpdateTestResult(TestResult.FAIL);
                             }

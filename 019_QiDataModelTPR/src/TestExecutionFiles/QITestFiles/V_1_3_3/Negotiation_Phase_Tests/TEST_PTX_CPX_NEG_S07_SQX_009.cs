@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (srqvalue.DecodedVal == 0xF0)
                     {
                         qITest_1.UpdateTestResult(TestResult.PASS);
-                        qITest_1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + srqvalue.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qim_0xF0.dStartTime, Units.Second));
+                        qITest_1.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + srqvalue.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qim_0xF0.dStartTime, Units.SECONDS));
                     }
                     else
                     {

@@ -83,10 +83,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     var ODV = ObjComm.objhelper.GetQIdecodedElement(iMsg.iMsgElements, MsgDecodedEnum.Spec_Specific_Request_Field);
                     if (ODV.DecodedVal == 0xF9)
                     {
-                        var savedMessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.RX, 0, iMsg.iMsgInd);
+                        var savedMessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.RX, 0, iMsg.iMsgInd);
                         // The null-conditional covers the case where no earlier CFG packet is
                         // found. A request without one is skipped, not failed.
-                        if (savedMessage?.msgType == MsgType.CFG)
+                        if (savedMessage?.msgType == MsgType.Configuration)
                         {
                             qI = iMsg;
                             break;
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (decval.DecodedVal == 0xf9)
                     {
                         TR_01.UpdateTestResult(TestResult.TP);
-                        TR_01.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + decval.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qI.dStartTime, Units.Seconds));
+                        TR_01.UpdateTestDesc("Tester sent SRQ/prop data packet with request field as 0x" + decval.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qI.dStartTime, Units.SECONDS));
 
                     }
                     else
@@ -114,10 +114,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(TR_01, qI.GlobalPktIndex, qI.dStartTime, qI.dStopTime);
 
-                    var savedmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.RX, 0, qI.iMsgInd);
+                    var savedmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.RX, 0, qI.iMsgInd);
 
 
-                    if (savedmsg.msgType == MsgType.CFG)
+                    if (savedmsg.msgType == MsgType.Configuration)
 
                         TR_01.UpdateTestDesc("SRQ/prop data packet is sent next immediate to CFG/ep packet");
                     else

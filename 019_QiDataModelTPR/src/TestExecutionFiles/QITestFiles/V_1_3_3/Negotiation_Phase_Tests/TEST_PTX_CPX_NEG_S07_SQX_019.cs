@@ -80,10 +80,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     var ODV = ObjComm.objhelper.GetQIdecodedElement(iMsg.iMsgElements, MsgDecodedEnum.Spec_Specific_Request_Field);
                     if (ODV.DecodedVal == 0xFA)
                     {
-                        var savedMessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.RX, 0, iMsg.iMsgInd);
+                        var savedMessage = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.RX, 0, iMsg.iMsgInd);
                         // A null result from GetPrevQImessage fails this comparison, so a request
                         // with no CFG before it is not chosen.
-                        if (savedMessage?.msgType == MsgType.CFG)
+                        if (savedMessage?.msgType == MsgType.Configuration)
                         {
                             qI = iMsg;
                             break;
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (decval.DecodedVal == 0xfa)
                     {
                         TR_01.UpdateTestResult(TestResult.TP);
-                        TR_01.UpdateTestDesc("Tester sent SRQ/prop data packet with 0x" + decval.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qI.dStartTime, Units.Seconds));
+                        TR_01.UpdateTestDesc("Tester sent SRQ/prop data packet with 0x" + decval.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(qI.dStartTime, Units.SECONDS));
 
                     }
                     else
@@ -111,10 +111,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     ModuleHelperTPR.Map_TestResult_Index_Timing(TR_01, qI.GlobalPktIndex, qI.dStartTime, qI.dStopTime);
 
-                    var savedmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.RX, 0, qI.iMsgInd);
+                    var savedmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.RX, 0, qI.iMsgInd);
 
 
-                    if (savedmsg.msgType == MsgType.CFG)
+                    if (savedmsg.msgType == MsgType.Configuration)
 
                         TR_01.UpdateTestDesc("SRQ/prop data packet is sent next immediate to CFG/ep packet");
                     else

@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // each run.
                 lstPropDatapkt.Add(ObjComm.objhelper.getrandomData(1)[0]);
 
-                ObjComm.StartTestCase_V_1_3((int)AppFrameWork.TestPhase.Negotiation, AppFrameWork.CoilType.Tx, AppFrameWork.SectionID.Negotiation
+                ObjComm.StartTestCase_V_1_3((int)AppFrameWork.TestPhase.Negotiation, AppFrameWork.CoilType.Tx, AppFrameWork.SectionID.Negotiation_Phase
                , IsCompanionApp: false, true, lstPropDatapkt);
 
                 // The receiver is disconnected and the transmitter connected after the test case

@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // One random byte follows the request code as payload.
                 lstPropDatapkt.Add(ObjComm.objhelper.getrandomData(1)[0]);
 
-                ObjComm.StartTestCase_V_1_3((int)AppFrameWork.TestPhase.Negotiation, AppFrameWork.CoilType.Tx, AppFrameWork.SectionID.Negotiation
+                ObjComm.StartTestCase_V_1_3((int)AppFrameWork.TestPhase.Negotiation, AppFrameWork.CoilType.Tx, AppFrameWork.SectionID.Negotiation_Phase
                , IsCompanionApp: false, true, lstPropDatapkt);
 
                 // The disconnect and reconnect come after arming, so the queued packet is sent in

@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     // The description is written again further down; the calls that follow add
                     // more text or overwrite it, depending on how UpdateTestDesc behaves.
-                    qITest1.UpdateTestDesc("Tester sent FOD/3 data packet at " + StaticHelpers.FormatTime(mchklist1.dStartTime, Units.ms));
+                    qITest1.UpdateTestDesc("Tester sent FOD/3 data packet at " + StaticHelpers.FormatTime(mchklist1.dStartTime, Units.MILLI));
                     var respMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.EndRenegotiation, MsgCategory.RX, 0, mchklist1.iMsgInd);
                     // respMsg is not null-checked here. It was non-null for this same packet
                     // during the search, so the first branch is always taken.
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (FodReason.ParamValue == 3)
                         {
                             qITest1.UpdateTestResult(TestResult.Tested_Passed);
-                            qITest1.UpdateTestDesc("Tester sent FOD/3 data packet at " + StaticHelpers.FormatTime(mchklist1.dStartTime, Units.ms));
+                            qITest1.UpdateTestDesc("Tester sent FOD/3 data packet at " + StaticHelpers.FormatTime(mchklist1.dStartTime, Units.MILLI));
                         }
                         else
                         {
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     {
                         //if for response is actual response response is valid
                         if (mchklist2.msgType == MsgType.AckNakRx) qITest2.UpdateTestResult(TestResult.Tested_Passed);
-                        else if (mchklist2.msgType == MsgType.Unknown || mchklist2.msgType == MsgType.Nak || mchklist2.msgType == MsgType.Reserved00) qITest2.UpdateTestResult(TestResult.Passed_Informational);
+                        else if (mchklist2.msgType == MsgType.Unknown || mchklist2.msgType == MsgType.NAK || mchklist2.msgType == MsgType.Reserved00) qITest2.UpdateTestResult(TestResult.Passed_Informational);
                         else qITest2.UpdateTestResult(TestResult.Tested_Failed);
                         qITest2.UpdateTestDesc("Response for FOD/3 packet is " + mchklist2.msgType.ToString());
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, mchklist2.GlobalPktIndex, mchklist2.dStartTime, mchklist2.dStopTime);

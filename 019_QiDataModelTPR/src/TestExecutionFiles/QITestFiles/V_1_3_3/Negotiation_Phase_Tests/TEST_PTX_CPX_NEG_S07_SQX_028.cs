@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 if (mchklist1 != null)
                 {
                     qITest1.UpdateTestResult(TestResult.Tested_Passed);
-                    qITest1.UpdateTestDesc("Tester sent Proprietary/1e data packet at " + StaticHelpers.FormatTime(mchklist1.dStartTime, Units.ms));
+                    qITest1.UpdateTestDesc("Tester sent Proprietary/1e data packet at " + StaticHelpers.FormatTime(mchklist1.dStartTime, Units.MILLI));
                     // This repeats the lookup from the search for the same packet, so it is
                     // non-null and the first description branch is always taken.
                     var respMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.EndRenegotiation, MsgCategory.RX, 0, mchklist1.iMsgInd);
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     {
                             //if for response is actual response response is valid
                             if (mchklist2.msgType == MsgType.AckNakRx) qITest2.UpdateTestResult(TestResult.Tested_Passed); 
-                        else if (mchklist2.msgType == MsgType.Unknown || mchklist2.msgType == MsgType.Nak ||mchklist2.msgType == MsgType.Reserved00) qITest2.UpdateTestResult(TestResult.Passed_Informational);                  
+                        else if (mchklist2.msgType == MsgType.Unknown || mchklist2.msgType == MsgType.NAK ||mchklist2.msgType == MsgType.Reserved00) qITest2.UpdateTestResult(TestResult.Passed_Informational);                  
                         else  qITest2.UpdateTestResult(TestResult.Tested_Failed);
                         qITest2.UpdateTestDesc("Response for Proprietary/1e packet is " + mchklist2.msgType.ToString());
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, mchklist2.GlobalPktIndex, mchklist2.dStartTime, mchklist2.dStopTime);

@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     AddStatusMsgs());
                 // Captured messages are kept only when the test is selected; an empty list later
                 // makes ValidateTest abort.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.None, CoilType.EPP));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.NONE, CoilType.EPP));
             }
 
             ObjComm.Stop_Service(testCase.TestId.ToString(), null,false);

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // ACK or RENEG_REQ passes, FOD or ACK_SUCCESS gives a warning, and any
                             // other reply type is an error.
                             if (rcvdmsg.msgType == MsgType.ACK || rcvdmsg.msgType == MsgType.RENEG_REQ) objReq2.UpdateTestResult(TestResult.PASS);
-                            else if (rcvdmsg.msgType == MsgType.FOD || rcvdmsg.msgType == MsgType.ACK_SUCCESS) objReq2.UpdateTestResult(TestResult.Warning);
+                            else if (rcvdmsg.msgType == MsgType.FOD_Status || rcvdmsg.msgType == MsgType.ACK_SUCCESS) objReq2.UpdateTestResult(TestResult.Warning);
                             else
                             {
                                 objReq2.UpdateTestResult(TestResult.Error);

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             // Here only RENEG_REQ passes; ACK drops to a warning along with FOD
                             // and ACK_SUCCESS, and any other reply is an error.
                             if (rcvdmsg.msgType == MsgType.RENEG_REQ) objReq2.UpdateTestResult(TestResult.PASS);
-                            else if (rcvdmsg.msgType == MsgType.FOD || rcvdmsg.msgType == MsgType.ACK_SUCCESS || rcvdmsg.msgType == MsgType.ACK) objReq2.UpdateTestResult(TestResult.Warning);
+                            else if (rcvdmsg.msgType == MsgType.FOD_Status || rcvdmsg.msgType == MsgType.ACK_SUCCESS || rcvdmsg.msgType == MsgType.ACK) objReq2.UpdateTestResult(TestResult.Warning);
                             else
                             {
                                 objReq2.UpdateTestResult(TestResult.Error);

@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 if (TPtxCmdmsg != null)
                 {
                     SectionResult.UpdateTestResult(TestResult.PASS);
-                    SectionResult.UpdateTestDesc($"Tester sent Proprietary/16 data packet at { StaticHelpers.FormatTime(TPtxCmdmsg.dStartTime, Units.microsec) }", -1);
+                    SectionResult.UpdateTestDesc($"Tester sent Proprietary/16 data packet at { StaticHelpers.FormatTime(TPtxCmdmsg.dStartTime, Units.MICRO) }", -1);
                     // This repeats the search that already matched, so for the chosen message the
                     // "next immediate" line is the one written.
                     nextMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFGep, MsgCategory.Rx, 0, TPtxCmdmsg.iMsgInd);

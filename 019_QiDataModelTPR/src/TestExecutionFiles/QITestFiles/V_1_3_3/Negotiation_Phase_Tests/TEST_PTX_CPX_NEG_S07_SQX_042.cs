@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 if (TPtxCmdmsg != null)
                 {
                     SectionResult.UpdateTestResult(TestResult.PASS);
-                    SectionResult.UpdateTestDesc($"Tester sent Proprietary/20 data packet at { StaticHelpers.FormatTime(TPtxCmdmsg.dStartTime, Units.microsec) }", -1);
+                    SectionResult.UpdateTestDesc($"Tester sent Proprietary/20 data packet at { StaticHelpers.FormatTime(TPtxCmdmsg.dStartTime, Units.MICRO) }", -1);
                     // This is the same lookup as the loop's, so it agrees with the match already
                     // found.
                     nextMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFGep, MsgCategory.Rx, 0, TPtxCmdmsg.iMsgInd);

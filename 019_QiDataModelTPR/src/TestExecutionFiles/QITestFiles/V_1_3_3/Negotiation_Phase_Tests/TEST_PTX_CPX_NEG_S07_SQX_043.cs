@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 if (TPtxCmdmsg != null)
                 {
                     SectionResult.UpdateTestResult(TestResult.PASS);
-                    SectionResult.UpdateTestDesc($"Tester sent Reserved data packet at { StaticHelpers.FormatTime(TPtxCmdmsg.dStartTime, Units.microsec) }", -1);
+                    SectionResult.UpdateTestDesc($"Tester sent Reserved data packet at { StaticHelpers.FormatTime(TPtxCmdmsg.dStartTime, Units.MICRO) }", -1);
                     // This repeats the lookup from the loop, so the "next immediate" text is the
                     // one reported.
                     nextMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFGep, MsgCategory.Rx, 0, TPtxCmdmsg.iMsgInd);

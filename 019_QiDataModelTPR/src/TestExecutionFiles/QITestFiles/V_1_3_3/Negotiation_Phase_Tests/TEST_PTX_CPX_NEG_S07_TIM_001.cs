@@ -65,19 +65,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // A Power_Transfer phase is taken as proof that a control error packet was seen;
                 // without one subtest1 fails.
-                QIPhaseControl objcepchase = (ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0));
+                QIPhaseControl objcepchase = (ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0));
                 if (objcepchase != null)
                 {
                     subtest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(subtest1);
 
                     //Move back to configuration adn find CFG packet
-                    QIPhaseControl objconfigphase = (ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, objcepchase.index));
+                    QIPhaseControl objconfigphase = (ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, objcepchase.index));
 
                     if (objconfigphase != null)
                     {
                         //This is calculating Tstart as the BSUT does not contain any detach within configuration pahse
-                        QIMsg qIMsg = (ObjComm.objhelper.GetExpectedPacketfromPhase(objconfigphase, MsgType.CFG, 1));
+                        QIMsg qIMsg = (ObjComm.objhelper.GetExpectedPacketfromPhase(objconfigphase, MsgType.Configuration, 1));
                         if (qIMsg != null)
                         {
                             QIPhaseControl objnegophase = (ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Powerup, objcepchase.index));

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                     
                     // The first CFG packet in the phase is the request whose response is measured.
-                    QIMsg qImsgIniPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedNegoQIphase, MsgType.MSG_CFG, 1);
+                    QIMsg qImsgIniPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedNegoQIphase, MsgType.Configuration, 1);
 
                     if (qImsgIniPkt != null)
                     {
@@ -170,12 +170,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
             // Waits for the identification packet first and then the configuration packet; the
             // final 2 is the element count.
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.MSG_XID, false, 1, MsgDecodedEnum.WPID_HI_VALUE);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Extended_Identification, false, 1, MsgDecodedEnum.WPID_HI_VALUE);
             statusMessageElement1.strReceivedExpData = "Tester sent identification data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send identification data packet, please adjust the coil!";
             list.Add(statusMessageElement1);
 
-            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.MSG_CFG, false, 2, MsgDecodedEnum.WPID_HI_VALUE);
+            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.Configuration, false, 2, MsgDecodedEnum.WPID_HI_VALUE);
             statusMessageElement2.strReceivedExpData = "Tester sent configuration data packet.";
             statusMessageElement2.strNotreceivedExpData = "Tester yet to send configuration data packet, please adjust the coil!";
             list.Add(statusMessageElement2);

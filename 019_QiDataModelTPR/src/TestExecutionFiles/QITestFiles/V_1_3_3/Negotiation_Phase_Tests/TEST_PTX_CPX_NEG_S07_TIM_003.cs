@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 double t_neg = 0, Ts_flt = 0;
 
                 //Verify expected phase is available
-                QIPhaseControl expectedNegoQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QI_TPT_NEG_PHASE_QUAL_INIT_PING, 0, 0, MsgType.MSG_GRQ);
+                QIPhaseControl expectedNegoQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QI_TPT_NEG_PHASE_QUAL_INIT_PING, 0, 0, MsgType.General_Request);
                 if (expectedNegoQIphase != null)
                 {
                     qITestResult1.UpdateTestResult(TestResult.PASS);
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     
                     // Selects the GRQ whose XDATA matches 0x31, so a GRQ carrying other data is
                     // ignored.
-                    QIMsg qImsgGRQ = ObjComm.objhelper.GetExpectedQIMessage(expectedNegoQIphase.qIMsgs, MsgType.MSG_GRQ, MsgDecodedEnum.XDATA, 0x31);
+                    QIMsg qImsgGRQ = ObjComm.objhelper.GetExpectedQIMessage(expectedNegoQIphase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.XDATA, 0x31);
                     if (qImsgGRQ != null)
                     {
 
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             statusMessageElement1.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             list.Add(statusMessageElement1);
 
-            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.MSG_GRQ, false, 2, MsgDecodedEnum.WPID_HI_VALUE);
+            StatusMessageElement statusMessageElement2 = new StatusMessageElement(MsgType.General_Request, false, 2, MsgDecodedEnum.WPID_HI_VALUE);
             statusMessageElement2.strReceivedExpData = "Tester sent GRQ data packet.";
             statusMessageElement2.strNotreceivedExpData = "Tester yet to send GRQ data packet, please adjust the coil!";
             list.Add(statusMessageElement2);

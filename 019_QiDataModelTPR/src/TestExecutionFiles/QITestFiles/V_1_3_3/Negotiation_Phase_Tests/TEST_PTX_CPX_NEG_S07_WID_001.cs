@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         // Walks back again to the init phase holding the CFG packet; if it is
                         // null, the CFG lookup below is given null.
                         QIPhaseControl qIPhaseControl3 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.QI_TPT_NEG_PHASE_QUAL_INIT_NO, qIPhaseControl2.index);//Init phase
-                        QIMsg qImsgCFG = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl3, MsgType.MSG_CFG, 1);
+                        QIMsg qImsgCFG = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl3, MsgType.Configuration, 1);
                         QIMsg qimsgWPID_HI = null;
                         if (qImsgCFG != null)
                         {

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Finds the phase that carries the third FOD packet. The final argument is false,
                 // so a capture missing FOD/3 gives null here and the whole case is INVALID.
-                var neqotationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, MsgType.Q_FOREIGN_OBJECT_DETECTION, 3, MsgDecodedEnum.Q_FOD_TYPE, false);
+                var neqotationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Q_FOREIGN_OBJECT_DETECTION, 3, MsgDecodedEnum.Q_FOD_TYPE, false);
 
                 if (neqotationphase != null)
                 {

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Anchors on the first SRQ decoded as Q_SRQ_RPR. Without it, TestResult1 is
                 // INVALID and no other subtest is added.
-                var neqotationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, MsgType.Q_SPECIFIC_REQUEST, 1, MsgDecodedEnum.Q_SRQ_RPR, false);
+                var neqotationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Q_SPECIFIC_REQUEST, 1, MsgDecodedEnum.Q_SRQ_RPR, false);
                 if (neqotationphase != null)
                 {
                     TestResult1.UpdateTestResult(TestResult.PASS);
@@ -103,9 +103,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 {
                                     Fpktmsg = nxtImdtmsg;
                                     TestResultFskPkt.UpdateTestResult(TestResult.PASS);
-                                    TestResultFskPkt.UpdateTestDesc("Tester sent SRQ/fsk data packet with polarity field is " + pol.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(Fpktmsg.dStartTime, Units.ms), -1);
-                                    TestResultFskPkt.UpdateTestDesc("Tester sent SRQ/fsk data packet with depth field is " + depth.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(Fpktmsg.dStartTime, Units.ms), -1);
-                                    TestResultFskPkt.UpdateTestDesc("Tester sent SRQ/FSK data packet is " + rptrdecoded.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(Fpktmsg.dStartTime, Units.ms), -1);
+                                    TestResultFskPkt.UpdateTestDesc("Tester sent SRQ/fsk data packet with polarity field is " + pol.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(Fpktmsg.dStartTime, Units.MILLI), -1);
+                                    TestResultFskPkt.UpdateTestDesc("Tester sent SRQ/fsk data packet with depth field is " + depth.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(Fpktmsg.dStartTime, Units.MILLI), -1);
+                                    TestResultFskPkt.UpdateTestDesc("Tester sent SRQ/FSK data packet is " + rptrdecoded.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(Fpktmsg.dStartTime, Units.MILLI), -1);
                                     TestResultFskPkt.UpdateTestDesc("SRQ/fsk is sent next immediate to SRQ/rpr packet", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TestResultFskPkt, Fpktmsg.GlobalPktIndex, Fpktmsg.dStartTime, Fpktmsg.dStopTime);
                             }

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 #region ValidateNegPhase                                
 
-                var neqotationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, MsgType.Q_SPECIFIC_REQUEST, 1, MsgDecodedEnum.Q_SRQ_RPR, false);
+                var neqotationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Q_SPECIFIC_REQUEST, 1, MsgDecodedEnum.Q_SRQ_RPR, false);
                 if (neqotationphase != null)
                 {
                     
@@ -96,8 +96,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             {
                                 Gpktmsg = nxtImdtmsg;
                                 QIMsgElement powerrecvd = ObjComm.objhelper.GetQIdecodedElement(Gpktmsg.iMsgElements, MsgDecodedEnum.Q_SRQ_MESSAGE_GPXFIELD);
-                                TestResultGPXPkt.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + powerrecvd.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(Gpktmsg.dStartTime, Units.ms), -1);
-                                TestResultGPXPkt.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(Gpktmsg.dStartTime, Units.ms), -1);
+                                TestResultGPXPkt.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + powerrecvd.ParamValue.ToString() + " observed at " + StaticHelpers.FormatTime(Gpktmsg.dStartTime, Units.MILLI), -1);
+                                TestResultGPXPkt.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(Gpktmsg.dStartTime, Units.MILLI), -1);
                                 TestResultGPXPkt.UpdateTestResult(TestResult.PASS);
                                 TestResultGPXPkt.UpdateTestDesc("SRQ/gp is sent next immediate to GRQ/cap packet",-1);
                                 // This may change TestResultGPXPkt after PASS has been set, so

@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 enumProfilelist = this.ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.PT_ENERGY_MSG_PRIORITY, -1);
                 enumProfilelist.Add(1);
                 enumProfilelist.Add(6);
-                this.ObjComm.StartTestCase_V_1_3(17, CoilType.TX_BSUT, SectionID.SECTION_4, false, true, enumProfilelist, false, -1, true, 0, false, false, -1, QISpecVersion.QI_V_1_3);
+                this.ObjComm.StartTestCase_V_1_3(17, CoilType.TX_BSUT, SectionID.SECTION_4, false, true, enumProfilelist, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
 
                 // The tester is run before the coil move is requested. The wait below counts
                 // messages from this point on.
@@ -103,8 +103,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 messages = InsertedMsg;
                                 QIMsgElement reqLoad = this.ObjComm.objhelper.GetQIdecodedElement(messages.iMsgElements, MsgDecodedEnum.Rx_Requested_Load_Power);
 
-                                TestModel2.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + reqLoad.ParamValue + " observed at " + StaticHelpers.FormatTime(messages.dStartTime, Units.MSEC));
-                                TestModel2.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(messages.dStartTime, Units.MSEC));
+                                TestModel2.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + reqLoad.ParamValue + " observed at " + StaticHelpers.FormatTime(messages.dStartTime, Units.MILLI));
+                                TestModel2.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(messages.dStartTime, Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TestModel2, InsertedMsg.GlobalPktIndex, InsertedMsg.dStartTime, InsertedMsg.dStopTime);
                                 TestModel2.UpdateTestResult(TestResult.PASS);
                                 TestModel2.UpdateTestDesc("SRQ/gp is sent next immediate to GRQ/cap packet");
@@ -127,14 +127,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         {
                             // The response is looked up across the whole capture, not just phase
                             // 1, so a reply that leaves the phase is still found.
-                            QIMsg response = this.ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, messages, MsgDecodedEnum.Msg_Type);
+                            QIMsg response = this.ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, messages, MsgDecodedEnum.Type);
                             if (response != null)
                             {
                                 // Ack passes. Stop, End_Power_Transfer and Error fail. Any other
                                 // type leaves the result unset but still logs its description.
-                                if (response.msgType == MsgType.Ack)
+                                if (response.msgType == MsgType.ACK)
                                     TestModel3.UpdateTestResult(TestResult.PASS);
-                                else if ((response.msgType == MsgType.Stop) || (response.msgType == MsgType.End_Power_Transfer) || (response.msgType == MsgType.Error))
+                                else if ((response.msgType == MsgType.Stop) || (response.msgType == MsgType.End_Power_Transfer) || (response.msgType == MsgType.QDef_Error))
                                     TestModel3.UpdateTestResult(TestResult.FAIL);
 
                                 TestModel3.UpdateTestDesc("Response for SRQ/GP packet is " + response.msgType.ToString());
@@ -185,17 +185,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
 
             // Phase entry is detected from an FOD_Status packet.
-            StatusMessageElement mElementEntry = new StatusMessageElement(MsgType.FOD_Status, false, (byte)1, MsgDecodedEnum.Msg_Type);
+            StatusMessageElement mElementEntry = new StatusMessageElement(MsgType.FOD_Status, false, (byte)1, MsgDecodedEnum.Type);
             mElementEntry.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             mElementEntry.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             statusMsgElements.Add(mElementEntry);
 
-            mElementEntry = new StatusMessageElement(MsgType.General_Request, false, (byte)2, MsgDecodedEnum.Msg_Type);
+            mElementEntry = new StatusMessageElement(MsgType.General_Request, false, (byte)2, MsgDecodedEnum.Type);
             mElementEntry.strReceivedExpData = "Tester sent GRQ data packet.";
             mElementEntry.strNotreceivedExpData = "Tester yet to send GRQ data packet, please adjust the coil!";
             statusMsgElements.Add(mElementEntry);
 
-            mElementEntry = new StatusMessageElement(MsgType.Start_Rx, false, (byte)3, MsgDecodedEnum.Msg_Type);
+            mElementEntry = new StatusMessageElement(MsgType.Start_Rx, false, (byte)3, MsgDecodedEnum.Type);
             mElementEntry.strReceivedExpData = "Tester sent SRQ data packet.";
             mElementEntry.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             statusMsgElements.Add(mElementEntry);

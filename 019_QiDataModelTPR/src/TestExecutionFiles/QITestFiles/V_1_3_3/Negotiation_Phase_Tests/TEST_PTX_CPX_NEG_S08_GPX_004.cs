@@ -21,7 +21,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             if (base.testCase.TestResultObject.m_IsSelected)
             {
                 // No profile list is passed here, unlike GPX_002.
-                this.ObjComm.StartTestCase_V_1_3(18, CoilType.TX_BSUT, SectionID.SECTION_4, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion.QI_V_1_3);
+                this.ObjComm.StartTestCase_V_1_3(18, CoilType.TX_BSUT, SectionID.SECTION_4, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
                 this.ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.RunTest, AppFrameWork.CoilType.TPR, true, true, false);
                 this.ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.MoveCoil, AppFrameWork.CoilType.TX_BSUT, true, true, false);
 
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     {
                         // The reply to GRQ/cap must be a PTC. Its load power is compared with the
                         // SRQ/gp below.
-                        QIMsg RespMsg = this.ObjComm.objhelper.GetQImessageResponse(qiphase1.qIMsgs, mGeneralRequest, MsgDecodedEnum.Msg_Type);
+                        QIMsg RespMsg = this.ObjComm.objhelper.GetQImessageResponse(qiphase1.qIMsgs, mGeneralRequest, MsgDecodedEnum.Type);
                         if (RespMsg?.msgType == MsgType.Ptc)
                         {
                             // The SRQ/gp must be the packet right after GRQ/cap.
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     QIMsgElement reqLoad = this.ObjComm.objhelper.GetQIdecodedElement(messages.iMsgElements, MsgDecodedEnum.Rx_Requested_Load_Power);
 
                                     TestModel2.UpdateTestResult(TestResult.PASS);
-                                    TestModel2.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + reqLoad.ParamValue + " at " + StaticHelpers.FormatTime(messages.dStartTime, Units.MSEC));
+                                    TestModel2.UpdateTestDesc("Tester sent SRQ/gp data packet with Received power value is " + reqLoad.ParamValue + " at " + StaticHelpers.FormatTime(messages.dStartTime, Units.MILLI));
                                     TestModel2.UpdateTestDesc("SRQ/gp is sent next immediate to GRQ/cap packet");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(TestModel2, messages.GlobalPktIndex, messages.dStartTime, messages.dStopTime);
                                 }
@@ -116,14 +116,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                             if (messages != null)
                             {
                                 // The response is searched across the whole capture.
-                                QIMsg response = this.ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, messages, MsgDecodedEnum.Msg_Type);
+                                QIMsg response = this.ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, messages, MsgDecodedEnum.Type);
                                 if (response != null)
                                 {
                                     // End_Power_Transfer passes here, the reverse of GPX_002. Ack
                                     // now counts as a Fail. Other types leave the result unset.
                                     if (response.msgType == MsgType.End_Power_Transfer)
                                         TestModel3.UpdateTestResult(TestResult.PASS);
-                                    else if ((response.msgType == MsgType.Stop) || (response.msgType == MsgType.Error) || (response.msgType == MsgType.Ack))
+                                    else if ((response.msgType == MsgType.Stop) || (response.msgType == MsgType.QDef_Error) || (response.msgType == MsgType.ACK))
                                         TestModel3.UpdateTestResult(TestResult.FAIL);
 
                                     TestModel3.UpdateTestDesc("Response for SRQ/GP packet is " + response.msgType.ToString());
@@ -197,12 +197,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             List<StatusMessageElement> statusMsgElements = new List<StatusMessageElement>();
 
-            StatusMessageElement mElementEntry = new StatusMessageElement(MsgType.Ptc, false, (byte)1, MsgDecodedEnum.Msg_Type);
+            StatusMessageElement mElementEntry = new StatusMessageElement(MsgType.Ptc, false, (byte)1, MsgDecodedEnum.Type);
             mElementEntry.strReceivedExpData = "BSUT sent PTC data packet.";
             mElementEntry.strNotreceivedExpData = "BSUT yet to send PTC data packet, please adjust the coil!";
             statusMsgElements.Add(mElementEntry);
 
-            mElementEntry = new StatusMessageElement(MsgType.Start_Rx, false, (byte)2, MsgDecodedEnum.Msg_Type);
+            mElementEntry = new StatusMessageElement(MsgType.Start_Rx, false, (byte)2, MsgDecodedEnum.Type);
             mElementEntry.strReceivedExpData = "Tester sent packet SRQ/gp data packet.";
             mElementEntry.strNotreceivedExpData = "Tester yet to send SRQ/gp data packet, please adjust the coil!";
             statusMsgElements.Add(mElementEntry);

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                      QITestResult SRQRes = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the Response of SRQ/rcs packet", 3);
                     // The search matches a negotiation phase on an SRQ whose REQUEST field is 6,
                     // which is the injected rcs request.
-                    QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.SRQ, 6, MsgDecodedEnum.REQUEST,false);
+                    QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 6, MsgDecodedEnum.Request,false);
                     if (phase != null)
                     {
                         test.UpdateTestResult(TestResult.CPC_PARTIALLY_PASS);
@@ -88,20 +88,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         QIMsg  MathedSRQrsp = null;
                         // The GRQ with request value 49 is the anchor; the SRQ/rcs has to be the
                         // next request packet after it.
-                        QIMsg rsp = ObjComm.objhelper.GetExpectedQIMessage(phase.qIMsgs, MsgType.GRQ,MsgDecodedEnum.REQUEST, 49);
+                        QIMsg rsp = ObjComm.objhelper.GetExpectedQIMessage(phase.qIMsgs, MsgType.General_Request,MsgDecodedEnum.Request, 49);
                         // An SRQ/rp, request 4, has to exist in the phase before the ordering
                         // checks are attempted.
-                        QIMsg startSRP = ObjComm.objhelper.GetExpectedQIMessage(phase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.REQUEST, 4);
+                        QIMsg startSRP = ObjComm.objhelper.GetExpectedQIMessage(phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 4);
                         if (rsp != null)
                         {
                             if (startSRP != null)
                             {
-                                QIMsg Immediate = ObjComm.objhelper.GetImmediateQImsg(phase.qIMsgs, rsp, true, MsgDecodedEnum.REQUEST);
+                                QIMsg Immediate = ObjComm.objhelper.GetImmediateQImsg(phase.qIMsgs, rsp, true, MsgDecodedEnum.Request);
                                 // The null-conditional means a missing next packet also ends up in
                                 // the else branch, and that branch prints an empty type name.
-                                if (Immediate?.msgType == MsgType.SRQ)
+                                if (Immediate?.msgType == MsgType.Specific_Request)
                                 {
-                                    QIMsgElement srqrsp = ObjComm.objhelper.GetQIdecodedElement(Immediate.iMsgElements, MsgDecodedEnum.REQUEST);
+                                    QIMsgElement srqrsp = ObjComm.objhelper.GetQIdecodedElement(Immediate.iMsgElements, MsgDecodedEnum.Request);
                                     // Only an rcs value of 6 sets MathedSRQrsp; every other path
                                     // leaves it null, so the response check reports a missing
                                     // packet.
@@ -114,11 +114,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                         // This next-packet check runs only to confirm SRQ/rp; if
                                         // it is not an SRQ at all, the description from the rcs
                                         // match stays in place.
-                                        QIMsg Immediate1 = ObjComm.objhelper.GetImmediateQImsg(phase.qIMsgs, MathedSRQrsp, true, MsgDecodedEnum.REQUEST);
+                                        QIMsg Immediate1 = ObjComm.objhelper.GetImmediateQImsg(phase.qIMsgs, MathedSRQrsp, true, MsgDecodedEnum.Request);
 
-                                        if (Immediate1?.msgType == MsgType.SRQ)
+                                        if (Immediate1?.msgType == MsgType.Specific_Request)
                                         {
-                                            QIMsgElement srqrp = ObjComm.objhelper.GetQIdecodedElement(Immediate1.iMsgElements, MsgDecodedEnum.REQUEST);
+                                            QIMsgElement srqrp = ObjComm.objhelper.GetQIdecodedElement(Immediate1.iMsgElements, MsgDecodedEnum.Request);
                                             //Test data
 
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(SRQ,Immediate1.GlobalPktIndex,Immediate1.dStartTime,Immediate1.dStopTime);
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             var Messages = new List<StatusMessageElement>();
 
-            Messages.Add(new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.COMPLIANCE_SUCCESS,null));
+            Messages.Add(new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.COMPLIANCE_SUCCESS,null));
             Messages.Last().strReceivedExpData = "Tester sent SRQ/RCS data packet.";
             Messages.Last().strNotreceivedExpData = "Tester yet to send SRQ/RCS data packet, please adjust the coil!";
 

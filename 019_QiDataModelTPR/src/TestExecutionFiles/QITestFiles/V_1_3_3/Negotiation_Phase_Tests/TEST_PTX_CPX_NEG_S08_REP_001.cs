@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                      QITestResult SRQRes = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the Response of SRQ/rep packet", 3);
                      // The phase is matched on the SRQ_RETRY_PERIOD field being 62, not on the
                      // request type.
-                     QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.SRQ, 62, MsgDecodedEnum.SRQ_RETRY_PERIOD,false);
+                     QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 62, MsgDecodedEnum.SRQ_RETRY_PERIOD,false);
                     if (phase != null)
                     {
                         test.UpdateTestResult(TestResult.CPC_PARTIALLY_PASS);
@@ -84,14 +84,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         QIMsg MathedSRQrq = null;
                         // An SRQ with request value 2 is the anchor, and the rep packet has to be
                         // the next request after it.
-                        QIMsg rsp = ObjComm.objhelper.GetExpectedQIMessage(phase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.REQUEST, 2);
+                        QIMsg rsp = ObjComm.objhelper.GetExpectedQIMessage(phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 2);
 
                         if (rsp != null)
                         {
-                            QIMsg Immediate = ObjComm.objhelper.GetImmediateQImsg(phase.qIMsgs, rsp, true, MsgDecodedEnum.REQUEST);
-                            if (Immediate?.msgType == MsgType.SRQ)
+                            QIMsg Immediate = ObjComm.objhelper.GetImmediateQImsg(phase.qIMsgs, rsp, true, MsgDecodedEnum.Request);
+                            if (Immediate?.msgType == MsgType.Specific_Request)
                             {
-                                QIMsgElement srqrp = ObjComm.objhelper.GetQIdecodedElement(Immediate.iMsgElements, MsgDecodedEnum.REQUEST);
+                                QIMsgElement srqrp = ObjComm.objhelper.GetQIdecodedElement(Immediate.iMsgElements, MsgDecodedEnum.Request);
                                 // Only request 5 sets MathedSRQrq, and the response subtest
                                 // depends on it.
                                 if (srqrp.DecodedVal == 5)
@@ -105,13 +105,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     {
                                         SRQ.UpdateTestResult(TestResult.CPC_PARTIALLY_PASS);
                                         SRQ.UpdateTestDesc("Tester sent SRQ/rep reping value is " + retryperiod.DecodedVal 
-                                            +  " observed at " + StaticHelpers.FormatTime(MathedSRQrq.dStartTime, Units.s));
+                                            +  " observed at " + StaticHelpers.FormatTime(MathedSRQrq.dStartTime, Units.SECONDS));
 
                                     }
                                     else
                                     {
                                         SRQ.UpdateTestResult(TestResult.COMPLIANCE_INFO_INVALIDDATA);
-                                        SRQ.UpdateTestDesc("Tester unable to set SRQ/rep reping value as 62 ,at " + StaticHelpers.FormatTime(MathedSRQrq.dStartTime, Units.s));
+                                        SRQ.UpdateTestDesc("Tester unable to set SRQ/rep reping value as 62 ,at " + StaticHelpers.FormatTime(MathedSRQrq.dStartTime, Units.SECONDS));
                                     }
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(SRQ,MathedSRQrq.GlobalPktIndex, MathedSRQrq.dStartTime, MathedSRQrq.dStopTime);
                                     // These two lines run after the retry-period check and
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             var Messages = new List<StatusMessageElement>();
 
-            Messages.Add(new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.COMPLIANCE_SUCCESS,null));
+            Messages.Add(new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.COMPLIANCE_SUCCESS,null));
             Messages.Last().strReceivedExpData = "Tester sent SRQ/Rep data packet.";
             Messages.Last().strNotreceivedExpData = "Tester yet to send SRQ/Rep data packet, please adjust the coil!";
 

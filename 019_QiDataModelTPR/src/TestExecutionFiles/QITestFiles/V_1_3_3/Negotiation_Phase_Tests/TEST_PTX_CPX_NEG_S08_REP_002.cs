@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult QiRepMsgResponseCondition = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the Response of SRQ/rep packet", 3);
                 // Looks for a negotiation phase that contains a position-report request. If none
                 // is found, only the first condition is recorded, and it fails.
-                QIPhaseControl negoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, MsgType.QiRep, 0, MsgDecodedEnum.CRITERIA_FOR_POS_RPT, false);
+                QIPhaseControl negoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.QiRep, 0, MsgDecodedEnum.CRITERIA_FOR_POS_RPT, false);
 
                 if (negoPhase != null)
                 {
@@ -118,19 +118,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 {
                                     QiRepMsgInsertCondition.UpdateTestResult(TestResult.PASS);
                                     QiRepMsgInsertCondition.UpdateTestDesc("Tester sent SRQ/rep" 
-                                        + " reping value is " + Repdata.DecodedVal.ToString() + " observed at " + SrqRepMsg.dStartTime.FormatTime(Units.msec));
+                                        + " reping value is " + Repdata.DecodedVal.ToString() + " observed at " + SrqRepMsg.dStartTime.FormatTime(Units.MILLI));
                                 }
                                 else
                                 {
                                     QiRepMsgInsertCondition.UpdateTestResult(TestResult.FAIL);
                                     QiRepMsgInsertCondition.UpdateTestDesc("Tester unable to set SRQ/rep" 
-                                        + " reping value as 0" + " ,at " + SrqRepMsg.dStartTime.FormatTime(Units.msec));
+                                        + " reping value as 0" + " ,at " + SrqRepMsg.dStartTime.FormatTime(Units.MILLI));
                                 }
                                 // These later updates run whatever the criteria value was. A
                                 // failed criteria check ends up marked passed, with the
                                 // description overwritten by the last text set.
                                 QiRepMsgInsertCondition.UpdateTestDesc("Tester sent SRQ/rep" 
-                                    + " data packet at " + SrqRepMsg.dStartTime.FormatTime(Units.msec));
+                                    + " data packet at " + SrqRepMsg.dStartTime.FormatTime(Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QiRepMsgInsertCondition, SrqRepMsg.GlobalPktIndex, SrqRepMsg.dStartTime, SrqRepMsg.dStopTime);
                                 QiRepMsgInsertCondition.UpdateTestResult(TestResult.PASS);
                                 QiRepMsgInsertCondition.UpdateTestDesc("SRQ/rep is sent next immediate to SRQ/rpr packet");                                
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 {
                                     QiRepMsgResponseCondition.UpdateTestResult(TestResult.PASS);
                                 }
-                                else if (SrqRepMsgResponse.msgType == MsgType.NoResponse || SrqRepMsgResponse.msgType == MsgType.Undefined || SrqRepMsgResponse.msgType == MsgType.QiAck)
+                                else if (SrqRepMsgResponse.msgType == MsgType.NoResponse || SrqRepMsgResponse.msgType == MsgType.Unknown || SrqRepMsgResponse.msgType == MsgType.QiAck)
                                 {
                                     QiRepMsgResponseCondition.UpdateTestResult(TestResult.NotAvailable);
                                 }

@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 {
                     ReservedCondition.UpdateTestResult(TestResult.PASS);
                     ReservedCondition.UpdateTestDesc("Tester sent Reserved data packet" 
-                        + " at " + Reservedmsg.dStartTime.FormatTime(Units.msec));
+                        + " at " + Reservedmsg.dStartTime.FormatTime(Units.MILLI));
                     // The lookup is repeated only to word the description. The pass result set
                     // above stays either way.
                     QIMsg Repmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.QiRep, MsgCategory.Any, 0, Reservedmsg.iMsgInd);
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     {
                         // The reserved packet passes only when the reply is Undefined. NAK, ACK or
                         // no response is graded NotAvailable, and any other type fails.
-                        if (Responsemsg.msgType == MsgType.Undefined)
+                        if (Responsemsg.msgType == MsgType.Unknown)
                         {
                             ReservedMsgResponse.UpdateTestResult(TestResult.PASS);
                         }

@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     QIMsg prevmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, AppFrameWork.MsgType.DataPacket_1_0, AppFrameWork.MsgCategory.DataMessages_NON_IFW, 0, item.iMsgInd);
                     if (prevmsg.msgType == AppFrameWork.MsgType.DataPacket_1_0)
                     {
-                        QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(prevmsg.iMsgElements, AppFrameWork.MsgDecodedEnum.Packet_Length);
+                        QIMsgElement element = ObjComm.objhelper.GetQIdecodedElement(prevmsg.iMsgElements, AppFrameWork.MsgDecodedEnum.Length);
                         if (element?.DecodedVal == 2)
                         {
                             SRP = item;

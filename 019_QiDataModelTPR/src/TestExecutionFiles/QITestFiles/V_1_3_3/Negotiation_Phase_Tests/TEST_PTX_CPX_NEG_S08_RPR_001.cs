@@ -57,13 +57,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QiDataResultsModel.QITestResult srlrpr = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify SRQ/RPR packet", 2);
                 QiDataResultsModel.QITestResult rprResponse = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the Response of SRQ/RPR packet", 3);
                 // Matching QIPhase For negotatiation Control
-                QIPhaseControl SRP_ObjecttoValidate = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Negotiation, AppFrameWork.MsgType.DataPacket_1_0, (int)0x02, AppFrameWork.MsgDecodedEnum.Packet_Length);
+                QIPhaseControl SRP_ObjecttoValidate = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Negotiation_phase, AppFrameWork.MsgType.DataPacket_1_0, (int)0x02, AppFrameWork.MsgDecodedEnum.Length);
                 if (SRP_ObjecttoValidate != null)
                 {
                     Negotiation_phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Negotiation_phase, true);
                     // Get Matching Expected SRQ/Rpr
-                    QIMsg SRQ = ObjComm.objhelper.GetExpectedQIMessage(SRP_ObjecttoValidate.qIMsgs, AppFrameWork.MsgType.DataPacket_1_0, AppFrameWork.MsgDecodedEnum.Packet_Length, 0x02);
+                    QIMsg SRQ = ObjComm.objhelper.GetExpectedQIMessage(SRP_ObjecttoValidate.qIMsgs, AppFrameWork.MsgType.DataPacket_1_0, AppFrameWork.MsgDecodedEnum.Length, 0x02);
                     if (SRQ != null)
                     {
                         srlrpr.UpdateTestResult(TestResult.PASS);

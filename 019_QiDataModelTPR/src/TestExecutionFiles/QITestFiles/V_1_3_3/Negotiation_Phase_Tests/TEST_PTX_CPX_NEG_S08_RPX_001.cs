@@ -61,13 +61,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QiDataResultsModel.QITestResult srlrpr = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify SRQ/RP packet", 2);
                 QiDataResultsModel.QITestResult rprResponse = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the Response of SRQ/RP packet", 3);
                 // Matching QIPhase For negotatiation Control
-                QIPhaseControl SRP_ObjecttoValidate = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Negotiation, AppFrameWork.MsgType.DataPacket_1_0, (int)0x28, AppFrameWork.MsgDecodedEnum.New_Reference_Power_0);
+                QIPhaseControl SRP_ObjecttoValidate = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Negotiation_phase, AppFrameWork.MsgType.DataPacket_1_0, (int)0x28, AppFrameWork.MsgDecodedEnum.New_Reference_Power_0);
                 if (SRP_ObjecttoValidate != null)
                 {
                     Negotiation_phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Negotiation_phase, true);
                     // Get Matching Expected SRQ/Rpr
-                    QIMsg SRQ = ObjComm.objhelper.GetExpectedQIMessage(SRP_ObjecttoValidate.qIMsgs, AppFrameWork.MsgType.DataPacket_1_0, AppFrameWork.MsgDecodedEnum.Packet_Length, 0x04);
+                    QIMsg SRQ = ObjComm.objhelper.GetExpectedQIMessage(SRP_ObjecttoValidate.qIMsgs, AppFrameWork.MsgType.DataPacket_1_0, AppFrameWork.MsgDecodedEnum.Length, 0x04);
                     if (SRQ != null)
                     {
                         srlrpr.UpdateTestResult(TestResult.PASS);

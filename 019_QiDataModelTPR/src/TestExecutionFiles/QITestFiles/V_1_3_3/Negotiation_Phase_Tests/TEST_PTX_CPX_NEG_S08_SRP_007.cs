@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // The grading works only on the Phase_1 message set returned here. If it is null,
                 // negotiation was never seen with the expected messages, and only the precondition
                 // result is reported.
-                QIPhaseControl maxPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Phase_1, MsgType.SRQ);
+                QIPhaseControl maxPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Phase_1, MsgType.Specific_Request);
                 if (maxPhase != null)
                 {
                     preconditionTest.UpdateTestResult(TestResult.PASS);
@@ -162,15 +162,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // This is a presence check for at least one reserved SRQ packet. The argument
                     // 2 is passed as it stands. Without a match, the packet sequence sub-test is
                     // Blocked and the other sub-tests fall to Blocked through the NotTested sweep.
-                    FIRST_SRQ_S1 = ObjComm.objhelper.GetExpectedQIMessage(maxPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Reserved, 2);
+                    FIRST_SRQ_S1 = ObjComm.objhelper.GetExpectedQIMessage(maxPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Reserved, 2);
                     if (FIRST_SRQ_S1 != null)
                     {
                         // Each sent packet is found again by its own request value, using the
                         // header chosen in ExecuteTestcase. The chain of nested ifs means one
                         // missing packet stops the search for every later packet, and the later
                         // ones are never graded.
-                        SECOND_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Reserved, randomSrqReservedHeaders[0]);
-                        if (SECOND_SRQ_S1 != null && SECOND_SRQ_S1.msgType == MsgType.SRQ)
+                        SECOND_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Reserved, randomSrqReservedHeaders[0]);
+                        if (SECOND_SRQ_S1 != null && SECOND_SRQ_S1.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement srqReserved = ObjComm.objhelper.GetQIdecodedElement(SECOND_SRQ_S1.iMsgElements, MsgDecodedEnum.SRQ_Reserved);
                             // Request values below 7 or above 239 fall outside the reserved range
@@ -216,8 +216,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 PacketTest_1S_2.UpdateTestDesc("No response was generated for SRQ_1 packet, verify the setup and rerun");
                             }
 
-                            THIRD_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Reserved, randomSrqReservedHeaders[1]);
-                            if (THIRD_SRQ_S1 != null && THIRD_SRQ_S1.msgType == MsgType.SRQ)
+                            THIRD_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Reserved, randomSrqReservedHeaders[1]);
+                            if (THIRD_SRQ_S1 != null && THIRD_SRQ_S1.msgType == MsgType.Specific_Request)
                             {
                                 srqReserved = ObjComm.objhelper.GetQIdecodedElement(THIRD_SRQ_S1.iMsgElements, MsgDecodedEnum.SRQ_Reserved);
                                 if ((srqReserved.DecodedVal < 7) || (srqReserved.DecodedVal > 239))
@@ -250,8 +250,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 }
 
 
-                                FOURTH_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Reserved, randomSrqReservedHeaders[2]);
-                                if (FOURTH_SRQ_S1 != null && FOURTH_SRQ_S1.msgType == MsgType.SRQ)
+                                FOURTH_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Reserved, randomSrqReservedHeaders[2]);
+                                if (FOURTH_SRQ_S1 != null && FOURTH_SRQ_S1.msgType == MsgType.Specific_Request)
                                 {
                                     srqReserved = ObjComm.objhelper.GetQIdecodedElement(FOURTH_SRQ_S1.iMsgElements, MsgDecodedEnum.SRQ_Reserved);
                                     if ((srqReserved.DecodedVal < 7) || (srqReserved.DecodedVal > 239))
@@ -281,8 +281,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     }
 
 
-                                    FIFTH_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Reserved, randomSrqReservedHeaders[3]);
-                                    if (FIFTH_SRQ_S1 != null && FIFTH_SRQ_S1.msgType == MsgType.SRQ)
+                                    FIFTH_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Reserved, randomSrqReservedHeaders[3]);
+                                    if (FIFTH_SRQ_S1 != null && FIFTH_SRQ_S1.msgType == MsgType.Specific_Request)
                                     {
                                         srqReserved = ObjComm.objhelper.GetQIdecodedElement(FIFTH_SRQ_S1.iMsgElements, MsgDecodedEnum.SRQ_Reserved);
                                         if ((srqReserved.DecodedVal < 7) || (srqReserved.DecodedVal > 239))
@@ -311,8 +311,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                             PacketTest_1S_2.UpdateTestDesc("No response was generated for SRQ_4 packet, verify the setup and rerun");
                                         }
 
-                                        SIXTH_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Reserved, randomSrqPropHeaders[0]);
-                                        if (SIXTH_SRQ_S1 != null && SIXTH_SRQ_S1.msgType == MsgType.SRQ)
+                                        SIXTH_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Reserved, randomSrqPropHeaders[0]);
+                                        if (SIXTH_SRQ_S1 != null && SIXTH_SRQ_S1.msgType == MsgType.Specific_Request)
                                         {
                                             srqReserved = ObjComm.objhelper.GetQIdecodedElement(SIXTH_SRQ_S1.iMsgElements, MsgDecodedEnum.SRQ_Reserved);
                                             // SRQ_Prop packets are graded on the opposite range,
@@ -344,8 +344,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                             }
 
 
-                                            SEVENTH_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Reserved, randomSrqPropHeaders[1]);
-                                            if (SEVENTH_SRQ_S1 != null && SEVENTH_SRQ_S1.msgType == MsgType.SRQ)
+                                            SEVENTH_SRQ_S1 = ObjComm.objhelper.GetExpectedLastQIMessage(maxPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Reserved, randomSrqPropHeaders[1]);
+                                            if (SEVENTH_SRQ_S1 != null && SEVENTH_SRQ_S1.msgType == MsgType.Specific_Request)
                                             {
                                                 srqReserved = ObjComm.objhelper.GetQIdecodedElement(SEVENTH_SRQ_S1.iMsgElements, MsgDecodedEnum.SRQ_Reserved);
                                                 if (srqReserved.DecodedVal >= 240 && srqReserved.DecodedVal <= 255)
@@ -484,7 +484,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             List<StatusMessageElement> smeCustMsges = new List<StatusMessageElement>();
             // The status element expects one SRQ message from the tester, with no decoded field
             // requirement.
-            StatusMessageElement sMessages = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.None);
+            StatusMessageElement sMessages = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.NONE);
             sMessages.strReceivedExpData = "Tester sent sequence of SRQ data packets.";
             sMessages.strNotreceivedExpData = "Tester yet to send sequence of SRQ data packets, please adjust the coil!";
             smeCustMsges.Add(sMessages);

@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QITestResult qiSubTestresult_srq_en = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify SRQ/en packet", 4);
                 // 3.3 Updates
                 // Step 1: Power transfer phase verification
-                QIPhaseControl pwrTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.SRQRES, 0, MsgDecodedEnum.SRQ_en_QMgmtControl);
+                QIPhaseControl pwrTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.SRQRES, 0, MsgDecodedEnum.SRQ_en_QMgmtControl);
                 
                 // When the phase holding SRQ/en is found, the negotiation sub-test passes
                 // immediately. Later checks decide the sequence and SRQ/en sub-tests.
@@ -196,8 +196,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                         QIMsgElement z2 = ObjComm.objhelper.GetQIdecodedElement(SRQ_FSK.iMsgElements, MsgDecodedEnum.ModNomDepth);
                                         if (z1 != null && z1.DecodedVal == 0 && z2 != null && z2.DecodedVal == 0)
                                         {
-                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/fsk with polarity value as " + z1.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(SRQ_FSK.dStartTime, Units.S));
-                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/fsk with Depth value as " + z2.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(SRQ_FSK.dStartTime, Units.S));
+                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/fsk with polarity value as " + z1.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(SRQ_FSK.dStartTime, Units.SECONDS));
+                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/fsk with Depth value as " + z2.ParamValue.ToString() + " at " + StaticHelpers.FormatTime(SRQ_FSK.dStartTime, Units.SECONDS));
 
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qiSubTestresult_sequence, SRQ_FSK.GlobalPktIndex, SRQ_FSK.dStartTime, SRQ_FSK.dStopTime);
                                             // Each PROP lookup uses the header actually injected
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                 // Incomplete.
                                                 if (sreq != null && (sreq.DecodedVal >= 240) && (sreq.DecodedVal <= 255))
                                                 {
-                                                    qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/PROP with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_PROP1.dStartTime, Units.S));
+                                                    qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/PROP with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_PROP1.dStartTime, Units.SECONDS));
                                                     
                                                     SRQ_PROP2 = ObjComm.objhelper.GetExpectedLastQIMessage(pwrTransferPhase.qIMsgs, MsgType.SRQRES, MsgDecodedEnum.SRQ_en_QMgmtControl, randomSrqPropHeaders[1]);
                                                     if (SRQ_PROP2 != null && SRQ_PROP2.msgType == MsgType.SRQRES)
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                         sreq = ObjComm.objhelper.GetQIdecodedElement(SRQ_PROP2.iMsgElements, MsgDecodedEnum.SRQ_en_QMgmtControl);
                                                         if (sreq != null && (sreq.DecodedVal >= 240) && (sreq.DecodedVal <= 255))
                                                         {
-                                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/PROP with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_PROP2.dStartTime, Units.S));
+                                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/PROP with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_PROP2.dStartTime, Units.SECONDS));
 
                                                             SRQ_PROP3 = ObjComm.objhelper.GetExpectedLastQIMessage(pwrTransferPhase.qIMsgs, MsgType.SRQRES, MsgDecodedEnum.SRQ_en_QMgmtControl, randomSrqPropHeaders[2]);
                                                             if (SRQ_PROP3 != null && SRQ_PROP3.msgType == MsgType.SRQRES)
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                 sreq = ObjComm.objhelper.GetQIdecodedElement(SRQ_PROP3.iMsgElements, MsgDecodedEnum.SRQ_en_QMgmtControl);
                                                                 if (sreq != null && (sreq.DecodedVal >= 240) && (sreq.DecodedVal <= 255))
                                                                 {
-                                                                    qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/PROP with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_PROP3.dStartTime, Units.S));
+                                                                    qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/PROP with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_PROP3.dStartTime, Units.SECONDS));
                                                                     
                                                                     SRQ_PROP4 = ObjComm.objhelper.GetExpectedLastQIMessage(pwrTransferPhase.qIMsgs, MsgType.SRQRES, MsgDecodedEnum.SRQ_en_QMgmtControl, randomSrqPropHeaders[3]);
                                                                     if (SRQ_PROP4 != null && SRQ_PROP4.msgType == MsgType.SRQRES)
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                         sreq = ObjComm.objhelper.GetQIdecodedElement(SRQ_PROP4.iMsgElements, MsgDecodedEnum.SRQ_en_QMgmtControl);
                                                                         if (sreq != null && (sreq.DecodedVal >= 240) && (sreq.DecodedVal <= 255))
                                                                         {
-                                                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/PROP with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_PROP4.dStartTime, Units.S));
+                                                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/PROP with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_PROP4.dStartTime, Units.SECONDS));
 
                                                                             // SRQ/rep is expected between the fourth PROP and
                                                                             // the first reserved request. Its value is read from
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                                 QIMsgElement repsrq = ObjComm.objhelper.GetQIdecodedElement(SRQ_REP.iMsgElements, MsgDecodedEnum.SRQ_rep);
                                                                                 if (repsrq != null && repsrq.DecodedVal == 5)
                                                                                 {
-                                                                                    qiSubTestresult_sequence.UpdateTestDesc("Received SRQ/rep with request as 0x" + repsrq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_REP.dStartTime, Units.S));
+                                                                                    qiSubTestresult_sequence.UpdateTestDesc("Received SRQ/rep with request as 0x" + repsrq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_REP.dStartTime, Units.SECONDS));
 
                                                                                     SRQ_RESVD1 = ObjComm.objhelper.GetExpectedLastQIMessage(pwrTransferPhase.qIMsgs, MsgType.SRQRES, MsgDecodedEnum.SRQ_en_QMgmtControl, randomSrqReservedHeaders[0]);
                                                                                     if (SRQ_RESVD1 != null && SRQ_RESVD1.msgType == MsgType.SRQRES)
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                                         // proprietary range.
                                                                                         if (sreq != null && (sreq.DecodedVal > 6) && (sreq.DecodedVal < 240))
                                                                                         {
-                                                                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/reserved with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_RESVD1.dStartTime, Units.S));
+                                                                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/reserved with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_RESVD1.dStartTime, Units.SECONDS));
 
                                                                                             SRQ_RESVD2 = ObjComm.objhelper.GetExpectedLastQIMessage(pwrTransferPhase.qIMsgs, MsgType.SRQRES, MsgDecodedEnum.SRQ_en_QMgmtControl, randomSrqReservedHeaders[1]);
                                                                                             if (SRQ_RESVD2 != null && SRQ_RESVD2.msgType == MsgType.SRQRES)
@@ -275,7 +275,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                                                 sreq = ObjComm.objhelper.GetQIdecodedElement(SRQ_RESVD2.iMsgElements, MsgDecodedEnum.SRQ_en_QMgmtControl);
                                                                                                 if (sreq != null && (sreq.DecodedVal > 6) && (sreq.DecodedVal < 240))
                                                                                                 {
-                                                                                                    qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/reserved with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_RESVD2.dStartTime, Units.S));
+                                                                                                    qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/reserved with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_RESVD2.dStartTime, Units.SECONDS));
 
                                                                                                     SRQ_RESVD3 = ObjComm.objhelper.GetExpectedLastQIMessage(pwrTransferPhase.qIMsgs, MsgType.SRQRES, MsgDecodedEnum.SRQ_en_QMgmtControl, randomSrqReservedHeaders[2]);
                                                                                                     if (SRQ_RESVD3 != null && SRQ_RESVD3.msgType == MsgType.SRQRES)
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                                                         sreq = ObjComm.objhelper.GetQIdecodedElement(SRQ_RESVD3.iMsgElements, MsgDecodedEnum.SRQ_en_QMgmtControl);
                                                                                                         if (sreq != null && (sreq.DecodedVal > 6) && (sreq.DecodedVal < 240))
                                                                                                         {
-                                                                                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/reserved with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_RESVD3.dStartTime, Units.S));
+                                                                                                            qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/reserved with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_RESVD3.dStartTime, Units.SECONDS));
 
                                                                                                             SRQ_RESVD4 = ObjComm.objhelper.GetExpectedLastQIMessage(pwrTransferPhase.qIMsgs, MsgType.SRQRES, MsgDecodedEnum.SRQ_en_QMgmtControl, randomSrqReservedHeaders[3]);
                                                                                                             if (SRQ_RESVD4 != null && SRQ_RESVD4.msgType == MsgType.SRQRES)
@@ -293,7 +293,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                                                                 sreq = ObjComm.objhelper.GetQIdecodedElement(SRQ_RESVD4.iMsgElements, MsgDecodedEnum.SRQ_en_QMgmtControl);
                                                                                                                 if (sreq != null && (sreq.DecodedVal > 6) && (sreq.DecodedVal < 240))
                                                                                                                 {
-                                                                                                                    qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/reserved with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_RESVD4.dStartTime, Units.S));
+                                                                                                                    qiSubTestresult_sequence.UpdateTestDesc("Tester sent SRQ/reserved with request as 0x" + sreq.ParamValue.ToString("X") + " observed at " + StaticHelpers.FormatTime(SRQ_RESVD4.dStartTime, Units.SECONDS));
                                                                                                                     // Pass is only reached when all ten requests were
                                                                                                                     // found in order with values in range. Every earlier
                                                                                                                     // break leaves Incomplete with a message naming the
@@ -476,13 +476,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                         // A later message can overwrite an earlier result, so the
                                         // final verdict follows the last request examined.
                                         qiSubTestresult_sequence.UpdateTestResult(TestResult.FAIL); //Q11 Pass ->Fail
-                                        qiSubTestresult_sequence.UpdateTestDesc("Response obtained for SRQ packet is " + response.msgType + " at " + StaticHelpers.FormatTime(msg.dStartTime, Units.S));
+                                        qiSubTestresult_sequence.UpdateTestDesc("Response obtained for SRQ packet is " + response.msgType + " at " + StaticHelpers.FormatTime(msg.dStartTime, Units.SECONDS));
                                         break;
                                     }
                                     else
                                     {
                                         QIMsgElement sreq = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.SRQ_en_QMgmtControl);
-                                        qiSubTestresult_sequence.UpdateTestDesc("Response for SRQ packet with request as 0x" + sreq.ParamValue.ToString("X") + " is " + response.msgType + " at " + StaticHelpers.FormatTime(msg.dStartTime, Units.S));
+                                        qiSubTestresult_sequence.UpdateTestDesc("Response for SRQ packet with request as 0x" + sreq.ParamValue.ToString("X") + " is " + response.msgType + " at " + StaticHelpers.FormatTime(msg.dStartTime, Units.SECONDS));
                                         // The delay runs from the end of the request to the start
                                         // of the response. For example, a stop at 1.200 s and a
                                         // response at 1.215 s give 0.015 s.
@@ -491,11 +491,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                             qiSubTestresult_sequence.UpdateTestResult(TestResult.PASS);
                                         else
                                             qiSubTestresult_sequence.UpdateTestResult(TestResult.FAIL);
-                                        qiSubTestresult_sequence.UpdateTestDesc("T_response for SRQ packet is " + StaticHelpers.FormatTime(load_modulation_delay, Units.S) + " at " + StaticHelpers.FormatTime(msg.dStartTime, Units.S));
+                                        qiSubTestresult_sequence.UpdateTestDesc("T_response for SRQ packet is " + StaticHelpers.FormatTime(load_modulation_delay, Units.SECONDS) + " at " + StaticHelpers.FormatTime(msg.dStartTime, Units.SECONDS));
 
                                         // The delay is stored as milliseconds: 0.015 s is recorded
                                         // as 15.
-                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TEST_PTX_CPX_NEG_002_SRQ_Response_Delay, response?.dStartTime.ToString(), load_modulation_delay * 1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.TEST_PTX_CPX_NEG_002_SRQ_Response_Delay, response?.dStartTime.ToString(), load_modulation_delay * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                                     }
                                 }
                                 else

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // The ProprietaryID match value 0x4F725C must equal the bytes appended in
                 // ExecuteTestcase.
                 var Negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(
-                     qIvalidationhelper.QIPhaseControl, Phase_Type.NEG, MsgType.Negotiation_WPID_hi_Req_Ack, 0x4f725c, MsgDecodedEnum.ProprietaryID, false);
+                     qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Negotiation_WPID_hi_Req_Ack, 0x4f725c, MsgDecodedEnum.ProprietaryID, false);
                 if (Negphase != null)
                 {
                     negotiationphase.UpdateTestResult(TestResult.PASS);
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     case MsgType.Negotiation_User_Select_Req_Chg_WPID_hi_WAck:
                                         responeWPIDHI.UpdateTestResult(TestResult.PASS);
                                         break;
-                                    case MsgType.Power_Transmitter_ID:
+                                    case MsgType.Power_Transmitter_Identification:
                                     case MsgType.Power_Transmitter_Capability:
                                     case MsgType.Negotiation_User_Select_Req_Chg_WPID_lo_WAck:
                                         responeWPIDHI.UpdateTestResult(TestResult.INCOMPLETE);

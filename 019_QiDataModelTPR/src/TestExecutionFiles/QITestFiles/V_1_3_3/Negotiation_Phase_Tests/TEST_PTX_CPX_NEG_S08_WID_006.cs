@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // Matches the hi/lo request type with ProprietaryID 0x4F725C. This value must stay
                 // in step with the bytes appended in ExecuteTestcase.
                 var Negphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(
-                     qIvalidationhelper.QIPhaseControl, Phase_Type.NEG, MsgType.Negotiation_WPID_hi_lo_Req_Ack, 0x4f725c, MsgDecodedEnum.ProprietaryID, false);
+                     qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Negotiation_WPID_hi_lo_Req_Ack, 0x4f725c, MsgDecodedEnum.ProprietaryID, false);
                 if (Negphase != null)
                 {
                     negotiationphase.UpdateTestResult(TestResult.PASS);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     case MsgType.Negotiation_User_Select_Req_Chg_WPID_hi_WAck:
                                         responeWPIDHI.UpdateTestResult(TestResult.PASS);
                                         break;
-                                    case MsgType.Power_Transmitter_ID:
+                                    case MsgType.Power_Transmitter_Identification:
                                     case MsgType.Power_Transmitter_Capability:
                                     case MsgType.Negotiation_User_Select_Req_Chg_WPID_lo_WAck:
                                         responeWPIDHI.UpdateTestResult(TestResult.INCOMPLETE);

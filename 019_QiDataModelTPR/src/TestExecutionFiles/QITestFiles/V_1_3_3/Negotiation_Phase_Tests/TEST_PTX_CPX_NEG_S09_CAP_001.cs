@@ -116,13 +116,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Looks for a negotiation phase holding the capability request (GRQ with 0x31);
                 // null here aborts the whole check.
-                var phaseNegotiation = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.GRQ, 0x31, MsgDecodedEnum.REQ_PKT);
+                var phaseNegotiation = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.General_Request, 0x31, MsgDecodedEnum.Request);
 
                 if (phaseNegotiation != null)
                 {
                     negPhaseResult1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(negPhaseResult1);
-                    var fCMsg = ObjComm.objhelper.GetExpectedQIMessage(phaseNegotiation.qIMsgs, MsgType.GRQ, MsgDecodedEnum.REQ_PKT, 0x31);
+                    var fCMsg = ObjComm.objhelper.GetExpectedQIMessage(phaseNegotiation.qIMsgs, MsgType.General_Request, MsgDecodedEnum.Request, 0x31);
 
                     if (fCMsg != null)
                     {
@@ -353,7 +353,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             List<StatusMessageElement> ObjstatusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement strMsgs1 = new StatusMessageElement(MsgType.CFG, false, 0x1, MsgDecodedEnum.QI_PROTOCOL);
+            StatusMessageElement strMsgs1 = new StatusMessageElement(MsgType.Configuration, false, 0x1, MsgDecodedEnum.QI_PROTOCOL);
 
             strMsgs1.strReceivedExpData = "Tester sent configuration data packet.";
             strMsgs1.strNotreceivedExpData = "Tester yet to send configuraton data packet, please adjust the coil!";

@@ -15,7 +15,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public override bool ExecuteTestcase()
         {
             bool bReturn = false;
-            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, MsgType.SRQ);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, MsgType.Specific_Request);
 
             if (testCase.TestResultObject.m_IsSelected)
             {
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIMsg objQIMsg = null;
                 // Several GRQ packets may be captured; the first that is null and follows a
                 // power-class SRQ-rpr is chosen.
-                List<QIMsg> lstGRQMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.GRQ);
+                List<QIMsg> lstGRQMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request);
                 foreach (QIMsg msg in lstGRQMsgs)
                 {
                     QIMsgElement qIdecodedMsgEle = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.CMD);
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     {
 
                         // The reply is matched on the DATA element of the chosen GRQ packet.
-                        QIMsg Response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, objQIMsg, MsgDecodedEnum.DATA);
+                        QIMsg Response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, objQIMsg, MsgDecodedEnum.Data);
                         if (Response != null)
                         {
                             // For this request a NACK is the only passing reply; any other reply
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusmsgs = new List<StatusMessageElement>();
-            StatusMessageElement objSMele = new StatusMessageElement(MsgType.GRQ, false, (int)ValidationStep.One, MsgDecodedEnum.DATA);
+            StatusMessageElement objSMele = new StatusMessageElement(MsgType.General_Request, false, (int)ValidationStep.One, MsgDecodedEnum.Data);
             objSMele.strReceivedExpData = $"Tester sent GRQ/null data packet.";
             objSMele.strNotreceivedExpData = "Tester yet to send GRQ/null data packet, please adjust the coil!";
             lstStatusmsgs.Add(objSMele);

@@ -15,7 +15,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public override bool ExecuteTestcase()
         {
             bool bReturn = false;
-            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, MsgType.SRQ);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, MsgType.Specific_Request);
 
             if (testCase.TestResultObject.m_IsSelected)
             {
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 QIMsg objQIMsg = null;
                 // Only GRQ packets are considered; the command element then narrows them to id.
-                List<QIMsg> lstGRQMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.GRQ);
+                List<QIMsg> lstGRQMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request);
                 foreach (QIMsg msg in lstGRQMsgs)
                 {
                     QIMsgElement qIdecodedMsgEle = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.CMD);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     {
 
                         // The response is taken from the DATA element of the chosen packet.
-                        QIMsg Response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, objQIMsg, MsgDecodedEnum.DATA);
+                        QIMsg Response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, objQIMsg, MsgDecodedEnum.Data);
                         if (Response != null)
                         {
                             // Only a DATA reply passes for an identification request.
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusmsgs = new List<StatusMessageElement>();
-            StatusMessageElement objSMele = new StatusMessageElement(MsgType.GRQ, false, (int)ValidationStep.One, MsgDecodedEnum.DATA);
+            StatusMessageElement objSMele = new StatusMessageElement(MsgType.General_Request, false, (int)ValidationStep.One, MsgDecodedEnum.Data);
             objSMele.strReceivedExpData = $"Tester sent GRQ/ID data packet.";
             objSMele.strNotreceivedExpData = "Tester yet to send GRQ/ID data packet, please adjust the coil!";
             lstStatusmsgs.Add(objSMele);

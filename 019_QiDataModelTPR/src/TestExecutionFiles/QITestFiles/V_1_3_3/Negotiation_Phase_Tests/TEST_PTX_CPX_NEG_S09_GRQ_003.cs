@@ -15,7 +15,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public override bool ExecuteTestcase()
         {
             bool bReturn = false;
-            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, MsgType.SRQ);
+            ObjComm.Start_Service(testCase.TestId.ToString(), null, false, MsgType.Specific_Request);
 
             if (testCase.TestResultObject.m_IsSelected)
             {
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIMsg objQIMsg = null;
                 // All captured GRQ packets are scanned in order; the loop stops at the first
                 // match.
-                List<QIMsg> lstGRQMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.GRQ);
+                List<QIMsg> lstGRQMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request);
                 foreach (QIMsg msg in lstGRQMsgs)
                 {
                     QIMsgElement qIdecodedMsgEle = ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.CMD);
@@ -122,12 +122,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                         // The reply is looked up against the DATA element of the chosen GRQ
                         // packet.
-                        QIMsg Response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, objQIMsg, MsgDecodedEnum.DATA);
+                        QIMsg Response = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, objQIMsg, MsgDecodedEnum.Data);
                         if (Response != null)
                         {
                             // A CAP packet is the only reply that passes; NACK or anything else
                             // fails.
-                            if (Response.msgType == MsgType.CAP)
+                            if (Response.msgType == MsgType.Power_Transmitter_Capability)
                                 qiSubStep2Result.UpdateTestResult(TestResult.PASS);
                             else
                                 qiSubStep2Result.UpdateTestResult(TestResult.FAIL);
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusmsgs = new List<StatusMessageElement>();
-            StatusMessageElement objSMele = new StatusMessageElement(MsgType.GRQ, false, (int)ValidationStep.One, MsgDecodedEnum.DATA);
+            StatusMessageElement objSMele = new StatusMessageElement(MsgType.General_Request, false, (int)ValidationStep.One, MsgDecodedEnum.Data);
             objSMele.strReceivedExpData = $"Tester sent GRQ/CAP data packet.";
             objSMele.strNotreceivedExpData = "Tester yet to send GRQ/CAP data packet, please adjust the coil!";
             lstStatusmsgs.Add(objSMele);

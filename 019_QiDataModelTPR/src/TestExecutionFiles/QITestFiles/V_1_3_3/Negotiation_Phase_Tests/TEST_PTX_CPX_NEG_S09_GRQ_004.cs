@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // Blocks until the GRQ status message is seen or the two-minute delay runs out;
                 // the captured messages are stored whether or not it was seen.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.QiPower));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.QiPower));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             // Always returns false; the verdict is written during validation.
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // Scans every captured GRQ in order and keeps the first whose test case is 1 and
                 // whose preceding SRQ decodes to test case 2; later GRQs are ignored once one
                 // matches.
-                List<QIMsg> qIRxmsgs = qIvalidationhelper.qIMsgs.FindAll(x => (x.msgType == MsgType.GRQ));
+                List<QIMsg> qIRxmsgs = qIvalidationhelper.qIMsgs.FindAll(x => (x.msgType == MsgType.General_Request));
                 foreach (QIMsg qIMsg in qIRxmsgs)
                 {
                     QIMsgElement msgelement = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.TestCase);
@@ -83,8 +83,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (msgelement.DecodedVal == 1)
                     {
                         // Check for Negotiation Group and SRQ packet (Rep)
-                        QIMsg qIRxmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.SRQ, MsgCategory.Rx, 0, qIMsg.iMsgInd);
-                        if (qIRxmsg != null && qIRxmsg.msgType == MsgType.SRQ)
+                        QIMsg qIRxmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Specific_Request, MsgCategory.Rx, 0, qIMsg.iMsgInd);
+                        if (qIRxmsg != null && qIRxmsg.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement decodedElement = ObjComm.objhelper.GetQIdecodedElement(qIRxmsg.iMsgElements, MsgDecodedEnum.TestCase);
                             if (decodedElement != null && decodedElement.DecodedVal == 2)
@@ -98,13 +98,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 if (qIMsg_GRQ_Pkt != null)
                 {
                     qITest_GRQ_Pkt.UpdateTestResult(TestResult.PASS);
-                    qITest_GRQ_Pkt.UpdateTestDesc("Tester sent GRQ data packet at " + StaticHelpers.FormatTime(qIMsg_GRQ_Pkt.dStartTime, Units.msec));
+                    qITest_GRQ_Pkt.UpdateTestDesc("Tester sent GRQ data packet at " + StaticHelpers.FormatTime(qIMsg_GRQ_Pkt.dStartTime, Units.MILLI));
 
                     /* get previous message of GRQ packet */
-                    QIMsg qIMsg_SRQ = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.SRQ, MsgCategory.Rx, 0, qIMsg_GRQ_Pkt.iMsgInd);
+                    QIMsg qIMsg_SRQ = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Specific_Request, MsgCategory.Rx, 0, qIMsg_GRQ_Pkt.iMsgInd);
                     // The earlier SRQ search found this same SRQ, so this branch only changes the
                     // description, never the result.
-                    if (qIMsg_SRQ.msgType == MsgType.SRQ)
+                    if (qIMsg_SRQ.msgType == MsgType.Specific_Request)
                         qITest_GRQ_Pkt.UpdateTestDesc("GRQ data packet is sent next immediate to SRQ/rpr packet");
                     else
                         qITest_GRQ_Pkt.UpdateTestDesc("GRQ data packet is not sent next immediate to SRQ/rpr packet");
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
             // Watches for one GRQ and uses ARQ as the expected reply for the live status shown
             // during capture.
-            StatusMessageElement s_msg1 = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.ARQ);
+            StatusMessageElement s_msg1 = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.ARQ);
             s_msg1.strReceivedExpData = "Tester sent GRQ/null data packet.";
             s_msg1.strNotreceivedExpData = "Tester yet to send GRQ/null data packet, please adjust the coil!";
             l_statusmsgs.Add(s_msg1);

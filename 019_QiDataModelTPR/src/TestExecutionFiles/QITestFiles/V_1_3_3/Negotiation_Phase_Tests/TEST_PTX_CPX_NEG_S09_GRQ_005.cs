@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 ObjComm.Pol_UserInteractions(TestAction.Attach, CoilType.NullMode);
                 ObjComm.Pol_UserInteractions(TestAction.Detach, CoilType.QiPower);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.QiPower));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.QiPower));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             // Always returns false; the verdict is written during validation.
@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Keeps the first GRQ with test case 2 whose preceding SRQ also decodes to test
                 // case 2.
-                List<QIMsg> qIRxmsgs = qIvalidationhelper.qIMsgs.FindAll(x => (x.msgType == MsgType.GRQ));
+                List<QIMsg> qIRxmsgs = qIvalidationhelper.qIMsgs.FindAll(x => (x.msgType == MsgType.General_Request));
                 foreach (QIMsg qIMsg in qIRxmsgs)
                 {
                     QIMsgElement msgelement = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.TestCase);
@@ -73,8 +73,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (msgelement.DecodedVal == 2)
                     {
                         // Check for Negotiation Group and SRQ packet (Rep)
-                        QIMsg qIRxmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.SRQ, MsgCategory.Rx, 0, qIMsg.iMsgInd);
-                        if (qIRxmsg != null && qIRxmsg.msgType == MsgType.SRQ)
+                        QIMsg qIRxmsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Specific_Request, MsgCategory.Rx, 0, qIMsg.iMsgInd);
+                        if (qIRxmsg != null && qIRxmsg.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement decodedElement = ObjComm.objhelper.GetQIdecodedElement(qIRxmsg.iMsgElements, MsgDecodedEnum.TestCase);
                             if (decodedElement != null && decodedElement.DecodedVal == 2)
@@ -88,13 +88,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 if (qIMsg_GRQ_Pkt != null)
                 {
                     qITest_GRQ_Pkt.UpdateTestResult(TestResult.PASS);
-                    qITest_GRQ_Pkt.UpdateTestDesc("Tester sent GRQ data packet at " + StaticHelpers.FormatTime(qIMsg_GRQ_Pkt.dStartTime, Units.msec));
+                    qITest_GRQ_Pkt.UpdateTestDesc("Tester sent GRQ data packet at " + StaticHelpers.FormatTime(qIMsg_GRQ_Pkt.dStartTime, Units.MILLI));
 
                     /* get previous message of GRQ packet */
-                    QIMsg qIMsg_SRQ = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.SRQ, MsgCategory.Rx, 0, qIMsg_GRQ_Pkt.iMsgInd);
+                    QIMsg qIMsg_SRQ = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Specific_Request, MsgCategory.Rx, 0, qIMsg_GRQ_Pkt.iMsgInd);
                     // The earlier SRQ search found this same SRQ, so this branch only changes the
                     // description.
-                    if (qIMsg_SRQ.msgType == MsgType.SRQ)
+                    if (qIMsg_SRQ.msgType == MsgType.Specific_Request)
                         qITest_GRQ_Pkt.UpdateTestDesc("GRQ data packet is sent next immediate to SRQ/rpr packet");
                     else
                         qITest_GRQ_Pkt.UpdateTestDesc("GRQ data packet is not sent next immediate to SRQ/rpr packet");
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             List<StatusMessageElement> l_statusmsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement s_msg1 = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.ARQ);
+            StatusMessageElement s_msg1 = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.ARQ);
             s_msg1.strReceivedExpData = "Tester sent GRQ/null data packet.";
             s_msg1.strNotreceivedExpData = "Tester yet to send GRQ/null data packet, please adjust the coil!";
             l_statusmsgs.Add(s_msg1);

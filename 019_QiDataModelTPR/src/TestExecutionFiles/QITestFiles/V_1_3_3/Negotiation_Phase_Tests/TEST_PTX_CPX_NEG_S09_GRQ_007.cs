@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QiDataResultsModel.QITestResult responseBasedTest = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + TestcaseMappingProperties.TestID_StartProcedure + TestcaseMappingProperties.TestID_ResponseVerification, 2);
                 // Considers every captured general request. The first one that meets both checks
                 // below is used and later ones are ignored.
-                var QIMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.GENERAL_REQUEST_PKT);
+                var QIMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request);
                 QIMsg generalRequestConfigMsg = null;
                 foreach (var QIMsg in QIMsgs)
                 {
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMgs = new List<StatusMessageElement>();
-            StatusMessageElement statusMg = new StatusMessageElement(MsgType.GENERAL_REQUEST_PKT, false, 1, MsgDecodedEnum.ALERT_RESPONSE);
+            StatusMessageElement statusMg = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.ALERT_RESPONSE);
             statusMg.strReceivedExpData = "Tester sent GRQ/null data packet.";
             statusMg.strNotreceivedExpData = "Tester yet to send GRQ/null data packet, please adjust the coil!";
             statusMgs.Add(statusMg);

@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QiDataResultsModel.QITestResult responseBasedTest = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + TestcaseMappingProperties.TestID_StartProcedure + TestcaseMappingProperties.TestID_ResponseVerification, 2);
                 // The first message element must equal the unsupported byte that was sent. Other
                 // general requests in the capture do not count.
-                var QIMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.GENERAL_REQUEST_PKT && x.iMsgElements[0].ParamValue == executedUnsupportedPropByte);
+                var QIMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == executedUnsupportedPropByte);
                 QIMsg generalRequestConfigMsg = null;
                 foreach (var QIMsg in QIMsgs)
                 {

@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 //General Requirements Qi Spec R1.0:  2nd Test
                 QiDataResultsModel.QITestResult responseBasedTest = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + TestcaseMappingProperties.TestID_StartProcedure + TestcaseMappingProperties.TestID_ResponseVerification, 2);
                 // Only requests whose first element carries the byte that was sent are considered.
-                var QIMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.GENERAL_REQUEST_PKT && x.iMsgElements[0].ParamValue == executedUnsupportedProp);
+                var QIMsgs = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request && x.iMsgElements[0].ParamValue == executedUnsupportedProp);
                 QIMsg generalRequestConfigMsg = null;
                 foreach (var QIMsg in QIMsgs)
                 {

@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 QIMsg message = null;
 
                 //Verify whether GRQ/xcap packet is sent 
-                var GRQMessages = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.GeneralRequest);
+                var GRQMessages = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request);
                 // Only the first GRQ with request 0x32 whose preceding renegotiation response has
                 // request 0x02 is taken; earlier GRQs that fail either check are passed over.
                 foreach (var msg in GRQMessages)
@@ -135,7 +135,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (XCAPmessage != null)
                         {
                             // Any reply other than XCAP is a Fail; no reply at all is Incomplete.
-                            if (XCAPmessage.msgType == MsgType.XCAP)
+                            if (XCAPmessage.msgType == MsgType.Power_Transmitter_Extended_Capability)
                                 qITestResultcapability.UpdateTestResult(TestResult.PASS);
                             else
                                 qITestResultcapability.UpdateTestResult(TestResult.FAIL);
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             // The wait ends after one GeneralRequest, of any request value.
-            StatusMessageElement element_1 = new StatusMessageElement(MsgType.GeneralRequest , false, 1, MsgDecodedEnum.NA);
+            StatusMessageElement element_1 = new StatusMessageElement(MsgType.General_Request , false, 1, MsgDecodedEnum.NA);
             element_1.strReceivedExpData = "Tester sent GRQ/xcap data packet.";
             element_1.strNotreceivedExpData = "Tester yet to send GRQ/xcap data packet, please adjust the coil!";
 

@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                 // Finds the negotiation phase that holds a GRQ packet with the id request; null
                 // means the tester's request was never seen.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Neg, MsgType.QPPMessage, (int)GRQ.v_1_3.id, MsgDecodedEnum.GRQPacket, false);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.QPPMessage, (int)GRQ.v_1_3.id, MsgDecodedEnum.GRQPacket, false);
                 if (qIPhaseControl != null)
                 {
                     tcquestion_results.UpdateTestResult(TestResult.PASS);
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                  // This assumes the decoder always yields a MajorVersion element.
                                  // If it is null, the exception is caught and the result for this
                                  // subtest is never added.
-                                 QIMsgElement iMsgElement = ObjComm.objhelper.GetQIdecodedElement(qImsg.iMsgElements, MsgDecodedEnum.MajorVersion);
+                                 QIMsgElement iMsgElement = ObjComm.objhelper.GetQIdecodedElement(qImsg.iMsgElements, MsgDecodedEnum.Major_Version);
                                  // The result is overwritten by each check that follows, so a
                                  // major-version fail is lost if the later minor-version or
                                  // manufacturer-code check passes. The same applies to the
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                                 qESubSubtestResult.UpdateTestDesc("Major version of Power Transmitter identification packet is " + iMsgElement.DecodedVal.ToString() +" Expected is 1", -1);
 
-                                iMsgElement = ObjComm.objhelper.GetQIdecodedElement(qImsg.iMsgElements, MsgDecodedEnum.MinorVersion);
+                                iMsgElement = ObjComm.objhelper.GetQIdecodedElement(qImsg.iMsgElements, MsgDecodedEnum.Minor_Version);
                                 if (iMsgElement.ParamValue == 3)
                                     qESubSubtestResult.UpdateTestResult(TestResult.PASS);
                                 else 

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // The phase with the most messages of the negotiation type, keyed on SRQ, is
                 // picked. A null result means no such phase was captured, and the whole check
                 // fails at the outer else.
-                QIPhaseControl qiphasecontrol = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Negotiation_Phase, MsgType.SRQ);              
+                QIPhaseControl qiphasecontrol = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Negotiation_phase, MsgType.Specific_Request);              
                 if (qiphasecontrol != null)
                 {
                     qISRQID.UpdateTestResult(TestResult.PASS);
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (qiphasecontrol.qIMsgs.Count >= 18)  
                     {
                         // get similar packets i.e, GRQ/[id/null/prop1/prop2/reservedX]
-                        List<QIMsg> qIMsgsSimilarGRQ = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiphasecontrol.qIMsgs, MsgType.GRQ);
+                        List<QIMsg> qIMsgsSimilarGRQ = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiphasecontrol.qIMsgs, MsgType.General_Request);
                         // This list collects only the GRQs matched in the chain below. If the
                         // chain stops early, the response-time loop still runs, but only over the
                         // packets found up to that point.
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         if (qIMsgsSimilarGRQ.Count >= 8)
                         {
                             // verify packet sequence i.e, SRQ/rpr-GRQ/id-GRQ/null-GRQ/prop-GRQ/prop-GRQ/reserved-GRQ/reserved-GRQ/reserved-GRQ/reserved
-                            QIMsg qiSRQprofiles = ObjComm.objhelper.GetExpectedQIMessage(qiphasecontrol.qIMsgs, MsgType.SRQ, MsgDecodedEnum.requestedData, 0x02);
+                            QIMsg qiSRQprofiles = ObjComm.objhelper.GetExpectedQIMessage(qiphasecontrol.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.requestedData, 0x02);
                             QIMsg qigrqid = null;
                             QIMsg qigrqnull = null;
                             QIMsg qigrqprofile1 = null;
@@ -149,8 +149,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                 // matches, with -1 passed as the final argument. If a header
                                 // appears more than once, the later packet is the one validated
                                 // and timed.
-                                QIMsg lastqigrqid = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.GRQ, MsgDecodedEnum.requestedData, 0x30, -1);
-                                if (lastqigrqid != null && lastqigrqid.msgType == MsgType.GRQ)
+                                QIMsg lastqigrqid = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.General_Request, MsgDecodedEnum.requestedData, 0x30, -1);
+                                if (lastqigrqid != null && lastqigrqid.msgType == MsgType.General_Request)
                                 {
                                     QIMsgElement iMsgElementsgrqReq = ObjComm.objhelper.GetQIdecodedElement(lastqigrqid.iMsgElements, MsgDecodedEnum.requestedData);
                                     // The decoded requestedData is read and compared again after
@@ -168,8 +168,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                         // from the previous match onward. Only the descriptions
                                         // state which packet came next; the order itself is not
                                         // compared.
-                                        QIMsg lastqigrqNull = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.GRQ, MsgDecodedEnum.requestedData, 0x00, -1);
-                                        if (lastqigrqNull != null && lastqigrqNull.msgType == MsgType.GRQ)
+                                        QIMsg lastqigrqNull = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.General_Request, MsgDecodedEnum.requestedData, 0x00, -1);
+                                        if (lastqigrqNull != null && lastqigrqNull.msgType == MsgType.General_Request)
                                         {
                                             iMsgElementsgrqReq = ObjComm.objhelper.GetQIdecodedElement(lastqigrqNull.iMsgElements, MsgDecodedEnum.requestedData);
                                             if (iMsgElementsgrqReq != null && iMsgElementsgrqReq.DecodedVal == 0x00)
@@ -181,8 +181,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                 // The proprietary and reserved lookups use the
                                                 // random headers chosen during execution, in the
                                                 // same order they were queued.
-                                                QIMsg lastqigrqProd1 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.GRQ, MsgDecodedEnum.requestedData, randomGrqPropHeaders[0], -1);
-                                                if (lastqigrqProd1 != null && lastqigrqProd1.msgType == MsgType.GRQ)
+                                                QIMsg lastqigrqProd1 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.General_Request, MsgDecodedEnum.requestedData, randomGrqPropHeaders[0], -1);
+                                                if (lastqigrqProd1 != null && lastqigrqProd1.msgType == MsgType.General_Request)
                                                 {
                                                     iMsgElementsgrqReq = ObjComm.objhelper.GetQIdecodedElement(lastqigrqProd1.iMsgElements, MsgDecodedEnum.requestedData);
                                                     if (iMsgElementsgrqReq != null && iMsgElementsgrqReq.DecodedVal == randomGrqPropHeaders[0])
@@ -191,8 +191,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                         qigrqprofile1 = lastqigrqProd1;
                                                         qIGRQseqTest.UpdateTestDesc("Tester sent GRQ/Prop1 data packet at " + StaticHelpers.FormatTime(qigrqprofile1.dStartTime, Units.Timestamp));
                                                         qIGRQseqTest.UpdateTestDesc("GRQ/prop1 is sent next immediate to GRQ/null");
-                                                        QIMsg lastqigrqProd2 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.GRQ, MsgDecodedEnum.requestedData, randomGrqPropHeaders[1], -1);
-                                                        if (lastqigrqProd2 != null && lastqigrqProd2.msgType == MsgType.GRQ)
+                                                        QIMsg lastqigrqProd2 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.General_Request, MsgDecodedEnum.requestedData, randomGrqPropHeaders[1], -1);
+                                                        if (lastqigrqProd2 != null && lastqigrqProd2.msgType == MsgType.General_Request)
                                                         {
                                                             iMsgElementsgrqReq = ObjComm.objhelper.GetQIdecodedElement(lastqigrqProd2.iMsgElements, MsgDecodedEnum.requestedData);
                                                             if (iMsgElementsgrqReq != null && iMsgElementsgrqReq.DecodedVal == randomGrqPropHeaders[1])
@@ -202,8 +202,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                 qIGRQseqTest.UpdateTestDesc("Tester sent GRQ/Prop2 data packet at " + StaticHelpers.FormatTime(qigrqprofile2.dStartTime, Units.Timestamp));
                                                                 qIGRQseqTest.UpdateTestDesc("GRQ/prop2 is sent next immediate to GRQ/prop1");
 
-                                                                QIMsg lastqigrqReserved1 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.GRQ, MsgDecodedEnum.requestedData, randomGrqReservedHeaders[0], -1);
-                                                                if (lastqigrqReserved1 != null && lastqigrqReserved1.msgType == MsgType.GRQ)
+                                                                QIMsg lastqigrqReserved1 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.General_Request, MsgDecodedEnum.requestedData, randomGrqReservedHeaders[0], -1);
+                                                                if (lastqigrqReserved1 != null && lastqigrqReserved1.msgType == MsgType.General_Request)
                                                                 {
                                                                     iMsgElementsgrqReq = ObjComm.objhelper.GetQIdecodedElement(lastqigrqReserved1.iMsgElements, MsgDecodedEnum.requestedData);
                                                                     if (iMsgElementsgrqReq != null && iMsgElementsgrqReq.DecodedVal == randomGrqReservedHeaders[0])
@@ -213,8 +213,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                         qIGRQseqTest.UpdateTestDesc("Tester sent GRQ/reserved1 data packet at " + StaticHelpers.FormatTime(qigrqReserved1.dStartTime, Units.Timestamp));
                                                                         qIGRQseqTest.UpdateTestDesc("GRQ/reserved1 is sent next immediate to GRQ/prop2");
 
-                                                                        QIMsg lastqigrqReserved2 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.GRQ, MsgDecodedEnum.requestedData, randomGrqReservedHeaders[1], -1);
-                                                                        if (lastqigrqReserved2 != null && lastqigrqReserved2.msgType == MsgType.GRQ)
+                                                                        QIMsg lastqigrqReserved2 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.General_Request, MsgDecodedEnum.requestedData, randomGrqReservedHeaders[1], -1);
+                                                                        if (lastqigrqReserved2 != null && lastqigrqReserved2.msgType == MsgType.General_Request)
                                                                         {
                                                                             iMsgElementsgrqReq = ObjComm.objhelper.GetQIdecodedElement(lastqigrqReserved2.iMsgElements, MsgDecodedEnum.requestedData);
                                                                             if (iMsgElementsgrqReq != null && iMsgElementsgrqReq.DecodedVal == randomGrqReservedHeaders[1])
@@ -224,8 +224,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                                 qIGRQseqTest.UpdateTestDesc("Tester sent GRQ/reserved2 data packet at " + StaticHelpers.FormatTime(qigrqReserved2.dStartTime, Units.Timestamp));
                                                                                 qIGRQseqTest.UpdateTestDesc("GRQ/reserved2 is sent next immediate to GRQ/reserved1");
 
-                                                                                QIMsg lastqigrqReserved3 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.GRQ, MsgDecodedEnum.requestedData, randomGrqReservedHeaders[2], -1);
-                                                                                if (lastqigrqReserved3 != null && lastqigrqReserved3.msgType == MsgType.GRQ)
+                                                                                QIMsg lastqigrqReserved3 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.General_Request, MsgDecodedEnum.requestedData, randomGrqReservedHeaders[2], -1);
+                                                                                if (lastqigrqReserved3 != null && lastqigrqReserved3.msgType == MsgType.General_Request)
                                                                                 {
                                                                                     iMsgElementsgrqReq = ObjComm.objhelper.GetQIdecodedElement(lastqigrqReserved3.iMsgElements, MsgDecodedEnum.requestedData);
                                                                                     if (iMsgElementsgrqReq != null && iMsgElementsgrqReq.DecodedVal == randomGrqReservedHeaders[2])
@@ -235,8 +235,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                                                                         qIGRQseqTest.UpdateTestDesc("Tester sent GRQ/reserved3 data packet at " + StaticHelpers.FormatTime(qigrqReserved3.dStartTime, Units.Timestamp));
                                                                                         qIGRQseqTest.UpdateTestDesc("GRQ/reserved3 is sent next immediate to GRQ/reserved2");
 
-                                                                                        QIMsg lastqigrqReserved4 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.GRQ, MsgDecodedEnum.requestedData, randomGrqReservedHeaders[3], -1);
-                                                                                        if (lastqigrqReserved4 != null && lastqigrqReserved4.msgType == MsgType.GRQ)
+                                                                                        QIMsg lastqigrqReserved4 = ObjComm.objhelper.GetExpectedLastQIMessage(qiphasecontrol.qIMsgs, MsgType.General_Request, MsgDecodedEnum.requestedData, randomGrqReservedHeaders[3], -1);
+                                                                                        if (lastqigrqReserved4 != null && lastqigrqReserved4.msgType == MsgType.General_Request)
                                                                                         {
                                                                                             iMsgElementsgrqReq = ObjComm.objhelper.GetQIdecodedElement(lastqigrqReserved4.iMsgElements, MsgDecodedEnum.requestedData);
                                                                                             if (iMsgElementsgrqReq != null && iMsgElementsgrqReq.DecodedVal == randomGrqReservedHeaders[3])
@@ -412,7 +412,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                                     // prefix. For example, 0.010 s is recorded as 10. The
                                     // timestamp is stored as text to serve as the measurement
                                     // label.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.BSUT_TRESPONCE, qiresponsemsg.dStartTime.ToString(), (tResponse * 1000), Measurement_Unit.Measurement_Unit_Seconds, Measurement_Unit_Prefix.Unit_Prefix_milli));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.BSUT_TRESPONCE, qiresponsemsg.dStartTime.ToString(), (tResponse * 1000), Measurement_Unit.Second, Measurement_Unit_Prefix.Unit_Prefix_milli));
                                 }
                                 else
                                 {
@@ -463,7 +463,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
             // The capture stops waiting once at least one GRQ, identified by its header, has been
             // seen. The two strings are shown to the operator while waiting and once the packets
             // arrive.
-            StatusMessageElement message1 = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.Stheader);
+            StatusMessageElement message1 = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.Stheader);
             message1.strReceivedExpData = "Tester sent sequence of GRQ data packets.";
             message1.strNotreceivedExpData = "Tester yet to send sequence of GRQ packets, please adjust the coil!";
             statusMsgLst.Add(message1);

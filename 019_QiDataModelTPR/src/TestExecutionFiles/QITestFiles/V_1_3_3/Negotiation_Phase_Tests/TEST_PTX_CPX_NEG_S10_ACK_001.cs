@@ -93,11 +93,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // first with the extra true flag and then without it.
                 QIPhaseControl checkNegPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_EXCHANGE);
                 if (checkNegPhase != null)
-                    qIPhaseControlExpected = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, checkNegPhase.index);
-                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK, true) != null)
-                    qIPhaseControlExpected = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK, true);
+                    qIPhaseControlExpected = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, checkNegPhase.index);
+                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK, true) != null)
+                    qIPhaseControlExpected = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK, true);
                 else
-                    qIPhaseControlExpected = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK);//we should consider 1st negotiation only.
+                    qIPhaseControlExpected = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK);//we should consider 1st negotiation only.
                 // A null phase means no step after the negotiation step can be judged, so the
                 // whole test becomes not executed.
                 if (qIPhaseControlExpected != null)
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (srqfsksentmsg != null && srqfsksentmsg.msgType == MsgType.dt_p2h_srq)
                     {
                         Pktseqresult.UpdateTestResult(TestResult.PASS);
-                        Pktseqresult.UpdateTestDesc("Tester sent SRQ/fsk packet at " + StaticHelpers.FormatTime(srqfsksentmsg.dStartTime, Units.MILLISEC));
+                        Pktseqresult.UpdateTestDesc("Tester sent SRQ/fsk packet at " + StaticHelpers.FormatTime(srqfsksentmsg.dStartTime, Units.MILLI));
                         // Field checks for each packet accumulate into specReqresult, which is
                         // added only once, after the chain. The fourth and fifth values differ per
                         // packet, e.g. 10 for gp and rp, 62 for rep.
@@ -125,31 +125,31 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         srqgpsentmsg = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlExpected.qIMsgs, MsgType.dt_p2h_srq, MsgDecodedEnum.SRQ_FSK, 1, srqfsksentmsg.iMsgInd);
                         if (srqgpsentmsg != null)
                         {
-                            Pktseqresult.UpdateTestDesc("Tester sent SRQ/gp packet at " + StaticHelpers.FormatTime(srqgpsentmsg.dStartTime, Units.MILLISEC));
+                            Pktseqresult.UpdateTestDesc("Tester sent SRQ/gp packet at " + StaticHelpers.FormatTime(srqgpsentmsg.dStartTime, Units.MILLI));
                             ObjComm.objhelper.VerifySpecificRequest(specReqresult, srqgpsentmsg, 1, -1, 10, -1);
 
                             srqrepmsg = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlExpected.qIMsgs, MsgType.dt_p2h_srq, MsgDecodedEnum.SRQ_FSK, 5, srqgpsentmsg.iMsgInd);
                             if (srqrepmsg != null)
                             {
-                                Pktseqresult.UpdateTestDesc("Tester sent SRQ/rep packet at " + StaticHelpers.FormatTime(srqrepmsg.dStartTime, Units.MILLISEC));
+                                Pktseqresult.UpdateTestDesc("Tester sent SRQ/rep packet at " + StaticHelpers.FormatTime(srqrepmsg.dStartTime, Units.MILLI));
                                 ObjComm.objhelper.VerifySpecificRequest(specReqresult, srqrepmsg, 5, -1, 62, -1);
 
                                 srqrpmsg = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlExpected.qIMsgs, MsgType.dt_p2h_srq, MsgDecodedEnum.SRQ_FSK, 4, srqrepmsg.iMsgInd);
                                 if (srqrpmsg != null)
                                 {
-                                    Pktseqresult.UpdateTestDesc("Tester sent SRQ/rp packet at " + StaticHelpers.FormatTime(srqrpmsg.dStartTime, Units.MILLISEC));
+                                    Pktseqresult.UpdateTestDesc("Tester sent SRQ/rp packet at " + StaticHelpers.FormatTime(srqrpmsg.dStartTime, Units.MILLI));
                                     ObjComm.objhelper.VerifySpecificRequest(specReqresult, srqrpmsg, 4, -1, 10, -1);
 
                                     srqrpr1msg = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlExpected.qIMsgs, MsgType.dt_p2h_srq, MsgDecodedEnum.SRQ_FSK, 2, srqrpmsg.iMsgInd);
                                     if (srqrpr1msg != null)
                                     {
-                                        Pktseqresult.UpdateTestDesc("Tester sent SRQ/rpr packet at " + StaticHelpers.FormatTime(srqrpr1msg.dStartTime, Units.MILLISEC));
+                                        Pktseqresult.UpdateTestDesc("Tester sent SRQ/rpr packet at " + StaticHelpers.FormatTime(srqrpr1msg.dStartTime, Units.MILLI));
 
                                         srqenmsg = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlExpected.qIMsgs, MsgType.dt_p2h_srq, MsgDecodedEnum.SRQ_FSK, 0, srqrpr1msg.iMsgInd);
 
                                         if (srqenmsg != null)
                                         {
-                                            Pktseqresult.UpdateTestDesc("Tester sent SRQ/en packet at " + StaticHelpers.FormatTime(srqenmsg.dStartTime, Units.MILLISEC));
+                                            Pktseqresult.UpdateTestDesc("Tester sent SRQ/en packet at " + StaticHelpers.FormatTime(srqenmsg.dStartTime, Units.MILLI));
                                             // The full-sequence note goes on the negotiation step.
                                             // negoresult has already been added to qITest, so this
                                             // text is still recorded.

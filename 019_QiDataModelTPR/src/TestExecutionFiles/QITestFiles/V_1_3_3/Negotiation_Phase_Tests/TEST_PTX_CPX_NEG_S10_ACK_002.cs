@@ -67,11 +67,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // otherwise the first negotiation holding SRQ/en.
                 QIPhaseControl checkNegPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PHASE_EXCHANGE);
                 if (checkNegPhase != null)
-                    qIPhaseControlExpected = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, checkNegPhase.index);
-                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK, true) != null)
-                    qIPhaseControlExpected = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK, true);
+                    qIPhaseControlExpected = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, checkNegPhase.index);
+                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK, true) != null)
+                    qIPhaseControlExpected = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK, true);
                 else
-                    qIPhaseControlExpected = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK);//we should consider 1st negotiation only.
+                    qIPhaseControlExpected = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.dt_p2h_srq, 0, MsgDecodedEnum.SRQ_FSK);//we should consider 1st negotiation only.
                 if (qIPhaseControlExpected != null)
                 {
                     negoresult.UpdateTestResult(TestResult.PASS);
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (srqfsksentmsg != null && srqfsksentmsg.msgType == MsgType.dt_p2h_srq)
                     {
                         Pktseqresult.UpdateTestResult(TestResult.PASS);
-                        Pktseqresult.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(srqfsksentmsg.dStartTime, Units.MILLISEC));
+                        Pktseqresult.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(srqfsksentmsg.dStartTime, Units.MILLI));
                         // Expected values here differ from the first test's first SRQ/fsk (1
                         // instead of 0). The second SRQ/fsk further down is checked with 0, 0.
                         ObjComm.objhelper.VerifySpecificRequest(specReqresult, srqfsksentmsg, 3, -1, 1, 0);
@@ -95,41 +95,41 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                         srqgpsentmsg = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlExpected.qIMsgs, MsgType.dt_p2h_srq, MsgDecodedEnum.SRQ_FSK, 1, srqfsksentmsg.iMsgInd);
                         if (srqgpsentmsg != null)
                         {
-                            Pktseqresult.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(srqgpsentmsg.dStartTime, Units.MILLISEC));
+                            Pktseqresult.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(srqgpsentmsg.dStartTime, Units.MILLI));
 
                             ObjComm.objhelper.VerifySpecificRequest(specReqresult, srqgpsentmsg, 1, -1, 10, -1);
 
                             srqrepmsg = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlExpected.qIMsgs, MsgType.dt_p2h_srq, MsgDecodedEnum.SRQ_FSK, 5, srqgpsentmsg.iMsgInd);
                             if (srqrepmsg != null)
                             {
-                                Pktseqresult.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(srqrepmsg.dStartTime, Units.MILLISEC));
+                                Pktseqresult.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(srqrepmsg.dStartTime, Units.MILLI));
 
                                 ObjComm.objhelper.VerifySpecificRequest(specReqresult, srqrepmsg, 5, -1, 62, -1);
 
                                 srqrpmsg = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlExpected.qIMsgs, MsgType.dt_p2h_srq, MsgDecodedEnum.SRQ_FSK, 4, srqrepmsg.iMsgInd);
                                 if (srqrpmsg != null)
                                 {
-                                    Pktseqresult.UpdateTestDesc("Tester sent SRQ/rp at " + StaticHelpers.FormatTime(srqrpmsg.dStartTime, Units.MILLISEC));
+                                    Pktseqresult.UpdateTestDesc("Tester sent SRQ/rp at " + StaticHelpers.FormatTime(srqrpmsg.dStartTime, Units.MILLI));
 
                                     ObjComm.objhelper.VerifySpecificRequest(specReqresult, srqrpmsg, 4, -1, 10, -1);
 
                                     srqrpr1msg = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlExpected.qIMsgs, MsgType.dt_p2h_srq, MsgDecodedEnum.SRQ_FSK, 2, srqrpmsg.iMsgInd);
                                     if (srqrpr1msg != null)
                                     {
-                                        Pktseqresult.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(srqrpr1msg.dStartTime, Units.MILLISEC));
+                                        Pktseqresult.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(srqrpr1msg.dStartTime, Units.MILLI));
 
                                         // Searching from SRQ/rpr's index ensures that the first
                                         // SRQ/fsk cannot be matched again as the second one.
                                         srqfsksentmsg_2 = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlExpected.qIMsgs, MsgType.dt_p2h_srq, MsgDecodedEnum.SRQ_FSK, 3, srqrpr1msg.iMsgInd);
                                         if (srqfsksentmsg_2 != null)
                                         {
-                                            Pktseqresult.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(srqfsksentmsg_2.dStartTime, Units.MILLISEC));
+                                            Pktseqresult.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(srqfsksentmsg_2.dStartTime, Units.MILLI));
                                             ObjComm.objhelper.VerifySpecificRequest(specReqresult, srqfsksentmsg_2, 3, -1, 0, 0);
 
                                             srqrepmsg_2 = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseControlExpected.qIMsgs, MsgType.dt_p2h_srq, MsgDecodedEnum.SRQ_FSK, 5, srqfsksentmsg_2.iMsgInd);
                                             if (srqrepmsg_2 != null)
                                             {
-                                                Pktseqresult.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(srqrepmsg_2.dStartTime, Units.MILLISEC));
+                                                Pktseqresult.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(srqrepmsg_2.dStartTime, Units.MILLI));
                                                 // The second SRQ/rep expects 63, where the first one
                                                 // expects 62, so the two repeats are told apart by
                                                 // this value.
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
                                                 if (srqenmsg != null)
                                                 {
-                                                    Pktseqresult.UpdateTestDesc("Tester sent SRQ/en at " + StaticHelpers.FormatTime(srqenmsg.dStartTime, Units.MILLISEC));
+                                                    Pktseqresult.UpdateTestDesc("Tester sent SRQ/en at " + StaticHelpers.FormatTime(srqenmsg.dStartTime, Units.MILLI));
                                                     // In this test the full-sequence note goes on the
                                                     // packet-sequence step, not the negotiation step.
                                                     Pktseqresult.UpdateTestDesc("Tester sent expected packet sequence i.e, SRQ/fsk SRQ/gp SRQ/rep SRQ/rp SRQ/rpr SRQ/fsk SRQ/rep SRQ/en ");

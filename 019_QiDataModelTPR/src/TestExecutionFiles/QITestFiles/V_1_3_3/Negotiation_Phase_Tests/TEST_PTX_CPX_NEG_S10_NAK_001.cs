@@ -66,13 +66,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 				// looks for a negotiation phase holding an SRQ whose item is 3.
 				QIPhaseControl PTX_In_Use_ExpPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX_In_Use);
 				if (PTX_In_Use_ExpPhase != null)
-					negotiationphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, PTX_In_Use_ExpPhase.index);
+					negotiationphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, PTX_In_Use_ExpPhase.index);
 				else
 				{
-					if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ, 3, MsgDecodedEnum.SRQ_Item) != null)
-						negotiationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ, 3, MsgDecodedEnum.SRQ_Item);
+					if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 3, MsgDecodedEnum.SRQ_Item) != null)
+						negotiationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 3, MsgDecodedEnum.SRQ_Item);
 					else
-						negotiationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ, 3, MsgDecodedEnum.SRQ_Item, false);
+						negotiationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 3, MsgDecodedEnum.SRQ_Item, false);
 				}
 				if (negotiationphase != null)
 				{
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 
 					// Code 0 selects the SRQ/en request; its item element must decode to 3 for
 					// sub-test 2 to pass.
-					QIMsg largeSRQ_Pkt = ObjComm.objhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 0);
+					QIMsg largeSRQ_Pkt = ObjComm.objhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 0);
 					QIMsgElement SRQResourcelement = null;
 					if (largeSRQ_Pkt != null)
 						SRQResourcelement = ObjComm.objhelper.GetQIdecodedElement(largeSRQ_Pkt.iMsgElements, MsgDecodedEnum.SRQ_Item);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 			List<StatusMessageElement> list = new List<StatusMessageElement>();
 
 			// One SRQ element is needed before the wait ends.
-			StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.Sub_ID, null);
+			StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.Sub_ID, null);
 			statusMessageElement1.strReceivedExpData = "Tester sent SRQ/en data packet.";
 			statusMessageElement1.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
 			

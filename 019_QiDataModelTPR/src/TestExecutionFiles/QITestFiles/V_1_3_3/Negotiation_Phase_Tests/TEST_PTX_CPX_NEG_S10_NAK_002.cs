@@ -66,22 +66,22 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 				QIPhaseControl negotiationphase = null;
 				QIPhaseControl PTX_In_Use_ExpPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTX_In_Use);
 				if (PTX_In_Use_ExpPhase != null)
-					negotiationphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, PTX_In_Use_ExpPhase.index);
+					negotiationphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, PTX_In_Use_ExpPhase.index);
 				else
 				{
 					// Fallback lookup keys on an SRQ with resource code 0, which is the SRQ/en
 					// request.
-					if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ, 0, MsgDecodedEnum.SRQ_Resourcecode_V_1_3) != null)
-						negotiationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ, 0, MsgDecodedEnum.SRQ_Resourcecode_V_1_3);
+					if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 0, MsgDecodedEnum.SRQ_Resourcecode_V_1_3) != null)
+						negotiationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 0, MsgDecodedEnum.SRQ_Resourcecode_V_1_3);
 					else
-						negotiationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.SRQ, 0, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, false);
+						negotiationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 0, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, false);
 				}
 				if (negotiationphase != null)
 				{
 					test1_1.UpdateTestResult(TestResult.Tested);
 					qITest.AddTest(test1_1, true);
 
-					List<QIMsg> SRQ_Pkts_in_Neg_phase = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(negotiationphase.qIMsgs, MsgType.SRQ);
+					List<QIMsg> SRQ_Pkts_in_Neg_phase = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(negotiationphase.qIMsgs, MsgType.Specific_Request);
 
 					QIMsg fsk_pkt = null;
 					QIMsg gp_pkt = null;
@@ -93,8 +93,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 					// The first packet is found by code 3 (fsk); each later one is searched only
 					// after the index of the packet before it, so the order fsk 3, gp 1, rep 5, rp
 					// 4, rpr 2, en 0 is enforced.
-					fsk_pkt = ObjComm.objhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 3);
-					if (fsk_pkt != null && fsk_pkt.msgType == MsgType.SRQ)
+					fsk_pkt = ObjComm.objhelper.GetExpectedQIMessage(negotiationphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 3);
+					if (fsk_pkt != null && fsk_pkt.msgType == MsgType.Specific_Request)
 					{
 						test2_2.UpdateTestResult(TestResult.Tested);
 						test2_2.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(fsk_pkt.dStartTime));
@@ -103,26 +103,26 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 						ObjComm.objhelper.VerifySpecificRequest(test3_3, fsk_pkt, 3, -1, 0, 0);
 						ModuleHelperTPR.Map_TestResult_Index_Timing(test2_2, fsk_pkt.GlobalPktIndex, fsk_pkt.dStartTime, fsk_pkt.dStopTime);
 						ModuleHelperTPR.Map_TestResult_Index_Timing(test3_3, fsk_pkt.GlobalPktIndex, fsk_pkt.dStartTime, fsk_pkt.dStopTime);
-						gp_pkt = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 1, fsk_pkt.iMsgInd);
+						gp_pkt = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 1, fsk_pkt.iMsgInd);
 						if (gp_pkt != null)
 						{
 							test2_2.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(gp_pkt.dStartTime));
 							ObjComm.objhelper.VerifySpecificRequest(test3_3, gp_pkt, 1, -1, 10);
-							rep_pkt = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 5, gp_pkt.iMsgInd);
+							rep_pkt = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 5, gp_pkt.iMsgInd);
 							if (rep_pkt != null)
 							{
 								test2_2.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(rep_pkt.dStartTime));
 								ObjComm.objhelper.VerifySpecificRequest(test3_3, rep_pkt, 5, -1, 62);
-								rp_pkt = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 4, rep_pkt.iMsgInd);
+								rp_pkt = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 4, rep_pkt.iMsgInd);
 								if (rp_pkt != null)
 								{
 									test2_2.UpdateTestDesc("Tester sent SRQ/rp at " + StaticHelpers.FormatTime(rp_pkt.dStartTime));
 									ObjComm.objhelper.VerifySpecificRequest(test3_3, rp_pkt, 4, -1, 10);
-									rpr_pkt = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 2, rp_pkt.iMsgInd);
+									rpr_pkt = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 2, rp_pkt.iMsgInd);
 									if (rpr_pkt != null)
 									{
 										test2_2.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(rpr_pkt.dStartTime));
-										en_pkt = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 0, rpr_pkt.iMsgInd);
+										en_pkt = ObjComm.objhelper.GetExpectedLastQIMessage(negotiationphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_Resourcecode_V_1_3, 0, rpr_pkt.iMsgInd);
 										if (en_pkt != null)
 										{
 											test2_2.UpdateTestDesc("Tester sent SRQ/en at " + StaticHelpers.FormatTime(en_pkt.dStartTime));
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
 		{
 			List<StatusMessageElement> list = new List<StatusMessageElement>();
 
-			StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.Sub_ID, null);
+			StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.Sub_ID, null);
 			statusMessageElement1.strReceivedExpData = "Tester sent sequence of SRQ data packets.";
 			statusMessageElement1.strNotreceivedExpData = "Tester yet to send sequence of SRQ packets, please adjust the coil!";
 

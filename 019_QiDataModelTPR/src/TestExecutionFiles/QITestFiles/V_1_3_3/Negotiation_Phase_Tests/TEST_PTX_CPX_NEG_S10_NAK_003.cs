@@ -72,21 +72,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // with the flag true. Failing that, the same search with the flag false.
                 QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.FixedPowerTransferPhase);
                 if (qIPhaseControl1 != null)
-                    qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_Phase,qIPhaseControl1.index);
-                else if(ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_Phase,
-                    MsgType.ControlMsg_20Bytes,0, MsgDecodedEnum.MsgID, true)!=null)
-                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_Phase,
-                    MsgType.ControlMsg_20Bytes, 0, MsgDecodedEnum.MsgID, true);
+                    qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase,qIPhaseControl1.index);
+                else if(ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase,
+                    MsgType.ControlMsg_20Bytes,0, MsgDecodedEnum.ID, true)!=null)
+                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase,
+                    MsgType.ControlMsg_20Bytes, 0, MsgDecodedEnum.ID, true);
                 else
-                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_Phase,
-                   MsgType.ControlMsg_20Bytes, 0, MsgDecodedEnum.MsgID,false);
+                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase,
+                   MsgType.ControlMsg_20Bytes, 0, MsgDecodedEnum.ID,false);
                 if (qIPhaseControl != null)
                 {
                     NegotiationPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegotiationPhase);
                     // Message index 2 is SRQ/rpr and index 0 is SRQ/en, both matched on MsgID.
-                    QIMsg SRQ_rpr_msg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.ControlMsg_20Bytes, MsgDecodedEnum.MsgID, 2);
-                    QIMsg SRQ_en_msg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.ControlMsg_20Bytes, MsgDecodedEnum.MsgID, 0);
+                    QIMsg SRQ_rpr_msg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.ControlMsg_20Bytes, MsgDecodedEnum.ID, 2);
+                    QIMsg SRQ_en_msg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.ControlMsg_20Bytes, MsgDecodedEnum.ID, 0);
                     if (SRQ_en_msg != null)
                     {
                         // The response is searched in the whole capture, not only in the phase, so
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     if (SRQ_rpr_msg != null)
                     {
                         QITestResult_2.UpdateTestDesc("Tester sent SRQ/rpr packet at "
-                                 + StaticHelpers.FormatTime(SRQ_rpr_msg.dStartTime, AppFrameWork.Units.Seconds));
+                                 + StaticHelpers.FormatTime(SRQ_rpr_msg.dStartTime, AppFrameWork.Units.SECONDS));
                         QITestResult_2.UpdateTestResult(TestResult.Error);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITestResult_2, SRQ_rpr_msg.GlobalPktIndex, SRQ_rpr_msg.dStartTime,
                            SRQ_rpr_msg.dStopTime);

@@ -67,20 +67,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                 // with the flag true. Failing that, the same search with the flag false.
                 QIPhaseControl qIPhaseControl1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.FixedPowerTransferPhase);
                 if (qIPhaseControl1 != null)
-                    qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_Phase, qIPhaseControl1.index);
-                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_Phase,
-                    MsgType.ControlMsg_20Bytes, 0, MsgDecodedEnum.MsgID, true) != null)
-                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_Phase,
-                    MsgType.ControlMsg_20Bytes, 0, MsgDecodedEnum.MsgID, true);
+                    qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase, qIPhaseControl1.index);
+                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase,
+                    MsgType.ControlMsg_20Bytes, 0, MsgDecodedEnum.ID, true) != null)
+                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase,
+                    MsgType.ControlMsg_20Bytes, 0, MsgDecodedEnum.ID, true);
                 else
-                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_Phase,
-                   MsgType.ControlMsg_20Bytes, 0, MsgDecodedEnum.MsgID, false);
+                    qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase,
+                   MsgType.ControlMsg_20Bytes, 0, MsgDecodedEnum.ID, false);
 
                 if (qIPhaseControl != null)
                 {
                     NegotiationPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegotiationPhase);
-                    QIMsg SRQ_en_msg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.ControlMsg_20Bytes, MsgDecodedEnum.MsgID, 0);
+                    QIMsg SRQ_en_msg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseControl.qIMsgs, MsgType.ControlMsg_20Bytes, MsgDecodedEnum.ID, 0);
                     if (SRQ_en_msg != null)
                     {
                         // The response is searched in the whole capture, not only in the phase, so
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     {
                         QITestResult_2.UpdateTestResult(TestResult.Error);
                         QITestResult_2.UpdateTestDesc("Tester sent FOD/rf data packet at "
-                                 + StaticHelpers.FormatTime(FOD_rf_msg.dStartTime, AppFrameWork.Units.Seconds));
+                                 + StaticHelpers.FormatTime(FOD_rf_msg.dStartTime, AppFrameWork.Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITestResult_2, FOD_rf_msg.GlobalPktIndex, FOD_rf_msg.dStartTime,
                            FOD_rf_msg.dStopTime);
                     }

@@ -95,9 +95,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     // later duplicates are ignored.
                     if (element.DecodedVal == 0xF4)
                     {
-                        QIMsg qIMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.ID, MsgCategory.CPM, 0, qi.iMsgInd);
+                        QIMsg qIMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Identification, MsgCategory.CPM, 0, qi.iMsgInd);
 
-                        if (qIMsg != null && qIMsg.msgType == MsgType.ID)
+                        if (qIMsg != null && qIMsg.msgType == MsgType.Identification)
                         {
                             mSrqPacket = qi;
                             break;
@@ -126,11 +126,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phas
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_srq, mSrqPacket.GlobalPktIndex, mSrqPacket.dStartTime, mSrqPacket.dStopTime);
 
                     //Check Packet immediately sent after CFG-<E/P Request Packet
-                    QIMsg qIMsg_immediate_cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.ID, MsgCategory.CPM, 0, mSrqPacket.iMsgInd);
+                    QIMsg qIMsg_immediate_cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Identification, MsgCategory.CPM, 0, mSrqPacket.iMsgInd);
 
                     // The result of this lookup is not checked for null, so a missing ID packet
                     // raises an exception that the catch below only logs.
-                    if (qIMsg_immediate_cfg.msgType == MsgType.ID)
+                    if (qIMsg_immediate_cfg.msgType == MsgType.Identification)
                         qITest_srq.UpdateTestDesc("SRQ/prop data packet is sent next immediate to CFG/ep packet");
                     else
                         qITest_srq.UpdateTestDesc("SRQ/prop data packet is not sent next immediate to CFG/ep packet");

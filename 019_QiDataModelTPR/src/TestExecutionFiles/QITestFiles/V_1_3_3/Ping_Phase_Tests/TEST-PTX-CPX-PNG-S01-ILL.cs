@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 /// Validate the messages captured for given strStatus_7
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.T1));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.T1));
             }
             // Stop_Service runs on both paths so the service started above is always closed for
             // this test id.
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // Checks the captured messages for a CE packet; -1 is passed where the other cases
                 // in this file pass a per-packet number.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.CE, -1, MsgDecodedEnum.Generic_CE, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Control_Error, -1, MsgDecodedEnum.Generic_CE, testCase.m_MeasurementObj);
             }
             catch (System.Exception ex)
             {
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> x = new List<StatusMessageElement>();
-            StatusMessageElement c0 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Generic_CE);
+            StatusMessageElement c0 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Generic_CE);
             c0.strReceivedExpData = "Tester sent CE packet.";
             c0.strNotreceivedExpData = "Tester yet to send CE packet!";
             x.Add(c0);
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 /// Validate the messages captured for given strStatus_7
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.T1));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.T1));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retVal;
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
 
                 // Validates against the RX message type decoded as ReceivedPower.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.RX, 99, MsgDecodedEnum.ReceivedPower, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.RX, 99, MsgDecodedEnum.Received_Power_Value, testCase.m_MeasurementObj);
             }
             catch (System.Exception ex)
             {
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 /// Validate the messages captured for given strStatus_7
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.T1));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.T1));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retVal;
@@ -310,7 +310,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
 
                 // Validates the CHS message type decoded as ChargeStatus.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.CHS, 82, MsgDecodedEnum.ChargeStatus, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Charge_Status, 82, MsgDecodedEnum.ChargeStatus, testCase.m_MeasurementObj);
             }
             catch (System.Exception ex)
             {
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> x = new List<StatusMessageElement>();
-            StatusMessageElement c0 = new StatusMessageElement(MsgType.CHS, false, 1, MsgDecodedEnum.Generic_CE);
+            StatusMessageElement c0 = new StatusMessageElement(MsgType.Charge_Status, false, 1, MsgDecodedEnum.Generic_CE);
             c0.strReceivedExpData = "Tester sent CHS packet.";
             c0.strNotreceivedExpData = "Tester yet to send CHS packet!";
             x.Add(c0);
@@ -367,7 +367,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 /// Validate the messages captured for given strStatus_7
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.T1));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.T1));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retVal;
@@ -407,7 +407,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
 
                 // Validates the PCH message type decoded as PowerControlHoldoff.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.PCH, 10, MsgDecodedEnum.PowerControlHoldoff, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Power_Control_Hold_off, 10, MsgDecodedEnum.PowerControlHoldoff, testCase.m_MeasurementObj);
             }
             catch (System.Exception ex)
             {
@@ -425,7 +425,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> x = new List<StatusMessageElement>();
-            StatusMessageElement c0 = new StatusMessageElement(MsgType.PCH, false, 1, MsgDecodedEnum.Generic_CE);
+            StatusMessageElement c0 = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1, MsgDecodedEnum.Generic_CE);
             c0.strReceivedExpData = "Tester sent PCH packet.";
             c0.strNotreceivedExpData = "Tester yet to send PCH packet!";
             x.Add(c0);
@@ -466,7 +466,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 /// Validate the messages captured for given strStatus_7
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.T1));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.T1));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retVal;
@@ -506,7 +506,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
 
                 // Validates the GRQ message type decoded as Generic_GRQ.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.GRQ, 49, MsgDecodedEnum.Generic_GRQ, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.General_Request, 49, MsgDecodedEnum.Generic_GRQ, testCase.m_MeasurementObj);
             }
             catch (System.Exception ex)
             {
@@ -525,7 +525,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> x = new List<StatusMessageElement>();
-            StatusMessageElement c0 = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.Generic_CE);
+            StatusMessageElement c0 = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.Generic_CE);
             c0.strReceivedExpData = "Tester sent GRQ packet.";
             c0.strNotreceivedExpData = "Tester yet to send GRQ packet!";
             x.Add(c0);
@@ -564,7 +564,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 /// Validate the messages captured for given strStatus_7
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.T1));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.T1));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retVal;
@@ -604,7 +604,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
 
                 // Validates the NEGO message type; 0 is the number passed for this case.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.NEGO, 0, MsgDecodedEnum.Generic_GRQ, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Renegotiate, 0, MsgDecodedEnum.Generic_GRQ, testCase.m_MeasurementObj);
             }
             catch (System.Exception ex)
             {
@@ -622,7 +622,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> x = new List<StatusMessageElement>();
-            StatusMessageElement c0 = new StatusMessageElement(MsgType.NEGO, false, 1, MsgDecodedEnum.Generic_CE);
+            StatusMessageElement c0 = new StatusMessageElement(MsgType.Renegotiate, false, 1, MsgDecodedEnum.Generic_CE);
             c0.strReceivedExpData = "Tester sent NEGO packet.";
             c0.strNotreceivedExpData = "Tester yet to send NEGO packet!";
             x.Add(c0);
@@ -662,7 +662,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 /// Validate the messages captured for given strStatus_7
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.T1));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.T1));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return retVal;
@@ -702,7 +702,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
 
                 // Validates the DSR message type decoded as Generic_DSR.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.DSR, 255, MsgDecodedEnum.Generic_DSR, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Data_Stream_Response, 255, MsgDecodedEnum.Generic_DSR, testCase.m_MeasurementObj);
             }
             catch (System.Exception ex)
             {
@@ -721,7 +721,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> x = new List<StatusMessageElement>();
-            StatusMessageElement c0 = new StatusMessageElement(MsgType.DSR, false, 1, MsgDecodedEnum.Generic_CE);
+            StatusMessageElement c0 = new StatusMessageElement(MsgType.Data_Stream_Response, false, 1, MsgDecodedEnum.Generic_CE);
             c0.strReceivedExpData = "Tester sent DSR packet.";
             c0.strNotreceivedExpData = "Tester yet to send DSR packet!";
             x.Add(c0);

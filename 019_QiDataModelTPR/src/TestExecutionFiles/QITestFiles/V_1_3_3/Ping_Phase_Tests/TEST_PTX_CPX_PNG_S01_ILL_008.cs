@@ -34,11 +34,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 // the ADT_1E header byte, then the random byte.
                 payload = ObjComm.objhelper.getrandomData(1);
                 List<byte> msg = new List<byte>();
-                msg.Add((byte)MsgType.ADT_1E);
+                msg.Add((byte)MsgType.Auxiliary_Data_Transport_1_Even);
                 msg.AddRange(payload);
                 // The built msg goes into StartTestCase_V_1_3 for the ping phase on the TX coil,
                 // under the v1.3 CPS spec version.
-                ObjComm.StartTestCase_V_1_3(2, CoilType.TX, SectionID.PingPhase, false, true, msg, false, -1, true, 0, false, false, -1, QISpecVersion.V_1v3CPS);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.TX, SectionID.Ping_Phase, false, true, msg, false, -1, true, 0, false, false, -1, QISpecVersion.V_1v3CPS);
                 ObjComm.Pol_UserInteractions(TestAction.DigitalPingPowerLoop, CoilType.TX, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.DigitalPingSignalStrenth, CoilType.TX, true, true, false);
                 // This blocks for up to one minute until the status messages from AddStatusMsgs
@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // The capture is stored even if the wait timed out, so ValidateTest sees a helper
                 // whenever the case was selected.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TX));
             }
             // Stop_Service runs whether or not the case was selected, pairing with Start_Service
             // above.
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // -1 is passed in the slot where ILL_012 to ILL_014 pass a number, alongside the
                 // illegal-packet decode this case expects.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.ADT_1E, -1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Auxiliary_Data_Transport_1_Even, -1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt, testCase.m_MeasurementObj);
             }
             catch (Exception ex)
             {
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.ADT_1E, false, 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
+            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.Auxiliary_Data_Transport_1_Even, false, 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
             m_Element1.strReceivedExpData = "Tester sent ADT/1e packet.";
             m_Element1.strNotreceivedExpData = "Tester yet to send ADT/1e packet!";
             statusMessageElements.Add(m_Element1);

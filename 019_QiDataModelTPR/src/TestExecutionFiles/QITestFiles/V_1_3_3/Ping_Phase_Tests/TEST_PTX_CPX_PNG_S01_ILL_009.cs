@@ -32,9 +32,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 // msg is two bytes: the ADT_1O header, then one random byte.
                 payload = ObjComm.objhelper.getrandomData(1);
                 List<byte> msg = new List<byte>();
-                msg.Add((byte)MsgType.ADT_1O);
+                msg.Add((byte)MsgType.Auxiliary_Data_Transport_1_Odd);
                 msg.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3(2, CoilType.TX, SectionID.PingPhase, false, true, msg, false, -1, true, 0, false, false, -1, QISpecVersion.V_1v3CPS);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.TX, SectionID.Ping_Phase, false, true, msg, false, -1, true, 0, false, false, -1, QISpecVersion.V_1v3CPS);
                 ObjComm.Pol_UserInteractions(TestAction.DigitalPingPowerLoop, CoilType.TX, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.DigitalPingSignalStrenth, CoilType.TX, true, true, false);
                 // This waits up to one minute for the ADT/1o status from AddStatusMsgs.
@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // Added even if the wait timed out, so ValidateTest only reports Interrupted when
                 // the case was not selected.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TX));
             }
             // Stop_Service runs whether or not the case was selected.
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -80,7 +80,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // The expected type here is ADT_1O, matching the header sent; -1 fills the numeric
                 // slot, as in ILL_008.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.ADT_1O, -1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Auxiliary_Data_Transport_1_Odd, -1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt, testCase.m_MeasurementObj);
             }
             catch (Exception ex)
             {
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.ADT_1O, false, 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
+            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.Auxiliary_Data_Transport_1_Odd, false, 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
             m_Element1.strReceivedExpData = "Tester sent ADT/1o packet.";
             m_Element1.strNotreceivedExpData = "Tester yet to send ADT/1o packet!";
             statusMessageElements.Add(m_Element1);

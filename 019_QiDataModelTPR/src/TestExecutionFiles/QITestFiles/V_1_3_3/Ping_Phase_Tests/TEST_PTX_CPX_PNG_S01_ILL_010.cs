@@ -32,9 +32,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 // msg is two bytes: the PROP_1E header, then one random byte.
                 payload = ObjComm.objhelper.getrandomData(1);
                 List<byte> msg = new List<byte>();
-                msg.Add((byte)MsgType.PROP_1E);
+                msg.Add((byte)MsgType.Proprietary_0x18);
                 msg.AddRange(payload);
-                ObjComm.StartTestCase_V_1_3(2, CoilType.TX, SectionID.PingPhase, false, true, msg, false, -1, true, 0, false, false, -1, QISpecVersion.V_1v3CPS);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.TX, SectionID.Ping_Phase, false, true, msg, false, -1, true, 0, false, false, -1, QISpecVersion.V_1v3CPS);
                 ObjComm.Pol_UserInteractions(TestAction.DigitalPingPowerLoop, CoilType.TX, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.DigitalPingSignalStrenth, CoilType.TX, true, true, false);
                 // This waits up to one minute for the Proprietary/1e status from AddStatusMsgs.
@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // Added even if the wait timed out; ValidateTest only checks that the list is
                 // non-empty.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TX));
             }
             // Stop_Service runs whether or not the case was selected.
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // The expected type is PROP_1E, matching the header sent, with -1 in the numeric
                 // slot.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.PROP_1E, -1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Proprietary_0x18, -1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt, testCase.m_MeasurementObj);
             }
             catch (Exception ex)
             {
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.PROP_1E, false, 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
+            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.Proprietary_0x18, false, 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
             m_Element1.strReceivedExpData = "Tester sent Proprietary/1e packet.";
             m_Element1.strNotreceivedExpData = "Tester yet to send Proprietary/1e packet!";
             statusMessageElements.Add(m_Element1);

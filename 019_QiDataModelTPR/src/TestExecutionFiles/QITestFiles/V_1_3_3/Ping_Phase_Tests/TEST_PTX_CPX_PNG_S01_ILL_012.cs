@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 // Unlike ILL_008 to ILL_011, the whole packet comes from EnumDecodeV_1_3 for
                 // CPX_Payld_SRQ rather than a header plus a random byte.
                 List<byte> msg = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.CPX_Payld_SRQ, -1);
-                ObjComm.StartTestCase_V_1_3(2, CoilType.TX, SectionID.PingPhase, false, true, msg, false, -1, true, 0, false, false, -1, QISpecVersion.V_1v3CPS);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.TX, SectionID.Ping_Phase, false, true, msg, false, -1, true, 0, false, false, -1, QISpecVersion.V_1v3CPS);
                 ObjComm.Pol_UserInteractions(TestAction.DigitalPingPowerLoop, CoilType.TX, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.DigitalPingSignalStrenth, CoilType.TX, true, true, false);
                 // This waits up to one minute for the SRQ status from AddStatusMsgs.
@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // Added even if the wait timed out; ValidateTest only checks that the list is
                 // non-empty.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TX));
             }
             // Stop_Service runs whether or not the case was selected.
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // This validates against MsgInvalidPayload with 1 in the numeric slot, while
                 // AddStatusMsgs waits on MsgIllegalPkt.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.SRQ, 1, AppFrameWork.MsgDecodedEnum.MsgInvalidPayload, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Specific_Request, 1, AppFrameWork.MsgDecodedEnum.MsgInvalidPayload, testCase.m_MeasurementObj);
             }
             catch (Exception ex)
             {
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.SRQ, false, 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
+            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.Specific_Request, false, 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
             m_Element1.strReceivedExpData = "Tester sent SRQ packet.";
             m_Element1.strNotreceivedExpData = "Tester yet to send SRQ packet!";
             statusMessageElements.Add(m_Element1);

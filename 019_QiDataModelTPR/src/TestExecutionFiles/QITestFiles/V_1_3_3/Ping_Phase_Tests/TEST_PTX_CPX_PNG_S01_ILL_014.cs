@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             {
                 // The packet bytes come entirely from EnumDecodeV_1_3 for CPX_Payld_ADC.
                 List<byte> msg = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.CPX_Payld_ADC, -1);
-                ObjComm.StartTestCase_V_1_3(2, CoilType.TX, SectionID.PingPhase, false, true, msg, false, -1, true, 0, false, false, -1, QISpecVersion.V_1v3CPS);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.TX, SectionID.Ping_Phase, false, true, msg, false, -1, true, 0, false, false, -1, QISpecVersion.V_1v3CPS);
                 ObjComm.Pol_UserInteractions(TestAction.DigitalPingPowerLoop, CoilType.TX, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.DigitalPingSignalStrenth, CoilType.TX, true, true, false);
                 // This waits up to one minute for the ADC status from AddStatusMsgs.
@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // Added even if the wait timed out; ValidateTest only checks that the list is
                 // non-empty.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.TX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.TX));
             }
             // Stop_Service runs whether or not the case was selected.
             ObjComm.Stop_Service(testCase.TestId.ToString());
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 double dMeasured = 0.0;
 
                 // The expected decode is MsgInvalidPayload, with 2 in the numeric slot.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.ADC, 2, AppFrameWork.MsgDecodedEnum.MsgInvalidPayload, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, AppFrameWork.MsgType.Auxiliary_Data_Control, 2, AppFrameWork.MsgDecodedEnum.MsgInvalidPayload, testCase.m_MeasurementObj);
             }
             catch (Exception ex)
             {
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.ADC, false, 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
+            StatusMessageElement m_Element1 = new StatusMessageElement(AppFrameWork.MsgType.Auxiliary_Data_Control, false, 1, AppFrameWork.MsgDecodedEnum.MsgIllegalPkt);
             m_Element1.strReceivedExpData = "Tester sent ADC packet.";
             m_Element1.strNotreceivedExpData = "Tester yet to send ADC packet!";
             statusMessageElements.Add(m_Element1);

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // Unlike the sibling cases, which pass -1, this check passes the expected value
                 // 29795 together with Bolvalue decoding.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.RP, 29795, MsgDecodedEnum.Bolvalue, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType._24_bit_Received_Power, 29795, MsgDecodedEnum.Bolvalue, testCase.m_MeasurementObj);
 
             }
             catch (System.Exception ex)
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             StatusMessageElement statusMessageElement;
             // The wait expects one RP packet, and the two strings below are the texts shown for
             // the received and not-received states.
-            statusMessageElement = new StatusMessageElement(MsgType.RP, false, 1, MsgDecodedEnum.Valvalue, null);
+            statusMessageElement = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 1, MsgDecodedEnum.Valvalue, null);
             statusMessageElement.strReceivedExpData = "Tester sent RP packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send RP packet!";
             list_statusmessge.Add(statusMessageElement);

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.AC_Primary_Coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.AC_Primary_Coil));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return bResult;
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 double theorytime = 0;
                 // Unlike the proprietary cases, this check passes 0 and the CFG decode instead of
                 // -1 and None.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.CFG, 0, MsgDecodedEnum.CFG, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Configuration, 0, MsgDecodedEnum.CFG, testCase.m_MeasurementObj);
             }
             catch (Exception e)
             {
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgs = new List<StatusMessageElement>();
-            StatusMessageElement statusMsgEle = new StatusMessageElement(MsgType.CFG, false);
+            StatusMessageElement statusMsgEle = new StatusMessageElement(MsgType.Configuration, false);
             statusMsgEle.strReceivedExpData = "Tester sent CFG packet.";
             statusMsgEle.strNotreceivedExpData = "Tester yet to send CFG packet!";
             statusMsgs.Add(statusMsgEle);

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.AC_Primary_Coil));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.AC_Primary_Coil));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return bResult;
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 double theorytime = 0;
                 // The number passed with the WPID decode must match the one in the WPID/lo case,
                 // which uses the same value.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.WPID, 2330273, MsgDecodedEnum.WPID, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.WPID_MSB, 2330273, MsgDecodedEnum.WPID, testCase.m_MeasurementObj);
             }
             catch (Exception e)
             {
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgs = new List<StatusMessageElement>();
-            StatusMessageElement statusMsgEle = new StatusMessageElement(MsgType.WPID, false);
+            StatusMessageElement statusMsgEle = new StatusMessageElement(MsgType.WPID_MSB, false);
             statusMsgEle.strReceivedExpData = "Tester sent WPID/hi packet.";
             statusMsgEle.strNotreceivedExpData = "Tester yet to send WPID/hi packet!";
             statusMsgs.Add(statusMsgEle);

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 QITestResult Terminate_Check = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 1);           
                 // Passing -1 and MsgDecodedEnum.None checks only that the packet type was seen,
                 // with no decoded field check.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.ADT_5e, -1, MsgDecodedEnum.None, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Auxiliary_Data_Transport_5_Even, -1, MsgDecodedEnum.NONE, testCase.m_MeasurementObj);
             }
             catch (Exception ex)
             {
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
-            StatusMessageElement status = new StatusMessageElement(MsgType.ADT_5e);          
+            StatusMessageElement status = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Even);          
             status.strReceivedExpData = "Tester sent ADT/5e packet.";
             status.strNotreceivedExpData = "Tester yet to send ADT/5e packet!";
             StatusMsgs.Add(status);

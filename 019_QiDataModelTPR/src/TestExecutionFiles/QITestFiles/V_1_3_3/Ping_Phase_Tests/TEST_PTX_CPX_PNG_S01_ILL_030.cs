@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 QITestResult ADT5o = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Auxiliary Data Transport 5 Odd packet");
                 QITestResult Terminate_Check = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 1);                
                 // Uses -1 with no decode, so only the presence of an ADT_5o packet is checked.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.ADT_5o, -1, MsgDecodedEnum.None, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Auxiliary_Data_Transport_5_Odd, -1, MsgDecodedEnum.NONE, testCase.m_MeasurementObj);
             }
             catch (Exception ex)
             {
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
-            StatusMessageElement status = new StatusMessageElement(MsgType.ADT_5o);          
+            StatusMessageElement status = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Odd);          
             status.strReceivedExpData = "Tester sent ADT/5o packet.";
             status.strNotreceivedExpData = "Tester yet to send ADT/5o packet!";
             StatusMsgs.Add(status);

@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 QITestResult Terminate_Check = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 1);
                 
                 // The -1 and MsgDecodedEnum.None arguments check only that a PRP_5 packet arrived.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.PRP_5, -1, MsgDecodedEnum.None, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.PRP_5, -1, MsgDecodedEnum.NONE, testCase.m_MeasurementObj);
             }
             catch (Exception ex)
             {

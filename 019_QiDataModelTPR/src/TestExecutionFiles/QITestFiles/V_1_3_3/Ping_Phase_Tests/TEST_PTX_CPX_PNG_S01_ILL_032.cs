@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 QITestResult Terminate_Check = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 1);
             
                 // Only the presence of ADT_6e is checked, with no decoded field check.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.ADT_6e, -1, MsgDecodedEnum.None, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Auxiliary_Data_Transport_6_Even, -1, MsgDecodedEnum.NONE, testCase.m_MeasurementObj);
             }
             catch (Exception ex)
             {
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
-            StatusMessageElement status = new StatusMessageElement(MsgType.ADT_6e);           
+            StatusMessageElement status = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Even);           
             status.strReceivedExpData = "Tester sent ADT/6e packet.";
             status.strNotreceivedExpData = "Tester yet to send ADT/6e packet!";
             StatusMsgs.Add(status);

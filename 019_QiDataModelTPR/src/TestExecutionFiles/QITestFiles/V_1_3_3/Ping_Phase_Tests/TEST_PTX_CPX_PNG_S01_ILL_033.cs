@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 QITestResult Terminate_Check = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 1);
            
                 // Passing -1 with no decode checks only that an ADT_6o packet was seen.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.ADT_6o, -1, MsgDecodedEnum.None, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Auxiliary_Data_Transport_6_Odd, -1, MsgDecodedEnum.NONE, testCase.m_MeasurementObj);
             }
             catch (Exception ex)
             {
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
-            StatusMessageElement status = new StatusMessageElement(MsgType.ADT_6o);
+            StatusMessageElement status = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Odd);
             status.strReceivedExpData = "Tester sent ADT/6o packet.";
             status.strNotreceivedExpData = "Tester yet to send ADT/6o packet!";
             StatusMsgs.Add(status);

@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 QITestResult Terminate_Check = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 1);
                 // Unlike the other cases, this call passes 3 and decodes the packet as
                 // Identification.
-                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Identification, 3, MsgDecodedEnum.Identification, testCase.m_MeasurementObj);
+                ObjComm.objhelper.Validate812(qIvalidationhelper, testCase.TestResultObject, MsgType.Identification, 3, MsgDecodedEnum.ID, testCase.m_MeasurementObj);
                 
                     // Uses the first Identification packet captured, and any later ones are
                     // ignored.

@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 QITestResult VerifyIDdata = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Identification packet", 1);
                 // This returns null when the capture shows no Identification and Configuration
                 // phase.
-                var PhaseControlIDConfigPing = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_and_Configuration_Phase);
+                var PhaseControlIDConfigPing = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase);
                 if (PhaseControlIDConfigPing != null)
                 {
                     var IDPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PhaseControlIDConfigPing, MsgType.Identification);

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 
                     // Takes the first power-transfer phase. The ping phase that matters is the one
                     // just before it.
-                    QIPhaseControl SSPhasePacket = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 1);
+                    QIPhaseControl SSPhasePacket = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 1);
 
                     if (SSPhasePacket!=null)
                     {
@@ -87,8 +87,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                         if (PreviousPhase != null)
                         {
-                            QIMsg SSPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(PreviousPhase, MsgType.SS, 1);
-                            QIMsg SIGStartpacket = ObjComm.objhelper.GetExpectedPacketfromPhase(PreviousPhase, MsgType.SIG, 1);
+                            QIMsg SSPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(PreviousPhase, MsgType.Signal_Strength, 1);
+                            QIMsg SIGStartpacket = ObjComm.objhelper.GetExpectedPacketfromPhase(PreviousPhase, MsgType.Signal_Strength, 1);
                             // If either packet is missing, no T_wake result is added at all.
                             if (SSPacket != null && SIGStartpacket != null)
                             {
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                     QidTWAKE.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QidTWAKE, SIGStartpacket.GlobalPktIndex, SIGStartpacket.dStartTime, SSPacket.dStartheaderTime);
-                                QidTWAKE.UpdateTestDesc("Tester set Twake as " + StaticHelpers.FormatTime(dWake, Units.Milli_));
+                                QidTWAKE.UpdateTestDesc("Tester set Twake as " + StaticHelpers.FormatTime(dWake, Units.MILLI));
                                 qITest.AddTest(QidTWAKE);
                             }
                         }
@@ -118,12 +118,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                         // The ID packet is looked for inside the power-transfer phase, not inside
                         // the ping phase.
-                        QIMsg IDPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(SSPhasePacket, MsgType.ID, 1);
+                        QIMsg IDPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(SSPhasePacket, MsgType.Identification, 1);
                         if (IDPacket != null)
                         {
                             QidID.UpdateTestResult(TestResult.PASS);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QidID, IDPacket.GlobalPktIndex, IDPacket.dStartTime, IDPacket.dStopTime);
-                            QidID.UpdateTestDesc("Tester sent ID data packet at " +StaticHelpers.FormatTime(IDPacket.dStartTime,Units.Milli_));
+                            QidID.UpdateTestDesc("Tester sent ID data packet at " +StaticHelpers.FormatTime(IDPacket.dStartTime,Units.MILLI));
                             qITest.AddTest(QidID);
                         }
                         else
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> mselements = new List<StatusMessageElement>();
-            StatusMessageElement mselement = new StatusMessageElement(MsgType.ID, false, 1, MsgDecodedEnum.ANY);
+            StatusMessageElement mselement = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.ANY);
             mselement.strReceivedExpData = "Tester sent ID packet.";
             mselement.strNotreceivedExpData = "Tester yet to send ID packet!";
             mselements.Add(mselement);        

@@ -83,13 +83,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                     // if the phase has no messages, and that exception is only logged.
                     ModuleHelperTPR.Map_TestResult_Index_Timing(QidSS,pingPhase.qIMsgs.First().GlobalPktIndex,pingPhase.qIMsgs.First().dStartTime,pingPhase.qIMsgs.First().dStopTime);
 
-                    QIMsg SSPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(pingPhase, MsgType.SS, 1);
+                    QIMsg SSPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(pingPhase, MsgType.Signal_Strength, 1);
                     if (SSPacket != null)
                     {
                         QidSS.UpdateTestResult(TestResult.PASS);
                         // The description says SIG, but the packet checked here is the Signal
                         // Strength packet.
-                        QidSS.UpdateTestDesc("TPR sent SIG data packet at " +StaticHelpers.FormatTime(SSPacket.dStartTime,Units.Milli_));
+                        QidSS.UpdateTestDesc("TPR sent SIG data packet at " +StaticHelpers.FormatTime(SSPacket.dStartTime,Units.MILLI));
                         qITest.AddTest(QidSS);
                     }
                     else
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> mselements = new List<StatusMessageElement>();
-            StatusMessageElement mselement = new StatusMessageElement(MsgType.SS, false, 1, MsgDecodedEnum.ANY);
+            StatusMessageElement mselement = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.ANY);
             mselement.strReceivedExpData = "Tester sent Signal Strength packet.";
             mselement.strNotreceivedExpData = "Tester yet to send Signal Strength packet!";
             mselements.Add(mselement);

@@ -68,8 +68,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // If no power-transfer phase exists, idPhasePacket is null. The lookup that
                 // follows must then return null so that the missing-ID branch is taken.
-                QIPhaseControl idPhasePacket = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 1);
-                QIMsg IDPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(idPhasePacket, MsgType.ID, 1);
+                QIPhaseControl idPhasePacket = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 1);
+                QIMsg IDPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(idPhasePacket, MsgType.Identification, 1);
 
                 
                 if(IDPacket != null)
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QidTNoPower, CCPacket.GlobalPktIndex, CCPacket.dStopTime, pingPacket.dStartTime);
                             testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nopower_CC, CCPacket?.dStopTime.ToString(), (dTnoPower * 1000), Measurement_Unit.TIME_UNIT, Measurement_Unit_Prefix.MILLI));
-                            QidTNoPower.UpdateTestDesc("Measured T_nopower is "+StaticHelpers.FormatTime(dTnoPower,Units.Milli_));
+                            QidTNoPower.UpdateTestDesc("Measured T_nopower is "+StaticHelpers.FormatTime(dTnoPower,Units.MILLI));
                             qITest.AddTest(QidTNoPower);
                         }
                         else
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> mselements = new List<StatusMessageElement>();
-            StatusMessageElement mselement = new StatusMessageElement(MsgType.ID, false, 1, MsgDecodedEnum.ANY);
+            StatusMessageElement mselement = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.ANY);
             mselement.strReceivedExpData = "Tester sent ID packet.";
             mselement.strNotreceivedExpData = "Tester yet to send ID packet!";
             mselements.Add(mselement);

@@ -84,12 +84,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
 
                 // Selects the power-transfer phase that holds a CFG packet, rather than choosing
                 // one by position.
-                QIPhaseControl cfgPhasePacket = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 0, MsgType.CFG);
+                QIPhaseControl cfgPhasePacket = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Configuration);
 
                 if (cfgPhasePacket != null)
                 {
                    
-                    QIMsg CFGPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(cfgPhasePacket, MsgType.CFG, 1);
+                    QIMsg CFGPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(cfgPhasePacket, MsgType.Configuration, 1);
                     if (CFGPacket != null)
                     {
                         QIPhaseControl detachPhasePacket = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Save_Phase, cfgPhasePacket.index, 0);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                             else
                                 QidDataPackets.UpdateTestResult(TestResult.FAIL);
 
-                            QidDataPackets.UpdateTestDesc("Tester stopped sending data packets from " + StaticHelpers.FormatTime(PrevPkt.dStartTime,Units.Milli_) + " Limits[ "+ StaticHelpers.FormatTime(CFGPacket.dStopTime + 2.5, Units.Milli_)+ "~"+StaticHelpers.FormatTime(CFGPacket.dStopTime + 3.5, Units.Milli_)+" ]");
+                            QidDataPackets.UpdateTestDesc("Tester stopped sending data packets from " + StaticHelpers.FormatTime(PrevPkt.dStartTime,Units.MILLI) + " Limits[ "+ StaticHelpers.FormatTime(CFGPacket.dStopTime + 2.5, Units.MILLI)+ "~"+StaticHelpers.FormatTime(CFGPacket.dStopTime + 3.5, Units.MILLI)+" ]");
 
 
                             // These are the same ping search limits as in the ID-packet variant.
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                     QidTNoPower.UpdateTestResult(TestResult.FAIL);
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QidTNoPower, CCPacket.GlobalPktIndex,CCPacket.dStopTime,pingPacket.dStartTime);
-                                QidTNoPower.UpdateTestDesc("Measured T_nopower is "+StaticHelpers.FormatTime(dTnoPower,Units.Milli_));
+                                QidTNoPower.UpdateTestDesc("Measured T_nopower is "+StaticHelpers.FormatTime(dTnoPower,Units.MILLI));
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nopower_CC, CCPacket?.dStopTime.ToString(), (dTnoPower * 1000), Measurement_Unit.TIME_UNIT, Measurement_Unit_Prefix.MILLI));
                             }
                             else
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> mselements = new List<StatusMessageElement>();
-            StatusMessageElement mselement = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.ANY);
+            StatusMessageElement mselement = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.ANY);
             mselement.strReceivedExpData = "Tester sent EPT packet.";
             mselement.strNotreceivedExpData = "Tester yet to send EPT packet!";
             mselements.Add(mselement);

@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 double dTNoPower = 0;
                 // Finds the negotiation phase that holds the PTC GRQ/cap packet; the same type,
                 // decoded value and 49 are used again to pick the packet itself.
-                var phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.PTC, 49, MsgDecodedEnum.CAP);
+                var phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.PTC, 49, MsgDecodedEnum.CAP);
                 if (phase != null)
                 {
                     // check GRQ data packet sent or not
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                         }
                         // Searches from the negotiation phase index, so only a power transfer
                         // phase after GRQ/cap counts.
-                        var phase2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, phase.index, 0, MsgType.NULL);
+                        var phase2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, phase.index, 0, MsgType.Power_Transmitter_Data_Not_Available);
                         if (phase2 != null)
                         {
                             TestResult1.UpdateTestResult(TestResult.PASS);
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                 TestResult2.UpdateTestDesc("Measured T_nopower is " + StaticHelpers.FormatTime(dTNoPower, Units.Time_MilliSeconds), (int)LOGS.LogSelected);
                                 // The value is stored multiplied by 1000, so 0.045 s is recorded
                                 // as 45.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_nopower, ept_exp?.dStopTime.ToString(), dTNoPower * 1000, Measurement_Unit.Time_Seconds));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nopower, ept_exp?.dStopTime.ToString(), dTNoPower * 1000, Measurement_Unit.Time_Seconds));
                                 qITest.AddTest(TestResult2);
                             }
                             else
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                         TestResult2.UpdateTestDesc("Tnopower is < 32ms", (int)LOGS.LogSelected);
                                         qITest.AddTest(TestResult2);
                                     }
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_nopower, ept_exp?.dStopTime.ToString(), dTNoPower * 1000, Measurement_Unit.Time_Seconds));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nopower, ept_exp?.dStopTime.ToString(), dTNoPower * 1000, Measurement_Unit.Time_Seconds));
                                 }
                                 else
                                 {

@@ -93,13 +93,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 double dTNoPower = 0;
                 // Finds the negotiation phase holding SRQ/en with the ReportEn_Nquest_En decode;
                 // the same keys select the packet below.
-                var phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.SRQ_en, 1, MsgDecodedEnum.ReportEn_Nquest_En);
+                var phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.SRQ_en, 1, MsgDecodedEnum.ReportEn_Nquest_En);
                 if (phase != null) //Negotiation Phase
                 {
                     var expectedqimsg = ObjComm.objhelper.GetExpectedQIMessage(phase.qIMsgs, MsgType.SRQ_en, MsgDecodedEnum.ReportEn_Nquest_En, 1);
                     if (expectedqimsg != null) //SRQ/en data packet sent or not
                     {
-                        var phase2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, phase.index, 0, MsgType.NULL);
+                        var phase2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, phase.index, 0, MsgType.Power_Transmitter_Data_Not_Available);
                         if (phase2 != null)
                         {
                             var ept_exp = ObjComm.objhelper.GetExpectedPacketfromPhase(phase2, MsgType.ACDC_Est_PKT, 1);
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                 TestResult1.UpdateTestDesc("Measured T_nopower is " + StaticHelpers.FormatTime(dTNoPower, Units.Time_MilliSeconds), (int)LOGS.LogSelected);
                                 // The value is stored in milliseconds although the unit is
                                 // labelled Time_Seconds; the other variants do the same.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_nopower, ept_exp?.dStopTime.ToString(), dTNoPower * 1000, Measurement_Unit.Time_Seconds));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nopower, ept_exp?.dStopTime.ToString(), dTNoPower * 1000, Measurement_Unit.Time_Seconds));
                                 //mapping test result index for this index test result
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(TestResult1, ept_exp.GlobalPktIndex, ept_exp.dStopTime, Nextping.dStartTime);
                             }
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                         TestResult1.UpdateTestResult(TestResult.FAIL);
                                         TestResult1.UpdateTestDesc("Tnopower is < 32ms", (int)LOGS.LogSelected);
                                     }
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_nopower, ept_exp?.dStopTime.ToString(), dTNoPower * 1000, Measurement_Unit.Time_Seconds));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nopower, ept_exp?.dStopTime.ToString(), dTNoPower * 1000, Measurement_Unit.Time_Seconds));
                                 }
                                 else
                                 {

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult T_Shudown = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure Shutdown time", 3);
 
                 double MeasuredT_nextping = 0;
-                QIPhaseControl CfgPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CfgPhase, 0, 0, MsgType.TxInfoPkt);
+                QIPhaseControl CfgPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.TxInfoPkt);
                 if (CfgPhase != null)
                 {
                     // Last() throws on an empty match, and that exception goes to the catch below.
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (decodedElement.ParamValue == 3)
                         {
                             eptTestResult.UpdateTestResult(TestResult.PASS);
-                            eptTestResult.UpdateTestDesc("Tester sent EPT/ot data packet at " + eptmessage.dStartTime.FormatTime(Units.Millisec));
+                            eptTestResult.UpdateTestDesc("Tester sent EPT/ot data packet at " + eptmessage.dStartTime.FormatTime(Units.MILLI));
                         }
                         else
                         {
@@ -155,10 +155,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 T_nextpingMeasureMent.UpdateTestResult(TestResult.PASS);
                             else T_nextpingMeasureMent.UpdateTestResult(TestResult.NotTested);
 
-                            T_nextpingMeasureMent.UpdateTestDesc("Measured T_nextping is " + MeasuredT_nextping.FormatTime(Units.Millisec) + ", Limit : >=300s");
+                            T_nextpingMeasureMent.UpdateTestDesc("Measured T_nextping is " + MeasuredT_nextping.FormatTime(Units.MILLI) + ", Limit : >=300s");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(T_nextpingMeasureMent, eptmessage.GlobalPktIndex, eptmessage.dStopTime, nextping.dStartTime);
                             // Stored in milliseconds, so 312 s is recorded as 312000.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_nextping, eptmessage?.dStopTime.ToString(), MeasuredT_nextping * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.mili));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, eptmessage?.dStopTime.ToString(), MeasuredT_nextping * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.mili));
 
                         }
                         else
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 // MeasuredT_nextping is still 0 on this path, so the recorded
                                 // value is 0.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_nextping, eptmessage?.dStopTime.ToString(), MeasuredT_nextping * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.mili));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, eptmessage?.dStopTime.ToString(), MeasuredT_nextping * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.mili));
                             }
                             else
                             {

@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Expect a power cycle of the BSUT followed by BSUT going into PT phase over at most two Power Transfer Phases
                 QIPhaseControl qIPhase_Power_Transfer = ObjComm.objhelper.GetExpectedQIphase(
                                                                                 qIvalidationhelper.QIPhaseControl,
-                                                                                Phase_Type.Power_Transfer,
+                                                                                Phase_Type.Power_transfer_Phase,
                                                                                 0,
                                                                                 0,
                                                                                 MsgType.RPo);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // The Power Transfer Phase in this test case has been expected to start with a configuration phase.  Hence the qIPhase_Ping will be the one before the Power Transfer Phase
                         QIPhaseControl qIPhase_Ping = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,
-                                                                                        Phase_Type.Ping,
+                                                                                        Phase_Type.Ping_Phase,
                                                                                         qIPhase_Power_Transfer.index);
                         // Series of QIMsg s received from the Ping Phase up to the RP/0 packet
                         List<QIMsg> qIMsgs_Ping = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTick >= qIPhase_Ping.qIMsgs.First().dStartTime && x.dStartTime <= qIMsg_RP.dStartTime);
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // Charge status packets are counted only among the messages from the ping
                         // phase up to the RP/0 packet.
-                        List<QIMsg> qIMsg_ChS = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIMsgs_Ping, MsgType.ChS);
+                        List<QIMsg> qIMsg_ChS = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIMsgs_Ping, MsgType.Charge_Status);
                         // At least three charge status packets are needed to pass. Two or fewer
                         // are reported as a tester error, not as a transmitter failure.
                         if (qIMsg_ChS.Count >= 3)
@@ -142,14 +142,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // The configuration phase is searched backwards from the power transfer
                         // phase index.
                         QIPhaseControl qIPhase_Cfg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,
-                                                                                            Phase_Type.Configuration,
+                                                                                            Phase_Type.Identification_And_Configuration_Phase,
                                                                                             qIPhase_Power_Transfer.index);
                         if (qIPhase_Cfg != null)
                         {
                             // Find returns null if the configuration phase holds no identification
                             // packet. The expected version is major 2, minor 1.
                             ObjComm.objhelper.VerifyIdentificationPacket(qitest_ID_,
-                                                            qIMsg: qIPhase_Cfg.qIMsgs.Find(x => x.msgType == MsgType.Id),
+                                                            qIMsg: qIPhase_Cfg.qIMsgs.Find(x => x.msgType == MsgType.Identification),
                                                             fIdPkt_time: -1,
                                                             iExpMajorVer: 2,
                                                             iExpMinorVer: 1,
@@ -195,8 +195,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> listStatusMsgs = new List<StatusMessageElement>();
-            listStatusMsgs.Add(new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.DECODED_ID_IDENTCFG_CHR) { strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
-            listStatusMsgs.Add(new StatusMessageElement(MsgType.ChS, false, 2, MsgDecodedEnum.DECODED_ID_IDENTCFG_CHR) { strReceivedExpData = "Tester sent CHS data packet.", strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!" });
+            listStatusMsgs.Add(new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.DECODED_ID_IDENTCFG_CHR) { strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
+            listStatusMsgs.Add(new StatusMessageElement(MsgType.Charge_Status, false, 2, MsgDecodedEnum.DECODED_ID_IDENTCFG_CHR) { strReceivedExpData = "Tester sent CHS data packet.", strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!" });
             // Two expected status messages, which matches the two elements above.
             return new StatusMessage(listStatusMsgs, 2);
         }

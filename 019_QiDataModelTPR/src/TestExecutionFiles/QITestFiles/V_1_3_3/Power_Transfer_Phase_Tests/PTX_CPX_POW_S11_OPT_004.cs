@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qiTest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PROP/1o Packet",1);
                 QITestResult qiTest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Minor version of ID Packet",2);
 
-                QIPhaseControl qIPower = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,Phase_Type.Power_Transfer_Phase,0, 0, MsgType.CPX_POW_S11_OPT_004_RP);
+                QIPhaseControl qIPower = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,Phase_Type.Power_transfer_Phase,0, 0, MsgType.CPX_POW_S11_OPT_004_RP);
                 if(qIPower!=null)
                 {
                     qiTest1.UpdateTestResult(TestResult.PASS);
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         qITest.AddTest(qiTest2);
 
-                        QIPhaseControl qIIdentification = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,Phase_Type.Configuration_Phase,qIPower.index);
+                        QIPhaseControl qIIdentification = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,Phase_Type.Identification_And_Configuration_Phase,qIPower.index);
                         if(qIIdentification!=null)
                         {
                             // Takes the first ID packet in the configuration phase; a null here is

@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Removes the previous case's state before the new configuration is applied.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
-                ObjComm.StartTestCase_V_1_3(53, AppFrameWork.CoilType.nonoptimal, AppFrameWork.SectionID.PowerTransfer, false, false, prop_data, false, -1, true, 0, true, false, -1, AppFrameWork.QISpecVersion.v13);
+                ObjComm.StartTestCase_V_1_3(53, AppFrameWork.CoilType.nonoptimal, AppFrameWork.SectionID.Power_Transfer_Phase, false, false, prop_data, false, -1, true, 0, true, false, -1, AppFrameWork.QISpecVersion.V_1_3);
                 ObjComm.Pol_UserInteractions(AppFrameWork.TestAction.Nodisturb, AppFrameWork.CoilType.optimal, true, true, false);
                 // A 500 ms gap between the two user interaction steps.
                 ObjComm.WaitFor(500, null, false, 0, null);
@@ -129,9 +129,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 
                         //3 : Verify minor version number
-                        AppFrameWork.QIPhaseControl Configuration = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Configuration, NegotiationPhase.index);
+                        AppFrameWork.QIPhaseControl Configuration = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Identification_And_Configuration_Phase, NegotiationPhase.index);
                         if (Configuration != null)
-                            ObjComm.objhelper.VerifyIdentificationPacket(Test_Verify_MinorVersion, Configuration.qIMsgs.Find(x => x.msgType == AppFrameWork.MsgType.IdentificationPacket));
+                            ObjComm.objhelper.VerifyIdentificationPacket(Test_Verify_MinorVersion, Configuration.qIMsgs.Find(x => x.msgType == AppFrameWork.MsgType.Identification));
                         else
                         {
                             Test_Verify_MinorVersion.UpdateTestDesc("BSUT could not enter into Configuration Phase.");

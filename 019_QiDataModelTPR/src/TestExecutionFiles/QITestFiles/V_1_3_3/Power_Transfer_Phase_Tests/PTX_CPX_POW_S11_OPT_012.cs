@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The first power transfer phase opened by a receive-power packet anchors the
                 // test. Both later lookups search backwards from its index, so calibration and
                 // configuration must come before it.
-                QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.RECEIVE_POWER);
+                QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.RECEIVE_POWER);
                 if (phaseControl != null)
                 {
                     // This method never sets PASS. A found packet leaves the subresult NOT_TESTED.
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         testres1.UpdateTestDesc($"Tester sent RP/0 packet at {qIMsg.dStartTime.ToString("0.##")}");
                         qITest.AddTest(testres1, true);
 
-                        QIPhaseControl phaseControl2 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CALIBRATION, phaseControl.index);
+                        QIPhaseControl phaseControl2 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, phaseControl.index);
                         if (phaseControl2 != null)
                         {
                             List<QIMsg> qIMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(phaseControl2.qIMsgs, MsgType.PROPRIETARY_8);
@@ -127,12 +127,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         qITest.AddTest(testres2, true);
 
-                        QIPhaseControl phaseControl1 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, phaseControl.index);
+                        QIPhaseControl phaseControl1 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, phaseControl.index);
                         if (phaseControl1 != null)
                         {
                             // Find returns null when the configuration phase has no identification
                             // packet.
-                            ObjComm.objhelper.VerifyIdentificationPacket(testres3, phaseControl1.qIMsgs.Find(x => (x.msgType == MsgType.IDENTIFICATION)));
+                            ObjComm.objhelper.VerifyIdentificationPacket(testres3, phaseControl1.qIMsgs.Find(x => (x.msgType == MsgType.Identification)));
                         }
                         else
                         {

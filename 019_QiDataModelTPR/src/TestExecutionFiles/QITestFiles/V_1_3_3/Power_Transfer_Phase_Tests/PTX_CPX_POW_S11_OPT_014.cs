@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult test3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Minor version of ID Packet", 2);
                 // The check passes on finding a power transfer phase that holds RP/0, even before
                 // the packet itself is found.
-                QIPhaseControl qIPhase0 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP_0);
+                QIPhaseControl qIPhase0 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.RP_0);
                 if (qIPhase0 != null)
                 {
                     test1.UpdateTestResult(TestResult.PASS);
@@ -85,10 +85,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(test1);
                         // Calibration and Configuration are searched before the RP/0 phase index,
                         // so they count only if they come before power transfer.
-                        QIPhaseControl qIPhaseCalibration = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, qIPhase0.index);
+                        QIPhaseControl qIPhaseCalibration = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, qIPhase0.index);
                         if (qIPhaseCalibration != null)
                         {
-                            var proplists = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseCalibration.qIMsgs, MsgType.PROP_16);
+                            var proplists = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseCalibration.qIMsgs, MsgType.Proprietary_0xC4);
                             // Fewer than three PROP/16 packets in calibration fails; the first one
                             // found sets the index and timing of the result.
                             if (proplists.Count >= 3)
@@ -106,12 +106,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             test2.UpdateTestResult(TestResult.FAIL);
                         }
                         qITest.AddTest(test2);
-                        QIPhaseControl qPhaseConfiguration = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, qIPhase0.index);
+                        QIPhaseControl qPhaseConfiguration = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qIPhase0.index);
                         if (qPhaseConfiguration != null)
                         {
                             // Find returns null when Configuration holds no ID packet, and that
                             // null is handed on to VerifyIdentificationPacket.
-                            ObjComm.objhelper.VerifyIdentificationPacket(test3, qPhaseConfiguration.qIMsgs.Find(x => x.msgType == MsgType.ID), coilType: CoilType.Load);
+                            ObjComm.objhelper.VerifyIdentificationPacket(test3, qPhaseConfiguration.qIMsgs.Find(x => x.msgType == MsgType.Identification), coilType: CoilType.Load);
                         }
                         else
                         {
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             statusMsg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             qIMsgs.Add(statusMsg1);
 
-            StatusMessageElement statusMsg2 = new StatusMessageElement(MsgType.PROP_16, false, 2, MsgDecodedEnum.PHASE_CONTINUE);
+            StatusMessageElement statusMsg2 = new StatusMessageElement(MsgType.Proprietary_0xC4, false, 2, MsgDecodedEnum.PHASE_CONTINUE);
             statusMsg2.strReceivedExpData = "Tester sent Prop/16 data packet.";
             statusMsg2.strNotreceivedExpData = "Tester yet to send Prop/16 data packet, please adjust the coil!";
             qIMsgs.Add(statusMsg2);

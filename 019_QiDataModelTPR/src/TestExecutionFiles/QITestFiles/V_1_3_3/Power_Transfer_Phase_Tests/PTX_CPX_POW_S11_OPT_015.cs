@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Expect a power cycle of the BSUT followed by BSUT going into PT phase over at most two Power Transfer Phases
                 QIPhaseControl qIPhase_Cailb = ObjComm.objhelper.GetExpectedQIphase(
                                                                                 qIvalidationhelper.QIPhaseControl,
-                                                                                Phase_Type.Power_Transfer,
+                                                                                Phase_Type.Power_transfer_Phase,
                                                                                 0,
                                                                                 0,
                                                                                 MsgType.RPo);
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(qitest_ExpECho_Resp_4_RP_0);
                         // Calibration Phase
                         QIPhaseControl qIPhase_Power_Transfer = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,
-                                                                                        Phase_Type.Calibration,
+                                                                                        Phase_Type.Calibration_Phase,
                                                                                         qIPhase_Cailb.index);
                         if (qIPhase_Power_Transfer != null)
                         {
@@ -133,14 +133,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // Searches backwards from the power transfer index, so this phase is
                         // independent of whether a calibration phase was found.
                         QIPhaseControl qIPhase_Cfg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,
-                                                                                            Phase_Type.Configuration,
+                                                                                            Phase_Type.Identification_And_Configuration_Phase,
                                                                                             qIPhase_Cailb.index);
                         if (qIPhase_Cfg != null)
                         {
                             // If the phase holds no identification packet, Find passes null. The
                             // expected version is 2.1.
                             ObjComm.objhelper.VerifyIdentificationPacket(qitest_PPP_ID_,
-                                                            qIMsg: qIPhase_Cfg.qIMsgs.Find(x => x.msgType == MsgType.Id),
+                                                            qIMsg: qIPhase_Cfg.qIMsgs.Find(x => x.msgType == MsgType.Identification),
                                                             fIdPkt_time: -1,
                                                             iExpMajorVer: 2,
                                                             iExpMinorVer: 1,
@@ -182,7 +182,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> listStatusMsgs = new List<StatusMessageElement>();
-            listStatusMsgs.Add(new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.DECODED_ID_IDENTCFG_CHR) { strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
+            listStatusMsgs.Add(new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.DECODED_ID_IDENTCFG_CHR) { strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
             listStatusMsgs.Add(new StatusMessageElement(MsgType.Proprietary, false, 2, MsgDecodedEnum.DECODED_ID_IDENTCFG_CHR) { strReceivedExpData = "Tester sent Prop/20 data packet.", strNotreceivedExpData = "Tester yet to send Prop/20 data packet, please adjust the coil!" });
             // The count of 2 matches the two elements.
             return new StatusMessage(listStatusMsgs, 2);

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // The remaining checks rely on RPPPhase.index; without an RP/0 power transfer
                 // phase, only the RP/0 result is reported, as FAIL.
-                QIPhaseControl RPPPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.RPP_0);
+                QIPhaseControl RPPPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.RPP_0);
                 if (RPPPhase != null)
                 {
 
@@ -105,10 +105,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // Calibration and ping phases are searched backwards from the RP/0 phase,
                         // so they belong to the same connection attempt.
-                        QIPhaseControl CalibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CALIBRATION, RPPPhase.index);
+                        QIPhaseControl CalibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, RPPPhase.index);
                         if (CalibrationPhase != null)
                         {
-                            List<QIMsg> rRPPPkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(CalibrationPhase.qIMsgs, MsgType.RPP);
+                            List<QIMsg> rRPPPkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(CalibrationPhase.qIMsgs, MsgType.Charge_Status);
                             // Fewer than three reserved packets give NEEDS_RECHECK rather than
                             // FAIL. The first packet's index and time are recorded only on PASS.
                             if (rRPPPkts.Count >= 3)
@@ -129,13 +129,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         qITest.AddTest(testresult1, true);
 
-                        QIPhaseControl pingPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PING_PHASE, RPPPhase.index);
+                        QIPhaseControl pingPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, RPPPhase.index);
                         if (pingPhase != null)
                         {
                             // The ID packet is looked up in the ping phase, though the failure
                             // text names the configuration phase. If no ID packet is present, the
                             // lookup result is null.
-                            ObjComm.objhelper.VerifyIdentificationPacket(testresult2, pingPhase.qIMsgs.Find(x => x.msgType == MsgType.ID), -1, 2, 1, 0);
+                            ObjComm.objhelper.VerifyIdentificationPacket(testresult2, pingPhase.qIMsgs.Find(x => x.msgType == MsgType.Identification), -1, 2, 1, 0);
                         }
                         else
                         {
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             // At least two reserved packets must be seen before the wait in ExecuteTestcase counts
             // as complete.
-            StatusMessageElement Msg1 = new StatusMessageElement(MsgType.RPP, false, 2, MsgDecodedEnum.NA);
+            StatusMessageElement Msg1 = new StatusMessageElement(MsgType.Charge_Status, false, 2, MsgDecodedEnum.NA);
             Msg1.strReceivedExpData = "Tester sent Reserved data packet.";
             Msg1.strNotreceivedExpData = "Tester yet to send Reserved data packet, please adjust the coil!";
             StatusMsgArray.Add(Msg1);

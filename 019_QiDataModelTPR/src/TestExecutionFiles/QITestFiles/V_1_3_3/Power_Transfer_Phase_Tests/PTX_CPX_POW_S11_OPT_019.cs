@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Expect a power cycle of the BSUT followed by BSUT going into PT phase over at most two Power Transfer Phases
                 QIPhaseControl qIPhase_Cailb = ObjComm.objhelper.GetExpectedQIphase(
                                                                                 qIvalidationhelper.QIPhaseControl,
-                                                                                Phase_Type.Power_Transfer,
+                                                                                Phase_Type.Power_transfer_Phase,
                                                                                 0,
                                                                                 0,
                                                                                 MsgType.RPo);
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(qitest_ExpECho_Resp_4_RP_0);
                         // Calibration Phase
                         QIPhaseControl qIPhase_Power_Transfer = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,
-                                                                                        Phase_Type.Calibration,
+                                                                                        Phase_Type.Calibration_Phase,
                                                                                         qIPhase_Cailb.index);
                         if (qIPhase_Power_Transfer != null)
                         {
@@ -128,14 +128,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // The configuration lookup is anchored on the power transfer index, not on
                         // the calibration phase.
                         QIPhaseControl qIPhase_Cfg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,
-                                                                                            Phase_Type.Configuration,
+                                                                                            Phase_Type.Identification_And_Configuration_Phase,
                                                                                             qIPhase_Cailb.index);
                         if (qIPhase_Cfg != null)
                         {
                             // A missing identification packet passes null. The expected version is
                             // 2.1.
                             ObjComm.objhelper.VerifyIdentificationPacket(qitest_PPP_ID_,
-                                                            qIMsg: qIPhase_Cfg.qIMsgs.Find(x => x.msgType == MsgType.Id),
+                                                            qIMsg: qIPhase_Cfg.qIMsgs.Find(x => x.msgType == MsgType.Identification),
                                                             fIdPkt_time: -1,
                                                             iExpMajorVer: 2,
                                                             iExpMinorVer: 1,
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> listStatusMsgs = new List<StatusMessageElement>();
-            listStatusMsgs.Add(new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.DECODED_ID_IDENTCFG_CHR) { strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
+            listStatusMsgs.Add(new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.DECODED_ID_IDENTCFG_CHR) { strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
             listStatusMsgs.Add(new StatusMessageElement(MsgType.Reserved, false, 2, MsgDecodedEnum.DECODED_ID_IDENTCFG_CHR) { strReceivedExpData = "Tester sent Reserved data packet.", strNotreceivedExpData = "Tester yet to send Reserved data packet, please adjust the coil!" });
             // The count of 2 matches the two elements listed.
             return new StatusMessage(listStatusMsgs, 2);

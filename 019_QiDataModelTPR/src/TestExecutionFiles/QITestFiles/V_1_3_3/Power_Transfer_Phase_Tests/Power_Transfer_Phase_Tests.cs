@@ -82,14 +82,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult ADT3_Test = null;
                 QITestResult ADT3_Test_timing = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/3e response packets timing", 4);
 
-                QIPhaseControl expected_qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.ADT3e);
+                QIPhaseControl expected_qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Auxiliary_Data_Transport_3_Even);
                 //if received as expected, get metrics
                 if (expected_qiphase != null)
                 {
                     // The first lookup only confirms that a power transfer phase with ADT/3e
                     // exists. The phase actually used is then replaced by the one that
                     // GetMaxPhaseMsgs returns for the same phase and message type.
-                    expected_qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransferPhase, MsgType.ADT3e);
+                    expected_qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Even);
                     ADT1_Test.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ADT1_Test);
                     // The extended sync is the timing reference for the first packet window, and
@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (expDataPkt != null)
                     {
                         //Get actual ADT/3e message
-                        QIMsg actADT3 = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT3e, MsgCategory.DataPacketAnysource, 0, expDataPkt.iMsgInd);
+                        QIMsg actADT3 = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_3_Even, MsgCategory.DataPacketAnysource, 0, expDataPkt.iMsgInd);
 
                         if (actADT3 != null)
                         {
@@ -111,8 +111,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 ADT2_Test.UpdateTestResult(TestResult.PASS);
                             else
                                 ADT2_Test.UpdateTestResult(TestResult.FAIL);
-                            ADT2_Test.UpdateTestDesc("ADT/3e packet is sent at " + StaticHelpers.FormatTime(actADT3.dStartTime, Units.Seconds) + " Limits[ "
-                                    + StaticHelpers.FormatTime(expDataPkt.dStartTime + 1, Units.Seconds) + "~" + StaticHelpers.FormatTime(expDataPkt.dStartTime + 5, Units.Seconds) + " ]");
+                            ADT2_Test.UpdateTestDesc("ADT/3e packet is sent at " + StaticHelpers.FormatTime(actADT3.dStartTime, Units.SECONDS) + " Limits[ "
+                                    + StaticHelpers.FormatTime(expDataPkt.dStartTime + 1, Units.SECONDS) + "~" + StaticHelpers.FormatTime(expDataPkt.dStartTime + 5, Units.SECONDS) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ADT2_Test, actADT3.GlobalPktIndex, actADT3.dStartTime, actADT3.dStopTime);
                             qITest.AddTest(ADT2_Test);
                         }
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             qITest.AddTest(ADT2_Test);
                         }
 
-                        List<QIMsg> actSimilarPacketslist = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expected_qiphase.qIMsgs, MsgType.ADT3e);
+                        List<QIMsg> actSimilarPacketslist = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expected_qiphase.qIMsgs, MsgType.Auxiliary_Data_Transport_3_Even);
                         QIMsg actResPacket = null;
                         // Fewer than five ADT packets in the phase skips both the per-response
                         // checks and the 60 s check. Only one failing id 3 sub-result is recorded
@@ -152,13 +152,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     else
                                         ADT3_Test.UpdateTestResult(TestResult.NONE);
                                     ADT3_Test.UpdateTestDesc("Response generated for ADT/3e data packet is " + actResPacket.msgType + " at " +
-                                        StaticHelpers.FormatTime(actResPacket.dStartTime, Units.Seconds));
+                                        StaticHelpers.FormatTime(actResPacket.dStartTime, Units.SECONDS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(ADT3_Test, actResPacket.GlobalPktIndex, actResPacket.dStartTime, actResPacket.dStopTime);
                                 }
                                 else
                                 {
                                     ADT3_Test.UpdateTestResult(TestResult.FAIL);
-                                    ADT3_Test.UpdateTestDesc("No response is generated for ADT/3e data packet at " + StaticHelpers.FormatTime(actSimilarPacketslist[i].dStartTime, Units.Seconds));
+                                    ADT3_Test.UpdateTestDesc("No response is generated for ADT/3e data packet at " + StaticHelpers.FormatTime(actSimilarPacketslist[i].dStartTime, Units.SECONDS));
                                 }
                                 qITest.AddTest(ADT3_Test);
                             }
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMessagesList.Add(statusMessageElement);
 
-            statusMessageElement = new StatusMessageElement(MsgType.ADT3e, false, 2);
+            statusMessageElement = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_3_Even, false, 2);
             statusMessageElement.strReceivedExpData = "Tester sent ADT/3e data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send ADT/3e data packet, please adjust the coil!";
             StatusMessagesList.Add(statusMessageElement);
@@ -318,13 +318,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult ADT3_Test = null;
                 QITestResult ADT3_Test_timing = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/3o response packets timing", 4);
 
-                QIPhaseControl expected_qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 0, MsgType.ADT3o);
+                QIPhaseControl expected_qiphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Auxiliary_Data_Transport_3_Odd);
                 if (expected_qiphase != null)
                 {
                     // The first lookup only confirms that a power transfer phase with ADT/3o
                     // exists. The phase actually used is then replaced by the one that
                     // GetMaxPhaseMsgs returns for the same phase and message type.
-                    expected_qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransferPhase, MsgType.ADT3o);
+                    expected_qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Odd);
                     ADT1_Test.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ADT1_Test);
                     // The extended sync is the timing reference for the first packet window, and
@@ -334,7 +334,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (expDataPkt != null)
                     {
                         //Get actual ADT/3o message
-                        QIMsg actADT3 = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT3o, MsgCategory.DataPacketAnysource, 0, expDataPkt.iMsgInd);
+                        QIMsg actADT3 = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_3_Odd, MsgCategory.DataPacketAnysource, 0, expDataPkt.iMsgInd);
 
                         if (actADT3 != null)
                         {
@@ -347,8 +347,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 ADT2_Test.UpdateTestResult(TestResult.PASS);
                             else
                                 ADT2_Test.UpdateTestResult(TestResult.FAIL);
-                            ADT2_Test.UpdateTestDesc("ADT/3o packet is sent at " + StaticHelpers.FormatTime(actADT3.dStartTime, Units.Seconds) + " Limits[ "
-                                    + StaticHelpers.FormatTime(expDataPkt.dStartTime + 1, Units.Seconds) + "~" + StaticHelpers.FormatTime(expDataPkt.dStartTime + 5, Units.Seconds) + " ]");
+                            ADT2_Test.UpdateTestDesc("ADT/3o packet is sent at " + StaticHelpers.FormatTime(actADT3.dStartTime, Units.SECONDS) + " Limits[ "
+                                    + StaticHelpers.FormatTime(expDataPkt.dStartTime + 1, Units.SECONDS) + "~" + StaticHelpers.FormatTime(expDataPkt.dStartTime + 5, Units.SECONDS) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ADT2_Test, actADT3.GlobalPktIndex, actADT3.dStartTime, actADT3.dStopTime);
                             qITest.AddTest(ADT2_Test);
                             #endregion
@@ -360,7 +360,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             qITest.AddTest(ADT2_Test);
                         }
 
-                        List<QIMsg> actSimilarPacketslist = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expected_qiphase.qIMsgs, MsgType.ADT3o);
+                        List<QIMsg> actSimilarPacketslist = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expected_qiphase.qIMsgs, MsgType.Auxiliary_Data_Transport_3_Odd);
                         QIMsg actResPacket = null;
                         // Fewer than five ADT packets in the phase skips both the per-response
                         // checks and the 60 s check. Only one failing id 3 sub-result is recorded
@@ -390,14 +390,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     else
                                         ADT3_Test.UpdateTestResult(TestResult.NONE);
                                     ADT3_Test.UpdateTestDesc("Response generated for ADT/3o data packet is " + actResPacket.msgType + " at " + 
-                                        StaticHelpers.FormatTime(actResPacket.dStartTime, Units.Seconds));
+                                        StaticHelpers.FormatTime(actResPacket.dStartTime, Units.SECONDS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(ADT3_Test, actResPacket.GlobalPktIndex, actResPacket.dStartTime, actResPacket.dStopTime);
 
                                 }
                                 else
                                 {
                                     ADT3_Test.UpdateTestResult(TestResult.FAIL);
-                                    ADT3_Test.UpdateTestDesc("No response is generated for ADT/3o data packet at " + StaticHelpers.FormatTime(actSimilarPacketslist[i].dStartTime, Units.Seconds));
+                                    ADT3_Test.UpdateTestDesc("No response is generated for ADT/3o data packet at " + StaticHelpers.FormatTime(actSimilarPacketslist[i].dStartTime, Units.SECONDS));
                                 }
                                 qITest.AddTest(ADT3_Test);
                             }
@@ -474,7 +474,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMessagesList.Add(statusMessageElement);
 
-            statusMessageElement = new StatusMessageElement(MsgType.ADT3o, false, 2);
+            statusMessageElement = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_3_Odd, false, 2);
             statusMessageElement.strReceivedExpData = "Tester sent ADT/3o data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send ADT/3o data packet, please adjust the coil!";
             StatusMessagesList.Add(statusMessageElement);

@@ -25,7 +25,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Waits for up to the one minute delay from the timing parameters instead of a
                 // fixed number of seconds.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());  
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.WPC_15W));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.WPC_15W));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return _retVal;
@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITestTiming = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Timing between Control Error packets", 2);
                 // The phase must hold control error packets; the argument 2 goes with the failure
                 // text, which asks for at least two CE packets.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 2, MsgType.ControlError);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 2, MsgType.Control_Error);
                 if (qIPhase != null)
                 {
 
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> lsStatusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ReceivedPowerPacket, false, 1, MsgDecodedEnum._id_Decoded);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ReceivedPowerPacket, false, 1, MsgDecodedEnum.ID);
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lsStatusMessageElements.Add(statusMessageElement);

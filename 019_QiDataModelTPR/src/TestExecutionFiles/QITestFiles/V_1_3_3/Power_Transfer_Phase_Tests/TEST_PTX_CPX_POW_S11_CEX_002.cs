@@ -20,7 +20,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             ObjComm.Start_Service(testCase.TestId, null, false, 223);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.StartTestCase_V_1_3(2, CoilType.TPR_1A, SectionID.Power_Transfer, false, true, null, false, -1, true, 0, false, false);
+                ObjComm.StartTestCase_V_1_3(2, CoilType.TPR_1A, SectionID.Power_Transfer_Phase, false, true, null, false, -1, true, 0, false, false);
                 ObjComm.Pol_UserInteractions(TestAction.ResetBSult, CoilType.TPR_1A, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.StartTest, CoilType.TPR_1A, true, true, false);
                 // Waits only for the first control error packet, with a one-minute limit.
@@ -55,12 +55,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 double dur = 0;
                 // Argument 0 with First_Occ false selects which Power Transfer occurrence to look
                 // for; null means the BSUT never reached that phase.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, First_Occ: false, 0, MsgType.None);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, First_Occ: false, 0, MsgType.NONE);
                 if (qIPhase != null)
                 {
                     // Replaces the found phase with the Power Transfer occurrence that holds the
                     // most control error packets, so a second packet in any occurrence is caught.
-                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.Control_Error);
+                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Control_Error);
                     // More than one control error packet in that phase fails the test; exactly one
                     // or none passes.
                     if (qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error).Count > 1)
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> msgElementsHdrPkt = new List<StatusMessageElement>
             {
-                new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.MsgType, null){strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"},
+                new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Type, null){strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"},
             };
             // Only one element is required, so capture ends as soon as communication starts.
             StatusMessage sMsg1 = new StatusMessage(msgElementsHdrPkt, 1);

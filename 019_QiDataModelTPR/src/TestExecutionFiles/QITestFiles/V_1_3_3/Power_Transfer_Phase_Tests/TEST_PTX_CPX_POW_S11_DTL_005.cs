@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     // Only one helper is ever added here, so ValidateTest reads index 0.
-                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Null, coilTypeBeingTested));
+                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilTypeBeingTested));
 
                 }
                 else
@@ -147,19 +147,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // The -1 argument is passed straight to the helper. A null return means no Power
                 // Transfer phase containing an ADC/prop message was captured.
-                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_phase, MsgType.ADC_Prop, -1);
+                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control, -1);
 
                 if (PowerTransferPhase != null)
                 {
 
                     // Swaps to the phase instance with the most ADC/prop messages, so all four
                     // occurrences can be searched in a single phase.
-                    PowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer_phase, MsgType.ADC_Prop);
+                    PowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control);
 
                     qITestPhaseNotExecuted.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPhaseNotExecuted);
 
-                    QIMsg adcpropMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.ADC_Prop);
+                    QIMsg adcpropMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.Auxiliary_Data_Control);
                     if (adcpropMsg != null)
                     {
                         qITestPhaseSustainedSufficientPowerTransferTime.UpdateTestResult(TestResult.PASS);
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // The expected order per occurrence is RP/0 Digital Ping Response, then
                         // Control Error, then the injected ADC/prop.
-                        List<MsgType> expmsgType = new List<MsgType>() { MsgType.DigitalPingResponse, MsgType.SIMPLE_CE, MsgType.ADC_Prop };
+                        List<MsgType> expmsgType = new List<MsgType>() { MsgType.DigitalPingResponse, MsgType.SIMPLE_CE, MsgType.Auxiliary_Data_Control };
 
                         List<MsgType> executedmsgType = null;
 
@@ -207,9 +207,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                 }
 
-                                if (msgs[2].msgType == MsgType.ADC_Prop)
+                                if (msgs[2].msgType == MsgType.Auxiliary_Data_Control)
                                 {
-                                    QIMsgElement e1 = ObjComm.objhelper.GetQIdecodedElement(msgs[2].iMsgElements, MsgDecodedEnum.ADC_Prop_ID);
+                                    QIMsgElement e1 = ObjComm.objhelper.GetQIdecodedElement(msgs[2].iMsgElements, MsgDecodedEnum.Estimated_Received_Power_Value);
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestPowerTransferMessagesOrder, msgs[2].GlobalPktIndex, msgs[2].dStartTime, msgs[2].dStopTime);
 
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 // The search looks only inside the matched sequence, so at most
                                 // the ADC/prop at msgs[2] is found.
-                                var retmsg = msgs.Find(x => x.msgType == MsgType.ADC_Prop);
+                                var retmsg = msgs.Find(x => x.msgType == MsgType.Auxiliary_Data_Control);
 
                                 if (retmsg != null)
                                 {
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // Pass only when the transmitter ends power or
                                         // renegotiates. Any other reply is a Fail, and no reply at
                                         // all is a Warning.
-                                        if (msgresp.msgType == MsgType.EPT || msgresp.msgType == MsgType.RENEGOTIATION)
+                                        if (msgresp.msgType == MsgType.End_Power_Transfer || msgresp.msgType == MsgType.Renegotiate)
                                             qITestWatchDogPing.UpdateTestResult(TestResult.PASS);
                                         else
                                             qITestWatchDogPing.UpdateTestResult(TestResult.FAIL);
@@ -322,12 +322,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> _statusMsgList = new List<StatusMessageElement>();
 
-            StatusMessageElement s = new StatusMessageElement(MsgType.CommRequest, false, (int)MsgOrder.PreviousMsg, MsgDecodedEnum.CommsPower);  //0x03
+            StatusMessageElement s = new StatusMessageElement(MsgType.Control_Error, false, (int)MsgOrder.PreviousMsg, MsgDecodedEnum.Zero);  //0x03
             s.strReceivedExpData = "Tester establishes Communication with BSUT.";
             s.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             _statusMsgList.Add(s);
 
-            StatusMessageElement s1 = new StatusMessageElement(MsgType.ADC_Prop, false, (int)MsgOrder.NextMsg, MsgDecodedEnum.ADC_Prop_ID, (int)__byte.P4);   //0x25
+            StatusMessageElement s1 = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, (int)MsgOrder.NextMsg, MsgDecodedEnum.Estimated_Received_Power_Value, (int)__byte.P4);   //0x25
             s1.strReceivedExpData = "Tester sent ADC/prop data packet.";
             s1.strNotreceivedExpData = "Tester yet to send ADC/prop, please adjust the coil!";
             _statusMsgList.Add(s1);

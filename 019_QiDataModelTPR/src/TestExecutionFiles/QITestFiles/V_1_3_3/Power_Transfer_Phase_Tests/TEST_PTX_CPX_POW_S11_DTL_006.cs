@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     // Only one helper is ever stored, so validation reads index 0.
-                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Null, coilTypeBeingTested));
+                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilTypeBeingTested));
 
                 }
                 else
@@ -127,19 +127,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Null means no captured Power Transfer phase contains an ADC/prop message. The -1
                 // argument is passed through unchanged.
-                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_phase, MsgType.ADC_Prop, -1);
+                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control, -1);
 
                 if (PowerTransferPhase != null)
                 {
 
                     // Replaces the phase with the instance holding the most ADC/prop messages, so
                     // all four occurrences come from one phase.
-                    PowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer_phase, MsgType.ADC_Prop);
+                    PowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control);
 
                     qITestPhaseNotExecuted.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPhaseNotExecuted);
 
-                    QIMsg adcpropMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.ADC_Prop);
+                    QIMsg adcpropMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.Auxiliary_Data_Control);
                     if (adcpropMsg != null)
                     {
                         qITestPhaseSustainedSufficientPowerTransferTime.UpdateTestResult(TestResult.PASS);
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // The expected per-occurrence order is RP/0, then Control Error, then the
                         // injected ADC/prop.
-                        List<MsgType> expmsgType = new List<MsgType>() { MsgType.DigitalPingResponse, MsgType.SIMPLE_CE, MsgType.ADC_Prop };
+                        List<MsgType> expmsgType = new List<MsgType>() { MsgType.DigitalPingResponse, MsgType.SIMPLE_CE, MsgType.Auxiliary_Data_Control };
 
                         List<MsgType> executedmsgType = null;
 
@@ -186,9 +186,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 // This shares its result object with the RP check, and the order
                                 // check below decides the final value.
-                                if (msgs[2].msgType == MsgType.ADC_Prop)
+                                if (msgs[2].msgType == MsgType.Auxiliary_Data_Control)
                                 {
-                                    QIMsgElement e1 = ObjComm.objhelper.GetQIdecodedElement(msgs[2].iMsgElements, MsgDecodedEnum.ADC_Prop_ID);
+                                    QIMsgElement e1 = ObjComm.objhelper.GetQIdecodedElement(msgs[2].iMsgElements, MsgDecodedEnum.Estimated_Received_Power_Value);
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestPowerTransferMessagesOrder, msgs[2].GlobalPktIndex, msgs[2].dStartTime, msgs[2].dStopTime);
 
@@ -225,7 +225,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 
 
-                                var retmsg = msgs.Find(x => x.msgType == MsgType.ADC_Prop);
+                                var retmsg = msgs.Find(x => x.msgType == MsgType.Auxiliary_Data_Control);
 
                                 if (retmsg != null)
                                 {
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     {
                                         // Ending power or renegotiating passes, any other reply
                                         // fails, and no reply gives Warning.
-                                        if (msgresp.msgType == MsgType.EPT || msgresp.msgType == MsgType.RENEGOTIATION)
+                                        if (msgresp.msgType == MsgType.End_Power_Transfer || msgresp.msgType == MsgType.Renegotiate)
                                             qITestWatchDogPing.UpdateTestResult(TestResult.PASS);
                                         else
                                             qITestWatchDogPing.UpdateTestResult(TestResult.FAIL);
@@ -299,12 +299,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> _statusMsgList = new List<StatusMessageElement>();
 
-            StatusMessageElement s = new StatusMessageElement(MsgType.CommRequest, false, (int)MsgOrder.PreviousMsg, MsgDecodedEnum.CommsPower);  //0x03
+            StatusMessageElement s = new StatusMessageElement(MsgType.Control_Error, false, (int)MsgOrder.PreviousMsg, MsgDecodedEnum.Zero);  //0x03
             s.strReceivedExpData = "Tester establishes Communication with BSUT.";
             s.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             _statusMsgList.Add(s);
 
-            StatusMessageElement s1 = new StatusMessageElement(MsgType.ADC_Prop, false, (int)MsgOrder.NextMsg, MsgDecodedEnum.ADC_Prop_ID, (int)__byte.P4);   //0x25
+            StatusMessageElement s1 = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, (int)MsgOrder.NextMsg, MsgDecodedEnum.Estimated_Received_Power_Value, (int)__byte.P4);   //0x25
             s1.strReceivedExpData = "Tester sent ADC/prop data packet.";
             s1.strNotreceivedExpData = "Tester yet to send ADC/prop, please adjust the coil!";
             _statusMsgList.Add(s1);

@@ -119,19 +119,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // This first lookup only confirms that a power transfer phase with a received ADC
                 // exists; the phase is then replaced by the merged list.
-                QIPhaseControl iQipc = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADC_MSG, -1, MsgDecodedEnum.Rcvd);
+                QIPhaseControl iQipc = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control, -1, MsgDecodedEnum.Rcvd);
 
                 if (iQipc != null)
                 {
                     //-- get all PT phase messages into one list
-                    iQipc = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADC_MSG);
+                    iQipc = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Control);
 
                     PowerTransfer.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransfer);
 
                     // Finds the first ADC packet in the merged phase; without one, the sequence
                     // checks are skipped and only the ADC sent result is added.
-                    QIMsg iQImsg = ObjComm.objhelper.GetExpectedPacketfromPhase(iQipc, MsgType.ADC_MSG, 1);
+                    QIMsg iQImsg = ObjComm.objhelper.GetExpectedPacketfromPhase(iQipc, MsgType.Auxiliary_Data_Control, 1);
 
                     if (iQImsg != null)
                     {
@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         ModuleHelperTPR.Map_TestResult_Index_Timing(sendADC, iQImsg.GlobalPktIndex, iQImsg.dStartTime, iQImsg.dStopTime);
                         qITest.AddTest(sendADC);
 
-                        List<MsgType> messagesPatternToVerify = new List<MsgType>() { MsgType.RPT_MSG, MsgType.CE_MSG, MsgType.ADC_MSG };
+                        List<MsgType> messagesPatternToVerify = new List<MsgType>() { MsgType.RPT_MSG, MsgType.Control_Error, MsgType.Auxiliary_Data_Control };
                         List<MsgType> ulist = null;
 
                         //Verifying whole sequence i.e, RP/0 CE ADC for 4 times
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     wPT_RP_0_CE_ADC.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADC at " + StaticHelpers.FormatTime(sequenceOfPackets.First().dStartTime, Units.mS));
                                 }
 
-                                var VerifyADC = sequenceOfPackets.Find(x => x.msgType == MsgType.ADC_MSG);
+                                var VerifyADC = sequenceOfPackets.Find(x => x.msgType == MsgType.Auxiliary_Data_Control);
                                 if (VerifyADC != null)
                                 {
                                     // Looks for the base station's reply to this particular ADC
@@ -264,12 +264,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             List<StatusMessageElement> msgs = new List<StatusMessageElement>();
             // Progress is tracked first by CE, which shows communication is established, then by
             // ADC, which shows the injected packet was sent.
-            StatusMessageElement mestab2 = new StatusMessageElement(MsgType.CE_MSG, false, 1);
+            StatusMessageElement mestab2 = new StatusMessageElement(MsgType.Control_Error, false, 1);
             mestab2.strReceivedExpData = "Tester establishes Communication with BSUT.";
             mestab2.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgs.Add(mestab2);
 
-            StatusMessageElement mestab1 = new StatusMessageElement(MsgType.ADC_MSG, false, 2);
+            StatusMessageElement mestab1 = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, 2);
             mestab1.strReceivedExpData = "Tester sent ADC data packet.";
             mestab1.strNotreceivedExpData = "Tester yet to send ADC, please adjust the coil!";
             msgs.Add(mestab1);

@@ -82,13 +82,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // This call only checks that a power transfer phase holding ADT/1e exists; the
                 // phase actually used is the one chosen on the next line.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.GROUP_ADT_1e, -1, MsgDecodedEnum.EPP_MSG);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.GROUP_ADT_1e, -1, MsgDecodedEnum.EPP_MSG);
 
                 if (qIPhase != null)
                 {
                     // When power transfer was entered more than once, the phase with the most
                     // ADT/1e messages is taken.
-                    qIPhase= ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.GROUP_ADT_1e);   /*** Filtering the msgs from multiple PTP ***/
+                    qIPhase= ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.GROUP_ADT_1e);   /*** Filtering the msgs from multiple PTP ***/
                     Test1_Phase.UpdateTestResult(TestResult.QCOMP_TPASS1);
                     qITest.AddTest(Test1_Phase);
 

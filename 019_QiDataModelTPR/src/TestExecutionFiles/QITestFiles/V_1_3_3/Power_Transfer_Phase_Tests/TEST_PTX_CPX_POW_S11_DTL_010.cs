@@ -70,12 +70,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Only confirms that some power transfer phase carries ADT/1o; the next line picks
                 // the phase that is graded.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.GROUP_ADT_1o, -1, MsgDecodedEnum.EPP_MSG);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.GROUP_ADT_1o, -1, MsgDecodedEnum.EPP_MSG);
                 if (qIPhase != null)
                 {
                     // Across repeated power transfer phases, this keeps the one with the most
                     // ADT/1o messages.
-                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.GROUP_ADT_1o);   /*** Filtering the msgs from multiple PTP ***/
+                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.GROUP_ADT_1o);   /*** Filtering the msgs from multiple PTP ***/
                     Test1_Phase.UpdateTestResult(TestResult.QCOMP_TPASS1);
                     qITest.AddTest(Test1_Phase);
 

@@ -74,23 +74,23 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             QITestResult qITest_ResponseADT2e = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Response of ADT/2o Packet", 4);
             // Confirms an ADT/2o phase exists; the phase graded is the one GetMaxPhaseMsgs returns
             // next.
-            var PTX = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, MsgType.ADT_2o);
+            var PTX = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_2_Odd);
             if (PTX is not null)
             {
-                PTX = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer_Phase, MsgType.ADT_2o);
+                PTX = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_2_Odd);
                 qITest_Phase.UpdateTestResult(TestResult.PASS);
                 qITest.AddTest(qITest_Phase);
-                var ADT2e = ObjComm.objhelper.GetExpectedPacketfromPhase(PTX, MsgType.ADT_2o);
+                var ADT2e = ObjComm.objhelper.GetExpectedPacketfromPhase(PTX, MsgType.Auxiliary_Data_Transport_2_Odd);
                 if (ADT2e is not null)
                 {
                     qITest_ADT2e.UpdateTestResult(TestResult.PASS);
-                    qITest_ADT2e.UpdateTestDesc($"Tester sent ADT/2o packet at {ADT2e.dStartTime.FormatTime(Units.seconds)}");
+                    qITest_ADT2e.UpdateTestDesc($"Tester sent ADT/2o packet at {ADT2e.dStartTime.FormatTime(Units.SECONDS)}");
                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_ADT2e, ADT2e.GlobalPktIndex, ADT2e.dStartTime, ADT2e.dStopTime);
                     qITest.AddTest(qITest_ADT2e);
                     // Expected insertion order: packet typed 0xfc31 (reported as RP), CE, then
                     // ADT/2o.
                     List<MsgType> msgtypes = new List<MsgType>()
-                    { (MsgType)0xfc31, MsgType.CE, MsgType.ADT_2o };
+                    { (MsgType)0xfc31, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_2_Odd };
                     List<MsgType> subResult;
                     // Four rounds; every round adds one sequence and one response entry, even when
                     // the sequence is absent.
@@ -110,9 +110,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Sequence, src[0].GlobalPktIndex, src[0].dStartTime, src[0].dStopTime);
                                 // Only zero requested power counts as RP/0.
                                 if (dio.ParamValue == 0)
-                                    { qITest_Sequence.UpdateTestResult(TestResult.PASS); qITest_Sequence.UpdateTestDesc($"Tester sent RP/0 in the sequence, at {src.First().dStartTime.FormatTime(Units.seconds)}"); }
+                                    { qITest_Sequence.UpdateTestResult(TestResult.PASS); qITest_Sequence.UpdateTestDesc($"Tester sent RP/0 in the sequence, at {src.First().dStartTime.FormatTime(Units.SECONDS)}"); }
                                 else
-                                    { qITest_Sequence.UpdateTestResult(TestResult.NA); qITest_Sequence.UpdateTestDesc($"Tester sent RP/{dio.DecodedVal} in the sequence, at {src.First().dStartTime.FormatTime(Units.seconds)}"); }
+                                    { qITest_Sequence.UpdateTestResult(TestResult.NA); qITest_Sequence.UpdateTestDesc($"Tester sent RP/{dio.DecodedVal} in the sequence, at {src.First().dStartTime.FormatTime(Units.SECONDS)}"); }
                             }
 
                             // Runs after the RP check and overwrites its result, so subResult
@@ -122,11 +122,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                             {
                                 qITest_Sequence.UpdateTestResult(TestResult.PASS);
-                                qITest_Sequence.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/2o at {src.First().dStartTime.FormatTime(Units.seconds)}");
+                                qITest_Sequence.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/2o at {src.First().dStartTime.FormatTime(Units.SECONDS)}");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_Sequence, src.First().GlobalPktIndex, src.First().dStartTime, src.First().dStopTime);
                             }
 
-                            var exADT2e = src.Find(x => x.msgType == MsgType.ADT_2o);
+                            var exADT2e = src.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_2_Odd);
                             if( exADT2e is not null)
                             {
                             var sol = ObjComm.objhelper.GetQImessageResponse(PTX.qIMsgs, exADT2e);
@@ -139,11 +139,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         qITest_ResponseADT2e.UpdateTestResult(TestResult.PASS);
                                     else if (sol.msgType == MsgType.ADD_2oa || sol.msgType == MsgType.ADT_2chw)
                                         qITest_ResponseADT2e.UpdateTestResult(TestResult.NOT_EXECUTED);
-                                    qITest_ResponseADT2e.UpdateTestDesc($"BSUT generated {sol.msgType} response for ADT/2o packet at{sol.dStartTime.FormatTime(Units.seconds)}");
+                                    qITest_ResponseADT2e.UpdateTestDesc($"BSUT generated {sol.msgType} response for ADT/2o packet at{sol.dStartTime.FormatTime(Units.SECONDS)}");
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_ResponseADT2e, sol.GlobalPktIndex, sol.dStartTime, sol.dStopTime);
                                 }
                                 else
-                                { qITest_ResponseADT2e.UpdateTestResult(TestResult.NA); qITest_ResponseADT2e.UpdateTestDesc($"No Response is observed for ADT/2o packet at {exADT2e.dStartTime.FormatTime(Units.seconds)}"); }
+                                { qITest_ResponseADT2e.UpdateTestResult(TestResult.NA); qITest_ResponseADT2e.UpdateTestDesc($"No Response is observed for ADT/2o packet at {exADT2e.dStartTime.FormatTime(Units.SECONDS)}"); }
                             }
                         }
                         else
@@ -187,11 +187,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
     public StatusMessage AddStatusMsgs()
     {
         List<StatusMessageElement> _StatusMessageElements = new List<StatusMessageElement>();
-        var t1 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Sys_Role_srcString);
+        var t1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Sys_Role_srcString);
         t1.strReceivedExpData = @"Tester establishes Communication with BSUT.";
         t1.strNotreceivedExpData = @"Tester yet to establish Communication with BSUT, please adjust the coil!";
         _StatusMessageElements.Add(t1);
-        var p1 = new StatusMessageElement(MsgType.ADT_2o, false, 2, MsgDecodedEnum.Sys_Role_srcString);
+        var p1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_2_Odd, false, 2, MsgDecodedEnum.Sys_Role_srcString);
         p1.strReceivedExpData = @"Tester sent ADT/2o data packet.";
         p1.strNotreceivedExpData = @"Tester yet to send ADT/2o, please adjust the coil!";
         _StatusMessageElements.Add(p1);

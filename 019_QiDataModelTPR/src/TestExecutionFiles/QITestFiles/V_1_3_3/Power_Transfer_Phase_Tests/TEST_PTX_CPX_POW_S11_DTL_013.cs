@@ -129,13 +129,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // This only confirms that a power transfer phase containing ADT/3e exists. The
                 // call below then swaps in the phase with the most such messages, and that phase
                 // is the one every later check reads.
-                QIPhaseControl adtPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADT_3e);
+                QIPhaseControl adtPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Even);
                 if (adtPhaseControl != null)
                 {
-                    adtPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_3e);
+                    adtPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Even);
                     ADTPowerPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ADTPowerPhase);
-                    QIMsg ADTMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(adtPhaseControl, MsgType.ADT_3e, 1);
+                    QIMsg ADTMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(adtPhaseControl, MsgType.Auxiliary_Data_Transport_3_Even, 1);
                     if (ADTMsg != null)
                     {
                         ADTPacket.UpdateTestResult(TestResult.PASS);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADTPacket, ADTMsg.GlobalPktIndex, ADTMsg.dStartTime, ADTMsg.dStopTime);
                         qITest.AddTest(ADTPacket);
                         // Sequence of packets to be inserted before ADT/3e packet
-                        List<MsgType> InsertPackets = new List<MsgType> { MsgType.ADT_3210, MsgType.CE, MsgType.ADT_3e };
+                        List<MsgType> InsertPackets = new List<MsgType> { MsgType.ADT_3210, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_3_Even };
                         List<MsgType> FoundMsgDifferences = null;
                         // The inserted sequence has to be seen four times, and i selects the
                         // occurrence. Every pass adds two sub-results, giving eight entries
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     InsertedPacket.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/3e at " + StaticHelpers.FormatTime(qimsgSequence.First().dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(InsertedPacket, qimsgSequence.First().GlobalPktIndex, qimsgSequence.First().dStartTime, qimsgSequence.First().dStopTime);
                                 }
-                                QIMsg AddMessage = qimsgSequence.Find(x => x.msgType == MsgType.ADT_3e); 
+                                QIMsg AddMessage = qimsgSequence.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_3_Even); 
                                 if (AddMessage != null)
                                 {
                                     QIMsg Response = ObjComm.objhelper.GetQImessageResponse(adtPhaseControl.qIMsgs, AddMessage); 
@@ -272,13 +272,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             List<StatusMessageElement> statusmsgelements = new List<StatusMessageElement>
             {
                 //Tester established communication with DUT
-                new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.nameNotFound, null)
+                new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.nameNotFound, null)
                 {
                     strReceivedExpData = "Tester establishes Communication with BSUT.",
                     strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
                 },
                 //Tester has sent ADT/3e
-                new StatusMessageElement(MsgType.ADT_3e, false, 2, MsgDecodedEnum.nameNotFound, null)
+                new StatusMessageElement(MsgType.Auxiliary_Data_Transport_3_Even, false, 2, MsgDecodedEnum.nameNotFound, null)
                 {
                     strReceivedExpData = $"Tester sent ADT/3e data packet.",
                     strNotreceivedExpData = "Tester yet to send ADT/3e, please adjust the coil!"

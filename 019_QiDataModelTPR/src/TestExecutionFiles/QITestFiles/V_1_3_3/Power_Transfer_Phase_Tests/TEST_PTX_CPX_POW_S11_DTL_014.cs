@@ -128,13 +128,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Finding any power transfer phase with ADT/3o is the gate. After that, the phase
                 // holding the most ADT/3o messages is the one used for all checks.
-                QIPhaseControl adtPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADT_3o);
+                QIPhaseControl adtPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Odd);
                 if (adtPhaseControl != null)
                 {
-                    adtPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_3o);
+                    adtPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Odd);
                     ADTPowerPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(ADTPowerPhase);
-                    QIMsg ADTMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(adtPhaseControl, MsgType.ADT_3o, 1);
+                    QIMsg ADTMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(adtPhaseControl, MsgType.Auxiliary_Data_Transport_3_Odd, 1);
                     if (ADTMsg != null)
                     {
                         ADTPacket.UpdateTestResult(TestResult.PASS);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADTPacket, ADTMsg.GlobalPktIndex, ADTMsg.dStartTime, ADTMsg.dStopTime);
                         qITest.AddTest(ADTPacket);
                         // Sequence of packets to be inserted before ADT/3o packet
-                        List<MsgType> InsertPackets = new List<MsgType> { MsgType.ADT_3210, MsgType.CE, MsgType.ADT_3o };
+                        List<MsgType> InsertPackets = new List<MsgType> { MsgType.ADT_3210, MsgType.Control_Error, MsgType.Auxiliary_Data_Transport_3_Odd };
                         List<MsgType> FoundMsgDifferences = null;
                         // There are four occurrences of the inserted sequence, chosen by index i.
                         // Each pass always adds an inserted-packet result and a response result.
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     InsertedPacket.UpdateTestResult(TestResult.PASS);
                                     InsertedPacket.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/3o at " + StaticHelpers.FormatTime(qimsgSequence.First().dStartTime));
                                 }
-                                QIMsg AddMessage = qimsgSequence.Find(x => x.msgType == MsgType.ADT_3o);
+                                QIMsg AddMessage = qimsgSequence.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_3_Odd);
                                 if (AddMessage != null)
                                 {
                                     QIMsg Response = ObjComm.objhelper.GetQImessageResponse(adtPhaseControl.qIMsgs, AddMessage);
@@ -263,13 +263,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             List<StatusMessageElement> statusmsgelements = new List<StatusMessageElement>
             {
                 //Tester established communication with DUT
-                new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.nameNotFound, null)
+                new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.nameNotFound, null)
                 {
                     strReceivedExpData = "Tester establishes Communication with BSUT.",
                     strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
                 },
                 //Tester has sent ADT/3o
-                new StatusMessageElement(MsgType.ADT_3o, false, 2, MsgDecodedEnum.nameNotFound, null)
+                new StatusMessageElement(MsgType.Auxiliary_Data_Transport_3_Odd, false, 2, MsgDecodedEnum.nameNotFound, null)
                 {
                     strReceivedExpData = $"Tester sent ADT/3o data packet.",
                     strNotreceivedExpData = "Tester yet to send ADT/3o, please adjust the coil!"

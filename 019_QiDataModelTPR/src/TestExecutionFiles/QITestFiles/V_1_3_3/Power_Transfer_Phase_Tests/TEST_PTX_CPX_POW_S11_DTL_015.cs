@@ -23,15 +23,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // The payload is built before the test starts so the same bytes can be handed to
                 // StartTestCase_V_1_3 as part of the expected message list.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_4e);
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_4_Even);
 
                 // The message type byte goes first, followed by the payload bytes, so the list
                 // matches a whole packet as it would be sent.
-                List<byte> lstMessages2validate = new List<byte>() { (byte)MsgType.ADT_4e };
+                List<byte> lstMessages2validate = new List<byte>() { (byte)MsgType.Auxiliary_Data_Transport_4_Even };
                 lstMessages2validate.AddRange(payload);
 
                 CoilType subtestcoiltype = CoilType.TPR_5_6_6;
-                ObjComm.StartTestCase_V_1_3(3, subtestcoiltype, SectionID.Power_Transfer, true, true, lstMessages2validate);
+                ObjComm.StartTestCase_V_1_3(3, subtestcoiltype, SectionID.Power_Transfer_Phase, true, true, lstMessages2validate);
 
                 // The coil is removed and then placed again as the sub-test coil type, so capture
                 // starts from a fresh placement.
@@ -93,28 +93,28 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 qITest4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of ADT/4e Packet", 4);
 
                 //Phase 1
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.ADT_4e,-1,MsgDecodedEnum.ABS_DATA_PACKET_SEQUENCE_NUMBER);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_4_Even,-1,MsgDecodedEnum.ABS_DATA_PACKET_SEQUENCE_NUMBER);
                 if (qIPhase != null)
                 {
                     // Once a phase is confirmed, it is replaced by the power-transfer phase
                     // holding the most ADT/4e messages, and that phase is searched for all later
                     // checks.
-                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT_4e);
+                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_4_Even);
                     qITest1.UpdateTestResult(TestResult.TR_PASS);
                     qITest.AddTest(qITest1);
 
-                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ADT_4e);
+                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Auxiliary_Data_Transport_4_Even);
 
 
                     if (qIMsg != null)
                     {
                         qITest2.UpdateTestResult(TestResult.TR_PASS);
-                        qITest2.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.s));
+                        qITest2.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         qITest.AddTest(qITest2);
 
                         {
-                            List<MsgType> lstexpmsgs = new List<MsgType> { MsgType.RP_0, MsgType.CCC, MsgType.ADT_4e };
+                            List<MsgType> lstexpmsgs = new List<MsgType> { MsgType.RP_0, MsgType.CCC, MsgType.Auxiliary_Data_Transport_4_Even };
                             List<MsgType> lstextramsgs = null;
                             // Four passes, one for each required repetition. The index i selects
                             // which occurrence of the expected sequence is returned, counting from
@@ -146,13 +146,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         if (qiElement.ParamValue == 0)
                                         {
                                             qITest3.UpdateTestResult(TestResult.TR_PASS);
-                                            qITest3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
+                                            qITest3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.SECONDS));
 
                                         }
                                         else
                                         {
                                             qITest3.UpdateTestResult(TestResult.TR_INCOMPLETE);
-                                            qITest3.UpdateTestDesc("Tester sent RP/" + qiElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
+                                            qITest3.UpdateTestDesc("Tester sent RP/" + qiElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.SECONDS));
                                         }
                                     }
 
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     {
                                         {
                                             qITest3.UpdateTestResult(TestResult.TR_PASS);
-                                            qITest3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4e at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
+                                            qITest3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4e at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.SECONDS));
                                             
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, QIMsgs.First().GlobalPktIndex, QIMsgs.First().dStartTime, QIMsgs.First().dStopTime);
 
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // The ADT/4e is always present after a full match, because it
                                     // is the last expected type; the null check only guards
                                     // against that changing.
-                                    QIMsg ADTMsgReponse = QIMsgs.Find(x => x.msgType == MsgType.ADT_4e);
+                                    QIMsg ADTMsgReponse = QIMsgs.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_4_Even);
                                     if (ADTMsgReponse!=null)
                                     {
                                         // The response is matched to this particular ADT/4e by its
@@ -195,17 +195,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             // written.
                                             if (qIMsgResponse.msgType == MsgType.ARR || qIMsgResponse.msgType == MsgType.ACK)
                                                 qITest4.UpdateTestResult(TestResult.TR_PASS);
-                                            else if (qIMsgResponse.msgType == MsgType.DSR || qIMsgResponse.msgType == MsgType.NCR)
+                                            else if (qIMsgResponse.msgType == MsgType.Data_Stream_Response || qIMsgResponse.msgType == MsgType.NCR)
                                             {
                                                 qITest4.UpdateTestResult(TestResult.TR_FAIL);
                                             }
-                                            qITest4.UpdateTestDesc("BSUT generated " + qIMsgResponse.msgType.ToString() + " response for ADT/4e packet at" + StaticHelpers.FormatTime(qIMsgResponse.dStartTime, Units.s));
+                                            qITest4.UpdateTestDesc("BSUT generated " + qIMsgResponse.msgType.ToString() + " response for ADT/4e packet at" + StaticHelpers.FormatTime(qIMsgResponse.dStartTime, Units.SECONDS));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest4, qIMsgResponse.GlobalPktIndex, qIMsgResponse.dStartTime, qIMsgResponse.dStopTime);
                                         }
                                         else
                                         {
                                             qITest4.UpdateTestResult(TestResult.TR_INCOMPLETE);
-                                            qITest4.UpdateTestDesc("No Response is observed for ADT/4e packet at " + StaticHelpers.FormatTime(ADTMsgReponse.dStartTime, Units.s));
+                                            qITest4.UpdateTestDesc("No Response is observed for ADT/4e packet at " + StaticHelpers.FormatTime(ADTMsgReponse.dStartTime, Units.SECONDS));
                                         }
 
                                        
@@ -265,7 +265,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lStatusMessageElement.Add(statusMessageElement);
 
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.ADT_4e, false, 2, MsgDecodedEnum.ABS_DATA_PACKET_SEQUENCE_NUMBER);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Even, false, 2, MsgDecodedEnum.ABS_DATA_PACKET_SEQUENCE_NUMBER);
             statusMessageElement1.strReceivedExpData = "Tester sent ADT/4e data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send ADT/4e, please adjust the coil!";
             lStatusMessageElement.Add(statusMessageElement1);

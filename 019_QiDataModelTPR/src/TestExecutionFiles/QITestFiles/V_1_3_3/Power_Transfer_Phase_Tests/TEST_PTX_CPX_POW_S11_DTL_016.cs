@@ -22,13 +22,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // The payload is built for ADT/4o and then prefixed with its type byte, so the
                 // expected list matches a whole packet.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_4o);
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_4_Odd);
 
-                List<byte> lstMessages2validate = new List<byte>() { (byte)MsgType.ADT_4o };
+                List<byte> lstMessages2validate = new List<byte>() { (byte)MsgType.Auxiliary_Data_Transport_4_Odd };
                 lstMessages2validate.AddRange(payload);
 
                 CoilType subtestcoiltype = CoilType.TPR_5_6_6;
-                ObjComm.StartTestCase_V_1_3(3, subtestcoiltype, SectionID.Power_Transfer, true, true, lstMessages2validate);
+                ObjComm.StartTestCase_V_1_3(3, subtestcoiltype, SectionID.Power_Transfer_Phase, true, true, lstMessages2validate);
 
                 // The coil is removed and placed again as the sub-test coil before waiting, so
                 // that capture covers a fresh placement.
@@ -86,26 +86,26 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // This first lookup only proves that some power-transfer phase carried ADT/4o. The
                 // phase with the most ADT/4o messages is then used in its place.
-                QIPhaseControl qIPhase=ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.ADT_4o,-1,MsgDecodedEnum.ABS_DATA_PACKET_SEQUENCE_NUMBER);
+                QIPhaseControl qIPhase=ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_4_Odd,-1,MsgDecodedEnum.ABS_DATA_PACKET_SEQUENCE_NUMBER);
                 if (qIPhase != null)
                 {
-                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT_4o);
+                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_4_Odd);
                     qITest1.UpdateTestResult(TestResult.TR_PASS);
                     qITest.AddTest(qITest1);
 
-                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ADT_4o);
+                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.Auxiliary_Data_Transport_4_Odd);
 
 
                     if (qIMsg != null)
                     {
                         qITest2.UpdateTestResult(TestResult.TR_PASS);
-                        qITest2.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.s));
+                        qITest2.UpdateTestDesc("Tester sent ADT/4o packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITest2, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
 
                         qITest.AddTest(qITest2);
 
                         {
-                            List<MsgType> lstexpmsgs = new List<MsgType> { MsgType.RP_0, MsgType.CCC, MsgType.ADT_4o };
+                            List<MsgType> lstexpmsgs = new List<MsgType> { MsgType.RP_0, MsgType.CCC, MsgType.Auxiliary_Data_Transport_4_Odd };
                             List<MsgType> lstextramsgs = null;
                             // The sequence is checked four times, and i picks which occurrence
                             // (counting from zero) GetQImsgSequencefromList returns.
@@ -129,13 +129,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         if (qiElement.ParamValue == 0)
                                         {
                                             qITest3.UpdateTestResult(TestResult.TR_PASS);
-                                            qITest3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
+                                            qITest3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.SECONDS));
 
                                         }
                                         else
                                         {
                                             qITest3.UpdateTestResult(TestResult.TR_INCOMPLETE);
-                                            qITest3.UpdateTestDesc("Tester sent RP/" + qiElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
+                                            qITest3.UpdateTestDesc("Tester sent RP/" + qiElement.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.SECONDS));
                                         }
                                     }
 
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         
                                         qITest3.UpdateTestResult(TestResult.TR_PASS);
 
-                                           qITest3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4o at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.s));
+                                           qITest3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/4o at " + StaticHelpers.FormatTime(QIMsgs.First().dStartTime, Units.SECONDS));
                                             
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, QIMsgs.First().GlobalPktIndex, QIMsgs.First().dStartTime, QIMsgs.First().dStopTime);
 
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         
                                     }
 
-                                    QIMsg ADTMsgReponse = QIMsgs.Find(x => x.msgType == MsgType.ADT_4o);
+                                    QIMsg ADTMsgReponse = QIMsgs.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_4_Odd);
                                     if (ADTMsgReponse != null)
                                     {
                                         // The response is linked to this ADT/4o through its data
@@ -175,11 +175,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             // still names the type.
                                             if (qIMsgResponse.msgType == MsgType.ARR || qIMsgResponse.msgType == MsgType.ACK)
                                                 qITest4.UpdateTestResult(TestResult.TR_PASS);
-                                            else if (qIMsgResponse.msgType == MsgType.DSR || qIMsgResponse.msgType == MsgType.NCR)
+                                            else if (qIMsgResponse.msgType == MsgType.Data_Stream_Response || qIMsgResponse.msgType == MsgType.NCR)
                                             {
                                                 qITest4.UpdateTestResult(TestResult.TR_FAIL);
                                             }
-                                            qITest4.UpdateTestDesc("BSUT generated " + qIMsgResponse.msgType.ToString() + " response for ADT/4o packet at" + StaticHelpers.FormatTime(qIMsgResponse.dStartTime, Units.s));
+                                            qITest4.UpdateTestDesc("BSUT generated " + qIMsgResponse.msgType.ToString() + " response for ADT/4o packet at" + StaticHelpers.FormatTime(qIMsgResponse.dStartTime, Units.SECONDS));
 
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest4, qIMsgResponse.GlobalPktIndex, qIMsgResponse.dStartTime, qIMsgResponse.dStopTime);
 
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         else
                                         {
                                             qITest4.UpdateTestResult(TestResult.TR_INCOMPLETE);
-                                            qITest4.UpdateTestDesc("No Response is observed for ADT/4o packet at " + StaticHelpers.FormatTime(ADTMsgReponse.dStartTime, Units.s));
+                                            qITest4.UpdateTestDesc("No Response is observed for ADT/4o packet at " + StaticHelpers.FormatTime(ADTMsgReponse.dStartTime, Units.SECONDS));
                                         }
 
                                     }
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             // Order 2 follows communication at order 1, and the total of 2 given to StatusMessage
             // must equal the element count.
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.ADT_4o, false, 2, MsgDecodedEnum.ABS_DATA_PACKET_SEQUENCE_NUMBER);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Odd, false, 2, MsgDecodedEnum.ABS_DATA_PACKET_SEQUENCE_NUMBER);
             statusMessageElement1.strReceivedExpData = "Tester sent ADT/4o data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send ADT/4o, please adjust the coil!";
             lStatusMessageElement.Add(statusMessageElement1);

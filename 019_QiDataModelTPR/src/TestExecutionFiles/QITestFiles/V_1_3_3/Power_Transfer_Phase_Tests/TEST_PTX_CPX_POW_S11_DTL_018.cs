@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // the ADT/5o entry has its response graded.
                         List<MsgType> tarPktseq = new List<MsgType>() {
                                     MsgType.LRPDataLayer_PacketResponse_Erp_Packet,
-                                    MsgType.ControlError_Packet,
+                                    MsgType.Control_Error,
                                     MsgType.ADTFive_ero_Packet
                                     };
                         List<MsgType> checkMissingPkts = null;
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // INVALID.
                                 if (tarMsgs_ADT[0].msgType == MsgType.LRPDataLayer_PacketResponse_Erp_Packet)
                                 {
-                                    QIMsgElement idElement = ObjComm.objhelper.GetQIdecodedElement(tarMsgs_ADT[0].iMsgElements, MsgDecodedEnum.Identification);
+                                    QIMsgElement idElement = ObjComm.objhelper.GetQIdecodedElement(tarMsgs_ADT[0].iMsgElements, MsgDecodedEnum.ID);
 
                                     //Map the packet sent to the test result index. 
                                     //Should be used in the creation of test visualizer to highlight the packet. 
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             List<StatusMessageElement> sME = new List<StatusMessageElement>();
 
-            StatusMessageElement sM_CommStart1 = new StatusMessageElement(MsgType.ControlError_Packet, false, 1, MsgDecodedEnum.PacketCode);
+            StatusMessageElement sM_CommStart1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.PacketCode);
             sM_CommStart1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sM_CommStart1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             sME.Add(sM_CommStart1);

@@ -22,11 +22,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // The payload comes from the helper for the ADT/6e type, so the inserted packet is
                 // always the header byte followed by that payload.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.iADT_6e);
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_6_Even);
                 // The header byte goes first, then the payload bytes. The whole list is passed as
                 // notAllowedPackets together with bInsertPackets, so it is the packet being
                 // injected.
-                List<byte> insertedPacket = new List<byte>() { (int)MsgType.iADT_6e };
+                List<byte> insertedPacket = new List<byte>() { (int)MsgType.Auxiliary_Data_Transport_6_Even };
                 insertedPacket.AddRange(payload);
                 CoilType ct = CoilType.EPP5_Xin;
                 // Power profile 3 with the EPP5_Xin coil. Any coil change here must also change
@@ -86,16 +86,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITestInsertedPacketSequence1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Inserted Packet sequence", 3);
                 QITestResult qITestAdtConfigResponse = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of ADT/6e Packet", 4);
                 // Get phase from QIPhaseControls by checking the Power Transfer phase has ADT/6e message
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.iADT_6e);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_6_Even);
                 if (qIPhaseControl != null)
                 {
                     // After confirming that a Power Transfer phase holds ADT/6e, the phase is
                     // replaced by the one the helper picks with the most messages. Every later
                     // lookup uses that phase.
-                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.iADT_6e);
+                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_6_Even);
                     qITestPT.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPT, true);
-                    QIMsg availableMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.iADT_6e, 1);
+                    QIMsg availableMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Auxiliary_Data_Transport_6_Even, 1);
                     if (availableMsg != null)
                     {
                         qITestPktTime.UpdateTestResult(TestResult.PASS);
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(qITestPktTime, true);
                         // Order matters: RP, then CE, then ADT/6e. Sequence i counts as complete
                         // only when the helper returns exactly these three messages.
-                        List<MsgType> listMsgtypes = new List<MsgType> { MsgType.iDigital_RP_Packet, MsgType.iChange_Encoding, MsgType.iADT_6e };
+                        List<MsgType> listMsgtypes = new List<MsgType> { MsgType.iDigital_RP_Packet, MsgType.iChange_Encoding, MsgType.Auxiliary_Data_Transport_6_Even };
                         List<MsgType> missedmsgtype = null;
                         for (int i = 0; i < 4; i++)
                         {
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 // The response is looked up only for the ADT/6e message inside
                                 // this sequence, not for the first ADT/6e in the phase.
-                                var msg = qIMsgsList.Find(x => x.msgType == MsgType.iADT_6e);
+                                var msg = qIMsgsList.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_6_Even);
                                 if (msg != null)
                                 {
                                     var resQiMsg = ObjComm.objhelper.GetQImessageResponse(qIPhaseControl.qIMsgs, msg, MsgDecodedEnum.DEFAULT);
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             stausMessageList.Add(stmsElement2);
 
             //STml to validate MsgType: 0x66
-            StatusMessageElement stmsElement6 = new StatusMessageElement(MsgType.iADT_6e, false, 2, MsgDecodedEnum.DEFAULT);
+            StatusMessageElement stmsElement6 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Even, false, 2, MsgDecodedEnum.DEFAULT);
             stmsElement6.strReceivedExpData = "Tester sent ADT/6e data packet.";
             stmsElement6.strNotreceivedExpData = "Tester yet to send ADT/6e, please adjust the coil!";
             stausMessageList.Add(stmsElement6);

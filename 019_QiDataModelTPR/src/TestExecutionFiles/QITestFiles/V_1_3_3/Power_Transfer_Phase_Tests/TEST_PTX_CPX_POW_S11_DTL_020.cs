@@ -22,11 +22,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // The payload is built for the ADT/6o type. It must match the header byte added
                 // next, or the injected packet mixes types.
-                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.iADT_6o);
+                payload = ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_6_Odd);
 
                 // The header byte is first, followed by the payload. Together they are the packet
                 // injected through notAllowedPackets while bInsertPackets is set.
-                List<byte> insertedPacket = new List<byte>() { (int)MsgType.iADT_6o };
+                List<byte> insertedPacket = new List<byte>() { (int)MsgType.Auxiliary_Data_Transport_6_Odd };
                 insertedPacket.AddRange(payload);
                 CoilType ct = CoilType.EPP5_Xin;
                 // Profile 3 on the EPP5_Xin coil. ct is shared with the second coil move and with
@@ -80,16 +80,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITestInsertedPacketSequence1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Inserted Packet sequence", 3);
                 QITestResult qITestAdtConfigResponse = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of ADT/6o Packet", 4);
                 // Get phase from QIPhaseControls by checking the Power Transfer phase has ADT/6o message
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.iADT_6o);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_6_Odd);
                 if (qIPhaseControl != null)
                 {
                     // Once ADT/6o is known to be present in power transfer, the phase is replaced
                     // by the one the helper returns for the most messages, and that phase is used
                     // for the rest.
-                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.iADT_6o);
+                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_6_Odd);
                     qITestPT.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestPT, true);
-                    QIMsg availableMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.iADT_6o, 1);
+                    QIMsg availableMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Auxiliary_Data_Transport_6_Odd, 1);
                     if (availableMsg != null)
                     {
                         qITestPktTime.UpdateTestResult(TestResult.PASS);
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(qITestPktTime, true);
                         // Expected order: RP, then CE, then ADT/6o. Only a three-message result
                         // from the helper counts as a full sequence.
-                        List<MsgType> listMsgtypes = new List<MsgType> { MsgType.iDigital_RP_Packet, MsgType.iChange_Encoding, MsgType.iADT_6o };
+                        List<MsgType> listMsgtypes = new List<MsgType> { MsgType.iDigital_RP_Packet, MsgType.iChange_Encoding, MsgType.Auxiliary_Data_Transport_6_Odd };
                         List<MsgType> missedmsgtype = null;
                         for (int i = 0; i < 4; i++)
                         {
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 // The reply is searched for the ADT/6o message of this particular
                                 // sequence.
-                                var msg = qIMsgsList.Find(x => x.msgType == MsgType.iADT_6o);
+                                var msg = qIMsgsList.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_6_Odd);
                                 if (msg != null)
                                 {
                                     var resQiMsg = ObjComm.objhelper.GetQImessageResponse(qIPhaseControl.qIMsgs, msg, MsgDecodedEnum.DEFAULT);
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             stausMessageList.Add(stmsElement2);
 
             //STml to validate MsgType: 0x67
-            StatusMessageElement stmsElement6 = new StatusMessageElement(MsgType.iADT_6o, false, 2, MsgDecodedEnum.DEFAULT);
+            StatusMessageElement stmsElement6 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_6_Odd, false, 2, MsgDecodedEnum.DEFAULT);
             stmsElement6.strReceivedExpData = "Tester sent ADT/6o data packet.";
             stmsElement6.strNotreceivedExpData = "Tester yet to send ADT/6o, please adjust the coil!";
             stausMessageList.Add(stmsElement6);

@@ -91,27 +91,27 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The first lookup only checks that some power transfer phase contains an ADT/7e
                 // packet. The line after it replaces that phase with the one that has the most
                 // ADT/7e messages, and all later checks use that phase.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADT_7e, -1, MsgDecodedEnum.DEFAULT);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_7_Even, -1, MsgDecodedEnum.DEFAULT);
 
                 if (qIPhaseControl != null)
                 {
-                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_7e);
+                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_7_Even);
 
                     PowerTransferTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransferTest, true);
 
                     // This takes the first ADT/7e packet in the chosen phase. When there is none,
                     // the sequence checks are skipped entirely.
-                    QIMsg DataPckt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ADT_7e, 1);
+                    QIMsg DataPckt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Auxiliary_Data_Transport_7_Even, 1);
 
                     if (DataPckt != null)
                     {
                         ADT7eTest.UpdateTestResult(TestResult.PASS);
-                        ADT7eTest.UpdateTestDesc("Tester sent ADT/7e packet at " + StaticHelpers.FormatTime(DataPckt.dStartTime, Units.milli));
+                        ADT7eTest.UpdateTestDesc("Tester sent ADT/7e packet at " + StaticHelpers.FormatTime(DataPckt.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADT7eTest, DataPckt.GlobalPktIndex, DataPckt.dStartTime, DataPckt.dStopTime);
                         qITest.AddTest(ADT7eTest, true);
 
-                        List<MsgType> RPCEADT7e = new List<MsgType> { MsgType.RP, MsgType.PCH, MsgType.ADT_7e };
+                        List<MsgType> RPCEADT7e = new List<MsgType> { MsgType._24_bit_Received_Power, MsgType.Power_Control_Hold_off, MsgType.Auxiliary_Data_Transport_7_Even };
                         List<MsgType> DistinctsequenceMessages = null;
 
                         // The RP, CE, ADT/7e sequence is checked for four occurrences, indexed 0
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // for that occurrence.
                             if (SequenceMessages?.Count == RPCEADT7e.Count)
                             {
-                                if (SequenceMessages[0].msgType == MsgType.RP)
+                                if (SequenceMessages[0].msgType == MsgType._24_bit_Received_Power)
                                 {
                                     QIMsgElement RPvalue = ObjComm.objhelper.GetQIdecodedElement(SequenceMessages[0].iMsgElements, MsgDecodedEnum.RP_PARAM);
 
@@ -141,12 +141,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (RPvalue.ParamValue == 0)
                                     {
                                         InsertPacketTest.UpdateTestResult(TestResult.PASS);
-                                        InsertPacketTest.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.milli));
+                                        InsertPacketTest.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.MILLI));
                                     }
                                     else
                                     {
                                         InsertPacketTest.UpdateTestResult(TestResult.FAIL);
-                                        InsertPacketTest.UpdateTestDesc("Tester sent RP/" + RPvalue.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.milli));
+                                        InsertPacketTest.UpdateTestDesc("Tester sent RP/" + RPvalue.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.MILLI));
                                     }
                                 }
 
@@ -160,11 +160,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     InsertPacketTest.UpdateTestResult(TestResult.PASS);
-                                    InsertPacketTest.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/7e at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.milli));
+                                    InsertPacketTest.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/7e at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(InsertPacketTest, SequenceMessages.First().GlobalPktIndex, SequenceMessages.First().dStartTime, SequenceMessages.First().dStopTime);
                                 }
 
-                                QIMsg dataMessageset = SequenceMessages.Find(x => x.msgType == MsgType.ADT_7e);
+                                QIMsg dataMessageset = SequenceMessages.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_7_Even);
 
                                 if (dataMessageset != null)
                                 {
@@ -180,13 +180,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         else if (ResMsg.msgType == MsgType.NAK || ResMsg.msgType == MsgType.ADT_72)
                                             ADT7eResponseTest.UpdateTestResult(TestResult.Warning);
 
-                                        ADT7eResponseTest.UpdateTestDesc("BSUT generated " + ResMsg.msgType.ToString() + " response for ADT/7e packet at" + StaticHelpers.FormatTime(ResMsg.dStartTime, Units.milli));
+                                        ADT7eResponseTest.UpdateTestDesc("BSUT generated " + ResMsg.msgType.ToString() + " response for ADT/7e packet at" + StaticHelpers.FormatTime(ResMsg.dStartTime, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADT7eResponseTest, ResMsg.GlobalPktIndex, ResMsg.dStartTime, ResMsg.dStopTime);
                                     }
                                     else
                                     {
                                         ADT7eResponseTest.UpdateTestResult(TestResult.FAIL);
-                                        ADT7eResponseTest.UpdateTestDesc("No Response is observed for ADT/7e packet at " + StaticHelpers.FormatTime(dataMessageset.dStartTime, Units.milli));
+                                        ADT7eResponseTest.UpdateTestDesc("No Response is observed for ADT/7e packet at " + StaticHelpers.FormatTime(dataMessageset.dStartTime, Units.MILLI));
                                     }
                                 }
                             }
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.ADT_7e, false, 2, MsgDecodedEnum.DEFAULT);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_7_Even, false, 2, MsgDecodedEnum.DEFAULT);
             statusMessageElement1.strReceivedExpData = "Tester sent ADT/7e data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send ADT/7e, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement1);

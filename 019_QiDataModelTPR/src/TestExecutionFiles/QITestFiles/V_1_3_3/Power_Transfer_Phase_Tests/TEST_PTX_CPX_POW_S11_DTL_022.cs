@@ -79,25 +79,25 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // This lookup only checks that an ADT/7o packet exists in a power transfer phase.
                 // The phase with the most ADT/7o messages replaces it before the packet checks.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.ADT_7o, -1, MsgDecodedEnum.DEFAULT);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_7_Odd, -1, MsgDecodedEnum.DEFAULT);
 
                 if (qIPhaseControl != null)
                 {
-                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_7o);
+                    qIPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_7_Odd);
 
                     PowerTransferTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PowerTransferTest, true);
 
-                    QIMsg DataPckt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ADT_7o, 1);
+                    QIMsg DataPckt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Auxiliary_Data_Transport_7_Odd, 1);
 
                     if (DataPckt != null)
                     {
                         ADT7eTest.UpdateTestResult(TestResult.PASS);
-                        ADT7eTest.UpdateTestDesc("Tester sent ADT/7o packet at " + StaticHelpers.FormatTime(DataPckt.dStartTime, Units.milli));
+                        ADT7eTest.UpdateTestDesc("Tester sent ADT/7o packet at " + StaticHelpers.FormatTime(DataPckt.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADT7eTest, DataPckt.GlobalPktIndex, DataPckt.dStartTime, DataPckt.dStopTime);
                         qITest.AddTest(ADT7eTest, true);
 
-                        List<MsgType> RPCEADT7eo = new List<MsgType> { MsgType.RP, MsgType.PCH, MsgType.ADT_7o };
+                        List<MsgType> RPCEADT7eo = new List<MsgType> { MsgType._24_bit_Received_Power, MsgType.Power_Control_Hold_off, MsgType.Auxiliary_Data_Transport_7_Odd };
                         List<MsgType> DistinctsequenceMessages = null;
 
                         // This runs four times, once per expected repetition of RP, CE, ADT/7o,
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // steps for this occurrence fail.
                             if (SequenceMessages?.Count == RPCEADT7eo.Count)
                             {
-                                if (SequenceMessages[0].msgType == MsgType.RP)
+                                if (SequenceMessages[0].msgType == MsgType._24_bit_Received_Power)
                                 {
                                     QIMsgElement RPvalue = ObjComm.objhelper.GetQIdecodedElement(SequenceMessages[0].iMsgElements, MsgDecodedEnum.RP_PARAM);
 
@@ -124,12 +124,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (RPvalue.ParamValue == 0)
                                     {
                                         InsertPacketTest.UpdateTestResult(TestResult.PASS);
-                                        InsertPacketTest.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.milli));
+                                        InsertPacketTest.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.MILLI));
                                     }
                                     else
                                     {
                                         InsertPacketTest.UpdateTestResult(TestResult.FAIL);
-                                        InsertPacketTest.UpdateTestDesc("Tester sent RP/" + RPvalue.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.milli));
+                                        InsertPacketTest.UpdateTestDesc("Tester sent RP/" + RPvalue.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.MILLI));
                                     }
                                 }
 
@@ -141,11 +141,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     InsertPacketTest.UpdateTestResult(TestResult.PASS);
-                                    InsertPacketTest.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/7o at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.milli));
+                                    InsertPacketTest.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/7o at " + StaticHelpers.FormatTime(SequenceMessages.First().dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(InsertPacketTest, SequenceMessages.First().GlobalPktIndex, SequenceMessages.First().dStartTime, SequenceMessages.First().dStopTime);
                                 }
 
-                                QIMsg dataMessageset = SequenceMessages.Find(x => x.msgType == MsgType.ADT_7o);
+                                QIMsg dataMessageset = SequenceMessages.Find(x => x.msgType == MsgType.Auxiliary_Data_Transport_7_Odd);
 
                                 if (dataMessageset != null)
                                 {
@@ -160,13 +160,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         else if (ResMsg.msgType == MsgType.NAK || ResMsg.msgType == MsgType.ADT_72)
                                             ADT7eResponseTest.UpdateTestResult(TestResult.Warning);
 
-                                        ADT7eResponseTest.UpdateTestDesc("BSUT generated " + ResMsg.msgType.ToString() + " response for ADT/7o packet at" + StaticHelpers.FormatTime(ResMsg.dStartTime, Units.milli));
+                                        ADT7eResponseTest.UpdateTestDesc("BSUT generated " + ResMsg.msgType.ToString() + " response for ADT/7o packet at" + StaticHelpers.FormatTime(ResMsg.dStartTime, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ADT7eResponseTest, ResMsg.GlobalPktIndex, ResMsg.dStartTime, ResMsg.dStopTime);
                                     }
                                     else
                                     {
                                         ADT7eResponseTest.UpdateTestResult(TestResult.FAIL);
-                                        ADT7eResponseTest.UpdateTestDesc("No Response is observed for ADT/7o packet at " + StaticHelpers.FormatTime(dataMessageset.dStartTime, Units.milli));
+                                        ADT7eResponseTest.UpdateTestDesc("No Response is observed for ADT/7o packet at " + StaticHelpers.FormatTime(dataMessageset.dStartTime, Units.MILLI));
                                     }
                                 }
                             }
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.ADT_7o, false, 2, MsgDecodedEnum.DEFAULT);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_7_Odd, false, 2, MsgDecodedEnum.DEFAULT);
             statusMessageElement1.strReceivedExpData = "Tester sent ADT/7o data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send ADT/7o, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement1);

@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // status messages.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run. ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
 
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Without a Power Transfer phase, no later check runs and only t1 is reported, as
                 // Fail.
-                QIPhaseControl pt_ReceivedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.Undefined);
+                QIPhaseControl pt_ReceivedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Unknown);
                 if (pt_ReceivedPhase != null)
                 {
 
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     // The search starts at the Power Transfer phase index, so a Proprietary phase
                     // before power transfer is ignored.
-                    QIPhaseControl phase_send_proprietary = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Proprietary, pt_ReceivedPhase.index, 0, MsgType.Undefined);
+                    QIPhaseControl phase_send_proprietary = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Proprietary, pt_ReceivedPhase.index, 0, MsgType.Unknown);
                     if (phase_send_proprietary != null)
                     {
 
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             #region search message sequence
                             List<MsgType> Searchmsgsequence = new List<MsgType>();
                             Searchmsgsequence.Add(MsgType.CommandPacket);
-                            Searchmsgsequence.Add(MsgType.ID);
+                            Searchmsgsequence.Add(MsgType.Identification);
                             Searchmsgsequence.Add(MsgType.PROP_0x19);
 
                             //Search and get the message sequence found
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> lstMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement objSMRG = new StatusMessageElement(MsgType.ID, false, 1, MsgDecodedEnum.Response_Code, null);
+            StatusMessageElement objSMRG = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.Response_Code, null);
             objSMRG.strReceivedExpData = "Tester establishes Communication with BSUT.";
             objSMRG.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstMsgs.Add(objSMRG);

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         ModuleHelperTPR.Map_TestResult_Index_Timing(objProp_0x48, objProp.GlobalPktIndex, objProp.dStartTime, objProp.dStopTime);
                         qITest.AddTest(objProp_0x48);
 
-                        List<MsgType> sequence_PTx = new List<MsgType> { MsgType.ReceivedPowerPkt, MsgType.ConfigurationPkt, MsgType.Proprietary1 };
+                        List<MsgType> sequence_PTx = new List<MsgType> { MsgType.ReceivedPowerPkt, MsgType.Configuration, MsgType.Proprietary1 };
                         List<MsgType> Mismatch_PTx = null;
                         // Four passes, one per inserted RP/0 CE PROP sequence; iCnt selects which
                         // occurrence the lookup returns.
@@ -145,9 +145,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // status or power control hold warns, and other response
                                         // types leave the result unchanged while the description
                                         // still names them.
-                                        if ((objResponse.msgType == MsgType.ControlError) || (objResponse.msgType == MsgType.EndPowerTransfer))
+                                        if ((objResponse.msgType == MsgType.Control_Error) || (objResponse.msgType == MsgType.End_Power_Transfer))
                                             objResponse_Proprietary_0x48.UpdateTestResult(TestResult.PASS);
-                                        else if ((objResponse.msgType == MsgType.ChargeStatus) || (objResponse.msgType == MsgType.PowerControlHold))
+                                        else if ((objResponse.msgType == MsgType.Charge_Status) || (objResponse.msgType == MsgType.PowerControlHold))
                                             objResponse_Proprietary_0x48.UpdateTestResult(TestResult.Warning);
 
                                         objResponse_Proprietary_0x48.UpdateTestDesc("BSUT generated " + objResponse.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(objResponse.dStartTime, Units.uS));
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statuslist = new List<StatusMessageElement>();
-            StatusMessageElement sme_PTXConf = new StatusMessageElement(MsgType.ConfigurationPkt, false, 1, MsgDecodedEnum.No_Parameter);
+            StatusMessageElement sme_PTXConf = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.No_Parameter);
             sme_PTXConf.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sme_PTXConf.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statuslist.Add(sme_PTXConf);

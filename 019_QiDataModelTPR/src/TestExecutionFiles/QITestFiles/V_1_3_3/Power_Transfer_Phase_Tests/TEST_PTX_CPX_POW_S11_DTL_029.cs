@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Arguments are passed by position to StartTestCase_V_1_3. The power transfer
                 // section and reference coil 11 here must match what ValidateSubTest looks for.
-                ObjComm.StartTestCase_V_1_3(3, testingCoilType, SectionID.PT, true, true, ListofTestFunctions, false, -1, true, 0, false, false);
+                ObjComm.StartTestCase_V_1_3(3, testingCoilType, SectionID.Power_Transfer_Phase, true, true, ListofTestFunctions, false, -1, true, 0, false, false);
 
                 // The ReComm prompt with no coil comes before the Comm prompt on the test coil, so
                 // the capture starts from a fresh communication.
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // A null result means no power transfer phase was found in the capture. Only
                 // sub-result 1 is then reported, as a fail.
-                QIPhaseControl expectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,  Phase_Type.PT, 0, 0);
+                QIPhaseControl expectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,  Phase_Type.Power_transfer_Phase, 0, 0);
 
                 
 
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (expectedProppacket != null)
                     {
                         PropResult.UpdateTestResult(TestResult.PASS);
-                        PropResult.UpdateTestDesc("Tester sent Proprietary packet at " + expectedProppacket.dStartTime.FormatTime(Units.us));
+                        PropResult.UpdateTestDesc("Tester sent Proprietary packet at " + expectedProppacket.dStartTime.FormatTime(Units.MICRO));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(PropResult, expectedProppacket.GlobalPktIndex, expectedProppacket.dStartTime, expectedProppacket.dStopTime);
 
                         qITest.AddTest(PropResult);
@@ -145,13 +145,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (RP.ParamValue == 0)
                                     {
                                         inserteTestResult.UpdateTestResult(TestResult.PASS);
-                                        inserteTestResult.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + packets.First().dStartTime.FormatTime(Units.us));
+                                        inserteTestResult.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + packets.First().dStartTime.FormatTime(Units.MICRO));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(inserteTestResult, packets.First().GlobalPktIndex, packets.First().dStartTime, packets.First().dStopTime);
                                     }
                                     else
                                     {
                                         inserteTestResult.UpdateTestResult(TestResult.FAIL);
-                                        inserteTestResult.UpdateTestDesc("Tester sent RP/" + RP.DecodedVal + " in the sequence, at " + packets.First().dStartTime.FormatTime(Units.us));
+                                        inserteTestResult.UpdateTestDesc("Tester sent RP/" + RP.DecodedVal + " in the sequence, at " + packets.First().dStartTime.FormatTime(Units.MICRO));
                                     }
                                 }
 
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     inserteTestResult.UpdateTestResult(TestResult.PASS);
-                                    inserteTestResult.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + packets.First().dStartTime.FormatTime(Units.us));
+                                    inserteTestResult.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + packets.First().dStartTime.FormatTime(Units.MICRO));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(inserteTestResult, packets.First().GlobalPktIndex, packets.First().dStartTime, packets.First().dStopTime);
                                 }
 
@@ -191,14 +191,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         else if (QiResp.msgType == MsgType.NAK || QiResp.msgType == MsgType.NAK_HSmessage)
                                             responseTestResult.UpdateTestResult(TestResult.Warning);
 
-                                        responseTestResult.UpdateTestDesc("BSUT generated " + QiResp.msgType + " response for PROP packet at " + QiResp.dStartTime.FormatTime(Units.us));
+                                        responseTestResult.UpdateTestDesc("BSUT generated " + QiResp.msgType + " response for PROP packet at " + QiResp.dStartTime.FormatTime(Units.MICRO));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(responseTestResult, QiResp.GlobalPktIndex, QiResp.dStartTime, QiResp.dStopTime);
 
                                     }
                                     else
                                     {
                                         responseTestResult.UpdateTestResult(TestResult.FAIL);
-                                        responseTestResult.UpdateTestDesc("No Response is observed for PROP packet at " + expectedResponse.dStartTime.FormatTime(Units.us));
+                                        responseTestResult.UpdateTestDesc("No Response is observed for PROP packet at " + expectedResponse.dStartTime.FormatTime(Units.MICRO));
                                     }
                                 }
                             }

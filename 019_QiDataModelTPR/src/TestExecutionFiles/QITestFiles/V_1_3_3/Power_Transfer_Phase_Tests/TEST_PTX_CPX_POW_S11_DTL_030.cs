@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // The power transfer section and reference coil 11 must match what ValidateSubTest
                 // expects.
-                ObjComm.StartTestCase_V_1_3(3, testingCoilType, SectionID.PT, true, true, ListofTestFunctions, false, -1, true, 0, false, false);
+                ObjComm.StartTestCase_V_1_3(3, testingCoilType, SectionID.Power_Transfer_Phase, true, true, ListofTestFunctions, false, -1, true, 0, false, false);
 
                 // Communication is reset before it is re-established on the test coil.
                 ObjComm.Pol_UserInteractions(TestAction.ReComm, CoilType.None);
@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult inserteTestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Inserted Packet sequence", 3);
                 QITestResult responseTestResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of Proprietary 0x68 Packet", 4);
 
-                QIPhaseControl expectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, 0, 0);
+                QIPhaseControl expectedPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0);
 
                 
 
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (expectedProppacket != null)
                     {
                         PropResult.UpdateTestResult(TestResult.PASS);
-                        PropResult.UpdateTestDesc("Tester sent Proprietary packet at " + expectedProppacket.dStartTime.FormatTime(Units.us));
+                        PropResult.UpdateTestDesc("Tester sent Proprietary packet at " + expectedProppacket.dStartTime.FormatTime(Units.MICRO));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(PropResult, expectedProppacket.GlobalPktIndex, expectedProppacket.dStartTime, expectedProppacket.dStopTime);
 
                         qITest.AddTest(PropResult);
@@ -134,13 +134,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (RP.ParamValue == 0)
                                     {
                                         inserteTestResult.UpdateTestResult(TestResult.PASS);
-                                        inserteTestResult.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + packets.First().dStartTime.FormatTime(Units.us));
+                                        inserteTestResult.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + packets.First().dStartTime.FormatTime(Units.MICRO));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(inserteTestResult, packets.First().GlobalPktIndex, packets.First().dStartTime, packets.First().dStopTime);
                                     }
                                     else
                                     {
                                         inserteTestResult.UpdateTestResult(TestResult.FAIL);
-                                        inserteTestResult.UpdateTestDesc("Tester sent RP/" + RP.DecodedVal + " in the sequence, at " + packets.First().dStartTime.FormatTime(Units.us));
+                                        inserteTestResult.UpdateTestDesc("Tester sent RP/" + RP.DecodedVal + " in the sequence, at " + packets.First().dStartTime.FormatTime(Units.MICRO));
                                     }
                                 }
 
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     inserteTestResult.UpdateTestResult(TestResult.PASS);
-                                    inserteTestResult.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + packets.First().dStartTime.FormatTime(Units.us));
+                                    inserteTestResult.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + packets.First().dStartTime.FormatTime(Units.MICRO));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(inserteTestResult, packets.First().GlobalPktIndex, packets.First().dStartTime, packets.First().dStopTime);
                                 }
 
@@ -179,13 +179,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         else if (QiResp.msgType == MsgType.NAK || QiResp.msgType == MsgType.NAK_HSmessage)
                                             responseTestResult.UpdateTestResult(TestResult.Warning);
 
-                                        responseTestResult.UpdateTestDesc("BSUT generated " + QiResp.msgType + " response for PROP packet at " + QiResp.dStartTime.FormatTime(Units.us));
+                                        responseTestResult.UpdateTestDesc("BSUT generated " + QiResp.msgType + " response for PROP packet at " + QiResp.dStartTime.FormatTime(Units.MICRO));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(responseTestResult, QiResp.GlobalPktIndex, QiResp.dStartTime, QiResp.dStopTime);
                                     }
                                     else
                                     {
                                         responseTestResult.UpdateTestResult(TestResult.FAIL);
-                                        responseTestResult.UpdateTestDesc("No Response is observed for PROP packet at " + expectedResponse.dStartTime.FormatTime(Units.us));
+                                        responseTestResult.UpdateTestDesc("No Response is observed for PROP packet at " + expectedResponse.dStartTime.FormatTime(Units.MICRO));
                                     }
                                 }
                             }

@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (RPBAPacket != null)
                     {
                         QITestRPBAPacket.UpdateTestResult(TestResult.PASS);
-                        QITestRPBAPacket.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(RPBAPacket.dStartTime, Units.Msec));
+                        QITestRPBAPacket.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(RPBAPacket.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITestRPBAPacket, RPBAPacket.GlobalPktIndex, RPBAPacket.dStartTime, RPBAPacket.dStopTime);
                         qITest.AddTest(QITestRPBAPacket);
 
@@ -114,13 +114,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     if (element.ParamValue == (int)RP_values.ZERO_RP)
                                     {
                                         QITestSequence.UpdateTestResult(TestResult.PASS);
-                                        QITestSequence.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(series.First().dStartTime, Units.Msec));
+                                        QITestSequence.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(series.First().dStartTime, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITestSequence, series.First().GlobalPktIndex, series.First().dStartTime, series.First().dStopTime);
                                     }
                                     else
                                     {
                                         QITestSequence.UpdateTestResult(TestResult.INCOMPLETE);
-                                        QITestSequence.UpdateTestDesc("Tester sent RP/" + element.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(series.First().dStartTime, Units.Msec));
+                                        QITestSequence.UpdateTestDesc("Tester sent RP/" + element.DecodedVal + " in the sequence, at " + StaticHelpers.FormatTime(series.First().dStartTime, Units.MILLI));
                                     }
                                 }
                                 // More than one leftover type means the received-power packet did
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     QITestSequence.UpdateTestResult(TestResult.PASS);
-                                    QITestSequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(series.First().dStartTime, Units.Msec));
+                                    QITestSequence.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP at " + StaticHelpers.FormatTime(series.First().dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(QITestSequence, series.First().GlobalPktIndex, series.First().dStartTime, series.First().dStopTime);
                                 }
 
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 var RPBAmsg = series.Find(msg => (int)msg.msgType == (int)MsgType.MSG_PROP_RP_BE);
                                 if (RPBAmsg != null)
                                 {
-                                    var message = ObjComm.objhelper.GetQImessageResponse(hpp_power_transfer_control.qIMsgs, RPBAmsg, MsgDecodedEnum.MsgDecodedResponse);
+                                    var message = ObjComm.objhelper.GetQImessageResponse(hpp_power_transfer_control.qIMsgs, RPBAmsg, MsgDecodedEnum.Response);
                                     QITestRPBAResponse = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of Proprietary 0x84 Packet", Verbosity_level.V3);
 
                                     if (message != null)
@@ -154,13 +154,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         else if (message.msgType == MsgType.MSG_RESPONSE_RETRY_PDATA || message.msgType == MsgType.MSG_RESPONSE_NACK_PROP)
                                             QITestRPBAResponse.UpdateTestResult(TestResult.FAIL);
 
-                                        QITestRPBAResponse.UpdateTestDesc("BSUT generated " + message.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(message.dStartTime, Units.Msec));
+                                        QITestRPBAResponse.UpdateTestDesc("BSUT generated " + message.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(message.dStartTime, Units.MILLI));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITestRPBAResponse, message.GlobalPktIndex, message.dStartTime, message.dStopTime);
                                     }
                                     else
                                     {
                                         QITestRPBAResponse.UpdateTestResult(TestResult.INCOMPLETE);
-                                        QITestRPBAResponse.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(RPBAmsg.dStartTime, Units.Msec));
+                                        QITestRPBAResponse.UpdateTestDesc("No Response is observed for PROP packet at " + StaticHelpers.FormatTime(RPBAmsg.dStartTime, Units.MILLI));
                                     }
                                 }
                             }

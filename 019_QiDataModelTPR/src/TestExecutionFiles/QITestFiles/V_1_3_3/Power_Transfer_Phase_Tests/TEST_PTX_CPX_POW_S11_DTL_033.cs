@@ -140,7 +140,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         List<MsgType> lstInserSeq = new List<MsgType>()
                         {
                             MsgType.COM,
-                            MsgType.RP,
+                            MsgType._24_bit_Received_Power,
                             MsgType.Com_PROP
                         };
 
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // END_POWER and AVP are exempted. Any other type keeps the
                                         // result the entry already had but still gets a
                                         // description.
-                                        if (qmsg_PropRspPkt.msgType == MsgType.RENEG || qmsg_PropRspPkt.msgType == MsgType.IPP)
+                                        if (qmsg_PropRspPkt.msgType == MsgType.Renegotiate || qmsg_PropRspPkt.msgType == MsgType.IPP)
                                             qITestResult_RspPropPacket.UpdateTestResult(TestResult.PASS);
                                         else if (qmsg_PropRspPkt.msgType == MsgType.END_POWER || qmsg_PropRspPkt.msgType == MsgType.AVP)
                                         {
@@ -284,7 +284,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusMessages = new List<StatusMessageElement>();
-            StatusMessageElement element_1 = new StatusMessageElement(MsgType.RP, false, 1, MsgDecodedEnum.PtRxPowerTimeOut);
+            StatusMessageElement element_1 = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 1, MsgDecodedEnum.PtRxPowerTimeOut);
             element_1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             element_1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMessages.Add(element_1);

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         List<MsgType> lstInserSeq = new List<MsgType>()
                         {
                             MsgType.COM,
-                            MsgType.RP,
+                            MsgType._24_bit_Received_Power,
                             MsgType.COM_PROP_PLUS
                         };
 
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // RENEG or IPP passes, and END_POWER or AVP is exempted.
                                         // Other types keep the entry's prior result but are still
                                         // described.
-                                        if (qmsg_PropRspPkt.msgType == MsgType.RENEG || qmsg_PropRspPkt.msgType == MsgType.IPP)
+                                        if (qmsg_PropRspPkt.msgType == MsgType.Renegotiate || qmsg_PropRspPkt.msgType == MsgType.IPP)
                                             qITestResult_RspPropPacket.UpdateTestResult(TestResult.PASS);
                                         else if (qmsg_PropRspPkt.msgType == MsgType.END_POWER || qmsg_PropRspPkt.msgType == MsgType.AVP)
                                         {
@@ -274,7 +274,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusMessages = new List<StatusMessageElement>();
-            StatusMessageElement element_1 = new StatusMessageElement(MsgType.RP, false, 1, MsgDecodedEnum.PtRxPowerTimeOut);
+            StatusMessageElement element_1 = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 1, MsgDecodedEnum.PtRxPowerTimeOut);
             element_1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             element_1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMessages.Add(element_1);

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 				QITestResult subqITest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify Inserted Packet sequence", 3);
 				QITestResult subqITest4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify Response of Proprietary 0xE2 Packet", 4);
 
-				QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer);
+				QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
 				if (qIPhase != null)
 				{
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 					if (qIpropPacket != null)
 					{
 						subqITest2.UpdateTestResult(TestResult.PASS);
-						subqITest2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(qIpropPacket.dStartTime, Units.s));
+						subqITest2.UpdateTestDesc("Tester sent Proprietary packet at " + StaticHelpers.FormatTime(qIpropPacket.dStartTime, Units.SECONDS));
 
 						ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest2, qIpropPacket.GlobalPktIndex, qIpropPacket.dStartTime, qIpropPacket.dStopTime);
 
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 						// The expected inserted sequence, in order: RP, CE, then the proprietary
 						// packet. A match must have exactly these three entries.
-						List<MsgType> msgTypesExceptions = new List<MsgType>() { MsgType.RPP, MsgType.CR, MsgType.Proprietary };
+						List<MsgType> msgTypesExceptions = new List<MsgType>() { MsgType.Charge_Status, MsgType.CR, MsgType.Proprietary };
 						List<MsgType> missedmsgExceptions = new List<MsgType>();
 						// Checks four occurrences of the sequence, indexed 0 to 3. Each pass adds
 						// one sequence subtest and one response subtest.
@@ -136,19 +136,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 							subqITest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify Inserted Packet sequence", 3);
 							if (msgSequence?.Count == msgTypesExceptions.Count)
 							{
-								if (msgSequence[0].msgType == MsgType.RPP)
+								if (msgSequence[0].msgType == MsgType.Charge_Status)
 								{
 									var rpp = ObjComm.objhelper.GetQIdecodedElement(msgSequence[0].iMsgElements, MsgDecodedEnum.RPP_Value);
 									if (rpp.ParamValue == 0)
 									{
 										subqITest3.UpdateTestResult(TestResult.PASS);
-										subqITest3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(msgSequence.First().dStartTime, Units.s));
+										subqITest3.UpdateTestDesc("Tester sent RP/0 in the sequence, at " + StaticHelpers.FormatTime(msgSequence.First().dStartTime, Units.SECONDS));
 										ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest3, msgSequence.First().GlobalPktIndex, msgSequence.First().dStartTime, msgSequence.First().dStopTime);
 									}
 									else
 									{
 										subqITest3.UpdateTestResult(TestResult.FAIL);
-										subqITest3.UpdateTestDesc("Tester sent RP/" + rpp.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(msgSequence.First().dStartTime, Units.s));
+										subqITest3.UpdateTestDesc("Tester sent RP/" + rpp.DecodedVal.ToString() + " in the sequence, at " + StaticHelpers.FormatTime(msgSequence.First().dStartTime, Units.SECONDS));
 									}
 								}
 								// More than one missed message fails the sequence check. This
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 								else
 								{
 									subqITest3.UpdateTestResult(TestResult.PASS);
-									subqITest3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP for at " + StaticHelpers.FormatTime(msgSequence.First().dStartTime, Units.s));
+									subqITest3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE PROP for at " + StaticHelpers.FormatTime(msgSequence.First().dStartTime, Units.SECONDS));
 									ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest3, msgSequence.First().GlobalPktIndex, msgSequence.First().dStartTime, msgSequence.First().dStopTime);
 								}
 
@@ -182,13 +182,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 										else if (CEpropresponse.msgType == MsgType.NAK || CEpropresponse.msgType == MsgType.AliasRejection_Prop)
 											subqITest4.UpdateTestResult(TestResult.INCONCLUSIVE);
 
-										subqITest4.UpdateTestDesc("BSUT generated " + CEpropresponse.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(CEpropresponse.dStartTime, Units.s));
+										subqITest4.UpdateTestDesc("BSUT generated " + CEpropresponse.msgType.ToString() + " response for PROP packet at " + StaticHelpers.FormatTime(CEpropresponse.dStartTime, Units.SECONDS));
 										ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest4, CEpropresponse.GlobalPktIndex, CEpropresponse.dStartTime, CEpropresponse.dStopTime);
 									}
 									else
 									{
 										subqITest4.UpdateTestResult(TestResult.FAIL);
-										subqITest4.UpdateTestDesc("No Response is observed for PROP packetat " + StaticHelpers.FormatTime(CEprop.dStartTime, Units.s));
+										subqITest4.UpdateTestDesc("No Response is observed for PROP packetat " + StaticHelpers.FormatTime(CEprop.dStartTime, Units.SECONDS));
 									}
 								}
 							}
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 		{
 			List<StatusMessageElement> lst_status_messageelements = new List<StatusMessageElement>();
 			StatusMessageElement lst_status_messageelement;
-			lst_status_messageelement = new StatusMessageElement(MsgType.SIG, false, 1);
+			lst_status_messageelement = new StatusMessageElement(MsgType.Signal_Strength, false, 1);
 			lst_status_messageelement.strReceivedExpData = "Tester establishes Communication with BSUT.";
 			lst_status_messageelement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
 			lst_status_messageelements.Add(lst_status_messageelement);

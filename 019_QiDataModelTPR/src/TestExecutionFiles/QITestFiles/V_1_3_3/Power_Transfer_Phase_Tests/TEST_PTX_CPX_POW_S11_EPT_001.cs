@@ -21,7 +21,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (testCase.TestResultObject.m_IsSelected)
             {
                 System.Collections.Generic.List<QiPacket> Pkts = new System.Collections.Generic.List<QiPacket>();
-                QiPacket tmpPKT = new QiPacket(5, 0x00, (byte)MsgType.ENd_EPT, 0x0, false, false);
+                QiPacket tmpPKT = new QiPacket(5, 0x00, (byte)MsgType.End_Power_Transfer, 0x0, false, false);
                 // The single payload byte is the reason code, and this test sends 0.
                 // ValidateSubTest checks the decoded END_EPT value against this same 0.
                 tmpPKT.payload = new System.Collections.Generic.List<byte> { 0x0 };
@@ -103,12 +103,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (pktElement.ParamValue == 0)
                             {
                                 qi_t.UpdateTestResult(TestResult.PASS);
-                                qi_t.UpdateTestDesc("Tester sent EPT/null data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
+                                qi_t.UpdateTestDesc("Tester sent EPT/null data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             }
                             else
                             {
                                 qi_t.UpdateTestResult(TestResult.FAIL);
-                                qi_t.UpdateTestDesc("Tester unable to send EPT/null data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.s));
+                                qi_t.UpdateTestDesc("Tester unable to send EPT/null data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             }
                             qITest.AddTest(qi_t);
                             var EPT_pkts = EPTPhctrl.qIMsgs.FindAll(x => x.msgType == MsgType.QiPacket);
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             pt_phase.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             mFs_status.Add(pt_phase);
 
-            StatusMessageElement EPT_pkt = new StatusMessageElement(MsgType.ENd_EPT, false, 2, MsgDecodedEnum.ResetCnt, null);
+            StatusMessageElement EPT_pkt = new StatusMessageElement(MsgType.End_Power_Transfer, false, 2, MsgDecodedEnum.ResetCnt, null);
             EPT_pkt.strReceivedExpData = "Tester sent EPT/null data packet.";
             EPT_pkt.strNotreceivedExpData = "Tester yet to send EPT/null, please adjust the coil!";
             mFs_status.Add(EPT_pkt);

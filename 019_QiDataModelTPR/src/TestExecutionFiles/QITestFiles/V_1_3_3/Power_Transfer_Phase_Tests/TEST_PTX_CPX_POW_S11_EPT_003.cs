@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Validation is anchored on the power transfer phase that reached the no-power
                 // step. Without it, none of the later checks can run, and only the EPT entry is
                 // reported.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, (int)QI_1_3_WPC.PhaseStepId.No_Power, MsgType.ReceivedMsg);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, (int)QI_1_3_WPC.PhaseStepId.No_Power, MsgType.ReceivedMsg);
                 if (qIPhaseControl != null)
                 {
                     // The message at index 1 that the tester sent must exist. This confirms
@@ -103,12 +103,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (Eptgt51value.ParamValue == 0x02)
                             {
                                 EPTpkt.UpdateTestResult(TestResult.PASS);
-                                EPTpkt.UpdateTestDesc("Tester sent EPT/if data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                                EPTpkt.UpdateTestDesc("Tester sent EPT/if data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             }
                             else
                             {
                                 EPTpkt.UpdateTestResult(TestResult.FunctionalError);
-                                EPTpkt.UpdateTestDesc("Tester unable to send EPT/if data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                                EPTpkt.UpdateTestDesc("Tester unable to send EPT/if data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             }
                             qITest.AddTest(EPTpkt);
 
@@ -281,7 +281,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult Tterm = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify T-terminate", 2);
                 QITestResult t_EPTTiming = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Measure timing of EPT/ot packet", 3);
 
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, (int)QI_1_3_WPC.PhaseStepId.No_Power, MsgType.ReceivedMsg);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, (int)QI_1_3_WPC.PhaseStepId.No_Power, MsgType.ReceivedMsg);
                 if (qIPhaseControl != null)
                 {
                     QIMsg EptpktBSUT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.SentMsg, 1);
@@ -296,12 +296,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (Eptgt51value.ParamValue == 0x03)
                             {
                                 EPTpkt.UpdateTestResult(TestResult.PASS);
-                                EPTpkt.UpdateTestDesc("Tester sent EPT/ot data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                                EPTpkt.UpdateTestDesc("Tester sent EPT/ot data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             }
                             else
                             {
                                 EPTpkt.UpdateTestResult(TestResult.FunctionalError);
-                                EPTpkt.UpdateTestDesc("Tester unable to send EPT/ot data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                                EPTpkt.UpdateTestDesc("Tester unable to send EPT/ot data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             }
                             qITest.AddTest(EPTpkt);
 
@@ -449,7 +449,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult Tterm = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify T-terminate", 2);
                 QITestResult t_EPTTiming = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Measure timing of EPT/ov packet", 3);
 
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, (int)QI_1_3_WPC.PhaseStepId.No_Power, MsgType.ReceivedMsg);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, (int)QI_1_3_WPC.PhaseStepId.No_Power, MsgType.ReceivedMsg);
                 if (qIPhaseControl != null)
                 {
                     QIMsg EptpktBSUT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.SentMsg, 1);
@@ -464,12 +464,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (Eptgt51value.ParamValue == 0x04)
                             {
                                 EPTpkt.UpdateTestResult(TestResult.PASS);
-                                EPTpkt.UpdateTestDesc("Tester sent EPT/ov data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                                EPTpkt.UpdateTestDesc("Tester sent EPT/ov data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             }
                             else
                             {
                                 EPTpkt.UpdateTestResult(TestResult.FunctionalError);
-                                EPTpkt.UpdateTestDesc("Tester unable to send EPT/ov data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Seconds));
+                                EPTpkt.UpdateTestDesc("Tester unable to send EPT/ov data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                             }
                             qITest.AddTest(EPTpkt);
 

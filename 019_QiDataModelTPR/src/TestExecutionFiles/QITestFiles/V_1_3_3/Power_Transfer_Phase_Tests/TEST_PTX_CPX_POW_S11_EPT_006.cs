@@ -21,7 +21,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<QiPacket> packetList = new List<QiPacket>();
-                QiPacket qiPacket = new QiPacket(5, (byte)MsgCategory.EPT, (byte)AppFrameWork.MsgType.EPT, (byte)MsgCategory.EPT, false, false);
+                QiPacket qiPacket = new QiPacket(5, (byte)MsgCategory.EPT, (byte)AppFrameWork.MsgType.End_Power_Transfer, (byte)MsgCategory.EPT, false, false);
                 // The reason byte 5 must match the value ValidateSubTest expects in
                 // EPT_REASON_TYPES. If you change one, change the other, or the first child always
                 // reports Invalid.
@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // power transfer begins.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.TESTCASE_1, packetList);
                 //  Start the FW application
-                ObjComm.StartTestCase_V_1_3((int)Phase_Type.POWER_TRANSFER, CoilType.WPC_BPP, SectionID.POWER_S11_EPT, false);
+                ObjComm.StartTestCase_V_1_3((int)Phase_Type.Power_transfer_Phase, CoilType.WPC_BPP, SectionID.POWER_S11_EPT, false);
                 //  Perform user interactions as needed
                 ObjComm.Pol_UserInteractions(TestAction.Place_Device, CoilType.WPC_BPP);
                 // Removal follows placement because the detach check below needs a
@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qIchild_Tterminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 2);
                 QITestResult qIChild_EPTPktTiming = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure timing of EPT/oc packet", 3);
                 //  Verify expected QI messages
-                QIPhaseControl Exp_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.POWER_TRANSFER, 0, (int)Phase_Steps.EPT, AppFrameWork.MsgType.EPT);
+                QIPhaseControl Exp_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Power_transfer_Phase, 0, (int)Phase_Steps.EPT, AppFrameWork.MsgType.End_Power_Transfer);
                 if (Exp_PT != null)
                 {
                     // Power transfer must have started (a PTH packet) before any EPT found in this
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     QIMsg Power_Transfer_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Exp_PT, MsgType.PTH, 1);
                     if (Power_Transfer_Pkt != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Exp_PT, AppFrameWork.MsgType.EPT, 0);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Exp_PT, AppFrameWork.MsgType.End_Power_Transfer, 0);
                         if (Illegal_pkt != null)
                         {
                             //  Verify EPT packet
@@ -95,17 +95,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (msgelement.ParamValue == 5)
                             {
                                 qi_eptoc_qIchild.UpdateTestResult(TestResult.PASS);
-                                qi_eptoc_qIchild.UpdateTestDesc("Tester sent EPT/oc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli), -1);
+                                qi_eptoc_qIchild.UpdateTestDesc("Tester sent EPT/oc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                             }
                             else
                             {
                                 qi_eptoc_qIchild.UpdateTestResult(TestResult.Invalid);
-                                qi_eptoc_qIchild.UpdateTestDesc("Tester unable to send EPT/oc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli), -1);
+                                qi_eptoc_qIchild.UpdateTestDesc("Tester unable to send EPT/oc data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                             }
                             qITest.AddTest(qi_eptoc_qIchild, true);
                             // Before veryfying T-terminate description : If the test is Invalidation test already tester has send
                             //  consecutive legal EPT packets via BSUT and the last EPT packet will be treated as Illegal_pkt
-                            List<QIMsg> qiEPTpkts = Exp_PT.qIMsgs.FindAll(x => x.msgType == AppFrameWork.MsgType.EPT);
+                            List<QIMsg> qiEPTpkts = Exp_PT.qIMsgs.FindAll(x => x.msgType == AppFrameWork.MsgType.End_Power_Transfer);
                             // From here on, Illegal_pkt is the last EPT in the phase rather than
                             // the first. T-terminate and the CFG search are measured from the
                             // final repeat.
@@ -201,7 +201,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             SME_StartPowerTransfer.strReceivedExpData = "Tester establishes Communication with BSUT.";
             SME_StartPowerTransfer.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusElements.Add(SME_StartPowerTransfer);
-            StatusMessageElement SME_EPT = new StatusMessageElement(AppFrameWork.MsgType.EPT, false, 2, MsgDecodedEnum.PT_HEADER);
+            StatusMessageElement SME_EPT = new StatusMessageElement(AppFrameWork.MsgType.End_Power_Transfer, false, 2, MsgDecodedEnum.PT_HEADER);
             SME_EPT.strReceivedExpData = "Tester sent EPT/oc data packet.";
             SME_EPT.strNotreceivedExpData = "Tester yet to send EPT/oc, please adjust the coil!";
             statusElements.Add(SME_EPT);

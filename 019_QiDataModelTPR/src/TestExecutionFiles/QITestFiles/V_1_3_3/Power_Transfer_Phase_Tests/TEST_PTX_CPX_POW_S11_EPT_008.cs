@@ -19,7 +19,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (testCase.TestResultObject.m_IsSelected)
             {
                 List<QiPacket> packetList = new List<QiPacket>();
-                QiPacket qiPacket = new QiPacket(5, (byte)MsgCategory.EPT, (byte)AppFrameWork.MsgType.EPT, (byte)MsgCategory.EPT, false, false);
+                QiPacket qiPacket = new QiPacket(5, (byte)MsgCategory.EPT, (byte)AppFrameWork.MsgType.End_Power_Transfer, (byte)MsgCategory.EPT, false, false);
                 // Byte 8 is the reason that ValidateSubTest requires in EPT_REASON_TYPES. Keep
                 // both in step.
                 qiPacket.payload = new List<byte>() { 8 };
@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.TESTCASE_1, packetList);
                 //  Start the FW application
-                ObjComm.StartTestCase_V_1_3((int)Phase_Type.POWER_TRANSFER, CoilType.WPC_BPP, SectionID.POWER_S11_EPT, false);
+                ObjComm.StartTestCase_V_1_3((int)Phase_Type.Power_transfer_Phase, CoilType.WPC_BPP, SectionID.POWER_S11_EPT, false);
                 //  Perform user interactions as needed
                 ObjComm.Pol_UserInteractions(TestAction.Place_Device, CoilType.WPC_BPP);
                 // Removal creates the Switch_to_Digital_Ping event that serves as the detach
@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qIchild_Tterminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 2);
                 QITestResult qIChild_EPTPktTiming = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure timing of EPT/nr packet", 3);
                 //  Verify expected QI messages
-                QIPhaseControl Exp_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.POWER_TRANSFER, 0, (int)Phase_Steps.EPT, AppFrameWork.MsgType.EPT);
+                QIPhaseControl Exp_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, AppFrameWork.Phase_Type.Power_transfer_Phase, 0, (int)Phase_Steps.EPT, AppFrameWork.MsgType.End_Power_Transfer);
                 if (Exp_PT != null)
                 {
                     // Requires a PTH packet, meaning power transfer was reached, before the EPT is
@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     QIMsg Power_Transfer_Pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Exp_PT, MsgType.PTH, 1);
                     if (Power_Transfer_Pkt != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Exp_PT, AppFrameWork.MsgType.EPT, 0);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Exp_PT, AppFrameWork.MsgType.End_Power_Transfer, 0);
                         if (Illegal_pkt != null)
                         {
                             //  Verify EPT packet
@@ -85,17 +85,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (msgelement.ParamValue == 8)
                             {
                                 qi_eptNR_qIchild.UpdateTestResult(TestResult.PASS);
-                                qi_eptNR_qIchild.UpdateTestDesc("Tester sent EPT/nr data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli), -1);
+                                qi_eptNR_qIchild.UpdateTestDesc("Tester sent EPT/nr data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                             }
                             else
                             {
                                 qi_eptNR_qIchild.UpdateTestResult(TestResult.Invalid);
-                                qi_eptNR_qIchild.UpdateTestDesc("Tester unable to send EPT/nr data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Milli), -1);
+                                qi_eptNR_qIchild.UpdateTestDesc("Tester unable to send EPT/nr data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI), -1);
                             }
                             qITest.AddTest(qi_eptNR_qIchild, true);
                             // Before veryfying T-terminate description : If the test is Invalidation test already tester has send
                             //  consecutive legal EPT packets via BSUT and the last EPT packet will be treated as Illegal_pkt
-                            List<QIMsg> qiEPTpkts = Exp_PT.qIMsgs.FindAll(x => x.msgType == AppFrameWork.MsgType.EPT);
+                            List<QIMsg> qiEPTpkts = Exp_PT.qIMsgs.FindAll(x => x.msgType == AppFrameWork.MsgType.End_Power_Transfer);
                             // Illegal_pkt switches to the last EPT, so the later checks are timed
                             // from the final repeat.
                             if (qiEPTpkts.Count > 0)
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             SME_StartPowerTransfer.strReceivedExpData = "Tester establishes Communication with BSUT.";
             SME_StartPowerTransfer.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusElements.Add(SME_StartPowerTransfer);
-            StatusMessageElement SME_EPT = new StatusMessageElement(AppFrameWork.MsgType.EPT, false, 2, MsgDecodedEnum.PT_HEADER);
+            StatusMessageElement SME_EPT = new StatusMessageElement(AppFrameWork.MsgType.End_Power_Transfer, false, 2, MsgDecodedEnum.PT_HEADER);
             SME_EPT.strReceivedExpData = "Tester sent EPT/nr data packet.";
             SME_EPT.strNotreceivedExpData = "Tester yet to send EPT/nr, please adjust the coil!";
             statusElements.Add(SME_EPT);

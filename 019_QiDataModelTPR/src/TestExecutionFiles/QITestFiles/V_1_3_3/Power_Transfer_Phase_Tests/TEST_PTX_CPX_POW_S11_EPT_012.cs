@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // taking the captured messages.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, CoilType.BPP));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.BPP));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return status;
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qtestdataPackettime = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure timing of EPT/nfc packet", 3);
 
                 // Validate given test if the illegal packet response as per specification
-                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 5, MsgType.Inquire);
+                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 5, MsgType.Inquire);
                 // No power transfer phase holding an Inquire packet means the tester never sent
                 // the EPT, so the whole case counts as not executed.
                 if (qiPhaseControl != null)
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 qtestIllegalpkt.UpdateTestResult(TestResult.PASS);
                                 qtestIllegalpkt.UpdateTestDesc("Tester sent EPT/nfc data packet at " +
-                                     Illegal_pkt.dStartTime.FormatTime(Units.msec));
+                                     Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // transmitter failure, so it is NotExecuted, not Failed.
                                 qtestIllegalpkt.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 qtestIllegalpkt.UpdateTestDesc("Tester unable to send EPT/nfc data packet at " +
-                                    Illegal_pkt.dStartTime.FormatTime(Units.msec));
+                                    Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                             }
                             qITest.AddTest(qtestIllegalpkt);
 
@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             qITest.AddTest(qtestdataPackettime);
 
                             //Measure T_terminate with respect to last illegal packet
-                            QIPhaseControl qiCheck_PchangingProfile = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation, qiPhaseControl.index, 1, MsgType.None);
+                            QIPhaseControl qiCheck_PchangingProfile = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase, qiPhaseControl.index, 1, MsgType.NONE);
                             if (qiCheck_PchangingProfile != null)
                             {
                                 // Both searches only look past the last EPT, so events from

@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 
                 // Waits up to one minute for the two status messages, then captures what arrived.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, CoilType.BPP));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.BPP));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return status;
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qtestdataPackettime = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure timing of EPT/ptxnfc packet", 3);
 
                 // Validate given test if the illegal packet response as per specification
-                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 5, MsgType.Inquire);
+                QIPhaseControl qiPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 5, MsgType.Inquire);
                 // The phase must be power transfer and must contain an Inquire packet; otherwise
                 // the EPT was never sent.
                 if (qiPhaseControl != null)
@@ -104,14 +104,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 qtestIllegalpkt.UpdateTestResult(TestResult.PASS);
                                 qtestIllegalpkt.UpdateTestDesc("Tester sent EPT/ptxnfc data packet at " +
-                                     Illegal_pkt.dStartTime.FormatTime(Units.msec));
+                                     Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {
                                 // A mismatched reason code blames the tester, hence NotExecuted.
                                 qtestIllegalpkt.UpdateTestResult(TestResult.NOT_EXECUTED);
                                 qtestIllegalpkt.UpdateTestDesc("Tester unable to send EPT/ptxnfc data packet at " +
-                                    Illegal_pkt.dStartTime.FormatTime(Units.msec));
+                                    Illegal_pkt.dStartTime.FormatTime(Units.MILLI));
                             }
                             qITest.AddTest(qtestIllegalpkt);
 
@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             qITest.AddTest(qtestdataPackettime);
 
                             //Measure T_terminate with respect to last illegal packet
-                            QIPhaseControl qiCheck_PchangingProfile = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation, qiPhaseControl.index, 1, MsgType.None);
+                            QIPhaseControl qiCheck_PchangingProfile = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase, qiPhaseControl.index, 1, MsgType.NONE);
                             if (qiCheck_PchangingProfile != null)
                             {
                                 // Only events after the last EPT are matched.

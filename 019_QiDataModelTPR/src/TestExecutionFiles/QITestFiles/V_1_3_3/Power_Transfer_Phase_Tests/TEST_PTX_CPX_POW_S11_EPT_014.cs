@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Finds the first power-transfer phase, searching from phase 0, using the
                 // arguments 5 and EPT.
-                QIPhaseControl powerTransphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 5, MsgType.EPT);
+                QIPhaseControl powerTransphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 5, MsgType.End_Power_Transfer);
                 if (powerTransphase != null)
                 {
                     // An AFC packet at position 1 in the phase shows that power transfer really
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     QIMsg PowertransferMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(powerTransphase, MsgType.AFC, 1);
                     if (PowertransferMsg != null)
                     {
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(powerTransphase, MsgType.EPT, 0);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(powerTransphase, MsgType.End_Power_Transfer, 0);
 
                         if (Illegal_pkt != null)
                         {
@@ -125,19 +125,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (decodedAlgn.ParamValue == eptRandom)
                             {
                                 GotEPTResult.UpdateTestResult(TestResult.PASS);
-                                GotEPTResult.UpdateTestDesc("Tester sent EPT/resreved data packet at " + StaticHelpers.FormatTime( Illegal_pkt.dStartTime, Units.s));
+                                GotEPTResult.UpdateTestDesc("Tester sent EPT/resreved data packet at " + StaticHelpers.FormatTime( Illegal_pkt.dStartTime, Units.SECONDS));
                             }
                             else
                             {
                                 GotEPTResult.UpdateTestResult(TestResult.FAIL);
-                                GotEPTResult.UpdateTestDesc("Tester unable to send EPT/resreved data packet at " + StaticHelpers.FormatTime( Illegal_pkt.dStartTime, Units.s));
+                                GotEPTResult.UpdateTestDesc("Tester unable to send EPT/resreved data packet at " + StaticHelpers.FormatTime( Illegal_pkt.dStartTime, Units.SECONDS));
 
 
                             }
                             qITest.AddTest(GotEPTResult, true);
 
                             // Timing validation
-                            List<QIMsg> sametypemsgs = powerTransphase.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                            List<QIMsg> sametypemsgs = powerTransphase.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                             if (sametypemsgs.Count > 0)
                                 Illegal_pkt = sametypemsgs.Last();
                             else
@@ -151,12 +151,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             // Power removal is read as an over-voltage-protection phase that comes
                             // after the power-transfer phase.
-                            QIPhaseControl OverVltPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Over_Voltage_Protection, powerTransphase.index, 1, MsgType.CE);
+                            QIPhaseControl OverVltPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Over_Voltage_Protection, powerTransphase.index, 1, MsgType.Control_Error);
                             if (OverVltPhase != null)
                             {
                                 // The first CFG packet after the last EPT is taken as the point
                                 // where power was removed and then restored.
-                                QIMsg invalidLength = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.CFG && x.dStartTime > Illegal_pkt.dStartTime);
+                                QIMsg invalidLength = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Configuration && x.dStartTime > Illegal_pkt.dStartTime);
 
                                 // A coil-voltage assertion, where one exists, is preferred over
                                 // the CFG packet for measuring T-terminate.
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 // Looks back from the CFG packet to the nearest earlier RPP
                                 // packet.
-                                QIMsg PowerOnPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.QiMessage, 0, invalidLength.iMsgInd);
+                                QIMsg PowerOnPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.QiMessage, 0, invalidLength.iMsgInd);
                                 double AFCFGpktStTime = invalidLength.dStartTime;
                                 double? dTimetoDetach = PowerOnPkt?.dStartTime;
                                 // If PowerOnPkt is null, the nullable subtraction yields null and
@@ -237,7 +237,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             StatusMsgelements.Add(st_ping);
             // The second element waits for EPT with the value 2; the final argument 2 matches the
             // number of elements.
-            StatusMessageElement st_ss = new StatusMessageElement(MsgType.EPT, false, 2, MsgDecodedEnum.BpNegotiationStatus);
+            StatusMessageElement st_ss = new StatusMessageElement(MsgType.End_Power_Transfer, false, 2, MsgDecodedEnum.BpNegotiationStatus);
             st_ss.strReceivedExpData = "Tester sent EPT/null data packet.";
             st_ss.strNotreceivedExpData = "Tester yet to send EPT/null, please adjust the coil!";
             StatusMsgelements.Add(st_ss);

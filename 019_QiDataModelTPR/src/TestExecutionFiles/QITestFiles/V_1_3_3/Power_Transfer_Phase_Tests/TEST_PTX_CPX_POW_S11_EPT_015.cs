@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 double illegal_packetgap = 0;
 
                 // Looks for a power transfer phase that contains an EPT message.
-                QIPhaseControl qIPhaseControl_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QIphase_Power_Transfer, 0, 5, MsgType.EPT);
+                QIPhaseControl qIPhaseControl_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.QIphase_Power_Transfer, 0, 5, MsgType.End_Power_Transfer);
 
                 if (qIPhaseControl_PT != null)
                 {
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (qIMsg_Ping_pkt != null)
                     {
 
-                        QIMsg qIMsg_EPT_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_PT, MsgType.EPT, 0);
+                        QIMsg qIMsg_EPT_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl_PT, MsgType.End_Power_Transfer, 0);
 
                         if (qIMsg_EPT_pkt != null)
                         {
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             qITest.AddTest(qITestresult);
 
                             // verify the consecutive time gap
-                            List<QIMsg> Illegalpackets = qIPhaseControl_PT.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                            List<QIMsg> Illegalpackets = qIPhaseControl_PT.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
 
                             // updating the last EPT packet as a illegal packet and continue the below test procedure using that packet
                             if (Illegalpackets.Count > 0)
@@ -285,7 +285,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             lstElements.Add(PingresponseElement);
 
             // EPT packet sent
-            StatusMessageElement packetsendElement = new StatusMessageElement(MsgType.EPT, false, 2, MsgDecodedEnum._CD_Monitoring_STATUS_2298);
+            StatusMessageElement packetsendElement = new StatusMessageElement(MsgType.End_Power_Transfer, false, 2, MsgDecodedEnum._CD_Monitoring_STATUS_2298);
 
             packetsendElement.strReceivedExpData = "Tester sent EPT/null data packet.";
             packetsendElement.strNotreceivedExpData = "Tester yet to send EPT/null, please adjust the coil!";

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 double dFirstpwrAppliedTime = 0.00;
 
                 // Requires a power-transfer phase found with the arguments 20 and CE.
-                QIPhaseControl powerTransphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 20, MsgType.CE);
+                QIPhaseControl powerTransphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20, MsgType.Control_Error);
                 if (powerTransphase != null)
                 {
                     QIMsg Expt_PowerTransPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(powerTransphase, MsgType.AFC, 1);
@@ -98,10 +98,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(Got_CE_Pkt, true);
 
                         //Signal strength Pkt
-                        QIPhaseControl O_power_State = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, powerTransphase.index, 1, MsgType.CE);
+                        QIPhaseControl O_power_State = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, powerTransphase.index, 1, MsgType.Control_Error);
                         if (O_power_State != null)
                         {
-                            QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(O_power_State, MsgType.SS, 1);
+                            QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(O_power_State, MsgType.Signal_Strength, 1);
 
                             if (Illegal_pkt != null)
                             {
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     Got_SS_Pkt.UpdateTestResult(TestResult.FAIL);
                                 // This description is overwritten a few lines later by the
                                 // consecutive-packet count message.
-                                Got_SS_Pkt.UpdateTestDesc("Signal strength packet is observed at " +  StaticHelpers.FormatTime(Illegal_pkt.dStartTime,Units.s) + " Limits[ " + StaticHelpers.FormatTime(Expt_PowerTransPkt.dStartTime + 2.0,Units.s) + "~" + StaticHelpers.FormatTime(Expt_PowerTransPkt.dStartTime + 8.0,Units.s) + " ]");
+                                Got_SS_Pkt.UpdateTestDesc("Signal strength packet is observed at " +  StaticHelpers.FormatTime(Illegal_pkt.dStartTime,Units.SECONDS) + " Limits[ " + StaticHelpers.FormatTime(Expt_PowerTransPkt.dStartTime + 2.0,Units.SECONDS) + "~" + StaticHelpers.FormatTime(Expt_PowerTransPkt.dStartTime + 8.0,Units.SECONDS) + " ]");
 
 
                                 List<QIMsg> FoundMatch = new List<QIMsg>();
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // counted.
                                     if (match.dStartTime > Expt_PowerTransPkt.dStartTime)
                                     {
-                                        if (match.msgType != MsgType.CFG)
+                                        if (match.msgType != MsgType.Configuration)
                                         {
 
                                             if (match.msgType == Illegal_pkt.msgType)
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 // Dereferences Illegal_pkt, which is null when FoundMatch is
                                 // empty.
-                                QIMsg IPT = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.CFG && x.dStartTime > Illegal_pkt.dStartTime);
+                                QIMsg IPT = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Configuration && x.dStartTime > Illegal_pkt.dStartTime);
 
 
                                 AssersionMsg coilvtg = qIvalidationhelper.FWassersionMsgs.Find(x => x.msgType == MsgType.BSUTCoilvoltage && x.dStartTime > Illegal_pkt.dStartTime);
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                         ObjComm.objhelper.GetT_terminate(Got_PktForSSTterm, IPT, Illegal_pkt, testCase.m_MeasurementObj);
-                                    QIMsg PowerOnPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.QiMessage, 0, IPT.iMsgInd);
+                                    QIMsg PowerOnPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.QiMessage, 0, IPT.iMsgInd);
                                     double AFCFGpktStTime = IPT.dStartTime;
                                     double? dTimetoDetach = PowerOnPkt?.dStartTime;
                                     // A null PowerOnPkt makes this comparison false. A gap of more
@@ -199,11 +199,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // of the power-transfer phase, using the SS message length. Last()
                                 // throws on an empty phase.
                                 QIMsg Last_PowerTransPkt = powerTransphase.qIMsgs.Last();
-                                QIPhaseControl TermTerminateptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Over_Voltage_Protection, powerTransphase.index, 1, MsgType.CE);
+                                QIPhaseControl TermTerminateptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Over_Voltage_Protection, powerTransphase.index, 1, MsgType.Control_Error);
                                 if (TermTerminateptphase != null)
                                 {
-                                    QIMsg ptlendPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TermTerminateptphase, MsgType.CFG, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Got_PktForSSTterm, Last_PowerTransPkt, ptlendPkt, MsgType.SS.GetMsgLengthfromEnum());
+                                    QIMsg ptlendPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TermTerminateptphase, MsgType.Configuration, 1);
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Got_PktForSSTterm, Last_PowerTransPkt, ptlendPkt, MsgType.Signal_Strength.GetMsgLengthfromEnum());
                                 }
                                 else
                                 {
@@ -218,11 +218,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Same fallback as above, used when no ping phase follows power
                             // transfer.
                             QIMsg Last_PowerTransPkt = powerTransphase.qIMsgs.Last();
-                            QIPhaseControl TermTerminateptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Over_Voltage_Protection, powerTransphase.index, 1, MsgType.CE);
+                            QIPhaseControl TermTerminateptphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Over_Voltage_Protection, powerTransphase.index, 1, MsgType.Control_Error);
                             if (TermTerminateptphase != null)
                             {
-                                QIMsg ptlendPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TermTerminateptphase, MsgType.CFG, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Got_PktForSSTterm, Last_PowerTransPkt, ptlendPkt, MsgType.SS.GetMsgLengthfromEnum());
+                                QIMsg ptlendPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(TermTerminateptphase, MsgType.Configuration, 1);
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Got_PktForSSTterm, Last_PowerTransPkt, ptlendPkt, MsgType.Signal_Strength.GetMsgLengthfromEnum());
                             }
                             else
                             {
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             StatusMsgelements.Add(st_ping);
             // This element waits for EPT even though its text refers to SS; the value 2 counts
             // toward the total of 2.
-            StatusMessageElement st_ss = new StatusMessageElement(MsgType.EPT, false, 2, MsgDecodedEnum.BpNegotiationStatus);
+            StatusMessageElement st_ss = new StatusMessageElement(MsgType.End_Power_Transfer, false, 2, MsgDecodedEnum.BpNegotiationStatus);
             st_ss.strReceivedExpData = "Tester sent SS data packet.";
             st_ss.strNotreceivedExpData = "Tester yet to send SS data packet, please adjust the coil!";
             StatusMsgelements.Add(st_ss);

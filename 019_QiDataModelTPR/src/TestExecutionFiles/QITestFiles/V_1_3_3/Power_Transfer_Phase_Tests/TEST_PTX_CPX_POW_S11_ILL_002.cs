@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 List<QiPacket> cfgpkts = new List<QiPacket>();
                 // Hold-off packet with payload 0x0A; the value check in ValidateSubTest compares
                 // against the same 0x0A, so the two must change together.
-                QiPacket CFGpkt = new QiPacket(5, 0, (byte)MsgType.PCH, 0);
+                QiPacket CFGpkt = new QiPacket(5, 0, (byte)MsgType.Power_Control_Hold_off, 0);
                 CFGpkt.payload = new List<byte>()
                 {
                     0x0A,
@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // The packet is loaded before the session starts so that the tester already holds
                 // it when power transfer is reached.
-                ObjComm.StartTestCase_V_1_3(5, CoilType.MPP, SectionID.Power_Transfer, false, false, null, false, -1, true);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.MPP, SectionID.Power_Transfer_Phase, false, false, null, false, -1, true);
                 ObjComm.Pol_UserInteractions(TestAction.NFCTagDetected, CoilType.MPP);
                 ObjComm.Pol_UserInteractions(TestAction.DataRetreived, CoilType.MPP);
 
@@ -96,10 +96,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Looks for the power transfer phase from index 0 with a window of 20; every later
                 // phase search starts from PT.index.
-                QIPhaseControl PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.power_transfer, 0, 20);
+                QIPhaseControl PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20);
                 if (PT != null)
                 {
-                    QIMsg actualCE = ObjComm.objhelper.GetExpectedPacketfromPhase(PT, MsgType.CE, 1);
+                    QIMsg actualCE = ObjComm.objhelper.GetExpectedPacketfromPhase(PT, MsgType.Control_Error, 1);
                     if (actualCE != null)
                     {
                         // The CE's start time is used for both timing fields, which marks one
@@ -111,10 +111,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // The hold-off packet is looked up inside the negotiation phase that
                         // follows power transfer.
-                        QIPhaseControl phase_2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.negotiation, PT.index, 0);
+                        QIPhaseControl phase_2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, PT.index, 0);
                         if (phase_2 != null)
                         {
-                            QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase_2, MsgType.PCH, 1);
+                            QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase_2, MsgType.Power_Control_Hold_off, 1);
                             if (Illegal_pkt != null)
                             {
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_PCH_Pkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                     Verify_PCH_Pkt.UpdateTestResult(TestResult.FailFinal);
 
-                                Verify_PCH_Pkt.UpdateTestDesc("Power Control Hold off packet is observed at " + Illegal_pkt.dStartTime.FormatTime(Units.ms) + " Limits[ " + (actualCE.dStartTime + 2).FormatTime(Units.ms) + "~" + (actualCE.dStartTime + 8).FormatTime(Units.ms) + " ]");
+                                Verify_PCH_Pkt.UpdateTestDesc("Power Control Hold off packet is observed at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI) + " Limits[ " + (actualCE.dStartTime + 2).FormatTime(Units.MILLI) + "~" + (actualCE.dStartTime + 8).FormatTime(Units.MILLI) + " ]");
 
                                 //this test case is tester is expected to transmit 5 consecutive PCH pkts, so check them all
                                 List<QIMsg> consecMsgs = new List<QIMsg>();
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (ph3 != null)
                                 {
                                     QIMsg eoc = ObjComm.objhelper.GetExpectedPacketfromPhase(ph3, MsgType.End_Of_Charge, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Verify_Tter, lastpkt, eoc, EnumHelper.GetMsgLengthfromEnum(MsgType.PCH));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Verify_Tter, lastpkt, eoc, EnumHelper.GetMsgLengthfromEnum(MsgType.Power_Control_Hold_off));
                                 }
                                 else
                                 {
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (phs_3 != null)
                             {
                                 var eoc = ObjComm.objhelper.GetExpectedPacketfromPhase(phs_3, MsgType.End_Of_Charge, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Verify_Tter, lastpkt, eoc, EnumHelper.GetMsgLengthfromEnum(MsgType.PCH)); //eoc
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Verify_Tter, lastpkt, eoc, EnumHelper.GetMsgLengthfromEnum(MsgType.Power_Control_Hold_off)); //eoc
                             }
                             else
                             {
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + "--> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + "--> ValidateTest()" + ex);
             }
             return retvalue;
         }
@@ -270,12 +270,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> msgElements = new List<StatusMessageElement>();
 
-            StatusMessageElement WaitForTesterComMsgEle = new StatusMessageElement(MsgType.CE, false, 1);
+            StatusMessageElement WaitForTesterComMsgEle = new StatusMessageElement(MsgType.Control_Error, false, 1);
             WaitForTesterComMsgEle.strReceivedExpData = "Tester establishes Communication with BSUT.";
             WaitForTesterComMsgEle.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgElements.Add(WaitForTesterComMsgEle);
 
-            StatusMessageElement WaitForDataMsgEle = new StatusMessageElement(MsgType.PCH, false, 2);
+            StatusMessageElement WaitForDataMsgEle = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 2);
             WaitForDataMsgEle.strReceivedExpData = "Tester sent PCH data packet.";
             WaitForDataMsgEle.strNotreceivedExpData = "Tester yet to send PCH data packet, please adjust the coil!";
             msgElements.Add(WaitForDataMsgEle);

@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Starting after the packet is loaded lets the tester send it once power transfer
                 // is reached.
-                ObjComm.StartTestCase_V_1_3(5, CoilType.MPP, SectionID.Power_Transfer, false, false, null, false, -1, true);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.MPP, SectionID.Power_Transfer_Phase, false, false, null, false, -1, true);
                 ObjComm.Pol_UserInteractions(TestAction.NFCTagDetected, CoilType.MPP);
                 ObjComm.Pol_UserInteractions(TestAction.DataRetreived, CoilType.MPP);
 
@@ -90,10 +90,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult Verify_DR_pkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify General Request packet", 2);
                 QITestResult Verify_Tter = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 3);
 
-                QIPhaseControl PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.power_transfer, 0, 20);
+                QIPhaseControl PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20);
                 if (PT != null)
                 {
-                    QIMsg actualCE = ObjComm.objhelper.GetExpectedPacketfromPhase(PT, MsgType.CE, 1);
+                    QIMsg actualCE = ObjComm.objhelper.GetExpectedPacketfromPhase(PT, MsgType.Control_Error, 1);
                     if (actualCE != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Verify_Curr_control, actualCE.GlobalPktIndex, actualCE.dStartTime, actualCE.dStartTime);
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // Here the request is searched for in the renegotiation phase after power
                         // transfer, starting at PT.index with a window of 1.
-                        QIPhaseControl phase_2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.renegotiation, PT.index, 1);
+                        QIPhaseControl phase_2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase, PT.index, 1);
                         if (phase_2 != null)
                         {
                             QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phase_2, MsgType.SinglePkt_General_Request, 1);
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                     Verify_DR_pkt.UpdateTestResult(TestResult.FailFinal);
 
-                                Verify_DR_pkt.UpdateTestDesc("General Request packet is observed at " + Illegal_pkt.dStartTime.FormatTime(Units.ms) + " Limits[ " + (actualCE.dStartTime + 2).FormatTime(Units.ms) + "~" + (actualCE.dStartTime + 8).FormatTime(Units.ms) + " ]");
+                                Verify_DR_pkt.UpdateTestDesc("General Request packet is observed at " + Illegal_pkt.dStartTime.FormatTime(Units.MILLI) + " Limits[ " + (actualCE.dStartTime + 2).FormatTime(Units.MILLI) + "~" + (actualCE.dStartTime + 8).FormatTime(Units.MILLI) + " ]");
 
                                 //this test case is tester is expected to transmit 5 consecutive GRQ pkts, so check them all
                                 List<QIMsg> consecMsgs = new List<QIMsg>();
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + "--> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + "--> ValidateTest()" + ex);
             }
             return retvalue;
         }
@@ -256,7 +256,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> msgElements = new List<StatusMessageElement>();
 
-            StatusMessageElement WaitForTesterComMsgEle = new StatusMessageElement(MsgType.CE, false, 1);
+            StatusMessageElement WaitForTesterComMsgEle = new StatusMessageElement(MsgType.Control_Error, false, 1);
             WaitForTesterComMsgEle.strReceivedExpData = "Tester establishes Communication with BSUT.";
             WaitForTesterComMsgEle.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgElements.Add(WaitForTesterComMsgEle);

@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Looks for the Power Transfer phase that starts with Control Error packets,
                 // searching from index 0 with a limit of 20.
-                var temp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 20, MsgType.Control_Error_Packet); //Power Transfer phase
+                var temp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20, MsgType.Control_Error); //Power Transfer phase
                
                 if(temp != null)
                 {
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // The Interrogation phase is searched from temp.index, so only a phase
                         // after this power transfer counts.
-                        var iphase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Signal_Interrogation, temp.index, 1, MsgType.Control_Error_Packet); //Interrogation phase
+                        var iphase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Signal_Interrogation, temp.index, 1, MsgType.Control_Error); //Interrogation phase
                         if (iphase1 != null)
                         {
                             var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase1, MsgType.Specific_Request_packet_first_data_byte, 1); //Specific Request packet                           
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // power transfer phase becomes the reference for the termination
                                 // check.
                                 pt = temp.qIMsgs.Last(); //Last packet reported in Power Transfer phase 
-                                var iphase2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation, temp.index, 1, MsgType.Control_Error_Packet); //Renegotiation phase                                        
+                                var iphase2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase, temp.index, 1, MsgType.Control_Error); //Renegotiation phase                                        
                                 if (iphase2 != null)
                                 {
                                     var Ttrm = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase2, MsgType.Configuration_packet1, 1); //CFG packet                           
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // The Interrogation phase was never reached, so termination is judged
                             // against Renegotiation, using the last power transfer packet.
                             pt = temp.qIMsgs.Last(); //Last packet reported in Power Transfer phase  
-                            var iphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation, temp.index, 1, MsgType.Control_Error_Packet); //Renegotiation phase                                        
+                            var iphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase, temp.index, 1, MsgType.Control_Error); //Renegotiation phase                                        
                             if (iphase != null)
                             {
                                 var Ttrm = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase, MsgType.Configuration_packet1, 1); //CFG packet                           

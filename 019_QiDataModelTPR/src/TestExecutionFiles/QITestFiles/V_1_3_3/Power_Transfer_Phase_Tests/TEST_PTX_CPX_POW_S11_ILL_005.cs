@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult IllegalPacket = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify FOD packet", 2);
                 QITestResult TTerminate = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 3);
 
-                var temp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 20, MsgType.Control_Error_Packet); //Power Transfer phase
+                var temp = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20, MsgType.Control_Error); //Power Transfer phase
                
                 if(temp != null)
                 {
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // Searches for the Interrogation phase only after the found power transfer
                         // phase.
-                        var iphase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Signal_Interrogation, temp.index, 1, MsgType.Control_Error_Packet); //Interrogation phase
+                        var iphase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Signal_Interrogation, temp.index, 1, MsgType.Control_Error); //Interrogation phase
                         if (iphase1 != null)
                         {
                             var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase1, MsgType.Foreign_Object_Detection, 1); //FOD packet                           
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // No FOD packet was found in Interrogation, so the last power
                                 // transfer packet is the reference for the termination check.
                                 pt = temp.qIMsgs.Last(); //Last packet reported in Power Transfer phase 
-                                var iphase2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation, temp.index, 1, MsgType.Control_Error_Packet); //Renegotiation phase                                        
+                                var iphase2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase, temp.index, 1, MsgType.Control_Error); //Renegotiation phase                                        
                                 if (iphase2 != null)
                                 {
                                     var Ttrm = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase2, MsgType.Configuration_packet1, 1); //CFG packet                           
@@ -218,7 +218,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // With no Interrogation phase, the termination is checked against the
                             // Renegotiation CFG packet.
                             pt = temp.qIMsgs.Last(); //Last packet reported in Power Transfer phase  
-                            var iphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation, temp.index, 1, MsgType.Control_Error_Packet); //Renegotiation phase                                        
+                            var iphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase, temp.index, 1, MsgType.Control_Error); //Renegotiation phase                                        
                             if (iphase != null)
                             {
                                 var Ttrm = ObjComm.objhelper.GetExpectedPacketfromPhase(iphase, MsgType.Configuration_packet1, 1); //CFG packet                           

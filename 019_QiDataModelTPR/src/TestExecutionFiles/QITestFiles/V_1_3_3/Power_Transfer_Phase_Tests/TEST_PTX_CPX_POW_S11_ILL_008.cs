@@ -93,11 +93,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 var qiTest_Tterm = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 3);
 
                 // Get Power transfer Phase
-                var qi_Powerphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, 0, 20);
+                var qi_Powerphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, 0, 20);
                 if (qi_Powerphase != null)
                 {
                     //Verify Control error packet
-                    var qiPacket_CE = ObjComm.objhelper.GetExpectedPacketfromPhase(qi_Powerphase, MsgType.CE, 1);
+                    var qiPacket_CE = ObjComm.objhelper.GetExpectedPacketfromPhase(qi_Powerphase, MsgType.Control_Error, 1);
                     if (qiPacket_CE != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest_CE, qiPacket_CE.GlobalPktIndex, qiPacket_CE.dStartTime, qiPacket_CE.dStartTime);
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(qiTest_CE);
 
                         //Verify WPID packet
-                        var Identification_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer, qi_Powerphase.index, 1);
+                        var Identification_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qi_Powerphase.index, 1);
                         if (Identification_phase != null)
                         {
                             var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Identification_phase, MsgType.ILL, 1);
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // in (12.0, 18.0).
                                 if (Illegal_pkt.dStartTime < (qiPacket_CE.dStartTime + 8) && Illegal_pkt.dStartTime > (qiPacket_CE.dStartTime + 2)) qiTest_WPID.UpdateTestResult(TestResult.PASS); else qiTest_WPID.UpdateTestResult(TestResult.FAIL);
 
-                                qiTest_WPID.UpdateTestDesc("Tester sent WPID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec) + " Limits[ " + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 2), Units.Sec) + "~" + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 8), Units.Sec) + " ]");
+                                qiTest_WPID.UpdateTestDesc("Tester sent WPID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS) + " Limits[ " + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 2), Units.SECONDS) + "~" + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 8), Units.SECONDS) + " ]");
 
                                 List<QIMsg> WPID_pkt = new List<QIMsg>();
 
@@ -158,20 +158,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 //Verify the WPID packet data and CRC
                                 var wpid_data = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Magnetic_field_strength);
-                                var wpid_crc = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Packet_CRC);
+                                var wpid_crc = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.CRC);
                                 // Compares against the looped payload: the first three bytes 0x23
                                 // 0x8E 0xA1 as the field value, and the last two 0x53 0xC6 as the
                                 // CRC. The result overrides the timing verdict set above.
                                 if ((wpid_data.ParamValue ==0x238ea1) && (wpid_crc.ParamValue == 0x53c6))
                                 {
                                     qiTest_WPID.UpdateTestResult(TestResult.PASS);
-                                    qiTest_WPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + wpid_data.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                                    qiTest_WPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + wpid_data.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                                     qiTest_WPID.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + wpid_crc.ParamValue.ToString("X"));
                                 }
                                 else
                                 {
                                     qiTest_WPID.UpdateTestResult(TestResult.FAIL);
-                                    qiTest_WPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + wpid_data.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec));
+                                    qiTest_WPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + wpid_data.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                                     qiTest_WPID.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + wpid_crc.ParamValue.ToString("X"));
                                 }
                                 qITest.AddTest(qiTest_WPID);
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     else
                                         ObjComm.objhelper.GetT_terminate(qiTest_Tterm, aftr_WPID, Illegal_pkt, testCase.m_MeasurementObj);
                                     // Verify time delay between last consecuitve packet and Transition packet
-                                    var CepreviousPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Transition, 0, aftr_WPID.iMsgInd);
+                                    var CepreviousPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Transition, 0, aftr_WPID.iMsgInd);
                                     // If no earlier transition CFG packet exists, timediff is null
                                     // and the 60 s check is skipped.
                                     double? timediff = (aftr_WPID.dStartTime - (CepreviousPkt?.dStartTime));
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> MsgsStatusDisplay = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMsgs = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.CommunicationEstablished)
+            StatusMessageElement statusMsgs = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.CommunicationEstablished)
             {
                 strReceivedExpData = "Tester establishes Communication with BSUT.",
                 strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"

@@ -82,11 +82,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 var qiTest_Tterm = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 3);
 
                 // Get Identification Phase
-                var qi_Identificationphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, 0, 20);
+                var qi_Identificationphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, 0, 20);
                 if (qi_Identificationphase != null)
                 {
                     //Verify Control error packet
-                    var qiPacket_CE = ObjComm.objhelper.GetExpectedPacketfromPhase(qi_Identificationphase, MsgType.CE, 1);
+                    var qiPacket_CE = ObjComm.objhelper.GetExpectedPacketfromPhase(qi_Identificationphase, MsgType.Control_Error, 1);
                     if (qiPacket_CE != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest_CE, qiPacket_CE.GlobalPktIndex, qiPacket_CE.dStartTime, qiPacket_CE.dStartTime);
@@ -94,10 +94,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(qiTest_CE);
 
                         //Verify ID packet
-                        var Identification_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, qi_Identificationphase.index, 1);
+                        var Identification_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, qi_Identificationphase.index, 1);
                         if (Identification_phase != null)
                         {
-                            var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Identification_phase, MsgType.ID, 1);
+                            var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Identification_phase, MsgType.Identification, 1);
                             if (Illegal_pkt != null)
                             {
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qiTest_ID, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // example, CE at 4.0 s gives the window (6.0, 12.0).
                                 if (Illegal_pkt.dStartTime < (qiPacket_CE.dStartTime + 8) && Illegal_pkt.dStartTime > (qiPacket_CE.dStartTime + 2)) qiTest_ID.UpdateTestResult(TestResult.PASS); else qiTest_ID.UpdateTestResult(TestResult.FAIL);
 
-                                qiTest_ID.UpdateTestDesc("Tester sent Identification packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Sec) + " Limits[ " + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 2), Units.Sec) + "~" + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 8), Units.Sec) + " ]");
+                                qiTest_ID.UpdateTestDesc("Tester sent Identification packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS) + " Limits[ " + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 2), Units.SECONDS) + "~" + StaticHelpers.FormatTime((qiPacket_CE.dStartTime + 8), Units.SECONDS) + " ]");
 
                                 List<QIMsg> ID_pkt = new List<QIMsg>();
 
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     else
                                         ObjComm.objhelper.GetT_terminate(qiTest_Tterm, aftr_ID, Illegal_pkt, testCase.m_MeasurementObj);
                                     // Verify time delay between last consecuitve packet and Transition packet
-                                    var CepreviousPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Transition, 0, aftr_ID.iMsgInd);
+                                    var CepreviousPkt = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Transition, 0, aftr_ID.iMsgInd);
                                     // A null CFG packet gives a null difference, so the 60 s check
                                     // does not fire.
                                     double? timediff = (aftr_ID.dStartTime - (CepreviousPkt?.dStartTime));
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (Termination_phase != null)
                                 {
                                     var lasttermPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Termination_phase, MsgType.Terminate, 1);
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qiTest_Tterm, lastPkt, lasttermPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ID));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qiTest_Tterm, lastPkt, lasttermPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Identification));
                                 }
                                 else
                                 {
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (Termination_phase != null)
                             {
                                 var lasttermPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Termination_phase, MsgType.Terminate, 1);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qiTest_Tterm, lastPkt, lasttermPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ID));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qiTest_Tterm, lastPkt, lasttermPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Identification));
                             }
                             else
                             {
@@ -253,7 +253,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> MsgsStatusDisplay = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMsgs = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.CommunicationEstablished)
+            StatusMessageElement statusMsgs = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.CommunicationEstablished)
             {
                 strReceivedExpData = "Tester establishes Communication with BSUT.",
                 strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             MsgsStatusDisplay.Add(statusMsgs);
 
-            statusMsgs = new StatusMessageElement(MsgType.ID, false, 2, MsgDecodedEnum.CommunicationEstablished)
+            statusMsgs = new StatusMessageElement(MsgType.Identification, false, 2, MsgDecodedEnum.CommunicationEstablished)
             {
                 strReceivedExpData = "Tester sent ID data packet.",
                 strNotreceivedExpData = "Tester yet to send ID data packet, please adjust the coil!"

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // The search starts at the IPT phase's index and spans one phase. Only a
                         // PT phase right after it is accepted.
-                        var l_TPT_pkt = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, l_QIphase.index, 1, MsgType.Start_Modulation);
+                        var l_TPT_pkt = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, l_QIphase.index, 1, MsgType.Start_Modulation);
                         if (l_TPT_pkt != null)
                         {
                             QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(l_TPT_pkt, MsgType.Extended_Identification, 1);
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                     qITest_XID.UpdateTestResult(TestResult.FAIL);
 
-                                qITest_XID.UpdateTestDesc($"Tester sent Extended Identification packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Millisecs)} Limits[ {StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 2, Units.Millisecs)}~{StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 8, Units.Millisecs)} ]");
+                                qITest_XID.UpdateTestDesc($"Tester sent Extended Identification packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI)} Limits[ {StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 2, Units.MILLI)}~{StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 8, Units.MILLI)} ]");
 
                                 // This collects every packet of the same type as the illegal one
                                 // that starts after the Start/Stop packet. The scan stops at the

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                     qITest_Negotiate.UpdateTestResult(TestResult.FAIL);
 
-                                qITest_Negotiate.UpdateTestDesc($"Tester sent NEGO packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Millisecs)} Limits[ {StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 2, Units.Millisecs)}~{StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 8, Units.Millisecs)} ]");
+                                qITest_Negotiate.UpdateTestDesc($"Tester sent NEGO packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI)} Limits[ {StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 2, Units.MILLI)}~{StaticHelpers.FormatTime(l_SS_pkt_Expected.dStartTime + 8, Units.MILLI)} ]");
 
                                 // This collects every Renegotiate packet that starts after the
                                 // Start/Stop packet. The scan stops at the first Identification

@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 List<QiPacket> SendingPackets = new List<QiPacket>();
 
                 // BC2 (Required to enter into DSR data packet)
-                QiPacket cPacket = new QiPacket(5, 0x00, (byte)MsgType.DSR, 0x00, false, false);
+                QiPacket cPacket = new QiPacket(5, 0x00, (byte)MsgType.Data_Stream_Response, 0x00, false, false);
                 // A single 0xFF byte is the whole payload of the DSR packet sent here.
                 cPacket.payload = new List<byte>() { 0xFF };
                 // A preamble count of 0 is set on the packet before it is queued for looping.
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         ModuleHelperTPR.Map_TestResult_Index_Timing(CE2_test, Control_Error.GlobalPktIndex, Control_Error.dStartTime, Control_Error.dStartTime);
                         CE2_test.UpdateTestResult(TestResult.P);
                         qITest.AddTest(CE2_test);
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.DSR, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Data_Stream_Response, 1);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Illegal_test, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
@@ -116,12 +116,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (Illegal_pkt.dStartTime < Control_Error.dStartTime + 8 && Illegal_pkt.dStartTime > Control_Error.dStartTime + 2)
                                 Illegal_test.UpdateTestResult(TestResult.P);
                             else Illegal_test.UpdateTestResult(TestResult.F);
-                            Illegal_test.UpdateTestDesc("Tester sent DSR packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.us) + " Limits[ " + StaticHelpers.FormatTime(Control_Error.dStartTime + 2, Units.us) + "~" + StaticHelpers.FormatTime(Control_Error.dStartTime + 8, Units.us) + " ]");
+                            Illegal_test.UpdateTestDesc("Tester sent DSR packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO) + " Limits[ " + StaticHelpers.FormatTime(Control_Error.dStartTime + 2, Units.MICRO) + "~" + StaticHelpers.FormatTime(Control_Error.dStartTime + 8, Units.MICRO) + " ]");
 
                             // The count comes from every DSR packet in the phase. The last one
                             // replaces Illegal_pkt, so T-terminate is measured from the final
                             // illegal packet and not the first.
-                            List<QIMsg> illeal_Packets = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.DSR);
+                            List<QIMsg> illeal_Packets = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.Data_Stream_Response);
                             if (illeal_Packets.Count > 0)
                                 Illegal_pkt = illeal_Packets.Last();
                             else
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else ObjComm.objhelper.GetT_terminate(Tterminate_test, pingpkt, Illegal_pkt, testCase.m_MeasurementObj);
 
                                 //Test t_Termiate should less than 60sec here from ping pkt.
-                                QIMsg ccMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.ReceivedPkt, 0, pingpkt.iMsgInd);
+                                QIMsg ccMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.ReceivedPkt, 0, pingpkt.iMsgInd);
                                 // If ccMsg is null, the lifted comparison is false and the 60
                                 // limit check is skipped.
                                 if (pingpkt.dStartTime - ccMsg?.dStartTime > 60)
@@ -175,13 +175,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Without a DSR packet, the last message of the negotiation phase is
                             // used as the reference for the termination check.
                             Control_Error = qIPhaseControl.qIMsgs.Last();
-                            QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, qIPhaseControl.index, 1);
+                            QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl.index, 1);
                             if (phaseControl != null)
                             {
                                 QIMsg rpcpursPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.Ping, 1);
                                 // The DSR message length is passed so that the termination check
                                 // can take the packet duration into account.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tterminate_test, Control_Error, rpcpursPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.DSR));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tterminate_test, Control_Error, rpcpursPkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Data_Stream_Response));
                             }
                             else
                             {
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"
             };
             statusMessageList.Add(d1);
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.DSR, false, 2, MsgDecodedEnum.NotApplicable)
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Data_Stream_Response, false, 2, MsgDecodedEnum.NotApplicable)
             {
                 strReceivedExpData = "Tester sent DSR/ack data packet.",
                 strNotreceivedExpData = "Tester yet to send DSR/ack data packet, please adjust the coil!"

@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (Illegal_pkt.dStartTime < Control_Error.dStartTime + 8 && Illegal_pkt.dStartTime > Control_Error.dStartTime + 2)
                                 Illegal_test.UpdateTestResult(TestResult.P);
                             else Illegal_test.UpdateTestResult(TestResult.F);
-                            Illegal_test.UpdateTestDesc("Tester sent ADT/1e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.us) + " Limits[ " + StaticHelpers.FormatTime(Control_Error.dStartTime + 2, Units.us) + "~" + StaticHelpers.FormatTime(Control_Error.dStartTime + 8, Units.us) + " ]");
+                            Illegal_test.UpdateTestDesc("Tester sent ADT/1e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MICRO) + " Limits[ " + StaticHelpers.FormatTime(Control_Error.dStartTime + 2, Units.MICRO) + "~" + StaticHelpers.FormatTime(Control_Error.dStartTime + 8, Units.MICRO) + " ]");
 
                             // Illegal_pkt becomes the last ADT packet, so T-terminate is measured
                             // from the end of the illegal packet sequence.
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Unlike the DSR test, the ping is taken from the first power transfer
                             // phase after the negotiation phase, not from any ping after the
                             // packet.
-                            QIPhaseControl qIpTOControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, qIPhaseControl.index, 1);
+                            QIPhaseControl qIpTOControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl.index, 1);
                             if (qIpTOControl != null)
                             {
                                 QIMsg pingpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIpTOControl, MsgType.Ping, 1);
@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
 
                                 //Test t_Termiate should less than 60sec here from ping pkt.
-                                QIMsg ccMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.RPP, MsgCategory.ReceivedPkt, 0, pingpkt.iMsgInd);
+                                QIMsg ccMsg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Charge_Status, MsgCategory.ReceivedPkt, 0, pingpkt.iMsgInd);
                                 // pingpkt is dereferenced here without a null check. If ccMsg is
                                 // null, the lifted comparison is false and no failure is recorded.
                                 if (pingpkt.dStartTime - ccMsg?.dStartTime > 60)
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // Without an ADT packet, the last negotiation phase message is used as
                             // the reference for the termination check.
                             Control_Error = qIPhaseControl.qIMsgs.Last();
-                            QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, qIPhaseControl.index, 1);
+                            QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qIPhaseControl.index, 1);
                             if (phaseControl != null)
                             {
                                 QIMsg rpcpursPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseControl, MsgType.Ping, 1);

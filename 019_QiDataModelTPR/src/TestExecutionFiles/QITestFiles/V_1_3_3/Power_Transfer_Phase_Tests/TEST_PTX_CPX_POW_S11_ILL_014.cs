@@ -28,10 +28,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 List<QiPacket> LoopindefinitelyPackets = new List<QiPacket>();
                 // The packet is built from the ADT/1o message type. Its payload is filled from
                 // UpdatePayload for the same type before the loop is armed.
-                QiPacket ADTpacket = new QiPacket(5.0, 0, (byte)MsgType.ADT_1o, 0);
+                QiPacket ADTpacket = new QiPacket(5.0, 0, (byte)MsgType.Auxiliary_Data_Transport_1_Odd, 0);
 
                 ADTpacket.payload = new List<byte>();
-                ADTpacket.payload.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.ADT_1o));
+                ADTpacket.payload.AddRange(ObjComm.objhelper.UpdatePayload((int)MsgType.Auxiliary_Data_Transport_1_Odd));
 
                 // A zero preamble count is set on the looped packet.
                 ADTpacket.PreambleCount = 0;
@@ -106,11 +106,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Searches for a negotiation phase, with the arguments 0 and 20, marked by a COM
                 // message. If none is found, the CE sub-result becomes ConfigErr.
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 20, MsgType.COM);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 20, MsgType.COM);
 
                 if (qIPhaseControl != null)
                 {
-                    QIMsg QImsgCE = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.CE, 1);
+                    QIMsg QImsgCE = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Control_Error, 1);
 
                     if (QImsgCE != null)
                     {
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(nresult);
 
                         //Verify ADT/1o packet
-                        var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ADT_1o, 1);
+                        var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Auxiliary_Data_Transport_1_Odd, 1);
 
                         if (Illegal_pkt != null)
                         {
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // From here Illegal_pkt refers to the last ADT/1o in the phase, so
                             // detach and T-terminate are measured from the final illegal packet,
                             // not the first.
-                            var Illegalpackets = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.ADT_1o);
+                            var Illegalpackets = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_1_Odd);
 
                             if (Illegalpackets.Count > 0)
                                 Illegal_pkt = Illegalpackets.Last();
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 QIMsg expectedmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(ack_phase, MsgType.COMStopMsg, 1);
                                 // The ADT/1o message length is passed in so the termination check
                                 // can allow for that packet's length.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Result2, PPMessages, expectedmsg, EnumHelper.GetMsgLengthfromEnum(MsgType.ADT_1o));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Result2, PPMessages, expectedmsg, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_1_Odd));
                             }
                             else
                             {
@@ -255,12 +255,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             // status message to display on the free range adjust
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement stsMsg1 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.NC, null);
+            StatusMessageElement stsMsg1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.NC, null);
             stsMsg1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             stsMsg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMsgs.Add(stsMsg1);
 
-            StatusMessageElement stsMsg2 = new StatusMessageElement(MsgType.ADT_1o, false, 2, MsgDecodedEnum.NC, null);
+            StatusMessageElement stsMsg2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_1_Odd, false, 2, MsgDecodedEnum.NC, null);
             stsMsg2.strReceivedExpData = "Tester sent ADT/1o data packet.";
             stsMsg2.strNotreceivedExpData = "Tester yet to send ADT/1o data packet, please adjust the coil!";
             StatusMsgs.Add(stsMsg2);

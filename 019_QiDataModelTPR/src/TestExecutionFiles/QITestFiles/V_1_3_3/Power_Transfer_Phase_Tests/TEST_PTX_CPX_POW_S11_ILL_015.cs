@@ -25,7 +25,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 List<QiPacket> LoopindefinitelyPackets = new List<QiPacket>();
-                QiPacket aDCPackt = new QiPacket(5.0, 0, (byte)MsgType.ADC, 0);
+                QiPacket aDCPackt = new QiPacket(5.0, 0, (byte)MsgType.Auxiliary_Data_Control, 0);
 
                 // The payload is fixed at two bytes and is sent unchanged on every repetition.
                 aDCPackt.payload = new List<byte>() { 0x10, 0x10 };
@@ -97,11 +97,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 double ADT_ACK_Interval = 0.0;
 
-                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, 0, 20, MsgType.COM);
+                QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 20, MsgType.COM);
 
                 if (qIPhaseControl != null)
                 {
-                    QIMsg QImsgCE = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.CE, 1);
+                    QIMsg QImsgCE = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Control_Error, 1);
 
                     if (QImsgCE != null)
                     {
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(nresult);
 
                         //Verify ADC packet
-                        var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.ADC, 1);
+                        var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Auxiliary_Data_Control, 1);
 
                         if (Illegal_pkt != null)
                         {
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             // Illegal_pkt is switched to the last ADC in the phase, so termination
                             // timing starts from the final illegal packet.
-                            var Illegalpackets = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.ADC);
+                            var Illegalpackets = qIPhaseControl.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Control);
 
                             if (Illegalpackets.Count > 0)
                                 Illegal_pkt = Illegalpackets.Last();
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 QIMsg expectedmsg = ObjComm.objhelper.GetExpectedPacketfromPhase(ack_phase, MsgType.COMStopMsg, 1);
                                 // The ADC message length is supplied so the termination check can
                                 // account for the packet length.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Result2, PPMessages, expectedmsg, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Result2, PPMessages, expectedmsg, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Control));
                             }
                             else
                             {
@@ -242,12 +242,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             // status message to display on the free range adjust
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement stsMsg1 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.NC, null);
+            StatusMessageElement stsMsg1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.NC, null);
             stsMsg1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             stsMsg1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMsgs.Add(stsMsg1);
 
-            StatusMessageElement stsMsg7 = new StatusMessageElement(MsgType.ADC, false, 2, MsgDecodedEnum.NC, null);
+            StatusMessageElement stsMsg7 = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, 2, MsgDecodedEnum.NC, null);
             stsMsg7.strReceivedExpData = "Tester sent ADC/auth data packet.";
             stsMsg7.strNotreceivedExpData = "Tester yet to send ADC/auth data packet, please adjust the coil!";
             StatusMsgs.Add(stsMsg7);

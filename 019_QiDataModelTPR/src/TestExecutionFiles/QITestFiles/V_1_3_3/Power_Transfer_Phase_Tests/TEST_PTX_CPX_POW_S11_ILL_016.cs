@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The packet loop is set up before StartTestCase_V_1_3, so it is ready once power
                 // transfer starts.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.ZERO, objlstpkts);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.Reduced_Power, SectionID.PowerTransferPhase, false, false, null, false, -1, true, 0, false);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.Reduced_Power, SectionID.Power_Transfer_Phase, false, false, null, false, -1, true, 0, false);
 
                 // The two operator prompts run in this order: the standoff comes off first, then
                 // the bare coil goes on the pad centre.
@@ -86,10 +86,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 double endtime = 0;
                 // Looks up the power transfer phase with arguments 0 and 20; a null result means
                 // the charger never reached that phase.
-                QIPhaseControl? qIPowTrnsfrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 20);
+                QIPhaseControl? qIPowTrnsfrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20);
                 if (qIPowTrnsfrPhase != null)
                 {
-                    QIMsg qiMsg_Control = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPowTrnsfrPhase, MsgType.ControlErrorMsg);
+                    QIMsg qiMsg_Control = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPowTrnsfrPhase, MsgType.Control_Error);
                     if (qiMsg_Control != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResultCmd11_2d, qiMsg_Control.GlobalPktIndex, qiMsg_Control.dStartTime, qiMsg_Control.dStartTime);
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             List<StatusMessageElement> lstStatusMessageElements = new List<StatusMessageElement>();
             // The control error element uses the value 1 and the ADT/2e element uses 2; the
             // StatusMessage is built with a count of 2, to match both entries.
-            StatusMessageElement sme = new StatusMessageElement(MsgType.ControlErrorMsg, false, 1, MsgDecodedEnum._2298, null);
+            StatusMessageElement sme = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum._2298, null);
             sme.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sme.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMessageElements.Add(sme);

@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The packet loop is set up before StartTestCase_V_1_3, so it is ready once power
                 // transfer starts.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.ZERO, objlstpkts);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.Reduced_Power, SectionID.PowerTransferPhase, false, false, null, false, -1, true, 0, false);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.Reduced_Power, SectionID.Power_Transfer_Phase, false, false, null, false, -1, true, 0, false);
                 ObjComm.Pol_UserInteractions(TestAction.REMOVE_COIL_STANDOFF_FROM_SLAB_AND_PLACE_ON_SPIRIT_LEVEL, CoilType.Reduced_Power, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_COIL_NO_STANDOFF_ON_CENTER_OF_CHARGING_PAD, CoilType.Reduced_Power, true, true); //"Please place the coil back on the charging pad."
 
@@ -79,10 +79,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITestResultt_termiante = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 3);
                 double endtime = 0;
                 // A null phase here means power transfer was never reached.
-                QIPhaseControl? qIPowTrnsfrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, 0, 20);
+                QIPhaseControl? qIPowTrnsfrPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20);
                 if (qIPowTrnsfrPhase != null)
                 {
-                    QIMsg qiMsg_Control = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPowTrnsfrPhase, MsgType.ControlErrorMsg);
+                    QIMsg qiMsg_Control = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPowTrnsfrPhase, MsgType.Control_Error);
                     if (qiMsg_Control != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResultCmd11_2d, qiMsg_Control.GlobalPktIndex, qiMsg_Control.dStartTime, qiMsg_Control.dStartTime);
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement sme = new StatusMessageElement(MsgType.ControlErrorMsg, false, 1, MsgDecodedEnum._2298, null);
+            StatusMessageElement sme = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum._2298, null);
             sme.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sme.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMessageElements.Add(sme);

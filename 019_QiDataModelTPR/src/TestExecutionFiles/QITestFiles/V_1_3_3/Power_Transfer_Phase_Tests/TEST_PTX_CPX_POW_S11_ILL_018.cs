@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // The CFG search runs backwards from the data packet's index; if
                                 // no CFG is found, v and x are null and the 60-second check below
                                 // is skipped.
-                                QIMsg CFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Negotiation, 0, Ignored_pkt.iMsgInd);
+                                QIMsg CFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Negotiation, 0, Ignored_pkt.iMsgInd);
                                 double kv = Ignored_pkt.dStartTime;
                                 double? v = CFG?.dStartTime;
                                 double? x = kv - v;

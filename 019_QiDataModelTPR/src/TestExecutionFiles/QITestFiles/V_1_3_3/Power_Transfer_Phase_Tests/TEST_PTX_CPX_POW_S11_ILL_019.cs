@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         t1.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(t1);
 
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expPTPhase, MsgType.ADC);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(expPTPhase, MsgType.Auxiliary_Data_Control);
 
                         if (Illegal_pkt != null)
                         {
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 StaticHelpers.FormatTime(expCEpkt.dStartTime + 2) + "~" +
                                 StaticHelpers.FormatTime(expCEpkt.dStartTime + 8) + " ]");
 
-                            List<QIMsg> sentLegalpkts = expPTPhase.qIMsgs.FindAll(x => x.msgType == MsgType.ADC);
+                            List<QIMsg> sentLegalpkts = expPTPhase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Control);
 
                             if (sentLegalpkts.Count > 0)
                                 Illegal_pkt = sentLegalpkts.Last();
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // The CFG search runs backwards from the data packet's index; if
                                 // no CFG is found, v and x are null and the 60-second check below
                                 // is skipped.
-                                QIMsg CFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.Negotiation, 0, Ignored_pkt.iMsgInd);
+                                QIMsg CFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.Negotiation, 0, Ignored_pkt.iMsgInd);
                                 double kv = Ignored_pkt.dStartTime;
                                 double? v = CFG?.dStartTime;
                                 double? x = kv - v;
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (PPphase != null)
                             {
                                 QIMsg PTX_Term_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PPphase, MsgType.DataPacket);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(t3, prev_Pkt, PTX_Term_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.ADC));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(t3, prev_Pkt, PTX_Term_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Control));
                             }
                             else
                             {
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             objHandShake_pkt.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(objHandShake_pkt);
 
-            StatusMessageElement objCE_pkt = new StatusMessageElement(MsgType.ADC, false, 2);
+            StatusMessageElement objCE_pkt = new StatusMessageElement(MsgType.Auxiliary_Data_Control, false, 2);
             objCE_pkt.strReceivedExpData = "Tester sent ADT/3e data packet.";
             objCE_pkt.strNotreceivedExpData = "Tester yet to send ADT/3e data packet, please adjust the coil!";
             statusMessageElements.Add(objCE_pkt);

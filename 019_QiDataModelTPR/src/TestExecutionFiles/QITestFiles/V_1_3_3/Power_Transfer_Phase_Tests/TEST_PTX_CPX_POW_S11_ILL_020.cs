@@ -97,9 +97,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 ADTPacketTest.UpdateTestResult(TestResult.PASS);
                             else
                                 ADTPacketTest.UpdateTestResult(TestResult.FAIL);
-                            ADTPacketTest.UpdateTestDesc("Tester sent ADT/3o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.millisec) +
-                                                         " Limits[ " + StaticHelpers.FormatTime(CEPacket.dStartTime + (2), Units.millisec) + "~" +
-                                                         StaticHelpers.FormatTime(CEPacket.dStartTime + (8), Units.millisec) + " ]");
+                            ADTPacketTest.UpdateTestDesc("Tester sent ADT/3o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI) +
+                                                         " Limits[ " + StaticHelpers.FormatTime(CEPacket.dStartTime + (2), Units.MILLI) + "~" +
+                                                         StaticHelpers.FormatTime(CEPacket.dStartTime + (8), Units.MILLI) + " ]");
 
 
                             // From here Illegal_pkt becomes the last ADT/3o of the phase rather
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             CEPacket = CommsPhase.qIMsgs.Last();
                             // Looks for the power transfer phase that follows the communication
                             // phase; if it is missing, power is treated as not removed.
-                            var PTphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, CommsPhase.index, 1);
+                            var PTphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, CommsPhase.index, 1);
                             if (PTphase != null)
                             {
                                 var FWpdu = ObjComm.objhelper.GetExpectedPacketfromPhase(PTphase, MsgType.FWGenericPdu, 1);

@@ -23,7 +23,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Builds the single illegal ADT/4e packet; it starts from the payload for 0x46 and
                 // has random payload enabled, so the content can change on each send.
-                var qipacket = new QiPacket(5, 0x00, (byte)MsgType.ADTPkt_4E, 0x00, false, false);
+                var qipacket = new QiPacket(5, 0x00, (byte)MsgType.Auxiliary_Data_Transport_4_Even, 0x00, false, false);
                 qipacket.payload = new List<byte>();
                 qipacket.payload.AddRange(ObjComm.objhelper.UpdatePayload(0x46));
                 qipacket.PreambleCount = 0;
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         Terminate_Test.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(Terminate_Test);
 
-                        var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CommsPhase, MsgType.ADTPkt_4E);
+                        var Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(CommsPhase, MsgType.Auxiliary_Data_Transport_4_Even);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ADTPacketTest, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
@@ -107,15 +107,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 ADTPacketTest.UpdateTestResult(TestResult.PASS);
                             else
                                 ADTPacketTest.UpdateTestResult(TestResult.FAIL);
-                            ADTPacketTest.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.millisec) +
-                                                         " Limits[ " + StaticHelpers.FormatTime(CEPacket.dStartTime + (2), Units.millisec) + "~" +
-                                                         StaticHelpers.FormatTime(CEPacket.dStartTime + (8), Units.millisec) + " ]");
+                            ADTPacketTest.UpdateTestDesc("Tester sent ADT/4e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI) +
+                                                         " Limits[ " + StaticHelpers.FormatTime(CEPacket.dStartTime + (2), Units.MILLI) + "~" +
+                                                         StaticHelpers.FormatTime(CEPacket.dStartTime + (8), Units.MILLI) + " ]");
 
 
                             // Illegal_pkt is replaced by the last ADT/4e, so termination timing is
                             // measured from the final illegal packet and not the one checked
                             // against the window.
-                            var Adt4es = CommsPhase.qIMsgs.FindAll(new Predicate<QIMsg>(x => x.msgType == MsgType.ADTPkt_4E));
+                            var Adt4es = CommsPhase.qIMsgs.FindAll(new Predicate<QIMsg>(x => x.msgType == MsgType.Auxiliary_Data_Transport_4_Even));
                             if (Adt4es.Count > 0)
                                 Illegal_pkt = Adt4es.Last();
                             else
@@ -168,13 +168,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // No ADT/4e was seen in the communication phase, so its last message
                             // stands in for the illegal packet as the reference time.
                             CEPacket = CommsPhase.qIMsgs.Last();
-                            var PTphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, CommsPhase.index, 1);
+                            var PTphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, CommsPhase.index, 1);
                             if (PTphase != null)
                             {
                                 var FWpdu = ObjComm.objhelper.GetExpectedPacketfromPhase(PTphase, MsgType.FWGenericPdu, 1);
                                 // The ADT/4e message length lets the termination check allow for
                                 // the time the illegal packet takes to send.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(PowerRemove_Test, CEPacket, FWpdu, EnumHelper.GetMsgLengthfromEnum(MsgType.ADTPkt_4E));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(PowerRemove_Test, CEPacket, FWpdu, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_4_Even));
                             }
                             else
                             {
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             obj1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusmessages.Add(obj1);
 
-            var obj2 = new StatusMessageElement(MsgType.ADTPkt_4E, false, 2);
+            var obj2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Even, false, 2);
             obj2.strReceivedExpData = "Tester sent ADT/4e data packet.";
             obj2.strNotreceivedExpData = "Tester yet to send ADT/4e data packet, please adjust the coil!";
             statusmessages.Add(obj2);

@@ -32,11 +32,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ADT = new List<AppFrameWork.QiPacket>();
                 // A single packet template; the tester loops it, so this list holds exactly one
                 // entry.
-                AppFrameWork.QiPacket ADT_empty_pkt = new QiPacket(5, 0x00, (byte)MsgType.Adt_4o, 0, false, false);
+                AppFrameWork.QiPacket ADT_empty_pkt = new QiPacket(5, 0x00, (byte)MsgType.Auxiliary_Data_Transport_4_Odd, 0, false, false);
                 ADT_empty_pkt.payload = new List<byte>();
                 // Seeds the payload for ADT/4o; with enableRandomPayload set, the tester varies
                 // the payload on each send.
-                ADT_empty_pkt.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Adt_4o));
+                ADT_empty_pkt.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_4_Odd));
                 ADT_empty_pkt.PreambleCount = 0;
                 ADT_empty_pkt.enableRandomPayload = true;
                 ADT.Add(ADT_empty_pkt);
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl Pol_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerControl, 0, 20);
                 if (Pol_phase != null)
                 {
-                    QIMsg CE_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Pol_phase, MsgType.CE, 1);
+                    QIMsg CE_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Pol_phase, MsgType.Control_Error, 1);
                     if (CE_pkt != null)
                     {
                         // CE passes as soon as it is found; it only serves as the time reference
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(CE);
 
                         #region Verify ADT/4o packet timing limits
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Pol_phase, MsgType.Adt_4o, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Pol_phase, MsgType.Auxiliary_Data_Transport_4_Odd, 1);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ADTPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             // From here on Illegal_pkt is the last ADT/4o in the phase, so
                             // termination is measured from the final illegal packet.
-                            List<QIMsg> Illegalpkts = Pol_phase.qIMsgs.FindAll(x => x.msgType == MsgType.Adt_4o);
+                            List<QIMsg> Illegalpkts = Pol_phase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_4_Odd);
                             if (Illegalpkts.Count > 0)
                                 Illegal_pkt = Illegalpkts.Last();
                             else
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                     ObjComm.objhelper.GetT_terminate(Tterminate, messagefromDUT, Illegal_pkt, testCase.m_MeasurementObj);
-                                QIMsg CFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.FWFormatInput, 0, messagefromDUT.iMsgInd);
+                                QIMsg CFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.FWFormatInput, 0, messagefromDUT.iMsgInd);
                                 double Deactivation = messagefromDUT.dStartTime;
                                 double? Detach = (CFG?.dStartTime);
                                 // Seconds from the preceding CFG to the deactivation. With no CFG
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 QIMsg Term_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Term_phase, MsgType.Deactivation_EPT, 1);
                                 // The ADT/4o message length is passed so that the termination
                                 // limit can account for the packet duration.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tterminate, CE_pkt, Term_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Adt_4o));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tterminate, CE_pkt, Term_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_4_Odd));
                             }
                             #region BSUT has not removed the signal
                             else
@@ -274,7 +274,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             cmdRespSMSg.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             UIMsgList.Add(cmdRespSMSg);
 
-            StatusMessageElement AssertMsg = new StatusMessageElement(MsgType.Adt_4o, false, 2, MsgDecodedEnum.Test_CrossCalibration);
+            StatusMessageElement AssertMsg = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_4_Odd, false, 2, MsgDecodedEnum.Test_CrossCalibration);
             AssertMsg.strReceivedExpData = "Tester sent ADT/4o data packet.";
             AssertMsg.strNotreceivedExpData = "Tester yet to send ADT/4o data packet, please adjust the coil!";
             UIMsgList.Add(AssertMsg);

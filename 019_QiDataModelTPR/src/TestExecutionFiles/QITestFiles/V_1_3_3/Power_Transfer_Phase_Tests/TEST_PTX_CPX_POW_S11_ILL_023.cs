@@ -30,11 +30,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 List<AppFrameWork.QiPacket> ADT;
                 ADT = new List<AppFrameWork.QiPacket>();
-                AppFrameWork.QiPacket ADT_empty_pkt = new QiPacket(5, 0x00, (byte)MsgType.Adt_5e, 0, false, false);
+                AppFrameWork.QiPacket ADT_empty_pkt = new QiPacket(5, 0x00, (byte)MsgType.Auxiliary_Data_Transport_5_Even, 0, false, false);
                 ADT_empty_pkt.payload = new List<byte>();
                 // Seeds the payload for ADT/5e; enableRandomPayload lets the tester vary it on
                 // each repeat.
-                ADT_empty_pkt.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Adt_5e));
+                ADT_empty_pkt.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_5_Even));
                 ADT_empty_pkt.PreambleCount = 0;
                 ADT_empty_pkt.enableRandomPayload = true;
                 ADT.Add(ADT_empty_pkt);
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QIPhaseControl Pol_phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerControl, 0, 20);
                 if (Pol_phase != null)
                 {
-                    QIMsg CE_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Pol_phase, MsgType.CE, 1);
+                    QIMsg CE_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Pol_phase, MsgType.Control_Error, 1);
                     if (CE_pkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(CE, CE_pkt.GlobalPktIndex, CE_pkt.dStartTime, CE_pkt.dStartTime);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(CE);
 
                         #region Verify ADT/5e packet timing limits
-                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Pol_phase, MsgType.Adt_5e, 1);
+                        QIMsg Illegal_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Pol_phase, MsgType.Auxiliary_Data_Transport_5_Even, 1);
                         if (Illegal_pkt != null)
                         {
                             ModuleHelperTPR.Map_TestResult_Index_Timing(ADTPkt, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStartTime);
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             // Illegal_pkt now refers to the last ADT/5e, which is the reference
                             // for the termination checks below.
-                            List<QIMsg> Illegalpkts = Pol_phase.qIMsgs.FindAll(x => x.msgType == MsgType.Adt_5e);
+                            List<QIMsg> Illegalpkts = Pol_phase.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_5_Even);
                             if (Illegalpkts.Count > 0)
                                 Illegal_pkt = Illegalpkts.Last();
                             else
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 }
                                 else
                                     ObjComm.objhelper.GetT_terminate(Tterminate, messagefromDUT, Illegal_pkt, testCase.m_MeasurementObj);
-                                QIMsg CFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.FWFormatInput, 0, messagefromDUT.iMsgInd);
+                                QIMsg CFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.FWFormatInput, 0, messagefromDUT.iMsgInd);
                                 double Deactivation = messagefromDUT.dStartTime;
                                 double? Detach = (CFG?.dStartTime);
                                 // Null when no CFG precedes the deactivation, and then the 60 s
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 QIMsg Term_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Term_phase, MsgType.Deactivation_EPT, 1);
                                 // The ADT/5e message length is passed so that the termination
                                 // limit can include the packet duration.
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tterminate, CE_pkt, Term_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Adt_5e));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(Tterminate, CE_pkt, Term_pkt, EnumHelper.GetMsgLengthfromEnum(MsgType.Auxiliary_Data_Transport_5_Even));
                             }
                             #region BSUT has not removed the signal
                             else
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             cmdRespSMSg.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             UIMsgList.Add(cmdRespSMSg);
 
-            StatusMessageElement AssertMsg = new StatusMessageElement(MsgType.Adt_5e, false, 2, MsgDecodedEnum.Test_CrossCalibration);
+            StatusMessageElement AssertMsg = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_5_Even, false, 2, MsgDecodedEnum.Test_CrossCalibration);
             AssertMsg.strReceivedExpData = "Tester sent ADT/5e data packet.";
             AssertMsg.strNotreceivedExpData = "Tester yet to send ADT/5e data packet, please adjust the coil!";
             UIMsgList.Add(AssertMsg);

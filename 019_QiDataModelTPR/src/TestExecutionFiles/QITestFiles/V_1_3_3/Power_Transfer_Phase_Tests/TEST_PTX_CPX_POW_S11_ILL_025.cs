@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // If no power transfer phase is found within the arguments 0 and 20, only subtest
                 // 1 is recorded, as failed.
-                QIPhaseControl powerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.power_transfer_phase, 0, 20);
+                QIPhaseControl powerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20);
                 if (powerTransferPhase != null)
                 {
                     QIMsg CEP_Packet = ObjComm.objhelper.GetExpectedPacketfromPhase(powerTransferPhase, MsgType.CEP);
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             QIPhaseControl phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power, powerTransferPhase.index, 1);
                             if (phase != null)
                             {
-                                var EPT = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.EPT);
+                                var EPT = ObjComm.objhelper.GetExpectedPacketfromPhase(phase, MsgType.End_Power_Transfer);
                                 ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITest3, CEP_Packet, EPT, MsgType.Illegal6E_2.GetMsgLengthfromEnum());
                             }
                             else

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Looks up the first power transfer phase from index 0 with a range of 20; when
                 // none is found, only result 1 is recorded and results 2 and 3 are never added.
-                QIPhaseControl pLOGQI = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER_PHASE, 0, 20);
+                QIPhaseControl pLOGQI = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20);
                 if (pLOGQI != null)
                 {
                     QIMsg CE_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pLOGQI, MsgType.Control_Error, 1);
@@ -96,8 +96,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 qITestResult2.UpdateTestResult(TestResult.PASS);
                             else
                                 qITestResult2.UpdateTestResult(TestResult.FAIL);
-                            qITestResult2.UpdateTestDesc("Tester sent ADT/6o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms) + " Limits[ " + StaticHelpers.FormatTime(CE_pkt.dStartTime + 2, Units.ms) + "~" +
-                                StaticHelpers.FormatTime(CE_pkt.dStartTime + 8, Units.ms) + " ]");
+                            qITestResult2.UpdateTestDesc("Tester sent ADT/6o packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(CE_pkt.dStartTime + 2, Units.MILLI) + "~" +
+                                StaticHelpers.FormatTime(CE_pkt.dStartTime + 8, Units.MILLI) + " ]");
 
                             /*Verify given Illegal packet resentation*/
                             List<QIMsg> lIllegal = pLOGQI.qIMsgs.FindAll(x => x.msgType == (MsgType)103);

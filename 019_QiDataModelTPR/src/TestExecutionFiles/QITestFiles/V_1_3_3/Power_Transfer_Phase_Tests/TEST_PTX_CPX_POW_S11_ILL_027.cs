@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Searches for the power transfer phase from index 0 with a range of 20; if none
                 // is found, only result 1 is recorded.
-                QIPhaseControl pLOGQI = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER_PHASE, 0, 20);
+                QIPhaseControl pLOGQI = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20);
                 if (pLOGQI != null)
                 {
                     QIMsg CE_pkt = ObjComm.objhelper.GetExpectedPacketfromPhase(pLOGQI, MsgType.Control_Error, 1);
@@ -91,8 +91,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 qITestResult2.UpdateTestResult(TestResult.PASS);
                             else
                                 qITestResult2.UpdateTestResult(TestResult.FAIL);
-                            qITestResult2.UpdateTestDesc("Tester sent ADT/7e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.ms) + " Limits[ " + StaticHelpers.FormatTime(CE_pkt.dStartTime + 2, Units.ms) + "~" +
-                                StaticHelpers.FormatTime(CE_pkt.dStartTime + 8, Units.ms) + " ]");
+                            qITestResult2.UpdateTestDesc("Tester sent ADT/7e packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(CE_pkt.dStartTime + 2, Units.MILLI) + "~" +
+                                StaticHelpers.FormatTime(CE_pkt.dStartTime + 8, Units.MILLI) + " ]");
 
                             /*Verify given Illegal packet resentation*/
                             List<QIMsg> lIllegal = pLOGQI.qIMsgs.FindAll(x => x.msgType == (MsgType)118);

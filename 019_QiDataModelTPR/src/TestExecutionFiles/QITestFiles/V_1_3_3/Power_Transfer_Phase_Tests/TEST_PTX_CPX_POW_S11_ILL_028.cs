@@ -99,10 +99,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 double termination_time = 0;              
                 // Looks for a power transfer phase; when none is found the control error row fails
                 // and the other rows are never added.
-                QIPhaseControl PT_qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 20, MsgType.None);
+                QIPhaseControl PT_qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20, MsgType.NONE);
                 if (PT_qIPhaseControl != null)
                 {
-                    QIMsg ExpectedCE = ObjComm.objhelper.GetExpectedPacketfromPhase(PT_qIPhaseControl, MsgType.ControlError, 1);
+                    QIMsg ExpectedCE = ObjComm.objhelper.GetExpectedPacketfromPhase(PT_qIPhaseControl, MsgType.Control_Error, 1);
                     if (ExpectedCE != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(VerifyexpectedCE, ExpectedCE.GlobalPktIndex, ExpectedCE.dStartTime, ExpectedCE.dStartTime);
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             double dCE = ExpectedCE.dStartTime;
                             // Termination is then looked for in the negotiation phase that follows
                             // the power transfer phase.
-                            QIPhaseControl Neg_qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, PT_qIPhaseControl.index, 1, MsgType.None);
+                            QIPhaseControl Neg_qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, PT_qIPhaseControl.index, 1, MsgType.NONE);
                             if (Neg_qIPhaseControl != null)
                             {
                                 QIMsg ConstantPwdpkt = ObjComm.objhelper.GetExpectedPacketfromPhase(Neg_qIPhaseControl, MsgType.CommunicationTerminated, 1);
@@ -226,7 +226,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ControlError, false, 1);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Control_Error, false, 1);
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);

@@ -78,10 +78,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Unlike the illegal-packet test, the phase lookup here is keyed on a
                 // charge-status packet being present.
                 QIPhaseControl PT_qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                    Phase_Type.PowerTransfer, 0, 0, MsgType.Charge_Status);
+                    Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Charge_Status);
                 if (PT_qIPhaseControl != null)
                 {
-                    QIMsg ExpectedCE = ObjComm.objhelper.GetExpectedPacketfromPhase(PT_qIPhaseControl, MsgType.ControlError, 1);
+                    QIMsg ExpectedCE = ObjComm.objhelper.GetExpectedPacketfromPhase(PT_qIPhaseControl, MsgType.Control_Error, 1);
                     if (ExpectedCE != null)
                     {
                         verifyControlError.UpdateTestResult(TestResult.PASS);
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ControlError, false, 1);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Control_Error, false, 1);
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);

@@ -74,10 +74,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             try
             {
                 // The phase lookup is keyed on a Prop0x18 packet being present.
-                QIPhaseControl PT_qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.Prop0x18);
+                QIPhaseControl PT_qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Prop0x18);
                 if (PT_qIPhaseControl != null)
                 {
-                    QIMsg ExpectedCE = ObjComm.objhelper.GetExpectedPacketfromPhase(PT_qIPhaseControl, MsgType.ControlError, 1);
+                    QIMsg ExpectedCE = ObjComm.objhelper.GetExpectedPacketfromPhase(PT_qIPhaseControl, MsgType.Control_Error, 1);
                     if (ExpectedCE != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(verifyControlError, ExpectedCE.GlobalPktIndex, ExpectedCE.dStartTime, ExpectedCE.dStartTime);
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ControlError, false, 1);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Control_Error, false, 1);
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);

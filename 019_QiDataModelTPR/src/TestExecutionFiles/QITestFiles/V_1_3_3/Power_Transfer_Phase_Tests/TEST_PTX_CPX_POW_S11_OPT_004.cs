@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The loop is queued before the test case starts, so the packet repeats once power
                 // transfer is reached.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Loop, listOfPackets1);
-                ObjComm.StartTestCase_V_1_3(6, CoilType.TPR_MP1A, SectionID.Power_transfer_phase, false, false, null, false, -1, true, qi_1_3_PacketDecodeEnum.OneByteParameter, false, false, -1, QISpecVersion.v1_3_3);
+                ObjComm.StartTestCase_V_1_3(6, CoilType.TPR_MP1A, SectionID.Power_Transfer_Phase, false, false, null, false, -1, true, qi_1_3_PacketDecodeEnum.OneByteParameter, false, false, -1, QISpecVersion.v1_3_3);
                 ObjComm.Pol_UserInteractions(TestAction.Polling, CoilType.TPR_MP1A, true, true);
                 ObjComm.Pol_UserInteractions(TestAction.CommunicationsV_1_3, CoilType.TPR_MP1A, true, true);
                 // Blocks until the status conditions from AddStatusMsgs are met or the wait ends.
@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     // The first control error packet in the phase is the reference point for the
                     // timing window.
-                    QIMsg LastCEPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.CE, 1);
+                    QIMsg LastCEPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControl, MsgType.Control_Error, 1);
                     if (LastCEPkt != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiCETest, LastCEPkt.GlobalPktIndex, LastCEPkt.dStartTime, LastCEPkt.dStartTime);
@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             // Two conditions are awaited in order: control error first, then 0x28. The 2 passed to
             // StatusMessage matches the item count.
             List<StatusMessageElement> items = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElementCommPhase = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.NA);
+            StatusMessageElement statusMessageElementCommPhase = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.NA);
             statusMessageElementCommPhase.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElementCommPhase.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             items.Add(statusMessageElementCommPhase);

@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // ends; the capture is taken afterwards either way.
                 ObjComm.waitforvalidMsgs(10, 3 * 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is added per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PRIMARY));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRIMARY));
             }
             #endregion
             ObjComm.Stop_Service(testCase.TestId);
@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // Null means no power-transfer phase was found for this proprietary type, and only
                 // sub-result 2 is reported.
-                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.PROP_0x38);
+                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.PROP_0x38);
                 if (PowerTransferPhase != null)
                 {
                     QIMsg CommunicationPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.COMMUNICATION, 1);
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 TestResult3.UpdateTestResult(TestResult.Compliant);
                             else
                                 TestResult3.UpdateTestResult(TestResult.Warning);
-                            TestResult3.UpdateTestDesc("Tester sent Proprietary/3 packet at " + ControlErrorPkt.dStartTime.FormatTime(Units.ms) + " Limits[ " + (CommunicationPkt.dStartTime + 2).FormatTime(Units.ms) + "~" + (CommunicationPkt.dStartTime + 8).FormatTime(Units.ms) + " ]");
+                            TestResult3.UpdateTestDesc("Tester sent Proprietary/3 packet at " + ControlErrorPkt.dStartTime.FormatTime(Units.MILLI) + " Limits[ " + (CommunicationPkt.dStartTime + 2).FormatTime(Units.MILLI) + "~" + (CommunicationPkt.dStartTime + 8).FormatTime(Units.MILLI) + " ]");
                             List<QIMsg> lstmsgs = PowerTransferPhase.qIMsgs.FindAll(x => x.msgType == MsgType.PROP_0x38);
                             // Every captured packet of this type is passed here, not just the
                             // first, so gaps between sends also feed into sub-result 3.
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (qIMepkt.ParamValue == 0x38)
                             {
                                 TestResult1.UpdateTestResult(TestResult.Compliant);
-                                TestResult1.UpdateTestDesc("Tester sent " + ControlErrorPkt.msgType.ToString() + " at " + ControlErrorPkt.dStartTime.FormatTime(Units.ms));
+                                TestResult1.UpdateTestDesc("Tester sent " + ControlErrorPkt.msgType.ToString() + " at " + ControlErrorPkt.dStartTime.FormatTime(Units.MILLI));
 
                             }
                             else

@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // the wait ends without them.
                 ObjComm.waitforvalidMsgs(10, 3 * 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // A single helper per run; ValidateTest uses only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PRIMARY));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRIMARY));
             }
             #endregion
             ObjComm.Stop_Service(testCase.TestId);
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             try
             {
                 // A null phase reports only sub-result 2, as a WARNING.
-                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.PROP_0x48);
+                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.PROP_0x48);
                 if (PowerTransferPhase != null)
                 {
                     QIMsg CommunicationPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.COMMUNICATION, 1);
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 TestResult3.UpdateTestResult(TestResult.Compliant);
                             else
                                 TestResult3.UpdateTestResult(TestResult.Warning);
-                            TestResult3.UpdateTestDesc("Tester sent Proprietary/4 packet at " + ControlErrorPkt.dStartTime.FormatTime(Units.ms) + " Limits[ " + (CommunicationPkt.dStartTime + 2).FormatTime(Units.ms) + "~" + (CommunicationPkt.dStartTime + 8).FormatTime(Units.ms) + " ]");
+                            TestResult3.UpdateTestDesc("Tester sent Proprietary/4 packet at " + ControlErrorPkt.dStartTime.FormatTime(Units.MILLI) + " Limits[ " + (CommunicationPkt.dStartTime + 2).FormatTime(Units.MILLI) + "~" + (CommunicationPkt.dStartTime + 8).FormatTime(Units.MILLI) + " ]");
                             List<QIMsg> lstmsgs = PowerTransferPhase.qIMsgs.FindAll(x => x.msgType == MsgType.PROP_0x48);
                             // Timing is checked across all captured packets of this type.
                             ObjComm.objhelper.ValidateConsecutivePacketTiming(TestResult3, lstmsgs, 5000, 3000);
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (qIMepkt.ParamValue == 0x48)
                             {
                                 TestResult1.UpdateTestResult(TestResult.Compliant);
-                                TestResult1.UpdateTestDesc("Tester sent " + ControlErrorPkt.msgType.ToString() + " at " + ControlErrorPkt.dStartTime.FormatTime(Units.ms));
+                                TestResult1.UpdateTestDesc("Tester sent " + ControlErrorPkt.msgType.ToString() + " at " + ControlErrorPkt.dStartTime.FormatTime(Units.MILLI));
                             }
                             else
                             {

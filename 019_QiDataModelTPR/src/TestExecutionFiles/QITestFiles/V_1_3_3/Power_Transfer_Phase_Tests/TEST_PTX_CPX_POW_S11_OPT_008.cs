@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Waits for the two listed messages; validation runs on whatever was captured.
                 ObjComm.waitforvalidMsgs(10, 3 * 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // One helper per run; ValidateTest reads index 0 only.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PRIMARY));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PRIMARY));
             }
             #endregion
             ObjComm.Stop_Service(testCase.TestId);
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             try
             {
                 // A null phase reports only sub-result 2, as a WARNING.
-                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.PROP_0x58);
+                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.PROP_0x58);
                 if (PowerTransferPhase != null)
                 {
                     QIMsg CommunicationPkt = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhase, MsgType.COMMUNICATION, 1);
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 TestResult3.UpdateTestResult(TestResult.Compliant);
                             else
                                 TestResult3.UpdateTestResult(TestResult.Warning);
-                            TestResult3.UpdateTestDesc("Tester sent Proprietary/5 packet at " + ControlErrorPkt.dStartTime.FormatTime(Units.ms) + " Limits[ " + (CommunicationPkt.dStartTime + 2).FormatTime(Units.ms) + "~" + (CommunicationPkt.dStartTime + 8).FormatTime(Units.ms) + " ]");
+                            TestResult3.UpdateTestDesc("Tester sent Proprietary/5 packet at " + ControlErrorPkt.dStartTime.FormatTime(Units.MILLI) + " Limits[ " + (CommunicationPkt.dStartTime + 2).FormatTime(Units.MILLI) + "~" + (CommunicationPkt.dStartTime + 8).FormatTime(Units.MILLI) + " ]");
                             List<QIMsg> lstmsgs = PowerTransferPhase.qIMsgs.FindAll(x => x.msgType == MsgType.PROP_0x58);
                             // All captured packets of this type feed the spacing check on
                             // sub-result 3.
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (qIMepkt.ParamValue == 0x58)
                             {
                                 TestResult1.UpdateTestResult(TestResult.Compliant);
-                                TestResult1.UpdateTestDesc("Tester sent " + ControlErrorPkt.msgType.ToString() + " at " + ControlErrorPkt.dStartTime.FormatTime(Units.ms));
+                                TestResult1.UpdateTestDesc("Tester sent " + ControlErrorPkt.msgType.ToString() + " at " + ControlErrorPkt.dStartTime.FormatTime(Units.MILLI));
 
                             }
                             else

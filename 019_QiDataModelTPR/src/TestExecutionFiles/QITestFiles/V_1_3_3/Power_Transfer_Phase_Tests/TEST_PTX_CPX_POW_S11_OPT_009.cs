@@ -82,10 +82,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // Looks for a power transfer phase that carries PROPRIETARY_68 packets; null means
                 // no such phase was captured.
-                var phaseRes = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, ExpectedmsginPhase: MsgType.PROPRIETARY_68);
+                var phaseRes = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.PROPRIETARY_68);
                 if (phaseRes != null)
                 {
-                    var errorControl = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseRes, MsgType.CONTROL_ERROR);
+                    var errorControl = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseRes, MsgType.Control_Error);
                     if (errorControl != null)
                     {
                         // The control error packet's start time is the reference point for the
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 Time.UpdateTestResult(TestResult.PASS);
                             else
                                 Time.UpdateTestResult(TestResult.FAIL);
-                            Time.UpdateTestDesc("Tester sent Proprietary/6 packet at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS) + " Limits[ " + StaticHelpers.FormatTime(errorControl.dStartTime + 2.0, Units.MS) + "~" + StaticHelpers.FormatTime(errorControl.dStartTime + 8.0, Units.MS) + " ]");
+                            Time.UpdateTestDesc("Tester sent Proprietary/6 packet at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(errorControl.dStartTime + 2.0, Units.MILLI) + "~" + StaticHelpers.FormatTime(errorControl.dStartTime + 8.0, Units.MILLI) + " ]");
 
                             // Collects every 0x68 packet in the phase, not only the first, for the
                             // interval check against 5000 and 3000.
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (payLoadTypeMsg.ParamValue == 0x68)
                             {
                                 Prop68.UpdateTestResult(TestResult.PASS);
-                                Prop68.UpdateTestDesc("Tester sent " + propPktstruct.msgType.ToString() + " at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS));
+                                Prop68.UpdateTestDesc("Tester sent " + propPktstruct.msgType.ToString() + " at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MILLI));
                             }
                             else
                             {
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatus = new List<StatusMessageElement>();
-            StatusMessageElement pkt = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 1, MsgDecodedEnum.Message_Valid);
+            StatusMessageElement pkt = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Message_Valid);
             pkt.strReceivedExpData = "Tester establishes Communication with BSUT.";
             pkt.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatus.Add(pkt);

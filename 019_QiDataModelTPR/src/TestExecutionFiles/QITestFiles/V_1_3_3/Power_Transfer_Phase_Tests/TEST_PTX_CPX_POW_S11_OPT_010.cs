@@ -76,10 +76,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // A null phase means no power transfer phase containing PROPRIETARY_78 was found,
                 // and only Err is reported.
-                var phaseRes = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, ExpectedmsginPhase: MsgType.PROPRIETARY_78);
+                var phaseRes = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.PROPRIETARY_78);
                 if (phaseRes != null)
                 {
-                    var errorControl = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseRes, MsgType.CONTROL_ERROR);
+                    var errorControl = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseRes, MsgType.Control_Error);
                     if (errorControl != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Err, errorControl.GlobalPktIndex, errorControl.dStartTime, errorControl.dStartTime);
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 Time.UpdateTestResult(TestResult.PASS);
                             else
                                 Time.UpdateTestResult(TestResult.FAIL);
-                            Time.UpdateTestDesc("Tester sent Proprietary/7 packet at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS) + " Limits[ " + StaticHelpers.FormatTime(errorControl.dStartTime + 2.0, Units.MS) + "~" + StaticHelpers.FormatTime(errorControl.dStartTime + 8.0, Units.MS) + " ]");
+                            Time.UpdateTestDesc("Tester sent Proprietary/7 packet at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(errorControl.dStartTime + 2.0, Units.MILLI) + "~" + StaticHelpers.FormatTime(errorControl.dStartTime + 8.0, Units.MILLI) + " ]");
 
                             // Every 0x78 packet in the phase is passed in, so the interval check
                             // covers the whole run.
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (payLoadTypeMsg.ParamValue == 0x78)
                             {
                                 Prop78.UpdateTestResult(TestResult.PASS);
-                                Prop78.UpdateTestDesc("Tester sent " + propPktstruct.msgType.ToString() + " at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS));
+                                Prop78.UpdateTestDesc("Tester sent " + propPktstruct.msgType.ToString() + " at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MILLI));
                             }
                             else
                             {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatus = new List<StatusMessageElement>();
-            StatusMessageElement pkt = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 1, MsgDecodedEnum.Message_Valid);
+            StatusMessageElement pkt = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Message_Valid);
             pkt.strReceivedExpData = "Tester establishes Communication with BSUT.";
             pkt.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatus.Add(pkt);

@@ -80,10 +80,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // Only a power transfer phase carrying PROPRIETARY_84 counts; otherwise Err fails
                 // with the phase message.
-                var phaseRes = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, ExpectedmsginPhase: MsgType.PROPRIETARY_84);
+                var phaseRes = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.PROPRIETARY_84);
                 if (phaseRes != null)
                 {
-                    var errorControl = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseRes, MsgType.CONTROL_ERROR);
+                    var errorControl = ObjComm.objhelper.GetExpectedPacketfromPhase(phaseRes, MsgType.Control_Error);
                     if (errorControl != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Err, errorControl.GlobalPktIndex, errorControl.dStartTime, errorControl.dStartTime);
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 Time.UpdateTestResult(TestResult.PASS);
                             else
                                 Time.UpdateTestResult(TestResult.FAIL);
-                            Time.UpdateTestDesc("Tester sent Proprietary/8 packet at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS) + " Limits[ " + StaticHelpers.FormatTime(errorControl.dStartTime + 2.0, Units.MS) + "~" + StaticHelpers.FormatTime(errorControl.dStartTime + 8.0, Units.MS) + " ]");
+                            Time.UpdateTestDesc("Tester sent Proprietary/8 packet at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(errorControl.dStartTime + 2.0, Units.MILLI) + "~" + StaticHelpers.FormatTime(errorControl.dStartTime + 8.0, Units.MILLI) + " ]");
 
                             // All 0x84 packets are checked for spacing against 5000 and 3000, not
                             // just the first one.
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (payLoadTypeMsg.ParamValue == 0x84)
                             {
                                 Prop84.UpdateTestResult(TestResult.PASS);
-                                Prop84.UpdateTestDesc("Tester sent " + propPktstruct.msgType.ToString() + " at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MS));
+                                Prop84.UpdateTestDesc("Tester sent " + propPktstruct.msgType.ToString() + " at " + StaticHelpers.FormatTime(propPktstruct.dStartTime, Units.MILLI));
                             }
                             else
                             {
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatus = new List<StatusMessageElement>();
-            StatusMessageElement pkt = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 1, MsgDecodedEnum.Message_Valid);
+            StatusMessageElement pkt = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Message_Valid);
             pkt.strReceivedExpData = "Tester establishes Communication with BSUT.";
             pkt.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatus.Add(pkt);

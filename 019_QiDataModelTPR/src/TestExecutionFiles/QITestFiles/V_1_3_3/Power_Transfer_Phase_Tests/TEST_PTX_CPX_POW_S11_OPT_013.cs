@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The phase lookup is keyed on opt196, the message type used for the 0xC4 packet.
                 // If no such phase is found, only the Control Error result is reported, as
                 // FATAL_ERROR.
-                QIPhaseControl _Exp_PT_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.powerTransferPhase, 0, 0, MsgType.opt196);
+                QIPhaseControl _Exp_PT_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.opt196);
                 if (_Exp_PT_Phase != null)
                 {
                     QIMsg QIMSg_PT_Control_Error = ObjComm.objhelper.GetExpectedPacketfromPhase(_Exp_PT_Phase, MsgType.CTL_ERROR, 1);

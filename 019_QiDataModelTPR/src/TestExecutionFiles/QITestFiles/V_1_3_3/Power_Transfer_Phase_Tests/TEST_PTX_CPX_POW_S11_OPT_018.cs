@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Matches any message type whose name contains "Reserved", so all reserved
                     // variants count, not just the one that was sent.
                     var qiMsgs = _qIMaxPowerPhase.qIMsgs.FindAll(x => x.msgType.ToString().Contains("Reserved"));
-                    QIMsg _qIMaxPowerPhaseControlError = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIMaxPowerPhase, MsgType.CE, 1);
+                    QIMsg _qIMaxPowerPhaseControlError = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIMaxPowerPhase, MsgType.Control_Error, 1);
 
                     if (_qIMaxPowerPhaseControlError != null)
                     {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> list = new List<StatusMessageElement>();
-            StatusMessageElement element = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.SignalStrength);
+            StatusMessageElement element = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.SignalStrength);
             element.strReceivedExpData = $"Tester establishes Communication with BSUT.";
             element.strNotreceivedExpData = $"Tester yet to establish Communication with BSUT, please adjust the coil!";
             list.Add(element);

@@ -85,14 +85,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // Looks for a power transfer phase that holds an EPR; if none is found, the else
                 // branch looks at why the SRQ/rep exchange did not lead to one.
-                QIPhaseControl _qIEPPPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.EPR);
+                QIPhaseControl _qIEPPPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.EPR);
                 if (_qIEPPPhase != null)
                 {
                     _qIEPPRecieveTest.UpdateTestResult(TestResult.COMPLETE_CORRECT);
                     qITest.AddTest(_qIEPPRecieveTest);
 
-                    QIMsg _qIEPPStartandEndTime = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIEPPPhase, MsgType.CE, 1);
-                    QIPhaseControl _qINegotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, _qIEPPPhase.index);
+                    QIMsg _qIEPPStartandEndTime = ObjComm.objhelper.GetExpectedPacketfromPhase(_qIEPPPhase, MsgType.Control_Error, 1);
+                    QIPhaseControl _qINegotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, _qIEPPPhase.index);
                     if (_qINegotiationPhase != null)
                     {
                         QIMsg _qIRepMsg = null, _qIRepLastMsg = null, _qISRQ_enmsg = null, responsemsg = null;
@@ -196,11 +196,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 _qITESTSRQepresponse.UpdateTestDesc("Tester unable to send EPT/rep data packet at " + StaticHelpers.FormatTime(EPP.dStartTime, Units.mSec));
                             }
 
-                            QIPhaseControl qIPhaseCal = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, _qIEPPPhase.index);
+                            QIPhaseControl qIPhaseCal = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, _qIEPPPhase.index);
                             // Assumes a calibration phase and a CE in it exist before the EPT
                             // phase; if either is missing, a null exception is caught and the
                             // remaining results are skipped.
-                            var _qIEPPright = qIPhaseCal.qIMsgs.Find(x => x.msgType == MsgType.CE);
+                            var _qIEPPright = qIPhaseCal.qIMsgs.Find(x => x.msgType == MsgType.Control_Error);
                             // The EPT must start strictly between the first calibration CE + 2 and
                             // + 8, for example between 12.0 and 18.0 when that CE starts at 10.0.
                             if (EPP.dStartTime < _qIEPPright.dStartTime + 8 && EPP.dStartTime > _qIEPPright.dStartTime + 2)
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(_qINextPingTest, _qInext_ping.GlobalPktIndex, _qInext_ping.dStartTime, _qInext_ping.dStartTime);
                                 _qINextPingTest.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(limit, Units.mSec) + " Limts[9.9 Sec ~ 14.9 Sec]");
                                 // The limit is stored multiplied by 1000 with the milli prefix.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Time_next_ping, (_qIEPPCeRight != null) ? _qIEPPCeRight.dStartTime.ToString() : null, limit * 1000, Measurement_Unit.sec, Measurement_Unit_Prefix.m));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Time_next_ping, (_qIEPPCeRight != null) ? _qIEPPCeRight.dStartTime.ToString() : null, limit * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                             }
                             else
                             {
@@ -288,7 +288,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // phase count in case no such reply is found.
                     for (int i = 0; i < qIvalidationhelper.QIPhaseControl.Count; i++)
                     {
-                        _qIEPPPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, lastsrqindex, 0, MsgType.SRQ_iD);
+                        _qIEPPPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, lastsrqindex, 0, MsgType.SRQ_iD);
                         if (_qIEPPPhase != null)
                         {
                             SRQmsg = ObjComm.objhelper.GetExpectedLastQIMessage(_qIEPPPhase.qIMsgs, MsgType.SRQ_iD, MsgDecodedEnum.RequestParameters, 5);
@@ -349,7 +349,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> list = new List<StatusMessageElement>();
-            StatusMessageElement element = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.SignalStrength);
+            StatusMessageElement element = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.SignalStrength);
             element.strReceivedExpData = $"Tester establishes Communication with BSUT.";
             element.strNotreceivedExpData = $"Tester yet to establish Communication with BSUT, please adjust the coil!";
             list.Add(element);

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added here, and ValidateTest reads index 0; if the test
                 // is not selected the list stays empty and validation fails.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.COILD));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.COILD));
 
 
             }
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult rTest5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_nextping", 6);
                 #endregion
                 // Verify Power Transfer Phase Entered
-                QIPhaseControl qIPhasePT_EPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 0, MsgType.EPT);
+                QIPhaseControl qIPhasePT_EPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
                 // The branch is chosen by whether a power transfer phase ending in an EPT exists;
                 // without it the else branch checks whether the transmitter refused the re-ping
                 // request.
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     QIMsg msgEPT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePT_EPT, MsgType.Any, 1);
                     // The negotiation phase searched is the one before the EPT phase, so SRQ
                     // packets from later negotiations are not used.
-                    QIPhaseControl qIPhaseNeg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_Phase, qIPhasePT_EPT.index);
+                    QIPhaseControl qIPhaseNeg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhasePT_EPT.index);
                     #endregion
 
                     #region Verify Negotiation phase
@@ -139,12 +139,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         QIMsg msgSRQ_RP = null;
                         QIMsg msgSRQ_EN = null;
 
-                        msg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseNeg.qIMsgs, MsgType.SRQ, MsgDecodedEnum.RepPingData, 2);
+                        msg = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseNeg.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.RepPingData, 2);
                         if (msg != null)
                         {
                             // The last SRQ with request value 5 is used, so a repeated request is
                             // timed at its final send.
-                            msg1 = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseNeg.qIMsgs, MsgType.SRQ, MsgDecodedEnum.RepPingData, 5);
+                            msg1 = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseNeg.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.RepPingData, 5);
                             if (msg1 != null)
                             {
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rTest1, msg1.GlobalPktIndex, msg1.dStartTime, msg1.dStartTime);
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (addris != null && addris.DecodedVal == 5 && re_ping != null && re_ping.DecodedVal == 25)
                                 {
                                     rTest1.UpdateTestResult(TestResult.PASS);
-                                    rTest1.UpdateTestDesc("Tester sent SRQ/rep data packet request is " + addris.ParamValue + " with re-ping value " + re_ping.ParamValue + " at " + StaticHelpers.FormatTime(msg1.dStartTime, Units.Second));
+                                    rTest1.UpdateTestDesc("Tester sent SRQ/rep data packet request is " + addris.ParamValue + " with re-ping value " + re_ping.ParamValue + " at " + StaticHelpers.FormatTime(msg1.dStartTime, Units.SECONDS));
                                 }
                                 else
                                 {
@@ -198,11 +198,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             qITest.AddTest(rTest1, true);
                         }
 
-                        msgSRQ_EN = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseNeg.qIMsgs, MsgType.SRQ, MsgDecodedEnum.EN, 2);
+                        msgSRQ_EN = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseNeg.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Power_Class, 2);
                         if (msgSRQ_EN != null)
                         {
                             rTest3.UpdateTestResult(TestResult.PASS);
-                            rTest3.UpdateTestDesc("Tester sent SRQ/en data packet ,observed at " + StaticHelpers.FormatTime(msgSRQ_EN.dStartTime, Units.Second));
+                            rTest3.UpdateTestDesc("Tester sent SRQ/en data packet ,observed at " + StaticHelpers.FormatTime(msgSRQ_EN.dStartTime, Units.SECONDS));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(rTest3, msgSRQ_EN.GlobalPktIndex, msgSRQ_EN.dStartTime, msgSRQ_EN.dStartTime);
                         }
                         else
@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         #endregion
 
                         #region Verify EPT packets
-                        QIMsg EPT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePT_EPT, MsgType.EPT, 1);
+                        QIMsg EPT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhasePT_EPT, MsgType.End_Power_Transfer, 1);
                         if (EPT != null)
                         {
                             var decod = ObjComm.objhelper.GetQIdecodedElement(EPT.iMsgElements, MsgDecodedEnum.Ept);
@@ -222,16 +222,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (decod != null && decod.ParamValue == 12)
                             {
                                 rTest4.UpdateTestResult(TestResult.PASS);
-                                rTest4.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.Second));
+                                rTest4.UpdateTestDesc("Tester sent EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.SECONDS));
                             }
                             else
                             {
                                 rTest4.UpdateTestResult(TestResult.FAIL);
-                                rTest4.UpdateTestDesc("Tester unable to send EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.Second));
+                                rTest4.UpdateTestDesc("Tester unable to send EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.SECONDS));
                             }
                             // The calibration phase is taken as the one before the EPT phase; its
                             // first message is the time reference for the EPT timing window.
-                            QIPhaseControl qIPhaseCal = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, qIPhasePT_EPT.index);
+                            QIPhaseControl qIPhaseCal = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, qIPhasePT_EPT.index);
 
                             // msg1 is reused here as the first message of the calibration phase,
                             // replacing the SRQ message it held before.
@@ -245,12 +245,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 rTest4.UpdateTestResult(TestResult.FAIL);
 
                             var diff = EPT.dStartTime - msg1.dStartTime;
-                            rTest4.UpdateTestDesc("Tester sent EPT/rep packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.Second) +" and "+ StaticHelpers.FormatTime(diff, Units.Second) + " after first CE data packet, Limit is [5 ± 3]Sec");
+                            rTest4.UpdateTestDesc("Tester sent EPT/rep packet at " + StaticHelpers.FormatTime(EPT.dStartTime, Units.SECONDS) +" and "+ StaticHelpers.FormatTime(diff, Units.SECONDS) + " after first CE data packet, Limit is [5 ± 3]Sec");
 
                             // The window for repeated EPTs ends at the first SS packet after
                             // calibration starts; if there is none, it ends at the last captured
                             // message.
-                            var stopMsg = qIvalidationhelper.qIMsgs.Find(x => x.dStartTime > qIPhaseCal.qIMsgs.First().dStartTime && (int)x.msgType == (int)MsgType.SS);
+                            var stopMsg = qIvalidationhelper.qIMsgs.Find(x => x.dStartTime > qIPhaseCal.qIMsgs.First().dStartTime && (int)x.msgType == (int)MsgType.Signal_Strength);
                             if (stopMsg == null)
                             {
                                 stopMsg = qIvalidationhelper.qIMsgs.Last();
@@ -259,7 +259,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // When the fallback is the last message, that message is left out of
                             // the window.
                             var tempList = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= qIPhaseCal.qIMsgs.First().dStartTime && x.dStartTime < stopMsg?.dStartTime);
-                            List<QIMsg> egs = tempList.FindAll(x => x.msgType == MsgType.EPT);
+                            List<QIMsg> egs = tempList.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                             // EPT is rebound to the last EPT in the window, so T_nextping is
                             // measured from the final EPT rather than from the first one.
                             if (egs.Count > 0)
@@ -278,7 +278,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             QIMsg psPkt = ObjComm.objhelper.GetValidNextPingWithQImsg(qIvalidationhelper.qIMsgs, EPT.dStopTime, MeasurementChannels.PingFrequenciesHz_Interface, 0.07, 4);
                             if (psPkt != null)
                             {
-                                var lastData = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.SS && x.dStartTime > EPT.dStartTime);
+                                var lastData = qIvalidationhelper.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Signal_Strength && x.dStartTime > EPT.dStartTime);
                                 // T_nextping runs from the end of the first SS packet after the
                                 // EPT to the start of the ping. For example, an SS ending at 12.0
                                 // s and a ping at 17.1 s gives 5.1 s.
@@ -290,10 +290,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     rTest5.UpdateTestResult(TestResult.PASS);
                                 else
                                     rTest5.UpdateTestResult(TestResult.NA);
-                                rTest5.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(measTnextping, Units.Second) + " Limts[4 Sec ~ 6 Sec]");
+                                rTest5.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(measTnextping, Units.SECONDS) + " Limts[4 Sec ~ 6 Sec]");
                                 // The measurement is stored in milliseconds, so 5.1 s is recorded
                                 // as 5100.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Tnextping, lastData != null ? lastData.dStartTime.ToString() : null, measTnextping * 1000, Measurement_Unit.ms));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, lastData != null ? lastData.dStartTime.ToString() : null, measTnextping * 1000, Measurement_Unit.ms));
                             }
                             else
                             {
@@ -331,10 +331,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // ever found.
                     for (int t = 0; t < qIvalidationhelper.QIPhaseControl.Count; t++)
                     {
-                        qIPhasePT_EPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_Phase, index, 0, MsgType.SRQ);
+                        qIPhasePT_EPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, index, 0, MsgType.Specific_Request);
                         if (qIPhasePT_EPT != null)
                         {
-                            msgEPT = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhasePT_EPT.qIMsgs, MsgType.SRQ, MsgDecodedEnum.RepPingData, 5);
+                            msgEPT = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhasePT_EPT.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.RepPingData, 5);
                             if (msgEPT != null)
                             {
                                 msg = ObjComm.objhelper.GetImmediateQImsg(qIPhasePT_EPT.qIMsgs, msgEPT, false, MsgDecodedEnum.ACK_NAKresponse);
@@ -400,12 +400,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             elem.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMessageElements.Add(elem);
 
-            StatusMessageElement elem1 = new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.RepPingData, 5);
+            StatusMessageElement elem1 = new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.RepPingData, 5);
             elem1.strReceivedExpData = "Tester sent SRQ/rep data packet.";
             elem1.strNotreceivedExpData = "Tester yet to send SRQ/rep data packet, please adjust the coil!";
             StatusMessageElements.Add(elem1);
 
-            StatusMessageElement elem4 = new StatusMessageElement(MsgType.EPT, false, 3, MsgDecodedEnum.Ept, 12);
+            StatusMessageElement elem4 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 3, MsgDecodedEnum.Ept, 12);
             elem4.strReceivedExpData = "Tester sent EPT/rep data packet.";
             elem4.strNotreceivedExpData = "Tester yet to send EPT/rep data packet, please adjust the coil!";
             StatusMessageElements.Add(elem4);

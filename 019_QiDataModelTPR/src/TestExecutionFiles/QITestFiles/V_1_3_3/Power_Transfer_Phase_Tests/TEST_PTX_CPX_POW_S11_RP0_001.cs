@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Waits on the status steps in AddStatusMsgs; ValidateTest reads only the single
                 // helper added afterwards.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.COILD));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.COILD));
             }
             
             ObjComm.Stop_Service(this.testCase.TestId);
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult rTest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/0 packets", 2);
                 QITestResult rTest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T_received for RP/0 packets", 3);
                 // Verify Power Transfer Phase Entered
-                QIPhaseControl qIPhasePT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,Phase_Type.Power_Transfer_Phase, 0,10, MsgType.None);
+                QIPhaseControl qIPhasePT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,Phase_Type.Power_transfer_Phase, 0,10, MsgType.NONE);
                 if (qIPhasePT != null)
                 {
                     rTest.UpdateTestResult(TestResult.PASS);
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 rTest2.UpdateTestResult(TestResult.PASS);
                             else
                                 rTest2.UpdateTestResult(TestResult.FAIL);
-                            rTest2.UpdateTestDesc("Measured T_received is " + StaticHelpers.FormatTime(val, Units.Second) + " observed at "+ StaticHelpers.FormatTime(rp0PackList[k].dStartTime, Units.Second) + "Limits[7.957S ~ 7.977S]");
+                            rTest2.UpdateTestDesc("Measured T_received is " + StaticHelpers.FormatTime(val, Units.SECONDS) + " observed at "+ StaticHelpers.FormatTime(rp0PackList[k].dStartTime, Units.SECONDS) + "Limits[7.957S ~ 7.977S]");
                         }
                         qITest.AddTest(rTest1, true);
                         qITest.AddTest(rTest2, true);

@@ -58,13 +58,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITestTReceived = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T_received for RP/0 packets", 3);
                 // Looks for a power transfer phase that holds at least one RP packet; null means
                 // the phase was never reached with RP traffic.
-                QIPhaseControl PowerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, AppFrameWork.MsgType.RP);
+                QIPhaseControl PowerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, AppFrameWork.MsgType._24_bit_Received_Power);
 
                 if (PowerTransfer != null)
                 {
                     qiTestRetPir.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qiTestRetPir);
-                    List<QIMsg> listOfRP0s = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PowerTransfer.qIMsgs, AppFrameWork.MsgType.RP);
+                    List<QIMsg> listOfRP0s = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PowerTransfer.qIMsgs, AppFrameWork.MsgType._24_bit_Received_Power);
                     List<QIMsg> listOfExpectedRP0s = new List<QIMsg>();
                     foreach (QIMsg iMsg in listOfRP0s)
                     {
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                                 qITestTReceived.UpdateTestResult(TestResult.FAIL);
 
-                            qITestTReceived.UpdateTestDesc("Measured T_received is " + StaticHelpers.FormatTime(diff, Units.Milli) +" observed at "+ StaticHelpers.FormatTime(listOfExpectedRP0s[i].dStartTime, Units.Milli));
+                            qITestTReceived.UpdateTestDesc("Measured T_received is " + StaticHelpers.FormatTime(diff, Units.MILLI) +" observed at "+ StaticHelpers.FormatTime(listOfExpectedRP0s[i].dStartTime, Units.MILLI));
                         }
                     }
                     else if (listOfExpectedRP0s.Count == 1)
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             iStatusMessageElements.Add(iStatusMessageElement1);
 
-            StatusMessageElement iStatusMessageElement2 = new StatusMessageElement(AppFrameWork.MsgType.RP, false, 2, MsgDecodedEnum.RP, 0)
+            StatusMessageElement iStatusMessageElement2 = new StatusMessageElement(AppFrameWork.MsgType._24_bit_Received_Power, false, 2, MsgDecodedEnum.RP, 0)
             {
                 strReceivedExpData = "Tester sent RP/0 data packet.",
                 strNotreceivedExpData = "Tester yet to send RP/0 data packet, please adjust the coil!"

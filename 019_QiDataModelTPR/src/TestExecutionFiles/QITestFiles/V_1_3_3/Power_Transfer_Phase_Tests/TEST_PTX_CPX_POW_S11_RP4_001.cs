@@ -55,13 +55,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITestTReceived = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response for RP/4 packets", 3);
                 // Requires 10 packets in the power transfer phase, but the failure text below
                 // speaks of 15 RP packets.
-                QIPhaseControl PowerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 10, AppFrameWork.MsgType.DataNone);
+                QIPhaseControl PowerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10, AppFrameWork.MsgType.DataNone);
 
                 if (PowerTransfer != null)
                 {
                     qiTestRetPir.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qiTestRetPir);
-                    List<QIMsg> listOfRP0s = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PowerTransfer.qIMsgs, AppFrameWork.MsgType.RP);
+                    List<QIMsg> listOfRP0s = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PowerTransfer.qIMsgs, AppFrameWork.MsgType._24_bit_Received_Power);
                     List<QIMsg> listofrp4s = new List<QIMsg>();
                     foreach (QIMsg iMsg in listOfRP0s)
                     {
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // An RP/0 packet marks this check FAIL, but a count of 15 or more RP/4
                             // packets later resets it to PASS.
                             qITestRP0.UpdateTestResult(TestResult.FAIL);
-                            qITestRP0.UpdateTestDesc("Tester sent RP/0 packet at"+StaticHelpers.FormatTime(iMsg.dStartTime,Units.Milli));
+                            qITestRP0.UpdateTestDesc("Tester sent RP/0 packet at"+StaticHelpers.FormatTime(iMsg.dStartTime,Units.MILLI));
                         }
                         else if (element.DecodedVal == 4)
                         {
@@ -101,12 +101,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Each packet overwrites the result, so the verdict and text come
                                 // from the 15th packet only.
                                 qITestTReceived.UpdateTestResult(TestResult.PASS);
-                                qITestTReceived.UpdateTestDesc("No response is observed for RP/4 packet at "+StaticHelpers.FormatTime(rp4.dStartTime, Units.Milli));
+                                qITestTReceived.UpdateTestDesc("No response is observed for RP/4 packet at "+StaticHelpers.FormatTime(rp4.dStartTime, Units.MILLI));
                             }
                             else
                             {
                                 qITestTReceived.UpdateTestResult(TestResult.NA);
-                                qITestTReceived.UpdateTestDesc("Response obtained for RP/4 packet at " + StaticHelpers.FormatTime(rp4.dStartTime, Units.Milli) + " is "+ matchingmsg.msgType);
+                                qITestTReceived.UpdateTestDesc("Response obtained for RP/4 packet at " + StaticHelpers.FormatTime(rp4.dStartTime, Units.MILLI) + " is "+ matchingmsg.msgType);
                             }
                         }
                         qITest.AddTest(qITestTReceived);
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             iStatusMessageElements.Add(iStatusMessageElement1);
 
-            StatusMessageElement iStatusMessageElement2 = new StatusMessageElement(MsgType.RP, false, 2, MsgDecodedEnum.RP, 4)
+            StatusMessageElement iStatusMessageElement2 = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 2, MsgDecodedEnum.RP, 4)
             {
                 strReceivedExpData = "Tester sent RP/4 data packet.",
                 strNotreceivedExpData = "Tester yet to send RP/4 data packet, please adjust the coil!"

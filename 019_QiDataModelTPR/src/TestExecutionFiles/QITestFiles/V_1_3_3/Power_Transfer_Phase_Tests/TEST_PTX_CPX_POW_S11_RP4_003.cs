@@ -60,12 +60,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 {
                     // Requires 5 packets in the power transfer phase, while the failure text
                     // speaks of two RP data packets.
-                    QIPhaseControl PowerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 5, AppFrameWork.MsgType.DataNone);
+                    QIPhaseControl PowerTransfer = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 5, AppFrameWork.MsgType.DataNone);
                     if (PowerTransfer != null)
                     {
                         qiTestRetPir.UpdateTestResult(TestResult.PASS);
                         qITest.AddTest(qiTestRetPir);
-                        List<QIMsg> listOfRP0s = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PowerTransfer.qIMsgs, AppFrameWork.MsgType.RP);
+                        List<QIMsg> listOfRP0s = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PowerTransfer.qIMsgs, AppFrameWork.MsgType._24_bit_Received_Power);
                         List<QIMsg> listofrp4s = new List<QIMsg>();
                         foreach (QIMsg iMsg in listOfRP0s)
                         {
@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // An RP/0 packet sets FAIL here, but it is later overwritten with
                                 // PASS when at least two RP/4 packets arrive.
                                 qITestRP0.UpdateTestResult(TestResult.FAIL);
-                                qITestRP0.UpdateTestDesc("RP/0 packet is observed at" + StaticHelpers.FormatTime(iMsg.dStartTime, Units.Milli));
+                                qITestRP0.UpdateTestDesc("RP/0 packet is observed at" + StaticHelpers.FormatTime(iMsg.dStartTime, Units.MILLI));
 
                             }
                             else if (element.DecodedVal == 4)
@@ -104,12 +104,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (diff > 7.957 & diff < 7.977)
                                 {
                                     qITestTReceived.UpdateTestResult(TestResult.PASS);
-                                    qITestTReceived.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(listofrp4s[i].dStartTime, Units.Milli) + " is " + StaticHelpers.FormatTime(diff, Units.Milli) + "Limits[7.957S ~ 7.977S]");
+                                    qITestTReceived.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(listofrp4s[i].dStartTime, Units.MILLI) + " is " + StaticHelpers.FormatTime(diff, Units.MILLI) + "Limits[7.957S ~ 7.977S]");
                                 }
                                 else
                                 {
                                     qITestTReceived.UpdateTestResult(TestResult.FAIL);
-                                    qITestTReceived.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(listofrp4s[i].dStartTime, Units.Milli) + " is " + StaticHelpers.FormatTime(diff, Units.Milli) + "Limits[7.957S ~ 7.977S]");
+                                    qITestTReceived.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(listofrp4s[i].dStartTime, Units.MILLI) + " is " + StaticHelpers.FormatTime(diff, Units.MILLI) + "Limits[7.957S ~ 7.977S]");
                                 }
                             }
                             qITest.AddTest(qITestTReceived);
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             // Waits for an RP packet that decodes to 4, which matches the RP/4 packets counted
             // during validation.
-            StatusMessageElement iStatusMessageElement2 = new StatusMessageElement(AppFrameWork.MsgType.RP, false, 2, MsgDecodedEnum.RP, 4)
+            StatusMessageElement iStatusMessageElement2 = new StatusMessageElement(AppFrameWork.MsgType._24_bit_Received_Power, false, 2, MsgDecodedEnum.RP, 4)
             {
                 strReceivedExpData = "Tester sent RP/4 data packet.",
                 strNotreceivedExpData = "Tester yet to send RP/4 data packet, please adjust the coil!"

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult _qITest_TReceived = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T received for RP/4 packets", 3);
                 // Returns null when no Power Transfer phase is found in the capture; the else
                 // branch then reports FAIL.
-                QIPhaseControl _qiphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase);
+                QIPhaseControl _qiphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (_qiphasecontrol != null)
                 {
                     _qITest_PTX.UpdateTestResult(TestResult.PASS);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (_Packt.DecodedVal == 0)
                         {
                             _qITest_RP.UpdateTestResult(TestResult.FAIL);
-                            _qITest_RP.UpdateTestDesc("RP/0 packet is observed at" + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.s));
+                            _qITest_RP.UpdateTestDesc("RP/0 packet is observed at" + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(_qITest_RP, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
                         }
                         else if (_Packt.DecodedVal == 4)
@@ -142,12 +142,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (tReceived > 23.996 && tReceived < 24.016)
                             {
                                 _qITest_RP4.UpdateTestResult(TestResult.PASS);
-                                _qITest_RP4.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(_RP4Items[i].dStartTime, Units.s) + " is " + StaticHelpers.FormatTime(tReceived, Units.s));
+                                _qITest_RP4.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(_RP4Items[i].dStartTime, Units.SECONDS) + " is " + StaticHelpers.FormatTime(tReceived, Units.SECONDS));
                             }
                             else
                             {
                                 _qITest_RP4.UpdateTestResult(TestResult.FAIL);
-                                _qITest_RP4.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(_RP4Items[i].dStartTime, Units.s) + " is " + StaticHelpers.FormatTime(tReceived, Units.s));
+                                _qITest_RP4.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(_RP4Items[i].dStartTime, Units.SECONDS) + " is " + StaticHelpers.FormatTime(tReceived, Units.SECONDS));
                             }
                             // The marker spans from the end of packet i to the start of packet
                             // i+1, which is the gap being measured.

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult _qITest_RP = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP8 packet", 2);
                 // Takes the Power Transfer phase holding the most ReceivedPowerPacket messages, so
                 // a short earlier phase does not hide a longer one.
-                QIPhaseControl _qiphasecontrol = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransferPhase, MsgType.ReceivedPowerPacket);
+                QIPhaseControl _qiphasecontrol = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.ReceivedPowerPacket);
                 if (_qiphasecontrol != null)
                 {
 					// "> 4" means at least five packets, matching the "five" in the failure text.

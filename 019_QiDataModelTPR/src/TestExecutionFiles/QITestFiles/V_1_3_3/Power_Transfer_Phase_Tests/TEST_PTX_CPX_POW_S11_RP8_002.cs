@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult _qITest_RP = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP8 packet", 2);
                 // The named argument limits the phase search to phases carrying
                 // ReceivedPowerPacket messages.
-                QIPhaseControl _qiphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, ExpectedmsginPhase: MsgType.ReceivedPowerPacket);
+                QIPhaseControl _qiphasecontrol = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.ReceivedPowerPacket);
                 if (_qiphasecontrol != null)
                 {
                     _qITest_PTX.UpdateTestResult(TestResult.PASS);
@@ -128,12 +128,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (tReceived > 7.957 && tReceived < 7.977)
                             {
                                 _qITest_RP8.UpdateTestResult(TestResult.PASS);
-                                _qITest_RP8.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(_RP8pkts[i].dStartTime, Units.s) + " is " + StaticHelpers.FormatTime(tReceived, Units.s) + "Limits[7.957S ~ 7.977S]");
+                                _qITest_RP8.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(_RP8pkts[i].dStartTime, Units.SECONDS) + " is " + StaticHelpers.FormatTime(tReceived, Units.SECONDS) + "Limits[7.957S ~ 7.977S]");
                             }
                             else
                             {
                                 _qITest_RP8.UpdateTestResult(TestResult.FAIL);
-                                _qITest_RP8.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(_RP8pkts[i].dStartTime, Units.s) + " is " + StaticHelpers.FormatTime(tReceived, Units.s) + "Limits[7.957S ~ 7.977S]");
+                                _qITest_RP8.UpdateTestDesc("Measured T_received at " + StaticHelpers.FormatTime(_RP8pkts[i].dStartTime, Units.SECONDS) + " is " + StaticHelpers.FormatTime(tReceived, Units.SECONDS) + "Limits[7.957S ~ 7.977S]");
                             }
                             // This marker spans from the start of packet i to the stop of packet
                             // i+1, wider than the RP/4 case, which marks only the gap.

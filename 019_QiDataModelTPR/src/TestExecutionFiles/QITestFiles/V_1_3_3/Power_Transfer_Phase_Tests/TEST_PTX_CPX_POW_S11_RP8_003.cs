@@ -71,13 +71,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 #region constraint-1: BSUT Transferring into PT phase
                 // Every later check depends on the PT phase being found. Without it, only the PT
                 // failure is recorded and no RP8 results are added.
-                QIPhaseControl cQiPhase_pt = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT);
+                QIPhaseControl cQiPhase_pt = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (cQiPhase_pt != null)
                 {
                     PTTest.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(PTTest);
                     #region constraint-2 Verify T-received of RP8
-                    List<QIMsg> m_z = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(cQiPhase_pt.qIMsgs, MsgType.RP8);
+                    List<QIMsg> m_z = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(cQiPhase_pt.qIMsgs, MsgType._8_bit_Received_Power);
                     // The description is set before the branch on count, so the message for zero,
                     // one or many packets is kept even though RP8Count is later overwritten with a
                     // result.
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             SM1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             SM1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMessageElements.Add(SM1);
-            StatusMessageElement SM2 = new StatusMessageElement(MsgType.RP8, false, 2, MsgDecodedEnum._1112_BIT_CODING);
+            StatusMessageElement SM2 = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 2, MsgDecodedEnum._1112_BIT_CODING);
             SM2.strReceivedExpData = "Tester sent RP8 data packet.";
             SM2.strNotreceivedExpData = "Tester yet to send RP8 data packet, please adjust the coil!";
             StatusMessageElements.Add(SM2);

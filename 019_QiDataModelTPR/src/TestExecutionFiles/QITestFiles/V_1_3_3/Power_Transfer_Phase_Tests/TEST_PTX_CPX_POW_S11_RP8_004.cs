@@ -73,14 +73,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult QITest_Term_Time = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Measure T_terminate", 3);
                 // The power transfer phase is looked up with RP8 as the expected packet type; if
                 // none is found the whole check is Inconclusive.
-                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 1, MsgType.RP8);
+                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 1, MsgType._8_bit_Received_Power);
                 if (PowerTransferPhase != null)
                 {
                     QITest_TPPResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(QITest_TPPResult);
                     // The negotiation phase just before power transfer supplies the earlier RP
                     // packets, so a pattern that spans both phases can still match.
-                    QIPhaseControl PreviousPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, PowerTransferPhase.index);
+                    QIPhaseControl PreviousPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, PowerTransferPhase.index);
                     if (PreviousPhase != null)
                     {
                         List<QIMsg> lst1 = new List<QIMsg>();
@@ -90,15 +90,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // invalid packet, and every RP8, are kept. A plain RP without a
                             // following packet is skipped because k + 1 is checked first, which
                             // also keeps the index in range.
-                            if (((PreviousPhase.qIMsgs[k].msgType == MsgType.RP) && (k + 1 < PreviousPhase.qIMsgs.Count) && (PreviousPhase.qIMsgs[k + 1].msgCategory == MsgCategory.Invalid))
-                                || PreviousPhase.qIMsgs[k].msgType == MsgType.RP8)
+                            if (((PreviousPhase.qIMsgs[k].msgType == MsgType._24_bit_Received_Power) && (k + 1 < PreviousPhase.qIMsgs.Count) && (PreviousPhase.qIMsgs[k + 1].msgCategory == MsgCategory.Invalid))
+                                || PreviousPhase.qIMsgs[k].msgType == MsgType._8_bit_Received_Power)
                             {
                                 lst1.Add(PreviousPhase.qIMsgs[k]);
                             }
                         }
                         // Order matters here: negotiation packets come first, then power transfer
                         // packets, so the window scan below sees them in time order.
-                        lst1.AddRange(PowerTransferPhase.qIMsgs.FindAll(x => (x.msgType == MsgType.RP || x.msgType == MsgType.RP8)));
+                        lst1.AddRange(PowerTransferPhase.qIMsgs.FindAll(x => (x.msgType == MsgType._24_bit_Received_Power || x.msgType == MsgType._8_bit_Received_Power)));
 
                         List<QIMsg> lst2 = new List<QIMsg>();
                         // lst2 is a separate copy of lst1, so the scan below works on it without
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (lst2.Count >= 4)
                         {
                             QIMsg Last_RP8 = null;
-                            if (lst2[0].msgType == MsgType.RP)
+                            if (lst2[0].msgType == MsgType._24_bit_Received_Power)
                             {
                                 // The first packet is RP, so a window starting at k itself is
                                 // checked; k stops at Count - 4 so that k + 3 stays in range. On
@@ -117,17 +117,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // the last matched RP8 wins.
                                 for (int k = 0; k < lst2.Count - 3; k++)
                                 {
-                                    if (lst2[k].msgType == MsgType.RP)
+                                    if (lst2[k].msgType == MsgType._24_bit_Received_Power)
                                     {
-                                        if (lst2[k + 1].msgType == MsgType.RP)
+                                        if (lst2[k + 1].msgType == MsgType._24_bit_Received_Power)
                                         {
-                                            if (lst2[k + 2].msgType == MsgType.RP)
+                                            if (lst2[k + 2].msgType == MsgType._24_bit_Received_Power)
                                             {
-                                                if (lst2[k + 3].msgType == MsgType.RP8)
+                                                if (lst2[k + 3].msgType == MsgType._8_bit_Received_Power)
                                                 {
                                                     Last_RP8 = lst2[k + 3];
                                                     QITest_RP8_valid.UpdateTestResult(TestResult.PASS);
-                                                    QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP8, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.s));
+                                                    QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP8, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.SECONDS));
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k].GlobalPktIndex, lst2[k].dStartTime, lst2[k].dStopTime);
                                                     // Together with the loop increment this skips four
                                                     // packets, so the next window starts just after the
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                 {
                                                     QITest_RP8_valid.UpdateTestResult(TestResult.FAIL);
                                                     QITest_RP8_valid.UpdateTestDesc("RP8 packet is not inserted in place of fourth RP packet");
-                                                    QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.s));
+                                                    QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.SECONDS));
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k].GlobalPktIndex, lst2[k].dStartTime, lst2[k].dStopTime);
                                                     break;
                                                 }
@@ -148,7 +148,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             else
                                             {
                                                 QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
-                                                QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP8, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.s));
+                                                QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP8, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.SECONDS));
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k].GlobalPktIndex, lst2[k].dStartTime, lst2[k].dStopTime);
                                                 break;
                                             }
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         else
                                         {
                                             QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
-                                            QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP8, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.s));
+                                            QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP8, at " + StaticHelpers.FormatTime(lst2[k].dStartTime, Units.SECONDS));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k].GlobalPktIndex, lst2[k].dStartTime, lst2[k].dStopTime);
                                             break;
                                         }
@@ -172,17 +172,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Last_RP8 stays null.
                                 for (int k = 0; k < lst2.Count - 4; k++)
                                 {
-                                    if (lst2[k + 1].msgType == MsgType.RP)
+                                    if (lst2[k + 1].msgType == MsgType._24_bit_Received_Power)
                                     {
-                                        if (lst2[k + 2].msgType == MsgType.RP)
+                                        if (lst2[k + 2].msgType == MsgType._24_bit_Received_Power)
                                         {
-                                            if (lst2[k + 3].msgType == MsgType.RP)
+                                            if (lst2[k + 3].msgType == MsgType._24_bit_Received_Power)
                                             {
-                                                if (lst2[k + 4].msgType == MsgType.RP8)
+                                                if (lst2[k + 4].msgType == MsgType._8_bit_Received_Power)
                                                 {
                                                     Last_RP8 = lst2[k + 4];
                                                     QITest_RP8_valid.UpdateTestResult(TestResult.PASS);
-                                                    QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP8 at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.s));
+                                                    QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP8 at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.SECONDS));
                                                     k = k + 4;
                                                     continue;
                                                 }
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                 {
                                                     QITest_RP8_valid.UpdateTestResult(TestResult.FAIL);
                                                     QITest_RP8_valid.UpdateTestDesc("RP8 packet is not inserted in place of fourth RP packet");
-                                                    QITest_RP8_valid.UpdateTestDesc("Tester sent sequence is RP-RP-RP-RP, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.s));
+                                                    QITest_RP8_valid.UpdateTestDesc("Tester sent sequence is RP-RP-RP-RP, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.SECONDS));
                                                     ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k + 1].GlobalPktIndex, lst2[k + 1].dStartTime, lst2[k + 1].dStopTime);
                                                     break;
                                                 }
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             else
                                             {
                                                 QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
-                                                QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.s));
+                                                QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP-RP, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.SECONDS));
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k + 1].GlobalPktIndex, lst2[k + 1].dStartTime, lst2[k + 1].dStopTime);
                                                 break;
                                             }
@@ -207,7 +207,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         else
                                         {
                                             QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
-                                            QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP8, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.s));
+                                            QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP-RP8, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.SECONDS));
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k + 1].GlobalPktIndex, lst2[k + 1].dStartTime, lst2[k + 1].dStopTime);
                                             break;
                                         }
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     else
                                     {
                                         QITest_RP8_valid.UpdateTestResult(TestResult.INCONCLUSIVE);
-                                        QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP8, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.s));
+                                        QITest_RP8_valid.UpdateTestDesc("Tester sent sequence of RP-RP8, at " + StaticHelpers.FormatTime(lst2[k + 1].dStartTime, Units.SECONDS));
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_RP8_valid, lst2[k + 1].GlobalPktIndex, lst2[k + 1].dStartTime, lst2[k + 1].dStopTime);
                                         break;
                                     }
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Term_Time, $"{msgDet.dStartTime}", Tspace_term_tdetect * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
                                     if (Tspace_term_tdetect <= 0.028)
                                     {
-                                        QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
+                                        QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.SECONDS) + " Limit is <=28 mS");
                                         QITest_Term_Time.UpdateTestResult(TestResult.PASS);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_Term_Time, msgDet.GlobalPktIndex, msgDet.dStartTime, Last_RP8.dStopTime);
                                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Term_Time, $"{Last_RP8?.dStartTime}", Tspace_term_tdetect * 1000, Measurement_Unit.Time, Measurement_Unit_Prefix.Milli));
@@ -266,12 +266,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             // 0.028.
                                             if (m_dGetCrossOverTime > 0.028)
                                             {
-                                                QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
+                                                QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.SECONDS) + " Limit is <=28 mS");
                                                 QITest_Term_Time.UpdateTestResult(TestResult.FAIL);
                                             }
                                             else
                                             {
-                                                QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
+                                                QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.SECONDS) + " Limit is <=28 mS");
                                                 QITest_Term_Time.UpdateTestResult(TestResult.PASS);
                                             }
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_Term_Time, msgDet.GlobalPktIndex, msgDet.dStartTime, Last_RP8.dStopTime);
@@ -307,13 +307,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // With no removal assertion, the next Selection phase after power
                                 // transfer is searched, and its first CFG packet stands in as the
                                 // point where power ended.
-                                QIPhaseControl QI_NegoV = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Selection, PowerTransferPhase.index);
+                                QIPhaseControl QI_NegoV = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Selection_Phase, PowerTransferPhase.index);
                                 if (QI_NegoV != null)
                                 {
                                     // CFG2 is used without a null check below, so a Selection
                                     // phase without CFG throws and lands in the catch, leaving the
                                     // result false.
-                                    QIMsg CFG2 = ObjComm.objhelper.GetExpectedPacketfromPhase(QI_NegoV, MsgType.CFG, 1);
+                                    QIMsg CFG2 = ObjComm.objhelper.GetExpectedPacketfromPhase(QI_NegoV, MsgType.Configuration, 1);
                                     double Tspace_term_tdetect = 0;
                                     if (Last_RP8 != null)
                                     {
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // this is exceeded.
                                         if (Tspace_term_tdetect <= 0.028)
                                         {
-                                            QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
+                                            QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.SECONDS) + " Limit is <=28 mS");
                                             QITest_Term_Time.UpdateTestResult(TestResult.PASS);
                                             ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_Term_Time, CFG2.GlobalPktIndex, CFG2.dStartTime, Last_RP8.dStopTime);
                                         }
@@ -338,12 +338,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                 Tspace_term_tdetect = (m_dGetCrossOverTime - Last_RP8.dStopTime);
                                                 if (m_dGetCrossOverTime > 0.028)
                                                 {
-                                                    QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
+                                                    QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.SECONDS) + " Limit is <=28 mS");
                                                     QITest_Term_Time.UpdateTestResult(TestResult.FAIL);
                                                 }
                                                 else
                                                 {
-                                                    QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.s) + " Limit is <=28 mS");
+                                                    QITest_Term_Time.UpdateTestDesc("Measured T_terminate is " + StaticHelpers.FormatTime(Tspace_term_tdetect, Units.SECONDS) + " Limit is <=28 mS");
                                                     QITest_Term_Time.UpdateTestResult(TestResult.PASS);
                                                 }
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QITest_Term_Time, CFG2.GlobalPktIndex, CFG2.dStartTime, Last_RP8.dStopTime);
@@ -427,14 +427,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             FSK.strNotreceivedExpData = $"Tester yet to establish Communication with BSUT, please adjust the coil!";
             msgDetails.Add(FSK);
 
-            var Num_Packets = new StatusMessageElement(MsgType.RP8, false, 2, MsgDecodedEnum.GenericAck_0x18);
+            var Num_Packets = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 2, MsgDecodedEnum.GenericAck_0x18);
             Num_Packets.strReceivedExpData = $"Tester sent RP8 data packet.";
             Num_Packets.strNotreceivedExpData = $"Tester yet to send RP8 data packet, please adjust the coil!";
             msgDetails.Add(Num_Packets);
 
             // The extra 4 is given only for RP, which fits the four-packet window the validation
             // needs.
-            var Packet_Length = new StatusMessageElement(MsgType.RP, false, 3, MsgDecodedEnum._1_Byte, 4);
+            var Packet_Length = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 3, MsgDecodedEnum._1_Byte, 4);
             Packet_Length.strReceivedExpData = $"Tester sent RP data packet.";
             Packet_Length.strNotreceivedExpData = $"Tester yet to send RP data packet, please adjust the coil!";
             msgDetails.Add(Packet_Length);

@@ -22,7 +22,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 List<QiPacket> lsQiPackets = new List<QiPacket>();
                 // A single control error packet is looped while the test runs; its payload holds
                 // one byte, the CE_2 value.
-                QiPacket qippacket1 = new QiPacket(5, (byte)MsgType.ControlError, 2/*primary type CEP*/, 0, false, false)
+                QiPacket qippacket1 = new QiPacket(5, (byte)MsgType.Control_Error, 2/*primary type CEP*/, 0, false, false)
                 {
                     payload = new List<byte> { (byte)RXREP.CE_2 },
                     PreambleCount = 0
@@ -32,14 +32,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // capture does not carry over old state.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase(false);
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(false, ModeFieldValues.Negotiation_0, lsQiPackets);
-                ObjComm.StartTestCase_V_1_3(18, CoilType.WPC_15W, SectionID.PowerTransfer, false, false);//start test case
+                ObjComm.StartTestCase_V_1_3(18, CoilType.WPC_15W, SectionID.Power_Transfer_Phase, false, false);//start test case
                 ObjComm.Pol_UserInteractions(TestAction.RemoveTX, CoilType.WPC_15W);
                 ObjComm.Pol_UserInteractions(TestAction.PlacePSU, CoilType.WPC_15W);
                 // Waits up to 180 seconds (3 x 60) for the status messages built in AddStatusMsgs,
                 // polling every 10.
                 ObjComm.waitforvalidMsgs(10, 180/*3*60 2 Act time*/, ObjComm.iFWmsupdateCount, AddStatusMsgs());  
                 // Only one helper is added per run, so ValidateTest reads index 0 only.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.WPC_15W));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.WPC_15W));
             }
             ObjComm.Stop_Service(testCase.TestId);
             // Always returns false; the outcome is recorded on the test result object instead.
@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // The phase must be a power transfer phase containing an end power transfer
                 // packet; null fails the first step.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.EndPowerTransferPacket);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
                 if (qIPhase != null)
                 {
                     //Pass Power Transfer Phase
@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     //Analyze EPT packet
                     QIMsg reliablePacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.ReceivedPowerPacket, 1);
                     // Both lookups take the first occurrence of each packet type within the phase.
-                    QIMsg eptPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.EndPowerTransferPacket, 1);
+                    QIMsg eptPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.End_Power_Transfer, 1);
                     if (eptPacket != null)
                     {
                         // The EPT must start strictly between 2 and 8 seconds after the received
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // Every EPT in the phase is passed on so the repeat spacing between them
                         // is also checked.
-                        List<QIMsg> lsobs = qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.EndPowerTransferPacket);
+                        List<QIMsg> lsobs = qIPhase.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                         ObjComm.objhelper.ValidateConsecutivePacketTiming(qITestEPT, lsobs, 5000, 3000);
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestEPT, eptPacket.GlobalPktIndex, eptPacket.dStartTime, eptPacket.dStopTime);
@@ -171,12 +171,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> lsStatusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ReceivedPowerPacket, false, 1, MsgDecodedEnum._id_Decoded);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ReceivedPowerPacket, false, 1, MsgDecodedEnum.ID);
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lsStatusMessageElements.Add(statusMessageElement);
 
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.EndPowerTransferPacket, false, 2, MsgDecodedEnum._id_Decoded);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.End_Power_Transfer, false, 2, MsgDecodedEnum.ID);
             statusMessageElement1.strReceivedExpData = "Tester sent EPT/rst data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send EPT/rst data packet, please adjust the coil!";
             lsStatusMessageElements.Add(statusMessageElement1);

@@ -22,11 +22,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // Unlike the other cases here, no looped packet list is set up before the test
                 // starts.
-                ObjComm.StartTestCase_V_1_3(19, CoilType.QI_Test_205, SectionID.PowerTransfer);//start test case
+                ObjComm.StartTestCase_V_1_3(19, CoilType.QI_Test_205, SectionID.Power_Transfer_Phase);//start test case
                 ObjComm.Pol_UserInteractions(TestAction.RemoveTX);
                 ObjComm.Pol_UserInteractions(TestAction.PlacePSU, CoilType.QI_Test_205);
                 ObjComm.waitforvalidMsgs(10, 180/*3*60 2 Act time*/, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.QI_Test_205));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.QI_Test_205));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return _retVal;
@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // The calibration phase must contain an RP_2 packet; RXREP is cast to MsgType for
                 // the lookup.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, 0, 0,
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, 0, 0,
                     MsgType.RP_2);
                 if (qIPhase != null)
                 {
@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     //Get previous Phase
                     QIPhaseControl qIPhase_Null_Message_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,
-                        Phase_Type.Identification, qIPhase.index);
+                        Phase_Type.Identification_And_Configuration_Phase, qIPhase.index);
                     if (qIPhase_Null_Message_Phase != null)
                     {
                         List<QIMsg> lsAllSRQ =
@@ -87,7 +87,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 lsSRQ.Add(lsAllSRQ[i]);
                                 QIMsg SRQ_Response = ObjComm.objhelper.GetQImessageResponse(qIPhase_Null_Message_Phase.qIMsgs,
-                                    lsAllSRQ[i], MsgDecodedEnum._id_Decoded);
+                                    lsAllSRQ[i], MsgDecodedEnum.ID);
                                 if (SRQ_Response != null)
                                 {
                                     lsSRQ_Responses.Add(SRQ_Response);

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Blocks until the two status elements from AddStatusMsgs are seen or the wait
                 // expires; the captured messages are stored either way.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceSubtestNone, selCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, selCoilType));
             }
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ResistiveLoadSwitching(false); ;
             ObjComm.Stop_Service(testCase.TestId);
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Null when no power transfer phase containing a CE command of -60 was captured,
                 // which leads to the Inconclusive branch below.
-                QIPhaseControl PTqIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, MsgType.CE, -60, MsgDecodedEnum.Command);
+                QIPhaseControl PTqIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Control_Error, -60, MsgDecodedEnum.Command);
 
                 if (PTqIPhaseControl != null)
                 {
@@ -247,12 +247,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> statusmessage = new List<StatusMessageElement>();
 
-            StatusMessageElement statusmessageEle = new StatusMessageElement((int)MsgType.CE, false, 1, (int)MsgDecodedEnum.ConnectionState);
+            StatusMessageElement statusmessageEle = new StatusMessageElement((int)MsgType.Control_Error, false, 1, (int)MsgDecodedEnum.ConnectionState);
             statusmessageEle.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusmessageEle.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusmessage.Add(statusmessageEle);
 
-            StatusMessageElement statusmessageEle1 = new StatusMessageElement((int)MsgType.CE, false, 2, (int)MsgDecodedEnum.Command, -60);
+            StatusMessageElement statusmessageEle1 = new StatusMessageElement((int)MsgType.Control_Error, false, 2, (int)MsgDecodedEnum.Command, -60);
             statusmessageEle1.strReceivedExpData = "Tester sent CE/-60 data packet.";
             statusmessageEle1.strNotreceivedExpData = "Tester yet to send CE/-60 data packet, please adjust the coil!";
             statusmessage.Add(statusmessageEle1);

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Waits for the CE connection and the CE -60 status elements, then stores whatever
                 // messages were captured.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.ComplianceSubtestNone, selCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, selCoilType));
             }
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ResistiveLoadSwitching(false); ;
             ObjComm.Stop_Service(testCase.TestId);
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : " + "Verify CE/-60 Packets", (int)TestcaseDisplayPriority.MEDIUM);
 
                 // Null unless a power transfer phase with a CE command of -60 was captured.
-                QIPhaseControl PTqIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase, MsgType.CE, -60, MsgDecodedEnum.Command);
+                QIPhaseControl PTqIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Control_Error, -60, MsgDecodedEnum.Command);
 
                 if (PTqIPhaseControl != null)
                 {
@@ -239,12 +239,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> statusmessage = new List<StatusMessageElement>();
 
-            StatusMessageElement statusmessageEle = new StatusMessageElement((int)MsgType.CE, false, 1, (int)MsgDecodedEnum.ConnectionState);
+            StatusMessageElement statusmessageEle = new StatusMessageElement((int)MsgType.Control_Error, false, 1, (int)MsgDecodedEnum.ConnectionState);
             statusmessageEle.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusmessageEle.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusmessage.Add(statusmessageEle);
 
-            StatusMessageElement statusmessageEle1 = new StatusMessageElement((int)MsgType.CE, false, 2, (int)MsgDecodedEnum.Command, -60);
+            StatusMessageElement statusmessageEle1 = new StatusMessageElement((int)MsgType.Control_Error, false, 2, (int)MsgDecodedEnum.Command, -60);
             statusmessageEle1.strReceivedExpData = "Tester sent CE/-60 data packet.";
             statusmessageEle1.strNotreceivedExpData = "Tester yet to send CE/-60 data packet, please adjust the coil!";
             statusmessage.Add(statusmessageEle1);

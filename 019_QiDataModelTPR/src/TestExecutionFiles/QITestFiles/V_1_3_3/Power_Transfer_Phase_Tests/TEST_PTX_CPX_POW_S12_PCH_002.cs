@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Only a power transfer phase that contains a control-error packet with value -60
                 // counts; null means the transmitter never got there.
-                var listOfTargetPhaseFromList = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.ControlError, -60);
+                var listOfTargetPhaseFromList = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Control_Error, -60);
                 if (listOfTargetPhaseFromList != null)
                 {
                     //Find out Voltage Regulation Packets
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             List<MsgType> SequenceOfMsgsType = new List<MsgType>();
                             // Timing is checked on the first two control-error packets of the
                             // whole phase, not on the filtered list.
-                            List<QiDataResultsModel.CL_QIMsg> SequenceOfMsgs = ObjComm.objhelper.GetQImsgSequencefromList(listOfTargetPhaseFromList.qIMsgs, new List<MsgType>() { MsgType.ControlError, MsgType.ControlError }, out SequenceOfMsgsType);
+                            List<QiDataResultsModel.CL_QIMsg> SequenceOfMsgs = ObjComm.objhelper.GetQImsgSequencefromList(listOfTargetPhaseFromList.qIMsgs, new List<MsgType>() { MsgType.Control_Error, MsgType.Control_Error }, out SequenceOfMsgsType);
                             if (SequenceOfMsgs.Count > 1)
                             {
                                 // Expects 0.35 s between the two control-error packets with a 0.1
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (Uro_Vro_Index == 5)
                                     break;
 
-                                var Res = ObjComm.objhelper.GetQIdecodedElement(listOfQiMsgs[i].iMsgElements, MsgDecodedEnum.ControlErrorValue);
+                                var Res = ObjComm.objhelper.GetQIdecodedElement(listOfQiMsgs[i].iMsgElements, MsgDecodedEnum.Control_Error_Value);
 
                                 // A null decoded element fails this check through the
                                 // null-conditional, so packets without a control-error value are
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // before the packet start.
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qIRes_V3, listOfQiMsgs[i].GlobalPktIndex, listOfQiMsgs[i].dStartTime - 0.01, listOfQiMsgs[i].dStartTime - 0.009);
 
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Uro, (listOfQiMsgs[i]?.dStartTime - 0.01).ToString(), dstart * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.milli));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.non_rectified_voltage, (listOfQiMsgs[i]?.dStartTime - 0.01).ToString(), dstart * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.milli));
 
                                     #endregion
 
@@ -239,7 +239,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // The timestamp recorded for Vro is relative to the packet
                                     // start, while the measurement itself was taken relative to
                                     // the packet stop.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vro, (listOfQiMsgs[i]?.dStartTime + 0.0995).ToString(), dstop * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.milli));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.rectified_voltage, (listOfQiMsgs[i]?.dStartTime + 0.0995).ToString(), dstop * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.milli));
 
                                     #endregion
 
@@ -292,13 +292,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     // The hold-off and configuration packets are looked up in the ping phase just
                     // before the power transfer phase found above.
-                    var PowerTransferPhasePrev = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, listOfTargetPhaseFromList.index);
+                    var PowerTransferPhasePrev = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, listOfTargetPhaseFromList.index);
 
                     if (PowerTransferPhasePrev != null)
                     {
                         var PCH = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhasePrev, MsgType.PwrCntrlHold);
 
-                        var CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhasePrev, MsgType.Config);
+                        var CFG = ObjComm.objhelper.GetExpectedPacketfromPhase(PowerTransferPhasePrev, MsgType.Configuration);
 
                         // A missing PCH or configuration packet leaves that result unverified, but
                         // it is still added.
@@ -342,18 +342,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             // Status packets in the order a user sees them: communication, then PCH with hold-off
             // 100, then CE with -60; all three are required.
-            var Packet1 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.PingFrequency);
+            var Packet1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.PingFrequency);
 
             Packet1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             Packet1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStsMsg.Add(Packet1);
 
-            var Packet2 = new StatusMessageElement(MsgType.PwrCntrlHold, false, 2, MsgDecodedEnum.PowerControlHoldOffTime, 100);
+            var Packet2 = new StatusMessageElement(MsgType.PwrCntrlHold, false, 2, MsgDecodedEnum.Power_Control_Hold_Off_Time, 100);
 
             Packet2.strReceivedExpData = "Tester sent PCH data packet.";
             Packet2.strNotreceivedExpData = "Tester yet to send PCH data packet, please adjust the coil!";
             lstStsMsg.Add(Packet2);
-            var Packet3 = new StatusMessageElement(MsgType.ControlError, false, 3, MsgDecodedEnum.ControlErrorValue, -60);
+            var Packet3 = new StatusMessageElement(MsgType.Control_Error, false, 3, MsgDecodedEnum.Control_Error_Value, -60);
 
             Packet3.strReceivedExpData = "Tester sent CE/-60 data packet.";
             Packet3.strNotreceivedExpData = "Tester yet to send CE/-60 data packet, please adjust the coil!";

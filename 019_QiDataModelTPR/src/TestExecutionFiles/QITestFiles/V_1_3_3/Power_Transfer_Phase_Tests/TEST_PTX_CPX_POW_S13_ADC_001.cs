@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 #endregion
 
-                var listOfTargetPhaseFromList = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.AdjustableDetectionCycle);
+                var listOfTargetPhaseFromList = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.AdjustableDetectionCycle);
                 if (listOfTargetPhaseFromList != null)
                 {
                     qIRes_V1.UpdateTestResult(TestResult.PASS);
@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // Only a negotiation or capabilities packet counts as a correct
                                 // response; any other packet is FAIL, and none at all is NOT_RUN.
-                                if (ExpMsg?.msgType == MsgType.Negotiation || ExpMsg?.msgType == MsgType.PrentationOfCapabilies)
+                                if (ExpMsg?.msgType == MsgType.Renegotiate || ExpMsg?.msgType == MsgType.PrentationOfCapabilies)
                                     qIRes_V3.UpdateTestResult(TestResult.PASS);
                                 else
                                     qIRes_V3.UpdateTestResult(TestResult.FAIL);
@@ -277,7 +277,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             List<StatusMessageElement> lstStsMsg = new List<StatusMessageElement>();
 
             // Two required status packets: communication first, then the ADC packet.
-            var Packet1 = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.PingFrequency);
+            var Packet1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.PingFrequency);
 
             Packet1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             Packet1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";

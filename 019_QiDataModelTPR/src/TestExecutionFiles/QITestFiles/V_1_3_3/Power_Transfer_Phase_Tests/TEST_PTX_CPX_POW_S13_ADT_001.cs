@@ -25,8 +25,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Repeat count 3 and offset 0; the payload is filled here and randomized on each
                 // send because enableRandomPayload is set.
-                QiPacket pktADT = new QiPacket(3, 0x00, (byte)MsgType.ADT_1e, 0x00, false, false);    //arguments pktpeat count,Offset time,MsgType,MsgParameter,1b or 2b,?
-                pktADT.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT_1e));
+                QiPacket pktADT = new QiPacket(3, 0x00, (byte)MsgType.Auxiliary_Data_Transport_1_Even, 0x00, false, false);    //arguments pktpeat count,Offset time,MsgType,MsgParameter,1b or 2b,?
+                pktADT.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_1_Even));
                 pktADT.PreambleCount = 0x00;
                 pktADT.enableRandomPayload = true;
                 lstQiPackets_ADT.Add(pktADT);
@@ -95,10 +95,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // This lookup only tests whether a power transfer phase carrying ADT/1e exists;
                 // the phase chosen by GetMaxPhaseMsgs below is the one validated.
-                QIPhaseControl qIPhaseControl_Phase_Start_CHK = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_Power_Transfer, 0, 0, MsgType.ADT_1e);
+                QIPhaseControl qIPhaseControl_Phase_Start_CHK = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Auxiliary_Data_Transport_1_Even);
                 if (qIPhaseControl_Phase_Start_CHK != null)
                 {
-                    QIPhaseControl qIPhaseControl_Phase_Start = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Phase_Power_Transfer, MsgType.ADT_1e);
+                    QIPhaseControl qIPhaseControl_Phase_Start = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_1_Even);
 
                     qITest_Validate_ADT_Phase_Start.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_Validate_ADT_Phase_Start, true);
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     if (qIMsg_Start_time != null)
                     {
-                        QIMsg qIMsg_ADT = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT_1e);
+                        QIMsg qIMsg_ADT = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_1_Even);
 
                         if (qIMsg_ADT != null)
                         {
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // The send check above still runs when no ADT packet was found, but the
                         // response checks below use only the packets in this phase.
-                        List<QIMsg> lstOfStartPhasePackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl_Phase_Start.qIMsgs, MsgType.ADT_1e);
+                        List<QIMsg> lstOfStartPhasePackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl_Phase_Start.qIMsgs, MsgType.Auxiliary_Data_Transport_1_Even);
 
                         if (lstOfStartPhasePackets.Count >= 5)
                         {
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             stmatCom.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMsgs.Add(stmatCom);
 
-            var stmatADTPckt = new StatusMessageElement(MsgType.ADT_1e, false, 2);
+            var stmatADTPckt = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_1_Even, false, 2);
             stmatADTPckt.strReceivedExpData = "Tester sent ADT/1e data packet.";
             stmatADTPckt.strNotreceivedExpData = "Tester yet to send ADT/1e data packet, please adjust the coil!";
             lstStatusMsgs.Add(stmatADTPckt);

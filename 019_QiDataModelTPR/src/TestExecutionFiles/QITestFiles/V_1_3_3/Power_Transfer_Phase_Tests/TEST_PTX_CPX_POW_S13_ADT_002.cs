@@ -24,8 +24,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Repeat count 3 and offset 0 for ADT/1o; the payload is randomized on each send
                 // because enableRandomPayload is set.
-                QiPacket pktADT = new QiPacket(3, 0x00, (byte)MsgType.ADT_1o, 0x00, false, false);    //arguments pktpeat count,Offset time,MsgType,MsgParameter,1b or 2b,?
-                pktADT.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.ADT_1o));
+                QiPacket pktADT = new QiPacket(3, 0x00, (byte)MsgType.Auxiliary_Data_Transport_1_Odd, 0x00, false, false);    //arguments pktpeat count,Offset time,MsgType,MsgParameter,1b or 2b,?
+                pktADT.payload.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Auxiliary_Data_Transport_1_Odd));
                 pktADT.PreambleCount = 0x00;
                 pktADT.enableRandomPayload = true;
                 lstQiPackets_ADT.Add(pktADT);
@@ -94,10 +94,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Checks that a power transfer phase with ADT/1o exists; the phase actually
                 // validated comes from GetMaxPhaseMsgs.
-                QIPhaseControl qIPhaseControl_Phase_Start_CHK = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Phase_Power_Transfer, 0, 0, MsgType.ADT_1o);
+                QIPhaseControl qIPhaseControl_Phase_Start_CHK = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Auxiliary_Data_Transport_1_Odd);
                 if (qIPhaseControl_Phase_Start_CHK != null)
                 {
-                    QIPhaseControl qIPhaseControl_Phase_Start = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Phase_Power_Transfer, MsgType.ADT_1o);
+                    QIPhaseControl qIPhaseControl_Phase_Start = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_1_Odd);
 
                     qITest_Validate_ADT_Phase_Start.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest_Validate_ADT_Phase_Start, true);
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     if (qIMsg_Start_time != null)
                     {
-                        QIMsg qIMsg_ADT = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT_1o);
+                        QIMsg qIMsg_ADT = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_1_Odd);
 
                         if (qIMsg_ADT != null)
                         {
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // This runs even when no ADT/1o packet was found above; only packets
                         // inside the chosen phase are counted here.
-                        List<QIMsg> lstOfStartPhasePackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl_Phase_Start.qIMsgs, MsgType.ADT_1o);
+                        List<QIMsg> lstOfStartPhasePackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl_Phase_Start.qIMsgs, MsgType.Auxiliary_Data_Transport_1_Odd);
 
                         if (lstOfStartPhasePackets.Count >= 5)
                         {
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             stmatCom.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMsgs.Add(stmatCom);
 
-            var stmatADTPckt = new StatusMessageElement(MsgType.ADT_1o, false, 2);
+            var stmatADTPckt = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_1_Odd, false, 2);
             stmatADTPckt.strReceivedExpData = "Tester sent ADT/1o data packet.";
             stmatADTPckt.strNotreceivedExpData = "Tester yet to send ADT/1o data packet, please adjust the coil!";
             lstStatusMsgs.Add(stmatADTPckt);

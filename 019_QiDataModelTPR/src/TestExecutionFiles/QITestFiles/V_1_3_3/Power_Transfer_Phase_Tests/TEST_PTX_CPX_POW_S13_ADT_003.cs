@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The loop packet list is registered before the test case starts, so the tester
                 // begins repeating ADT/2e once the run reaches power transfer.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(true, ModeFieldValues.None, listofpkts);
-                ObjComm.StartTestCase_V_1_3(24, coiltype, SectionID.One, true, false, null, false, -1, true, 0, false, false, -1, QISpecVersion.v1_3);
+                ObjComm.StartTestCase_V_1_3(24, coiltype, SectionID.One, true, false, null, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
 
                 ObjComm.Pol_UserInteractions(TestAction.ADJUST_COIL, CoilType.NONE, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.VERIFY_AND_RUN, coiltype, true, true, false);
@@ -45,7 +45,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // acknowledged SRQ, then an acknowledged ADT/2e.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads index 0 alone.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coiltype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coiltype));
 
             }
             ObjComm.Stop_Service(testCase.TestId, null);
@@ -91,10 +91,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Only the presence of a power transfer phase with ADT/2e is tested here; the next
                 // line swaps in the phase with the most messages for the checks that follow.
-                QIPhaseControl powertranferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.ADT_2e);
+                QIPhaseControl powertranferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Auxiliary_Data_Transport_2_Even);
                 if (powertranferphase != null)
                 {
-                    powertranferphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_2e);
+                    powertranferphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_2_Even);
                     enterpt.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(enterpt);
 
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // Searches the whole capture from the RP packet's index for the first
                         // ADT/2e the tester sent.
-                        QIMsg qIMsg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT_2e, MsgCategory.Tester, 0, entertpt.iMsgInd);
+                        QIMsg qIMsg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_2_Even, MsgCategory.Tester, 0, entertpt.iMsgInd);
                         if (qIMsg != null)
                         {
                             // Both bounds are strict, so the packet must be sent more than 1 and
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // Spacing and response checks read this phase's ADT/2e list; the 60-second
                         // check below looks up responses in the full capture.
-                        List<QIMsg> qiMsg_ = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(powertranferphase.qIMsgs, MsgType.ADT_2e);
+                        List<QIMsg> qiMsg_ = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(powertranferphase.qIMsgs, MsgType.Auxiliary_Data_Transport_2_Even);
 
                         // checking for 5 pkts
                         if (qiMsg_.Count >= 5)
@@ -244,12 +244,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
             // First status step: communication holds once the SRQ is acknowledged.
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.ACK);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.ACK);
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);
 
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.ADT_2e, false, 2, MsgDecodedEnum.ACK);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_2_Even, false, 2, MsgDecodedEnum.ACK);
             statusMessageElement1.strReceivedExpData = "Tester sent ADT/2e data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send ADT/2e data packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement1);

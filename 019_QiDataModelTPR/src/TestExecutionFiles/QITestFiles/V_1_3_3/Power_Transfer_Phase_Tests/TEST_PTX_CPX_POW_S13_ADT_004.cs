@@ -36,13 +36,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Registered before the case starts so ADT/2o repeats once power transfer is
                 // reached.
                 ObjComm.objTester.ObjTesterAPI.LoopPacketwithTimer(true, ModeFieldValues.None, listofpkts);
-                ObjComm.StartTestCase_V_1_3(24, coiltype, SectionID.One, true, false, null, false, -1, true, 0, false, false, -1, QISpecVersion.v1_3);
+                ObjComm.StartTestCase_V_1_3(24, coiltype, SectionID.One, true, false, null, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
 
                 ObjComm.Pol_UserInteractions(TestAction.ADJUST_COIL, CoilType.NONE, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.VERIFY_AND_RUN, coiltype, true, true, false);
                 // Waits up to two minutes for an acknowledged SRQ and then an acknowledged ADT/2o.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coiltype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coiltype));
 
             }
             ObjComm.Stop_Service(testCase.TestId, null);
@@ -80,10 +80,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QiDataResultsModel.QITestResult Test_msgResponse = null;
                 QiDataResultsModel.QITestResult Test_Responses = new QiDataResultsModel.QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/2o response packets timing", TestResultdataTss.ValidatePreamble);
 
-                QIPhaseControl powertranferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.ADT_2o);
+                QIPhaseControl powertranferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Auxiliary_Data_Transport_2_Odd);
                 if (powertranferphase != null)
                 {
-                    powertranferphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.ADT_2o);
+                    powertranferphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_2_Odd);
                     enterpt.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(enterpt);
 
@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     QIMsg entertpt = ObjComm.objhelper.GetExpectedQIMessage(powertranferphase.qIMsgs, MsgType.UndefinedForGlobalUse, MsgDecodedEnum.RP, 0);
                     if (entertpt != null)
                     {
-                        QIMsg qIMsg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT_2o, MsgCategory.Tester, 0, entertpt.iMsgInd);
+                        QIMsg qIMsg = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_2_Odd, MsgCategory.Tester, 0, entertpt.iMsgInd);
                         if (qIMsg != null)
                         {
                             // Strict window: an RP at 10.0 allows only send times between 10.0 and
@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // This phase-only list drives spacing and responses; the 60-second check
                         // below searches the full capture.
-                        List<QIMsg> qiMsg_ = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(powertranferphase.qIMsgs, MsgType.ADT_2o);
+                        List<QIMsg> qiMsg_ = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(powertranferphase.qIMsgs, MsgType.Auxiliary_Data_Transport_2_Odd);
 
                         // checking for 5 pkts
                         if (qiMsg_.Count >= 5)
@@ -224,12 +224,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
 
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.ACK);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.ACK);
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement);
 
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.ADT_2o, false, 2, MsgDecodedEnum.ACK);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_2_Odd, false, 2, MsgDecodedEnum.ACK);
             statusMessageElement1.strReceivedExpData = "Tester sent ADT/2o data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send ADT/2o data packet, please adjust the coil!";
             statusMessageElements.Add(statusMessageElement1);

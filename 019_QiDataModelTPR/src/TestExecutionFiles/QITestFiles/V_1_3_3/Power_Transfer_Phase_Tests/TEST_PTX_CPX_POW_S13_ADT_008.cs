@@ -116,7 +116,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // A null phase means no Power Transfer Phase with ADT/4o traffic was found, and
                 // every later check is skipped.
                 QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, 
-                    Phase_Type.Pwr_Transfer, 0, 0,
+                    Phase_Type.Power_transfer_Phase, 0, 0,
                     MsgType.TPR_GENERAL_POWER_CONTRACT_ADT_4O);
                 if (phaseControl is null)
                 {
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // The phase is replaced by the one GetMaxPhaseMsgs picks, so all later
                     // searches in phaseControl use that phase's messages.
                     phaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, 
-                        Phase_Type.Pwr_Transfer,
+                        Phase_Type.Power_transfer_Phase,
                         MsgType.TPR_GENERAL_POWER_CONTRACT_ADT_4O);
                     test_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(test_1);

@@ -106,14 +106,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult Step4 = new QITestResult("" + testCase.TestDetailsfromSpecVersion._testID + " : " + testCase.TestDetailsfromSpecVersion._testName + " : Verify ADT/6e Response packets timing ", 4);
 
                 QIPhaseControl qiPC = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                    Phase_Type.PowerTransfer_Phase, 0, 0, MsgType.MSG_ADT_6el);
+                    Phase_Type.Power_transfer_Phase, 0, 0, MsgType.MSG_ADT_6el);
 
                 if (qiPC != null)
                 {
                     // The first lookup only proves that a matching phase exists. This one selects
                     // the phase instance with the most messages, and every later search runs on
                     // it.
-                    qiPC = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer_Phase, MsgType.MSG_ADT_6el);
+                    qiPC = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.MSG_ADT_6el);
                     Step1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Step1);
 
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 Step3 = new QITestResult("" + testCase.TestDetailsfromSpecVersion._testID + " : " + testCase.TestDetailsfromSpecVersion._testName + " : Verify Response of ADT/6e Packet", 3);
 
                                 QIMsg qiADT_6e_response = ObjComm.objhelper.GetQImessageResponse(qiPC.qIMsgs,
-                                lADT_6e[i], MsgDecodedEnum.Invalid_Packet);
+                                lADT_6e[i], MsgDecodedEnum.Invalid);
 
                                 if (qiADT_6e_response != null)
                                 {
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             foreach (var item in lADT_6e)
                             {
                                 var itemRes = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs,
-                                item, MsgDecodedEnum.Invalid_Packet);
+                                item, MsgDecodedEnum.Invalid);
                                 if (itemRes != null)
                                     lResponses.Add(itemRes);
                             }
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             List<StatusMessageElement> ls = new List<StatusMessageElement>();
 
 
-            StatusMessageElement sm = new StatusMessageElement(MsgType.MSG_POWER, false, 1);
+            StatusMessageElement sm = new StatusMessageElement(MsgType.Power, false, 1);
             sm.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sm.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             ls.Add(sm);

@@ -95,13 +95,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult Step4 = new QITestResult("" + testCase.TestDetailsfromSpecVersion._testID + " : " + testCase.TestDetailsfromSpecVersion._testName + " : Verify ADT/6o Response packets timing ", 4);
 
                 QIPhaseControl qiPC = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                    Phase_Type.PowerTransfer_Phase, 0, 0, MsgType.MSG_ADT_6eo);
+                    Phase_Type.Power_transfer_Phase, 0, 0, MsgType.MSG_ADT_6eo);
 
                 if (qiPC != null)
                 {
                     // Replaces the found phase with the instance holding the most messages. All
                     // later lookups use it.
-                    qiPC = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer_Phase, MsgType.MSG_ADT_6eo);
+                    qiPC = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.MSG_ADT_6eo);
                     Step1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Step1);
 
@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 Step3 = new QITestResult("" + testCase.TestDetailsfromSpecVersion._testID + " : " + testCase.TestDetailsfromSpecVersion._testName + " : Verify Response of ADT/6o Packet", 3);
 
                                 QIMsg qiADT_6o_response = ObjComm.objhelper.GetQImessageResponse(qiPC.qIMsgs,
-                                lADT_6o[i], MsgDecodedEnum.Invalid_Packet);
+                                lADT_6o[i], MsgDecodedEnum.Invalid);
 
                                 if (qiADT_6o_response != null)
                                 {
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             foreach (var item in lADT_6o)
                             {
                                 var itemRes = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs,
-                                item, MsgDecodedEnum.Invalid_Packet);
+                                item, MsgDecodedEnum.Invalid);
                                 if (itemRes != null)
                                     lResponses.Add(itemRes);
                             }
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             List<StatusMessageElement> ls = new List<StatusMessageElement>();
 
 
-            StatusMessageElement sm = new StatusMessageElement(MsgType.MSG_POWER, false, 1);
+            StatusMessageElement sm = new StatusMessageElement(MsgType.Power, false, 1);
             sm.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sm.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             ls.Add(sm);

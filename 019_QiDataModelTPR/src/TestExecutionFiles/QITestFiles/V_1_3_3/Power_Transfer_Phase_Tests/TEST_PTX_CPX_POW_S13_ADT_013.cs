@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.StartTestCase_V_1_3(
                     24,
                     coil,
-                    SectionID.Power_Transfer,
+                    SectionID.Power_Transfer_Phase,
                     true,
                     false);
 
@@ -104,12 +104,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Returns null when no Power Transfer phase containing ADT/7e was captured; that
                 // case is handled in the final else branch.
-                QIPhaseControl expectedphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0x0, MsgType.ADT_7e);
+                QIPhaseControl expectedphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0x0, MsgType.Auxiliary_Data_Transport_7_Even);
 
                 if (expectedphase != null)
                 {
                     //GI.IV 121321 - recheck the Power Transfer packet at the end of the phase
-                    expectedphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT_7e);
+                    expectedphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_7_Even);
 
                     PTX_ENTRY_101.UpdateTestResult(TestResult.Explicit_Pass);
                     qITest.AddTest(PTX_ENTRY_101);
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         {
                             // Looks for the first charger-to-device ADT/7e after the reference
                             // message index.
-                            QIMsg adt7eRP = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT_7e, MsgCategory.INTF_ChargerToDevice, 0, potRPPromise.iMsgInd);
+                            QIMsg adt7eRP = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_7_Even, MsgCategory.INTF_ChargerToDevice, 0, potRPPromise.iMsgInd);
                             if (adt7eRP != null)
                             {
                                 // Both bounds are exclusive. For a reference at 10.0 s, a packet
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             // Collected from the max-phase messages, so it covers the whole phase
                             // and not just the first segment.
-                            List<QIMsg> adt7elist = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expectedphase.qIMsgs, MsgType.ADT_7e);
+                            List<QIMsg> adt7elist = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expectedphase.qIMsgs, MsgType.Auxiliary_Data_Transport_7_Even);
                             
                             // Fewer than five packets makes the interval and response checks
                             // impossible, so the result is Inconclusive instead.
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> iFWstatusMsgElements = new List<StatusMessageElement>();
             StatusMessageElement establishcomm = new StatusMessageElement(MsgType.Comm, false, 1);
-            StatusMessageElement strcomdigdetact = new StatusMessageElement(MsgType.ADT_7e, false, 2);
+            StatusMessageElement strcomdigdetact = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_7_Even, false, 2);
 
             establishcomm.strReceivedExpData = "Tester establishes Communication with BSUT.";
             establishcomm.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";

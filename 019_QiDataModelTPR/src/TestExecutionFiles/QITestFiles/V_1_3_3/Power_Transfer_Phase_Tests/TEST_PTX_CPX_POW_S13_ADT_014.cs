@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.StartTestCase_V_1_3(
                     24,
                     coil,
-                    SectionID.Power_Transfer,
+                    SectionID.Power_Transfer_Phase,
                     true,
                     false);
 
@@ -93,12 +93,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Null here means no Power Transfer phase containing ADT/7o was seen, which fails
                 // phase entry.
-                QIPhaseControl expectedphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0x0, MsgType.ADT_7o);
+                QIPhaseControl expectedphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0x0, MsgType.Auxiliary_Data_Transport_7_Odd);
 
                 if (expectedphase != null)
                 {
                     //GI.IV 121321 - recheck the Power Transfer packet at the end of the phase
-                    expectedphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT_7o);
+                    expectedphase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_7_Odd);
 
                     PTX_ENTRY_101.UpdateTestResult(TestResult.Explicit_Pass);
                     qITest.AddTest(PTX_ENTRY_101);
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // window check fails outright.
                         if (potRPPromise != null)
                         {
-                            QIMsg adt7oRP = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.ADT_7o, MsgCategory.INTF_ChargerToDevice, 0, potRPPromise.iMsgInd);
+                            QIMsg adt7oRP = ObjComm.objhelper.GetQImessage(qIvalidationhelper.qIMsgs, true, MsgType.Auxiliary_Data_Transport_7_Odd, MsgCategory.INTF_ChargerToDevice, 0, potRPPromise.iMsgInd);
                             if (adt7oRP != null)
                             {
                                 // The window is exclusive on both ends: a reference at 20.0 s
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             // Five or more ADT/7o packets are needed; only the first five are
                             // examined for gaps and responses.
-                            List<QIMsg> adt7olist = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expectedphase.qIMsgs, MsgType.ADT_7o);
+                            List<QIMsg> adt7olist = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expectedphase.qIMsgs, MsgType.Auxiliary_Data_Transport_7_Odd);
                             
                             if (adt7olist.Count >= 5)
                             {
@@ -242,7 +242,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> iFWstatusMsgElements = new List<StatusMessageElement>();
             StatusMessageElement establishcomm = new StatusMessageElement(MsgType.Comm, false, 1);
-            StatusMessageElement strcomdigdetact = new StatusMessageElement(MsgType.ADT_7o, false, 2);
+            StatusMessageElement strcomdigdetact = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_7_Odd, false, 2);
 
             establishcomm.strReceivedExpData = "Tester establishes Communication with BSUT.";
             establishcomm.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";

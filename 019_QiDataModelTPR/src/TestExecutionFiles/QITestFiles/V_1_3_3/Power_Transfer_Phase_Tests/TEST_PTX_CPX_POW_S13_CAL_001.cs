@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.StartTestCase_V_1_3(
                     25,                 //Test Case ID
                     CoilType.TypeA17,       //Coil Ensemble
-                    SectionID.Power_Transfer, //Section ID
+                    SectionID.Power_Transfer_Phase, //Section ID
                     true,
                     true
                     );
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult PTX_CAL_001_RPpackets = null;
 
                 // Phase entry is keyed on an RP message appearing in Power Transfer.
-                QIPhaseControl expectedphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0x0, MsgType.RP);
+                QIPhaseControl expectedphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0x0, MsgType._24_bit_Received_Power);
 
                 if (expectedphase != null)
                 {
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     List<QIMsg> RP0List = new List<QIMsg>();
 
-                    List<QIMsg> rplist = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expectedphase.qIMsgs, MsgType.RP);
+                    List<QIMsg> rplist = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(expectedphase.qIMsgs, MsgType._24_bit_Received_Power);
                     foreach (var rp in rplist)
                     {
                         // The decoded element is used without a null check; an RP without this
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> iFWstatusMsgElements = new List<StatusMessageElement>();
             StatusMessageElement establishcomm = new StatusMessageElement(MsgType.Comm, false, 1);
-            StatusMessageElement strcomdigdetact = new StatusMessageElement(MsgType.RP, false, 2, MsgDecodedEnum.AdPingMode_U8Val, 0);
+            StatusMessageElement strcomdigdetact = new StatusMessageElement(MsgType._24_bit_Received_Power, false, 2, MsgDecodedEnum.AdPingMode_U8Val, 0);
 
             establishcomm.strReceivedExpData = "Tester establishes Communication with BSUT.";
             establishcomm.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";

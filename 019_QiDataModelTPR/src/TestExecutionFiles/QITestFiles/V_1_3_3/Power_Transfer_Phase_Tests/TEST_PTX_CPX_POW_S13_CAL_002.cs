@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Looks for a power transfer phase with the arguments 0 and 1; null sends grading
                 // to the Incomplete branch.
-                QIPhaseControl iQIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 1, MsgType.NA);
+                QIPhaseControl iQIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 1, MsgType.NA);
 
                 if (iQIPhaseControl != null)
                 {
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (iQIMsgElement.DecodedVal == (double)0)
                         {
                             iQITestResult_4_1_1.UpdateTestResult(TestResult.FAIL);
-                            iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
+                            iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(iQITestResult_4_1_1, iQIMsg.GlobalPktIndex, iQIMsg.dStartTime, iQIMsg.dStopTime);
                             qITest.AddTest(iQITestResult_4_1_1, true);
                             ListRP_0.Add(iQIMsg);
@@ -133,12 +133,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (iQIMsgResponse != null && (iQIMsgResponse.msgType == MsgType.CEP_Negotiation || iQIMsgResponse.msgType == MsgType.CE_PowerControl || iQIMsgResponse.msgType == MsgType.ConfigurationComplete || iQIMsgResponse.msgType == MsgType.CR_EndCCPowerTransfer))
                             {
                                 iQITestResult_5_1_1.UpdateTestResult(TestResult.PASS);
-                                iQITestResult_5_1_1.UpdateTestDesc("Response received for RP/0 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms) + " is " + iQIMsgResponse.msgType, -1);
+                                iQITestResult_5_1_1.UpdateTestDesc("Response received for RP/0 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI) + " is " + iQIMsgResponse.msgType, -1);
                             }
                             else
                             {
                                 iQITestResult_5_1_1.UpdateTestResult(TestResult.FAIL);
-                                iQITestResult_5_1_1.UpdateTestDesc("No response received for RP/0 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
+                                iQITestResult_5_1_1.UpdateTestDesc("No response received for RP/0 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI), -1);
                             }
                             // Timing is linked only when a reply exists, because the failure case
                             // has no packet to point at.

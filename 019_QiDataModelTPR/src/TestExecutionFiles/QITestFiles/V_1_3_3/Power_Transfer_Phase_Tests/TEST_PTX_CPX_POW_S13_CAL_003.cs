@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (iQIMsgElement.DecodedVal == (double)2)
                         {
                             iQITestResult_4_1_1.UpdateTestResult(TestResult.FAIL);
-                            iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
+                            iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI), -1);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(iQITestResult_4_1_1, iQIMsg.GlobalPktIndex, iQIMsg.dStartTime, iQIMsg.dStopTime);
                             qITest.AddTest(iQITestResult_4_1_1, true);
                             ListRP_2.Add(iQIMsg);
@@ -115,12 +115,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (iQIMsgResponse != null && (iQIMsgResponse.msgType == MsgType.CEP_Negotiation || iQIMsgResponse.msgType == MsgType.CE_PowerControl || iQIMsgResponse.msgType == MsgType.ConfigurationComplete || iQIMsgResponse.msgType == MsgType.CR_EndCCPowerTransfer))
                             {
                                 iQITestResult_5_1_1.UpdateTestResult(TestResult.PASS);
-                                iQITestResult_5_1_1.UpdateTestDesc("Response received for RP/2 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms) + " is " + iQIMsgResponse.msgType, -1);
+                                iQITestResult_5_1_1.UpdateTestDesc("Response received for RP/2 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI) + " is " + iQIMsgResponse.msgType, -1);
                             }
                             else
                             {
                                 iQITestResult_5_1_1.UpdateTestResult(TestResult.FAIL);
-                                iQITestResult_5_1_1.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
+                                iQITestResult_5_1_1.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI), -1);
                             }
                             if(iQIMsgResponse != null)
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(iQITestResult_5_1_1, iQIMsgResponse.GlobalPktIndex, iQIMsgResponse.dStartTime, iQIMsgResponse.dStopTime);
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (iQIMsgElement.DecodedVal == (double)1)
                         {
                             iQITestResult_4_1_1.UpdateTestResult(TestResult.INCOMPLETE);
-                            iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
+                            iQITestResult_4_1_1.UpdateTestDesc("Tester sent RP packet with mode " + iQIMsgElement.DecodedVal + " at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI), -1);
                             qITest.AddTest(iQITestResult_4_1_1, true);
                             break;
                         }

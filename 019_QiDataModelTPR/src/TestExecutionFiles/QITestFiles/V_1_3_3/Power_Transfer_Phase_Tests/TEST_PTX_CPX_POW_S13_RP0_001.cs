@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult iQITestResult_4_1_1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/0 packets", QITestLevel.SubTest1);
                 QITestResult iQITestResult_4_1_2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Responses RP/0 packets", QITestLevel.SubTest2);
                 // Uses 0 and 16 as phase arguments here, where CAL_002 uses 0 and 1.
-                QIPhaseControl iQIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 16, MsgType.NA);
+                QIPhaseControl iQIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 16, MsgType.NA);
 
                 if (iQIPhaseControl != null)
                 {
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else if (iQIMsg_Response.msgType == MsgType.CR_EndCCPowerTransfer)
                                     iQITestResult_4_1_2.UpdateTestResult(TestResult.PASS);
 
-                                iQITestResult_4_1_2.UpdateTestDesc("Response observed for RP packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms) + " is " + iQIMsg_Response.msgType, -1);
+                                iQITestResult_4_1_2.UpdateTestDesc("Response observed for RP packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI) + " is " + iQIMsg_Response.msgType, -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(iQITestResult_4_1_2, iQIMsg_Response.GlobalPktIndex, iQIMsg_Response.dStartTime, iQIMsg_Response.dStopTime);
                             }
                             else
@@ -142,7 +142,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // A missing reply is Incomplete here, while the CAL cases mark it
                                 // Failed.
                                 iQITestResult_4_1_2.UpdateTestResult(TestResult.INCOMPLETE);
-                                iQITestResult_4_1_2.UpdateTestDesc("No response observed for RP packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.ms), -1);
+                                iQITestResult_4_1_2.UpdateTestDesc("No response observed for RP packet at " + StaticHelpers.FormatTime(iQIMsg.dStartTime, Units.MILLI), -1);
                             }
                             qITest.AddTest(iQITestResult_4_1_2, true);
                         }

@@ -24,7 +24,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // Unlike the RP/2 test, this run checks RP/1 packets inside the Calibration phase
                 // even though the result text names Power Transfer.
-                ObjComm.StartTestCase_V_1_3(29, CoilType.AA, SectionID.Power_Transfer, true, true, null, false, -1, true, 0, false, false);
+                ObjComm.StartTestCase_V_1_3(29, CoilType.AA, SectionID.Power_Transfer_Phase, true, true, null, false, -1, true, 0, false, false);
                 ObjComm.Pol_UserInteractions(TestAction.ResetBSult, CoilType.TPR_1A, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.StartTest, CoilType.AA, true, true, false);
                 // Blocks until both status packets in AddStatusMsgs are seen or the two-minute
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITest3 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Responses of RP/1 packets", (int)TreeLevel.Level_3);
                 // Asks for a non-first Calibration occurrence with argument 4; a null result means
                 // no such phase was captured.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, First_Occ: false, 4, MsgType.None);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, First_Occ: false, 4, MsgType.NONE);
 
                 if (qIPhase != null)
                 {
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         foreach (QIMsg msg in msgs)
                         {
-                            QIMsg respMsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msg, MsgDecodedEnum.MsgType);
+                            QIMsg respMsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msg, MsgDecodedEnum.Type);
                             // A new Level_3 entry per packet gives each RP/1 packet its own row;
                             // reusing one object would show only the last response.
                             qITest3 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Responses of RP/1 packets", (int)TreeLevel.Level_3);
@@ -117,18 +117,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // ACK and unknown both pass; any response type outside these four
                                 // leaves the result unset but still records the description.
-                                if (respMsg.msgType == MsgType.ACK || respMsg.msgType == MsgType.unknown)
+                                if (respMsg.msgType == MsgType.ACK || respMsg.msgType == MsgType.Unknown)
                                     qITest3.UpdateTestResult(TestResult.PASS);
                                 else if (respMsg.msgType == MsgType.NAK || respMsg.msgType == MsgType.unspecified_Error)
                                     qITest3.UpdateTestResult(TestResult.FAIL);
 
-                                qITest3.UpdateTestDesc($"Response observed for RP/1 packet at {StaticHelpers.FormatTime(msg.dStartTime, Units.s)} is {respMsg.msgType.ToString()}", -1);
+                                qITest3.UpdateTestDesc($"Response observed for RP/1 packet at {StaticHelpers.FormatTime(msg.dStartTime, Units.SECONDS)} is {respMsg.msgType.ToString()}", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, respMsg.GlobalPktIndex, respMsg.dStartTime, respMsg.dStopTime);
                             }
                             else
                             {
                                 qITest3.UpdateTestResult(TestResult.NotTested);
-                                qITest3.UpdateTestDesc($"No response observed for RP/1 packet at {StaticHelpers.FormatTime(msg.dStartTime, Units.s)}", -1);
+                                qITest3.UpdateTestDesc($"No response observed for RP/1 packet at {StaticHelpers.FormatTime(msg.dStartTime, Units.SECONDS)}", -1);
                             }
                             qITest.AddTest(qITest3, true);
                         }
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> lst = new List<StatusMessageElement>
             {
-                new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.MsgType, null){strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"},
+                new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Type, null){strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"},
                 new StatusMessageElement(MsgType.PropRP, false, 2, MsgDecodedEnum.ReceivedPowerModes, 1) {strReceivedExpData = "Tester sent RP/1 data packet.", strNotreceivedExpData = "Tester yet to send RP/1 data packet, please adjust the coil!"},
             };
             // Second argument is the number of elements that must be seen, here both the control

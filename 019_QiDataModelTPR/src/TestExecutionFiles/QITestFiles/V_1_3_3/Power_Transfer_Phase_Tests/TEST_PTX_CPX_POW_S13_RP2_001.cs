@@ -18,7 +18,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             ObjComm.Start_Service(testCase.TestId, null, false, 223);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.StartTestCase_V_1_3(30, CoilType.AA, SectionID.Power_Transfer, true, true, null, false, -1, true, 0, false, false);
+                ObjComm.StartTestCase_V_1_3(30, CoilType.AA, SectionID.Power_Transfer_Phase, true, true, null, false, -1, true, 0, false, false);
                 ObjComm.Pol_UserInteractions(TestAction.ResetBSult, CoilType.TPR_1A, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.StartTest, CoilType.AA, true, true, false);
                 // Waits 180 directly rather than a named delay constant; the unit follows
@@ -55,7 +55,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITest3 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Response of RP/2 packets", (int)TreeLevel.Level_3);
                 // Requires a Calibration phase holding at least one PropRP packet with
                 // received-power mode 2; otherwise the whole test is NotTested.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, MsgType.PropRP, 2,MsgDecodedEnum.ReceivedPowerModes ,false);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.PropRP, 2,MsgDecodedEnum.ReceivedPowerModes ,false);
                 if (qIPhase != null)
                 {
                     qITest1.UpdateTestResult(TestResult.PASS);
@@ -90,17 +90,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest3 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Response of RP/2 packets", (int)TreeLevel.Level_3);
                         foreach (QIMsg msg in msgs)
                         {
-                            QIMsg respMsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msg, MsgDecodedEnum.MsgType);
+                            QIMsg respMsg = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msg, MsgDecodedEnum.Type);
                             // Packets with no response add nothing, so if none respond the entry
                             // keeps no result.
                             if (respMsg != null)
                             {
-                                if (respMsg.msgType == MsgType.ACK || respMsg.msgType == MsgType.unknown)
+                                if (respMsg.msgType == MsgType.ACK || respMsg.msgType == MsgType.Unknown)
                                     qITest3.UpdateTestResult(TestResult.PASS);
                                 else if (respMsg.msgType == MsgType.NAK || respMsg.msgType == MsgType.unspecified_Error)
                                     qITest3.UpdateTestResult(TestResult.FAIL);
 
-                                qITest3.UpdateTestDesc($"Response observed for RP/2 packet at {StaticHelpers.FormatTime(msg.dStartTime, Units.s)} is {respMsg.msgType.ToString()}", -1);
+                                qITest3.UpdateTestDesc($"Response observed for RP/2 packet at {StaticHelpers.FormatTime(msg.dStartTime, Units.SECONDS)} is {respMsg.msgType.ToString()}", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, respMsg.GlobalPktIndex, respMsg.dStartTime, respMsg.dStopTime);
                             }
                         }
@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> lst = new List<StatusMessageElement>
             {
-                new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.MsgType, null){strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"},
+                new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Type, null){strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"},
                 new StatusMessageElement(MsgType.PropRP, false, 2, MsgDecodedEnum.ReceivedPowerModes, 2) {strReceivedExpData = "Tester sent RP/2 data packet.", strNotreceivedExpData = "Tester yet to send RP/2 data packet, please adjust the coil!"},
             };
             StatusMessage sMsg = new StatusMessage(lst, 2);

@@ -29,7 +29,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 CoilType coilap = CoilType.AA;
                 // customData is passed here, and the eleventh argument is true, unlike the RP/1
                 // and RP/2 tests.
-                ObjComm.StartTestCase_V_1_3(31, coilap, SectionID.Power_Transfer, false, true, customData, false, -1, true, 0, true, false);
+                ObjComm.StartTestCase_V_1_3(31, coilap, SectionID.Power_Transfer_Phase, false, true, customData, false, -1, true, 0, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.ResetBSult, CoilType.TPR_1A, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.StartTest, coilap, true, true, false);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -64,12 +64,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITest3 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify Response of RP/3 packets", (int)TreeLevel.Level_3);
                 // Needs a Power Transfer phase holding at least one RP/3 packet before the packet
                 // checks below run.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.PropRP, 3, MsgDecodedEnum.ReceivedPowerModes, false);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.PropRP, 3, MsgDecodedEnum.ReceivedPowerModes, false);
                 if (qIPhase != null)
                 {
                     // Switches to the Power Transfer occurrence with the most PropRP packets; all
                     // later counts use that occurrence.
-                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.PropRP);
+                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.PropRP);
                     qITest1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITest1, true);
                     // Adds one Level_2 row per adjacent packet pair, checking an RP/0 followed by
@@ -92,17 +92,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         {
                             // Responses are searched only within the selected phase, unlike the
                             // RP/1 and RP/2 tests, which search all captured messages.
-                            QIMsg respMsg = ObjComm.objhelper.GetQImessageResponse(qIPhase.qIMsgs, similarMsgs[j - 1], MsgDecodedEnum.MsgType);
+                            QIMsg respMsg = ObjComm.objhelper.GetQImessageResponse(qIPhase.qIMsgs, similarMsgs[j - 1], MsgDecodedEnum.Type);
                             if (respMsg != null)
                             {
                                 // Any response other than ACK or unknown fails, which is stricter
                                 // than the RP/1 and RP/2 checks.
-                                if (respMsg?.msgType == MsgType.ACK || respMsg?.msgType == MsgType.unknown)
+                                if (respMsg?.msgType == MsgType.ACK || respMsg?.msgType == MsgType.Unknown)
                                     qITest3.UpdateTestResult(TestResult.PASS);
                                 else
                                     qITest3.UpdateTestResult(TestResult.FAIL);
 
-                                qITest3.UpdateTestDesc($"Response observed for RP/3 packet at {StaticHelpers.FormatTime(respMsg.dStartTime, Units.s)} is {respMsg.msgType.ToString()}", -1);
+                                qITest3.UpdateTestDesc($"Response observed for RP/3 packet at {StaticHelpers.FormatTime(respMsg.dStartTime, Units.SECONDS)} is {respMsg.msgType.ToString()}", -1);
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest3, respMsg.GlobalPktIndex, respMsg.dStartTime, respMsg.dStopTime);
                             }
                             else
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // qITest3 is one shared entry, so within the five checks the last
                                 // one processed, the oldest, decides the recorded result.
                                 qITest3.UpdateTestResult(TestResult.NotTested);
-                                qITest3.UpdateTestDesc($"BSUT failed to send response for RP/3 packet at {StaticHelpers.FormatTime(similarMsgs[j - 1].dStartTime, Units.s)}", -1);
+                                qITest3.UpdateTestDesc($"BSUT failed to send response for RP/3 packet at {StaticHelpers.FormatTime(similarMsgs[j - 1].dStartTime, Units.SECONDS)}", -1);
                             }
                         }
                     }
@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (decodedValue2?.DecodedVal == Second_Mode)
                     {
                         testobj.UpdateTestResult(TestResult.PASS);
-                        testobj.UpdateTestDesc($"Tester sent RP/{Second_Mode} at {StaticHelpers.FormatTime(msgs[i + 1].dStartTime, Units.s)}", -1);
+                        testobj.UpdateTestDesc($"Tester sent RP/{Second_Mode} at {StaticHelpers.FormatTime(msgs[i + 1].dStartTime, Units.SECONDS)}", -1);
                         // The index comes from the first packet while the times come from the
                         // second, so the row spans the mode change.
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testobj, msgs[i].GlobalPktIndex, msgs[i + 1].dStartTime, msgs[i + 1].dStopTime);
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> lst = new List<StatusMessageElement>
             {
-                new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.MsgType, null){strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"},
+                new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Type, null){strReceivedExpData = "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"},
                 new StatusMessageElement(MsgType.PropRP, false, 2, MsgDecodedEnum.ReceivedPowerModes, 3) {strReceivedExpData = "Tester sent RP/3 data packet.", strNotreceivedExpData = "Tester yet to send RP/3 data packet, please adjust the coil!"},
             };
             // Both the control error and an RP/3 packet must be seen before capture stops.

@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // limit passes; whatever was captured is stored for validation either way.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added, so ValidateTest reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
                 #endregion
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -90,12 +90,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // First confirms that some power transfer phase holds at least one RP packet
                 // decoded as mode 6; without that none of the later checks run.
                 QIPhaseControl _QIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg
-                    (qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, MsgType.HI_RESOLUTION_RECEIVED_POWER_PACKET_RPP, 6, MsgDecodedEnum.HI_DONE_POWER_TRANSFER, false);
+                    (qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.HI_RESOLUTION_RECEIVED_POWER_PACKET_RPP, 6, MsgDecodedEnum.HI_DONE_POWER_TRANSFER, false);
                 if (_QIPhase != null)
                 {
                     // Validation then uses the power transfer phase chosen by GetMaxPhaseMsgs,
                     // which need not be the same phase found just above.
-                    _QIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer_Phase, MsgType.HI_RESOLUTION_RECEIVED_POWER_PACKET_RPP);
+                    _QIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.HI_RESOLUTION_RECEIVED_POWER_PACKET_RPP);
                     qiResult.UpdateTestResult(TestResult.Passed_PA);
                     qITest.AddTest(qiResult);
                     // Records one sub-result for each step along the RP list, expecting a mode 0

@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             // The time is multiplied by 1000 and recorded with the milli prefix,
                             // so 0.005 s is stored as 5 ms. The Tx_control_response stop time is
                             // the measurement's position key.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MJRPX_T_16, Tx_control_response.dStopTime.ToString(), responsetime * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MJRPX_T_16, Tx_control_response.dStopTime.ToString(), responsetime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                         }
                         else
                         {
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(_testResult2, Tx_control_response.GlobalPktIndex, Tx_control_response.dStartTime, Tx_control_response.dStopTime); ;
 
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MJRPX_T_16, Tx_control_response.dStopTime.ToString(), responsetime * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MJRPX_T_16, Tx_control_response.dStopTime.ToString(), responsetime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                         }
                         else
                         {
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(_testResult2, Tx_control_response.GlobalPktIndex, Tx_control_response.dStartTime, Tx_control_response.dStopTime); ;
 
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MJRPX_T_16, Tx_control_response.dStopTime.ToString(), responsetime * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MJRPX_T_16, Tx_control_response.dStopTime.ToString(), responsetime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                         }
                         else
                         {
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(_testResult2, Tx_control_response.GlobalPktIndex, Tx_control_response.dStartTime, Tx_control_response.dStopTime); ;
 
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MJRPX_T_16, Tx_control_response.dStopTime.ToString(), responsetime * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MJRPX_T_16, Tx_control_response.dStopTime.ToString(), responsetime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                         }
                         else
                         {
@@ -335,7 +335,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             List<StatusMessageElement> testCaseMessage = new List<StatusMessageElement>
             {
 
-                new StatusMessageElement(MsgType.SignalStrength, false, 1, MsgDecodedEnum.Signalstrength, null)
+                new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.Signalstrength, null)
                 {
                     strReceivedExpData = "Tester establishes Communication with BSUT.",
                     strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!"

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only one helper is added per run; ValidateTest reads just index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
             }
 
 
@@ -106,10 +106,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // This check only establishes that some power transfer phase holds an ADT/2e.
                 // GetMaxPhaseMsgs then picks the phase actually used, so the two lookups can refer
                 // to different phase instances.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.ADT_0x2e);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.ADT_0x2e);
                 if (qIPhase != null)
                 {
-                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT_0x2e);
+                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.ADT_0x2e);
                     subTestResult1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(subTestResult1);
 
@@ -117,13 +117,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (adt2e != null)
                     {
                         subTestResult2.UpdateTestResult(TestResult.PASS);
-                        subTestResult2.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(adt2e.dStartTime, Units.ms));
+                        subTestResult2.UpdateTestDesc("Tester sent ADT/2e packet at " + StaticHelpers.FormatTime(adt2e.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult2, adt2e.GlobalPktIndex, adt2e.dStartTime, adt2e.dStopTime);
                         qITest.AddTest(subTestResult2);
 
                         // ACK_4 stands for RP/0 in the descriptions. Order matters, because the
                         // last element is the packet whose response is timed.
-                        List<MsgType> RP_CE_ADT = new List<MsgType> { MsgType.ACK_4, MsgType.CE, MsgType.ADT_0x2e };
+                        List<MsgType> RP_CE_ADT = new List<MsgType> { MsgType.ACK_4, MsgType.Control_Error, MsgType.ADT_0x2e };
                         List<int> missingindex;
 
                         // Each pass looks for the i-th occurrence of the sequence, so five passes
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (!(missingindex.Count > 1))
                                 {
                                     subTestResult3.UpdateTestResult(TestResult.PASS);
-                                    subTestResult3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/2e at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.ms));
+                                    subTestResult3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/2e at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult3, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                 }
                                 else
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     else
                                         subTestResult4.UpdateTestResult(TestResult.FAIL);
 
-                                    subTestResult4.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(Tresponse_time, Units.ms) + " at " + StaticHelpers.FormatTime(ceresponse.dStartTime, Units.ms));
+                                    subTestResult4.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(Tresponse_time, Units.MILLI) + " at " + StaticHelpers.FormatTime(ceresponse.dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult4, ceresponse.GlobalPktIndex, ceresponse.dStartTime, ceresponse.dStopTime);
 
                                     // Times are in seconds, hence the ×1000 for the ms
@@ -183,7 +183,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     subTestResult4.UpdateTestResult(TestResult.FAIL);
-                                    subTestResult4.UpdateTestDesc("No Response is observed for ADT/2e packet at " + StaticHelpers.FormatTime(lastqimsg.dStartTime, Units.ms));
+                                    subTestResult4.UpdateTestDesc("No Response is observed for ADT/2e packet at " + StaticHelpers.FormatTime(lastqimsg.dStartTime, Units.MILLI));
                                 }
                             }
                             else
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusMessageElement = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement0 = new StatusMessageElement(MsgType.CE, false, 1);
+            StatusMessageElement statusMessageElement0 = new StatusMessageElement(MsgType.Control_Error, false, 1);
             statusMessageElement0.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement0.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMessageElement.Add(statusMessageElement0);

@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // delay parameter runs out.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
             }
 
 
@@ -94,12 +94,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult subTestResult4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_Response of ADT/2o packet", 4);
                 QITestResult subTestResult5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ADT/2o response packets timing", 5);
 
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, MsgType.ADT_0x2o);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.ADT_0x2o);
                 if (qIPhase != null)
                 {
                     // The phase is reselected here, so the instance checked above may not be the
                     // one whose messages are inspected.
-                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.ADT_0x2o);
+                    qIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.ADT_0x2o);
                     subTestResult1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(subTestResult1);
 
@@ -107,13 +107,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (adt2o != null)
                     {
                         subTestResult2.UpdateTestResult(TestResult.PASS);
-                        subTestResult2.UpdateTestDesc("Tester sent ADT/2o packet at " + StaticHelpers.FormatTime(adt2o.dStartTime, Units.ms));
+                        subTestResult2.UpdateTestDesc("Tester sent ADT/2o packet at " + StaticHelpers.FormatTime(adt2o.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult2, adt2o.GlobalPktIndex, adt2o.dStartTime, adt2o.dStopTime);
                         qITest.AddTest(subTestResult2);
 
                         // The ACK_4 entry is reported as RP/0. The response to the final element,
                         // ADT/2o, is what gets timed.
-                        List<MsgType> RP_CE_ADT = new List<MsgType> { MsgType.ACK_4, MsgType.CE, MsgType.ADT_0x2o };
+                        List<MsgType> RP_CE_ADT = new List<MsgType> { MsgType.ACK_4, MsgType.Control_Error, MsgType.ADT_0x2o };
                         List<int> missingindex;
 
                         // Five occurrences are searched by index i. Each pass adds its own
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (!(missingindex.Count > 1))
                                 {
                                     subTestResult3.UpdateTestResult(TestResult.PASS);
-                                    subTestResult3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/2o at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.ms));
+                                    subTestResult3.UpdateTestDesc("Tester sent the sequence of packets i.e, RP/0 CE ADT/2o at " + StaticHelpers.FormatTime(qIMsgs.First().dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult3, qIMsgs.First().GlobalPktIndex, qIMsgs.First().dStartTime, qIMsgs.First().dStopTime);
                                 }
                                 else
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     else
                                         subTestResult4.UpdateTestResult(TestResult.FAIL);
 
-                                    subTestResult4.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(Tresponse_time, Units.ms) + " at " + StaticHelpers.FormatTime(ceresponse.dStartTime, Units.ms));
+                                    subTestResult4.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(Tresponse_time, Units.MILLI) + " at " + StaticHelpers.FormatTime(ceresponse.dStartTime, Units.MILLI));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult4, ceresponse.GlobalPktIndex, ceresponse.dStartTime, ceresponse.dStopTime);
 
                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Response_Time, (lastqimsg != null) ? lastqimsg.dStartTime.ToString() : null, Tresponse_time * 1000, Measurement_Unit.ms, Measurement_Unit_Prefix.m));
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     subTestResult4.UpdateTestResult(TestResult.FAIL);
-                                    subTestResult4.UpdateTestDesc("No Response is observed for ADT/2o packet at " + StaticHelpers.FormatTime(lastqimsg.dStartTime, Units.ms));
+                                    subTestResult4.UpdateTestDesc("No Response is observed for ADT/2o packet at " + StaticHelpers.FormatTime(lastqimsg.dStartTime, Units.MILLI));
                                 }
                             }
                             else
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstStatusMessageElement = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement0 = new StatusMessageElement(MsgType.CE, false, 1);
+            StatusMessageElement statusMessageElement0 = new StatusMessageElement(MsgType.Control_Error, false, 1);
             statusMessageElement0.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement0.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStatusMessageElement.Add(statusMessageElement0);

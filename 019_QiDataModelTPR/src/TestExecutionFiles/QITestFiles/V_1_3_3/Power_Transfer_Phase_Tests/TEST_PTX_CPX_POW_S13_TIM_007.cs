@@ -100,13 +100,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Index -1 is passed through unchanged; the phase found here is only used as a
                     // presence check, and the rest of the checks read the phase from
                     // GetMaxPhaseMsgs.
-                    var m_Package = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, MsgType.ADT3e, -1, MsgDecodedEnum.Fully_Decoded);
+                    var m_Package = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Even, -1, MsgDecodedEnum.Fully_Decoded);
 
                     if (m_Package != null)
                     {
                         //verify these packets max conditions
 
-                        var m_MaxPackage = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.POWER_TRANSFER, MsgType.ADT3e);
+                        var m_MaxPackage = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Auxiliary_Data_Transport_3_Even);
 
                         //capture QITest1_Ref test result
                         m_QITest1_Ref.UpdateTestResult(TestResult.PASS);
@@ -114,21 +114,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         // Looks for the first ADT/3e in the chosen phase; if there is none, only
                         // sub-result 2 is recorded as failed and the later checks are skipped.
-                        var m_AdtPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(m_MaxPackage, MsgType.ADT3e, 1);
+                        var m_AdtPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(m_MaxPackage, MsgType.Auxiliary_Data_Transport_3_Even, 1);
 
                         if (m_AdtPacket != null)
                         {
                             //capture QITest2_Ref test result
                             m_QITest2_Ref.UpdateTestResult(TestResult.PASS);
-                            m_QITest2_Ref.UpdateTestDesc($"Tester sent ADT/3e packet at {StaticHelpers.FormatTime(m_AdtPacket.dStartTime, Units.seconds)}");
+                            m_QITest2_Ref.UpdateTestDesc($"Tester sent ADT/3e packet at {StaticHelpers.FormatTime(m_AdtPacket.dStartTime, Units.SECONDS)}");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(m_QITest2_Ref, m_AdtPacket.GlobalPktIndex, m_AdtPacket.dStartTime, m_AdtPacket.dStopTime);
                             qITest.AddTest(m_QITest2_Ref, true);
 
                             var mfirstPart = new List<MsgType>
                             {
                                 MsgType.RP0,
-                                MsgType.CE,
-                                MsgType.ADT3e
+                                MsgType.Control_Error,
+                                MsgType.Auxiliary_Data_Transport_3_Even
                             };
 
                             ///Enter in Power Transfer Phase
@@ -162,7 +162,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     {
                                         //capture QITest3_Ref test result
                                         m_QITest3_Ref.UpdateTestResult(TestResult.PASS);
-                                        m_QITest3_Ref.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/3e at {StaticHelpers.FormatTime(newRetltList1.First().dStartTime, Units.seconds)}");
+                                        m_QITest3_Ref.UpdateTestDesc($"Tester sent the sequence of packets i.e, RP/0 CE ADT/3e at {StaticHelpers.FormatTime(newRetltList1.First().dStartTime, Units.SECONDS)}");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(m_QITest3_Ref, newRetltList1.First().GlobalPktIndex, newRetltList1.First().dStartTime, newRetltList1.First().dStopTime);
                                     }
 
@@ -186,17 +186,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         else
                                             m_QITest4_Ref.UpdateTestResult(TestResult.FAIL);
 
-                                        m_QITest4_Ref.UpdateTestDesc($"Measured Tresponse is {StaticHelpers.FormatTime(tResponse, Units.seconds)} at {StaticHelpers.FormatTime(packetsThatResponse.dStartTime, Units.seconds)}");
+                                        m_QITest4_Ref.UpdateTestDesc($"Measured Tresponse is {StaticHelpers.FormatTime(tResponse, Units.SECONDS)} at {StaticHelpers.FormatTime(packetsThatResponse.dStartTime, Units.SECONDS)}");
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(m_QITest4_Ref, packetsThatResponse.GlobalPktIndex, packetsThatResponse.dStartTime, packetsThatResponse.dStopTime);
 
                                         // The measurement is keyed by the start time of the ADT/3e
                                         // packet, not of the reply.
-                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Tresponse, sucsessGetCC?.dStartTime.ToString(), (tResponse * 1000), Measurement_Unit.Seconds, Measurement_Unit_Prefix.MilliSecond));
+                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_response, sucsessGetCC?.dStartTime.ToString(), (tResponse * 1000), Measurement_Unit.Second, Measurement_Unit_Prefix.MilliSecond));
                                     }
                                     else
                                     {
                                         m_QITest4_Ref.UpdateTestResult(TestResult.FAIL);
-                                        m_QITest4_Ref.UpdateTestDesc($"No Response is observed for ADT/3e packet at {StaticHelpers.FormatTime(sucsessGetCC.dStartTime, Units.seconds)}");
+                                        m_QITest4_Ref.UpdateTestDesc($"No Response is observed for ADT/3e packet at {StaticHelpers.FormatTime(sucsessGetCC.dStartTime, Units.SECONDS)}");
                                     }
 
 
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             }
 
                             //capture QITest5_Ref test result
-                            var packets_For_Timing = m_MaxPackage.qIMsgs.FindAll(x => x.msgType == MsgType.ADT3e);
+                            var packets_For_Timing = m_MaxPackage.qIMsgs.FindAll(x => x.msgType == MsgType.Auxiliary_Data_Transport_3_Even);
 
                             // Holds only the packets that got a reply, so an unanswered ADT/3e
                             // shifts the later ones forward in this list.
@@ -300,13 +300,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             var messagelist = new List<StatusMessageElement>();
 
-            StatusMessageElement message1 = new StatusMessageElement(MsgType.CE, false, 1);
+            StatusMessageElement message1 = new StatusMessageElement(MsgType.Control_Error, false, 1);
 
             message1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             message1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             messagelist.Add(message1);
 
-            StatusMessageElement message2 = new StatusMessageElement(MsgType.ADT3e, false, 2);
+            StatusMessageElement message2 = new StatusMessageElement(MsgType.Auxiliary_Data_Transport_3_Even, false, 2);
             message2.strReceivedExpData = "Tester sent ADT/3e data packet.";
             message2.strNotreceivedExpData = "Tester yet to send ADT/3e data packet, please adjust the coil!";
             messagelist.Add(message2);

@@ -157,7 +157,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     pkts_Response.UpdateTestDesc("Measured Tresponse is " + StaticHelpers.FormatTime(dt) + " at " + StaticHelpers.FormatTime(Resp.dStartTime));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(pkts_Response, Resp.GlobalPktIndex, Resp.dStartTime, Resp.dStopTime);
 
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Tr_PTx_MeasuredTime, ExpMsg?.dStartTime.ToString(), dt * 1000, Measurement_Unit.seconds, Measurement_Unit_Prefix.milli));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Tr_PTx_MeasuredTime, ExpMsg?.dStartTime.ToString(), dt * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                                 }
                                 else
                                 {

@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 var qITestCase5 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify ADT/5o response packets timing", 5);
 
                 // Checking for PowerTransferPhase
-                var testphase = Phase_Type.PowerTransfer;
+                var testphase = Phase_Type.Power_transfer_Phase;
                 var testMsg = MsgType.xB1_AuthDevO1DesiredResponse;
                 // A null result means no power transfer phase carried this packet, and only
                 // sub-test 1 is reported then.

@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // delay ends, so a capture can still be stored when the BSUT never responds.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added, and ValidateTest reads index 0 alone.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, eCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, eCoilType));
             }
             
             ObjComm.Stop_Service(this.testCase.TestId, null, false);
@@ -84,10 +84,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // This only tests that some power transfer phase holds a valid ADT/6e. The phase
                 // actually used is then replaced by the one GetMaxPhaseMsgs picks.
-                QIPhaseControl maxpowerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.DFU_ADT_6e, -1, MsgDecodedEnum.Valid, false);
+                QIPhaseControl maxpowerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.DFU_ADT_6e, -1, MsgDecodedEnum.Valid, false);
                 if (maxpowerTransferPhase != null)
                 {
-                    maxpowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.DFU_ADT_6e);
+                    maxpowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.DFU_ADT_6e);
                     qitest_Power_Transfer_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qitest_Power_Transfer_Phase);
 
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qitest_T_Response, n1resp.GlobalPktIndex, n1resp.dStartTime, n1resp.dStopTime);
                                     // The stored value is the difference times 1000 (0.006 becomes
                                     // 6), but it is still tagged with Seconds and no prefix.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Phase_Control_Timings_Times, n1!=null?n1.dStartTime.ToString():null, ((dTimeDifference) * 1000), Measurement_Unit.Seconds, Measurement_Unit_Prefix.None));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Phase_Control_Timings_Times, n1!=null?n1.dStartTime.ToString():null, ((dTimeDifference) * 1000), Measurement_Unit.Second, Measurement_Unit_Prefix.None));
                                 }
                                 else
                                 {

@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The wait ends when the status messages appear or the two-minute delay runs out;
                 // whatever was captured is then stored.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._2_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.None, eCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), AppFrameWork.ComplianceSubtestEnum.NONE, eCoilType));
             }
 
             ObjComm.Stop_Service(this.testCase.TestId, null, false);
@@ -79,10 +79,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 // Only checks that a valid ADT/6o exists in some power transfer phase; the phase
                 // is then replaced by GetMaxPhaseMsgs.
-                QIPhaseControl maxpowerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, MsgType.DFU_ADT_6o, -1, MsgDecodedEnum.Valid,false);
+                QIPhaseControl maxpowerTransferPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.DFU_ADT_6o, -1, MsgDecodedEnum.Valid,false);
                 if (maxpowerTransferPhase != null)
                 {
-                    maxpowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.PowerTransfer, MsgType.DFU_ADT_6o);
+                    maxpowerTransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.DFU_ADT_6o);
                     qitest_Power_Transfer_Phase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qitest_Power_Transfer_Phase);
 
@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qitest_T_Response, n1resp.GlobalPktIndex, n1resp.dStartTime, n1resp.dStopTime);
                                     // The value is multiplied by 1000 (0.005 becomes 5), but the
                                     // unit stays Seconds with no prefix.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Phase_Control_Timings_Times, n1!=null?n1.dStartTime.ToString():null, ((dTimeDifference) * 1000), Measurement_Unit.Seconds, Measurement_Unit_Prefix.None));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Phase_Control_Timings_Times, n1!=null?n1.dStartTime.ToString():null, ((dTimeDifference) * 1000), Measurement_Unit.Second, Measurement_Unit_Prefix.None));
                                 }
                                 else
                                 {

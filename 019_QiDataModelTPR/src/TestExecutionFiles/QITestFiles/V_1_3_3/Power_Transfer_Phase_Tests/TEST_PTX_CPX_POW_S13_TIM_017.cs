@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // When a power transfer phase exists, the request is looked for in the phase just
                 // before it; otherwise it is looked for in the first such phase that holds an Srq
                 // message.
-                var QIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PTPhase);
+                var QIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (QIPhase_PT != null)
                     QIPhase_PastPPEPP = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PSPhase, QIPhase_PT.index);
                 else
@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     if (qIMsg_SRQ != null)
                     {
                         Daa.UpdateTestResult(TestResult.PASS);
-                        Daa.UpdateTestDesc("SRQ/en packet is observed at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.msec));
+                        Daa.UpdateTestDesc("SRQ/en packet is observed at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(Daa, qIMsg_SRQ.GlobalPktIndex, qIMsg_SRQ.dStartTime, qIMsg_SRQ.dStopTime);
                         // Response time is end of request to start of reply, in seconds; for
                         // example 0.0051 - 0.0025 gives 0.0026.
@@ -105,17 +105,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 Dbb.UpdateTestResult(TestResult.PASS);
                             else
                                 Dbb.UpdateTestResult(TestResult.FAIL);
-                            Dbb.UpdateTestDesc("Measured T_response for SRQ/en packet is " + StaticHelpers.FormatTime(dT_response, Units.msec));
-                            Dbb.UpdateTestDesc("Response observed for SRQ/en packet at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.msec) + " is " + qIMsg_Res.msgType);
+                            Dbb.UpdateTestDesc("Measured T_response for SRQ/en packet is " + StaticHelpers.FormatTime(dT_response, Units.MILLI));
+                            Dbb.UpdateTestDesc("Response observed for SRQ/en packet at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.MILLI) + " is " + qIMsg_Res.msgType);
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Dbb, qIMsg_Res.GlobalPktIndex, qIMsg_Res.dStartTime, qIMsg_Res.dStopTime);
                             // Stored in milliseconds, so the second value is multiplied by 1000
                             // (0.0026 becomes 2.6 ms).
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Response, qIMsg_SRQ?.dStopTime.ToString(), dT_response * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));                           
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_response, qIMsg_SRQ?.dStopTime.ToString(), dT_response * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));                           
                         }
                         else
                         {
                             Dbb.UpdateTestResult(TestResult.Error);
-                            Dbb.UpdateTestDesc("No response observed for SRQ/en packet at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.msec));
+                            Dbb.UpdateTestDesc("No response observed for SRQ/en packet at " + StaticHelpers.FormatTime(qIMsg_SRQ.dStartTime, Units.MILLI));
                         }     
                         // The response sub-result is added only when the request was found;
                         // otherwise only the request sub-result is reported.

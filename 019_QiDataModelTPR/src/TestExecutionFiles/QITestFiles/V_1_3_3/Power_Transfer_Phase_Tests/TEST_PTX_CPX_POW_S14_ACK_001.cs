@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 
                     QIMsg Nth_Power_Trasfer_Packet = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.MsgDataTransferPower, MsgDecodedEnum.MessageSubType, (double)PowerDataSubtype.NTH_powertranspacket);
-                    QIMsg NEGO_Packet = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.MsgFOD, MsgDecodedEnum.Request, 0);
+                    QIMsg NEGO_Packet = ObjComm.objhelper.GetExpectedQIMessage(qIvalidationhelper.qIMsgs, MsgType.FOD_Status, MsgDecodedEnum.Request, 0);
 
                     if (NEGO_Packet != null)
                     {
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                                 qITest_2.UpdateTestResult(TestResult.FAIL);
 
-                            qITest_2.UpdateTestDesc("NEGO packet is observed at " + StaticHelpers.FormatTime(NEGO_Packet.dStartTime, Units.MS) + " Limits[ " + StaticHelpers.FormatTime(Nth_Power_Trasfer_Packet.dStartTime + 1, Units.MS) + "~" + StaticHelpers.FormatTime(Nth_Power_Trasfer_Packet.dStartTime + 5, Units.MS) + " ]");
+                            qITest_2.UpdateTestDesc("NEGO packet is observed at " + StaticHelpers.FormatTime(NEGO_Packet.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(Nth_Power_Trasfer_Packet.dStartTime + 1, Units.MILLI) + "~" + StaticHelpers.FormatTime(Nth_Power_Trasfer_Packet.dStartTime + 5, Units.MILLI) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_2, NEGO_Packet.GlobalPktIndex, NEGO_Packet.dStartTime, NEGO_Packet.dStopTime);
                         }
                     }
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                         negoPackets = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= qIPhase_PT.qIMsgs.First().dStartTime);
 
-                    List<QIMsg> NEGOPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(negoPackets, MsgType.MsgFOD);
+                    List<QIMsg> NEGOPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(negoPackets, MsgType.FOD_Status);
 
                     // The two limits are passed as products, 5000 and 1000. This spacing check
                     // adds its findings to qITest_2 before that result is attached.
@@ -163,18 +163,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // A ProprietaryAck or a plain Ack passes. Any other response type
                                 // is only an Observation, not a Fail. A missing response is
                                 // handled in the else branch.
-                                if (ResponseForNego == null || ResponseForNego.msgType == MsgType.ProprietaryAck || (ResponseForNego != null && ResponseForNego.msgType == MsgType.MsgAck))
+                                if (ResponseForNego == null || ResponseForNego.msgType == MsgType.ProprietaryAck || (ResponseForNego != null && ResponseForNego.msgType == MsgType.ACK))
                                     qITest_3.UpdateTestResult(TestResult.PASS);
                                 else
                                     qITest_3.UpdateTestResult(TestResult.Observation);
 
-                                qITest_3.UpdateTestDesc("Response generated for NEGO data packet is " + ResponseForNego.msgType + " at " + StaticHelpers.FormatTime(ResponseForNego.dStartTime, Units.MS));
+                                qITest_3.UpdateTestDesc("Response generated for NEGO data packet is " + ResponseForNego.msgType + " at " + StaticHelpers.FormatTime(ResponseForNego.dStartTime, Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITest_3, ResponseForNego.GlobalPktIndex, ResponseForNego.dStartTime, ResponseForNego.dStopTime);
                             }
                             else
                             {
                                 qITest_3.UpdateTestResult(TestResult.FAIL);
-                                qITest_3.UpdateTestDesc("No response is generated for NEGO data packet at " + StaticHelpers.FormatTime(NEGOPackets[i].dStartTime, Units.MS));
+                                qITest_3.UpdateTestDesc("No response is generated for NEGO data packet at " + StaticHelpers.FormatTime(NEGOPackets[i].dStartTime, Units.MILLI));
                             }
 
                             qITest.AddTest(qITest_3);
@@ -208,7 +208,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             statusElementmsg.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusElementmsg.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusEleMents.Add(statusElementmsg);
-            statusElementmsg = new StatusMessageElement(MsgType.MsgFOD, false, 2, MsgDecodedEnum.SourceCapabilitiesAckError);
+            statusElementmsg = new StatusMessageElement(MsgType.FOD_Status, false, 2, MsgDecodedEnum.SourceCapabilitiesAckError);
             statusElementmsg.strReceivedExpData = "Tester sent NEGO data packet.";
             statusElementmsg.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             StatusEleMents.Add(statusElementmsg);
@@ -296,12 +296,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 List<QIMsg> qIMsgsGetCert = new List<QIMsg>();
                 // Loops over Get_Certificate messages by index i until none is found at that
                 // index. The lookup in the condition writes into qITest_2.
-                while (ObjComm.objhelper.ValidateAuthExpectedMsgs(qITest_2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Certificate, i, true) != null)
+                while (ObjComm.objhelper.ValidateAuthExpectedMsgs(qITest_2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, i, true) != null)
                 {
                     QITestResult qITest_Temp = new QITestResult("", 2);
                     // The same lookup is repeated into a throwaway result, so qITest_2 receives
                     // only the condition's findings plus the field checks below.
-                    var authmsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(qITest_Temp, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Certificate, i, true);
+                    var authmsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(qITest_Temp, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, i, true);
                     if (authmsg != null)
                         validateGetCertElements(authmsg, qITest_2);
                     bStatus = true;
@@ -420,7 +420,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             // The 70 and 98 suffixes name two decoded variants of the offset and length fields.
             // Each one is checked separately.
-            QIMsgElement slot = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.SlotNumber);
+            QIMsgElement slot = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Slot_Number);
             QIMsgElement offset70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.OffsetGetCert);
             QIMsgElement offset98 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Offset);
             QIMsgElement length70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.LengthGetCert);

@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                  QITestResult QITestResultinitial = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Power Transfer Phase",1);
                 QITestResult Daa = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify NEGO packet", 2);
                 QITestResult QITestResultnormal = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T_Response of NEGO packet", 3);
-                QIPhaseControl QIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.RenegotiationPhase);
+                QIPhaseControl QIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase);
                 if (QIPhase_PT != null)
                 {
                     QITestResultinitial.UpdateTestResult(TestResult.PASS);
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 Daa.UpdateTestResult(TestResult.PASS);
                             else
                                 Daa.UpdateTestResult(TestResult.Error);
-                            Daa.UpdateTestDesc("NEGO packet is observed at " + StaticHelpers.FormatTime(qIMsg_Nego.dStartTime, Units.msec) + " Limits[ " + StaticHelpers.FormatTime(qIMsg_PropAdvertiseSettings.dStartTime + 1, Units.msec) + "~" + StaticHelpers.FormatTime(qIMsg_PropAdvertiseSettings.dStartTime + 5, Units.msec) + " ]");
+                            Daa.UpdateTestDesc("NEGO packet is observed at " + StaticHelpers.FormatTime(qIMsg_Nego.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(qIMsg_PropAdvertiseSettings.dStartTime + 1, Units.MILLI) + "~" + StaticHelpers.FormatTime(qIMsg_PropAdvertiseSettings.dStartTime + 5, Units.MILLI) + " ]");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Daa, qIMsg_Nego.GlobalPktIndex, qIMsg_Nego.dStartTime, qIMsg_Nego.dStopTime);
                         }
                     }
@@ -141,16 +141,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     QITestResultnormal.UpdateTestResult(TestResult.PASS);
                                 else
                                     QITestResultnormal.UpdateTestResult(TestResult.FAIL);
-                                QITestResultnormal.UpdateTestDesc("Measured T_response for NEGO packet is " + StaticHelpers.FormatTime(dT_response, Units.msec) + " at " + StaticHelpers.FormatTime(qIMsg_Res.dStartTime, Units.msec));
+                                QITestResultnormal.UpdateTestDesc("Measured T_response for NEGO packet is " + StaticHelpers.FormatTime(dT_response, Units.MILLI) + " at " + StaticHelpers.FormatTime(qIMsg_Res.dStartTime, Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(QITestResultnormal, qIMsg_Res.GlobalPktIndex, qIMsg_Res.dStartTime, qIMsg_Res.dStopTime);
                                 // Each measurement is keyed by the request's stop time and stored
                                 // in milliseconds.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Response, qIMsgs_packetListN[j]?.dStopTime.ToString(), dT_response * 1000, Measurement_Unit.S, Measurement_Unit_Prefix.m));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_response, qIMsgs_packetListN[j]?.dStopTime.ToString(), dT_response * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                             }
                             else
                             {
                                 QITestResultnormal.UpdateTestResult(TestResult.Error);
-                                QITestResultnormal.UpdateTestDesc("Unable to measure Tresponse since no response is observed for NEGO packet at " + StaticHelpers.FormatTime(qIMsgs_packetListN[j].dStartTime, Units.msec));
+                                QITestResultnormal.UpdateTestDesc("Unable to measure Tresponse since no response is observed for NEGO packet at " + StaticHelpers.FormatTime(qIMsgs_packetListN[j].dStartTime, Units.MILLI));
                             }
                             qITest.AddTest(QITestResultnormal);
                         }
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             List<StatusMessageElement> Status = new List<StatusMessageElement>();
             // Two stages must be seen in order: identification first (count 1), then two
             // renegotiation messages.
-            StatusMessageElement status1 = new StatusMessageElement(MsgType.Identification_Type, false, 1, MsgDecodedEnum.ssh_type_command_write_48bit, null);
+            StatusMessageElement status1 = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.ssh_type_command_write_48bit, null);
             status1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             status1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             Status.Add(status1);

@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             AuthenticationHelper authenticationHelper = new AuthenticationHelper();
             // A null phase means the capture never reached power transfer, and every later check
             // is skipped.
-            QIPhaseControl objectphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase);
+            QIPhaseControl objectphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
            
             if (objectphase != null)
             {

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             QITestResult Test1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate GET_CERTIFICATE", 2);
             QITestResult Test2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate logged ADT Header and data content", 3);
             AuthenticationHelper authenticationHelper = new AuthenticationHelper();
-            QIPhaseControl objectphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransferPhase);
+            QIPhaseControl objectphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
 
             if (objectphase != null)
             {

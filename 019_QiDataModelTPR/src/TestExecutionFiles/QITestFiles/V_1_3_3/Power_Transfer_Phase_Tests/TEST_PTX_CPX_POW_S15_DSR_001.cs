@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 				// Limits the phase search with 0 and 10. The meaning of these values is not clear
 				// from this code.
-				QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer, 0, 10);
+				QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
 
 				if (qIPhase != null)
 				{
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 					// The RP/0 packet serves as the time reference for the first DSR. Example:
 					// RP/0 at 2.0 s gives shown limits of 3.0 s to 7.0 s, but only the upper
 					// bound, before 7.0 s, decides pass.
-					QIMsg qIMsgCE = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.RPP, MsgDecodedEnum.RPP_Value, 0);
+					QIMsg qIMsgCE = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.Charge_Status, MsgDecodedEnum.RPP_Value, 0);
 					QIMsg qIMsgDSR = ObjComm.objhelper.GetExpectedQIMessage(qIPhase.qIMsgs, MsgType.Poll_DataStrength_Request, MsgDecodedEnum.QiDataStrengthRequest_Value, 0x33);
 
 					if(qIMsgCE !=null)
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 							}
 							else
 								subqITest2.UpdateTestResult(TestResult.FAIL);
-							subqITest2.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(qIMsgDSR.dStartTime, Units.s) + " Limits[ " + StaticHelpers.FormatTime(qIMsgCE.dStartTime + 1, Units.s) + "~"+ StaticHelpers.FormatTime(qIMsgCE.dStartTime + 5, Units.s) + " ]");
+							subqITest2.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(qIMsgDSR.dStartTime, Units.SECONDS) + " Limits[ " + StaticHelpers.FormatTime(qIMsgCE.dStartTime + 1, Units.SECONDS) + "~"+ StaticHelpers.FormatTime(qIMsgCE.dStartTime + 5, Units.SECONDS) + " ]");
 							ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest2, qIMsgDSR.GlobalPktIndex, qIMsgDSR.dStartTime, qIMsgDSR.dStopTime);
 						}
 						else
@@ -146,13 +146,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 								else
 									subqITest3.UpdateTestResult(TestResult.PASS);
 
-								subqITest3.UpdateTestDesc("Response generated for DSR/Poll data packet is " + qIMsg.msgType.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.s));
+								subqITest3.UpdateTestDesc("Response generated for DSR/Poll data packet is " + qIMsg.msgType.ToString() + " at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.SECONDS));
 								ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest3, qIMsg.GlobalPktIndex, qIMsg.dStartTime, qIMsg.dStopTime);
 							}
 							else
 							{
 								subqITest3.UpdateTestResult(TestResult.FAIL);
-								subqITest3.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(qIMsgs[i].dStartTime, Units.s));
+								subqITest3.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(qIMsgs[i].dStartTime, Units.SECONDS));
 								ModuleHelperTPR.Map_TestResult_Index_Timing(subqITest3, qIMsgs[i].GlobalPktIndex, qIMsgs[i].dStartTime, qIMsgs[i].dStopTime);
 							}
 							qITest.AddTest(subqITest3);
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 		{
 			List<StatusMessageElement> lst_status_messageelements = new List<StatusMessageElement>();
 			StatusMessageElement lst_status_messageelement;
-			lst_status_messageelement = new StatusMessageElement(MsgType.SIG, false, 1);
+			lst_status_messageelement = new StatusMessageElement(MsgType.Signal_Strength, false, 1);
 			lst_status_messageelement.strReceivedExpData = "Tester establishes Communication with BSUT.";
 			lst_status_messageelement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
 			lst_status_messageelements.Add(lst_status_messageelement);

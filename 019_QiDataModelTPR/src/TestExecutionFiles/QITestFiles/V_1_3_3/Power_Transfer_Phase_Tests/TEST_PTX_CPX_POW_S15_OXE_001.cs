@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             QITestResult ptxtest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate PTx ADT data packets in Certificate_Chain 0", 3);
 
             AuthenticationHelper objAuthHelper = new AuthenticationHelper();
-            QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer_Phase, 0, 0);
+            QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0);
             if (qIPhaseControl != null)
             {
                 int chainnumber = 0;
@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // Each pass of the loop handles one certificate chain. The loop stops at the first
                 // chain number for which no GetCertificate message is found, so chainnumber ends
                 // up as the count of chains found.
-                while (ObjComm.objhelper.ValidateAuthExpectedMsgs(ptxtest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GetCertificate,chainnumber,true)!=null) 
+                while (ObjComm.objhelper.ValidateAuthExpectedMsgs(ptxtest2, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE,chainnumber,true)!=null) 
                 {
                     // This replaces ptxtest3 on every chain, so only the last chain's ADT result
                     // reaches testobj after the loop.
@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // certtest is a throwaway result object. It is passed only so this second
                     // lookup can fetch the message without writing into ptxtest2.
                     QITestResult certtest = new QITestResult("", 2);
-                    authMsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(certtest, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GetCertificate, chainnumber,true);
+                    authMsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(certtest, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_CERTIFICATE, chainnumber,true);
                     if (authMsg != null)
                         validateGetCertElements(authMsg, ptxtest2);
                     // Get_CertificateResp may be null. The loop bound below uses ?. and compares
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         /// </summary>
         public void validateGetCertElements(AuthMsg msgGetCert, QITestResult testRes)
         {
-            QIMsgElement offSet_1 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.SlotNumber);
+            QIMsgElement offSet_1 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Slot_Number);
             QIMsgElement offSet_2 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Offset70);
             QIMsgElement offSet_3 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Offset98);
             QIMsgElement length_1 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Length70);
@@ -254,7 +254,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         testObj.UpdateTestResult(TestResult.Warning);
-                        testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.Sec), -1);
+                        testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.SECONDS), -1);
                         break;
                     }
                 }
@@ -268,7 +268,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     else
                     {
                         testObj.UpdateTestResult(TestResult.Warning);
-                        testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.Sec), -1);
+                        testObj.UpdateTestDesc("ADT mismatch found in Even and Odd sequence, Observed at " + StaticHelpers.FormatTime(msgList[i].dStartTime, Units.SECONDS), -1);
                         break;
                     }
                 }

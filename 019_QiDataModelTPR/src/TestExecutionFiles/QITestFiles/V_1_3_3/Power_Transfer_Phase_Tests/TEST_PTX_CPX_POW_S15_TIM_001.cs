@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             try
             {
                 // A window argument of 10 is passed here, where the OXE test passes 0.
-                QIPhaseControl pheaseCntrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer_Phase, 0, 10);
+                QIPhaseControl pheaseCntrl = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
                 if (pheaseCntrl != null)
                 {
                     Verify_header55.UpdateTestResult(TestResult.PASS);
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // header51 is the tester's own Poll message, and pollPacket is the decoded
                     // 0x33 packet. The first DSR/poll must begin strictly between 1 and 5 seconds
                     // after header51. For example, header51 at 2.0 gives a window of (3.0, 7.0).
-                    QIMsg header51 = ObjComm.objhelper.GetExpectedQIMessage(pheaseCntrl.qIMsgs, MsgType.Tester_QMessages, MsgDecodedEnum.Poll, 0);
+                    QIMsg header51 = ObjComm.objhelper.GetExpectedQIMessage(pheaseCntrl.qIMsgs, MsgType.Tester_QMessages, MsgDecodedEnum.poll, 0);
                     QIMsg pollPacket = ObjComm.objhelper.GetExpectedQIMessage(pheaseCntrl.qIMsgs, MsgType.Poll, MsgDecodedEnum.Header, 0x33);
                     if (header51 != null)
                     {

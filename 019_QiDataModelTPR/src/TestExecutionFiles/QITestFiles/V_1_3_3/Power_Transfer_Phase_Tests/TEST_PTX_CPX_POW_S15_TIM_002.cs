@@ -92,7 +92,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             AuthenticationHelper AuthObjhelper = new AuthenticationHelper();
 
-            var PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.undefined);
+            var PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Unknown);
             AuthMsg iMsg_GET_CERT = null;
             if (PowerTransferPhase != null)
             {
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 || Certchain_ExpectedMsg.QiMsgs[j].msgType == MsgType.ADT_67
                                 || Certchain_ExpectedMsg.QiMsgs[j].msgType == MsgType.ADT_76
                                 || Certchain_ExpectedMsg.QiMsgs[j].msgType == MsgType.ADT_77
-                                || (Certchain_ExpectedMsg.QiMsgs[j].msgType == MsgType.ADC && Certchain_ExpectedMsg.QiMsgs[j].msgCategory == MsgCategory.Sent))
+                                || (Certchain_ExpectedMsg.QiMsgs[j].msgType == MsgType.Auxiliary_Data_Control && Certchain_ExpectedMsg.QiMsgs[j].msgCategory == MsgCategory.Sent))
                             {
                                 Expected_t_packets_Msgs.Add(Certchain_ExpectedMsg.QiMsgs[j]);
                             }
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         // Stored in milliseconds, with the first packet's stop
                                         // time as the label. For example, 1.25 s is stored as
                                         // 1250.
-                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Tdts, Expected_t_packets_Msgs[i]?.dStopTime.ToString(), TdtsDiff.Value * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.milli));
+                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_dts, Expected_t_packets_Msgs[i]?.dStopTime.ToString(), TdtsDiff.Value * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                                     }
                                 }
                             }
@@ -249,7 +249,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             var SlotNumBool = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.CERT_SLOT_NUMBER);
             var Oset70Bool = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Offset70);
             var Oset98Bool = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.OFFSET98);
-            var Length70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.LENGTH70);
+            var Length70 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.Length70);
             var Length98 = ObjComm.objhelper.GetQIdecodedElement(msgGetCert.msgElements, MsgDecodedEnum.LENGTH98);
 
             if (SlotNumBool?.ParamValue == 0)

@@ -75,7 +75,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 double timeToValidateSendPing = 0;
 
                 // The phase is located by its End_power message.
-                var PPEQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.End_power);
+                var PPEQIphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_power);
                 if (PPEQIphase != null)
                 {
                     // Uses the last End_power in the phase when several were sent. Last() throws
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (iEEP_CC.ParamValue == 1)
                         {
                             PhaseValidationRes.UpdateTestResult(TestResult.PASS);
-                            PhaseValidationRes.UpdateTestDesc("Tester sent EPT/cc data packet at " + StaticHelpers.FormatTime(iPPManeframe_val.dStartTime, Units.second), -1);
+                            PhaseValidationRes.UpdateTestDesc("Tester sent EPT/cc data packet at " + StaticHelpers.FormatTime(iPPManeframe_val.dStartTime, Units.SECONDS), -1);
                         }
                         else
                         {
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                                                     Phase_Type.Shutdown,
                                                                                     PPEQIphase.index,
                                                                                     0,
-                                                                                    MsgType.undefined);
+                                                                                    MsgType.Unknown);
                         if (shutdownphase != null)
                         {
                             QIMsg DetachQIMsg = shutdownphase.qIMsgs.Find(x => (int)x.msgType == 0xFE2);
@@ -163,11 +163,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                                 T_nextping.UpdateTestResult(TestResult.FAIL);
 
-                            T_nextping.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(timeToValidateSendPing, Units.second) + ", Limit : >=7sec", -1);
+                            T_nextping.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(timeToValidateSendPing, Units.SECONDS) + ", Limit : >=7sec", -1);
 
                             ModuleHelperTPR.Map_TestResult_Index_Timing(T_nextping, iPPManeframe_val.GlobalPktIndex, iPPManeframe_val.dStopTime, ReceivedPing.dStartTime);
                             // Stored in milliseconds, with the End Power stop time as the label.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_NextPing, iPPManeframe_val?.dStopTime.ToString(), (double)timeToValidateSendPing * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.milli));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, iPPManeframe_val?.dStopTime.ToString(), (double)timeToValidateSendPing * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                         }
                         else
                         {
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     T_nextping.UpdateTestDesc("BSUT could not enter next ping with 4V(pk-pk) after last EPT packet", -1);
                                 }
 
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_NextPing, iPPManeframe_val?.dStopTime.ToString(), (double)timetoAdjustWithNextping * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.milli));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, iPPManeframe_val?.dStopTime.ToString(), (double)timetoAdjustWithNextping * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                             }
                             else
                             {

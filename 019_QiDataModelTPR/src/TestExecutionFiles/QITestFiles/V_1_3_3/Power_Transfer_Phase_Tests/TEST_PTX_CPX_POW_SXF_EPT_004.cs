@@ -77,13 +77,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 double dTnextPing = 0.0;
 
                 // Takes the first power transfer phase, searching from index 0.
-                QIPhaseControl phase4 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0);
+                QIPhaseControl phase4 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0);
                 if (phase4 != null)
                 {
                     // Last() throws on a phase with no EPT message, so the null branch below is
                     // never reached. That exception falls into the catch, which only logs it, and
                     // no sub-result is added.
-                    QIMsg EPTocMsg = phase4.qIMsgs.FindAll(x => x.msgType == MsgType.EPT).Last();
+                    QIMsg EPTocMsg = phase4.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer).Last();
                     if (EPTocMsg != null)
                     {
                         //Tester sent EPT/oc packet
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (EPT_ocElement.ParamValue == 5)
                         {
                             qITestResult1.UpdateTestResult(TestResult.PASS);
-                            qITestResult1.UpdateTestDesc("Tester sent EPT/oc data packet at " + StaticHelpers.FormatTime(EPTocMsg.dStartTime, Units.sec));
+                            qITestResult1.UpdateTestDesc("Tester sent EPT/oc data packet at " + StaticHelpers.FormatTime(EPTocMsg.dStartTime, Units.SECONDS));
                         }
                         else
                         {
@@ -146,7 +146,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 qITestResult2.UpdateTestResult(TestResult.PASS);
                             else
                                 qITestResult2.UpdateTestResult(TestResult.FAIL);
-                            qITestResult2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(dTnextPing, Units.sec) + ", Limit : >=1s");
+                            qITestResult2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(dTnextPing, Units.SECONDS) + ", Limit : >=1s");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, nextpingMsg.GlobalPktIndex, EPTocMsg.dStopTime, nextpingMsg.dStartTime);
 
                             // Stored in milliseconds, keyed by the EPT stop time as text.
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> updateMessagesElements = new List<StatusMessageElement>();
 
-            StatusMessageElement StatusMessageEPTocPkt = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.Battery_fully_charged);
+            StatusMessageElement StatusMessageEPTocPkt = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.Battery_fully_charged);
             StatusMessageEPTocPkt.strReceivedExpData = "Tester sent EPT/oc data packet.";
             StatusMessageEPTocPkt.strNotreceivedExpData = "Tester yet to send EPT/oc data packet, please adjust the coil!";
             updateMessagesElements.Add(StatusMessageEPTocPkt);

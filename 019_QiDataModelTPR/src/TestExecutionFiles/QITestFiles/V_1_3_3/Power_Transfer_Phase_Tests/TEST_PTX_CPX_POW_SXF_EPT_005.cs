@@ -68,12 +68,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 double dTnextPing = 0.0;
 
-                QIPhaseControl phase4 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0);
+                QIPhaseControl phase4 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0);
                 if (phase4 != null)
                 {
                     // Last() throws when the phase has no EPT message. The catch then only logs,
                     // and no sub-result is recorded.
-                    QIMsg EPTapMsg = phase4.qIMsgs.FindAll(x => x.msgType == MsgType.EPT).Last();
+                    QIMsg EPTapMsg = phase4.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer).Last();
                     if (EPTapMsg != null)
                     {
                         //Tester sent EPT/bf packet
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (EPT_BfElement.ParamValue == 6)
                         {
                             qITestResult1.UpdateTestResult(TestResult.PASS);
-                            qITestResult1.UpdateTestDesc("Tester sent EPT/bf data packet at " + StaticHelpers.FormatTime(EPTapMsg.dStartTime, Units.sec));
+                            qITestResult1.UpdateTestDesc("Tester sent EPT/bf data packet at " + StaticHelpers.FormatTime(EPTapMsg.dStartTime, Units.SECONDS));
                         }
                         else
                         {
@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 qITestResult2.UpdateTestResult(TestResult.PASS);
                             else
                                 qITestResult2.UpdateTestResult(TestResult.FAIL);
-                            qITestResult2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(dTnextPing, Units.sec) + ", Limit : >=600s");
+                            qITestResult2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(dTnextPing, Units.SECONDS) + ", Limit : >=600s");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult2, nextpingMsg.GlobalPktIndex, EPTapMsg.dStopTime, nextpingMsg.dStartTime);
 
                             // Stored in milliseconds, keyed by the EPT stop time.
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         {
             List<StatusMessageElement> updateMessagesElements = new List<StatusMessageElement>();
 
-            StatusMessageElement StatusMessageEPTocPkt = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.Battery_fully_charged);
+            StatusMessageElement StatusMessageEPTocPkt = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.Battery_fully_charged);
             StatusMessageEPTocPkt.strReceivedExpData = "Tester sent EPT/bf data packet.";
             StatusMessageEPTocPkt.strNotreceivedExpData = "Tester yet to send EPT/bf data packet, please adjust the coil!";
             updateMessagesElements.Add(StatusMessageEPTocPkt);

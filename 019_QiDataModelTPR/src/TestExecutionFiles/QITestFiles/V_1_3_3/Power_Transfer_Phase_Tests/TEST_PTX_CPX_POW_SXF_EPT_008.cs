@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 listOfEPTTerminationCodes.Add((byte)2);
                 listOfEPTTerminationCodes.Add(eptrand);
 
-                ObjComm.StartTestCase_V_1_3(44, CoilType.Large, SectionID.Power_Transfer, false, true, listOfEPTTerminationCodes, false, -1, true, 630, false, false, -1, QISpecVersion.V_1_3_3);
+                ObjComm.StartTestCase_V_1_3(44, CoilType.Large, SectionID.Power_Transfer_Phase, false, true, listOfEPTTerminationCodes, false, -1, true, 630, false, false, -1, QISpecVersion.V_1_3_3);
                 // The coil is removed before the wait, so the fallback can take the last rectifier
                 // sample as the removal time.
                 ObjComm.Pol_UserInteractions(TestAction.RemoveCoil);
@@ -99,13 +99,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITestResult_T3_Sub_3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure Shutdown time",3);
                 double TimeDifference = 0;
 
-                QIPhaseControl eptPacketPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.EPT);
+                QIPhaseControl eptPacketPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
 
                 if (eptPacketPhase != null)
                 {
                     // Last() throws on an empty list instead of returning null; that exception is
                     // only logged by the catch.
-                    QIMsg EPTPacket = eptPacketPhase.qIMsgs.FindAll(x => x.msgType == MsgType.EPT).Last();
+                    QIMsg EPTPacket = eptPacketPhase.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer).Last();
 
                     if (EPTPacket != null)
                     {
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         if (EPTTerminatioCode.ParamValue == eptrand)
                         {
                             qITestResult_T3_Sub_1.UpdateTestResult(TestResult.PASS);
-                            qITestResult_T3_Sub_1.UpdateTestDesc("Tester sent EPT/reserved data packet at " + StaticHelpers.FormatTime(EPTPacket.dStartTime , Units.s));
+                            qITestResult_T3_Sub_1.UpdateTestDesc("Tester sent EPT/reserved data packet at " + StaticHelpers.FormatTime(EPTPacket.dStartTime , Units.SECONDS));
                         }
                         else
                         {
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                         //After the BSUT detects termination code it should remove the power signal and transition to Null Power Phase   
 
-                        QIPhaseControl Phase_NullPower = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Null_Power_Phase, eptPacketPhase.index, 0, MsgType.Undefined);
+                        QIPhaseControl Phase_NullPower = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Null_Power_Phase, eptPacketPhase.index, 0, MsgType.Unknown);
                         if (Phase_NullPower != null)
                         {
                             QIMsg Null_Power_Trigger = Phase_NullPower.qIMsgs.Find(x => x.msgType == MsgType.ApplicationTriggerMsg);
@@ -180,14 +180,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             else
                                 qITestResult_T3_Sub_2.UpdateTestResult(TestResult.FAIL);
 
-                            qITestResult_T3_Sub_2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(TimeDifference, Units.s) + ", Limit : >=600ms");
+                            qITestResult_T3_Sub_2.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(TimeDifference, Units.SECONDS) + ", Limit : >=600ms");
                             ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResult_T3_Sub_2, ValidNP.GlobalPktIndex, EPTPacket.dStopTime, ValidNP.dStartTime); //Map message to test result
 
 
 
                             // The value is scaled by 1000 for the record, but the unit passed is
                             // seconds.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_NextPing, EPTPacket?.dStopTime.ToString(), TimeDifference * 1000, Measurement_Unit.s));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, EPTPacket?.dStopTime.ToString(), TimeDifference * 1000, Measurement_Unit.Second));
 
 
                         }//Corner scenario: 
@@ -229,7 +229,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                                 // This records TimeDifference, which is 0 here, not
                                 // T_nextpingstart.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_NextPing, EPTPacket?.dStopTime.ToString(), TimeDifference * 1000, Measurement_Unit.s));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, EPTPacket?.dStopTime.ToString(), TimeDifference * 1000, Measurement_Unit.Second));
 
                             }
                             else
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            statusMessageElements.Add(new StatusMessageElement(MsgType.EPT, false, 1)
+            statusMessageElements.Add(new StatusMessageElement(MsgType.End_Power_Transfer, false, 1)
             {
                 strReceivedExpData = "Tester sent EPT/reserved data packet.",
                 strNotreceivedExpData = "Tester yet to send EPT/reserved data packet, please adjust the coil!"

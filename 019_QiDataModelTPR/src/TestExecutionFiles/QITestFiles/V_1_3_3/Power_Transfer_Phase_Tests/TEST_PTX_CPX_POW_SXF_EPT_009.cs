@@ -85,12 +85,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 double ldTnextPing = 0;
                 //-------  Step 1 verify 1
-                var quT1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, 0, 0, MsgType.EPT);
+                var quT1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
                 if (quT1 != null)
                 {
                     // Last() throws on an empty list rather than returning null; that exception is
                     // caught below and leaves the later sub-results unadded.
-                    var quF = quT1.qIMsgs.FindAll(x => x.msgType == MsgType.EPT).Last();
+                    var quF = quT1.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer).Last();
                     if (quF != null)
                     {
                         var quG = ObjComm.objhelper.GetQIdecodedElement(quF.iMsgElements, MsgDecodedEnum.EPT_REASON_VALUE);
@@ -110,12 +110,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(quE);
 
                         //----Step 2 - Verify 2, 3, 4
-                        var quT2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT, quT1.index + 1, 0, MsgType.FOD);
+                        var quT2 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, quT1.index + 1, 0, MsgType.FOD_Status);
                         if (quT2 != null)
                         {
                             // When no CFG message is in the phase, quFodStart is null and the next
                             // line throws into the catch.
-                            var quFodStart = quT2.qIMsgs.Find(x => x.msgType == MsgType.CFG);
+                            var quFodStart = quT2.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                             var qPrevCFG = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.PowerTransmitterSignal, MsgCategory.POWER, 0, quFodStart.iMsgInd);
                             // With qPrevCFG null the lifted subtraction yields null and the
                             // comparison is false, so the shutdown check passes. Times are in
@@ -236,7 +236,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             var lstUserStatus = new List<StatusMessageElement>();
-            var _msg = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.EPT_REASON_VALUE);
+            var _msg = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.EPT_REASON_VALUE);
             _msg.strReceivedExpData = "Tester sent EPT/null data packet.";
             _msg.strNotreceivedExpData = "Tester yet to send EPT/null data packet, please adjust the coil!";
             lstUserStatus.Add(_msg);

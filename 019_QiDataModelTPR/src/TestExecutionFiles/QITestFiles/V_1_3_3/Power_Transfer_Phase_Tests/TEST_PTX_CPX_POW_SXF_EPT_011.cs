@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The helper below is built from whatever messages were captured by then, even if
                 // that set is incomplete.
                 ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.SMALL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.SMALL));
 
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // Looks for the first PING phase after the EPT phase index. If none is
                         // found, the device never dropped back to ping, and checks 3 and 2 both
                         // report a failed detach.
-                        QIPhaseControl EPTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PING, eptPhase.index);
+                        QIPhaseControl EPTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, eptPhase.index);
                         if (EPTPhase != null)
                         {
                             QIMsg messagesatpingphase = EPTPhase.qIMsgs.Find(x => x.msgType == MsgType.PTX_POWER_CFG_SIG_STRENGTH_PACKET);

@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // The wait returns after the expected EPT is seen or the wait expires. The
                 // captured messages are used either way.
                 ObjComm.waitforvalidMsgs(10, 60, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.SMALL));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.SMALL));
 
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -103,7 +103,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         }
                         qITest.AddTest(qITestResult1, true);
 
-                        QIPhaseControl EPTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PING, eptPhase.index);
+                        QIPhaseControl EPTPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, eptPhase.index);
                         if (EPTPhase != null)
                         {
                             QIMsg messagesatpingphase = EPTPhase.qIMsgs.Find(x => x.msgType == MsgType.PTX_POWER_CFG_SIG_STRENGTH_PACKET);

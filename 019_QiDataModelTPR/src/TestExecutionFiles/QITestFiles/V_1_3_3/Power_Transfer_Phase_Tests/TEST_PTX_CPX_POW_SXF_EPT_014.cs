@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             ModuleHelperTPR.Map_TestResult_Index_Timing(QIsubResult2, nextping_pkt.GlobalPktIndex, status_pkt.dStopTime, nextping_pkt.dStartTime);
                             // Tnextping is in seconds, so it is scaled by 1000 to match the milli
                             // prefix: 0.080 s is stored as 80 ms.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.EPT_POn_Toff, status_pkt?.dStopTime.ToString(), Tnextping * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.EPT_POn_Toff, status_pkt?.dStopTime.ToString(), Tnextping * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
 
                         }
                         else
@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // This records Tnextping, not Tnextping2, so it stays 0 here and
                                 // the measurement logs 0 ms while pass or fail comes from
                                 // Tnextping2.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.EPT_POn_Toff, status_pkt?.dStopTime.ToString(), Tnextping * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.EPT_POn_Toff, status_pkt?.dStopTime.ToString(), Tnextping * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                             }
                             else
                             {

@@ -15,7 +15,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.StartTestCase_V_1_3(45, CoilType.PRI_COIL, SectionID.POWER_TRANSFER_PHASE, false, true,
+                ObjComm.StartTestCase_V_1_3(45, CoilType.PRI_COIL, SectionID.Power_Transfer_Phase, false, true,
                    null, false, -1, true, 0, false, false, -1, QISpecVersion.eQi_130);
 
                 ObjComm.Pol_UserInteractions(TestAction.CAPTURE, CoilType.PRI_COIL, true, true, false);
@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
 
                     // Finding EPT/nr phase if /nr is sent. In that phase if any EPT/nr sequence is sent between second SIG and second powertransfer phase T_nextPing should not be less then 600 sec.
-                    QIPhaseControl Sig = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, -1, 1, MsgType.END_POWER_TX);
+                    QIPhaseControl Sig = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, -1, 1, MsgType.END_POWER_TX);
                     QIMsg expectedStartMsg = null;
 
                     if (Sig != null)
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     QIPhaseControl Second_Ext_Sig = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.EXTENDED_SIG, Sig.index);
                     if (Second_Ext_Sig != null)
                     {
-                        expectedStartMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(Second_Ext_Sig, MsgType.SIG, 1);
+                        expectedStartMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(Second_Ext_Sig, MsgType.Signal_Strength, 1);
                         AssersionMsg pptPreamble = qIvalidationhelper.FWassersionMsgs.Find(x => x.MsgDesc == TestStatus.PWR_TRANSFER_DETECTED.ToString());
                         double pptTimeStamp = -1;
                         if (pptPreamble == null)
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 // Only power-transfer phases that hold at least one EPT packet are
                                 // kept, so phases ended any other way do not count towards the
                                 // number of sequences.
-                                List<QIPhaseControl> PT_Phases = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.POWER_TRANSFER && x.qIMsgs.Find(y => y.msgType == MsgType.EPT) != null);  //PT Phase having EPT message
+                                List<QIPhaseControl> PT_Phases = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase && x.qIMsgs.Find(y => y.msgType == MsgType.End_Power_Transfer) != null);  //PT Phase having EPT message
 
                                 // With three or more such phases the third one becomes the
                                 // reference phase; with one or two the first check fails at once
@@ -106,13 +106,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     t_First_EPT.UpdateTestDesc(string.Format("TPR sent {0} EPT/nr data sequence from the start of SIG data packet", PT_Phases.Count), -1);
                                     Sig = PT_Phases.Last();
                                 }
-                                List<MsgType> msgTypes = new List<MsgType> { MsgType.EPT, MsgType.SIG_QUALITY };
+                                List<MsgType> msgTypes = new List<MsgType> { MsgType.End_Power_Transfer, MsgType.SIG_QUALITY };
                                 // EPT and SIG_QUALITY packets grouped into sequences; the last
                                 // sequence holds the final EPT the checks below are based on.
                                 List<List<QIMsg>> listOfEpt_Sequence = ObjComm.objhelper.GetListOfQImsgSequencefromList(qIvalidationhelper.qIMsgs, msgTypes, -1);
                                 if (listOfEpt_Sequence.Count > 0)
                                 {
-                                    QIMsg finalEpt = listOfEpt_Sequence.Last().Find(x => x.msgType == MsgType.EPT);
+                                    QIMsg finalEpt = listOfEpt_Sequence.Last().Find(x => x.msgType == MsgType.End_Power_Transfer);
                                     QIPhaseControl EPT_PH = qIvalidationhelper.QIPhaseControl.Find(x => x.qIMsgs.Contains(finalEpt));
                                     if (finalEpt != null)
                                     {
@@ -233,7 +233,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // If the capture did not cover 600 seconds after the SIG, EPT
                                 // packets are counted one by one instead of as sequences.
-                                List<QIMsg> qIMsgsEPT = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                                List<QIMsg> qIMsgsEPT = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                                 if (qIMsgsEPT.Count > 3)
                                 {
                                     t_T_Nextping.UpdateTestResult(TestResult.PASS);
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         {
                             // With no SIG packet or no usable timestamp, the same per-packet EPT
                             // count is used as a fallback.
-                            List<QIMsg> qIMsgsEPT = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.EPT);
+                            List<QIMsg> qIMsgsEPT = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                             if (qIMsgsEPT.Count > 3)
                             {
                                 t_T_Nextping.UpdateTestResult(TestResult.PASS);
@@ -328,7 +328,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             List<StatusMessageElement> msgElements = new List<StatusMessageElement>();
             // A single expected element: one EPT packet whose end-power code is decoded, used for
             // the live status prompts while capturing.
-            StatusMessageElement ept = new StatusMessageElement(MsgType.EPT, false, 1, MsgDecodedEnum.END_POWER_TRANS);
+            StatusMessageElement ept = new StatusMessageElement(MsgType.End_Power_Transfer, false, 1, MsgDecodedEnum.END_POWER_TRANS);
             ept.strReceivedExpData = "Tester sent EPT/nr data packet.";
             ept.strNotreceivedExpData = "Tester yet to send EPT/nr data packet, please adjust the coil!";
             msgElements.Add(ept);

@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // One FSK response to a matching packet is enough to pass
                                     // itest4. The break stops the scan, so later packets are not
                                     // checked and itest2 keeps its latest result.
-                                    if (matchingResponse != null && matchingResponse.msgType == MsgType.FSK)
+                                    if (matchingResponse != null && matchingResponse.msgType == MsgType.Renegotiate)
                                     {
                                         itest4.TestResult = TestResult.PASS;
                                         itest4.UpdateTestDesc($"Response generated for SRQ/fsk packet at {StaticHelpers.FormatTime(matchingResponse.dStartTime)} is ACK.");
@@ -276,7 +276,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             {
                 // Any exception is only logged, and whatever subtests were already added stay as
                 // they are.
-                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId +
+                AppFrameWork.FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId +
                     " --> ValidateTest()" + ex);
             }
             return bStatus;

@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 this.ObjComm.waitforvalidMsgs(10, this.ObjComm.QITimingParameters._5_MinutesDelay, this.ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only a single helper is added per run, and ValidateTest reads only the first
                 // one.
-                this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
 
                 this.ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             }
@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 if (ptGroups.Count > 0)
                 {
                     List<List<QIMsg>> Sequences_List = new List<List<QIMsg>>();
-                    List<MsgType> sequenceTypes = new List<MsgType>() { MsgType.NEG, MsgType.SRQ, MsgType.RP0 };
+                    List<MsgType> sequenceTypes = new List<MsgType>() { MsgType.Renegotiate, MsgType.Specific_Request, MsgType.RP0 };
                     QIMsg srqMsg = null;
                     QIMsg rpMsg = null;
                     QIMsg responseMsg = null;
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             {
                                 // Any SS or RP0 packet in the group is taken as proof that the
                                 // power transfer phase was reached.
-                                QIMsg ptMsg = ptGroups[groupIndex].Find(x => x.msgType == MsgType.SS || x.msgType == MsgType.RP0);
+                                QIMsg ptMsg = ptGroups[groupIndex].Find(x => x.msgType == MsgType.Signal_Strength || x.msgType == MsgType.RP0);
                                 if (ptMsg != null)
                                     powerTransferTest.UpdateTestResult(TestResult.PASS);
                                 else
@@ -156,7 +156,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                             if (responseMsg != null && responseMsg.msgType == MsgType.ACK)
                                             {
                                                 responseTest.TestResult = TestResult.PASS;
-                                                responseTest.UpdateTestDesc($"Response generated for SRQ/fsk packet at {StaticHelpers.FormatTime(responseMsg.dStartTime, Units.ms)} is ACK.", -1);
+                                                responseTest.UpdateTestDesc($"Response generated for SRQ/fsk packet at {StaticHelpers.FormatTime(responseMsg.dStartTime, Units.MILLI)} is ACK.", -1);
                                                 ModuleHelperTPR.Map_TestResult_Index_Timing(responseTest, responseMsg.GlobalPktIndex, responseMsg.dStartTime, responseMsg.dStartTime);
                                                 qITest.AddTest(responseTest, true);
                                                 // The loop stops at the first sequence whose SRQ got
@@ -219,10 +219,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     modulationDepthTest.UpdateTestResult(TestResult.FAIL);
-                                    modulationDepthTest.UpdateTestDesc($"Measured modulation depth is not in limits at {StaticHelpers.FormatTime(responsePatterns[index].dStartTime, Units.ms)}", -1);
+                                    modulationDepthTest.UpdateTestDesc($"Measured modulation depth is not in limits at {StaticHelpers.FormatTime(responsePatterns[index].dStartTime, Units.MILLI)}", -1);
                                     break;
                                 }
-                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_Modulation_Depth, responsePatterns[index]?.dStartTime.ToString(), modulationDepth, Measurement_Unit.Sec, Measurement_Unit_Prefix.Nano));
+                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_modulation_depth, responsePatterns[index]?.dStartTime.ToString(), modulationDepth, Measurement_Unit.Second, Measurement_Unit_Prefix.Nano));
                             }
                             if (modulationDepthTest.TestResult == TestResult.PASS)
                                 modulationDepthTest.UpdateTestDesc("FSK modulation depth of the first five Response Patterns following data packets following the last inserted data packet sequence are in the limits[-63.25ns ~ -30.25ns]", -1);
@@ -339,17 +339,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             // reported once its mode field is 0.
             List<StatusMessageElement> smsgs = new List<StatusMessageElement>();
 
-            StatusMessageElement m0 = new StatusMessageElement(MsgType.SS, false, 1, MsgDecodedEnum.DIGITAL_PING_TENTITY, null);
+            StatusMessageElement m0 = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.DIGITAL_PING_TENTITY, null);
             m0.strReceivedExpData = "Tester establishes Communication with BSUT.";
             m0.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             smsgs.Add(m0);
 
-            StatusMessageElement m1 = new StatusMessageElement(MsgType.NEG, false, 2, MsgDecodedEnum.DIGITAL_PING_TENTITY, null);
+            StatusMessageElement m1 = new StatusMessageElement(MsgType.Renegotiate, false, 2, MsgDecodedEnum.DIGITAL_PING_TENTITY, null);
             m1.strReceivedExpData = "Tester sent NEGO data packet.";
             m1.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             smsgs.Add(m1);
 
-            StatusMessageElement m2 = new StatusMessageElement(MsgType.SRQ, false, 3, MsgDecodedEnum.SRQ_FSK_DEPTH, null);
+            StatusMessageElement m2 = new StatusMessageElement(MsgType.Specific_Request, false, 3, MsgDecodedEnum.SRQ_FSK_DEPTH, null);
             m2.strReceivedExpData = "Tester sent SRQ/fsk data packet.";
             m2.strNotreceivedExpData = "Tester yet to send SRQ/fsk data packet, please adjust the coil!";
             smsgs.Add(m2);

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     List<MsgType> tempmsgsSequenceTypes = new List<MsgType>
                             {
-                                MsgType.NEGO,
+                                MsgType.Renegotiate,
                                 MsgType.SRQ_FSK,
                                 MsgType.RP_0
                             };
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                                     if (qiro_ != null && qiro_.msgType == MsgType.RO_AC)
                                                     {
                                                         ItestsResfsk.TestResult = TestResult.PASS;
-                                                        ItestsResfsk.UpdateTestDesc($"Response generated for SRQ/fsk packet at {StaticHelpers.FormatTime(qiro_.dStartTime, Units.SEC)} is ACK.", -1);
+                                                        ItestsResfsk.UpdateTestDesc($"Response generated for SRQ/fsk packet at {StaticHelpers.FormatTime(qiro_.dStartTime, Units.SECONDS)} is ACK.", -1);
                                                         ModuleHelperTPR.Map_TestResult_Index_Timing(ItestsResfsk, qiro_.GlobalPktIndex, qiro_.dStartTime, qiro_.dStartTime);
                                                         qITest.AddTest(ItestsResfsk);
                                                         // Stops at the first SRQ that gets an ACK, so the
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 else
                                 {
                                     ItestfskMod.UpdateTestResult(TestResult.DASH);
-                                    ItestfskMod.UpdateTestDesc($"Measured modulation depth is not in limits at {StaticHelpers.FormatTime(tempAssertionsMsgs[i].dStartTime, Units.SEC)}", -1);
+                                    ItestfskMod.UpdateTestDesc($"Measured modulation depth is not in limits at {StaticHelpers.FormatTime(tempAssertionsMsgs[i].dStartTime, Units.SECONDS)}", -1);
                                     break;
                                 }
                                 // A measurement is recorded only for values that passed, so a
@@ -413,7 +413,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             statmele.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMsgeleLists.Add(statmele);
 
-            StatusMessageElement negoMsg = new StatusMessageElement(MsgType.NEGO, false, 2, MsgDecodedEnum.UNKNOWN);
+            StatusMessageElement negoMsg = new StatusMessageElement(MsgType.Renegotiate, false, 2, MsgDecodedEnum.UNKNOWN);
             negoMsg.strReceivedExpData = "Tester sent NEGO data packet.";
             negoMsg.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             StatusMsgeleLists.Add(negoMsg);

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                 //To verify if Bsut has entered into power transfer phase group should have 2 pkts
                 //here we are checking if Communication has established between tse and bsut
-                QIPhaseControl Exp_phs = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER, 0, 0, MsgType.NEGO);
+                QIPhaseControl Exp_phs = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Renegotiate);
                 // Power transfer counts as reached when a NEGO exists in the power-transfer phase
                 // control, with no check of group size.
                 if (Exp_phs != null)
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
 
                     List<MsgType> tempmsgsSequenceTypes = new List<MsgType>
                     {
-                        MsgType.NEGO,
+                        MsgType.Renegotiate,
                         MsgType.SRQ_FSK
                     };
                     List<MsgType> AcceptedResponse = new List<MsgType>();
@@ -106,13 +106,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 if (qiro != null && (qiro.msgType == MsgType.RO_AC || qiro.msgType == MsgType.RO_NAK || qiro.msgType == MsgType.RO_NR))
                                 {
                                     ItestsResfsk.UpdateTestResult(TestResult.DASH);
-                                    ItestsResfsk.UpdateTestDesc($"Response generated for SRQ/rpr packet at {StaticHelpers.FormatTime(qiro.dStartTime, Units.SEC)} is:  {qiro.msgType.ToString()}", -1);
+                                    ItestsResfsk.UpdateTestDesc($"Response generated for SRQ/rpr packet at {StaticHelpers.FormatTime(qiro.dStartTime, Units.SECONDS)} is:  {qiro.msgType.ToString()}", -1);
 
                                 }
                                 else
                                 {
                                     ItestsResfsk.UpdateTestResult(TestResult.PASS);
-                                    ItestsResfsk.UpdateTestDesc($"Response generated for SRQ/rpr packet at {StaticHelpers.FormatTime(qiro.dStartTime, Units.SEC)}is:  {qiro.msgType.ToString()}", -1);
+                                    ItestsResfsk.UpdateTestDesc($"Response generated for SRQ/rpr packet at {StaticHelpers.FormatTime(qiro.dStartTime, Units.SECONDS)}is:  {qiro.msgType.ToString()}", -1);
                                 }
 
                             }
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     }
                     else
                     {
-                        List<QIMsg> endPKts = validQiMsgsfromGroup.FindAll(x => x.msgType == MsgType.NEGO);
+                        List<QIMsg> endPKts = validQiMsgsfromGroup.FindAll(x => x.msgType == MsgType.Renegotiate);
                         // More than two NEGO packets shows that renegotiation happened even though
                         // fewer than three full sequences were grouped.
                         if (endPKts.Count >2)
@@ -147,13 +147,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                         if (qiro != null && (qiro.msgType == MsgType.RO_AC || qiro.msgType == MsgType.RO_NAK || qiro.msgType == MsgType.RO_NR))
                                         {
                                             ItestsResfsk.UpdateTestResult(TestResult.DASH);
-                                            ItestsResfsk.UpdateTestDesc($"Response generated for SRQ/rpr packet at {StaticHelpers.FormatTime(qiro.dStartTime, Units.SEC)} is:  {qiro.msgType.ToString()}", -1);
+                                            ItestsResfsk.UpdateTestDesc($"Response generated for SRQ/rpr packet at {StaticHelpers.FormatTime(qiro.dStartTime, Units.SECONDS)} is:  {qiro.msgType.ToString()}", -1);
 
                                         }
                                         else
                                         {
                                             ItestsResfsk.UpdateTestResult(TestResult.PASS);
-                                            ItestsResfsk.UpdateTestDesc($"Response generated for SRQ/rpr packet at {StaticHelpers.FormatTime(qiro.dStartTime, Units.SEC)}is:  {qiro.msgType.ToString()}", -1);
+                                            ItestsResfsk.UpdateTestDesc($"Response generated for SRQ/rpr packet at {StaticHelpers.FormatTime(qiro.dStartTime, Units.SECONDS)}is:  {qiro.msgType.ToString()}", -1);
                                         }
 
                                     }
@@ -211,7 +211,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             statmele.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMsgeleLists.Add(statmele);
 
-            StatusMessageElement negoMsg = new StatusMessageElement(MsgType.NEGO, false, 2, MsgDecodedEnum.UNKNOWN);
+            StatusMessageElement negoMsg = new StatusMessageElement(MsgType.Renegotiate, false, 2, MsgDecodedEnum.UNKNOWN);
             negoMsg.strReceivedExpData = "Tester sent NEGO data packet.";
             negoMsg.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             StatusMsgeleLists.Add(negoMsg);

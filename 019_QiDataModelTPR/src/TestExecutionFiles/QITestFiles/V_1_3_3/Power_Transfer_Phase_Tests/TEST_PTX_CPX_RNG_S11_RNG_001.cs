@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITest4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the response of SRQ/en from sequences", 4);
 
                 QIPhaseControl Qa_P_PT_m = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                                                           Phase_Type.Power_Transfer_Phase, 0, 0, MsgType.NONE);
+                                                           Phase_Type.Power_transfer_Phase, 0, 0, MsgType.NONE);
                 if (Qa_P_PT_m != null)
                 {
                     List<QIMsg> qIMsgs = null;
@@ -282,7 +282,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex);
             }
 
             return bValidationResult;

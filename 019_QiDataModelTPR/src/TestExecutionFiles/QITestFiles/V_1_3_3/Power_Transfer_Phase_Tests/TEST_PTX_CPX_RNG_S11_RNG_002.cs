@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITest4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the response of SRQ/en from sequences", 4);
 
                 QIPhaseControl Qa_P_PT_m = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl,
-                                                           Phase_Type.Power_Transfer_Phase, 0, 0, MsgType.NONE);
+                                                           Phase_Type.Power_transfer_Phase, 0, 0, MsgType.NONE);
                 if (Qa_P_PT_m != null)
                 {
                     List<QIMsg> qIMsgs = null;
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     // Only sequences holding a request whose STATUS element is 9 are counted as
                     // injected attempts.
                     qIMsgsSeqs = qIMsgsSeqs.Where(seq => seq.Any(msg => msg.msgType == MsgType.SRP_PKT_TP &&
-                                                                            msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.STATUS &&
+                                                                            msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.Status &&
                                                                                                        el.ParamValue == 9)))
                                                                    .ToList();
 
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + ex);
             }
 
             return bValidationResult;
@@ -285,7 +285,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             };
             listElements.Add(StatusMessage2);
 
-            var StatusMessage3 = new StatusMessageElement(MsgType.SRP_PKT_TP, false, 3, MsgDecodedEnum.STATUS, 9)
+            var StatusMessage3 = new StatusMessageElement(MsgType.SRP_PKT_TP, false, 3, MsgDecodedEnum.Status, 9)
             {
                 strReceivedExpData = "Tester sent SRQ/gp data packet.",
                 strNotreceivedExpData = "Tester yet to send SRQ/gp data packet, please adjust the coil!",

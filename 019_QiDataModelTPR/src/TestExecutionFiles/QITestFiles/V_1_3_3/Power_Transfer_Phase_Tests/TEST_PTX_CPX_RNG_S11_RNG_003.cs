@@ -41,7 +41,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // which appends 5 and 62 instead.
                 lstEventValues.Add(4); lstEventValues.Add(11);
                 CoilType coilType = CoilType.HPP_Coil;
-                ObjComm.StartTestCase_V_1_3(50, coilType, SectionID.PowerTransferPhase,
+                ObjComm.StartTestCase_V_1_3(50, coilType, SectionID.Power_Transfer_Phase,
                    true, true, lstEventValues, false, -1, true, 0, false, false, -1);
 
                 ObjComm.Pol_UserInteractions(TestAction.PLACEBSUTONCOLI, CoilType.General_Coil, true, true, false);
@@ -95,7 +95,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 double dPowerTransfer_StartTime = 0;
                 // Without a power transfer phase nothing else can be judged, so the else branch
                 // reports INDETERMINATE rather than FAIL.
-                QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer);
+                QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (qIPhase_PT != null)
                 {
                     // ADD_QIMSGS_FROM_ATTACHED GROUPS, DONOT MOVE THE BELOW STATEMENT
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     #region Verify the Sequence
 
                     List<List<QIMsg>> lstSeqRnge = new List<List<QIMsg>>(); // Variable to hold Range observations
-                    List<MsgType> lstReqMsgType = new List<MsgType>() { MsgType.NEGO, MsgType.SRQ, MsgType.SRQ }; // Variable to hold linear msg sequences                   
+                    List<MsgType> lstReqMsgType = new List<MsgType>() { MsgType.Renegotiate, MsgType.Specific_Request, MsgType.Specific_Request }; // Variable to hold linear msg sequences                   
                     List<MsgType> lstResponse_SRQ_en = new List<MsgType>();
                     QIMsg qiresponse_NEGO = null, qiresponse_SRQ_rp = null, qiresponse_SRQ_en = null;
 
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     List<List<QIMsg>> lstqimsgsaccordingSequence = ObjComm.objhelper.GetRenegotiateSequence(qIMsgsUnderPT);
 
                     // Filter the messages
-                    lstqimsgsaccordingSequence = lstqimsgsaccordingSequence.Where(seq => seq.Any(msg => msg.msgType == MsgType.SRQ && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.SRQ_rep && el.ParamValue == 0x0b))).ToList();
+                    lstqimsgsaccordingSequence = lstqimsgsaccordingSequence.Where(seq => seq.Any(msg => msg.msgType == MsgType.Specific_Request && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.SRQ_rep && el.ParamValue == 0x0b))).ToList();
 
 
                     // Greater than 4 means at least five matching sequences, which is the minimum
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (qimChk != null)
                             {
                                 lstqimgs.Add(qimChk);
-                                QIMsg qimresponse = ObjComm.objhelper.GetImmediateQImsg(lstqimsgsaccordingSequence[i], qimChk, false, MsgDecodedEnum.None);
+                                QIMsg qimresponse = ObjComm.objhelper.GetImmediateQImsg(lstqimsgsaccordingSequence[i], qimChk, false, MsgDecodedEnum.NONE);
                                 if (qimresponse != null)
                                     if (qimresponse.msgCategory == MsgCategory.ATN)
                                         lstqimgs.Add(qimresponse);
@@ -219,7 +219,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         // decides the outcome. Five or more NEGO packets mean the tester did
                         // repeat the request, so the device is failed. Fewer means the run is
                         // inconclusive.
-                        List<QIMsg> tempNego = qIMsgsUnderPT.FindAll(x => x.msgType == MsgType.NEGO);
+                        List<QIMsg> tempNego = qIMsgsUnderPT.FindAll(x => x.msgType == MsgType.Renegotiate);
 
                         if (tempNego.Count >  4)
                         {
@@ -265,19 +265,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             smel.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstEssentialEvents.Add(smel);
 
-            StatusMessageElement smel1 = new StatusMessageElement(MsgType.NEGO, false, 2);
+            StatusMessageElement smel1 = new StatusMessageElement(MsgType.Renegotiate, false, 2);
             smel1.strReceivedExpData = "Tester sent NEGO data packet.";
             smel1.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             lstEssentialEvents.Add(smel1);
 
             // This waits for an SRQ carrying an SRQ_rep element of value 0x0b, which is the same
             // value the validation filter selects on.
-            StatusMessageElement smel2 = new StatusMessageElement(MsgType.SRQ, false, 3, MsgDecodedEnum.SRQ_rep,0x0b);
+            StatusMessageElement smel2 = new StatusMessageElement(MsgType.Specific_Request, false, 3, MsgDecodedEnum.SRQ_rep,0x0b);
             smel2.strReceivedExpData = "Tester sent SRQ/rp data packet.";
             smel2.strNotreceivedExpData = "Tester yet to send SRQ/rp data packet, please adjust the coil!";
             lstEssentialEvents.Add(smel2);
 
-            StatusMessageElement smel3 = new StatusMessageElement(MsgType.SRQ, false, 4, MsgDecodedEnum.SRQ_en, 1);
+            StatusMessageElement smel3 = new StatusMessageElement(MsgType.Specific_Request, false, 4, MsgDecodedEnum.SRQ_en, 1);
             smel3.strReceivedExpData = "Tester sent SRQ/en data packet.";
             smel3.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
             lstEssentialEvents.Add(smel3);

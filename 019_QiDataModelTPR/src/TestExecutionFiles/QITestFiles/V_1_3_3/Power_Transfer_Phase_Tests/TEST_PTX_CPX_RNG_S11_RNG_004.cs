@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 // error-handling event.
                 lstEventValues.Add(5); lstEventValues.Add(62);
                 CoilType coilType = CoilType.HPP_Coil;
-                ObjComm.StartTestCase_V_1_3(50, coilType, SectionID.PowerTransferPhase,
+                ObjComm.StartTestCase_V_1_3(50, coilType, SectionID.Power_Transfer_Phase,
                    true, true, lstEventValues, false, -1, true, 0, false, false, -1);
 
                 ObjComm.Pol_UserInteractions(TestAction.PLACEBSUTONCOLI, CoilType.General_Coil, true, true, false);
@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult Validate_SequenceNego_SRQ_SRQEn = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Sequence of packets", 3);
                 QITestResult Validate_Response_SRQ_en = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the response of SRQ/en from sequences", 4);              
                 double dPowerTransfer_StartTime = 0;
-                QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer);
+                QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (qIPhase_PT != null)
                 {
                     // ADD_QIMSGS_FROM_ATTACHED GROUPS, DONOT MOVE THE BELOW STATEMENT
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     #region Verify the Sequence
 
                     List<List<QIMsg>> lstSeqRnge = new List<List<QIMsg>>(); // Variable to hold Range observations
-                    List<MsgType> lstReqMsgType = new List<MsgType>() { MsgType.NEGO, MsgType.SRQ, MsgType.SRQ }; // Variable to hold linear msg sequences                   
+                    List<MsgType> lstReqMsgType = new List<MsgType>() { MsgType.Renegotiate, MsgType.Specific_Request, MsgType.Specific_Request }; // Variable to hold linear msg sequences                   
                     List<MsgType> lstResponse_SRQ_en = new List<MsgType>();
                     QIMsg qiresponse_NEGO = null, qiresponse_SRQ_rp = null, qiresponse_SRQ_en = null;
 
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     List<List<QIMsg>> lstqimsgsaccordingSequence = ObjComm.objhelper.GetRenegotiateSequence(qIMsgsUnderPT);
 
                     // Filter the messages
-                    lstqimsgsaccordingSequence = lstqimsgsaccordingSequence.Where(seq => seq.Any(msg => msg.msgType == MsgType.SRQ && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.SRQ_req && el.ParamValue == 0x3e))).ToList();
+                    lstqimsgsaccordingSequence = lstqimsgsaccordingSequence.Where(seq => seq.Any(msg => msg.msgType == MsgType.Specific_Request && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.SRQ_req && el.ParamValue == 0x3e))).ToList();
 
 
                     // Greater than 4 means at least five matching sequences.
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (qimChk != null)
                             {
                                 lstqimgs.Add(qimChk);
-                                QIMsg qimresponse = ObjComm.objhelper.GetImmediateQImsg(lstqimsgsaccordingSequence[i], qimChk, false, MsgDecodedEnum.None);
+                                QIMsg qimresponse = ObjComm.objhelper.GetImmediateQImsg(lstqimsgsaccordingSequence[i], qimChk, false, MsgDecodedEnum.NONE);
                                 if (qimresponse != null)
                                     if (qimresponse.msgCategory == MsgCategory.ATN)
                                         lstqimgs.Add(qimresponse);
@@ -197,7 +197,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                     {
                         // Five or more NEGO packets without five matching sequences fail the
                         // device. Fewer leave the result INDETERMINATE.
-                        List<QIMsg> tempNego = qIMsgsUnderPT.FindAll(x => x.msgType == MsgType.NEGO);
+                        List<QIMsg> tempNego = qIMsgsUnderPT.FindAll(x => x.msgType == MsgType.Renegotiate);
 
                         if (tempNego.Count >  4)
                         {
@@ -242,19 +242,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
             smel.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstEssentialEvents.Add(smel);
 
-            StatusMessageElement smel1 = new StatusMessageElement(MsgType.NEGO, false, 2);
+            StatusMessageElement smel1 = new StatusMessageElement(MsgType.Renegotiate, false, 2);
             smel1.strReceivedExpData = "Tester sent NEGO data packet.";
             smel1.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             lstEssentialEvents.Add(smel1);
 
             // The SRQ_req value 0x3e here must stay equal to the value used by the validation
             // filter.
-            StatusMessageElement smel2 = new StatusMessageElement(MsgType.SRQ, false, 3, MsgDecodedEnum.SRQ_req, 0x3e);
+            StatusMessageElement smel2 = new StatusMessageElement(MsgType.Specific_Request, false, 3, MsgDecodedEnum.SRQ_req, 0x3e);
             smel2.strReceivedExpData = "Tester sent SRQ/rep data packet.";
             smel2.strNotreceivedExpData = "Tester yet to send SRQ/rep data packet, please adjust the coil!";
             lstEssentialEvents.Add(smel2);
 
-            StatusMessageElement smel3 = new StatusMessageElement(MsgType.SRQ, false, 4, MsgDecodedEnum.SRQ_en, 1);
+            StatusMessageElement smel3 = new StatusMessageElement(MsgType.Specific_Request, false, 4, MsgDecodedEnum.SRQ_en, 1);
             smel3.strReceivedExpData = "Tester sent SRQ/en data packet.";
             smel3.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
             lstEssentialEvents.Add(smel3);

@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 List<QiPacket> iFWPacket = new List<QiPacket>();
                 // The configuration packet is built once and looped by the tester until the run
                 // ends.
-                QiPacket dEScaledRectVoltageMultipleCoilsMaxTst = new QiPacket(5, 0x00, (byte)MsgType.CFG, 0x00, false, false);
+                QiPacket dEScaledRectVoltageMultipleCoilsMaxTst = new QiPacket(5, 0x00, (byte)MsgType.Configuration, 0x00, false, false);
                 dEScaledRectVoltageMultipleCoilsMaxTst.payload = new List<byte> { 0x0A, 0x00, 0x00, 0x24, 0x00 };
                 // With PreambleCount at 0, the looped packet is sent with no preamble count of its
                 // own.
@@ -93,11 +93,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITestTTerminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 3);
                 // Searches phases from index 0 up to 20 for a power transfer phase. A null result
                 // means power transfer was never reached.
-                QIPhaseControl expectedPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 20, MsgType.CTL);
+                QIPhaseControl expectedPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20, MsgType.CTL);
                 if (expectedPT != null)
                 {
                     //Control Error
-                    QIMsg CtlError = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPT, MsgType.CE);
+                    QIMsg CtlError = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPT, MsgType.Control_Error);
                     if (CtlError != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestCtrlError, CtlError.GlobalPktIndex, CtlError.dStartTime, CtlError.dStartTime);
@@ -105,10 +105,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         qITest.AddTest(qITestCtrlError);
 
                         //Check for configuration packet other than lengint frame
-                        QIPhaseControl expectedPCC = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.ID_and_Configuration_phase, expectedPT.index, 1, MsgType.CTL);
+                        QIPhaseControl expectedPCC = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, expectedPT.index, 1, MsgType.CTL);
                         if (expectedPCC != null)
                         {
-                            QIMsg Cfg = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPCC, MsgType.CFG);
+                            QIMsg Cfg = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPCC, MsgType.Configuration);
                             if (Cfg != null)
                             {
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestConfig, Cfg.GlobalPktIndex, Cfg.dStartTime, Cfg.dStartTime);
@@ -119,7 +119,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     qITestConfig.UpdateTestResult(TestResult.TP_PASS);
                                 else
                                     qITestConfig.UpdateTestResult(TestResult.TP_FAIL);
-                                qITestConfig.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(Cfg.dStartTime, Units.Millisecs) + " Limits[ " + StaticHelpers.FormatTime(CtlError.dStartTime + 2, Units.Millisecs) + "~" + StaticHelpers.FormatTime(CtlError.dStartTime + 8, Units.Millisecs) + " ]");
+                                qITestConfig.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(Cfg.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(CtlError.dStartTime + 2, Units.MILLI) + "~" + StaticHelpers.FormatTime(CtlError.dStartTime + 8, Units.MILLI) + " ]");
 
                                 // Collects every configuration packet after the control error, up
                                 // to the first TT message. Messages after TT are ignored.
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     }
                                     else
                                         ObjComm.objhelper.GetT_terminate(qITestTTerminate, maxIllegalPkt, Cfg, testCase.m_MeasurementObj);
-                                    QIMsg cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.DATA_PACKETS, 0, maxIllegalPkt.iMsgInd);
+                                    QIMsg cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.DATA_PACKETS, 0, maxIllegalPkt.iMsgInd);
                                     // If no earlier configuration packet is found, the lifted
                                     // subtraction gives null and ?? turns that into 0, which never
                                     // exceeds the limit.
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                 {
                                     QIMsg maxTermination = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedTP, MsgType.TT);
                                     // The expected packet length passed in comes from SRQ.
-                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITestTTerminate, CtlError, maxTermination, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                                    ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITestTTerminate, CtlError, maxTermination, EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request));
                                 }
                                 else
                                 {
@@ -212,7 +212,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                             if (expectedTP != null)
                             {
                                 QIMsg maxTermination = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedTP, MsgType.TT);
-                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITestTTerminate, CtlError, maxTermination, EnumHelper.GetMsgLengthfromEnum(MsgType.SRQ));
+                                ObjComm.objhelper.ValidateIllegalPacketsTermination_PT(qITestTTerminate, CtlError, maxTermination, EnumHelper.GetMsgLengthfromEnum(MsgType.Specific_Request));
                             }
                             else
                             {
@@ -255,13 +255,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusmessageelements = new List<StatusMessageElement>();
-            StatusMessageElement statusmessagecomm = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.DIGITALPING);
+            StatusMessageElement statusmessagecomm = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.DIGITALPING);
             {
                 statusmessagecomm.strReceivedExpData = "Tester establishes Communication with BSUT.";
                 statusmessagecomm.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
                 statusmessageelements.Add(statusmessagecomm);
             }
-            StatusMessageElement statusmessageelemIDPT = new StatusMessageElement(MsgType.CFG, false, 2, MsgDecodedEnum.DIGITALPING);
+            StatusMessageElement statusmessageelemIDPT = new StatusMessageElement(MsgType.Configuration, false, 2, MsgDecodedEnum.DIGITALPING);
             {
                 statusmessageelemIDPT.strReceivedExpData = "Tester sent CFG data packet.";
                 statusmessageelemIDPT.strNotreceivedExpData = "Tester yet to send CFG data packet, please adjust the coil!";

@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 List<QiPacket> iFWPacket = new List<QiPacket>();
                 // Five-byte WPID payload, looped without a preamble count. The validator below
                 // expects specific decoded length and CRC values from this packet.
-                QiPacket dEScaledRectVoltageMultipleCoilsMaxTst = new QiPacket(5, 0x00, (byte)MsgType.WPID, 0x00, false, false);
+                QiPacket dEScaledRectVoltageMultipleCoilsMaxTst = new QiPacket(5, 0x00, (byte)MsgType.WPID_MSB, 0x00, false, false);
                 dEScaledRectVoltageMultipleCoilsMaxTst.payload = new List<byte> { 0x23, 0x8E, 0xA1, 0x53, 0xC6 };
                 dEScaledRectVoltageMultipleCoilsMaxTst.PreambleCount = 0;
                 iFWPacket.Add(dEScaledRectVoltageMultipleCoilsMaxTst);
@@ -79,11 +79,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                 QITestResult qITestWPID = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify WPID packet", 2);
                 QITestResult qITestTTerminate = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T-terminate", 3);
                 // Searches phases from index 0 up to 20 for a power transfer phase.
-                QIPhaseControl expectedPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 20, MsgType.CTL);
+                QIPhaseControl expectedPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20, MsgType.CTL);
                 if (expectedPT != null)
                 {
                     //Control Error
-                    QIMsg CtlError = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPT, MsgType.CE);
+                    QIMsg CtlError = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPT, MsgType.Control_Error);
                     if (CtlError != null)
                     {
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestCtrlError, CtlError.GlobalPktIndex, CtlError.dStartTime, CtlError.dStartTime);
@@ -94,7 +94,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                         QIPhaseControl expectedPCC = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Control_Phase, expectedPT.index, 1, MsgType.CTL);
                         if (expectedPCC != null)
                         {
-                            QIMsg WPID = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPCC, MsgType.WPID);
+                            QIMsg WPID = ObjComm.objhelper.GetExpectedPacketfromPhase(expectedPCC, MsgType.WPID_MSB);
                             if (WPID != null)
                             {
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestWPID, WPID.GlobalPktIndex, WPID.dStartTime, WPID.dStartTime);
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     qITestWPID.UpdateTestResult(TestResult.TP_PASS);
                                 else
                                     qITestWPID.UpdateTestResult(TestResult.TP_FAIL);
-                                qITestWPID.UpdateTestDesc("Tester sent WPID packet at " + StaticHelpers.FormatTime(WPID.dStartTime, Units.Millisecs) + " Limits[ " + StaticHelpers.FormatTime(CtlError.dStartTime + 2, Units.Millisecs) + "~" + StaticHelpers.FormatTime(CtlError.dStartTime + 8, Units.Millisecs) + " ]");
+                                qITestWPID.UpdateTestDesc("Tester sent WPID packet at " + StaticHelpers.FormatTime(WPID.dStartTime, Units.MILLI) + " Limits[ " + StaticHelpers.FormatTime(CtlError.dStartTime + 2, Units.MILLI) + "~" + StaticHelpers.FormatTime(CtlError.dStartTime + 8, Units.MILLI) + " ]");
 
                                 List<QIMsg> ConceqIMsgs = new List<QIMsg>();
                                 // Gathers every WPID packet after the control error, stopping at
@@ -139,13 +139,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // This result overwrites the timing result set above, so the
                                     // packet contents decide the final WPID outcome.
                                     qITestWPID.UpdateTestResult(TestResult.TP_PASS);
-                                    qITestWPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + ElementLen.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(WPID.dStartTime, Units.Millisecs));
+                                    qITestWPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + ElementLen.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(WPID.dStartTime, Units.MILLI));
                                     qITestWPID.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + ElementCRC.ParamValue.ToString("X"));
                                 }
                                 else
                                 {
                                     qITestWPID.UpdateTestResult(TestResult.TP_FAIL);
-                                    qITestWPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + ElementLen.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(WPID.dStartTime, Units.Millisecs));
+                                    qITestWPID.UpdateTestDesc("Tester sent WPID data packet is 0x" + ElementLen.ParamValue.ToString("X") + " at " + StaticHelpers.FormatTime(WPID.dStartTime, Units.MILLI));
                                     qITestWPID.UpdateTestDesc("Tester sent WPID packet With CRC value 0x" + ElementCRC.ParamValue.ToString("X"));
                                 }
                                 qITest.AddTest(qITestWPID);
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
                                     // The elapsed time is taken from the previous CFG packet, not
                                     // from WPID. When none exists, the value falls back to 0 and
                                     // the limit check passes.
-                                    QIMsg cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.CFG, MsgCategory.DATA_PACKETS, 0, maxIllegalPkt.iMsgInd);
+                                    QIMsg cfg = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs, false, MsgType.Configuration, MsgCategory.DATA_PACKETS, 0, maxIllegalPkt.iMsgInd);
                                     double TimeBwtwnCtrlErrorAndTT = (maxIllegalPkt.dStartTime - cfg?.dStartTime) ?? 0;
                                     double maxTimeBwtwnCtrlErrorAndTT = 60;
                                     // 60 is the limit in capture time units; the message describes
@@ -256,13 +256,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusmessageelements = new List<StatusMessageElement>();
-            StatusMessageElement statusmessagecomm = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.DIGITALPING);
+            StatusMessageElement statusmessagecomm = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.DIGITALPING);
             {
                 statusmessagecomm.strReceivedExpData = "Tester establishes Communication with BSUT.";
                 statusmessagecomm.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
                 statusmessageelements.Add(statusmessagecomm);
             }
-            StatusMessageElement statusmessageelemIDPT = new StatusMessageElement(MsgType.WPID, false, 2, MsgDecodedEnum.DIGITALPING);
+            StatusMessageElement statusmessageelemIDPT = new StatusMessageElement(MsgType.WPID_MSB, false, 2, MsgDecodedEnum.DIGITALPING);
             {
                 statusmessageelemIDPT.strReceivedExpData = "Tester sent WPID/hi data packet.";
                 statusmessageelemIDPT.strNotreceivedExpData = "Tester yet to send WPID/hi data packet, please adjust the coil!";

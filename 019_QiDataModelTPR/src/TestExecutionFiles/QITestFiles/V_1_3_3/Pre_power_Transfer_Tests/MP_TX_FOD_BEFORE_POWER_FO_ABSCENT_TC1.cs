@@ -95,9 +95,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 QIPhaseControl _negoPhase = null;
                 // Looks first for a phase holding the packet with reason value 1, then one with
                 // value 0, so either FOD packet is enough to locate the phase.
-                _negoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.ID_Phase, MsgType.MSG_PROP_END_POWER_TX, 1, MsgDecodedEnum.MSG_PROP_END_POWER_TX_RSN, true);
+                _negoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, MsgType.MSG_PROP_END_POWER_TX, 1, MsgDecodedEnum.MSG_PROP_END_POWER_TX_RSN, true);
                 if (_negoPhase == null)
-                    _negoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.ID_Phase, MsgType.MSG_PROP_END_POWER_TX, 0, MsgDecodedEnum.MSG_PROP_END_POWER_TX_RSN, true);
+                    _negoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, MsgType.MSG_PROP_END_POWER_TX, 0, MsgDecodedEnum.MSG_PROP_END_POWER_TX_RSN, true);
                 if (_negoPhase != null)
                 {
                     subtestResult.UpdateTestResult(TestResult.PASS);

@@ -90,9 +90,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
                 // Value 1 is tried before value 0, so either FOD packet is enough to find the
                 // phase.
-                QIPhaseControl _NegoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.ID_Phase, MsgType.MSG_PROP_END_POWER_TX, 1, MsgDecodedEnum.MSG_PROP_END_POWER_TX_RSN, true);
+                QIPhaseControl _NegoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, MsgType.MSG_PROP_END_POWER_TX, 1, MsgDecodedEnum.MSG_PROP_END_POWER_TX_RSN, true);
                 if (_NegoPhase == null)
-                    _NegoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.ID_Phase, MsgType.MSG_PROP_END_POWER_TX, 0, MsgDecodedEnum.MSG_PROP_END_POWER_TX_RSN, true);
+                    _NegoPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, MsgType.MSG_PROP_END_POWER_TX, 0, MsgDecodedEnum.MSG_PROP_END_POWER_TX_RSN, true);
                 if (_NegoPhase != null)
                 {
                     // Ties the negotiation result to the first message of the phase; an empty

@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     // Power stayed on for the whole window. This is final only if power transfer
                     // was actually reached, shown by signal strength packets in the power transfer
                     // phase.
-                    var powerTransferPackets = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.SPP && x.phaseType == Phase_Type.POWER_TRANSFER);
+                    var powerTransferPackets = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.SPP && x.phaseType == Phase_Type.Power_transfer_Phase);
                     var measuredMaxTemp = rMeasVals.Max();
                     if(powerTransferPackets.Count > 0)
                     {
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
             bool isval;
             bool isprompted;
-            isval = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out isprompted, MsgType.NEG, (MsgType)43752, ObjComm.iFWmsupdateCount);
+            isval = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out isprompted, MsgType.Renegotiate, (MsgType)43752, ObjComm.iFWmsupdateCount);
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");

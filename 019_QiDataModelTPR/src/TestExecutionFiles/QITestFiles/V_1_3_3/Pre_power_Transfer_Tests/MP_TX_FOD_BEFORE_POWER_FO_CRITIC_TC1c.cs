@@ -48,7 +48,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 if (dr == DialogResult.OK)
                 {
                     QIHelper.IsFODTestEnabled = false;
-                    List<MeasurementChannels> channels = new List<MeasurementChannels>{ MeasurementChannels.VRECT, MeasurementChannels.IRECT, MeasurementChannels.VOUT, MeasurementChannels.IOUT, MeasurementChannels.VTS, MeasurementChannels.VCOM };
+                    List<MeasurementChannels> channels = new List<MeasurementChannels>{ MeasurementChannels.Rectified_Voltage, MeasurementChannels.Rectified_Current, MeasurementChannels.VOUT, MeasurementChannels.IOUT, MeasurementChannels.VTS, MeasurementChannels.VCOM };
                     ObjComm.Start_Service((this.testCase.TestId ) + "0_Position", channels, true, 495);
                     if ((AppFrameWork.FWAppObj.FWHost.RTDataManager.TemperatureStreamEnable && AppFrameWork.FWAppObj.FWHost.RTDataManager.TemperatureDataEnabled))
                     {
@@ -330,7 +330,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             ObjComm.HwCoilAction(testCase.TestCaseEnum);
             bool IsFWResponse;
             bool isAck;
-            IsFWResponse = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out isAck, MsgType.SSK_SIGNAL_STR, MsgType.FOD_STATUS, ObjComm.iFWmsupdateCount);
+            IsFWResponse = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out isAck, MsgType.SSK_SIGNAL_STR, MsgType.FOD_Status, ObjComm.iFWmsupdateCount);
             if (CommonHelper.ForceStoptestCase)
             {
                 qITestResult.UpdateTestDesc("User Force stopped the testcase.");

@@ -133,9 +133,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             // A failed wait is retried only while the link is still reporting charge status, the
             // object has not overheated, and no firmware assertion has failed; the retry covers
             // what is left of the ten-minute window.
-            if (!b && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.ChargeStatus && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Failed) == null)
+            if (!b && ObjComm.m_StrmSrv.QiMsgList.Last().msgType == MsgType.Charge_Status && !ModuleHelperTPR.fodReachedMaxTemp && ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Failed) == null)
             {
-                var chgResponses = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.ChargeStatus);
+                var chgResponses = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Charge_Status);
                 // Elapsed charging time runs from the first charge-status message start to the
                 // last one's stop; if it already reaches the window, time stays 0 and the retry
                 // waits only its 10-second margin.
@@ -241,7 +241,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 {
                     // Only charge-status messages from the power-transfer phase count as proof the
                     // transmitter entered power transfer.
-                    var chargestatuses = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.ChargeStatus && x.phaseType == Phase_Type.PT);
+                    var chargestatuses = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.Charge_Status && x.phaseType == Phase_Type.Power_transfer_Phase);
 
                     var maxtemp1 = maxtemperatures.Max();
                     if (chargestatuses.Count > 0)
@@ -335,7 +335,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
             // The wait watches for signal-strength and FOD-status messages; isBreak and
             // checksumFailure decide below whether the object must be moved outward.
-            bool isBreak = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out bool checksumFailure, MsgType.SignalStrength, MsgType.FODStatus, ObjComm.iFWmsupdateCount);
+            bool isBreak = ObjComm.waitforexpectedMsgandResponse_multiple(60, ObjComm.QITimingParameters._10_MinutesDelay, out bool checksumFailure, MsgType.Signal_Strength, MsgType.FOD_Status, ObjComm.iFWmsupdateCount);
 
             if (CommonHelper.ForceStoptestCase)
             {
@@ -414,7 +414,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
         public StatusMessage AddStatusMsgs_A()
         {
             List<StatusMessageElement> list = new List<StatusMessageElement>();
-            StatusMessageElement e1 = new StatusMessageElement(MsgType.ChargeStatus, false, 1, MsgDecodedEnum.Communications_Establised, null);
+            StatusMessageElement e1 = new StatusMessageElement(MsgType.Charge_Status, false, 1, MsgDecodedEnum.Communications_Establised, null);
             e1.strReceivedExpData = "Tester established Communication with BSUT.";
             e1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             list.Add(e1);

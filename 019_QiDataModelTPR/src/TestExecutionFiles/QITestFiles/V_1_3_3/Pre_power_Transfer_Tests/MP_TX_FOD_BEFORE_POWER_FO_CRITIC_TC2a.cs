@@ -51,7 +51,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     // foreign-object state is read from the message stream instead.
                     LordeLix.QIHelper.IsFODTestEnabled = false;
                     List<AppFrameWork.MeasurementChannels> objlstmc = new List<AppFrameWork.MeasurementChannels>() {
-                MeasurementChannels.VRECT,MeasurementChannels.IRECT,
+                MeasurementChannels.Rectified_Voltage,MeasurementChannels.Rectified_Current,
                 MeasurementChannels.VCOILMAGNITUDE,
                 MeasurementChannels.IPRI ,
                 MeasurementChannels.VRMS,
@@ -195,7 +195,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                     aa.UpdateTestDesc("FO reached Max temperature of :" + mxItmpvalue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                                 }
 
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOD_MAX_TEMP, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), mxItmpvalue, Measurement_Unit.C, Measurement_Unit_Prefix.NONE));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOD_MAX_TEMP, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), mxItmpvalue, Measurement_Unit.C, Measurement_Unit_Prefix.None));
 
                             }
                             else
@@ -223,7 +223,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     // Only status packets seen during the power-transfer phase count. Without any,
                     // there is no temperature verdict, because the transmitter never reached power
                     // transfer.
-                    List<QIMsg> FOStatusPackets = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.FOD_Status && x.phaseType == Phase_Type.PowerTransfer);
+                    List<QIMsg> FOStatusPackets = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.FOD_Status && x.phaseType == Phase_Type.Power_transfer_Phase);
                     double mxItmpvalue = itempvalues.Max();
                     if (FOStatusPackets.Count > 0)
                     {
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 aa.UpdateTestDesc("FO reached Max temperature of :" + mxItmpvalue.ToString("##.###") + " °C , Spec Limit is [ <" + maxtemp.ToString() + " °C]");
                             }
 
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOD_MAX_TEMP, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), mxItmpvalue, Measurement_Unit.C, Measurement_Unit_Prefix.NONE));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOD_MAX_TEMP, ObjComm?.m_StrmSrv?.QiMsgList?.First()?.dStartTime.ToString(), mxItmpvalue, Measurement_Unit.C, Measurement_Unit_Prefix.None));
 
                         }
                         else
@@ -377,7 +377,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             // A single expected FOD status message is used. The two strings are the operator hints
             // shown while waiting.
             QiDataModelTPR.StatusMessageElement sME = new QiDataModelTPR.StatusMessageElement(AppFrameWork.MsgType.FOD_Status,
-                                                      false, 1, MsgDecodedEnum.FOD_STATUS, null);
+                                                      false, 1, MsgDecodedEnum.FOD_Status, null);
             sME.strReceivedExpData = "Tester established Communication with BSUT.";
             sME.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstat.Add(sME);

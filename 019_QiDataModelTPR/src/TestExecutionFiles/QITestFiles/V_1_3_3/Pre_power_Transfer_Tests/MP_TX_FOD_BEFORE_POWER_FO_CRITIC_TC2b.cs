@@ -221,7 +221,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                 {
                     // Without any message in the power-transfer phase there is no valid heating
                     // run, so the temperature is not judged.
-                    List<QIMsg> Phase4Msgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.PowerTransfer && x.phaseType == Phase_Type.PT_Phase);
+                    List<QIMsg> Phase4Msgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.PowerTransfer && x.phaseType == Phase_Type.Power_transfer_Phase);
                     double compliancetemp = tempValues.Max();
                     if (Phase4Msgs.Count > 0)
                     {
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQMP(true, 12);
             ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ConfigSRQGP(true, 12);
 
-            ObjComm.StartTestCase_V_1_3(13, CoilType.Cl16CoilCol, SectionID.PrePowerTransfer, false, false, null, false, -1, false, 0, false, false, -1, QISpecVersion.V_1_3_3);
+            ObjComm.StartTestCase_V_1_3(13, CoilType.Cl16CoilCol, SectionID.Pre_Power_Transfer, false, false, null, false, -1, false, 0, false, false, -1, QISpecVersion.V_1_3_3);
             CommonHelper.IsTestcasesavin = false;
             // The rP offsets are given in order with the thresholds 300, 500 and 750, so the two
             // lists must stay the same length.

@@ -246,7 +246,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     // A failed wait is still judged on temperature if any RP_TYPE_3 packet reached
                     // the Power_Transfer phase. Otherwise the transmitter never started power
                     // transfer.
-                    var specificMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.RP_TYPE_3 && x.phaseType==Phase_Type.Power_Transfer);
+                    var specificMsgs = ObjComm.m_StrmSrv.QiMsgList.FindAll(x => x.msgType == MsgType.RP_TYPE_3 && x.phaseType==Phase_Type.Power_transfer_Phase);
 
                     double maxvalue = Templist.Max();
                     

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
                 // Uses the last negotiation phase, so a retried negotiation is judged on its final
                 // attempt.
-                QIPhaseControl qiPC = qIvalidationhelper?.QIPhaseControl?.Where(x => x.PhaseType == Phase_Type.Negotiation)?.LastOrDefault();
+                QIPhaseControl qiPC = qIvalidationhelper?.QIPhaseControl?.Where(x => x.PhaseType == Phase_Type.Negotiation_phase)?.LastOrDefault();
                 if (qiPC?.qIMsgs?.Count > 0)
                 {
                     List<QIMsg> qIMsgs = new List<QIMsg>();
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             if (FODpkt.msgType == MsgType.FODHWResponsePacket_NAK)
                             {
                                 qIResult.UpdateTestResult(TestResult.PASS);
-                                qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
+                                qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + " is " + FODpkt.msgType.ToString());
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qIResult, FODpkt.GlobalPktIndex, FODpkt.dStartTime, FODpkt.dStartTime);
 
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 // Looks for the power-transfer phase that follows the negotiation
                                 // phase at qiPC.index; if there is none, the transmitter is taken
                                 // to have failed to cut power.
-                                QIPhaseControl QInegphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, qiPC.index);
+                                QIPhaseControl QInegphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qiPC.index);
                                 if (QInegphase != null)
                                 {
 
@@ -214,8 +214,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qTiming, FODpkt.GlobalPktIndex, EPTzerograntcfg.dStartTime, FODpkt.dStopTime);
-                                    qTiming.UpdateTestDesc("BSUT removed the power signal at " + StaticHelpers.FormatTime(EPTzerograntcfg.dStartTime, Units.Msecs) + " after receiving NAK Response with Tremoval : " + StaticHelpers.FormatTime(dTime, Units.Msecs));
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_removal_Measured, EPTzerograntcfg?.dStartTime.ToString(), dTime * 1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.mili));
+                                    qTiming.UpdateTestDesc("BSUT removed the power signal at " + StaticHelpers.FormatTime(EPTzerograntcfg.dStartTime, Units.MILLI) + " after receiving NAK Response with Tremoval : " + StaticHelpers.FormatTime(dTime, Units.MILLI));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_removal_Measured, EPTzerograntcfg?.dStartTime.ToString(), dTime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.mili));
 
 
                                 }
@@ -232,19 +232,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 // An ACK is also a pass for the response check, but no timing
                                 // sub-test is added in that case.
                                 qIResult.UpdateTestResult(TestResult.PASS);
-                                qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
+                                qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + " is " + FODpkt.msgType.ToString());
 
                             }
                             else
                             {
                                 qIResult.UpdateTestResult(TestResult.FAIL);
-                                qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
+                                qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + " is " + FODpkt.msgType.ToString());
                             }
                         }
                         else
                         {
                             qIResult.UpdateTestResult(TestResult.FAIL);
-                            qIResult.UpdateTestDesc("No response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs));
+                            qIResult.UpdateTestDesc("No response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI));
                         }
                     }
                     // qfod is added even when no FOD packet was checked; it then keeps its initial

@@ -120,9 +120,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
                 // First looks for a negotiation phase that holds the hold-off packet with index 1,
                 // then falls back to index 0, so the phase with the later packet is preferred.
-                QIPhaseControl qiPC = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.ReceivedPowerPacket, 1, MsgDecodedEnum.Received_Power_Hold_Off, false);
+                QIPhaseControl qiPC = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.ReceivedPowerPacket, 1, MsgDecodedEnum.Received_Power_Hold_Off, false);
                 if (qiPC == null)
-                    qiPC = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, MsgType.ReceivedPowerPacket, 0, MsgDecodedEnum.Received_Power_Hold_Off, false);
+                    qiPC = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.ReceivedPowerPacket, 0, MsgDecodedEnum.Received_Power_Hold_Off, false);
 
 
 
@@ -186,12 +186,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             if (FODpkt.msgType == MsgType.FODHWResponsePacket_NAK)
                             {
                                 qIResult.UpdateTestResult(TestResult.PASS);
-                                qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
+                                qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + " is " + FODpkt.msgType.ToString());
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qIResult, FODpkt.GlobalPktIndex, FODpkt.dStartTime, FODpkt.dStartTime);
 
 
-                                QIPhaseControl QInegphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, qiPC.index);
+                                QIPhaseControl QInegphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, qiPC.index);
                                 if (QInegphase != null)
                                 {
 
@@ -208,8 +208,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
 
 
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qTiming, FODpkt.GlobalPktIndex, EPTzerograntcfg.dStartTime, FODpkt.dStopTime);
-                                    qTiming.UpdateTestDesc("BSUT removed the power signal at " + StaticHelpers.FormatTime(EPTzerograntcfg.dStartTime, Units.Msecs) + " after receiving NAK Response with Tremoval : " + StaticHelpers.FormatTime(dTime, Units.Msecs));
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_removal_Measured, EPTzerograntcfg?.dStartTime.ToString(), dTime * 1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.mili));
+                                    qTiming.UpdateTestDesc("BSUT removed the power signal at " + StaticHelpers.FormatTime(EPTzerograntcfg.dStartTime, Units.MILLI) + " after receiving NAK Response with Tremoval : " + StaticHelpers.FormatTime(dTime, Units.MILLI));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_removal_Measured, EPTzerograntcfg?.dStartTime.ToString(), dTime * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.mili));
 
 
                                 }
@@ -224,19 +224,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                             else if (FODpkt.msgType == MsgType.FODHWResponsePacket_ACK)
                             {
                                 qIResult.UpdateTestResult(TestResult.PASS);
-                                qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
+                                qIResult.UpdateTestDesc("Received Response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + " is " + FODpkt.msgType.ToString());
 
                             }
                             else
                             {
                                 qIResult.UpdateTestResult(TestResult.FAIL);
-                                qIResult.UpdateTestDesc("Received Response for " + strname + "packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs) + " is " + FODpkt.msgType.ToString());
+                                qIResult.UpdateTestDesc("Received Response for " + strname + "packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI) + " is " + FODpkt.msgType.ToString());
                             }
                         }
                         else
                         {
                             qIResult.UpdateTestResult(TestResult.FAIL);
-                            qIResult.UpdateTestDesc("No response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.Msecs));
+                            qIResult.UpdateTestDesc("No response for " + strname + " packet at " + StaticHelpers.FormatTime(qIMsg.dStartTime, Units.MILLI));
                         }
                     }
                     qITest.AddTest(qIResult);

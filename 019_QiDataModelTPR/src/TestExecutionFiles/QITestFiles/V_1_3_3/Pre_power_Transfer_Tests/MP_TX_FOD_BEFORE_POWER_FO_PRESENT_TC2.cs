@@ -57,7 +57,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     ObjComm.waitforvalidMsgs(60, 300, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Exactly one helper is added per run, which is why ValidateTest reads only
                     // index 0.
-                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.None, coilType));
+                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.NONE, coilType));
                 }
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
@@ -155,7 +155,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 subQiTestFODvalues.UpdateTestDesc("Tester set FOD/RF value to " + qLalueVal.ParamValue.ToString("#0.##"));
                             }
                         }
-                        var qIResponseNAK = ObjComm.objhelper.GetQImessageResponse(PrePowerQIphase.qIMsgs, qIMsg, MsgDecodedEnum.MsgPacketType);
+                        var qIResponseNAK = ObjComm.objhelper.GetQImessageResponse(PrePowerQIphase.qIMsgs, qIMsg, MsgDecodedEnum.Type);
                         if (qIResponseNAK != null)
                         {
                             // A NAK means the transmitter rejected power transfer; only this path
@@ -167,7 +167,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTestResultFOD, qIResponseNAK.GlobalPktIndex, qIResponseNAK.dStartTime, qIResponseNAK.dStartTime);
                                 // Looks for the Ping phase that follows the pre-power phase, where
                                 // the power signal is expected to stop.
-                                QIPhaseControl qIPhaseControlTermination = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, PrePowerQIphase.index);
+                                QIPhaseControl qIPhaseControlTermination = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, PrePowerQIphase.index);
                                 if (qIPhaseControlTermination != null)
                                 {
                                     var qIMsgLastPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControlTermination, MsgType.QiPowerSignalPacket, 1);
@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                     qITest.AddTest(subQiTestResultTerminatePower, true);
                                     // The elapsed time is multiplied by 1000 and recorded with a
                                     // milli prefix.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Tremoval_MP_1B, qIMsgLastPacket?.dStartTime.ToString(), (dElapsedTime * 1000), Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Tremoval_MP_1B, qIMsgLastPacket?.dStartTime.ToString(), (dElapsedTime * 1000), Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                                 }
                                 else
                                 {
@@ -240,7 +240,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> listofmsgeleements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.QiFODStatusPacket, false, 1, MsgDecodedEnum.MsgPacketType);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.QiFODStatusPacket, false, 1, MsgDecodedEnum.Type);
             statusMessageElement.strReceivedExpData = "Tester sent FOD data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send FOD data packet, please adjust the coil";
             listofmsgeleements.Add(statusMessageElement);

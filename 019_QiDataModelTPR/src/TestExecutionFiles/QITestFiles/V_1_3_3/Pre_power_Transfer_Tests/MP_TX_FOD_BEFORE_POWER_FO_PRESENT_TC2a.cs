@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                     ObjComm.HwCoilAction(testCase.TestCaseEnum);
                     ObjComm.waitforvalidMsgs(60, 300, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // One helper is added per run, and ValidateTest uses only index 0.
-                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.None, coilType));
+                    this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.GetupdatedmsgsforPre_Inpow(), ComplianceSubtestEnum.NONE, coilType));
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             }
@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 subQiTestFODvalues.UpdateTestDesc("Tester set FOD/RF value to " + qLalueVal.ParamValue.ToString("#0.##"));
                             }
                         }
-                        var qIResponseNAK = ObjComm.objhelper.GetQImessageResponse(PrePowerQIphase.qIMsgs, qIMsg, MsgDecodedEnum.MsgPacketType);
+                        var qIResponseNAK = ObjComm.objhelper.GetQImessageResponse(PrePowerQIphase.qIMsgs, qIMsg, MsgDecodedEnum.Type);
                         if (qIResponseNAK != null)
                         {
                             // Only a NAK leads to measuring power removal and ends the loop.
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subQiTestResultFOD, qIResponseNAK.GlobalPktIndex, qIResponseNAK.dStartTime, qIResponseNAK.dStartTime);
                                 // The power removal is looked for in the Ping phase after the
                                 // pre-power phase.
-                                QIPhaseControl qIPhaseControlTermination = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, PrePowerQIphase.index);
+                                QIPhaseControl qIPhaseControlTermination = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, PrePowerQIphase.index);
                                 if (qIPhaseControlTermination != null)
                                 {
                                     var qIMsgLastPacket = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseControlTermination, MsgType.QiPowerSignalPacket, 1);
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
                                         // The value is stored in milliseconds under the MP_1B
                                         // measurement type, although this test uses the MP_1B1
                                         // coil.
-                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Tremoval_MP_1B, qIMsgLastPacket?.dStartTime.ToString(), (dElapsedTime * 1000), Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Tremoval_MP_1B, qIMsgLastPacket?.dStartTime.ToString(), (dElapsedTime * 1000), Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                                     }
                                 }
                                 else
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transf
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> listofmsgeleements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.QiFODStatusPacket, false, 1, MsgDecodedEnum.MsgPacketType);
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.QiFODStatusPacket, false, 1, MsgDecodedEnum.Type);
             statusMessageElement.strReceivedExpData = "Tester sent FOD data packet.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to send FOD data packet, please adjust the coil";
             listofmsgeleements.Add(statusMessageElement);

@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
             {
                 List<QIMsg> msgCollection = qIvalidationhelper.qIMsgs;
                 List<AssersionMsg> FWassersionMsgs = qIvalidationhelper.FWassersionMsgs;
-                List<QIPhaseControl> PTPhaseList = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_Transfer);
+                List<QIPhaseControl> PTPhaseList = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
                 QIPhaseControl powerTransferPhase = null;
                 if (PTPhaseList != null)
                 {
@@ -210,7 +210,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                     // Error responses are counted only after the ping phase that precedes the
                     // chosen power-transfer phase, so messages from earlier attempts are not
                     // included.
-                    var requiredPingPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, powerTransferPhase.index);
+                    var requiredPingPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, powerTransferPhase.index);
                     FWassersionMsgs = qIvalidationhelper.FWassersionMsgs.FindAll(x => x.dStartTime > requiredPingPhase.qIMsgs.First().dStartTime && x.msgCategory == MsgCategory.Assertion_Control_Error_Response);
                     QITestResult Measure_Vr_DC = new QITestResult("5_2_2 : Measure V(r) of DC signal", 1);
 
@@ -319,7 +319,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                     // The measurement is logged with the start time of the first power-transfer
                     // message; if no message in the collection is in that phase, FirstOrDefault
                     // returns null and the exception is caught below.
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MaxTemperature, (msgCollection == null) ? null : msgCollection.FirstOrDefault(x => x.phaseType == Phase_Type.Power_Transfer).dStartTime.ToString(), tempDifference, Measurement_Unit.Degree, Measurement_Unit_Prefix.Unit));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MaxTemperature, (msgCollection == null) ? null : msgCollection.FirstOrDefault(x => x.phaseType == Phase_Type.Power_transfer_Phase).dStartTime.ToString(), tempDifference, Measurement_Unit.Degree, Measurement_Unit_Prefix.Unit));
                 }
                 else
                 {

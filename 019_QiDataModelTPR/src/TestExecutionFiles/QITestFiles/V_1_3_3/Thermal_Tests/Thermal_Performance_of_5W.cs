@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                                     {
                                         var res = FWAppObj.FWHost.ShowMessage($"Recorded Ambient temperature is {mAmbTemp}  & coil temperature is {mCoilTemp} Limit :(18-28°C)\n " +
                                             $"Click OK to give some time to cool down Coil temperature\n Click cancel to abort execution", "", "", MessageBoxButtons.OKCancel, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
-                                        if (res.ResponseButton == ResponseButton.CANCEL)
+                                        if (res.ResponseButton == ResponseButton.Cancel)
                                         {
                                             testCase.TestResultObject.TestResult = TestResult.NA;
                                             // Cancelling at the temperature prompt marks the case
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
 
                 // Only power transfer phases are considered. Ping phases are looked up separately
                 // through the chosen phase's index.
-                List<QIPhaseControl> phases = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.PowerTransfer);
+                List<QIPhaseControl> phases = qIvalidationhelper.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
                 QIPhaseControl PhaseforPowerSignal = null;
                 if (phases != null)
                 {
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                 if (PhaseforPowerSignal != null)
                 {
                     // filter fwmsgs of required ping phases //
-                    QIPhaseControl requiredPingPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, PhaseforPowerSignal.index);
+                    QIPhaseControl requiredPingPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, PhaseforPowerSignal.index);
                     // Only load assertions newer than the ping phase before the chosen power phase
                     // are kept. Load steps from earlier connection attempts cannot match the 16, 8
                     // or 3.5 ohm lookups below.
@@ -235,7 +235,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                     {
                         {
                             //if asr signal at 0.5s it take 0.9s to change current load, doing below code to achive same.
-                            double Current16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.V_Rect, asr16ohms.dStartTime + 1, .050);
+                            double Current16ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, asr16ohms.dStartTime + 1, .050);
                             double Voltage16Ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asr16ohms.dStartTime + 1, .050);
                             set_TPR_16ohms.UpdateTestResult(TestResult.PASS);
                             set_TPR_16ohms.UpdateTestDesc("TPR_5W Switched its load to 16ohms. Measured power is :" + StaticHelpers.FormatPower((Current16ohms * Voltage16Ohms)) + ", at " + StaticHelpers.FormatTime((asr16ohms.dStartTime + 1)), -1);
@@ -260,7 +260,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                     if (asr8ohms != null)
                     {
                         //if asr signal at 0.5s it take 0.9s to change current load, doing below code to achive same.
-                        double Current8ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.V_Rect, asr8ohms.dStartTime + 1, .050);
+                        double Current8ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, asr8ohms.dStartTime + 1, .050);
                         double Voltage8ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asr8ohms.dStartTime + 1, .050);
                         set_TPR_8ohms.UpdateTestResult(TestResult.PASS);
                         set_TPR_8ohms.UpdateTestDesc("TPR_5W Switched its load to 8ohms. Measured power is :" + StaticHelpers.FormatPower((Current8ohms * Voltage8ohms)) + ", at " + StaticHelpers.FormatTime((asr8ohms.dStartTime + 1)), -1);
@@ -283,7 +283,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                     if (asr3ohms != null)
                     {
                         //if asr signal at 0.5s it take 0.9s to change current load, doing below code to achive same.
-                        double Current3p5ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.V_Rect, asr3ohms.dStartTime + 1, .050);
+                        double Current3p5ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, asr3ohms.dStartTime + 1, .050);
                         double Voltage3p5Ohms = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.I_out, asr3ohms.dStartTime + 1, .05);
                         set_TPR_2p5ohms.UpdateTestResult(TestResult.PASS);
                         set_TPR_2p5ohms.UpdateTestDesc("TPR_5W Switched its load to 3.5ohms. Measured power is :" + StaticHelpers.FormatPower((Current3p5ohms * Voltage3p5Ohms)) + ", at " + StaticHelpers.FormatTime((asr3ohms.dStartTime + 1)), -1);
@@ -321,7 +321,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                     qITest.AddTest(Temperature_validation);
                     // If the 16 ohm assertion was not found, the timestamp passed here is null.
                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.OperatingSurfaceTemperatureofBSUT, asr16ohms?.dStartTime.ToString(), tempdiff,
-                        Measurement_Unit.Degree_Celcius, Measurement_Unit_Prefix.none));
+                        Measurement_Unit.Degree_Celcius, Measurement_Unit_Prefix.None));
                     #endregion
 
                     #region Load_Current
@@ -355,7 +355,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_1_3_3.Thermal_Tests
                                 {
                                     // Sampling is 0.1 s after the message ends, averaged over 10
                                     // ms.
-                                    double loadCurrent = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.V_Rect, item.dStopTime + .1, 0.010);
+                                    double loadCurrent = FWAppObj.FWHost.RTDataManager.GetAverageValue((int)MeasurementChannels.Rectified_Voltage, item.dStopTime + .1, 0.010);
                                     // The accepted window is 1.14 A to 1.26 A inclusive (1.2 A
                                     // ±5%). The first reading outside it ends the loop and is
                                     // reported with its time.

@@ -132,7 +132,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 int i = 0;
 
                 List<AuthMsg> authMsgs = ObjComm.m_StrmSrv.AuthMsgList;
-                List<AuthMsg> certificates = authMsgs.FindAll(x => x.AuthMsgType == AuthenticationMsgType.Certificate);
+                List<AuthMsg> certificates = authMsgs.FindAll(x => x.AuthMsgType == AuthenticationMsgType.CERTIFICATE);
 
                 // A null list gives a null comparison, which is false, so the Fail here applies
                 // only to a list with fewer than two entries; the loop still reports the

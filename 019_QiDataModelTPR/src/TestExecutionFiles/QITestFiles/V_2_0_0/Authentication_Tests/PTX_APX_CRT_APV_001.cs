@@ -136,7 +136,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 List<AuthMsg> AuthMsgList = ObjComm.m_StrmSrv.AuthMsgList;
                 /*Get Qi Messages and validate the same */
                 //Certificate / Authentication version
-                AuthMsg CertifcateResponse = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.Certificate);
+                AuthMsg CertifcateResponse = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.CERTIFICATE);
                 if (CertifcateResponse != null)
                 {
                     QIMsgElement AuthProtocol_Version = ObjComm.objhelper.GetQIdecodedElement(CertifcateResponse.msgElements, MsgDecodedEnum.AuthProtocol_Version);

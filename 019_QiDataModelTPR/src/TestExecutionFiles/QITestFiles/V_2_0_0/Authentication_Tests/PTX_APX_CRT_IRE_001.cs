@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 List<AuthMsg> AuthMsgList = ObjComm.m_StrmSrv.AuthMsgList;
                 /*Get Qi Messages and validate the same */
                 //QITestResult 1 - Find the response of GET CERTIFICATE 1
-                AuthMsg GetCertificate1 = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GetCertificate 
+                AuthMsg GetCertificate1 = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE 
                                                             && x.msgElements.GetMsgElement(MsgDecodedEnum.Authentication_Header).DecodedVal == 2);
                 if (GetCertificate1 != null)
                 {
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             // 0x01,0x2C gives 300.
                             nDataLengthForFirstCertificate = (getCertificate1Resp.Payload[1] << 8) | getCertificate1Resp.Payload[2];
                             //QITestResult 2 - Find the GET CERTIFICATE 2
-                            AuthMsg getCertificate2 = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GetCertificate 
+                            AuthMsg getCertificate2 = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE 
                                                                         && x.dStartTime > GetCertificate1.dStartTime);
 
                             if (getCertificate2 != null)//GET CERTIFICATE 2
@@ -193,7 +193,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 // This repeats the lookup of getCertificate2Resp; the same
                                 // response is expected to be an ERROR.
                                 AuthMsg GetErrorforGetCert2 = ObjComm.objhelper.GetAuthMsgResponse(AuthMsgList, getCertificate2);
-                                if (GetErrorforGetCert2 != null && GetErrorforGetCert2.AuthMsgType == AuthenticationMsgType.Error)
+                                if (GetErrorforGetCert2 != null && GetErrorforGetCert2.AuthMsgType == AuthenticationMsgType.ERROR)
                                 {
                                     _test04.UpdateTestResult(TestResult.PASS);
                                     // Each check below overwrites TestResult and the description,
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                     // GetMsgElement is dereferenced without a null check; a
                                     // missing element throws into the catch, and sub-test 4 is
                                     // then not added.
-                                    if (GetErrorforGetCert2.msgElements.GetMsgElement(MsgDecodedEnum.Error_code).DecodedVal == 1)
+                                    if (GetErrorforGetCert2.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 1)
                                     {
                                         _test04.TestResult = TestResult.PASS;
                                         _test04.UpdateTestDesc("Error code set to 0x01");

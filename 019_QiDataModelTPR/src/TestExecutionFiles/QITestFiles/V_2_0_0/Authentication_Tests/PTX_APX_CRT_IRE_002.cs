@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 List<AuthMsg> AuthMsgList = ObjComm.m_StrmSrv.AuthMsgList;
                 /*Get Qi Messages and validate the same */
                 //QITestResult 1 - Find the response of GET CERTIFICATE
-                AuthMsg GetCertificate = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GetCertificate);
+                AuthMsg GetCertificate = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.GET_CERTIFICATE);
                 if (GetCertificate != null)
                 {
                     // Timing is first mapped to the request alone, so a result with no reply still
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
                     // Any ERROR after the request counts for this check, even one that is not the
                     // direct reply.
-                    AuthMsg ErrorRespforGetCert = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.Error 
+                    AuthMsg ErrorRespforGetCert = AuthMsgList.Find(x => x.AuthMsgType == AuthenticationMsgType.ERROR 
                                                                         && x.dStartTime > GetCertificate.dStartTime);
 
                     if (ErrorRespforGetCert != null)
@@ -141,11 +141,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         AuthMsg ErrorResp = ObjComm.objhelper.GetAuthMsgResponse(AuthMsgList, GetCertificate);
                         // The direct reply must itself be an ERROR; an ERROR seen later in the
                         // list does not pass this check.
-                        if (ErrorResp != null && ErrorResp.AuthMsgType == AuthenticationMsgType.Error)
+                        if (ErrorResp != null && ErrorResp.AuthMsgType == AuthenticationMsgType.ERROR)
                         {
                             // Both error code 1 and error data 0 must match; a missing element
                             // throws into the catch, and then _test01 is not added.
-                            if (ErrorResp.msgElements.GetMsgElement(MsgDecodedEnum.Error_code).DecodedVal == 1 &&
+                            if (ErrorResp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 1 &&
                         ErrorResp.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0)
                             {
                                 _test01.UpdateTestDesc("PTx responded with ERROR for INVALID REQUEST to the GET_CERTIFICATE request");

@@ -48,11 +48,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // The MPP path always drives the first IPP induction coil; the validation
                         // helper is tagged with the same coil type.
                         var requestedCoilType = CoilType.Induction_IPP_1;
-                        ObjComm.startTestCase_MPP(5, requestedCoilType, MPP_TestCase_Phase.Power_Transfer);
+                        ObjComm.startTestCase_MPP(5, requestedCoilType, MPP_TestCase_Phase.Power_Transfer_Phase);
                         ObjComm.Pol_UserInteractions(TestAction.ONLINE, CoilType.Active);
                         // Both fields are written after the coil goes online, so the values are in
                         // place before the authentication exchange starts.
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration_V2_0(MsgDecodedEnum.ByteFieldForUse, 7); //Set byte field for USE as 0x07 - Renwable
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration_V2_0(MsgDecodedEnum.Neg, 7); //Set byte field for USE as 0x07 - Renwable
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration_V2_0(MsgDecodedEnum.PowerCapability, 192); //192 is equal to 1.5 W - Set PTx Transfer capability 1.5 W
                         // The OFFLINE step uses the requested coil, not the Active coil, which
                         // ends the session on the coil that was configured.
@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // A status message with an empty element list and count zero is passed
                         // here, unlike AddStatusMsgs on the other path, which uses a count of one.
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, requestedCoilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, requestedCoilType));
                     }
                     else
                     {
@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // This path also writes PowerCapabilityESR, a field the MPP path never
                         // sets.
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.PowerCapabilityESR, 64); //Set byte field for PTx Transfer capability 64 as 0.5 W
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.ByteFieldForUse, 7); //Set byte field for USE as 0x07 - Renwable
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.Neg, 7); //Set byte field for USE as 0x07 - Renwable
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration(MsgDecodedEnum.PowerCapability, 192); //192 is equal to 1.5 W - Set PTx Transfer capability 1.5 W
                         ObjComm.StartTestCase_V_1_3(12, CoilType.A30, SectionID.MainATF, false, true);
                         ObjComm.Pol_UserInteractions(TestAction.ONLINE, CoilType.Active, true);
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.OFFLINE, CoilType.A30, true);
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.A30));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.A30));
                     }
                 }
                 ObjComm.Stop_Service(testCase.TestId.ToString());

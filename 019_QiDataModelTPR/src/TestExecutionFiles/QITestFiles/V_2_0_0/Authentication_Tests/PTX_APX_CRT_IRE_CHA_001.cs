@@ -60,7 +60,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     if (FWAppObj.FWHost.AppMode == AppModule.MPP_Sync_FW)
                     {
                         var requestedCoilType = CoilType.Induction_IPP_1;
-                        ObjComm.startTestCase_MPP(15, requestedCoilType, MPP_TestCase_Phase.Power_Transfer);
+                        ObjComm.startTestCase_MPP(15, requestedCoilType, MPP_TestCase_Phase.Power_Transfer_Phase);
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration_V2_0(MsgDecodedEnum.Segment, UnpopulatedSlotnumber); //set Slot Number
                         // Caching is switched on here, but only the non-MPP path turns it off
                         // again afterwards.
@@ -68,7 +68,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.Pol_UserInteractions(TestAction.ONLINE, CoilType.Active);
                         ObjComm.Pol_UserInteractions(TestAction.OFFLINE,requestedCoilType);
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, requestedCoilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, requestedCoilType));
                     }
                     else
                     {
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.OFFLINE, CoilType.A30, true);
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.A30));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.A30));
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false); //Disable Caching
                     }
                 }

@@ -59,13 +59,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     if (FWAppObj.FWHost.AppMode == AppModule.MPP_Sync_FW)
                     {
                         var requestedCoilType = CoilType.Induction_IPP_1;
-                        ObjComm.startTestCase_MPP(15, requestedCoilType, MPP_TestCase_Phase.Power_Transfer);
+                        ObjComm.startTestCase_MPP(15, requestedCoilType, MPP_TestCase_Phase.Power_Transfer_Phase);
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.AuthenticationFieldsConfiguration_V2_0(MsgDecodedEnum.Segment, UnpopulatedSlotnumber); 
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         ObjComm.Pol_UserInteractions(TestAction.ONLINE, CoilType.Active);
                         ObjComm.Pol_UserInteractions(TestAction.OFFLINE,requestedCoilType);
                         ObjComm.waitforvalidMsgs(30, 300, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, requestedCoilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, requestedCoilType));
                     }
                     else
                     {
@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         ObjComm.WaitFor(500);
                         ObjComm.Pol_UserInteractions(TestAction.OFFLINE, CoilType.A30, true);
                         ObjComm.waitforvalidMsgs(30, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.A30));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.A30));
                         // Caching is turned off only on this path; the MPP branch leaves it on.
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(false);
                     }

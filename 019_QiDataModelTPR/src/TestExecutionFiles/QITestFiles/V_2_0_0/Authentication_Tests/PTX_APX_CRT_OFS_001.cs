@@ -149,7 +149,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     if (_OFS == 0x600)
                     {
                         test_OFS.UpdateTestResult(TestResult.Compliant);
-                        test_OFS.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + StaticHelpers.FormatTime(getCertificateMsg.dStartTime, Units.Second));
+                        test_OFS.UpdateTestDesc("GET CERTIFICATE message with offset set to 0x600 was found at " + StaticHelpers.FormatTime(getCertificateMsg.dStartTime, Units.SECONDS));
                         // Timing spans from the first to the last Qi packet that makes up the
                         // request.
                         ModuleHelperTPR.Map_TestResult_Timing(test_OFS, getCertificateMsg.QiMsgs.First().dStartTime, getCertificateMsg.QiMsgs.Last().dStopTime);

@@ -150,7 +150,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 test2.TestResult = TestResult.NotCompliant;
                                 test2.UpdateTestDesc("Authentication Message header not set to 0x17");
                             }
-                            if (error.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Code).DecodedVal == 0x02)
+                            if (error.msgElements.GetMsgElement(MsgDecodedEnum.Error_Code).DecodedVal == 0x02)
                             {
                                 test2.TestResult = TestResult.Compliant;
                                 test2.UpdateTestDesc("Error code set to 0x02");
@@ -160,7 +160,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 test2.TestResult = TestResult.NotCompliant;
                                 test2.UpdateTestDesc("Error code not set to 0x02");
                             }
-                            if (error.msgElements.GetMsgElement(MsgDecodedEnum.ERROR_Data).DecodedVal == 0x01)
+                            if (error.msgElements.GetMsgElement(MsgDecodedEnum.Error_Data).DecodedVal == 0x01)
                             {
                                 test2.TestResult = TestResult.Compliant;
                                 test2.UpdateTestDesc("Error data set to 0x01");

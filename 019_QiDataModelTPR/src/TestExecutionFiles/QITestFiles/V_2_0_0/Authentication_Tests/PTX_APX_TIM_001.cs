@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                             qITest.AddTest(t_DigestReady);
                             // The measurement is logged in ms with the AdcMag stop time as its
                             // reference point, so it can be reported apart from the pass or fail.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_DigestReady, AdcEnd.dStopTime.ToString(), measure, Measurement_Unit.sec, Measurement_Unit_Prefix.Milli));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_DigestReady, AdcEnd.dStopTime.ToString(), measure, Measurement_Unit.Second, Measurement_Unit_Prefix.Milli));
                         }
                         else
                         {

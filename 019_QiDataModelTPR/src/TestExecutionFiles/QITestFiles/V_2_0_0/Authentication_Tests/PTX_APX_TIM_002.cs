@@ -154,7 +154,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // The first ADC packet whose first element is zero marks the end of the
                         // data stream; the query sought after it must start later than the ADC
                         // itself.
-                        QIMsg AdcEnd = QiMsglst.Find(x => x.msgType == MsgType._ADC && x.iMsgElements[0].DecodedVal == 0x00);
+                        QIMsg AdcEnd = QiMsglst.Find(x => x.msgType == MsgType.Auxiliary_Data_Control && x.iMsgElements[0].DecodedVal == 0x00);
                         QIMsg iQiMsg = QiMsglst.Find(x => AdcEnd != null && x.dStartTime > AdcEnd.dStartTime && x.msgType == MsgType._QUERY_TYPE_EPP);
                         if (iQiMsg != null && AdcEnd != null)
                         {
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 t_CertReady.UpdateTestResult(TestResult.PASS);
                             else
                                 t_CertReady.UpdateTestResult(TestResult.FAIL);
-                            t_CertReady.UpdateTestDesc($"Measured t_CertReady is {StaticHelpers.FormatTime(t_delta, Units.microseconds)}");
+                            t_CertReady.UpdateTestDesc($"Measured t_CertReady is {StaticHelpers.FormatTime(t_delta, Units.MICRO)}");
                             ModuleHelperTPR.Map_TestResult_Timing(t_CertReady, AdcEnd.dStopTime, iQiMsg.dStartTime);
                             qITest.AddTest(t_CertReady);
                             testCase.m_MeasurementObj.Add(

@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         QiMsglst = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTime >= CHALLENGE.dStartTime && x.dStopTime <= CHALLENGE_AUTH.dStopTime);
                         // The first ADC packet with a zero first element marks the end of the
                         // stream; the query must start after the ADC starts.
-                        QIMsg AdcEnd = QiMsglst.Find(x => x.msgType == MsgType._ADC && x.iMsgElements[0].DecodedVal == 0x00);
+                        QIMsg AdcEnd = QiMsglst.Find(x => x.msgType == MsgType.Auxiliary_Data_Control && x.iMsgElements[0].DecodedVal == 0x00);
                         QIMsg iQiMsg = QiMsglst.Find(x => AdcEnd != null && x.dStartTime > AdcEnd.dStartTime && x.msgType == MsgType._QUERY_TYPE_EPP);
                         if (iQiMsg != null && AdcEnd != null)
                         {
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                                 t_ChallengeAuthReady.UpdateTestResult(TestResult.PASS);
                             else
                                 t_ChallengeAuthReady.UpdateTestResult(TestResult.FAIL);
-                            t_ChallengeAuthReady.UpdateTestDesc($"Measured t_ChallengeAuthReady is {StaticHelpers.FormatTime(t_delta, Units.microseconds)}");
+                            t_ChallengeAuthReady.UpdateTestDesc($"Measured t_ChallengeAuthReady is {StaticHelpers.FormatTime(t_delta, Units.MICRO)}");
                             ModuleHelperTPR.Map_TestResult_Timing(t_ChallengeAuthReady, AdcEnd.dStopTime, iQiMsg.dStartTime);
                             qITest.AddTest(t_ChallengeAuthReady);
                             // The measurement is recorded under the GET_CERTIFICATE timing type,

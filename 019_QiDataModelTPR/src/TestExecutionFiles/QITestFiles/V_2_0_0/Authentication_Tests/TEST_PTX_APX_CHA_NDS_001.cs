@@ -125,7 +125,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             {
                 // Exceptions are only logged; the case result stays whatever was set before the
                 // throw.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "TD_9_2_2_TEST_PTX_APX_CHA_NDS_001-> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "TD_9_2_2_TEST_PTX_APX_CHA_NDS_001-> ValidateTest()" + ex);
             }
             return blResult;
         }
@@ -144,15 +144,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             try
             {
                 #region Step 9.2.2.1
-                Phase_Type phase_Type = Phase_Type.Power_Transfer;
+                Phase_Type phase_Type = Phase_Type.Power_transfer_Phase;
                 if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
-                    phase_Type = Phase_Type.MPP_Power_Transfer;
+                    phase_Type = Phase_Type.MPP_Power_transfer_phase;
                 QIPhaseControl onPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase_Type);
                 if (onPhase != null)
                 {
                     #region Step 9.2.2.2
                     ObjComm.objhelper.ValidateAuthExpectedMsgs(qITestResult9222, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Capabilities_Response, 0, true);
-                    ObjComm.objhelper.ValidateAuthExpectedMsgs(qITestResult9222, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge);
+                    ObjComm.objhelper.ValidateAuthExpectedMsgs(qITestResult9222, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE);
                     // NRG and response checks use throwaway results so that a miss here does not
                     // mark the flow sub-step; presence is reported through qITestResult9223
                     // instead.
@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     if (fwmsg_AuthChallengeRespChecked != null)
                     {
                         qITestResult9223.UpdateTestResult(TestResult.PASS);
-                        qITestResult9223.UpdateTestDesc("Challenge Auth response sequence 1 found at " + StaticHelpers.FormatTime(fwmsg_AuthChallengeRespChecked.dStartTime, Units.Ms));
+                        qITestResult9223.UpdateTestDesc("Challenge Auth response sequence 1 found at " + StaticHelpers.FormatTime(fwmsg_AuthChallengeRespChecked.dStartTime, Units.MILLI));
                     }
                     else
                     {
@@ -181,7 +181,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     if (fwmsg_AuthChallengeRespChecked_2 != null)
                     {
                         qITestResult9223.UpdateTestResult(TestResult.PASS);
-                        qITestResult9223.UpdateTestDesc("Challenge Auth response sequence 2 found at " + StaticHelpers.FormatTime(fwmsg_AuthChallengeRespChecked_2.dStartTime, Units.Ms));
+                        qITestResult9223.UpdateTestDesc("Challenge Auth response sequence 2 found at " + StaticHelpers.FormatTime(fwmsg_AuthChallengeRespChecked_2.dStartTime, Units.MILLI));
                     }
                     else
                     {
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "TD_9_2_2_TEST_PTX_APX_CHA_NDS_001-> ValidateSubTest1()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "TD_9_2_2_TEST_PTX_APX_CHA_NDS_001-> ValidateSubTest1()" + ex);
             }
 
             return blResult;

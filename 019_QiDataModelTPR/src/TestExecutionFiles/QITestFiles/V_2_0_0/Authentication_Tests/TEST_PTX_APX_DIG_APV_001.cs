@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "TD_9_3_1_TEST_PTX_APX_DIG_APV_001-> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "TD_9_3_1_TEST_PTX_APX_DIG_APV_001-> ValidateTest()" + ex);
             }
             return blResult;
         }
@@ -127,9 +127,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             {
                 AuthenticationHelper objAuthHelper = new AuthenticationHelper();
                 #region Step 9.3.1
-                Phase_Type phase_Type = Phase_Type.Power_Transfer;
+                Phase_Type phase_Type = Phase_Type.Power_transfer_Phase;
                 if (FWAppObj.FWHost.AppMode == AppModule.MPP_TPR)
-                    phase_Type = Phase_Type.MPP_Power_Transfer;
+                    phase_Type = Phase_Type.MPP_Power_transfer_phase;
                 QIPhaseControl onPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase_Type);
                 if (onPhase != null)
                 {
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         // Challenge Auth Response only after its NRG part, so each later check
                         // depends on the earlier one.
                         if (ObjComm.objhelper.ValidateAuthExpectedMsgs(qITestResult9332, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Capabilities_Response, 0, true) != null)
-                            ObjComm.objhelper.ValidateAuthExpectedMsgs(qITestResult9332, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge);
+                            ObjComm.objhelper.ValidateAuthExpectedMsgs(qITestResult9332, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE);
                         if (ObjComm.objhelper.ValidateAuthExpectedMsgs(qITestResult9332, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth_Response_NRG, 0, true) != null)
                             ObjComm.objhelper.ValidateAuthExpectedMsgs(qITestResult9332, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_Auth_Response);
 
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, "TD_9_3_1_TEST_PTX_APX_DIG_APV_001-> ValidateTest()" + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, "TD_9_3_1_TEST_PTX_APX_DIG_APV_001-> ValidateTest()" + ex);
             }
 
             return blResult;

@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     phase = Phase_Type.Phase_9;
                 // Phase_4 is expected normally and Phase_9 in Tx-limit mode. A null result reports
                 // the power-transfer subtest as NA.
-                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase, 0, 0, MsgType.UNKNOWN_MSG);
+                QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, phase, 0, 0, MsgType.Unknown);
                 if (qIPhase != null)
                 {
                     if (ObjComm.objhelper.ValidateAuthExpectedMsgs(testCaching, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.CHALLENGE_AUTH_RESP, 0, true) != null)
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.TEST_STATUS, false, (uint)TEST_INSTRUCTION.USER_PLACE_COIL_AND_PRESS_OK,
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Test_Status, false, (uint)TEST_INSTRUCTION.USER_PLACE_COIL_AND_PRESS_OK,
                 MsgDecodedEnum.TEST_STATUS_CODE);
             //strReceivedExpData is used to display successful receiving message data in StataMessage WPF.
             statusMessageElement.strReceivedExpData = "Tester established Communication with BSUT.";

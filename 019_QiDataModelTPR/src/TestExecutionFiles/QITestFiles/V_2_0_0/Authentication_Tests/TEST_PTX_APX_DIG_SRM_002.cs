@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
             try
             {
-                Phase_Type PowerTransferphaseType = Phase_Type.PowerTransferPhase;
+                Phase_Type PowerTransferphaseType = Phase_Type.Power_transfer_Phase;
                 // In TestFramework mode the capture is matched against the active phase instead of
                 // the power transfer phase.
                 if (FWAppObj.FWHost.AppMode == AppModule.TestFramework)
@@ -169,12 +169,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 var _QIPowerTransferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, PowerTransferphaseType);
                 if (_QIPowerTransferphase != null)
                 {
-                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(flowvalidation, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Digests) != null)
+                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(flowvalidation, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_DIGESTS) != null)
                     {
                         // A throwaway result is used here so that looking up the digest message a
                         // second time does not add a duplicate entry to flowvalidation.
                         QITestResult digestslotresult = new QITestResult("", Convert.ToInt32(ComplianceSubtestEnum.B));
-                        var _obtaineddigestmsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(digestslotresult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Digests);
+                        var _obtaineddigestmsg = ObjComm.objhelper.ValidateAuthExpectedMsgs(digestslotresult, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_DIGESTS);
 
                         if (_obtaineddigestmsg != null)
                         {
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
                         // Challenge_response is checked only when Verify_response was found, and
                         // Get_Result only when Result was found.
-                        if (ObjComm.objhelper.ValidateAuthExpectedMsgs(flowvalidation, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Verify_response) != null)
+                        if (ObjComm.objhelper.ValidateAuthExpectedMsgs(flowvalidation, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.VERIFY_RESPONSE) != null)
                             ObjComm.objhelper.ValidateAuthExpectedMsgs(flowvalidation, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_response);
 
 

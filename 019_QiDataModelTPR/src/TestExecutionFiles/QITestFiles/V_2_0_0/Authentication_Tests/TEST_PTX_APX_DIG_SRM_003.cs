@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             
             try
             {
-                Phase_Type PowerTransferphaseType = Phase_Type.PowerTransferPhase;
+                Phase_Type PowerTransferphaseType = Phase_Type.Power_transfer_Phase;
                 // In TestFramework mode the capture is matched against the active phase instead of
                 // the power transfer phase.
                 if (FWAppObj.FWHost.AppMode == AppModule.TestFramework)
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 var _QIPowerTransferphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, PowerTransferphaseType);
                 if (_QIPowerTransferphase != null)
                 {
-                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(flowvalidation, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Get_Digests) != null)
+                    if (ObjComm.objhelper.ValidateAuthExpectedMsgs(flowvalidation, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.GET_DIGESTS) != null)
                     {
 
                         // The digest byte count is read from the message matched as
@@ -187,7 +187,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
 
                         // Challenge_response is checked only when Verify_response was found, and
                         // Get_Result only when Result was found.
-                        if (ObjComm.objhelper.ValidateAuthExpectedMsgs(flowvalidation, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Verify_response) != null)
+                        if (ObjComm.objhelper.ValidateAuthExpectedMsgs(flowvalidation, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.VERIFY_RESPONSE) != null)
                             ObjComm.objhelper.ValidateAuthExpectedMsgs(flowvalidation, ObjComm.m_StrmSrv.AuthMsgList, AuthenticationMsgType.Challenge_response);
 
 

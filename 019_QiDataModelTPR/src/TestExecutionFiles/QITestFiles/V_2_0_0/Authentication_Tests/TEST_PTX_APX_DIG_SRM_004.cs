@@ -54,7 +54,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     if (FWAppObj.FWHost.AppMode == AppModule.MPP_39x) // #4731 MPP
                     {
                         CoilType MPPCoil = CoilType.GRLMPPMidPowerCoil_24;
-                        ObjComm.startTestCase_MPP(1, MPPCoil, MPP_TestCase_Phase.PowerTransfer, true, true);
+                        ObjComm.startTestCase_MPP(1, MPPCoil, MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
                         // Caching stays enabled only for the capture window and is switched off
                         // after the wait, so later tests start with caching off.
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);

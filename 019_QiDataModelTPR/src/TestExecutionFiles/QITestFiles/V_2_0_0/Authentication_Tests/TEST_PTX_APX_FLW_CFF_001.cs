@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                     if (FWAppObj.FWHost.AppMode == AppModule.MPP_39x) // #4731 MPP
                     {
                         CoilType MPPCoil = CoilType.GRLMPPMidPowerCoil_24;
-                        ObjComm.startTestCase_MPP(1, MPPCoil, MPP_TestCase_Phase.PowerTransfer, true, true);
+                        ObjComm.startTestCase_MPP(1, MPPCoil, MPP_TestCase_Phase.Power_Transfer_Phase, true, true);
                         // Challenge-first mode is enabled before the test case starts so the first
                         // authentication request is CHALLENGE, and it is disabled after the
                         // capture.
@@ -143,7 +143,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             QITestResult certtestobj = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate Get_Certificate and Certificate Sequence", 4);
             try
             {
-                Phase_Type power_transferphase_enum = Phase_Type.PowerTransferPhase;
+                Phase_Type power_transferphase_enum = Phase_Type.Power_transfer_Phase;
                 // In MPP mode power transfer is recorded as a separate phase type, so the lookup
                 // has to use the multi-port phase.
                 if (FWAppObj.FWHost.AppMode == AppModule.MPP_39x)

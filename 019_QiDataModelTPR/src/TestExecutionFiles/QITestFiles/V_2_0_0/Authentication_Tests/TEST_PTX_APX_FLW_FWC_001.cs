@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                         CoilType MPPCoil = CoilType.GRLMPPMidPowerCoil_24;
                         // Caching is enabled after startTestCase_MPP here, while on the other path
                         // it is enabled before the test case starts.
-                        ObjComm.startTestCase_MPP(1, MPPCoil, MPP_TestCase_Phase.PowerTransfer, true, true);                     
+                        ObjComm.startTestCase_MPP(1, MPPCoil, MPP_TestCase_Phase.Power_Transfer_Phase, true, true);                     
                         ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.EnableCaching(true);
                         ObjComm.Pol_UserInteractions(TestAction.TestIntailization, CoilType.TPRUniversalChargingCoil_A1, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.ForceInsertion, MPPCoil, true, true);
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
             QITestResult sign_testObj = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate Challenge_Auth Signature", 3);
             try
             {
-                Phase_Type power_transferphase_enum = Phase_Type.PowerTransferPhase;
+                Phase_Type power_transferphase_enum = Phase_Type.Power_transfer_Phase;
                 if (FWAppObj.FWHost.AppMode == AppModule.MPP_39x)
                     power_transferphase_enum = Phase_Type.MultiPortPowerTransferPhase;
                 QIPhaseControl powerphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, power_transferphase_enum, 0, 0, MsgType.TX_ID);

@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Authentication_T
                 var s2_TestResult = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Validate Simple-flow", 2);
                 var s3_TestResult = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Validate Challenge_Auth Signature", 3);
                 // Production runs look for the PP phase, other modes for the PT phase.
-                var qIphase_Type = Phase_Type.PT;
+                var qIphase_Type = Phase_Type.Power_transfer_Phase;
                 if (AppFWObj.FWHost.AppMode == AppModule.Production)
                 {
                     qIphase_Type = Phase_Type.PP;

@@ -52,7 +52,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Configuration_Ph
                 ObjComm.Pol_UserInteractions(TestAction.DRV_ON, CoilType.BCV, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.INT_MID, CoilType.LPC, true, true, false);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.LPC));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.LPC));
 
 
             }
@@ -92,16 +92,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Configuration_Ph
 
                 // Looks for a Configuration phase that starts after a Digital Ping. Without one,
                 // only step 1 is reported, as Fail.
-                var configphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, 0, 2, MsgType.Digital_Ping);
+                var configphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2, MsgType.Digital_Ping);
                 if (configphase != null)
                 {
-                    var packet = ObjComm.objhelper.GetExpectedPacketfromPhase(configphase, MsgType.CFG);
+                    var packet = ObjComm.objhelper.GetExpectedPacketfromPhase(configphase, MsgType.Configuration);
                     if (packet != null)
                     {
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qITestResults, packet.GlobalPktIndex, packet.dStartTime, packet.dStopTime);
                         qITestResults.UpdateTestResult(TestResult.PASS);
-                        qITestResults.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(packet.dStartTime, Units.ms));
+                        qITestResults.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(packet.dStartTime, Units.MILLI));
                         qITest.AddTest(qITestResults, true);
                     }
                     else
@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Configuration_Ph
                     }
                     // The ID check runs even when the CFG packet is missing, so steps 2 and 3 can
                     // still report.
-                    var IDpacket = ObjComm.objhelper.GetExpectedPacketfromPhase(configphase, MsgType.ID);
+                    var IDpacket = ObjComm.objhelper.GetExpectedPacketfromPhase(configphase, MsgType.Identification);
                     if (IDpacket != null)
                     {
                         ObjComm.objhelper.VerifyIdentificationPacket(IdResult, IDpacket, -1, 0, -1, 0);
@@ -161,7 +161,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElementsnoload = new List<StatusMessageElement>();
-            StatusMessageElement sme = new StatusMessageElement(MsgType.CFG, false, 1);
+            StatusMessageElement sme = new StatusMessageElement(MsgType.Configuration, false, 1);
             sme.strReceivedExpData = "Tester sent Configuration data packet.";
             sme.strNotreceivedExpData = "Tester yet to send Configuration data packet, please adjust the coil!";
             statusMessageElementsnoload.Add(sme);

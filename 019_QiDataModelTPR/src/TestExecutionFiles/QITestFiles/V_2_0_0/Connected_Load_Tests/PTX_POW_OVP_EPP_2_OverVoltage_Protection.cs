@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                 // Capture is judged against the three status steps from AddStatusMsgs: CE seen,
                 // first load drawn, and 2400 ohms drawn.
                 ObjComm.waitforvalidMsgs(60, 300, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.LDC2));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.LDC2));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString(), null, false);
             return result;
@@ -77,7 +77,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
 
             // Everything below depends on a power transfer phase run with the 2400 ohm load.
             // Without one, only step 1 is reported, as Inconclusive.
-            var QiStartPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.PowerTransfer, 0, 0, 2400);
+            var QiStartPhase = ObjComm.objhelper.GetExpectedQIphaseWithLoad(QiPktData, Phase_Type.Power_transfer_Phase, 0, 0, 2400);
             if (QiStartPhase != null)
             {
                 qITestResults.UpdateTestResult(TestResult.PASS);
@@ -86,11 +86,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                 double qIPowerValue = LordeLix.QIHelper.PotentialPowerValue;
                 // The potential power comes from the RPP in the Negotiation phase just before
                 // power transfer. If that RPP is missing, the library default stays in place.
-                QIPhaseControl qIphase25W = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, QiStartPhase.index);
+                QIPhaseControl qIphase25W = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, QiStartPhase.index);
                 if (qIphase25W != null)
                 {
 
-                    var RPP = qIphase25W.qIMsgs.Find(x => x.msgType == MsgType.RPP);
+                    var RPP = qIphase25W.qIMsgs.Find(x => x.msgType == MsgType.Charge_Status);
                     if (RPP != null)
                     {
                         qIPowerValue = ObjComm.objhelper.GetQIdecodedElement(RPP.iMsgElements, MsgDecodedEnum.RPP_PotentialPower).DecodedVal;
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                 if (asrohms != null)
                 {
                     QiResult_2.UpdateTestResult(TestResult.PASS);
-                    QiResult_2.UpdateTestDesc("TPR_MP1A Switched its load to " + qIPowerValue + " ohms. observed at " + StaticHelpers.FormatTime(asrohms.dStartTime, Units.ms));
+                    QiResult_2.UpdateTestDesc("TPR_MP1A Switched its load to " + qIPowerValue + " ohms. observed at " + StaticHelpers.FormatTime(asrohms.dStartTime, Units.MILLI));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(QiResult_2, asrohms.GlobalPktIndex, asrohms.dStartTime, asrohms.dStartTime);
                     testobj.AddTest(QiResult_2, true);
 
@@ -123,7 +123,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                     if (asr2400ohms != null)
                     {
                         QiResult_3.UpdateTestResult(TestResult.PASS);
-                        QiResult_3.UpdateTestDesc("TPR_MP1A Switched its load to 2.4Kohms. Observed at " + StaticHelpers.FormatTime(asr2400ohms.dStartTime, Units.ms));
+                        QiResult_3.UpdateTestDesc("TPR_MP1A Switched its load to 2.4Kohms. Observed at " + StaticHelpers.FormatTime(asr2400ohms.dStartTime, Units.MILLI));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(QiResult_3, asr2400ohms.GlobalPktIndex, asr2400ohms.dStartTime, asr2400ohms.dStartTime);
                         testobj.AddTest(QiResult_3, true);
 
@@ -135,12 +135,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                         if (max >= 20)
                         {
                             QiResult_4.UpdateTestResult(TestResult.FAIL);
-                            QiResult_4.UpdateTestDesc("TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(max, Units.V));
+                            QiResult_4.UpdateTestDesc("TPR regulated Rectified voltage Vr to [20V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(max, Units.VOLTS));
                         }
                         else
                         {
                             QiResult_4.UpdateTestResult(TestResult.PASS);
-                            QiResult_4.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [20V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(max, Units.V));
+                            QiResult_4.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [20V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(max, Units.VOLTS));
                         }
 
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.VoltMeasBeforeSwitchingLoad, (asr2400ohms?.dStartTime - 1).ToString(), max));
@@ -148,12 +148,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
 
 
                         double Vr = 0.0;
-                        var qIMsges = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QiPktData.qIMsgs, MsgType.CE);
+                        var qIMsges = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QiPktData.qIMsgs, MsgType.Control_Error);
                         // Keeps only power-transfer CEs that fall strictly between the two load
                         // switches. The check inside the loop repeats this window.
                         qIMsges = qIMsges.FindAll(x => x.dStartTime < asr2400ohms.dStartTime);
                         qIMsges = qIMsges.FindAll(x => x.dStartTime > asrohms.dStartTime);
-                        qIMsges = qIMsges.FindAll(x => x.phaseType == Phase_Type.PowerTransfer);
+                        qIMsges = qIMsges.FindAll(x => x.phaseType == Phase_Type.Power_transfer_Phase);
                         int RPPMsgsCount = 0;
                         foreach (var CE in qIMsges)
                         {
@@ -204,7 +204,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                                     // The first sample above 16 V fails step 6 and ends the scan.
                                     if (Vr > 16)
                                     {
-                                        QiResult_6.UpdateTestDesc("Load voltage exceeded 16V measured Vr is " + StaticHelpers.FormatVolt(Vr, Units.V) + " at " + StaticHelpers.FormatTime(MsgData.dStartTime + 0.01, Units.ms));
+                                        QiResult_6.UpdateTestDesc("Load voltage exceeded 16V measured Vr is " + StaticHelpers.FormatVolt(Vr, Units.VOLTS) + " at " + StaticHelpers.FormatTime(MsgData.dStartTime + 0.01, Units.MILLI));
                                         QiResult_6.UpdateTestResult(TestResult.FAIL);
                                         ModuleHelperTPR.Map_TestResult_Index_Timing(QiResult_6, MsgData.GlobalPktIndex, MsgData.dStartTime, MsgData.dStartTime);
 
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElementsnoload = new List<StatusMessageElement>();
-            StatusMessageElement sme = new StatusMessageElement(MsgType.CE, false, 1);
+            StatusMessageElement sme = new StatusMessageElement(MsgType.Control_Error, false, 1);
             sme.strReceivedExpData = "Tester established Communication with BSUT.";
             sme.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElementsnoload.Add(sme);

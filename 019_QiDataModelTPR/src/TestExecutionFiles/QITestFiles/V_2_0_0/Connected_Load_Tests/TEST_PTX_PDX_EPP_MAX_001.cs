@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITestStep6, qi.GlobalPktIndex, qi.dStartTime, qi.dStopTime);
 
 
-                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.eMeasuredVreading, qi?.dStopTime.ToString(), dVBSUT, Measurement_Unit.Volts, Measurement_Unit_Prefix.Unit));
+                                    this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.eMeasuredVreading, qi?.dStopTime.ToString(), dVBSUT, Measurement_Unit.Volt, Measurement_Unit_Prefix.Unit));
 
                                     // Only the first reading over 13.7 V is reported and recorded
                                     // as a measurement; later packets are not checked.
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Connected_Load_T
                                 // With no Set_Power_Control_Limit_3 after the reference CE packet,
                                 // the timestamp string is empty and dVBSUT stays 0, yet the step
                                 // is still recorded as a pass.
-                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.eMeasuredVreading, (templistsetload?.LastOrDefault()?.dStopTime + 0.1).ToString(), dVBSUT, Measurement_Unit.Volts, Measurement_Unit_Prefix.Unit));
+                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.eMeasuredVreading, (templistsetload?.LastOrDefault()?.dStopTime + 0.1).ToString(), dVBSUT, Measurement_Unit.Volt, Measurement_Unit_Prefix.Unit));
 
                             }
 

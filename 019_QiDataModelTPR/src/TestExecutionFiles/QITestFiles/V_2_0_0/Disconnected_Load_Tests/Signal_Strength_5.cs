@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
 
                 QIMsg ssMSg = null;
                 
-                QIPhaseControl qiPhaseControl = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration, 0, 2, MsgType.Invalid);
+                QIPhaseControl qiPhaseControl = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2, MsgType.Invalid);
                 if (qiPhaseControl != null)
                 {
                     QIPhaseControl qiPhaseControl_PingPhase = this.ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, qiPhaseControl.index);
@@ -173,12 +173,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         if (_RecitVolt < 3 || _RecitVolt > 9)
                         {
                             subTestResult2.UpdateTestResult(TestResult.FAIL);
-                            subTestResult2.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(_RecitVolt, AppFrameWork.Units.Volts, 3) + " Measured at " + StaticHelpers.FormatTime(m_assermsg.dStartTime));
+                            subTestResult2.UpdateTestDesc("TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(_RecitVolt, AppFrameWork.Units.VOLTS, 3) + " Measured at " + StaticHelpers.FormatTime(m_assermsg.dStartTime));
                         }
                         else
                         {
                             subTestResult2.UpdateTestResult(TestResult.PASS);
-                            subTestResult2.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(_RecitVolt, AppFrameWork.Units.Volts, 3) + " Measured at " + StaticHelpers.FormatTime(m_assermsg.dStartTime));
+                            subTestResult2.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(_RecitVolt, AppFrameWork.Units.VOLTS, 3) + " Measured at " + StaticHelpers.FormatTime(m_assermsg.dStartTime));
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(subTestResult2, m_assermsg.GlobalPktIndex, m_assermsg.dStartTime, m_assermsg.dStopTime);
                         // The value is read in volts but recorded with the MILLI prefix.

@@ -126,7 +126,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         // 18 / 1000.0 is an 18 ms target with 1.0 / 1000.0 (1 ms) as the
                         // tolerance. Both are in seconds, like the packet timestamps.
                         ObjComm.objhelper.validateTimingbetweenMsgs(tch21test1, SScommPkt, EndPowerTransfer_Tgt, 18 / 1000.0, true, 1.0 / 1000.0, false);
-                        ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(tch21test1, qIPhase2, new List<MsgType> { MsgType.END_PT_IC_Hdr, MsgType.ID }, 18, false);
+                        ObjComm.objhelper.ValidateIdentificationAndConfigurationPhase(tch21test1, qIPhase2, new List<MsgType> { MsgType.END_PT_IC_Hdr, MsgType.Identification }, 18, false);
                         qITest.AddTest(tch21test1, true);
 
 
@@ -199,7 +199,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         }
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(tch21test3, assersionMsg.GlobalPktIndex, assersionMsg.dStartTime, assersionMsg.dStopTime);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.meas_V_rect,assersionMsg?.dStartTime.ToString(), dAverageRectVoltage, Measurement_Unit.V, Measurement_Unit_Prefix.m));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.meas_V_rect,assersionMsg?.dStartTime.ToString(), dAverageRectVoltage, Measurement_Unit.Volt, Measurement_Unit_Prefix.m));
                         qITest.AddTest(tch21test3, true);
 
                         QIMsg startBit = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.DATA_PKT, 1);

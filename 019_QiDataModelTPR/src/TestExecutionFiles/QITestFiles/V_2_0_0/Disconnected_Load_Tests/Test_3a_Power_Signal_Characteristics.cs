@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qIVoltageResult, foppck.GlobalPktIndex, foppck.dStartTime, foppck.dStartTime);
 
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.
-                                      UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage,
+                                      UpdateMeasurementObj(MeasurementType_C3_TPR.rectified_voltage,
                                       foppck?.dStartTime.ToString(),
                                       fop,
                                       Measurement_Unit.Volt,
@@ -530,7 +530,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                             Map_TestResult_Index_Timing(qIVoltageResult, foppck.GlobalPktIndex, foppck.dStartTime, foppck.dStartTime);
 
                         testCase.m_MeasurementObj.Add(ModuleHelperTPR.
-                                      UpdateMeasurementObj(MeasurementType_C3_TPR.RectifiedVoltage,
+                                      UpdateMeasurementObj(MeasurementType_C3_TPR.rectified_voltage,
                                       foppck?.dStartTime.ToString(),
                                       fop,
                                       Measurement_Unit.Volt,

@@ -214,7 +214,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         }
                         
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_RectResult, aMsg.GlobalPktIndex, aMsg.dStartTime, aMsg.dStartTime);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Regulated_Rectification_Voltage, aMsg?.dStartTime.ToString(), dVRect, Measurement_Unit.Volts, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Regulated_Rectification_Voltage, aMsg?.dStartTime.ToString(), dVRect, Measurement_Unit.Volt, Measurement_Unit_Prefix.milli));
                         
 
                     }
@@ -373,7 +373,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         }
                         
                         ModuleHelperTPR.Map_TestResult_Index_Timing(_RectResult, aMsg.GlobalPktIndex, aMsg.dStartTime, aMsg.dStartTime);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Regulated_Rectification_Voltage, aMsg?.dStartTime.ToString(), dVRect, Measurement_Unit.Volts, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Regulated_Rectification_Voltage, aMsg?.dStartTime.ToString(), dVRect, Measurement_Unit.Volt, Measurement_Unit_Prefix.milli));
                        
 
                     }

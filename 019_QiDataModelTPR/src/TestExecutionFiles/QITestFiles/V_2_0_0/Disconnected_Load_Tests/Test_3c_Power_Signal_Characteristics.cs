@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         // Starts the test on the detection coil for specification v1.3 before the
                         // power coil test action is requested; the 500 ms wait gives the tester
                         // time to settle between the two commands.
-                        ObjComm.StartTestCase_V_1_3(1, CoilType.DETECTION_COIL, SectionID.SECTION_D, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion.v1_3);
+                        ObjComm.StartTestCase_V_1_3(1, CoilType.DETECTION_COIL, SectionID.SECTION_D, false, true, null, false, -1, true, 0, false, false, -1, QISpecVersion.V_1_3);
                         this.ObjComm.WaitFor(500);
                         this.ObjComm.Pol_UserInteractions(TestAction.START_PPMD_TEST, CoilType.POWER_COIL);
 
@@ -231,19 +231,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         {
                             testresultfor_V_R.UpdateTestResult(TestResult.FAIL);
                             testresultfor_V_R.UpdateTestDesc(
-                                "TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, AppFrameWork.Units.V, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
+                                "TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, AppFrameWork.Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
                         }
                         else
                         {
                             testresultfor_V_R.UpdateTestResult(TestResult.PASS);
                             testresultfor_V_R.UpdateTestDesc(
-                        "TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, AppFrameWork.Units.V, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
+                        "TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop, AppFrameWork.Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
                         }
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresultfor_V_R, prmAssersionMsgs.GlobalPktIndex, prmAssersionMsgs.dStartTime, prmAssersionMsgs.dStopTime);
                         // The value is stored in volts but tagged with the MILLI prefix, the same
                         // as in ValidateSubtest.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.RECTIFIED_VOLTAGE, prmAssersionMsgs?.dStartTime.ToString(), fop, AppFrameWork.Measurement_Unit.VOLT, AppFrameWork.Measurement_Unit_Prefix.MILLI));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.rectified_voltage, prmAssersionMsgs?.dStartTime.ToString(), fop, AppFrameWork.Measurement_Unit.Volt, AppFrameWork.Measurement_Unit_Prefix.MILLI));
                     }
 
 
@@ -397,17 +397,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         {
                             testresultfor_V_R.UpdateTestResult(TestResult.FAIL);
                             testresultfor_V_R.UpdateTestDesc(
-                                "TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRecVol, AppFrameWork.Units.V, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
+                                "TPR Could not regulate Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRecVol, AppFrameWork.Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
                         }
                         else
                         {
                             testresultfor_V_R.UpdateTestResult(TestResult.PASS);
                             testresultfor_V_R.UpdateTestDesc(
-                        "TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRecVol, AppFrameWork.Units.V, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
+                        "TPR regulated Rectified voltage Vr to [3V ~ 15V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRecVol, AppFrameWork.Units.VOLTS, 3) + "Measured at " + StaticHelpers.FormatTime(prmAssersionMsgs.dStartTime));
                         }
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(testresultfor_V_R, prmAssersionMsgs.GlobalPktIndex, prmAssersionMsgs.dStartTime, prmAssersionMsgs.dStopTime);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.RECTIFIED_VOLTAGE, prmAssersionMsgs?.dStartTime.ToString(), dRecVol, AppFrameWork.Measurement_Unit.VOLT, AppFrameWork.Measurement_Unit_Prefix.MILLI));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.rectified_voltage, prmAssersionMsgs?.dStartTime.ToString(), dRecVol, AppFrameWork.Measurement_Unit.Volt, AppFrameWork.Measurement_Unit_Prefix.MILLI));
                     }
 
 
@@ -547,13 +547,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         {
                             testresultfor_V_R.UpdateTestResult(TestResult.FAIL);
                             testresultfor_V_R.UpdateTestDesc(
-                                "TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedVoltage, AppFrameWork.Units.V, 3) + " Measured at " + StaticHelpers.FormatTime(prmiMsgs.dStartTime));
+                                "TPR Could not regulate Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedVoltage, AppFrameWork.Units.VOLTS, 3) + " Measured at " + StaticHelpers.FormatTime(prmiMsgs.dStartTime));
                         }
                         else
                         {
                             testresultfor_V_R.UpdateTestResult(TestResult.PASS);
                             testresultfor_V_R.UpdateTestDesc(
-                        "TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedVoltage, AppFrameWork.Units.V, 3) + " Measured at " + StaticHelpers.FormatTime(prmiMsgs.dStartTime));
+                        "TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(dRectifiedVoltage, AppFrameWork.Units.VOLTS, 3) + " Measured at " + StaticHelpers.FormatTime(prmiMsgs.dStartTime));
                         }
 
                         qITestResult.AddTest(testresultfor_V_R, true);

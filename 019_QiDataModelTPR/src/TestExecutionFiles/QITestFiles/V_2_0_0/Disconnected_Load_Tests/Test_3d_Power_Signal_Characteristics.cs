@@ -215,7 +215,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                             V_r.UpdateTestDesc("TPR regulated Rectified voltage Vr to [3V ~ 9V], Measured regulated Voltage is " + StaticHelpers.FormatVolt(fop) + "Measured at " + StaticHelpers.FormatTime(FreqMsg.dStartTime), -1);
                         }
                         ModuleHelperTPR.Map_TestResult_Index_Timing(V_r, FreqMsg.GlobalPktIndex, FreqMsg.dStartTime, FreqMsg.dStopTime);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RegVoltage, FreqMsg != null ? FreqMsg.dStartTime.ToString() : null, fop, Measurement_Unit.volt, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RegVoltage, FreqMsg != null ? FreqMsg.dStartTime.ToString() : null, fop, Measurement_Unit.Volt, Measurement_Unit_Prefix.milli));
                     }
                     
                     qITestResult.AddTest(V_r);
@@ -384,7 +384,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Disconnected_Loa
                         ModuleHelperTPR.Map_TestResult_Index_Timing(V_r, FreqMsg.GlobalPktIndex, FreqMsg.dStartTime, FreqMsg.dStopTime);
                         // The voltage is recorded with a milli prefix although the limits above
                         // compare it in volts.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RegVoltage, FreqMsg != null ? FreqMsg.dStartTime.ToString() : null, fop, Measurement_Unit.volt, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.RegVoltage, FreqMsg != null ? FreqMsg.dStartTime.ToString() : null, fop, Measurement_Unit.Volt, Measurement_Unit_Prefix.milli));
                     }
                     // V(r) is added even when no voltage was selected, keeping its default result
                     // alongside F(op).

@@ -46,7 +46,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     ObjComm.Start_Service(testCase.TestId);
                     // The trigger is armed on the power packet before the test case starts so that
                     // the capture begins at the packet being measured.
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.PowerPacket, false, GeneralRequest.End_Of_Phase, SpecificRequest.NONE);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Power, false, GeneralRequest.End_Of_Phase, SpecificRequest.None);
                     List<byte> headerbytes = new List<byte>();
                     headerbytes = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.FSK_MODULATION_TESTCASE);
                     // Two extra bytes are added after the test-case header, 0x03 then 0x00; both
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                     // Moving the trigger to the end-of-communication packet after capture keeps
                     // later packets from overwriting the saved signal.
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.EndofCommunicationPacket, false, GeneralRequest.End_Of_Phase, SpecificRequest.NONE);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.EndofCommunicationPacket, false, GeneralRequest.End_Of_Phase, SpecificRequest.None);
 
                     ObjComm.Stop_Service(testCase.TestId);
                 }
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.ScopeObj.Wait();
 
 
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.PowerPacket, false, GeneralRequest.End_Of_Phase, SpecificRequest.NONE);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Power, false, GeneralRequest.End_Of_Phase, SpecificRequest.None);
                         //start testcase
                         List<byte> headerbytes = new List<byte>();
                         headerbytes = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.FSK_MODULATION_TESTCASE);
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         // Waits for the scope to finish before the trigger is changed, so the
                         // saved acquisition is not replaced.
                         ObjComm.ScopeObj.Wait();
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.EndofCommunicationPacket, false, GeneralRequest.End_Of_Phase, SpecificRequest.NONE);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.EndofCommunicationPacket, false, GeneralRequest.End_Of_Phase, SpecificRequest.None);
 
                         ObjComm.Stop_Service(testCase.TestId);
 
@@ -209,21 +209,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             // The Negotiation phase is searched backwards from the index of the
                             // phase found above, so it must come before that phase in the captured
                             // messages.
-                            QIPhaseControl powerpacketphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, configurationphase.index);
+                            QIPhaseControl powerpacketphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, configurationphase.index);
 
                             if (powerpacketphase != null)
                             {
 
 
 
-                                QIMsg RPMsg = ObjComm.objhelper.GetExpectedQIMessage(powerpacketphase.qIMsgs, MsgType.ConfigurationPacket, MsgDecodedEnum.ConfigurationSpecificRequest);
+                                QIMsg RPMsg = ObjComm.objhelper.GetExpectedQIMessage(powerpacketphase.qIMsgs, MsgType.Configuration, MsgDecodedEnum.ConfigurationSpecificRequest);
                                 if (RPMsg != null)
                                 {
 
                                     // The trailing 2 asks for the second matching specific
                                     // request, because the first one, fetched just above as RPMsg,
                                     // is the SRQ/rpr packet.
-                                    QIMsg FSKSRQMsg = ObjComm.objhelper.GetExpectedQIMessage(powerpacketphase.qIMsgs, MsgType.ConfigurationPacket, MsgDecodedEnum.ConfigurationSpecificRequest, 2);
+                                    QIMsg FSKSRQMsg = ObjComm.objhelper.GetExpectedQIMessage(powerpacketphase.qIMsgs, MsgType.Configuration, MsgDecodedEnum.ConfigurationSpecificRequest, 2);
                                     if (FSKSRQMsg != null)
                                     {
                                         // These byte values are the expected fields of the SRQ/fsk
@@ -270,7 +270,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         testCase.TestResultObject.AddTest(SRQFskdataTestResult);
                                         if (isvalidresponse)
                                         {
-                                            QIMsg negotiationmsg = ObjComm.objhelper.GetExpectedQIMessage(configurationphase.qIMsgs, MsgType.ConfigurationPacket, MsgDecodedEnum.ConfigurationSpecificRequest);
+                                            QIMsg negotiationmsg = ObjComm.objhelper.GetExpectedQIMessage(configurationphase.qIMsgs, MsgType.Configuration, MsgDecodedEnum.ConfigurationSpecificRequest);
 
                                             QIMsg powerpacketmsg = null;
                                             // get power packet 1 
@@ -322,7 +322,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                                                                 if (powerpacketmsg != null)
                                                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(
-                                                                        MeasurementType_C3_TPR.ModulationDepth, powerpacketmsg.dStopTime.ToString(), difference, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                        MeasurementType_C3_TPR.ModulationDepth, powerpacketmsg.dStopTime.ToString(), difference, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
                                                                 //standard deviation of f_op
                                                                 if (fopDeviation <= 8)
                                                                     fopdevTestResult.UpdateTestResult(TestResult.PASS);
@@ -332,7 +332,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                             "ns Limit :[<=8ns]");
                                                                 if (powerpacketmsg != null)
                                                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(
-                                                                       MeasurementType_C3_TPR.Deviation_fop, powerpacketmsg.dStopTime.ToString(), fopDeviation, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                       MeasurementType_C3_TPR.Deviation_fop, powerpacketmsg.dStopTime.ToString(), fopDeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
 
                                                                 //standard deviation of f_mod
                                                                 if (fallwidth <= 8)
@@ -344,7 +344,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                                                                 if (powerpacketmsg != null)
                                                                     testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(
-                                                                        MeasurementType_C3_TPR.Deviation_fop, powerpacketmsg.dStopTime.ToString(), fallwidth, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                        MeasurementType_C3_TPR.Deviation_fop, powerpacketmsg.dStopTime.ToString(), fallwidth, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
                                                                 testCase.TestResultObject.AddTest(modulationDepthTestResult);
                                                                 testCase.TestResultObject.AddTest(fopdevTestResult);
                                                                 testCase.TestResultObject.AddTest(fallwidthTestResult);
@@ -460,7 +460,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
         {
             List<StatusMessageElement> mslist = new List<StatusMessageElement>();
 
-            StatusMessageElement mselement1 = new StatusMessageElement(MsgType.ConfigurationPacket, false, 1, MsgDecodedEnum.ConfigurationSpecificResponse, null);
+            StatusMessageElement mselement1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.ConfigurationSpecificResponse, null);
             mselement1.strReceivedExpData = $"Tester Sent Configuration Message";
             mselement1.strNotreceivedExpData = $"Tester yet to Send Configuration Message, please adjust the coil !";
             mslist.Add(mselement1);

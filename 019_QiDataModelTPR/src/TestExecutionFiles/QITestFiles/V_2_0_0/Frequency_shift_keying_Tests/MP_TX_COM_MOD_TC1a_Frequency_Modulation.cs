@@ -139,13 +139,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     bool bTestRes = false;
                     // The calibration phase is found by its first active power packet. The
                     // negotiation phase is then searched backwards from that phase's index.
-                    QIPhaseControl qICalibrationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, MsgType.QI_BPP_POWER_PACKET_0, -1, MsgDecodedEnum.RP0_Active00, false);
+                    QIPhaseControl qICalibrationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.QI_BPP_POWER_PACKET_0, -1, MsgDecodedEnum.RP0_Active00, false);
                     if (qICalibrationPhase != null)
                     {
                         if (File.Exists(outloaction))
                         {
                             FSKEyeData objfrequencydata = new FSKEyeData();
-                            QIPhaseControl qINgtiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, qICalibrationPhase.index);
+                            QIPhaseControl qINgtiationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qICalibrationPhase.index);
                             if (qINgtiationPhase != null)
                             {
                                 // This lookup and the next one use the same message type and
@@ -244,7 +244,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // The measurement is keyed by the RP/1 stop time, in
                                                                 // nanoseconds. RP_1_PKT is known to be non-null
                                                                 // here, so the null branch is never taken.
-                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Ttransmitmodulationcycle, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), (double)m_traverage, Measurement_Unit.Seconds, Measurement_Unit_Prefix.nano));
+                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Ttransmitmodulationcycle, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), (double)m_traverage, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
 
 
                                                                 // The limit is inclusive: 8.0 ns passes and 8.01 ns
@@ -258,7 +258,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     deviationoftxclktestobj.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 deviationoftxclktestobj.UpdateTestDesc("standard deviation of f_op is :" + dTrdeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
-                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), (double)dTrdeviation, Measurement_Unit.Seconds, Measurement_Unit_Prefix.nano));
+                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), (double)dTrdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
 
                                                                 // The same inclusive 8 ns limit applies to the f_mod
                                                                 // deviation.
@@ -271,7 +271,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     deviationofsonictestobj.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 deviationofsonictestobj.UpdateTestDesc("standard deviation of f_mod is :" + dFdeviation.ToString("#0.0#") + "ns Limit :[<=8ns]");
-                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), (double)dFdeviation, Measurement_Unit.Seconds, Measurement_Unit_Prefix.nano));
+                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Deviationoftxclocks, ((RP_1_PKT != null) ? RP_1_PKT.dStopTime.ToString() : null), (double)dFdeviation, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
 
                                                                 // These three results are added only here, after all
                                                                 // three values are computed, so a data failure never

@@ -228,7 +228,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     QITestResult tcSubResultSRQfsk = new QITestResult(string.Format("{0} : Validate SRQ/fsk data packet fields", testCase.TestDetailsfromSpecVersion._testID), 4);
                     bool isresponseValid = false;
                     // Validate SRQ/fsk  Data Packet fields
-                    QIPhaseControl qIPhaseControlCal = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, MsgType.SRQ_or_fsk, -1, MsgDecodedEnum.mpp_Data);
+                    QIPhaseControl qIPhaseControlCal = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.SRQ_or_fsk, -1, MsgDecodedEnum.mpp_Data);
                     if (qIPhaseControlCal is not null)
                     {
                         //load the file into read the Data
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             // The Negotiation phase is searched backwards from the Calibration
                             // phase index, so only the negotiation that came before calibration
                             // counts.
-                            QIPhaseControl QIPhaseControlPrevNeg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, qIPhaseControlCal.index);
+                            QIPhaseControl QIPhaseControlPrevNeg = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qIPhaseControlCal.index);
                             if (QIPhaseControlPrevNeg is not null)
                             {
                                 // The second SRQ/rpr message must exist before the third one is
@@ -365,7 +365,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 tcResult.UpdateTestDesc(String.Concat("Difference of the average cycle lengths is :", meandiffofavgcycles.ToString("#0.0#"), "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]"));
                                                                 // QImsgRP1 is known to be non-null here, so the time
                                                                 // string is always set.
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Frequency_Modulation_Depth, QImsgRP1 is not null ? QImsgRP1.dStopTime.ToString() : null, meandiffofavgcycles, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Frequency_Modulation_Depth, QImsgRP1 is not null ? QImsgRP1.dStopTime.ToString() : null, meandiffofavgcycles, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
 
                                                                 // The limit is inclusive: 8.0 ns passes and 8.01 ns
                                                                 // fails.
@@ -379,7 +379,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     tcsubResult.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 tcsubResult.UpdateTestDesc(String.Concat("standard deviation of f_op is :", frequencyOP.ToString("#0.0#"), "ns Limit :[<=8ns]"));
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Std_Dev_of_ft_tu_Fop, QImsgRP1 is not null ? QImsgRP1.dStopTime.ToString() : null, frequencyOP, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Std_Dev_of_ft_tu_Fop, QImsgRP1 is not null ? QImsgRP1.dStopTime.ToString() : null, frequencyOP, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
 
                                                                 // Same inclusive 8 ns limit, applied to the f_mod
                                                                 // deviation.
@@ -393,7 +393,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     tcsubResult1.UpdateTestResult(TestResult.FAIL);
                                                                 }
                                                                 tcsubResult1.UpdateTestDesc(String.Concat("standard deviation of f_mod is :", meanRMSn27.ToString("#0.0#"), "ns Limit :[<=8ns]"));
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Std_Dev_of_ft_tu_Fop,  QImsgRP1 is not null ? QImsgRP1.dStopTime.ToString() : null, meanRMSn27, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Std_Dev_of_ft_tu_Fop,  QImsgRP1 is not null ? QImsgRP1.dStopTime.ToString() : null, meanRMSn27, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
 
                                                                 // All three results are added together, and only
                                                                 // when eye data was found.
@@ -526,7 +526,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
         {
             List<StatusMessageElement> msgs = new List<StatusMessageElement>();
 
-            StatusMessageElement msg = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.COM);
+            StatusMessageElement msg = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.COM);
             msg.strReceivedExpData = "Tester Sent Configuration Message";
             msg.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             msgs.Add(msg);

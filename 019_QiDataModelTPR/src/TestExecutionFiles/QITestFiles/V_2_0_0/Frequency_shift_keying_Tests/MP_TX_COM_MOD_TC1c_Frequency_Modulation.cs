@@ -36,7 +36,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(activeCoilType, true, true);
                     ObjComm.Start_Service(testCase.TestId);
                     // Trigger DMA 3 measurement
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.SRQ, false);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Specific_Request, false);
                     List<byte> listConfigurationOptions = new();
                     // The option list is the FSK parameter code followed by the two option bytes 3
                     // and 8. The tester receives them in that order through StartTestCase_V_1_3.
@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.ScopeObj.RunSingle();
                         ObjComm.ScopeObj.Wait();
                         // Trigger DMA 3 measurement
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.SRQ, false);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.Specific_Request, false);
                         List<byte> listConfigurationOptions = new();
                         listConfigurationOptions = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.FSK_Parameter);
                         listConfigurationOptions.Add(3);
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     QITestResult testobj3 = new(testCase.TestDetailsfromSpecVersion._testID + " : Validate SRQ/fsk data packet fields", 4);
                     var isSuccess = false;
                     //SRQ FSK
-                    QIPhaseControl spepc = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.POWER_CONTROL, MsgType.SRQ, msgDecodedEnum: MsgDecodedEnum.FSK_CONFIGURATION_DATA);
+                    QIPhaseControl spepc = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.POWER_CONTROL, MsgType.Specific_Request, msgDecodedEnum: MsgDecodedEnum.FSK_CONFIGURATION_DATA);
                     if (spepc != null)
                     {
                         // If no waveform file exists at outloaction, nothing can be measured. The
@@ -162,15 +162,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         {
                             FSKEyeData FSKmeasurements = new();
                             //Negotiation Phase
-                            QIPhaseControl spepc1 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEGOTIATION, spepc.index);
+                            QIPhaseControl spepc1 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, spepc.index);
                             if (spepc1 != null)
                             {
                                 //SRQ Power Transfer Contract
-                                QIMsg QIMsg1 = ObjComm.objhelper.GetExpectedQIMessage(spepc1.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_X, 2);
+                                QIMsg QIMsg1 = ObjComm.objhelper.GetExpectedQIMessage(spepc1.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_X, 2);
                                 if (QIMsg1 != null)
                                 {
                                     //SRQ FSK
-                                    QIMsg QIMsg = ObjComm.objhelper.GetExpectedQIMessage(spepc1.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_X, 3);
+                                    QIMsg QIMsg = ObjComm.objhelper.GetExpectedQIMessage(spepc1.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_X, 3);
                                     if (QIMsg != null)
                                     {
                                         ObjComm.objhelper.VerifySpecificRequest_V2_0(testobj3, QIMsg, 3);
@@ -191,7 +191,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 isSuccess = false;
                                                 testobj3.UpdateTestResult(TestResult.FAIL);
                                             }
-                                            testobj3.UpdateTestDesc("Received " + qIResponse.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(qIResponse.dStartTime, Units.Sec));
+                                            testobj3.UpdateTestDesc("Received " + qIResponse.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(qIResponse.dStartTime, Units.SECONDS));
                                         }
                                         else
                                         {
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         // supported, and that is a FAIL, not invalid data.
                                         if (isSuccess)
                                         {
-                                            QIMsg qIMsg = ObjComm.objhelper.GetExpectedQIMessage(spepc.qIMsgs, MsgType.SRQ, MsgDecodedEnum.FSK_CONFIGURATION_DATA, 1);
+                                            QIMsg qIMsg = ObjComm.objhelper.GetExpectedQIMessage(spepc.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.FSK_CONFIGURATION_DATA, 1);
                                             QIMsg StartRP1;
                                             //RP1
                                             QIMsg receivedPowerPacket1_WithResponse = ObjComm.objhelper.GetReceivedPowerPacket1_WithResponse(spepc.qIMsgs, out StartRP1);
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                         else
                                                             testobj1.UpdateTestResult(TestResult.FAIL);
                                                         testobj1.UpdateTestDesc("standard deviation of f_op is :" + StdDev_fop.ToString("#0.0#") + "ns Limit :[<=8ns]");
-                                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOP, StartRP1?.dStopTime.ToString(), StdDev_fop, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                        testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.f_op, StartRP1?.dStopTime.ToString(), StdDev_fop, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
 
                                                         // Same inclusive 8 ns limit as f_op. Each of the
                                                         // three measurements gets its own pass or fail, so
@@ -313,7 +313,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     else
                                                         testobj1.UpdateTestResult(TestResult.FAIL);
                                                     testobj1.UpdateTestDesc("standard deviation of f_op is :" + StdDev_fop.ToString("#0.0#") + "ns Limit :[<=8ns]");
-                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FOP, StartRP1?.dStopTime.ToString(), StdDev_fop, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
+                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.f_op, StartRP1?.dStopTime.ToString(), StdDev_fop, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
 
                                                     if (StdDev_fmod <= 8)
                                                         testobj2.UpdateTestResult(TestResult.PASS);
@@ -393,7 +393,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
         {
             List<StatusMessageElement> tempStatus = new();
             StatusMessageElement tempMsgElement;
-            tempMsgElement = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.UNSUPPORTED_SPECIFIC_REQUEST);
+            tempMsgElement = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.UNSUPPORTED_SPECIFIC_REQUEST);
             tempMsgElement.strReceivedExpData = "Tester Sent Configuration Message";
             tempMsgElement.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             tempStatus.Add(tempMsgElement);

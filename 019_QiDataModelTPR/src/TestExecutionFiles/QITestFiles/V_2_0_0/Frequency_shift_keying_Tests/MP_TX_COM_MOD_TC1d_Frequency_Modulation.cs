@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     }
                     // This clears the received-power trigger set at the start, so later tests do
                     // not start armed on it.
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.N_A, false, GeneralRequest.N_A, SpecificRequest.N_A, 0);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NA, false, GeneralRequest.N_A, SpecificRequest.N_A, 0);
                     ObjComm.Stop_Service(testCase.TestId);
                 }
                 else
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         }
                         ObjComm.ScopeObj.Wait();
                         // This releases the trigger only after the scope has finished saving.
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.N_A, false, GeneralRequest.N_A, SpecificRequest.N_A, 0);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.NA, false, GeneralRequest.N_A, SpecificRequest.N_A, 0);
                         ObjComm.Stop_Service(testCase.TestId);
                     }
                     else
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     bool Testresult = false;
                     // The received power packet that marks the calibration phase anchors every
                     // later lookup. Without it, nothing else is evaluated.
-                    QIPhaseControl calPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.Received_Power_Packet, -1, MsgDecodedEnum.Received_Power);
+                    QIPhaseControl calPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.Received_Power_Packet, -1, MsgDecodedEnum.Received_Power_Value);
                     if (calPhase != null)
                     {
                         // The signal file must exist before any packet is checked, otherwise a
@@ -156,16 +156,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             // The negotiation phase is searched backwards from the calibration
                             // phase's index, so it must come before calibration in the captured
                             // log.
-                            QIPhaseControl negoPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_Phase, calPhase.index);
+                            QIPhaseControl negoPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, calPhase.index);
                             if (negoPhase != null)
                             {
                                 // The last argument picks which specific request is looked up, 2
                                 // here for SRQ/rpr and 3 below for SRQ/fsk. The rpr request must
                                 // be present before the fsk request is searched at all.
-                                QIMsg SrqRprPkt = ObjComm.objhelper.GetExpectedQIMessage(negoPhase.qIMsgs, MsgType.Specific_Request_Packet, MsgDecodedEnum.Specific_Request, 2);
+                                QIMsg SrqRprPkt = ObjComm.objhelper.GetExpectedQIMessage(negoPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Specific_Request, 2);
                                 if (SrqRprPkt != null)
                                 {
-                                    QIMsg SrqFskPkt = ObjComm.objhelper.GetExpectedQIMessage(negoPhase.qIMsgs, MsgType.Specific_Request_Packet, MsgDecodedEnum.Specific_Request, 3);
+                                    QIMsg SrqFskPkt = ObjComm.objhelper.GetExpectedQIMessage(negoPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Specific_Request, 3);
                                     if (SrqFskPkt != null)
                                     {
                                         // The SRQ/fsk field checks are written into Pt4 before the
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 Testresult = false;
                                                 Pt4Obj.UpdateTestResult(TestResult.ComplianceFail);
                                             }
-                                            Pt4Obj.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", RecSrqFkPkt.msgType, StaticHelpers.FormatTime(RecSrqFkPkt.dStartTime, Units.Seconds)), -1);
+                                            Pt4Obj.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", RecSrqFkPkt.msgType, StaticHelpers.FormatTime(RecSrqFkPkt.dStartTime, Units.SECONDS)), -1);
                                         }
                                         else
                                         {
@@ -203,7 +203,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         // fail below.
                                         if (Testresult)
                                         {
-                                            QIMsg RecPwrProPkt1 = ObjComm.objhelper.GetExpectedQIMessage(calPhase.qIMsgs, MsgType.Received_Power_Packet, MsgDecodedEnum.Received_Power, 1);
+                                            QIMsg RecPwrProPkt1 = ObjComm.objhelper.GetExpectedQIMessage(calPhase.qIMsgs, MsgType.Received_Power_Packet, MsgDecodedEnum.Received_Power_Value, 1);
                                             QIMsg RPPkt1WithResponse = null;
                                             // The packet returned and the one given back through
                                             // the out parameter are used separately. The out
@@ -249,13 +249,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 if (dDifferenceOfCycleLengths >= -63.25 && dDifferenceOfCycleLengths <= -30.25) Pt1Obj.UpdateTestResult(TestResult.CompliancePass);
                                                                 else Pt1Obj.UpdateTestResult(TestResult.ComplianceFail);
                                                                 Pt1Obj.UpdateTestDesc("Difference of the average cycle lengths is :" + dDifferenceOfCycleLengths.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]", -1);
-                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_Difference_Of_Cycle_Length, RPPkt1WithResponse != null ? RPPkt1WithResponse.dStopTime.ToString() : null, dDifferenceOfCycleLengths, Measurement_Unit.Seconds, Measurement_Unit_Prefix.nanoseconds));
+                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_Difference_Of_Cycle_Length, RPPkt1WithResponse != null ? RPPkt1WithResponse.dStopTime.ToString() : null, dDifferenceOfCycleLengths, Measurement_Unit.Second, Measurement_Unit_Prefix.nanoseconds));
 
                                                                 // Both deviation limits are inclusive, at 8 ns.
                                                                 if (d_fop <= 8) Pt2Obj.UpdateTestResult(TestResult.CompliancePass);
                                                                 else Pt2Obj.UpdateTestResult(TestResult.ComplianceFail);
                                                                 Pt2Obj.UpdateTestDesc("standard deviation of f_op is :" + d_fop.ToString("#0.0#") + "ns Limit :[<=8ns]", -1);
-                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_Standard_Deviation, RPPkt1WithResponse != null ? RPPkt1WithResponse.dStopTime.ToString() : null, d_fop, Measurement_Unit.Seconds, Measurement_Unit_Prefix.nanoseconds));
+                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_Standard_Deviation, RPPkt1WithResponse != null ? RPPkt1WithResponse.dStopTime.ToString() : null, d_fop, Measurement_Unit.Second, Measurement_Unit_Prefix.nanoseconds));
 
                                                                 if (d_fmod <= 8) Pt3Obj.UpdateTestResult(TestResult.CompliancePass);
                                                                 else Pt3Obj.UpdateTestResult(TestResult.ComplianceFail);
@@ -263,7 +263,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // f_op and f_mod are stored under the same
                                                                 // measurement type and are told apart only by the
                                                                 // order in which they are added.
-                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_Standard_Deviation, RPPkt1WithResponse != null ? RPPkt1WithResponse.dStopTime.ToString() : null, d_fmod, Measurement_Unit.Seconds, Measurement_Unit_Prefix.nanoseconds));
+                                                                this.testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_Standard_Deviation, RPPkt1WithResponse != null ? RPPkt1WithResponse.dStopTime.ToString() : null, d_fmod, Measurement_Unit.Second, Measurement_Unit_Prefix.nanoseconds));
 
 
                                                                 // The three measurement results are added only after
@@ -362,7 +362,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsgsList = new List<StatusMessageElement>();
-            StatusMessageElement PTR1 = new StatusMessageElement(MsgType.Configuration_Packet, false, 1, MsgDecodedEnum.N_A);
+            StatusMessageElement PTR1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.N_A);
             PTR1.strReceivedExpData = "Tester Sent Configuration Message";
             PTR1.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             StatusMsgsList.Add(PTR1);

@@ -34,7 +34,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     CoilType secCoil = CoilType.Medium;
                     ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.CoilSelection(secCoil);
                     ObjComm.Start_Service(testCase.TestId, null, false, 223);
-                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.RPMsg, false, GeneralRequest._3, SpecificRequest._1);
+                    ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._24_bit_Received_Power, false, GeneralRequest._3, SpecificRequest._1);
                     List<Byte> usEnum = new List<Byte>();
                     usEnum = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.FSK);
                     // Two bytes, 0x03 and 0x10, are appended after the FSK enum bytes. The order
@@ -50,7 +50,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     // five-minute delay expires. The captured messages are then stored for
                     // ValidateTest, which reads only index 0.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, secCoil));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, secCoil));
                     // DMA1 reads a log file named with "_DMA3", while DMA3 asks the user to save a
                     // .wfm file by hand. ValidateTest chooses its parsing path on DMA1 alone.
                     if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.DMA1)
@@ -74,7 +74,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.Start_Service(testCase.TestId, null, false, 223);
                         ObjComm.ScopeObj.RunSingle();
                         ObjComm.ScopeObj.Wait();
-                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType.RPMsg, false, GeneralRequest._3, SpecificRequest._1);
+                        ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.PicoScopepacketTrigger(false, MsgType._24_bit_Received_Power, false, GeneralRequest._3, SpecificRequest._1);
                         List<Byte> usEnum = new List<Byte>();
                         usEnum = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.FSK);
                         usEnum.Add(0x03);
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.Pol_UserInteractions(TestAction.Run, CoilType.Kilo, true, true, false);
                         ObjComm.Pol_UserInteractions(TestAction.Pause, secCoil, true, false, false);
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, secCoil));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, secCoil));
                         FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK");
                         // If the automatic save fails, the user copies the file manually. The
                         // expected path is then assumed without checking that the file exists;
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     // Every later lookup is anchored on this calibration phase. The negotiation
                     // phase is the one before calibrationPhase.index, and the RP/1 and power
                     // packets are searched inside calibrationPhase.qIMsgs.
-                    QIPhaseControl calibrationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(this.qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, MsgType.RPMsg, -1, MsgDecodedEnum.Foreign_Object_Detection_Power_Control, false);
+                    QIPhaseControl calibrationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(this.qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType._24_bit_Received_Power, -1, MsgDecodedEnum.Foreign_Object_Detection_Power_Control, false);
                     if (calibrationPhase != null)
                     {
                         // outloaction is set only by ExecuteTestcase. If it still holds its
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         if (File.Exists(outloaction))
                         {
                             FSKEyeData fSKEyeData = new FSKEyeData();
-                            QIPhaseControl negotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(this.qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, calibrationPhase.index);
+                            QIPhaseControl negotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(this.qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, calibrationPhase.index);
                             if (negotiationPhase != null)
                             {
                                 // The SRQ/fsk request and its parameters are looked up by the
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 validresponse = false;
                                                 qITestResult4.UpdateTestResult(TestResult.FAIL);
                                             }
-                                            qITestResult4.UpdateTestDesc("Received " + respRPPacket.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(respRPPacket.dStartTime, Units.ms));
+                                            qITestResult4.UpdateTestDesc("Received " + respRPPacket.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(respRPPacket.dStartTime, Units.MILLI));
                                         }
                                         else
                                         {
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     qITestResult1.UpdateTestResult(TestResult.FAIL);
 
                                                                 qITestResult1.UpdateTestDesc("Difference of the average cycle lengths is :" + mean_t1t2.ToString("#0.0#") + "ns, Limit: [-63.25 ns ≤ 𝑇1 − 𝑇2 ≤ -30.25 ns]");
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.DifferenceOfTheAvgCycleLengths, rpMsg != null ? rpMsg.dStopTime.ToString() : null, mean_t1t2, Measurement_Unit.Ampere, Measurement_Unit_Prefix.nano));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.DifferenceOfTheAvgCycleLengths, rpMsg != null ? rpMsg.dStopTime.ToString() : null, mean_t1t2, Measurement_Unit.Amps, Measurement_Unit_Prefix.nano));
 
                                                                 // The standard deviation limits are inclusive, so
                                                                 // exactly 8 ns passes.
@@ -238,7 +238,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     qITestResult2.UpdateTestResult(TestResult.FAIL);
 
                                                                 qITestResult2.UpdateTestDesc("standard deviation of f_op is :" + std_fop.ToString("#0.0#") + "ns Limit :[<=8ns]");
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviationOfF_Op, rpMsg != null ? rpMsg.dStopTime.ToString() : null, std_fop, Measurement_Unit.Ampere, Measurement_Unit_Prefix.nano));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviationOfF_Op, rpMsg != null ? rpMsg.dStopTime.ToString() : null, std_fop, Measurement_Unit.Amps, Measurement_Unit_Prefix.nano));
 
                                                                 if (std_fmod <= 8)
                                                                     qITestResult3.UpdateTestResult(TestResult.PASS);
@@ -250,7 +250,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // measurement type as f_op, so the two entries are
                                                                 // told apart only by their order in
                                                                 // m_MeasurementObj.
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviationOfF_Op, rpMsg != null ? rpMsg.dStopTime.ToString() : null, std_fmod, Measurement_Unit.Ampere, Measurement_Unit_Prefix.nano));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviationOfF_Op, rpMsg != null ? rpMsg.dStopTime.ToString() : null, std_fmod, Measurement_Unit.Amps, Measurement_Unit_Prefix.nano));
 
                                                                 // Results 1 to 3 are added only after all three have
                                                                 // been evaluated. Result 4 was already added before
@@ -363,7 +363,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
         {
             List<StatusMessageElement> msg = new List<StatusMessageElement>();
 
-            StatusMessageElement sm_1 = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.ConfigurationPacket, null);
+            StatusMessageElement sm_1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.ConfigurationPacket, null);
             sm_1.strReceivedExpData = "Tester Sent Configuration Message";
             sm_1.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             msg.Add(sm_1);

@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     // Validation reads only the first helper entry. ExecuteTestcase adds exactly
                     // one helper per run, so an empty list would throw here and be reported as
                     // Invalid Data by the catch below.
-                    QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, MsgType.TestStart_GA9x51, -1, MsgDecodedEnum.Debug_Info, false);
+                    QIPhaseControl qIPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.TestStart_GA9x51, -1, MsgDecodedEnum.Debug_Info, false);
                     if (qIPhase != null)
                     {
                         // If the waveform or DMA log file is missing, the test is marked Error
@@ -138,16 +138,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             // The Negotiation phase is looked up before the index of the
                             // Calibration phase that holds the test-start debug message; the SRQ
                             // packets are searched only inside that phase.
-                            QIPhaseControl qiPhase1 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, qIPhase.index);
+                            QIPhaseControl qiPhase1 = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qIPhase.index);
                             if (qiPhase1 != null)
                             {
                                 // The SRQ with argument 2 must be present even though only the SRQ
                                 // with argument 3 (the FSK request) is checked. Without it the
                                 // test ends with an Error.
-                                QIMsg RPRMsg = ObjComm.objhelper.GetExpectedQIMessage(qiPhase1.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.Specific_Request, 2);
+                                QIMsg RPRMsg = ObjComm.objhelper.GetExpectedQIMessage(qiPhase1.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Specific_Request, 2);
                                 if (RPRMsg != null)
                                 {
-                                    QIMsg SRQfskMsg = ObjComm.objhelper.GetExpectedQIMessage(qiPhase1.qIMsgs, MsgType.SpecificRequest, MsgDecodedEnum.Specific_Request, 3);
+                                    QIMsg SRQfskMsg = ObjComm.objhelper.GetExpectedQIMessage(qiPhase1.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Specific_Request, 3);
                                     if (SRQfskMsg != null)
                                     {
                                         ObjComm.objhelper.VerifySpecificRequest_V2_0(testObj10, SRQfskMsg, 3);

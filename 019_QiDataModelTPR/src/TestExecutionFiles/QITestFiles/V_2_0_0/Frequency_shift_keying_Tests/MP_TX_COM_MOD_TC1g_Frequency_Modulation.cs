@@ -168,7 +168,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     bool canWeProceed = false;
 
                     //Get the Expected QI power
-                    QIPhaseControl expectedPower = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NegotiationPhase, MsgType.ProprietaryMessage, -1, MsgDecodedEnum.FODConfig);
+                    QIPhaseControl expectedPower = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.ProprietaryMessage, -1, MsgDecodedEnum.FODConfig);
 
                     if (expectedPower != null)
                     {
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         {
                             FSKEyeData fskdata = new FSKEyeData();
                             //Get the previous phase to see if FOD configuration has even been requested
-                            QIPhaseControl prevToExpectedPower = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.CalibrationPhase, expectedPower.index);
+                            QIPhaseControl prevToExpectedPower = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, expectedPower.index);
 
                             if (prevToExpectedPower != null)
                             {
@@ -187,11 +187,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                 // occurrence to use. Here 2 is the first lookup, and 3, used for
                                 // the specific request, is the one whose fields and response are
                                 // checked.
-                                QIMsg FODConfigmsg = ObjComm.objhelper.GetExpectedQIMessage(prevToExpectedPower.qIMsgs, MsgType.GeneralRequest, MsgDecodedEnum.FODstatus, 2);
+                                QIMsg FODConfigmsg = ObjComm.objhelper.GetExpectedQIMessage(prevToExpectedPower.qIMsgs, MsgType.General_Request, MsgDecodedEnum.FOD_Status, 2);
 
                                 if (FODConfigmsg != null)
                                 {
-                                    QIMsg SpecRequest = ObjComm.objhelper.GetExpectedQIMessage(prevToExpectedPower.qIMsgs, MsgType.GeneralRequest, MsgDecodedEnum.FODstatus, 3);
+                                    QIMsg SpecRequest = ObjComm.objhelper.GetExpectedQIMessage(prevToExpectedPower.qIMsgs, MsgType.General_Request, MsgDecodedEnum.FOD_Status, 3);
 
                                     if (SpecRequest != null)
                                     {
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                                         if (responsetofskdata != null)
                                         {
-                                            if (responsetofskdata.msgType == MsgType.Ack)
+                                            if (responsetofskdata.msgType == MsgType.ACK)
                                             {
                                                 canWeProceed = true;
                                                 Validateresponse.UpdateTestResult(TestResult.PASS);
@@ -420,7 +420,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.SpecificRequest, false, 1, MsgDecodedEnum.fskData);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.fskData);
             statusMessageElement1.strReceivedExpData = "Tester Sent Configuration Message";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             statusMessageElements.Add(statusMessageElement1);

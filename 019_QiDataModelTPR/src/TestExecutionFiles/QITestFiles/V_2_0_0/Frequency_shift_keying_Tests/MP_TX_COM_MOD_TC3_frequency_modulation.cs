@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         QITestResult SRQDataPkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate SRQ/fsk data packet fields", 4);
                         bool bSRQ_TPR = false;
                         //get calibration phase                        
-                        QIPhaseControl Calibrationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.CalibrationPhase, MsgType.SAP, -1, MsgDecodedEnum.SysParamReq1);
+                        QIPhaseControl Calibrationphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.SAP, -1, MsgDecodedEnum.SysParamReq1);
                         if (Calibrationphase != null)
                         {
                             // The capture file is required in every mode, including stream mode,
@@ -144,17 +144,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             {
                                 FSKEyeData checkdata = new FSKEyeData();
                                 //Get Negotiation phase
-                                QIPhaseControl Negotiationphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NegotiationPhase, Calibrationphase.index);
+                                QIPhaseControl Negotiationphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, Calibrationphase.index);
                                 if (Negotiationphase != null)
                                 {
                                     // Messages are matched by position within the negotiation
                                     // phase: the second SRQ carrying RPReq1 is the rpr request and
                                     // the third is the fsk data request. Reordering the requests
                                     // sent by ExecuteTestcase would shift these indices.
-                                    QIMsg SRQrpr = ObjComm.objhelper.GetExpectedQIMessage(Negotiationphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.RPReq1, 2);
+                                    QIMsg SRQrpr = ObjComm.objhelper.GetExpectedQIMessage(Negotiationphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.RPReq1, 2);
                                     if (SRQrpr != null)
                                     {
-                                        QIMsg SRQData = ObjComm.objhelper.GetExpectedQIMessage(Negotiationphase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.RPReq1, 3);
+                                        QIMsg SRQData = ObjComm.objhelper.GetExpectedQIMessage(Negotiationphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.RPReq1, 3);
                                         if (SRQData != null)
                                         {
                                             // The SRQ data packet fields are checked before the
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     bSRQ_TPR = false;
                                                     SRQDataPkt.UpdateTestResult(TestResult.FAIL, null, "");
                                                 }
-                                                SRQDataPkt.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", RespSRQData.msgType, RespSRQData.dStartTime.FormatTime(Units.Milli)));
+                                                SRQDataPkt.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", RespSRQData.msgType, RespSRQData.dStartTime.FormatTime(Units.MILLI)));
                                             }
                                             else
                                             {
@@ -243,7 +243,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     else
                                                                         reqCyclelen_Diff.UpdateTestResult(TestResult.FAIL);
                                                                     reqCyclelen_Diff.UpdateTestDesc("Difference of the average cycle lengths is :" + OverallDifference_Avgcyclelength.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
-                                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Time,(RP1Packet != null) ? RP1Packet.dStopTime.ToString() : null,OverallDifference_Avgcyclelength,Measurement_Unit.Seconds,Measurement_Unit_Prefix.nano));
+                                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Time,(RP1Packet != null) ? RP1Packet.dStopTime.ToString() : null,OverallDifference_Avgcyclelength,Measurement_Unit.Second,Measurement_Unit_Prefix.nano));
 
                                                                     // The f_op and f_mod limits are both inclusive at
                                                                     // 20, so exactly 20 passes.
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     else 
                                                                         statdev_op.UpdateTestResult(TestResult.FAIL);
                                                                     statdev_op.UpdateTestDesc("standard deviation of f_op is :" + f1var.ToString("#0.0#") +"ns Limit :[<=20ns]");
-                                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FreqyOp, (RP1Packet != null) ? RP1Packet.dStopTime.ToString() : null, f1var, Measurement_Unit.Seconds, Measurement_Unit_Prefix.nano));
+                                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FreqyOp, (RP1Packet != null) ? RP1Packet.dStopTime.ToString() : null, f1var, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
 
                                                                     if (f2var <= 20) 
                                                                         statdev_ctrl.UpdateTestResult(TestResult.PASS);
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     // This measurement is stored under the same FreqyOp
                                                                     // type as the f_op measurement above, so the two
                                                                     // entries differ only by value and order.
-                                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FreqyOp, (RP1Packet != null) ? RP1Packet.dStopTime.ToString() : null, f2var, Measurement_Unit.Seconds, Measurement_Unit_Prefix.nano));
+                                                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FreqyOp, (RP1Packet != null) ? RP1Packet.dStopTime.ToString() : null, f2var, Measurement_Unit.Second, Measurement_Unit_Prefix.nano));
                                                                     testCase.TestResultObject.AddTest(reqCyclelen_Diff, true);
                                                                     testCase.TestResultObject.AddTest(statdev_op, true);
                                                                     testCase.TestResultObject.AddTest(statdev_ctrl, true);
@@ -361,7 +361,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> lstelements = new List<StatusMessageElement>();
-            StatusMessageElement sendfskconfigmsg = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.FSKConfigCnf);
+            StatusMessageElement sendfskconfigmsg = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.FSKConfigCnf);
             sendfskconfigmsg.strReceivedExpData = "Tester Sent Configuration Message";
             sendfskconfigmsg.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             lstelements.Add(sendfskconfigmsg);

@@ -67,7 +67,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                     // The helper holds the messages collected in this run, and ValidateTest reads
                     // them through index 0.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
                     if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.Studio_WireLess_Mode)
                     {
                         // In wireless streaming mode the data comes from the DMA log file and not
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.Pol_UserInteractions(TestAction.Negotiation, CoilType.None, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.CollectMeasurement, coilType, true);
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
 
                         FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK");
                         // Automatic saving fills the path through the out parameter. If saving
@@ -231,7 +231,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 _ms_6_3_7_SRQ_fsk.UpdateTestResult(TestResult.FAIL);
                                             }
 
-                                            _ms_6_3_7_SRQ_fsk.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", qIMsg_RSPfsk_1_5_Min.msgType, StaticHelpers.FormatTime(qIMsg_RSPfsk_1_5_Min.dStartTime, Units.s)), -1);
+                                            _ms_6_3_7_SRQ_fsk.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", qIMsg_RSPfsk_1_5_Min.msgType, StaticHelpers.FormatTime(qIMsg_RSPfsk_1_5_Min.dStartTime, Units.SECONDS)), -1);
                                         }
                                         else
                                         {
@@ -292,7 +292,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                     _difference_of_the_average_cycle_lengths_3a.UpdateTestResult(TestResult.FAIL);
 
                                                                 _difference_of_the_average_cycle_lengths_3a.UpdateTestDesc("Difference of the average cycle lengths is :" + avg.ToString("#0.0#") + "ns, Limit: [249 ns ≤ 𝑇1 − 𝑇2 ≤ 282 ns]");
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Phase_jitter_80, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, avg, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Phase_jitter_80, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, avg, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
                                                                 // The f_op deviation passes at 20 or below,
                                                                 // inclusive. A value of 20.0 passes and 20.01 fails.
                                                                 // The f_mod deviation below uses the same rule.
@@ -301,13 +301,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 else
                                                                     _ms_1_3a_2_4_std_f_op.UpdateTestResult(TestResult.FAIL);
                                                                 _ms_1_3a_2_4_std_f_op.UpdateTestDesc("standard deviation of f_op is :" + stdOp.ToString("#0.0#") + "ns Limit :[<=20ns]");
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SD_of_f_mod_81, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, stdOp, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SD_of_f_mod_81, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, stdOp, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
                                                                 if (stdmod <= 20)
                                                                     _ms_1_3a_2_4_std_f_mod.UpdateTestResult(TestResult.PASS);
                                                                 else
                                                                     _ms_1_3a_2_4_std_f_mod.UpdateTestResult(TestResult.FAIL);
                                                                 _ms_1_3a_2_4_std_f_mod.UpdateTestDesc("standard deviation of f_mod is :" + stdmod.ToString("#0.0#") + "ns Limit :[<=20ns]");
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SD_of_f_mod_81, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, stdmod, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.SD_of_f_mod_81, qIMsg_RPrp_1 != null ? qIMsg_RPrp_1.dStopTime.ToString() : null, stdmod, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
 
                                                                 testCase.TestResultObject.AddTest(_difference_of_the_average_cycle_lengths_3a);
                                                                 testCase.TestResultObject.AddTest(_ms_1_3a_2_4_std_f_op);
@@ -315,7 +315,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                             }
                                                             else
                                                             {
-                                                                QITestResult _2_5Ms_RP1_tp = new QITestResult("Unable to capture DMA data, verify setup and rerun", (int)ComplianceSubtestEnum.None);
+                                                                QITestResult _2_5Ms_RP1_tp = new QITestResult("Unable to capture DMA data, verify setup and rerun", (int)ComplianceSubtestEnum.NONE);
                                                                 _2_5Ms_RP1_tp.UpdateTestResult(TestResult.INCOMPLETE);
                                                                 testCase.TestResultObject.AddTest(_2_5Ms_RP1_tp);
                                                                 return testExecuted;
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                     }
                                                     else
                                                     {
-                                                        QITestResult _2_5Ms_RP1_tp = new QITestResult("Measurement data not found, verify setup and rerun", (int)ComplianceSubtestEnum.None);
+                                                        QITestResult _2_5Ms_RP1_tp = new QITestResult("Measurement data not found, verify setup and rerun", (int)ComplianceSubtestEnum.NONE);
                                                         _2_5Ms_RP1_tp.UpdateTestResult(TestResult.INCOMPLETE);
                                                         testCase.TestResultObject.AddTest(_2_5Ms_RP1_tp);
                                                         return testExecuted;

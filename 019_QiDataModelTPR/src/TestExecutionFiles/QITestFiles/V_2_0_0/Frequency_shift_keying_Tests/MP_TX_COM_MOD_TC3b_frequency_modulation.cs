@@ -53,7 +53,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                     //Fetching Messages from MessageMap List
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilTypetoSend));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilTypetoSend));
 
                     // In onlyTestCaseModeOffline the signal comes from the DMA3 log, not a scope
                     // file. ValidateTest's File.Exists check uses this path, so the log must exist
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                         //Fetching Messages from MessageMap List
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilTypetoSend));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilTypetoSend));
 
                         // Operator confirmation comes before saving so that SaveSignal does not
                         // store an empty or stale acquisition.
@@ -163,14 +163,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     QITestResult Res_VerifySRQ = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate SRQ/fsk data packet fields", 4);
                     bool isPktSent = false;
                     //captured data msg
-                    QIPhaseControl PhaseFrmToProcess = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.CALIBRATION_PHASE, (MsgType)0xFC31, -1, MsgDecodedEnum.Data_Capture_Configuration, false);
+                    QIPhaseControl PhaseFrmToProcess = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, (MsgType)0xFC31, -1, MsgDecodedEnum.Data_Capture_Configuration, false);
                     if (PhaseFrmToProcess != null)
                     {
                         if (File.Exists(outloaction))
                         {
                             FSKEyeData qiData = new FSKEyeData();
                             //Verifying SRQ and FSK data packets in Negotiation Phase 
-                            QIPhaseControl PhaseFromNegotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, PhaseFrmToProcess.index);
+                            QIPhaseControl PhaseFromNegotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, PhaseFrmToProcess.index);
                             if (PhaseFromNegotiation != null)
                             {
                                 // Index 2 and index 3 select successive specific-request
@@ -200,7 +200,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 isPktSent = false;
                                                 Res_VerifySRQ.UpdateTestResult(TestResult.FAIL);
                                             }
-                                            Res_VerifySRQ.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", responseResp_2298.msgType, StaticHelpers.FormatTime(responseResp_2298.dStartTime, AppFrameWork.Units.s)), -1);
+                                            Res_VerifySRQ.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}", responseResp_2298.msgType, StaticHelpers.FormatTime(responseResp_2298.dStartTime, AppFrameWork.Units.SECONDS)), -1);
                                         }
                                         else
                                         {
@@ -263,19 +263,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // The value is recorded with a Hz unit although the
                                                                 // description above states ns; a report reader must
                                                                 // not rescale it.
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FrequencyDeviation, (responseToMsg == null ? null : responseToMsg.dStopTime.ToString()), dataDiff, Measurement_Unit.Hz_Hertz, Measurement_Unit_Prefix.none));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.FrequencyDeviation, (responseToMsg == null ? null : responseToMsg.dStopTime.ToString()), dataDiff, Measurement_Unit.Hz_Hertz, Measurement_Unit_Prefix.None));
 
                                                                 // Inclusive limit: exactly 20 passes. The same limit
                                                                 // and rule apply to f_mod below.
                                                                 if (m_StdDev_fop <= 20) { Res_fop_standardDeviation.UpdateTestResult(TestResult.PASS); }
                                                                 else { Res_fop_standardDeviation.UpdateTestResult(TestResult.FAIL); }
                                                                 Res_fop_standardDeviation.UpdateTestDesc("standard deviation of f_op is :" + m_StdDev_fop.ToString("#0.0#") + "ns Limit :[<=20ns]", -1);
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviation, (responseToMsg == null ? null : responseToMsg.dStopTime.ToString()), m_StdDev_fop, Measurement_Unit.Hz_Hertz, Measurement_Unit_Prefix.none));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.standard_deviation, (responseToMsg == null ? null : responseToMsg.dStopTime.ToString()), m_StdDev_fop, Measurement_Unit.Hz_Hertz, Measurement_Unit_Prefix.None));
 
                                                                 if (m_StdDev_fmod <= 20) { Res_fmod_standardDeviation.UpdateTestResult(TestResult.PASS); }
                                                                 else { Res_fmod_standardDeviation.UpdateTestResult(TestResult.FAIL); }
                                                                 Res_fmod_standardDeviation.UpdateTestDesc("standard deviation of f_mod is :" + m_StdDev_fmod.ToString("#0.0#") + "ns Limit :[<=20ns]", -1);
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.StandardDeviation, (responseToMsg == null ? null : responseToMsg.dStopTime.ToString()), m_StdDev_fmod, Measurement_Unit.Hz_Hertz, Measurement_Unit_Prefix.none));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.standard_deviation, (responseToMsg == null ? null : responseToMsg.dStopTime.ToString()), m_StdDev_fmod, Measurement_Unit.Hz_Hertz, Measurement_Unit_Prefix.None));
                                                                 // Sub-results are added only after all three
                                                                 // measurements are set, so on this path the report
                                                                 // always holds all three together.

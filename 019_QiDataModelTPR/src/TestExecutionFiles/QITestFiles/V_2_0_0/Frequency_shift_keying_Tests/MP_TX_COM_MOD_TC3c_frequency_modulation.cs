@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             FSKEyeData pData = new FSKEyeData();
                             // Looks for the Negotiation phase that comes before the calibration
                             // phase, by the calibration phase index.
-                            QIPhaseControl pNegotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, pCalPhase.index);
+                            QIPhaseControl pNegotiation = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, pCalPhase.index);
 
                             if (pNegotiation != null)
                             {
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                         //// Validate SRQ/RPR_FSK ////////
                                         ObjComm.objhelper.VerifySpecificRequest_V2_0(qtr_1000Cg, _QIMsg_SRQ_FSK, 3);
                                         ///////// SRQ_RPR response validation ends////////////////////
-                                        QIMsg _FSK_ErrRes = ObjComm.objhelper.GetQImessageResponse(pNegotiation.qIMsgs, _QIMsg_SRQ_FSK, MsgDecodedEnum.None);
+                                        QIMsg _FSK_ErrRes = ObjComm.objhelper.GetQImessageResponse(pNegotiation.qIMsgs, _QIMsg_SRQ_FSK, MsgDecodedEnum.NONE);
 
                                         if (_FSK_ErrRes != null)
                                         {
@@ -395,7 +395,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> pStatusElements = new List<StatusMessageElement>();
-            StatusMessageElement pTesterToBSUT_CfgMsg = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.None);
+            StatusMessageElement pTesterToBSUT_CfgMsg = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.NONE);
             pTesterToBSUT_CfgMsg.strReceivedExpData = "Tester Sent Configuration Message";
             pTesterToBSUT_CfgMsg.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             pStatusElements.Add(pTesterToBSUT_CfgMsg);

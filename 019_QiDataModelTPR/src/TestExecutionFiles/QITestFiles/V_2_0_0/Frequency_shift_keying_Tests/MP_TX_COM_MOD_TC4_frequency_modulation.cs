@@ -169,13 +169,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                 // The phase just before that index holds the simple SRQ requests.
                                 // In that phase, request 2 (rpr) must exist before request 3 (fsk)
                                 // is checked.
-                                QIPhaseControl qiPhaseControl_PingPhase = this.ObjComm.objhelper.GetPreviousQIPhase(this.qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_Phase, qiPhaseControl_NegotiationPhase.index);
+                                QIPhaseControl qiPhaseControl_PingPhase = this.ObjComm.objhelper.GetPreviousQIPhase(this.qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qiPhaseControl_NegotiationPhase.index);
                                 if (qiPhaseControl_PingPhase != null)
                                 {
-                                    QIMsg qIMsg_rpr = this.ObjComm.objhelper.GetExpectedQIMessage(qiPhaseControl_PingPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Simple_SRQ, 2);
+                                    QIMsg qIMsg_rpr = this.ObjComm.objhelper.GetExpectedQIMessage(qiPhaseControl_PingPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Simple_SRQ, 2);
                                     if (qIMsg_rpr != null)
                                     {
-                                        QIMsg qIMsg_fsk = this.ObjComm.objhelper.GetExpectedQIMessage(qiPhaseControl_PingPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Simple_SRQ, 3);
+                                        QIMsg qIMsg_fsk = this.ObjComm.objhelper.GetExpectedQIMessage(qiPhaseControl_PingPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Simple_SRQ, 3);
                                         if (qIMsg_fsk != null)
                                         {
                                             this.ObjComm.objhelper.VerifySpecificRequest_V2_0(subTestResult3, qIMsg_fsk, 3);

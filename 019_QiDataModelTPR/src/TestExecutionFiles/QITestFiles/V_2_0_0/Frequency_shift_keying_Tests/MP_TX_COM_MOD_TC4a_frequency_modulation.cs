@@ -65,7 +65,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     // Exactly one helper is added per execution, and ValidateTest always reads
                     // index 0. A second helper added before it would change which run gets
                     // validated.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.None, eRequiredCoil));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.NONE, eRequiredCoil));
                     // In unknown runs, the DMA3 log name comes from the controller rather than
                     // from the test ID.
                     if (ModuleHelperTPR.scopeModeOfRun == ModeOfRunningScope.UnknownTestRun)
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                         ObjComm.Pol_UserInteractions(TestAction.Continue, CoilType.None, true, true);
                         ObjComm.Pol_UserInteractions(TestAction.Start, eRequiredCoil);
                         ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, eRequiredCoil));
+                        qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, eRequiredCoil));
                         // This blocks until the operator confirms the capture. Re-placing the coil
                         // here repeats the exchange while the scope is still armed.
                         FWAppObj.FWHost.ShowMessage("Verify scope acquired signal or not, if not yet acquired, remove and place the coil again.\n once captured click OK");
@@ -160,14 +160,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     QITestResult qITestResultValidateSRQPkt = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Validate SRQ/fsk data packet fields", 4);
                     bool IsResponsepktSent = false;
                     /// <Calibration Phase update>
-                    QIPhaseControl qIPhaseCalibration = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration, MsgType.SrqFskt);
+                    QIPhaseControl qIPhaseCalibration = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType.SrqFskt);
                     if (qIPhaseCalibration != null)
                     {
                         /// <Negotiate Phase update>
                         if (File.Exists(outloaction))
                         {
                             FSKEyeData eyeData = new FSKEyeData();
-                            QIPhaseControl qINegoPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiate, qIPhaseCalibration.index);
+                            QIPhaseControl qINegoPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, qIPhaseCalibration.index);
                             if (qINegoPhaseControl != null)
                             {
                                 // Both lookups use MsgType SrqRpr with SpecificRequest. Occurrence

@@ -141,7 +141,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                     // Everything below depends on finding the calibration phase that holds the
                     // _FF71 pico-scope trigger. The -1 argument is passed as given, and only the
                     // first validation helper is searched.
-                    QIPhaseControl calibartionalstphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.CalibrationPhase, MsgType._FF71, -1, MsgDecodedEnum.PICOSCOPEPKTTRIGGER);
+                    QIPhaseControl calibartionalstphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Calibration_Phase, MsgType._FF71, -1, MsgDecodedEnum.PICOSCOPEPKTTRIGGER);
                     if (calibartionalstphase != null)
                     {
                         // When outloaction is not an existing file (empty, or a file that was
@@ -154,16 +154,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                             // The SRQ packets are looked up in the negotiation phase that comes
                             // before that calibration phase, found through the calibration phase's
                             // index.
-                            QIPhaseControl negotiationalstphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.NegotiationPhase, calibartionalstphase.index);
+                            QIPhaseControl negotiationalstphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, calibartionalstphase.index);
                             if (negotiationalstphase != null)
                             {
                                 // The SRQ/rpr packet (last argument 2) only has to be present; its
                                 // contents are not checked, and only the SRQ/fsk packet (argument
                                 // 3) is validated.
-                                QIMsg srqrpr = ObjComm.objhelper.GetExpectedQIMessage(negotiationalstphase.qIMsgs, MsgType.SPECIFIC_REQUEST, MsgDecodedEnum.SPECIFIC_REQUEST_PACKET, 2);
+                                QIMsg srqrpr = ObjComm.objhelper.GetExpectedQIMessage(negotiationalstphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SPECIFIC_REQUEST_PACKET, 2);
                                 if (srqrpr != null)
                                 {
-                                    QIMsg srqfskmsg = ObjComm.objhelper.GetExpectedQIMessage(negotiationalstphase.qIMsgs, MsgType.SPECIFIC_REQUEST, MsgDecodedEnum.SPECIFIC_REQUEST_PACKET, 3);
+                                    QIMsg srqfskmsg = ObjComm.objhelper.GetExpectedQIMessage(negotiationalstphase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SPECIFIC_REQUEST_PACKET, 3);
                                     if (srqfskmsg != null)
                                     {
 
@@ -188,7 +188,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                 SRQfskPacketField.UpdateTestResult(TestResult.FAIL);
 
                                             }
-                                            SRQfskPacketField.UpdateTestDesc("Received " + srqFSKdatapkt.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(srqFSKdatapkt.dStartTime, Units.Sec));
+                                            SRQfskPacketField.UpdateTestDesc("Received " + srqFSKdatapkt.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(srqFSKdatapkt.dStartTime, Units.SECONDS));
                                         }
                                         else
                                         {
@@ -262,7 +262,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                                                                 testCase.m_MeasurementObj.Add(UpdateMeasurementObj(MeasurementType_C3_TPR.FSK_CyclePeriodDeviation,
                                                                     outPowermsg != null ? outPowermsg.dStopTime.ToString() : null
-                                                                    , averageCyclelengthsdiff, Measurement_Unit.Sec, prefix: Measurement_Unit_Prefix.Nano));
+                                                                    , averageCyclelengthsdiff, Measurement_Unit.Second, prefix: Measurement_Unit_Prefix.Nano));
 
                                                                 if (fopstndvtnvalue <= 20)
                                                                     fopstndvtn.UpdateTestResult(TestResult.PASS);
@@ -272,7 +272,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
 
                                                                 testCase.m_MeasurementObj.Add(UpdateMeasurementObj(MeasurementType_C3_TPR.fop_StnDeviation
                                                                    , outPowermsg != null ? outPowermsg.dStopTime.ToString() : null
-                                                                    , fopstndvtnvalue, Measurement_Unit.Sec, prefix: Measurement_Unit_Prefix.Nano));
+                                                                    , fopstndvtnvalue, Measurement_Unit.Second, prefix: Measurement_Unit_Prefix.Nano));
 
 
                                                                 if (fmodstndvtnvalue <= 20)
@@ -287,7 +287,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // measurement list.
                                                                 testCase.m_MeasurementObj.Add(UpdateMeasurementObj(MeasurementType_C3_TPR.fop_StnDeviation,
                                                                    outPowermsg != null ? outPowermsg.dStopTime.ToString() : null
-                                                                    , fmodstndvtnvalue, Measurement_Unit.Sec, prefix: Measurement_Unit_Prefix.Nano));
+                                                                    , fmodstndvtnvalue, Measurement_Unit.Second, prefix: Measurement_Unit_Prefix.Nano));
 
 
                                                                 testCase.TestResultObject.AddTest(differenceofthecycleLengths);
@@ -388,7 +388,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement VoltageMsg = new StatusMessageElement(MsgType.CONFIGURATION, false, 1, MsgDecodedEnum.TESTER_SENT_FSK_CONFIGURATION_PACKET)
+            StatusMessageElement VoltageMsg = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.TESTER_SENT_FSK_CONFIGURATION_PACKET)
             {
                 strReceivedExpData = "Tester Sent Configuration Message",
                 strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !"

@@ -185,7 +185,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                             // SRQ/fsk is accepted only when its reply is a
                                             // negotiation-type message. Any other reply type makes
                                             // the subtest fail and skips the timing measurements.
-                                            if (Qiobjfsk_srqfska.msgType == MsgType.NegotiationMSG)
+                                            if (Qiobjfsk_srqfska.msgType == MsgType.Renegotiate)
                                             {
                                                 isValidSRQ = true;
                                                 test4srqfsk.UpdateTestResult(TestResult.PASS);
@@ -257,7 +257,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 // Measurements are stored in seconds with a nano
                                                                 // prefix, so the raw value in ns is passed through
                                                                 // without scaling.
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Difference_of_the_average_cycle_lengths,startpacket != null ? startpacket.dStopTime.ToString() : null, DiffofTm1Tm2, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Difference_of_the_average_cycle_lengths,startpacket != null ? startpacket.dStopTime.ToString() : null, DiffofTm1Tm2, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
                                                                 // This is an inclusive upper bound. 20.0 ns passes
                                                                 // and 20.01 ns fails. The f_mod check below uses the
                                                                 // same rule.
@@ -266,13 +266,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
                                                                 else
                                                                     test4fopnew.UpdateTestResult(TestResult.FAIL);
                                                                 test4fopnew.UpdateTestDesc($"standard deviation of f_op is :{sigMaxmod.ToString("#0.0#")}ns Limit :[<=20ns]");
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standard_deviation_of_fop, startpacket != null ? startpacket.dStopTime.ToString() : null, sigMaxmod, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standard_deviation_of_fop, startpacket != null ? startpacket.dStopTime.ToString() : null, sigMaxmod, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
                                                                 if (sigMaxfopUnMod <= 20)
                                                                     test4fmodnew.UpdateTestResult(TestResult.PASS);
                                                                 else
                                                                     test4fmodnew.UpdateTestResult(TestResult.FAIL);
                                                                 test4fmodnew.UpdateTestDesc($"standard deviation of f_mod is :{sigMaxfopUnMod.ToString("#0.0#")}ns Limit :[<=20ns]");
-                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standard_deviation_of_fop, startpacket != null ? startpacket.dStopTime.ToString() : null, sigMaxfopUnMod, Measurement_Unit.s, Measurement_Unit_Prefix.n));
+                                                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Standard_deviation_of_fop, startpacket != null ? startpacket.dStopTime.ToString() : null, sigMaxfopUnMod, Measurement_Unit.Second, Measurement_Unit_Prefix.n));
                                                                 // The three timing subresults are added only after
                                                                 // all three limits have been evaluated, so they
                                                                 // appear together.
@@ -374,7 +374,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Frequency_shift_
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             // The run is considered progressed once the tester has sent one configuration message
             // for the FSK timing service. The texts are shown to the operator while waiting.
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.ConfigurationMsg, false, 1, MsgDecodedEnum._Service_FSK_TimingCharacterstics);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum._Service_FSK_TimingCharacterstics);
             statusMessageElement1.strReceivedExpData = "Tester Sent Configuration Message";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to Send Configuration Message, please adjust the coil !";
             statusMessageElements.Add(statusMessageElement1);

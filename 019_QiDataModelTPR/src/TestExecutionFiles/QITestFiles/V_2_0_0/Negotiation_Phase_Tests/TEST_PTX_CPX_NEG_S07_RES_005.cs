@@ -82,7 +82,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                 // Null when the capture has no negotiation phase holding an SRQ/FSK message; then
                 // only subtest 1 is recorded, as failed.
-                QIPhaseControl _QIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Neg, MsgType.SRQFSK);
+                QIPhaseControl _QIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.SRQFSK);
                 if (_QIPhaseControl != null)
                 {
                     _1.UpdateTestResult(TestResult.PASS);
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 }
                                 else if ((_SRQrqiMsgRecd.msgType == MsgType.CHGRQ)
                                     || (_SRQrqiMsgRecd.msgType == MsgType.EOC)
-                                    || (_SRQrqiMsgRecd.msgType == MsgType.EPT))
+                                    || (_SRQrqiMsgRecd.msgType == MsgType.End_Power_Transfer))
                                 {
                                     _3.UpdateTestResult(TestResult.NA);
                                 }

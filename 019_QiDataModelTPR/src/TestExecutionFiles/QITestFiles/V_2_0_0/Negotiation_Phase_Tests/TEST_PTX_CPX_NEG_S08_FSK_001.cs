@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                 // The trailing 1 is an extra argument to the phase lookup that the S07 test does
                 // not pass.
-                QIPhaseControl _QIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Neg, MsgType.SRQFSK, 1); ;
+                QIPhaseControl _QIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.SRQFSK, 1); ;
                 if (_QIPhaseControl != null)
                 {
                     _1.UpdateTestResult(TestResult.PASS);
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 }
                                 else if ((_SRQrqiMsgRecd.msgType == MsgType.CHGRQ)
                                     || (_SRQrqiMsgRecd.msgType == MsgType.EOC)
-                                    || (_SRQrqiMsgRecd.msgType == MsgType.EPT))
+                                    || (_SRQrqiMsgRecd.msgType == MsgType.End_Power_Transfer))
                                 {
                                     _3.UpdateTestResult(TestResult.NA);
                                 }

@@ -62,7 +62,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                 // The trailing 1 matches the S08_FSK_001 lookup; when this returns null, only
                 // subtest 1 is recorded, as failed.
-                QIPhaseControl _QIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Neg, MsgType.SRQFSK, 1); ;
+                QIPhaseControl _QIPhaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.SRQFSK, 1); ;
                 if (_QIPhaseControl != null)
                 {
                     _1.UpdateTestResult(TestResult.PASS);
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 }
                                 else if ((_SRQrqiMsgRecd.msgType == MsgType.CHGRQ)
                                     || (_SRQrqiMsgRecd.msgType == MsgType.EOC)
-                                    || (_SRQrqiMsgRecd.msgType == MsgType.EPT))
+                                    || (_SRQrqiMsgRecd.msgType == MsgType.End_Power_Transfer))
                                 {
                                     _3.UpdateTestResult(TestResult.NA);
                                 }

@@ -28,7 +28,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 strAdditionalDecode.Add(17);
                 // Capture has to be configured before the user interactions below, or the packets
                 // they stimulate are not recorded for this test.
-                ObjComm.StartTestCase_V_1_3(16, CoilType.QiMagCoil1a, SectionID.Negotiation, false, true, strAdditionalDecode);
+                ObjComm.StartTestCase_V_1_3(16, CoilType.QiMagCoil1a, SectionID.Negotiation_Phase, false, true, strAdditionalDecode);
                 ObjComm.Pol_UserInteractions(TestAction.Check_if_PT,CoilType.QiDual3CoilFlex, true, true); //to remove binary default message
                 ObjComm.Pol_UserInteractions(TestAction.Start_Binary_Messages, CoilType.QiMagCoil1a, true, true);               //to start Stimulate Binary messageings
                 // Blocks for up to 180 seconds while the status frames from AddStatusMsgs report
@@ -74,20 +74,20 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 
                 // The negotiation phase is accepted only if it holds a specific-request SRQ;
                 // without one, none of the later sub-checks are added.
-                QIPhaseControl NGPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase, MsgType.SRQ, 1, MsgDecodedEnum.Decoded_SpecificRequest);
+                QIPhaseControl NGPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 1, MsgDecodedEnum.Decoded_SpecificRequest);
 
                 if (NGPhase != null)
                 {
                     NegoPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegoPhase, true);
                     // Locates the request-type SRQ that the injected FSK request should follow.
-                    QIMsg SrqRev = ObjComm.objhelper.GetExpectedQIMessage(NGPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Decoded_Type_Request, 2);
+                    QIMsg SrqRev = ObjComm.objhelper.GetExpectedQIMessage(NGPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Decoded_Type_Request, 2);
                     if (SrqRev != null)
                     {
                         // The FSK request must be the packet immediately after the SRQ found
                         // above, not just any later SRQ.
                         QIMsg SRQ = ObjComm.objhelper.GetImmediateQImsg(NGPhase.qIMsgs, SrqRev, true, MsgDecodedEnum.Decoded_Type_Request);
-                        if (SRQ != null && SRQ.msgType == MsgType.SRQ)
+                        if (SRQ != null && SRQ.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement SRQ_Element = ObjComm.objhelper.GetQIdecodedElement(SRQ.iMsgElements, MsgDecodedEnum.Decoded_Type_Request);
                             // A decoded request type of 3 is the one graded as SRQ/FSK; any other
@@ -178,7 +178,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
             Frame_1.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             Frame_1.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             StsMsgLst.Add(Frame_1);
-            StatusMessageElement Frame_2 = new StatusMessageElement(MsgType.SRQ, false, 2);
+            StatusMessageElement Frame_2 = new StatusMessageElement(MsgType.Specific_Request, false, 2);
             Frame_2.strReceivedExpData ="Tester sent SRQ data packet.";
             Frame_2.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             StsMsgLst.Add(Frame_2);

@@ -25,7 +25,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 // This 25 is the only setup difference from FSK_003, which appends 17; it must
                 // stay after the 3 and the SRQCapability decode.
                 strAdditionalDecode.Add(25);
-                ObjComm.StartTestCase_V_1_3(16, CoilType.QiMagCoil1a, SectionID.Negotiation, false, true, strAdditionalDecode);
+                ObjComm.StartTestCase_V_1_3(16, CoilType.QiMagCoil1a, SectionID.Negotiation_Phase, false, true, strAdditionalDecode);
 
                 // Capture has to be configured before these interactions, or the stimulated
                 // packets are not recorded.
@@ -72,19 +72,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                 // Without a specific-request SRQ in the negotiation phase, only the phase sub-test
                 // is reported, as inconclusive.
-                QIPhaseControl NGPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase, MsgType.SRQ, 1, MsgDecodedEnum.Decoded_SpecificRequest);
+                QIPhaseControl NGPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.Specific_Request, 1, MsgDecodedEnum.Decoded_SpecificRequest);
 
                 if (NGPhase != null)
                 {
                     NegoPhase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NegoPhase, true);
-                    QIMsg SrqRev = ObjComm.objhelper.GetExpectedQIMessage(NGPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Decoded_Type_Request, 2);
+                    QIMsg SrqRev = ObjComm.objhelper.GetExpectedQIMessage(NGPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Decoded_Type_Request, 2);
                     if (SrqRev != null)
                     {
                         // The FSK request has to be the packet immediately after the request-type
                         // SRQ.
                         QIMsg SRQ = ObjComm.objhelper.GetImmediateQImsg(NGPhase.qIMsgs, SrqRev, true, MsgDecodedEnum.Decoded_Type_Request);
-                        if (SRQ != null && SRQ.msgType == MsgType.SRQ)
+                        if (SRQ != null && SRQ.msgType == MsgType.Specific_Request)
                         {
                             QIMsgElement SRQ_Element = ObjComm.objhelper.GetQIdecodedElement(SRQ.iMsgElements, MsgDecodedEnum.Decoded_Type_Request);
                             // Request value 3 is graded; any other value makes the sub-test
@@ -169,7 +169,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
             Frame_1.strReceivedExpData ="BSUT entered into Negotiation Phase.";
             Frame_1.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             StsMsgLst.Add(Frame_1);
-            StatusMessageElement Frame_2 = new StatusMessageElement(MsgType.SRQ, false, 2);
+            StatusMessageElement Frame_2 = new StatusMessageElement(MsgType.Specific_Request, false, 2);
             Frame_2.strReceivedExpData = "Tester sent SRQ data packet.";
             Frame_2.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             StsMsgLst.Add(Frame_2);

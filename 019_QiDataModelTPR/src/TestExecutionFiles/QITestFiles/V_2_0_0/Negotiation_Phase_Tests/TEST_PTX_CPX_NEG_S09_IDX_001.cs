@@ -33,7 +33,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 // This case passes no additional decode bytes, unlike the SRQ tests.
-                ObjComm.StartTestCase_V_1_3((byte)AdditionalTestcasesEnum_V_1_3.ProhibitProgressionToPowerTransferPhase, CoilType.QiMagCoil1a, SectionID.Negotiation, false, true);
+                ObjComm.StartTestCase_V_1_3((byte)AdditionalTestcasesEnum_V_1_3.ProhibitProgressionToPowerTransferPhase, CoilType.QiMagCoil1a, SectionID.Negotiation_Phase, false, true);
 
 
                 // Capture has to be configured first so that the packets these interactions
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 QITestResult OBSGRQ_id = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of GRQ/id packet", 5);
 
                 // The phase is accepted only if its GRQ carries the PT identification request.
-                QIPhaseControl NegoPhaseResult = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NegotiationPhase, MsgType.GRQ, (byte)MsgDecodedEnum.GRQ_Data_PT_ID, MsgDecodedEnum.Decoded_Type_Request, false);
+                QIPhaseControl NegoPhaseResult = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.General_Request, (byte)MsgDecodedEnum.GRQ_Data_PT_ID, MsgDecodedEnum.Decoded_Type_Request, false);
                 if (NegoPhaseResult != null)
                 {
                     NegoPhase.UpdateTestResult(TestResult.PASS);
@@ -86,17 +86,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
 
                     // This list is built but nothing below reads it.
-                    List<QIMsg> LGrqMistersList = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(NegoPhaseResult.qIMsgs, MsgType.GRQ);
+                    List<QIMsg> LGrqMistersList = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(NegoPhaseResult.qIMsgs, MsgType.General_Request);
 
-                    QIMsg GRQ_CAP = ObjComm.objhelper.GetExpectedQIMessage(NegoPhaseResult.qIMsgs, MsgType.GRQ, MsgDecodedEnum.Decoded_Type_Request, (byte)MsgDecodedEnum.GRQ_Data_Capabilities_and_Requirements);
-                    QIMsg GRQ_ID = ObjComm.objhelper.GetExpectedQIMessage(NegoPhaseResult.qIMsgs, MsgType.GRQ, MsgDecodedEnum.Decoded_Type_Request, (byte)MsgDecodedEnum.GRQ_Data_PT_ID);
+                    QIMsg GRQ_CAP = ObjComm.objhelper.GetExpectedQIMessage(NegoPhaseResult.qIMsgs, MsgType.General_Request, MsgDecodedEnum.Decoded_Type_Request, (byte)MsgDecodedEnum.GRQ_Data_Capabilities_and_Requirements);
+                    QIMsg GRQ_ID = ObjComm.objhelper.GetExpectedQIMessage(NegoPhaseResult.qIMsgs, MsgType.General_Request, MsgDecodedEnum.Decoded_Type_Request, (byte)MsgDecodedEnum.GRQ_Data_PT_ID);
 
                     // A GRQ/cap request in this phase counts against the case and is marked
                     // inconclusive; its absence passes.
                     if (GRQ_CAP != null)
                     {
                         GRQ_cap.UpdateTestResult(TestResult.InconclusiveWithERR);
-                        GRQ_cap.UpdateTestDesc("GRQ/cap data packet is observed at " + StaticHelpers.FormatTime(GRQ_CAP.dStartTime, Units.Micro));
+                        GRQ_cap.UpdateTestDesc("GRQ/cap data packet is observed at " + StaticHelpers.FormatTime(GRQ_CAP.dStartTime, Units.MICRO));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(GRQ_cap, GRQ_CAP.GlobalPktIndex, GRQ_CAP.dStartTime, GRQ_CAP.dStopTime);
                     }
                     else
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     qITest.AddTest(GRQ_cap, true);
                     if (GRQ_ID != null)
                     {
-                        GRQ_id.UpdateTestDesc("GRQ/id data packet is observed at " + StaticHelpers.FormatTime(GRQ_ID.dStartTime, Units.Micro));
+                        GRQ_id.UpdateTestDesc("GRQ/id data packet is observed at " + StaticHelpers.FormatTime(GRQ_ID.dStartTime, Units.MICRO));
                         GRQ_id.UpdateTestResult(TestResult.PASS);
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(GRQ_id, GRQ_ID.GlobalPktIndex, GRQ_ID.dStartTime, GRQ_ID.dStopTime);
@@ -118,9 +118,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                         QIMsg PT_ID_rev = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, GRQ_ID);
                         if (PT_ID_rev != null)
                         {
-                            if (PT_ID_rev.msgType == MsgType.ID)
+                            if (PT_ID_rev.msgType == MsgType.Identification)
                             {
-                                QIMsgElement major_decode = ObjComm.objhelper.GetQIdecodedElement(PT_ID_rev.iMsgElements, MsgDecodedEnum.Decoded_Major_Version);
+                                QIMsgElement major_decode = ObjComm.objhelper.GetQIdecodedElement(PT_ID_rev.iMsgElements, MsgDecodedEnum.Major_Version);
 
                                 // The major, minor and manufacturer checks each set the result in
                                 // turn, so only the last of them, the manufacturer code, decides
@@ -130,7 +130,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 else
                                     OBSGRQ_id.UpdateTestResult(TestResult.FAIL);
                                 OBSGRQ_id.UpdateTestDesc("Major version of Power Transmitter identification packet is " + major_decode.DecodedVal.ToString() + " Expected is 2");
-                                QIMsgElement minorVersion = ObjComm.objhelper.GetQIdecodedElement(PT_ID_rev.iMsgElements, MsgDecodedEnum.Decoded_Minor_Version);
+                                QIMsgElement minorVersion = ObjComm.objhelper.GetQIdecodedElement(PT_ID_rev.iMsgElements, MsgDecodedEnum.Minor_Version);
                                 if (minorVersion.ParamValue == 0)
                                     OBSGRQ_id.UpdateTestResult(TestResult.PASS);
                                 else
@@ -217,7 +217,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StsMsgLst = new List<StatusMessageElement>();
-            StatusMessageElement Frame_1 = new StatusMessageElement(MsgType.GRQ, false, 1);
+            StatusMessageElement Frame_1 = new StatusMessageElement(MsgType.General_Request, false, 1);
             Frame_1.strReceivedExpData = "Tester sent GRQ/ID data packet.";
             Frame_1.strNotreceivedExpData = "Tester yet to send GRQ/ID data packet, please adjust the coil!";
             StsMsgLst.Add(Frame_1);

@@ -115,14 +115,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 // phase exists, the power-transfer phase before it is used. Otherwise the search
                 // falls back to a power-transfer phase containing an SRQ of this decoded kind,
                 // first with the flag set to true and then with it set to false.
-                QIPhaseControl NegiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Neg, 0, 0);
+                QIPhaseControl NegiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0);
                 if(NegiPhase != null)
                     previous = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Pow_Trf, NegiPhase.index);
                 else
-                if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Pow_Trf, MsgType.SRQ, 0, MsgDecodedEnum.External_Object_Detection_Packet, true) != null)
-                    previous = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Pow_Trf, MsgType.SRQ, 0, MsgDecodedEnum.External_Object_Detection_Packet, true);
+                if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Pow_Trf, MsgType.Specific_Request, 0, MsgDecodedEnum.External_Object_Detection_Packet, true) != null)
+                    previous = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Pow_Trf, MsgType.Specific_Request, 0, MsgDecodedEnum.External_Object_Detection_Packet, true);
                 else
-                    previous = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Pow_Trf, MsgType.SRQ, 0, MsgDecodedEnum.External_Object_Detection_Packet, false);
+                    previous = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Pow_Trf, MsgType.Specific_Request, 0, MsgDecodedEnum.External_Object_Detection_Packet, false);
 
                     // A null phase means neither the negotiation entry nor the fallback search
                     // found the sequence, so every other subresult is skipped.
@@ -132,12 +132,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     qITest.AddTest(EnsureNeogiationPhase);
                     // Searches use previous.qIMsgs, the messages of the chosen power-transfer
                     // phase only. Packets outside that phase are not considered.
-                    List<QIMsg> qIPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(previous.qIMsgs, MsgType.SRQ);
+                    List<QIMsg> qIPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(previous.qIMsgs, MsgType.Specific_Request);
                     QIMsg SrqfskMessage = null,SrqgpMessage = null,SrqrepMessage = null,SrqenMessage = null,SrqrpMessage = null,SrqrprMessage = null, SrqfskMessage1 =null, SrqrepMessage1 = null;
                     List<MsgType> expectedMsgSeq = new List<MsgType>() { MsgType.srqfsk, MsgType.srqgp, MsgType.srqrep, MsgType.srqen };
                     //Verify Inserted Packet Sequence
-                    SrqfskMessage = ObjComm.objhelper.GetExpectedQIMessage(previous.qIMsgs, MsgType.SRQ, MsgDecodedEnum.External_Object_Detection_Packet, 3);
-                    if (SrqfskMessage != null && SrqfskMessage.msgType == MsgType.SRQ)
+                    SrqfskMessage = ObjComm.objhelper.GetExpectedQIMessage(previous.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.External_Object_Detection_Packet, 3);
+                    if (SrqfskMessage != null && SrqfskMessage.msgType == MsgType.Specific_Request)
                     {
                         SeqPacketTest.UpdateTestResult(TestResult.PASS);
                         SeqPacketTest.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(SrqfskMessage.dStartTime,Units.mSec));
@@ -156,13 +156,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                             // Each later lookup starts after the previous message's iMsgInd. This
                             // enforces the order fsk, gp, rep, rp, rpr, fsk, rep, en. A packet of
                             // the right kind sent too early is not found.
-                            SrqgpMessage = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.SRQ, MsgDecodedEnum.External_Object_Detection_Packet, 1, SrqfskMessage.iMsgInd);
+                            SrqgpMessage = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.External_Object_Detection_Packet, 1, SrqfskMessage.iMsgInd);
                             if (SrqgpMessage != null)
                             {
                                 SeqPacketTest.UpdateTestDesc("Tester sent SRQ/gp at " + StaticHelpers.FormatTime(SrqgpMessage.dStartTime, Units.mSec));
                                 ObjComm.objhelper.VerifySpecificRequest(SeqPackets, SrqgpMessage, 1, -1, 10, -1);
 
-                                SrqrepMessage = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.SRQ, MsgDecodedEnum.External_Object_Detection_Packet, 5, SrqgpMessage.iMsgInd);
+                                SrqrepMessage = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.External_Object_Detection_Packet, 5, SrqgpMessage.iMsgInd);
                                 if (SrqrepMessage != null)
                                 {
                                     SeqPacketTest.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(SrqrepMessage.dStartTime, Units.mSec));
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                     // interchangeable.
                                     ObjComm.objhelper.VerifySpecificRequest(SeqPackets, SrqrepMessage, 5, -1, 62, -1);
 
-                                    SrqrpMessage = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.SRQ, MsgDecodedEnum.External_Object_Detection_Packet, 4, SrqrepMessage.iMsgInd);
+                                    SrqrpMessage = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.External_Object_Detection_Packet, 4, SrqrepMessage.iMsgInd);
                                     if (SrqrpMessage != null)
                                     {
                                         SeqPacketTest.UpdateTestDesc("Tester sent SRQ/rp at " + StaticHelpers.FormatTime(SrqrpMessage.dStartTime, Units.mSec));
@@ -179,12 +179,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                                         // The rpr request is only located and reported. No
                                         // VerifySpecificRequest call is made for it.
-                                        SrqrprMessage = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.SRQ, MsgDecodedEnum.External_Object_Detection_Packet, 2, SrqrpMessage.iMsgInd);
+                                        SrqrprMessage = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.External_Object_Detection_Packet, 2, SrqrpMessage.iMsgInd);
                                         if (SrqrprMessage != null)
                                         {
                                             SeqPacketTest.UpdateTestDesc("Tester sent SRQ/rpr at " + StaticHelpers.FormatTime(SrqrprMessage.dStartTime, Units.mSec));
 
-                                            SrqfskMessage1 = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.SRQ, MsgDecodedEnum.External_Object_Detection_Packet, 3, SrqrprMessage.iMsgInd);
+                                            SrqfskMessage1 = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.External_Object_Detection_Packet, 3, SrqrprMessage.iMsgInd);
                                             if (SrqfskMessage1 != null)
                                             {
                                                 SeqPacketTest.UpdateTestDesc("Tester sent SRQ/fsk at " + StaticHelpers.FormatTime(SrqfskMessage1.dStartTime, Units.mSec));
@@ -197,13 +197,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                                 // earlier.
                                                 if (Responsesrqfsk != null && Responsesrqfsk.msgType == MsgType.srqfsk)
                                                 {
-                                                    SrqrepMessage1 = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.SRQ, MsgDecodedEnum.External_Object_Detection_Packet, 5, SrqfskMessage1.iMsgInd);
+                                                    SrqrepMessage1 = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.External_Object_Detection_Packet, 5, SrqfskMessage1.iMsgInd);
                                                     if (SrqrepMessage1 != null)
                                                     {
                                                         SeqPacketTest.UpdateTestDesc("Tester sent SRQ/rep at " + StaticHelpers.FormatTime(SrqrepMessage1.dStartTime, Units.mSec));
                                                         ObjComm.objhelper.VerifySpecificRequest(SeqPackets, SrqrepMessage1, 5, -1, 63, -1);
 
-                                                        SrqenMessage = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.SRQ, MsgDecodedEnum.External_Object_Detection_Packet, 0, SrqrepMessage1.iMsgInd);
+                                                        SrqenMessage = ObjComm.objhelper.GetExpectedLastQIMessage(previous.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.External_Object_Detection_Packet, 0, SrqrepMessage1.iMsgInd);
                                                         if (SrqenMessage != null)
                                                         {
                                                             SeqPacketTest.UpdateTestDesc("Tester sent SRQ/en at " + StaticHelpers.FormatTime(SrqenMessage.dStartTime, Units.mSec));
@@ -340,7 +340,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgsCheck = new List<StatusMessageElement>();
-            StatusMessageElement elem = new StatusMessageElement(MsgType.SRQ, false, 1,MsgDecodedEnum.Unknown);
+            StatusMessageElement elem = new StatusMessageElement(MsgType.Specific_Request, false, 1,MsgDecodedEnum.Unknown);
             
             elem.strReceivedExpData = "Tester sent sequence of SRQ data packets.";
             elem.strNotreceivedExpData = "Tester yet to send sequence of SRQ packets, please adjust the coil!";

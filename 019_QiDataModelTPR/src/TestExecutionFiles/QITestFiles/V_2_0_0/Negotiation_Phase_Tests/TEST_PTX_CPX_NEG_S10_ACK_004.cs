@@ -38,7 +38,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 // Waits up to 180 seconds for the SRQ status message before the capture is taken.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTx));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PTx));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             // Always returns false; the verdict is carried by TestResultObject.
@@ -83,17 +83,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                 QIPhaseControl profile_Send_Phase = null;
 
-                QIPhaseControl expected_profile = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation);
+                QIPhaseControl expected_profile = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
 
                 // The same three-step phase search as the NAK case: the Transition phase before
                 // Negotiation, else a Transition phase holding an SRQ/en request with the flag
                 // true, else with the flag false.
                 if (expected_profile != null)
                     profile_Send_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, expected_profile.index);
-                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.MSG_SRQ, 0, MsgDecodedEnum.Request, true) != null) //Specific to 4.3.2 - NAk/Ack subtest. As the profile send phase is not expected.
-                    profile_Send_Phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.MSG_SRQ, 0, MsgDecodedEnum.Request, true);
+                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.Specific_Request, 0, MsgDecodedEnum.Request, true) != null) //Specific to 4.3.2 - NAk/Ack subtest. As the profile send phase is not expected.
+                    profile_Send_Phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.Specific_Request, 0, MsgDecodedEnum.Request, true);
                 else
-                    profile_Send_Phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.MSG_SRQ, 0, MsgDecodedEnum.Request, false);
+                    profile_Send_Phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.Specific_Request, 0, MsgDecodedEnum.Request, false);
                 
                 
                 if (profile_Send_Phase != null)
@@ -102,7 +102,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     qITest.AddTest(negotiationPhase);
 
                     // The SRQ list and the response types below are not read afterwards.
-                    List<QIMsg> Negotiation_Request_Msgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ);
+                    List<QIMsg> Negotiation_Request_Msgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(profile_Send_Phase.qIMsgs, MsgType.Specific_Request);
 
                     QIMsg expectedLastSRQfsk = null;
                     QIMsg expectedLastSRQNegotiationDeviceInfo = null;
@@ -113,17 +113,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                     List<MsgType> responses = new List<MsgType>
                     {
-                        MsgType.MSG_ACK,
-                        MsgType.MSG_NAK,
+                        MsgType.ACK,
+                        MsgType.NAK,
                         MsgType.MSG_GP,
                         MsgType.MSG_END_OF_USB_CHARGING_SESSION
                     };
 
                     //Validate all SRQ messages
 
-                    expectedLastSRQfsk = ObjComm.objhelper.GetExpectedQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 3);
+                    expectedLastSRQfsk = ObjComm.objhelper.GetExpectedQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 3);
 
-                    if (expectedLastSRQfsk != null && expectedLastSRQfsk.msgType == MsgType.MSG_SRQ)
+                    if (expectedLastSRQfsk != null && expectedLastSRQfsk.msgType == MsgType.Specific_Request)
                     {
                         insertedPacket.UpdateTestResult(TestResult.PASS);
                         insertedPacket.UpdateTestDesc($"Tester sent SRQ/fsk at {StaticHelpers.FormatTime(expectedLastSRQfsk.dStartTime)}");
@@ -134,12 +134,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                         // than ACK stops the walk.
                         QIMsg expectedFskResponse = ObjComm.objhelper.GetQImessageResponse(profile_Send_Phase.qIMsgs, expectedLastSRQfsk);
 
-                        if (expectedFskResponse != null && expectedFskResponse.msgType == MsgType.MSG_ACK)
+                        if (expectedFskResponse != null && expectedFskResponse.msgType == MsgType.ACK)
                         {
                             // Timing is mapped only once FSK is ACKed, so a rejected FSK leaves
                             // the sequence subresult without packet timing.
                             ModuleHelperTPR.Map_TestResult_Index_Timing(insertedPacket, expectedLastSRQfsk.GlobalPktIndex, expectedLastSRQfsk.dStartTime, expectedLastSRQfsk.dStopTime);
-                            expectedLastSRQNegotiationDeviceInfo = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 1, expectedLastSRQfsk.iMsgInd);
+                            expectedLastSRQNegotiationDeviceInfo = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 1, expectedLastSRQfsk.iMsgInd);
                             
                             if (expectedLastSRQNegotiationDeviceInfo != null)
                             {
@@ -148,21 +148,21 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 // SRQ/rpr, with 10.
                                 ObjComm.objhelper.VerifySpecificRequest(insertedPacketSequence, expectedLastSRQNegotiationDeviceInfo, 1, -1, 16);
 
-                                expectedLastSRQEntireBundle = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 5, expectedLastSRQNegotiationDeviceInfo.iMsgInd);
+                                expectedLastSRQEntireBundle = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 5, expectedLastSRQNegotiationDeviceInfo.iMsgInd);
                                 
                                 if (expectedLastSRQEntireBundle != null)
                                 {
                                     insertedPacket.UpdateTestDesc($"Tester sent SRQ/rep at {StaticHelpers.FormatTime(expectedLastSRQEntireBundle.dStartTime)}");                                   
                                     ObjComm.objhelper.VerifySpecificRequest(insertedPacketSequence, expectedLastSRQEntireBundle, 5, -1, 62);
 
-                                    expectedLastSRQenhanced = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 4, expectedLastSRQEntireBundle.iMsgInd);
+                                    expectedLastSRQenhanced = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 4, expectedLastSRQEntireBundle.iMsgInd);
                                     
                                     if (expectedLastSRQenhanced != null)
                                     {
                                         insertedPacket.UpdateTestDesc($"Tester sent SRQ/rp at {StaticHelpers.FormatTime(expectedLastSRQenhanced.dStartTime)}");                                        
                                         ObjComm.objhelper.VerifySpecificRequest(insertedPacketSequence, expectedLastSRQenhanced, 4, -1, 10);
 
-                                        expectedLastSRQenhanced_rp = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 2, expectedLastSRQenhanced.iMsgInd);
+                                        expectedLastSRQenhanced_rp = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 2, expectedLastSRQenhanced.iMsgInd);
                                         
                                         if (expectedLastSRQenhanced_rp != null)
                                         {
@@ -171,7 +171,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                             // The second SRQ/gp must come after SRQ/rpr; without
                                             // it SRQ/en is not searched and the failure is
                                             // reported as gp_2.
-                                            QIMsg expectD_QiPowerState_gp = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 1, expectedLastSRQenhanced_rp.iMsgInd);
+                                            QIMsg expectD_QiPowerState_gp = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 1, expectedLastSRQenhanced_rp.iMsgInd);
 
                                             if (expectD_QiPowerState_gp != null)
                                             {
@@ -179,7 +179,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                                                 ObjComm.objhelper.VerifySpecificRequest(insertedPacketSequence, expectD_QiPowerState_gp, 1, -1, 10);
 
-                                                QIMsg expectedLastSRQend_rp = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 0, expectD_QiPowerState_gp.iMsgInd);
+                                                QIMsg expectedLastSRQend_rp = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 0, expectD_QiPowerState_gp.iMsgInd);
 
                                                 if (expectedLastSRQend_rp != null)
                                                 {
@@ -198,7 +198,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                                     {
                                                         // Only ACK passes; a NAK or any other reply fails
                                                         // the case, and no reply is an application error.
-                                                        if (expectedendResponse.msgType == MsgType.MSG_ACK)
+                                                        if (expectedendResponse.msgType == MsgType.ACK)
                                                             response.UpdateTestResult(TestResult.PASS);
                                                         else
                                                             response.UpdateTestResult(TestResult.FAIL);
@@ -290,7 +290,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
         {
             List<StatusMessageElement> outMessages_SRQ = new List<StatusMessageElement>();
 
-            StatusMessageElement outMessage_SRQ = new StatusMessageElement(MsgType.MSG_SRQ, false, 1);
+            StatusMessageElement outMessage_SRQ = new StatusMessageElement(MsgType.Specific_Request, false, 1);
             outMessage_SRQ.strReceivedExpData = "Tester sent sequence of SRQ data packets.";
             outMessage_SRQ.strNotreceivedExpData = "Tester yet to send sequence of SRQ packets, please adjust the coil!";
             outMessages_SRQ.Add(outMessage_SRQ);

@@ -40,7 +40,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added, and ValidateTest reads only index 0; an
                 // unselected case leaves the list empty.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.PTx));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.PTx));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             // Always returns false; the verdict is carried by TestResultObject, not by this return
@@ -93,14 +93,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                 // The request phase is searched in three ways: the Transition phase just before a
                 // Negotiation phase, else a Transition phase holding an SRQ/en request matched
                 // with the flag true, else the same search with the flag false.
-                QIPhaseControl expected_profile = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation);
+                QIPhaseControl expected_profile = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase);
 
                 if (expected_profile != null)
                     profile_Send_Phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, expected_profile.index);
-                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.MSG_SRQ, 0, MsgDecodedEnum.Request, true) != null)//Specific to 4.3.2 - NAk/Ack subtest. As the profile send phase is not expected.
-                    profile_Send_Phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.MSG_SRQ, 0, MsgDecodedEnum.Request, true);
+                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.Specific_Request, 0, MsgDecodedEnum.Request, true) != null)//Specific to 4.3.2 - NAk/Ack subtest. As the profile send phase is not expected.
+                    profile_Send_Phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.Specific_Request, 0, MsgDecodedEnum.Request, true);
                 else
-                    profile_Send_Phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.MSG_SRQ, 0, MsgDecodedEnum.Request, false);
+                    profile_Send_Phase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Transition, MsgType.Specific_Request, 0, MsgDecodedEnum.Request, false);
                 
                 
                 // A null phase here means no SRQ/en request was found at all, so no sequence
@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                     // The list of SRQ packets and the response types below are built but never
                     // read in this method.
-                    List<QIMsg> Negotiation_Request_Msgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ);
+                    List<QIMsg> Negotiation_Request_Msgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(profile_Send_Phase.qIMsgs, MsgType.Specific_Request);
 
                     QIMsg expectedLastSRQfsk = null;
                     QIMsg expectedLastSRQNegotiationDeviceInfo = null;
@@ -123,8 +123,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     QIMsg expectedLastSRQend = null;
                     List<MsgType> responses = new List<MsgType>
                     {
-                        MsgType.MSG_ACK,
-                        MsgType.MSG_NAK,
+                        MsgType.ACK,
+                        MsgType.NAK,
                         MsgType.MSG_GP,
                         MsgType.MSG_END_OF_USB_CHARGING_SESSION
                     };
@@ -132,12 +132,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                     //Validate all SRQ messages
                      
 
-                    expectedLastSRQfsk = ObjComm.objhelper.GetExpectedQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 3);
+                    expectedLastSRQfsk = ObjComm.objhelper.GetExpectedQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 3);
 
                     // Each later request is looked up only after the index of the one before it,
                     // so the chain enforces the order fsk, gp, rep, rp, rpr, en; the first missing
                     // step ends the walk.
-                    if (expectedLastSRQfsk != null && expectedLastSRQfsk.msgType == MsgType.MSG_SRQ)
+                    if (expectedLastSRQfsk != null && expectedLastSRQfsk.msgType == MsgType.Specific_Request)
                     {
                         qIPreprepNegotiationPhase_1.UpdateTestResult(TestResult.PASS);
                         qIPreprepNegotiationPhase_1.UpdateTestDesc($"Tester sent SRQ/fsk at {StaticHelpers.FormatTime(expectedLastSRQfsk.dStartTime)}");
@@ -152,9 +152,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                         // The walk goes on only if the transmitter ACKs SRQ/fsk; any other reply
                         // or none is reported as missing FSK support, not as a tester error.
-                        if (expectedFskResponse != null && expectedFskResponse.msgType == MsgType.MSG_ACK)
+                        if (expectedFskResponse != null && expectedFskResponse.msgType == MsgType.ACK)
                         {
-                            expectedLastSRQNegotiationDeviceInfo = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 1, expectedLastSRQfsk.iMsgInd);
+                            expectedLastSRQNegotiationDeviceInfo = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 1, expectedLastSRQfsk.iMsgInd);
 
                             if (expectedLastSRQNegotiationDeviceInfo != null)
                             {
@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                 // checks SRQ/gp with 16 here.
                                 ObjComm.objhelper.VerifySpecificRequest(qIPreprepNegotiationPhase_3, expectedLastSRQNegotiationDeviceInfo, 1, -1, 10);
 
-                                expectedLastSRQEntireBundle = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 5, expectedLastSRQNegotiationDeviceInfo.iMsgInd);
+                                expectedLastSRQEntireBundle = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 5, expectedLastSRQNegotiationDeviceInfo.iMsgInd);
 
                                 if (expectedLastSRQEntireBundle != null)
                                 {
@@ -172,7 +172,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                                     ObjComm.objhelper.VerifySpecificRequest(qIPreprepNegotiationPhase_3, expectedLastSRQEntireBundle, 5, -1, 62);
 
-                                    expectedLastSRQenhanced = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 4, expectedLastSRQEntireBundle.iMsgInd);
+                                    expectedLastSRQenhanced = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 4, expectedLastSRQEntireBundle.iMsgInd);
 
                                     if (expectedLastSRQenhanced != null)
                                     {
@@ -180,13 +180,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
 
                                         ObjComm.objhelper.VerifySpecificRequest(qIPreprepNegotiationPhase_3, expectedLastSRQenhanced, 4, -1, 10);
 
-                                        expectedLastSRQenhanced_rp = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 2, expectedLastSRQenhanced.iMsgInd);
+                                        expectedLastSRQenhanced_rp = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 2, expectedLastSRQenhanced.iMsgInd);
 
                                         if (expectedLastSRQenhanced_rp != null)
                                         {
                                             qIPreprepNegotiationPhase_1.UpdateTestDesc($"Tester sent SRQ/rpr at {StaticHelpers.FormatTime(expectedLastSRQenhanced_rp.dStartTime)}");
 
-                                            expectedLastSRQend = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.MSG_SRQ, MsgDecodedEnum.Request, 0, expectedLastSRQenhanced_rp.iMsgInd);
+                                            expectedLastSRQend = ObjComm.objhelper.GetExpectedLastQIMessage(profile_Send_Phase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Request, 0, expectedLastSRQenhanced_rp.iMsgInd);
 
                                             if (expectedLastSRQend != null)
                                             {
@@ -206,7 +206,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
                                                 {
                                                     // Only NAK passes; an ACK or any other reply fails
                                                     // the case, and no reply is an application error.
-                                                    if (expectedendResponse.msgType == MsgType.MSG_NAK)
+                                                    if (expectedendResponse.msgType == MsgType.NAK)
                                                         qIPreprepNegotiationPhase_4.UpdateTestResult(TestResult.PASS);
                                                     else
                                                         qIPreprepNegotiationPhase_4.UpdateTestResult(TestResult.FAIL);
@@ -291,7 +291,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Negotiation_Phas
         {
             List<StatusMessageElement> outMessages_SRQ = new List<StatusMessageElement>();
 
-            StatusMessageElement outMessage_SRQ = new StatusMessageElement(MsgType.MSG_SRQ, false, 1);
+            StatusMessageElement outMessage_SRQ = new StatusMessageElement(MsgType.Specific_Request, false, 1);
             outMessage_SRQ.strReceivedExpData = "Tester sent sequence of SRQ data packets.";
             outMessage_SRQ.strNotreceivedExpData = "Tester yet to send sequence of SRQ packets, please adjust the coil!";
             outMessages_SRQ.Add(outMessage_SRQ);

@@ -30,7 +30,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                 // Clears the previous test case on the tester before this one starts.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
-                ObjComm.StartTestCase_V_1_3(AdditionalTestcasesEnum_V_1_3.S11_OPT_019, CoilType.LowPower, SectionID.POWER_TRANSFER, false, false, CHS_LB, false, -1, true, 0, true, false, -1, QISpecVersion.V_2_0_1);
+                ObjComm.StartTestCase_V_1_3(AdditionalTestcasesEnum_V_1_3.S11_OPT_019, CoilType.LowPower, SectionID.Power_Transfer_Phase, false, false, CHS_LB, false, -1, true, 0, true, false, -1, QISpecVersion.V_2_0_1);
                 ObjComm.Pol_UserInteractions(TestAction.TestExecute, CoilType.Downg_ACC, true);
                
                 // Gives ping messages time to be captured. The RP/0 check later looks back to the
@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     {
                         // Finds the ping phase before power transfer, so CHS packets are counted
                         // from the ping up to RP/0.
-                        QIPhaseControl qIPhase_Ping = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PING, qiPhase_PT.index);
+                        QIPhaseControl qIPhase_Ping = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, qiPhase_PT.index);
                         // Filters on dStartTick for the start bound and on dStartTime for the end
                         // bound.
                         var qiPhasePkts = qIvalidationhelper.qIMsgs.FindAll(x => x.dStartTick >= qIPhase_Ping.qIMsgs.First().dStartTime && x.dStartTime <= qIMsg_RP.dStartTime);
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         qiResult_RP_0.UpdateTestDesc("Tester sent RP/0 packet at " + qIMsg_RP.dStartTime.ToString("0.##"), -1);
                         qITest.AddTest(qiResult_RP_0);
 
-                        List<QIMsg> qiMsg_CHS = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiPhasePkts, MsgType.CHS);
+                        List<QIMsg> qiMsg_CHS = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qiPhasePkts, MsgType.Charge_Status);
 
                         // At least three CHS packets in the window are needed for a pass. Fewer
                         // gives a communication error instead of a fail.
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         qiResult_CHS.UpdateTestDesc("Tester sent " + qiMsg_CHS.Count + " CHS packets", -1);
                         qITest.AddTest(qiResult_CHS);
 
-                        QIPhaseControl qiPhase_CFG = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, qiPhase_PT.index);
+                        QIPhaseControl qiPhase_CFG = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, qiPhase_PT.index);
 
                         if (qiPhase_CFG != null)
                         {
@@ -175,7 +175,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             sme_1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessages.Add(sme_1);
 
-            StatusMessageElement sme_2 = new StatusMessageElement(MsgType.CHS, false, 2, MsgDecodedEnum.DEC_GENERIC);
+            StatusMessageElement sme_2 = new StatusMessageElement(MsgType.Charge_Status, false, 2, MsgDecodedEnum.DEC_GENERIC);
             sme_2.strReceivedExpData = "Tester sent CHS data packet.";
             sme_2.strNotreceivedExpData = "Tester yet to send CHS data packet, please adjust the coil!";
             statusMessages.Add(sme_2);            

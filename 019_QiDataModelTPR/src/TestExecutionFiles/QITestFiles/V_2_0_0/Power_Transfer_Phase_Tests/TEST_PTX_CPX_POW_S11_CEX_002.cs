@@ -82,11 +82,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QITestResult qiRes1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Verify Timing between Control Error packets", (int)ComplianceSubtestEnum.B);
                 // Verify Power Transfer Phase
                 double ctrlErr_interval = 0;
-                QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer);
+                QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (pod != null)
                 {
                     //do analysis for  Timing between Control Error packets
-                    pod = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_Transfer, MsgType.Control_Error);
+                    pod = ObjComm.objhelper.GetMaxPhaseMsgs(qIvalidationhelper, Phase_Type.Power_transfer_Phase, MsgType.Control_Error);
                     var ctrlErrpkts = pod.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error);
                     // With fewer than two packets no interval exists, so subtest B is never added
                     // and only subtest A is recorded.

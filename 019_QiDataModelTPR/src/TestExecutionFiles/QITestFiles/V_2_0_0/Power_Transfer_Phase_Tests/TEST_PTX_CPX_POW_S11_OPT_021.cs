@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_TXCOIL, CoilType.CustomPowerTransfer);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.CustomPowerTransfer));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.CustomPowerTransfer));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return retVal;
@@ -63,12 +63,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             bool retVal = false;
             try
             {
-                QITestResult qiRes = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/0 Packet", (int)ComplianceSubtestEnum.None);
+                QITestResult qiRes = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/0 Packet", (int)ComplianceSubtestEnum.NONE);
                 QITestResult qiRes1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PROP/1o Packet", (int)ComplianceSubtestEnum.A);
                 QITestResult qiRes2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Minor version of ID Packet", (int)ComplianceSubtestEnum.B);
                 // No power-transfer phase tied to a Renegotiate message gives a no-result, not a
                 // failure.
-                QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, ExpectedmsginPhase: MsgType.Renegotiate);
+                QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.Renegotiate);
                 if (pod != null)
                 {
                     qiRes.UpdateTestResult(TestResult.PASS);
@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         qITest.AddTest(qiRes);
                         // Calibration is taken before the renegotiating phase's index, so the
                         // PROP/1o count comes from the pass that led into it.
-                        var op = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, pod.index);
+                        var op = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, pod.index);
                         if (op != null)
                         {
                             var attxpkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(op.qIMsgs, MsgType.ATXOnOFF_Data_Packet);
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                         // The ID minor version is taken from the configuration phase before
                         // renegotiation; a missing phase fails subtest B.
-                        var pcp = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, pod.index);
+                        var pcp = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, pod.index);
                         if (pcp != null)
                         {
                             ObjComm.objhelper.VerifyIdentificationPacket(qiRes2, pcp.qIMsgs.Find(x => x.msgType == MsgType.Signal_Identification_Response), -1, (int)ComplianceSubtestEnum.B, (int)ComplianceSubtestEnum.A);

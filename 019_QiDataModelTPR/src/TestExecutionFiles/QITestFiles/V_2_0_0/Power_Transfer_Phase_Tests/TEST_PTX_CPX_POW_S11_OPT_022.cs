@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 ObjComm.WaitFor(500);
                 ObjComm.Pol_UserInteractions(TestAction.PLACE_TXCOIL, CoilType.CustomPowerTransfer);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.CustomPowerTransfer));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.CustomPowerTransfer));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return retVal;
@@ -63,11 +63,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             bool retVal = false;
             try
             {
-                QITestResult qiRes = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/0 Packet", (int)ComplianceSubtestEnum.None);
+                QITestResult qiRes = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify RP/0 Packet", (int)ComplianceSubtestEnum.NONE);
                 QITestResult qiRes1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify PROP/2e Packet", (int)ComplianceSubtestEnum.A);
                 QITestResult qiRes2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Minor version of ID Packet", (int)ComplianceSubtestEnum.B);
                 // Absence of a renegotiating power-transfer phase is a no-result, not a failure.
-                QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, ExpectedmsginPhase: MsgType.Renegotiate);
+                QIPhaseControl pod = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.Renegotiate);
                 if (pod != null)
                 {
                     qiRes.UpdateTestResult(TestResult.PASS);
@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         qITest.AddTest(qiRes);
                         // Only calibration before the renegotiating phase counts; packets after it
                         // are not included.
-                        var op = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, pod.index);
+                        var op = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, pod.index);
                         if (op != null)
                         {
                             var offSettxpkts = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(op.qIMsgs, MsgType.Offset_Data_Packet);
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         qITest.AddTest(qiRes1);
 
-                        var pcp = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, pod.index);
+                        var pcp = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, pod.index);
                         if (pcp != null)
                         {
                             // The identification response from the earlier configuration phase may

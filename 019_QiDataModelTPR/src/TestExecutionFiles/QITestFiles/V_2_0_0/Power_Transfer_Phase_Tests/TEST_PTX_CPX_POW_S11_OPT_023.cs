@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                 // The Power Transfer phase containing an RP/0 packet is the anchor; calibration
                 // and configuration are then looked up as phases before its index.
-                QIPhaseControl lastcal = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 0, MsgType.ReceivedPowerPacket_0);
+                QIPhaseControl lastcal = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.ReceivedPowerPacket_0);
                 if (lastcal != null)
                 {
                     // Test 1 is marked PASS once the phase is found and changes to FAIL only if
@@ -142,12 +142,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         qITest.AddTest(TestCase_Test_2);
 
 
-                        QIPhaseControl configuration = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase, lastcal.index);
+                        QIPhaseControl configuration = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, lastcal.index);
                         if (configuration != null)
                         {
                             // Find returns null when no ID packet was captured;
                             // VerifyIdentificationPacket receives that null as is.
-                            var IDpkt = configuration.qIMsgs.Find(x => x.msgType == MsgType.IdentificationPacket);
+                            var IDpkt = configuration.qIMsgs.Find(x => x.msgType == MsgType.Identification);
 
                             ObjComm.objhelper.VerifyIdentificationPacket(TestCase_Test_3, IDpkt, -1, 2, 1, 0u);
 
@@ -190,7 +190,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
         {
             List<StatusMessageElement> list = new List<StatusMessageElement>();
 
-            StatusMessageElement sme1 = new StatusMessageElement(MsgType.SignalStrengthPacket, false, 1, MsgDecodedEnum.All_Fields_Decoded);
+            StatusMessageElement sme1 = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.All_Fields_Decoded);
 
             sme1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sme1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";

@@ -89,7 +89,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                 // The RP/0 Power Transfer phase is the reference point; the earlier calibration
                 // and configuration phases are located by its index.
-                QIPhaseControl lastcal = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 0, MsgType.ReceivedPowerPacket_0);
+                QIPhaseControl lastcal = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.ReceivedPowerPacket_0);
                 if (lastcal != null)
                 {
                     TestCase_Test_1.UpdateTestResult(TestResult.PASS);
@@ -127,12 +127,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         qITest.AddTest(TestCase_Test_2);
 
 
-                        QIPhaseControl configuration = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase, lastcal.index);
+                        QIPhaseControl configuration = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, lastcal.index);
                         if (configuration != null)
                         {
                             // IDpkt is null when no identification packet exists in the phase, and
                             // it is passed on unchanged.
-                            var IDpkt = configuration.qIMsgs.Find(x => x.msgType == MsgType.IdentificationPacket);
+                            var IDpkt = configuration.qIMsgs.Find(x => x.msgType == MsgType.Identification);
 
                             ObjComm.objhelper.VerifyIdentificationPacket(TestCase_Test_3, IDpkt, -1, 2, 1, 0u);
 
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
         {
             List<StatusMessageElement> list = new List<StatusMessageElement>();
 
-            StatusMessageElement sme1 = new StatusMessageElement(MsgType.SignalStrengthPacket, false, 1, MsgDecodedEnum.All_Fields_Decoded);
+            StatusMessageElement sme1 = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.All_Fields_Decoded);
 
             sme1.strReceivedExpData = "Tester establishes Communication with BSUT.";
             sme1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";

@@ -107,10 +107,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         qITestResult1.UpdateTestDesc("Tester sent RP/0 packet at " + lastValPkt.dStartTime.ToString("0.##"));
                         qITest.AddTest(qITestResult1);
                         // Calibration Phase Validation
-                        QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CALIBRATION, power.index);
+                        QIPhaseControl qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, power.index);
                         if (qIPhaseControl != null)
                         {
-                            List<QIMsg> lstPropContainingFP = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl.qIMsgs, MsgType.Prop_6);
+                            List<QIMsg> lstPropContainingFP = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIPhaseControl.qIMsgs, MsgType.Proprietary_0x68);
                             // At least three PROP/6 packets in calibration are needed; fewer,
                             // including none, gives Inconclusive instead of Failed. The
                             // description records the count either way.
@@ -133,7 +133,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         qITest.AddTest(qITestResult2);
                         // Configuration Phase Validation
-                        qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.CONFIGURATION, power.index);
+                        qIPhaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, power.index);
                         if (qIPhaseControl != null)
                         {
                             // Find returns null when configuration has no Identification packet,
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             statusMessageElement.strReceivedExpData = "Tester establishes Communication with BSUT.";
             statusMessageElement.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             lstStsMsgs.Add(statusMessageElement);
-            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Prop_6, false, 2, MsgDecodedEnum.ReceivedPacket);
+            StatusMessageElement statusMessageElement1 = new StatusMessageElement(MsgType.Proprietary_0x68, false, 2, MsgDecodedEnum.ReceivedPacket);
             statusMessageElement1.strReceivedExpData = "Tester sent Prop/6 data packet.";
             statusMessageElement1.strNotreceivedExpData = "Tester yet to send Prop/6 data packet, please adjust the coil!";
             lstStsMsgs.Add(statusMessageElement1);

@@ -76,7 +76,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                 // Finds the power transfer phase entered with RP/0; both later phase lookups use
                 // its index, so they look back from this point.
-                QIPhaseControl Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP0);
+                QIPhaseControl Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.RP0);
                 if (Rp0QiPhase != null)
                 {
                     // t1 passes as soon as the phase exists; it is downgraded to Fail only if the
@@ -88,10 +88,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         t1.UpdateTestDesc(string.Format("Tester sent RP/0 packet at {0}", rp0Msg.dStartTime.ToString("0.##")));
                         qITest.AddTest(t1);
 
-                        QIPhaseControl calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, Rp0QiPhase.index);
+                        QIPhaseControl calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, Rp0QiPhase.index);
                         if (calibrationPhase != null)
                         {
-                            var propMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(calibrationPhase.qIMsgs, MsgType.PROP8);
+                            var propMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(calibrationPhase.qIMsgs, MsgType.Proprietary_0x84);
                             // Fewer than three PROP/8 packets gives NotApplicable, not Fail;
                             // timing is taken from the first packet, used as both start and end.
                             if (propMsgs.Count >= 3)
@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         qITest.AddTest(t2);
 
-                        QIPhaseControl configurationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, Rp0QiPhase.index);
+                        QIPhaseControl configurationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Rp0QiPhase.index);
                         if (configurationPhase != null)
                         {
                             // Find returns null when no IDH packet is in the configuration phase;
@@ -159,7 +159,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             smech1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMsg.Add(smech1);
 
-            StatusMessageElement smech2 = new StatusMessageElement(MsgType.PROP8, false, 2);
+            StatusMessageElement smech2 = new StatusMessageElement(MsgType.Proprietary_0x84, false, 2);
             smech2.strReceivedExpData = "Tester sent Prop/8 data packet.";
             smech2.strNotreceivedExpData = "Tester yet to send Prop/8 data packet, please adjust the coil!";
             StatusMsg.Add(smech2);

@@ -72,7 +72,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                 // The power transfer phase with RP/0 is the anchor; calibration and configuration
                 // are searched backwards from its index.
-                QIPhaseControl Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP0);
+                QIPhaseControl Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.RP0);
                 if (Rp0QiPhase != null)
                 {
                     t1.UpdateTestResult(TestResult.PASS);
@@ -82,10 +82,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         t1.UpdateTestDesc(string.Format("Tester sent RP/0 packet at {0}", rp0Msg.dStartTime.ToString("0.##")));
                         qITest.AddTest(t1);
 
-                        QIPhaseControl calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, Rp0QiPhase.index);
+                        QIPhaseControl calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, Rp0QiPhase.index);
                         if (calibrationPhase != null)
                         {
-                            var propMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(calibrationPhase.qIMsgs, MsgType.PROP12);
+                            var propMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(calibrationPhase.qIMsgs, MsgType.Proprietary_0xA4);
                             // Three or more PROP/12 packets pass; fewer give NotApplicable, and
                             // the count is always written to the description.
                             if (propMsgs.Count >= 3)
@@ -105,7 +105,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         qITest.AddTest(t2);
 
-                        QIPhaseControl configurationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, Rp0QiPhase.index);
+                        QIPhaseControl configurationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Rp0QiPhase.index);
                         if (configurationPhase != null)
                         {
                             // If no IDH packet is present, Find returns null and that null goes to
@@ -152,7 +152,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             smech1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMsg.Add(smech1);
 
-            StatusMessageElement smech2 = new StatusMessageElement(MsgType.PROP12, false, 2);
+            StatusMessageElement smech2 = new StatusMessageElement(MsgType.Proprietary_0xA4, false, 2);
             smech2.strReceivedExpData = "Tester sent Prop/12 data packet.";
             smech2.strNotreceivedExpData = "Tester yet to send Prop/12 data packet, please adjust the coil!";
             StatusMsg.Add(smech2);

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                 // RP/0 marks the power transfer phase; its index bounds the backward search for
                 // the earlier phases.
-                QIPhaseControl Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.RP0);
+                QIPhaseControl Rp0QiPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.RP0);
                 if (Rp0QiPhase != null)
                 {
                     t1.UpdateTestResult(TestResult.PASS);
@@ -83,10 +83,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         t1.UpdateTestDesc(string.Format("Tester sent RP/0 packet at {0}", rp0Msg.dStartTime.ToString("0.##")));
                         qITest.AddTest(t1);
 
-                        QIPhaseControl calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, Rp0QiPhase.index);
+                        QIPhaseControl calibrationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, Rp0QiPhase.index);
                         if (calibrationPhase != null)
                         {
-                            var propMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(calibrationPhase.qIMsgs, MsgType.PROP16);
+                            var propMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(calibrationPhase.qIMsgs, MsgType.Proprietary_0xC4);
                             // The threshold is three PROP/16 packets; two or fewer yields
                             // NotApplicable, with the first packet's time used for timing.
                             if (propMsgs.Count >= 3)
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         }
                         qITest.AddTest(t2);
 
-                        QIPhaseControl configurationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration, Rp0QiPhase.index);
+                        QIPhaseControl configurationPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, Rp0QiPhase.index);
                         if (configurationPhase != null)
                         {
                             // A missing IDH packet makes Find return null, which is then passed on
@@ -153,7 +153,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             smech1.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMsg.Add(smech1);
 
-            StatusMessageElement smech2 = new StatusMessageElement(MsgType.PROP16, false, 2);
+            StatusMessageElement smech2 = new StatusMessageElement(MsgType.Proprietary_0xC4, false, 2);
             smech2.strReceivedExpData = "Tester sent Prop/16 data packet.";
             smech2.strNotreceivedExpData = "Tester yet to send Prop/16 data packet, please adjust the coil!";
             StatusMsg.Add(smech2);

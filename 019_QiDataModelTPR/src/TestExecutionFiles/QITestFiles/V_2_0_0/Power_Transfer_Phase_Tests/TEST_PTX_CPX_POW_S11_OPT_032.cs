@@ -81,7 +81,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QITestResult qit_id = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Minor version of ID Packet", 2);
                 // Looks up the power transfer phase reached with an RP/0 packet. The calibration
                 // and configuration searches below go backward from its index.
-                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, expData_Type.NotApplicable, MsgType.RP0_packet);
+                QIPhaseControl PowerTransferPhase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, expData_Type.NotApplicable, MsgType.RP0_packet);
                 if (PowerTransferPhase != null)
                 {
                     // A power transfer phase was found, so the RP/0 check passes. A missing RP/0
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         qITest.AddTest(qit_prop_20_reserved_encoded);
 
                         //Verify Minor Version
-                        QIPhaseControl phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Configuration_Phase, PowerTransferPhase.index);
+                        QIPhaseControl phase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PowerTransferPhase.index);
                         if (phase != null)
                         {
                             // Find returns null if no identification packet was captured; the

@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             // Find gives null when there is no ID packet, and that null is passed
                             // on to the helper unchanged.
                             ObjComm.objhelper.VerifyIdentificationPacket(qITestIDpkt_Minor_Version,
-                            QI_Mag_Config_Power.qIMsgs.Find(x => x.msgType == MsgType.IdentificationPacket),
+                            QI_Mag_Config_Power.qIMsgs.Find(x => x.msgType == MsgType.Identification),
                             -1, 2, 1, 0);
                         }
                         else

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         {
                             // Only the first identification packet in that phase is checked.
                             ObjComm.objhelper.VerifyIdentificationPacket(qITestIDpkt_Minor_Version,
-                            QI_Mag_Config_Power.qIMsgs.Find(x => x.msgType == MsgType.IdentificationPacket),
+                            QI_Mag_Config_Power.qIMsgs.Find(x => x.msgType == MsgType.Identification),
                             -1, 2, 1, 0);
                         }
                         else

@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     qITestId.UpdateTestResult(TestResult_Pass);
                     qITest.AddTest(qITestId);
                     List<QIMsg> lsPkt2 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(QIMag_Power_Transfer.qIMsgs,
-                              MsgType.RP_8);
+                              MsgType._8_bit_Received_Power);
                     // The description wording changes with the count (none, one or several), while
                     // the verdict is decided separately below.
                     if (lsPkt2?.Count == 0)
@@ -111,15 +111,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 qITestPktresTimes.UpdateTestResult(TestResult_Pass);
                                 qITestPktresTimes.UpdateTestDesc("Measured T_received at " +
-                                    StaticHelpers.FormatTime(lsPkt2[PktIndex].dStartTime, Units.Second)
-                                    + " is " + StaticHelpers.FormatTime(TPkt_conscutivePackts, Units.Second));
+                                    StaticHelpers.FormatTime(lsPkt2[PktIndex].dStartTime, Units.SECONDS)
+                                    + " is " + StaticHelpers.FormatTime(TPkt_conscutivePackts, Units.SECONDS));
                             }
                             else
                             {
                                 qITestPktresTimes.UpdateTestResult(TestResult_Skip);
                                 qITestPktresTimes.UpdateTestDesc("Measured T_received at " +
-                                    StaticHelpers.FormatTime(lsPkt2[PktIndex].dStartTime, Units.Second)
-                                    + " is " + StaticHelpers.FormatTime(TPkt_conscutivePackts, Units.Second));
+                                    StaticHelpers.FormatTime(lsPkt2[PktIndex].dStartTime, Units.SECONDS)
+                                    + " is " + StaticHelpers.FormatTime(TPkt_conscutivePackts, Units.SECONDS));
                             }
                             // The grid span goes from the start of the first packet to the stop of
                             // the second.
@@ -166,7 +166,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             pki.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             StatusMessageElements.Add(pki);
 
-            var PowerControlStatus = new StatusMessageElement(MsgType.RP_8, false, 2, MsgDecodedEnum.Baseline_2298);
+            var PowerControlStatus = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 2, MsgDecodedEnum.Baseline_2298);
             PowerControlStatus.strReceivedExpData = "Tester sent RP8 data packet.";
             PowerControlStatus.strNotreceivedExpData = "Tester yet to send RP8 data packet, please adjust the coil!";
 

@@ -113,7 +113,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 else if ((int)ResponsePkt.msgType == 43753 || (int)ResponsePkt.msgType == 43775)
                                     qITestRersponses_RPKts.UpdateTestResult(TestResult_Fail);
                                 qITestRersponses_RPKts.UpdateTestDesc("Response observed for RP/1 packet at "
-                                + StaticHelpers.FormatTime(ReservedPkt.dStartTime, Units.Second)
+                                + StaticHelpers.FormatTime(ReservedPkt.dStartTime, Units.SECONDS)
                                 + " is " + ResponsePkt.msgType.ToString());
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITestRersponses_RPKts, ResponsePkt.GlobalPktIndex,
                                 ResponsePkt.dStartTime, ResponsePkt.dStopTime);
@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             else
                             {
                                 qITestRersponses_RPKts.UpdateTestResult(TestResult_Skip);
-                                qITestRersponses_RPKts.UpdateTestDesc("No response observed for RP/1 packet at " + StaticHelpers.FormatTime(ReservedPkt.dStartTime, Units.Second));
+                                qITestRersponses_RPKts.UpdateTestDesc("No response observed for RP/1 packet at " + StaticHelpers.FormatTime(ReservedPkt.dStartTime, Units.SECONDS));
                             }
                             qITest.AddTest(qITestRersponses_RPKts);
                         }

@@ -78,7 +78,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     qITest.AddTest(PowerTransfer);
                     // Reads qIvalidationhelpers[0] instead of the parameter; these match only
                     // because ValidateTest passes element 0.
-                    QIPhaseControl NegPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, pwrtransphase.index);
+                    QIPhaseControl NegPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, pwrtransphase.index);
                     if (NegPhase != null)
                     {
                         // The SRQ with PIN 2 must exist before the PIN 3 request is checked;

@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QITestResult RP1res = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Responses of RP/1 packets", (int)ModuleHelperTPR.stepIndex.RP1Res);
                 QITestResult InsertedPacket = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Inserted packet", (int)ModuleHelperTPR.stepIndex.Insertedpkt);
                 //Verify Power Transfer phase is available
-                QIPhaseControl PTxphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration,0, 4, MsgType.Invalid);
+                QIPhaseControl PTxphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase,0, 4, MsgType.Invalid);
                 // Without a located phase no other step is added; only the phase step is reported
                 // as INVALID.
                 if (PTxphase != null)
@@ -110,7 +110,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     // Looks back from the found phase's index for the Negotiation phase where the
                     // inserted requests were sent. It reads qIvalidationhelpers[0], not the
                     // parameter, so both must be the same helper.
-                    QIPhaseControl PreviousPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, PTxphase.index);
+                    QIPhaseControl PreviousPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, PTxphase.index);
                     if (PreviousPhase != null)
                     {
                         // Index 2 and index 3 select two SRQ_Extd messages by position; the second
@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 // Sets up the inserted-packet check for the request with value 3
                                 // before its response decides the final result.
                                 ObjComm.objhelper.VerifySpecificRequest_V2_0(InsertedPacket, SRQrpr, 3,-1);
-                                QIMsg msgresRP = ObjComm.objhelper.GetQImessageResponse(PreviousPhase.qIMsgs, SRQrpr, MsgDecodedEnum.invalid);
+                                QIMsg msgresRP = ObjComm.objhelper.GetQImessageResponse(PreviousPhase.qIMsgs, SRQrpr, MsgDecodedEnum.Invalid);
                                 if (msgresRP != null)
                                 {
                                     // Only an ACK passes; any other response makes the step
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         foreach (QIMsg msg in temp)
                         {
                             // The response is looked up in the whole capture, not just this phase.
-                            QIMsg msgRes = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msg, MsgDecodedEnum.invalid);
+                            QIMsg msgRes = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, msg, MsgDecodedEnum.Invalid);
                             // A new result per packet so each RP/1 gets its own reported line.
                             RP1res = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Responses of RP/1 packets", (int)ModuleHelperTPR.stepIndex.RP1Res);
                             if (msgRes != null)
@@ -248,13 +248,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
         {
             List<StatusMessageElement> statuselements = new List<StatusMessageElement>();
             // Expects one SRQ to confirm Negotiation, then two SRQ_Extd packets from the tester.
-            StatusMessageElement SME = new StatusMessageElement(MsgType.SRQ, false, 1, MsgDecodedEnum.invalid);
+            StatusMessageElement SME = new StatusMessageElement(MsgType.Specific_Request, false, 1, MsgDecodedEnum.Invalid);
 
             SME.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             SME.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             statuselements.Add(SME);
 
-            StatusMessageElement SME2 = new StatusMessageElement(MsgType.SRQ_Extd, false, 2, MsgDecodedEnum.invalid);
+            StatusMessageElement SME2 = new StatusMessageElement(MsgType.SRQ_Extd, false, 2, MsgDecodedEnum.Invalid);
 
             SME2.strReceivedExpData = "Tester sent SRQ data packet.";
             SME2.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";

@@ -79,7 +79,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QITestResult PowTransferPhase = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Power Transfer Phase", (int)ModuleHelperTPR.stepIndex.pwrtxsts);
                 QITestResult Response = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of RP packets", (int)ModuleHelperTPR.stepIndex.RPRes);
                 //Verify Power Transfer phase is available
-                QIPhaseControl PTxphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.Reserved_0xFC31);
+                QIPhaseControl PTxphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Reserved_0xFC31);
                 if (PTxphase != null)
                 {
                     PowTransferPhase.UpdateTestResult(TestResult.PASS);
@@ -88,7 +88,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     // RP/1 and RP/2 are searched in the Calibration phase before the Power
                     // Transfer phase. PreviousPhase is used without a null check, so a missing
                     // phase throws and is only logged.
-                    QIPhaseControl PreviousPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, PTxphase.index);
+                    QIPhaseControl PreviousPhase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, PTxphase.index);
                     List<QIMsg> ListRP1 = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PreviousPhase.qIMsgs, MsgType.Reserved_0xFC31);
                     List<List<QIMsg>> RPRespair = new List<List<QIMsg>>();
                     List<List<QIMsg>> RP1Respair = new List<List<QIMsg>>();
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         // dropped, so a pair never lacks a response.
                         if (RPtype.DecodedVal == 0x00)
                         {
-                            QIMsg msgRes = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIMsg, MsgDecodedEnum.invalid);
+                            QIMsg msgRes = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIMsg, MsgDecodedEnum.Invalid);
                             if (msgRes != null)
                             {
                                 pair.Add(qIMsg);
@@ -117,7 +117,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         if (RPtype.DecodedVal == 0x01)
                         {
                             List<QIMsg> pair = new List<QIMsg>();
-                            QIMsg msgRes = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIMsg, MsgDecodedEnum.invalid);
+                            QIMsg msgRes = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIMsg, MsgDecodedEnum.Invalid);
                             if (msgRes != null)
                             {
                                 pair.Add(qIMsg);
@@ -134,7 +134,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         if (RPtype.DecodedVal == 0x02)
                         {
                             List<QIMsg> pair = new List<QIMsg>();
-                            QIMsg msgRes = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIMsg, MsgDecodedEnum.invalid);
+                            QIMsg msgRes = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, qIMsg, MsgDecodedEnum.Invalid);
                             if (msgRes != null)
                             {
                                 pair.Add(qIMsg);
@@ -170,7 +170,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Response, Responsepacket.GlobalPktIndex, Responsepacket.dStartTime, Responsepacket.dStopTime);
                             // Seconds are multiplied by 1000 and recorded with the milli prefix,
                             // so 0.008 s is stored as 8 ms.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_RESPONSE, RPRespair[0][1]?.dStopTime.ToString(), MeasuredTime*1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_response, RPRespair[0][1]?.dStopTime.ToString(), MeasuredTime*1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                         }
                         else
                         {
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             Response.UpdateTestDesc("Measured response for RP/1 packet is " + StaticHelpers.FormatTime(MeasuredTime, Units.milliSecond) + " at " + StaticHelpers.FormatTime(RP1Respair[0][0].dStopTime, Units.milliSecond));
                             Response.UpdateTestDesc("Response received for RP/1 packet is " + Responsepacket.msgType + " at " + StaticHelpers.FormatTime(Responsepacket.dStartTime, Units.milliSecond));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Response, Responsepacket.GlobalPktIndex, Responsepacket.dStartTime, Responsepacket.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_RESPONSE, RP1Respair[0][1]?.dStopTime.ToString(), MeasuredTime*1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_response, RP1Respair[0][1]?.dStopTime.ToString(), MeasuredTime*1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                         }
                         else
                         {                            
@@ -222,7 +222,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             Response.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(MeasuredTime, Units.milliSecond) + " at " + StaticHelpers.FormatTime(RP2Respair[0][0].dStopTime, Units.milliSecond));
                             Response.UpdateTestDesc("Response received for RP/2 packet is " + Responsepacket.msgType + " at " + StaticHelpers.FormatTime(Responsepacket.dStartTime, Units.milliSecond));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Response, Responsepacket.GlobalPktIndex, Responsepacket.dStartTime, Responsepacket.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_RESPONSE, RP2Respair[0][1]?.dStopTime.ToString(), MeasuredTime*1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_response, RP2Respair[0][1]?.dStopTime.ToString(), MeasuredTime*1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                         }
                         else
                         {                           
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             Response.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(MeasuredTime, Units.milliSecond) + " at " + StaticHelpers.FormatTime(RPrespair[0].dStopTime, Units.milliSecond));
                             Response.UpdateTestDesc("Response received for RP/2 packet is " + Responsepacket.msgType + " at " + StaticHelpers.FormatTime(Responsepacket.dStartTime, Units.milliSecond));
                             ModuleHelperTPR.Map_TestResult_Index_Timing(Response, Responsepacket.GlobalPktIndex, Responsepacket.dStartTime, Responsepacket.dStopTime);
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_RESPONSE, RPrespair[0]?.dStopTime.ToString(), MeasuredTime*1000, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_response, RPrespair[0]?.dStopTime.ToString(), MeasuredTime*1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                         }
                         else
                         {                            
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
             // Waits for a Ping and then for RP/1, RP/2 and RP/0 packets, matched by their decoded
             // RP_Type.
-            StatusMessageElement SME = new StatusMessageElement(MsgType.Ping, false, 1, MsgDecodedEnum.invalid);
+            StatusMessageElement SME = new StatusMessageElement(MsgType.Ping, false, 1, MsgDecodedEnum.Invalid);
             SME.strReceivedExpData = "Tester establishes Communication with BSUT.";
             SME.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statuselements.Add(SME);

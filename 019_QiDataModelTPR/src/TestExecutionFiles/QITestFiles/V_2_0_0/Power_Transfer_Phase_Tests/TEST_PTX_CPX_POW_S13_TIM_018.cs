@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 // Finds the first power transfer phase that holds an RP packet; when none is found
                 // the test is Questionable and no other subtest is run.
                 var  Power_Tranfer_with_rp_srq_send = ObjComm.objhelper.GetExpectedQIphase(
-                    qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.RPT);
+                    qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.RPT);
                 if (Power_Tranfer_with_rp_srq_send != null)
                 {
                     power_transfer_phase.UpdateTestResult(TestResult.PASS);
@@ -94,16 +94,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     // only the negotiation that led into this power transfer is used.
                     var negotiation_Phase =
                         ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl,
-                            Phase_Type.Negotiation, Power_Tranfer_with_rp_srq_send.index);
+                            Phase_Type.Negotiation_phase, Power_Tranfer_with_rp_srq_send.index);
                     if (negotiation_Phase != null)
                     {
                         // The SRQ with reason code 2 is only a precondition; the one the tester
                         // inserted carries reason code 3 and is checked next.
-                        var srqN = ObjComm.objhelper.GetExpectedQIMessage(negotiation_Phase.qIMsgs, MsgType.SRQ,
+                        var srqN = ObjComm.objhelper.GetExpectedQIMessage(negotiation_Phase.qIMsgs, MsgType.Specific_Request,
                             MsgDecodedEnum.SRQ_Reason_Code, 2.0);
                         if (srqN != null)
                         {
-                            var packet = ObjComm.objhelper.GetExpectedQIMessage(negotiation_Phase.qIMsgs, MsgType.SRQ,
+                            var packet = ObjComm.objhelper.GetExpectedQIMessage(negotiation_Phase.qIMsgs, MsgType.Specific_Request,
                                 MsgDecodedEnum.SRQ_Reason_Code, 3.0);
                             if(packet != null)
                             {
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     else
                                         srq_inserted.UpdateTestResult(TestResult.Questionable);
 
-                                    srq_inserted.UpdateTestDesc($"Received {msg.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime(msg.dStartTime,Units.Millseconds)}");
+                                    srq_inserted.UpdateTestDesc($"Received {msg.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime(msg.dStartTime,Units.MILLI)}");
                                 }
                                 else
                                 {
@@ -151,7 +151,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                         var renegotiation =
                             ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl,
-                                Phase_Type.Renegotiation, Power_Tranfer_with_rp_srq_send.index);
+                                Phase_Type.Renegotiation_phase, Power_Tranfer_with_rp_srq_send.index);
 
                         // Only the renegotiation phase just before power transfer is searched for
                         // RP/1 and RP/2 packets.
@@ -244,10 +244,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     rpr_RPT_resp.UpdateTestResult(TestResult.FAIL);
 
                                 rpr_RPT_resp.UpdateTestDesc(
-                                    $"Measured Tresponse for RP/0 packet is {StaticHelpers.FormatTime(diff,Units.Millseconds )} at " +
-                                    $"{StaticHelpers.FormatTime(rp0Packets[0][0].dStopTime,Units.Millseconds)}");
+                                    $"Measured Tresponse for RP/0 packet is {StaticHelpers.FormatTime(diff,Units.MILLI )} at " +
+                                    $"{StaticHelpers.FormatTime(rp0Packets[0][0].dStopTime,Units.MILLI)}");
                                 rpr_RPT_resp.UpdateTestDesc(
-                                    $"Response received for RP/0 packet is {item.msgType.ToString()} at {StaticHelpers.FormatTime(item.dStartTime,Units.Millseconds)}");
+                                    $"Response received for RP/0 packet is {item.msgType.ToString()} at {StaticHelpers.FormatTime(item.dStartTime,Units.MILLI)}");
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpr_RPT_resp,
                                     item.GlobalPktIndex, item.dStartTime, item.dStopTime);
@@ -261,7 +261,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 rpr_RPT_resp.UpdateTestResult(TestResult.Questionable);
                                 rpr_RPT_resp.UpdateTestDesc(
-                                    $"No response received for RP/0 packet at {StaticHelpers.FormatTime(rp0Packets[0][0].dStartTime,Units.Millseconds)}");
+                                    $"No response received for RP/0 packet at {StaticHelpers.FormatTime(rp0Packets[0][0].dStartTime,Units.MILLI)}");
                             }
                         }
                         else
@@ -284,10 +284,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     rpr_RPT_resp.UpdateTestResult(TestResult.FAIL);
 
                                 rpr_RPT_resp.UpdateTestDesc(
-                                    $"Measured response for RP/1 packet is {StaticHelpers.FormatTime(diff,Units.Millseconds)} at " +
-                                    $"{StaticHelpers.FormatTime(rp1packets[0][0].dStopTime,Units.Millseconds)}");
+                                    $"Measured response for RP/1 packet is {StaticHelpers.FormatTime(diff,Units.MILLI)} at " +
+                                    $"{StaticHelpers.FormatTime(rp1packets[0][0].dStopTime,Units.MILLI)}");
                                 rpr_RPT_resp.UpdateTestDesc(
-                                   $"Response received for RP/1 packet is {item.msgType.ToString()} at {StaticHelpers.FormatTime(item.dStartTime,Units.Millseconds)}");
+                                   $"Response received for RP/1 packet is {item.msgType.ToString()} at {StaticHelpers.FormatTime(item.dStartTime,Units.MILLI)}");
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpr_RPT_resp, 
                                     item.GlobalPktIndex, item.dStartTime, item.dStopTime);
@@ -299,7 +299,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 rpr_RPT_resp.UpdateTestResult(TestResult.Questionable);
                                 rpr_RPT_resp.UpdateTestDesc(
-                                    $"No response received for RP/1 packet at {StaticHelpers.FormatTime(rp1packets[0][0].dStartTime,Units.Millseconds)}");
+                                    $"No response received for RP/1 packet at {StaticHelpers.FormatTime(rp1packets[0][0].dStartTime,Units.MILLI)}");
                             }
                         }
                         else
@@ -322,10 +322,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     rpr_RPT_resp.UpdateTestResult(TestResult.FAIL);
 
                                 rpr_RPT_resp.UpdateTestDesc(
-                                    $"Measured response for RP/2 packet is {StaticHelpers.FormatTime(diff,Units.Millseconds)} at " +
-                                    $"{StaticHelpers.FormatTime(rp2packets[0][0].dStopTime,Units.Millseconds)}");
+                                    $"Measured response for RP/2 packet is {StaticHelpers.FormatTime(diff,Units.MILLI)} at " +
+                                    $"{StaticHelpers.FormatTime(rp2packets[0][0].dStopTime,Units.MILLI)}");
                                 rpr_RPT_resp.UpdateTestDesc(
-                                    $"Response received for RP/2 packet is {item.msgType.ToString()} at {StaticHelpers.FormatTime(item.dStartTime,Units.Millseconds)}");
+                                    $"Response received for RP/2 packet is {item.msgType.ToString()} at {StaticHelpers.FormatTime(item.dStartTime,Units.MILLI)}");
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpr_RPT_resp,
                                      item.GlobalPktIndex, item.dStartTime, item.dStopTime);
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 rpr_RPT_resp.UpdateTestResult(TestResult.Questionable);
                                 rpr_RPT_resp.UpdateTestDesc(
-                                    $"No response received for RP/2 packet at {StaticHelpers.FormatTime(rp2packets[0][0].dStartTime,Units.Millseconds)}");
+                                    $"No response received for RP/2 packet at {StaticHelpers.FormatTime(rp2packets[0][0].dStartTime,Units.MILLI)}");
                             }
                         }
                         else
@@ -363,10 +363,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     rpr_RPT_resp.UpdateTestResult(TestResult.FAIL);
 
                                 rpr_RPT_resp.UpdateTestDesc(
-                                    $"Measured response for RP/2 packet is {StaticHelpers.FormatTime(diff,Units.Millseconds)} at " +
-                                    $"{StaticHelpers.FormatTime(rpPacket[0].dStopTime,Units.Millseconds)}");
+                                    $"Measured response for RP/2 packet is {StaticHelpers.FormatTime(diff,Units.MILLI)} at " +
+                                    $"{StaticHelpers.FormatTime(rpPacket[0].dStopTime,Units.MILLI)}");
                                 rpr_RPT_resp.UpdateTestDesc(
-                                   $"Response received for RP/2 packet is {item.msgType.ToString()} at {StaticHelpers.FormatTime(item.dStartTime,Units.Millseconds)}");
+                                   $"Response received for RP/2 packet is {item.msgType.ToString()} at {StaticHelpers.FormatTime(item.dStartTime,Units.MILLI)}");
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(rpr_RPT_resp,
                                      item.GlobalPktIndex, item.dStartTime, item.dStopTime);
@@ -378,7 +378,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             {
                                 rpr_RPT_resp.UpdateTestResult(TestResult.Questionable);
                                 rpr_RPT_resp.UpdateTestDesc(
-                                    $"No response received for RP/2 packet at {StaticHelpers.FormatTime(rpPacket[0].dStartTime,Units.Millseconds)}");
+                                    $"No response received for RP/2 packet at {StaticHelpers.FormatTime(rpPacket[0].dStartTime,Units.MILLI)}");
                             }
                         }
                         else
@@ -418,12 +418,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             var statusMessageElementlist = new List<StatusMessageElement>();
-            var statusMsgElements1 = new StatusMessageElement(MsgType.SSQ, false, 1, MsgDecodedEnum.None, null);
+            var statusMsgElements1 = new StatusMessageElement(MsgType.SSQ, false, 1, MsgDecodedEnum.NONE, null);
             statusMsgElements1.strReceivedExpData =$"BSUT entered into Negotiation Phase.";
             statusMsgElements1.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             statusMessageElementlist.Add(statusMsgElements1);
 
-            var statusMsgElements2 = new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.None, null);
+            var statusMsgElements2 = new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.NONE, null);
             statusMsgElements2.strReceivedExpData = "Tester sent SRQ data packet.";
             statusMsgElements2.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             

@@ -90,10 +90,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         // with REQUESTED_POWER_PER_12 must be present before occurrence 3 is
                         // looked for. Occurrence 3 is the one that is checked and whose reply must
                         // be FSK_DATA.
-                        QIMsg qsend = ObjComm.objhelper.GetExpectedQIMessage(prev_phaseControl.qIMsgs, MsgType.SRQ, MsgDecodedEnum.REQUESTED_POWER_PER_12, 2);
+                        QIMsg qsend = ObjComm.objhelper.GetExpectedQIMessage(prev_phaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.REQUESTED_POWER_PER_12, 2);
                         if (qsend is not null)
                         {
-                            QIMsg nsend = ObjComm.objhelper.GetExpectedQIMessage(prev_phaseControl.qIMsgs, MsgType.SRQ, MsgDecodedEnum.REQUESTED_POWER_PER_12, 3);
+                            QIMsg nsend = ObjComm.objhelper.GetExpectedQIMessage(prev_phaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.REQUESTED_POWER_PER_12, 3);
                             if (nsend is not null)
                             {
                                 // The arguments 3, -1, 2, 0 and 0 are passed through as they stand
@@ -104,7 +104,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 {
                                     if (res.msgType == MsgType.FSK_DATA) testSubTest.UpdateTestResult(TestResult.PASS);
                                     else testSubTest.UpdateTestResult(TestResult.FAIL_CRITICAL);
-                                    testSubTest.UpdateTestDesc(string.Format($"Received {res.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime(res.dStartTime, Units.ms)}"));
+                                    testSubTest.UpdateTestDesc(string.Format($"Received {res.msgType} response for SRQ/fsk packet at {StaticHelpers.FormatTime(res.dStartTime, Units.MILLI)}"));
                                 }
                                 else
                                 {
@@ -206,8 +206,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 // fail, while a missing packet or missing reply is critical.
                                 if ((dVal <= qIProtocolTimeParams.t_Response_max) && (dVal >= qIProtocolTimeParams.t_Response_min)) subTest_measure.UpdateTestResult(TestResult.PASS);
                                 else subTest_measure.UpdateTestResult(TestResult.NON_CRITICAL_FAIL);
-                                subTest_measure.UpdateTestDesc($"Measured Tresponse for RP/0 packet is {StaticHelpers.FormatTime(dVal, Units.ms)} at {StaticHelpers.FormatTime(PowTrans[0][0].dStopTime, Units.ms)}");
-                                subTest_measure.UpdateTestDesc($"Response received for RP/0 packet is {PowTrans[0][1].msgType} at {StaticHelpers.FormatTime(PowTrans[0][1].dStartTime, Units.ms)}");
+                                subTest_measure.UpdateTestDesc($"Measured Tresponse for RP/0 packet is {StaticHelpers.FormatTime(dVal, Units.MILLI)} at {StaticHelpers.FormatTime(PowTrans[0][0].dStopTime, Units.MILLI)}");
+                                subTest_measure.UpdateTestDesc($"Response received for RP/0 packet is {PowTrans[0][1].msgType} at {StaticHelpers.FormatTime(PowTrans[0][1].dStartTime, Units.MILLI)}");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subTest_measure, PowTrans[0][1].GlobalPktIndex, PowTrans[0][1].dStartTime, PowTrans[0][1].dStopTime);
                                 // The measurement is stored in milliseconds, tagged with the stop
                                 // time of the reply.
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             else
                             {
                                 subTest_measure.UpdateTestResult(TestResult.FAIL_CRITICAL);
-                                subTest_measure.UpdateTestDesc($"No response received for RP/0 packet at {StaticHelpers.FormatTime(PowTrans[0][0].dStartTime, Units.ms)}");
+                                subTest_measure.UpdateTestDesc($"No response received for RP/0 packet at {StaticHelpers.FormatTime(PowTrans[0][0].dStartTime, Units.MILLI)}");
                             }
                         }
                         else
@@ -231,15 +231,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 dVal = PowTrans1[0][1].dStartTime - PowTrans1[0][0].dStopTime;
                                 if ((dVal <= qIProtocolTimeParams.t_Response_max) && (dVal >= qIProtocolTimeParams.t_Response_min)) subTest_measure.UpdateTestResult(TestResult.PASS);
                                 else subTest_measure.UpdateTestResult(TestResult.NON_CRITICAL_FAIL);
-                                subTest_measure.UpdateTestDesc($"Measured response for RP/1 packet is {StaticHelpers.FormatTime(dVal, Units.ms)} at {StaticHelpers.FormatTime(PowTrans1[0][0].dStopTime, Units.ms)}");
-                                subTest_measure.UpdateTestDesc($"Response received for RP/1 packet is {PowTrans1[0][1].msgType} at {StaticHelpers.FormatTime(PowTrans1[0][1].dStartTime, Units.ms)}");
+                                subTest_measure.UpdateTestDesc($"Measured response for RP/1 packet is {StaticHelpers.FormatTime(dVal, Units.MILLI)} at {StaticHelpers.FormatTime(PowTrans1[0][0].dStopTime, Units.MILLI)}");
+                                subTest_measure.UpdateTestDesc($"Response received for RP/1 packet is {PowTrans1[0][1].msgType} at {StaticHelpers.FormatTime(PowTrans1[0][1].dStartTime, Units.MILLI)}");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subTest_measure, PowTrans1[0][1].GlobalPktIndex, PowTrans1[0][1].dStartTime, PowTrans1[0][1].dStopTime);
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MEASURE_RESPONSE_TIME, PowTrans1[0][1]?.dStopTime.ToString(), dVal * 1000, Measurement_Unit.TIME_IN_SECOND, Measurement_Unit_Prefix.MILLI));
                             }
                             else
                             {
                                 subTest_measure.UpdateTestResult(TestResult.FAIL_CRITICAL);
-                                subTest_measure.UpdateTestDesc($"No response received for RP/1 packet at {StaticHelpers.FormatTime(PowTrans1[0][0].dStartTime, Units.ms)}");
+                                subTest_measure.UpdateTestDesc($"No response received for RP/1 packet at {StaticHelpers.FormatTime(PowTrans1[0][0].dStartTime, Units.MILLI)}");
                             }
                         }
                         else
@@ -254,15 +254,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 dVal = PowTrans2[0][1].dStartTime - PowTrans2[0][0].dStopTime;
                                 if ((dVal <= qIProtocolTimeParams.t_Response_max) && (dVal >= qIProtocolTimeParams.t_Response_min)) subTest_measure.UpdateTestResult(TestResult.PASS);
                                 else subTest_measure.UpdateTestResult(TestResult.NON_CRITICAL_FAIL);
-                                subTest_measure.UpdateTestDesc($"Measured response for RP/2 packet is {StaticHelpers.FormatTime(dVal, Units.ms)} at {StaticHelpers.FormatTime(PowTrans2[0][0].dStopTime, Units.ms)}");
-                                subTest_measure.UpdateTestDesc($"Response received for RP/2 packet is {PowTrans2[0][1].msgType} at {StaticHelpers.FormatTime(PowTrans2[0][1].dStartTime, Units.ms)}");
+                                subTest_measure.UpdateTestDesc($"Measured response for RP/2 packet is {StaticHelpers.FormatTime(dVal, Units.MILLI)} at {StaticHelpers.FormatTime(PowTrans2[0][0].dStopTime, Units.MILLI)}");
+                                subTest_measure.UpdateTestDesc($"Response received for RP/2 packet is {PowTrans2[0][1].msgType} at {StaticHelpers.FormatTime(PowTrans2[0][1].dStartTime, Units.MILLI)}");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subTest_measure, PowTrans2[0][1].GlobalPktIndex, PowTrans2[0][1].dStartTime, PowTrans2[0][1].dStopTime);
                                 testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MEASURE_RESPONSE_TIME, PowTrans2[0][1]?.dStopTime.ToString(), dVal * 1000, Measurement_Unit.TIME_IN_SECOND, Measurement_Unit_Prefix.MILLI));
                             }
                             else
                             {
                                 subTest_measure.UpdateTestResult(TestResult.FAIL_CRITICAL);
-                                subTest_measure.UpdateTestDesc($"No response received for RP/2 packet at {StaticHelpers.FormatTime(PowTrans2[0][0].dStartTime, Units.ms)}");
+                                subTest_measure.UpdateTestDesc($"No response received for RP/2 packet at {StaticHelpers.FormatTime(PowTrans2[0][0].dStartTime, Units.MILLI)}");
                             }
                         }
                         else
@@ -286,8 +286,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 dVal = lst[1].dStartTime - lst[0].dStopTime;
                                 if ((dVal <= qIProtocolTimeParams.t_Response_max) && (dVal >= qIProtocolTimeParams.t_Response_min)) subTest_measure.UpdateTestResult(TestResult.PASS);
                                 else subTest_measure.UpdateTestResult(TestResult.NON_CRITICAL_FAIL);
-                                subTest_measure.UpdateTestDesc($"Measured response for RP/2 packet is {StaticHelpers.FormatTime(dVal, Units.ms)} at {StaticHelpers.FormatTime(lst[0].dStopTime, Units.ms)}");
-                                subTest_measure.UpdateTestDesc($"Response received for RP/2 packet is {lst[1].msgType} at {StaticHelpers.FormatTime(lst[1].dStartTime, Units.ms)}");
+                                subTest_measure.UpdateTestDesc($"Measured response for RP/2 packet is {StaticHelpers.FormatTime(dVal, Units.MILLI)} at {StaticHelpers.FormatTime(lst[0].dStopTime, Units.MILLI)}");
+                                subTest_measure.UpdateTestDesc($"Response received for RP/2 packet is {lst[1].msgType} at {StaticHelpers.FormatTime(lst[1].dStartTime, Units.MILLI)}");
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(subTest_measure, lst[1].GlobalPktIndex, lst[1].dStartTime, lst[1].dStopTime);
                                 // Unlike the blocks above, this measurement is tagged with the
                                 // stop time of the power packet rather than that of the reply.
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                             else
                             {
                                 subTest_measure.UpdateTestResult(TestResult.FAIL_CRITICAL);
-                                subTest_measure.UpdateTestDesc($"No response received for RP/2 packet at {StaticHelpers.FormatTime(lst[0].dStartTime, Units.ms)}");
+                                subTest_measure.UpdateTestDesc($"No response received for RP/2 packet at {StaticHelpers.FormatTime(lst[0].dStartTime, Units.MILLI)}");
                             }
                         }
                         else
@@ -340,7 +340,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             sSelEvntAppr.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             sSelEvntAppr.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             stsMsgs.Add(sSelEvntAppr);
-            StatusMessageElement sSRQ = new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.HEADER);
+            StatusMessageElement sSRQ = new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.HEADER);
             sSRQ.strReceivedExpData = "Tester sent SRQ data packet.";
             sSRQ.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             stsMsgs.Add(sSRQ);

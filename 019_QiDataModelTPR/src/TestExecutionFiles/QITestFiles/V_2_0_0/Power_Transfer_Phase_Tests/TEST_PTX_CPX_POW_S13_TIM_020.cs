@@ -87,24 +87,24 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                 // Everything below depends on finding a Power Transfer phase. Without one, only
                 // sub-test 1 is reported, as NoGo.
-                QIPhaseControl PTphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0);
+                QIPhaseControl PTphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0);
                 if (PTphase != null)
                 {
                     validate_test1.UpdateTestResult(TestResult.Go);
                     qITest.AddTest(validate_test1);
                     // first get Negotiation phase with SRQ Fsk data packet
-                    QIPhaseControl Negophase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, PTphase.index);
+                    QIPhaseControl Negophase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, PTphase.index);
                     if (Negophase != null)
                     {
                         // get SRQ/rpr packet
-                        QIMsg qImsg = ObjComm.objhelper.GetExpectedQIMessage(Negophase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.WirelessPowerTransmitterID, 2);
+                        QIMsg qImsg = ObjComm.objhelper.GetExpectedQIMessage(Negophase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.WirelessPowerTransmitterID, 2);
                         // Get SRQ/fsk packet
                         if (qImsg != null)
                         {
                             // The fsk request is looked for only after the rpr request was found.
                             // If rpr is missing, sub-test 3 fails with the rpr text and the fsk
                             // check never runs.
-                            QIMsg qImsg1 = ObjComm.objhelper.GetExpectedQIMessage(Negophase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.WirelessPowerTransmitterID, 3);
+                            QIMsg qImsg1 = ObjComm.objhelper.GetExpectedQIMessage(Negophase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.WirelessPowerTransmitterID, 3);
                             if (qImsg1 != null)
                             {
                                 ObjComm.objhelper.VerifySpecificRequest_V2_0(validate_test3, qImsg1, 3);
@@ -120,7 +120,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                         validate_test3.UpdateTestResult(TestResult.Go);
                                     else
                                         validate_test3.UpdateTestResult(TestResult.NoGo);
-                                    validate_test3.UpdateTestDesc("Received " + qImsg_SRQ_Response.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(qImsg_SRQ_Response.dStartTime, Units.miliseconds));
+                                    validate_test3.UpdateTestDesc("Received " + qImsg_SRQ_Response.msgType + " response for SRQ/fsk packet at " + StaticHelpers.FormatTime(qImsg_SRQ_Response.dStartTime, Units.MILLI));
                                 }
                                 else
                                 {
@@ -147,7 +147,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         List<QIMsg> rpr_qIMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(PTphase.qIMsgs, MsgType.RP_8BIT);
                         // RP/1 and RP/2 packets are taken from the nearest Ping phase before Power
                         // Transfer, not from Power Transfer itself.
-                        QIPhaseControl XXphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping, PTphase.index);
+                        QIPhaseControl XXphase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Ping_Phase, PTphase.index);
                         List<QIMsg> s_qIMsgs = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(XXphase.qIMsgs, MsgType.RP_8BIT);
 
                         List<List<QIMsg>> rp0_pairs = new List<List<QIMsg>>();
@@ -233,23 +233,23 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 else
                                     validate_test2.UpdateTestResult(TestResult.FAIL);
 
-                                validate_test2.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + StaticHelpers.FormatTime(diff, Units.miliseconds) +
-                                    " at " + StaticHelpers.FormatTime(rp0_pairs[0][0].dStopTime, Units.miliseconds));
+                                validate_test2.UpdateTestDesc("Measured Tresponse for RP/0 packet is " + StaticHelpers.FormatTime(diff, Units.MILLI) +
+                                    " at " + StaticHelpers.FormatTime(rp0_pairs[0][0].dStopTime, Units.MILLI));
 
                                 validate_test2.UpdateTestDesc("Response received for RP/0 packet is " + qIMsg1.msgType.ToString() +
-                                    " at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.miliseconds));
+                                    " at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.MILLI));
                                 // This links the sub-test to the reply packet's global index and
                                 // timing, so the reply can be located in the capture view.
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(validate_test2, qIMsg1.GlobalPktIndex, qIMsg1.dStartTime, qIMsg1.dStopTime);
 
                                 // One measurement is recorded per timed pair, keyed by the reply's
                                 // stop time.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MEASURE_RP_REPONSE_TIME_SEC, rp0_pairs[0][1]?.dStopTime.ToString(), diff * 1000, Measurement_Unit.seconds, Measurement_Unit_Prefix.milli));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MEASURE_RP_REPONSE_TIME_SEC, rp0_pairs[0][1]?.dStopTime.ToString(), diff * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                             }
                             else
                             {
                                 validate_test2.UpdateTestResult(TestResult.NoGo);
-                                validate_test2.UpdateTestDesc("No response received for RP/0 packet at " + StaticHelpers.FormatTime(rp0_pairs[0][0].dStartTime, Units.miliseconds));
+                                validate_test2.UpdateTestDesc("No response received for RP/0 packet at " + StaticHelpers.FormatTime(rp0_pairs[0][0].dStartTime, Units.MILLI));
                             }
                         }
                         else
@@ -267,18 +267,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     validate_test2.UpdateTestResult(TestResult.Go);
                                 else
                                     validate_test2.UpdateTestResult(TestResult.FAIL);
-                                validate_test2.UpdateTestDesc("Measured response for RP/1 packet is " + StaticHelpers.FormatTime(diff, Units.miliseconds) +
-                                    " at " + StaticHelpers.FormatTime(rp1_pairs[0][0].dStopTime, Units.miliseconds));
+                                validate_test2.UpdateTestDesc("Measured response for RP/1 packet is " + StaticHelpers.FormatTime(diff, Units.MILLI) +
+                                    " at " + StaticHelpers.FormatTime(rp1_pairs[0][0].dStopTime, Units.MILLI));
 
                                 validate_test2.UpdateTestDesc("Response received for RP/1 packet is " + qIMsg1.msgType.ToString() +
-                                    " at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.miliseconds));
+                                    " at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(validate_test2, qIMsg1.GlobalPktIndex, qIMsg1.dStartTime, qIMsg1.dStopTime);
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MEASURE_RP_REPONSE_TIME_SEC, rp1_pairs[0][1]?.dStopTime.ToString(), diff * 1000, Measurement_Unit.seconds, Measurement_Unit_Prefix.milli));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MEASURE_RP_REPONSE_TIME_SEC, rp1_pairs[0][1]?.dStopTime.ToString(), diff * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                             }
                             else
                             {
                                 validate_test2.UpdateTestResult(TestResult.NoGo);
-                                validate_test2.UpdateTestDesc("No response received for RP/1 packet at " + StaticHelpers.FormatTime(rp1_pairs[0][0].dStartTime, Units.miliseconds));
+                                validate_test2.UpdateTestDesc("No response received for RP/1 packet at " + StaticHelpers.FormatTime(rp1_pairs[0][0].dStartTime, Units.MILLI));
                             }
                         }
                         else
@@ -298,19 +298,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 else
                                     validate_test2.UpdateTestResult(TestResult.FAIL);
 
-                                validate_test2.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(diff, Units.miliseconds) +
-                                    " at " + StaticHelpers.FormatTime(rp2_pairs[0][0].dStopTime, Units.miliseconds));
+                                validate_test2.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(diff, Units.MILLI) +
+                                    " at " + StaticHelpers.FormatTime(rp2_pairs[0][0].dStopTime, Units.MILLI));
 
                                 validate_test2.UpdateTestDesc("Response received for RP/2 packet is " + qIMsg1.msgType.ToString() +
-                                    " at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.miliseconds));
+                                    " at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(validate_test2, qIMsg1.GlobalPktIndex, qIMsg1.dStartTime, qIMsg1.dStopTime);
 
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MEASURE_RP_REPONSE_TIME_SEC, rp2_pairs[0][1]?.dStopTime.ToString(), diff * 1000, Measurement_Unit.seconds, Measurement_Unit_Prefix.milli));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MEASURE_RP_REPONSE_TIME_SEC, rp2_pairs[0][1]?.dStopTime.ToString(), diff * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                             }
                             else
                             {
                                 validate_test2.UpdateTestResult(TestResult.NoGo);
-                                validate_test2.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(rp2_pairs[0][0].dStartTime, Units.miliseconds));
+                                validate_test2.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(rp2_pairs[0][0].dStartTime, Units.MILLI));
                             }
                         }
                         else
@@ -333,19 +333,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     validate_test2.UpdateTestResult(TestResult.Go);
                                 else
                                     validate_test2.UpdateTestResult(TestResult.FAIL);
-                                validate_test2.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(diff, Units.miliseconds) +
-                                    " at " + StaticHelpers.FormatTime(qIMsgs1[0].dStopTime, Units.miliseconds));
+                                validate_test2.UpdateTestDesc("Measured response for RP/2 packet is " + StaticHelpers.FormatTime(diff, Units.MILLI) +
+                                    " at " + StaticHelpers.FormatTime(qIMsgs1[0].dStopTime, Units.MILLI));
                                 validate_test2.UpdateTestDesc("Response received for RP/2 packet is " + qIMsg1.msgType.ToString() +
-                                    " at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.miliseconds));
+                                    " at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.MILLI));
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(validate_test2, qIMsg1.GlobalPktIndex, qIMsg1.dStartTime, qIMsg1.dStopTime);
 
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MEASURE_RP_REPONSE_TIME_SEC, qIMsgs1[0]?.dStopTime.ToString(), diff * 1000, Measurement_Unit.seconds, Measurement_Unit_Prefix.milli));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.MEASURE_RP_REPONSE_TIME_SEC, qIMsgs1[0]?.dStopTime.ToString(), diff * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
 
                             }
                             else
                             {
                                 validate_test2.UpdateTestResult(TestResult.NoGo);
-                                validate_test2.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(qIMsgs1[0].dStartTime, Units.miliseconds));
+                                validate_test2.UpdateTestDesc("No response received for RP/2 packet at " + StaticHelpers.FormatTime(qIMsgs1[0].dStartTime, Units.MILLI));
                             }
                         }
                         else
@@ -395,7 +395,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!"
             });
 
-            stMsg.Add(new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.QiDetectpacket)
+            stMsg.Add(new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.QiDetectpacket)
             {
                 strReceivedExpData = "Tester sent SRQ data packet.",
                 strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!"

@@ -54,7 +54,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
             // Capturing waits until the status messages are seen or the wait ends. Whatever has
             // been collected by then is kept for validation.
             this.ObjComm.waitforvalidMsgs(10, 180, this.ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
-            this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coilType));
+            this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
         }
         this.ObjComm.Stop_Service(this.testCase.TestId, null, false);
         return flag;
@@ -90,14 +90,14 @@ internal class TEST_PTX_CPX_POW_S15_TIM_001 : TCExecutionAbstract
             QITestResult qITestResult4 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + ": Verify inserted SRQ/fsk data packet", 4);
             // Entry into power transfer is the first gate. If that phase is not found, only the
             // phase failure is reported.
-            QIPhaseControl expectedQIphase = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 10, MsgType.None);
+            QIPhaseControl expectedQIphase = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10, MsgType.NONE);
             if (expectedQIphase != null)
             {
                 qITestResult.UpdateTestResult(TestResult.PASS);
                 qITest.AddTest(qITestResult, true);
                 // The negotiation phase is searched for from the index of the power transfer
                 // phase. Without it, none of the request, poll or timing checks run.
-                QIPhaseControl previousQIPhase = this.ObjComm.objhelper.GetPreviousQIPhase(this.qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, expectedQIphase.index);
+                QIPhaseControl previousQIPhase = this.ObjComm.objhelper.GetPreviousQIPhase(this.qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, expectedQIphase.index);
                 if (previousQIPhase != null)
                 {
                     // The first request, with value 2, must be present before the second, with
@@ -315,7 +315,7 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
             // Capturing waits until the status messages are seen or the wait ends. Whatever has
             // been collected by then is kept for validation.
             this.ObjComm.waitforvalidMsgs(10, 180, this.ObjComm.iFWmsupdateCount, this.AddStatusMsgs());
-            this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, CoilType.Ultrathin_A11));
+            this.qIvalidationhelpers.Add(new QIvalidationhelper(this.ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.Ultrathin_A11));
         }
         this.ObjComm.Stop_Service(this.testCase.TestId, null, false);
         return flag;
@@ -351,14 +351,14 @@ internal class TEST_PTX_CPX_POW_S15_TIM_003 : TCExecutionAbstract
             QITestResult qITestResult4 = new QITestResult(this.testCase.TestDetailsfromSpecVersion._testID + " : Verify inserted SRQ/fsk data packet", 4);
             // Entry into power transfer is the first gate. If that phase is not found, only the
             // phase failure is reported.
-            QIPhaseControl expectedQIphase = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 10, MsgType.None);
+            QIPhaseControl expectedQIphase = this.ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10, MsgType.NONE);
             if (expectedQIphase != null)
             {
                 qITestResult.UpdateTestResult(TestResult.PASS);
                 qITest.AddTest(qITestResult, true);
                 // The negotiation phase is searched for from the index of the power transfer
                 // phase. Without it, none of the request, poll or timing checks run.
-                QIPhaseControl previousQIPhase = this.ObjComm.objhelper.GetPreviousQIPhase(this.qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, expectedQIphase.index);
+                QIPhaseControl previousQIPhase = this.ObjComm.objhelper.GetPreviousQIPhase(this.qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, expectedQIphase.index);
                 if (previousQIPhase != null)
                 {
                     // The first request, with value 2, must be present before the second, with

@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QITestResult qITSRQPacket = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify inserted SRQ/fsk data packet", 4);
 
                 
-                QIPhaseControl ptxphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 10);
+                QIPhaseControl ptxphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
                 //Verify whether msgs are captured in power transfer phase
                 if (ptxphase != null)
                 {
@@ -129,7 +129,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     // power-transfer phase, so only the negotiation that led into this power
                     // transfer is considered; it reads the first stored helper, which is the one
                     // passed in when ValidateTest calls this.
-                    QIPhaseControl nonegophase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_Phase, ptxphase.index);
+                    QIPhaseControl nonegophase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, ptxphase.index);
 
                     //Verify whether SRQ/RPR,DET/DAT msgs sent by BSU in neogotiation phase
                     if (nonegophase != null)
@@ -137,14 +137,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         //Validate whether SRQ/FSK msgs sent by BSU in neogotiation phase
                         //Verify whether SRQ/rpr msgs present in coil2203 negotiation phase
                         //Verify whether SRQ/rpr msgs present in coil2203 negotiation phase
-                        QIMsg bs2_Srq_rpr_Packet = ObjComm.objhelper.GetExpectedQIMessage(nonegophase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_RPS_2, 2);
+                        QIMsg bs2_Srq_rpr_Packet = ObjComm.objhelper.GetExpectedQIMessage(nonegophase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_RPS_2, 2);
                         //Verify whether SRQ/Fsk msgs present in negotiation phase
                         if (bs2_Srq_rpr_Packet != null)
                         {
                             // The same decoded request type is looked up with 2 and then 3 as its
                             // last argument; the second lookup only happens once the first one was
                             // found.
-                            QIMsg SRQ_3_Pkt = ObjComm.objhelper.GetExpectedQIMessage(nonegophase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_RPS_2, 3);
+                            QIMsg SRQ_3_Pkt = ObjComm.objhelper.GetExpectedQIMessage(nonegophase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_RPS_2, 3);
 
                             //Verify whether SRQPacket with 3a and FSK data msgs present in negotiation phase
                             if (SRQ_3_Pkt != null)
@@ -163,7 +163,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     else
                                         qITSRQPacket.UpdateTestResult(TestResult.Error);
 
-                                    qITSRQPacket.UpdateTestDesc(String.Format("Received {0} response for SRQ/fsk packet at {1}", SRQA_Response.msgType, StaticHelpers.FormatTime(SRQA_Response.dStartTime, Units.Sec)));
+                                    qITSRQPacket.UpdateTestDesc(String.Format("Received {0} response for SRQ/fsk packet at {1}", SRQA_Response.msgType, StaticHelpers.FormatTime(SRQA_Response.dStartTime, Units.SECONDS)));
                                 }
                                 else
                                 {
@@ -205,7 +205,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 else
                                     qITRPPacket.UpdateTestResult(TestResult.Error);
 
-                                qITRPPacket.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(RPPacket.dStartTime, Units.Sec) + " Limits[ " + StaticHelpers.FormatTime(loopPacket10.dStartTime + 1, Units.Sec) + "~" + StaticHelpers.FormatTime(loopPacket10.dStartTime + 5, Units.Sec) + " ]");
+                                qITRPPacket.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(RPPacket.dStartTime, Units.SECONDS) + " Limits[ " + StaticHelpers.FormatTime(loopPacket10.dStartTime + 1, Units.SECONDS) + "~" + StaticHelpers.FormatTime(loopPacket10.dStartTime + 5, Units.SECONDS) + " ]");
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITRPPacket, RPPacket.GlobalPktIndex, RPPacket.dStartTime, RPPacket.dStopTime);
                             }
@@ -256,17 +256,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     { qITResponseDelay.UpdateTestResult(TestResult.PASS); }
                                     else
                                     { qITResponseDelay.UpdateTestResult(TestResult.FAIL); }
-                                    qITResponseDelay.UpdateTestDesc("Measured T_response for DSR/poll packet is " + StaticHelpers.FormatTime(temptime, Units.Sec) + " at " + StaticHelpers.FormatTime(polllist[i].dStartTime, Units.Sec));
+                                    qITResponseDelay.UpdateTestDesc("Measured T_response for DSR/poll packet is " + StaticHelpers.FormatTime(temptime, Units.SECONDS) + " at " + StaticHelpers.FormatTime(polllist[i].dStartTime, Units.SECONDS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITResponseDelay, polll.GlobalPktIndex, polll.dStartTime, polll.dStopTime);
                                     // The key is the poll's stop time as text, and the value is
                                     // the delay in milliseconds.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Response, polllist[i]?.dStopTime.ToString(), temptime * 1000, Measurement_Unit.Millisecond));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_response, polllist[i]?.dStopTime.ToString(), temptime * 1000, Measurement_Unit.Millisecond));
 
                                 }
                                 else
                                 {
                                     qITResponseDelay.UpdateTestResult(TestResult.Error);
-                                    qITResponseDelay.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(polllist[i].dStartTime, Units.Sec));
+                                    qITResponseDelay.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(polllist[i].dStartTime, Units.SECONDS));
                                 }
                                 qITest.AddTest(qITResponseDelay);
                             }
@@ -319,7 +319,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 };
             lstmsgs.Add(itm);
             StatusMessageElement itm2 =
-                new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.TimedOut)
+                new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.TimedOut)
                 {
                     strReceivedExpData = "Tester sent SRQ data packet.",
                     strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!"

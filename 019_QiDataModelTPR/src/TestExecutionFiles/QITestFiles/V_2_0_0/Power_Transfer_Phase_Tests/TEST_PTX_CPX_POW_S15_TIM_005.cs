@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QITestResult qITResponseDelay = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify T_Response of DSR/Poll packet", 3);
                 QITestResult qITSRQPacket = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify inserted SRQ/fsk data packet", 4);
 
-                QIPhaseControl ptxphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 0, 10);
+                QIPhaseControl ptxphase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 10);
                 //Verify whether msgs are captured in power transfer phase
                 if(ptxphase != null)
                 {
@@ -117,18 +117,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
 
                     // The negotiation phase is taken as the one preceding the power-transfer
                     // phase, so a later negotiation cannot satisfy the check.
-                    QIPhaseControl nonegophase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_Phase, ptxphase.index);
+                    QIPhaseControl nonegophase = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, ptxphase.index);
 
                     //Verify whether SRQ/RPR,DET/DAT msgs sent by BSU in neogotiation phase
                     if (nonegophase != null)
                     {
                         //Validate whether SRQ/FSK msgs sent by BSU in neogotiation phase
                         //Verify whether SRQ/rpr msgs present in coil2203 negotiation phase
-                        QIMsg bs2_Srq_rpr_Packet = ObjComm.objhelper.GetExpectedQIMessage(nonegophase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_RPS_2, 2);
+                        QIMsg bs2_Srq_rpr_Packet = ObjComm.objhelper.GetExpectedQIMessage(nonegophase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_RPS_2, 2);
                         //Verify whether SRQ/Fsk msgs present in negotiation phase
                         if (bs2_Srq_rpr_Packet != null)
                         {
-                            QIMsg SRQ_3_Pkt = ObjComm.objhelper.GetExpectedQIMessage(nonegophase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_RPS_2, 3);
+                            QIMsg SRQ_3_Pkt = ObjComm.objhelper.GetExpectedQIMessage(nonegophase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_RPS_2, 3);
 
                             //Verify whether SRQPacket with 3a and FSK data msgs present in negotiation phase
                             if (SRQ_3_Pkt != null)
@@ -145,7 +145,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     else
                                         qITSRQPacket.UpdateTestResult(TestResult.Error);
 
-                                    qITSRQPacket.UpdateTestDesc(String.Format("Received {0} response for SRQ/fsk packet at {1}", SRQA_Response.msgType, StaticHelpers.FormatTime(SRQA_Response.dStartTime, Units.Sec)));
+                                    qITSRQPacket.UpdateTestDesc(String.Format("Received {0} response for SRQ/fsk packet at {1}", SRQA_Response.msgType, StaticHelpers.FormatTime(SRQA_Response.dStartTime, Units.SECONDS)));
                                 }
                                 else
                                 {
@@ -186,7 +186,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                 else
                                     qITRPPacket.UpdateTestResult(TestResult.Error);
 
-                                qITRPPacket.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(RPPacket.dStartTime, Units.Sec) + " Limits[ " + StaticHelpers.FormatTime(loopPacket10.dStartTime + 1, Units.Sec) + "~" + StaticHelpers.FormatTime(loopPacket10.dStartTime + 5, Units.Sec) + " ]");
+                                qITRPPacket.UpdateTestDesc("DSR packet is observed at " + StaticHelpers.FormatTime(RPPacket.dStartTime, Units.SECONDS) + " Limits[ " + StaticHelpers.FormatTime(loopPacket10.dStartTime + 1, Units.SECONDS) + "~" + StaticHelpers.FormatTime(loopPacket10.dStartTime + 5, Units.SECONDS) + " ]");
 
                                 ModuleHelperTPR.Map_TestResult_Index_Timing(qITRPPacket, RPPacket.GlobalPktIndex, RPPacket.dStartTime, RPPacket.dStopTime);
                             }
@@ -232,16 +232,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                     { qITResponseDelay.UpdateTestResult(TestResult.PASS); }
                                     else
                                     { qITResponseDelay.UpdateTestResult(TestResult.FAIL); }
-                                    qITResponseDelay.UpdateTestDesc("Measured T_response for DSR/poll packet is " + StaticHelpers.FormatTime(temptime, Units.Sec) + " at " + StaticHelpers.FormatTime(polllist[i].dStartTime, Units.Sec));
+                                    qITResponseDelay.UpdateTestDesc("Measured T_response for DSR/poll packet is " + StaticHelpers.FormatTime(temptime, Units.SECONDS) + " at " + StaticHelpers.FormatTime(polllist[i].dStartTime, Units.SECONDS));
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(qITResponseDelay, polll.GlobalPktIndex, polll.dStartTime, polll.dStopTime);
                                     // Recorded in milliseconds and keyed by the poll's stop time.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_Response, polllist[i]?.dStopTime.ToString(), temptime * 1000, Measurement_Unit.Millisecond));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_response, polllist[i]?.dStopTime.ToString(), temptime * 1000, Measurement_Unit.Millisecond));
 
                                 }
                                 else
                                 {
                                     qITResponseDelay.UpdateTestResult(TestResult.Error);
-                                    qITResponseDelay.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(polllist[i].dStartTime, Units.Sec));
+                                    qITResponseDelay.UpdateTestDesc("No response is generated for DSR/Poll data packet at " + StaticHelpers.FormatTime(polllist[i].dStartTime, Units.SECONDS));
                                 }
                                 qITest.AddTest(qITResponseDelay);
                             }
@@ -294,7 +294,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 };
             lstmsgs.Add(itm);
             StatusMessageElement itm2 =
-                new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.TimedOut)
+                new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.TimedOut)
                 {
                     strReceivedExpData = "Tester sent SRQ data packet.",
                     strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!"

@@ -360,7 +360,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
         {
             var stmms = new List<StatusMessageElement>();
             stmms.Add(new StatusMessageElement(MsgType.PingFrame, false, 1,MsgDecodedEnum.Pos_2297_Undefined) { strReceivedExpData= "Tester establishes Communication with BSUT.", strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!" });
-            stmms.Add(new StatusMessageElement(MsgType.Nego, false, 2,MsgDecodedEnum.Pos_2297_Undefined) { strReceivedExpData = "Tester sent NEGO data packet.", strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!" });
+            stmms.Add(new StatusMessageElement(MsgType.Renegotiate, false, 2,MsgDecodedEnum.Pos_2297_Undefined) { strReceivedExpData = "Tester sent NEGO data packet.", strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!" });
 
             stmms.Add(new StatusMessageElement(MsgType.SRQFSK, false, 3, MsgDecodedEnum.Snippet_Param2, null) { strReceivedExpData = "Tester sent SRQ/fsk data packet.", strNotreceivedExpData = "Tester yet to send SRQ/fsk data packet, please adjust the coil!" });
             // The expected mode value is 0x00, matching the RP/0 wording of the messages.

@@ -90,11 +90,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QITestResult _SRQfskTest = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Verify the response SRQ/fsk packet", (int)ControlResult.VerifySRQfskResponse);
 
                 //Get Power Transfer phase 
-                QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
+                QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (qIPhase_PT != null)
                 {
                     List<QIMsg> PT_Msgs = null;
-                    QIPhaseControl qIPhase_RN = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Re_Negotiation_Phase, qIPhase_PT.index);
+                    QIPhaseControl qIPhase_RN = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase, qIPhase_PT.index);
                     // Messages are bounded by the start of the next renegotiation phase when there
                     // is one, and otherwise run to the end of the capture.
                     if (qIPhase_RN != null)
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     // Only sequences holding an SRQ with request code 3, configuration 0 and
                     // backwards-compatible flag 1 count toward the five repetitions.
                     rseq = rseq.Where(seq => seq.Any(msg =>
-                        msg.msgType == MsgType.SRQ
+                        msg.msgType == MsgType.Specific_Request
                         && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.SRQ_Request_Code && el.ParamValue == 3)
                         && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.SR_ACRQ_Configuration  && el.ParamValue == 0)
                         && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.SRQ_Backwards_Compatible && el.ParamValue == 1)
@@ -255,7 +255,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                         // With too few matching sequences, more than four NEGO packets means the
                         // tester did repeat, but the responses did not form the expected
                         // sequences.
-                        List<QIMsg> checkReply = PT_Msgs.FindAll(x => x.msgType == MsgType.NEGO);
+                        List<QIMsg> checkReply = PT_Msgs.FindAll(x => x.msgType == MsgType.Renegotiate);
 
                         if (checkReply.Count > 4)
                         {
@@ -299,17 +299,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             Start_Service.strReceivedExpData = "Tester establishes Communication with BSUT.";
             Start_Service.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusmsgelements.Add(Start_Service);
-            StatusMessageElement testerNego = new StatusMessageElement(MsgType.NEGO, false, 2, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
+            StatusMessageElement testerNego = new StatusMessageElement(MsgType.Renegotiate, false, 2, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
             testerNego.strReceivedExpData = "Tester sent NEGO data packet.";
             testerNego.strNotreceivedExpData = "Tester yet to send NEGO data packet, please adjust the coil!";
             statusmsgelements.Add(testerNego);
             // This step waits on an SRQ with backwards-compatible flag 1, which the validation
             // filter also requires.
-            StatusMessageElement testerSrqenreq = new StatusMessageElement(MsgType.SRQ, false, 3, MsgDecodedEnum.SRQ_Backwards_Compatible, 1);
+            StatusMessageElement testerSrqenreq = new StatusMessageElement(MsgType.Specific_Request, false, 3, MsgDecodedEnum.SRQ_Backwards_Compatible, 1);
             testerSrqenreq.strReceivedExpData = "Tester sent SRQ/fsk data packet.";
             testerSrqenreq.strNotreceivedExpData = "Tester yet to send SRQ/fsk data packet, please adjust the coil!";
             statusmsgelements.Add(testerSrqenreq);
-            StatusMessageElement testerSrqfskreq = new StatusMessageElement(MsgType.SRQ, false, 4, MsgDecodedEnum.SRQ_Parameter, 1);
+            StatusMessageElement testerSrqfskreq = new StatusMessageElement(MsgType.Specific_Request, false, 4, MsgDecodedEnum.SRQ_Parameter, 1);
             testerSrqfskreq.strReceivedExpData = "Tester sent SRQ/en data packet.";
             testerSrqfskreq.strNotreceivedExpData = "Tester yet to send SRQ/en data packet, please adjust the coil!";
             statusmsgelements.Add(testerSrqfskreq);

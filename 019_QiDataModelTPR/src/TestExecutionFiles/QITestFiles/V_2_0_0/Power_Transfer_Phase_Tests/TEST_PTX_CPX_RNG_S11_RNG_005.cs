@@ -76,11 +76,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QITestResult _SRQfskTest = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify the response SRQ/fsk packet", (int)ControlResult.VerifySRQfskResponse);
 
                 //Get Power Transfer phase 
-                QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase);
+                QIPhaseControl qIPhase_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (qIPhase_PT != null)
                 {
                     List<QIMsg> PT_Msgs = null;
-                    QIPhaseControl qIPhase_RN = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Re_Negotiation_Phase, qIPhase_PT.index);
+                    QIPhaseControl qIPhase_RN = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Renegotiation_phase, qIPhase_PT.index);
                     // A following renegotiation phase bounds the window; without one, every later
                     // message is included.
                     if (qIPhase_RN != null)
@@ -98,7 +98,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     // A sequence qualifies only if one SRQ carries request code 3 and
                     // configuration 1.
                     rseq = rseq.Where(seq => seq.Any(msg =>
-                        msg.msgType == MsgType.SRQ
+                        msg.msgType == MsgType.Specific_Request
                         && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.SRQ_Request_Code && el.ParamValue == 3)
                         && msg.iMsgElements.Any(el => el.msgDecoded == MsgDecodedEnum.SR_ACRQ_Configuration  && el.ParamValue == 1)
                     )).ToList();
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                     {
                         // NEGO packets are counted to tell missing responses from too few tester
                         // attempts.
-                        List<QIMsg> checkReply = PT_Msgs.FindAll(x => x.msgType == MsgType.NEGO);
+                        List<QIMsg> checkReply = PT_Msgs.FindAll(x => x.msgType == MsgType.Renegotiate);
 
                         if (checkReply.Count > 4)
                         {
@@ -272,11 +272,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusmsgelements = new List<StatusMessageElement>();
-            StatusMessageElement _NegoTesterToBSUT_StartService = new StatusMessageElement(MsgType.Negotiation_Phase, false, 1, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
+            StatusMessageElement _NegoTesterToBSUT_StartService = new StatusMessageElement(MsgType.Renegotiate, false, 1, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
             _NegoTesterToBSUT_StartService.strReceivedExpData = "BSUT entered into Negotiation Phase.";
             _NegoTesterToBSUT_StartService.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";
             statusmsgelements.Add(_NegoTesterToBSUT_StartService);
-            StatusMessageElement _SSQTesterToBSUT_NegoSSQ = new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
+            StatusMessageElement _SSQTesterToBSUT_NegoSSQ = new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.IDENTIFICATIONRESPONSE);
             _SSQTesterToBSUT_NegoSSQ.strReceivedExpData = "Tester sent SRQ data packet.";
             _SSQTesterToBSUT_NegoSSQ.strNotreceivedExpData = "Tester yet to send SRQ data packet, please adjust the coil!";
             statusmsgelements.Add(_SSQTesterToBSUT_NegoSSQ);

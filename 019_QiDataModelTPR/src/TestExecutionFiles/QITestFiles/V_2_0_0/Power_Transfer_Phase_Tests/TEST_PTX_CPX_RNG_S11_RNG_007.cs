@@ -91,7 +91,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                 QITestResult qITest_SRQ_FSK_SMARTRNG = new QITestResult(testCase.TestDetailsfromSpecVersion._testID
                     + " : Verify the response SRQ/fsk packet", 5);
                 // Without a power transfer phase, only sub-result 1 is reported, as not executed.
-                QIPhaseControl qIPhaseControl_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer,
+                QIPhaseControl qIPhaseControl_PT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase,
                      0);
                 if (qIPhaseControl_PT != null)
                 {
@@ -137,7 +137,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
                                         qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.PASS);
                                     else 
                                         qITest_SRQ_FSK_SMARTRNG.UpdateTestResult(TestResult.Test_CouldNotBeExecuted);
-                                    qITest_SRQ_FSK_SMARTRNG.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}",response_SRQ_FSK.msgType,StaticHelpers.FormatTime(response_SRQ_FSK.dStartTime, Units.msec)), -1);
+                                    qITest_SRQ_FSK_SMARTRNG.UpdateTestDesc(string.Format("Received {0} response for SRQ/fsk packet at {1}",response_SRQ_FSK.msgType,StaticHelpers.FormatTime(response_SRQ_FSK.dStartTime, Units.MILLI)), -1);
                                 }
                                 else
                                 {
@@ -280,7 +280,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_0.Power_Transfer_P
             List<StatusMessageElement> statusMsg = new List<StatusMessageElement>();
 
             StatusMessageElement smsg_D_1 = new StatusMessageElement(
-                MsgType.NEGOTIATE, false, 1, MsgDecodedEnum.NegotiatedPowerResponse );
+                MsgType.Renegotiate, false, 1, MsgDecodedEnum.NegotiatedPowerResponse );
             smsg_D_1.strReceivedExpData = "BSUT entered into Negotiation Phase.";
 
             smsg_D_1.strNotreceivedExpData = "BSUT yet to enter into Negotiation Phase, please adjust the coil!";

@@ -107,17 +107,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_1.Configuration_Ph
                 QITestResult qiResult_2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify major and minor version", 2);
                 QITestResult qiResult_3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Manufacturer code", 3);
 
-                QIPhaseControl Config_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.CFG, 0, 2);
+                QIPhaseControl Config_Phase = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 2);
 
                 if (Config_Phase != null)
                 {
-                    QIMsg recqimsgCFG = ObjComm.objhelper.GetExpectedPacketfromPhase(Config_Phase, MsgType.CONFIG, 1);
+                    QIMsg recqimsgCFG = ObjComm.objhelper.GetExpectedPacketfromPhase(Config_Phase, MsgType.Configuration, 1);
                     if (recqimsgCFG != null)
                     {
 
                         ModuleHelperTPR.Map_TestResult_Index_Timing(qiResult_1, recqimsgCFG.GlobalPktIndex, recqimsgCFG.dStartTime, recqimsgCFG.dStopTime);
                         qiResult_1.UpdateTestResult(TestResult.PASS);
-                        qiResult_1.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(recqimsgCFG.dStartTime, Units.ms), -1);
+                        qiResult_1.UpdateTestDesc("Tester sent Configuration packet at " + StaticHelpers.FormatTime(recqimsgCFG.dStartTime, Units.MILLI), -1);
                         qITest.AddTest(qiResult_1);
 
                     }
@@ -184,7 +184,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_0_1.Configuration_Ph
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
-            StatusMessageElement sme_1 = new StatusMessageElement(MsgType.CONFIG, false, 1, MsgDecodedEnum.DEC_GENERIC);
+            StatusMessageElement sme_1 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.DEC_GENERIC);
             sme_1.strReceivedExpData = "Tester sent Configuration data packet.";
             sme_1.strNotreceivedExpData = "Tester yet to send Configuration data packet, please adjust the coil!";
             statusMessages.Add(sme_1);

@@ -164,7 +164,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                     }
                     if (cert != null)
                     {
-                        QIMsgElement ManufacturerRawCert = ObjComm.objhelper.GetQIdecodedElement(cert.msgElements, MsgDecodedEnum.MANUFACTURER_CA_CERTIFICATE);
+                        QIMsgElement ManufacturerRawCert = ObjComm.objhelper.GetQIdecodedElement(cert.msgElements, MsgDecodedEnum.Manufacturer_CA_Certificate);
                         ElteNor.ManufacturerCACert manufacturercert = new ElteNor.ManufacturerCACert();
                         // When the element is missing, the certificate object keeps its default
                         // fields, so the field check sees an empty certificate.
@@ -180,7 +180,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                         // and the certificate version.
                         var certificateFieldsToValidate = new List<MsgDecodedEnum>
                         {
-                            MsgDecodedEnum.SIGNATURE_ALGORITHM,
+                            MsgDecodedEnum.signature_algorithm,
                             MsgDecodedEnum.SUBJECT_PUBLIC_KEY,
                             MsgDecodedEnum.CERTIFICATE_VERSION
                         };

@@ -177,7 +177,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Authentication_Tes
                     }
                     if (cert != null)
                     {
-                        QIMsgElement ManufacturerRawCert = ObjComm.objhelper.GetQIdecodedElement(cert.msgElements, MsgDecodedEnum.MANUFACTURER_CA_CERTIFICATE);
+                        QIMsgElement ManufacturerRawCert = ObjComm.objhelper.GetQIdecodedElement(cert.msgElements, MsgDecodedEnum.Manufacturer_CA_Certificate);
                         ElteNor.ManufacturerCACert manufacturercert = new ElteNor.ManufacturerCACert();
                         if (ManufacturerRawCert != null) manufacturercert.UpdateCertificateFields(ManufacturerRawCert.PayloadBytes, null);
 

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phas
                 // Clearing the top bit keeps the first random byte at 0x7F or below.
                 plrandom[0] = (byte)(plrandom[0] & 0b01111111);
                 payload.AddRange(plrandom);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.D390, SectionID.Cfg, false,
+                ObjComm.StartTestCase_V_1_3(5, CoilType.D390, SectionID.Configuration_Phase, false,
                 true, payload);
                 ObjComm.Pol_UserInteractions(TestAction.TestRun, CoilType.D390);
                 ObjComm.Pol_UserInteractions(TestAction.UserInputs, CoilType.D390);
@@ -125,13 +125,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phas
         {
             //To capture the read message subscribe
             List<StatusMessageElement> statusMsgList = new List<StatusMessageElement>();
-            MsgType mtype = MsgType.MSG_CFG;
+            MsgType mtype = MsgType.Configuration;
 
             if (AppFrameWork.AppController.projectConfiguration.TesterConfigurationModel.valmedex.TryGetValue(ValmedexNumber.Valmedex13, out Notals notals13) && notals13.isActive)
             {
                 mtype = MsgType.MSG_RESPONSE_PARAMETERS;
             }
-            else { mtype = MsgType.MSG_CFG; };
+            else { mtype = MsgType.Configuration; };
             // This waits for a single message whose type follows the same Valmedex13 check used
             // elsewhere in this class.
             StatusMessageElement objstatusOptimal2 = new StatusMessageElement(mtype, false, 1, MsgDecodedEnum.cfg);

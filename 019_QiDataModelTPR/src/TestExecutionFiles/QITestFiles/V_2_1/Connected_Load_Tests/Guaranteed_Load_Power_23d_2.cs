@@ -90,7 +90,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tes
                     // Finds the longest run of consecutive control errors whose values are -1, 0
                     // or +1, needing 10. For example, 12 such values in a row pass, while 9
                     // followed by a -3 do not.
-                    List<QIMsg> listpackets = ObjComm.objhelper.GetMaxConsitiveCEVal(qiphase.qIMsgs.FindAll(x => x.msgType == MsgType.CONTROL_ERROR), 10, new List<double>() { -1, 0, 1 });
+                    List<QIMsg> listpackets = ObjComm.objhelper.GetMaxConsitiveCEVal(qiphase.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error), 10, new List<double>() { -1, 0, 1 });
                     if (listpackets != null)
                     {
                         if (listpackets.Count >= 10)
@@ -131,7 +131,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tes
                                     test_loadvoltage.UpdateTestResult(TestResult.PASS);
                                     test_loadvoltage.UpdateTestDesc($"TPR regulated Rectified voltage Vr to 7.5V, Measured regulated Voltage is {StaticHelpers.FormatVolt(UlMeas, Units.MILLI)} Limits [7.35V ~ 7.65V], Measured time is: {StaticHelpers.FormatTime(ConfCEStop.dStopTime + 0.1)}", -1);
                                     ModuleHelperTPR.Map_TestResult_Index_Timing(test_loadvoltage, ConfCEStop.GlobalPktIndex, ConfCEStop.dStartTime, ConfCEStop.dStopTime);
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.MEASUREMENT_UL_FULL_POWER_EXPECTED_CE_23D_2, ConfCEStop?.dStartTime.ToString(),UlMeas,Measurement_Unit.VOLT,Measurement_Unit_Prefix.MILLI));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.MEASUREMENT_UL_FULL_POWER_EXPECTED_CE_23D_2, ConfCEStop?.dStartTime.ToString(),UlMeas,Measurement_Unit.Volt,Measurement_Unit_Prefix.MILLI));
                                 }
                                 else if (UlMeas != 0)
                                 {
@@ -139,7 +139,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tes
                                     test_loadvoltage.UpdateTestDesc($"TPR Could not regulate Rectified voltage Vr to 7.5V, Measured regulated Voltage is {StaticHelpers.FormatVolt(UlMeas, Units.MILLI)} Limits [7.35V ~ 7.65V]", -1);
                                     // The failed measurement is stamped with the start time of the
                                     // last message searched.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.MEASUREMENT_UL_FULL_POWER_EXPECTED_CE_23D_2, qIMsgs?.Last()?.dStartTime.ToString(), UlMeas, Measurement_Unit.VOLT, Measurement_Unit_Prefix.MILLI));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(AppFrameWork.MeasurementType_C3_TPR.MEASUREMENT_UL_FULL_POWER_EXPECTED_CE_23D_2, qIMsgs?.Last()?.dStartTime.ToString(), UlMeas, Measurement_Unit.Volt, Measurement_Unit_Prefix.MILLI));
                                 }
                                 else
                                 {
@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tes
         public StatusMessage AddStatusMsgs_D()
         {
             List<StatusMessageElement> elements = new List<StatusMessageElement>();
-            StatusMessageElement ele = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 1, MsgDecodedEnum.NONE);
+            StatusMessageElement ele = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.NONE);
             ele.strReceivedExpData = $"Tester established Communication with BSUT.";
             ele.strNotreceivedExpData = $@"Tester yet to establish Communication with BSUT, please adjust the coil!";
             elements.Add(ele);
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tes
                     {
                         qIMsg = (QIMsg)msgs[i];
 
-                        if (qIMsg.msgType == MsgType.CONTROL_ERROR)
+                        if (qIMsg.msgType == MsgType.Control_Error)
                         {
                             QIMsgElement qIMsgElement1 = ObjComm.objhelper.GetQIdecodedElement(qIMsg.iMsgElements, MsgDecodedEnum.CE_CONTROL_ERROR_VALUE);
                             if (qIMsgElement1 != null)

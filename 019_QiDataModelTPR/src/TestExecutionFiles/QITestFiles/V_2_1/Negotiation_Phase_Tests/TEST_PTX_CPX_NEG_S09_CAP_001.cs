@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                 ObjComm.StartTestCase_V_1_3(29,
                     CoilType.PtMagAbstractLoad, SectionID.ABSTRACT_LOAD_POWER, false,
                     Convert.ToBoolean(true), null, false, -1, true, 0, false, false, -1,
-                    QISpecVersion.V1_3);
+                    QISpecVersion.V_1_3);
                 ObjComm.Pol_UserInteractions(TestAction.Action_1_1, CoilType.MainCoil, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Action_3, CoilType.PtMagAbstractLoad, true, true, false);
                 // Blocks until the messages listed in AddStatusMsgs are seen or the wait ends. The
@@ -107,12 +107,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                 // Looks for a negotiation phase that contains the 0x31 request. If there is none,
                 // only the phase sub-result is reported.
                 QIPhaseControl phaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl,
-                    Phase_Type.Negotiation, MsgType.CCIDPCI, 0x31, MsgDecodedEnum.MSG_DATA, false);
+                    Phase_Type.Negotiation_phase, MsgType.CCIDPCI, 0x31, MsgDecodedEnum.Data, false);
                 if (phaseControl != null)
                 {
                     qITestResult.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(qITestResult);
-                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedQIMessage(phaseControl.qIMsgs, MsgType.CCIDPCI, MsgDecodedEnum.MSG_DATA, 0x31);
+                    QIMsg qIMsg = ObjComm.objhelper.GetExpectedQIMessage(phaseControl.qIMsgs, MsgType.CCIDPCI, MsgDecodedEnum.Data, 0x31);
                     if (qIMsg != null)
                     {
                         qITestResult1.UpdateTestResult(TestResult.PASS);

@@ -79,16 +79,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                 QITestResult PTidData = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Response of GRQ/id packet", 5);
                 // The negotiation phase is located by a GRQ carrying packet number 48, the same
                 // number used below to pick the GRQ/id request.
-                QIPhaseControl NPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE,
-                MsgType.GRQ, 48, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD);
+                QIPhaseControl NPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase,
+                MsgType.General_Request, 48, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD);
                 if (NPhase != null)
                 {
                     NEGOTIATION_PHASE.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(NEGOTIATION_PHASE);
                     // grqmsgs is not read anywhere below.
-                    List<QIMsg> grqmsgs= ObjComm.objhelper.GetListOfSimilarPacketsinPhase(NPhase.qIMsgs, MsgType.GRQ);
-                    QIMsg GRQCAP = ObjComm.objhelper.GetExpectedQIMessage(NPhase.qIMsgs, MsgType.GRQ, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, 49);
-                    QIMsg GRQID = ObjComm.objhelper.GetExpectedQIMessage(NPhase.qIMsgs, MsgType.GRQ, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, 48);
+                    List<QIMsg> grqmsgs= ObjComm.objhelper.GetListOfSimilarPacketsinPhase(NPhase.qIMsgs, MsgType.General_Request);
+                    QIMsg GRQCAP = ObjComm.objhelper.GetExpectedQIMessage(NPhase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, 49);
+                    QIMsg GRQID = ObjComm.objhelper.GetExpectedQIMessage(NPhase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, 48);
                     if (GRQCAP != null)
                     {
                         // An observed GRQ/cap request gives only Indeterminate; its absence is the
@@ -123,12 +123,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                             {
                                // Each version check overwrites the previous result and
                                // description, so the last check that runs decides PTidData.
-                               QIMsgElement qIMsgElement= ObjComm.objhelper.GetQIdecodedElement(PTID.iMsgElements, MsgDecodedEnum.MSG_MAJOR_VERSION);
+                               QIMsgElement qIMsgElement= ObjComm.objhelper.GetQIdecodedElement(PTID.iMsgElements, MsgDecodedEnum.Major_Version);
                                 // The decision uses ParamValue while the description prints
                                 // DecodedVal; the two may differ in form.
                                 if (qIMsgElement.ParamValue == 2) { PTidData.UpdateTestResult(TestResult.PASS); } else { PTidData.UpdateTestResult(TestResult.FAIL); }
                                 PTidData.UpdateTestDesc("Major version of Power Transmitter identification packet is " + qIMsgElement.DecodedVal.ToString() + " Expected is 2");
-                                qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(PTID.iMsgElements, MsgDecodedEnum.MSG_MINOR_VERSION);
+                                qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(PTID.iMsgElements, MsgDecodedEnum.Minor_Version);
                                 if (qIMsgElement.ParamValue == 1) { PTidData.UpdateTestResult(TestResult.PASS); } else { PTidData.UpdateTestResult(TestResult.FAIL); }
                                 PTidData.UpdateTestDesc("Minor version of Power Transmitter identification packet is " + qIMsgElement.DecodedVal.ToString() + " Expected is 1");
                                  qIMsgElement = ObjComm.objhelper.GetQIdecodedElement(PTID.iMsgElements, MsgDecodedEnum.MSG_MANUFACTURER_ID);
@@ -213,7 +213,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgs = new List<StatusMessageElement>();
-            StatusMessageElement statusMessageIDENT = new StatusMessageElement(MsgType.GRQ, false, 1, MsgDecodedEnum.MSG_PT_IDENTIFICATION_RESPONSE);
+            StatusMessageElement statusMessageIDENT = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.MSG_PT_IDENTIFICATION_RESPONSE);
             statusMessageIDENT.strReceivedExpData = "Tester sent GRQ/ID data packet.";
             statusMessageIDENT.strNotreceivedExpData = "Tester yet to send GRQ/ID data packet, please adjust the coil!";
             msgs.Add(statusMessageIDENT);

@@ -82,24 +82,24 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                 // checked. Otherwise the negotiation phase is looked up by SRQ packet number 0,
                 // first with the trailing flag true and then with it false.
                 QIPhaseControl lPhase = null;
-                QIPhaseControl NPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.POWER_TRANSFER_PHASE);
+                QIPhaseControl NPhase1 = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase);
                 if (NPhase1!=null)
-                { lPhase=ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE, NPhase1.index); }
+                { lPhase=ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, NPhase1.index); }
                 else
                 {
-                    QIPhaseControl NPhase2= ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE,
-               MsgType.SRQ, 0, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD,true);
+                    QIPhaseControl NPhase2= ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase,
+               MsgType.Specific_Request, 0, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD,true);
                     if (NPhase2 != null)
                     {
                         // Repeats the lookup made for NPhase2 with the same arguments; NPhase2
                         // could be used directly instead.
-                        lPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE,
-               MsgType.SRQ, 0, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, true);
+                        lPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase,
+               MsgType.Specific_Request, 0, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, true);
                     }
                     else
                     {
-                        lPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION_PHASE,
-               MsgType.SRQ, 0, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, false);
+                        lPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase,
+               MsgType.Specific_Request, 0, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, false);
                     }
                 }
                 if (lPhase != null)
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                     qITest.AddTest(NEGOTIATION_PHASE);
                     // When more than one SRQ with packet number 7 is present, the last one is
                     // taken.
-                    QIMsg msg = ObjComm.objhelper.GetExpectedLastQIMessage(lPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, 7);
+                    QIMsg msg = ObjComm.objhelper.GetExpectedLastQIMessage(lPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, 7);
                     if (msg != null)
                     {
                         
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                         qITest.AddTest(SRQ_packet_Verify);
                         // The last SRQ with packet number 0 is the SRQ/en whose response is
                         // judged.
-                        QIMsg LastSRQ = ObjComm.objhelper.GetExpectedLastQIMessage(lPhase.qIMsgs, MsgType.SRQ, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, 0);
+                        QIMsg LastSRQ = ObjComm.objhelper.GetExpectedLastQIMessage(lPhase.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.MSG_PACKET_NUMBER_STANDARD, 0);
                         if (LastSRQ != null)
                         {
                             // The response is searched only within the chosen negotiation phase.

@@ -94,10 +94,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                 // must keep the same arguments.
                 if (extended_qiPhasecontrol != null)
                     negotiation_qiphaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, extended_qiPhasecontrol.index);
-                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.SPECIFIC_REQUEST, 0, MsgDecodedEnum.MASTER_GROUP_ID, true) != null)
-                    negotiation_qiphaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.SPECIFIC_REQUEST, 0, MsgDecodedEnum.MASTER_GROUP_ID, true);
+                else if (ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.Specific_Request, 0, MsgDecodedEnum.MASTER_GROUP_ID, true) != null)
+                    negotiation_qiphaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.Specific_Request, 0, MsgDecodedEnum.MASTER_GROUP_ID, true);
                 else
-                    negotiation_qiphaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.SPECIFIC_REQUEST, 0, MsgDecodedEnum.MASTER_GROUP_ID, false);
+                    negotiation_qiphaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.Specific_Request, 0, MsgDecodedEnum.MASTER_GROUP_ID, false);
                 // if negotiation phase present
                 if (negotiation_qiphaseControl != null)
                 {
@@ -107,7 +107,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                     // separately.
                     qITest.AddTest(test_nagotiationphase, true);
                     // GEt the send srq/pch packet
-                    QIMsg msg_srqpch = ObjComm.objhelper.GetExpectedLastQIMessage(negotiation_qiphaseControl.qIMsgs, MsgType.SPECIFIC_REQUEST, MsgDecodedEnum.MASTER_GROUP_ID, 7);
+                    QIMsg msg_srqpch = ObjComm.objhelper.GetExpectedLastQIMessage(negotiation_qiphaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.MASTER_GROUP_ID, 7);
                     // The last SPECIFIC_REQUEST with request value 7 is the SRQ/pch. If the tester
                     // never sent it, steps 3 and 4 are not recorded at all.
                     if (msg_srqpch != null)
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                         qITest.AddTest(test_srqpakcet_pcg, true);
 
                         // for sre/en and its response
-                        QIMsg msg_srq_en = ObjComm.objhelper.GetExpectedLastQIMessage(negotiation_qiphaseControl.qIMsgs, MsgType.SPECIFIC_REQUEST, MsgDecodedEnum.MASTER_GROUP_ID, 0);
+                        QIMsg msg_srq_en = ObjComm.objhelper.GetExpectedLastQIMessage(negotiation_qiphaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.MASTER_GROUP_ID, 0);
                         // The last SPECIFIC_REQUEST with request value 0 is the SRQ/en. The
                         // response found after it is what this case grades.
                         if (msg_srq_en != null)

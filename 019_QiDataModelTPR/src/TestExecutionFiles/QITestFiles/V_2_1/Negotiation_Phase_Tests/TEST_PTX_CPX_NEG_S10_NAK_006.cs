@@ -89,10 +89,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                 // and then false.
                 if(extended_qiPhasecontrol!=null)
                      negotiation_qiphaseControl = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, extended_qiPhasecontrol.index);
-                else if(ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.SPECIFIC_REQUEST, 0, MsgDecodedEnum.MASTER_GROUP_ID, true) != null)
-                    negotiation_qiphaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.SPECIFIC_REQUEST, 0, MsgDecodedEnum.MASTER_GROUP_ID, true);
+                else if(ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.Specific_Request, 0, MsgDecodedEnum.MASTER_GROUP_ID, true) != null)
+                    negotiation_qiphaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.Specific_Request, 0, MsgDecodedEnum.MASTER_GROUP_ID, true);
                 else
-                    negotiation_qiphaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.SPECIFIC_REQUEST, 0, MsgDecodedEnum.MASTER_GROUP_ID, false);
+                    negotiation_qiphaseControl = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.PT_Extended_Power_Negotiation_Phase, MsgType.Specific_Request, 0, MsgDecodedEnum.MASTER_GROUP_ID, false);
                // if negotiation phase present
                 if (negotiation_qiphaseControl != null)
                 {
@@ -100,7 +100,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                     test_nagotiationphase.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(test_nagotiationphase, true);
                     // GEt the send srq/pch packet
-                    QIMsg msg_srqpch= ObjComm.objhelper.GetExpectedLastQIMessage(negotiation_qiphaseControl.qIMsgs, MsgType.SPECIFIC_REQUEST, MsgDecodedEnum.MASTER_GROUP_ID, 7);
+                    QIMsg msg_srqpch= ObjComm.objhelper.GetExpectedLastQIMessage(negotiation_qiphaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.MASTER_GROUP_ID, 7);
                     if (msg_srqpch != null)
                     {
                         // The -1 arguments leave the remaining fields of the SRQ/pch unchecked.
@@ -108,7 +108,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_
                         qITest.AddTest(test_srqpakcet_pcg, true);
 
                         // for sre/en and its response
-                        QIMsg msg_srq_en = ObjComm.objhelper.GetExpectedLastQIMessage(negotiation_qiphaseControl.qIMsgs, MsgType.SPECIFIC_REQUEST, MsgDecodedEnum.MASTER_GROUP_ID, 0);
+                        QIMsg msg_srq_en = ObjComm.objhelper.GetExpectedLastQIMessage(negotiation_qiphaseControl.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.MASTER_GROUP_ID, 0);
                         if (msg_srq_en != null)
                         {
                             QIMsg qi_extended_rqests = ObjComm.objhelper.GetQImessageResponse(negotiation_qiphaseControl.qIMsgs, msg_srq_en, MsgDecodedEnum.NONE);

@@ -70,7 +70,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 // Only one helper is added, so ValidateTest reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Null, CoilType.e58233BPRT));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.e58233BPRT));
             }
 
             //Disable the service
@@ -127,7 +127,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                 var qITest_6 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure T_nextping", 6);
                 //***********************************************Stage 1*******************************************************
 
-                QIPhaseControl qIPhaseEPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.EPT);
+                QIPhaseControl qIPhaseEPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.End_Power_Transfer);
                 // The EPT is searched inside a power transfer phase. If none is found, the else
                 // branch looks for why.
                 if (qIPhaseEPT != null)
@@ -136,10 +136,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                     qITest.AddTest(qITest_1, true);
 
                     //Get the first CE packet
-                    QIMsg firstCEMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseEPT, MsgType.CE, 1);
+                    QIMsg firstCEMsg = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseEPT, MsgType.Control_Error, 1);
                     // The SRQ packets are searched in the negotiation phase that comes before the
                     // EPT phase.
-                    QIPhaseControl qIPhaseNego = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, qIPhaseEPT.index);
+                    QIPhaseControl qIPhaseNego = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, qIPhaseEPT.index);
                     //***********************************************Stage SRQ/rep*******************************************************
                     if (qIPhaseNego != null)
                     {
@@ -147,12 +147,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                         QIMsg firstCE = null, SRQ = null, SRQEN = null, SRQResponse = null;
                         // Checks that at least one SRQ/rep exists. The variable name does not
                         // match its content: it holds an SRQ, not a CE.
-                        firstCE = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseNego.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Alert_reping, 2);
+                        firstCE = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseNego.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Alert_reping, 2);
                         if (firstCE != null)
                         {
                             // The last SRQ/rep is used because it is the one in effect when power
                             // transfer ends.
-                            SRQ = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseNego.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Alert_reping, 5); //Last message
+                            SRQ = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseNego.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Alert_reping, 5); //Last message
                             if (SRQ != null)
                             {
                                 //Verify Communication
@@ -174,7 +174,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                 qITest.AddTest(qITest_2, true);
 
                                 //Verifying response and timing
-                                QIMsg SRQResp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, SRQ, MsgDecodedEnum.Null);
+                                QIMsg SRQResp = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, SRQ, MsgDecodedEnum.NONE);
                                 if (SRQResp != null)
                                 {
                                     // Any response other than ACK fails, because the transmitter
@@ -209,7 +209,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                             qITest.AddTest(qITest_2, true);
                         }
                         //***********************************************Stage SRQ/en*******************************************************
-                        SRQEN = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseNego.qIMsgs, MsgType.SRQ, MsgDecodedEnum.End_negotiation_2, 2);
+                        SRQEN = ObjComm.objhelper.GetExpectedQIMessage(qIPhaseNego.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.End_negotiation_2, 2);
                         if (SRQEN != null)
                         {
                             qITest_4.UpdateTestResult(TestResult.PASS);
@@ -227,7 +227,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                         qITest.AddTest(qITest_4, true);
                         //***********************************************Stage EPT/rep*******************************************************
 
-                        QIMsg EPT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseEPT, MsgType.EPT, 1);
+                        QIMsg EPT = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhaseEPT, MsgType.End_Power_Transfer, 1);
 
                         if (EPT !=null)
                         {
@@ -246,11 +246,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                 qITest_5.UpdateTestDesc("Tester unable to send EPT/rep data packet at " + StaticHelpers.FormatTime(EPT.dStartTime));
                             }
                             //Timing window check
-                            QIPhaseControl qIPhaseCal = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration, qIPhaseEPT.index);
+                            QIPhaseControl qIPhaseCal = ObjComm.objhelper.GetPreviousQIPhase(qIvalidationhelper.QIPhaseControl, Phase_Type.Calibration_Phase, qIPhaseEPT.index);
                             // The first CE is taken from the calibration phase before the EPT,
                             // which replaces the one found earlier in the EPT phase. If there is
                             // no calibration phase, the null dereference lands in the catch.
-                            firstCEMsg = qIPhaseCal.qIMsgs.Find(x => x.msgType == MsgType.CE); //Get first CE packet
+                            firstCEMsg = qIPhaseCal.qIMsgs.Find(x => x.msgType == MsgType.Control_Error); //Get first CE packet
                             // The EPT must fall strictly between 2 s and 8 s after the first CE,
                             // which is the 5 ± 3 s shown in the description.
                             if (EPT.dStartTime < (firstCEMsg.dStartTime + 8) && EPT.dStartTime > (firstCEMsg.dStartTime + 2))
@@ -268,7 +268,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                 stopMsg = qIvalidationhelper.qIMsgs.Last();
                             }
                             var generalcoupledRange = qIvalidationhelper.qIMsgs.FindAll(x => (x.dStartTime >= qIPhaseCal.qIMsgs.First().dStartTime && x.dStartTime < stopMsg?.dStartTime));
-                            var EPPdata = generalcoupledRange.FindAll(x => x.msgType == MsgType.EPT);
+                            var EPPdata = generalcoupledRange.FindAll(x => x.msgType == MsgType.End_Power_Transfer);
                             // The last EPT in the window is used, so stage 6 measures from the
                             // final EPT of a repeated burst.
                             if (EPPdata.Count > 0)
@@ -303,7 +303,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                                 qITest_6.UpdateTestDesc("Measured T_nextping is " + StaticHelpers.FormatTime(nextping) +
                                     string.Format(" Limts[ {0}Sec ~ {1} Sec]", RepingValue * (1 - 0.2), RepingValue * (1 + 0.2)));
                                 // The measurement is stored in milliseconds.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.T_nextping, stopmsg?.dStartTime.ToString(), nextping * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.milli));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.t_nextping, stopmsg?.dStartTime.ToString(), nextping * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                             }
                             else
                             {
@@ -338,13 +338,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
                     // after the previous phase's index.
                     for (int i = 0; i < qIvalidationhelper.QIPhaseControl.Count; i++)
                     {
-                        qIPhaseEPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation, tempindex, 0, MsgType.SRQ);
+                        qIPhaseEPT = ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, tempindex, 0, MsgType.Specific_Request);
                         if (qIPhaseEPT != null)
                         {
-                            firstCE = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseEPT.qIMsgs, MsgType.SRQ, MsgDecodedEnum.Alert_reping, 5); //Last message
+                            firstCE = ObjComm.objhelper.GetExpectedLastQIMessage(qIPhaseEPT.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.Alert_reping, 5); //Last message
                             if (firstCE != null)
                             {
-                                firstResp = ObjComm.objhelper.GetImmediateQImsg(qIPhaseEPT.qIMsgs, firstCE, false, MsgDecodedEnum.Null);
+                                firstResp = ObjComm.objhelper.GetImmediateQImsg(qIPhaseEPT.qIMsgs, firstCE, false, MsgDecodedEnum.NONE);
                                 // A NAK stops the search. Otherwise the next negotiation phase is
                                 // tried, and firstResp keeps its last value.
                                 if (firstResp?.msgCategory == MsgCategory.NAK)
@@ -387,7 +387,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
             {
                 // Failures in any stage are only logged, so sub-results added before the exception
                 // stay in qITest.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId.ToString() + "--> ValidateTest()" + Ex?.ToString());
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId.ToString() + "--> ValidateTest()" + Ex?.ToString());
             }//End Try
             return status;
         }//end ValidateSubTest()
@@ -399,17 +399,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement identification = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Null);
+            StatusMessageElement identification = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.NONE);
             identification.strReceivedExpData = "Tester establishes Communication with BSUT.";
             identification.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             statusMessageElements.Add(identification);
 
-            StatusMessageElement alertRepElement = new StatusMessageElement(MsgType.SRQ, false, 2, MsgDecodedEnum.Alert_reping, 5);
+            StatusMessageElement alertRepElement = new StatusMessageElement(MsgType.Specific_Request, false, 2, MsgDecodedEnum.Alert_reping, 5);
             alertRepElement.strReceivedExpData = "Tester sent SRQ/rep data packet.";
             alertRepElement.strNotreceivedExpData = "Tester yet to send SRQ/rep data packet, please adjust the coil!";
             statusMessageElements.Add(alertRepElement);
 
-            StatusMessageElement eptrepStatusElement = new StatusMessageElement(MsgType.EPT, false, 3, MsgDecodedEnum.End_Power_Transfer_Reason_Code, 12);
+            StatusMessageElement eptrepStatusElement = new StatusMessageElement(MsgType.End_Power_Transfer, false, 3, MsgDecodedEnum.End_Power_Transfer_Reason_Code, 12);
             eptrepStatusElement.strReceivedExpData = "Tester sent EPT/rep data packet.";
             eptrepStatusElement.strNotreceivedExpData = "Tester yet to send EPT/rep data packet, please adjust the coil!";
             statusMessageElements.Add(eptrepStatusElement);

@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Power_Transfer_Pha
 
                 // Finds the power-transfer phase that carries CE -60; every later check hangs on
                 // it, and its absence is reported as one Incomplete result.
-                var CEControlErrorphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, MsgType.Control_Error, -60, MsgDecodedEnum.CEValues, false);
+                var CEControlErrorphase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, MsgType.Control_Error, -60, MsgDecodedEnum.CEValues, false);
                 if (CEControlErrorphase != null)
                 {
                     // The Digital Ping phase before the CE phase is where the SRQ/PCH request with

@@ -121,7 +121,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
 
                 // This test checks in the Negotiation phase against RX_REC_PWR. The other tests
                 // use Power_Transfer.
-                ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, receivedpower_result, idpacket_result, 3, Phase_Type.Negotiation, MsgType.RX_REC_PWR);
+                ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, receivedpower_result, idpacket_result, 3, Phase_Type.Negotiation_phase, MsgType.RX_REC_PWR);
                 
             }
             catch (Exception ex)

@@ -112,7 +112,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_1.Valmedex_Tests
                 QITestResult idpacket_result = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID data packet", 2);
 
                 // Power_Transfer phase, low-power received-power message.
-                ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, receivedpower_result, idpacket_result, 3, Phase_Type.Power_Transfer, MsgType.RX_REC_PWR_LOW_POWER);
+                ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, receivedpower_result, idpacket_result, 3, Phase_Type.Power_transfer_Phase, MsgType.RX_REC_PWR_LOW_POWER);
                  
             }
             catch (Exception ex)

@@ -189,7 +189,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Authentication_T
             List<StatusMessageElement> stsmsgs = new List<StatusMessageElement>();
 
 
-            StatusMessageElement mlaxmsgelem = new StatusMessageElement(MsgType.CommRequest, false, 1, MsgDecodedEnum.NONE);
+            StatusMessageElement mlaxmsgelem = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.NONE);
             mlaxmsgelem.strReceivedExpData = "Tester established Communication with BSUT.";
             mlaxmsgelem.strNotreceivedExpData = "Tester yet to establish Communication with BSUT, please adjust the coil!";
             stsmsgs.Add(mlaxmsgelem);

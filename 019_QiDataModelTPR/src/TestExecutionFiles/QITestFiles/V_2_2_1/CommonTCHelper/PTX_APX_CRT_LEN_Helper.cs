@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.CommonTCHelper
                 List<AuthMsg> messageList = ObjComm.m_StrmSrv.AuthMsgList;
                 // An empty list here, not null, is what signals that no certificate arrived; both
                 // sub-results are then reported Incomplete and the chain hash is not checked.
-                List<AuthMsg> Certificates_List = messageList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.Certificate);
+                List<AuthMsg> Certificates_List = messageList.FindAll(x => x.AuthMsgType == AuthenticationMsgType.CERTIFICATE);
 
                 var _isHeader = false;
                 bool _validLength = false;

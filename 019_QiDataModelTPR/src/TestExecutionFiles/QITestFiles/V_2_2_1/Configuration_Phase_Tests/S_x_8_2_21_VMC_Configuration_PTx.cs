@@ -128,7 +128,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(
                     qITest, qIvalidationhelper, tstResult_RP, tstResult_ID, 2,
                         mancode,
-                        Phase_Type.Configuration,
+                        Phase_Type.Identification_And_Configuration_Phase,
                         MsgType.Renegotiation_NAK);
 
               
@@ -266,7 +266,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(
                     qITest, qIvalidationhelper, tstResult_RP, tstResult_ID, 2,
                         mancode,
-                       Phase_Type.Configuration,
+                       Phase_Type.Identification_And_Configuration_Phase,
                         MsgType.Renegotiation_NAK);
 
               
@@ -394,7 +394,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(
                     qITest, qIvalidationhelper, tstResult_RP, tstResult_ID, 2,
                         mancode,
-                       Phase_Type.Configuration,
+                       Phase_Type.Identification_And_Configuration_Phase,
                         MsgType.Renegotiation_NAK);
 
               
@@ -522,7 +522,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(
                     qITest, qIvalidationhelper, tstResult_RP, tstResult_ID, 2,
                         mancode,
-                       Phase_Type.Configuration,
+                       Phase_Type.Identification_And_Configuration_Phase,
                         MsgType.Renegotiation_NAK);
 
                
@@ -649,7 +649,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(
                     qITest, qIvalidationhelper, tstResult_RP, tstResult_ID, 2,
                         mancode,
-                       Phase_Type.Configuration,
+                       Phase_Type.Identification_And_Configuration_Phase,
                         MsgType.Renegotiation_NAK);
 
               
@@ -786,7 +786,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(
                     qITest, qIvalidationhelper, tstResult_RP, tstResult_ID, 3,
                         mancode,
-                       Phase_Type.PowerTransfer,
+                       Phase_Type.Power_transfer_Phase,
                         MsgType.Epp_Rec_Pwr_Neg);
                         
             }

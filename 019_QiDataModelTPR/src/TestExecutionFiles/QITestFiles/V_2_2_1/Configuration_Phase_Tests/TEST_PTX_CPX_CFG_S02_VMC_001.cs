@@ -45,14 +45,14 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 // fully random.
                 data[0] = (byte)(data[0] & 0x7F);
                 finalPayload.AddRange(data);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase,AdditionalBytes: finalPayload);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Configuration_Phase,AdditionalBytes: finalPayload);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestStart);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestAttempt);
                 // Waits up to the same limits as the sibling cases for one EPP or XPP packet.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return status;
@@ -149,13 +149,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 // Keeps the first random data byte at or below 0x7F.
                 data[0] = (byte)(data[0] & 0x7F);
                 finalPayload.AddRange(data);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase, AdditionalBytes: finalPayload);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Configuration_Phase, AdditionalBytes: finalPayload);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestStart);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestAttempt);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return status;
@@ -250,13 +250,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 // Clearing the top bit keeps this byte between 0x00 and 0x7F.
                 data[0] = (byte)(data[0] & 0x7F); 
                 finalPayload.AddRange(data);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase, AdditionalBytes: finalPayload);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Configuration_Phase, AdditionalBytes: finalPayload);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestStart);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestAttempt);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return status;

@@ -96,7 +96,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 
                     // The helper records the outcome on qITest, rpdata and iddata, using the
                     // mancode from this run.
-                    ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, rpdata, iddata,2, mancode, Phase_Type.Configuration, MsgType.F5);
+                    ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, rpdata, iddata,2, mancode, Phase_Type.Identification_And_Configuration_Phase, MsgType.F5);
                 
             }
             catch (Exception e)

@@ -46,13 +46,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 finalPayload.AddRange(data);
                 // Tester scenario 5 on the receiver coil, run in the configuration phase with the
                 // payload built above.
-                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Config_Phase,AdditionalBytes: finalPayload);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.COIL_1_RX, SectionID.Configuration_Phase,AdditionalBytes: finalPayload);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestStart);
                 //User Interaction
                 ObjComm.Pol_UserInteractions(TestAction.TestAttempt);
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE));
             }
             ObjComm.Stop_Service(testCase.TestId.ToString());
             return status;

@@ -85,7 +85,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Ph
                 QITestResult idPacketTest = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify ID data packet", 2);
                 // The final argument 3 and the Configuration phase select which sub-results the
                 // shared validator fills; mancode must be the same value that was sent.
-                ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, rpPacketTest, idPacketTest, 3, mancode, Phase_Type.Configuration, MsgType.ReceivedPowerPacket);
+                ObjComm.objhelper.Validate8_2_21_VMC_EPPTestcase(qITest, qIvalidationhelper, rpPacketTest, idPacketTest, 3, mancode, Phase_Type.Identification_And_Configuration_Phase, MsgType.ReceivedPowerPacket);
             }
             catch (Exception ex)
             {

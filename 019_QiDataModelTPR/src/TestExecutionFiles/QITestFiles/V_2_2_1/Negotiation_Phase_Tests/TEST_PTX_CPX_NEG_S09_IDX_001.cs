@@ -39,7 +39,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
                 // captured by then is stored for validation either way.
                 ObjComm.waitforvalidMsgs(10, 180, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is ever added, which is why validation reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.none, CoilType.COIL_2_TX));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, CoilType.COIL_2_TX));
 
             }
             // Reached whether or not the case was selected, so the service is always stopped after
@@ -86,17 +86,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
 
                 // The negotiation phase is found by its GRQ asking for identification (request
                 // value 48); if none is found, every later check is skipped.
-                var negotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QI_PHASE_NEGO, MsgType.MSG_GRQ, 48 
+                var negotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.QI_PHASE_NEGO, MsgType.General_Request, 48 
                     , MsgDecodedEnum.GRQ_DATA_ID_TX, false);
                 if (negotiationPhase != null)
                 {
                     Test2_1.UpdateTestResult(TestResult.PASS);
                     qITest.AddTest(Test2_1);
-                    var grqPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(negotiationPhase.qIMsgs, MsgType.MSG_GRQ);
+                    var grqPackets = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(negotiationPhase.qIMsgs, MsgType.General_Request);
                     // A GRQ asking for capabilities (value 49) is not expected here; seeing one
                     // gives incomplete, not fail, and no such request gives pass.
-                    var grq_capPacket = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.MSG_GRQ, MsgDecodedEnum.GRQ_DATA_ID_TX, 49);
-                    var grq_idPacket = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.MSG_GRQ, MsgDecodedEnum.GRQ_DATA_ID_TX, 48);
+                    var grq_capPacket = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.GRQ_DATA_ID_TX, 49);
+                    var grq_idPacket = ObjComm.objhelper.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.GRQ_DATA_ID_TX, 48);
                     if (grq_capPacket != null)
                     {
                         Test3.UpdateTestResult(TestResult.NOT_COMPLETE);
@@ -122,7 +122,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
 
                         if (packetresponse != null)
                         {
-                            if (packetresponse.msgType == MsgType.MSG_ID)
+                            if (packetresponse.msgType == MsgType.Identification)
                             {
                                 var element = ObjComm.objhelper.GetQIdecodedElement(packetresponse.iMsgElements, MsgDecodedEnum.ID_BYTE_0_MAJOR_VERSION_NR);
                                 // The version checks and the code check below write to the same
@@ -220,7 +220,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Negotiation_Phas
             List<StatusMessageElement> StatusMsgs = new List<StatusMessageElement>();
 
             // One GRQ is enough for the wait to stop.
-            StatusMessageElement grqid = new StatusMessageElement(MsgType.MSG_GRQ, false, 1, MsgDecodedEnum.MSG_TIMEOUT);
+            StatusMessageElement grqid = new StatusMessageElement(MsgType.General_Request, false, 1, MsgDecodedEnum.MSG_TIMEOUT);
             grqid.strReceivedExpData = $"Tester sent GRQ/ID data packet.";
             grqid.strNotreceivedExpData = "Tester yet to send GRQ/ID data packet, please adjust the coil!";
             StatusMsgs.Add(grqid);

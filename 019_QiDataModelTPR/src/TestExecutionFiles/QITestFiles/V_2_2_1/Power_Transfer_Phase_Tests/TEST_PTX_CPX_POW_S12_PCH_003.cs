@@ -86,7 +86,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 				var ndTimeingTmCount = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Measure T_interval ", 7);
 
 				//verify entry into power transfer phase with -60 ce data pkt value
-				QIPhaseControl objPwrTnsPhs = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_Transfer_Phase, 
+				QIPhaseControl objPwrTnsPhs = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 
 					MsgType.CE_Trem, -60, MsgDecodedEnum.Control_Error);
 
 				if (objPwrTnsPhs != null)
@@ -97,7 +97,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 					{
 						// Takes the last specific request with value 7 in that phase; when none is
 						// present the check is Reserved, not Failed.
-						var MSGSRQval = ObjComm.objhelper.GetExpectedLastQIMessage(objNegotiationPhase.qIMsgs, MsgType.MSR, MsgDecodedEnum.RQ, 7);
+						var MSGSRQval = ObjComm.objhelper.GetExpectedLastQIMessage(objNegotiationPhase.qIMsgs, MsgType.Mode_Select_Request, MsgDecodedEnum.RQ, 7);
 
 						if (MSGSRQval != null)
 						{
@@ -170,19 +170,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 
 										ndUroResult.UpdateTestResult(TestResult.PASS);
 										ndUroResult.UpdateTestDesc(string.Format("Measured Uro{0} is ",Count) + 
-											StaticHelpers.FormatVolt(UroMeasurementVal, Units.Volt, 3) + " at " + StaticHelpers.FormatTime(QIMsgToAnalyse[index].dStartTime - 0.01, Units.S), -1);
+											StaticHelpers.FormatVolt(UroMeasurementVal, Units.VOLTS, 3) + " at " + StaticHelpers.FormatTime(QIMsgToAnalyse[index].dStartTime - 0.01, Units.SECONDS), -1);
 										ndUroResult.Map_TestResult_Index_Timing(QIMsgToAnalyse[index].GlobalPktIndex, QIMsgToAnalyse[index].dStartTime - 0.01, QIMsgToAnalyse[index].dStartTime - 0.009);
 										// Values are stored in millivolts, so 5.012 V is recorded
 										// as 5012.
-										testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Uro, 
-											(QIMsgToAnalyse[index]?.dStartTime - 0.01).ToString(), UroMeasurementVal * 1000, Measurement_Unit.V, Measurement_Unit_Prefix.m));
+										testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.non_rectified_voltage, 
+											(QIMsgToAnalyse[index]?.dStartTime - 0.01).ToString(), UroMeasurementVal * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.m));
 
 										ndVroResult.UpdateTestResult(TestResult.PASS);
 										ndVroResult.UpdateTestDesc(string.Format("Measured Vro{0} is ", Count) + 
-											StaticHelpers.FormatVolt(VroMeasurementVal, Units.Volt, 3) + " at " + StaticHelpers.FormatTime(QIMsgToAnalyse[index].dStopTime + 0.0995, Units.S), -1);
+											StaticHelpers.FormatVolt(VroMeasurementVal, Units.VOLTS, 3) + " at " + StaticHelpers.FormatTime(QIMsgToAnalyse[index].dStopTime + 0.0995, Units.SECONDS), -1);
 										ndVroResult.Map_TestResult_Index_Timing(QIMsgToAnalyse[index].GlobalPktIndex, QIMsgToAnalyse[index].dStopTime + 0.0995, QIMsgToAnalyse[index].dStopTime + 0.0996);
-										testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Vro, 
-											(QIMsgToAnalyse[index]?.dStartTime + 0.0995).ToString(), VroMeasurementVal * 1000, Measurement_Unit.V, Measurement_Unit_Prefix.m));
+										testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.rectified_voltage, 
+											(QIMsgToAnalyse[index]?.dStartTime + 0.0995).ToString(), VroMeasurementVal * 1000, Measurement_Unit.Volt, Measurement_Unit_Prefix.m));
 
 										//Verfiy the difference between the voltage values
 										double cnt = Math.Abs((Math.Round(UroMeasurementVal, 3)) - (Math.Round(VroMeasurementVal, 3)));
@@ -194,7 +194,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 											ndDiffUroVroResult.UpdateTestResult(TestResult.PASS);
 										ndDiffUroVroResult.UpdateTestDesc(string.Format("Measured Voltage difference Uro{0} - Vro{1} is ", Count, Count) + StaticHelpers.FormatVolt(cnt * 1000, Units.mV, 3), -1);
 										testCase.m_MeasurementObj.Add(ModuleHelperTPR.UpdateMeasurementObj(MeasurementType_C3_TPR.Diff_Uro_Vro, 
-											(QIMsgToAnalyse[index]?.dStartTime + 0.0995).ToString(), (cnt * 1000), Measurement_Unit.V, Measurement_Unit_Prefix.m));
+											(QIMsgToAnalyse[index]?.dStartTime + 0.0995).ToString(), (cnt * 1000), Measurement_Unit.Volt, Measurement_Unit_Prefix.m));
 
 										//Update into main results.
 										qITest.AddTest(ndUroResult, true);
@@ -247,7 +247,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_2_1.Power_Transfer_P
 			List<StatusMessageElement> status_list = new List<StatusMessageElement>();
 			// Status prompt shown during the wait: it reports when a Control Error packet arrives
 			// and asks the user to adjust the coil until then.
-			StatusMessageElement SED_Val = new StatusMessageElement(MsgType.CE, false, 1,
+			StatusMessageElement SED_Val = new StatusMessageElement(MsgType.Control_Error, false, 1,
 						MsgDecodedEnum.Control_Error_Value)
 			{
 				strReceivedExpData = "Tester sent Control Error data packet.",

@@ -147,9 +147,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                     // requiring exactly two in a group and taking the later one. Otherwise the
                     // code falls back to the not-known/undefined type, which covers the
                     // reserved-packet case.
-                    if (illegalPktType == MsgType.SIG_STRENGTH)
+                    if (illegalPktType == MsgType.Signal_Strength)
                     {
-                        List<QIMsg> val = Msggroup.FindAll(item => item.msgType == MsgType.SIG_STRENGTH);
+                        List<QIMsg> val = Msggroup.FindAll(item => item.msgType == MsgType.Signal_Strength);
                         if (val != null && val.Count == 2)
                             Illegal_pkt = Msggroup.FindLast(item => item.msgType == illegalPktType);
                         //if pkt is still null, works in case of reserved pkt by setting QiIllegal pkt check at 3rd message when sig.stg is transmitted by phone.
@@ -225,19 +225,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 {
                     // This is the first signal strength after power removal, meaning the restart.
                     // VRECT max is read against it and it may be null if no restart was captured.
-                    QIMsg cnt = qIvalidationhelper.qIMsgs.Find(x => ((x.msgType == MsgType.SIG_STRENGTH) && x.dStartTime > CoilVtgpkpk.dStartTime));
+                    QIMsg cnt = qIvalidationhelper.qIMsgs.Find(x => ((x.msgType == MsgType.Signal_Strength) && x.dStartTime > CoilVtgpkpk.dStartTime));
                     ObjComm.objhelper.GetT_terminatefromCoilVtg(itest2, CoilVtgpkpk, Illegal_pkt, testCase.m_MeasurementObj);
                     ObjComm.objhelper.Validate_t_restart_after_illegal(itest3, qIvalidationhelper, CoilVtgpkpk, out double end, testCase.m_MeasurementObj, false);
-                    ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest4, cnt, out double fop, CoilVtgpkpk, MsgType.SIG_STRENGTH, testCase.m_MeasurementObj, false);
+                    ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest4, cnt, out double fop, CoilVtgpkpk, MsgType.Signal_Strength, testCase.m_MeasurementObj, false);
                 }
                 else
                 {
                     if (Shutdownafterillegal != null)
                     {
-                        QIMsg cnt = qIvalidationhelper.qIMsgs.Find(x => ((x.msgType == MsgType.SIG_STRENGTH) && x.dStartTime > Shutdownafterillegal.dStartTime));
+                        QIMsg cnt = qIvalidationhelper.qIMsgs.Find(x => ((x.msgType == MsgType.Signal_Strength) && x.dStartTime > Shutdownafterillegal.dStartTime));
                         ObjComm.objhelper.GetT_terminate(itest2, Shutdownafterillegal, Illegal_pkt, testCase.m_MeasurementObj);
                         ObjComm.objhelper.Validate_t_restart_after_illegal(itest3, qIvalidationhelper, Shutdownafterillegal, out double end, testCase.m_MeasurementObj, false);
-                        ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest4, cnt, out double fop, Shutdownafterillegal, MsgType.SIG_STRENGTH, testCase.m_MeasurementObj, false);
+                        ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest4, cnt, out double fop, Shutdownafterillegal, MsgType.Signal_Strength, testCase.m_MeasurementObj, false);
                     }
                     else
                     {
@@ -363,13 +363,13 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         list.Add(0x18);
                         list.AddRange(ObjComm.objhelper.getrandomData(1));
                         expectedParamValue = 24;
-                        expectedDecodedEnum = MsgDecodedEnum.reserved;
+                        expectedDecodedEnum = MsgDecodedEnum.Reserved;
                         break;
                     case 13:
                         list.Add(0x19);
                         list.AddRange(ObjComm.objhelper.getrandomData(1));
                         expectedParamValue = 25;
-                        expectedDecodedEnum = MsgDecodedEnum.reserved;
+                        expectedDecodedEnum = MsgDecodedEnum.Reserved;
                         break;
                     case 14:
                         list = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.VNDR_SPCFC);

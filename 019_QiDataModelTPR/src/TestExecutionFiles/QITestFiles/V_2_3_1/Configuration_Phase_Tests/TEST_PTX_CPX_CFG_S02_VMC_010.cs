@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
 
                 // When several ID packets were captured, the last one is checked. When there are
                 // none, the sub-test becomes Inconclusive.
-                var qimsgsRxed = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.ID).LastOrDefault();
+                var qimsgsRxed = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.Identification).LastOrDefault();
 
                 if (qimsgsRxed != null) ObjComm.objhelper.VerifyManufacturerCode(testresultId, username, qimsgsRxed);
                 else

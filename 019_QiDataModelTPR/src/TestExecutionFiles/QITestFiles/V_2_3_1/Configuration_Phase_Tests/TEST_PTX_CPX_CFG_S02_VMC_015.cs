@@ -69,7 +69,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 QITestResult qITemp2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify BSUT enters Power Transfer Phase", (int)PHASEENUM.POWER_TRANSFER_PHASE);
                 // The last ID packet is used when several were captured; with none, the check is
                 // reported as not verifiable instead of failed.
-                QIMsg receivedMsg = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.ID).LastOrDefault();
+                QIMsg receivedMsg = qIvalidationhelper.qIMsgs.FindAll(x => x.msgType == MsgType.Identification).LastOrDefault();
 
                 if (receivedMsg != null)
                 {
@@ -99,16 +99,16 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
 
         public StatusMessage AddStatusMsgs()
         {
-            MsgType msgtype = MsgType.UNKNOWN;
+            MsgType msgtype = MsgType.Unknown;
             Notals hreshold;
 
             // FOD is the awaited packet only when the FINETune valmedex exists and is active;
             // otherwise the prompt waits for EPT.
             if (AppController.projectConfiguration.TesterConfigurationModel.valmedex.TryGetValue(ValmedexNumber.FINETune, out hreshold)
                 && hreshold.isActive)
-                msgtype = MsgType.FOD;
+                msgtype = MsgType.FOD_Status;
             else
-                msgtype = MsgType.EPT;
+                msgtype = MsgType.End_Power_Transfer;
 
             List<StatusMessageElement> small = new List<StatusMessageElement>();
             // One expected element of the chosen type, with count 1 and NACK as the decoded

@@ -42,7 +42,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 List<byte> message = illegalMsgAndPacketConfigurationBasedOnEnum(EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
 
                 ObjComm.StartTestCase_V_1_3(6, CoilType.TPR_1A,
-                    SectionID.Configuration, false, true, message,
+                    SectionID.Configuration_Phase, false, true, message,
                     false, -1, true);
 
                 // The two prompts run in this order, reposition then parallel test, before the
@@ -101,7 +101,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                     + " packet", 1);
                 var itest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Ext bit field", 2);
                 var itest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure "
-                    + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.tTerminate, true),
+                    + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate, true),
                     3);
                 var itest4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify "
                     + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.tRestart_Fixed, true),
@@ -118,7 +118,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 // The Executing status is required. If it is missing, its dereference below
                 // throws, and the catch only logs the error.
                 var assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.FW_TestStatus && x.testStatus == TestStatus.Executing);
-                var assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.FW_TestStatus && x.testStatus == TestStatus.Stop);
+                var assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.FW_TestStatus && x.testStatus == TestStatus.Test_Stop);
                 // If the firmware never reported Stop, the last captured message closes the
                 // window, so a capture that ends early still gives a finite range.
                 if (assert_testStop == null)
@@ -195,9 +195,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                             // injected one, so the last match is taken and only when exactly two
                             // are present. With one or three matches this group yields nothing and
                             // the search moves on.
-                            if (illegalPktType == MsgType.SignalStrength)
+                            if (illegalPktType == MsgType.Signal_Strength)
                             {
-                                if (msgs.FindAll(x => x.msgType == MsgType.SignalStrength).Count == 2)
+                                if (msgs.FindAll(x => x.msgType == MsgType.Signal_Strength).Count == 2)
                                     Illegal_pkt = msgs.FindLast(x => x.msgType == illegalPktType);
                             }
                             else if (illegalPktType == MsgType.Identification)
@@ -248,7 +248,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         if (IsReservedIllegalPkt)
                         {
                             itest1.UpdateTestDesc("Tester sent " + EnumHelper.GetEnumDescription(illegalPktType, true)
-                             + $" data packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.seconds)}");
+                             + $" data packet at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS)}");
                             ObjComm.objhelper.VerifyIdentificationPacket(itest1, Illegal_pkt, -1, 3, 1, 0);
                             ObjComm.objhelper.VerifyManufacturerCode(itest1, mancode, Illegal_pkt);
                             // For the reserved Identification variant, the Ext bit is checked on
@@ -285,17 +285,17 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                                         result = ele.DecodedVal == DecodedVal.Value;
                                         itest1.UpdateTestDesc("Tester sent " + reservedPacketNameToLog + " data packet with payload 0x"
                                         + ele.ParamValue.ToString("X") + (result ? "" : $", expected decoded value {(int)DecodedVal.Value}")
-                                        + $" at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.seconds)}");
+                                        + $" at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS)}");
                                     }
                                     else if (paramVal != null)
                                     {
                                         result = ele.ParamValue == paramVal.Value;
-                                        itest1.UpdateTestDesc($"Tester sent {reservedPacketNameToLog} data packet with payload 0x{ele.ParamValue:X}" + (result ? $"" : $", expected 0x{paramVal:X}" ) + $" at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.seconds)}");
+                                        itest1.UpdateTestDesc($"Tester sent {reservedPacketNameToLog} data packet with payload 0x{ele.ParamValue:X}" + (result ? $"" : $", expected 0x{paramVal:X}" ) + $" at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS)}");
                                     }
                                     else
                                     {
                                         itest1.UpdateTestDesc("Tester sent " + reservedPacketNameToLog + " packet" + 
-                                            $" at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.seconds)}");
+                                            $" at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS)}");
                                     }
                                 }
                                 else
@@ -307,7 +307,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                             else
                             {
                                 itest1.UpdateTestDesc("Tester sent " + reservedPacketNameToLog + " packet" + 
-                                    $" at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.seconds)}");
+                                    $" at {StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS)}");
                             }
 
                             if (result)
@@ -336,26 +336,26 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         {
                             // The first SignalStrength packet after the reference event is passed
                             // as the VRECT sample. It may be null if none followed.
-                            QIMsg msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength && x.dStartTime > CoilVtgpkpk.dStartTime);
+                            QIMsg msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > CoilVtgpkpk.dStartTime);
 
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(itest3, CoilVtgpkpk, Illegal_pkt, testCase.m_MeasurementObj);
                             ObjComm.objhelper.Validate_t_restart_after_illegal(itest4, qIvalidationhelper, CoilVtgpkpk, out double tmax,
                                 testCase.m_MeasurementObj, false);
 
                             ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest5, msg, out double min, CoilVtgpkpk,
-                                MsgType.SignalStrength, testCase.m_MeasurementObj, false, 19, 0.011);
+                                MsgType.Signal_Strength, testCase.m_MeasurementObj, false, 19, 0.011);
                         }
                         else
                         {
                             if (Shutdownafterillegal != null)
                             {
-                                QIMsg msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength && x.dStartTime > Shutdownafterillegal.dStartTime);
+                                QIMsg msg = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > Shutdownafterillegal.dStartTime);
                                 ObjComm.objhelper.GetT_terminate(itest3, Shutdownafterillegal, Illegal_pkt, testCase.m_MeasurementObj);
                                 ObjComm.objhelper.Validate_t_restart_after_illegal(itest4, qIvalidationhelper, Shutdownafterillegal, out double tmax,
                                     testCase.m_MeasurementObj, false);
 
                                 ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest5, msg, out double min, Shutdownafterillegal,
-                                    MsgType.SignalStrength, testCase.m_MeasurementObj, false, 19, 0.011);
+                                    MsgType.Signal_Strength, testCase.m_MeasurementObj, false, 19, 0.011);
                             }
                             else
                             {
@@ -411,7 +411,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
            )
         {
             itest3.UpdateTestDesc("PTx failed to detach," +
-                                 $"unable to measure {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.tTerminate, true)}",
+                                 $"unable to measure {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate, true)}",
                                  -1);
             itest3.UpdateTestResult(TestResult.FAIL);
             itest4.UpdateTestDesc("Unable to measure trestart_after_illegal" +
@@ -653,7 +653,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         data = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.CommandwithpayloadlengthFFh);
                         // The payload built from ControlError is appended after the bytes returned
                         // for this case.
-                        data.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.ControlError));
+                        data.AddRange(ObjComm.objhelper.UpdatePayload((byte)MsgType.Control_Error));
                         break;
                     case 44:
                         data = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.comandwithanyofthereservedeventcodesin_indqiv1_3);

@@ -95,8 +95,8 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
             try
             {
                 QITestResult iTestIllegalCheck = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + illegalPktName + "  packet", 1);
-                QITestResult iTestCheck1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.Tterminate), 2);
-                QITestResult itest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.trestart_after_illegal), 3);
+                QITestResult iTestCheck1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate), 2);
+                QITestResult itest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_restart_after_illegal), 3);
                 QITestResult itest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.VRECT), 4);
 
                 QIMsg QImsgifany = null;
@@ -347,7 +347,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
         /// </summary>
         private void UpdateInconclusiveResultNonDetach(QITestResult itest2, QITestResult itest3, QITestResult itest4)
         {
-            itest2.UpdateTestDesc("PTx failed to detach,unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.Tterminate));
+            itest2.UpdateTestDesc("PTx failed to detach,unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate));
             itest2.UpdateTestResult(TestResult.ManualCheck);
 
             itest3.UpdateTestDesc("Unable to measure trestart_after_illegal as PTx did not remove the power signal");

@@ -63,7 +63,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._1_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-                    ComplianceSubtestEnum.None, CoilType.PTU));
+                    ComplianceSubtestEnum.NONE, CoilType.PTU));
             }
             ObjComm.Stop_Service(testCase.TestId);
             // Always returns false; the outcome is decided in ValidateTest from the captured
@@ -96,15 +96,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
             {
                 QITestResult itest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + illegalpktname + " packet", 1);
 
-                QITestResult itest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_terminate, true), 2);
+                QITestResult itest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate, true), 2);
 
                 QITestResult itest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Configuration Packet", 3);
 
-                QITestResult itest4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_RESTART_after_illegal_pkt, true), 4);
+                QITestResult itest4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_restart_after_illegal, true), 4);
 
                 QITestResult itest5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.Signal_Strength_Packet_Timing, true), 5);
 
-                AssersionMsg assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.TestExecutionStart && x.testStatus == TestStatus.ExecutionStarted);
+                AssersionMsg assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.TestExecutionStart && x.testStatus == TestStatus.Execution_Started);
                 // Falls back to the last captured message when no stop assertion exists, so the
                 // search window still has an upper bound.
                 iMsg assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)MsgType.TestExecutionStart && x.testStatus == TestStatus.ExecutionStopped);
@@ -192,7 +192,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                     // Stays true when no payload check applies, so a packet that was merely seen
                     // counts as a pass.
                     bool fialvalidation = true;
-                    if (illegalPktType == MsgType.RPP && RPPMode.HasValue)
+                    if (illegalPktType == MsgType.Charge_Status && RPPMode.HasValue)
                     {
                         ObjComm.objhelper.VerifyRPP(itest1, Illegal_pkt, RPPMode.Value);
                     }
@@ -224,7 +224,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                                 // result.
                                 if (fialvalidation && paramValue2 != null)
                                 {
-                                    reqParam = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.ReqParameter);
+                                    reqParam = ObjComm.objhelper.GetQIdecodedElement(Illegal_pkt.iMsgElements, MsgDecodedEnum.Request_Parameter);
                                     reqParamPass = reqParam?.ParamValue == paramValue2;
                                     fialvalidation = reqParamPass;
                                 }
@@ -234,7 +234,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                             }
                             else
                             {
-                                itest1.UpdateTestDesc("Tester sent " + illegalpktname + " packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Ms));
+                                itest1.UpdateTestDesc("Tester sent " + illegalpktname + " packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                             }
                         }
                         else
@@ -245,11 +245,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                     }
                     else
                     {
-                        if (illegalPktType != MsgType.RPP)
-                            itest1.UpdateTestDesc("Tester sent " + illegalpktname + " packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.Ms));
+                        if (illegalPktType != MsgType.Charge_Status)
+                            itest1.UpdateTestDesc("Tester sent " + illegalpktname + " packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.MILLI));
                     }
                     // RPP results are set by VerifyRPP, so they are not overwritten here.
-                    if (illegalPktType != MsgType.RPP)
+                    if (illegalPktType != MsgType.Charge_Status)
                     {
                         if (fialvalidation)
                             itest1.UpdateTestResult(TestResult.PASS);
@@ -286,7 +286,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         {
                             // The first signal strength packet after power removal is the one
                             // timed for restart.
-                            QIMsg SPP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength && x.dStartTime > CoilVtgpkpk.dStartTime);
+                            QIMsg SPP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > CoilVtgpkpk.dStartTime);
 
                             ObjComm.objhelper.GetT_terminatefromCoilVtg(itest2, CoilVtgpkpk, Illegal_pkt, testCase.m_MeasurementObj);
 
@@ -295,19 +295,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                             // The last two arguments are passed to the signal strength timing
                             // check unchanged in both branches; keep them in step if either
                             // changes.
-                            ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest5, SPP, out _, CoilVtgpkpk, MsgType.SignalStrength, testCase.m_MeasurementObj, false, 19, .011);
+                            ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest5, SPP, out _, CoilVtgpkpk, MsgType.Signal_Strength, testCase.m_MeasurementObj, false, 19, .011);
                         }
                         else
                         {
                             if (Shutdownafterillegal != null)
                             {
-                                QIMsg SPP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength && x.dStartTime > Shutdownafterillegal.dStartTime);
+                                QIMsg SPP = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > Shutdownafterillegal.dStartTime);
 
                                 ObjComm.objhelper.GetT_terminate(itest2, Shutdownafterillegal, Illegal_pkt, testCase.m_MeasurementObj);
 
                                 ObjComm.objhelper.Validate_t_restart_after_illegal(itest4, qIvalidationhelper, Shutdownafterillegal, out _, testCase.m_MeasurementObj, false);
 
-                                ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest5, SPP, out _, Shutdownafterillegal, MsgType.SignalStrength, testCase.m_MeasurementObj, false, 19, .011);
+                                ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest5, SPP, out _, Shutdownafterillegal, MsgType.Signal_Strength, testCase.m_MeasurementObj, false, 19, .011);
                             }
                             else
                             {
@@ -364,7 +364,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
         /// </summary>
         private void UpdateInconclusiveResultNonDetach(QITestResult itest2, QITestResult itest4, QITestResult itest5)
         {
-            itest2.UpdateTestDesc("PTx failed to detach,unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_terminate, true));
+            itest2.UpdateTestDesc("PTx failed to detach,unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate, true));
             itest2.UpdateTestResult(TestResult.FAIL);
             itest4.UpdateTestDesc("Unable to measure trestart_after_illegal as PTx did not remove the power signal");
             itest4.UpdateTestResult(TestResult.NA);
@@ -431,18 +431,18 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                     case 5:
                         tmpPkt = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IdenResposeInRes_Ack);
                         paramValue1 = 57;
-                        expectedDecodedEnum = MsgDecodedEnum.ResponsePacketEnum;
+                        expectedDecodedEnum = MsgDecodedEnum.Response;
                         break;
 
                     case 6:
                         tmpPkt = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.WrappedProp_Match_PPP);
                         paramValue1 = 2330273;
-                        expectedDecodedEnum = MsgDecodedEnum.WPIDEnum;
+                        expectedDecodedEnum = MsgDecodedEnum.WPID;
                         break;
                     case 7:
                         tmpPkt = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.WrappedProp_MisMatch_PPP);
                         paramValue1 = 2330273;
-                        expectedDecodedEnum = MsgDecodedEnum.WPIDEnum;
+                        expectedDecodedEnum = MsgDecodedEnum.WPID;
                         break;
 
                     case 8:
@@ -450,7 +450,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         tmpPkt.Add(0x00);
                         tmpPkt.Add(0x3A);
                         tmpPkt.Add(0x12);
-                        illegalPktType = MsgType.RPP;
+                        illegalPktType = MsgType.Charge_Status;
                         illegalpktname = EnumHelper.GetEnumDescription(illegalPktType, true);
                         paramValue1 = 0x3A12;
                         RPPMode = 0x00;
@@ -466,7 +466,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         tmpPkt.Add(0x01);
                         tmpPkt.Add(0x3A);
                         tmpPkt.Add(0x12);
-                        illegalPktType = MsgType.RPP;
+                        illegalPktType = MsgType.Charge_Status;
                         illegalpktname = EnumHelper.GetEnumDescription(illegalPktType, true);
                         paramValue1 = 0x3A12;
                         RPPMode = 0x01;
@@ -478,7 +478,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         tmpPkt.Add(0x02);
                         tmpPkt.Add(0x3A);
                         tmpPkt.Add(0x12);
-                        illegalPktType = MsgType.RPP;
+                        illegalPktType = MsgType.Charge_Status;
                         illegalpktname = EnumHelper.GetEnumDescription(illegalPktType, true);
                         paramValue1 = 0x3A12;
                         RPPMode = 0x02;
@@ -490,7 +490,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         tmpPkt.Add(0x04);
                         tmpPkt.Add(0x3A);
                         tmpPkt.Add(0x12);
-                        illegalPktType = MsgType.RPP;
+                        illegalPktType = MsgType.Charge_Status;
                         illegalpktname = EnumHelper.GetEnumDescription(illegalPktType, true);
                         paramValue1 = 0x3A12;
                         RPPMode = 0x04;

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                 // The packet must be built before AddStatusMsgs runs, since that method reads
                 // illegalPktType and illegalpktname, which are set here.
                 paket = illegalMsgAndPacketConfigurationBasedOnEnum(EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum));
-                ObjComm.StartTestCase_V_1_3(18, CoilType.t5_3, SectionID.Configuration, false, true, paket);
+                ObjComm.StartTestCase_V_1_3(18, CoilType.t5_3, SectionID.Configuration_Phase, false, true, paket);
                 ObjComm.Pol_UserInteractions(TestAction.Digital_ping, CoilType.t5_3, true, true, false);
                 ObjComm.Pol_UserInteractions(TestAction.Start_PowerTransfer, CoilType.t5_3, true, true, false);
                 // Waits for both status elements, the Configuration packet and then the illegal
@@ -278,19 +278,19 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                     QIMsg nextSignalStrength = null;
                     if (CoilVtgpkpk != null)
                     {
-                        nextSignalStrength = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength && x.dStartTime > CoilVtgpkpk.dStartTime);
+                        nextSignalStrength = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > CoilVtgpkpk.dStartTime);
                         ObjComm.objhelper.GetT_terminatefromCoilVtg(subQIresult2, CoilVtgpkpk, Illegal_pkt, testCase.m_MeasurementObj);
                         ObjComm.objhelper.Validate_t_restart_after_illegal(subQIresult4, qIvalidationhelper, CoilVtgpkpk, out double dt, testCase.m_MeasurementObj);
                         // Vrect is measured from the first Signal Strength packet after power was
                         // removed, which shows the restart.
-                        ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, subQIresult5, nextSignalStrength, out double maxVrect, CoilVtgpkpk, MsgType.SignalStrength, testCase.m_MeasurementObj, false, 19);
+                        ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, subQIresult5, nextSignalStrength, out double maxVrect, CoilVtgpkpk, MsgType.Signal_Strength, testCase.m_MeasurementObj, false, 19);
                     }
                     else if (Shutdownafterillegal != null)
                     {
-                        nextSignalStrength = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength && x.dStartTime > Shutdownafterillegal.dStartTime);
+                        nextSignalStrength = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > Shutdownafterillegal.dStartTime);
                         ObjComm.objhelper.GetT_terminate(subQIresult2, Shutdownafterillegal, Illegal_pkt, testCase.m_MeasurementObj);
                         ObjComm.objhelper.Validate_t_restart_after_illegal(subQIresult4, qIvalidationhelper, Shutdownafterillegal, out double dt, testCase.m_MeasurementObj);
-                        ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, subQIresult5, nextSignalStrength, out double maxVrect, Shutdownafterillegal, MsgType.SignalStrength, testCase.m_MeasurementObj, false, 19);
+                        ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, subQIresult5, nextSignalStrength, out double maxVrect, Shutdownafterillegal, MsgType.Signal_Strength, testCase.m_MeasurementObj, false, 19);
                     }
                     else
                     {
@@ -395,12 +395,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Configuration_Ph
                         paramValue1 = 0x39;
                         break; // Bad Control Error (QID)
                     case 20: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.BadWirelessPowerControlError_QID, -1);
-                        expectedDecodedEnum = MsgDecodedEnum.ID_PACKET;
+                        expectedDecodedEnum = MsgDecodedEnum.ID;
                         // 105 * 22001 = 2310105.
                         paramValue1 = (int)105 * 22001;//x = 22001 =  2327505 - 2330273
                         break;  // Bad Wireless Power Control Error
                     case 21: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.BadWirelesspowercontrolRequest_QID, -1);
-                        expectedDecodedEnum = MsgDecodedEnum.ID_PACKET;
+                        expectedDecodedEnum = MsgDecodedEnum.ID;
                         paramValue1 = (int)105 * 22001;//x = 22001 =  2327505 - 2330273
                         break; // Bad Wireless Power Control Request
                     case 22: packet = ObjComm.EnumDecodeV_1_3(AdditionalTestcasesEnum_V_1_3.IllegalRPPModeReqat5WAnalog);

@@ -35,7 +35,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 // sent to the tester.
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ClearPrevTestCase();
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.Configurable_PacketTOPacket_timing(timing);
-                ObjComm.StartTestCase_V_1_3(5, CoilType.CHARGING, SectionID.NEGOTIATION, Correction: testCaseDetails);
+                ObjComm.StartTestCase_V_1_3(5, CoilType.CHARGING, SectionID.Negotiation_Phase, Correction: testCaseDetails);
 
                 // Some sub-tests need the packet-to-packet timing applied again after the test
                 // case has started. The value is the same one set above.
@@ -78,15 +78,15 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
             try
             {
                 QITestResult itest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + illegalpktname + " packet", 1);
-                QITestResult itest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_TERMINATE), 2);
+                QITestResult itest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate), 2);
                 QITestResult itest3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify SRQ/GP packet", 3);
                 QITestResult itest4 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify timing of consecutive " + pktshortname + " packets", 4);
-                QITestResult itest5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_RESTART_AFTER_ILLEGAL), 5);
+                QITestResult itest5 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_restart_after_illegal), 5);
                 QITestResult itest6 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.VRECT), 6);
                 // Message type 4074 with START and END status marks the test window. If END is
                 // missing, the last captured message closes the window.
                 var assert_ExeStart = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)4074 && x.testStatus == TestStatus.START);
-                iMsg assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)4074 && x.testStatus == TestStatus.END);
+                iMsg assert_testStop = qIvalidationhelper.FWassersionMsgs.Find(x => (int)x.msgType == (int)4074 && x.testStatus == TestStatus.Test_End);
                 var attachedpktlist = new List<List<QIMsg>>();
                 List<QIMsg> illegalAttachedpktlist = new List<QIMsg>();
                 List<QIMsg> ConsecutiveIllegalAttachedpktlist = new List<QIMsg>();
@@ -144,7 +144,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 {
                     // Only a group that holds an SRQ with packet type 4 is searched for the
                     // illegal packet. Other groups are skipped.
-                    var CFGMsgs = item.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.SRQ_PACKET_TYPE && y.ParamValue == 4) != null);
+                    var CFGMsgs = item.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.Find(y => y.msgDecoded == MsgDecodedEnum.SRQ_PACKET_TYPE && y.ParamValue == 4) != null);
 
                     if (CFGMsgs != null)
                     {
@@ -153,9 +153,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                         // legal packet of the same type can appear in the same group. When exactly
                         // two of that type are present, the later one is taken as the illegal one.
                         // Any other count takes the first match.
-                        if (illegalPktType == MsgType.SIG_STRENGTH)
+                        if (illegalPktType == MsgType.Signal_Strength)
                         {
-                            var attachedpkts = item.FindAll(x => x.msgType == MsgType.SIG_STRENGTH);
+                            var attachedpkts = item.FindAll(x => x.msgType == MsgType.Signal_Strength);
                             if (attachedpkts != null && attachedpkts.Count == 2)
                                 Illegal_pkt = item.FindLast(x => x.msgType == illegalPktType);
                             else
@@ -169,9 +169,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                             else
                                 Illegal_pkt = item.Find(x => (int)x.msgType == 251658242 || x.msgType == illegalPktType);
                         }
-                        else if (illegalPktType == MsgType.CFG)
+                        else if (illegalPktType == MsgType.Configuration)
                         {
-                            var attachedpkts = item.FindAll(x => x.msgType == MsgType.CFG);
+                            var attachedpkts = item.FindAll(x => x.msgType == MsgType.Configuration);
                             if (attachedpkts != null && attachedpkts.Count == 2)
                                 Illegal_pkt = item.FindLast(x => x.msgType == illegalPktType);
                             else
@@ -202,7 +202,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 if (isIDPacketTest)
                 {
                     ModuleHelperTPR.Map_TestResult_Index_Timing(itest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
-                    itest1.UpdateTestDesc("Tester sent illegal ID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC));
+                    itest1.UpdateTestDesc("Tester sent illegal ID packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                     ObjComm.objhelper.VerifyIdentificationPacket(itest1, Illegal_pkt);
                     ObjComm.objhelper.VerifyManufacturerCode(itest1, mancode, Illegal_pkt);
                 }
@@ -216,7 +216,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                         if (qIdecodedElement.DecodedVal == expectedDecodedVal)
                         {
                             itest1.UpdateTestResult(TestResult.PASS);
-                            itest1.UpdateTestDesc("Tester sent " + pktshortname + " data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC));
+                            itest1.UpdateTestDesc("Tester sent " + pktshortname + " data packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                         }
                         else
                         {
@@ -228,7 +228,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 else
                 {
                     itest1.UpdateTestResult(TestResult.PASS);
-                    itest1.UpdateTestDesc("Tester sent " + pktshortname + " packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SEC));
+                    itest1.UpdateTestDesc("Tester sent " + pktshortname + " packet at " + StaticHelpers.FormatTime(Illegal_pkt.dStartTime, Units.SECONDS));
                     ModuleHelperTPR.Map_TestResult_Index_Timing(itest1, Illegal_pkt.GlobalPktIndex, Illegal_pkt.dStartTime, Illegal_pkt.dStopTime);
                 }
 
@@ -269,10 +269,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 {
                     // VRECT is taken from the first signal strength packet after the power event,
                     // which is the first one sent after the restart.
-                    vrect_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SIG_STRENGTH && x.dStartTime > CoilVtgpkpk.dStartTime);
+                    vrect_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > CoilVtgpkpk.dStartTime);
                     ObjComm.objhelper.GetT_terminatefromCoilVtg(itest2, CoilVtgpkpk, Illegal_pkt, testCase.m_MeasurementObj);
                     ObjComm.objhelper.Validate_t_restart_after_illegal(itest5, qIvalidationhelper, CoilVtgpkpk, out double min, testCase.m_MeasurementObj, false);
-                    ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest6, vrect_pkt, out double mcac, CoilVtgpkpk, MsgType.SIG_STRENGTH, testCase.m_MeasurementObj, false, (int)19.0d);
+                    ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest6, vrect_pkt, out double mcac, CoilVtgpkpk, MsgType.Signal_Strength, testCase.m_MeasurementObj, false, (int)19.0d);
                 }
                 else
                 {
@@ -280,10 +280,10 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                     // is a FAIL and the restart and VRECT results are inconclusive.
                     if (Shutdownafterillegal != null)
                     {
-                        vrect_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.SIG_STRENGTH && x.dStartTime > Shutdownafterillegal.dStartTime);                        
+                        vrect_pkt = qIvalidationhelper.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength && x.dStartTime > Shutdownafterillegal.dStartTime);                        
                         ObjComm.objhelper.GetT_terminate(itest2, Shutdownafterillegal, Illegal_pkt, testCase.m_MeasurementObj);
                         ObjComm.objhelper.Validate_t_restart_after_illegal(itest5, qIvalidationhelper, Shutdownafterillegal, out double min, testCase.m_MeasurementObj, false);
-                        ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest6, vrect_pkt, out double mcac, Shutdownafterillegal, MsgType.SIG_STRENGTH, testCase.m_MeasurementObj, false, (int)19.0d);
+                        ObjComm.objhelper.VerifyVrectMax(qIvalidationhelper, itest6, vrect_pkt, out double mcac, Shutdownafterillegal, MsgType.Signal_Strength, testCase.m_MeasurementObj, false, (int)19.0d);
                     }
                     else
                     {
@@ -296,7 +296,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                 }
 
                 //check for 1min delay between cfg and shutdown
-                var nextsignalstrength = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.CFG, MsgCategory.PRX, GetInfoType.NONE, Shutdownafterillegal.iMsgInd);
+                var nextsignalstrength = ObjComm.objhelper.GetPrevQImessage(qIvalidationhelper.qIMsgs,false, MsgType.Configuration, MsgCategory.PRX, GetInfoType.NONE, Shutdownafterillegal.iMsgInd);
                 // This is the time from the configuration packet before the shutdown to the
                 // shutdown. For example, a configuration packet at 12 s and a shutdown at 80 s
                 // give 68, which is over 60, so the power-removal result becomes inconclusive. If
@@ -314,7 +314,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
 
                 //Illegal packet ->added to validate the data pkt used on srq 
                 
-                var checkiflegaldatapkt = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.SRQ);
+                var checkiflegaldatapkt = ObjComm.objhelper.GetListOfSimilarPacketsinPhase(qIvalidationhelper.qIMsgs, MsgType.Specific_Request);
                 QIMsg SRQpkt = null;
                 foreach (var ndl in checkiflegaldatapkt)
                 {      
@@ -325,7 +325,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                     if (srqvalue.DecodedVal == 1)
                     {
                         SRQpkt = ndl;
-                        itest3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(SRQpkt.dStartTime, Units.SEC));
+                        itest3.UpdateTestDesc("Tester sent SRQ/gp data packet at " + StaticHelpers.FormatTime(SRQpkt.dStartTime, Units.SECONDS));
                         ModuleHelperTPR.Map_TestResult_Index_Timing(itest3, SRQpkt.GlobalPktIndex, SRQpkt.dStartTime, SRQpkt.dStopTime);
                         break;
                     }
@@ -355,9 +355,9 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
             itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
             itest1.UpdateTestDesc("Unable to find illegal packet - " + illegalpktname + " in negotiation phase, Verify the setup and rerun");
             itest2.UpdateTestResult(AppFrameWork.TestResult.INCONCLUSIVE);
-            itest2.UpdateTestDesc("No Illegal packet found, unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_TERMINATE));
+            itest2.UpdateTestDesc("No Illegal packet found, unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate));
             itest3.UpdateTestResult(AppFrameWork.TestResult.INCONCLUSIVE);
-            itest3.UpdateTestDesc("No Illegal packet found, unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_RESTART_AFTER_ILLEGAL));
+            itest3.UpdateTestDesc("No Illegal packet found, unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_restart_after_illegal));
             itest4.UpdateTestResult(AppFrameWork.TestResult.INCONCLUSIVE);
             itest4.UpdateTestDesc("No Illegal packet found, unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.VRECT));
             qITest.AddTest(itest1);
@@ -372,7 +372,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
         /// </summary>
         private void UpdateInconclusiveResultNonDetach(QITestResult itest2, QITestResult itest5, QITestResult itest6)
         {
-            itest2.UpdateTestDesc("PTx failed to detach,unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.T_TERMINATE));
+            itest2.UpdateTestDesc("PTx failed to detach,unable to measure " + EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_terminate));
             itest2.UpdateTestResult(AppFrameWork.TestResult.FAIL);
             itest5.UpdateTestDesc("Unable to measure trestart_after_illegal as PTx did not remove the power signal");
             itest5.UpdateTestResult(TestResult.INCONCLUSIVE);

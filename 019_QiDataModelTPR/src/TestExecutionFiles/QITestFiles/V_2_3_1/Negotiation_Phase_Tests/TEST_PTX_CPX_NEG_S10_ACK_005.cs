@@ -17,7 +17,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
     class TEST_PTX_CPX_NEG_S10_ACK_005 : TCExecutionAbstract
     {
         V_2_1.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S10_ACK_005 testInstance = new V_2_1.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S10_ACK_005();
-        QISpecVersion SpecVer = QISpecVersion.v1_3;
+        QISpecVersion SpecVer = QISpecVersion.V_1_3;
 
         #region ITestComplianceTestCase Implements
         public override void PreExecutionCheck() { }
@@ -27,7 +27,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
         public override bool ExecuteTestcase()
         {
             Boolean result = false;
-            SpecVer = QISpecVersion.v1_3;
+            SpecVer = QISpecVersion.V_1_3;
             // Sharing the helper list lets the delegate see what this run adds.
             testInstance.testCase = testCase; testInstance.ObjComm = ObjComm; testInstance.qIvalidationhelpers = qIvalidationhelpers;
 
@@ -37,7 +37,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 //Pass BMP Baseline with spec version as argument in this method inside this method need to pass version number 
-                ObjComm.StartTestCase_V_1_3(49, CoilType.FOCUSEDPOWERCOIL, SectionID.NEGOTIATIONPHASE, false, true, null, false, -1, true, 0, false, false, -1, SpecVer);
+                ObjComm.StartTestCase_V_1_3(49, CoilType.FOCUSEDPOWERCOIL, SectionID.Negotiation_Phase, false, true, null, false, -1, true, 0, false, false, -1, SpecVer);
 
                 //One Msg will be received by Tester PTx transmits Baseline power packet to Power off it.
                 ObjComm.Pol_UserInteractions(TestAction.ENTER_AIRGAP_WITHOUT_COIL_DIALOGBOX, CoilType.MAXSTYE, true, true, false);

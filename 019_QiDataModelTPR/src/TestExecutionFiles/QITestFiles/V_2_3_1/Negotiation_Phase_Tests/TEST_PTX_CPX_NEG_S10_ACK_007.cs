@@ -21,7 +21,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
         /// object and helper list before each run.
         /// </summary>
         V_2_1.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S10_ACK_007 testInstance = new V_2_1.Negotiation_Phase_Tests.TEST_PTX_CPX_NEG_S10_ACK_007();
-        QISpecVersion SpecVer = QISpecVersion.v1_3;
+        QISpecVersion SpecVer = QISpecVersion.V_1_3;
 
         #region ITestComplianceTestCase Implements
         public override void PreExecutionCheck() { }
@@ -31,7 +31,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
         public override bool ExecuteTestcase()
         {
             Boolean result = false;
-            SpecVer = QISpecVersion.v1_3;
+            SpecVer = QISpecVersion.V_1_3;
             // Shares the same list instance, so helpers added here are seen by the delegate
             // without copying.
             testInstance.testCase = testCase; testInstance.ObjComm = ObjComm; testInstance.qIvalidationhelpers = qIvalidationhelpers;
@@ -43,7 +43,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 //Pass BMP Baseline with spec version as argument in this method inside this method need to pass version number 
-                ObjComm.StartTestCase_V_1_3(51, CoilType.FOCUSEDPOWERCOIL, SectionID.NEGOTIATIONPHASE, false, true, null, false, -1, true, 0, false, false, -1, SpecVer);
+                ObjComm.StartTestCase_V_1_3(51, CoilType.FOCUSEDPOWERCOIL, SectionID.Negotiation_Phase, false, true, null, false, -1, true, 0, false, false, -1, SpecVer);
 
                 //One Msg will be received by Tester PTx transmits Baseline power packet to Power off it.
                 ObjComm.Pol_UserInteractions(TestAction.ENTER_AIRGAP_WITHOUT_COIL_DIALOGBOX, CoilType.MAXSTYE, true, true, false);

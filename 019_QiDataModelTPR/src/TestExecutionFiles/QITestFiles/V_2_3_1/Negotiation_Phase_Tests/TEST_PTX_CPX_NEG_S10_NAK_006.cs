@@ -47,7 +47,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // wpc v1.3
-                ObjComm.StartTestCase_V_1_3(52, CoilType.S6, SectionID.NegPhaseSection,
+                ObjComm.StartTestCase_V_1_3(52, CoilType.S6, SectionID.Negotiation_Phase,
                 false, true, null, false,
                 -1, true, 0,SpecVer: SpecVer);
 

@@ -71,7 +71,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
 
                 // The negotiation phase is located by its GRQ/id request (extended packet 0x30);
                 // if no such phase exists, L4_1 is reported as ERROR and no later checks run.
-                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.NEGOTIATION, MsgType.EXT, 0x30, MsgDecodedEnum.EXT_X, false);
+                QIPhaseControl NegotiationPhase = ObjComm.objhelper.GetExpectedQIPhaseWithExpectedMsg(qIvalidationhelper.QIPhaseControl, Phase_Type.Negotiation_phase, MsgType.EXT, 0x30, MsgDecodedEnum.EXT_X, false);
                 if (NegotiationPhase != null)
                 {
                     L4_1_Test.UpdateTestResult(TestResult.Info);
@@ -93,7 +93,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                     if (capturedCAP != null)
                     {
                         L4_2_Test.UpdateTestResult(TestResult.Error);
-                        L4_2_Test.UpdateTestDesc("GRQ/cap data packet is observed at " + StaticHelpers.FormatTime(capturedCAP.dStartTime, Units.NANOSECONDS), -1);
+                        L4_2_Test.UpdateTestDesc("GRQ/cap data packet is observed at " + StaticHelpers.FormatTime(capturedCAP.dStartTime, Units.NANO), -1);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(L4_2_Test, capturedCAP.GlobalPktIndex, capturedCAP.dStartTime, capturedCAP.dStopTime);
                     }
                     else
@@ -106,7 +106,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
 
                     if (capturedID != null)
                     {
-                        L4_3_Test.UpdateTestDesc("GRQ/id data packet is observed at " + StaticHelpers.FormatTime(capturedID.dStartTime, Units.NANOSECONDS), -1);
+                        L4_3_Test.UpdateTestDesc("GRQ/id data packet is observed at " + StaticHelpers.FormatTime(capturedID.dStartTime, Units.NANO), -1);
                         L4_3_Test.UpdateTestResult(TestResult.Info);
                         ModuleHelperTPR.Map_TestResult_Index_Timing(L4_3_Test, capturedID.GlobalPktIndex, capturedID.dStartTime, capturedID.dStopTime);
                         qITest.AddTest(L4_3_Test,true);
@@ -115,7 +115,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Negotiation_Phas
                         QIMsg capturedresponse = ObjComm.objhelper.GetQImessageResponse(qIvalidationhelper.qIMsgs, capturedID, MsgDecodedEnum.ID);
                         if (capturedresponse != null)
                         {
-                            if (capturedresponse.msgType == MsgType.ID)
+                            if (capturedresponse.msgType == MsgType.Identification)
                             {
                                 QIMsgElement _MajorVersion = ObjComm.objhelper.GetQIdecodedElement(capturedresponse.iMsgElements, MsgDecodedEnum.id_Major);
                                 // Later UpdateTestResult calls overwrite earlier ones, so a

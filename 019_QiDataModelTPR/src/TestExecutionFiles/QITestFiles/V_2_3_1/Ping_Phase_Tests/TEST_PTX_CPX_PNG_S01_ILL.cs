@@ -61,7 +61,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
                 // reads.
                 configuration = illegalPacketConfigurationBasedOnEnum(id);
 
-                ObjComm.StartTestCase_V_1_3(2, CoilType.S1, SectionID.PingPhaseSection,
+                ObjComm.StartTestCase_V_1_3(2, CoilType.S1, SectionID.Ping_Phase,
                     false, true, configuration, false,
                     -1, true, 0,
                     false, false, -1, SpecVer:QISpecVersion.QI_WPC_v2_3);
@@ -163,11 +163,11 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
                 // the report still shows why nothing could be measured.
                 if (validSequences == null || validSequences.Count == 0)
                 {
-                    QITestResult trestart = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.trestart_after_illegal)}", MeasurementType_C3_TPR.trestart_after_illegal);
+                    QITestResult trestart = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_restart_after_illegal)}", MeasurementType_C3_TPR.t_restart_after_illegal);
                     QITestResult vrect = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.vrect_max)}", MeasurementType_C3_TPR.vrect_max);
 
                     trestart.UpdateTestResult(TestResult.FAIL);
-                    trestart.UpdateTestDesc($"No Illegal packet sequence found, unable to measure {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.trestart_after_illegal)}", -1);
+                    trestart.UpdateTestDesc($"No Illegal packet sequence found, unable to measure {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_restart_after_illegal)}", -1);
 
                     vrect.UpdateTestResult(TestResult.FAIL);
                     vrect.UpdateTestDesc($"No Illegal packet sequence found, unable to measure {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.vrect_max)}", -1);
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Ping_Phase_Tests
                 // and each vrect value needs the sequence that follows.
                 for (int i = 0; i < validSequences.Count - 1; i++)
                 {
-                    QITestResult trestart = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.trestart_after_illegal)}", MeasurementType_C3_TPR.trestart_after_illegal);
+                    QITestResult trestart = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.t_restart_after_illegal)}", MeasurementType_C3_TPR.t_restart_after_illegal);
                     QITestResult vrect = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {EnumHelper.GetEnumDescription(MeasurementType_C3_TPR.vrect_max)}", MeasurementType_C3_TPR.vrect_max);
 
                     List<QIMsg> singleSequence = validSequences[i];

@@ -49,7 +49,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Power_Transfer_P
                 // packet, which are the two status elements from AddStatusMsgs.
                 ObjComm.waitforvalidMsgs(10,ObjComm.QITimingParameters._3_MinutesDelay,ObjComm.iFWmsupdateCount,AddStatusMsgs());
                 // Only one helper is added per run, which is why validation reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.None, CoilType.Type1));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.NONE, CoilType.Type1));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return ret;
@@ -114,7 +114,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Power_Transfer_P
 
                 // Looks for the first control-error packet inside power transfer. Both the illegal
                 // packet search and its timing limits are anchored to this packet's start time.
-                QIPhaseControl qIPhase =ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.PowerTransfer, 0, 20);
+                QIPhaseControl qIPhase =ObjComm.objhelper.GetExpectedQIphase(qIvalidationhelper.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 20);
                 QIMsg temp_QIMsg_CE = null;
                 if (qIPhase != null)
                                     temp_QIMsg_CE = ObjComm.objhelper.GetExpectedPacketfromPhase(qIPhase, MsgType.MsgID_Control_Error);
@@ -331,12 +331,12 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Power_Transfer_P
             int sectionvalue = EnumHelper.GetSubTestIDFromENUM(testCase.TestCaseEnum);
 
             List<StatusMessageElement> list = new List<StatusMessageElement>() {
-                new StatusMessageElement(MsgType.MsgID_Control_Error, false, 1, MsgDecodedEnum.None)
+                new StatusMessageElement(MsgType.MsgID_Control_Error, false, 1, MsgDecodedEnum.NONE)
                 {
                                 strReceivedExpData="Tester establishes Communication with PTx.",
                                 strNotreceivedExpData="Tester yet to establish Communication with PTx, please adjust the coil!"
                 },
-                new StatusMessageElement(illegalMsgType.Value, false, 2,   MsgDecodedEnum.None)
+                new StatusMessageElement(illegalMsgType.Value, false, 2,   MsgDecodedEnum.NONE)
                 {
                                strReceivedExpData="Tester sent " + illegalpktname + " data packet.",
                               strNotreceivedExpData="Tester yet to send " + illegalpktname + " data packet, please adjust the coil!"

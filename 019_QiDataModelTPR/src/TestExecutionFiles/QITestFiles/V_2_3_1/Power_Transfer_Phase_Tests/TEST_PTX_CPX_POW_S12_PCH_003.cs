@@ -44,7 +44,7 @@ namespace QiDataModelTPR.TestExecutionFiles.QITestFiles.V_2_3_1.Power_Transfer_P
             
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.StartTestCase_V_1_3(TestcaseNo.PTX_CPX_POW_S12_PCH_003, CoilType.A11, SectionID.PowerTransferPhase, false, true, null, false, -1, true, 0, false, false, 1, SpecVer);
+                ObjComm.StartTestCase_V_1_3(TestcaseNo.PTX_CPX_POW_S12_PCH_003, CoilType.A11, SectionID.Power_Transfer_Phase, false, true, null, false, -1, true, 0, false, false, 1, SpecVer);
                 #region testcase
 
                 ObjComm.objTester.ObjTesterAPI.ObjCommonAPILib.ResistiveLoadSwitching(true);

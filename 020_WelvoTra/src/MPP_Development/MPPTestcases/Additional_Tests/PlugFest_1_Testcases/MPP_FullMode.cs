@@ -147,7 +147,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 				double bpp = 0;
 
 				/*CONFIGURATION PHASE*/
-				QIPhaseControl cfgPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping, 0, 0, MsgType.DigitalPingFull, 0);
+				QIPhaseControl cfgPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, 0, 0, MsgType.DigitalPingFull, 0);
 				// Without the 128kHz ping sequence no later phase has an index to search from, so
 				// validation stops here.
 				if (cfgPhase != null)
@@ -177,7 +177,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 
 				// Searched from cfgPhase.index, so a configuration phase that appears before the
 				// ping phase does not match.
-				QIPhaseControl ConfigurationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ConfigurationPhase, cfgPhase.index, 0, MsgType.DigitalPingExtended, 0);
+				QIPhaseControl ConfigurationPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, cfgPhase.index, 0, MsgType.DigitalPingExtended, 0);
 				if (ConfigurationPhase != null)
 				{
 					QIMsg idPkt1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(ConfigurationPhase.qIMsgs, MsgType.IdPktnDynamicConfig, MsgDecodedEnum.ID_PKT_CONFIGURATION_SKU, 1);
@@ -263,9 +263,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 						// The same 4.0 V to 20.4 V window, inclusive, is used for every input
 						// voltage check in this method.
 						if (val11 >= 4.0 && val11 <= 20.4)
-							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.F_CFG_VIN_START, StaticHelpers.FormatVolt(val11, Units.volt, 3).ToString() + pass);
+							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.F_CFG_VIN_START, StaticHelpers.FormatVolt(val11, Units.VOLTS, 3).ToString() + pass);
 						else
-							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.F_CFG_VIN_START, StaticHelpers.FormatVolt(val11, Units.volt, 3).ToString() + fail);
+							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.F_CFG_VIN_START, StaticHelpers.FormatVolt(val11, Units.VOLTS, 3).ToString() + fail);
 					}
 					else
 					{
@@ -282,9 +282,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 						// starts.
 						double val12 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, cfgPhaseEnd.dStartTime + 0.002, 0.002);
 						if (val12 >= 4.0 && val12 <= 20.4)
-							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VIN_STOP, StaticHelpers.FormatVolt(val12, Units.volt, 3).ToString() + pass);
+							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VIN_STOP, StaticHelpers.FormatVolt(val12, Units.VOLTS, 3).ToString() + pass);
 						else
-							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VIN_STOP, StaticHelpers.FormatVolt(val12, Units.volt, 3).ToString() + fail);
+							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.CFG_VIN_STOP, StaticHelpers.FormatVolt(val12, Units.VOLTS, 3).ToString() + fail);
 					}
 					else
 					{
@@ -326,7 +326,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 
 				/*NEGOTIATE PHASE*/
 
-				QIPhaseControl NegotiatePhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiate, 0, 0, MsgType.GetRequest, 0);
+				QIPhaseControl NegotiatePhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, 0, 0, MsgType.Get_Request, 0);
 
 				if (NegotiatePhase != null)
 				{
@@ -431,7 +431,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 					return false;
 				}
 
-				QIPhaseControl PTphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.Transfer, 0);
+				QIPhaseControl PTphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.Transfer, 0);
 				QIMsg eptReping = null;
 
 				if (PTphase != null)
@@ -455,7 +455,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 
 				// The 360kHz digital ping is searched from the first power transfer phase's index,
 				// so it must follow the end power transfer.
-				QIPhaseControl digitalPingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping, PTphase.index, 0, MsgType.DigitalPingFull, 0);
+				QIPhaseControl digitalPingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, PTphase.index, 0, MsgType.DigitalPingFull, 0);
 
 				if (digitalPingPhase != null)
 				{
@@ -470,9 +470,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 					{
 						double val4 = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, msg321.dStartTime, 0.01);
 						if (val4 >= 4.0 && val4 <= 20.4)
-							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.REPING_VIN, StaticHelpers.FormatVolt(val4, Units.volt, 3).ToString() + pass);
+							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.REPING_VIN, StaticHelpers.FormatVolt(val4, Units.VOLTS, 3).ToString() + pass);
 						else
-							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.REPING_VIN, StaticHelpers.FormatVolt(val4, Units.volt, 3).ToString() + fail);
+							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.REPING_VIN, StaticHelpers.FormatVolt(val4, Units.VOLTS, 3).ToString() + fail);
 					}
 				}
 				else
@@ -485,7 +485,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 
 				// Each later phase is chained from the one before it: ID/configuration from
 				// digitalPingPhase, negotiation from IDCFGPhase, power transfer from negPhaseB.
-				QIPhaseControl IDCFGPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ConfigurationPhase, digitalPingPhase.index, 0, MsgType.IdPktnDynamicConfig, 0);
+				QIPhaseControl IDCFGPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, digitalPingPhase.index, 0, MsgType.IdPktnDynamicConfig, 0);
 				if (IDCFGPhase != null)
 				{
 					QIMsg eidPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDCFGPhase.qIMsgs, MsgType.DigitalPingExtended, MsgDecodedEnum.NEGO_VIN, -1);
@@ -493,9 +493,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 					{
 						double neg_vin_rp = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, eidPkt.dStartTime, 0.01);
 						if (neg_vin_rp >= 4.0 && neg_vin_rp <= 20.4)
-							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.NEGO_VIN, StaticHelpers.FormatVolt(neg_vin_rp, Units.volt, 3).ToString() + pass);
+							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.NEGO_VIN, StaticHelpers.FormatVolt(neg_vin_rp, Units.VOLTS, 3).ToString() + pass);
 						else
-							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.NEGO_VIN, StaticHelpers.FormatVolt(neg_vin_rp, Units.volt, 3).ToString() + fail);
+							QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.NEGO_VIN, StaticHelpers.FormatVolt(neg_vin_rp, Units.VOLTS, 3).ToString() + fail);
 
 						QIMsg eidPktRes = ObjComm.obj_MPPhelper.GetQImessageResponse(IDCFGPhase.qIMsgs, eidPkt, MsgDecodedEnum.QI_ACK_NAK, MsgDecodedEnum.QI_ACK_NAK);
 						if (eidPktRes != null)
@@ -575,7 +575,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 
 				/*check for ExCA and SRQ responses in the neg phase*/
 
-				QIPhaseControl negPhaseB = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiate, IDCFGPhase.index, 0, default(MsgType), 0);
+				QIPhaseControl negPhaseB = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, IDCFGPhase.index, 0, default(MsgType), 0);
 				if (negPhaseB != null)
 				{
 					QIMsg XCAP = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negPhaseB.qIMsgs, MsgType.ReadRequest, MsgDecodedEnum.XCAP_PARAM_ID, -1);
@@ -602,7 +602,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 						testobj.UpdateTestDesc("XCAP in 360kHz sequence was not found, Verify setup and Rerun.", -1);
 					}
 
-					QIMsg rRQ_GetRequest = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negPhaseB.qIMsgs, MsgType.GetRequest, MsgDecodedEnum.GRQ_PARAM_ID, 3);
+					QIMsg rRQ_GetRequest = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negPhaseB.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.GRQ_PARAM_ID, 3);
 					if (rRQ_GetRequest != null)
 					{
 
@@ -656,7 +656,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 						testobj.UpdateTestDesc("PLAPX packet at 360kHz Neg phase sequence was not found, Verify setup and Rerun.", -1);
 					}
 
-					QIMsg rRQ_GetRequestPPLPMaxPNegPwr = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negPhaseB.qIMsgs, MsgType.GetRequest, MsgDecodedEnum.GRQ_PARAM_ID, 4);
+					QIMsg rRQ_GetRequestPPLPMaxPNegPwr = ObjComm.obj_MPPhelper.GetExpectedQIMessage(negPhaseB.qIMsgs, MsgType.Get_Request, MsgDecodedEnum.GRQ_PARAM_ID, 4);
 					if (rRQ_GetRequestPPLPMaxPNegPwr != null)
 					{
 						QIMsg respMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(negPhaseB.qIMsgs, rRQ_GetRequestPPLPMaxPNegPwr, MsgDecodedEnum.QI_ACK_NAK, MsgDecodedEnum.QI_ACK_NAK);
@@ -786,7 +786,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Additional_Tests.PlugFest_1_Test
 				}
 
 				/*PT phase contd.. for XCE PLAX packets at 360kHz*/
-				QIPhaseControl PTphaseB = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, negPhaseB.index, 0, default(MsgType), 0);
+				QIPhaseControl PTphaseB = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, negPhaseB.index, 0, default(MsgType), 0);
 				if (PTphaseB != null)
 				{
 					QIMsg PT_XCEResp = ObjComm.obj_MPPhelper.GetExpectedQIMessage(PTphaseB.qIMsgs, MsgType.Proprietary, MsgDecodedEnum.QI_XCE_MSG_ID, -1);

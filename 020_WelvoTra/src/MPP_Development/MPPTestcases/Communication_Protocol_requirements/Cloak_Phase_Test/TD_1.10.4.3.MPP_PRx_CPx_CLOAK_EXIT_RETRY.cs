@@ -192,7 +192,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             String strDesc = "";
             // Either a control error or a signal strength packet counts as proof of the power
             // transfer phase. Only the first one after the cursor is used.
-            QIMsg entered_pt_phase_msg = QiPktData.qIMsgs.Find(x => (x.iMsgInd > START_INDEX) && x.iMsgInd <= STOP_INDEX && ((MsgType)x.msgType == MsgType.ControlError || (MsgType)x.msgType == MsgType.PowerTransmitterSignalStrength));
+            QIMsg entered_pt_phase_msg = QiPktData.qIMsgs.Find(x => (x.iMsgInd > START_INDEX) && x.iMsgInd <= STOP_INDEX && ((MsgType)x.msgType == MsgType.Control_Error || (MsgType)x.msgType == MsgType.PowerTransmitterSignalStrength));
             if (entered_pt_phase_msg != null)
             {
                 b_PRx_entered_PT_Phase = true;

@@ -143,7 +143,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         {
 
                             itest4.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, Tx_cloak_start_message, "PTx sent FSK Cloak at " + Tx_cloak_start_message.dStartTime.FormatTime(Units.Seconds));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, Tx_cloak_start_message, "PTx sent FSK Cloak at " + Tx_cloak_start_message.dStartTime.FormatTime(Units.SECONDS));
 
                             // Waits up to 0.6 s for the receiver's cloak reply. The result is
                             // still checked for type and sender, because the helper may return
@@ -162,7 +162,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                 // inconclusive result, or when the cursor stops advancing.
                                 while (i < STOP_INDEX)
                                 {
-                                    itest2.UpdateTestDesc("[FAIL] PRx failed to send Cloak: PTx initiated for " + i.GetOrdinal() + " FSK Cloak at " + Tx_cloak_start_message.dStartTime.FormatTime(Units.Seconds), -1);
+                                    itest2.UpdateTestDesc("[FAIL] PRx failed to send Cloak: PTx initiated for " + i.GetOrdinal() + " FSK Cloak at " + Tx_cloak_start_message.dStartTime.FormatTime(Units.SECONDS), -1);
                                     int startMsgIndex = START_INDEX;
                                     (AssertionStatus, index) = ObjComm.obj_MPPhelper.VerifyPTxInitiatesCloakPhase(QiPktData: QiPktData, itest1: itest2, StInd: START_INDEX, SpInd: STOP_INDEX);
                                     START_INDEX = index;
@@ -222,7 +222,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     AskReasonTest.UpdateTestResult(TestResult.FAIL);                    
                     AskReasonTest.UpdateTestDesc("PRx failed to send Cloak: PTx initiated", -1);
                 }
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AskReasonTest, ASKCloak, $"PRx responded with ASK Cloak at " + ASKCloak.dStartTime.FormatTime(Units.Seconds));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AskReasonTest, ASKCloak, $"PRx responded with ASK Cloak at " + ASKCloak.dStartTime.FormatTime(Units.SECONDS));
                 VerifyTptxcloak(TptxCloaktest, FSKCloak, ASKCloak);
 
             }
@@ -244,7 +244,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 else
                     itest5.UpdateTestResult(TestResult.FAIL);
 
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, FSKCloak.GlobalPktIndex, FSKCloak.dStopTime, ASKCloak.dStartTime, "Expected Limit: [<= 500ms] \n Measured Tptxcloak is " + Tptxcloak.FormatTime(Units.Milliseconds));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, FSKCloak.GlobalPktIndex, FSKCloak.dStopTime, ASKCloak.dStartTime, "Expected Limit: [<= 500ms] \n Measured Tptxcloak is " + Tptxcloak.FormatTime(Units.MILLI));
             }
             catch (Exception ex)
             { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> " + MethodBase.GetCurrentMethod().Name + ex); }

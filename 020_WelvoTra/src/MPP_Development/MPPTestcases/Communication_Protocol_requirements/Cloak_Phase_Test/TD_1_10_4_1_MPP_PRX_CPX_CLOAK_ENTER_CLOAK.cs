@@ -106,7 +106,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {(int)MPP_Cloak_Reason_EDS.GENERIC,  supportedReasons.Contains(ESDFComboBoxEntries.Generic.GetEnumDescription()) },
                 {(int)MPP_Cloak_Reason_EDS.THERMALLY_CONSTRAINED, supportedReasons.Contains(ESDFComboBoxEntries.ThermallyConstrained.GetEnumDescription()) },
                 {(int)MPP_Cloak_Reason_EDS.INSUFFICIENT_POWER, supportedReasons.Contains(ESDFComboBoxEntries.InsufficientPower.GetEnumDescription()) },
-                {(int)MPP_Cloak_Reason_EDS.COEX_MITIGATION, supportedReasons.Contains(ESDFComboBoxEntries.COEXMITIGATION.GetEnumDescription())},
+                {(int)MPP_Cloak_Reason_EDS.COEX_MITIGATION, supportedReasons.Contains(ESDFComboBoxEntries.CoexMitigation.GetEnumDescription())},
                 {(int)MPP_Cloak_Reason_EDS.END_OF_CHARGE, supportedReasons.Contains(ESDFComboBoxEntries.EndOfCharge.GetEnumDescription())}
             };
         }
@@ -129,7 +129,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                 CoilType coilType = CoilType.COILTYPE_BASE_MCOIL;
 
-                ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.CLOAK_PHASE, false, (int)ePingConfigIndex.MPP_ASK_PING);
+                ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Cloak_Phase, false, (int)ePingConfigIndex.MPP_ASK_PING);
 
                 ObjComm.waitforvalidMsgs(10, timeIns, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>()));
 

@@ -95,7 +95,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                 CoilType coilType = CoilType.COILTYPE_BASE_MCOIL;
 
-                ObjComm.startTestCase_MPP(2, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.CLOAK_PHASE, false, (int)ePingConfigIndex.MPP_ASK_PING);
+                ObjComm.startTestCase_MPP(2, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Cloak_Phase, false, (int)ePingConfigIndex.MPP_ASK_PING);
 
                 ObjComm.waitforvalidMsgs(10, timeIns, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>()));
 
@@ -295,7 +295,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         public void verify_cloak_exit(QIvalidationhelper QiPktData)
         {
             //REPORT
-            var rep_id = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.REPORT,
+            var rep_id = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Report,
                  MsgDecodedEnum.PRx_MANF_CODE, (double)REPORT_Manf_Code.QUALCOMM, out QIMsgElement qIMsgElement, START_INDEX, STOP_INDEX);
 
             if (rep_id != null)
@@ -315,7 +315,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     itest2.UpdateTestDesc(String.Format("ACK: {0}s", ackmsg.dStartTime), -1);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ackmsg);
 
-                    var get_id = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.GET,
+                    var get_id = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Get_Request,
                 MPPPTXDecodeTit.MPP_PTX_MANFCODE, (double)GET_PRX_MANF_CODE.PTX_MANUFACTURER_CODE, out qIMsgElement, START_INDEX, STOP_INDEX, false);
 
                     if (get_id != null)

@@ -70,7 +70,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             CoilType coiltype = CoilType.PTx;
             // 5 selects this case's scenario in the tester's cloak phase. The sibling retry case
             // passes 6 here.
-            ObjComm.startTestCase_MPP(5, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Cloak);
+            ObjComm.startTestCase_MPP(5, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Cloak_Phase);
             ObjComm.waitforvalidMsgs(10, TestCaseWaitTimeInSec, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
             // Only one helper is ever added per run, and ValidateTest reads only the element at
             // index 0.
@@ -135,7 +135,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                 // Either an XCE or a dynamic (PLA) packet counts as evidence of power transfer.
                 // XCE is preferred when both exist, and its index becomes the new search start.
-                QIMsg Msg_XCE = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Xid, StInd, SpInd, false, MsgCategory.FWM);
+                QIMsg Msg_XCE = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Extended_Identification, StInd, SpInd, false, MsgCategory.FWM);
                 QIMsg QiMsg_PLA = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.DynamicMessage, StInd, SpInd, false, MsgCategory.FWM);
                 {
                     if (Msg_XCE != null || QiMsg_PLA != null)
@@ -170,7 +170,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                             // confirms the return to power transfer. It starts
                                             // from the XID response index, so the packets seen
                                             // before cloak cannot satisfy it.
-                                            QIMsg Msg_XCE1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Xid, StInd, SpInd, false, MsgCategory.FWM);
+                                            QIMsg Msg_XCE1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Extended_Identification, StInd, SpInd, false, MsgCategory.FWM);
                                             QIMsg QiMsg_PLA1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.DynamicMessage, StInd, SpInd, false, MsgCategory.FWM);
                                             if (Msg_XCE1 != null || QiMsg_PLA1 != null)
                                             {
@@ -273,7 +273,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 StInd = Msg_Report.iMsgInd;
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, Msg_Report, "Received Report[PRx, ID] at " + StaticHelpers.FormatTime(Msg_Report.dStartTime));
-                QIMsg cr2 = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, Msg_Report, null, null, MsgType.Ack, true);
+                QIMsg cr2 = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, Msg_Report, null, null, MsgType.ACK, true);
                 if (cr2 != null)
                 {
                     functionReturnValue = true;

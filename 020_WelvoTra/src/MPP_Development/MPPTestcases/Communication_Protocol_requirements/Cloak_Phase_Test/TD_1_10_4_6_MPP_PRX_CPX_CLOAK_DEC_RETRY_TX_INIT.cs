@@ -60,7 +60,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             int TestCaseWaitTimeInSec = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
             CoilType coiltype = CoilType.PTx;
             // 6 selects the retry scenario. The sibling exit case passes 5 here.
-            ObjComm.startTestCase_MPP(6, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Cloak);
+            ObjComm.startTestCase_MPP(6, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Cloak_Phase);
             ObjComm.waitforvalidMsgs(10, TestCaseWaitTimeInSec, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NegativeTestCase, coiltype));
             ObjComm.Stop_Service(testCase.TestId);
@@ -112,7 +112,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                 // Unlike the exit case, only an XCE packet counts as entry to power transfer here.
                 // A PLA packet alone fails the check, and the result goes on itest2 as Fail.
-                QIMsg Msg_XCE = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Xid, StInd, SpInd, false, MsgCategory.FWM);
+                QIMsg Msg_XCE = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Extended_Identification, StInd, SpInd, false, MsgCategory.FWM);
                 {
                     if (Msg_XCE != null)
                     {
@@ -192,9 +192,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 //found ASK cloak
                 StInd = Msg_ASKCloak.iMsgInd;
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, Msg_ASKCloak, "Recieved ASK Cloak at " + StaticHelpers.FormatTime(Msg_ASKCloak.dStartTime));
-                // MsgType.None is used as the response type, so any reply to the request counts as
+                // MsgType.NONE is used as the response type, so any reply to the request counts as
                 // a response.
-                QIMsg TPTCloak2Resp = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, Msg_ASKCloak, null, null, MsgType.None, false);
+                QIMsg TPTCloak2Resp = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, Msg_ASKCloak, null, null, MsgType.NONE, false);
                 if (TPTCloak2Resp == null)
                 {
                     // Moves one message past the first request so that the next search cannot
@@ -208,7 +208,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     {
                         StInd = Msg_ASKCloak2.iMsgInd;
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, Msg_ASKCloak2, "Received another ASK Cloak(Retry) at " + StaticHelpers.FormatTime(Msg_ASKCloak2.dStartTime));
-                        QIMsg PTx2Cloak2Resp = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, Msg_ASKCloak2, null, null, MsgType.None, false);
+                        QIMsg PTx2Cloak2Resp = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, Msg_ASKCloak2, null, null, MsgType.NONE, false);
                         if (PTx2Cloak2Resp == null)
                         {
                             functionReturnValue = true;

@@ -58,7 +58,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         {
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             _qivalidation = new List<QIvalidationhelper>();
-            IS_DETECT_PING_SUPPORTED = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.CLOAK_PHASE);
+            IS_DETECT_PING_SUPPORTED = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.CloakSupport);
             AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<int>(ESDFElement.ESDF_RETRY_VLAUES, out retryValue);
         }
         public bool ExecuteTestcase() 
@@ -477,13 +477,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // The first non-unknown TX2RX packet after StInd is taken as the PRx reply. Any type
             // other than ChargeStatus fails the step.
             QIMsg qIMsgElement = QiPktData.qIMsgs.Find(x => x.iMsgInd > StInd && 
-                    x.iMsgInd < SpInd && x.msgType  != MsgType.UnknownMsg && x.msgCategory== MsgCategory.TX2RX);
+                    x.iMsgInd < SpInd && x.msgType  != MsgType.Unknown && x.msgCategory== MsgCategory.TX2RX);
 
             if (qIMsgElement != null)
             {
                 
                 string msgsatus = "";
-                if (qIMsgElement.msgType == MsgType.ChargeStatus)
+                if (qIMsgElement.msgType == MsgType.Charge_Status)
                 {
                     itest1.UpdateTestResult(TestResult.TD_Valid_Passed);
                 }

@@ -311,7 +311,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             try
             {
                 //Verify PTx ACK/NAK/ATN for cloak received
-                var res5 = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, Report, MsgDecodedEnum.RESERVED,MsgDecodedEnum.RESERVED);
+                var res5 = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, Report, MsgDecodedEnum.Reserved,MsgDecodedEnum.Reserved);
                 if (res5?.msgType == responseType)
                 {
                     StInd = res5.iMsgInd;
@@ -440,7 +440,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                     foreach (var item in lstAskMsgAfterTimeout)
                     {
-                        var sendCloakPktResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, item, MsgDecodedEnum.RESERVED, MsgDecodedEnum.RESERVED, -1);
+                        var sendCloakPktResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, item, MsgDecodedEnum.Reserved, MsgDecodedEnum.Reserved, -1);
                         // A missing response gives null here, and null also counts as "not ACK".
                         if (sendCloakPktResponse?.msgType != MsgType.CTRL_ACK_0xAA)
                         {

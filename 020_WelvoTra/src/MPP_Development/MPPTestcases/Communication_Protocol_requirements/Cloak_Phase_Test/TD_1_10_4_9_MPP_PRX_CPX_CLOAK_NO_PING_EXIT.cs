@@ -49,7 +49,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             #endregion
             #region Execution of sub tests
             CoilType cointype = (CoilType)FWAppObj.AFCoilCurrentType;
-            ObjComm.startTestCase_MPP((int)MPP_TestCase_Phase_TPT.cloak, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.cloak, false, 0);
+            ObjComm.startTestCase_MPP((int)MPP_TestCase_Phase_TPT.Cloak_Phase, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Cloak_Phase, false, 0);
             // The wait is scaled by the number of selected test cases, so the timeout grows with
             // noOfTestCaseSel.
             ObjComm.waitforvalidMsgs((int)MPP_TestCase_Phase_TPT.LOAD_CHANGE, Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel, ObjComm.iFWmsupdateCount);
@@ -249,13 +249,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         // Inconclusive.
                         if (PTXPingRes == null || (PTXPingRes != null && PTXPingRes.msgType != MsgType.ACK))
                         {
-                            script += "[INC] PTx Failed to Respond with ACK at " + (PRxPing.dStartTime).FormatTime(Units.msec) + " \n";
+                            script += "[INC] PTx Failed to Respond with ACK at " + (PRxPing.dStartTime).FormatTime(Units.MILLI) + " \n";
                         }
                     }
                     else
                     {
                         itest5.UpdateTestResult(TestResult.Inconlusive);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, CloakPing[i], $"[INC] PRx failed to send ASK Cloak for cloak ping at {(CloakPing[i].dStartTime).FormatTime(Units.msec)}");
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, CloakPing[i], $"[INC] PRx failed to send ASK Cloak for cloak ping at {(CloakPing[i].dStartTime).FormatTime(Units.MILLI)}");
                     }                   
                  
                 }

@@ -260,7 +260,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         // The resent payload is searched in qIMsgs, not allmgs, and must lie
                         // strictly between StInd and SpInd with stream number 1; a stream-number
                         // element that is missing yields null and so never matches.
-                        var ADCPrxReSendPayloadMsg =QiPktData.qIMsgs.Find(x => x.iMsgInd > StInd && x.iMsgInd < SpInd && Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType) && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.StreamNumber)?.DecodedVal == 1);
+                        var ADCPrxReSendPayloadMsg =QiPktData.qIMsgs.Find(x => x.iMsgInd > StInd && x.iMsgInd < SpInd && Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType) && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Stream_Number)?.DecodedVal == 1);
                         if (ADCPrxReSendPayloadMsg != null)
                         {
                             itest3.UpdateTestResult(TestResult.PASS);

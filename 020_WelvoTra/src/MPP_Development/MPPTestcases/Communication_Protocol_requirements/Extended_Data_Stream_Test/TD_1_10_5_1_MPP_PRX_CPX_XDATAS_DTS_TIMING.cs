@@ -164,7 +164,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                 //[2] Verify PRx responded with DSR/POLL for PTx ATN
                 ObjComm.obj_MPPhelper.ValiadateATNWithDSRPOLL(QiPktData, itest1, start, stop,
-                    new List<MsgType>() { MsgType.XCEPacketType });
+                    new List<MsgType>() { MsgType.Extended_Control_Error });
                 // Runs with the start left after the ATN check, so only stream packets seen after
                 // negotiation are timed.
                 verify_stream_window(QiPktData, itest2, start, stop);
@@ -313,9 +313,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     testobj.UpdateTestResult(TestResult.FAIL);
                     }
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, nextPkt);
-                string desc = passMsg + $"Measured Tdts is {StaticHelpers.FormatTime(tdts, Units.ms)} " +
-                        $"from {currentPkt.msgType} {(StaticHelpers.FormatTime(currentPkt.dStartTime, Units.ms))} to {nextPkt.msgType} " +
-                        $"{StaticHelpers.FormatTime(nextPkt.dStartTime, Units.ms)}, Limit: tdts ≤ 5000ms ";
+                string desc = passMsg + $"Measured Tdts is {StaticHelpers.FormatTime(tdts, Units.MILLI)} " +
+                        $"from {currentPkt.msgType} {(StaticHelpers.FormatTime(currentPkt.dStartTime, Units.MILLI))} to {nextPkt.msgType} " +
+                        $"{StaticHelpers.FormatTime(nextPkt.dStartTime, Units.MILLI)}, Limit: tdts ≤ 5000ms ";
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, desc);
 
                 }

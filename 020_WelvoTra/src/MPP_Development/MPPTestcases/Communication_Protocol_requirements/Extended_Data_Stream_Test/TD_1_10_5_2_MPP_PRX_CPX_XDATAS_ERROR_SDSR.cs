@@ -172,7 +172,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     ObjComm.obj_MPPhelper.ValidateEDS(itest1, QiPktData, ref start, stop);
 
                     //[2] if System is in power transfer phase, ATN should be sent by PTx
-                    QIMsg XCE_msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.XCEPacketType, start, stop);
+                    QIMsg XCE_msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Extended_Control_Error, start, stop);
                     if (XCE_msg != null)
                         {
                         itest1.UpdateTestDesc("System enterted power transfer phase", -1);
@@ -234,7 +234,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                 StInd = QiMsgPkt.iMsgInd;
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, QiMsgPkt, "PTx sent ATN at "
-                      + StaticHelpers.FormatTime(QiMsgPkt.dStartTime, Units.us));
+                      + StaticHelpers.FormatTime(QiMsgPkt.dStartTime, Units.MICRO));
 
                 bool chk = VerifyPRxSendsDSPPoll(QiPktData, itest2, ref StInd, SpInd, "sends");
                 if (chk)
@@ -269,7 +269,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
 
                     itest3.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCOpenCommadMsg, $"PTx sends {"S-ADC open [Request=4]"} at {StaticHelpers.FormatTime(SADCOpenCommadMsg.dStartTime, Units.us)}");
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCOpenCommadMsg, $"PTx sends {"S-ADC open [Request=4]"} at {StaticHelpers.FormatTime(SADCOpenCommadMsg.dStartTime, Units.MICRO)}");
 
 
                     //PTX send close packet
@@ -321,14 +321,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             bool flag = false;
             // Expects the receiver's S-DSR ACK strictly inside the window from the open command up
             // to the first S-ADT or the stop index.
-            QIMsg SDSRpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.DSRPacketType, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, StInd, StopIndexForADCOpenRes, false, MsgCategory.PRU_to_PTU);
+            QIMsg SDSRpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Data_Stream_Response, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, StInd, StopIndexForADCOpenRes, false, MsgCategory.PRU_to_PTU);
             if (SDSRpkt != null)
                 {
 
                 flag = true;
                 StInd = SDSRpkt.iMsgInd;
                 itest3.UpdateTestResult(TestResult.PASS);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRpkt, $"PRx sends S-DSR Ack [Type=0] at {StaticHelpers.FormatTime(SDSRpkt.dStartTime, Units.us)}");
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRpkt, $"PRx sends S-DSR Ack [Type=0] at {StaticHelpers.FormatTime(SDSRpkt.dStartTime, Units.MICRO)}");
 
                 }
             else
@@ -356,7 +356,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 StInd = FirstSADTPkt.iMsgInd;
 
 
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, FirstSADTPkt, $"PTx sends S-ADT at {StaticHelpers.FormatTime(FirstSADTPkt.dStartTime, Units.us)}");
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, FirstSADTPkt, $"PTx sends S-ADT at {StaticHelpers.FormatTime(FirstSADTPkt.dStartTime, Units.MICRO)}");
 
                 // The next S-ADT is searched from the first one's index onward, so it bounds the
                 // window for the ACK and the resend.
@@ -368,14 +368,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (SADTResPkt != null)
                     SpInd = SADTResPkt.iMsgInd;
 
-                QIMsg SDSRpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.DSRPacketType
+                QIMsg SDSRpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Data_Stream_Response
                     , Constants_MPP_TPT.SDSRAuthACKExpMsgEle, StInd, SpInd, false, MsgCategory.PRU_to_PTU);
 
                 if (SDSRpkt != null)
                     {
                     StInd = SDSRpkt.iMsgInd;
                     itest3.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRpkt, $"PRx sends S-DSR Ack [Type=0] at {StaticHelpers.FormatTime(SDSRpkt.dStartTime, Units.us)}");
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRpkt, $"PRx sends S-DSR Ack [Type=0] at {StaticHelpers.FormatTime(SDSRpkt.dStartTime, Units.MICRO)}");
 
                     // The resend result goes to itest4, while the ACK result stays on itest3.
                     VerifyPRxSendsDSPPoll(QiPktData, itest4, ref StInd, SpInd, "resends");
@@ -411,7 +411,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 flag = true;
                 itest3.UpdateTestResult(TestResult.PASS);
                 StInd = DSPPollMsg.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, DSPPollMsg, $"PRx {desc} DSR/Poll at {StaticHelpers.FormatTime(DSPPollMsg.dStartTime, Units.us)}");
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, DSPPollMsg, $"PRx {desc} DSR/Poll at {StaticHelpers.FormatTime(DSPPollMsg.dStartTime, Units.MICRO)}");
                 }
             else
                 {

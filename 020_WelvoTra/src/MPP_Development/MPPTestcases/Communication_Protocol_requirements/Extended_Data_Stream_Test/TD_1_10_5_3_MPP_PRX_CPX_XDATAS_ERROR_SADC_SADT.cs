@@ -111,7 +111,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (!retBoolRes)
                     return res;
 
-                QIMsg retmsg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.XID, MsgDecodedEnum.XID_DIGITALPING, 0, itest1, stInd, spInd, out bool RetVal);
+                QIMsg retmsg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.Extended_Identification, MsgDecodedEnum.XID_DIGITALPING, 0, itest1, stInd, spInd, out bool RetVal);
                 if (RetVal)
                 {
                     // Each found message moves stInd forward, so every later search starts after
@@ -141,7 +141,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         {
                             stInd = sadcRetVal.iMsgInd;
                             itest2.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, sadcRetVal, "Recived PRx S-ADC at " + StaticHelpers.FormatTime(sadcRetVal.dStartTime, Units.Sec));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, sadcRetVal, "Recived PRx S-ADC at " + StaticHelpers.FormatTime(sadcRetVal.dStartTime, Units.SECONDS));
 
                             // The reply is matched to this specific S-ADC against the expected
                             // elements for the current variant.
@@ -150,7 +150,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             {
                                 stInd = retVaSADC.iMsgInd;
                                 itest2.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, retVaSADC, currPassDescMsg + " at " + StaticHelpers.FormatTime(retVaSADC.dStartTime, Units.Sec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, retVaSADC, currPassDescMsg + " at " + StaticHelpers.FormatTime(retVaSADC.dStartTime, Units.SECONDS));
 
                                 // The error and busy variants expect the PRx to send S-ADC open
                                 // again. The S-ADT variant expects an ACK to S-ADC, then a NAK to
@@ -257,13 +257,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 StInd = retRetryVal.iMsgInd;
                 itest3.UpdateTestResult(TestResult.PASS);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retRetryVal, "Recived PRx retry S-ADC at " + StaticHelpers.FormatTime(retRetryVal.dStartTime, Units.Sec));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retRetryVal, "Recived PRx retry S-ADC at " + StaticHelpers.FormatTime(retRetryVal.dStartTime, Units.SECONDS));
 
                 QIMsg retRetryRes = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, retRetryVal, Constants_MPP_TPT.SADCAuthOpenExpMsgEle, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, default(MsgType), true);
                 if (retRetryRes != null)
                 {
                     itest3.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retRetryRes, "PTx responds S-DSR ack at " + StaticHelpers.FormatTime(retRetryRes.dStartTime, Units.Sec));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retRetryRes, "PTx responds S-DSR ack at " + StaticHelpers.FormatTime(retRetryRes.dStartTime, Units.SECONDS));
                 }
                 else
                 {
@@ -303,12 +303,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                     // The NAK is looked up in qIMsgs as an FSK reply, not in allmgs where the
                     // S-DSR replies are searched.
-                    QIMsg retNack = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, packet, MsgDecodedEnum.XID_DIGITALPING, MsgDecodedEnum.XID_DIGITALPING, -1, MsgType.FSK);
+                    QIMsg retNack = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, packet, MsgDecodedEnum.XID_DIGITALPING, MsgDecodedEnum.XID_DIGITALPING, -1, MsgType.Renegotiate);
                     if (retNack != null)
                     {
                         isNakReceived = true;
                         itest2.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, packet, "Received S-ADT packet with FSK NAK ressponse at " + StaticHelpers.FormatTime(packet.dStartTime, Units.Sec));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, packet, "Received S-ADT packet with FSK NAK ressponse at " + StaticHelpers.FormatTime(packet.dStartTime, Units.SECONDS));
                         // retry after ADT nak send - retry is also a first packet ?
                         if (sadtCnt + 1 < sadtFirstPackets.Count)
                         {
@@ -343,12 +343,12 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (isRetry)
             {
                 itest3.UpdateTestResult(TestResult.PASS);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, nextQIMsg, "Received PRX S-ADT retry packet at " + StaticHelpers.FormatTime(nextQIMsg.dStartTime, Units.Sec));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, nextQIMsg, "Received PRX S-ADT retry packet at " + StaticHelpers.FormatTime(nextQIMsg.dStartTime, Units.SECONDS));
                 QIMsg retSDSRack = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, nextQIMsg, Constants_MPP_TPT.SDSRAuthUnexpectedExpMsgEle, null, default(MsgType), true);
                 if (retSDSRack != null)
                 {
                     itest3.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retSDSRack, "Received PTx S-DSR:ACK response for PRx retry SADT at " + StaticHelpers.FormatTime(retSDSRack.dStartTime, Units.Sec));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retSDSRack, "Received PTx S-DSR:ACK response for PRx retry SADT at " + StaticHelpers.FormatTime(retSDSRack.dStartTime, Units.SECONDS));
                 }
                 else
                 {

@@ -149,7 +149,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         MsgDecodedEnum.STP_Auth_ID, -1, MsgType.Invalid);
                     if (DSR != null)
                     {
-                        if ((DSR.msgType == MsgType.DSR) && (ObjComm.obj_MPPhelper.GetQIdecodedElement(DSR.iMsgElements, MsgDecodedEnum.ATN_Mod_ID_DF).DecodedVal == response_decode_value))
+                        if ((DSR.msgType == MsgType.Data_Stream_Response) && (ObjComm.obj_MPPhelper.GetQIdecodedElement(DSR.iMsgElements, MsgDecodedEnum.ATN_Mod_ID_DF).DecodedVal == response_decode_value))
                         {
                             itest1.UpdateTestDesc(string.Format("{0} {1} for packet received at {2}s, found at {3}s", response_string, DSR.msgType.ToString(), msg.dStartTime, DSR.dStartTime));
                         }
@@ -165,7 +165,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         // value is accepted only if no SADT and no StartXmit occur between the
                         // message and that DSR. Any stream traffic in between means the DSR does
                         // not answer this packet.
-                        QIMsg sdsr_ack = QiPktData.qIMsgs.Find(x => ((x.iMsgInd > msg.iMsgInd) && (x.msgType == MsgType.DSR) && (ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.ATN_Mod_ID_DF).DecodedVal == response_decode_value)));
+                        QIMsg sdsr_ack = QiPktData.qIMsgs.Find(x => ((x.iMsgInd > msg.iMsgInd) && (x.msgType == MsgType.Data_Stream_Response) && (ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.ATN_Mod_ID_DF).DecodedVal == response_decode_value)));
                         if (sdsr_ack != null)
                         {
                             List<QIMsg> sadt = ObjComm.obj_MPPhelper.get_sadt(QiPktData, msg.iMsgInd, sdsr_ack.iMsgInd, -1, true);
@@ -402,7 +402,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     // other message between them, for example a repeated SADT, makes this sequence
                     // fail even if a matching DSR follows later.
                     QIMsg sdsr_response = eds_msgs[eds_msgs.IndexOf(msg_start) + 1]; /*next messsage after SADC/CLOSE */
-                    if ((sdsr_response.msgType == MsgType.DSR) && (ObjComm.obj_MPPhelper.GetQIdecodedElement(sdsr_response.iMsgElements, MsgDecodedEnum.ATN_Mod_ID_DF).DecodedVal == response_value))
+                    if ((sdsr_response.msgType == MsgType.Data_Stream_Response) && (ObjComm.obj_MPPhelper.GetQIdecodedElement(sdsr_response.iMsgElements, MsgDecodedEnum.ATN_Mod_ID_DF).DecodedVal == response_value))
                     {
                         verified_response = true;
                         itest1.UpdateTestDesc(string.Format("SDSR/{0} response for packet received at {1}s, found at {2}s", response_string, msg_start.dStartTime, sdsr_response.dStartTime));

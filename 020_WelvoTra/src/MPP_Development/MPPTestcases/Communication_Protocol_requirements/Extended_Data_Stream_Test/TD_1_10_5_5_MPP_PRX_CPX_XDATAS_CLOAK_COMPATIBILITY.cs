@@ -78,7 +78,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         {
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             _qivalidation = new List<QIvalidationhelper>();
-            IS_AUTH_SUPPORTED = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.AUTH);
+            IS_AUTH_SUPPORTED = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.AuthSupport);
         }
 
         public bool ExecuteTestcase()
@@ -295,7 +295,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             try
             {
                 QIMsgElement qFODDecodedItems = null;
-                var prx_ed_packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SRQ, MsgDecodedEnum.EXTENDED_DYN_SUPPORT, 2, out qFODDecodedItems, startind: START_INDEX, endind: STOP_INDEX, newmsg: false,msgcategory:MsgCategory.RECEIVED);
+                var prx_ed_packet = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Specific_Request, MsgDecodedEnum.EXTENDED_DYN_SUPPORT, 2, out qFODDecodedItems, startind: START_INDEX, endind: STOP_INDEX, newmsg: false,msgcategory:MsgCategory.RECEIVED);
 
                 if (prx_ed_packet != null)
                 {
@@ -346,7 +346,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             try
             {
                 QIMsgElement qFODDecodedItems = null;
-                QIMsg SADC_OPEN = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SADC, MsgDecodedEnum.SECURITY_ACCESS_CONTROL, 4,out qFODDecodedItems, START_INDEX, STOP_INDEX, newmsg: false, msgcategory: MsgCategory.RECEIVED);
+                QIMsg SADC_OPEN = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Simultaneous_Auxilory_Data_Control, MsgDecodedEnum.SECURITY_ACCESS_CONTROL, 4,out qFODDecodedItems, START_INDEX, STOP_INDEX, newmsg: false, msgcategory: MsgCategory.RECEIVED);
 
                 if (SADC_OPEN != null)
                 {
@@ -396,7 +396,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         {
             bool status = false;
 
-            QIMsg first_xce_pla = QiPktData.qIMsgs.Find(x => x.iMsgInd > START_INDEX && x.iMsgInd <= STOP_INDEX && (x.msgType == MsgType.XCE || x.msgType == MsgType.PLA));
+            QIMsg first_xce_pla = QiPktData.qIMsgs.Find(x => x.iMsgInd > START_INDEX && x.iMsgInd <= STOP_INDEX && (x.msgType == MsgType.Extended_Control_Error || x.msgType == MsgType.Power_Loss_Accounting));
 
             if (first_xce_pla != null)
             {
@@ -418,7 +418,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                     QIMsg prx_cloak = null;
 
-                    var prx_dsr_poll = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.DSR, MsgDecodedEnum.RESPONSE, 51, out qFODDecodedItems, startind: START_INDEX, endind: STOP_INDEX,newmsg: false,msgcategory:MsgCategory.RECEIVED);
+                    var prx_dsr_poll = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Data_Stream_Response, MsgDecodedEnum.Response, 51, out qFODDecodedItems, startind: START_INDEX, endind: STOP_INDEX,newmsg: false,msgcategory:MsgCategory.RECEIVED);
 
                     if (prx_dsr_poll != null)
                     {
@@ -426,7 +426,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                         itest3.UpdateTestDesc(string.Format("PRx: DSR/POLL, {0}s", prx_dsr_poll.dStartTime));
 
-                        var ptx_cloak = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.REPORT, MsgDecodedEnum.CLOAK, 4,out qFODDecodedItems, startind: START_INDEX, endind: STOP_INDEX, newmsg: false, msgcategory: MsgCategory.TRANSMITTED);
+                        var ptx_cloak = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Report, MsgDecodedEnum.Cloak, 4,out qFODDecodedItems, startind: START_INDEX, endind: STOP_INDEX, newmsg: false, msgcategory: MsgCategory.TRANSMITTED);
 
                         if (ptx_cloak != null)
                         {
@@ -435,7 +435,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             itest3.UpdateTestDesc(string.Format("PTx: CLOAK, {0}s", ptx_cloak.dStartTime));
 
 
-                            prx_cloak = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.REPORT, startind: START_INDEX, endind: STOP_INDEX,newmsg: false,msgcategory:MsgCategory.RECEIVED);
+                            prx_cloak = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Report, startind: START_INDEX, endind: STOP_INDEX,newmsg: false,msgcategory:MsgCategory.RECEIVED);
 
                             if (prx_cloak != null)
                             {
@@ -497,14 +497,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         {
 
             QIMsgElement qFODDecodedItems = null;
-            SADC_OPEN = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SADC, MsgDecodedEnum.SECURITY_ACCESS_CONTROL, 4, out qFODDecodedItems, START_INDEX, STOP_INDEX, newmsg: false, msgcategory: MsgCategory.RECEIVED);
+            SADC_OPEN = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Simultaneous_Auxilory_Data_Control, MsgDecodedEnum.SECURITY_ACCESS_CONTROL, 4, out qFODDecodedItems, START_INDEX, STOP_INDEX, newmsg: false, msgcategory: MsgCategory.RECEIVED);
 
             if (SADC_OPEN != null)
             {
                 map_update_itest(SADC_OPEN, itest4);
                 itest4.UpdateTestDesc(string.Format("PRx: SADC[OPEN], {0}s", SADC_OPEN.dStartTime));
 
-                QIMsg peer_sdsr_ack = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SDSR, MsgDecodedEnum.RESPONSE, 0, out qFODDecodedItems, startind: START_INDEX, endind: STOP_INDEX,newmsg: false, msgcategory: MsgCategory.TRANSMITTED);
+                QIMsg peer_sdsr_ack = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Simultaneous_Data_Stream_Response, MsgDecodedEnum.Response, 0, out qFODDecodedItems, startind: START_INDEX, endind: STOP_INDEX,newmsg: false, msgcategory: MsgCategory.TRANSMITTED);
 
                 if (peer_sdsr_ack != null)
                 {
@@ -520,7 +520,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         START_INDEX = sadt1.iMsgInd;
                         itest4.UpdateTestDesc(string.Format("PRx: SADT, {0}s", sadt1.dStartTime));
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, sadt1);
-                        QIMsg sadc_close = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SADC, MsgDecodedEnum.SECURITY_ACCESS_CONTROL, 3,out qFODDecodedItems, START_INDEX, STOP_INDEX, newmsg: false, msgcategory: MsgCategory.RECEIVED);
+                        QIMsg sadc_close = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Simultaneous_Auxilory_Data_Control, MsgDecodedEnum.SECURITY_ACCESS_CONTROL, 3,out qFODDecodedItems, START_INDEX, STOP_INDEX, newmsg: false, msgcategory: MsgCategory.RECEIVED);
 
                         if (sadc_close != null)
                         {
@@ -580,7 +580,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 START_INDEX = ping_detected.Last().iMsgInd;
 
                 QIMsgElement qFODDecodedItems = null;
-                QIMsg ask_cloak = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.REPORT, startind: START_INDEX, endind: STOP_INDEX,newmsg: false, msgcategory: MsgCategory.RECEIVED);
+                QIMsg ask_cloak = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Report, startind: START_INDEX, endind: STOP_INDEX,newmsg: false, msgcategory: MsgCategory.RECEIVED);
 
                 if (ask_cloak != null)
                 {

@@ -51,7 +51,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             _qivalidation = new List<QIvalidationhelper>();
             // The flag is read once when the object is built. A change in the SDF after that is
             // not seen by this instance.
-            IS_AUTH_SUPPORTED = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.CLOAK_SUPPORT, null);
+            IS_AUTH_SUPPORTED = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.CloakSupport, null);
         }
         #endregion Constructor
 
@@ -180,7 +180,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                     foreach (var item in AuthenticationPktsPRx)
                     {
-                        var pki = ObjComm.obj_MPPhelper.GetQImessageResponse(qiList, item, MsgDecodedEnum.Auth_Packet_Count_In_Session, MsgDecodedEnum.Auth_Packet_Count_In_Session, -1, MsgType.Unknown_);
+                        var pki = ObjComm.obj_MPPhelper.GetQImessageResponse(qiList, item, MsgDecodedEnum.Auth_Packet_Count_In_Session, MsgDecodedEnum.Auth_Packet_Count_In_Session, -1, MsgType.Unknown);
                         if (pki == null)
                         {
                             itest2.UpdateTestResult(TestResult.INCOMPLETE);

@@ -47,7 +47,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         {
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             _qivalidation = new List<QIvalidationhelper>();
-            IS_AUTH_SUPPORTED = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.CLOAK_SUPPORT, null);
+            IS_AUTH_SUPPORTED = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.CloakSupport, null);
 
         }
         #endregion Constructor

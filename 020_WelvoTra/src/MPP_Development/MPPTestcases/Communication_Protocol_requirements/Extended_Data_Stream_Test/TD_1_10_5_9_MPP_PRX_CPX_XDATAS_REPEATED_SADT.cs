@@ -25,7 +25,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
             // The auth capability is read once at construction. When it is false, both execution
             // and validation do nothing, and the result is never updated.
-            IS_AUTH_SUPPORTED = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.Auth, null);
+            IS_AUTH_SUPPORTED = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.AuthSupport, null);
         }
         #endregion
 
@@ -167,17 +167,17 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 StInd = _Atnctrl.iMsgInd;
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, _Atnctrl,
-                    "PTx sent ATN at " + StaticHelpers.FormatTime(_Atnctrl.dStartTime, Units.msecs));
+                    "PTx sent ATN at " + StaticHelpers.FormatTime(_Atnctrl.dStartTime, Units.MILLI));
 
                 /// Check if PRx responds DSR/Poll
-                QIMsg SDSRcoil = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.DataStreamResponse,
+                QIMsg SDSRcoil = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Data_Stream_Response,
                                                     MsgDecodedEnum.RepetitionCount, 51d, out QIMsgElement refELe, StInd, SpInd, false, MsgCategory.Response);
                 if (SDSRcoil != null)
                 {
                     itest2.UpdateTestResult(TestResult.PASS);
                     StInd = SDSRcoil.iMsgInd;
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, SDSRcoil,
-                        "PRx sends DSR/Poll at " + StaticHelpers.FormatTime(SDSRcoil.dStartTime, Units.msecs));
+                        "PRx sends DSR/Poll at " + StaticHelpers.FormatTime(SDSRcoil.dStartTime, Units.MILLI));
 
                     /// Start validating PTx Open signal and PRx reply
                     StInd = ValStep7To9_PtxOpen(QiPktData, itest3, StInd, SpInd);
@@ -214,7 +214,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     StInd = entry_SADCAuthOpen.iMsgInd;
                     itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, entry_SADCAuthOpen,
-                        "PTx sends S-ADC open [Request=4] at " + StaticHelpers.FormatTime(entry_SADCAuthOpen.dStartTime, Units.msecs));
+                        "PTx sends S-ADC open [Request=4] at " + StaticHelpers.FormatTime(entry_SADCAuthOpen.dStartTime, Units.MILLI));
 
                     /// Get S-ADC close with CRC16 corresponding to above S-ADC open command
                     SDACCloseInd = SpInd;
@@ -238,7 +238,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         StInd = SDSRackCorrectCRC.iMsgInd;
                         itest3.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRackCorrectCRC,
-                            "PRx sends S-DSR Ack [Type=0] at " + StaticHelpers.FormatTime(SDSRackCorrectCRC.dStartTime, Units.msecs));
+                            "PRx sends S-DSR Ack [Type=0] at " + StaticHelpers.FormatTime(SDSRackCorrectCRC.dStartTime, Units.MILLI));
 
                         ///Step 8 to 9 Verification
                         StInd = ValStep7To9_ADTEvenPkt(SADCClose, QiPktData, itest3, StInd, SpInd, SDACCloseInd);
@@ -363,7 +363,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     StInd = SADCClose.iMsgInd;
                     itest3.UpdateTestResult(TestResult.PASS);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCClose,
-                        "PTx sends S-ADC close with CRC16 [Request=3] at " + StaticHelpers.FormatTime(SADCClose.dStartTime, Units.msecs));
+                        "PTx sends S-ADC close with CRC16 [Request=3] at " + StaticHelpers.FormatTime(SADCClose.dStartTime, Units.MILLI));
 
                     /// Check if PRx replies with ACK for S-ADC close command with CRC16
                     QIMsg SDSRack = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SendDataBlockReady,
@@ -373,7 +373,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         itest3.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRack,
                             "PRx sends S-DSR ACK [Type=0] to acknowledge SADC[Request=3] CRC16 is correct at " +
-                                StaticHelpers.FormatTime(SDSRack.dStartTime, Units.msecs));
+                                StaticHelpers.FormatTime(SDSRack.dStartTime, Units.MILLI));
                     }
                     else
                     {

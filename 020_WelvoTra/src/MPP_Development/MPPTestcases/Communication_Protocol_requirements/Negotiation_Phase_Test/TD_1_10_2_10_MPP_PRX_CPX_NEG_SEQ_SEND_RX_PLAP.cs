@@ -40,7 +40,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             _qivalidation = new List<QIvalidationhelper>();
 
             /*Configure Frequency settings for validation. Doconfigure if any changes in the testcase flow*/
-            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Both, Phase_Type.Negotiation, null, true);
+            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Both, Phase_Type.Negotiation_phase, null, true);
         }
 
         public bool ExecuteTestcase()
@@ -127,7 +127,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                 // The window is cut at the first XCE or XID, so a PLAP sent after the receiver
                 // leaves negotiation is not counted.
-                var stopMessage = negPhaseMsgs.Find(x => x.msgType == MsgType.XCE || x.msgType == MsgType.XID);
+                var stopMessage = negPhaseMsgs.Find(x => x.msgType == MsgType.Extended_Control_Error || x.msgType == MsgType.Extended_Identification);
                 if (stopMessage != null)
                 {
                     SpInd = stopMessage.iMsgInd;

@@ -48,7 +48,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // Only the identification phase at 128kHz is configured, with an expected packet list
             // built around the Configuration packet.
             List<PacketDataModel> pktLst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.Configuration);
-            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Only128kHz, Phase_Type.Identification, pktLst, true);
+            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Only128kHz, Phase_Type.Identification_And_Configuration_Phase, pktLst, true);
 
         }
         public bool ExecuteTestcase()
@@ -106,7 +106,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             try
             {
                 //FSK Response for Configuration packet. PTx interrupts Id Phase.
-                QIPhaseControl qiPhaseId = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.Configuration);
+                QIPhaseControl qiPhaseId = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Configuration);
                 if (qiPhaseId != null)
                 {
                     var FSK_Res = ObjComm.obj_MPPhelper.GetQImessageResponse(qiPhaseId.qIMsgs, MsgType.Configuration);
@@ -120,7 +120,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             testobj.AddTest(itest1, true);
 
                             //Get error status packet
-                            QIPhaseControl __Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, qiPhaseId.index, 0, MsgType.TPT_Request);
+                            QIPhaseControl __Neg = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qiPhaseId.index, 0, MsgType.TPT_Request);
                             if (__Neg != null)
                             {
                                 // 9 is passed as-is to the helper together with ErrorStatus. The
@@ -138,7 +138,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                                         testobj.AddTest(itest2, true);
 
                                         #region Verify EPT message is sent on Negotiation Phase
-                                        var _srqEn = ObjComm.obj_MPPhelper.GetExpectedQIMessage(__Neg.qIMsgs, MsgType.SRQ, MsgDecodedEnum.SRQ_en, -1);
+                                        var _srqEn = ObjComm.obj_MPPhelper.GetExpectedQIMessage(__Neg.qIMsgs, MsgType.Specific_Request, MsgDecodedEnum.SRQ_en, -1);
                                         if (_srqEn == null)
                                         {
                                             var _eptrst = ObjComm.obj_MPPhelper.GetExpectedQIMessage(__Neg.qIMsgs, MsgType.EPT_rst, MsgDecodedEnum.Unknown, 11);
@@ -368,7 +368,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // Only the first response after the request is taken. If it is not FSK, the test
                 // fails rather than searching further.
                 var fsk_response = QiPktData.qIMsgs.Find(x => x.iMsgInd > new_index && x.msgCategory == MsgCategory.Response);
-                if (fsk_response != null && fsk_response.msgType == MsgType.FSK)
+                if (fsk_response != null && fsk_response.msgType == MsgType.Renegotiate)
                 {
                     start_index = fsk_response.iMsgInd;
                     last_fsk_time = fsk_response.dStopTime;
@@ -429,7 +429,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             var _ping_after_neg =
                 QiPktData.qIMsgs.Find(
                     x => x.iMsgInd > start_index && x.iMsgInd <= stop_index &&
-                    x.msgType == MsgType.SRQ &&
+                    x.msgType == MsgType.Specific_Request &&
                     ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.TransferNeg).DecodedVal == 0);
 
             if (_ping_after_neg == null)
@@ -455,7 +455,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     itest3.UpdateTestDesc("EPT/rst packet was not found.", -1);
 
                     var _digital_ping = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.Control_Error);
-                    var _analog_ping = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.XCE);
+                    var _analog_ping = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.Extended_Control_Error);
 
                     if (_digital_ping == null && _analog_ping == null)
                     {

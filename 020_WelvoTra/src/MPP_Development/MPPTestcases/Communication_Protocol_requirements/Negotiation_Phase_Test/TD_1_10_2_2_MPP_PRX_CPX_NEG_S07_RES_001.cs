@@ -74,7 +74,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             _qivalidation = new List<QIvalidationhelper>();
             m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.PingFrequency,
-                     Phase_Type.NEG, null, true);
+                     Phase_Type.Negotiation_phase, null, true);
 
         }
         public bool ExecuteTestcase()
@@ -91,7 +91,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilType = CoilType.WPT_A;
-                ObjComm.startTestCase_MPP(2, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.NEG, true, 0);
+                ObjComm.startTestCase_MPP(2, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation_Phase, true, 0);
                 // This blocks until valid messages arrive or the scaled timeout passes.
                 // Getupdatedmsgs then returns whatever was captured, even if the capture is
                 // incomplete.
@@ -131,15 +131,15 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             QITestResult itest = new QITestResult("Validate the Packets sent from PRx is allowed in Negotiation Phase", 1);
             try
             {
-                QIPhaseControl ptPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT, ExpectedmsginPhase: MsgType.EvtSysStatStp);
+                QIPhaseControl ptPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, ExpectedmsginPhase: MsgType.EvtSysStatStp);
                 if (ptPhase != null)
                 {
-                    QIPhaseControl confCtrlPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ID, ptPhase.index, ExpectedmsginPhase: MsgType.DataID);
+                    QIPhaseControl confCtrlPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, ptPhase.index, ExpectedmsginPhase: MsgType.DataID);
                     if (confCtrlPhase != null)
                     {
                         QIMsg confSrqResp = ObjComm.obj_MPPhelper.GetQImessageResponse(confCtrlPhase.qIMsgs, msgType: MsgType.DataID);
 
-                        QIPhaseControl negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.NEG, confCtrlPhase.index, ExpectedmsginPhase: MsgType.DataEN);
+                        QIPhaseControl negPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, confCtrlPhase.index, ExpectedmsginPhase: MsgType.DataEN);
                         if (negPhase != null)
                         {
                             QIMsg lastnegMsg = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(negPhase.qIMsgs, MsgType.DataEN, MsgDecodedEnum.DataEN_END, 0, -1);

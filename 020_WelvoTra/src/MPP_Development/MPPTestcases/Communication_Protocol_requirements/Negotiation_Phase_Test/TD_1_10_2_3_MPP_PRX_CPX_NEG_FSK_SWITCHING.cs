@@ -71,7 +71,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             List<PacketDataModel> pktModelLst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.M_ID);
             // The expected sequence begins with identification at 127.7 kHz, carrying the
             // configuration-phase packets built just above.
-            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq_127_7, Phase_Type.Identification, pktModelLst, isCurrentPhase: true);
+            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq_127_7, Phase_Type.Identification_And_Configuration_Phase, pktModelLst, isCurrentPhase: true);
         }
 
         public bool ExecuteTestcase()
@@ -85,7 +85,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 CoilType tx_coil = CoilType.MPP_TX_COILS_RP92;
-                ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation, notApplicableState: true, 0);
+                ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation_Phase, notApplicableState: true, 0);
                 // This waits for messages up to the computed time limit before the captured
                 // messages are taken.
                 ObjComm.waitforvalidMsgs(10, testCaseWaitTimeInSec, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -123,7 +123,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 // The search starts from index 0, so the first identification phase containing the
                 // ID packet is used.
-                QIPhaseControl tx_initial_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.M_ID);
+                QIPhaseControl tx_initial_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.M_ID);
                 if (tx_initial_phase != null)
                 {
                     QIMsg m_ack_valid = ObjComm.obj_MPPhelper.GetQImessageResponse(tx_initial_phase.qIMsgs, MsgType.M_ID, 0);
@@ -223,10 +223,10 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 // TC2 first anchors on a power transfer phase containing the detach packet.
                 // Identification is then looked for only after that anchor.
-                QIPhaseControl _128_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PowerTransfer, 0, 0, MsgType.NegModeDetach_PTn);
+                QIPhaseControl _128_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.NegModeDetach_PTn);
                 if (_128_phase != null)
                 {
-                    QIPhaseControl initial_tx_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification, _128_phase.index, 0, MsgType.M_ID);
+                    QIPhaseControl initial_tx_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, _128_phase.index, 0, MsgType.M_ID);
                     if (initial_tx_phase != null)
                     {
                         QIMsg m_ack_valid = ObjComm.obj_MPPhelper.GetQImessageResponse(initial_tx_phase.qIMsgs, MsgType.M_ID, 0);

@@ -85,7 +85,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 CoilType couilType = CoilType.Coil_A5;
                 // The first argument chooses the tester sequence for this case; the two
                 // frequency-selection cases use 5 for the same Negotiation phase.
-                ObjComm.startTestCase_MPP(4, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation, true, 0);
+                ObjComm.startTestCase_MPP(4, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation_Phase, true, 0);
                 ObjComm.waitforvalidMsgs(10, Timetowait, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Only the first helper in the list is ever validated, so a second run on the same
                 // instance adds an entry that ValidateTest never reads.
@@ -194,11 +194,11 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
              * Step-16.f:			After PTx has transmitted the configuration packets, it enters selected operating mode and enables power transfer
              */
 
-            QIMsg ConfigPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qiPktData.allmgs, MsgType.Config, stInd, spInd, false, MsgCategory.FullCoilDetection);
+            QIMsg ConfigPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qiPktData.allmgs, MsgType.Configuration, stInd, spInd, false, MsgCategory.FullCoilDetection);
             if (ConfigPkt != null)
             {
                 stInd = ConfigPkt.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ConfigPkt, "Received configuration packet at " + StaticHelpers.FormatTime(ConfigPkt.dStartTime, Units.milli));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ConfigPkt, "Received configuration packet at " + StaticHelpers.FormatTime(ConfigPkt.dStartTime, Units.MILLI));
                 // The ACK is searched for as a response to this Config packet, not by index, so
                 // the stInd just set does not limit this lookup.
                 QIMsg mppackpkt = ObjComm.obj_MPPhelper.GetQImessageResponse(qiPktData.allmgs, ConfigPkt, null, null, (MsgType)MppMsgType.MPP_ACK_USING_128HZ, true);
@@ -207,14 +207,14 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (mppackpkt != null)
                 {
                     stInd = mppackpkt.iMsgInd;
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, mppackpkt, "TPT sends MPP ACK using 128 switching cycle at " + StaticHelpers.FormatTime(mppackpkt.dStartTime, Units.milli));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, mppackpkt, "TPT sends MPP ACK using 128 switching cycle at " + StaticHelpers.FormatTime(mppackpkt.dStartTime, Units.MILLI));
                     QIMsg ControlErrorPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qiPktData.allmgs, MsgType.Control_Error, stInd, spInd, false, MsgCategory.FullCoilDetection);
                     if (ControlErrorPkt != null)
                     {
                         // A Control Error packet after the ACK is taken as proof that the receiver
                         // reached BPP power transfer.
                         itest2.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ControlErrorPkt, "PRx enters BBP mode. Received CE packet at " + StaticHelpers.FormatTime(ControlErrorPkt.dStartTime, Units.milli));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ControlErrorPkt, "PRx enters BBP mode. Received CE packet at " + StaticHelpers.FormatTime(ControlErrorPkt.dStartTime, Units.MILLI));
                     }
                     else
                     {
@@ -259,7 +259,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // This runs before the SRQ search and is passed the main test object, so it can
                 // affect the overall result apart from itest1.
                 ObjComm.obj_MPPhelper.ValComCheckForRepeatTC(QiPktData, testobj, testCase, false);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, OpFreqAss, "Received 128kHz ping detected at " + StaticHelpers.FormatTime(OpFreqAss.dStartTime, Units.milli));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, OpFreqAss, "Received 128kHz ping detected at " + StaticHelpers.FormatTime(OpFreqAss.dStartTime, Units.MILLI));
                 QIMsgElement SrqFreqPktMsgElem;
                 QIMsg SrqFreqPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs,
                                        MsgType.SRQ_FreqSel, MsgDecodedEnum.ReqLimReq, 240, out SrqFreqPktMsgElem, StInd, SpInd, true, MsgCategory.FullCoilDetection);
@@ -267,13 +267,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (SrqFreqPkt != null)
                 {
                     StInd = SrqFreqPkt.iMsgInd;
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SrqFreqPkt, "PRx sent SRQ/freqsel packet at " + StaticHelpers.FormatTime(SrqFreqPkt.dStartTime, Units.milli));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SrqFreqPkt, "PRx sent SRQ/freqsel packet at " + StaticHelpers.FormatTime(SrqFreqPkt.dStartTime, Units.MILLI));
                     QIMsg ACKTo_SRQ = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, SrqFreqPkt, null, null, (MsgType)MppMsgType.MPP_ACK_USING_ASK, true);
                     if (ACKTo_SRQ != null)
                     {
                         result = true;
                         StInd = ACKTo_SRQ.iMsgInd;
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ACKTo_SRQ, "PTx reponds ACK for SRQ/freqsel at " + StaticHelpers.FormatTime(ACKTo_SRQ.dStartTime, Units.milli));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ACKTo_SRQ, "PTx reponds ACK for SRQ/freqsel at " + StaticHelpers.FormatTime(ACKTo_SRQ.dStartTime, Units.MILLI));
                     }
                     else
                     {
@@ -305,7 +305,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (PRxRemovePwrSigRec != null)
             {
                 StInd = PRxRemovePwrSigRec.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, PRxRemovePwrSigRec, "TPT removes power signal at " + StaticHelpers.FormatTime(PRxRemovePwrSigRec.dStartTime, Units.milli));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, PRxRemovePwrSigRec, "TPT removes power signal at " + StaticHelpers.FormatTime(PRxRemovePwrSigRec.dStartTime, Units.MILLI));
                 AssersionMsg OpFreqAss = ObjComm.obj_MPPhelper.GetOpFreqAssertionMsg(QiPktData.allmgs, MsgType.FC_Assert_Pot_128kHz, OperatingFrequency.Frequency_128k, StInd, SpInd, false);
                 if (OpFreqAss != null)
                 {
@@ -314,7 +314,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     // power is removed.
                     itest1.UpdateTestResult(TestResult.PASS);
                     StInd = OpFreqAss.iMsgInd;
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, OpFreqAss, "TPT re-enters ping phase at " + StaticHelpers.FormatTime(OpFreqAss.dStartTime, Units.milli));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, OpFreqAss, "TPT re-enters ping phase at " + StaticHelpers.FormatTime(OpFreqAss.dStartTime, Units.MILLI));
                 }
                 else
                 {

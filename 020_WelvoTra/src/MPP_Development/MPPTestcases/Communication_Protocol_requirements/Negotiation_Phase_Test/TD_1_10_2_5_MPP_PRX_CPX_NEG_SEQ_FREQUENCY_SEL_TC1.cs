@@ -79,7 +79,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 CoilType couilType = CoilType.Coil_A5;
                 // Sequence 5 is shared with TC2; the two differ only in how the capture is
                 // validated.
-                ObjComm.startTestCase_MPP(5, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation, true, 0);
+                ObjComm.startTestCase_MPP(5, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation_Phase, true, 0);
                 ObjComm.waitforvalidMsgs(10, Timetowait, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Negotiation_Phase_Test, couilType));
             }
@@ -178,7 +178,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (MsgElemB1.ParamValue == 1)
                 {
                     itest1.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SRQ_FreqSelPacket, "PRx sent SRQ/freqsel set to 360kHz B1:b1-b0=1 before the end of negotiation sequence at " + StaticHelpers.FormatTime(SRQ_FreqSelPacket.dStartTime, Units.milli));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SRQ_FreqSelPacket, "PRx sent SRQ/freqsel set to 360kHz B1:b1-b0=1 before the end of negotiation sequence at " + StaticHelpers.FormatTime(SRQ_FreqSelPacket.dStartTime, Units.MILLI));
                 }
                 else
                 {

@@ -76,7 +76,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType couilType = CoilType.Coil_A5;
-                ObjComm.startTestCase_MPP(5, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation, true, 0);
+                ObjComm.startTestCase_MPP(5, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation_Phase, true, 0);
                 ObjComm.waitforvalidMsgs(10, Timetowait, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Negotiation_Phase_Test, couilType));
             }
@@ -142,7 +142,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (SRQ_FreqSelPacket != null)
                 {
                     itest1.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SRQ_FreqSelPacket, "PRx sent SRQ/freqsel set to 360kHz B1:b1-b0=1 at " + StaticHelpers.FormatTime(SRQ_FreqSelPacket.dStartTime, Units.milli));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SRQ_FreqSelPacket, "PRx sent SRQ/freqsel set to 360kHz B1:b1-b0=1 at " + StaticHelpers.FormatTime(SRQ_FreqSelPacket.dStartTime, Units.MILLI));
 
                     StInd = SRQ_FreqSelPacket.iMsgInd;
 
@@ -154,15 +154,15 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     {
                         StInd = SRQ_FreqSelPacket.iMsgInd;
                         itest1.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SRQ_FreqSelPacket, "PRx terminates negotiation at 128kHz with SRQ/en Packet at " + StaticHelpers.FormatTime(SRQ_FreqSelPacket.dStartTime, Units.milli));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, SRQ_FreqSelPacket, "PRx terminates negotiation at 128kHz with SRQ/en Packet at " + StaticHelpers.FormatTime(SRQ_FreqSelPacket.dStartTime, Units.MILLI));
 
                         // EPT with value 12 is taken as the re-ping request, and it must come
                         // after the SRQ/en packet.
-                        QIMsg EPTrepPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.EPT, MsgDecodedEnum.EPTREP, 12, out SRQ_FreqSel, StInd, SpInd, true, MsgCategory.FullCoilDetection);
+                        QIMsg EPTrepPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EPTREP, 12, out SRQ_FreqSel, StInd, SpInd, true, MsgCategory.FullCoilDetection);
                         if (EPTrepPkt != null)
                         {
                             itest1.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, EPTrepPkt, "PRx requests re-ping using EPT/rep Packet at " + StaticHelpers.FormatTime(EPTrepPkt.dStartTime, Units.milli));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, EPTrepPkt, "PRx requests re-ping using EPT/rep Packet at " + StaticHelpers.FormatTime(EPTrepPkt.dStartTime, Units.MILLI));
                         }
                         else
                         {

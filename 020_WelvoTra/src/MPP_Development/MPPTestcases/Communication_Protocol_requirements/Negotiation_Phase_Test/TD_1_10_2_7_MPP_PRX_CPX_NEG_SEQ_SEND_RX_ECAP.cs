@@ -61,7 +61,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 CoilType coilType = CoilType.Oval_34XL;
                 // The captured messages are taken only when the test case is selected. Otherwise
                 // the helper list stays empty and ValidateTest reports Invalid.
-                ObjComm.startTestCase_MPP(7, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.NegotiationPhase, true);
+                ObjComm.startTestCase_MPP(7, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation_Phase, true);
                 ObjComm.waitforvalidMsgs(10, Time, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Medium_Power, coilType));
             }
@@ -117,7 +117,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 ObjComm.obj_MPPhelper.ValidateNegotiationflowCheck(Negotiateflow, qIMsgs, false, false);
 
                 // Validate PRx sends ECAP at 360kHz                
-                ObjComm.obj_MPPhelper.ValForNegSeqSRQ_en(PrxsendECAP, QiPktData.allmgs, StInd, SpInd, MsgType.ECAP,
+                ObjComm.obj_MPPhelper.ValForNegSeqSRQ_en(PrxsendECAP, QiPktData.allmgs, StInd, SpInd, MsgType.Extended_Power_Receiver_Capabilities,
                     MsgDecodedEnum.ECAP, -1, MsgCategory.PowerReceiver, null, MeasurementType_TPT.CommProt);
             }
             catch (Exception ex)

@@ -57,7 +57,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilType = CoilType.Oval_34XL;
-                ObjComm.startTestCase_MPP(7, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.NegotiationPhase, true);
+                ObjComm.startTestCase_MPP(7, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Negotiation_Phase, true);
                 ObjComm.waitforvalidMsgs(10, Time, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Medium_Power, coilType));
             }

@@ -179,7 +179,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             try
             {
                 List<AssersionMsg> sqMsg = QiPktData.FWassersionMsgs.FindAll(x =>
-                    x.iMsgInd > StInd && x.iMsgInd < SpInd && (int)x.msgType == (int)MsgType.CE && x.msgCategory == MsgCategory.QI16_STSELECT);
+                    x.iMsgInd > StInd && x.iMsgInd < SpInd && (int)x.msgType == (int)MsgType.Control_Error && x.msgCategory == MsgCategory.QI16_STSELECT);
                 // At least TotalSelectedCnt CE assertions must lie strictly between the start and
                 // stop indexes. Any extra assertions are dropped by the Take below.
                 if (sqMsg.Count >= TotalSelectedCnt)
@@ -192,7 +192,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         // TotalSelectedCnt entries, or the indexer throws and the catch only logs
                         // it.
                         QITestResult itest_per_sequence = new QITestResult($@"SEQUENCE-{i + 1}, Param-{TempSupportedParamValue[i]}", 0);
-                        iMsg assertionMsg = ObjComm.obj_MPPhelper.HandleAssertionStartIndex(QiPktData.allmgs, MsgType.CE, StInd, SpInd);
+                        iMsg assertionMsg = ObjComm.obj_MPPhelper.HandleAssertionStartIndex(QiPktData.allmgs, MsgType.Control_Error, StInd, SpInd);
                         if (assertionMsg != null)
                         {
                             StInd = assertionMsg.iMsgInd;
@@ -283,7 +283,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // parameter, while the failure text below calls it the PTx GET. It matches an ERR
                 // message whose value equals the parameter number. Only when it is found is the
                 // parameter taken off the pending list and a response looked for.
-                QIMsg GET_Res = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.ERR, (MsgDecodedEnum)AppFrameWork.PTxError.PKT_TYPE_NOT_SUPPORTED, (double)get_parameter, out QIMsgElement msEl, Stind, Spind, false, MsgCategory.PU_STATUS_DATA);
+                QIMsg GET_Res = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.PTx_Error_status, (MsgDecodedEnum)AppFrameWork.PTxError.PKT_TYPE_NOT_SUPPORTED, (double)get_parameter, out QIMsgElement msEl, Stind, Spind, false, MsgCategory.PU_STATUS_DATA);
                 if (GET_Res != null)//if prx did not supports requested param
                 {
                     Stind = Map_update_itest(GET_Res, testobj, Stind);

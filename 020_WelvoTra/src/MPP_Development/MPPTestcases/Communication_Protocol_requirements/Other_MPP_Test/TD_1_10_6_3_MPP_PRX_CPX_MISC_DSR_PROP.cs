@@ -68,7 +68,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         /// <summary>
         /// Stays NULL for test cases not listed in get_prop_packet, and then no packets match.
         /// </summary>
-        private MsgType prop_packet = MsgType.NULL;
+        private MsgType prop_packet = MsgType.Power_Transmitter_Data_Not_Available;
 
         private QITestResult itest1 = new QITestResult("Verify power transfer phase", (int)TestType.Functional);
         private QITestResult itest2 = new QITestResult("Verify PROP packets and response", (int)TestType.Validation);

@@ -177,7 +177,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             QIMsg _360IdPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.SRC_ID_INFORMATIONPACKET, _360StInd, spInd);
             if (_360IdPkt != null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testRes, _360IdPkt, $"ID Packet found at {AppFrameWork.StaticHelpers.FormatTime(_360IdPkt.dStartTime, Units.SEC)}");
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testRes, _360IdPkt, $"ID Packet found at {AppFrameWork.StaticHelpers.FormatTime(_360IdPkt.dStartTime, Units.SECONDS)}");
 
                 // The version check runs first and the extension-bit check runs second. Each one
                 // overwrites the result, so a version PASS can end as FAIL, and a version FAIL can

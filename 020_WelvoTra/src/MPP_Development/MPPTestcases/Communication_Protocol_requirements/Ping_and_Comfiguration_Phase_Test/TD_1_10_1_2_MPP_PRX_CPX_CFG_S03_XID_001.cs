@@ -123,26 +123,26 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 // Searches the signal phase from index 0, with no preceding power-control phase
                 // required.
-                QIPhaseControl SIGPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.SIGNAL, 0, 0, MsgType.SIGNAL_STRENGTH, 0);
+                QIPhaseControl SIGPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.SIGNAL, 0, 0, MsgType.Signal_Strength, 0);
 
                 if (SIGPhase != null)
                 {
-                    QIMsg SIGPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(SIGPhase.qIMsgs, MsgType.SIGNAL_STRENGTH, MsgDecodedEnum.SIGNAL_STRENGTH, -1);
+                    QIMsg SIGPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(SIGPhase.qIMsgs, MsgType.Signal_Strength, MsgDecodedEnum.SIGNAL_STRENGTH, -1);
                     if (SIGPkt != null)
                     {
                         // The identification phase search also starts at 0, not after the signal
                         // phase, so the ordering relies on the message-index comparisons below.
-                        QIPhaseControl IDnXIDPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.IDENTIFICATION, 0, 0, MsgType.EXTENDED_ID, 0);
+                        QIPhaseControl IDnXIDPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.Extended_Identification, 0);
 
                         if (IDnXIDPhase != null)
                         {
                             // ID must have a larger iMsgInd than SIG, and XID a larger one than
                             // ID.
-                            QIMsg IDPkt = IDnXIDPhase.qIMsgs.Find(x => x.msgType == MsgType.IDENTIFICATION && SIGPkt.iMsgInd < x.iMsgInd);
+                            QIMsg IDPkt = IDnXIDPhase.qIMsgs.Find(x => x.msgType == MsgType.Identification && SIGPkt.iMsgInd < x.iMsgInd);
 
                             if (IDPkt != null)
                             {
-                                QIMsg XIDPkt = IDnXIDPhase.qIMsgs.Find(x => x.msgType == MsgType.EXTENDED_ID && x.iMsgInd > IDPkt.iMsgInd);
+                                QIMsg XIDPkt = IDnXIDPhase.qIMsgs.Find(x => x.msgType == MsgType.Extended_Identification && x.iMsgInd > IDPkt.iMsgInd);
 
                                 if (XIDPkt != null)
                                 {

@@ -130,32 +130,32 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
                 // Finds the ID phase by its power-control message first; the search for the signal
                 // phase then starts from this phase's index, so the order of the searches matters.
-                QIPhaseControl SIGPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ID, 0, 0, MsgType.POWER_CONTROL, 0);
+                QIPhaseControl SIGPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.POWER_CONTROL, 0);
 
                 if (SIGPhase != null)
                 {
                     // Despite its name, this holds the signal phase found after the ID phase.
-                    QIPhaseControl IDnXIDPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.SIGNAL, SIGPhase.index, 0, MsgType.SIGNAL_STRENGTH, 0);
+                    QIPhaseControl IDnXIDPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.SIGNAL, SIGPhase.index, 0, MsgType.Signal_Strength, 0);
                     if (IDnXIDPhase != null)
                     {
-                        QIMsg SIGPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDnXIDPhase.qIMsgs, MsgType.SIGNAL_STRENGTH, MsgDecodedEnum.SIGNAL_STRENGTH, -1);
+                        QIMsg SIGPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDnXIDPhase.qIMsgs, MsgType.Signal_Strength, MsgDecodedEnum.SIGNAL_STRENGTH, -1);
 
                         if (SIGPkt != null)
                         {
                             // The identification phase is searched from the signal phase's index,
                             // so it must come after it.
-                            QIPhaseControl DigPingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.IDENTIFICATION, IDnXIDPhase.index, 0, MsgType.EXTENDED_ID, 0);
+                            QIPhaseControl DigPingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, IDnXIDPhase.index, 0, MsgType.Extended_Identification, 0);
 
                             if (DigPingPhase != null)
                             {
                                 // Message indices give the order, so ID must be after SIG and XID
                                 // after ID. Find returns the first match, so an earlier stray XID
                                 // is not accepted.
-                                QIMsg IDPkt = DigPingPhase.qIMsgs.Find(x => x.msgType == MsgType.IDENTIFICATION && x.iMsgInd > SIGPkt.iMsgInd);
+                                QIMsg IDPkt = DigPingPhase.qIMsgs.Find(x => x.msgType == MsgType.Identification && x.iMsgInd > SIGPkt.iMsgInd);
 
                                 if (IDPkt != null)
                                 {
-                                    QIMsg XIDPkt = DigPingPhase.qIMsgs.Find(x => x.msgType == MsgType.EXTENDED_ID && x.iMsgInd > IDPkt.iMsgInd);
+                                    QIMsg XIDPkt = DigPingPhase.qIMsgs.Find(x => x.msgType == MsgType.Extended_Identification && x.iMsgInd > IDPkt.iMsgInd);
 
                                     if (XIDPkt != null)
                                     {

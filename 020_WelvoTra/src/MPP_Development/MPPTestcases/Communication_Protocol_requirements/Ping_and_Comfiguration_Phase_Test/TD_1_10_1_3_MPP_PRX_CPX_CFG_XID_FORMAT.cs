@@ -111,7 +111,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             
             try
             {
-                var pingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping, 0, 0, MsgType.DPPatPck);
+                var pingphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Ping_Phase, 0, 0, MsgType.DPPatPck);
                 if (pingphase != null)
                 {
                     QIMsg SIGPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(pingphase.qIMsgs, MsgType.DPPatPck, MsgDecodedEnum.SIGPkt);
@@ -119,7 +119,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     {
                         // Looked up separately from the ping phase; ordering against the ping
                         // phase is enforced only through the message index comparisons below.
-                        var IDphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.DigitalPingResponse , 0 ,0 , MsgType.ExtendedID);
+                        var IDphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.DigitalPingResponse , 0 ,0 , MsgType.Extended_Identification);
                         if(IDphase != null)
                         {
                             // Only an ID packet with a higher message index than the SIG packet
@@ -130,7 +130,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                             {
                                 // The XID must come after the ID packet in message index, which
                                 // completes the SIG - ID - XID order.
-                                var XIDpkt = IDphase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.ExtendedID && x.iMsgInd > IDPkt.iMsgInd);
+                                var XIDpkt = IDphase.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Extended_Identification && x.iMsgInd > IDPkt.iMsgInd);
                                 if (XIDpkt != null)
                                 {
                                     SubTest1.UpdateTestResult(TestResult.PASS);
@@ -183,7 +183,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, testCase.TestId + " --> ValidateTest()" + e);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, testCase.TestId + " --> ValidateTest()" + e);
             }
             return btest_status;
         }

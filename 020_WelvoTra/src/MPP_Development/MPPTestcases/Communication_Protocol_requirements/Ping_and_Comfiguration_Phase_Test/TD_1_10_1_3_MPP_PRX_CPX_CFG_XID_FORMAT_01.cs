@@ -127,26 +127,26 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             {
 
                 // Finds the ID phase first, then searches for the signal phase from its index.
-                QIPhaseControl SIGPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.ID, 0, 0, MsgType.POWER_CONTROL, 0);
+                QIPhaseControl SIGPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.POWER_CONTROL, 0);
                 if (SIGPhase != null)
                 {
-                    QIPhaseControl IDnXIDPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.SIGNAL, SIGPhase.index, 0, MsgType.SIGNAL_STRENGTH, 0);
+                    QIPhaseControl IDnXIDPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.SIGNAL, SIGPhase.index, 0, MsgType.Signal_Strength, 0);
                     if (IDnXIDPhase != null)
                     {
-                        QIMsg SIGPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDnXIDPhase.qIMsgs, MsgType.SIGNAL_STRENGTH, MsgDecodedEnum.SIGNAL_STRENGTH, -1);
+                        QIMsg SIGPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(IDnXIDPhase.qIMsgs, MsgType.Signal_Strength, MsgDecodedEnum.SIGNAL_STRENGTH, -1);
                         if (SIGPkt != null)
                         {
                             // The identification phase must come after the signal phase's index.
-                            QIPhaseControl DigPingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.IDENTIFICATION, IDnXIDPhase.index, 0, MsgType.EXTENDED_ID, 0);
+                            QIPhaseControl DigPingPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, IDnXIDPhase.index, 0, MsgType.Extended_Identification, 0);
 
                             if (DigPingPhase != null)
                             {
                                 // Sequence is checked with iMsgInd: ID must be after SIG, then XID
                                 // after ID.
-                                QIMsg IDPkt = DigPingPhase.qIMsgs.Find(x => x.msgType == MsgType.IDENTIFICATION && x.iMsgInd > SIGPkt.iMsgInd);
+                                QIMsg IDPkt = DigPingPhase.qIMsgs.Find(x => x.msgType == MsgType.Identification && x.iMsgInd > SIGPkt.iMsgInd);
                                 if (IDPkt != null)
                                 {
-                                    QIMsg XIDPkt = DigPingPhase.qIMsgs.Find(x => x.msgType == MsgType.EXTENDED_ID && x.iMsgInd > IDPkt.iMsgInd);
+                                    QIMsg XIDPkt = DigPingPhase.qIMsgs.Find(x => x.msgType == MsgType.Extended_Identification && x.iMsgInd > IDPkt.iMsgInd);
                                     if (XIDPkt != null)
                                     {
                                         subTestObj.UpdateTestResult(TestResult.PASS);

@@ -46,7 +46,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // The expected packet list for ID/config is keyed on XID1 and registered for 128 kHz
             // before execution, so validation knows which sequence to expect.
             var pktdataLst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.XID1);
-            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.khz128, Phase_Type.ID_Config, pktdataLst);
+            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.khz128, Phase_Type.Identification_And_Configuration_Phase, pktdataLst);
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             QIMsgElement _reasonforTermi;
             reqCPS_msg1 = (QIMsg)ObjComm.obj_MPPhelper.GetExpectedQIMessage(
                             QiPktData.allmgs,
-                            MsgType.EPT,
+                            MsgType.End_Power_Transfer,
                             MsgDecodedEnum.EPTReasonField,
                             Convert.ToDouble(EPT_ReasonType.Configuration_Value_incorrect),
                             out _reasonforTermi,
@@ -255,7 +255,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (reqCPS_msg1 != null)
             {
                 itest1.UpdateTestResult(TestResult.PASS);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, reqCPS_msg1, "PRx requests re-ping using EPT/rep Packet at "+ StaticHelpers.FormatTime(reqCPS_msg1.dStartTime,Units.s));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, reqCPS_msg1, "PRx requests re-ping using EPT/rep Packet at "+ StaticHelpers.FormatTime(reqCPS_msg1.dStartTime,Units.SECONDS));
             }
             else
             {

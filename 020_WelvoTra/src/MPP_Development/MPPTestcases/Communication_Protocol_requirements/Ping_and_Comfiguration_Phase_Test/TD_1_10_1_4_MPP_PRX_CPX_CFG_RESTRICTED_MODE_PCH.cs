@@ -58,7 +58,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             _qivalidation = new List<QIvalidationhelper>();
             var pktdataLst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.XID1);
-            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.khz128, Phase_Type.ID_Config, pktdataLst);
+            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.khz128, Phase_Type.Identification_And_Configuration_Phase, pktdataLst);
             // This is a static flag, and the with-interruption path depends on it because it
             // searches for FW_ASSERTION_EVENT messages.
             MPP_Helper.enableFWAssertion = true;
@@ -164,7 +164,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     QIMsg renegotiate =
                         ObjComm.obj_MPPhelper.GetExpectedQIMessage(
                             QiPktData.allmgs,
-                            MsgType.EPT,
+                            MsgType.End_Power_Transfer,
                             MsgDecodedEnum.EPTReasonField,
                             11,
                             out _,
@@ -209,7 +209,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             QIMsg msg1 =
                 ObjComm.obj_MPPhelper.GetExpectedQIMessage(
                     QiPktData.allmgs,
-                    MsgType.CHARGE_STATUS,
+                    MsgType.Charge_Status,
                     START_INDEX,
                     STOP_INDEX,
                     true);
@@ -257,7 +257,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             QIMsg CE =
                 ObjComm.obj_MPPhelper.GetExpectedQIMessage(
                     QiPktData.allmgs,
-                    MsgType.CONTROL_ERROR,
+                    MsgType.Control_Error,
                     START_INDEX,
                     STOP_INDEX);
 
@@ -306,7 +306,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             QIMsg Renegocation =
                 ObjComm.obj_MPPhelper.GetExpectedQIMessage(
                     QiPktData.allmgs,
-                    MsgType.CONFIG,
+                    MsgType.Configuration,
                     START_INDEX,
                     STOP_INDEX);
 
@@ -318,7 +318,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 QIMsg XCE =
                     ObjComm.obj_MPPhelper.GetExpectedQIMessage(
                         QiPktData.allmgs,
-                        MsgType.XCE,
+                        MsgType.Extended_Control_Error,
                         START_INDEX,
                         STOP_INDEX);
 
@@ -330,7 +330,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     QIMsg PLA =
                         ObjComm.obj_MPPhelper.GetExpectedQIMessage(
                             QiPktData.allmgs,
-                            MsgType.PLA,
+                            MsgType.Power_Loss_Accounting,
                             START_INDEX,
                             STOP_INDEX);
 
@@ -388,7 +388,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 ObjComm.obj_MPPhelper.GetExpectedQIMessage(
                     QiPktData.allmgs,
                     MsgType.XID1,
-                    MsgDecodedEnum.powerClass,
+                    MsgDecodedEnum.Power_Class,
                     0,
                     out _,
                     START_INDEX,

@@ -42,7 +42,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         {
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             qIvalidationhelpers = new List<QIvalidationhelper>();
-            List<PacketDataModel> lstidconexp = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.ID);
+            List<PacketDataModel> lstidconexp = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.Identification);
             // The expected ID/configuration packet list is registered with the ping phase at the
             // default frequency before any capture starts.
             m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Frequency_Default, Phase_Type.Ping_Phase, lstidconexp, true);
@@ -229,7 +229,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         {
             bool testRes = false;
             //check for mpp cfg packet            
-            QIMsg tempmsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.CFG, _360StInd, spInd, false, MsgCategory.MPP);
+            QIMsg tempmsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Configuration, _360StInd, spInd, false, MsgCategory.MPP);
             if (tempmsg != null)
             {
                 // The search window is narrowed to start after the 360kHz CFG packet, so
@@ -280,11 +280,11 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 QITestResult itest2_2 = new QITestResult("Verify SRQ/freqsel, SRQ/en and EPT/rep packets", 1);
                 // SRQ/freqsel and SRQ/en are both Frequency_Selection requests, told apart only by
                 // the expected value: 240 for the selection and 0 for the enable.
-                res1 = VerifyExpectedPktsWithRes(allmgs, itest2_2, ref stInd, _360StInd, MsgType.SRQ, MsgDecodedEnum.Frequency_Selection, 240, "SRQ/freqsel");
+                res1 = VerifyExpectedPktsWithRes(allmgs, itest2_2, ref stInd, _360StInd, MsgType.Specific_Request, MsgDecodedEnum.Frequency_Selection, 240, "SRQ/freqsel");
                 if (res1)
-                    res1 = VerifyExpectedPktsWithRes(allmgs, itest2_2, ref stInd, _360StInd, MsgType.SRQ, MsgDecodedEnum.Frequency_Selection, 0, "SRQ/en");
+                    res1 = VerifyExpectedPktsWithRes(allmgs, itest2_2, ref stInd, _360StInd, MsgType.Specific_Request, MsgDecodedEnum.Frequency_Selection, 0, "SRQ/en");
                 if (res1)
-                    res1 = VerifyEptPkt(allmgs, itest2_2, ref stInd, _360StInd, MsgType.EPT, MsgDecodedEnum.Reping, 12, "EPT/rep");
+                    res1 = VerifyEptPkt(allmgs, itest2_2, ref stInd, _360StInd, MsgType.End_Power_Transfer, MsgDecodedEnum.Reping, 12, "EPT/rep");
                 itest2.AddTest(itest2_2);
             }
             else
@@ -379,7 +379,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         {
             bool res1 = false;
             //get cfg packet
-            QIMsg tempmsg1 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.CFG, stInd, _360StInd, false, MsgCategory.MPP);
+            QIMsg tempmsg1 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.Configuration, stInd, _360StInd, false, MsgCategory.MPP);
             if (tempmsg1 != null)
             {
                 itest2.UpdateTestDesc("Received CFG packet");
@@ -457,7 +457,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
         {
             bool Res = false;
             //get CFG packet
-            QIMsg tempmsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.CFG, _360StInd, spInd, false, MsgCategory.MPP);
+            QIMsg tempmsg = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.Configuration, _360StInd, spInd, false, MsgCategory.MPP);
             if (tempmsg != null)
             {
                 // CE and RP8 are both searched from the same point after CFG, independently, so
@@ -465,9 +465,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // RP8 result overwrites the CE result.
                 _360StInd = tempmsg.iMsgInd;
                 //verify CE packet
-                bool CE = VerifyPktsPresent(allmgs, itest2, _360StInd,  spInd, MsgType.CE, MsgDecodedEnum.Control_Error);
+                bool CE = VerifyPktsPresent(allmgs, itest2, _360StInd,  spInd, MsgType.Control_Error, MsgDecodedEnum.Control_Error);
                 //verify RP8 packet
-                bool RP8 = VerifyPktsPresent(allmgs, itest2, _360StInd , spInd, MsgType.RP8, MsgDecodedEnum.Received_Power);
+                bool RP8 = VerifyPktsPresent(allmgs, itest2, _360StInd , spInd, MsgType._8_bit_Received_Power, MsgDecodedEnum.Received_Power_Value);
                 if (CE & RP8)
                     Res = true;
 
@@ -547,7 +547,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             Boolean Res = false;
 
             QIMsgElement Temp_Elm = null;
-            QIMsg tempmsg1 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(pktList, MsgType.ID, MsgDecodedEnum.Systemterminal_Controller, out Temp_Elm, StInd, SpInd, false, MsgCategory.MPP);
+            QIMsg tempmsg1 = m_ObjComm.obj_MPPhelper.GetExpectedQIMessage(pktList, MsgType.Identification, MsgDecodedEnum.Systemterminal_Controller, out Temp_Elm, StInd, SpInd, false, MsgCategory.MPP);
             if (tempmsg1 != null)
             {
                 PktFnd = true;

@@ -76,9 +76,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 CoilType coiltype = CoilType.r1;
                 // The first argument selects the tester scenario shared with the XCE interval
                 // case.
-                ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.powerTransfer);
+                ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase);
                 ObjComm.waitforvalidMsgs(10, Wait_TimeInSec, ObjComm.iFWmsupdateCount, reportMessage);
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coiltype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coiltype));
             }
 
             ObjComm.Stop_Service(testCase.TestId, null);
@@ -135,7 +135,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
 
                     // The last PCH before the stop index supplies tdelay, because a later PCH
                     // replaces earlier values.
-                    LastPCHPkt = _360kHzList.FindLast(x => x.msgType == MsgType.PCH);
+                    LastPCHPkt = _360kHzList.FindLast(x => x.msgType == MsgType.Power_Control_Hold_off);
                     // Moves StInd to the last PCH so XCE counting begins after it; this must run
                     // before the count.
                     int TDelay = Step_2_3_UpdatetDelayValue(_128khzResultObj, ref StInd);
@@ -245,7 +245,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 {
                     // Can be overwritten by the final verdict if other packets were measured.
                     testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
-                    testobj.UpdateTestDesc("[INC]:PRx failed to send ASK Packet after XCE packet at " + StaticHelpers.FormatTime(XceMsgs[i].dStartTime, Units.s));
+                    testobj.UpdateTestDesc("[INC]:PRx failed to send ASK Packet after XCE packet at " + StaticHelpers.FormatTime(XceMsgs[i].dStartTime, Units.SECONDS));
                 }
             }
             UpdateTestResult(testobj, MinTime, MaxTime, TcHzPassCount, TcHzFailCount, MinTimePkt, MaxTimePkt, ExpectedDelay);
@@ -273,8 +273,8 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (MinTimePkt != null && MaxTimePkt != null)
             {
                 testobj.UpdateTestDesc(string.Format("Obtained min time: {0:#0.###}ms [startTime: ", MinTime) +
-                StaticHelpers.FormatTime(MinTimePkt.dStartTime, Units.s) + "] " +
-               string.Format("and max time: {0:#0.###}ms [startTime: {1}]", MaxTime, StaticHelpers.FormatTime(MaxTimePkt.dStartTime, Units.s)));
+                StaticHelpers.FormatTime(MinTimePkt.dStartTime, Units.SECONDS) + "] " +
+               string.Format("and max time: {0:#0.###}ms [startTime: {1}]", MaxTime, StaticHelpers.FormatTime(MaxTimePkt.dStartTime, Units.SECONDS)));
                 // The shortest interval is mapped here, since that is the one closest to failing;
                 // the PLA case maps the longest.
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, MinTimePkt);

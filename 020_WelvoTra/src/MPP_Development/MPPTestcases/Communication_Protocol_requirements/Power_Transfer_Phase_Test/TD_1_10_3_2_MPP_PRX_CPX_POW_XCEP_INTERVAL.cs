@@ -71,9 +71,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 StatusMessage reportMessage = new StatusMessage(new List<StatusMessageElement>(), 0);
 
                 CoilType coiltype = CoilType.r1;
-                ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.powerTransfer);
+                ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase);
                 ObjComm.waitforvalidMsgs(10, Wait_TimeInSec, ObjComm.iFWmsupdateCount, reportMessage);
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coiltype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coiltype));
             }
 
             ObjComm.Stop_Service(testCase.TestId, null);
@@ -197,7 +197,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (count == 100)
                 {
                     testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
-                    testobj.UpdateTestDesc("[INC]:PRx failed to send XCE Packet after XCE packet at " + StaticHelpers.FormatTime(xcePkts[count - 1].dStartTime, Units.s));
+                    testobj.UpdateTestDesc("[INC]:PRx failed to send XCE Packet after XCE packet at " + StaticHelpers.FormatTime(xcePkts[count - 1].dStartTime, Units.SECONDS));
                 }
                 UpdateTestResult(testobj, TcHzPassCount, TcHzFailCount, MinTime, MaxTime, MinTimePkt, MaxTimePkt);
             }

@@ -54,9 +54,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             m_ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             _qivalidation = new List<QIvalidationhelper>();
 
-            List<PacketDataModel> lstpackets = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.PLA);
+            List<PacketDataModel> lstpackets = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.Power_Loss_Accounting);
 
-            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency._360kHz, Phase_Type.PowerTransfer, lstpackets, false);
+            m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency._360kHz, Phase_Type.Power_transfer_Phase, lstpackets, false);
         }
 
         #endregion
@@ -79,9 +79,9 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 CoilType coiltype = CoilType.r1;
                 // The first argument selects the tester scenario; this case uses 3 while the XCE
                 // cases use 1.
-                ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.powerTransfer);
+                ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase);
                 ObjComm.waitforvalidMsgs(10, Wait_TimeInSec, ObjComm.iFWmsupdateCount, reportMessage);
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, coiltype));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coiltype));
             }
             ObjComm.Stop_Service(testCase.TestId, null);
             // Always returns false; the outcome is carried in the test result objects, not this
@@ -152,7 +152,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                         List<QIMsg> AllPLAMsg;
                         // Requires at least 5 PLA packets between StInd and SpInd before any
                         // timing is measured.
-                        bool Req_Msgs = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(_128khzResultObj, _360kHzList, out AllPLAMsg, StInd, SpInd, MsgType.PLA, 5);
+                        bool Req_Msgs = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(_128khzResultObj, _360kHzList, out AllPLAMsg, StInd, SpInd, MsgType.Power_Loss_Accounting, 5);
                         if (Req_Msgs)
                         {
                             CalculateTimeInterval(_360khzResultObj, _360kHzList, AllPLAMsg);
@@ -239,7 +239,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     // A missing reply marks the step inconclusive, but UpdateTestResult below can
                     // still overwrite it with Pass or Fail from the other packets.
                     testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
-                    testobj.UpdateTestDesc("[INC]:PRx failed to send ASK Packet after PLA packet at " + StaticHelpers.FormatTime(AllPLAMsg[i].dStartTime, Units.s));
+                    testobj.UpdateTestDesc("[INC]:PRx failed to send ASK Packet after PLA packet at " + StaticHelpers.FormatTime(AllPLAMsg[i].dStartTime, Units.SECONDS));
                 }
             }
             UpdateTestResult(testobj, TcHzPassCount, TcHzFailCount, MinTimePkt, MaxTimePkt, MinTime, MaxTime, ExpectedDelay);

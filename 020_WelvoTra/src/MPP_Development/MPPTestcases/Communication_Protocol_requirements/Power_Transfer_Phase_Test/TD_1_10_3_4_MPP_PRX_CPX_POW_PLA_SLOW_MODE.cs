@@ -65,10 +65,10 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             _qivalidation = new List<QIvalidationhelper>();
 
 
-            List<PacketDataModel> ExpectedList = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.PLA);
+            List<PacketDataModel> ExpectedList = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.Power_Loss_Accounting);
 
             m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq360kHz,
-                Phase_Type.PowerTransferPhase, ExpectedList);
+                Phase_Type.Power_transfer_Phase, ExpectedList);
 
             // MPP_Helper.RepeatCnt is static and shared, so this value also affects other test
             // cases that read it after this one is constructed. Six covers the main run plus five
@@ -294,7 +294,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 QIMsgElement dummy;
                 // Validate SRQ/en
 
-                QIMsg SrqEn_PktR1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expMsgList, MsgType.SRQ, MsgDecodedEnum.SRQ_EN_DEC, 0, out dummy, StInd, SpInd, true, MsgCategory.POWER_TRANSFER);
+                QIMsg SrqEn_PktR1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expMsgList, MsgType.Specific_Request, MsgDecodedEnum.SRQ_EN_DEC, 0, out dummy, StInd, SpInd, true, MsgCategory.POWER_TRANSFER);
                 if (SrqEn_PktR1 != null)
                 {
                     // Narrows the search so the PLA packet must come after SRQ/en and before
@@ -303,7 +303,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, SrqEn_PktR1, $"Received SRQ/En at {StaticHelpers.FormatTime(SrqEn_PktR1.dStartTime, Units.SecUnit)}");
 
                     //  Validate PLA1 PacketatTime.
-                    QIMsg _1stPLA = (QIMsg)expMsgList.Find(x => x.iMsgInd > SrqEn_PktR1.iMsgInd && (x.iMsgInd < SpInd) && (MsgType)x.msgType == MsgType.Phase_Id_Packet);
+                    QIMsg _1stPLA = (QIMsg)expMsgList.Find(x => x.iMsgInd > SrqEn_PktR1.iMsgInd && (x.iMsgInd < SpInd) && (MsgType)x.msgType == MsgType.Identification);
                     if (_1stPLA != null)
                     {
                         itest2.UpdateTestDesc($"Received 1st PLA packet at {StaticHelpers.FormatTime(_1stPLA.dStartTime, Units.SecUnit)}", -1);

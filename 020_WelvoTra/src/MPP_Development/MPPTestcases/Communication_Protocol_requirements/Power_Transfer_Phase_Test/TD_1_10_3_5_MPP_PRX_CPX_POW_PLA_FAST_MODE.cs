@@ -65,10 +65,10 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             // Sets a static flag shared with other test cases.
             MPP_Helper.isMultipleCondition = true;
 
-            List<PacketDataModel> ExpectedList = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.PLA);
+            List<PacketDataModel> ExpectedList = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.Power_Loss_Accounting);
 
             m_ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq360kHz,
-                Phase_Type.PowerTransferPhase, ExpectedList);
+                Phase_Type.Power_transfer_Phase, ExpectedList);
         }
         #endregion Constructor
         #region Test Execution
@@ -151,7 +151,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if(Status)
                 {
                     // Both bounds are inclusive: StIndex <= index <= SpIndex.
-                    List<QIMsg> AllPLAPkts = QiPktData.qIMsgs.FindAll(x => (MsgType)x.msgType == MsgType.Phase_Id_Packet &&
+                    List<QIMsg> AllPLAPkts = QiPktData.qIMsgs.FindAll(x => (MsgType)x.msgType == MsgType.Identification &&
                       x.iMsgInd >= StIndex && !(x.iMsgInd > SpIndex));
                     ValidateStep_2_3_4(QiPktData, AllPLAPkts);
                 }                

@@ -60,7 +60,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // The timeout grows with the repeat count, so 7 cycles give seven times the
                 // per-cycle wait.
                 int timeOut = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.RepeatCnt;
-                ObjComm.startTestCase_MPP(6, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Phase_Power_transfer, true);
+                ObjComm.startTestCase_MPP(6, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase, true);
                 // Waits up to timeOut for valid messages, and only then takes the captured packets
                 // for validation.
                 ObjComm.waitforvalidMsgs(10, timeOut, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));

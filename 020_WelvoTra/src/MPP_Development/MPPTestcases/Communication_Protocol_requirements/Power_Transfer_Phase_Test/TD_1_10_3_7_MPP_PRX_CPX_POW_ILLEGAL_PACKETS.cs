@@ -55,7 +55,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType currentlyTestedCoil = CoilType.MPP_Class1_A_2022;
-                ObjComm.startTestCase_MPP(7, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Phase_Power_transfer, true);
+                ObjComm.startTestCase_MPP(7, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase, true);
                 ObjComm.waitforvalidMsgs(10, timeOut, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Subtest1, currentlyTestedCoil));
             }
@@ -144,13 +144,13 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 if (bres)
                 {
                     // verify other packets other than XCE and PLA
-                    List<QIMsg> txPkts = _360kHzMsgs.FindAll(x => x.msgType == MsgType.CEP || x.msgType == MsgType.RPP || x.msgType == (MsgType)(0xFC31) || x.msgType == MsgType.BXM);
+                    List<QIMsg> txPkts = _360kHzMsgs.FindAll(x => x.msgType == MsgType.CEP || x.msgType == MsgType.Charge_Status || x.msgType == (MsgType)(0xFC31) || x.msgType == MsgType.BXM);
                     if (txPkts != null && txPkts.Count > 0)
                     {
                         itest2.UpdateTestResult(TestResult.PASS);
                         // The first matching packet alone is reported, with its type and start
                         // time in milliseconds.
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, txPkts.First(), string.Format("Received {0} on Full Mode at {1}", txPkts.First().msgType, StaticHelpers.FormatTime(txPkts.First().dStartTime, Units.ms)));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, txPkts.First(), string.Format("Received {0} on Full Mode at {1}", txPkts.First().msgType, StaticHelpers.FormatTime(txPkts.First().dStartTime, Units.MILLI)));
                     }
                     else
                     {

@@ -100,7 +100,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.Communication_Protocol_requireme
                 // No coil type is attached to the captured data here, unlike the
                 // configuration-phase cases, which pass the selected coil.
                 CoilType coil = CoilType.None;
-                ObjComm.startTestCase_MPP(MPP_TestCase_Type.Type8, MPP_Helper.subTestId, AppFrameWork.MPP_TestCase_Phase_TPT.Power_Transfer_Phase);
+                ObjComm.startTestCase_MPP(MPP_TestCase_Type.Type8, MPP_Helper.subTestId, AppFrameWork.MPP_TestCase_Phase_TPT.power_transfer_phase);
 
                 ObjComm.waitforvalidMsgs(10, stableTimeforXcap, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coil));

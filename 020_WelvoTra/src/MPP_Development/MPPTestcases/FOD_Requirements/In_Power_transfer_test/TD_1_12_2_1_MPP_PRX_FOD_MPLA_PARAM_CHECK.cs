@@ -299,7 +299,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                         // PLA packet counting starts from the point where control stabilised, not
                         // from the PLAP packets.
                         StartIndex = powerStalisedIndex;
-                        status = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(itest3, qiPkts360, out PlaMsgList, StartIndex, StopIndex, MsgType.MSG_PLA, RecordLength);                        
+                        status = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(itest3, qiPkts360, out PlaMsgList, StartIndex, StopIndex, MsgType.Power_Loss_Accounting, RecordLength);                        
                         if (status)
                         {
                             UpdatePrect_RP_Average_Step_8();
@@ -569,7 +569,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
             try
             {
 
-                QIMsg PLAP = ObjComm.obj_MPPhelper.ValidatePacket(qiPktData.allmgs, MsgType.MSG_PLAP, MsgDecodedEnum.PHASE_ANGLE_LAG, 3, itest1, StartIndex, StopIndex, out bool ispktfound, "", true, MsgCategory.MSG_RESPONSE);
+                QIMsg PLAP = ObjComm.obj_MPPhelper.ValidatePacket(qiPktData.allmgs, MsgType.Power_Loss_Accounting_Parameters_Extended, MsgDecodedEnum.PHASE_ANGLE_LAG, 3, itest1, StartIndex, StopIndex, out bool ispktfound, "", true, MsgCategory.MSG_RESPONSE);
                 if (PLAP != null && ispktfound)
                 {
                     // The PTx response is looked up among the packets that follow the PLAP

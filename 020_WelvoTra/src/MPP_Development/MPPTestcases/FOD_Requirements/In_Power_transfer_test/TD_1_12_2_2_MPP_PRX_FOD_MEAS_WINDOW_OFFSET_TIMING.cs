@@ -170,7 +170,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                     }
                     // Capture Primary data for Cfg packet
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, r1, "Configuration found at " +
-                        StaticHelpers.FormatTime(r1.dStartTime, Units.milliseconds) +
+                        StaticHelpers.FormatTime(r1.dStartTime, Units.MILLI) +
                         "\n" + string.Format("Measured value: Window size: {0}ms, Window offset: {1}ms.", Windowsize, WindowOffset));
                 }
                 else

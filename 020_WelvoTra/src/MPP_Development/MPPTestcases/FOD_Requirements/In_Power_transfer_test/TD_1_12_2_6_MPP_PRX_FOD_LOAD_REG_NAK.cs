@@ -46,7 +46,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                 // with 4 selected gives 12 seconds.
                 int durationInSec = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
                 // Runs as TestId_6 in the power transfer phase with the shared sub test id.
-                ObjComm.startTestCase_MPP((int)MPP_TestCase_TPT.TestId_6, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.PowerTransfer, true, 0);
+                ObjComm.startTestCase_MPP((int)MPP_TestCase_TPT.TestId_6, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase, true, 0);
                 // Blocks until valid messages arrive or the duration runs out; the helper is added
                 // even if capture was partial.
                 ObjComm.waitforvalidMsgs(10, durationInSec, ObjComm.iFWmsupdateCount);
@@ -119,7 +119,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                 {
                     // The ForceResponseChange assertion marks when the tester starts answering PLA
                     // packets with NAK; later checks start from it.
-                    var ValidForceSignalAssertion = ObjComm.obj_MPPhelper.GetExpectedAssertionMsg(QiPktData.allmgs, MsgType.ForceResponseChange, StInd, SpInd);
+                    var ValidForceSignalAssertion = ObjComm.obj_MPPhelper.GetExpectedAssertionMsg(QiPktData.allmgs, MsgType.Force_Response_Change, StInd, SpInd);
                     if (ValidForceSignalAssertion != null)
                     {
                         StInd = ValidForceSignalAssertion.iMsgInd;
@@ -141,7 +141,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
                             // Each step moves StInd to the message just found, so CE, CC and the
                             // ACK are required in that order.
                             StInd = ValPowerRampDwn.iMsgInd;
-                            var Valreneg_RCVD = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.CE, StInd, SpInd, false, MsgCategory.RX);
+                            var Valreneg_RCVD = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Control_Error, StInd, SpInd, false, MsgCategory.RX);
                             if (Valreneg_RCVD != null)
                             {
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest6, Valreneg_RCVD, "Received ATN packet at " + StaticHelpers.FormatTime(Valreneg_RCVD.dStartTime));
@@ -355,7 +355,7 @@ namespace WelvoTra.MPP_Development.MPPTestcases.FOD_Requirements.In_Power_transf
             bool retVal = false;
 
             // A valid XCE must be found first; StInd then moves to it before the Est search.
-            var qiMsg = ObjComm.obj_MPPhelper.ValidatePacket(allmgs, MsgType.XCE, MsgDecodedEnum.XCE_StopBit , 0, itest1, StInd, SpInd, out bool res);
+            var qiMsg = ObjComm.obj_MPPhelper.ValidatePacket(allmgs, MsgType.Extended_Control_Error, MsgDecodedEnum.XCE_StopBit , 0, itest1, StInd, SpInd, out bool res);
             if (res)
             {
                 StInd = qiMsg.iMsgInd;

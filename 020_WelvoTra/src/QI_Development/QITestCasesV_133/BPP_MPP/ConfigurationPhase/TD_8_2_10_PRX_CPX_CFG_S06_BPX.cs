@@ -161,7 +161,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
         private bool Validate_8_2_10(QITestResult testobj, QIvalidationhelper QiPktData, MsgType responsePattern, string ResponseString)
         {
             bool bStatus = false;
-            List<MsgType> supportedPackets = new List<MsgType> { MsgType.RP8, MsgType.CHS, MsgType.CE };
+            List<MsgType> supportedPackets = new List<MsgType> { MsgType._8_bit_Received_Power, MsgType.Charge_Status, MsgType.Control_Error };
             QITestResult tObj1 = new QITestResult("TD_8_2_10 : Verify CFG/ep data packet", 1);
             QITestResult tObj2 = new QITestResult("TD_8_2_10 : Verify the " + ResponseString + " response for the CFG/ep data packet ", 2);
             QITestResult tObj3 = new QITestResult("TD_8_2_10 : Log data packets upto second RP8 data packet", 3);
@@ -169,10 +169,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             {
                 // Finds the communications phase holding the most RP8 packets; the phase before it
                 // has to contain the CFG packet.
-                QIPhaseControl rp8 = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.QI_COMMUNICATIONS, MsgType.RP8, false);
+                QIPhaseControl rp8 = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.QI_COMMUNICATIONS, MsgType._8_bit_Received_Power, false);
                 if (rp8 != null)
                 {
-                    List<QIMsg> rp8Lists = rp8.qIMsgs.FindAll(x => x.msgType == MsgType.RP8);
+                    List<QIMsg> rp8Lists = rp8.qIMsgs.FindAll(x => x.msgType == MsgType._8_bit_Received_Power);
                     // At least two RP8 packets are needed because the second one bounds the window
                     // that subtest 3 scans.
                     if (rp8Lists?.Count > 1)
@@ -183,7 +183,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                         QIPhaseControl neg = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.QI_RENDEZVOUS, rp8.index);
                         if (neg != null)
                         {
-                            QIMsg cfg = neg.qIMsgs.Find(x => x.msgType == MsgType.CFG);
+                            QIMsg cfg = neg.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                             if (cfg != null)
                             {
                                 QIMsgElement ezp = cfg.iMsgElements.GetMsgElement(MsgDecodedEnum.EZP);
@@ -256,7 +256,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                                                     break;
                                                 else
                                                 {
-                                                    if (dp.msgType == MsgType.RP8)
+                                                    if (dp.msgType == MsgType._8_bit_Received_Power)
                                                         rp8Counter++;
                                                 }
                                                 // One packet outside RP8, CHS, CE and the

@@ -93,7 +93,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             //TD_8_2_11: Verify first data packet next to the CFG/bp data packet
             //Upon receiving the packet, PRx send the responses <SRQ>,<RP8>,<ACK>.Proceed to automated power transfer phase.
             //In the ACP phase, verify the first data packet in the set of <SRQ>, < FOD>, < GRQ>, <WPID>, < CCSID> and < PROP> sent by the PTx.
-            List<MsgType> supportedPackets = new List<MsgType> { MsgType.SRQ, MsgType.FOD, MsgType.GRQ, MsgType.WPID, MsgType.CCSID, MsgType.Proprietary };
+            List<MsgType> supportedPackets = new List<MsgType> { MsgType.Specific_Request, MsgType.FOD_Status, MsgType.General_Request, MsgType.WPID_MSB, MsgType.CCSID, MsgType.Proprietary };
             QITestResult tObj1 = new QITestResult("TD_8_2_11 : Verify CFG/ep data packet", 1);
             QITestResult tObj2 = new QITestResult("TD_8_2_11 : Respond with ACK for CFG/ep data packet", 2);
             QITestResult tObj3 = new QITestResult("TD_8_2_11 : Log first data packet next to CFG/ep data packet", 3);
@@ -101,7 +101,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             {
                 // Takes the first CFG in the whole capture with no phase filter, so a capture with
                 // several CFG packets uses the earliest one.
-                QIMsg cfg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.CFG);
+                QIMsg cfg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                 if (cfg != null)
                 {
                     QIMsgElement ezp = cfg.iMsgElements.GetMsgElement(MsgDecodedEnum.EZP);

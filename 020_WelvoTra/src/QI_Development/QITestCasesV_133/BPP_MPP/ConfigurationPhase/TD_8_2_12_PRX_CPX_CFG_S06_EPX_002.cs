@@ -92,14 +92,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             //Upon receiving the packet, PRx send the responses <SRQ>,<RP8> and fails to send <ACK>
             //Proceed to automated power transfer phase.
             //In the ACP phase, verify the first data packet in the set of < SRQ>, < FOD>, < GRQ>, < WPID>, <CCSID> and < PROP>, sent by the PTx.
-            List<MsgType> supportedPackets = new List<MsgType> { MsgType.SRQ, MsgType.FOD, MsgType.GRQ, MsgType.WPID, MsgType.CCSID, MsgType.Proprietary };
+            List<MsgType> supportedPackets = new List<MsgType> { MsgType.Specific_Request, MsgType.FOD_Status, MsgType.General_Request, MsgType.WPID_MSB, MsgType.CCSID, MsgType.Proprietary };
             QITestResult tObj1 = new QITestResult("TD_8_2_12 : Verify CFG/ep data packet", 1);
             QITestResult tObj2 = new QITestResult("TD_8_2_12 : Verify ACK response for CFG/ep data packet", 2);
             QITestResult tObj3 = new QITestResult("TD_8_2_12 : Log first data packet next to CFG/ep data packet", 3);
             QITestResult tObj4 = new QITestResult("TD_8_2_12 : Verify T_response", 4);
             try
             {
-                QIMsg cfg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.CFG);
+                QIMsg cfg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                 if (cfg != null)
                 {
                     // As in 8.2.11, a zero EZP value marks CFG/bp and ends the validation after
@@ -135,7 +135,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             ModuleHelperTPT.Map_TestResult_Index_Timing(tObj4, ack.GlobalPktIndex, ack.dStartTime, cfg.dStopTime);
                             // The measurement is stored before the range check, so it is recorded
                             // whether or not the timing passes.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj("T_Response", ack.dStartTime.ToString(), timedelay.ToString(), Measurement_Unit.Seconds, "None"));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj("T_Response", ack.dStartTime.ToString(), timedelay.ToString(), Measurement_Unit.Second, "None"));
                             // The inclusive window runs from 14.4 ms to 15.0 ms, and a value
                             // outside it gives NA rather than Fail.
                             if (timedelay >= 0.0144 && timedelay <= 0.0150)

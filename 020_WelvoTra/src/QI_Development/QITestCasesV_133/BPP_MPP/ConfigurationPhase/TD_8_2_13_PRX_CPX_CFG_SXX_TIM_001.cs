@@ -82,7 +82,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 // The status list below sets which packets waitforvalidMsgs waits for; the case's
                 // own numbers are 10 and 120.
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             // Always returns false; the verdict is carried by the test result object, not this
@@ -268,7 +268,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             objsignalpackets.strNotreceivedExpData = "TPT yet to log Signal strength packet, please wait until PRx sends Signal strength packet!";
             objstatus.Add(objsignalpackets);
 
-            StatusMessageElement objIDhex = new StatusMessageElement(MsgType.ID, false, 2, MsgDecodedEnum.Defaultvalue);
+            StatusMessageElement objIDhex = new StatusMessageElement(MsgType.Identification, false, 2, MsgDecodedEnum.Defaultvalue);
             objIDhex.strReceivedExpData = "TPT logged Identification packet.";
             objIDhex.strNotreceivedExpData = "TPT yet to log Identification packet, please wait until PRx sends Identification packet!";
             objstatus.Add(objIDhex);

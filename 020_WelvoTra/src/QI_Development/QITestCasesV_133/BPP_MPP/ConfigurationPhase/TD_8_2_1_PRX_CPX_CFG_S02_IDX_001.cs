@@ -76,7 +76,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 // number.
                 ObjComm.startTestCase_V201(SectionID_V201.POWER_TRANSFER_PACKET_CONTROLLER, 1, 1);
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             // The return value is always false; the outcome lives in TestResultObject.
@@ -115,7 +115,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             try
             {
                 List<MsgType> AllRequiredMsgs = new List<MsgType>();
-                List<MsgType> reqlist = new List<MsgType> { MsgType.sigstrength, MsgType.ID };
+                List<MsgType> reqlist = new List<MsgType> { MsgType.sigstrength, MsgType.Identification };
                 // This asks for a Signal Strength then ID sequence. A second returned element
                 // means ID came right after Signal Strength.
                 List<QIMsg> IDrequiredMsgs = ObjComm.objhelper.GetQImsgSequencefromList(QiPktData.qIMsgs, reqlist, out AllRequiredMsgs);
@@ -148,7 +148,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> objstatus = new List<StatusMessageElement>();
-            StatusMessageElement objIDhex = new StatusMessageElement(MsgType.ID, false, 1, MsgDecodedEnum.Defaultvalue);
+            StatusMessageElement objIDhex = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.Defaultvalue);
             objIDhex.strReceivedExpData = "TPT logged Identification packet.";
             objIDhex.strNotreceivedExpData = "TPT yet to log Identification packet, please wait until PRx sends Identification packet!";
             objstatus.Add(objIDhex);

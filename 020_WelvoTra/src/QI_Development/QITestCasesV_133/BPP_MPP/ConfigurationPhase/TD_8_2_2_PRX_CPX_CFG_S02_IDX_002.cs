@@ -78,7 +78,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             {
                 ObjComm.startTestCase_V201(SectionID_V201.POWER_TRANSFER_PACKET_CONTROLLER, 2, 1);
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return retstatus;
@@ -115,7 +115,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             try
             {
                 // Uses the first ID packet in the capture; any later ID packets are ignored.
-                QIMsg IDObj = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.ID);
+                QIMsg IDObj = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Identification);
                 if (IDObj != null)
                 {
                     int minorversion = (int)IDObj.iMsgElements.GetMsgElement(MsgDecodedEnum.Minor_Version_Web).DecodedVal;
@@ -219,7 +219,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> objstatus = new List<StatusMessageElement>();
-            StatusMessageElement objIDhex = new StatusMessageElement(MsgType.ID, false, 1, MsgDecodedEnum.Defaultvalue);
+            StatusMessageElement objIDhex = new StatusMessageElement(MsgType.Identification, false, 1, MsgDecodedEnum.Defaultvalue);
             objIDhex.strReceivedExpData = "TPT logged Identification packet.";
             objIDhex.strNotreceivedExpData = "TPT yet to log Identification packet, please wait until PRx sends Identification packet!";
             objstatus.Add(objIDhex);

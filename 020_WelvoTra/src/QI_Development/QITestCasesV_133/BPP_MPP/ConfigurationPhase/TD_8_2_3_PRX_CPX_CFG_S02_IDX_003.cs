@@ -74,7 +74,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 // Waits for the status messages built by AddStatusMsgs, here one Identification
                 // packet, before the captured messages are taken.
                 ObjComm.waitforvalidMsgs(10, 120,ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
 
             ObjComm.Stop_Service(testCase.TestId, null, false);
@@ -137,8 +137,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 if (getIdentity.Count > 1)
                 {
                     //VERIFY TWO IDENTIFICATION PACKET FROM PRx
-                    var msgvalue = getIdentity[0].iMsgElements.GetMsgElement(MsgDecodedEnum.Basic_Device_Identifier).DecodedVal;
-                    var msgvalue1 = getIdentity[1].iMsgElements.GetMsgElement(MsgDecodedEnum.Basic_Device_Identifier).DecodedVal;
+                    var msgvalue = getIdentity[0].iMsgElements.GetMsgElement(MsgDecodedEnum.Basic_Device_identifier).DecodedVal;
+                    var msgvalue1 = getIdentity[1].iMsgElements.GetMsgElement(MsgDecodedEnum.Basic_Device_identifier).DecodedVal;
                     // Decoded values are compared with ==, so the outcome depends on the type of
                     // DecodedVal. A mismatch gives a Warning, not a failure.
                     if (msgvalue == msgvalue1)
@@ -315,7 +315,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             List<StatusMessageElement> AllMsgsforStatus = new List<StatusMessageElement>();
             //IDENTIFICATION RECEIVED: Determine whether PRx has sent Identification packet 
 
-            StatusMessageElement msgoperatingFrq = new StatusMessageElement(MsgType.Standard_Identification, false, 1, MsgDecodedEnum.Null);
+            StatusMessageElement msgoperatingFrq = new StatusMessageElement(MsgType.Standard_Identification, false, 1, MsgDecodedEnum.NONE);
             msgoperatingFrq.strReceivedExpData = "TPT logged Identification packet.";
             msgoperatingFrq.strNotreceivedExpData = "TPT yet to log Identification packet, please wait until PRx sends Identification packet!";
             AllMsgsforStatus.Add(msgoperatingFrq);

@@ -77,7 +77,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                         Convert.ToByte(SubStateNumber.SubState4), Convert.ToByte(SubSectionIndex.Index1), CoilType.Primary_Coil);
 
                     ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
                 }
 
                 ObjComm.Stop_Service(testCase.TestId, null, false);
@@ -149,7 +149,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
 
             //IDENTIFICATION RECEIVED: Determine whether PRx has sent XID packet 
 
-            StatusMessageElement msgoperatingFrq = new StatusMessageElement(MsgType.eXtended_Identification, false, 2, MsgDecodedEnum.Null);
+            StatusMessageElement msgoperatingFrq = new StatusMessageElement(MsgType.Extended_Identification, false, 2, MsgDecodedEnum.NONE);
             msgoperatingFrq.strReceivedExpData = "TPT logged XID packet.";
             msgoperatingFrq.strNotreceivedExpData = "TPT yet to log XID packet, please wait until PRx sends XID packet!";
             AllMsgsforStatus.Add(msgoperatingFrq);

@@ -176,8 +176,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                             // The reserved fields in bytes b2 and b3 are added together. Decoded
                             // values are not negative, so a sum of 0 means every reserved bit in
                             // both bytes is clear.
-                            resVal = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Reserved1 && x.ByteIndex == ByteInd.b2).DecodedVal;
-                            resVal = resVal + listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Reserved1 && x.ByteIndex == ByteInd.b3).DecodedVal;
+                            resVal = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Reserved_1 && x.ByteIndex == ByteInd.B2).DecodedVal;
+                            resVal = resVal + listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Reserved_1 && x.ByteIndex == ByteInd.B3).DecodedVal;
                             // Bit 7 and bit 3 of byte B2 are matched by the bit order text "[7:7]"
                             // and "[3:3]". The string has to match the decoder's format exactly.
                             apo_fod = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Reserved3 && x.bitOrderIndex == "[7:7]").DecodedVal;
@@ -193,12 +193,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
 
                             // The raw Window Size is divided by 4 before the check. For example, a
                             // raw value of 8 gives 2.0, which is the smallest passing value.
-                            winSize = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.WindowSize).DecodedVal / 4d;
+                            winSize = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Window_Size).DecodedVal / 4d;
                             double aiVal = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.AI).DecodedVal;
                             double obVal = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.OB).DecodedVal;
                             double dupVaL = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Dup).DecodedVal;
-                            Neg = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.NEG).DecodedVal;
-                            double bufferSize = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.BufferSize).DecodedVal;
+                            Neg = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Neg).DecodedVal;
+                            double bufferSize = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Buffer_Size).DecodedVal;
                             double polarity = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Polarity).DecodedVal;
                             double depth = listCFG.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.Depth).DecodedVal;
 

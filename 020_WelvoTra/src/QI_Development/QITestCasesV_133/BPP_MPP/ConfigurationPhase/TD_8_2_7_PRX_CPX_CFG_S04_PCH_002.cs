@@ -116,7 +116,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
                 if (attachDetachPair.Count > 0)
                 {
                     //Check QIM has PCH packet and validate it
-                    QIMsg pchPkt = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.PCH);
+                    QIMsg pchPkt = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Power_Control_Hold_off);
                     if (pchPkt != null)
                     {
                         var pchTimeElem = pchPkt.iMsgElements.GetMsgElement(MsgDecodedEnum.PCH_Time);
@@ -157,7 +157,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgs = new List<StatusMessageElement>();
-            StatusMessageElement Msg5 = new StatusMessageElement(MsgType.PCH, false, 1, MsgDecodedEnum.Unrecognised_Data_Packet);
+            StatusMessageElement Msg5 = new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1, MsgDecodedEnum.Unrecognised_Data_Packet);
             Msg5.strReceivedExpData = "TPT logged PCH packet.";
             Msg5.strNotreceivedExpData = "TPT yet to log PCH packet, please wait until PRx sends PCH packet!";
             msgs.Add(Msg5);

@@ -90,17 +90,17 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
             {
                 // Takes the power transfer phase holding the most RP8 packets; the CFG search and
                 // the packet-order check both build on this phase.
-                var logRP8Qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PowerTransfer, MsgType.ReceivedPowerSeg8);
+                var logRP8Qiphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.ReceivedPowerSeg8);
                 List<QIMsg> allRP8Pkts = logRP8Qiphase?.qIMsgs?.FindAll(x => x.msgType == MsgType.ReceivedPowerSeg8);
                 // At least two RP8 packets are needed; null from either lookup also falls to the
                 // Error branch.
                 if (allRP8Pkts?.Count > 1)
                 {
                     //TO check the CFG packet
-                    QIPhaseControl PingPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Selection, logRP8Qiphase.index);
+                    QIPhaseControl PingPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Selection_Phase, logRP8Qiphase.index);
                     if (PingPhase != null)
                     {
-                        QIMsg cfgpkt = PingPhase.qIMsgs.Find(x => x.msgType == MsgType.CFG);
+                        QIMsg cfgpkt = PingPhase.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                         if (cfgpkt != null)
                         {
                             var negBitStatus = cfgpkt.iMsgElements.GetMsgElement(MsgDecodedEnum.Negotiable_Bit_Set);
@@ -138,10 +138,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
 
                         // The first packet outside the allowed set fails the subtest and ends the
                         // scan, so only one offender is reported.
-                        if (!(msg.msgType == MsgType.CommunicationsandControl || msg.msgType == MsgType.ReceivedPowerSeg8 || msg.msgType == MsgType.CHS || CommonHelper.allPropMsgTypes.Contains(msg.msgType)))
+                        if (!(msg.msgType == MsgType.CommunicationsandControl || msg.msgType == MsgType.ReceivedPowerSeg8 || msg.msgType == MsgType.Charge_Status || CommonHelper.allPropMsgTypes.Contains(msg.msgType)))
                         {
                             subtest2.UpdateTestResult(TestResult.FAIL);
-                            ObjComm.objhelper.UpdateTestResultswithMapping(subtest2, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, $"TPT logged {msg.msgType} at {StaticHelpers.FormatTime(msg.dStartTime, Units.Seconds)}");
+                            ObjComm.objhelper.UpdateTestResultswithMapping(subtest2, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, $"TPT logged {msg.msgType} at {StaticHelpers.FormatTime(msg.dStartTime, Units.SECONDS)}");
                             testobj.AddTest(subtest2);
                             break;
                         }
@@ -179,7 +179,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConfigurationPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msgs = new List<StatusMessageElement>();
-            StatusMessageElement Msg5 = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.Unrecognised_Data_Packet);
+            StatusMessageElement Msg5 = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.Unrecognised_Data_Packet);
             Msg5.strReceivedExpData = "TPT logged Configuration packet.";
             Msg5.strNotreceivedExpData = "TPT yet to log Configuration packet, please wait until PRx sends Configuration packet!";
             msgs.Add(Msg5);

@@ -130,7 +130,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
             try
             {
                 // 0. Check for the presence of Power Transfer Phase Packets
-                QIPhaseControl ptPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PT, MsgType.Msg, false);
+                QIPhaseControl ptPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.Msg, false);
                 if (ptPhase != null)
                 {
                     //1. Expected to stay in the power transfer phase for at least 2 mins to ensure stable power delivery
@@ -236,7 +236,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
             try
             {
                 // 0. Check for the presence of Power Transfer Phase Packets
-                QIPhaseControl ptPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PT, MsgType.Msg, false);
+                QIPhaseControl ptPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.Msg, false);
                 if (ptPhase != null)
                 {
                     //1. Validate if PRx entered and stayed in the Power transfer phase for at least 2 mins to ensure stable power delivery
@@ -247,7 +247,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.ConnectedLoad
                     QIMsg RP8 = null;
                     // Searches backwards from the PT phase index for the configuration phase that
                     // came before it.
-                    QIPhaseControl configPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.CFG, ptPhase.index);
+                    QIPhaseControl configPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, ptPhase.index);
                     if (configPhase != null)
                     {
                         RP8 = configPhase.qIMsgs.Find(x => x.msgType == MsgType.ReceivedPower );

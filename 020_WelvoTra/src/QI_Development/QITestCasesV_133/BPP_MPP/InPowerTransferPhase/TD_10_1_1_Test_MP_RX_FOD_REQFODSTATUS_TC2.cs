@@ -135,7 +135,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             List<StatusMessageElement> temp = new List<StatusMessageElement>();
 
             //TPT logged Control error packet, PRx entered PT phase
-            StatusMessageElement logoptcfgpkt = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.ControlError, null);
+            StatusMessageElement logoptcfgpkt = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.ControlError, null);
             logoptcfgpkt.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             logoptcfgpkt.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             temp.Add(logoptcfgpkt);

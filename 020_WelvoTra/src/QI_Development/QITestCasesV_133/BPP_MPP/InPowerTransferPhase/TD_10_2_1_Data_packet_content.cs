@@ -52,11 +52,11 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             {
                 // Capture runs only for a selected test; otherwise the helper list stays empty and
                 // ValidateTest reports a failure.
-                ObjComm.startTestCase_V201(SectionID_V201.PowerTransferPhase, 1, 1, CoilType.Untested);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 1, 1, CoilType.Untested);
                 // The status message from AddStatusMsgs lets the wait report whether a control
                 // error packet has been logged yet.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
 
@@ -110,17 +110,17 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             {
                 // A null result means no power transfer phase containing a control error packet
                 // was found, which is the else branch at the bottom.
-                var mxPts = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PowerTransfer, MsgType.Control_Error);//last power transfer phase
+                var mxPts = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.Control_Error);//last power transfer phase
                 if (mxPts != null)
                 {
                     // Searches back from the power transfer phase's index, so a configuration
                     // phase that comes after it is never used.
-                    var prevPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Configuration, mxPts.index);//last config phase
+                    var prevPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, mxPts.index);//last config phase
                     if (prevPhase != null)
                     {
                         // Find returns the first matching packet, so the time window starts at the
                         // earliest hold-off packet in that phase.
-                        var rp8pkt = prevPhase.qIMsgs.Find(x => x.msgType == MsgType.Power_Control_Hold_Off);//any rp8 pkt
+                        var rp8pkt = prevPhase.qIMsgs.Find(x => x.msgType == MsgType.Power_Control_Hold_off);//any rp8 pkt
                         if (rp8pkt != null)
                         {
                             // Times are taken as seconds; the window ends at the stop time of the
@@ -184,7 +184,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msges = new List<StatusMessageElement>();
-            msges.Add(new StatusMessageElement(MsgType.CHS, false, 1, AppFrameWork.MsgDecodedEnum.BPP_CEP_RECEIVED, null)
+            msges.Add(new StatusMessageElement(MsgType.Charge_Status, false, 1, AppFrameWork.MsgDecodedEnum.BPP_CEP_RECEIVED, null)
             {
                 strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase",
                 strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!"
@@ -228,9 +228,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             ObjComm.Start_Service(testCase.TestId, null, false);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.PowerTransferPhase, 1, 1, CoilType.Untested);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 1, 1, CoilType.Untested);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return bReturn;
@@ -272,13 +272,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             QiDataResultsModel.QITestResult estimatedPRPT = new QiDataResultsModel.QITestResult("TD_10_2_1 : Log Estimated Transmitted/Received Power Level pairs with 350mW", 2);
             try
             {
-                var mxPts = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PowerTransfer, MsgType.Control_Error);//last power transfer phase
+                var mxPts = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.Control_Error);//last power transfer phase
                 if (mxPts != null)
                 {
-                    var prevPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Configuration, mxPts.index);//last config phase
+                    var prevPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, mxPts.index);//last config phase
                     if (prevPhase != null)
                     {
-                        var rp8pkt = prevPhase.qIMsgs.Find(x => x.msgType == MsgType.Power_Control_Hold_Off);//any rp8 pkt
+                        var rp8pkt = prevPhase.qIMsgs.Find(x => x.msgType == MsgType.Power_Control_Hold_off);//any rp8 pkt
                         if (rp8pkt != null)
                         {
                             // A gap of exactly 60 seconds fails, because the comparison is
@@ -332,7 +332,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msges = new List<StatusMessageElement>();
-            msges.Add(new StatusMessageElement(MsgType.CHS, false, 1, AppFrameWork.MsgDecodedEnum.BPP_CEP_RECEIVED, null)
+            msges.Add(new StatusMessageElement(MsgType.Charge_Status, false, 1, AppFrameWork.MsgDecodedEnum.BPP_CEP_RECEIVED, null)
             {
                 strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase",
                 strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!"
@@ -376,9 +376,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             ObjComm.Start_Service(testCase.TestId, null, false);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.PowerTransferPhase, 1, 1, CoilType.Untested);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 1, 1, CoilType.Untested);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return bReturn;
@@ -415,13 +415,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             QiDataResultsModel.QITestResult estimatedPRPT = new QiDataResultsModel.QITestResult("TD_10_2_1 : Log Estimated Transmitted/Received Power Level pairs with 350mW", 2);
             try
             {
-                var mxPts = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PowerTransfer, MsgType.Control_Error);//last power transfer phase
+                var mxPts = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.Control_Error);//last power transfer phase
                 if (mxPts != null)
                 {
-                    var prevPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Configuration, mxPts.index);//last config phase
+                    var prevPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, mxPts.index);//last config phase
                     if (prevPhase != null)
                     {
-                        var rp8pkt = prevPhase.qIMsgs.Find(x => x.msgType == MsgType.Power_Control_Hold_Off);//any rp8 pkt
+                        var rp8pkt = prevPhase.qIMsgs.Find(x => x.msgType == MsgType.Power_Control_Hold_off);//any rp8 pkt
                         if (rp8pkt != null)
                         {
                             // A gap of exactly 60 seconds fails, because the comparison is
@@ -473,7 +473,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msges = new List<StatusMessageElement>();
-            msges.Add(new StatusMessageElement(MsgType.CHS, false, 1, AppFrameWork.MsgDecodedEnum.BPP_CEP_RECEIVED, null)
+            msges.Add(new StatusMessageElement(MsgType.Charge_Status, false, 1, AppFrameWork.MsgDecodedEnum.BPP_CEP_RECEIVED, null)
             {
                 strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase",
                 strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!"
@@ -516,9 +516,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             ObjComm.Start_Service(testCase.TestId, null, false);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.PowerTransferPhase, 1, 1, CoilType.Untested);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 1, 1, CoilType.Untested);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return bReturn;
@@ -555,13 +555,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             QiDataResultsModel.QITestResult estimatedPRPT = new QiDataResultsModel.QITestResult("TD_10_2_1 : Log Estimated Transmitted/Received Power Level pairs with 350mW", 2);
             try
             {
-                var mxPts = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PowerTransfer, MsgType.Control_Error);//last power transfer phase
+                var mxPts = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.Control_Error);//last power transfer phase
                 if (mxPts != null)
                 {
-                    var prevPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Configuration, mxPts.index);//last config phase
+                    var prevPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, mxPts.index);//last config phase
                     if (prevPhase != null)
                     {
-                        var rp8pkt = prevPhase.qIMsgs.Find(x => x.msgType == MsgType.Power_Control_Hold_Off);//any rp8 pkt
+                        var rp8pkt = prevPhase.qIMsgs.Find(x => x.msgType == MsgType.Power_Control_Hold_off);//any rp8 pkt
                         if (rp8pkt != null)
                         {
                             // A gap of exactly 60 seconds fails, because the comparison is
@@ -613,7 +613,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> msges = new List<StatusMessageElement>();
-            msges.Add(new StatusMessageElement(MsgType.CHS, false, 1, AppFrameWork.MsgDecodedEnum.BPP_CEP_RECEIVED, null)
+            msges.Add(new StatusMessageElement(MsgType.Charge_Status, false, 1, AppFrameWork.MsgDecodedEnum.BPP_CEP_RECEIVED, null)
             {
                 strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase",
                 strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!"

@@ -73,7 +73,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 // captured by then are validated, even if the capture is partial.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 //...now create your result object...
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return success;
@@ -125,16 +125,16 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             QITestResult subtestresult2 = new QITestResult("TD_10_2_1 : Log Estimated Transmitted/Received Power Level pairs with 350mW", 2);
             try
             {
-                QIPhaseControl minpowertransfeRrep = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_Transfer, MsgType.RECEIVED_POWER_8, true);
+                QIPhaseControl minpowertransfeRrep = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.RECEIVED_POWER_8, true);
                 if(minpowertransfeRrep!=null)
                 {
                     // The search runs backwards from the index of the chosen Power Transfer phase.
                     // This pairs the duration check with the Configuration phase that started that
                     // same power transfer.
-                    QIPhaseControl configphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Configuration, minpowertransfeRrep.index);
+                    QIPhaseControl configphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, minpowertransfeRrep.index);
                     if(configphase!=null)
                     {
-                        QIMsg maxscram = configphase.qIMsgs.Find(x => x.msgType == MsgType.CONFIGURATION);
+                        QIMsg maxscram = configphase.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                         if(maxscram != null)
                         {
                             // Times are compared in the capture's time units, and the threshold of
@@ -190,7 +190,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             List<StatusMessageElement> liststatusmsgelem = new List<StatusMessageElement>();
             // The case waits for one CONTROL packet. That packet is taken as the sign that the
             // receiver has entered Power Transfer.
-            StatusMessageElement pktmsg = new StatusMessageElement(MsgType.CONTROL, false, 1, MsgDecodedEnum.None);
+            StatusMessageElement pktmsg = new StatusMessageElement(MsgType.CONTROL, false, 1, MsgDecodedEnum.NONE);
             pktmsg.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             pktmsg.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             liststatusmsgelem.Add(pktmsg);

@@ -71,7 +71,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 // waitforvalidMsgs applies.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 //...now create your result object...
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return success;
@@ -129,19 +129,19 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 {
                     // The search runs backwards from the chosen phase's index, so it finds the
                     // Negotiation phase that led into this particular power transfer.
-                    QIPhaseControl idpphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, minpowertransfeRrep.index);
+                    QIPhaseControl idpphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, minpowertransfeRrep.index);
                     if(idpphase!=null)
                     {
                         // Find returns the first matching request in the phase. This assumes
                         // GetMsgElement returns an element for every SPECIFIC_REQUEST; a null
                         // element would throw an exception, which is only logged.
-                        QIMsg srqen = idpphase.qIMsgs.Find(x => ((x.msgType == MsgType.SPECIFIC_REQUEST) && (x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Request).DecodedVal == 0)));
+                        QIMsg srqen = idpphase.qIMsgs.Find(x => ((x.msgType == MsgType.Specific_Request) && (x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Request).DecodedVal == 0)));
                         if(srqen !=null)
                         {
                             // The response is looked up in the full packet list rather than only
                             // within the Negotiation phase. A reply logged after the phase
                             // boundary still counts.
-                            QIMsg idpackresp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, srqen, MsgDecodedEnum.None);
+                            QIMsg idpackresp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, srqen, MsgDecodedEnum.NONE);
                             if(idpackresp!=null)
                             {
                                 // Any response other than ACK, such as NAK or ND, fails the
@@ -268,7 +268,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 ObjComm.startTestCase_V201(SectionID_V201.ID_7, 3, 1, CoilType.Default_Coil);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 //...now create your result object...
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return success;
@@ -313,17 +313,17 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 QIPhaseControl minpowertransfeRrep = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Extended_Power_Transfer, MsgType.RECEIVED_POWER, true);
                 if(minpowertransfeRrep!=null)
                 {
-                    QIPhaseControl idpphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, minpowertransfeRrep.index);
+                    QIPhaseControl idpphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, minpowertransfeRrep.index);
                     if(idpphase!=null)
                     {
                         // This is the first Specific Request in the phase whose SRQ_Request
                         // decodes to 0. It is the one the ACK check depends on.
-                        QIMsg srqen = idpphase.qIMsgs.Find(x => ((x.msgType == MsgType.SPECIFIC_REQUEST) && (x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Request).DecodedVal == 0)));
+                        QIMsg srqen = idpphase.qIMsgs.Find(x => ((x.msgType == MsgType.Specific_Request) && (x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Request).DecodedVal == 0)));
                         if(srqen !=null)
                         {
                             // The response is searched across the whole capture, not just this
                             // phase.
-                            QIMsg idpackresp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, srqen, MsgDecodedEnum.None);
+                            QIMsg idpackresp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, srqen, MsgDecodedEnum.NONE);
                             if(idpackresp!=null)
                             {
                                 if(idpackresp.msgType == MsgType.ACK)
@@ -440,7 +440,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 ObjComm.startTestCase_V201(SectionID_V201.ID_7, 3, 1, CoilType.Default_Coil);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 //...now create your result object...
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return success;
@@ -485,16 +485,16 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 QIPhaseControl minpowertransfeRrep = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Extended_Power_Transfer, MsgType.RECEIVED_POWER, true);
                 if(minpowertransfeRrep!=null)
                 {
-                    QIPhaseControl idpphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, minpowertransfeRrep.index);
+                    QIPhaseControl idpphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, minpowertransfeRrep.index);
                     if(idpphase!=null)
                     {
                         // This is the first Specific Request with SRQ_Request equal to 0. A
                         // missing element throws an exception, which is only logged.
-                        QIMsg srqen = idpphase.qIMsgs.Find(x => ((x.msgType == MsgType.SPECIFIC_REQUEST) && (x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Request).DecodedVal == 0)));
+                        QIMsg srqen = idpphase.qIMsgs.Find(x => ((x.msgType == MsgType.Specific_Request) && (x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Request).DecodedVal == 0)));
                         if(srqen !=null)
                         {
                             // The response is searched across the whole capture.
-                            QIMsg idpackresp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, srqen, MsgDecodedEnum.None);
+                            QIMsg idpackresp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, srqen, MsgDecodedEnum.NONE);
                             if(idpackresp!=null)
                             {
                                 if(idpackresp.msgType == MsgType.ACK)
@@ -609,7 +609,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 ObjComm.startTestCase_V201(SectionID_V201.ID_7, 3, 1, CoilType.Default_Coil);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 //...now create your result object...
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return success;
@@ -654,16 +654,16 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
                 QIPhaseControl minpowertransfeRrep = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Extended_Power_Transfer, MsgType.RECEIVED_POWER, true);
                 if(minpowertransfeRrep!=null)
                 {
-                    QIPhaseControl idpphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, minpowertransfeRrep.index);
+                    QIPhaseControl idpphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, minpowertransfeRrep.index);
                     if(idpphase!=null)
                     {
                         // This is the first Specific Request with SRQ_Request equal to 0. A
                         // missing element throws an exception, which is only logged.
-                        QIMsg srqen = idpphase.qIMsgs.Find(x => ((x.msgType == MsgType.SPECIFIC_REQUEST) && (x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Request).DecodedVal == 0)));
+                        QIMsg srqen = idpphase.qIMsgs.Find(x => ((x.msgType == MsgType.Specific_Request) && (x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Request).DecodedVal == 0)));
                         if(srqen !=null)
                         {
                             // The response is searched across the whole capture.
-                            QIMsg idpackresp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, srqen, MsgDecodedEnum.None);
+                            QIMsg idpackresp = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, srqen, MsgDecodedEnum.NONE);
                             if(idpackresp!=null)
                             {
                                 if(idpackresp.msgType == MsgType.ACK)

@@ -160,19 +160,19 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.InPowerTransferPhase
             {
                 // Picks the power transfer phase with the most messages of the given type. A null
                 // result means none was logged and is handled by the final else.
-                QIPhaseControl maxPTphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PowerTransferPhase, (MsgType)0xFC31, true);
+                QIPhaseControl maxPTphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, (MsgType)0xFC31, true);
                 if (maxPTphase != null)
                 {
                     // Searches back from the power transfer phase index, so the negotiation phase
                     // found is the one that precedes it.
-                    QIPhaseControl negPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase,maxPTphase.index);
+                    QIPhaseControl negPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase,maxPTphase.index);
 
                     if (negPhase != null)
                     {
                         // Only an identification packet whose product revision decodes to 0
                         // qualifies. If GetMsgElement returns null for a packet, reading
                         // DecodedVal throws and control goes to the catch below.
-                        QIMsg IDPacket = negPhase.qIMsgs.Find(x => ((x.msgType == MsgType.IdentificationPkt) && (ExtensionMethods.GetMsgElement(x.iMsgElements, MsgDecodedEnum.ProductRevisionNo).DecodedVal == 0)));
+                        QIMsg IDPacket = negPhase.qIMsgs.Find(x => ((x.msgType == MsgType.Identification) && (ExtensionMethods.GetMsgElement(x.iMsgElements, MsgDecodedEnum.ProductRevisionNo).DecodedVal == 0)));
 
                         if (IDPacket != null)
                         {

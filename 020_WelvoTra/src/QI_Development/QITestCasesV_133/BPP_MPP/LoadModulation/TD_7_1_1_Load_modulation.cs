@@ -126,12 +126,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                     QIPhaseControl SSphaseToValidate = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.PowerIdentification, phaseToValidate.index);
                     if (SSphaseToValidate != null)
                     {
-                        var ssalt1 = SSphaseToValidate.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength);
+                        var ssalt1 = SSphaseToValidate.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength);
                         // If the identification phase has no signal-strength packet, the last one
                         // logged before the first message of the power phase is used. If there is
                         // none, Last throws and the catch below ends the validation, so no CE rows
                         // are produced.
-                        var ssMsg = ssalt1 ?? QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.SignalStrength && x.dStartTime < phaseToValidate.qIMsgs.First().dStartTime).Last();
+                        var ssMsg = ssalt1 ?? QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Signal_Strength && x.dStartTime < phaseToValidate.qIMsgs.First().dStartTime).Last();
                         text += ExtractCsvData(ssMsg, "SS");
 
                         var controlErrorPackets = cesToConsider(QiPktData.allmgs);
@@ -208,7 +208,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                     // constructor set to true. The per-channel CSV writes in this method follow
                     // the property, not the field.
                     bool isCsvReq = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.IsCsvReq);
-                    if (packet.msgType == MsgType.ControlError) tempTest_ss = new QITestResult("TD_7_1_1 : Evaluate " + packeName + " Packet", 1);
+                    if (packet.msgType == MsgType.Control_Error) tempTest_ss = new QITestResult("TD_7_1_1 : Evaluate " + packeName + " Packet", 1);
                     ObjComm.objhelper.UpdateTestResultswithMapping(tempTest_ss, packet);
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, "Calculations for " + packeName + " ");
                     // This local path shadows the field; both are built from the same temp report
@@ -852,7 +852,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
             {
                 try
                 {
-                    var iMsg = tempList.Find(x => x.msgType == MsgType.ControlError);
+                    var iMsg = tempList.Find(x => x.msgType == MsgType.Control_Error);
                     if (iMsg != null)
                     {
                         retval.Add((QIMsg)iMsg);
@@ -885,17 +885,17 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                     QIPhaseControl SSphaseToValidate = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.PowerIdentification, phaseToValidate.index);
                     if (SSphaseToValidate != null)
                     {
-                        var ssalt1 = SSphaseToValidate.qIMsgs.Find(x => x.msgType == MsgType.SignalStrength);
+                        var ssalt1 = SSphaseToValidate.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength);
                         // The same fallback as in ValidateSubtest: the last signal-strength packet
                         // before the power phase. It throws when none exists.
-                        var ssMsg = ssalt1 ?? QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.SignalStrength && x.dStartTime < phaseToValidate.qIMsgs.First().dStartTime).Last();
+                        var ssMsg = ssalt1 ?? QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Signal_Strength && x.dStartTime < phaseToValidate.qIMsgs.First().dStartTime).Last();
                         text += ExtractCsvDataApproach2FPGA(ssMsg, "SS", ref histrogramText);
 
                         // Approach 2 takes control errors from the packet list of the whole
                         // capture, not from cesToConsider. Five are chosen in random order, except
                         // in offline replay, where PickRandomPackets may return the previous
                         // selection.
-                        var controlErrorPackets = PickRandomPackets(QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.ControlError), 5);
+                        var controlErrorPackets = PickRandomPackets(QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error), 5);
                         // Fewer than five marks the test not applicable, but the ones found are
                         // still evaluated and written to the CSV.
                         if (controlErrorPackets.Count < 5)
@@ -970,13 +970,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
         {
             // The power phase is tried first. The identification fallback below only runs when no
             // power-phase sequence with control errors was found.
-            var retVal = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power, MsgType.ControlError);
+            var retVal = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power, MsgType.Control_Error);
             try
             {
                 if (retVal == null) // Power Transfer Sequence is not logged in main protocol Or DUT is not sending specifed CE values
                 {
                     // Lets check for Identificaton Phase
-                    QIPhaseControl identificationPhaseSeq = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, (MsgType)0, 0);
+                    QIPhaseControl identificationPhaseSeq = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, (MsgType)0, 0);
                     if (identificationPhaseSeq != null)
                     {
                         // Has logged identification sequence, lets verify, whether it sent Identification packet
@@ -997,7 +997,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                                 if (respMsg.msgType == (MsgType)43751)
                                 {
                                     // TX is PPM, getting msgs from Power Transfer phase in i2C sequence
-                                    retVal = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.I2C, MsgType.ControlError, true);
+                                    retVal = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.I2C, MsgType.Control_Error, true);
                                 }
                                 else
                                 {
@@ -1046,7 +1046,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
             {
                 try
                 {
-                    if (packet.msgType == MsgType.ControlError) tempTest_ss = new QITestResult("Evaluate " + packeName + " Packet", 1);
+                    if (packet.msgType == MsgType.Control_Error) tempTest_ss = new QITestResult("Evaluate " + packeName + " Packet", 1);
                     ObjComm.objhelper.UpdateTestResultswithMapping(tempTest_ss, packet);
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, "Calculations for " + packeName + " ");
                     try
@@ -1794,14 +1794,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
             List<StatusMessageElement> msgElems = new List<StatusMessageElement>();
             // Wait till you receive SS packet in ping phase
             StatusMessageElement statusMessageElem = new StatusMessageElement(
-                MsgType.SignalStrength, false, 1, (MsgDecodedEnum)QIMsg.MsgAssertionBaseVal);
+                MsgType.Signal_Strength, false, 1, (MsgDecodedEnum)QIMsg.MsgAssertionBaseVal);
             statusMessageElem.strReceivedExpData = @"TPT logged Signal strength packet.";
             statusMessageElem.strNotreceivedExpData = @"TPT yet to log Signal strength packet, please wait until PRx sends Signal strength packet!";
             msgElems.Add(statusMessageElem);
 
             // Wait till PRx sends CE 
             statusMessageElem = new StatusMessageElement(
-                MsgType.ControlError, false, 2, (MsgDecodedEnum)QIMsg.MsgAssertionBaseVal);
+                MsgType.Control_Error, false, 2, (MsgDecodedEnum)QIMsg.MsgAssertionBaseVal);
             statusMessageElem.strReceivedExpData = @"TPT logged Control error packet, PRx entered PT phase";
             statusMessageElem.strNotreceivedExpData = @"TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             msgElems.Add(statusMessageElem);

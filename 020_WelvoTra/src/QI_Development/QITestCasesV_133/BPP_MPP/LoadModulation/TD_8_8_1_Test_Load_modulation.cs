@@ -105,7 +105,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.LoadModulation
                 // unselected run adds no helper to the list.
                 ObjComm.startTestCase_V201(SectionID_V201.LoadModulation, 2, 1, CoilType.Untested);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
 
             }
 

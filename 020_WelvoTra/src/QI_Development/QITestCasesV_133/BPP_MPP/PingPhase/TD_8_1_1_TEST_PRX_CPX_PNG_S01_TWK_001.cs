@@ -164,7 +164,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PingPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement packet1 = new StatusMessageElement(MsgType.Packet_SIG, false, 1, MsgDecodedEnum.SIG_ANALOG_PING, null);
+            StatusMessageElement packet1 = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.SIG_ANALOG_PING, null);
             packet1.strReceivedExpData = "TPT logged Signal strength packet.";
             packet1.strNotreceivedExpData = "TPT yet to log Signal strength packet, please wait until PRx sends Signal strength packet!";
             StatusMessageElements.Add(packet1);

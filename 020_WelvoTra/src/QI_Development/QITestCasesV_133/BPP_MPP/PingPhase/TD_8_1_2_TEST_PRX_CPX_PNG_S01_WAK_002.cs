@@ -104,7 +104,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PingPhase
                 {
                     // The first logged data packet passes only when it is a signal-strength (SIG)
                     // or identification (ID) packet; any other type leaves the default result.
-                    if (QiPktData.qIMsgs[0].msgType == MsgType.Packet_SIG || QiPktData.qIMsgs[0].msgType == MsgType.Packet_ID)
+                    if (QiPktData.qIMsgs[0].msgType == MsgType.Signal_Strength || QiPktData.qIMsgs[0].msgType == MsgType.Identification)
                         subTest.TestResult = TestResult.PASS;
                     else
                         subTest.TestResult = default(TestResult);

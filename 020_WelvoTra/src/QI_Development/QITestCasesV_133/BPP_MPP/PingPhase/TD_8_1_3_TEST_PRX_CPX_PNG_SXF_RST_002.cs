@@ -109,7 +109,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PingPhase
                 StringBuilder TduratioReport = new StringBuilder();
                 // Needs at least ten SIG packets overall before the per-ping checks start; when
                 // this fails no subtests are added, and only the parent gets the default result.
-                if (QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Packet_SIG)?.Count >= 10)
+                if (QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Signal_Strength)?.Count >= 10)
                 {
                     // Each entry groups the messages of one ping, from its start message to its
                     // end message.
@@ -128,7 +128,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PingPhase
                             // Finds the first coil pk-pk voltage message after this ping starts;
                             // it may fall inside a later ping if this one has none.
                             var coilPKPK = QiPktData.allmgs.Find(x => x.msgType == MsgType.CoilVoltagePKPK && x.dStartTime > digstartmsg.dStartTime);
-                            var qimsg = pings[i].Find(x => x.msgType == MsgType.Packet_SIG);
+                            var qimsg = pings[i].Find(x => x.msgType == MsgType.Signal_Strength);
                             if (qimsg == null && !boolflag)
                             {
                                 boolflag = true;
@@ -275,7 +275,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PingPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement packet1 = new StatusMessageElement(MsgType.Packet_SIG, false, 1, MsgDecodedEnum.SIG_ANALOG_PING, null);
+            StatusMessageElement packet1 = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.SIG_ANALOG_PING, null);
             packet1.strReceivedExpData = "TPT logged Signal strength packet.";
             packet1.strNotreceivedExpData = "TPT yet to log Signal strength packet, please wait until PRx sends Signal strength packet!";
             StatusMessageElements.Add(packet1);

@@ -228,7 +228,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 {
                     // The time reported is the start of the last RP/1, the packet that did not end
                     // before RP/2 began.
-                    UpdateFailCases(rpLast1.RpInit, "RP/1 after RP/2 at " + rpLast1.RpInit.dStartTime.FormatTime(Units.Milliseconds), itest2);
+                    UpdateFailCases(rpLast1.RpInit, "RP/1 after RP/2 at " + rpLast1.RpInit.dStartTime.FormatTime(Units.MILLI), itest2);
                 }
             }
             else
@@ -281,7 +281,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             }
             else
             {
-                UpdateFailCases(rpLast2.RpInit, "RP/2 after " + RPname + " at " + rpLast2.RpInit.dStartTime.FormatTime(Units.Milliseconds),itest2);
+                UpdateFailCases(rpLast2.RpInit, "RP/2 after " + RPname + " at " + rpLast2.RpInit.dStartTime.FormatTime(Units.MILLI),itest2);
             }
         }
 

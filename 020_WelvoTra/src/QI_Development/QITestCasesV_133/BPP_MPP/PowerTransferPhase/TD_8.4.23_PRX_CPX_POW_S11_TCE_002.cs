@@ -84,7 +84,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 if (pt_pkt_falt_Msgs != null)
                 {
 
-                    var CEPkts = pt_pkt_falt_Msgs.FindAll(x => x.msgCategory == MsgCategory.IMMEDIATE && x.msgType == MsgType.CE);
+                    var CEPkts = pt_pkt_falt_Msgs.FindAll(x => x.msgCategory == MsgCategory.IMMEDIATE && x.msgType == MsgType.Control_Error);
                     if (CEPkts.Count > 0)
                     {
                         // 1 to 199 CE packets gives TPT_ERROR for the count, but the rate check
@@ -126,7 +126,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 
             // The wait in ExecuteTestcase uses this CE element. The two strings are the texts for
             // "received" and "still waiting".
-            StatusMessageElement objTestStatusMessageElement = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.Status);
+            StatusMessageElement objTestStatusMessageElement = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.Status);
             objTestStatusMessageElement.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             objTestStatusMessageElement.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             statusMsgsElements.Add(objTestStatusMessageElement);

@@ -72,7 +72,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             {
                 // Uses coil impedance 33 and a fifty-percent CE setting, unlike the other cases,
                 // which use 32.
-                ObjComm.startTestCase_V201(SectionID_V201.PowerTransfer, (ushort)AppFrameWork.CEPower.CE_FiftyPercent, (int)PowerTransmissionModes.Fixed, CoilType.CoilImpedance_33);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, (ushort)AppFrameWork.CEPower.CE_FiftyPercent, (int)PowerTransmissionModes.Fixed, CoilType.CoilImpedance_33);
                 // The status list is empty, so the wait has no packet condition to satisfy.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount,AddStatusMsgs()); 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, testCase.TestResultObject.TestCoilType));
@@ -123,7 +123,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 
                 // A control error packet is taken as proof of entry into power transfer, and
                 // without one the parent result is Incomplete.
-                QIMsg Control_error = ObjComm.objhelper.GetExpectedQIMessage(QiPktData.qIMsgs, MsgType.ControlError, MsgDecodedEnum.ControlErrorValue, -1);
+                QIMsg Control_error = ObjComm.objhelper.GetExpectedQIMessage(QiPktData.qIMsgs, MsgType.Control_Error, MsgDecodedEnum.Control_Error_Value, -1);
                 if (Control_error != null)
                 {
                     //Capture till 5 MIN disconnect

@@ -175,46 +175,46 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             switch (testEnum)
             {
                 case ComplianceTestEnum.TD_8_4_11_01:
-                    flag = "ADT/1e"; requestMessage = MsgType.ADT_1E;
+                    flag = "ADT/1e"; requestMessage = MsgType.Auxiliary_Data_Transport_1_Even;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_02:
-                    flag = "ADT/1o"; requestMessage = MsgType.ADT_1O;
+                    flag = "ADT/1o"; requestMessage = MsgType.Auxiliary_Data_Transport_1_Odd;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_03:
-                    flag = "ADT/2e"; requestMessage = MsgType.ADT_2E;
+                    flag = "ADT/2e"; requestMessage = MsgType.Auxiliary_Data_Transport_2_Even;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_04:
-                    flag = "ADT/2o"; requestMessage = MsgType.ADT_2O;
+                    flag = "ADT/2o"; requestMessage = MsgType.Auxiliary_Data_Transport_2_Odd;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_05:
-                    flag = "ADT/3e"; requestMessage = MsgType.ADT_3E;
+                    flag = "ADT/3e"; requestMessage = MsgType.Auxiliary_Data_Transport_3_Even;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_06:
-                    flag = "ADT/3o"; requestMessage = MsgType.ADT_3O;
+                    flag = "ADT/3o"; requestMessage = MsgType.Auxiliary_Data_Transport_3_Odd;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_07:
-                    flag = "ADT/4e"; requestMessage = MsgType.ADT_4E;
+                    flag = "ADT/4e"; requestMessage = MsgType.Auxiliary_Data_Transport_4_Even;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_08:
-                    flag = "ADT/4o"; requestMessage = MsgType.ADT_4O;
+                    flag = "ADT/4o"; requestMessage = MsgType.Auxiliary_Data_Transport_4_Odd;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_09:
-                    flag = "ADT/5e"; requestMessage = MsgType.ADT_5E;
+                    flag = "ADT/5e"; requestMessage = MsgType.Auxiliary_Data_Transport_5_Even;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_10:
-                    flag = "ADT/5o"; requestMessage = MsgType.ADT_5O;
+                    flag = "ADT/5o"; requestMessage = MsgType.Auxiliary_Data_Transport_5_Odd;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_11:
-                    flag = "ADT/6e"; requestMessage = MsgType.ADT_6E;
+                    flag = "ADT/6e"; requestMessage = MsgType.Auxiliary_Data_Transport_6_Even;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_12:
-                    flag = "ADT/6o"; requestMessage = MsgType.ADT_6O;
+                    flag = "ADT/6o"; requestMessage = MsgType.Auxiliary_Data_Transport_6_Odd;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_13:
-                    flag = "ADT/7e"; requestMessage = MsgType.ADT_7E;
+                    flag = "ADT/7e"; requestMessage = MsgType.Auxiliary_Data_Transport_7_Even;
                     break;
                 case ComplianceTestEnum.TD_8_4_11_14:
-                    flag = "ADT/7o"; requestMessage = MsgType.ADT_7O;
+                    flag = "ADT/7o"; requestMessage = MsgType.Auxiliary_Data_Transport_7_Odd;
                     break;
                 // Unknown enums give an empty string and default(MsgType) without throwing.
                 default:

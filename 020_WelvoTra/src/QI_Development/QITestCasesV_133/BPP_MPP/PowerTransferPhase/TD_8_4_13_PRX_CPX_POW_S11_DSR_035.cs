@@ -126,7 +126,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             QITestResult TDID1 = new QITestResult("TD_8_4_13 : verify DSR data packet For the first 10 Power Transmitter CAP data packets transmitted", 2);
             // CAP packets are checked against a data stream response. The numbers 50, 10 and 0 and
             // PROP_9E are passed through as given; the expected answer is an appropriate response.
-            ModuleHelperTPT.VerifyPowerReceiverResponse(qiPktData, TDID1, MsgType.CAP, MsgDecodedEnum.Data_Stream_Response, 0,false, 50, 10, 0, MsgType.PROP_9E, DSR_Response.appropriate_response);           
+            ModuleHelperTPT.VerifyPowerReceiverResponse(qiPktData, TDID1, MsgType.Power_Transmitter_Capability, MsgDecodedEnum.Data_Stream_Response, 0,false, 50, 10, 0, MsgType.PROP_9E, DSR_Response.appropriate_response);           
             testObj.TestResultObject.AddTest(TDID1);
 
         }

@@ -71,7 +71,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             
             //Start up triggers
             //mandatory
-            if (!AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.PRx_Supports_PROP_Data_Packets, SupportedPROPDataPackets.PROP_1E))
+            if (!AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.PRx_Supports_PROP_Data_Packets, SupportedPROPDataPackets.PROP1e))
             {
                 ObjComm.Start_Service(testCase.TestId, null, false, 223);
                 if (testCase.TestResultObject.m_IsSelected)
@@ -106,7 +106,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             try
             {
                 // Check if we have captured any data stream frames
-                if (!AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.PRx_Supports_PROP_Data_Packets, SupportedPROPDataPackets.PROP_1E))
+                if (!AppController.projectConfiguration.EsdfConfigurationModel.TryExtractEsdfValue<bool>(ESDFElement.PRx_Supports_PROP_Data_Packets, SupportedPROPDataPackets.PROP1e))
                 {
                     // An empty capture list while the test is applicable is reported as a setup
                     // issue.
@@ -142,7 +142,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             {
                 QITestResult tdID1 = new QITestResult("TD_8_4_14 : Verify Power Receiver responds with a DSR/nd", 1);
                 // The sent PROP/1e packet must be answered with a data stream response.
-                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, tdID1, MsgType.PROP_1E, MsgDecodedEnum.Data_Stream_Response, 0);
+                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, tdID1, MsgType.Proprietary_0x18, MsgDecodedEnum.Data_Stream_Response, 0);
                 testObj.TestResultObject.AddTest(tdID1);
             }
             catch (Exception ex)

@@ -80,7 +80,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     // that capture can finish.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     // Exactly one helper is added per run, and ValidateTest reads only index 0.
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
                 }
                 ObjComm.Stop_Service(testCase.TestId);
             }
@@ -142,7 +142,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 QITestResult subtest1 = new QITestResult("TD_8_4_14 : Verify Power Receiver responds with a DSR/nd", 1);
                 // Expects the receiver to answer the PROP_9 packet with a DSR/ND. The numeric
                 // arguments go to the helper unchanged.
-                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, subtest1, MsgType.PROP_9, MsgDecodedEnum.ControlErrorPacketIdentifier, 0x00, false, 50, 10, 0, MsgType.GeneralRequest, DSR_Response.DSRwND);
+                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, subtest1, MsgType.Proprietary_0x8F, MsgDecodedEnum.ControlErrorPacketIdentifier, 0x00, false, 50, 10, 0, MsgType.General_Request, DSR_Response.DSRwND);
                 // Adds the subtest to testObj's result, which is the same object ValidateTest
                 // passes in as testobj.
                 testObj.TestResultObject.AddTest(subtest1);

@@ -179,8 +179,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 QITestResult testcasesubtest = new QITestResult("TD_8_4_15 : Verify Power Receiver responds with a DSR/nd");
                 // Expects a DSR with data 0 from the receiver in answer to DSR/nd; 250 and 50 are
                 // timing limits passed through to the shared helper.
-                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, testcasesubtest, MsgType.DSR, MsgDecodedEnum.DSR_S_DSR_Data, 0, 
-                    false, 250, 50, 0, MsgType.NoneType, DSR_Response.TO_DSR_ND);
+                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, testcasesubtest, MsgType.Data_Stream_Response, MsgDecodedEnum.DSR_S_DSR_Data, 0, 
+                    false, 250, 50, 0, MsgType.NONE, DSR_Response.TO_DSR_ND);
                 // Adds the sub-test through the testObj field, not the testobj parameter, so a
                 // caller's result object is ignored.
                 testObj.TestResultObject.AddTest(testcasesubtest);

@@ -104,7 +104,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 // Only the first 500 data packets of the whole capture are considered, including
                 // those sent before calibration.
                 var packetindexes = QiPktData.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Data_Packet).Take(500).ToList();
-                var calibPhaseStPacketIndex = QiPktData.qIMsgs.Find(x => x.phaseType == Phase_Type.CalibrationPhase);
+                var calibPhaseStPacketIndex = QiPktData.qIMsgs.Find(x => x.phaseType == Phase_Type.Calibration_Phase);
                 // Packets at or before the first calibration-phase message are dropped. If there
                 // is no calibration-phase message, the comparison with null is false for every
                 // packet and the list ends up empty.
@@ -131,7 +131,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         MsgType.ChainSum,
                         MsgType.CertificateChunk,
                         MsgType.DigSig_SignedMeasurements,
-                        MsgType.EndPowerTransfer,
+                        MsgType.End_Power_Transfer,
                         MsgType.PTC,
                         (MsgType)0xFC31,
                         MsgType.RenegotiationRequest,

@@ -139,7 +139,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     if (receivedDataPackets?.Count > 0)
                     {
 
-                        var renegDataPktLst = receivedDataPackets.FindAll(x => x.msgType == MsgType.Reneg);
+                        var renegDataPktLst = receivedDataPackets.FindAll(x => x.msgType == MsgType.Renegotiate);
                         if (renegDataPktLst.Count > 0)
                         {
                             Itest1.UpdateTestResult(TestResult.PASS);

@@ -234,7 +234,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             else
             {
                 itest2.UpdateTestResult(TestResult.INSUFFICIENT);
-                itest2.UpdateTestDesc("TPT logged " + EnumHelper.GetEnumDescription(item.msgType, true) + " before ADC/auth at " + StaticHelpers.FormatTime(item.dStartTime, Units.Millisecond), -1);
+                itest2.UpdateTestDesc("TPT logged " + EnumHelper.GetEnumDescription(item.msgType, true) + " before ADC/auth at " + StaticHelpers.FormatTime(item.dStartTime, Units.MILLI), -1);
             }
         }
 
@@ -246,7 +246,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 // value, so one failure persists.
                 isCorroupted = true;
                 itest2.UpdateTestResult(TestResult.FAIL);
-                itest2.UpdateTestDesc("TPT logged consecutive " + EnumHelper.GetEnumDescription(item.msgType, true) + " data packets having identical-parity headers at " + StaticHelpers.FormatTime(_PreviousADT.dStartTime, Units.Millisecond) + " and " + StaticHelpers.FormatTime(item.dStartTime, Units.Millisecond), -1);
+                itest2.UpdateTestDesc("TPT logged consecutive " + EnumHelper.GetEnumDescription(item.msgType, true) + " data packets having identical-parity headers at " + StaticHelpers.FormatTime(_PreviousADT.dStartTime, Units.MILLI) + " and " + StaticHelpers.FormatTime(item.dStartTime, Units.MILLI), -1);
             }
 
             return isCorroupted;
@@ -284,7 +284,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     // Clearing the first ADT makes the next ADT set a fresh parity reference
                     // instead of being compared with packets from before this ADC/auth.
                     _FirstADT = null;
-                    itest2.UpdateTestDesc("ADC/auth found at " + StaticHelpers.FormatTime(item.dStartTime, Units.Millisecond), -1);
+                    itest2.UpdateTestDesc("ADC/auth found at " + StaticHelpers.FormatTime(item.dStartTime, Units.MILLI), -1);
                 }
                 else if (temp == 0)
                 {
@@ -302,7 +302,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         itest2.UpdateTestResult(TestResult.PASS);
                         itest2.UpdateTestDesc("PRx followed headers of the ADT data packets alternate between even and odd", -1);
                     }
-                    itest2.UpdateTestDesc("ADC/end found at " + StaticHelpers.FormatTime(item.dStartTime, Units.Millisecond), -1);
+                    itest2.UpdateTestDesc("ADC/end found at " + StaticHelpers.FormatTime(item.dStartTime, Units.MILLI), -1);
                 }
                 else
                     isSDCAuthFound = false;

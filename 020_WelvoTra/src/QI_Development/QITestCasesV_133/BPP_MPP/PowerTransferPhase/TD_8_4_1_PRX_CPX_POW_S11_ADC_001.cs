@@ -70,7 +70,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                CoilType.WIRELESS_POWER_TRANSFER_COIL);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Exactly one helper is added per run, and ValidateTest reads only index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
 
@@ -150,7 +150,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     if (dataPackets?.Count > 0)
                     {
                         // Only ADC packets within the graded data packets are checked.
-                        List<iMsg> admpackets = dataPackets.FindAll(v => v.msgType == MsgType.ADC);
+                        List<iMsg> admpackets = dataPackets.FindAll(v => v.msgType == MsgType.Auxiliary_Data_Control);
                         if (admpackets.Count > 0)
                         {
                             // Allowed Request values are 0x00, 0x02, 0x05 and 0x10 to 0x1F.

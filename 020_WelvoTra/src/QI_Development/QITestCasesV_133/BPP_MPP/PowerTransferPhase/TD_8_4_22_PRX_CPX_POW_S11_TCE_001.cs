@@ -68,7 +68,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 ObjComm.startTestCase_V201(SectionID_V201.SECTION_ID_POWER_TRANSFER, 3, 1,
                CoilType.WIRELESS_POWER_RECEIVER_TEST_COIL_A);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
 
             }
             ObjComm.Stop_Service(testCase.TestId);
@@ -120,7 +120,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 // missing Digital Ping.
                 if (msgs != null)
                 {
-                    var CEPackets = msgs.FindAll(x => x.msgType == MsgType.ControlError) ?? new List<iMsg>();
+                    var CEPackets = msgs.FindAll(x => x.msgType == MsgType.Control_Error) ?? new List<iMsg>();
 
                     // At least 100 control error packets are needed, the same number that subtest2
                     // checks intervals for.
@@ -164,7 +164,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             List<StatusMessageElement> liststatuselements = new List<StatusMessageElement>();
             // Capture counts as complete once one control error packet is logged, since that
             // packet marks entry into power transfer.
-            liststatuselements.Add(new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.ControlErrorPacketIdentifier)
+            liststatuselements.Add(new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.ControlErrorPacketIdentifier)
             { strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase", strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!" });
             return new StatusMessage(liststatuselements);
         }

@@ -81,7 +81,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             {
                 // The session starts with coil impedance 32 and fixed transmission mode, and the
                 // CE strength used is CE_StrengthNoLoad.
-                ObjComm.startTestCase_V201(SectionID_V201.PowerTransfer, (ushort)AppFrameWork.CEPower.CE_StrengthNoLoad, (int)PowerTransmissionModes.Fixed, CoilType.CoilImpedance_32);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, (ushort)AppFrameWork.CEPower.CE_StrengthNoLoad, (int)PowerTransmissionModes.Fixed, CoilType.CoilImpedance_32);
                 // Blocks until the status list from AddStatusMsgs is satisfied or the ten minute
                 // limit runs out.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -165,7 +165,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     #endregion
 
                     //Filter CE packets.
-                    List<iMsg> controlErrorMsgs = msgs.FindAll(x => x.msgType == MsgType.ControlError) ?? new List<iMsg>();
+                    List<iMsg> controlErrorMsgs = msgs.FindAll(x => x.msgType == MsgType.Control_Error) ?? new List<iMsg>();
                     #region Validate PRx logs 100 CE packets History 
                     // Fewer than 100 CE packets gives Incomplete, not Failed; exactly 100 passes.
                     if (controlErrorMsgs.Count < minPRxControlErrorHistory)
@@ -229,7 +229,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             List<StatusMessageElement> statusMsgs = new List<StatusMessageElement>();
             // Waiting ends once one control error packet is seen, which marks entry into power
             // transfer.
-            StatusMessageElement CE_Packt = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.StateTransitionReason);
+            StatusMessageElement CE_Packt = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.StateTransitionReason);
             CE_Packt.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             CE_Packt.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             statusMsgs.Add(CE_Packt);

@@ -69,7 +69,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 ObjComm.startTestCase_V201(SectionID_V201.SECTION_ID_POWER_TRANSFER, 4, 1,
                CoilType.WIRELESS_POWER_RECEIVER_TEST_COIL_A);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return result;
@@ -127,7 +127,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 {
                     var dataPackets = allMsgs.FindAll(v => v.msgCategory == MsgCategory.DataPackets);
                     #region TD_8_4_25_PRX_CPX_POW_S11_TIM_001 verify tdelay
-                    var pchPackets = dataPackets.FindAll(x => x.msgType == MsgType.PCH);
+                    var pchPackets = dataPackets.FindAll(x => x.msgType == MsgType.Power_Control_Hold_off);
 
                     // If no PCH packet was logged, tdelay falls back to 5 ms. Otherwise it is read
                     // from the CommandExtension field of the last PCH packet.
@@ -151,7 +151,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     testobj.AddTest(subtest2);
                     #endregion
 
-                    var CEPackets = dataPackets.FindAll(x => x.msgType == MsgType.ControlError) ?? new List<iMsg>();
+                    var CEPackets = dataPackets.FindAll(x => x.msgType == MsgType.Control_Error) ?? new List<iMsg>();
                     var logPackets = new List<iMsg>();
 
                     string description = "";
@@ -224,7 +224,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             List<StatusMessageElement> liststatuselements = new List<StatusMessageElement>();
             // Capture counts as complete once one control error packet is logged, since that
             // packet marks entry into power transfer.
-            liststatuselements.Add(new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.ControlErrorPacketIdentifier, null)
+            liststatuselements.Add(new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.ControlErrorPacketIdentifier, null)
             {
                 strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase",
                 strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!"

@@ -134,13 +134,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 
                 // Picks the power transfer phase with the most messages; null means no such phase
                 // was captured.
-                QIPhaseControl powertransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_Transfer_phase, 0);
+                QIPhaseControl powertransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, 0);
                 if (powertransferPhase != null)
                 {
                     List<QIMsg> getPacketcounts = new List<QIMsg>();
                     // FindAll never returns null, so the fallback to an empty list never takes
                     // effect.
-                    List<QIMsg> validatemsgs = powertransferPhase.qIMsgs.FindAll(x => x.msgType == MsgType.RP8_Received_power_Packet || x.msgType == MsgType.CHS || CommonHelper.allPropMsgTypes.Contains(x.msgType)) ?? new List<QIMsg>();
+                    List<QIMsg> validatemsgs = powertransferPhase.qIMsgs.FindAll(x => x.msgType == MsgType.RP8_Received_power_Packet || x.msgType == MsgType.Charge_Status || CommonHelper.allPropMsgTypes.Contains(x.msgType)) ?? new List<QIMsg>();
                     // With 40 or more packets only the first 40 are measured; with fewer, all of
                     // them are measured and the count check is Not_Tested.
                     if (validatemsgs.Count >= 40)
@@ -205,7 +205,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                 {
                                     flag = false;
                                     result_Packet.UpdateTestResult(TestResult.FAIL);
-                                    result_Packet.UpdateTestDesc("Measured time interval doesn't satisfy tsilent(" + time.FormatTime(Units.Milliseconds) + ") ≥ 6 ms");
+                                    result_Packet.UpdateTestDesc("Measured time interval doesn't satisfy tsilent(" + time.FormatTime(Units.MILLI) + ") ≥ 6 ms");
                                     ModuleHelperTPT.Map_TestResult_Index_Timing(result_Packet, getPacketcounts[i].GlobalPktIndex, getPacketcounts[i].dStopTime, nextMsg.dStartTime);
                                     // Stops at the first violation, so min and max only cover the
                                     // intervals measured up to and including the failing one.
@@ -271,7 +271,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> items = new List<StatusMessageElement>();
-            items.Add(new StatusMessageElement(MsgType.Control_Error_Packet, false, 1, MsgDecodedEnum.CEP_EnteringPT, null)
+            items.Add(new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.CEP_EnteringPT, null)
             {
                 strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase",
                 strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!"

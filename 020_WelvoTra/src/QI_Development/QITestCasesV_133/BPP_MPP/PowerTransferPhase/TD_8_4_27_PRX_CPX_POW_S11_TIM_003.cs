@@ -77,7 +77,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             {
                 // The session starts with coil impedance 32, fixed transmission mode and the
                 // CE_StateofChargeHigh strength.
-                ObjComm.startTestCase_V201(SectionID_V201.PowerTransfer, (ushort)AppFrameWork.CEPower.CE_StateofChargeHigh, (int)PowerTransmissionModes.Fixed, CoilType.CoilImpedance_32);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, (ushort)AppFrameWork.CEPower.CE_StateofChargeHigh, (int)PowerTransmissionModes.Fixed, CoilType.CoilImpedance_32);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NA, testCase.TestResultObject.TestCoilType));
 
@@ -162,7 +162,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     #endregion tdelay
 
                     #region  minimum CE data packets count   
-                    List<iMsg> controlErrorMsgs = CE_PCH.FindAll(x => x.msgType == MsgType.ControlError) ?? new List<iMsg>();
+                    List<iMsg> controlErrorMsgs = CE_PCH.FindAll(x => x.msgType == MsgType.Control_Error) ?? new List<iMsg>();
 
                     List<iMsg> controlError_Dplus0_msgs = new List<iMsg>();
                     string finalMesg = "";
@@ -229,7 +229,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusMsgs = new List<StatusMessageElement>();
-            StatusMessageElement CE_Packt = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.StateTransitionReason);
+            StatusMessageElement CE_Packt = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.StateTransitionReason);
             CE_Packt.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             CE_Packt.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             statusMsgs.Add(CE_Packt);

@@ -162,8 +162,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 // Selects RP packets whose decoded RP number is 4, plus CHS and every proprietary
                 // type. An RP whose number element is missing yields null, which never equals 4.
                 List<QIMsg> dataPacketsForTsilent = receivedDataPackets
-                .FindAll(x => (x.msgType == MsgType.RP && m_ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MsgRpNo)?.DecodedVal == 4)
-                           || x.msgType == MsgType.CHS
+                .FindAll(x => (x.msgType == MsgType._24_bit_Received_Power && m_ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MsgRpNo)?.DecodedVal == 4)
+                           || x.msgType == MsgType.Charge_Status
                            || CommonHelper.allPropMsgTypes.Contains(x.msgType));
                 if (dataPacketsForTsilent?.Count > 0)
                 {
@@ -284,13 +284,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 // The selection matches ADC, proprietary, CAT, Reneg and RP with numbers 0, 1 or
                 // 2. Proprietary types appear in both Seq1 and Seq2.
                 List<QIMsg> dataPacketsForTsilent = receivedDataPackets
-                .FindAll(x => x.msgType == MsgType.ADC
+                .FindAll(x => x.msgType == MsgType.Auxiliary_Data_Control
                            || CommonHelper.allPropMsgTypes.Contains(x.msgType)
                            || x.msgType == MsgType.CAT
-                           || x.msgType == MsgType.Reneg
-                           || (x.msgType == MsgType.RP && m_ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MsgRpNo)?.DecodedVal == 0)
-                           || (x.msgType == MsgType.RP && m_ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MsgRpNo)?.DecodedVal == 1)
-                           || (x.msgType == MsgType.RP && m_ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MsgRpNo)?.DecodedVal == 2));
+                           || x.msgType == MsgType.Renegotiate
+                           || (x.msgType == MsgType._24_bit_Received_Power && m_ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MsgRpNo)?.DecodedVal == 0)
+                           || (x.msgType == MsgType._24_bit_Received_Power && m_ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MsgRpNo)?.DecodedVal == 1)
+                           || (x.msgType == MsgType._24_bit_Received_Power && m_ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.MsgRpNo)?.DecodedVal == 2));
 
                 if (dataPacketsForTsilent.Count > 0)
                 {
@@ -349,7 +349,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             Ctrlerror.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             status.Add(Ctrlerror);
 
-            StatusMessageElement RP8 = new StatusMessageElement(MsgType.RP8, false, 2, MsgDecodedEnum.ControlError);
+            StatusMessageElement RP8 = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 2, MsgDecodedEnum.ControlError);
             RP8.strReceivedExpData = "TPT logged RP8 packet";
             RP8.strNotreceivedExpData = "TPT yet to log RP8 packet, please wait until PRx sends RP8 packet!";
             status.Add(RP8);

@@ -133,7 +133,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 #endregion Variable Declaration
 
                 //To get Power Transfer Phase Packets Count
-                QIPhaseControl powertransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_Transfer_phase, MsgType.RP8_Received_power_Packet);
+                QIPhaseControl powertransferPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.RP8_Received_power_Packet);
                 if (powertransferPhase != null)
                 {
                     List<QIMsg> RP8PacketsValidator = new List<QIMsg>();
@@ -163,7 +163,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     if (RP8PacketsValidator.Count > 1)
                     {
                         //To Get Configuration Phase Packets Count
-                        QIPhaseControl configpowerTransferPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Configuration_phase, powertransferPhase.index);
+                        QIPhaseControl configpowerTransferPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, powertransferPhase.index);
                         if (configpowerTransferPhase != null)
                         {
                             #region To get Treceived value
@@ -172,7 +172,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             double TminValue = 0;
                             double TmaxValue = 0;
                             //Based on header time of CFG and first RP8 packet
-                            var cfgPkts = configpowerTransferPhase.qIMsgs.Find(x => x.msgType == MsgType.CFG) ?? null;
+                            var cfgPkts = configpowerTransferPhase.qIMsgs.Find(x => x.msgType == MsgType.Configuration) ?? null;
                             if (cfgPkts != null)
                             {
                                 // The first interval runs from the CFG stop time to the first RP8
@@ -312,7 +312,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> items = new List<StatusMessageElement>();
-            items.Add(new StatusMessageElement(MsgType.Control_Error_Packet, false, 1, MsgDecodedEnum.CEP_EnteringPT, null)
+            items.Add(new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.CEP_EnteringPT, null)
             {
                 strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase",
                 strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!"

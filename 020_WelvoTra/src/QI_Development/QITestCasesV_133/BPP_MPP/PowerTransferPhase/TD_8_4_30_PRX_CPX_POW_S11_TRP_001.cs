@@ -106,7 +106,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 {
                     // Only RP messages after the chosen SRQ/en, by message index, are considered.
                     // Those whose power-profile element is missing or not equal to 1 are dropped.
-                    List<QIMsg> sbRPMsgs1 = QiPktData.qIMsgs.FindAll((QIMsg x) => x.msgType == MsgType.RPMsg && x.iMsgInd > SRQEnQIMsg.iMsgInd);
+                    List<QIMsg> sbRPMsgs1 = QiPktData.qIMsgs.FindAll((QIMsg x) => x.msgType == MsgType._24_bit_Received_Power && x.iMsgInd > SRQEnQIMsg.iMsgInd);
                     List<QIMsg> tmpRPMsgs = sbRPMsgs1.Where(msg =>
                     {
                         QIMsgElement element = m_ObjComm.objhelper.GetQIdecodedElement(msg.iMsgElements, MsgDecodedEnum.RPMsg_Power_Profile);
@@ -242,7 +242,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> statusList = new List<StatusMessageElement>();
-            StatusMessageElement msgstatus1 = new StatusMessageElement(MsgType.Control_error, false, 1, MsgDecodedEnum.PMC_STATUS_COMMAND);
+            StatusMessageElement msgstatus1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.PMC_STATUS_COMMAND);
             msgstatus1.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             msgstatus1.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             statusList.Add(msgstatus1);

@@ -121,7 +121,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 
                     // Only the first Configuration packet is used; later ones in the same capture
                     // are ignored.
-                    iMsg objCONFIG = tempList.Find(x => x.msgType == MsgType.MsgConfiguration);
+                    iMsg objCONFIG = tempList.Find(x => x.msgType == MsgType.Configuration);
 
                     // tdelay defaults to 5 ms and is kept when no hold-off packet is logged;
                     // twindow and toffset stay 0 only if no Configuration packet exists, and in
@@ -137,7 +137,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest32, (QIMsg)objCONFIG, "Measured twindow " + fTwindow.ToString("0.###") + "ms , toffset " + fToffset.ToString("0.###") + "ms");
                         testobj.AddTest(itest32);
 
-                        List<iMsg> tmpList = tempList.FindAll(x => x.msgType == MsgType.MsgPowerControlHoldOff);
+                        List<iMsg> tmpList = tempList.FindAll(x => x.msgType == MsgType.Power_Control_Hold_off);
 
                         if (tmpList.Count > 0)
                         {
@@ -251,13 +251,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 
             // Waiting ends once one Configuration packet and two Control Error packets are seen.
             // Control Error packets show the receiver has entered power transfer.
-            s4.Add(new StatusMessageElement(MsgType.MsgConfiguration, false, 1, MsgDecodedEnum.MessageDecodedCount)
+            s4.Add(new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.MessageDecodedCount)
             {
                 strReceivedExpData = "TPT logged Configuration packet.",
                 strNotreceivedExpData = "TPT yet to log Configuration packet, please wait until PRx sends Configuration packet!"
             });
 
-            s4.Add(new StatusMessageElement(MsgType.MsgControlError, false, 2, MsgDecodedEnum.MessageDecodedCount)
+            s4.Add(new StatusMessageElement(MsgType.Control_Error, false, 2, MsgDecodedEnum.MessageDecodedCount)
             {
                 strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase",
                 strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!"

@@ -111,7 +111,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 
                     // The first Configuration packet supplies twindow and toffset for the whole
                     // capture.
-                    iMsg objCONFIG = tempList.Find(x => x.msgType == MsgType.MsgConfiguration);
+                    iMsg objCONFIG = tempList.Find(x => x.msgType == MsgType.Configuration);
 
                     // The 5 ms tdelay default is used whenever no hold-off packet is present.
                     double fTwindow = 0, fToffset = 0, fTdelay = 5;
@@ -125,7 +125,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         ObjComm.objhelper.UpdateTestResultswithMapping(itest36, (QIMsg)objCONFIG, "Measured twindow " + fTwindow.ToString("0.###") + "ms , toffset " + fToffset.ToString("0.###") + "ms");
                         testobj.AddTest(itest36);
 
-                        List<iMsg> tmpList = tempList.FindAll(x => x.msgType == MsgType.MsgPowerControlHoldOff);
+                        List<iMsg> tmpList = tempList.FindAll(x => x.msgType == MsgType.Power_Control_Hold_off);
 
                         if (tmpList.Count > 0)
                         {

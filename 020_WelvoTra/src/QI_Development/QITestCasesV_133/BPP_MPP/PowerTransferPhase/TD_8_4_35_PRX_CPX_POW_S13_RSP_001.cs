@@ -112,13 +112,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             try
             {
 
-                var dPMs = new List<MsgType>() { MsgType.ADC, MsgType.CE, MsgType.DSR, MsgType.CHS, MsgType.EPT, MsgType.RP, MsgType.NEGO, ObjComm.objhelper.GetNullPkt() };
+                var dPMs = new List<MsgType>() { MsgType.Auxiliary_Data_Control, MsgType.Control_Error, MsgType.Data_Stream_Response, MsgType.Charge_Status, MsgType.End_Power_Transfer, MsgType._24_bit_Received_Power, MsgType.Renegotiate, ObjComm.objhelper.GetNullPkt() };
                 // Judges only the longest attach/detach span, so packets from other spans never
                 // count toward any sub-result.
                 List<iMsg> dMs = ModuleHelperTPT.GetAttachDetachPairMaxMsgs(QiPktData.allmgs);
                 if (dMs.Count > 0)
                 {
-                    var CE = dMs.FirstOrDefault(msg => msg.msgType == MsgType.CE);
+                    var CE = dMs.FirstOrDefault(msg => msg.msgType == MsgType.Control_Error);
                     if (CE != null)
                     {
                         tr1.UpdateTestResult(TestResult.PASS);

@@ -124,7 +124,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
 
                 // When no power-transfer phase is found, tr2, tr3 and tr4 are all left out of the
                 // results.
-                var SS = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_Transfer_Phase);
+                var SS = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase);
                 if (SS != null)
                 {
                     var renegSequence = ObjComm.objhelper.GetRenegotiateSequence(SS.qIMsgs);
@@ -135,7 +135,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         testobj.AddTest(tr2);
                         bool PowerLevelChecked = false;
                         var NegpPkt = renegSequence.SelectMany(innerList => innerList)
-                                    .Where(element => element.msgType == MsgType.SRQ && element.iMsgElements.GetMsgElement(MsgDecodedEnum.NEGO_Request_Type).DecodedVal == 1).ToList();
+                                    .Where(element => element.msgType == MsgType.Specific_Request && element.iMsgElements.GetMsgElement(MsgDecodedEnum.NEGO_Request_Type).DecodedVal == 1).ToList();
                         if (NegpPkt.Count > 0)
                         {
                             // Judges the last such request; a decoded value up to 5 counts as the
@@ -177,7 +177,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                                     {
                                         // A following SRQ whose request type decodes to 2 is
                                         // reported separately as SRQ/rpr and counts as non-pass.
-                                        if (!(nextmsg.msgType == MsgType.SRQ && (nextmsg as QIMsg).iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.NEGO_Request_Type).DecodedVal == 2))
+                                        if (!(nextmsg.msgType == MsgType.Specific_Request && (nextmsg as QIMsg).iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.NEGO_Request_Type).DecodedVal == 2))
                                         {
                                             bool CheckMaxPackets = CheckRequiredPackets(nextmsg);
                                             if (CheckMaxPackets)
@@ -244,7 +244,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
         /// </summary>
         private bool CheckRequiredPackets(iMsg msg)
         {
-            List<MsgType> required = new List<MsgType> { MsgType.GRQ, MsgType.SRQ, MsgType.WPID, MsgType.WPID_MSB };
+            List<MsgType> required = new List<MsgType> { MsgType.General_Request, MsgType.Specific_Request, MsgType.WPID_MSB, MsgType.WPID_MSB };
             return required.Contains(msg.msgType);
         }
         public StatusMessage AddStatusMsgs()

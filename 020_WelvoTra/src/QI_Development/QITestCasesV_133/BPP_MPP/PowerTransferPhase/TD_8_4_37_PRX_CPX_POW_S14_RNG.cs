@@ -288,7 +288,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
         /// <returns></returns>
         private MsgType GetRespectiveRequestField(ComplianceTestEnum testEnum)
         {
-            var FieldType = MsgType.UNDEFINED;
+            var FieldType = MsgType.Unknown;
 
             switch (testEnum)
             {
@@ -318,7 +318,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
         {
             var adtlist = QiDataResultsModel.CommonHelper.allADTpackets;
 
-            var allADTpackets = new List<MsgType> { MsgType.DIGITAL_PING, MsgType.SIG_STR_23, MsgType.ADC, MsgType.REN_52, MsgType.GENERAL_DPR_53, MsgType.CHS };
+            var allADTpackets = new List<MsgType> { MsgType.DIGITAL_PING, MsgType.SIG_STR_23, MsgType.Auxiliary_Data_Control, MsgType.REN_52, MsgType.GENERAL_DPR_53, MsgType.Charge_Status };
             // Concat builds a new list each call, so the shared CommonHelper list is not modified.
             allADTpackets = allADTpackets.Concat(adtlist).ToList();
 

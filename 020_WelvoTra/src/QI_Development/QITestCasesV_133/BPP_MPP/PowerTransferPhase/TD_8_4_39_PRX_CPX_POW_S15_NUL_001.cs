@@ -114,7 +114,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 {
                     // Only NULL data packets sent after the first response pattern ends are
                     // counted, so earlier NULL packets do not contribute.
-                    allNullDataPackets = QiPktData.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.DataTx && x.dStartTime > allATNResPatternPkts.First().dStopTime && x.msgType == MsgType.NULL)?.ToList() ?? new List<QIMsg>();
+                    allNullDataPackets = QiPktData.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.DataTx && x.dStartTime > allATNResPatternPkts.First().dStopTime && x.msgType == MsgType.Power_Transmitter_Data_Not_Available)?.ToList() ?? new List<QIMsg>();
                     UpdateTestResults(itest1, RequiredNullCnt, WaitresPatterns, allNullDataPackets, allATNResPatternPkts);
                 }
                 testobj.AddTest(itest1, true);

@@ -189,8 +189,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             {
                 // Only SRQ packets with request type 1 are considered; GetMsgElement must return
                 // an element, or the dereference throws and the exception is logged by the caller.
-                List<QIMsg> reqRenegTrueitems = ReqRenegPhase.FindAll(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.RP0_Power_Transfer_Request_Type).DecodedVal == 1d);
-                QIMsg EPTNull = ReqRenegPhase.Find(x => x.msgType == MsgType.EPT && x.iMsgElements.GetMsgElement(MsgDecodedEnum.End_Power_Transfer_Reason_Begin)?.ParamValue == 0);
+                List<QIMsg> reqRenegTrueitems = ReqRenegPhase.FindAll(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.RP0_Power_Transfer_Request_Type).DecodedVal == 1d);
+                QIMsg EPTNull = ReqRenegPhase.Find(x => x.msgType == MsgType.End_Power_Transfer && x.iMsgElements.GetMsgElement(MsgDecodedEnum.End_Power_Transfer_Reason_Begin)?.ParamValue == 0);
                 if (EPTNull != null)
                 {
                     EPT_NULItest.UpdateTestResult(TestResult.PASS);

@@ -116,7 +116,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 List<QIMsg> ATNResPatList = m_ObjComm.objhelper.FilterRP0ResponsePattern(QiPktData.qIMsgs, SRQsent_NEGOprdTider);
                 // MsgType.CE selects the packet timed against the limit; TD_8_4_42 reuses the same
                 // helper with SRQ_GP.
-                m_ObjComm.objhelper.ValidateNEGO_8441_8442(SRQsent_NEGOprdTider, IntervalTime, waitresPatternCnt, QiPktData.qIMsgs, ATNResPatList, MsgType.CE, MeasurementType_TPT.TD_8_4_41NEGOtime);
+                m_ObjComm.objhelper.ValidateNEGO_8441_8442(SRQsent_NEGOprdTider, IntervalTime, waitresPatternCnt, QiPktData.qIMsgs, ATNResPatList, MsgType.Control_Error, MeasurementType_TPT.TD_8_4_41NEGOtime);
             }
             catch (Exception ex)
             {

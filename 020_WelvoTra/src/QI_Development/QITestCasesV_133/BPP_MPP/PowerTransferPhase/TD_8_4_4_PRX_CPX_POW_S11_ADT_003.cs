@@ -68,7 +68,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 ObjComm.Start_Service(testCase.TestId);
                 if (testCase.TestResultObject.m_IsSelected)
                 {
-                    ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer, 11, 1, CoilType.FullSizeCoil);
+                    ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 11, 1, CoilType.FullSizeCoil);
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.All, testCase.TestResultObject.TestCoilType));
                 }

@@ -63,7 +63,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // The coil argument is one enum step below the full-size coil.
-                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer, 1, 1, CoilType.FullSizeCoil - 1);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 1, 1, CoilType.FullSizeCoil - 1);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.All, testCase.TestResultObject.TestCoilType));
             }
@@ -98,15 +98,15 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             {
                 QiDataResultsModel.QITestResult table = new QiDataResultsModel.QITestResult("TD_8_4_5 : Verify Power Transfer Phase Packets", 1);
                 QiDataResultsModel.QITestResult table2 = new QiDataResultsModel.QITestResult("TD_8_4_5 : Verify minimum packets in Power Transfer Phase", 2);
-                QIPhaseControl maxPhaseMsgs = ObjComm.objhelper.GetMaxPhaseMsgs(qiPktData, Phase_Type.PowerTransferPhase);
+                QIPhaseControl maxPhaseMsgs = ObjComm.objhelper.GetMaxPhaseMsgs(qiPktData, Phase_Type.Power_transfer_Phase);
                 if (maxPhaseMsgs != null)
                 {
                     // The phase just before power transfer, located through the power-transfer
                     // index, is where the configuration packet is searched for.
-                    QIPhaseControl previousQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qiPktData.QIPhaseControl, Phase_Type.PowerTransferPhase - 1, maxPhaseMsgs.index);
+                    QIPhaseControl previousQIPhase = ObjComm.objhelper.GetPreviousQIPhase(qiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase - 1, maxPhaseMsgs.index);
                     if (previousQIPhase != null)
                     {
-                        QIMsg qImsg = previousQIPhase.qIMsgs.Find((QIMsg x) => x.msgType == MsgType.CFG);
+                        QIMsg qImsg = previousQIPhase.qIMsgs.Find((QIMsg x) => x.msgType == MsgType.Configuration);
                         // A missing configuration packet only changes the description, never the
                         // result.
                         if (qImsg == null)
@@ -152,7 +152,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                 List<QIMsg> packets = new List<QIMsg>();
                 // Anything outside CE, CHS, EPT, RP8, the null packet and all proprietary types
                 // counts as disallowed. Only the first such packet is mapped.
-                packets = qIMsgs.FindAll((QIMsg x) => x.msgType != MsgType.CE && x.msgType != MsgType.CHS && x.msgType != MsgType.EPT && x.msgType != MsgType.RP8 && x.msgType != ObjComm.objhelper.GetNullPkt() && !QiDataResultsModel.CommonHelper.allPropMsgTypes.Contains(x.msgType));
+                packets = qIMsgs.FindAll((QIMsg x) => x.msgType != MsgType.Control_Error && x.msgType != MsgType.Charge_Status && x.msgType != MsgType.End_Power_Transfer && x.msgType != MsgType._8_bit_Received_Power && x.msgType != ObjComm.objhelper.GetNullPkt() && !QiDataResultsModel.CommonHelper.allPropMsgTypes.Contains(x.msgType));
                 if (packets.Count > 0)
                 {
                     itest1.UpdateTestResult(TestResult.NEETODEBUG);
@@ -174,7 +174,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             List<StatusMessageElement> statmsgs = new List<StatusMessageElement>();
             // The wait ends once a control error packet is seen, which marks entry into power
             // transfer.
-            StatusMessageElement item = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.FW_RESPONSE_VALUE)
+            StatusMessageElement item = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.FW_RESPONSE_VALUE)
             {
                 strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase",
                 strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!"

@@ -64,7 +64,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             ObjComm.Start_Service(testCase.TestId);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer, 12, 1, CoilType.FullSizeCoil);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 12, 1, CoilType.FullSizeCoil);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.All, testCase.TestResultObject.TestCoilType));
             }
@@ -98,7 +98,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
             QiDataResultsModel.QITestResult itest = new QiDataResultsModel.QITestResult("TD_8_4_6 : Verify data packets in Calibration Phase", 1);
             try
             {
-                QIPhaseControl maxPhaseMsgs = ObjComm.objhelper.GetMaxPhaseMsgs(qiPktData, Phase_Type.Calibration);
+                QIPhaseControl maxPhaseMsgs = ObjComm.objhelper.GetMaxPhaseMsgs(qiPktData, Phase_Type.Calibration_Phase);
                 if (maxPhaseMsgs != null)
                 {
                     // Only receiver-to-tester packets are graded, and tester replies are ignored.
@@ -113,7 +113,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                         itest.UpdateTestResult(TestResult.PASS);
                         foreach (QIMsg item in list)
                         {
-                            if (item.msgType == MsgType.CE)
+                            if (item.msgType == MsgType.Control_Error)
                             {
                                 continue;
                             }

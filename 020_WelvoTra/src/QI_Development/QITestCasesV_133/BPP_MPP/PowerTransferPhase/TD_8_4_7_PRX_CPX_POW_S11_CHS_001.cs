@@ -147,7 +147,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                     #endregion
 
                     #region Check For CHS Packets
-                    List<QIMsg> Reqpackets = powerPhaseData.Where(x => x.msgType == MsgType.CHS).ToList();
+                    List<QIMsg> Reqpackets = powerPhaseData.Where(x => x.msgType == MsgType.Charge_Status).ToList();
                     if (Reqpackets.Count > 0)
                     {
                         // Although it is named FirstFailure, this flag makes only the first
@@ -215,12 +215,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> slist = new List<StatusMessageElement>();
-            StatusMessageElement sme2 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.PTA);
+            StatusMessageElement sme2 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.PTA);
             sme2.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             sme2.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             slist.Add(sme2);
 
-            StatusMessageElement sme3 = new StatusMessageElement(MsgType.CHS, false, 2, MsgDecodedEnum.PTA);
+            StatusMessageElement sme3 = new StatusMessageElement(MsgType.Charge_Status, false, 2, MsgDecodedEnum.PTA);
             sme3.strReceivedExpData = "TPT logged CHS packet";
             sme3.strNotreceivedExpData = "TPT yet to log CHS packet, please wait until PRx sends CHS packet!";
             slist.Add(sme3);

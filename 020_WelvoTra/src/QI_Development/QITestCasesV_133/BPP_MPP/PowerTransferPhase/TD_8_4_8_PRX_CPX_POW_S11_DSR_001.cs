@@ -163,7 +163,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             {
                                 //last ATN has been seen
                                 //check for next end session
-                                QIMsg packets1 = powerPhaseMsgs.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.SS && x.dStartTime > AllATNrespones.Last().dStartTime);
+                                QIMsg packets1 = powerPhaseMsgs.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.Signal_Strength && x.dStartTime > AllATNrespones.Last().dStartTime);
                                 if (packets1 != null)
                                     endMsgStartTime = packets1.dStartTime;
                                 else

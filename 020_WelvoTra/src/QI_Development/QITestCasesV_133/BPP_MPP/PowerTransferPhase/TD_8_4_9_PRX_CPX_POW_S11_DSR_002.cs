@@ -226,8 +226,8 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.BPP_MPP.PowerTransferPhase
                             ObjComm.objhelper.UpdateTestResultswithMapping(SubTest_3_Obj, packetsBtwnResponsePattern.Last().GlobalPktIndex,
                                                                        packetsBtwnResponsePattern.First().dStartTime,
                                                                        packetsBtwnResponsePattern.Last().dStartTime, $"PRx failed to send data packets " +
-                                                                       $"between ATN[{StaticHelpers.FormatTime(packetsBtwnResponsePattern.First().dStartTime, Units.Seconds)}] " +
-                                                                       $"to next ATN[{StaticHelpers.FormatTime(packetsBtwnResponsePattern.Last().dStartTime, Units.Seconds)}]");
+                                                                       $"between ATN[{StaticHelpers.FormatTime(packetsBtwnResponsePattern.First().dStartTime, Units.SECONDS)}] " +
+                                                                       $"to next ATN[{StaticHelpers.FormatTime(packetsBtwnResponsePattern.Last().dStartTime, Units.SECONDS)}]");
                         }
                     }
                     // Any Fail set in the loop is final; TestError windows fall through to the

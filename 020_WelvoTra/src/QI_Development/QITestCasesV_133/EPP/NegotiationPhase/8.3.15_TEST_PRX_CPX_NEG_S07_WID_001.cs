@@ -166,20 +166,20 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 {
                     // An SRQ with token value 0 marks the end of the window. Only packets that
                     // start at or before it are examined. Without it, the whole phase is used.
-                    QIMsg srq_en = enPhase.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Value_of_Token).DecodedVal == 0);
+                    QIMsg srq_en = enPhase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Value_of_Token).DecodedVal == 0);
                     List<QIMsg> sequence = srq_en != null ? enPhase.qIMsgs.FindAll(x => x.dStartTime <= srq_en.dStartTime) : enPhase.qIMsgs;
 
                     if (sequence.Count > 0)
                     {
                         // The GRQ with token 0x31 is the request for the transmitter's CAP packet.
                         // The first matching GRQ in the window is used.
-                        QIMsg msg = sequence.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Value_of_Token).DecodedVal == 0x31);
+                        QIMsg msg = sequence.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Value_of_Token).DecodedVal == 0x31);
                         if (msg != null)
                         {
                             QIMsg Respmsg = ObjComm.objhelper.GetQImessageResponse(sequence, msg);
                             if (Respmsg != null)
                             {
-                                if (Respmsg.msgType == MsgType.CAP)
+                                if (Respmsg.msgType == MsgType.Power_Transmitter_Capability)
                                 {
                                     QIMsgElement ptxCapBit5 = Respmsg.iMsgElements.GetMsgElement(MsgDecodedEnum.WPID);
                                     // Step 1 passes only when the decoded WPID field of the CAP

@@ -147,20 +147,20 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 QIPhaseControl enPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Phase_4_Negotiation);
                 if (enPhase != null)
                 {
-                    QIMsg srq_en = enPhase.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Value_of_Token).DecodedVal == 0);
+                    QIMsg srq_en = enPhase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Value_of_Token).DecodedVal == 0);
                     // Same window as WID_001: packets up to the SRQ with token 0, or the whole
                     // negotiation phase if that SRQ is absent.
                     List<QIMsg> sequence = srq_en != null ? enPhase.qIMsgs.FindAll(x => x.dStartTime <= srq_en.dStartTime) : enPhase.qIMsgs;
 
                     if (sequence.Count > 0)
                     {
-                        QIMsg msg = sequence.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Value_of_Token).DecodedVal == 0x31);
+                        QIMsg msg = sequence.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Value_of_Token).DecodedVal == 0x31);
                         if (msg != null)
                         {
                             QIMsg Respmsg = ObjComm.objhelper.GetQImessageResponse(sequence, msg);
                             if (Respmsg != null)
                             {
-                                if (Respmsg.msgType == MsgType.CAP)
+                                if (Respmsg.msgType == MsgType.Power_Transmitter_Capability)
                                 {
                                     QIMsgElement ptxCapBit5 = Respmsg.iMsgElements.GetMsgElement(MsgDecodedEnum.WPID);
                                     // Step 1 still requires the CAP WPID field to equal 1, the

@@ -104,19 +104,19 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             // Any type in CommonHelper.allPropMsgTypes is also accepted in both modes.
             if ((FWAppObj.FWHost.appModeState != QIAppMode.MPP))
             {
-            negcommonMsgtypes = new List<MsgType> { MsgType.EPT, MsgType.SRQ, MsgType.GRQ, MsgType.WPID, MsgType.PROP };
+            negcommonMsgtypes = new List<MsgType> { MsgType.End_Power_Transfer, MsgType.Specific_Request, MsgType.General_Request, MsgType.WPID_MSB, MsgType.PROP };
             }
             else
             {
-                negcommonMsgtypes = new List<MsgType> { MsgType.FOD, MsgType.SRQ, MsgType.GRQ, MsgType.WPID, MsgType.PROP };
+                negcommonMsgtypes = new List<MsgType> { MsgType.FOD_Status, MsgType.Specific_Request, MsgType.General_Request, MsgType.WPID_MSB, MsgType.PROP };
             }
             QITestResult itest1 = new QITestResult("TD_8_3_10 : Verify the data packets in between CFG and SRQ/en", 3);
             try
             {
-                QIPhaseControl NegPhasedata = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_Phase, MsgType.Control, false);
+                QIPhaseControl NegPhasedata = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.Control, false);
                 if (NegPhasedata != null)
                 {
-                    QIMsg SRQenmsg = NegPhasedata.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Param).DecodedVal == 0);//regardless of result
+                    QIMsg SRQenmsg = NegPhasedata.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Param).DecodedVal == 0);//regardless of result
                     List<QIMsg> BeforeSRQrpr = SRQenmsg != null ? NegPhasedata.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Received && x.dStartTime < SRQenmsg.dStartTime) : NegPhasedata.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Received);
                     if (BeforeSRQrpr.Count > 0)
                     {

@@ -98,18 +98,18 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 
             try
             {
-                QIPhaseControl NegPhasedata = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_Phase, MsgType.Control, false);
+                QIPhaseControl NegPhasedata = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.Control, false);
                 if (NegPhasedata != null)
                 {
                     // The window ends at the first SRQ with parameter 0, whatever its result.
                     // Without one, every received packet is considered.
-                    QIMsg SRQenmsg = NegPhasedata.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Param).DecodedVal == 0);//regardless of result
+                    QIMsg SRQenmsg = NegPhasedata.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Param).DecodedVal == 0);//regardless of result
                     List<QIMsg> BeforeSRQrpr = SRQenmsg !=  null ? NegPhasedata.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Received && x.dStartTime < SRQenmsg.dStartTime) : NegPhasedata.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Received);
                     if (BeforeSRQrpr.Count > 0)
                     {
 
                         // SRQ parameter 2 selects the SRQ/rpr packets.
-                        List<QIMsg> BeforeSRQrpr_Ack = BeforeSRQrpr.FindAll(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Param).DecodedVal == 2);
+                        List<QIMsg> BeforeSRQrpr_Ack = BeforeSRQrpr.FindAll(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Param).DecodedVal == 2);
                         if (BeforeSRQrpr_Ack.Count > 0)
                         {
                             itest3.UpdateTestResult(TestResult.PASS);

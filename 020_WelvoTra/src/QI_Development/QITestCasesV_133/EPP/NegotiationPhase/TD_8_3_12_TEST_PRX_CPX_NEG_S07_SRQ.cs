@@ -133,7 +133,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 {
 
                     // Only the data packets sent before the SRQ/en packet are considered
-                    QIMsg srq_en = srq_neg_control.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Request).DecodedVal == 0);
+                    QIMsg srq_en = srq_neg_control.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Request).DecodedVal == 0);
                     // Data packets sent after SRQ/en (Request 0) are excluded. If SRQ/en is never
                     // seen, every data packet in the phase is checked.
                     List<QIMsg> data_pkts = new List<QIMsg>();
@@ -147,7 +147,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     if (data_pkts.Count > 0)
                     {
                         // Collecting all the SRQ packets from te packets before the srq 0 packet
-                        List<QIMsg> srq_pkts = data_pkts.FindAll(x => x.msgType == MsgType.SRQ);
+                        List<QIMsg> srq_pkts = data_pkts.FindAll(x => x.msgType == MsgType.Specific_Request);
                         if (srq_pkts.Count > 0)
                         {
 
@@ -388,7 +388,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 {
                     // Every SRQ in the phase with the matching Request is checked, whether it
                     // comes before or after SRQ/en.
-                    List<QIMsg> srq_pkts_maxphase = srq_neg_control.qIMsgs.FindAll(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Request).DecodedVal == SRQValue);
+                    List<QIMsg> srq_pkts_maxphase = srq_neg_control.qIMsgs.FindAll(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Request).DecodedVal == SRQValue);
                     if (srq_pkts_maxphase.Count > 0)
                     {
                         foreach (QIMsg srq in srq_pkts_maxphase)

@@ -116,7 +116,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 //  if srq_neg_control is available then we hadd successfully moved into negotion phase
                 if (srq_neg_control != null)
                 {
-                    QIMsg srq_control_en = srq_neg_control.qIMsgs.Find(x => x.msgType == MsgType.SRQ && 
+                    QIMsg srq_control_en = srq_neg_control.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && 
                                                                             x.iMsgElements.GetMsgElement (MsgDecodedEnum.Request).DecodedVal == 0);
                     //  Data packets befor srq 0
                     List<QIMsg> data_pkts = new List<QIMsg>();
@@ -137,7 +137,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         QIPhaseControl Last_cfg_control = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Configuration_Ph, srq_neg_control.index);
                         if (Last_cfg_control != null)
                         {
-                            QIMsg cfg_pkt = Last_cfg_control.qIMsgs.Find(y => y.msgType == MsgType.CFG);
+                            QIMsg cfg_pkt = Last_cfg_control.qIMsgs.Find(y => y.msgType == MsgType.Configuration);
 
                             if (cfg_pkt != null)
                             {
@@ -168,7 +168,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                             if (T_start < 0.0115 || T_start > 0.019)
                                             {
                                                 Tstart.UpdateTestResult(TestResult.FAIL);
-                                                ObjComm.objhelper.UpdateTestResultswithMapping(Tstart, prepkt.GlobalPktIndex, prepkt.dStopTime, pkt.dStartheaderTime, "Measured Tstart is " + StaticHelpers.FormatTime(T_start, Units.ms));
+                                                ObjComm.objhelper.UpdateTestResultswithMapping(Tstart, prepkt.GlobalPktIndex, prepkt.dStopTime, pkt.dStartheaderTime, "Measured Tstart is " + StaticHelpers.FormatTime(T_start, Units.MILLI));
                                             }
                                             else
                                             {
@@ -186,7 +186,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                             {
                                                 Tsilent.UpdateTestResult(TestResult.FAIL);
 
-                                                ObjComm.objhelper.UpdateTestResultswithMapping(Tsilent, prepkt.GlobalPktIndex, prepkt.dStopTime, pkt.dStartTime, "Measured Tsilent is " + StaticHelpers.FormatTime(T_silent, Units.ms));
+                                                ObjComm.objhelper.UpdateTestResultswithMapping(Tsilent, prepkt.GlobalPktIndex, prepkt.dStopTime, pkt.dStartTime, "Measured Tsilent is " + StaticHelpers.FormatTime(T_silent, Units.MILLI));
 
 
                                             }

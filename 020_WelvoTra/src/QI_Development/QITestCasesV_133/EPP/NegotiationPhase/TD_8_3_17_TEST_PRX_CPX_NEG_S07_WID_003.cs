@@ -182,7 +182,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             try
             {
                 //Get the Negotiation phase cycle
-                var negInstance = (ObjComm.objhelper).GetMaxPhaseMsgs(QiPktData, Phase_Type.NegotiationPhase);
+                var negInstance = (ObjComm.objhelper).GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase);
                 if (negInstance != null)
                 {
                     //Get the negotiation phase first transmitted SRQ

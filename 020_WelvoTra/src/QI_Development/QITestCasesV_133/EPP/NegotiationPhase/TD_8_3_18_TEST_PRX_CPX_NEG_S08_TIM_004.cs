@@ -151,7 +151,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             try
             {
                 //Get the calibreqperiod to shutdown phase for the logged msgs
-                QIPhaseControl desired_phase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.ReceiverToShutdown, MsgType.RP, true);
+                QIPhaseControl desired_phase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.ReceiverToShutdown, MsgType._24_bit_Received_Power, true);
                 // Null-conditionals treat a missing phase or an empty message list the same way:
                 // both lead to Not_Selected.
                 if (desired_phase?.qIMsgs?.Count > 0)
@@ -162,7 +162,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     lastTremiaAssertion = QiPktData.FWassersionMsgs?.FindAll(x => x.msgType == Msgs.TresponseHWGFR && x.dStartTime < desired_phase.qIMsgs.First().dStartTime)?.Last();
                     if (lastTremiaAssertion != null)
                     {
-                        rp_msg = desired_phase.qIMsgs.Find(z => z.msgType == MsgType.RP);
+                        rp_msg = desired_phase.qIMsgs.Find(z => z.msgType == MsgType._24_bit_Received_Power);
                         if(rp_msg != null)
                         {
                             // Times are in seconds, since the limit is compared against 20
@@ -214,7 +214,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             var tresponse_5ms_15ms = new QiDataResultsModel.QITestResult("TD_8_3_18 : Verify Tresponse", 2);
             QIPhaseControl calibRes = null;
 
-            calibRes = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase, calibToShutdown.index);
+            calibRes = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, calibToShutdown.index);
 
             if (calibRes != null)
             {

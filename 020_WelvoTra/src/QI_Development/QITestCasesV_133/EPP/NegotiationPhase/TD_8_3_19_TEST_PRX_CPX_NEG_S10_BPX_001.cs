@@ -120,7 +120,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 {
                     List<iMsg> SelectRange = null;
 
-                    iMsg cfg = Attachdetach.Find(x => x.msgType == MsgType.CFG);
+                    iMsg cfg = Attachdetach.Find(x => x.msgType == MsgType.Configuration);
                     if (cfg != null)
                     {
                         ObjComm.objhelper.UpdateTestResultswithMapping(tr3_result, cfg, "TPT transmitted CFG data packet");
@@ -133,7 +133,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         // Alert-category CE packets are counted across the whole pair, not only
                         // those after CFG. The count can therefore include packets sent before
                         // CFG.
-                        List<iMsg> askList = Attachdetach.FindAll(v => v.msgCategory == MsgCategory.Alert && v.msgType == MsgType.CE).ToList();
+                        List<iMsg> askList = Attachdetach.FindAll(v => v.msgCategory == MsgCategory.Alert && v.msgType == MsgType.Control_Error).ToList();
                         if (askList.Count > 0)
                         {
                             ModuleHelperTPT.Map_TestResult_Index_Timing(tr4_result, askList.First().GlobalPktIndex, askList.First().dStartTime, askList.Last().dStopTime);
@@ -164,7 +164,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 
                             if (SelectRange.Count > 0)
                             {
-                                var srqList = SelectRange.FindAll(x => x.msgType == MsgType.SRQ).Cast<QIMsg>().ToList();
+                                var srqList = SelectRange.FindAll(x => x.msgType == MsgType.Specific_Request).Cast<QIMsg>().ToList();
                                 if (srqList?.Count > 0)
                                 {
                                     // Only SRQ packets whose IntendedUse decodes to Reply are
@@ -179,7 +179,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                         // with it decodes as SRQ. The first reply with any other
                                         // response records that response, fails subtest 2 and
                                         // stops the loop, so later replies are not checked.
-                                        if (response?.msgType == MsgType.SRQ)
+                                        if (response?.msgType == MsgType.Specific_Request)
                                         {
                                             tr2_result.UpdateTestResult(TestResult.PASS);
                                         }
@@ -211,7 +211,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     // This replaces the timing mapped earlier from the alert CE
                                     // list.
                                     ModuleHelperTPT.Map_TestResult_Index_Timing(tr4_result, ceiList.First().GlobalPktIndex, ceiList.First().dStartTime, ceiList.Last().dStopTime);
-                                    var ce = ceiList.Find(x => x.msgType == MsgType.CE);
+                                    var ce = ceiList.Find(x => x.msgType == MsgType.Control_Error);
                                     // Subtest 4 is added to the results only when it fails. When a
                                     // CE is found, it is left unrecorded.
                                     if (ce == null)
@@ -227,10 +227,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                                     tr4_result.UpdateTestResult(TestResult.FAIL);  testobj.AddTest(tr4_result);
                                 }
 
-                                var rp8 = SelectRange.Find(x => x.msgType == MsgType.RP);
+                                var rp8 = SelectRange.Find(x => x.msgType == MsgType._24_bit_Received_Power);
                                 // An RP8 or RP32 packet passes subtest 5 and takes priority. A
                                 // packet of plain RP type alone is mapped but fails.
-                                var rp = SelectRange.Find(x => x.msgType == MsgType.RP8 || x.msgType == MsgType.RP32);
+                                var rp = SelectRange.Find(x => x.msgType == MsgType._8_bit_Received_Power || x.msgType == MsgType.RP32);
                                 if (rp != null)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(tr5_result, rp, "TPT logged RP data packet");

@@ -187,7 +187,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     List<QIMsg> rp8msgs = ss.qIMsgs.FindAll(x => x.msgType == MsgType.Rp8_Strength);
                     if (rp8msgs?.Count > 0)
                     {
-                        QIPhaseControl nsn = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, ss.index);
+                        QIPhaseControl nsn = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, ss.index);
                         if (nsn != null)
                         {
                             // Only FOD_Status packets whose header parameter equals FODValue

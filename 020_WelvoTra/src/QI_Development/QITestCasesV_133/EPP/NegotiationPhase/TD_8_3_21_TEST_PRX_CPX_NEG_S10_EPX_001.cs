@@ -106,7 +106,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         // so the report points at the whole window.
                         ModuleHelperTPT.Map_TestResult_Index_Timing(dataPktCnt_Log, _rprLst.First().GlobalPktIndex, _rprLst.First().dStartTime, _rprLst.Last().dStopTime);
 
-                        List<iMsg> RPS = _rprLst.FindAll(y => y.msgType == MsgType.RP);
+                        List<iMsg> RPS = _rprLst.FindAll(y => y.msgType == MsgType._24_bit_Received_Power);
                         if (RPS.Count > 0)
                         {
                             // Position of the first RP within the data-packet list, counted from

@@ -130,9 +130,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 {
                     outcome = true;
                     srqDataPktLogged.UpdateTestResult(TestResult.PASS);
-                    ObjComm.objhelper.UpdateTestResultswithMapping(srqDataPktLogged, srq_fsk, "TPT logged " + SpecificRequestField + " at " + srq_fsk.dStartTime.FormatTime(Units.sec));
+                    ObjComm.objhelper.UpdateTestResultswithMapping(srqDataPktLogged, srq_fsk, "TPT logged " + SpecificRequestField + " at " + srq_fsk.dStartTime.FormatTime(Units.SECONDS));
                     bool responseCombiLogged = false;
-                    iMsg shutDown = QiPktData.allmgs.Find(x => x.msgType == MsgType.SHUTDOWN && x.dStartTime > srq_fsk.dStopTime);
+                    iMsg shutDown = QiPktData.allmgs.Find(x => x.msgType == MsgType.Shutdown && x.dStartTime > srq_fsk.dStopTime);
                     if (shutDown != null)
                     {
                         // Repeats of the same request between the first one and the shutdown; each
@@ -170,7 +170,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 }
                 else
                 {
-                    QIPhaseControl _ppt = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.POWERTRANSFER);
+                    QIPhaseControl _ppt = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
                     // When no request was logged but power transfer was reached, the sub-result is
                     // still marked Pass, with a description stating the request was not logged.
                     if (_ppt != null && (_ppt.qIMsgs?.Count > 0))
@@ -246,7 +246,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             try
             {
                 List<MsgType> subSetMsgTypes = new List<MsgType> {MsgType.PROP ,
-                    MsgType.CE,MsgType.EPT,MsgType.CHS,ObjComm.objhelper.GetNullPkt()};
+                    MsgType.Control_Error,MsgType.End_Power_Transfer,MsgType.Charge_Status,ObjComm.objhelper.GetNullPkt()};
                 subSetMsgTypes.AddRange(CommonHelper.allPropMsgTypes);
                 bool isdatapktInSet = true;
                 for (int j = 0; j < _64DataPkts.Count; j++)
@@ -255,7 +255,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     {
                         isdatapktInSet = false;
                         loggedpktsInSet.UpdateTestResult(TestResult.FAIL);
-                        ObjComm.objhelper.UpdateTestResultswithMapping(loggedpktsInSet, _64DataPkts[j], "TPT logged " + _64DataPkts[j].msgType.GetEnumDescription() + " at " + _64DataPkts[j].dStartTime.FormatTime(Units.sec));
+                        ObjComm.objhelper.UpdateTestResultswithMapping(loggedpktsInSet, _64DataPkts[j], "TPT logged " + _64DataPkts[j].msgType.GetEnumDescription() + " at " + _64DataPkts[j].dStartTime.FormatTime(Units.SECONDS));
                     }
                 }
                 if (isdatapktInSet)

@@ -59,7 +59,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             // ValidateTest then reports Error.
             if (testCase.TestResultObject.m_IsSelected)
             {                  
-                ObjComm.startTestCase_V201(SectionID_V201.Negotiation, 3, 1, CoilType.TPT);
+                ObjComm.startTestCase_V201(SectionID_V201.Negotiation_Phase, 3, 1, CoilType.TPT);
                 // Waits up to five minutes for the captured messages; the empty status message
                 // list means no status prompts are shown while waiting.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -132,7 +132,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                     else
                     {
                         itest1.UpdateTestResult(TestResult.Error);
-                        itest1.UpdateTestDesc("TPT failed to transmit response for SRQ/en at " + StaticHelpers.FormatTime(en.dStartTime, Units.SECOND));
+                        itest1.UpdateTestDesc("TPT failed to transmit response for SRQ/en at " + StaticHelpers.FormatTime(en.dStartTime, Units.SECONDS));
                     }
                 }
                 else

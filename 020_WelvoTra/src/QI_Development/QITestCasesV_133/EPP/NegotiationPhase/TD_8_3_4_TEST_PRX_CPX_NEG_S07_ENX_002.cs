@@ -56,7 +56,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             // incomplete capture.
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.Negotiation, 4, 1, CoilType.TPT);
+                ObjComm.startTestCase_V201(SectionID_V201.Negotiation_Phase, 4, 1, CoilType.TPT);
                 // Waits up to five minutes for the captured messages, with no status messages to
                 // show.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -106,7 +106,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 if (Negphase != null)
                 {
                     //TPT SHALL set Negotiable Load Power in the CAP packet to a value of 10 (= 5 W).
-                    var cap = Negphase.qIMsgs.Find(x => x.msgType == MsgType.PowerTransmitterCapability);
+                    var cap = Negphase.qIMsgs.Find(x => x.msgType == MsgType.Power_Transmitter_Capability);
                     if (cap != null)
                     {
                         // Both CAP checks compare against the same enum value 10, which stands for
@@ -128,7 +128,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
 
                         // itest3 is titled Negotiable Load Power but checks the Potential Power
                         // element, and itest2 does the reverse; both expect 10.
-                        if (cap.iMsgElements.GetMsgElement(MsgDecodedEnum.PotentialPowerValue).DecodedVal == (int)Negotiable_Load_Power.Negotiable_Load_Power_5W)
+                        if (cap.iMsgElements.GetMsgElement(MsgDecodedEnum.Potential_Power_Value).DecodedVal == (int)Negotiable_Load_Power.Negotiable_Load_Power_5W)
                         {
                             itest3.UpdateTestResult(TestResult.PASS);
                             ObjComm.objhelper.UpdateTestResultswithMapping(itest3, cap);
@@ -220,7 +220,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                         else
                         {
                             itest1.UpdateTestResult(TestResult.Error);
-                            itest1.UpdateTestDesc("TPT failed to transmit response for SRQ/en at "+StaticHelpers.FormatTime(en.dStartTime, Units.SECOND));
+                            itest1.UpdateTestDesc("TPT failed to transmit response for SRQ/en at "+StaticHelpers.FormatTime(en.dStartTime, Units.SECONDS));
                         }
                     }
                     else

@@ -128,7 +128,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             {
                 
                 //Find the last default message packet
-                QIMsg default_srq = initiaBidPwrPhase.qIMsgs.Find(x => x.msgType == MsgType.SRQ_Packet && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ).DecodedVal == (double)QIdefaultMsgIDs.TransitiontoNeg);
+                QIMsg default_srq = initiaBidPwrPhase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ).DecodedVal == (double)QIdefaultMsgIDs.TransitiontoNeg);
                 //Find the data packet messages
                 List<QIMsg> fod_qf_lst = default_srq!=null?
                     initiaBidPwrPhase.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.DataPacket && x.dStartTime < default_srq.dStartTime) :
@@ -138,7 +138,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
                 {
                     
                     // QF Found
-                    QIMsg QF_packet = fod_qf_lst.Find(x => x.msgType == MsgType.FOD_Packet
+                    QIMsg QF_packet = fod_qf_lst.Find(x => x.msgType == MsgType.FOD_Status
                     && x.iMsgElements.GetMsgElement(MsgDecodedEnum.FODType).DecodedVal == FOD_Value);
                     if(QF_packet!=null)
                     {

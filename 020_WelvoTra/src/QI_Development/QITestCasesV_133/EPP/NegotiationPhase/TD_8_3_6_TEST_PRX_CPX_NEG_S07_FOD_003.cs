@@ -94,13 +94,13 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             try
             {
                 //Get the max negotiation phases from list of Transitionphases
-                QIPhaseControl initiaBidPwrPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Ntg, MsgType.FOD_Packet, false);
+                QIPhaseControl initiaBidPwrPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Ntg, MsgType.FOD_Status, false);
                 if (initiaBidPwrPhase != null)
                 {
                     //Find the last default message packet
-                    QIMsg default_srq = initiaBidPwrPhase.qIMsgs.Find(x => x.msgType == MsgType.SRQ_Packet && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ).DecodedVal == (double)QIdefaultMsgIDs.TransitiontoNeg);
+                    QIMsg default_srq = initiaBidPwrPhase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ).DecodedVal == (double)QIdefaultMsgIDs.TransitiontoNeg);
                     //Find the number of fod  packet messages
-                    List<QIMsg> tempMsgs = default_srq != null ? initiaBidPwrPhase.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Packet && x.dStartTime < default_srq.dStartTime) : initiaBidPwrPhase.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Packet);
+                    List<QIMsg> tempMsgs = default_srq != null ? initiaBidPwrPhase.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Status && x.dStartTime < default_srq.dStartTime) : initiaBidPwrPhase.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Status);
                     
                     if (tempMsgs.Count > 0)
                     {

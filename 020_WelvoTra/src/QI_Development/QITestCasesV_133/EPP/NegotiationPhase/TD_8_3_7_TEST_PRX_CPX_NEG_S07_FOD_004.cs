@@ -94,14 +94,14 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             try
             {
                 //Get the max negotiation phases from list of Transitionphases
-                QIPhaseControl initiaBidPwrPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Ntg, MsgType.FOD_Packet, false);
+                QIPhaseControl initiaBidPwrPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Ntg, MsgType.FOD_Status, false);
 
                 if (initiaBidPwrPhase != null)
                 {
-                    QIMsg default_srq = initiaBidPwrPhase.qIMsgs.Find(x => x.msgType == MsgType.SRQ_Packet && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ).DecodedVal == (double)QIdefaultMsgIDs.TransitiontoNeg);
+                    QIMsg default_srq = initiaBidPwrPhase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ).DecodedVal == (double)QIdefaultMsgIDs.TransitiontoNeg);
                     // Packets are cut off at the earliest transition SRQ; without one, every FOD
                     // packet in the phase is used.
-                    List<QIMsg> tempMsgs = default_srq != null ? initiaBidPwrPhase.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Packet && x.dStartTime < default_srq.dStartTime) : initiaBidPwrPhase.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Packet);
+                    List<QIMsg> tempMsgs = default_srq != null ? initiaBidPwrPhase.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Status && x.dStartTime < default_srq.dStartTime) : initiaBidPwrPhase.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Status);
                     //Find the number of fod  packet messages
                     if (tempMsgs.Count > 0)
                     {

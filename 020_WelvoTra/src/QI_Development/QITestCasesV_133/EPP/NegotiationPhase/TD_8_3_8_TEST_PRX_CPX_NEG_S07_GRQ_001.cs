@@ -137,19 +137,19 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             {
                 // Picks the negotiation phase with the most GRQ messages, so with several
                 // negotiations in the capture only that one is checked.
-                QIPhaseControl xphasectrlmsgs = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Qi_Negotiation, MsgType.GRQ);
+                QIPhaseControl xphasectrlmsgs = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Qi_Negotiation, MsgType.General_Request);
                 if (xphasectrlmsgs != null)
                 {
                     // An SRQ whose data decodes to 0 marks the end of negotiation; GRQs after it
                     // are not judged.
-                    QIMsg srq_en = xphasectrlmsgs.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_S_SRQ_DATA).DecodedVal == 0);
+                    QIMsg srq_en = xphasectrlmsgs.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_S_SRQ_DATA).DecodedVal == 0);
 
                     List<QIMsg> qiGRQMsgList;
                     // If no SRQ/en is found, every GRQ in the phase is checked.
                     if (srq_en != null)
-                        qiGRQMsgList = xphasectrlmsgs.qIMsgs.FindAll(x => x.msgType == MsgType.GRQ && x.dStartTime < srq_en.dStartTime);
+                        qiGRQMsgList = xphasectrlmsgs.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request && x.dStartTime < srq_en.dStartTime);
                     else
-                        qiGRQMsgList = xphasectrlmsgs.qIMsgs.FindAll(x => x.msgType == MsgType.GRQ);
+                        qiGRQMsgList = xphasectrlmsgs.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request);
 
                     if (qiGRQMsgList.Count > 0)
                     {
@@ -335,20 +335,20 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.NegotiationPhase
             try
             {
                 // Message Cut Section Start Msg
-                QIMsg srq_rep = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_S_SRQ_DATA).DecodedVal == 5);
+                QIMsg srq_rep = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_S_SRQ_DATA).DecodedVal == 5);
                 if (srq_rep != null)
                 {
                     var xphasectrlmsgs = QiPktData.QIPhaseControl.FirstOrDefault(item => item.qIMsgs.Contains(srq_rep));
                     if (xphasectrlmsgs != null)
                     {
-                        QIMsg srq_en = xphasectrlmsgs.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_S_SRQ_DATA).DecodedVal == 0);
+                        QIMsg srq_en = xphasectrlmsgs.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_S_SRQ_DATA).DecodedVal == 0);
 
                         List<QIMsg> qiSRQMsgList;
                         // Only SRQ/rep messages sent before SRQ/en in the same phase are checked.
                         if (srq_en != null)
-                            qiSRQMsgList = xphasectrlmsgs.qIMsgs.FindAll(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_S_SRQ_DATA).DecodedVal == 5 && x.dStartTime < srq_en.dStartTime);
+                            qiSRQMsgList = xphasectrlmsgs.qIMsgs.FindAll(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_S_SRQ_DATA).DecodedVal == 5 && x.dStartTime < srq_en.dStartTime);
                         else
-                            qiSRQMsgList = xphasectrlmsgs.qIMsgs.FindAll(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_S_SRQ_DATA).DecodedVal == 5);
+                            qiSRQMsgList = xphasectrlmsgs.qIMsgs.FindAll(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_S_SRQ_DATA).DecodedVal == 5);
 
                         // If every SRQ/rep came after SRQ/en, no sub-test is added at all and the
                         // overall result is left unchanged.

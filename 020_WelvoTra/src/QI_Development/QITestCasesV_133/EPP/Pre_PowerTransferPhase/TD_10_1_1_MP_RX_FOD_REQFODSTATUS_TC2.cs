@@ -188,18 +188,18 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.Pre_PowerTransferPhase
                 double _QfVal = Math.Round(AppController.projectConfiguration.TesterConfigurationModel.referenceQuality,2);
                 double _RfVal = Math.Round(AppController.projectConfiguration.TesterConfigurationModel.referenceResonance,2);
                
-                QIPhaseControl NegPhasedata = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_Phase, MsgType.Control, false);
+                QIPhaseControl NegPhasedata = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.Control, false);
                 if (NegPhasedata != null)
                 {
                     // The first SRQ with parameter 0 marks the end of the window. If there is
                     // none, every received packet in the phase is checked.
-                    QIMsg SRQenmsg = NegPhasedata.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Param).DecodedVal == 0);//regardless of result
+                    QIMsg SRQenmsg = NegPhasedata.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ_Param).DecodedVal == 0);//regardless of result
                     List<QIMsg> BeforeSRQrpr = SRQenmsg != null ? NegPhasedata.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Received && x.dStartTime < SRQenmsg.dStartTime) : NegPhasedata.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Received);
                     if (BeforeSRQrpr.Count > 0)
                     {
                         // Compliance 0 selects the quality factor form of the FOD packet. Only the
                         // first match is used.
-                        QIMsg frqmsg = BeforeSRQrpr.Find(x => x.msgType == MsgType.FOD && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Compliance).DecodedVal == 0);// Quality
+                        QIMsg frqmsg = BeforeSRQrpr.Find(x => x.msgType == MsgType.FOD_Status && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Compliance).DecodedVal == 0);// Quality
                         if (frqmsg != null)
                         {
                             QIMsgElement qIdecodedElement= ObjComm.objhelper.GetQIdecodedElement(frqmsg.iMsgElements, MsgDecodedEnum.Parameter_Data);
@@ -247,7 +247,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_133.EPP.Pre_PowerTransferPhase
 
                         }
                         // Compliance 1 selects the resonance frequency form of the FOD packet.
-                        QIMsg rfmsg = BeforeSRQrpr.Find(x => x.msgType == MsgType.FOD && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Compliance).DecodedVal == 1);//resonance frequency
+                        QIMsg rfmsg = BeforeSRQrpr.Find(x => x.msgType == MsgType.FOD_Status && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Compliance).DecodedVal == 1);//resonance frequency
                         if (rfmsg != null)
                         {
                             QIMsgElement qIdecodedElement = ObjComm.objhelper.GetQIdecodedElement(rfmsg.iMsgElements, MsgDecodedEnum.Parameter_Data);

@@ -46,9 +46,9 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConfigurationPhase
             {
                 int noOfPRx_CPXCfg = 1;
                 // Case 10 is requested once; this number selects the script run on the tester.
-                ObjComm.startTestCase_V201(SectionID_V201.configuration, 10, noOfPRx_CPXCfg);
+                ObjComm.startTestCase_V201(SectionID_V201.Configuration_Phase, 10, noOfPRx_CPXCfg);
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)StatusMessageSource.CharacterizationTest));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
 
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);

@@ -189,7 +189,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConfigurationPhase
 
                 // Find returns null when no element carries that byte index, and reading
                 // ParamValue would then throw. The catch in ValidateSubtest logs that exception.
-                int byte0Value = rcvdpkt.iMsgElements.Find(x => x.ByteIndex == ByteInd.Byte_1).ParamValue;
+                int byte0Value = rcvdpkt.iMsgElements.Find(x => x.ByteIndex == ByteInd.B1).ParamValue;
                 
 
                 if ( byte0Value == 0xFE)

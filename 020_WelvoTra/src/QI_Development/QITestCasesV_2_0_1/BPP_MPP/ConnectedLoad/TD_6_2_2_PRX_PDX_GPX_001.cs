@@ -111,7 +111,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.ConnectedLoad
             QITestResult subTestObj = new QITestResult("TD_6_2_2 : Check Power Transfer Phase");
             try
             {
-                List<QIPhaseControl> powerTransferPhase = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_Transfer);
+                List<QIPhaseControl> powerTransferPhase = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
                 if (powerTransferPhase.Count > 0)
                 {
                     foreach (var item in powerTransferPhase)

@@ -60,12 +60,12 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.InPowerTransferPhas
                 // ValidateTest then reports Error.
                 if (dialogResult == System.Windows.Forms.DialogResult.OK)
                 {
-                    ObjComm.startTestCase_V201(SectionID_V201.powertransfer, 1, 1);
+                    ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 1, 1);
 
                     // Waits up to the ten-minute timing parameter, which leaves room for the
                     // one-minute power-transfer requirement.
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), (int)StatusMessageSource.CharacterizationTest));
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
                 }
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
@@ -107,7 +107,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.InPowerTransferPhas
             {
                 // Picks the longest power-transfer phase that contains RP8 packets; null means no
                 // such phase was found.
-                var pTPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PowerTransfer, MsgType.RP8);
+                var pTPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType._8_bit_Received_Power);
                 if (pTPhase != null)
                 {
                     // The span runs from the start of the first message to the end of the last one
@@ -132,7 +132,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_0_1.BPP_MPP.InPowerTransferPhas
                     {
                         foreach (var item in pTPhase.qIMsgs)
                         {
-                            if (item.msgType == MsgType.RP8)
+                            if (item.msgType == MsgType._8_bit_Received_Power)
                             {
                                 // Pairs each RP8 with the latest estimate that started strictly
                                 // before it; an RP8 with no earlier estimate is skipped.

@@ -68,7 +68,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConfigurationPhase
             ObjComm.waitforvalidMsgs(10,120,ObjComm.iFWmsupdateCount,AddStatusMsgs());  // wait for 120sec from the time of Trx going to RecfgPing state and all the necessary msgs;
             // Only one helper is added here, so ValidateTest has something to read only when the
             // selected branch ran.
-            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum._NONE,testCase.TestResultObject.TestCoilType)); // Compliance test case related msgs
+            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),ComplianceSubtestEnum.NONE,testCase.TestResultObject.TestCoilType)); // Compliance test case related msgs
           }
             ObjComm.Stop_Service(testCase.TestId, null);
             return _testResult;

@@ -55,10 +55,10 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConnectedLoad
                 {
                     // Runs the power transfer section with coil 13, and allows up to 10 minutes so
                     // a 5 minute phase can be captured.
-                    ObjComm.startTestCase_V201(SectionID_V201.PowerTransferSection, 3, 1, CoilType.Coil13);
+                    ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 3, 1, CoilType.Coil13);
                     ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay,
                         ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                    qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
                 }
                 ObjComm.Stop_Service(testCase.TestId, null);
             }
@@ -106,7 +106,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConnectedLoad
             {
                 // Each PTphase entry is one continuous stretch of power transfer. Stretches are
                 // judged one at a time and never summed.
-                var pttmsgs = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.PTphase);
+                var pttmsgs = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
                 if (pttmsgs.Count > 0)
                 {
                     foreach (var item in pttmsgs)
@@ -151,7 +151,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.BPP_MPP.ConnectedLoad
 
             // The wait completes once one Control Error packet is logged, which shows the receiver
             // reached power transfer.
-            StatusMessageElement statusEntry1 = new StatusMessageElement(MsgType.CONTROL_ERROR, false, 1, MsgDecodedEnum.MsgElement_ControlErrValue, null)
+            StatusMessageElement statusEntry1 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.MsgElement_ControlErrValue, null)
             {
                 strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase",
                 strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!"

@@ -54,7 +54,7 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.EPP.NegotiationPhase
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay,
                     ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one capture is stored, and the validation reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null);
             return status;
@@ -84,17 +84,17 @@ namespace WelvoTra.QI_Development.QITestCasesV_2_1.EPP.NegotiationPhase
             try
             {
                 // Only the negotiation phase holding the most packets is examined.
-                QIPhaseControl Qn = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.NEG_phase);
+                QIPhaseControl Qn = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase);
                 if (Qn != null)
                 {
                     // An SRQ whose decoded request is 0 marks the end of negotiation. Only packets
                     // that start before it are checked. If there is none, every fixed-length
                     // packet in the phase is checked.
-                    QIMsg srq_en = Qn.qIMsgs.Find(x => x.msgType == MsgType.SrqMsg && x.iMsgElements.GetMsgElement(MsgDecodedEnum.MsgElement_NumbEntEndRsn).DecodedVal == 0.0);
+                    QIMsg srq_en = Qn.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.MsgElement_NumbEntEndRsn).DecodedVal == 0.0);
                     List<QIMsg> Srq_sdp = srq_en != null ? Qn.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.FixedLengthMsg && x.dStartTime < srq_en.dStartTime) : Qn.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.FixedLengthMsg);
                     if (Srq_sdp.Count > 0)
                     {
-                        var srqmsg = Srq_sdp.FindAll(x => x.msgType == MsgType.SrqMsg);
+                        var srqmsg = Srq_sdp.FindAll(x => x.msgType == MsgType.Specific_Request);
                         if (srqmsg.Count > 0)
                         {
                             double numaval = 0;

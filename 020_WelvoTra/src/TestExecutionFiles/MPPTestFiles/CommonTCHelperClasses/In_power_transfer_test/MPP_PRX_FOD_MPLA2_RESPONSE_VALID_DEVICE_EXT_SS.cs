@@ -95,7 +95,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                     // The search starts at the AMD assertion, so only MSR packets logged after
                     // that point count; finding one makes this run inconclusive instead of
                     // computing PFO.
-                    QIMsg rcvdQIObjct = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(ptPhase.qIMsgs, MsgType.MSR, MsgDecodedEnum.MSR_CONTROL_STABILIZED, iStartIndex: asstNegObjct.iMsgInd);
+                    QIMsg rcvdQIObjct = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(ptPhase.qIMsgs, MsgType.Mode_Select_Request, MsgDecodedEnum.MSR_CONTROL_STABILIZED, iStartIndex: asstNegObjct.iMsgInd);
                     if (rcvdQIObjct == null)
                     {
                         List<QIMsg> qIMsg;
@@ -125,7 +125,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                                 // pfoInfoList.
                                 if (item.testDependencyFields.TryGetValue(TestCaseDependencyFieldName.PFO.GetEnumDescription(), out object pfoValueString) && double.TryParse(pfoValueString.ToString(), out double pfoValueDouble))
                                 {
-                                   string Id = DataBaseInfo.DBHelper.GetDBInfoFromEnum(item.TestCaseEnum, TestCaseAttributes.TestCaseID);
+                                   string Id = DataBaseInfo.DBHelper.GetDBInfoFromEnum(item.TestCaseEnum, TestCaseAttributes.TESTCASE_ID);
 
                                     if (pfoValueDouble != 0)
                                     {
@@ -174,7 +174,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                             {
                                 // qIMsg is not empty here because the packet count check passed,
                                 // so FirstOrDefault gives the time of the first counted packet.
-                                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Avg_PFO, qIMsg.FirstOrDefault().dStartTime, avgPFO, Measurement_Unit.Milliwatt));
+                                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Avg_PFO, qIMsg.FirstOrDefault().dStartTime, avgPFO, Measurement_Unit.MilliWatt));
                                 // Passing needs the average to be at least the largest dependent
                                 // loss; equal values pass, e.g. 240 ≥ 240.
                                 if (avgPFO >= maxPFoValue.pfoValue)
@@ -251,7 +251,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                 else
                 {
                     cloakState.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(cloakState, AskCloakPkt, "PRx enters cloak mode at " + UnitFormatter.FormatValue(AskCloakPkt.dStartTime, Measurement_Unit.Seconds));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(cloakState, AskCloakPkt, "PRx enters cloak mode at " + UnitFormatter.FormatValue(AskCloakPkt.dStartTime, Measurement_Unit.Second));
                 }
                 
             }

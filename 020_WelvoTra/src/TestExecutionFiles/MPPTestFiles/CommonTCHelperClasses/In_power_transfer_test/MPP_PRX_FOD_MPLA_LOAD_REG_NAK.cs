@@ -138,7 +138,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                             {
                                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, atnMsg, string.Format("Received ATN packet at {0} s", atnMsg.dStartTime));
                                 StInd = atnMsg.iMsgInd;
-                                var negPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Negotiation, StInd, SpInd, false, MsgCategory.Decoded_PRX_Packet);
+                                var negPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Renegotiate, StInd, SpInd, false, MsgCategory.Decoded_PRX_Packet);
                                 if (negPkt != null)
                                 {
                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, negPkt, string.Format("Received renegotiate packet at {0} s", negPkt.dStartTime));
@@ -389,14 +389,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
             // The stabilisation chain requires XID and then XCE from the transmitter. StInd
             // advances past each one, and the index returned by the stabilisation helper is -1 on
             // failure.
-            var verifyXIDpkt = ObjComm.obj_MPPhelper.ValidatePacket(allmgs, MsgType.XID, MsgDecodedEnum.None, 0, itest1, StInd, SpInd, out var statVal, "", false, MsgCategory.PTX_FK_PKT_RECEIVED);
+            var verifyXIDpkt = ObjComm.obj_MPPhelper.ValidatePacket(allmgs, MsgType.Extended_Identification, MsgDecodedEnum.NONE, 0, itest1, StInd, SpInd, out var statVal, "", false, MsgCategory.PTX_FK_PKT_RECEIVED);
             // When XID is not found, no result is set here, and the caller skips all later steps.
             if (statVal)
             {
                 StInd = verifyXIDpkt.iMsgInd;
                 //Verify XCE:Extended Identification packet
 
-                var verifyXCEpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.XCE, StInd, SpInd, false, MsgCategory.PTX_FK_PKT_RECEIVED);
+                var verifyXCEpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.Extended_Control_Error, StInd, SpInd, false, MsgCategory.PTX_FK_PKT_RECEIVED);
                 if (verifyXCEpkt != null)
                 {
                     StInd = verifyXCEpkt.iMsgInd;

@@ -100,7 +100,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
             // Waits three times the usual non-stabilised limit because one run covers three load
             // positions.
             int caseWaitTime = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * 3;
-            ObjComm.startTestCase_MPP(1, 7, MPP_TestCase_Phase_TPT.PowerTransfer,
+            ObjComm.startTestCase_MPP(1, 7, MPP_TestCase_Phase_TPT.power_transfer_phase,
                 true, 0);
             // Collects messages up to the wait limit; validation later works only on what
             // Getupdatedmsgs returns here.
@@ -237,7 +237,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
 
                 // Only a start at or after LastIndex counts, which lets successive calls step
                 // through P1, P2 and P3.
-                AssersionMsg TestStartAsrt = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.Started && x.iMsgInd >= LastIndex);
+                AssersionMsg TestStartAsrt = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.Test_Started && x.iMsgInd >= LastIndex);
                 if (TestStartAsrt != null)
                 {
                     StartIndex = TestStartAsrt.iMsgInd;
@@ -245,7 +245,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
 
                     // The end is the first Stopped or Abandoned assertion, or the next Started
                     // after this one. This search has no index floor.
-                    AssersionMsg TestStopAsrt = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.Stopped || x.testStatus == TestStatus.Abandoned || (x.testStatus == TestStatus.Started && x.iMsgInd > LastIndex));
+                    AssersionMsg TestStopAsrt = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.Stopped || x.testStatus == TestStatus.Abandoned || (x.testStatus == TestStatus.Test_Started && x.iMsgInd > LastIndex));
                     if (TestStopAsrt != null)
                     {
                         LastIndex = TestStopAsrt.iMsgInd;
@@ -412,11 +412,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                                 {
                                     UpdatePassACCTS();
                                     //measurement
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Power_Loss_RX_P1, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P1, Measurement_Unit.W));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Power_Loss_RX_P1, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P1, Measurement_Unit.Watt));
                                     // All three measurements carry the P3 window's first packet
                                     // time as their timestamp.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Power_Loss_RX_P2, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P2, Measurement_Unit.W));
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Power_Loss_RX_P3, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P3, Measurement_Unit.W));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Power_Loss_RX_P2, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P2, Measurement_Unit.Watt));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Power_Loss_RX_P3, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P3, Measurement_Unit.Watt));
                                 }
                                 else
                                 {
@@ -623,11 +623,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.In_powe
                 if (PLAPPTx != null && result)
                 {
                     // Takes the message that answers the PTx packet, carrying gcoil,r.
-                    this.PLAPPTx = ObjComm.obj_MPPhelper.GetQImessageResponse(qiPktData.qIMsgs, PLAPPTx, MsgDecodedEnum.GCoilR, MsgDecodedEnum.SenseConnectionDataPing);
+                    this.PLAPPTx = ObjComm.obj_MPPhelper.GetQImessageResponse(qiPktData.qIMsgs, PLAPPTx, MsgDecodedEnum.g_coil_R, MsgDecodedEnum.SenseConnectionDataPing);
                     if (this.PLAPPTx != null)
                     {
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, this.PLAPPTx, $"{this.PLAPPTx.msgType} PTx packet found at {StaticHelpers.FormatTime(this.PLAPPTx.dStartTime)} \n" +
-                                                                                               $"gcoil,r: {this.PLAPPTx.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.GCoilR).DecodedVal}");
+                                                                                               $"gcoil,r: {this.PLAPPTx.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.g_coil_R).DecodedVal}");
                         itest1.UpdateTestDesc("");
                         //reset to avoid passed PLAP packet before EXS for PLAP validation
                         this.PLAPPRx = ObjComm.obj_MPPhelper.ValidatePacket(qiPktData.allmgs, MsgType.ReceivedPowerControlLoopAlignmentFromPowerReceiver, MsgDecodedEnum.SenseConnectionDataPing, 0, itest1, StartIndex, StopIndex, out result, "PRx");

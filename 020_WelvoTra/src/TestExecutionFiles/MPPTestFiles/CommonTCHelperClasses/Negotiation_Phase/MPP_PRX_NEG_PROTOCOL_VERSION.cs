@@ -95,7 +95,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
                     return retValue;
                 }
                 // Get last Negotiation phase
-                QIPhaseControl negPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation, OperatingFrequency.kHz360, MsgType.DigitalPingResponse);
+                QIPhaseControl negPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, OperatingFrequency.kHz360, MsgType.DigitalPingResponse);
                 if (negPhase == null)
                 {
                     iTestResOb.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
@@ -145,9 +145,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
             //Validate SRQ/verSel packet during the negotiation and renegotiation phases
             var negPhasesList = new List<(Phase_Type phaseType, OperatingFrequency opFreq, string phaseName)>()
             {
-                (Phase_Type.Negotiation,OperatingFrequency.kHz128,"128 kHz negotiation phase"),
-                (Phase_Type.Negotiation,OperatingFrequency.kHz360,"360 kHz negotiation phase"),
-                (Phase_Type.Renegotiation,OperatingFrequency.kHz360,"renegotiation phase")
+                (Phase_Type.Negotiation_phase,OperatingFrequency.kHz128,"128 kHz negotiation phase"),
+                (Phase_Type.Negotiation_phase,OperatingFrequency.kHz360,"360 kHz negotiation phase"),
+                (Phase_Type.Renegotiation_phase,OperatingFrequency.kHz360,"renegotiation phase")
             };
             // Phases are searched in the listed order, and the first phase with a match sets
             // Passed and stops the search. The earlier phases therefore win over renegotiation.
@@ -156,7 +156,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
                 var negPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, phaseType, opFreq, MsgType.DigitalPingResponse);
                 // Both negotiation phases must be present, or the result is inconclusive;
                 // renegotiation may be missing without failing.
-                if (negPhase == null && phaseType != Phase_Type.Renegotiation)
+                if (negPhase == null && phaseType != Phase_Type.Renegotiation_phase)
                 {
                     iTestTR1.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
                     iTestTR1.UpdateTestDesc("TPT failed to log " + phaseName);
@@ -218,7 +218,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
             var val1 = (int)this.ObjComm.obj_MPPhelper_2_2.GetQIdecodedElement(SRQ.iMsgElements, MsgDecodedEnum.KIop_MajorRev).DecodedVal;
             var val2 = (int)this.ObjComm.obj_MPPhelper_2_2.GetQIdecodedElement(SRQ.iMsgElements, MsgDecodedEnum.KIop_MinorRevM).DecodedVal;
             //verify packet sequence at 360kHz Negotiation Phase
-            QIMsg SRQid = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(negPhase.qIMsgs, MsgType.GeneralRequest, MsgDecodedEnum.KIop_MessageMajor, MsgCategory.Received, 0x30, -1, -1, false);//Grq/id
+            QIMsg SRQid = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(negPhase.qIMsgs, MsgType.General_Request, MsgDecodedEnum.KIop_MessageMajor, MsgCategory.Received, 0x30, -1, -1, false);//Grq/id
             QIMsg ECAP = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(negPhase.qIMsgs, MsgType.ExtCapacity, MsgDecodedEnum.MsgSubType, MsgCategory.Received, -1, -1, -1, false);
             QIMsg GET_ECAP = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(negPhase.qIMsgs, MsgType.GetXXXX, MsgDecodedEnum.Get_TargetMsgID, MsgCategory.Received, 4, -1, -1, false);//GET/XXXX[ECAP],MsgSubType = 4
             QIMsg GET_PLAP = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(negPhase.qIMsgs, MsgType.GetXXXX, MsgDecodedEnum.Get_TargetMsgID, MsgCategory.Received, 3, -1, -1, false);//GET/XXXX[PLAP],MsgSubType = 3
@@ -271,7 +271,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Negotia
         /// </summary>
         private void VerifyControlStabilized(QIvalidationhelper QiPktData, QITestResult iTestTR3)
         {
-            QIPhaseControl powerPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.PowerTransfer, OperatingFrequency.kHz360, -1);
+            QIPhaseControl powerPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_transfer_Phase, OperatingFrequency.kHz360, -1);
             if (powerPhase == null)
             {
                 iTestTR3.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);

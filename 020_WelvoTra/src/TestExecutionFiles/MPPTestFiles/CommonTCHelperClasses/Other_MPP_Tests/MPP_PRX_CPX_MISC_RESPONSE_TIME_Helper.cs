@@ -13,7 +13,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Other_M
     /// </summary>
     public class MPP_PRX_CPX_MISC_RESPONSE_TIME_Helper : TCExecutionAbstract
     {
-        AppFrameWork.MsgType expectedPTxDataPacketType = AppFrameWork.MsgType.ID;
+        AppFrameWork.MsgType expectedPTxDataPacketType = AppFrameWork.MsgType.Identification;
         string expectedPTxDataPacketTypeShortForm = string.Empty;
         int expectedPtxPktCount = 0;
         (int lrlimit, int ulimit) tdsr_limits;
@@ -78,7 +78,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.CommonTCHelperClasses.Other_M
             {
                 retValue = ObjComm.obj_MPPhelper_2_2.ValidatePingPhase(retsTestResLst, QiPktData, OperatingFrequency.kHz360); if (retValue == false) return retValue;
                 // Getting Power Transfer Phase
-                var powerPhaseMsgs = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.PowerTransfer, OperatingFrequency.kHz360, -1);
+                var powerPhaseMsgs = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_transfer_Phase, OperatingFrequency.kHz360, -1);
                 // Power Transfer Phase is mandatory, so if it is not there terminate the test
                 if (powerPhaseMsgs == null || powerPhaseMsgs.qIMsgs.Count == 0)
                 {

@@ -45,7 +45,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                           {AskCloak_ThermallyConstraintsent.tc_reason, supportedReasons.Contains(ESDFComboBoxEntries.ThermallyConstraintsent.GetEnumDescription()) },
                                           {AskCloak_InsufficientPower.ip_reason, supportedReasons.Contains(ESDFComboBoxEntries.InsufficientPower.GetEnumDescription()) },
                                           {AskCloak_CoexMitigation.cm_reason, supportedReasons.Contains(ESDFComboBoxEntries.CoexMitigation.GetEnumDescription()) },
-                                          {AskCloak_EndofCharge.ep_reason,  supportedReasons.Contains(ESDFComboBoxEntries.EndofCharge.GetEnumDescription()) }
+                                          {AskCloak_EndofCharge.ep_reason,  supportedReasons.Contains(ESDFComboBoxEntries.EndOfCharge.GetEnumDescription()) }
                                    };
         }
 
@@ -70,7 +70,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 // The tester must be configured with the cloak enter/exit time before the test
                 // case starts.
                 ObjComm.objTester.ObjTesterAPI.ConfigCloakEnterExitInSec(AppController.projectConfiguration.TesterConfigurationModel.prxCloakWaitTime);
-                ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Cloak, false);
+                ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Cloak_Phase, false);
                 ObjComm.waitforvalidMsgs(10, TIME_TO_WAIT_IN_SEC, ObjComm.iFWmsupdateCount, new StatusMessage());
 
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), inputCoil));
@@ -236,7 +236,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     }
                     // Uses the first cloak packet's time as the timestamp of the overall twake
                     // measurement.
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.twakecloak, ask_cloak.FirstOrDefault().dStartTime, 0, Measurement_Unit.ms, Measurement_Unit_Prefix.NONE));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.twakecloak, ask_cloak.FirstOrDefault().dStartTime, 0, Measurement_Unit.ms, Measurement_Unit_Prefix.None));
                 }
                 else
                 {
@@ -271,7 +271,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 res = "[FAIL]: ";
             }
             itest2.UpdateTestDesc(String.Format("{0}Measured twake is {1}ms at {2}s for {3} cloak ping", res, twake * 1000, claok_2.dStartTime, currentIndex.GetOrdinal()));
-            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.twake, ping.dStopTime, twake * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tWake, ping.dStopTime, twake * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
         }
         public void Get_reason()
         {

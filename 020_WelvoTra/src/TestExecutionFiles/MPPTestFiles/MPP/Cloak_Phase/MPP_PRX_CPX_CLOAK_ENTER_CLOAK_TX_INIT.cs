@@ -132,7 +132,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         if (FSKCloak != null)
                         {
                             itest3.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, FSKCloak, "PTx sent FSK Cloak at " + StaticHelpers.FormatTime(FSKCloak.dStartTime, Units.msec));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, FSKCloak, "PTx sent FSK Cloak at " + StaticHelpers.FormatTime(FSKCloak.dStartTime, Units.MILLI));
                             // The receiver's reply must be found within the 0.6 limit after the
                             // FSK Cloak; the category and type are checked again on the returned
                             // message.
@@ -153,7 +153,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                                     // retry that succeeds, or when a retry makes no progress.
                                     for (int Rep = 1; Rep < SpInd; Rep++)
                                     {
-                                        itest4.UpdateTestDesc("PRx failed to send Cloak: PTx initiated for " + StaticHelpers.GetOrdinal(Rep) + " FSK Cloak at " + StaticHelpers.FormatTime(FSKCloak.dStartTime, Units.msec), -1);
+                                        itest4.UpdateTestDesc("PRx failed to send Cloak: PTx initiated for " + StaticHelpers.GetOrdinal(Rep) + " FSK Cloak at " + StaticHelpers.FormatTime(FSKCloak.dStartTime, Units.MILLI), -1);
                                         int oldInd = StInd;
                                         (bRet, StInd) = ObjComm.obj_MPPhelper.VerifyPTxInitiatesCloakPhase(QiPktData, itest4, StInd, SpInd);
                                         if (bRet)
@@ -234,7 +234,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     AskReasonTest.UpdateTestDesc("PRx failed to send Cloak: PTx initiated", -1);
                 }
                 if (!isRetryCase)
-                    AskReasonTest.UpdateTestDesc("PRx responded with ASK Cloak at " + StaticHelpers.FormatTime(ASKCloak.dStartTime, Units.msec), -1);
+                    AskReasonTest.UpdateTestDesc("PRx responded with ASK Cloak at " + StaticHelpers.FormatTime(ASKCloak.dStartTime, Units.MILLI), -1);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(AskReasonTest, ASKCloak, "");
 
                 VerifyTptxcloak(TptxCloaktest, FSKCloak, ASKCloak);
@@ -259,10 +259,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 else
                     itest5.UpdateTestResult(TestResult.FAIL);
 
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, FSKCloak.GlobalPktIndex, FSKCloak.dStopTime, ASKCloak.dStartTime, "Expected Limit: [<= 500ms] \n Measured Tptxcloak is " + StaticHelpers.FormatTime(Tcloak, Units.sec));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, FSKCloak.GlobalPktIndex, FSKCloak.dStopTime, ASKCloak.dStartTime, "Expected Limit: [<= 500ms] \n Measured Tptxcloak is " + StaticHelpers.FormatTime(Tcloak, Units.SECONDS));
                 // The measurement is recorded at the FSK stop time whether the check passed or
                 // failed.
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Tptxcloak, FSKCloak.dStopTime, Tcloak, Measurement_Unit.Time, Measurement_Unit_Prefix.milli));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tptxcloak, FSKCloak.dStopTime, Tcloak, Measurement_Unit.Time, Measurement_Unit_Prefix.milli));
             }
             catch (Exception ex)
             {

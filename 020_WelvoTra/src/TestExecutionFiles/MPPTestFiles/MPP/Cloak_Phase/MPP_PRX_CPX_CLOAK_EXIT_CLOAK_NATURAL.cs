@@ -298,7 +298,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     START_INDEX = ACK_MSG.iMsgInd;
                     itest2.UpdateTestDesc(string.Format("ACK: {0}s", ACK_MSG.dStartTime), reqInd: -1);
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ACK_MSG);
-                    var MSG_GET_XID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.GET, MsgDecodedEnum.REQ_PTRX_XID, 0, out _, START_INDEX, STOP_INDEX, false, MsgCategory.ALL_MSG);
+                    var MSG_GET_XID = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Get_Request, MsgDecodedEnum.REQ_PTRX_XID, 0, out _, START_INDEX, STOP_INDEX, false, MsgCategory.ALL_MSG);
                     if (MSG_GET_XID != null)
                     {
                         START_INDEX = MSG_GET_XID.iMsgInd;

@@ -154,7 +154,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
                                             itest6.UpdateTestResult(TestResult.PASS);
                                             itest6.UpdateTestDesc("System goes back to Power transfer phase", -1);
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest6, mHS, "Received XCE/PLA packet at " + StaticHelpers.FormatTime(mHS.dStartTime, Units.msec));
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest6, mHS, "Received XCE/PLA packet at " + StaticHelpers.FormatTime(mHS.dStartTime, Units.MILLI));
                                         }
                                         else
                                         {
@@ -207,14 +207,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             if (mGetPTxXid != null)
             {
                 StInd = mGetPTxXid.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, mGetPTxXid, "Received Get Request[Parameter = 0] at " + StaticHelpers.FormatTime(mGetPTxXid.dStartTime, Units.msec));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, mGetPTxXid, "Received Get Request[Parameter = 0] at " + StaticHelpers.FormatTime(mGetPTxXid.dStartTime, Units.MILLI));
                 QIMsg mExdenPTxResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, mGetPTxXid, null, null, MsgType.Ext_PTx_Extended_ID_Response);
                 if (mExdenPTxResponse != null)
                 {
                     bRetVal = true;
                     StInd = mExdenPTxResponse.iMsgInd;
                     itest4.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, mExdenPTxResponse, "Received Extended_Power_Transmitter_Identification response at " + StaticHelpers.FormatTime(mExdenPTxResponse.dStartTime, Units.msec));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, mExdenPTxResponse, "Received Extended_Power_Transmitter_Identification response at " + StaticHelpers.FormatTime(mExdenPTxResponse.dStartTime, Units.MILLI));
                 }
                 else
                 {
@@ -247,14 +247,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             if (mReportPrx != null)
             {
                 StInd = mReportPrx.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, mReportPrx, "Received Report[PRx, ID] at " + StaticHelpers.FormatTime(mReportPrx.dStartTime, Units.msec));
-                QIMsg mAckResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, mReportPrx, null, null, MsgType.Ack);
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, mReportPrx, "Received Report[PRx, ID] at " + StaticHelpers.FormatTime(mReportPrx.dStartTime, Units.MILLI));
+                QIMsg mAckResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, mReportPrx, null, null, MsgType.ACK);
                 if (mAckResponse != null)
                 {
                     bRetVal = true;
                     StInd = mAckResponse.iMsgInd;
                     itest3.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, mAckResponse, "Received ACK response at " + StaticHelpers.FormatTime(mAckResponse.dStartTime, Units.msec));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, mAckResponse, "Received ACK response at " + StaticHelpers.FormatTime(mAckResponse.dStartTime, Units.MILLI));
                 }
                 else
                 {
@@ -285,14 +285,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             if (mAsk != null)
             {
                 StInd = mAsk.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, mAsk, "Received ASK Cloak at " + StaticHelpers.FormatTime(mAsk.dStartTime, Units.msec));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, mAsk, "Received ASK Cloak at " + StaticHelpers.FormatTime(mAsk.dStartTime, Units.MILLI));
                 QIMsg mAtnResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, mAsk, null, null, MsgType.PRx_Poll, false);
                 if (mAtnResponse != null)
                 {
                     StInd = mAtnResponse.iMsgInd;
                     bRetVal = true;
                     itest2.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, mAtnResponse, "Received ATN response at " + StaticHelpers.FormatTime(mAtnResponse.dStartTime, Units.msec));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, mAtnResponse, "Received ATN response at " + StaticHelpers.FormatTime(mAtnResponse.dStartTime, Units.MILLI));
                 }
                 else
                 {

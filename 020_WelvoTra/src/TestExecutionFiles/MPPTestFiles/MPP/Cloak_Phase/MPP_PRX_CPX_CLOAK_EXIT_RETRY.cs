@@ -415,7 +415,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(m_MeasurementType: MeasurementType_TPT.PRU06_t_MIN,
                                                                                             startTime: report_pkt.dStopTime,
                                                                                             m_measurement: tMeasured * 1000,
-                                                                                            mesrUnit: Measurement_Unit.Seconds,
+                                                                                            mesrUnit: Measurement_Unit.Second,
                                                                                             unitprefix: Measurement_Unit_Prefix.Milli));
                         // Decoded identifiers are compared with !=. On object-typed values this is
                         // a reference comparison, not a value comparison.
@@ -491,7 +491,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, getxid);
                 // The PTx XID must come after GET[PTx XID] and within the stop index. Its content
                 // is not compared here.
-                QIMsg ptxXID = QiPktData.qIMsgs.Find(x => x.iMsgInd > START_INDEX && x.iMsgInd <= STOP_INDEX && x.msgType == MsgType.XID);
+                QIMsg ptxXID = QiPktData.qIMsgs.Find(x => x.iMsgInd > START_INDEX && x.iMsgInd <= STOP_INDEX && x.msgType == MsgType.Extended_Identification);
                 if (ptxXID != null)
                 {
                     START_INDEX = ptxXID.iMsgInd;

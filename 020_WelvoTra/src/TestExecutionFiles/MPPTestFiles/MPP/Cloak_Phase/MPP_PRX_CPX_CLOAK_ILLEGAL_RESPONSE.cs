@@ -134,7 +134,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         // The signal strength checks start at the first FODStatus assertion
                         // strictly between the report response and the stop index. That assertion
                         // is taken as the cloak ping that follows the NAK.
-                        List<AssersionMsg> Assertions = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > StInd && x.iMsgInd < SpInd && x.msgType == MsgType.FODStatus);
+                        List<AssersionMsg> Assertions = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > StInd && x.iMsgInd < SpInd && x.msgType == MsgType.FOD_Status);
                         if (Assertions?.Count > 0)
                         {
                             StInd = Assertions[0].iMsgInd;
@@ -244,7 +244,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     QIMsg ExpMsgRes = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, ExpMsg, MsgDecodedEnum.Data_Response, MsgDecodedEnum.Data_Response);
                     if (ExpMsgRes != null && ExpMsgRes.iMsgElements?.Count > 0)
                     {
-                        var obj = ObjComm.obj_MPPhelper.GetQIdecodedElement(ExpMsgRes.iMsgElements, MsgDecodedEnum.Basic_Device_Identifier);
+                        var obj = ObjComm.obj_MPPhelper.GetQIdecodedElement(ExpMsgRes.iMsgElements, MsgDecodedEnum.Basic_Device_identifier);
                         // If the decoded element is missing, obj?.DecodedVal is null and the cast
                         // to double throws. The catch then logs it and -1 is returned, which
                         // callers treat as meaning no XID was found.

@@ -234,7 +234,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         // messages accumulate so that every failing ping is reported.
                         if (AskAckREsponse == null || (AskAckREsponse != null && AskAckREsponse.msgType != MsgType.ACK))
                         {
-                            strTestDesc += "[INC] PTx Failed to Respond with ACK at " + StaticHelpers.FormatTime(AskAckRes.dStartTime, Units.Milli) + " \n";
+                            strTestDesc += "[INC] PTx Failed to Respond with ACK at " + StaticHelpers.FormatTime(AskAckRes.dStartTime, Units.MILLI) + " \n";
                         }
                     }
                     else
@@ -242,7 +242,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                         // A missing ASK Cloak marks the step INC but does not add to strTestDesc,
                         // so the PASS branch below can still overwrite this result.
                         itest5.UpdateTestResult(TestResult.INCOMPLETE);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, CloakPing[i], "[INC] PRx failed to send ASK Cloak for cloak ping at " + StaticHelpers.FormatTime(CloakPing[i].dStartTime, Units.Milli));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest5, CloakPing[i], "[INC] PRx failed to send ASK Cloak for cloak ping at " + StaticHelpers.FormatTime(CloakPing[i].dStartTime, Units.MILLI));
                     }
                 }
 

@@ -67,7 +67,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 int timeWait = TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel;
 
                 CoilType coilType = CoilType.Parallel_Primary;
-                ObjComm.startTestCase_MPP((uint)TestDetails.DetectionMode.Frequency_Ping, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.PowerTransfer_Phase);
+                ObjComm.startTestCase_MPP((uint)TestDetails.DetectionMode.Frequency_Ping, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase);
                 // Capture runs until valid messages arrive or the wait time passes; the helper is
                 // added even when the capture is partial, so the validation step checks the
                 // content rather than the count.
@@ -156,7 +156,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                 {
                     // The IDENTIFICATION packet that follows SRQ/detect marks entry into power
                     // transfer, and it becomes the anchor for the cloak-phase search.
-                    var IDT = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.IDENTIFICATION, iDigitalPingStInd, iDigitalPingSpInd);
+                    var IDT = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Identification, iDigitalPingStInd, iDigitalPingSpInd);
                     if (IDT != null)
                     {
                         iDigitalPingStInd = IDT.iMsgInd;
@@ -220,12 +220,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
 
             // SRQ is matched only when its XID element decodes to 248; SRQ packets with any other
             // XID are ignored.
-            QIMsg QIpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SRQ, MsgDecodedEnum.XID, 248, out QIMsgElement XIDele, StInd, SpInd);
+            QIMsg QIpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Specific_Request, MsgDecodedEnum.XID, 248, out QIMsgElement XIDele, StInd, SpInd);
 
             if (QIpkt != null)
             {
                 StInd = QIpkt.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, QIpkt, $"Recieved SRQ/detect at {StaticHelpers.FormatTime(QIpkt.dStartTime, Units.Seconds)}");
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, QIpkt, $"Recieved SRQ/detect at {StaticHelpers.FormatTime(QIpkt.dStartTime, Units.SECONDS)}");
                 var eleCloak = ObjComm.obj_MPPhelper.GetQIdecodedElement(QIpkt.iMsgElements, MsgDecodedEnum.Detect_Sig_Tcloak_Duration);
                 if (eleCloak != null)
                 {
@@ -282,7 +282,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     StInd = cloakPkts[i].iMsgInd;
                     SpInd = cloakPkts[i + 1].iMsgInd;
                     
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, cloakPkt, $"Received ASK Cloak {i + 1} at {StaticHelpers.FormatTime(cloakPkt.dStartTime, Units.Seconds)}");
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, cloakPkt, $"Received ASK Cloak {i + 1} at {StaticHelpers.FormatTime(cloakPkt.dStartTime, Units.SECONDS)}");
 
                         (success,_) = VerifyResRecForClaok(QiPktData, itest1, cloakPkt);
 
@@ -318,12 +318,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             if (ackRes == null)
             {
                 itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, cloakPkt, $"[INC]:PTx failed to ACK ASK Cloak at {StaticHelpers.FormatTime(cloakPkt.dStartTime, Units.Seconds)}");
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, cloakPkt, $"[INC]:PTx failed to ACK ASK Cloak at {StaticHelpers.FormatTime(cloakPkt.dStartTime, Units.SECONDS)}");
             }
             else
             {
                 stInd = ackRes.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ackRes, $"Recieved ACK response at {StaticHelpers.FormatTime(ackRes.dStartTime, Units.Seconds)}");
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, ackRes, $"Recieved ACK response at {StaticHelpers.FormatTime(ackRes.dStartTime, Units.SECONDS)}");
                 success = true;
             }
 
@@ -343,7 +343,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, sortPkt[0]);
                 itest1.UpdateTestResult(TestResult.PASS);
-                itest1.UpdateTestDesc($"Received short pings at {StaticHelpers.FormatTime(sortPkt[0].dStartTime, Units.Seconds)}");
+                itest1.UpdateTestDesc($"Received short pings at {StaticHelpers.FormatTime(sortPkt[0].dStartTime, Units.SECONDS)}");
                 success = true;
                 // Only the first short ping in the window moves the start index forward; any later
                 // ones remain inside the range searched by the next step.
@@ -386,7 +386,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             if (cloakPkt != null)
             {
                 StInd = cloakPkt.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, cloakPkt, $"Recieved ASK Cloak at {StaticHelpers.FormatTime(cloakPkt.dStartTime, Units.Seconds)}");
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, cloakPkt, $"Recieved ASK Cloak at {StaticHelpers.FormatTime(cloakPkt.dStartTime, Units.SECONDS)}");
 
                 (success, StInd) = VerifyResRecForClaok(QiPktData, itest1, cloakPkt);
                 if (success)
@@ -425,7 +425,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
                     {
                         var cloakPkt = cloakPkts[i];
                         StInd = cloakPkt.iMsgInd;
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, cloakPkt, $"Received ASK Cloak {i + 1} at {StaticHelpers.FormatTime(cloakPkt.dStartTime, Units.Seconds)}");
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, cloakPkt, $"Received ASK Cloak {i + 1} at {StaticHelpers.FormatTime(cloakPkt.dStartTime, Units.SECONDS)}");
 
                         (success, StInd) = VerifyResRecForClaok(QiPktData, itest1, cloakPkt);
 
@@ -496,7 +496,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Cloak_Phase
             if (retSignQI != null)
             {
                 string note = "";
-                if (retSignQI.msgType == MsgType.SIG)
+                if (retSignQI.msgType == MsgType.Signal_Strength)
                 {
                     itest1.UpdateTestResult(TestResult.PASS);
                 }

@@ -143,7 +143,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
 
                 // Searches only between StInd and SpInd for an SRQ/en directed packet. Finding
                 // none is the pass condition.
-                QIMsg ext_msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SRQ, MsgDecodedEnum.MessageCode, 0.00, out QIMsgElement qIdecdElement, StInd, SpInd, false, MsgCategory.DirectedPackets);
+                QIMsg ext_msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Specific_Request, MsgDecodedEnum.MessageCode, 0.00, out QIMsgElement qIdecdElement, StInd, SpInd, false, MsgCategory.DirectedPackets);
 
                 if (ext_msg == null)
                 {
@@ -154,7 +154,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Communication_Physical_la
                 else
                 {
                     itest2.UpdateTestResult(TestResult.FAIL);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ext_msg, "[FAIL] SRQ/en packet found at " + ext_msg.dStartTime.FormatTime(Units.ms));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, ext_msg, "[FAIL] SRQ/en packet found at " + ext_msg.dStartTime.FormatTime(Units.MILLI));
                 }
             }
             catch (Exception ex)

@@ -35,7 +35,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                 ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.MPP_INIT);
             // Registers the packets expected in the ID/config phase at 128 kHz. The phase module
             // checks captured traffic against this list.
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency._128_kHz, Phase_Type.ID_CONFIG, phaseExpPackets);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency._128kHz, Phase_Type.Identification_And_Configuration_Phase, phaseExpPackets);
         }
 
         #endregion
@@ -193,7 +193,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
             QIMsg receivedSigStrPkt = null;
             // Looks for the first signal-strength packet between StInd and SpInd. Element carries
             // its decoded value.
-            QIMsg expSigStrPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.QUALIFICATION_CONTINUE, MsgDecodedEnum.SIGNAL_STRENGTH_VALUE, out QIMsgElement Element, StInd, SpInd);
+            QIMsg expSigStrPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.QUALIFICATION_CONTINUE, MsgDecodedEnum.Signal_Strength_value, out QIMsgElement Element, StInd, SpInd);
             if ((receivedSigStrPkt = expSigStrPkt) != null) //Received
             {
                 // The limit is inclusive: a value of 28 passes and 29 fails.
@@ -201,7 +201,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                 {
                     itest2.UpdateTestResult(TestResult.FAIL);
 
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, expSigStrPkt, "PRx sent SIG packet with value > 28." + $"Obtained value:{Element.DecodedVal}" + " at " + expSigStrPkt.dStartTime.FormatTime(Units.SEC));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, expSigStrPkt, "PRx sent SIG packet with value > 28." + $"Obtained value:{Element.DecodedVal}" + " at " + expSigStrPkt.dStartTime.FormatTime(Units.SECONDS));
                 }
                 else
                 {
@@ -232,7 +232,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
         private QIMsg ValidateIDPkt(QITestResult testobj, QITestResult itest3, List<iMsg> expPktList, int StInd, int SpInd)
         {
             QIMsg receivedIDPkt = null;
-            QIMsg expIdPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.PTU_STATIC_RX_CAP, MsgDecodedEnum.EXT, out QIMsgElement Element, StInd, SpInd);
+            QIMsg expIdPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.PTU_STATIC_RX_CAP, MsgDecodedEnum.Ext, out QIMsgElement Element, StInd, SpInd);
             if ((receivedIDPkt = expIdPkt) != null) //Received
             {
 
@@ -241,7 +241,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                 {
                     itest3.UpdateTestResult(TestResult.FAIL);
 
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, expIdPkt, "PRx sent ID packet with EXT bit set to 1." + $"Obtained value:{Element.DecodedVal}" + " at " + expIdPkt.dStartTime.FormatTime(Units.SEC));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, expIdPkt, "PRx sent ID packet with EXT bit set to 1." + $"Obtained value:{Element.DecodedVal}" + " at " + expIdPkt.dStartTime.FormatTime(Units.SECONDS));
                 }
                 else
                 {
@@ -249,7 +249,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                     itest3.UpdateTestDesc($"Ext bit of identification packet is not set to 1.Obtaine value:" + $"{Element.DecodedVal}");
                 }
 
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.ID_PKT_EXT, expIdPkt.dStartTime, Element.DecodedVal));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.ID_EXT, expIdPkt.dStartTime, Element.DecodedVal));
             }
             else //Not Received
             {
@@ -267,7 +267,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
         private QIMsg ValidateXIDPkt(QITestResult testobj, QITestResult itest4, List<iMsg> expPktList, int StInd, int SpInd)
         {
             QIMsg receivedExIDPkt = null;
-            QIMsg expExIDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.XID, MsgDecodedEnum.XID_DW0, out QIMsgElement Element, StInd, SpInd);
+            QIMsg expExIDPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(expPktList, MsgType.Extended_Identification, MsgDecodedEnum.XID_DW0, out QIMsgElement Element, StInd, SpInd);
             if ((receivedExIDPkt = expExIDPkt) != null) //Received
             {
                 // Fails only when byte 0 decodes to 254 (0xFE). Any other value passes.
@@ -275,12 +275,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Digital_Ping
                 {
                     itest4.UpdateTestResult(TestResult.FAIL);
 
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, expExIDPkt, "PRx sent XID packet with byte 0 set to 0xFE, at " + expExIDPkt.dStartTime.FormatTime(Units.SEC));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest4, expExIDPkt, "PRx sent XID packet with byte 0 set to 0xFE, at " + expExIDPkt.dStartTime.FormatTime(Units.SECONDS));
                 }
                 else
                 {
                     itest4.UpdateTestResult(TestResult.PASS);
-                    itest4.UpdateTestDesc("Byte 0 of extended identification packet is not set to 0xFE, at " + expExIDPkt.dStartTime.FormatTime(Units.SEC));
+                    itest4.UpdateTestDesc("Byte 0 of extended identification packet is not set to 0xFE, at " + expExIDPkt.dStartTime.FormatTime(Units.SECONDS));
                 }
 
                 testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.XID_DW0, expExIDPkt.dStartTime, Element.DecodedVal));

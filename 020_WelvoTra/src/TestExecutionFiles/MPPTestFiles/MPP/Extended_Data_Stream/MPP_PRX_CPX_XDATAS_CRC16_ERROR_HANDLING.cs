@@ -52,7 +52,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
 
                 ObjComm.waitforvalidMsgs(10, iTimeout, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Exactly one helper is added per run, and ValidateTest only reads index 0.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
                 ObjComm.Stop_Service(testCase.TestId);
             }
             
@@ -181,14 +181,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 if (nextSADCRes3_Msg != null)
                 {
                     StInd = nextSADCRes3_Msg.iMsgInd;
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, nextSADCRes3_Msg, "Received 1st Authetication request S-ADC[Request=4] at " + StaticHelpers.FormatTime(nextSADCRes3_Msg.dStartTime, Units.Seconds));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, nextSADCRes3_Msg, "Received 1st Authetication request S-ADC[Request=4] at " + StaticHelpers.FormatTime(nextSADCRes3_Msg.dStartTime, Units.SECONDS));
 
                     // Response matching type 0
                     QIMsg TypeOrSubRes_Msg = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, nextSADCRes3_Msg, Constants_MPP_TPT.SADCAuthOpenExpMsgEle, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, default(MsgType), checkForStatus: true);
                     if (TypeOrSubRes_Msg != null)
                     {
                         StInd = TypeOrSubRes_Msg.iMsgInd;
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, TypeOrSubRes_Msg, "PTx responds to 1st Authetication request with S-ADC Ack[Type=0] at " + StaticHelpers.FormatTime(TypeOrSubRes_Msg.dStartTime, Units.Seconds));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, TypeOrSubRes_Msg, "PTx responds to 1st Authetication request with S-ADC Ack[Type=0] at " + StaticHelpers.FormatTime(TypeOrSubRes_Msg.dStartTime, Units.SECONDS));
 
                         // The returned index is the position of the last message matched in the
                         // chain. Each step starts its search after the previous match, so the
@@ -225,7 +225,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 if (nextSADCCloseDataRes3_Msg != null)
                 {
                     StInd = nextSADCCloseDataRes3_Msg.iMsgInd;
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, nextSADCCloseDataRes3_Msg, "Received S-ADC close packet with [Request=3] at " + StaticHelpers.FormatTime(nextSADCCloseDataRes3_Msg.dStartTime, Units.Seconds));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, nextSADCCloseDataRes3_Msg, "Received S-ADC close packet with [Request=3] at " + StaticHelpers.FormatTime(nextSADCCloseDataRes3_Msg.dStartTime, Units.SECONDS));
 
                     // Response matching type 0
                     QIMsg DSRErr_Msg = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, nextSADCCloseDataRes3_Msg, Constants_MPP_TPT.SADCAuthCloseCompDataExpMsgEle, Constants_MPP_TPT.SDSRAuthERR_CRCExpMsgEle, default(MsgType), checkForStatus: true);
@@ -233,11 +233,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     {
                         StInd = DSRErr_Msg.iMsgInd;
                         itest2.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, DSRErr_Msg, "PTx responds S-DSR with ERR_CRC S-DSR[Type=3] at " + StaticHelpers.FormatTime(DSRErr_Msg.dStartTime, Units.Seconds));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, DSRErr_Msg, "PTx responds S-DSR with ERR_CRC S-DSR[Type=3] at " + StaticHelpers.FormatTime(DSRErr_Msg.dStartTime, Units.SECONDS));
                         // The measurement is taken from the start time of the ERR_CRC S-DSR
                         // response, recorded in seconds with a milli prefix. It is recorded only
                         // when that response is found.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.MPP_CRC_ERROR_RESPONSE_TIME_TYPE, DSRErr_Msg.dStartTime, 0, Measurement_Unit.SECONDS, Measurement_Unit_Prefix.MILLI));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.MPP_CRC_ERROR_RESPONSE_TIME_TYPE, DSRErr_Msg.dStartTime, 0, Measurement_Unit.Second, Measurement_Unit_Prefix.MILLI));
 
                         StInd = VerifyRxResendsPayload(QiPktData, itest3, StInd, SpInd);
                     }
@@ -269,14 +269,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
 
                 if (nextSADCRes4_Msg != null)
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, nextSADCRes4_Msg, "Received S-ADC open request to resend the payload at " + StaticHelpers.FormatTime(nextSADCRes4_Msg.dStartTime, Units.Seconds));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, nextSADCRes4_Msg, "Received S-ADC open request to resend the payload at " + StaticHelpers.FormatTime(nextSADCRes4_Msg.dStartTime, Units.SECONDS));
                     StInd = nextSADCRes4_Msg.iMsgInd;
 
                     // Response matching type 0
                     QIMsg adc_Dsr_Msg = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, nextSADCRes4_Msg, Constants_MPP_TPT.SADCAuthOpenExpMsgEle, Constants_MPP_TPT.SDSRAuthACKExpMsgEle, default(MsgType), checkForStatus: true);
                     if (adc_Dsr_Msg != null)
                     {
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, adc_Dsr_Msg, "Received S-DSR[ACK] response forS-ADC open request to resend the payload at " + StaticHelpers.FormatTime(adc_Dsr_Msg.dStartTime, Units.Seconds));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, adc_Dsr_Msg, "Received S-DSR[ACK] response forS-ADC open request to resend the payload at " + StaticHelpers.FormatTime(adc_Dsr_Msg.dStartTime, Units.SECONDS));
                         StInd = adc_Dsr_Msg.iMsgInd;
 
                         // Check for S tream 1 or 2 ADT
@@ -284,7 +284,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         if (Expd_Msg != null)
                         {
                             itest3.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, Expd_Msg, "PRx resends payload at " + StaticHelpers.FormatTime(Expd_Msg.dStartTime, Units.Seconds));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, Expd_Msg, "PRx resends payload at " + StaticHelpers.FormatTime(Expd_Msg.dStartTime, Units.SECONDS));
                         }
                         else
                         {

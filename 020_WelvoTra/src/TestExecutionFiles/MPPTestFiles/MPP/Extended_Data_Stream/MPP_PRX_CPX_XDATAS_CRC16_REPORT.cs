@@ -159,7 +159,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                                                 itest2.UpdateTestResult(TestResult.FAIL);
                                                 voltageCheck = "not proper";
                                             }
-                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, RxMsg, "Computed CRC is " + voltageCheck + " - " + errorcheck?.ElementDes + " [" + StaticHelpers.FormatTime(RxMsg.dStartTime, Units.sec) + "]");
+                                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, RxMsg, "Computed CRC is " + voltageCheck + " - " + errorcheck?.ElementDes + " [" + StaticHelpers.FormatTime(RxMsg.dStartTime, Units.SECONDS) + "]");
                                         }
                                         else
                                         {
@@ -170,14 +170,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                                     else
                                     {
                                         itest2.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
-                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, msgCRC[i], "[INC] Response not found for SADC at " + StaticHelpers.FormatTime(msgCRC[i].dStartTime, Units.sec));
+                                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, msgCRC[i], "[INC] Response not found for SADC at " + StaticHelpers.FormatTime(msgCRC[i].dStartTime, Units.SECONDS));
                                     }
                                 }
                             }
                             else
                             {
                                 itest2.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, msgCRC[i], "[INC] PRx failed to use Qi Auth Streamer at " + StaticHelpers.FormatTime(msgCRC[i].dStartTime, Units.sec));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, msgCRC[i], "[INC] PRx failed to use Qi Auth Streamer at " + StaticHelpers.FormatTime(msgCRC[i].dStartTime, Units.SECONDS));
                             }
                         }
                     }

@@ -133,7 +133,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     x.iMsgInd > start_index &&
                     x.iMsgInd <= stop_index &&
                     x.msgCategory == MsgCategory.INTERLEAVEDSEQUENCE &&
-                    ((x.msgType == MsgType.SADC_2_0_6_Extended && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.StreamNumber).DecodedVal == stream_number) || (Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType) && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.StreamNumber).DecodedVal == stream_number)) || (x.msgType == MsgType.Intlv_SADT_2_0_0));
+                    ((x.msgType == MsgType.SADC_2_0_6_Extended && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Stream_Number).DecodedVal == stream_number) || (Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType) && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Stream_Number).DecodedVal == stream_number)) || (x.msgType == MsgType.Intlv_SADT_2_0_0));
                 //Verify vali t_dts packets is present or not
                 List<QIMsg> t_dts_packets = new List<QIMsg>();
 
@@ -219,7 +219,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         // This runs for every adjacent pair, including pairs that matched no case
                         // above, so the measurement count is always one less than the number of
                         // packets.
-                        testCase.m_MeasurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.TDTS_TPT, first_packet.dStartTime, current_tdts * 1000, Measurement_Unit.Millisecond, Measurement_Unit_Prefix.Milli));
+                        testCase.m_MeasurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tdts, first_packet.dStartTime, current_tdts * 1000, Measurement_Unit.Millisecond, Measurement_Unit_Prefix.Milli));
                     }
                     // The limit text is added before the per-pair summaries so that it appears
                     // first in the result description.
@@ -287,9 +287,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     testobj.UpdateTestResult(TestResult.FAIL);
                 }
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, nextPkt);
-                string message = desc + "Measured Tdts is " + StaticHelpers.FormatTime(tdts,Units.Second) + " "+
-                        string.Format("from {0} {1} to {2} ", currentPkt.msgType, StaticHelpers.FormatTime(currentPkt.dStartTime, Units.Second), nextPkt.msgType) +
-                        StaticHelpers.FormatTime(nextPkt.dStartTime, Units.Second) + ", Limit: tdts ≤ 5000ms ";
+                string message = desc + "Measured Tdts is " + StaticHelpers.FormatTime(tdts,Units.SECONDS) + " "+
+                        string.Format("from {0} {1} to {2} ", currentPkt.msgType, StaticHelpers.FormatTime(currentPkt.dStartTime, Units.SECONDS), nextPkt.msgType) +
+                        StaticHelpers.FormatTime(nextPkt.dStartTime, Units.SECONDS) + ", Limit: tdts ≤ 5000ms ";
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, message);
             }
             catch (Exception ex)

@@ -105,7 +105,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 }
 
                 bool IsNegotiationEntered;
-                QIMsg QIMsgNegotiation = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.CFG, MsgDecodedEnum.Comp_Responsibility, 0, itest1, StInd, SpInd, out IsNegotiationEntered, "", false, MsgCategory.MPP);
+                QIMsg QIMsgNegotiation = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.Configuration, MsgDecodedEnum.Comp_Responsibility, 0, itest1, StInd, SpInd, out IsNegotiationEntered, "", false, MsgCategory.MPP);
                 if (IsNegotiationEntered)
                 {
                     // Each later search starts at the message just found, so the sequence must
@@ -115,7 +115,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     itest1.UpdateTestDesc("System entered negotiation phase", -1);
                     ObjComm.obj_MPPhelper.ValidateEDS(itest1, QiPktData, ref StInd, SpInd);
 
-                    QIMsg QIMsgXCE = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.XCE, StInd, SpInd, false, MsgCategory.MPP);
+                    QIMsg QIMsgXCE = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Extended_Control_Error, StInd, SpInd, false, MsgCategory.MPP);
                     if (QIMsgXCE != null)
                     {
                         itest1.UpdateTestDesc("System entered power transfer phase", -1);
@@ -136,7 +136,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         {
                             StInd = QIMsgSADC.iMsgInd;
                             itest2.UpdateTestResult(TestResult.PASS);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, QIMsgSADC, "Received PRx S-ADC at " + QIMsgSADC.dStartTime.FormatTime(Units.Milli));
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, QIMsgSADC, "Received PRx S-ADC at " + QIMsgSADC.dStartTime.FormatTime(Units.MILLI));
 
                             // The expected response content depends on the test case:
                             // S-DSR:UNEXPECTED, ERR_BUSY, or ACK for the 1414 case.
@@ -145,7 +145,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                             {
                                 StInd = retryQIMsg.iMsgInd;
                                 itest2.UpdateTestResult(TestResult.PASS);
-                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, retryQIMsg, passMsg + " at " + retryQIMsg.dStartTime.FormatTime(Units.Milli));
+                                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, retryQIMsg, passMsg + " at " + retryQIMsg.dStartTime.FormatTime(Units.MILLI));
                                 // In the 1412 and 1413 cases the error targets the S-ADC itself,
                                 // so the retry looked for is another S-ADC. In the 1414 case the
                                 // S-ADC is accepted and the NAK is looked for on the S-ADT
@@ -260,7 +260,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             {
                 retIndex = QIMsgReAuthRequest.iMsgInd;
                 itest3.UpdateTestResult(TestResult.PASS);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, QIMsgReAuthRequest, "Received PRx retry S-ADC at " + QIMsgReAuthRequest.dStartTime.FormatTime(Units.Milli));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, QIMsgReAuthRequest, "Received PRx retry S-ADC at " + QIMsgReAuthRequest.dStartTime.FormatTime(Units.MILLI));
 
                 // A retry counts as fully passed only when the PTx answers it with S-DSR ACK. A
                 // missing ACK is Inconclusive, since the PRx part did happen.
@@ -268,7 +268,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 if (retAuthSuccQIMsg != null)
                 {
                     itest3.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retAuthSuccQIMsg, "PTx responds S-DSR ack at " + retAuthSuccQIMsg.dStartTime.FormatTime(Units.Milli));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retAuthSuccQIMsg, "PTx responds S-DSR ack at " + retAuthSuccQIMsg.dStartTime.FormatTime(Units.MILLI));
                 }
                 else
                 {
@@ -309,7 +309,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             // Both bounds are exclusive. Only PC-category requests (Msg_Request decoded as 1) of
             // an S-ADT type qualify. Packets lacking the Msg_Request element give null and are
             // skipped.
-            List<QIMsg> lstSADTPkt = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > StInd && x.iMsgInd < SpInd && x.msgCategory == MsgCategory.PC && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Msg_Request)?.DecodedVal == 1 && Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType));
+            List<QIMsg> lstSADTPkt = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > StInd && x.iMsgInd < SpInd && x.msgCategory == MsgCategory.PC && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Request)?.DecodedVal == 1 && Constants_MPP_TPT.SADTMessagesList.Contains(x.msgType));
             if (lstSADTPkt != null && lstSADTPkt.Count > 0)
             {
                 bool IsNakRecdAnySADTPkt = false;
@@ -320,12 +320,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     QIMsg rspNakMessage = lstSADTPkt[i];
                     // The NAK is searched in qIMsgs, not allmgs, as an FSK response to the S-ADT
                     // packet.
-                    QIMsg QIMsgRspNak = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, rspNakMessage, MsgDecodedEnum.Comp_Responsibility, MsgDecodedEnum.Comp_Responsibility, -1, MsgType.FSK);
+                    QIMsg QIMsgRspNak = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, rspNakMessage, MsgDecodedEnum.Comp_Responsibility, MsgDecodedEnum.Comp_Responsibility, -1, MsgType.Renegotiate);
                     if (QIMsgRspNak != null)
                     {
                         IsNakRecdAnySADTPkt = true;
                         itest2.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, rspNakMessage, "Received S-ADT packet with FSK NAK ressponse at " + rspNakMessage.dStartTime.FormatTime(Units.Milli));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, rspNakMessage, "Received S-ADT packet with FSK NAK ressponse at " + rspNakMessage.dStartTime.FormatTime(Units.MILLI));
                         // No need to process apart from SADT
                         if (i + 1 < lstSADTPkt.Count)
                         {
@@ -369,13 +369,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             if (IsMessageRetryed)
             {
                 itest3.UpdateTestResult(TestResult.PASS);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, nextQIMsg, "Received PRX S-ADT retry packet at " + nextQIMsg.dStartTime.FormatTime(Units.Milli));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, nextQIMsg, "Received PRX S-ADT retry packet at " + nextQIMsg.dStartTime.FormatTime(Units.MILLI));
 
                 QIMsg retAuthSuccQIMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.allmgs, nextQIMsg, Constants_MPP_TPT.SDSRAuthUnexpectedExpMsgEle, null, MsgType.ShortRPP, true);
                 if (retAuthSuccQIMsg != null)
                 {
                     itest3.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retAuthSuccQIMsg, "Received PTx S-DSR:ACK response for PRx retry SADT at " + retAuthSuccQIMsg.dStartTime.FormatTime(Units.Milli));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, retAuthSuccQIMsg, "Received PTx S-DSR:ACK response for PRx retry SADT at " + retAuthSuccQIMsg.dStartTime.FormatTime(Units.MILLI));
                 }
                 else
                 {

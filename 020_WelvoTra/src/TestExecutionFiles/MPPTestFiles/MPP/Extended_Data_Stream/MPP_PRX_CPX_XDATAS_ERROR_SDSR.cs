@@ -175,7 +175,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             {
                 itest2.UpdateTestResult(TestResult.PASS);
                 StInd = S_Attention.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, S_Attention, "PTx sent ATN at " + StaticHelpers.FormatTime(S_Attention.dStartTime, Units.MILLISECOND));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, S_Attention, "PTx sent ATN at " + StaticHelpers.FormatTime(S_Attention.dStartTime, Units.MILLI));
                 // The PRx poll is searched only after the ATN, and the channel-open steps run only
                 // if the poll is found.
                 var isvalid = VerifyPRxSendsDSPPoll(QiPktData, itest2, ref StInd, SpInd, "sends");
@@ -205,7 +205,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     //6. PTx sends SADC channel opening
                     StInd = SADCmsg.iMsgInd;
                     itest3.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCmsg, "PTx sends S-ADC open [Request=4] at " + StaticHelpers.FormatTime(SADCmsg.dStartTime, Units.MILLISECOND));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCmsg, "PTx sends S-ADC open [Request=4] at " + StaticHelpers.FormatTime(SADCmsg.dStartTime, Units.MILLI));
 
                     QIMsg SADCmsgClose = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.MPP_AUTH_CHALLENGE_PKT,
                         Constants_MPP_TPT.SADCAuthCloseCompDataExpMsgEle, StInd, SpInd, false, MsgCategory.eMES);
@@ -265,7 +265,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // iTest3 is updated several times along the chain, and its final state is the one
                 // from the last step reached.
                 itest3.UpdateTestResult(TestResult.PASS);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRAck, "PRx sends S-DSR Ack [Type=0] at " + StaticHelpers.FormatTime(SDSRAck.dStartTime, Units.MILLISECOND));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRAck, "PRx sends S-DSR Ack [Type=0] at " + StaticHelpers.FormatTime(SDSRAck.dStartTime, Units.MILLI));
             }
             else
             {
@@ -282,7 +282,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             if (FirstSADTPkt != null)
             {
                 StInd = FirstSADTPkt.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, FirstSADTPkt, "PTx sends S-ADT at " + StaticHelpers.FormatTime(FirstSADTPkt.dStartTime, Units.MILLISECOND));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, FirstSADTPkt, "PTx sends S-ADT at " + StaticHelpers.FormatTime(FirstSADTPkt.dStartTime, Units.MILLI));
                 // Looks for the next S-ADT with channel request ID 1 after the first one, so the
                 // ACK and the resent DSR/Poll must appear before that next data packet.
                 QIMsg NextSADCmsgClose = QiPktData.qIMsgs.Find(x => x.iMsgInd > StInd && x.iMsgInd < SpInd && x.msgCategory == MsgCategory.eMES
@@ -297,7 +297,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     //10. PRx sends S-DSR Ack 0
                     StInd = SDSRAck.iMsgInd;
                     itest3.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRAck, "PRx sends S-DSR Ack [Type=0] at " + StaticHelpers.FormatTime(SDSRAck.dStartTime, Units.MILLISECOND));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRAck, "PRx sends S-DSR Ack [Type=0] at " + StaticHelpers.FormatTime(SDSRAck.dStartTime, Units.MILLI));
 
                     //11.PRx sends  resends its DSR/Poll 
                     VerifyPRxSendsDSPPoll(QiPktData, itest4, ref StInd, SpInd, "resends");
@@ -333,7 +333,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 isvalid = true;
                 itest3.UpdateTestResult(TestResult.PASS);
                 StInd = DSRPollMsgFound.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, DSRPollMsgFound, "PRx " + desc + " DSR/Poll at " + StaticHelpers.FormatTime(DSRPollMsgFound.dStartTime, Units.MILLISECOND));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, DSRPollMsgFound, "PRx " + desc + " DSR/Poll at " + StaticHelpers.FormatTime(DSRPollMsgFound.dStartTime, Units.MILLI));
                 // Records the DSR/Poll start time as a DSR_POLL_PD measurement, once for the first
                 // poll after ATN and again for the resend, so a full pass adds two entries.
                 testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.DSR_POLL_PD, DSRPollMsgFound.dStartTime, 0, Measurement_Unit.no_unit, Measurement_Unit_Prefix.u));

@@ -149,7 +149,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                         if (authRes == null)
                         {
                             itest2.UpdateTestResult(TestResult.FAIL_INCONCLUSIVE);
-                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, msg, "[INC] PTx failed to respond for PRx Auth Packet(" + StaticHelpers.FormatTime(msg.dStartTime, Units.sec) + ")");
+                            ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, msg, "[INC] PTx failed to respond for PRx Auth Packet(" + StaticHelpers.FormatTime(msg.dStartTime, Units.SECONDS) + ")");
                             break;
                         }
                     }
@@ -158,7 +158,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     if (itest2.TestResult != TestResult.FAIL_INCONCLUSIVE)
                     {
                         itest2.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, AuthenticationPktsPRx.First().GlobalPktIndex, AuthenticationPktsPRx.First().dStartTime, AuthenticationPktsPRx.Last().dStartTime, "PTx responded for all the PRx Auth packets \n Last Auth packet found at " + StaticHelpers.FormatTime(AuthenticationPktsPRx.Last().dStartTime, Units.sec));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, AuthenticationPktsPRx.First().GlobalPktIndex, AuthenticationPktsPRx.First().dStartTime, AuthenticationPktsPRx.Last().dStartTime, "PTx responded for all the PRx Auth packets \n Last Auth packet found at " + StaticHelpers.FormatTime(AuthenticationPktsPRx.Last().dStartTime, Units.SECONDS));
                     }
                 }
                 else
@@ -236,7 +236,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 if (clockSYNCright.Count > 0)
                 {
                     itest.UpdateTestResult(TestResult.FAIL);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, clockSYNCright.First().iMsgInd, clockSYNCright.First().dStartTime, clockSYNCright.Last().dStopTime, "[FAIL] QI EPP Packets are found at " + StaticHelpers.FormatTime(clockSYNCright.First().dStartTime, Units.sec));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, clockSYNCright.First().iMsgInd, clockSYNCright.First().dStartTime, clockSYNCright.Last().dStopTime, "[FAIL] QI EPP Packets are found at " + StaticHelpers.FormatTime(clockSYNCright.First().dStartTime, Units.SECONDS));
                 }
                 else
                 {

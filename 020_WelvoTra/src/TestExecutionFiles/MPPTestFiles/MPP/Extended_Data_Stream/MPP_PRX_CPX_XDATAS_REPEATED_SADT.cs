@@ -39,7 +39,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 // Wait time scales with the number of selected test cases, since one capture
                 // serves them all.
                 int TIME_TO_WAIT_IN_SEC = (Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.noOfTestCaseSel);
-                ObjComm.startTestCase_MPP(subTestNumber: 9, subTestNumberExt: MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Power_Transfer, true);
+                ObjComm.startTestCase_MPP(subTestNumber: 9, subTestNumberExt: MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase, true);
                 ObjComm.waitforvalidMsgs(10, TIME_TO_WAIT_IN_SEC, ObjComm.iFWmsupdateCount, new StatusMessage());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), default(ComplianceSubtestEnum), testCase.TestResultObject.TestCoilType));
                 ObjComm.Stop_Service(testCase.TestId);
@@ -164,7 +164,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
             {
                 itest2.UpdateTestResult(TestResult.PASS);
                 StInd = qIMsg.iMsgInd;
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, qIMsg, "PTx sent ATN at " + qIMsg.dStartTime.FormatTime(Units.ms));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, qIMsg, "PTx sent ATN at " + qIMsg.dStartTime.FormatTime(Units.MILLI));
                 QIMsgElement qIMsgElement;
                 // DSR/Poll must carry reason code 51 to count as the answer to ATN.
                 qIMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.DSR_Poll_S2P_21, MsgDecodedEnum.ReasonCode_38, 51, out qIMsgElement,StInd, SpInd, false, MsgCategory.Ping);
@@ -173,7 +173,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 {
                     itest2.UpdateTestResult(TestResult.PASS);
                     StInd = qIMsg.iMsgInd;
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, qIMsg, "PRx sends DSR/Poll at " + qIMsg.dStartTime.FormatTime(Units.ms));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, qIMsg, "PRx sends DSR/Poll at " + qIMsg.dStartTime.FormatTime(Units.MILLI));
                     StInd = ValStep7To9_PtxOpen(QiPktData, itest3, StInd, SpInd);
                 }
                 else
@@ -203,7 +203,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 {
                     StInd = SADCOpen.iMsgInd;
                     itest3.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCOpen, "PTx sends S-ADC open [Request=4] at " + SADCOpen.dStartTime.FormatTime(Units.ms));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCOpen, "PTx sends S-ADC open [Request=4] at " + SADCOpen.dStartTime.FormatTime(Units.MILLI));
 
                     // Falls back to the capture stop index when no S-ADC close is found, so the
                     // S-ADT search still has an upper bound.
@@ -245,12 +245,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     {
                         StInd = SDSRAckForSADCOpen.iMsgInd;
                         itest3.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRAckForSADCOpen, "PRx sends S-DSR Ack [Type=0] at " + SDSRAckForSADCOpen.dStartTime.FormatTime(Units.ms));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRAckForSADCOpen, "PRx sends S-DSR Ack [Type=0] at " + SDSRAckForSADCOpen.dStartTime.FormatTime(Units.MILLI));
                         // The ADT search is bounded by the S-ADC close index, so only packets
                         // between the open acknowledgement and the close are counted toward the
                         // repeated stream.
                         StInd = ValStep7To9_ADTEvenPkt(SADCClose, QiPktData, itest3, StInd, SpInd, SDACCloseInd);
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.TotalXDataSADTTime, SDSRAckForSADCOpen.dStartTime, 0, Measurement_Unit.ms, Measurement_Unit_Prefix.NONE));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.TotalXDataSADTTime, SDSRAckForSADCOpen.dStartTime, 0, Measurement_Unit.ms, Measurement_Unit_Prefix.None));
                     }
                     else
                     {
@@ -321,7 +321,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
         static bool CheckIfSADTEven3xPktRec(List<QIMsg> LstSADTPkt)
         {
             bool status = false;
-            MsgType msgType = MsgType.NULL;
+            MsgType msgType = MsgType.Power_Transmitter_Data_Not_Available;
             int count = 1;
             for (int i = 0; i < LstSADTPkt.Count - 1; i++)
             {
@@ -366,7 +366,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                 {
                     StInd = SADCClose.iMsgInd;
                     itest3.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCClose, "PTx sends S-ADC close with CRC16 [Request=3] at " + SADCClose.dStartTime.FormatTime(Units.ms));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SADCClose, "PTx sends S-ADC close with CRC16 [Request=3] at " + SADCClose.dStartTime.FormatTime(Units.MILLI));
                     QIMsg SDSRAckForSADCClose = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SS_DSR_PRx2PTx_FF81,
                     Constants_MPP_TPT.SDSRAuthACKExpMsgEle, StInd, SpInd, false, MsgCategory.Ping);
 
@@ -374,7 +374,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Extended_Data_Stream
                     {
                         itest3.UpdateTestResult(TestResult.PASS);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, SDSRAckForSADCClose, "PRx sends S-DSR ACK [Type=0] to acknowledge SADC[Request=3] CRC16 is correct at "
-                            + SDSRAckForSADCClose.dStartTime.FormatTime(Units.ms));
+                            + SDSRAckForSADCClose.dStartTime.FormatTime(Units.MILLI));
                     }
                     else
                     {

@@ -135,7 +135,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
         {
             try
             {
-                QIMsg info_msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Configuration_msg, start_index, stop_index, false, MsgCategory.MPT);
+                QIMsg info_msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Configuration, start_index, stop_index, false, MsgCategory.MPT);
 
                 // A missing configuration packet is reported as Aborted with an [INC] note rather
                 // than as Fail.
@@ -145,8 +145,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                     double dWindOffset = ObjComm.obj_MPPhelper.GetQIdecodedElement(info_msg.iMsgElements, MsgDecodedEnum.Window_offset_ms).DecodedVal;
 
                     //add PRx measurements
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.RX_MEASUREMENT_WINDOW_SIZE_PING_STAGE, info_msg.dStartTime, dWindSize, Measurement_Unit.SECONDS, Measurement_Unit_Prefix.MILLI));
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.RX_MEASUREMENT_WINDOW_OFFSET_PING_STAGE, info_msg.dStartTime, dWindOffset, Measurement_Unit.SECONDS, Measurement_Unit_Prefix.MILLI));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.RX_MEASUREMENT_WINDOW_SIZE_PING_STAGE, info_msg.dStartTime, dWindSize, Measurement_Unit.Second, Measurement_Unit_Prefix.MILLI));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.RX_MEASUREMENT_WINDOW_OFFSET_PING_STAGE, info_msg.dStartTime, dWindOffset, Measurement_Unit.Second, Measurement_Unit_Prefix.MILLI));
 
                     // Only the exact pair of window size 32 ms and window offset 16 ms passes; any
                     // other value fails.
@@ -155,7 +155,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                     else
                         itest.UpdateTestResult(TestResult.FAIL);
 
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, info_msg, "Configuration found at " + StaticHelpers.FormatTime(info_msg.dStartTime, Units.SECONDS_) + "\n" + string.Format("Measured value: Window size: {0}ms, Window offset: {1}ms.", dWindSize, dWindOffset));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, info_msg, "Configuration found at " + StaticHelpers.FormatTime(info_msg.dStartTime, Units.SECONDS) + "\n" + string.Format("Measured value: Window size: {0}ms, Window offset: {1}ms.", dWindSize, dWindOffset));
 
                 }
                 else

@@ -176,7 +176,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.In_power_transfer_test
                     // With no pair above 7.5 W, maxPair stays empty, so the delta measurement is
                     // skipped to avoid calling First on an empty list.
                     if (PRECTDELTA.Count > 0)
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.MPLA_MAX_DELTA_OF_PRECT, maxPair.First().dStopTime, PRECTDELTA.Max(), Measurement_Unit.WATT, Measurement_Unit_Prefix.MILLI));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.MPLA_MAX_DELTA_OF_PRECT, maxPair.First().dStopTime, PRECTDELTA.Max(), Measurement_Unit.Watt, Measurement_Unit_Prefix.MILLI));
 
                     //reset the measurements
                     maxInterval.Clear();

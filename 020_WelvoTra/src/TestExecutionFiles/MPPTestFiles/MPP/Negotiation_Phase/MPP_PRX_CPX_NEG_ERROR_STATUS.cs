@@ -147,11 +147,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             bool Retval = false;
             // The search runs between the 128kHz assertion index and the stop index, so a CFG sent
             // outside that window counts as not found.
-            var CFG_pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.CFG, index_128, stop_index);
+            var CFG_pkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Configuration, index_128, stop_index);
             if (CFG_pkt != null)
             {
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, CFG_pkt);
-                var MessageResp = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, CFG_pkt, MsgDecodedEnum.MsgType, MsgDecodedEnum.MsgType, -1);
+                var MessageResp = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, CFG_pkt, MsgDecodedEnum.Type, MsgDecodedEnum.Type, -1);
 
                 string err_info = "";
                 if (MessageResp is QIMsg)
@@ -194,7 +194,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             QIMsgElement QIele = null;
             get_error_status = null;
             // GET with data label 0x09 is the error-status request that this step looks for.
-            get_error_status = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.GET, MsgDecodedEnum.DataLabel, 0x09, out QIele, start_index, stop_index);
+            get_error_status = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Get_Request, MsgDecodedEnum.DataLabel, 0x09, out QIele, start_index, stop_index);
             if (get_error_status != null)
             {
                 start_index = get_error_status.iMsgInd;
@@ -254,12 +254,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             QIMsgElement QIele = null;
             // An SRQ with a length of 0 is SRQ/en. If the receiver ends negotiation this way after
             // the refusal, the step fails before EPT is checked.
-            var srq_not_found = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.SRQ && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Length).DecodedVal == 0x00);
+            var srq_not_found = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.Specific_Request && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Length).DecodedVal == 0x00);
             if (srq_not_found == null)
             {
 
                 // EPT with reject reason 0x0B is the EPT/rst that passes this step immediately.
-                QIMsg EPT_resp = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.EPT, MsgDecodedEnum.RejectReason, 0x0B, out QIele, start_index, stop_index);
+                QIMsg EPT_resp = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.End_Power_Transfer, MsgDecodedEnum.RejectReason, 0x0B, out QIele, start_index, stop_index);
                 if (EPT_resp != null)
                 {
                     itest3.UpdateTestDesc($"EPT/rst packet found at {EPT_resp.dStartTime}s");
@@ -270,8 +270,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
                 else
                 {
                     itest3.UpdateTestDesc($"EPT/rst packet was not found.");
-                    var ce_resp = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.CE);
-                    var none = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.XCE);
+                    var ce_resp = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.Control_Error);
+                    var none = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.Extended_Control_Error);
                     // Reaching CE or XCE means the receiver went into power transfer, which fails
                     // the step. Otherwise only silence can pass it.
                     if (ce_resp == null && none == null)

@@ -161,11 +161,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             bool Retval = false;
             // The first CFG after the 128kHz start is used, and the allowed-packet window begins
             // at it.
-            var get_first_CFG = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.CFG);
+            var get_first_CFG = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.Configuration);
             if (get_first_CFG != null)
             {
                 start_index = get_first_CFG.iMsgInd;      
-                var get_srq_en = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.SRQ && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Length).DecodedVal == 0x00);
+                var get_srq_en = QiPktData.qIMsgs.Find(x => x.iMsgInd > start_index && x.iMsgInd <= stop_index && x.msgType == MsgType.Specific_Request && ObjComm.obj_MPPhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Length).DecodedVal == 0x00);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, get_first_CFG);
                 if (get_srq_en != null)
                 {

@@ -20,7 +20,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             qIvalidationhelpers = new List<QIvalidationhelper>();
 
             List<PacketDataModel> NegPacketList = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForNegPhase_128kHz();
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.fc_128kHz, Phase_Type.NEGOTIATION_PHASE, NegPacketList);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.fc_128kHz, Phase_Type.Negotiation_phase, NegPacketList);
         }
 
         public override void PreExecutionCheck()

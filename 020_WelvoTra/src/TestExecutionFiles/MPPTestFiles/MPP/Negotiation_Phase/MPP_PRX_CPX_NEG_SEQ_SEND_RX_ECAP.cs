@@ -20,7 +20,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
             ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             qIvalidationhelpers = new List<QIvalidationhelper>();
 
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.fc_360kHz, Phase_Type.NEGOTIATION_PHASE, null);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.fc_360kHz, Phase_Type.Negotiation_phase, null);
         }
 
         public override void PreExecutionCheck()

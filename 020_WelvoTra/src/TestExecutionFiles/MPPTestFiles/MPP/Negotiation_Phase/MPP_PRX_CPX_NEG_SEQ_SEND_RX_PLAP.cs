@@ -101,12 +101,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Negotiation_Phase
 
                 //Verify SRQ/en in 360kHz
                 var rx_plap = expMsgs.Find(x => x.iMsgInd > StInd && x.iMsgInd < SpInd
-                    && (x.msgType == MsgType.XCE || x.msgType == MsgType.PLA));
+                    && (x.msgType == MsgType.Extended_Control_Error || x.msgType == MsgType.Power_Loss_Accounting));
                 // The PLAP search stops at the first XCE or PLA, which keeps it within
                 // negotiation.
                 if (rx_plap != null)
                     SpInd = rx_plap.iMsgInd;
-                ObjComm.obj_MPPhelper.ValForNegSeqSRQ_en(itest2, qiData.allmgs, StInd, SpInd, MsgType.PLAP, MsgDecodedEnum.MsgType, -1, MsgCategory.PRx, testCase.m_MeasurementObj, MeasurementType_TPT.Measurements_val_PLAP);
+                ObjComm.obj_MPPhelper.ValForNegSeqSRQ_en(itest2, qiData.allmgs, StInd, SpInd, MsgType.Power_Loss_Accounting_Parameters_Extended, MsgDecodedEnum.Type, -1, MsgCategory.PRx, testCase.m_MeasurementObj, MeasurementType_TPT.Measurements_val_PLAP);
 
             }
             catch (Exception ex)

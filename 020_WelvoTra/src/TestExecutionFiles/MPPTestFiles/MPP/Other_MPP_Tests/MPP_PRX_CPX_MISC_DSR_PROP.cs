@@ -253,7 +253,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                 testobj.UpdateTestDesc($"PRx: DSR/nd, {resp.dStartTime}s");
                 // The measurement holds only the response time stamp, with a value of 0 and no
                 // unit.
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.T_PropResponse, resp.dStartTime, 0, Measurement_Unit.Unknown, Measurement_Unit_Prefix.NONE));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.T_PropResponse, resp.dStartTime, 0, Measurement_Unit.Unknown, Measurement_Unit_Prefix.None));
             }
             else
             {

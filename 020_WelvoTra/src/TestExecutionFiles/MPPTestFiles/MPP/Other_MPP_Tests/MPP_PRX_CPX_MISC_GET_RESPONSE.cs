@@ -37,7 +37,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
         {
             { 1, MsgType.Capabilities},
             { 2, MsgType.ExtIdentification},
-            { 3, MsgType.ChargeStatus},
+            { 3, MsgType.Charge_Status},
             { 4, MsgType.MFI}
         };
         string msgNameUI = "";
@@ -199,7 +199,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                 Stind = Map_update_itest(ptx_get, testobj, Stind);
             }
             testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.GetResponse, ptx_get.dStopTime, getTresponse,
-                                                              Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                                                              Measurement_Unit.Second, Measurement_Unit_Prefix.m));
         }
         private void ValidateTestExecution(QIvalidationhelper qiPktData, int startIdx, int stopIdx)
         {
@@ -207,7 +207,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             {
                 // Only UI-category Get-request assertions strictly between the bounds are counted.
                 var prxAssertions = qiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > startIdx
-                                                                            && x.iMsgInd < stopIdx && x.msgType == MsgType.GetRequest && x.msgCategory == MsgCategory.UI);
+                                                                            && x.iMsgInd < stopIdx && x.msgType == MsgType.Get_Request && x.msgCategory == MsgCategory.UI);
                 if (prxAssertions.Count < TotalSelectedCnt)
                 {
                     itest1.UpdateTestResult(TestResult.INCONCLUSIVE);
@@ -253,7 +253,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             msgNameUI = ((MsgType)currMsgName).GetPacketShortForm();
             var test1 = new QITestResult($"SEQUENCE-{getPrxParam}, Param-{getPrxParam} [{msgNameUI}]", 0);
             //Verify Get req
-            iMsg msg = ObjComm.obj_MPPhelper.HandleAssertionStartIndex(qiPktData.allmgs, MsgType.GetRequest, startIdx, stopIdx);
+            iMsg msg = ObjComm.obj_MPPhelper.HandleAssertionStartIndex(qiPktData.allmgs, MsgType.Get_Request, startIdx, stopIdx);
 
             // Check if `msg` is null (assertion not found)
             if (msg == null)
@@ -271,7 +271,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                        ? qiPktData.tcParams.TestStopInd
                        : assertions[index + 1].iMsgInd;
             //Verify DSR packet after Get request assertion
-            QIMsg dsrMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qiPktData.allmgs, MsgType.DSR, MsgDecodedEnum.DSRResponse,
+            QIMsg dsrMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(qiPktData.allmgs, MsgType.Data_Stream_Response, MsgDecodedEnum.DSRResponse,
                                                     out QIMsgElement dsrElement, startIdx, stopIdx, false, MsgCategory.ALL);
             // A DSR response right after the Get request is accepted directly. Otherwise an
             // extended control error followed by the ATN and DSR/poll path must be found.
@@ -304,7 +304,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             try
             {
                 QIMsg msg = null; QIMsgElement response;
-                msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Get,
+                msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Get_Request,
                                                 MsgDecodedEnum.BRIVATRAPrxParameter, getParameter, out response, Stind, Spind, false, MsgCategory.Response);
                 if (msg == null)
                 {
@@ -345,11 +345,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                 return ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, PrxParamInfo[param], MsgDecodedEnum.DefaultPowerIn,
                                                                                 2, out QIMsgElement _, Stind, Spind, false, MsgCategory.Adverstisement);
             }
-            else if (currMsgName == MsgType.ChargeStatus && !QIHelper.prxChargeStatus_support_MPTPT)
+            else if (currMsgName == MsgType.Charge_Status && !QIHelper.prxChargeStatus_support_MPTPT)
             {
                 msgNameUI = "DSR/nd";
                 testobj.UpdateTestDesc($"PRx does not support requested parameter");
-                return ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.DSR, MsgDecodedEnum.DSRResponse,
+                return ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Data_Stream_Response, MsgDecodedEnum.DSRResponse,
                                                 (int)EEPErrorCode.nRsp_since_DSR_nd_because_PRx_do_not_support_ChargeStatus, out QIMsgElement _, Stind, Spind, false, MsgCategory.Adverstisement);
             }
             return ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, PrxParamInfo[param], Stind, Spind, false, MsgCategory.Adverstisement);

@@ -256,7 +256,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
                         String.Format("tgetresponse: obtained [{0}ms], limit[<=1000ms]", value), -1);
                     // The measurement is stamped with the GET stop time and holds the delay in
                     // milliseconds.
-                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.T_GetResponse, timestamp, value, Measurement_Unit.sec, Measurement_Unit_Prefix.milli));
+                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tgetresponse, timestamp, value, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                 }
             }
             catch (Exception ex)
@@ -372,7 +372,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Other_MPP_Tests
             try
             {
                 // Check if PTx sent get request after ping
-                QIMsg get = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.GetRequest, MsgDecodedEnum.AssertionValue, getParameter, out _, Stind, Spind, false, MsgCategory.XPlrReduced);
+                QIMsg get = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Get_Request, MsgDecodedEnum.AssertionValue, getParameter, out _, Stind, Spind, false, MsgCategory.XPlrReduced);
                 if (get == null)
                 {
                     testobj.UpdateTestResult(TestResult.INCOMPLETE);

@@ -47,7 +47,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 ObjComm.waitforvalidMsgs(10, maxTimeInSecondsForSubtest, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 // Messages are captured only when the test is selected. ValidateTest reports ERROR
                 // when nothing was added here.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
 
             // The service is stopped even when the test was not selected, matching the
@@ -220,7 +220,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 // The expected SRQ/en (specific request with decoded value 0) is looked for only
                 // after the negotiation assertion starts. When no assertion exists, the lambda
                 // rejects every packet instead of dereferencing null.
-                var NegRspPkt = _360PktLst.Find(x => NegPhaseAsser != null && x.msgType == MsgType.SPECIFIC_REQUEST && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST).DecodedVal==0 && x.dStartTime>NegPhaseAsser.dStartTime);
+                var NegRspPkt = _360PktLst.Find(x => NegPhaseAsser != null && x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SPECIFIC_REQUEST).DecodedVal==0 && x.dStartTime>NegPhaseAsser.dStartTime);
                
                 // Both the negotiation flow check on the 360 kHz packets and the presence of the
                 // negotiation assertion are required to pass. The throwaway result object keeps
@@ -264,12 +264,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 // The order is enforced: each step advances stInd past the packet it matched (and
                 // its ACK). A later packet found before an earlier one is therefore not accepted.
                 // 240 is the decoded SRQ value used for freqsel, and 0 is used for en.
-                result = VerifyExpectedPktsWithRes(allmgs, itest2_2, ref stInd, _360StInd, MsgType.SPECIFIC_REQUEST, MsgDecodedEnum.SPECIFIC_REQUEST, 240, "SRQ/freqsel");
+                result = VerifyExpectedPktsWithRes(allmgs, itest2_2, ref stInd, _360StInd, MsgType.Specific_Request, MsgDecodedEnum.SPECIFIC_REQUEST, 240, "SRQ/freqsel");
 
                 if(result)
-                    result = VerifyExpectedPktsWithRes(allmgs, itest2_2, ref stInd, _360StInd, MsgType.SPECIFIC_REQUEST, MsgDecodedEnum.SPECIFIC_REQUEST, 0, "SRQ/en");
+                    result = VerifyExpectedPktsWithRes(allmgs, itest2_2, ref stInd, _360StInd, MsgType.Specific_Request, MsgDecodedEnum.SPECIFIC_REQUEST, 0, "SRQ/en");
                 if (result)
-                    result = VerifyEptPkt(allmgs, itest2_2, ref stInd, _360StInd, MsgType.END_POWER_TRANSFER, MsgDecodedEnum.END_POWER_TRANSFER, 12, "EPT/rep");
+                    result = VerifyEptPkt(allmgs, itest2_2, ref stInd, _360StInd, MsgType.End_Power_Transfer, MsgDecodedEnum.END_POWER_TRANSFER, 12, "EPT/rep");
                 itest2.AddTest(itest2_2,true);
             }
             else
@@ -424,7 +424,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 // CE and RP8 are each searched from the 360 kHz CFG index independently, so their
                 // relative order is not checked. Both write into the same itest2, so the last
                 // search decides its result and text.
-                bool bFoundCEpkt = VerifyPktsPresent(allmgs, itest2, _360StInd, spInd, MsgType.CONTROL_ERROR, MsgDecodedEnum.CONTROL_ERROR);
+                bool bFoundCEpkt = VerifyPktsPresent(allmgs, itest2, _360StInd, spInd, MsgType.Control_Error, MsgDecodedEnum.CONTROL_ERROR);
 
                 bool bFoundRP8pkt = VerifyPktsPresent(allmgs, itest2, _360StInd, spInd, MsgType.RECEIVED_POWER_8BIT, MsgDecodedEnum.RECEIVED_POWER_8BIT);
 
@@ -506,7 +506,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 }
                 // The B1/b7 value is recorded as a measurement whenever the XID is found, whatever
                 // the mode.
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.ExtendedID_B1_b7, xidPkt.dStartTime, msgElement.ParamValue, Measurement_Unit.Nounits, Measurement_Unit_Prefix.Null));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.ExtendedID_B1_b7, xidPkt.dStartTime, msgElement.ParamValue, Measurement_Unit.Nounits, Measurement_Unit_Prefix.None));
             }
             else
             {

@@ -37,10 +37,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
         {
             ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             qIvalidationhelpers = new List<QIvalidationhelper>();
-            var expPktlst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.XID);
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.ShortPingFrequency, Phase_Type.Configuration, expPktlst);
+            var expPktlst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.Extended_Identification);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.ShortPingFrequency, Phase_Type.Identification_And_Configuration_Phase, expPktlst);
             // The CLOAK support flag from the SDF decides whether this test case runs at all.
-            IsRestrictedSupp = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.CLOAK, null);
+            IsRestrictedSupp = ObjComm.obj_MPPhelper.SDF_PRXSupportCLOAK_EDS(SDFSupportType.CloakSupport, null);
         }
 
         public override void PreExecutionCheck()
@@ -154,7 +154,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                     // An EPT whose upper-byte reason decodes to 11 after the restricted-mode
                     // packets marks the power interruption; its presence selects the re-ping path
                     // instead of renegotiation.
-                    msgrp8 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Ept, MsgDecodedEnum.EPT_UpperByteReason, 11, out ele, START_INDEX, STOP_INDEX, isAssertionNeeded: true);
+                    msgrp8 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EPT_UpperByteReason, 11, out ele, START_INDEX, STOP_INDEX, isAssertionNeeded: true);
                     if (msgrp8 == null)
                     {
                         itest3.UpdateTestDesc("Without Power Interuption");
@@ -196,7 +196,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
         //Verify the hold off time
         private void Verify_PCH_value(QIvalidationhelper QiPktData)
         {
-            var pchMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.PCH, StartInd: START_INDEX, EndInd: STOP_INDEX, isAssertionNeeded: true);
+            var pchMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Power_Control_Hold_off, StartInd: START_INDEX, EndInd: STOP_INDEX, isAssertionNeeded: true);
             if (pchMsg != null)
             {
 
@@ -219,7 +219,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 }
 
                 //mesurement update
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PCH_DEC_VALUE, pchMsg.dStartTime, Power_ControlHoldOffTime, Measurement_Unit.s, Measurement_Unit_Prefix.milli));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PCH_DEC_VALUE, pchMsg.dStartTime, Power_ControlHoldOffTime, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
 
             }
             else
@@ -340,7 +340,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
                 QIMsgElement ele;
                 // Looks for an XID whose Restricted element decodes to 0, which means the PRx came
                 // back in full mode.
-                xid_MSG = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.XID, MsgDecodedEnum.XID_Restricted, 0.0, out ele, START_INDEX, STOP_INDEX);
+                xid_MSG = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Extended_Identification, MsgDecodedEnum.XID_Restricted, 0.0, out ele, START_INDEX, STOP_INDEX);
                 if (xid_MSG != null)
                 {
                     map_update_itest(xid_MSG, itest3);

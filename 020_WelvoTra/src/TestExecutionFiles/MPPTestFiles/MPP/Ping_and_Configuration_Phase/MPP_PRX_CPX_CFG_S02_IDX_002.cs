@@ -26,8 +26,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
         {
             ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             qIvalidationhelpers = new List<QIvalidationhelper>();
-            var expPktlst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.ID);
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.NormalPingFrequency, Phase_Type.Configuration, expPktlst);
+            var expPktlst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.Identification);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.NormalPingFrequency, Phase_Type.Identification_And_Configuration_Phase, expPktlst);
             MajorVersion = 2;
 
             // The upper limit comes from the configured specification; the lower limit is fixed at
@@ -139,11 +139,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
         //ID packet verification algo
         private void ValidateIdPktDataFormat(List<iMsg> allmgs, int _360StInd, int spInd, QITestResult testRes)
         {
-            QIMsg _360IdPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.ID, _360StInd, spInd, isAssertionNeeded: true);
+            QIMsg _360IdPkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.Identification, _360StInd, spInd, isAssertionNeeded: true);
 
             if (_360IdPkt != null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testRes, _360IdPkt, "ID Packet found at " + _360IdPkt.dStartTime.FormatTime(Units.us));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testRes, _360IdPkt, "ID Packet found at " + _360IdPkt.dStartTime.FormatTime(Units.MICRO));
                 // The Ext-bit check runs after the version check and overwrites its verdict, so
                 // the final result reflects the Ext bit, with the version result only left in the
                 // description.

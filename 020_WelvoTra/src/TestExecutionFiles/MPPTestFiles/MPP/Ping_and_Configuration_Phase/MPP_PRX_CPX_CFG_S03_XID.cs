@@ -26,8 +26,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             // These static helper flags stay set for every later test case that reads them.
             MPP_Helper.isMultipleCondition = true;
             MPP_Helper.updatePhaseType = true;
-            var expPktlst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.XID);
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.ShortPingFrequency, Phase_Type.Configuration, expPktlst);
+            var expPktlst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.Extended_Identification);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.ShortPingFrequency, Phase_Type.Identification_And_Configuration_Phase, expPktlst);
 
         }
 
@@ -185,12 +185,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
             QIMsgElement ele;
             // Looks for an EPT whose upper-byte reason decodes to 12, strictly between the two
             // assertion indices.
-            _EPT_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Ept, MsgDecodedEnum.EPT_UpperByteReason, 12, out ele, StInd, _360StInd, isAssertionNeeded: true);
+            _EPT_Msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EPT_UpperByteReason, 12, out ele, StInd, _360StInd, isAssertionNeeded: true);
             if (_EPT_Msg != null)
             {
                 itest1.UpdateTestResult(TestResult.PASS);
 
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, _EPT_Msg, "PRx requests re-ping using EPT/rep Packet at " + _EPT_Msg.dStartTime.FormatTime(Units.ms));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, _EPT_Msg, "PRx requests re-ping using EPT/rep Packet at " + _EPT_Msg.dStartTime.FormatTime(Units.MILLI));
             }
 
             else

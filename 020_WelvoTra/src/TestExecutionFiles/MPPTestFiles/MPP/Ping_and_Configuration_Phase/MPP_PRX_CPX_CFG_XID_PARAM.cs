@@ -191,13 +191,13 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configuration_Ph
         private void VerifyEPTRepPkt(QITestResult testobj, QIvalidationhelper QiPktData, QITestResult itest1, int StInd, int _360StInd)
         {
             QIMsg msg = null; QIMsgElement elem_ept;
-            msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.EndPowerTransfer, MsgDecodedEnum.EEPErrorCode_0x88,
+            msg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.End_Power_Transfer, MsgDecodedEnum.EEPErrorCode_0x88,
                                                                                  (int)EEPErrorCode.repeat_ping_with_specified_protocol_begins_at_the_next_message_if_repeat_is_set,
                                                                                  out elem_ept, StInd, _360StInd, true, MsgCategory.ALL);
             if (msg != null)
             {
                 itest1.UpdateTestResult(TestResult.PASS);
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, msg, "PRx requests re-ping using EPT/rep Packet at " + StaticHelpers.FormatTime(msg.dStartTime, Units.Sec));
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, msg, "PRx requests re-ping using EPT/rep Packet at " + StaticHelpers.FormatTime(msg.dStartTime, Units.SECONDS));
             }
             else
             {

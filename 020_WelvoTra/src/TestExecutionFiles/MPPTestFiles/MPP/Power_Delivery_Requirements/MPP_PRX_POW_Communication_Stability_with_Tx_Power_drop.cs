@@ -112,7 +112,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
 
                     if (bSt)
                     {
-                        var ForceResAssr = ObjComm.obj_MPPhelper.GetExpectedAssertionMsg(QiPktData.allmgs, MsgType.ForceResponseChange, StInd, SpInd);
+                        var ForceResAssr = ObjComm.obj_MPPhelper.GetExpectedAssertionMsg(QiPktData.allmgs, MsgType.Force_Response_Change, StInd, SpInd);
                         // Without a force response change assertion the P1 search runs up to the
                         // stop index instead.
                         var ForceResSt = SpInd;
@@ -250,7 +250,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
         {
             try
             {
-                AssersionMsg VoltageChangeAsser = ObjComm.obj_MPPhelper.GetExpectedAssertionMsg(QiPktData.allmgs, MsgType.VoltageChange, StInd, SpInd);
+                AssersionMsg VoltageChangeAsser = ObjComm.obj_MPPhelper.GetExpectedAssertionMsg(QiPktData.allmgs, MsgType.Voltage_Change, StInd, SpInd);
 
                 if (VoltageChangeAsser != null)
                 {

@@ -97,7 +97,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                         var ForceResSt = SpInd;
                         // The voltage change assertion bounds the Prect1 search; without it the
                         // search runs to the stop index.
-                        AssersionMsg _voltageChangeAssertion = ObjComm.obj_MPPhelper.GetExpectedAssertionMsg(QiPktData.allmgs, MsgType.VoltageChange, StInd, SpInd);
+                        AssersionMsg _voltageChangeAssertion = ObjComm.obj_MPPhelper.GetExpectedAssertionMsg(QiPktData.allmgs, MsgType.Voltage_Change, StInd, SpInd);
                         if (_voltageChangeAssertion != null)
                         {
                             ForceResSt = (_voltageChangeAssertion as AppFrameWork.AssersionMsg).iMsgInd;

@@ -218,7 +218,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                 // being reached; any other value, or a missing element, is judged incomplete.
                 if (aie_0 != null && aie_0.ParamValue == 1)
                 {
-                    itest_6.UpdateTestDesc(String.Format("[{0}]:PRx failed to reach the negotiated power", TestDescriptionStatus.Fail));
+                    itest_6.UpdateTestDesc(String.Format("[{0}]:PRx failed to reach the negotiated power", TestDescriptionStatus.FAIL));
                     itest_6.UpdateTestResult(TestResult.FAIL);
                 }
                 else
@@ -246,10 +246,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
             {
                 // Takes a PLA packet, decoded as power level, from between the stable index and
                 // the stop index.
-                QIMsg Mppla_qiMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.PLA, MsgDecodedEnum.PowerLevel, out QIMsgElement qIMsgElement, StInd, SpInd, false, MsgCategory.FSK);
+                QIMsg Mppla_qiMsg = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Power_Loss_Accounting, MsgDecodedEnum.PowerLevel, out QIMsgElement qIMsgElement, StInd, SpInd, false, MsgCategory.FSK);
                 if (Mppla_qiMsg != null)
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, Mppla_qiMsg, "Received PLA packet at " + StaticHelpers.FormatTime(Mppla_qiMsg.dStartTime, Units.Sec));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, Mppla_qiMsg, "Received PLA packet at " + StaticHelpers.FormatTime(Mppla_qiMsg.dStartTime, Units.SECONDS));
                     double p_ach = qIMsgElement.DecodedVal;
                     // PDelta is the absolute gap between reported and expected power, e.g.
                     // expected 7.5 W and reported 7.0 W gives 0.5 W.
@@ -293,7 +293,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
             {
                 // Only XCE packets after the stable index are used; the stop index is not applied
                 // to this window.
-                List<QIMsg> xceVals = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > stInd && x.msgType == MsgType.XCE) ?? new List<QIMsg>();
+                List<QIMsg> xceVals = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > stInd && x.msgType == MsgType.Extended_Control_Error) ?? new List<QIMsg>();
 
                 // Takes the largest absolute XCE value over runs of 5 consecutive packets; when it
                 // returns false this sub-result keeps whatever the helper wrote into it.
@@ -377,7 +377,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                     }
                 }
 
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.ITPTMAX, maxAssertionPkt.dStartTime, max, Measurement_Unit.Current, Measurement_Unit_Prefix.Raw));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.ITPT_Max, maxAssertionPkt.dStartTime, max, Measurement_Unit.Current, Measurement_Unit_Prefix.Raw));
 
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, maxAssertionPkt, "");
 
@@ -458,7 +458,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Delivery_Requiremen
                 }
                 else
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, currQiMsg, "[INC]:Couldn't capture current (rms over 1 ms window) at " + StaticHelpers.FormatTime(currQiMsg.dStartTime, Units.Sec));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest, currQiMsg, "[INC]:Couldn't capture current (rms over 1 ms window) at " + StaticHelpers.FormatTime(currQiMsg.dStartTime, Units.SECONDS));
                     itest.UpdateTestResult(TestResult.JudgementIncomplete);
                 }
             }

@@ -41,7 +41,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 CoilType coilType = CoilType.RPP56_66;
 
                 int iWaitForMsg = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * MPP_Helper.RepeatCnt;
-                ObjComm.startTestCase_MPP(6, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.PowerTransferPhase, notApplicableState: true, positionInfo: 0);
+                ObjComm.startTestCase_MPP(6, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase, notApplicableState: true, positionInfo: 0);
                 ObjComm.waitforvalidMsgs(10, iWaitForMsg, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Main_Test, coilType));
             }

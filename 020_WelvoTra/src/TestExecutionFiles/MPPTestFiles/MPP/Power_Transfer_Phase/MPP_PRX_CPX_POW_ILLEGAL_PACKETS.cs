@@ -45,7 +45,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             if (testCase.TestResultObject.m_IsSelected)
             {
                 CoilType Drvcoil = CoilType.NotSelected;
-                ObjComm.startTestCase_MPP((int)ComplianceSubtestEnum.ILLEGALPACKETS, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.PowerTransferPhase, true);
+                ObjComm.startTestCase_MPP((int)ComplianceSubtestEnum.ILLEGALPACKETS, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase, true);
                 // Blocks until valid messages arrive or the wait time runs out; whatever was
                 // captured by then is handed to validation.
                 ObjComm.waitforvalidMsgs(10, waitime, ObjComm.iFWmsupdateCount, new StatusMessage());
@@ -141,9 +141,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 (isverChkReceived, StIndex) = ObjComm.obj_MPPhelper.VerifyPRxPTPhase(QiPktData, itest1, StIndex, _360kHzMsgs.Last().iMsgInd, false, true);
                 if (isverChkReceived)
                 {
-                    List<QIMsg> fullmsgs = _360kHzMsgs.FindAll(x => x.msgType == MsgType.XID
-                    || x.msgType == MsgType.PLA
-                    || x.msgType == MsgType.XCE
+                    List<QIMsg> fullmsgs = _360kHzMsgs.FindAll(x => x.msgType == MsgType.Extended_Identification
+                    || x.msgType == MsgType.Power_Loss_Accounting
+                    || x.msgType == MsgType.Extended_Control_Error
                     || x.msgType == MsgType.PLA__2048);
 
                     // Only the first matching packet is reported; later ones do not change the

@@ -29,7 +29,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             MPP_Helper.isMultipleCondition = true;
             List<PacketDataModel> PktDataLst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.CAT_SS_MPP_PLA);
             ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq_360_kHz,
-                                                       Phase_Type.PT_Phase, PktDataLst, false);
+                                                       Phase_Type.Power_transfer_Phase, PktDataLst, false);
         }
         #endregion
         public override void PreExecutionCheck()
@@ -44,7 +44,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 CoilType coilType = CoilType.RPP56_66;
-                ObjComm.startTestCase_MPP(5, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.PowerTransferPhase, notApplicableState: true, positionInfo: 0);
+                ObjComm.startTestCase_MPP(5, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase, notApplicableState: true, positionInfo: 0);
                 ObjComm.waitforvalidMsgs(10, iWaitForMsg, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 this.qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Main_Test, coilType));
             }

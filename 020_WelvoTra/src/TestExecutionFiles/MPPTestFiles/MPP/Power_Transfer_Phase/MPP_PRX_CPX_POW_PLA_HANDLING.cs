@@ -29,8 +29,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             qIvalidationhelpers = new List<QIvalidationhelper>();
 
             var operatingFreqType = OperatingFrequency.Freq_360kHz;
-            var PhaseType = Phase_Type.PowerTransfer;
-            var exp_pkt_lst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.PowerLossAccounting);
+            var PhaseType = Phase_Type.Power_transfer_Phase;
+            var exp_pkt_lst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.Power_Loss_Accounting);
             ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(operatingFreqType, PhaseType, exp_pkt_lst);
         }
 
@@ -53,7 +53,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             {
                 //zcase Coiltype.
                 var _coiltype = CoilType.EPP5;
-                ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Power_Transfer);
+                ObjComm.startTestCase_MPP(3, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase);
                 // Captured messages are only stored when the test case is selected; otherwise the
                 // helper list stays empty and validation reports Inconclusive.
                 ObjComm.waitforvalidMsgs(10, tcwaittime, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -145,7 +145,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                         var AllPLAMsgs = new List<QIMsg>();
                         // Fills AllPLAMsgs with the PLA packets found; the delays are measured
                         // only when the count check passes.
-                        var res = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(itest1, AllPLAMsg, out AllPLAMsgs, StInd, SpInd, MsgType.PowerLossAccounting, 5);
+                        var res = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(itest1, AllPLAMsg, out AllPLAMsgs, StInd, SpInd, MsgType.Power_Loss_Accounting, 5);
                         if (res)
                         {
                             CalculateTimeInterval(itest2, AllPLAMsg, AllPLAMsgs);
@@ -268,8 +268,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             }
             if (MinTimePkt != null && MaxTimePkt != null)
             {
-                testobj.UpdateTestDesc($"Obtained min time: {MinTime:#0.###}ms [startTime: {StaticHelpers.FormatTime(MinTimePkt.dStartTime, Units.Milli)}] " +
-                                $"and max time: {MaxTime:#0.###}ms  [startTime: {StaticHelpers.FormatTime(MaxTimePkt.dStartTime, Units.Milli)}] ");
+                testobj.UpdateTestDesc($"Obtained min time: {MinTime:#0.###}ms [startTime: {StaticHelpers.FormatTime(MinTimePkt.dStartTime, Units.MILLI)}] " +
+                                $"and max time: {MaxTime:#0.###}ms  [startTime: {StaticHelpers.FormatTime(MaxTimePkt.dStartTime, Units.MILLI)}] ");
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, MaxTimePkt, "");
             }
 

@@ -28,8 +28,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             qIvalidationhelpers = new List<QIvalidationhelper>();
 
             var operatingFreqType = OperatingFrequency.Freq_360kHz;
-            var PhaseType = Phase_Type.PowerTransfer;
-            var exp_pkt_lst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.PowerLossAccounting);
+            var PhaseType = Phase_Type.Power_transfer_Phase;
+            var exp_pkt_lst = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForPTPhase_360kHz(MsgType.Power_Loss_Accounting);
             ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(operatingFreqType, PhaseType, exp_pkt_lst);
             // Six runs in total, the main run plus five repetitions; this also scales the capture
             // timeout.
@@ -53,7 +53,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             if (testCase.TestResultObject.m_IsSelected)
             {
                 var _coiltype = CoilType.EPP5;
-                ObjComm.startTestCase_MPP(4, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Power_Transfer);
+                ObjComm.startTestCase_MPP(4, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase);
                 ObjComm.waitforvalidMsgs(10, tcwaittime, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.GeneralTest, _coiltype));
             }
@@ -316,7 +316,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     // is not used.
                     var _1stPLA = (QIMsg)expMsgList.Find(x => x.iMsgInd > Srq_en.iMsgInd
                                                         && x.iMsgInd < SpInd
-                                                        && x.msgType == MsgType.PowerLossAccounting);
+                                                        && x.msgType == MsgType.Power_Loss_Accounting);
                     if (_1stPLA != null)
                     {
                         itest2.UpdateTestDesc("Received 1st PLA packet at " + StaticHelpers.FormatTime(_1stPLA.dStartTime));
@@ -365,7 +365,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     $"{FailStr}Measured time interval tpla_slow:{TimeInterval}ms. Limit tpla_slow ≤ 2050ms");
 
                 //mandatory following the above statements
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.t_pla_slow, Srq_en.dStartTime, TimeInterval, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tpla_slow, Srq_en.dStartTime, TimeInterval, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
             }
             catch (Exception ex)
             {

@@ -47,7 +47,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 if (testCase.TestResultObject.m_IsSelected)
                 {
                     CoilType Drvcoil = CoilType.NotSelected;
-                    ObjComm.startTestCase_MPP((int)ComplianceSubtestEnum.Tnegtransition_MPP, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.PowerTransferPhase, true);
+                    ObjComm.startTestCase_MPP((int)ComplianceSubtestEnum.Tnegtransition_MPP, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.power_transfer_phase, true);
                     ObjComm.waitforvalidMsgs(10, waitime, ObjComm.iFWmsupdateCount, new StatusMessage());
                     qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.CoilOffset, Drvcoil));
                 }
@@ -115,7 +115,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     QIMsgElement elementdecoded;
                     // Searches for an EPT stop packet between the XID packet and the stop index; a
                     // stop code equal to RST_CODE takes the place of the negotiation checks.
-                    QIMsg _360kHzEPCCap = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.EPT, MsgDecodedEnum.OK_STOP_CODE, out elementdecoded, StIndex, SpIndex, false);
+                    QIMsg _360kHzEPCCap = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.End_Power_Transfer, MsgDecodedEnum.OK_STOP_CODE, out elementdecoded, StIndex, SpIndex, false);
                     bool IsValidSTopPkt = false;
                     if (_360kHzEPCCap != null)
                     {
@@ -127,7 +127,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     if (IsValidSTopPkt)
                     {
                         ChkEPTRstRes.UpdateTestResult(TestResult.PASS);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ChkEPTRstRes, _360kHzEPCCap, $"PRx sent EPT/rst packet at {_360kHzEPCCap.dStartTime.FormatValue(Measurement_Unit.s)}");
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ChkEPTRstRes, _360kHzEPCCap, $"PRx sent EPT/rst packet at {_360kHzEPCCap.dStartTime.FormatValue(Measurement_Unit.Second)}");
                         Testresults.Add(ChkEPTRstRes);
                     }
                     else
@@ -160,7 +160,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             {
                 // Only a NEG packet in the PPP category counts. The start bound is inclusive here,
                 // unlike the exclusive bound in the other test.
-                QIMsg NEGOPkt = (QIMsg)QiPktData.allmgs.Find(x => x.msgType == MsgType.NEG && x.iMsgInd >= StInd && x.iMsgInd < SpInd && x.msgCategory == MsgCategory.PPP);
+                QIMsg NEGOPkt = (QIMsg)QiPktData.allmgs.Find(x => x.msgType == MsgType.Renegotiate && x.iMsgInd >= StInd && x.iMsgInd < SpInd && x.msgCategory == MsgCategory.PPP);
                 if (NEGOPkt != null)
                 {
                     // The returned index is that of the PLAP packet, or -1 when none was found;
@@ -191,7 +191,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             {
                 // The SRQ search starts at the PLAP index, so an SRQ sent before PLAP is not used
                 // for the timing.
-                QIMsg SRQ_or_el = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.SRQ, MsgDecodedEnum.SRC_CODE, 0, out QIMsgElement srqen, StInd, SpInd, false);
+                QIMsg SRQ_or_el = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Specific_Request, MsgDecodedEnum.SRC_CODE, 0, out QIMsgElement srqen, StInd, SpInd, false);
                 if (SRQ_or_el != null)
                 {
                     QIMsg resONSRQ = ObjComm.obj_MPPhelper.GetQImessageResponse(QiPktData.qIMsgs, SRQ_or_el, MsgDecodedEnum.TestCase_MPP, MsgDecodedEnum.TestCase_MPP, -1, MsgType.iMsgtype_OEM);
@@ -206,7 +206,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                             itest3.UpdateTestResult(TestResult.FAIL);
                         ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest3, NEGOPkt.GlobalPktIndex, NEGOPkt.dStopTime, resONSRQ.dStopTime, "Measured tnegtransition: " + diffTtonegTransiton.FormatValue(Measurement_Unit.ms));
                         // The measurement is recorded whether the limit passed or failed.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tnegtransition, NEGOPkt.dStopTime, diffTtonegTransiton, Measurement_Unit.s));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tnegtransition, NEGOPkt.dStopTime, diffTtonegTransiton, Measurement_Unit.Second));
                     }
                     else
                     {
@@ -245,14 +245,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 if (msgecap != null)
                 {
                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, msgecap, $"PRx ECAP packet found at {msgecap.dStartTime.FormatTime()}");
-                    QIMsg XIDMsg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.XID, MsgDecodedEnum.FC_Protection, ocupancy: 4, testobj: itest2,
+                    QIMsg XIDMsg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.Extended_Identification, MsgDecodedEnum.FC_Protection, ocupancy: 4, testobj: itest2,
                         stIndex: msgecap.iMsgInd, endIndex: SpInd, out bool prevalidpasses);
                     if (prevalidpasses && XIDMsg != null)
                     {
                         prevalidpasses = false;
                         // Both XID checks use the same message type and differ only in the
                         // occupancy value; the second search starts at the first XID match.
-                        QIMsg PLAMsg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.XID, MsgDecodedEnum.FC_Protection, ocupancy: 3, testobj: itest2, stIndex: XIDMsg.iMsgInd, endIndex: SpInd, out prevalidpasses);
+                        QIMsg PLAMsg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.Extended_Identification, MsgDecodedEnum.FC_Protection, ocupancy: 3, testobj: itest2, stIndex: XIDMsg.iMsgInd, endIndex: SpInd, out prevalidpasses);
                         if (prevalidpasses && PLAMsg != null)                                                  // PRx PLAP
                         {
                             QIMsg msgPlap = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.MPP_0xC000, MsgDecodedEnum.Associated_power_class, out qIMsgElement, PLAMsg.iMsgInd, SpInd, false, MsgCategory.PPP);
@@ -301,7 +301,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 // overwrites the result with PASS.
                 if (msgecap != null)
                 {
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, msgecap, $"PRx ECAP packet found at {msgecap.dStartTime.FormatValue(Measurement_Unit.s)}");
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, msgecap, $"PRx ECAP packet found at {msgecap.dStartTime.FormatValue(Measurement_Unit.Second)}");
                 }
                 else
                 {
@@ -310,20 +310,20 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 }
 
                 bool prevalidpasses = false;
-                QIMsg XIDMsg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.XID, MsgDecodedEnum.FC_Protection, ocupancy: 4, testobj: itest2,
+                QIMsg XIDMsg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.Extended_Identification, MsgDecodedEnum.FC_Protection, ocupancy: 4, testobj: itest2,
                     stIndex: NEGOPkt.iMsgInd, endIndex: SpInd, out prevalidpasses);
 
                 // The output of the first XID check is reset before the second, so its pass or
                 // fail does not stop the sequence.
                 prevalidpasses = false;
-                QIMsg PLAMsg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.XID, MsgDecodedEnum.FC_Protection, ocupancy: 3, testobj: itest2, stIndex: NEGOPkt.iMsgInd, endIndex: SpInd, out prevalidpasses);
+                QIMsg PLAMsg = ObjComm.obj_MPPhelper.ValidatePacket(QiPktData.allmgs, MsgType.Extended_Identification, MsgDecodedEnum.FC_Protection, ocupancy: 3, testobj: itest2, stIndex: NEGOPkt.iMsgInd, endIndex: SpInd, out prevalidpasses);
 
                 QIMsg msgPlap = ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.MPP_0xC000, MsgDecodedEnum.Associated_power_class, out qIMsgElement, NEGOPkt.iMsgInd, SpInd, false, MsgCategory.PPP);                             // PRx PLAP
                 if (msgPlap != null)
                 {
                     StIndex_SRQ_PKT = msgPlap.iMsgInd;
                     itest2.UpdateTestResult(TestResult.PASS);
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, NEGOPkt.GlobalPktIndex, NEGOPkt.dStartTime, msgPlap.dStartTime, $"PRx PLAP packet found at {msgPlap.dStartTime.FormatValue(Measurement_Unit.s)} \nMandatory negotiation sequence is Success");
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, NEGOPkt.GlobalPktIndex, NEGOPkt.dStartTime, msgPlap.dStartTime, $"PRx PLAP packet found at {msgPlap.dStartTime.FormatValue(Measurement_Unit.Second)} \nMandatory negotiation sequence is Success");
                 }
                 else
                 {

@@ -43,7 +43,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 CoilType testCoilType = CoilType.PTU_DetectFromPRx;
-                ObjComm.startTestCase_MPP(subTestNumber: 1, subTestNumberExt: MPP_Helper.subTestId, MPPphase: MPP_TestCase_Phase_TPT.Power_Transfer, notApplicableState: true);
+                ObjComm.startTestCase_MPP(subTestNumber: 1, subTestNumberExt: MPP_Helper.subTestId, MPPphase: MPP_TestCase_Phase_TPT.power_transfer_phase, notApplicableState: true);
                 ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10,
                             iEstTimeSecs: WaitValidationTimeOut,
                             iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -230,7 +230,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     // A missing response marks the step inconclusive, but a later call to
                     // UpdateTestResult can overwrite that.
                     testobj.UpdateTestResult(TestResult.INCOMPLETE);
-                    testobj.UpdateTestDesc("[INC]:PRx failed to send ASK Packet after XCE packet at " + StaticHelpers.FormatTime(XceMsgs[cnt].dStartTime, Units.Seconds), -1);
+                    testobj.UpdateTestDesc("[INC]:PRx failed to send ASK Packet after XCE packet at " + StaticHelpers.FormatTime(XceMsgs[cnt].dStartTime, Units.SECONDS), -1);
                 }
             }
 
@@ -259,8 +259,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             }
             if (MinTimePkt != null && MaxTimePkt != null)
             {
-                testobj.UpdateTestDesc(string.Format("Obtained min time: {0:#0.###}ms [startTime: ", MinTime) + StaticHelpers.FormatTime(MinTimePkt.dStartTime, Units.Seconds) + "] "
-                    + string.Format("and max time: {0:#0.###}ms [startTime: {1}]", MaxTime, StaticHelpers.FormatTime(MaxTimePkt.dStartTime, Units.Seconds)), -1);
+                testobj.UpdateTestDesc(string.Format("Obtained min time: {0:#0.###}ms [startTime: ", MinTime) + StaticHelpers.FormatTime(MinTimePkt.dStartTime, Units.SECONDS) + "] "
+                    + string.Format("and max time: {0:#0.###}ms [startTime: {1}]", MaxTime, StaticHelpers.FormatTime(MaxTimePkt.dStartTime, Units.SECONDS)), -1);
                 ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testobj, MinTimePkt);
             }
         }

@@ -36,7 +36,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
             if (testCase.TestResultObject.m_IsSelected == true)
             {
                 CoilType testCoilType = CoilType.PTU_DetectFromPRx;
-                ObjComm.startTestCase_MPP(subTestNumber: 1, subTestNumberExt: MPP_Helper.subTestId, MPPphase: MPP_TestCase_Phase_TPT.Power_Transfer, notApplicableState: true);
+                ObjComm.startTestCase_MPP(subTestNumber: 1, subTestNumberExt: MPP_Helper.subTestId, MPPphase: MPP_TestCase_Phase_TPT.power_transfer_phase, notApplicableState: true);
                 ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10,
                             iEstTimeSecs: WaitValidationTimeOut,
                             iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: new StatusMessage(new List<StatusMessageElement>(), 0));
@@ -180,7 +180,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                 {
                     QIMsg qIMsg1 = xcePktswithCloak.LastOrDefault(x => x.msgType == MsgType.Extended_Control_End_Power_Transfer);
                     testobj.UpdateTestResult(TestResult.INCOMPLETE);
-                    testobj.UpdateTestDesc("[INC]:PRx failed to send XCE Packet after XCE packet at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.Seconds), -1);
+                    testobj.UpdateTestDesc("[INC]:PRx failed to send XCE Packet after XCE packet at " + StaticHelpers.FormatTime(qIMsg1.dStartTime, Units.SECONDS), -1);
                 }
                 #endregion --- this Subtest is not worth to check, so can be removed ---
                 UpdateTestResult(testobj, passCount, failCount, MinTime, MaxTime, MinTimePkt, MaxTimePkt);
@@ -210,7 +210,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Power_Transfer_Phase
                     testobj.UpdateTestResult(TestResult.PASS);
                     testobj.UpdateTestDesc("95% of measured txce_interval <= 1000ms", -1);
                 }
-                testCase.m_MeasurementObj.Add(item: ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.AverageXceIntervalPercentage, 0, val1 * 100, Measurement_Unit.Percentage, Measurement_Unit_Prefix.none));
+                testCase.m_MeasurementObj.Add(item: ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.AverageXceIntervalPercentage, 0, val1 * 100, Measurement_Unit.Percentage, Measurement_Unit_Prefix.None));
             }
             else
             {

@@ -128,12 +128,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_test
                         int stop_index = QiPktData.allmgs.Count;
 
                         // Get QOpen readings
-                        List<AssersionMsg> QopenAsserts = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > coilRemoveIndex && x.iMsgInd < coilAfterIndex && x.msgType == MsgType.Special_Measurement_Data); // 0x1021
-                        List<AssersionMsg> FopenAsserts = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > coilRemoveIndex && x.iMsgInd < coilAfterIndex && x.msgType == MsgType.MPP_Freq_Measurement); // 0x1048 (optional)
+                        List<AssersionMsg> QopenAsserts = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > coilRemoveIndex && x.iMsgInd < coilAfterIndex && x.msgType == MsgType.QMeasured); // 0x1021
+                        List<AssersionMsg> FopenAsserts = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > coilRemoveIndex && x.iMsgInd < coilAfterIndex && x.msgType == MsgType.Resonant_frequency); // 0x1048 (optional)
 
                         // Get QPrx readings
-                        List<AssersionMsg> QPRxAsserts = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > coilAfterIndex && x.iMsgInd <= stop_index && x.msgType == MsgType.Special_Measurement_Data);
-                        List<AssersionMsg> FPrxAsserts = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > coilAfterIndex && x.iMsgInd <= stop_index && x.msgType == MsgType.MPP_Freq_Measurement);
+                        List<AssersionMsg> QPRxAsserts = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > coilAfterIndex && x.iMsgInd <= stop_index && x.msgType == MsgType.QMeasured);
+                        List<AssersionMsg> FPrxAsserts = QiPktData.FWassersionMsgs.FindAll(x => x.iMsgInd > coilAfterIndex && x.iMsgInd <= stop_index && x.msgType == MsgType.Resonant_frequency);
                         // One topology assertion anywhere in the capture supplies Ctx for both the
                         // open and the mated calculation.
                         AssersionMsg ContextAssertion_tx = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.Topology_Dynamic_Sw_Reg);
@@ -166,7 +166,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP.Pre_power_transfer_test
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest1, QPRxAsserts.LastOrDefault(), details);
                             // Reaching here needs at least one QPRx reading, so LastOrDefault is
                             // not null at this point.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Q_Defection_Factor, QPRxAsserts.LastOrDefault().dStartTime, Q_def, Measurement_Unit.v, Measurement_Unit_Prefix.None));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Q_Defection_Factor, QPRxAsserts.LastOrDefault().dStartTime, Q_def, Measurement_Unit.Volt, Measurement_Unit_Prefix.None));
                         }
                     }
                     else

@@ -32,7 +32,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
         {
             ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject();
             qIvalidationhelpers = new List<QIvalidationhelper>();
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq_360kHz, Phase_Type.PowerTransferPhase, null);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq_360kHz, Phase_Type.Power_transfer_Phase, null);
             totalCaptureRequiredInSec = 5;
 
             // Used only as report text. A test case enum missing from this table gets an empty
@@ -84,7 +84,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
             // Stop_Service is not included.
             ObjComm.waitforvalidMsgs(10, maxtimereq, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
 
-            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             ObjComm.Stop_Service(testCase.TestId, null);
 
             return status;
@@ -231,7 +231,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
         private int GetPositionId(ComplianceTestEnum testCaseEnum)
         {
             int positonID = 0;
-            CoilPositionField coilPosition = EnumHelper.GetEnumBasedOnAttribute<CoilPositionField>(EnumHelper.GetCoilPositionFromEnum(testCaseEnum), TestCaseAttributes.CoilPosition);
+            CoilPositionField coilPosition = EnumHelper.GetEnumBasedOnAttribute<CoilPositionField>(EnumHelper.GetCoilPositionFromEnum(testCaseEnum), TestCaseAttributes.COIL_POSITION);
 
             switch (coilPosition)
             {

@@ -21,7 +21,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
             qIvalidationhelpers = new List<QIvalidationhelper>();
             // Sets up phase sequencing for identification and configuration with the default
             // frequency before the 2.2 implementation is created.
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(default(OperatingFrequency), Phase_Type.IdentificationConfiguration, null, true);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(default(OperatingFrequency), Phase_Type.Identification_And_Configuration_Phase, null, true);
             reflectionObj = new MPP.Communication_Physical_layer_requirements.MPP_PRX_PHY_ASK_MOD_L1();
         }
         public override bool ExecuteTestcase()
@@ -78,7 +78,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
         {
             ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             qIvalidationhelpers = new List<QIvalidationhelper>();
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Frequency_115_to_200, Phase_Type.Negotiation);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Frequency_115_to_200, Phase_Type.Negotiation_phase);
         }
         public override void PreExecutionCheck()
         {
@@ -146,14 +146,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
 
                 // The phase with the most messages is used, and no specific message type is
                 // required. A null result means the phase was never logged, and the test fails.
-                QIPhaseControl IdPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.IdentificationConfiguration, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
+                QIPhaseControl IdPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Identification_And_Configuration_Phase, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
                 if (IdPhase == null)
                 {
                     MainSubTest.UpdateTestResult(TestResult.FAIL);
                     MainSubTest.UpdateTestDesc("TPT failed to log identification and configuration phase");
                     return CurrAppRetCode;
                 }
-                QIPhaseControl NeogoPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
+                QIPhaseControl NeogoPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
                 if (NeogoPhase == null)
                 {
                     MainSubTest.UpdateTestResult(TestResult.FAIL);
@@ -304,7 +304,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
         {
             ObjComm = QI_TesterCommCfg.GetTesterCommCfgObject(false);
             qIvalidationhelpers = new List<QIvalidationhelper>();
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Frequency_115_to_200, Phase_Type.Negotiation);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Frequency_115_to_200, Phase_Type.Negotiation_phase);
         }
         public override void PreExecutionCheck()
         {
@@ -361,14 +361,14 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Communication_Phys
                 if (!CurrAppRetCode)
                     return CurrAppRetCode;
 
-                QIPhaseControl IdPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.IdentificationConfiguration, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
+                QIPhaseControl IdPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Identification_And_Configuration_Phase, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
                 if (IdPhase == null)
                 {
                     MainSubTest.UpdateTestResult(TestResult.FAIL);
                     MainSubTest.UpdateTestDesc("TPT failed to log identification and configuration phase");
                     return CurrAppRetCode;
                 }
-                QIPhaseControl NeogoPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
+                QIPhaseControl NeogoPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, OperatingFrequency.Frequency_115_to_200, MsgType.NONE);
                 if (NeogoPhase == null)
                 {
                     MainSubTest.UpdateTestResult(TestResult.FAIL);

@@ -120,7 +120,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                 // finally block still merges the results.
                 retValue = ObjComm.obj_MPPhelper_2_2.ValidatePingPhase(TestResults, QiPktData, OperatingFrequency.Min_Freq);
                 if (!retValue) return retValue;
-                var ptPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.PowerTransfer, OperatingFrequency.Min_Freq);
+                var ptPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_transfer_Phase, OperatingFrequency.Min_Freq);
                 // Without a logged power transfer phase, all seven checks fail, including the loss
                 // range and duration checks.
                 if (ptPhase == null)
@@ -384,7 +384,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                 // Spread between the extreme Prect values across every capture in the window, not
                 // per band. For example, 15 - 8 gives 7.
                 double difference = prectDiffTR6.max - prectDiffTR6.min;
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tCAL_preload_Prect_Consistency, prectMax.dStopTime, difference, Measurement_Unit.milli_Watts));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tCAL_preload_Prect_Consistency, prectMax.dStopTime, difference, Measurement_Unit.MilliWatt));
                 if (difference < expectedMinMaxPrectDiff)
                 {
                     iTestTR6.UpdateTestResult(TestResult.PASS);
@@ -424,7 +424,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                 var lstResultList = new List<string>();
                 foreach (var pla2 in allPLA2Packets)
                 {
-                    double ploss = pla2.iMsgElements.GetMsgElement(MsgDecodedEnum.Received_Power).DecodedVal;
+                    double ploss = pla2.iMsgElements.GetMsgElement(MsgDecodedEnum.Received_Power_Value).DecodedVal;
                     double pprctMax = pla2.iMsgElements.GetMsgElement(MsgDecodedEnum.Minimum_Power_Characterization_Point).DecodedVal;
                     // A single packet meeting this condition adds its time to the list. That list
                     // then decides the description.

@@ -27,7 +27,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
             qIvalidationhelpers = new List<QIvalidationhelper>();
             // Phase and frequency parameters are set once at construction, so every run of this
             // instance shares the same ping setup.
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.MPP_100_to_148_kHz, Phase_Type.PING, null);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.MPP_100_to_148_kHz, Phase_Type.Ping_Phase, null);
             matedQCoeffShortName = EnumHelper.GetPacketShortForm(MsgType.FOD_PRx_DATA_7);
         }
 
@@ -152,7 +152,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
         {
             try
             {
-                QIPhaseControl phaseMsgs = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.PING, OperatingFrequency.MPP_100_to_148_kHz, MsgType.FOD_PRx_DATA_7);
+                QIPhaseControl phaseMsgs = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Ping_Phase, OperatingFrequency.MPP_100_to_148_kHz, MsgType.FOD_PRx_DATA_7);
                 // A null phase or an empty message list both give Inconclusive, because the packet
                 // was never observable, while a phase without the packet is Fail.
                 if (phaseMsgs?.qIMsgs.Count > 0)
@@ -160,7 +160,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                     QIMsg matedQCoeffMsg = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(phaseMsgs.qIMsgs, MsgType.FOD_PRx_DATA_7, MsgDecodedEnum.ML_FIXED_POINT_COEFFICIENT_g0, MsgCategory.DEFAULT);
                     if (matedQCoeffMsg != null)
                     {
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(matedQCoeffTest, matedQCoeffMsg, $"PRx sent {matedQCoeffShortName} packet at {UnitFormatter.FormatValue(matedQCoeffMsg.dStartTime, Measurement_Unit.seconds)}");
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(matedQCoeffTest, matedQCoeffMsg, $"PRx sent {matedQCoeffShortName} packet at {UnitFormatter.FormatValue(matedQCoeffMsg.dStartTime, Measurement_Unit.Second)}");
                         // Missing elements decode as 0, so a zero in the description can mean
                         // either a real zero or an absent field.
                         double g0Val = ObjComm.obj_MPPhelper_2_2.GetQIdecodedElement(matedQCoeffMsg.iMsgElements, MsgDecodedEnum.ML_FIXED_POINT_COEFFICIENT_g0)?.DecodedVal ?? default;

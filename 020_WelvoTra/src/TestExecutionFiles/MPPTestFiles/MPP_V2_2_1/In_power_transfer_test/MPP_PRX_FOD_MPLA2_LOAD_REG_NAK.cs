@@ -22,7 +22,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
             qIvalidationhelpers = new List<QIvalidationhelper>();
             MPP_Helper.isMultipleCondition = false;
             reflectionTestObj = new CommonTCHelperClasses.In_power_transfer_test.MPP_PRX_FOD_MPLA_LOAD_REG_NAK();
-            requiredMsgType = MsgType.PLA_2;
+            requiredMsgType = MsgType.Power_Loss_Accounting_2;
             // The short form is what the helper receives in UpdateRequiredFields.
             PLA_ShortName = EnumHelper.GetPacketShortForm(requiredMsgType);
         }

@@ -335,7 +335,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                         StartIndex = powerStalisedIndex;
                         // RecordLength PLA_2 packets, 10 here, are required. The averages in step
                         // 8 read exactly that many entries from PlaMsgList.
-                        retval = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(itest3, qiPkts360, out PlaMsgList, StartIndex, StopIndex, MsgType.PLA_2, RecordLength);
+                        retval = ObjComm.obj_MPPhelper.VerifyPktCntWithMsgType(itest3, qiPkts360, out PlaMsgList, StartIndex, StopIndex, MsgType.Power_Loss_Accounting_2, RecordLength);
                         if (retval)
 
                         {
@@ -351,9 +351,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                                     UpdatePassACCTS();
                                     // All three loss measurements are timestamped with the first
                                     // packet of the P3 window.
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Average_Power_Loss_P1_watt, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P1, Measurement_Unit.W));
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Average_Power_Loss_P2_watt, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P2, Measurement_Unit.W));
-                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Average_Power_Loss_P3_watt, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P3, Measurement_Unit.W));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Average_Power_Loss_P1_watt, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P1, Measurement_Unit.Watt));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Average_Power_Loss_P2_watt, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P2, Measurement_Unit.Watt));
+                                    testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Average_Power_Loss_P3_watt, qiPkts360.FirstOrDefault().dStartTime, PLoss_ave_RX_P3, Measurement_Unit.Watt));
 
 
                                 }
@@ -661,7 +661,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
             // tolerance.
             var p1p2 = ObjComm.obj_MPPhelper_2_2.IsWithinTolerance(PRECT_ave_P1, PRECT_ave_P2, 5);
             var p1p3 = ObjComm.obj_MPPhelper_2_2.IsWithinTolerance(PRECT_ave_P1, PRECT_ave_P3, 5);
-            PrectAverage.UpdateTestDesc("P1: " + UnitFormatter.FormatValue(PRECT_ave_P1, Measurement_Unit.W) + ", P2: " + UnitFormatter.FormatValue(PRECT_ave_P2, Measurement_Unit.W) + ", P3: " + UnitFormatter.FormatValue(PRECT_ave_P3, Measurement_Unit.W));
+            PrectAverage.UpdateTestDesc("P1: " + UnitFormatter.FormatValue(PRECT_ave_P1, Measurement_Unit.Watt) + ", P2: " + UnitFormatter.FormatValue(PRECT_ave_P2, Measurement_Unit.Watt) + ", P3: " + UnitFormatter.FormatValue(PRECT_ave_P3, Measurement_Unit.Watt));
             if(p1p2 && p1p3)
             {
                 PrectAverage.UpdateTestResult(TestResult.PASS);

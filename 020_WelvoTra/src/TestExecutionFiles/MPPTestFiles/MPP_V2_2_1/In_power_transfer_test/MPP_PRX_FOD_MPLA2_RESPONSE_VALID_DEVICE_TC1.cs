@@ -87,7 +87,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                 if (!result)
                     return result;
 
-                QIPhaseControl ptPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.POWER_TRANSFER, OperatingFrequency.KHZ_360, -1);
+                QIPhaseControl ptPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_transfer_Phase, OperatingFrequency.KHZ_360, -1);
                 if (ptPhase == null)
                 {
                     pfoAvgTest.UpdateTestResult(TestResult.INCOMPLETE);
@@ -105,7 +105,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
                 }
                 else
                 {
-                    QIMsg msrMsg = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(ptPhase.qIMsgs, MsgType.MSR, MsgDecodedEnum.MSR_DATA, MsgCategory.PRX, -1d, xceStabilized.iMsgInd, -1, false);
+                    QIMsg msrMsg = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(ptPhase.qIMsgs, MsgType.Mode_Select_Request, MsgDecodedEnum.MSR_DATA, MsgCategory.PRX, -1d, xceStabilized.iMsgInd, -1, false);
                     // Losses are recorded only when no MSR packet follows stabilization; if one is
                     // logged, both subtests become INCOMPLETE instead.
                     if (msrMsg == null)
@@ -200,9 +200,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
 
                 // All three measurements carry the start time of the passed message; if it is null
                 // the exception is only logged and nothing is added.
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PRECT, qIMsg.dStartTime, prectVal, Measurement_Unit.WATT, Measurement_Unit_Prefix.NONE));
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PFO_AVG, qIMsg.dStartTime, pFOLossAvg, Measurement_Unit.WATT, Measurement_Unit_Prefix.MILLI));
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PFO_OUT_OF_RANGE_COUNT, qIMsg.dStartTime, outOfRangeCount, Measurement_Unit.NONE, Measurement_Unit_Prefix.NONE));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PRECT, qIMsg.dStartTime, prectVal, Measurement_Unit.Watt, Measurement_Unit_Prefix.None));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PFO_AVG, qIMsg.dStartTime, pFOLossAvg, Measurement_Unit.Watt, Measurement_Unit_Prefix.MILLI));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PFO_OUT_OF_RANGE_COUNT, qIMsg.dStartTime, outOfRangeCount, Measurement_Unit.None, Measurement_Unit_Prefix.None));
             }
             catch (Exception ex)
             {

@@ -37,7 +37,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.In_power_transfer_
             CoilType coilType = CoilType.MPP_25W;
             // Waits three times the not-stabilized timeout, which is already given in seconds.
             int waitTime = Constants_MPP_TPT.TEST_CASE_WAIT_TIME_FOR_XCE_NOT_STABILIZED_IN_SEC * 3;
-            ObjComm.startTestCase_MPP(1, 7, MPP_TestCase_Phase_TPT.IN_POWER_TRANSFER, true, 0);
+            ObjComm.startTestCase_MPP(1, 7, MPP_TestCase_Phase_TPT.In_Power_Transfer, true, 0);
             ObjComm.waitforvalidMsgs(10, waitTime, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
             qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, coilType));
             ObjComm.Stop_Service(testCase.TestId, null, false);

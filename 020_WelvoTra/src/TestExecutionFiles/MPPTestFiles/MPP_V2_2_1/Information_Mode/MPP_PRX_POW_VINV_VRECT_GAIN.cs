@@ -100,7 +100,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Information_Mode
             {
                 #region PRE - VALIDATION
 
-                QIPhaseControl iPowertransferMsgs = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_Transfer_Phase, OperatingFrequency.Freq_360kHzTo480kHz);
+                QIPhaseControl iPowertransferMsgs = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_transfer_Phase, OperatingFrequency.Freq_360kHzTo480kHz);
 
                 // If no power transfer phase was logged, both subtests are reported as Not
                 // Executed so that the report still has an entry for each.

@@ -36,7 +36,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
             // once here and handed to the phase sequence, so it has to be set up before the test
             // case starts.
             LstOfExpPkts = phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.NEGOTIATED_FSK_INFO_2);
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq_80kHz, Phase_Type.Identification_and_Configuration_Phase, LstOfExpPkts, false);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq_80kHz, Phase_Type.Identification_And_Configuration_Phase, LstOfExpPkts, false);
         }
         #endregion
 
@@ -182,7 +182,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
         {
             try
             {
-                QIMsg iKestCoffMsg = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(QiPktData.qIMsgs, MsgType.KEST_COEFF, MsgDecodedEnum.Kest_Selector, MsgCategory.PRx);
+                QIMsg iKestCoffMsg = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(QiPktData.qIMsgs, MsgType.KEST_Coefficients, MsgDecodedEnum.Kest_Selector, MsgCategory.PRx);
                 if (iKestCoffMsg == null)
                 {
                     iTestTR1.UpdateTestResult(TestResult.NOT_EXECUTED);
@@ -252,7 +252,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.K_est_requirements
 
         // Store in measurement object
         testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(
-            MeasurementType_TPT.kEst_Err,
+            MeasurementType_TPT.Kest_Err,
             assersionMsgKest.dStartTime,
             kEstErr,
             Measurement_Unit.NoUnit,

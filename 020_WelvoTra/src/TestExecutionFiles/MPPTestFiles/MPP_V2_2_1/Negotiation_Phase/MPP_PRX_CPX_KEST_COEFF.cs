@@ -23,11 +23,11 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_Phase
 
             // The list of expected packets is built around KEST, and the ping phase is checked
             // against it in the 100 to 111 kHz band.
-            this.LstOfExpPkts = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.KEST);
+            this.LstOfExpPkts = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.K_est);
 
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.OpFreq_100_to_111_kHz, Phase_Type.PingPhase, this.LstOfExpPkts, false);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.OpFreq_100_to_111_kHz, Phase_Type.Ping_Phase, this.LstOfExpPkts, false);
 
-            this.KestCoeffShortName = EnumHelper.GetPacketShortForm(MsgType.KEST_Coeff);
+            this.KestCoeffShortName = EnumHelper.GetPacketShortForm(MsgType.KEST_Coefficients);
 
             this.expectedSelectorValue = 0;
         }
@@ -99,7 +99,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_Phase
 
                 // MsgType.noErr is passed as the last argument to GetMaxPhaseMsgs when it picks
                 // the negotiation phase to validate.
-                QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.NegotiationPhase, OperatingFrequency.OpFreq_100_to_111_kHz, MsgType.noErr);
+                QIPhaseControl negotiationPhase = ObjComm.obj_MPPhelper_2_2.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, OperatingFrequency.OpFreq_100_to_111_kHz, MsgType.noErr);
                 if (negotiationPhase == null)
                 {
                     kestCoeffTestResult.UpdateTestResult(TestResult.NA);
@@ -109,7 +109,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Negotiation_Phase
 
                 // Only a KEST_Coeff packet that has a decoded Selector element is returned, so the
                 // GetQIdecodedElement call below can rely on it.
-                QIMsg kestCoeffPacket = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.KEST_Coeff, MsgDecodedEnum.KEST_Coeff_DecodedElement_Selector);
+                QIMsg kestCoeffPacket = ObjComm.obj_MPPhelper_2_2.GetExpectedQIMessage(negotiationPhase.qIMsgs, MsgType.KEST_Coefficients, MsgDecodedEnum.KEST_Coeff_DecodedElement_Selector);
                 if (kestCoeffPacket == null)
                 {
                     kestCoeffTestResult.UpdateTestResult(TestResult.NA);

@@ -19,9 +19,9 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Ping_and_Configura
             qIvalidationhelpers = new List<QIvalidationhelper>();
 
             // Expected packet list for the ping phase ends at the Config packet.
-            List<PacketDataModel> LstOfExpPkts = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.Config);
+            List<PacketDataModel> LstOfExpPkts = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.Configuration);
 
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.OpFreq_87_to_93_kHz, Phase_Type.PingPhase, LstOfExpPkts);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.OpFreq_87_to_93_kHz, Phase_Type.Ping_Phase, LstOfExpPkts);
 
             reflectionTestObj = new WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_1.MPP_MCPE.Ping_and_Configuration_Phase.MPP_PRX_CPX_CFG_S02_IDX_002();
         }

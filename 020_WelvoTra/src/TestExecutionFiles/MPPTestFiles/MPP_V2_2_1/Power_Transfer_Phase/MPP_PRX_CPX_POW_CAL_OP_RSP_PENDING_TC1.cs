@@ -39,8 +39,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
 
             CALEnterShortName = MsgType.CAL_ENTER.GetPacketShortForm();
             CALExitShortName = MsgType.CAL_EXIT.GetPacketShortForm();
-            CALOPShortName = MsgType.CAL_OPERATION.GetPacketShortForm();
-            CALOPRSPShortName = MsgType.CAL_OP_RSP.GetPacketShortForm();
+            CALOPShortName = MsgType.CAL_OP.GetPacketShortForm();
+            CALOPRSPShortName = MsgType.CAL_Op_Rsp.GetPacketShortForm();
             // Not read in the shown code.
             minimumPacketCount = 2;
         }
@@ -120,7 +120,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
 
                 // The -1 argument is passed through to the helper that collects messages up to the
                 // detach phase.
-                QIPhaseControl iPowertransferMsgs = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_Transfer_Phase, OperatingFrequency.Freq_360kHzTo480kHz, -1);
+                QIPhaseControl iPowertransferMsgs = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_transfer_Phase, OperatingFrequency.Freq_360kHzTo480kHz, -1);
                 if (iPowertransferMsgs == null)
                 {
                     iTestTR1.UpdateTestResult(TestResult.NOT_EXECUTED);
@@ -149,7 +149,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                             // Takes the first CAL_OPERATION whose Command_Reserved field decodes
                             // to 1. The reply to that packet must report status 4, which the
                             // messages treat as PENDING.
-                            QIMsg iCalOPMsg = iPowertransferMsgs.qIMsgs.Find(x => x.msgType == MsgType.CAL_OPERATION && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Command_Reserved).DecodedVal == 1);
+                            QIMsg iCalOPMsg = iPowertransferMsgs.qIMsgs.Find(x => x.msgType == MsgType.CAL_OP && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Command_Reserved).DecodedVal == 1);
                             //Mandatory packet validation
                             if (iCalOPMsg == null)
                             {
@@ -158,7 +158,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                             }
                             else
                             {
-                                QIMsg iQimsgResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(iPowertransferMsgs.qIMsgs, iCalOPMsg, MsgDecodedEnum.Command_Reserved, MsgDecodedEnum.DSRPoll_Status, 4, MsgType.CAL_OP_RSP);
+                                QIMsg iQimsgResponse = ObjComm.obj_MPPhelper.GetQImessageResponse(iPowertransferMsgs.qIMsgs, iCalOPMsg, MsgDecodedEnum.Command_Reserved, MsgDecodedEnum.DSRPoll_Status, 4, MsgType.CAL_Op_Rsp);
                                 if (iQimsgResponse == null)
                                 {
                                     iTestTR1.UpdateTestResult(TestResult.NOT_EXECUTED);
@@ -182,7 +182,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                                     {
                                         // A status of 0 is treated as ACCEPTED. The pass/fail
                                         // result is set here from the first poll's reply.
-                                        dsrPPMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(iPowertransferMsgs.qIMsgs, DSRPollatn, MsgDecodedEnum.Command_Reserved, MsgDecodedEnum.DSRPoll_Status, 0, MsgType.CAL_OP_RSP);
+                                        dsrPPMsg = ObjComm.obj_MPPhelper.GetQImessageResponse(iPowertransferMsgs.qIMsgs, DSRPollatn, MsgDecodedEnum.Command_Reserved, MsgDecodedEnum.DSRPoll_Status, 0, MsgType.CAL_Op_Rsp);
 
                                         if (dsrPPMsg == null)
                                         {
@@ -203,7 +203,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                                     // The DSRPollatn null test inside the predicate makes the list
                                     // empty when no poll was found, so later operations are then
                                     // not graded.
-                                    List<QIMsg> iAllCalOPMsgs = iPowertransferMsgs.qIMsgs.FindAll(x => DSRPollatn != null && x.msgType == MsgType.CAL_OPERATION && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Command_Reserved).DecodedVal == 1 && x.dStartTime >= DSRPollatn.dStopTime);
+                                    List<QIMsg> iAllCalOPMsgs = iPowertransferMsgs.qIMsgs.FindAll(x => DSRPollatn != null && x.msgType == MsgType.CAL_OP && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Command_Reserved).DecodedVal == 1 && x.dStartTime >= DSRPollatn.dStopTime);
                                     if (iAllCalOPMsgs.Count > 0)
                                     {
                                         List<string> timings = new List<string>();
@@ -212,7 +212,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                                         // still names every operation that went unanswered.
                                         for (int i = 0; i < iAllCalOPMsgs.Count; i++)
                                         {
-                                            var iQimsg = ObjComm.obj_MPPhelper.GetQImessageResponse(iPowertransferMsgs.qIMsgs, iAllCalOPMsgs[i], MsgDecodedEnum.Command_Reserved, MsgDecodedEnum.DSRPoll_Status, 0, MsgType.CAL_OP_RSP);
+                                            var iQimsg = ObjComm.obj_MPPhelper.GetQImessageResponse(iPowertransferMsgs.qIMsgs, iAllCalOPMsgs[i], MsgDecodedEnum.Command_Reserved, MsgDecodedEnum.DSRPoll_Status, 0, MsgType.CAL_Op_Rsp);
                                             if (iQimsg == null)
                                             {
                                                 iTestTR1.UpdateTestResult(TestResult.FAIL);

@@ -23,10 +23,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
 
             ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.OpFreq_87_to_93_kHz, Phase_Type.PS_TransferPhase);
 
-            this.eptrShortName = EnumHelper.GetPacketShortForm(MsgType.EPTR);
+            this.eptrShortName = EnumHelper.GetPacketShortForm(MsgType.End_Power_Transfer_Request);
             // The "/pmc" suffix is only for display in result titles and descriptions; the packet
             // lookup matches on MsgType, not on this name.
-            this.eptShortName = EnumHelper.GetPacketShortForm(MsgType.EPT) + "/pmc";
+            this.eptShortName = EnumHelper.GetPacketShortForm(MsgType.End_Power_Transfer) + "/pmc";
 
             // Value the decoded EPTC element of the EPT packet must equal exactly for the first
             // check to pass.
@@ -93,7 +93,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
             bool status = false;
 
             QITestResult iTestTR1 = new QITestResult("Verify " + this.eptShortName + " data packet");
-            QITestResult iTestTR2 = new QITestResult("Verify t_eptc ≤ " + UnitFormatter.FormatValue(this.timeout, Measurement_Unit.milli_seconds));
+            QITestResult iTestTR2 = new QITestResult("Verify t_eptc ≤ " + UnitFormatter.FormatValue(this.timeout, Measurement_Unit.MilliSec));
 
             List<QITestResult> testResultsList = new List<QITestResult>() { iTestTR1, iTestTR2 };
             try
@@ -104,7 +104,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
                 if (!status)
                     return status;
 
-                QIPhaseControl dataTransferPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.PowerTransferPhase, OperatingFrequency.OpFreq_87_to_93_kHz);
+                QIPhaseControl dataTransferPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_transfer_Phase, OperatingFrequency.OpFreq_87_to_93_kHz);
                 if (dataTransferPhase == null)
                 {
                     string sResultDesc = "TPT failed to log power transfer phase";
@@ -131,7 +131,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
 
                 // Find returns the first match, so when several EPTR packets come after
                 // stabilization only the earliest counts.
-                QIMsg eptrPacket = dataTransferPhase.qIMsgs.Find(x => x.msgType == (MsgType.EPTR) && x.dStartTime > controlStabilize.dStopTime);
+                QIMsg eptrPacket = dataTransferPhase.qIMsgs.Find(x => x.msgType == (MsgType.End_Power_Transfer_Request) && x.dStartTime > controlStabilize.dStopTime);
                 if (eptrPacket == null)
                 {
                     foreach (var iTestTR in testResultsList)
@@ -144,7 +144,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
 
                 // The EPT must start after the EPTR has stopped, so an EPT seen earlier cannot
                 // satisfy the response check.
-                QIMsg eptPacket = dataTransferPhase.qIMsgs.Find(x => x.msgType == (MsgType.EPT) && x.dStartTime > eptrPacket.dStopTime);
+                QIMsg eptPacket = dataTransferPhase.qIMsgs.Find(x => x.msgType == (MsgType.End_Power_Transfer) && x.dStartTime > eptrPacket.dStopTime);
                 if (eptPacket == null)
                 {
                     foreach (var iTestTR in testResultsList)
@@ -201,12 +201,12 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Power_Transfer_Pha
             else
                 iTestTR2.UpdateTestResult(TestResult.FAIL);
 
-            iTestTR2.UpdateTestDesc("Measured t_eptc: " + UnitFormatter.FormatValue(timeDiff, Measurement_Unit.milli_seconds));
+            iTestTR2.UpdateTestDesc("Measured t_eptc: " + UnitFormatter.FormatValue(timeDiff, Measurement_Unit.MilliSec));
             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(iTestTR2, eptrPacket.GlobalPktIndex, eptrPacket.dStartTime, eptPacket.dStartTime);
 
             // Stored as seconds with a milli prefix, matching timeDiff, which is already scaled to
             // milliseconds.
-            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.EPT_TimeToSendMainPkt, eptrPacket.dStartTime, timeDiff, Measurement_Unit.seconds, Measurement_Unit_Prefix.milli));
+            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.EPT_TimeToSendMainPkt, eptrPacket.dStartTime, timeDiff, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
         }
     }
 }

@@ -110,7 +110,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Communication_Phys
                 // Searches communication packets only, from StInd to SpInd, with the start time
                 // set to zero.
                 eQIMsg =
-                    ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Undefined, MsgDecodedEnum.RX_Data_PKT_SS_EN,
+                    ObjComm.obj_MPPhelper.GetExpectedQIMessage(QiPktData.allmgs, MsgType.Unknown, MsgDecodedEnum.RX_Data_PKT_SS_EN,
                     dStartTime: 0, out __ind, StInd, SpInd, false, MsgCategory.COMM_PACKETS);
 
                 // A null result is the pass condition here: the absence of the packet is what is
@@ -126,7 +126,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.Communication_Phys
                     itest2.UpdateTestResult(TestResult.FAIL);
                     // The mapping call ties the failure to the offending message so its time
                     // appears in the report.
-                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, eQIMsg, "[FAIL] SRQ/en packet found at " + StaticHelpers.FormatTime(eQIMsg.dStartTime, Units.ms));
+                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(itest2, eQIMsg, "[FAIL] SRQ/en packet found at " + StaticHelpers.FormatTime(eQIMsg.dStartTime, Units.MILLI));
                 }
             }
             catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.MinimumDbg, System.Reflection.MethodBase.GetCurrentMethod().Name + ex); }

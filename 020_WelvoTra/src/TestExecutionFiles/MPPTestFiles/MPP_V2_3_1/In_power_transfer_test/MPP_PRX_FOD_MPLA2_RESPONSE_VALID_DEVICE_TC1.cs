@@ -65,7 +65,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_transfer_
             ObjComm.waitforvalidMsgs(10, powerTransferTimeOut, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
             //Gets all the captured msgs
             //Note: since we are waiting only for 10 sec, the control phase might not stabilize        
-            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+            qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
 
           
                 // The service is stopped only after the captured messages have been copied into
@@ -147,7 +147,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_transfer_
                 }
 
                 //Gets the ControlPhase packets
-                QIPhaseControl prxPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_Transfer, OperatingFrequency.Operating_Frequency);
+                QIPhaseControl prxPhase = ObjComm.obj_MPPhelper_2_2.GetPhaseMsgsUptoDetachPhase(QiPktData, Phase_Type.Power_transfer_Phase, OperatingFrequency.Operating_Frequency);
 
                 if (prxPhase == null)
                 {
@@ -188,7 +188,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_transfer_
 
                         // This must find requiredPLA2Count (40) PLA_2 packets after stabilisation.
                         // pla2List is used only when the check passes.
-                        bool pktCountStatus = ObjComm.obj_MPPhelper_2_2.VerifyPktCntWithMsgType(PLA2PktTest, prxPhase.qIMsgs, out pla2List, MsgType.PLA_2,
+                        bool pktCountStatus = ObjComm.obj_MPPhelper_2_2.VerifyPktCntWithMsgType(PLA2PktTest, prxPhase.qIMsgs, out pla2List, MsgType.Power_Loss_Accounting_2,
                             xceStable.iMsgInd,-1, requiredPLA2Count);
                         if (pktCountStatus)
                         {
@@ -325,7 +325,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_transfer_
 
                     // The search window for a packet ends at the next PLA_2 packet. For the last
                     // PLA_2 it ends at the final message of the phase.
-                    var pla2NextMSGInd = ptPhase.qIMsgs.FirstOrDefault(x => x.iMsgInd > pla2Packet.iMsgInd && x.msgType == MsgType.PLA_2)?.iMsgInd ?? ptPhase.qIMsgs.Last().iMsgInd;
+                    var pla2NextMSGInd = ptPhase.qIMsgs.FirstOrDefault(x => x.iMsgInd > pla2Packet.iMsgInd && x.msgType == MsgType.Power_Loss_Accounting_2)?.iMsgInd ?? ptPhase.qIMsgs.Last().iMsgInd;
 
                     var pre_Mpla_1_Loss = ptPhase.assertMsgs.FirstOrDefault(x => x.iMsgInd > pla2Packet.iMsgInd && x.iMsgInd < pla2NextMSGInd && x.msgType == MsgType.FOD_Statistics);
 
@@ -351,7 +351,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_transfer_
                         // VerifyPFORange may later overwrite that result with PASS or FAIL if
                         // other packets produced values.
                         PFOAvgTest.UpdateTestResult(TestResult.NotDone_UserTerminated);
-                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PFOAvgTest, pla2Packet, "Couldn't capture MPLA Loss assertion for " + EnumHelper.GetPacketShortForm(MsgType.PLA_2) + " packet at " + pla2Packet.dStartTime.FormatValue(Measurement_Unit.TimeInSecs));
+                        ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(PFOAvgTest, pla2Packet, "Couldn't capture MPLA Loss assertion for " + EnumHelper.GetPacketShortForm(MsgType.Power_Loss_Accounting_2) + " packet at " + pla2Packet.dStartTime.FormatValue(Measurement_Unit.TimeInSecs));
                     }
 
                 }
@@ -448,7 +448,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_3_1.In_power_transfer_
                 testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.No_of_PFO_Within_Min_and_Max, xceStable.dStartTime
                     , numOfInvalidPFOValues, Measurement_Unit.Unitless, Measurement_Unit_Prefix.None));
             }
-            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(ex)); }
+            catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(ex)); }
         }
     }
 }

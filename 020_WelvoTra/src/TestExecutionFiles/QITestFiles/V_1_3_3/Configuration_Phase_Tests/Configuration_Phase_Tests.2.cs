@@ -35,12 +35,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
             // is captured, so ValidateTest finds no group and reports Untested.
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.CFG, 8, 1, CoilType.Small);
+                ObjComm.startTestCase_V201(SectionID_V201.Configuration_Phase, 8, 1, CoilType.Small);
                 //Wait for validMsgs count @ start of ifx table
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, objHelperTestCase.AddStatusMsgs());
                 // Only one message group is ever added, which is why validation looks only at the
                 // first entry.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Null, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             //stop the service with the testID
             ObjComm.Stop_Service(testCase.TestId);
@@ -99,10 +99,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
             {
                 // The captured log is expected to reach a second RP8 packet, as AddStatusMsgs asks
                 // for.
-                ObjComm.startTestCase_V201(SectionID_V201.CFG, 9, 1, CoilType.Small);
+                ObjComm.startTestCase_V201(SectionID_V201.Configuration_Phase, 9, 1, CoilType.Small);
                 //Wait for validMsgs count @ start of ifx table
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Null, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             //stop the service with the testID
             ObjComm.Stop_Service(testCase.TestId);
@@ -147,20 +147,20 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
             QITestResult iTest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Log data packets upto second RP8 data packet", 2);
             try
             {
-                QIPhaseControl qip = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Calibration, MsgType.RP8);
+                QIPhaseControl qip = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Calibration_Phase, MsgType._8_bit_Received_Power);
                 // Null-conditional, so a missing phase or message list gives a null count and
                 // falls to the Untested branch below.
-                List<QIMsg> rep8msgcount = qip?.qIMsgs?.FindAll(x => x.msgType == MsgType.RP8);
+                List<QIMsg> rep8msgcount = qip?.qIMsgs?.FindAll(x => x.msgType == MsgType._8_bit_Received_Power);
                 // At least two RP8 packets are needed; with one or none the run counts as
                 // incomplete, not as failed.
                 if (rep8msgcount?.Count > 1)
                 {
                     // The CFG packet is looked up in the negotiation phase that comes before the
                     // calibration phase holding the RP8 packets.
-                    QIPhaseControl qip1 = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation, qip.index);
+                    QIPhaseControl qip1 = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, qip.index);
                     if (qip1 != null)
                     {
-                        QIMsg cfg = qip1.qIMsgs.Find(x => x.msgType == MsgType.CFG);
+                        QIMsg cfg = qip1.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                         if (cfg != null)
                         {
                             QIMsgElement ele = cfg.iMsgElements.GetMsgElement(MsgDecodedEnum.CFG_BitEnNegotiation);
@@ -197,14 +197,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                     {
                         if (count > 1)
                             break;
-                        if (msg.msgType == MsgType.RP8)
+                        if (msg.msgType == MsgType._8_bit_Received_Power)
                             count++;
                         // Only CE, RP8, CHS and proprietary types may show up; the first other
                         // type fails the sub-test and ends the scan.
-                        if (msg.msgType != MsgType.CE && msg.msgType != MsgType.RP8 && msg.msgType != MsgType.CHS && !CommonHelper.allPropMsgTypes.Contains(msg.msgType))
+                        if (msg.msgType != MsgType.Control_Error && msg.msgType != MsgType._8_bit_Received_Power && msg.msgType != MsgType.Charge_Status && !CommonHelper.allPropMsgTypes.Contains(msg.msgType))
                         {
                             iTest2.UpdateTestResult(TestResult.FAIL);
-                            ObjComm.objhelper.UpdateTestResultswithMapping(iTest2, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("TPT logged {0} at {1}", msg.msgType, msg.dStartTime.FormatTime(Units.ms)));
+                            ObjComm.objhelper.UpdateTestResultswithMapping(iTest2, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("TPT logged {0} at {1}", msg.msgType, msg.dStartTime.FormatTime(Units.MILLI)));
                             testobj.AddTest(iTest2, true);
                             break;
                         }
@@ -247,11 +247,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         {
             List<StatusMessageElement> statusMessageElements = new List<StatusMessageElement>();
             StatusMessageElement temp;
-            temp = new StatusMessageElement(MsgType.CFG, false, 1, MsgDecodedEnum.CFG_Month, null);
+            temp = new StatusMessageElement(MsgType.Configuration, false, 1, MsgDecodedEnum.CFG_Month, null);
             temp.strReceivedExpData = "TPT logged Configuration packet.";
             temp.strNotreceivedExpData = "TPT yet to log Configuration packet, please wait until PRx sends Configuration packet!";
             statusMessageElements.Add(temp);
-            temp = new StatusMessageElement(MsgType.RP8, false, 2, MsgDecodedEnum.CFG_Month, null);
+            temp = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 2, MsgDecodedEnum.CFG_Month, null);
             temp.strReceivedExpData = "TPT logged RP8 packet.";
             temp.strNotreceivedExpData = "TPT yet to log RP8 packet, please wait until PRx sends RP8 packet!";
             statusMessageElements.Add(temp);

@@ -27,7 +27,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // Start digital ping to receive one complete sequence of XID->ID->XID->ID
-                ObjComm.startTestCase_V201(SectionID_V201.Configuration, 1, 1, CoilType.Both_PfC_Any3P);
+                ObjComm.startTestCase_V201(SectionID_V201.Configuration_Phase, 1, 1, CoilType.Both_PfC_Any3P);
                 // Waits for the packets listed in AddStatusMsgs, using 10 and 120 as the wait
                 // parameters, before it collects the captured messages.
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, AddStatusMsgs());
@@ -71,7 +71,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
             try
             {
                 List<MsgType> allmsgreceived;
-                List<MsgType> templst = new List<MsgType>() { MsgType.XIDPacket, MsgType.IdCfgPacket };
+                List<MsgType> templst = new List<MsgType>() { MsgType.Extended_Identification, MsgType.IdCfgPacket };
                 List<QIMsg> msgsequence = ObjComm.objhelper.GetQImsgSequencefromList(QiPktData.qIMsgs, templst, out allmsgreceived, 0);
                 // At least two entries in the XID/ID sequence mean the second packet matched; the
                 // sequence filter is applied to the first entries, starting at index 0.
@@ -107,7 +107,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         {
             List<StatusMessageElement> messageslist = new List<StatusMessageElement>()
             {
-                new StatusMessageElement(MsgType.IdCfgPacket,  false, 1, MsgDecodedEnum.Identification ,null)
+                new StatusMessageElement(MsgType.IdCfgPacket,  false, 1, MsgDecodedEnum.ID ,null)
                 {
                     strReceivedExpData = "TPT logged Identification packet.",
                     strNotreceivedExpData = "TPT yet to log Identification packet, please wait until PRx sends Identification packet!"
@@ -176,7 +176,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // Start digital ping to receive one complete sequence of XID->ID->XID->ID
-                ObjComm.startTestCase_V201(SectionID_V201.Configuration, 2, 1, CoilType.Both_PfC_Any3P);
+                ObjComm.startTestCase_V201(SectionID_V201.Configuration_Phase, 2, 1, CoilType.Both_PfC_Any3P);
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, _helperClass.AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Normal_Power, testCase.TestResultObject.TestCoilType));
             }
@@ -269,7 +269,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // Start digital ping to receive one complete sequence of XID->ID->XID->ID
-                ObjComm.startTestCase_V201(SectionID_V201.Configuration, 3, 1, CoilType.Both_PfC_Any3P);
+                ObjComm.startTestCase_V201(SectionID_V201.Configuration_Phase, 3, 1, CoilType.Both_PfC_Any3P);
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Normal_Power, testCase.TestResultObject.TestCoilType));
             }
@@ -317,8 +317,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                 // result is marked Not_Evaluated.
                 if (msgsequence.Count > 1)
                 {
-                    double bdi1 = msgsequence[0].iMsgElements.GetMsgElement(MsgDecodedEnum.BasicDeviceIdentifier).DecodedVal;
-                    double bdi2 = msgsequence[1].iMsgElements.GetMsgElement(MsgDecodedEnum.BasicDeviceIdentifier).DecodedVal;
+                    double bdi1 = msgsequence[0].iMsgElements.GetMsgElement(MsgDecodedEnum.Basic_Device_identifier).DecodedVal;
+                    double bdi2 = msgsequence[1].iMsgElements.GetMsgElement(MsgDecodedEnum.Basic_Device_identifier).DecodedVal;
                     // The identifiers are compared as decoded doubles, so they must be exactly
                     // equal.
                     if (bdi1 == bdi2)
@@ -484,7 +484,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         {
             List<StatusMessageElement> messageslist = new List<StatusMessageElement>()
             {
-                new StatusMessageElement(MsgType.IdCfgPacket,  false, 1, MsgDecodedEnum.Identification ,null)
+                new StatusMessageElement(MsgType.IdCfgPacket,  false, 1, MsgDecodedEnum.ID ,null)
                 {
                     strReceivedExpData = "TPT logged Identification packet.",
                     strNotreceivedExpData = "TPT yet to log Identification packet, please wait until PRx sends Identification packet!"
@@ -531,7 +531,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
             if (testCase.TestResultObject.m_IsSelected)
             {
                 // Start digital ping to receive one complete sequence of XID->ID->XID->ID
-                ObjComm.startTestCase_V201(SectionID_V201.Configuration, 4, 1, CoilType.Both_PfC_Any3P);
+                ObjComm.startTestCase_V201(SectionID_V201.Configuration_Phase, 4, 1, CoilType.Both_PfC_Any3P);
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, _helperClass.AddStatusMsgs());
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.Normal_Power, testCase.TestResultObject.TestCoilType));
             }

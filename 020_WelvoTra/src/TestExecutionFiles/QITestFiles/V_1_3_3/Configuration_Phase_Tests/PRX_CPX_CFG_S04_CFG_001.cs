@@ -117,7 +117,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                 {
                     for (int i = 0; i < allpktList.Count; i++)//only digital ping 
                     {
-                        if (allpktList[i].Find(x => x.msgType == MsgType.CFG) != null)
+                        if (allpktList[i].Find(x => x.msgType == MsgType.Configuration) != null)
                         {
                             // Only receiver-sent messages are kept, so transmitter packets in the
                             // same session do not affect counts such as the PCH total.
@@ -130,7 +130,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                     {//Added on 03-Jan to run with Negotiation causing a CFG prior to NPP.
                         // Takes the first CFG in the session; a later CFG in the same session is
                         // ignored.
-                        QIMsg msg = allpkts.Find(x => x.msgType == MsgType.CFG);
+                        QIMsg msg = allpkts.Find(x => x.msgType == MsgType.Configuration);
                         if (msg != null)
                         {
                             Test_Config_Check.UpdateTestResult(TestResult.PASS);
@@ -146,7 +146,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             double B2_Bit7 = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.ReservedBit && x.bitOrderIndex == "[7:7]").DecodedVal;
                             double B2_Bit3 = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.ReservedBit && x.bitOrderIndex == "[3:3]").DecodedVal;
                             // added check to count the packets between PTx configuratio packet nad and first PCR packet.
-                            List<QIMsg> pchmsg = allpkts.FindAll(x => x.msgType == MsgType.PCH);
+                            List<QIMsg> pchmsg = allpkts.FindAll(x => x.msgType == MsgType.Power_Control_Hold_off);
                             double count = msg.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.PacketsBetwnRctvStatandCfgPacket).DecodedVal;
                             // The decoded window size is divided by 4 before the check, so a
                             // decoded value of 8 gives 2 and passes, while 7 gives 1.75 and fails.
@@ -318,7 +318,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         {
             List<StatusMessageElement> elements = new List<StatusMessageElement>
             {
-                new StatusMessageElement(MsgType.CFG, false, 1,MsgDecodedEnum.DONTCARE)
+                new StatusMessageElement(MsgType.Configuration, false, 1,MsgDecodedEnum.DONTCARE)
                 {
                     strReceivedExpData = "TPT logged Configuration packet.",
                     strNotreceivedExpData = "TPT yet to log Configuration packet, please wait until PRx sends Configuration packet!"

@@ -80,7 +80,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                     // configuration packet test uses.
                     for (int i = 0; i < allpktList.Count; i++)//only digital ping 
                     {
-                        if (allpktList[i].Find(x => x.msgType == MsgType.CFG) != null)
+                        if (allpktList[i].Find(x => x.msgType == MsgType.Configuration) != null)
                         {
                             allpkts.AddRange(allpktList[i].FindAll(x => x.msgCategory == MsgCategory.RX_MESSAGES).Cast<QIMsg>());//Added on 3rd Jan 2020 //To support Neg phase which starts with QiPing
                             break;
@@ -108,15 +108,15 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         // first CFG after it; packets before identification are never counted.
                         foreach (var item in allpkts)
                         {
-                            if (item.msgType == MsgType.Ident)
+                            if (item.msgType == MsgType.Identification)
                                 Ifcapstartpoint = true;
                             if (Ifcapstartpoint)
                             {
                                 // Identification, RS and CFG packets are left out, so only the
                                 // packets in between are counted.
-                                if (item.msgType != MsgType.Ident && item.msgType != MsgType.RS && item.msgType != MsgType.CFG)
+                                if (item.msgType != MsgType.Identification && item.msgType != MsgType.RS && item.msgType != MsgType.Configuration)
                                     rsq.Add(item);                            
-                                if (item.msgType == MsgType.CFG)
+                                if (item.msgType == MsgType.Configuration)
                                 {
                                     Ifcapstartpoint = false;//this last id pac                       
                                     break;
@@ -129,7 +129,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         if (rsq.Count > 0)
                         {
                             //check no packet is received between ID and cfg
-                            var msgpchlist = rsq.FindAll(x => x.msgType == MsgType.PCH);
+                            var msgpchlist = rsq.FindAll(x => x.msgType == MsgType.Power_Control_Hold_off);
                             // Passes when at least one PCH lies between identification and CFG;
                             // the number itself is not checked here.
                             if (msgpchlist.Count > 0)
@@ -191,17 +191,17 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         {
             List<StatusMessageElement> elements = new List<StatusMessageElement>()
             {
-                new StatusMessageElement(MsgType.Ident, false, 1,MsgDecodedEnum.DONTCARE)
+                new StatusMessageElement(MsgType.Identification, false, 1,MsgDecodedEnum.DONTCARE)
                 {
                     strReceivedExpData = "TPT logged Identification packet.",
                     strNotreceivedExpData =  "TPT yet to log Identification packet, please wait until PRx sends Identification packet!"
                 },
-                new StatusMessageElement(MsgType.CFG, false, 2,MsgDecodedEnum.DONTCARE)
+                new StatusMessageElement(MsgType.Configuration, false, 2,MsgDecodedEnum.DONTCARE)
                 {
                     strReceivedExpData = "TPT logged Configuration packet.",
                     strNotreceivedExpData =  "TPT yet to log Configuration packet, please wait until PRx sends Configuration packet!"
                 },
-                new StatusMessageElement(MsgType.PCH, false, 3,MsgDecodedEnum.DONTCARE)
+                new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 3,MsgDecodedEnum.DONTCARE)
                 {
                     strReceivedExpData = "TPT logged PCH packet.",
                     strNotreceivedExpData =  "TPT yet to log PCH packet, please wait until PRx sends PCH packet!"

@@ -85,7 +85,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                 {
                     // Searches the helper's full message list, not the chosen session, so the
                     // first PCH captured anywhere is used.
-                    QIMsg msg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.PCH);
+                    QIMsg msg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Power_Control_Hold_off);
                     if (msg != null)
                     {
                         // GetMsgElement is dereferenced without a null check, so a PCH without
@@ -100,7 +100,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         ObjComm.objhelper.UpdateTestResultswithMapping(Test_Config_Check, msg.GlobalPktIndex, msg.dStartTime, msg.dStopTime, string.Format("TPT logged PCH Time is {0} ms, limit is 5 to 100 (both inclusive)", chval.DecodedVal));
                         // Recorded as a milliseconds measurement at the packet's start time,
                         // alongside the pass or fail result.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PCH_Time, msg.dStartTime, chval.DecodedVal, Measurement_Unit.s, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PCH_Time, msg.dStartTime, chval.DecodedVal, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
                         testobj.AddTest(Test_Config_Check);
                     }
                     else
@@ -131,7 +131,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         {
             List<StatusMessageElement> elements = new List<StatusMessageElement>()
             {
-                new StatusMessageElement(MsgType.PCH, false, 1,MsgDecodedEnum.DONTCARE)
+                new StatusMessageElement(MsgType.Power_Control_Hold_off, false, 1,MsgDecodedEnum.DONTCARE)
                 {
                     strReceivedExpData = "TPT logged PCH packet.",
                     strNotreceivedExpData =  "TPT yet to log PCH packet, please wait until PRx sends PCH packet!"

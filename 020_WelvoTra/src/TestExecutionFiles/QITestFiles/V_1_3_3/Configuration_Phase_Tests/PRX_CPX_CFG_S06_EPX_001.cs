@@ -39,7 +39,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                 // the captured set may lack the CFG/ep packet, which ValidateSubtest reports as
                 // incomplete.
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, msgElements);
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NULL, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return retVal;
@@ -85,7 +85,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         public bool ValidateSubtest(QITestResult testobj, QIvalidationhelper QiPktData)
         {
             bool retVal = false;
-            List<MsgType> wpidMessages = new List<MsgType> { MsgType.FOD, MsgType.SRQ, MsgType.GRQ, MsgType.WPID, MsgType.PROP };
+            List<MsgType> wpidMessages = new List<MsgType> { MsgType.FOD_Status, MsgType.Specific_Request, MsgType.General_Request, MsgType.WPID_MSB, MsgType.PROP };
 
             QITestResult testVerifyCFG = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify CFG/ep data packet", 1);
             QITestResult testAckResponse = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Respond with ACK for CFG/ep data packet", 2);

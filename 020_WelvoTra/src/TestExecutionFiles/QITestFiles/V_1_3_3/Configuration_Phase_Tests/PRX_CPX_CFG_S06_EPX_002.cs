@@ -31,7 +31,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                 ObjComm.startTestCase_V201((SectionID_V201)2, 12, 1, (CoilType)27);
                 StatusMessage msgElements = new StatusMessage(new List<StatusMessageElement>(), 0);
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, msgElements);
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NULL, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return retVal;
@@ -71,7 +71,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         public bool ValidateSubtest(QITestResult testobj, QIvalidationhelper QiPktData)
         {
             bool retVal = false;
-            List<MsgType> wpidMessages = new List<MsgType> { MsgType.FOD, MsgType.SRQ, MsgType.GRQ, MsgType.WPID, MsgType.PROP };
+            List<MsgType> wpidMessages = new List<MsgType> { MsgType.FOD_Status, MsgType.Specific_Request, MsgType.General_Request, MsgType.WPID_MSB, MsgType.PROP };
 
             QITestResult testVerifyCFG = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Verify CFG/ep data packet", 1);
             QITestResult testAckResponse = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Verify ACK response for CFG/ep data packet", 2);
@@ -111,7 +111,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         ModuleHelperTPT.Map_TestResult_Index_Timing(testTresponse, RespMsg.GlobalPktIndex, RespMsg.dStartTime, CFGMsg.dStopTime);
                         // The measurement is stored in seconds as strings, unlike the t_Start
                         // entries in the timing test, which are scaled to ms.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj("T_Response", RespMsg.dStartTime.ToString(), t_Resp.ToString(), Measurement_Unit.s, "None"));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj("T_Response", RespMsg.dStartTime.ToString(), t_Resp.ToString(), Measurement_Unit.Second, "None"));
                         // Both bounds are inclusive and given in seconds: 0.0144 s and 0.015 s.
                         if (t_Resp >= 0.0144 && t_Resp <= 0.015) //14.4ms <= t_Resp <= 15ms (tolerance time)
                             testTresponse.UpdateTestResult(TestResult.PASS);

@@ -31,7 +31,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                 // Waits for Signal Strength, Identification and CFG/ep to be logged before the
                 // capture is taken, so the timing window is expected to be complete.
                 ObjComm.waitforvalidMsgs(10, 120, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NULL, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             return retVal;
@@ -100,7 +100,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                         // Collection starts at the first Signal Strength packet and stops after
                         // the first CFG/ep that follows it. Without a Signal Strength packet the
                         // list stays empty and the result is incomplete.
-                        if (pkt.msgType == MsgType.Signal__Strength) iscapturedSig = true;
+                        if (pkt.msgType == MsgType.Signal_Strength) iscapturedSig = true;
                         if (iscapturedSig)
                         {
                             finalPktsList.Add(pkt);
@@ -139,8 +139,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
 
                             // The value is stored in ms (seconds times 1000) with the m prefix;
                             // the CSV keeps raw seconds.
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.t_Start, finalPktsList[i].dStopTime,
-                                t_start * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tStart, finalPktsList[i].dStopTime,
+                                t_start * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                         }
                         if (testTstart.TestResult != TestResult.FAIL)
                         {
@@ -169,7 +169,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
                             else
                                 tsilent_measures.Append($"{finalPktsList[i + 1].dStartTime},{finalPktsList[i].dStopTime},{t_silent}\n");
 
-                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.t_silent, finalPktsList[i].dStopTime, t_silent * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.m));
+                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.tSilent, finalPktsList[i].dStopTime, t_silent * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                         }
                         if (testTsilent.TestResult != TestResult.FAIL)
                         {
@@ -229,7 +229,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Configuration_Phase_Te
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> inStatusMessageElements = new List<StatusMessageElement>();
-            StatusMessageElement SigstatusMsg = new StatusMessageElement(MsgType.Signal__Strength, false, 1, MsgDecodedEnum.TPT_Log_Status);
+            StatusMessageElement SigstatusMsg = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.TPT_Log_Status);
             SigstatusMsg.strReceivedExpData = @"TPT logged Signal strength packet.";
             SigstatusMsg.strNotreceivedExpData = @"TPT yet to log Signal strength packet, please wait until PRx sends Signal strength packet!";
             inStatusMessageElements.Add(SigstatusMsg);

@@ -103,7 +103,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
             QITestResult testResult2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Validate Estimated Transmitted Power values", 2);
             try
             {
-                QIPhaseControl PtPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_Transfer);
+                QIPhaseControl PtPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase);
                 if (PtPhase != null)
                 {
                     #region Validate If PRx stays in Power Transfer Phase for atleast 2mins
@@ -207,7 +207,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
             try
             {
 
-                QIPhaseControl PtPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_Transfer);
+                QIPhaseControl PtPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase);
                 if (PtPhase != null)
                 {
                     string strpath = FWAppObj.FWHost.DirTempreport + @"\ReferenceData\" + EnumHelper.GetTestCaseShortNameFromEnum(testCase.TestCaseEnum) + "_Rms_TestResult.csv";
@@ -219,7 +219,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Connected_Load_Tests
 
                     QIMsg currPRx8 = null;
                     {
-                        QIPhaseControl ConfigPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Configuration, PtPhase.index);
+                        QIPhaseControl ConfigPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, PtPhase.index);
                         if (ConfigPhase != null)
                         {
                             currPRx8 = ConfigPhase.qIMsgs.Find(x => x.msgType == MsgType.Configuration);

@@ -24,7 +24,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
 
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.NEGO, 0x01, 0x01, CoilType.Standard_Coil_12_5W_Eisenberg_Gen_B1);
+                ObjComm.startTestCase_V201(SectionID_V201.Negotiation_Phase, 0x01, 0x01, CoilType.Standard_Coil_12_5W_Eisenberg_Gen_B1);
 
                 // This waits until the status message below reports a signal strength packet,
                 // within the given count and timeout arguments.
@@ -144,7 +144,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
                                                 subtest6.UpdateTestResult(TestResult.Aborted);
 
                                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(subtest6, S18PingTime.dStopTime, s18RemovetimeQiMsg.dStartTime,
-                                            "TPT took " + StaticHelpers.FormatTime(s18Removetime, Units.Msec) + " to remove the Power Signal after S18");
+                                            "TPT took " + StaticHelpers.FormatTime(s18Removetime, Units.MILLI) + " to remove the Power Signal after S18");
                                         }
                                         else
                                         {
@@ -154,8 +154,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
 
 
                                         subtest1.UpdateTestResult(TestResult.PASS);
-                                        ObjComm.objhelper.UpdateTestResultswithMapping(subtest1, S18qimsg, "TPT is set to " + StaticHelpers.FormatVolt(tptvoltage, Units.Msec, 3) +
-                                            " at " + StaticHelpers.FormatTime(readValueAtpingDetach.dStartTime, Units.Msec));
+                                        ObjComm.objhelper.UpdateTestResultswithMapping(subtest1, S18qimsg, "TPT is set to " + StaticHelpers.FormatVolt(tptvoltage, Units.MILLI, 3) +
+                                            " at " + StaticHelpers.FormatTime(readValueAtpingDetach.dStartTime, Units.MILLI));
 
                                         // S18Val starts at -1 as a "not logged" marker. The
                                         // comparison further down runs only when both packets were
@@ -207,7 +207,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
                                                 subtest7.UpdateTestResult(TestResult.Aborted);
 
                                             ObjComm.objhelper.UpdateTestResultswithTimeMapping(subtest7, S20PingTime.dStopTime, s20RemovetimeQiMsg.dStartTime,
-                                            "TPT took " + StaticHelpers.FormatTime(s20Removetime, Units.Msec) + " to remove the Power Signal after S20");
+                                            "TPT took " + StaticHelpers.FormatTime(s20Removetime, Units.MILLI) + " to remove the Power Signal after S20");
                                         }
                                         else
                                         {
@@ -217,8 +217,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Disconnected_Load_Test
 
 
                                         subtest3.UpdateTestResult(TestResult.PASS);
-                                        ObjComm.objhelper.UpdateTestResultswithMapping(subtest3, S20qimsg, "TPT is set to " + StaticHelpers.FormatVolt(tptvoltage, Units.Msec, 3) +
-                                            " at " + StaticHelpers.FormatTime(readValueAtpingDetach.dStartTime, Units.Msec));
+                                        ObjComm.objhelper.UpdateTestResultswithMapping(subtest3, S20qimsg, "TPT is set to " + StaticHelpers.FormatVolt(tptvoltage, Units.MILLI, 3) +
+                                            " at " + StaticHelpers.FormatTime(readValueAtpingDetach.dStartTime, Units.MILLI));
 
                                         S20Val = S20PingTime.iMsgElements.GetMsgElement(MsgDecodedEnum.SingleStrength).DecodedVal;
 

@@ -72,7 +72,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Foreign_Object_Detecti
             {
 
                 // Exceptions are logged only. The result is left as it was before the throw.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
             }
 
             return status;

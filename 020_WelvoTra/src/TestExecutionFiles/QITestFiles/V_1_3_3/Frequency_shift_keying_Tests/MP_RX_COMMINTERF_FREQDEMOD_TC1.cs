@@ -89,7 +89,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_keying
             {
 
                 // Exceptions are logged only. The result keeps what was set before the throw.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
             }
 
             return status;
@@ -107,7 +107,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Frequency_shift_keying
             catch (Exception e)
             {
                 // A failure here is logged, and ValidateTest still goes on to re-apply the result.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
             }
         }
         public StatusMessage AddStatusMsgs()

@@ -103,8 +103,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
             try
             {
                 // A null result means no power transfer phase with RP8 messages was found.
-                QIPhaseControl qiSSPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PT_Phase, 
-                                                                MsgType.RP8, true);
+                QIPhaseControl qiSSPhaseControl = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, 
+                                                                MsgType._8_bit_Received_Power, true);
                 if (qiSSPhaseControl != null)
                 {
                     // Searches back from that phase's index for the earlier Digital Ping phase.
@@ -174,7 +174,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
             List<StatusMessageElement> msgAttributeList = new List<StatusMessageElement>();
 
             // The RP8 Control error packet is the only message awaited.
-            StatusMessageElement stMsgCtrlError = new StatusMessageElement(MsgType.RP8, false, 1, MsgDecodedEnum.ControlError);
+            StatusMessageElement stMsgCtrlError = new StatusMessageElement(MsgType._8_bit_Received_Power, false, 1, MsgDecodedEnum.ControlError);
 
             stMsgCtrlError.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             stMsgCtrlError.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";

@@ -98,7 +98,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
                 {
                     // The Configuration phase is looked up before the power phase's index, so a
                     // configuration after the chosen power phase is not used.
-                    var configPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.ConfigurationPhase, powerPhase.index);
+                    var configPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, powerPhase.index);
                     if (configPhase != null)
                     {
                         // Find returns the first Configuration packet in that phase, or null.
@@ -163,7 +163,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
         public StatusMessage AddStatusMsgs()
         {
             var statusElements = new List<StatusMessageElement>();
-            var controlErrorElement = new StatusMessageElement(MsgType.ControlError, false, 1, MsgDecodedEnum.None, null);
+            var controlErrorElement = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.NONE, null);
             controlErrorElement.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             controlErrorElement.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             statusElements.Add(controlErrorElement);

@@ -91,22 +91,22 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
             {
                 // A null result means no power transfer phase with ReceivedPower packets exists.
                 // Only subtest 1 is then reported, as a failure.
-                var powerPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PowerTransferPhase, MsgType.ReceivedPower, true);
+                var powerPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.ReceivedPower, true);
                 if (powerPhase != null)
                 {
                     // The negotiation phase is taken from before the chosen power phase's index.
-                    var negotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.NegotiationPhase, powerPhase.index);
+                    var negotiationPhase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, powerPhase.index);
                     if (negotiationPhase != null)
                     {
                         // A SpecificRequest whose request type decodes to 0 is taken as the end of
                         // negotiation. Packets with no decoded elements are skipped before
                         // GetMsgElement is called.
-                        var endNegotiationPacket = negotiationPhase.qIMsgs.Find(x => x.msgType == MsgType.SpecificRequest && x.iMsgElements != null && x.iMsgElements.Count > 0 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SpecificRequestType).DecodedVal == 0);
+                        var endNegotiationPacket = negotiationPhase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements != null && x.iMsgElements.Count > 0 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SpecificRequestType).DecodedVal == 0);
                         if (endNegotiationPacket != null)
                         {
                             // The response is searched in the whole recording, not only in the
                             // negotiation phase.
-                            var response = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, endNegotiationPacket, MsgDecodedEnum.None);
+                            var response = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, endNegotiationPacket, MsgDecodedEnum.NONE);
                             if (response != null)
                             {
                                 // Only an ACK passes on to the duration check. A missing response

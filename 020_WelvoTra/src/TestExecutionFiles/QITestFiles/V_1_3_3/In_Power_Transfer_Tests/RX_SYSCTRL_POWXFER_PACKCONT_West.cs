@@ -80,7 +80,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
 
                 // Exceptions are only logged. The test result keeps whatever the subtests set
                 // before the throw.
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
             }
 
             return status;
@@ -165,7 +165,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.In_Power_Transfer_Test
             catch (Exception e)
             {
 
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, e));
             }
             return status;
         }

@@ -106,9 +106,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                     if (prvPhase != null)
                     {
 
-                        QIMsg packet = prvPhase.qIMsgs.Find(x => x.msgType == MsgType.SS);
+                        QIMsg packet = prvPhase.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength);
                         if (packet == null)
-                            packet = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.SS && x.dStartTime < phaseToValidate.qIMsgs.First().dStartTime).Last();
+                            packet = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Signal_Strength && x.dStartTime < phaseToValidate.qIMsgs.First().dStartTime).Last();
 
                         csvData += ExtractCsvData(packet, "SS");
 
@@ -183,7 +183,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                 // this method follow the WantCoilCurrentVoltageSS_SS property, not the constructor
                 // setting.
                 bool isCsvReq = FWAppObj.FWHost.PropertyBag.GetPropertyValue(PropertyItem.WantCoilCurrentVoltageSS_SS);
-                if (packet.msgType == MsgType.CE)
+                if (packet.msgType == MsgType.Control_Error)
                     ptr = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Evaluate " + packeName + " Packet", lexpectTime);
                 ObjComm.objhelper.UpdateTestResultswithMapping(ptr, packet, "");
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Screen, "Calculations for " + packeName + " ");
@@ -292,7 +292,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                             for (int i = 0; i < qISignalLane1.m_EdgeArray.Count - 1; i++)
                             {
                                 EdgeData startIndex = qISignalLane1.m_EdgeArray[i];
-                                if (startIndex.Type == EdgeType.Rising)
+                                if (startIndex.Type == EdgeType.RISING)
                                 {
                                     EdgeData endIndex = qISignalLane1.m_EdgeArray[i + 1];
                                     var edgeDif = endIndex.EdgeValue - startIndex.EdgeValue;
@@ -367,7 +367,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
 
                                 // Segments that start at a rising edge count as high level, and
                                 // all others count as low.
-                                if (startIndex.Type == EdgeType.Rising)
+                                if (startIndex.Type == EdgeType.RISING)
                                 {
                                     // An empty window makes Average() throw. The catch then
                                     // abandons the rest of the segments, so Ut1/Ut2 come only from
@@ -474,7 +474,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                         for (int i = 0; i < qISignalLane1.m_EdgeArray.Count - 1; i++)
                         {
                             EdgeData startIndex = qISignalLane1.m_EdgeArray[i];
-                            if (startIndex.Type == EdgeType.Rising)
+                            if (startIndex.Type == EdgeType.RISING)
                             {
                                 EdgeData endIndex = qISignalLane1.m_EdgeArray[i + 1];
                                 var edgeDif = endIndex.EdgeValue - startIndex.EdgeValue;
@@ -539,7 +539,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                                     lsToIterate.Add(qISignalLane.m_Signal.GetSafeData(j));
                                 }
 
-                                if (startIndex.Type == EdgeType.Rising)
+                                if (startIndex.Type == EdgeType.RISING)
                                 {
                                     magHiMag.Add(lsToIterate.Average());
                                 }
@@ -626,7 +626,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                         for (int i = 0; i < qISignalLane.m_EdgeArray.Count - 1; i++)
                         {
                             EdgeData startIndex = qISignalLane.m_EdgeArray[i];
-                            if (startIndex.Type == EdgeType.Rising)
+                            if (startIndex.Type == EdgeType.RISING)
                             {
                                 EdgeData endIndex = qISignalLane.m_EdgeArray[i + 1];
                                 var edgeDif = endIndex.EdgeValue - startIndex.EdgeValue;
@@ -694,7 +694,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                                     lsToIterate.Add(qISignalLane.m_Signal.GetSafeData(j));
                                 }
 
-                                if (startIndex.Type == EdgeType.Rising)
+                                if (startIndex.Type == EdgeType.RISING)
                                 {
                                     magHiMag.Add(lsToIterate.Average());
                                 }
@@ -869,7 +869,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
             {
                 // Only the first CE in each window is kept, so the result has at most one CE
                 // packet per open/close window.
-                iMsg cePacket = tempList.Find(x => x.msgType == MsgType.CE);
+                iMsg cePacket = tempList.Find(x => x.msgType == MsgType.Control_Error);
                 if (cePacket != null)
                 {
                     retval.Add((QIMsg)cePacket);
@@ -903,14 +903,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                     if (prvPhase != null)
                     {
 
-                        QIMsg packet = prvPhase.qIMsgs.Find(x => x.msgType == MsgType.SS);
+                        QIMsg packet = prvPhase.qIMsgs.Find(x => x.msgType == MsgType.Signal_Strength);
                         if (packet == null)
-                            packet = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.SS && x.dStartTime < phaseToValidate.qIMsgs.First().dStartTime).Last();
+                            packet = QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Signal_Strength && x.dStartTime < phaseToValidate.qIMsgs.First().dStartTime).Last();
 
                         csvData += ExtractCsvDataApproach2FPGA(packet, "SS", ref csvDataFillup);
 
                         List<QIMsg> lstCEPackets = new List<QIMsg>();
-                        lstCEPackets = PickRandomPackets(QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.CE), 5);
+                        lstCEPackets = PickRandomPackets(QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Control_Error), 5);
                         if (lstCEPackets.Count < 5)
                         {
                             testobj.UpdateTestResult((TestResult.NotCompleted));
@@ -978,20 +978,20 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
             // Prefers the PowerTransfer phase with the most CE packets. Only when there is none
             // does it look for a PTN phase, and only if the ID packet's response is a
             // power-transfer notification.
-            QIPhaseControl phaseToValidate = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PowerTransfer, MsgType.CE, false);
+            QIPhaseControl phaseToValidate = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.Control_Error, false);
 
             try
             {
                 if (phaseToValidate == null)
                 {
-                    var idenPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification, 0, 0, MsgType.RESERVED_0x00, 0);
+                    var idenPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, 0, 0, MsgType.RESERVED_0x00, 0);
                     if (idenPhase != null)
                     {
-                        var idenPkt = idenPhase.qIMsgs.Find(x => x.msgType == MsgType.ID);
+                        var idenPkt = idenPhase.qIMsgs.Find(x => x.msgType == MsgType.Identification);
                         if (idenPkt == null)
                         {
                             testobj.UpdateTestResult(TestResult.NotCompleted);
-                            testobj.UpdateTestDesc($"{MsgType.ID} is missing in the Identification phase sequence. Verify setup and rerun.", -1);
+                            testobj.UpdateTestDesc($"{MsgType.Identification} is missing in the Identification phase sequence. Verify setup and rerun.", -1);
                         }
                         else
                         {
@@ -1001,7 +1001,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                             {
                                 if ((int)idRespPkt.msgType == (int)MsgType.PTN_PowerTransfer_NotificationMsg)
                                 {
-                                    phaseToValidate = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PTN, MsgType.CE, true);
+                                    phaseToValidate = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PTN, MsgType.Control_Error, true);
                                 }
                             }
                         }
@@ -1037,7 +1037,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
 
             try
             {
-                if (packet.msgType == MsgType.CE)
+                if (packet.msgType == MsgType.Control_Error)
                     ptr = new QITestResult("Evaluate " + packeName + " Packet", lexpectTime);
                 ObjComm.objhelper.UpdateTestResultswithMapping(ptr, packet, "");
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Screen, "Calculations for " + packeName + " ");
@@ -1227,7 +1227,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                         lsToIterate.Add(qISignalLane1.m_Signal.GetSafeData(j));
                     }
 
-                    if (startIndex.Type == EdgeType.Rising)
+                    if (startIndex.Type == EdgeType.RISING)
                     {
                         magHi.Add(lsToIterate.Average());
                     }
@@ -1358,7 +1358,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                         lsToIterate.Add(qISignalLane2.m_Signal.GetSafeData(j));
                     }
 
-                    if (startIndex.Type == EdgeType.Rising)
+                    if (startIndex.Type == EdgeType.RISING)
                     {
                         magHi.Add(lsToIterate.Average());
                     }
@@ -1451,7 +1451,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                             tempTest_Umd1.UpdateTestResult(TestResult.FAIL);
                         tempTest_Umd1.UpdateTestDesc("Measured Umd1 is " + (_umd1).ToString("0.##") + "mV, Limit: > 200mV", -1);
                         FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Screen, string.Format("Umd1 = {0}", _umd1));
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Umd_mV, packet.dStartTime, _umd1, Measurement_Unit.V, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.Umd_mV, packet.dStartTime, _umd1, Measurement_Unit.Volt, Measurement_Unit_Prefix.milli));
                     }
                     else
                     {
@@ -1524,7 +1524,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
                         lsToIterate.Add(qISignalLane1.m_Signal.GetSafeData(j));
                     }
 
-                    if (startIndex.Type == EdgeType.Rising)
+                    if (startIndex.Type == EdgeType.RISING)
                     {
                         magHi.Add(lsToIterate.Average());
                     }
@@ -1740,13 +1740,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
         public StatusMessage AddStatusMsgs()
         {
             List<StatusMessageElement> StatusMsgElmt = new List<StatusMessageElement>();
-            StatusMessageElement packetDecoded = new StatusMessageElement(MsgType.SS, false, 1, MsgDecodedEnum.BasicIdRsp, null);
+            StatusMessageElement packetDecoded = new StatusMessageElement(MsgType.Signal_Strength, false, 1, MsgDecodedEnum.BasicIdRsp, null);
             packetDecoded.strReceivedExpData = "TPT logged Signal strength packet.";
             packetDecoded.strNotreceivedExpData = "TPT yet to log Signal strength packet, please wait until PRx sends Signal strength packet!";
 
             StatusMsgElmt.Add(packetDecoded);
 
-            StatusMessageElement reponse = new StatusMessageElement(MsgType.CE, false, 2, MsgDecodedEnum.BasicIdRsp, null);
+            StatusMessageElement reponse = new StatusMessageElement(MsgType.Control_Error, false, 2, MsgDecodedEnum.BasicIdRsp, null);
 
             reponse.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             reponse.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";

@@ -106,7 +106,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Load_Modulation_Tests
             ObjComm.Start_Service(testCase.TestId, null, false, 223);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.Load_modulation,
+                ObjComm.startTestCase_V201(SectionID_V201.LoadModulation,
                                            2,
                                            1, CoilType.Rx_Coil);
 

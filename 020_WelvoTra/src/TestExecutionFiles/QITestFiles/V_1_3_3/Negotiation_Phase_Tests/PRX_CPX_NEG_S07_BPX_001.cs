@@ -28,13 +28,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
             if (testCase.TestResultObject.m_IsSelected == true)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.NegoPhase, 1, MPP_Helper.subTestId, CoilType.BPP);
+                ObjComm.startTestCase_V201(SectionID_V201.Negotiation_Phase, 1, MPP_Helper.subTestId, CoilType.BPP);
                 // The timeout grows with the number of selected test cases, e.g. three selected
                 // cases wait up to three five-minute delays.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay * MPP_Helper.noOfTestCaseSel, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only one helper is added per run, and ValidateTest reads only index 0, so a
                 // repeated run still validates the first capture.
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, this.testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, this.testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(this.testCase.TestId, null, false);
 
@@ -66,7 +66,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e));
             }
 
             return retval;
@@ -159,7 +159,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
         /// </summary>
         private void Neg_8_3_1(QITestResult testobj, QIvalidationhelper QiPktData, string FODField, MsgType ExpectedResponse, int FODValue)
         {
-            List<MsgType> ExpPktTypes = new List<MsgType>() { MsgType.CHS, MsgType.CE, MsgType.EPT, MsgType.RP8 };
+            List<MsgType> ExpPktTypes = new List<MsgType>() { MsgType.Charge_Status, MsgType.Control_Error, MsgType.End_Power_Transfer, MsgType._8_bit_Received_Power };
 
             var T1_6 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Verify {FODField} data packet", (int)eTestClassifier.Validation);
             var T1_7 = new QITestResult($"{testCase.TestDetailsfromSpecVersion._testID} : Respond with {ExpectedResponse} for all {FODField} data packets", (int)eTestClassifier.Negotiation);
@@ -171,10 +171,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             {
                 // If no such phase is found, or it holds no RP8, the top-level result fails rather
                 // than any sub-result.
-                var QiPhasePktdata = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_Control, MsgType.RP8);
+                var QiPhasePktdata = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_Control, MsgType._8_bit_Received_Power);
                 if (QiPhasePktdata is null == false)
                 {
-                    var lst = QiPhasePktdata.qIMsgs.FindAll(x => x.msgType == MsgType.RP8);
+                    var lst = QiPhasePktdata.qIMsgs.FindAll(x => x.msgType == MsgType._8_bit_Received_Power);
                     if (lst?.Count>0)
                     {
                         var negQIphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Negotitation, QiPhasePktdata.index);
@@ -182,7 +182,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         {
                             // Only FOD packets whose decoded value equals FODValue are checked;
                             // FOD packets with the other value in the same phase are ignored.
-                            var Fodfields = negQIphase.qIMsgs.FindAll(x => x.msgType == MsgType.FOD && x.iMsgElements.GetMsgElement(MsgDecodedEnum.DecodedVal).DecodedVal == FODValue);
+                            var Fodfields = negQIphase.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Status && x.iMsgElements.GetMsgElement(MsgDecodedEnum.DecodedVal).DecodedVal == FODValue);
                             if (Fodfields.Count > 0)
                             {
                                 foreach (var fodpkt in Fodfields)
@@ -253,7 +253,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
                                     // T1_9 is only added when the window holds FOD packets;
                                     // without them it is set Passed but never added to testobj.
-                                    var FODpktsCount = _2ndRP_or_lastMsgs.FindAll(x => x.msgType == MsgType.FOD);
+                                    var FODpktsCount = _2ndRP_or_lastMsgs.FindAll(x => x.msgType == MsgType.FOD_Status);
                                     QIMsg previousNonFODPkt = null;
                                     if (FODpktsCount?.Count > 0)
                                     {
@@ -267,7 +267,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                             previousNonFODPkt = msgbefore;
                                             if (previousNonFODPkt is null == false)
                                             {
-                                                if (previousNonFODPkt.msgType != MsgType.FOD)
+                                                if (previousNonFODPkt.msgType != MsgType.FOD_Status)
                                                 {
                                                     T1_9.UpdateTestResult(TestResult.Warning);
                                                     ObjComm.objhelper.UpdateTestResultswithMapping(T1_9, item.GlobalPktIndex, item.dStartTime, previousNonFODPkt.dStartTime, $"Logged FOD data packet follows directly after a logged data packet that is an FOD data packet");
@@ -330,7 +330,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e));
             }
 
         }

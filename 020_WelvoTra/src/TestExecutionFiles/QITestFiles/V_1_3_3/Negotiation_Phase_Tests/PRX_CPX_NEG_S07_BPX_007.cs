@@ -29,11 +29,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(SectionID_V201._4, 2, MPP_Helper.subTestId);
+                ObjComm.startTestCase_V201(SectionID_V201.Negotiation_Phase, 2, MPP_Helper.subTestId);
                 // The wait scales with the number of selected subtests, e.g. three selected gives
                 // fifteen minutes.
                 ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10, iEstTimeSecs: ObjComm.QITimingParameters._5_MinutesDelay * MPP_Helper.noOfTestCaseSel, iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
 
             ObjComm.Stop_Service(testCase.TestId);
@@ -123,7 +123,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
                     // Shutdown is the first EPT after the anchor request; all later checks are
                     // bounded by its start time.
-                    var shutDown = QiPktData.allmgs.Find(x =>x.msgType == MsgType.EPT && x.dStartTime > srq_fsk.dStopTime);
+                    var shutDown = QiPktData.allmgs.Find(x =>x.msgType == MsgType.End_Power_Transfer && x.dStartTime > srq_fsk.dStopTime);
                     if (shutDown != null)
                     {
                         // Repeats of the same request before shutdown are collected, because the
@@ -158,7 +158,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 }
                 else
                 {
-                    var QIPhaseControl = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.NegotiationPhase);
+                    var QIPhaseControl = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.Negotiation_phase);
                     if (QIPhaseControl?.qIMsgs?.Count > 0)
                     {
                         // No request of this field in the negotiation phase is a Pass, mapped over
@@ -227,7 +227,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             try
             {
                 // Allowed set: CE, CHS, EPT, RP8, the null packet, plus every proprietary type.
-                List<MsgType> tPPts = new List<MsgType> { MsgType.CE, MsgType.CHS_8070, MsgType.EPT, MsgType.RP8, ObjComm.objhelper.GetNullPkt() };
+                List<MsgType> tPPts = new List<MsgType> { MsgType.Control_Error, MsgType.CHS_8070, MsgType.End_Power_Transfer, MsgType._8_bit_Received_Power, ObjComm.objhelper.GetNullPkt() };
                 tPPts.AddRange(CommonHelper.allPropMsgTypes);
                 var ItestResult = true;
                 for (int i = 0; i < _64DataPkts.Count; i++)

@@ -90,7 +90,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             {
                 // Uses the negotiation phase returned by GetMaxPhaseMsgs; null means the receiver
                 // never reached negotiation.
-                QIPhaseControl Negphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation);
+                QIPhaseControl Negphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase);
                 if (Negphase == null)
                 {
                     itest1.UpdateTestResult(TestResult.Error);

@@ -89,7 +89,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
             try
             {
-                QIPhaseControl Negphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation);
+                QIPhaseControl Negphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase);
                 // These two counters are set but never read in this method.
                 int ackCount = 0;
                 int nChangedPayloadValue = 0;

@@ -100,13 +100,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
         private void VerifyFOD(QITestResult testobj, QIvalidationhelper QiPktData, QITestResult itest1, string FOD_status, int FOD_Value)
         {
             //Part I: To check whether TPT has entered Negotiation phase
-            QIPhaseControl negPhaseMsgsGrp = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.NEGOTIATION);
+            QIPhaseControl negPhaseMsgsGrp = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase);
             // A null group means no negotiation phase was captured, reported as an error rather
             // than a fail.
             if (negPhaseMsgsGrp is not null)
             {
                 //Part II: To check whether TPT sent request SRQ/en followed by the logging of FOD/val
-                QIMsg endSrqPkt = negPhaseMsgsGrp.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements != null && x.iMsgElements.Count > 0 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ReqVal).DecodedVal == (int)TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Constant.PRxSpecificRequestParameters.End_negotiation);
+                QIMsg endSrqPkt = negPhaseMsgsGrp.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements != null && x.iMsgElements.Count > 0 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ReqVal).DecodedVal == (int)TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Constant.PRxSpecificRequestParameters.End_negotiation);
                 // Without an end request every data packet in the phase is searched; with one,
                 // only packets that start before it count.
                 List<QIMsg> FODPkts = endSrqPkt is not null ? negPhaseMsgsGrp.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.DATA && x.dStartTime < endSrqPkt.dStartTime) : negPhaseMsgsGrp.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.DATA);
@@ -116,7 +116,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 if (FODPkts.Count > 0)
                 {
                     //Part III: To check whether the logged packet is FOD
-                    QIMsg valPkt = FODPkts.Find(e => e.msgType == MsgType.FOD && e.iMsgElements != null && e.iMsgElements.Count > 0 && e.iMsgElements.GetMsgElement(MsgDecodedEnum.FodReqVal).DecodedVal == FOD_Value);
+                    QIMsg valPkt = FODPkts.Find(e => e.msgType == MsgType.FOD_Status && e.iMsgElements != null && e.iMsgElements.Count > 0 && e.iMsgElements.GetMsgElement(MsgDecodedEnum.FodReqVal).DecodedVal == FOD_Value);
 
                     if (valPkt is not null)
                     {

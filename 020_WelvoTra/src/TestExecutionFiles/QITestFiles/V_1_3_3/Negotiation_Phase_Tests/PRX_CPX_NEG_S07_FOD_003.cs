@@ -63,12 +63,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             try
             {
                 //Part I: To check whether TPT has entered negotiation phase
-                QIPhaseControl negPhaseMsgsGrp = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.NEGOTIATION, MsgType.FOD);
+                QIPhaseControl negPhaseMsgsGrp = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.FOD_Status);
                 if (negPhaseMsgsGrp is not null)
                 {
                     //Part II: To check whether TPT sent request SRQ/en followed by the logging of FOD/val
-                    QIMsg endSrqPkt = negPhaseMsgsGrp.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements != null && x.iMsgElements.Count > 0 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ReqVal).DecodedVal == ((int)TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Constant.PRxSpecificRequestParameters.End_negotiation));
-                    List<QIMsg> FODPkts = endSrqPkt is not null ? negPhaseMsgsGrp.qIMsgs.FindAll(x => x.msgType == MsgType.FOD && x.dStartTime < endSrqPkt.dStartTime) : negPhaseMsgsGrp.qIMsgs.FindAll(e => e.msgType == MsgType.FOD);
+                    QIMsg endSrqPkt = negPhaseMsgsGrp.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements != null && x.iMsgElements.Count > 0 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ReqVal).DecodedVal == ((int)TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Constant.PRxSpecificRequestParameters.End_negotiation));
+                    List<QIMsg> FODPkts = endSrqPkt is not null ? negPhaseMsgsGrp.qIMsgs.FindAll(x => x.msgType == MsgType.FOD_Status && x.dStartTime < endSrqPkt.dStartTime) : negPhaseMsgsGrp.qIMsgs.FindAll(e => e.msgType == MsgType.FOD_Status);
                     if (FODPkts.Count > 0)
                     {
                            // Maps the result to the full negotiation window, first to last

@@ -78,12 +78,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             try
             {
                 //Part I: To check whether TPT has entered negotiation phase
-                QIPhaseControl negPhaseMsgsGrp = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.NEGOTIATION, MsgType.GRQ);
+                QIPhaseControl negPhaseMsgsGrp = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.General_Request);
 
                 if (negPhaseMsgsGrp is not null)
                 {//Part II: To check whether TPT sent request SRQ/en followed by the logging of GRQs
-                    QIMsg endSrqPkt = negPhaseMsgsGrp.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ReqVal).DecodedVal == (int)TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Constant.PRxSpecificRequestParameters.End_negotiation);
-                    List<QIMsg> grqMesgs = endSrqPkt is not null ? negPhaseMsgsGrp.qIMsgs.FindAll(x => x.msgType == MsgType.GRQ && x.dStartTime < endSrqPkt.dStartTime) : negPhaseMsgsGrp.qIMsgs.FindAll(x => x.msgType == MsgType.GRQ);
+                    QIMsg endSrqPkt = negPhaseMsgsGrp.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ReqVal).DecodedVal == (int)TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.Constant.PRxSpecificRequestParameters.End_negotiation);
+                    List<QIMsg> grqMesgs = endSrqPkt is not null ? negPhaseMsgsGrp.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request && x.dStartTime < endSrqPkt.dStartTime) : negPhaseMsgsGrp.qIMsgs.FindAll(x => x.msgType == MsgType.General_Request);
                     if (grqMesgs.Count > 0)
                     {
                         ObjComm.objhelper.UpdateTestResultswithMapping(testResult1, grqMesgs.First().GlobalPktIndex, grqMesgs.First().dStartTime, grqMesgs.Last().dStopTime);
@@ -132,7 +132,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 {
                     // Lookup without the GRQ filter tells a phase lacking GRQs, which passes,
                     // apart from a missing negotiation phase, which is an error.
-                    var maxphasems = QiPktData.QIPhaseControl.Find(x=>x.PhaseType==Phase_Type.NEGOTIATION);
+                    var maxphasems = QiPktData.QIPhaseControl.Find(x=>x.PhaseType==Phase_Type.Negotiation_phase);
                     if (maxphasems is not null && maxphasems.qIMsgs?.Count>0)
                     {                        
                         testResult1.UpdateTestResult(TestResult.PASS);

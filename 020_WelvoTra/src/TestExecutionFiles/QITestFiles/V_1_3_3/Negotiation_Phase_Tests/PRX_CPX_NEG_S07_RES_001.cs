@@ -73,7 +73,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             if (FWAppObj.FWHost.appModeState != QIAppMode.WPT_MP_PROTOCOL)
             {
                 acceptableMsgs1 = new List<MsgType>();
-                acceptableMsgs1.Add(MsgType.EndPowerTransfer);
+                acceptableMsgs1.Add(MsgType.End_Power_Transfer);
                 acceptableMsgs1.Add(MsgType.FurtherIdentification);
                 acceptableMsgs1.Add(MsgType.SignaltoRXOn);
                 acceptableMsgs1.Add(MsgType.GenericRequest);
@@ -96,7 +96,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
             try
             {
-                var currNegphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation, MsgType.Identification, false);
+                var currNegphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.Identification, false);
 
                 
                 if (currNegphase != null)

@@ -62,7 +62,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             QITestResult itest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify SRQ/rpr data packet", 1);
             try
             {
-                var currNegphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation, MsgType.Identification, false);
+                var currNegphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.Identification, false);
 
                 if (currNegphase != null)
                 {

@@ -74,17 +74,17 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             {
                 // Takes the negotiation phase with the most data messages, so a repeated
                 // negotiation is judged on its fullest attempt.
-                QIPhaseControl negphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_Phase, MsgType.DATA, false);
+                QIPhaseControl negphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.DATA, false);
                 if (negphase != null)
                 {
                     // A request with code 0 is treated as the end of negotiation; only data
                     // packets that start before it are checked, and all data packets are checked
                     // when none is found.
-                    QIMsg SRQ_EN = negphase.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.N_SRQ).DecodedVal == 0);
+                    QIMsg SRQ_EN = negphase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.N_SRQ).DecodedVal == 0);
                     List<QIMsg> negMsgs = SRQ_EN != null ? negphase.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Data && x.dStartTime < SRQ_EN.dStartTime) : negphase.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Data);
                     if (negMsgs.Count > 0)
                     {
-                        List<QIMsg> SRQMsg = negMsgs.FindAll(x => x.msgType == MsgType.SRQ);
+                        List<QIMsg> SRQMsg = negMsgs.FindAll(x => x.msgType == MsgType.Specific_Request);
                         if (SRQMsg.Count > 0)
                         {                            
                             double SRQValue = 0;

@@ -96,12 +96,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             bool flag = false;
             try
             {
-                QIPhaseControl negphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_Phase, MsgType.DATA, false);
+                QIPhaseControl negphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.DATA, false);
                 if (negphase != null)
                 {
                     // Unlike SRQ_001, this filters the whole negotiation phase, including packets
                     // after a code-0 request.
-                    List<QIMsg> SRQMsg = negphase.qIMsgs.FindAll(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.N_SRQ).DecodedVal == SRQValue);
+                    List<QIMsg> SRQMsg = negphase.qIMsgs.FindAll(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.N_SRQ).DecodedVal == SRQValue);
 
                     if (SRQMsg.Count > 0)
                     {
@@ -109,7 +109,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                         {
                             // _res is dereferenced without a null check; a packet with no RESERVED
                             // element throws, and the catch only logs it.
-                            QIMsgElement _res = ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.RESERVED);
+                            QIMsgElement _res = ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.Reserved);
                             if (_res.DecodedVal != 0)
                             {
 

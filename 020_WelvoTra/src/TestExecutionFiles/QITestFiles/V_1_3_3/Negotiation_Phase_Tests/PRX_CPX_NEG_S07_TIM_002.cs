@@ -71,10 +71,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             QITestResult tSilent = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": " + "Verify Tsilent for the packets", 2);
             try
             {
-                QIPhaseControl negphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_Phase, MsgType.DATA, false);
+                QIPhaseControl negphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.DATA, false);
                 if (negphase != null)
                 {
-                    QIMsg SRQ_EN = negphase.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.N_SRQ).DecodedVal == 0);
+                    QIMsg SRQ_EN = negphase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.N_SRQ).DecodedVal == 0);
                     // The same cutoff as SRQ_001: only data packets before the first code-0
                     // request are timed.
                     List<QIMsg> negMsgs = SRQ_EN != null ? negphase.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Data && x.dStartTime < SRQ_EN.dStartTime) : negphase.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.Data);
@@ -82,10 +82,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                     {
                         // A configuration phase with a CFG packet is required before timing;
                         // without it the test ends as NotSelected.
-                        QIPhaseControl cfgphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Configuration_Phase, negphase.index);
+                        QIPhaseControl cfgphase = ObjComm.objhelper.GetPreviousQIPhase(QiPktData.QIPhaseControl, Phase_Type.Identification_And_Configuration_Phase, negphase.index);
                         if (cfgphase != null)
                         {
-                            QIMsg CFG = cfgphase.qIMsgs.Find(y => y.msgType == MsgType.CFG);
+                            QIMsg CFG = cfgphase.qIMsgs.Find(y => y.msgType == MsgType.Configuration);
                             if (CFG != null)
                             {
                                 foreach (QIMsg x in negMsgs)
@@ -113,7 +113,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                             if (Tstart < 0.0115 || Tstart > 0.019)
                                             {
                                                 tStart.UpdateTestResult(TestResult.FAIL);
-                                                ObjComm.objhelper.UpdateTestResultswithMapping(tStart, preMsg.GlobalPktIndex, preMsg.dStopTime, x.dStartheaderTime, "Measured Tstart is " + Tstart.FormatTime(Units.ms));
+                                                ObjComm.objhelper.UpdateTestResultswithMapping(tStart, preMsg.GlobalPktIndex, preMsg.dStopTime, x.dStartheaderTime, "Measured Tstart is " + Tstart.FormatTime(Units.MILLI));
                                             }
                                             else
                                             {
@@ -121,7 +121,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                             }
                                             // The measurement is stored in milliseconds, so 0.012
                                             // s is recorded as 12.
-                                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PRX_T_START, preMsg.dStopTime, Tstart * 1000, Measurement_Unit.Sec, Measurement_Unit_Prefix.m));
+                                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PRX_T_START, preMsg.dStopTime, Tstart * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
                                         }
 
                                         if (tSilent.TestResult != TestResult.FAIL)
@@ -131,13 +131,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                             if (Tsilent < 0.006)
                                             {
                                                 tSilent.UpdateTestResult(TestResult.FAIL);
-                                                ObjComm.objhelper.UpdateTestResultswithMapping(tSilent, preMsg.GlobalPktIndex, preMsg.dStopTime, x.dStartTime, "Measured Tsilent is " + Tsilent.FormatTime(Units.ms));
+                                                ObjComm.objhelper.UpdateTestResultswithMapping(tSilent, preMsg.GlobalPktIndex, preMsg.dStopTime, x.dStartTime, "Measured Tsilent is " + Tsilent.FormatTime(Units.MILLI));
                                             }
                                             else
                                             {
                                                 tSilent.UpdateTestResult(TestResult.PASS);                                                
                                             }
-                                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PRX_T_SILENT, preMsg.dStopTime, Tsilent * 1000, Measurement_Unit.Sec, Measurement_Unit_Prefix.m));
+                                            testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PRX_T_SILENT, preMsg.dStopTime, Tsilent * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.m));
 
 
                                         }

@@ -91,7 +91,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             {
                 // Uses the negotiation-phase group returned by GetMaxPhaseMsgs; a null result
                 // means the receiver never reached negotiation.
-                var NegPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.NegotiationPhase);
+                var NegPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase);
 
                 if (NegPhase != null)
                 {
@@ -186,7 +186,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                     else
                                     {
                                         Test_WPID_Ack.UpdateTestResult(TestResult.FAIL);
-                                        Test_WPID_Ack.UpdateTestDesc($"TPT didn't respond for WPID data packet at logged at {StaticHelpers.FormatTime(wpid.dStartTime, Units.ms)}", -1);
+                                        Test_WPID_Ack.UpdateTestDesc($"TPT didn't respond for WPID data packet at logged at {StaticHelpers.FormatTime(wpid.dStartTime, Units.MILLI)}", -1);
                                     }
 
                                 }

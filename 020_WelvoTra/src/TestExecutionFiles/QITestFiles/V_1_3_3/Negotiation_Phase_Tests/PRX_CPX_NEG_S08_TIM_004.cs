@@ -83,7 +83,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 AssersionMsg m = null;
                 // Collects packets from calibration onward up to the RP request; the trailing true
                 // is passed through to GetMaxPhaseMsgs.
-                var calibToShutdown = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.CalibrationPhase, MsgType.PTX_RPREQ_RP, true);
+                var calibToShutdown = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Calibration_Phase, MsgType.PTX_RPREQ_RP, true);
                 if (calibToShutdown?.qIMsgs?.Count > 0)
                 {
                     // The result is mapped first to the whole collected window and later narrowed

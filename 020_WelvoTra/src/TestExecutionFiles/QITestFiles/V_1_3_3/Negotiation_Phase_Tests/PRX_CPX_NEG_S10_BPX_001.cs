@@ -81,7 +81,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                 {
                     List<iMsg> PropRegionMsgs = null;
                     /// get CFG data packet
-                    iMsg cfg = Attachdetach.Find(x => x.msgType == MsgType.MSG_TYPE_CFG);
+                    iMsg cfg = Attachdetach.Find(x => x.msgType == MsgType.Configuration);
                     if (cfg != null)
                     {
                         ObjComm.objhelper.UpdateTestResultswithMapping(testChunk3Result, (QIMsg)cfg,
@@ -189,10 +189,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
                                 }
                                 /// Validate test Chunk 5 Results
                                 /// RP8 data packet are sent by PRx to PTx per A.1.9.
-                                iMsg RpMsgs = PropRegionMsgs.Find(x => x.msgType == MsgType.RP);
+                                iMsg RpMsgs = PropRegionMsgs.Find(x => x.msgType == MsgType._24_bit_Received_Power);
                                 // RP8 or CI is looked up first and takes precedence over a plain
                                 // RP found in the same window.
-                                iMsg RP8_Raw = PropRegionMsgs.Find(x => x.msgType == MsgType.RP8 || x.msgType == MsgType.CI);
+                                iMsg RP8_Raw = PropRegionMsgs.Find(x => x.msgType == MsgType._8_bit_Received_Power || x.msgType == MsgType.CI);
                                 if (RP8_Raw != null)
                                 {
                                     ObjComm.objhelper.UpdateTestResultswithMapping(testChunk5Result, RP8_Raw as QIMsg,

@@ -28,9 +28,9 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
 
             if (testCase.TestResultObject.m_IsSelected == true)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.NegoPhase, 20, MPP_Helper.subTestId, CoilType.BPP);
+                ObjComm.startTestCase_V201(SectionID_V201.Negotiation_Phase, 20, MPP_Helper.subTestId, CoilType.BPP);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._5_MinutesDelay * MPP_Helper.noOfTestCaseSel, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, this.testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, this.testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(this.testCase.TestId, null, false);
             return retval;
@@ -56,7 +56,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e));
             }
 
             return retval;
@@ -87,14 +87,14 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             {
                 // The null packet type from the helper is included so that null packets inside the
                 // 64-packet window count as allowed.
-                List<MsgType> ExpPktTypes = new List<MsgType>() { MsgType.CHS, MsgType.CE, MsgType.EPT, MsgType.RP8, ObjComm.objhelper.GetNullPkt() };
+                List<MsgType> ExpPktTypes = new List<MsgType>() { MsgType.Charge_Status, MsgType.Control_Error, MsgType.End_Power_Transfer, MsgType._8_bit_Received_Power, ObjComm.objhelper.GetNullPkt() };
 
                 // An empty result is reported as no Digital Ping, so every later check depends on
                 // this attach/detach window.
                 var AttachDetachPair_maxmsgs = ModuleHelperTPT.GetAttachDetachPairMaxMsgs(QiPktData.allmgs);
                 if (AttachDetachPair_maxmsgs.Count > 0)
                 {
-                    var SRQs = AttachDetachPair_maxmsgs.FindAll(x => x.msgType == MsgType.SRQ).Cast<QIMsg>().ToList();
+                    var SRQs = AttachDetachPair_maxmsgs.FindAll(x => x.msgType == MsgType.Specific_Request).Cast<QIMsg>().ToList();
                     if (SRQs?.Count > 0)
                     {
                         // A decoded value of 0 selects the SRQ/en requests from the other SRQ
@@ -212,7 +212,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             }
             catch (Exception e)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, e));
             }
         }
 

@@ -31,11 +31,11 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             {
                 // Section, test number and subtest are passed to the station as fixed values; only
                 // one capture is taken.
-                ObjComm.startTestCase_V201(SectionID_V201._4, 21, 1);
+                ObjComm.startTestCase_V201(SectionID_V201.Negotiation_Phase, 21, 1);
                 // Waits up to five minutes for the station to report completion; the status
                 // message list is empty, so no intermediate status text is matched.
                 ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10, iEstTimeSecs: ObjComm.QITimingParameters._5_MinutesDelay, iPrevIndex: ObjComm.iFWmsupdateCount, statusmsgdatalst: AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
 
             ObjComm.Stop_Service(testCase.TestId);

@@ -83,20 +83,20 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             QITestResult Test_3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Respond with ACK for all WPID data packets", 2);
             try
             {
-                QIPhaseControl NegPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.NEGOTIATION, MsgType.ANY_RX, false);
+                QIPhaseControl NegPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.ANY_RX, false);
                 if (NegPhase != null)
                 {
                     // The negotiation window is cut at the first SRQ whose EN element decodes to
                     // 0. Messages starting at or before it are kept. If no such SRQ exists, the
                     // whole negotiation phase is used.
-                    QIMsg srq_en = NegPhase.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EN).DecodedVal == 0); // SRQ,en,0x00 
+                    QIMsg srq_en = NegPhase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Power_Class).DecodedVal == 0); // SRQ,en,0x00 
                     // To Capture all the messages between CFG &SRQ,en,0x00
                     List<QIMsg> NegPhaseMsgs = srq_en != null ? NegPhase.qIMsgs.FindAll(x => x.dStartTime <= srq_en.dStartTime) : NegPhase.qIMsgs;
                     if (NegPhaseMsgs.Count > 0)
                     {
                         // Only the first GRQ with DQ = 0x31 in the window is checked. Its response
                         // is expected to be the CAP packet.
-                        QIMsg grq_ptxcap = NegPhaseMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.DQ).DecodedVal == 0x31); // GRQ,dq,0x31
+                        QIMsg grq_ptxcap = NegPhaseMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.parameter).DecodedVal == 0x31); // GRQ,dq,0x31
                         if (grq_ptxcap != null)
                         {
                             QIMsg cap = ObjComm.objhelper.GetQImessageResponse(NegPhaseMsgs, grq_ptxcap, MsgDecodedEnum.DATA_SIZE); // CAP
@@ -326,17 +326,17 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Negotiation_Phase_Test
             QITestResult Test_3 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Respond with ACK for all WPID data packets", 3);
             try
             {
-                QIPhaseControl NegPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.NEGOTIATION, MsgType.ANY_RX, false);
+                QIPhaseControl NegPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.ANY_RX, false);
                 if (NegPhase != null)
                 {
                     // Same windowing as the first class. The window ends at the first SRQ with EN
                     // = 0, or covers the whole phase when that SRQ is absent.
-                    QIMsg srq_en = NegPhase.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.EN).DecodedVal == 0); // SRQ,en,0x00 
+                    QIMsg srq_en = NegPhase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Power_Class).DecodedVal == 0); // SRQ,en,0x00 
                     // To Capture all the messages between CFG &SRQ,en,0x00
                     List<QIMsg> NegPhaseMsgs = srq_en != null ? NegPhase.qIMsgs.FindAll(x => x.dStartTime <= srq_en.dStartTime) : NegPhase.qIMsgs;
                     if (NegPhaseMsgs.Count > 0)
                     {
-                        QIMsg grq_ptxcap = NegPhaseMsgs.Find(x => x.msgType == MsgType.GRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.DQ).DecodedVal == 0x31); // GRQ,dq,0x31
+                        QIMsg grq_ptxcap = NegPhaseMsgs.Find(x => x.msgType == MsgType.General_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.parameter).DecodedVal == 0x31); // GRQ,dq,0x31
                         if (grq_ptxcap != null)
                         {
                             // The CAP response to the GRQ is searched for inside the same window.

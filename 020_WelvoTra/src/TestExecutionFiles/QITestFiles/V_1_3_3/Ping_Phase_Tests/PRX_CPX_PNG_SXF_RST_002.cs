@@ -23,7 +23,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             ObjComm.Start_Service(testCase.TestId);
             if (testCase.TestResultObject.m_IsSelected)
             {
-                ObjComm.startTestCase_V201(SectionID_V201.PING_PHASE, 3, 1, CoilType.SDOC_A17_DWLTPTDOC);
+                ObjComm.startTestCase_V201(SectionID_V201.Ping_Phase, 3, 1, CoilType.SDOC_A17_DWLTPTDOC);
                 // Waits 10 to 120 for valid messages, ending early when the status list built by
                 // AddStatusMsgs is satisfied.
                 ObjComm.waitforvalidMsgs(iInitTimeoutSecs: 10,
@@ -76,7 +76,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                 StringBuilder strTstart = new StringBuilder();
                 // Both this check and the group check below end with WARNING on the parent result
                 // and no sub-tests added, so fewer than ten pings never gives FAILED here.
-                if (QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.SIGNAL_STRENGTH_PKT)?.Count >= 10)
+                if (QiPktData.qIMsgs.FindAll(x => x.msgType == MsgType.Signal_Strength)?.Count >= 10)
                 {
                     var DigitalPingPktGroup = ModuleHelperTPT.GetAttachDetachPair(QiPktData.allmgs);
                     if (DigitalPingPktGroup.Count >= 10)
@@ -98,7 +98,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                             // message that starts after this ping's first packet; if none exists,
                             // sub-test C fails with a measurement message instead of a timing.
                             var nextdigitalPinRq = QiPktData.allmgs.Find(x => (int)x.msgType == 4105 && x.dStartTime > currentAttachedPkt.dStartTime);
-                            var sigStgPkt = DigitalPingPktGroup[i].Find(x => x.msgType == MsgType.SIGNAL_STRENGTH_PKT);
+                            var sigStgPkt = DigitalPingPktGroup[i].Find(x => x.msgType == MsgType.Signal_Strength);
 
                             // Only the first missing SIG packet is reported; later misses keep the
                             // sub-test failed but add no more mappings, and a passing mapping is
@@ -108,7 +108,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                 // update test result.
                                 AlreadyOneFailed = true;
                                 SubTestA.UpdateTestResult(TestResult.FAIL);
-                                ObjComm.objhelper.UpdateTestResultswithMapping(SubTestA, currentAttachedPkt.GlobalPktIndex, currentAttachedPkt.dStartTime, currentAttachedPkt.dStopTime, "TPT didn't logged data packet for digital ping at " + StaticHelpers.FormatTime(currentAttachedPkt.dStartTime, Units.Seconds));
+                                ObjComm.objhelper.UpdateTestResultswithMapping(SubTestA, currentAttachedPkt.GlobalPktIndex, currentAttachedPkt.dStartTime, currentAttachedPkt.dStopTime, "TPT didn't logged data packet for digital ping at " + StaticHelpers.FormatTime(currentAttachedPkt.dStartTime, Units.SECONDS));
                             }
                             else if (sigStgPkt != null && !AlreadyOneFailed && !_SubTestAreasonUpdated)
                             { _SubTestAreasonUpdated = true; ObjComm.objhelper.UpdateTestResultswithTimeMapping(SubTestA, sigStgPkt.dStartTime, sigStgPkt.dStopTime); }
@@ -133,7 +133,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                 {
                                     AlreadyTSilenceFailed = true;
                                     SubTestB.UpdateTestResult(TestResult.FAIL);
-                                    ObjComm.objhelper.UpdateTestResultswithMapping(SubTestB, currentAttachedPkt.GlobalPktIndex, currentAttachedPkt.dStartTime, currentDetachedPkt.dStopTime, "TPT failed to remove the power signal within limits at " + StaticHelpers.FormatTime(currentAttachedPkt.dStartTime, Units.Seconds) + " Measured " + StaticHelpers.FormatTime(tSilentMsTime, Units.Seconds));
+                                    ObjComm.objhelper.UpdateTestResultswithMapping(SubTestB, currentAttachedPkt.GlobalPktIndex, currentAttachedPkt.dStartTime, currentDetachedPkt.dStopTime, "TPT failed to remove the power signal within limits at " + StaticHelpers.FormatTime(currentAttachedPkt.dStartTime, Units.SECONDS) + " Measured " + StaticHelpers.FormatTime(tSilentMsTime, Units.SECONDS));
                                 }
                             }
                             // check Tnextping
@@ -161,7 +161,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
                                     {
                                         AlreadyTnextPingFailed = true;
                                         SubTestC.UpdateTestResult(TestResult.FAIL);
-                                        ObjComm.objhelper.UpdateTestResultswithMapping(SubTestC, nextdigitalPinRq.GlobalPktIndex, nextdigitalPinRq.dStopTime, DigitalPingPktGroup[(i + 1)].First().dStartTime, "TPT failed to initiate next digital ping within limits at " + StaticHelpers.FormatTime(nextdigitalPinRq.dStopTime, Units.Seconds) + ", Measured " + StaticHelpers.FormatTime((double)tnextPingMsTime, Units.Seconds));
+                                        ObjComm.objhelper.UpdateTestResultswithMapping(SubTestC, nextdigitalPinRq.GlobalPktIndex, nextdigitalPinRq.dStopTime, DigitalPingPktGroup[(i + 1)].First().dStartTime, "TPT failed to initiate next digital ping within limits at " + StaticHelpers.FormatTime(nextdigitalPinRq.dStopTime, Units.SECONDS) + ", Measured " + StaticHelpers.FormatTime((double)tnextPingMsTime, Units.SECONDS));
                                     }
                                 }
                                 else { AlreadyTnextPingFailed = true; SubTestC.UpdateTestResult(TestResult.FAIL); ObjComm.objhelper.UpdateTestResultswithTimeMapping(SubTestC, currentDetachedPkt.dStartTime, currentDetachedPkt.dStopTime, "TPT failed to measure 1V pk-pk"); }
@@ -227,7 +227,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Ping_Phase_Tests
             List<StatusMessageElement> myMsgs = new List<StatusMessageElement>();
             // The message is required once so that the wait can finish early when the PRx sends a
             // signal-strength packet.
-            StatusMessageElement item1 = new StatusMessageElement(AppFrameWork.MsgType.SIGNAL_STRENGTH_PKT, false, 1, MsgDecodedEnum.MSG_RECD);
+            StatusMessageElement item1 = new StatusMessageElement(AppFrameWork.MsgType.Signal_Strength, false, 1, MsgDecodedEnum.MSG_RECD);
             item1.strReceivedExpData = "TPT logged Signal strength packet.";
             item1.strNotreceivedExpData = "TPT yet to log Signal strength packet, please wait until PRx sends Signal strength packet!";
             myMsgs.Add(item1);

@@ -35,7 +35,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             {
                 ObjComm.startTestCase_V201(SectionID_V201.Section_11, 10, 1, CoilType.Baseline);
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId);
             return Executestatus;
@@ -148,7 +148,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         {
                             QIMsg itest1msg = RPX_ADT_Pkts[i];
                             //verify for the atn i.e, TPT response for every second ADT packet
-                            QIMsg TPTATNAckmsg = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, itest1msg, MsgDecodedEnum.ErrorCodePkt);
+                            QIMsg TPTATNAckmsg = ObjComm.objhelper.GetQImessageResponse(QiPktData.qIMsgs, itest1msg, MsgDecodedEnum.Error_Code);
                             if (TPTATNAckmsg != null)
                             {
                                 // Only a reply of this type counts. Any other reply, or no reply,

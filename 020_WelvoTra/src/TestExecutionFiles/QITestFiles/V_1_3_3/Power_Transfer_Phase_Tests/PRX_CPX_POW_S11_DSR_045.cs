@@ -85,7 +85,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 QITestResult VerifyRndResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Power Receiver responds with a DSR/nd", 1);
                 // Expects a DSR packet whose decoded response code is nd; 50 and 10 are timing
                 // arguments that differ from test 046, which uses 250 and 50.
-                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, VerifyRndResult, MsgType.DSR, MsgDecodedEnum.Response_Code_CHS, 0, false, 50, 10, 0, MsgType.Undefined, DSR_Response.nd);
+                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, VerifyRndResult, MsgType.Data_Stream_Response, MsgDecodedEnum.Response_Code_CHS, 0, false, 50, 10, 0, MsgType.Unknown, DSR_Response.ND);
                 testCase.TestResultObject.AddTest(VerifyRndResult);
             }
             catch (Exception ex)

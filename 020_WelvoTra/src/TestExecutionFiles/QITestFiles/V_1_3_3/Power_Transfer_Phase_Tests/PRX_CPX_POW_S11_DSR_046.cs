@@ -88,7 +88,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             {
                 QITestResult VerifyRndResult = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify Power Receiver responds with a DSR/nd", 1);
                 // Same DSR/nd check as DSR-045 but with 250 and 50 as the timing arguments.
-                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, VerifyRndResult, MsgType.DSR, MsgDecodedEnum.Response_Code_CHS, 0, false, 250, 50, 0, MsgType.Undefined, DSR_Response.nd);
+                ModuleHelperTPT.VerifyPowerReceiverResponse(QiPktData, VerifyRndResult, MsgType.Data_Stream_Response, MsgDecodedEnum.Response_Code_CHS, 0, false, 250, 50, 0, MsgType.Unknown, DSR_Response.ND);
 
                 testCase.TestResultObject.AddTest(VerifyRndResult);
             }

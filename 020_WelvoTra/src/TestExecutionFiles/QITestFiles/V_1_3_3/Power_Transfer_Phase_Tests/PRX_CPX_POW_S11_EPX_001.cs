@@ -93,20 +93,20 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                 // FindIndex gives a position in Allmsg, while the RemoveAll below compares it with
                 // iMsgInd values.
-                var IndexOfReNego = Allmsg.FindIndex(x => (x.msgType == MsgType.NEGO));//getting index of renego
+                var IndexOfReNego = Allmsg.FindIndex(x => (x.msgType == MsgType.Renegotiate));//getting index of renego
 
                 if (IndexOfReNego != -1)//if renego present,delete renego packets
                 {
                     // Renegotiation ends at the last PROP, RP or EPR packet; when none is found
                     // nothing is removed.
-                    var lastIndex = Allmsg.FindLastIndex(x => x.msgType == MsgType.PROP || x.msgType == MsgType.RP || x.msgType == MsgType.EPR);//finding the last response packet index
+                    var lastIndex = Allmsg.FindLastIndex(x => x.msgType == MsgType.PROP || x.msgType == MsgType._24_bit_Received_Power || x.msgType == MsgType.EPR);//finding the last response packet index
                     if(lastIndex!=-1)
                        Allmsg.RemoveAll(x => x.iMsgInd >= IndexOfReNego && x.iMsgInd <= lastIndex);//deleting all other packets beclong to renego
                 }
                 
                 // Allowed types are these plus every ADT and proprietary type; GetNullPkt supplies
                 // the type treated as the null packet.
-                List<MsgType> lsExpectedMsg = new List<MsgType> { MsgType.ADC, MsgType.CE, MsgType.CHS, MsgType.DSR, MsgType.EPT, MsgType.PROP, MsgType.RP, MsgType.EPR, ObjComm.objhelper.GetNullPkt() };
+                List<MsgType> lsExpectedMsg = new List<MsgType> { MsgType.Auxiliary_Data_Control, MsgType.Control_Error, MsgType.Charge_Status, MsgType.Data_Stream_Response, MsgType.End_Power_Transfer, MsgType.PROP, MsgType._24_bit_Received_Power, MsgType.EPR, ObjComm.objhelper.GetNullPkt() };
                 lsExpectedMsg.AddRange(CommonHelper.allADTpackets);
                 lsExpectedMsg.AddRange(CommonHelper.allPropMsgTypes);
 

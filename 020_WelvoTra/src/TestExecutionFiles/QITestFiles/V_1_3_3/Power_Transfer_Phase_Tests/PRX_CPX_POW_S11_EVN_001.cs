@@ -101,7 +101,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                 // ADC packets whose Authentication_Polarity decodes to 2 mark the start of each
                 // authentication window.
-                List<QIMsg> AllADCauth = iMsgElements.FindAll(s => s.msgType == MsgType.ADC && s.iMsgElements.GetMsgElement(MsgDecodedEnum.Authentication_Polarity).DecodedVal == 2);//adc,auth=2
+                List<QIMsg> AllADCauth = iMsgElements.FindAll(s => s.msgType == MsgType.Auxiliary_Data_Control && s.iMsgElements.GetMsgElement(MsgDecodedEnum.Authentication_Polarity).DecodedVal == 2);//adc,auth=2
                 if (AllADCauth?.Count>0)
                 {
                     int iIndex = 0;

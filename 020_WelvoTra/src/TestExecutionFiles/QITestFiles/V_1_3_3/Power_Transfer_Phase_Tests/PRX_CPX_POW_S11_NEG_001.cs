@@ -113,7 +113,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // still runs on whatever is there.
                     if (data500Pkts?.Count > 0)
                     {
-                        negoMsg = data500Pkts.FindAll(s => s.msgType == MsgType.Nego);
+                        negoMsg = data500Pkts.FindAll(s => s.msgType == MsgType.Renegotiate);
                         if (negoMsg.Count > 0)
                         {
                             itest2.UpdateTestResult(TestResult.PASS);

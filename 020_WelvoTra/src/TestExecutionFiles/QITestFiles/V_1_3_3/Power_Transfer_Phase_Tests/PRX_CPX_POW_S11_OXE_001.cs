@@ -94,7 +94,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 {
                     // Only ADC and ADT packets take part in the sequence check; any other packet
                     // type inside the window is skipped.
-                    List<QIMsg> all_ADC_ADT_Msg = _1000dataPkts.FindAll(x => (CommonHelper.allADTpackets.Contains(x.msgType) || (x.msgType == MsgType.ADC)));
+                    List<QIMsg> all_ADC_ADT_Msg = _1000dataPkts.FindAll(x => (CommonHelper.allADTpackets.Contains(x.msgType) || (x.msgType == MsgType.Auxiliary_Data_Control)));
                     if (all_ADC_ADT_Msg.Count == 0)
                     {
                         itest2.UpdateTestResult(TestResult.FAIL);
@@ -120,7 +120,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                         foreach (QIMsg item in all_ADC_ADT_Msg)
                         {
-                            if (item.msgType == MsgType.ADC)
+                            if (item.msgType == MsgType.Auxiliary_Data_Control)
                             {
                                 isSDCAuthFound = HandleADCMessage(itest2, isSDCAuthFound, item, ref _FirstADT, isCorroupted, ref isSequenceCompleted);
                             }

@@ -194,7 +194,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 else
                 {
-                    UpdateFailCases(rp1.RpInit, "RP/1 after RP/2 at " + rp1.RpInit.dStartTime.FormatTime(Units.s), itest2);
+                    UpdateFailCases(rp1.RpInit, "RP/1 after RP/2 at " + rp1.RpInit.dStartTime.FormatTime(Units.SECONDS), itest2);
                 }
             }
             else
@@ -242,7 +242,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             }
             else
             {
-                UpdateFailCases(rpLast2.RpInit, "RP/2 after " + RPname + " at " + rpLast2.RpInit.dStartTime.FormatTime(Units.s), itest2);
+                UpdateFailCases(rpLast2.RpInit, "RP/2 after " + RPname + " at " + rpLast2.RpInit.dStartTime.FormatTime(Units.SECONDS), itest2);
             }
         }
         private void UpdateFailCases(QIMsg _qiMsg, string message, QITestResult itest2)

@@ -30,7 +30,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
             if (testCase.TestResultObject.m_IsSelected)
             {                
-                ObjComm.startTestCase_V201(SectionID_V201._3, 3, 1);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 3, 1);
                 // This blocks until the status list below is satisfied (one Control_Error packet)
                 // or the 10-minute limit passes.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

@@ -29,7 +29,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             if (testCase.TestResultObject.m_IsSelected)
             {
                 
-                ObjComm.startTestCase_V201(SectionID_V201._3, 27, 1);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 27, 1);
                 // The wait ends after the first Control_Error packet or the 10-minute limit,
                 // whichever comes first.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());

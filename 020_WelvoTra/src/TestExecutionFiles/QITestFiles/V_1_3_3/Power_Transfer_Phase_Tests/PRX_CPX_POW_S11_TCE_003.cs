@@ -29,7 +29,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             if (testCase.TestResultObject.m_IsSelected)
             {
                 
-                ObjComm.startTestCase_V201(SectionID_V201._3, 28, 1);
+                ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 28, 1);
                 // Waits for one Control_Error packet or the 10-minute limit.
                 ObjComm.waitforvalidMsgs(10, ObjComm.QITimingParameters._10_MinutesDelay, ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // Only index 0 is read later.

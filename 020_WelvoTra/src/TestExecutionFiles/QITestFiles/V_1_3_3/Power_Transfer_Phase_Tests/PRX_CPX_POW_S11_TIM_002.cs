@@ -86,7 +86,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 double dmax_tsilent = 0;
 
                 // Get latest occurrence of Power tranfer phase
-                QIPhaseControl QIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PT);
+                QIPhaseControl QIPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase);
                 if (QIPhase != null)
                 {
                     // Only RP8, CHS and PROP packets are kept: message types 4 and 5 plus any
@@ -174,8 +174,8 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         // Both values are stored in seconds and converted to ms here, so 0.0065 s
                         // is recorded as 6.5. The timestamp falls back to 0 when no pair was
                         // recorded.
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.DataPacketMin_TimeMeasurement, considerablePkts_Min?.FirstOrDefault()?.dStopTime ?? 0, dmin_tsilent * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.milli));
-                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.DataPacketMax_TimeMeasurement, considerablePkts_Max?.FirstOrDefault()?.dStopTime ?? 0, dmax_tsilent * 1000, Measurement_Unit.s, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.DataPacketMin_TimeMeasurement, considerablePkts_Min?.FirstOrDefault()?.dStopTime ?? 0, dmin_tsilent * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
+                        testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.DataPacketMax_TimeMeasurement, considerablePkts_Max?.FirstOrDefault()?.dStopTime ?? 0, dmax_tsilent * 1000, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
 
                         // A pass is mapped over the whole window from the first packet's start to
                         // the last packet's stop.

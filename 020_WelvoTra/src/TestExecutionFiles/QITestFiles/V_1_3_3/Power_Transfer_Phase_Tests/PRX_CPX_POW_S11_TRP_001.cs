@@ -82,7 +82,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             {
                 // Reference point is the first Control Error whose decoded error code is 0; later
                 // packets are counted from its index.
-                QIMsg SRQEnQIMsg = QiPktData.qIMsgs.Where(x => x.msgType == MsgType.ControlError)
+                QIMsg SRQEnQIMsg = QiPktData.qIMsgs.Where(x => x.msgType == MsgType.Control_Error)
                     .Select(x => new { Msg = x, Element = (QIMsgElement)ObjComm.objhelper.GetQIdecodedElement(x.iMsgElements, MsgDecodedEnum.ControlErrorCode_2071_Decoded) })
                     .Where(x => x.Element != null && x.Element.ParamValue == 0).Select(x => x.Msg).FirstOrDefault();
                 if (SRQEnQIMsg != null)
@@ -211,7 +211,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
             // The ordinals 1 and 2 order the expected packets: Control Error first, then Received
             // Power.
-            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.ControlError, false, 1)
+            StatusMessageElement statusMessageElement = new StatusMessageElement(MsgType.Control_Error, false, 1)
             {
                 strReceivedExpData = $"TPT logged Control error packet, PRx entered PT phase",
                 strNotreceivedExpData = $"TPT yet to log Control error packet, please wait until PRx sends Control error packet!"

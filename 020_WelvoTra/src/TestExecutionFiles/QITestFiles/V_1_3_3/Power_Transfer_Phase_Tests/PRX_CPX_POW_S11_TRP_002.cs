@@ -277,7 +277,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 ObjComm.objhelper.Treceived_MinMax(itest1, TreceivedIntervallst, dPercentTime, MinTReceivedPair, MaxTReceivedPair);
                 // The measurement records the pass percentage, although it is tagged with
                 // milliseconds as its unit.
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PTX_POW_S11_TRP_002, 0, dPercentTime, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PTX_POW_S11_TRP_002, 0, dPercentTime, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
 
             }
             catch (Exception Ex)

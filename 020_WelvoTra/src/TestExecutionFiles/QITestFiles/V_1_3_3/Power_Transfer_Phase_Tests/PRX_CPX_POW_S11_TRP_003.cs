@@ -177,7 +177,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
             catch (Exception Ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(Ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(Ex));
             }
         }
         /// <summary>
@@ -279,12 +279,12 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 }
                 ObjComm.objhelper.Treceived_MinMax(itest2, TreceivedIntervallst, dPassTreceivedTime, MinRPPktTimeInterval, MAxRPPktTimeInterval);
                 // The measurement type is PTX_POW_S11_TRP_002, shared with the other test.
-                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PTX_POW_S11_TRP_002, 0, dPercentTime, Measurement_Unit.Seconds, Measurement_Unit_Prefix.milli));
+                testCase.m_MeasurementObj.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.PTX_POW_S11_TRP_002, 0, dPercentTime, Measurement_Unit.Second, Measurement_Unit_Prefix.milli));
 
             }
             catch (Exception Ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, StaticHelpers.GetCurrentClassMethodName(Ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(Ex));
             }
         }
         /// <summary>

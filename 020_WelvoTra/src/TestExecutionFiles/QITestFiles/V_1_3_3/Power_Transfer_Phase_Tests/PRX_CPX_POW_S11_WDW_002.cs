@@ -39,7 +39,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     , ObjComm.iFWmsupdateCount, AddStatusMsgs());
                 // One helper is added per run, and ValidateTest uses only index 0.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs()
-                    , ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                    , ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null, false);
             

@@ -34,7 +34,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 // The captured messages are kept with no compliance subtest. ValidateTest reads
                 // only the first helper.
                 qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(),
-                    ComplianceSubtestEnum.none, testCase.TestResultObject.TestCoilType));
+                    ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
 
             // The service is stopped even when the test case is not selected, matching the

@@ -106,7 +106,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         var flag1 = false;
                         // The renegotiation sequences are flattened, so the Guaranteed Load Power
                         // is taken from the last SRQ/gp across all of them.
-                        var checkGuaranteedLoadPower = RenegSeqs.SelectMany(innerList => innerList).Where(element => element.msgType == MsgType.SRQ && element.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver1dot0).ToList();
+                        var checkGuaranteedLoadPower = RenegSeqs.SelectMany(innerList => innerList).Where(element => element.msgType == MsgType.Specific_Request && element.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver1dot0).ToList();
                         if (checkGuaranteedLoadPower.Count > 0)
                         {
                             var GuarLoadPower = checkGuaranteedLoadPower.Last().iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_28_Srq_GuarLoadPower).DecodedVal;
@@ -148,7 +148,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                     // ignored rather than failed.
                                     if (!(MsgTypesToCheck.Contains(NextPkt.msgType)))
                                     {
-                                        if (!(NextPkt.msgType == MsgType.SRQ && NextPkt.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver2dot1))
+                                        if (!(NextPkt.msgType == MsgType.Specific_Request && NextPkt.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver2dot1))
                                         {
                                             var NextPktstatus = CheckRequiredPackets(NextPkt);
                                             if (NextPktstatus)
@@ -245,7 +245,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 var negPhase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.PT_NEGOTIATION);
                 // GetMaxPhaseMsgs is used without a null check here. A null result throws and is
                 // caught by the outer handler, which stops all later subtests.
-                var SRQ_gp_Neg = negPhase.qIMsgs.FindAll(element => element.msgType == MsgType.SRQ && element.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver1dot0);
+                var SRQ_gp_Neg = negPhase.qIMsgs.FindAll(element => element.msgType == MsgType.Specific_Request && element.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver1dot0);
                 bool isSRC_gp_neg = false;
                 bool isGLP5W_neg = false;
                 if (SRQ_gp_Neg.Count > 0)
@@ -295,7 +295,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                                     var nextPkt = SeqItem[lastIndex + 1];
                                     // The renegotiation GLP is only judged when that SRQ/gp is
                                     // directly followed by a standard GRQ message.
-                                    if (nextPkt.msgCategory == MsgCategory.STD_MSG && nextPkt.msgType == MsgType.GRQ)
+                                    if (nextPkt.msgCategory == MsgCategory.STD_MSG && nextPkt.msgType == MsgType.General_Request)
                                     {
                                         flg_grq_min_iSRQ_gp_3dot1 = true;
                                         flg_worst_case_GLP_lt_5W = GaurenteedLoadPowerCheck(SRQ_gp_startOfSeq);
@@ -434,7 +434,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         // This fallback scans every captured message, not just the first 500. Any
                         // SRQ whose ACTinit element decodes to Ver1dot0 counts as an SRQ/gp
                         // packet.
-                        var allSRQ_gp = QiPktData.qIMsgs.FindAll(v => v.msgType == MsgType.SRQ && v.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver1dot0);
+                        var allSRQ_gp = QiPktData.qIMsgs.FindAll(v => v.msgType == MsgType.Specific_Request && v.iMsgElements.GetMsgElement(MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver1dot0);
 
                         if (allSRQ_gp.Count > 0)
                         {
@@ -543,7 +543,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // has to be rejected before CheckRequiredPackets runs. If the ACTinit element
                     // is missing, Find returns null, and the resulting exception is caught so the
                     // method returns false.
-                    if (item.msgType == MsgType.SRQ && item.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver2dot1)
+                    if (item.msgType == MsgType.Specific_Request && item.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver2dot1)
                     {
                         return false;
                     }
@@ -581,13 +581,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // Proprietary message types, PING and the End Negotiation SRQ are dropped.
                     // What remains is the set of data packets to be checked against the allowed
                     // set.
-                    if (((MsgTypesToCheck.Contains(element.msgType)) || element.msgType == MsgType.PING || (element.msgType == MsgType.SRQ && element.MsgDesc.Contains("End Negotiation"))))
+                    if (((MsgTypesToCheck.Contains(element.msgType)) || element.msgType == MsgType.Ping || (element.msgType == MsgType.Specific_Request && element.MsgDesc.Contains("End Negotiation"))))
                     {
                         newCaughtSeq.Remove(element);
                     }
                     // This is independent of the removal above. Every SRQ/gp is collected into the
                     // out list whether or not it was kept in the filtered sequence.
-                    if (element.msgType == MsgType.SRQ && element.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver1dot0)
+                    if (element.msgType == MsgType.Specific_Request && element.iMsgElements.Find(x => x.msgDecoded == MsgDecodedEnum.MSG_25_Srq_ACTinit).DecodedVal == (double)Srq_Version.Ver1dot0)
                     {
                         SRQ_gp_renego.Add(element);
                     }
@@ -610,10 +610,10 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
         {
             List<MsgType> msgRequired = new List<MsgType>()
             {
-                MsgType.GRQ,
-                MsgType.SRQ,
-                MsgType.WPID,
-                MsgType.EPT
+                MsgType.General_Request,
+                MsgType.Specific_Request,
+                MsgType.WPID_MSB,
+                MsgType.End_Power_Transfer
             };
             return msgRequired.Contains(msg.msgType);
         }

@@ -64,7 +64,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, ex));
             }
             return success;
         }
@@ -82,7 +82,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, MethodBase.GetCurrentMethod().Name + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, MethodBase.GetCurrentMethod().Name + ex);
             }
             return success;
         }
@@ -221,7 +221,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, MethodBase.GetCurrentMethod().Name + ex);
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, MethodBase.GetCurrentMethod().Name + ex);
             }
         }
         #endregion
@@ -283,7 +283,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
         internal static bool CheckADTResult(iMsg msg)
         {
             List<MsgType> ADTs = CommonHelper.allADTpackets;
-            List<MsgType> msg_enum_types = new List<MsgType> { MsgType.msgTypeADC, MsgType.msgTypeCE, MsgType.msgTypeCHS, MsgType.msgTypeDSR, MsgType.msgTypeRP0, MsgType.msgTypeRP };
+            List<MsgType> msg_enum_types = new List<MsgType> { MsgType.Auxiliary_Data_Control, MsgType.Control_Error, MsgType.Charge_Status, MsgType.Data_Stream_Response, MsgType.msgTypeRP0, MsgType._24_bit_Received_Power };
             List<MsgType> arri_all = Enumerable.Concat(msg_enum_types, ADTs)?.ToList();
             return arri_all.Contains(msg.msgType);
         }

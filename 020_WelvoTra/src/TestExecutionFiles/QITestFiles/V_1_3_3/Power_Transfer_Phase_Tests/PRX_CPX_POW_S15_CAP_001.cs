@@ -54,7 +54,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             }
             catch (Exception ex)
             {
-                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Debug, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, ex));
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, string.Format("{0} {1}", MethodBase.GetCurrentMethod().Name, ex));
             }
             return flag;
         }
@@ -69,7 +69,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             {
                 // Only capability packets in the power transfer phase count; packets from other
                 // phases are ignored.
-                List<QIMsg> capmsgs = QiPktData.qIMsgs.FindAll(s => s.msgType == MsgType.msgTypeCap && s.phaseType == Phase_Type.POW);
+                List<QIMsg> capmsgs = QiPktData.qIMsgs.FindAll(s => s.msgType == MsgType.Power_Transmitter_Capability && s.phaseType == Phase_Type.POW);
                 if (capmsgs.Count >= 10)
                 {
                     // Exactly the first 10 are kept so the mapped time range covers those 10

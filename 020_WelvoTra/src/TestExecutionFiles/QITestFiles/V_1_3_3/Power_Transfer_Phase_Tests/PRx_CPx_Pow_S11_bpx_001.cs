@@ -83,7 +83,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                 QITestResult itest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Verify Power Transfer Phase Packets", 1),
                      itest2 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + ": Verify minimum packets in Power Transfer Phase", 2);
         
-                QIPhaseControl MaxqiPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qiPktData, Phase_Type.POWER_TRANSFER, MsgType.NULL, true);
+                QIPhaseControl MaxqiPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qiPktData, Phase_Type.Power_transfer_Phase, MsgType.Power_Transmitter_Data_Not_Available, true);
                 if (MaxqiPhase != null)
                 {
                     //Backward transition check
@@ -93,7 +93,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     // that description.
                     if (prviousQIPhase !=null)
                     {
-                        QIMsg cfgQIMsg = prviousQIPhase.qIMsgs.Find(x => x.msgType == MsgType.CFG);
+                        QIMsg cfgQIMsg = prviousQIPhase.qIMsgs.Find(x => x.msgType == MsgType.Configuration);
                         if (cfgQIMsg == null) itest1.UpdateTestDesc("TPT unable to log CFG packet");
                     }
                     else itest1.UpdateTestDesc("TPT unable to log CFG packet");
@@ -133,7 +133,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
                 List<QIMsg> vaildMsgs = new List<QIMsg>();
                 //need to exclude CHS packets
-                vaildMsgs = qIMsgsPT.FindAll(x => x.msgType != MsgType.CE && x.msgType != MsgType.CHS_5BYTE && x.msgType != MsgType.EPT && x.msgType != MsgType.RP8 && x.msgType != ObjComm.objhelper.GetNullPkt() && !CommonHelper.allPropMsgTypes.Contains(x.msgType));
+                vaildMsgs = qIMsgsPT.FindAll(x => x.msgType != MsgType.Control_Error && x.msgType != MsgType.CHS_5BYTE && x.msgType != MsgType.End_Power_Transfer && x.msgType != MsgType._8_bit_Received_Power && x.msgType != ObjComm.objhelper.GetNullPkt() && !CommonHelper.allPropMsgTypes.Contains(x.msgType));
                 if (vaildMsgs.Count > 0)
                 {
                     itest1.UpdateTestResult(TestResult.FAIL);
@@ -160,7 +160,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             // The wait finishes once one CE packet with an OK response is logged, which marks
             // entry into power transfer.
             List<StatusMessageElement> statusMessages = new List<StatusMessageElement>();
-            StatusMessageElement statusElem1 = new StatusMessageElement(AppFrameWork.MsgType.CE, false, 1, AppFrameWork.MsgDecodedEnum.OK_RESPONSE);
+            StatusMessageElement statusElem1 = new StatusMessageElement(AppFrameWork.MsgType.Control_Error, false, 1, AppFrameWork.MsgDecodedEnum.OK_RESPONSE);
             statusElem1.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             statusElem1.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             statusMessages.Add(statusElem1); return new StatusMessage(statusMessages);

@@ -83,7 +83,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
             QITestResult itest1 = new QITestResult(testCase.TestDetailsfromSpecVersion._testID + " : Verify data packets in Calibration Phase", 1);
             try
             {
-                QIPhaseControl MaxqiPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qiPktData, Phase_Type.CALIBRATION_PHASE, MsgType.NULL, true);
+                QIPhaseControl MaxqiPhase = ObjComm.objhelper.GetMaxPhaseMsgs(qiPktData, Phase_Type.Calibration_Phase, MsgType.Power_Transmitter_Data_Not_Available, true);
                 if (MaxqiPhase != null)
                 {
                     //Backward transition check not required
@@ -97,7 +97,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                         foreach (var item in vaildMsgs)
                         {
                             // CE and NULL packets are allowed and skipped without being checked.
-                            if (item.msgType == MsgType.CE) continue;
+                            if (item.msgType == MsgType.Control_Error) continue;
 
                             if (item.msgType == ObjComm.objhelper.GetNullPkt()) continue;
 

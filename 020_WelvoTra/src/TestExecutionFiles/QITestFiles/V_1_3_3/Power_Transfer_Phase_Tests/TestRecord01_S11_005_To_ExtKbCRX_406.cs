@@ -109,7 +109,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                     ModuleHelperTPT.Map_TestResult_Timing(subTestresult1, PowerTrnsfrctrl.qIMsgs.First().dStartTime, PowerTrnsfrctrl.qIMsgs.Last().dStopTime);
                     testobj.AddTest(subTestresult1, true);
 
-                    List<QIMsg> CHSmsg = CHSPkts.Where(x => x.msgType == MsgType.CHS).ToList();
+                    List<QIMsg> CHSmsg = CHSPkts.Where(x => x.msgType == MsgType.Charge_Status).ToList();
 
                     if (CHSmsg.Count > 0)
                     {
@@ -190,7 +190,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
 
             // CHS is given subtest number 2 to match the CHS check in ValidateSubtest, and the
             // message count of 2 equals the two elements.
-            StatusMessageElement element2 = new StatusMessageElement(MsgType.CHS, false, (int)2, MsgDecodedEnum.PING, null);
+            StatusMessageElement element2 = new StatusMessageElement(MsgType.Charge_Status, false, (int)2, MsgDecodedEnum.PING, null);
             element2.strReceivedExpData = $"TPT logged CHS packet";
             element2.strNotreceivedExpData = $"TPT yet to log CHS packet, please wait until PRx sends CHS packet!";
             StatusElements.Add(element2);
@@ -362,7 +362,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Power_Transfer_Phase_T
                             // the power-transfer messages. It must start after the response ends
                             // and end before the next window opens, so one DSR can never be
                             // counted for two responses.
-                            var iATN = qiPktData.qIMsgs.Find(x => x.msgType == MsgType.DSR &&
+                            var iATN = qiPktData.qIMsgs.Find(x => x.msgType == MsgType.Data_Stream_Response &&
                                                                 x.dStartTime > AllATNrespones[j].dStopTime &&
                                                                 x.dStopTime < endMsgStartTime);
                             if (!(iATN is null))

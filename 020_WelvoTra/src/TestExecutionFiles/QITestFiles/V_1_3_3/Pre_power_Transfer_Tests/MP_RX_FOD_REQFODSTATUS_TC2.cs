@@ -160,7 +160,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_1_3_3.Pre_power_Transfer_Tes
 
                 // Takes the negotiation phase with the most messages, anchored on the
                 // Identification packet. It returns null when the receiver never negotiated.
-                QIPhaseControl currNegphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation, MsgType.Identification, false);
+                QIPhaseControl currNegphase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.Identification, false);
                 if (currNegphase != null)
                 {
                     // SRQ with RequestingRXOn 0 marks the calibration point. When it is absent,

@@ -76,7 +76,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_0_1.Connected_Load_Tests
             try
             {
                 // Every captured power-transfer phase is examined, not just the first.
-                List<QIPhaseControl> qIPhaseControl = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.PowerTransfer);
+                List<QIPhaseControl> qIPhaseControl = QiPktData.QIPhaseControl.FindAll(x => x.PhaseType == Phase_Type.Power_transfer_Phase);
                 if (qIPhaseControl.Count > 0)
                 {
                     foreach (QIPhaseControl qiPh in qIPhaseControl)

@@ -29,7 +29,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
             testSpecificPhaseCheck.configPhaseCheck = true;
             // The valmedex setting is read once in the constructor, so changing the configuration
             // later does not affect an instance that already exists.
-            if (AppController.projectConfiguration.TesterConfigurationModel.valmedex.TryGetValue(ValmedexNumber.VALMEDEX_250617_1, out Notals getnotal))
+            if (AppController.projectConfiguration.TesterConfigurationModel.valmedex.TryGetValue(ValmedexNumber.Valmedex_250617_1, out Notals getnotal))
                 enableValmedex_250617_1 = getnotal.isActive;
             // The two tables differ only in that minor version 2 is accepted with major version 2
             // when the valmedex is active.
@@ -102,7 +102,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
             try
             {
                 // Only the first logged ID packet is checked.
-                id_msg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.ID);
+                id_msg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Identification);
 
                 if (id_msg != null)
                 {

@@ -102,7 +102,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Configuration_Phase_Test
                     // The raw byte value is stored as a unitless measurement whether the check
                     // passed or failed.
                     testCase?.m_MeasurementObj?.Add(ModuleHelperTPT.UpdateMeasurementObj(MeasurementType_TPT.XID_Value, XIDMsg.dStartTime, intValue,
-                Measurement_Unit.value, Measurement_Unit_Prefix.none));
+                Measurement_Unit.value, Measurement_Unit_Prefix.None));
                 }
                 else
                 {

@@ -26,7 +26,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tests
             if (this.testCase.TestResultObject.m_IsSelected)
             {
                 // Section PT with index 4 selects this case, using the PRx-side coil.
-                this.ObjComm.startTestCase_V201(SectionID_V201.PT, 4, coilType: CoilType.PRX_SIDE);
+                this.ObjComm.startTestCase_V201(SectionID_V201.Power_Transfer_Phase, 4, coilType: CoilType.PRX_SIDE);
 
                 // Waits up to the ten-minute timing parameter for the control error packet named
                 // in AddStatusMsgs.
@@ -157,7 +157,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tests
                 QIMsg nextPtQIMsg = null;
                 // Takes the power-transfer phase chosen by GetMaxPhaseMsgs, and an empty or
                 // missing phase gives ERR.
-                QIPhaseControl qIPhaseContril = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.POWER_TRANSFER, MsgType.NOTYPE, true);
+                QIPhaseControl qIPhaseContril = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Power_transfer_Phase, MsgType.NOTYPE, true);
                 if (qIPhaseContril != null && qIPhaseContril.qIMsgs != null && qIPhaseContril.qIMsgs.Count > 0)
                 {
                     // The window runs from the first packet to the last packet of that phase.
@@ -205,7 +205,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Connected_Load_Tests
             List<StatusMessageElement> msgToCheck = new List<StatusMessageElement>();
             // Status waits for one control error packet, which shows the PRx reached the
             // power-transfer phase.
-            StatusMessageElement msg_0 = new StatusMessageElement(MsgType.CE, false, 1, MsgDecodedEnum.PACKET_INDEX);
+            StatusMessageElement msg_0 = new StatusMessageElement(MsgType.Control_Error, false, 1, MsgDecodedEnum.PACKET_INDEX);
             msg_0.strReceivedExpData = "TPT logged Control error packet, PRx entered PT phase";
             msg_0.strNotreceivedExpData = "TPT yet to log Control error packet, please wait until PRx sends Control error packet!";
             msgToCheck.Add(msg_0);

@@ -74,13 +74,13 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_Tests
             {
                 // Takes the negotiation phase chosen by GetMaxPhaseMsgs; null means the PRx never
                 // negotiated.
-                neg_phase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.NEGOTIATION, MsgType.NOTYPE, false);
+                neg_phase = ObjComm.objhelper.GetMaxPhaseMsgs(QiPktData, Phase_Type.Negotiation_phase, MsgType.NOTYPE, false);
 
                 if(neg_phase != null)
                 {
                    // An SRQ whose decoded request is 0 bounds the window, so only packets that
                    // start before it are analysed.
-                   QIMsg srq_en =  neg_phase.qIMsgs.Find(x => x.msgType == MsgType.SRQ && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ).DecodedVal == 0);
+                   QIMsg srq_en =  neg_phase.qIMsgs.Find(x => x.msgType == MsgType.Specific_Request && x.iMsgElements.GetMsgElement(MsgDecodedEnum.SRQ).DecodedVal == 0);
                     // If no such SRQ exists, every control-phase packet in the negotiation phase
                     // is analysed.
                     packets_to_analyze = srq_en == null ? neg_phase.qIMsgs.FindAll(x => x.msgCategory == MsgCategory.PRU_CONTROL_PHASE) :
@@ -88,7 +88,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_1.Negotiation_Phase_Tests
 
                     if(packets_to_analyze.Count > 0)
                     {
-                        srq_msgs = packets_to_analyze.FindAll(x => x.msgType == MsgType.SRQ);
+                        srq_msgs = packets_to_analyze.FindAll(x => x.msgType == MsgType.Specific_Request);
                         if(srq_msgs.Count > 0)
                         {
                             // The accepted request range is 8 to 239 inclusive, and 239 is 0xEF.

@@ -99,7 +99,7 @@ namespace WelvoTra.TestExecutionFiles.QITestFiles.V_2_2_1.Configuration_Phase_Te
                 subTestResult_2 = new QITestResult("Verify the Manufacturer ID");
                 // Only the first logged ID packet is checked, and any later ID packets are
                 // ignored.
-                id_msg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.ID);
+                id_msg = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.Identification);
                 if(id_msg != null)
                 {
                     // The version checks and the manufacturer code check all record into the same

@@ -58,7 +58,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Valmedex.Communicat
                     if (gPhase_neq_ch1 != null)
                     {
                         QIMsg mppReq = new QIMsg();
-                        QIPhaseControl RecFODphase_posttenergy = ObjComm.obj_MPPhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation, gPhase_neq_ch1.index);
+                        QIPhaseControl RecFODphase_posttenergy = ObjComm.obj_MPPhelper.GetPreviousQIPhase(qIvalidationhelpers[0].QIPhaseControl, Phase_Type.Negotiation_phase, gPhase_neq_ch1.index);
 
                         if (RecFODphase_posttenergy != null)
                         {

@@ -24,7 +24,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
         {
             // Takes the last Test_Setup message, because a trace can hold several.
             var TestSetup = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == MsgType.Test_Setup);
-            var PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_Transfer, 0, 0, MsgType.PLA_2_Power_Level_Change_Request, 0);
+            var PT360 = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Power_transfer_Phase, 0, 0, MsgType.PLA_2_Power_Level_Change_Request, 0);
             AssersionMsg tempInformation = ObjComm.obj_MPPhelper.GetTempinfoassertion(QiPktData);
 
             if (PT360 == null)
@@ -73,7 +73,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             if (tempInfo == null)
             {
                 // Only the first Stop status is used as the cut-off.
-                var TestStop = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.Stop);
+                var TestStop = QiPktData.FWassersionMsgs.Find(x => x.testStatus == TestStatus.Test_Stop);
                 if (TestStop != null)
                 {
                     var PCAL = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.PCAL && x.dStartTime < TestStop.dStartTime && x.dStartTime > PT360.qIMsgs.First().dStartTime);

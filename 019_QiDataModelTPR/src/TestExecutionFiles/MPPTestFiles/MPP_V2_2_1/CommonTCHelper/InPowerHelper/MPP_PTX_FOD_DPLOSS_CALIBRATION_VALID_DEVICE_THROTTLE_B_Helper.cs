@@ -84,7 +84,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             {
                 // Only the first MODECAP in the list is used. The cast assumes that element is a
                 // QIMsg.
-                var ActiveModeControl = (QIMsg)iMsglist.Find(x => x.msgType == MsgType.MODECAP);
+                var ActiveModeControl = (QIMsg)iMsglist.Find(x => x.msgType == MsgType.Power_Mode_Capabilities);
                 if(ActiveModeControl== null)
                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(qITestResult, TestResult.FAIL, "MODECAP packet not found");
                 else
@@ -289,12 +289,12 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
         public iMsg ValidatedPCAL_PARAM(QITestResult qITestdPCAL_PARAM, List<iMsg> iMsglist, iMsg lastRENEG)
         {
             iMsg retvalue = null;
-            var Mpp_dPCAL_PARAM = (QIMsg)iMsglist.Find(x => x.msgType == MsgType.dPCAL_PARAM && x.dStartTime > lastRENEG.dStartTime);
+            var Mpp_dPCAL_PARAM = (QIMsg)iMsglist.Find(x => x.msgType == MsgType.DPCAL_Param && x.dStartTime > lastRENEG.dStartTime);
             if (Mpp_dPCAL_PARAM != null)
             {
                 retvalue = Mpp_dPCAL_PARAM;
-                var dPlossAlpha = Mpp_dPCAL_PARAM.iMsgElements.GetMsgElement(MsgDecodedEnum.DPLoss_Alpha).DecodedVal;
-                var dPlossBeta = Mpp_dPCAL_PARAM.iMsgElements.GetMsgElement(MsgDecodedEnum.DPLoss_Beta).DecodedVal;
+                var dPlossAlpha = Mpp_dPCAL_PARAM.iMsgElements.GetMsgElement(MsgDecodedEnum.dPLossAlpha).DecodedVal;
+                var dPlossBeta = Mpp_dPCAL_PARAM.iMsgElements.GetMsgElement(MsgDecodedEnum.dPLossBeta).DecodedVal;
                 var isdPcalUnvailable = Mpp_dPCAL_PARAM.iMsgElements.GetMsgElement(MsgDecodedEnum.Optional_Fields_Available).DecodedVal;
 
                 if (isdPcalUnvailable == 1 && dPlossAlpha == 0 && dPlossBeta == 0) qITestdPCAL_PARAM.UpdateTestResult(TestResult.PASS);
@@ -318,7 +318,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
         /// </summary>
         private void CheckMSSPacket(QIvalidationhelper QiPktData, QITestResult itest, iMsg firstXceIdeal, QITestResult testObj)
         {
-            var msspacketcheck = QiPktData.qIMsgs?.Find(x => x.msgType == MsgType.MSS && x.dStartTime > firstXceIdeal.dStartTime);
+            var msspacketcheck = QiPktData.qIMsgs?.Find(x => x.msgType == MsgType.Mode_Select_Status && x.dStartTime > firstXceIdeal.dStartTime);
             if (msspacketcheck == null)
             {
                 itest.UpdateTestResult(TestResult.FAIL);

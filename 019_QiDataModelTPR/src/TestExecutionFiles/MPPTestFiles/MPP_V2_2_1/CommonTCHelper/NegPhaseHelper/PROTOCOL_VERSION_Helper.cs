@@ -48,10 +48,10 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 SRQ_PLA_list = QiPktData.qIMsgs.FindAll(x => x.iMsgInd > negPhase.qIMsgs.LastOrDefault().iMsgInd);
 
                 //SRQ/PLA with id 2
-                ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(itest1, SRQ_PLA_list, MsgType.SRQ_PLA, MsgDecodedEnum.PLA_ID, 2.0, MsgType.An_ACK, true, true, "", "");
+                ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(itest1, SRQ_PLA_list, MsgType.SRQ_PLA, MsgDecodedEnum.Pla_ID, 2.0, MsgType.An_ACK, true, true, "", "");
 
                 //SRQ/PLA with id 0
-                ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(itest2, SRQ_PLA_list, MsgType.SRQ_PLA, MsgDecodedEnum.PLA_ID, 0, MsgType.An_NAK, true, true, "", "");
+                ObjComm.obj_MPPhelper.verifyExpectedPacketWithResponsePatternAndUpdateItest(itest2, SRQ_PLA_list, MsgType.SRQ_PLA, MsgDecodedEnum.Pla_ID, 0, MsgType.An_NAK, true, true, "", "");
             }
             catch (Exception ex)
             {
@@ -64,7 +64,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             try
             {
                 //verify power is stabilized or not
-                (bool isPowerStabilized, bool isPowerStaBlz, QIMsg id2SRQ_PLA) ObjPSB = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(itest, QiPktData.qIMsgs, QiPktData.FWassersionMsgs, XceIdealOrTimeoutSequence.TimeoutSequence, false, ElectricalMetrics.NONE, false, true);
+                (bool isPowerStabilized, bool isPowerStaBlz, QIMsg id2SRQ_PLA) ObjPSB = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(itest, QiPktData.qIMsgs, QiPktData.FWassersionMsgs, XceIdealOrTimeoutSequence.TimeoutSequence, false, ElectricalMetrics.none, false, true);
 
                 if (negPhase == null)
                 {
@@ -83,7 +83,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                         // ramp, so the charger is never failed for the missing PRect_2 when its
                         // capabilities are unknown.
                         QIMsg MODECAP = QiPktData.qIMsgs.Find(x => x.msgType == MsgType.An_MODECAP);
-                        QIMsg ECAP = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.ECAP);
+                        QIMsg ECAP = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.Extended_Power_Receiver_Capabilities);
                        
                         if (MODECAP == null)
                             ObjComm.obj_MPPhelper.UpdateTestResultDescWithOutMapping(itest, TestResult.NotTested, "MODECAP packet not found");
@@ -109,7 +109,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                                 ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "Prect_2 : " + StaticHelpers.FormatPower(Prect_2Value) + ", ECAP [PotentialLoad Power] : " + StaticHelpers.FormatPower(CapPower) + Limit, Prect_2);
 
                             // Add the measurement results                       
-                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Prect_2, Prect_2.dStartTime.ToString(), Prect_2Value, Measurement_Unit.WATTAGE, Measurement_Unit_Prefix.milli));
+                            testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Prect2, Prect_2.dStartTime.ToString(), Prect_2Value, Measurement_Unit.WATTAGE, Measurement_Unit_Prefix.milli));
                         }
                     }
                 }
@@ -176,7 +176,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 else
                     ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "Prect_1: " + StaticHelpers.FormatPower(Prect_1Value) + Limit, pla_2);
 
-                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Prect_1, pla_2.dStartTime.ToString(), Prect_1Value, Measurement_Unit.WATTAGE, Measurement_Unit_Prefix.milli));
+                testCase.m_MeasurementObj.Add(MPP_Helper.UpdateMeasurementObj_MPP(MeasurmentType.Prect1, pla_2.dStartTime.ToString(), Prect_1Value, Measurement_Unit.WATTAGE, Measurement_Unit_Prefix.milli));
 
             }
             catch (Exception ex)
@@ -196,7 +196,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             try
             {
                 //verify power is stabilized or not
-                (bool isPowerStabilized, bool isPowerStaBlz, QIMsg id2SRQ_PLA) ObjPSB = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(itest, QiPktData.qIMsgs, QiPktData.FWassersionMsgs, XceIdealOrTimeoutSequence.IdealSequence, false, ElectricalMetrics.NONE, false, true);
+                (bool isPowerStabilized, bool isPowerStaBlz, QIMsg id2SRQ_PLA) ObjPSB = ObjComm.obj_MPPhelper.PowerStabilisesOrNotInPhase(itest, QiPktData.qIMsgs, QiPktData.FWassersionMsgs, XceIdealOrTimeoutSequence.IdealSequence, false, ElectricalMetrics.none, false, true);
 
                 // When power did not stabilise, no result is written here and null is returned.
                 if (ObjPSB.isPowerStaBlz)
@@ -252,7 +252,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                     if (qIMsgs_2_List != null)
                     {
                         index = qIMsgs_2_List.iMsgInd;
-                        srq_en_response = ObjComm.obj_MPPhelper.GetQImessageResponse(qIMsgs_2, qIMsgs_2_List, MsgDecodedEnum.ERR);
+                        srq_en_response = ObjComm.obj_MPPhelper.GetQImessageResponse(qIMsgs_2, qIMsgs_2_List, MsgDecodedEnum.Error);
 
                         if (srq_en_response == null)
                         {
@@ -324,7 +324,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 if (qIMsgs_2_List != null)
                 {
                     index = qIMsgs_2_List.iMsgInd;
-                    ResponsePacket = ObjComm.obj_MPPhelper.GetQImessageResponse(qIMsgs_2, qIMsgs_2_List, MsgDecodedEnum.ERR);
+                    ResponsePacket = ObjComm.obj_MPPhelper.GetQImessageResponse(qIMsgs_2, qIMsgs_2_List, MsgDecodedEnum.Error);
 
                     if (ResponsePacket == null)
                         ObjComm.obj_MPPhelper.UpdateTestResultDescWithMapping(itest, TestResult.FAIL, "Response not observed for " + reqPacketDesc + " packet", qIMsgs_2_List);
@@ -360,11 +360,11 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 {
                     // The request must be an SRQ/PLA with REQ 0 and ANALOG_PING_FREQACK 1. The
                     // null checks keep packets without these elements from being dereferenced.
-                    var Id0Data = _360NegPhase.qIMsgs.Find(x => x.msgType == MsgType.SRQ_PLA && x.iMsgElements.GetMsgElement(MsgDecodedEnum.REQ) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.REQ).DecodedVal == 0 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ANALOG_PING_FREQACK) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ANALOG_PING_FREQACK).DecodedVal == 1);
+                    var Id0Data = _360NegPhase.qIMsgs.Find(x => x.msgType == MsgType.SRQ_PLA && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Request) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.Request).DecodedVal == 0 && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ANALOG_PING_FREQACK) != null && x.iMsgElements.GetMsgElement(MsgDecodedEnum.ANALOG_PING_FREQACK).DecodedVal == 1);
 
                     if (Id0Data != null)
                     {
-                        QIMsg SRQ_en = ObjComm.obj_MPPhelper.GetQImessageResponse(_360NegPhase.qIMsgs, Id0Data, MsgDecodedEnum.ERR);
+                        QIMsg SRQ_en = ObjComm.obj_MPPhelper.GetQImessageResponse(_360NegPhase.qIMsgs, Id0Data, MsgDecodedEnum.Error);
                         // Only an explicit NAK fails here. No response, or any other response, is
                         // recorded as a completed negotiation.
                         if ((SRQ_en != null) && (SRQ_en.msgType == MsgType.An_NAK))

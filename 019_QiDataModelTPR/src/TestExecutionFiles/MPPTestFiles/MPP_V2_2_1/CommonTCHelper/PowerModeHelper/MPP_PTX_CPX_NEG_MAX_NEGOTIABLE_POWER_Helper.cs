@@ -32,7 +32,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
 
             // When an XCE_STABLE assertion exists, only ECAPs before it count. That keeps the
             // capability report from negotiation and drops any later one.
-            var XceStable = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == MsgType.XCE_STABLE);
+            var XceStable = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == MsgType.MPP_XCE_Stabilized);
             if (XceStable != null)
                 eCap = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.HPM_ESA && !x.IsTesterMsg && x.iMsgInd < XceStable.iMsgInd);
             else
@@ -173,7 +173,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
         {
             // First phase-7 power transfer phase that holds improved-power-transfer traffic.
             QIPhaseControl PTphase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PHASE_7, 0, 0, MsgType.IMPROVED_POWER_TRANSFER, 0);
-            var XceStable = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == MsgType.XCE_STABLE);
+            var XceStable = QiPktData.FWassersionMsgs.FindLast(x => x.msgType == MsgType.MPP_XCE_Stabilized);
             // modexCapPow comes from TR1. It is the reference power Plim for this check.
             double minPlim = modexCapPow;
             QIMsg pla = null;

@@ -124,7 +124,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             // the one just found.
             do
             {
-                CalCaptureMSG = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(mpp_PowerTransferPhase.qIMsgs, MsgType.CAL_CAPTURE, MsgDecodedEnum.CAL_Capture_Status, initialtimeIndex);
+                CalCaptureMSG = ObjComm.obj_MPPhelper.GetExpectedLastQIMessage(mpp_PowerTransferPhase.qIMsgs, MsgType.CAL_Capture, MsgDecodedEnum.CAL_Capture_Status, initialtimeIndex);
                 if (CalCaptureMSG != null)
                 {
                     calCaptureMessages.Add(CalCaptureMSG);

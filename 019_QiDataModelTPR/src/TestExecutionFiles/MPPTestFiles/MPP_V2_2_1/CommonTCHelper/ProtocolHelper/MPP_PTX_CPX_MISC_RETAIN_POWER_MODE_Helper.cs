@@ -111,7 +111,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
                 // Takes the first XCE_STABLE after the start of the 360kHz power-transfer phase.
                 // This assumes that phase has at least one message, because First() throws when
                 // the list is empty.
-                XCEStable = QiPktData.FWassersionMsgs.FirstOrDefault(x => x.dStartTime > PTphase360.qIMsgs.First().dStartTime && x.msgType == MsgType.XCE_STABLE);
+                XCEStable = QiPktData.FWassersionMsgs.FirstOrDefault(x => x.dStartTime > PTphase360.qIMsgs.First().dStartTime && x.msgType == MsgType.MPP_XCE_Stabilized);
             }
             return XCEStable;
         }
@@ -237,14 +237,14 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
             {
                 // In XID mode a first element of 0xFE is rejected. A missing XID is reported as a
                 // test error.
-                if (IDPhase.qIMsgs?.Find(x => x.msgType == MsgType.EXTENDED_IDENTIFICATION) == null)
+                if (IDPhase.qIMsgs?.Find(x => x.msgType == MsgType.Extended_Identification) == null)
                 {
                     itest2.UpdateTestResult(TestResult.Error);
                     itest2.UpdateTestDesc("TPR did not sent XID packet");
                 }
                 else
                 {
-                    var iMsgElements = IDPhase.qIMsgs?.Find(x => x.msgType == MsgType.EXTENDED_IDENTIFICATION)?.iMsgElements[0];
+                    var iMsgElements = IDPhase.qIMsgs?.Find(x => x.msgType == MsgType.Extended_Identification)?.iMsgElements[0];
                     if (iMsgElements?.DecodedVal == 0xFE)
                     {
                         itest2.UpdateTestResult(TestResult.Error);

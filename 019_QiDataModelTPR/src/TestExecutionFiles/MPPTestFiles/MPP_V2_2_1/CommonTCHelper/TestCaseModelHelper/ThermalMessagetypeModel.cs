@@ -16,8 +16,8 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP_V2_2_1.CommonTCHelp
         public ThermalMessagesData()
         {
             ThermalMessages = new List<QIMsg>();
-            ThermalMessageType = ThermalMessageType.None; 
-            StatusCode = StatusCode.None;
+            ThermalMessageType = ThermalMessageType.NONE; 
+            StatusCode = StatusCode.NONE;
         }
     }
 

@@ -26,8 +26,8 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_1.MPP_MCPE.Ping_and_Co
 
             qIvalidationhelpers = new List<QIvalidationhelper>();
 
-            List<PacketDataModel> configPhase_ExpectedPackets = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.Id);
-            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq_360kHz, Phase_Type.NegotiationPhase, configPhase_ExpectedPackets);
+            List<PacketDataModel> configPhase_ExpectedPackets = ModuleHelperTPT.phaseValidationHelper.AddExpPktLstForIdConfigPhase(MsgType.Identification);
+            ObjComm.obj_MPPhelper.UpdatePhaseSeqParams(OperatingFrequency.Freq_360kHz, Phase_Type.Negotiation_phase, configPhase_ExpectedPackets);
 
             // The accepted major version is fixed at 2. The accepted minor range is 0 up to the
             // spec-dependent maximum returned by the helper.
@@ -60,7 +60,7 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_1.MPP_MCPE.Ping_and_Co
             {
                 ObjComm.startTestCase_MPP(1, MPP_Helper.subTestId, MPP_TestCase_Phase_TPT.Ping_and_config_Phase);
                 ObjComm.waitforvalidMsgs(10, inMiliSec, ObjComm.iFWmsupdateCount, new StatusMessage(new List<StatusMessageElement>(), 0));
-                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.None, testCase.TestResultObject.TestCoilType));
+                qIvalidationhelpers.Add(new QIvalidationhelper(ObjComm.Getupdatedmsgs(), ComplianceSubtestEnum.NONE, testCase.TestResultObject.TestCoilType));
             }
             ObjComm.Stop_Service(testCase.TestId, null);
             return status;
@@ -143,10 +143,10 @@ namespace WelvoTra.TestExecutionFiles.MPPTestFiles.MPP_V2_1.MPP_MCPE.Ping_and_Co
         {
             // Looks for an explicit ID packet within the index range. A null result is reported as
             // Failed, not Inconclusive.
-            var _360IdPktList = ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.Id, _360StInd, spInd, true, MsgCategory.ExplicitPkts);
+            var _360IdPktList = ObjComm.obj_MPPhelper.GetExpectedQIMessage(allmgs, MsgType.Identification, _360StInd, spInd, true, MsgCategory.ExplicitPkts);
             if (_360IdPktList != null)
             {
-                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testRes, _360IdPktList, $"ID Packet found at {StaticHelpers.FormatTime(_360IdPktList.dStartTime, Units.Sec)}");
+                ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(testRes, _360IdPktList, $"ID Packet found at {StaticHelpers.FormatTime(_360IdPktList.dStartTime, Units.SECONDS)}");
                 ValIdVersionFld(testRes, _360IdPktList);
                 // Runs after the version check on the same result object. Its UpdateTestResult and
                 // description calls follow the version outcome.
