@@ -246,8 +246,11 @@ namespace Tests.WebApp
                 Assert.NotNull(run);
                 string json = Send(client, HttpMethod.Post, api + "ReportViewer/PostJsonFilePath", new JArray(run["parentNodeReportsPath"][0]).ToString());
                 Assert.Equal("Report Pad", (string)JObject.Parse((string)JArray.Parse(json)[0])["TestExecutionDetails"]["ProjectId"]);
-                // The report's signature verifies, and the report inputs give the run's folder.
+                // The report's signature verifies, and the report inputs give the run's folder once the run
+                // has ended (its second pass makes its own folder).
                 Assert.Equal("true", Send(client, HttpMethod.Post, api + "ReportViewer/PostVerifyJsonSign", (string)JArray.Parse(json)[0]));
+                for (int i = 0; i < 100 && client.GetStringAsync(api + "TestConfiguration/GetTestExecutionState").Result != "READY"; i++)
+                    Thread.Sleep(200);
                 Assert.Matches(@"Report Pad_.*Run\d", (string)JObject.Parse(client.GetStringAsync(api + "ReportsGeneration").Result)["savePath"]);
             });
         }
