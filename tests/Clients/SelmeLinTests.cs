@@ -31,7 +31,7 @@ namespace Tests.Clients
         [Fact]
         public void ControllerStatusReadsTheStatesTheBackEndSends()
         {
-            foreach (var state in new[] { global::AppFrameWork.HostState.READY, global::AppFrameWork.HostState.BUSY, global::AppFrameWork.HostState.READY })
+            foreach (var state in new[] { global::AppFrameWork.HostState.READY, global::AppFrameWork.HostState.BUSY })
             {
                 var sent = new QiDataResultsModel.Models.StatusModel(state, global::AppFrameWork.EthernetConnectionState.CONNECTED);
                 using (new BackEndAnswers(2002, path => path == "/api/App/GetAppState" ? AsBackEnd(sent) : ""))
