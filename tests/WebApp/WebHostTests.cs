@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using AppFrameWork;
 using Microsoft.AspNetCore.Hosting;
 using Newtonsoft.Json;
