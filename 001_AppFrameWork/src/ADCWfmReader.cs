@@ -79,13 +79,11 @@ namespace AppFrameWork
         public bool ReadADCData_gpd()
         {
             bool bResult = false;
-            // The return value stays false even when decoding succeeds, so callers cannot use it
-            // to detect success.
+            // The return value is set to true only when the whole read and decode completes.
             try
             {
-                // The stream is opened only if it is null, and it is closed at the end of this
-                // method without being reset, so a second call reuses the closed stream and lands
-                // in the catch.
+                // The stream is opened only if it is null, and it is closed and reset at the end of
+                // this method, so a second call opens the file again.
                 if (!OpenFileForReading(m_Filename))
                 {
                     return false;
@@ -116,6 +114,9 @@ namespace AppFrameWork
                 byte[] dt = m_FileReader.ReadBytes((int)(m_FileReader.BaseStream.Length - dataBufferOffset));
                 DecodeBinaryData(dt);
                 m_RawFileStream.Close();
+                m_RawFileStream = null;
+                m_FileReader = null;
+                bResult = true;
             }
             catch (Exception except)
             {
@@ -179,19 +180,17 @@ namespace AppFrameWork
 
                         // Seeding min and max from the first triple lets the comparisons start
                         // from real data instead of stale values. Only the second sample seeds
-                        // them; the first sample is then caught by the Min/Max below only in the
-                        // current branch, where only curr is checked, so ADC1 values never feed
-                        // min or max.
+                        // them; the first sample is then caught by the Min/Max below.
                         if (i == 0)
                         {
                             MinValue = curr;
                             MaxValue = curr;
                         }
 
-                        // Only the second sample of each pair reaches min and max here, the same
-                        // as in the other branch.
-                        MinValue = Math.Min(MinValue, curr);
-                        MaxValue = Math.Max(MaxValue, curr);
+                        // Both samples of each pair reach min and max here, the same as in the
+                        // other branch.
+                        MinValue = Math.Min(MinValue, Math.Min(curr, ChunkData[ChunkData.Count - 2]));
+                        MaxValue = Math.Max(MaxValue, Math.Max(curr, ChunkData[ChunkData.Count - 2]));
                     }
                     else
                     {
@@ -206,8 +205,8 @@ namespace AppFrameWork
                             MaxValue = value;
                         }
 
-                        MinValue = Math.Min(MinValue, value);
-                        MaxValue = Math.Max(MaxValue, value);
+                        MinValue = Math.Min(MinValue, Math.Min(value, ChunkData[ChunkData.Count - 2]));
+                        MaxValue = Math.Max(MaxValue, Math.Max(value, ChunkData[ChunkData.Count - 2]));
                     }
                 }
 
