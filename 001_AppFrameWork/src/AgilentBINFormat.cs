@@ -51,7 +51,7 @@ namespace AppFrameWork
         //   - the file is ok
         public AgilentBINFormat(string fileName, bool isCalledFromBRIVATRAFmt=false)
         {
-            bool okB = true;
+            bool okB = false;
             UpdateHighLow = true;
             UpdateMinMax = true;
             CreateDisplayBuffer = true;
@@ -93,8 +93,8 @@ namespace AppFrameWork
                         {
                             if (m_AWaveformHeader.WaveformType == AgilentWavefromType.NORMAL)
                             {
-                                // okB starts as true and is never set to false, so the check after
-                                // the loop only fails if that changes.
+                                // okB starts as false and is set here, so the check after
+                                // the loop fails when no NORMAL waveform is found.
                                 okB = true;
                                 ReadDataHeader();
                                 SampleRate = m_AWaveformHeader.XIncrement;
@@ -109,10 +109,9 @@ namespace AppFrameWork
                             {
                                 if (ReadDataHeader())
                                 {
-                                    // The skip is relative to the current position, but it adds an
-                                    // absolute position to the buffer size, so it moves further
-                                    // than one buffer.
-                                    long skip = m_ADataHeader.EndOfDataHeaderPosition + m_ADataHeader.BufferSize;
+                                    // The skip is relative to the current position and moves past
+                                    // one buffer.
+                                    long skip = m_ADataHeader.BufferSize;
                                     m_FileReader.BaseStream.Seek(skip, SeekOrigin.Current);
                                 }
                             }
@@ -451,7 +450,7 @@ namespace AppFrameWork
             {
                 // Opens a new stream and reader on every call. An earlier pair that was not closed
                 // is simply replaced.
-                m_RawFileStream = new FileStream(m_FileName, FileMode.Open);
+                m_RawFileStream = new FileStream(m_FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 m_FileReader = new BinaryReader(m_RawFileStream);
             }
             catch (Exception ex)
@@ -500,6 +499,8 @@ namespace AppFrameWork
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG,
                     "ReadFileHeader "+ex.ToString());
+                okB = false;
+                CloseFile();
             }
             return okB;
         }
