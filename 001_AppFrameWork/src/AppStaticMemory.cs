@@ -221,7 +221,7 @@ namespace AppFrameWork
 			return item;
 		}
 		function removeArray(text) {
-			searchArray = searchArray.filter(data => data != text)
+			searchArray = searchArray.filter(data => data != text.toLowerCase())
 			searchDom(searchArray)
 		}
 </script>";
