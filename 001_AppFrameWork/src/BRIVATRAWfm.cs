@@ -204,11 +204,14 @@ namespace AppFrameWork
 
             }
             catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERROR, "BRIVATRAWfm->BRIVATRAWfm()" + ex); }
-            CloseReadFile();
+            if (openForWriting)
+                CloseWriteFile();
+            else
+                CloseReadFile();
         }
         /// <summary>
-        /// Unlike the other constructor, exceptions are not caught here and reach the caller. No
-        /// file handle is opened before ReadFileHeader.
+        /// Unlike the other constructor, exceptions are not caught here and reach the caller. The
+        /// file is opened only while the header is read.
         /// </summary>
         public BRIVATRAWfm(string fileName, bool openForWriting, BRIVATRAWfmType wfmType)
         {
@@ -242,7 +245,10 @@ namespace AppFrameWork
             }
             else
             {
-                if (!ReadFileHeader())
+                OpenFileForReading();
+                bool headerRead = ReadFileHeader();
+                CloseReadFile();
+                if (!headerRead)
                 {
                     if (!CalledFromBRIVATRAFormat)
                     {
@@ -329,6 +335,7 @@ namespace AppFrameWork
                 switch (wfmType)
                 {
                     case BRIVATRAWfmType.ScopeWaveForm:
+                    case BRIVATRAWfmType.AdcWaveForm:
                         retVal = Read12BitADCDataFile(readStartIndex, readLength);
                         break;
                     case BRIVATRAWfmType.SpectrumWaveForm:
@@ -403,7 +410,7 @@ namespace AppFrameWork
                                 // A timestamp that repeats as a group start makes Add throw, which
                                 // ends the scan through the catch.
                                 m_QDLookup.Add(currGroupStartTime, new QDDetails(currGroupStartTime, prevVal, currGrpVal, currGrpFirstPointVal, currGroupStartOffset, currGroupSize));
-                                currGroupSize = 0;
+                                currGroupSize = 1;
                             }
                             else
                             {
@@ -557,17 +564,18 @@ namespace AppFrameWork
                 DataChunkBuffer = new double[ChunkLength];
                 long readStartPosition = 0;
                 int length = 0;
-                // Both the start and the clamp below use the stored RecordLength, not the
-                // normalized length.
-                if (readStartIndex >= m_WfmHeader.RecordLength)
+                // Both the start and the clamp below use the normalized length when
+                // interpolating, and the stored RecordLength otherwise.
+                long recordLimit = m_InterpolateData ? (long)m_WfmHeader.RecordLengthNormalized : (long)m_WfmHeader.RecordLength;
+                if (readStartIndex >= recordLimit)
                 {
                     return false;
                 }
                 // Trims the read at the end of the record: record 1000, start 900, length 500
                 // reads 100.
-                if (m_WfmHeader.RecordLength < (readStartIndex + readLength))
+                if (recordLimit < (readStartIndex + readLength))
                 {
-                    readLength = m_WfmHeader.RecordLength - readStartIndex;
+                    readLength = recordLimit - readStartIndex;
                 }
                 if (readLength < 0)
                     return false;
@@ -591,8 +599,8 @@ namespace AppFrameWork
                 m_FileReader.BaseStream.Seek(readStartPosition, SeekOrigin.Begin);
 
                 List<ushort> dataBuffer = new List<ushort>();
-                // The loop stops at length - 1, so one word fewer than length is read.
-                for (int index = 0; index < length - 1; index++)
+                // The loop reads exactly length words.
+                for (int index = 0; index < length; index++)
                 {
                     dataBuffer.Add(m_FileReader.ReadUInt16());
                 }
@@ -625,6 +633,7 @@ namespace AppFrameWork
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERROR, "BRIVATRAWfm->Read12BitADCDataFile()" + ex);
+                return false;
             }
 
             return true;
@@ -1294,13 +1303,13 @@ namespace AppFrameWork
         {
             try
             {
-                // Shortens the record by the display length minus the remainder. An exact multiple
+                // Shortens the record by the remainder. An exact multiple
                 // is left unchanged; for example 10500 with a display length of 1000 becomes
                 // 10000.
                 long rem = m_WfmHeader.RecordLength % DisplayBuffer.Length;
                 if (rem == 0)
                     return;
-                m_WfmHeader.RecordLength -= (DisplayBuffer.Length - rem);
+                m_WfmHeader.RecordLength -= rem;
                 
             }
             catch (Exception ex) { FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.ERROR, "BRIVATRAWfm->RoundOffRecordLength()" + ex); }
@@ -1748,10 +1757,9 @@ namespace AppFrameWork
                     // raw index 10 uses stored samples at 8 and 12.
                     long tSampleIndex = getUnsafeSampleIndex(timestamp);
                     long tIndex = tSampleIndex - (tSampleIndex % m_WfmHeader.subSampleRatio);
-                    // GetSamples divides the count by the ratio again, so with ratio 2 or more it
-                    // reads fewer than two words, and interpDataPts holds zeros where nothing was
-                    // decoded.
-                    double[] interpDataPts = GetSamples(tIndex, 2);
+                    // GetSamples divides the count by the ratio when interpolating, so the count
+                    // is scaled up there to read two stored words.
+                    double[] interpDataPts = GetSamples(tIndex, m_InterpolateData ? 2 * m_WfmHeader.subSampleRatio : 2);
                     retVal = getInterpolatedValue(timestamp, getSampleTimestamp(tIndex), getSampleTimestamp(tIndex + m_WfmHeader.subSampleRatio), interpDataPts[0], interpDataPts[1]);
                 }
             }
@@ -1840,9 +1848,9 @@ namespace AppFrameWork
                         double retVal = getInterpolatedValue(index, prevIndex, nextIndex, DataChunkBuffer[prevChunkIndex], DataChunkBuffer[nextChunkIndex]);
                         return retVal;
                     }
-                    // Aligned indices divide by the ratio, while the unaligned branch above does
-                    // not. The two paths read DataChunkBuffer with different index scales.
-                    return DataChunkBuffer[(index - ChunkStartIndex) / m_WfmHeader.subSampleRatio];
+                    // Aligned indices read DataChunkBuffer with the same index scale as the
+                    // unaligned branch above.
+                    return DataChunkBuffer[index - ChunkStartIndex];
                 }
                 else
                 {
@@ -1868,10 +1876,9 @@ namespace AppFrameWork
             {
                 minValue = double.MaxValue;
                 maxValue = double.MinValue;
-                // Uses the chunk-relative getSampleIndex, unlike the other range queries, so the
-                // range is taken modulo ChunkLength.
-                long readStartPoint = getSampleIndex(startTime);
-                long readStopPoint = getSampleIndex(stopTime);
+                // Uses absolute sample indices, like the other range queries.
+                long readStartPoint = getUnsafeSampleIndex(startTime);
+                long readStopPoint = getUnsafeSampleIndex(stopTime);
                 for (long index = readStartPoint; index < readStopPoint; index ++)
                 {
                     double value = GetSafeData(index);
