@@ -98,6 +98,7 @@ namespace AppFrameWork
                 if (!OpenFileForReading()) return false;
 
                 // Data start index must be less than the record length
+                RecordLength = m_BRIVATRAWaveformHeader.RecordLength;
                 if (readStartIndex >= RecordLength)
                 {
                     CloseFile();
@@ -129,8 +130,7 @@ namespace AppFrameWork
                 }
 
                 // If the requested end runs past the record, the chunk is clipped to RecordLength.
-                // Otherwise the end is reset to a full buffer past the start, whatever readLength
-                // or the branch above chose.
+                // Otherwise the end is set readLength past the start, capped at a full buffer.
                 if (RecordLength < ChunkEndIndex)
                 {
                     ChunkEndIndex = RecordLength;
@@ -138,7 +138,7 @@ namespace AppFrameWork
                 }
                 else
                 {
-                    ChunkEndIndex = ChunkStartIndex + dataBuffer.Length;
+                    ChunkEndIndex = ChunkStartIndex + Math.Min(readLength, (Int64)dataBuffer.Length);
                 }
                 ChunkLength = ChunkEndIndex - ChunkStartIndex;
 
@@ -342,7 +342,7 @@ namespace AppFrameWork
             {
                 // Opens with FileMode.Open, which throws if the file is missing; exceptions go to
                 // the caller.
-                m_RawFileStream = new FileStream(m_FileName, FileMode.Open);
+                m_RawFileStream = new FileStream(m_FileName, FileMode.Open, FileAccess.Read);
                 m_FileReader = new BinaryReader(m_RawFileStream);
             }
             catch (Exception ex)
