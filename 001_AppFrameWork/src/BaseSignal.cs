@@ -130,9 +130,8 @@ namespace AppFrameWork
                 }
                 HistogramInfo histData = new HistogramInfo();
 
-                // n limits the search to bins 0..99. That matches the 100-bin MPP_TPT mode; with
-                // 256 bins, the higher bins are not searched.
-                findLocalMaximaMinima(100, m_AvgHistogramData, histData);
+                // n covers every bin, in the 100-bin MPP_TPT mode and in the 256-bin mode.
+                findLocalMaximaMinima(NUMBER_OF_HISTOGRAM_BINS, m_AvgHistogramData, histData);
 
                 int Ind11 = 0;
                 int Ind12 = 0;
@@ -559,14 +558,14 @@ namespace AppFrameWork
                         }
                     }
 
-                    if (index == ChunkLength)
+                    if (index == ChunkLength - 1)
                     {
                         // Abort if read next chunk fails.
                         if (!ReadNextChunk())
                         {
                             break;
                         }
-                        index = -1;
+                        index = 0;
                     }
                 }
             }
@@ -1309,6 +1308,7 @@ namespace AppFrameWork
                         }
                         endInd = 0;
                         endInd = endIndex - ChunkStartIndex;
+                        index = 0;
                     }
                     if (edgeType == EdgeType.RISING && chunk[index] >= eVal)
                     {
@@ -1521,6 +1521,7 @@ namespace AppFrameWork
                 {
                     return EdgeType.NO_EDGE;
                 }
+                tmp = (Int64)signalIndex - m_ChunkStartIndex + 1;
             }
             // Samples left in the record, counted from the chunk start. This keeps the loop bound
             // in chunk-relative indexes.
@@ -1570,6 +1571,16 @@ namespace AppFrameWork
                 }
                 for (; index < lengthInChunk; index++)
                 {
+                    if (!(index < m_ChunkLength))
+                    {
+                        // Abort if read next chunk fails.
+                        if (!ReadNextChunk())
+                        {
+                            return EdgeType.NO_EDGE;
+                        }
+                        lengthInChunk = m_RecordLength - m_ChunkStartIndex;
+                        index = 0;
+                    }
                     if (lookingForEdge == EdgeType.RISING && m_DataChunkBuffer[index] >= m_Edge.Reference)
                     {
                         if (m_Edge.Type == EdgeType.BOTH || m_Edge.Type == EdgeType.RISING)
