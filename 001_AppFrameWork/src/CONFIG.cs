@@ -21,6 +21,7 @@ namespace AppFrameWork
     /// file.
     /// </summary>
     [DataContract]
+    [JsonObject(MemberSerialization.OptOut)]
     public class CONFIG
     {
         #region HeaderPublicProperties
