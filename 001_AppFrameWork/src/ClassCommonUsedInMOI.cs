@@ -60,7 +60,7 @@ namespace AppFrameWork
             bool retVal = true;
             try
             {
-                m_RawFileStream = new FileStream(m_FileName, FileMode.Open);
+                m_RawFileStream = new FileStream(m_FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 m_FileReader = new BinaryReader(m_RawFileStream);
             }
             catch (Exception)
@@ -280,7 +280,9 @@ namespace AppFrameWork
                 {
                     for (long index = 0; index < dataLength; index++)
                     {
-                        tmpVal = (tmpByteArr[tmpIndx] + (tmpByteArr[tmpIndx + 1] << 8));
+                        tmpVal = m_LittleEndian
+                            ? (tmpByteArr[tmpIndx] + (tmpByteArr[tmpIndx + 1] << 8))
+                            : ((tmpByteArr[tmpIndx] << 8) + tmpByteArr[tmpIndx + 1]);
                         if (tmpVal >= Math.Pow(2, 15)) tmpVal -= Math.Pow(2, 16);
                         yValueArr[index] = tmpVal * yMult + yOffset;
                         tmpIndx += 2;
@@ -290,10 +292,15 @@ namespace AppFrameWork
                 {
                     for (int index = 0; index < dataLength; index++)
                     {
-                        tmpVal = tmpByteArr[tmpIndx]
+                        tmpVal = m_LittleEndian
+                            ? tmpByteArr[tmpIndx]
                             + (tmpByteArr[tmpIndx + 1] << 8)
                             + (tmpByteArr[tmpIndx + 2] << 16)
-                            + (tmpByteArr[tmpIndx + 3] << 24);
+                            + (tmpByteArr[tmpIndx + 3] << 24)
+                            : (tmpByteArr[tmpIndx] << 24)
+                            + (tmpByteArr[tmpIndx + 1] << 16)
+                            + (tmpByteArr[tmpIndx + 2] << 8)
+                            + tmpByteArr[tmpIndx + 3];
                         if (tmpVal >= Math.Pow(2, 31)) tmpVal -= Math.Pow(2, 32);
                         yValueArr[index] = tmpVal * yMult + yOffset;
                         tmpIndx += 4;
