@@ -78,9 +78,9 @@ namespace AppFrameWork
             var original  = JsonConvert.DeserializeObject<ESDF>(RestoreFromBackup(this.ConfigurationData.ProcessedData));
             var current = JsonConvert.DeserializeObject<ESDF>(this.ConfigurationData.ProcessedData);
            
-            // The field is written into current, but the returned image is built from original.
+            // The field is written into current, and the returned image is built from current.
             SetValue(Tag, original, current);
-            return SetReferenceSelection(original, Tag);
+            return SetReferenceSelection(current, Tag);
             
         }
         /// <summary>
@@ -250,7 +250,13 @@ namespace AppFrameWork
             String lastfinalString = "";
             List<Reference> Ref_Config = new List<Reference>();
             // The parsed list is not used; the output is rebuilt from the data field.
-            Ref_Config = JsonConvert.DeserializeObject<List<Reference>>(Encoding.UTF8.GetString(Reference));
+            try
+            {
+                Ref_Config = JsonConvert.DeserializeObject<List<Reference>>(Encoding.UTF8.GetString(Reference));
+            }
+            catch (JsonException)
+            {
+            }
 
 
             foreach (FieldInfo fieldInfo in typeof(DescConstants).GetFields())
@@ -341,7 +347,7 @@ namespace AppFrameWork
                 int itractor = BitConverter.ToInt32(header, 0);
                 // Shifting right by 8 drops the last header byte, keeping the top 24 bits;
                 // example: bytes 12 34 56 78 give 0x123456.
-                itractor = itractor >> 8;
+                itractor = (int)((uint)itractor >> 8);
                 crc = (uint)itractor;
                 //Setting the crc in the configuration data
                 this.ConfigurationData.CRC = crc;
@@ -399,12 +405,10 @@ namespace AppFrameWork
                         {
                             if (k == 0)
                             {
-                                // This matches when the last byte is 0x0C, by comparing its low
-                                // digit with itself and checking the high digit is 0.
+                                // This matches when the last byte is 0x0C.
                                 if (
                                     hexStringProcessed.Substring(hexStringProcessed.Length - 3, 3)
-                                        .Equals("-" + "0" + hexStringProcessed.Substring(hexStringProcessed.Length - 1, 1) +
-                                                "-" + "C"))
+                                        .Equals("-" + "0" + "C"))
                                 {
                                     if (packetData[1] == 1 || packetData[1] == 2 || packetData[1] == 3)
                                     {
@@ -506,8 +510,7 @@ namespace AppFrameWork
                                 {
                                     if (
                                         hexStringProcessed.Substring(hexStringProcessed.Length - 3, 3)
-                                            .Equals("-" + "0" + hexStringProcessed.Substring(hexStringProcessed.Length - 1, 1) +
-                                                    "-" + "C"))
+                                            .Equals("-" + "0" + "C"))
                                     {
                                         packetData = UpdateDataInBuffer(Packets, packetData);
                                     }
