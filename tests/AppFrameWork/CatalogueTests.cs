@@ -32,6 +32,13 @@ namespace Tests.AppFrameWork
         }
 
         [Fact]
+        public void AShortNameOrDescriptionNotInTheTestDatabaseGivesNone()
+        {
+            Assert.Equal(ComplianceTestEnum.NONE, EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>("9.9.9 NO_SUCH_TEST", TestCaseAttributes.TC_SHORT_NAME));
+            Assert.Equal(ComplianceTestEnum.NONE, EnumHelper.GetEnumBasedOnAttribute<ComplianceTestEnum>("No such test", TestCaseAttributes.TEST_DESCRIPTION));
+        }
+
+        [Fact]
         public void EveryCatalogueRowNamesATestEnumMember()
         {
             var rows = AppController.DatabaseQueriedData.GetTestCaseCompleteDetailsDB().Values;

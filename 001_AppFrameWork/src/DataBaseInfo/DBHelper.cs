@@ -98,7 +98,7 @@ namespace AppFrameWork.DataBaseInfo
                     }
                     // No match gives the default ComplianceTestEnum, unlike the string.Empty
                     // returned for unhandled types.
-                    return default;
+                    return default(ComplianceTestEnum);
 
                 }
                 else if (EnumTargetType == typeof(CTS_ChapterGroup))
