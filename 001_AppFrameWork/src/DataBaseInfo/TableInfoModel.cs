@@ -238,7 +238,7 @@ namespace AppFrameWork.DataBaseInfo
         /// <summary>
         /// Returns a new dictionary whose entries are added in dotted test ID order, with ties
         /// broken by the ID string. Null or empty input gives an empty dictionary. Any exception is
-        /// logged and also gives an empty dictionary, never a partial one.
+        /// logged and gives back the input dictionary unsorted, never a partial one.
         /// </summary>
         private static Dictionary<int, QiTestCaseModel> SortTestListWRTTestID(Dictionary<int, QiTestCaseModel> allTestCaseDict)
         {
@@ -263,6 +263,7 @@ namespace AppFrameWork.DataBaseInfo
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, StaticHelpers.GetCurrentClassMethodName(ex));
+                idNumDict = allTestCaseDict;
             }
             return idNumDict;
         }
