@@ -674,13 +674,13 @@ namespace AppFrameWork
         /// Max Base Step Count
         /// </summary>
         [Description("500")]
-        BASE_TABLET,
+        BASE_TABLET = 500,
 
         /// <summary>
         /// Max Base Step Count
         /// </summary>
         [Description("3000")]
-        BASE_WEARABLE
+        BASE_WEARABLE = 3000
     }
     /// <summary>
     /// Description text is the display label.
