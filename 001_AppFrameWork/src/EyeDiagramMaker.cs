@@ -595,6 +595,7 @@ namespace AppFrameWork
                 if (m_YAxisIncrementValue <= 0 || m_XAxisIncrementValue <= 0)
                 {
                     FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, string.Format("ERROR: XIncrementValue : {0}, YIncrementValue: {1}", m_XAxisIncrementValue, m_YAxisIncrementValue));
+                    return null;
                 }
 
                 m_PlotPointsUsedForUIExtenstion =
@@ -616,6 +617,7 @@ namespace AppFrameWork
                 if (m_MaskVertexdata.ListOfMaskVertex.Count > 0)
                 {
                     MaskVertexList.Clear();
+                    SetMaskData(m_BitMapWidth, m_BitMapHeight);
                     //Draw polygon.
                     graphic = Graphics.FromImage(bmp);
                     for (int i = 0; i < MaskVertexList.Count; i++)
