@@ -40,10 +40,15 @@ namespace AppFrameWork
                 }
                 else
                 {
-                    result = null;
-                    // A missing field fails the lookup here and the property fallback is never
-                    // tried.
-                    return false;
+                    // A missing field falls back to a public static property of the same name.
+                    var propInfo = _type.GetProperty(binder.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy);
+                    if (propInfo == null)
+                    {
+                        result = null;
+                        return false;
+                    }
+                    result = propInfo.GetValue(null, null);
+                    return true;
                 }
 
                 // A field holding null is reported as not found.
@@ -153,9 +158,10 @@ namespace AppFrameWork
                     return false;
                 }
 
-                // The whole argument array is wrapped as one parameter, so only a method taking a
-                // single object array fits here.
-                var parameters = new object[] { args };
+                // A method taking a single object gets the arguments as they are; otherwise the
+                // whole argument array is wrapped as one parameter, so a single object array fits.
+                var methodParams = memberInfo.GetParameters();
+                var parameters = methodParams.Length == 1 && methodParams[0].ParameterType == typeof(object) ? args : new object[] { args };
                 result = memberInfo.Invoke(null, parameters);
 
                 // Copies back from parameters, which has one element, so with more than one
@@ -179,8 +185,8 @@ namespace AppFrameWork
                             for (int iCount = 0; iCount < args.Length; iCount++)
                             {
                                 // Compares type names with '&' removed so a ref or out parameter
-                                // matches its plain type; a null argument throws here.
-                                if (paramsInfo[iCount].ParameterType.ToString().Replace("&", "") == args[iCount].GetType().ToString().Replace("&", ""))
+                                // matches its plain type; a null argument matches a non-value type.
+                                if (args[iCount] == null ? !paramsInfo[iCount].ParameterType.IsValueType : paramsInfo[iCount].ParameterType.ToString().Replace("&", "") == args[iCount].GetType().ToString().Replace("&", ""))
                                 {
                                     miMatchCount++;
                                 }
