@@ -623,12 +623,12 @@ namespace AppFrameWork
                 {
                     int sampleValue = 0;
                     int channelNumber = 0;
-                    // A length beyond the buffer is reported, then clamped to the buffer size.
+                    // A length beyond the buffer is reported, then clamped to the payload after the header.
                     if (dataBufferLength > chDataArr.Count - LSADC_BUF_LEN_HDR)
                     {
                         m_InvalidBuffCount++;
                         DisplayMessage("Invalid buffer length reported in data streamer : " + dataBufferLength.ToString() + " bytes,", m_InvalidBuffCount, "");
-                        dataBufferLength = chDataArr.Count;
+                        dataBufferLength = chDataArr.Count - LSADC_BUF_LEN_HDR;
                     }
                     // Stitch the subchannel back together
                     int offset = LSADC_BUF_LEN_HDR + dataBufferLength;
@@ -743,7 +743,7 @@ namespace AppFrameWork
                                 if (offset0 > rawData.Length - 1)
                                     offset0 = rawData.Length - 1;
                                 Byte[] bytesOFEntireData0 = rawData;
-                                var sMessage = BitConverter.ToString(rawData, i, offset0);
+                                var sMessage = BitConverter.ToString(rawData, i, offset0 - i);
                                 sMessage = sMessage.Replace("-", " 0x");
                                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, "Invalid DMA channel detected on Coil Voltage ADC: " + sMessage);
                             }
@@ -777,7 +777,7 @@ namespace AppFrameWork
                     {
                         m_InvalidBuffCount++;
                         DisplayMessage("Invalid buffer length reported in data streamer : " + dataBufferLength.ToString() + " bytes,", m_InvalidBuffCount, "");
-                        dataBufferLength = chDataArr.Count;
+                        dataBufferLength = chDataArr.Count - LSADC_BUF_LEN_HDR;
                     }
                     // 12 Bytes = header, EvenCh, OddCh, DMASts (4bytes)
                     int offset = LSADC_BUF_LEN_HDR + dataBufferLength;
@@ -883,7 +883,7 @@ namespace AppFrameWork
                                 if (offset0 > rawData.Length - 1)
                                     offset0 = rawData.Length - 1;
                                 Byte[] bytesOFEntireData0 = rawData;
-                                var sMessage = BitConverter.ToString(rawData, i, offset0);
+                                var sMessage = BitConverter.ToString(rawData, i, offset0 - i);
                                 sMessage = sMessage.Replace("-", " 0x");
                                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, "Invalid DMA channel " + channelNumber.ToString() + "detected on Rectified Voltage ADC: " + sMessage);
                             }
@@ -2565,7 +2565,7 @@ namespace AppFrameWork
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.STATUS, string.Format("DMA index set to zero in dma read number {0}", m_DMAReadCount));
             }
 
-            if (dataBufferLength > readBytes.Length)
+            if (dataBufferLength > 0 && dataBufferLength < readBytes.Length)
             {
                 int channelNumber = readBytes[dataBufferLength] >> 4;
                 int sampleValue = (readBytes[dataBufferLength] & 0x0f) << 8 | readBytes[dataBufferLength - 1];
@@ -3069,8 +3069,9 @@ namespace AppFrameWork
                             List<ushort> channelDataSampleVals = DataChunkStart.ChannelInfo[channelNumber].Data;
                             int startSampleInd = GetSampleIndex(startClkTick, ticksperSample, DataChunkStart, channelNumber);
                             int EndSampleInd = channelDataSampleVals.Count;
-                            // EndChunkInd of 0 or -1 means the end tick was not located, so only
-                            // the start chunk is read to its end.
+                            // An EndChunkInd equal to startChunkInd stops at the end sample in that
+                            // chunk; -1 means the end tick was not located, so only the start chunk
+                            // is read to its end.
                             if (EndChunkInd > 0 && (startChunkInd != EndChunkInd))
                             {
                                 RTDataChunk DataChunk_End = dataChunks[EndChunkInd];
@@ -3084,7 +3085,12 @@ namespace AppFrameWork
                                     isDateValid = false;
                                 }
                             }
-                            else { EndChunkInd = startChunkInd; }
+                            else
+                            {
+                                if (startChunkInd == EndChunkInd)
+                                    EndSampleInd = GetSampleIndex(endTicks, ticksperSample, DataChunkStart, channelNumber);
+                                EndChunkInd = startChunkInd;
+                            }
                             for (int iChunkInd = startChunkInd; iChunkInd <= EndChunkInd; iChunkInd++)
                             {
                                 RTDataChunk dataChunk = dataChunks[iChunkInd];
@@ -3097,7 +3103,7 @@ namespace AppFrameWork
                                     {
                                         iStartInd = startSampleInd;
                                     }
-                                    else if (iChunkInd == EndChunkInd) iEndInd = EndSampleInd;
+                                    if (iChunkInd == EndChunkInd) iEndInd = EndSampleInd;
                                     for (int i = iStartInd; i < iEndInd; i++)
                                     {
                                         ushort sample12BitADCVal = channelDataSampleVals[i];
@@ -3371,7 +3377,7 @@ namespace AppFrameWork
                 var dataChunks = GetDataChunkbyChannel(channelNumber);
                 if (!(dataChunks.Count > 0))
                     return triggerTime;
-                if (startClockTick <= 0 && startClockTick > dataChunks.Last().TimeStamp)
+                if (startClockTick <= 0 || startClockTick > dataChunks.Last().TimeStamp)
                 {
                     startClockTick = dataChunks.Last().TimeStamp;
                 }
@@ -3786,6 +3792,8 @@ namespace AppFrameWork
             List<RTDataChunk> dataChunk = GetDataChunkbyChannel(channelNumber);
             int iLowerInd = 0;
             int iUpperInd = dataChunk.Count;
+            if (m_LastAccessedChunk >= dataChunk.Count)
+                m_LastAccessedChunk = 0;
             if (chunkTickIndex < dataChunk[m_LastAccessedChunk].TimeStamp)
             {
                 iUpperInd = m_LastAccessedChunk;
@@ -4259,14 +4267,14 @@ namespace AppFrameWork
             else return -1;
         }
         /// <summary>
-        /// Temperature uses the coil rate here, while its chunks are built at rectified rates. An
+        /// Temperature uses the rectified rate here, matching the rate its chunks are built at. An
         /// unknown channel returns -1.
         /// </summary>
         private long GetTicksperSample(int iChannel)
         {
             if (iChannel == (int)MeasurementChannels.Coil_Current || iChannel == (int)MeasurementChannels.Coil_Voltage) return (long)(Tickspersample_Coil * (Subsample_Coil + 1));
             else if ((iChannel == (int)MeasurementChannels.Rectified_Voltage) || (iChannel == (int)MeasurementChannels.Rectified_Current)) return (long)(Tickspersample_Rect * (Subsample_Rect + 1));
-            else if ((iChannel == (int)MeasurementChannels.Temperature_Pin40) || (iChannel == (int)MeasurementChannels.Temperature_Pin42)) return (long)(Tickspersample_Coil * (Subsample_Coil + 1));
+            else if ((iChannel == (int)MeasurementChannels.Temperature_Pin40) || (iChannel == (int)MeasurementChannels.Temperature_Pin42)) return (long)(Tickspersample_Rect * (Subsample_Rect + 1));
             else return -1;
         }
         /// <summary>
