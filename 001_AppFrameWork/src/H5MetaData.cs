@@ -41,18 +41,18 @@ namespace AppFrameWork
             // If attribute is of type double
             if (cls == H5T.H5TClass.FLOAT)
             {
-                double[] data = new double[Math.Max(1L, (storage + 7) / 8)];
+                double[] data = new double[Math.Max(1L, storage)];
                 H5Array<double> da = new H5Array<double>(data);
-                H5A.read(attributeId, attrtype, da);
+                H5A.read(attributeId, new H5DataTypeId(H5T.H5Type.NATIVE_DOUBLE), da);
                 DataValue = data[0].ToString();
 
             }
             // if attribute is of type integer
             else if (cls == H5T.H5TClass.INTEGER)
             {
-                int[] data = new int[Math.Max(10L, (storage + 3) / 4)];
+                int[] data = new int[Math.Max(10L, storage)];
                 H5Array<int> da = new H5Array<int>(data);
-                H5A.read(attributeId, attrtype, da);
+                H5A.read(attributeId, new H5DataTypeId(H5T.H5Type.NATIVE_INT), da);
                 DataValue = data[0].ToString();
 
             }

@@ -38,7 +38,12 @@ namespace HDF5DotNet
     public class H5GroupId : H5LocId { }
     public class H5DataSetId : H5ObjectWithAttributes { }
     public class H5AttributeId { }
-    public class H5DataTypeId { }
+    public class H5DataTypeId
+    {
+        public H5DataTypeId() { }
+        public H5DataTypeId(H5T.H5Type type) { Type = type; }
+        internal H5T.H5Type Type;
+    }
     public class H5DataSpaceId { }
 
     public class H5PropertyListId
@@ -118,7 +123,7 @@ namespace HDF5DotNet
     public static class H5T
     {
         public enum H5TClass { NO_CLASS = -1, INTEGER = 0, FLOAT = 1, TIME = 2, STRING = 3, BITFIELD = 4, OPAQUE = 5, COMPOUND = 6, REFERENCE = 7, ENUM = 8, VLEN = 9, ARRAY = 10 }
-        public enum H5Type { NATIVE_SHORT }
+        public enum H5Type { NATIVE_SHORT, NATIVE_INT, NATIVE_DOUBLE }
 
         public static H5TClass getClass(H5DataTypeId typeId) { throw H5Library.NotAvailable(); }
         public static int getSize(H5DataTypeId typeId) { throw H5Library.NotAvailable(); }
@@ -140,5 +145,7 @@ namespace HDF5DotNet
     public static class H5P
     {
         public enum Template { DEFAULT = 0 }
+
+        public static void close(H5PropertyListId plistId) { throw H5Library.NotAvailable(); }
     }
 }
