@@ -41,10 +41,15 @@ namespace AppFrameWork
             catch (Exception e)
             {
                 Console.Write(e);
+                throw;
             }
             finally
             {
                 H5T.close(memTypeID);
+                H5S.close(memorySpaceId);
+                H5S.close(dataSpaceID);
+                H5T.close(typeID);
+                H5P.close(createPropertyListID);
             }
 
             H5MetaData metadata = new H5MetaData(datasetID);
