@@ -159,10 +159,11 @@ namespace AppFrameWork
                     if (arr.All(x => x.Type == JTokenType.Integer))
                         return arr.Values<long>().ToArray();
 
-                    // Mixed integer and float arrays become decimal[], so integers are widened
-                    // too.
-                    if (arr.All(x => x.Type == JTokenType.Float || x.Type == JTokenType.Integer))
-                        return arr.Select(x => Convert.ToDecimal(x.ToString(), CultureInfo.InvariantCulture)).ToArray();
+                    // Mixed integer and float arrays become decimal[] when every value fits, so
+                    // integers are widened too.
+                    if (arr.All(x => (x.Type == JTokenType.Float || x.Type == JTokenType.Integer)
+                            && decimal.TryParse(x.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
+                        return arr.Select(x => decimal.Parse(x.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture)).ToArray();
 
                     // Mixed types or complex objects: keep the recursive mapping.
                     return arr.Select(ConvertJTokenToDynamic).ToArray();
