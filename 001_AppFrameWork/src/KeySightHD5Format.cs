@@ -37,6 +37,8 @@ namespace AppFrameWork
             {
                 m_AfileHeader = new H5FileHeader();
 
+                if (H5FileHeader.waveformGroupId != null)
+                    H5G.close(H5FileHeader.waveformGroupId);
                 H5FileHeader.waveformGroupId = H5G.open(m_FileReader, H5FileHeader.DefaultGroupName);
                 H5MetaData metaData = new H5MetaData(H5FileHeader.waveformGroupId);
                 Dictionary<string, string> metaList = metaData.getMetaData();
@@ -156,12 +158,13 @@ namespace AppFrameWork
                     ChunkEndIndex = RecordLength;
                 }
                 else 
-                    ChunkEndIndex = ChunkStartIndex + tmpDataArray.Length;
+                    ChunkEndIndex = ChunkStartIndex + Math.Min(readLength, tmpDataArray.Length);
                 
 
                 ChunkLength = ChunkEndIndex - ChunkStartIndex;
                 long nLenRead = ChunkLength - 1;
              
+                CloseFile();
                 ReadFileHeader();
                 ReadWaveformHeader();
                 H5GroupId SourceGroup = H5G.open(m_FileReader, H5FileHeader.DefaultGroupName + H5FileHeader.FirstChannelName);
@@ -184,6 +187,7 @@ namespace AppFrameWork
                 {
                     tmpDataArray[i] = (oneWaveform.WaveformArray[i] * m_AWaveformHeader.YIncrement) + m_AWaveformHeader.YOrigin;
                 }
+                H5D.close(DataSetId);
                 CloseFile();
                 H5G.close(SourceGroup);
                 
