@@ -88,7 +88,7 @@ namespace AppFrameWork
         {
             try
             {
-                m_RawFileStream = new FileStream(m_FileName, FileMode.Open);
+                m_RawFileStream = new FileStream(m_FileName, FileMode.Open, FileAccess.Read, FileShare.Read);
                 m_FileReader    = new BinaryReader(m_RawFileStream);
                 this.Name       = m_FileName;
             }
@@ -168,7 +168,7 @@ namespace AppFrameWork
 
                     //read comm_type
                     m_FileReader.BaseStream.Position = pos_comm_type;
-                    m_WaveformHeader.CommType = (int)m_FileReader.ReadInt32();
+                    m_WaveformHeader.CommType = (int)m_FileReader.ReadInt16();
 
                     //read wave_desc_length
                     m_FileReader.BaseStream.Position = pos_wave_desc_len;
@@ -208,14 +208,14 @@ namespace AppFrameWork
                     m_WaveformHeader.XIncrement = (float)m_FileReader.ReadSingle();
                     //Xorigin
                     m_FileReader.BaseStream.Position = pos_xorg;
-                    m_WaveformHeader.XOrigin = (float)m_FileReader.ReadSingle();
+                    m_WaveformHeader.XOrigin = (float)m_FileReader.ReadDouble();
                     //Y Units
                     m_FileReader.BaseStream.Position = pos_units;
-                    m_WaveformHeader.YUnits = m_FileReader.ReadString();
+                    m_WaveformHeader.YUnits = System.Text.Encoding.ASCII.GetString(m_FileReader.ReadBytes(pos_h_units - pos_units)).Split('\0')[0];
             
                     //X Units
                     m_FileReader.BaseStream.Position = pos_h_units;
-                    m_WaveformHeader.XUnits = m_FileReader.ReadString();
+                    m_WaveformHeader.XUnits = System.Text.Encoding.ASCII.GetString(m_FileReader.ReadBytes(pos_h_units - pos_units)).Split('\0')[0];
                     // SampleRate is given the per-sample time increment, not a rate.
                     SampleRate = m_WaveformHeader.XIncrement;
                     // Sample data starts after the descriptor, user text and trigger-time blocks,
