@@ -166,7 +166,7 @@ namespace AppFrameWork
         // 0x86 -- PROP
         [PacketShortForm("PROP/8")]
         [System.ComponentModel.Description("Proprietary(0x86)")]
-        [MessageLength(60.75)]
+        [MessageLength(60.25)]
         Proprietary_0x86 = 0x86,
         // 0xA4 -- PROP
         [PacketShortForm("PROP/12")]
@@ -999,7 +999,7 @@ namespace AppFrameWork
         //0x25
         [PacketShortForm("ADC")]
         [System.ComponentModel.Description("ADC")]
-        [MessageLength(21.75)]
+        [MessageLength(27.25)]
         Auxiliary_Data_Control = 0x25,
         // 0x26 -- ADT
         [PacketShortForm("ADT/2e")]
