@@ -309,7 +309,7 @@ namespace AppFrameWork
                         else
                             packetHeaderData.enablerect_receivedPow_asrtn = false;
                     }
-                    else
+                    else if (versionval < 1.5)
                         FWAppObj.FWHost.testCaseReqDma1decoding = false;
 
                     // From 1.8 on, byte 43 is taken as the value itself. Before that, 1 maps to 8
