@@ -76,11 +76,11 @@ namespace AppFrameWork.RealTimeDataModule
                 RTDataChunk CurrChunk = new RTDataChunk(0, 4000, 0); // initialize here
                 // Search metadata and select samples
                 int indx = 0;
-                while (indx < fskRawData.Count - 4)
+                while (indx <= fskRawData.Count - 4)
                 {
                     // Frame words are read little-endian from four consecutive bytes; the loop
-                    // bound keeps indx + 3 inside the list, so the final four-byte word of a
-                    // buffer is never tested for a marker.
+                    // bound keeps indx + 3 inside the list, and the final four-byte word of a
+                    // buffer is tested for a marker too.
                     uint DataWord0 = (uint)(fskRawData[indx] | (fskRawData[indx + 1] << 8)
                                 | (fskRawData[indx + 2] << 16) | (fskRawData[indx + 3] << 24));
                     // A word of 0xFFFFFFFF marks the start of a block. Bytes before the next
@@ -118,6 +118,9 @@ namespace AppFrameWork.RealTimeDataModule
                         continue;
                     }
                 }
+                // Untested trailing bytes are kept so that a marker split across two reads is found.
+                if (lastChunk.Count == 0 && indx < fskRawData.Count)
+                    lastChunk = fskRawData.GetRange(indx, fskRawData.Count - indx);
             }
             catch (Exception ex)
             {
