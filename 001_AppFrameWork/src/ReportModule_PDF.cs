@@ -178,7 +178,7 @@ namespace AppFrameWork
         /// <summary>
         /// Without a host, m_Host stays null, so the catch blocks that call
         /// m_Host.WriteToDebugLogger would themselves throw. GenerateReportAsBytes is the only
-        /// method that uses a null-conditional call here.
+        /// method that uses a null-conditional call here, together with Add_ParameterValuePair.
         /// </summary>
         public ReportModule_PDF()
         {
@@ -278,13 +278,13 @@ namespace AppFrameWork
                 // empty cell.
                 if (parameter == null)
                 {
-                    m_Host.WriteToDebugLogger(DebugModeType.STATUS, "Reportmodule_PDF : " + MethodBase.GetCurrentMethod().Name + "() - CRITICAL ERROR: parameter is null");
+                    m_Host?.WriteToDebugLogger(DebugModeType.STATUS, "Reportmodule_PDF : " + MethodBase.GetCurrentMethod().Name + "() - CRITICAL ERROR: parameter is null");
                     return false;
                 }
 
                 if (value == null)
                 {
-                    m_Host.WriteToDebugLogger(DebugModeType.STATUS, "Reportmodule_PDF : " + MethodBase.GetCurrentMethod().Name + "() - CRITICAL ERROR: value is null, setting to empty string");
+                    m_Host?.WriteToDebugLogger(DebugModeType.STATUS, "Reportmodule_PDF : " + MethodBase.GetCurrentMethod().Name + "() - CRITICAL ERROR: value is null, setting to empty string");
                     value = "";
                 }
 
@@ -319,7 +319,7 @@ namespace AppFrameWork
             catch (Exception ex)
             {
                 string currentMethodName = System.Reflection.MethodBase.GetCurrentMethod().Name;
-                m_Host.WriteToDebugLogger(DebugModeType.STATUS, "Reportmodule_PDF : " + MethodBase.GetCurrentMethod().Name + "() ", ex);
+                m_Host?.WriteToDebugLogger(DebugModeType.STATUS, "Reportmodule_PDF : " + MethodBase.GetCurrentMethod().Name + "() ", ex);
                 success = false;
             }
             return success;
@@ -828,9 +828,9 @@ namespace AppFrameWork
 
                 for (int i = 0; i < header.Count; i++)
                 {
-                    // This default is a width in points, but the line below divides it as a
-                    // percentage. Each entry in sizes is a percent of A4_WIDTH.
-                    double size = A4_WIDTH / header.Count;
+                    // This default is an equal share in percent, like the entries in sizes.
+                    // Each entry in sizes is a percent of A4_WIDTH.
+                    double size = 100.0 / header.Count;
                     if (i < sizes.Count)
                     {
                         size = sizes[i];
@@ -1050,7 +1050,7 @@ namespace AppFrameWork
             int NotRunPersentAngle = ((360 * pdfData.notRunCount) / noOfTest) <= 0 ? 1 : ((360 * pdfData.notRunCount) / noOfTest); // create atleast some angle for a bit of reprentation
        
             
-            // The charts are drawn on the first rendered page only, at fixed point coordinates.
+            // The charts are drawn on the first rendered page only, at a fixed distance above the bottom edge.
             // They need the document to be rendered first, and they overlay whatever content
             // already sits near the bottom of that page.
             XGraphics gfx = XGraphics.FromPdfPage(pdfDocument.PdfDocument.Pages[0]);
@@ -1072,7 +1072,7 @@ namespace AppFrameWork
             // This is a baseline in page points from the top edge. The labels sit 5 points above
             // the rings, and the white inner disc is inset by 2 points, which leaves a 2-point
             // coloured ring around it.
-            int y = 725;
+            int y = 725 - (int)(XUnit.FromCentimeter(29.7).Point - pdfDocument.PdfDocument.Pages[0].Height.Point);
             int yWhite = y + 2;
             int ytext = y - 5;
 
@@ -1183,7 +1183,7 @@ namespace AppFrameWork
 
                 for (int i = 0; i < header.Count; i++)
                 {
-                    double size = A4_WIDTH / header.Count;
+                    double size = 100.0 / header.Count;
                     if (i < sizes.Count)
                     {
                         size = sizes[i];
