@@ -26,6 +26,8 @@ namespace AppFrameWork
         private Int64 m_PlotChunkOffset = 0;
         private Int64 m_PlotPrevStart = 0;
         private Int64 m_PlotPrevEnd = 0;
+        private double m_PlotCarryMax = 0;
+        private double m_PlotCarryMin = 0;
 
         /// <summary>
         /// Opens the file once to parse its header and closes it again; each later read reopens the
@@ -204,9 +206,13 @@ namespace AppFrameWork
                 double[] readBuffer = this.DataChunkBuffer;
                 //calculate stream position                
                 var currentpos = m_ADataHeader.BytesPerPoint * readStartIndex;
+                if (readStartIndex > 0)
+                {
+                    currentpos += 2 * m_ADataHeader.BytesPerPoint;
+                }
                 // The seek is relative to the current position, and the stream has just been
                 // reopened at zero. That makes it an absolute seek to sample index times four
-                // bytes.
+                // bytes, past the two leading floats when the index is not zero.
                 m_FileReader.BaseStream.Seek(currentpos, SeekOrigin.Current);
                 ChunkStartIndex = readStartIndex;
                 if (readLength >= readBuffer.Length)
@@ -334,9 +340,9 @@ namespace AppFrameWork
                             // The leftover sample count is carried into the next chunk as
                             // m_PlotChunkOffset.
                             var resetCntOffset = (long)(actualLength % m_PlotChunkLength);
-                            double maxValue = DataChunkBuffer[0];
-                            double minValue = DataChunkBuffer[0];
                             Int64 index = (Int64)plotStartIndex;
+                            double maxValue = m_PlotChunkOffset != 0 ? m_PlotCarryMax : DataChunkBuffer[index];
+                            double minValue = m_PlotChunkOffset != 0 ? m_PlotCarryMin : DataChunkBuffer[index];
                             if (m_PlotChunkOffset != 0)
                             {
                                 for (int i = 0; i < minRdRemaingLen; i++)
@@ -392,6 +398,22 @@ namespace AppFrameWork
                                 DisplayBuffer[m_PlotChunkIndex++] = maxValue;
                                 DisplayBuffer[m_PlotChunkIndex++] = minValue;
                             }
+                            if (resetCntOffset > 0 && index < DataChunkBuffer.Length)
+                            {
+                                m_PlotCarryMax = DataChunkBuffer[index];
+                                m_PlotCarryMin = DataChunkBuffer[index];
+                                for (long i = 0; i < resetCntOffset && index < DataChunkBuffer.Length; i++, index++)
+                                {
+                                    if (DataChunkBuffer[index] > m_PlotCarryMax)
+                                    {
+                                        m_PlotCarryMax = DataChunkBuffer[index];
+                                    }
+                                    if (DataChunkBuffer[index] < m_PlotCarryMin)
+                                    {
+                                        m_PlotCarryMin = DataChunkBuffer[index];
+                                    }
+                                }
+                            }
                             m_PlotChunkOffset = resetCntOffset;
                             m_PlotPrevStart = ChunkStartIndex;
                             m_PlotPrevEnd = ChunkEndIndex;
@@ -402,6 +424,7 @@ namespace AppFrameWork
             catch (Exception e)
             {
                 CloseFile();
+                return false;
             }
             return true;
         }
@@ -416,9 +439,8 @@ namespace AppFrameWork
         {
             try
             {
-                // The file is opened with the FileStream default sharing mode, which is read-only
-                // sharing.
-                this.m_RawFileStream = new FileStream(m_FileName, System.IO.FileMode.Open);
+                // The file is opened for reading only, sharing read and write access with others.
+                this.m_RawFileStream = new FileStream(m_FileName, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 this.m_FileReader = new BinaryReader(m_RawFileStream);
             }
             catch (Exception e)
