@@ -210,14 +210,15 @@ namespace AppFrameWork
                         convertedString = " " + Convert.ToChar((int)val).ToString() + " ";
                     else
                     {
-                        // Names below 33 come from this table as written. Zero and negative values
+                        // Names below 33 come from this table as written. Negative values
                         // fall to "NA".
                         switch (val)
                         {
-                            case 0x01: convertedString = "NUL"; break;
-                            case 0x02: convertedString = "SOH"; break;
-                            case 0x03: convertedString = "STH"; break;
-                            case 0x04: convertedString = "ETX"; break;
+                            case 0x00: convertedString = "NUL"; break;
+                            case 0x01: convertedString = "SOH"; break;
+                            case 0x02: convertedString = "STX"; break;
+                            case 0x03: convertedString = "ETX"; break;
+                            case 0x04: convertedString = "EOT"; break;
                             case 0x05: convertedString = "ENQ"; break;
                             case 0x06: convertedString = "ACK"; break;
                             case 0x07: convertedString = "BEL"; break;
@@ -597,12 +598,12 @@ namespace AppFrameWork
                     outputVal = ConvertToBaseUnits(value, inUnits);
                 }
 
-                // The mantissa pattern is "#." followed by NO_DECIMAL_DIGITS zeros. Every index
+                // The mantissa pattern is "0." followed by NO_DECIMAL_DIGITS zeros. Every index
                 // below (strlenght, strlenght-2, strlenght-3) assumes this layout and a single
                 // exponent digit.
                 string strFormat = "";
                 strFormat = strFormat.PadRight(NO_DECIMAL_DIGITS, '0');
-                aestrOutput = outputVal.ToString("#." + strFormat + "E+0");
+                aestrOutput = outputVal.ToString("0." + strFormat + "E+0");
 
                 // strlenght is the length of a one-digit-exponent result: one leading digit, the
                 // point, the decimals, 'E', the sign and one digit. Shorter text cannot be
@@ -1775,10 +1776,11 @@ namespace AppFrameWork
                     {
                         try
                         {
+                            arr[i] = arr[i].Trim();
                             if (arr[i].Contains("0x"))
                             {
                                 if (arr[i].Length > 6)
-                                    arr[i] = arr[i].Substring(2, 6);
+                                    arr[i] = arr[i].Substring(0, 6);
                             }
                             else
                             if (arr[i].Length > 4)
