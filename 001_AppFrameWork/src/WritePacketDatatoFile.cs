@@ -34,9 +34,18 @@ namespace AppFrameWork
             prevPktCount = 0;
             strmetaDataFileloc = FWAppObj.FWHost.AppDataFolder + @"SignalFiles\mdata.gdat";
             strpktDataFileloc = FWAppObj.FWHost.AppDataFolder + @"SignalFiles\pktdata.gpkt";
-            // Runs asynchronously and is not awaited. The deletion and the list replacement can
-            // finish after the constructor has returned.
-            DeletFilesifExits();
+            // Deletes the files before returning, so nothing written by this writer is removed.
+            try
+            {
+                if (File.Exists(strmetaDataFileloc))
+                    File.Delete(strmetaDataFileloc);
+                if (File.Exists(strpktDataFileloc))
+                    File.Delete(strpktDataFileloc);
+            }
+            catch (Exception ex)
+            {
+                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DEBUG, StaticHelpers.GetCurrentClassMethodName(ex));
+            }
             QIdatalst = new CClinerawdata<QiMessageStSpCwInd>();
             QIdatalst.OnAdd += M_PDmessagesRawdata_OnAdd;
             m_metadata = new List<byte>();
