@@ -123,7 +123,7 @@ namespace C3BrowserApp.Controllers
         public void PutFwByteApi(ExerFwAPIWrite apiRawData)
         {
             // Any failure while writing the raw firmware data is logged at error level and
-            // swallowed, so the client sees success either way.
+            // rethrown, so the client sees the request fail.
             try
             {
                 ControllerHelper.C3Engine._CustomAPIConfigurtionModel.WriteFwAPIRawData(apiRawData);
@@ -134,6 +134,7 @@ namespace C3BrowserApp.Controllers
                 // type's ToString.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error,
                     $"ERROR: Cannot read DAT ile {apiRawData}");
+                throw;
             }
 
         }
