@@ -184,7 +184,7 @@ namespace C3WebApp.Controllers
                         CommonHelper.fWProgBar.status += ", "+ApplicationName+" update successful";
                         CommonHelper.fWProgBar.value = "50";
                     }
-                    else if (doFwUpdate || isLatestElOadAvailable)
+                    else if (!doFwUpdate && isLatestElOadAvailable)
                         CommonHelper.fWProgBar.status += ", Latest "+ApplicationName+" version is already available";
                     else
                         CommonHelper.fWProgBar.status += ", "+ApplicationName+" update failed";
