@@ -15,7 +15,7 @@ namespace C3BrowserApp.Controllers
     /// Every action forwards to the shared engine model held by ControllerHelper.C3Engine, so all
     /// browser sessions drive the same bench state. Each action catches every exception and writes
     /// only the method name and ex.Message to the debug log, so stack traces and inner exceptions
-    /// are not recorded. The client then gets a normal response carrying a fallback value. Because
+    /// are not recorded. In most actions the client then gets a normal response carrying a fallback value. Because
     /// the class name has no "Controller" suffix, the [controller] token expands to the full class
     /// name, so URLs take the form api/CustomAPIConfiguration_C3TPR/GetTxCoil.
     /// </summary>
@@ -827,6 +827,7 @@ namespace C3BrowserApp.Controllers
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message);
+                Response.StatusCode = StatusCodes.Status500InternalServerError;
             }
         }
 
