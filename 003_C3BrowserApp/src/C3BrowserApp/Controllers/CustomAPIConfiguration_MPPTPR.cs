@@ -828,6 +828,7 @@ namespace C3BrowserApp.Controllers
             catch (System.Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Engine, MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message);
+                Response.StatusCode = StatusCodes.Status500InternalServerError;
             }
         }
 
@@ -1091,6 +1092,7 @@ namespace C3BrowserApp.Controllers
 
         }
 
+        [HttpPut("PutPRxCloakSupport/{cloakSupp}")]
         [HttpPut("PutPRxCloakSupport /{cloakSupp}")]
         public void PutPRxCloakSupport(bool cloakSupp)
         {
@@ -1208,6 +1210,7 @@ namespace C3BrowserApp.Controllers
             catch (Exception)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Engine, string.Format("ERROR: Cannot read DAT ile {0}", apiRawData));
+                Response.StatusCode = StatusCodes.Status500InternalServerError;
             }
 
         }
