@@ -78,8 +78,15 @@ namespace C3BrowserApp.Helpers.WebSocketEngineControl
                 // Remove the WebSocket when the connection is closed
                 WebSocketManager.ActiveSockets.TryRemove(socketId, out _);
                 // This runs even after a failed receive. If the socket is already closed or
-                // aborted, CloseAsync can throw out of the finally block.
-                await webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "Closed by server", CancellationToken.None);
+                // aborted, the error from CloseAsync is logged.
+                try
+                {
+                    await webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "Closed by server", CancellationToken.None);
+                }
+                catch (Exception ex)
+                {
+                    FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.DevLive, $" {MethodBase.GetCurrentMethod().Name} - {ex}");
+                }
             }
         }
         else
