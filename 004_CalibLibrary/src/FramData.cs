@@ -125,7 +125,7 @@ namespace CalibLibrary
                 retVal = false;
                 // The loop stops once 'length' or fewer bytes remain, so the last partial block is
                 // always read by the remainingData branch below.
-                if (totalDatalength > length)
+                if (remainingData > length)
                 {
                     do
                     {
@@ -702,9 +702,8 @@ namespace CalibLibrary
             try
             {
                 int j = 0;
-                // Unlike the numeric getters, this starts at ReadOffset itself, not at ReadOffset
-                // + 1.
-                for (int i = ReadOffset; i < RawData.Count && j < length; i++, j++)
+                // Like the numeric getters, this starts at ReadOffset + 1.
+                for (int i = ReadOffset + 1; i < RawData.Count && j < length; i++, j++)
                 {
                     ReadOffset++;
                     temp[j] = RawData[i];
@@ -753,7 +752,7 @@ namespace CalibLibrary
             {
                 RawData.Add(0);
             }
-            return Write(RawData, (uint)RawData.Count);
+            return Write(RawData, 0);
         }
 
         private void WriteToFile(List<byte> data)
@@ -1211,11 +1210,12 @@ namespace CalibLibrary
         /// <param name="offset">starting address </param>
         public bool C3TPR_WriteCalibration(List<byte> data, uint offset, HardwareBoard fRAM)
         {
-            // C3 writes use 247-byte chunks and go on after a failed chunk; only the last chunk's
-            // result is returned.
+            // C3 writes use 247-byte chunks and go on after a failed chunk; any failed chunk makes
+            // the result false.
             uint SectorLength = 247;
             uint startAddr = offset;
             bool retVal = false;
+            bool anyChunkFailed = false;
 
             // Check if the data length exceeds the sector length
             if (data.Count > SectorLength)
@@ -1236,6 +1236,8 @@ namespace CalibLibrary
 
                     // Write the current batch of data
                     retVal = C3TPR_Write(batch, startAddr, fRAM);
+                    if (!retVal)
+                        anyChunkFailed = true;
 
                     // Update the starting address for the next batch
                     startAddr += SectorLength;
@@ -1250,6 +1252,8 @@ namespace CalibLibrary
             // Write the remaining data (less than SectorLength)
             if (data.Count > 0)
                 retVal = C3TPR_Write(data, startAddr, fRAM);
+            if (anyChunkFailed)
+                retVal = false;
 
             if (retVal)
             {
@@ -1461,7 +1465,7 @@ namespace CalibLibrary
                 }
                 else
                 {
-                    WriteDatatoBinFile(dataTobeWritten, binFilePath);
+                    File.WriteAllBytes(Path.ChangeExtension(binFilePath, ".bin"), dataTobeWritten.ToArray());
                 }
 
             }
@@ -1536,7 +1540,7 @@ namespace CalibLibrary
             {
                 uint remainingData = tptFRAMextensionLength - 0x4; // remaining to be read
 
-                if (tptFRAMextensionLength > length)
+                if (remainingData > length)
                 {
                     // Block reads also depend on totalDatalength exceeding 200; when it does not,
                     // the whole remainder goes out as one request below.
