@@ -41,11 +41,13 @@ namespace CalibLibrary.SysData.Data.SysDetailsFeBoard
             IsDataProper = true;
             int start = 0;
             bool Isdatadecoded = false;
+            bool anyDecoded = false;
             do
             {
                 Isdatadecoded = DecodeBlock(mFramData.ReadOffset, ref start);
+                anyDecoded |= Isdatadecoded;
             } while (Isdatadecoded || mFramData.ReadOffset < mFramData.RawData.Count - 1);
-            return Isdatadecoded;
+            return anyDecoded;
         }
 
         private bool DecodeBlock(int start, ref int blockEnd)
@@ -59,7 +61,7 @@ namespace CalibLibrary.SysData.Data.SysDetailsFeBoard
                 bool IsDataDetected1 = false;
                 do
                 {
-                    if (mFramData.RawData[start + 1] == 10 && mFramData.RawData[start + 2] == 10)
+                    if (start + 2 < mFramData.RawData.Count && mFramData.RawData[start + 1] == 10 && mFramData.RawData[start + 2] == 10)
                     {
                         IsDataDetected1 = true;
                         mFramData.ReadOffset = start;
@@ -86,8 +88,7 @@ namespace CalibLibrary.SysData.Data.SysDetailsFeBoard
                 blockId = (TPT_TPR_Blocks)mFramData.Get1ByteInt();
                 int Length = mFramData.Get2ByteInt();
 
-                // Keeps the offset just after the block header; the later blocks use it as the
-                // base for their delimiter check.
+                // Keeps the offset just after the block header.
                 Totalcount = mFramData.ReadOffset;
 
 
@@ -205,9 +206,8 @@ namespace CalibLibrary.SysData.Data.SysDetailsFeBoard
                             mPP_TPT_TPR.Calibration_Due = new DateTime(year, month, day);
                             mPP_TPT_TPR.NAME = mFramData.GetString(20);
 
-                            // Checks the byte just after the header instead of the one after the
-                            // fields.
-                            if (mFramData.RawData[mFramData.BlockCheck + 1] == 59)
+                            // Checks the byte after the fields.
+                            if (mFramData.RawData[mFramData.ReadOffset + 1] == 59)
                             {
                                 if (mFramData.RawData[mFramData.ReadOffset + 1] == 59)
                                 {
@@ -242,7 +242,7 @@ namespace CalibLibrary.SysData.Data.SysDetailsFeBoard
                             mPP_TPT_TPR.TPT_Rework_Info_5 = mFramData.Get1ByteInt();
                             mPP_TPT_TPR.TPT_Rework_Info_6 = mFramData.Get1ByteInt();
 
-                            if (mFramData.RawData[mFramData.BlockCheck + 1] == 59)
+                            if (mFramData.RawData[mFramData.ReadOffset + 1] == 59)
                             {
                                 if (mFramData.RawData[mFramData.ReadOffset + 1] == 59)
                                 {
@@ -285,7 +285,7 @@ namespace CalibLibrary.SysData.Data.SysDetailsFeBoard
                             mPP_TPT_TPR.Last_Equipment_On_Min = mFramData.Get2ByteInt();
                             mPP_TPT_TPR.Last_Equipment_On_Sec = mFramData.Get2ByteInt();
 
-                            if (mFramData.RawData[mFramData.BlockCheck + 1] == 59)
+                            if (mFramData.RawData[mFramData.ReadOffset + 1] == 59)
                             {
                                 if (mFramData.RawData[mFramData.ReadOffset + 1] == 59)
                                 {
@@ -312,6 +312,7 @@ namespace CalibLibrary.SysData.Data.SysDetailsFeBoard
             catch (Exception ex)
             {
                 HelperModule.Debug("MPPSystemDataTPT_TPR : DecodeBlock()" + ex.ToString());
+                ret = false;
             }
             return ret;
         }
