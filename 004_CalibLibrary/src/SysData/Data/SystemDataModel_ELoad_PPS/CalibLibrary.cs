@@ -105,17 +105,19 @@ namespace CalibLibrary.SysData.Data.SystemDataModel_ELoad_PPS
             IsDataProper = true;
             int blockEnd = 0;
             bool isSysDecoded = false;
+            bool isAnyDecoded = false;
 
             // The loop keeps going while blocks decode. After a failed block it still goes on
             // until the offset reaches the end of the buffer.
             do
             {
                 isSysDecoded = DecodeBlock(mFramData.ReadOffset, ref blockEnd);
+                isAnyDecoded |= isSysDecoded;
             }
             while (isSysDecoded || mFramData.ReadOffset < mFramData.RawData.Count - 1);
 
-            // The result only reflects the last block decoded.
-            if (isSysDecoded)
+            // The result is true when at least one block decoded.
+            if (isAnyDecoded)
             {
                 return true;
             }
@@ -140,7 +142,7 @@ namespace CalibLibrary.SysData.Data.SystemDataModel_ELoad_PPS
                 {
                     // Checks the bytes at start+1 and start+2, which matches the offset rule where
                     // the next read begins at ReadOffset + 1.
-                    if (mFramData.RawData[start + 1] == 10 && mFramData.RawData[start + 2] == 10)
+                    if (start + 2 < mFramData.RawData.Count && mFramData.RawData[start + 1] == 10 && mFramData.RawData[start + 2] == 10)
                     {
                         isChecked = true;
                         mFramData.ReadOffset = start;
@@ -284,6 +286,7 @@ namespace CalibLibrary.SysData.Data.SystemDataModel_ELoad_PPS
             catch (Exception ex)
             {
                 HelperModule.Debug("MPPSystemData : DecodeBlock()" + ex?.ToString());
+                isSuccess = false;
             }
 
             return isSuccess;
@@ -1208,7 +1211,7 @@ namespace CalibLibrary.Helper
                     timerComplete = 1;
                 };
             timer.Start();
-            while (timerComplete == 0)
+            while (System.Threading.Volatile.Read(ref timerComplete) == 0)
             { }
         }
 
