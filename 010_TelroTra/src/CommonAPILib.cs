@@ -76,8 +76,7 @@ namespace TelroTra
                     calibrationRead = BoardCaliData.LoadSysDataFromFRAM();
                 else if (BoardCaliData_Mpp != null)
                 {
-                    // Its answer is the last block's, false at the image's end: the image is valid
-                    // when its header and length are.
+                    // The image is valid when its header and length are.
                     BoardCaliData_Mpp.LoadSysDataFromFRAM();
                     calibrationRead = BoardCaliData_Mpp.IsDataProper;
                 }

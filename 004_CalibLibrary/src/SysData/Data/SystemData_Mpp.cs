@@ -107,6 +107,10 @@ namespace CalibLibrary.SysData.Data
         public double Decode_ADC_CountToValue_CoilCurrent(VSB_CalibrationChannels channel, int sampleValue, bool isSignedBitEnabled,
             List<Dictionary<VSB_CalibrationChannels, ChannelCalibrationData>> memoryBankList, double multiplyFactor = 4.016)
         {
+            VSB_CalibrationChannels scaledChannel = channel;
+            IsNegativeChannel(channel, ref scaledChannel);
+            if (scaledChannel == VSB_CalibrationChannels.AC_Current_BPP_DC_Mode_TPT)
+                multiplyFactor = multiplyFactor / MULTI_FACTOR;
             return !isSignedBitEnabled ? (DecodeADC(channel, sampleValue, memoryBankList, 0) * multiplyFactor) : (Decode_ADC_Count(channel, sampleValue, memoryBankList, 0) * multiplyFactor);
         }
 
@@ -257,15 +261,16 @@ namespace CalibLibrary.SysData.Data
             IsDataProper = true;
             int blockEnd = 0;    // Block End is to mark the data block once it has been decoded. This has to be fed to the next call as input as a reference point
             bool isdecoded = false;
+            bool isAnyDecoded = false;
             // Blocks are decoded until one fails and the offset has reached the last byte. The
-            // method returns only the result of the final DecodeBlock, so a trailing failure
-            // reports false even after earlier blocks filled their fields.
+            // method returns true when at least one block decoded.
             do
             {
                 isdecoded = DecodeBlock(mFramData.ReadOffset, ref blockEnd);
+                isAnyDecoded |= isdecoded;
 
             } while (isdecoded || (mFramData.ReadOffset < mFramData.RawData.Count - 1));
-            return isdecoded;
+            return isAnyDecoded;
         }
         /// <summary>
         ///  This method is used read the data stored in F-RAM and decode and fill the modelclass according to the block address
@@ -306,13 +311,15 @@ namespace CalibLibrary.SysData.Data
             int blockEnd = 0;    // Block End is to mark the data block once it has been decoded. This has to be fed to the next call as input as a reference point
 
             bool isdecoded = false;
+            bool isAnyDecoded = false;
             do
             {
                 isdecoded = DecodeBlock(mFramData.ReadOffset, ref blockEnd);
+                isAnyDecoded |= isdecoded;
 
             } while (isdecoded || (mFramData.ReadOffset < mFramData.RawData.Count - 1));
 
-            return isdecoded;
+            return isAnyDecoded;
         }
 
         public void PrintVCTX()
@@ -385,7 +392,7 @@ namespace CalibLibrary.SysData.Data
                 // Some ETH Settings that has 0x0A 0x0A written to verify the ethernet are correct.
                 while (!b_found && (start < mFramData.RawData.Count - 1))
                 {
-                    if (mFramData.RawData[start + 1] == EOT_CHAR && mFramData.RawData[start + 2] == EOT_CHAR) // End of the Block Also 0x0A 0x0A
+                    if (mFramData.RawData[start + 1] == EOT_CHAR && start + 2 < mFramData.RawData.Count && mFramData.RawData[start + 2] == EOT_CHAR) // End of the Block Also 0x0A 0x0A
                     {
                         b_found = true;
                         mFramData.ReadOffset = start; // updating the mFramData.ReadOffset to get the updated mFramData.ReadOffset after Block has been decoded
