@@ -14,6 +14,7 @@ namespace CalibLibrary.SysData.Data.SystemData_ShortFix
         #region Private members
         private FramData mFramData;
         private readonly SysInfo_ShortFix m_SysData_ShortFix;
+        private readonly HashSet<ShortFix_Calib_Channels> mNegOnlyChannels = new HashSet<ShortFix_Calib_Channels>();
         #endregion
 
         #region Public properties
@@ -83,13 +84,15 @@ namespace CalibLibrary.SysData.Data.SystemData_ShortFix
             IsDataProper = true;
             int start = 0;
             bool Isdatadecoded = false;
+            bool anyDecoded = false;
             // Each pass decodes one block from the current read offset; the loop goes on while a
             // block decodes or unread bytes remain.
             do
             {
                 Isdatadecoded = DecodeBlock(mFramData.ReadOffset, ref start);
+                anyDecoded |= Isdatadecoded;
             } while (Isdatadecoded || mFramData.ReadOffset < mFramData.RawData.Count - 1);
-            return Isdatadecoded;
+            return anyDecoded;
         }
 
         #endregion
@@ -113,7 +116,7 @@ namespace CalibLibrary.SysData.Data.SystemData_ShortFix
                 {
                     // Looks one and two bytes past start because the reader advances before each
                     // read, matching the -1 start offset.
-                    if (mFramData.RawData[start + 1] == 10 && mFramData.RawData[start + 2] == 10)
+                    if (start + 2 < mFramData.RawData.Count && mFramData.RawData[start + 1] == 10 && mFramData.RawData[start + 2] == 10)
                     {
                         IsDataDetected = true;
                         mFramData.ReadOffset = start;
@@ -248,6 +251,7 @@ namespace CalibLibrary.SysData.Data.SystemData_ShortFix
             catch (Exception ex)
             {
                 HelperModule.Debug("MPPSystemData : DecodeBlock()" + ex.ToString());
+                ret = false;
             }
             return ret;
         }
@@ -310,12 +314,38 @@ namespace CalibLibrary.SysData.Data.SystemData_ShortFix
                     switch (banktype)
                     {
                         case 1:
-                            // The first record for a channel is kept; a later positive record for
-                            // the same channel is dropped.
+                            // The first record for a channel is kept, negated when it is negative; a
+                            // later positive record is dropped unless only negative data was stored.
                             if (!BANK1_CalData.ContainsKey(calibrationData.Channel))
+                            {
+                                if (IsNeg)
+                                {
+                                    ChannelCalibrationData_ShortFix negCalData = new ChannelCalibrationData_ShortFix();
+                                    negCalData.Channel = calibrationData.Channel;
+                                    negCalData.Type = calibrationData.Type;
+                                    for (int i = 0; i < calibrationData.CalData.Count; i++)
+                                    {
+                                        double setdata = (double)-1 * (double)calibrationData.CalData.GetKey(i);
+                                        negCalData.AddCalData((ChannelElement)calibrationData.CalData.GetByIndex(i), setdata);
+                                    }
+                                    negCalData.SlopCalculation(false);
+                                    calibrationData = negCalData;
+                                    mNegOnlyChannels.Add(calibrationData.Channel);
+                                }
                                 BANK1_CalData.Add(calibrationData.Channel, calibrationData);
+                            }
                             else
                             {
+                                if (!IsNeg && mNegOnlyChannels.Remove(calibrationData.Channel))
+                                {
+                                    BANK1_CalData.TryGetValue(calibrationData.Channel, out ChannelCalibrationData_ShortFix negData);
+                                    for (int i = 0; i < negData.CalData.Count; i++)
+                                    {
+                                        calibrationData.AddCalData((ChannelElement)negData.CalData.GetByIndex(i), (double)negData.CalData.GetKey(i));
+                                    }
+                                    calibrationData.SlopCalculation(false);
+                                    BANK1_CalData[calibrationData.Channel] = calibrationData;
+                                }
                                 // Negative points are merged into the positive channel's data with
                                 // the set value negated, e.g. a stored 500 becomes -500, and the
                                 // slope is then computed again over all points.
