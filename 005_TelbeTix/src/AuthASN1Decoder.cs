@@ -287,7 +287,7 @@ namespace TelbeTix
             {
                 delimiterIndex = strValue.IndexOf('+');
                 // The substring keeps the sign, e.g. "+05" parses as 5.
-                hours = int.Parse(strValue.Substring(delimiterIndex, 3));
+                hours = -int.Parse(strValue.Substring(delimiterIndex, 3));
             }
             else if (strValue.Contains('-'))
             {
@@ -299,7 +299,7 @@ namespace TelbeTix
                 delimiterIndex = minutes = hours = 0;
                 return false;
             }
-            minutes = strValue.Length > delimiterIndex + 3 ? -int.Parse(strValue.Substring(delimiterIndex + 3, 2)) : 0;
+            minutes = strValue.Length > delimiterIndex + 3 ? (strValue[delimiterIndex] == '+' ? -1 : 1) * int.Parse(strValue.Substring(delimiterIndex + 3, 2)) : 0;
             return true;
         }
 

@@ -126,6 +126,15 @@ namespace Tests.Packets
                 edited.certificateFields.Find(f => f.FieldName == MsgDecodedEnum.issuer).DecodedData);
         }
 
+        [Theory]
+        [InlineData("20240101120000+0500", "2024.01.01 07:00:00")]
+        [InlineData("20240101120000+0530", "2024.01.01 06:30:00")]
+        [InlineData("20240101120000-0530", "2024.01.01 17:30:00")]
+        public void TimeWithAnOffsetIsShownInUtc(string time, string utc)
+        {
+            Assert.Equal(utc, new AuthASN1Decoder().GetDecodedValue(System.Text.Encoding.ASCII.GetBytes(time), CertificateAsn1Type.generalizedTime));
+        }
+
         [Fact]
         public void ChallengeAuthSignatureVerifiesOnlyOverTheDataItWasMadeFor()
         {
