@@ -159,7 +159,7 @@ namespace TelbeTix
         public byte[] EncodeUTF8String(string strValue)
         {
             List<byte> _res = new List<byte>();
-            _res.AddRange(Encoding.ASCII.GetBytes(strValue));
+            _res.AddRange(Encoding.UTF8.GetBytes(strValue));
             return _res.ToArray();
         }
 
