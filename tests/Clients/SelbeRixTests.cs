@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using QUADERA;
 using SelbeRix;
 using Xunit;
@@ -42,6 +44,28 @@ namespace Tests.Clients
                 Assert.Equal("0x80", first[0].Value);
                 Assert.Equal("/api/Plot/GetCCLinePackets?stopTime=0&lastPacketIndex=0", backEnd.Requests[0].PathAndQuery);
                 Assert.Equal("/api/Plot/GetCCLinePackets?stopTime=0&lastPacketIndex=3", backEnd.Requests[1].PathAndQuery);
+            }
+        }
+
+        [Fact]
+        public void LoadAndReceivedPowerKeepTheirDecimalPointOnACommaDecimalMachine()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (var backEnd = new BackEndAnswers(3003, path => path.EndsWith("/GetReceivedPowerValue") ? "2.5" : ""))
+                {
+                    var client = new BrivatraC3Controller();
+                    client.SetELoad(2.5);
+
+                    Assert.Equal("/api/CustomAPIConfiguration_C3TPR/PutSetELoad?loadValue=2.5&IsCRMode=True", backEnd.Requests[0].PathAndQuery);
+                    Assert.Equal(2.5, client.GetReceivedPowerValue());
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
     }

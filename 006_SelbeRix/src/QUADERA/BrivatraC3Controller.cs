@@ -7,6 +7,7 @@ using SelbeRix;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 namespace QUADERA
 {
@@ -153,9 +154,8 @@ namespace QUADERA
             if (eloadMode == EloadMode.CC_Mode)
                 iscr = false;
 
-            // dLoad.ToString() follows the current culture, so on a comma-decimal locale 2.5 is
-            // sent as "2,5".
-            Post(strUlr + UrlAppMode.CustomAPIConfiguration_C3TPR.ToString() + @"/PutSetELoad?loadValue=" + dLoad.ToString() + "&" + "IsCRMode=" + iscr.ToString(), "", strContentType, "PUT");
+            // dLoad is formatted with the invariant culture, so 2.5 is always sent as "2.5".
+            Post(strUlr + UrlAppMode.CustomAPIConfiguration_C3TPR.ToString() + @"/PutSetELoad?loadValue=" + dLoad.ToString(CultureInfo.InvariantCulture) + "&" + "IsCRMode=" + iscr.ToString(), "", strContentType, "PUT");
 
             return GetControllerConnectionStatus();
         }
@@ -341,13 +341,13 @@ namespace QUADERA
         }
 
         /// <summary>
-        /// Returns 0 both for a failed request and for text that does not parse. Parsing follows
-        /// the current culture.
+        /// Returns 0 both for a failed request and for text that does not parse. Parsing uses
+        /// the invariant culture.
         /// </summary>
         public double GetReceivedPowerValue()
         {
             double dvalue = 0;
-            double.TryParse(Get(strUlr + UrlAppMode.CustomAPIConfiguration_C3TPR.ToString() + @"/GetReceivedPowerValue"), out dvalue);
+            double.TryParse(Get(strUlr + UrlAppMode.CustomAPIConfiguration_C3TPR.ToString() + @"/GetReceivedPowerValue"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dvalue);
 
             return dvalue;
         }
