@@ -362,8 +362,8 @@ namespace PelvoTec
                         double diff = series[1].TimeStampInSeconds - series[0].TimeStampInSeconds;
                         inPrimaryIndex = (long)(diff / CLOCK_TICK_TIME);
                         _startTime = series[series.Count - 1].TimeStampInSeconds;
-                        // EndTime is already in ticks, so this gives seconds. Note that EndTime is
-                        // compared with seconds just below without this conversion.
+                        // EndTime is already in ticks, so this gives seconds, as in the clamp just
+                        // below.
                         _endTime = EndTime * CLOCK_TICK_TIME;
                         numberOfPoints = (int)((_endTime - _startTime) / diff);
                     }
@@ -382,8 +382,8 @@ namespace PelvoTec
             m_PreviousStartTime = inStartTime;
             m_PreviousEndTime = inEndTime;
             ShortDisplayChunk dispData = new ShortDisplayChunk();
-            if (_endTime > EndTime)
-                _endTime = EndTime;
+            if (_endTime > EndTime * CLOCK_TICK_TIME)
+                _endTime = EndTime * CLOCK_TICK_TIME;
             long _lStartTime = (long)(_startTime / CLOCK_TICK_TIME);
             long _lEndTime = (long)(_endTime / CLOCK_TICK_TIME);
             dispData = m_Buffer2.GetDisplaySeries(_startTime, _endTime, numberOfPoints, inPrimaryIndex);
@@ -770,9 +770,9 @@ namespace PelvoTec
             }
 
             // Samples are 16-bit in machine byte order. An odd trailing byte is dropped by the
-            // division, yet BlockCopy is given the full byte length.
+            // division, and BlockCopy copies only the whole samples.
             ushort[] dataBuffer = new ushort[buffer.Length / 2];
-            Buffer.BlockCopy(buffer, 0, dataBuffer, 0, buffer.Length);
+            Buffer.BlockCopy(buffer, 0, dataBuffer, 0, dataBuffer.Length * 2);
             return dataBuffer.ToList();
         }
         /// <Summary> Method called in case of Save </Summary>
