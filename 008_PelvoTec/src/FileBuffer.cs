@@ -84,8 +84,8 @@ namespace PelvoTec
         public long SampleInterval = 1;
 
         /// <summary>
-        /// A plain flag rather than a monitor: the check and the set in GetFileLock are separate
-        /// steps, so two threads can both see it clear and proceed together.
+        /// A plain flag rather than a monitor; GetFileLock checks and sets it in one step under a
+        /// short lock, so only one thread can take it at a time.
         /// </summary>
         bool m_IsFileLocked = false;
 
@@ -251,6 +251,8 @@ namespace PelvoTec
                 if (!statusTrying)
                     return ret;
 
+                try
+                {
                 // After Close the stream is null, so reading reopens the file by name.
                 if (m_FileStreamStore == null)
                     m_FileStreamStore = new FileStream(FileName, FileMode.Open);
@@ -268,7 +270,11 @@ namespace PelvoTec
                     m_FileStreamStore.Seek(start * m_NumberOfBytePerSample, SeekOrigin.Begin);
                     m_FileStreamStore.Read(readBufferData, 0, readBufferData.Length);
                 }
-                ReleaseFileLock();
+                }
+                finally
+                {
+                    ReleaseFileLock();
+                }
                 // The copy follows the lock release and uses count, not the number of bytes Read
                 // actually returned, so a short read leaves zeros at the end.
                 Buffer.BlockCopy(readBufferData, 0, m_ReadBuffer, 0, count * m_NumberOfBytePerSample);
@@ -285,9 +291,8 @@ namespace PelvoTec
         private bool GetFileLock(int timeOutMilliSecond)
         {
             bool stat = true;
-            if (m_IsFileLocked == false)
+            if (TryTakeFileLock())
             {
-                m_IsFileLocked = true;
                 return true;
             }
             else
@@ -302,9 +307,7 @@ namespace PelvoTec
                     {
                         return false;
                     }
-                } while (m_IsFileLocked == true);
-                // Taken after the wait without an atomic check, so the lock is cooperative only.
-                m_IsFileLocked = true;
+                } while (!TryTakeFileLock());
 
             }
             return stat;
@@ -315,10 +318,21 @@ namespace PelvoTec
             m_IsFileLocked = false;
             return true;
         }
+
+        private bool TryTakeFileLock()
+        {
+            lock (this)
+            {
+                if (m_IsFileLocked)
+                    return false;
+                m_IsFileLocked = true;
+                return true;
+            }
+        }
         /// <summary>
         /// Appends samples to the write buffer and flushes everything staged first whenever the
-        /// batch would take the buffer past half of BUFFER_SIZE. A single batch larger than the
-        /// remaining array space still overflows and throws.
+        /// batch would take the buffer past half of BUFFER_SIZE. The write array grows when a batch
+        /// would not fit, so staged samples are kept while flushes cannot take the lock.
         /// </summary>
         public bool AddData(List<ushort> newData, long inSampleInterval)
         {
@@ -329,6 +343,10 @@ namespace PelvoTec
             if (m_WriteBufferLength + newData.Count > (BUFFER_SIZE / 2))
             {
                 WriteToFile(m_WriteBufferLength);
+            }
+            if (m_WriteBufferLength + newData.Count > m_WriteBuffer.Length)
+            {
+                Array.Resize(ref m_WriteBuffer, m_WriteBufferLength + newData.Count);
             }
             foreach (ushort aDataPoint in newData)
             {
@@ -355,6 +373,17 @@ namespace PelvoTec
                         if (m_FileStreamStore.CanSeek && m_WriteBufferLength > 0)
                         {
                             WriteToFile(m_WriteBufferLength);
+                            // Staged samples that could not be written are kept and the file stays open.
+                            if (m_WriteBufferLength > 0)
+                            {
+                                if (attempt < maxRetries)
+                                {
+                                    Thread.Sleep(100 * attempt);
+                                    continue;
+                                }
+                                FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, DateTime.Now.ToLongTimeString() + "::FileBuffer->Close() staged data not written -- " + m_FileName);
+                                return false;
+                            }
                         }
 
                         // Ensure all data is written to disk
@@ -474,12 +503,13 @@ namespace PelvoTec
                         if (FWAppObj.FWHost.AppMode == AppModule.PPG)
                         {
                             // For these channels in PPG mode, two adjacent 16-bit words are
-                            // combined into one 32-bit value, low word first. The index still
-                            // advances by one, so every word starts a combined value.
+                            // combined into one 32-bit value, low word first. The index then
+                            // skips the high word, so each pair forms one value.
                             if ((ChannelInd == 13 || ChannelInd == 14 || ChannelInd == 15) && ((index + 1) < endIndex))
                             {
                                 aSample = m_ReadBuffer[index];
                                 aSample |= (ulong)m_ReadBuffer[index + 1] << 16;
+                                index++;
                             }
                         }
                         if ((aSample < minVal) || sampleCount == 0)
@@ -541,6 +571,10 @@ namespace PelvoTec
                 var statusTrying = GetFileLock(1000);
                 if (!statusTrying)
                     return retVal;
+                try
+                {
+                if (m_FileStreamStore == null)
+                    m_FileStreamStore = new FileStream(FileName, FileMode.Open);
                 if (m_FileStreamStore.CanSeek == false || m_FileStreamStore.CanRead == false)
                 {
                     m_FileStreamStore = new FileStream(FileName, FileMode.Open);
@@ -550,9 +584,13 @@ namespace PelvoTec
                 m_FileStreamStore.Seek(index * m_NumberOfBytePerSample, SeekOrigin.Begin);
                 var buffer = new byte[10];
                 m_FileStreamStore.Read(buffer, 0, m_NumberOfBytePerSample);
-                ReleaseFileLock();
                 retVal = BitConverter.ToUInt16(buffer, 0);
                 m_FileStreamStore.Position = tempPosition;
+                }
+                finally
+                {
+                    ReleaseFileLock();
+                }
             }
             catch (Exception ex)
             {
@@ -649,9 +687,8 @@ namespace PelvoTec
             if (indexStart < 0) indexStart = 0;
             if (indexEnd > m_FileDataLength + m_WriteBufferLength) indexEnd = m_WriteBufferLength + m_FileDataLength;
             // Chooses which source covers the window: file only, file followed by write buffer, or
-            // write buffer only. A window starting exactly at index 0 with file data matches only
-            // the last case, and otherwise returns empty.
-            if ((indexStart > 0) &&
+            // write buffer only.
+            if ((indexStart >= 0) &&
             (indexEnd <= m_FileDataLength))
             {
                 fileStartIndex = indexStart;
@@ -660,7 +697,7 @@ namespace PelvoTec
                 bufferEndIndex = 0;
             }
             else
-                if ((indexStart > 0) && indexEnd > m_FileDataLength)
+                if ((indexStart >= 0) && indexEnd > m_FileDataLength)
             {
                 fileStartIndex = indexStart;
                 fileEndIndex = (int)(m_FileDataLength);
@@ -668,7 +705,7 @@ namespace PelvoTec
                 bufferEndIndex = indexEnd - m_FileDataLength;
             }
             else
-                    if (indexStart >= m_FileDataLength && indexEnd < (m_FileDataLength + m_WriteBufferLength))
+                    if (indexStart >= m_FileDataLength && indexEnd <= (m_FileDataLength + m_WriteBufferLength))
             {
                 fileStartIndex = 0;
                 fileEndIndex = 0;
@@ -686,11 +723,10 @@ namespace PelvoTec
                 int tempFileStart = fileStartIndex;
                 int tempFileEnd = fileEndIndex;
                 int tempBuffSize = BUFFER_SIZE;
-                // Limits each pass to one buffer, although the end is set to BUFFER_SIZE itself
-                // rather than start + BUFFER_SIZE; ReadFromFile clamps the read in any case.
+                // Limits each pass to one buffer; ReadFromFile clamps the read in any case.
                 if (tempFileEnd > (tempFileStart + BUFFER_SIZE))
                 {
-                    tempFileEnd = (int)BUFFER_SIZE;
+                    tempFileEnd = tempFileStart + BUFFER_SIZE;
                 }
                 ReadFromFile(tempFileStart, tempFileEnd);
                 int buffStartIndex = tempFileStart - m_ReadBufferStartIndex;
@@ -698,7 +734,7 @@ namespace PelvoTec
                 int numOfPointsInSubSample = (int)((buffEndIndex - buffStartIndex) / subSampleCount);
                 var ps = GetSubSampleArray(buffStartIndex, buffEndIndex, numOfPointsInSubSample);
                 retVal.AddRange(ps);
-                fileStartIndex += (int)buffEndIndex;
+                fileStartIndex = tempFileEnd;
                 if (fileStartIndex >= fileEndIndex)
                 {
                     readStatus = true;
@@ -739,6 +775,8 @@ namespace PelvoTec
                 count = m_WriteBufferLength - 1;
             if (count < 0)
                 count = 0;
+            if (count > m_ReadBuffer.Length)
+                Array.Resize(ref m_ReadBuffer, count);
             Buffer.BlockCopy(m_WriteBuffer, start, m_ReadBuffer, 0, count * m_NumberOfBytePerSample);
             m_ReadBufferStartIndex = m_FileDataLength;
             m_ReadBufferLength = count;
