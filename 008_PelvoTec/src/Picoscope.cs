@@ -198,10 +198,10 @@ namespace PelvoTec
             // get channel selected 
             Imports.Channel enumchannel = (Imports.Channel)itrigchannel;
             // get minimum trigger value
-            short triggerVoltage = (short)(mv_to_adc(1000, 8));
+            short triggerVoltage = (short)(mv_to_adc(1000, (short)Imports.Range.Range_20V));
 
-            // Index 8 of inputRanges is 5000 mV, so the 1000 mV level is one fifth of
-            // PS6000_MAX_VALUE. The value 2560 is the hysteresis in ADC counts for both
+            // The level uses the 20 V range the channels are set to, so the 1000 mV level is one
+            // twentieth of PS6000_MAX_VALUE. The value 2560 is the hysteresis in ADC counts for both
             // thresholds.
             Imports.TriggerChannelProperties[] sourceDetails = new[] { new Imports.TriggerChannelProperties( triggerVoltage, 2560 , triggerVoltage , 2560,  enumchannel, Imports.ThresholdMode.Level)};
            
@@ -249,7 +249,7 @@ namespace PelvoTec
             // Any nonzero value enables the trigger; Boolean.False turns it off.
             short enable = 255;
             if (!enabletrigger) enable = (short)Imports.Boolean.False;
-            iuiret = Imports.SetSimpleTrigger(_handle, enable, (Imports.Channel)channel, mv_to_adc((short)thresholdVolt_mv, (short)channel), Imports.ThresholdDirection.RisingOrFalling, delay: 0, waitfortrigger: 100);
+            iuiret = Imports.SetSimpleTrigger(_handle, enable, (Imports.Channel)channel, mv_to_adc((short)thresholdVolt_mv, (short)Imports.Range.Range_20V), Imports.ThresholdDirection.RisingOrFalling, delay: 0, waitfortrigger: 100);
             return iuiret;
         }
         public void ReadTriggeredBlockData(int CaptureDutaiton_mS, double dSampleinterval_nS = 6.4)
