@@ -59,7 +59,7 @@ namespace TelroTra
                 chartArea.AxisY.MajorGrid.LineColor = Color.LightGray;
 
                 // Set axis titles
-                chartArea.AxisX.Title = "Time (usec)";
+                chartArea.AxisX.Title = "Time (nsec)";
                 chartArea.AxisX.TitleFont = new Font("Arial", 10, FontStyle.Bold);
                 chartArea.AxisY.Title = "Voltage (mV)";
                 chartArea.AxisY.TitleFont = new Font("Arial", 10, FontStyle.Bold);
@@ -231,7 +231,7 @@ namespace TelroTra
 
                 // Save and load image 
 
-                String retImagePath = filePath.Replace(".csv", ".png");
+                String retImagePath = Path.ChangeExtension(filePath, ".png");
                 string dirPath = Path.GetDirectoryName(retImagePath);
                 if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
                 chart.SaveImage(retImagePath, ChartImageFormat.Png);
