@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows.Forms;
 using AppFrameWork;
 using TelroTra.Communication;
@@ -136,14 +137,16 @@ namespace TelroTra.Calib
             // failed channel also writes whatever has been collected.
             StopAction(true);
             IsRunning = false;
+            status = true;
             }
             catch (Exception e)
             {
                 HelperModule.Debug(" BBCalibration - Initiate() : ", e);
+                StopAction(true);
                 IsRunning = false;
             }
 
-            // Status is never set to true, so callers always receive false, even after a full run.
+            // Status is set to true only when every channel completed.
             return status;
         }
 
@@ -184,8 +187,7 @@ namespace TelroTra.Calib
             }
 
 
-            // Without DMM values the setup check fails, so a run always needs a connected
-            // multimeter.
+            // With DMM values the multimeter must be connected; without them it is not needed.
             if (dmmValues)
             {
                 if (DigitalMultimeter.IsOpen) BBCalStatus = "Digital multimeter connected";
@@ -197,8 +199,7 @@ namespace TelroTra.Calib
             }
             else
             {
-                BBCalStatus = "Digital multimeter is not connected \nplease check the connection and re-run the calibration";
-                return false;
+                BBCalStatus = "Calibration without digital multimeter values";
             }
 
 
@@ -276,6 +277,7 @@ namespace TelroTra.Calib
         /// </summary>
         private bool Start(ADC_Channel channel)
         {
+            var result = true;
             PowerSupply.SetVoltage("0");
             PowerSupply.PowerSupplyONOFF(true);
             if (qi_Controller.m_CommonAPIcontroller.DisableResistiveLoadSelection(ResLoadSel.NONE))
@@ -303,12 +305,12 @@ namespace TelroTra.Calib
                     {
                         BBCalStatus = "Coil voltage path is enabled";
                         qi_Controller.m_CommonAPIcontroller.Coil_Calibration_Path_Enable();
-                        RunVoltage(channel);
+                        result = RunVoltage(channel);
                     }
                     else
                     {
 
-                        RunVoltage(channel);
+                        result = RunVoltage(channel);
                     }
                     break;
 
@@ -320,7 +322,7 @@ namespace TelroTra.Calib
                         // Current channels run at a fixed 5 V with a 3.5 A limit so the eload can
                         // draw up to 3 A.
                         PowerSupply.SetCurrentLimit("3.5");
-                        if (PowerSupply.SetVerifyVoltage("5")) RunCurrent(channel);
+                        if (PowerSupply.SetVerifyVoltage("5")) result = RunCurrent(channel);
                         else BBCalStatus = "Error setting voltage";
                     }
                     else
@@ -338,7 +340,7 @@ namespace TelroTra.Calib
 
             PowerSupply.SetVoltage("0");
             PowerSupply.PowerSupplyONOFF(false);
-            return true;
+            return result;
         }
 
         private bool RunCurrent(ADC_Channel channel)
@@ -391,7 +393,7 @@ namespace TelroTra.Calib
                 else
                 {
                     if (_isStopCalibration) return false;
-                    if (PowerSupply.SetVerifyVoltage(appliedVoltage.ToString()))
+                    if (PowerSupply.SetVerifyVoltage(appliedVoltage.ToString(CultureInfo.InvariantCulture)))
                     {
                         qi_Controller.m_CommonAPIcontroller.SetEloadOff(Eload.EL2);
                         measuredVoltage = PowerSupply.MeasureVoltage(RigolChannels.Channel1);
@@ -500,14 +502,14 @@ namespace TelroTra.Calib
             {
                 // At 0 A there is nothing to trim, so the reading is accepted as it is.
                 if (appliedCurrent == 0) return true;
-                var iMea = Convert.ToDouble(measuredCurrent);
+                var iMea = Convert.ToDouble(measuredCurrent, CultureInfo.InvariantCulture);
                 // Accepted window is plus or minus 2 mA around the setpoint, for example 1.0 A
                 // accepts 0.998 to 1.002 A.
                 var offset = appliedCurrent + 0.002;
                 var offsetm = appliedCurrent - 0.002;
                 if (iMea > offset || iMea < offsetm)
                 {
-                    iMea = Convert.ToDouble(PowerSupply.MeasureCurrent(RigolChannels.Channel1));
+                    iMea = Convert.ToDouble(PowerSupply.MeasureCurrent(RigolChannels.Channel1), CultureInfo.InvariantCulture);
                     measuredCurrent = iMea.ToString();
                     // Nudges the eload down or up by one step until the supply reads inside the
                     // window; the loop only ends inside the window or on a stop request.
@@ -519,7 +521,7 @@ namespace TelroTra.Calib
                         if (iMea < appliedCurrent)
                             qi_Controller.m_CommonAPIcontroller.SetEload(EloadCurrent.Inc, 2, 1, Eload.EL1, EloadMode.CV_Mode, StepIncDec.Enable, EloadChannels.NONE);
                         HelperModule.Sleep(1000);
-                        iMea = Convert.ToDouble(PowerSupply.MeasureCurrent(RigolChannels.Channel1));
+                        iMea = Convert.ToDouble(PowerSupply.MeasureCurrent(RigolChannels.Channel1), CultureInfo.InvariantCulture);
                         measuredCurrent = iMea.ToString();
                         measuredCurrentDmm = (DigitalMultimeter.GetVoltage() * 1000).ToString("####");
                     } while ((iMea >= offset || iMea <= offsetm));
