@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using Calibration.Communication;
 using AppFrameWork;
@@ -52,8 +53,7 @@ namespace TelroTra.Calib
 
         /// <summary>
         /// Runs every listed channel in order. It returns false as soon as a channel is aborted; on
-        /// a normal finish the forced StopAction writes the data, yet the method still returns
-        /// false because returnType is never set.
+        /// a normal finish the forced StopAction writes the data and the method returns true.
         /// </summary>
         public bool Initiate(bool gain, List<EloadChannels> eloadChannels, EloadMode eloadMode = EloadMode.STATIC)
         {
@@ -83,6 +83,7 @@ namespace TelroTra.Calib
                 // A forced stop is the normal end: it shuts off the supply and load and saves the
                 // collected data.
                 StopAction(true);
+                returnType = true;
              }
             catch (Exception ex)
             {
@@ -185,12 +186,12 @@ namespace TelroTra.Calib
             {
                 // Exact comparison works here because the 0.25 A steps are exact binary fractions.
                 if (appliedCurrent == 0) return true;
-                double measuredCurrentIntr = Convert.ToDouble(measuredCurrent);
+                double measuredCurrentIntr = Convert.ToDouble(measuredCurrent, CultureInfo.InvariantCulture);
                 double thersoldH = appliedCurrent + 0.002;
                 double thersoldL = appliedCurrent - 0.002;
                 if (measuredCurrentIntr > thersoldH || measuredCurrentIntr < thersoldL)
                 {
-                    measuredCurrentIntr = Convert.ToDouble(PowerSupply.MeasureCurrent(RigolChannels.Channel1));
+                    measuredCurrentIntr = Convert.ToDouble(PowerSupply.MeasureCurrent(RigolChannels.Channel1), CultureInfo.InvariantCulture);
                     measuredCurrent = measuredCurrentIntr.ToString();
                     do
                     {
@@ -201,7 +202,7 @@ namespace TelroTra.Calib
                             qi_Controller.m_CommonAPIcontroller.SetEload(EloadCurrent.Inc, 2, 1, AppFrameWork.Eload.Current, EloadMode.STATIC, StepIncDec.Enable, eloadChannel);
                         HelperModule.Sleep(100);
 
-                        measuredCurrentIntr = Convert.ToDouble(PowerSupply.MeasureCurrent(RigolChannels.Channel1));
+                        measuredCurrentIntr = Convert.ToDouble(PowerSupply.MeasureCurrent(RigolChannels.Channel1), CultureInfo.InvariantCulture);
                         measuredCurrent = measuredCurrentIntr.ToString();
 
                         // The loop exits only once the reading is strictly inside the band or a
@@ -219,6 +220,7 @@ namespace TelroTra.Calib
             catch(Exception ex)
             {
                 HelperModule.Debug("MeasureAccurateCurrent : ", ex);
+                StopAction(true);
                 return false;
             }
             
@@ -310,10 +312,10 @@ namespace TelroTra.Calib
 
                 //For maintain the readings stay in to the region
                 if (appliedVoltage == 22.5) { }
-                else if(PowerSupply.SetVerifyVoltage(appliedVoltage.ToString()))
+                else if(PowerSupply.SetVerifyVoltage(appliedVoltage.ToString(CultureInfo.InvariantCulture)))
                 {
                     // A failed parse leaves 0, which formats with "#.####" to an empty string.
-                    double.TryParse(PowerSupply.MeasureVoltage(RigolChannels.Channel1), out double d_measuredVoltage);
+                    double.TryParse(PowerSupply.MeasureVoltage(RigolChannels.Channel1), NumberStyles.Float, CultureInfo.InvariantCulture, out double d_measuredVoltage);
                     measuredVoltage = d_measuredVoltage.ToString("#.####");
                     HelperModule.Sleep(1000);
 
