@@ -142,7 +142,7 @@ namespace TelroTra.SysData.Data
             uint length = noOfBytes - index;
 
             bool readStatus = false;
-            if (noOfBytes > startOffset)
+            if (length > startOffset)
             {
                 do
                 {
@@ -572,7 +572,7 @@ namespace TelroTra.SysData.Data
 
             try
             {
-                for (int offset = ReadOffset; offset < RawData.Count && count < length; offset++, count++)
+                for (int offset = ReadOffset + 1; offset < RawData.Count && count < length; offset++, count++)
                 {
                     ReadOffset++;
                     bytearray[count] = RawData[offset];
@@ -656,9 +656,8 @@ namespace TelroTra.SysData.Data
                     sum = sum + noOfBytes;
                     string stringValue = splitValues[3];
                     byte[] byteValue = new byte[noOfBytes];
-                    // Reads a sixth field, so a row with exactly five fields throws and ends the
-                    // parse, returning only the rows so far.
-                    int isSring = Convert.ToInt32(splitValues[5], 10);
+                    // Reads a sixth field; a row with exactly five fields is treated as numeric.
+                    int isSring = splitValues.Length > 5 ? Convert.ToInt32(splitValues[5], 10) : 0;
                     if (isSring == 1)
                     {
                         byte[] bytearray = Encoding.UTF8.GetBytes(stringValue);
@@ -785,7 +784,7 @@ namespace TelroTra.SysData.Data
             try
             {
                 // The length argument is ignored; every full packet claims 243 bytes.
-                inofbytes = noOfBytesForContigousSPIWrite;
+                inofbytes = Math.Min(FRAMInput.Count, noOfBytesForContigousSPIWrite);
                 byte[] data = new byte[FRAMInput.Count + pktHeaderSize];
                 byte[] moddatatowrite = new byte[(MAX_NO_OF_BYTES_TO_WRITE + 10)];
                 //MPP Header Flag,command,startaddress
@@ -799,9 +798,9 @@ namespace TelroTra.SysData.Data
                 for (int index = 0; index < FRAMInput.Count; index++)
                     data[index + pktHeaderSize] = FRAMInput[index];
                 
-                // The total includes the 7-byte header, so after each full packet 250 is
-                // subtracted even though only 243 data bytes were sent.
-                iTotalBytes = data.Length;
+                // The total counts data bytes only, so after each full packet the 243 data bytes
+                // sent are subtracted.
+                iTotalBytes = FRAMInput.Count;
                 inoOfBytesWritten = pktHeaderSize;// mpp header added
                 if (data.Length >= MAX_NO_OF_BYTES_TO_WRITE)
                 {
@@ -823,9 +822,9 @@ namespace TelroTra.SysData.Data
                         retVal = QIethernetEngine.WriteReg(moddatatowrite, "");                        
                         HelperModule.Sleep(ioffset);
                         moddatatowrite = new byte[MAX_NO_OF_BYTES_TO_WRITE + 10];
-                        iTotalBytes -= MAX_NO_OF_BYTES_TO_WRITE;
+                        iTotalBytes -= noOfBytesForContigousSPIWrite;
                         uioffset += (uint)noOfBytesForContigousSPIWrite;
-                    } while (iTotalBytes > MAX_NO_OF_BYTES_TO_WRITE);
+                    } while (iTotalBytes > noOfBytesForContigousSPIWrite);
                     if (iTotalBytes != 0)
                     {
                         moddatatowrite[0] = data[0]; //assining MPP flag command , slave id ,Write command
@@ -848,8 +847,8 @@ namespace TelroTra.SysData.Data
                 }
                 else
                 {
-                    // A short payload is sent as a single packet, whose header length still says
-                    // 243 data bytes.
+                    // A short payload is sent as a single packet, whose header length counts its
+                    // data bytes.
                     retVal = QIethernetEngine.WriteReg(data, "");                    
                     HelperModule.Sleep(ioffset);
                 }
