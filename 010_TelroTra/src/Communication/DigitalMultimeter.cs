@@ -1,6 +1,7 @@
 using AppFrameWork;
 using TelroTra.SysData;
 using System;
+using System.Globalization;
 using System.Threading;
 
 namespace TelroTra.Communication
@@ -61,8 +62,9 @@ namespace TelroTra.Communication
             }
             catch (Exception ex)
             {
-                // On an exception IsOpen keeps its last value and the last stored session value is
-                // returned.
+                // On an exception the connection counts as closed and -1 is returned.
+                IsOpen = false;
+                m_Session = -1;
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, "OpenConnection : OpenConnection() " + ex);
             }
             // Callers get the raw session result, with 0 meaning connected.
@@ -75,6 +77,7 @@ namespace TelroTra.Communication
         /// <returns>returns 0- sucess, -1 return failure</returns>
         public static int Close()
         {
+            IsOpen = false;
             try
             {
                 // This throws if Open was never called, because the VISA object is still null. In
@@ -129,7 +132,7 @@ namespace TelroTra.Communication
 
                     // If the reply does not parse, TryParse sets the output to 0. A reading of 0
                     // can therefore mean either a failed read or a true zero.
-                    Double.TryParse(sReadValue, out dReadVoltage);
+                    Double.TryParse(sReadValue, NumberStyles.Float, CultureInfo.InvariantCulture, out dReadVoltage);
                 }
             }
             catch (Exception ex)
@@ -157,7 +160,7 @@ namespace TelroTra.Communication
                     sReadValue = mBRIVATRAVisaIODM.ReadString();
                     Thread.Sleep(m_iConfigTimeout);
                     // As in GetVoltage, a reply that does not parse gives 0.
-                    Double.TryParse(sReadValue, out dReadCurrent);
+                    Double.TryParse(sReadValue, NumberStyles.Float, CultureInfo.InvariantCulture, out dReadCurrent);
                 }
             }
             catch (Exception ex)
