@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Globalization;
 using System.Threading;
 using AppFrameWork; //Added for App FrameWork
 using TelroTra.SysData;
@@ -130,8 +131,7 @@ namespace TelroTra.Communication
         /// <returns>return true when success or false </returns>
         public bool ConfigEload(double dVolt, double dCh1Data, double dCh2Data,EloadModeConfig Modeconfig = EloadModeConfig.ConstantCurrent)
         {
-            // This is never set to true, so the method always returns false, even when every
-            // command is sent.
+            // This is set to true once every command is sent.
             bool execStatus = false;
             try
             {
@@ -140,9 +140,9 @@ namespace TelroTra.Communication
                 // just selected.
                 m_VisaObj.WriteString("CONF:VOLT:RANG H\n");
                 Thread.Sleep(m_iConfigTimeout);
-                // ToString uses the current culture, so a comma decimal separator would go into
+                // ToString uses the invariant culture, so a dot decimal separator goes into
                 // the command. The same applies in SetCurrent and SetPower.
-                m_VisaObj.WriteString("CONF:VOLT:ON " + dVolt.ToString() + "\n");
+                m_VisaObj.WriteString("CONF:VOLT:ON " + dVolt.ToString(CultureInfo.InvariantCulture) + "\n");
                 Thread.Sleep(m_iConfigTimeout);
 
                 if (Modeconfig == EloadModeConfig.ConstantPower)
@@ -164,6 +164,7 @@ namespace TelroTra.Communication
                 Thread.Sleep(m_iConfigTimeout);
                 m_VisaObj.WriteString("Current:Static:Fall 0.100\n"); //Set load change slew rate (decrease slew rate)
                 Thread.Sleep(m_iConfigTimeout);
+                execStatus = true;
             }
             catch (Exception ex)
             {
@@ -194,7 +195,7 @@ namespace TelroTra.Communication
                     double result = double.NaN;
                     // If the reply does not parse, the result is NaN rather than 0, so callers can
                     // tell a failed read from a true zero.
-                    if (double.TryParse(vol.Trim(), out result))
+                    if (double.TryParse(vol.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out result))
                     {
                     }
                     else
@@ -254,15 +255,16 @@ namespace TelroTra.Communication
         /// <returns>turn true when success or false</returns>
         public bool SetCurrent(double dCh1Cur, double dCh2Cur)
         {
-            // This stays false even when both writes succeed. Only SetPower starts with true.
+            // This is set to true once both writes succeed.
             bool exeStatus = false;
             try
             {
                 Thread.Sleep(m_iConfigTimeout);
-                m_VisaObj.WriteString("Current:Static:L1 " + dCh1Cur.ToString() + "\n"); //set the load current
+                m_VisaObj.WriteString("Current:Static:L1 " + dCh1Cur.ToString(CultureInfo.InvariantCulture) + "\n"); //set the load current
                 Thread.Sleep(m_iConfigTimeout);
-                m_VisaObj.WriteString("Current:Static:L2 " + dCh2Cur.ToString() + "\n"); //set the load current
+                m_VisaObj.WriteString("Current:Static:L2 " + dCh2Cur.ToString(CultureInfo.InvariantCulture) + "\n"); //set the load current
                 Thread.Sleep(m_iConfigTimeout);
+                exeStatus = true;
             }
             catch (Exception ex)
             {
@@ -286,9 +288,9 @@ namespace TelroTra.Communication
             try
             {
                 Thread.Sleep(m_iConfigTimeout);
-                m_VisaObj.WriteString("POWer:Static:L1 " + dCh1Pwr.ToString() + "\n"); //set the load power
+                m_VisaObj.WriteString("POWer:Static:L1 " + dCh1Pwr.ToString(CultureInfo.InvariantCulture) + "\n"); //set the load power
                 Thread.Sleep(m_iConfigTimeout);
-                m_VisaObj.WriteString("POWer:Static:L2 " + dCh2Pwr.ToString() + "\n"); //set the load power
+                m_VisaObj.WriteString("POWer:Static:L2 " + dCh2Pwr.ToString(CultureInfo.InvariantCulture) + "\n"); //set the load power
                 Thread.Sleep(m_iConfigTimeout);
             }
             catch (Exception ex)
@@ -307,7 +309,7 @@ namespace TelroTra.Communication
         /// <returns>returns true and false</returns>
         public bool TournOnOffLoad(bool bOn)
         {
-            // This is never set to true, so the method always returns false.
+            // This is set to true once the command is sent.
             bool retStatus = false;
             try
             {
@@ -316,6 +318,7 @@ namespace TelroTra.Communication
                 else
                     m_VisaObj.WriteString("Load OFF\n");
                 Thread.Sleep(m_iConfigTimeout);
+                retStatus = true;
             }
             catch (Exception ex)
             {
