@@ -1,6 +1,7 @@
 using AppFrameWork;
 using TelroTra.SysData;
 using System;
+using System.Globalization;
 
 namespace TelroTra.Communication
 {
@@ -68,6 +69,8 @@ namespace TelroTra.Communication
             }
             catch (Exception ex)
             {
+                IsOpen = false;
+                m_Session = -1;
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Exception, "OpenConnection : OpenConnection() " + ex);
             }
             return m_Session;
@@ -243,9 +246,9 @@ namespace TelroTra.Communication
                     double dCurrent = 0;
                     // If the measured value does not parse, it becomes 0. With a positive
                     // setpoint, 0 falls outside the band and fails.
-                    double.TryParse(currv, out dCurrent);
+                    double.TryParse(currv, NumberStyles.Float, CultureInfo.InvariantCulture, out dCurrent);
                     double dVoltage = 0;
-                    double.TryParse(voltage, out dVoltage);
+                    double.TryParse(voltage, NumberStyles.Float, CultureInfo.InvariantCulture, out dVoltage);
                     // The pass band is ±10% of the setpoint. For example, 5 V passes from 4.5 V to
                     // 5.5 V inclusive.
                     double pVolt = (dVoltage * 0.10) + dVoltage;
