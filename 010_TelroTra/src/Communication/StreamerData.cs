@@ -24,18 +24,18 @@ namespace TelroTra.Communication
         #region FIELDS
 
         /// <summary>
-        /// These flags are shared between the streamer thread and callers without locks or
-        /// volatile.
+        /// These flags are shared between the streamer thread and callers without locks. The run
+        /// and read flags are volatile.
         /// </summary>
         private bool _isStopEload = false;
-        private bool _isEloadStremerRun = false;
+        private volatile bool _isEloadStremerRun = false;
         private string _streamEloadData;
         private int _eloadDataCount = 0;
         /// <summary>
         /// While this is true, the streamer thread appends samples. GetEoadData spins until the
-        /// thread clears it.
+        /// thread clears it or stops running.
         /// </summary>
-        private bool _read = false;
+        private volatile bool _read = false;
 
         private List<ChannelInfo> channelRawData;
 
@@ -212,7 +212,8 @@ namespace TelroTra.Communication
             do
             {
             }
-            while (_read);
+            while (_read && _isEloadStremerRun);
+            _read = false;
             return EloadData;
         }
 
@@ -399,7 +400,8 @@ namespace TelroTra.Communication
                     _eloadDataCount = 0;
                     lstInner.Clear();
                 }
-                _eloadDataCount++;
+                if (!_read)
+                    _eloadDataCount++;
             }
             _isEloadStremerRun = false;
             _isStopEload = false;
@@ -415,16 +417,19 @@ namespace TelroTra.Communication
 
             _isEloadStremerRun = true;
 
+            if (EloadData == null)
+                EloadData = new List<EloadStreamData>();
+
             if (Ardunio.IsArdunioOpen)
             {
                 string str = "";
                 try
                 {
-                    // Each ReadLine overwrites str, so only the last of the 500 lines is parsed
+                    // Each ReadLine is appended to str, so all of the 500 lines are parsed
                     // below.
                     for (int i = 0; i < 500; i++)
                     {
-                        str = Ardunio.ReadLine();
+                        str += Ardunio.ReadLine() + "\n";
                         HelperModule.Sleep(2);
                     }
                     string[] lstInner = str.Split('\n');
@@ -437,8 +442,7 @@ namespace TelroTra.Communication
                             int chNumer = (ladData & 0xF000) >> 12;
                             int chData = (ladData & 0x0FFF);
 
-                            // This needs EloadData to have been created by an earlier call. If it
-                            // was not, the add throws and is logged.
+                            // EloadData is created above if no earlier call has created it.
                             EloadData.Add(new EloadStreamData(chNumer, chData));
 
                             StreamEloadData = "Ch No -, " + chNumer.ToString() + ", Data - ," + chData.ToString();
