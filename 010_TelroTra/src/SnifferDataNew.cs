@@ -381,8 +381,8 @@ namespace TelroTra
         private void SignalUpdate_Timer_Tick()
         {
             if (forceStop) return;
-            // This flag tells SaveTraceActual a tick is running. It is cleared after the try, and
-            // an early return inside the try also reaches that line.
+            // This flag tells SaveTraceActual a tick is running. It is cleared before the memory
+            // check, whose save waits on it, and after the try, which an early return also reaches.
             waitForSafeSaver = true;
             try
             {
@@ -484,6 +484,7 @@ namespace TelroTra
                 // last check, which keeps the size calculation out of most ticks.
                 if (_signaliterate > 2000)
                 {
+                    waitForSafeSaver = false;
                     PlotMemoryHandling();
                     _signaliterate = 0;
                 }
@@ -587,12 +588,13 @@ namespace TelroTra
                     else
                         testcaseName = ElteNor.QIHelper.CurrentTestID + "_" + DateTime.Now.ToString().Replace('.', '_') + "_" + (FWAppObj.FWHost.RTDataManager.RTDataStore_Coil.First().TimeStamp / 100000000.0).ToString("#0.####") + "S_" +
                             (FWAppObj.FWHost.RTDataManager.RTDataStore_Coil.Last().TimeStamp / 100000000.0).ToString("#0.####") + "S";
-                    // Spaces, dashes, dots and colons from the date text and the seconds are
-                    // turned into underscores so the name is a single plain file name.
+                    // Spaces, dashes, dots, colons and slashes from the date text and the seconds
+                    // are turned into underscores so the name is a single plain file name.
                     testcaseName = testcaseName.Replace(" ", "_");
                     testcaseName = testcaseName.Replace("-", "_");
                     testcaseName = testcaseName.Replace(".", "_");
                     testcaseName = testcaseName.Replace(":", "_");
+                    testcaseName = testcaseName.Replace("/", "_");
 
                     SaveTrace(strDir, testcaseName, "");
 
