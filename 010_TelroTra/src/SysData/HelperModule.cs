@@ -22,9 +22,9 @@ namespace TelroTra.SysData
             msTimer.AutoReset = false;
             msTimer.Elapsed += (s, args) => { timerTick = 1; };
             msTimer.Start();
-            // timerTick is captured and set from the timer thread, so this wait relies on the loop
-            // seeing that write.
-            while (timerTick == 0)
+            // timerTick is captured and set from the timer thread, so the loop reads it with
+            // Volatile.Read to see that write.
+            while (System.Threading.Volatile.Read(ref timerTick) == 0)
             {
                 // do nothing
             }
