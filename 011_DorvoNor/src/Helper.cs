@@ -102,7 +102,7 @@ namespace DorvoNor
             {
                 // Each part reads DateTime.Now again, so a tick between reads can mix values from
                 // two moments.
-                time += DateTime.Now.Hour.ToString();
+                time += DateTime.Now.Day.ToString();
                 time += "_" + DateTime.Now.Hour;
                 time += "_" + DateTime.Now.Minute;
                 time += "_" + DateTime.Now.Second;
