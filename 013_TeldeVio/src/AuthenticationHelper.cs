@@ -177,8 +177,8 @@ namespace TeldeVio
                     if (QIHelper.getCertOffset < 1536)
                     {
                         // The payload bytes hold the chain length big-endian, e.g. 0x01 0x20 gives
-                        // 288. If only one byte follows the opcode, this indexing throws.
-                        int Certifacte_Length = (msg.PayloadBytes[0] << 8) | msg.PayloadBytes[1];
+                        // 288. If only one byte follows the opcode, the length is taken as -1.
+                        int Certifacte_Length = msg.PayloadBytes.Count > 1 ? (msg.PayloadBytes[0] << 8) | msg.PayloadBytes[1] : -1;
                         QIMsgElement msgLength = new QIMsgElement(MsgDecodedEnum.Length, Certifacte_Length, Certifacte_Length, "Length ", "B1_B2", strLabel_Bit);
                         authMsg.msgElements.Add(msgLength);
                         //fetching Certificates
@@ -490,10 +490,9 @@ namespace TeldeVio
                 int nNextByte = CertRawdata.Dequeue(); CertificateRawData.Add((byte)nNextByte);
                 if (curByte == 0x30 || curByte == 0x31)
                 {
-                    if (nNextByte == 0x82)
+                    if (nNextByte == 0x82 && CertRawdata.Count > 1)
                     {
-                        // The count check above ensures only three bytes are left, so this second
-                        // read throws when only three remain.
+                        // Both length bytes are read only when at least two remain in the queue.
                         byte nNextByte1 = CertRawdata.Dequeue(); byte nNextByte2 = CertRawdata.Dequeue();
                         CertificateRawData.Add(nNextByte1); CertificateRawData.Add(nNextByte2);
                         // E.g. 0x82 0x01 0xF4 gives a 500-byte body. If fewer bytes remain, the
