@@ -294,6 +294,7 @@ namespace TeldeVio
 
                if(_signaliterate > 2000)
                 {
+                    waitForSafeSaver = false;
                     PlotMemoryHandling();
                     _signaliterate = 0;
                 }
@@ -375,6 +376,7 @@ namespace TeldeVio
                 strSaveFileName = strSaveFileName.Replace("-", "_");
                 strSaveFileName = strSaveFileName.Replace(".", "_");
                 strSaveFileName = strSaveFileName.Replace(":", "_");
+                strSaveFileName = strSaveFileName.Replace("/", "_");
                 // The order matters here. The trace is saved before the stores are reset, and
                 // plotting is paused while the consumed chunks are cut off. The counters are
                 // zeroed only after their RemoveRange, because each RemoveRange uses the old
