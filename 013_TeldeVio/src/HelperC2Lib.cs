@@ -225,7 +225,7 @@ namespace TeldeVio
 
         /// <summary>
         /// Builds an engineering-notation string by editing scientific notation at fixed offsets.
-        /// With 8 decimals the format "#.00000000E+0" gives strings like "1.23456789E+4". The 'E'
+        /// With 8 decimals the format "0.00000000E+0" gives strings like "1.23456789E+4". The 'E'
         /// sits at index-3, the exponent sign at index-2 and the exponent digits from index-1 on.
         /// The exponent picks both the decimal point position and the prefix. For example,
         /// 1.23456789E+4 becomes "12.3456789 K" and 1.23456789E-1 becomes "123.456789 m". Callers
@@ -248,7 +248,7 @@ namespace TeldeVio
 
                 // Scientific notation gives exactly one digit before the point, so the later
                 // Remove and Insert offsets are fixed.
-                strNewValue = newVal.ToString("#." + strDec + "E+0");
+                strNewValue = newVal.ToString("0." + strDec + "E+0");
                 // Length of the shortest expected string: one digit, the point, the decimals, 'E',
                 // the sign and one exponent digit. With 8 decimals that is 13.
                 int index = NO_DECIMAL_DIGITS + 5;
@@ -556,18 +556,22 @@ namespace TeldeVio
                     {
                         switch (val)
                         {
-                            case 1://NUL
+                            case 0://NUL
                                 decodeddata = "NUL";
                                 break;
-                            case 2://SOH
+                            case 1://SOH
                                 decodeddata = "SOH";
                                 break;
-                            case 3://STH
-                                decodeddata = "STH";
+                            case 2://STX
+                                decodeddata = "STX";
 
                                 break;
-                            case 4://ETX
+                            case 3://ETX
                                 decodeddata = "ETX";
+
+                                break;
+                            case 4://EOT
+                                decodeddata = "EOT";
 
                                 break;
                             case 5://ENQ
