@@ -28,7 +28,7 @@ namespace TeldeVio
                     qIMsg.iMsgElements.AddRange(EndOFPowerDecode(qIMsg));
                 else if(qIMsg.msgType == MsgType.Identification)
                     qIMsg.iMsgElements.AddRange(IdentificationPacketDecode(qIMsg));
-                else if (qIMsg.msgType == MsgType.End_Of_Power)
+                else if (qIMsg.msgType == MsgType.Power_Role_Swap_Request)
                     qIMsg.iMsgElements.AddRange(PowerRoleSwapRequest_Decode(qIMsg));
                 else if (qIMsg.msgType == MsgType.Extended_Control_Error)
                     qIMsg.iMsgElements.AddRange(ExtendedControlErrorDecode(qIMsg));
@@ -89,7 +89,7 @@ namespace TeldeVio
                     qIMsg.iMsgElements.AddRange(SADC_PTx_Decode(qIMsg));
                 else if (qIMsg.msgType == MsgType.Report)
                     qIMsg.iMsgElements.AddRange(Report_PTx_Decode(qIMsg));
-                else if (qIMsg.msgType == MsgType.Pong)
+                else if (qIMsg.msgType == MsgType.Qi_Extended_Identification)
                     qIMsg.iMsgElements.AddRange(ExtendedPowerTransmitter_Identification_PTx_Decode(qIMsg));
                 else if (qIMsg.msgType == MsgType.Power_Role_Swap_Request)
                     qIMsg.iMsgElements.AddRange(ExtendedPowerTransmitter_ExtendedCaps_PTx_Decode(qIMsg));
@@ -415,9 +415,9 @@ namespace TeldeVio
         }
 
         /// <summary>
-        /// Two bytes are combined big-endian into a 16-bit value, then looked up as a single stream
-        /// number. For example 0x00 and 0x02 give 2, which is "HID Stream". Values of 16 and above
-        /// keep the label "Unknown".
+        /// Two bytes are combined big-endian into a 16-bit bitmask, where bit n stands for stream
+        /// number n. For example 0x00 and 0x04 set bit 2, which is "HID Stream". A zero mask is
+        /// shown as "None".
         /// </summary>
         public List<QIMsgElement> EnabledDataStreamsPacketDecode(QIMsg qIMsg)
         {
@@ -427,11 +427,18 @@ namespace TeldeVio
                 string ParameterIndex = "[7:0]";
                 byte pktByte = qIMsg.PktByteList[1];
                 UInt32 intVal = ((UInt32)pktByte << 8) | qIMsg.PktByteList[2];
-                string parameterVal = "Unknown";
-                if (intVal == 0) parameterVal = "Configuration Stream";
-                else if (intVal == 1) parameterVal = "Reserved for Qi Authentication";
-                else if (intVal == 2) parameterVal = "HID Stream";
-                else if (intVal >= 3 && intVal <= 15) parameterVal = "Reserved for further use";
+                string parameterVal = "";
+                for (int bit = 0; bit < 16; bit++)
+                {
+                    if ((intVal & (1u << bit)) == 0) continue;
+                    string name;
+                    if (bit == 0) name = "Configuration Stream";
+                    else if (bit == 1) name = "Reserved for Qi Authentication";
+                    else if (bit == 2) name = "HID Stream";
+                    else name = "Reserved for further use";
+                    parameterVal += (parameterVal.Length > 0 ? ", " : "") + name;
+                }
+                if (parameterVal.Length == 0) parameterVal = "None";
                 // The element stores the value both as int and as UInt32. Sixteen bits fit in
                 // either without change.
                 iQIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Streams_Bitmask, (int)intVal, intVal, ("Streams Bitmask: " + parameterVal), ByteInd.B0_B1, ParameterIndex));
@@ -628,9 +635,9 @@ namespace TeldeVio
                 byte pktByte6 = qIMsg.PktByteList[4];
                 bitVal1 = (byte)((pktByte6 >> 3) & 0x1f);
 
-                // Combines the low 7 bits of B1 shifted by 16, B2 shifted by 8, and the top 5 bits
-                // of B3. For example B1=0x00, B2=0x01, B3=0x18 gives 256|3 = 259.
-                UInt32 intVal = ((UInt32)bitVal2 << 16) | ((UInt32)qIMsg.PktByteList[3] << 8) | bitVal1;
+                // Combines the low 7 bits of B1 shifted by 13, B2 shifted by 5, and the top 5 bits
+                // of B3. For example B1=0x00, B2=0x01, B3=0x18 gives 32|3 = 35.
+                UInt32 intVal = ((UInt32)bitVal2 << 13) | ((UInt32)qIMsg.PktByteList[3] << 5) | bitVal1;
                 iQIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Random_Identifier, (int)intVal, intVal, "Random Identifier value: " + intVal.ToString(), ByteInd.B1_B3, ParameterIndex));
 
                 ParameterIndex = "[7:0]";
@@ -748,10 +755,10 @@ namespace TeldeVio
                 ParameterIndex = "[3:0]";
                 bitVal = (byte)((pktByte) & 0x0F);
                 pktByte = qIMsg.PktByteList[4];
-                // The low nibble of B2 is shifted left by 4 and OR-ed with B3, and the cast back
-                // to byte keeps only the low 8 bits. The display multiplies by 0.02 and shows at
+                // The low nibble of B2 is shifted left by 8 and OR-ed with B3, forming a 12-bit
+                // value. The display multiplies by 0.02 and shows at
                 // most two decimals. For example a nibble of 0 and B3=250 shows "5".
-                int intVal = (byte)((bitVal << 4) | (pktByte));
+                int intVal = (bitVal << 8) | (pktByte);
                 iQIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.VRECT, intVal, intVal, "VRECT: " + (intVal * 0.02).ToString("#0.##"), ByteInd.B2_B3, ParameterIndex));
 
                 ParameterIndex = "[7:0]";
@@ -1108,10 +1115,10 @@ namespace TeldeVio
                 ParameterIndex = "[5:0]";
                 bitVal = (byte)((pktByte) & 0x3F);
                 byte pktByte3 = qi_Msg.PktByteList[3];
-                // The low 6 bits of B1 are shifted by 6 and OR-ed with B2, so the two inputs
-                // overlap in bits 6 and 7. For example a 6-bit value of 2 and B2=10 give 128|10 =
-                // 138. No unit scaling is applied.
-                UInt32 intVal = ((UInt32)bitVal << 6) | pktByte3;
+                // The low 6 bits of B1 are shifted by 8 and OR-ed with B2, forming a 14-bit
+                // value. For example a 6-bit value of 2 and B2=10 give 512|10 =
+                // 522. No unit scaling is applied.
+                UInt32 intVal = ((UInt32)bitVal << 8) | pktByte3;
                 iQIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Vinv, (int)intVal, intVal, intVal.ToString(), ByteInd.B1_B2, ParameterIndex));
                 
             }
@@ -1161,9 +1168,9 @@ namespace TeldeVio
         }
 
         /// <summary>
-        /// Estimated K. The low nibble of B1 is shifted by only 4 and OR-ed with B2, so the two
-        /// inputs overlap in bits 4 to 7. For example a nibble of 1 and B2=0x05 give 0x15, which is
-        /// 21.
+        /// Estimated K. The low nibble of B1 is shifted by 8 and OR-ed with B2, forming a 12-bit
+        /// value. For example a nibble of 1 and B2=0x05 give 0x105, which is
+        /// 261.
         /// </summary>
         public List<QIMsgElement> Estimated_KEST_PTx_Decode(QIMsg qi_Msg)
         {
@@ -1179,7 +1186,7 @@ namespace TeldeVio
                 iQIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, bitVal, bitVal, bitVal.ToString(), ByteInd.B1, ParameterIndex));
                 ParameterIndex = "[3:0]";
                 bitVal = (byte)((pktByte) & 0x0F);
-                UInt32 intVal = ((UInt32)bitVal << 4) | qi_Msg.PktByteList[3];
+                UInt32 intVal = ((UInt32)bitVal << 8) | qi_Msg.PktByteList[3];
                 iQIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Estimated_K_Value, (int)intVal, intVal, "Estimated K value" + intVal.ToString(), ByteInd.B1_B2, ParameterIndex));
             }
             return iQIMsgElements;
@@ -1426,10 +1433,10 @@ namespace TeldeVio
                 iQIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Reserved, bitVal, bitVal, "Reserved" + bitVal.ToString(), ByteInd.B1, ParameterIndex));
                 ParameterIndex = "[1:0]";
                 byte pktByte2 = (byte)((qi_Msg.PktByteList[2]) & 0x03);
-                // The low two bits of B1 are shifted by only 2 and OR-ed with B2, then scaled by
-                // 0.1. For example bits=1 and B2=0x10 give 0x14, which is 20, displayed as "2". No
+                // The low two bits of B1 are shifted by 8 and OR-ed with B2, then scaled by
+                // 0.1. For example bits=1 and B2=0x10 give 0x110, which is 272, displayed as "27.2". No
                 // space separates the label from the number.
-                UInt32 intVal = ((UInt32)pktByte2 << 2) | qi_Msg.PktByteList[3];
+                UInt32 intVal = ((UInt32)pktByte2 << 8) | qi_Msg.PktByteList[3];
                 iQIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Potential_Load_Power, (int)intVal, intVal, "Potential Load Power value" + (intVal * 0.1).ToString(), ByteInd.B1_B2, ParameterIndex));
 
                 ParameterIndex = "[7:2]";
@@ -1438,7 +1445,7 @@ namespace TeldeVio
                 ParameterIndex = "[1:0]";
                 pktByte2 = (byte)((qi_Msg.PktByteList[4]) & 0x03);
                 // Same construction from B3 and B4 as the potential load power.
-                UInt32 intVal2 = ((UInt32)pktByte2 << 2) | qi_Msg.PktByteList[5];
+                UInt32 intVal2 = ((UInt32)pktByte2 << 8) | qi_Msg.PktByteList[5];
                 iQIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.Negotiable_Load_Power, (int)intVal2, intVal2, "Negotiable Load Power value" + (intVal2 * 0.1).ToString(), ByteInd.B3_B4, ParameterIndex));
                 ParameterIndex = "[7:7]";
                 pktByte = qi_Msg.PktByteList[6];
