@@ -230,8 +230,8 @@ namespace TeldeVio
                         } while (ASN1Parser.MoveNext());
 
                         // Decoding must come before building the PEM copy. If the X509Certificate2
-                        // constructor in UpdateCertificate throws, the exception is swallowed by
-                        // the catch below, after the field results have already been recorded.
+                        // constructor in UpdateCertificate throws, the exception is caught below and
+                        // stored in ErrorMessage, after the field results have already been recorded.
                         DecodeData(authMsgele);
                         UpdateCertificate();
                     }
@@ -241,6 +241,7 @@ namespace TeldeVio
             }
             catch (Exception ex)
             {
+                ErrorMessage = "Invalid Manufacturer Certificte, Error occured while reading Certificate: " + ex.Message;
             }
         }
         public void DecodeData(QIMsgElement authMsgele)
