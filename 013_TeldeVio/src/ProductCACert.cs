@@ -166,8 +166,8 @@ namespace TeldeVio
             try
             {
                 // A DER certificate is a SEQUENCE (0x30) whose length takes two following bytes
-                // (0x82). Input shorter than two bytes throws here, lands in the empty catch, and
-                // leaves ErrorMessage empty.
+                // (0x82). Input shorter than two bytes throws here, and the catch records the
+                // exception message in ErrorMessage.
                 if (m_RawData[0] == 0x30 && m_RawData[1] == 0x82)
                 {
                     if (ProductCert.Count > 0)
@@ -210,8 +210,8 @@ namespace TeldeVio
                         }
                         while (ASN1Parser.MoveNext());
                         // Field decoding must run before the PEM is built. If the X509Certificate2
-                        // constructor throws on bad data, the exception reaches the empty catch,
-                        // and fields already decoded are kept.
+                        // constructor throws on bad data, the exception reaches the catch, which
+                        // records it in ErrorMessage, and fields already decoded are kept.
                         DecodeData(authMsgele);
                         UpdateCertificate();
                     }
@@ -221,9 +221,9 @@ namespace TeldeVio
                     ErrorMessage = "Invalid Manufacturer Certificte, Expected First byte is 0x30 and second one 0x82";
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                ErrorMessage = ex.Message;
             }
         }
         /// <summary>
@@ -688,8 +688,8 @@ namespace TeldeVio
         }
         /// <summary>
         /// Allows at most 9 value bytes. A 10th byte is accepted only as a leading 0x00 whose
-        /// following byte is non-zero. With 9 or fewer bytes, a leading 0x00 is an error, and so
-        /// are a zero value and a negative value.
+        /// following byte is non-zero. With 9 or fewer bytes, a leading 0x00 is an error unless the
+        /// next byte has its high bit set, and so are a zero value and a negative value.
         /// </summary>
         public void VerifySerialNumber(CertificateFieldElement field)
         {
@@ -717,7 +717,7 @@ namespace TeldeVio
                     {
                         field.ErrorMessage = "SerialNumber must be positive values";
                     }
-                    else if (field.Value.Count <= 9 && field.Value[0] == 0)
+                    else if (field.Value.Count <= 9 && field.Value.Count > 1 && field.Value[0] == 0 && field.Value[1] < 0x80)
                     {
                         field.ErrorMessage = "Invalid SerialNumber Field: Received leading extra 0";
                     }
