@@ -492,7 +492,7 @@ namespace TeldeVio
         {
             // This message controls the flow control.
             List<QIMsgElement> qIMsgElements = new List<QIMsgElement>();
-            if (qIMsg.PktByteList.Count > 1)
+            if (qIMsg.PktByteList.Count > 2)
             {
                 string ADCControlData = "[7:3]";
                 byte dataToDecode = qIMsg.PktByteList[1]; byte decodedData;
@@ -1271,7 +1271,7 @@ namespace TeldeVio
         public List<QIMsgElement> WPIDDecode(QIMsg qIMsg)
         {
             List<QIMsgElement> qIMsgElements = new List<QIMsgElement>();
-            if (qIMsg.PktByteList.Count > 3)
+            if (qIMsg.PktByteList.Count > 5)
             {
                 string abitString = "[7:0]";
                 byte WPID1, WPID2, WPID3, CRC1, CRC2;
