@@ -557,7 +557,7 @@ namespace TeldeVio
         Auxiliary_Data_Transport_1_Odd = 23,
 
         [Description("ADC")]
-        [MessageLength(21.75)]
+        [MessageLength(27.25)]
         Auxiliary_Data_Control = 37,
 
         [Description("ADT/2e")]
