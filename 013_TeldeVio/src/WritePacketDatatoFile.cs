@@ -51,7 +51,13 @@ namespace TeldeVio
 
             strpktDataFileloc = FWAppObj.FWHost.AppDataFolder + "SignalFiles\\pktdata.gpkt";
 
-            DeletFilesifExits();
+            try
+            {
+                DeleteFilesAndResetList();
+            }
+            catch (Exception)
+            {
+            }
 
             QIdatalst = new CClinerawdata<QiMessageStSpCwInd>();
             QIdatalst.OnAdd += M_PDmessagesRawdata_OnAdd;
@@ -156,23 +162,25 @@ namespace TeldeVio
         {
             try
             {
-                await Task.Run(() =>
-                {
-                    if (File.Exists(strmetaDataFileloc))
-                        File.Delete(strmetaDataFileloc);
-
-                    if (File.Exists(strpktDataFileloc))
-                        File.Delete(strpktDataFileloc);
-
-                    // A fresh list restarts indexing at zero, matching prevPktCount being cleared.
-                    QIdatalst = new CClinerawdata<QiMessageStSpCwInd>();
-                    QIdatalst.OnAdd += M_PDmessagesRawdata_OnAdd;
-                    prevPktCount = 0;
-                });
+                await Task.Run(() => DeleteFilesAndResetList());
             }
             catch (Exception)
             {
             }
+        }
+
+        private void DeleteFilesAndResetList()
+        {
+            if (File.Exists(strmetaDataFileloc))
+                File.Delete(strmetaDataFileloc);
+
+            if (File.Exists(strpktDataFileloc))
+                File.Delete(strpktDataFileloc);
+
+            // A fresh list restarts indexing at zero, matching prevPktCount being cleared.
+            QIdatalst = new CClinerawdata<QiMessageStSpCwInd>();
+            QIdatalst.OnAdd += M_PDmessagesRawdata_OnAdd;
+            prevPktCount = 0;
         }
 
         public void WriteHeaderData()
