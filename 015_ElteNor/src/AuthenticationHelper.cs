@@ -216,9 +216,9 @@ namespace ElteNor
             {
                 QIMsgElement MsgElement = new QIMsgElement(MsgDecodedEnum.Certificate_Chain_Segment, -1, -1, "Certificate_Chain_Segment ", "B1_B" + (authMsg.Payload.Count-1).ToString(), strbits);
                 MsgElement.PayloadBytes.AddRange(authMsg.Payload.GetRange(1, authMsg.Payload.Count - 1));
-                // PayloadBytes is never empty here, because Count > 1 guarantees at least one byte
-                // from GetRange.
-                if (MsgElement.PayloadBytes.Count > 0)
+                // Count > 1 guarantees at least one byte from GetRange. The chain header read
+                // below 1536 needs two bytes, so a shorter segment is shown as one raw block.
+                if (MsgElement.PayloadBytes.Count > 1 || QIHelper.getCertOffset >= 1536)
                 {
                     
                     // The branch depends on the offset of the last decoded Get_Certificate. Below
@@ -580,7 +580,7 @@ namespace ElteNor
                 {
                     // 130 (0x82) means the next two bytes hold the big-endian content length. For
                     // example, 0x01 0x2C gives 300 content bytes.
-                    if (LengthTAG == 130)
+                    if (LengthTAG == 130 && CertRawdata.Count > 1)
                     {
                         byte lengthbyte1 = CertRawdata.Dequeue();
                         byte lengthbyte2 = CertRawdata.Dequeue();
