@@ -61,10 +61,10 @@ namespace ElteNor
 		
 		public string GetDataToPrintCSV()
         {
-            // Values are formatted with the current culture, so a comma decimal separator would
-            // split a value into extra columns.
-            return string.Format("{0},{1},{2},{3},{4},{5},{6}", Timestamp, Phase, Itxrms, Iinv, 
-                InverterVoltage,TxPower, (Ctx_Cclamp == -1) ? "NA" : Ctx_Cclamp.ToString());
+            // Values are formatted with the invariant culture, so a comma decimal separator
+            // cannot split a value into extra columns.
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6}", Timestamp, Phase, Itxrms, Iinv, 
+                InverterVoltage,TxPower, (Ctx_Cclamp == -1) ? "NA" : Ctx_Cclamp.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 }
