@@ -383,11 +383,14 @@ namespace ElteNor.MPP
 
                 byte LSB = (byte)(MSB & 0x07);
                 bits = "[2:0]";
-                MSB = qIMsg.PktByteList[2];
-                // Byte 2 is read here even though the length check above only ensures byte 1
-                // exists. For example, low bits 0x5 and byte 2 0x20 give 0x520, which is 1312.
-                int curValue1 = ((LSB << 8) | MSB);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.AuxilaryDataControlParam, curValue1, curValue1, "Parameter", ByteInd.ThreeFiveBytes, bits));
+                if (qIMsg.PktByteList.Count > 2)
+                {
+                    MSB = qIMsg.PktByteList[2];
+                    // Byte 2 is read only when present. For example, low bits 0x5 and byte 2
+                    // 0x20 give 0x520, which is 1312.
+                    int curValue1 = ((LSB << 8) | MSB);
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.AuxilaryDataControlParam, curValue1, curValue1, "Parameter", ByteInd.ThreeFiveBytes, bits));
+                }
 
             }
             return qIMsgElements;
@@ -978,10 +981,13 @@ namespace ElteNor.MPP
 
                 /*0x29*/
 
-                byte LSB_Bits_7_to_0_1 = qIMsg.PktByteList[4];
-                byte LSB_Bits_7_to_0_2 = qIMsg.PktByteList[5];
-                curValue = ((uint)LSB_Bits_7_to_0_1 << 8 | LSB_Bits_7_to_0_2);
-                qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.CRCField, (int)curValue, curValue, "CRC: 0x" + curValue.ToString("X"), ByteInd.ThirtyTwo, bits));
+                if (qIMsg.PktByteList.Count > 5)
+                {
+                    byte LSB_Bits_7_to_0_1 = qIMsg.PktByteList[4];
+                    byte LSB_Bits_7_to_0_2 = qIMsg.PktByteList[5];
+                    curValue = ((uint)LSB_Bits_7_to_0_1 << 8 | LSB_Bits_7_to_0_2);
+                    qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.CRCField, (int)curValue, curValue, "CRC: 0x" + curValue.ToString("X"), ByteInd.ThirtyTwo, bits));
+                }
             }
             return qIMsgElements;
 
