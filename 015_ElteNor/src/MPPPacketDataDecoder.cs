@@ -406,19 +406,28 @@ namespace ElteNor
             {
                 byte Fsbyte = qIMsg.PktByteList[1];
                byte Lsbyte = qIMsg.PktByteList[2];
-                // For example, 0x00 and 0x02 give 2, which is labelled "HID Stream". The value is
-                // matched as a whole number, not bit by bit. Any value above 0x0F keeps the text
-                // "Unknown".
+                // For example, 0x00 and 0x04 set bit 2, which is labelled "HID Stream". The value is
+                // matched bit by bit, where bit n stands for stream number n. A zero mask is shown
+                // as "None".
                 UInt32 dataH = (UInt32)Fsbyte << 8 | Lsbyte;
-                string Streamstr = "Unknown";
-                if (dataH == 0x00)
-                    Streamstr = "Configuration Stream";
-                else if (dataH == 0x01)
-                    Streamstr = "Reserved for Qi Authentication";
-                else if (dataH == 0x02)
-                    Streamstr = "HID Stream";
-                else if (dataH >= 0x03 && dataH <= 0x0F)
-                    Streamstr = "Reserved for further use";
+                string Streamstr = "";
+                for (int bit = 0; bit < 16; bit++)
+                {
+                    if ((dataH & (1u << bit)) == 0)
+                        continue;
+                    string name;
+                    if (bit == 0)
+                        name = "Configuration Stream";
+                    else if (bit == 1)
+                        name = "Reserved for Qi Authentication";
+                    else if (bit == 2)
+                        name = "HID Stream";
+                    else
+                        name = "Reserved for further use";
+                    Streamstr += (Streamstr.Length > 0 ? ", " : "") + name;
+                }
+                if (Streamstr.Length == 0)
+                    Streamstr = "None";
                 qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.EDS, (int)dataH, dataH, "Streams Bitmask: " + Streamstr, ByteInd._1_35, byteIndexString));
             }
             return qIMsgElements;
@@ -431,10 +440,10 @@ namespace ElteNor
         /// <returns></returns>
         public List<QIMsgElement> Simultaneous_Data_Stream_ResponsePacketDecode(QIMsg qIMsg)
         {
-            // Simultaneous Data Stream Response. It needs bytes 1 and 2.
+            // Simultaneous Data Stream Response. It needs bytes 1 to 3.
             List<QIMsgElement> qIMsgElements = new List<QIMsgElement>();
             string byteIndexString = "[7:0]";
-            if (qIMsg.PktByteList.Count > 2)
+            if (qIMsg.PktByteList.Count > 3)
             {
                 byte bytedata = qIMsg.PktByteList[1];
                 // Byte 1 is shown with fixed text "00", whatever its value.
@@ -460,10 +469,8 @@ namespace ElteNor
                 qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.DATA_STREAM_NO, x, x, "Stream Number: " + Streamstr, ByteInd.B2, byteIndexString));
 
                 byteIndexString = "[7:0]";
-                // The response type is read from byte 2, the same byte whose nibbles were decoded
-                // just above, and is labelled as byte 3. As a result, one byte appears three times
-                // in the output.
-                bytedata = qIMsg.PktByteList[2];
+                // The response type is read from byte 3.
+                bytedata = qIMsg.PktByteList[3];
                 Streamstr = "Unknown";
                 if (bytedata == 0x00)
                     Streamstr = "ACK";

@@ -56,5 +56,21 @@ namespace Tests.Packets
             Assert.Equal(-10, controlError.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.Control_Error_Value).ParamValue);
             Assert.Empty(shortPacket.iMsgElements);
         }
+
+        [Fact]
+        public void MppStreamPacketsShowTheResponseTypeOfByteThreeAndEachEnabledStream()
+        {
+            // Stream response: stream 1 in byte 2, response type ERR_BUSY in byte 3, checksum.
+            QIMsg response = Packet(MsgType.P_SDSR, 0x38, 0x00, 0x01, 0x02, 0x00);
+            // Enabled data streams: bits 0 and 2 of the mask set, checksum.
+            QIMsg enabled = Packet(MsgType.P_EDS, 0x28, 0x00, 0x05, 0x00);
+            MPPPacketDataDecoder decoder = new MPPPacketDataDecoder();
+
+            decoder.MPP_MessageDecoder(response);
+            decoder.MPP_MessageDecoder(enabled);
+
+            Assert.Equal("Type: ERR_BUSY", response.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.DATA_STREAM_RESPONSE_TYPE).ElementDes);
+            Assert.Equal("Streams Bitmask: Configuration Stream, HID Stream", enabled.iMsgElements.Find(e => e.msgDecoded == MsgDecodedEnum.EDS).ElementDes);
+        }
     }
 }
