@@ -550,18 +550,27 @@ namespace ElteNor
                 byte val = qIMsg.PktByteList[1];
                 byte val1 = qIMsg.PktByteList[2];
 
-                // Two payload bytes are combined big-endian. The string names a stream only for
-                // values 0 to 15; any larger combined value stays "Unknown".
+                // Two payload bytes are combined big-endian into a bitmask, where bit n stands for
+                // stream number n. A zero mask is shown as "None".
                 uint num1 = (uint)(val << 8) | val1;
-                string str = "Unknown";
-                if (num1 == 0)
-                    str = "Configuration Stream";
-                else if (num1 == 1)
-                    str = "Reserved for Qi Authentication";
-                else if (num1 == 2)
-                    str = "HID Stream";
-                else if (num1 >= 3 && num1 <= 15)
-                    str = "Reserved for further use";
+                string str = "";
+                for (int bit = 0; bit < 16; bit++)
+                {
+                    if ((num1 & (1u << bit)) == 0)
+                        continue;
+                    string name;
+                    if (bit == 0)
+                        name = "Configuration Stream";
+                    else if (bit == 1)
+                        name = "Reserved for Qi Authentication";
+                    else if (bit == 2)
+                        name = "HID Stream";
+                    else
+                        name = "Reserved for further use";
+                    str += (str.Length > 0 ? ", " : "") + name;
+                }
+                if (str.Length == 0)
+                    str = "None";
 
                 qIMsgElements.Add(new QIMsgElement(MsgDecodedEnum.SupportedStreamsBitmask, (int)num1, num1, "Streams Bitmask: " + str, ByteInd.B_35, bitfield));
             }
@@ -789,7 +798,7 @@ namespace ElteNor
                 val1 = qIMsg.PktByteList[4];
                 num1 = (byte)((val1 >> 3) & 0x1f);
                 byte val2 = qIMsg.PktByteList[3];
-                uint num9 = (uint)(val << 16) | (uint)(val2 << 8) | num1;
+                uint num9 = (uint)(val << 13) | (uint)(val2 << 5) | num1;
                 val = (byte)((val1) & 0x7);
                 byte num2 = qIMsg.PktByteList[5];
                 byte num3 = val;
