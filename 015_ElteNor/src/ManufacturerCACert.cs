@@ -173,8 +173,8 @@ namespace ElteNor
             try
             {
                 // Only a SEQUENCE tag (0x30) followed by the two-byte long-form length marker
-                // (0x82) is accepted. Input shorter than two bytes throws here, and the empty
-                // catch swallows it with no ErrorMessage set.
+                // (0x82) is accepted. Input shorter than two bytes throws here, and the
+                // catch below records it in ErrorMessage.
                 if (m_RawData[0] == 0x30 && m_RawData[1] == 0x82)
                 {
                     // This test runs after both leading bytes have already been read, so it can
@@ -221,17 +221,17 @@ namespace ElteNor
                         } while (ASN1Parser.MoveNext());
 
                         // UpdateCertificate runs after DecodeData. If X509Certificate2 rejects the
-                        // bytes, it throws, the PEM text stays empty, and the exception is
-                        // swallowed.
+                        // bytes, it throws, the PEM text stays empty, and the catch below
+                        // records it in ErrorMessage.
                         DecodeData(authMsgele);
                         UpdateCertificate();
                     }
                 }
                 else
                     ErrorMessage = "Invalid Manufacturer Certificte, Expected First byte is 0x30 and second one 0x82";
-            }catch(Exception)
+            }catch(Exception ex)
             {
-
+                ErrorMessage = "Invalid Manufacturer Certificte, Error occured while reading Certificate: " + ex.Message;
             }
         }
 
@@ -241,7 +241,7 @@ namespace ElteNor
         /// element with an unexpected type it records an error on that field and stops. The check
         /// for more than 13 queued elements is the only length guard. With fewer than about 23
         /// leaves, a later Dequeue throws InvalidOperationException, which the caller's catch
-        /// swallows.
+        /// records in ErrorMessage.
         /// </summary>
         public void DecodeData(QIMsgElement authMsgele)
         {
