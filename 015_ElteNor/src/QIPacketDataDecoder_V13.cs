@@ -376,13 +376,16 @@ namespace ElteNor
                 else
                     iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_25, actadtsel, actadtsel, ADCDataControl.ADC_Response.ToString(), ByteInd.B1, bitmaskrange));
 
-                byte seldata = (byte)(selreg & 0x07);
-                bitmaskrange = "[2:0]";
-                byte data = qIMsg.PktByteList[2];
-                // For example, byte 1 = 0x15 gives selector 2 and high bits 5. With byte 2 = 0x10,
-                // the parameter is (5 << 8) | 0x10 = 0x510 = 1296.
-                int reqval = (seldata << 8) | data;
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_26, reqval, reqval, "Parameter", ByteInd.Byte_35, bitmaskrange));
+                if (qIMsg.PktByteList.Count > 2)
+                {
+                    byte seldata = (byte)(selreg & 0x07);
+                    bitmaskrange = "[2:0]";
+                    byte data = qIMsg.PktByteList[2];
+                    // For example, byte 1 = 0x15 gives selector 2 and high bits 5. With byte 2 = 0x10,
+                    // the parameter is (5 << 8) | 0x10 = 0x510 = 1296.
+                    int reqval = (seldata << 8) | data;
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_26, reqval, reqval, "Parameter", ByteInd.Byte_35, bitmaskrange));
+                }
             }
             return iMsgElements;
         }
@@ -1094,11 +1097,14 @@ namespace ElteNor
                 iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_20, recivedpower, recivedpower, "WPID"+" : "+"0x"+ recivedpower.ToString("X"), ByteInd.Byte_31, bitmaskrange));
 
 
-                // The length check only covers up to byte 3, while this reads bytes 4 and 5.
-                byteValue = qIMsg.PktByteList[4];
-                int crc = byteValue;
-                crc = (crc << 8)|qIMsg.PktByteList[5];
-                iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_21, crc, crc, "CRC"+": "+"0x"+crc.ToString("X"), ByteInd.Byte_32, bitmaskrange));
+                // The CRC is read only when bytes 4 and 5 are present.
+                if (qIMsg.PktByteList.Count > 5)
+                {
+                    byteValue = qIMsg.PktByteList[4];
+                    int crc = byteValue;
+                    crc = (crc << 8)|qIMsg.PktByteList[5];
+                    iMsgElements.Add(new QIMsgElement(MsgDecodedEnum.message_element_21, crc, crc, "CRC"+": "+"0x"+crc.ToString("X"), ByteInd.Byte_32, bitmaskrange));
+                }
 
             }
             return iMsgElements;
