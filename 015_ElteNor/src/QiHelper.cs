@@ -506,6 +506,8 @@ namespace ElteNor
         public static string FormatNumber(double value, Units inUnits)
         {
             string newNum = "";
+            if (value < 0)
+                return "-" + FormatNumber(-value, inUnits);
             try
             {
                 double newValue = value;
@@ -521,7 +523,7 @@ namespace ElteNor
                 // Fixed scientific layout "d.dddddddd" plus "E+n" or "E-n", so the exponent sign
                 // and digits sit at known indexes. For example, with 8 digits 1234.5 becomes
                 // "1.23450000E+3".
-                newNum = newValue.ToString("#." + strSample + "E+0");
+                newNum = newValue.ToString("0." + strSample + "E+0");
 
                 // The index just past "E+n" for a one-digit exponent: 2 for "d.", plus
                 // NO_DECIMAL_DIGITS, plus 3 for "E+n". It equals 13 when NO_DECIMAL_DIGITS is 8.
