@@ -34,8 +34,8 @@ namespace JSONMapperEngine
         }
 
         /// <summary>
-        /// Nothing is written when Filepath is null or empty. Errors are only logged, so a failure
-        /// can leave the old file deleted or the new file partly written.
+        /// Nothing is written when Filepath is null or empty. Errors are only logged; the data is
+        /// written to a temporary file first, so a failure leaves the old file in place.
         /// </summary>
         public static void SerializeInBin(object oObject, string Filepath = "")
         {
@@ -43,16 +43,20 @@ namespace JSONMapperEngine
             {
                 if (!string.IsNullOrEmpty(Filepath))
                 {
-                    if (File.Exists(Filepath))
-                        File.Delete(Filepath);
+                    string tempPath = Filepath + ".tmp";
 
                     // BinaryFormatter requires the object graph to be marked [Serializable].
                     IFormatter formatter = new BinaryFormatter();
-                    using (Stream stream = new FileStream(Filepath, FileMode.Create, FileAccess.ReadWrite))
+                    using (Stream stream = new FileStream(tempPath, FileMode.Create, FileAccess.ReadWrite))
                     {
                         formatter.Serialize(stream, oObject);
                         stream.Flush();
                     }
+
+                    if (File.Exists(Filepath))
+                        File.Replace(tempPath, Filepath, null);
+                    else
+                        File.Move(tempPath, Filepath);
                 }
             }
             catch (Exception e)
@@ -267,6 +271,20 @@ namespace JSONMapperEngine
                    (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>) && IsSimpleType(type.GetGenericArguments()[0]));
         }
         /// <summary>
+        /// Helper method to convert a simple value, including enums, Guid and nullable types.
+        /// </summary>
+        private static object ConvertSimpleValue(object value, Type targetType)
+        {
+            Type underlying = Nullable.GetUnderlyingType(targetType) ?? targetType;
+            if (value == null)
+                return null;
+            if (underlying.IsEnum)
+                return ConvertEnumValue(underlying, value);
+            if (underlying == typeof(Guid))
+                return value is Guid ? value : Guid.Parse(value.ToString());
+            return Convert.ChangeType(value, underlying);
+        }
+        /// <summary>
         /// Helper method to map fields of an object to values in a JSON object.
         /// </summary>
         /// <param name="jsonData"></param>
@@ -311,9 +329,9 @@ namespace JSONMapperEngine
                                         if (IsSimpleType(itemType))
                                         {
                                             // ToObject<object>() yields the raw primitive, and
-                                            // ChangeType narrows it. For example, long 5 becomes
+                                            // ConvertSimpleValue narrows it. For example, long 5 becomes
                                             // int 5 for a List<int>.
-                                            object itemInstance = Convert.ChangeType(jsonItem.ToObject<object>(), itemType);
+                                            object itemInstance = ConvertSimpleValue(jsonItem.ToObject<object>(), itemType);
                                             list.Add(itemInstance);
                                         }
                                         else
@@ -342,6 +360,10 @@ namespace JSONMapperEngine
                                 // A value that is not an array still becomes an empty list, so the
                                 // field is overwritten with it.
                                 value = list;
+                            }
+                            else if (field.FieldType.IsArray && value is JArray arrayItems)
+                            {
+                                value = arrayItems.ToObject(field.FieldType);
                             }
                             else if (field.FieldType.IsClass && field.FieldType != typeof(string))
                             {
@@ -374,7 +396,7 @@ namespace JSONMapperEngine
                                 // Numbers are converted with rounding. For example, double 2.5
                                 // into an int field gives 2, using banker's rounding. A string
                                 // that does not parse throws and is logged below.
-                                value = Convert.ChangeType(value, field.FieldType);
+                                value = ConvertSimpleValue(value, field.FieldType);
                             }
                             else
                             {
