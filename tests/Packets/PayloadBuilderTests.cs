@@ -1,4 +1,6 @@
+using AppFrameWork;
 using PacketModuleLib;
+using PacketModuleLib.MPP_TPT.EPP;
 using Xunit;
 
 namespace Tests.Packets
@@ -11,6 +13,14 @@ namespace Tests.Packets
             var packet = new ControlErrorPacket();
             packet.Add_B0_ControlErrorValue(-1);
             Assert.Equal(new byte[] { 0xFF }, packet.GetControlErrorPacketPayload);
+        }
+
+        [Fact]
+        public void NineteenByteTransportHeaderAnnouncesNineteenBytes()
+        {
+            // Headers 0x80 to 0xDF carry 8 + (header - 0x80) / 8 payload bytes: 0xD8 gives 19.
+            Assert.Equal(0xD8, new AuxiliaryDataTransport_PTx(MsgType.ADT_19).Header);
+            Assert.Equal(0xD9, new AuxiliaryDataTransport_PTx(MsgType.ADTStop_19).Header);
         }
     }
 }
