@@ -992,7 +992,9 @@ namespace PacketModuleLib.PacketDecoders.MPP
                     stremNumberDesc = "Proprietary range";
                 iMsgList.Add(new QIMsgElement(MsgDecodedEnum.StreamNumber, stremNumber, stremNumber, "Stream Number: " + stremNumberDesc, ByteInd.Byte1, sByteBitInfo));
                 sByteBitInfo = "[7:4]";
-                // Byte 2 is read whenever the count is above 1.
+                // Byte 2 is read only when the count is above 2.
+                if (qIMsg.PktByteList.Count < 3)
+                    return iMsgList;
                 byte b2 = qIMsg.PktByteList[2];
                 byte protcolVersion = (byte)((b2 & 0xF0) >> 4);
                 iMsgList.Add(new QIMsgElement(MsgDecodedEnum.ProtocolVersion, protcolVersion, protcolVersion, "Protocol Version: "
@@ -1163,7 +1165,7 @@ namespace PacketModuleLib.PacketDecoders.MPP
                     }
 
                 }
-                else if (qIMsg.PktByteList.Count > 2 && stremNumber == 0x02)// Cooling
+                else if (qIMsg.PktByteList.Count > 3 && stremNumber == 0x02)// Cooling
                 {
                     // Cooling only decodes byte 3, and only for message IDs 1 (request) and 2
                     // (response). Other IDs add nothing past byte 2.
@@ -2257,6 +2259,8 @@ namespace PacketModuleLib.PacketDecoders.MPP
                     stremNumberDesc = "Proprietary range";
                 iMsgList.Add(new QIMsgElement(MsgDecodedEnum.StreamNumber, stremNumber, stremNumber, "Stream Number: " + stremNumberDesc, ByteInd.Byte1, sByteBitInfo));
                 sByteBitInfo = "[7:4]";
+                if (qIMsg.PktByteList.Count < 3)
+                    return iMsgList;
                 byte b2 = qIMsg.PktByteList[2];
                 byte protcolVersion = (byte)((b2 & 0xF0) >> 4);
                 iMsgList.Add(new QIMsgElement(MsgDecodedEnum.ProtocolVersion, protcolVersion, protcolVersion, "Protocol Version: "
@@ -2408,7 +2412,7 @@ namespace PacketModuleLib.PacketDecoders.MPP
                     }
 
                 }
-                else if (qIMsg.PktByteList.Count > 2 && stremNumber == 0x02)// Cooling
+                else if (qIMsg.PktByteList.Count > 3 && stremNumber == 0x02)// Cooling
                 {
                     if (messageId == 0x01) //Req
                     {
@@ -2437,7 +2441,7 @@ namespace PacketModuleLib.PacketDecoders.MPP
 
                         iMsgList.Add(new QIMsgElement(MsgDecodedEnum.PLA_2_Extreme_Event_Stat, status, status, statusDesc, ByteInd.Byte3, sByteBitInfo));
                     }
-                    else if (messageId == 0x0E) //Err
+                    else if (messageId == 0x0E && qIMsg.PktByteList.Count > 4) //Err
                     {
                         sByteBitInfo = "[7:4]";
                         byte reserved3 = (byte)((qIMsg.PktByteList[3] & 0xF0) >> 4);
