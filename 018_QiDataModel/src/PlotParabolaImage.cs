@@ -70,7 +70,7 @@ namespace QiDataModel
                 }
             }
 
-            image.Save(@"C:\BRIVATRA\BRIVATRA-C3-MP-TPR\parabola_with_axes.png", System.Drawing.Imaging.ImageFormat.Png);
+            image.Save(filelocation, System.Drawing.Imaging.ImageFormat.Png);
             image.Dispose();
 
             return true;

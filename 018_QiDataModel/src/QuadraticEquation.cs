@@ -16,7 +16,7 @@ namespace QiDataModel
             GetOptimumCoilQuadratiCoefficients(x, y);
 
             PlotParabolaImage draw = new PlotParabolaImage();
-            draw.SaveParabolaImage("");
+            draw.SaveParabolaImage(@"C:\BRIVATRA\BRIVATRA-C3-MP-TPR\parabola_with_axes.png");
         }
 
         /// <summary>
