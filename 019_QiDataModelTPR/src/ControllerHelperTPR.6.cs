@@ -122,7 +122,7 @@ namespace QiDataModelTPR
             {
                 int startpoint = (int)nStartPoint;
                 int endpoint = (int)nEndPoint;
-                if (startpoint >= 0 && endpoint <= TekScopewfmFIle.DataChunkBuffer.Length)
+                if (startpoint >= 0 && startpoint < endpoint && endpoint <= TekScopewfmFIle.DataChunkBuffer.Length)
                 {
                     double groupSet = (double)(endpoint - startpoint) / maxDisplayPoints;
                     if (groupSet < 1)
@@ -351,10 +351,10 @@ namespace QiDataModelTPR
                 dtotaltime += (adcTimePerioddata[loop].dONtime_ns + adcTimePerioddata[loop].dOFFtime_ns);
             }
             retvalue.DisplayDataChunk.AddRange(_timedata);
-            // The end time is the summed period time scaled by 1e8. The start and stop arguments
-            // are not used.
-            retvalue.AbsoluteEndTime = (long)(dtotaltime * 1e8); 
-            retvalue.EndDataLongTime =(long)(dtotaltime * 1e8); 
+            // The end time is the summed period time in ns converted to 1e-8 s ticks. The start
+            // and stop arguments are not used.
+            retvalue.AbsoluteEndTime = (long)(dtotaltime / 10.0); 
+            retvalue.EndDataLongTime =(long)(dtotaltime / 10.0); 
 
             return retvalue;
         }
