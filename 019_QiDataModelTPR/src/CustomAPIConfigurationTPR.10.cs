@@ -55,8 +55,9 @@ namespace QiDataModelTPR
                     else if (powerProfile == "MPP25")
                         appMode = CustomModeVersion.V_2_2_15W_25W_BPPPS;
                     break;
-                // The key is "2.3.0". It maps to V_2_3 but reuses the 2.2 profile versions, so 2.2
+                // The keys are "2.3" and "2.3.0". They map to V_2_3 but reuse the 2.2 profile versions, so 2.2
                 // and 2.3 differ only in the certification mode.
+                case "2.3":
                 case "2.3.0":
                     customVer = QIAppMode.V_2_3;
                     if (powerProfile == "MPP15")
@@ -137,7 +138,7 @@ namespace QiDataModelTPR
                     }
                     break;
                 case QIAppMode.V_2_3:
-                    // This reports "2.3", whereas GetCustomVerAndAppMode matches the string
+                    // This reports "2.3", which GetCustomVerAndAppMode matches along with the string
                     // "2.3.0".
                     qiMode.qiSpecMode = "2.3";
                     switch (QIHelper.CustomVer)
