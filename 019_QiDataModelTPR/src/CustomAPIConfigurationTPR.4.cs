@@ -61,9 +61,8 @@ namespace QiDataModelTPR
                 mpp_CommandList.Add(qi[i]);
             }
 
-            // The configuration is sent disabled, with a null list. The command list built above
-            // is not passed to it.
-            bool v = testerAPI.ObjTesterAPI.ObjCommonAPILib.RunTimePacketConfiguration(false, null, LordeLix.QIHelper.CustomEnableRetryControl);
+            // The configuration is sent enabled, with the command list built above.
+            bool v = testerAPI.ObjTesterAPI.ObjCommonAPILib.RunTimePacketConfiguration(true, mpp_CommandList, LordeLix.QIHelper.CustomEnableRetryControl);
 
         }
         public void PutInterruptConfiguration(bool isEnable)
