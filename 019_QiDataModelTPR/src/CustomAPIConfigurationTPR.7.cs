@@ -109,16 +109,16 @@ namespace QiDataModelTPR
 
                 int star_index = 0;
                 bool isnotAutoUpdate = false;
-                // The outer loop runs once per sync pulse already in the list, not once per
-                // segment. If the list holds no sync pulse, this loop never runs and nothing is
-                // sent, because isresponse_received stays false.
+                // The outer loop walks every packet and advances j through the inner loop, so
+                // each segment is handled once, with or without a sync pulse.
                 List<QiPacket> pkt = list_msg?.FindAll(x => x.Header == (byte)MsgType.PRU_SYNC_PULSE);
-                for (int j = 0; j < pkt.Count; j++)
+                for (int j = 0; j < list_msg?.Count; j++)
                 {
 
                     List<QiPacket> pkt_list = new List<QiPacket>();
                     for (int i = j; i < list_msg?.Count; i++)
                     {
+                        j = i;
                         if (list_msg[i].Header != (byte)MsgType.PRU_SYNC_PULSE)
                         {
                             pkt_list.Add(list_msg[i]);
@@ -135,9 +135,7 @@ namespace QiDataModelTPR
                     }
                     if (pkt_list?.Count > 0)
                     {
-                        // star_index is a running count of packets across segments. star_index - 1
-                        // is used below as the list position of the last packet in the current
-                        // segment.
+                        // star_index is a running count of packets across segments.
                         star_index += pkt_list.Count;
                         index = pkt_list.FindIndex(x => x.Header == (byte)MsgType.PRU_SYNC_PULSE);
                         // Once set, isnotAutoUpdate is never reset. Every later segment then takes
@@ -217,10 +215,9 @@ namespace QiDataModelTPR
                                 else
                                 {
                                     isresponse_received = true;
-                                    // The computed gap is written into the Time of the packet at
-                                    // star_index - 1, which the shown code treats as the last
-                                    // packet before this segment's sync pulse.
-                                    list_msg[star_index - 1].Time = max_intrp;
+                                    // The computed gap is written into the Time of this
+                                    // segment's sync pulse.
+                                    pkt_list[index].Time = max_intrp;
                                 }
                             }
                         }
@@ -413,9 +410,9 @@ namespace QiDataModelTPR
                                 else
                                 {
                                     isresponse_received = true;
-                                    // This is the same rewrite of the last pre-sync packet's gap
+                                    // This is the same rewrite of the segment sync pulse's gap
                                     // as in the non-MPP path.
-                                    list_msg[star_index - 1].Time = max_intrp;
+                                    pkt_list[index].Time = max_intrp;
                                 }
                             }
                         }
@@ -542,7 +539,7 @@ namespace QiDataModelTPR
             {
                 qiPacket = new QiPacket(qiPacketInfo.T_Interval, (byte)pktcnt, send_strengthbyte, (byte)qiPacketInfo.Checksum_Value);
             }
-            else if (qiPacketInfo.msgType == MsgType.MSG_BRQ_CrossCheck_TPR)
+            else if (qiPacketInfo.msgType == MsgType.Specific_Request || qiPacketInfo.msgType == MsgType.MSG_SRQ_TPR || qiPacketInfo.msgType == MsgType.MSG_BRQ_CrossCheck_TPR)
             {
                 qiPacket = new QiPacket(qiPacketInfo.T_Recevied, (byte)pktcnt, send_strengthbyte, (byte)qiPacketInfo.Checksum_Value);
             }
