@@ -362,9 +362,9 @@ namespace QiDataModelTPR
                     objSRQPkt1.PacketPhase = "Negotiation Phase";
                     objSRQPkt1.PacketStrength = "Specific Request (0x20)";
                     objSRQPkt1.Id = 7;
-                    // The Minimum Power request takes its value from Get_SRQ_GPValue here. The
-                    // 1.2.1 branch uses Get_SRQ_MPValue for the same field.
-                    objSRQPkt1.SelectedPacketsPayLoadList = objhelper.UpdateSpecificRequestPayload_1_3(SpecificRequestField_1_3.MinimumPower, objhelper.Get_SRQ_GPValue(QIHelper.SelectedcoilTypeinFW));
+                    // The Minimum Power request takes its value from Get_SRQ_MPValue here, as the
+                    // 1.2.1 branch does for the same field.
+                    objSRQPkt1.SelectedPacketsPayLoadList = objhelper.UpdateSpecificRequestPayload_1_3(SpecificRequestField_1_3.MinimumPower, objhelper.Get_SRQ_MPValue(QIHelper.SelectedcoilTypeinFW));
                     objQIPacketInfoModels.Add(objSRQPkt1);
                     m_ConfigPhaseInfo.NegotiationPhase.Add(objSRQPkt1);
                     //--- SRQ PrTx 3.0
