@@ -106,8 +106,8 @@ namespace QiDataModelTPR
                     else
                     {
                         this.HalfBitPeriod = (this.ut3 - this.ut1) / 2;
-                        // In this branch ut2 is still -1, so HorizontalMid comes out negative.
-                        this.HorizontalMid = 2 * unitix * this.ut2;
+                        // With no middle crossings, the mid position is taken halfway between ut1 and ut3.
+                        this.HorizontalMid = unitix * (this.ut1 + this.HalfBitPeriod);
                         this.HalfEyeWidth = (this.ut3 - this.ut1) / 2 - 3 * (this.Sigmat2 + this.Sigmat1);
                     }
 
