@@ -24,7 +24,7 @@ namespace QiDataModelTPR.Helpers
         /// <returns></returns>
         public bool waitforexpectedMsginReadcap(int iInitTimeoutSecs, int iEstTimeSecs, out QIMsg msg_PI, out QIMsg msg_PT, out QISpecVersion qISpecVersion)
         {
-            // Always false on every path shown, including the early stop and after both responses
+            // False on the early stop, on timeout and on error; true once both responses
             // arrive.
             bool isExpWait = false;
             // Out parameters are assigned before the try so they hold a value even when the catch
@@ -64,7 +64,7 @@ namespace QiDataModelTPR.Helpers
                 estimateTimer.Start();
 
                 // Leaves either when both PT and PI are in the received list or when the timer
-                // fires. Neither path changes the return value.
+                // fires. Only the first path sets the return value to true.
                 while (nState == 0) // Wait till Cap Response is received or Timeout 
                 {
                     // About 100 ms between polls, done as 10 sleeps of 10 ms.
@@ -87,6 +87,7 @@ namespace QiDataModelTPR.Helpers
                             qISpecVersion = QISpecVersion.v1_4;
                         // Stops polling as soon as both messages are present; the timer keeps
                         // running and sets nState later.
+                        isExpWait = true;
                         break;
                     }
                 }
