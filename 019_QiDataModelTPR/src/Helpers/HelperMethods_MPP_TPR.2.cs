@@ -720,11 +720,11 @@ namespace QiDataModelTPR.Helpers
                                     isEndNegSelected = true;
 
                                 // The code is cut out of the combo text. Take everything after
-                                // "(", then everything after "x", then drop the character at
-                                // position 2. For example, "SRQ/freqsel (0xF0)" gives "F0)" and
+                                // "(", then everything after "x", then keep the first two
+                                // characters. For example, "SRQ/freqsel (0xF0)" gives "F0)" and
                                 // then "F0". Text with no "(" or "x", or too short a tail, throws,
                                 // and the error is logged.
-                                string val1 = qiPacketInfo.SelectedPacketsPayLoadList[i].SelectedComboBox.Split('(')[1].Split('x')[1].Remove(2, 1);
+                                string val1 = qiPacketInfo.SelectedPacketsPayLoadList[i].SelectedComboBox.Split('(')[1].Split('x')[1].Substring(0, 2);
                                 pkt.Add_B0_Request(Convert.ToUInt32(val1, 16));
 
                                 payload = pkt.GetSpecificRequestMPPPayload;
