@@ -246,6 +246,7 @@ namespace QiDataModelTPR.Helpers
             var ElementCount = fieldList.Count((QiPacketField element) => element.FieldEnumName == FieldEnumName.ProprietaryMode);
 
             payData = new byte[ElementCount];
+            int payIndex = 0;
             for (int i = 0; i < fieldList.Count; i++)
             {
                 if (fieldList[i].FieldEnumName == FieldEnumName.ProprietaryMode)
@@ -253,7 +254,7 @@ namespace QiDataModelTPR.Helpers
                     // SelectedValue is parsed as hexadecimal, and text that is not hex throws
                     // FormatException. Only the low byte is kept, so "1A3" gives 0xA3.
                     uint iq = Convert.ToUInt32(fieldList[i].SelectedValue, 16);
-                    payData[i] = (byte)iq;
+                    payData[payIndex++] = (byte)iq;
                 }
             }
             return payData;
@@ -440,6 +441,7 @@ namespace QiDataModelTPR.Helpers
                 // Casting msgType to byte keeps only its low 8 bits.
                 msgTypByte = (byte)qiPacketInfo.ConfigPhase[i].msgType;
                 chksumByte = msgTypByte;
+                payLoadData = new byte[0];
                 if (qiPacketInfo.ConfigPhase[i].SelectedPacketsPayLoadList.Count > 0)
                     payLoadData = GetPayLoadByteArray(qiPacketInfo.ConfigPhase[i]);
 
@@ -460,6 +462,7 @@ namespace QiDataModelTPR.Helpers
             {
                 msgTypByte = (byte)qiPacketInfo.NegotiationPhase[i].msgType;
                 chksumByte = msgTypByte;
+                payLoadData = new byte[0];
                 if (qiPacketInfo.NegotiationPhase[i].SelectedPacketsPayLoadList.Count > 0)
                     payLoadData = GetPayLoadByteArray(qiPacketInfo.NegotiationPhase[i]);
 
@@ -479,6 +482,7 @@ namespace QiDataModelTPR.Helpers
             {
                 msgTypByte = (byte)qiPacketInfo.PowerTxPhase[i].msgType;
                 chksumByte = msgTypByte;
+                payLoadData = new byte[0];
                 if (qiPacketInfo.PowerTxPhase[i].SelectedPacketsPayLoadList.Count > 0)
                     payLoadData = GetPayLoadByteArray(qiPacketInfo.PowerTxPhase[i]);
 
@@ -499,6 +503,7 @@ namespace QiDataModelTPR.Helpers
             {
                 msgTypByte = (byte)qiPacketInfo.RunTime[i].msgType;
                 chksumByte = msgTypByte;
+                payLoadData = new byte[0];
                 if (qiPacketInfo.RunTime[i].SelectedPacketsPayLoadList.Count > 0)
                     payLoadData = GetPayLoadByteArray(qiPacketInfo.RunTime[i]);
                 for (int j = 0; j < payLoadData.Length; j++)
