@@ -198,11 +198,15 @@ namespace QiDataModelTPR.Helpers
             else if (fieldEnum == SpecificRequestField.Proprietary_0XFE)
             {
                 requestField.SelectedComboBox = "Proprietary(0xFE)";
+                requestField.SelectedComboBoxEntryIndex = "21";
 
             }
 
             else if (fieldEnum == SpecificRequestField.Proprietary_0XFF)
+            {
                 requestField.SelectedComboBox = "Proprietary(0xFF)";
+                requestField.SelectedComboBoxEntryIndex = "22";
+            }
 
             // The request-type field always comes first in the list, whatever the type, so the
             // data fields after it keep their relative order.
