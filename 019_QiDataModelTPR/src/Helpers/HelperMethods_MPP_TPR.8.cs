@@ -28,8 +28,9 @@ namespace QiDataModelTPR.Helpers
             SRRequest.MaxValue = "255";
             SRRequest.Multipliers = "";
             SRRequest.ComboBoxEntries = new List<string>
-                                        {"End Negotiation(0x00)","Received Power reporting(0x02)","Re-ping delay(0x05)","SRQ/freqsel (0xF0)",
-                                          "Reserved (0xF1)","SRQ/egpl (0xF3)","SRQ/egph (0xF4)","SRQ/cloakl (0xF5)",
+                                        {"End Negotiation(0x00)","Guaranteed Load Power(0x01)","Received Power reporting(0x02)","FSK configuration(0x03)",
+                                          "Reference Power(0x04)","Re-ping delay(0x05)","Recalibration support(0x06)","SRQ/freqsel (0xF0)",
+                                          "Reserved (0xF1)","SRQ/chime (0xF2)","SRQ/egpl (0xF3)","SRQ/egph (0xF4)","SRQ/cloakl (0xF5)",
                                         "SRQ/pcp (0xF6)","SRQ/cloakh (0xF7)","SRQ/detect (0xF8)","Reserved (0xF9)",
                                         "Reserved (0xFA)","Reserved (0xFB)","Reserved (0xFC)"};
 
