@@ -307,7 +307,7 @@ namespace QiDataModelTPR.Helpers
                         if (QIHelper.CustomVer == CustomModeVersion.INTEROP)
                         {
                             RPOffset_0 = "-115";
-                            isRPP_Multioffset = true;
+                            isRPP_Multioffset = false;
                         }
                         else if (QIHelper.CustomVer == CustomModeVersion.Default)
                         {
