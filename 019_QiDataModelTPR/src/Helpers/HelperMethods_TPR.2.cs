@@ -428,17 +428,17 @@ namespace QiDataModelTPR.Helpers
                                         strReservedOption = (result != null) ? result.SelectedValue : null;
                                     }
 
-                                    // Three outcomes are possible. An index above 8 with extracted
-                                    // text sends the hex-parsed code. An index of exactly 8 with a
+                                    // Three outcomes are possible. An index above 7 with extracted
+                                    // text sends the hex-parsed code. An index of exactly 7 with a
                                     // non-empty reserved text sends that text parsed as decimal.
                                     // Anything else sends the combo index itself as the request
                                     // byte.
-                                    if (Convert.ToUInt32(qiPacketInfo.SelectedPacketsPayLoadList[i].SelectedComboBoxEntryIndex) > 8 && strOptionVal != "")
+                                    if (Convert.ToUInt32(qiPacketInfo.SelectedPacketsPayLoadList[i].SelectedComboBoxEntryIndex) > 7 && strOptionVal != "")
                                     {
                                         uint uiSpecRequestVal = Convert.ToUInt32(strOptionVal, 16);
                                         specificRequestPacket.Add_B0_Request(uiSpecRequestVal);
                                     }
-                                    else if (Convert.ToUInt32(qiPacketInfo.SelectedPacketsPayLoadList[i].SelectedComboBoxEntryIndex) == 8 && strReservedOption != "")
+                                    else if (Convert.ToUInt32(qiPacketInfo.SelectedPacketsPayLoadList[i].SelectedComboBoxEntryIndex) == 7 && strReservedOption != "")
                                     {
                                         specificRequestPacket.Add_B0_Request(Convert.ToUInt32(strReservedOption));
                                     }
