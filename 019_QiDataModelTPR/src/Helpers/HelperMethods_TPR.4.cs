@@ -770,7 +770,7 @@ namespace QiDataModelTPR.Helpers
                 // Non-MPP layout for the 3.x and 4.x versions and the WPC cert versions. It has
                 // the same field order as the MPP branch, but AI and buffer size depend on
                 // IsEPPCoilSupported() and there are no Freq overrides.
-                if (LordeLix.QIHelper.CustomVer == AppFrameWork.CustomModeVersion.MPPCustomv3P0_2 ||
+                else if (LordeLix.QIHelper.CustomVer == AppFrameWork.CustomModeVersion.MPPCustomv3P0_2 ||
                 LordeLix.QIHelper.CustomVer == AppFrameWork.CustomModeVersion.MPPCustomv3P0_6 ||
                 LordeLix.QIHelper.CustomVer == AppFrameWork.CustomModeVersion.WPCCert_v1p2 ||
                 LordeLix.QIHelper.CustomVer == AppFrameWork.CustomModeVersion.MPPCustomv4P0_1 ||
