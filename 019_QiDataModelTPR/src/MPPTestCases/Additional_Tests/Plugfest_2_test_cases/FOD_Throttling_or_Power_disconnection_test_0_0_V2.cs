@@ -242,14 +242,14 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                             QIMsg NAKresponse = ObjComm.obj_MPPhelper.GetQImessageResponse(qIPhase_PT360.qIMsgs, Plamultiple, MsgDecodedEnum.PT_Response);
                             if (NAKresponse != null)
                             {
-                                // An ACK or NAK1b reply does not count as a reaction here. Only a
+                                // An ACK reply does not count as a reaction here. A NAK1b or
                                 // DET reply sets Detachfound, and a PLA packet with no reply is
                                 // ignored.
-                                if (NAKresponse.msgType == MsgType.ACK || NAKresponse.msgType == MsgType.NAK1b)
+                                if (NAKresponse.msgType == MsgType.ACK)
                                 {
                                     continue;
                                 }
-                                else if (NAKresponse.msgType == MsgType.DET)
+                                else if (NAKresponse.msgType == MsgType.DET || NAKresponse.msgType == MsgType.NAK1b)
                                     Detachfound = true;
 
                             }
