@@ -53,7 +53,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                 // the one later used to tag the captured data.
                 ObjComm.startTestCase_MPP(1, coilType, MPP_TestCase_Phase.MPPTest_LoadTransient);
                 // Get coil 5 on the charger
-                ObjComm.Pol_UserInteractions(TestAction.CoilSel, CoilType.Type1, true, true);
+                ObjComm.Pol_UserInteractions(TestAction.CoilSel, coilType, true, true);
 
                 // Check coil 5 communication 
                 ObjComm.Pol_UserInteractions(TestAction.SearchObject, coilType, true, true);
