@@ -164,13 +164,14 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                             AppFrameWork.QIMsgElement msgele = msg_finalPLA.iMsgElements.GetMsgElement(MsgDecodedEnum.PRECT);
                             if (msgele != null)
                             {
-                                // Compliant is set whenever the rectified power element exists; an
-                                // out-of-range value shows only as FAIL in S, T or U.
-                                testobj.UpdateTestResult(TestResult.Compliant);
+                                // Compliant is set only when the rectified power is in range and
+                                // every XCE and PLA packet was ACKed; an out-of-range value shows as FAIL in S, T or U.
 
                                 // Bounds are inclusive; at 5 W a reading of 4.5 or 5.5 passes.
                                 if (msgele.DecodedVal >= guaranteedLoadLow && msgele.DecodedVal <= guaranteedLoadHigh)
                                 {
+                                    if (IsXCEresponseFound && IsPLAresponseFound)
+                                        testobj.UpdateTestResult(TestResult.Compliant);
                                     if (QIHelper.mppGuranteedPower == 5)
                                         QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.S, msgele.DecodedVal + ",PASS");
                                     else if (QIHelper.mppGuranteedPower == 10)
