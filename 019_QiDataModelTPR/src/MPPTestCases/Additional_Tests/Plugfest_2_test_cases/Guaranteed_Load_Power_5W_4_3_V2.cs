@@ -137,7 +137,8 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                             QIMsgElement msgElementDecoded = msg_PLA_Response_360.iMsgElements.GetMsgElement(MsgDecodedEnum.MSD_2019);
                             if (msgElementDecoded != null)
                             {
-                                testobj.UpdateTestResult(TestResult.PASS);
+                                if (IsXCEresponseFound && IsPLAresponseFound)
+                                    testobj.UpdateTestResult(TestResult.PASS);
                                 // Inclusive range check. For example, 4.5 or 5.0 is recorded as
                                 // PASS and 5.6 as FAIL. This only sets the report field; the test
                                 // result set just above is not changed.
