@@ -147,7 +147,7 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                                                     // The search covers the whole message list for the
                                                     // last ping before the second detect request.
                                                     // msgEOP_2 is not null-checked, so a phase without
-                                                    // that message throws and ends in the empty catch.
+                                                    // that message throws and ends in the catch, which records NA.
                                                     QIMsg msgPing_beforecloak = QiPktData.qIMsgs.FindLast(x => x.msgType == MsgType.Ping && x.iMsgInd < msgEOP_2.iMsgInd);
 
                                                     if (msgPing_beforecloak != null)
@@ -187,13 +187,14 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
                                                             double CloakCompletionMsg_Val = Cloak_Completion_Msg.DecodedVal;
                                                             // Completion time runs from one ping start to the
                                                             // next. It is checked with the same ±20% rule, and
-                                                            // its result overwrites the entry result.
+                                                            // a pass only stands if the entry time also passed.
                                                             double CloakCompletionMsgTime = msgpingfter_clk.dStartTime - msgPing_cloak_2.dStartTime;
 
                                                             if (CloakCompletionMsgTime >= CloakCompletionMsg_Val - (20 * CloakCompletionMsg_Val / 100) && CloakCompletionMsgTime <= CloakCompletionMsg_Val + (20 * CloakCompletionMsg_Val / 100))
                                                             {
                                                                 QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Cloaking_T_Complete_mS, CloakCompletionMsgTime.ToString() + PassLoggerVal);
-                                                                testobj.UpdateTestResult(TestResult.PASS);
+                                                                if (QIHelper.MppReportDataFields[MPP_ReportDataFields.Cloaking_T_Enter_S].EndsWith(PassLoggerVal))
+                                                                    testobj.UpdateTestResult(TestResult.PASS);
                                                             }
                                                             else
                                                             {
@@ -290,6 +291,9 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_3_test_cases
 
             catch (Exception)
             {
+                testobj.UpdateTestResult(TestResult.NA);
+                testobj.UpdateTestDesc("Required message was not found in captured data, Verify setup and rerun");
+                QIHelper.MppReportDataFields[MPP_ReportDataFields.Cloaking_Test] = "N" + FailLoggerVal;
             }
 
 
