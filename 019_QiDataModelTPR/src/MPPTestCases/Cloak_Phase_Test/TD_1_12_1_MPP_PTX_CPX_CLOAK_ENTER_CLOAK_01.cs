@@ -207,6 +207,8 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                     }
 
                                                                     // Get tCloak
+                                                                    if (datarecvnext != null)
+                                                                    {
                                                                     dt = datarecvnext.dStartTime - eopmsgnext.dStopTime;
                                                                     // Accepts 500 ms plus or minus 25 ms, both ends
                                                                     // inclusive. Example: 0.510 s passes, 0.530 s fails.
@@ -220,8 +222,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                                         " and next EOP start time " + StaticHelpers.FormatTime(datarecvnext.dStartTime, Units.mS) +
                                                                         " is " + StaticHelpers.FormatTime(dt, Units.mS));
                                                                     testobj.AddTest(tCloak_test);
+                                                                    }
                                                                 }
-                                                                else
+                                                                else if (datarecvnext != null)
                                                                 {
                                                                     // Without a response to the EOP, the cloak interval
                                                                     // is measured from the end of the EOP packet itself,
