@@ -114,6 +114,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                         {
                             mpp1_TP12_1_SRC_Cloakl_Delay_OBJ.UpdateTestResult(TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(mpp1_TP12_1_SRC_Cloakl_Delay_OBJ, msg_SRQ_cloakl, "SRQ/Cloakl packet with 500ms delay configuration was found at " + StaticHelpers.FormatTime(msg_SRQ_cloakl.dStartTime));
+                            testobj.AddTest(mpp1_TP12_1_SRC_Cloakl_Delay_OBJ);
                             QIPhaseControl qIphase_Cloak = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.PT_Phase_Control_Phase, 0, 0, MsgType.MPP_BINARY_660KHZ, 0);
                             if (qIphase_Cloak != null)
                             {
@@ -206,10 +207,9 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                                                             else
                                                             {
                                                                 TimeDifference_EOP_OR_EOP_Cloak = prevEOP.dStartTime - msg_Cloak_New_EOP.dStopTime;
-                                                                // In this branch the bounds are scaled by 10^3, to
-                                                                // 475 and 525, unlike the 0.475 to 0.525 second
-                                                                // window used in the branch above.
-                                                                if (TimeDifference_EOP_OR_EOP_Cloak >= (.475 * Math.Pow(10, 3)) && TimeDifference_EOP_OR_EOP_Cloak <= (.525 * Math.Pow(10, 3)))
+                                                                // In this branch the bounds are the same 0.475 to
+                                                                // 0.525 second window used in the branch above.
+                                                                if (TimeDifference_EOP_OR_EOP_Cloak >= 0.475 && TimeDifference_EOP_OR_EOP_Cloak <= 0.525)
                                                                     mpp1_TP12_1_tCloak_OBJ.UpdateTestResult(TestResult.PASS);
                                                                 else
                                                                     mpp1_TP12_1_tCloak_OBJ.UpdateTestResult(TestResult.FAIL);
