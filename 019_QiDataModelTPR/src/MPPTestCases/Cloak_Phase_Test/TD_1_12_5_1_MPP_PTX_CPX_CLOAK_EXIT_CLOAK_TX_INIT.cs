@@ -63,11 +63,10 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                         List<QIPhaseControl> pRXCLoakPhases = QiPktData.QIPhaseControl.FindAll(x => x.index > pTxEOPCLoakPhase.index && x.PhaseType == Phase_Type.QI_PHASE_PR_CL);
                         if (pRXCLoakPhases != null)
                         {
-                            // At least six receiver cloak phases are needed: the first five are
-                            // the enter sequence and the last two feed the exit checks. With
-                            // exactly six, phase 5 is both part of the enter set and the
-                            // exit-response phase.
-                            if (pRXCLoakPhases != null && pRXCLoakPhases.Count >= 6)
+                            // At least seven receiver cloak phases are needed: the first five are
+                            // the enter sequence and the last two feed the exit checks, so no
+                            // enter phase is reused as the exit-response phase.
+                            if (pRXCLoakPhases != null && pRXCLoakPhases.Count >= 7)
                             {
                                 // GetRange(0, 5) takes the five earliest cloak phases after the
                                 // transmitter EOP, in capture order.
@@ -112,7 +111,7 @@ namespace QiDataModelTPR.MPPTestCases.Cloak_Phase_Test
                             }
                             else
                             {
-                                // With fewer than six cloak phases only subTest3 is recorded, and
+                                // With fewer than seven cloak phases only subTest3 is recorded, and
                                 // its result is left at its default.
                                 subTest3.UpdateTestDesc("Expected count of cloak Sequence was not found, verify & rerun", -1);
                                 testobj.AddTest(subTest3);
