@@ -165,7 +165,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                     // Only load messages stamped before the first message of the first phase are
                     // searched, so this load must be applied before that phase begins.
                     AssersionMsg loadchangeMsg = ObjComm.obj_MPPhelper
-                        .Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < QIphase_PT_128.qIMsgs.First().dStartTime), 312.5, EloadMode.Actual);
+                        .Get_ExactloadMessageIn_mA(QIPktData.FWassersionMsgs.FindAll(x => x.dStartTime < QIphase_PT_128.qIMsgs.First().dStartTime), 208.3, EloadMode.Actual);
                     if (loadchangeMsg != null)
                     {
                         ASK_response_OP.UpdateTestResult(TestResult.PASS);
