@@ -141,8 +141,8 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                         }
 
-                        // If no pass frame is found, the result is NONE, not FAIL.
-                        _testresult3.UpdateTestResult(laspassframe ? TestResult.PASS : TestResult.NONE);
+                        // If no pass frame is found, the result is FAIL.
+                        _testresult3.UpdateTestResult(laspassframe ? TestResult.PASS : TestResult.FAIL);
                         testobj.AddTest(_testresult3);
                     }
                     else
