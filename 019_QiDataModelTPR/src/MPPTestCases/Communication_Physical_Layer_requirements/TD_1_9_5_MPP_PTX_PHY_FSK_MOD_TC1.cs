@@ -200,9 +200,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
             return retvalue;
         }
         /// <summary>
-        /// Adds one result per response and then the Ntotal and Npass checks. Each limit check
-        /// overwrites the subtest result, so the value read after the checks is whatever the last
-        /// check set.
+        /// Adds one result per response and then the Ntotal and Npass checks. A failed limit check
+        /// is kept by the checks after it, so the value read after the checks is Passed only when
+        /// every check passed.
         /// </summary>
         private void ValidateFSK_Parameters(List<FSKEyeData> idata, string tesenum)
         {
@@ -301,21 +301,21 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
 
                         double TimeLogic_0_1 = eye.VerticalEyeMeas.fop;
                         subtest.UpdateTestDesc(string.Format("Logged 1/µlo is {0}, Limits : 365.8 kHz ≤ (1/μlo) ≤ 367.0", TimeLogic_0_1));
-                        if (TimeLogic_0_1 >= 365.8 && TimeLogic_0_1 <= 367.0)
+                        if (TimeLogic_0_1 >= 365.8 && TimeLogic_0_1 <= 367.0 && subtest.TestResult != TestResult.FAIL)
                             subtest.UpdateTestResult(TestResult.PASS);
                         else
                             subtest.UpdateTestResult(TestResult.FAIL);
 
                         double diffulo_uhi = (eye.VerticalEyeMeas.uLo - eye.VerticalEyeMeas.uHi);
                         subtest.UpdateTestDesc(string.Format("Logged (µlo-µhi) is {0}, Limits : -58.9 ≤ (μLO-μHI) ≤ -38.4", diffulo_uhi));
-                        if (diffulo_uhi >= -58.9 && diffulo_uhi <= -38.4)
+                        if (diffulo_uhi >= -58.9 && diffulo_uhi <= -38.4 && subtest.TestResult != TestResult.FAIL)
                             subtest.UpdateTestResult(TestResult.PASS);
                         else
                             subtest.UpdateTestResult(TestResult.FAIL);
 
                         double snr = eye.VerticalEyeMeas.SNR;
                         subtest.UpdateTestDesc(string.Format("Logged SNR is {0}, Limits : ≥ 15", snr));
-                        if (snr >= 15)
+                        if (snr >= 15 && subtest.TestResult != TestResult.FAIL)
                             subtest.UpdateTestResult(TestResult.PASS);
                         else
                             subtest.UpdateTestResult(TestResult.FAIL);
@@ -329,7 +329,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             if (carrierfreq == 512)
                             {
                                 subtest.UpdateTestDesc(string.Format("Logged µt2-µt1 is {0}, Limits : 254 ≤ (μt2 - μt1) ≤ 258", tOneStopClkconv));
-                                if (tOneStopClkconv >= 254 && tOneStopClkconv <= 258)
+                                if (tOneStopClkconv >= 254 && tOneStopClkconv <= 258 && subtest.TestResult != TestResult.FAIL)
                                     subtest.UpdateTestResult(TestResult.PASS);
                                 else
                                     subtest.UpdateTestResult(TestResult.FAIL);
@@ -337,7 +337,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             else
                             {
                                 subtest.UpdateTestDesc(string.Format("Logged µt2-µt1 is {0}, Limits : 63 ≤ (μt2 - μt1) ≤ 65", tOneStopClkconv));
-                                if (tOneStopClkconv >= 63 && tOneStopClkconv <= 65)
+                                if (tOneStopClkconv >= 63 && tOneStopClkconv <= 65 && subtest.TestResult != TestResult.FAIL)
                                     subtest.UpdateTestResult(TestResult.PASS);
                                 else
                                     subtest.UpdateTestResult(TestResult.FAIL);
@@ -350,7 +350,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             if (double.IsNaN(sigmat1))
                                 sigmat1 = 0;
                             subtest.UpdateTestDesc(string.Format("Logged σt1 is {0}, Limits : ≤ 2 cycles", sigmat1));
-                            if (sigmat1 <= 2)
+                            if (sigmat1 <= 2 && subtest.TestResult != TestResult.FAIL)
                                 subtest.UpdateTestResult(TestResult.PASS);
                             else
                                 subtest.UpdateTestResult(TestResult.FAIL);
@@ -361,13 +361,12 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Physical_Layer_requirements
                             subtest.UpdateTestDesc(string.Format("Logged σt2 is {0}, Limits : ≤ 2 Cycles", sigmat2));
                             if (double.IsNaN(sigmat2))
                                 sigmat2 = 0;
-                            if (sigmat2 <= 2)
+                            if (sigmat2 <= 2 && subtest.TestResult != TestResult.FAIL)
                                 subtest.UpdateTestResult(TestResult.PASS);
                             else
                                 subtest.UpdateTestResult(TestResult.FAIL);
                         }
-                        // A packet adds to NPass only when the last limit check it ran passed.
-                        // Earlier failures in the same packet do not affect this.
+                        // A packet adds to NPass only when every limit check it ran passed.
                         if (subtest.TestResult == TestResult.PASS)
                         {
                             NPass++;
