@@ -148,9 +148,9 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
 
                         //finding Uro pkt
                         var nextPhase = QiPktData.QIPhaseControl.Find(x => x.PhaseType == Phase_Type.qiPhase_PowerTransfer && x.index == MPP_ID_Phase.index + 1);
-                        if (nextPhase != null)
+                        var Cx = nextPhase?.qIMsgs.Find(x => x.msgType == MsgType.Uro);
+                        if (Cx != null)
                         {
-                            var Cx = nextPhase.qIMsgs.Find(x => x.msgType == MsgType.Uro);
                             //validate
                             ts3.UpdateTestResult( TestResult.PASS);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts3, Cx, $"Uro dropped below 200mV (pk-pk) at " + StaticHelpers.FormatTime(Cx.dStartTime) + ".");
@@ -158,7 +158,7 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                         }
                         else
                         {
-                            // No following power phase counts as Failed rather than TestError.
+                            // No following power phase or Uro message counts as Failed rather than TestError.
                             ts3.UpdateTestResult(TestResult.FAIL);
                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(ts3, XID_Pkt, "BSUT did not remove the power signal after setting the restricted bit to 1.");
                         }
