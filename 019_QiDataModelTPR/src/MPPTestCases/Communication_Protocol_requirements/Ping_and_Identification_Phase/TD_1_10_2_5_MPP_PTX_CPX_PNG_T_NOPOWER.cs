@@ -129,14 +129,14 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
             QiDataResultsModel.QITestResult _subtest1 = new QiDataResultsModel.QITestResult("TD_1_10_2_5 : Verify tnopower", 2);
             try
             {
-                // The assertion message is used only as a gate; its value is not passed on below.
+                // The assertion message gates the measurement and is passed on below.
                 AssersionMsg placeCoil = QIPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.ASSERTION);
 
                 if (placeCoil != null)
                 {
-                    // A fresh AssersionMsg is passed rather than placeCoil, so the index filter in
-                    // the measurement uses that new object's index.
-                    Verify_tNopower_betweenPings(testobj, QIPktData, new AssersionMsg());
+                    // placeCoil is passed, so the index filter in the measurement uses the
+                    // assertion message's index.
+                    Verify_tNopower_betweenPings(testobj, QIPktData, placeCoil);
                 }
                 else
                 {
