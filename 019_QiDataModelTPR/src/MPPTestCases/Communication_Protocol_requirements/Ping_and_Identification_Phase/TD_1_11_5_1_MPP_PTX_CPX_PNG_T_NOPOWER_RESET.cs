@@ -107,8 +107,15 @@ namespace QiDataModelTPR.MPPTestCases.Communication_Protocol_requirements.Ping_a
                                     // used.
                                     QIPhaseControl ping = ObjComm.obj_MPPhelper.GetExpectedQIphase(QIPktData.QIPhaseControl
                                         , Phase_Type.Ping_Phase, Det_phase.index, 0, MsgType.PingPckt);
-                                    // ping is not null-checked; if no later ping phase exists this
-                                    // throws and only the catch block logs it.
+                                    // If no later ping phase exists the t_nopower subtest is
+                                    // reported as not found.
+                                    if (ping == null)
+                                    {
+                                        finishPhase.UpdateTestDesc("Ping phase was not found after Detach phase, verify & rerun ");
+                                        finishPhase.UpdateTestResult(TestResult.ResultNotFound);
+                                        testobj.AddTest(finishPhase);
+                                        return result;
+                                    }
                                     QIMsg pingPckt = ping.qIMsgs.Find(x => (int)x.msgType == (int)MsgType.PingPckt);
                                     // t_nopower here runs from the Shutdown packet to the first
                                     // ping, unlike the base case, which uses two pings.
