@@ -328,8 +328,15 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
 								// line throws, which goes to the catch and logs with no sub-test 3
 								// reported.
 								QIMsg fodPP = qiPhasePP.qIMsgs.Find(x => x.msgType == MsgType.FOD_Status);
-								// msgListPLA[0] throws when the list is empty; the catch block
-								// then logs it and adds no further result.
+								// With no PLA after the reference packet there is no timing
+								// reference, so sub-test 3 is reported as Inconclusive.
+								if (msgListPLA.Count == 0)
+								{
+									_objsubTest3.UpdateTestResult(TestResult.INCONCLUSIVE);
+									_objsubTest3.UpdateTestDesc("PLA packet after loadRamp reference was not found, verify & rerun");
+									testobj.AddTest(_objsubTest3);
+									return rc;
+								}
 								double diff = Math.Abs(fodPP.dStopTime - msgListPLA[0].dStopTime);
 								// For example, a PLA stop time of 100.0 accepts a detach that ends
 								// at or before 108.0.
