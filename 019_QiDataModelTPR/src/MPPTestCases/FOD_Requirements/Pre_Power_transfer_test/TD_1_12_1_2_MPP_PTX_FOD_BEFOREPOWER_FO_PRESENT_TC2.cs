@@ -128,8 +128,8 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
 
 
                         // Both flags are set together on OK, so the loop ends after one attempted
-                        // run or when the operator cancels. While readings stay at or below 0 it
-                        // keeps polling with no prompt and no delay.
+                        // run or when the operator cancels. While readings stay at or below 0 the
+                        // operator is asked to check the probes, and may cancel.
                         while (!Is_testexequestion && !IsSeriousErrorOccured)
                         {
                             ambientTemp = FWAppObj.FWHost.PacketDataManager._AMbTemp;
@@ -199,8 +199,8 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                             }
                             else
                             {
-                                // Readings at or below zero are treated as not ready yet, and the
-                                // loop polls again without asking.
+                                // Readings at or below zero are treated as not ready yet; the
+                                // operator is asked to check the probes and may retry or cancel.
                                 if (ambientTemp > 0 && FOTemp>0)
                                 {
                                     var dialogResult = FWAppObj.FWHost.ShowMessage(String.Format("Recorded Ambient temperature is {0}°C & FO temperature is {1}°C Limit :(20-25°C)\n", ambientTemp, FOTemp)
@@ -213,6 +213,19 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                                         Is_testInconclusive_exec = true;
                                         break;
                                     }
+                                }
+                                else
+                                {
+                                    var probeResult = FWAppObj.FWHost.ShowMessage("Ambient/FO temperature data is not available, verify the temperature probe connections and Click OK to retry\n"
+                                                                                   + "Click cancel to abort execution", "", "", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
+                                    if (probeResult.ResponseButton == ResponseButton.Cancel)
+                                    {
+                                        testCase.TestResultObject.TestResult = TestResult.INCONCLUSIVE;
+                                        testCase.TestResultObject.UpdateTestDesc("User stopped the testcase,Since Ambient/FO temperature data is not available.");
+                                        Is_testInconclusive_exec = true;
+                                        break;
+                                    }
+                                    ObjComm.WaitFor(1000, null, true);
                                 }
                             }
                         }
