@@ -58,7 +58,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
                     {
                         // Shows the three position instructions as one dialog and then a fourth
                         // separately; if either is not confirmed with OK, nothing is captured, and
-                        // ValidateTest then indexes an empty list.
+                        // ValidateTest then skips validation.
                         var posOutput = ObjComm.obj_MPPhelper.positionPOPUPForPrePower(enumPosition);
                         if (posOutput != null)
                         {
@@ -97,7 +97,8 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.Pre_Power_transfer_test
         {
             var _retVal = false;
             //Validate test results  
-            ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
+            if (qIvalidationhelpers.Count > 0)
+                ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
             return _retVal;
         }//Validate step
 
