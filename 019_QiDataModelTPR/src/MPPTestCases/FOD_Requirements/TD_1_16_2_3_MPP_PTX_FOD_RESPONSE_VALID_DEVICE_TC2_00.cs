@@ -104,7 +104,7 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements
 
                         var ExpectedMsg_PLA = _360KhzPhse.qIMsgs.FindAll(x => x.msgType == MsgType.PowerLevelAdvertise);
 
-                        if (ExpectedMsg_PLA != null)
+                        if (ExpectedMsg_PLA != null && ExpectedMsg_PLA.Count > 0)
                         {
                             QIMsg Req_pkt = null;
                             // The first EPT response fails the step and stops the loop; a missing
