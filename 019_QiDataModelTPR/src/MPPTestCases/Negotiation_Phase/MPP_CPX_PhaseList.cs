@@ -309,11 +309,10 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            // Test_DevCon is updated here, but Test_ExtDevCon is the one added, so
-                            // the added entry keeps its default result and the text set here does
-                            // not reach the report.
-                            Test_DevCon.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
-                            Test_DevCon.UpdateTestDesc("XID packet was not found in identification and configuration phase. Verify setup and rerun.");
+                            // Test_ExtDevCon is updated here and is the one added, so the text set
+                            // here reaches the report.
+                            Test_ExtDevCon.UpdateTestResult(TestResult.FAR_INTERNAL_PROC_ERR);
+                            Test_ExtDevCon.UpdateTestDesc("XID packet was not found in identification and configuration phase. Verify setup and rerun.");
                             // The ID packet check has already been added to testobj by this point,
                             // so it stays in the report alongside this entry.
                             testobj.AddTest(Test_ExtDevCon, true);
