@@ -114,8 +114,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
         /// Walks the captured phases in the order the negotiation must happen: SRQ/freqsel, SRQ/en,
         /// EPT in the 128kHz PT phase, negotiation, the illegal packet, then power-off timing. Any
         /// missing step records Error on its own sub-result and skips all later checks. An
-        /// exception is only logged, which leaves the sub-results added so far. Always returns
-        /// false.
+        /// exception is logged and records Error on the overall result, keeping the sub-results
+        /// added so far. Always returns false.
         /// </summary>
         public bool ValidateSubtest(QITestResult testobj, QIvalidationhelper QIPktData)
         {
@@ -342,6 +342,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
             catch (Exception exp)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, string.Format("{0} --> {1}", testCase.TestId, "ValidateSubtest()" + exp?.ToString()));
+                testobj?.UpdateTestResult(TestResult.Error);
             }
             return retVal;
         }
