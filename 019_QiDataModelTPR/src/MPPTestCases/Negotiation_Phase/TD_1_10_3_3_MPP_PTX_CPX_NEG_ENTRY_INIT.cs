@@ -213,7 +213,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(negoCount_res2, expectedendConSrQ2, string.Format("{0} End negotiation at {1}.", ssqrenMsg.msgType, StaticHelpers.FormatTime(expectedendConSrQ2.dStartTime, Units.SECONDS)));
                                             testobj.AddTest(negoCount_res2, true);
                                             //compare endNegCount1 with endNegCount2                     
-                                            negCompa_res.UpdateTestResult(endNegCount1 == endNegCount2 ? TestResult.PASS : TestResult.NONE);
+                                            negCompa_res.UpdateTestResult(endNegCount1 == endNegCount2 ? TestResult.PASS : TestResult.FAIL);
                                             negCompa_res.UpdateTestDesc(negCompa_res.TestResult == TestResult.PASS ? "SRQ Count 1 matches with SRQ Count 2" : "SRQ Count 1 not matches with SRQ Count 2", -1);
                                             // The mapping spans from the 1st SRQ/en packet to the
                                             // 2nd, so both compared packets fall within the marked
