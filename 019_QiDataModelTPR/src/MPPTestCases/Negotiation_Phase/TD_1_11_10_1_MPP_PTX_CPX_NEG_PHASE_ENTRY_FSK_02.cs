@@ -308,9 +308,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                     }
                                     else
                                     {
-                                        // An out-of-range duration is reported as NotTested rather
-                                        // than FAILURE.
-                                        FreqCyclesCalc.UpdateTestResult(TestResult.NotTested);
+                                        // An out-of-range duration is reported as FAIL.
+                                        FreqCyclesCalc.UpdateTestResult(TestResult.FAIL);
                                         m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(FreqCyclesCalc, plaXcapMsg, $"Response message of GetRequest/PTx XID was not encoded in 128 cycles");
                                     }
                                     // Added on both timing outcomes.
