@@ -172,10 +172,8 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                                         QIMsg Idpkt1 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegPCPhase.qIMsgs, MsgType.Identification, MsgDecodedEnum.P_Header); //IDp packet was transmitted with offset = 0
                                                                         if (Idpkt1 != null)
                                                                         {
-                                                                            // Idpkt1 only proves the 360 kHz ID packet exists;
-                                                                            // the content checked is the first-leg packet Idpkt,
-                                                                            // so a differing second ID packet would still pass.
-                                                                            ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subTest6, Idpkt); //Reuse the ID packet captured in ID phase in nego phase also
+                                                                            // The content checked is the 360 kHz ID packet Idpkt1.
+                                                                            ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(subTest6, Idpkt1); //Verify the ID packet captured in the 360khz ID phase
                                                                             testobj.AddTest(subTest6);
 
                                                                             QIMsg XIDpkt = ObjComm.obj_MPPhelper.GetExpectedQIMessage(NegPCPhase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.P_XID);
