@@ -35,14 +35,17 @@ namespace AppFrameWork
             {
                 if (!string.IsNullOrEmpty(Filepath))
                 {
-                    if (File.Exists(Filepath))
-                        File.Delete(Filepath);
+                    string tempPath = Filepath + ".tmp";
                     BinaryFormatter formatter = new BinaryFormatter();
-                    using (System.IO.Stream stream = new System.IO.FileStream(Filepath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
+                    using (System.IO.Stream stream = new System.IO.FileStream(tempPath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
                     {
                         formatter.Serialize(stream, oObject);
                         stream.Flush();
                     }
+                    if (File.Exists(Filepath))
+                        File.Replace(tempPath, Filepath, null);
+                    else
+                        File.Move(tempPath, Filepath);
                 }
             }
             catch (Exception ex)
