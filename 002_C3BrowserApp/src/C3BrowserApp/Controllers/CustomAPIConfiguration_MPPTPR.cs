@@ -502,9 +502,10 @@ namespace C3BrowserApp.Controllers
         }
 
         /// <summary>
-        /// The route template contains a space before the slash, so the URL a client calls must
-        /// match that path exactly.
+        /// The second route template contains a space before the slash; it is kept beside the
+        /// plain path, so a client may call either.
         /// </summary>
+        [HttpPut("PutPRxCloakSupport/{cloakSupp}")]
         [HttpPut("PutPRxCloakSupport /{cloakSupp}")]
         public void PutPRxCloakSupport(bool cloakSupp)
         {
@@ -526,9 +527,8 @@ namespace C3BrowserApp.Controllers
         [HttpPut("PutFwByteApi")]
         public void PutFwByteApi(ExerFwAPIWrite apiRawData)
         {
-            // Any exception from the raw firmware API write is caught and logged at Info level, so
-            // the HTTP call still completes without an error status. The caller cannot tell from
-            // the response whether the write succeeded.
+            // Any exception from the raw firmware API write is caught, logged at Info level and
+            // rethrown, so the HTTP call fails with an error status.
             try
             {
                 ControllerHelper.C3Engine._CustomAPIConfigurtionModel.WriteFwAPIRawData(apiRawData);
@@ -538,6 +538,7 @@ namespace C3BrowserApp.Controllers
                 // The log text formats the request object itself, so it shows whatever ToString
                 // gives for ExerFwAPIWrite.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Info, string.Format("ERROR: Cannot read DAT ile {0}", apiRawData));
+                throw;
             }
         }
 
