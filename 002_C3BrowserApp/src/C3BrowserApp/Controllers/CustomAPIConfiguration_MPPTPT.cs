@@ -378,6 +378,7 @@ namespace C3BrowserApp.Controllers
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.UserInfo, $"ERROR: Cannot read DAT ile {apiRawData}");
+                throw;
             }
         }
 
