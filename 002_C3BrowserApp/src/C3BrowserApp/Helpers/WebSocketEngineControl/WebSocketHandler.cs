@@ -66,9 +66,17 @@ namespace C3BrowserApp.Helpers.WebSocketEngineControl
                 {
                     // Remove the WebSocket connection when it's closed
                     WebSocketManager.ActiveSockets.TryRemove(socketId, out _);
-                    // CloseAsync runs even after a Close frame or an error, so it may throw if the
-                    // socket is already closed or aborted.
-                    await webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "Closed by server", CancellationToken.None);
+                    // CloseAsync runs even after a Close frame or an error. If the socket is already
+                    // closed or aborted, the error from CloseAsync is logged.
+                    try
+                    {
+                        await webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "Closed by server", CancellationToken.None);
+                    }
+                    catch (Exception ex)
+                    {
+                        FWAppObj.FWHost.WriteToDebugLogger
+                            (DebugModeType.FuturePHY, string.Format(" {0} - {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, ex));
+                    }
                 }
             }
             else
