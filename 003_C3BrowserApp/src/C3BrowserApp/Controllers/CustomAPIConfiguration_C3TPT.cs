@@ -12,7 +12,7 @@ namespace C3BrowserApp.Controllers
     /// <summary>
     /// Every action catches its own exceptions, logs the method name and message, and returns an
     /// empty or default value, so callers never see an HTTP error status from a failure inside
-    /// these calls.
+    /// these calls, except PutFwByteApi, which answers 500.
     /// </summary>
     [EnableCors("MyPolicy")]
     [Route("api/[controller]")]
@@ -244,6 +244,7 @@ namespace C3BrowserApp.Controllers
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error,
                     System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message);
+                Response.StatusCode = Microsoft.AspNetCore.Http.StatusCodes.Status500InternalServerError;
             }
         }
 
