@@ -809,6 +809,7 @@ namespace C3BrowserApp.Controllers
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, String.Format("ERROR: Cannot read DAT ile {0}", apiRawData));
+                Response.StatusCode = StatusCodes.Status500InternalServerError;
             }
         }
 
@@ -883,6 +884,7 @@ namespace C3BrowserApp.Controllers
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, System.Reflection.MethodBase.GetCurrentMethod().Name + " - Exception: " + ex.Message);
+                Response.StatusCode = StatusCodes.Status500InternalServerError;
             }
         }
 
