@@ -241,7 +241,7 @@ namespace C3WebApp.Controllers
                             UpdateFirmwareStatus($", {fpCom} update successful", FWUpdateStatus.Success, append: true);
                             CommonHelper.fWProgBar.value = "50";
                         }
-                        else if (isEloadFwUpdated || isEloadFwTesterWEversionNotMatching)
+                        else if (isEloadFwUpdated && !isEloadFwTesterWEversionNotMatching)
                         {
                             UpdateFirmwareStatus($", Latest {fpCom} version is already available", FWUpdateStatus.Success, append: true);
                         }
