@@ -268,12 +268,11 @@ namespace SelmeLin
         }
         public double GetReceivedPowerValue()
         {
-            // Parsing uses the current culture, so the decimal separator depends on the machine's
-            // locale settings.
+            // Parsing uses the invariant culture, as the back end writes the value.
             double receivedpower;
             // If the reply is not a number or is empty, TryParse leaves receivedpower at 0. A real
             // zero reading and a failed read therefore look the same.
-            double.TryParse(Get(strUlr + UrlAppMode.CustomAPIConfiguration_MPPTPR.ToString() + "/GetReceivedPowerValue"), out receivedpower);
+            double.TryParse(Get(strUlr + UrlAppMode.CustomAPIConfiguration_MPPTPR.ToString() + "/GetReceivedPowerValue"), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out receivedpower);
             return receivedpower;
         }
         public StatusModel GetControllerStatus()
