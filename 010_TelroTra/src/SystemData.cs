@@ -380,7 +380,7 @@ namespace TelroTra
                 {
                     // Compares start + 1 and start + 2 because m_ReadOffset points one byte before
                     // the next unread byte.
-                    if (m_RawData[start + 1] == 10 && m_RawData[start + 2] == 10)
+                    if (start + 2 < m_RawData.Count && m_RawData[start + 1] == 10 && m_RawData[start + 2] == 10)
                     {
                         isBlockFound = true;
                         m_ReadOffset = start;
