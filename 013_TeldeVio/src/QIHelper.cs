@@ -561,6 +561,8 @@ namespace TeldeVio
         public static string FormatNumber(double value, Units inUnits)
         {
             string sFormatResult = "";
+            if (value < 0)
+                return "-" + FormatNumber(-value, inUnits);
             try
             {
                 double tempValue = value;
@@ -574,9 +576,9 @@ namespace TeldeVio
                 String sDecimalDigits = ""; //digits after "." as in the example "0.00000"
                 sDecimalDigits = sDecimalDigits.PadRight(NO_DECIMAL_DIGITS, '0');
 
-                // A zero value formats as ".00000000E+0". That is one character short, so it fails
-                // the length check below and "" is returned.
-                sFormatResult = tempValue.ToString("#." + sDecimalDigits + "E+0");
+                // The "0." pattern keeps a leading digit, so a zero value formats as
+                // "0.00000000E+0" and passes the length check below.
+                sFormatResult = tempValue.ToString("0." + sDecimalDigits + "E+0");
                 // With one leading digit, '.', the digits, 'E' and a sign, the exponent starts at
                 // this index minus one. The character before it is the sign, and the 'E' sits at
                 // this index minus three.
