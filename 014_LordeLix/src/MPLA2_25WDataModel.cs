@@ -35,8 +35,8 @@ namespace LordeLix
             else if (CRX_Value == 1)
                 CRX_ValueString = "174nF";
             // Output follows the property order with no quoting, so a comma inside Sync_ICMode
-            // would shift the columns. Numbers use the current culture's format.
-            return string.Format("{0},{1},{2},{3},{4},{5},{6}", Timestamp, AC_RMS_Current, VRect, IRect, Rectified_Power, CRX_ValueString, Sync_ICMode);
+            // would shift the columns. Numbers use the invariant culture's format.
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6}", Timestamp, AC_RMS_Current, VRect, IRect, Rectified_Power, CRX_ValueString, Sync_ICMode);
         }
     }
 }
