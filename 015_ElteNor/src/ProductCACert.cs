@@ -159,8 +159,8 @@ namespace ElteNor
             {
                 // The certificate must open with 0x30 (SEQUENCE) followed by 0x82 (a long-form
                 // length held in the next two bytes). Both bytes are read before the count check
-                // on the next line. A list shorter than two bytes therefore throws, ends in the
-                // empty catch below, and leaves ErrorMessage empty with nothing decoded.
+                // on the next line. A list shorter than two bytes therefore throws, and the
+                // catch below records the exception message in ErrorMessage.
                 if (m_RawData[0] == 0x30 && m_RawData[1] == 0x82)
                 {
                     if (ProductCert.Count > 0)
@@ -219,6 +219,7 @@ namespace ElteNor
             }
             catch (Exception ex)
             {
+                ErrorMessage = ex.Message;
             }
         }
 
@@ -629,7 +630,7 @@ namespace ElteNor
         /// <summary>
         /// Builds a PEM block from the parsed certificate. InsertLineBreaks wraps the Base64 text
         /// at 76 characters. X509Certificate2 throws on bytes it cannot parse, and that exception
-        /// is absorbed by the caller's catch, leaving ProductCertificateFile empty.
+        /// is recorded in ErrorMessage by the caller's catch, leaving ProductCertificateFile empty.
         /// </summary>
         private void UpdateCertificate()
         {
