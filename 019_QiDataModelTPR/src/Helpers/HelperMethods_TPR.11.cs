@@ -31,9 +31,13 @@ namespace QiDataModelTPR.Helpers
             pkt4.ComboBoxEntries = new List<string>() { "End Negotiation(0x00)",
                                                         "Guaranteed Load Power(0x01)",
                                                         "Received Power reporting(0x02)",
+                                                        "FSK configuration(0x03)",
+                                                        "Reference Power(0x04)",
                                                         "Re-ping delay(0x05)",
+                                                        "Recalibration support(0x06)",
                                                         "SRQ/freqsel (0xF0)",
                                                         "Reserved (0xF1)",
+                                                        "SRQ/chime (0xF2)",
                                                         "SRQ/egpl (0xF3)",
                                                         "SRQ/egph (0xF4)",
                                                         "SRQ/cloakl (0xF5)",
@@ -50,7 +54,7 @@ namespace QiDataModelTPR.Helpers
             pkt4.ElementId = 0;
             pkt4.SelectedValue = "";
             pkt4.PacketName = "Specific Request (0x20)";
-            // FieldLength here is the number of combobox entries, which is 17 for this list. It is
+            // FieldLength here is the number of combobox entries, which is 21 for this list. It is
             // not a bit width like the hard-coded 9 on the other fields. Adding or removing an
             // entry changes it.
             pkt4.FieldLength = pkt4.ComboBoxEntries.Count();
