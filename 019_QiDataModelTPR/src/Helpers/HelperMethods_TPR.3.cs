@@ -384,8 +384,9 @@ namespace QiDataModelTPR.Helpers
             {
                 j = (byte)qiPacketInfo.ConfigPhase[i].msgType;
                 k = j;
-                // PayloadArr is replaced only when a payload list is present. Otherwise it keeps
-                // the value set earlier in this phase.
+                // PayloadArr is emptied for each packet and filled only when a payload list is
+                // present.
+                PayloadArr = new byte[0];
                 if (qiPacketInfo.ConfigPhase[i].SelectedPacketsPayLoadList.Count > 0)
                     PayloadArr = GetPayLoadByteArray(qiPacketInfo.ConfigPhase[i]);
                 for (int checksum = 0; checksum < PayloadArr.Length; checksum++)
@@ -402,6 +403,7 @@ namespace QiDataModelTPR.Helpers
             {
                 j = (byte)qiPacketInfo.NegotiationPhase[i].msgType;
                 k = j;
+                PayloadArr = new byte[0];
                 if (qiPacketInfo.NegotiationPhase[i].SelectedPacketsPayLoadList.Count > 0)
                     PayloadArr = GetPayLoadByteArray(qiPacketInfo.NegotiationPhase[i]);
                 for (int checksum = 0; checksum < PayloadArr.Length; checksum++)
@@ -417,6 +419,7 @@ namespace QiDataModelTPR.Helpers
             {
                 j = (byte)qiPacketInfo.PowerTxPhase[i].msgType;
                 k = j;
+                PayloadArr = new byte[0];
                 if (qiPacketInfo.PowerTxPhase[i].SelectedPacketsPayLoadList.Count > 0)
                     PayloadArr = GetPayLoadByteArray(qiPacketInfo.PowerTxPhase[i]);
                 for (int checksum = 0; checksum < PayloadArr.Length; checksum++)
@@ -432,6 +435,7 @@ namespace QiDataModelTPR.Helpers
             {
                 j = (byte)qiPacketInfo.RunTime[i].msgType;
                 k = j;
+                PayloadArr = new byte[0];
                 if (qiPacketInfo.RunTime[i].SelectedPacketsPayLoadList.Count > 0)
                     PayloadArr = GetPayLoadByteArray(qiPacketInfo.RunTime[i]);
                 for (int checksum = 0; checksum < PayloadArr.Length; checksum++)
