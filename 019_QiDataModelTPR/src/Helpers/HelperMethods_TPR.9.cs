@@ -108,10 +108,9 @@ namespace QiDataModelTPR.Helpers
                 {
                     if (QIHelper.CustomVer == CustomModeVersion.CSTM_V0)
                     {
-                        // Z_819_00083_RPP under V0 sets multi-offset but leaves both offsets as
-                        // empty strings. Callers must handle the flag being true while the offset
-                        // strings are empty.
-                        isRPP_Multioffset = true;
+                        // Z_819_00083_RPP under V0 has a single offset, so it is not
+                        // multi-offset and both extra offsets stay empty strings.
+                        isRPP_Multioffset = false;
                         str_BeaconDuty = "-115";
                     }
                     else if (QIHelper.CustomVer == CustomModeVersion.CSTM_V1)
@@ -700,6 +699,7 @@ namespace QiDataModelTPR.Helpers
                         // The loop breaks only when both replies are present. If only one arrives
                         // before the timer, both out values still hold whatever the last poll
                         // found, so one of them can be non-null while the other is null.
+                        callEpt = true;
                         break;
                     }
 
@@ -711,8 +711,8 @@ namespace QiDataModelTPR.Helpers
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.FileLog, "HelperMethod -> waitforexpectedMsginReadcap()" + ex);
             }
 
-            // callEpt is never set to true on any path, so this method always returns false.
-            // Callers should read the out parameters to learn what arrived.
+            // callEpt is true only once both replies arrived; the out parameters carry what
+            // arrived.
             return callEpt;
         }
         public bool waitforexpectedMsginReadcap_MPP(int iInitTimeoutSecs, int iEstTimeSecs, out QIMsg PTidentification, out QIMsg Capabilities, out QIMsg gCoilRx, out QIMsg kEst, out QISpecVersion qISpecVersion)
@@ -764,6 +764,7 @@ namespace QiDataModelTPR.Helpers
                     // its out value.
                     if (gCoilRx != null && kEst != null && PTidentification != null && Capabilities != null)
                     {
+                        callEpt = true;
                         break;
                     }
 
@@ -776,7 +777,8 @@ namespace QiDataModelTPR.Helpers
             }
 
 
-            // As in the 1.3 variant, this always returns false. The out values carry the result.
+            // As in the 1.3 variant, this returns true only once all replies arrived. The out
+            // values carry the result.
             return callEpt;
         }
         public GetCapabilitiesModel GetDefaultgetCapsValue()
