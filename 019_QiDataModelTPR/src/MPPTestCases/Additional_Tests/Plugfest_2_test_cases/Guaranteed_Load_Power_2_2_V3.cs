@@ -184,14 +184,15 @@ namespace QiDataModelTPR.MPPTestCases.Additional_Tests.Plugfest_2_test_cases
                             AppFrameWork.QIMsgElement msgele = msg_finalPLA.iMsgElements.GetMsgElement(MsgDecodedEnum.PRECT);
                             if (msgele != null)
                             {
-                                // Compliant is set as soon as the rectified power element exists;
-                                // an out-of-range value shows only as FAIL in the report field.
-                                testobj.UpdateTestResult(TestResult.Compliant);
+                                // Compliant is set only when the rectified power is in range and
+                                // every XCE and PLA packet was ACKed; an out-of-range value shows as FAIL in the report field.
 
                                 // Bounds are inclusive; at 10 W a reading of 9.0 or 11.0 passes,
                                 // while 8.99 fails.
                                 if (msgele.DecodedVal >= guaranteedLoadLow && msgele.DecodedVal <= guaranteedLoadHigh)
                                 {
+                                    if (IsXCEresponseFound && IsPLAresponseFound)
+                                        testobj.UpdateTestResult(TestResult.Compliant);
                                     if (QIHelper.mppGuranteedPower == 5)
                                         QIHelper.MppReportDataFields.Add(MPP_ReportDataFields.Y, msgele.DecodedVal + ",PASS");
                                     else if (QIHelper.mppGuranteedPower == 10)
