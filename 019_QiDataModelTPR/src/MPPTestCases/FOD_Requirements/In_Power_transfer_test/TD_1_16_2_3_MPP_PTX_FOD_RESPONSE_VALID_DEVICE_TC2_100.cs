@@ -93,8 +93,9 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
         {
             bool bRetValue = false;
             // Index 0 assumes ExecuteTestcase added a helper; if the sub-test was not selected the
-            // list is empty and this throws ArgumentOutOfRangeException.
-            ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
+            // list is empty and validation is skipped.
+            if (qIvalidationhelpers.Count > 0)
+                ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
             return bRetValue;
         }
         public bool ValidateSubtest(QITestResult testobj, QIvalidationhelper QIPktData)

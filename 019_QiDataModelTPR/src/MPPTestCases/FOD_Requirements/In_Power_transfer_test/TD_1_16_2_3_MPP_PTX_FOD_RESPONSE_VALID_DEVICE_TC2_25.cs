@@ -79,8 +79,9 @@ namespace QiDataModelTPR.MPPTestCases.FOD_Requirements.In_Power_transfer_test
         public bool ValidateTest()
         {
             bool bRetValue = false;
-            // Throws on an empty list when the sub-test was not selected in ExecuteTestcase.
-            ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
+            // Skipped when the sub-test was not selected in ExecuteTestcase.
+            if (qIvalidationhelpers.Count > 0)
+                ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
             return bRetValue;
         }
         public bool ValidateSubtest(QITestResult testobj, QIvalidationhelper QIPktData)
