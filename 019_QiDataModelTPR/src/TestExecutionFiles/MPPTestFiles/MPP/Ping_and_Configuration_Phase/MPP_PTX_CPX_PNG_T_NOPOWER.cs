@@ -99,7 +99,7 @@ namespace QiDataModelTPR.TestExecutionFiles.MPPTestFiles.MPP.Ping_and_Configurat
                 if (placeCoil != null)
                 {
                     //tNOPower should be checked between shutdown and the following ping
-                    Verify_tNopower_betweenPings(testobj, QIPktData, new AssersionMsg());
+                    Verify_tNopower_betweenPings(testobj, QIPktData, placeCoil);
                 }
                 else
                 {
