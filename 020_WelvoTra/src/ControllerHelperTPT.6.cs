@@ -264,8 +264,8 @@ namespace WelvoTra
             }
             dataChunk.DisplayDataChunk.AddRange(displayChunk);
 
-            dataChunk.AbsoluteEndTime = (long)(accTime * 1e8);
-            dataChunk.EndDataLongTime = (long)(accTime * 1e8);
+            dataChunk.AbsoluteEndTime = (long)(accTime / 10.0);
+            dataChunk.EndDataLongTime = (long)(accTime / 10.0);
             return dataChunk;
         }
         public PowerTransferInfo GetPowerTransferInfo()
