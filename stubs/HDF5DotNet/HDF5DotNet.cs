@@ -41,8 +41,7 @@ namespace HDF5DotNet
     public class H5DataTypeId
     {
         public H5DataTypeId() { }
-        public H5DataTypeId(H5T.H5Type type) { Type = type; }
-        internal H5T.H5Type Type;
+        public H5DataTypeId(H5T.H5Type type) { }
     }
     public class H5DataSpaceId { }
 
