@@ -25,7 +25,6 @@ namespace Tests.WebApp
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
             string url = "http://127.0.0.1:" + port;
 
             using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
@@ -33,6 +32,8 @@ namespace Tests.WebApp
             using (HttpClient client = new HttpClient())
             {
                 server.Start();
+                // The probe held the host's port until the stand-in had taken its own.
+                probe.Stop();
                 // Only the port is set: the link connects to the address the route is given.
                 Environment.SetEnvironmentVariable(BrivatraEthernetLink.AddressSetting, null);
                 Environment.SetEnvironmentVariable(BrivatraEthernetLink.PortSetting, server.Port.ToString());

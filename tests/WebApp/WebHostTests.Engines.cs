@@ -481,7 +481,6 @@ namespace Tests.WebApp
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
             string url = "http://127.0.0.1:" + port;
 
             // No short-circuit board on the bench: with one, the MP:TPR engine runs only the OCP tests.
@@ -490,6 +489,8 @@ namespace Tests.WebApp
             using (HttpClient client = new HttpClient())
             {
                 server.Start();
+                // The probe held the host's port until the stand-in had taken its own.
+                probe.Stop();
                 Environment.SetEnvironmentVariable(BrivatraEthernetLink.AddressSetting, null);
                 Environment.SetEnvironmentVariable(BrivatraEthernetLink.PortSetting, server.Port.ToString());
                 bool running = true;

@@ -234,6 +234,10 @@ namespace Tests.WebApp
                 byte[] bytes = zip.Content.ReadAsByteArrayAsync().Result;
                 Assert.Equal("PK", Encoding.ASCII.GetString(bytes, 0, 2));
 
+                // The report files are read once the run has ended: its second pass writes them again in its own folder.
+                for (int i = 0; i < 100 && client.GetStringAsync(api + "TestConfiguration/GetTestExecutionState").Result != "READY"; i++)
+                    Thread.Sleep(200);
+
                 Assert.EndsWith("_BRIVATRA_C3_FinalReport.html", client.GetStringAsync(api + "ReportsGeneration/GetReportFileName").Result);
                 Assert.Contains("<html", client.GetStringAsync(api + "ReportsGeneration/GetReportFile").Result);
                 Assert.Contains("Report Pad_", client.GetStringAsync(api + "ReportsGeneration/GetTestRunInfo").Result);
@@ -246,11 +250,8 @@ namespace Tests.WebApp
                 Assert.NotNull(run);
                 string json = Send(client, HttpMethod.Post, api + "ReportViewer/PostJsonFilePath", new JArray(run["parentNodeReportsPath"][0]).ToString());
                 Assert.Equal("Report Pad", (string)JObject.Parse((string)JArray.Parse(json)[0])["TestExecutionDetails"]["ProjectId"]);
-                // The report's signature verifies, and the report inputs give the run's folder once the run
-                // has ended (its second pass makes its own folder).
+                // The report's signature verifies, and the report inputs give the run's folder.
                 Assert.Equal("true", Send(client, HttpMethod.Post, api + "ReportViewer/PostVerifyJsonSign", (string)JArray.Parse(json)[0]));
-                for (int i = 0; i < 100 && client.GetStringAsync(api + "TestConfiguration/GetTestExecutionState").Result != "READY"; i++)
-                    Thread.Sleep(200);
                 Assert.Matches(@"Report Pad_.*Run\d", (string)JObject.Parse(client.GetStringAsync(api + "ReportsGeneration").Result)["savePath"]);
             });
         }
@@ -415,7 +416,6 @@ namespace Tests.WebApp
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
             string url = "http://127.0.0.1:" + port;
 
             using (TesterStandInServer server = new TesterStandInServer("127.0.0.1", 0))
@@ -423,6 +423,8 @@ namespace Tests.WebApp
             using (HttpClient client = new HttpClient())
             {
                 server.Start();
+                // The probe held the host's port until the stand-in had taken its own.
+                probe.Stop();
                 Environment.SetEnvironmentVariable(BrivatraEthernetLink.AddressSetting, null);
                 Environment.SetEnvironmentVariable(BrivatraEthernetLink.PortSetting, server.Port.ToString());
                 try
