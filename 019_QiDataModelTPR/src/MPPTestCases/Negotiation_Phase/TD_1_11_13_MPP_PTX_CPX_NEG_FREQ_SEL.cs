@@ -219,6 +219,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 if (FreqIndex.ParamValue == 1)
                                                 {
                                                     subTest4.UpdateTestResult(TestResult.Comp_Pass);
+                                                    testobj.AddTest(subTest4);
                                                     ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(subTest5, SRQ_Fsel_msg, "Tester sent SRQ/freqsel set to 360khz  at " +
                                                              StaticHelpers.FormatTime(SRQ_Fsel_msg.dStartTime, Units.MICRO));
 
@@ -351,7 +352,7 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                                                 {
                                                     subTest4.UpdateTestResult(TestResult.Comp_Fail);
                                                     subTest4.UpdateTestDesc("Preferred frequency not set to 360khz in SRQ/freqsel packet", -1);
-                                                    testobj.AddTest(subTest5);
+                                                    testobj.AddTest(subTest4);
                                                 }
 
                                             }
