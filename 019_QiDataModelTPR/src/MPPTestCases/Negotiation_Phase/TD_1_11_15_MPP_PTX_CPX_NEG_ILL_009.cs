@@ -175,11 +175,10 @@ namespace QiDataModelTPR.MPPTestCases.Negotiation_Phase
                         }
                         else
                         {
-                            // A missing shutdown is reported with the packet-not-found text, and
-                            // the timing result is never added.
-                            TestResult_10.UpdateTestResult(TestResult.Error);
-                            TestResult_10.UpdateTestDesc("Illegal data packet was not found, verify & rerun", -1);
-                            testobj.AddTest(TestResult_10);
+                            // A missing shutdown is reported as an Error timing result.
+                            TestResult_11.UpdateTestResult(TestResult.Error);
+                            TestResult_11.UpdateTestDesc("Shutdown message not observed after illegal packet", -1);
+                            testobj.AddTest(TestResult_11);
                         }
                     }
 
