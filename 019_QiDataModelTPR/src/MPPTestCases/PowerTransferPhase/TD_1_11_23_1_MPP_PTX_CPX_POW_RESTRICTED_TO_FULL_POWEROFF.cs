@@ -172,15 +172,15 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                         QIMsg IDPkt2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_PT_phase.qIMsgs, MsgType.Identification_1, MsgDecodedEnum.Device_Type, -1);
                                         if (IDPkt2 != null)
                                         {
-                                            // This check is passed IDPkt from the first phase, not
-                                            // IDPkt2, so the second identification packet is only
-                                            // checked for presence.
-                                            ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(TestRes2, IDPkt, 2, 0, -1, 1, -1, -1);
+                                            // This check is passed IDPkt2 from the second phase, so
+                                            // the second identification packet's content is
+                                            // checked.
+                                            ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(TestRes2, IDPkt2, 2, 0, -1, 1, -1, -1);
                                             TestRes2.UpdateTestResult(TestResult.PASS);
                                             QIMsg XIDPkt2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_PT_phase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_Protocol_Major_Version, -1);
                                             if (XIDPkt2 != null)
                                             {
-                                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(TestRes2, XIDPkt, 254, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+                                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(TestRes2, XIDPkt2, 254, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
 
                                                 QIMsg PowerControlHoldoff_1 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(MPP_PT_phase, MsgType.Power_Control_Hold_off_6, 1);
                                                 if (PowerControlHoldoff_1 != null)
