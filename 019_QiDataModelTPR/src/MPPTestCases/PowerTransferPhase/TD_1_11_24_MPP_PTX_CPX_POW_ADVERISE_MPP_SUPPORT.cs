@@ -143,21 +143,20 @@ namespace QiDataModelTPR.MPPTestCases.PowerTransferPhase
                                     // TestRes2 is marked Pass early. Later failures overwrite it,
                                     // but only if their branch is reached.
                                     TestRes2.UpdateTestResult(TestResult.PASS);
-                                    // Searches from the first restricted phase's index for a
-                                    // restricted phase that holds a hold-off packet, so it can
-                                    // return the first phase itself if that phase has one.
-                                    QIPhaseControl MPP_PT_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.QI_Restricted, PT_Hold_Off_phase.index, 0, MsgType.Power_Control_Hold_off_6);
+                                    // Searches from the re-ping identification phase's index for a
+                                    // restricted phase that holds a hold-off packet.
+                                    QIPhaseControl MPP_PT_phase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.QI_Restricted, IDCFG_phase.index, 0, MsgType.Power_Control_Hold_off_6);
                                     if (MPP_PT_phase != null)
                                     {
                                         QIMsg IDPkt2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_PT_phase.qIMsgs, MsgType.Identification_1, MsgDecodedEnum.Device_Type, -1);
                                         if (IDPkt2 != null)
                                         {
-                                            ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(TestRes2, IDPkt, 2, 0, -1, 1, -1, -1);
+                                            ObjComm.obj_MPPhelper.Verify_MPP_IdentificationPacket(TestRes2, IDPkt2, 2, 0, -1, 1, -1, -1);
                                             TestRes2.UpdateTestResult(TestResult.PASS);
                                             QIMsg XIDPkt2 = ObjComm.obj_MPPhelper.GetExpectedQIMessage(MPP_PT_phase.qIMsgs, MsgType.Extended_Identification, MsgDecodedEnum.MPP_Protocol_Major_Version, -1);
                                             if (XIDPkt2 != null)
                                             {
-                                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(TestRes2, XIDPkt, 254, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
+                                                ObjComm.obj_MPPhelper.Verify_MPP_ExtendedIdentificationPacket(TestRes2, XIDPkt2, 254, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1);
                                                 TestRes2.UpdateTestResult(TestResult.PASS);
                                                 QIMsg PowerControlHoldoff_1 = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(MPP_PT_phase, MsgType.Power_Control_Hold_off_6, 1);
                                                 if (PowerControlHoldoff_1 != null)
