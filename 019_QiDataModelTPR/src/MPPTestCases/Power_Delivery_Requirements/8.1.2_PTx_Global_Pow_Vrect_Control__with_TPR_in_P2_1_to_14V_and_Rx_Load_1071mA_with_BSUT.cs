@@ -272,9 +272,11 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged; sub-results already added remain and no exception
-                // result is set.
+                // Exceptions are logged and an exception result is set; sub-results already added
+                // remain.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                testobj.UpdateTestResult(TestResult.TEST_EXCEPTION);
+                testobj.UpdateTestDesc("Validation could not be completed, Verify the setup and rerun");
             }
             return success;
         }
