@@ -290,9 +290,11 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
             }
             catch (Exception ex)
             {
-                // Any exception is logged only; sub-results added before it stay in place and no
-                // exception result is recorded.
+                // Any exception is logged; sub-results added before it stay in place and the case
+                // is marked as an exception.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                testobj.UpdateTestResult(TestResult.TEST_EXCEPTION);
+                testobj.UpdateTestDesc("Validation could not be completed, Verify the setup and rerun");
             }
             return success;
         }
