@@ -244,7 +244,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                                             }
                                                             testobj.AddTest(test_RP8packet);
                                                             //// Observed operating frequency measured by rx and validate
-                                                            var evntMsg_operatingfreq = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.EnvOpMsgPKT && x.iMsgInd > msgRP8.First().iMsgInd && x.iMsgInd < PT_Phase.qIMsgs.Last().iMsgInd);
+                                                            var evntMsg_operatingfreq = QiPktData.FWassersionMsgs.Find(x => x.msgType == MsgType.EnvOpMsgPKT && msgRP8.Count > 0 && x.iMsgInd > msgRP8.First().iMsgInd && x.iMsgInd < PT_Phase.qIMsgs.Last().iMsgInd);
                                                             if (evntMsg_operatingfreq != null)
                                                             {
                                                                 // Rounds to two decimals before the open-range
