@@ -199,6 +199,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 {
                                     Test_3.UpdateTestResult(TestResult.Invalid);
                                     Test_3.UpdateTestDesc($"Target load {second_targetCurr} was not found, verify setup and rerun");
+                                    testobj.AddTest(Test_3);
                                 }
 
 
