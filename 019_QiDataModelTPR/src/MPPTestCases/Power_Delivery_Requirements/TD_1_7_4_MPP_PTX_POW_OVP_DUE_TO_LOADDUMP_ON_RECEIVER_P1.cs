@@ -9,7 +9,7 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
 {
     /// <summary>
     /// Load-dump test: needs the position from the sweep test, drives a 584 mA load then an 80 mA
-    /// step, and checks that the lower Vrect figure reported by measureMinAndMaxVoltageLimit stays
+    /// step, and checks that the maximum Vrect figure reported by measureMinAndMaxVoltageLimit stays
     /// below 20.4 V.
     /// </summary>
     public class TD_1_7_4_MPP_PTX_POW_OVP_DUE_TO_LOADDUMP_ON_RECEIVER_P1 : iTestCase
