@@ -273,9 +273,11 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
             }
             catch(Exception ex)
             {
-                // Any exception ends validation and is only logged; subtests added before the
-                // throw stay in the report.
+                // Any exception ends validation, is logged and marks the overall result
+                // INCONCLUSIVE; subtests added before the throw stay in the report.
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, testCase.TestId + " --> ValidateTest()" + ex);
+                testobj.UpdateTestResult(TestResult.INCONCLUSIVE);
+                testobj.UpdateTestDesc("Validation could not be completed, Verify setup and rerun");
             }
 
             return iRetVal;
