@@ -234,7 +234,16 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                         double currentValue = 0;
                         double avgValue;
                         for (int p = 0; p < 10; p++)
-                            currentValue += FWAppObj.FWHost.RTDataManager.GetAverageValue(2, pingMsgs[p].dStartTime + 0.005, 0.01);
+                        {
+                            double sample = FWAppObj.FWHost.RTDataManager.GetAverageValue(2, pingMsgs[p].dStartTime + 0.005, 0.01);
+                            if (sample == -1)
+                            {
+                                testObj.UpdateTestResult(TestResult.Test_Could_Not_Be_Verified);
+                                testObj.UpdateTestDesc("unable to measure Vrect, verify & rerun");
+                                return -1;
+                            }
+                            currentValue += sample;
+                        }
                         avgValue = currentValue / 10;
                         if (avgValue < 20.4)
                             testObj.UpdateTestResult(TestResult.Passed_NR);
