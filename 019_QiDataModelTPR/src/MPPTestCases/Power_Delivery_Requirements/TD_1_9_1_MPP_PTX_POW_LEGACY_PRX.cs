@@ -103,10 +103,18 @@ namespace QiDataModelTPR.MPPTestCases.Power_Delivery_Requirements
                                 {
                                     double RP8_avgValue = 0;
                                     List<QIMsg> msgRP8 = LoadphasePRC.qIMsgs.FindAll(x => x.msgType == MsgType.Qi_Received_Power && x.iMsgInd > msgCE_val3.iMsgInd);
-                                    // FindAll never returns null, so this branch always runs. If
-                                    // the list is empty, First() below throws, and the catch only
-                                    // logs the error, leaving sub3 and sub4 unreported.
-                                    if (msgRP8 != null)
+                                    // When no RP8 packets follow the control error point, the
+                                    // frequency and power subtests are reported as not verified.
+                                    if (msgRP8.Count == 0)
+                                    {
+                                        sub3.UpdateTestResult(TestResult.Test_Could_Not_Be_Verified);
+                                        sub3.UpdateTestDesc("Received power packets were not found, verify setup and rerun");
+                                        testobj.AddTest(sub3);
+                                        sub4.UpdateTestResult(TestResult.Test_Could_Not_Be_Verified);
+                                        sub4.UpdateTestDesc("Received power packets were not found, verify setup and rerun");
+                                        testobj.AddTest(sub4);
+                                    }
+                                    else
                                     {
                                         // Type code 4077 assertions carry the operating frequency;
                                         // entries whose description mentions Depth are skipped.
