@@ -150,9 +150,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                         // below.
                         foreach (var phase in qIPhases_clk)
                         {
-                            tpr_ID = phase.qIMsgs.Find(x => x.msgType == MsgType.IdReportProp);
-                            if (tpr_ID != null)
+                            var idReport = phase.qIMsgs.Find(x => x.msgType == MsgType.IdReportProp);
+                            if (idReport != null)
                             {
+                                tpr_ID = idReport;
                                 asserR = m_ObjComm.obj_MPPhelper.GetQImessageResponse(phase.qIMsgs, tpr_ID, MsgDecodedEnum.ResponseValue);
                                 cloakphase = phase;
                                 if (asserR == null)
@@ -161,8 +162,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Cloak_Phase_Test
                                 }
                             }
                         }
-                        // tpr_ID comes from the last phase the loop looked at; if that phase held
-                        // no report, it is null even when an earlier phase had one.
+                        // tpr_ID comes from the latest phase the loop found a report in; it is
+                        // null only when no cloak phase held one.
                         if (tpr_ID!= null)
                         {
                             //sub step 4
