@@ -256,6 +256,10 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Communication_Protocol_req
             catch (Exception ex)
             {
                 FWAppObj.FWHost.WriteToDebugLogger(DebugModeType.Error, this.testCase.TestId + " --> ValidateSubtest()" + ex);
+                var testError = new QITestResult("TD_1_11_6 : Verify Identification Phase", 2);
+                testError.UpdateTestDesc("Validation could not be completed, verify & rerun");
+                testError.UpdateTestResult(TestResult.NT);
+                testobj.AddTest(testError);
             }
             return retVal;
             #endregion
