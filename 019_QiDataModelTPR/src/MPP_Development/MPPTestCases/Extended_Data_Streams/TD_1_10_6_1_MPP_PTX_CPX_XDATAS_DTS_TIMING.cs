@@ -234,9 +234,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
             QIMsg prePacket = null, curPacket = null;
             bool isalltdtspassed = false;
             List<List<QIMsg>> newList = new List<List<QIMsg>>();
-            // An empty list is reported as Info, not Fail. A single packet has no pair to measure,
-            // so it leaves the result unchanged.
-            if (tdtsList.Count == 0)
+            // Fewer than two packets give no pair to measure, so this is reported as Info, not
+            // Fail.
+            if (tdtsList.Count < 2)
             {
                 itest.UpdateTestResult(TestResult.Info);
                 itest.UpdateTestDesc($"Insufficient SADC & SADT packet was found, verify setup and rerun", -1);
