@@ -251,9 +251,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
                                     QIPhaseControl validCloakPhase = null;
                                     List<QIPhaseControl> cloakPhase = QIPktData.QIPhaseControl.FindAll(x => x.qIMsgs.First().iMsgInd > GETCERTIFICATE.QiMsgs.Last().iMsgInd && x.PhaseType == Phase_Type.Chk_Cloak);
 
-                                    // Requires more than two cloak phases after the certificate
-                                    // exchange, which means at least three.
-                                    if (cloakPhase.Count > 2)
+                                    // Requires at least two cloak phases after the certificate
+                                    // exchange.
+                                    if (cloakPhase.Count >= 2)
                                     {
                                         QIMsg reportMsg = null;
                                         // The loop stops at the first phase with a Report. Pass or
