@@ -76,8 +76,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Extended_Data_Streams
         {
             bool retVal = false;
             // Reads only the first captured helper; if ExecuteTestcase returned early or the case
-            // was not selected the list is empty, the indexer throws and nothing is validated.
-            ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
+            // was not selected the list is empty and nothing is validated.
+            if (qIvalidationhelpers.Count > 0)
+                ValidateSubtest(testCase.TestResultObject, qIvalidationhelpers[0]);
             return retVal;
 
         }
