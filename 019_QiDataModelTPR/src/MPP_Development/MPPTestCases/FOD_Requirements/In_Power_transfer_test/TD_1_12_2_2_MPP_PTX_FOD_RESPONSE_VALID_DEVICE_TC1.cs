@@ -338,7 +338,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                 {
                                                     verifynMinutesOfPLAPackets.UpdateTestResult(TestResult.TIME_OUT);
                                                     verifynMinutesOfPLAPackets.UpdateTestDesc("TPR unable to monitor PLA packets for at least 1 minute after stabilizing.", -1);
-                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifynMinutesOfPLAPackets, expectedPktD4.GlobalPktIndex, msgPLAPackets.First().dStartTime, msgPLAPackets.Last().dStopTime, "");
+                                                    ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(verifynMinutesOfPLAPackets, expectedPktD4 != null ? expectedPktD4.GlobalPktIndex : msgPLAPackets.Last().GlobalPktIndex, msgPLAPackets.First().dStartTime, msgPLAPackets.Last().dStopTime, "");
                                                 }
                                                 else
                                                 {
