@@ -159,7 +159,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.In_Power_
                                                     // Testcaseenter message exists, and 0 otherwise. If
                                                     // Testcaseenter is found but no CoilDetection
                                                     // message is, the second Find returns null.
-                                                    ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Testcaseenter) != null ? ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.CoilDetection).GlobalPktIndex : 0;
+                                                    ObjComm.iFWmsupdateCount = ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testStatus == TestStatus.Testcaseenter) != null ? (ObjComm.m_StrmSrv.FWAserMsgList.Find(x => x.testAction == TestAction.CoilDetection)?.GlobalPktIndex ?? 0) : 0;
                                                     // Blocks for up to 30 minutes plus 30 seconds while
                                                     // the heating test runs against the limit; resp is
                                                     // passed on for the popups inside the wait.
