@@ -321,7 +321,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.FOD_Requirements.Pre_Power
                                             {
                                                 monitorPLAResult.UpdateTestResult(TestResult.Invalid);
                                                 monitorPLAResult.UpdateTestDesc("TPR unable to monitor PLA packets for at least 1 minute after stabilizing.");
-                                                m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(monitorPLAResult, msgPLA_Response.GlobalPktIndex, msgPLAPackets.First().dStartTime, msgPLAPackets.Last().dStopTime, "");
+                                                m_ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(monitorPLAResult, (msgPLA_Response ?? msgPLAPackets.Last()).GlobalPktIndex, msgPLAPackets.First().dStartTime, msgPLAPackets.Last().dStopTime, "");
                                             }
                                             else
                                             {
