@@ -181,6 +181,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Negotiation_Phase
                                                             // any other answer to SRQ/en fails.
                                                             MesaureNegotiationPhase.UpdateTestResult((ResponseSRQ_EN.msgType == MsgType.UNSUPPORTED) ? TestResult.PASS : TestResult.FAIL);
                                                             ObjComm.obj_MPPhelper.UpdateTestResultswithMapping(MesaureNegotiationPhase, ResponseSRQ_EN, "response for SRQ/en packet was found at " + StaticHelpers.FormatTime(ResponseSRQ_EN.dStartTime, Units.Secs_Unit));
+                                                            testobj.AddTest(MesaureNegotiationPhase);
 
                                                             // The step from negotiation to the next phase is
                                                             // searched from the negotiation phase index onward
