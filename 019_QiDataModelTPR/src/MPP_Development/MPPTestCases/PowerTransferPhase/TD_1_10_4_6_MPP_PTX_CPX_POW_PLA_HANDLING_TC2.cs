@@ -202,9 +202,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         QITestResult testResult_gdgf = null;
 
                                         int gdgf3 = 0;
-                                        // Stops one short of the list, so the last PLA packet is
-                                        // never judged and a single PLA yields no voltage subtest.
-                                        for (int i = 0; i < plaPktsMpp.Count - 1; i++)
+                                        // Judges every PLA packet in the list, so a single PLA
+                                        // still yields a voltage subtest.
+                                        for (int i = 0; i < plaPktsMpp.Count; i++)
                                         {
                                             testResult_gdgf = new QITestResult("TD_1_10_4_6 : Verify Uro3 - Uro4 for " + (i + 1) + " PLA", 4);
                                             var pla = plaPktsMpp[i];
