@@ -421,6 +421,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                                         }
                                     }
 
+                                    testobj.AddTest(tresponse, true);
+
                                     // The negotiation phase is searched from the power transfer
                                     // phase onward, so an earlier negotiation does not count.
                                     var negoPhase = ObjComm.obj_MPPhelper.GetExpectedQIphase(QiPktData.QIPhaseControl, Phase_Type.Negotiation_phase, PT_Phase_1.index, 0, MsgType.Renegotiate);
