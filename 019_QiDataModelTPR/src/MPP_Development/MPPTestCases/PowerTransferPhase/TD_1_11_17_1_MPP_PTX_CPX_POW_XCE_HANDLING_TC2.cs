@@ -114,24 +114,33 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             QIMsg BSutDelayend = null;
                             double Avgup = 0;
                             double Avgdn = 0;
+                            int matched = 0;
                             foreach (var item in qIMsgs)
                             {
                                 // Channel 2 is averaged over 2 ms, starting 10 ms before each
-                                // packet, to give the level before the response. All packets are
-                                // summed into Avgup.
-                                Avgup += FWAppObj.FWHost.RTDataManager.GetAverageValue(2, item.dStartTime - .01, .002);
+                                // packet, to give the level before the response. Only packets
+                                // with a response are summed into Avgup.
                                 BSutDelayend = ObjComm.obj_MPPhelper.GetQImessageResponse(Ptransfer.qIMsgs, item, MsgDecodedEnum.CloakMode);
 
                                 // The level after the response is taken 5 ms after the packet
                                 // ends, and only when a response message was found. Unmatched
-                                // packets still add to Avgup, which widens diff.
+                                // packets add to neither sum.
                                 if (BSutDelayend != null)
+                                {
+                                    Avgup += FWAppObj.FWHost.RTDataManager.GetAverageValue(2, item.dStartTime - .01, .002);
                                     Avgdn += FWAppObj.FWHost.RTDataManager.GetAverageValue(2, item.dStopTime + .005, .002);
+                                    matched++;
+                                }
                             }
 
+                            if (matched > 0)
+                            {
+                                Avgup /= matched;
+                                Avgdn /= matched;
+                            }
 
-                            // The sums are not divided by the packet count. Dividing by 1000 and
-                            // comparing with 100 means the summed difference must stay below
+                            // The sums are divided by the matched packet count. Dividing by 1000 and
+                            // comparing with 100 means the averaged difference must stay below
                             // 100000 raw units.
                             double diff = (Avgup - Avgdn) / 1000;
                             Delay.UpdateTestResult(diff < 100 ? TestResult.PASS : TestResult.FAIL);
