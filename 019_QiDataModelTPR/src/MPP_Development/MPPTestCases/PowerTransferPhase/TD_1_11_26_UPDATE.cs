@@ -139,10 +139,9 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.PowerTransferPhase
                             }
                             if (_checkreceived)
                             {
-                                // The DSR poll is searched across the whole phase, not only after
-                                // the ATN response. ECAP must come after the poll by message
-                                // index.
-                                QIMsg DSR_poll = ObjComm.obj_MPPhelper.GetExpectedPacketfromPhase(_FSK360, MsgType.DSR_Poll);
+                                // The DSR poll is searched only after the ATN response. ECAP must
+                                // come after the poll by message index.
+                                QIMsg DSR_poll = _FSK360.qIMsgs.Find(x => x.iMsgInd > _responseatn.iMsgInd && x.msgType == MsgType.DSR_Poll);
                                 if (DSR_poll != null)
                                 {
                                     QIMsg _ecappacket = _FSK360.qIMsgs.Find(x => x.iMsgInd > DSR_poll.iMsgInd && x.msgType == MsgType.Extended_Power_Receiver_Capabilities);
