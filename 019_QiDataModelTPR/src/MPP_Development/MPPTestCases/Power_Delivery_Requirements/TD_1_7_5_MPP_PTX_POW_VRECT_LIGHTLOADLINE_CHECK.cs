@@ -141,7 +141,7 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                         foreach (var item in MaximumXceidelMaginitudedurationsgroups)
                         {
                             var maxXCEidelsmgslist = item.FindAll(x => x.msgType == MsgType.MSG_PRU_ASS__XCE_3000 || x.msgType == MsgType.MSG_PRU_ASS__XCE_4100);
-                            if (maxXCEidelsmgslist.Count > MaximumXceidelMaginitudedurationsgroup.Count)
+                            if (maxXCEidelsmgslist.Count > MaximumXceidelMaginitudedurationsgroup.Count(x => x.msgType == MsgType.MSG_PRU_ASS__XCE_3000 || x.msgType == MsgType.MSG_PRU_ASS__XCE_4100))
                             {
                                 MaximumXceidelMaginitudedurationsgroup = item;
                             }
@@ -151,9 +151,8 @@ namespace QiDataModelTPR.MPP_Development.MPPTestCases.Power_Delivery_Requirement
                         // holds.
                         if (arrayOfVrectFinalValues.Length == 3)
                         {
-                            // Because of operator precedence, only XCE_3000 must come after
-                            // negotiation; XCE_4100 messages match wherever they are in the group.
-                            var maxXCEidelsmgslist = MaximumXceidelMaginitudedurationsgroup.FindAll(x => (x.iMsgInd > qIPhase_neg.qIMsgs.First().iMsgInd && x.msgType == MsgType.MSG_PRU_ASS__XCE_3000) || x.msgType == MsgType.MSG_PRU_ASS__XCE_4100);
+                            // Both XCE_3000 and XCE_4100 messages must come after negotiation.
+                            var maxXCEidelsmgslist = MaximumXceidelMaginitudedurationsgroup.FindAll(x => x.iMsgInd > qIPhase_neg.qIMsgs.First().iMsgInd && (x.msgType == MsgType.MSG_PRU_ASS__XCE_3000 || x.msgType == MsgType.MSG_PRU_ASS__XCE_4100));
                             if (maxXCEidelsmgslist.Count > 0)
                             {
                                 double VrectMax_0 = 0;
